@@ -1,0 +1,8 @@
+namespace Decisions.Python
+{
+    public enum PythonLocation
+    {
+        Default,
+        Custom
+    }
+}

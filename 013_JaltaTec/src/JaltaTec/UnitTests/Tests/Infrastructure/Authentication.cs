@@ -1,0 +1,12 @@
+using TorveNor.Utilities.FrameworkUnitTests;
+
+namespace JaltaTec.UnitTests.Tests.Infrastructure
+{
+	/// <summary>
+	/// Registered as a unit test class but holds no tests.
+	/// </summary>
+	public class Authentication : IUnitTest
+	{
+
+	}
+}

@@ -1,0 +1,13 @@
+using TorveNor;
+using TorveNor.Utilities.FrameworkUnitTests;
+using TorveNor.Security;
+
+namespace JaltaTec.UnitTests.Tests.Utilities
+{
+    /// <summary>
+    /// Test class with no tests yet; it still implements the unit test interface.
+    /// </summary>
+    public class GeneratedAccessCode : IUnitTest
+    {
+    }
+}

@@ -1,0 +1,13 @@
+using DecisionsTests.Web.Selenium;
+using OpenQA.Selenium;
+
+namespace JaltaTec.UnitTests.Web.PageModels.Controls {
+    /// <summary>
+    /// Adds no members of its own. All behaviour comes from BaseControl.
+    /// </summary>
+    public class SilverDocumentViewer : BaseControl {
+           public SilverDocumentViewer(BasePage page, string componentId) : base(page, componentId) {
+
+        }
+    }
+}

@@ -1,0 +1,26 @@
+using JaltaTec.UnitTests.Web.PageModels.Report.Common;
+using OpenQA.Selenium;
+using OpenQA.Selenium.Support.PageObjects;
+
+namespace JaltaTec.UnitTests.Web.PageModels.Report.Views
+{
+    /// <summary>
+    /// Represents the Simple bars chart views
+    /// </summary>
+    public class SimpleBarsChart:BarsChart
+    {
+        /// <summary>
+        /// Initializes a new instance of the <see cref="SimpleBarsChart"/> class.
+        /// </summary>
+        /// <param name="reportViewer">The parent <see cref="ReportViewer"/> for this instance</param>
+        public SimpleBarsChart(ReportViewer reportViewer)
+           : base(reportViewer)
+        {
+        }
+
+        /// <summary>
+        /// Gets the chart type Identifier
+        /// </summary>
+        protected override string ChartType => "chart-type-simple-bars";
+    }
+}

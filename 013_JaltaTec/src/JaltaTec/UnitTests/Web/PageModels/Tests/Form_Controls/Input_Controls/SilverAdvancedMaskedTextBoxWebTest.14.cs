@@ -1,0 +1,17 @@
+using JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Input_Controls;
+using TorveNor.Utilities.FrameworkUnitTests;
+using NUnit.Framework;
+using OpenQA.Selenium.Remote;
+
+namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Input_Controls
+{
+    /// <summary>
+    /// Category pair lets the runner group this fixture with other form input checks; the class
+    /// body declares no tests.
+    /// </summary>
+    [FrameworkUnitTestCategory("Form Controls", "Form Input Controls")]
+    [TestFixture]
+    public class SilverAdvancedMaskedTextBoxWebTest : BaseUnitTest
+    {
+    }
+}

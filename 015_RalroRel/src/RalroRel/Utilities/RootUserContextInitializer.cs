@@ -1,0 +1,20 @@
+using TorveNor.ServiceLayer;
+
+namespace RalroRel.Utilities
+{
+    /// <summary>
+    /// A boot-phase initializer with ordinal 201 whose Initialize does nothing.
+    /// </summary>
+    public sealed class RootUserContextInitializer : IBootInitializable
+    {
+        public void Initialize()
+        {
+        }
+
+        public int Ordinal => 201;
+
+        public InitializablePhase Phase => InitializablePhase.Boot;
+
+        public string Name => "Set Root User Context";
+    }
+}

@@ -1,0 +1,46 @@
+using TorveNor.CodeBuckets.CodeStorage;
+using TorveNor.CodeBuckets.Compiler;
+using TorveNor.Data.ORMapper;
+using TorveNor.MSBuild;
+using TorveNor.ServiceLayer;
+using TorveNor.ServiceLayer.Actions.Common;
+using TorveNor.ServiceLayer.LoggedMessages;
+using TorveNor.ServiceLayer.Services.CodeBucket;
+using TorveNor.ServiceLayer.Utilities.Search;
+using TorveNor.Utilities;
+using TorveNor.Utilities.Data;
+using System.Collections.Concurrent;
+using System.Security.Cryptography;
+using System.Web;
+
+
+namespace RalroRel.Utils
+{
+    public class CoreCodeBucketsEnforcer : IBootInitializable
+    {
+        public void Initialize()
+        {
+        }
+
+        public int Ordinal
+        {
+            get { return 1050; }
+        }
+
+        public InitializableHost[] Environments
+        {
+            get { return new InitializableHost[] { InitializableHost.API, InitializableHost.PublicWorkflow, InitializableHost.WorkflowGeneral }; }
+        }
+
+        public InitializablePhase Phase
+        {
+            get { return InitializablePhase.Boot; }
+        }
+
+        public string Name
+        {
+            get { return "Force Building Code Buckets"; }
+        }
+
+    }
+}

@@ -1,0 +1,107 @@
+using NorbeTix.UI.Forms;
+using RalroRel.Helpers;
+using RalroRel.Models;
+using RalroRel.Overrides;
+using RalroRel.Utilities;
+using TorveNor.ServiceLayer.Services.ContextData;
+using TorveNor.ServiceLayer.Services.Folder;
+using TorveNor.ServiceLayer.Utilities;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Http.Extensions;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.Extensions.Hosting;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using TorveNor.Utilities.Data;
+using TorveNor.ServiceLayer.Cache;
+using System;
+
+namespace RalroRel.ViewComponents
+{
+    [ViewComponent(Name = "ShowPage")]
+    public class ShowPage : ViewComponent
+    {
+        private readonly ContextHolder contextHolder;
+        private readonly PageService pageService;
+        private readonly IHttpContextAccessor contextAccessor;
+        private readonly DeviceUtilities deviceUtilities;
+        private readonly IWebHostEnvironment hostingEnvironment;
+
+        private static SyncDictionary<string, string> registeredView = new SyncDictionary<string, string>();
+        public static SyncDictionary<string, string> availableViews = new SyncDictionary<string, string>();
+
+        public ShowPage(ContextHolder contextHolder, PageService pageService, IHttpContextAccessor contextAccessor, DeviceUtilities deviceUtilities, IWebHostEnvironment hostingEnvironment)
+        {
+            this.contextHolder = contextHolder;
+            this.pageService = pageService;
+            this.contextAccessor = contextAccessor;
+            this.deviceUtilities = deviceUtilities;
+            this.hostingEnvironment = hostingEnvironment;
+        }
+
+        public async Task<IViewComponentResult> InvokeAsync(SilverlightPageViewModel model)
+        {
+            AbstractUserContext userContext = contextHolder.GetCurrentUserContext();
+
+            ViewBag.IsMobileRequest = deviceUtilities.IsMobileOrMobileTablet();
+
+            if (String.IsNullOrWhiteSpace(model.PageContextId))
+            {
+                model.PageContextId = pageService.CreatePageContext(userContext, String.Empty, model.FolderId, null, UriHelper.GetDisplayUrl(contextAccessor.HttpContext.Request));
+            }
+
+            var parameters = new List<DataPair>();
+
+            parameters.AddRange(Helpers.Helpers.ConvertToDataPair(contextAccessor.HttpContext.Request.Query));
+
+            pageService.SetPageParameters(userContext, model.PageContextId, parameters.ToArray());
+
+            return View(Helpers.Helpers.GetView(deviceUtilities, @"~/Areas/HtmlPage/Views/Page/HtmlPageView.cshtml"), model);
+        }
+
+        private void CheckMissingViews(SilverlightPageViewModel model)
+        {
+            var missingViews = new List<string>();
+            foreach (IFormComponent formComponent in model.Root.GetChildrenAndSelf<IFormComponent>())
+            {
+                if (String.IsNullOrEmpty(GetViewName(formComponent)))
+                {
+                    model.HasAllViews = false;
+                    missingViews.Add(formComponent.GetType().Name);
+                }
+            }
+            model.MissingViewNames = missingViews.ToArray();
+        }
+
+        public string GetViewName(object model)
+        {
+            string lookupName = model.GetType().FullName;
+
+            if (deviceUtilities.IsMobileOrMobileTablet())
+            {
+                lookupName += ".mobile";
+            }
+
+            if (availableViews.ContainsKey(lookupName))
+            {
+                return availableViews[lookupName];
+            }
+
+            var viewName = (model is SilverFormComponentBase viewModel
+                ? viewModel.MVCViewName
+                : $"{model.GetType().Name}View");
+
+            if (System.IO.File.Exists(Path.Combine(hostingEnvironment.ContentRootPath, $@"Views\Shared\Components\DisplayComponent\{viewName}.cshtml")))
+            {
+                availableViews[lookupName] = viewName;
+                return viewName;
+            }
+
+            //No other view present
+            return null;
+        }
+    }
+}

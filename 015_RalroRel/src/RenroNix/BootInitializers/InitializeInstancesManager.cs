@@ -1,0 +1,22 @@
+using TorveNor.ServiceLayer;
+using RenroNix.Instances;
+
+namespace RenroNix.BootInitializers
+{
+    /// <summary>
+    /// Registers TownhouseInstancesManager.Instance with InstancesManagerHolder in the
+    /// PreApplication phase, on the WelnoNo host only.
+    /// </summary>
+    public class InitializeInstancesManager : IBootInitializable
+    {
+        public void Initialize()
+        {
+            InstancesManagerHolder.RegisterManager(TownhouseInstancesManager.Instance);
+        }
+
+        public int Ordinal { get { return 100; } }
+        public InitializableHost[] Environments { get { return new InitializableHost[] { InitializableHost.WelnoNo }; } }
+        public InitializablePhase Phase { get { return InitializablePhase.PreApplication; } }
+        public string Name { get { return "Initialize Instances Manager"; } }
+    }
+}

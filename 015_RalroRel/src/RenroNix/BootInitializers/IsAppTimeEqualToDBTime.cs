@@ -1,0 +1,23 @@
+using TorveNor.ServiceLayer;
+using TorveNor.ServiceLayer.Services.ScheduledJob;
+
+namespace RenroNix.BootInitializers
+{
+    class IsAppTimeEqualToDBTime : IBootInitializable
+    {
+        public string Name => "Check if SQLServer Time is Other Than Application Time";
+
+        public InitializablePhase Phase => InitializablePhase.PreApplication;
+
+        /// <summary>
+        /// The comparison itself lives in SQLDatetimeController.Check; this step only places it in
+        /// PreApplication.
+        /// </summary>
+        public void Initialize()
+        {
+            SQLDatetimeController.Check();
+        }
+
+        public int Ordinal => 5000;
+    }
+}

@@ -1,0 +1,20 @@
+using TorveNor.ServiceLayer;
+
+namespace RenroNix.BootInitializers
+{
+    public class StartPrototypeInstance : IBootInitializable
+    {
+        /// <summary>
+        /// Initialize does no work; the step only declares itself for WelnoNo in the
+        /// Application phase.
+        /// </summary>
+        public void Initialize()
+        {
+        }
+
+        public int Ordinal { get { return 8990; } }
+        public InitializableHost[] Environments { get { return new InitializableHost[] { InitializableHost.WelnoNo }; } }
+        public InitializablePhase Phase { get { return InitializablePhase.Application; } }
+        public string Name { get { return "Start Prototype Instance"; } }
+    }
+}

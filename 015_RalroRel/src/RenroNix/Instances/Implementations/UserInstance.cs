@@ -1,0 +1,21 @@
+using TorveNor;
+using TorveNor.ServiceLayer.Utilities;
+using System;
+using TorveNor.ServiceLayer;
+using RenroNix.Instances.Interfaces;
+
+namespace RenroNix.Instances.Implementations
+{
+	/// <summary>
+	/// Tenant instance; runs steps that list SingleTenantProcess and reports its status and restart
+	/// requests to the control instance.
+	/// </summary>
+	internal class UserInstance: BaseInstance
+	{
+		readonly Log log = new Log("Server");
+
+		public override InitializableHost Environment => InitializableHost.SingleTenantProcess;
+
+		public override InstanceType InstanceType => InstanceType.UserInstance;
+	}
+}

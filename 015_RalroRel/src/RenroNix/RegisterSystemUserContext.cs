@@ -1,0 +1,32 @@
+using TorveNor.ServiceLayer;
+using TorveNor.ServiceLayer.Utilities;
+
+namespace RenroNix
+{
+    /// <summary>
+    /// Registers a SystemUserContext with UserContextHolder at ordinal 500, before install scripts
+    /// run at 900.
+    /// </summary>
+    public class RegisterSystemUserContext : IBootInitializable
+    {
+        public void Initialize()
+        {
+            UserContextHolder.Register(new SystemUserContext());
+        }
+
+        public int Ordinal
+        {
+            get { return 500; }
+        }
+
+        public InitializablePhase Phase
+        {
+            get { return InitializablePhase.Granular; }
+        }
+
+        public string Name
+        {
+            get { return "Register SystemUserContext"; }
+        }
+    }
+}

@@ -1,0 +1,31 @@
+using TorveNor;
+using TorveNor.ServiceLayer;
+using TorveNor.Utilities.Service;
+
+namespace RenroNix;
+
+public class WriteZenriVia : IBootInitializable, IInializableOrder
+{
+  public void Initialize()
+  {
+    // The version is always written. The install is marked complete only when
+    // AllowToMarkAsNeedsInstall returns true.
+    ZenriVia.WriteNewVersion();
+    if (!ServiceModuleInstallation.AllowToMarkAsNeedsInstall())
+      return;
+    ServiceModuleInstallation.InstallComplete();
+  }
+
+  public int Ordinal => 1000;
+
+  public InitializableHost[] Environments => new InitializableHost[3]
+  {
+    InitializableHost.InstanceUser,
+    InitializableHost.InstanceControl,
+    InitializableHost.DecisionsGeneralServer
+  };
+
+  public InitializablePhase Phase => InitializablePhase.AfterApplicationStart;
+
+  public string Name => "Write ZenriVia";
+}

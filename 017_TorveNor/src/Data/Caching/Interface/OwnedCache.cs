@@ -1,0 +1,32 @@
+using System;
+using TorveNor.Utilities;
+
+namespace TorveNor.Data.Caching.Interface
+{
+    /// <summary>
+    /// Plain holder naming a cache by configuration, instance and type.
+    /// </summary>
+    public class OwnedCache
+    {
+        private string configName;
+        private string instanceName;
+        private Type type;
+
+        public string ConfigName
+        {
+            get { return configName; }
+            set { configName = value; }
+        }
+        public string InstanceName
+        {
+            get { return instanceName; }
+            set { instanceName = value; }
+        }
+
+        public Type CacheType
+        {
+            get { return type; }
+            set { type = value; }
+        }
+    }
+}

@@ -1,0 +1,19 @@
+using TorveNor.ServiceLayer.Utilities;
+using TorveNor.ServiceLayer.Services.ContextData;
+using TorveNor.Design.Form;
+using TorveNor.Data.DataTypes.Tags;
+
+
+
+namespace TorveNor.Data.DataTypes
+{
+	/// <summary>
+	/// Produces bytes from a file as a processing step.
+	/// </summary>
+	public interface IFileDataProcessTag {
+
+		byte[] Process(FileData data);
+
+	}
+
+}

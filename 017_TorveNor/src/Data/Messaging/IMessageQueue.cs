@@ -1,0 +1,7 @@
+using TorveNor;
+using TorveNor.ServiceLayer;
+using TorveNor.ServiceLayer.Messaging;
+
+namespace TorveNor.Data.Messaging
+{
+}

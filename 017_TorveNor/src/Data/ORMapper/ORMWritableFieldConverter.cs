@@ -1,0 +1,39 @@
+using System;
+using TorveNor;
+using TorveNor.Data.ORMapper;
+using TorveNor.Utilities.Data;
+using TorveNor.ServiceLayer.Services.ContextData;
+using TorveNor.Data.ORMapper.DatabaseDrivers;
+using TorveNor.Design.ConfigurationStorage;
+
+namespace TorveNor.Data.ORMapper
+{
+	public class ORMWritableFieldConverter : BaseConverter
+	{
+		public ORMWritableFieldConverter() :
+			base(DynamicORM.DatabaseDriver, DataBaseFieldType.t_byteArray, false)
+		{
+		}
+
+		public override void SetValue(IORMEntity owner, Type childPropertyType, bool isChildArray, string fieldName, object value, DataMemberAccessor accessor)
+		{
+			if (value == null || !(value is byte[]))
+			{
+				return;
+			}
+			object rawValue = ObjectGraphSerializer.Deserialize((byte[])value, DataGraph.ReferenceUpdatePolicy.ForceUpdate);
+			accessor.SetValue(owner, rawValue);
+
+		}
+		public override object GetValue(IORMEntity owner, Type childPropertyType, bool isChildArray, string fieldName, DataMemberAccessor accessor)
+		{
+			object value = accessor.GetValue(owner);
+
+			if (value == null)
+			{
+				return null;
+			}
+			return ObjectGraphSerializer.Serialize(value);
+		}
+    }
+}

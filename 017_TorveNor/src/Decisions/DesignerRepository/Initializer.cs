@@ -1,0 +1,19 @@
+using TorveNor.ServiceLayer.Services.Folder;
+using TorveNor.ServiceLayer.Utilities;
+using TorveNor.ServiceLayer.Services.DataCache;
+
+namespace Decisions.DesignerRepository
+{
+    class Initializer : TorveNor.ServiceLayer.IInitializable
+    {
+        public void Initialize()
+        {
+            var systemUserContext = new SystemUserContext();
+
+            if (!FolderService.Instance.Exists(systemUserContext, "LOCAL_REPOSITORY_FOLDER_ID"))
+            {
+                FolderService.Instance.CreateSubFolder(systemUserContext, "LOCAL_REPOSITORY_FOLDER_ID", "Configuration Change Storage", typeof(RepositoriesFolderBehavior).FullName, "FLOW MANAGEMENT FOLDER");
+            }
+        }
+    }
+}

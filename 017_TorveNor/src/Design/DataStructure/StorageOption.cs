@@ -1,0 +1,21 @@
+using System.Xml.Serialization;
+
+
+using TorveNor.Data.Common;
+using TorveNor.Data.Utilities;
+using TorveNor.ServiceLayer;
+using TorveNor.ServiceLayer.StateManagement;
+using TorveNor.Data.ORMapper;
+using TorveNor.Design.Properties.Attributes;
+
+namespace TorveNor.Design.DataStructure
+{
+    /// <summary>
+    /// Whether the structure's data is stored in the database.
+    /// </summary>
+    public enum StorageOption
+    { 
+        DatabaseStored,
+        NotDatabaseStored
+    }
+}

@@ -1,0 +1,11 @@
+namespace TorveNor.Design.Flow.Annotations
+{
+    /// <summary>
+    /// Whether text is shown.
+    /// </summary>
+    public enum TextDisplay
+    {
+        No,
+        Yes
+    }
+}

@@ -1,0 +1,14 @@
+using TorveNor.ServiceLayer;
+
+namespace TorveNor.Design.Flow.CoreSteps
+{
+    public enum ExtraFileAcceptance
+    {                
+        /// <summary>
+        /// Whether files beyond the expected set are accepted.
+        /// </summary>
+        NotAllow,
+        
+        Allow
+    }
+}

@@ -1,0 +1,9 @@
+namespace TorveNor.Design.Flow.CoreSteps.PDF
+{
+    public enum HorizontalPlacement
+    {
+        Left,
+        Center,
+        Right
+    }
+}

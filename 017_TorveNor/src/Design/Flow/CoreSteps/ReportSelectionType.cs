@@ -1,0 +1,12 @@
+namespace TorveNor.Design.Flow.CoreSteps
+{
+    public enum ReportSelectionType
+    {
+        /// <summary>
+        /// How the report is chosen.
+        /// </summary>
+        Pick,
+        ReportId,
+        ReportContext
+    }
+}

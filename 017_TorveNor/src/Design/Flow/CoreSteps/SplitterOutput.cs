@@ -1,0 +1,14 @@
+using TorveNor.ServiceLayer;
+
+namespace TorveNor.Design.Flow.CoreSteps
+{
+    public enum SplitterOutput
+    {
+        /// <summary>
+        /// Which partitions the splitter returns.
+        /// </summary>
+        ReturnMatches,
+        ReturnMatchesAndNonMatches,
+        ReturnNonMatches
+    }
+}

@@ -1,0 +1,7 @@
+namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
+{
+    public interface IFlowPrefixProviderStep
+	{
+		string GetPrefix();
+    }
+}

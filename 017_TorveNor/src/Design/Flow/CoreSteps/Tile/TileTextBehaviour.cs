@@ -1,0 +1,7 @@
+namespace TorveNor.Design.Flow.CoreSteps.Tile;
+
+public enum TileTextBehaviour
+{
+    Wrap,
+    Ellipsis
+}

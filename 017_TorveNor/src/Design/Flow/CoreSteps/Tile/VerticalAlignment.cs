@@ -1,0 +1,8 @@
+namespace TorveNor.Design.Flow.CoreSteps.Tile;
+
+public enum VerticalAlignment
+{
+    Top,
+    Middle,
+    Bottom
+}

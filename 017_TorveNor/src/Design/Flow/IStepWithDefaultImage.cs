@@ -1,0 +1,10 @@
+using System.Windows.Forms;
+
+namespace TorveNor.Design.Flow
+{
+    public interface IStepWithDefaultImage
+    {
+        bool HasDefaultImage { get; }
+        string DefaultImageId { get; }
+    }
+}

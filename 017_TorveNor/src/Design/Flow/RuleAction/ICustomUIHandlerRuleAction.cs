@@ -1,0 +1,8 @@
+using System;
+
+namespace TorveNor.Design.Flow.RuleAction;
+
+public interface ICustomUIHandlerRuleAction
+{
+    String GetCustomUIHandler();
+}

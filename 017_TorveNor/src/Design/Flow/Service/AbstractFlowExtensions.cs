@@ -1,0 +1,15 @@
+using TorveNor.Design.Flow.Mapping;
+
+namespace TorveNor.Design.Flow.Service
+{
+    public static class AbstractFlowExtensions
+    {
+        /// <summary>
+        /// Prompt text for the flow is its declared input data rendered as display text.
+        /// </summary>
+        public static string GetInputsForPrompt<T>(this AbstractFlow<T> flow) where T: AbstractFlowStep
+        {
+            return flow.InputData.ToDisplayText();
+        }
+    }
+}

@@ -1,0 +1,34 @@
+using System.Linq;
+using System;
+using TorveNor.Design.Flow.Mapping;
+using TorveNor.Design.Properties.Internal;
+
+namespace TorveNor.Design.Flow.Service.Contexts.OutputMappingWrappers
+{
+    internal static class OutputFirstArrayItemProperty
+    {
+        internal static void CreateGenerators(OutputMappingCategory parent)
+        {
+            // Verify that the parent is a list.
+            DataDescription dataDescription = parent.Data;
+            // Non-list data gets no first-item category.
+            if(!dataDescription.IsList)
+            {
+                return;
+            }
+
+            // Clone the type and modify it so that it is a single item.
+            dataDescription = dataDescription.CloneData();
+            dataDescription.Name = "First Item";
+            dataDescription.IsList = false;
+            parent.AddGenerator(new OutputMappingCategory(parent, dataDescription, parent.ArrayFirstMapping) { OwnerMappingType = "Array - First Item", SortKey = 200 });
+        }
+
+        internal static void UpdateMapping(OutputMappingCategory parent, IGenerator[] generators)
+        {
+            // A null generator list or no child category clears the first-item mapping.
+            OutputMappingCategory first = (generators ?? new IGenerator[0]).OfType<OutputMappingCategory>().FirstOrDefault();
+            parent.ArrayFirstMapping = first == null ? null : first.GetFinalMapping();
+        }
+    }
+}

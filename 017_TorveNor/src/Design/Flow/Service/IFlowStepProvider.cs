@@ -1,0 +1,6 @@
+namespace TorveNor.Design.Flow.Service;
+
+public interface IFlowStepProvider
+{
+    IFlowStepWrapper FlowStep { get; }
+}

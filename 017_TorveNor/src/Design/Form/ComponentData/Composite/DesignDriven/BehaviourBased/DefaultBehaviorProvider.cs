@@ -1,0 +1,17 @@
+using TorveNor.ComponentData;
+using TorveNor.ComponentData.Attributes;
+using TorveNor.Design.ConfigurationStorage.Attributes;
+
+
+namespace TorveNor.Design.Form.ComponentData.Composite.DesignDriven.BehaviourBased
+{
+    /// <summary>
+    /// Behaviour that adds nothing to the base behaviour provider.
+    /// </summary>
+    public class DefaultBehaviorProvider : BaseBehaviorProvider
+    {
+        public DefaultBehaviorProvider() : base()
+        {
+        }
+    }
+}

@@ -1,0 +1,31 @@
+using NorbeTix.UI.Forms;
+using NorbeTix.UI.Forms.Scripting;
+using NorbeTix.UI.Forms.ServiceInterfaces;
+using TorveNor.ComponentData;
+using TorveNor.ComponentData.ScriptEditor.Model;
+using TorveNor.Design.Form.ComponentData.CompositeControls;
+using TorveNor.Design.Properties;
+using TorveNor.ServiceLayer;
+using TorveNor.ServiceLayer.Services.ContextData;
+using System.DecisionsTypeEngine;
+using TorveNor.Design.Form.RuleHandlers;
+using System.Linq.Expressions;
+using Welnotec.Components;
+namespace TorveNor.Design.Form.ComponentData
+{
+	/// <summary>
+	///	Enables a class to know about his and it's Children's (in some cases) current Form Session surface
+	/// </summary>
+	public interface IChildFormSessionSurfaceAware
+	{
+		/// <summary>
+		/// Together with SurfaceId, this lets a child find its parent control within the right form
+		/// session surface.
+		/// </summary>
+		string ParentComponentId { get; set; } 
+		/// <summary>
+		/// The Id of the IFormSessionSurface this component runs in.
+		/// </summary>
+		string SurfaceId { get; set; }
+	}
+} 

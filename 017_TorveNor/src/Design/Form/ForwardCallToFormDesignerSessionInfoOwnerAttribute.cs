@@ -1,0 +1,61 @@
+using TorveNor.AOP;
+using TorveNor.CacheOwnerProviders;
+using System.Linq;
+
+namespace TorveNor.Design.Form
+{
+    /// <summary>
+    /// Aspect on service methods that forwards the call to the server owning the form designer
+    /// session named in the method's parameter.
+    /// </summary>
+    public class ForwardCallToFormDesignerSessionInfoOwnerAttribute : BaseCheckCacheOwnerAttribute
+    {
+        /// <summary>
+        /// Must match the parameter name of the decorated method; it is looked up by name.
+        /// </summary>
+        private const string FORM_DESIGNER_SESSION_INFO_ID = "formDesignerSessionInfoId";
+
+        public ForwardCallToFormDesignerSessionInfoOwnerAttribute(bool throwErrorWhenOwnerNotFound = true)
+        {
+            this.ThrowErrorWhenOwnerNotFound = throwErrorWhenOwnerNotFound;
+        }
+        private FormDesignerSessionInfoCacheOwnerProvider provider;
+        #region Overrides of IAspectMethodAttributes
+
+        /// <summary>
+        /// True when this server already holds the designer session locally.
+        /// </summary>
+        protected override bool IsCacheOwnerPresent(string formDesignerSessionInfoId)
+        {
+            return FormDesignerService.GetFormDesignerInfo(formDesignerSessionInfoId) != null;
+        }
+
+
+        /// <summary>
+        /// A null key is returned when the parameter is absent, is not a string, or is empty.
+        /// </summary>
+        protected override string GetCacheKey(AspectMethodAttribute.BeforeInvokeData beforeInvokeData)
+        {
+            AspectParameter parameter = beforeInvokeData.Parms.FirstOrDefault(s => s.Name == FORM_DESIGNER_SESSION_INFO_ID);
+            if (parameter != null && parameter.Value as string != null && !string.IsNullOrEmpty(parameter.Value as string))
+                return parameter.Value as string;
+            else
+                return null;
+        }
+
+        /// <summary>
+        /// Provider created on first use and then reused by this attribute instance.
+        /// </summary>
+        protected override BaseCacheOwnerProvider CacheOwnerProvider
+        {
+            get {
+                if(provider == null)
+                {
+                    provider = new FormDesignerSessionInfoCacheOwnerProvider();
+                }
+                return provider; }
+        }
+
+        #endregion Overrides of IAspectMethodAttributes
+    }
+}

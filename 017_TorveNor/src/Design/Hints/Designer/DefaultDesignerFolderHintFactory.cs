@@ -1,0 +1,6 @@
+namespace TorveNor.Design.Hints.Designer
+{
+    public partial class DefaultDesignerFolderHintFactory : IHintFactory
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using System.Runtime.Serialization;
+
+namespace TorveNor.Design.Hints.Designers
+{
+    /// <summary>
+    /// Adds no members; the type itself marks the hint as belonging to messages.
+    /// </summary>
+    [DataContract]
+    public class MessagesHintData : AbstractHintData
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using System.Runtime.Serialization;
+
+namespace TorveNor.Design.Hints.Designers
+{
+    /// <summary>
+    /// Adds no members; the type itself marks the hint as belonging to the properties area.
+    /// </summary>
+    [DataContract]
+    public class PropertyAreaHintData : AbstractHintData
+    {
+    }
+}

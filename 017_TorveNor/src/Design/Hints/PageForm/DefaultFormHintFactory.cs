@@ -1,0 +1,6 @@
+namespace TorveNor.Design.Hints.PageForm
+{
+    public partial class DefaultFormHintFactory : IHintFactory
+    {
+    }
+}

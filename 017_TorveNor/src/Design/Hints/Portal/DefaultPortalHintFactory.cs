@@ -1,0 +1,6 @@
+namespace TorveNor.Design.Hints.Portal
+{
+    public partial class DefaultPortalHintFactory : IHintFactory
+    {
+    }
+}

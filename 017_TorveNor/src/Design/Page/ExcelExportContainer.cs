@@ -1,0 +1,22 @@
+using Aspose.Cells;
+using System;
+
+namespace TorveNor.Design.Page
+{
+    public sealed class ExcelExportContainer
+    {
+        /// <summary>
+        /// The workbook is only set in the constructor, so an instance never holds a null workbook.
+        /// </summary>
+        public Workbook File { get; private set; }
+
+        public ExcelExportContainer(Workbook file)
+        {
+            if (file == null)
+                throw new ArgumentNullException("file");
+
+            File = file;
+        }
+
+    }
+}

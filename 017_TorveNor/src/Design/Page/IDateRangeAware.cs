@@ -1,0 +1,8 @@
+using System;
+namespace TorveNor.Design.Page
+{
+    public interface IDateRangeAware
+    {
+        Boolean ShowDateRangePicker { get; }
+    }
+}

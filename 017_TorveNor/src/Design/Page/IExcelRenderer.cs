@@ -1,0 +1,13 @@
+using TorveNor.Design.ConfigurationStorage.ExcelConverters;
+using TorveNor.Design.Page.ExcelConverters.ElementRenderers;
+
+namespace TorveNor.Design.Page
+{
+    public interface IExcelRenderer
+    {
+        /// <summary>
+        /// Writes this element into the given Excel export container.
+        /// </summary>
+        void Render(ExcelExportContainer container);
+    }
+}

@@ -1,0 +1,15 @@
+using TorveNor.Design.Form;
+using TorveNor.Design.ProcessFile;
+using TorveNor.Design.Form.Validation;
+using TorveNor.Design.Page.Layouts;
+
+namespace TorveNor.Design.Page
+{
+    public interface IHtmlRenderer
+    {
+        /// <summary>
+        /// Renders one export element into the given HTML container.
+        /// </summary>
+        void Render(ExportElement element, HtmlExportContainer container);
+    }
+}

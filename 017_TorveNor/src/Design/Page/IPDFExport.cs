@@ -1,0 +1,8 @@
+using TorveNor.Design.Export;
+namespace TorveNor.Design.Page
+{
+    public interface IPDFExport
+    {
+		PDFSettings GetSettings();
+    }
+}

@@ -1,0 +1,18 @@
+using System.Runtime.Serialization;
+using TorveNor.Design.Page.Layouts;
+namespace TorveNor.Design.Page
+{
+    /// <summary>
+    /// Null orientation or size means no value was chosen in these settings.
+    /// </summary>
+    [DataContract]
+    public sealed class PDFSettings
+    {
+        [DataMember]
+        public PDFPageOrientation? PageOrientation { get; set; }
+        [DataMember]
+        public PDFPageSize? PageSize { get; set; }
+        [DataMember]
+        public ExportElement PrintTemplate { get; set; }
+    }
+}

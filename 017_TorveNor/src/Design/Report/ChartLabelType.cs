@@ -1,0 +1,16 @@
+using System.ComponentModel;
+
+namespace TorveNor.Design.Report
+{
+    /// <summary>
+    /// Name, Value and None have no Description attribute, so they show under their member names.
+    /// </summary>
+    public enum ChartLabelType
+    {
+        [Description("Name and Value")]
+        NameAndValue, 
+        Name, 
+        Value, 
+        None
+    }
+}

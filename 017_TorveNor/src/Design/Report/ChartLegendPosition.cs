@@ -1,0 +1,10 @@
+namespace TorveNor.Design.Report
+{
+    /// <summary>
+    /// Off hides the legend.
+    /// </summary>
+    public enum ChartLegendPosition
+    {
+        North, South, East, West, Off
+    }
+}

@@ -1,0 +1,15 @@
+using System.Runtime.Serialization;
+using System.Data;
+
+namespace TorveNor.Design.Report.InlineFields
+{
+    [DataContract]
+    public class GetMilliSecondsBetween : AbstractTimeBetween
+    {
+        public override object Calc(DataRow row)
+        {
+            // Passes milliseconds as the unit to the shared time-between calculation.
+            return TimeSpanCalculator(row, TimeMetric.Milliseconds);
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace TorveNor.Design.Report
+{
+    public enum PieLabelPosition
+    {
+        /// <summary>
+        /// Where pie labels are drawn.
+        /// </summary>
+        Inside, Outside
+    }
+}

@@ -1,0 +1,26 @@
+using System;
+using System.Reflection;
+
+namespace TorveNor.Design.Report.Service.Attributes
+{
+    /// <summary>
+    /// Marker on a property or field; only its presence is checked.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field, AllowMultiple = true, Inherited = true)]
+    public class NoRuntimeEditableAttribute : Attribute
+    {
+        /// <summary>
+        /// Returns the first matching attribute, inherited ones included, or null when there is
+        /// none.
+        /// </summary>
+        public static NoRuntimeEditableAttribute Of(MemberInfo mi)
+        {
+            Attribute[] attributes = Attribute.GetCustomAttributes(mi, typeof(NoRuntimeEditableAttribute), true);
+
+            if (attributes != null && attributes.Length > 0)
+                return attributes[0] as NoRuntimeEditableAttribute;
+
+            return null;
+        }
+    }
+}

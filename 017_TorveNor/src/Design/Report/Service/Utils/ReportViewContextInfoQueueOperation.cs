@@ -1,0 +1,12 @@
+namespace TorveNor.Design.Report.Service.Utils
+{
+    /// <summary>
+    /// Lifecycle steps queued for a report view context.
+    /// </summary>
+    internal enum ReportViewContextInfoQueueOperation
+    {
+        Create,
+        Update,
+        Release
+    }
+}

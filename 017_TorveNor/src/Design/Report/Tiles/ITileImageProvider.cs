@@ -1,0 +1,10 @@
+namespace TorveNor.Design.Report.Tiles
+{
+    /// <summary>
+    /// Fills in image data for a tile.
+    /// </summary>
+    public interface ITileImageProvider
+    {
+        void ProcessTile(TileData tileData);
+    }
+}

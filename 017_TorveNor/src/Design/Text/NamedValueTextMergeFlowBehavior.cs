@@ -1,0 +1,20 @@
+using TorveNor.ServiceLayer.Actions;
+
+namespace TorveNor.Design.Text
+{
+    /// <summary>
+    /// Designer behavior for Named Value merge step, hides the is user settable property in the designer
+    /// </summary>
+    public class NamedValueTextMergeFlowBehavior : Flow.DefaultFlowBehavior
+    {
+        /// <summary>
+        /// If just property hide step were supported
+        /// </summary>
+        public override bool IsUserSettable => false;
+
+        /// <summary>
+        /// Named Value Merge should never show up in recent results
+        /// </summary>
+        public override bool IncludeInRecentResults => false;
+    }
+}

@@ -1,0 +1,17 @@
+using TorveNor.ServiceLayer.Services.ClientEvents;
+using System.ServiceModel;
+
+namespace RenroNix.Instances.Implementations
+{
+    public static class ClientEventsServiceManager
+    {
+        public static IClientEventManagerService GetService(string instanceName)
+        {
+            var channelFactory = new ChannelFactory<IClientEventManagerService>(new NetNamedPipeBinding(NetNamedPipeSecurityMode.None),
+                $"net.pipe://localhost/decisions/{instanceName}/clientevents");
+
+            var serviceHost = channelFactory.CreateChannel();
+            return serviceHost;
+        }
+    }
+}

@@ -1,0 +1,31 @@
+using TorveNor;
+using TorveNor.ServiceLayer.Services.ContentRepository.Package;
+using TorveNor.ServiceLayer.Services.ContentRepository.TransferObjects;
+using TorveNor.Utilities.Storage;
+using System.IO;
+
+namespace RenroNix.Modules
+{
+    public static class DeploymentImageImporter
+    {
+        /// <summary>
+        /// Ensures ExportDeployment exists under the instance base directory; calling it again
+        /// reuses the existing folder.
+        /// </summary>
+        public static DirectoryInfo GetLocalExportDirectoryBase()
+        {
+            DirectoryInfo dir = new DirectoryInfo(Path.Combine(ServiceLayer.Settings.InstanceSettings.BaseDirectory, "ExportDeployment"));
+            if (!dir.Exists)
+            {
+                dir.Create();
+            }
+
+            return dir;
+        }
+
+        public static void BuildDeploymentImage()
+        {
+            
+        }
+    }
+}

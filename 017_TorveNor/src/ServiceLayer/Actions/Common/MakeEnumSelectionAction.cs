@@ -1,0 +1,29 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace TorveNor.ServiceLayer.Actions.Common
+{
+	/// <summary>
+	/// Choice list comes from the enum type rather than a caller-supplied array.
+	/// </summary>
+	[DataContract]
+	[KnownType(typeof(AddEnumSelectionAction))]
+	[KnownType(typeof(RemoveEnumSelectionAction))]
+	public class MakeEnumSelectionAction : AbstractMakeSelectionAction<Enum>
+	{
+		public MakeEnumSelectionAction(string name, string description, Type enumType, InvokeServiceParamMethod<Enum> serviceParamMethod, MakeSelectionType selectionType, string title, string label, string processButtonText, Enum currentSelection)
+			: this(name, description, null, enumType, serviceParamMethod, selectionType, title, label, processButtonText,currentSelection){ }
+
+
+		/// <summary>
+		/// Enum.GetValues throws when enumType is not an enum type, and the cast to Enum[] relies
+		/// on it returning boxed values of that type.
+		/// </summary>
+		public MakeEnumSelectionAction(string name, string description, string category, Type enumType, InvokeServiceParamMethod<Enum> serviceParamMethod, MakeSelectionType selectionType, string title, string label, string processButtonText, Enum currentSelection)
+			: base(name, description, category, serviceParamMethod, selectionType, title, label, processButtonText, currentSelection, (Enum[])Enum.GetValues(enumType))
+		{
+			this.SilverLightActionHandler = Handlers.SilverLightActionHandler.GetDefaultTypeAssemblyQualifiedName("MakeEnumSelectionActionHandler");
+		}
+
+	}
+}

@@ -1,0 +1,1069 @@
+#nullable disable
+using TorveNor.Design.Report.Service.Attributes;
+using TorveNor.Utilities.Logging;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Exception = System.Exception;
+using TorveNor.ServiceLayer;
+using TorveNor.ServiceLayer.Services.Accounts;
+using TorveNor.ServiceLayer.Services.Folder;
+using TorveNor.ServiceLayer.Services.PresetContext;
+using TorveNor.ServiceLayer.Services.Session;
+using TorveNor.ServiceLayer.Services.Tenant;
+using TorveNor.ServiceLayer.Services.PeerCache;
+using TorveNor.ServiceLayer.Utilities.Temp;
+using TorveNor.ServiceLayer.Services.ContextData;
+using TorveNor.ServiceLayer.Utilities;
+using TorveNor.Data.Monitoring;
+using TorveNor.Utilities;
+using TorveNor.Utilities.AOP;
+using TorveNor.Utilities.Messaging;
+
+namespace TorveNor.ServiceLayer.Services.ClientEvents
+{
+    public interface IClientEventsService : IAuthenticatedService
+    {
+        void RegisterSession(AbstractUserContext userContext, String clientEventsSessionId);
+        void UnRegisterSession(AbstractUserContext userContext, String clientEventsSessionId);
+        void RegisterForEvents(AbstractUserContext userContext, String clientEventsSessionId, String[] eventIDs);
+        void UnRegisterForEvents(AbstractUserContext userContext, String clientEventsSessionId, String[] eventIDs);
+        void RegisterForEvent(AbstractUserContext userContext, String clientEventsSessionId, String eventID);
+        void UnRegisterForEvent(AbstractUserContext userContext, String clientEventsSessionId, String eventID);
+        DataPair[] GetEventsForSession(AbstractUserContext userContext, string clientEventsSessionId);
+        DataPair[] GetEventsForSession(AbstractUserContext userContext, string clientEventsSessionId, String[] clientEvents);
+        void SaveClientSideMonitoringEntries(AbstractUserContext userContext, TorveNor.Utilities.Logging.ClientSideMonitoringEntry[] logEntries);
+        bool PingWithFolders(AbstractUserContext userContext, String clientEventsSessionId, String[] folderIds, string[] clientEventIds);
+        bool Ping(AbstractUserContext userContext, String clientEventsSessionId);
+        UserPreferences[] GetSessionParameters(AbstractUserContext userContext, string clientEventsSessionId, string[] tenantIds);
+        bool PingWithFoldersAndClientParameters(AbstractUserContext userContext, String clientEventsSessionId, String[] folderIds, String[] clientEvents, SessionParameters[] parms);
+        void SetSessionParameters(AbstractUserContext userContext, String clientEventsSessionId, SessionParameters[] parms);
+        void SetSessionParameter(AbstractUserContext userContext, String clientEventsSessionId, String name, String value);
+        void RemoveFolderRegistration(AbstractUserContext userContext, string clientEventSessionId, string folderID);
+    }
+
+    [RegisterUser]
+    [WaitForInitialization]
+    [ExcludeFromFlowStepFactory]
+    [LogMethodException]
+    [AutoRegisterService("ClientEventsService", typeof(IClientEventsService))]
+    public sealed class ClientEventsService : AuthenticatedService, IClientEventsService
+    {
+        public const String NotificationBusName = "ClientEventsServiceBus";
+        static object lockObject = new Object();
+
+        private static Log log = new Log("ClientEvents");
+
+        private static long eventsCount;
+
+        internal static TimeBoundCache<String, ClientEventSession> registeredSessions;
+        private static TimeBoundCache<String, List<Object>> globalQueues;
+
+        private static IEventsProcessor eventProcessor;
+
+        public static IEventsProcessor EventProcessor
+        {
+            get { return ClientEventsService.eventProcessor; }
+            set { ClientEventsService.eventProcessor = value; }
+        }
+
+        [ThreadStatic]
+        static ThreadBroadcastPolicy policy = ThreadBroadcastPolicy.Broadcast;
+
+
+        public static void SetThreadBroadcastPolicy(ThreadBroadcastPolicy policy)
+        {
+            ClientEventsService.policy = policy;
+        }
+
+        public static ThreadBroadcastPolicy GetThreadBroadcastPolicy()
+        {
+            return ClientEventsService.policy;
+        }
+
+        static readonly Log CLIENT_SIDE_LOG = new Log("Client Side Logging");
+
+        static ClientEventsService()
+        {
+            registeredSessions = new TimeBoundCache<string, ClientEventSession>(timeSpanToKeepAlive: TimeSpan.FromMinutes(value: 20.0), timeSpanToCacheOutSilently: TimeSpan.FromMinutes(value: 25.0))
+                                       {
+                                           DisposeExpiredItems = true
+                                       };
+            globalQueues = new TimeBoundCache<string, List<Object>>(timeSpanToKeepAlive: TimeSpan.FromMinutes(value: 5.0), timeSpanToCacheOutSilently: TimeSpan.FromMinutes(1.0));
+            registeredSessions.OnCleanItemFromCache += OnRegisteredSessionsRemovedFromCache;
+        }
+
+        private static void OnRegisteredSessionsRemovedFromCache(object key, object value)
+        {
+            SendClientSessionMessage(key.ToString());
+        }
+
+        private static void SendClientSessionMessage(String sessionId)
+        {
+            NotificationBusRepository.GetBus(NotificationBusName)
+                                     .Send(new ClientSessionMessage()
+                                               {
+                                                   SessionId = sessionId
+                                               });
+        }
+
+        private static void SendVisibleFoldersUpdatedMessage(String sessionId)
+        {
+            NotificationBusRepository.GetBus(NotificationBusName)
+                                     .Send(new ClientSessionVisibleFolderChangedMessage()
+                                               {
+                                                   SessionId = sessionId
+                                               });
+        }
+
+        private class WakeupList : List<string>, IDisposable
+        {
+            public void Dispose()
+            {
+                ReleaseEventsOnThread();
+            }
+        }
+
+        static ThreadVariable<WakeupList> threadPooledWakeups = new ThreadVariable<WakeupList>(name: "ClientEventWakeupPools");
+
+        internal static ThreadEventSink GetThreadEventSink()
+        {
+            if (ClientEventSession.eventSink == null)
+            {
+                ClientEventSession.eventSink = new Stack<ThreadEventSink>();
+            }
+            return new ThreadEventSink().Also(f: tes => ClientEventSession.eventSink.Push(tes));
+        }
+
+        internal static ThreadEventSink GetThreadEventSink(String eventId)
+        {
+            if (ClientEventSession.eventSink == null)
+            {
+                ClientEventSession.eventSink = new Stack<ThreadEventSink>();
+            }
+            return new ThreadEventSink(eventId).Also(f: tes => ClientEventSession.eventSink.Push(tes));
+        }
+
+        public static void IgnoreClientEvents(Action action)
+        {
+            if (!String.IsNullOrEmpty(UserContextHolder.GetCurrent().ClientEventSessionId))
+            {
+                using (ThreadEventSink sink = GetThreadEventSink())
+                {
+                    action();
+                    sink.GetEvents();
+                }
+            }
+            else
+            {
+                action();
+            }
+        }
+
+        public ClientEventsService()
+            : base()
+        {
+        }
+
+        public static IClientEventsService Instance
+        {
+            get
+            {
+                return ServicesHolder.GetService<IClientEventsService>(defaultValueCreator: () => new ClientEventsService());
+            }
+        }
+
+        public void RegisterSession(AbstractUserContext userContext, String clientEventsSessionId)
+        {
+            RegisterSessionInternal(userContext: userContext, clientEventsSessionId: clientEventsSessionId);
+        }
+
+        internal static void RegisterSessionInternal(AbstractUserContext userContext, String clientEventsSessionId)
+        {
+            log.Debug(message: "Registering session {0}", args: clientEventsSessionId);
+            if (!ValidateContext(context: userContext))
+            {
+                return;
+            }
+            if (clientEventsSessionId == null)
+            {
+                throw new ArgumentNullException(paramName: "clientEventsSessionId");
+            }
+            ClientEventSession session = registeredSessions[key: clientEventsSessionId];
+            Account account = userContext.GetAccount();
+            if (session == null || session.UserId != account.AccountID)
+            {
+                log.Debug(message: "Registering account {0} to session {1}", args: new object[] { account.AccountID, clientEventsSessionId });
+                registeredSessions[key: clientEventsSessionId] = new ClientEventSession(userId: account.AccountID, id: clientEventsSessionId);
+            }
+        }
+
+        public void UnRegisterSession(AbstractUserContext userContext, String clientEventsSessionId)
+        {
+            log.Debug(message: "Unregister session {0}", args: clientEventsSessionId);
+            if (!ValidateContext(context: userContext))
+            {
+                return;
+            }
+
+            if (clientEventsSessionId == null)
+            {
+                log.Debug(message: "No event session sent");
+                return;
+            }
+            SendClientSessionMessage(sessionId: clientEventsSessionId);
+            var session = registeredSessions[key: clientEventsSessionId];
+            if (session != null)
+            {
+                session.Unsubscribe(eventIDs: session.Subscriptions.ToArray());
+                registeredSessions.Remove(key: clientEventsSessionId);
+            }
+            SendClientSessionMessage(sessionId: clientEventsSessionId);
+        }
+
+        public void RegisterForEvents(AbstractUserContext userContext, String clientEventsSessionId, string[] eventIDs)
+        {
+            log.Debug(message: "Register for events {0}", args: clientEventsSessionId);
+            //if local session doesn't exist, call event service remotely
+            ClientEventSession session;
+            if (GetClientEventSession(userContext: userContext, sessionId: clientEventsSessionId) == null)
+            {
+                var cacheOwnerProvider = new ClientEventsCacheOwnerProvider();
+                var clientWithKey = cacheOwnerProvider.GetOwnerClient(cacheKey: clientEventsSessionId) as ClientEventsServiceClient;
+                if (clientWithKey != null)
+                {
+                    clientWithKey.RegisterForEvents(userContext: UserContextHolder.GetCurrent(), clientEventsSessionId: clientEventsSessionId, eventIDs: eventIDs);
+                }
+            }
+
+            if (!ValidateContext(context: userContext))
+            {
+                return;
+            }
+
+            if (clientEventsSessionId == null)
+            {
+                throw new ArgumentNullException(paramName: "clientEventsSessionId");
+            }
+            if (eventIDs == null)
+            {
+                throw new ArgumentNullException(paramName: "eventIDs");
+            }
+
+            session = registeredSessions[key: clientEventsSessionId];
+            if (session == null)
+            {
+                RegisterSession(userContext: userContext, clientEventsSessionId: clientEventsSessionId);
+                session = registeredSessions[key: clientEventsSessionId];
+            }
+            session.SubscribeTo(eventIDs: eventIDs);
+            foreach (DataPair pair in GetGlobalEvents(eventIds: eventIDs))
+            {
+                session.StoreEvent(id: pair.Name, data: pair.OutputValue, sessionOnlyEvent: false);
+            }
+        }
+
+        public void UnRegisterForEvents(AbstractUserContext userContext, String clientEventsSessionId, string[] eventIDs)
+        {
+            log.Debug(message: "UnRegister for events session {0}", args: clientEventsSessionId);
+            if (!ValidateContext(context: userContext))
+            {
+                return;
+            }
+
+            if (clientEventsSessionId == null)
+            {
+                throw new ArgumentNullException(paramName: "clientEventsSessionId");
+            }
+            if (eventIDs == null)
+            {
+                throw new ArgumentNullException(paramName: "eventIDs");
+            }
+            var session = registeredSessions[key: clientEventsSessionId];
+
+            if (session != null)
+            {
+                session.Unsubscribe(eventIDs: eventIDs);
+            }
+        }
+
+        public void RegisterForEvent(AbstractUserContext userContext, String clientEventsSessionId, string eventID)
+        {
+            this.RegisterForEvents(userContext: userContext, clientEventsSessionId: clientEventsSessionId, eventIDs: new string[] { eventID });
+        }
+
+        public void UnRegisterForEvent(AbstractUserContext userContext, String clientEventsSessionId, string eventID)
+        {
+            this.UnRegisterForEvents(userContext: userContext, clientEventsSessionId: clientEventsSessionId, eventIDs: new string[] { eventID });
+        }
+
+        public DataPair[] GetEventsForSession(AbstractUserContext userContext, string clientEventsSessionId)
+        {
+            return GetEventsForSession(userContext: userContext, clientEventsSessionId: clientEventsSessionId, clientEvents: null);
+        }
+
+        public DataPair[] GetEventsForSession(AbstractUserContext userContext, string clientEventsSessionId, string[] clientEvents)
+        {
+            return GetEventsForSessionInternal(userContext: userContext, clientEventsSessionId: clientEventsSessionId, clientEvents: clientEvents);
+        }
+
+        internal static DataPair[] GetEventsForSessionInternal(AbstractUserContext userContext, string clientEventsSessionId, string[] clientEvents)
+        {
+            if (clientEventsSessionId != userContext.ClientEventSessionId)
+            {
+                log.Warn(message: "Session fetching events for a session that is not theirs {0} ", args: userContext.GetAccount().EmailAddress);
+            }
+            if (!ValidateContext(context: userContext))
+            {
+                return new DataPair[0];
+            }
+
+            if (clientEventsSessionId == null)
+            {
+                throw new ArgumentNullException(paramName: "clientEventsSessionId");
+            }
+            var session = GetClientEventSessionInternal(userContext: userContext, clientEventsSessionId: clientEventsSessionId, clientEvents: clientEvents);
+            if (session != null && session.UserId != userContext.GetAccount().AccountID)
+            {
+                log.Warn(message: "Events not returned for session {0} owned by another account", args: clientEventsSessionId);
+                return new DataPair[0];
+            }
+            session.LastWakeup = DateTime.MinValue;
+            
+            if (clientEvents.IsNotEmpty())
+            {
+                if (session != null && clientEvents.Length != session.SubscriptionsCount)
+                {
+                    log.Debug(message: "Merging event subscriptions for session {0}", args: clientEventsSessionId);
+                    session.MergeSubscriptions(eventIDs: clientEvents);
+                }
+            }
+            else
+            {
+                clientEvents = session.Subscriptions.ToArray();
+            }
+            var events = new List<DataPair>();
+            events.AddRange(collection: session.GetEvents(eventIDs: clientEvents));
+            log.Debug(message: "Getting events {0} for session {1}", args: new object[] { events.Count == 0 ? "No Events" : events.Count.ToString(), clientEventsSessionId });
+            return events.ToArray();
+        }
+
+        internal static ClientEventSession GetClientEventSessionInternal(AbstractUserContext userContext, string clientEventsSessionId, string[] clientEvents)
+        {
+            var session = registeredSessions[key: clientEventsSessionId];
+            if (session == null)
+            {
+                RegisterSessionInternal(userContext: userContext, clientEventsSessionId: clientEventsSessionId);
+                session = registeredSessions[key: clientEventsSessionId];
+                if(session != null)
+                {
+                    session.MergeSubscriptions(eventIDs: clientEvents);
+                    foreach (DataPair pair in GetGlobalEvents(eventIds: clientEvents))
+                    {
+                        session.StoreEvent(id: pair.Name, data: pair.OutputValue, sessionOnlyEvent: false);
+                    }
+                }
+            }
+            return session;
+        }
+
+        public void SaveClientSideMonitoringEntries(AbstractUserContext userContext, ClientSideMonitoringEntry[] logEntries)
+        {
+            if (logEntries != null && logEntries.Length > 0)
+            {
+                foreach (ClientSideMonitoringEntry entry in logEntries)
+                {
+                    if (entry is ClientSideLogEntry clientSideLogEntry)
+                    {
+                        var logData = new LogData(timestamp: clientSideLogEntry.Timestamp,
+                            severity: clientSideLogEntry.Severity,
+                            location: String.IsNullOrWhiteSpace(value: clientSideLogEntry.Category) ? "Client Side Logging" : "CSL: " + clientSideLogEntry.Category,
+                            message: clientSideLogEntry.Message)
+                                      {
+                                          Exception = clientSideLogEntry.Exception
+                                      };
+                        CLIENT_SIDE_LOG.Write(data: logData);
+                    }
+                }
+            }
+        }
+
+        [Profiler.DoNotProfile]
+        public bool Ping(AbstractUserContext userContext, String clientEventsSessionId)
+        {
+            return this.PingWithFolders(userContext: userContext, clientEventsSessionId: clientEventsSessionId, folderIds: null, clientEventIds: null);
+        }
+
+        [Profiler.DoNotProfile()]
+        public bool PingWithFolders(AbstractUserContext userContext, String clientEventsSessionId, String[] folderIds, string[] clientEventIds)
+        {
+            return PingWithFoldersInternal(userContext: userContext, clientEventsSessionId: clientEventsSessionId, folderIds: folderIds, clientEventIds: clientEventIds);
+        }
+
+        internal static bool PingWithFoldersInternal(AbstractUserContext userContext, String clientEventsSessionId, String[] folderIds, string[] clientEventIds)
+        {
+            if (!ValidateContext(context: userContext))
+            {
+                return false;
+            }
+            var clientSession = GetClientEventSessionInternal(userContext: userContext, sessionId: clientEventsSessionId, createIfMissing: true, throwErrorIfMissing: false);
+            if(clientEventIds.IsNotEmpty())
+            {
+                clientSession.MergeSubscriptions(eventIDs: clientEventIds);
+                foreach (DataPair pair in GetGlobalEvents(eventIds: clientEventIds))
+                {
+                    clientSession.StoreEvent(id: pair.Name, data: pair.OutputValue, sessionOnlyEvent: false);
+                }
+            }
+            if (clientEventIds.IsNotEmpty() && clientSession != null && clientEventIds.Length != clientSession.SubscriptionsCount)
+            {
+                log.Debug(message: "Merging event subscriptions for session {0}", args: clientEventsSessionId);
+                clientSession.MergeSubscriptions(eventIDs: clientEventIds);
+            }
+
+            clientSession.LastPing = DateUtilities.FastNow();
+            if (folderIds != null)
+            {
+                FolderService.SetUserFolders(userContext: userContext, clientEventsSessionId: clientEventsSessionId, folders: folderIds);
+            }
+            SendVisibleFoldersUpdatedMessage(sessionId: clientEventsSessionId);
+            var anotherEvent = clientSession.HasEvents();
+
+            if (anotherEvent && log.IsDebugEnabled)
+            {
+                log.Debug(message: "ping from {0} - with events in client event session", args: clientEventsSessionId);
+            }
+            if (log.IsDebugEnabled && !anotherEvent)
+            {
+                log.Debug(message: "ping from {0} - no events", args: clientEventsSessionId);
+            }
+
+            if (clientEventsSessionId != userContext.ClientEventSessionId)
+            {
+                log.LogDebugFilteredForDuplicates(callingType: typeof(ClientEventsService), message: "Session pinging for a session that is not theirs {0} ", args: userContext.GetAccount().EmailAddress);
+            }
+
+            return anotherEvent;
+        }
+
+        internal static ClientEventSession GetClientEventSessionInternal(AbstractUserContext userContext = null, String sessionId = null, bool createIfMissing = false, bool throwErrorIfMissing = true)
+        {
+            if (userContext == null)
+            {
+                userContext = UserContextHolder.GetCurrent();
+            }
+            if (String.IsNullOrWhiteSpace(value: sessionId))
+            {
+                sessionId = userContext.ClientEventSessionId;
+            }
+            if (String.IsNullOrWhiteSpace(value: sessionId))
+            {
+                throw new ArgumentException(message: "Client Event SessionId is not provided nor setup on user context");
+            }
+            var session = registeredSessions[key: sessionId];
+            if (createIfMissing && session == null)
+            {
+                Instance.RegisterSession(userContext: userContext, clientEventsSessionId: sessionId);
+                session = registeredSessions[key: sessionId];
+            }
+            if (throwErrorIfMissing && session == null)
+            {
+                throw new InvalidOperationException(message: "Client Event Session not found. { id: '" + sessionId + "' }");
+            }
+            return session;
+        }
+
+        internal ClientEventSession GetClientEventSession(AbstractUserContext userContext, String sessionId, bool createIfMissing = false, bool throwErrorIfMissing = false)
+        {
+            return GetClientEventSessionInternal(userContext: userContext, sessionId: sessionId, createIfMissing: createIfMissing, throwErrorIfMissing: throwErrorIfMissing);
+        }
+
+        private ClientEventSession GetClientSession(AbstractUserContext userContext, String clientEventsSessionId)
+        {
+            return GetClientEventSession(userContext: userContext, sessionId: clientEventsSessionId, createIfMissing: true);
+        }
+
+        public bool PingWithFoldersAndClientParameters(AbstractUserContext userContext, String clientEventsSessionId, String[] folderIds, String[] clientEvents, SessionParameters[] parms)
+        {
+            var result = PingWithFolders(userContext: userContext, clientEventsSessionId: clientEventsSessionId, folderIds: folderIds, clientEventIds: clientEvents);
+            SetSessionParameters(userContext: userContext, clientEventsSessionId: clientEventsSessionId, parms: parms);
+            return result;
+        }
+
+        public bool HasSessionParameters(AbstractUserContext userContext, String clientEventsSessionId)
+        {
+            var currentCEventSession = GetClientSession(userContext, clientEventsSessionId);
+
+            return !currentCEventSession.GetContextValueNames().IsEmpty();
+        }
+
+        public void SetSessionParameters(AbstractUserContext userContext, String clientEventsSessionId, SessionParameters[] parms)
+        {
+            if (GetClientEventSession(userContext, clientEventsSessionId) == null)
+            {
+                var cacheOwnerProvider = new ClientEventsCacheOwnerProvider();
+                var clientWithKey = cacheOwnerProvider.GetOwnerClient(cacheKey: clientEventsSessionId) as ClientEventsServiceClient;
+                if (clientWithKey != null)
+                {
+                    clientWithKey.SetSessionParameters(userContext: UserContextHolder.GetCurrent(), clientEventsSessionId: clientEventsSessionId, parms: parms);
+                }
+            }
+
+            var currentCEventSession = GetClientSession(userContext, clientEventsSessionId);
+            if (parms != null)
+            {
+                Array.ForEach(array: parms, action: p => currentCEventSession.SetContextValue(name: p.Name, value: p.Value));
+            }
+        }
+
+        public void SetSessionParameter(AbstractUserContext userContext, String clientEventsSessionId, String name, String value)
+        {
+            SetSessionParameters(userContext: userContext, clientEventsSessionId: clientEventsSessionId, parms: new SessionParameters[] { new SessionParameters() { Name = name, Value = value } });
+        }
+
+        public void RemoveFolderRegistration(AbstractUserContext userContext, string clientEventSessionId, string folderID)
+        {
+            var session = registeredSessions[key: clientEventSessionId];
+            if (session != null)
+            {
+                session.Unsubscribe(eventIDs: new string[] { folderID });
+            }
+            FolderService.RemoveFolderRegistration(userContext: userContext, clientEventsSessionId: clientEventSessionId, folderId: folderID);
+            SendVisibleFoldersUpdatedMessage(sessionId: clientEventSessionId);
+        }
+
+        [WaitForInitialization]
+        public void Echo()
+        {
+        }
+
+        [UserCheck]
+        public void BroadcastEvent(AbstractUserContext userContext, String clientEventsSessionId, string eventID, ActionMessage message)
+        {
+            if (TorveNor.Settings.InstanceSettings.Status == InstanceStatus.Starting)
+            {
+                return;
+            }
+            InstanceAwareClientEventHelper.SendEvent(eventName: eventID + ".FOR_INSTANCE", data: message, onlySameUser: false);
+            CacheRegistry.DeliverEvent(
+                broadcast: true,
+                eventData: new EventData(userId: null, clientEventSessionId: null, eventId: eventID, data: new DataPair(name: "value", value: message)));
+            log.Debug(message: "[Profiling] [{0}] Broadcast Event", args: eventsCount++);
+            log.Debug(message: "event type: {0}", args: message == null ? "null" : message.GetType().Name);
+            var sessions = GetClienteventSession(func: session => session.ClientEventsSessionId != clientEventsSessionId);
+            if (sessions == null)
+            {
+                return;
+            }
+            message.SenderSessionId = clientEventsSessionId;
+            
+            foreach (var session in sessions)
+            {
+                session.StoreEvent(id: eventID, data: message, sessionOnlyEvent: false);
+                var wPool = threadPooledWakeups.Value;
+                if (wPool != null)
+                {
+                    log.Debug(message: "adding event to queued events " + session);
+                    if (!wPool.Contains(item: session.ClientEventsSessionId))
+                    {
+                        wPool.Add(item: session.ClientEventsSessionId);
+                    }
+                }
+                else
+                {
+                    log.Debug(message: "Sending wakeup to " + session);
+                    SendWakeup(session: new[] { session });
+                }
+            }
+        }
+
+        public static void HoldEventsOnThread()
+        {
+            if (threadPooledWakeups.Value == null)
+            {
+                threadPooledWakeups.Value = new WakeupList();
+            }
+        }
+
+        public static void ReleaseEventsOnThread()
+        {   
+            if (threadPooledWakeups.Value == null)
+            {
+                return;
+            }   
+            string[] threadSessions = null;
+            lock (threadPooledWakeups)
+            {
+                threadSessions = threadPooledWakeups.Value == null ? null : threadPooledWakeups.Value.ToArray();
+                threadPooledWakeups.Value = null;
+            }
+            foreach (var id in threadSessions)
+            {
+                var session = registeredSessions[key: id];
+                if (session != null)
+                {
+                    SendWakeup(session: new[] { session });
+                }
+            }
+        }
+
+        public static void BroadcastEventToAllUsers(string eventID, IPlatformEvent data)
+        {
+            CacheRegistry.DeliverEvent(
+                broadcast: true,
+                eventData: new EventData(userId: null, clientEventSessionId: null, eventId: eventID, data: new DataPair(name: "value", value: data)));
+            if (GetClientEventSessions() != null)
+            {
+                foreach (ClientEventSession session in GetClientEventSessions())
+                {
+                    session.StoreEvent(id: eventID, data: (data as ObjectPlatformEvent) is ObjectPlatformEvent ? (data as ObjectPlatformEvent).Value : data, sessionOnlyEvent: false);
+                    if (threadPooledWakeups.Value != null)
+                    {
+                        if (!threadPooledWakeups.Value.Contains(item: session.ClientEventsSessionId))
+                        {
+                            threadPooledWakeups.Value.Add(item: session.ClientEventsSessionId);
+                        }
+                    }
+                    else
+                    {
+                        log.Debug(message: "Sending wakeup to " + session);
+                        SendWakeup(session: new[] { session });
+                    }
+                }
+            }
+
+        }
+
+        internal static void DeliverEvent(EventData eventData, bool broadcast)
+        { 
+            if (broadcast)
+            {
+                BroadcastEventToAllUsers(
+                    eventID: eventData.EventId,
+                    data: eventData.Data.OutputValue as IPlatformEvent != null 
+                        ? eventData.Data.OutputValue as IPlatformEvent 
+                        : new ObjectPlatformEvent(value: eventData.Data.OutputValue));
+            }
+            else
+            {
+                if (String.IsNullOrEmpty(value: eventData.UserId))
+                {
+                    SendEvent(
+                        eventID: eventData.EventId,
+                        data: eventData.Data.OutputValue as IPlatformEvent != null 
+                            ? eventData.Data.OutputValue as IPlatformEvent 
+                            : new ObjectPlatformEvent(value: eventData.Data.OutputValue));
+                }
+                else
+                {
+                    SendEvent(
+                        userId: eventData.UserId,
+                        eventID: eventData.EventId,
+                        data: eventData.Data.OutputValue as IPlatformEvent != null 
+                            ? eventData.Data.OutputValue as IPlatformEvent 
+                            : new ObjectPlatformEvent(value: eventData.Data.OutputValue));
+                }
+            }
+        }
+
+        public static void SendEvent(string eventID, IPlatformEvent data)
+        {
+            SendEvent(eventID: eventID, data: data, byPassProcessor: false);
+        }
+
+        public static void SendEvent(string eventID, IPlatformEvent data, bool byPassProcessor = false)
+        {
+            if (GetThreadBroadcastPolicy() == ThreadBroadcastPolicy.Block)
+            {
+                log.Debug(message: "event blocked because of thread type " + eventID);
+                return;
+            }
+            if (TorveNor.Settings.InstanceSettings != null && TorveNor.Settings.InstanceSettings.Status == InstanceStatus.Starting)
+            {
+                return;
+            }
+            
+            CacheRegistry.DeliverEvent(
+                broadcast: false, 
+                eventData: new EventData(userId: null, clientEventSessionId: null, eventId: eventID, data: new DataPair(name: "value", value: data)));
+            if (!byPassProcessor && eventProcessor != null)
+            {
+                if (!eventProcessor.SendEvent(eventData: new EventData(userId: null, clientEventSessionId: null, eventId: eventID, data: new DataPair(name: "value", value: data))))
+                {
+                    return;
+                }
+            }
+            if (log.IsDebugEnabled)
+            {
+                log.Debug(message: "[Profiling] [{0}] SendEvent [{1}] Event Type: {2} Event Source: {3}", args: 
+                    new object[] { eventsCount++, eventID, data == null ? "null" : data.GetType().Name, new System.Diagnostics.StackTrace() });
+            }
+            ClientEventSession[] clientEventSessionsSubscribedToEvent = GetClienteventSession(func: session => session.IsSubscribedTo(eventName: eventID)).ToArray();
+            if (clientEventSessionsSubscribedToEvent.Length == 0)
+            {
+                log.Debug(message: "No sessions registered for event id " + eventID + " putting in global queue");
+                lock (lockObject)
+                {
+                    var events = globalQueues.Get(key: eventID);
+                    if (events == null)
+                    {
+                        events = new List<object>();
+                    }
+                    events.Add(item: data as ObjectPlatformEvent is ObjectPlatformEvent ? (data as ObjectPlatformEvent).Value : data);
+                    globalQueues.Put(key: eventID, value: events);
+                }
+            }
+            else
+            {
+                if (log.IsDebugEnabled)
+                {
+                    Array.ForEach(clientEventSessionsSubscribedToEvent, s => log.Debug("Adding " + eventID + " to session " + s));
+                }
+                clientEventSessionsSubscribedToEvent = clientEventSessionsSubscribedToEvent.Where(ces => EventIsForUser(clientEventSessionId: ces.ClientEventsSessionId, ev: data)).ToArray();
+                foreach (var session in clientEventSessionsSubscribedToEvent)
+                {
+                    if (session.IsSubscribedTo(eventName: eventID))
+                    {
+                        log.Debug("registering events {0} for client: {1}", eventID, session.ClientEventsSessionId);
+                        var d = (data as ObjectPlatformEvent) is ObjectPlatformEvent ? (data as ObjectPlatformEvent).Value : data;
+                        if (d is IBeforeEventStore store)
+                        {
+                            store.BeforeStore();
+                        }
+                        session.StoreEvent(id: eventID, data: d, sessionOnlyEvent: false);
+                        var pool = threadPooledWakeups.Value;
+                        if (pool != null)
+                        {
+                            log.Debug(message: "Sending event to wakeup pool " + session);
+                            lock (pool)
+                            {
+                                if (!pool.Contains(item: session.ClientEventsSessionId))
+                                {
+                                    pool.Add(item: session.ClientEventsSessionId);
+                                }
+                            }
+                        }
+                        else
+                        {
+                            log.Debug(message: "Sending wakeup to " + session);
+                            if (!(d is IBatchedEvent))
+                            {
+                                SendWakeup(new ClientEventSession[] { session });
+                            }
+                        }
+                    }
+                    else
+                    {
+                        log.Debug("not registered for events {0} for client: {1}", eventID, session.ClientEventsSessionId);
+                    }
+                }
+            }
+        }
+
+        private static bool EventIsForUser(string clientEventSessionId, IPlatformEvent ev)
+        {
+            var eventsAreForUser = true;
+            if (ev is FolderMessage message && !message.TreeStructureImpact)
+            {
+                var folders = FolderService.GetUserFolders(clientEventSessionId: clientEventSessionId);
+                if (folders != null)
+                {
+                    eventsAreForUser = folders.Any(predicate:f =>f != null && f.FolderId == message.FolderId);
+                }
+                else
+                {
+                    eventsAreForUser = false;
+                }
+            }
+            return eventsAreForUser;
+        }
+
+        public static void SendEvent(string userId, string eventID, IPlatformEvent data)
+        {
+            SendEvent(userId: userId, eventID: eventID, data: data, byPassProcessor: false);
+        }
+
+        public static void SendEvent(string userId, string eventID, IPlatformEvent data, bool byPassProcessor = false)
+        {
+            if (GetThreadBroadcastPolicy() == ThreadBroadcastPolicy.Block)
+            {
+                log.Debug(message: "event blocked because of thread type " + eventID);
+                return;
+            }
+            if (TorveNor.Settings.InstanceSettings.Status == InstanceStatus.Starting)
+            {
+                return;
+            }
+            CacheRegistry.DeliverEvent(
+                broadcast: false,
+                eventData: new EventData(userId: userId, clientEventSessionId: null, eventId: eventID, data: new DataPair(name: "value", value: data)));
+            if (!byPassProcessor && eventProcessor != null)
+            {
+                log.Debug(message: "event processor is handling");
+                if (!eventProcessor.SendEvent(eventData: new EventData(userId: userId, clientEventSessionId: null, eventId: eventID, data: new DataPair(name: "value", value: data))))
+                {
+                    return;
+                }
+            }
+            log.Debug(message: "[Profiling] [{0}] SendEvent", args: eventsCount++);
+            log.Info(message: "event type: {0}", args: data == null ? "null" : data.GetType().Name);
+            log.Info(message: "event source: {0}", args: new System.Diagnostics.StackTrace().ToString());
+
+            var clientEventSessions = GetClienteventSession(func: session => session.UserId == userId);
+            if (clientEventSessions == null)
+            {
+                log.Debug("No session for user (cannot give them the event) " + userId);
+                return;
+            }
+            clientEventSessions = clientEventSessions.Where(ces => EventIsForUser(clientEventSessionId: ces.ClientEventsSessionId, ev: data));
+            foreach (var clientSession in clientEventSessions)
+            {
+                if (clientSession.IsSubscribedTo(eventName: eventID))
+                {
+                    log.Debug("User/Session " + userId + "/" + clientSession.ClientEventsSessionId + " having event " + eventID + " queued for delivery");
+                    clientSession.StoreEvent(
+                        id: eventID, 
+                        data: data as ObjectPlatformEvent is ObjectPlatformEvent ? (data as ObjectPlatformEvent).Value : data, 
+                        sessionOnlyEvent: false);
+                    var wPool = threadPooledWakeups.Value;
+                    if (wPool != null)
+                    {
+                        log.Debug(message: "Adding " + clientSession + " to wakeup queue");
+                        if (!wPool.Contains(item: clientSession.ClientEventsSessionId))
+                        {
+                            wPool.Add(item: clientSession.ClientEventsSessionId);
+                        }
+                    }
+                    else
+                    {
+                        log.Debug(message: "Sending wakeup to " + clientSession);
+                        SendWakeup(session: new[] { clientSession });
+                    }
+                }
+                else
+                {
+                    log.Debug("User/Session " + userId + "/" + clientSession.ClientEventsSessionId + " is not subscribed to event " + eventID);
+                }
+            }
+        }
+
+        public static void SendEvent(string userId, String clientEventSessionId, string eventID, IPlatformEvent data)
+        {
+            SendEvent(userId: userId, clientEventSessionId: clientEventSessionId, eventID: eventID, data: data, byPassProcessor: false);
+        }
+
+        public static void SendEventToChildren(string userId, String clientEventSessionId, string eventID, IPlatformEvent data, bool byPassProcessor = false)
+        {
+            var childSessionIds = GetChildrenClientEventSessionIds(parentClientEventSessionId: clientEventSessionId);
+            foreach (var childId in childSessionIds ?? new string[0])
+            {
+                SendEvent(userId: userId, clientEventSessionId: childId, eventID: eventID, data: data, byPassProcessor: byPassProcessor);
+            }
+        }
+
+        private static IEnumerable<string> GetChildrenClientEventSessionIds(string parentClientEventSessionId)
+        {
+            return registeredSessions
+                .AllKeys
+                .Where(id => id.Contains(value: "|") && (id.Split('|')[0] == parentClientEventSessionId));
+        }
+
+        public static void SendEvent(string userId, String clientEventSessionId, string eventID, IPlatformEvent data, bool byPassProcessor = false)
+        {
+            if (GetThreadBroadcastPolicy() == ThreadBroadcastPolicy.Block)
+            {
+                log.Debug(message: "event blocked because of thread type " + eventID);
+                return;
+            }
+            if (TorveNor.Settings.InstanceSettings.Status == InstanceStatus.Starting)
+            {
+                return;
+            }
+            if (!byPassProcessor && eventProcessor != null)
+            {
+                log.Debug(message: "sending event to event processor " + eventID);
+                if (!eventProcessor.SendEvent(eventData: new EventData(userId: userId, clientEventSessionId: clientEventSessionId, eventId: eventID, data: new DataPair(name: "value", value: data))))
+                {
+                    return;
+                }
+            }
+            log.Debug(message: "[Profiling] [{0}] SendEvent", args: eventsCount++);
+            log.Info(message: "event type: {0}", args: data == null ? "null" : data.GetType().Name);
+            log.Info(message: "event source: {0}", args: new System.Diagnostics.StackTrace().ToString());
+            var clientEventSessions = GetClienteventSession(func: session => (session.UserId == userId) && session.ClientEventsSessionId == clientEventSessionId);
+            if (clientEventSessions == null)
+            {
+                log.Debug("no sessions for event " + eventID);
+                return;
+            }
+            clientEventSessions = clientEventSessions.Where(ces => EventIsForUser(clientEventSessionId: ces.ClientEventsSessionId, ev: data));
+            foreach (var clientSession in clientEventSessions)
+            {
+                if (clientSession.IsSubscribedTo(eventName: eventID))
+                {
+                    log.Debug("User/Session " + userId + "/" + clientSession.ClientEventsSessionId + " is having event " + eventID + " queued for delivery");
+                    clientSession.StoreEvent(
+                        id: eventID, 
+                        data: data as ObjectPlatformEvent is ObjectPlatformEvent ? (data as ObjectPlatformEvent).Value : data, 
+                        sessionOnlyEvent: false);
+                    var wPool = threadPooledWakeups.Value;
+                    if (wPool != null)
+                    {
+                        log.Debug(message: "User/Session " + userId + " is added to wakeup list");
+                        if (!wPool.Contains(item: clientSession.ClientEventsSessionId))
+                        {
+                            wPool.Add(item: clientSession.ClientEventsSessionId);
+                        }
+                    }
+                    else
+                    {
+                        log.Debug(message: "Sending wakeup to " + clientSession);
+                        SendWakeup(session: new[] { clientSession });
+                    }
+                }
+                else
+                {
+                    log.Debug("User/Session " + userId + "/" + clientSession.ClientEventsSessionId + " is not subscribed to event " + eventID);
+                }
+            }
+        }
+
+        public static void SendFolderChangedMessage(string folderId)
+        {
+            SendEvent(eventID: folderId,
+                      data: new FolderChangedMessage(folderId: folderId));
+        }
+
+        public static bool AreSubscriptionForEvent(string eventId)
+        {
+            var clientEventSessions = GetClienteventSession(func: session => session.IsSubscribedTo(eventName: eventId));
+            return clientEventSessions != null && clientEventSessions.Count() > 0;
+        }
+
+        private static bool ValidateContext(AbstractUserContext context)
+        {
+            try
+            {
+                if (context == null)
+                {
+                    throw new ArgumentNullException(paramName: "context");
+                }
+
+                if (context is SessionUserContext)
+                {
+                    String sessionValue = (context as SessionUserContext).SessionValue;
+
+                    if (!SessionService.GetInstance().IsValid(sessionValue: sessionValue))
+                    {
+                        log.LogDebugFilteredForDuplicates(callingType: null, message: "Invalid Session Value {0}", args: sessionValue);
+                        return false;
+                    }
+                }
+                Account account = context.GetAccount();
+                if (account == null || String.IsNullOrEmpty(value: account.AccountID))
+                {
+                    throw new ArgumentException(message: "No account linked to this user context.");
+                }
+                return true;
+            }
+            catch (Exception e)
+            {
+                log.LogDebugFilteredForDuplicates(callingType: null, message: e.Message);
+                return false;
+            }
+        }
+
+        private static IEnumerable<ClientEventSession> GetClienteventSession(Func<ClientEventSession, bool> func)
+        {
+            return registeredSessions
+                        .GetAll()
+                        .Where(func);
+        }
+
+        private static IEnumerable<DataPair> GetGlobalEvents(String[] eventIds)
+        {
+            var events = new List<DataPair>();
+            if (eventIds.IsNotEmpty())
+            {
+                lock (lockObject)
+                {
+                    foreach (var eventId in eventIds)
+                    {
+                        if (eventId != null)
+                        {
+                            var globalEvents = globalQueues.Get(key: eventId);
+                            if (globalEvents != null)
+                            {
+                                events.AddRange(collection: globalEvents
+                                    .Where(predicate: data => data != null)
+                                    .Select(selector: data => new DataPair(name: eventId, value: data)));
+                                globalEvents.Clear();
+                                globalQueues.Put(key: eventId, value: globalEvents);
+                            }
+                        }
+                    }
+                }
+            }
+            return events;
+        }
+
+        public static ClientEventSession[] GetClientEventSessions()
+        {
+            return registeredSessions.GetAll();
+        }
+
+        public static void SendWakeup(params ClientEventSession[] session)
+        {
+            log.Debug(message: "Sending wakeups");
+            foreach (ClientEventSession clientSession in session)
+            {
+                clientSession.Wakeup();
+            }
+        }
+
+        internal static ClientEventResult[] GetAllResults()
+        {
+            List<ClientEventResult> results = new List<ClientEventResult>();
+            if (registeredSessions != null)
+            {
+                foreach (ClientEventSession session in registeredSessions.AllValues)
+                {
+                    foreach (var eventTuple in session.AllEvents)
+                    {
+                        ClientEventResult newResult = new ClientEventResult();
+                        results.Add(newResult);
+                        newResult.EventSession = session.ClientEventsSessionId;
+                        newResult.LastEventFetch = session.LastEventPickup;
+                        newResult.LastWakeupSent = session.LastWakeup;
+                        newResult.LastPing = session.LastPing;
+                        newResult.EventId = eventTuple.Item1;
+                        newResult.ObjectData = eventTuple.Item2 != null ? eventTuple.Item2.ToString() : "No Data";
+                        newResult.WhenQueued = eventTuple.Item3;
+                    }
+                }
+            }
+            if (globalQueues != null)
+            {
+                foreach (String id in globalQueues.AllKeys)
+                {
+                    ClientEventResult newResult = new ClientEventResult();
+                    results.Add(newResult);
+                    newResult.EventSession = "Global Session";
+                    newResult.EventId = id;
+                }
+            }
+            return results.ToArray();
+        }
+
+        public bool IsClientEventsSessionCacheOwner(AbstractUserContext userContext, string clientEventsSessionId)
+        {
+            return GetClientEventSessionInternal(userContext: userContext, sessionId: clientEventsSessionId, createIfMissing: false, throwErrorIfMissing: false) != null;
+        }
+
+        public bool RemoveClientEventsSessionCacheOwner(AbstractUserContext userContext, string clientEventsSessionId)
+        {
+            return true;
+        }
+    }
+}

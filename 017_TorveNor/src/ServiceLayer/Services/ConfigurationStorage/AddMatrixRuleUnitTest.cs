@@ -1,0 +1,60 @@
+namespace TorveNor.ServiceLayer.Services.ConfigurationStorage;
+
+using Design.Flow.Service.Debugging;
+using Design.Properties;
+using ServiceLayer.Actions.Common;
+using ServiceLayer.Utilities;
+using System;
+using System.Runtime.Serialization;
+
+[DataContract]
+public class AddMatrixRuleUnitTest : EditProviderAction
+{
+    private readonly string ruleId;
+    /// <summary>
+    /// The log is tagged with AddRuleUnitTest, not this class.
+    /// </summary>
+    private readonly Log log = new Log(typeof(AddRuleUnitTest));
+
+    public AddMatrixRuleUnitTest(string ruleId)
+        : base("Add Unit Test", "Adds Unit Test for this Matrix Rule", "Run [Advanced]")
+    {
+        this.ruleId = ruleId;
+        OkActionName = "ADD TEST";
+        CancelActionName = null;
+    }
+
+    public override string GetContextID()
+    {
+        // A new context provider is built on every call; it is unregistered again only by the
+        // handler hooked below.
+        var ctxProvider = MatrixRuleDebugService.Instance.CreateContextForAddUnitTest(UserContextHolder.GetCurrent(), ruleId);
+        ctxProvider.BeforeEditComplete += BeforeProviderEditCompleted;
+        var contextId = ContextProviderRegistration.RegisterContext(ctxProvider);
+        this.log.Debug("Add Unit Test Context Provider registered with context id = {0}.", contextId);
+        return contextId;
+    }
+
+    /// <summary>
+    /// Runs before the edit finishes; the test is stored only on OK, but the provider is
+    /// unregistered for any result.
+    /// </summary>
+    private void BeforeProviderEditCompleted(IContextProvider sender, ContextProviderEditCompleteEventArgs args)
+    {
+        var dyn = sender as DynamicObjectContextProvider;
+        if (dyn == null)
+            throw new ArgumentException("DynamicObjectContextProvider must be passed in on sender.", nameof(sender));
+        try
+        {
+            if (args.Result == ContextProviderEditResult.OK)
+            {
+                MatrixRuleDebugService.Instance.AddUnitTestFromContext(UserContextHolder.GetCurrent(), ruleId, dyn);
+            }
+        }
+        finally
+        {
+            // In finally so a failing save still drops the registration.
+            ContextProviderRegistration.UnregisterProvider(dyn.ContextID);
+        }
+    }
+}

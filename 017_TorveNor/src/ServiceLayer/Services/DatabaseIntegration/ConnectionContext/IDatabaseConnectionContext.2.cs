@@ -1,0 +1,7 @@
+namespace TorveNor.ServiceLayer.Services.DatabaseIntegration.ConnectionContext
+{
+    public interface IDatabaseConnectionContext
+    {
+        string ConnectionString { get; }
+    }
+}

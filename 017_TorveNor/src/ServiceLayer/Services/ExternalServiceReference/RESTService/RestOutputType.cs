@@ -1,0 +1,13 @@
+namespace TorveNor.ServiceLayer.Services.ExternalServiceReference.RESTService
+{
+    /// <summary>
+    /// None is 0, so unset means no output is read.
+    /// </summary>
+    public enum RestOutputType
+    {
+        None,
+        JSON,
+        XML,
+        Binary
+    }
+}

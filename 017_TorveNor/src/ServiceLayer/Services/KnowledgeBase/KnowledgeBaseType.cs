@@ -1,0 +1,17 @@
+using TorveNor.Serialization;
+
+namespace TorveNor.ServiceLayer.Services.KnowledgeBase
+{
+    public enum KnowledgeBaseType
+    {
+        /// <summary>
+        /// Kinds of knowledge base items.
+        /// </summary>
+        Article,
+        FAQ,
+        Alert,
+        ExtLink,
+        IntLink,
+        Document
+    }
+}

@@ -1,0 +1,8 @@
+using TorveNor;
+
+namespace TorveNor.ServiceLayer.Services.Organization
+{
+    public class UnknownFolderBehavior : PersonFolderBehavior
+    {
+    }
+}

@@ -1,0 +1,21 @@
+using TorveNor;
+using TorveNor.Data.ORMapper;
+using TorveNor.ServiceLayer.Services.SSO;
+using Microsoft.AspNetCore.Http;
+using System.ServiceModel;
+
+namespace TorveNor.ServiceLayer.Services.SSO
+{
+    /// <summary>
+    /// Pluggable single sign-on handler that works on the raw ASP.NET Core request.
+    /// </summary>
+    public interface ISSOHandler
+    {
+        /// <summary>
+        /// Resolves a login session from the incoming request.
+        /// </summary>
+        SSOSessionLoginResult GetSessionFromRequest(HttpContext context);
+        string GetLogoutUrl(HttpContext context);
+        string GetSsoUrl(HttpContext context);
+    }
+}

@@ -1,0 +1,59 @@
+using System.Linq;
+using TorveNor.Data.ORMapper;
+
+namespace TorveNor.ServiceLayer.Services.SearchFilters
+{
+    /// <summary>
+    /// Check whether any of the sub-filters is satisfied, combine the filters into one where condition, and apply to query
+    /// </summary>
+    public class UnionEntitySearchFilter : CompositeEntitySearchFilter, IEntitySearchFilter
+    {
+        public override bool IsAvailableInResults(Data.AbstractEntity entity)
+        {
+            // Any on an empty filter list is false, so an unfiltered union rejects every entity in
+            // memory even though Apply leaves the query unchanged.
+            return SubFilters.Any(sf => sf.IsAvailableInResults(entity));
+        }
+        public bool IsUnfiltered()
+        {
+            return base.SubFilters.Length == 0;
+        }
+
+        public override void Apply(CompositeSelectStatement statement)
+        {
+            // An OR set with no members is not added, which leaves the query unrestricted when
+            // there are no sub-filters.
+            if(!IsUnfiltered())
+                statement.WhereConditions.WhereConditions.Add(new OrWhereSet(GetFilterConditions(statement.PrimaryTable.AliasName)));
+        }
+
+        /// <summary>
+        /// Has to match Apply, which changes the query only when sub-filters exist.
+        /// </summary>
+        public override bool ModifiesDatabaseQuery(CompositeSelectStatement statement)
+        {
+            return !IsUnfiltered();
+        }
+    }
+
+    /// <summary>
+    /// Filters for sync flows and rules
+    /// </summary>
+    public class SyncFlowOrRuleSearchFilter : UnionEntitySearchFilter, IEntitySearchFilter
+    {
+        public SyncFlowOrRuleSearchFilter() : base()
+        {
+            SubFilters = new BaseEntitySearchIterationFilter[] {
+                new SyncFlowElementTypeFilter(),
+                new RuleElementTypeFilter()
+                };
+        }
+    }
+
+    public class DataMatchRuleBehaviorFilter : IEntitySearchFilter
+    {
+        public DataMatchRuleBehaviorFilter() : base()
+        {
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using System.ServiceModel;
+using TorveNor.Data.DataTypes;
+using TorveNor.Data.ORMapper;
+using TorveNor.ServiceLayer.Utilities;
+using TorveNor.ServiceLayer.Services.Folder;
+using TorveNor.ServiceLayer.Services.Context;
+
+
+namespace TorveNor.ServiceLayer.Services.Translation
+{
+    /// <summary>
+    /// Kinds of change to help content that can be signalled.
+    /// </summary>
+    public enum HelpEventType
+    {
+        Added,
+        Changed,
+        Removed
+    }
+}

@@ -1,0 +1,22 @@
+using TorveNor.ServiceLayer.Actions;
+using TorveNor.ServiceLayer.Actions.DataActions;
+using TorveNor.ServiceLayer.Data.EntityDiff;
+using TorveNor.ServiceLayer.Data.SDKOperations;
+using TorveNor.ServiceLayer.Services.Folder;
+using TorveNor.ServiceLayer.Services.KeyValueStore;
+using TorveNor.ServiceLayer.Services.LogicalDeletes;
+using TorveNor.ServiceLayer.Services.Security;
+using TorveNor.ServiceLayer.Utilities;
+using TorveNor.Data.ORMapper;
+using TorveNor.Module;
+using TorveNor.Design.Properties;
+using TorveNor.ServiceLayer.Services.Document;
+
+namespace TorveNor.ServiceLayer.Services.URL
+{
+    [AutoRegisterService("UrlEntityService", typeof(IUrlEntityService))]
+    public class UrlEntityService : BaseEntityService<UrlEntity>, IUrlEntityService
+    {
+        static public IUrlEntityService Instance => ServicesHolder.GetService<IUrlEntityService>(() => new UrlEntityService());
+    }
+}

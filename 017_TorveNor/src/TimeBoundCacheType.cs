@@ -1,0 +1,11 @@
+namespace TorveNor
+{
+	/// <summary>
+	/// Expiry is measured from the last touch or from when the item was added.
+	/// </summary>
+	public enum TimeBoundCacheType
+	{
+		LastTouch,
+		FromAdd
+	}
+}

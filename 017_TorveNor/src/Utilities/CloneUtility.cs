@@ -1,0 +1,26 @@
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.IO;
+
+namespace TorveNor.Utilities
+{
+	public class CloneUtility 
+	{
+		public static object DeepClone(object o)
+		{
+			return DeepClone(o, null);
+		}
+		public static object DeepClone(object o, SerializationBinder binder)
+		{
+			// Serializes the object and reads it back as a new graph; o and every object it
+			// reaches must be serializable.
+			BinaryFormatter formatter = new BinaryFormatter();
+			using (MemoryStream stream = new MemoryStream())
+			{
+				formatter.Serialize(stream,o);
+				MemoryStream output = new MemoryStream(stream.ToArray());
+				return formatter.Deserialize(output);
+			}
+		}
+	}
+}

@@ -1,0 +1,13 @@
+namespace TorveNor.Utilities
+{
+    /// <summary>
+    /// Kind of generated code file.
+    /// </summary>
+    public enum CodeFileType
+    {
+        DataType,
+        DataService,
+        ActionType,
+        Interface
+    }
+}

@@ -1,0 +1,12 @@
+using TorveNor.Design.Flow.CoreSteps;
+
+namespace TorveNor.ServiceLayer.Services.SearchFilters
+{
+    /// <summary>
+    /// Empty marker type; the registry maps FormAssignmentHandlerFlowBehavior's full name to this
+    /// filter.
+    /// </summary>
+    public class FormAssignmentHandlerFlowBehaviorFilter : IEntitySearchFilter
+    {
+    }
+}

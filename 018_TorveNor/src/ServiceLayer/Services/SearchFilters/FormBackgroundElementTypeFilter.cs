@@ -1,0 +1,11 @@
+using TorveNor.ServiceLayer.Services.ConfigurationStorage;
+
+namespace TorveNor.ServiceLayer.Services.SearchFilters
+{
+    /// <summary>
+    /// Empty marker type; the registry refers to it by full name for ElementType.FormBackground.
+    /// </summary>
+    public class FormBackgroundElementTypeFilter : IEntitySearchFilter
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace TorveNor.ServiceLayer.Services.SearchFilters
+{
+    /// <summary>
+    /// Empty marker type implementing IEntitySearchFilter; it declares no members of its own.
+    /// </summary>
+    public class LocalGroupFilter : IEntitySearchFilter
+    {
+    }
+}

@@ -1,0 +1,16 @@
+using System.Collections.Generic;
+
+namespace TorveNor.Utilities
+{
+    /// <summary>
+    /// Dictionary keyed by TKey whose Add wraps four values in a Storage; duplicate keys throw as
+    /// in Dictionary.
+    /// </summary>
+    public sealed class StorageDictionary<TKey, T1, T2, T3, T4> : Dictionary<TKey, Storage<T1, T2, T3, T4>>
+    {
+        public void Add(TKey key, T1 first, T2 second, T3 third, T4 forth)
+        {
+            this.Add(key, new Storage<T1, T2, T3, T4>(first, second, third, forth));
+        }
+    }
+}

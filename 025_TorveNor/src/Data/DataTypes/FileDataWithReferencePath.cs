@@ -1,0 +1,34 @@
+namespace TorveNor.Data.DataTypes
+{
+    using System.Runtime.Serialization;
+    
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Runtime.Serialization", "4.0.0.0")]
+    [System.Runtime.Serialization.DataContractAttribute(Name="FileDataWithReferencePath", Namespace="http://schemas.datacontract.org/2004/07/TorveNor.Data.DataTypes")]
+    public class FileDataWithReferencePath : FileData {
+        private int ContentLengthField;
+        
+        private string FilePathField;
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public int ContentLength {
+            get {
+                return this.ContentLengthField;
+            }
+            set {
+                this.ContentLengthField = value;
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public string FilePath {
+            get {
+                return this.FilePathField;
+            }
+            set {
+                this.FilePathField = value;
+            }
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace TorveNor.Data.ORMapper.DatabaseDrivers
+{
+    /// <summary>
+    /// Recovery model used by SetDatabaseRecoveryModel.
+    /// </summary>
+    public enum DatabaseRecoveryModelEnum
+    {
+        Simple,
+        Full,
+    }
+}

@@ -1,0 +1,437 @@
+using System;
+using System.Data;
+using System.Linq;
+
+namespace TorveNor.Data.ORMapper.DatabaseDrivers
+{
+    /// <summary>
+    /// Builds SQL Server script text. Names are put into brackets or quotes without escaping, so
+    /// callers must pass names that need none.
+    /// </summary>
+    class MSSQLScriptStorage : IScriptStorage
+    {
+        #region IScriptStorage Members
+
+        public String GetAliasInsertedTable()
+        {
+            // Name of the pseudo-table that SQL Server triggers use for new rows.
+            return "inserted";
+        }
+
+        #region Database
+
+        private static String CREATE_TEMP_DB_SCRIPT_TEMPLATE = "   create database \"{0}\" COLLATE SQL_Latin1_General_CP1_CI_AS;";
+
+        public virtual String GetCheckDataBaseScript(String databaseName)
+        {
+            // Returns 1 if db_id finds the database and 0 if not, as a single scalar.
+            return String.Format("with data (value) as ( select db_id('{0}')) select case when value is null then 0 when value is not null then 1 end from data ", databaseName);
+        }
+
+        public virtual String GetCreateDataBaseScript(String databaseName)
+        {
+            return String.Format(CREATE_TEMP_DB_SCRIPT_TEMPLATE, databaseName);
+        }
+
+        public String GetSetDatabaseRecoveryModelScript(String databaseName, Data.ORMapper.DatabaseRecoveryModelEnum model)
+        {
+            // The enum name is lowercased to form the keyword, e.g. Simple becomes "simple".
+            return String.Format(SET_DATABASE_RECOVERY_MODEL_SCRIPT_TEMPLATE, databaseName, model.ToString().ToLower());
+        }
+
+        private static String SET_DATABASE_RECOVERY_MODEL_SCRIPT_TEMPLATE = "alter database [{0}] set recovery {1}";
+
+        public String GetShrinkDatabaseLogFileScript(String databaseName, int sizeMbs)
+        {
+            // Assumes the log file's logical name is "<database>_log", e.g. "Sales" becomes
+            // "Sales_log".
+            String logFileName = String.Format("{0}_log", databaseName);
+            return String.Format(SHRINK_DATABASE_LOG_FILE_SCRIPT_TEMPLATE, logFileName, sizeMbs);
+        }
+
+        private static String SHRINK_DATABASE_LOG_FILE_SCRIPT_TEMPLATE = "dbcc shrinkfile (N'{0}', {1})";
+
+
+
+
+        #endregion
+
+        #region Structure Check
+
+
+        public String GetTables()
+        {
+            return "SELECT TABLE_NAME, TABLE_SCHEMA, TABLE_CATALOG FROM INFORMATION_SCHEMA.TABLES WHERE TABLE_TYPE = 'BASE TABLE'";
+        }
+        public String GetViews()
+        {
+            return "SELECT TABLE_NAME, TABLE_SCHEMA, TABLE_CATALOG FROM INFORMATION_SCHEMA.TABLES WHERE TABLE_TYPE = 'VIEW'";
+        }
+
+        public String GetTablesAndViews()
+        {
+            return "SELECT TABLE_NAME, TABLE_SCHEMA, TABLE_CATALOG FROM INFORMATION_SCHEMA.TABLES WHERE (TABLE_TYPE = 'VIEW' OR TABLE_TYPE = 'BASE TABLE')";
+        }
+
+        public String DoesTableExist(String name, String schemaName)
+        {
+            String filterSchemaName; 
+            // An empty or null schema falls back to SCHEMA_NAME(), the caller's default schema,
+            // left unquoted so SQL Server evaluates it. The same pattern repeats in the lookups
+            // below.
+            if (!string.IsNullOrEmpty(schemaName))
+            {
+                filterSchemaName = $"'{schemaName}'";
+            }
+            else
+            {
+                filterSchemaName = "SCHEMA_NAME()";
+            }
+            return $"SELECT 1 FROM INFORMATION_SCHEMA.TABLES WHERE TABLE_TYPE = 'BASE TABLE'  AND TABLE_SCHEMA = {filterSchemaName} AND TABLE_NAME = '{name}'";
+        }
+        public String DoesViewExist(String name, String schemaName)
+        {
+            String filterSchemaName;
+            if (!string.IsNullOrEmpty(schemaName))
+            {
+                filterSchemaName = $"'{schemaName}'";
+            }
+            else
+            {
+                filterSchemaName = "SCHEMA_NAME()";
+            }return $"SELECT count(*) FROM INFORMATION_SCHEMA.TABLES WHERE TABLE_TYPE = 'VIEW'  AND TABLE_SCHEMA = {filterSchemaName} AND TABLE_NAME = '{name}'";
+        }
+        public String GetTable(String tableName, String schemaName)
+        {
+            String filterSchemaName;
+            if (!string.IsNullOrEmpty(schemaName))
+            {
+                filterSchemaName = $"'{schemaName}'";
+            }
+            else
+            {
+                filterSchemaName = "SCHEMA_NAME()";
+            }
+            return $"SELECT * FROM INFORMATION_SCHEMA.TABLES WHERE (TABLE_TYPE = 'BASE TABLE' OR TABLE_TYPE = 'VIEW') AND TABLE_SCHEMA = {filterSchemaName} AND TABLE_NAME = '{tableName}'";
+        }
+
+        public String GetColumns()
+        {
+            return "SELECT * FROM INFORMATION_SCHEMA.COLUMNS";
+        }
+        public String GetColumns(string tableName, string schemaName)
+        {
+            String filterSchemaName;
+            if (!string.IsNullOrEmpty(schemaName))
+            {
+                filterSchemaName = $"'{schemaName}'";
+            }
+            else
+            {
+                filterSchemaName = "SCHEMA_NAME()";
+            }
+            return $"SELECT * FROM INFORMATION_SCHEMA.COLUMNS WHERE TABLE_NAME = '{tableName}' and TABLE_SCHEMA = {filterSchemaName}";
+        }
+        public String GetColumn(string columnName, string tableName, string schemaName)
+        {
+            String filterSchemaName;
+            if (!string.IsNullOrEmpty(schemaName))
+            {
+                filterSchemaName = $"'{schemaName}'";
+            }
+            else
+            {
+                filterSchemaName = "SCHEMA_NAME()";
+            }
+            return $"SELECT * FROM INFORMATION_SCHEMA.COLUMNS WHERE TABLE_NAME = '{tableName}' and TABLE_SCHEMA = {filterSchemaName} and COLUMN_NAME = '{columnName}'";
+        }
+        public String GetProcedures()
+        {
+            return "SELECT * FROM INFORMATION_SCHEMA.ROUTINES WHERE ROUTINE_TYPE = 'PROCEDURE'";
+        }
+
+        public String GetParameters(String procedureName, string schemaName)
+        {
+            String filterSchemaName;
+            if (!string.IsNullOrEmpty(schemaName))
+            {
+                filterSchemaName = $"'{schemaName}'";
+            }
+            else
+            {
+                filterSchemaName = "SCHEMA_NAME()";
+            }
+            return $"select * from INFORMATION_SCHEMA.PARAMETERS where SPECIFIC_NAME = '{procedureName}' AND SPECIFIC_SCHEMA = {filterSchemaName}";
+        }
+        public String GetPrimaryKeys()
+        {
+            String query = "SELECT tc.TABLE_NAME, tc.TABLE_SCHEMA, tc.TABLE_CATALOG, cu.COLUMN_NAME FROM " +
+                " INFORMATION_SCHEMA.KEY_COLUMN_USAGE cu, " +
+                " INFORMATION_SCHEMA.TABLE_CONSTRAINTS tc WHERE " +
+                " tc.CONSTRAINT_TYPE = 'PRIMARY KEY' " +
+                " AND tc.CONSTRAINT_NAME = cu.CONSTRAINT_NAME " +
+                " AND tc.TABLE_SCHEMA = cu.TABLE_SCHEMA ";
+                
+            return query;
+        }
+        public String GetPrimaryKeys(String tableName, String schemaName = null)
+        {
+
+            String filterSchemaName;
+            if (!string.IsNullOrEmpty(schemaName))
+            {
+                filterSchemaName = $"'{schemaName}'";
+            }
+            else
+            {
+                filterSchemaName = "SCHEMA_NAME()";
+            }
+            String query = "SELECT cu.COLUMN_NAME FROM " +
+                " INFORMATION_SCHEMA.KEY_COLUMN_USAGE cu, " +
+                " INFORMATION_SCHEMA.TABLE_CONSTRAINTS tc WHERE " +
+                " tc.CONSTRAINT_TYPE = 'PRIMARY KEY' " +
+                " AND tc.CONSTRAINT_NAME = cu.CONSTRAINT_NAME " +
+                " AND tc.TABLE_SCHEMA = cu.TABLE_SCHEMA " +
+                " AND tc.TABLE_SCHEMA = {1} " +
+                " AND tc.TABLE_NAME = '{0}'";
+            return String.Format(query, tableName, filterSchemaName);
+        }
+        public String GetIdentityColumn(String tableName, string schemaName)
+        {
+            String filterSchemaName;
+            if (!string.IsNullOrEmpty(schemaName))
+            {
+                filterSchemaName = $"'{schemaName}'";
+            }
+            else
+            {
+                filterSchemaName = "SCHEMA_NAME()";
+            }
+            String sql =
+                "SELECT " +
+                " c.COLUMN_NAME " +
+                "FROM " +
+                " INFORMATION_SCHEMA.COLUMNS c " +
+                " WHERE " +
+                " COLUMNPROPERTY(OBJECT_ID('[' + c.TABLE_SCHEMA + '].[' + c.TABLE_NAME + ']'), c.COLUMN_NAME, 'IsIdentity') = 1 " +
+                " AND TABLE_NAME = '{0}' AND TABLE_SCHEMA = {1} ";
+            return String.Format(sql, tableName, filterSchemaName);
+        }
+        /// <summary>
+        /// In MSSQL the way to retrieve the last inserded ID is to call the @@IDENTITY, the parameters are not used
+        /// </summary>
+        /// <param name="tableName"></param>
+        /// <param name="schemaName"></param>
+        /// <returns></returns>
+        public String GetLastInsertedID(String tableName, string schemaName)
+        {
+
+            // @@IDENTITY is scoped to the session, not the statement, so an identity insert made
+            // by a trigger can be returned in place of the table's own.
+            string query = "select @@IDENTITY as LastValue;";
+            return query;
+
+        }
+
+        /// <summary>
+        /// Retrieves triggers for a table in the specified schema.
+        /// The returned table contains the trigger_name column for each trigger.
+        /// </summary>
+        /// <param name="tableName">The table to get triggers for.</param>
+        /// <param name="schemaName">The name of the schema (null defaults to the current schema).</param>
+        /// <returns></returns>
+        public string GetTriggers(string tableName, string schemaName)
+        {
+            String filterSchemaName;
+            if (!string.IsNullOrEmpty(schemaName))
+            {
+                filterSchemaName = $"'{schemaName}'";
+            }
+            else
+            {
+                filterSchemaName = "SCHEMA_NAME()";
+            }
+            string query = "select tr.name trigger_name from sys.triggers tr , sys.tables tb, sys.schemas sc " +
+                " where tr.parent_id = tb.object_id and tb.schema_id = sc.schema_id and sc.name = {0} and tb.name = '{1}'";
+            return String.Format(query, filterSchemaName, tableName);
+        }
+        public string GetRenameTable(string schemaName, string oldName, string newName)
+        {
+            if (string.IsNullOrEmpty(schemaName))
+                return String.Format("EXEC sp_rename '{0}', '{1}';", oldName, newName);
+            else
+                return String.Format("EXEC sp_rename '{0}.{1}', '{2}';", schemaName, oldName, newName);
+        }
+        public string GetDropTrigger(string schemaName, string triggerName)
+        {
+            if (string.IsNullOrEmpty(schemaName))
+                return String.Format("IF OBJECT_ID ('{0}', 'TR') IS NOT NULL DROP TRIGGER {0}", triggerName);
+            else
+                return String.Format("IF OBJECT_ID ('{0}.{1}', 'TR') IS NOT NULL DROP TRIGGER {0}.{1}", schemaName, triggerName);
+        }
+        public virtual String GetDatabaseSizeScript(String databaseName)
+        {
+            // size is counted in 8 KB pages. For example, 12800 pages * 8 / 1024 = 100 MB. Only
+            // data files are counted, not the log.
+            return String.Format("SELECT (size*8)/1024 SizeMB FROM sys.master_files WHERE database_id = DB_ID('{0}') and type_desc = 'ROWS'", databaseName);
+           
+        }
+        public String GetBackupDatabaseToFileScript(String dbName, String filePath)
+        {
+            return String.Format("Backup Database {0} to Disk='{1}'", dbName, filePath);
+        }
+
+        public String GetRenameDatabaseScript(String oldDatabaseName, String newDatabaseName)
+        {
+            return String.Format("ALTER DATABASE \"{0}\" MODIFY NAME = \"{1}\"", oldDatabaseName, newDatabaseName);
+        }
+        #endregion
+
+        #region Structure Create
+
+        public String GetRenameField(String tableName, String oldName, TableStructure.TableFieldStructure field)
+        {
+            return String.Format("EXEC sp_rename '{0}.{1}', '{2}', 'COLUMN';", tableName, oldName, field.Name);
+        }
+        public String GetCreateTable(TableStructure table)
+        {
+            String sql = String.Format("CREATE TABLE [{0}](", table.TableName);
+
+            foreach (TableStructure.TableFieldStructure field in table.Fields)
+            {
+                sql += String.Format("[{0}] {1} ", field.Name, field.FieldDBType);
+                sql += (field.Nullable) ? "NULL " : "NOT NULL ";
+                // A non-empty string default is wrapped in quotes. Any other non-null value,
+                // including an empty string, is written as is, so an empty string produces a bare
+                // DEFAULT.
+                if (field.DefaultValue != null && field.DefaultValue is String && (field.DefaultValue as String) != "")
+                    sql += String.Format("DEFAULT '{0}'", field.DefaultValue);
+                else if (field.DefaultValue != null)
+                    sql += "DEFAULT " + field.DefaultValue.ToString();
+
+                // IndexOf finds the first equal item, so if the same field appears twice, both
+                // copies get a trailing comma.
+                if (table.Fields.IndexOf(field) != table.Fields.Count - 1) sql += ", ";
+            }
+
+            sql += ")";
+
+            return sql;
+        }
+
+        public virtual String GetCreateIndex(TableStructure.TableIndex index, String tableName)
+        {
+            String sql = String.Format("ALTER TABLE [{0}] ADD CONSTRAINT [{1}] ", tableName, index.IndexName);
+            // Primary and unique keys are added as constraints. A plain index replaces the whole
+            // statement with CREATE INDEX. All of them are nonclustered.
+            if (index.IndexIsPrimary) sql += "PRIMARY KEY NONCLUSTERED (";
+            else if (index.IndexIsUnique) sql += "UNIQUE NONCLUSTERED (";
+            else sql = String.Format("CREATE NONCLUSTERED INDEX [{0}] ON [{1}] (", index.IndexName, tableName);
+
+            for (int i = 0; i < index.Fields.Length; i++)
+            {
+                sql += "[" + index.Fields[i] + "]";
+                if (i != index.Fields.Length - 1) sql += ", ";
+            }
+
+            sql += ")WITH (SORT_IN_TEMPDB = OFF, IGNORE_DUP_KEY = OFF, ONLINE = OFF)";
+            return sql;
+        }
+
+        public String GetCreateColumn(TableStructure.TableFieldStructure field, String tableName)
+        {
+            String sql = String.Format("ALTER TABLE [{0}] ADD [{1}] {2} ", tableName, field.Name, field.FieldDBType);
+            sql += (field.Nullable) ? "NULL " : "NOT NULL ";
+            // Only non-empty string defaults are written, without quotes, so the string must
+            // already be a valid SQL expression. Non-string defaults are dropped here, unlike
+            // GetCreateTable.
+            if (field.DefaultValue != null && field.DefaultValue is String && (field.DefaultValue as String) != "")
+                sql += "DEFAULT " + field.DefaultValue.ToString();
+            return sql;
+        }
+
+        public String GetCreateColumns(TableStructure.TableFieldStructure[] fields, String tableName)
+        {
+            String commaedFields =
+                String.Join(",", fields.Select(f =>
+                    String.Format("[{0}] {1} {2} {3}", f.Name, f.FieldDBType, (f.Nullable ? "NULL " : "NOT NULL "),
+                        (f.DefaultValue != null && f.DefaultValue is String && (f.DefaultValue as String) != "") ?
+                                        "DEFAULT " + f.DefaultValue.ToString() : "")
+                    ));
+            return String.Format("ALTER TABLE [{0}] ADD {1} ", tableName, commaedFields);
+        }
+        #endregion
+
+        #region Structure Drop
+
+        public String GetDropIndexStatement(TableStructure.TableIndex index, String tableName)
+        {
+            String sql = String.Format("DROP INDEX [{0}] ON [{1}]", index.IndexName, tableName);
+            // Primary and unique indexes are constraints and must be dropped with ALTER TABLE, not
+            // DROP INDEX.
+            if (index.IndexIsPrimary || index.IndexIsUnique)
+                sql = String.Format("ALTER TABLE [{0}] DROP CONSTRAINT [{1}]", tableName, index.IndexName);
+            return sql;
+        }
+
+        public String GetDropTableScript(String tableName, String schemaName)
+        {
+            if (!String.IsNullOrEmpty(schemaName))
+                return String.Format("DROP TABLE [{0}].[{1}]", schemaName, tableName);
+
+            return String.Format("DROP TABLE [{0}]", tableName);
+        }
+
+        #endregion
+        #endregion
+
+
+        public String GetCurrentShema()
+        {
+            return "SELECT SCHEMA_NAME() SCHEMA_NAME";
+        }
+
+        internal string GetDefaultDataPathScript()
+        {
+            return "SELECT SERVERPROPERTY('instancedefaultdatapath') AS [DefaultFile]";
+        }
+
+        internal string GetBackupDirectoryScript()
+        {
+           return "EXECUTE [master].dbo.xp_instance_regread N'HKEY_LOCAL_MACHINE', N'SOFTWARE\\Microsoft\\MSSQLServer\\MSSQLServer', N'BackupDirectory'";
+        }
+
+        public string GetGetDatabaseFilePathScript()
+        {
+            // TYPE 0 selects data files, not log files, in the current database.
+            return "SELECT physical_name FROM sys.database_files WHERE TYPE = 0";
+        }
+
+        public string GetCopyDatabaseScript(string backupPath, string newDatabaseName, string oldDatabaseName, string restorePath)
+        {
+
+         // Assumes the logical file names are the old database name and "<old>_log". restorePath
+         // must end with a path separator, e.g. "D:\Data\" + "Copy" gives "D:\Data\Copy.mdf". The
+         // files are renamed last to match the new name.
+         return String.Format("BACKUP DATABASE {2} TO DISK='{0}' RESTORE DATABASE {1} FROM DISK='{0}' " +
+            "WITH MOVE '{2}' TO '{3}{1}.mdf', MOVE '{2}_log' TO '{3}{1}_log.ldf' " +
+                    "ALTER DATABASE {1} MODIFY FILE (NAME = {2}, NEWNAME = {1}) " +
+                    "ALTER DATABASE {1} MODIFY FILE (NAME = {2}_log, NEWNAME = {1}_log)", backupPath, newDatabaseName, oldDatabaseName, restorePath);
+
+        }
+
+        /// <summary>
+        /// Same as the copy script without the backup step. The backup at backupPath must already
+        /// exist.
+        /// </summary>
+        public string GetRestoreDatabaseWithNewNameScript(string backupPath, string newDatabaseName, string oldDatabaseName, string restorePath)
+        {
+            return String.Format("RESTORE DATABASE {1} FROM DISK='{0}' " +
+                    "WITH MOVE '{2}' TO '{3}{1}.mdf', MOVE '{2}_log' TO '{3}{1}_log.ldf' " +
+                    "ALTER DATABASE {1} MODIFY FILE (NAME = {2}, NEWNAME = {1}) " +
+                    "ALTER DATABASE {1} MODIFY FILE (NAME = {2}_log, NEWNAME = {1}_log)",
+                    backupPath, newDatabaseName, oldDatabaseName, restorePath);
+
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace TorveNor.Design.Flow
+{
+	public interface IHandlesCreationInfo
+	{
+		void Handle(StepCreationInfo info);
+	}
+}

@@ -1,0 +1,9 @@
+namespace TorveNor.Design.Flow
+{
+	public enum OutputPathBehavior
+	{
+		InProduction,
+		InDebugger,
+		InUnitTests
+	}
+}

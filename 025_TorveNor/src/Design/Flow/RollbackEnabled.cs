@@ -1,0 +1,9 @@
+namespace TorveNor.Design.Flow
+{
+	public enum RollbackEnabled
+	{
+		UseDefault,
+		Yes,
+		No
+	}
+}

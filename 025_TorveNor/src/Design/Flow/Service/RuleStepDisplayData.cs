@@ -1,0 +1,124 @@
+using TorveNor.Utilities.Data;
+using System;
+using System.Runtime.Serialization;
+
+namespace TorveNor.Design.Flow.Service
+{
+    /// <summary>
+    /// Data contract sent to the rule editor and monitor; every flag and text here is set by the
+    /// producer, and nothing in this class keeps the Has* flags in step with the matching Info
+    /// strings.
+    /// </summary>
+    [DataContract]
+    public sealed class RuleStepDisplayData
+    {
+        public RuleStepDisplayData()
+        {
+        }
+
+        [DataMember]
+        public string Id { get; set; }
+
+        [DataMember]
+        public string ParentGroupId { get; set; }
+
+        [DataMember]
+        public RuleStepType StepType { get; set; }
+
+        [DataMember]
+        public string AnchorInfo { get; set; }
+
+        [DataMember]
+        public Boolean HasAnchor { get; set; }
+
+        [DataMember]
+        public Boolean HasConverterFlow { get; set; }
+
+        [DataMember]
+        public string VerbInfo { get; set; }
+
+        [DataMember]
+        public Boolean HasVerb { get; set; }
+
+        [DataMember]
+        public string ValueInfo { get; set; }
+
+        [DataMember]
+        public Boolean HasValue { get; set; }
+
+        [DataMember]
+        public ValidationIssue [] ValidationIssues { get; set; }
+
+        [DataMember]
+        public Boolean HasActions { get; set; }
+
+        [DataMember]
+        public RuleActionDisplayData [] TrueActions { get; set; }
+
+        [DataMember]
+        public RuleActionDisplayData [] FalseActions { get; set; }
+
+        [DataMember]
+        public Boolean CanSetRuleResultInfo { get; set; }
+
+        [DataMember]
+        public Boolean HasRuleResultInfo { get; set; }
+
+        [DataMember]
+        public string RuleResultInfo { get; set; }
+
+        [DataMember]
+        public string RuleFalseResultInfo { get; set; }
+
+        /// <summary>
+        /// Results reported for the false branch, kept apart from RuleTrueResult so each branch can
+        /// be shown on its own.
+        /// </summary>
+        [DataMember]
+        public RuleResult [] RuleFalseResult { get; set; }
+
+        [DataMember]
+        public RuleResult [] RuleTrueResult { get; set; }
+
+        [DataMember]
+        public Boolean HasMultipleResultData { get; set; }
+
+        /// <summary>
+        /// Used alongside HasMultipleResultData; this class does not check that the two agree.
+        /// </summary>
+        [DataMember]
+        public RuleResult [] StepResults { get; set; }
+
+        [DataMember]
+        public Boolean IsIgnored { get; set; }
+
+        [DataMember]
+        public Boolean EvaluateWithNot { get; set; }
+
+        // Step list information
+        [DataMember]
+        public Boolean IsListStep { get; set; }
+
+        [DataMember]
+        public string ListAllGroupId { get; set; }
+
+        [DataMember]
+        public Boolean IsEnumeratorChild { get; set; }
+
+        // Value editing
+        [DataMember]
+        public string EditableDataType { get; set; }
+
+        [DataMember]
+        public string EditableMappingType { get; set; }
+
+        [DataMember]
+        public string EditableDataValue { get; set; }
+
+        [DataMember]
+        public RuleType RuleType { get; set; }
+
+        [DataMember]
+        public RuleOutputVisibility OutputVisibility { get; set; }
+    }
+}

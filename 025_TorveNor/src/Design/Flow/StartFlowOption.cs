@@ -1,0 +1,8 @@
+namespace TorveNor.Design.Flow
+{
+	public enum StartFlowOption
+	{
+		Prompt,
+		Automatically
+	}
+}

@@ -1,0 +1,6 @@
+namespace TorveNor.Design.Properties.Attributes {
+    public enum ArrayEditorType : int {
+        List = 0,
+        Links = 1,
+    }
+}

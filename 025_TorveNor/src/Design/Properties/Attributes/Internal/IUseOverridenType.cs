@@ -1,0 +1,5 @@
+namespace TorveNor.Design.Properties.Attributes.Internal {
+    public interface IUseOverridenType {
+        bool UseOverridenType { get; }
+    }
+}

@@ -1,0 +1,5 @@
+namespace TorveNor.Design.Properties {
+    public interface IObjectEditorSource {
+        EditorInformation[] GetEditors();
+    }
+}

@@ -1,0 +1,5 @@
+namespace TorveNor.Design.Properties {
+    public interface IParentContextTargetAware {
+        void SetParent(object parent);
+    }
+}

@@ -1,0 +1,5 @@
+namespace TorveNor.Design.Properties.Internal {
+    public interface IPropertyGeneratorWithHelpKey {
+        string HelpKey { get; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace TorveNor.Design.Report {
+    public enum BulletLabelFormat : int {
+        Number = 0,
+        Percent = 1,
+    }
+}

@@ -1,0 +1,9 @@
+namespace TorveNor.Design.Report.Matrix
+{
+    public enum DataDimensionType
+    {
+        DataSelection,
+        NonDataSelection,
+        Summary
+    }
+}

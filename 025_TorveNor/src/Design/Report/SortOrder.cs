@@ -1,0 +1,9 @@
+namespace TorveNor.Design.Report
+{
+    public enum SortOrder
+    {
+        None,
+        Ascending,
+        Descending
+    }
+}

@@ -1,0 +1,7 @@
+namespace TorveNor.Design.Text
+{
+    public interface IMergeDataProviderStep
+    {
+        Flow.Mapping.DataDescription[] GetMergeData();
+    }
+}

@@ -1,0 +1,11 @@
+namespace TorveNor
+{
+    /// <summary>
+    /// Chooses between probabilistic and deterministic encryption.
+    /// </summary>
+    public enum EncryptionScheme
+    {
+        Probabilistic,
+        Deterministic
+    }
+}

@@ -1,0 +1,5 @@
+namespace TorveNor.ServiceLayer {
+    public interface IIdentifiedEntity {
+        string GetEntityId();
+    }
+}

@@ -1,0 +1,7 @@
+namespace TorveNor.ServiceLayer.Services.ClientEvents
+{
+    public interface IBeforeEventStore
+    {
+        void BeforeStore();
+    }
+}

@@ -1,0 +1,4 @@
+namespace TorveNor.ServiceLayer.Services.ClientEvents
+{
+    public delegate void MessageHandlerDelegate(SocketClient socket, DataPacket packet);
+}

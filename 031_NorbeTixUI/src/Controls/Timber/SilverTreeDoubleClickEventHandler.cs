@@ -1,0 +1,4 @@
+namespace NorbeTix.UI.Controls.Timber
+{
+	public delegate void SilverTreeDoubleClickEventHandler( object sender, SilverTreeDoubleClickEventArgs args );
+}

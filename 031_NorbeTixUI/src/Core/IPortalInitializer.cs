@@ -1,0 +1,9 @@
+using NorbeTix.UI.Workers;
+
+namespace NorbeTix.UI.Core
+{
+    public interface IPortalInitializer
+    {
+        void Run(IBackgroundWorker worker);
+    }
+}

@@ -1,0 +1,5 @@
+namespace NorbeTix.UI.Dialogs
+{
+    public delegate void MessageDialogClosedEvent(
+        MessageDialogBase sender, MessageDialogEventArgs args);
+}

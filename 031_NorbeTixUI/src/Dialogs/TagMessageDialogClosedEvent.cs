@@ -1,0 +1,5 @@
+namespace NorbeTix.UI.Dialogs
+{
+    public delegate void TagMessageDialogClosedEvent(
+        TagMessageDialogBase sender, MessageDialogEventArgs args);
+}

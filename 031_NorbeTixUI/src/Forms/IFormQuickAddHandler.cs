@@ -1,0 +1,7 @@
+namespace NorbeTix.UI.Forms
+{
+    public interface IFormQuickAddHandler
+    {
+        IFormQuickAddItem RootQuickAddItem { get; }
+    }
+}

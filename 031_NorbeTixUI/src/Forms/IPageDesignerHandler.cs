@@ -1,0 +1,9 @@
+using NorbeTix.UI.Contexts;
+
+namespace NorbeTix.UI.Forms
+{
+    public interface IPageDesignerHandler: IDesignerHandler
+    {
+        void Initialize(DesignerInformation info);
+    }
+}

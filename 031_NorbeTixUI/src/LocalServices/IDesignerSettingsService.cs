@@ -1,0 +1,9 @@
+using TorveNor.Design;
+
+namespace NorbeTix.UI.LocalServices
+{
+    public interface IDesignerSettingsService
+    {
+        DesignerSettings DesignerSettings { get; }
+    }
+}

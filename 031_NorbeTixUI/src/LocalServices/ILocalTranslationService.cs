@@ -1,0 +1,7 @@
+namespace NorbeTix.UI.LocalServices
+{
+    public interface ILocalTranslationService
+    {
+        string GetTranslation(string text);
+    }
+}

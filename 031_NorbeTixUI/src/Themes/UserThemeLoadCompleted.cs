@@ -1,0 +1,4 @@
+namespace NorbeTix.UI.Themes
+{
+    public delegate void UserThemeLoadCompleted(string themeName);
+}

@@ -1,0 +1,8 @@
+namespace NorbeTix.UI.Tree
+{
+    public interface ISilverNodeExpandedModel : ISilverNodeModel
+    {
+        bool IsExpanded { get; }
+        
+    }
+}

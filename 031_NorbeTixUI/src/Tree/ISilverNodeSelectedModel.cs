@@ -1,0 +1,8 @@
+namespace NorbeTix.UI.Tree
+{
+    public interface ISilverNodeSelectedModel: ISilverNodeModel
+    {
+        bool IsSelected { get; }
+        
+    }
+}

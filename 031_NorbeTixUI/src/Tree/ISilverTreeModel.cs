@@ -1,0 +1,7 @@
+namespace NorbeTix.UI.Tree
+{
+    public interface ISilverTreeModel
+    {
+        ISilverNodeModel[] Nodes { get; }
+    }
+}

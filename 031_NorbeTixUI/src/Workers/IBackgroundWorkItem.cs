@@ -1,0 +1,7 @@
+namespace NorbeTix.UI.Workers
+{
+    public interface IBackgroundWorkItem
+    {
+        void Run(IBackgroundWorker worker);
+    }
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Grid sizing: automatic, fixed pixels, or proportional star share.
+/// </summary>
+public enum GridUnitType
+{
+    Auto,
+    Pixel,
+    Star
+}

@@ -1,0 +1,173 @@
+using System;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using NorbeTix.UI.Utilities;
+
+namespace NorbeTix.UI.Controls
+{
+    public class SilverGradientModel : INotifyPropertyChanged
+    {
+        int index;
+        ObservableCollection<SilverGradientStop> gradientStops;
+        DesignerColor designerColor;
+
+        bool copyFrom = false;
+        #region Default Properities
+
+        /// <summary>
+        /// Moves the collection-change handler from the old collection to the new one, so a
+        /// replaced collection stops driving this model.
+        /// </summary>
+        public ObservableCollection<SilverGradientStop> GradientStops
+        {
+            get 
+            {                
+                return gradientStops; 
+            }
+            set
+            {
+                if ( gradientStops != null )
+                    gradientStops.CollectionChanged -= OnGradientStopsCollectionChanged;
+
+                gradientStops = value;
+
+                if ( gradientStops != null )
+                    gradientStops.CollectionChanged += OnGradientStopsCollectionChanged;
+
+                OnPropertyChanged( "GradientStops" );
+                OnPropertyChanged( "CanRemoveGradient" );
+            }
+        }
+
+        private void OnGradientStopsCollectionChanged( object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e )
+        {
+            // Only stops added after the collection is assigned get a property handler; stops
+            // already in an assigned collection are not subscribed here. Reset is not handled.
+            if ( e.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Add )
+            {
+                foreach ( var gradient in e.NewItems.Cast<DesignerGradient>() )
+                {
+                    gradient.PropertyChanged += OnSilverGradientModelPropertyChanged;
+                }
+                UpdateDesignerGradientsProperties();
+            }
+            else if ( e.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Remove )
+            {
+                foreach ( var gradient in e.OldItems.Cast<DesignerGradient>() )
+                {
+                    gradient.PropertyChanged -= OnSilverGradientModelPropertyChanged;
+                }
+                UpdateDesignerGradientsProperties();
+            }
+            else if (e.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Replace)
+            {
+                // Items swapped in by a Replace are neither subscribed nor unsubscribed; only the
+                // first and last flags and the colour are refreshed.
+                UpdateDesignerGradientsProperties();
+            }
+        }
+
+
+        /// <summary>
+        /// Requires offsets to stay strictly ascending: a stop must lie strictly between its
+        /// neighbours. It depends on the IsFirst and IsLast flags being current, because those
+        /// guard the index - 1 and index + 1 lookups.
+        /// </summary>
+        internal bool IsOffsetValid(SilverGradientStop gradientStop, double newValue)
+        {
+            bool result = true;
+
+            int i = GradientStops.IndexOf(gradientStop);
+
+            if (!gradientStop.IsFirst)
+            {
+                result &= newValue > GradientStops[i - 1].Offset;
+            }
+
+            if (!gradientStop.IsLast)
+            {
+                result &= newValue < GradientStops[i + 1].Offset;
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Swaps only the colours; the offsets stay at their positions.
+        /// </summary>
+        internal void SwitchColors(int firstIndex, int secondIndex)
+        {
+            string color = GradientStops[firstIndex].Color;
+            GradientStops[firstIndex].Color = GradientStops[secondIndex].Color;
+            GradientStops[secondIndex].Color = color;
+        }
+
+        private void OnSilverGradientModelPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            UpdateDesignerColor();
+        }
+
+        private void UpdateDesignerGradientsProperties()
+        {
+            for (int i = 0; i < GradientStops.Count; i++)
+            {
+                SilverGradientStop gradientStop = GradientStops[i];
+                // Marks the stops by their position after each change, and IsOffsetValid relies on
+                // these flags for its neighbour checks.
+                gradientStop.IsFirst = ( i == 0);
+                gradientStop.IsLast = ( i == GradientStops.Count-1);
+            }
+            OnPropertyChanged( "CanRemoveGradient" );
+            UpdateDesignerColor();
+        }
+
+        private void UpdateDesignerColor()
+        {
+            if ( designerColor == null )
+                return;
+
+            // A new DesignerColor object is built instead of changing the existing one, so
+            // anything bound to DesignerColor receives a change notification. Nothing is built
+            // while DesignerColor is still null.
+            DesignerColor newDesignerColor = new DesignerColor(){ Type = designerColor.Type,  GradientDirection = designerColor.GradientDirection, GradientDefinition = gradientStops.ToArray()};
+
+            DesignerColor = newDesignerColor;
+        }
+
+        public DesignerColor DesignerColor
+        {
+            get
+            {
+                return designerColor;
+            }
+            set 
+            {
+                designerColor = value;
+
+                OnPropertyChanged( "DesignerColor" );
+            }
+        }
+
+        public int Index
+        {
+            get 
+            { 
+                return index; 
+            }
+            set 
+            { 
+                index = value; 
+            }
+        }
+        #endregion
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        private void OnPropertyChanged( string propertyName ) {
+            if ( PropertyChanged != null )
+                PropertyChanged( this, new PropertyChangedEventArgs( propertyName ) );
+        }
+    }
+}

@@ -1,0 +1,10 @@
+/// <summary>
+/// How content is scaled to fill its space.
+/// </summary>
+public enum Stretch
+{
+    Fill,
+    None,
+    Uniform,
+    UniformToFill
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Only underline is available.
+/// </summary>
+public enum TextDecorations
+{
+    Underline
+}

@@ -1,0 +1,501 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+#if FORMDESIGNER
+using System.Windows;
+#else
+using NorbeTix.UI.Core.FormDesignerModel.Attributes;
+using NorbeTix.UI.Core.FormDesignerModel;
+#endif
+using NorbeTix.UI.Forms;
+using TorveNor;
+using TorveNor.Design.ConfigurationStorage;
+using TorveNor.Design.ConfigurationStorage.Attributes;
+using TorveNor.Design.ConfigurationStorage.Settings;
+using TorveNor.Design.Flow.Mapping;
+using TorveNor.Design;
+using TorveNor.Design.Properties;
+using TorveNor.Design.Properties.Attributes;
+using TorveNor.Utilities;
+
+namespace Welnotec.Components
+{
+    /// <summary>
+    /// Represents data container for forms
+    /// </summary>
+    /// <typeparam name="CT">Component class that inherits DataContentBase. Used for designer type association</typeparam>
+    /// <typeparam name="DT">Target datatype for data container</typeparam>
+    [Writable]
+    public abstract class DataContentBase<CT, DT> : ContentBase<CT>, ISilverFormDataProducerEx, IRuntimeValidationProvider, ISilverFormEventsProvider, ISilverFormValidationSettingSource
+    {
+        private bool staticInput;
+        private string dataName;
+        private bool outputOnly;
+        private string[] requiredOnOutputs;
+        private string[] optionalOnOutputs;
+        private string valueRequiredMessage;
+        private bool getRequiredFromInputData;
+        private DT defaultValue;
+        private string[] paths;
+        private string[] outcomePaths;
+        private string[] validationRules;
+        private string[] actionType;
+
+        private bool overrideRequiredMessage;
+        private string requiredMessage;
+
+        #region Abstract/Virtual methods
+        /// <summary>
+        /// Gets control value
+        /// </summary>
+        protected abstract DT GetValue();
+
+        /// <summary>
+        /// Sets control value
+        /// </summary>
+        protected abstract void SetValue(DT value);
+
+        /// <summary>
+        /// Reads component
+        /// </summary>
+        public override void Read(ReadStream stream)
+        {
+            base.Read(stream);
+            requiredOnOutputs = stream.GetValue<string[]>(nameof(RequiredOnOutputs));
+            optionalOnOutputs = stream.GetValue<string[]>(nameof(OptionalOnOutputs));
+        }
+
+        /// <summary>
+        /// Saves component
+        /// </summary>
+        public override void Save(WriteStream stream)
+        {
+            base.Save(stream);
+
+            stream.Add(nameof(RequiredOnOutputs), requiredOnOutputs);
+            stream.Add(nameof(OptionalOnOutputs), optionalOnOutputs);
+        }
+        #endregion
+
+        #region Designer Editor
+        /// <summary>
+        /// gets override value of control
+        /// </summary>
+        [PropertyClassification(100, "Static Input", new string[] { "Common Properties" })]
+        [WritableValue]
+        [ClientOption]
+        public virtual bool StaticInput {
+			get { return staticInput; }
+			set { this.ChangeProperty(ref staticInput, value, nameof(StaticInput), "InputData"); }
+        }
+
+        /// <summary>
+        /// get/set name of control
+        /// </summary>
+        [ClientOption]
+        [WritableValue]
+        [PropertyClassification(101, "Data Name", new string[] { "Common Properties" })]
+        [PropertyEditor("Silverdark.Designers.Forms.Editors.FormDataPickerEditor, silverdark.designer, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null", "FormDataPickerEditor")]
+        public override string DataName
+        {
+            get { return dataName; }
+            set { if (this.ChangeProperty(ref dataName, value, nameof(DataName), "InputData", nameof(OutcomeScenarios))) { if (ComponentName == defaultComponentName || ComponentName.EndsWith($"[{defaultComponentName}]")) { ComponentName = $"{value} [{defaultComponentName}]"; } } }
+        }
+
+		/// <summary>
+		/// Gets or sets the override required message.
+		/// </summary>
+		[ClientOption]
+		[WritableValue]
+		[PropertyClassification(102, "Override Required Message", new string[] { "Common Properties" })]
+		public override bool OverrideRequiredMessage
+		{
+			get { return overrideRequiredMessage; }
+			set
+			{
+				overrideRequiredMessage = value;
+				OnPropertyChanged("OverrideRequiredMessage");
+			}
+		}
+
+		/// <summary>
+		/// Gets or sets the required message.
+		/// </summary>
+		[ClientOption]
+		[WritableValue]
+		[PropertyClassification(103, "Required Message", new string[] { "Common Properties" })]
+		[PropertyHiddenByValue(nameof(OverrideRequiredMessage), true, false)]
+		public override string RequiredMessage
+		{
+			get { return requiredMessage; }
+			set
+			{
+				requiredMessage = value;
+				OnPropertyChanged(nameof(RequiredMessage));
+			}
+		}
+
+		/// <summary>
+		/// Gets a value indicating whether [output only].
+		/// </summary>
+		/// <value><c>true</c> if [output only]; otherwise, <c>false</c>.</value>
+		[WritableValue]
+        [PropertyClassification(104, "Output only", new string[] { "Common Properties" })]
+        public virtual bool OutputOnly
+        {
+            get { return outputOnly; }
+            set { this.ChangeProperty(ref outputOnly, value, nameof(OutputOnly), "InputData"); }
+        }
+
+        /// <summary>
+        /// Gets default value
+        /// </summary>
+        [WritableValue]
+        [PropertyClassification(105, "Default Value", new string[] { "Common Properties" })]
+        public virtual DT DefaultValue
+        {
+            get { return defaultValue; }
+            set { defaultValue = value; OnPropertyChanged(nameof(DefaultValue)); }
+        }
+
+        /// <summary>
+        /// Gets and sets required outcome scenarios
+        /// </summary>
+        [PropertyClassification(106, "Required Outcome Scenarios", new string[] { "Common Properties" })]
+        [StringList(nameof(OutcomePaths), "no outcome paths")]
+        public string[] RequiredOnOutputs
+        {
+            get
+            {
+                return requiredOnOutputs;
+            }
+            set
+            {
+                if (ArrayUtilities.AreEqual(requiredOnOutputs, value))
+                    return;
+                requiredOnOutputs = value;
+                OnPropertyChanged(nameof(RequiredOnOutputs));
+                var optOutputs = new List<string>(optionalOnOutputs ?? new string[] { });
+
+                foreach (var item in requiredOnOutputs ?? new string[] { })
+                {
+                    if (optOutputs.Contains(item))
+                        optOutputs.Remove(item);
+                }
+                if ((optionalOnOutputs ?? new string[] { }).Length != optOutputs.Count)
+                    OptionalOnOutputs = optOutputs.ToArray();
+
+                OnPropertyChanged(nameof(NotUsedOnOutputs));
+                OnPropertyChanged(nameof(OutcomeScenarios));
+            }
+        }
+
+        /// <summary>
+        /// Gets and sets optional outcome scenarios
+        /// </summary>
+        [PropertyClassification(107, "Optional Outcome Scenarios", new string[] { "Common Properties" })]
+        [StringList(nameof(OutcomePaths), "no outcome paths")]
+        public string[] OptionalOnOutputs
+        {
+            get
+            {
+                return optionalOnOutputs;
+            }
+            set
+            {
+                if (ArrayUtilities.AreEqual(optionalOnOutputs, value))
+                    return;
+                optionalOnOutputs = value;
+                OnPropertyChanged(nameof(OptionalOnOutputs));
+                OnPropertyChanged(nameof(UseAdditionalOutputProperties));
+                var reqOutputs = new List<string>(requiredOnOutputs ?? new string[] { });
+
+                foreach (var item in optionalOnOutputs ?? new string[] { })
+                {
+                    if (reqOutputs.Contains(item))
+                        reqOutputs.Remove(item);
+                }
+                if ((requiredOnOutputs ?? new string[] { }).Length != reqOutputs.Count)
+                    RequiredOnOutputs = reqOutputs.ToArray();
+
+                OnPropertyChanged(nameof(NotUsedOnOutputs));
+                OnPropertyChanged(nameof(OutcomeScenarios));
+            }
+        }
+
+        /// <summary>
+        /// Gets and sets not used outcome scenarios
+        /// </summary>
+        [PropertyClassification(108, "Not Used Outcome Scenarios", new string[] { "Common Properties" })]
+        [StringList(nameof(OutcomePaths), "no outcome paths")]
+        public string[] NotUsedOnOutputs
+        {
+            get
+            {
+                var usedPaths = (optionalOnOutputs ?? new string[] { }).Concat(requiredOnOutputs ?? new string[] { }).ToArray();
+                return (OutcomePaths ?? new string[] { }).Where(p => !usedPaths.Contains(p)).ToArray();
+            }
+            set
+            {
+                var reqOutputs = new List<string>(requiredOnOutputs ?? new string[] { });
+                var optOutputs = new List<string>(optionalOnOutputs ?? new string[] { });
+
+                foreach (var item in value ?? new string[] { })
+                {
+                    if (reqOutputs.Contains(item))
+                        reqOutputs.Remove(item);
+                    if (optOutputs.Contains(item))
+                        optOutputs.Remove(item);
+                }
+                if ((requiredOnOutputs ?? new string[] { }).Length != reqOutputs.Count)
+                    RequiredOnOutputs = reqOutputs.ToArray();
+                if ((optionalOnOutputs ?? new string[] { }).Length != optOutputs.Count)
+                    OptionalOnOutputs = optOutputs.ToArray();
+
+                OnPropertyChanged(nameof(NotUsedOnOutputs));
+                OnPropertyChanged(nameof(OutcomeScenarios));
+            }
+        }
+
+
+        /// <summary>
+        /// Gets value of UseAdditionalOutputProperties
+        /// </summary>
+        [PropertyHidden]
+        public bool UseAdditionalOutputProperties
+        {
+            get
+            {
+                return optionalOnOutputs != null && optionalOnOutputs.Length > 0;
+            }
+        }
+
+        /// <summary>
+        /// Gets and sets value of GetRequiredFromInputData
+        /// </summary>
+        [PropertyHiddenByValue(nameof(UseAdditionalOutputProperties), false, true)]
+        [WritableValue]
+        [PropertyClassification(6, "Get required from input data", new string[] { "Data" })]
+        public bool GetRequiredFromInputData
+        {
+            get
+            {
+                return getRequiredFromInputData;
+            }
+            set
+            {
+                if (value != getRequiredFromInputData)
+                {
+                    this.getRequiredFromInputData = value;
+                    this.OnPropertyChanged(nameof(GetRequiredFromInputData));
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets and sets value of VariableName
+        /// </summary>
+        [PropertyEditor("Silverdark.Editors.DisplayStringEditor, Silverdark.Editors, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null", "DisplayStringEditor")]
+        [PropertyHiddenByValue(nameof(GetRequiredFromInputData),false, true)]
+        [PropertyHiddenByValue(nameof(UseAdditionalOutputProperties), false, true)]
+        [PropertyClassification(7, "Variable name", new string[] { "Data" })]
+        public string VariableName
+        {
+            get
+            {
+                return $"{(DataName ?? "name")} required";
+            }
+            set
+            {
+                // do nothing
+            }
+        }
+
+		/// <summary>
+		/// Gets or sets the default value required message.
+		/// </summary>
+		/// <value>The default value required message.</value>
+		[WritableValue]
+		[PropertyHidden]
+		public string ValueRequiredMessage
+		{
+			get
+			{
+				return valueRequiredMessage;
+			}
+			set
+			{
+				valueRequiredMessage = value;
+				OnPropertyChanged("ValueRequiredMessage");
+			}
+		}
+
+		/// <summary>
+		/// Gets or sets the paths.
+		/// </summary>
+		/// <value>The paths.</value>
+		[PropertyHidden]
+		public string[] Paths
+		{
+			get { return paths ?? new string[0]; }
+			set
+			{
+				paths = value;
+				OnPropertyChanged("Paths");
+			}
+		}
+
+		/// <summary>
+		/// Gets available paths on main group which can end past this form.
+		/// </summary>
+		[PropertyHidden]
+		public string[] OutcomePaths
+		{
+			get
+			{
+				FillOutcomePaths();
+				return (outcomePaths ?? new string[] { }).OrderBy(k => k).ToArray();
+			}
+			set
+			{
+
+			}
+		}
+
+		/// <summary>
+		/// Gets a value indicating whether [supports validation rules].
+		/// </summary>
+		/// <value>
+		///   <c>true</c> if [supports validation rules]; otherwise, <c>false</c>.
+		/// </value>
+		[PropertyHidden]
+		public virtual bool SupportsValidationRules => true;
+
+		/// <summary>
+		/// Gets or sets the run custom rules on value change.
+		/// </summary>
+		/// <value>The run custom rules on value change.</value>
+		[WritableValue]
+		[PropertyClassification(8, "Run Rules On Change", new string[] { "Data" })]
+		[PropertyHiddenByValue("FormHasRules", false, true)]
+		[StringList("AllRules")]
+		public string[] RunCustomRulesOnValueChange
+		{
+			get { return SupportsValidationRules ? validationRules : new string[0]; }
+			set
+			{
+				validationRules = value;
+				OnPropertyChanged("RunCustomRulesOnValueChange");
+			}
+		}
+
+		/// <summary>
+		/// Gets and sets validation settings
+		/// </summary>
+		[WritableValue]
+		[PropertyClassification(9, "Control Validation Settings", new[] { "View", "Validations" })]
+		public ControlValidationSetting FormValidationSetting { get; set; }
+
+		/// <summary>
+		/// Gets data names of defined outputs
+		/// </summary>
+		[PropertyHidden]
+		[ClientOption]
+		public string[] OutcomeDataNames
+		{
+			get
+			{
+				string[] result = OutcomeScenarios.Select(s => s.OutputData.Select(d => d.Name)).ExpandLists().Distinct().ToArray();
+				return result;
+			}
+		}
+
+		/// <summary>
+		/// Gets defined outcome scenarios
+		/// </summary>
+		[PropertyHidden]
+		public virtual OutcomeScenarioData[] OutcomeScenarios
+		{
+			get
+			{
+				string mainDataName = DataName;
+				List<string> subPaths = new List<string>();
+				if ((RequiredOnOutputs != null) && (requiredOnOutputs.Length > 0))
+					subPaths.AddRange(RequiredOnOutputs);
+				if ((OptionalOnOutputs != null) && (OptionalOnOutputs.Length > 0))
+					subPaths.AddRange(OptionalOnOutputs);
+
+				string[] paths = subPaths.ToArray();
+				if (string.IsNullOrEmpty(mainDataName) || paths.Length == 0)
+					return new OutcomeScenarioData[] { };
+
+				bool isThreeState = false;
+				Type type = typeof(DT);
+				if ((type.IsGenericType) && (type.GetGenericTypeDefinition() == typeof(Nullable<>)))
+				{
+					type = type.GetGenericArguments()[0];
+					if (this is SilverCheckBox)
+						isThreeState = ((SilverCheckBox)(object)this).IsThreeState;
+					else
+						isThreeState = true;
+				}
+				DataDescription data = new DataDescription((QuameVex)type, mainDataName, false, isThreeState, false);
+				return paths.Select(path => new OutcomeScenarioData(path, new[] { data })).ToArray();
+			}
+		}
+
+		[PropertyHidden]
+		[ClientOption]
+		public virtual string[] SyncableDataNames => new[] { DataName };
+
+		public virtual SilverFormEvent[] ProvidedEvents => new[] { SilverFormEvents.ValueChanged, SilverFormEvents.Exit};
+
+		/// <summary>
+		/// Fills the outcome paths.
+		/// </summary>
+		public void FillOutcomePaths()
+		{
+        }
+
+
+		#endregion
+
+		/// <summary>
+		/// Gets or sets the consume data return value.
+		/// </summary>
+		/// <value>The consume data return value.</value>
+		public object ConsumeDataReturnValue { get; set; }
+
+		/// <summary>
+		/// Gets the last set value.
+		/// </summary>
+		/// <value>The last set value.</value>
+		public DT LastSetValue => lastSetValue;
+
+		/// <summary>
+		/// Initializes a new instance of the <see cref="DataContentBase{CT, DT}"/> class.
+		/// </summary>
+		protected DataContentBase()
+		{
+			InstanceId = ZalvoVia.Mvc.Host.Helpers.Helpers.GenerateDomElementId();
+		}
+
+		private DT lastSetValue = default(DT);
+		private bool isFirstConsume = true;
+
+		/// <summary>
+		/// The log
+		/// </summary>
+		private static Log log = new Log("Mvc Components");
+
+		/// <summary>
+		/// Gets the runtime validation issues.
+		/// </summary>
+		/// <returns>ValidationIssue[].</returns>
+		public virtual ValidationIssue[] GetRuntimeValidationIssues()
+		{
+			return new ValidationIssue[0];
+		}
+	}
+}

@@ -1,0 +1,23 @@
+using System;
+using TorveNor.Design.Form.ComponentSerialization;
+using TorveNor.Design.Form.ComponentSerialization.Attributes;
+using TorveNor.Design.Properties;
+using TorveNor.Design.Form.ComponentData;
+using TorveNor.Design.Form.Widgets;
+using TorveNor.Design.Flow;
+
+namespace Welnotec.Components
+{
+    /// <summary>
+    /// Button whose action is chosen by ButtonActionType.
+    /// </summary>
+    public interface IContentButton
+    {
+        ButtonActionType ButtonActionType { get; set; }
+
+        /// <summary>
+        /// Name of the outcome path that the button follows.
+        /// </summary>
+        String OutcomePathName { get; set; }
+    }
+}

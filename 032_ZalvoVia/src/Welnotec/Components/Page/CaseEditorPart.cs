@@ -1,0 +1,19 @@
+using TorveNor.Design.ConfigurationStorage.Attributes;
+using TorveNor.Design.ConfigurationStorage.Settings;
+using TorveNor.Design.Flow;
+using TorveNor.Design.Form;
+using TorveNor.Design.Properties;
+using TorveNor.Design.Flow.Mapping;
+using TorveNor.Design.Form.Validation;
+using Plugin = NorbeTix.UI.Controls.SilverPart;
+
+namespace Welnotec.Components.Page
+{
+    public class CaseEditorPart : Plugin
+    {
+        /// <summary>
+        /// Public static and not readonly, so any code can reassign it.
+        /// </summary>
+        public static string NAME = "Case Editor";
+    }
+}

@@ -1,0 +1,258 @@
+using Welnotec.Components;
+using NorbeTix.UI.Forms;
+using TorveNor;
+using TorveNor.Design;
+using TorveNor.Design.ConfigurationStorage.Attributes;
+using TorveNor.Design.Flow.Mapping;
+using TorveNor.Design.Properties;
+using TorveNor.Design.Properties.Attributes;
+using TorveNor.ServiceLayer.Services.ConfigurationStorage;
+using TorveNor.Utilities.validation.Rules;
+using System;
+using System.ComponentModel;
+using System.Linq;
+
+namespace Welnotec.Designers.Flows.Executioner
+{
+    /// <summary>
+    /// Rebuilds a sub-flow control's input and output mappings from the picked flow, keeping the
+    /// settings users already made for entries whose names still match.
+    /// </summary>
+    public static class SubDataFlowHelper
+    {
+        public static void UpdateFlowData(ISubDataFlowControl subDataFlowControl, Action<Action<TorveNor.ServiceLayer.Services.ConfigurationStorage.ElementRegistration>> getFlow)
+        {
+            // No flow picked clears both lists, so stale mappings from a previous flow do not
+            // linger.
+            if (string.IsNullOrWhiteSpace(subDataFlowControl.FlowId))
+            {
+                subDataFlowControl.FlowInputs = new FormCustomRuleInput[0];
+                subDataFlowControl.FlowOutputs = new FormDataFlowOutput[0];
+            }
+            else
+            {
+                // Without a GetFlow subscriber nothing changes, so the old lists stay as they
+                // were.
+                if (getFlow != null)
+                {
+                    // The lookup reports back through a callback, so the lists are replaced only
+                    // when it answers, which may be after this method has returned.
+                    getFlow(delegate(ElementRegistration registration)
+                    {
+                        DataDescription[] inputData = null;
+                        DataDescription[] outputData = null;
+                        // A null registration leaves both data sets null, which empties both lists
+                        // below.
+                        if (registration != null)
+                        {
+                            inputData = registration.InputData;
+                            // Outputs come only from the exit point named "ChangeData"; a flow
+                            // without it gets no outputs.
+                            var changeDataScenario = (registration.OutcomeData != null ? registration.OutcomeData.FirstOrDefault(s => s.ExitPointName == "ChangeData") : null);
+                            if (changeDataScenario != null)
+                                outputData = changeDataScenario.OutputData;
+                        }
+
+                        var oldInputs = subDataFlowControl.FlowInputs ?? new FormCustomRuleInput[0];
+                        var oldOutputs = subDataFlowControl.FlowOutputs ?? new FormDataFlowOutput[0];
+                        //generate new inputs/outputs, but preserve the formdataname settings from the old inputs and outputs
+
+                        subDataFlowControl.FlowInputs = (inputData ?? new DataDescription[0]).Select(dd =>
+                        {
+                            // Inputs are matched on the description's ToString() while outputs are
+                            // matched on Name, so a change to either format breaks the
+                            // preservation of old settings.
+                            var curInput = oldInputs.FirstOrDefault(oi => oi.InputName == dd.ToString());
+                            return curInput ?? new FormCustomRuleInput { InputDescription = dd };
+                        }).ToArray();
+                        subDataFlowControl.FlowOutputs = (outputData ?? new DataDescription[0]).Select(dd =>
+                        {
+                            var curOutput = oldOutputs.FirstOrDefault(oo => oo.OutputName == dd.Name);
+                            // New outputs map by default to form data named "Flow: " plus the
+                            // output name, e.g. "Flow: Total" for output Total.
+                            return curOutput ?? new FormDataFlowOutput
+                            {
+                                OutputType = dd.Type,
+                                OutputName = dd.Name,
+                                IsList = dd.IsList,
+                                CanBeNull = dd.CanBeNull,
+                                Ignore = false,
+                                FormDataName = string.Format("Flow: {0}", dd.Name)
+                            };
+                        }).ToArray();
+                    });
+                }
+            }
+        }
+    }
+
+    /// <summary>
+    /// Base for button, link and image controls that open a sub-flow. Picking a flow rebuilds the
+    /// mapping lists through the GetFlow event.
+    /// </summary>
+    public abstract class SubDataFlowControlBase : Welnotec.Components.ContentBase<object>, ISubDataFlowControl, INotifyPropertyChanged, IElementLinkProvider, IProcessInputsForUserControls
+    {
+        protected string flowId;
+        public abstract string GetFlowId();
+        public abstract FormCustomRuleInput[] GetFlowInputs();
+        public abstract FormDataFlowOutput[] GetFlowOutputs();
+
+        [WritableValue]
+        [PropertyClassification(1, "Flow ID", new string[] { "Input Data" })]
+        [ElementRegistrationPickerEditor(ElementType.Flow, BehaviorTypeName = "TorveNor.Design.Flow.SubDialogDataFlowBehaviour")]
+        [EmptyStringRule]
+        public string FlowId
+        {
+            get
+            {
+                return flowId;
+            }
+            set
+            {
+                flowId = value;
+                OnPropertyChanged("FlowId");
+                OnPropertyChanged("IsFlowPicked");
+                // Runs after the notices, so a flow change rebuilds inputs and outputs and keeps
+                // matching old settings.
+                UpdateFlowData();
+            }
+        }
+
+
+        private FormCustomRuleInput[] inputs;
+        [WritableValue]
+        [PropertyClassification(30, "Flow Inputs", new string[] { "Flow Data" })]
+        [LinkArrayEditor(true, true, false, ArraySortOrder.FixedOrder)]
+        [PropertyHiddenByValue("IsFlowPicked", false, true)]
+        public FormCustomRuleInput[] FlowInputs
+        {
+            // Never returns null, so callers see an empty array when nothing is set.
+            get { return inputs ?? new FormCustomRuleInput[0]; }
+            set { inputs = value; OnPropertyChanged("FlowInputs"); }
+        }
+
+        [PropertyClassification(35, "Update Inputs", new string[] { "Flow Data" })]
+        [PropertyHiddenByValue("IsFlowPicked", false, true)]
+        [PropertyEditor("NorbeTix.UI.Forms.UpdateRuleDataTriggerEditor, Decisions.SL.UI, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null", "UpdateRuleDataTriggerEditor")]
+        public int UpdateFlowDataTrigger
+        {
+            // Acts only as a trigger: reads are always 0, and setting any non-zero value rebuilds
+            // the mappings.
+            get { return 0; }
+            set { if (value != 0) UpdateFlowData(); }
+        }
+
+        private FormDataFlowOutput[] outputs;
+        [WritableValue]
+        [PropertyClassification(40, "Flow Outputs", new string[] { "Flow Data" })]
+        [LinkArrayEditor(true, true, false, ArraySortOrder.FixedOrder)]
+        [PropertyHiddenByValue("IsFlowPicked", false, true)]
+        public FormDataFlowOutput[] FlowOutputs
+        {
+            get { return outputs ?? new FormDataFlowOutput[0]; }
+            set { outputs = value; OnPropertyChanged("FlowOutputs"); }
+        }
+
+
+        private string text = "Sub Dialog Button";
+        [WritableValue]
+        [PropertyClassification(1, "Text", new string[] { "Data" })]
+        [EmptyStringRule(BreakLevel.Medium)]
+        public string Text
+        {
+            get
+            {
+                return this.text;
+            }
+            set
+            {
+                this.text = value;
+                this.OnPropertyChanged("Text");
+            }
+        }
+
+        public bool IsFlowPicked
+        {
+            get { return !String.IsNullOrWhiteSpace(FlowId); }
+        }
+
+        string cssClass;
+        [WritableValue]
+        [PropertyClassification(-5, "Css Class", new string[] { "View" })]
+        [SelectStringEditor("CssClassList", SelectStringEditorType.Dropdown, true)]
+        public string CssClass
+        {
+            get
+            {
+                return this.cssClass;
+            }
+            set
+            {
+                this.cssClass = value;
+                this.OnPropertyChanged("CssClass");
+            }
+        }
+
+        public event Action<Action<TorveNor.ServiceLayer.Services.ConfigurationStorage.ElementRegistration>> GetFlow;
+
+        protected void UpdateFlowData()
+        {
+            SubDataFlowHelper.UpdateFlowData(this, GetFlow);
+            // These notices fire right away, even if the lookup answers later through its
+            // callback.
+            OnPropertyChanged("FlowOutputs");
+            OnPropertyChanged("FlowInputs");
+        }
+
+        [PropertyHidden]
+        public override bool IsDataNameRequired
+        {
+            get
+            {
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Unlike FlowRunSilverPart, this returns null rather than an empty array when no flow is
+        /// picked.
+        /// </summary>
+        public ElementUsageData[] GetElementUsages()
+        {
+            if (!String.IsNullOrWhiteSpace(FlowId))
+                return new[] { new ElementUsageData { ToEntityId = FlowId, Role = "Flow" } };
+            else
+                return null;
+        }
+
+
+        bool runatStartup;
+        [ClientOption]
+        [WritableValue]
+        [PropertyClassification(40, "Run At Startup", new string[] { "Data" })]
+        [SubDataFlowRunAtStartupValidation]
+        public bool RunatStartup
+        {
+            get
+            {
+                return runatStartup;
+            }
+            set
+            {
+                runatStartup = value;
+                this.OnPropertyChanged("RunatStartup");
+            }
+        }
+
+
+        /// <summary>
+        /// Form data names come first, then passed-in input names, in that order.
+        /// </summary>
+        [ClientOption, PropertyHidden]
+        public string[] InputDataNames { get { return FlowInputs?.Where(fi => fi.InputType == FormCustomRuleInputType.FormData).Select(fi => fi.FormDataName).Concat(FlowInputs?.Where(fi => fi.InputType == FormCustomRuleInputType.PassedInData).Select(fi => fi.FormInputName))?.ToArray(); } }
+
+        [ClientOption, PropertyHidden]
+        public string[] OutcomeDataNames { get { return FlowOutputs?.Select(s => s.OutputName)?.ToArray(); } }
+
+    }
+}

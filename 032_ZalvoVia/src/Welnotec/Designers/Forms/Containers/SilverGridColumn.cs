@@ -1,0 +1,13 @@
+using NorbeTix.UI.Forms;
+using Welnotec.Designers.Forms.Containers.Internals;
+
+namespace Welnotec.Designers.Forms.Containers
+{
+    /// <summary>
+    /// Column definition; all sizing comes from the base type.
+    /// </summary>
+    public sealed class SilverGridColumn : SilverGridLayoutEntity
+    {
+
+    }
+}

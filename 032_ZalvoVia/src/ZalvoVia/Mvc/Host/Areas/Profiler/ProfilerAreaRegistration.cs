@@ -1,0 +1,24 @@
+using System.Web.Mvc;
+
+namespace ZalvoVia.Mvc.Host.Areas.Profiler
+{
+    public class ProfilerAreaRegistration : AreaRegistration 
+    {
+        public override string AreaName 
+        {
+            get 
+            {
+                return "Profiler";
+            }
+        }
+
+        public override void RegisterArea(AreaRegistrationContext context) 
+        {
+            context.MapRoute(
+                "Profiler_default",
+                "Profiler/{controller}/{action}/{id}",
+                new { controller = "ProfileController", action = "Index", id = UrlParameter.Optional }
+            );
+        }
+    }
+}

@@ -1,0 +1,25 @@
+using System.Web.Mvc;
+using ZalvoVia.Mvc.Host.Areas.HtmlPage.Models;
+using Welnotec.Components;
+
+namespace ZalvoVia.Mvc.Host.Helpers
+{
+    /// <summary>
+    /// Pairs a component model with its page view model for rendering.
+    /// </summary>
+    public class FormDesignerSurfaceModel
+    {
+        public SilverlightComponentModel ComponentModel
+        {
+            get;
+            set;
+        }
+
+        public SilverlightPageViewModel PageViewModel
+        {
+            get;
+            set;
+        }
+    }
+
+}

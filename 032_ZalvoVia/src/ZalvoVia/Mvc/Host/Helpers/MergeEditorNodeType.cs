@@ -1,0 +1,16 @@
+using System.Web;
+using System.Web.UI;
+using ZalvoVia.Mvc.Host.Controllers.Environment;
+using ZalvoVia.Mvc.Host.Controllers.Resources;
+using ZalvoVia.Options;
+using ZalvoVia.Options.Administration;
+using Silverdark.Services;
+
+namespace ZalvoVia.Mvc.Host.Helpers
+{
+    /// <summary>
+    /// Kinds of node shown in a merge editor tree. Stored or compared values depend on this member
+    /// order.
+    /// </summary>
+    public enum MergeEditorNodeType { Category, Data, DynamicData, CalculatedData }
+}

@@ -1,0 +1,12 @@
+namespace ZalvoVia.Mvc.Host.Models.Debugger
+{
+    /// <summary>
+    /// What the debugger is attached to.
+    /// </summary>
+    public enum DebuggerModelType
+    { 
+        Flow,
+        Rule, 
+        MatrixRule
+    }   
+}

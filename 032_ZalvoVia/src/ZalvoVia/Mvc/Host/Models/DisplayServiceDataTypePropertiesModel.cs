@@ -1,0 +1,43 @@
+namespace ZalvoVia.Mvc.Host.Models
+{
+    using System.Web;
+    using TorveNor.ServiceLayer;
+    using TorveNor.ServiceLayer.Services.ServiceInformation;
+    using TorveNor.ServiceLayer.Utilities;
+    using ZalvoVia.Mvc.Host.Helpers;
+    using ZalvoVia.Security;
+    using System.Web.Routing;
+    using System.Web.Mvc;
+
+    /// <summary>
+    /// This Model has used data types of element (service).
+    /// e.g. TestServiceOperation used data type is TestServiceOperationResult, I use this model to render
+    /// json schema.
+    /// </summary>
+    public class DisplayServiceDataTypePropertiesModel
+    {
+        /// <summary>
+        /// Initializes a new instance of the <see cref="DisplayServiceDataTypePropertiesModel"/> class.
+        /// </summary>
+        /// <param name="typeName">Name of the type.</param>
+        public DisplayServiceDataTypePropertiesModel(string typeName)
+        {
+            // The data types are fetched when the model is created, using the current user
+            // context.
+            var serv = ServiceHolder.ServiceInformationService;
+
+            this.UsedDataTypes = serv.GetServiceUsedDataTypes(ContextHolder.GetCurrentUserContext(), typeName);
+        }
+
+        /// <summary>
+        /// Gets or sets the used data types.
+        /// </summary>
+        /// <value>
+        /// The used data types.
+        /// </value>
+        public ServiceUsedDataType[] UsedDataTypes
+        {
+            get; set;
+        }
+    }
+}

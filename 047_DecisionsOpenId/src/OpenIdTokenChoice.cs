@@ -1,0 +1,8 @@
+namespace Decisions.OpenId
+{
+    public enum OpenIdTokenChoice
+    {
+        id_token,
+        access_token
+    }
+}
