@@ -186,6 +186,10 @@ namespace TorveNor
 		[DataMember]
 		public int TransactionLimit { get; set; }
 		#endregion
+
+		public ModuleLicenseDetail()
+		{
+		}
 	}
 	#endregion
 	#region LicensePolicyRegistry

@@ -594,5 +594,227 @@ namespace TorveNor
             }
 
         }
+
+        /// <summary>
+        /// Rebuilds the archive: every existing entry is copied through decompression and
+        /// recompression, then the new files are appended. The same password is used to read the
+        /// old archive and write the new one.
+        /// </summary>
+        internal static FileData AddFilesToZip(FileData zipFile, FileData[] filesToAdd, string password)
+        {
+            using (System.IO.MemoryStream outputMemStream = new System.IO.MemoryStream())
+            {
+
+                ZipOutputStream zipOutputStream = new ZipOutputStream(outputMemStream);
+                zipOutputStream.UseZip64 = UseZip64.Off;
+                zipOutputStream.Password = password;
+
+                ZipInputStream zipInputStream = new ZipInputStream(new System.IO.MemoryStream(zipFile.Contents));
+                zipInputStream.Password = password;
+
+                try
+                {
+                    ZipEntry current;
+                    while ((current = zipInputStream.GetNextEntry()) != null)
+                    {
+                        int localHeaderOffset = 2048;
+                        byte[] localHeaderEntity = new byte[2048];
+
+                        bool shouldWrite = true;
+                        // An entry whose name equals the archive's own file name is read but not
+                        // written, so it drops out of the result.
+                        if (current.Name == zipFile.FileName)
+                            shouldWrite = false;
+
+                        if (shouldWrite)
+                            zipOutputStream.PutNextEntry(new ZipEntry(current.Name));
+
+                        // Entries with no compressed data, such as empty files or directories, get
+                        // a header but no body.
+                        if (current.CompressedSize > 0L)
+                        {
+                            while (true)
+                            {
+                                localHeaderOffset = zipInputStream.Read(localHeaderEntity, 0, localHeaderEntity.Length);
+                                if (localHeaderOffset > 0)
+                                {
+                                    if (shouldWrite)
+                                        zipOutputStream.Write(localHeaderEntity, 0, localHeaderOffset);
+                                }
+                                else
+                                {
+                                    break;
+                                }
+                            }
+                        }
+                    }
+
+                    foreach (var fileToAdd in filesToAdd)
+                    {
+                        zipOutputStream.PutNextEntry(new ZipEntry(fileToAdd.FileName));
+                        zipOutputStream.Write(fileToAdd.Contents, 0, fileToAdd.Contents.Length);
+                    }
+                }
+                catch (Exception exception)
+                {
+                    throw new Exception(Translation.Translate("Unable to extract Zip File"), exception);
+                }
+                finally
+                {
+                    zipInputStream.Close();
+                    zipOutputStream.Flush();
+                    zipOutputStream.Close();
+                }
+
+                // The input FileData is changed in place and returned; its FileName is kept.
+                zipFile.Contents = outputMemStream.ToArray();
+
+                return zipFile;
+            }
+        }
+
+        [ExcludeMethodOnAutoRegister]
+        static public void ZipDirectoryExcludingExtensions(System.IO.FileInfo zipFileInfo, System.IO.DirectoryInfo directory, string[] excludeExtensions)
+        {
+            FileInfo newZipFile = zipFileInfo;
+
+            FileStream fileStreamOut = null;
+            ZipOutputStream zipOutStream = null;
+            try
+            {
+                fileStreamOut = File.Create(newZipFile.FullName);
+                zipOutStream = new ZipOutputStream(fileStreamOut);                
+                zipOutStream.UseZip64 = UseZip64.Off;
+                // Work queue walked front to back: a directory is replaced by its subdirectories
+                // and files, so the whole tree is visited breadth first.
+                ArrayList filesOrDirectories = new ArrayList();
+                filesOrDirectories.Add(directory);
+
+                while (filesOrDirectories.Count != 0)
+                {
+                    object fd = filesOrDirectories[0];
+                    filesOrDirectories.Remove(fd);
+
+                    if (fd is System.IO.DirectoryInfo)
+                    {
+                        System.IO.DirectoryInfo currDirectory = (System.IO.DirectoryInfo)fd;
+
+                        // paths are adding in this for loop
+                        foreach (System.IO.DirectoryInfo childDirectory in currDirectory.GetDirectories())
+                            filesOrDirectories.Add(childDirectory);
+
+                        foreach (System.IO.FileInfo file in currDirectory.GetFiles())
+                            filesOrDirectories.Add(file);
+                    }
+                    else // this is a file load it and add it to list.
+                    {
+                        System.IO.FileInfo singleFile = (System.IO.FileInfo)fd;
+
+
+                        if (excludeExtensions != null)
+                        {
+                            bool exclude = false;
+                            foreach (string exclusion in excludeExtensions)
+                            {
+                                // A plain suffix match on the full path, so ".tmp" and "tmp" both
+                                // match "a.tmp" and the match is case sensitive.
+                                if (singleFile.FullName.EndsWith(exclusion))
+                                {
+                                    exclude = true;
+                                    break;
+                                }
+                            }
+
+                            if (exclude)
+                                continue;
+
+                        }
+
+                        FileStream streamReader = new FileStream(singleFile.FullName, FileMode.Open, FileAccess.Read);
+
+                        // Entry names are relative to the root directory; the extra 1 skips the
+                        // separator after the root path, so "C:\data\sub\a.txt" under "C:\data"
+                        // becomes "sub\a.txt".
+                        ZipEntry ent = new ZipEntry(singleFile.FullName.Substring(directory.FullName.Length + 1));
+                        ent.Size = singleFile.Length;
+                        ent.IsUnicodeText = true; // make filename unicode
+
+                        zipOutStream.PutNextEntry(ent);
+                        zipOutStream.SetLevel(6);
+
+                        byte[] dataBuffer = new byte[1024];
+                        int readBytes = streamReader.Read(dataBuffer, 0, dataBuffer.Length);
+
+                        zipOutStream.Write(dataBuffer, 0, readBytes);
+
+
+                        // Loops until the byte total reaches the file length, copying at most 1024
+                        // bytes per read.
+                        while (readBytes < streamReader.Length)
+                        {
+                            int bytesRead;
+                            bytesRead = streamReader.Read(dataBuffer, 0, dataBuffer.Length);
+                            zipOutStream.Write(dataBuffer, 0, bytesRead);
+                            readBytes += bytesRead;
+                        }
+                        streamReader.Close();
+
+                    }
+
+
+                }
+            }
+            catch (Exception e)
+            {
+                new Exception(Translation.Translate("Unable to archive Zip Directory"), e);
+            }
+            finally
+            {
+                // Finish writes the central directory; without it the file on disk is not a
+                // readable archive.
+                if (zipOutStream != null)
+                {
+                    zipOutStream.Finish();
+                    zipOutStream.Close();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Creates a password protected FileData from a set of files.
+        /// </summary>
+        /// <param name="name">Name of resulting file</param>
+        /// <param name="password">Password required for opening the zip file</param>
+        internal static FileData ZipFiles(string name, FileData[] filesToInclude, string password)
+        {
+            using (System.IO.MemoryStream outputMemStream = new System.IO.MemoryStream())
+            {
+                // Zip64 is off, so entries and archives have to stay inside the classic 4 GB zip
+                // limits.
+                ZipOutputStream zipOutStream = new ZipOutputStream(outputMemStream);
+                zipOutStream.UseZip64 = UseZip64.Off;
+                zipOutStream.Password = password;
+                foreach (var fileToInclude in filesToInclude)
+                {
+                    zipOutStream.PutNextEntry(new ZipEntry(fileToInclude.FileName));
+                    zipOutStream.SetLevel(6);
+                    zipOutStream.Write(fileToInclude.Contents, 0, fileToInclude.Contents.Length);
+                }
+
+
+                zipOutStream.Flush();
+                // Closing the zip stream finalises the archive and closes the memory stream too;
+                // ToArray still works on a closed MemoryStream.
+                zipOutStream.Close();
+
+
+
+                FileData outFile = new FileData();
+                outFile.FileName = name;
+                outFile.Contents = outputMemStream.ToArray();
+
+                return outFile;
+            }
+        }
     }
 }

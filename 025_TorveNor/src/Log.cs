@@ -11,6 +11,11 @@ using System.Threading;
 using TorveNor.Utilities;
 using TorveNor.ServiceLayer;
 using TorveNor.Utilities.Data;
+using TorveNor.ServiceLayer.Services.Logging;
+using TorveNor.Utilities.Logging;
+using TorveNor.Design.Properties;
+using TorveNor.Design.Properties.Attributes;
+using System.Runtime.Serialization;
 
 namespace TorveNor
 {
@@ -1002,6 +1007,79 @@ namespace TorveNor
             }
             catch { }
         }
+
+        [ThreadStatic]
+        internal static LogData endLink;
+
+        /// <summary>
+        /// Per-thread singly linked history of recent LogData, including messages later dropped by
+        /// the level filter.
+        /// </summary>
+        [ThreadStatic]
+        internal static LogData headLink;
+
+        [ThreadStatic]
+        internal static int threadLogSize = 0;
+
+        public static void CheckAndAddLoggingCategory(string categoryName)
+        {
+
+            if (string.IsNullOrWhiteSpace(categoryName))
+                return;
+            if (!categorySettings.ContainsKey(categoryName))
+                categorySettings.TryAdd(categoryName, new LogCategorySetting(categoryName));
+        }
+
+        public void LogWithFlowId(LogSeverity severity, string message, string flowId)
+        {
+            Write(new LogData(DateUtilities.Now(), severity, name, message, flowId, null));
+        }
+
+        public void Verbose(Exception ex)
+        {
+            this.Write(LogSeverity.Verbose, ex, ex.Message, null);
+        }
+
+        public void Verbose(string message, params object[] arguments)
+        {
+            this.Write(LogSeverity.Verbose, message, arguments);
+        }
+
+        public void Verbose(Exception ex, string message, params object[] arguments)
+        {
+            this.Write(LogSeverity.Verbose, ex, message, arguments);
+        }
+
+        /// <summary>
+        /// Resolved once and cached. If the Logs folder cannot be created, the base directory
+        /// itself is used instead, so the getter does not throw on a failed create.
+        /// </summary>
+        public static string LogFileFolder
+        {
+            get
+            {
+                if (logFileFolder == null)
+                {
+                    logFileFolder = System.IO.Path.Combine(TorveNor.ServiceLayer.BaseDirectoryConstant.BaseDirectory, "Logs");
+                    try
+                    {
+                        if (!Directory.Exists(logFileFolder))
+                        {
+                            Directory.CreateDirectory(logFileFolder);
+                        }
+                    }
+                    catch
+                    {
+                        // The cached value is replaced, so later reads keep using the base
+                        // directory without retrying the create.
+                        logFileFolder = TorveNor.ServiceLayer.BaseDirectoryConstant.BaseDirectory;
+                    }
+                }
+                return logFileFolder;
+            }
+        }
+
+        private static string logFileFolder = null;
     }
 
     internal sealed class DebugWriter : ILogWriter
@@ -1120,6 +1198,34 @@ namespace TorveNor
                 // Turning the flag off drops the writer, so the next Initialize for this name
                 // opens a fresh one if it is turned back on.
                 if (!value) extraWriter = null;
+            }
+        }
+
+        public ValidationIssue[] GetValidationIssues() {
+            List<ValidationIssue> issues = new List<ValidationIssue>();
+
+            if (string.IsNullOrEmpty(CategoryName)) {
+                issues.Add(new ValidationIssue(this, "CategoryName can not be empty", "", BreakLevel.Fatal, "CategoryName"));
+            }
+
+            // Both null and empty level lists are fatal, because either one disables all logging
+            // for the category.
+            if (CategoryLevels == null || !CategoryLevels.Any())
+            {
+                issues.Add(new ValidationIssue(this, "Please select any level", "", BreakLevel.Fatal, "CategoryLevels"));
+            }
+
+
+            return issues.ToArray();
+        }
+
+        public override string ToString() {
+            return CategoryName;
+        }
+
+        protected string[] AllLoggingCategoriesName {
+            get {
+                return Log.GetLoggingCategories();
             }
         }
     }

@@ -1946,5 +1946,45 @@ namespace TorveNor.Utilities
 			return new DateTime(endDate.Year, endDate.Month, endDate.Day, 23, 59, 59);
 		}
 		#endregion
+
+		/// <summary>
+		/// True only at exactly midnight; any time past 00:00:00 makes it false.
+		/// </summary>
+		public static bool IsPlainDate(DateTime dateTime)
+		{
+			return dateTime.TimeOfDay.TotalSeconds == 0;
+		}
+
+		/// <summary>
+		/// This returns null for spans under one second. Under a day it gives "h m", "m" or "s".
+		/// From one day up it gives "d" or "d h". Days are truncated, not rounded, so 1.9 days
+		/// becomes "1d 21h".
+		/// </summary>
+		public static string TimespanToDescription(this TimeSpan ts)
+		{
+			if (ts.TotalSeconds < 1)
+				return null;
+
+			if (ts.TotalDays < 1)
+			{
+				// The comparisons are strict, so exactly 1 hour falls through to the minutes test
+				// and becomes "0m". Exactly 1 minute falls through to seconds and becomes "0s".
+				if (ts.TotalHours > 1)
+					return (((int)ts.TotalHours) + "h " + ts.Minutes + "m");
+				else if (ts.Minutes > 1)
+					return ts.Minutes + "m";
+				else
+					return ts.Seconds + "s";
+			}
+			else
+			{
+				// Hours are only shown below two days and only when more than one. For example, 1
+				// day 5 hours gives "1d 5h", while 3 days 5 hours gives "3d".
+				if (ts.TotalDays < 2 && ts.Hours > 1)
+					return (((int)ts.TotalDays) + "d " + ts.Hours + "h");
+				else
+					return (((int)ts.TotalDays) + "d");
+			}
+		}
 	}
 }

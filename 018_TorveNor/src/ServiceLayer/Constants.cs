@@ -3,6 +3,7 @@ using System.Linq;
 
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services;
+using TorveNor.Design.DataStructure;
 
 namespace TorveNor.ServiceLayer
 {
@@ -196,5 +197,19 @@ namespace TorveNor.ServiceLayer
 		public const int ERROR_INVOICE_NOT_FOUND = 100001;
 
 		#endregion
+
+		//service stuff
+		public const string SERVER_CONFIGURATION_HOST_URL = "net.pipe://localhost/decisions/ServiceConfiguration";
+
+		internal static readonly string STORED_LICENSE_DIAG_ERROR = "Could not write diagnostic data";
+
+		internal static readonly string STORED_LICENSE_DIAG_FILE = "diagnostic.csv";
+
+		internal static readonly string STORED_LICENSE_EXCEEDED_CORES = "A stored license for this machine was found, but does not support the number of installed processors.";
+
+		internal static readonly string STORED_LICENSE_EXCEEDED_MT = "A stored license for this machine was found, but does not support Multi Tenant Mode.";
+
+		//Misc strings
+		public const string VALID_EMAIL_EXPRESSION = @"^[A-Za-z0-9._%+'-]+@[A-Za-z0-9.'-]+\.[A-Za-z]{2,}$";
 	}
 }

@@ -449,7 +449,7 @@ namespace TorveNor.Utilities
         /// </summary>
         /// <param name="type">The type to check.</param>
         /// <returns>True if the type is numeric; otherwise false.</returns>
-        public static bool IsNumeric(this Type type)
+        public static bool IsNumeric(Type type)
         {
             // bool and char are not in AllNumericTypes, so they count as non-numeric.
             // Nullable<int> also returns false.
@@ -461,7 +461,7 @@ namespace TorveNor.Utilities
         /// </summary>
         /// <param name="type"></param>
         /// <returns>True if the type is not a whole number; otherwise false.</returns>
-        public static bool IsRealNumeric(this Type type)
+        public static bool IsRealNumeric(Type type)
         {
             return type == typeof(decimal) || type == typeof(float) || type == typeof(double);
         }
@@ -472,7 +472,7 @@ namespace TorveNor.Utilities
         /// </summary>
         /// <param name="type">The type to check.</param>
         /// <returns>True if the type is simple; otherwise false.</returns>
-        public static bool IsSimpleType(this Type type)
+        public static bool IsSimpleType(Type type)
         {
             // IsValueType already covers primitives, DateTime, TimeSpan, enums and every struct,
             // so any struct counts as simple.

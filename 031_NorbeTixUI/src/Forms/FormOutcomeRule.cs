@@ -193,5 +193,39 @@ namespace NorbeTix.UI.Forms
             // Reloads even when RuleId is unchanged, for a rule whose inputs have since changed.
             this.UpdateInputData(this.RuleId);
         }
+
+        public void Read(TorveNor.Design.ConfigurationStorage.ReadStream stream)
+        {
+            // Settings saved without an "Id" get a key derived from their rule fields instead of
+            // the constructor's GUID.
+            if (!stream.ContainsValue("Id"))
+            {
+                // Set the ID to null. This will force Id to recompute based on existing params.
+                id = null;
+            }
+        }
+
+        public void Save(TorveNor.Design.ConfigurationStorage.WriteStream stream)
+        {
+        }
+
+        [PropertyHidden]
+        [WritableValue]
+        public string Id
+        {
+            get
+            {
+
+                // A null id only arises after Read finds no stored "Id"; the key is then derived
+                // from rule name, rule id and type name.
+                return id ?? $"{ruleName}-{ruleId}-{this.GetType()}";
+            }
+            set
+            {
+                id = value;
+            }
+        }
+
+        private string id = Guid.NewGuid().ToString();
     }
 }

@@ -6,7 +6,6 @@ using TorveNor.ServiceLayer.Utilities;
 using MongoDB.Bson;
 using MongoDB.Bson.Serialization;
 using MongoDB.Driver;
-using MongoDB.Driver.Builders;
 
 namespace TorveNor.Data.MongoDataAccess
 {

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web;
 using MongoDB.Driver;
-using MongoDB.Driver.Builders;
 using MongoDB.Bson.Serialization;
 using MongoDB.Bson;
 using TorveNor.ServiceLayer;
@@ -18,11 +17,11 @@ namespace TorveNor.Data.MongoDataAccess
     {
         #region Private Vars
 
-        MongoServer server;
+        MongoClient server;
 
         const string CONNECTION_STRING = "mongodb://localhost/";
 
-        private MongoDatabase GetDatabase()
+        private IMongoDatabase GetDatabase()
         {
             return server.GetDatabase(GetDatabaseName());
         }
@@ -56,18 +55,18 @@ namespace TorveNor.Data.MongoDataAccess
         {
             // Every helper connects to the local server on the default port. The connection string
             // is fixed in code.
-            server = MongoDB.Driver.MongoServer.Create(CONNECTION_STRING);
+            server = new MongoClient(CONNECTION_STRING);
         }
         public void Add<T>(T item) where T : class,  new ()
         {
             GetDatabase().GetCollection<T>(typeof(T).Name)
-                    .Insert(item);
+                    .InsertOne(item);
         }
 
         public void Add<T>(IEnumerable<T> item) where T : class,  new()
         {
             GetDatabase().GetCollection<T>(typeof(T).Name)
-                 .InsertBatch(item);
+                 .InsertMany(item);
 
         }
 
@@ -87,7 +86,7 @@ namespace TorveNor.Data.MongoDataAccess
             // records.
             GetDatabase()
                 .GetCollection<T>(typeof(T).Name)
-                .Update(Query.EQ("_id", mongoItem.ID), MongoDB.Driver.Wrappers.UpdateWrapper.Create(item), UpdateFlags.Upsert);
+                .ReplaceOne(Builders<T>.Filter.Eq("_id", mongoItem.ID), item, new ReplaceOptions { IsUpsert = true });
         }
 
         /// <summary>
@@ -96,16 +95,16 @@ namespace TorveNor.Data.MongoDataAccess
         public void Delete<T>(string id) where T : class, new()
         {
             GetDatabase().GetCollection<T>(typeof(T).Name)
-                .Remove(Query.EQ("_id", id));
+                .DeleteMany(Builders<T>.Filter.Eq("_id", id));
         }
 
         public  T GetById<T>(string id) where T : class,new()
         {
             return GetDatabase().GetCollection<T>(typeof(T).Name)
-                        .FindOneById(id);
+                        .Find(Builders<T>.Filter.Eq("_id", id)).FirstOrDefault();
         }
 
-        public MongoCollection<T> GetCollection<T>() where T:class, new ()
+        public IMongoCollection<T> GetCollection<T>() where T:class, new ()
         {
             return GetDatabase().GetCollection<T>(typeof(T).Name);
         }
@@ -113,16 +112,16 @@ namespace TorveNor.Data.MongoDataAccess
         /// <summary>
         /// The returned cursor is lazy, so the query only runs once it is enumerated.
         /// </summary>
-        public MongoCursor<T> Find<T>(IMongoQuery query) where T : class,new ()
+        public IFindFluent<T, T> Find<T>(FilterDefinition<T> query) where T : class,new ()
         {
             return GetDatabase().GetCollection<T>(typeof(T).Name)
                                     .Find(query);
         }
 
-        public MongoCursor<T> FindAll<T>() where T : class, new()
+        public IFindFluent<T, T> FindAll<T>() where T : class, new()
         {
             return GetDatabase().GetCollection<T>(typeof(T).Name)
-                                .FindAll();
+                                .Find(Builders<T>.Filter.Empty);
         }
 
 

@@ -109,7 +109,7 @@ namespace Decisions.DesignerRepository
             {
                 FolderService.EnsureUserContextPermissions(context, module.EntityId, FolderPermission.CanView);
             }
-            Folder[] branches = module.GetEntity().GetEntitiesOfTypeWithExtension<Folder, RepositoryBranch>();
+            Folder[] branches = module.GetEntity<Folder>().GetEntitiesOfTypeWithExtension<Folder, RepositoryBranch>();
             if (!account.IsAdministrator())
             {
                 branches = FilterFoldersByPermission(account, branches, FolderPermission.CanView).ToArray();
@@ -281,12 +281,12 @@ namespace Decisions.DesignerRepository
             {
                 throw new LoggedException(string.Format("The resource with Id= {0} and TypeName = {1} does not exist in module {2} and branch = {3}", id, typeName, moduleName, branchName));
             }
-            IOrderedEnumerable<RepositoryResourceFile> resourceFiles = resource.GetEntity().GetEntitiesOfTypeWithExtension<Document, RepositoryResourceFile>()
+            IOrderedEnumerable<RepositoryResourceFile> resourceFiles = resource.GetEntity<Folder>().GetEntitiesOfTypeWithExtension<Document, RepositoryResourceFile>()
                 .Select(doc => doc.GetExtensionData<RepositoryResourceFile>())
                 .OrderByDescending(r => r.RevisionId, new RevisionComparer());
 
             IEnumerable<RepositoryCheckin> completedCheckins = RepositoryHelper.GetBranch(repositoryFolderId, moduleName, branchName)
-                .GetEntity().GetFolderObjects<RepositoryCheckin>().Where(ch => ch.State == "Completed");
+                .GetEntity<Folder>().GetFolderObjects<RepositoryCheckin>().Where(ch => ch.State == "Completed");
             foreach (RepositoryResourceFile file in resourceFiles)
             {
                 RepositoryCheckin checkin = completedCheckins.FirstOrDefault(ch => ch.RevisionId == file.RevisionId);
@@ -1164,7 +1164,7 @@ namespace Decisions.DesignerRepository
                 throw new LoggedException(string.Format("Can't revert initial revision for branch revisionId = {0}", revisionId));
             }
 
-            RepositoryCheckin checkin = branch.GetEntity().GetFolderObjects<RepositoryCheckin>().FirstOrDefault(ch => ch.RevisionId == revisionId);
+            RepositoryCheckin checkin = branch.GetEntity<Folder>().GetFolderObjects<RepositoryCheckin>().FirstOrDefault(ch => ch.RevisionId == revisionId);
             if (checkin == null)
             {
                 throw new LoggedException(string.Format("Checkin with revisionId = {0} does not exist", revisionId));
@@ -1176,7 +1176,7 @@ namespace Decisions.DesignerRepository
             {
                 checkin.State = "Cancelled";
                 checkin.Store();
-                Array.ForEach(branch.GetEntity().GetEntitiesOfTypeWithExtension<Folder, RepositoryResource>()
+                Array.ForEach(branch.GetEntity<Folder>().GetEntitiesOfTypeWithExtension<Folder, RepositoryResource>()
                   .Select(fr => fr.GetExtensionData<RepositoryResource>()).ToArray(), (RepositoryResource r) =>
                   {
                       r.ClearCurrentInfo(true);
@@ -1299,7 +1299,7 @@ namespace Decisions.DesignerRepository
         [UserCheck]
         public ModuleCheckinInfo[] GetCheckinInfos(AbstractUserContext context, string moduleName, string branchName, int count)
         {
-            var checkins = RepositoryHelper.GetBranch(repositoryFolderId, moduleName, branchName).GetEntity().GetFolderObjects<RepositoryCheckin>()
+            var checkins = RepositoryHelper.GetBranch(repositoryFolderId, moduleName, branchName).GetEntity<Folder>().GetFolderObjects<RepositoryCheckin>()
                 .Where(ch => ch.State == "Completed").OrderByDescending(r => r.RevisionId, new RevisionComparer()).ToArray();
             if (count != 0)
             {
@@ -1372,14 +1372,14 @@ namespace Decisions.DesignerRepository
                 throw new BusinessRuleException(string.Format("Revision ID {0} does not exist in branch {1} of project {2}",
                     revisionId, branchName, moduleName));
             }
-            var checkin = branch.GetEntity().GetFolderObjects<RepositoryCheckin>().FirstOrDefault(ch => ch.RevisionId == revisionId);
+            var checkin = branch.GetEntity<Folder>().GetFolderObjects<RepositoryCheckin>().FirstOrDefault(ch => ch.RevisionId == revisionId);
             if (checkin == null || checkin.State != "Completed")
             {
                 throw new LoggedException(string.Format("Revision {0} does not exist or not completed", revisionId));
             }
 
             RepositoryResource[] resources =
-                branch.GetEntity().GetEntitiesOfTypeWithExtension<Folder, RepositoryResource>().Select(fl => fl.GetExtensionData<RepositoryResource>())
+                branch.GetEntity<Folder>().GetEntitiesOfTypeWithExtension<Folder, RepositoryResource>().Select(fl => fl.GetExtensionData<RepositoryResource>())
                     .Where(r => RevisionComparer.XLessOrEqualsY(r.InitialRevisionId, revisionId))
                     .ToArray();
 
@@ -1408,7 +1408,7 @@ namespace Decisions.DesignerRepository
                         Path = resource.ResourceFolderPath
                     });
                 }
-                else if (resource.GetEntity().GetEntitiesOfTypeWithExtension<Document, RepositoryResourceFile>()
+                else if (resource.GetEntity<Folder>().GetEntitiesOfTypeWithExtension<Document, RepositoryResourceFile>()
                     .Select(d => d.GetExtensionData<RepositoryResourceFile>()).Any(f => f.RevisionId == revisionId))
                 {
                     info.Add(new ResourceCheckinInfo()
@@ -1635,7 +1635,7 @@ namespace Decisions.DesignerRepository
             var resource = RepositoryHelper.GetResource(repositoryFolderId, serverName, RepositoryHelper.DefaultBranchName, resourceName, typeof(ServerFileData).FullName);
             if (resource != null)
             {
-                RepositoryServerResourceFile resourceFile = resource.GetEntity().GetEntitiesOfTypeWithExtension<Document, RepositoryServerResourceFile>()
+                RepositoryServerResourceFile resourceFile = resource.GetEntity<Folder>().GetEntitiesOfTypeWithExtension<Document, RepositoryServerResourceFile>()
                 .Select(doc => doc.GetExtensionData<RepositoryServerResourceFile>())
                 .FirstOrDefault(fl => fl.RevisionId == resource.LastRevisionId);
                 if (resourceFile != null)
@@ -1659,7 +1659,7 @@ namespace Decisions.DesignerRepository
             List<ServerModuleInfoFile> retval = new List<ServerModuleInfoFile>();
             foreach (var resource in resources)
             {
-                RepositoryServerResourceFile resourceFile = resource.GetEntity().GetEntitiesOfTypeWithExtension<Document, RepositoryServerResourceFile>()
+                RepositoryServerResourceFile resourceFile = resource.GetEntity<Folder>().GetEntitiesOfTypeWithExtension<Document, RepositoryServerResourceFile>()
                     .Select(doc => doc.GetExtensionData<RepositoryServerResourceFile>())
                     .FirstOrDefault(fl => fl.RevisionId == resource.LastRevisionId);
                 if (resourceFile != null)
@@ -1895,7 +1895,7 @@ namespace Decisions.DesignerRepository
 
             if (resource.TypeName == typeof(Folder).FullName && oldFullPath != newFullName)
             {
-                var res = branch.GetEntity().GetEntitiesOfTypeWithExtension<Folder, RepositoryResource>().Select(r => r.GetExtensionData<RepositoryResource>())
+                var res = branch.GetEntity<Folder>().GetEntitiesOfTypeWithExtension<Folder, RepositoryResource>().Select(r => r.GetExtensionData<RepositoryResource>())
                           .Where(r => r.ResourceFolderPath != null && r.ResourceFolderPath.Contains(oldFullPath)).ToArray();
                 foreach (var r in res)
                 {

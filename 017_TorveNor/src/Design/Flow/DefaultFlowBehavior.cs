@@ -493,6 +493,8 @@ namespace TorveNor.Design.Flow
         {
 			return null;
         }
+
+		public virtual string CreateGalleryColor => "#008FD6";
     }
 
 	/// <summary>

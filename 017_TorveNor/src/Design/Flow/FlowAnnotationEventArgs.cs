@@ -16,5 +16,9 @@ namespace TorveNor.Design.Flow
             Flow = flow;
             Annotation = annotation;
         }
+
+        public FlowAnnotationEventArgs()
+        {
+        }
     }
 }

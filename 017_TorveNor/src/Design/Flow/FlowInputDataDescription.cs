@@ -211,6 +211,16 @@ namespace TorveNor.Design.Flow
             issues.AddRange(editorIssues);
             return issues.ToArray();
         }
+
+        /// <summary>
+        /// Shared by every instance; Dictionary is not safe for concurrent writes.
+        /// </summary>
+        internal static Dictionary<String, Type> editors = new Dictionary<string, Type>();
+
+        internal static void InitValues()
+        {
+
+        }
     }
     
     public class SelectPropertyEditorAttribute : SelectStringEditorAttribute

@@ -27,6 +27,16 @@ namespace TorveNor.Design.Flow
             Flow = flow;
             FlowStep = flowStep;
         }
+
+        /// <summary>
+        /// Stores the step in a public field.
+        /// </summary>
+        public FlowStepEventArgs(StepType step)
+        {
+            this.step = step;
+        }
+
+        public StepType step;
     }
 
     /// <summary>
@@ -54,6 +64,22 @@ namespace TorveNor.Design.Flow
             Flow = flow;
             Link = link;
         }
+
+        /// <summary>
+        /// Any of the three values may be null; the constructor stores them as given.
+        /// </summary>
+        public FlowStepLinkEventArgs(StepType sourceStep, StepType newTargetStep, string transitionName)
+        {
+            this.sourceStep = sourceStep;
+            this.newTargetStep = newTargetStep;
+            this.transitionName = transitionName;
+        }
+
+        public StepType newTargetStep;
+
+        public StepType sourceStep;
+
+        public string transitionName;
     }
 
 }

@@ -80,5 +80,8 @@ namespace TorveNor.Design.Flow
             this.CanBeFavorite = false;
             ItemType = typeOfItem;
         }
+
+        [DataMember]
+        public TorveNor.Design.Properties.HelpData Help { get; set; }
     }
 }

@@ -257,5 +257,22 @@ namespace TorveNor.Design.Flow
         /// Whether the "Flow Output" form heading should be shown in step mapping.
         /// </summary>
         bool HideFlowOutput { get; }
+
+        void OnBehaviorAssigned(Flow f);
+
+        /// <summary>
+        /// Given the declared inputs, returns the input declaration to use instead.
+        /// </summary>
+        DataDescription[] ProcessInputDeclaration(Flow flow, DataDescription[] inputData);
+
+        string Category { get; }
+
+        string CreateGalleryColor { get; }
+
+        string CreateGalleryImage { get; }
+
+        bool IsUserSettable { get; }
+
+        string Name { get; }
     }
 }

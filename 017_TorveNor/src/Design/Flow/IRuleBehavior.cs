@@ -69,5 +69,21 @@ namespace TorveNor.Design.Flow
         EvaluateMissing EvaluteMissingPolicy { get; }
         bool CanAllowActions { get; }
         bool CanLoadSampleSet { get; }
+
+        void OnBehaviorAssigned(Rule r);
+
+        DataDescription[] ProcessInputDeclaration(Rule r, DataDescription[] inputData);
+
+        bool CanChangeOutputVisibility { get; }
+
+        bool CanChangeRuleType { get; }
+
+        string CreateGalleryColor { get; }
+
+        string CreateGalleryImage { get; }
+
+        bool IsUserSettable { get; }
+
+        string Name { get; }
     }
 }

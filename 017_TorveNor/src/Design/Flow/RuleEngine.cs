@@ -28,6 +28,7 @@ using System.Linq;
 using TorveNor.Design.Flow.Runtime.Tracking;
 using TorveNor.Design.ToolboxFilter;
 using Newtonsoft.Json;
+using System.Web;
 
 namespace TorveNor.Design.Flow
 {
@@ -1384,6 +1385,190 @@ namespace TorveNor.Design.Flow
         public static DataDescription[] GetRuleStepInputs(this RuleStep step, string path = null)
         {
             return GetRuleStepInputs(step.Rule, step, path);
+        }
+
+        /// <summary>
+        /// Provides a callback to the execution start of all rules.
+        /// </summary>
+        [ThreadStatic]
+        public static IRuleEngineObserver RuleEngineObserver;
+
+        public static void AddInitialData(FlowStateData data)
+        {
+
+        }
+
+        /// <summary>
+        /// Adds a RuleEngine Implementation. Used to start rules using external sources.
+        /// </summary>
+        /// <param name="ruleEngine"></param>
+        public static void AddRuleEngineLoader(IRuleEngineImplementation ruleEngine)
+        {
+            ruleEngines.Add(ruleEngine);
+        }
+
+        internal static Rule LoadRuleByID(string ruleId, bool returnNewOnEmptyConfiguration)
+        {
+            // Loaders are tried in registration order and the first non-null rule wins; the list
+            // is static and shared by all threads without locking.
+            foreach (IRuleEngineImplementation engine in ruleEngines)
+            {
+                Rule rule = engine.LoadRule(ruleId);
+                if (rule != null) return rule;
+            }
+
+            // A rule no loader can supply throws, so callers never receive null from here.
+            throw new Exception("Rule Not Found " + ruleId);
+        }
+
+        public static void RuleStarted(Rule rule)
+        {
+        }
+
+        /// <summary>
+        /// Takes in rule id and data. Runs all phrases a Truth Table.
+        /// </summary>
+        /// <param name="ruleId"></param>
+        /// <param name="inputData"></param>
+        /// <param name="ruleTrackingId"></param>
+        /// <returns></returns>
+        public static object[] RunTruthTableForMultipleResults(string ruleId, DataPair[] inputData, string ruleTrackingId)
+        {
+            TruthTableResult[] truthTableResults = RunTruthTable(ruleId, inputData, ruleTrackingId);
+            // A null entry maps to a null value so positions stay aligned with the results array.
+            return truthTableResults?.Select(r => r == null ? null : r.Value).ToArray() ?? new object[0];
+        }
+
+        static List<IRuleEngineImplementation> ruleEngines = new List<IRuleEngineImplementation>();
+
+        /// <summary>
+        /// Runs a single step and all the child steps under it recursivly based on the output of the parent step.
+        /// </summary>
+        /// <param name="rule"></param>
+        /// <param name="step"></param>
+        /// <param name="ruleId"></param>
+        /// <param name="ruleTrackingId"></param>
+        /// <param name="data"></param>
+        /// <param name="beyondThePath"></param>
+        /// <returns></returns>
+        private static bool RunStep(Rule r, RuleStep step, string ruleId, string ruleTrackingId, FlowStateData data, bool beyondThePath = false, IRuleEngineObserver observer = null)
+        {
+            if (step == null) throw new ArgumentNullException("step");
+            if (data == null) throw new ArgumentNullException("data");
+
+            try
+            {
+                if (observer != null)
+                {
+                    observer.RuleStepStarted(r, data, step);
+                }
+
+                bool result = false;
+
+                if (IsDebugging)
+                {
+                    SendRuleStepExecutingEvent(ruleId, ruleTrackingId, step, data);
+
+                    result = step.Run(ruleId, ruleTrackingId, data);
+
+                    SendRuleStepExecutedEvent(ruleId, ruleTrackingId, step, data, result, beyondThePath);
+                }
+                else
+                {
+                    result = step.Run(ruleId, ruleTrackingId, data);
+                }
+
+                if (observer != null)
+                {
+                    observer.RuleStepEnded(r, data, step, result);
+                }
+
+                return result;
+            }
+            catch (Exception innerException)
+            {
+                // For wrapped steps the inner exception is unwrapped one level and the message
+                // names the step, so the error points at the rule step instead of a reflection
+                // wrapper.
+                String message = innerException.Message;
+                if (step.WrappedStep != null)
+                {
+                    innerException = innerException.InnerException ?? innerException;
+                    message = "Error running rule '" + step.GetVerbInfo() + "': " + innerException.Message;
+                }
+
+                if (IsDebugging)
+                    SendRuleStepExceptionEvent(ruleId, ruleTrackingId, step.Id, innerException);
+
+                // Always rethrows as a new Exception, so callers see a general Exception type
+                // whatever the step threw.
+                throw new Exception(message, innerException);
+            }
+        }
+
+        private static void RunStepActions(string ruleId, string ruleTrackingId, Rule rule, FlowStateData startData, bool rawResult, RuleStep endStep)
+        {
+            // method to retrieve actions in the same step the same as how output values are:
+            // use the parent step's true/false actions if given
+            // if not given (or null) go back further to the root step for these actions
+
+            RuleStep parent = null;
+
+            if (endStep != null)
+            {
+                //make sure this true/false end step is resolved through its All group parent step before asking for the parent
+                parent = rule.GetStepById(endStep.ParentGroupId);
+                if (parent != null && parent.StepType != RuleStepType.AllGroup) parent = null;
+            }
+
+            RuleStep root = rule.GetRootStep();
+            if (root.StepType != RuleStepType.AllGroup) root = null;
+
+            RuleStep[] actions = null;
+
+            if (rawResult)
+            {
+                if (parent != null)
+                    actions = parent.TrueActions;
+                // An empty or missing action list on that group falls back to the root All group's
+                // actions for the same outcome.
+                if ((actions == null || actions.Length == 0) && root != null)
+                    actions = root.TrueActions;
+            }
+            else
+            {
+                if (parent != null)
+                    actions = parent.FalseActions;
+                if ((actions == null || actions.Length == 0) && root != null)
+                    actions = root.FalseActions;
+            }
+
+            if (actions != null && actions.Length > 0)
+            {
+                foreach (RuleStep actionStep in actions)
+                {
+                    // Null entries in the action list are skipped rather than failing the whole
+                    // run.
+                    if (actionStep == null)
+                    {
+                        continue;
+                    }
+                    using (var debugContext = DebugRuleContext.CreateDebugRuleContext(DebuggingId))
+                    {
+                        // Actions run against the rule's shared data, so values they set are
+                        // visible to later actions.
+                        actionStep.Run(ruleId, ruleTrackingId, startData);
+                    }
+                }
+            }
+        }
+
+        private static void SendRuleCompletedEvent(string ruleId, Rule rule, DataPair[] inputData, int executionTime, string ruleTrackingId, string lastRuleStepId, bool result, object value)
+        {
+        }
+
+        private static void SendRuleStepExecutedEvent(string ruleId, string ruleTrackingId, RuleStep step, FlowStateData data, bool result, bool beyondThePath)
+        {
         }
     }
 }

@@ -25,6 +25,11 @@ using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Utilities;
 using TorveNor.Utilities.Profiler;
 using NorbeTix.UI.Utilities;
+using TorveNor.Design.ConfigurationStorage;
+using TorveNor.Utilities.Data;
+using System.Collections;
+using System.ComponentModel;
+using System.Text;
 
 namespace TorveNor.Design.Flow
 {
@@ -1303,7 +1308,7 @@ namespace TorveNor.Design.Flow
 
         private void DoCaptureStepEnd(FlowStateData data, bool result, DataPair[] stepInputValues = null)
         {
-            RuleExecutionResult resultText = result ? RuleExecutionResult.Pass : RuleExecutionResult.Fail;
+            RuleExecutionResult resultText = result ? RuleExecutionResult.True : RuleExecutionResult.False;
 
             RuleStepEvaluation reval = RuleStepEvaluation.Create(this, data, resultText, false, null, stepInputValues);
             var phraseRuleValueText = reval.Anchor + " " + reval.Verb + " " + reval.Values;
@@ -1663,6 +1668,123 @@ namespace TorveNor.Design.Flow
                 IsList = this.Rule.IsList,
             };
             return output;
+        }
+
+        public string GetConverterAnchorInfo(string elementRegistrationId) => "[converter flow]";
+
+        internal RuleStepDisplayData GetDisplayData(bool cache = false)
+        {
+          Dictionary<string, RuleStepDisplayData> stepDisplayDataCache = RuleStep.displayDataCache;
+          if (cache && stepDisplayDataCache == null)
+          {
+            stepDisplayDataCache = new Dictionary<string, RuleStepDisplayData>();
+            RuleStep.displayDataCache = stepDisplayDataCache;
+          }
+          RuleStepDisplayData ruleStepDisplayData;
+          // This lookup reads the static field, not the local. With cache set to true it has just been
+          // created, so the call is valid.
+          if (cache && RuleStep.displayDataCache.TryGetValue(this.Rule.Id + this.Id, out ruleStepDisplayData))
+            return ruleStepDisplayData;
+          return this.InitDisplayData(stepDisplayDataCache, cache);
+        }
+
+        internal string GetMappedValueInfo(TorveNor.Design.Flow.Mapping.FlowStateData data)
+        {
+          if (this.isDisabled)
+            return "[do not consider]";
+          if (!(this.WrappedStep is IRuleStep wrappedStep))
+            return "[Configure]";
+          IRuleStep ruleStep = wrappedStep;
+          IInputMapping[] inputMappingArray = this.ConvertToConstantMappings(this.InputMapping, data);
+          return ruleStep.GetValueInfo(inputMappingArray);
+        }
+
+        [PropertyHidden]
+        public string AnchorDataPath
+        {
+          get => this.anchorDataMapping == null || !(this.anchorDataMapping is SelectValueInputMapping) ? string.Empty : ((SelectValueInputMapping) this.anchorDataMapping).DataPath;
+          set
+          {
+            // A new mapping is built on every assignment, even when the path is unchanged. A null or
+            // empty path still creates a mapping.
+            this.anchorDataMapping = (IInputMapping) new SelectValueInputMapping()
+            {
+              DataPath = value,
+              InputDataName = "AnchorData"
+            };
+            this.OnPropertyChanged(nameof (AnchorDataPath));
+            this.OnPropertyChanged(nameof (AnchorDataMapping));
+            if (this.Rule == null)
+              return;
+            // The anchor is resolved against the inputs available to this step. Without a Rule it
+            // stays unresolved until UpdateAnchorDataByPath is called.
+            this.AnchorData = DataUtilities.GetDataDescription(RuleEngine.GetRuleStepInputs(this, (string) null), value, DataDescriptionType.Read);
+          }
+        }
+
+        [PropertyHidden]
+        public RuleStep[] FalseActions
+        {
+          get => this.falseActions;
+          set
+          {
+            foreach (RuleStep oldAction in this.falseActions ?? new RuleStep[0])
+              oldAction.PropertyChanged -= new PropertyChangedEventHandler(this.OnFalseActionPropertyChanged);
+            this.falseActions = value;
+            foreach (RuleStep falseAction in this.falseActions ?? new RuleStep[0])
+            {
+              falseAction.Rule = this.Rule;
+              falseAction.PropertyChanged += new PropertyChangedEventHandler(this.OnFalseActionPropertyChanged);
+            }
+            this.OnPropertyChanged(nameof (FalseActions));
+          }
+        }
+
+        [PropertyHidden]
+        public RuleStep[] TrueActions
+        {
+          get => this.trueActions;
+          // The old actions are unhooked before the new ones are stored. Otherwise a removed action
+          // could still raise TrueActions here. Each new action is given this step's Rule.
+          set
+          {
+            foreach (RuleStep oldAction in this.trueActions ?? new RuleStep[0])
+              oldAction.PropertyChanged -= new PropertyChangedEventHandler(this.OnTrueActionPropertyChanged);
+            this.trueActions = value;
+            foreach (RuleStep trueAction in this.trueActions ?? new RuleStep[0])
+            {
+              trueAction.Rule = this.Rule;
+              trueAction.PropertyChanged += new PropertyChangedEventHandler(this.OnTrueActionPropertyChanged);
+            }
+            this.OnPropertyChanged(nameof (TrueActions));
+          }
+        }
+
+        internal ValidationIssue[] ValidationIssues
+        {
+          get
+          {
+            ValidationIssue[] array = ((IEnumerable<ValidationIssue>) (ValidationEngine.RunRulesOnObject((object) this) ?? new ValidationIssue[0])).Where<ValidationIssue>((Func<ValidationIssue, bool>) (i => i != null)).ToArray<ValidationIssue>();
+            foreach (ValidationIssue validationIssue in array)
+              validationIssue.Source = this.Id;
+            return array;
+          }
+        }
+
+        private void OnFalseActionPropertyChanged(object sender, PropertyChangedEventArgs args)
+        {
+          if (!(sender is RuleStep) || !((IEnumerable<RuleStep>) (this.falseActions ?? new RuleStep[0])).Contains<RuleStep>((RuleStep) sender))
+            return;
+          this.OnPropertyChanged("FalseActions");
+        }
+
+        private void OnTrueActionPropertyChanged(object sender, PropertyChangedEventArgs args)
+        {
+          // Events from steps no longer in the list are ignored. This guards against a handler that
+          // stays attached after the array has been replaced.
+          if (!(sender is RuleStep) || !((IEnumerable<RuleStep>) (this.trueActions ?? new RuleStep[0])).Contains<RuleStep>((RuleStep) sender))
+            return;
+          this.OnPropertyChanged("TrueActions");
         }
     }
 }

@@ -399,6 +399,11 @@ namespace TorveNor.Design.Flow
         {
             get { return "behavior icons|rule-statement-diamond.svg"; }
         }
+
+        /// <summary>
+        /// Rule gallery colour as a hex RGB string.
+        /// </summary>
+        public virtual string CreateGalleryColor => "#25B825";
     }
     
     /// <summary>

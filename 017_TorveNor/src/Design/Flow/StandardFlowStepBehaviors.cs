@@ -11,6 +11,8 @@ using TorveNor.Design.Flow.Service.Snapshots;
 using TorveNor.Design.Flow.Service.Execution;
 using TorveNor.Security;
 using System.Threading.Tasks;
+using TorveNor.Design.Flow.StepImplementations;
+using TorveNor.Utilities;
 
 namespace TorveNor.Design.Flow
 {
@@ -399,6 +401,37 @@ namespace TorveNor.Design.Flow
         public override string GetDescription()
         {
             return "Sub Dialog Data flows allow for a smaller more targeted view of another form to be opened from a button on the parent form. This can be used to extend user interaction while preventing clutter. It has two end steps defined in the flow, one that will update the values passed out on the parent form and another that will cancel any data changes.";
+        }
+
+        public override OutcomeScenarioData[] GetDefaultOutputs(TorveNor.Design.Flow.Flow f) 
+        {
+            // Only an end step named "ChangeData" supplies the output data; without one both
+            // outcomes are declared with no data.
+            FlowStep returnStep = f.GetStepsOfType(typeof (EndStep)).FirstOrDefault(s => s.Name == "ChangeData");
+            if (returnStep == null) 
+            {
+                return new OutcomeScenarioData[] 
+                              {
+                                  new OutcomeScenarioData("ChangeData"), 
+                                  new OutcomeScenarioData("Cancel")
+                              };
+            }
+            else 
+            {
+                return new OutcomeScenarioData[] 
+                              {
+                                  new OutcomeScenarioData("ChangeData", (returnStep.WrappedStep as EndStep).InputData), 
+                                  new OutcomeScenarioData("Cancel")
+                              };
+            }
+        }
+
+        public override bool ConstrainFlowOutputs 
+        {
+        get
+        {
+        return true;
+        }
         }
     }
 

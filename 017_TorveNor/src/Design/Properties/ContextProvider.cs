@@ -29,7 +29,9 @@ namespace TorveNor.Design.Properties
     {
         None,
         Additional,
-        Centralized
+        Centralized,
+        All,
+        Required
     }
     
     #region Interface Definition

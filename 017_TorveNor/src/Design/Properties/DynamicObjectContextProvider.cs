@@ -97,5 +97,20 @@ namespace TorveNor.Design.Properties
 
             base.OnNodeChanged(eventType, generator);
         }
+
+			/// <summary>
+			/// Gets a value indicating whether this <see cref="DynamicObjectContextProvider"/> is asynchronous.
+			/// </summary>
+			/// <value>
+			/// <c>true</c> if asynchronous; otherwise, <c>false</c>.
+		/// </value>
+		public override bool IsAsync
+		{
+			get
+			{
+				// Property data for dynamic objects is always treated as asynchronous.
+				return true;
+			}
+		}
     }
 }

@@ -183,5 +183,53 @@ namespace TorveNor.Design.Properties
         }
 
         #endregion
+
+        internal static string GetEnumDescription(Enum value)
+        {
+            FieldInfo[] fields = value.GetType().GetFields(BindingFlags.Static | BindingFlags.Public);
+
+            for (int x = 0; x < fields.Length; x++)
+            {
+                if (object.Equals(fields[x].GetValue(null), value))
+                {
+                    object[] attribs = fields[x].GetCustomAttributes(typeof(DescriptionAttribute), false);
+                    if ((attribs != null) && (attribs.Length > 0))
+                        return ((DescriptionAttribute)attribs[0]).Description;
+                    else
+                        return fields[x].Name;
+                }
+            }
+            // Null when the value equals no declared field.
+            return null;
+        }
+
+        /// <summary>
+        /// Names come in field declaration order. Fields marked non-browsable are left out.
+        /// </summary>
+        private static string[] GetNames(Type enumType)
+        {
+            FieldInfo[] fieldInfos
+                = enumType.GetFields(BindingFlags.Public | BindingFlags.Static);
+
+            List<string> names = new List<string>();
+
+            for (int i = 0; i < fieldInfos.Length; ++i)
+            {
+
+                // skip non-browasble
+                object[] attributes = (object[])fieldInfos[i].GetCustomAttributes(typeof(BrowsableAttribute), false);
+                if (attributes != null && attributes.Length > 0 && !((BrowsableAttribute)attributes[0]).Browsable)
+                    continue;
+
+                attributes = (object[])fieldInfos[i].GetCustomAttributes(typeof(DescriptionAttribute), false);
+                if (attributes != null && attributes.Length > 0)
+                    names.Add(((DescriptionAttribute)attributes[0]).Description);
+                else
+                    names.Add(fieldInfos[i].Name);
+
+            }
+
+            return names.ToArray();
+        }
     }
 }

@@ -97,5 +97,10 @@ namespace TorveNor.Design.Properties
 
 			return data;
 		}
+
+		public StringEditorAttribute()
+			: this(null, null)
+		{
+		}
 	}
 }

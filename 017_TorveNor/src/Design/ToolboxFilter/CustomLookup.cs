@@ -16,6 +16,8 @@ namespace TorveNor.Design.ToolboxFilter
     public interface ILookupListProvider : IPublicRegistration
     {
         System.Collections.Generic.ICollection<ILookupListValue> GetLookupListValues();
+
+        Dictionary<string, object> GetLookupItems(Type t);
     }
 
     public class LookupListRegistration : RegistrationBase<ILookupListProvider>

@@ -6,6 +6,9 @@ using TorveNor.ServiceLayer.Actions.Handlers;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.Utilities;
 using TorveNor.ServiceLayer.Actions.Common;
+using TorveNor.Design.Properties;
+using System.Security.Cryptography;
+using TorveNor.SL;
 
 namespace TorveNor.ServiceLayer.Actions
 {
@@ -243,6 +246,15 @@ namespace TorveNor.ServiceLayer.Actions
 		public static void InvalidateKnownTypesCacheBAT()
 		{
 			knownTypes = null;
+		}
+
+		/// <summary>
+		/// Known types are looked up under this type's own full name, separately from
+		/// ActionHeader's.
+		/// </summary>
+		public static Type[] GetKnownTypes()
+		{
+			return DynamicKnownTypes.GetInstance().GetKnownTypes(typeof(BaseActionType).FullName);
 		}
 	}
 }

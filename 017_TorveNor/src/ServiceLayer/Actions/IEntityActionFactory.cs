@@ -8,8 +8,6 @@ using TorveNor.ServiceLayer.Services.Cache;
 using TorveNor.Data.ORMapper.GoldenGate;
 using TorveNor.ServiceLayer.Services.ResourceParameters;
 using TorveNor.Utilities;
-using TorveNor.ServiceLayer.Services.Account.Data;
-using TorveNor.ServiceLayer.Services.Account;
 using TorveNor.Design.Properties.Attributes;
 using LogicalOperator = TorveNor.Data.ORMapper.LogicalOperator;
 

@@ -60,5 +60,7 @@ namespace TorveNor.ServiceLayer.Containers
 		[OperationContract]
 		ContainerErrors[] GetContainerErrors();
 
+		[OperationContract]
+		void StartListeningToQueue(string queueName, int number, string flowId);
     }
 }

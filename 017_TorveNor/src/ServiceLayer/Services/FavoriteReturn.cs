@@ -55,5 +55,23 @@ namespace TorveNor.ServiceLayer.Services
         public FavoriteType FavoriteType { get; set; }
         [DataMember]
         public bool ShowOnMobile { get { return showOnMobile; } set { showOnMobile = value; } }
+
+        /// <summary>
+        /// Pinned state of the entry. It defaults to false when not sent.
+        /// </summary>
+        [DataMember]
+        public bool IsPinned
+        {
+            get
+            {
+                return isPinned;
+            }
+            set
+            {
+                isPinned = value;
+            }
+        }
+
+        private bool isPinned;
     }
 }

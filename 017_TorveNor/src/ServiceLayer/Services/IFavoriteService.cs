@@ -45,6 +45,9 @@ namespace TorveNor.ServiceLayer.Services
         PageControl,
         Entity,
         Report,
-        NewRegistrationTemplate
+        NewRegistrationTemplate,
+        Element,
+        None,
+        Subelement
     }
 }

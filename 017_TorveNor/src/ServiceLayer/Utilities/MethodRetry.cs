@@ -29,6 +29,9 @@ namespace TorveNor.ServiceLayer.Utilities
     public class CloseMethodRetryDialogMessage
     {
 
+        public CloseMethodRetryDialogMessage()
+        {
+        }
     }
 
     /// <summary>

@@ -1,7 +1,7 @@
 using TorveNor.Data.ORMapper;
 using System.Runtime.Serialization;
 
-namespace Torsanix.DesignerRepository
+namespace Decisions.DesignerRepository
 {
     /// <summary>
     /// A checkout attempt, stored through the ORM and sent as a data contract.

@@ -10,7 +10,7 @@ using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
 
-namespace Torsanix.DesignerRepository
+namespace Decisions.DesignerRepository
 {
     public class RepositoryFolderFacadeBehavior : DefaultFolderBehavior
     {

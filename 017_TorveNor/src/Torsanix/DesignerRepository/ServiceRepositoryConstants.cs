@@ -3,7 +3,7 @@ using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
 
-namespace Torsanix.DesignerRepository
+namespace Decisions.DesignerRepository
 {
     /// <summary>
     /// Shared names, identifiers and resource types for repository folders, groups and stored
@@ -67,7 +67,7 @@ namespace Torsanix.DesignerRepository
         {
             // A repository counts as remote only when the repository service type can be loaded in
             // this process.
-            get { return TypeUtilities.FindTypeByFullName("Torsanix.DesignerRepository.DesignerRepositoryService", true) != null; }
+            get { return TypeUtilities.FindTypeByFullName("Decisions.DesignerRepository.DesignerRepositoryService", true) != null; }
         }
     }
 }

@@ -7,7 +7,7 @@ using TorveNor.Design.Flow;
 using TorveNor.Utilities;
 
 
-namespace Torsanix.FlowSets
+namespace Decisions.FlowSets
 {
     /// <summary>
     /// Behaviour for scoring flows: hidden from recent results, not user settable, with a single

@@ -4,7 +4,7 @@ using TorveNor.ServiceLayer;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.Utilities.validation.Rules;
 
-namespace Torsanix.FlowSets
+namespace Decisions.FlowSets
 {
     /// <summary>
     /// Form model for creating a rule set; the rule attributes on its properties are checked as a

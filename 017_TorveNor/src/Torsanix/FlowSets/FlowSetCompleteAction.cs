@@ -2,7 +2,7 @@ using TorveNor;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.Flow;
 
-namespace Torsanix.FlowSets
+namespace Decisions.FlowSets
 {
     /// <summary>
     /// Flow execution action that clears the interrupted flag on the stored result once the flow is

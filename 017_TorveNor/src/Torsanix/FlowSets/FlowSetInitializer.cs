@@ -14,7 +14,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Welnotec.Components.Page;
 
-namespace Torsanix.FlowSets
+namespace Decisions.FlowSets
 {
     /// <summary>
     /// Registers rule set search filters, the sample data provider, the gallery category, creation

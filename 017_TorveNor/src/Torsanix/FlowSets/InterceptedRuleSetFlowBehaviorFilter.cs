@@ -1,7 +1,7 @@
 using TorveNor;
 using TorveNor.ServiceLayer.Services.SearchFilters;
 
-namespace Torsanix.FlowSets
+namespace Decisions.FlowSets
 {
     /// <summary>
     /// Search filter that matches elements whose behaviour type name is InterceptedRuleSetFlow; it

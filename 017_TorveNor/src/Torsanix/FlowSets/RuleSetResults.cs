@@ -3,7 +3,7 @@ using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ContextData;
 using System.Linq;
 
-namespace Torsanix.FlowSets
+namespace Decisions.FlowSets
 {
     /// <summary>
     /// Stored through DataPair entries so each result is written as a named value.

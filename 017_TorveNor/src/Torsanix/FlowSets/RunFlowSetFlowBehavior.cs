@@ -7,7 +7,7 @@ using TorveNor.Design.Flow;
 using TorveNor.Utilities;
 
 
-namespace Torsanix.FlowSets
+namespace Decisions.FlowSets
 {
     /// <summary>
     /// Run flows are not user settable and keep their inputs hidden from the designer.

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace Torsanix.JSONClassGenerator
+namespace Decisions.JSONClassGenerator
 {
     /// <summary>
     /// Describes one JSON member with its inferred type and sample values.

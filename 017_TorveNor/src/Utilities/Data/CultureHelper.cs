@@ -343,5 +343,42 @@ namespace TorveNor.Utilities.Data
             // but names and separators come from the current culture.
             return dateTime.ToString(GetDateTimeFormat(format, cultureInfo));
         }
+
+        /// <summary>
+        /// A non-null user culture always wins and dateFormat is ignored; the named formats apply
+        /// only when no culture is given.
+        /// </summary>
+        public static string GetDateFormat(CultureInfo userCulture, DateFormats dateFormat)
+        {
+
+            // Used when no culture is given and dateFormat has no case below.
+            string retVal = "M/d/yyyy";
+            if (userCulture != null)
+            {
+                retVal = userCulture.DateTimeFormat.ShortDatePattern;
+            }
+            else
+            {
+                switch (dateFormat)
+                {
+
+
+                    case DateFormats.Long:
+                        retVal = CultureInfo.CurrentCulture.DateTimeFormat.LongDatePattern;
+                        break;
+                    case DateFormats.ShortDateWithFullMonthname:
+                        retVal = "dd-MMMM-yyyy";
+                        break;
+                    case DateFormats.ShortDateWithShortMonthname:
+                        retVal = "dd-MMM-yyyy";
+                        break;
+                        default:
+                            break;
+
+                }
+            }
+
+            return retVal;
+        }
     }
 }

@@ -81,5 +81,7 @@ namespace TorveNor.Utilities.Data
         internal static SyncDictionary<string, string> RenamedTypes = new SyncDictionary<string, string>();
 
         #endregion
+
+        static internal SyncDictionary<string, DataDescription[]> DataTypeNameToDescription = new SyncDictionary<string, DataDescription[]>();
     }
 }

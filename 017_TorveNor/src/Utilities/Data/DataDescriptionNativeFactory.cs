@@ -1,5 +1,7 @@
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.Mapping.DataExtensions;
+using System;
+using System.Collections.Generic;
 
 namespace TorveNor.Utilities.Data;
 
@@ -355,4 +357,18 @@ public class DataDescriptionNativeFactory : DataDescriptionTypeBasedFactory, IDe
         return mi.SetValue(target, value);
     }
 
+    public DataDescriptionNativeFactory(Type type)
+        : base(type)
+    { }
+
+    /// <summary>
+    /// Keyed by the type's full name plus the description type, so the same type asked for Read
+    /// and for Write is cached as two entries.
+    /// </summary>
+    internal static SyncDictionary<string, DataDescription[]> cachedTypes = new SyncDictionary<string, DataDescription[]>();
+
+    internal static void ClearCache()
+    {
+        cachedTypes.Clear();    
+    }
 }

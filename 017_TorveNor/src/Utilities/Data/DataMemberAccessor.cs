@@ -514,5 +514,11 @@ namespace TorveNor.Utilities.Data
     public sealed class DataMemberAccessorIgnoreParentAttribute : Attribute
     {
 
+        /// <summary>
+        /// Applies only to the class it is placed on. Derived classes do not inherit it, and it may
+        /// appear at most once.
+        /// </summary>
+        public DataMemberAccessorIgnoreParentAttribute() {
+        }
     }
 }

@@ -1867,4 +1867,83 @@ public static class DataUtilities
     }
     #endregion
 
+    public static DataDescription GetDataDescription( DataDescription[] data, string path, DataDescriptionType descriptionType )
+    {
+        if( data == null )
+            throw new ArgumentNullException( "flowData" );
+        if( data.Length == 0 )
+            return null;
+        if( string.IsNullOrEmpty( path ) )
+            throw new ArgumentNullException( "path" );
+
+        string[] pathSet;
+        // Splits only at the first dot, so "a.b.c" becomes "a" and "b.c", and the rest is
+        // resolved one level lower by recursion.
+        int dotIndex = path.IndexOf('.');
+        if (dotIndex == -1)
+            pathSet = new string[] { path };
+        else
+        {
+            try
+            {
+                pathSet = new string[] { path.Substring(0, dotIndex), path.Substring(dotIndex + 1) };
+            }
+            catch
+            {
+                pathSet = new string[] { path };
+            }
+        }
+
+        string firstPathItem = pathSet[ 0 ];
+        DataDescription currentItem = data.FirstOrDefault( dd => dd.Name == firstPathItem );
+        // The exact match comes first; the case-insensitive fallback treats a null name as
+        // empty.
+        if( currentItem == null )
+            // Fallback, allow case-insensitive search.
+            currentItem = data.FirstOrDefault( dd => ( dd.Name ?? "" ).Equals( firstPathItem, StringComparison.InvariantCultureIgnoreCase ) );
+        if( currentItem == null )
+        {
+            int i;
+            // A numeric segment is an array index. The element description is a clone of the
+            // "First" or "Add at end" entry, shown with the index as its name and unsealed so
+            // it can be walked further.
+            if( int.TryParse( firstPathItem, out i ) )
+            {
+                currentItem = data.FirstOrDefault( dd => dd.Name == "First" || dd.Name == "Add at end" );
+                if( currentItem != null )
+                {
+                    currentItem = currentItem.CloneData();
+                    currentItem.DisplayName = firstPathItem;
+                    currentItem.IsSealed = false;
+                }
+            }
+        }
+
+        if( currentItem == null )
+            return null;
+        if( pathSet.Length == 1 )
+            return currentItem;
+        return pathSet.Length > 1 ? GetDataDescription( GetDataDescriptions( currentItem, descriptionType ), pathSet[ 1 ], descriptionType ) : null;
+    }
+
+    public static DataDescription[] GetDataDescriptions( DataDescription description, DataDescriptionType descriptionType )
+    {
+        if (description == null)
+            throw new ArgumentNullException("description");
+
+        // Write requests on a sealed element, or on one with no writable children, get
+        // nothing; the same holds for read requests with no readable children. Both checks
+        // apply when both flags are set.
+        if( ( ( descriptionType & DataDescriptionType.Write ) == DataDescriptionType.Write && ( description.IsSealed || !description.HasWritableSubElements ) )
+            || ( ( descriptionType & DataDescriptionType.Read ) == DataDescriptionType.Read && !description.HasReadableSubElements ) )
+            return new DataDescription[0];
+
+        DataDescriptionFactory factory = DataDescriptionFactory.CreateFactory( description );
+        if( factory == null )
+            throw new ArgumentException( "Could not create type factory.", "dataType" );
+
+        // Sorted by SortIndex, then by display name, so the order stays stable for designers.
+        DataDescription[] retVal = ( factory.GetDescriptions( descriptionType ) ?? new DataDescription[0] ).OrderBy(d => d.SortIndex).ThenBy(d => d.DisplayName).ToArray();
+        return retVal;
+    }
 }

@@ -283,5 +283,52 @@ namespace TorveNor.Utilities.Data
         }
 
         #endregion
+
+        /// <summary>
+        /// Formats the held value in one fixed DateTimeFormat. Each call to ToString reads the
+        /// default culture again, so the text follows any change to that culture.
+        /// </summary>
+        public class DefaultDateTimeFormatSubProperty
+        {
+            public DefaultDateTimeFormatSubProperty(object value, DateTimeFormat format)
+            {
+                this.value = value;
+                this.format = format;
+            }
+
+            /// <summary>
+            /// Holds a value by which a format is to be applied.
+            /// </summary>
+            private Object value;
+
+            /// <summary>
+            /// Holds format for a value.
+            /// </summary>
+            private DateTimeFormat format;
+
+            /// <summary>
+            /// Converts the current instance to a String of the held format.
+            /// </summary>
+            /// <returns>Culture sensitive text in the held format.</returns>
+            public override string ToString()
+            {
+                // Computed before the type check, and the result is overwritten for dates. A null
+                // value throws at this point.
+                String _value = value.ToString();
+                if (FormatUtilities.IsDateTime(value.GetType()))
+                {
+                    // Cloned for the same reason as in the outer ToString: the shared default
+                    // culture object stays untouched.
+                    CultureInfo culture = (CultureInfo)DataDescriptionNumberFactory.GetDefaultCulture().Clone();
+                    String format = CultureHelper.GetDateTimeFormatString(this.format, culture);
+                    _value = CultureHelper.ApplyFormat(value, culture, format).ToString();
+                }
+                else
+                    return value.ToString();
+
+                return _value;
+
+            }
+        }
     }
 }

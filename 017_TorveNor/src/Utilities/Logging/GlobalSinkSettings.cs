@@ -11,7 +11,6 @@ using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities.LicenseRequest;
 using Serilog.Formatting;
-using Serilog.Formatting.Raw;
 using Serilog.Formatting.Json;
 using TorveNor.Utilities.Serilog.Formatting;
 

@@ -8,6 +8,10 @@ namespace Welnotec.Components
     using TorveNor.Design.ConfigurationStorage.Loaders;
     using TorveNor.Design.Form;
     using TorveNor.Design.Properties;
+    using System.Collections.Generic;
+    using TorveNor;
+    using TorveNor.Design.Properties.Attributes;
+    using TorveNor.Design.Flow.Mapping;
 
     /// <summary>
     /// Logo image component with a CSS class and alignment; it uses the ContentBase data-name
@@ -71,5 +75,16 @@ namespace Welnotec.Components
                 this.OnPropertyChanged("LabelVerticalAlignment");
             }
         }
+
+        /// <summary>
+        /// Left empty on purpose, because the image does not depend on form data.
+        /// </summary>
+        public void ConsumeData(IDictionary<string, object> data)
+        {
+        }
+
+        public object ConsumeDataReturnValue { get; set; }
+
+        public DataDescription[] InputData => null;
     }
 }

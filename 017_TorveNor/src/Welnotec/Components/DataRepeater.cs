@@ -30,6 +30,8 @@ using TorveNor.Utilities.validation.Rules;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Xml.Serialization;
+using System.Reflection;
 
 namespace Welnotec.Components
 {
@@ -1297,6 +1299,118 @@ namespace Welnotec.Components
         }
 
         #endregion
+
+        public Dictionary<string, Dictionary<string, string>> GeneratedIds = new Dictionary<string, Dictionary<string, string>>();
+
+        protected KeyValuePair<IFormComponent, object> selectedComponent;
+
+        public string selectedComponentId = null;
+
+        /// <summary>
+        /// Event names take the form "componentId:event". When the prefix is a generated row id, it
+        /// is replaced with the original design-time id so that rules written against the sub-form
+        /// still match. Any event that is unknown or has no colon is passed on unchanged.
+        /// </summary>
+        public override NorbeTix.UI.Core.FormDesignerModel.SilverFormEvent[] ConvertEvents(NorbeTix.UI.Core.FormDesignerModel.SilverFormEvent[] events, string controllerComponentItemId)
+        {
+            if (events == null || events.Length == 0)
+                return events;
+            // No mapping exists until ConsumeData or CreateNewFormComponent has built rows for
+            // this controller id.
+            if (!GeneratedIds.ContainsKey(controllerComponentItemId))
+                return events;
+
+            Dictionary<string, string> origIds = GeneratedIds[controllerComponentItemId];
+
+            var result = events.Select(
+                s =>
+                {
+                    if (s.Name.Contains(":"))
+                    {
+                        string componentId = s.Name.Split(new[] { ":" }, StringSplitOptions.None).FirstOrDefault();
+                        if (!string.IsNullOrEmpty(componentId))
+                        {
+                            if (origIds.ContainsKey(componentId))
+                            {
+                                return new NorbeTix.UI.Core.FormDesignerModel.SilverFormEvent(s.Name.Replace(componentId, origIds[componentId]), s.ValueChanged);
+                            }
+                        }
+                    }
+                    return s;
+                });
+
+            return result.ToArray();
+        }
+
+        public ValidationIssue[] GetRuntimeValidationIssues()
+        {
+            return new ValidationIssue[0];
+        }
+
+        public object ConsumeDataReturnValue { get; set; }
+
+        public virtual string[] DataProviderProperties { get { return new string[] { "DataName" }; } }
+
+        public double DataRepeaterItemWidth
+        {
+            get
+            {
+                var formContainer = ContentRoot is IFormContainer ? ContentRoot as IFormContainer : null;
+                return formContainer?.RequestedWidth ?? 0;
+            }
+        }
+
+        public DataDescription[] InputData
+        {
+            get
+            {
+                List<DataDescription> inputData = new List<DataDescription>();
+                DataDescription sourceInputType = this.GetFormSourceInputDataDescription();
+                if (sourceInputType != null)
+                {
+                    inputData.Add(new DataDescription(sourceInputType.Type, this.dataName, true, false, false));
+                    // The line number is also an input, which lets the caller preselect a row. See
+                    // ConsumeData.
+                    inputData.Add(new DataDescription(new QuameVex(typeof(int)), this.SelectedItemLineNumberDataName, false, true, true));
+                }
+                TorveNor.ServiceLayer.Services.ConfigurationStorage.ElementRegistration formRegistration = this.GetFormElementRegistration();
+                // "Form Data" is left out because the repeater itself supplies each row's item
+                // under that name.
+                IEnumerable<DataDescription> data = formRegistration.InputData?.Where(d => d.Name != "Form Data");
+                inputData.AddRange(data ?? new DataDescription[0]);
+                return inputData.ToArray();
+            }
+        }
+
+        [ClientOption]
+        public string LineNumberDefaultBackgroundStyle => GenerateBackgroundStyle(this.DefaultBackgroundColor);
+
+        [ClientOption]
+        public string LineNumberSelectedBackgroundStyle => GenerateBackgroundStyle(this.SelectionBackgroundColor);
+
+        [ClientOption]
+        public string NumberLabelTextAlign => this.LabelAlignment.ToString().ToLower();
+
+        [ClientOption]
+        public string NumberLabelVerticalAlign => this.LabelVerticalAlignment.ToString().ToLower();
+
+        [ClientOption]
+        public bool ShowLineNumber
+        {
+            get
+            {
+                return this.SelectionIndicatorType == SelectionIndicatorType.LineNumber;
+            }
+        }
+
+        [PropertyHiddenAttribute]
+        public DataDescription SourceInputType
+        {
+            get
+            {
+                return this.GetFormSourceInputDataDescription();
+            }
+        }
     }
 
 }

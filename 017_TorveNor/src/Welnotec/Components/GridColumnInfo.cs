@@ -242,6 +242,9 @@ namespace Welnotec.Components
 		[ClientOption]
 		public string Formatter { get; set; }
 
+		public GridColumnWithFormatter()
+		{
+		}
 	}
 
 	[Writable]
@@ -258,5 +261,9 @@ namespace Welnotec.Components
 		[WritableValue]
 		[ClientOption]
 		public string PercentageSymbol { get; set; }
+
+		public NumericGridColumnWithFormatter()
+		{
+		}
 	}
 }

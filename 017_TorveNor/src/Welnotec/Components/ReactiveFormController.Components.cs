@@ -146,6 +146,24 @@ namespace Welnotec.Components
                 this.SelectedItemDataName = stream.GetValue<string>("DataName");
             }
         }
+
+        /// <summary>
+        /// Hides the base DataName and forwards to SelectedItemDataName so older callers keep
+        /// working.
+        /// </summary>
+        [PropertyHidden]
+        [Obsolete("Please use ListBase<T>.SelectedItemDataName instead.")]
+        public new string DataName 
+        {
+            get
+            {
+                return SelectedItemDataName;
+            }
+            set
+            {
+                SelectedItemDataName = value;
+            }
+        }
     }
 
 

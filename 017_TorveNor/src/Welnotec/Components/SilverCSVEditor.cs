@@ -624,5 +624,7 @@ namespace Welnotec.Components
         }
 
         #endregion
+
+        private FileData file;
     }
 }

@@ -11,6 +11,10 @@ using TorveNor.Design.Form.ValidationIssues;
 using Newtonsoft.Json;
 using NorbeTix.UI.Utilities;
 using TorveNor.ServiceLayer;
+using NorbeTix.UI.Core.FormDesignerModel;
+using NorbeTix.UI.Core;
+using TorveNor.Design.ConfigurationStorage.Attributes;
+using TorveNor.ServiceLayer.Services.Portal;
 
 namespace Welnotec.Components
 {
@@ -580,5 +584,23 @@ namespace Welnotec.Components
             };
         }
 
+        [ClientOption]
+        public string Format // Note: this is the dateTime format used by the data picker compenent (from JS)
+        {
+            get
+            {
+                if (string.IsNullOrEmpty(_format))
+                {
+                    _format = GetDateTimeFormat();
+                }
+                return _format;
+            }
+        }
+
+        /// <summary>
+        /// Cached format string. It is rebuilt only while null or empty, so later changes to
+        /// HideSeconds or the portal time setting are not picked up.
+        /// </summary>
+        string _format;
     }
 }

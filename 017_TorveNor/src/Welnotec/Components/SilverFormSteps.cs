@@ -184,5 +184,9 @@ namespace Welnotec.Components
                 this._currentStep = selectedStep as string;
             }
         }
+
+        public SilverFormStepsList TypedContent = new SilverFormStepsList();
+
+        public object ConsumeDataReturnValue { get; set; }
     }
 }

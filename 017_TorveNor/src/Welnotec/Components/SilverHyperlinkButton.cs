@@ -13,6 +13,7 @@ using TorveNor.Utilities.Data;
 using TorveNor.Utilities.validation.Rules;
 using System;
 using System.Collections.Generic;
+using NorbeTix.UI.Forms;
 
 namespace Welnotec.Components;
 
@@ -619,4 +620,27 @@ public class SilverHyperlinkButton : ContentButtonBase<object>, IActionableFormC
 		}
 		return list.ToArray();
 	}
+
+	[WritableValue]
+	[PropertyClassification(0, "Name", "Common Properties")]
+	public override string ComponentName
+	{
+		get { return base.ComponentName; }
+		set
+		{
+			base.ComponentName = value;
+			// A name of the form "Link: X" drives the outcome name to X, which then sets the
+			// component name back to the same "Link: X".
+			if (base.ComponentName != null && base.ComponentName.StartsWith("Link: "))
+				OutcomePathName = base.ComponentName.Substring("Link: ".Length);
+		}
+	}
+
+	string outcomePathName;
+
+	/// <summary>
+	/// Starts true for new links; Read sets it false when the stored form has no "syncText"
+	/// value.
+	/// </summary>
+	bool syncTextAndPath = true;
 }

@@ -104,5 +104,23 @@ namespace Welnotec.Components
         }
 
 
+        [ClientOption]
+        [WritableValue]
+        [PropertyClassification(10, "Needs Confirmation", new string[] { "Action Confirmation" })]
+
+        public bool NeedsConfirm
+        {
+            get { return needsConfirm; }
+            set
+            {
+                if (needsConfirm != value)
+                {
+                    needsConfirm = value;
+                    OnPropertyChanged("NeedsConfirm");
+                }
+            }
+        }
+
+        bool needsConfirm = false;
     }
 }

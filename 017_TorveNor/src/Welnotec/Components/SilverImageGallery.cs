@@ -783,5 +783,7 @@ namespace Welnotec.Components
 		{
 			return this.ServerData;
 		}
+
+		public object ConsumeDataReturnValue { get; set; }
 	}
 }

@@ -27,6 +27,7 @@ using TorveNor.ServiceLayer.Services.FileReference;
 using NorbeTix.UI.Core.Controllers;
 using static TorveNor.ServiceLayer.Services.FileReference.FileReferenceService;
 using TorveNor.Utilities;
+using TorveNor.ServiceLayer.Services.Accounts;
 
 namespace Welnotec.Components
 {

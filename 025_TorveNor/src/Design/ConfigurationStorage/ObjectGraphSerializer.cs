@@ -858,6 +858,174 @@ namespace TorveNor.Design.ConfigurationStorage
 
 		#endregion
 
+        void StartDeserialzer(Object topObj)
+        {
+
+        	if (storage.Get("NeedsIndexing") != null)
+        	{
+        		storage.Reindex(true);
+        	}
+
+        	byte[] idvalue = storage.Get(TOP);
+
+        	var topObjectId = intConverter.GetValue(idvalue,this,null);
+
+        	int topObjectId2 = (int) topObjectId;
+        	if (topObj != null && storage.Get(topObjectId2 + BINARYSERIALIZATIONSUFFIX) == null)
+        	{
+        		idsToObjects[topObjectId2] = topObj;
+        		if (topObj is IReadComplete)
+        			objectsToFinalize.Insert(0, topObj as IReadComplete);
+        		objectsToIDs[topObj] = topObjectId2;
+        		toDeserialize.Push(topObjectId2);
+        		topObject = topObj;
+        	}
+        	else
+        	{
+        		topObject = GetObjectShell(topObjectId2);
+        	}
+
+        	var topObjectFaultBehavior = SerializationFaultPolicy.ThrowException;
+        	if (topObject is ISerializationFaultPolicyBehavior)
+        	{
+        		topObjectFaultBehavior = (topObject as ISerializationFaultPolicyBehavior).GetDeserializationFaultBehavior();
+        	}
+
+        	bool hasFlatSerialization = (storage.Get("StoreFlat") != null);
+        	while (toDeserialize.Count != 0)            
+        	{
+        		int  id = toDeserialize.Pop();
+        		object obj = idsToObjects[id];
+
+        		if (obj is IBeforeRead)
+        			(obj as IBeforeRead).BeforeRead();
+
+        		ReadStream stream  = null;
+        		if (hasFlatSerialization)
+        		{
+        			stream = new ReadStream(this, id);
+        		}
+        		else
+        		{
+        			byte[] data = storage.Get(id + TYPEDATASUFFIX);
+        			stream = new ReadStream(this, data);
+        		}
+        		try
+        		{
+        			if (obj is IWritable)
+        			{
+        				IWritable writable = obj as IWritable;
+        				writable.Read(stream);
+        				WritableHelper.ReadObject(obj, stream);
+        			}
+        			else if (obj.GetType().GetCustomAttributes(typeof(WritableAttribute), true).Length > 0)
+        			{
+        				WritableHelper.ReadObject(obj, stream);
+        			}
+        			else if (obj.GetType().GetCustomAttributes(typeof(DataContractAttribute), true).Length > 0)
+        			{
+        				WritableHelper.ReadDataContractObject(obj, stream);
+        			}
+        		}
+        		catch (Exception e)
+        		{
+        			switch (topObjectFaultBehavior)
+        			{
+        				case SerializationFaultPolicy.ThrowException:
+        					throw new Exception("could not read object " + (topObj == null ? "" : topObj.GetType().Name), e);
+        				default:
+        					log.LogError("[IGNORED] could not read object " + (topObj == null ? "" : topObj.GetType().Name), e);
+        					break;
+        			}
+        		}
+        	}
+
+        	foreach (IReadComplete complete in objectsToFinalize)
+        	{
+        		if (complete != null)
+        			complete.ReadComplete();
+        	}
+        }
+
+        void StartJsonDeserializer(Object topObj)
+        {
+        	int topObjectId = Convert.ToInt32(jsonStorage.Get(TOP,0));
+        	if (topObj != null && jsonStorage.Get(BINARYSERIALIZATIONSUFFIX, topObjectId) == null)
+        	{
+        		idsToObjects[topObjectId] = topObj;
+        		if (topObj is IReadComplete)
+        			objectsToFinalize.Insert(0,topObj as IReadComplete);
+        		objectsToIDs[topObj] = topObjectId;
+        		toDeserialize.Push(topObjectId);
+        		topObject = topObj;
+        	}
+        	else
+        	{
+        		topObject = GetObjectShellJson(topObjectId);
+        	}
+
+        	var topObjectFaultBehavior = SerializationFaultPolicy.ThrowException;
+        	if (topObject is ISerializationFaultPolicyBehavior)
+        	{
+        		topObjectFaultBehavior = (topObject as ISerializationFaultPolicyBehavior).GetDeserializationFaultBehavior();
+        	}
+
+        	bool hasFlatSerialization = (jsonStorage.Get("StoreFlat", topObjectId) != null);
+        	while (toDeserialize.Count != 0)
+        	{
+        		var id = toDeserialize.Pop();
+        		var obj = idsToObjects[id];
+
+        		if (obj is IBeforeRead)
+        			(obj as IBeforeRead).BeforeRead();
+
+        		ReadStream stream  = null;
+        		if (hasFlatSerialization)
+        		{
+        			stream = new ReadStream(this,id);
+        		}
+        		else
+        		{
+        			var storageObject = jsonStorage.GetJsonStorageObject(id);
+        			stream = new ReadStream(this,storageObject);
+        		}
+
+        		try
+        		{
+        			if (obj is IWritable)
+        			{
+        				IWritable writable = obj as IWritable;
+        				writable.Read(stream);
+        				WritableHelper.ReadObject(obj, stream);
+        			}
+        			else if (obj.GetType().GetCustomAttributes(typeof(WritableAttribute), true).Length > 0)
+        			{
+        				WritableHelper.ReadObject(obj, stream);
+        			}
+        			else if (obj.GetType().GetCustomAttributes(typeof(DataContractAttribute), true).Length > 0)
+        			{
+        				WritableHelper.ReadDataContractObject(obj, stream);
+        			}
+        		}
+        		catch (Exception e)
+        		{
+        			switch (topObjectFaultBehavior)
+        			{
+        				case SerializationFaultPolicy.ThrowException:
+        					throw new Exception("could not read object " + (topObj == null ? "" : topObj.GetType().Name), e);
+        				default:
+        					log.LogError("[IGNORED] could not read object " + (topObj == null ? "" : topObj.GetType().Name), e);
+        					break;
+        			}
+        		}
+        	}
+
+        	foreach (IReadComplete complete in objectsToFinalize)
+        	{
+        		if (complete != null)
+        			complete.ReadComplete();
+        	}
+        }
 	}
 
 

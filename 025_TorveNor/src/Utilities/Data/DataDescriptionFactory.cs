@@ -355,5 +355,74 @@ namespace TorveNor.Utilities.Data
         }
 
         #endregion
+
+        internal static DataDescriptionFactory CreateFactory(Type type, bool isArray = false, bool makeNullable = false)
+        {
+            return CreateFactory(type, null, isArray, makeNullable);
+        }
+
+        internal static DataDescriptionFactory CreateFactory(Type type, string pathName, bool isArray = false, bool makeNullable = false, string tag = null)
+        {
+
+            if (typeof(IDataProviderObject).IsAssignableFrom(type))
+            {
+                return new DataDescriptionDynamicFactory(type, pathName, tag);
+            }
+
+            if (type.IsArray)
+            {
+                isArray = true;
+                type = type.GetElementType();
+            }
+
+            DataDescriptionFactory factory = null;
+            if (isArray)
+            {
+                if (arrayFactory.TryGetValue(type, out factory))
+                {
+                    return factory;
+                }
+            }
+            else
+            {
+                if (typeFactory.TryGetValue(type, out factory))
+                {
+                    return factory;
+                }
+            }
+
+            if (makeNullable)
+            {
+                if (type.IsValueType && !type.IsNullable())
+                {
+                    type = typeof(Nullable<>).MakeGenericType(type);
+                }
+            }
+
+            factory = new DataDescriptionNativeFactory(type, isArray);
+            if (isArray)
+            {
+                arrayFactory[type] = factory;
+            }
+            else
+            {
+                typeFactory[type] = factory;
+            }
+
+            return factory;
+        }
+
+        public static void AddFactoryOverride(DecisionsType type, bool isArray, DataDescriptionFactory factory)
+        {
+            if (type == null) throw new ArgumentNullException("type");
+            if( factory == null) throw new ArgumentNullException("factory");
+
+            // Not strictly needed... but not unreasonable to have a default behavior of adding the factory.
+            if (CreateFactory(type, isArray).GetType() == factory.GetType()) return;
+
+            // Add the type override.
+            factoryOverrides[GetTypeOverrideKey(type, isArray)] = factory;
+
+        }
     }
 }

@@ -10,6 +10,8 @@ using TorveNor.Data.DataTypes;
 using TorveNor.ServiceLayer;
 using Newtonsoft.Json;
 using TorveNor.Design.Flow;
+using TorveNor;
+using System.Diagnostics.CodeAnalysis;
 
 namespace TorveNor.Utilities.Profiler
 {
@@ -326,6 +328,29 @@ namespace TorveNor.Utilities.Profiler
             Array.Reverse(ret);
             return ret;
         }
+
+        public ProfileSession(String name)
+        {
+            this.name = name;
+            this.SessionId = SequentialGuid.NewGuid().ToString();
+        }
+
+        [DataMember]
+        public String SessionId { get; set; }
+
+        ThreadProfileEndBehavior endBehavior;
+
+        /// <summary>
+        /// Every entry in the name map should also be here under its own Id; the Results setter and
+        /// Summarize keep the two in step.
+        /// </summary>
+        ConcurrentDictionary<string, ProfileResult> resultsById = new ConcurrentDictionary<string, ProfileResult>();
+
+        /// <summary>
+        /// Children are keyed by parent id followed by profile name, top-level entries by profile
+        /// name alone, so both share one map.
+        /// </summary>
+        ConcurrentDictionary<string, ProfileResult> resultsByParentAndName = new ConcurrentDictionary<string, ProfileResult>();
     }
     
 	[DataContract]
@@ -379,6 +404,9 @@ namespace TorveNor.Utilities.Profiler
         long memoryAtEnd;
 		
 		double _milliseconds;
+
+		public ProfileTime()
+		{}
     }
     
 	[DataContract]

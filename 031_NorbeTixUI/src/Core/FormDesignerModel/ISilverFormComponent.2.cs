@@ -8,7 +8,7 @@ namespace NorbeTix.UI.Core.FormDesignerModel
     /// Contract every form designer component implements; it raises PropertyChanged so bound
     /// editors can follow its property changes.
     /// </summary>
-    public interface ISilverFormComponent : INotifyPropertyChanged
+    public partial interface ISilverFormComponent : INotifyPropertyChanged
     {
         Guid ComponentId { get; }
         string ComponentName { get; set; }

@@ -10,7 +10,7 @@ namespace NorbeTix.UI.Core.FormDesignerModel
     /// <summary>
     /// This interface defines properties that every component of a form will have. Mostly these properties are for the component drawing itself (rectangles,picture paths, text etc) and for supporting adorners
     /// </summary>
-    public interface ISilverFormComponent
+    public partial interface ISilverFormComponent
     {
         /// <summary>
         /// Every form component exposes its toolbox metadata and reacts when data is renamed or

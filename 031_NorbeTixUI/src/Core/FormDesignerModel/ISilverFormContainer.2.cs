@@ -7,7 +7,7 @@ namespace NorbeTix.UI.Core.FormDesignerModel
     /// <summary>
     /// A component that holds other components, so containers can nest inside one another.
     /// </summary>
-    public interface ISilverFormContainer : ISilverFormComponent
+    public partial interface ISilverFormContainer : ISilverFormComponent
     {
         /// <summary>
         /// Returns bool so the caller can tell whether the container took the child at the dropped

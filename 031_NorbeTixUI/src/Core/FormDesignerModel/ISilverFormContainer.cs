@@ -8,7 +8,7 @@ namespace NorbeTix.UI.Core.FormDesignerModel
     /// <summary>
     /// This interface defines how a group of layout elements, all of which must implement ISilverFormComponent, are organized. The most common way to organize them being a StackPanel
     /// </summary>
-    public interface ISilverFormContainer
+    public partial interface ISilverFormContainer
     {
         /// <summary>
         /// Called when selection changes in the interactive designer. Previous may be the prior

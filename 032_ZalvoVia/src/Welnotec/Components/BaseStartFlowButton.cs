@@ -9,14 +9,6 @@ using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 
 namespace Welnotec.Components
 {
-    /// <summary>
-    /// Marker only; properties carrying it are picked out by name-based reflection elsewhere as
-    /// options passed to the client.
-    /// </summary>
-    public class ClientOptionAttribute : Attribute
-    {
-    }
-
     public abstract partial class BaseStartFlowButton<T> : ContentBase<T>, ISilverFormDataConsumer, IDataConsumer, IElementLinkProvider
     {
         private string dataName;

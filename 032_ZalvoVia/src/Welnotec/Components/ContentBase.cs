@@ -66,5 +66,31 @@ namespace Welnotec.Components
 
         [ClientOption]
         public string InstanceId { get; set; }
+
+        /// <summary>
+        /// Inverse of ToFormRuleDataName: "Value" goes back to DataName and other names pass
+        /// through.
+        /// </summary>
+        public virtual string FromFormRuleDataName(string dataName)
+        {
+            if (dataName == "Value")
+            {
+                return this.DataName;
+            }
+            return dataName;
+        }
+
+        /// <summary>
+        /// Maps this component's own data name to "Value" and passes any other name through
+        /// unchanged.
+        /// </summary>
+        public virtual string ToFormRuleDataName(string dataName)
+        {
+            if (dataName == this.DataName)
+            {
+                return "Value";
+            }
+            return dataName;
+        }
     }
 }

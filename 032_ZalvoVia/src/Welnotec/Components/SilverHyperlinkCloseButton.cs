@@ -4,6 +4,10 @@ using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer;
 using NorbeTix.UI.Forms;
 using NorbeTix.UI.Utilities;
+using NorbeTix.UI.Core.FormDesignerModel;
+using TorveNor.Design.ConfigurationStorage;
+using TorveNor.Design.Form.ComponentData;
+using System;
 
 namespace Welnotec.Components
 {
@@ -181,6 +185,22 @@ namespace Welnotec.Components
             {
                 ChangeProperty(ref labelVerticalAlignment, value, "LabelVerticalAlignment");
             }
+        }
+
+        public SilverHyperlinkCloseButton()
+        {
+            Initialize();
+        }
+
+        private void Initialize()
+        {
+            // Gets a new GUID on every construction. Saved components are expected to restore their id
+            // through base.Read.
+            base.ComponentId = Guid.NewGuid().ToString();
+            base.ComponentName = "Close Link";
+            base.RequestedWidth = 100.0;
+            base.RequestedHeight = 20.0;
+            buttonFontAttributes = new LabelAttributes();
         }
     }
 }

@@ -245,6 +245,18 @@ namespace Welnotec.Components {
             }
         }
 
+        /// <summary>
+        /// This does not react directly; it stores the paths as given, null included, and sets
+        /// RunFormDataChanged.
+        /// </summary>
+        public void FormDataChanged(String[] dataPaths)
+        {
+            this.RunFormDataChanged = true;
+            this.FormDataChangedParameter = dataPaths;
+        }
+
+        [PropertyHidden()]
+        public string FormSessionInfoID { get;set;}
     }
 
     [Writable]

@@ -6,6 +6,14 @@ using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.Security;
 using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using NorbeTix.UI.Core.FormDesignerModel;
+using TorveNor.Design.Flow.Mapping;
+using TorveNor.ServiceLayer.Services.ContextData;
+using TorveNor.ServiceLayer.Services.FileReference;
+using TorveNor.Utilities;
 
 namespace Welnotec.Components
 {
@@ -292,6 +300,106 @@ namespace Welnotec.Components
 		private int defaultPageNumber;
 		private bool addAdditionalUrlParameters;
 		private string additionalUrlParameters;
+
+		public void ConsumeData(IDictionary<string, object> data)
+		{
+			// Static input ignores form data for the document, but URL fragments are still
+			// refreshed from the data below.
+			if (StaticInput)
+			{
+				if (documentViewerInputType == DocumentViewerInputType.Document)
+					SetValue(documentId);
+				else
+					SetValue(FileData);
+			}
+			else if (!string.IsNullOrEmpty(DataName) && data != null && data.ContainsKey(DataName))
+			{
+				SetValue(data[DataName]);
+			}
+
+			UpdateUrlFragments(data);
+		}
+
+		public Stream GetFile(string fileId)
+		{
+			// The fileId argument is not used, and the current provider's file is always returned;
+			// the result is null when no document is set.
+			return documentViewerPart?.GetFile();
+		}
+
+		public string GetFileName(string fileId)
+		{
+			return documentViewerPart?.FileName;
+		}
+
+		public IDictionary<string, object> GetServerData()
+		{
+			return ServerData;
+		}
+
+		public string GetTranslatedText(string text)
+		{
+			return  TranslationServiceHelper.GetMyTranslatedText(text, false);
+		}
+
+		public bool SetServerData(IDictionary<string, object> serverData)
+		{
+			ServerData = serverData;
+			return true;
+		}
+
+		public void SetServerStateData(IDictionary<string, object> serverStateData)
+		{
+			// When this component's key is absent, the current provider is left as it is.
+			if(serverStateData.ContainsKey(ComponentId))
+			{
+				SetValue(serverStateData[ComponentId]);
+			}
+		}
+
+		[PropertyHidden]
+		public DataPair[] ClientData
+		{
+			// Client data is nested under ComponentId so several viewers on one form stay
+			// separate.
+			get => new[] { new DataPair(ComponentId, GetClientData()) };
+			set
+			{
+				//we dont care about client data coming off the client
+			}
+		}
+
+		[PropertyHidden]
+		public override bool RespectTabbing => false;
+
+		private DataPair[] GetClientData()
+		{
+			List<DataPair> data = new List<DataPair>();
+			// The id is null when no provider is set, which the client receives as "no document".
+			data.Add(new DataPair("documentId", documentViewerPart?.Id));
+			data.Add(new DataPair("urlFragments", urlFragments));
+			return data.ToArray();
+		}
+
+		private void UpdateUrlFragments(IDictionary<string, object> data)
+		{
+			if (!GetFromDataName)
+			{
+				// Without a data name, the fragment comes from design-time settings: page 3 with
+				// no extra parameters gives "#page=3", and "zoom=50" with extra parameters on
+				// gives "#zoom=50".
+				urlFragments = !AddAdditionalUrlParameters ? $"#page={DefaultPageNumber}" : $"#{AdditionalUrlParameters}";
+			}
+			else if (!string.IsNullOrEmpty(UrlParameterDataName) && data != null && data.ContainsKey(UrlParameterDataName))
+			{
+				var dataVal = data[UrlParameterDataName];
+				// The raw data value is put straight into the fragment, so a value of 7 gives
+				// "#page=7".
+				urlFragments = !AddAdditionalUrlParameters ? $"#page={dataVal}" : $"#{dataVal}";
+			}
+		}
+
+		private string urlFragments = string.Empty;
 	}
 
 	public enum DocumentViewerInputType

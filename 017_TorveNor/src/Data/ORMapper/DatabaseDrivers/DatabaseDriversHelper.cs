@@ -655,5 +655,55 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
             return new CommandParam(name, value, GetStringConverterForValue(driver, value, maxSize));
         }
         #endregion
+
+        public static CommandParam CreateParameter(IORMDatabaseInterface driver, string name, DecisionsType type, object value)
+        {
+            //if driver is ODBC driver -> don't provide type for the parameter -> type will be inferred from the value
+            if (driver is ODBCDatabase)
+            {
+                return new CommandParam(name, value);
+            }
+
+            //String converter is required when value has size > of MaxSizeOfStringParameter for the driver
+            if (type.GetTypeName() == typeof(string).FullName)
+                return new CommandParam(name, value, GetStringConverterForValue(driver, value));
+            return new CommandParam(name, value, type);
+        }
+
+        public static CommandParam CreateParameter(IORMDatabaseInterface driver, string name, string typeName, object value)
+        {
+            //if driver is ODBC driver -> don't provide type for the parameter -> type will be inferred from the value
+            if (driver is ODBCDatabase)
+            {
+                return new CommandParam(name, value);
+            }
+
+            //String converter is required when value has size > of MaxSizeOfStringParameter for the driver
+            if (typeName == typeof(string).FullName)
+                return new CommandParam(name, value, GetStringConverterForValue(driver, value));
+
+            // Types other than string go in without a type or converter, unlike the DecisionsType
+            // overload, which passes its type through.
+            return new CommandParam(name, value);
+        }
+
+        private static BaseConverter GetStringConverterForValue(IORMDatabaseInterface driver, object value)
+        {
+            // A null value gets no converter, so the parameter is built without one.
+            if (value == null)
+                return null;
+            string stringValue = value as string;
+            // Only strings are expected here, because callers reach this only when the type name
+            // is string. Strings up to the driver's maximum get a fixed-length converter sized to
+            // that maximum, not to the value's own length; longer strings get a text converter.
+            if (stringValue.Length <= driver.MaxSizeOfStringParameter)
+            {
+                var fixedLengthStringConverter = new FixedLengthStringFieldConverter(driver);
+                fixedLengthStringConverter.SetSize(driver.MaxSizeOfStringParameter);
+                return fixedLengthStringConverter;
+            }
+            else
+                return new TextFieldConverter(driver, true);
+        }
     }
 }

@@ -131,5 +131,10 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
         private static readonly TimeBoundCache<string, IORMDatabaseInterface> ODBCDriversCache = new TimeBoundCache<string, IORMDatabaseInterface>(
             new TimeSpan(1,0,0,0),
             new TimeSpan(0,0,10,0));
+
+        public static long GetAlterDBCommandTimeoutSeconds()
+        {
+            return 6000;
+        }
     }
 }

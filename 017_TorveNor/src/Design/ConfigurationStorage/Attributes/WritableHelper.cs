@@ -362,5 +362,72 @@ namespace TorveNor.Design.ConfigurationStorage.Attributes
             Array.Copy(clones.ToArray(), arrayClone, clones.Count);
             return arrayClone;
         }
+
+        /// <summary>
+        /// Clones a given data object.
+        /// </summary>
+        /// <typeparam name="T">The type to clone.</typeparam>
+        /// <param name="input">The object to clone.</param>
+        /// <returns>A cloned object of the input.</returns>
+        public static T Clone<T>(T input)
+        {
+            // The clone is a full serialize and deserialize round trip, so it only works for types
+            // the object graph serializer can store.
+            return Read<T>(Write(input));
+        }
+
+        /// <summary>
+        /// This goes through a byte array, finds the json storage ids that match the id pattern and replaces them with new ids.
+        /// This is used for copying and pasting decisions and in both directions.
+        /// </summary>
+        /// <param name="bytes">The data before the the ids have been replaced.</param>
+        /// <param name="idMap">An idMap of old ids to new ids.</param>
+        /// <returns>The data with the ids replaced.</returns>
+        public static byte[] ReplaceReferences(byte[] bytes, Dictionary<string, string> idMap)
+        {
+            // Data that is not json storage is returned unchanged, so the id swap only applies to
+            // that format.
+            if (TorveNor.Utilities.Data.JsonStorage.IsJsonStorage(bytes))
+            {
+                DataGraph dg = new DataGraph(bytes, null, false);
+                var js = dg.jsonStorage;
+
+                foreach (var jsonStorageObject in js.Objects)
+                {
+                    if (jsonStorageObject.Value != null && jsonStorageObject.Value.V != null)
+                    {
+                        // The values are copied to an array first because entries of V are
+                        // reassigned inside the loop, which would break enumeration of the live
+                        // collection.
+                        foreach (var kvp in jsonStorageObject.Value.V.ToArray())
+                        {
+                            if (kvp.Value != null && kvp.Value is string)
+                            {
+                                // Every key is tried in turn, so when several old ids are prefixes
+                                // of one value a later key can rewrite a value an earlier key
+                                // already changed. The order of the dictionary then decides the
+                                // result.
+                                foreach (var key in idMap.Keys)
+                                {
+                                    // Matching is by prefix, not equality, so a value such as an
+                                    // id followed by a suffix keeps its suffix and only the
+                                    // leading id is swapped.
+                                    if (kvp.Value.ToString().StartsWith(key))
+                                    {
+                                        jsonStorageObject.Value.V[kvp.Key] = StringUtils.ReplaceStart(kvp.Value.ToString(), key, idMap[key]);
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+
+                // The output is rebuilt from the edited storage, so the returned array is new and
+                // the input array is never altered.
+                return js.GetOutputValue(dg);
+            }
+
+            return bytes;
+        }
     }
 }

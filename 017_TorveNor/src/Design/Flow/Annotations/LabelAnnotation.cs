@@ -118,5 +118,7 @@ namespace TorveNor.Design.Flow.Annotations
             this.LocationX = x;
             this.LocationY = y;
         }
+
+        public LabelAnnotation() { }
 	}
 }

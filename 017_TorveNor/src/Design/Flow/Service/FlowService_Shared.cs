@@ -50,6 +50,8 @@ namespace TorveNor.Design.Flow.Service
             public const string MAPPING_DATETIME_CURRENT = "Current Date Time";
             public const string MAPPING_DATETIME_COMPUTE = "Compute Date";
             public const string SUGGESTED_CONVERTERS = "Suggested Converters";
+
+            public const string MAPPING_EXPOSE = "Expose Input";
         }
     }
 
@@ -74,6 +76,8 @@ namespace TorveNor.Design.Flow.Service
             public const string MAPPING_RUN_CONVERTER_FLOW = "Run Converter Flow";
             public const string MAPPING_ARRAY_FIRST_ITEM = "Array - First Item";
             public const string MAPPING_ARRAY_LAST_ITEM = "Array - Last Item";
+
+            public const string MAPPING_ARRAY_ITEMS = "Array - Items";
         }
     }
 

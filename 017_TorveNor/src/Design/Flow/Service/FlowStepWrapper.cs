@@ -91,5 +91,18 @@ namespace TorveNor.Design.Flow.Service
                 this.inner.PropertyChanged -= this.OnInnerPropertyChanged;
             }
         }
+
+        internal FlowStepWrapper(AbstractFlowStep inner)
+        {
+          this.inner = inner != null ? inner : throw new ArgumentNullException(nameof (inner));
+          // The subscription ties the wrapper's lifetime to the inner step. Nothing here ever removes
+          // it.
+          this.inner.PropertyChanged += new PropertyChangedEventHandler(this.OnInnerPropertyChanged);
+        }
+
+        public static explicit operator FlowStepWrapper(AbstractFlowStep step)
+        {
+          return new FlowStepWrapper(step);
+        }
     }
 }

@@ -7,6 +7,8 @@ using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.RuleAction.Actions;
 using TorveNor.Design.Flow.RuleAction;
 using TorveNor.ServiceLayer.Services.ContextData;
+using TorveNor.Design.Flow.CoreRuleSteps;
+using TorveNor.Utilities.validation;
 
 namespace TorveNor.Design.Flow.Service
 {
@@ -102,5 +104,17 @@ namespace TorveNor.Design.Flow.Service
 
         [DataMember]
         public DataPair[] ClientData { get; set; }
+
+        public RuleActionDisplayData(RuleStep step)
+        {
+          this.DisplayName = step.Name;
+          this.RuleActionId = step.Id;
+          // HasFlow is true only when the wrapped step is a RuleActionStep.
+          this.HasFlow = step.WrappedStep is RuleActionStep;
+          this.ValidationIssues = step.ValidationIssues;
+        }
+
+        [DataMember]
+        public bool HasFlow { get; set; }
     }
 }

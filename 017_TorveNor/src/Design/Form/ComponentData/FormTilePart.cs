@@ -428,5 +428,16 @@ namespace TorveNor.Design.Form.ComponentData
         {
             Title = "Form Tile";
         }
+
+        /// <summary>
+        /// Marks the start of a read so FormId setting takes the ChangeProperty path; ReadComplete
+        /// clears the flag.
+        /// </summary>
+        public void BeforeRead()
+        {
+            this.reading = true;
+        }
+
+        private Boolean reading = false;
     }
 }

@@ -148,5 +148,9 @@ namespace TorveNor.Design.Form.JSBased
             }
             return flowDataName;
         }
+
+        public IDictionary<string, object> consumedData = null;
+
+        public object ConsumeDataReturnValue { get; set; }
     }
 }

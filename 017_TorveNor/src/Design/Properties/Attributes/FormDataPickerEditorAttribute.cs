@@ -31,5 +31,7 @@ namespace TorveNor.Design.Properties.Attributes
                 { "isReadOnly", this.isReadOnly }
             };
         }
+
+        public FormDataPickerEditorAttribute():base("Silverdark.Designers.Forms.Editors.FormDataPickerEditor, silverdark.designer, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null", "FormDataPickerEditor") {}
     }
 }

@@ -31,5 +31,13 @@ namespace TorveNor.Design.Properties.Attributes
                 ["LabelAtTop"] = false
             };
         }
+
+        /// <summary>
+        /// The editorType argument is not stored, so the value passed has no effect.
+        /// </summary>
+        public SelectTagsEditorAttribute(SelectStringEditorType editorType = SelectStringEditorType.DropdownList)
+            : base("Silverdark.Editors.SelectTagsEditor, silverdark.editors, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null", "SelectTagsEditor")
+        {
+        }
     }
 }

@@ -35,14 +35,6 @@ namespace TorveNor.Design.Report.Service
 	[HoldEvents]
 	public partial class ReportViewService : AuthenticatedService, IReportViewService
 	{
-		public static IReportViewService Instance
-		{
-			get
-			{
-				return (IReportViewService) ApplicationServer.GetGlobalService(typeof(IReportViewService));
-			}
-		}
-
 		/// <summary>
 		/// Registers an edit context for one column and returns its id, or null when the view
 		/// context, its report definition or the column cannot be found. The changes are applied to

@@ -548,7 +548,7 @@ namespace TorveNor.Design.Report.Service
 				// The configuration is refreshed once for the whole batch rather than once per
 				// column.
 				context.Configuration.RefreshColumns(reportDefinition.Columns);
-				var newColumnIds = newColumns.Select(it => new TorveNor.Design.Report.Service.Comunication.ReportColumnInfo() { ColumnId = it.Id })?.ToArray();
+				var newColumnIds = newColumns.Select(it => new TorveNor.Design.Report.Service.Comunication.ReportColumnInfo() { Id = it.Id })?.ToArray();
 				return newColumnIds;
 			}
 			return null;

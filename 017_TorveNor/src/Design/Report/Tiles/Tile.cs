@@ -258,7 +258,8 @@ namespace TorveNor.Design.Report.Tiles
     public enum TileDataType
     {
         BaseTile,
-        DateAgeTile
+        DateAgeTile,
+        ValueTile
     }
 
     [DataContract]

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using NorbeTix.UI.Contexts;
 
 namespace NorbeTix.UI.Core
 {

@@ -35,6 +35,8 @@ namespace NorbeTix.UI.Forms
         {
             return (new Dictionary<string, object>() { { "showOnlyDataProviders", ShowOnlyDataProviders } });
         }
+
+        bool showOnlyDataProviders;
     }
 
     /// <summary>

@@ -218,5 +218,26 @@ namespace NorbeTix.UI.Forms
             }
         }
         public void Save(WriteStream stream) { }
+
+        // The group has no rule id of its own, so it returns a fixed non-empty string.
+        string IFormRule.RuleId 
+        {
+            // dummy. cannot be empty.
+            get { return "dummy. cannot be empty."; }
+        }
+
+        // Flattens the inputs of every child rule into one array. A null rule list or a rule with
+        // null inputs adds nothing, so an empty group yields an empty array rather than null.
+        FormCustomRuleInput[] IFormRule.RuleInputs
+        {
+            get
+            {
+                List<FormCustomRuleInput > inputs = new List<FormCustomRuleInput >();
+
+                foreach (FormOutcomeRule rule in Rules ?? new FormOutcomeRule[0])
+                    inputs.AddRange((rule as IFormRule).RuleInputs ?? new FormCustomRuleInput[0]);
+                return inputs.ToArray();
+            }
+        }
     }
 }

@@ -241,6 +241,112 @@ namespace TorveNor.ServiceLayer.Services.Approvals
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
+
+        [PropertyClassification(25, "Action To Take On Timeout", "Approvers")]
+        [PropertyHiddenByValue("SpecifyTimeToApprove", false, true)]
+        [DataMember]
+        [WritableValue]
+        public TimeOutAction ActionToTakeOnTimeout
+        {
+            get { return actionToTakeOnTimeout; }
+            set
+            {
+                if (actionToTakeOnTimeout == value)
+                    return;
+                this.actionToTakeOnTimeout = value;
+                OnPropertyChanged("ActionToTakeOnTimeout");
+            }
+        }
+
+        [BooleanPropertyHidden("IsSimple", false)]
+        [PropertyClassification(10, "How Many Approvers", "Approvers")]
+        [DataMember]
+        [WritableValue]
+        public HowManyApprovers HowManyApprovers
+        {
+            get { return howMany; }
+            set
+            {
+                // Setting an equal value raises no notification. The other setters follow the same
+                // pattern.
+                if (howMany == value) return;
+                this.howMany = value;
+                OnPropertyChanged("HowManyApprovers");
+            }
+        }
+
+        [PropertyClassification(31, "Is an Escalation Level", "Settings")]
+        [DataMember]
+        [WritableValue]
+        public bool IsEscalationLevel
+        {
+            get { return isEscalationLevel; }
+            set
+            {
+                if (isEscalationLevel == value) return;
+                this.isEscalationLevel = value;
+                OnPropertyChanged("IsEscalationLevel");
+            }
+        }
+
+        [BooleanPropertyHidden("IsSimple", false)]
+        [PropertyClassification(10, "Require Comment on Approve", "Settings")]
+        [DataMember]
+        [WritableValue]
+        public bool RequireCommentOnApprove
+        {
+            get { return requireCommentOnApprove; }
+            set
+            {
+                if (requireCommentOnApprove == value) return;
+                this.requireCommentOnApprove = value;
+                OnPropertyChanged("RequireCommentOnApprove");
+            }
+        }
+
+        [BooleanPropertyHidden("IsSimple", false)]
+        [PropertyClassification(20, "Require Comment on Reject", "Settings")]
+        [DataMember]
+        [WritableValue]
+        public bool RequireCommentOnReject
+        {
+            get { return requireCommentOnReject; }
+            set
+            {
+                if (requireCommentOnReject == value) return;
+                this.requireCommentOnReject = value;
+                OnPropertyChanged("RequireCommentOnReject");
+            }
+        }
+
+        [PropertyClassification(20, "Specify Time to Approve", "Approvers")]
+        [DataMember]
+        [WritableValue]
+        public bool SpecifyTimeToApprove
+        {
+            get { return specifyTimeToApprove; }
+            set
+            {
+                if (specifyTimeToApprove == value) return;
+                this.specifyTimeToApprove = value;
+                OnPropertyChanged("SpecifyTimeToApprove");
+            }
+        }
+
+        /// <summary>
+        /// Like TimeToApprove, this is only shown when SpecifyTimeToApprove is true.
+        /// </summary>
+        TimeOutAction actionToTakeOnTimeout = TimeOutAction.Rejected;
+
+        HowManyApprovers howMany = HowManyApprovers.All;
+
+        bool isEscalationLevel = false;
+
+        bool requireCommentOnApprove = false;
+
+        bool requireCommentOnReject = false;
+
+        bool specifyTimeToApprove = false;
     }
 
 }

@@ -65,5 +65,25 @@ namespace TorveNor.ServiceLayer.Services.Approvals
         /// Name starts empty rather than null.
         /// </summary>
         private string name = String.Empty;
+
+        /// <summary>
+        /// Unlike Type and Name, this member is not marked WritableValue, and its setter notifies
+        /// even when the value is unchanged.
+        /// </summary>
+        [DataMember]
+        public ApproverInfoDetails Details
+        {
+            get
+            {
+                return details;
+            }
+            set
+            {
+                details = value;
+                OnPropertyChanged(nameof(Details));
+            }
+        }
+
+        private ApproverInfoDetails details;
     }
 }

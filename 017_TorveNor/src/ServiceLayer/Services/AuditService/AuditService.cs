@@ -7,7 +7,6 @@ using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer.Utilities.Logging;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Actions;
-using TorveNor.ServiceLayer.Services.Account;
 using TorveNor.Utilities.Data.SecureDb;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services.Administration;

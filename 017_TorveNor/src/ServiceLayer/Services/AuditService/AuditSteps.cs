@@ -6,7 +6,6 @@ using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
 using TorveNor.Utilities.Data.SecureDb;
 using TorveNor.ServiceLayer.Services.Accounts;
-using TorveNor.ServiceLayer.Services.Account;
 using TorveNor.Data.ORMapper;
 using System;
 

@@ -20,6 +20,7 @@ using TorveNor.Data.Monitoring;
 using TorveNor.Utilities;
 using TorveNor.Utilities.AOP;
 using TorveNor.Utilities.Messaging;
+using System.ServiceModel;
 
 namespace TorveNor.ServiceLayer.Services.ClientEvents
 {
@@ -41,6 +42,33 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
         void SetSessionParameters(AbstractUserContext userContext, String clientEventsSessionId, SessionParameters[] parms);
         void SetSessionParameter(AbstractUserContext userContext, String clientEventsSessionId, String name, String value);
         void RemoveFolderRegistration(AbstractUserContext userContext, string clientEventSessionId, string folderID);
+
+        /// <summary>
+        /// Takes no user context or session, so it can be called before any session exists.
+        /// </summary>
+        [OperationContract]
+        void Echo();
+
+        /// <summary>
+        /// Lets a client learn whether its parameters survived on the owning server and must be
+        /// sent again.
+        /// </summary>
+        [OperationContract()]
+        [ForwardCallToClientEventsOwner( false )]
+        bool HasSessionParameters( AbstractUserContext userContext, string clientEventsSessionId );
+
+        /// <summary>
+        /// Not forwarded, so the answer describes the server that receives the call rather than the
+        /// owner.
+        /// </summary>
+        [OperationContract]
+        bool IsClientEventsSessionCacheOwner( AbstractUserContext userContext, string clientEventsSessionId );
+
+        /// <summary>
+        /// Also answered locally, for the same reason as IsClientEventsSessionCacheOwner.
+        /// </summary>
+        [OperationContract]
+        bool RemoveClientEventsSessionCacheOwner( AbstractUserContext userContext, string clientEventsSessionId );
     }
 
     [RegisterUser]

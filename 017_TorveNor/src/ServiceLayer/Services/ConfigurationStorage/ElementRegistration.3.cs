@@ -18,7 +18,6 @@ using TorveNor.Utilities;
 using TorveNor.Utilities.Data;
 using TorveNor.Utilities.Reflection;
 using TorveNor.ServiceLayer.Utilities.Security;
-using TorveNor.ServiceLayer.Services.Account.EmbeddedEntityEntities;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.Utilities.AOP;
 using TorveNor.Design.Form;

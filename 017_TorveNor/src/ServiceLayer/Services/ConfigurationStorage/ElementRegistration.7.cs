@@ -528,8 +528,6 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
         }
         #endregion
 
-        private object elementRegistrationBehaviorType = null;
-
 
         #region IInterfaceTypeMarshaler Members
 

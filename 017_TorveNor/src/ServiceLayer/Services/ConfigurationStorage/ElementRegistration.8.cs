@@ -6,7 +6,6 @@ using TorveNor.Design.Configuration.History;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services;
-using TorveNor.ServiceLayer.Services.Account;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.Document;
 using TorveNor.ServiceLayer.Services.Folder;

@@ -88,7 +88,9 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
         MatrixRuleStep,
         SimpleFormElement,
         SimpleForm,
-        SimpleFormRepeater
+        SimpleFormRepeater,
+        [BasicElementType]
+        JavascriptDataControl
     }
 
     public enum CreateElementBasedOn

@@ -3,7 +3,7 @@ using System.Linq;
 using System.Runtime.Serialization;
 using MongoDB.Bson.Serialization.Attributes;
 using MongoDB.Bson;
-using MongoDB.Driver.Builders;
+using MongoDB.Driver;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Data.MongoDataAccess;
 using TorveNor.Data.ORMapper;
@@ -69,8 +69,8 @@ namespace TorveNor.ServiceLayer.Services.Document
                 {
 
                     // Find the stored thumbnail data by its id
-                    MongoDB.Driver.MongoCursor<DocumentThumbnailDataMongoStorage> documentDataList = driver.Find<DocumentThumbnailDataMongoStorage>(Query.And(
-                                                                                                                                                                    Query.EQ("_id", BsonValue.Create(this.ThumbnailMongoStorageID))));
+                    MongoDB.Driver.IFindFluent<DocumentThumbnailDataMongoStorage, DocumentThumbnailDataMongoStorage> documentDataList = driver.Find<DocumentThumbnailDataMongoStorage>(Builders<DocumentThumbnailDataMongoStorage>.Filter.And(
+                                                                                                                                                                    Builders<DocumentThumbnailDataMongoStorage>.Filter.Eq("_id", BsonValue.Create(this.ThumbnailMongoStorageID))));
                     // FirstOrDefault runs the cursor on each call, so the name and the bytes come
                     // from two separate queries; no match gives null and throws, which the catch
                     // wraps.
@@ -104,8 +104,8 @@ namespace TorveNor.ServiceLayer.Services.Document
                 {
 
                     // Find the stored thumbnail data by its id
-                    MongoDB.Driver.MongoCursor<DocumentThumbnailDataMongoStorage> documentDataList = driver.Find<DocumentThumbnailDataMongoStorage>(Query.And(
-                                                                                                                                                                    Query.EQ("_id", BsonValue.Create(this.ThumbnailMongoStorageID))));
+                    MongoDB.Driver.IFindFluent<DocumentThumbnailDataMongoStorage, DocumentThumbnailDataMongoStorage> documentDataList = driver.Find<DocumentThumbnailDataMongoStorage>(Builders<DocumentThumbnailDataMongoStorage>.Filter.And(
+                                                                                                                                                                    Builders<DocumentThumbnailDataMongoStorage>.Filter.Eq("_id", BsonValue.Create(this.ThumbnailMongoStorageID))));
                     String TFileName = documentDataList.FirstOrDefault().FileName;
                     Byte[] TThumbnailData = documentDataList.FirstOrDefault().ThumbnailData;
 
@@ -149,8 +149,8 @@ namespace TorveNor.ServiceLayer.Services.Document
                 {
 
                     // Find the stored document data by its id
-                    MongoDB.Driver.MongoCursor<DocumentDataMongoStorage> documentDataList = driver.Find<DocumentDataMongoStorage>(Query.And(
-                                                                                                                                                                    Query.EQ("_id", BsonValue.Create(this.DocumentMongoStorageID))));
+                    MongoDB.Driver.IFindFluent<DocumentDataMongoStorage, DocumentDataMongoStorage> documentDataList = driver.Find<DocumentDataMongoStorage>(Builders<DocumentDataMongoStorage>.Filter.And(
+                                                                                                                                                                    Builders<DocumentDataMongoStorage>.Filter.Eq("_id", BsonValue.Create(this.DocumentMongoStorageID))));
                     // Two FirstOrDefault calls mean two queries against the store for one record.
                     String TFileName = documentDataList.FirstOrDefault().FileName;
                     Byte[] TDocumentData = documentDataList.FirstOrDefault().DocumentData;
@@ -182,8 +182,8 @@ namespace TorveNor.ServiceLayer.Services.Document
                 {
 
                     // Find the stored document data by its id
-                    MongoDB.Driver.MongoCursor<DocumentDataMongoStorage> documentDataList = driver.Find<DocumentDataMongoStorage>(Query.And(
-                                                                                                                                                                    Query.EQ("_id", BsonValue.Create(this.DocumentMongoStorageID))));
+                    MongoDB.Driver.IFindFluent<DocumentDataMongoStorage, DocumentDataMongoStorage> documentDataList = driver.Find<DocumentDataMongoStorage>(Builders<DocumentDataMongoStorage>.Filter.And(
+                                                                                                                                                                    Builders<DocumentDataMongoStorage>.Filter.Eq("_id", BsonValue.Create(this.DocumentMongoStorageID))));
                     String TFileName = documentDataList.FirstOrDefault().FileName;
                     Byte[] TDocumentData = documentDataList.FirstOrDefault().DocumentData;
 

@@ -9,7 +9,6 @@ using TorveNor.Localization;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Authorization;
 using TorveNor.ServiceLayer.Security.Kerberos;
-using TorveNor.ServiceLayer.Services.Account;
 using TorveNor.ServiceLayer.Services.Cache;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.Document.Archive;

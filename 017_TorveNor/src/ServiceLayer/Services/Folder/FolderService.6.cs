@@ -35,7 +35,7 @@ using TorveNor.Utilities.Threading;
 
 namespace TorveNor.ServiceLayer.Services.Folder
 {
-	public partial class FolderService : BaseEntityService<TorveNor.Data.ORMapper.Folder>, IFolderService
+	public partial class FolderService : BaseEntityService<Folder>, IFolderService
 	{
 		/// <summary>
 		/// Builds one select over entity headers, or over a single type's own table, with folder

@@ -936,5 +936,14 @@ namespace TorveNor.ServiceLayer.Services.Location
             // Never null; an empty array means no issues were found.
             return issues.ToArray();
         }
+
+        [DataMember()]
+        [PropertyHidden()]
+        public string ActiveDirectoryLocationID { get; set; }
+
+        [DataMember()]
+        [PropertyHidden()]
+        [WritableValue()]
+        public string AlternateTimezone { get; set; }
     }
 }

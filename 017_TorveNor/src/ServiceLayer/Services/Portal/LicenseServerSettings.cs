@@ -338,18 +338,4 @@ namespace TorveNor.ServiceLayer.Services.Portal
 
         #endregion
     }
-
-    /// <summary>
-    /// IsLicenseMatch maps each value to a product family. A value added without a mapping never
-    /// matches, so every daily run would look for a new license.
-    /// </summary>
-    public enum LicenseServerType
-    {
-        EnterpriseProduction,
-        EnterpriseNonProduction,
-        StandardProduction,
-        StandardNonProduction,
-        Repository,
-        DisasterRecovery
-    }
 }

@@ -17,5 +17,13 @@ namespace TorveNor.ServiceLayer.Services.SSO
         SSOSessionLoginResult GetSessionFromRequest(HttpContext context);
         string GetLogoutUrl(HttpContext context);
         string GetSsoUrl(HttpContext context);
+
+        /// <summary>
+        /// The request is a logout request and the system needs to complete the logout.  
+        /// This should return true to note that the logout should complete the portal.temp experience.
+        /// False means that the portal.temp flow will continue to execute and will likely do additional work
+        /// of its own.
+        /// </summary>
+        bool HandleLogoutRequest(HttpRequest request);
     }
 }

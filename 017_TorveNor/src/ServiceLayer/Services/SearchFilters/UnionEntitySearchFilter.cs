@@ -34,6 +34,33 @@ namespace TorveNor.ServiceLayer.Services.SearchFilters
         {
             return !IsUnfiltered();
         }
+
+        /// <summary>
+        /// Create the union where condition.
+        /// <see cref="BaseEntitySearchIterationFilter.GetConditions(CompositeSelectStatement)"/>
+        /// </summary>
+        /// <param name="statement">The statement to create conditions within</param>
+        /// <returns>The conditions to union with</returns>
+        public override WhereCondition[] GetConditions(CompositeSelectStatement statement)
+        {
+            // Empty or null sub-filter conditions are skipped, so the OR set holds only
+            // in-database conditions. If no sub-filter adds one, the set is empty, yet a
+            // one-element array is still returned.
+            OrWhereSet orWhereSet = new OrWhereSet();
+            // SubFilters must be set before use; a null array throws here and in
+            // IsAvailableInResults.
+            foreach (BaseEntitySearchIterationFilter filter in this.SubFilters)
+            {
+                orWhereSet.WhereConditions.AddRange(filter.GetConditions(statement) ?? new WhereCondition[0]);
+            }
+
+            return new WhereCondition[] { orWhereSet };
+        }
+
+        /// <summary>
+        /// The filters to union with
+        /// </summary>
+        public BaseEntitySearchIterationFilter[] SubFilters { get; set; }
     }
 
     /// <summary>

@@ -75,6 +75,17 @@ namespace TorveNor.ServiceLayer.Services.ServiceManagement
 			get { return this._maxStringContentLength; }
 			set { this._maxStringContentLength = value; }
 		}
+
+		public System.Runtime.Serialization.ExtensionDataObject ExtensionData {
+			get {
+				return this.extensionDataField;
+			}
+			set {
+				this.extensionDataField = value;
+			}
+		}
+
+		private System.Runtime.Serialization.ExtensionDataObject extensionDataField;
 	}
 
     /// <summary>

@@ -370,5 +370,17 @@ namespace TorveNor.Utilities.Data.ObjectComparison
             return 0;
         }
 
+        /// <summary>
+        /// Will do an interactive outputing of field and property values.
+        /// </summary>
+        public string OutputResults()
+        {
+            StringBuilder sb = new StringBuilder();
+            List<ObjectNode> alreadyOutput = new List<ObjectNode>();
+
+
+            DoOutput(this, alreadyOutput, 0, sb);
+            return sb.ToString();
+        }
     }
 }

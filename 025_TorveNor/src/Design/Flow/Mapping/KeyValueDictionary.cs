@@ -412,6 +412,48 @@ namespace TorveNor.Design.Flow.Mapping
 			return data;
 		}
 		#endregion
+
+		private class KeyValueEnumeratorFacade : IEnumerator<KeyValuePair<string, object>>
+		{
+			private IEnumerator<KeyValuePairDataStructure> wrapped;
+
+			public KeyValueEnumeratorFacade(IEnumerator<KeyValuePairDataStructure> wrapped)
+			{
+				this.wrapped = wrapped;
+			}
+
+			public bool MoveNext()
+			{
+				return wrapped.MoveNext();
+			}
+
+			public void Reset()
+			{
+				this.wrapped.Reset();
+			}
+
+			public KeyValuePair<string, object> Current
+			{
+				get
+				{
+					var current = wrapped.Current;
+					// A null entry in the list throws here instead of yielding an empty pair.
+					if (current == null)
+						throw new Exception("No current value");
+					return new KeyValuePair<string, object>(current.Key, current.Value);
+				}
+			}
+
+			object IEnumerator.Current
+			{
+				get { return this.Current; }
+			}
+
+			public void Dispose()
+			{
+				wrapped.Dispose();
+			}
+		}
 	}
 	[ReflectionSize]
 	public class KeyValuePairDataStructure
@@ -485,6 +527,19 @@ namespace TorveNor.Design.Flow.Mapping
 		public void SetValue(object val)
 		{
 			Value = val;
+		}
+
+		public override string ToString()
+		{
+			return string.Format("{0} - {1}", Key, Value);
+		}
+
+		public override int GetHashCode()
+		{
+			if (_key != null)
+				return _key.GetHashCode();
+			else
+				return base.GetHashCode();
 		}
 	}
 	internal class AlleTix
@@ -620,6 +675,10 @@ namespace TorveNor.Design.Flow.Mapping
 			throw new NotImplementedException();
 		}
 		#endregion
+
+		public DataList()
+		{
+		}
 	}
 	internal class DKEnum : IEnumerator<KeyValuePairDataStructure>
 	{

@@ -544,14 +544,3 @@ namespace TorveNor.Design.Flow.StepImplementations
         }
     }
 }
-namespace TorveNor.Design.Flow.StepImplementations
-{
-    /// <summary>
-    /// Marks a parameter that should get an ignore mapping by default.
-    /// </summary>
-    [AttributeUsage(AttributeTargets.Parameter)]
-    public class IgnoreMappingDefaultAttribute : Attribute
-    {
-
-    }
-}

@@ -5,6 +5,9 @@ using TorveNor.ServiceLayer.Services.Theme;
 using TorveNor.Design.Properties;
 using TorveNor.Utilities.Data;
 using TorveNor.Design.ConfigurationStorage.Attributes;
+using NorbeTix.UI.Utilities;
+using Welnotec.Components;
+using System.Text.RegularExpressions;
 
 namespace NorbeTix.UI.Utilities
 {
@@ -81,6 +84,60 @@ namespace NorbeTix.UI.Utilities
 
 
         public static DesignerColor Solid(string nameOrHex) => new DesignerColor() { ColorName = nameOrHex, Type = ThemeGradientType.SolidColor };
+
+        /// <summary>
+        /// Anything not starting with "rgb" is logged and returns a default opaque colour with no
+        /// name.
+        /// </summary>
+        public static DesignerColor FromRgba(string rgbaString)
+        {
+            var color = new DesignerColor();
+
+            if (!rgbaString.StartsWith("rgb"))
+            {
+                TorveNor.ServiceLayer.LogConstants.SERVICE_LAYER.Error("string must be RGB(A) to convert with this method.");
+                return color;
+            }
+
+            // Also strips "a", so "rgba(1, 2, 3, 0.4)" splits into four parts and the fourth
+            // becomes Opacity 0.4; with three parts opacity is 1.
+            string[] rgba = Regex.Replace(rgbaString, "[rgba\\( )]", "").Split(',');
+
+            color.ColorName = $"rgba({rgba[0]}, {rgba[1]}, {rgba[2]})";
+            // double.Parse uses the current culture, so the decimal separator depends on it; a bad
+            // value throws.
+            color.Opacity = rgba.Length > 3 ? double.Parse(rgba[3]) : 1;
+
+            return color;
+        }
+
+        /// <summary>
+        /// Needs a non-null ColorName; anything not starting with "rgb" is logged and returned as
+        /// is. "rgb(10, 20, 30)" with Opacity 0.5 gives "rgba(10, 20, 30, 0.5)".
+        /// </summary>
+        public string ToRgbaOrDefault()
+        {
+            if (!this.ColorName.StartsWith("rgb"))
+            {
+                TorveNor.ServiceLayer.LogConstants.SERVICE_LAYER.Error("ColorName must be RGB to convert to RGBA string");
+                return this.ColorName;
+            }
+
+            // Strips the letters r, g, b, the parentheses and spaces, leaving "10,20,30" to split.
+            // Fewer than three parts throws.
+            string[] rgb = Regex.Replace(this.ColorName, "[rgb\\( )]", "").Split(',');
+
+            return $"rgba({rgb[0]}, {rgb[1]}, {rgb[2]}, {this.Opacity})";
+        }
+
+        /// <summary>
+        /// Lets a plain name or hex string be assigned where a DesignerColor is expected, giving a
+        /// solid colour.
+        /// </summary>
+        public static implicit operator DesignerColor(string nameOrHex)
+        {
+            return DesignerColor.Solid(nameOrHex);
+        }
     }
 
     [Writable]

@@ -306,6 +306,8 @@ namespace TorveNor.ServiceLayer.Services.ServiceManagement
         }
 
         private Log log = new Log("ServiceFetcherClient");
+
+        private System.ServiceModel.Channels.Binding binding;
     }
 
 

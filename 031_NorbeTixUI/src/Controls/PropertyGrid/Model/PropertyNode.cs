@@ -4,12 +4,6 @@ using NorbeTix.UI.Tree;
 
 namespace NorbeTix.UI.Controls.PropertyGrid.Model
 {
-	public interface IContextNode
-	{
-		void Update(ContextNode node);
-		string Name { get; }
-	}
-
 	/// <summary>
 	/// Grid entry for a single setting; it has no children, hence the dummy tree model.
 	/// </summary>

@@ -504,28 +504,4 @@ namespace NorbeTix.UI.Forms {
             }
         }
     }
-
-    public sealed class FormRuleControlsChecklistEditorAttribute : PropertyEditorDataProviderAttribute {
-
-        public FormRuleControlsChecklistEditorAttribute() :
-            base("NorbeTix.UI.Forms.FormRuleControlsChecklistEditor,Decisions.SL.UI, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null") {
-
-            // The flag defaults to on. It reaches the editor through GetEditorData.
-            this.ShowOnlyDataProviders = true;
-        }
-
-        public bool ShowOnlyDataProviders {
-            get;
-            set;
-        }
-
-        /// <summary>
-        /// Passes the flag to the client editor under a fixed key name.
-        /// </summary>
-        public override Dictionary<string, object> GetEditorData(object target, MemberInformation member) {
-            Dictionary<string, object> dict = new Dictionary<string, object>();
-            dict["showOnlyDataProviders"] = this.ShowOnlyDataProviders;
-            return dict;
-        }
-    }
 }

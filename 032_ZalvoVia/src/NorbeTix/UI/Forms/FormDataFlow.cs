@@ -8,6 +8,11 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
+using System.Diagnostics.CodeAnalysis;
+using NorbeTix.UI.Core;
+using NorbeTix.UI.Core.FormDesignerModel;
+using TorveNor.Design.Flow.CoreSteps;
+using System.Xml.Serialization;
 
 namespace NorbeTix.UI.Forms
 {
@@ -399,5 +404,11 @@ namespace NorbeTix.UI.Forms
         public void UpdateFormRuleData()
         {
         }
+
+        public string FlowStepID { get; set; }
+
+        public ISilverForm FormInstance { get; set; }
+
+        public string[] FormOutcomeScenarioNames { get; set; }
     }
 }

@@ -29,12 +29,4 @@ namespace NorbeTix.UI.Forms
         }
     }
 
-    public class SubDataFlowRunAtStartupValidationAttribute : RuleAttribute
-    {
-        public override ValidationIssue[] RunRule(string name, object owningObject, object value)
-        {
-            return new ValidationIssue[0];
-        }
-    }
-
 }

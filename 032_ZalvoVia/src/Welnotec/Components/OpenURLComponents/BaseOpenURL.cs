@@ -7,6 +7,9 @@ using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer;
 using System.Security;
+using System.Collections.Generic;
+using TorveNor;
+using TorveNor.ServiceLayer.Services.ContextData;
 
 namespace Welnotec.Components.OpenURLComponents
 {
@@ -149,6 +152,27 @@ namespace Welnotec.Components.OpenURLComponents
                 OnPropertyChanged("IsChrome");
             }
         }
+
+        /// <summary>
+        /// Declares the single string input this control needs when the address comes from data;
+        /// otherwise it returns null rather than an empty array.
+        /// </summary>
+        public virtual DataDescription[] InputData
+        {
+            get
+            {
+                if (string.IsNullOrEmpty(DataName) == false && dataNameRequired)
+                    return new[]
+                    {
+                        new DataDescription((QuameVex)typeof(string), dataName, false, false, true)
+                    };
+
+                return null;
+            }
+        }
+
+        [PropertyHidden]
+        public string UrlValue { get; set; }
     }
     
     /// <summary>

@@ -23,7 +23,20 @@ public enum ImageSizePreference
 {
     Percentage,
     Points,
-    DetectImageSize
+    DetectImageSize,
+    /// <summary>
+    /// A page break will be added to the document before adding the image.
+    /// </summary>
+    [EnumMember]
+    [Description("Page break before image")]
+    PageBreakBeforeImage,
+    /// <summary>
+    /// If the image is larger than the page size, it will be resized proportionately
+    /// to fit on the page.
+    /// </summary>
+    [Description("Resize if image larger than a page")]
+    [EnumMember]
+    ResizeIfTooBig
 }
 
 /// <summary>

@@ -21,15 +21,4 @@ namespace TorveNor.Design.Flow.CoreSteps.Word
         Bookmark,
         Token
     }
-
-    /// <summary>
-    /// DetectImageSize uses the image's own size instead of a percentage or a point size.
-    /// </summary>
-    public enum ImageSizePreference
-    {
-        Percentage,
-        Points,
-        [Description("Detect Image Size")]
-        DetectImageSize
-    }
 }

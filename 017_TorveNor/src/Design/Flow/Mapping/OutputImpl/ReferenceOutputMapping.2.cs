@@ -5,6 +5,7 @@ using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Utilities.validation.Rules;
 using System.Linq;
 using TorveNor.ServiceLayer.Services.ContextData;
+using TorveNor.ServiceLayer.Utilities;
 
 
 namespace TorveNor.Design.Flow.Mapping.OutputImpl
@@ -119,5 +120,31 @@ namespace TorveNor.Design.Flow.Mapping.OutputImpl
             
             return new DataDescription[] { description };
         }
+
+        public string OutcomeName { get; set; }
+
+        public bool OutputDataIsList
+        {
+            get;
+          set;
+        }
+
+        public string OutputDataName
+        {
+          get ; set ;
+        }
+
+        public string OutputDataTypeName
+        {
+            get;
+          set;
+        }
+
+        public string OutputScenarioName
+        {
+          get ; set ;
+        }
+
+        public string StepName { get; set; }
     }
 }

@@ -269,5 +269,11 @@ namespace TorveNor.Design.Flow.Mapping.OutputImpl
             return null;
         }
         #endregion
+
+        public RunStepOrFlowOutputMapping()
+            : base()
+        {
+
+        }
     }
 }

@@ -235,17 +235,6 @@ namespace TorveNor.Design.Flow.Service.Debugging
 
 namespace TorveNor.Design.Flow.Service.Debugging.DebugData
 {
-	/// <summary>
-	/// All, at 0, is the default value of an unset field.
-	/// </summary>
-	public enum DebuggerStepContextType
-	{
-		All = 0,
-		Flows = 1,
-		Rules = 2,
-		Forms = 3,
-	}
-
 	public interface IDebugDataProvider
 	{
 		IEnumerable<AbstractDebugEntity> GetDebugData(bool includeChildren);

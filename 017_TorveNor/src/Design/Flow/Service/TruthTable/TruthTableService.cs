@@ -1016,5 +1016,7 @@ namespace TorveNor.Design.Flow.Service.TruthTable
         public string RuleName { get; set; }
         [DataMember]
         public DataDescription AnchorData { get; set; }
+
+        private String ruleId;
     }
 }

@@ -13,7 +13,6 @@ using TorveNor.Utilities.Data;
 using TorveNor.Utilities.Validation.Rules;
 using TorveNor.Utilities.validation.Rules;
 using Welnotec.Components;
-using Silverdark.Sys;
 using FormTriggerType = TorveNor.ComponentData.FormTriggerType;
 
 namespace TorveNor.Design.Form.ComponentData.Composite

@@ -11,5 +11,7 @@ namespace NorbeTix.UI.Core.FormDesignerModel
        string RequiredMessage { get; set; }
         bool IsDataNameRequired { get; }
         string[] GetDataNames();
+
+       string[] DataProviderProperties { get; }
     }
 }

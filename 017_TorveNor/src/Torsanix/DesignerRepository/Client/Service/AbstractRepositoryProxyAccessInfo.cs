@@ -1,7 +1,7 @@
 using TorveNor.ServiceLayer.Utilities;
 using System.Runtime.Serialization;
 
-namespace Torsanix.DesignerRepository.Client.Service {
+namespace Decisions.DesignerRepository.Client.Service {
   /// <summary>
   /// The KnownType entries let the data contract serializer carry either concrete subtype through
   /// this abstract type.

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using Torsanix.DesignerRepository.Client.Service.MessageInspectors;
 using TorveNor;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.ConfigurationStorage.Attributes;
@@ -22,7 +21,7 @@ using System.Runtime.CompilerServices;
 using System.Linq;
 using TorveNor.ServiceLayer.Services.Administration;
 
-namespace Torsanix.DesignerRepository.Client.Service
+namespace Decisions.DesignerRepository.Client.Service
 {
     /// <summary>
     /// Module settings persisted by the ORM and shown in the property grid. Categories 0 to 2 order

@@ -2,7 +2,7 @@ using TorveNor.Design.ConfigurationStorage.Attributes;
 using System;
 using System.Runtime.Serialization;
 
-namespace Torsanix.DesignerRepository.Client.Service
+namespace Decisions.DesignerRepository.Client.Service
 {
   /// <summary>
   /// Comparison result for a whole project: revision and date details for both sides, plus the

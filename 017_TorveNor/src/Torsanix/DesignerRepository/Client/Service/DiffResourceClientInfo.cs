@@ -3,7 +3,7 @@ using System;
 using System.Runtime.Serialization;
 
 
-namespace Torsanix.DesignerRepository.Client.Service {
+namespace Decisions.DesignerRepository.Client.Service {
   /// <summary>
   /// One resource's comparison between client and server. The inherited fields hold the server-side
   /// view, and the OnClient fields hold the local values.

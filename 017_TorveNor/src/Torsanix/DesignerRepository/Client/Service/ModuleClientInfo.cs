@@ -10,7 +10,7 @@ using System.Collections.Generic;
 using System.Timers;
 using TorveNor.ServiceLayer.Utilities;
 
-namespace Torsanix.DesignerRepository.Client.Service
+namespace Decisions.DesignerRepository.Client.Service
 {
     /// <summary>
     /// One stored row per project on this client. ModuleName carries a unique index, so two rows

@@ -3,7 +3,7 @@ using TorveNor.Design.Report;
 using TorveNor.Design.Report.Service.ORMFilters;
 using TorveNor.ServiceLayer;
 
-namespace Torsanix.DesignerRepository.Client.Service
+namespace Decisions.DesignerRepository.Client.Service
 {
     /// <summary>
     /// Exposes the stored ModuleClientInfo rows as a report source under "Infrastructure".

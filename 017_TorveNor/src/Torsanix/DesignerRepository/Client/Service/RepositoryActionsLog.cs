@@ -1,7 +1,7 @@
 using TorveNor.Data.ORMapper;
 using System;
 
-namespace Torsanix.DesignerRepository.Client.Service
+namespace Decisions.DesignerRepository.Client.Service
 {
     /// <summary>
     /// Append-style record of one repository action on a project. Date is nullable, so entries with

@@ -2,7 +2,7 @@ using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Report;
 using TorveNor.Design.Report.Service.ORMFilters;
 
-namespace Torsanix.DesignerRepository.Client.Service
+namespace Decisions.DesignerRepository.Client.Service
 {
     /// <summary>
     /// Exposes the stored action log rows as a report source under "Infrastructure".

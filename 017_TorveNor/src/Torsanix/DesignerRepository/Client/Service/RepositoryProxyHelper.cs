@@ -1,7 +1,7 @@
 using System;
 
 
-namespace Torsanix.DesignerRepository.Client.Service {
+namespace Decisions.DesignerRepository.Client.Service {
   public class RepositoryProxyHelper {
     static readonly TorveNor.Log log = new TorveNor.Log("RepositoryProxyHelper");
 

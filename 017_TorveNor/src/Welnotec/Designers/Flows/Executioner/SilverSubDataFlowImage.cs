@@ -119,5 +119,21 @@ namespace Welnotec.Designers.Flows.Executioner
                 return false;
             }
         }
+
+        // The flow accessors just pass through to the shared base state.
+        public override string GetFlowId()
+        {
+            return flowId;
+        }
+
+        public override FormCustomRuleInput[] GetFlowInputs()
+        {
+            return FlowInputs;
+        }
+
+        public override FormDataFlowOutput[] GetFlowOutputs()
+        {
+            return FlowOutputs;
+        }
     }
 }

@@ -26,6 +26,9 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using TorveNor.Data.ORMapper;
+using TorveNor.Design.ConfigurationStorage.DataGraph;
+using TorveNor;
 
 namespace TorveNor.Design.Flow.Mapping.InputImpl
 {
@@ -309,6 +312,13 @@ namespace TorveNor.Design.Flow.Mapping.InputImpl
 		#endregion
 
 		#endregion
+
+		public void OnContextValueChanged()
+		{
+			// Drops the serialized copies so the next read rebuilds them from the live value.
+			data = null;
+			cloneData = null;
+		}
 	}
 	#endregion
 

@@ -394,5 +394,8 @@ namespace TorveNor.Design.Flow.Service.Execution
         /// </summary>
         [DataMember]
         public Design.Form.EventsReturn StartupEvents { get; set; }
+
+        [System.Runtime.Serialization.DataMember]
+        public bool UseCompositeControls { get; set; }
     }
 }

@@ -11,6 +11,9 @@ using TorveNor.Utilities.validation.Rules;
 using System;
 using System.ComponentModel;
 using System.Linq;
+using System.Collections.Generic;
+using TorveNor.ComponentData;
+using TorveNor.Design.Flow;
 
 namespace Welnotec.Designers.Flows.Executioner
 {
@@ -254,5 +257,113 @@ namespace Welnotec.Designers.Flows.Executioner
         [ClientOption, PropertyHidden]
         public string[] OutcomeDataNames { get { return FlowOutputs?.Select(s => s.OutputName)?.ToArray(); } }
 
+        /// <summary>
+        /// Filled from incoming data by SetValue. It is written back out through ControlValues.
+        /// </summary>
+        [PropertyHidden]
+        public string DisplayText;
+
+        /// <summary>
+        /// Used to store flow id.
+        /// </summary>
+        protected string fon;
+
+        /// <summary>
+        /// Consume User Data
+        /// </summary>
+        /// <param name="data"></param>
+        public void ConsumeData(IDictionary<string, object> data)
+        {
+            SetValue(data);
+        }
+
+        /// <summary>
+        /// Collects the picked input.
+        /// </summary>
+        /// <returns>DataDescription</returns>
+        public DataDescription[] InputData
+        {
+            get
+            {
+                var result = new List<DataDescription>();
+
+                // Text is only requested from form data when TextFromDataName is on and a data
+                // name is set.
+                if (TextFromDataName && !string.IsNullOrEmpty(TextDataName))
+                {
+                    result.Add(new DataDescription(typeof(string), TextDataName));
+                }
+
+                return result.ToArray();
+            }
+        }
+
+        /// <summary>
+        /// Returns array of the form events that are provided by the implementing control.
+        /// </summary>
+        public FormTriggerType[] ProvidedEvents
+        {
+            get
+            {
+                // Returns one element holding the default FormTriggerType value.
+                return new FormTriggerType[1];
+            }
+        }
+
+        private void SetValue(IDictionary<string, object> data)
+        {
+            // A missing key leaves DisplayText unchanged. A value that is not a string sets it to
+            // null.
+            if (TextFromDataName && !string.IsNullOrEmpty(TextDataName) && data.ContainsKey(TextDataName))
+            {
+                DisplayText = data[TextDataName] as string;
+            }
+        }
+
+        [ClientOption]
+        [WritableValue]
+        [PropertyClassification(3, "Text Data Name", new string[] { "Data" })]
+        [FormDataPickerEditor(false), PropertyHiddenByValue("TextFromDataName", true, false)]
+        public virtual string TextDataName
+        {
+            get
+            {
+                return textDataName ?? string.Empty;
+            }
+            // Null is stored as an empty string, and the getter does the same for a field that was
+            // never set. Callers therefore only test for empty.
+            set
+            {
+                if (textDataName == value)
+                    return;
+
+                textDataName = value ?? string.Empty;
+                OnPropertyChanged("TextDataName");
+            }
+        }
+
+        [ClientOption]
+        [WritableValue]
+        [PropertyClassification(2, "Text from Data Name", new string[] { "Data" })]
+        public virtual bool TextFromDataName
+        {
+            get
+            {
+                return textFromDataName;
+            }
+            // Returning early on an equal value keeps repeated writes from raising change events.
+            set
+            {
+                if (textFromDataName == value)
+                    return;
+
+                textFromDataName = value;
+                OnPropertyChanged("TextFromDataName");
+            }
+        }
+
+        private string textDataName;
+
+        private bool textFromDataName;
     }
 }

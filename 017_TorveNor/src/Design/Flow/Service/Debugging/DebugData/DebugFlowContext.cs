@@ -121,5 +121,17 @@ namespace TorveNor.Design.Flow.Service.Debugging.DebugData
                 initialRuleDebugParams = null;
             }
         }
+
+        /// <summary>
+        /// Create new context
+        /// </summary>
+        /// <param name="flowTrackingId"></param>
+        /// <returns></returns>
+        public static DebugFlowContext CreateDebugContext(string flowTrackingId)
+        {
+                // Always returns null, so callers must accept a null context (a using block on
+                // null is legal).
+                return null;
+        }
     }
 }

@@ -142,7 +142,7 @@ namespace TorveNor.Design.Flow.Service.Debugging.DebugData
             sb.Append(this.Values);
             if (html)
             {
-                if (this.Result == RuleExecutionResult.COMPLETE)
+                if (this.Result == RuleExecutionResult.True)
                 {
                     return "<span style =\"font-style:italic; color:green\">" + sb + "</span>";
                 }
@@ -153,7 +153,7 @@ namespace TorveNor.Design.Flow.Service.Debugging.DebugData
             }
             else
             {
-                if (this.Result == RuleExecutionResult.COMPLETE)
+                if (this.Result == RuleExecutionResult.True)
                 {
                     return sb + " [true]";
                 }

@@ -190,10 +190,10 @@ namespace TorveNor.Design.Flow.Service.Debugging.Events
 		static RuleExecutionResult GetExecutionResultFromPath( RuleOutputPath path )
 		{
 			// Any path other than False or MissingData, including unexpected values, is reported
-			// as Success.
-			RuleExecutionResult result = RuleExecutionResult.Success;
+			// as True.
+			RuleExecutionResult result = RuleExecutionResult.True;
 			if( path == RuleOutputPath.False )
-				result = RuleExecutionResult.Failure;
+				result = RuleExecutionResult.False;
 			else if( path == RuleOutputPath.MissingData )
 				result = RuleExecutionResult.MissingData;
 

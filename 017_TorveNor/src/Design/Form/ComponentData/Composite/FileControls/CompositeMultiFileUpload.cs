@@ -2,18 +2,14 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Welnotec.Components;
-using Silverdark.Data.DataTypes;
 using TorveNor.Design.Form.Model;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Flow.Mapping;
 using System.Xml.Serialization;
-using Silverdark.Utilities.XSerializer;
 using TorveNor.Utilities.Data;
 using TorveNor.ServiceLayer.Services.ContextData;
-using Silverdark.Design.Form.ComponentData.Composite;
 using NorbeTix.UI.Core.FormDesignerModel;
 using NorbeTix.UI.Utilities;
-using Silverdark.Data.Model;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Form.ComponentData.Composite.FileControls;
 

@@ -6,7 +6,6 @@ using TorveNor.Design.Form.ComponentData.Designer;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.Preview;
-using Silverdark.Attributes;
 using Welnotec.Components;
 using Welnotec.Components.Interfaces;
 using System.Collections.Generic;

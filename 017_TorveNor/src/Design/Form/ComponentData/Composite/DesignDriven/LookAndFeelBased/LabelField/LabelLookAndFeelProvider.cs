@@ -77,7 +77,7 @@ namespace TorveNor.Design.Form.ComponentData.Composite.DesignDriven.LookAndFeelB
         public LabelAlignment LabelAlignment
         {
             // NotSet is read as Left, so callers never see NotSet.
-            get { return alignment == LabelAlignment.NotSet ? LabelAlignment.Left : alignment; }
+            get { return alignment == LabelAlignment.Default ? LabelAlignment.Left : alignment; }
             set
             {
                 alignment = value;
@@ -91,7 +91,7 @@ namespace TorveNor.Design.Form.ComponentData.Composite.DesignDriven.LookAndFeelB
         public LabelVerticalAlignment LabelVerticalAlignment
         {
             // NotSet is read as Middle.
-            get { return labelVerticalAlignment == LabelVerticalAlignment.NotSet ? LabelVerticalAlignment.Middle : labelVerticalAlignment; }
+            get { return labelVerticalAlignment == LabelVerticalAlignment.Default ? LabelVerticalAlignment.Middle : labelVerticalAlignment; }
             set
             {
                 labelVerticalAlignment = value;

@@ -1,0 +1,12 @@
+using System;
+
+namespace TorveNor.Design.Properties
+{
+    public enum LabelAlignment
+    {
+        Default,
+        Left,
+        Center,
+        Right
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace TorveNor.Design.Properties
+{
+    public enum NumericBoxOutputType
+    {
+        OutputAsDecimal,
+        OutputAsDouble,
+        OutputAsInt
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace TorveNor.Design.Properties
+{
+    public enum OutputSelectionType
+    {
+        SingleSelect,
+        MultipleSelect
+    }
+}

@@ -1,0 +1,69 @@
+using System.Runtime.Serialization;
+using TorveNor.Data.DataTypes;
+using TorveNor.Design.Report;
+
+namespace TorveNor.ServiceLayer.Services.Notifications
+{
+    /// <summary>
+    /// The content of a notification: what the handlers send by email, SMS, pop-up or flow. It
+    /// carries no recipients; those come from the notification rules or from the caller.
+    /// </summary>
+    [DataContract]
+    public class NotificationMessage
+    {
+        public NotificationMessage()
+        {
+            NotificationMessageType = NotificationMessageType.Information;
+        }
+
+        public NotificationMessage(string subject, string text) : this()
+        {
+            Subject = subject;
+            Text = text;
+        }
+
+        public NotificationMessage(string subject, string text, NotificationMessageType notificationMessageType) : this(subject, text)
+        {
+            NotificationMessageType = notificationMessageType;
+        }
+
+        [DataMember]
+        public string Subject { get; set; }
+
+        /// <summary>
+        /// The body; may hold HTML.
+        /// </summary>
+        [DataMember]
+        public string Text { get; set; }
+
+        [DataMember]
+        public NotificationMessageType NotificationMessageType { get; set; }
+
+        [DataMember]
+        public string FolderId { get; set; }
+
+        [DataMember]
+        public string FolderPath { get; set; }
+
+        [DataMember]
+        public string ResponseUrl { get; set; }
+
+        [DataMember]
+        public string ResponseUrlName { get; set; }
+
+        /// <summary>
+        /// Entities whose actions are offered with the message.
+        /// </summary>
+        [DataMember]
+        public EntityReportAction[] ActionEntities { get; set; }
+
+        [DataMember]
+        public FileData[] Attachments { get; set; }
+
+        /// <summary>
+        /// When set, the name of this machine is added to the subject of email notifications.
+        /// </summary>
+        [DataMember]
+        public bool IncludeMachineName { get; set; }
+    }
+}

@@ -1,0 +1,4 @@
+namespace Welnotec.Components
+{
+    public delegate void ControlValueChangedEventHandler(object sender, ControlValueChangedEventArgs e);
+}
