@@ -11,11 +11,6 @@ using System.Threading;
 using TorveNor.Utilities;
 using TorveNor.ServiceLayer;
 using TorveNor.Utilities.Data;
-using TorveNor.ServiceLayer.Services.Logging;
-using TorveNor.Utilities.Logging;
-using TorveNor.Design.Properties;
-using TorveNor.Design.Properties.Attributes;
-using System.Runtime.Serialization;
 
 namespace TorveNor
 {
@@ -1199,24 +1194,6 @@ namespace TorveNor
                 // opens a fresh one if it is turned back on.
                 if (!value) extraWriter = null;
             }
-        }
-
-        public ValidationIssue[] GetValidationIssues() {
-            List<ValidationIssue> issues = new List<ValidationIssue>();
-
-            if (string.IsNullOrEmpty(CategoryName)) {
-                issues.Add(new ValidationIssue(this, "CategoryName can not be empty", "", BreakLevel.Fatal, "CategoryName"));
-            }
-
-            // Both null and empty level lists are fatal, because either one disables all logging
-            // for the category.
-            if (CategoryLevels == null || !CategoryLevels.Any())
-            {
-                issues.Add(new ValidationIssue(this, "Please select any level", "", BreakLevel.Fatal, "CategoryLevels"));
-            }
-
-
-            return issues.ToArray();
         }
 
         public override string ToString() {

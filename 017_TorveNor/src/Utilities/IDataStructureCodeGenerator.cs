@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using TorveNor.Data.DataTypes;
 using TorveNor.Design.DataStructure;
 using TorveNor.ServiceLayer;
-using TorveNor.ServiceLayer.Services.CodeBucket;
 
 namespace TorveNor.Utilities
 {

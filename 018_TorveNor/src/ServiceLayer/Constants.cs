@@ -3,7 +3,6 @@ using System.Linq;
 
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services;
-using TorveNor.Design.DataStructure;
 
 namespace TorveNor.ServiceLayer
 {

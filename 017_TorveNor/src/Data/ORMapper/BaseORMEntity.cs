@@ -1,10 +1,9 @@
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.ServiceLayer.Services.AuditService;
+using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities.Data;
 using TorveNor.ServiceLayer.Services.ContextData;
 using System;
-using System.Collections.Generic;
-using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
 

@@ -7,6 +7,7 @@ using TorveNor.Data.DataTypes;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.Document;
 using TorveNor.ServiceLayer.Services.Folder;
+using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
 
 namespace Decisions.DesignerRepository

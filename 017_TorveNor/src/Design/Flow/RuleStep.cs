@@ -25,11 +25,8 @@ using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Utilities;
 using TorveNor.Utilities.Profiler;
 using NorbeTix.UI.Utilities;
-using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Utilities.Data;
-using System.Collections;
 using System.ComponentModel;
-using System.Text;
 
 namespace TorveNor.Design.Flow
 {
@@ -1672,22 +1669,6 @@ namespace TorveNor.Design.Flow
 
         public string GetConverterAnchorInfo(string elementRegistrationId) => "[converter flow]";
 
-        internal RuleStepDisplayData GetDisplayData(bool cache = false)
-        {
-          Dictionary<string, RuleStepDisplayData> stepDisplayDataCache = RuleStep.displayDataCache;
-          if (cache && stepDisplayDataCache == null)
-          {
-            stepDisplayDataCache = new Dictionary<string, RuleStepDisplayData>();
-            RuleStep.displayDataCache = stepDisplayDataCache;
-          }
-          RuleStepDisplayData ruleStepDisplayData;
-          // This lookup reads the static field, not the local. With cache set to true it has just been
-          // created, so the call is valid.
-          if (cache && RuleStep.displayDataCache.TryGetValue(this.Rule.Id + this.Id, out ruleStepDisplayData))
-            return ruleStepDisplayData;
-          return this.InitDisplayData(stepDisplayDataCache, cache);
-        }
-
         internal string GetMappedValueInfo(TorveNor.Design.Flow.Mapping.FlowStateData data)
         {
           if (this.isDisabled)
@@ -1720,6 +1701,15 @@ namespace TorveNor.Design.Flow
             // stays unresolved until UpdateAnchorDataByPath is called.
             this.AnchorData = DataUtilities.GetDataDescription(RuleEngine.GetRuleStepInputs(this, (string) null), value, DataDescriptionType.Read);
           }
+        }
+
+        private void OnTrueActionPropertyChanged(object sender, PropertyChangedEventArgs args)
+        {
+          // Events from steps no longer in the list are ignored. This guards against a handler that
+          // stays attached after the array has been replaced.
+          if (!(sender is RuleStep) || !((IEnumerable<RuleStep>) (this.trueActions ?? new RuleStep[0])).Contains<RuleStep>((RuleStep) sender))
+            return;
+          this.OnPropertyChanged("TrueActions");
         }
 
         [PropertyHidden]
@@ -1776,15 +1766,6 @@ namespace TorveNor.Design.Flow
           if (!(sender is RuleStep) || !((IEnumerable<RuleStep>) (this.falseActions ?? new RuleStep[0])).Contains<RuleStep>((RuleStep) sender))
             return;
           this.OnPropertyChanged("FalseActions");
-        }
-
-        private void OnTrueActionPropertyChanged(object sender, PropertyChangedEventArgs args)
-        {
-          // Events from steps no longer in the list are ignored. This guards against a handler that
-          // stays attached after the array has been replaced.
-          if (!(sender is RuleStep) || !((IEnumerable<RuleStep>) (this.trueActions ?? new RuleStep[0])).Contains<RuleStep>((RuleStep) sender))
-            return;
-          this.OnPropertyChanged("TrueActions");
         }
     }
 }

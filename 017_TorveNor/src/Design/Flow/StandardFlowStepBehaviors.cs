@@ -12,7 +12,6 @@ using TorveNor.Design.Flow.Service.Execution;
 using TorveNor.Security;
 using System.Threading.Tasks;
 using TorveNor.Design.Flow.StepImplementations;
-using TorveNor.Utilities;
 
 namespace TorveNor.Design.Flow
 {

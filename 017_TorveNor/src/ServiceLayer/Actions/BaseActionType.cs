@@ -6,8 +6,6 @@ using TorveNor.ServiceLayer.Actions.Handlers;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.Utilities;
 using TorveNor.ServiceLayer.Actions.Common;
-using TorveNor.Design.Properties;
-using System.Security.Cryptography;
 using TorveNor.SL;
 
 namespace TorveNor.ServiceLayer.Actions

@@ -18,7 +18,6 @@ using TorveNor.Data.Messaging;
 using TorveNor.Design.Validation;
 using System.Xml.XPath;
 using TorveNor.Data.DataTypes;
-using TorveNor.Utilities;
 
 namespace TorveNor.Utilities.Data
 {
@@ -781,19 +780,6 @@ namespace TorveNor.Utilities.Data
             }
 
             return fieldsMissing.ToArray();
-        }
-
-        /// <summary>
-        /// Translates a merge field string into the final resulting value. For example: "&lt;input name="bob" /&gt;" will become "Robert" where "bob" is a dynamic variable with a value of "Robert".
-        /// </summary>
-        /// <param name="rawInputString">Merge field formatted string.</param>
-        /// <param name="rootObjects">Objects containing dynamic variables.</param>
-        /// <param name="convertDates">A flag indicating whether to convert dates to user time</param>
-        /// <param name="forcedValues">forced values for a certain path</param>
-        /// <returns>A string with merge fields replaced by the resulting contents.</returns>
-        public static string GetRawMergedString(string rawInputString, IDictionary<string, object> rootObjects, bool convertDates = true, Dictionary<string, object> forcedValues = null)
-        {
-            return GetRawMergedString(rawInputString, rootObjects.Select(p => new DataPair() { Name = p.Key, OutputValue = p.Value }).ToArray(), convertDates, forcedValues);
         }
     }
 }

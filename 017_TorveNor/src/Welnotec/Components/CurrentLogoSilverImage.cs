@@ -8,10 +8,8 @@ namespace Welnotec.Components
     using TorveNor.Design.ConfigurationStorage.Loaders;
     using TorveNor.Design.Form;
     using TorveNor.Design.Properties;
-    using System.Collections.Generic;
-    using TorveNor;
-    using TorveNor.Design.Properties.Attributes;
     using TorveNor.Design.Flow.Mapping;
+    using System.Collections.Generic;
 
     /// <summary>
     /// Logo image component with a CSS class and alignment; it uses the ContentBase data-name

@@ -30,8 +30,6 @@ using TorveNor.Utilities.validation.Rules;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Xml.Serialization;
-using System.Reflection;
 
 namespace Welnotec.Components
 {
@@ -1381,12 +1379,6 @@ namespace Welnotec.Components
                 return inputData.ToArray();
             }
         }
-
-        [ClientOption]
-        public string LineNumberDefaultBackgroundStyle => GenerateBackgroundStyle(this.DefaultBackgroundColor);
-
-        [ClientOption]
-        public string LineNumberSelectedBackgroundStyle => GenerateBackgroundStyle(this.SelectionBackgroundColor);
 
         [ClientOption]
         public string NumberLabelTextAlign => this.LabelAlignment.ToString().ToLower();

@@ -11,10 +11,6 @@ using TorveNor.Design.Form.ValidationIssues;
 using Newtonsoft.Json;
 using NorbeTix.UI.Utilities;
 using TorveNor.ServiceLayer;
-using NorbeTix.UI.Core.FormDesignerModel;
-using NorbeTix.UI.Core;
-using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.ServiceLayer.Services.Portal;
 
 namespace Welnotec.Components
 {
@@ -582,19 +578,6 @@ namespace Welnotec.Components
             {
                 Data = this.ClientData,
             };
-        }
-
-        [ClientOption]
-        public string Format // Note: this is the dateTime format used by the data picker compenent (from JS)
-        {
-            get
-            {
-                if (string.IsNullOrEmpty(_format))
-                {
-                    _format = GetDateTimeFormat();
-                }
-                return _format;
-            }
         }
 
         /// <summary>

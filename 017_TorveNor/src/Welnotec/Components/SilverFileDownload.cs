@@ -20,12 +20,6 @@ using TorveNor.Design.Properties.Attributes;
 using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Data.ORMapper;
-using TorveNor.ServiceLayer;
-using System.Xml.Serialization;
-using TorveNor.Utilities;
-using System.Xml;
-using TorveNor.Design.ConfigurationStorage;
-using TorveNor.Utilities.validation.Rules;
 
 namespace Welnotec.Components
 {

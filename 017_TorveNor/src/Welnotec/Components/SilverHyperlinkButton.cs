@@ -13,7 +13,6 @@ using TorveNor.Utilities.Data;
 using TorveNor.Utilities.validation.Rules;
 using System;
 using System.Collections.Generic;
-using NorbeTix.UI.Forms;
 
 namespace Welnotec.Components;
 

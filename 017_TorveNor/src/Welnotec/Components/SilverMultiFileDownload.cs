@@ -27,7 +27,6 @@ using TorveNor.ServiceLayer.Services.FileReference;
 using NorbeTix.UI.Core.Controllers;
 using static TorveNor.ServiceLayer.Services.FileReference.FileReferenceService;
 using TorveNor.Utilities;
-using TorveNor.ServiceLayer.Services.Accounts;
 
 namespace Welnotec.Components
 {

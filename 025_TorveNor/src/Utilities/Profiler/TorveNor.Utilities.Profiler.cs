@@ -10,8 +10,6 @@ using TorveNor.Data.DataTypes;
 using TorveNor.ServiceLayer;
 using Newtonsoft.Json;
 using TorveNor.Design.Flow;
-using TorveNor;
-using System.Diagnostics.CodeAnalysis;
 
 namespace TorveNor.Utilities.Profiler
 {

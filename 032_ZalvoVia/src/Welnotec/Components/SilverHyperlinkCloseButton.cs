@@ -4,9 +4,6 @@ using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer;
 using NorbeTix.UI.Forms;
 using NorbeTix.UI.Utilities;
-using NorbeTix.UI.Core.FormDesignerModel;
-using TorveNor.Design.ConfigurationStorage;
-using TorveNor.Design.Form.ComponentData;
 using System;
 
 namespace Welnotec.Components

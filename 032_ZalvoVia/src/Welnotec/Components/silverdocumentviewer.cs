@@ -6,14 +6,8 @@ using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.Security;
 using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Linq;
-using NorbeTix.UI.Core.FormDesignerModel;
-using TorveNor.Design.Flow.Mapping;
-using TorveNor.ServiceLayer.Services.ContextData;
-using TorveNor.ServiceLayer.Services.FileReference;
 using TorveNor.Utilities;
+using System.Collections.Generic;
 
 namespace Welnotec.Components
 {
@@ -301,84 +295,9 @@ namespace Welnotec.Components
 		private bool addAdditionalUrlParameters;
 		private string additionalUrlParameters;
 
-		public void ConsumeData(IDictionary<string, object> data)
-		{
-			// Static input ignores form data for the document, but URL fragments are still
-			// refreshed from the data below.
-			if (StaticInput)
-			{
-				if (documentViewerInputType == DocumentViewerInputType.Document)
-					SetValue(documentId);
-				else
-					SetValue(FileData);
-			}
-			else if (!string.IsNullOrEmpty(DataName) && data != null && data.ContainsKey(DataName))
-			{
-				SetValue(data[DataName]);
-			}
-
-			UpdateUrlFragments(data);
-		}
-
-		public Stream GetFile(string fileId)
-		{
-			// The fileId argument is not used, and the current provider's file is always returned;
-			// the result is null when no document is set.
-			return documentViewerPart?.GetFile();
-		}
-
-		public string GetFileName(string fileId)
-		{
-			return documentViewerPart?.FileName;
-		}
-
-		public IDictionary<string, object> GetServerData()
-		{
-			return ServerData;
-		}
-
 		public string GetTranslatedText(string text)
 		{
 			return  TranslationServiceHelper.GetMyTranslatedText(text, false);
-		}
-
-		public bool SetServerData(IDictionary<string, object> serverData)
-		{
-			ServerData = serverData;
-			return true;
-		}
-
-		public void SetServerStateData(IDictionary<string, object> serverStateData)
-		{
-			// When this component's key is absent, the current provider is left as it is.
-			if(serverStateData.ContainsKey(ComponentId))
-			{
-				SetValue(serverStateData[ComponentId]);
-			}
-		}
-
-		[PropertyHidden]
-		public DataPair[] ClientData
-		{
-			// Client data is nested under ComponentId so several viewers on one form stay
-			// separate.
-			get => new[] { new DataPair(ComponentId, GetClientData()) };
-			set
-			{
-				//we dont care about client data coming off the client
-			}
-		}
-
-		[PropertyHidden]
-		public override bool RespectTabbing => false;
-
-		private DataPair[] GetClientData()
-		{
-			List<DataPair> data = new List<DataPair>();
-			// The id is null when no provider is set, which the client receives as "no document".
-			data.Add(new DataPair("documentId", documentViewerPart?.Id));
-			data.Add(new DataPair("urlFragments", urlFragments));
-			return data.ToArray();
 		}
 
 		private void UpdateUrlFragments(IDictionary<string, object> data)
@@ -400,6 +319,9 @@ namespace Welnotec.Components
 		}
 
 		private string urlFragments = string.Empty;
+
+		[PropertyHidden]
+		public override bool RespectTabbing => false;
 	}
 
 	public enum DocumentViewerInputType

@@ -8,7 +8,6 @@ using TorveNor.Design.Flow.RuleAction.Actions;
 using TorveNor.Design.Flow.RuleAction;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Design.Flow.CoreRuleSteps;
-using TorveNor.Utilities.validation;
 
 namespace TorveNor.Design.Flow.Service
 {

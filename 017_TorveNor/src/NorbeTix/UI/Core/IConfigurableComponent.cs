@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using NorbeTix.UI.Contexts;
 
 namespace NorbeTix.UI.Core
 {

@@ -1,9 +1,9 @@
-using System;
-using TorveNor.Data.ORMapper;
-using TorveNor.ServiceLayer.Utilities;
-
 namespace TorveNor.ServiceLayer.Services.ClientEvents
 {
+    /// <summary>
+    /// A platform event that is delivered only on the server where it was raised, not to the other
+    /// servers of a cluster.
+    /// </summary>
     public interface ILocalPlatformEvent : IPlatformEvent
     {
     }

@@ -1,9 +1,8 @@
-using System;
-using TorveNor.Data.ORMapper;
-using TorveNor.ServiceLayer.Utilities;
-
 namespace TorveNor.ServiceLayer.Services.ClientEvents
 {
+    /// <summary>
+    /// Data of an event that the platform sends to client sessions (see ClientEventsService.SendEvent).
+    /// </summary>
     public interface IPlatformEvent
     {
     }

@@ -17,8 +17,6 @@ using Microsoft.CodeAnalysis.CSharp;
 using Microsoft.CodeAnalysis.Emit;
 using System.Security.Cryptography;
 using Microsoft.AspNetCore.SignalR;
-using System.Net;
-using System.Web.Services;
 
 namespace TorveNor.ServiceLayer.Services.ExternalServiceReference
 {
@@ -257,41 +255,5 @@ namespace TorveNor.ServiceLayer.Services.ExternalServiceReference
 
 			return type.Assembly.Location;
 		}
-		
-        public static ServiceDescription GetWSDLFromFile(Byte[] file)
-        {
-        	using (Stream s = new MemoryStream(file))
-        		return GetWSDLFromStream(s);
-        }
-
-        /// <summary>
-        /// Closes the stream even when ServiceDescription.Read throws, so callers must not use the
-        /// stream afterwards.
-        /// </summary>
-        public static ServiceDescription GetWSDLFromStream(Stream stream)
-        {
-        	try
-        	{
-        		return ServiceDescription.Read(stream);
-        	}
-        	finally
-        	{
-        		stream.Close();
-        	}
-        }
-
-        public static ServiceDescription GetWSDLFromURL(string wsdlUrl, Credentials credentials)
-        {
-        	using (WebClient wc = new WebClient())
-        	{
-        		if (credentials != null)
-        			wc.Credentials = new NetworkCredential(credentials.UserName, credentials.Password);
-
-        		using (Stream s = wc.OpenRead(wsdlUrl))
-        		{
-        			return GetWSDLFromStream(s);
-        		}
-        	}
-        }
     }
 }

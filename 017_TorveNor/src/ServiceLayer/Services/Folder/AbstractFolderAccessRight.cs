@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.Serialization;
 using TorveNor.Data.ORMapper;
-using TorveNor.Design;
+using TorveNor.Design.ConfigurationStorage.Attributes;
 
 namespace TorveNor.ServiceLayer.Services.Folder
 {

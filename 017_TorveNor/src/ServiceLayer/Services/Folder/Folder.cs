@@ -5,6 +5,7 @@ using System.Linq;
 using System.Runtime.Serialization;
 using TorveNor.Data.Caching.Interface;
 using TorveNor.Data.ORMapper;
+using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design;
 using TorveNor.Design.Flow;
 using TorveNor.ServiceLayer.Utilities;

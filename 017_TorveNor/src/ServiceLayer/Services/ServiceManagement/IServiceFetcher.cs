@@ -6,10 +6,6 @@ using TorveNor.Data.DataTypes;
 using TorveNor.Data.ORMapper.Query;
 using TorveNor.Data.ORMapper.Query.LinqConverter;
 using TorveNor.Utilities.Extensions;
-using System;
-using System.Runtime.Serialization;
-using System.ServiceModel.Channels;
-using System.ServiceModel.Description;
 
 namespace TorveNor.ServiceLayer.Services.ServiceManagement
 {

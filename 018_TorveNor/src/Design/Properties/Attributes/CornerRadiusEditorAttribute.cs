@@ -4,7 +4,6 @@ using System.Linq;
 using TorveNor.Design.Properties;
 using TorveNor.Utilities;
 using TorveNor.Data.DataTypes;
-using TorveNor.Design.Properties.Attributes.Internal;
 
 namespace TorveNor.Design.Properties.Attributes
 {

@@ -5,8 +5,6 @@ using TorveNor.ServiceLayer.Services.Theme;
 using TorveNor.Design.Properties;
 using TorveNor.Utilities.Data;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using NorbeTix.UI.Utilities;
-using Welnotec.Components;
 using System.Text.RegularExpressions;
 
 namespace NorbeTix.UI.Utilities

@@ -5,7 +5,6 @@ using TorveNor.ServiceLayer.Services.DesignerRepository;
 using System;
 using System.Runtime.Serialization;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using System.Linq;
 
 namespace TorveNor.ServiceLayer.Services.Folder
 {

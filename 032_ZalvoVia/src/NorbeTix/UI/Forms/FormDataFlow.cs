@@ -8,11 +8,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using System.Diagnostics.CodeAnalysis;
-using NorbeTix.UI.Core;
 using NorbeTix.UI.Core.FormDesignerModel;
-using TorveNor.Design.Flow.CoreSteps;
-using System.Xml.Serialization;
 
 namespace NorbeTix.UI.Forms
 {

@@ -7,9 +7,6 @@ using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer;
 using System.Security;
-using System.Collections.Generic;
-using TorveNor;
-using TorveNor.ServiceLayer.Services.ContextData;
 
 namespace Welnotec.Components.OpenURLComponents
 {

@@ -269,7 +269,7 @@ namespace Welnotec.Components.Page
 		/// StaticHtml
 		/// </summary>
 		[WritableValue]
-		[PropertyHiddenByValueAttribute("Source", HtmlSourceEnum.StaticHTML, false)]
+		[PropertyHiddenByValueAttribute("Source", HtmlSourceEnum.Static, false)]
 		[PropertyClassificationAttribute( 1, "Static HTML" , SOURCE_CATEGORY)]
 		[RichTextInputEditorAttribute(true)]
 		public string StaticHtml { get { return staticHtml; } set { this.staticHtml = value; OnPropertyChanged("StaticHtml");   } }

@@ -5,7 +5,6 @@ using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Utilities.validation.Rules;
 using System.Linq;
 using TorveNor.ServiceLayer.Services.ContextData;
-using TorveNor.ServiceLayer.Utilities;
 
 
 namespace TorveNor.Design.Flow.Mapping.OutputImpl

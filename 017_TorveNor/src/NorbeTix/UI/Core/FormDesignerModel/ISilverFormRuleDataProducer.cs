@@ -1,6 +1,5 @@
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.ServiceLayer.Services.ContextData;
-using System.Collections.Generic;
 
 namespace NorbeTix.UI.Core.FormDesignerModel
 {

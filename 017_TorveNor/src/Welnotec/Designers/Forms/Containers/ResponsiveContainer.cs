@@ -9,7 +9,6 @@ using NorbeTix.UI.Forms;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.Utilities;
 using Welnotec.Components;
-using System.Windows;
 
 namespace Welnotec.Designers.Forms.Containers
 {

@@ -26,9 +26,6 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TorveNor.Data.ORMapper;
-using TorveNor.Design.ConfigurationStorage.DataGraph;
-using TorveNor;
 
 namespace TorveNor.Design.Flow.Mapping.InputImpl
 {

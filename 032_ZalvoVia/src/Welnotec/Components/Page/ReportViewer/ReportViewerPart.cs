@@ -73,7 +73,7 @@ namespace Welnotec.Components.Page.ReportViewer
         private SettingsSaveMode saveGridSettingsMode;
         private string designTimeInfoText = string.Empty;
         private string noDataMessage = "No data to display";
-        private PreviewDisplayMode previewDisplayMode = PreviewDisplayMode.NoPreview;
+        private PreviewDisplayMode previewDisplayMode = PreviewDisplayMode.None;
         private double previewWidth = 200;
         private double previewHeight = 100;
         private double actionHeight = 100;
@@ -1841,7 +1841,7 @@ namespace Welnotec.Components.Page.ReportViewer
         public bool HasPreview
         {
             // Every mode except ActionsPopout and NoPreview has a preview panel.
-            get { return previewDisplayMode != PreviewDisplayMode.ActionsPopout && previewDisplayMode != PreviewDisplayMode.NoPreview; }
+            get { return previewDisplayMode != PreviewDisplayMode.ActionsPopout && previewDisplayMode != PreviewDisplayMode.None; }
         }
 
         [PropertyHidden]

@@ -3,12 +3,6 @@ using NorbeTix.UI.Forms;
 using NorbeTix.UI.Utilities;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Properties;
-using TorveNor.ServiceLayer.Actions.Common;
-using TorveNor.ServiceLayer.Services.ConfigurationStorage;
-using System;
-using NorbeTix.UI.Controls;
-using NorbeTix.UI.Core.FormDesignerModel;
-using Welnotec.Components;
 
 namespace Welnotec.Designers.Flows.Executioner
 {
@@ -108,16 +102,6 @@ namespace Welnotec.Designers.Flows.Executioner
         public override FormDataFlowOutput[] GetFlowOutputs()
         {
             return FlowOutputs;
-        }
-
-        public SilverSubDataFlowButton()
-            : base() {
-            // Registers the lookup handler the base class raises to resolve the configured flow.
-            GetFlow += OnGetFlowById;
-            // Each new button gets a fresh component id; the default size is 120 by 25.
-            this.ComponentId = Guid.NewGuid().ToString();
-            this.RequestedWidth = 120;
-            this.RequestedHeight = 25;
         }
     }
 }

@@ -11,9 +11,8 @@ using TorveNor.Utilities.validation.Rules;
 using System;
 using System.ComponentModel;
 using System.Linq;
-using System.Collections.Generic;
 using TorveNor.ComponentData;
-using TorveNor.Design.Flow;
+using System.Collections.Generic;
 
 namespace Welnotec.Designers.Flows.Executioner
 {
@@ -277,39 +276,6 @@ namespace Welnotec.Designers.Flows.Executioner
             SetValue(data);
         }
 
-        /// <summary>
-        /// Collects the picked input.
-        /// </summary>
-        /// <returns>DataDescription</returns>
-        public DataDescription[] InputData
-        {
-            get
-            {
-                var result = new List<DataDescription>();
-
-                // Text is only requested from form data when TextFromDataName is on and a data
-                // name is set.
-                if (TextFromDataName && !string.IsNullOrEmpty(TextDataName))
-                {
-                    result.Add(new DataDescription(typeof(string), TextDataName));
-                }
-
-                return result.ToArray();
-            }
-        }
-
-        /// <summary>
-        /// Returns array of the form events that are provided by the implementing control.
-        /// </summary>
-        public FormTriggerType[] ProvidedEvents
-        {
-            get
-            {
-                // Returns one element holding the default FormTriggerType value.
-                return new FormTriggerType[1];
-            }
-        }
-
         private void SetValue(IDictionary<string, object> data)
         {
             // A missing key leaves DisplayText unchanged. A value that is not a string sets it to
@@ -365,5 +331,38 @@ namespace Welnotec.Designers.Flows.Executioner
         private string textDataName;
 
         private bool textFromDataName;
+
+        /// <summary>
+        /// Collects the picked input.
+        /// </summary>
+        /// <returns>DataDescription</returns>
+        public DataDescription[] InputData
+        {
+            get
+            {
+                var result = new List<DataDescription>();
+
+                // Text is only requested from form data when TextFromDataName is on and a data
+                // name is set.
+                if (TextFromDataName && !string.IsNullOrEmpty(TextDataName))
+                {
+                    result.Add(new DataDescription(typeof(string), TextDataName));
+                }
+
+                return result.ToArray();
+            }
+        }
+
+        /// <summary>
+        /// Returns array of the form events that are provided by the implementing control.
+        /// </summary>
+        public FormTriggerType[] ProvidedEvents
+        {
+            get
+            {
+                // Returns one element holding the default FormTriggerType value.
+                return new FormTriggerType[1];
+            }
+        }
     }
 }
