@@ -1,5 +1,4 @@
 using TorveNor.Design.Properties;
-using TorveNor.ServiceLayer.Services.Validation;
 using TorveNor.Utilities;
 using System.Runtime.Serialization;
 

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.IO;
 using System.Reflection;
 using System.Runtime.Serialization;
-using Decisions.Encryption;
 using TorveNor.LicensingCore;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ClientEvents;
@@ -11,7 +10,6 @@ using TorveNor.ServiceLayer.Utilities;
 using Logging = TorveNor.ServiceLayer.Services.Logging;
 using TorveNor.Utilities.IO;
 using TorveNor.Data.Utilities;
-using TorveNor.Utilities.Collections;
 
 namespace TorveNor
 {

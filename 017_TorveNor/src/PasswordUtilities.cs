@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 
-using TorveNor.Security.Cryptography;
 using System.Security.Cryptography;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.Portal;

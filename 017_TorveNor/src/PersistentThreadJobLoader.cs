@@ -4,7 +4,6 @@ using TorveNor.Design.ConfigurationStorage.DataGraph;
 using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer;
 using TorveNor.Utilities;
-using TorveNor.Utilities.Caching.StaticCache;
 using TorveNor.Utilities.Extensions;
 using System.Threading;
 

@@ -1,15 +1,11 @@
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.Design.Report;
-using TorveNor.Design.Report.DataSources;
 using TorveNor.Design.Report.Service.ORMFilters;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Actions;
-using TorveNor.ServiceLayer.Services.ContentLocation;
-using TorveNor.ServiceLayer.Services.Validation;
 using TorveNor.Utilities;
-using TorveNor.Utilities.Caching.StaticCache;
 using System;
 
 namespace TorveNor

@@ -6,7 +6,6 @@ using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.ServiceLayer.Actions.Common;
-using TorveNor.ServiceLayer.Services.Context;
 namespace TorveNor{
     
     /// <summary>

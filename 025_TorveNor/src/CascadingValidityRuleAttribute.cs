@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using TorveNor.Utilities.Trees;
 
 
 namespace TorveNor

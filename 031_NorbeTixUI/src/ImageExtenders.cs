@@ -5,7 +5,6 @@ using System.Windows.Media.Imaging;
 using System.Windows.Controls;
 using System.IO;
 using TorveNor.Utilities;
-using TorveNor.Iterators;
 using System.Xml.Serialization;
 using System.IO.IsolatedStorage;
 using TorveNor;

@@ -6,7 +6,6 @@ using NorbeTix.UI.Forms;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Form;
 using TorveNor.Design.Form.RuleHandlers;
-using TorveNor.Design.Projects;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ClientEvents;
 using TorveNor.ServiceLayer.Services.ContextData;

@@ -3,8 +3,6 @@ using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer.Services.ContextData;
 using NorbeTix.UI.Forms;
 using NorbeTix.UI.Core.FormDesignerModel;
-using NorbeTix.UI.Core.FormDesignerModel.Components;
-using Decisions.Rulesets.Core.Shared;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.Design.Form;
 

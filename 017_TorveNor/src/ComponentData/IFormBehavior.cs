@@ -2,9 +2,7 @@ using TorveNor.Design.Flow;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using NorbeTix.UI.Forms;
-using NorbeTix.UI.Core.FormDesignerModel.Components;
 using NorbeTix.UI.Core.FormDesignerModel;
-using TorveNor.Design.Form.Mapping;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Form;
 

@@ -5,7 +5,6 @@ using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.Mapping.InputImpl;
 using TorveNor.Design.Flow.Mapping.SelectValue;
 using TorveNor.Design.Flow.Interface;
-using TorveNor.ServiceLayer.Services.ThreadJobs;
 using System;
 using System.Collections.Generic;
 using System.Linq;

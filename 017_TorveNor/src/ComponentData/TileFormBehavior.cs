@@ -1,5 +1,4 @@
 #nullable disable
-using NorbeTix.UI.Design.TypeForms;
 using TorveNor.Design;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.CoreSteps.Metro;

@@ -7,14 +7,11 @@ using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor;
-using TorveNor.Utilities.ComponentModel;
 using TorveNor.ServiceLayer.Services.ClientEvents;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities.Storage;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.Flow;
-using TorveNor.Design.Properties.Design;
-using TorveNor.Design.Properties.Providers;
 
 namespace CustomSteps
 {

@@ -7,7 +7,6 @@ using TorveNor.Utilities.Logging;
 using System.Collections.Generic;
 using TorveNor.ServiceLayer.Services.Notifications;
 using System.Linq;
-using TorveNor.ServiceLayer.Services.Security;
 
 namespace TorveNor.Design
 {

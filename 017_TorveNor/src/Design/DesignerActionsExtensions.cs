@@ -2,21 +2,16 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
-using TorveNor.Design.Orchestration;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.DataTypes;
 using TorveNor.ServiceLayer.Services;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
-using TorveNor.ServiceLayer.Services.ExecutionStream;
 using TorveNor.ServiceLayer.Services.ClientEvents;
 using TorveNor.Design.ToolboxFilter;
-using TorveNor.Design.Rule;
-using TorveNor.ServiceLayer.Services.Interaction;
 using TorveNor.ServiceLayer.Utilities;
 using System.Security.Principal;
-using TorveNor.TypedData.ContextData;
 
 namespace TorveNor.Design
 {

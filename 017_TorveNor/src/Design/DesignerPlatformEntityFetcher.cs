@@ -1,6 +1,5 @@
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer;
-using TorveNor.ServiceLayer.Services.Caching;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using System;
 

@@ -3,7 +3,6 @@ using TorveNor.Design.Flow.Mapping;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Actions.Handlers;
-using TorveNor.ServiceLayer.Services.FolderService;
 using TorveNor.ServiceLayer.Utilities;
 
 namespace TorveNor.Design

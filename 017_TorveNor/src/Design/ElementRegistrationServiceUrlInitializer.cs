@@ -4,17 +4,13 @@ using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.ServiceLayer.Services.Elements;
 using TorveNor.ServiceLayer;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer.Services.Document;
 using TorveNor.Design.Flow;
 using TorveNor.Design.DataStructure;
-using TorveNor.Design.View;
 using System.Collections.Concurrent;
 using TorveNor.ServiceLayer.Services.Notifications;
-using TorveNor.ServiceLayer.Services.Log;
-using TorveNor.Design.ProcessDefinition.TemplateTypes;
 using System.Data;
 using System.Runtime.CompilerServices;
 

@@ -1,7 +1,5 @@
 using TorveNor.Design.ElementUsage;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
-using TorveNor.ServiceLayer.Services.ContentManagement;
-using TorveNor.ServiceLayer.Services.Validation;
 using System.Linq;
 using System.Runtime.Serialization;
 using TorveNor.ServiceLayer.Utilities;

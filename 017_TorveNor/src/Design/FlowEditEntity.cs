@@ -5,24 +5,15 @@ using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.ServiceLayer.Actions.Common;
-using TorveNor.ServiceLayer.Actions.Common.Interfaces;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.Module;
-using TorveNor.ServiceLayer.Services.Flow;
-using TorveNor.ServiceLayer.CodeGeneration;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.Design.ConfigurationStorage;
-using TorveNor.Design.Packaging;
-using TorveNor.Design.Environments;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.CoreSteps;
 using TorveNor.Design.Flow.Service;
-using TorveNor.Design.Internal;
 using TorveNor.Design.ToolboxFilter;
-using TorveNor.ServiceLayer.Services.Entity2;
-using TorveNor.ServiceLayer.Services.ExecutionStream;
-using TorveNor.ServiceLayer.Services.Interaction;
 using TorveNor.ServiceLayer.Services.ClientEvents;
 
 namespace TorveNor.Design

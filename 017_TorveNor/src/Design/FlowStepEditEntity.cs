@@ -5,13 +5,10 @@ using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.ServiceLayer.Actions.Common;
-using TorveNor.ServiceLayer.Actions.Common.Interfaces;
-using TorveNor.ServiceLayer.CodeGeneration;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.CoreSteps;
 using TorveNor.Design.Flow.Service.Edit;
 using TorveNor.Design.ConfigurationStorage;
-using TorveNor.ServiceLayer.Services.Interaction;
 using TorveNor.ServiceLayer.Services.Module;
 using TorveNor.Design.ToolboxFilter;
 

@@ -6,11 +6,8 @@ using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.Notifications;
-using TorveNor.ServiceLayer.Services.ProfileStorage;
-using TorveNor.ServiceLayer.Services.ProfileStorage.Data;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
-using TorveNor.ServiceLayer.Services.Log;
 
 namespace TorveNor.Design
 {

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.Security.Cryptography;
 
 namespace TorveNor.Design
 {

@@ -4,7 +4,6 @@ using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.ServiceLayer.Actions.Common;
-using TorveNor.ServiceLayer.Actions.Common.Interfaces;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.Flow.Service.Edit;
 using TorveNor.ServiceLayer.Services.Module;

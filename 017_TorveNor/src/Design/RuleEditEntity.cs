@@ -5,23 +5,17 @@ using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.ServiceLayer.Actions.Common;
-using TorveNor.ServiceLayer.Actions.Common.Interfaces;
 using TorveNor.ServiceLayer.Services.ContextData;
-using TorveNor.Design.Rule;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.CoreSteps;
 using TorveNor.Design.Flow.Service;
 using TorveNor.Design.ConfigurationStorage;
-using TorveNor.Design.Environments;
 using TorveNor.ServiceLayer.Services;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
-using TorveNor.ServiceLayer.CodeGeneration;
-using TorveNor.ServiceLayer.Services.Interaction;
 using TorveNor.ServiceLayer.Services.Module;
 using TorveNor.ServiceLayer.Services.ClientEvents;
 using System.Security.Principal;
 using TorveNor.Design.ToolboxFilter;
-using TorveNor.TypedData.ContextData;
 
 namespace TorveNor.Design
 {

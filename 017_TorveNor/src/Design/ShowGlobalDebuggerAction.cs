@@ -1,6 +1,5 @@
 using TorveNor.ServiceLayer.Actions;
 using System.Runtime.Serialization;
-using TorveNor.Applet;
 using TorveNor.ServiceLayer.Actions.Handlers;
 
 namespace TorveNor.Design

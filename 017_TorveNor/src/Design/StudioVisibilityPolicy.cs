@@ -1,6 +1,5 @@
 using System.Xml.Serialization;
 using System.ComponentModel;
-using TorveNor.Web; 
 
 namespace TorveNor.Design
 {

@@ -8,7 +8,6 @@ using System.Xml.Serialization;
 using TorveNor.Data.DataTypes;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.CoreSteps.StandardSteps;
-using TorveNor.Design.Flow.ElementPlacementData;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.Mapping.InputImpl;
 using TorveNor.Design.Flow.Service;

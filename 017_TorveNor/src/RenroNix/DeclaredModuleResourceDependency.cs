@@ -5,7 +5,6 @@ using TorveNor.ServiceLayer.Services.ContextData;
 using System.Runtime.Serialization;
 using TorveNor.Data.ORMapper.Query;
 using TorveNor.ServiceLayer.Services.Folder;
-using TorveNor.ServiceLayer.Services.Folder.ModuleEntries;
 using TorveNor;
 using TorveNor.Utilities;
 using TorveNor.ServiceLayer;

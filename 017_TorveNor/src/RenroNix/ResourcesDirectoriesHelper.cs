@@ -1,5 +1,4 @@
 using TorveNor;
-using TorveNor.ServiceLayer.Services.Content.EditorData;
 using TorveNor.Utilities;
 using TorveNor.Data.ORMapper;
 using System;

@@ -21,7 +21,6 @@ using TorveNor.ServiceLayer.Actions;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.Data.DataTypes;
-using TorveNor.Data.ORMapper.Attributes;
 using TorveNor.ServiceLayer.Services.Tagging;
 using System.Linq;
 using System.Collections.Concurrent;

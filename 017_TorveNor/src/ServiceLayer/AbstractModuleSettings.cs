@@ -1,7 +1,6 @@
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Properties;
-using TorveNor.Design.UITypes.Actions;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Services.Folder;
@@ -15,8 +14,6 @@ using System.Security.Principal;
 using TorveNor.Utilities;
 using TorveNor;
 using System.ServiceModel;
-using TorveNor.Data.Reports.Views;
-using TorveNor.Utilities.Sanitization;
 using System.Runtime.CompilerServices;
 using System.Net.Mail;
 using TorveNor.Utilities.Extensions;

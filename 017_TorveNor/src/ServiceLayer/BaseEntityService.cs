@@ -1,11 +1,9 @@
 using TorveNor.Data.ORMapper;
-using TorveNor.Design.UITypes.Actions;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities.AOP;
-using TorveNor.Utilities.Development;
 using System;
 using System.Reflection;
 using System.Security.Cryptography;

@@ -3,7 +3,6 @@ using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.Service.Execution;
 using TorveNor.ServiceLayer.Services.Folder;
-using TorveNor.ServiceLayer.Services.Incidents.Data;
 using System.Collections.Generic;
 using System.Collections.Concurrent;
 using System.Linq;

@@ -1,6 +1,5 @@
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.Utilities.FluentMapper;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -1,12 +1,10 @@
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.Properties;
-using TorveNor.Design.UITypes.Actions;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Services.Folder;
 using System.ServiceModel;
-using TorveNor.ServiceLayer.Services.Security;
 using System.Web;
 using TorveNor.Module;
 

@@ -1,5 +1,4 @@
 using TorveNor.Design.Flow;
-using TorveNor.ServiceLayer.Services.Authentication;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.Utilities;
 using TorveNor.Utilities.Data;

@@ -1,6 +1,5 @@
 using System;
 using TorveNor.LicensingCore;
-using TorveNor.ServiceLayer.LicensePolicies;
 
 namespace TorveNor.ServiceLayer;
 

@@ -10,8 +10,6 @@ using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.DataStructure;
 using TorveNor.ServiceLayer.Services.CodeBucket;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
-using TorveNor.ServiceLayer.Services.Context;
-using TorveNor.ServiceLayer.Services.DataStructure;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Settings;
 using TorveNor.ServiceLayer.Utilities;

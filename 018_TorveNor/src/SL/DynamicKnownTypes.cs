@@ -4,7 +4,6 @@ using System.Linq;
 
 using TorveNor.Utilities;
 using System.IO;
-using TorveNor.ServiceLayer.Services.ContentRepository;
 
 namespace TorveNor.SL
 {

@@ -52,7 +52,7 @@ namespace TorveNor.Services.Core.ReportService.CustomReportFilters
         /// The array is fixed in size because its entries are produced from the rule's inputs, not
         /// added by hand.
         /// </summary>
-        [ArrayTypeEditor(hideAdd: true, hideRemove: true, canHide: false, isFixed: true, sortOrder: ArraySortOrder.NoSorting)]
+        [ArrayTypeEditor(disableAdd: true, disableDelete: true, disableEdit: false, disableMoveUpDown: true, sortOrder: ArraySortOrder.None)]
         [PropertyClassification(10, "Rule Inputs", "Rule Information")]
         public ReportRuleColorBinding[] RuleInputBindings
         {

@@ -8,7 +8,7 @@ using TorveNor.Design.Report.Service.ORMFilters;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services.Folder;
-using StringUtils = TorveNor.Utilities.StringUtils;
+using StringUtils = TorveNor.StringUtils;
 
 namespace TorveNor.Services.Core.ReportService.PersonFilters
 {

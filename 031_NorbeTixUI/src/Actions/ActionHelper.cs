@@ -7,7 +7,6 @@ using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.SL;
 using TorveNor.ServiceLayer.Actions.Common;
-using TorveNor.ServiceLayer.Actions.Messages;
 using TorveNor.Utilities;
 using System;
 using System.Collections.Generic;

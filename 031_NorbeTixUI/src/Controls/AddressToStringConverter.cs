@@ -2,9 +2,7 @@ using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Data;
-using TorveNor.ServiceLayer.Services.OnlineUsers;
 using TorveNor.ServiceLayer.Services.Organization;
-using TorveNor.Utilities.Upgrade;
 
 
 namespace NorbeTix.UI.Controls

@@ -12,8 +12,6 @@ using System.Windows.Media.Animation;
 using TorveNor.ServiceLayer.Services.Tagging;
 using NorbeTix.UI.Controls.Timber;
 using NorbeTix.UI.Tree;
-using TorveNor.ServiceLayer.Services.Configuration;
-using NorbeTix.UI.SilverServices;
 using NorbeTix.UI.Extenders;
 using TorveNor.ServiceLayer;
 using TorveNor.SL;

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 
-using Microsoft.Windows;
 
 namespace NorbeTix.UI.Controls
 {

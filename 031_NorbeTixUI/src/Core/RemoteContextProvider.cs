@@ -4,7 +4,6 @@ using System.Linq;
 
 using TorveNor;
 using TorveNor.Design.Properties;
-using TorveNor.ServiceLayer.Services.Context;
 using TorveNor.SL;
 using System.Threading;
 using NorbeTix.UI.Controls;

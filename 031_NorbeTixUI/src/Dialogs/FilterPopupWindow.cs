@@ -1,6 +1,5 @@
 using System.Windows;
 using NorbeTix.UI.Controls.Layers;
-using NorbeTix.UI.Dialogs.Layout;
 using NorbeTix.UI.Themes;
 
 namespace NorbeTix.UI.Dialogs

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using NorbeTix.UI.Controls;
 using NorbeTix.UI.LocalServices;
-using NorbeTix.UI.ComponentCommon;
 using TorveNor.SL;
 using TorveNor.ServiceLayer.Actions.Common;
 using System.Collections.Generic;

@@ -5,7 +5,6 @@ using TorveNor;
 using TorveNor.Data.DataTypes;
 using TorveNor.Design.Page;
 using TorveNor.SL;
-using TorveNor.Design.UserIdentity;
 namespace NorbeTix.UI.Export
 {
 	/// <summary>

@@ -14,7 +14,6 @@ namespace NorbeTix.UI.Export
 	using TorveNor.ServiceLayer;
 	using TorveNor.Design.Page;
 	using TorveNor.Data.ORMapper;
-	using TorveNor.ServiceLayer.Services.Workflow.Execution;
 	using TorveNor.ServiceLayer.Services.ContextData;
 	using TorveNor.SL;
 	using TorveNor.Data.Utility;

@@ -11,7 +11,6 @@ using NorbeTix.UI.Workers;
 using TorveNor.Design.Page;
 using System.Windows;
 using System.Threading;
-using System.Windows.Navigation;
 using System.IO;
 using System.Windows.Browser;
 using TorveNor.SL;

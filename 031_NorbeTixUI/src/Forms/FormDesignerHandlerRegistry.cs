@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Controls;
 using System.Windows;
-using NorbeTix.UI.Controls.Form.FormDesigner.ElementHandlers;
-using NorbeTix.UI.Controls.Form.FormDesigner.ElementParents;
 
 namespace NorbeTix.UI.Forms
 {

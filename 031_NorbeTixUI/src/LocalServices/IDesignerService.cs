@@ -8,7 +8,6 @@ using TorveNor.Design.Report.Service.Comunication;
 using TorveNor.Design.Report.SubcalcFields;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Services.Folder;
-using TorveNor.ServiceLayer.Services.FormData;
 using System;
 using System.Collections;
 using System.Collections.Generic;

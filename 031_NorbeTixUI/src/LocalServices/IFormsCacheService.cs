@@ -1,5 +1,4 @@
 using NorbeTix.UI.Workers;
-using TorveNor.ServiceLayer.Services.FormData;
 
 namespace NorbeTix.UI.LocalServices
 {

@@ -9,7 +9,6 @@ using System.Globalization;
 using System.ComponentModel;
 using System.Threading;
 
-using TorveNor.Design.ViewModel;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.Theme;
 

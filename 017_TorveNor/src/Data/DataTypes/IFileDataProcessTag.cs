@@ -1,7 +1,6 @@
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Design.Form;
-using TorveNor.Data.DataTypes.Tags;
 
 
 

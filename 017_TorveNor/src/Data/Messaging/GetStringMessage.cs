@@ -5,7 +5,6 @@ using TorveNor;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using System.Xml.Serialization;
 using TorveNor.ServiceLayer;
-using TorveNor.Design.Flow.Mapping.ValueProviders;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.StepImplementations;

@@ -1,6 +1,5 @@
 using TorveNor;
 using TorveNor.ServiceLayer;
-using TorveNor.ServiceLayer.Messaging;
 
 namespace TorveNor.Data.Messaging
 {

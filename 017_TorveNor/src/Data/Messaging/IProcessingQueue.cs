@@ -1,9 +1,4 @@
-using TorveNor.ServiceLayer.Services.CalendarEvents;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
-using TorveNor.ServiceLayer.Services.FileStorage;
-using TorveNor.ServiceLayer.Services.SystemLog;
-using TorveNor.ServiceLayer.Services.SystemLog.ExceptionOccurrence;
-using TorveNor.ServiceLayer.Services.User;
 
 namespace TorveNor.Data.Messaging
 {

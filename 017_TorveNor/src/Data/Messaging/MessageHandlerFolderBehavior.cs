@@ -10,12 +10,9 @@ using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Services.Folder;
-using TorveNor.ServiceLayer.Services.Context;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Security;
 using TorveNor.Utilities;
-using TorveNor.Utilities.DesignerExamples;
-using TorveNor.ServiceLayer.Services.Malware;
 
 namespace TorveNor.Data.Messaging
 {

@@ -8,7 +8,6 @@ using TorveNor.Design.Flow;
 using TorveNor.Design.Context;
 using TorveNor.Design.Flow.CoreSteps;
 using TorveNor.Design.Flow.Service;
-using TorveNor.ServiceLayer.Services.Context;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.StepProperties;

@@ -7,7 +7,6 @@ using TorveNor.Data.Messaging.Implementations;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.ServiceLayer;
-using TorveNor.ServiceLayer.Actions.Files;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
 using TorveNor.Utilities.Data;

@@ -3,7 +3,6 @@ using TorveNor;
 using TorveNor.Design.Flow;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.Design.Flow.Mapping.ValueProviders;
 using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.Utilities.Data;

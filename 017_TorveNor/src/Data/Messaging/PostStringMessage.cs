@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using TorveNor;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.Design.Flow.Mapping.ValueProviders;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.StepImplementations;
 using TorveNor.Design.Properties;

@@ -1,10 +1,8 @@
 using System;
-using TorveNor.ServiceLayer.Messaging;
 using System.Security.Cryptography.X509Certificates;
 using TorveNor.Design.Properties;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Data.ORMapper;
-using TorveNor.Config;
 
 namespace TorveNor.Data.Messaging
 {

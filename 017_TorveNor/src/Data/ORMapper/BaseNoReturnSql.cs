@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Data.Common;
 using System.Runtime.Serialization;
-using TorveNor.Data.Data;
 using TorveNor.Data.ORMapper.DatabaseDrivers;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ContextData;

@@ -24,10 +24,7 @@ using TorveNor.Utilities;
 using TorveNor.Utilities.Data;
 using TorveNor.Utilities.FrameworkUnitTests;
 using TorveNor.Utilities.Profiler;
-using TorveNor.Utilities.Security;
-using TorveNor.ServiceLayer.Utilities.Data;
 using System.IO;
-using TorveNor.Data.ORMapper.Triggers;
 using System.Collections.Immutable;
 
 namespace TorveNor.Data.ORMapper

@@ -14,7 +14,6 @@ using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.ServiceLayer.Actions.Common;
-using TorveNor.ServiceLayer.Actions.Integration;
 
 namespace TorveNor.Data.ORMapper
 {

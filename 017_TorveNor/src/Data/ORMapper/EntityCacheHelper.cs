@@ -6,7 +6,6 @@ using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.PeerCache;
 using System.Collections.Concurrent;
-using TorveNor.ServiceLayer.UserManagement;
 using TorveNor.ServiceLayer.Services.Accounts;
 
 namespace TorveNor.Data.ORMapper

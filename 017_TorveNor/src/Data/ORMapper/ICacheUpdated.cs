@@ -1,5 +1,4 @@
 using System;
-using TorveNor.Data.ORMapper.AlternateKeySource;
 
 namespace TorveNor.Data.ORMapper 
 {

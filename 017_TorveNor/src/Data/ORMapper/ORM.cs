@@ -7,13 +7,9 @@ using System.Linq;
 using System.Reflection;
 using TorveNor;
 using TorveNor.Utilities.Data;
-using TorveNor.ServiceLayer.Actions.Folders.FileArchive;
-using TorveNor.ServiceLayer.HostedServices;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
-using Decisions.WebService.TypeMappers;
 using TorveNor.ServiceLayer;
-using TorveNor.Logging;
 using ICSharpCode.SharpZipLib.Zip;
 using Serilog;
 

@@ -4,8 +4,6 @@ using TorveNor.Data.ORMapper.DatabaseDrivers;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
 using TorveNor.Utilities.Data;
-using TorveNor.Utilities.Data.Caching;
-using TorveNor.Utilities.Notation;
 using System;
 using System.Reflection;
 

@@ -7,13 +7,11 @@ using System.Xml.Schema;
 using System.Xml.Serialization;
 using TorveNor.Data.ORMapper.DatabaseDrivers;
 using TorveNor.ServiceLayer;
-using TorveNor.ServiceLayer.IO;
 using TorveNor.Utilities;
 using System.ServiceModel;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities.Storage;
-using TorveNor.Utilities.Validation;
 
 
 namespace TorveNor.Data.ORMapper

@@ -60,7 +60,7 @@ namespace TorveNor.Data.ORMapper
         public AndWhereSet()
         {
         }
-        public AndWhereSet(WhereCondition[] whereConditions) : base(whereConditions)
+        public AndWhereSet(params WhereCondition[] whereConditions) : base(whereConditions)
         {
         }
 

@@ -1,13 +1,8 @@
 using TorveNor.Security;
 using TorveNor.ServiceLayer;
-using TorveNor.ServiceLayer.Services.ObjectStore;
 using System;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.Utilities.Diff;
 using System.Runtime.Serialization;
-using TorveNor.Design.ConfigurationStorage.Attributes.Categories;
-using TorveNor.ServiceLayer.Versioned;
-using TorveNor.Design.ConfigurationStorage.Categories;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.Data.ORMapper;
 

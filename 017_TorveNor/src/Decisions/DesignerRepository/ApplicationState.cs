@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.Integrations.HTTP;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Utilities.RESTServices;
 

@@ -18,16 +18,11 @@ using TorveNor.ServiceLayer.Services.ClientEvents;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Services.Document;
 using TorveNor.ServiceLayer.Services.EntityID;
-using TorveNor.ServiceLayer.Services.EntityReferencesService;
-using TorveNor.ServiceLayer.Services.EnvironmentManagement.Client;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.Notifications;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.TypeConversion;
 using TorveNor.Utilities;
 using TorveNor.Utilities.FrameworkUnitTests;
-using TorveNor.Utilities.ObjectComparison;
-using TorveNor.Utilities.ObjectComparison.Actions;
 
 using Decisions.DesignerRepository.Client.Service;
 

@@ -1,8 +1,6 @@
 using System;
 using System.ServiceModel;
 using TorveNor.Data.DataTypes;
-using TorveNor.Design.ProjectStructure;
-using TorveNor.Diff;
 using TorveNor.ServiceLayer.Utilities;
 
 namespace Decisions.DesignerRepository

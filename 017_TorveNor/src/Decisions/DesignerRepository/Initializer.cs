@@ -1,6 +1,5 @@
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.ServiceLayer.Services.DataCache;
 
 namespace Decisions.DesignerRepository
 {

@@ -8,9 +8,6 @@ using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.FileReference;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
-using TorveNor.ServiceLayer.Actions.Ordering;
-using TorveNor.ServiceLayer.Actions.FollowUp;
-using TorveNor.ServiceLayer.Actions.ModalResults;
 
 namespace Decisions.DesignerRepository
 {

@@ -7,18 +7,12 @@ using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Services.ContextData;
-using TorveNor.ServiceLayer.Actions.Ordering;
-using TorveNor.ServiceLayer.Actions.FollowUp;
-using TorveNor.ServiceLayer.Actions.ModalResults;
 using TorveNor.ServiceLayer.Services.FileReference;
-using TorveNor.ServiceLayer.Services.Security;
 using TorveNor.Utilities;
 using System.Collections.Concurrent;
 using Decisions.DesignerRepository.Actions;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.ServiceLayer;
-using TorveNor.ServiceLayer.Services.Files;
-using TorveNor.ServiceLayer.StatusChecking;
 
 namespace Decisions.DesignerRepository
 {

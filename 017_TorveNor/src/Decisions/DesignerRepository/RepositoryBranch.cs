@@ -2,26 +2,18 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Decisions.DesignerRepository.Actions;
-using Decisions.DesignerRepository.Actions.Filters;
 using TorveNor;
 using TorveNor.Data.DataTypes;
-using TorveNor.Data.DataTypes.DataTypeFilters;
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Actions.Common;
-using TorveNor.ServiceLayer.Actions.Ordering;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
-using TorveNor.ServiceLayer.Services.ConfigurationStorage.Versioning;
 using TorveNor.ServiceLayer.Services.FileReference;
-using TorveNor.ServiceLayer.Services.ResourceType;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Services.Folder;
-using TorveNor.ServiceLayer.Services.Folder.Enums;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
-using TorveNor.ServiceLayer.Actions.Filtering;
-using TorveNor.ServiceLayer.Services.Security;
 using Permission = Decisions.DesignerRepository.Actions.Permission;
 
 namespace Decisions.DesignerRepository

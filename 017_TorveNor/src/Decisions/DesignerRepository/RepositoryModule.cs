@@ -9,7 +9,6 @@ using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Services.DesignerRepository.Client;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.Utilities.Caching;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -19,7 +18,6 @@ using Decisions.DesignerRepository.Actions;
 using TorveNor.Data.DataTypes;
 using TorveNor.ServiceLayer.Services.Image;
 using Decisions.DesignerRepository;
-using TorveNor.ServiceLayer.Actions.ListActions;
 
 namespace Decisions.DesignerRepository
 {

@@ -3,20 +3,16 @@ using TorveNor.Data.ORMapper;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
-using TorveNor.Design.Options;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Services.ClientEvents;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.Document;
-using TorveNor.ServiceLayer.Services.EntityDependency;
-using TorveNor.ServiceLayer.Services.User;
 using TorveNor.Utilities;
 using TorveNor.ServiceLayer.Services.Tagging;
 using System.Linq.Expressions;
 using TorveNor.ServiceLayer.Services.Image;
 using TorveNor.ServiceLayer.Utilities;
 using ApplicationState = TorveNor.ServiceLayer.Services.Folder.ApplicationState;    
-using Decisions.MultiTenant;
 
 namespace Decisions.DesignerRepository
 {

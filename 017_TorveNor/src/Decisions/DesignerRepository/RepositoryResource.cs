@@ -13,7 +13,6 @@ using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Actions.Common;
-using TorveNor.ServiceLayer.Services.Angular.Debug;
 using TorveNor.ServiceLayer.Services.Document;
 using TorveNor.ServiceLayer.Services.FileReference;
 using TorveNor.ServiceLayer.Services.Folder;

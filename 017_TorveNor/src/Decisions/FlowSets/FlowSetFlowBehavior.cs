@@ -5,7 +5,6 @@ using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow.Service.Debugging;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
-using TorveNor.ServiceLayer.Services.Version;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.RuleSet;
 using TorveNor.Utilities;

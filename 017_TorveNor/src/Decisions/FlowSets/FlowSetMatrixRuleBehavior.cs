@@ -13,7 +13,6 @@ using TorveNor.Utilities;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.Folder;
-using TorveNor.Utilities.UI;
 using TorveNor.Design.Flow.RuleSet;
 using TorveNor.Design.Flow.RuleSet.BootInitializers;
 

@@ -12,10 +12,8 @@ using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.Utilities;
-using TorveNor.Utilities.UI;
 using TorveNor.Design.Flow.RuleSet;
 using TorveNor.Design.Flow.RuleSet.BootInitializers;
-using TorveNor.ServiceLayer.Services.Flow;
 
 namespace Decisions.FlowSets
 {

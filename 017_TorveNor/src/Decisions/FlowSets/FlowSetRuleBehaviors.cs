@@ -1,5 +1,4 @@
 using TorveNor.ServiceLayer.Services.ContextData;
-using TorveNor.ServiceLayer.Services.EntityDefinition;
 using System;
 using System.Linq;
 using System.Xml.Serialization;

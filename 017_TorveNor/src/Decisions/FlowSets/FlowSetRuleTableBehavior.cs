@@ -6,7 +6,6 @@ using TorveNor.ServiceLayer.Actions;
 using TorveNor.Design.Flow.Service.Edit;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Utilities;
-using Decisions.ConfigurationFinder;
 
 namespace Decisions.FlowSets
 {

@@ -9,7 +9,6 @@ using TorveNor.ServiceLayer;
 using TorveNor.Design.Flow.Service.Debugging;
 using TorveNor.Design.Flow.RuleSet;
 using TorveNor.ServiceLayer.Actions.Common;
-using Decisions.ConfigurationFinder;
 
 namespace Decisions.FlowSets
 {

@@ -1,7 +1,6 @@
 using TorveNor;
 using TorveNor.Design.Flow;
 using TorveNor.Data.ORMapper;
-using TorveNor.Data.Filters;
 using System.Xml.Serialization;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Properties;
@@ -13,14 +12,10 @@ using TorveNor.ServiceLayer;
 using TorveNor.Design.Flow.Service.Edit;
 using TorveNor.Design.Flow.RuleEngine;
 using TorveNor.Data;
-using Decisions.Flattening;
 using TorveNor.Data.ORMapper.Expressions;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.Design.Flow.RuleExternalData;
-using Decisions.ConfigurationFinder;
-using Decisions.BaseControls;
 using System.Security.Cryptography.X509Certificates;
-using TorveNor.Data.DataTypes.DerivedContexts;
 using TorveNor.Design.ConfigurationStorage;
 
 namespace Decisions.FlowSets

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
-using Decisions.FlowSets.UI;
 using TorveNor;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.ConfigurationStorage;
@@ -11,17 +10,14 @@ using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.RuleSet;
 using TorveNor.Design.Flow.RuleSet.BootInitializers;
 using TorveNor.Design.Flow.Service.Debugging;
-using TorveNor.Design.UI;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Services;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
-using TorveNor.ServiceLayer.Services.Flow;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
-using TorveNor.Utilities.ConditionalReferences.Logging;
 
 namespace Decisions.FlowSets
 {

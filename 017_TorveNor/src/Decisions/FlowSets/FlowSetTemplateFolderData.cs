@@ -23,7 +23,6 @@ using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Design.Flow.Service.Debugging.Samples;
 using TorveNor.Design.Flow.Service;
 using TorveNor.Design.Flow.Service.Edit;
-using Decisions.FlowSets.Results;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Utilities;

@@ -4,7 +4,6 @@ using Serilog;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.Design.Properties;
-using TorveNor.Design.ConfigurationStorage.Categorization;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Actions;

@@ -1,12 +1,10 @@
 using TorveNor.Design.Flow;
 using TorveNor.Design.Properties;
 using TorveNor.Data.ORMapper;
-using TorveNor.Data.Filters;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Data.ORMapper.Query;
 using TorveNor.Data.DataTypes;
 using TorveNor.Design.Flow.RuleSet;
-using TorveNor.Data.DataTypes.DerivedContexts;
 
 namespace Decisions.FlowSets
 {

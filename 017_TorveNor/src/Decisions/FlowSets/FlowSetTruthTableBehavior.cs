@@ -1,11 +1,8 @@
-using TorveNor.Art;
 using TorveNor.Data;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.Debugging;
 using TorveNor.Design.Flow.RuleSet;
 using TorveNor.Design.Properties;
-using TorveNor.Design.ProjectExplorer;
-using TorveNor.Design.Tagging;
 using TorveNor.ServiceLayer;
 
 namespace Decisions.FlowSets

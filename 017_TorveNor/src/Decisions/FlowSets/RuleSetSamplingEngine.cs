@@ -4,7 +4,6 @@ using System.Linq;
 using TorveNor;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.Flow;
-using TorveNor.Design.Flow.CoreActivities;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.RuleSet;
 using TorveNor.Design.Flow.Service.Debugging.Samples;
@@ -13,7 +12,6 @@ using TorveNor.ProjectConversion;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ClientEvents;
 using TorveNor.ServiceLayer.Services.ContextData;
-using TorveNor.ServiceLayer.Services.DataFilter;
 using TorveNor.ServiceLayer.Utilities;
 
 namespace Decisions.FlowSets

@@ -15,7 +15,6 @@ using TorveNor.Design.Flow.RuleSet;
 using TorveNor.Design.Flow.Service.Debugging.DebugData;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
-using TorveNor.Design.ProviderEditors;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Actions.Common;

@@ -2,7 +2,6 @@ using TorveNor.Design.Report;
 using TorveNor.Design.Report.Chart;
 using TorveNor.Design.Report.Matrix;
 using TorveNor.Design.Report.Service.Comunication;
-using TorveNor.Design.Report.Service.Web;
 using TorveNor.Design.Report.SubcalcFields;
 using TorveNor.ServiceLayer.Services.ContextData;
 using System;

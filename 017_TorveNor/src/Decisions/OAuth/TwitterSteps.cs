@@ -3,8 +3,6 @@ using TorveNor;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.StepImplementations;
 using TorveNor.Design.Properties.Attributes;
-using TorveNor.Modules.Google.DefaultSteps;
-using TorveNor.OAuth;
 using TorveNor.Data;
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer.Services.Twitter;

@@ -1,13 +1,9 @@
 using System;
 using System.Runtime.Serialization;
-using TorveNor.Design.Configuration;
 using TorveNor.Design.Page.Personalization;
 using TorveNor.Design.Report.Matrix;
-using TorveNor.Design.ViewStorage.States.FormCommanding;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services.ContextData;
-using TorveNor.ServiceLayer.Services.Custom;
-using TorveNor.ServiceLayer.Services.Report.DataSource;
 
 namespace TorveNor.Design.Charts {
 	[DataContract]

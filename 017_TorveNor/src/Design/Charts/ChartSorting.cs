@@ -1,6 +1,5 @@
 using System.Xml.Serialization;
 using System.ComponentModel;
-using TorveNor.Web;
 using System.Drawing.Design;
 
 namespace TorveNor.Design.Charts

@@ -6,23 +6,18 @@ using TorveNor.ServiceLayer;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design;
 using TorveNor.Design.Flow;
-using TorveNor.Design.Flow.CoreSteps.DataAccess.WhereClause;
 using TorveNor.Design.Flow.CoreSteps;
 using TorveNor.Utilities;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer.Services.Assignments;
-using TorveNor.ServiceLayer.Services.Assignments.Handlers;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Form.Validation;
 using TorveNor.ServiceLayer.Services.Folder;
-using TorveNor.ServiceLayer.Services.Users;
 using TorveNor.ServiceLayer.Services.Administration;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Actions;
-using TorveNor.ServiceLayer.Actions.Common.Attributes;
-using TorveNor.Utilities.ClassDiscovery;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 
 namespace TorveNor.Design.DataStructure

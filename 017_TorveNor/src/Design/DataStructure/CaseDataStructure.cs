@@ -5,12 +5,9 @@ using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.ConfigurationStorage.DataGraph;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
-using TorveNor.Extensions;
 using TorveNor.ServiceLayer.Actions;
-using TorveNor.ServiceLayer.Actions.ConfigManagement;
 using TorveNor.ServiceLayer.Actions.Folder;
 using TorveNor.ServiceLayer.Services.Folder;
-using TorveNor.ServiceLayer.Services.Folder.Settings;
 using TorveNor.ServiceLayer.Utilities;
 using System;
 using System.Linq;
@@ -18,7 +15,6 @@ using System.Runtime.Serialization;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.Debugging;
 using TorveNor.ServiceLayer.Services.ClientEvents;
-using TorveNor.Design.Flow.StepEditors.StepConfigureConnectionWizard;
 
 namespace TorveNor.Design.DataStructure
 {

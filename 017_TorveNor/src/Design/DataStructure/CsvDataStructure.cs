@@ -8,9 +8,7 @@ using TorveNor.Design.Flow;
 using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Actions;
-using TorveNor.ServiceLayer.Actions.ClientActions;
 using TorveNor.ServiceLayer.Actions.Common;
-using TorveNor.ServiceLayer.Actions.ConfigManagement;
 using TorveNor.ServiceLayer.Actions.Folder;
 using TorveNor.ServiceLayer.Utilities;
 using System.Linq;
@@ -22,7 +20,6 @@ using System.Data.Common;
 using System.Text;
 using TorveNor.Design.Flow.CoreSteps.CSV;
 using TorveNor.Design.Flow.Runtime;
-using TorveNor.Design.Flow.Service.Data;
 
 namespace TorveNor.Design.DataStructure
 {

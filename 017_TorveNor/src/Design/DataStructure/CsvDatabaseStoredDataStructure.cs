@@ -8,8 +8,6 @@ using TorveNor.Design.Flow;
 using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Actions;
-using TorveNor.ServiceLayer.Actions.ClientActions;
-using TorveNor.ServiceLayer.Actions.ConfigManagement;
 using TorveNor.ServiceLayer.Actions.Folder;
 using TorveNor.ServiceLayer.Utilities;
 using System.Linq;
@@ -20,7 +18,6 @@ using TorveNor.Design.Flow.CoreSteps.StandardSteps;
 using System.Data.Common;
 using TorveNor.Design.Flow.CoreSteps.CSV;
 using TorveNor.Design.Flow.Runtime;
-using TorveNor.Design.Flow.Service.Data;
 
 namespace TorveNor.Design.DataStructure
 {

@@ -2,15 +2,10 @@ using System;
 using System.Xml.Serialization;
 
 
-using TorveNor.Data.Common;
 using TorveNor.Data.Utilities;
 using TorveNor.ServiceLayer;
-using TorveNor.ServiceLayer.StateManagement;
-using TorveNor.Compilation;
-using TorveNor.Compilation.Primitives;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.Properties.Attributes;
-using TorveNor.ServiceLayer.Services.DataStructure;
 using System.ComponentModel;
 
 namespace TorveNor.Design.DataStructure

@@ -1,7 +1,6 @@
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Properties;
-using TorveNor.Design.ViewModel;
 using System.Runtime.Serialization;
 
 namespace TorveNor.Design.DataStructure

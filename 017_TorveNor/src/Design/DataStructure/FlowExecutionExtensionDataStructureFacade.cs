@@ -1,7 +1,5 @@
-using TorveNor.Design.ViewModel;
 using TorveNor.Design.Flow.Service.Execution;
 using TorveNor.Data.ORMapper;
-using TorveNor.Data.RelatedTypes;
 
 namespace TorveNor.Design.DataStructure
 {

@@ -1,6 +1,5 @@
 using TorveNor.Design.Flow.CoreSteps.CSV;
 using TorveNor.Design.Flow.CoreSteps.StandardSteps;
-using TorveNor.Design.Project;
 using TorveNor.Utilities;
 
 

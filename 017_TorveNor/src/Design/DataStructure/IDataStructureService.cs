@@ -5,8 +5,6 @@ using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Page.PageElements;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ContextData;
-using TorveNor.ServiceLayer.Services.DataStructure;
-using TorveNor.ServiceLayer.StateManagement;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
 using System;

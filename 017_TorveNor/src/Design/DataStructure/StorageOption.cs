@@ -1,10 +1,8 @@
 using System.Xml.Serialization;
 
 
-using TorveNor.Data.Common;
 using TorveNor.Data.Utilities;
 using TorveNor.ServiceLayer;
-using TorveNor.ServiceLayer.StateManagement;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.Properties.Attributes;
 

@@ -1,6 +1,4 @@
 using TorveNor.ServiceLayer.Actions.Common;
-using TorveNor.ServiceLayer.Actions.DiagramElements.Data;
-using TorveNor.ServiceLayer.Actions.DiagramElements.General;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Utilities;
 using System;

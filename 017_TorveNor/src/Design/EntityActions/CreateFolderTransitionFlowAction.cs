@@ -1,9 +1,6 @@
 using TorveNor.ServiceLayer.Actions.Common;
-using TorveNor.ServiceLayer.Actions.DiagramElements.Data;
-using TorveNor.ServiceLayer.Actions.DiagramElements.General;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.Folder;
-using TorveNor.ServiceLayer.Services.Folder.EntityActions;
 using TorveNor.ServiceLayer.Utilities;
 using System.Runtime.Serialization;
 

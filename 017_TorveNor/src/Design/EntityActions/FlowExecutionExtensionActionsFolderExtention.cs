@@ -7,8 +7,6 @@ using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Data.ORMapper;
 using System.Runtime.Serialization;
-using TorveNor.ServiceLayer.Services.Schema;
-using TorveNor.ServiceLayer.Services.ContextData.Types;
 namespace TorveNor.Design.EntityActions
 {
     /// <summary>

@@ -5,11 +5,9 @@ using TorveNor.Design.Flow;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Actions;
-using TorveNor.ServiceLayer.Services.Certificate;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.Design.DataStructure;
 using TorveNor.Design.Properties;
-using TorveNor.Design.ConfigurationStorage.BusinessRules;
 using TorveNor.Data.ORMapper;
 using TorveNor.Utilities;
 

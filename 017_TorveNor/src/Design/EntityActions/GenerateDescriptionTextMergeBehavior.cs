@@ -14,10 +14,8 @@ using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.ConfigurationStorage.Serialization.XmlDataContract;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.DataStructure;
-using TorveNor.ServiceLayer.Services.Context;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.Folder;
-using TorveNor.WebService;
 
 namespace TorveNor.Design.EntityActions
 {

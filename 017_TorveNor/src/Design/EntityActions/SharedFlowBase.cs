@@ -3,7 +3,6 @@ using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.EntityActions.Shared;
 using TorveNor.Design.Flow;
-using TorveNor.Design.Flow.CoreSteps.Primitive;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.Service;
 using TorveNor.Design.Flow.Service.Execution;

@@ -1,12 +1,9 @@
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Actions.Common;
-using TorveNor.ServiceLayer.Actions.File;
-using TorveNor.ServiceLayer.Data.EntityFramework.ServiceContext;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Services.Folder.FolderUserActions;
-using TorveNor.ServiceLayer.Services.Folder.RoleBasedSecurity;
 using TorveNor.ServiceLayer.Utilities;
 using System;
 using System.Runtime.Serialization;

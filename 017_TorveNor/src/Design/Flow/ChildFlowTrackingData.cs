@@ -3,7 +3,6 @@ using System.Linq;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow.Service.Debugging.DebugData;
-using TorveNor.ServiceLayer.Services.Configuration;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Utilities;
 

@@ -13,15 +13,12 @@ using TorveNor.Utilities.validation.Rules;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.DataTypes;
-using TorveNor.ServiceLayer.MultiTenancy;
 using TorveNor.ServiceLayer.Services;
 using TorveNor.ServiceLayer.Services.Accounts;
-using TorveNor.ServiceLayer.Services.Accounts.Permission;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Services.Logging;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.Data.Messaging.Distributed;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.Flow.Service.Debugging.DebugData;
@@ -39,7 +36,6 @@ using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.DataTypes;
-using TorveNor.ServiceLayer.Services.Accounts.Permission;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Utilities;
@@ -48,8 +44,6 @@ using ElementRegistration = TorveNor.ServiceLayer.Services.ConfigurationStorage.
 using ElementType = TorveNor.ServiceLayer.Services.ConfigurationStorage.ElementType;
 using System.Linq.Expressions;
 using TorveNor.Utilities;
-using TorveNor.Utilities.validation.Interface;
-using TorveNor.ServiceLayer.Services.Flow.Data;
 
 namespace TorveNor.Design.Flow
 {

@@ -2,7 +2,6 @@ using TorveNor.Design.Flow.CoreSteps;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.Service;
 using TorveNor.Design.Flow.Service.Execution;
-using TorveNor.Design.Projects;
 using TorveNor.ServiceLayer.Services.ContextData;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using System.Runtime.Serialization;
-using TorveNor.Design.Otd;
 using NorbeTix.UI.Utilities;
 
 

@@ -2,7 +2,6 @@ using System;
 using System.Net;
 using TorveNor.Utilities;
 using TorveNor.Design.Flow.Service.Execution;
-using TorveNor.Design.Flow.Api.Messages;
 
 namespace TorveNor.Design.Flow
 {

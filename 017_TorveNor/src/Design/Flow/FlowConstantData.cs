@@ -9,12 +9,10 @@ using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services.Portal;
-using TorveNor.Utilities.Security.AccessControl;
 using TorveNor.ServiceLayer.Services.Session;
 using System.Linq.Expressions;
 using System.Web;
 using TorveNor.ServiceLayer.Services.ContextData;
-using TorveNor.ServiceLayer.Presence;
 
 
 namespace TorveNor.Design.Flow

@@ -4,7 +4,6 @@ using TorveNor.Design.Properties;
 using NorbeTix.UI.Utilities;
 using System;
 using TorveNor.Design;
-using TorveNor.Design.ProjectData;
 
 namespace TorveNor.Design.Flow
 {

@@ -1,6 +1,5 @@
 using System.Runtime.Serialization;
 using TorveNor.Design.Flow.Service;
-using TorveNor.ServiceLayer.Services.Persistence;
 
 namespace TorveNor.Design.Flow
 {

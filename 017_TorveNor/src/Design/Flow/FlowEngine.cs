@@ -13,23 +13,18 @@ using TorveNor.Design.Flow.Service.Execution;
 using TorveNor.Design.Flow.StepImplementations;
 using TorveNor.Design.Flow.CoreSteps.StandardSteps;
 using TorveNor.Design.Form;
-using TorveNor.Design.Form.Actions;
 using TorveNor.Security;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ContextData;
-using TorveNor.ServiceLayer.Services.DesignerImageService;
-using TorveNor.ServiceLayer.UserProfile;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
 using TorveNor.Data.ORMapper.Query;
 using TorveNor.Design.Flow.Service;
-using TorveNor.Utilities.Caching;
 using TorveNor.Utilities.Data;
 using TorveNor.Utilities.Threading;
 using FunctionCondition = TorveNor.Data.ORMapper.FunctionCondition;
 using TorveNor.Utilities.Extensions;
 using Newtonsoft.Json;
-using TorveNor.Utilities.Licensing;
 
 namespace TorveNor.Design.Flow
 {

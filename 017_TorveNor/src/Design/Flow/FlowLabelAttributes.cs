@@ -1,6 +1,5 @@
 using System.Runtime.Serialization;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.Design.Flow.Utility;
 using TorveNor.Design.Properties;
 using TorveNor.Utilities;
 using NorbeTix.UI.Utilities;

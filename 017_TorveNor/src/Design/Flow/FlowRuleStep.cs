@@ -9,14 +9,12 @@ using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.Utilities;
 
 using TorveNor.Design.Properties;
-using TorveNor.Design.Flow.ServiceLayer;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.Flow.CoreSteps;
 using TorveNor.Design.Flow.StepImplementations;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.ServiceLayer;
-using Decisions.Caching;
 
 namespace TorveNor.Design.Flow
 {

@@ -1,9 +1,7 @@
 using System.Linq;
 using TorveNor.Design.Report;
 using TorveNor.Design.Flow;
-using TorveNor.Design.Flow.ServiceLayer;
 using TorveNor.Utilities;
-using TorveNor.Design.Flow.Tracking;
 using TorveNor.Design.Flow.Mapping;
 
 namespace TorveNor.Design.Flow

@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
-using TorveNor.Design.Flow.Service.Flows;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
-using TorveNor.Design.Flow.CoreSteps.Task;
 using TorveNor.Design.Flow.CoreSteps;
 using TorveNor.ServiceLayer.Services.Image;
 using NorbeTix.UI.Utilities;
@@ -14,7 +12,6 @@ using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities.Data;
 using System.Linq;
-using TorveNor.Design.Flow.Api.Messages;
 using System.ComponentModel;
 using TorveNor.Design.ConfigurationStorage;
 

@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
 using TorveNor;
-using TorveNor.Design.Flow.Service.Flows;
-using TorveNor.Design.Flow.CoreSteps.TransactionSupport;
 
 using TorveNor.Design.Properties;
-using TorveNor.Design.Flow.Service.Data;
 
 namespace TorveNor.Design.Flow
 {

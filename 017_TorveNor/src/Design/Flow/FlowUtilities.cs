@@ -11,12 +11,10 @@ using TorveNor.Design.Flow.Runtime;
 using TorveNor.Design.Flow.Service;
 using TorveNor.Design.Flow.Service.Debugging;
 using TorveNor.Design.Flow.StepImplementations;
-using TorveNor.Design.Flow.StepImplementations.Versioning;
 using TorveNor.Design.Form;
 using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.TypeLoaderLocation;
 using TorveNor.Utilities;
 using Microsoft.CodeAnalysis;
 using Microsoft.CodeAnalysis.CSharp;
@@ -24,11 +22,9 @@ using Microsoft.CodeAnalysis.CSharp.Syntax;
 using Microsoft.CodeAnalysis.Text;
 using TorveNor.Security;
 using System.CodeDom.Compiler;
-using TorveNor.Design.Flow.Exceptions;
 using TorveNor.Utilities.Extensions;
 using TorveNor.Utilities.Data;
 using TorveNor.Data.ORMapper;
-using TorveNor.ServiceLayer.Conundrum;
 
 namespace TorveNor.Design.Flow
 {

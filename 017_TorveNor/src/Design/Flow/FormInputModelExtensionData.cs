@@ -2,7 +2,6 @@ using TorveNor.Data.ORMapper;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
-using TorveNor.ServiceLayer.Services.Page;
 using TorveNor.ServiceLayer.Utilities;
 
 namespace TorveNor.Design.Flow

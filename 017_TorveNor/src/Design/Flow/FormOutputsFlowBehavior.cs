@@ -7,7 +7,6 @@ using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Services.Folder;
-using TorveNor.ServiceLayer.Services.Page;
 using TorveNor.ServiceLayer.Utilities;
 
 namespace TorveNor.Design.Flow

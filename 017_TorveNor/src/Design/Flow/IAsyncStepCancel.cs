@@ -1,4 +1,3 @@
-using TorveNor.ServiceLayer.Services.Notification;
 
 namespace TorveNor.Design.Flow
 {

@@ -1,6 +1,5 @@
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.ServiceLayer.Services.ContextData;
-using TorveNor.ServiceLayer.Services.Notification;
 
 namespace TorveNor.Design.Flow
 {

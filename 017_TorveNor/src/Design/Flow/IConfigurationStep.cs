@@ -1,9 +1,6 @@
 using TorveNor.Design.Flow.CoreSteps;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.Design.ProjectTypes.Assemblies;
-using TorveNor.Design.Projects;
 using TorveNor.ServiceLayer.Services.ContextData;
-using TorveNor.ServiceLayer.Services.FileStorage;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Utilities;
 

@@ -1,8 +1,6 @@
 using System;
 using TorveNor.Design.Flow.CoreSteps;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.Design.Flow.Messaging;
-using TorveNor.Design.Flow.Messaging.ExternalFlow;
 using TorveNor.Design.Flow.Service.Execution;
 
 namespace TorveNor.Design.Flow

@@ -1,4 +1,3 @@
-using TorveNor.Design.Flow.Messaging;
 
 namespace TorveNor.Design.Flow
 {

@@ -1,7 +1,6 @@
 using System.Linq;
 using TorveNor.ServiceLayer.Actions;
 using NorbeTix.UI.Utilities;
-using TorveNor.ServiceLayer.Services.Configuration;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 
 namespace TorveNor.Design.Flow

@@ -1,6 +1,5 @@
 using TorveNor.ServiceLayer.Actions;
 using NorbeTix.UI.Utilities;
-using TorveNor.ServiceLayer.Services.Configuration;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 
 namespace TorveNor.Design.Flow

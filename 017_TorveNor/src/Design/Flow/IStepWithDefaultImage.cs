@@ -1,4 +1,3 @@
-using System.Windows.Forms;
 
 namespace TorveNor.Design.Flow
 {

@@ -1,9 +1,6 @@
 using TorveNor;
-using TorveNor.Design.Flow.RuntimeData;
-using TorveNor.ServiceLayer.Services.Context.Users;
 using TorveNor.Utilities;
 using TorveNor.ServiceLayer;
-using TorveNor.ServiceLayer.Services.Contexts;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Design.Properties;
 using TorveNor.Design.ConfigurationStorage.Attributes;

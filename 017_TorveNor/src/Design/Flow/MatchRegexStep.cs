@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow.CoreSteps;
-using TorveNor.Design.Flow.Entities;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Properties;
 using TorveNor.Utilities;

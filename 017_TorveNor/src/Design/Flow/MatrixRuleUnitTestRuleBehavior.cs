@@ -5,7 +5,6 @@ using TorveNor.Design.Flow.Mapping;
 using TorveNor.ServiceLayer;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.CoreSteps;
-using TorveNor.Design.Rules;
 using System.Linq;
 using System.Collections.Generic;
 

@@ -1,6 +1,5 @@
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.Design.Flow.Validation;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer;
@@ -10,7 +9,6 @@ using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.ServiceLayer.Utilities.SystemValidation;
-using TorveNor.ServiceLayer.Utilities.Validation;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -4,14 +4,11 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using TorveNor;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.Design.Flow.Service.Running;
 using TorveNor.Design.Flow.StepImplementations;
 using TorveNor.Design.ProjectStorage;
 using TorveNor.Design.Report;
 using TorveNor.Design.Report.Service;
 using TorveNor.ServiceLayer.Actions;
-using TorveNor.Utilities.Caching;
-using TorveNor.Utilities.JSON;
 using TorveNor.Utilities;
 
 namespace TorveNor.Design.Flow

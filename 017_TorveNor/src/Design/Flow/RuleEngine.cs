@@ -25,7 +25,6 @@ using TorveNor.Design.Flow.Service.Debugging.Events;
 using TorveNor.Design.Flow.Service.Debugging.DebugData;
 using System.Collections.Generic;
 using System.Linq;
-using TorveNor.Design.Flow.Runtime.Tracking;
 using TorveNor.Design.ToolboxFilter;
 using Newtonsoft.Json;
 

@@ -7,7 +7,6 @@ using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.RuleSet;
 using TorveNor.Design.Flow.Service.Execution;
 using TorveNor.Design.Flow.Service.TruthTable;
-using TorveNor.Design.Profiler;
 using TorveNor.Design.Report;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Actions;

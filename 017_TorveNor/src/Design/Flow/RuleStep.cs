@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.Design.Flow.CoreSteps.RuleEvaluation;
 using TorveNor.Design.Flow.CoreRuleSteps;
 using TorveNor.Design.Flow.Interface;
 using TorveNor.Design.Flow.Mapping;
@@ -15,7 +14,6 @@ using TorveNor.Design.Flow.Service.Debugging;
 using TorveNor.Design.Flow.Service.Debugging.DebugData;
 using TorveNor.Design.Flow.Service.Debugging.Events;
 using TorveNor.Design.Flow.Service.Edit;
-using TorveNor.Design.Flow.Service.FlowSession;
 using TorveNor.Design.Flow.Service.TruthTable;
 using TorveNor.Design.Flow.CoreSteps;
 using TorveNor.Design.Flow.SystemConstants;

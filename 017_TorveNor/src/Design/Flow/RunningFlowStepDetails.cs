@@ -9,14 +9,10 @@ using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
 using TorveNor.Utilities.Data;
 using TorveNor.Utilities.Logging;
-using TorveNor.Utilities.Threading.Concurrent;
 
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.Properties;
 using TorveNor.Design;
-using TorveNor.Utilities.Caching;
-using TorveNor.ServiceLayer.Services.Cache;
-using TorveNor.ServiceLayer.Actions.Tenants;
 using TorveNor.Data.Caching;
 
 namespace TorveNor.Design.Flow

@@ -3,12 +3,10 @@ using System.Data;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design;
 using TorveNor.Design.Report;
-using TorveNor.ServiceLayer.Actions.Users;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.Properties;
-using TorveNor.ServiceLayer.Actions.Tenants;
 
 namespace TorveNor.Design.Flow
 {

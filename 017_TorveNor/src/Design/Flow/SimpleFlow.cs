@@ -1,4 +1,3 @@
-using TorveNor.Design.Flow.ExpressionEdit;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -7,13 +6,10 @@ using TorveNor.Utilities;
 using TorveNor.Utilities.Data;
 using TorveNor.Design.Flow.StepImplementations;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.design.flow.service;
 using TorveNor.ServiceLayer;
 using NorbeTix.UI.Utilities;
 using TorveNor.Design.Flow.Service;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.ServiceLayer.Services.DebugService;
-using TorveNor.ServiceLayer.Services.Environment;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.ClientEvents;
 using System.CodeDom;

@@ -1,5 +1,4 @@
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.Design.ConfigurationStorage.UI;
 using System.Linq;
 using System.Collections.Generic;
 using TorveNor.Design.Flow.Service;

@@ -1,6 +1,5 @@
 using System.Security.Cryptography.X509Certificates;
 
-using TorveNor.Utilities.Security.AccessControl;
 
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.ConfigurationStorage;

@@ -6,9 +6,7 @@ using TorveNor.Design.Flow.Mapping;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor;
-using TorveNor.Design.Flow.ValueEditor;
 using IconResource = TorveNor.Design.Data.ResourceAlias;
-using TorveNor.Design.Flow.CoreSteps.ValueEditors;
 using System.Collections.Generic;
 
 namespace TorveNor.Design.Flow

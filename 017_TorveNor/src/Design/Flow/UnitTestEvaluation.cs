@@ -1,10 +1,7 @@
 using TorveNor.Design.Flow;
-using TorveNor.Design.Flow.Enums;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.Implementation;
 using System.Collections.Generic;
 using System.Linq;
-using TorveNor.Design.Flow.RuleDefinitions;
 using TorveNor.Design.Flow.Service;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 

@@ -1,16 +1,11 @@
-using TorveNor.Caching;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.Service.StepFactories;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
-using TorveNor.ServiceLayer.Services.Environment;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.Image;
-using TorveNor.ServiceLayer.Services.ORM;
-using TorveNor.ServiceLayer.Source;
 using TorveNor.Utilities;
-using TorveNor.Utilities.Orm;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -4,7 +4,6 @@ using TorveNor.ServiceLayer.Utilities;
 using System;
 using System.Linq;
 using TorveNor.Utilities.validation.Rules;
-using TorveNor.Data.Validators;
 using TorveNor.Design.Properties;
 using System.Runtime.Serialization;
 using NorbeTix.UI.Forms;

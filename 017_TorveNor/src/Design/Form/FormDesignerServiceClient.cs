@@ -4,7 +4,6 @@ using System.Linq;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.Service.Edit;
 using TorveNor.Design.Properties;
-using TorveNor.ServiceLayer.Services.Context;
 using TorveNor.Utilities.RESTServices;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Utilities;

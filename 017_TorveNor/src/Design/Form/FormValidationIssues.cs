@@ -1,10 +1,8 @@
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.Design.ConfigurationStorage.UI;
 using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer;
 using TorveNor.Utilities.validation;
 using TorveNor.Utilities.validation.Rules;
-using TorveNor.Utilities.Validation;
 using System.Runtime.Serialization;
 using System.Collections.Generic;
 

@@ -1,4 +1,3 @@
-using TorveNor.Design.Flow.Runtime.Presentation;
 namespace TorveNor.Design.Form
 {
     /// <summary>

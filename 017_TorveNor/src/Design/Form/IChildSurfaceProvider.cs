@@ -1,4 +1,3 @@
-using TorveNor.Design.Flow.Runtime.Presentation;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Utilities.Data;
 using System.Collections.Generic;

@@ -1,7 +1,6 @@
 using TorveNor.ComponentData;
 using TorveNor.Design.Form.ComponentData.CompositeControls;
 using TorveNor.ServiceLayer;
-using TorveNor.ServiceLayer.Serialization;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Utilities;
 using System;

@@ -1,7 +1,6 @@
 using TorveNor.Design.Form.RuleHandlers;
 using TorveNor.ServiceLayer.Services.ContextData;
 using System.Runtime.Serialization;
-using TorveNor.ServiceLayer.Services.ContextData.Source;
 
 namespace TorveNor.Design.Form
 {

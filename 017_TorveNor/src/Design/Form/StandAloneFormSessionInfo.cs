@@ -5,7 +5,6 @@ using TorveNor.ServiceLayer.Services.ClientEvents;
 using TorveNor.ServiceLayer.Services.Assignments;
 using TorveNor.Utilities;
 using TorveNor.Utilities.Data.Extenders;
-using TorveNor.Utilities.ObjectConversion;
 using TorveNor.Design.Properties;
 
 namespace TorveNor.Design.Form

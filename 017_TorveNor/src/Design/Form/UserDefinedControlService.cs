@@ -3,7 +3,6 @@ using System.Collections.Concurrent;
 
 using TorveNor.ComponentData;
 using TorveNor.Design.Form.ComponentData.CompositeControls;
-using TorveNor.Design.Project;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.ContextData;
@@ -14,17 +13,7 @@ using Welnotec.Components;
 using TorveNor.ServiceLayer.Services.ClientEvents;
 using TorveNor.Design.Flow.Service.Execution;
 using System.Linq;
-using TorveNor.ServiceLayer.Services.Constants;
-using TorveNor.ServiceLayer.Services.Form;
 using TorveNor.ServiceLayer.Services.Image;
-using TorveNor.Utilities.Cryptography;
-using TorveNor.Utilities.Caching;
-using TorveNor.Design.Form.Utilities;
-using TorveNor.Design.Form.ResourceProviders;
-using TorveNor.ServiceLayer.Services.Form.ResourceProviders;
-using TorveNor.Design.Form.ResourceProviders.JavascriptCodeProviders;
-using TorveNor.Design.Form.ResourceProviders.CSSCodeProviders;
-using TorveNor.Design.Form.ResourceProviders.TemplateProviders;
 
 namespace TorveNor.Design.Form
 {

@@ -13,7 +13,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
-using TorveNor.ServiceLayer.Utilities.Logging;
 
 namespace TorveNor.Design.Hints
 {

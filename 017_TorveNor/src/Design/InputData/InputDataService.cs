@@ -2,8 +2,6 @@ using System;
 using System.Linq;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.ConfigurationStorage;
-using TorveNor.Design.Flow.Service.Debugging.Dispatcher;
-using TorveNor.Design.Flow.Service.Debugging.FlowExecution;
 using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;

@@ -1,5 +1,3 @@
-using TorveNor.Design.ConfigurationStorage.ExcelConverters;
-using TorveNor.Design.Page.ExcelConverters.ElementRenderers;
 
 namespace TorveNor.Design.Page
 {

@@ -1,4 +1,3 @@
-using TorveNor.Design.Export;
 namespace TorveNor.Design.Page
 {
     public interface IPDFExport

@@ -35,7 +35,6 @@ using TorveNor.Utilities.Notification;
 using TorveNor.Utilities;
 using TorveNor.Utilities.AOP;
 using TorveNor.Utilities.Data;
-using TorveNor.Utilities.Data.Excel;
 
 namespace TorveNor.Design.Page
 {

@@ -4,9 +4,7 @@ using System.Security.Principal;
 using TorveNor.Design.Properties;
 using TorveNor.Utilities.RESTServices;
 using TorveNor.ServiceLayer;
-using TorveNor.ServiceLayer.Services.Context;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.ServiceLayer.Services.Debug;
 using TorveNor.ServiceLayer.Services.ContextData;
 namespace TorveNor.Design.Properties
 {

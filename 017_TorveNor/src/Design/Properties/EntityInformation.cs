@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.Serialization;
 using TorveNor.Data.ORMapper;
-using TorveNor.ServiceLayer.Actions.Editing;
 using TorveNor.Data.DataTypes;
 using TorveNor.ServiceLayer.Actions;
 

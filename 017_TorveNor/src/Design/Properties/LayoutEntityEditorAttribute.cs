@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.ServiceLayer.Services.Context;
 using TorveNor.Design.Properties.Internal;
 
 

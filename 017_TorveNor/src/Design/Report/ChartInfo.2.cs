@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Serialization;
 using System.Runtime.Serialization;
-using TorveNor.Design.ConfigurationStorage.Serializers;
 using System.ComponentModel;
 using TorveNor.Design.Properties;
 using TorveNor.Utilities;

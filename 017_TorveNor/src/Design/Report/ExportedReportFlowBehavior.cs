@@ -1,9 +1,7 @@
 using TorveNor.Data.DataTypes;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.CoreSteps;
-using TorveNor.Design.Flow.CoreSteps.IO;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.Design.Flow.StepDefinitions;
 using TorveNor.ServiceLayer.Actions;
 using System.Linq;
 

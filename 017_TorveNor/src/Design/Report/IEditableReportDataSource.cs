@@ -7,11 +7,8 @@ using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.ServiceLayer.Utilities.Parsing;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.ServiceLayer.Services.ContextData;
-using TorveNor.Utilities.Testing;
-using TorveNor.Utilities.Comprehensions;
 
 namespace TorveNor.Design.Report
 {

@@ -1,10 +1,8 @@
 using System;
 using TorveNor.Design.Flow;
-using TorveNor.Design.Flow.Validation;
 
 using TorveNor.Design.Properties;
 using TorveNor.Design;
-using TorveNor.Design.Type;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 
 namespace TorveNor.Design.Report

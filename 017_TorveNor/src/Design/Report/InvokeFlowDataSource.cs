@@ -23,9 +23,7 @@ using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
 using TorveNor.Utilities.Data;
 using System.Data.Common;
-using TorveNor.Utilities.Configuration;
 using TorveNor.Design.EntityActions;
-using TorveNor.Design.Flow.Service.ExecutionPlan;
 
 namespace TorveNor.Design.Report
 {

@@ -12,7 +12,6 @@ using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Services.DatabaseIntegration;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
-using TorveNor.Data.ORMapper.ObjectSchema;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.Report.Service;
 using TorveNor.Design.Report.Service.Comunication;

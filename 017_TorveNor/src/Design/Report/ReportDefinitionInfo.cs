@@ -4,13 +4,9 @@ using TorveNor.Data.ORMapper;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.Data.DataTypes;
-using TorveNor.ServiceLayer.Extensions.References;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.ServiceLayer.Actions.CoreActions;
 using TorveNor.ServiceLayer;
-using TorveNor.ServiceLayer.Services.ConfigurationStorage.Settings;
 using TorveNor.Data.ORMapper.Expressions;
-using TorveNor.ServiceLayer.Utilities.FolderStructure;
 
 namespace TorveNor.Design.Report
 {

@@ -1,5 +1,4 @@
 using System;
-using TorveNor.Design.Flow.StepExtensions;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Utilities;

@@ -1,4 +1,3 @@
-using TorveNor.Design.Flow.StepExtensions;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Utilities;

@@ -7,7 +7,6 @@ using TorveNor.Design.ConfigurationStorage.DataGraph;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer.Actions.Common;
-using TorveNor.ServiceLayer.Services.Entities;
 using TorveNor.Utilities.Data;
 
 namespace TorveNor.Design.Text

@@ -5,7 +5,6 @@ using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.ServiceLayer.Utilities.FolderExtensionData;
 
 namespace TorveNor.Design.ToolboxFilter
 {

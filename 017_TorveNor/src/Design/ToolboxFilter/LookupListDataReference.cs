@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.Design.Flow.CoreSteps.CoreFlow;
 using TorveNor.Design.Flow.Mapping;
 
 namespace TorveNor.Design.ToolboxFilter

@@ -1,7 +1,6 @@
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Services.Folder;
-using TorveNor.ServiceLayer.Services.Folder.Behavior;
 using System.Linq;
 
 namespace TorveNor.Design.ToolboxFilter

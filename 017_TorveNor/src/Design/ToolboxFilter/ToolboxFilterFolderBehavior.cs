@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using TorveNor.ServiceLayer.Services.Folder.Behavior;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Actions;
@@ -8,8 +7,6 @@ using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Design.Flow;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer;
-using TorveNor.ServiceLayer.RestServices;
-using TorveNor.ServiceLayer.Services.Analytics;
 using TorveNor.Data.Messaging;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.ConfigurationStorage;

@@ -3,11 +3,9 @@ using TorveNor.Design.Flow.Service;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Help;
 using TorveNor.Data.ORMapper;
-using TorveNor.ServiceLayer.Services.Analytics;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
 using System;
-using TorveNor.Data.ORMapper.Indexing;
 
 
 namespace TorveNor.Design.ToolboxFilter

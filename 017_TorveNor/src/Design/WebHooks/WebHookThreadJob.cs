@@ -2,7 +2,6 @@ using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.ConfigurationStorage.DataGraph;
 using TorveNor.ServiceLayer;
-using TorveNor.ServiceLayer.DesignTimeDataTypes;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Services.IntegrationActvities;

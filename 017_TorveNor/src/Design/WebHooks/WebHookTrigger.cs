@@ -6,7 +6,6 @@ using TorveNor.Design.Flow.CoreSteps;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.ServiceLayer.WebServices.KeyValueList;
 using TorveNor.ServiceLayer;
 using TorveNor.Utilities.validation.Rules;
 using System;
@@ -22,7 +21,6 @@ using System.Runtime.CompilerServices;
 using TorveNor.Design.Flow;
 using System.IO;
 using TorveNor.Design.Properties;
-using TorveNor.ServiceLayer.Utilities.EntityProperty;
 using TorveNor.Design.Flow.Interface;
 
 namespace TorveNor.Design.WebHooks

@@ -3,8 +3,6 @@ using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.ServiceLayer.WebServices.Localization;
-using TorveNor.Utilities.Web;
 using System.Collections.Generic;
 using System.Linq;
 

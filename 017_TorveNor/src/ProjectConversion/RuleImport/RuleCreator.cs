@@ -2,7 +2,6 @@ using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
-using TorveNor.ServiceLayer.Services.Type;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
 using System;

@@ -1,6 +1,4 @@
 using TorveNor;
-using TorveNor.ServiceLayer.Services.ContentRepository.Package;
-using TorveNor.ServiceLayer.Services.ContentRepository.TransferObjects;
 using TorveNor.Utilities.Storage;
 using System.IO;
 

@@ -6,14 +6,11 @@ using System.Net;
 using System.Text.RegularExpressions;
 using TorveNor;
 using TorveNor.Data.ORMapper;
-using TorveNor.LicensePolicyMethods;
 using TorveNor.LicensingCore;
 using TorveNor.Modules;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.AuditService;
 using TorveNor.ServiceLayer.Services.ClientEvents;
-using TorveNor.ServiceLayer.Services.ContentManagement;
-using TorveNor.ServiceLayer.Services.ContentManagement.ModuleEntityStorage;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.ImportExport;
 using TorveNor.ServiceLayer.Services.Module;
@@ -25,7 +22,6 @@ using TorveNor.ServiceLayer.Services.UnitTesting;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
 using TorveNor.Utilities.Data;
-using TorveNor.Utilities.Modules;
 
 namespace RenroNix.Modules
 {

@@ -1,12 +1,9 @@
 using TorveNor;
 using TorveNor.ServiceLayer.Actions;
-using TorveNor.ServiceLayer.Services.EntityMapping;
 using TorveNor.ServiceLayer.Services.Folder;
-using TorveNor.ServiceLayer.Services.ModelService;
 using TorveNor.ServiceLayer.Services.ServiceManagement;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
-using TorveNor.Utilities.ObjectComparison;
 using TorveNor.Utilities.Service;
 using ZenreLia;
 using ZenreLia.ServicesClients;

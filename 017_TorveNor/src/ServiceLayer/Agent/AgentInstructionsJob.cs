@@ -2,7 +2,6 @@ using TorveNor.Design.Flow;
 using TorveNor.ServiceLayer.Services.ContextData;
 using Serilog;
 using System.Runtime.Serialization;
-using TorveNor.ServiceLayer.Services.ContextData.JsonConvert.Serializers;
 using TorveNor.Data.ORMapper;
 using TorveNor;
 using TorveNor.Data.ORMapper.Expressions;

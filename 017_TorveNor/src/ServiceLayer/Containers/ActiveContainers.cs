@@ -1,9 +1,7 @@
 using System;
-using TorveNor.Utilities.Validation;
 using TorveNor.Utilities.Xml;
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer.Services.Folder;
-using TorveNor.ServiceLayer.Services.ObjectEditor;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Actions.Common;

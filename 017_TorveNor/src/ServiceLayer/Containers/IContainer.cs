@@ -1,8 +1,6 @@
-using TorveNor.Data.ORMapper.Mappers;
 using TorveNor.Design.Security;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ContextData;
-using TorveNor.ServiceLayer.Services.DecisionsNativeRuntimeService;
 using System.Dynamic;
 using System.ServiceModel;
 

@@ -1,13 +1,10 @@
 using System;
 using System.Web;
-using TorveNor.Xml.Schema;
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.ServiceLayer.Services.Accounts;
-using TorveNor.ServiceLayer.Services.Debug;
 using TorveNor.ServiceLayer.Services.Folder;
 using System.Runtime.Serialization;
-using TorveNor.Data.ORMapper.EntitySchema;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Properties;
 

@@ -2,7 +2,6 @@ using System;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.Properties;
 using System.Runtime.Serialization;
-using TorveNor.Utilities.Caching;
 
 namespace TorveNor.ServiceLayer.Services
 {

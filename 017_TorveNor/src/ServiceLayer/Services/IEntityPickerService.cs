@@ -1,8 +1,6 @@
 using System.ServiceModel;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.Flow.Service;
-using TorveNor.Design.ObjectModel;
-using TorveNor.Design.ObjectModel.Types;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.ContextData;

@@ -2,7 +2,6 @@ using System.ServiceModel;
 using TorveNor.Data.ORMapper;
 using TorveNor.Data.ORMapper.Query;
 using TorveNor.Design.Security;
-using TorveNor.ServiceLayer.LogService.Model;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Utilities;
 

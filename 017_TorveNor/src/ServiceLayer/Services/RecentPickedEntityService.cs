@@ -1,4 +1,3 @@
-using Decisions.Messaging;
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services.ClientEvents;
@@ -7,7 +6,6 @@ using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.SearchFilters;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
-using TorveNor.Utilities.MessageSigning;
 using System;
 using System.Collections.Generic;
 using System.Linq;

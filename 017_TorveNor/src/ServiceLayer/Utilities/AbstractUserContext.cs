@@ -1,8 +1,6 @@
 using TorveNor.Data.ORMapper;
-using TorveNor.Data.Versioning.WorkingVersion;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.ServiceLayer.Services.Accounts;
-using TorveNor.ServiceLayer.Services.Checkout;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.Portal;
 using System;

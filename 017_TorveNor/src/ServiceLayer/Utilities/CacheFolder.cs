@@ -10,10 +10,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using TorveNor.Utilities.Extenders;
-using TorveNor.Utilities.TypeMapping;
-using TorveNor.Utilities.TypeMapping.Internal;
-using TorveNor.Utilities.TypeMapping.Internal.TypeGenerators;
-using TorveNor.Utilities.XmlHelpers;
 using TorveNor.Data.ORMapper;
 
 namespace TorveNor.ServiceLayer.Utilities

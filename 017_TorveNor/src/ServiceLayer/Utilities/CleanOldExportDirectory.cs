@@ -4,12 +4,9 @@ using System.IO.Compression;
 using System.Security.Cryptography;
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer.Services.ContextData;
-using TorveNor.ServiceLayer.Services.Caching;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services.Tagging;
 using System.Net.Mail;
-using TorveNor.ServiceLayer.Services.Logging.Policy;
-using TorveNor.ServiceLayer.Services.Content;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.Utilities;
 

@@ -1,7 +1,6 @@
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.Utilities;
-using TorveNor.ServiceLayer.Utilities.EntityIdLinkers;
 
 namespace TorveNor.ServiceLayer.Utilities
 {

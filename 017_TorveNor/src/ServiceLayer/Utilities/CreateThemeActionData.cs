@@ -10,7 +10,6 @@ using TorveNor.ServiceLayer.Services.Administration;
 using TorveNor.ServiceLayer.Services.Document;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.Theme;
-using TorveNor.ServiceLayer.Services.Themes;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities.Extenders;
 using TorveNor.Utilities.validation.Rules;

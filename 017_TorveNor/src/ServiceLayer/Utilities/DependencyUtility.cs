@@ -1,7 +1,6 @@
 using System.Linq;
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer.Services.Folder;
-using TorveNor.ServiceLayer.Services.Resource;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
 using RenroNix;

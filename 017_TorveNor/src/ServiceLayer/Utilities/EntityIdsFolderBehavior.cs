@@ -5,7 +5,6 @@ using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Services;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.Utilities;
-using TorveNor.ServiceLayer.Utilities.EntityIdLinkers;
 using TorveNor.Utilities.Extenders;
 
 namespace TorveNor.ServiceLayer.Utilities

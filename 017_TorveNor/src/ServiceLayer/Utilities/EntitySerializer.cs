@@ -9,7 +9,6 @@ using TorveNor.Design.Flow;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Services.AuditService;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
-using TorveNor.ServiceLayer.Services.Contexts;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.ImportExport;
 using TorveNor.ServiceLayer.Services.Tagging;

@@ -2,7 +2,6 @@ using TorveNor.Data.ORMapper;
 using TorveNor.Design.EntityActions;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Actions.Common;
-using TorveNor.ServiceLayer.Services.ConfigurationStorage.WebserviceProxy;
 using TorveNor.ServiceLayer.Services.ExternalServiceReference;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.ExternalServiceReference.RESTService;

@@ -1,7 +1,6 @@
 using TorveNor.Design.EntityActions;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Actions.Common;
-using TorveNor.ServiceLayer.ContextData;
 using TorveNor.ServiceLayer.Services;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.DesignerRepository;

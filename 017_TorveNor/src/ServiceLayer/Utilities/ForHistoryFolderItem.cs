@@ -3,7 +3,6 @@ using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Report;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.Data.ORMapper;
-using TorveNor.Data.ORMapper.SQLGeneration;
 using TorveNor.Data;
 using TorveNor.Data.Database;
 

@@ -17,15 +17,6 @@ using TorveNor.Utilities.Extenders;
 using TorveNor.Utilities;
 using System.Collections.Generic;
 using System.Security.Cryptography;
-using TorveNor.Utilities.ORMapper;
-using TorveNor.Data.ORMapper.BroadQuery;
-using TorveNor.ServiceLayer.Services.RuleService;
-using TorveNor.ServiceLayer.Services.Files;
-using TorveNor.ServiceLayer.Workflow;
-using TorveNor.Design.Properties.StaticData;
-using TorveNor.Design.Properties.Attributes.ValueProviders;
-using TorveNor.Design.Flow.StepTypeSettings;
-using TorveNor.ServiceLayer.WorkflowRuntime.Runnable;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using AngleSharp.Dom.Events;
 

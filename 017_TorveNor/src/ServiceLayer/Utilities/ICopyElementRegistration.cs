@@ -1,4 +1,3 @@
-using TorveNor.ServiceLayer.Services.Context;
 
 namespace TorveNor.ServiceLayer.Utilities
 {

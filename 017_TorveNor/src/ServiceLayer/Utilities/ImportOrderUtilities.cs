@@ -3,8 +3,6 @@ using TorveNor.Design.Flow.Service.Execution;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.DatabaseIntegration;
 using TorveNor.ServiceLayer.Services.Folder;
-using TorveNor.ServiceLayer.Services.UserManagement.UserGroups;
-using TorveNor.ServiceLayer.Services.UserManagement.Users;
 using System;
 using System.Collections.Generic;
 using System.Linq;

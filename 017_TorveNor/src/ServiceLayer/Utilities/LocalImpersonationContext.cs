@@ -3,8 +3,6 @@ using System;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.ServiceLayer;
 using TorveNor.Data.ORMapper;
-using TorveNor.ServiceLayer.Services.Context;
-using TorveNor.ServiceLayer.Services.Features;
 using TorveNor.ServiceLayer.Services.Accounts;
 #endregion
 

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using TorveNor.Utilities;
-using TorveNor.Utilities.Configuration;
 using System.Runtime.Serialization;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.ConfigurationStorage.Attributes;

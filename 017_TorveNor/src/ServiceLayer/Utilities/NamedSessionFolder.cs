@@ -5,9 +5,7 @@ using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Services.Folder;
-using TorveNor.ServiceLayer.Utilities.Cloning;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
-using TorveNor.ServiceLayer.Services.Cache;
 using TorveNor.ServiceLayer.Services.Image;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 

@@ -1,6 +1,5 @@
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Actions;
-using TorveNor.ServiceLayer.Data.BuildValidation;
 using System;
 using System.Linq;
 using TorveNor.Data.ORMapper;

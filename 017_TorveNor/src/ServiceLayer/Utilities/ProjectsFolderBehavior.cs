@@ -1,6 +1,5 @@
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Actions.Common;
-using TorveNor.ServiceLayer.Data.BuildValidation;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.Utilities;
 using System;

@@ -8,7 +8,6 @@ using TorveNor.Utilities;
 using TorveNor.Module;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Data.Messaging;
-using TorveNor.ServiceLayer.Services.EventAudit;
 using System.Data;
 using System.Data.SqlClient;
 using TorveNor.Data;

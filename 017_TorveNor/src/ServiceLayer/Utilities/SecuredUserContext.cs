@@ -1,6 +1,5 @@
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.Data.ORMapper.Querying;
 using TorveNor.ServiceLayer.Services.Accounts;
 using System;
 using TorveNor.Utilities;

@@ -8,7 +8,6 @@ using TorveNor.ServiceLayer.Services.Administration;
 using TorveNor.ServiceLayer.Services.Document;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.Theme;
-using TorveNor.ServiceLayer.Services.Themes;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities.Extenders;
 using System;
@@ -17,7 +16,6 @@ using System.IO;
 using System.Linq;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Json;
-using TorveNor.ServiceLayer.Services.Caching;
 
 namespace TorveNor.ServiceLayer.Utilities
 {

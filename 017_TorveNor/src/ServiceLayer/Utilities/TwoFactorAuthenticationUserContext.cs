@@ -1,5 +1,4 @@
 using TorveNor.Data.ORMapper;
-using TorveNor.Data.ORMapper.Querying;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.ServiceLayer.Services.Accounts;
 using System;

@@ -12,7 +12,6 @@ using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Utilities;
 using TorveNor.Data.ORMapper;
 
-using TorveNor.ServiceLayer.Services.Authentication;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.Utilities.Logging;
 

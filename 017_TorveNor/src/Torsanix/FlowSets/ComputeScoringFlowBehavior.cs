@@ -1,8 +1,6 @@
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.Design.Flow.SampleIO;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.Design.Flow.CoreFlowSteps.Rule;
 using TorveNor.Design.Flow;
 using TorveNor.Utilities;
 

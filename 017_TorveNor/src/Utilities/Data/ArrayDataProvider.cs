@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.Utilities.Diagnostic;
 
 
 namespace TorveNor.Utilities.Data

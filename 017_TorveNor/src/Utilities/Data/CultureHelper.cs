@@ -2,7 +2,6 @@ using static System.FormattableString;
 using TorveNor.Data.DataTypes;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.ServiceLayer.Services.ObjectPermission.Persistence;
 using TorveNor.ServiceLayer.Services.Portal;
 using System;
 using System.Globalization;

@@ -1,12 +1,8 @@
 using System;
 using System.Data;
-using TorveNor.Utilities.Reflection;
-using TorveNor.Utilities.Collections;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.Utilities.Data.GenericObjects;
 using TorveNor.ServiceLayer;
-using TorveNor.ComputedTypes.Emit;
 using Serilog;
 
 namespace TorveNor.Utilities.Data

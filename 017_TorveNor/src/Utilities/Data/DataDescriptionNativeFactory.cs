@@ -1,5 +1,4 @@
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.Design.Flow.Mapping.DataExtensions;
 using System;
 using System.Collections.Generic;
 

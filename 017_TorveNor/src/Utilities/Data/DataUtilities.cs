@@ -9,13 +9,9 @@ using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.ServiceLayer;
-using TorveNor.ServiceLayer.Actions.Validations;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Utilities.Data.ObjectComparison;
-using TorveNor.Utilities.DataStructures;
-using TorveNor.Utilities.Encryption;
 using TorveNor.Utilities.IO;
-using TorveNor.Utilities.Net;
 
 namespace TorveNor.Utilities.Data;
 

@@ -1,6 +1,5 @@
 using System;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.Utilities.ObjectModel;
 
 namespace TorveNor.Utilities.Data
 {

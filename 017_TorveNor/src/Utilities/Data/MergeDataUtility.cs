@@ -9,13 +9,10 @@ using System.Xml.Linq;
 using TorveNor.Data;
 using System.IO;
 using TorveNor.Data.ORMapper;
-using TorveNor.Data.ORMapper.Criterias;
 using System.Collections;
-using TorveNor.ServiceLayer.Services.Security;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Data.Messaging;
-using TorveNor.Design.Validation;
 using System.Xml.XPath;
 using TorveNor.Data.DataTypes;
 

@@ -1,6 +1,5 @@
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.DataStructure;
-using TorveNor.ServiceLayer.Actions.DataStructure;
 using TorveNor.ServiceLayer.Utilities;
 using System;
 

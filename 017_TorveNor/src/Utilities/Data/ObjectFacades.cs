@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using TorveNor.Design.DataStructure;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.ServiceLayer.Actions.DataStructure;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Design.Properties;
 

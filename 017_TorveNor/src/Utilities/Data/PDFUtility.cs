@@ -1,11 +1,9 @@
 using TorveNor.Design.Flow.CoreSteps.StandardSteps;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.Design.ObjectModel;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.IO;
-using TorveNor.Design.Flow.CoreSteps.StandardSteps.ContentManagement;
 using TorveNor.Design.Flow.CoreSteps.PDF;
 using TorveNor.Data.DataTypes;
 using TorveNor.Modules;

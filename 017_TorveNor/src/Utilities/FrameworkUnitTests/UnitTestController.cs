@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using TorveNor.Utilities.ServiceLocation;
 using NUnit.Framework;
 using System.Linq;
 using System.Reflection;

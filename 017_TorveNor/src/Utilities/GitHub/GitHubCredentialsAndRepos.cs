@@ -1,5 +1,3 @@
-using Decisions.Security;
-using Decisions.Security.Enumerators;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.Flow.CoreSteps.Http;
 using TorveNor.ServiceLayer;

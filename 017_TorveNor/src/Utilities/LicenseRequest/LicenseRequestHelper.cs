@@ -3,7 +3,6 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Xml;
-using Decisions.Security;
 using TorveNor.Design.Flow.CoreSteps.Http;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.Portal;

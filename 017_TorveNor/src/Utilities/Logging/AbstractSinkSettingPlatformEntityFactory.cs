@@ -1,8 +1,6 @@
 using System;
 using TorveNor.ServiceLayer;
 using TorveNor.Utilities.LicenseRequest;
-using TorveNor.Utilities.Serilog;
-using TorveNor.Utilities.Serilog.Configuration;
 using Serilog.Events;
 using Serilog.Formatting;
 using Serilog.Formatting.Compact;

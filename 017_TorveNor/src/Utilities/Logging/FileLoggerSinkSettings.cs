@@ -1,7 +1,6 @@
 using System.Linq;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
-using TorveNor.Design.Validation;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities.LicenseRequest;
@@ -9,8 +8,6 @@ using Serilog.Events;
 using System.Runtime.Serialization;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Actions.Common;
-using TorveNor.Utilities.Serilog;
-using TorveNor.Utilities.Serilog.Formatting;
 using Newtonsoft.Json;
 using Serilog.Formatting;
 using Serilog.Formatting.Compact;

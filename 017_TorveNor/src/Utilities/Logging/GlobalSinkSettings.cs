@@ -4,15 +4,12 @@ using Serilog.Events;
 using Serilog.Formatting.Compact;
 using Serilog.Formatting.Display;
 using Serilog.Sinks.File;
-using Decisions.Security;
 using TorveNor;
-using TorveNor.Utilities.Serilog;
 using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities.LicenseRequest;
 using Serilog.Formatting;
 using Serilog.Formatting.Json;
-using TorveNor.Utilities.Serilog.Formatting;
 
 namespace TorveNor.Utilities.Logging
 {

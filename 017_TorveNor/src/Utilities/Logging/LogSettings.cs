@@ -1,5 +1,4 @@
 using TorveNor.Utilities.Data;
-using TorveNor.Utilities.JSONConverters;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using Newtonsoft.Json.Linq;

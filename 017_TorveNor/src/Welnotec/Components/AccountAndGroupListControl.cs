@@ -3,8 +3,6 @@ using TorveNor;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer.Services.Assignments;
-using TorveNor.Utilities.Diagnostics;
-using TorveNor.Utilities.Json;
 using Newtonsoft.Json;
 using Welnotec.Editors.Attributes;
 

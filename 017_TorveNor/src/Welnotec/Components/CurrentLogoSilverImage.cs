@@ -5,7 +5,6 @@ namespace Welnotec.Components
 
     using TorveNor.Design;
     using TorveNor.Design.ConfigurationStorage.Attributes;
-    using TorveNor.Design.ConfigurationStorage.Loaders;
     using TorveNor.Design.Form;
     using TorveNor.Design.Properties;
     using TorveNor.Design.Flow.Mapping;

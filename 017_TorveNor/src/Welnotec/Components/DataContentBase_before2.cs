@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using TorveNor.Data.DataTypes;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.Design.Flow.CoreSteps.DataStorage;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;

@@ -1,5 +1,4 @@
 using NorbeTix.UI.Core.FormDesignerModel;
-using NorbeTix.UI.DesignerComponents.Forms;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Properties;
 using TorveNor.Utilities.validation.Rules;

@@ -19,7 +19,6 @@ using NorbeTix.UI.Utilities;
 using NorbeTix.UI.Forms;
 using TorveNor.Design.Flow;
 using TorveNor.Utilities;
-using TorveNor.Utilities.Data.MergeData;
 
 namespace Welnotec.Components
 {

@@ -31,7 +31,6 @@ namespace Welnotec.Components
     using NorbeTix.UI.Core.FormDesignerModel.ComponentData;
     using System.IO;
     using Microsoft.Win32;
-    using TorveNor.Design.Report.Service.Utils.Export;
     using Welnotec.Designers.Forms.Containers;
     using NorbeTix.UI.Forms;
     using Silverdark.Controls.ReportDesigner;

@@ -6,8 +6,6 @@ using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.Design.Properties.Attributes;
 using System.ComponentModel.Design.Serialization;
-using NorbeTix.UI.Widgets;
-using Welnotec.Components.Code.Attributes;
 
 namespace Welnotec.Components
 {

@@ -11,7 +11,6 @@ using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Design.Flow;
 using NorbeTix.UI.Utilities;
-using Welnotec.Components.Code.Attributes;
 
 namespace Welnotec.Components
 {

@@ -7,7 +7,6 @@ using TorveNor.Design.Properties.Attributes;
 using TorveNor.Utilities;
 using TorveNor.Data.Utilities;
 using System.Globalization;
-using TorveNor.Design.Form.ValidationIssues;
 using Newtonsoft.Json;
 using NorbeTix.UI.Utilities;
 using TorveNor.ServiceLayer;

@@ -5,7 +5,6 @@ using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Form.ComponentData;
-using TorveNor.Design.Form.Theme;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer.Services.ContextData;

@@ -3,27 +3,20 @@ using System.Collections.Generic;
 using NorbeTix.UI.Core;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Properties;
-using NorbeTix.UI.Core.Render;
 using TorveNor;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Utilities.Logging;
 using NorbeTix.UI.Core.FormDesignerModel;
-using Decisions.DeveloperTools;
 using TorveNor.Utilities.Data;
-using TorveNor.ServiceLayer.Serialization.Xml;
 using System.Xml.Serialization;
 using TorveNor.Utilities.validation.Rules;
-using NorbeTix.UI.Core.FormDesignerModel.Legacy;
-using NorbeTix.UI.Core.Properties;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.ServiceLayer.Services.Document;
 using TorveNor.Data.ORMapper;
 using NorbeTix.UI.Forms;
-using NorbeTix.UI.Core.Properties.Classification;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer.Services.Image;
 using TorveNor.ServiceLayer.Utilities;
-using Decisions.Styling;
 using TorveNor.Design;
 
 

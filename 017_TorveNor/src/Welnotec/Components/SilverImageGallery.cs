@@ -19,19 +19,14 @@ using TorveNor.ServiceLayer.Utilities;
 using TorveNor.ComponentData;
 using TorveNor.Data.ORMapper;
 using TorveNor.Data.DataTypes;
-using TorveNor.Design.FormStorage;
-using TorveNor.Utilities.validation.Builders;
 using TorveNor.Utilities.validation.Rules;
 using TorveNor.Utilities.validation;
 using TorveNor.Utilities.Xml;
-using TorveNor.Design.Flow.CoreSteps.Jumps;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.FileReference;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Design.Properties.Attributes;
-using TorveNor.Designer.Utilities;
-using TorveNor.Utilities.xml;
 namespace Welnotec.Components
 {
 	/// <summary>

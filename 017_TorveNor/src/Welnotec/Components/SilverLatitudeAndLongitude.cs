@@ -10,7 +10,6 @@ using TorveNor.Design.Flow.Mapping;
 using TorveNor.ServiceLayer;
 using TorveNor.ComponentData;
 using NorbeTix.UI.Utilities;
-using TorveNor.Design.Flow.Service.FormData;
 using System.Linq;
 using NorbeTix.UI.Core.FormDesignerModel;
 using Welnotec.Designers.Forms;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Decisions.Forms.Design;
 using NorbeTix.UI.Utilities;
 using TorveNor;
 using TorveNor.Design.ConfigurationStorage;

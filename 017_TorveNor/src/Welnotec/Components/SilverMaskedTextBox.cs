@@ -1,8 +1,6 @@
-using Decisions.Forms.Design;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Form.ComponentData;
 using TorveNor.Design.Properties;
-using TorveNor.ViewStateSchema;
 
 namespace Welnotec.Components
 {

@@ -22,7 +22,6 @@ using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.FileReference;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.ServiceLayer.Services.ContextData;
-using NorbeTix.UI.Utilities.JSONTypes;
 
 namespace Welnotec.Components
 {

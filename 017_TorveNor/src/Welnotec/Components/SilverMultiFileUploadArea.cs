@@ -3,7 +3,6 @@ using TorveNor.Data.ORMapper;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Form;
 using TorveNor.Design.Properties;
-using TorveNor.ServiceLayer.Actions.ContextActions;
 
 namespace Welnotec.Components
 {

@@ -6,8 +6,6 @@ using TorveNor.Design.Form;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Flow;
 using TorveNor.Data.ORMapper;
-using TorveNor.ServiceLayer.Actions.ContextActions;
-using TorveNor.ServiceLayer.Actions.ContextActions.Definitions;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.ServiceLayer.Services.ContextData;
 

@@ -18,7 +18,6 @@ using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities.Data;
 using TorveNor.Utilities.validation.Rules;
-using Welnotec.Designers.Forms.Editors;
 
 namespace Welnotec.Components
 {

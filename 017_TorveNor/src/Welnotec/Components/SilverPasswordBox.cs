@@ -10,7 +10,6 @@ using TorveNor.Design.Properties;
 using TorveNor.Design.Form.ComponentData;
 using TorveNor.Utilities.validation.Rules;
 using NorbeTix.UI.Utilities;
-using TorveNor.Utilities.Platform;
 using TorveNor;
 using TorveNor.Utilities;
 using TorveNor.ServiceLayer.Utilities;

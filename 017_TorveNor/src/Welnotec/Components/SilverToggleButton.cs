@@ -1,6 +1,5 @@
 using System.Linq;
 using NorbeTix.UI.Core.FormDesignerModel;
-using NorbeTix.UI.HierarchyService;
 using NorbeTix.UI.Utilities;
 using TorveNor;
 using TorveNor.Design.ConfigurationStorage.Attributes;

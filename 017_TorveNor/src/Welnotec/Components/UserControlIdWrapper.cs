@@ -5,7 +5,6 @@ using TorveNor.Design.Form;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer;
-using TorveNor.ServiceLayer.Actions.ContextData;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Utilities;
 using Welnotec.Components;

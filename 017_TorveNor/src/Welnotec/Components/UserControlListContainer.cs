@@ -22,7 +22,6 @@ using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Utilities;
 using TorveNor.Utilities.Data;
-using TorveNor.Design.Services;
 using TorveNor.Utilities.Extensions;
 
 namespace Welnotec.Components

@@ -9,7 +9,6 @@ using TorveNor.Utilities;
 using TorveNor.Utilities.AOP;
 using TorveNor.Utilities.AOP.Impl;
 using TorveNor.Utilities.Service;
-using System.Runtime.Serialization.Configuration;
 using TorveNor.ServiceLayer;
 
 namespace ZenreLia.Utilities

@@ -8,7 +8,6 @@ using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer;
-using TorveNor.ServiceLayer.Services.Constant;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Design.Flow.CoreSteps;
 using TorveNor.Utilities.Data.ObjectComparison;

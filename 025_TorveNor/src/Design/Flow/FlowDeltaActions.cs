@@ -2,11 +2,8 @@ using System;
 using System.Linq;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.Design.FormEngine;
 using TorveNor.Design.Flow.Service.Execution;
-using TorveNor.Design.Flow.Service.Tracking;
 using TorveNor.ServiceLayer;
-using TorveNor.ServiceLayer.Services.Context;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
 

@@ -2,7 +2,6 @@ using System;
 using TorveNor.Design.Flow.Service.Execution;
 using System.Web.Services;
 using TorveNor.ServiceLayer.Services.ContextData;
-using TorveNor.Data.ORMapper.DexSearch;
 using Newtonsoft.Json;
 using TorveNor.Design.Flow.Mapping;
 

@@ -1,6 +1,5 @@
 using TorveNor;
 
-using TorveNor.Utilities.Data.Serialization;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 

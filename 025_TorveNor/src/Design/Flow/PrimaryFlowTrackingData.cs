@@ -1,8 +1,6 @@
-using TorveNor.Design.AccountManagement;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow.Service.Execution;
-using TorveNor.Design.Flow.Service.Execution.DebugStream;
 using TorveNor.Design.Flow.StepImplementations;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Utilities;
@@ -417,6 +415,20 @@ namespace TorveNor.Design.Flow
         }
 
         /// <summary>
+        /// For a flow that is given rather than loaded by its id, such as the flow built for a
+        /// matrix rule.
+        /// </summary>
+        public PrimaryFlowTrackingData(Flow flow,
+                                       string flowTrackingRunId)
+            : base(flow.Id,
+                   flowTrackingRunId)
+        {
+            if (!this.unitTesting && FlowEngine.IsUnitTesting()) this.unitTesting = true;
+            SetupStartFlowData();
+            this.dataSavedIn = flow.StoragePolicy;
+        }
+
+        /// <summary>
         /// In delta mode each set records a SetPercentageComplete delta. A persistent flow with
         /// auto-recording on also adds a comment. Debug and data events always fire.
         /// </summary>
@@ -780,12 +792,12 @@ namespace TorveNor.Design.Flow
         public string InitiatingUserMachineName { get; set; }
 
         /// <summary>
-        /// Skipped entirely for synchronous runs. Otherwise the step moves from the flow's running
+        /// Skipped for synchronous runs unless all history is captured. Otherwise the step moves from the flow's running
         /// list into history, and a delta is recorded in delta mode.
         /// </summary>
         internal void AddHistoricalStep(RunningStepData data, AbstractFlowTrackingData flowdata)
         {
-            if (this.IsRunningSync) return;
+            if (this.IsRunningSync && !this.CaptureAllHistory) return;
 
             // 1) add to queue
             this.AddHistoricalStepInternal(data);
@@ -1036,6 +1048,17 @@ namespace TorveNor.Design.Flow
         }
 
         public bool IsRunningSync { get; set; }
+
+        /// <summary>
+        /// Keeps the history of a synchronous run too, for example while a rule audit is captured.
+        /// </summary>
+        public bool CaptureAllHistory { get; set; }
+
+        /// <summary>
+        /// How many deltas, and how many bytes of them, were stored after the last full save.
+        /// </summary>
+        public int DeltaCount { get; set; }
+        public long DeltaSize { get; set; }
 
         public void WriteTopLevelData(StringWriter sw,
                                       bool outputType,

@@ -1,6 +1,5 @@
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.Data.ORMapper;
-using TorveNor.ServiceLayer.Services.Security;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow;
 

@@ -3,19 +3,14 @@ using System.Collections.Generic;
 using TorveNor.ServiceLayer.Services.ClientEvents;
 using System.Runtime.Serialization;
 using TorveNor.ServiceLayer.Services.ContextData;
-using TorveNor.ServiceLayer.Services.History;
-using TorveNor.ServiceLayer.DataBrowser.QueryEngine;
 using TorveNor.Design.Flow;
-using TorveNor.Design.Flow.CoreSteps.MethodExecution;
 using TorveNor.Design.Properties;
 using TorveNor.Data.ORMapper;
 using System.Linq;
 using TorveNor.Utilities;
 using TorveNor.ServiceLayer.Services.Accounts;
-using TorveNor.Data.ORMapper.Utilities;
 using System.Data.SqlClient;
 using TorveNor.Design.ConfigurationStorage;
-using TorveNor.ServiceLayer.Services.InstanceReference;
 
 namespace TorveNor.ServiceLayer.Agent
 {

@@ -1,6 +1,5 @@
 using System.Xml;
 using System.Runtime.Serialization;
-using TorveNor.Utilities.ObjectMapping;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer;
 using Newtonsoft.Json;

@@ -5,7 +5,6 @@ using NorbeTix.UI.Utilities;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Utilities;
-using NorbeTix.UI.Actions.Util;
 using System.Windows;
 
 using NorbeTix.UI.Controls;

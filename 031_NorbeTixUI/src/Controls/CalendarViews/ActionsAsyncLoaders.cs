@@ -7,7 +7,6 @@ using NorbeTix.UI.Providers;
 using NorbeTix.UI.Utilities;
 using NorbeTix.UI.Actions;
 using System.Windows.Browser;
-using TorveNor.Design.Workflow;
 
 namespace NorbeTix.UI.Controls.CalendarViews
 {

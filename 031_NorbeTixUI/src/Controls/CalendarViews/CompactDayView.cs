@@ -12,10 +12,7 @@ namespace NorbeTix.UI.Controls.CalendarViews
     using System.Windows.Shapes;
     using TorveNor.Design.Report.Calendar;
     using TorveNor.Design.Report.Service.Comunication;
-    using TorveNor.ExtensionMethods;
-    using TorveNor.Utilities.Comparers;
     using NorbeTix.UI.Forms;
-    using NorbeTix.UI.Controls.CalendarViews.Extenders;
     using NorbeTix.UI.Utilities;
     using NorbeTix.UI.Actions;
     using NorbeTix.UI.Controls.CalendarViews;

@@ -11,7 +11,6 @@ using NorbeTix.UI.Utilities;
 using System.Windows.Markup;
 using C1.Silverlight.Chart;
 using NorbeTix.UI.Themes;
-using NorbeTix.UI.Extensibility;
 using System.Windows.Data;
 using System.Windows.Input;
 

@@ -1,8 +1,6 @@
 using System;
 using TorveNor.Design.Report.SubcalcFields;
-using TorveNor.ServiceLayer.Services.ObjectSerialization;
 using NorbeTix.UI.Themes;
-using NorbeTix.UI.Reporting;
 using System.Collections.Generic;
 using NorbeTix.UI.Utilities;
 using System.Windows.Controls;

@@ -1,4 +1,3 @@
-using NorbeTix.UI.Reporting;
 using TorveNor.Design.Report.SubcalcFields;
 using System;
 using System.Collections.Generic;

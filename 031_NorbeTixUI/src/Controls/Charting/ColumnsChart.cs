@@ -1,5 +1,4 @@
 using System.Windows;
-using C1.Silverlight.Chart.Analytics;
 using TorveNor;
 using TorveNor.Design.Report;
 

@@ -1,7 +1,5 @@
 using System;
 using System.Windows;
-using System.Windows.Interop;
-using System.Runtime.InteropServices.Automation;
 using System.Windows.Controls;
 using NorbeTix.UI.Themes;
 using NorbeTix.UI.Providers;

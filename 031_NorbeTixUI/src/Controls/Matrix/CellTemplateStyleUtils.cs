@@ -1,7 +1,6 @@
 using System;
 using TorveNor.Design.Report;
 using TorveNor.Design.Report.Matrix.IntersectionTemplate;
-using NorbeTix.UI.Resources.Graphic;
 using NorbeTix.UI.Utilities;
 
 namespace NorbeTix.UI.Controls.Matrix

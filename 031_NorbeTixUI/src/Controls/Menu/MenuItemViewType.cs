@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using NorbeTix.UI.Behaviors;
 using System.Windows.Media.Animation;
 
 namespace NorbeTix.UI.Controls.Menu

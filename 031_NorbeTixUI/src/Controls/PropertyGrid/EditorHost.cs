@@ -7,7 +7,6 @@ using System.Windows.Media;
 using System.Windows.Input;
 using NorbeTix.UI.Core;
 using NorbeTix.UI.Controls.Layers;
-using NorbeTix.UI.ControlsSupport;
 using NorbeTix.UI.LocalServices;
 using NorbeTix.UI.Providers;
 using TorveNor;

@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using TorveNor.Design.Properties;
 
 using C1.Silverlight.RichTextBox;
-using NorbeTix.UI.Common;
 
 namespace NorbeTix.UI.Controls.PropertyGrid
 {

@@ -7,7 +7,6 @@ using NorbeTix.UI.Core;
 using NorbeTix.UI.Tree;
 using NorbeTix.UI.Controls.PropertyGrid.Model;
 using NorbeTix.UI.Contexts;
-using NorbeTix.UI.Controls.CodeEditing;
 using TorveNor.Design.Properties;
 
 namespace NorbeTix.UI.Controls.PropertyGrid

@@ -1,7 +1,6 @@
 using System;
 using NorbeTix.UI.Tree;
 using System.Windows;
-using NorbeTix.UI.Timber;
 
 namespace NorbeTix.UI.Controls.Timber
 {

@@ -1,6 +1,7 @@
 using System;
 using NorbeTix.UI.Core.FormDesignerModel;
 using NorbeTix.UI.Forms;
+using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Properties;

@@ -1,4 +1,3 @@
-using TorveNor.Design.ObjectEditing;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer.Services.Tagging;

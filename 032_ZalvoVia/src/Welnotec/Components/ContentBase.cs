@@ -1,13 +1,10 @@
 using NorbeTix.UI.Core.FormDesignerModel;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Properties;
-using TorveNor.Validation.Interfaces;
 using TorveNor.Design.Properties.Attributes;
-using TorveNor.Design.ConfigurationStorage.Editor;
 using NorbeTix.UI.Forms;
 using ZalvoVia.Mvc.Host.Helpers;
 using TorveNor.Utilities;
-using NorbeTix.UI.DataModels;
 using ZalvoVia.Mvc.Host;
 
 namespace Welnotec.Components

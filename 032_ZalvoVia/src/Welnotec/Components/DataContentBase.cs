@@ -5,14 +5,12 @@ using System.Linq;
 #if FORMDESIGNER
 using System.Windows;
 #else
-using NorbeTix.UI.Core.FormDesignerModel.Attributes;
 using NorbeTix.UI.Core.FormDesignerModel;
 #endif
 using NorbeTix.UI.Forms;
 using TorveNor;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.Design.ConfigurationStorage.Settings;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design;
 using TorveNor.Design.Properties;

@@ -1,4 +1,3 @@
-using TorveNor.Design.Flow.CoreSteps.Attributes;
 using TorveNor.Design.Properties;
 
 namespace Welnotec.Components

@@ -1,9 +1,6 @@
 using System;
-using TorveNor.Design.Form.ComponentSerialization;
-using TorveNor.Design.Form.ComponentSerialization.Attributes;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Form.ComponentData;
-using TorveNor.Design.Form.Widgets;
 using TorveNor.Design.Flow;
 
 namespace Welnotec.Components

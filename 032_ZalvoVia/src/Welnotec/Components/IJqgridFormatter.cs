@@ -3,18 +3,13 @@ using TorveNor;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.Utilities;
-using TorveNor.Design.Form.Widgets;
 using TorveNor.Design.Form;
 using System.ComponentModel.Design;
-using TorveNor.Design.UI;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.Flow;
-using TorveNor.Design.Form.ComponentSerialization.Attributes;
 using TorveNor.Design.Form.ComponentData;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.Design.Flow.ComponentData;
 using TorveNor.ServiceLayer.Services.ContextData;
-using TorveNor.Design.ConfigurationStorage.Migration;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using System.Xml.Serialization;
 

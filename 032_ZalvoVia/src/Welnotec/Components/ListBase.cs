@@ -9,10 +9,8 @@ using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
-using TorveNor.ServiceLayer.Services.FormData;
 using TorveNor.Utilities;
 using TorveNor.Utilities.validation.Rules;
-using NorbeTix.UI.Core.FormDelegation;
 using NorbeTix.UI.Core.FormDesignerModel;
 using NorbeTix.UI.Forms;
 

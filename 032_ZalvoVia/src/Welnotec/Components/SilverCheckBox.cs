@@ -10,9 +10,7 @@ using NorbeTix.UI.Utilities;
 using TorveNor.Design.ConfigurationStorage;
 using ZalvoVia.MVC;
 using System.Web.UI;
-using ZalvoVia.MVC.UI.Template;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using ZalvoVia.MVC.UI.Template.Parsing;
 
 namespace Welnotec.Components
 {

@@ -11,9 +11,7 @@ using TorveNor.Design.ConfigurationStorage;
 using System.ComponentModel;
 using ZalvoVia.MVC;
 using System.Web.UI;
-using ZalvoVia.MVC.UI.Template;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using ZalvoVia.MVC.UI.Template.Parsing;
 
 namespace Welnotec.Components
 {

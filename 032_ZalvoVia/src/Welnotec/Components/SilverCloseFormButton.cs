@@ -1,15 +1,10 @@
 using NorbeTix.UI.Utilities;
 using TorveNor;
-using TorveNor.Data.OwinConnections;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.Design.DataSources;
-using TorveNor.Design.Form.TableBasedWeb;
 using TorveNor.Design.Properties;
-using TorveNor.Design.Services;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.DataTypes;
-using TorveNor.Utilities.Collections;
 using TorveNor.Utilities.validation.Rules;
 
 namespace Welnotec.Components

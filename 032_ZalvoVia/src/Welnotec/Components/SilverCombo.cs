@@ -218,7 +218,7 @@ namespace Welnotec.Components
 			get { return true; }
 		}
 
-		[NorbeTix.UI.Utilities.ClientOption]
+		[ClientOption]
 		[TorveNor.Design.ConfigurationStorage.Attributes.WritableValue]
 		[TorveNor.Design.Properties.PropertyClassification(20, "Label Attributes", "View")]
 		[TorveNor.Design.Properties.PropertyHiddenByValue("UseFormFont", true, true)]
@@ -253,7 +253,7 @@ namespace Welnotec.Components
 			set { this.ChangeProperty(ref keepSelected, value, "KeepSelectedOnSourceChanged"); }
 		}
 
-		[NorbeTix.UI.Utilities.ClientOption]
+		[ClientOption]
 		[TorveNor.Design.Properties.PropertyClassification(20, "Case Sensitive Search", "Behavior")]
 		[TorveNor.Design.ConfigurationStorage.Attributes.WritableValue]
 		public bool IsCaseSensitive
@@ -271,7 +271,7 @@ namespace Welnotec.Components
 			if (string.IsNullOrWhiteSpace(this.FlowId)) return null;
 			return new TorveNor.Design.ElementUsageData[] { new TorveNor.Design.ElementUsageData() { ToEntityId = this.FlowId, Role = "Data Flow" } };
 		}
-		[NorbeTix.UI.Utilities.ClientOption]
+		[ClientOption]
 		[TorveNor.Design.ConfigurationStorage.Attributes.WritableValue]
 		[TorveNor.Design.Properties.PropertyClassification(-6, "Control Css Class", "View", "Css Classes")]
 		[TorveNor.Design.Properties.SelectStringEditor("CssClassList", TorveNor.Design.Properties.SelectStringEditorType.Dropdown, true)]
@@ -285,7 +285,7 @@ namespace Welnotec.Components
 			}
 		}
 
-		[NorbeTix.UI.Utilities.ClientOption]
+		[ClientOption]
 		[TorveNor.Design.ConfigurationStorage.Attributes.WritableValue]
 		[TorveNor.Design.Properties.PropertyClassification(-5, "TextBox Css Class", "View", "Css Classes")]
 		[TorveNor.Design.Properties.SelectStringEditor("CssClassList", TorveNor.Design.Properties.SelectStringEditorType.Dropdown, true)]
@@ -299,7 +299,7 @@ namespace Welnotec.Components
 			}
 		}
 
-		[NorbeTix.UI.Utilities.ClientOption]
+		[ClientOption]
 		[TorveNor.Design.ConfigurationStorage.Attributes.WritableValue]
 		[TorveNor.Design.Properties.PropertyClassification(-5, "Button Css Class", "View", "Css Classes")]
 		[TorveNor.Design.Properties.SelectStringEditor("CssClassList", TorveNor.Design.Properties.SelectStringEditorType.Dropdown, true)]
@@ -313,7 +313,7 @@ namespace Welnotec.Components
 			}
 		}
 		
-		[NorbeTix.UI.Utilities.ClientOption]
+		[ClientOption]
 		[TorveNor.Design.ConfigurationStorage.Attributes.WritableValue]
 		[TorveNor.Design.Properties.PropertyClassification(-5, "DropDownList Css Class", "View", "Css Classes")]
 		[TorveNor.Design.Properties.SelectStringEditor("CssClassList", TorveNor.Design.Properties.SelectStringEditorType.Dropdown, true)]
@@ -338,7 +338,7 @@ namespace Welnotec.Components
 			set;
 		}
 
-		[NorbeTix.UI.Utilities.ClientOption]
+		[ClientOption]
 		[TorveNor.Design.ConfigurationStorage.Attributes.WritableValue]
 		[TorveNor.Design.Properties.PropertyClassification(20, "Watermark", "View")]
 		public string WatermarkText
@@ -349,7 +349,7 @@ namespace Welnotec.Components
 		private string watermarkText = string.Empty;
 
 		[TorveNor.Design.Properties.PropertyHidden]
-		[NorbeTix.UI.Utilities.ClientOption]
+		[ClientOption]
 		public bool IsUsingTypingTextInFlowInput
 		{
 			// This is true only for a Flow source in which at least one input takes the typed
@@ -358,7 +358,7 @@ namespace Welnotec.Components
 		}
 
 		[TorveNor.Design.Properties.PropertyHidden]
-		[NorbeTix.UI.Utilities.ClientOption]
+		[ClientOption]
 		public string[] DependentDataNames
 		{
 			// Lists the form data or form input names that the flow inputs read. TypedInText
@@ -376,7 +376,7 @@ namespace Welnotec.Components
 		[TorveNor.Design.Properties.PropertyHidden]
 		public bool ShowAllowExternalValuesProperty { get => this.Type?.GetTypeName() == typeof(string).ToString(); }
 
-		[NorbeTix.UI.Utilities.ClientOption]
+		[ClientOption]
 		[TorveNor.Design.Properties.PropertyHiddenByValue("ShowAllowExternalValuesProperty", false, true )]
 		[TorveNor.Design.Properties.PropertyClassification(21, "Allow external values to be selected.", "Output Data")]
 		public bool AllowExternalValuesToBeSelected

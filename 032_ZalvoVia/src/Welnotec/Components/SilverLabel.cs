@@ -8,7 +8,6 @@ using NorbeTix.UI.Forms;
 using System.Windows;
 using NorbeTix.UI.Core.FormDesignerModel.Validation.Rule;
 using TorveNor.Design.Properties;
-using Welnotec.Designers.Assets;
 using Welnotec.Designers;
 using TorveNor.Utilities.Data;
 using System.Windows.Controls;

@@ -3,10 +3,10 @@ using System.Xml.Serialization;
 using System.Collections.Generic;
 
 using NorbeTix.UI.Utilities;
-using Welnotec.Components.Server;
 using System.Linq;
 using System.Linq.Expressions;
 
+using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Form;
 using TorveNor.Data.DataTypes.Reports;
 using TorveNor.Design.Form.Attributes;

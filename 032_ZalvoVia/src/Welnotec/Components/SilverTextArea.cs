@@ -16,7 +16,6 @@ using TorveNor.Design.Properties.Attributes;
 using TorveNor.Design.Form;
 using TorveNor.Design.Form.ComponentData;
 using TorveNor.Design;
-using Silverdark.Utilities;
 
 namespace Welnotec.Components
 {

@@ -8,10 +8,8 @@ using TorveNor;
 using TorveNor.Design.Properties;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design;
-using TorveNor.Design.Validation.Constraints;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.Design.Form.Attributes;
-using TorveNor.Design.Properties.Attributes.Validation;
 
 namespace Welnotec.Components {
     /// <summary>

@@ -1,5 +1,6 @@
 using System;
 using NorbeTix.UI.Core.FormDesignerModel;
+using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Properties;
 using NorbeTix.UI.Utilities;
 using TorveNor.Design.Form;

@@ -1,4 +1,5 @@
 #pragma warning disable CS0612 // Type or member is obsolete OK because we need to make sure we don't break anything for later versions
+using TorveNor;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.Cluster;
 using TorveNor.ServiceLayer.Services.ContextData;
@@ -6,7 +7,6 @@ using TorveNor.ServiceLayer.Services.PeerCache;
 using TorveNor.ServiceLayer.Services.Portal;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Utilities;
-using TorveNor.Utilities.Collections;
 using TorveNor.Utilities.Data;
 using TorveNor.Utilities.Extensions;
 using TorveNor.Utilities.Profiler;

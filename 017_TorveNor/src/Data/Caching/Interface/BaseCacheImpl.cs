@@ -2,7 +2,6 @@ using TorveNor;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.Service.Execution;
-using TorveNor.Design.FlowRuntime;
 using TorveNor.ServiceLayer.Services.PeerCache;
 using TorveNor.Utilities;
 using System;

@@ -1,4 +1,3 @@
-using TorveNor.Design.FlowRuntime;
 using System;
 
 namespace TorveNor.Data.Caching.Interface

@@ -1,6 +1,4 @@
 using TorveNor.Data.ORMapper;
-using TorveNor.Design.Flow.Service.Configuration;
-using TorveNor.Design.FlowRuntime;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.PeerCache;
 using TorveNor.ServiceLayer.Utilities;

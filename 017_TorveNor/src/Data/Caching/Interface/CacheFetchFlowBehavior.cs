@@ -1,7 +1,6 @@
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.Service.Execution;
-using TorveNor.Design.FlowRuntime;
 using TorveNor.ServiceLayer;
 
 namespace TorveNor.Data.Caching.Interface

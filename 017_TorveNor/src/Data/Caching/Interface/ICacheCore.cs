@@ -1,6 +1,5 @@
 using System;
 using TorveNor.Data.DataTypes;
-using TorveNor.DataModel.Caching;
 
 namespace TorveNor.Data.Caching.Interface
 {

@@ -3,12 +3,10 @@ using System.Collections.Generic;
 using System.Data;
 using TorveNor.Data.DataTypes;
 using System.Linq;
-using TorveNor.Data.ORMapper.DatabaseDrivers.Metadata;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.ServiceLayer;
 using TorveNor.Utilities;
 using TorveNor.ServiceLayer.Services.ContextData;
-using TorveNor.Utilities.Cryptography;
 
 namespace TorveNor.Data.ORMapper.DatabaseDrivers
 {

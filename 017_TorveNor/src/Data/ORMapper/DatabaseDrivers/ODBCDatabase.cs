@@ -6,7 +6,6 @@ using System.Data.Common;
 using System.Data.Odbc;
 using System.Drawing;
 using System.Text.RegularExpressions;
-using TorveNor.ServiceLayer.Services.Utilities.ErrorLogging;
 using TorveNor.Utilities;
 using TorveNor.Utilities.Data;
 using System.Security.Principal;

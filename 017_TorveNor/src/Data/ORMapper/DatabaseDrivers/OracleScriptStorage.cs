@@ -1,7 +1,5 @@
 #nullable enable
 using TorveNor;
-using TorveNor.DatabaseManagement;
-using TorveNor.DatabaseManagement.Index;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -1,6 +1,5 @@
 using System;
 using TorveNor.Data.DataTypes;
-using TorveNor.Data.ORMapper.DatabaseConverters;
 
 namespace TorveNor.Data.ORMapper.DatabaseDrivers
 {

@@ -10,7 +10,6 @@ using System.Linq;
 using System.Xml;
 using System.Xml.Serialization;
 using System.IO;
-using TorveNor.ServiceLayer.Services.FileResource;
 using TorveNor;
 
 

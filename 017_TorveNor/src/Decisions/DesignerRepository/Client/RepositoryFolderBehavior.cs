@@ -5,12 +5,10 @@ using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Utilities;
 using Decisions.DesignerRepository.Client.Service;
-using TorveNor.ServiceLayer.Services.Folder.ListViewResults;
 using TorveNor.ServiceLayer.Services.Document;
 using TorveNor.Utilities.Xml;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Services.ContextData;
-using TorveNor.ServiceLayer.Actions.Permissions;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 
 namespace Decisions.DesignerRepository.Client

@@ -3,7 +3,6 @@ using Aspose.Cells.Charts;
 using TorveNor.Design.Report;
 using TorveNor.Design.Flow.CoreSteps.StandardSteps;
 using TorveNor.Utilities.Extensions;
-using TorveNor.Design.Flow.CoreSteps.ConditionalRoute;
 
 namespace TorveNor.Design.Charts.ChartRenderer
 {

@@ -4,7 +4,6 @@ using System.Linq;
 using Aspose.Cells;
 using Aspose.Cells.Charts;
 using TorveNor.Design.Report;
-using Aspose.Cells.Rendering;
 using TorveNor.Design.Flow.CoreSteps.StandardSteps;
 using System.Drawing;
 using ChartType = Aspose.Cells.Charts.ChartType;

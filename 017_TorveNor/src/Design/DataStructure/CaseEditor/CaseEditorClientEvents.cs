@@ -9,7 +9,6 @@ using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.Image;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.Utilities.Cryptography;
 using TorveNor.Utilities.Data;
 using NorbeTix.UI.Utilities;
 using System;

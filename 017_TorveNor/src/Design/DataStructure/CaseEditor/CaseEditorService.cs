@@ -14,7 +14,6 @@ using TorveNor.Utilities;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.ClientEvents;
-using TorveNor.ServiceLayer.Services.Folder.CaseHistory;
 
 namespace TorveNor.Design.DataStructure.CaseEditor
 {

@@ -1,4 +1,3 @@
-using TorveNor.Design.Project;
 using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.Folder;

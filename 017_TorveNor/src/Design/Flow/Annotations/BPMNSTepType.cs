@@ -1,4 +1,3 @@
-using TorveNor.Serialization;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 
 namespace TorveNor.Design.Flow.Annotations

@@ -5,7 +5,6 @@ using NorbeTix.UI.Utilities;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Properties;
-using TorveNor.ServiceLayer.Services.Flow;
 using TorveNor.ServiceLayer.Services.ContextData;
 using System.Runtime.Serialization;
 using TorveNor;

@@ -1,18 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using Decisions.Serializing.Utilities;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
-using TorveNor.Design.WebServices;
-using TorveNor.Design.WebServices.Configuration;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.Image;
 using TorveNor.Utilities;
-using TorveNor.Utilities.ObjectComparer;
 using System.Runtime.Serialization;
 using NorbeTix.UI.Utilities;
 

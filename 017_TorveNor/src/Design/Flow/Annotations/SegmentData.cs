@@ -1,5 +1,4 @@
 using NorbeTix.UI.Utilities;
-using TorveNor.Design.ConfigurationStorage.ObjectSerialization;
 using System.Runtime.Serialization;
 
 namespace TorveNor.Design.Flow.Annotations

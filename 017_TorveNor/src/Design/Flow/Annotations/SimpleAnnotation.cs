@@ -1,5 +1,4 @@
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.Design.Flow.Annotations.Interfaces;
 using TorveNor.Design.Properties;
 using System;
 using System.Runtime.Serialization;

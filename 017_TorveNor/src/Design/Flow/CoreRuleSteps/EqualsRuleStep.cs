@@ -7,7 +7,6 @@ using System;
 using System.Linq;
 using TorveNor.ProjectConversion;
 using TorveNor.Design.Flow.Service.TruthTable;
-using TorveNor.Design.Flow.Service.TruthTable.DmnXml;
 using TorveNor.Utilities;
 
 namespace TorveNor.Design.Flow.CoreRuleSteps

@@ -10,7 +10,6 @@ using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.Design.Flow.CoreSteps.Debug;
 using TorveNor.Utilities;
 
 namespace TorveNor.Design.Flow.CoreRuleSteps

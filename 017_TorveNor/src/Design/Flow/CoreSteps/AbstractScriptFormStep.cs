@@ -6,7 +6,6 @@ using TorveNor.Design.Flow.Service.Execution;
 using TorveNor.ServiceLayer.Services;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Services.Portal;
-using TorveNor.Design.Form.Scripting;
 
 namespace TorveNor.Design.Flow.CoreSteps
 {

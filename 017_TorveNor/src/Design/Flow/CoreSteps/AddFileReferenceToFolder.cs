@@ -5,7 +5,6 @@ using TorveNor.Data.ORMapper;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.StepImplementations;
-using TorveNor.ServiceLayer.Actions.Common.EditorSettings;
 using TorveNor.ServiceLayer.Services.FileReference;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.Utilities.validation.Rules;

@@ -6,7 +6,6 @@ using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.Service.Execution;
 using TorveNor.Design.Flow.StepImplementations;
-using TorveNor.ServiceLayer.Actions.Common.EditorSettings;
 using TorveNor.ServiceLayer.Services.FileReference;
 using TorveNor.Utilities.validation.Rules;
 

@@ -11,7 +11,6 @@ using TorveNor.Design.Flow.CoreSteps;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.Service.Execution;
 using TorveNor.Design.Form;
-using TorveNor.Design.Form.EmailHandling;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer;

@@ -1,12 +1,9 @@
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.Design.Flow.AssignmentFolders;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.Assignments;
-using TorveNor.ServiceLayer.Services.Assignments.Types;
-using TorveNor.ServiceLayer.Services.Security.Encryption;
 using TorveNor.ServiceLayer.Utilities;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using TorveNor.Design.Flow;
-using TorveNor.Design.Flow.CoreSteps.Validation;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.Service.Debugging.DebugData;
 using TorveNor.Design.Flow.Service.Debugging.Events;

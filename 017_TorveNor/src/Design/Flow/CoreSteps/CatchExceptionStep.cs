@@ -5,7 +5,6 @@ using NorbeTix.UI.Utilities;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.Design.Flow.Runtime.LanguageSupport;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer.Services.Image;

@@ -1,6 +1,4 @@
-using TorveNor.Utilities.Synchronization;
 using TorveNor.Design.Flow.StepImplementations;
-using TorveNor.Design.Flow.StepImplementations.Execution.Steps;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using System;

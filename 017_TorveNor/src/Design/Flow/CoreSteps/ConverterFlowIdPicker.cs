@@ -6,8 +6,6 @@ using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.Folder;
-using TorveNor.Utilities.Data.Messaging;
-using TorveNor.Utilities.Escaping;
 
 namespace TorveNor.Design.Flow.CoreSteps
 {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using TorveNor.Data.DataTypes;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.ServiceLayer.Services.MessagingService;
 
 namespace TorveNor.Design.Flow.CoreSteps
 {

@@ -3,8 +3,6 @@ using TorveNor.Design.Flow.CoreSteps.StandardSteps;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.Service.Execution;
 using TorveNor.Design.Form;
-using TorveNor.Design.Form.Common;
-using TorveNor.Design.Form.Modification;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer;
@@ -13,14 +11,11 @@ using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Services;
 using TorveNor.ServiceLayer.Services.Assignments;
 using TorveNor.ServiceLayer.Services.ContextData;
-using TorveNor.ServiceLayer.Services.Form;
 using TorveNor.ServiceLayer.Services.Portal;
 using TorveNor.Utilities;
 using TorveNor.Utilities.CodeGeneration;
 using TorveNor.Utilities.Data;
 using TorveNor.Utilities.validation.Rules;
-using TorveNor.Utilities.validation.Utilities;
-using TorveNor.Utilities.XmlToJson;
 
 namespace TorveNor.Design.Flow.CoreSteps
 {

@@ -1,7 +1,6 @@
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.Design.Flow.CoreSteps.CustomForms;
 using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Actions;

@@ -9,11 +9,8 @@ using TorveNor.Design.Flow;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Utilities;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
-using TorveNor.ServiceLayer.Services.Context;
-using TorveNor.ServiceLayer.Utilities.ContentStorage;
 using TorveNor.Design.Properties.Attributes;
 using System.Xml.Serialization;
-using TorveNor.Design.ConfigurationStorage.Serializers;
 
 namespace TorveNor.Design.Flow.CoreSteps
 {

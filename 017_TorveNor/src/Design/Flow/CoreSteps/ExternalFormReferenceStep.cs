@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using TorveNor.Design.ConfigurationStorage;
-using TorveNor.Design.Config;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.ExternalForm;

@@ -1,9 +1,7 @@
 using System;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.Flow.Interface;
-using TorveNor.Design.Flow.Domain;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.Design.Flow.StepDefinitions;
 using TorveNor.Design.Flow.StepImplementations;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer;

@@ -6,25 +6,14 @@ using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Actions.Dynamic;
-using TorveNor.ServiceLayer.Data;
-using TorveNor.ServiceLayer.Data.AssemblyResources;
-using TorveNor.ServiceLayer.Data.ResourceLibrary;
 using TorveNor.ServiceLayer.Services.Assignments;
-using TorveNor.ServiceLayer.Services.Assignments.Contracts;
-using TorveNor.ServiceLayer.Services.Cache;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.ContextData;
-using TorveNor.ServiceLayer.Services.FileAttributes;
 using TorveNor.ServiceLayer.Services.Folder;
-using TorveNor.ServiceLayer.Services.Form;
-using TorveNor.ServiceLayer.Services.Form.ResourceMetadata;
 using TorveNor.ServiceLayer.Services.ObjectLockService;
 using TorveNor.ServiceLayer.Services.Organization;
-using TorveNor.ServiceLayer.Services.Senders.Mail;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.Utilities.ExtensionMethods;
 using System.Threading.Tasks;
-using TorveNor.ServiceLayer.Services.Log;
 
 namespace TorveNor.Design.Flow.CoreSteps
 {

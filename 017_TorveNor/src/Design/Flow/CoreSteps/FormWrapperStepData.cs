@@ -1,8 +1,5 @@
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.ServiceLayer.Services.Assignments.Contracts;
 using TorveNor.ServiceLayer.Services.ContextData;
-using TorveNor.ServiceLayer.Services.Form.Json;
-using TorveNor.Utilities.Net;
 
 namespace TorveNor.Design.Flow.CoreSteps
 {

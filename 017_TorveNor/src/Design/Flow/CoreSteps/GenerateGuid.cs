@@ -2,7 +2,6 @@ using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.StepImplementations;
-using TorveNor.ServiceLayer.Services.Security;
 using TorveNor.ServiceLayer.Utilities;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using TorveNor.ServiceLayer.Services.Form;
 
 namespace TorveNor.Design.Flow.CoreSteps
 {

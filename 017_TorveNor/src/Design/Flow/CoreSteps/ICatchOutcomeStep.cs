@@ -1,15 +1,8 @@
 using System;
-using TorveNor.Design.Flow.Debugging.Debugger;
 using TorveNor.Design.Flow.Service.Debugging;
-using TorveNor.Design.Flow.Strategy.Step.Execution;
 using TorveNor.Data.EntityFramework;
-using TorveNor.ServiceLayer.Services.Persistence.Provider;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.ServiceLayer.Documentation.XMLAttributes;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.ServiceLayer.Services.Persistence;
-using TorveNor.Data.EntityFramework.Query;
-using TorveNor.Utilities.DescriptionHelpers;
 
 namespace TorveNor.Design.Flow.CoreSteps
 {

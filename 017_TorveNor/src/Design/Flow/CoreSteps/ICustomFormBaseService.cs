@@ -3,7 +3,6 @@ using System.ServiceModel;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Design.Flow.Service.Execution;
-using TorveNor.ServiceLayer.Services.Form;
 
 namespace TorveNor.Design.Flow.CoreSteps
 {

@@ -16,7 +16,6 @@ using TorveNor.Utilities.validation.Rules;
 using TorveNor.Design.Flow.CoreSteps.ExecutableSDKSupport;
 using TorveNor.Design.Flow.Interface;
 using TorveNor.Design.Flow.StepImplementations;
-using TorveNor.Design.Flow.StepImplementations.Sync;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.Flow.Mapping.InputImpl;
 

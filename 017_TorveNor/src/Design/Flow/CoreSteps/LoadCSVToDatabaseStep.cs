@@ -5,7 +5,6 @@ using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.CoreSteps.CSV;
 using TorveNor.Design.Flow.CoreSteps.DataBase;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.Design.Flow.Service.Services.Validation;
 using TorveNor.Design.Flow.StepImplementations;
 using TorveNor.Design.Flow.StepImplementations.ValueProviders;
 using TorveNor.Design.Properties;

@@ -14,7 +14,6 @@ using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.Design.Report;
 using TorveNor.Design.Report.Service.ORMFilters;
-using TorveNor.Design.UI;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Services;
@@ -23,8 +22,6 @@ using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Services.DatabaseIntegration.DefinitionServices;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
-using TorveNor.Utilities.Converters;
-using TorveNor.Utilities.CulturedComparison;
 using TorveNor.Utilities.Data;
 using static TorveNor.Utilities.Data.ExcelUtility;
 

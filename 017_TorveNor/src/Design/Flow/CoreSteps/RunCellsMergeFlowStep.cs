@@ -1,5 +1,4 @@
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.Design.Flow.Entities;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Text;
 using TorveNor.Design.Properties;

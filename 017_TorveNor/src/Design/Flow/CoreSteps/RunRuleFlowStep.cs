@@ -8,7 +8,6 @@ using TorveNor.Design.Flow.Service.Debugging.DebugData;
 using TorveNor.Design.Flow.StepImplementations;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
-using TorveNor.Identity;
 using TorveNor.Utilities.validation.Rules;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
@@ -21,7 +20,6 @@ using TorveNor.Utilities.Data.Extenders;
 using System.Collections.Generic;
 using System.Linq;
 using System;
-using TorveNor.ServiceLayer.Services.Rule;
 using TorveNor.Data.ORMapper;
 
 namespace TorveNor.Design.Flow.CoreSteps

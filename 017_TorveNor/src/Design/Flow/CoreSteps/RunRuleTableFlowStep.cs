@@ -5,8 +5,6 @@ using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
-using TorveNor.ServiceLayer.Services.Rule;
-using TorveNor.ServiceLayer.Services.RuleTable;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities.validation.Rules;
 

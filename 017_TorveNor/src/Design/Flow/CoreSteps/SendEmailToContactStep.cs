@@ -1,7 +1,6 @@
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.StepImplementations;
-using TorveNor.ServiceLayer.Services.AuditHistory;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Services.Notifications;
 using TorveNor.ServiceLayer.Services.Organization;

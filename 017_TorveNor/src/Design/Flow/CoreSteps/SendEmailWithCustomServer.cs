@@ -7,8 +7,6 @@ using TorveNor.Design.Flow.StepImplementations;
 using TorveNor.Utilities.Notification;
 using TorveNor.Data.DataTypes;
 using Rebex.Mail;
-using Rebex.Smtp;
-using TorveNor.Utilities.Diagnostics;
 using TorveNor.Utilities.Data;
 using TorveNor.ServiceLayer.Services.Notifications;
 using TorveNor.Design.Properties;

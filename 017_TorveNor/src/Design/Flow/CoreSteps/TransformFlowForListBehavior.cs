@@ -4,8 +4,6 @@ using TorveNor.Design.Flow.Service;
 using TorveNor.Design.Flow.StepImplementations;
 using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer;
-using TorveNor.ServiceLayer.Services.Debugging;
-using TorveNor.ServiceLayer.Services.RulesEngine;
 using DMLib.TasksAndEvents;
 using Serilog.Events;
 using System;

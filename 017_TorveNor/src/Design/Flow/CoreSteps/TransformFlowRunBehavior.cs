@@ -1,5 +1,4 @@
 using TorveNor.ServiceLayer;
-using Decisions.Dynamic.Core;
 
 namespace TorveNor.Design.Flow.CoreSteps
 {

@@ -10,16 +10,12 @@ using TorveNor.Design.Flow.CoreSteps.StandardSteps;
 using TorveNor.Design.Flow.StepImplementations;
 using TorveNor.ServiceLayer;
 using System.Data;
-using TorveNor.Utilities.Mapping;
 using TorveNor.ServiceLayer.Services.ContextData;
 using System.Xml.Serialization;
 using TorveNor.Data.ORMapper.Expressions;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.Design.DataStructure;
-using TorveNor.ServiceInterface.Flow;
 using TorveNor.Design.Flow.Service;
-using TorveNor.Design.Configuration;
-using TorveNor.ServiceLayer.Services.Localization;
 
 namespace TorveNor.Design.Flow.CoreSteps
 {

@@ -13,7 +13,6 @@ using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.ServiceLayer.Services.Security;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Services.Folder;
 using System;
@@ -23,7 +22,6 @@ using Welnotec.Designers.Forms.Containers.Internals;
 using TorveNor.ComponentData;
 using NorbeTix.UI.Controls;
 using TorveNor.Design.Flow.StepImplementations;
-using TorveNor.ServiceLayer.Utilities.DecisionsType;
 
 namespace TorveNor.Design.Flow.DiagramTile
 {

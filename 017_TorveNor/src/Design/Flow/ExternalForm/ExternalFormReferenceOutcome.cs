@@ -8,7 +8,6 @@ using TorveNor.Design.Properties.Attributes;
 using TorveNor.Design.Properties;
 using System.Runtime.CompilerServices;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.ServiceLayer.DataAccess;
 using TorveNor.Design.Flow.CoreSteps;
 using TorveNor;
 using System.Linq;

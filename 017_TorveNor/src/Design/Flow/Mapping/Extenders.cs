@@ -1,7 +1,6 @@
 using TorveNor.Design.Flow.Mapping.InputImpl;
 using TorveNor.Design.Flow.Service;
 using TorveNor.Utilities;
-using TorveNor.Utilities.Text;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using TorveNor.Design.Flow.Mapping.InputImpl;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Design.Flow.Service.Debugging.Samples;
-using TorveNor.ServiceLayer.Services.ContextData.Debugging;
 using TorveNor.Utilities.Data;
 using TorveNor.Design.Flow.Mapping.OutputImpl;
 using System.Linq;

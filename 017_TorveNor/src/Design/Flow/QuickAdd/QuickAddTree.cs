@@ -1,13 +1,7 @@
 using TorveNor.Design.Flow.Service;
-using TorveNor.Design.Flow.Runtime.FlowStepFactories;
-using TorveNor.Design.Flow.Api;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.ServiceLayer;
 using TorveNor.Utilities.Data;
-using TorveNor.Design.Flow.CoreSteps.SubFlowSteps;
-using TorveNor.Design.Flow.CoreSteps.ReturnSteps;
-using TorveNor.Design.Flow.CoreSteps.InitializeSubFlowSteps;
-using TorveNor.Design.Flow.CoreSteps.EventStep;
 using TorveNor.Design.Properties;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow.CoreSteps;

@@ -20,7 +20,6 @@ using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.Image;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.ServiceLayer.Services.CategoryService;
 
 namespace TorveNor.Design.Flow.RuleChaining
 {

@@ -5,7 +5,6 @@ using TorveNor.Design.Flow.Debugging;
 using TorveNor.Design.Flow.Service.Debugging.DebugData;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Design.Flow.Service.Execution;
-using TorveNor.Utilities.TypeMappers;
 using TorveNor.Design.ConfigurationStorage;
 
 using TorveNor.Design.Flow.Service.Debugging.Events;

@@ -17,15 +17,9 @@ using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.Image;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.ServiceLayer.Data.CategoryTree;
 using TorveNor.ServiceLayer;
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
-using TorveNor.ServiceLayer.Services.Debugging;
-using TorveNor.ServiceLayer.Services.Debugging.Data;
-using TorveNor.ServiceLayer.Services.Debugging.Exceptions;
-using TorveNor.ServiceLayer.Services.RuleService;
-using TorveNor.ServiceLayer.Services.CategoryService;
 
 namespace TorveNor.Design.Flow.RuleChaining
 {

@@ -13,7 +13,6 @@ using TorveNor.Design.Flow.Service.Execution;
 using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer.Services.Image;
 using TorveNor.ServiceLayer.Services.Statistics;
-using TorveNor.Utilities.TypeMappers;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

@@ -16,8 +16,6 @@ using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow;
 using TorveNor.ServiceLayer;
 using TorveNor.Data.ORMapper;
-using TorveNor.Design.Properties.DataTypeTable;
-using TorveNor.Design.Properties.ValuesProviders;
 
 namespace TorveNor.Design.Flow.RuleChaining
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Design.Properties.Attributes;
-using TorveNor.Design.ValueSourcing;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.Service;
 

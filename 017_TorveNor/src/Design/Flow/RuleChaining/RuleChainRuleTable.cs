@@ -13,14 +13,7 @@ using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow;
 using TorveNor.ServiceLayer;
 using TorveNor.Data.ORMapper;
-using TorveNor.Design.Properties.DataTypeTable;
-using TorveNor.Design.Properties.ValuesProviders;
-using TorveNor.Design.Flow.Routes;
-using TorveNor.ServiceLayer.Services.Contexts;
-using TorveNor.ServiceLayer.Services.DMN;
-using TorveNor.ServiceLayer.Services.DMN.Model.Decision;
 using Definitions = TorveNor.ServiceLayer.Services.DMN.Model.Definitions;
-using TorveNor.ServiceLayer.Services.DMN.Model;
 
 namespace TorveNor.Design.Flow.RuleChaining
 {

@@ -4,9 +4,7 @@ using System.Linq;
 using NorbeTix.UI.Utilities;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.Design.Flow.Service.Debugging.Audit;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.Design.Flow.Properties;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
@@ -19,9 +17,7 @@ using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
 using TorveNor.Utilities.Data;
 using TorveNor.Utilities.validation.Rules;
-using TorveNor.Utilities.Validation;
 using TorveNor.ServiceLayer.Services;
-using TorveNor.ServiceLayer.Services.Utilities.Permission;
 using TorveNor.Design.Flow.Service.Debugging.DebugData;
 
 namespace TorveNor.Design.Flow.RuleChaining

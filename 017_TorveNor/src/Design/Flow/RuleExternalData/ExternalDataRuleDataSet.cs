@@ -15,7 +15,6 @@ using TorveNor.Design.Report;
 using TorveNor.Design.Report.Service;
 using TorveNor.Design.Report.Service.Comunication;
 using TorveNor.Design.Report.Service.Utils;
-using TorveNor.Design.TestRunner;
 using TorveNor.ProjectConversion.RuleImport;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Utilities;

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Decisions.FlowSets;
 using TorveNor.ServiceLayer.Services.Folder;
-using TorveNor.ServiceLayer.Services.Rule;
 
 namespace TorveNor.Design.Flow.RuleSet
 {

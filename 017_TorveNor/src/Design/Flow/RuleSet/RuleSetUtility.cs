@@ -1,5 +1,4 @@
 using TorveNor.Data.ORMapper;
-using TorveNor.Design.AsyncTasks;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.Mapping;

@@ -8,13 +8,10 @@ using TorveNor.CacheOwnerProviders;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.Design.ConfigurationStorage.Serialization;
 using TorveNor.Design.Flow;
-using TorveNor.Design.Flow.Factory;
 using TorveNor.Design.Flow.Service.Debugging.Samples;
 using TorveNor.Design.Flow.Service.Edit;
 using TorveNor.Design.Properties;
-using TorveNor.Engine;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Services.ClientEvents;
@@ -23,7 +20,6 @@ using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Services.Replay;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.Utilities.Application;
 using TorveNor.Utilities.Data;
 
 

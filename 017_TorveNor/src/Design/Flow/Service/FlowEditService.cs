@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using TorveNor;
 using System.ServiceModel;
-using TorveNor.ServiceLayer.Services.Authentication;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Services.ClientEvents;
@@ -17,9 +16,7 @@ using TorveNor.ServiceLayer.Services.Session;
 
 using TorveNor.Utilities;
 using TorveNor.Data.ORMapper;
-using TorveNor.Design.FormStorage;
 using TorveNor.Design.Flow.CoreSteps;
-using TorveNor.Design.Flow.Domain;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.Flow.Service.StepFactories;
 using TorveNor.Design.Flow.Runtime;
@@ -28,10 +25,7 @@ using TorveNor.ServiceLayer.Services;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.Design.Flow.Annotations;
 using TorveNor.Utilities.CodeGeneration.CodeBucket;
-using TorveNor.ServiceLayer.Services.Security;
 
-using TorveNor.ServiceLayer.Services.RecentInitiators;
-using TorveNor.ServiceLayer.Services.RecentPickedEntities;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.Mapping.InputImpl;
 using TorveNor.Design.Flow.Mapping.OutputImpl;

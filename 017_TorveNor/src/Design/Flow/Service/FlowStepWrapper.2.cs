@@ -5,7 +5,6 @@ using TorveNor.Data.ORMapper;
 using TorveNor.Utilities;
 using TorveNor.Utilities.Data;
 using Microsoft.Extensions.DependencyInjection;
-using TorveNor.ServiceLayer.Services.Localization;
 using TorveNor.Design.Flow.Mapping.InputImpl;
 using Microsoft.Extensions.Configuration;
 using TorveNor.ServiceLayer.Services.ContextData;

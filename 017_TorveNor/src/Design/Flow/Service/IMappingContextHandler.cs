@@ -1,4 +1,3 @@
-using TorveNor.ServiceLayer.Services.Entities;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Utilities;
@@ -7,8 +6,6 @@ using TorveNor.Design.Properties;
 using TorveNor.Design.Flow.Mapping.InputImpl;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.Design.Flow.Mapping.SelectValue;
-using TorveNor.Utilities.Formatting;
-using TorveNor.Design.Flow.Storage;
 using TorveNor.Utilities.Data;
 
 namespace TorveNor.Design.Flow.Service;

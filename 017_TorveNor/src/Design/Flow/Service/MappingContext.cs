@@ -14,11 +14,8 @@ using TorveNor.Utilities;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Design.Form;
 using TorveNor.ServiceLayer.Actions.Common;
-using TorveNor.Utilities.FlowMonitoring;
-using CyroTec.ObjectHandle;
 using CyroTec.Data.DataStore;
 using TorveNor.Design.Properties.Attributes;
-using CyroTec.Future;
 using TorveNor.ComponentData;
 
 namespace TorveNor.Design.Flow.Service

@@ -6,13 +6,10 @@ using TorveNor.Design.Properties;
 
 using TorveNor.Design.Flow.Service.Edit;
 using TorveNor.Design.Flow.Service.Contexts;
-using TorveNor.Design.Flow.Service.Cache;
 using TorveNor.Data.Utilities;
 using TorveNor.ServiceLayer;
-using TorveNor.ServiceLayer.Services.Context;
 using TorveNor.Design.Flow.Service;
 using TorveNor.Design.Flow.CoreRuleSteps;
-using TorveNor.Design.Packaging;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Design.Flow;
 

@@ -1,10 +1,8 @@
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.ConfigurationStorage.DataGraph;
 using TorveNor.ServiceLayer;
-using TorveNor.ServiceLayer.Services.Cache;
 using TorveNor.ServiceLayer.Services.ClientEvents;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
-using TorveNor.ServiceLayer.Services.Debug;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.Logging;
 using TorveNor.ServiceLayer.Utilities;
@@ -35,7 +33,6 @@ using TorveNor.Utilities.Logging;
 using TorveNor.Design.Flow.Service.Edit.Mapping;
 using TorveNor.Design.Flow.Service.Edit;
 using TorveNor.Design.Flow.Service.Contexts;
-using TorveNor.Utilities.Data.Mapping;
 using TorveNor.Data.InMemory;
 
 namespace TorveNor.Design.Flow.Service

@@ -2,7 +2,6 @@ using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer.Services.Folder;
-using TorveNor.Utilities.Collections;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -1,15 +1,12 @@
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.Service;
 using TorveNor.Design.Flow.Service.Contexts;
-using TorveNor.Design.Flow.Service.Debugging.Coverage;
 using TorveNor.Design.Flow.Service.Edit;
-using TorveNor.Design.Flow.Service.Tracking.Status;
 using TorveNor.Design.Flow.Service.TruthTable;
 using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Services.Folder;
-using TorveNor.Utilities.Collections;
 using System;
 
 namespace TorveNor.Design.Flow.Service

@@ -3,8 +3,6 @@ using TorveNor.ServiceLayer.Utilities;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer;
-using TorveNor.ServiceLayer.Actions.Results;
-using TorveNor.ServiceLayer.Services.FileRepository;
 using TorveNor.Utilities;
 
 

@@ -20,7 +20,6 @@ using TorveNor.Utilities.validation.Rules;
 using TorveNor.ServiceLayer.Settings;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.PeerCache;
-using TorveNor.ServiceLayer.Services.Folder.Data;
 
 namespace TorveNor.Design.Flow.SystemConstants
 {

@@ -1,13 +1,9 @@
 using NorbeTix.UI.Forms;
-using NorbeTix.UI.Forms.Scripting;
-using NorbeTix.UI.Forms.ServiceInterfaces;
 using TorveNor.ComponentData;
-using TorveNor.ComponentData.ScriptEditor.Model;
 using TorveNor.Design.Form.ComponentData.CompositeControls;
 using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ContextData;
-using System.DecisionsTypeEngine;
 using TorveNor.Design.Form.RuleHandlers;
 using System.Linq.Expressions;
 using Welnotec.Components;

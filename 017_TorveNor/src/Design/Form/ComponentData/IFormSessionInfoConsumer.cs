@@ -1,4 +1,3 @@
-using System.DecisionsTypeEngine;
 using TorveNor.Design.Properties;
 namespace TorveNor.Design.Form.ComponentData
 {

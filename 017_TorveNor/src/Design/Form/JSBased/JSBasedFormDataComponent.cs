@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using TorveNor.Design;
-using NorbeTix.UI.Core.FormDesignerModel.API;
 using NorbeTix.UI.Core.FormDesignerModel;
 using NorbeTix.UI.Core;
 
@@ -15,10 +14,8 @@ using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Form;
 using TorveNor.Design.Properties.Attributes;
-using TorveNor.Design.UI;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Actions.Common;
-using TorveNor.ServiceLayer.Actions.FlowElementActions;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
@@ -28,8 +25,6 @@ using TorveNor.Design.Flow;
 using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
-using TorveNor.Utilities.Debug;
-using TorveNor.Utilities.ReflectionMapper;
 using Serilog;
 using Welnotec.Components;
 

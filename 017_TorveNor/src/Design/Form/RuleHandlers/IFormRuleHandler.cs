@@ -3,11 +3,9 @@ using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ContextData;
-using TorveNor.Utilities.Collections;
 using TorveNor.Utilities.Data;
 using System;
 using System.Collections.Generic;
-using System.DecisionsTypeEngine;
 using System.Linq;
 using TorveNor;
 namespace TorveNor.Design.Form.RuleHandlers

@@ -5,7 +5,6 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
-using NorbeTix.UI.Forms.FormComponents.Inputs;
 using Welnotec.Designers.Forms.Containers;
 
 namespace TorveNor.Design.Form.RuleHandlers

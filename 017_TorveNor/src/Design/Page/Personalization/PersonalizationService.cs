@@ -10,7 +10,6 @@ using TorveNor.Design.Page.Filters;
 using TorveNor.Design.Report;
 using TorveNor.Design.Report.Service.Utils;
 using TorveNor.ServiceLayer;
-using TorveNor.ServiceLayer.Actions.Filters;
 using TorveNor.ServiceLayer.Services.ClientEvents;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.ContextData;

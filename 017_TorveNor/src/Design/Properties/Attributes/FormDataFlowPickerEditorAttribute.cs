@@ -1,4 +1,3 @@
-using TorveNor.ServiceLayer.Services.ContextData.EditPropertyData;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.SearchFilters;

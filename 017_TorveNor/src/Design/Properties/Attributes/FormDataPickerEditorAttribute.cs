@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using TorveNor.ServiceLayer.Services.ContextData.EditPropertyData;
 using TorveNor.Design.Properties.Attributes;
 
 namespace TorveNor.Design.Properties.Attributes

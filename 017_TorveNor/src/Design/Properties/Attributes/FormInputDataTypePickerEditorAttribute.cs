@@ -1,6 +1,5 @@
 using System;
 using TorveNor.Design.Properties.Attributes;
-using TorveNor.ServiceLayer.Services.ContextData.EditPropertyData;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.ServiceLayer;
 

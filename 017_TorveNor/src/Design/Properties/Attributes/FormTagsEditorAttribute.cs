@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using TorveNor;
-using Decisions.Designer.Properties.Internal;
 using TorveNor.Design.Properties.Attributes.Internal;
 using TorveNor.Utilities;
 using TorveNor.Design.Properties.Attributes;

@@ -2,7 +2,6 @@ using System;
 using TorveNor.Design.Flow;
 using System.Collections.Generic;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.ServiceLayer.Services.Versioning;
 namespace TorveNor.Design.Properties.Attributes
 {
 	public class GUIDEditorAttribute : StringEditorAttribute

@@ -1,4 +1,3 @@
-using TorveNor.ServiceLayer.Services.ContextData.EditPropertyData;
 using System;
 
 namespace TorveNor.Design.Properties.Attributes

@@ -1,6 +1,5 @@
 using System;
 using TorveNor.Design.Properties.Attributes;
-using TorveNor.ServiceLayer.Services.ContextData.EditPropertyData;
 
 namespace TorveNor.Design.Properties.Attributes
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using TorveNor.ServiceLayer.Services.ContextData.EditPropertyData;
 
 namespace TorveNor.Design.Properties.Attributes
 {

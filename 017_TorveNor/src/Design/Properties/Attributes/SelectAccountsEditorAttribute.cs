@@ -1,5 +1,4 @@
 using System;
-using TorveNor.ServiceLayer.Services.ContextData.EditPropertyData;
 using ArrayEditorType = TorveNor.ServiceLayer.Services.ContextData.EditPropertyData.ArrayEditorType;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Actions.Common;

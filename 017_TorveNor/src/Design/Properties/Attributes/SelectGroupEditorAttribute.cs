@@ -1,5 +1,4 @@
 using System;
-using TorveNor.ServiceLayer.Services.ContextData.EditPropertyData;
 using TorveNor.ServiceLayer.Services.Accounts;
 
 namespace TorveNor.Design.Properties.Attributes

@@ -1,5 +1,4 @@
 using TorveNor.ServiceLayer.Services.ContextData;
-using TorveNor.ServiceLayer.Services.ContextData.EditPropertyData;
 using System;
 
 namespace TorveNor.Design.Properties.Attributes

@@ -4,14 +4,12 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Text;
-using TorveNor.Data.Security;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.Design.Properties.Attributes.Internal;
 using TorveNor.Utilities;
 using TorveNor.Utilities.Data;
-using TorveNor.Data.Internal;
 
 namespace TorveNor.Design.Properties.Internal
 {

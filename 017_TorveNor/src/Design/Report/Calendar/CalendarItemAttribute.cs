@@ -1,5 +1,4 @@
 using TorveNor.Utilities;
-using TorveNor.ServiceLayer.Services.Entity;
 using System;
 using System.Reflection;
 

@@ -1,7 +1,6 @@
 using TorveNor.Utilities.Data;
 using TorveNor.Design.Report.Matrix;
 using TorveNor.ServiceLayer.Data.ORMapper;
-using TorveNor.Design.Security.Permissions;
 using TorveNor.Design.Security;
 using Decisions.Models;
 

@@ -3,7 +3,6 @@ using TorveNor.Design.Report.Matrix;
 using TorveNor.Design.Report.Service.Utils;
 using TorveNor.ServiceLayer.Data.ORMapper;
 using TorveNor.Design.Security;
-using TorveNor.Design.Security.Permissions;
 using Decisions.Models;
 
 namespace TorveNor.Design.Report.DrillDown

@@ -1,9 +1,7 @@
 using TorveNor.Utilities.Data;
 using TorveNor.Design.Report.Matrix;
-using TorveNor.Design.Report.Charts;
 using TorveNor.ServiceLayer.Data.ORMapper;
 using TorveNor.Design.Security;
-using TorveNor.Design.Security.Permissions;
 using Decisions.Models;
 
 namespace TorveNor.Design.Report.DrillDown

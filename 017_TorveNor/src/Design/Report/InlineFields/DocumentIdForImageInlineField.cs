@@ -3,7 +3,6 @@ using System.Data;
 using System.Runtime.Serialization;
 using TorveNor.Design.Form;
 using TorveNor.Utilities;
-using TorveNor.ServiceLayer.DataBrowser;
 using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer.Services.Document;
 using TorveNor.ServiceLayer.Utilities;

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
 using System.Data;
-using TorveNor.Data.ORMapper.ORObjects;
-using TorveNor.Utilities.XML;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow;

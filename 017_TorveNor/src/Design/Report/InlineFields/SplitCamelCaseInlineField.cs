@@ -1,5 +1,4 @@
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.Utilities.Reporting;
 using System.Data;
 using System.Runtime.Serialization;
 namespace TorveNor.Design.Report.InlineFields
@@ -30,7 +29,7 @@ namespace TorveNor.Design.Report.InlineFields
             object data = row[column];
             if (data != null && typeof(string).IsAssignableFrom(data.GetType()))
             {
-                return TorveNor.Utilities.StringUtils.SplitCamelCaseString((string) row[column], false);
+                return TorveNor.StringUtils.SplitCamelCaseString((string) row[column], false);
             }
             return data;
         }

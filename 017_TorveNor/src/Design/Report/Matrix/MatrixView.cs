@@ -1,5 +1,4 @@
 using NorbeTix.UI.Controls.Matrix;
-using TorveNor.Design.ServerCode.Controls.Grid;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

@@ -1,13 +1,10 @@
 using TorveNor.AOP;
 using TorveNor.Utilities;
 using TorveNor.CacheOwnerProviders;
-using TorveNor.Utilities.ServiceMessages;
-using TorveNor.Utilities.ServiceMessages.Events;
 using TorveNor.Utilities.RESTServices;
 using TorveNor.ServiceLayer.Services.PeerCache;
 using TorveNor.ServiceLayer.Services.Portal;
 using TorveNor.ServiceLayer.Services.ClientEvents;
-using TorveNor.ServiceLayer.Services.Content.Data;
 using TorveNor.ServiceLayer.Utilities;
 using System;
 using System.Collections.Generic;

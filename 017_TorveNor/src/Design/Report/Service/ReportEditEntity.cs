@@ -3,13 +3,9 @@ using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.ServiceLayer.Services.Folder;
-using TorveNor.ServiceLayer.Services.Reporting;
-using TorveNor.ServiceLayer.Services.Reporting.DataSets;
-using TorveNor.ServiceLayer.Services.Reporting.DataSources;
 using TorveNor.Utilities;
 using TorveNor.Design.Properties.Attributes;
 using System.ServiceModel;
-using TorveNor.ServiceLayer.Security;
 
 namespace TorveNor.Design.Report.Service
 {

@@ -17,13 +17,9 @@ using TorveNor.ServiceLayer.Services.ClientEvents;
 using TorveNor.ServiceLayer.Services.Replay;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities.AOP.Impl;
-using TorveNor.ServiceLayer.Actions.Common.BuiltIn.Filters;
 using System.Data;
 using System.Xml.Serialization;
-using TorveNor.ServiceLayer.Services.Document.DocumentStorage;
-using TorveNor.Design.Report.Dataflow.Stages.Input;
 using TorveNor.Design.Report.Matrix.IntersectionTemplate;
-using TorveNor.Design.Report.Geography;
 
 namespace TorveNor.Design.Report.Service
 {

@@ -5,7 +5,6 @@ using System.Data;
 using System.Linq;
 using TorveNor.Data.ORMapper;
 using TorveNor.Data.ORMapper.Queries;
-using TorveNor.Design.Viewer;
 using TorveNor.Design.Report.InlineFields;
 using TorveNor.Design.Report.Service.FilterFactory;
 using TorveNor.Design.Report.Matrix.IntersectionTemplate;

@@ -11,9 +11,7 @@ using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
-using Decisions.MessageQueues.Service.Communication;
 using System.Reflection;
-using TorveNor.Utilities.ORMapper;
 
 namespace TorveNor.Design.Report.Service
 {

@@ -1,4 +1,3 @@
-using NorbeTix.UI.FileManager.InputData;
 using TorveNor;
 using TorveNor.ComponentData;
 using TorveNor.Design;
@@ -6,13 +5,11 @@ using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
-using TorveNor.Design.UI;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.Utilities.Interfaces;
 using TorveNor.Utilities.validation.Rules;
 using Welnotec.Designers.Forms.Containers;
 using System;

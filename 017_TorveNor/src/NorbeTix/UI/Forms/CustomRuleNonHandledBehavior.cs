@@ -7,6 +7,8 @@ namespace NorbeTix.UI.Forms
         /// </summary>
         Ignore = 0,
         ValidationWarn = 1,
-        ValidationError = 2
+        ValidationError = 2,
+        RunRuleAndFail = 3,
+        PropogateFail = 4
     }
 }

@@ -2,7 +2,6 @@ using System;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Form;
 using TorveNor.Utilities.Data;
-using TorveNor.Utilities.Data.DataSet;
 using Welnotec.Components;
 
 namespace NorbeTix.UI.Forms

@@ -3,7 +3,6 @@ using TorveNor.Design.Form;
 using TorveNor.Utilities.Data;
 using System.ComponentModel;
 using TorveNor.Design.Properties;
-using TorveNor.Utilities.Data.DataSet;
 using TorveNor.ServiceLayer.Services.ContextData;
 using Welnotec.Components;
 

@@ -1,6 +1,5 @@
 using TorveNor.Design.Form;
 using TorveNor.Design.Properties;
-using TorveNor.Utilities.Data.DataSet;
 using Welnotec.Components;
 
 namespace NorbeTix.UI.Forms

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using TorveNor.Design.Form;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Properties;
-using TorveNor.Utilities.Data.DataSet;
 using System.Data.SqlTypes;
 using NorbeTix.UI.Utilities;
 using NorbeTix.UI.Controls;

@@ -2,7 +2,6 @@ using TorveNor.Design.Properties;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Form;
 using TorveNor.Utilities.Data;
-using TorveNor.Utilities.Data.DataSet;
 using Welnotec.Components;
 
 namespace NorbeTix.UI.Forms

@@ -5,8 +5,6 @@ using TorveNor.ServiceLayer.Actions;
 using TorveNor.Utilities;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.Data.ORMapper;
-using TorveNor.ServiceLayer.Services.ServiceException;
-using TorveNor.ServiceLayer.DynamicsSync;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.ServiceLayer.Services.Folder;
 

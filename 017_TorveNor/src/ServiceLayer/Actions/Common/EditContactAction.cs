@@ -1,7 +1,6 @@
 using TorveNor.Data.Messaging;
 using TorveNor.ServiceLayer.Actions.Handlers;
 using System.Runtime.Serialization;
-using TorveNor.ServiceLayer.Services.Contact;
 
 namespace TorveNor.ServiceLayer.Actions.Common
 {

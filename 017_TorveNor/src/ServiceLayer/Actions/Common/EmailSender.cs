@@ -2,8 +2,6 @@ using TorveNor.Utilities;
 using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Design.Properties.Attributes;
-using TorveNor.ServiceLayer.Services.Message;
-using TorveNor.ServiceLayer.Services.Query.Provider;
 
 namespace TorveNor.ServiceLayer.Actions.Common
 {

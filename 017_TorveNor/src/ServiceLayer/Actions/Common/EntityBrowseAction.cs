@@ -5,7 +5,6 @@ using TorveNor.ServiceLayer.Actions.Handlers;
 using TorveNor.ServiceLayer.Utilities;
 using System.Runtime.Serialization;
 using TorveNor.Design.Report.Service.Comunication;
-using TorveNor.ServiceLayer.Services.Applications;
 using TorveNor.Data.DataTypes;
 
 namespace TorveNor.ServiceLayer.Actions.Common

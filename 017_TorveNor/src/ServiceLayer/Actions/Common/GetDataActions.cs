@@ -3,12 +3,10 @@ using TorveNor.ServiceLayer.Utilities;
 using System.Runtime.Serialization;
 using TorveNor.ServiceLayer.Actions.Handlers;
 using TorveNor.Client;
-using TorveNor.ServiceLayer.Actions.Ui;
 using TorveNor.Utilities;
 using TorveNor.Data.DataTypes;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
-using TorveNor.ServiceLayer.Formatting;
 
 namespace TorveNor.ServiceLayer.Actions.Common
 {

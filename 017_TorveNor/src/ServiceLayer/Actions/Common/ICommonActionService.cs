@@ -13,7 +13,6 @@ namespace TorveNor.ServiceLayer.Actions.Common
     using Design.Flow.Service.Execution;
     using ConfigurationStorage;
     using ConfigurationStorage.Attributes;
-    using ServiceCatalog;
     using Utilities;
     using CommonActions;
     using Accounts;
@@ -28,25 +27,13 @@ namespace TorveNor.ServiceLayer.Actions.Common
     using TorveNor.Design.Report.Service.Comunication;
     using TorveNor.Design.Flow;
     using TorveNor.Utilities;
-    using Security;
     using TorveNor.Design.ConfigurationStorage.Attributes;
     using AdaptiveForm.Cache.Master;
     using TorveNor.Design.ConfigurationStorage;
     using System.Linq.Expressions;
-    using TorveNor.ServiceLayer.Services.Content;
-    using TorveNor.ServiceLayer.Services.CodeComponents.RegisteredMethod;
-    using TorveNor.ServiceLayer.Services.Testing;
-    using TorveNor.ServiceLayer.Services.Preferences;
     using TorveNor.ServiceLayer.Services.FileReference;
-    using TorveNor.ServiceLayer.Services.Folder.FileBrowseModel;
-    using TorveNor.ServiceLayer.Services.Folder.MergeEditorModel;
-    using TorveNor.ServiceLayer.Services.ExecutionHistory;
-    using TorveNor.ServiceLayer.Services.Datasource;
     using TorveNor.Design.Properties.Attributes;
-    using TorveNor.ServiceLayer.Services.Migration;
     using System.Text.RegularExpressions;
-    using TorveNor.ServiceLayer.Actions.Common.Helpers;
-    using TorveNor.Design.Logging.Entity;
 
     /// <summary>
     /// Service contract for processing the common actions available on entities and folders.

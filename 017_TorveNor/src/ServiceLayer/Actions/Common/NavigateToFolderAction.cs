@@ -6,7 +6,6 @@ using System.Runtime.Serialization;
 using System.CodeDom.Compiler;
 
 using TorveNor.Utilities;
-using TorveNor.Utilities.Cryptography;
 using TorveNor.Utilities.Data;
 using TorveNor.Design.Flow.CoreSteps;
 using TorveNor.ServiceLayer.Services.ContextData;

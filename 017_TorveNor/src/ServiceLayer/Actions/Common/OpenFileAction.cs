@@ -5,7 +5,6 @@ using System.CodeDom.Compiler;
 
 using TorveNor.Data.DataTypes;
 using TorveNor.Utilities;
-using TorveNor.Utilities.Cryptography;
 using TorveNor.Utilities.Data;
 using TorveNor.ServiceLayer.Services.FileReference;
 using TorveNor.ServiceLayer.Services.Portal;

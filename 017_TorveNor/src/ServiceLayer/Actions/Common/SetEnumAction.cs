@@ -1,8 +1,6 @@
 using TorveNor.ServiceLayer.Services;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.ServiceLayer.Services.Flow;
-using TorveNor.Design.Flow.StepTypes;
 using TorveNor.Design.Flow;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.Flow.CoreSteps;

@@ -7,7 +7,6 @@ using TorveNor.ServiceLayer.Actions;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Actions.Handlers;
-using TorveNor.Design.ExpressionService.ViewModel.Internal;
 using TorveNor.Utilities;
 using TorveNor.Design.Flow.CoreSteps;
 

@@ -10,12 +10,9 @@ using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.Groups;
 using TorveNor.ServiceLayer.Services.Organization;
 using TorveNor.ServiceLayer.Services.Portal;
-using TorveNor.ServiceLayer.Services.Profile;
-using TorveNor.ServiceLayer.Services.Security;
 using TorveNor.ServiceLayer.Services.Session;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
-using TorveNor.Utilities.InversionOfControl;
 
 namespace TorveNor.ServiceLayer.Services.Accounts
 {

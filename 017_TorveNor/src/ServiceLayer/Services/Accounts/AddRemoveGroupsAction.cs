@@ -1,7 +1,6 @@
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.CoreSteps;
-using TorveNor.Utilities.ChangeTracking;
 using TorveNor.Data.ORMapper;
 using System.Runtime.Serialization;
 using TorveNor.ServiceLayer.Actions.Common;

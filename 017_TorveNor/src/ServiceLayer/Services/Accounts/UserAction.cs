@@ -1,7 +1,6 @@
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Data.ORMapper;
-using TorveNor.Data.ORMapper.Mappers;
 using TorveNor.Data.ORMapper.Query;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
@@ -12,14 +11,8 @@ using TorveNor.Design.Security;
 
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.Design.Properties;
-using TorveNor.Data.ORMapper.ObjectStore;
 using System.Net.Mail;
 using TorveNor.ServiceLayer.Actions.Common;
-using TorveNor.Identity;
-using TorveNor.ServiceLayer.Mail;
-using TorveNor.ServiceLayer.SecurityProviders;
-using TorveNor.ServiceLayer.Services.Accounts.Model;
-using TorveNor.ServiceLayer.Utilities.MetaDataStorage;
 
 namespace TorveNor.ServiceLayer.Services.Accounts
 {

@@ -8,7 +8,6 @@ using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services.Folder;
-using TorveNor.ServiceLayer.Services.Folder.Persistence;
 using TorveNor.ServiceLayer.Utilities;
 
 namespace TorveNor.ServiceLayer.Services.Administration

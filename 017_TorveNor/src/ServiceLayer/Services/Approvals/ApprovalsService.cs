@@ -1,15 +1,11 @@
 using System;
 using System.ServiceModel;
 
-using TorveNor.ServiceLayer.Exceptions;
 using TorveNor.Utilities;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.ServiceLayer.Services.Attachments;
-using TorveNor.ServiceLayer.Services.Authentication;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
-using TorveNor.ServiceLayer.Services.Parameters;
 using TorveNor.ServiceLayer.Utilities;
 
 namespace TorveNor.ServiceLayer.Services.Approvals

@@ -1,11 +1,9 @@
-using TorveNor.ServiceLayer.Exceptions;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.Utilities;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.ServiceLayer.Services.Accounts;
 using System;
-using TorveNor.ServiceLayer.Services.Parameters;
 using TorveNor.Design.Properties;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow;

@@ -1,4 +1,3 @@
-using TorveNor.ServiceLayer.Exceptions;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.Utilities;
 using TorveNor.ServiceLayer.Utilities;
@@ -6,7 +5,6 @@ using TorveNor.Design.Flow.Mapping;
 using TorveNor.ServiceLayer.Services.Accounts;
 using System;
 using System.Collections.Generic;
-using TorveNor.ServiceLayer.Services.Parameters;
 using TorveNor.Design.Properties;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow;

@@ -12,11 +12,7 @@ using TorveNor.Design.Flow.Mapping;
 using TorveNor.ServiceLayer.Services;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities.Logging;
-using TorveNor.Utilities.Settings;
 using TorveNor.Design.Properties;
-using TorveNor.ServiceLayer.Services.Security;
-using TorveNor.ServiceLayer.Services.Security.Providers;
-using TorveNor.Security.Cryptography;
 using TorveNor.ServiceLayer.Services.Approvals;
 
 namespace TorveNor.ServiceLayer.Services.Approvals

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.Flow.Service.Execution;
 using TorveNor.ServiceLayer.Services.Accounts;
-using TorveNor.ServiceLayer.Services.Data.DataStore.CoreData;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.Groups;
 using TorveNor.ServiceLayer.Utilities;

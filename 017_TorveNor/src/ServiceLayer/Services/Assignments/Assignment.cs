@@ -1,16 +1,12 @@
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer.Actions;
-using TorveNor.ServiceLayer.DTO;
-using TorveNor.ServiceLayer.Services.Folder.ConfigurationStorage;
 using TorveNor.Utilities;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.Utilities.GenericFaultHandling;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Services.Notifications;
-using TorveNor.ServiceLayer.Services.Exceptions;
 using TorveNor.ServiceLayer.Utilities;
 using System;
 using System.Linq;

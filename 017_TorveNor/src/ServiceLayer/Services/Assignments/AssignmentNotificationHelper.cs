@@ -5,7 +5,6 @@ using System.Text;
 using System.Threading.Tasks;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.Report;
-using TorveNor.ServiceLayer.Actions.SendNotification;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services.Assignments.Exclude;
 using TorveNor.ServiceLayer.Services.Folder;

@@ -11,14 +11,10 @@ using TorveNor.ServiceLayer.Services.Groups;
 using TorveNor.ServiceLayer.Services.Notifications;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
-using TorveNor.Utilities.Text;
 using System.Transactions;
-using TorveNor.Data.Messaging.ExecutableActionData;
 using TorveNor.ServiceLayer.Services.Assignments;
-using TorveNor.ServiceLayer.Services.Assignments.Data;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.Folder;
-using TorveNor.Utilities.Reflection.DecentralizedConstuctionTracking;
 using static TorveNor.ServiceLayer.Services.ConfigurationStorage.ConfigurationStorageService;
 
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using TorveNor.Utilities.validation.Rules;
 using System.Threading.Tasks;
-using TorveNor.ServiceLayer.Services.Contexts;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 

@@ -3,22 +3,16 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
 using TorveNor.Data.ORMapper;
-using TorveNor.ServiceLayer.DTO;
 using TorveNor.Utilities;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using System.Xml.Serialization;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services.Assignments;
-using TorveNor.ServiceLayer.Services.Environment;
 using TorveNor.ServiceLayer.Services.ContextData;
-using TorveNor.ServiceLayer.Services.Role;
 using TorveNor.ServiceLayer.Services.Notifications;
-using TorveNor.ServiceLayer.Services.MultiTenancy;
 using TorveNor.ServiceLayer.Services.Email;
-using TorveNor.ServiceLayer.Services.Exceptions;
 using TorveNor.ServiceLayer.Services.Groups;
-using TorveNor.ServiceLayer.MultiTenancy;
 using TorveNor.ServiceLayer.Utilities;
 
 namespace TorveNor.ServiceLayer.Services.Assignments

@@ -1,13 +1,11 @@
 using TorveNor.Data.Utilities;
 using TorveNor.Design.Flow;
-using TorveNor.Design.ProcessParameters;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Services.ContextData;
 using System;
 using System.ServiceModel;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Data.DataTypes;
-using TorveNor.Utilities.ORMapper;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Services.Accounts;
 

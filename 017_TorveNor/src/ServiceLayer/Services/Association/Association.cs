@@ -15,8 +15,6 @@ using System.Runtime.Serialization;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design;
 using TorveNor.Design.Flow;
-using TorveNor.ServiceLayer.Services.Folder.Types;
-using TorveNor.ServiceLayer.Actions.Common.Management;
 
 namespace TorveNor.ServiceLayer.Services.Association
 {

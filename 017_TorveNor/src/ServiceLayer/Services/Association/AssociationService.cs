@@ -9,7 +9,6 @@ using TorveNor;
 using System.Data;
 using TorveNor.Data;
 using TorveNor.ServiceLayer.Services.ClientEvents;
-using TorveNor.ServiceLayer.Services.DynamicFlowHost;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.Replay;
 using TorveNor.ServiceLayer.Actions.Common;

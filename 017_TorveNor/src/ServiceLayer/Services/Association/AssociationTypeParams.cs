@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Runtime.Serialization;
 using TorveNor.Design.Properties;
-using TorveNor.ServiceLayer.Validations;
 
 namespace TorveNor.ServiceLayer.Services.Association
 {

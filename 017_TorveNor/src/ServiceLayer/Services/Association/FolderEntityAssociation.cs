@@ -3,12 +3,10 @@ using System.Collections.Generic;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.ServiceLayer.Actions;
-using TorveNor.ServiceLayer.Actions.ActionExecution;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Design.Flow;
-using TorveNor.Data.GenericEntities;
 
 namespace TorveNor.ServiceLayer.Services.Association
 {

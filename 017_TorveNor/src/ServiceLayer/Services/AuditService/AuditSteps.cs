@@ -4,7 +4,6 @@ using TorveNor.Design.Flow.StepImplementations;
 using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
-using TorveNor.Utilities.Data.SecureDb;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.Data.ORMapper;
 using System;

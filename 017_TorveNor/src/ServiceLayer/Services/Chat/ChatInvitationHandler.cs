@@ -2,7 +2,6 @@ using TorveNor.Design.ConfigurationStorage.Attributes;
 using System;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.Assignments;
-using TorveNor.ServiceLayer.Services.Resources;
 using System.Collections.Generic;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.ServiceLayer.Actions;

@@ -1,10 +1,8 @@
 using TorveNor.Data.DataTypes;
-using TorveNor.ServiceLayer.Services.Contracts;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Utilities;
 using System;
 using System.ServiceModel;
-using TorveNor.Utilities.ORMapper;
 
 namespace TorveNor.ServiceLayer.Services.Chat
 {

@@ -3,7 +3,6 @@ using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.ServiceLayer.Services.ServerManagement;
 using TorveNor.ServiceLayer.Services.ServerManagement.Communication;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.Settings;
 using TorveNor.Utilities;
 using System;
 using System.Runtime.Serialization;

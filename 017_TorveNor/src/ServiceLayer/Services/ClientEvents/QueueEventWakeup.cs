@@ -5,11 +5,9 @@ using System.ServiceModel.Channels;
 using System.Collections;
 using System.ServiceModel;
 using TorveNor.ServiceLayer.Services.ClientEvents;
-using TorveNor.ServiceLayer.Utilities.Cluster;
 using TorveNor;
 using TorveNor.ServiceLayer.Utilities;
 
-using TorveNor.ServiceLayer.Services.Contract;
 using TorveNor.Utilities;
 
 namespace TorveNor.ServiceLayer.Services.ClientEvents

@@ -2,13 +2,10 @@ using System.ServiceModel;
 using System.ServiceModel.Description;
 
 using TorveNor.ServiceLayer.Services.ContextData;
-using TorveNor.ServiceLayer.Services.MemberVariableData;
 using TorveNor.ServiceLayer.Services.Data;
 using TorveNor.ServiceLayer.Services.ServiceManagement;
-using TorveNor.ServiceLayer.Services.Flow;
 using TorveNor.Design.Flow;
 using TorveNor.Design;
-using TorveNor.Utilities.Timing;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Design.ConfigurationStorage.Attributes;

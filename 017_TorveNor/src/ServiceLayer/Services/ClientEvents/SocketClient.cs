@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net.Sockets;
 using System.Threading;
-using TorveNor.Extensions.Data.Extensions;
 
 namespace TorveNor.ServiceLayer.Services.ClientEvents
 {

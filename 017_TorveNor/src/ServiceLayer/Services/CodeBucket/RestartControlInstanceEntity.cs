@@ -12,10 +12,7 @@ using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services.ClientEvents;
 using TorveNor.ServiceLayer.Services.Email;
 using TorveNor.ServiceLayer.Services.Folder;
-using TorveNor.ServiceLayer.Services.Form;
 
-using TorveNor.ServiceLayer.Services.Member;
-using TorveNor.ServiceLayer.Services.MyWork;
 using TorveNor.ServiceLayer.Services.Notifications;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;

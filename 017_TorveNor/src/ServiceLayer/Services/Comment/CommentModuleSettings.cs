@@ -1,7 +1,6 @@
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer.Services.Folder;
-using TorveNor.ServiceLayer.Services.Utilities;
 using TorveNor.ServiceLayer.Utilities;
 using System.Collections.Generic;
 using System.Runtime.Serialization;

@@ -4,7 +4,6 @@ using TorveNor.Design.Report;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Services.Accounts;
-using TorveNor.ServiceLayer.Services.Comment.TypeLoaders;
 using TorveNor.ServiceLayer.Services.Document;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.KnowledgeBase;
@@ -14,7 +13,6 @@ using TorveNor.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Text;
-using TorveNor.ServiceLayer.Services.Ranking;
 
 
 namespace TorveNor.ServiceLayer.Services.Comment

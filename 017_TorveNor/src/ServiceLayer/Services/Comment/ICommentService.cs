@@ -1,7 +1,6 @@
 using System.ServiceModel;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Data.DataTypes;
-using TorveNor.Data.DelayedSave;
 using System.Xml.Serialization;
 
 namespace TorveNor.ServiceLayer.Services.Comment

@@ -1,6 +1,5 @@
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
-using TorveNor.ServiceLayer.Services.Maintenance;
 using System;
 using System.Linq;
 using TorveNor.Utilities;

@@ -13,13 +13,9 @@ using TorveNor.Design.Flow.CoreSteps.StandardSteps;
 using TorveNor.Design.Flow.Mapping.InputImpl;
 using TorveNor.Design.Flow.StepImplementations;
 using TorveNor.Design.Properties;
-using TorveNor.ServiceLayer.Services.ConfigurationStorage.PackageBundle;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.ServiceLayer.Utilities.Caching;
 using TorveNor.Utilities;
-using TorveNor.Utilities.ORMonitoring;
-using TorveNor.ServiceLayer.Services.Security;
 using TorveNor;
 using TorveNor.ComponentData;
 

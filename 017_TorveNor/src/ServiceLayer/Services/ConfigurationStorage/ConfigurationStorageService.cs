@@ -4,8 +4,6 @@ using TorveNor.Design;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.ExternalForm;
 using TorveNor.Design.Flow.Service;
-using TorveNor.ServiceLayer.Actions.Storage;
-using TorveNor.ServiceLayer.LogWrapper;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services.ClientEvents;
 using TorveNor.ServiceLayer.Services.Document;

@@ -2,9 +2,7 @@ using System;
 using System.CodeDom;
 using System.Runtime.Serialization;
 using TorveNor.Design.ConfigurationStorage;
-using TorveNor.Design.ConfigurationStorage.Assemblies;
 using TorveNor.Design.Flow;
-using TorveNor.Design.Flow.CaseData;
 using TorveNor.Design.Flow.Service.Edit;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Actions.Handlers;
@@ -13,14 +11,8 @@ using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.ComponentData;
 using TorveNor.ServiceLayer;
-using TorveNor.Design.ProcessData.System.Base;
-using TorveNor.Design.ProcessData.Expressions;
-using TorveNor.Data.Tracking;
 using TorveNor.ServiceLayer.Services.ClientEvents;
-using TorveNor.Design.Flow.Service.Edit.MatrixRuleAdapters;
 using TorveNor.ServiceLayer.Agent;
-using TorveNor.Design.ProcessData;
-using TorveNor.Design.Flow.Service.Data;
 
 namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
 {

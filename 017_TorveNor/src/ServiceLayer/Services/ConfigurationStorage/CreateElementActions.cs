@@ -1,7 +1,6 @@
 using TorveNor;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Actions.Common;
-using TorveNor.ServiceLayer.Data;
 using TorveNor.ServiceLayer.Utilities;
 using System.Runtime.Serialization;
 using Newtonsoft.Json;

@@ -10,7 +10,6 @@ using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.Image;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.ServiceLayer.Utilities.Reflection;
 using TorveNor.ComponentData;
 using TorveNor.Design.Properties;
 using Types = System.Type;

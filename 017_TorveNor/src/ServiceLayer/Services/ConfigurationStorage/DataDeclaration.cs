@@ -8,7 +8,6 @@ using TorveNor.Utilities;
 using TorveNor.Utilities.Data;
 using Log = TorveNor.Log;
 using TorveNor.Design.Properties;
-using TorveNor.ServiceLayer.Services.MetaData;
 
 namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
 {

@@ -6,7 +6,6 @@ using TorveNor.Data.Utility;
 using TorveNor.Design.DesignPattern;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.ServiceLayer.Actions.Validators;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services;
@@ -21,8 +20,6 @@ using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer.Actions.Common;
 using System.Linq.Expressions;
-using TorveNor.ServiceLayer.Actions.ActionParameters;
-using TorveNor.ServiceLayer.Actions.Common.FormEditors;
 
 namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
 {

@@ -1,5 +1,4 @@
 using TorveNor.Design.Flow;
-using TorveNor.ServiceLayer.Actions.Config.Saving;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.Image;
 using TorveNor.Utilities.Service;

@@ -6,13 +6,8 @@ using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Form;
 using TorveNor.Design.Properties;
-using TorveNor.Localization;
-using TorveNor.ServiceLayer.Services.MetaData;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities.Data.ObjectComparison;
-using TorveNor.Utilities.Data.ObjectComparison.Comparisons;
-using TorveNor.Utilities.Data.ObjectComparison.Configuration;
-using TorveNor.Utilities.Data.ObjectComparison.Extensions;
 using TorveNor.ServiceLayer.Services;
 
 namespace TorveNor.ServiceLayer.Services.ConfigurationStorage

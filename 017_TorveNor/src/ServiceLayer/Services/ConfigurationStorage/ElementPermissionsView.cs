@@ -1,10 +1,7 @@
 using System;
 using System.Data.SqlClient;
 using TorveNor.Data;
-using TorveNor.Data.DataTypes.Filters;
 using TorveNor.Data.ORMapper;
-using TorveNor.ServiceLayer.Utilities.Data;
-using TorveNor.ServiceLayer.Utilities.Data.DataQuery;
 
 namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
 {

@@ -1,17 +1,12 @@
 using TorveNor.Data.Messaging;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.Design.ConfigurationStorage.Messaging;
-using TorveNor.Design.ConfigurationStorage.Upgrades;
-using TorveNor.Design.Data;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
-using TorveNor.ServiceLayer.Services.Context;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
-using TorveNor.Utilities.TokenReplacement;
 using System;
 using System.Runtime.Serialization;
 

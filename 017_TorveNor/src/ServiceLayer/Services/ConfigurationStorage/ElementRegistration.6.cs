@@ -9,14 +9,11 @@ using System.Text;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Data.ORMapper;
 
-using TorveNor.Utilities.Security;
 
 using TorveNor.ServiceLayer.Services.Notifications;
 using TorveNor.Design.ConfigurationStorage.DataGraph;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.ServiceLayer.Services.Folder;
-using TorveNor.ServiceLayer.Utilities.Security;
-using TorveNor.ServiceLayer.Services.Context;
 using System.Xml.Serialization;
 using TorveNor.ServiceLayer.Services.ContextData;
 using System.Reflection;
@@ -33,7 +30,6 @@ using TorveNor.Design.Flow.Interface;
 using System.Linq.Expressions;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.ServiceLayer.Services.Contracts.Data.Validation;
 using TorveNor.Utilities;
 using Serilog.Events;
 using TorveNor.ServiceLayer.Services.Agent;

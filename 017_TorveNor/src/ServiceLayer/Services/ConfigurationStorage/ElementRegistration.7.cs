@@ -17,7 +17,6 @@ using TorveNor.ServiceLayer.Services.Comment;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.Image;
 using TorveNor.ServiceLayer.Services.ImportExport;
-using TorveNor.ServiceLayer.Services.Scheduler;
 using TorveNor.Utilities;
 using TorveNor.Utilities.Data;
 

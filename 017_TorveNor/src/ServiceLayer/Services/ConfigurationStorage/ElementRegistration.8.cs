@@ -15,7 +15,6 @@ using TorveNor.Utilities;
 using TorveNor.Utilities.Data;
 using TorveNor.Utilities.validation;
 using TorveNor.Utilities.validation.Rules;
-using TorveNor.Utilities.ObjectGraphCrawling;
 using System;
 using System.Linq;
 using TorveNor.Design.Environment;

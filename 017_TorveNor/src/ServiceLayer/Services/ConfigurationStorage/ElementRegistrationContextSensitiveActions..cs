@@ -4,8 +4,6 @@ using TorveNor.ServiceLayer.Actions.Handlers;
 using System.Runtime.Serialization;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.ServiceLayer.Services.ClientEvents;
-using TorveNor.ServiceLayer.Actions.ContextTypes;
-using TorveNor.ServiceLayer.Actions.ContextTypes.DynamicClasses;
 
 namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
 {

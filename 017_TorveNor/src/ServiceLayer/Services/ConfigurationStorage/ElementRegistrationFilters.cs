@@ -7,7 +7,6 @@ using TorveNor.Design;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Data.ORMapper.DatabaseDrivers;
 using TorveNor.Utilities;
-using TorveNor.ServiceLayer.Services.ConfigurationStorage.Sql;
 
 namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
 {

@@ -2,14 +2,10 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage;
 
 using System;
 using Design.Flow;
-using Design.Flow.RuleTable;
-using Design.Flow.Service.ComponentManagement;
 using Design.Form;
 using Design.Form.ComponentData.Composite.Behaviour;
-using Design.Plugin;
 using ServiceLayer.Services.Image;
 using ServiceLayer.Utilities;
-using Utilities.Reflection;
 using TorveNor.ComponentData;
 using TorveNor.Design.Flow.DiagramTile;
 using TorveNor.Design.Flow.RuleChaining;

@@ -1,7 +1,6 @@
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.Flow.CoreSteps;
 using TorveNor.ServiceLayer.Actions.Common;
-using TorveNor.ServiceLayer.Actions.Common.FormEditors.Steps;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Utilities;

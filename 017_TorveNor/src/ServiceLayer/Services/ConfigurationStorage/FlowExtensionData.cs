@@ -13,7 +13,6 @@ using Design.Flow.CoreSteps;
 using Design.Flow.StepImplementations;
 using Design.Report;
 using ServiceLayer.Utilities;
-using WebServerServicesExploration;
 using TorveNor.ServiceLayer.Actions;
 
 [DataContract]

@@ -2,7 +2,6 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage;
 
 using System.Collections.Generic;
 using Design.ConfigurationStorage.Attributes;
-using Design.Flow.EditorGridBehaviors;
 using Design.Form;
 using Design.Form.ComponentData;
 using Design.Properties;

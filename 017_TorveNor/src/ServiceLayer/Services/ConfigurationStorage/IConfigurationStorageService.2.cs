@@ -7,7 +7,6 @@ using TorveNor.ServiceLayer.Localization;
 using TorveNor.ServiceLayer.Services.ExternalServiceReference.RESTService;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.Image;
-using TorveNor.ServiceLayer.Services.JavaScript;
 using TorveNor.ServiceLayer.Services.ServiceManagement;
 using TorveNor.ServiceLayer.Utilities;
 

@@ -1,11 +1,8 @@
 using System;
 using System.ServiceModel;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.Data.Storage;
-using TorveNor.Data.Categories;
 using TorveNor.Data.Group;
 using TorveNor.Data.ORMapper;
-using TorveNor.ServiceLayer.Security;
 
 namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
 {

@@ -294,7 +294,7 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
             );
             ConfigurationStorageService.RegisterToolboxElement(
               "Schedule Job Data Source",
-              "TorveNor.Services.Core.ReportService.ScheduleJobFilters.ScheduleJobDataSource, TorveNor.Services.Core, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null",
+              "TorveNor.Services.Core.ReportService.SheduleJobFilters.ScheduleJobDataSource, TorveNor.Services.Core, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null",
               "Common",
               ElementType.ReportElement
             );
@@ -570,13 +570,13 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
             );
             ConfigurationStorageService.RegisterToolboxElement(
               "Tags for Folder Filter",
-              "TorveNor.Design.Report.Service.FiltersTorveNor.Services.Core.ReportService.Tags.TagsForFolder, TorveNor, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null",
+              "TorveNor.Services.Core.ReportService.Tags.TagsForFolder, TorveNor.Services.Core, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null",
               "Tag Filter",
               ElementType.ReportElement
             );
             ConfigurationStorageService.RegisterToolboxElement(
               "Tags for Current Folder Filter",
-              "TorveNor.Services.Core.ReportService.Tags.TagsForCurrentFolder, TorveNor, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null",
+              "TorveNor.Services.Core.ReportService.Tags.TagsForCurrentFolder, TorveNor.Services.Core, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null",
               "Tag Filter",
               ElementType.ReportElement
             );
@@ -589,7 +589,7 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
            
             ConfigurationStorageService.RegisterToolboxElement(
                 "SectionSubSection Filter",
-                "TorveNor.ServiceLayer.Services.Statistics.SectionSubSectionFilter, TorveNor.Services.Core, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null",
+                "TorveNor.ServiceLayer.Services.Statistics.SectionSubSectionFilter, TorveNor, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null",
                 "Statistic Filters",
                 ElementType.ReportElement
             );

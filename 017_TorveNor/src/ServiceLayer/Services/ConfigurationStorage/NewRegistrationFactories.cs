@@ -8,7 +8,6 @@ using TorveNor.Design.Flow.CoreRuleSteps;
 using TorveNor.Design.Flow.RuleChaining;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage.CreateRegistration;
-using TorveNor.ServiceLayer.Services.Editors;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.Notifications;
 using TorveNor.ServiceLayer.Utilities;

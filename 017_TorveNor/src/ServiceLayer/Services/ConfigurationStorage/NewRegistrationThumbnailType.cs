@@ -1,8 +1,6 @@
 using System.Runtime.Serialization;
 using System.Security.Policy;
-using TorveNor.ServiceLayer.Data;
 using System.IO.Compression;
-using TorveNor.Utilities.Data.Caching;
 
 namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
 {

@@ -6,7 +6,6 @@ using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities.Data;
-using TorveNor.ServiceLayer.Services.MetaData;
 
 namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
 {

@@ -4,7 +4,6 @@ using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Actions.Handlers;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.Utilities.Diagnostics;
 using TorveNor.Utilities.validation.Rules;
 using System;
 using System.Runtime.Serialization;

@@ -1,10 +1,7 @@
 using TorveNor.Security;
 using System;
-using TorveNor.Utilities.DesignerContracts;
-using TorveNor.Utilities.CommonExceptions;
 using System.Runtime.Serialization;
 using System.Xml.Serialization;
-using TorveNor.Design.ConfigurationStorage.Radar;
 using TorveNor.Data.ORMapper;
 
 using TorveNor.ServiceLayer.Actions;

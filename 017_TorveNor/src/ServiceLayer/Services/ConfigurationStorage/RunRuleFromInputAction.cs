@@ -4,11 +4,9 @@ using System.Runtime.Serialization;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer;
-using TorveNor.ServiceLayer.Actions.Attributes;
 using TorveNor.ServiceLayer.Actions.Handlers;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services.ContextData;
-using TorveNor.ServiceLayer.Services.Rule.Config;
 using TorveNor.ServiceLayer.Utilities;
 namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
 {

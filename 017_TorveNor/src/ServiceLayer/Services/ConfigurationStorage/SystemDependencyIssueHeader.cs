@@ -10,7 +10,6 @@ using TorveNor.ServiceLayer.Utilities;
 using TorveNor.ServiceLayer.Utilities.SystemValidation;
 using RenroNix;
 using TorveNor.Utilities;
-using TorveNor.Utilities.Data.ORMapper.Queries;
 
 namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
 {

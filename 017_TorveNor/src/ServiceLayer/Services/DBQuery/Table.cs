@@ -3,7 +3,6 @@ using System.Data.Common;
 using System.Linq;
 using System.Runtime.Serialization;
 using TorveNor.Data.ORMapper.DatabaseDrivers;
-using TorveNor.Data.ORMapper.DatabaseDrivers.DataUtilities;
 
 namespace TorveNor.ServiceLayer.Services.DBQuery
 {

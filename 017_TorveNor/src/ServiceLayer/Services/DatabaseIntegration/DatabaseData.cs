@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.Serialization;
 using System.Xml.Serialization;
-using TorveNor.Data.ORMapper.Attributes;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 

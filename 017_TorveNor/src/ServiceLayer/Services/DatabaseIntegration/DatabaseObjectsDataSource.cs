@@ -1,7 +1,6 @@
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.Report;
 using TorveNor.Design.Report.Service.ORMFilters;
-using TorveNor.ServiceLayer.Services.DatabaseIntegration.Definitions;
 using TorveNor.ServiceLayer.Services.Folder;
 using System;
 using System.Data;

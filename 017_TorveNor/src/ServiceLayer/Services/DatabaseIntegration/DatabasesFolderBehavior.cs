@@ -2,7 +2,6 @@ using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services.Administration;
-using TorveNor.ServiceLayer.Services.Admistration;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.DatabaseIntegration.DefinitionServices;
 using TorveNor.ServiceLayer.Services.Folder;

@@ -1,13 +1,11 @@
 using System.Runtime.Serialization;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
-using TorveNor.Design.ConfigurationStorage.UI;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.Utilities;
 using TorveNor.ServiceLayer.Services.ContextData;
-using TorveNor.ServiceLayer.Services.Users;
 using TorveNor.ServiceLayer.Utilities;
 namespace TorveNor.ServiceLayer.Services.DatabaseIntegration
 {

@@ -15,7 +15,6 @@ using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.DatabaseIntegration;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.Modules;
-using TorveNor.ServiceLayer.Services.Security.Settings;
 using TorveNor.ServiceLayer.Services.Support;
 using TorveNor.ServiceLayer.Utilities;
 using Newtonsoft.Json;

@@ -4,7 +4,6 @@ using TorveNor.Data.DataTypes;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.ServiceLayer.Utilities.MultiTenant;
 using TorveNor.Utilities.Data;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 

@@ -1,25 +1,14 @@
 using System.Dynamic;
 using System.ServiceModel;
 using TorveNor.Data.DataTypes;
-using TorveNor.Data.DataTypes.Interfaces;
 using TorveNor.Data.ORMapper;
 using TorveNor.Data.ORMapper.Query;
 using TorveNor.Design.ConfigurationStorage;
-using TorveNor.Localization;
 using TorveNor.ServiceLayer.Actions.Common;
-using TorveNor.ServiceLayer.Authorization;
-using TorveNor.ServiceLayer.Security.Kerberos;
-using TorveNor.ServiceLayer.Services.Cache;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
-using TorveNor.ServiceLayer.Services.Document.Archive;
-using TorveNor.ServiceLayer.Services.DocumentRepository;
-using TorveNor.ServiceLayer.Services.ExceptionLog;
-using TorveNor.ServiceLayer.Services.File;
 using TorveNor.ServiceLayer.Services.FileReference;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.Image;
-using TorveNor.ServiceLayer.Services.Logger;
-using TorveNor.ServiceLayer.Services.Metadata.Entity;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
 

@@ -2,7 +2,6 @@ using TorveNor.Data.ORMapper;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
-using TorveNor.ServiceLayer.Services.Documents;
 using TorveNor.ServiceLayer.Services.Events;
 using TorveNor.ServiceLayer.Services.ScheduledJob.Jobs;
 

@@ -1,22 +1,18 @@
 using System.Security.Cryptography.X509Certificates;
 using TorveNor.ServiceLayer.Services.Folder;
-using TorveNor.ServiceLayer.Services.Logger;
 using TorveNor.ServiceLayer.Utilities;
 using System.ServiceModel;
 using TorveNor.Utilities;
 using TorveNor.ServiceLayer.Services.Events;
 using TorveNor.Data.DataTypes;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
-using TorveNor.ServiceLayer.Services.User;
 using TorveNor.Data.ORMapper;
-using TorveNor.ServiceLayer.Utilities.DatabaseSetup;
 using TorveNor.ServiceLayer.Services.Image;
 using TorveNor.ServiceLayer.Actions.Common;
 using System.Xml.Schema;
 using TorveNor.ServiceLayer.Services.Document;
 using TorveNor.Data.ORMapper.Query;
 using TorveNor.ServiceLayer.Services.Email;
-using TorveNor.ServiceLayer.Services.InformationStore;
 
 namespace TorveNor.ServiceLayer.Services.Email
 {

@@ -5,7 +5,6 @@ using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Utilities;
 using System.Runtime.Serialization;
 using TorveNor.ServiceLayer.Services.Accounts;
-using TorveNor.ServiceLayer.Utilities.Security;
 using FolderPermission = TorveNor.ServiceLayer.Services.Folder.FolderPermission;
 
 namespace TorveNor.ServiceLayer.Services.EntityDetails

@@ -3,27 +3,15 @@ using TorveNor.Data.DataTypes;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
-using TorveNor.Design.ConfigurationStorage.Dto;
 using TorveNor.Design.Flow.CoreSteps;
 using System.Security.Principal;
-using TorveNor.ServiceLayer.Authorization;
 using TorveNor.Utilities.Extensions;
 using TorveNor.Design.ConfigurationStorage;
-using TorveNor.ServiceLayer.Services.Cache;
 using TorveNor.Design.Flow;
 using TorveNor.ServiceLayer.Services.Folder;
-using TorveNor.Design.ConfigurationStorage.Settings.UserManagement;
 using System.Security.Claims;
 using TorveNor.ServiceLayer.Services.Document;
-using TorveNor.ServiceLayer.Services.Document.Archive;
 using TorveNor.ServiceLayer.Services.Image;
-using TorveNor.ServiceLayer.Services.ConfigurationStorage.WebConfig;
-using TorveNor.Design.ConfigurationStorage.Settings.SingleSignOn;
-using TorveNor.ServiceLayer.Authorization.SingleSignOn.Saml2;
-using TorveNor.Design.ConfigurationStorage.Settings.ADQueryManagement;
-using TorveNor.ServiceLayer.Authorization.ADQuerying.AD.Utilities;
-using TorveNor.ServiceLayer.Security.CyberArk;
-using TorveNor.ServiceLayer.Services.ConfigurationStorage.WebConfig.Items;
 
 namespace TorveNor.ServiceLayer.Services.EntityDetails
 {

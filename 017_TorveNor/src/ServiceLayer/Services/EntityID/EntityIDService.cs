@@ -6,15 +6,10 @@ using TorveNor.Data.ORMapper.DynamicORM.DatabaseDriver;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Design.Properties;
 using TorveNor.Data.Messaging;
-using TorveNor.Data.ORMapper.Messaging;
 using TorveNor.Utilities;
-using TorveNor.ServiceLayer.Services.Configuration;
-using TorveNor.Data.ORMapper.Messaging.Json;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Actions.Common;
-using TorveNor.ServiceLayer.Actions.Common.Folders;
 using TorveNor.ServiceLayer.Services.Folder;
-using TorveNor.ServiceLayer.DataRefreshService;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services.Administration;
 namespace TorveNor.ServiceLayer.Services.EntityID

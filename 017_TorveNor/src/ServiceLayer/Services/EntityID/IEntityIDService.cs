@@ -1,5 +1,4 @@
 using TorveNor.ServiceLayer;
-using TorveNor.ServiceLayer.Services.Cache;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
 using TorveNor.Utilities.Logging;

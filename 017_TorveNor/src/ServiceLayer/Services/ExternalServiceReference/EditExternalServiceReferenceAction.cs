@@ -5,7 +5,6 @@ using System.Runtime.Serialization;
 using TorveNor.ServiceLayer;
 using TorveNor.Data.ORMapper;
 using TorveNor.Utilities;
-using TorveNor.Utilities.ObjectHandling.MemberAccessors;
 using TorveNor.Design.Flow;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Utilities;

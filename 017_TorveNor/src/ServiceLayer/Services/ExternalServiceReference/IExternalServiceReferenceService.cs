@@ -10,35 +10,19 @@ using Microsoft.OData.Edm.Validation;
 using Schema = Microsoft.OData.Edm.Csdl.CsdlReader;
 
 using TorveNor.Design.ConfigurationStorage;
-using TorveNor.Design.ConfigurationStorage.Settings;
 using TorveNor.Design.Flow;
-using TorveNor.ServiceLayer.Services.Cache;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
-using TorveNor.ServiceLayer.Services.File;
 using TorveNor.ServiceLayer.Services.Image;
-using TorveNor.ServiceLayer.Services.Logger;
-using TorveNor.ServiceLayer.Services.Metadata;
-using TorveNor.ServiceLayer.Services.Metadata.Entity;
-using TorveNor.ServiceLayer.Setup;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
-using TorveNor.Utilities.Collections;
-using TorveNor.Utilities.URL;
-using TorveNor.Utilities.XML;
-using TorveNor.ServiceLayer.Services.FlowState;
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer.Actions.Common;
-using TorveNor.Design.ConfigurationStorage.Settings.Designer;
 using TorveNor.Design.Properties.Attributes;
 using System.Security.Cryptography;
 using TorveNor.Utilities.Logging;
-using TorveNor.Design.ConfigurationStorage.Settings.Agent;
-using TorveNor.ServiceLayer.Azure.KeyVault;
 using TorveNor.ServiceLayer.Services.Agent;
 using TorveNor.Design.Properties;
-using TorveNor.Design.ConfigurationStorage.Assignment;
 using System.Xml.Schema;
-using TorveNor.Utilities.Caching;
 
 namespace TorveNor.ServiceLayer.Services.ExternalServiceReference
 {

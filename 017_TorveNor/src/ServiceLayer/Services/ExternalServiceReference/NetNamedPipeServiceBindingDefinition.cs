@@ -7,8 +7,6 @@ using TorveNor.Utilities.Data;
 using System.ServiceModel.Channels;
 using System.Runtime.Serialization;
 using System.ServiceModel;
-using TorveNor.ServiceLayer.Services.ManagedTypes;
-using TorveNor.Utilities.Caching;
 
 namespace TorveNor.ServiceLayer.Services.ExternalServiceReference
 {

@@ -1,7 +1,6 @@
 using TorveNor.Data.ORMapper;
 using TorveNor.Design;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.Design.Configuration.Designer.Attributes;
 using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer.Services.ServiceManagement;
 using TorveNor.Utilities.Data;

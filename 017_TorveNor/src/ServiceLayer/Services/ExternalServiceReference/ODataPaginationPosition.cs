@@ -1,5 +1,4 @@
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.Design.ConfigurationStorage.Serialization;
 using System.Runtime.Serialization;
 
 namespace TorveNor.ServiceLayer.Services.ExternalServiceReference

@@ -6,7 +6,6 @@ using TorveNor.Utilities.Logging;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.ServiceLayer.Services.Facebook.GraphApi;
 using TorveNor.ServiceLayer.Services.OAuth2;
-using TorveNor.Serialization;
 
 namespace TorveNor.ServiceLayer.Services.Facebook
 {

@@ -7,8 +7,6 @@ using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Services;
 using TorveNor.ServiceLayer.Services.Document;
-using TorveNor.ServiceLayer.Services.DocumentType;
-using TorveNor.ServiceLayer.Services.File;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;

@@ -8,12 +8,9 @@ using System.Collections.Generic;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Data.DataTypes;
 using TorveNor.Data.ORMapper;
-using TorveNor.ServiceLayer.Services.File;
 using System.Diagnostics;
 using TorveNor.ServiceLayer.Services.Document;
-using TorveNor.ServiceLayer.Services.DocumentData;
 using TorveNor.ServiceLayer.Services.Portal;
-using TorveNor.ServiceLayer.Services.Contracts;
 using TorveNor.Utilities;
 using TorveNor.ServiceLayer.Services.Assignments;
 

@@ -6,8 +6,6 @@ using TorveNor.Utilities;
 using System.Collections.Generic;
 using System.IO;
 using TorveNor.ServiceLayer.Services.Assignments;
-using TorveNor.ServiceLayer.Services.Criteria;
-using TorveNor.ServiceLayer.Services.ExecutionLog;
 using TorveNor.ServiceLayer.Services.Folder;
 
 namespace TorveNor.ServiceLayer.Services.FileReference

@@ -17,7 +17,6 @@ using TorveNor.ServiceLayer.Services.ServerManagement;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
 using TorveNor.Utilities.Data;
-using TorveNor.Utilities.Diagnostics;
 
 namespace TorveNor.ServiceLayer.Services.FileReference
 {

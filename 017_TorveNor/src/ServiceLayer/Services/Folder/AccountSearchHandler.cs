@@ -1,4 +1,3 @@
-using TorveNor.ServiceLayer.Actions.Common.SystemTypes;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.Utilities;
 using System;

@@ -7,12 +7,10 @@ using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Actions.Common;
-using TorveNor.ServiceLayer.Actions.Dependencies;
 using TorveNor.ServiceLayer.Actions.Handlers;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
-using TorveNor.Utilities.PropGridUtils;
 using System.Runtime.Serialization;
 
 namespace TorveNor.ServiceLayer.Services.Folder

@@ -2,14 +2,9 @@ using System;
 using TorveNor.Security;
 using System.Runtime.Serialization;
 using TorveNor.ServiceLayer.Actions.Common;
-using TorveNor.ServiceLayer.Actions.Common.SystemTypes;
-using TorveNor.ServiceLayer.Actions.ResponseTypes;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.ServiceLayer.Actions.Handlers;
-using TorveNor.ServiceLayer.Services.Folder.Configuration;
-using TorveNor.ServiceLayer.Services.Folder.FolderBehaviors;
-using TorveNor.ServiceLayer.Services.Tasks;
 
 namespace TorveNor.ServiceLayer.Services.Folder
 {

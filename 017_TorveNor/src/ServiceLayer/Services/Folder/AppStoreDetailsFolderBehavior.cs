@@ -1,19 +1,9 @@
-using TorveNor.Design.DeploymentPackages;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer.Actions.Common;
-using TorveNor.ServiceLayer.Actions.Common.Interfaces;
 using Newtonsoft.Json;
-using TorveNor.ServiceLayer.Validation;
 using TorveNor.Utilities.Storage;
-using TorveNor.ServiceLayer.DataMigration;
-using TorveNor.ServiceLayer.Services.ContentRepository;
-using TorveNor.ServiceLayer.Services.ContentRepository.MapLookup;
 using TorveNor.Data.ORMapper;
-using TorveNor.Data.RuleEngine;
-using TorveNor.Data.Exceptions;
-using TorveNor.ServiceLayer.Data.Upgrade;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.Setup;
 
 
 

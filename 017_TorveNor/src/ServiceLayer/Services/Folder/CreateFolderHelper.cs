@@ -6,17 +6,12 @@ using System.Web;
 using TorveNor.Design;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.ServiceLayer.Actions.Common;
-using TorveNor.ServiceLayer.Actions.Common.Interfaces;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Services.Portal;
-using TorveNor.ServiceLayer.FolderClasses;
 using TorveNor.ServiceLayer.Services.ClientEvents;
-using TorveNor.ServiceLayer.Services.Localization;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
-using TorveNor.Utilities.ObjectsManagement;
 using TorveNor.ServiceLayer.Services.Accounts;
-using TorveNor.Utilities.Assembly;
 
 
 

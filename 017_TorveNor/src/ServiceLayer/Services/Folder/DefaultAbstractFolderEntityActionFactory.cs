@@ -10,7 +10,6 @@ using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Actions.Common;
-using TorveNor.ServiceLayer.Preferences;
 using TorveNor.ServiceLayer.Services;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services.ClientEvents;
@@ -25,14 +24,10 @@ using TorveNor.ServiceLayer.Services.Notifications;
 using TorveNor.ServiceLayer.Utilities;
 using Newtonsoft.Json;
 using TorveNor.Design;
-using TorveNor.ServiceLayer.Services.Interfaces.ServiceResponse;
 using TorveNor.Utilities;
-using TorveNor.ServiceLayer.Services.People;
-using TorveNor.ServiceLayer.Services.Event;
 using TorveNor.ServiceLayer.Services.Administration;
 using RenroNix;
 using RenroNix.Modules;
-using RenroNix.Entities;
 using TorveNor.ServiceLayer.Services.Module;
 
 namespace TorveNor.ServiceLayer.Services.Folder

@@ -3,7 +3,6 @@ using TorveNor.Design;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.Portal;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.Utilities.IOC;
 using System;
 using System.Linq;
 

@@ -5,11 +5,9 @@ using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.Module;
 using TorveNor.Security;
-using TorveNor.ServiceLayer.Services.Data.DataTypes;
 using TorveNor.ServiceLayer.Services.Image;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
-using TorveNor.Utilities.ComponentModel;
 
 namespace TorveNor.ServiceLayer.Services.Folder
 {

@@ -8,7 +8,6 @@ using TorveNor.ServiceLayer.Services.SearchFilters;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
 using TorveNor.Utilities.AOP;
-using TorveNor.Utilities.ExceptionHandling;
 using TorveNor.Utilities.Service;
 using System;
 using System.Collections.Generic;

@@ -15,7 +15,6 @@ using TorveNor.ServiceLayer.Services.Portal;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
 using TorveNor.Utilities.AOP;
-using TorveNor.Utilities.Caching;
 using TorveNor.Utilities.Logging;
 using System;
 using System.Collections.Generic;

@@ -5,21 +5,16 @@ using TorveNor.ServiceLayer.Utilities;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.Data;
 using TorveNor.Data.ORMapper;
-using TorveNor.Design.Initialization;
 
-using TorveNor.Utilities.XmlSerialization;
-using TorveNor.Serialization;
 using System.Security.Cryptography.X509Certificates;
 using TorveNor.ServiceLayer.Services.Portal;
 using TorveNor.Design.Security;
-using TorveNor.ServiceLayer.Services.AggregateSearch;
 using TorveNor;
 using TorveNor.ServiceLayer.Services.ClientEvents;
 using TorveNor.Security;
 using TorveNor.Utilities;
 using TorveNor.Utilities.Logging;
 using TorveNor.Utilities.AOP;
-using TorveNor.Utilities.PropertyProviders;
 using TorveNor.Design.DataStructure;
 
 namespace TorveNor.ServiceLayer.Services.Folder

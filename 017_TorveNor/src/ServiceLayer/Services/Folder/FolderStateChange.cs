@@ -6,7 +6,6 @@ using TorveNor.ServiceLayer.Services.Assignments;
 using TorveNor.ServiceLayer.Services.Comment;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.Email;
-using TorveNor.ServiceLayer.Services.Notification;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
 using System;

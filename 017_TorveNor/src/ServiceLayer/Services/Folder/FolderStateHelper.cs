@@ -1,7 +1,6 @@
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.EntityActions;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
-using TorveNor.ServiceLayer.Services.ConfigurationStorage.Navigation;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,11 +1,8 @@
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Services.ClientEvents;
-using TorveNor.ServiceLayer.Services.Content.Navigation;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Services.Image;
-using TorveNor.ServiceLayer.Services.Security;
-using TorveNor.ServiceLayer.StartableActions.Evaluators;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
 using System;

@@ -11,7 +11,6 @@ using TorveNor.ServiceLayer.Services.Assignments;
 using TorveNor.ServiceLayer.Services.Comment;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.ContextData;
-using TorveNor.ServiceLayer.Services.Data.DataTypes;
 using TorveNor.ServiceLayer.Services.Document;
 using TorveNor.ServiceLayer.Services.KnowledgeBase;
 using TorveNor.ServiceLayer.Utilities;

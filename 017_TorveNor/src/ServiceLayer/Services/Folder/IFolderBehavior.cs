@@ -5,7 +5,6 @@ using TorveNor;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.Data.ORMapper;
-using TorveNor.ServiceLayer.Services.Encryption;
 using TorveNor.ServiceLayer.Services.Image;
 using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer.Services.ContextData;

@@ -1,7 +1,6 @@
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.Utilities.Collections;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,9 +1,7 @@
-using TorveNor.ComponentModel;
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.Portal;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.Utilities.Collections;
 using System;
 using System.Collections.Generic;
 using System.Linq;

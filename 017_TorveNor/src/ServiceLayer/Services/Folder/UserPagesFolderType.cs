@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Runtime.Serialization;
 
-using Decisions.Data;
 
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.ServiceLayer.Actions;

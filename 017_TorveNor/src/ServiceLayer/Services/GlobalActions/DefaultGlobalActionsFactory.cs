@@ -4,7 +4,6 @@ using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.ContextData;
-using TorveNor.ServiceLayer.Services.CustomData;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.Portal;
 using TorveNor.ServiceLayer.Utilities;

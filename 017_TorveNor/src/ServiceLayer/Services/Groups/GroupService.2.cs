@@ -1,15 +1,12 @@
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer.Services.AuditService;
 using TorveNor.ServiceLayer.Services.Notifications;
-using TorveNor.ServiceLayer.Services.Security.Rights;
-using TorveNor.ServiceLayer.Services.Security.Rights.ModuleRights;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using TorveNor.ServiceLayer.Services.Security;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services.Administration;
 using TorveNor.ServiceLayer.Services.Folder;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 
-using TorveNor.Data.Security;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Actions.Common;

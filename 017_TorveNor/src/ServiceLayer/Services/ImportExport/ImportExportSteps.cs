@@ -10,7 +10,6 @@ using TorveNor.Design;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.StepImplementations;
 using TorveNor.Design.Properties.Attributes;
-using TorveNor.ServiceLayer.Actions.Audits;
 using TorveNor.ServiceLayer.Services;
 using TorveNor.ServiceLayer.Services.Portal;
 using TorveNor.ServiceLayer.Services.PeerCache;

@@ -1,12 +1,6 @@
 using TorveNor;
-using TorveNor.NewInterface;
-using TorveNor.NewInterface.Actions.Contexts;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Data.ORMapper;
-using TorveNor.Data.ORMapper.SortConditions;
-using TorveNor.Data.ORMapper.SelectBuilding;
-using TorveNor.Data.ORMapper.QueryWhereCompilers;
-using TorveNor.ServiceLayer.Models.RecycleBin;
 using TorveNor.Design.Report;
 using TorveNor.Design.Report.Service.ORMFilters;
 

@@ -4,8 +4,6 @@ using System.ComponentModel;
 using System.Linq;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
-using TorveNor.ServiceLayer.DTO;
-using TorveNor.ServiceLayer.Services.Utilities;
 
 namespace TorveNor.ServiceLayer.Services.KnowledgeBase
 {

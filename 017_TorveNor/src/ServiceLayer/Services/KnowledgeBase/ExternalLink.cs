@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Runtime.Serialization;
 using System.Text.RegularExpressions;
 using TorveNor.Data.ORMapper;
-using TorveNor.Data.Security;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;

@@ -1,4 +1,3 @@
-using TorveNor.Serialization;
 
 namespace TorveNor.ServiceLayer.Services.KnowledgeBase
 {

@@ -1,12 +1,10 @@
 using System;
-using TorveNor.ServiceLayer.Configuration;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Data.ORMapper;
 using System.Runtime.Serialization;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.Design.ConfigurationStorage.Assets;
 using TorveNor.ServiceLayer.Services.Organization;
 
 namespace TorveNor.ServiceLayer.Services.Location

@@ -5,7 +5,6 @@ using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Services.Folder;
-using TorveNor.ServiceLayer.Services.Folder.FolderUpgrade;
 using TorveNor.ServiceLayer.Services.Organization;
 using TorveNor.ServiceLayer.Utilities;
 using System;

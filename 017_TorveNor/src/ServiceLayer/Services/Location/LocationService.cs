@@ -1,6 +1,5 @@
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer.Actions.Common;
-using TorveNor.ServiceLayer.Services.Folder.FolderUpgrade;
 using TorveNor.Utilities;
 using TorveNor.Utilities.Logging;
 using System;

@@ -4,7 +4,6 @@ using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services.Administration;
 using TorveNor.ServiceLayer.Services.Folder;
-using TorveNor.ServiceLayer.Services.Reporting.DecisionQuery;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
 using System;

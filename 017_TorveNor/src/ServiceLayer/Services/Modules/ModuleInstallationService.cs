@@ -22,7 +22,6 @@ using TorveNor.ServiceLayer.Services.Module;
 using TorveNor.ServiceLayer.Services.Notifications;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
-using TorveNor.Utilities.Modules;
 using TorveNor.Utilities.Profiler;
 using RenroNix.Modules;
 

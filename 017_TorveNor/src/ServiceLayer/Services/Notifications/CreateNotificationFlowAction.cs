@@ -1,8 +1,5 @@
 using TorveNor;
-using TorveNor.Data.Storage;
-using TorveNor.ServiceLayer.Actions.Attributes;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.ServiceLayer.Services.Versioning;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.Notifications;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;

@@ -6,15 +6,12 @@ using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.ServiceLayer.Utilities;
 using System.ComponentModel;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
-using TorveNor.ServiceLayer.Services.ConfigurationStorage.Types;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer.Actions.Common;
-using TorveNor.ServiceLayer.Services.Context;
 using TorveNor.ServiceLayer.Actions;
 using System.Runtime.Serialization;
 using TorveNor.Design.Properties.Attributes;
-using TorveNor.ServiceLayer.Utilities.Attributes;
 using TorveNor.Utilities;
 
 namespace TorveNor.ServiceLayer.Services.Notifications

@@ -4,7 +4,6 @@ using TorveNor.Data.ORMapper;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
-using TorveNor.ServiceLayer.Services.ConfigurationStorage.Types;
 using TorveNor.ServiceLayer.Services.Notifications;
 using System.Runtime.Serialization;
 using System.ComponentModel;

@@ -3,26 +3,18 @@ using TorveNor.Data.ORMapper;
 using TorveNor.Data.Utilities;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow;
-using TorveNor.Design.Flow.CoreSteps.SubProcess;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.Design.Flow.Service.Validation;
 using TorveNor.Design.Flow.StepImplementations;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
-using TorveNor.Security.Cryptography;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Actions.Common;
-using TorveNor.ServiceLayer.DataAccess;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
-using TorveNor.ServiceLayer.Services.Context;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.ScheduledJob;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
-using TorveNor.Utilities.ObjectCloning;
-using TorveNor.Utilities.Xml.XmlGenerator.SchemaModels;
-using TorveNor.Utils.ObjectCloning.FastReflectionCaching;
 using System.Net.Mail;
 
 namespace TorveNor.ServiceLayer.Services.Notifications

@@ -1,4 +1,3 @@
-using TorveNor.ServiceLayer.Utilities.NotificationUtilities;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Properties;
@@ -18,7 +17,6 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Runtime.Serialization;
 using TorveNor.Utilities.validation;
-using TorveNor.ServiceLayer.Utilities.Notification;
 using TorveNor.Annotations;
 
 namespace TorveNor.ServiceLayer.Services.Notifications

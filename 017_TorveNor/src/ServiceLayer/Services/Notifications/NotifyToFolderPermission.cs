@@ -11,7 +11,6 @@ using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services.Folder;
-using TorveNor.ServiceLayer.SimpleTypes;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
 

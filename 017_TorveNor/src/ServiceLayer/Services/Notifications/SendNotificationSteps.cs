@@ -5,31 +5,21 @@ using TorveNor.ServiceLayer.Services.Notifications;
 using TorveNor.Data.Utilities;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.ServiceLayer.Services.Folder;
-using TorveNor.ServiceLayer.Services.ConfigurationStorage.Types;
-using TorveNor.Security.Cryptography;
 using TorveNor.Data.ORMapper;
-using TorveNor.ServiceLayer.DataAccess;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Actions;
-using TorveNor.ServiceLayer.Services.Context;
 using TorveNor.ServiceLayer.Services.ScheduledJob;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.ServiceLayer.Utilities.Attributes;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.Utilities;
 
-using TorveNor.Utilities.ObjectCloning;
-using TorveNor.Utils.ObjectCloning.FastReflectionCaching;
-using TorveNor.Utilities.Xml.XmlGenerator.SchemaModels;
 using TorveNor.Data.DataTypes;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Properties;
-using TorveNor.Design.Flow.CoreSteps.SubProcess;
 using TorveNor.Design.Flow.StepImplementations;
-using TorveNor.Design.Flow.Service.Validation;
 
 namespace TorveNor.ServiceLayer.Services.Notifications
 {

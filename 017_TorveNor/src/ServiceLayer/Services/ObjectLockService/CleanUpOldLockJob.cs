@@ -1,5 +1,4 @@
 using TorveNor.Data.ORMapper;
-using TorveNor.ServiceLayer.Services.PeerCache.NotifyClusterHelper;
 using TorveNor.ServiceLayer.Services.Portal;
 using System;
 using Me = TorveNor.ServiceLayer.Services.Portal.PlatformServer;

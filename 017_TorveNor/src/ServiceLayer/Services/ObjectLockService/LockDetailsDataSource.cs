@@ -3,7 +3,6 @@ using System.Web;
 
 using TorveNor.Design.Report;
 using TorveNor.Utilities.Logging;
-using TorveNor.ServiceLayer.Services.PeerCache.NotifyClusterHelper;
 using System.Net.WebSockets;
 using Serilog;
 using TorveNor.ServiceLayer;

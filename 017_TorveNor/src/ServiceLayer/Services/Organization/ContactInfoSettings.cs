@@ -1,4 +1,3 @@
-using TorveNor.Data.Helpers;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer.Actions;

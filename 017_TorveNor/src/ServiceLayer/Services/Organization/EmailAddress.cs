@@ -4,7 +4,6 @@ using System.Text.RegularExpressions;
 
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Properties;
-using TorveNor.ServiceLayer.Services.Contracts;
 using System.Collections.Generic;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Actions.Common;

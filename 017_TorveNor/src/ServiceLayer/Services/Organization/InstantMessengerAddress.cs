@@ -12,12 +12,9 @@ using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Services.ClientEvents;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.ServiceLayer.Services.Organization;
-using TorveNor.ServiceLayer.Services.Entity;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.Utilities;
 using TorveNor.Utilities.Logging;
-using TorveNor.Utilities.Security;
-using TorveNor.Utilities.ORM.Helpers;
 
 namespace TorveNor.ServiceLayer.Services.Organization
 {

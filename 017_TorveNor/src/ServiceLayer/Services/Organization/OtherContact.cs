@@ -10,7 +10,6 @@ using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Services.ClientEvents;
-using TorveNor.ServiceLayer.Services.Connections;
 using TorveNor.ServiceLayer.Utilities;
 
 namespace TorveNor.ServiceLayer.Services.Organization

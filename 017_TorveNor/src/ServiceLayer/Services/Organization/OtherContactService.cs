@@ -6,7 +6,6 @@ using TorveNor.Data.ORMapper;
 using TorveNor.Design.Form;
 using TorveNor.ServiceLayer.Services.Organization;
 using TorveNor.ServiceLayer.Services.Portal;
-using TorveNor.ServiceLayer.Services.Security.Authorization;
 using TorveNor.Utilities;
 using TorveNor.ServiceLayer.Utilities;
 using Group = TorveNor.ServiceLayer.Services.Accounts.Group;

@@ -9,7 +9,6 @@ using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services.ClientEvents;
 using TorveNor.Design.Flow;
 using TorveNor.Data.DataTypes;
-using TorveNor.ServiceLayer.Services.Contracts;
 using TorveNor.ServiceLayer.Services.Portal;
 using TorveNor.Utilities;
 

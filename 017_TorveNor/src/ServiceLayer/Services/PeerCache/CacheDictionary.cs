@@ -1,7 +1,5 @@
 using TorveNor.Data.Caching.Interface;
 using TorveNor.Design.Report;
-using TorveNor.ServiceLayer.Services.CacheMessages;
-using TorveNor.ServiceLayer.Services.Update;
 using TorveNor.Utilities;
 using TorveNor.Utilities.Data;
 using System;

@@ -1,7 +1,6 @@
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.ServiceLayer.Utilities;
 using System.Runtime.Serialization;
-using TorveNor.Utilities.Modules;
 
 namespace TorveNor.ServiceLayer.Services.PeerCache
 {

@@ -2,7 +2,6 @@ using System;
 using TorveNor.Data.DataTypes;
 using System.Runtime.Serialization;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.Data.Caching.ApplicationLayer;
 using TorveNor.Data.Caching;
 using TorveNor.Data.ORMapper;
 using TorveNor.Utilities;

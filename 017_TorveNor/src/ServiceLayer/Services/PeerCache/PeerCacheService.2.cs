@@ -1,25 +1,18 @@
-using TorveNor.Utilities.Cryptography;
 using System.ServiceModel;
 using System.ServiceModel.Description;
 using TorveNor.Data.DataTypes;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
-using TorveNor.ServiceLayer.Service.ContextStore.XMLSchema;
 using System.Xml.Serialization;
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.Data.ConfigurationStorage;
-using TorveNor.ServiceLayer.Services.Context;
 using TorveNor.ServiceLayer.Actors;
 using TorveNor.Events;
 using TorveNor.Design.Randomizer;
-using TorveNor.ServiceLayer.Service.ContextStore;
-using TorveNor.Utilities.Sockets;
 using TorveNor.Utilities.Logging;
 using TorveNor.Design.ConfigurationStorage;
 using StringManager = TorveNor.ServiceLayer.Services.ConfigurationStorage.StringManager;
-using TorveNor.ServiceLayer.Actors.Accounts;
-using TorveNor.ServiceLayer.Services.LicenseService;
 using TorveNor.Utilities.Storage;
 
 namespace TorveNor.ServiceLayer.Services.PeerCache
@@ -88,6 +81,12 @@ namespace TorveNor.ServiceLayer.Services.PeerCache
         /// <param name="key">key</param>
         [OperationContract(IsOneWay = true)]
         void RemoveCacheItem(string ipAddress, string dictionaryName, string key);
+
+        /// <summary>
+        /// Applies the updates that a peer sends (see NotifyClusterHelper).
+        /// </summary>
+        [OperationContract(IsOneWay = true)]
+        void ApplyUpdates(string sourceIp, IPeerUpdateEvent[] updates);
     }
 
     /// <summary>

@@ -65,6 +65,32 @@ namespace TorveNor.ServiceLayer.Services.PeerCache
            CacheDictionary.RemoveCacheItem( dictionaryName, key, ipAddress );
         }
 
+        /// <summary>
+        /// Changes made while applying are not sent back to the peers.
+        /// </summary>
+        public void ApplyUpdates(string sourceIp, IPeerUpdateEvent[] updates)
+        {
+            NotifyClusterHelper.StartDoNotUpdate();
+            try
+            {
+                foreach (IPeerUpdateEvent update in updates ?? new IPeerUpdateEvent[0])
+                {
+                    try
+                    {
+                        update.Apply(sourceIp);
+                    }
+                    catch (Exception ex)
+                    {
+                        log.Error(ex, "Cannot apply update from " + sourceIp + ": " + update);
+                    }
+                }
+            }
+            finally
+            {
+                NotifyClusterHelper.EndDoNotUpdate();
+            }
+        }
+
         public bool TestEncryptionKey(byte[] value, string key)
         {
             try

@@ -72,5 +72,16 @@ namespace TorveNor.ServiceLayer.Services.PeerCache
             
             RestServiceHelper.Call(url, paramsList.ToArray());
         }
+
+        public void ApplyUpdates(string sourceIp, IPeerUpdateEvent[] updates)
+        {
+            string url = this.ServiceBaseUrl + "/API/PeerCacheService/JS/ApplyUpdates";
+            System.Collections.Generic.List<RestParameter> paramsList = new System.Collections.Generic.List<RestParameter>();
+            
+			paramsList.Add(new RestParameter("sourceIp", sourceIp));
+            paramsList.Add(new RestParameter("updates", updates));
+            
+            RestServiceHelper.Call(url, paramsList.ToArray());
+        }
     }
 }

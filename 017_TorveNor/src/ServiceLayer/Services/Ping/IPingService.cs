@@ -1,8 +1,6 @@
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
-using TorveNor.ServiceLayer.Services.Security;
 using TorveNor.Data.ORMapper;
-using TorveNor.Data.Security;
 using System.Security.Principal;
 using System.ServiceModel;
 

@@ -12,11 +12,9 @@ using RuleBasedValidationSystem;
 
 using TorveNor.Data.ORMapper;
 using TorveNor;
-using TorveNor.Utilities.Security;
 using TorveNor.ServiceLayer.Utilities;
 using System.Runtime.Serialization;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.ServiceLayer.Services.Context;
 using TorveNor.Design.Properties;
 
 namespace TorveNor.ServiceLayer.Services.Portal

@@ -7,7 +7,6 @@ using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services.Administration;
 using TorveNor.ServiceLayer.Services.ClientEvents;
-using TorveNor.ServiceLayer.Services.Contracts;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Utilities;
 using System;

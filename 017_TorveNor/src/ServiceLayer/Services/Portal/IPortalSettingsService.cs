@@ -11,7 +11,6 @@ using System.ComponentModel;
 using System.ServiceModel;
 using System.Runtime.Serialization;
 using TorveNor.Utilities.Storage;
-using TorveNor.ServiceLayer.Services.Security;
 
 namespace TorveNor.ServiceLayer.Services.Portal
 {

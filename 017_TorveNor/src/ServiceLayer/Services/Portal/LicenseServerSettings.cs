@@ -16,7 +16,6 @@ using TorveNor.ServiceLayer.Services.Administration;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.Notifications;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.Utilities.Security;
 
 namespace TorveNor.ServiceLayer.Services.Portal
 {

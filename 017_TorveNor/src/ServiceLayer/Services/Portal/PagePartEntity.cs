@@ -1,20 +1,16 @@
 using TorveNor;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Actions.Common;
-using TorveNor.ServiceLayer.Actions.Confirmations;
 using TorveNor.ServiceLayer.Services.Administration;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
-using TorveNor.Utilities.Collections;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.ServiceLayer.Services.ContentManagement;
 using TorveNor.Utilities.validation.Rules;
 using TorveNor.Design.Properties;
 using TorveNor.Design.ConfigurationStorage.DataGraph;
 using NorbeTix.UI.Utilities;
-using TorveNor.ServiceLayer.Services.Security;
 
 namespace TorveNor.ServiceLayer.Services.Portal
 {

@@ -1,14 +1,10 @@
 using TorveNor;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Actions.Common;
-using TorveNor.ServiceLayer.Actions.Confirmations;
 using TorveNor.ServiceLayer.Services.Administration;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
-using TorveNor.Utilities.Collections;
 using TorveNor.ServiceLayer.Services.Folder;
-using TorveNor.ServiceLayer.Actions.Common.Validation;
-using TorveNor.ServiceLayer.Utilities.Parameters;
 using System.Linq;
 using TorveNor.Design.Properties;
 

@@ -243,7 +243,7 @@ namespace TorveNor.ServiceLayer.Services.Portal
             {
                 bracketedInstanceName = "  [" + Settings.InstanceSettings.AppDomainName + "]";
             }
-            if (info.Settings.ShowInstanceName == InstanceNameVisibility.Auto && (Settings.GetSettings().IsMultiTenantServer))
+            if (info.Settings.ShowInstanceName == InstanceNameVisibility.MultiTenant && (Settings.GetSettings().IsMultiTenantServer))
             {
                 bracketedInstanceName = "  [" + Settings.InstanceSettings.AppDomainName + "]";
             }

@@ -3,7 +3,6 @@ using TorveNor.Utilities;
 using System;
 using System.Linq;
 using System.IO;
-using CyroTec.EncryptionProvider;
 using System.Collections.Generic;
 using TorveNor.Data.ORMapper;
 

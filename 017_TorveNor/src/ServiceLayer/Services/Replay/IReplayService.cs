@@ -1,7 +1,5 @@
 using TorveNor.Design.Flow;
 using System.ServiceModel;
-using TorveNor.Design.Flow.Service.Subscriptions;
-using TorveNor.ServiceLayer.Services.Security;
 using TorveNor.ServiceLayer.Utilities;
 
 namespace TorveNor.ServiceLayer.Services.Replay

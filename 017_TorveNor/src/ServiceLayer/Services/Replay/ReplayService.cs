@@ -16,7 +16,6 @@ using TorveNor.ServiceLayer.Services.Notifications;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
 using TorveNor.Utilities.Data;
-using TorveNor.Utilities.ObjectSerialization.Json;
 using TorveNor.Utilities.Profiler;
 
 namespace TorveNor.ServiceLayer.Services.Replay

@@ -1,9 +1,6 @@
 using System.Timers;
 using TorveNor.Design.Flow;
 using TorveNor.Data.DataTypes;
-using TorveNor.ServiceLayer.Redirection;
-using TorveNor.Utilities.Runtime;
-using TorveNor.ServiceLayer.Enhancements.Discovery;
 using TorveNor.ServiceLayer.Utilities;
 
 namespace TorveNor.ServiceLayer.Services.ReportPrinting

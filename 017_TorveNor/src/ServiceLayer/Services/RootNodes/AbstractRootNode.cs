@@ -3,7 +3,6 @@ using TorveNor.Data.ORMapper;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.Utilities.Security;
 using System.Runtime.Serialization;
 
 namespace TorveNor.ServiceLayer.Services.RootNodes

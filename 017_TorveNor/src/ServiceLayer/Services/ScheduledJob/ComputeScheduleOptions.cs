@@ -1,8 +1,5 @@
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Properties.Attributes;
-using TorveNor.ServiceLayer.Actors.Users;
-using TorveNor.ServiceLayer.Services.Calendars.Dates;
-using TorveNor.ServiceLayer.Services.SkipAction;
 using TorveNor.ServiceLayer.Utilities;
 
 namespace TorveNor.ServiceLayer.Services.ScheduledJob

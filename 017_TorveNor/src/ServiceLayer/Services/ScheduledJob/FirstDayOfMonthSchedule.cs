@@ -9,7 +9,6 @@ using TorveNor.ServiceLayer.Services.Folder;
 using System.Runtime.Serialization;
 using TorveNor.Utilities.validation.Rules;
 using TorveNor.Data.ORMapper;
-using TorveNor.ServiceLayer.Utilities.Configuration;
 using TorveNor.Utilities;
 
 namespace TorveNor.ServiceLayer.Services.ScheduledJob

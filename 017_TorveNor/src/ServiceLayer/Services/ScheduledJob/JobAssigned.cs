@@ -1,9 +1,7 @@
 using System;
-using TorveNor.Utilities.ORMapper;
 
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer;
-using TorveNor.Design.EventLogging;
 using TorveNor.Utilities;
 using TorveNor.ServiceLayer.Utilities;
 

@@ -1,5 +1,4 @@
 using System;
-using TorveNor.Utilities.ORMapper;
 
 using TorveNor.Data.ORMapper;
 using TorveNor.Utilities;

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using TorveNor.Utilities.ORMapper;
 
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer.Services.ScheduledJob.Jobs;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.Design.System;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
 

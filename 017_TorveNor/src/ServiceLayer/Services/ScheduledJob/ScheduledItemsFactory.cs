@@ -1,7 +1,6 @@
 using TorveNor.ServiceLayer.Services.Portal;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
-using TorveNor.Utilities.Security;
 using TorveNor.Utilities.Xml;
 using TorveNor.ServiceLayer.Services.Events;
 using System;

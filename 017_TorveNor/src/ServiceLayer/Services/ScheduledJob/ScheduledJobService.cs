@@ -6,7 +6,6 @@ using System.Reflection;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Properties;
-using TorveNor.ServiceLayer.Actions.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.Events;
 using TorveNor.ServiceLayer.Services.Folder;

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using TorveNor.Data.ORMapper;
-using TorveNor.ServiceLayer.Services.ContentManagement;
-using TorveNor.ServiceLayer.Services.Membership;
 using TorveNor.ServiceLayer.Services.ScheduledJob.Jobs;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor;

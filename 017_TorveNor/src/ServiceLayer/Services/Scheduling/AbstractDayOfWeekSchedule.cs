@@ -1,6 +1,5 @@
 using System;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.ServiceLayer.Services.Membership;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.Data.ORMapper;

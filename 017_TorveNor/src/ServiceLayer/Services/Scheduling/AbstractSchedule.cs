@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.ServiceLayer.Services.Membership;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.Data.ORMapper;
@@ -11,13 +10,7 @@ using TorveNor.Utilities.validation.Rules;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.Utilities.Data;
-using TorveNor.ServiceLayer.Utilities.Data;
-using TorveNor.Utilities.Data.Filters.Conditions;
-using TorveNor.Utilities.Data.Filters;
-using TorveNor.ServiceLayer.Services.ResultStorage;
-using TorveNor.ServiceLayer.Services.Scripting.ScriptSecurityAttributeTypes.DecisionsNamespace;
 using TorveNor.ServiceLayer;
-using TorveNor.Utilities.Data.Filters.Conditions.SortOrder;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 
 namespace TorveNor.ServiceLayer.Services.Scheduling

@@ -3,7 +3,6 @@ using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.Design.ConfigurationStorage.UI;
 
 namespace TorveNor.ServiceLayer.Services.Scheduling
 {

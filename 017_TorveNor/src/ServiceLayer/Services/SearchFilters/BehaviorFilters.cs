@@ -22,10 +22,7 @@ using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.Data.ORMapper.DatabaseDrivers;
 using TorveNor.Design.Flow.CoreSteps.StandardSteps;
 using TorveNor.Data.ORMapper.DatabaseDrivers.SQL;
-using TorveNor.Design.Flow.SubFlow;
 using TorveNor.ServiceLayer.Services;
-using TorveNor.Design.Flow.CoreSteps.DiagramElements;
-using TorveNor.Design.Flow.CoreSteps.Metro.DiagramElements;
 
 namespace TorveNor.ServiceLayer.Services.SearchFilters
 {

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Xml.Serialization;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Actions.Common;
-using TorveNor.ServiceLayer.Actions.Common.Dialogs;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;

@@ -1,5 +1,4 @@
 using TorveNor.Design.Flow;
-using TorveNor.Design.Flow.CoreSteps.Execution;
 using TorveNor.Design.Flow.Service.Execution;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services;

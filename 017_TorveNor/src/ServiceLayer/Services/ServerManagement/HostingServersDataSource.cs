@@ -8,8 +8,6 @@ using TorveNor.Design.Report;
 using TorveNor.Design.Report.Service.ORMFilters;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.Design.ConfigurationStorage.Interface;
-using TorveNor.Design.ConfigurationStorage.Settings;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;

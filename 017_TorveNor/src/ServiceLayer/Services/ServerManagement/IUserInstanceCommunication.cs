@@ -1,6 +1,5 @@
 using System.ServiceModel;
 using TorveNor.ServiceLayer.Services.Statistics;
-using TorveNor.Design.Flow.CoreSystems;
 using TorveNor.Design.Flow.SystemConstants;
 using TorveNor.ServiceLayer.Services.ServerManagement.Sync;
 

@@ -1,6 +1,5 @@
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.ServiceLayer.Services.ServerManagement.Comment;
 using TorveNor.ServiceLayer.Utilities;
 using System;
 using System.Runtime.Serialization;

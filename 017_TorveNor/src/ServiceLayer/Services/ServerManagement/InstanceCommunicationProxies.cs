@@ -7,7 +7,6 @@ using TorveNor.Utilities;
 using System.Runtime.Serialization;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.ServiceLayer.Services.Statistics;
-using TorveNor.ServiceLayer.Services.Context;
 
 ////// this file contains wcf proxy classes and related data contract classes
 ////// that are used for communications

@@ -6,18 +6,15 @@ using System.Text;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Services.Administration;
 using TorveNor.ServiceLayer.Services.Folder;
-using TorveNor.ServiceLayer.Services.Persistence;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Services.ServerManagement;
 using TorveNor.ServiceLayer.Services.ServerManagement.Instances;
 using TorveNor.ServiceLayer.Services.Accounts;
-using TorveNor.ServiceLayer.Utilities.ServerManagement;
 using TorveNor.Design.Flow.SystemConstants;
 using TorveNor.Design.Flow;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Utilities;
-using TorveNor.ServiceLayer.DataUpgrade;
 
 namespace TorveNor.ServiceLayer.Services.ServerManagement
 {

@@ -4,7 +4,6 @@ using TorveNor.Data.ORMapper.DynamicORM;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services.Administration;
-using TorveNor.ServiceLayer.Services.Contract;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.Notifications;
 using TorveNor.ServiceLayer.Services.ServerManagement.Instances;

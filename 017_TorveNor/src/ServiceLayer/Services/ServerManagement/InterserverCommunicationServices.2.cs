@@ -3,7 +3,6 @@ using System.ServiceModel;
 using TorveNor.ServiceLayer.Services.Logging;
 using System.ServiceModel.Description;
 using System.ServiceModel.Channels;
-using TorveNor.ServiceLayer.Data;
 
 namespace TorveNor.ServiceLayer.Services.ServerManagement {
     /// <summary>

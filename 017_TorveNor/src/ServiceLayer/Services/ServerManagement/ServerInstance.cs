@@ -15,7 +15,6 @@ using TorveNor.ServiceLayer.Services.ClientEvents;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Services.Document;
 using System.Security.Principal;
-using TorveNor.Utilities.Interfaces;
 using System.Security;
 using Newtonsoft.Json;
 using System.IO;

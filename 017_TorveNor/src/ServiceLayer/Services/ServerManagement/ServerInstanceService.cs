@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using TorveNor.Data.DataTypes;
 using TorveNor.ServiceLayer.Services.ServerManagement;
 using TorveNor.ServiceLayer.Services.ServerManagement.Communication;
-using TorveNor.ServiceLayer.Data.Entities;
 using TorveNor.ServiceLayer.Services.ServerManagement.Sync;
 using TorveNor.ServiceLayer.Services.Statistics;
 using TorveNor.ServiceLayer.Utilities;

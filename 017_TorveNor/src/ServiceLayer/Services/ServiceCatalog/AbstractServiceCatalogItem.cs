@@ -1,6 +1,5 @@
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.ServiceLayer.Services.Common;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Utilities;
 using System;

@@ -11,7 +11,6 @@ using TorveNor.Data.ORMapper;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.DataStructure;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.ServiceLayer.Services.Configuration;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.ExternalServiceReference.RESTService;
 using TorveNor.ServiceLayer.Services.Folder;

@@ -13,14 +13,11 @@ using NUnit.Framework;
 
 
 using TorveNor.ServiceLayer.Actions.Common;
-using TorveNor.ServiceLayer.Services.Authentication;
 using TorveNor.ServiceLayer.Services.Accounts;
-using TorveNor.Utilities.Security.Logging;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Data.ORMapper;
 using TorveNor.Utilities;
-using TorveNor.Utilities.Data.SqlServer2005;
 using TorveNor.Utilities.Logging;
 using TorveNor.Data.Database;
 using TorveNor.Utilities.AOP;

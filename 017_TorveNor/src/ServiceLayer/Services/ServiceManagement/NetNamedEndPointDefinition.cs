@@ -4,7 +4,6 @@ using System.ServiceModel;
 using System.ServiceModel.Channels;
 
 using TorveNor.ServiceLayer.Services.ContextData;
-using TorveNor.ServiceLayer.Services.Authentication;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer.Actions.Common;

@@ -9,7 +9,6 @@ using TorveNor.ServiceLayer.Services.Statistics;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.ServiceLayer;
-using TorveNor.Design.Flow.Service.Source;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Design.Form;
 using Welnotec.Components.Page;

@@ -11,7 +11,6 @@ using TorveNor.ServiceLayer.Services.Accounts;
 
 using TorveNor.ServiceLayer.Utilities;
 
-using TorveNor.Design.Flow.Service.Source;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Design.Form;
 using Welnotec.Components.Page;

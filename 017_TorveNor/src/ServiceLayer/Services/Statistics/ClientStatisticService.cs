@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using TorveNor.ServiceLayer.Services.Domain;
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer.Utilities;
 using System.ServiceModel;

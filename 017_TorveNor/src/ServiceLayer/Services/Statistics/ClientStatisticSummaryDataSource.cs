@@ -1,6 +1,5 @@
 using TorveNor.Design.Report;
 using TorveNor.Design.Report.Service.ORMFilters;
-using TorveNor.Design.Report.Service.ORMFilters.Internal;
 
 namespace TorveNor.ServiceLayer.Services.Statistics
 {

@@ -1,6 +1,5 @@
 using TorveNor;
 using TorveNor.Design.Flow;
-using TorveNor.Design.Flow.CoreSteps.Rule;
 using TorveNor.Design.Flow.StepImplementations;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;

@@ -8,7 +8,6 @@ using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.Service;
 using TorveNor.Design.Flow.Service.Execution;
 using TorveNor.Design.Properties;
-using TorveNor.Identity;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Actions.Common;

@@ -3,7 +3,6 @@ using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services.Administration;
 using TorveNor.ServiceLayer.Services.Document;
-using TorveNor.ServiceLayer.Services.Document.ActionTypes;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Utilities;
 using System.Collections.Generic;

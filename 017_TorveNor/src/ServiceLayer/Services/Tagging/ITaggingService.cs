@@ -2,7 +2,6 @@ using System.ServiceModel;
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Data.ORMapper.Query;
-using TorveNor.ServiceLayer.Services.Tagging.TaggingFilters;
 using TorveNor.Data.DataTypes;
 
 namespace TorveNor.ServiceLayer.Services.Tagging

@@ -1,7 +1,6 @@
 namespace TorveNor.ServiceLayer.Services.Theme
 {
     using TorveNor.ServiceLayer.Services.Theme.ThemeEdit;
-    using TorveNor.ServiceLayer.Services.Theme.ThemeEdit.ThemeSearcher;
     using System;
     using System.Collections.Generic;
     using System.Drawing;

@@ -5,7 +5,6 @@ using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.ServiceLayer.DataTypeService;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using System.Runtime.Serialization;

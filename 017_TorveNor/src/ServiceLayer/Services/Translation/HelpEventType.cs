@@ -3,7 +3,6 @@ using TorveNor.Data.DataTypes;
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.ServiceLayer.Services.Folder;
-using TorveNor.ServiceLayer.Services.Context;
 
 
 namespace TorveNor.ServiceLayer.Services.Translation

@@ -1,6 +1,5 @@
 using System;
 using TorveNor.Data.ORMapper;
-using TorveNor.Data.ORMapper.ConnectionProviders;
 using TorveNor.ServiceLayer;
 
 namespace TorveNor.ServiceLayer.Services.Translation

@@ -2,7 +2,6 @@ using System.Runtime.Serialization;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.Design.ConfigurationStorage.Serialization.Entity;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 
 namespace TorveNor.ServiceLayer.Services.Translation

@@ -5,7 +5,6 @@ using TorveNor.Design.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.Document;
 using TorveNor.Design.Flow.Service.Debugging;
 using TorveNor.ServiceLayer;
-using TorveNor.ServiceLayer.Services.KeyValueStore;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Design.Flow.Service.Execution;
 using TorveNor.Data.ORMapper;

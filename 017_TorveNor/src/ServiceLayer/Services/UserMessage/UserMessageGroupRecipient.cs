@@ -1,4 +1,3 @@
-using Decisions.Messaging;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.ServiceLayer.Services.Groups;

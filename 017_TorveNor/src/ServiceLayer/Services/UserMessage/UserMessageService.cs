@@ -1,6 +1,4 @@
 using TorveNor.ServiceLayer.Services.Accounts;
-using TorveNor.ServiceLayer.Services.Document.Statistics;
-using TorveNor.ServiceLayer.Services.KeyValueStore;
 using TorveNor.ServiceLayer.Utilities;
 using System;
 using System.Collections.Generic;
@@ -11,7 +9,6 @@ using TorveNor.Utilities;
 using TorveNor.ServiceLayer.Services.Document;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.Groups;
-using TorveNor.ServiceLayer.Services.LogicalDeletes;
 using TorveNor.ServiceLayer.Actions;
 
 namespace TorveNor.ServiceLayer.Services.UserMessage

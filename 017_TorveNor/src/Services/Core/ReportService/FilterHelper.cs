@@ -4,13 +4,10 @@ using System.Linq;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.Report.Service.Filters;
 using TorveNor.Design.Report.Service.ORMFilters;
-using TorveNor.ServiceLayer.Actions.Email;
 using TorveNor.ServiceLayer.Services.Email;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
-using TorveNor.ServiceLayer.Services.Queue;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.ServiceLayer.Services.ConfigurationStorage.FilterService;
 using System.Data;
 
 namespace TorveNor.Services.Core.ReportService

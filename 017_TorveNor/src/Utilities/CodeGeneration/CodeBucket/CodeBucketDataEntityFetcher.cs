@@ -9,7 +9,6 @@ using TorveNor.ServiceLayer.Utilities;
 using TorveNor.ServiceLayer.Actions;
 using System.IO;
 using TorveNor.ServiceLayer.Actions.Common;
-using TorveNor.ServiceLayer.Services.EventAudit;
 using TorveNor.Data.DataTypes;
 
 namespace TorveNor.Utilities.CodeGeneration.CodeBucket

@@ -7,12 +7,10 @@ using TorveNor.ServiceLayer.Services.CodeBucket;
 using System.Linq;
 using System.IO;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.ServiceLayer.Services.Reports;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.Data.DataTypes;
 using TorveNor.ServiceLayer;
-using TorveNor.Data.ORMapper.Utils;
 using TorveNor.Utilities.CodeGeneration.CodeBucket;
 using TorveNor.ServiceLayer.Settings;
 

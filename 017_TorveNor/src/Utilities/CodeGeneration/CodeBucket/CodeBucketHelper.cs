@@ -23,7 +23,6 @@ using TorveNor.Utilities;
 using TorveNor.Utilities.CodeGeneration;
 using TorveNor.Utilities.Data;
 using TorveNor.Utilities.FrameworkUnitTests;
-using TorveNor.Utilities.NVelocity;
 using Microsoft.CSharp;
 using Microsoft.CodeAnalysis;
 using Microsoft.CodeAnalysis.CSharp;
@@ -31,7 +30,6 @@ using Newtonsoft.Json;
 using NVelocity;
 using TorveNor.ServiceLayer.Settings;
 using RenroNix;
-using RenroNix.ComponentMonitor;
 using ZenreLia;
 
 namespace TorveNor.Utilities.CodeGeneration.CodeBucket

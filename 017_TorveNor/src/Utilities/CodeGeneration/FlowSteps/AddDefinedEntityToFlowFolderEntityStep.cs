@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow;
-using TorveNor.ServiceLayer.Services.ContentRepository;
-using TorveNor.ServiceLayer.UserAccounts;
 using TorveNor.Data.ORMapper;
 using TorveNor.Utilities.CodeGeneration.FlowSteps;
 using TorveNor.ServiceLayer;

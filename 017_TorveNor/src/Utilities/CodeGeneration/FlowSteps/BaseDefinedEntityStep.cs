@@ -6,8 +6,6 @@ using TorveNor.Design.Flow;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.Data.ORMapper;
-using TorveNor.Utilities.CodeGeneration.BizObjectGenerator;
-using TorveNor.ServiceLayer.Services.CachedData;
 using TorveNor.Design.Flow.CoreSteps;
 using TorveNor.Design.Flow.Interface;
 using TorveNor.Design.Flow.Mapping;

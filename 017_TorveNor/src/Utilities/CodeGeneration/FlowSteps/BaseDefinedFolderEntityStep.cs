@@ -1,6 +1,5 @@
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow;
-using TorveNor.ServiceLayer.Services.ContentRepository;
 
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer;

@@ -4,8 +4,6 @@ using TorveNor.Design.Flow;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using System.Collections.Generic;
 using TorveNor.Data.ORMapper;
-using TorveNor.ServiceLayer.UserAccounts;
-using TorveNor.ServiceLayer.Services.ContentRepository;
 using TorveNor.Utilities.Data;
 using TorveNor.ServiceLayer;
 using TorveNor.Design.DataStructure;

@@ -8,7 +8,6 @@ using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.DataStructure;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.CoreSteps.CSV;
-using TorveNor.Design.Flow.CoreSteps.FileAttachments;
 using TorveNor.Design.Flow.CoreSteps.StandardSteps;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Properties;

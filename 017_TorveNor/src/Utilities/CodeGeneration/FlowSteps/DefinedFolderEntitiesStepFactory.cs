@@ -1,7 +1,6 @@
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.DataStructure;
 using TorveNor.Design.Flow;
-using TorveNor.Design.Flow.StepCategories;
 using TorveNor.ServiceLayer.Services.DatabaseIntegration;
 using System;
 using System.Collections.Generic;

@@ -4,8 +4,6 @@ using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Data.ORMapper;
-using TorveNor.ServiceLayer.UserAccounts;
-using TorveNor.ServiceLayer.Services.ContentRepository;
 using TorveNor.ServiceLayer;
 using TorveNor.Design.DataStructure;
 using TorveNor.Design.Flow.CoreSteps;

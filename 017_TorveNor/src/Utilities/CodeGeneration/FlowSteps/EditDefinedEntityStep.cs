@@ -5,8 +5,6 @@ using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Data.ORMapper;
-using TorveNor.ServiceLayer.UserAccounts;
-using TorveNor.ServiceLayer.Services.ContentRepository;
 using TorveNor.Design.DataStructure;
 using TorveNor.Design.Flow.CoreSteps;
 using TorveNor.ServiceLayer;

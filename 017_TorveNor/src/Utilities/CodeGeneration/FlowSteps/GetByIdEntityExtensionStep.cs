@@ -13,7 +13,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using TorveNor.Security;
-using TorveNor.Issues;
 using TorveNor.Data.ORMapper;
 
 namespace TorveNor.Utilities.CodeGeneration.FlowSteps

@@ -9,7 +9,6 @@ using TorveNor.Design.Flow.CoreSteps.Json;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer.Services.DatabaseIntegration;
-using TorveNor.Design.DataStructure.Mapping;
 using TorveNor.Design.DataStructure;
 
 namespace TorveNor.Utilities.CodeGeneration.FlowSteps

@@ -7,8 +7,6 @@ using TorveNor.Utilities.CodeGeneration;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.ServiceLayer;
 using TorveNor.Data.ORMapper;
-using TorveNor.ServiceLayer.UserAccounts;
-using TorveNor.ServiceLayer.Services.ContentRepository;
 using TorveNor.Utilities.Data;
 using TorveNor.Design.DataStructure;
 using TorveNor.Design.Properties.Attributes;

@@ -7,21 +7,15 @@ using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.Utilities.Logging;
 using TorveNor.Data.ORMapper;
-using TorveNor.ServiceLayer.Services.FileStorage;
 using TorveNor.Utilities;
 using TorveNor.Utilities.IO;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.Identity;
 using TorveNor;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Flow;
-using TorveNor.Utilities.ObjectComparison;
-using TorveNor.Design.ConfigurationStorage.UI;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities.Data.ObjectComparison;
-using TorveNor.ServiceLayer.Actions.Email;
-using TorveNor.Utilities.Data.ChangeTracking;
 
 namespace TorveNor.Utilities.Data.FastAccessor    
 {

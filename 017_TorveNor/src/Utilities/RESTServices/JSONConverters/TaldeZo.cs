@@ -2,10 +2,8 @@ using System;
 using System.ServiceModel;
 using TorveNor.ServiceLayer;
 using Newtonsoft.Json;
-using TorveNor.DataSets.Config;
 using TorveNor.Data.DataTypes;
 using System.Reflection;
-using TorveNor.Utilities.JSONConverters;
 using System.Runtime.Serialization;
 
 namespace TorveNor.Utilities.RESTServices.JSONConverters

@@ -1,4 +1,3 @@
-using NorbeTix.UI.DevExpressControls;
 using TorveNor.Design.Properties;
 using System;
 using TorveNor;

@@ -1,13 +1,9 @@
 using TorveNor.Design;
-using TorveNor.Design.Configuration.Pages.Page.Components;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.Design.ConfigurationStorage.Validation;
-using TorveNor.Design.Flow.CoreSteps.HTTP;
 using TorveNor.Design.Form;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
-using TorveNor.Design.UI;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using System;
 using System.Collections.Generic;

@@ -1,10 +1,8 @@
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Properties;
 using SilverUtil = NorbeTix.UI.Utilities;
-using Windows.UI.Xaml.Controls;
 using SilverLayout = Windows.UI.Xaml.Controls.Grid;
 using TorveNor.Design.Properties.Attributes;
-using TorveNor.Design.Flow.Mapping.InputImplementations;
 using NorbeTix.UI.Controls;
 
 namespace Welnotec.Designers.Common {

@@ -8,7 +8,6 @@ using System.Reflection;
 using System.ServiceModel;
 using TorveNor.ServiceLayer;
 using System.ServiceModel.Channels;
-using TorveNor.Reflection;
 
 namespace ZenreLia.ServicesClients.Generators {
 	/// <summary>

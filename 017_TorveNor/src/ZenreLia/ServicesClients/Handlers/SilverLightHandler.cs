@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using Microsoft.CSharp;
 using ZenreLia.ServicesClients.Generators;
-using TorveNor.LogMessages;
 using TorveNor.Utilities;
 using TorveNor.ServiceLayer;
 using TorveNor.Utilities.AssemblyParser;

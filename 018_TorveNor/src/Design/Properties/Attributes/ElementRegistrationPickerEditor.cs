@@ -9,7 +9,6 @@ using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.SearchFilters;
 using TorveNor.Utilities;
 using TorveNor.Utilities.Data;
-using TorveNor.Utilities.Reflection;
 
 namespace TorveNor.Design.Properties.Attributes
 {

@@ -1,4 +1,3 @@
-using TorveNor.Data.Filters;
 using TorveNor.ServiceLayer.Utilities;
 using Newtonsoft.Json;
 using System.Xml.Serialization;

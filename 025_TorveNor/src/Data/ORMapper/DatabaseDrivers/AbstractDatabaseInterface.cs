@@ -7,7 +7,6 @@ using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using TorveNor.Data.DataTypes;
-using TorveNor.Data.ORMapper.FieldConditionDefinitions;
 using TorveNor.ServiceLayer;
 using TorveNor.Utilities;
 using BinaryExpressionBase = TorveNor.Data.ORMapper.FieldConditionDefinitions.BinaryExpressionBase;

@@ -1,5 +1,4 @@
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.Design.TypeProviders;
 using System;
 using System.Collections.Generic;
 using System.Linq;

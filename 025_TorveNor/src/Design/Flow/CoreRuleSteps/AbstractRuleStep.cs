@@ -2,7 +2,6 @@ using TorveNor.Data.ORMapper;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.Design.Projects;
 using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer;
 using System;

@@ -1,17 +1,10 @@
 using TorveNor;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.Design.Flow.Service.Tracking;
-using TorveNor.Design.Flow.Service.Tracking.Data;
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.ServiceLayer.Actions.Flow;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.Design.Flow.Service.RulesEngine;
-using TorveNor.Design.Flow.Service.Tracking.Exit;
-using TorveNor.Design.Flow.Exceptions;
 using TorveNor.ServiceLayer;
-using TorveNor.ServiceLayer.AlertCallback;
 
 namespace TorveNor.Design.Flow.CoreSteps
 {

@@ -12,7 +12,6 @@ using TorveNor.Utilities.validation.Rules;
 
 namespace TorveNor.Design.Flow.CoreSteps
 {
-    using TorveNor.ServiceLayer.Services.Tasks;
 
     /// <summary>
     /// Run Flow entry in the toolbox. It differs from the base step only in its default editor.

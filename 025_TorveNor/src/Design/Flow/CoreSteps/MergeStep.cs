@@ -4,8 +4,6 @@ using System.Linq;
 using TorveNor;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.Design.Flow.Service.Tracking.Data;
-using TorveNor.Design.Flow.Service.Tracking;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 
 namespace TorveNor.Design.Flow.CoreSteps

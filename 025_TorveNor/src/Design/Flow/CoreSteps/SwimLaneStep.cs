@@ -4,9 +4,7 @@ using System.Linq;
 using TorveNor.Design.Flow.Interface;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.Design.Flow.Service.Tracking.Data;
 using TorveNor.Design.Properties;
-using TorveNor.Design.Flow.Service.Tracking;
 using NorbeTix.UI.Utilities;
 using System.ComponentModel;
 

@@ -1,10 +1,6 @@
-using TorveNor.ServiceLayer.NORMALIZED_TABLES;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.Folder;
-using TorveNor.ServiceLayer.Services.TreeViewNode;
-using TorveNor.ServiceLayer.Actions.System;
 using TorveNor.Utilities;
-using TorveNor.Utilities.Types;
 
 namespace TorveNor.Design.Properties.Attributes
 {

@@ -1,4 +1,3 @@
-using TorveNor.ServiceLayer.Services.Folder.CustomClasses;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.Utilities;
 using System;

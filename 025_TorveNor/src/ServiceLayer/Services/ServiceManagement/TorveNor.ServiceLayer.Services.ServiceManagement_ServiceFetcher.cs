@@ -15,10 +15,7 @@ namespace TorveNor.ServiceLayer.Services.ServiceManagement
     using TorveNor.Data.ORMapper;
     using TorveNor.Data.Messaging;
     using TorveNor.Security;
-    using TorveNor.Security.Crypto;
     using TorveNor.ServiceLayer.Actions.Common;
-    using TorveNor.ServiceLayer.Actions.Common.Message;
-    using TorveNor.ServiceLayer.Actions.Notifications.EmailHelper;
     using TorveNor.Design.ConfigurationStorage;
     using TorveNor.Design.ConfigurationStorage.Attributes;
     using System.Xml.Serialization;

@@ -4,7 +4,6 @@ using NorbeTix.UI.Utilities;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
-using NorbeTix.UI.Controls.ToolTips;
 using System.Globalization;
 
 namespace NorbeTix.UI.Controls.Charting.Primitives

@@ -6,15 +6,12 @@ using System.Windows.Ink;
 using System.Windows.Media.Animation;
 
 using NorbeTix.UI.Controls.PropertyGrid.Model;
-using NorbeTix.UI.Controls.PropertyGrid.UITypes;
 using NorbeTix.UI.Tree;
 using NorbeTix.UI.Core;
 
 using TorveNor.Design.Properties;
 using NorbeTix.UI.Providers;
-using NorbeTix.UI.Globalization;
 
-using NorbeTix.UI.Controls.Commands;
 
 namespace NorbeTix.UI.Controls.PropertyGrid.Model
 {

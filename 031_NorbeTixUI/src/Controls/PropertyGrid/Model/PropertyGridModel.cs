@@ -1,7 +1,6 @@
 using System.Windows;
 
 using NorbeTix.UI.Core;
-using NorbeTix.UI.Globalization;
 using NorbeTix.UI.Tree;
 
 using TorveNor.Design.Properties;

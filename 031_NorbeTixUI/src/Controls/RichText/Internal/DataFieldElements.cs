@@ -5,7 +5,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Media.Animation;
 using System.Xml.Linq;
 using NorbeTix.UI.Controls.RichText.Internal.Visuals;
-using NorbeTix.UI.DataExplorer;
 using System.Windows.Documents;
 using TorveNor;
 using TorveNor.Design.Properties;
@@ -13,12 +12,7 @@ using TorveNor.Design.Properties.Attributes;
 using C1.Silverlight.RichTextBox.Documents;
 using NorbeTix.UI.Providers;
 using C1.Silverlight.RichTextBox;
-using NorbeTix.UI.FileBrowser;
-using C1.Silverlight.Internal;
-using C1.Silverlight;
-using C1.Silverlight.RichTextBox.Primitives;
 using TorveNor.Utilities.Data;
-using C1.Silverlight.DataVisualization;
 
 namespace NorbeTix.UI.Controls.RichText.Internal
 {

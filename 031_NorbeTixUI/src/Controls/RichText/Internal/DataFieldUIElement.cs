@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Ink;
 using System.Windows.Media.Animation;
-using C1.Silverlight.Internal;
 using C1.Silverlight.RichTextBox;
 using C1.Silverlight.RichTextBox.Documents;
 using NorbeTix.UI.Providers;

@@ -352,7 +352,7 @@ namespace NorbeTix.UI.Forms {
         string ruleExceptionMessage;
 
         [PropertyClassification(new string[] { "Advanced" }, "Rule Exception Message", 40)]
-        [PropertyHiddenByValue("RuleExceptionBehavior", CustomRuleNonHandledBehavior.None, true)]
+        [PropertyHiddenByValue("RuleExceptionBehavior", CustomRuleNonHandledBehavior.Ignore, true)]
         [WritableValue]
         public string RuleExceptionMessage {
             get {
@@ -367,7 +367,7 @@ namespace NorbeTix.UI.Forms {
         bool appendRuleException = true;
 
         [PropertyClassification(new string[] { "Advanced" }, "Append Server Exception Message", 50)]
-        [PropertyHiddenByValue("RuleExceptionBehavior", CustomRuleNonHandledBehavior.None, true)]
+        [PropertyHiddenByValue("RuleExceptionBehavior", CustomRuleNonHandledBehavior.Ignore, true)]
         [WritableValue]
         public bool AppendRuleException {
             get {
@@ -399,7 +399,7 @@ namespace NorbeTix.UI.Forms {
         }
 
         [PropertyClassification(new string[] { "Advanced" }, "Inputs Missing Message", 20)]
-        [PropertyHiddenByValue("MissingRuleInputsBehavior", CustomRuleNonHandledBehavior.None, true)]
+        [PropertyHiddenByValue("MissingRuleInputsBehavior", CustomRuleNonHandledBehavior.Ignore, true)]
         [WritableValue]
         public string MissingRuleInputsMessage {
             get {

@@ -87,7 +87,7 @@ namespace NorbeTix.UI.Forms {
         /// FormInputName. Returns null for FormData inputs or when no name is set.
         /// </summary>
         public DataDescription GetInputForFormInput() {
-            if (this.InputType == FormCustomRuleInputType.FormData || String.IsNullOrWhiteSpace(this.FormInputName))
+            if (this.InputType == FormCustomRuleInputType.Form || String.IsNullOrWhiteSpace(this.FormInputName))
                 return null;
             return new DataDescription(this.iType, this.FormInputName, this.isList, this.canBeNull, false);
         }
@@ -134,7 +134,7 @@ namespace NorbeTix.UI.Forms {
 
         public bool HideFormData {
             get {
-                return this.InputType != FormCustomRuleInputType.FormData;
+                return this.InputType != FormCustomRuleInputType.Form;
             }
         }
 
@@ -212,7 +212,7 @@ namespace NorbeTix.UI.Forms {
         public ValidationIssue[] GetValidationIssues() {
             // Only the first missing name is reported. Returns null, not an empty array, when
             // valid.
-            if (inputType == FormCustomRuleInputType.FormData && String.IsNullOrWhiteSpace(this.formDataName)) {
+            if (inputType == FormCustomRuleInputType.Form && String.IsNullOrWhiteSpace(this.formDataName)) {
                 // Because IsHTMLPortal is always true, the issue names
                 // "FormDataNameForHtmlPortal".
                 return new ValidationIssue[] { new ValidationIssue(this, "Form Data Name must be supplied", null, BreakLevel.Critical, this.IsHTMLPortal ? "FormDataNameForHtmlPortal" : "FormDataName") };

@@ -337,7 +337,7 @@ namespace NorbeTix.UI.Forms
 
                     // Only declared inputs that have a form data name take part in the
                     // duplicate-name check.
-                    if (input.InputType == FormCustomRuleInputType.Declared && input.FormInputName != null)
+                    if (input.InputType == FormCustomRuleInputType.InputData && input.FormInputName != null)
                     {
                         if (names.ContainsKey(input.FormInputName))
                         {

@@ -1,6 +1,4 @@
 using TorveNor;
-using TorveNor.Design.Flow.Service.CategoryDefinition;
-using TorveNor.Design.Flow.Service.Routing;
 using TorveNor.Utilities;
 using System.Linq;
 using ZalvoVia.Mvc.Host.Helpers;

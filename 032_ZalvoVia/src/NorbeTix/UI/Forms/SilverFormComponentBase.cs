@@ -1,5 +1,4 @@
 using NorbeTix.UI.Utilities;
-using ZalvoVia.Models.FormsConfiguration;
 using TorveNor;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.ConfigurationStorage.Attributes;
@@ -9,8 +8,10 @@ using Welnotec.Components;
 using System;
 using System.ComponentModel;
 using System.Linq;
+using System.Collections.Generic;
+using TorveNor.ServiceLayer.Services.ContextData;
+using TorveNor.Utilities.Data;
 using TorveNor.Utilities.validation.Rules;
-using ZalvoVia.Mvc.Host.Helpers;
 using Newtonsoft.Json;
 using ZalvoVia.Mvc.Host.Areas.HtmlPage.Models;
 
@@ -35,7 +36,7 @@ namespace NorbeTix.UI.Forms
     [CategoryInDialog("Behavior", Collapsed = true, InDialog = false)]
     [CategoryInDialog("View", Collapsed = true, InDialog = false)]
     [CategoryInDialog("Triggers", Collapsed = true, InDialog = false)]
-    public abstract class SilverFormComponentBase : INotifyPropertyChanged, IWritable, IFormComponent
+    public abstract class SilverFormComponentBase : INotifyPropertyChanged, IWritable, IValidationSource, IFormComponent
     {
         /// <summary>
         /// The category name for commn properties.
@@ -252,6 +253,56 @@ namespace NorbeTix.UI.Forms
                 OnPropertyChanged("ComponentName");
                 oldName = null;
             }
+        }
+
+        /// <summary>
+        /// The name a component gets when none is given: the one the derived type sets, else the
+        /// type name without "Silver".
+        /// </summary>
+        [PropertyHidden]
+        public virtual string DefaultComponentName
+        {
+            get { return defaultComponentName ?? this.GetType().Name.Replace("Silver", ""); }
+        }
+
+        /// <summary>
+        /// True while the component still carries a default name rather than one given to it.
+        /// </summary>
+        public bool IsComponentNameGenerated()
+        {
+            return name == null || name == DefaultComponentName || name == this.GetType().Name.Replace("Silver", "");
+        }
+
+        /// <summary>
+        /// Set when the designer created the component from a data definition.
+        /// </summary>
+        [PropertyHidden]
+        [WritableValue]
+        public bool IsCreatedFromData { get; set; }
+
+        /// <summary>
+        /// The form data this component holds; a component that holds no data has none.
+        /// </summary>
+        [PropertyHidden]
+        public virtual DataPair[] ControlValues
+        {
+            get { return new DataPair[0]; }
+        }
+
+        /// <summary>
+        /// Takes this component's value from form data. A component that holds no data takes
+        /// nothing.
+        /// </summary>
+        public virtual void SetControlValue(FormDataDictionary dataDictionary)
+        {
+        }
+
+        /// <summary>
+        /// Clears the values of the given data names. A component that holds no data has none to
+        /// clear.
+        /// </summary>
+        public virtual void ResetControlValues(string[] dataName)
+        {
         }
 
         /// <summary>
@@ -530,7 +581,7 @@ namespace NorbeTix.UI.Forms
             }
         }
 
-        private SilverFormComponentInitialSource initiallyVisibleSource = SilverFormComponentInitialSource.BehaviorFlag;
+        private SilverFormComponentInitialSource initiallyVisibleSource = SilverFormComponentInitialSource.Constant;
         /// <summary>
         /// Where to obtain the component's initial visibility
         /// </summary>
@@ -555,7 +606,7 @@ namespace NorbeTix.UI.Forms
         [WritableValue]
         [PropertyClassification(-20, "Initially Visible", "Behavior")]
         [PropertyHiddenByValue("CanBeInitiallyVisible", true, false)]
-        [PropertyHiddenByValue("InitiallyVisibleSource", SilverFormComponentInitialSource.BehaviorFlag, false)]
+        [PropertyHiddenByValue("InitiallyVisibleSource", SilverFormComponentInitialSource.Constant, false)]
         public bool InitiallyVisible
         {
             get => initiallyVisible;
@@ -572,7 +623,7 @@ namespace NorbeTix.UI.Forms
         [WritableValue]
         [PropertyClassification(-20, "Initially Visible Data", "Behavior")]
         [PropertyHiddenByValue("CanBeInitiallyVisible", true, false)]
-        [PropertyHiddenByValue("InitiallyVisibleSource", SilverFormComponentInitialSource.Data, false)]
+        [PropertyHiddenByValue("InitiallyVisibleSource", SilverFormComponentInitialSource.FromData, false)]
         [PropertyHiddenByValue("IsPage", true, true)]
         public string InitiallyVisibleData
         {
@@ -586,7 +637,7 @@ namespace NorbeTix.UI.Forms
         [PropertyHidden]
         public virtual bool CanBeInitiallyVisible { get { return true; } }
 
-        private SilverFormComponentInitialSource initiallyEnabledSource = SilverFormComponentInitialSource.BehaviorFlag;
+        private SilverFormComponentInitialSource initiallyEnabledSource = SilverFormComponentInitialSource.Constant;
         /// <summary>
         /// Where to obtain the component's initial enabled state
         /// </summary>
@@ -611,7 +662,7 @@ namespace NorbeTix.UI.Forms
         [WritableValue]
         [PropertyClassification(-10, "Initially Enabled", "Behavior")]
         [PropertyHiddenByValue(nameof(CanBeInitiallyEnabled), true)]
-        [PropertyHiddenByValue(nameof(InitiallyEnabledSource), SilverFormComponentInitialSource.BehaviorFlag)]
+        [PropertyHiddenByValue(nameof(InitiallyEnabledSource), SilverFormComponentInitialSource.Constant)]
         public bool InitiallyEnabled
         {
             get => initiallyEnabled;
@@ -628,7 +679,7 @@ namespace NorbeTix.UI.Forms
         [WritableValue]
         [PropertyClassification(-10, "Initially Enabled Data", "Behavior")]
         [PropertyHiddenByValue(nameof(CanBeInitiallyEnabled), true)]
-        [PropertyHiddenByValue(nameof(InitiallyEnabledSource), SilverFormComponentInitialSource.Data)]
+        [PropertyHiddenByValue(nameof(InitiallyEnabledSource), SilverFormComponentInitialSource.FromData)]
         [PropertyHiddenByValue("IsPage", true, true)]
         public string InitiallyEnabledData
         {
@@ -723,9 +774,9 @@ namespace NorbeTix.UI.Forms
 
         public object ValueObject { get; set; } = null;
 
-        protected Silverlight.UI.Utilities.LabelAttributes GetLabelAttributes(bool useFormFont, ref Silverlight.UI.Utilities.LabelAttributes instanceAttributes)
+        protected LabelAttributes GetLabelAttributes(bool useFormFont, ref LabelAttributes instanceAttributes)
         {
-            Silverlight.UI.Utilities.LabelAttributes attributes = null;
+            LabelAttributes attributes = null;
             if (!useFormFont)
             {
                 // The caller's attributes are copied only when they are the same object as the
@@ -734,15 +785,42 @@ namespace NorbeTix.UI.Forms
                 if (Surface != null && instanceAttributes == Surface.FormFont)
                 {
                     //this object isn't unique enough, copy
-                    instanceAttributes = new Silverlight.UI.Utilities.LabelAttributes(instanceAttributes);
+                    instanceAttributes = new LabelAttributes(instanceAttributes);
                 }
                 attributes = instanceAttributes;
             }
             else if (Surface != null)
                 attributes = Surface.FormFont;
             // Never returns null; an empty LabelAttributes is returned when nothing else applies.
-            return attributes ?? new Silverlight.UI.Utilities.LabelAttributes();
+            return attributes ?? new LabelAttributes();
         }
+
+
+        #region IValidationSource Members
+
+        public virtual ValidationIssue[] GetValidationIssues()
+        {
+            List<ValidationIssue> validationIssues = new List<ValidationIssue>();
+            if (this.SetMinSize)
+            {
+                // The 0.01 tolerance keeps rounding noise from counting as an error. A NaN
+                // minimum while SetMinSize is on is always fatal.
+                if (Double.IsNaN(this.RequestedMinWidth) || this.RequestedMinWidth - .01 > this.RequestedWidth)
+                    validationIssues.Add(new ValidationIssue(this.RequestedMinWidth, "Minimum Width should be less than Width", null, BreakLevel.Fatal, "RequestedMinWidth"));
+                if (Double.IsNaN(this.RequestedMinHeight) || this.RequestedMinHeight - .01 > this.RequestedHeight)
+                    validationIssues.Add(new ValidationIssue(this.RequestedMinHeight, "Minimum Height should be less than Height", null, BreakLevel.Fatal, "RequestedMinHeight"));
+            }
+            if (this.SetMaxSize)
+            {
+                if (Double.IsNaN(this.RequestedMaxWidth) || this.RequestedMaxWidth + .01 < this.RequestedWidth)
+                    validationIssues.Add(new ValidationIssue(this.RequestedMaxWidth, "Maximum Width should be greater than Width", null, BreakLevel.Fatal, "RequestedMaxWidth"));
+                if (Double.IsNaN(this.RequestedMaxHeight) || this.RequestedMaxHeight + .01 < this.RequestedHeight)
+                    validationIssues.Add(new ValidationIssue(this.RequestedMaxHeight, "Maximum Height should be greater than Height", null, BreakLevel.Fatal, "RequestedMaxHeight"));
+            }
+            return validationIssues.ToArray();
+        }
+
+        #endregion
 
         public object ControlData { get; set; }
 

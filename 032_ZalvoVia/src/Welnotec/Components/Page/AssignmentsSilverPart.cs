@@ -6,16 +6,13 @@ using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.Design.Flow;
-using TorveNor.Design.Flow.CoreSteps.Folder;
 using TorveNor.Design.Form;
 using TorveNor.Design.Form.Validation;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.Utilities;
 using TorveNor.Utilities.Storage;
-using TorveNor.Design.ConfigurationStorage.Helpers;
 using Plugin = NorbeTix.UI.Controls.SilverPart;
-using TorveNor.ServiceLayer.Actions.CommonActions.Movement;
 using System.Xml.Serialization;
 
 using NorbeTix.UI.Controls; 

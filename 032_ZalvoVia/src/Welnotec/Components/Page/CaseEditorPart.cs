@@ -1,5 +1,4 @@
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.Design.ConfigurationStorage.Settings;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Form;
 using TorveNor.Design.Properties;

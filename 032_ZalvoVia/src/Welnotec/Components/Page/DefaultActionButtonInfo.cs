@@ -1,6 +1,5 @@
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.ServiceLayer;
-using TorveNor.ServiceLayer.Actions.CommonActions.Movement;
 
 namespace Welnotec.Components.Page
 {

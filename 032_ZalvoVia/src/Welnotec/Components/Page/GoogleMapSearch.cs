@@ -1,7 +1,6 @@
 using System;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Properties;
-using TorveNor.Site.UI;
 using TorveNor.ServiceLayer;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Properties.Attributes;

@@ -2,7 +2,6 @@ using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using Welnotec.Components.Page.Components;
-using TorveNor.Site.UI;
 using TorveNor.ServiceLayer;
 
 namespace Welnotec.Components.Page

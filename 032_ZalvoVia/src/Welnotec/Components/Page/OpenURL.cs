@@ -3,8 +3,6 @@ using System;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Properties;
 using Welnotec.Components.Page.Components;
-using TorveNor.Design.Flow.ServiceImplementation;
-using TorveNor.Site.UI;
 using TorveNor.ServiceLayer;
 
 namespace Welnotec.Components.Page

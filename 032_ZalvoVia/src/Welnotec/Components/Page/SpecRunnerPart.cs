@@ -3,7 +3,6 @@ using TorveNor.Design.Properties;
 
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design;
-using TorveNor.Design.ViewObjects;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor;
 

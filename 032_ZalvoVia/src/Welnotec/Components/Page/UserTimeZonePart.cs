@@ -1,6 +1,5 @@
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor;
-using TorveNor.Design.ViewObjects;
 using TorveNor.Design.Properties;
 using NorbeTix.UI.Controls;
 

@@ -21,13 +21,11 @@ using TorveNor.ServiceLayer.Actions.Common;
 using ActionHistoryItem = TorveNor.ServiceLayer.Services.DesignerRepository.ActionHistoryItem;
 using Folder = TorveNor.ServiceLayer.Services.Folder.Folder;
 using TorveNor.ServiceLayer.Services.DesignerRepository.Client;
-using TorveNor.ServiceLayer.Services.DataStore;
 using System.Text.RegularExpressions;
 using TorveNor.ServiceLayer.Services.Module;
 using TorveNor.Design.ConfigurationStorage;
 using System.ComponentModel;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
-using TorveNor.Security.Cryptography;
 
 namespace Decisions.DesignerRepository.Client.Service
 {

@@ -5,7 +5,6 @@ using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Properties;
 using System.Linq;
-using TorveNor.Design.Validation;
 using TorveNor.ServiceLayer;
 
 namespace TorveNor.Design.Flow.CoreSteps.CSV

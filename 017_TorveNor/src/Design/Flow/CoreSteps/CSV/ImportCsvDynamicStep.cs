@@ -11,7 +11,6 @@ using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Properties;
 using TorveNor.Utilities;
 using TorveNor.Utilities.Data;
-using Decisions.Common.Interface;
 using TorveNor.Design.Flow.CoreSteps.StandardSteps;
 using TorveNor.Design.Flow;
 

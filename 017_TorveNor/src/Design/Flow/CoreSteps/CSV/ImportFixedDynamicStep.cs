@@ -8,7 +8,6 @@ using TorveNor.Design.Flow.StepImplementations;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Properties;
 using TorveNor.Utilities.Data;
-using TorveNor.Utilities.NameGenerator;
 using System;
 using System.Collections.Generic;
 using System.Linq;

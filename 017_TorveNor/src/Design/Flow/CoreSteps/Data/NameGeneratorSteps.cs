@@ -2,7 +2,6 @@ using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Properties;
 using TorveNor.Utilities.Data;
 using TorveNor.Design.Flow.StepImplementations;
-using TorveNor.Utilities.NameGenerator;
 
 namespace TorveNor.Design.Flow.CoreSteps.Data
 {

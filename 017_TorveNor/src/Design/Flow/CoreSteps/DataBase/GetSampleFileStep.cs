@@ -10,8 +10,6 @@ using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.CoreSteps;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.Design.Flow.ORMapper;
-using TorveNor.Design.Flow.Service.QueryBuilder;
 using TorveNor.Design.Flow.StepImplementations;
 
 namespace TorveNor.Design.Flow.CoreSteps.DataBase

@@ -8,7 +8,6 @@ using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.ServiceLayer.Actions.Common;
-using TorveNor.Utilities.Caching;
 using System.Collections.Generic;
 
 namespace TorveNor.Design.Flow.CoreSteps.DataForm

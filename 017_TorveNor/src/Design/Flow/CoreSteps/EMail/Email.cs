@@ -3,7 +3,6 @@ using System.Runtime.Serialization;
 using TorveNor;
 using TorveNor.Data.DataTypes;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.Design.Flow.CoreSteps.Email.Imap;
 using TorveNor.Utilities;
 
 namespace TorveNor.Design.Flow.CoreSteps.EMail

@@ -7,7 +7,6 @@ using TorveNor.Design.Flow.StepImplementations;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.Design.Text;
-using TorveNor.ServiceLayer.Utilities.Context;
 using TorveNor.Utilities;
 using TorveNor.Utilities.Data;
 using System;

@@ -4,7 +4,6 @@ using System.Linq;
 using Rebex.Net;
 using TorveNor.Design.Flow.CoreSteps.SFtp;
 using TorveNor.Design.Flow.Mapping;
-using Rebex.IO;
 
 namespace TorveNor.Design.Flow.CoreSteps.Ftp
 {

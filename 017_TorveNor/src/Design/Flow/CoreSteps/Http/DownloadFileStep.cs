@@ -6,11 +6,9 @@ using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow.StepImplementations;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.Mapping.InputImpl;
-using TorveNor.Design.Flow.Mapping.InputImpl.Comparer;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.Design.Properties;
 using TorveNor.Utilities;
-using TorveNor.Design.ProcessStorage;
 
 
 namespace TorveNor.Design.Flow.CoreSteps.Http

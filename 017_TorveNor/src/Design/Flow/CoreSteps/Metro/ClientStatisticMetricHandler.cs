@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using TorveNor.ServiceLayer.Services.Statistics;
 using TorveNor.Data.ORMapper;
-using TorveNor.ServiceLayer.Services.Statistics.Data;
 using TorveNor.Utilities;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.Design.Form;

@@ -4,9 +4,7 @@ using TorveNor.ServiceLayer.Services.Statistics;
 using TorveNor.Utilities;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.Data.ORMapper;
-using TorveNor.ServiceLayer.Services.Statistics.Data;
 using TorveNor.Design.Flow.Service.Execution;
-using TorveNor.Design.Flow.Runtime.Tracking;
 
 namespace TorveNor.Design.Flow.CoreSteps.Metro
 {

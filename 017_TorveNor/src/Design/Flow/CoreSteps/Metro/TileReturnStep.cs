@@ -6,10 +6,8 @@ using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.Statistics;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
-using TorveNor.Utilities.Caching;
 using TorveNor.Utilities.Data;
 using Microsoft.Extensions.DependencyInjection;
-using TorveNor.Utilities.Formatting;
 
 namespace TorveNor.Design.Flow.CoreSteps.Metro;
 

@@ -8,8 +8,6 @@ using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.Mapping.InputImpl;
 using TorveNor.Design.Flow.StepImplementations;
 using TorveNor.Design.Properties;
-using TorveNor.Design.Validation;
-using TorveNor.Utilities.ObjectManagement;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using TorveNor.ServiceLayer.Services.Localization;
 
 namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
 {

@@ -12,7 +12,6 @@ using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Utilities;
-using Word2Excel.Converters;
 
 namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
 {

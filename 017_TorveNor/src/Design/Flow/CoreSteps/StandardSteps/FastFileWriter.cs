@@ -4,7 +4,6 @@ using TorveNor.Utilities;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.ServiceLayer.Utilities;
 using System.Text.Encodings.Web;
-using TorveNor.Utilities.Formatting;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Configuration;
 

@@ -1,6 +1,5 @@
 using System;
 using TorveNor.ServiceLayer.Actions;
-using TorveNor.ServiceLayer.Actions.ActionParameters;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Flow.StepDisplayInfo;

@@ -1,4 +1,3 @@
-using Decisions.TypeSystem.Modeling;
 using System;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow.CoreRuleSteps;

@@ -11,7 +11,6 @@ using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using System.Dynamic;
 using TorveNor.Design.Flow.Mapping.InputImpl;
-using Decisions.TypeSystem.Modeling;
 
 namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
 {

@@ -4,7 +4,6 @@ using TorveNor.Design.Flow.StepImplementations;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Utilities;
 using TorveNor.Utilities.Data;
-using TorveNor.Utilities.Reflection;
 
 namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
 {

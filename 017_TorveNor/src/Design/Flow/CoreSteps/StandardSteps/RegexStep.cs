@@ -1,8 +1,5 @@
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.Design.Flow.CoreSteps.StandardSteps.PropertyEditors;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.Design.Flow.Mapping.Outcomes;
-using TorveNor.Design.Flow.Service.CoreSteps.Runners;
 using TorveNor.Design.Flow.StepImplementations;
 using TorveNor.Design.Properties;
 using System;

@@ -1,7 +1,6 @@
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.Mapping.OutputImpl;
-using TorveNor.Design.Flow.Service.CoreSteps.Runners;
 using TorveNor.Design.Flow.StepImplementations;
 using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer;

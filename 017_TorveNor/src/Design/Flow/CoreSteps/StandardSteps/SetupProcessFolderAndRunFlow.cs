@@ -7,7 +7,6 @@ using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Utilities;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
-using TorveNor.Utilities.ORMapper.Metadata;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.Design.Properties;
 using TorveNor.Utilities.Data;
@@ -17,7 +16,6 @@ using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.Service.Debugging.DebugData;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.ServiceLayer.Services.Debugging;
 
 namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
 {

@@ -6,7 +6,6 @@ using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Properties;
 using TorveNor.Utilities.Xml;
 using TorveNor.Design.Properties.Attributes;
-using TorveNor.Utilities.ObjectBuilder;
 
 namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
 {

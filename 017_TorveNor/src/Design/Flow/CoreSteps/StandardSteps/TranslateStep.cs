@@ -1,12 +1,9 @@
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.Flow.CoreSteps.StandardSteps;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.Design.Flow.Mapping.DataFilters;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow.StepImplementations;
 using TorveNor.Design.Properties;
-using TorveNor.ServiceLayer.Services.Impersonation;
-using TorveNor.ServiceLayer.Services.Authentication;
 using TorveNor.ServiceLayer.Utilities;
 using System;
 using System.Collections.Generic;

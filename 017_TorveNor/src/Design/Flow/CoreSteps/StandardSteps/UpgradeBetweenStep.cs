@@ -1,13 +1,10 @@
 using System;
-using TorveNor.Utilities.Validation;
-using TorveNor.Utilities.Security;
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.Data.ORMapper.Profiling;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Modules;
 using Auditing.Steps;
-using TorveNor.ServiceLayer.Services.Authentication;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 
 namespace TorveNor.Design.Flow.CoreSteps.StandardSteps

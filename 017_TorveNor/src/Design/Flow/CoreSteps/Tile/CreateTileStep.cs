@@ -9,7 +9,6 @@ using System.ComponentModel;
 using TorveNor.Design.Properties;
 using NorbeTix.UI.Utilities;
 using TorveNor.ServiceLayer.Services.StyleSheet;
-using TorveNor.ServiceLayer.Services.StyleSheet.Style;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.ServiceLayer.Services.Document;
 using TorveNor.Data.DataTypes;

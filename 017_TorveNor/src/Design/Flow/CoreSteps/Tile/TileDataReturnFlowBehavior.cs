@@ -1,10 +1,7 @@
 using System.Linq;
 using TorveNor.Design.Flow.CoreSteps.Metro;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.ServiceLayer.Services.Formatting;
 using TorveNor.Design.Flow.StepImplementations;
-using TorveNor.ServiceLayer.Services.Context;
-using TorveNor.Design.Flow.CoreSteps.Metro.Tile;
 using TorveNor.Design.Flow.Mapping.InputImpl;
 
 namespace TorveNor.Design.Flow.CoreSteps.Tile

@@ -1,15 +1,9 @@
-using TorveNor.Design.Flow.CoreSteps.Metro.Tile;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.Service.Execution;
 using TorveNor.Design.Properties;
-using TorveNor.Design.ViewModel.UI;
 using TorveNor.ServiceLayer;
-using TorveNor.ServiceLayer.Actions.General.LambdaSupport;
-using TorveNor.ServiceLayer.Authorization;
 using TorveNor.ServiceLayer.Services.Folder;
-using TorveNor.ServiceLayer.Services.Folder.InstanceCompatibility;
 using TorveNor.ServiceLayer.Services.Image;
-using TorveNor.ServiceLayer.Services.Navigation;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
 

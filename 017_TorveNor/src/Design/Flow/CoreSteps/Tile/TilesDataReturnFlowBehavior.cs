@@ -1,6 +1,5 @@
 using TorveNor.Design.Flow.CoreSteps.Metro;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.ServiceLayer.Services.Formatting;
 
 namespace TorveNor.Design.Flow.CoreSteps.Tile
 {

@@ -3,7 +3,6 @@ using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Design.Flow.StepImplementations;
-using TorveNor.ServiceLayer.Services.DataStore;
 using TorveNor.Utilities.Data;
 
 namespace TorveNor.Design.Flow.CoreSteps.Word

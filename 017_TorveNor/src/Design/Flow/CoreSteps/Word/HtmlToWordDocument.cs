@@ -7,7 +7,6 @@ using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Flow.StepImplementations;
-using TorveNor.ServiceLayer.Validation;
 using System.ComponentModel;
 
 namespace TorveNor.Design.Flow.CoreSteps.Word

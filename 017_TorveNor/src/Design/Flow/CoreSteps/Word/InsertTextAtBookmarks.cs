@@ -7,9 +7,7 @@ using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.Mapping.InputImpl;
 using TorveNor.Design.Properties;
-using TorveNor.Design.ViewModel.Validation;
 using TorveNor.Design.Flow.StepImplementations;
-using TorveNor.ServiceLayer.Validation;
 using TorveNor.Utilities;
 using TorveNor.Utilities.Data;
 

@@ -7,7 +7,6 @@ using TorveNor.Design.Flow.StepImplementations;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.ServiceLayer.Services.ExternalServiceReference.RESTService;
 using TorveNor.ServiceLayer.Services.ExternalServiceReference;
-using TorveNor.ServiceLayer.Services.ExternalServiceReference.StructureBuilder;
 
 namespace TorveNor.Design.Flow.CoreSteps.XML
 {

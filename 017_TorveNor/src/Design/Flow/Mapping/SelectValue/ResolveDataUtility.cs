@@ -6,7 +6,6 @@ using TorveNor.Design.Flow.Service.Debugging.Samples;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Utilities;
 using TorveNor.Utilities.Data;
-using TorveNor.Design.Flow.Service.Debugging.DebugObject;
 using TorveNor.Design.Flow.SystemConstants;
 
 namespace TorveNor.Design.Flow.Mapping.SelectValue

@@ -1,6 +1,5 @@
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.Design.Flow.Mapping.SelectValuePieces;
 using TorveNor.Design.Flow.Service;
 using TorveNor.Utilities.Data;
 using System;

@@ -1,4 +1,3 @@
-using TorveNor.Design.Flow.Mapping.SelectValuePieces;
 using TorveNor.Utilities.Data;
 using System.Runtime.Serialization;
 

@@ -2,13 +2,8 @@ namespace TorveNor.Design.Flow.Service.Contexts
 {
     using TorveNor.Data.ORMapper;
     using TorveNor.Design.Flow;
-    using TorveNor.Design.Flow.CoreSteps.SubFlow;
-    using TorveNor.Design.Flow.Mapping.InputImplementations;
     using TorveNor.Design.Properties;
     using TorveNor.Design.Properties.Internal;
-    using TorveNor.Design.Services.Cache;
-    using TorveNor.ServiceLayer.Services.Entity;
-    using TorveNor.ServiceLayer.Services.Users;
     using TorveNor.Utilities;
 
     internal static class Extenders

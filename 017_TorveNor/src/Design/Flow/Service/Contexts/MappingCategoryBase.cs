@@ -9,12 +9,7 @@ namespace TorveNor.Design.Flow.Service.Contexts
     using TorveNor.Design.Properties;
     using TorveNor.Design.Properties.Internal;
     using TorveNor.Design.Flow.Mapping;
-    using TorveNor.Design.Services.Cache;
     using TorveNor.ServiceLayer;
-    using TorveNor.ServiceLayer.Services.Cache;
-    using TorveNor.ServiceLayer.Services.Entity;
-    using TorveNor.ServiceLayer.Services.Security;
-    using TorveNor.ServiceLayer.Services.Users;
     using TorveNor.Utilities;
     using System.Linq;
 

@@ -5,8 +5,6 @@ namespace TorveNor.Design.Flow.Service.Contexts
     using TorveNor.Design.Properties.Internal;
     using TorveNor.Design.Properties.Internal.Commands;
     using TorveNor.ServiceLayer;
-    using TorveNor.ServiceLayer.Services.Security;
-    using TorveNor.ServiceLayer.Services.Users;
 
     
     public sealed class MappingConsumerContextProvider : MappingContextProviderBase<Mapping.IInputMapping>

@@ -1,6 +1,5 @@
 namespace TorveNor.Design.Flow.Service.Contexts
 {
-    using TorveNor.Design.Flow.CoreSteps.SubFlow;
     using TorveNor.Design.Properties;
 
     using System;

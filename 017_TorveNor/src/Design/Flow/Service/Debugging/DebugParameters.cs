@@ -49,6 +49,12 @@ namespace TorveNor.Design.Flow.Service.Debugging
 		public bool SendShortInstructionEvents { get; set; }
 
 		[DataMember]
+		public bool SendFlowDataUpdateEvent { get; set; }
+
+		[DataMember]
+		public bool SendFlowPersistenceFolderEvent { get; set; }
+
+		[DataMember]
 		public bool SendRuleStepExecutingEvent { get; set; }
 
 		[DataMember]

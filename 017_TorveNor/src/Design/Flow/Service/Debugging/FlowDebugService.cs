@@ -6,28 +6,21 @@ using TorveNor.Data.ORMapper;
 using TorveNor.Utilities.Data;
 using TorveNor.ServiceLayer.Services;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.ServiceLayer.Services.Domains;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
-using TorveNor.ServiceLayer.Services.Upgrade;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Services.UnitTesting;
 
 using TorveNor.Design.Properties;
-using TorveNor.Design.ProcessModels;
-using TorveNor.Design.Configuration ;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow;
-using TorveNor.Design.Flow.Mapping.SubProcessProperties;
 using TorveNor.Design.Flow.Service.Execution;
-using TorveNor.Design.Flow.Service.Tests;
 using TorveNor.Design.Flow.Service.Debugging;
 using TorveNor.Design.Flow.Service.Debugging.DebugData;
 using TorveNor.Design.Flow.Service.Debugging.Samples;
 
 using TorveNor.Utilities;
 using TorveNor.ServiceLayer.Services.Folder;
-using TorveNor.Design.Flow.CoreSteps.GenericSubFlow;
 
 
 namespace TorveNor.Design.Flow.Service.Debugging

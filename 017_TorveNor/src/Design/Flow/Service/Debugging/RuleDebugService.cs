@@ -19,8 +19,6 @@ using TorveNor.ServiceLayer.Services.UnitTesting;
 using TorveNor.Utilities;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.Properties;
-using TorveNor.Utilities.ORMapper;
-using TorveNor.ServiceLayer.Messaging;
 using TorveNor.Utilities.Xml;
 
 namespace TorveNor.Design.Flow.Service.Debugging

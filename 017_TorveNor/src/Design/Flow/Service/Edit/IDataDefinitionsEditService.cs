@@ -1,7 +1,6 @@
 using System;
 using System.ServiceModel;
 using TorveNor.Design.Properties;
-using TorveNor.Design.Reporting;
 
 namespace TorveNor.Design.Flow.Service.Edit
 {

@@ -17,7 +17,6 @@ using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Design.Flow;
-using TorveNor.ServiceLayer.Services.TaskNotifications;
 using TorveNor.Utilities.CodeGeneration.CodeBucket;
 using Log = TorveNor.Log;
 using TorveNor.Utilities;

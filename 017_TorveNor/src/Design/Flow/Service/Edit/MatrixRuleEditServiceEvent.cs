@@ -1,6 +1,5 @@
 using System.Runtime.Serialization;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.Design.Flow.StepMagic;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Services.ClientEvents;
 

@@ -2,7 +2,6 @@ using System.Linq;
 using System.ComponentModel;
 using System.Runtime.Serialization;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.Design.Flow.StepMagic;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Services.ClientEvents;
 using TorveNor.Design.Flow.RuleAction;

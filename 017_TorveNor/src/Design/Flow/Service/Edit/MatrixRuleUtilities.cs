@@ -1,32 +1,20 @@
 using System.Collections.Generic;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.Design.Form.Actions;
-using TorveNor.Design.Form.Services;
 using TorveNor.Design.Properties;
-using TorveNor.Design.SolutionsManagement.DependencyResolution;
-using TorveNor.Installation;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Services;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Utilities;
-using Decisions.DynamicDataSources;
-using Decisions.Schema.Mapper;
 using NorbeTix.UI;
-using TorveNor.ServiceLayer.Services.DataStore;
-using TorveNor.ServiceLayer.Services.FormData;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.Data.ORMapper;
 using TorveNor.Utilities.Data;
 using TorveNor.ServiceLayer;
 using TorveNor.Design.Flow.Service.Edit;
-using TorveNor.Utilities.Data.XMLSerialization;
-using TorveNor.ServiceLayer.Services.ModuleExecution;
-using TorveNor.Design.Flow.Mapping.Steps;
 using Decisions.FlowSets;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Utilities;
 using TorveNor.Design.Flow.RuleTable;
-using TorveNor.Design.SolutionsManagement;
 
 namespace TorveNor.Design.Flow.Service.Edit
 {

@@ -5,7 +5,6 @@ using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using Decisions;
-using TorveNor.ServiceLayer.Services.Form;
 using TorveNor.Design.Form;
 
 namespace TorveNor.Design.Flow.Service.Execution

@@ -5,19 +5,13 @@ using TorveNor.Design.Flow.Mapping;
 using TorveNor.ServiceLayer;
 using System.ServiceModel;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.ServiceLayer.Services.Content;
-using TorveNor.ServiceLayer.Services.Content.Client;
 using TorveNor.Utilities;
 using TorveNor.Utilities.AOP;
-using TorveNor.Utilities.Tracking;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
-using TorveNor.Design.Flow.FlowInterface;
-using TorveNor.ServiceLayer.Services.Account.Permission;
 using TorveNor.ServiceLayer.Services.Replay;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.ServiceLayer.Services.ClientEvents;
-using TorveNor.Design.Aspects;
 
 namespace TorveNor.Design.Flow.Service.Execution
 {

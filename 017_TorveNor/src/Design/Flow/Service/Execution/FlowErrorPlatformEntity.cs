@@ -6,7 +6,6 @@ using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Services;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.Folder;
-using TorveNor.ServiceLayer.Services.ValuePersistence;
 using TorveNor.ServiceLayer.Utilities;
 using System.Collections.Generic;
 using System.Linq;

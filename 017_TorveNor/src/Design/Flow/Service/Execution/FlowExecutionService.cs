@@ -10,7 +10,6 @@ using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.ContextData;
-using TorveNor.ServiceLayer.Services.File;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.Logging;
 using TorveNor.Design.Flow.Service.Execution;
@@ -18,16 +17,11 @@ using TorveNor.Design.Flow.Mapping;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities.Debugging;
 using TorveNor.Utilities.Data;
-using TorveNor.Utilities.ORMapper.QueryFilters;
 using TorveNor.Data.ORMapper;
-using TorveNor.ServiceLayer.Services.Users;
 using TorveNor.Utilities.Data.Extenders;
 using TorveNor.Utilities.Logging;
-using TorveNor.Utilities.Data.Converters;
 using TorveNor.Design.Flow.Service.Debugging;
 using TorveNor.Utilities;
-using TorveNor.ServiceLayer.Utilities.Attributes;
-using TorveNor.Design.Flow.Strategy.Primitives;
 
 namespace TorveNor.Design.Flow.Service.Execution
 {

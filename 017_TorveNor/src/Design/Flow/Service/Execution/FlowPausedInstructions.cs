@@ -1,4 +1,3 @@
-using TorveNor.Security.AccessControl;
 using TorveNor.ServiceLayer;
 using TorveNor.Utilities;
 using TorveNor.ServiceLayer.Utilities;

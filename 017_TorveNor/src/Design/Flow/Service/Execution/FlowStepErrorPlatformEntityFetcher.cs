@@ -1,7 +1,6 @@
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.ServiceLayer.Actions;
-using TorveNor.ServiceLayer.Utilities.LanguageModel;
 
 using System;
 

@@ -6,7 +6,6 @@ using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
-using TorveNor.Utilities.ObjectIndex;
 using System;
 using System.Data;
 using System.Linq;

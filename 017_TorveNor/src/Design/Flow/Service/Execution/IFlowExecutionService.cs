@@ -5,7 +5,6 @@ using TorveNor.Design.Flow.Debugging;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.ServiceLayer.Services.ContextData;
-using TorveNor.DebuggingBreakpoints;
 
 namespace TorveNor.Design.Flow.Service.Execution
 {

@@ -2,7 +2,6 @@ using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.ServiceLayer.Services.ContextData;
 using System.ServiceModel;
-using TorveNor.DataRuleAnalysis;
 using TorveNor.Design.Flow.Service.Debugging.Samples;
 using TorveNor.Design.Flow.Mapping;
 

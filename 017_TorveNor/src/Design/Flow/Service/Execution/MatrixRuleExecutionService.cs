@@ -14,7 +14,6 @@ using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
 using TorveNor.Utilities.Data;
 using TorveNor.Utilities.AOP;
-using TorveNor.ServiceLayer.Actions.Tokenized;
 
 namespace TorveNor.Design.Flow.Service.Execution
 {

@@ -8,7 +8,6 @@ namespace TorveNor.Design.Flow.Service.Execution
     using TorveNor.Design.Flow.Service.TruthTable;
     using TorveNor.Design.Properties;
     using TorveNor.Design.Properties.Attributes;
-    using TorveNor.Design.Reports;
     using TorveNor.Utilities;
     using TorveNor.Utilities.AOP;
     using TorveNor.Utilities.Data;

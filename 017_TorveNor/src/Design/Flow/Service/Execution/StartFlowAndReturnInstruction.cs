@@ -4,7 +4,6 @@ using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow.CoreSteps;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.StepImplementations;
-using TorveNor.Design.InMemoryLogging;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer;

@@ -12,7 +12,6 @@ using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services;
 using TorveNor.Utilities;
 using TorveNor.Design.Properties.Help;
-using TorveNor.Design.Flow.StepImplementations.RuleSetGroup;
 using TorveNor.ServiceLayer.Utilities;
 
 namespace TorveNor.Design.Flow.Service.StepFactories

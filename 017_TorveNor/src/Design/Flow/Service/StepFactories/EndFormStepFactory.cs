@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using TorveNor.Design.Config;
 using TorveNor.Design.Flow.CoreSteps;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 

@@ -4,7 +4,6 @@ using TorveNor.Data.ORMapper;
 using TorveNor.Design.Flow.CoreSteps;
 using TorveNor.Design.Flow.ExternalForm;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
-using TorveNor.ServiceLayer.Services.Environment;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;

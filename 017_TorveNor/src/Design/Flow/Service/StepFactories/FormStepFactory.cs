@@ -2,12 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using TorveNor.Design.Flow.CoreSteps;
-using TorveNor.Design.Flow.CoreSteps.Interaction;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
-using TorveNor.ServiceLayer.Services.ConfigurationStorage.TypeRegistrations;
-using TorveNor.ServiceLayer.Services.Entities;
 
 namespace TorveNor.Design.Flow.Service.StepFactories
 {

@@ -7,7 +7,6 @@ using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.Utilities;
 using TorveNor.ServiceLayer;
-using TorveNor.ServiceLayer.Services.FlowManagement;
 using TorveNor.ServiceLayer.Services;
 using TorveNor.ServiceLayer.Services.Accounts;
 

@@ -1,9 +1,7 @@
 using TorveNor.Design.Flow.CoreSteps;
 using TorveNor.ServiceLayer;
-using TorveNor.ServiceLayer.PropertyHandlers;
 using TorveNor.ServiceLayer.Services;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
-using TorveNor.ServiceLayer.Services.Context;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.Utilities;
 using System;

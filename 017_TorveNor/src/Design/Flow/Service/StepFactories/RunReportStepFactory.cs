@@ -3,7 +3,6 @@ using System.Linq;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.Flow.CoreSteps;
 using TorveNor.Design.Report;
-using TorveNor.Design.Report.SerializableExpressions;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.Folder;

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Collections.Generic;
 
 using TorveNor;
-using TorveNor.Design.Configuration;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow;
@@ -19,7 +18,6 @@ using TorveNor.Utilities.Profiler;
 using TorveNor.Utilities.Profiler.Heartbeat;
 using NVelocity;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.ServiceLayer.Actions.ActionData;
 
 namespace TorveNor.Design.Flow.Service.TruthTable
 {

@@ -8,7 +8,6 @@ using NorbeTix.UI.Forms;
 using TorveNor.ComponentData;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.Design.Form.ComponentData.Composite.BaseControls;
 using TorveNor.Design.Form.ComponentData.Composite.DesignDriven.BehaviourBased;
 using TorveNor.Design.Form.ComponentData.Composite.DesignDriven.LookAndFeelBased;
 using TorveNor.Design.Form.ComponentData.Composite.DesignDriven.LookAndFeelBased.DateTimeControl;

@@ -1,5 +1,4 @@
 using Welnotec.Components;
-using Welnotec.Components.Controls;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,17 +10,13 @@ using TorveNor.Design.Form.ComponentData.Composite.DesignDriven.BehaviourBased;
 using TorveNor.Design.Form.ComponentData.Composite.DesignDriven.LookAndFeelBased;
 using TorveNor.Design.Form.ComponentData.Composite.DesignDriven.LookAndFeelBased.TextArea;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.Design.Form.ComponentData.Composite.FormControls;
 using TorveNor.Design.Form.ComponentData.Composite;
 using NorbeTix.UI.Forms;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using Welnotec.Designers.DesignDriven.FormComponent;
 using TorveNor.Design.Properties.Attributes;
 using System.ComponentModel;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Utilities;
-using NorbeTix.UI.Forms.CompositeControlData;
-using Welnotec.Designers.DesignDriven.FormComponent.Editors;
 using TorveNor.Utilities.Translation;
 
 namespace TorveNor.Design.Form.ComponentData.Composite

@@ -10,7 +10,6 @@ using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
 using TorveNor.Utilities.Data;
-using TorveNor.Utilities.Validation.Rules;
 using TorveNor.Utilities.validation.Rules;
 using Welnotec.Components;
 using FormTriggerType = TorveNor.ComponentData.FormTriggerType;

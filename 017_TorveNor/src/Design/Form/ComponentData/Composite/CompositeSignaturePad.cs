@@ -1,16 +1,11 @@
 using TorveNor.ComponentData;
-using TorveNor.Data.ORMapper.Expressions.Functions;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.Design.Form.Resources.Scripting;
 using TorveNor.Design.Form.Utils;
 using TorveNor.Design.Properties;
-using TorveNor.Design.ProviderModel;
-using TorveNor.ServiceLayer.Services.Form.Filter;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Services.Image;
 using TorveNor.Utilities;
 using TorveNor.Utilities.Data;
-using TorveNor.Design.GelCustomization;
 using Serilog;
 using Welnotec.Components;
 using TorveNor.Design.Form;

@@ -1,4 +1,3 @@
-using NorbeTix.UI.Common.Components.Text;
 using TorveNor.ComponentData;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Form.Utils;
@@ -6,7 +5,6 @@ using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.Utilities;
-using TorveNor.Utilities.Validation.Rules;
 using Welnotec.Components;
 
 namespace TorveNor.Design.Form.ComponentData.Composite

@@ -7,13 +7,11 @@ using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.Utilities;
-using TorveNor.Utilities.Validation.Rules;
 using Welnotec.Components;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using NorbeTix.UI.Core.FormDesignerModel;
-using TorveNor.Design.ProviderModel;
 using NorbeTix.UI.Forms;
 
 namespace TorveNor.Design.Form.ComponentData.Composite

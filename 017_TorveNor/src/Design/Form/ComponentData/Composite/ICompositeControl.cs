@@ -1,5 +1,4 @@
 using TorveNor.ComponentData;
-using TorveNor.Design.Form.ComponentData.Attributes;
 using TorveNor.Design.Flow.Mapping;
 using NorbeTix.UI.Core.FormDesignerModel;
 using Welnotec.Components;

@@ -10,7 +10,6 @@ using TorveNor.ComponentData;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.Utilities;
 using TorveNor.Design.Form.RuleHandlers;
-using TorveNor.Design.Form.ComponentData.FormData;
 using Newtonsoft.Json;
 using Welnotec.Components;
 using TorveNor.Utilities.Data;

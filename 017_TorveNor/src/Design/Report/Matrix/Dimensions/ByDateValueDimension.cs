@@ -4,7 +4,6 @@ using System.Data;
 using System.Linq;
 using System.Runtime.Serialization;
 using TorveNor.Design.Properties;
-using TorveNor.Design.UI;
 using TorveNor.Utilities.validation.Rules;
 
 

@@ -1,18 +1,9 @@
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.Properties;
-using TorveNor.Design.Report.Dataaccess.Linq;
-using TorveNor.Design.Report.Dataaccess.ORMaping;
-using TorveNor.Design.Report.Filters;
 using TorveNor.Design.Report.Matrix;
 using TorveNor.Design.Report.Matrix.IntersectionTemplate;
-using TorveNor.Design.Report.Matrix.IntersectionTemplate.TextTileIntersection;
 using TorveNor.Design.Report.Service.Comunication;
-using TorveNor.Design.Report.Service.Comunication.Aggregations;
 using TorveNor.Design.Report.SubcalcFields;
-using TorveNor.ServiceLayer.DataAccess;
-using TorveNor.ServiceLayer.Services.Report;
-using TorveNor.ServiceLayer.Utilities.DataAccess;
-using TorveNor.Utilities.ObjectResolver;
 using NVelocity;
 using System.Runtime.Serialization;
 

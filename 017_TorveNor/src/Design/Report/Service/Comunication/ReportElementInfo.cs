@@ -1,9 +1,6 @@
 using TorveNor.Data.ORMapper;
-using TorveNor.Design.Report.Filters;
-using TorveNor.Design.Report.SnapshotProvider;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.Folder;
-using TorveNor.ServiceLayer.Services.Folder.Filtering;
 using TorveNor.ServiceLayer.Utilities;
 using System;
 using System.Collections;
@@ -15,7 +12,6 @@ using TorveNor.Design.Report.Service.Comunication;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.ConfigurationStorage.DataGraph;
 using TorveNor.Utilities;
-using TorveNor.Utilities.Types;
 using System.Reflection;
 
 namespace TorveNor.Design.Report.Service.Comunication

@@ -9,7 +9,6 @@ using TorveNor.ServiceLayer.Services.AuditService;
 using TorveNor.ServiceLayer;
 using TorveNor.Utilities.Data;
 using TorveNor.Design.Report;
-using TorveNor.Design.Report.Web.DataAccess;
 using TorveNor.Utilities;
 
 namespace TorveNor.Design.Report.Service.Comunication

@@ -5,7 +5,6 @@ using System.Text;
 using System.Runtime.Serialization;
 using TorveNor.Design.Report;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.Design.Report.Web.DataAccess;
 using TorveNor.Utilities.Data;
 
 namespace TorveNor.Design.Report.Service.Comunication

@@ -1,13 +1,7 @@
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.Properties;
-using TorveNor.Design.Report.Dataaccess.Linq;
-using TorveNor.Design.Report.Dataaccess.ORMaping;
 using TorveNor.Design.Report.Matrix;
-using TorveNor.Design.Report.SnapshotProvider;
 using TorveNor.Design.Report.SubcalcFields;
-using TorveNor.ServiceLayer.DataAccess;
-using TorveNor.ServiceLayer.Services.Report;
-using TorveNor.Utilities.ObjectResolver;
 using NVelocity;
 using System.Runtime.Serialization;
 

@@ -8,17 +8,13 @@ using TorveNor.Design.Report.SubcalcFields;
 using TorveNor.Design.Report.Service.Utils;
 using TorveNor.Design.Report.Service.Comunication;
 using TorveNor.ServiceLayer;
-using TorveNor.ServiceLayer.Services.Cache;
 using TorveNor.ServiceLayer.Services.ClientEvents;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
 using TorveNor.Utilities.Data;
 using NorbeTix.UI.Utilities;
-using CyroTec.XmlHelper;
 using System.Xml.Serialization;
-using NorbeTix.UI.Data;
 using System.Collections.Generic;
-using TorveNor.Data.Messaging.Types;
 using Serilog;
 
 namespace TorveNor.Design.Report.Service.Comunication {

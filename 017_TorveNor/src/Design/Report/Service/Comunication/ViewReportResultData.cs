@@ -1,5 +1,3 @@
-using TorveNor.Design.Report.Filters;
-using TorveNor.Design.Report.Utilities.Matrix;
 using System.Runtime.Serialization;
 
 namespace TorveNor.Design.Report.Service.Comunication

@@ -10,8 +10,6 @@ using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.Design.Report.Service.Attributes;
-using TorveNor.Design.Report.Service.Runtime.Filters;
-using TorveNor.Design.Reports;
 using TorveNor.Design.Report.Service.Utils;
 using TorveNor.Utilities;
 

@@ -3,7 +3,6 @@ using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Report;
 using TorveNor.Design.Report.Service;
-using TorveNor.Driver;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.DatabaseIntegration;
 using System;

@@ -7,7 +7,6 @@ using TorveNor.Data.ORMapper;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Properties;
-using TorveNor.Design.Report.Service.FlowIntegration.Attributes;
 using TorveNor.Design.Report.Service.Attributes;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Utilities;

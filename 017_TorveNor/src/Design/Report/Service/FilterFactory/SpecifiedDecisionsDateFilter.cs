@@ -4,7 +4,6 @@ using System.Data;
 using System.Linq;
 using TorveNor.Data.ORMapper;
 using TorveNor.Data.DataTypes;
-using TorveNor.Data.ORMapper.Utilities;
 using TorveNor.Design.Properties;
 using TorveNor.Design;
 using TorveNor.Design.Properties.Attributes;

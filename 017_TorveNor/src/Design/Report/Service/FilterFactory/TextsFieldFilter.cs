@@ -11,12 +11,10 @@ using TorveNor.Design.Flow.Service.Execution;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.Design.Report.Service.Comunication;
-using TorveNor.Design.Report.Service.FlowIntegration.Attributes;
 using TorveNor.Design.Report.Service.Attributes;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Utilities;
-using TorveNor.Utilities.Hosting;
 using Newtonsoft.Json;
 
 namespace TorveNor.Design.Report.Service.FilterFactory

@@ -7,7 +7,6 @@ using System.Web;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Properties;
-using TorveNor.Design.Reports;
 using TorveNor.Design.Report.Service.Utils;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Services.Tagging;

@@ -1,8 +1,6 @@
-using TorveNor.Data.Messages.Reporting;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
-using TorveNor.Design.Reports;
 using TorveNor.Design.Report.Service.ORMFilters;
 using TorveNor.Data.ORMapper;
 using TorveNor.Utilities;

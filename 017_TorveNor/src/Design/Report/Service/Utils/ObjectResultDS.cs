@@ -1,6 +1,5 @@
 using TorveNor.Design.Properties;
 using TorveNor.Design.Report;
-using TorveNor.Design.Report.Service.Config;
 using MongoDB.Bson;
 using System;
 using System.Collections.Generic;

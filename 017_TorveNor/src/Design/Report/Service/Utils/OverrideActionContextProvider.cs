@@ -3,7 +3,6 @@ using System.Linq;
 using TorveNor;
 using TorveNor.Design.Report.Service;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.Utilities.Linq;
 
 namespace TorveNor.Design.Report.Service.Utils
 {

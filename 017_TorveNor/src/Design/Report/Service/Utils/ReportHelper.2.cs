@@ -1,24 +1,16 @@
 using AngleSharp;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.Flow;
-using TorveNor.Design.Flow.CoreSteps.Utilities;
 using TorveNor.Design.Flow.Service.Execution;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Report.Service.Comunication;
-using TorveNor.Design.Report.Service.Data;
 using TorveNor.Design.Report.Service.Utils;
 using TorveNor.Design.Report.Tiles;
-using TorveNor.Design.ServiceLayer.DataSource;
-using TorveNor.Design.ServiceLayer.Services.Database;
-using TorveNor.Process.ProjectData.Filters;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Actions;
-using TorveNor.ServiceLayer.Configuration.Settings;
-using TorveNor.ServiceLayer.DynamicApi;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Services.Image;
 using TorveNor.ServiceLayer.Services.Portal;
-using TorveNor.ServiceLayer.Services.Processes;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
 using TorveNor.Utilities.Data;
@@ -959,7 +951,7 @@ namespace TorveNor.Design.Report.Service.Utils
 					// Translate the date
 					//
 
-					bool translateInUserTime = report.TimeTranslation == TimeTranslation.UserTimezone;
+					bool translateInUserTime = report.TimeTranslation == TimeTranslation.UsersTimezone;
 					bool translateInSystemTime = report.TimeTranslation == TimeTranslation.SystemTimezone;
 
 					var oldVal = (DateTime)v;

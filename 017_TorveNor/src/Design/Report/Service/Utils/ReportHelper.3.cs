@@ -1,12 +1,8 @@
 using TorveNor.Data.ORMapper;
-using TorveNor.Design.Core.Test;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Report.Service.Comunication;
-using TorveNor.ServiceLayer.Actions.Context;
-using TorveNor.ServiceLayer.Utilities.Context;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.Design.ConfigurationStorage.Serialization;
 using TorveNor.Utilities;
 using TorveNor.Utilities.Data;
 using TorveNor.Design.Report.SubcalcFields;
@@ -15,18 +11,12 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using TorveNor.Design.Report.Attributes;
-using TorveNor.Security.Centralized;
-using TorveNor.Design.Report.Service.Lookup;
 using TorveNor.ServiceLayer.Services;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.ServiceLayer.Utilities.Security;
-using TorveNor.ServiceLayer.Actions.Core;
 using TorveNor.Design.Report;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.ContextData;
-using TorveNor.ServiceLayer.Services.Context;
 
 namespace TorveNor.Design.Report.Service.Utils
 {

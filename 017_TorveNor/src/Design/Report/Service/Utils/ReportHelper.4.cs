@@ -9,17 +9,13 @@ using TorveNor.Data;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.Report.Matrix;
 using TorveNor.Design.Report.Service.Comunication;
-using TorveNor.ErrorHandling;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Utilities;
 using TorveNor.Utilities.Data;
-using TorveNor.Utilities.Loggers;
 using TorveNor.Utilities.Profiler;
-using TorveNor.Utilities.Sql;
 using Newtonsoft.Json;
 using TorveNor.Design.Report.InlineFields;
 using TorveNor.Design.Properties;
-using TorveNor.Design.Report.DataSource;
 using Newtonsoft.Json.Converters;
 
 namespace TorveNor.Design.Report.Service.Utils

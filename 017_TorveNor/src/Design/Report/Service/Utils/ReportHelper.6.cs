@@ -10,17 +10,14 @@ using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Report.Matrix;
 using TorveNor.Design.Report.InlineFields;
 using TorveNor.Design.Report.Service.Comunication;
-using TorveNor.Design.ViewStates.Entities;
 using TorveNor.Install;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Services.Portal;
-using TorveNor.ServiceLayer.Services.Scheduled.Managers;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
 using TorveNor.Utilities.Data;
 using NorbeTix.UI.Utilities;
-using Welnotec.Components.Page.Form;
 using Welnotec.Components.Page.ReportViewer;
 
 namespace TorveNor.Design.Report.Service.Utils

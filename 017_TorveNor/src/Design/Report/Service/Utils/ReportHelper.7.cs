@@ -7,7 +7,6 @@ using System.Data;
 using System.Web;
 using Newtonsoft.Json;
 using TorveNor;
-using TorveNor.Data.Reporting;
 using TorveNor.Data.Reporting.Filters;
 using TorveNor.Design.Report.Matrix;
 using TorveNor.Design.Page.Layouts;
@@ -15,17 +14,13 @@ using TorveNor.Design.Report.Service.Comunication;
 using TorveNor.Design.Report.Service.FilterFactory;
 using TorveNor.Design.Report.Tiles;
 using TorveNor.Design.Report.SubcalcFields;
-using TorveNor.Design.Report.SubcalcFields.Collections;
 using TorveNor.ServiceLayer;
-using TorveNor.ServiceLayer.Services.Context;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Utilities;
-using TorveNor.Utilities.Caching;
 using TorveNor.Utilities.Data;
 using TorveNor.ServiceLayer.Services.Document;
 using TorveNor.ServiceLayer.Services.Image;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.ServiceLayer.Services.Image.Exceptions;
 
 namespace TorveNor.Design.Report.Service.Utils
 {

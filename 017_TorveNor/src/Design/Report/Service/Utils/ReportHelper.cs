@@ -1,6 +1,5 @@
 using TorveNor.Design.Report.Service.Comunication;
 using TorveNor.Utilities.Data;
-using TorveNor.Utilities.Diagnostics;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -15,8 +14,6 @@ using TorveNor.Design.Report.InlineFields;
 using TorveNor.Design.Form;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Security;
-using TorveNor.ServiceLayer.Actions.Reporting;
-using TorveNor.Design.Report.Service.NestedDataOperations;
 using TorveNor.Utilities;
 
 namespace TorveNor.Design.Report.Service.Utils

@@ -5,7 +5,6 @@ using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
-using TorveNor.Utilities.Caching;
 using TorveNor.Utilities.Data;
 
 namespace TorveNor.Design.Report.Service.Utils

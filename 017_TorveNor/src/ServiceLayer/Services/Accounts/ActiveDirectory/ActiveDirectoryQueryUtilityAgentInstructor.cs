@@ -1,7 +1,6 @@
 using TorveNor;
 using TorveNor.ServiceLayer.Agent;
 using TorveNor.ServiceLayer.Actions.Common;
-using TorveNor.ServiceLayer.LDAP;
 using TorveNor.ServiceLayer.Services.ContextData;
 using System;
 using System.Linq;

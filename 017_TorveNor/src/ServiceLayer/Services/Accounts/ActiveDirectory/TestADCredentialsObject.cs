@@ -7,7 +7,6 @@ using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer.Services;
 using TorveNor.Utilities;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.Data.DocumentManager;
 
 namespace TorveNor.ServiceLayer.Services.Accounts.ActiveDirectory
 {

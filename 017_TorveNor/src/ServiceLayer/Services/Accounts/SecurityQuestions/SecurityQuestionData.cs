@@ -4,13 +4,10 @@ using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer;
-using TorveNor.ServiceLayer.Models.Folder;
-using TorveNor.Data.Formatting;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
-using TorveNor.ServiceLayer.Services.Context;
 
 namespace TorveNor.ServiceLayer.Services.Accounts.SecurityQuestions
 {

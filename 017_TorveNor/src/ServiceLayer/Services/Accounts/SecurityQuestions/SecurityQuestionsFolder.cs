@@ -3,7 +3,6 @@ using System.Linq;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Services.Folder;
-using TorveNor.ServiceLayer.Data.Cache;
 using TorveNor.ServiceLayer.Utilities;
 
 namespace TorveNor.ServiceLayer.Services.Accounts.SecurityQuestions

@@ -6,7 +6,6 @@ using TorveNor.ServiceLayer.Actions;
 using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services.Administration;
-using TorveNor.ServiceLayer.Services.Contract;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Utilities;
 

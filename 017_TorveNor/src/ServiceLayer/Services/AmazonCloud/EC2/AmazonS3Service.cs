@@ -5,7 +5,6 @@ using Amazon.S3.Model;
 using Amazon.Runtime;
 using TorveNor.ServiceLayer.Services.AmazonCloud.S3;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.Data.Config.Services;
 
 namespace TorveNor.ServiceLayer.Services.AmazonCloud.EC2
 {

@@ -1,11 +1,8 @@
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Properties;
-using TorveNor.Design.Relationships;
 using TorveNor.Design.Report;
 using TorveNor.Design.Report.Service.ORMFilters;
-using TorveNor.Design.Report.Source;
-using TorveNor.Design.Validation;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Utilities;
 using System;

@@ -12,7 +12,6 @@ using TorveNor.Data.DataTypes;
 using System.Net.Mime;
 using TorveNor.ServiceLayer.Services.CMS.Content;
 using System.IO;
-using TorveNor.ServiceLayer.Utilities.Logging;
 
 namespace TorveNor.ServiceLayer.Services.CMS.CSS
 {

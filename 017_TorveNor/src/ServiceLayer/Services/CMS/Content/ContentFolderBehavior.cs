@@ -11,14 +11,12 @@ using TorveNor.Security;
 using TorveNor.ServiceLayer.Services.CMS.Templates;
 using TorveNor.ServiceLayer.Utilities;
 using System.Net.Mail;
-using TorveNor.Installation;
 using System.IO;
 using TorveNor.Data;
 using TorveNor.Data.ORMapper.Query;
 using System.Web;
 using TorveNor.Utilities;
 using TorveNor.ServiceLayer.Services.Accounts;
-using TorveNor.ServiceLayer.Services.Parameters;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.Portal;
 

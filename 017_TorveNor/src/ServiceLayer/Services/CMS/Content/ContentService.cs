@@ -22,7 +22,6 @@ using TorveNor.ServiceLayer.Services.CMS.Editing;
 using TorveNor.ServiceLayer.Services.CMS.CSS;
 using TorveNor.ServiceLayer.Services.Comment;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.ServiceLayer.Utilities.Folders.Minimal;
 
 namespace TorveNor.ServiceLayer.Services.CMS.Content
 {

@@ -3,8 +3,6 @@ using GemBox.Spreadsheet;
 #endif
 using System.Web;
 using System.Web.UI;
-using System.Web.UI.HtmlControls;
-using System.Web.UI.WebControls;
 using System.Xml.XPath;
 
 using TorveNor.Data;

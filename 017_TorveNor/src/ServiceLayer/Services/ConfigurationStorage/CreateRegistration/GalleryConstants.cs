@@ -1,4 +1,3 @@
-using TorveNor.ServiceLayer.Actions.Common.SystemTypes;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 

@@ -1,6 +1,5 @@
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.Properties.Attributes;
-using TorveNor.Design.ProcessData;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services;
 using TorveNor.ServiceLayer.Services.DatabaseIntegration.DefinitionServices;

@@ -5,8 +5,6 @@ using TorveNor.Data.ORMapper.DynamicORM;
 using TorveNor.Design.DataStructure;
 using TorveNor.Design.Report.Service.Attributes;
 using TorveNor.ServiceLayer;
-using TorveNor.ServiceLayer.Actions.ReportChart;
-using TorveNor.ServiceLayer.Actions.ReportChart.BarChart;
 using TorveNor.ServiceLayer.Services.DatabaseIntegration.IntegrationDefinitions;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Utilities;

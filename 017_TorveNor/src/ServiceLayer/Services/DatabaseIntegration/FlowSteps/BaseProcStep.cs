@@ -5,18 +5,14 @@ using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.ServiceLayer.Services.Law.LawDefinitions;
-using TorveNor.ServiceLayer.Services.Law;
 using TorveNor.ServiceLayer.Services.DatabaseIntegration.IntegrationDefinitions;
 using TorveNor.ServiceLayer.Services.DatabaseIntegration.DefinitionServices;
-using TorveNor.ServiceLayer.Services.DatabaseIntegration.FlowSteps.Base;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor;
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer.Services.Folder;
 using System.Data;
 using System.Linq;
-using TorveNor.Utilities.ConfigurationStorage.Exporters;
 using TorveNor.Data.ORMapper.Expressions;
 using TorveNor.Utilities;
 

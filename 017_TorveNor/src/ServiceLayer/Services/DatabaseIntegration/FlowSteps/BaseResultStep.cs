@@ -3,7 +3,6 @@ using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
-using TorveNor.ServiceLayer.Actions.Results;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities.IO;
 

@@ -13,7 +13,6 @@ using TorveNor.Utilities.validation.Rules;
 using TorveNor.Utilities;
 using TorveNor.Data.ORMapper.DatabaseDrivers;
 using TorveNor.Design.DataStructure;
-using TorveNor.Driver;
 
 namespace TorveNor.ServiceLayer.Services.DatabaseIntegration.FlowSteps
 {

@@ -13,8 +13,6 @@ using TorveNor.ServiceLayer.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TorveNor.Data.ORMapper.SqlGenerator;
-using TorveNor.ServiceLayer.Services.Type.Json;
 
 namespace TorveNor.ServiceLayer.Services.DatabaseIntegration.FlowSteps
 {

@@ -3,7 +3,6 @@ using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.ServiceLayer.Services.Logging;
-using TorveNor.ServiceLayer.Services.Logging.DTO;
 using TorveNor.ServiceLayer.Utilities;
 using System;
 using System.Collections.Generic;

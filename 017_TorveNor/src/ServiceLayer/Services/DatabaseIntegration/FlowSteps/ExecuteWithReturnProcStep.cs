@@ -12,7 +12,6 @@ using TorveNor.Data.ORMapper;
 using System.Collections.Generic;
 using TorveNor.Utilities;
 using TorveNor.Utilities.Data;
-using TorveNor.ServiceLayer.Services.DatabaseIntegration.DatabaseDrivers;
 using System;
 using TorveNor.ServiceLayer.Services.DatabaseIntegration.DefinitionServices;
 using TorveNor.Design.Properties;

@@ -7,7 +7,6 @@ using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.DataStructure;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.Design.Flow.StepRegions;
 using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.DatabaseIntegration.IntegrationDefinitions;

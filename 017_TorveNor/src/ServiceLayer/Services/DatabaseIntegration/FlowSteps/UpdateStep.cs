@@ -13,8 +13,6 @@ using TorveNor.ServiceLayer.Services.Document;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
 using TorveNor.Utilities.Data;
-using TorveNor.Utilities.XML;
-using TorveNor.Design.Flow.Debugger;
 using System.Data.Common;
 
 namespace TorveNor.ServiceLayer.Services.DatabaseIntegration.FlowSteps

@@ -11,7 +11,6 @@ using TorveNor.Data.DataTypes;
 using TorveNor.Utilities;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Utilities.Extensions;
-using TorveNor.Design.ConfigurationStorage.UI;
 namespace TorveNor.ServiceLayer.Services.DatabaseIntegration.IntegrationDefinitions
 {
     [Writable] 

@@ -1,5 +1,4 @@
 using TorveNor.Data.ORMapper;
-using TorveNor.Extensions;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Services.DesignerRepository.Client.AppStore;
 using TorveNor.ServiceLayer.Services.FileReference;

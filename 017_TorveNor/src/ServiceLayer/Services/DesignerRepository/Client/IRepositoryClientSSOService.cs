@@ -1,4 +1,3 @@
-using TorveNor.Design.ConfigurationStorage.Settings.Designer;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities.Logging;
 using System.ServiceModel;

@@ -1,10 +1,8 @@
-using Decisions.CodeGeneration;
 using TorveNor;
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.Utilities;
-using TorveNor.Utilities.AssemblyLoader;
 using CodeBucket = TorveNor.Utilities.CodeGeneration.CodeBucket;
 using NVelocity;
 using NVelocity.App;

@@ -1,8 +1,6 @@
 using TorveNor.Data.DataTypes;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Properties;
-using TorveNor.Utilities.Cryptography;
-using TorveNor.Utilities.ORM.Helpers;
 using TorveNor.Utilities.validation;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,4 @@
 using Decisions.OAuth;
-using Decisions.OAuth.OAuthTokenService;
-using TorveNor.OAuth;
 using Newtonsoft.Json;
 using System;
 

@@ -1,7 +1,6 @@
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
-using TorveNor.Utilities.Diagnostics;
 using TorveNor.Utilities.validation.Rules;
 using System;
 

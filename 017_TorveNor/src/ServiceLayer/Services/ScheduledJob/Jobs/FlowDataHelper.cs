@@ -6,7 +6,6 @@ using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
-using TorveNor.Utilities.Ioc;
 using TorveNor.ServiceLayer.Services.ContextData;
 
 namespace TorveNor.ServiceLayer.Services.ScheduledJob.Jobs

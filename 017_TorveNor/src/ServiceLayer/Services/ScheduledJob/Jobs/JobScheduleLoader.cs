@@ -2,15 +2,10 @@ using System;
 using System.Collections.Generic;
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer.Services.Portal;
-using TorveNor.ServiceLayer.Workflow;
 using TorveNor.Utilities;
 using TorveNor;
-using TorveNor.ServiceLayer.Services.CustomScheduler;
-using TorveNor.ServiceLayer.Services.Logs;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.ServiceLayer;
-using TorveNor.ServiceLayer.Services.Membership;
-using TorveNor.ServiceLayer.Services.Platform;
 using static TorveNor.ServiceLayer.Services.ScheduledJob.Jobs.JobScheduleLoader;
 using TorveNor.ServiceLayer.Services.ScheduledJob.Jobs;
 

@@ -5,7 +5,6 @@ using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Services.Groups;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.Utilities.Diagnostics;
 using TorveNor.Utilities.validation;
 using TorveNor.Design.Flow;
 using System;

@@ -1,7 +1,5 @@
 using TorveNor.Data.ORMapper;
 using System.Runtime.Serialization;
-using TorveNor.ServiceLayer.Utilities.Diagnostics;
-using TorveNor.ServiceLayer.Services.MemberPermissions;
 using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer.Services.ServerManagement.Servers;
 

@@ -1,8 +1,6 @@
 using TorveNor;
 using TorveNor.Utilities;
 using TorveNor.Utilities.Data;
-using TorveNor.Utilities.ObjectLifecycle;
-using TorveNor.Utilities.ObjectModel;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.Properties;
@@ -11,7 +9,6 @@ using TorveNor.Design.ConfigurationStorage.Attributes;
 
 using TorveNor.Design.Flow.Mapping;
 
-using TorveNor.Design.Properties.PropertyEditors;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.Report.Service.ORMFilters;
 using System.CodeDom;

@@ -7,7 +7,6 @@ using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer;
 using System;
 using TorveNor.ServiceLayer.Services.Assignments;
-using TorveNor.ServiceLayer.Actions.Assignments;
 using TorveNor.ServiceLayer.Services.Accounts;
 
 namespace TorveNor.Services.Core.ReportService.AssignmentFilters
@@ -29,18 +28,18 @@ namespace TorveNor.Services.Core.ReportService.AssignmentFilters
 
         public override void Apply(CompositeSelectStatement statement)
         {
-            string tableField = string.Format("{0}.{1}", TableName, Assignment.IDFIELD);
-            string xrefField = string.Format("{0}.{1}", AssignmentSQLHelper.AssignmentXrefTableName, Assignment.IDFIELD);
+            string tableField = string.Format("{0}.{1}", TableName, AssignmentSQLHelper.ASSIGNMENT_ID_FIELD);
+            string xrefField = string.Format("{0}.{1}", AssignmentSQLHelper.XREF_TABLE, AssignmentSQLHelper.ASSIGNMENT_ID_FIELD);
 
             // The assignment table is tied to the xref subquery by assignment id; the join is
             // added only once, so other filters that already joined the xref table reuse it.
             WhereCondition assignMentCondition = new FieldToFieldWhereCondition(tableField, xrefField, QueryMatchType.Equals);
 
-            if (!statement.JoinExists(AssignmentSQLHelper.AssignmentXrefTableName))
+            if (!statement.JoinExists(AssignmentSQLHelper.XREF_TABLE))
                 statement.JoinList.Add(
                     new CompositeSelectStatement.JoinDefinition(
                         CompositeSelectStatement.JoinType.InnerJoin,
-                        new CompositeSelectStatement.TableDefinition(AssignmentSQLHelper.GetSQLForAssignmentXref(), AssignmentSQLHelper.AssignmentXrefTableName){IsSubQuery = true},
+                        new CompositeSelectStatement.TableDefinition(AssignmentSQLHelper.GetSQLForAssignmentXref(), AssignmentSQLHelper.XREF_TABLE){IsSubQuery = true},
                     new AndWhereSet(assignMentCondition)));
 
             // Any Type value other than Email or UserId adds no user condition, so the filter then
@@ -48,7 +47,7 @@ namespace TorveNor.Services.Core.ReportService.AssignmentFilters
             switch(Type)
             {
                 case AccountIdentifierType.Email:
-                    string toAccountTableField = string.Format("{0}.{1}", AssignmentSQLHelper.AssignmentXrefTableName, ACCOUNT_ID);
+                    string toAccountTableField = string.Format("{0}.{1}", AssignmentSQLHelper.XREF_TABLE, ACCOUNT_ID);
                     string accountTableAccountIdField = string.Format("{0}.{1}", ACCOUNT_TABLE, ACCOUNT_ID);
                     WhereCondition toAccountCondition = new FieldToFieldWhereCondition(toAccountTableField, accountTableAccountIdField, QueryMatchType.Equals);
 
@@ -68,7 +67,7 @@ namespace TorveNor.Services.Core.ReportService.AssignmentFilters
                     break;
 
                 case AccountIdentifierType.UserId:
-                    string accountIdField = string.Format("{0}.{1}", AssignmentSQLHelper.AssignmentXrefTableName, ACCOUNT_ID);
+                    string accountIdField = string.Format("{0}.{1}", AssignmentSQLHelper.XREF_TABLE, ACCOUNT_ID);
                     // User is compared directly with the xref account id, so in this mode it must
                     // hold an id, not an email.
                     statement.WhereConditions.WhereConditions.Add(new FieldWhereCondition(accountIdField, QueryMatchType.Equals, this.User));

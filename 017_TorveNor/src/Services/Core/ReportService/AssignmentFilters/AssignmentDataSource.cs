@@ -20,11 +20,11 @@ namespace TorveNor.Services.Core.ReportService.AssignmentFilters
     public class AssignmentDataSource : BaseORMReportSource<Assignment>
     {
 
-        private const string XREF_TABLE = AssignmentSQLHelper.AssignmentXrefTableName;
+        private const string XREF_TABLE = AssignmentSQLHelper.XREF_TABLE;
         private const string ACCOUNT_TABLE = "entity_account";
         private const string ACCOUNT_FIELD = "email_address";
 
-        private const string XREF_FIELD = Assignment.IDFIELD;
+        private const string XREF_FIELD = AssignmentSQLHelper.ASSIGNMENT_ID_FIELD;
         private const string ACCOUNT_ID = "account_id";
 
         public AssignmentDataSource()

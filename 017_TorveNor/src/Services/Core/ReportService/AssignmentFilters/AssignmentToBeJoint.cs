@@ -10,10 +10,8 @@ using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.Assignments;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.Services.Core.ReportService.FolderFilters;
-using TorveNor.ServiceLayer.Services.Folder.Controls;
 using TorveNor.Utilities.Data;
 using System;
-using TorveNor.ServiceLayer.Services.Folder.ValueTypeController;
 
 namespace TorveNor.Services.Core.ReportService.AssignmentFilters
 {

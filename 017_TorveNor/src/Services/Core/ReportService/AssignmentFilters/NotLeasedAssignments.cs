@@ -18,7 +18,7 @@ namespace TorveNor.Services.Core.ReportService.AssignmentFilters
     public class NotLeasedAssignments : AbstractCustomFilter
     {
         [WritableValue]
-        private LeaseFilterType leaseFilterType = LeaseFilterType.OnlyNotLeased; 
+        private LeaseFilterType leaseFilterType = LeaseFilterType.Unleased; 
         [PropertyClassification("Lease Type")]
         public LeaseFilterType LeaseFilterType
         {
@@ -58,7 +58,7 @@ namespace TorveNor.Services.Core.ReportService.AssignmentFilters
                 return true;
             }
 
-            if (this.LeaseFilterType == LeaseFilterType.OnlyNotLeased)
+            if (this.LeaseFilterType == LeaseFilterType.Unleased)
             {
                 // Lock checks use the root user context, not the current user.
                 return !ObjectLockService.Instance.IsLocked(UserContextHolder.GetRootUserContext(), assignmentId);

@@ -9,12 +9,8 @@ using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Report;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.Accounts;
-using TorveNor.ServiceLayer.Services.Authentication;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
-using TorveNor.Utilities.Text;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.Security;
-using TorveNor.Security.Cryptography;
 using TorveNor.ServiceLayer.Services.Organization;
 
 namespace TorveNor.Services.Core.ReportService.ContactInfoSummaryFilters

@@ -9,10 +9,8 @@ using TorveNor.Design.Report.Service.Filters;
 using TorveNor.Design.Report.Service.ORMFilters;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.Folder;
-using TorveNor.ServiceLayer.Utilities.OData;
 using TorveNor.Utilities;
 using TorveNor.Utilities.Data;
-using TorveNor.Utilities.Reflection;
 using static TorveNor.Data.ORMapper.CompositeSelectStatement;
 
 namespace TorveNor.Services.Core.ReportService.ElementRegistrationFilters
@@ -107,7 +105,7 @@ namespace TorveNor.Services.Core.ReportService.ElementRegistrationFilters
                 result.AddRange(base.ReportFields);
                 // This field must match the alias and column name set in Apply, or the report
                 // column will not resolve.
-                result.Add(new ReportFieldData(EXTENTION_ALIAS, "parent_folder_name", "parent_folder_name".CapitalizeString('_', " "), typeof(string)));
+                result.Add(new ReportFieldData(EXTENTION_ALIAS, "parent_folder_name", StringUtils.CapitalizeString("parent_folder_name", '_', " "), typeof(string)));
                 return result.ToArray();
             }
         }

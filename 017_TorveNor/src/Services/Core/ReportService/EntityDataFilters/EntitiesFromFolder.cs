@@ -1,6 +1,5 @@
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
-using TorveNor.Design.Report.DataSourceQuery.Attributes;
 using TorveNor.Design.Report.Service.Filters;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.ConfigurationStorage.Attributes;

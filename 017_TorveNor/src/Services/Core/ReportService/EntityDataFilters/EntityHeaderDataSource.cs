@@ -2,7 +2,6 @@ using System.Linq;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Report;
-using TorveNor.Design.Report.DataSourceQuery.Attributes;
 using TorveNor.Design.Report.Service.ORMFilters;
 using System.Data;
 using TorveNor.Utilities;

@@ -1,12 +1,10 @@
 using System.Linq;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
-using TorveNor.Design.Report.DataSourceQuery.Attributes;
 using TorveNor.Design.Report.Service.Filters;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Utilities;
-using TorveNor.Data.ORMapper.DynamicORMTemplates;
 
 namespace TorveNor.Services.Core.ReportService.EntityDataFilters
 {
@@ -49,7 +47,7 @@ namespace TorveNor.Services.Core.ReportService.EntityDataFilters
 
         [PropertyClassification(new[] { "Settings" }, "State", 0)]
         [StringList("EntityStates")]
-        [PropertyHiddenByValue("IsEmptyListValues", true)]
+        [PropertyHiddenByValue("IsEmptyListValues", true, true)]
         [WritableValue]
         public string[] States { get; set; }
 

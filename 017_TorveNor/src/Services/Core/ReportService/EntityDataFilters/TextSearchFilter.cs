@@ -2,7 +2,6 @@ using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.Design.Report.Service.Filters;
 using TorveNor.Data.ORMapper;
-using TorveNor.Data.ORMapper.DynamicORM;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 
 namespace TorveNor.Services.Core.ReportService.EntityDataFilters

@@ -27,7 +27,7 @@ namespace TorveNor.Services.Core.ReportService.EntityDataFilters
                 List<string> list = new List<string>();
                 // Only concrete public subclasses of AbstractEntity are offered, sorted by name so
                 // the picker order is stable.
-                foreach (Type t in Utilities.TypeUtilities.FindAllPublicTypes(typeof(ServiceLayer.AbstractEntity), true, false).Where(t => !t.IsAbstract))
+                foreach (Type t in Utilities.TypeUtilities.FindAllPublicTypes(typeof(ServiceLayer.AbstractEntity), true).Where(t => !t.IsAbstract))
                 {
                     list.Add(t.Name);
                 }
@@ -51,7 +51,7 @@ namespace TorveNor.Services.Core.ReportService.EntityDataFilters
 
         [PropertyClassification(new string[] { "Settings" }, "Type", 0)]
         [StringList("EntityTypes")]
-        [PropertyHiddenByValue("IsEmptyListValues", true)]
+        [PropertyHiddenByValue("IsEmptyListValues", true, true)]
         [WritableValue]
         public string[] Types
         {

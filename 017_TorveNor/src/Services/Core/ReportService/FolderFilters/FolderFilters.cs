@@ -7,17 +7,13 @@ using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.Design.Report;
 using TorveNor.Design.Report.Service.ORMFilters;
-using TorveNor.Design.RulesEngine;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.Assignments;
-using Driver = TorveNor.Data.ORMapper.Driver.Driver;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services;
-using TorveNor.ServiceLayer.Services.Security;
-using TorveNor.ServiceLayer.Services.CustomData;
 using TorveNor.Utilities;
 using TorveNor.Utilities.Data;
 
@@ -68,8 +64,8 @@ namespace TorveNor.Services.Core.ReportService.FolderFilters {
 
             // Create a condition to used to check where the folder_id is the same as the entity_folder_id.
             var roleCondition = new FieldToFieldWhereCondition(
-                Driver.GetSafeFieldName(folderTableName, folderIdField, false, false),
-                Driver.GetSafeFieldName(roleTableName, entityFolderIdField, false, false),
+                Driver.Driver.GetSafeFieldName(folderTableName, folderIdField, false, false),
+                Driver.Driver.GetSafeFieldName(roleTableName, entityFolderIdField, false, false),
                 QueryMatchType.Equals
                 ) {
                 FieldConverter = new KeyFieldConverter()
@@ -87,8 +83,8 @@ namespace TorveNor.Services.Core.ReportService.FolderFilters {
             // Each role is joined to its type so the type's entity_name can be shown as the role
             // name.
             var roleTypeCondition = new FieldToFieldWhereCondition(
-                Driver.GetSafeFieldName(roleTableName, "role_type_id", false, false),
-                Driver.GetSafeFieldName(roleTypeTableName, "assignment_role_type_id", false, false),
+                Driver.Driver.GetSafeFieldName(roleTableName, "role_type_id", false, false),
+                Driver.Driver.GetSafeFieldName(roleTypeTableName, "assignment_role_type_id", false, false),
                 QueryMatchType.Equals
                 ) {
                 FieldConverter = new KeyFieldConverter()
@@ -127,7 +123,7 @@ namespace TorveNor.Services.Core.ReportService.FolderFilters {
             // the default assignment.
             fields.Add(new CompositeSelectStatement.FieldDefinition("role_IsAssignedDefault", "role_IsAssignedDefault", false) {
                 IsExpression = true,
-                ExpressionValue = string.Format("{0}.{1}({2})", CurrentSchemaName, IS_ASSIGNED_DEFAULT, Driver.GetSafeFieldName(roleTableName, assignedRoleIdField, false, false))
+                ExpressionValue = string.Format("{0}.{1}({2})", CurrentSchemaName, IS_ASSIGNED_DEFAULT, Driver.Driver.GetSafeFieldName(roleTableName, assignedRoleIdField, false, false))
             });
 
         }
@@ -159,7 +155,7 @@ namespace TorveNor.Services.Core.ReportService.FolderFilters {
 
                 retVal.Add(new ReportFieldData(roleTypeTableName, "role_IsAssignedDefault", "Role " + StringUtils.SplitCamelCaseString("IsAssignedDefault"), typeof(bool)) {
                     IsExpression = true,
-                    ExpressionValue = string.Format("{0}.{1}({2})", CurrentSchemaName, IS_ASSIGNED_DEFAULT, Driver.GetSafeFieldName(roleTableName, assignedRoleIdField, false, false))
+                    ExpressionValue = string.Format("{0}.{1}({2})", CurrentSchemaName, IS_ASSIGNED_DEFAULT, Driver.Driver.GetSafeFieldName(roleTableName, assignedRoleIdField, false, false))
                 });
 
                 return retVal.ToArray();
@@ -172,8 +168,8 @@ namespace TorveNor.Services.Core.ReportService.FolderFilters {
         /// dbo.GetAllRoleAssignmentsForFolder(folder.folder_id,role.assignment_role_id,1).
         /// </summary>
         private string GetExpressionValue(bool ShowDefaultAssigned) {
-            var folderId = Driver.GetSafeFieldName(folderTableName, folderIdField, false, false);
-            var parentFolderId = Driver.GetSafeFieldName(roleTableName, assignedRoleIdField, false, false);
+            var folderId = Driver.Driver.GetSafeFieldName(folderTableName, folderIdField, false, false);
+            var parentFolderId = Driver.Driver.GetSafeFieldName(roleTableName, assignedRoleIdField, false, false);
 
             // The flag is passed as a literal 0 or 1 in the SQL call because 0 is a meaningful
             // value, so it cannot be left to a default parameter.
@@ -212,13 +208,13 @@ namespace TorveNor.Services.Core.ReportService.FolderFilters {
                 List<ReportFieldData> retVal = new List<ReportFieldData>();
 
                 foreach(DataMemberAccessor dma in DataUtilities.GetDataMemberAccessorsForClass(typeof(Folder), true, false, false)) {
-                    ORMFieldAttribute field = ORMFieldAttribute.Of(dma);
-                    if(field != null) {
+                    ORMFieldAttribute @field = ORMFieldAttribute.Of(dma);
+                    if(@field != null) {
                         // Each Folder ORM column is prefixed with "in_" so that it cannot collide
                         // with the primary table's columns of the same name; for example,
                         // folder_id becomes in_folder_id.
-                        retVal.Add(new ReportFieldData("entity_folder", "in_" + field.GetFieldName(dma), "In " + StringUtils.SplitCamelCaseString(dma.Name), dma.DataType) {
-                            TypeOfFieldConverter = field.GetConverter(dma).GetType()
+                        retVal.Add(new ReportFieldData("entity_folder", "in_" + @field.GetFieldName(dma), "In " + StringUtils.SplitCamelCaseString(dma.Name), dma.DataType) {
+                            TypeOfFieldConverter = @field.GetConverter(dma).GetType()
                         });
                     }
                 }
@@ -305,10 +301,10 @@ namespace TorveNor.Services.Core.ReportService.FolderFilters {
                 List<ReportFieldData> retVal = new List<ReportFieldData>();
 
                 foreach(DataMemberAccessor dma in DataUtilities.GetDataMemberAccessorsForClass(typeof(Folder), true, false, false)) {
-                    ORMFieldAttribute field = ORMFieldAttribute.Of(dma);
-                    if(field != null) {
-                        retVal.Add(new ReportFieldData("entity_folder", "in_" + field.GetFieldName(dma), "In " + StringUtils.SplitCamelCaseString(dma.Name), dma.DataType) {
-                            TypeOfFieldConverter = field.GetConverter(dma).GetType()
+                    ORMFieldAttribute @field = ORMFieldAttribute.Of(dma);
+                    if(@field != null) {
+                        retVal.Add(new ReportFieldData("entity_folder", "in_" + @field.GetFieldName(dma), "In " + StringUtils.SplitCamelCaseString(dma.Name), dma.DataType) {
+                            TypeOfFieldConverter = @field.GetConverter(dma).GetType()
                         });
                     }
                 }

@@ -5,7 +5,6 @@ using TorveNor.Design.Report.Service.ORMFilters;
 using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.Comment;
-using TorveNor.Data.ORMapper.Expressions.WhereConditions;
 using static TorveNor.Data.ORMapper.CompositeSelectStatement;
 using TorveNor.Design.Properties.Attributes;
 

@@ -1,6 +1,5 @@
 using System;
 using TorveNor.Data.ORMapper;
-using TorveNor.Data.ORMapper.Expressions.WhereConditions;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Report.Service.ORMFilters;
 using TorveNor.ServiceLayer.Services.Assignments;

@@ -5,7 +5,6 @@ using TorveNor.Design.Report.Service.ORMFilters;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Utilities;
 using static TorveNor.Data.ORMapper.CompositeSelectStatement;
-using TorveNor.Data.ORMapper.Expressions.WhereConditions;
 
 namespace TorveNor.Services.Core.ReportService.FolderFilters
 {

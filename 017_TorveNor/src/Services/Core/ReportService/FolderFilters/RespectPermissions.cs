@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Dynamic;
 using System.Linq;
 using TorveNor.Data.ORMapper;
-using TorveNor.Data.ORMapper.Expressions.WhereConditions;
 using TorveNor.Design.Report.Service.Filters;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Utilities;

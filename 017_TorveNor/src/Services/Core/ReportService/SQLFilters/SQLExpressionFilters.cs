@@ -5,9 +5,7 @@ using TorveNor.Design.Report;
 using TorveNor.Design.Report.Service.Filters;
 using TorveNor.Design.Report.Service.ORMFilters;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
-using TorveNor.ServiceLayer.Services.Contexts;
 using TorveNor.ServiceLayer.Services.Email;
-using TorveNor.ServiceLayer.Services.Form;
 
 namespace TorveNor.Services.Core.ReportService.SQLFilters
 {

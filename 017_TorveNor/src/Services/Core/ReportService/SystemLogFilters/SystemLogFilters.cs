@@ -7,11 +7,9 @@ using TorveNor.Design.Properties.Attributes;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
-using TorveNor.ServiceLayer.Services.Contexts;
 using TorveNor.ServiceLayer.Services.Email;
 using TorveNor.Design.Flow;
 using TorveNor.ServiceLayer.Services.Accounts;
-using TorveNor.ServiceLayer.Services.Accounts.Data;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 
 namespace TorveNor.Services.Core.ReportService.SystemLogFilters

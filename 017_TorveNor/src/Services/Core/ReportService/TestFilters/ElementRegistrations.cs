@@ -1,6 +1,5 @@
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Report.Service.Filters;
-using RalnoNix.Design.Form;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.Design.Report.Service.ORMFilters;
 using TorveNor.Data.ORMapper;

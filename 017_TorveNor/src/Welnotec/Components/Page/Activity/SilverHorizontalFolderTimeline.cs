@@ -1,6 +1,5 @@
 using NorbeTix.UI.Controls;
 using System.Windows;
-using System.Windows.Printing;
 
 namespace Welnotec.Components.Page.Activity
 {

@@ -2,8 +2,6 @@ using NorbeTix.UI.Controls;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Properties;
 using TorveNor;
-using NorbeTix.Data.Dynamic;
-using NorbeTix.UI.Data.Dynamic;
 using TorveNor.Design.Properties.Attributes;
 
 namespace Welnotec.Components.Page.FolderData

@@ -1,9 +1,7 @@
-using NorbeTix.UI.Content;
 using NorbeTix.UI.Forms;
 using TorveNor.Data.DataTypes;
 using TorveNor.Data.ORMapper;
 using NorbeTix.UI.Controls;
-using NorbeTix.UI.Data.Dynamic;
 using TorveNor.Design.Properties;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor;

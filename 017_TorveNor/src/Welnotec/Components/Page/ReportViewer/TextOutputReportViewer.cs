@@ -1,4 +1,3 @@
-using Welnotec.Components.Page.ReportViewer.ViewerTypes;
 
 namespace Welnotec.Components.Page.ReportViewer
 {

@@ -10,7 +10,6 @@ using System.Linq;
 using Columns = TorveNor.Design.Properties.Attributes.ColumnLayoutAttribute;
 using System.Windows;
 using Rows = TorveNor.Design.Properties.Attributes.TableLayoutAttribute;
-using TorveNor.Design.Properties.Attributes.Table;
 
 namespace Welnotec.Designers.Flows.Executioner {
 	[Writable]

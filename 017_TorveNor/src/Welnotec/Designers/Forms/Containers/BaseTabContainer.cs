@@ -2,7 +2,6 @@ using NorbeTix.UI.Core.FormDesignerModel;
 using NorbeTix.UI.Forms;
 using NorbeTix.UI.Utilities;
 using Welnotec.Components;
-using Welnotec.Designers.Forms.Editors;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -10,7 +10,6 @@ using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer;
 using TorveNor.Utilities;
 using Newtonsoft.Json;
-using Welnotec.Designers.Forms.Base.Helper;
 using Welnotec.Designers.Forms.Containers.Internals;
 using System;
 using System.Collections;

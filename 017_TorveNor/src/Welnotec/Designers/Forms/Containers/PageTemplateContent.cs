@@ -1,5 +1,4 @@
 using TorveNor.Design.Form;
-using TorveNor.Design.Form.Interfaces;
 using TorveNor.Design.Page;
 using TorveNor.Design.Page.Layouts;
 using NorbeTix.UI.Forms;

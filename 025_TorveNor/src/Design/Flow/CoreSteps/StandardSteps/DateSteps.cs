@@ -7,9 +7,6 @@ using System.Shared.Contracts.Provisioning.Flow;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.Mapping.InputImpl;
-using TorveNor.Design.Flow.CoreSteps.DefaultMappers;
-using TorveNor.Design.Flow.CoreSteps.Loop;
-using TorveNor.Utilities.MimeTypes;
 using TorveNor.Utilities.Data;
 using System.Globalization;
 using System.Shared;
@@ -18,7 +15,6 @@ using NCalc;
 using TorveNor.Data.Caching;
 using System.Xml.Serialization;
 using TorveNor.Data;
-using TorveNor.Utilities.Cryptography;
 using System.Web;
 using Newtonsoft.Json;
 using System.Data;
@@ -32,10 +28,8 @@ using System.ServiceModel;
 using System.ServiceModel.Description;
 using System.Xml;
 using System.Net.Http;
-using TorveNor.ServiceLayer.Services.Context;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Dispatcher;
-using TorveNor.Data.Integration.OData;
 
 namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
 {

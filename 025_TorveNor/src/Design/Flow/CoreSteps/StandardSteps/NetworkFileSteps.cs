@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.Serialization;
 using TorveNor.Design.Properties.Attributes;
-using TorveNor.Design.Flow.FlowSteps;
 
 namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
 {

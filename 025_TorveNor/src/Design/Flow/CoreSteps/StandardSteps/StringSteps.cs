@@ -14,7 +14,6 @@ using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor;
-using TorveNor.Design.Flow.Service.Parsers;
 
 namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
 {
@@ -965,17 +964,17 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
 
         public string HtmlToAscii(string html)
         {
-            return TorveNor.Utilities.StringUtils.HtmlToAscii(html);
+            return TorveNor.StringUtils.HtmlToAscii(html);
         }
 
         public string HtmlToAsciiWithOptions(string html, bool bracketURLNames, bool isMultiLine, bool convertHtmlTags)
         {
-            return TorveNor.Utilities.StringUtils.HtmlToAscii(html, bracketURLNames, isMultiLine, convertHtmlTags, false);
+            return TorveNor.StringUtils.HtmlToAscii(html, bracketURLNames, isMultiLine, convertHtmlTags, false);
         }
 
         public bool IsHTMLEmpty(string html)
         {
-            return TorveNor.Utilities.StringUtils.IsHTMLEmpty(html);
+            return TorveNor.StringUtils.IsHTMLEmpty(html);
         }
 
         public int GetStringLength(string input)

@@ -3,12 +3,10 @@ using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.Service.Execution;
 using TorveNor.Design.Form;
 using TorveNor.Design.Properties;
-using TorveNor.Design.Flow.StepRegistration;
 using TorveNor.Utilities.Data;
 using TorveNor.ServiceLayer.Services.ContextData;
 using Newtonsoft.Json.Linq;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.ServiceLayer.Utilities.Implementations;
 using TorveNor.Utilities;
 using System.ComponentModel;
 

@@ -7,13 +7,11 @@ using TorveNor.Design.ConfigurationStorage.UserFilter;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
-using TorveNor.ServiceLayer.Services.ConfigurationStorage.Permissions;
 using TorveNor;
 using TorveNor.Design.Flow.Strategy.UserEvents;
 using TorveNor.Design.Properties;
 using TorveNor.Data.ORMapper;
 using NorbeTix.UI.Controls.Responsive;
-using Welnotec.Components.Page.DuetControl;
 
 namespace Welnotec.Components.Page.Activity
 { 

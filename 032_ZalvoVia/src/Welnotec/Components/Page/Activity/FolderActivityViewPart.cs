@@ -7,12 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using TorveNor.ServiceLayer;
-using NorbeTix.UI.Main.Host.Models;
-using Welnotec.Components.Page.DuetControl;
 using NorbeTix.UI.Forms;
-using TorveNor.ServiceLayer.Services.AuthenticationService;
-using NorbeTix.UI.Main.Host;
-using NorbeTix.UI.Main;
 
 
 

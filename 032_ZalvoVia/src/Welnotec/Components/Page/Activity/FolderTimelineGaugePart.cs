@@ -6,14 +6,11 @@ using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.ServiceLayer;
 using TorveNor.Design.ConfigurationStorage.Messages;
 using TorveNor.Design;
-using TorveNor.ServiceLayer.Services.ParameterSchemas;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
-using TorveNor.ServiceLayer.Services.FileRepository;
 using TorveNor.Design.ConfigurationStorage;
 using NorbeTix.UI.Forms;
 using TorveNor.Design.ConfigurationStorage.UserFilter;
 using System.Linq;
-using NorbeTix.UI.Main;
 
 
 

@@ -5,7 +5,6 @@ namespace Welnotec.Components.Page.Charts
     using TorveNor.Design.ConfigurationStorage;
     using TorveNor.Design.ConfigurationStorage.Attributes;
     using TorveNor.Design.Form;
-    using TorveNor.Design.Form.Drilldown;
     using TorveNor.Design.Page;
     using TorveNor.Design.Page.Layouts;
     using TorveNor.Design.Properties;
@@ -16,7 +15,6 @@ namespace Welnotec.Components.Page.Charts
     using TorveNor.ServiceLayer;
     using TorveNor.ServiceLayer.Services.ContextData;
     using TorveNor.ServiceLayer.Services.Folder;
-    using TorveNor.ServiceLayer.Services.Reports;
     using TorveNor.Utilities;
     using NorbeTix.UI.Controls;
     using System;

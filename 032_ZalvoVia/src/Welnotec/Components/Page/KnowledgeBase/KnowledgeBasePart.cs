@@ -1,7 +1,6 @@
 using NorbeTix.UI.Controls;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Properties;
-using TorveNor.Design.Form.Controls;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.Design;
 

@@ -17,8 +17,6 @@ using NorbeTix.UI.Controls.Matrix;
 using Welnotec.Components.Page.ReportViewer;
 using System.Xml.Linq;
 using TorveNor.Design.Page.Layouts;
-using TorveNor.Design.Form.Infrastructure;
-using TorveNor.Data.Query;
 using System.Diagnostics.CodeAnalysis;
 using TorveNor.Design;
 using TorveNor.Utilities;

@@ -2,7 +2,6 @@ using NorbeTix.UI.Controls;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
-using TorveNor.Design.ViewObjects;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 

@@ -1,4 +1,3 @@
-using TorveNor.Design.Form.Widgets;
 
 namespace Welnotec.Designers.Forms.Containers
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Windows;
-using System.Windows.Media;
 using TorveNor;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.ConfigurationStorage.Attributes;
@@ -10,11 +9,9 @@ using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer.Services.Image;
 using TorveNor.Utilities;
 using NorbeTix.UI.Forms;
-using NorbeTix.UI.Rendering;
 using NorbeTix.UI.Utilities;
 using Welnotec.Components;
 using System.Linq;
-using NorbeTix.UI.Attributes;
 
 namespace Welnotec.Designers.Forms.Containers
 {
@@ -301,6 +298,12 @@ namespace Welnotec.Designers.Forms.Containers
 			}
 		}
 		
+		/// <summary>
+		/// The css classes the surface offers, to pick the container's class from.
+		/// </summary>
+		[PropertyHidden]
+		public string[] CssClassList => Surface?.CssClassList;
+
 		[ClientOption]
 		[WritableValue]
 		[PropertyClassification(-5, "Css Class", "View")]

@@ -35,7 +35,7 @@ namespace Welnotec.Designers.Forms.Containers
         private HeaderContainerBorder headerBorderType = HeaderContainerBorder.Full;
         private SilverContainerBackgroundType headerBackgroundType = SilverContainerBackgroundType.Color;
         private SilverContainerBackgroundAlignmentX headerBackgroundAlignmentX = SilverContainerBackgroundAlignmentX.Center;
-        private SilverContainerBackgroundAlignmentY headerBackgroundAlignmentY = SilverContainerBackgroundAlignmentY.Middle;
+        private SilverContainerBackgroundAlignmentY headerBackgroundAlignmentY = SilverContainerBackgroundAlignmentY.Center;
         private bool headerBackgroundStretch = false;
         private DesignerColor headerBackgroundColor = new DesignerColor { ColorName = "#FFFFFF" };
         private DesignerColor headerBorderColor = new DesignerColor { ColorName = "#C2C2C2" };
@@ -54,7 +54,7 @@ namespace Welnotec.Designers.Forms.Containers
         private DesignerColor contentBackgroundColor = new DesignerColor { ColorName = "#FFFFFF" };
         private DesignerColor contentBorderColor = new DesignerColor { ColorName = "#C2C2C2" };
         private SilverContainerBackgroundAlignmentX contentBackgroundAlignmentX = SilverContainerBackgroundAlignmentX.Center;
-        private SilverContainerBackgroundAlignmentY contentBackgroundAlignmentY = SilverContainerBackgroundAlignmentY.Middle;
+        private SilverContainerBackgroundAlignmentY contentBackgroundAlignmentY = SilverContainerBackgroundAlignmentY.Center;
         private bool contentBackgroundStretch = false;
         private double contentBorderWidth = 1;
         private ImageInfo contentBackgroundImage;

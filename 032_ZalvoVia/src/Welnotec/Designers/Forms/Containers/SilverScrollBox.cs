@@ -4,7 +4,6 @@ namespace Welnotec.Designers.Forms.Containers
 
     using System;
     using System.Linq;
-    using NorbeTix.UI.Controls.Containers;
     using NorbeTix.UI.Forms;
     using TorveNor.Design.ConfigurationStorage;
     using TorveNor.Design.Page;

@@ -2,7 +2,6 @@ namespace Welnotec.Designers.Forms.Containers
 {
     #region
 
-    using NorbeTix.UI.Controls.Containers;
     using NorbeTix.UI.Forms;
     using TorveNor.Design.ConfigurationStorage;
     using TorveNor.Design.ConfigurationStorage.Attributes;

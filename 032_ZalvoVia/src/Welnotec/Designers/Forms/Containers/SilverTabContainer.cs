@@ -12,7 +12,6 @@ using NorbeTix.UI.Core.FormDesignerModel;
 using System.Linq;
 using System.ComponentModel;
 using Welnotec.Components;
-using Silverdark.Controls;
 
 namespace Welnotec.Designers.Forms.Containers
 {

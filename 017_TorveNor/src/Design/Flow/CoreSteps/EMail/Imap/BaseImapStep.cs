@@ -6,10 +6,7 @@ using Rebex.Net;
 using Rebex.Mail;
 using System;
 using System.Linq;
-using Decisions.Streaming;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.Utilities.Caching;
-using TorveNor.Design.Flow.Service.Caching;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 
 namespace TorveNor.Design.Flow.CoreSteps.EMail.Imap

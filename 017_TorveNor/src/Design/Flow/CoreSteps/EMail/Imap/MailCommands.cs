@@ -7,10 +7,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Rebex.Net;
-using Decisions.Streaming;
 using TorveNor.Design.Flow.CoreSteps.Email;
 using TorveNor.ServiceLayer;
-using TorveNor.Design.AccessPolicies;
 using TorveNor.Design.Flow.Interface;
 using Rebex.Mail;
 

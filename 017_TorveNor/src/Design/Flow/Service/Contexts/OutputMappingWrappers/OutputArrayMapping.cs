@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Properties;
-using TorveNor.Design.Flow.Mapping.Validation;
 using Newtonsoft.Json;
 using TorveNor.Design.Properties.Internal;
 

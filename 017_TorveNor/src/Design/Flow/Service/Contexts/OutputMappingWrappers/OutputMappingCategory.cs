@@ -6,17 +6,13 @@ using TorveNor.Data.ORMapper;
 using TorveNor.Design.Flow.CoreSteps.System.CalculateValue;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.Service.Contexts.Common;
-using TorveNor.Design.Form.Common;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.Design.Properties.Internal;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
-using TorveNor.ServiceLayer.Services.Flow;
 using TorveNor.Utilities;
 using TorveNor.Utilities.Data;
-using TorveNor.Utilities.ExtensionMethods;
 using TorveNor.Design.Flow.Mapping.OutputImpl;
-using TorveNor.Design.Form.Common.InputCategories;
 using TorveNor.ServiceLayer;
 
 namespace TorveNor.Design.Flow.Service.Contexts.OutputMappingWrappers

@@ -2,7 +2,6 @@ using System.Linq;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Properties.Internal;
 using TorveNor.Utilities.Data;
-using TorveNor.Utilities.ExtensionMethods;
 using TorveNor.Design.Flow.Mapping.OutputImpl;
 
 namespace TorveNor.Design.Flow.Service.Contexts.OutputMappingWrappers

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Properties;
-using TorveNor.Utilities.ExtensionMethods;
 using TorveNor.Design.Flow.Mapping.OutputImpl;
 
 namespace TorveNor.Design.Flow.Service.Contexts.OutputMappingWrappers

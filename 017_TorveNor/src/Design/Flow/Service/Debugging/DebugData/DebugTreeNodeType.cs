@@ -9,5 +9,7 @@ namespace TorveNor.Design.Flow.Service.Debugging.DebugData
         Set,
         MatrixRule,
         Assignment,
+        Flow,
+        Rule,
     }
 }

@@ -1,7 +1,6 @@
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Services.ContextData;
-using TorveNor.ServiceLayer.Services.Memory;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
 using System;

@@ -1,13 +1,10 @@
 using System;
 using System.Runtime.Serialization;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.Design.Flow.Service.Debugging.DataProvider;
-using TorveNor.Design.ConfigurationStorage.Settings;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ClientEvents;
-using TorveNor.Design.Flow.Service.Debugging.DataProvider.Converters;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Utilities;

@@ -5,12 +5,9 @@ using TorveNor.ServiceLayer.Utilities;
 using System;
 using System.Linq;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.Design.Flow.Service.Debugging.DataProvider;
-using TorveNor.Design.ConfigurationStorage.Settings;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer.Services.ClientEvents;
-using TorveNor.Design.Flow.Service.Debugging.DataProvider.Converters;
 using TorveNor.Design.Properties.Attributes;
 
 namespace TorveNor.Design.Flow.Service.Debugging.DebugData

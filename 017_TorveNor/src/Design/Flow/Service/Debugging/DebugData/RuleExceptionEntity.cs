@@ -1,9 +1,7 @@
 namespace TorveNor.Design.Flow.Service.Debugging.DebugData
 {
     using TorveNor.ServiceLayer.Actions;
-    using TorveNor.ServiceLayer.Json;
     using TorveNor.ServiceLayer.Utilities;
-    using TorveNor.Utilities.Json;
     using System;
     using System.Collections.Generic;
 

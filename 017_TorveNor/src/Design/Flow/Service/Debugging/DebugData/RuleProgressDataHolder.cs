@@ -1,8 +1,6 @@
 namespace TorveNor.Design.Flow.Service.Debugging.DebugData
 {
     using System.Runtime.Serialization;
-    using TorveNor.ServiceLayer.Json;
-    using TorveNor.Utilities.Json;
 
     /// <summary>
     /// Wire payload for a rule's progress; Progress holds the polymorphic entries, which need the

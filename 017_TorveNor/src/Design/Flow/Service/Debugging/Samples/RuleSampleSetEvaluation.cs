@@ -1,4 +1,3 @@
-using TorveNor.RuleEngine;
 using System.Runtime.Serialization;
 
 namespace TorveNor.Design.Flow.Service.Debugging.Samples

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using TorveNor.Data.ORMapper;
-using TorveNor.ServiceLayer.Services.Security;
 using Newtonsoft.Json;
 
 namespace TorveNor.Design.Flow.Service.Debugging.Samples

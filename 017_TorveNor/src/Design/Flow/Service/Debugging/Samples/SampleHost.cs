@@ -1,6 +1,5 @@
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.Service.Edit;
-using TorveNor.Design.Flow.Service.Resembly;
 using TorveNor.ServiceLayer.Utilities;
 using System;
 using System.Runtime.Serialization;

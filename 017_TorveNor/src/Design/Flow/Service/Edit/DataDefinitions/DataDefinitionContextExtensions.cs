@@ -11,7 +11,6 @@ using TorveNor.Design.Flow.Service.Contexts;
 using TorveNor.Design.Flow.Service.Debugging.Samples;
 using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer;
-using TorveNor.ServiceLayer.Actions.ContextActions;
 using TorveNor.ServiceLayer.Services.ClientEvents;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.Folder;

@@ -6,7 +6,6 @@ using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.Service.Debugging.Samples;
 using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer;
-using TorveNor.ServiceLayer.Services.Caching;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.ContextData;
 using System;
@@ -16,7 +15,6 @@ using TorveNor.Design.Flow.CoreSteps;
 using TorveNor.Design.Flow.Service.Edit.InputData.ContextProviders;
 using TorveNor.Design.Flow.Service.Edit.InputData.DisplayData;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.Utilities.Context;
 using TorveNor.Utilities.Data;
 
 namespace TorveNor.Design.Flow.Service.Edit.InputData

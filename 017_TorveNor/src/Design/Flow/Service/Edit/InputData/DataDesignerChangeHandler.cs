@@ -1,9 +1,5 @@
-using TorveNor.Design.Flow.Service.Debugging.RuleTesting;
 using TorveNor.Design.Flow.Service.Edit.Mapping;
-using TorveNor.Design.Flow.Service.Edit.Mapping.InformationPanel;
 using TorveNor.Design.Properties;
-using TorveNor.Design.Validation;
-using TorveNor.Design.ViewModels;
 using TorveNor.ServiceLayer.Services.ClientEvents;
 using System;
 using System.ComponentModel;

@@ -1,7 +1,6 @@
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.Service.Debugging;
 using TorveNor.Design.Properties;
-using TorveNor.ServiceLayer.Services.Caching;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities.Data;

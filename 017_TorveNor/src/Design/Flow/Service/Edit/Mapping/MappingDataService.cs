@@ -6,7 +6,6 @@ using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.Mapping.SelectValue;
 using TorveNor.Design.Flow.Service.Edit.DataDefinitions;
 using TorveNor.ServiceLayer.Services.ContextData;
-using TorveNor.ServiceLayer.Services.Contexts;
 using TorveNor.Utilities;
 using TorveNor.Utilities.Data;
 using TorveNor.Design.Properties;

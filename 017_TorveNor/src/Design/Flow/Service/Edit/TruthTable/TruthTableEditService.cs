@@ -9,9 +9,6 @@ using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services.ClientEvents;
 using TorveNor.ServiceLayer.Services.ContextData;
-using TorveNor.ServiceLayer.Services.Contexts;
-using TorveNor.ServiceLayer.Services.Contexts.Attributes;
-using TorveNor.ServiceLayer.Services.Sampling;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
 

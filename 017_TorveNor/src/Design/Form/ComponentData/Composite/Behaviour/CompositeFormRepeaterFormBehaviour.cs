@@ -2,13 +2,8 @@ using System.Linq;
 using TorveNor.ComponentData;
 using TorveNor.Design.Form.ComponentData.Composite.ActionControls;
 using TorveNor.Design.Form.ComponentData.Composite.DesignDriven.BehaviourBased.Button;
-using TorveNor.Design.Form.ComponentData.Composite.DesignDriven.BehaviourBased.DataRepeater;
-using TorveNor.Design.Form.ComponentData.Composite.DesignDriven.LookAndFeelBased.DataRepeater;
-using TorveNor.Design.Form.ComponentData.Composite.DesignDriven.LookAndFeelBased.DataRepeater.DataTemplateFactories;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
-using NorbeTix.DesignerControls.SilverFormDesignerStyleControls;
 using NorbeTix.UI.Core.FormDesignerModel;
-using NorbeTix.UI.Core.FormDesignerModel.DataRepeater;
 using Welnotec.Components;
 
 namespace TorveNor.Design.Form.ComponentData.Composite.Behaviour

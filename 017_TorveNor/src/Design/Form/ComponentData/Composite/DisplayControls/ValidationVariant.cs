@@ -1,9 +1,7 @@
-using TorveNor.Design.Form.ComponentData.Attributes;
 using TorveNor.Design.Form.ComponentData.Composite.DesignDriven.LookAndFeelBased;
 using NorbeTix.UI.Core.FormDesignerModel;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Form.ComponentData.Composite.DesignDriven.BehaviourBased;
-using TorveNor.Design.Messages;
 using TorveNor.ComponentData;
 namespace TorveNor.Design.Form.ComponentData.Composite.DisplayControls
 {

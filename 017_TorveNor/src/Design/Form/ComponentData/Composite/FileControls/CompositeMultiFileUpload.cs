@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Welnotec.Components;
-using TorveNor.Design.Form.Model;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Flow.Mapping;
 using System.Xml.Serialization;

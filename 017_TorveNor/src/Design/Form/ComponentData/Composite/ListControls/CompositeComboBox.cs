@@ -1,6 +1,5 @@
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Properties;
-using TorveNor.ServiceLayer.Services.CustomValues;
 using Welnotec.Components;
 
 namespace TorveNor.Design.Form.ComponentData.Composite.ListControls

@@ -2,12 +2,9 @@ using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Form.ComponentData;
 using TorveNor.Design.Form.ComponentData.Composite.DesignDriven.LookAndFeelBased.ListField;
-using TorveNor.Design.Form.ComponentData.Designer;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
-using TorveNor.Preview;
 using Welnotec.Components;
-using Welnotec.Components.Interfaces;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 

@@ -2,7 +2,6 @@ using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow.CoreSteps;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
-using TorveNor.Design.Reports;
 using TorveNor.Design.Report.Service.Utils;
 using TorveNor.Data.ORMapper;
 using TorveNor.Utilities;

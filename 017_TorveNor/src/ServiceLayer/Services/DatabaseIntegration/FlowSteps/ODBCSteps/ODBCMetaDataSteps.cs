@@ -3,7 +3,6 @@ using TorveNor.Utilities.Data;
 using System.Data;
 using System.Data.Odbc;
 using System.Linq;
-using TorveNor.Tools;
 using TorveNor.Data.ORMapper;
 using TorveNor.Data.ORMapper.DatabaseDrivers;
 using TorveNor.Design.Flow.CoreSteps.StandardSteps;

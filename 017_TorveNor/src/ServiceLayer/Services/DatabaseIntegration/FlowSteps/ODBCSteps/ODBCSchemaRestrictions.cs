@@ -1,8 +1,6 @@
 using TorveNor.Data.ORMapper;
-using TorveNor.Data.ORMapper.ConnectionStrings;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow;
-using TorveNor.ServiceLayer.Services.Cryptography;
 using System.Runtime.Serialization;
 
 

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using TorveNor.Data.ORMapper;
-using TorveNor.ServiceLayer.Services.CompositeApplication;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;

@@ -2,19 +2,11 @@ using System.ComponentModel;
 using System.Runtime.Serialization;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Flow;
-using TorveNor.Data.Info;
-using TorveNor.Design.ReportViews.SAL;
-using TorveNor.ServiceLayer.Services.Context;
 using TorveNor.Design.Properties.Attributes;
-using TorveNor.Design.DataDesigner.Edit.ListActions;
-using TorveNor.Design.DataDesigner.Edit;
-using TorveNor.Design.Flow.Service.Context.DataDesigner;
 using TorveNor.ServiceLayer.Services.Folder;
-using TorveNor.Design.Properties.Providers.Designer;
 using TorveNor.ServiceLayer.Utilities;
 using System.Runtime.CompilerServices;
 using TorveNor.ServiceLayer.Services.Image;
-using TorveNor.Design.Properties.Attributes.Validation;
 
 
 namespace TorveNor.Design.Flow.Service.Edit.InputData.ContextProviders

@@ -1,7 +1,6 @@
 using System;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Flow;
-using TorveNor.Design.Flow.Service.DataDesigner;
 using TorveNor.ServiceLayer.Actions;
 
 namespace TorveNor.Design.Flow.Service.Edit.InputData.ContextProviders

@@ -1,5 +1,4 @@
 using System;
-using TorveNor.Design.FlowGraph.Sprites;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Flow;
 

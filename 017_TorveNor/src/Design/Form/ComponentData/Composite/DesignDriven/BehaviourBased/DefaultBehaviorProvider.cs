@@ -1,5 +1,4 @@
 using TorveNor.ComponentData;
-using TorveNor.ComponentData.Attributes;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 
 

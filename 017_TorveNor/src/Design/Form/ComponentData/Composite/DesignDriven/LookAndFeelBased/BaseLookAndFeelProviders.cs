@@ -8,7 +8,6 @@ using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities.Data;
-using TorveNor.Utilities.ObjectTraversal;
 using System.Collections;
 using TorveNor.ComponentData;
 using TorveNor.Design.Form.ComponentData.Composite.DesignDriven.BehaviourBased;

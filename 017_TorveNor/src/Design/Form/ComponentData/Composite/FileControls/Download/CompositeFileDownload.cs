@@ -1,6 +1,5 @@
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.Design.Flow.Service.Metadata;
 using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Utilities.Data;

@@ -2,14 +2,9 @@ using TorveNor.ComponentData;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.Utilities.Data;
-using TorveNor.ServiceLayer.Actions.Form;
 using TorveNor.ServiceLayer.Services.ContextData;
-using TorveNor.ServiceLayer.Services.Form;
-using TorveNor.Utilities.Json.Providers;
 using Newtonsoft.Json.Linq;
 using TorveNor.Utilities;
-using TorveNor.Design.Form.ComponentData.Composite.DesignDriven.LookAndFeelBased.Tree;
-using TorveNor.Design.Form.ComponentData.Composite.DesignDriven.BehaviourBased.Repeater;
 using Welnotec.Components;
 
 namespace TorveNor.Design.Form.ComponentData.Composite.DesignDriven.BehaviourBased.Button

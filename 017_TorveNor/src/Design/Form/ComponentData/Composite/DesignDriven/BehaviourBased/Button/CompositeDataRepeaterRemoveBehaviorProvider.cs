@@ -1,8 +1,6 @@
 using TorveNor.ComponentData;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Utilities.Data;
-using TorveNor.Design.Form.ComponentData.Composite.DesignDriven.LookAndFeelBased.Tree;
-using TorveNor.Design.Form.ComponentData.Composite.DesignDriven.LookAndFeelBased.Repeater.RepeaterBaseProviders;
 using Welnotec.Components;
 
 namespace TorveNor.Design.Form.ComponentData.Composite.DesignDriven.BehaviourBased.Button

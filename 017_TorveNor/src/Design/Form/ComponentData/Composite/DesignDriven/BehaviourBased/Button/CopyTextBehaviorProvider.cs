@@ -8,7 +8,6 @@ using NorbeTix;
 using NorbeTix.UI.Core.FormDesignerModel;
 using NorbeTix.UI.Forms;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.Design.ConfigurationStorage.Attributes.Validations;
 using System.Text.Json.Serialization;
 
 namespace TorveNor.Design.Form.ComponentData.Composite.DesignDriven.BehaviourBased.Button

@@ -12,7 +12,6 @@ using TorveNor.Design.Flow.Mapping;
 using System.Text.Json.Serialization;
 using Welnotec.Components;
 using NorbeTix.UI.Forms;
-using TorveNor.Design.ConfigurationStorage.Attributes.Validations;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
 using TorveNor.Utilities.Data;

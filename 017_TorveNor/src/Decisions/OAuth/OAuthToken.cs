@@ -1,0 +1,6 @@
+namespace Decisions.OAuth
+{
+    public class OAuthToken : TorveNor.ServiceLayer.AbstractFolderEntity
+    {
+    }
+}

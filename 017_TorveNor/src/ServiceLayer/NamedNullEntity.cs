@@ -1,0 +1,9 @@
+using System;
+using TorveNor.Data.ORMapper;
+
+namespace TorveNor.ServiceLayer
+{
+    public class NamedNullEntity
+    {
+    }
+}

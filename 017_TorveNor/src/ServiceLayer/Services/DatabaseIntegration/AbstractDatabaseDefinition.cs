@@ -1,0 +1,119 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.Serialization;
+using TorveNor.Data.ORMapper;
+using TorveNor.Data.ORMapper.DatabaseDrivers;
+using TorveNor.Design.ConfigurationStorage.Attributes;
+using TorveNor.ServiceLayer.Services.DatabaseIntegration.DefinitionServices;
+using TorveNor.ServiceLayer.Services.Folder;
+using TorveNor.ServiceLayer.Utilities;
+
+namespace TorveNor.ServiceLayer.Services.DatabaseIntegration
+{
+    /// <summary>
+    /// Base for what is defined on an integrated database: tables, views, queries, stored
+    /// procedures and relationships. A definition lives in the database's folder, whose
+    /// DatabaseData extension holds the connection; definitions that return data get a data
+    /// structure in their types folder, tied to them by DefinitionId.
+    /// </summary>
+    [DataContract]
+    [Writable]
+    [Exportable]
+    public abstract class AbstractDatabaseDefinition : AbstractFolderEntity, IExportable
+    {
+        [ORMPrimaryKeyField]
+        [WritableValue]
+        private string definitionId;
+
+        [ORMField]
+        [WritableValue]
+        private bool canBeLookup;
+
+        [DataMember]
+        public string DefinitionId
+        {
+            get { return definitionId; }
+            set { definitionId = value; }
+        }
+
+        /// <summary>
+        /// Whether the definition may feed lookup lists (see DBLookupListProvider).
+        /// </summary>
+        [DataMember]
+        public virtual bool CanBeLookup
+        {
+            get { return canBeLookup; }
+            set { canBeLookup = value; }
+        }
+
+        /// <summary>
+        /// The connection settings kept on the database folder; null when the folder is gone.
+        /// </summary>
+        public DatabaseData GetDatabaseData()
+        {
+            Folder.Folder folder = GetFolder();
+            return folder == null ? null : folder.GetExtensionData<DatabaseData>();
+        }
+
+        /// <summary>
+        /// The name of the database folder, which is the connection name.
+        /// </summary>
+        public string DatabaseName
+        {
+            get
+            {
+                Folder.Folder folder = GetFolder();
+                return folder == null ? null : folder.EntityName;
+            }
+        }
+
+        public DataBaseTypeEnum DBType
+        {
+            get { return GetDatabaseData().DBType; }
+        }
+
+        public string ConnectionString
+        {
+            get { return GetDatabaseData().ConnectionString; }
+        }
+
+        public string AgentId
+        {
+            get { return GetDatabaseData().AgentId; }
+        }
+
+        public IORMDatabaseInterface GetDriver()
+        {
+            DatabaseData data = GetDatabaseData();
+            return DatabaseDriversInfo.GetDriver(data.DBType, data.ConnectionString, EntityFolderID);
+        }
+
+        /// <summary>
+        /// The folder that holds the data structures made for definitions of this kind.
+        /// </summary>
+        protected abstract Folder.Folder GetTypesFolder();
+
+        /// <summary>
+        /// Adds the definition's data structure and the record tying it to the definition.
+        /// </summary>
+        public virtual IORMEntity[] GetExportEntities(IORMEntity[] entities)
+        {
+            List<IORMEntity> result = new List<IORMEntity>(entities ?? new IORMEntity[0]);
+            if (string.IsNullOrEmpty(definitionId))
+            {
+                return result.ToArray();
+            }
+            DatabaseDefinitionType definitionType = DatabaseDefinitionsHelper.GetDefitionType(definitionId);
+            if (definitionType != null)
+            {
+                result.Add(definitionType);
+                Design.DataStructure.DefinedDataStructure dataStructure = DatabaseDefinitionsHelper.GetDefinedDataStructureById(definitionId, false);
+                if (dataStructure != null)
+                {
+                    result.Add(dataStructure);
+                }
+            }
+            return result.ToArray();
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+using TorveNor.Data.ORMapper;
+
+namespace TorveNor.ServiceLayer.Services.DatabaseIntegration
+{
+    public class DatabaseViewDefinition : AbstractFolderEntity
+    {
+    }
+}

@@ -1,0 +1,972 @@
+using System;
+using System.Runtime.Serialization;
+using TorveNor.Data.ORMapper;
+using TorveNor.Design.Flow.CoreSteps;
+using TorveNor.Design.Properties;
+using TorveNor.ServiceLayer.Services.Accounts;
+
+namespace TorveNor.ServiceLayer.Services.Portal
+{
+    /// <summary>
+    /// Settings of the user portal: appearance, default pages and folders, account and password
+    /// rules, number and date formats, editors and notifications. One stored instance, read through
+    /// ModuleSettingsAccessor&lt;PortalSettings&gt;.
+    /// </summary>
+    [DataContract]
+    [ORMEntity("portal_settings")]
+    public class PortalSettings : AbstractModuleSettings
+    {
+        /// <summary>
+        /// Configuration storage id of the built-in settings page of the settings folder.
+        /// </summary>
+        public const string DEFAULT_PAGE_ID = "PORTAL SETTINGS DEFAULT PAGE";
+
+        [ORMField]
+        private string theme;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Appearance" }, "Theme", 0)]
+        public string Theme
+        {
+            get { return theme; }
+            set { theme = value; }
+        }
+
+        [ORMField]
+        private byte[] logo;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Appearance" }, "Logo", 1)]
+        public byte[] Logo
+        {
+            get { return logo; }
+            set { logo = value; }
+        }
+
+        [ORMField]
+        private string sloganText = "";
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Appearance" }, "Slogan Text", 2)]
+        public string SloganText
+        {
+            get { return sloganText; }
+            set { sloganText = value; }
+        }
+
+        [ORMField]
+        private string defaultWebPageTitle = "Decisions";
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Appearance" }, "Default Web Page Title", 3)]
+        public string DefaultWebPageTitle
+        {
+            get { return defaultWebPageTitle; }
+            set { defaultWebPageTitle = value; }
+        }
+
+        [ORMField]
+        private string browsePageName = "Decisions";
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Appearance" }, "Browser Page Name", 4)]
+        public string BrowsePageName
+        {
+            get { return browsePageName; }
+            set { browsePageName = value; }
+        }
+
+        [ORMField]
+        private string myTasksNodeName = "My Tasks";
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Appearance" }, "My Tasks Node Name", 5)]
+        public string MyTasksNodeName
+        {
+            get { return myTasksNodeName; }
+            set { myTasksNodeName = value; }
+        }
+
+        [ORMField]
+        private InstanceNameVisibility showInstanceName = InstanceNameVisibility.MultiTenant;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Appearance" }, "Show Instance Name", 6)]
+        public InstanceNameVisibility ShowInstanceName
+        {
+            get { return showInstanceName; }
+            set { showInstanceName = value; }
+        }
+
+        [ORMField]
+        private bool showHomeFolder = true;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Appearance" }, "Show Home Folder", 7)]
+        public bool ShowHomeFolder
+        {
+            get { return showHomeFolder; }
+            set { showHomeFolder = value; }
+        }
+
+        [ORMField]
+        private bool showDashboardsNode = true;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Appearance" }, "Show Dashboards Node", 8)]
+        public bool ShowDashboardsNode
+        {
+            get { return showDashboardsNode; }
+            set { showDashboardsNode = value; }
+        }
+
+        [ORMField]
+        private bool showDetailLinkOnErrorDialog = true;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Appearance" }, "Show Detail Link On Error Dialog", 9)]
+        public bool ShowDetailLinkOnErrorDialog
+        {
+            get { return showDetailLinkOnErrorDialog; }
+            set { showDetailLinkOnErrorDialog = value; }
+        }
+
+        [ORMField]
+        private bool showDeveloperLevelErrors;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Appearance" }, "Show Developer Level Errors", 10)]
+        public bool ShowDeveloperLevelErrors
+        {
+            get { return showDeveloperLevelErrors; }
+            set { showDeveloperLevelErrors = value; }
+        }
+
+        [ORMField]
+        private bool showDevelopmentActions;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Appearance" }, "Show Development Actions", 11)]
+        public bool ShowDevelopmentActions
+        {
+            get { return showDevelopmentActions; }
+            set { showDevelopmentActions = value; }
+        }
+
+        [ORMField]
+        private bool showAcctImpersonationAction;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Appearance" }, "Show Account Impersonation Action", 12)]
+        public bool ShowAcctImpersonationAction
+        {
+            get { return showAcctImpersonationAction; }
+            set { showAcctImpersonationAction = value; }
+        }
+
+        [ORMField]
+        private bool showInviteAction = true;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Appearance" }, "Show Invite Action", 13)]
+        public bool ShowInviteAction
+        {
+            get { return showInviteAction; }
+            set { showInviteAction = value; }
+        }
+
+        [ORMField]
+        private bool showContactOrder;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Appearance" }, "Show Contact Order", 14)]
+        public bool ShowContactOrder
+        {
+            get { return showContactOrder; }
+            set { showContactOrder = value; }
+        }
+
+        [ORMField]
+        private bool showSubmitFeedback;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Appearance" }, "Show Submit Feedback", 15)]
+        public bool ShowSubmitFeedback
+        {
+            get { return showSubmitFeedback; }
+            set { showSubmitFeedback = value; }
+        }
+
+        [ORMField]
+        private string submitFeedbackAddress;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Appearance" }, "Submit Feedback Address", 16)]
+        public string SubmitFeedbackAddress
+        {
+            get { return submitFeedbackAddress; }
+            set { submitFeedbackAddress = value; }
+        }
+
+        [ORMField]
+        private string helpDocumenationPage;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Appearance" }, "Help Documentation Page", 17)]
+        public string HelpDocumenationPage
+        {
+            get { return helpDocumenationPage; }
+            set { helpDocumenationPage = value; }
+        }
+
+        [ORMField]
+        private ChromeSetting newWindowStyle;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Appearance" }, "New Window Style", 18)]
+        public ChromeSetting NewWindowStyle
+        {
+            get { return newWindowStyle; }
+            set { newWindowStyle = value; }
+        }
+
+        [ORMField]
+        private int defaultEditorWidth;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Appearance" }, "Default Editor Width", 19)]
+        public int DefaultEditorWidth
+        {
+            get { return defaultEditorWidth; }
+            set { defaultEditorWidth = value; }
+        }
+
+        [ORMField]
+        private int defaultEditorHeight;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Appearance" }, "Default Editor Height", 20)]
+        public int DefaultEditorHeight
+        {
+            get { return defaultEditorHeight; }
+            set { defaultEditorHeight = value; }
+        }
+
+        [ORMField]
+        private string navigateDefaultPageId;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Pages" }, "Default Page", 0)]
+        public string NavigateDefaultPageId
+        {
+            get { return navigateDefaultPageId; }
+            set { navigateDefaultPageId = value; }
+        }
+
+        [ORMField]
+        private string navigateDefaultHTMLPageId;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Pages" }, "Default HTML Page", 1)]
+        public string NavigateDefaultHTMLPageId
+        {
+            get { return navigateDefaultHTMLPageId; }
+            set { navigateDefaultHTMLPageId = value; }
+        }
+
+        [ORMField]
+        private string navigateDefaultPageName;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Pages" }, "Default Page Name", 2)]
+        public string NavigateDefaultPageName
+        {
+            get { return navigateDefaultPageName; }
+            set { navigateDefaultPageName = value; }
+        }
+
+        [ORMField]
+        private bool showDefaultPage;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Pages" }, "Show Default Page", 3)]
+        public bool ShowDefaultPage
+        {
+            get { return showDefaultPage; }
+            set { showDefaultPage = value; }
+        }
+
+        [ORMField]
+        private bool showDefaultPageIfSystemPageSpecified;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Pages" }, "Show Default Page If System Page Specified", 4)]
+        public bool ShowDefaultPageIfSystemPageSpecified
+        {
+            get { return showDefaultPageIfSystemPageSpecified; }
+            set { showDefaultPageIfSystemPageSpecified = value; }
+        }
+
+        [ORMField]
+        private bool showDefaultPageIfUserPageSpecified;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Pages" }, "Show Default Page If User Page Specified", 5)]
+        public bool ShowDefaultPageIfUserPageSpecified
+        {
+            get { return showDefaultPageIfUserPageSpecified; }
+            set { showDefaultPageIfUserPageSpecified = value; }
+        }
+
+        [ORMField]
+        private bool showBrowseView = true;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Pages" }, "Show Browse View", 6)]
+        public bool ShowBrowseView
+        {
+            get { return showBrowseView; }
+            set { showBrowseView = value; }
+        }
+
+        [ORMField]
+        private bool showBrowsePageToAdministrators = true;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Pages" }, "Show Browse Page To Administrators", 7)]
+        public bool ShowBrowsePageToAdministrators
+        {
+            get { return showBrowsePageToAdministrators; }
+            set { showBrowsePageToAdministrators = value; }
+        }
+
+        [ORMField]
+        private string processViewPage;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Pages" }, "Process View Page", 8)]
+        public string ProcessViewPage
+        {
+            get { return processViewPage; }
+            set { processViewPage = value; }
+        }
+
+        [ORMField]
+        private string processViewPageName;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Pages" }, "Process View Page Name", 9)]
+        public string ProcessViewPageName
+        {
+            get { return processViewPageName; }
+            set { processViewPageName = value; }
+        }
+
+        [ORMField]
+        private string processViewPageWithParentProcessLink;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Pages" }, "Process View Page With Parent Process Link", 10)]
+        public string ProcessViewPageWithParentProcessLink
+        {
+            get { return processViewPageWithParentProcessLink; }
+            set { processViewPageWithParentProcessLink = value; }
+        }
+
+        [ORMField]
+        private string subProcessViewPage;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Pages" }, "Sub Process View Page", 11)]
+        public string SubProcessViewPage
+        {
+            get { return subProcessViewPage; }
+            set { subProcessViewPage = value; }
+        }
+
+        [ORMField]
+        private string subProcessViewPageWithParentProcessLink;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Pages" }, "Sub Process View Page With Parent Process Link", 12)]
+        public string SubProcessViewPageWithParentProcessLink
+        {
+            get { return subProcessViewPageWithParentProcessLink; }
+            set { subProcessViewPageWithParentProcessLink = value; }
+        }
+
+        [ORMField]
+        private string loginUserUIFlowId;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Pages" }, "Login User UI Flow", 13)]
+        public string LoginUserUIFlowId
+        {
+            get { return loginUserUIFlowId; }
+            set { loginUserUIFlowId = value; }
+        }
+
+        [ORMField]
+        private string defaultFolderId;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Folders" }, "Default Folder", 0)]
+        public string DefaultFolderId
+        {
+            get { return defaultFolderId; }
+            set { defaultFolderId = value; }
+        }
+
+        [ORMField]
+        private bool anyUserCreateRootFolder;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Folders" }, "Any User Can Create Root Folder", 1)]
+        public bool AnyUserCreateRootFolder
+        {
+            get { return anyUserCreateRootFolder; }
+            set { anyUserCreateRootFolder = value; }
+        }
+
+        [ORMField(typeof(StringArrayFieldConverter))]
+        private string[] groupsAllowedToCreateRootFolder;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Folders" }, "Groups Allowed To Create Root Folder", 2)]
+        public string[] GroupsAllowedToCreateRootFolder
+        {
+            get { return groupsAllowedToCreateRootFolder; }
+            set { groupsAllowedToCreateRootFolder = value; }
+        }
+
+        [ORMField]
+        private int searchFolderThreshold = 100;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Folders" }, "Search Folder Threshold", 3)]
+        public int SearchFolderThreshold
+        {
+            get { return searchFolderThreshold; }
+            set { searchFolderThreshold = value; }
+        }
+
+        [ORMField]
+        private int folderSearchResultLimit = 500;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Folders" }, "Folder Search Result Limit", 4)]
+        public int FolderSearchResultLimit
+        {
+            get { return folderSearchResultLimit; }
+            set { folderSearchResultLimit = value; }
+        }
+
+        [ORMField]
+        private int maxRecentItems = 10;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Folders" }, "Max Recent Items", 5)]
+        public int MaxRecentItems
+        {
+            get { return maxRecentItems; }
+            set { maxRecentItems = value; }
+        }
+
+        [ORMField]
+        private int groupAccountLimit = 100;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Folders" }, "Group Account Limit", 6)]
+        public int GroupAccountLimit
+        {
+            get { return groupAccountLimit; }
+            set { groupAccountLimit = value; }
+        }
+
+        [ORMField]
+        private bool disableTextSearch;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Folders" }, "Disable Text Search", 7)]
+        public bool DisableTextSearch
+        {
+            get { return disableTextSearch; }
+            set { disableTextSearch = value; }
+        }
+
+        [ORMField(typeof(StringArrayFieldConverter))]
+        private string[] extensionsNotAllowed;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Folders" }, "File Extensions Not Allowed", 8)]
+        public string[] ExtensionsNotAllowed
+        {
+            get { return extensionsNotAllowed; }
+            set { extensionsNotAllowed = value; }
+        }
+
+        [ORMField]
+        private string defaultEmailAddress;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Accounts" }, "Default Email Address", 0)]
+        public string DefaultEmailAddress
+        {
+            get { return defaultEmailAddress; }
+            set { defaultEmailAddress = value; }
+        }
+
+        [ORMField]
+        private bool allowSelfRegisterUsers;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Accounts" }, "Allow Self Register Users", 1)]
+        public bool AllowSelfRegisterUsers
+        {
+            get { return allowSelfRegisterUsers; }
+            set { allowSelfRegisterUsers = value; }
+        }
+
+        [ORMField]
+        private bool registeredUsersMustConfirm = true;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Accounts" }, "Registered Users Must Confirm", 2)]
+        public bool RegisteredUsersMustConfirm
+        {
+            get { return registeredUsersMustConfirm; }
+            set { registeredUsersMustConfirm = value; }
+        }
+
+        [ORMField]
+        private bool enableGuestAccount;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Accounts" }, "Enable Guest Account", 3)]
+        public bool EnableGuestAccount
+        {
+            get { return enableGuestAccount; }
+            set { enableGuestAccount = value; }
+        }
+
+        [ORMField]
+        private bool hideRememberMe;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Accounts" }, "Hide Remember Me", 4)]
+        public bool HideRememberMe
+        {
+            get { return hideRememberMe; }
+            set { hideRememberMe = value; }
+        }
+
+        [ORMField]
+        private bool lockSessionToIPAddress;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Accounts" }, "Lock Session To IP Address", 5)]
+        public bool LockSessionToIPAddress
+        {
+            get { return lockSessionToIPAddress; }
+            set { lockSessionToIPAddress = value; }
+        }
+
+        [ORMField]
+        private TimeSpan userSessionLength = TimeSpan.FromHours(8);
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Accounts" }, "User Session Length", 6)]
+        public TimeSpan UserSessionLength
+        {
+            get { return userSessionLength; }
+            set { userSessionLength = value; }
+        }
+
+        [ORMField]
+        private bool autoLockScreen;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Accounts" }, "Auto Lock Screen", 7)]
+        public bool AutoLockScreen
+        {
+            get { return autoLockScreen; }
+            set { autoLockScreen = value; }
+        }
+
+        [ORMField]
+        private TimeSpan autoLockTimeout = TimeSpan.FromMinutes(15);
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Accounts" }, "Auto Lock Timeout", 8)]
+        public TimeSpan AutoLockTimeout
+        {
+            get { return autoLockTimeout; }
+            set { autoLockTimeout = value; }
+        }
+
+        [ORMField]
+        private bool isAccountExpirationEnabled;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Accounts" }, "Account Expiration Enabled", 9)]
+        public bool IsAccountExpirationEnabled
+        {
+            get { return isAccountExpirationEnabled; }
+            set { isAccountExpirationEnabled = value; }
+        }
+
+        [ORMField]
+        private int passwordExpiresDays = 90;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Accounts" }, "Password Expires Days", 10)]
+        public int PasswordExpiresDays
+        {
+            get { return passwordExpiresDays; }
+            set { passwordExpiresDays = value; }
+        }
+
+        [ORMField]
+        private int minPasswordChars = 8;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Accounts" }, "Min Password Characters", 11)]
+        public int MinPasswordChars
+        {
+            get { return minPasswordChars; }
+            set { minPasswordChars = value; }
+        }
+
+        [ORMField]
+        private bool isUpperLowerCase;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Accounts" }, "Password Needs Upper And Lower Case", 12)]
+        public bool IsUpperLowerCase
+        {
+            get { return isUpperLowerCase; }
+            set { isUpperLowerCase = value; }
+        }
+
+        [ORMField]
+        private bool isNumber;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Accounts" }, "Password Needs Number", 13)]
+        public bool IsNumber
+        {
+            get { return isNumber; }
+            set { isNumber = value; }
+        }
+
+        [ORMField]
+        private bool isSymbole;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Accounts" }, "Password Needs Symbol", 14)]
+        public bool IsSymbole
+        {
+            get { return isSymbole; }
+            set { isSymbole = value; }
+        }
+
+        [ORMField(typeof(StringArrayFieldConverter))]
+        private string[] securityQuestionForAccount;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Accounts" }, "Security Questions For Account", 15)]
+        public string[] SecurityQuestionForAccount
+        {
+            get { return securityQuestionForAccount; }
+            set { securityQuestionForAccount = value; }
+        }
+
+        [ORMField]
+        private bool secureContactsInEditMode;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Contacts" }, "Secure Contacts In Edit Mode", 0)]
+        public bool SecureContactsInEditMode
+        {
+            get { return secureContactsInEditMode; }
+            set { secureContactsInEditMode = value; }
+        }
+
+        [ORMField]
+        private bool secureContactsInReadonlyMode;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Contacts" }, "Secure Contacts In Readonly Mode", 1)]
+        public bool SecureContactsInReadonlyMode
+        {
+            get { return secureContactsInReadonlyMode; }
+            set { secureContactsInReadonlyMode = value; }
+        }
+
+        [ORMField]
+        private bool includeAddressesInContactView = true;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Contacts" }, "Include Addresses In Contact View", 2)]
+        public bool IncludeAddressesInContactView
+        {
+            get { return includeAddressesInContactView; }
+            set { includeAddressesInContactView = value; }
+        }
+
+        [ORMField]
+        private bool allowAutoAdd;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Contacts" }, "Allow Auto Add", 3)]
+        public bool AllowAutoAdd
+        {
+            get { return allowAutoAdd; }
+            set { allowAutoAdd = value; }
+        }
+
+        [ORMField]
+        private string instanceDefaultCulture;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Formats" }, "Instance Default Culture", 0)]
+        public string InstanceDefaultCulture
+        {
+            get { return instanceDefaultCulture; }
+            set { instanceDefaultCulture = value; }
+        }
+
+        [ORMField]
+        private string systemTimeZone;
+
+        [DataMember]
+        [TimezonePicker]
+        [PropertyClassification(new string[] { "Formats" }, "System Time Zone", 1)]
+        public string SystemTimeZone
+        {
+            get { return systemTimeZone; }
+            set { systemTimeZone = value; }
+        }
+
+        [ORMField]
+        private string defaultLanguage;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Formats" }, "Default Language", 2)]
+        public string DefaultLanguage
+        {
+            get { return defaultLanguage; }
+            set { defaultLanguage = value; }
+        }
+
+        [ORMField]
+        private TranslateStrings translation = TranslateStrings.No;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Formats" }, "Translation", 3)]
+        public TranslateStrings Translation
+        {
+            get { return translation; }
+            set { translation = value; }
+        }
+
+        [ORMField]
+        private NumberFormatSource numberFormatSource = NumberFormatSource.UseCultureDefault;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Formats" }, "Number Format Source", 4)]
+        public NumberFormatSource NumberFormatSource
+        {
+            get { return numberFormatSource; }
+            set { numberFormatSource = value; }
+        }
+
+        [ORMField]
+        private int defaultNumberDecimalDigits = 2;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Formats" }, "Default Number Decimal Digits", 5)]
+        public int DefaultNumberDecimalDigits
+        {
+            get { return defaultNumberDecimalDigits; }
+            set { defaultNumberDecimalDigits = value; }
+        }
+
+        [ORMField]
+        private bool useNumberGroupSeparator = true;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Formats" }, "Use Number Group Separator", 6)]
+        public bool UseNumberGroupSeparator
+        {
+            get { return useNumberGroupSeparator; }
+            set { useNumberGroupSeparator = value; }
+        }
+
+        [ORMField]
+        private string numberGroupSeparator = ",";
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Formats" }, "Number Group Separator", 7)]
+        public string NumberGroupSeparator
+        {
+            get { return numberGroupSeparator; }
+            set { numberGroupSeparator = value; }
+        }
+
+        [ORMField]
+        private DateFormats dateFormat = DateFormats.Default;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Formats" }, "Date Format", 8)]
+        public DateFormats DateFormat
+        {
+            get { return dateFormat; }
+            set { dateFormat = value; }
+        }
+
+        [ORMField]
+        private TimeFormats timeFormat = TimeFormats.Default;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Formats" }, "Time Format", 9)]
+        public TimeFormats TimeFormat
+        {
+            get { return timeFormat; }
+            set { timeFormat = value; }
+        }
+
+        [ORMField]
+        private bool autoSubmitEditorValue;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Editors" }, "Auto Submit Editor Value", 0)]
+        public bool AutoSubmitEditorValue
+        {
+            get { return autoSubmitEditorValue; }
+            set { autoSubmitEditorValue = value; }
+        }
+
+        [ORMField]
+        private bool autoSubmitEditorOnFirstType;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Editors" }, "Auto Submit Editor On First Type", 1)]
+        public bool AutoSubmitEditorOnFirstType
+        {
+            get { return autoSubmitEditorOnFirstType; }
+            set { autoSubmitEditorOnFirstType = value; }
+        }
+
+        [ORMField]
+        private bool autoSubmitEditorOnClear;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Editors" }, "Auto Submit Editor On Clear", 2)]
+        public bool AutoSubmitEditorOnClear
+        {
+            get { return autoSubmitEditorOnClear; }
+            set { autoSubmitEditorOnClear = value; }
+        }
+
+        [ORMField]
+        private int autoSubmitInterval = 1000;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Editors" }, "Auto Submit Interval", 3)]
+        public int AutoSubmitInterval
+        {
+            get { return autoSubmitInterval; }
+            set { autoSubmitInterval = value; }
+        }
+
+        [ORMField]
+        private TimeSpan notificationTimeout = TimeSpan.FromSeconds(5);
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Notifications" }, "Notification Timeout", 0)]
+        public TimeSpan NotificationTimeout
+        {
+            get { return notificationTimeout; }
+            set { notificationTimeout = value; }
+        }
+
+        [ORMField]
+        private TimeSpan notificationItemsTimeout = TimeSpan.FromSeconds(30);
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Notifications" }, "Notification Items Timeout", 1)]
+        public TimeSpan NotificationItemsTimeout
+        {
+            get { return notificationItemsTimeout; }
+            set { notificationItemsTimeout = value; }
+        }
+
+        [ORMField]
+        private bool allowUsersToOptOutOfNotifications;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Notifications" }, "Allow Users To Opt Out Of Notifications", 2)]
+        public bool AllowUsersToOptOutOfNotifications
+        {
+            get { return allowUsersToOptOutOfNotifications; }
+            set { allowUsersToOptOutOfNotifications = value; }
+        }
+
+        [ORMField]
+        private bool turnOffNotifyToMe;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Notifications" }, "Turn Off Notify To Me", 3)]
+        public bool TurnOffNotifyToMe
+        {
+            get { return turnOffNotifyToMe; }
+            set { turnOffNotifyToMe = value; }
+        }
+
+        [ORMField]
+        private bool notifyReportStructureChange = true;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Notifications" }, "Notify Report Structure Change", 4)]
+        public bool NotifyReportStructureChange
+        {
+            get { return notifyReportStructureChange; }
+            set { notifyReportStructureChange = value; }
+        }
+
+        /// <summary>
+        /// The time zone named by SystemTimeZone; an empty or unknown name gives the server's
+        /// local time zone.
+        /// </summary>
+        public TimeZoneInfo GetSystemTimeZone()
+        {
+            if (!string.IsNullOrEmpty(SystemTimeZone))
+            {
+                try
+                {
+                    return TimeZoneInfo.FindSystemTimeZoneById(SystemTimeZone);
+                }
+                catch (TimeZoneNotFoundException)
+                {
+                }
+                catch (InvalidTimeZoneException)
+                {
+                }
+            }
+            return TimeZoneInfo.Local;
+        }
+
+        public override void BeforeSave()
+        {
+            EntityName = "Portal Settings";
+
+            base.BeforeSave();
+        }
+
+        public static PortalSettings GetSettings()
+        {
+            return ModuleSettingsAccessor<PortalSettings>.GetSettings();
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace TorveNor.ServiceLayer.Services.Relations
+{
+    public class Relation : TorveNor.ServiceLayer.AbstractFolderEntity
+    {
+    }
+}

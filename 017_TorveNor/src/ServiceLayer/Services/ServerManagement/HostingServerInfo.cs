@@ -1,0 +1,6 @@
+namespace TorveNor.ServiceLayer.Services.ServerManagement
+{
+    public class HostingServerInfo
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace TorveNor.ServiceLayer.Utilities
+{
+    public class ObjectsImporter
+    {
+    }
+}
