@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using Torsanix.DesignerRepository.Client.Service;
+using Decisions.DesignerRepository.Client.Service;
 using RalroRel.Areas.HtmlPage.Controllers;
 using RalroRel.Controllers;
 using RalroRel.Helpers;
@@ -157,7 +157,7 @@ namespace RalroRel
 		}
 		public void Configure( IApplicationBuilder app )
 		{
-			TorveNor.ServiceLayer.Utilities.TorsanixApplicationContext.Configure( app.ApplicationServices.GetRequiredService< Microsoft.AspNetCore.Http.IHttpContextAccessor >() );
+			TorveNor.ServiceLayer.Utilities.DecisionsApplicationContext.Configure( app.ApplicationServices.GetRequiredService< Microsoft.AspNetCore.Http.IHttpContextAccessor >() );
 			TorveNor.ServiceLayer.Settings dSettings = TorveNor.ServiceLayer.Settings.GetSettings();
 			if ( !string.IsNullOrEmpty( dSettings.SelfHostingVirtualDirectoryName ) )
 			{
@@ -210,7 +210,7 @@ namespace RalroRel
 
 			app.UseEndpoints( configure =>
 			{
-				configure.MapHub<TorveNor.Hubs.TorsanixAgentHub>( "/" + TorveNor.ServiceLayer.Settings.InstanceSettings.AppDomainName + "/TorsanixAgentHub" );
+				configure.MapHub<TorveNor.Hubs.DecisionsAgentHub>( "/" + TorveNor.ServiceLayer.Settings.InstanceSettings.AppDomainName + "/TorsanixAgentHub" );
 				configure.MapHub< TorveNor.Hubs.ClientEventsHub >( "/events" );
 			});
 
@@ -369,7 +369,7 @@ namespace RalroRel
 			services.AddSingleton<TorveNor.Design.Flow.Service.Debugging.MatrixRuleDebugService>();                        // Needed by the DebugController
 			services.AddSingleton<TorveNor.ServiceLayer.Services.PopularEntities.PopularEntitiesService>();                        // Needed by the DebugController
 			services.AddSingleton<TorveNor.ServiceLayer.Services.StyleSheet.CssService>();                        // Needed by the FolderCascadingMasterPageModule
-			services.AddSingleton<Torsanix.OAuth.OAuthTokenService>();                        // Needed by the Workflow Manager
+			services.AddSingleton<Decisions.OAuth.OAuthTokenService>();                        // Needed by the Workflow Manager
 			services.AddSingleton<TorveNor.ServiceLayer.Services.ClientEvents.ClientEventsService>();                        // Needed by the FlowController
 			services.AddSingleton<TorveNor.ServiceLayer.Services.ObjectLockService.ObjectLockService>();                        // Needed by the ObjectLockingController
 			services.AddSingleton<TorveNor.ServiceLayer.Services.Support.SupportService>();                        // Needed by the DesignerModel

@@ -35,6 +35,11 @@ namespace TorveNor.ServiceLayer
         public bool HideSystemValidationWarning { get; set; }
         public bool UseLuceneFullTextSearch { get; set; }
         public bool NoLockReads { get; set; }
+
+        /// <summary>
+        /// While on, designs may not be created, edited or deleted on this server.
+        /// </summary>
+        public bool DeploymentLockEnabled { get; set; }
         public string AllowedIPAddresses { get; set; }
         public string DeniedIPAddresses { get; set; }
 

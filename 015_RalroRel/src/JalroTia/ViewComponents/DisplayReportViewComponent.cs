@@ -48,7 +48,7 @@ namespace JalroTia.ViewComponents
             // This GUID is separate from the model's ComponentId, so the two never match.
             ViewBag.ComponentID = Guid.NewGuid();
             ViewBag.IsDrill = false;
-            return View(Helpers.GetView(this.deviceUtilities, "~/Areas/HtmlPage/Views/Page/_DisplayReport.cshtml"), displayReport);
+            return View(RalroRel.Helpers.Helpers.GetView(this.deviceUtilities, "~/Areas/HtmlPage/Views/Page/_DisplayReport.cshtml"), displayReport);
         }
     }
 }

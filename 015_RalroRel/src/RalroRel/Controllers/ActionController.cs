@@ -398,7 +398,7 @@ namespace RalroRel.Controllers
             }
         }
 
-        public void ProcessMultipleDownloadFileAction(System.Web.Mvc.FormCollection formCollection)
+        public void ProcessMultipleDownloadFileAction(IFormCollection formCollection)
         {
             string actionUniqueId = HttpUtility.UrlDecode(formCollection["actionUniqueId"]);
             EntityAction[] entityInfos = JsonConvert.DeserializeObject<EntityAction[]>(HttpUtility.HtmlDecode(formCollection["entities"]));

@@ -88,7 +88,7 @@ namespace RalroRel.Utilities
         private bool LoadForceMobilePortal()
         {
             var portalUser = contextHolder.GetCurrentUserContext();
-            return portalUser != null && portalUser.DisplayType == DisplayType.Mobile;
+            return portalUser != null && portalUser.DisplayType == DisplayType.HtmlMobile;
         }
 
         /// <summary>
@@ -97,7 +97,7 @@ namespace RalroRel.Utilities
         private bool LoadForceTabletPortal()
         {
             var portalUser = contextHolder.GetCurrentUserContext();
-            return portalUser != null && portalUser.DisplayType == DisplayType.Tablet;
+            return portalUser != null && portalUser.DisplayType == DisplayType.HtmlTablet;
         }
 
         /// <summary>

@@ -149,7 +149,7 @@ namespace TorveNor.Data.Messaging
             // onto the returned message.
             string leaseId = SequentialGuid.NewGuid().ToString();
             var conditions = messageConditions;
-            if (messageFetchType == MessageFetchType.Normal || messageFetchType == MessageFetchType.LockMessageWithAutoUnlock)
+            if (messageFetchType == MessageFetchType.LockMessage || messageFetchType == MessageFetchType.LockMessageWithAutoUnlock)
             {
                 var entity = orm.GetLeasedEntity(leaseId, handlerId, conditions, DateUtilities.Now().Add(TimeSpan.FromSeconds(q.config.LeaseTimeInSeconds)));
                 if (entity != null)
@@ -202,7 +202,7 @@ namespace TorveNor.Data.Messaging
 			if (afterSequence != null)
 				conds.Add(new FieldWhereCondition("sequence", QueryMatchType.GreaterThan, afterSequence));
 			LocalMessageStorage[] entities = null;
-			if (messageFetchType == MessageFetchType.Normal || messageFetchType == MessageFetchType.LockMessageWithAutoUnlock)
+			if (messageFetchType == MessageFetchType.LockMessage || messageFetchType == MessageFetchType.LockMessageWithAutoUnlock)
 			{
 				entities = orm.GetLeasedEntities(leaseId, handlerId, conds.ToArray(), DateUtilities.Now().Add(TimeSpan.FromSeconds(q.config.LeaseTimeInSeconds)), count);
 			}

@@ -23,7 +23,7 @@ namespace TorveNor.Data.Messaging
 			this.overrideName = overrideName ?? config.EntityName;
 			// Memory and Local select the in-memory and file stores; every other storage type uses
 			// the database.
-			if (config.StorageType == StorageType.Memory)
+			if (config.StorageType == StorageType.InMemory)
 				this.impl = new MemoryLocalQueue(this);
 			else if (config.StorageType == StorageType.Local)
 				this.impl = new FileLocalQueue(this);

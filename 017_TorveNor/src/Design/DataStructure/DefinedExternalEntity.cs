@@ -139,18 +139,18 @@ namespace TorveNor.Design.DataStructure
                 if (!string.IsNullOrEmpty(value))
                 {
                     // Update all fields that have the default label
-                    foreach (var field in this.Children ?? new DefinedDataTypeDataMember[0])
+                    foreach (var @field in this.Children ?? new DefinedDataTypeDataMember[0])
                     {
                         // Fields with no categories receive the new label; for example, when the
                         // label goes from "Data" to "Info", a field whose first category is "Data"
                         // becomes "Info".
-                        if (field.ClassificationCategories == null || field.ClassificationCategories.Length == 0)
+                        if (@field.ClassificationCategories == null || @field.ClassificationCategories.Length == 0)
                         {
-                            field.ClassificationCategories = new string[1] { value };
+                            @field.ClassificationCategories = new string[1] { value };
                         }
-                        else if (field.ClassificationCategories[0] == defaultEditCategoryLabel)
+                        else if (@field.ClassificationCategories[0] == defaultEditCategoryLabel)
                         {
-                            field.ClassificationCategories[0] = value;
+                            @field.ClassificationCategories[0] = value;
                         }
                     }
                 }

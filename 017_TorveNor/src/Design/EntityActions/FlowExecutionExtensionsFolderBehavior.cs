@@ -6,7 +6,6 @@ using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Design.Properties;
 using System.Runtime.Serialization;
-using TorveNor.ServiceLayer.Services.Account;
 using TorveNor.Design.Flow.Service.Execution;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.Utilities;

@@ -29,7 +29,6 @@ using Decisions.Office.Documents;
 using Decisions.Office.Documents.ExportReports;
 using Decisions.Cells;
 using TorveNor.ServiceLayer.Services.Assignments;
-using TorveNor.ServiceLayer.Services.Account;
 using System.IO;
 using Welnotec.Components;
 using Welnotec.Designers.Flows.Executioner;

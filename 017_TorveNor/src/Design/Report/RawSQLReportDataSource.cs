@@ -240,10 +240,10 @@ namespace TorveNor.Design.Report
                 {
                     // Descriptors without a name or type are skipped, and a repeated name keeps
                     // only its first occurrence.
-                    foreach (PlaceholderData field in FieldsToReturn.Where(f => f != null && !string.IsNullOrEmpty(f.DataName) && f.DataType != null))
+                    foreach (PlaceholderData @field in FieldsToReturn.Where(f => f != null && !string.IsNullOrEmpty(f.DataName) && f.DataType != null))
                     {
-                        if (!properties.Exists(f => f.Name == field.DataName))
-                            properties.Add(new ReportFieldData(TABLENAME, field.DataName, TypeUtilities.FindTypeByFullName(field.DataType.GetTypeName(), true)));
+                        if (!properties.Exists(f => f.Name == @field.DataName))
+                            properties.Add(new ReportFieldData(TABLENAME, @field.DataName, TypeUtilities.FindTypeByFullName(@field.DataType.GetTypeName(), true)));
                     }
                 }
 

@@ -393,7 +393,18 @@ namespace TorveNor.Design.Report
         [WritableValue]
         public ReportColumn[] Columns
         {
-            get { return this.columns ?? (this.columns = new ReportColumn[0]); }
+            get
+            {
+                if (this.columns == null)
+                    this.columns = new ReportColumn[0];
+                // Calculated fields read from storage do not know their report yet.
+                foreach (ReportColumn column in this.columns)
+                {
+                    if (column?.InlineField != null && column.InlineField.ReportDefinition != this)
+                        column.InlineField.ReportDefinition = this;
+                }
+                return this.columns;
+            }
             set
             {
                 this.columns = value ?? new ReportColumn[0];
@@ -483,7 +494,7 @@ namespace TorveNor.Design.Report
 
             // Each calculated column gets its own field name, so two columns of the same type do
             // not collide in the result rows.
-            string baseName = StringUtils.SplitCamelCaseString(inlineFieldType.Name, false);
+            string baseName = string.IsNullOrEmpty(inlineField.Name) ? StringUtils.SplitCamelCaseString(inlineFieldType.Name, false) : inlineField.Name;
             string name = baseName;
             int index = 1;
             while (this.Columns.Any(c => c.FieldData != null && c.FieldData.Name == name))
@@ -493,7 +504,12 @@ namespace TorveNor.Design.Report
             ReportFieldDataInfo fieldData = new ReportFieldDataInfo(new ReportFieldData(null, name, inlineField.DataType));
             ReportColumn column = new ReportColumn(fieldData)
             {
-                InlineField = inlineField
+                InlineField = inlineField,
+                Title = index > 1 ? name : inlineField.GetDefaultColumnTitle(),
+                CanSort = inlineField.GetCanSort(),
+                CanGroup = inlineField.GetCanGroup(),
+                CanFilter = inlineField.GetCanFilter(),
+                IsLink = inlineField.IsLink
             };
             this.Columns = this.Columns.Concat(new[] { column }).ToArray();
             return column;

@@ -11,8 +11,8 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
     using DataTypes;
     using Npgsql;
     using NpgsqlTypes;
-    using Utilities;
-    using Utilities.Data;
+    using TorveNor.Utilities;
+    using TorveNor.Utilities.Data;
     using LogConstants = ServiceLayer.LogConstants;
 
     public class PostgreSqlDatabase : AbstractDatabaseInterface, IRunScriptAfterCreate
@@ -248,7 +248,7 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
             npgsqlConnectionStringBuilder.Host = (string)parameters["Data Source"];
             if ((bool)parameters["Integrated Security"])
             {
-                npgsqlConnectionStringBuilder.IntegratedSecurity = true;
+                // Npgsql signs in with Kerberos/GSS itself when no password is given.
             }
             else
             {
@@ -726,7 +726,6 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
             list.Add(npgsqlConnectionStringBuilder.ConnectionString);
             npgsqlConnectionStringBuilder.Remove("User Id");
             npgsqlConnectionStringBuilder.Remove("Password");
-            npgsqlConnectionStringBuilder.IntegratedSecurity = true;
             list.Add(npgsqlConnectionStringBuilder.ConnectionString);
             npgsqlConnectionStringBuilder.ConnectionLifetime = 20;
             list.Add(npgsqlConnectionStringBuilder.ConnectionString);
@@ -1093,14 +1092,14 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
             if (!areTypesEqual || oldColumn.Nullable != newColumn.Nullable)
             {
                 string commandText = string.Format("ALTER TABLE \"{0}\" ALTER COLUMN \"{1}\" TYPE {2}", text, newColumn.Name, newColumn.FieldDBType);
-                database.ExecuteNonQuery(commandText, 0, null);
+                database.ExecuteNonQuery(commandText, 0);
             }
             // Nullability is changed after the type change, using the new column's setting.
             if (oldColumn.Nullable != newColumn.Nullable)
             {
                 string str = newColumn.Nullable ? "DROP NOT NULL" : "SET NOT NULL";
                 string commandText2 = "ALTER TABLE \"" + text + "\" ALTER COLUMN \"" + newColumn.Name + "\" " + str;
-                database.ExecuteNonQuery(commandText2, 0, null);
+                database.ExecuteNonQuery(commandText2, 0);
             }
             // This is a reference comparison on object. Boxed values that are equal but are
             // separate objects still count as different, and the default is then set again.
@@ -1117,7 +1116,45 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
         private void AddDefaultConstraint(ServerInfo database, string tableName, string columnName, object defaultValue)
         {
             string commandText = string.Format("ALTER TABLE \"{0}\" ALTER COLUMN \"{1}\" SET DEFAULT {2};", tableName, columnName, defaultValue);
-            database.ExecuteNonQuery(commandText, -1, null);
+            database.ExecuteNonQuery(commandText, -1);
+        }
+
+        public override string[] GetAvailableDBTypes()
+        {
+            return this.typeMap.Values.Select(t => t.DataBaseType).Distinct().ToArray();
+        }
+
+        /// <summary>
+        /// Copies the database by creating the new one from it as a template, on a connection to
+        /// the server; nobody else may be connected to the database meanwhile.
+        /// </summary>
+        public override void CopyDatabase(string connectionString, string newDatabaseName)
+        {
+            string dbName, serverConnectionString;
+            this.ParseConnectionString(connectionString, out dbName, out serverConnectionString);
+            using (ServerInfo database = this.GetDatabase(serverConnectionString))
+            {
+                database.ExecuteNonQuery(this.ScriptStorage.GetCopyDatabaseScript(null, newDatabaseName, dbName, null), 0);
+            }
+        }
+
+        /// <summary>
+        /// PostgreSQL restores backup files with its pg_restore program, not with SQL; the script
+        /// storage gives no script and the restore is refused.
+        /// </summary>
+        public override void RestoreDatabaseWithNewName(string connectionString, string backupFilePath, string newDatabaseName)
+        {
+            string dbName, serverConnectionString;
+            this.ParseConnectionString(connectionString, out dbName, out serverConnectionString);
+            string script = this.ScriptStorage.GetRestoreDatabaseWithNewNameScript(backupFilePath, newDatabaseName, dbName, null);
+            if (string.IsNullOrWhiteSpace(script))
+            {
+                throw new NotSupportedException("Restore database is not supported by the PostgreSQL database driver");
+            }
+            using (ServerInfo database = this.GetDatabase(serverConnectionString))
+            {
+                database.ExecuteNonQuery(script, 0);
+            }
         }
 
         public override string GetDateTimeFunction()

@@ -35,10 +35,10 @@ namespace TorveNor.Design.Report.InlineFields
             // source column stays.
             set {
                 columnName = value;
-                var field = SetCalcColumnAndSetupSourceColumn(value);
-                if (field != null)
+                var @field = SetCalcColumnAndSetupSourceColumn(value);
+                if (@field != null)
                 {
-                    dbColumnName = field.Name;
+                    dbColumnName = @field.Name;
                 }
                 OnPropertyChanged("Column");
             }

@@ -49,10 +49,10 @@ namespace TorveNor.Design.Report.InlineFields
             set
             {
                 column1Name = value;
-                var field = SetCalcColumnAndSetupSourceColumn(value);
-                if (field != null)
+                var @field = SetCalcColumnAndSetupSourceColumn(value);
+                if (@field != null)
                 {
-                    column1 = field.Name;
+                    column1 = @field.Name;
                     OnPropertyChanged("Column1Name");
                 }
             }
@@ -70,10 +70,10 @@ namespace TorveNor.Design.Report.InlineFields
             set
             {
                 column2Name = value;
-                var field = SetCalcColumnAndSetupSourceColumn(value);
-                if (field != null)
+                var @field = SetCalcColumnAndSetupSourceColumn(value);
+                if (@field != null)
                 {
-                    column2 = field.Name;
+                    column2 = @field.Name;
                     OnPropertyChanged("Column2Name");
                 }
             }

@@ -35,9 +35,9 @@ namespace TorveNor.Design.Report.InlineFields
                 // value.
                 if (columnName != null)
                 {
-                    var field = SetCalcColumnAndSetupSourceColumn(value);
+                    var @field = SetCalcColumnAndSetupSourceColumn(value);
 
-                    column = field.Name;                    
+                    column = @field.Name;                    
                     OnPropertyChanged("Column");
                 }
             }

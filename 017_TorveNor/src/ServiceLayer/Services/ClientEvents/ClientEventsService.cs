@@ -566,7 +566,7 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
         [UserCheck]
         public void BroadcastEvent(AbstractUserContext userContext, String clientEventsSessionId, string eventID, ActionMessage message)
         {
-            if (TorveNor.Settings.InstanceSettings.Status == InstanceStatus.Starting)
+            if (TorveNor.ServiceLayer.Settings.InstanceSettings.Status == InstanceStatus.Starting)
             {
                 return;
             }
@@ -704,7 +704,7 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
                 log.Debug(message: "event blocked because of thread type " + eventID);
                 return;
             }
-            if (TorveNor.Settings.InstanceSettings != null && TorveNor.Settings.InstanceSettings.Status == InstanceStatus.Starting)
+            if (TorveNor.ServiceLayer.Settings.InstanceSettings != null && TorveNor.ServiceLayer.Settings.InstanceSettings.Status == InstanceStatus.Starting)
             {
                 return;
             }
@@ -816,7 +816,7 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
                 log.Debug(message: "event blocked because of thread type " + eventID);
                 return;
             }
-            if (TorveNor.Settings.InstanceSettings.Status == InstanceStatus.Starting)
+            if (TorveNor.ServiceLayer.Settings.InstanceSettings.Status == InstanceStatus.Starting)
             {
                 return;
             }
@@ -901,7 +901,7 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
                 log.Debug(message: "event blocked because of thread type " + eventID);
                 return;
             }
-            if (TorveNor.Settings.InstanceSettings.Status == InstanceStatus.Starting)
+            if (TorveNor.ServiceLayer.Settings.InstanceSettings.Status == InstanceStatus.Starting)
             {
                 return;
             }

@@ -4,6 +4,9 @@ using System.Runtime.Serialization;
 using TorveNor.Data.ORMapper;
 using TorveNor.Data.ORMapper.DatabaseDrivers;
 using TorveNor.Design.ConfigurationStorage.Attributes;
+using TorveNor.ServiceLayer.Actions;
+using TorveNor.ServiceLayer.Actions.Common;
+using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services.DatabaseIntegration.DefinitionServices;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Utilities;
@@ -89,6 +92,25 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration
         }
 
         /// <summary>
+        /// Designers may delete a definition when they are administrators or may delete in the
+        /// database folder; nothing is offered while the deployment lock is on.
+        /// </summary>
+        public override BaseActionType[] GetActions(AbstractUserContext userContext, EntityActionType[] types)
+        {
+            List<BaseActionType> actions = new List<BaseActionType>();
+
+            if (Settings.GetSettings().DeploymentLockEnabled)
+                return actions.ToArray();
+
+            if (AccountUtility.CanDesign(userContext) && (AccountUtility.HasAdminRights(userContext) || AccountUtility.CanDesignWithFolderPermission(userContext, this.EntityFolderID, FolderPermission.CanDelete)))
+            {
+                actions.Add(new DeleteEntityAction(this.GetType(), "Delete", "Deletes " + this.EntityName));
+            }
+
+            return actions.ToArray();
+        }
+
+        /// <summary>
         /// The folder that holds the data structures made for definitions of this kind.
         /// </summary>
         protected abstract Folder.Folder GetTypesFolder();
@@ -107,7 +129,7 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration
             if (definitionType != null)
             {
                 result.Add(definitionType);
-                Design.DataStructure.DefinedDataStructure dataStructure = DatabaseDefinitionsHelper.GetDefinedDataStructureById(definitionId, false);
+                var dataStructure = DatabaseDefinitionsHelper.GetDefinedDataStructureById(definitionId, false);
                 if (dataStructure != null)
                 {
                     result.Add(dataStructure);

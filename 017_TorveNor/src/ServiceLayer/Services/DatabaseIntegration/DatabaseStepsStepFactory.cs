@@ -194,7 +194,7 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration
                     IORMDatabaseInterface driver = table.GetDriver();
                     // Bulk insert is offered only when the table's driver implements IBulkCopy and
                     // reports support for this connection and table.
-                    if (driver is IBulkCopy && (driver as IBulkCopy).CanApplyBulkCopy(table.connectionString, table.TableName, BulkCopyOptions.Default))
+                    if (driver is IBulkCopy && (driver as IBulkCopy).CanApplyBulkCopy(table.ConnectionString, table.TableName, BulkCopyOptions.Default))
                     {
                         stepInfoList.Add(new FlowStepToolboxInformation("Bulk Insert to " + table.EntityName, nodes, "bulk_insert." + table.DefinitionId));
                     }

@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using TorveNor.Design.Flow;
+using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Design.Flow.Service.Execution;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Utilities;

@@ -18,7 +18,7 @@ namespace TorveNor.ServiceLayer.Services.Portal
         /// Keeps only the base actions in the Manage and Open categories, adds a register action,
         /// and carries over folder navigation actions from the proposed list.
         /// </summary>
-        public override BaseActionType[] GetFolderActions(Folder folder, BaseActionType[] proposedActions, EntityActionType[] types)
+        public override BaseActionType[] GetFolderActions(Folder.Folder folder, BaseActionType[] proposedActions, EntityActionType[] types)
         {
             List<BaseActionType> actions = new List<BaseActionType>(
                     (base.GetFolderActions(folder, proposedActions, types) ?? new BaseActionType[] { })
@@ -55,7 +55,7 @@ namespace TorveNor.ServiceLayer.Services.Portal
 		/// <summary>
         /// Get the default reports of the folder
         /// </summary>
-        public override DefaultFolderReport[] GetFolderReports(Folder f)
+        public override DefaultFolderReport[] GetFolderReports(Folder.Folder f)
 		{
             return (new DefaultFolderReport[] { 
                 new DefaultFolderReport() {

@@ -23,7 +23,7 @@ namespace TorveNor.ServiceLayer.Services.Replay
     /// </summary>
     class ReplayFolderBehavior : TorveNor.ServiceLayer.Utilities.SystemFolderBehavior
     {
-		public override BaseActionType[] GetFolderActions(Folder folder, BaseActionType[] proposedActions, EntityActionType[] types)
+		public override BaseActionType[] GetFolderActions(Folder.Folder folder, BaseActionType[] proposedActions, EntityActionType[] types)
 		{
 			List<BaseActionType> actions = new List<BaseActionType>();
             // Of the proposed actions, only folder navigation and those whose name contains

@@ -11,12 +11,12 @@ namespace TorveNor.ServiceLayer.Services.ScheduledJob
     /// </summary>
     public class EventConfigurationFolderBehavior : DesignerProjectFolder
     {
-        public override string GetFolderShortTypeName(Folder f)
+        public override string GetFolderShortTypeName(Folder.Folder f)
         {
             return "Event Configuration";
         }
 
-        public override TorveNor.ServiceLayer.Actions.BaseActionType[] GetFolderActions(Folder folder, TorveNor.ServiceLayer.Actions.BaseActionType[] proposedActions, TorveNor.ServiceLayer.Actions.EntityActionType[] types)
+        public override TorveNor.ServiceLayer.Actions.BaseActionType[] GetFolderActions(Folder.Folder folder, TorveNor.ServiceLayer.Actions.BaseActionType[] proposedActions, TorveNor.ServiceLayer.Actions.EntityActionType[] types)
         {
             return proposedActions.Where(a => a.Category == "Manage" ||
                 a is NavigateToFolderAction).ToArray();

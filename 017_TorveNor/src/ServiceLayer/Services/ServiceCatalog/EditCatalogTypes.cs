@@ -41,6 +41,7 @@ namespace TorveNor.ServiceLayer.Services.ServiceCatalog
         private string flowName;
         private string containingFolderID;
         private PublishFormHostEnum publishFormHostType;
+        private bool canRunOffline;
 
         public EditFlowCatalogItemData()
         {
@@ -181,6 +182,17 @@ namespace TorveNor.ServiceLayer.Services.ServiceCatalog
             get { return this.canSuggestToUser; }
             set { this.canSuggestToUser = value; 
                 this.OnPropertyChanged("CanSuggestToUser");
+            }
+        }
+
+        [PropertyClassification(new string[] { "Flow Item Information" }, "Can Run Offline", 5)]
+        public bool CanRunOffline
+        {
+            get { return this.canRunOffline; }
+            set
+            {
+                this.canRunOffline = value;
+                OnPropertyChanged("CanRunOffline");
             }
         }
 

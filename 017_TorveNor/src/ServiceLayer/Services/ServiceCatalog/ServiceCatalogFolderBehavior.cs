@@ -9,7 +9,6 @@ using TorveNor.ServiceLayer.Actions.Common;
 using System.Linq;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.ServiceCatalog.ServiceCatalogItemHandlers;
-using TorveNor.ServiceLayer.Services.Account;
 
 namespace TorveNor.ServiceLayer.Services.ServiceCatalog
 {

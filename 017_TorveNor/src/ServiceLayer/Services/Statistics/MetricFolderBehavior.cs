@@ -17,7 +17,7 @@ namespace TorveNor.ServiceLayer.Services.Statistics
 		/// The proposed actions are replaced. Only the two add actions are offered, plus any
 		/// navigation actions from the proposed list; every other proposed action is dropped.
 		/// </summary>
-		public override BaseActionType[] GetFolderActions(Folder folder, BaseActionType[] proposedActions, EntityActionType[] types)
+		public override BaseActionType[] GetFolderActions(Folder.Folder folder, BaseActionType[] proposedActions, EntityActionType[] types)
 		{
 			return new BaseActionType[]
 				{

@@ -9,7 +9,7 @@ using System.Text.RegularExpressions;
 using TorveNor.Data.DataTypes;
 using TorveNor.ServiceLayer;
 using TorveNor.Utilities;
-using BinaryExpressionBase = TorveNor.Data.ORMapper.FieldConditionDefinitions.BinaryExpressionBase;
+using TorveNor.Utilities.Data;
 
 namespace TorveNor.Data.ORMapper.DatabaseDrivers
 {
@@ -1472,5 +1472,230 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
         }
 
         public virtual IDatabaseFailureErrorHandler DatabaseErrorHandler {get;set;}
+
+        #region Engine specifics
+
+        /// <summary>
+        /// Earliest date the engine can store; drivers of engines with a later first date override
+        /// it.
+        /// </summary>
+        public virtual DateTime MinDate { get { return DateTime.MinValue; } }
+
+        public virtual bool DoesSupportMerge { get { return true; } }
+
+        /// <summary>
+        /// Whether entities may be saved with one merge statement instead of a select followed by
+        /// an insert or update.
+        /// </summary>
+        public virtual bool CanBeSavedByMerge { get { return false; } }
+
+        public virtual bool PrimaryKeyRequired { get { return false; } }
+
+        /// <summary>
+        /// The name without the quotes around it, for use as a parameter name.
+        /// </summary>
+        public virtual string GetSafeParameterName(string fieldName, bool isQuoted = false)
+        {
+            if (string.IsNullOrEmpty(fieldName))
+            {
+                throw new LoggedException("Parameter name cannot be empty");
+            }
+            return fieldName.TrimStart(QuotePrefix.ToCharArray()).TrimEnd(QuoteSuffix.ToCharArray());
+        }
+
+        public virtual string GetSafeIndexName(string indexName)
+        {
+            return GetSafeNameIdentifier(indexName, string.Empty);
+        }
+
+        /// <summary>
+        /// Booleans are stored as bits, so their default is 1 or 0; other values are returned as
+        /// they are.
+        /// </summary>
+        public virtual object GetDefaultColumnValueForType(Type fieldType, object defaultValue)
+        {
+            if (fieldType == typeof(bool))
+            {
+                return Convert.ToBoolean(defaultValue) ? 1 : 0;
+            }
+            return defaultValue;
+        }
+
+        /// <summary>
+        /// Enum values are stored as their names.
+        /// </summary>
+        public virtual object ConvertEnumParameterValue(object enumValue)
+        {
+            if (enumValue == null)
+            {
+                return null;
+            }
+            return enumValue.ToString();
+        }
+
+        public virtual List<ProcedureParam> ModifyParamsForStoredProc(List<ProcedureParam> parameters)
+        {
+            return parameters;
+        }
+
+        public virtual Dictionary<string, object> ModifyOutputForStoredProc(Dictionary<string, object> output)
+        {
+            return output;
+        }
+
+        /// <summary>
+        /// The procedure is run by name, with its parameters bound by name.
+        /// </summary>
+        public virtual string FormatProcedureCommand(string storedProcedureName, ICollection<ProcedureParam> procParameters)
+        {
+            return storedProcedureName ?? string.Empty;
+        }
+
+        public virtual System.Data.CommandType GetStoredProcedureCommandType()
+        {
+            return System.Data.CommandType.StoredProcedure;
+        }
+
+        /// <summary>
+        /// SQL expression that adds value units of part to the named column (T-SQL DATEADD).
+        /// </summary>
+        public virtual string GetDateAddExpression(string columnName, DatePartForSQLDate part, int value)
+        {
+            string datePart;
+            switch (part)
+            {
+                case DatePartForSQLDate.Years:
+                    datePart = "year";
+                    break;
+                case DatePartForSQLDate.Quarters:
+                    datePart = "quarter";
+                    break;
+                case DatePartForSQLDate.Months:
+                    datePart = "month";
+                    break;
+                case DatePartForSQLDate.Weeks:
+                    datePart = "week";
+                    break;
+                case DatePartForSQLDate.Days:
+                    datePart = "day";
+                    break;
+                case DatePartForSQLDate.Hours:
+                    datePart = "hour";
+                    break;
+                case DatePartForSQLDate.Minutes:
+                    datePart = "minute";
+                    break;
+                case DatePartForSQLDate.Seconds:
+                    datePart = "second";
+                    break;
+                default:
+                    datePart = "millisecond";
+                    break;
+            }
+            return string.Format("DATEADD({0}, {1}, {2})", datePart, value, columnName);
+        }
+
+        public virtual string GetDateTimeFunction()
+        {
+            return "CURRENT_TIMESTAMP";
+        }
+
+        /// <summary>
+        /// Clause placed after SET that returns the updated rows (T-SQL OUTPUT).
+        /// </summary>
+        public virtual string GetUpdateWithReturnClause()
+        {
+            return " OUTPUT INSERTED.* ";
+        }
+
+        /// <summary>
+        /// An update through a table expression updates the expression itself.
+        /// </summary>
+        public virtual string GetTableExpressionUpdateTargetTableName(CommonTableExpression tableExpression)
+        {
+            return tableExpression.ExpressionName;
+        }
+
+        public virtual string GetUpdateWithTableExpressionBeforeReturnClause(CommonTableExpression tableExpression)
+        {
+            return string.Empty;
+        }
+
+        public virtual void DropDataBase(string connectionString, string databaseName)
+        {
+            if (string.IsNullOrEmpty(databaseName)) throw new ArgumentNullException("databaseName");
+
+            try
+            {
+                using (ServerInfo server = GetDatabase(connectionString))
+                {
+                    string script = ScriptStorage.GetDropDatabaseScript(databaseName);
+
+                    if (string.IsNullOrWhiteSpace(script))
+                        throw new NotImplementedException("Drop database is not implemented for current database driver");
+
+                    server.ExecuteNonQuery(script, 0);
+                }
+            }
+            catch (Exception ex)
+            {
+                log.Error(ex, "Error dropping database '" + databaseName + "'");
+                throw;
+            }
+        }
+
+        /// <summary>
+        /// Fills tstruct with a column for each ORM field of the entity, its primary key and the
+        /// indexes its fields ask for. The key column and boolean and number columns are not
+        /// nullable (booleans and numbers default to false and 0); other columns are.
+        /// </summary>
+        public virtual void BuildTableStructure(TableStructure tstruct, string tableName, string pkName, DataMemberAccessor[] infos, Type ormType, ORMEntityAttribute ormEntityAttribute = null)
+        {
+            tstruct.TableName = tableName;
+
+            foreach (DataMemberAccessor info in infos)
+            {
+                ORMFieldAttribute fieldAttribute = ORMFieldAttribute.Of(info);
+                if (fieldAttribute == null)
+                    continue;
+
+                string fieldName = fieldAttribute.GetFieldName(info);
+                if (tstruct.Fields.Any(f => string.Equals(f.Name, fieldName, StringComparison.OrdinalIgnoreCase)))
+                    continue;
+
+                bool isKey = fieldAttribute is ORMPrimaryKeyFieldAttribute || string.Equals(fieldName, pkName, StringComparison.OrdinalIgnoreCase);
+                Type fieldType = info.DataType;
+                bool hasValueDefault = !isKey && (fieldType == typeof(bool) || (fieldType.IsPrimitive && fieldType != typeof(char)) || fieldType == typeof(decimal));
+                object defaultValue = hasValueDefault ? GetDefaultColumnValueForType(fieldType, Activator.CreateInstance(fieldType)) : null;
+
+                TableStructure.TableFieldStructure field = new TableStructure.TableFieldStructure(fieldName, fieldType, fieldAttribute.GetFieldSqlDataType(info), !isKey && !hasValueDefault, defaultValue);
+                field.DeclaringType = info.DeclaringType;
+                tstruct.Fields.Add(field);
+
+                ORMFieldIndexAttribute indexAttribute = info.Target != null ? ORMFieldIndexAttribute.Of(info.Target) : null;
+                if (indexAttribute != null)
+                {
+                    tstruct.Indexes.Add(string.IsNullOrEmpty(indexAttribute.IndexName)
+                        ? new TableStructure.TableIndex(new string[] { fieldName }, indexAttribute.Unique)
+                        : new TableStructure.TableIndex(GetSafeIndexName(indexAttribute.IndexName), new string[] { fieldName }, indexAttribute.Unique));
+                }
+            }
+
+            if (!string.IsNullOrEmpty(pkName))
+            {
+                tstruct.Indexes.Add(new TableStructure.TableIndex(GetSafeIndexName(tableName + "_PK_INDEX"), new string[] { pkName }, true) { IndexIsPrimary = true });
+            }
+        }
+
+        /// <summary>
+        /// Drops the connections this thread keeps open.
+        /// </summary>
+        public virtual void Reset()
+        {
+            Dispose();
+            Servers.RemoveAll();
+        }
+
+        #endregion
     }
 }

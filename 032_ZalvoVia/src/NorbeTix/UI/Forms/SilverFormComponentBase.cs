@@ -256,17 +256,17 @@ namespace NorbeTix.UI.Forms
         }
 
         /// <summary>
-        /// The name a component gets when none is given: the one the derived type sets, else the
-        /// type name without "Silver".
+        /// The default name the derived type sets; null when it sets none.
         /// </summary>
         [PropertyHidden]
         public virtual string DefaultComponentName
         {
-            get { return defaultComponentName ?? this.GetType().Name.Replace("Silver", ""); }
+            get { return defaultComponentName; }
         }
 
         /// <summary>
-        /// True while the component still carries a default name rather than one given to it.
+        /// True while the component still carries a default name (the derived type's, or the type
+        /// name without "Silver") rather than one given to it.
         /// </summary>
         public bool IsComponentNameGenerated()
         {

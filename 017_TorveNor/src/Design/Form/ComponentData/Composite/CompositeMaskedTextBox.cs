@@ -267,7 +267,7 @@ namespace TorveNor.Design.Form.ComponentData.Composite
                     {
                         valid = true;
                     }
-                    else if (TextType == Welnotec.Components.TextType.None)
+                    else if (TextType == Welnotec.Components.TextType.Any)
                     {
                         valid = true;
                     }

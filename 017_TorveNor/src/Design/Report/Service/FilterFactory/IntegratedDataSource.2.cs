@@ -80,13 +80,13 @@ namespace TorveNor.Design.Report.Service.FilterFactory
                 if (Table == null)
                     return fields.ToArray();
 
-                foreach (ServiceLayer.Services.DatabaseIntegration.IntegrationDefinitions.ParameterDefinition field in Table.Fields)
+                foreach (ServiceLayer.Services.DatabaseIntegration.IntegrationDefinitions.ParameterDefinition @field in Table.Fields)
                 {
-                    Type netType = TorveNor.Driver.Driver.ConvertDBTypeToNetType(field.DBTypeName);
+                    Type netType = TorveNor.Driver.Driver.ConvertDBTypeToNetType(@field.DBTypeName);
 
                     // Display name comes from the column name with underscores turned into spaces,
                     // e.g. "order_id" becomes "Order id" or similar per CapitalizeString.
-                    ReportFieldData reportField = new ReportFieldData(Table.TableName, field.Name, StringUtils.CapitalizeString(field.Name, '_', " "), netType);
+                    ReportFieldData reportField = new ReportFieldData(Table.TableName, @field.Name, StringUtils.CapitalizeString(@field.Name, '_', " "), netType);
                     fields.Add(reportField);
                 }
                 return fields.ToArray();

@@ -94,7 +94,7 @@ namespace TorveNor.Design.Report.Service.FilterFactory
                         // converter, so the two always come from the same driver mapping.
                         Type dataType = Driver.Driver.ConvertDBTypeToNetType(f.DBTypeName);
                         IORMFieldConverter converter = Driver.Driver.GetMappingConverter(f.DBTypeName);
-                        var field = new ReportFieldData(Table.TableName, f.Name, f.Name, dataType)
+                        var @field = new ReportFieldData(Table.TableName, f.Name, f.Name, dataType)
                         {
                             IsTableQuoted = Table.IsTableNameQuoted, IsQuoted = f.IsQuoted,
                             TypeOfFieldConverter =
@@ -102,7 +102,7 @@ namespace TorveNor.Design.Report.Service.FilterFactory
                                     .GetType(),
                             FieldConverter = converter
                         };
-                        reportFieldsList.Add(field);
+                        reportFieldsList.Add(@field);
                     }
 
                     reportFields = reportFieldsList.ToArray();

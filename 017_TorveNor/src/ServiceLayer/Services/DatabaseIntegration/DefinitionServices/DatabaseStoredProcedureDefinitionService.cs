@@ -234,7 +234,7 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration.DefinitionServices
 			List<DatabaseStoredProcedureDefinition> procedureList = new List<DatabaseStoredProcedureDefinition>(this.GetByFolderID(context, databaseId)
 				.Where(t => string.IsNullOrEmpty(t.DatabaseName)).ToArray());
 
-			Folder database = FolderService.Instance.GetByID(context, databaseId);
+			Folder.Folder database = FolderService.Instance.GetByID(context, databaseId);
 			if (database == null)
 			{
 				return procedureList.ToArray();

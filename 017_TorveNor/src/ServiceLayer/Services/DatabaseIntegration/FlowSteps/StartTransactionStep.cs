@@ -63,7 +63,7 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration.FlowSteps
             {
                 this.databaseData = null;
             }
-            databaseData = EntityCache<DatabaseData>.GetCache().AllEntities.FirstOrDefault((dd) => dd.GetEntity<Folder>() != null && dd.GetEntity<Folder>().FolderID == databaseFolderId);
+            databaseData = EntityCache<DatabaseData>.GetCache().AllEntities.FirstOrDefault((dd) => dd.GetEntity<Folder.Folder>() != null && dd.GetEntity<Folder.Folder>().FolderID == databaseFolderId);
         }
 
         [WritableValue]

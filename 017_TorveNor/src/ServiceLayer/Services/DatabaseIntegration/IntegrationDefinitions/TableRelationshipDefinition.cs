@@ -232,7 +232,7 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration.IntegrationDefiniti
             ((TableRelationshipContext)data).Store();
         }
 
-        protected override Folder GetTypesFolder()
+        protected override Folder.Folder GetTypesFolder()
         {
             return DatabaseDefinitionsHelper.GetTableDefinitionTypesFolder();
         }

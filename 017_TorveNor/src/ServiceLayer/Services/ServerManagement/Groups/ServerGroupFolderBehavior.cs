@@ -20,7 +20,7 @@ namespace TorveNor.ServiceLayer.Services.ServerManagement.Groups
 
         private const string SERVER_GROUP_PAGE_ID = "1b23a2bc-aaaa-4bd0-ad6e-68f603d9750e";
 
-        public override BaseActionType[] GetFolderActions(Folder folder, BaseActionType[] proposedActions, EntityActionType[] types)
+        public override BaseActionType[] GetFolderActions(Folder.Folder folder, BaseActionType[] proposedActions, EntityActionType[] types)
         {
             // A null list from the base is treated as empty so the group actions can still be
             // added.
@@ -86,7 +86,7 @@ namespace TorveNor.ServiceLayer.Services.ServerManagement.Groups
 
         #region Get/Set Methods
 
-        public override string GetFolderEntityDescription(Folder f, string currentDescription, bool forHeader)
+        public override string GetFolderEntityDescription(Folder.Folder f, string currentDescription, bool forHeader)
         {
             var data = f.GetExtensionData<ServerGroupData>();
             // The description needs the group's URL, so a folder without ServerGroupData is an
@@ -109,7 +109,7 @@ namespace TorveNor.ServiceLayer.Services.ServerManagement.Groups
             return typeof(ServerGroupData);
         }
 
-        public override string GetFolderShortTypeName(Folder f)
+        public override string GetFolderShortTypeName(Folder.Folder f)
         {
             return "Server Group";
         }
@@ -134,7 +134,7 @@ namespace TorveNor.ServiceLayer.Services.ServerManagement.Groups
         }
         #endregion
 
-        public override ViewPageData[] GetViewPages(Folder folder)
+        public override ViewPageData[] GetViewPages(Folder.Folder folder)
         {
             // Appends the group page to the base pages, keeping the base order.
             return base.GetViewPages(folder).Concat(new ViewPageData[] { new SilverlightPortalPage("Server Group", 0, null, SERVER_GROUP_PAGE_ID, DisplayType.Silverlight, DisplayType.Html, DisplayType.HtmlWithSilverlight) }).ToArray();

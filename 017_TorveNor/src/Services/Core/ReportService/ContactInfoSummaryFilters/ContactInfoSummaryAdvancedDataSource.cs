@@ -59,7 +59,7 @@ namespace TorveNor.Services.Core.ReportService.ContactInfoSummaryFilters
 			{
 				table = new DataTable();
 			}
-			table.Columns.AddRange(this.GetColumnsFromReportFields(this.ReportFields));
+			table.Columns.AddRange(GetColumnsFromReportFields(this.ReportFields));
 			SimpleSelectStatement select = new SimpleSelectStatement(Contact_Info_View);
 			// The 500 row cap applies only when every filter is this data source, which includes
 			// an empty filter array.

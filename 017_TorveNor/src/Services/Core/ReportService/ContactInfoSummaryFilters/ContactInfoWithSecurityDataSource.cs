@@ -47,7 +47,7 @@ namespace TorveNor.Services.Core.ReportService.ContactInfoSummaryFilters
 			{
 				table = new DataTable();
 			}
-			table.Columns.AddRange(this.GetColumnsFromReportFields(this.ReportFields));
+			table.Columns.AddRange(GetColumnsFromReportFields(this.ReportFields));
 			SimpleSelectStatement contactInfoSelect = new SimpleSelectStatement(CONTACT_INFO_VIEW);
 			// The 500 row cap applies only when every filter is this data source, which includes
 			// an empty filter array.

@@ -45,7 +45,7 @@ namespace TorveNor.Services.Core.ReportService.ElementRegistrationFilters
 			}
 			// Columns must exist before rows are imported, since ImportRow keeps only values whose
 			// column names match the target table.
-			table.Columns.AddRange(this.GetColumnsFromReportFields(this.ReportFields));
+			table.Columns.AddRange(GetColumnsFromReportFields(this.ReportFields));
 
 			DynamicORM dynamicORM = new DynamicORM();
 			// The query has no where clause or top limit, so row count grows with the view.

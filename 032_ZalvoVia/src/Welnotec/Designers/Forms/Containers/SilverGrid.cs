@@ -95,19 +95,19 @@ namespace Welnotec.Designers.Forms.Containers
                         continue;
                     var trimmed = newValue;
                     var row = new SilverGridRow();
-                    row.LayoutType = LayoutElementType.FixedSize;
+                    row.LayoutType = LayoutElementType.Fixed;
                     // Replace strips every "+" in the text, not only the trailing one, before
                     // parsing.
                     if (newValue.EndsWith("+"))
                     {
-                        row.LayoutType = LayoutElementType.AutoSize;
+                        row.LayoutType = LayoutElementType.Grow;
                         trimmed = newValue.Replace("+", string.Empty);
                     }
                     // Checked after "+", so a string ending in "*" always wins; "3+*" becomes
                     // proportional, and parsing "3+" then throws.
                     if (newValue.EndsWith("*"))
                     {
-                        row.LayoutType = LayoutElementType.StarSize;
+                        row.LayoutType = LayoutElementType.Resize;
                         trimmed = newValue.Replace("*", string.Empty);
                     }
                     // Parses with the current culture and throws FormatException on non-numeric
@@ -136,15 +136,15 @@ namespace Welnotec.Designers.Forms.Containers
                         continue;
                     var trimmed = newValue;
                     var column = new SilverGridColumn();
-                    column.LayoutType = LayoutElementType.FixedSize;
+                    column.LayoutType = LayoutElementType.Fixed;
                     if (newValue.EndsWith("+"))
                     {
-                        column.LayoutType = LayoutElementType.AutoSize;
+                        column.LayoutType = LayoutElementType.Grow;
                         trimmed = newValue.Replace("+", string.Empty);
                     }
                     if (newValue.EndsWith("*"))
                     {
-                        column.LayoutType = LayoutElementType.StarSize;
+                        column.LayoutType = LayoutElementType.Resize;
                         trimmed = newValue.Replace("*", string.Empty);
                     }
                     column.RequestedSize = double.Parse(trimmed);
@@ -313,22 +313,22 @@ namespace Welnotec.Designers.Forms.Containers
             // export as 25%, 75% and exact 100. If all non-fixed sizes sum to zero the division
             // yields NaN or infinity.
             double totalPercent = Columns
-                .Where(c => c.LayoutType != LayoutElementType.FixedSize)
+                .Where(c => c.LayoutType != LayoutElementType.Fixed)
                 .Sum(c => c.RequestedSize);
 
             columns = Columns.Select(c => new ExportLayoutGridColumn()
             {
-                RequestedWidth = new ExportDimension((c.LayoutType == LayoutElementType.FixedSize) ? ExportDimensionType.Exact : ExportDimensionType.Percent,
-                                                            (c.LayoutType == LayoutElementType.FixedSize) ? c.RequestedSize
+                RequestedWidth = new ExportDimension((c.LayoutType == LayoutElementType.Fixed) ? ExportDimensionType.Exact : ExportDimensionType.Percent,
+                                                            (c.LayoutType == LayoutElementType.Fixed) ? c.RequestedSize
                                                             : ((c.RequestedSize * 100.0) / (totalPercent)))
             });
 
             totalPercent = Rows
-                .Where(r => r.LayoutType != LayoutElementType.FixedSize)
+                .Where(r => r.LayoutType != LayoutElementType.Fixed)
                 .Sum(r => r.RequestedSize);
 
-            rows = Rows.Select(r => new ExportDimension((r.LayoutType == LayoutElementType.FixedSize) ? ExportDimensionType.Exact : ExportDimensionType.Percent,
-                                                            (r.LayoutType == LayoutElementType.FixedSize) ? r.RequestedSize
+            rows = Rows.Select(r => new ExportDimension((r.LayoutType == LayoutElementType.Fixed) ? ExportDimensionType.Exact : ExportDimensionType.Percent,
+                                                            (r.LayoutType == LayoutElementType.Fixed) ? r.RequestedSize
                                                             : ((r.RequestedSize * 100.0) / (totalPercent)))).ToArray();
 
             // Tracks cells covered by spans so later filler cells are not added where a spanning

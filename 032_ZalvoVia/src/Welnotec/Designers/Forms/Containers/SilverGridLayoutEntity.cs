@@ -94,9 +94,9 @@ namespace Welnotec.Designers.Forms.Containers
         /// </summary>
         public override string ToString()
         {
-            if (layoutType == LayoutElementType.FixedSize)
+            if (layoutType == LayoutElementType.Fixed)
                 return $"{requestedSize ?? Double.NaN}";
-            var format = (layoutType == LayoutElementType.StarSize) ? "{0}*" : "{0}+";
+            var format = (layoutType == LayoutElementType.Resize) ? "{0}*" : "{0}+";
             return string.Format(format, requestedSize ?? Double.NaN);
         }
 
@@ -107,7 +107,7 @@ namespace Welnotec.Designers.Forms.Containers
         /// New rows and columns default to a proportional size of 20, shown as "20*".
         /// </summary>
         private double? requestedSize = 20.0;
-        private LayoutElementType layoutType = LayoutElementType.StarSize;
+        private LayoutElementType layoutType = LayoutElementType.Resize;
         #endregion
     }
 }

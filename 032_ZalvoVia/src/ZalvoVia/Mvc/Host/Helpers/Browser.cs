@@ -12,7 +12,6 @@ using TorveNor.Design.ConfigurationStorage;
 using System.Web.Routing;
 using Welnotec.Components.Page.Matrix;
 using Welnotec.Components.Page;
-using TorveNor.ServiceLayer.Services.Account;
 using TorveNor.Design.Security.SecurityData;
 using TorveNor.ServiceLayer.Services.Security;
 using TorveNor.Data.Security.Providers;

@@ -1,4 +1,3 @@
-using System.Web.UI;
 using System.Web.UI.WebControls;
 using TorveNor.Design.Properties.Attributes;
 using ZalvoVia.Editors;

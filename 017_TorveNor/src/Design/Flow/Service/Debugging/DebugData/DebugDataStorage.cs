@@ -110,8 +110,11 @@ namespace TorveNor.Design.Flow.Service.Debugging.DebugData
             if (parent == null)
                 return null;
 
-            string childId = group
-                ? AddChild(parentDebuggingId, info.EntityId, p => CreateData(info, p))
+            if (parent is GlobalDebugEntity && GlobalDebuggerSettings.EntityGroupingStyle == GlobalDebugGroupingStyle.GroupByEntity)
+                group = true;
+
+            string childId = group && !string.IsNullOrEmpty(info.EntityId)
+                ? AddGroupedChild(parent, info.EntityId, p => CreateData(info, p))
                 : AddCreatedChild(parent, CreateData(info, parent));
 
             if (childId != null)
@@ -152,6 +155,29 @@ namespace TorveNor.Design.Flow.Service.Debugging.DebugData
             if (!string.IsNullOrEmpty(key))
                 parent.childrenIndex[key] = id;
             return id;
+        }
+
+        /// <summary>
+        /// Adds a node to the group of its key under the parent, making the group with it as its
+        /// first child when there is none yet.
+        /// </summary>
+        private static string AddGroupedChild(AbstractDebugData parent, string key, Func<AbstractDebugData, AbstractDebugData> factory)
+        {
+            string groupId;
+            if (parent.childrenIndex.TryGetValue(key, out groupId) && parent.FindDescendant(groupId) is GroupingDebugData existingGroup)
+            {
+                AbstractDebugData child = factory(existingGroup);
+                existingGroup.AddChild(child);
+                entities[child.Id] = child;
+                return child.Id;
+            }
+
+            AbstractDebugData first = null;
+            var group = new GroupingDebugData(parent, key, g => first = factory(g));
+            AddCreatedChild(parent, group);
+            parent.childrenIndex[key] = group.Id;
+            entities[first.Id] = first;
+            return first.Id;
         }
 
         private static string AddCreatedChild(AbstractDebugData parent, AbstractDebugData child)
@@ -208,6 +234,14 @@ namespace TorveNor.Design.Flow.Service.Debugging.DebugData
                     return parameters;
             }
             return null;
+        }
+
+        /// <summary>
+        /// The copy of the flow shown for the flow run of a debug node, or null.
+        /// </summary>
+        public static DebugFlow FindFlowInstance(string debuggingId)
+        {
+            return (Retrieve(debuggingId) as FlowDebugData)?.FlowInstance;
         }
 
         internal static string GetRootId(AbstractDebugEntity entity)

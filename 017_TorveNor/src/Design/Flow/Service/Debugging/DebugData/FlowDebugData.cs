@@ -39,6 +39,26 @@ namespace TorveNor.Design.Flow.Service.Debugging.DebugData
         /// </summary>
         public bool IsProfiling { get; set; }
 
+        private DebugFlow flowInstance;
+
+        /// <summary>
+        /// The copy of the flow shown for this run, made when first asked; null when the flow
+        /// cannot be loaded.
+        /// </summary>
+        public DebugFlow FlowInstance
+        {
+            get
+            {
+                if (flowInstance == null)
+                {
+                    Flow flow = FlowEngine.GetFlow(FlowId);
+                    if (flow != null)
+                        flowInstance = new DebugFlow(flow);
+                }
+                return flowInstance;
+            }
+        }
+
         public string GetTrackingId()
         {
             return TrackingId;

@@ -31,7 +31,7 @@ namespace TorveNor.Design.Form.ComponentData.Composite.DesignDriven.LookAndFeelB
         #endregion
         #region TextType
 
-        private TextType textType = TextType.Text;
+        private TextType textType = TextType.Any;
 
         /// <summary>
         /// The Mask type is used to determine how validations work.
@@ -221,9 +221,9 @@ namespace TorveNor.Design.Form.ComponentData.Composite.DesignDriven.LookAndFeelB
             {
                 isValid = true;
             }
-            else if (textType == TextType.Text)
+            else if (textType == TextType.Any)
             {
-                //This condition is to validate if specified 'textType' is 'Text'. By default the isValid flag is false, so if we don't set this flag to true for
+                //This condition is to validate if specified 'textType' is 'Any'. By default the isValid flag is false, so if we don't set this flag to true for
                 //for 'textType' 'Text' validation issues for any input text would get pushed in the list.
                 isValid = true;
             }

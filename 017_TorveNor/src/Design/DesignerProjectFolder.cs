@@ -1,0 +1,39 @@
+using TorveNor.Data.DataTypes;
+using TorveNor.ServiceLayer.Actions;
+using TorveNor.ServiceLayer.Actions.Common;
+using TorveNor.ServiceLayer.Services.Folder;
+
+namespace TorveNor.Design
+{
+    /// <summary>
+    /// Behaviour of the designer's project folders, where flows, rules, forms, reports and the
+    /// other designed elements are kept. The special folders of the designer build on it.
+    /// </summary>
+    public class DesignerProjectFolder : DefaultFolderBehavior
+    {
+        public const string PROJECT_REPORT_FILE_NAME = "ProjectReport.html";
+
+        /// <summary>
+        /// An action that downloads the documentation of a module's project, rendered from the
+        /// project documentation template of the designer settings.
+        /// </summary>
+        public static BaseActionType GetCreateProjectDocForModuleAction(string moduleName, string category)
+        {
+            FileInfoData fileInfo = new FileInfoData()
+            {
+                FileName = PROJECT_REPORT_FILE_NAME,
+                FileExtension = "html"
+            };
+
+            return new DownloadFileAction(
+                "Create Project Documentation",
+                "Downloads the documentation of the project",
+                category,
+                (userContext, entityId) => ProjectConversionService.Instance.GenerateReportForModule(userContext, moduleName),
+                fileInfo)
+            {
+                AllowGroupActions = false
+            };
+        }
+    }
+}
