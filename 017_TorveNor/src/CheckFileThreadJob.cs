@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using TorveNor.ServiceLayer;
-using TorveNor.ServiceLayer.Settings;
+using static TorveNor.ServiceLayer.Settings;
 using TorveNor.Utilities;
 
 namespace TorveNor

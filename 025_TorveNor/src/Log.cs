@@ -25,6 +25,12 @@ namespace TorveNor
         /// </summary>
         public static string LOG_TIMESTAMP_FORMAT = "dd MMM yyyy HH:mm:ss";
 
+        /// <summary>
+        /// Number of the last entry written to a log file; each written entry counts it up and
+        /// carries it as its LogNumber.
+        /// </summary>
+        public static long LogDataNumber { get; set; }
+
         public LogData()
         {
         }
@@ -1110,6 +1116,27 @@ namespace TorveNor
         public LogCategorySetting(string categoryName)
         {
             this.categoryName = categoryName;
+        }
+
+        /// <summary>
+        /// Whether the category logs events of this level: Fatal, Error, Warning and Information
+        /// by their flags, Debug and Verbose by LogDebug.
+        /// </summary>
+        public bool CheckLogEventLevelEnabled(Serilog.Events.LogEvent logEvent)
+        {
+            switch (logEvent.Level)
+            {
+                case Serilog.Events.LogEventLevel.Fatal:
+                    return logFatal;
+                case Serilog.Events.LogEventLevel.Error:
+                    return logError;
+                case Serilog.Events.LogEventLevel.Warning:
+                    return logWarn;
+                case Serilog.Events.LogEventLevel.Information:
+                    return logInfo;
+                default:
+                    return logDebug;
+            }
         }
 
         public String CategoryName

@@ -1,6 +1,5 @@
 using NorbeTix.UI.Core.FormDesignerModel;
 using NorbeTix.UI.Forms;
-using TorveNor.Data.ObjectStore;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow.Mapping;
@@ -12,14 +11,11 @@ using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
 using TorveNor.Utilities.Data;
-using Silverdark;
 using Welnotec.Components;
 using Welnotec.Designers.Forms.Containers;
-using Silverdark.UserInterface.XmlSerializableTypeSupport;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Utilities;
 
 namespace TorveNor.ComponentData
 {

@@ -29,7 +29,7 @@ namespace TorveNor.Design
                 "Create Project Documentation",
                 "Downloads the documentation of the project",
                 category,
-                (userContext, entityId) => ProjectConversionService.Instance.GenerateReportForModule(userContext, moduleName),
+                new InvokeServiceMethodWithReturn<FileData>((userContext, entityId) => ProjectConversionService.Instance.GenerateReportForModule(userContext, moduleName)),
                 fileInfo)
             {
                 AllowGroupActions = false

@@ -173,7 +173,7 @@ namespace TorveNor.Design
         }
 
         /// <summary>
-        /// No registration check here, unlike the other element kinds; FormFlowData, Surface and
+        /// No registration check here, unlike the other element kinds; FormFlowData and
         /// RootContainer are also used without null guards.
         /// </summary>
         internal static ElementUsageData[] GetUsageDataForFormSurface(ComponentData.FormSurface formSurface)
@@ -259,7 +259,7 @@ namespace TorveNor.Design
 
             // Controls anywhere under the root container may add their own links, for example
             // nested controls.
-            var entities = formSurface.Surface.RootContainer.EnumerateChildren();
+            var entities = formSurface.RootContainer.EnumerateChildren();
 
             var elementProviders = entities.OfType<IElementLinkProvider>();
 

@@ -7,6 +7,7 @@ using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.MappedServices.StartMethodService;
 using TorveNor.ServiceLayer.Utilities;
 using Serilog;
+using TorveNor.Design.Flow;
 
 namespace TorveNor.Design
 {

@@ -7,6 +7,7 @@ using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.Flow.Service.Edit;
 using TorveNor.ServiceLayer.Services.Module;
+using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 
 namespace TorveNor.Design
 {

@@ -12,6 +12,7 @@ using TorveNor.ServiceLayer.Utilities;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.Design.ToolboxFilter;
 using TorveNor.ServiceLayer.Services.Module;
+using TorveNor.Design.Flow;
 
 namespace TorveNor.Design
 {

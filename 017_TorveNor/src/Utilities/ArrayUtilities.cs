@@ -92,7 +92,7 @@ namespace TorveNor.Utilities
                 else if (position != index)
                 {
                     Difference<T> diff = new Difference<T>(foundItem, position, item, index,
-                        changed(foundItem, item) ? DifferenceType.MovedModified : DifferenceType.Moved);
+                        changed(foundItem, item) ? DifferenceType.MovedAndModified : DifferenceType.Moved);
                     // An item whose old position is after its new one is yielded at once; one that
                     // moved toward the end is held on the stack and yielded after the pass, last
                     // found first. Example: first [A,B,C], second [C,A,B] yields C (2 to 0) at
@@ -188,7 +188,7 @@ namespace TorveNor.Utilities
         /// Elements must be mutually comparable or Array.Sort throws, and a null element fails the
         /// Equals call below unless sorting already threw.
         /// </summary>
-        public static bool ArraysMatch(object[] array1, object[] array2)
+        public static bool ArraysMatch(this object[] array1, object[] array2)
         {
             if (array1 == null && array2 == null)
                 return true;
@@ -215,7 +215,7 @@ namespace TorveNor.Utilities
         /// Compares only up to the shorter length, so an empty array starts the same as any array;
         /// two nulls give false, unlike ArraysMatch.
         /// </summary>
-        public static bool ArraysStartSame(object[] array1, object[] array2)
+        public static bool ArraysStartSame(this object[] array1, object[] array2)
         {
             if (array1 == null || array2 == null)
             {
@@ -280,7 +280,7 @@ namespace TorveNor.Utilities
         /// </summary>
         /// <param name="arr">Array.</param>
         /// <returns>True if the array is empty or null.</returns>
-        public static bool IsEmpty(Array arr)
+        public static bool IsEmpty(this Array arr)
         {
             return arr == null || arr.Length == 0;
         }
@@ -290,7 +290,7 @@ namespace TorveNor.Utilities
         /// </summary>
         /// <param name="array">Array to check.</param>
         /// <returns>True if it is not null and has items in it.</returns>
-        public static bool IsNotEmpty(Array array)
+        public static bool IsNotEmpty(this Array array)
         {
             return array != null && array.Length > 0;
         }
@@ -333,12 +333,12 @@ namespace TorveNor.Utilities
             return cont;
         }
 
-        public static bool AreEqual<T>(IEnumerable<T> a, IEnumerable<T> b)
+        public static bool AreEqual<T>(this IEnumerable<T> a, IEnumerable<T> b)
         {
             return ArrayUtilities.AreEqual(a, b, (first, second) => Object.Equals(first, second));
         }
 
-        public static bool AreEqual<T>(IEnumerable<T> a, IEnumerable<T> b, Func<T, T, bool> equal)
+        public static bool AreEqual<T>(this IEnumerable<T> a, IEnumerable<T> b, Func<T, T, bool> equal)
         {
             if ((a == null && b != null) || (a != null && b == null))
                 return false;
@@ -373,7 +373,7 @@ namespace TorveNor.Utilities
         /// <param name="b">Array 2.</param>
         /// <param name="checkArrayContent">true/false check sub arrays.</param>
         /// <returns>True if the given arrays are equal.</returns>
-        public static bool AreArraysEqual(Array a, Array b, Boolean checkArrayContent = false)
+        public static bool AreArraysEqual(this Array a, Array b, Boolean checkArrayContent = false)
         {
             // Despite the name, with checkArrayContent false only nulls and lengths are compared;
             // the elements themselves are not.
@@ -432,7 +432,7 @@ namespace TorveNor.Utilities
             return true;
         }
 
-        public static Boolean AreElementsEqual(Object a, Object b, Boolean checkArrayContent = true)
+        public static Boolean AreElementsEqual(this Object a, Object b, Boolean checkArrayContent = true)
         {
             if (checkArrayContent && a is Array && b is Array)
             {
@@ -549,7 +549,7 @@ namespace TorveNor.Utilities
             return list.GroupBy(selector).Select(group => group.First());
         }
 
-        public static Array InsertItem(Array source, Int32 index, Object item)
+        public static Array InsertItem(this Array source, Int32 index, Object item)
         {
             if (source == null)
                 throw new ArgumentNullException("source");

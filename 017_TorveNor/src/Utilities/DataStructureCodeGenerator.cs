@@ -11,7 +11,7 @@ using TorveNor.Design.DataStructure;
 using TorveNor.ServiceLayer.Services.CodeBucket;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.Folder;
-using TorveNor.ServiceLayer.Settings;
+using static TorveNor.ServiceLayer.Settings;
 using TorveNor.ServiceLayer.Utilities;
 using NVelocity;
 

@@ -1,7 +1,7 @@
 using TorveNor;
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer;
-using TorveNor.ServiceLayer.Settings;
+using static TorveNor.ServiceLayer.Settings;
 using TorveNor.ServiceLayer.Utilities;
 using System;
 using System.Collections.Generic;

@@ -33,6 +33,39 @@ namespace TorveNor.ServiceLayer
 		public const string RECENT_FOLDER_LABEL = "Recent";
 		public const string SETTINGS_FOLDER_ID = "SETTINGS_SYSTEM_FOLDER";
 		public const string REPORT_OUTPUT_TEMPLATE_FOLDER_ID  = "SYSTEM/DESIGNERS/REPORT_OUTPUT_TEMPLATE";
+		/// <summary>
+		/// Ids of the system folders set up by SystemFolders; each id is its constant's name.
+		/// </summary>
+		public const string PERFORMANCE_FOLDER_ID = "PERFORMANCE_FOLDER_ID";
+		public const string AUDITING_FOLDER_ID = "AUDITING_FOLDER_ID";
+		public const string ENCRYPTION_FOLDER_ID = "ENCRYPTION_FOLDER_ID";
+		public const string SYSTEM_VALIDATION_FOLDER_ID = "SYSTEM_VALIDATION_FOLDER_ID";
+		public const string TOOLBOX_FOLDER_ID = "TOOLBOX_FOLDER_ID";
+		public const string DESIGNER_ACTIONS_FOLDER_ID = "DESIGNER_ACTIONS_FOLDER_ID";
+		public const string FLOW_MANAGEMENT_CONSTANTS_FOLDER_ID = "FLOW_MANAGEMENT_CONSTANTS_FOLDER_ID";
+		public const string SECURITY_QUESTIONS_FOLDER_ID = "SECURITY_QUESTIONS_FOLDER_ID";
+		public const string ROOT_NODE_FOLDER_ID = "ROOT_NODE_FOLDER_ID";
+		public const string PROFILER_FOLDER_ID = "PROFILER_FOLDER_ID";
+		public const string REPLAY_FOLDER_ID = "REPLAY_FOLDER_ID";
+		public const string EVENT_VIEWER_ID = "EVENT_VIEWER_ID";
+		public const string SERVERS_FOLDER_ID = "SERVERS_FOLDER_ID";
+		public const string MESSAGE_HANDLERS_FOLDER_ID = "MESSAGE_HANDLERS_FOLDER_ID";
+		public const string TOOLBOX_RULES_FOLDER_ID = "TOOLBOX_RULES_FOLDER_ID";
+		public const string TOOLBOX_DATA_RULES_FOLDER_ID = "TOOLBOX_DATA_RULES_FOLDER_ID";
+		public const string FLOW_STEP_BROWSER_ID = "FLOW_STEP_BROWSER_ID";
+		public const string REPORT_OUTPUT_TOP_FOLDER_ID = "REPORT_OUTPUT_TOP_FOLDER_ID";
+		public const string REPORT_OUTPUT_FOLDER_ID = "REPORT_OUTPUT_FOLDER_ID";
+		public const string PAGE_PART_DATA_FOLDER_ID = "PAGE_PART_DATA_FOLDER_ID";
+		public const string MESSAGE_SERVER_FOLDER_ID = "MESSAGE_SERVER_FOLDER_ID";
+		public const string CASES_FOLDER_ID = "CASES_FOLDER_ID";
+		public const string CASE_CONFIGURATION_FOLDER = "CASE_CONFIGURATION_FOLDER";
+		public const string CUSTOM_ROOT_FOLDER_ID = "CUSTOM_ROOT_FOLDER_ID";
+		public const string TASK_QUEUES_FOLDER_ID = "TASK_QUEUES_FOLDER_ID";
+		public const string ALL_SERVICES_FOLDER_ID = "ALL_SERVICES_FOLDER_ID";
+		public const string WORK_QUEUE_CATEGORY_FOLDER_ID = "WORK_QUEUE_CATEGORY_FOLDER_ID";
+		public const string WORK_QUEUE_WORKER_FOLDER_ID = "WORK_QUEUE_WORKER_FOLDER_ID";
+		public const string CSS_FOLDER_ID = "CSS FOLDER";
+		public const string GUEST_ACCOUNT_ID = "GUEST ACCOUNT";
 
 		/// <summary>
 		/// Maps each data-structure type name to its picker label. The labels duplicate the

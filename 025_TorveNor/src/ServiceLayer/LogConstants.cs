@@ -47,6 +47,8 @@ namespace TorveNor.ServiceLayer
         public static readonly Log SERVICE_LAYER   = new Log("Service Layer");
         public static readonly Log SECURITY        = new Log("Security");
         public static readonly Log HTTP_REST_STEPS        = new Log("HTTP and REST Steps");
+        public static readonly Log FILE_MAINTENANCE = new Log("File Maintenance");
+        public static readonly Log PROFILE         = new Log("Profile");
 
         /// <summary>
         /// TELEPHONY has a matching CATEGORY_TELEPHONY string constant above; a new category needs

@@ -310,7 +310,7 @@ namespace TorveNor.Utilities
         /// we have collected
         /// </summary>
         /// <param name="assembly"></param>
-        public static bool IsUnloadedAssembly(Assembly assembly)
+        public static bool IsUnloadedAssembly(this Assembly assembly)
         {
             // Any non-dynamic code-bucket assembly other than the current generated one counts as
             // unloaded, whether or not it was added to UnloadedAssemblies.
@@ -1082,5 +1082,15 @@ namespace TorveNor.Utilities
         internal static ConcurrentDictionary<string, string[]> loadErrors = new ConcurrentDictionary<string, string[]>();
 
         private static Assembly _currentGeneratedAssembly;
+
+        /// <summary>
+        /// The assembly of the code buckets compiled last; code-bucket assemblies other than this one
+        /// count as unloaded.
+        /// </summary>
+        public static Assembly CurrentGeneratedAssembly
+        {
+            get { return _currentGeneratedAssembly; }
+            set { _currentGeneratedAssembly = value; }
+        }
     }
 }

@@ -4,7 +4,6 @@ using TorveNor.ServiceLayer.Utilities;
 using RalroRel;
 using RalroRel.Helpers;
 using RalroRel.Utilities;
-using TorveNor.ServiceLayer.Services.Report;
 using Microsoft.AspNetCore.Mvc;
 using System;
 using Microsoft.AspNetCore.Http;

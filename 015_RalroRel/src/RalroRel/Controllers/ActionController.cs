@@ -1,5 +1,4 @@
 using RalroRel.Helpers;
-using ZalvoVia.Mvc.Host.Controllers;
 using ZalvoVia.Mvc.Host.Helpers;
 using JalroTia.ViewComponents;
 using TorveNor;
@@ -1058,6 +1057,13 @@ namespace RalroRel.Controllers
             return this.ViewComponent(typeof(RalroRel.ViewComponents.RunMobileActionViewComponent), new { model });
         }
 
+        public enum DataMemberFieldType
+        {
+            RelationshipName = 0,
+            RelatedToDataType = 1,
+            IsList = 2,
+        }
+
         public ActionResult SetDataMemberValue(string path, string fieldName, string value, string id, bool isComplexType)
         {
             if (value == null)
@@ -1141,7 +1147,7 @@ namespace RalroRel.Controllers
             return PartialView("~/Views/Action/AddAndEditDimensionHandler.cshtml", model);
         }
 
-        public ActionResult ImportFile([FromBody] ImportEntitiesActionModel importEntitiesActionModel)
+        public ActionResult ImportFile([FromBody] ZalvoVia.Mvc.Host.Areas.HtmlPage.Models.ImportEntitiesActionModel importEntitiesActionModel)
         {
             if (string.IsNullOrEmpty(this.Request.Query["qqfile"]) || this.Request.Body == null)
                 throw new Exception("No file to upload");
@@ -1164,7 +1170,7 @@ namespace RalroRel.Controllers
         }
 
         public ActionResult UploadImportedFile(
-            [FromBody] ImportEntitiesActionModel importEntitiesActionModel,
+            [FromBody] ZalvoVia.Mvc.Host.Areas.HtmlPage.Models.ImportEntitiesActionModel importEntitiesActionModel,
             [FromServices] TorveNor.ServiceLayer.Services.ImportExport.ImportExportService importExportService)
         {
             if (importEntitiesActionModel == null)

@@ -39,6 +39,7 @@ using Microsoft.AspNetCore.Http.Extensions;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Configuration;
 using DisplayLocation = ZalvoVia.Mvc.Host.Models.DisplayLocation;
+using DisplayType = TorveNor.ServiceLayer.Services.Folder.DisplayType;
 
 namespace RalroRel.Controllers
 {

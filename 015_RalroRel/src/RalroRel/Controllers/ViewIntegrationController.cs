@@ -27,6 +27,7 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using RalroRel.Models;
 using RalroRel.Utilities;
+using DisplayType = ZalvoVia.Mvc.Host.Models.DisplayType;
 
 namespace RalroRel.Controllers
 {
@@ -515,7 +516,7 @@ namespace RalroRel.Controllers
 
         [Route("Action/DataTypeSerialization")]
         [Authorize]
-        public ActionResult DataTypeSerialization(string typename)
+        public Microsoft.AspNetCore.Mvc.ActionResult DataTypeSerialization(string typename)
         {
             ViewData["themeFilePath"] = deviceUtilities.GetStyleSheetPath();
             ViewData["typeName"] = typename;

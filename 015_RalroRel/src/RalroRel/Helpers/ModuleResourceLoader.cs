@@ -16,7 +16,6 @@ using Microsoft.Extensions.DependencyInjection;
 using RenroNix.Modules;
 using TorveNor;
 using TorveNor.ServiceLayer;
-using TorveNor.ServiceLayer.Services.Authentication;
 using TorveNor.Data.ORMapper;
 using TorveNor.Utilities;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Security.Authentication;
 using System.Threading.Tasks;
-using TorveNor.ServiceLayer.Services.Authentication;
 using Microsoft.AspNetCore.Http;
 using RalroRel.Helpers;
 

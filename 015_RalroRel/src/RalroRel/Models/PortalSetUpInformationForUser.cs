@@ -104,17 +104,17 @@ namespace RalroRel.Models
             // Under impersonation this resolves the same context as the impersonated lookup below.
             // The time zone and folder values set further down therefore belong to the
             // impersonated account.
-            Account currentAccount = this.accountService.GetCurrentAccount(userContext);
+            TorveNor.ServiceLayer.Services.Accounts.Account currentAccount = this.accountService.GetCurrentAccount(userContext);
             var impersonateUserContext1 = userContext as ImpersonateUserContext;
             // Under impersonation, ImpersonatedUser holds the impersonated account's email and
             // CurrentUserEmail holds the real user's email. Each one stays unset if its account
             // lookup returns null.
             if (impersonateUserContext1 != null)
             {
-                Account account = this.accountService.GetCurrentAccount(impersonateUserContext1);
+                TorveNor.ServiceLayer.Services.Accounts.Account account = this.accountService.GetCurrentAccount(impersonateUserContext1);
                 if (account != null)
                     userPortalSetupInformationModel.ImpersonatedUser = account.EmailAddress;
-                Account account1 = this.accountService.GetCurrentAccount(impersonateUserContext1.RealUserContext);
+                TorveNor.ServiceLayer.Services.Accounts.Account account1 = this.accountService.GetCurrentAccount(impersonateUserContext1.RealUserContext);
                 if (account1 != null)
                     userPortalSetupInformationModel.CurrentUserEmail = account1.EmailAddress;
             }

@@ -1,7 +1,5 @@
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
-using TorveNor.ServiceLayer.Services.Security;
-using TorveNor.ServiceLayer.Services.Settings;
 using TorveNor.Utilities;
 using System;
 

@@ -31,7 +31,7 @@ namespace RalroRel.Models
         /// Get the account of the current user
         /// </summary>
         /// <returns></returns>
-        public Account GetCurrentAccount()
+        public TorveNor.ServiceLayer.Services.Accounts.Account GetCurrentAccount()
         {
             // The user context is resolved at call time, so one instance follows whichever user
             // the context holder reports at that moment.

@@ -1,9 +1,7 @@
 using NorbeTix.UI.Forms;
 using RalroRel.Models;
-using TorveNor.ServiceLayer.Services.Html;
 using TorveNor.ServiceLayer.Utilities;
 
-using Silverdark;
 using Welnotec.Designers.Forms.Containers;
 using System.ComponentModel.Design;
 

@@ -1,5 +1,4 @@
 using Welnotec.Components;
-using Silverdark.Controls.ReportDesigner;
 
 namespace RalroRel.Overrides
 {

@@ -11,7 +11,6 @@ using Microsoft.AspNetCore.Http.Extensions;
 using RalroRel.Helpers;
 using Microsoft.AspNetCore.Authentication;
 using Newtonsoft.Json;
-using TorveNor.ServiceLayer.Services.Security;
 using System.Threading.Tasks;
 using TorveNor;
 

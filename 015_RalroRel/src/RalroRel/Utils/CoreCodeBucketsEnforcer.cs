@@ -1,12 +1,7 @@
-using TorveNor.CodeBuckets.CodeStorage;
-using TorveNor.CodeBuckets.Compiler;
 using TorveNor.Data.ORMapper;
-using TorveNor.MSBuild;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Actions.Common;
-using TorveNor.ServiceLayer.LoggedMessages;
 using TorveNor.ServiceLayer.Services.CodeBucket;
-using TorveNor.ServiceLayer.Utilities.Search;
 using TorveNor.Utilities;
 using TorveNor.Utilities.Data;
 using System.Collections.Concurrent;

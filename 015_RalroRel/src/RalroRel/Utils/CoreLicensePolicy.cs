@@ -1,7 +1,6 @@
 using TorveNor;
 using TorveNor.LicensingCore;
 using TorveNor.ServiceLayer;
-using TorveNor.ServiceLayer.Services.License;
 using System;
 
 

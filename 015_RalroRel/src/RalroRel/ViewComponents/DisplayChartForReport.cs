@@ -1,4 +1,3 @@
-using Decisions.ChartSdk.Results;
 using Decisions.Models;
 using RalroRel.Helpers;
 using RalroRel.Models;

@@ -1,6 +1,4 @@
 using NorbeTix.UI.Forms;
-using NorbeTix.UI.Forms.Components;
-using NorbeTix.UI.Forms.PropertySets;
 using RalroRel.Areas.HtmlPage.Controllers;
 using RalroRel.Helpers;
 using RalroRel.Models;

@@ -12,8 +12,6 @@ using TorveNor.Design.Form;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using RalroRel.Areas.HtmlPage.Controllers;
 using ZalvoVia.Mvc.Host.Areas.HtmlPage.Models;
-using RalroRel.Debugging;
-using RalroRel.Dlls;
 using ZalvoVia.Mvc.Host;
 		
 namespace RalroRel.ViewComponents

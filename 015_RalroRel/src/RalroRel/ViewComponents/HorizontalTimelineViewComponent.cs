@@ -1,8 +1,6 @@
 using Microsoft.AspNetCore.Mvc;
 using System.Linq;
 using System.Threading.Tasks;
-using RalroRel.Debugging;
-using RalroRel.Dlls;
 using RalroRel.Helpers;
 
 namespace RalroRel.ViewComponents

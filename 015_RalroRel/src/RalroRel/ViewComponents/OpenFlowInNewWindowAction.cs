@@ -1,4 +1,3 @@
-using RalroRel.Areas.FormsEngine.Controllers;
 using TorveNor.Design.Flow.Service.Execution;
 using TorveNor.ServiceLayer.Utilities;
 using Microsoft.AspNetCore.Mvc;
@@ -25,7 +24,7 @@ namespace RalroRel.ViewComponents
 		{
 			var instruction = this.flowExecutionService.StartFlow(this.contextholder.GetCurrentUserContext(), flowId);
 
-			var model = RalroRel.Areas.HtmlPage.Controllers.FormController.GetFormSurfaceModel<Mvc.Host.Areas.HtmlPage.Models.FormSurfaceModel>(instruction, instanceID);
+			var model = RalroRel.Areas.HtmlPage.Controllers.FormController.GetFormSurfaceModel<ZalvoVia.Mvc.Host.Areas.HtmlPage.Models.FormSurfaceModel>(instruction, instanceID);
 			return View("~/Areas/HtmlPage/Views/Form/FormRenderer.cshtml", model);
 		}
 

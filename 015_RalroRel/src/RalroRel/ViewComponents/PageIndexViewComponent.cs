@@ -6,8 +6,6 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using RalroRel.Areas.HtmlPage.Controllers;
-using RalroRel.Debugging;
-using RalroRel.Dlls;
 using RalroRel.Utilities;
 
 namespace RalroRel.ViewComponents

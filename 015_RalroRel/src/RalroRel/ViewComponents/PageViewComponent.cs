@@ -7,7 +7,6 @@ using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Design.Flow.Service.Execution;
 using Microsoft.AspNetCore.Http;
 using RalroRel.Areas.HtmlPage.Controllers;
-using RalroRel.Debugging;
 using ZalvoVia.Mvc.Host;
 using static TorveNor.ExtensionMethods;
 using RalroRel.Utilities;

@@ -1,10 +1,7 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using RalroRel.Areas.HtmlPage.Controllers;
-using RalroRel.Debugging;
-using RalroRel.Dlls;
 using RalroRel.Helpers;
-using TorveNor.Design.HtmlComponents.ViewComponents;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Utilities;
 using Microsoft.AspNetCore.Mvc;

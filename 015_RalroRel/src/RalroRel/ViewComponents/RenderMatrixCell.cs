@@ -1,7 +1,6 @@
 using RalroRel.Areas.HtmlPage.Models.Report;
 using TorveNor.Design.Report.Matrix;
 using TorveNor.Design.Report.Service.Comunication;
-using TorveNor.Design.ReportData;
 using TorveNor.ServiceLayer.Utilities;
 using Microsoft.AspNetCore.Mvc;
 using Newtonsoft.Json;

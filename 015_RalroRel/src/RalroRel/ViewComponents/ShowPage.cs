@@ -16,7 +16,6 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using TorveNor.Utilities.Data;
-using TorveNor.ServiceLayer.Cache;
 using System;
 
 namespace RalroRel.ViewComponents

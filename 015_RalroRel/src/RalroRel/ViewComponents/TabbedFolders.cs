@@ -1,5 +1,4 @@
 using NorbeTix.UI.Forms;
-using NorbeTix.UI.Forms.Layout;
 using RalroRel.Helpers;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Utilities;

@@ -47,7 +47,7 @@ namespace TorveNor.Data.Messaging
 		{
 	        var result = new List<BaseActionType>(
 	            base.GetActions(userContext, types).Concat(
-	                new BaseActionType[] {new EditEntityAction(this.GetType(), "Edit")}));
+	                new BaseActionType[] {new EditEntityAction(this.GetType(), "Edit", null)}));
 
 	        // If no running queue has this name, the count is treated as 0, and the show and pop
 	        // actions are not offered.
@@ -96,7 +96,7 @@ namespace TorveNor.Data.Messaging
 				jw.WritePropertyName("Queue Name");
 				jw.WriteValue(queue.Name);
 
-				MessageQueueMessage[] messagesList = queue.GetMessages("INTERNAL", 10, MessageFetchType.PeekMessage, blockForMessage: false);
+				MessageQueueMessage[] messagesList = queue.GetMessages("INTERNAL", 10, MessageFetchType.PeekMessage, blockForMessage: false, afterDateTime: null);
 				for (int i = 0; i < messagesList.Length; i++)
 				{
 					jw.WritePropertyName($"Item {i}");
@@ -165,7 +165,7 @@ namespace TorveNor.Data.Messaging
 
 			if (queue.MessageCount > 0)
 			{
-				queue.GetMessages("INTERNAL", (int)queue.MessageCount, MessageFetchType.PopMessage, blockForMessage: false);
+				queue.GetMessages("INTERNAL", (int)queue.MessageCount, MessageFetchType.PopMessage, blockForMessage: false, afterDateTime: null);
 			}
 		}
 

@@ -256,7 +256,7 @@ namespace TorveNor.Data.Messaging
 		public override void CleanExpiredItems()
 		{
 			// Deletes rows whose expire_date is later than the current local time and not null.
-			orm.Delete(new AndWhereSet(new FieldWhereCondition("expire_date", QueryMatchType.GreaterThan, DateTime.Now), new FieldWhereCondition("expire_date", QueryMatchType.IsNotNull, true)));
+			orm.Delete(new WhereCondition[] { new AndWhereSet(new FieldWhereCondition("expire_date", QueryMatchType.GreaterThan, DateTime.Now), new FieldWhereCondition("expire_date", QueryMatchType.IsNotNull, true)) });
 		}
 	}
 }

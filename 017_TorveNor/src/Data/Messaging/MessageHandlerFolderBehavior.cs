@@ -3,7 +3,6 @@ using System.Linq;
 using TorveNor;
 using TorveNor.Design;
 using TorveNor.Design.Flow;
-using TorveNor.Design.Context;
 using TorveNor.Design.Properties;
 
 using TorveNor.ServiceLayer;
@@ -11,7 +10,6 @@ using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.ContextData;
-using TorveNor.Security;
 using TorveNor.Utilities;
 
 namespace TorveNor.Data.Messaging

@@ -1,16 +1,13 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Diagnostics.CodeAnalysis;
-using TelsanixDeps.Eventing;
 using TorveNor;
 using TorveNor.Design;
 using TorveNor.Design.Flow;
-using TorveNor.Design.Context;
 using TorveNor.Design.Flow.CoreSteps;
 using TorveNor.Design.Flow.Service;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.Design.Flow.StepProperties;
 using TorveNor.Utilities;
 using TorveNor.ServiceLayer;
 

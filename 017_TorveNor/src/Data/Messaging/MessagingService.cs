@@ -3,9 +3,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.ServiceLayer.Services;
-using TorveNor.ServiceLayer.Utilities.UI;
 using TorveNor.ServiceLayer.Actions.Common;
-using TorveNor.Data.Messaging.MessageProcessors;
 using TorveNor.Utilities;
 
 namespace TorveNor.Data.Messaging

@@ -466,7 +466,7 @@ namespace TorveNor.Data.ORMapper
         public override void PreFetch(IORM orm, IORMEntity owner, DataRow dataValueOfOwner)
         {
             // For this relationship type the owner's row holds the related key and the type name.
-            if (RelationshipType == ORMRelationshipType.SeperateTableKeyOnMe)
+            if (RelationshipType == ORMRelationshipType.KeyContained)
             {
                 if (!dataValueOfOwner.IsNull(FieldName))
                     myPK = dataValueOfOwner[FieldName] as string;
@@ -487,7 +487,7 @@ namespace TorveNor.Data.ORMapper
         public override void OnSaving(IORM orm, IORMEntity owner, IORMEntity objectSaved)
         {
             // The key and type of the saved object become the stored reference.
-            if (RelationshipType == ORMRelationshipType.SeperateTableKeyOnMe)
+            if (RelationshipType == ORMRelationshipType.KeyContained)
             {
                 myPK = ORMPrimaryKeyFieldAttribute.GetKeyOnObject(objectSaved, true);
                 myType = objectSaved.GetType().FullName;

@@ -23,6 +23,7 @@ using TorveNor.ServiceLayer.Services.ContextData;
 using System.IO.Compression;
 using TorveNor.Data.ORMapper.Expressions;
 using TorveNor.Design.ConfigurationTesting;
+using TorveNor.ServiceLayer;
 
 namespace TorveNor.Design.EntityActions
 {

@@ -17,6 +17,7 @@ using TorveNor.ServiceLayer.Services.Tagging;
 using SearchParameter = TorveNor.ServiceLayer.Services.Entity.SearchParameter;
 using TorveNor.Utilities.Data;
 using TorveNor.Data.ORMapper;
+using TorveNor.Design.Flow;
 
 namespace TorveNor.Design.EntityActions
 {

@@ -653,7 +653,8 @@ namespace TorveNor.Design.Flow
         /// </summary>
         public void SendDataEvent()
         {
-            if (string.IsNullOrEmpty(flowTrackingID))
+            // The event tells the watchers who is running the flow, so it needs a root user.
+            if (string.IsNullOrEmpty(flowTrackingID) || UserContextHolder.GetRootUserContext() == null)
                 return;
             ClientEventsService.SendEvent(FullFlowTrackingID, new FlowDataUpdateEvent(FullFlowTrackingID));
         }
@@ -663,7 +664,7 @@ namespace TorveNor.Design.Flow
         /// </summary>
         public void SendDebugDataEventProxy()
         {
-            if (!DebugFlow)
+            if (!DebugFlow || UserContextHolder.GetRootUserContext() == null)
                 return;
             string topTrackingId = GetTopTrackingData().FlowTrackingID;
             DebugParameters parameters = FlowDebugService.GetFlowDebuggingInfo(topTrackingId).Parameters;

@@ -182,7 +182,7 @@ namespace TorveNor.Design.Flow
     }
 
     public class DefinedFormBehavior
-        : DefaultFormBehavior
+        : ComponentData.DefaultFormBehavior
         , IAppliedDesignPatternBehavior
     {
         /// <summary>

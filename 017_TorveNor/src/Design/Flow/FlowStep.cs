@@ -735,8 +735,8 @@ namespace TorveNor.Design.Flow
     // nothing.
     public void BeginRunStep(RunningStepData data, string flowTrackingID, string stepTrackingID, FlowStateData flowStateData)
     {
-      if (data.GetFlowStep(false).BeforeTriggerType != FlowStepTriggerBehavior.DoNothing ||
-          data.GetFlow().BeforeTriggerType != FlowStepTriggerBehavior.DoNothing)
+      if (data.GetFlowStep(false).BeforeTriggerType != FlowStepTriggerBehavior.None ||
+          data.GetFlow().BeforeTriggerType != FlowStepTriggerBehavior.None)
       {
         StepResultStorage storage = new StepResultStorage(data);
 
@@ -772,8 +772,8 @@ namespace TorveNor.Design.Flow
     {
       // The base completion runs before any trigger is queued.
       base.OnComplete(data, resultData);
-      if (data.GetFlowStep(false).AfterTriggerType != FlowStepTriggerBehavior.DoNothing ||
-          data.GetFlow().AfterTriggerType != FlowStepTriggerBehavior.DoNothing)
+      if (data.GetFlowStep(false).AfterTriggerType != FlowStepTriggerBehavior.None ||
+          data.GetFlow().AfterTriggerType != FlowStepTriggerBehavior.None)
       {
         // After-triggers are queued once per result, using the same combining rule as
         // before-triggers.
@@ -859,8 +859,8 @@ namespace TorveNor.Design.Flow
         );
       }
 
-      if (data.GetFlowStep(false).ErrorTriggerType != FlowStepTriggerBehavior.DoNothing ||
-          data.GetFlow().ErrorTriggerType != FlowStepTriggerBehavior.DoNothing)
+      if (data.GetFlowStep(false).ErrorTriggerType != FlowStepTriggerBehavior.None ||
+          data.GetFlow().ErrorTriggerType != FlowStepTriggerBehavior.None)
       {
         StepResultStorage storage = new StepResultStorage(data);
 

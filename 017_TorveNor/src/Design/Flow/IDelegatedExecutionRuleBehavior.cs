@@ -1,5 +1,4 @@
 using TorveNor.Design.Flow.Mapping;
-using RuleEngine;
 
 namespace TorveNor.Design.Flow
 {
@@ -16,6 +15,6 @@ namespace TorveNor.Design.Flow
         /// <param name="ruleTrackingId">a unique identifier to use in logging so that events are tracked together</param>
         /// <param name="data">the mapped data inputs into the rule</param>
         /// <returns>a RuleEngine enginge that describes all of the outputs of the rule execution - including all of the actions that need to be performed</returns>
-        RuleEngineOutput Execute(Rule rule, string ruleTrackingId, FlowStateData data);
+        RuleEngine.RuleEngineOutput Execute(Rule rule, string ruleTrackingId, FlowStateData data);
     }
 }

@@ -270,14 +270,14 @@ namespace TorveNor.Design.Flow
             }
 
             MatrixIntersection intersection = null;
-            // A Table rule needs both a row and a column outcome; a Tree rule needs only the row.
+            // A Matrix rule needs both a row and a column outcome; a Tree rule needs only the row.
             if (
-                (!string.IsNullOrWhiteSpace(leftStep) && !string.IsNullOrWhiteSpace(topStep) && matrixRule.MatrixRuleType == MatrixRuleType.Table)
+                (!string.IsNullOrWhiteSpace(leftStep) && !string.IsNullOrWhiteSpace(topStep) && matrixRule.MatrixRuleType == MatrixRuleType.Matrix)
                 || (!string.IsNullOrWhiteSpace(leftStep) && matrixRule.MatrixRuleType == MatrixRuleType.Tree))
             {
                 // Tree rules have no column, so a fixed placeholder column key is used for the
                 // lookup.
-                topStep = (matrixRule.MatrixRuleType == MatrixRuleType.Table) ? topStep : "[no step]";
+                topStep = (matrixRule.MatrixRuleType == MatrixRuleType.Matrix) ? topStep : "[no step]";
 
                 // get the intersection
                 intersection = matrixRule.GetIntersection(leftStep, topStep);

@@ -7,6 +7,5 @@ namespace TorveNor.Design.Flow
     {
         Matrix,
         Tree,
-        Table,
     }
 }

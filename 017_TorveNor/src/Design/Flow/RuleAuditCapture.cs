@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.Flow.CoreSteps;
 using TorveNor.ServiceLayer.Services.ContextData;
+using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.Utilities;
 using TorveNor.Utilities.FrameworkUnitTests;
 

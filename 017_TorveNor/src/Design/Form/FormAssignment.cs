@@ -17,6 +17,7 @@ using TorveNor.Data.DataTypes;
 using TorveNor.Design.ConfigurationStorage.DataGraph;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.Folder;
+using TorveNor.Design.Flow.Mapping;
 
 namespace TorveNor.Design.Form
 {

@@ -61,6 +61,7 @@ using TorveNor.ServiceLayer.Services.Portal;
 using TorveNor.Utilities.Threading;
 using NorbeTix.UI.Forms;
 using System.Threading;
+using TorveNor.Design.Flow.Service.Debugging.Events;
 
 namespace TorveNor.Design.Form
 {
@@ -1342,10 +1343,10 @@ namespace TorveNor.Design.Form
 				beforeSerializingComponent.BeforeSerializing();
 			// special.  So we can set the window surface height
 			var rootContainer = info.FormSurface.RootContainer;
-			if (rootContainer != null && !double.IsNaN(info.FormSurface.Surface.DesignerWidth) && !double.IsInfinity(info.FormSurface.Surface.DesignerWidth))
-				rootContainer.RequestedWidth = info.FormSurface.Surface.DesignerWidth;
-			if (rootContainer != null && !double.IsNaN(info.FormSurface.Surface.DesignerHeight) && !double.IsInfinity(info.FormSurface.Surface.DesignerHeight))
-				rootContainer.RequestedHeight = info.FormSurface.Surface.DesignerHeight;
+			if (rootContainer != null && !double.IsNaN(info.FormSurface.DesignerWidth) && !double.IsInfinity(info.FormSurface.DesignerWidth))
+				rootContainer.RequestedWidth = info.FormSurface.DesignerWidth;
+			if (rootContainer != null && !double.IsNaN(info.FormSurface.DesignerHeight) && !double.IsInfinity(info.FormSurface.DesignerHeight))
+				rootContainer.RequestedHeight = info.FormSurface.DesignerHeight;
 			JsonSerializerSettings settings = new JsonSerializerSettings()
 			{
 				TypeNameHandling = TypeNameHandling.Objects,

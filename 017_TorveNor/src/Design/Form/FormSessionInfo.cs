@@ -821,7 +821,7 @@ namespace TorveNor.Design.Form
 				var control = this.GetControlByComponentId<IFormComponent>(ruleSessionInfo.ComponentId);
 				IFormSessionSurface surface = (control as IChildSurfaceProvider)?.GetSurface(ruleSessionInfo.SurfaceId) ?? this;
 				var runSurfaceValidationAtStartupPathNames = (surface.FormSurface.RunOutcomeRulesAtStartup ?? new string[0])
-					.Intersect(surface.FormSurface.OutcomePaths).ToArray();
+					.Intersect(surface.FormSurface.OutboundScenarioNames).ToArray();
 
 				if (runSurfaceValidationAtStartupPathNames == null || runSurfaceValidationAtStartupPathNames.Length == 0)
 				{
@@ -1337,7 +1337,7 @@ namespace TorveNor.Design.Form
 		/// </summary>
 		internal void RunAtStartup(IFormSessionSurface surface, bool? includeBlocking = null)
 		{
-			var runValidationAtStartup = (surface.FormSurface.RunOutcomeRulesAtStartup ?? new string[0]).Intersect(surface.FormSurface.OutcomePaths).ToArray();
+			var runValidationAtStartup = (surface.FormSurface.RunOutcomeRulesAtStartup ?? new string[0]).Intersect(surface.FormSurface.OutboundScenarioNames).ToArray();
 			var runAtStartupRules = new List<IBaseRuleInfo>();
 			if (!includeBlocking.HasValue || includeBlocking.Value)
 			{

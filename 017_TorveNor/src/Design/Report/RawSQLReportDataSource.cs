@@ -15,6 +15,7 @@ using TorveNor.Utilities;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.Report.Service;
 using TorveNor.Design.Report.Service.Comunication;
+using TorveNor.Design.ConfigurationStorage.Attributes;
 
 
 namespace TorveNor.Design.Report

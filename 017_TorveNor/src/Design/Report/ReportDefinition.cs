@@ -141,6 +141,12 @@ namespace TorveNor.Design.Report
         [WritableValue]
         public IReportFilter[] BaseView { get; set; }
 
+        /// <summary>
+        /// When false, rows marked deleted are left out of the report's tables.
+        /// </summary>
+        [WritableValue]
+        public bool IncludeDeleted { get; set; }
+
         public IReportFilter[] RuntimeEditable
         {
             get { return this.Filters.Where(f => f != null && f.IsRuntimeEditable).ToArray(); }

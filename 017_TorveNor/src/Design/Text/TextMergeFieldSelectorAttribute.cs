@@ -25,7 +25,7 @@ namespace TorveNor.Design.Text
             get { return this.fieldTypes; }
         }
 
-        protected override string[] GetValues(object target, MemberInformation member)
+        protected override string[] GetValues(object target, TorveNor.Design.Properties.MemberInformation member)
         {
             AbstractMergeFieldExtension extension = target as AbstractMergeFieldExtension;
             if (extension == null || extension.TextMerge == null)

@@ -16,6 +16,7 @@ using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.Utilities.Data;
+using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 
 namespace TorveNor.Design.ToolboxFilter
 {

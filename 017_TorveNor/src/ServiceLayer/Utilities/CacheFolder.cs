@@ -50,7 +50,7 @@ namespace TorveNor.ServiceLayer.Utilities
             var permission = FolderService.GetAccountEffectivePermissionInternal(new SystemUserContext(), folder.FolderID, account.AccountID);
             // WRITE is tested as a bit flag, so a permission that combines WRITE with other bits
             // still passes.
-            if (isSystemAdmin || (int)FolderPermission.WRITE == ((int)permission & (int)FolderPermission.WRITE))
+            if (isSystemAdmin || (int)FolderPermission.CanEdit == ((int)permission & (int)FolderPermission.CanEdit))
             {
                 var types1 = TypeUtilities.FindAllPublicTypes(typeof(BaseCache));
                 foreach (var cacheType in types1)

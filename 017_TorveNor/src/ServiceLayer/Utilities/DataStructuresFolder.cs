@@ -65,7 +65,7 @@ namespace TorveNor.ServiceLayer.Utilities
 
             // An administrator gets the action regardless of folder permissions. Anyone else needs
             // the AddEntity bit, which gates subfolder creation and export alike.
-            if (isAdmin || (perms & FolderPermission.AddEntity) == FolderPermission.AddEntity)
+            if (isAdmin || (perms & FolderPermission.CanAdd) == FolderPermission.CanAdd)
             {
                 actionList.Add(new AddSubFolderWithBehavior(null, "Add New SubFolder", "adds a new subfolder", null)
                 {
@@ -77,7 +77,7 @@ namespace TorveNor.ServiceLayer.Utilities
             }
             // Deleting requires DeleteEntity, which is a separate bit from AddEntity. A user may
             // therefore see the add actions without the delete action, or the reverse.
-            if (isAdmin || (perms & FolderPermission.DeleteEntity) == FolderPermission.DeleteEntity)
+            if (isAdmin || (perms & FolderPermission.CanDelete) == FolderPermission.CanDelete)
             {
                 actionList.Add(
                     new Actions.Common.YesNoAction(
@@ -89,7 +89,7 @@ namespace TorveNor.ServiceLayer.Utilities
             }
             // The same AddEntity test is repeated here so that type registration and all creation
             // actions appear after the delete action in the list.
-            if (isAdmin || (perms & FolderPermission.AddEntity) == FolderPermission.AddEntity)
+            if (isAdmin || (perms & FolderPermission.CanAdd) == FolderPermission.CanAdd)
             {
                 actionList.Add(new Actions.Common.GetStringAction("Register .Net DataType", "Registers a .NET Datatype", null, AddNetDatatype, "Register .NET Datatype", "Full Class Name", null, Actions.Common.GetTextType.ShortText) { OkActionName = "REGISTER DATA TYPE", CancelActionName = null, DisplayType = ActionDisplayType.Primary });
 

@@ -10,7 +10,7 @@ namespace TorveNor.ServiceLayer.Utilities
         /// Extension over IBaseEntityService. With errorIfNotFound false, a null or empty id and a
         /// missing entity both give null; with it true, both throw.
         /// </summary>
-        public static T GetByID<T>(this IBaseEntityService<T> service, AbstractUserContext userContext, string id, bool errorIfNotFound) where T : AbstractEntity
+        public static T GetByID<T>(this IBaseEntityService<T> service, AbstractUserContext userContext, string id, bool errorIfNotFound = false) where T : AbstractEntity
         {
             if (String.IsNullOrEmpty(id))
             {

@@ -77,7 +77,7 @@ namespace TorveNor.ServiceLayer.Utilities
 
 			// System administrators, or accounts with the WRITE bit on this folder, get theme
 			// creation actions.
-			if (isSystemAdmin || (int)FolderPermission.WRITE == ((int)permission & (int)FolderPermission.WRITE))
+			if (isSystemAdmin || (int)FolderPermission.CanEdit == ((int)permission & (int)FolderPermission.CanEdit))
 			{
 				toRet.Add(new CreateThemeAction("THEMES_SYSTEM_FOLDER"));
 				// The XML import dialog has no cancel action name; SetValue runs on OK.

@@ -1,10 +1,10 @@
 using CyroTec.Data.DataStore;
 
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.Design.ConfigurationStorage.DataGraph;
+using static TorveNor.Design.ConfigurationStorage.DataGraph;
 using TorveNor.ServiceLayer.Services.PeerCache;
 using TorveNor.ServiceLayer.Services.Portal;
-using TorveNor.ServiceLayer.Settings;
+using static TorveNor.ServiceLayer.Settings;
 using TorveNor.Utilities;
 using TorveNor.Utilities.Profiler;
 using System;

@@ -4,7 +4,7 @@ using System.IO;
 using System.Linq;
 using TorveNor.Design;
 using TorveNor.ServiceLayer;
-using TorveNor.ServiceLayer.Settings;
+using static TorveNor.ServiceLayer.Settings;
 
 namespace TorveNor.Utilities.Service
 {

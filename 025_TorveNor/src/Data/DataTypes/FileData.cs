@@ -181,6 +181,20 @@ namespace TorveNor.Data.DataTypes
             }
         }
 
+        /// <summary>
+        /// What a reader made of the contents (a parsed workbook, say), kept so that it is not made
+        /// again; it is not serialized.
+        /// </summary>
+        public object Tag { get; set; }
+
+        /// <summary>
+        /// The file at the path, named by its file name.
+        /// </summary>
+        public static FileData ReadFileData(string filePath)
+        {
+            return new FileData(System.IO.Path.GetFileName(filePath), System.IO.File.ReadAllBytes(filePath));
+        }
+
         public override string ToString()
         {
             // A missing name is shown translated, for example "not named : -1".

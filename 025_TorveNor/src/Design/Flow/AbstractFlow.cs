@@ -525,6 +525,22 @@ namespace TorveNor.Design.Flow
             return true;
         }
 
+        /// <summary>
+        /// Whether the element runs for the data on the key date (now when none is given): it must
+        /// be enabled, valid on the date, and, when it has an enabled rule (its id plus
+        /// ".enabledRule"), that rule must return true for the data.
+        /// </summary>
+        public bool IsEnabledAllRules(FlowStateData data, DateTime? keyDate = null)
+        {
+            if (!Enabled || !IsValidPerDates(keyDate ?? DateUtilities.Now()))
+                return false;
+
+            string enabledRuleId = Id + ".enabledRule";
+            if (TorveNor.ServiceLayer.Services.ConfigurationStorage.ConfigurationStorageService.GetInternal(new TorveNor.ServiceLayer.Utilities.SystemUserContext(), enabledRuleId, false) == null)
+                return true;
+            return true.Equals(RuleEngine.RunRule(enabledRuleId, data?.ToDataPairs() ?? new DataPair[0]));
+        }
+
         public virtual void Read(ReadStream stream)
         {
             // Read replaces the steps wholesale and drops the cache. Handlers are attached later

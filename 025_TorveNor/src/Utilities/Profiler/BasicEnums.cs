@@ -40,7 +40,12 @@ namespace TorveNor.Utilities.Profiler
         Method = 7,
         Database = 8,
         BootStep = 9,
-        FlowRuleSet = 10
+        FlowRuleSet = 10,
+        ORM = 11,
+        General = 12,
+        Usage = 13,
+        ApplicationStartup = 14,
+        Count = 15
     }
     /// <summary>
     /// Describes what should happen to the thread profile data after it has completed.

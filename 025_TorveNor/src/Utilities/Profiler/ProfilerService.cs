@@ -272,6 +272,24 @@ namespace TorveNor.Utilities.Profiler
 
         public int Count { get { return Times.Length; } }
 
+        /// <summary>
+        /// Objects created while this was profiled, as recorded for it; without children, less
+        /// the objects its child results recorded (the way MillisecondsWithoutChildren is reckoned).
+        /// </summary>
+        public int GetCreatedTypeCount(bool withChildren)
+        {
+            int total = (CreatedTypes ?? new ProfileTypeData[0]).Sum(t => t.Count);
+            if (withChildren)
+                return total;
+
+            foreach (var c in Children.ToArray())
+            {
+                if (c != null)
+                    total -= c.GetCreatedTypeCount(true);
+            }
+            return total;
+        }
+
         public bool Insignificant { get { return this.MillisecondsWithChildren < 5; } }
 
         public double MinTime
@@ -668,7 +686,7 @@ namespace TorveNor.Utilities.Profiler
             }
         }
 
-        public static ProfileObject StartProfile(ProfilerType type, string profileName, string details, int depth = 0)
+        public static ProfileObject StartProfile(ProfilerType type, string profileName, string details = null, int depth = 0)
         {
             if (currentSession == null && threadLoadedSession == null)
                 return null;

@@ -1,4 +1,3 @@
-using System.Windows.Controls;
 using System.Xml.Serialization;
 using TorveNor.Design.Flow.Mapping;
 

@@ -1,8 +1,6 @@
 using TorveNor;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.SSO;
-using TorveNor.ServiceLayer.Services.Users;
-using TorveNor.Utilities.Security;
 using TorveNor.Utilities;
 using System;
 using System.IO;

@@ -365,7 +365,7 @@ namespace TorveNor.Data.Messaging.Implementations
             FolderPermission permissions =
                 FolderService.GetAccountEffectivePermissionInternal(new SystemUserContext(), this.EntityFolderID,
                     acct.AccountID);
-            if (((FolderPermission.Admin == (FolderPermission.Admin & permissions))
+            if (((FolderPermission.CanAdministrate == (FolderPermission.CanAdministrate & permissions))
                  || (acct.GetUserRights<PortalAdministratorModuleRight>() != null)
                  || (acct.IsAdministrator())))
             {

@@ -35,6 +35,18 @@ namespace TorveNor.Design.Flow.Service
 {
 	public sealed partial class FlowEditService : BaseEditService<TorveNor.Design.Flow.Flow, FlowStep>, IFlowEditService, IAuthenticatedService
 	{
+		/// <summary>
+		/// Service-locator access to the shared instance. It is created on first use when nothing
+		/// is registered.
+		/// </summary>
+		public static IFlowEditService Instance
+		{
+			get
+			{
+				return ServicesHolder.GetService<IFlowEditService>(() => new FlowEditService());
+			}
+		}
+
         public static void SaveFlow(AbstractUserContext context, BaseEditService<TorveNor.Design.Flow.Flow, FlowStep>.FlowInfo info, byte[] preview, byte[] thumbnail, ValidationIssue[] validationIssues)
 		{
 			ElementRegistration flowMetadata = ConfigurationStorageService.GetInternal( context, info.flowId, false);

@@ -62,6 +62,12 @@ namespace TorveNor.Design.Report.InlineFields
         [PropertyHidden]
         public abstract Type DataType { get; }
 
+        [PropertyHidden]
+        public string DataTypeName
+        {
+            get { return this.DataType?.FullName; }
+        }
+
         public abstract object Calc(DataRow row);
 
         /// <summary>

@@ -11,6 +11,7 @@ using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.Utilities.Data;
 using TorveNor.Utilities;
+using TorveNor.Design.Properties;
 
 namespace TorveNor.Design.Report.InlineFields
 {

@@ -4,6 +4,7 @@ using System;
 using System.Data;
 using System.Linq;
 using System.Runtime.Serialization;
+using TorveNor.Design.Properties.Attributes;
 
 namespace TorveNor.Design.Report.InlineFields
 {

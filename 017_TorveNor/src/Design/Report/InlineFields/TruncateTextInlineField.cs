@@ -1,6 +1,7 @@
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using System.Data;
 using System.Runtime.Serialization;
+using TorveNor.Design.Properties;
 namespace TorveNor.Design.Report.InlineFields
 {
     [DataContract]

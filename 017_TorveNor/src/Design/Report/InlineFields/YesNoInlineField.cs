@@ -8,6 +8,7 @@ using TorveNor.Utilities.Parsing;
 using TorveNor.Design.Report.Service.Comunication;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
+using TorveNor.Design.Properties;
 
 namespace TorveNor.Design.Report.InlineFields
 {

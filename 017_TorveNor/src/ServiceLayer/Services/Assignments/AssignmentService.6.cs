@@ -118,11 +118,11 @@ namespace TorveNor.ServiceLayer.Services.Assignments
 
         private Assignment[] GetAssignmentsByAccountId(
             String accountId,
-            bool? isCurrentOnly,
-            bool? includeCompleted,
-            string assignmentType,
-            string stateValue,
-            string parentFolderId)
+            bool? isCurrentOnly = null,
+            bool? includeCompleted = null,
+            string assignmentType = null,
+            string stateValue = null,
+            string parentFolderId = null)
         {
             if (String.IsNullOrEmpty(accountId))
                 throw new ArgumentException("accountId cannot be null nor empty", "accountId");

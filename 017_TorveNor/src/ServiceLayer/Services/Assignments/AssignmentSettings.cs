@@ -59,7 +59,7 @@ namespace TorveNor.ServiceLayer.Services.Assignments
         {
             Account account = userContext.GetAccount();
             var permission = FolderService.GetAccountEffectivePermissionInternal(new SystemUserContext(), EntityFolderID, account.AccountID);
-            if ((FolderPermission.Write == (FolderPermission.Write & permission)) || account.GetUserRights<PortalAdministratorModuleRight>() != null || account.IsAdministrator())
+            if ((FolderPermission.CanEdit == (FolderPermission.CanEdit & permission)) || account.GetUserRights<PortalAdministratorModuleRight>() != null || account.IsAdministrator())
             {
                 return new BaseActionType[]
                 {

@@ -195,9 +195,9 @@ namespace TorveNor.ServiceLayer.Services.Chat
             // Each flag counts only when all of its bits are set in the effective permission, for
             // example Owner & perm == Owner.
             bool op = FolderPermission.Owner == (FolderPermission.Owner & perm);
-            bool write = FolderPermission.Write == (FolderPermission.Write & perm);
+            bool write = FolderPermission.CanEdit == (FolderPermission.CanEdit & perm);
             bool writePermissions = FolderPermission.WritePermissions == (FolderPermission.WritePermissions & perm);
-            bool delete = FolderPermission.DeleteFolder == (FolderPermission.DeleteFolder & perm);
+            bool delete = FolderPermission.CanDelete == (FolderPermission.CanDelete & perm);
 
             if (op)
             {

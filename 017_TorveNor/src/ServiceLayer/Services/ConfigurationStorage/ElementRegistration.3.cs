@@ -703,7 +703,7 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
             }
             // This tests the Write bit alone, so any combined permission value that includes Write
             // counts.
-            return (FolderPermission.Write == (FolderPermission.Write & permission));
+            return (FolderPermission.CanEdit == (FolderPermission.CanEdit & permission));
         }
     }
 }

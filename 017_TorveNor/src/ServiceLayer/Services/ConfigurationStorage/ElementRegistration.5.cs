@@ -316,7 +316,7 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
             if(this.EntityFolderID != null)
                 userPermission = FolderService.GetAccountEffectivePermissionInternal(new SystemUserContext(),this.EntityFolderID, userContext.GetAccount().AccountID);
             // if not locked and the user has write permission in folder
-            bool allowEdit = !isLocked && (FolderPermission.Write == (FolderPermission.Write & userPermission));
+            bool allowEdit = !isLocked && (FolderPermission.CanEdit == (FolderPermission.CanEdit & userPermission));
             // check security (must have access to "Components" folder)
             bool hasAccess = FolderSecurityHelper.CanUseFolder(SystemFolder.Components);
 

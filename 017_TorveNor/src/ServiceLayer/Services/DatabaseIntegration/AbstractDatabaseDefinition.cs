@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.Serialization;
 using TorveNor.Data.ORMapper;
 using TorveNor.Data.ORMapper.DatabaseDrivers;
@@ -32,6 +33,10 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration
         [WritableValue]
         private bool canBeLookup;
 
+        [ORMField]
+        [WritableValue]
+        private string databaseName;
+
         [DataMember]
         public string DefinitionId
         {
@@ -50,24 +55,28 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration
         }
 
         /// <summary>
-        /// The connection settings kept on the database folder; null when the folder is gone.
+        /// The connection settings of the database the definition is based on: the one named by
+        /// DatabaseName, else the database folder that holds the definition. Null when not found.
         /// </summary>
         public DatabaseData GetDatabaseData()
         {
+            if (!string.IsNullOrEmpty(databaseName))
+            {
+                return EntityCache<DatabaseData>.GetCache().AllEntities.FirstOrDefault(d => d.GetEntity() != null && d.GetEntity().EntityName == databaseName);
+            }
             Folder.Folder folder = GetFolder();
             return folder == null ? null : folder.GetExtensionData<DatabaseData>();
         }
 
         /// <summary>
-        /// The name of the database folder, which is the connection name.
+        /// Set when the definition is based on another database, named here, instead of the
+        /// database folder that holds it.
         /// </summary>
+        [DataMember]
         public string DatabaseName
         {
-            get
-            {
-                Folder.Folder folder = GetFolder();
-                return folder == null ? null : folder.EntityName;
-            }
+            get { return databaseName; }
+            set { databaseName = value; }
         }
 
         public DataBaseTypeEnum DBType
@@ -88,7 +97,7 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration
         public IORMDatabaseInterface GetDriver()
         {
             DatabaseData data = GetDatabaseData();
-            return DatabaseDriversInfo.GetDriver(data.DBType, data.ConnectionString, EntityFolderID);
+            return DatabaseDriversInfo.GetDriver(data.DBType, data.ConnectionString, data.EntityId);
         }
 
         /// <summary>

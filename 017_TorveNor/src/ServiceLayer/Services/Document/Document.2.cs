@@ -249,9 +249,9 @@ namespace TorveNor.ServiceLayer.Services.Document
             
             actions.Add(new GetStringAction("Get Document URL", null, "Manage", null, "Document Direct URL", "URL", DocumentService.Instance.GetDocumentDataURL(userContext, this.documentID, null), Common.GetTextType.LongText) {OkActionName = "DONE", CancelActionName = null});
             
-            bool canView = FolderPermission.View == (FolderPermission.View & folderPermission);
-            bool canEdit = FolderPermission.Edit == (FolderPermission.Edit & folderPermission);
-            bool canDelete = FolderPermission.Delete == (FolderPermission.Delete & folderPermission);
+            bool canView = FolderPermission.CanView == (FolderPermission.CanView & folderPermission);
+            bool canEdit = FolderPermission.CanEdit == (FolderPermission.CanEdit & folderPermission);
+            bool canDelete = FolderPermission.CanDelete == (FolderPermission.CanDelete & folderPermission);
             
             if (DocumentReferenceID == null)
             {

@@ -62,7 +62,7 @@ namespace TorveNor.ServiceLayer.Services.Document
         /// <summary>
         /// Replaces the contents; with archive set the old contents are kept first as a version.
         /// </summary>
-        public void UpdateDocument(AbstractUserContext userContext, string documentID, FileData fileData, bool archive)
+        public void UpdateDocument(AbstractUserContext userContext, string documentID, FileData fileData, bool archive = true)
         {
             Document document = GetDocumentOrThrow(documentID);
             if (archive && document.Data != null)

@@ -36,8 +36,8 @@ namespace TorveNor.ServiceLayer.Services.EntityDetails
             var permission =  FolderService.GetAccountEffectivePermissionInternal(new SystemUserContext(), document.EntityFolderID, UserContextHolder.GetCurrent().GetAccount().AccountID);
             this.DocumentType = document.DocumentType;
             // True only when every bit of Edit is present in the effective permission.
-            this.CanEdit = (((int) FolderPermission.Edit) & (((int) FolderPermission.Edit) & ((int) permission))) == ((int) FolderPermission.Edit);
-            this.CanOpen = (((int) FolderPermission.Open) & (((int) FolderPermission.Open) & ((int) permission))) == ((int) FolderPermission.Open);
+            this.CanEdit = (((int) FolderPermission.CanEdit) & (((int) FolderPermission.CanEdit) & ((int) permission))) == ((int) FolderPermission.CanEdit);
+            this.CanOpen = (((int) FolderPermission.CanOpen) & (((int) FolderPermission.CanOpen) & ((int) permission))) == ((int) FolderPermission.CanOpen);
 
         }
     }

@@ -108,7 +108,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
                     bool hasRead = userContext.GetAccount().IsAdministrator() || (permission & FolderPermission.Read) == FolderPermission.Read;
                     // With the deployment lock enabled, every editing right is false, even for
                     // administrators.
-                    bool hasEdit = !Settings.GetSettings().DeploymentLockEnabled && (hasRead || (permission & FolderPermission.Edit) == FolderPermission.Edit);
+                    bool hasEdit = !Settings.GetSettings().DeploymentLockEnabled && (hasRead || (permission & FolderPermission.CanEdit) == FolderPermission.CanEdit);
                     // Module settings never get Modify, so they never get the delete and move
                     // actions.
                     bool hasModify = !Settings.GetSettings().DeploymentLockEnabled && (hasRead || (permission & FolderPermission.Modify) == FolderPermission.Modify)

@@ -55,7 +55,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
             // partial overlap with a multi-bit flag such as Full does not grant it. Full implies
             // View, Administrate and FolderStructEdit.
             bool fullPermission = FolderPermission.Full == (permission & FolderPermission.Full);
-            bool canView = fullPermission || FolderPermission.View == (permission & FolderPermission.View);
+            bool canView = fullPermission || FolderPermission.CanView == (permission & FolderPermission.CanView);
             bool canAdmin = fullPermission || FolderPermission.Administrate == (permission & FolderPermission.Administrate);
             bool canEditFolderStructure = fullPermission || FolderPermission.FolderStructEdit == (permission & FolderPermission.FolderStructEdit);
 

@@ -103,8 +103,8 @@ namespace TorveNor.ServiceLayer.Services.Folder
             bool canDoEverything = FolderPermission.Download == (permissions & FolderPermission.Download);
 
             // Adding is refused while the deployment lock is on, even for users with Download.
-            bool canAdd = (canDoEverything || (FolderPermission.Add == (permissions & FolderPermission.Add))) && !Settings.GetSettings().DeploymentLockEnabled;
-            bool canOpen = canDoEverything || (FolderPermission.Open == (permissions & FolderPermission.Open));
+            bool canAdd = (canDoEverything || (FolderPermission.CanAdd == (permissions & FolderPermission.CanAdd))) && !Settings.GetSettings().DeploymentLockEnabled;
+            bool canOpen = canDoEverything || (FolderPermission.CanOpen == (permissions & FolderPermission.CanOpen));
 
             // open documentation/history folder
             if (canDoEverything || FolderPermission.Browse == (permissions & FolderPermission.Browse))

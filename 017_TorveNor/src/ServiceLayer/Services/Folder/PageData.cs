@@ -485,7 +485,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
             }
 
             // While the deployment lock is on, nothing is editable, whatever the permission.
-            if (Design.ConfigurationStorage.Settings.GetSettings().DeploymentLockEnabled)
+            if (Settings.GetSettings().DeploymentLockEnabled)
             {
                 return new BaseActionType[0];
             }
@@ -502,7 +502,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
 
             // A flag test: any permission that includes the Write bit passes, even when combined
             // with other bits.
-            if (FolderPermission.Write == (FolderPermission.Write & folderPermission))
+            if (FolderPermission.CanEdit == (FolderPermission.CanEdit & folderPermission))
             {
                 actions.Add(new EditEntityAction(typeof(WebPageData), "Edit Page Data", null));
             }

@@ -116,7 +116,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
 
             // Edit and Delete are both offered only when the caller's effective permissions
             // include AddNew on the owning folder.
-            if (FolderPermission.AddNew == (FolderPermission.AddNew & permissions))
+            if (FolderPermission.CanAdd == (FolderPermission.CanAdd & permissions))
             {
 
                 return new BaseActionType[]{ 

@@ -16,7 +16,7 @@ namespace TorveNor.ServiceLayer.Services.ObjectLockService
                 // Only the job server of a cluster deletes. A lock is removed once locked_until is
                 // more than 1.5 hours before now; a run at 12:00 removes locks held until before
                 // 10:30.
-                if (ClusterSettings.TurnOnClustering && Me.GetMe(true).IsJobServer)
+                if (ModuleSettingsAccessor<ClusteringSettings>.GetSettings().TurnOnClustering && Me.GetMe(true).IsJobServer)
                     ObjectLockService.orm.Delete(new FieldWhereCondition("locked_until", QueryMatchType.LessThan, DateTime.Now.Subtract(TimeSpan.FromHours(1.5))));
             }
             finally

@@ -7,6 +7,7 @@ using System.Net.WebSockets;
 using Serilog;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Utilities;
+using TorveNor.ServiceLayer.Services.Portal;
 
 namespace TorveNor.ServiceLayer.Services.ObjectLockService
 {
@@ -17,7 +18,7 @@ namespace TorveNor.ServiceLayer.Services.ObjectLockService
         {
             // With clustering on, locks are read from the database table that all servers share.
             // Otherwise they come from this server's in-memory cache.
-            if (ClusterSettings.TurnOnClustering)
+            if (ModuleSettingsAccessor<ClusteringSettings>.GetSettings().TurnOnClustering)
                 return ObjectLockService.orm.Fetch(false, detectRelationships: false);
             return ObjectLockService.cache.Values.ToArray();
         }

@@ -49,7 +49,7 @@ namespace TorveNor.ServiceLayer.Services.ScheduledJob
                 eventSchedule.Hidden = true;
                 switch (eventSchedule.ActionOnInactive)
                 {
-                    case NoAdditionalScheduleAction.Deactivate:
+                    case NoAdditionalScheduleAction.Archive:
                         eventSchedule.Active = false;
                         break;
                     case NoAdditionalScheduleAction.LeaveActive:

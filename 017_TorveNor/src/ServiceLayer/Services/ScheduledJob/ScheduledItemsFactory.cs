@@ -49,7 +49,7 @@ namespace TorveNor.ServiceLayer.Services.ScheduledJob
         {
             _scheduledItems = new Dictionary<string, Type>();
 
-            List<Type> scheduledItems = TorveNor.Utilities.TypeUtilities.FindAllPublicTypes(typeof(IScheduledItem));
+            Type[] scheduledItems = TorveNor.Utilities.TypeUtilities.FindAllPublicTypes(typeof(IScheduledItem));
 
             foreach (Type scheduledItemType in scheduledItems)
             {
@@ -78,7 +78,7 @@ namespace TorveNor.ServiceLayer.Services.ScheduledJob
         {
             _eventHandlers = new Dictionary<string, Type>();
 
-            List<Type> scheduledItems = TorveNor.Utilities.TypeUtilities.FindAllPublicTypes(typeof(AbstractEventScheduledItem));
+            Type[] scheduledItems = TorveNor.Utilities.TypeUtilities.FindAllPublicTypes(typeof(AbstractEventScheduledItem));
 
             foreach (Type scheduledItemType in scheduledItems)
             {

@@ -136,7 +136,7 @@ namespace TorveNor.ServiceLayer.Services.ScheduledJob
         /// </summary>
         public void AddJobSchedule(AbstractUserContext userContext, JobSchedule jobSchedule)
         {
-            DateTime? runWhen = jobSchedule.GetInitialRunTime();
+            DateTime? runWhen = jobSchedule.GetInitialRunTime(null);
             if (runWhen.HasValue)
             {
                 jobSchedule.RunWhen = runWhen.Value;
@@ -731,7 +731,7 @@ namespace TorveNor.ServiceLayer.Services.ScheduledJob
         /// </summary>
         public void AddEventSchedule(AbstractUserContext userContext, EventSchedule eventSchedule)
         {
-            DateTime? runWhen = eventSchedule.GetInitialRunTime();
+            DateTime? runWhen = eventSchedule.GetInitialRunTime(null);
 
             if (runWhen.HasValue)
             {
@@ -1289,6 +1289,21 @@ namespace TorveNor.ServiceLayer.Services.ScheduledJob
             }
             return false;
         }
+
+        /// <summary>
+        /// Queues the job's worker for its RunWhen, on this server only when it is the job server.
+        /// Without a queue name the job's own queue, else the default job queue, is used.
+        /// </summary>
+        internal static bool AddJobToQueue(AbstractUserContext userContext, JobSchedule jobSchedule, string queueName)
+        {
+            if (jobSchedule.Active && JobScheduleLoader.AmIJobServer() && jobSchedule.RunWhen != null)
+            {
+                ThreadJobService.AddToQueue(jobSchedule.RunWhen.Value, new ScheduledJobWorker(userContext, jobSchedule), queueName ?? jobSchedule.OverrideJobQueueName ?? JobScheduleLoader.JOB_SERVICE_QUEUE, null, true);
+                return true;
+            }
+            return false;
+        }
+
         private void RemoveEventFromQueue(EventSchedule eventSchedule)
         {
             ThreadJobService.RemoveFromQueue(eventSchedule.EventScheduleId);

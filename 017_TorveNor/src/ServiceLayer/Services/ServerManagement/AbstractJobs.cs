@@ -69,6 +69,18 @@ namespace TorveNor.ServiceLayer.Services.ServerManagement
         {
         }
 
+        /// <summary>
+        /// Tells open views of the instance folder to reload.
+        /// </summary>
+        protected void RefreshFolder(AbstractUserContext userContext, ServerInstance serverInstance)
+        {
+            string folderId = serverInstance.HostInstanceId;
+            if (!string.IsNullOrEmpty(folderId))
+            {
+                ClientEvents.ClientEventsService.SendEvent(folderId, new Folder.FolderChangedMessage(folderId));
+            }
+        }
+
         protected void WaitForStatusChanged()
         {
             var status = ServerInstanceService.Instance.GetServerInstanceStatus(UserContext, serverInstance.ServerInstanceId);

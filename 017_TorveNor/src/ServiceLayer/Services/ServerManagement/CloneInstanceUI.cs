@@ -1,5 +1,5 @@
 using TorveNor.Data.ORMapper;
-using TorveNor.Data.ORMapper.DynamicORM;
+using static TorveNor.Data.ORMapper.DynamicORM;
 using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer.Utilities;
 using System.Collections.Generic;

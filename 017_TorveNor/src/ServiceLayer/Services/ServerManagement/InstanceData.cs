@@ -353,6 +353,14 @@ namespace TorveNor.ServiceLayer.Services.ServerManagement
         }
 
         /// <summary>
+        /// The size of the instance database in MB, read from the database server on every call.
+        /// </summary>
+        public int DatabaseSizeMb
+        {
+            get { return DynamicORM.DatabaseDriver.GetDatabaseSizeMb(GetDatabaseConnectionString()); }
+        }
+
+        /// <summary>
         /// What the instances manager needs to start or stop the instance: its name is the app
         /// domain name, its base directory sits beside the control instance's one.
         /// </summary>

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using TorveNor;
 using System.Data.SqlClient;
 using TorveNor.Data.ORMapper;
-using TorveNor.Data.ORMapper.DynamicORM;
+using static TorveNor.Data.ORMapper.DynamicORM;
 using TorveNor.ServiceLayer.Services.ServerManagement.Instances;
 
 namespace TorveNor.ServiceLayer.Services.ServerManagement

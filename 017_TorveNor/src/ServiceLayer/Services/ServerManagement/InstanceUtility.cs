@@ -14,7 +14,7 @@ using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
 using System.IO;
 using TorveNor.Data.ORMapper.DatabaseDrivers;
-using TorveNor.Data.ORMapper.DynamicORM;
+using static TorveNor.Data.ORMapper.DynamicORM;
 using TorveNor.ServiceLayer.Services.ServerManagement;
 using System.Web;
 

@@ -1,6 +1,6 @@
 using System;
 using System.Data.SqlClient;
-using TorveNor.Data.ORMapper.DynamicORM;
+using static TorveNor.Data.ORMapper.DynamicORM;
 
 namespace TorveNor.ServiceLayer.Services.ServerManagement
 {

@@ -145,6 +145,14 @@ namespace TorveNor.ServiceLayer.Services.ServerManagement
             }
         }
 
+        /// <summary>
+        /// True when the server has the given name (case ignored).
+        /// </summary>
+        public bool IsMe(string serverName)
+        {
+            return string.Equals(ServerName, serverName, StringComparison.OrdinalIgnoreCase);
+        }
+
         public bool IsCurrent()
         {
             return string.Equals(ServerName, Settings.GetSettings().ServerName, StringComparison.OrdinalIgnoreCase);

@@ -12,7 +12,7 @@ using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.Data.DataTypes;
 using TorveNor.ServiceLayer;
 using TorveNor.Utilities.CodeGeneration.CodeBucket;
-using TorveNor.ServiceLayer.Settings;
+using static TorveNor.ServiceLayer.Settings;
 
 namespace TorveNor.Utilities.CodeGeneration.CodeBucket
 {

@@ -28,7 +28,7 @@ using Microsoft.CodeAnalysis;
 using Microsoft.CodeAnalysis.CSharp;
 using Newtonsoft.Json;
 using NVelocity;
-using TorveNor.ServiceLayer.Settings;
+using static TorveNor.ServiceLayer.Settings;
 using RenroNix;
 using ZenreLia;
 

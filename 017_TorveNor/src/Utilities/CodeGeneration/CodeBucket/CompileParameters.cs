@@ -1,4 +1,4 @@
-using TorveNor.ServiceLayer.Settings;
+using static TorveNor.ServiceLayer.Settings;
 using Newtonsoft.Json;
 using System;
 using System.IO;

@@ -141,7 +141,7 @@ namespace TorveNor.Utilities.Data.ObjectComparison
                 // Go up the tree until an object has no difference. tell this object the result of the difference lower in the tree.
                 while (p != null)
                 {
-                    if (p.Difference == ValueDifferences.Same)
+                    if (p.Difference == ValueDifferences.None)
                         p.Difference = ValueDifferences.ChildrenDifferent;
                     p = p.Parent;
                 }
@@ -200,7 +200,7 @@ namespace TorveNor.Utilities.Data.ObjectComparison
                 extra = "[--------------]" + extra;
 
             // Unchanged nodes and their subtrees are omitted from the report.
-            if (node.Difference == ValueDifferences.Same)
+            if (node.Difference == ValueDifferences.None)
                 return;
 
             string addendum = node.PropertyName;
@@ -281,7 +281,7 @@ namespace TorveNor.Utilities.Data.ObjectComparison
 
         void DoOutput(ObjectNode node, List<ObjectNode> alreadyOutput, int nesting, StringBuilder sb)
         {
-            if (node.Difference == ValueDifferences.Same)
+            if (node.Difference == ValueDifferences.None)
                 return;
             string extra = "";
             while (extra.Length < nesting * 2)
@@ -322,7 +322,7 @@ namespace TorveNor.Utilities.Data.ObjectComparison
         /// </summary>
         private static void DoJsonOutput(ObjectNode node, List<ObjectNode> alreadyOutput, JsonWriter writer)
         {
-            if (alreadyOutput.Contains(node) || node.Difference == ValueDifferences.Same)
+            if (alreadyOutput.Contains(node) || node.Difference == ValueDifferences.None)
                 return;
             alreadyOutput.Add(node);
             string addendum = node.PropertyName;

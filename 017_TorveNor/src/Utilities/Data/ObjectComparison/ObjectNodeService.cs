@@ -98,9 +98,9 @@ namespace TorveNor.Utilities.Data.ObjectComparison
 
             // If only one side carries a difference, the other side is marked ChildrenDifferent so
             // that both sides report a change.
-            if (n1.Difference != ValueDifferences.Same && n2.Difference == ValueDifferences.Same)
+            if (n1.Difference != ValueDifferences.None && n2.Difference == ValueDifferences.None)
                 n2.Difference = ValueDifferences.ChildrenDifferent;
-            if (n2.Difference != ValueDifferences.Same && n1.Difference == ValueDifferences.Same)
+            if (n2.Difference != ValueDifferences.None && n1.Difference == ValueDifferences.None)
                 n1.Difference = ValueDifferences.ChildrenDifferent;
         }
 
@@ -120,8 +120,8 @@ namespace TorveNor.Utilities.Data.ObjectComparison
 
             // Order matters: missing values are checked first, then value differences, then child
             // differences.
-            if (nodes.Node1.Difference == ValueDifferences.Same && 
-                nodes.Node2.Difference == ValueDifferences.Same)
+            if (nodes.Node1.Difference == ValueDifferences.None && 
+                nodes.Node2.Difference == ValueDifferences.None)
                 diff.Differences = ValueCompareDifferences.None;
             else if (nodes.Node1.Difference == ValueDifferences.ValueMissing)
                 diff.Differences = ValueCompareDifferences.ValueAdded;

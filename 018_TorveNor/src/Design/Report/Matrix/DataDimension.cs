@@ -1,7 +1,9 @@
 using NorbeTix.UI.Utilities;
+using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.Data;
 using System.Runtime.Serialization;
 using TorveNor.Design.Properties;
 
@@ -27,6 +29,42 @@ namespace TorveNor.Design.Report.Matrix
         private string cellValueFormat;
         private string dimensionId;
         private int? level;
+
+        public DataDimension()
+        {
+        }
+
+        /// <summary>
+        /// A selection made by a matrix dimension (sourceDimension) is split again by the next
+        /// level of its axis, so the children of an entry are built with it. Summary entries pass
+        /// no source dimension and get no children.
+        /// </summary>
+        public DataDimension(string dimensionId, string name, DataRow[] rows, DataDimension parent, AbstractDimension sourceDimension,
+            ICalculator calculator, DataDimensionType dimensionType, string cellValueFormat, bool isHidden = false)
+        {
+            this.Id = Guid.NewGuid().ToString();
+            this.dimensionId = dimensionId;
+            this.name = name;
+            this.Rows = rows ?? new DataRow[0];
+            this.dataParent = parent;
+            this.calculator = calculator;
+            this.typeOfDimension = dimensionType;
+            this.cellValueFormat = cellValueFormat;
+            this.IsHidden = isHidden;
+
+            if (sourceDimension != null && sourceDimension.Child != null)
+            {
+                this.children = sourceDimension.Child.ProcessDimension(this, this.Rows);
+            }
+        }
+
+        /// <summary>
+        /// The data rows of the entry; not serialized, the client gets the computed values.
+        /// </summary>
+        public DataRow[] Rows { get; set; }
+
+        [DataMember]
+        public bool IsHidden { get; set; }
 
 	    [DataMember]
 	    [PropertyHidden]

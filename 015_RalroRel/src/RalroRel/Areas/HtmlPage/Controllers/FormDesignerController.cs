@@ -6,7 +6,6 @@ using ZalvoVia.Mvc.Host.Helpers;
 using ZalvoVia.Mvc.Host.Models;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.Form;
-using TorveNor.Security.Impersonation;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Utilities;

@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using TorveNor.ServiceLayer.Services.Folder;
-using TorveNor.Design.Services;
 using Microsoft.AspNetCore.Http;
 using ZalvoVia.Mvc.Host.Models.Home;
 

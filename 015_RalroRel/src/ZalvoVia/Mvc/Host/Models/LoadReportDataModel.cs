@@ -1,7 +1,6 @@
 using TorveNor.Design.Report.Matrix.IntersectionTemplate;
 using TorveNor.Design.Report.Service.Comunication;
 using Newtonsoft.Json;
-using Silverdark.Controls.ReportDesigner;
 using System;
 
 namespace ZalvoVia.Mvc.Host.Models

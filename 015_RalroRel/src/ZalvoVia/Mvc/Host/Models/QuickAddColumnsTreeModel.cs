@@ -1,5 +1,4 @@
 using ZalvoVia.Mvc.Host.Tree;
-using TorveNor.App.Service.Reporting.QuickAdd;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Report.Service.Comunication;
 

@@ -6,7 +6,6 @@ using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.Utilities;
 using NorbeTix.UI.Utilities;
-using NorbeTix.UI.Utilities.Json.Converters;
 using TorveNor.ServiceLayer.Services.Folder;
 
 namespace ZalvoVia.Mvc.Host.Models

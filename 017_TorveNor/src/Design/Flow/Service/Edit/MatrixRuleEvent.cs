@@ -12,7 +12,9 @@ namespace TorveNor.Design.Flow.Service.Edit
 		[IgnoreDataMember]
 		None,
 		Update,
-		Refresh
+		Refresh,
+		Add,
+		Delete
 	}
 
 	[DataContract]

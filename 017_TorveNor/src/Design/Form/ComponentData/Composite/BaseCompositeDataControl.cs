@@ -9,6 +9,7 @@ using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.Utilities.Data;
 using Welnotec.Components;
+using TorveNor.ServiceLayer.Services.ContextData;
 
 namespace TorveNor.Design.Form.ComponentData.Composite
 {

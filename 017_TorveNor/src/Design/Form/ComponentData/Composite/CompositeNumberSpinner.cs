@@ -12,6 +12,7 @@ using TorveNor.Utilities;
 using TorveNor.Utilities.Data;
 using TorveNor.Utilities.validation.Rules;
 using Welnotec.Components;
+using TorveNor.Design.Flow;
 using FormTriggerType = TorveNor.ComponentData.FormTriggerType;
 
 namespace TorveNor.Design.Form.ComponentData.Composite

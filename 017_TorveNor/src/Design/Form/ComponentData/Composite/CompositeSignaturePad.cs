@@ -14,6 +14,7 @@ using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer.Actions;
 using System.Collections.Generic;
 using System.Linq;
+using TorveNor.Design.Flow;
 
 namespace TorveNor.Design.Form.ComponentData.Composite
 {

@@ -6,6 +6,7 @@ using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.Utilities;
 using Welnotec.Components;
+using TorveNor.Design.Flow;
 
 namespace TorveNor.Design.Form.ComponentData.Composite
 {

@@ -13,6 +13,7 @@ using System.Collections.Generic;
 using System.Linq;
 using NorbeTix.UI.Core.FormDesignerModel;
 using NorbeTix.UI.Forms;
+using TorveNor.Design.Flow;
 
 namespace TorveNor.Design.Form.ComponentData.Composite
 {

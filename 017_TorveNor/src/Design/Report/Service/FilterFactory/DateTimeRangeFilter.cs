@@ -385,17 +385,17 @@ namespace TorveNor.Design.Report.Service.FilterFactory {
             // The label comes from the property's attributes, looked up by its string name, so
             // renaming the property breaks the label.
             var includeProp = this.GetType().GetProperty("IncludeSelectedDays");    
-            pairs.Add(new DataPair(Report.Service.Attributes.RuntimeEditableNameAttribute.GetLabel(this, includeProp), IncludeSelectedDays));
+            pairs.Add(new DataPair(TorveNor.Design.Report.Service.Attributes.RuntimeEditableNameAttribute.GetLabel(this, includeProp), IncludeSelectedDays));
 
             if (IncludeSelectedDays)
             {
                 var lowerProp = this.GetType().GetProperty("LowerBoundary");
                 // The raw fields are reported, so an unset boundary shows as MinValue here, not as
                 // the UTC tick 0 that the getter returns.
-                pairs.Add(new DataPair(Report.Service.Attributes.RuntimeEditableNameAttribute.GetLabel(this, lowerProp), lowerBoundary));
+                pairs.Add(new DataPair(TorveNor.Design.Report.Service.Attributes.RuntimeEditableNameAttribute.GetLabel(this, lowerProp), lowerBoundary));
 
                 var upperProp = this.GetType().GetProperty("UpperBoundary");
-                pairs.Add(new DataPair(Report.Service.Attributes.RuntimeEditableNameAttribute.GetLabel(this, upperProp), upperBoundary));
+                pairs.Add(new DataPair(TorveNor.Design.Report.Service.Attributes.RuntimeEditableNameAttribute.GetLabel(this, upperProp), upperBoundary));
             }
             else
             {

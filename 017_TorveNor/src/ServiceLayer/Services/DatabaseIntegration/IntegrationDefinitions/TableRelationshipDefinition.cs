@@ -199,7 +199,7 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration.IntegrationDefiniti
             List<BaseActionType> actions = new List<BaseActionType>();
 
             // While the deployment lock is on, no actions are offered at all, not even to admins.
-            if (TorveNor.ServiceLayer.Services.DeploymentLock.Settings.GetSettings().DeploymentLockEnabled)
+            if (TorveNor.ServiceLayer.Settings.GetSettings().DeploymentLockEnabled)
                 return actions.ToArray();
 
             if (AccountUtility.CanDesign(userContext))

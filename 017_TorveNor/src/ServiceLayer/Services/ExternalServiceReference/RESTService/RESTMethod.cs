@@ -1010,7 +1010,7 @@ namespace TorveNor.ServiceLayer.Services.ExternalServiceReference.RESTService
                 }
                 catch (Exception ex)
                 {
-                    LogConstants.integrations.Error(ex);
+                    LogConstants.INTEGRATIONS.Error(ex);
                     return this.pfxCertificate;
                 }
             }
@@ -1060,7 +1060,7 @@ namespace TorveNor.ServiceLayer.Services.ExternalServiceReference.RESTService
                 }
                 catch (Exception ex)
                 {
-                    LogConstants.integrations.Error(ex);
+                    LogConstants.INTEGRATIONS.Error(ex);
                     return mutualAuthPfxPassword;
                 }
             }

@@ -259,7 +259,7 @@ namespace TorveNor.ServiceLayer.Services.ExternalServiceReference.RESTService
                 }
                 catch (System.Exception ex)
                 {
-                    LogConstants.integrations.Error(ex);
+                    LogConstants.INTEGRATIONS.Error(ex);
                     return pfxCertificate;
                 }
             }
@@ -296,7 +296,7 @@ namespace TorveNor.ServiceLayer.Services.ExternalServiceReference.RESTService
                 }
                 catch (System.Exception ex)
                 {
-                    LogConstants.integrations.Error(ex);
+                    LogConstants.INTEGRATIONS.Error(ex);
                     return mutualAuthPfxPassword;
                 }
             }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using ZalvoVia.Mvc.Host.Helpers;
 using TorveNor;
-using TorveNor.Design.UI;
 using TorveNor.Utilities;
 using ZalvoVia.Mvc.Host.Models.PropertyGrid;
 

@@ -2,18 +2,14 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
-using ZalvoVia.Mvc.Host.Models.ActionHandling;
 using TorveNor;
 using TorveNor.Design.Flow.Service;
 using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.ContextData;
-using TorveNor.ServiceLayer.Services.Entities.DataModel;
 using TorveNor.ServiceLayer.Services.Folder;
-using TorveNor.ServiceLayer.Services.Version;
 using TorveNor.Utilities.Data;
-using TorveNor.Utilities.Types;
 
 namespace ZalvoVia.Mvc.Host.Models.PropertyGrid
 {

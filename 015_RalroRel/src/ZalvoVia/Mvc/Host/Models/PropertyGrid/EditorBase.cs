@@ -1,6 +1,5 @@
 using System.Web.UI.WebControls;
 using TorveNor.Design.Properties.Attributes;
-using ZalvoVia.Editors;
 using ZalvoVia.Mvc.Host.Helpers;
 
 namespace ZalvoVia.Mvc.Host.Models.PropertyGrid

@@ -6,12 +6,9 @@ using TorveNor.Data.ORMapper;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer;
-using TorveNor.ServiceLayer.Actions.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
-using TorveNor.ServiceLayer.Services.Entities.DataModel;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.SearchFilters;
-using TorveNor.ServiceLayer.Services.Version;
 using TorveNor.Utilities;
 using TorveNor.Utilities.Data;
 

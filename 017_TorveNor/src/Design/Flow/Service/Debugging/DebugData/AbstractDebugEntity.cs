@@ -84,6 +84,14 @@ namespace TorveNor.Design.Flow.Service.Debugging.DebugData
         }
 
         /// <summary>
+        /// How long the node ran, or has run so far while it runs.
+        /// </summary>
+        public TimeSpan Duration
+        {
+            get { return (End ?? DateUtilities.Now()) - Start; }
+        }
+
+        /// <summary>
         /// When false, the node keeps no more children or values than it has.
         /// </summary>
         public bool StoreExtraData { get; set; }

@@ -11,5 +11,6 @@ namespace TorveNor.Design.Flow.Service.Debugging.DebugData
         Assignment,
         Flow,
         Rule,
+        Form,
     }
 }

@@ -18,7 +18,7 @@ namespace TorveNor.Design.Flow.Service.Debugging.Samples
             FalseNumber = rule.HasElseOutput ? 0 : (int?)null;
             MissingNumber = rule.HasMissingOutput ? 0 : (int?)null;
         }
-        public void CountResult(RuleEngineOutput output)
+        public void CountResult(RuleEngine.RuleEngineOutput output)
         {
             if (output != null)
             {

@@ -16,6 +16,7 @@ using TorveNor.Design.Form.ComponentData.Composite.DesignDriven.LookAndFeelBased
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Utilities.Data;
 using Welnotec.Components;
+using TorveNor.ComponentData;
 
 namespace TorveNor.Design.Form.ComponentData.Composite.ActionControls
 {

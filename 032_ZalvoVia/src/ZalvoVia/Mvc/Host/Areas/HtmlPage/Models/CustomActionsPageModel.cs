@@ -41,5 +41,15 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
         public MvcExecuteActionModel ExecuteActionModel = null;
 
         public List<TorveNor.Data.DataTypes.FileData> filesToImport = new List<TorveNor.Data.DataTypes.FileData>();
+
+        /// <summary>
+        /// The folder the files are imported into.
+        /// </summary>
+        public string FolderId { get; set; }
+
+        /// <summary>
+        /// The import option the user chose, by its label; the folder hierarchy is kept by default.
+        /// </summary>
+        public string SelectedOption { get; set; }
     }
 }

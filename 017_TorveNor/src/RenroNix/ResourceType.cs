@@ -1,0 +1,6 @@
+namespace RenroNix
+{
+    public enum ResourceType
+    {
+    }
+}

@@ -1,0 +1,42 @@
+using TorveNor.ServiceLayer.Utilities;
+
+namespace TorveNor.ServiceLayer.Services.ServerManagement
+{
+    /// <summary>
+    /// Starts one instance on this server in the worker slot InstanceStartupController gave it,
+    /// under the user context of the request, and gives the slot back when done.
+    /// </summary>
+    internal class StartInstanceOnCurrentServerJob : IThreadJob
+    {
+        private readonly ServerInstance serverInstance;
+        private readonly AbstractUserContext userContext;
+        private readonly int threadNumber;
+
+        public StartInstanceOnCurrentServerJob(ServerInstance serverInstance, AbstractUserContext userContext, int threadNumber)
+        {
+            this.serverInstance = serverInstance;
+            this.userContext = userContext;
+            this.threadNumber = threadNumber;
+        }
+
+        public string Id
+        {
+            get { return "Start instance " + serverInstance; }
+        }
+
+        public void Run()
+        {
+            try
+            {
+                using (UserContextHolder.Register(userContext ?? new SystemUserContext()))
+                {
+                    InstanceControl.Start(serverInstance);
+                }
+            }
+            finally
+            {
+                InstanceStartupController.ThreadComplete(threadNumber);
+            }
+        }
+    }
+}
