@@ -8,7 +8,6 @@ using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ClientEvents;
 using TorveNor.ServiceLayer.Utilities;
 using Logging = TorveNor.ServiceLayer.Services.Logging;
-using TorveNor.Utilities.IO;
 using TorveNor.Data.Utilities;
 
 namespace TorveNor

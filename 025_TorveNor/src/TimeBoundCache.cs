@@ -29,6 +29,11 @@ namespace TorveNor
 		{
 		}
 
+		public TimeBoundCache(TimeSpan cleanCacheTime, TimeSpan keepObjectsTimespan, string cacheName) : this(cleanCacheTime, keepObjectsTimespan)
+		{
+			this.cacheName = cacheName;
+		}
+
 		public TimeBoundCache(TimeSpan cleanCacheTime, TimeSpan keepObjectsTimespan, TimeBoundCacheType cacheType)
 		{
 			// Only string keys are allowed, since the ICache members cast string ids to T.

@@ -40,6 +40,95 @@ namespace TorveNor.ServiceLayer
         /// While on, designs may not be created, edited or deleted on this server.
         /// </summary>
         public bool DeploymentLockEnabled { get; set; }
+
+        public string ServiceClientDLLLocation { get; set; }
+        public string WinLibsLocation { get; set; }
+        public string WebPagesLocation { get; set; }
+        public string SLLibsLocation { get; set; }
+        public string WebLibsLocation { get; set; }
+        public string CliLibsLocation { get; set; }
+        public string InstallServiceDLLLocation { get; set; }
+        public string InstallWindowsDLLLocation { get; set; }
+        public string InstallWebPagesLocation { get; set; }
+        public string InstallSilverLightLibsLocation { get; set; }
+        public string InstallWebHostFileLocation { get; set; }
+        public string InstallCliDLLLocation { get; set; }
+        public string SilverlightSDKAssembliesLocation { get; set; }
+        public string DotNetFrameworkDll { get; set; }
+        public string SlFrameworkDll { get; set; }
+        public string MovedDLLLocation { get; set; }
+        public string ToolsDirectory { get; set; }
+        public string LogsDirectory { get; set; }
+        public string LogFileBaseName { get; set; }
+        public string InstanceBaseDirectory { get; set; }
+        public string PrototypeInstanceBaseDirectory { get; set; }
+        public string HostName { get; set; }
+        public string VirtualDirectoryName { get; set; }
+        public string LocallyAddressableIISWebsiteIPOrDNSName { get; set; }
+        public string ClusterAddressableIP { get; set; }
+        public string ClusterPortalBaseUrl { get; set; }
+        public string DefaultInstanceName { get; set; }
+        public string ServerAdministratorEmail { get; set; }
+        public string SendErrorsTo { get; set; }
+        public string SplashScreenText { get; set; }
+        public string LoginPageAllowedIPs { get; set; }
+
+        public bool Offline { get; set; }
+        public bool IsMultiTenantServer { get; set; }
+        public bool EnableCommunicationCompression { get; set; }
+        public bool IgnoreAllCertificateErrors { get; set; }
+        public bool ORMSaveByMerge { get; set; }
+        public bool OptimizeDataMemberAccess { get; set; }
+        public bool SkipTypeCheckOnInitialization { get; set; }
+        public bool SkipEnforceDBExistsStep { get; set; }
+        public bool HideCreatedByOnImport { get; set; }
+        public bool ShowDraftModeApps { get; set; }
+        public bool SuppressNewUserWizard { get; set; }
+        public bool LaunchDebuggerOnUnitTestFail { get; set; }
+        public bool OutputSQLProfileLog { get; set; }
+        public bool DynamicLocalModuleLoading { get; set; }
+        public bool UsePrototypeInstance { get; set; }
+        public bool SplitInstancesToProcesses { get; set; }
+        public bool SendWakeUpUsingOneWayCall { get; set; }
+        public bool EnableWSHttp { get; set; }
+        public bool EnableNetTcp { get; set; }
+        public bool EnableNamedPipe { get; set; }
+
+        public int HttpPort { get; set; } = 80;
+        public int HttpsPort { get; set; } = 443;
+        public int SignalRPort { get; set; }
+        public int MinBytesToCompress { get; set; }
+        public int DefaultDatabaseQueryTimeout { get; set; } = 30;
+        public int InstallScriptsMaxTimeOutInMinutes { get; set; }
+        public int AsyncCheckPeriod { get; set; } = AsyncRequest.DEFAULT_CHECK_STATUS_PERIOD;
+        public int AsyncNumChecks { get; set; } = AsyncRequest.DEFAULT_MAX_NUMBER_CHECK_STATUS;
+        public int LogSqlStatementsTakingMoreThanSeconds { get; set; }
+        public int LogAPICallsTakingMoreThanSeconds { get; set; }
+        public int LogFlowStepsTakingMoreThanMilliseconds { get; set; }
+
+        /// <summary>
+        /// ServerType read as the enum; an unset or unknown value is the enum's first value.
+        /// </summary>
+        public Utilities.ServerType GetServerType()
+        {
+            Utilities.ServerType type;
+            return Enum.TryParse(ServerType, true, out type) ? type : default(Utilities.ServerType);
+        }
+
+        public string GetDatabaseConnectionString()
+        {
+            return DatabaseConnectString;
+        }
+
+        public int GetHttpEndPointPort()
+        {
+            return HttpPort;
+        }
+
+        public int GetHttpsEndPointPort()
+        {
+            return HttpsPort;
+        }
         public string AllowedIPAddresses { get; set; }
         public string DeniedIPAddresses { get; set; }
 

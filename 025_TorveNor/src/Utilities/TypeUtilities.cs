@@ -379,7 +379,7 @@ namespace TorveNor.Utilities
         /// </summary>
         /// <param name="baseType"></param>
         /// <returns></returns>
-        public static Type[] FindAllPublicTypes(Type baseType)
+        public static Type[] FindAllPublicTypes(this Type baseType)
         {
             return FindAllPublicTypes(baseType, true);
         }
@@ -670,7 +670,7 @@ namespace TorveNor.Utilities
         /// </summary>
         /// <param name="typeName">The full name of the type.</param>
         /// <returns></returns>
-        public static Type FindTypeByFullName(string typeName, bool throwExceptionOnNullTypeName = true)
+        public static Type FindTypeByFullName(this string typeName, bool throwExceptionOnNullTypeName = true)
         {
             if (typeName == null && throwExceptionOnNullTypeName == false)
                 return null;

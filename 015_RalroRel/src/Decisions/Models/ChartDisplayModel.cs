@@ -22,7 +22,7 @@ namespace Decisions.Models
 		/// </summary>
 		public ChartDisplayModel()
 		{
-			this.InstanceId = Helpers.GenerateDomElementId();
+			this.InstanceId = ZalvoVia.Mvc.Host.Helpers.Helpers.GenerateDomElementId();
 		}
 
 		public string FolderId { get; set; }

@@ -4,6 +4,7 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using RalroRel.Helpers;
 using RalroRel.Models.Debugger;
+using ZalvoVia.Mvc.Host.Models.Debugger;
 using TorveNor.Design.Flow.Service.Debugging;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Utilities;

@@ -150,7 +150,7 @@ namespace RalroRel.Controllers
 
             // add all real folders to itemList.
             itemList.AddRange(
-                this.LoadNavigationItems(
+                LoadNavigationItems(
                     this.imageInfoExtension,
                     rootSubFolders,
                     root,
@@ -539,7 +539,7 @@ namespace RalroRel.Controllers
             {
                 throw new Exception(ex.Message);
             }
-            if (location == DisplayLocation.WindowMaximized)
+            if (location == DisplayLocation.Maximized)
             {
                 model.Maximized = true;
             }
@@ -803,7 +803,7 @@ namespace RalroRel.Controllers
                     model.HasChrome = true;
                 }
 
-                if (model.DisplayLocation == DisplayLocation.WindowMaximized)
+                if (model.DisplayLocation == DisplayLocation.Maximized)
                 {
                     model.Maximized = true;
                 }
@@ -1028,7 +1028,7 @@ namespace RalroRel.Controllers
         [AllowAnonymous]
         public IActionResult CommonErrorPage(Exception exception)
         {
-            ErrorModel tempErrorModel = new ErrorModel();
+            ZalvoVia.Mvc.Host.Areas.HtmlPage.Models.ErrorModel tempErrorModel = new ZalvoVia.Mvc.Host.Areas.HtmlPage.Models.ErrorModel();
             try
             {
                 if (exception == null)

@@ -94,7 +94,7 @@ namespace RalroRel.Middlewares
                 {
                     context.Response.Redirect(context.Request.GetVirtualPath() + "/Account/Logout");
                 }
-                ErrorModel errorModel = new ErrorModel();
+                ZalvoVia.Mvc.Host.Areas.HtmlPage.Models.ErrorModel errorModel = new ZalvoVia.Mvc.Host.Areas.HtmlPage.Models.ErrorModel();
                 if (typeof(System.TimeoutException).IsAssignableFrom(exception.GetType()))
                 {
                     errorModel.ErrorMessage = "Sorry, connection timeout error occured. Please contact your system administrator.";

@@ -8,14 +8,13 @@ using System.Resources;
 using System.Security.Cryptography;
 using System.Text;
 using TorveNor;
+using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer.Services.Theme;
 using Microsoft.AspNetCore.Html;
 using Microsoft.AspNetCore.Mvc.Rendering;
 using Microsoft.AspNetCore.Mvc.ViewFeatures;
 using Welnotec.Components;
 using Welnotec.Designers.Forms.Containers;
-using Welnotec.Designers.Forms.Containers.Grid;
-using Welnotec.Designers.Forms.Containers.SubForm;
 using NorbeTix.UI.Utilities;
 
 namespace RalroRel.Utilities

@@ -133,14 +133,14 @@ namespace TorveNor.Data.ORMapper
                 orderByFields = value;
                 if (orderByFields != null)
                 {
-                    foreach (string field in orderByFields)
+                    foreach (string @field in orderByFields)
                     {
                         // Fields already in OrderBy keep their direction; only new names are added
                         // as Ascending, and setting fewer fields later does not remove old OrderBy
                         // entries.
-                        if (!OrderBy.ContainsKey(field))
+                        if (!OrderBy.ContainsKey(@field))
                         {
-                            OrderBy[field] = ORMResultOrder.Ascending;
+                            OrderBy[@field] = ORMResultOrder.Ascending;
                         }
                     }
                 }

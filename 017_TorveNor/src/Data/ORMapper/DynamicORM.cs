@@ -11,7 +11,6 @@ using System.Reflection;
 using TorveNor.Data.Caching.Implementations;
 using TorveNor.Data.Caching.Interface;
 using TorveNor.Data.ORMapper.DatabaseDrivers;
-using TorveNor.Data.ORMapper.DatabaseDrivers.TableDefinition;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow.Service.Execution;
 using TorveNor.ServiceLayer;
@@ -1142,7 +1141,7 @@ namespace TorveNor.Data.ORMapper
                     },
                     MergeMatchedClause = !updateExisted ? null : new SQLBaseMergeStatemenet.MergeMatched()
                     {
-                        Type = DatabaseDrivers.TableDefinition.MergeMatchedType.Update,
+                        Type = MergeMatchedType.Update,
                         Values = updateFieldSetValues.ToArray(),
                     },
                     MergeOption = SQLBaseMergeStatemenet.OptionJoin.Merge
@@ -2900,7 +2899,7 @@ namespace TorveNor.Data.ORMapper
                     // One-to-one keeps the foreign key and its "_type" column on this type's own
                     // table. Other single relationships put the key column on the related tables
                     // instead.
-                    if (singleRelationship.RelationshipType == RelationshipType.OneToOne)
+                    if (singleRelationship.RelationshipType == ORMRelationshipType.KeyContained)
                     {
                         tableStructure.Fields.Add(new TableStructure.TableFieldStructure(singleRelationship.FieldName, typeof(string), ORMHelper.GetKeyFieldConverter().GetSqlDataType(), true, null) { RenamedFromName = singleRelationship.FieldRenamedFrom, DeclaringType = accessor.DeclaringType });
                         tableStructure.Fields.Add(new TableStructure.TableFieldStructure(singleRelationship.FieldName + "_type", typeof(string), true, null) { RenamedFromName = string.IsNullOrEmpty(singleRelationship.FieldRenamedFrom) ? "" : singleRelationship.FieldRenamedFrom + "_type", DeclaringType = accessor.DeclaringType });
@@ -4301,7 +4300,7 @@ namespace TorveNor.Data.ORMapper
                                                 FieldInListCondition whereInList = new FieldInListCondition(tableToPkNames[key]) { FieldConverter = ORMHelper.GetKeyFieldConverter() };
                                                 whereInList.Values.AddRange(tableToPks[key]);
 
-                                                UpdateStatement children1tom = new UpdateStatement(key, onetomanyupdate.ToArray(), whereInList);
+                                                UpdateStatement children1tom = new UpdateStatement(key, onetomanyupdate.ToArray(), new WhereCondition[] { whereInList });
                                                 children1tom.ExecutionOrdinal = 100000 + statements.Count;
                                                 statements.Add(children1tom);
                                             }
@@ -4310,7 +4309,7 @@ namespace TorveNor.Data.ORMapper
                                     else if (rel is IORMRelationship)
                                     {
                                         IORMRelationship relationship = (IORMRelationship)rel;
-                                        if (relationship.RelationshipType == RelationshipType.OneToOne)
+                                        if (relationship.RelationshipType == ORMRelationshipType.KeyContained)
                                         {
                                             if (!orm_field_names_to_convert_to_key_type.Contains(relationship.FieldName))
                                             {
@@ -4394,13 +4393,13 @@ namespace TorveNor.Data.ORMapper
 
                                                 List<FieldSetValue> q = new List<FieldSetValue>();
                                                 q.Add(new FieldSetValue(relationship.FieldName, null));
-                                                UpdateStatement children1to1 = new UpdateStatement(attrib_other.GetTableName(obj.GetType()), q.ToArray(), check);
+                                                UpdateStatement children1to1 = new UpdateStatement(attrib_other.GetTableName(obj.GetType()), q.ToArray(), new WhereCondition[] { check });
 
                                                 children1to1.ExecutionOrdinal = 100000 + statements.Count;
                                                 statements.Add(children1to1);
                                             }
                                         }
-                                        rel.AfterSaving();
+                                        relationship.AfterSaving();
                                     }
 
                                 }

@@ -114,11 +114,11 @@ namespace TorveNor.Data.ORMapper
 
         public static void UpdateAltCache(Type type, IORMEntity entity, UpdateType updateType)
         {
-            // A create adds the entity's alternate keys; any other update type clears the entity's
-            // entries.
+            // An update (a store) adds the entity's alternate keys; any other update type clears
+            // the entity's entries.
             if(entity != null && entity is IAlternateKeyEntity)
             {
-                if(updateType == UpdateType.Create)
+                if(updateType == UpdateType.Update)
                 {
                     GetAlternateCache(type, true).UpdateAlternateKey(entity as IAlternateKeyEntity);
                 }

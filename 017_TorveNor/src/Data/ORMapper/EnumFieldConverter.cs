@@ -96,7 +96,7 @@ namespace TorveNor.Data.ORMapper
 				return value;
 			}
 
-			LogConstants.orm.Warn("could not find enum value " + valueName + " in type " + enumType.Name);
+			LogConstants.ORM.Warn("could not find enum value " + valueName + " in type " + enumType.Name);
 			return null;
 		}
 

@@ -37,6 +37,13 @@ namespace TorveNor.Data.ORMapper
             this.conditionMatchType = conditionMatchType;
         }
 
+        /// <summary>
+        /// A condition that the two fields are equal.
+        /// </summary>
+        public FieldToFieldWhereCondition(string firstFieldName, string secondFieldName) : this(firstFieldName, secondFieldName, QueryMatchType.Equals)
+        {
+        }
+
         #endregion
 
 

@@ -60,6 +60,13 @@ namespace TorveNor.Data.ORMapper
             this.conditionMatchType = conditionMatchType;
             this.fieldValue = value;
         }
+
+        /// <summary>
+        /// A condition that the field equals the value.
+        /// </summary>
+        public FieldWhereCondition(string fieldName, object value) : this(fieldName, QueryMatchType.Equals, value)
+        {
+        }
         #endregion
 
         #region Properties

@@ -525,7 +525,7 @@ namespace TorveNor.Data.ORMapper
         public bool DoNotUpdatePeerCache
         {
             // A NoCache entity never updates peer caches, even when doNotUpdatePeerCache is false.
-            get { return cachePolicy == ORMCachePolicy.NoCache || doNotUpdatePeerCache; }
+            get { return cachePolicy == ORMCachePolicy.DoNotCache || doNotUpdatePeerCache; }
             set { doNotUpdatePeerCache = value; }
         }
 

@@ -346,7 +346,7 @@ namespace TorveNor.Data.ORMapper
 				}
 
 				if (!forceFreshCheck
-					&& !ConfigurationStorage.DataGraph.ForceReferenceUpdates)
+					&& !Design.ConfigurationStorage.DataGraph.ForceReferenceUpdates)
 				{
 					if (!allowMultipleTypes)
 					{
@@ -434,7 +434,7 @@ namespace TorveNor.Data.ORMapper
 
 				// A forced check applies to a single read unless reference updates are forced
 				// globally.
-				if (!ConfigurationStorage.DataGraph.ForceReferenceUpdates)
+				if (!Design.ConfigurationStorage.DataGraph.ForceReferenceUpdates)
 					this.forceFreshCheck = false;
 
 				if (hasRefChanged)

@@ -198,7 +198,7 @@ namespace TorveNor.Data.ORMapper
 				}
 
 				if (!forceFreshCheck
-					&& !ConfigurationStorage.DataGraph.ForceReferenceUpdates)
+					&& !Design.ConfigurationStorage.DataGraph.ForceReferenceUpdates)
 				{
 					if (!allowMultipleTypes)
 					{
@@ -279,7 +279,7 @@ namespace TorveNor.Data.ORMapper
 				}
 				this.freshAsOf = ownerSchemaGeneration;
 
-				if (!ConfigurationStorage.DataGraph.ForceReferenceUpdates)
+				if (!Design.ConfigurationStorage.DataGraph.ForceReferenceUpdates)
 					this.forceFreshCheck = false;
 
 				if (hasRefChanged)

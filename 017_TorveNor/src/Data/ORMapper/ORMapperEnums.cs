@@ -40,7 +40,11 @@ namespace TorveNor.Data.ORMapper
         /// the related entity.
         /// </summary>
         KeyContained,
-        KeyContainedInRelatedEntity
+        KeyContainedInRelatedEntity,
+        /// <summary>
+        /// Not set yet.
+        /// </summary>
+        None
     }
 
     /// <summary>

@@ -57,8 +57,8 @@ namespace TorveNor.Data.ORMapper
 			this.isNullable = isNullable;
 		}
 
-		public BaseConverter(IORMDatabaseInterface driver, DataBaseFieldType fieldType, bool canBeUsedInQuery,
-			byte? precision, byte? scale, int? size)
+		public BaseConverter(IORMDatabaseInterface driver, DataBaseFieldType fieldType, bool canBeUsedInQuery = true,
+			byte? precision = null, byte? scale = null, int? size = null)
 			: this(driver, fieldType, canBeUsedInQuery, precision, scale, size, true)
 		{
 			// This overload recomputes nullability from the CLR type, replacing the true passed to

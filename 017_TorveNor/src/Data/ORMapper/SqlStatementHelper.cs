@@ -11,7 +11,7 @@ namespace TorveNor.Data.ORMapper
         /// Value pairs come first and where-condition pairs after, so the output order follows the
         /// order the parameters are written into the statement.
         /// </summary>
-        public static DataPair[] ConvertFieldsAndClausesToDataPairs(IORMDatabaseInterface driver, List<FieldSetValue> values, List<WhereCondition> whereConditions)
+        public static DataPair[] ConvertFieldsAndClausesToDataPairs(IORMDatabaseInterface driver, List<FieldSetValue> values, List<WhereCondition> whereConditions = null)
         {
             List<DataPair> pairs = new List<DataPair>();
 

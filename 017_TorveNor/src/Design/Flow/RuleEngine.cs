@@ -16,7 +16,7 @@ using TorveNor.Design.Flow.Mapping;
 using TorveNor.ServiceLayer.Services.ClientEvents;
 using TorveNor.Design.Flow.RuleAction;
 using TorveNor.Design.Flow.CoreRuleSteps;
-using TorveNor.Design.ConfigurationStorage.DataGraph;
+using static TorveNor.Design.ConfigurationStorage.DataGraph;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Data.Caching;
 using TorveNor.ServiceLayer.Services.Statistics;

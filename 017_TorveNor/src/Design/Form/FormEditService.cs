@@ -98,7 +98,7 @@ namespace TorveNor.Design.Form
                     info.ToolboxElementType == ServiceLayer.Services.ConfigurationStorage.ElementType.PageElement 
                         ? ToolboxFilterType.Form 
                         : ToolboxFilterType.FormControl, 
-                    nodes, c, checkFolder: true))
+                    nodes, c, true))
                 .ToArray();
         }
 
@@ -112,7 +112,7 @@ namespace TorveNor.Design.Form
                     elementType == ServiceLayer.Services.ConfigurationStorage.ElementType.PageElement 
                         ? ToolboxFilterType.Form 
                         : ToolboxFilterType.FormControl, 
-                    nodes, c, checkFolder: true))
+                    nodes, c, true))
                 .ToArray();
         }
         #endregion
@@ -134,7 +134,7 @@ namespace TorveNor.Design.Form
                 : ToolboxFilterType.FormControl;
             // A null result from the factory becomes an empty array, so callers never get null.
             return this.GetFactory(info.ToolboxElementType).GetStepsInformation(nodes, info.FolderId)?.Where(c =>
-                ToolboxFilterRuleBehavior.IsAllowed(surface, filterType, nodes, c.Label))
+                ToolboxFilterRuleBehavior.IsAllowed(surface, filterType, nodes, c.Label, false))
                 .Select(ti => FormComponentInstanceInfoHolder.SetInstanceInfo(ti, sessionId))
                 .ToArray()
                 ?? new FormToolboxInformation[0];
@@ -146,7 +146,7 @@ namespace TorveNor.Design.Form
                 ? ToolboxFilterType.Form
                 : ToolboxFilterType.FormControl;
             return this.GetFactory(elementType).GetStepsInformation(nodes, folderId)?.Where(c =>
-                    ToolboxFilterRuleBehavior.IsAllowed(null, filterType, nodes, c.Label))
+                    ToolboxFilterRuleBehavior.IsAllowed(null, filterType, nodes, c.Label, false))
                 .Select(ti => FormComponentInstanceInfoHolder.SetInstanceInfo(ti, null))
                 .ToArray()
                 ?? new FormToolboxInformation[0];
@@ -175,7 +175,7 @@ namespace TorveNor.Design.Form
             // Category rather than a tree position. It also has to pass the form behaviour check
             // for this surface.
             return this.GetFactory(info.ToolboxElementType).SearchSteps(searchString, maxRecords, info.FolderId)?.Where(c =>
-                ToolboxFilterRuleBehavior.IsAllowed(surface, filterType, c.Category, c.Label)
+                ToolboxFilterRuleBehavior.IsAllowed(surface, filterType, c.Category, c.Label, false)
                 && ToolboxFilterRuleBehavior.IsAllowedByFormBehavior(surface, c)
             ).Select(ti => FormComponentInstanceInfoHolder.SetInstanceInfo(ti, sessionId))
                 .ToArray()
@@ -190,7 +190,7 @@ namespace TorveNor.Design.Form
             // With no designer session there is no surface, so only the category and label rule is
             // applied here.
             return this.GetFactory(elementType).SearchSteps(searchString, maxRecords, folderId)?.Where(c =>
-                    ToolboxFilterRuleBehavior.IsAllowed(null, filterType, c.Category, c.Label))
+                    ToolboxFilterRuleBehavior.IsAllowed(null, filterType, c.Category, c.Label, false))
                 .Select(ti => FormComponentInstanceInfoHolder.SetInstanceInfo(ti, null))
                 .ToArray()
                 ?? new FormToolboxInformation[0];
@@ -214,7 +214,7 @@ namespace TorveNor.Design.Form
                         info.ToolboxElementType == ServiceLayer.Services.ConfigurationStorage.ElementType.PageElement 
                             ? ToolboxFilterType.Form 
                             : ToolboxFilterType.FormControl, 
-                        c.Category, c.Label)
+                        c.Category, c.Label, false)
                     && ToolboxFilterRuleBehavior.IsAllowedByFormBehavior(surface, c))
                 .Select(ti => FormComponentInstanceInfoHolder.SetInstanceInfo(ti, null))
                 .OrderBy(t => t.Label)
@@ -272,7 +272,7 @@ namespace TorveNor.Design.Form
                     info.ToolboxElementType == ServiceLayer.Services.ConfigurationStorage.ElementType.PageElement 
                         ? ToolboxFilterType.Form 
                         : ToolboxFilterType.FormControl, 
-                    c.Category, c.Label)
+                    c.Category, c.Label, false)
                 && ToolboxFilterRuleBehavior.IsAllowedByFormBehavior(surface, c))
                 .Select(ti => FormComponentInstanceInfoHolder.SetInstanceInfo(ti, null))
                 .ToArray();

@@ -93,7 +93,7 @@ namespace TorveNor.Design.Properties
         /// Same as the (node, name, order) form, with the path last so it can be given as a params
         /// list.
         /// </summary>
-        public PropertyClassificationAttribute(int order, string overridePropertyName, params string[] node) : this(node, overridePropertyName, order) { }
+        public PropertyClassificationAttribute(int order, string overridePropertyName, params string[] categoryNames) : this(categoryNames, overridePropertyName, order) { }
 
         public string[] Node
         {

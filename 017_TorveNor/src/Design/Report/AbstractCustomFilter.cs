@@ -24,7 +24,7 @@ namespace TorveNor.Design.Report
         /// <summary>
         /// Defaults to FixedValue so a filter with no stored behaviour is not editable at runtime.
         /// </summary>
-        private RuntimeFilterBehavior runtimeBehavior = RuntimeFilterBehavior.FixedValue;
+        private RuntimeFilterBehavior runtimeBehavior = RuntimeFilterBehavior.None;
         [WritableValue]
         [PropertyClassification(0, "Runtime Behavior", "Settings")]
         [NoRuntimeEditable()]
@@ -39,7 +39,7 @@ namespace TorveNor.Design.Report
         {
             get { return RuntimeBehavior == RuntimeFilterBehavior.Editable; }
             // Setting false resets to FixedValue, which also clears a SharedValue behaviour.
-            set { RuntimeBehavior = value ? RuntimeFilterBehavior.Editable : RuntimeFilterBehavior.FixedValue; }
+            set { RuntimeBehavior = value ? RuntimeFilterBehavior.Editable : RuntimeFilterBehavior.None; }
         }
 
         [PropertyHidden]

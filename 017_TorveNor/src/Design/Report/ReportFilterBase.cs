@@ -128,9 +128,9 @@ namespace TorveNor.Design.Report
             }
             set
             {
-                // False maps to Locked, so setting false on a SharedValue filter drops the
+                // False maps to None, so setting false on a SharedValue filter drops the
                 // sharing.
-                this.RuntimeBehavior = value ? RuntimeFilterBehavior.Editable : RuntimeFilterBehavior.Locked;
+                this.RuntimeBehavior = value ? RuntimeFilterBehavior.Editable : RuntimeFilterBehavior.None;
             }
         }
         [PropertyHidden]

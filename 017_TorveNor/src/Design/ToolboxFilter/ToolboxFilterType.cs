@@ -9,6 +9,7 @@ namespace TorveNor.Design.ToolboxFilter
         Form,
         Page,
         Flow,
-        Report
+        Report,
+        FormControl
     }
 }

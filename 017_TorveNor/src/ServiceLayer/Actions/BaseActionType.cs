@@ -204,6 +204,14 @@ namespace TorveNor.ServiceLayer.Actions
 		}
 
 		/// <summary>
+		/// The display type as its enum value in one digit: '0' Primary, '1' Secondary, '2' None.
+		/// </summary>
+		private char GetDisplayTypeFlag(ActionDisplayType displayType)
+		{
+			return (char)('0' + (int)displayType);
+		}
+
+		/// <summary>
 		/// Result is "S", "SHT" or "SHTM"; M is only added when an Mvc handler exists and the
 		/// action supports mobile.
 		/// </summary>

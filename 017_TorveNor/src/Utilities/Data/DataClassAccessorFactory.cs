@@ -220,7 +220,7 @@ namespace TorveNor.Utilities.Data
         private static Type FindType(Assembly ass, string resultingTypeName)
         {
 
-            foreach (Type t in TorveNor.TypeUtilities.GetAllTypes(ass, true))
+            foreach (Type t in TorveNor.Utilities.TypeUtilities.GetAllTypes(ass, true))
             {
                 if (t.Name == resultingTypeName)
                 {

@@ -77,5 +77,19 @@ namespace TorveNor.Utilities.Data
                 value);
             return target;
         }
+
+        /// <summary>
+        /// A new instance of the dynamic type, made with its parameterless constructor; args are
+        /// ignored.
+        /// </summary>
+        internal override object CreateInstance(params object[] args)
+        {
+            return Activator.CreateInstance(this.dynamicType);
+        }
+
+        internal override object GetDefaultValue()
+        {
+            return null;
+        }
     }
 }

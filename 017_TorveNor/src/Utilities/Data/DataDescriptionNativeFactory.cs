@@ -1,6 +1,7 @@
 using TorveNor.Design.Flow.Mapping;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace TorveNor.Utilities.Data;
 
@@ -244,7 +245,7 @@ public class DataDescriptionNativeFactory : DataDescriptionTypeBasedFactory, IDe
         if (DataExtensionRegistration.HasExtensions(type, _isArray))
         {
             var extensions = DataExtensionRegistration.GetDataExtensionsForType(
-                    type, _isArray);
+                    type, _isArray, false, new IDataMemberAccessor[0]);
 
             var foundExtension = extensions.FirstOrDefault(i => i.Name == member);
 
@@ -325,7 +326,7 @@ public class DataDescriptionNativeFactory : DataDescriptionTypeBasedFactory, IDe
         if (mi == null && DataExtensionRegistration.HasExtensions(type, _isArray))
         {
             var extensions = DataExtensionRegistration.GetDataExtensionsForType(
-                    type, _isArray, false);
+                    type, _isArray, false, new IDataMemberAccessor[0]);
 
             mi = extensions.FirstOrDefault(i => i.Name == member);
         }

@@ -226,7 +226,7 @@ namespace TorveNor.Utilities.Data
                 catch { }
 
                 if (addon == null)
-                    addon = TorveNor.Utilities.ExceptionUtilities.GetFirstNonReflectionException(ex).Message;
+                    addon = TorveNor.ExceptionUtilities.GetFirstNonReflectionException(ex).Message;
 
                 throw new LoggedException("Could not get value " + this.Name + " on [" + target.GetType().Name + "]. " +
                     addon + " ", ex);
@@ -289,12 +289,12 @@ namespace TorveNor.Utilities.Data
                 {
                     if (IsProperty)
                     {
-                        value = TypeUtilities.ChangeType(value, ((PropertyInfo)Target).PropertyType, null);
+                        value = TypeUtilities.ChangeType(value, ((PropertyInfo)Target).PropertyType);
                         ((PropertyInfo)Target).SetValue(target, value, new object[0]);
                     }
                     else
                     {
-                        value = TypeUtilities.ChangeType(value, ((FieldInfo)Target).FieldType, null);
+                        value = TypeUtilities.ChangeType(value, ((FieldInfo)Target).FieldType);
                         ((FieldInfo)Target).SetValue(target, value);
                     }
                 }

@@ -11,7 +11,6 @@ using TorveNor.Design.Flow.Mapping;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Utilities.Data.ObjectComparison;
-using TorveNor.Utilities.IO;
 
 namespace TorveNor.Utilities.Data;
 
@@ -575,7 +574,7 @@ public static class DataUtilities
     #endregion
 
     #region Data Description
-    public static DataDescription GetDataDescription(DataDescription[] data, string path, DataDescriptionType descriptionType, bool forDesigner = true)
+    public static DataDescription GetDataDescription(this DataDescription[] data, string path, DataDescriptionType descriptionType, bool forDesigner = true)
     {
         path = CleanUpDataPath(path);
 
@@ -1774,7 +1773,7 @@ public static class DataUtilities
 
             foreach (DataMemberAccessor acc in dataMemberAccessors)
             {
-                if (acc.GetCustomAttribute<ExcludeFromSizingAttribute>() != null)
+                if (acc.GetCustomAttribute<ExcludeFromSizingAttribute>(true) != null)
                     continue;
 
                 // This skips fields declared in the core library's own types, so framework

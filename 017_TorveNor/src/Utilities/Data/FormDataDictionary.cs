@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TorveNor.Exceptions;
 
 namespace TorveNor.Utilities.Data
 {

@@ -382,7 +382,7 @@ namespace TorveNor.Utilities.Data
             {
                 foundTheValue = true;
             }
-            else if (DynamicVariableTreeFactory.TryGetValue(dataPath, data.ToDataPairArray(), out value))
+            else if (DynamicVariableTreeFactory.TryGetValue(dataPath, ToDataPairArray(data), out value))
             {
                 foundTheValue = true;
             }

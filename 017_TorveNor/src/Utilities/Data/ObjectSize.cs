@@ -1,3 +1,8 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+
 namespace TorveNor.Utilities.Data;
 
 public class SampleSize

@@ -5,6 +5,7 @@ using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
+using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Utilities.Data;
 using System;
@@ -77,13 +78,13 @@ namespace Welnotec.Components
             {
                 // Rebuilt on every read from the fixed single path, so the array stored by the
                 // setter is overwritten. Each path is marked Required when RequiredOnOutputs
-                // contains it; otherwise Optional or Unregistered.
+                // contains it; otherwise Optional or NotUsed.
                 return outcomeScenarios = OutcomePaths?.Select((path, index) =>
                 {
                     OutcomeScenario os = new OutcomeScenario();
                     os.OutcomePath = path;
                     os.OutcomeType = (RequiredOnOutputs?.Any(outcome => outcome.Equals(path)) ?? false) ? OutcomeType.Required :
-                        (OptionalOnOutputs?.Any(outcome => outcome.Equals(path)) ?? false) ? OutcomeType.Optional : OutcomeType.Unregistered;
+                        (OptionalOnOutputs?.Any(outcome => outcome.Equals(path)) ?? false) ? OutcomeType.Optional : OutcomeType.NotUsed;
                     return os;
                 }).ToArray();
             }

@@ -5,6 +5,7 @@ using TorveNor.Design.Flow.Service.Execution;
 using TorveNor.Design.Flow.StepImplementations;
 using TorveNor.Design.Form;
 using TorveNor.ServiceLayer.Services.ContextData;
+using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.Utilities;
 using TorveNor.Utilities.Data;
 using TorveNor.Utilities.Profiler;
@@ -42,11 +43,22 @@ namespace TorveNor.Design.Flow
 		[ThreadStatic]
 		internal static object UnitTesting;
 
+		/// <summary>
+		/// While set, says for the flows run on this thread whether their results are kept in the
+		/// recent results, whatever their behavior says.
+		/// </summary>
+		[ThreadStatic]
+		private static bool? rememberToRecentResults;
+
 		public const string LOOP_BACK_PATH = "Loop Back to Form";
 		public const string PREVIOUS_STEPID_NAME = "PreviousStepID";
 		public const string PREVIOUS_STEPNAME_NAME = "PreviousStepName";
 		public const string PREVIOUS_STEPPATH_NAME = "PreviousStepPath";
 		public const string GO_BACK_PATH = "GO_TO_PRIOR_STEP";
+		/// <summary>
+		/// Name (and value) of the start data that asks for the run to be profiled.
+		/// </summary>
+		public const string RUN_FLOW_PROFILER = "RunFlowProfiler";
 
 		internal static string PERSISTENT_FOLDER_ID_NAME = "___PERSISTENT__FOLDER__ID__DATA__NAME___";
 		internal static string AUTO_RECORD_STATE_CHANGES_NAME = "___AUTO__RECORD_STATE_CHANGES__NAME___";
@@ -321,6 +333,18 @@ namespace TorveNor.Design.Flow
 		public void RunStep(string flowTrackingID, FlowStep fs, FlowStateData data, AbstractFlowTrackingData trackingData)
 		{
 			RunStepWithTrackingId(flowTrackingID, fs, data, DataUtilities.GetUniqueString(), trackingData);
+		}
+
+		/// <summary>
+		/// Keeps the engine in the cache of running flows, as its flow is still in use.
+		/// </summary>
+		public void Touch()
+		{
+			FlowEngineDataStorage storage;
+			if (flowEngines.TryGetValue(FlowTrackingID, out storage))
+			{
+				flowEngines[FlowTrackingID] = storage;
+			}
 		}
 
 		public bool IsRunning()
@@ -781,8 +805,8 @@ namespace TorveNor.Design.Flow
 			{
 				//If the flow behavior is set to include the flow in the recent results, the FlowRunResult is stored in the static
 				//recentResults dictionary and can be retrieved later via the webservice (when the flow instance is already gone)
-				if(trackingData.GetTopTrackingData().GetFlow().GetFlowBehavior() != null
-                    && trackingData.GetTopTrackingData().GetFlow().GetFlowBehavior().IncludeInRecentResults)
+				if(rememberToRecentResults ?? (trackingData.GetTopTrackingData().GetFlow().GetFlowBehavior() != null
+                    && trackingData.GetTopTrackingData().GetFlow().GetFlowBehavior().IncludeInRecentResults))
 				{
 					var trackingDataTop = trackingData.GetTopTrackingData();
 					var flowResult = new FlowRunResult();
@@ -1075,8 +1099,8 @@ namespace TorveNor.Design.Flow
 				
 				//If the flow behavior is set to include the flow in the recent results, the FlowRunResult is stored in the static
 				//recentResults dictionary and can be retrieved later via the webservice (when the flow instance is already gone)
-				if (tr.GetFlow().GetFlowBehavior() != null
-					&& tr.GetFlow().GetFlowBehavior().IncludeInRecentResults)
+				if (rememberToRecentResults ?? (tr.GetFlow().GetFlowBehavior() != null
+					&& tr.GetFlow().GetFlowBehavior().IncludeInRecentResults))
 				{
 					var flowResult = new FlowRunResult();
 					flowResult.FlowEnd = DateUtilities.Now();
@@ -1545,7 +1569,7 @@ namespace TorveNor.Design.Flow
                                     flowEngine.Start();
 
                                 // Set flow result with input and output data only:
-                                trackingData.Result = new Service.Execution.CompletedResult(new ResultData("Done", trackingData.LastFlowStateData.Where(ldd => !dataAtStart.Contains(ldd.Key)).ToArray()));
+                                trackingData.Result = new Service.Execution.CompletedResult(new[] { new ResultData("Done", trackingData.LastFlowStateData.Where(ldd => !dataAtStart.Contains(ldd.Key)).ToArray()) });
                             }
                         }
                     }
@@ -1557,7 +1581,7 @@ namespace TorveNor.Design.Flow
                         }
                         string[] dataAtStart = flow.InputData.Select(ld => ld.Name).ToArray();
                         // Set flow result with input and output data only:
-                        trackingData.Result = new Service.Execution.CompletedResult(new ResultData("Done", trackingData.LastFlowStateData.Where(ldd => !dataAtStart.Contains(ldd.Key)).ToArray()));
+                        trackingData.Result = new Service.Execution.CompletedResult(new[] { new ResultData("Done", trackingData.LastFlowStateData.Where(ldd => !dataAtStart.Contains(ldd.Key)).ToArray()) });
                     }
                 }
                 else
@@ -1837,6 +1861,49 @@ namespace TorveNor.Design.Flow
 		internal static bool IsUnitTesting()
 		{
 			return UnitTesting != null;
+		}
+
+		/// <summary>
+		/// Runs the action with the results of the flows it runs on this thread kept in, or left
+		/// out of, the recent results.
+		/// </summary>
+		public static void RememberToRecentResult(bool remember, Action action)
+		{
+			bool? previous = rememberToRecentResults;
+			rememberToRecentResults = remember;
+			try
+			{
+				action();
+			}
+			finally
+			{
+				rememberToRecentResults = previous;
+			}
+		}
+
+		/// <summary>
+		/// Copies onto a loaded flow what its registration holds about it.
+		/// </summary>
+		internal static void SetupFlow(Flow flow, ElementRegistration element)
+		{
+			flow.Name = element.Name;
+			flow.InvalidWhenLoaded = element.ElementAttribute.Contains(ElementType.IsInvalid);
+			flow.Id = element.ComponentRegistrationId;
+			flow.beginDate = element.beginDate;
+			flow.endDate = element.endDate;
+			flow.disabled = !element.Enabled;
+			flow.FolderId = element.EntityFolderID;
+			flow.HasBreakingIssues = element.ElementAttribute.Contains(ElementType.HasBreakingIssues);
+
+			flow.LoadComplete();
+		}
+
+		/// <summary>
+		/// How the browser shows that the flow started.
+		/// </summary>
+		public static FlowRunUIBehavior GetFlowStartUIBehavior(Flow flow)
+		{
+			return flow.FlowRunUIBehavior;
 		}
 
 		public static Flow GetFlow(string flowID)

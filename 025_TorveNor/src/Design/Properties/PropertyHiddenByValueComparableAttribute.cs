@@ -133,16 +133,26 @@ namespace TorveNor.Design.Properties
 		}
 
 		/// <summary>
+		/// The property is shown only while the other property has the test value, and hidden
+		/// otherwise.
+		/// </summary>
+		/// <param name="property">The property</param>
+		/// <param name="testValue">The value at which the property is shown.</param>
+		public PropertyHiddenByValueAttribute(string property, object testValue) : this(property, testValue, false)
+		{
+		}
+
+		/// <summary>
         /// Constructor.
         /// </summary>
         /// <param name="property">The property.</param>
         /// <param name="testValue">The test value.</param>
-        /// <param name="propertyHiddenIfValuesMatch">if set to <c>true</c> [value_matches].</param>
-        public PropertyHiddenByValueAttribute(string property, object testValue, bool propertyHiddenIfValuesMatch) : base(new string[] { property })
+        /// <param name="hidden">if set to <c>true</c> the property is hidden while the values match.</param>
+        public PropertyHiddenByValueAttribute(string property, object testValue, bool hidden) : base(new string[] { property })
         {
             // Any value is accepted here, including null.
             this.testValue = testValue;
-            this.propertyHiddenIfValuesMatch = propertyHiddenIfValuesMatch;
+            this.propertyHiddenIfValuesMatch = hidden;
         }
 
         /// <summary>

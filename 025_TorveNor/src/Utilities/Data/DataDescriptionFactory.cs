@@ -11,7 +11,7 @@ namespace TorveNor.Utilities.Data
     /// Abstract base for the helpers that read, write and create values of one data type; the
     /// static members choose a helper for a type and keep caches keyed by native type.
     /// </summary>
-    internal abstract class DataDescriptionFactory
+    public abstract class DataDescriptionFactory
     {
         private static SyncDictionary<Type, DataDescriptionFactory> typeFactory = new SyncDictionary<Type, DataDescriptionFactory>();
         private static SyncDictionary<Type, DataDescriptionFactory> arrayFactory = new SyncDictionary<Type, DataDescriptionFactory>();

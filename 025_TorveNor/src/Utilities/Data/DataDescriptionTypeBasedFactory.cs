@@ -5,7 +5,7 @@ namespace TorveNor.Utilities.Data
 	/// <summary>
 	/// DataDescriptionFactory that acts on a specific data type
 	/// </summary>
-    internal abstract class DataDescriptionTypeBasedFactory : DataDescriptionFactory
+    public abstract class DataDescriptionTypeBasedFactory : DataDescriptionFactory
     {
 	    protected readonly Type type;
 	    protected DataDescriptionTypeBasedFactory (Type type)

@@ -567,7 +567,7 @@ namespace TorveNor.Utilities.Profiler
                 }
                 else if (session.EndBehavior == ThreadProfileEndBehavior.WriteToLog)
                 {
-                    var log = new Logs.Log("Profiler Result");
+                    var log = new Log("Profiler Result");
                     log.Info(GetAsText(session));
                 }
                 var textOutput = GetAsText(session);

@@ -1,4 +1,5 @@
 using ZalvoVia.Mvc.Host.Models;
+using ZalvoVia.Mvc.Host.Models.Debugger;
 
 namespace RalroRel.Models.Debugger
 {

@@ -1,7 +1,7 @@
 using System;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
-using TorveNor.ServiceLayer.Services.ContentManagement;
 using TorveNor.ServiceLayer.Services.Folder;
+using ZalvoVia.Mvc.Host.Models.Debugger;
 
 namespace RalroRel.Models.Debugger
 {

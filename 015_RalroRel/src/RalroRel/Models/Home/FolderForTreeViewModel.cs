@@ -1,4 +1,5 @@
 using TorveNor.ServiceLayer.Services.Folder;
+using ZalvoVia.Mvc.Host.Models;
 using System.Collections.Generic;
 
 namespace RalroRel.Models.Home

@@ -55,7 +55,7 @@ namespace RalroRel.Models.Home
                     HasChrome = true;
                 }
                 // Only full-page placement maximizes; other locations leave Maximized untouched.
-                if (inputModel.Location == RunFlowInputModel.eDisplayLocation.FullPage)
+                if (inputModel.Location == ZalvoVia.Mvc.Host.Models.DisplayLocation.Maximized)
                 {
                     Maximized = true;
                 }

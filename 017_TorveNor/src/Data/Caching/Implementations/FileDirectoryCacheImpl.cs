@@ -50,7 +50,7 @@ namespace TorveNor.Data.Caching.Implementations
 
             // With an interval of five minutes, an item last accessed two minutes ago is not saved
             // again. An item last accessed ten minutes ago is saved.
-            if (postChangesOnAccessed == PostChangesOnAccessedPolicy.AnyAccess || DateUtilities.Now() - item.LastAccessed > postChangesOnAccessedInterval)
+            if (postChangesOnAccessed == PostChangesOnAccessedPolicy.Always || DateUtilities.Now() - item.LastAccessed > postChangesOnAccessedInterval)
             {
                 base.SaveLastAccessInfo(item);
             }

@@ -41,7 +41,7 @@ namespace TorveNor.Data.Caching.Implementations
             
             foreach (CacheItem item in Cache.GetAllRaw())
             {
-                if (policy == TimeCachePolicy.SinceCreation)
+                if (policy == TimeCachePolicy.SinceAdd)
                 {
                     if (item.DateCreated < earliestDateTimeUtc)
                     {

@@ -93,7 +93,7 @@ namespace TorveNor.Data.Caching.Interface
             if (!string.IsNullOrEmpty(this.EntityFolderID))
                 effectivePermissions = FolderService.GetAccountEffectivePermissionInternal(new SystemUserContext(), this.EntityFolderID, account.AccountID);
 
-            if (FolderPermission.Edit == (FolderPermission.Edit & effectivePermissions))
+            if (FolderPermission.CanEdit == (FolderPermission.CanEdit & effectivePermissions))
                 returnActions.Add(new EditEntityAction(this.GetType(), "Edit", "Edits cache definition"));
 
             return returnActions.ToArray();

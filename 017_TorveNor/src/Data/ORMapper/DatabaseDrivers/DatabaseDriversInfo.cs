@@ -1,14 +1,11 @@
 using TorveNor.ServiceLayer;
 using System;
 using TorveNor;
-using TorveNor.ServiceLayer.Data.ORMapper;
 using TorveNor.Data.Messaging;
 using TorveNor.Design.Properties;
 using TorveNor.Utilities;
 using TorveNor.Utilities.Profiler;
-using TorveNor.Utilities.Debugging;
 using System.Security.Principal;
-using TorveNor.Utilities.Cache;
 
 namespace TorveNor.Data.ORMapper.DatabaseDrivers
 {

@@ -39,7 +39,7 @@ namespace TorveNor.Design.Charts.ChartRenderer
                         label = string.Format("{0}", rowLabel);
 
                     }
-                    else if (chartLabelType == ChartLabelType.Both)
+                    else if (chartLabelType == ChartLabelType.NameAndValue)
                     {
                         label = string.Format("{0} {1}", rowLabel, rowValueBoolean);
 

@@ -67,7 +67,7 @@ namespace TorveNor.Design.Charts.ChartRenderer
                         {
                             displayLabel = string.Format("{0}", rowLabel);
                         }
-                        else if (data.ChartLabelType == ChartLabelType.Both)
+                        else if (data.ChartLabelType == ChartLabelType.NameAndValue)
                         {
                             displayLabel = string.Format("{0} {1}", rowLabel, rowValueBoolean);
                         }

@@ -65,7 +65,7 @@ namespace TorveNor.Design.Charts.ChartRenderer
                         } else if (data.ChartLabelType == ChartLabelType.Name)
                         {
                             resultLabel = $"{label}";
-                        } else if (data.ChartLabelType == ChartLabelType.Both)
+                        } else if (data.ChartLabelType == ChartLabelType.NameAndValue)
                         {
                             resultLabel = $"{label} {val}";
                         }

@@ -16,7 +16,7 @@ using TorveNor.ServiceLayer.Services.Image;
 using TorveNor.ServiceLayer.Services.Theme;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities.validation;
-using TorveNor.Utilities.Data.Extenders;
+using static TorveNor.Utilities.Data.Extenders;
 using System.Collections.Generic;
 using System.Linq;
 using System;

@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.Design.ConfigurationStorage.DataGraph;
+using static TorveNor.Design.ConfigurationStorage.DataGraph;
 using System.Diagnostics;
 using CyroTec.Data.DataStore;
 using TorveNor.Utilities;
-using TorveNor.ServiceLayer.Settings;
+using static TorveNor.ServiceLayer.Settings;
 using TorveNor.Utilities.FrameworkUnitTests;
 
 namespace TorveNor.Design.Flow.Service

@@ -1,5 +1,5 @@
 using CyroTec.Data.DataStore;
-using TorveNor.ServiceLayer.Settings;
+using static TorveNor.ServiceLayer.Settings;
 using System;
 using System.IO;
 using System.Runtime.CompilerServices;

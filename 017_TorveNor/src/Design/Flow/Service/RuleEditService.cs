@@ -1,5 +1,5 @@
 using TorveNor.Design.ConfigurationStorage;
-using TorveNor.Design.ConfigurationStorage.DataGraph;
+using static TorveNor.Design.ConfigurationStorage.DataGraph;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ClientEvents;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
@@ -13,7 +13,7 @@ using TorveNor.Utilities.Data;
 using System;
 using System.Collections.Generic;
 using TorveNor.ServiceLayer.Services.ContextData;
-using TorveNor.Utilities.Extenders;
+using static TorveNor.Utilities.Extenders;
 using System.Data;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.Flow;

@@ -17,7 +17,7 @@ using TorveNor.ServiceLayer.Services.ServerManagement;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
 using TorveNor.Utilities.validation.Rules;
-using TorveNor.ServiceLayer.Settings;
+using static TorveNor.ServiceLayer.Settings;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.PeerCache;
 

@@ -265,7 +265,7 @@ namespace TorveNor.Design.Report.Service
             foreach (TableCellLayoutInfo layoutInfo in layoutInfos)
             {
                 // Default span resets to 0, which the drawing loop treats as a span of 1.
-                if (layoutInfo.ColumnSpanBehavior == SpanBehavior.Default)
+                if (layoutInfo.ColumnSpanBehavior == SpanBehavior.None)
                     layoutInfo.ColumnSpan = 0;
                 else if (layoutInfo.ColumnSpanBehavior == SpanBehavior.Specified)
                 {
@@ -309,7 +309,7 @@ namespace TorveNor.Design.Report.Service
                     }
                 }
 
-                if (layoutInfo.RowSpanBehavior == SpanBehavior.Default)
+                if (layoutInfo.RowSpanBehavior == SpanBehavior.None)
                     layoutInfo.RowSpan = 0;
                 else if (layoutInfo.RowSpanBehavior == SpanBehavior.Specified)
                 {

@@ -285,7 +285,7 @@ namespace TorveNor.ServiceLayer.Actions.Common
 		{
 			ValidationIssue[] reasons = sender.GetInvalidReasons();
 
-			if( args.Result == EditCompleteType.Completed )
+			if( args.Result == EditCompleteType.Saved )
 			{
 				// Both a null list and an empty list count as valid.
 				if( reasons == null || reasons.All( issue => issue.Level != BreakLevel.Fatal ) )

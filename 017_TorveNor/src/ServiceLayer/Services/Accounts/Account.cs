@@ -538,18 +538,41 @@ namespace TorveNor.ServiceLayer.Services.Accounts
         }
 
         /// <summary>
-        /// The account's own right of type T, else the first one of its groups; null when none has it.
+        /// The account's own right of type T, else (with includeGroupRights) the first one of its
+        /// groups; null when none has it.
         /// </summary>
-        public T GetUserRights<T>() where T : AbstractModuleRights
+        public T GetUserRights<T>(bool includeGroupRights = true) where T : AbstractModuleRights
         {
             T right = (Rights ?? new AbstractModuleRights[0]).OfType<T>().FirstOrDefault();
-            if (right != null)
+            if (right != null || !includeGroupRights)
             {
                 return right;
             }
             foreach (Group g in GetGroupsForCurrentAccount())
             {
                 right = (g.Rights ?? new AbstractModuleRights[0]).OfType<T>().FirstOrDefault();
+                if (right != null)
+                {
+                    return right;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// The account's own rights instance of exactly this type; with includeGroupRights, else
+        /// the one of the first of its groups that holds it. Null when none has it.
+        /// </summary>
+        public AbstractModuleRights GetUserRights(Type moduleRightsType, bool includeGroupRights = true)
+        {
+            AbstractModuleRights right = (Rights ?? new AbstractModuleRights[0]).FirstOrDefault(r => r != null && r.GetType() == moduleRightsType);
+            if (right != null || !includeGroupRights)
+            {
+                return right;
+            }
+            foreach (Group g in GetGroupsForCurrentAccount())
+            {
+                right = g.GetGroupRights(moduleRightsType);
                 if (right != null)
                 {
                     return right;

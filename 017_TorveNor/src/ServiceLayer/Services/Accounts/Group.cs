@@ -115,6 +115,14 @@ namespace TorveNor.ServiceLayer.Services.Accounts
             return Rights.FirstOrDefault(r => r != null && r.GetType() == moduleRightsType);
         }
 
+        /// <summary>
+        /// The rights instance of type T that the group holds, or null.
+        /// </summary>
+        public T GetGroupRights<T>() where T : AbstractModuleRights
+        {
+            return Rights.OfType<T>().FirstOrDefault();
+        }
+
         public Account[] GetAccountsForCurrentGroup()
         {
             return accounts.Items;

@@ -275,6 +275,21 @@ namespace TorveNor.ServiceLayer.Services.Image
 		[PropertyHidden]
 		public string ImageFileReferenceId { get; set; }
 
+		/// <summary>
+		/// A copy with the same values and no change listeners; without copyRawData the bytes are
+		/// left out.
+		/// </summary>
+		public ImageInfo Clone(bool copyRawData)
+		{
+			ImageInfo clone = (ImageInfo)this.MemberwiseClone();
+			clone.PropertyChanged = null;
+			if (!copyRawData)
+			{
+				clone.rawData = null;
+			}
+			return clone;
+		}
+
 		#region INotifyPropertyChanged Implementation
 
 		public event PropertyChangedEventHandler PropertyChanged;

@@ -1,5 +1,6 @@
 using System.Runtime.Serialization;
 using TorveNor.Data.DataTypes;
+using TorveNor.Design.Flow.CoreSteps;
 using TorveNor.Design.Report;
 
 namespace TorveNor.ServiceLayer.Services.Notifications
@@ -65,5 +66,11 @@ namespace TorveNor.ServiceLayer.Services.Notifications
         /// </summary>
         [DataMember]
         public bool IncludeMachineName { get; set; }
+
+        /// <summary>
+        /// Where the pop-up of this message shows in the portal.
+        /// </summary>
+        [DataMember]
+        public PopupLocation PopupLocation { get; set; }
     }
 }

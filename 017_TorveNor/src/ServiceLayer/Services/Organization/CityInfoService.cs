@@ -1,6 +1,7 @@
 using System;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Utilities;
+using TorveNor.Utilities;
 using TorveNor.Data.ORMapper;
 
 namespace TorveNor.ServiceLayer.Services.Organization

@@ -8,7 +8,7 @@ namespace TorveNor.ServiceLayer.Services.PopularEntities
     /// Tracks entities the user uses often, keyed by entity id and entity type name.
     /// </summary>
     [ServiceContract(Namespace = ServiceLayerServicesCommon.DecisionsNamespace)]
-    public interface IPopularEntitiesService : TorveNor.ServiceLayer.Utilities.IAuthenticatedService, TorveNor.ServiceLayer.Utilities.IInitializableService
+    public interface IPopularEntitiesService : IAuthenticatedService, TorveNor.ServiceLayer.Utilities.IInitializableService
     {
         /// <summary>
         /// Add to popular entities

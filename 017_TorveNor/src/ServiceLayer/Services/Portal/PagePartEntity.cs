@@ -9,7 +9,7 @@ using TorveNor.Data.ORMapper;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Utilities.validation.Rules;
 using TorveNor.Design.Properties;
-using TorveNor.Design.ConfigurationStorage.DataGraph;
+using static TorveNor.Design.ConfigurationStorage.DataGraph;
 using NorbeTix.UI.Utilities;
 
 namespace TorveNor.ServiceLayer.Services.Portal

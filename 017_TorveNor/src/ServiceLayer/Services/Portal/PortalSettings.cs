@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.Serialization;
 using TorveNor.Data.ORMapper;
+using TorveNor.Design;
 using TorveNor.Design.Flow.CoreSteps;
 using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer.Services.Accounts;
@@ -616,6 +617,45 @@ namespace TorveNor.ServiceLayer.Services.Portal
         }
 
         [ORMField]
+        private bool showNewUserWelcomeWizard;
+
+        /// <summary>
+        /// Runs the new user wizard flow when a new user first opens the portal.
+        /// </summary>
+        [DataMember]
+        [PropertyClassification(new string[] { "Accounts" }, "Show New User Welcome Wizard", 18)]
+        public bool ShowNewUserWelcomeWizard
+        {
+            get { return showNewUserWelcomeWizard; }
+            set { showNewUserWelcomeWizard = value; }
+        }
+
+        [ORMField]
+        private bool isLockoutEnabled;
+
+        /// <summary>
+        /// Locks an account after NumberOfAttempts failed logins.
+        /// </summary>
+        [DataMember]
+        [PropertyClassification(new string[] { "Accounts" }, "Lockout Enabled", 16)]
+        public bool IsLockoutEnabled
+        {
+            get { return isLockoutEnabled; }
+            set { isLockoutEnabled = value; }
+        }
+
+        [ORMField]
+        private int numberOfAttempts = 5;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Accounts" }, "Number Of Attempts", 17)]
+        public int NumberOfAttempts
+        {
+            get { return numberOfAttempts; }
+            set { numberOfAttempts = value; }
+        }
+
+        [ORMField]
         private int passwordExpiresDays = 90;
 
         [DataMember]
@@ -933,6 +973,386 @@ namespace TorveNor.ServiceLayer.Services.Portal
         {
             get { return notifyReportStructureChange; }
             set { notifyReportStructureChange = value; }
+        }
+
+        [ORMField]
+        private MainActionLocation actionLocation = MainActionLocation.Both;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Layout" }, "Main Action Location", 0)]
+        public MainActionLocation ActionLocation
+        {
+            get { return actionLocation; }
+            set { actionLocation = value; }
+        }
+
+        [ORMField]
+        private PortalSideBarDefaultPanel portalSideBarDefaultPanel = PortalSideBarDefaultPanel.Folders;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Layout" }, "Side Bar Default Panel", 1)]
+        public PortalSideBarDefaultPanel PortalSideBarDefaultPanel
+        {
+            get { return portalSideBarDefaultPanel; }
+            set { portalSideBarDefaultPanel = value; }
+        }
+
+        [ORMField]
+        private bool collapsedTreeOnStartStudio;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Layout" }, "Collapsed Tree On Start (Studio)", 2)]
+        public bool CollapsedTreeOnStartStudio
+        {
+            get { return collapsedTreeOnStartStudio; }
+            set { collapsedTreeOnStartStudio = value; }
+        }
+
+        [ORMField]
+        private bool collapsedTreeOnStartUserPortal;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Layout" }, "Collapsed Tree On Start (User Portal)", 3)]
+        public bool CollapsedTreeOnStartUserPortal
+        {
+            get { return collapsedTreeOnStartUserPortal; }
+            set { collapsedTreeOnStartUserPortal = value; }
+        }
+
+        [ORMField]
+        private bool showFavorites = true;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Layout" }, "Show Favorites", 4)]
+        public bool ShowFavorites
+        {
+            get { return showFavorites; }
+            set { showFavorites = value; }
+        }
+
+        [ORMField]
+        private bool showRecentFolder = true;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Layout" }, "Show Recent Folder", 5)]
+        public bool ShowRecentFolder
+        {
+            get { return showRecentFolder; }
+            set { showRecentFolder = value; }
+        }
+
+        [ORMField]
+        private bool showFoldersCatalog = true;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Layout" }, "Show Folders Catalog", 6)]
+        public bool ShowFoldersCatalog
+        {
+            get { return showFoldersCatalog; }
+            set { showFoldersCatalog = value; }
+        }
+
+        [ORMField]
+        private bool hideWorkflowCatalog;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Layout" }, "Hide Workflow Catalog", 7)]
+        public bool HideWorkflowCatalog
+        {
+            get { return hideWorkflowCatalog; }
+            set { hideWorkflowCatalog = value; }
+        }
+
+        [ORMField]
+        private string rootWorkflowCatalogItems;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Layout" }, "Root Workflow Catalog Items", 8)]
+        public string RootWorkflowCatalogItems
+        {
+            get { return rootWorkflowCatalogItems; }
+            set { rootWorkflowCatalogItems = value; }
+        }
+
+        [ORMField]
+        private bool showCreateRootFolder = true;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Layout" }, "Show Create Root Folder", 9)]
+        public bool ShowCreateRootFolder
+        {
+            get { return showCreateRootFolder; }
+            set { showCreateRootFolder = value; }
+        }
+
+        [ORMField]
+        private bool hideTopBarSearch;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Layout" }, "Hide Top Bar Search", 10)]
+        public bool HideTopBarSearch
+        {
+            get { return hideTopBarSearch; }
+            set { hideTopBarSearch = value; }
+        }
+
+        [ORMField]
+        private int inlineSearchResultLimit = 10;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Layout" }, "Inline Search Result Limit", 11)]
+        public int InlineSearchResultLimit
+        {
+            get { return inlineSearchResultLimit; }
+            set { inlineSearchResultLimit = value; }
+        }
+
+        [ORMField]
+        private double minPortalHeight;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Layout" }, "Min Portal Height", 12)]
+        public double MinPortalHeight
+        {
+            get { return minPortalHeight; }
+            set { minPortalHeight = value; }
+        }
+
+        [ORMField]
+        private double minPortalWidth;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Layout" }, "Min Portal Width", 13)]
+        public double MinPortalWidth
+        {
+            get { return minPortalWidth; }
+            set { minPortalWidth = value; }
+        }
+
+        [ORMField]
+        private bool doNotAutoGenerateThemeCss;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Layout" }, "Do Not Auto Generate Theme Css", 14)]
+        public bool DoNotAutoGenerateThemeCss
+        {
+            get { return doNotAutoGenerateThemeCss; }
+            set { doNotAutoGenerateThemeCss = value; }
+        }
+
+        [ORMField]
+        private bool showLogoInHeader = true;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Header" }, "Show Logo In Header", 0)]
+        public bool ShowLogoInHeader
+        {
+            get { return showLogoInHeader; }
+            set { showLogoInHeader = value; }
+        }
+
+        [ORMField]
+        private bool showCurrentFolderNameInHeader = true;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Header" }, "Show Current Folder Name In Header", 1)]
+        public bool ShowCurrentFolderNameInHeader
+        {
+            get { return showCurrentFolderNameInHeader; }
+            set { showCurrentFolderNameInHeader = value; }
+        }
+
+        [ORMField]
+        private bool showSettingsInHeader = true;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Header" }, "Show Settings In Header", 2)]
+        public bool ShowSettingsInHeader
+        {
+            get { return showSettingsInHeader; }
+            set { showSettingsInHeader = value; }
+        }
+
+        [ORMField]
+        private bool showAccountInHeader = true;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Header" }, "Show Account In Header", 3)]
+        public bool ShowAccountInHeader
+        {
+            get { return showAccountInHeader; }
+            set { showAccountInHeader = value; }
+        }
+
+        [ORMField]
+        private bool showAboutInHeader = true;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Header" }, "Show About In Header", 4)]
+        public bool ShowAboutInHeader
+        {
+            get { return showAboutInHeader; }
+            set { showAboutInHeader = value; }
+        }
+
+        [ORMField]
+        private bool showLockInHeader = true;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Header" }, "Show Lock In Header", 5)]
+        public bool ShowLockInHeader
+        {
+            get { return showLockInHeader; }
+            set { showLockInHeader = value; }
+        }
+
+        [ORMField]
+        private bool showLogoutInHeader = true;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Header" }, "Show Logout In Header", 6)]
+        public bool ShowLogoutInHeader
+        {
+            get { return showLogoutInHeader; }
+            set { showLogoutInHeader = value; }
+        }
+
+        [ORMField]
+        private bool showLockPortalAction = true;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Lock" }, "Show Lock Portal Action", 0)]
+        public bool ShowLockPortalAction
+        {
+            get { return showLockPortalAction; }
+            set { showLockPortalAction = value; }
+        }
+
+        [ORMField(typeof(ORMXmlSerializedFieldConverter))]
+        private ShortcutInfo lockPortalShortcut;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Lock" }, "Lock Portal Shortcut", 1)]
+        public ShortcutInfo LockPortalShortcut
+        {
+            get { return lockPortalShortcut; }
+            set { lockPortalShortcut = value; }
+        }
+
+        [ORMField]
+        private AutoLockReloginAppearance autoLockReloginAppearance = AutoLockReloginAppearance.ShowUserNameAsLabel;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Lock" }, "Relogin Appearance", 2)]
+        public AutoLockReloginAppearance AutoLockReloginAppearance
+        {
+            get { return autoLockReloginAppearance; }
+            set { autoLockReloginAppearance = value; }
+        }
+
+        [ORMField]
+        private string userBackAccountKey;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Lock" }, "User Back Account Key", 3)]
+        public string UserBackAccountKey
+        {
+            get { return userBackAccountKey; }
+            set { userBackAccountKey = value; }
+        }
+
+        [ORMField]
+        private bool differentLoginLogo;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Login" }, "Different Login Logo", 0)]
+        public bool DifferentLoginLogo
+        {
+            get { return differentLoginLogo; }
+            set { differentLoginLogo = value; }
+        }
+
+        [ORMField]
+        private byte[] loginLogo;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Login" }, "Login Logo", 1)]
+        public byte[] LoginLogo
+        {
+            get { return loginLogo; }
+            set { loginLogo = value; }
+        }
+
+        [ORMField]
+        private bool hideForgotPasswordLink;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Login" }, "Hide Forgot Password Link", 2)]
+        public bool HideForgotPasswordLink
+        {
+            get { return hideForgotPasswordLink; }
+            set { hideForgotPasswordLink = value; }
+        }
+
+        [ORMField]
+        private string contactUsURL;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Login" }, "Contact Us URL", 3)]
+        public string ContactUsURL
+        {
+            get { return contactUsURL; }
+            set { contactUsURL = value; }
+        }
+
+        [ORMField]
+        private string helpURL;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Login" }, "Help URL", 4)]
+        public string HelpURL
+        {
+            get { return helpURL; }
+            set { helpURL = value; }
+        }
+
+        [ORMField(typeof(TextFieldConverter))]
+        private string termsOfServices;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Login" }, "Terms Of Services", 5)]
+        public string TermsOfServices
+        {
+            get { return termsOfServices; }
+            set { termsOfServices = value; }
+        }
+
+        [ORMField(typeof(StringArrayFieldConverter))]
+        private string[] defaultGroupIds;
+
+        /// <summary>
+        /// Ids of the groups a self-registered account is put in.
+        /// </summary>
+        [DataMember]
+        [PropertyClassification(new string[] { "Login" }, "Default Groups", 6)]
+        public string[] DefaultGroupIds
+        {
+            get { return defaultGroupIds; }
+            set { defaultGroupIds = value; }
+        }
+
+        /// <summary>
+        /// The groups of DefaultGroupIds that exist.
+        /// </summary>
+        [PropertyHidden]
+        public Group[] DefaultGroups
+        {
+            get
+            {
+                if (defaultGroupIds == null || defaultGroupIds.Length == 0)
+                    return new Group[0];
+                return new ORM<Group>().Fetch(defaultGroupIds, false, false) ?? new Group[0];
+            }
         }
 
         /// <summary>

@@ -6,7 +6,7 @@ using System.Security;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.Design.ConfigurationStorage.DataGraph;
+using static TorveNor.Design.ConfigurationStorage.DataGraph;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer.Services.Accounts;
@@ -475,6 +475,20 @@ namespace TorveNor.ServiceLayer.Services.ScheduledJob
 		// time falls outside them, it is moved to the next valid slot. The result is then clamped
 		// to ScheduleBaseDate. For example, if the calendar gives 1 Jan 08:00 and the base date is
 		// 5 Jan 09:00, the result is 5 Jan 09:00. With no calendar the result is null.
+		/// <summary>
+		/// Runs the job and gives its next scheduled time, worked out from now so a late run does
+		/// not cause catch-up runs. None when the run left the job inactive or without a run time.
+		/// </summary>
+		public DateTime? RunTarget()
+		{
+			Run();
+			if (!this.active || this.runWhen == null)
+			{
+				return null;
+			}
+			return this.ComputeNextRunTime(DateUtilities.Now());
+		}
+
 		private DateTime? ComputeNextRunTime(DateTime? time)
 		{
 			DateTime? nextRunTime = null;

@@ -40,6 +40,9 @@ namespace TorveNor.ServiceLayer.Services.ScheduledJob
         /// </summary>
         [ORMField]
         private DateTime? whenCompleted;
+
+        [ORMField]
+        private DateTime? nextRunTime;
         /// <summary>
         /// The job Id of the job to log information on.  Each job has mutiple logs.
         /// </summary>
@@ -131,6 +134,20 @@ namespace TorveNor.ServiceLayer.Services.ScheduledJob
             set
             {
                 this.scheduledStart = value;
+            }
+        }
+        /// <summary>
+        /// When the job is due next, as worked out at the end of this run.
+        /// </summary>
+        public DateTime? NextRunTime
+        {
+            get
+            {
+                return this.nextRunTime;
+            }
+            set
+            {
+                this.nextRunTime = value;
             }
         }
         public DateTime? WhenCompleted

@@ -84,11 +84,11 @@ namespace TorveNor.ServiceLayer.Services.ScheduledJob
             if (job is IntervalScheduleJob)
             {
                 // Interval jobs first run one interval from now; startup jobs run at once.
-                TorveNor.ServiceLayer.Services.ScheduledJob.ThreadJobService.AddToQueue(DateTime.Now.Add((job as IntervalScheduleJob).Interval), this, queueName);
+                ThreadJobService.AddToQueue(DateTime.Now.Add((job as IntervalScheduleJob).Interval), this, queueName);
             }
             else
             {
-                TorveNor.ServiceLayer.Services.ScheduledJob.ThreadJobService.AddToQueue(DateTime.Now, this, queueName);
+                ThreadJobService.AddToQueue(DateTime.Now, this, queueName);
             }
         }
 

@@ -11,7 +11,7 @@ namespace TorveNor.ServiceLayer.Services.SearchFilters
     /// </summary>
     public class BaseFolderSearchFilter : DefaultEntitySearchFilter, IEntitySearchOnServerFilter, IEntitySearchFilter
     {
-        public virtual bool IsAvailableInResults(Data.AbstractEntity entity)
+        public virtual bool IsAvailableInResults(AbstractEntity entity)
         {
             // Passing any other entity type is treated as a caller error and throws rather than
             // returning false.
@@ -59,7 +59,7 @@ namespace TorveNor.ServiceLayer.Services.SearchFilters
         /// </summary>
         /// <param name="entity"></param>
         /// <returns></returns>
-        public override bool IsAvailableInResults(Data.AbstractEntity entity)
+        public override bool IsAvailableInResults(AbstractEntity entity)
         {
             // The override returns false for entities that are not folders, whereas the base
             // method throws.
@@ -130,7 +130,7 @@ namespace TorveNor.ServiceLayer.Services.SearchFilters
         /// </summary>
         /// <param name="entity"></param>
         /// <returns></returns>
-        public override bool IsAvailableInResults(Data.AbstractEntity entity)
+        public override bool IsAvailableInResults(AbstractEntity entity)
         {
             Folder.Folder folder = entity as Folder.Folder;
             if (folder == null)

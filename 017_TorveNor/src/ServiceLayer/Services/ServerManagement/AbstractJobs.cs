@@ -72,7 +72,7 @@ namespace TorveNor.ServiceLayer.Services.ServerManagement
         /// <summary>
         /// Tells open views of the instance folder to reload.
         /// </summary>
-        protected void RefreshFolder(AbstractUserContext userContext, ServerInstance serverInstance)
+        protected static void RefreshFolder(AbstractUserContext userContext, ServerInstance serverInstance)
         {
             string folderId = serverInstance.HostInstanceId;
             if (!string.IsNullOrEmpty(folderId))

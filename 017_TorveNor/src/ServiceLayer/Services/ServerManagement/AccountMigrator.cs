@@ -171,7 +171,7 @@ namespace TorveNor.ServiceLayer.Services.ServerManagement
         {
             using (IORMDatabaseInterface instance = MSSQLDatabaseInterface.GetInstance())
             {
-                DatabaseServer databaseServer = new ExternalDatabaseServer(instance, _instanceData.GetDatabaseConnectionString());
+                IDatabaseServer databaseServer = new ExternalDatabaseServer(instance, _instanceData.GetDatabaseConnectionString());
 
                 AndWhereSet whereSet = new AndWhereSet();
                 // A row counts as live when deleted is false or NULL; any other value leaves it

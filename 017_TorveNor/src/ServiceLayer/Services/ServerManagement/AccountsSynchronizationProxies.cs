@@ -18,13 +18,13 @@ namespace TorveNor.ServiceLayer.Services.ServerManagement {
         /// Throws ArgumentException for a missing instance, server or instance name. An empty
         /// accounts array makes no call at all.
         /// </summary>
-        public static void SyncUserInstance(ServerInstances serverInstance, AccountSync[] accounts) {
+        public static void SyncUserInstance(ServerInstance serverInstance, AccountSync[] accounts) {
             if (serverInstance == null || serverInstance.Instance == null || serverInstance.Server == null) throw new System.ArgumentException("server instance is invalid", "serverInstance");
-            if (string.IsNullOrEmpty(serverInstance.Instance.InstanceName)) throw new System.ArgumentException("instance name cannot be null nor empty", "serverInstance");
+            if (string.IsNullOrEmpty(serverInstance.InstanceName)) throw new System.ArgumentException("instance name cannot be null nor empty", "serverInstance");
 
             if (ArrayUtilities.IsEmpty(accounts)) return;
 
-            IUserInstanceAccounts proxy = GetUserInstanceProxy(serverInstance.Instance.InstanceName, serverInstance.Server.DefaultAddress);
+            IUserInstanceAccounts proxy = GetUserInstanceProxy(serverInstance.InstanceName, serverInstance.Server.DefaultAddress);
 
             try {
                 // Errors are logged with the instance name and then rethrown; the channel is still
@@ -32,7 +32,7 @@ namespace TorveNor.ServiceLayer.Services.ServerManagement {
                 proxy.Sync(accounts);
             }
             catch (Exception e) {
-                log.LogError(e, string.Format("error calling Sync api on instance '{0}'", serverInstance.Instance.InstanceName));
+                log.LogError(e, string.Format("error calling Sync api on instance '{0}'", serverInstance.InstanceName));
                 throw;
             }
             finally {

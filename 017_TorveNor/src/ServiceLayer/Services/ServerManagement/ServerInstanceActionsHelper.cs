@@ -222,7 +222,7 @@ namespace TorveNor.ServiceLayer.Services.ServerManagement
         /// <summary>
         /// Sends notification to the current user with given subject and message/notification
         /// </summary>
-        internal static void SendNotification(AbstractUserContext userContext, String subject, String notification, NotificationMessageType type, EntityReportAction[] actions = null)
+        internal static void SendNotification(AbstractUserContext userContext, String subject, String notification, NotificationMessageType type, params EntityReportAction[] actions)
         {
             NotificationService.Instance.SendNotificationToAccount(userContext, userContext.GetAccount().AccountID,
             UserIdentifierType.AccountID, NotificationCommunicationType.PopUp, new NotificationMessage(subject, notification, type)

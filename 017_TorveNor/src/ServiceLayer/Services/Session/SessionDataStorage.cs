@@ -5,7 +5,7 @@ namespace TorveNor.ServiceLayer.Services.Session
 
     using TorveNor.Data.ORMapper;
     using TorveNor.Design.ConfigurationStorage.Attributes;
-    using TorveNor.Design.ConfigurationStorage.DataGraph;
+    using static TorveNor.Design.ConfigurationStorage.DataGraph;
     using TorveNor.ServiceLayer.Services.Accounts;
     using TorveNor.ServiceLayer.Services.AuditService;
     using TorveNor.ServiceLayer.Services.Portal;

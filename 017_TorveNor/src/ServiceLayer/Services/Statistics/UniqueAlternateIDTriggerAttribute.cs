@@ -25,7 +25,7 @@ namespace TorveNor.ServiceLayer.Services.Statistics
 
 			// The SQL depends on the configured database type. Any type other than MSSQL, Azure
 			// and Postgres gets an empty string.
-			switch (TorveNor.Settings.GetSettings().DataBaseType)
+			switch (Settings.GetSettings().DataBaseType)
 			{
 				case DataBaseTypeEnum.MSSQL:
 				case DataBaseTypeEnum.AZURE:

@@ -36,7 +36,7 @@ namespace TorveNor.ServiceLayer.Services.Support
             {
                 if (context != null && context.GetAccount() != null)
                 {
-                    var portalSettings = PortalSettingsService.Instance.GetPortalSettings();
+                    var portalSettings = PortalSettingsService.GetInternalPortalSettings();
                     if (portalSettings.ShowNewUserWelcomeWizard == true)
                     {
                         var groups = context.GetAccount().GetGroupsForCurrentAccount();

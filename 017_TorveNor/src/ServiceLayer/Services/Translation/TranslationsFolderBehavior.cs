@@ -3,7 +3,6 @@ using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.ServiceLayer.Services.Folder;
-using TorveNor.ServiceLayer.Utilities.SystemFolders;
 using TorveNor.ServiceLayer.Services.Administration;
 
 namespace TorveNor.ServiceLayer.Services.Translation

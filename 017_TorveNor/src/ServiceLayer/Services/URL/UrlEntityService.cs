@@ -1,11 +1,8 @@
 using TorveNor.ServiceLayer.Actions;
-using TorveNor.ServiceLayer.Actions.DataActions;
-using TorveNor.ServiceLayer.Data.EntityDiff;
-using TorveNor.ServiceLayer.Data.SDKOperations;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Utilities;
+using TorveNor.Utilities;
 using TorveNor.Data.ORMapper;
-using TorveNor.Module;
 using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer.Services.Document;
 

@@ -395,7 +395,7 @@ namespace TorveNor.ServiceLayer.Services.UserMessage
 			}
 			string e;
 			string name;
-			if (BodyType == UserMessageBodyType.ASCII)
+			if (BodyType == UserMessageBodyType.Text)
 			{
 				e = Body;
 				name = "TextBody";

@@ -15,7 +15,7 @@ namespace TorveNor.ServiceLayer.Services.UserMessage
 {
     [RegisterUser]
     [AutoRegisterService("UserMessageService", typeof(IUserMessageService))]
-    public class UserMessageService : Services.AuthenticatedService, IUserMessageService
+    public class UserMessageService : AuthenticatedService, IUserMessageService
     {
         static public IUserMessageService Instance => ServicesHolder.GetService<IUserMessageService>(() =>
         {

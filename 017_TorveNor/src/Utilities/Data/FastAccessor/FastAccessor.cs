@@ -8,7 +8,6 @@ using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.Utilities.Logging;
 using TorveNor.Data.ORMapper;
 using TorveNor.Utilities;
-using TorveNor.Utilities.IO;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor;
 using TorveNor.Design.Properties.Attributes;

@@ -9,7 +9,6 @@ using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Utilities;
 using TorveNor.Utilities.Data;
-using TorveNor.Utilities.IO;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -35,7 +35,7 @@ namespace ZalvoVia.Mvc.Host.Models
         /// and GetParent matches any moment up to now.
         /// </summary>
         public FolderStateModel() {
-            this.Id = Helpers.Helpers.GenerateDomElementId();
+            this.Id = ZalvoVia.Mvc.Host.Helpers.Helpers.GenerateDomElementId();
             this.EndDate = DateTime.Now;
             this.StateItems = new List<BaseFolderStateItem>();
             this.StateName = "Folder Data";

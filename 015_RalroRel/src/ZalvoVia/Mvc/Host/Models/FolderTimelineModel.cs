@@ -24,7 +24,7 @@ namespace ZalvoVia.Mvc.Host.Models
 		public FolderTimelineModel()
 		{
 			// Each instance gets its own generated DOM element id.
-			Id = Helpers.Helpers.GenerateDomElementId();
+			Id = ZalvoVia.Mvc.Host.Helpers.Helpers.GenerateDomElementId();
 		}
 
 		public string Id { get; set; }

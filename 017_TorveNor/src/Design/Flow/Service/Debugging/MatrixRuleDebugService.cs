@@ -5,7 +5,7 @@ using TorveNor.Data.ORMapper;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.Flow.Service.Debugging.DebugData;
 using TorveNor.Design.Flow.Service.Debugging.Samples;
-using TorveNor.Design.Flow.Service.Debugging.UnitTest;
+using static TorveNor.Design.Flow.Service.Debugging.UnitTest;
 using TorveNor.Design.Flow.Service.Edit;
 using TorveNor.Design.Flow.Service.Execution;
 using TorveNor.Design.Properties;

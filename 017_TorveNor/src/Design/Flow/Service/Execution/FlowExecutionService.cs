@@ -18,7 +18,7 @@ using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities.Debugging;
 using TorveNor.Utilities.Data;
 using TorveNor.Data.ORMapper;
-using TorveNor.Utilities.Data.Extenders;
+using static TorveNor.Utilities.Data.Extenders;
 using TorveNor.Utilities.Logging;
 using TorveNor.Design.Flow.Service.Debugging;
 using TorveNor.Utilities;

@@ -4,7 +4,7 @@ using System.Linq;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.Design.ConfigurationStorage.DataGraph;
+using static TorveNor.Design.ConfigurationStorage.DataGraph;
 using TorveNor.Design.Report;
 using TorveNor.Design.Report.Service.ORMFilters;
 using TorveNor.ServiceLayer;

@@ -266,7 +266,7 @@ namespace TorveNor.Design.Report.Matrix.Dimensions
             // Summaries are sorted by boundary date, oldest first, so each Before bucket can use
             // the next summary's boundary as its upper limit. For example, with the reference at
             // 10 June 00:00, offsets -30d, -7d and +7d give 11 May, 3 June and 17 June.
-            summaries = summaries.OrderBy(x => (x.Direction == AgingSummaryDirection.Before ? fixedPoint - x.TimeOffset : fixedPoint + x.TimeOffset)).ToArray();
+            summaries = summaries.OrderBy(x => (x.Direction == AgingSummaryDirection.InPast ? fixedPoint - x.TimeOffset : fixedPoint + x.TimeOffset)).ToArray();
             List<DataDimension> result = new List<DataDimension>();
             List<DataRow> otherRows = new List<DataRow>(fromRows ?? new DataRow[0]);
             DateTime minDate = DateTime.MaxValue;
@@ -274,7 +274,7 @@ namespace TorveNor.Design.Report.Matrix.Dimensions
             for (int i = 0; i < summaries.Length; i++)
             {
                 AgingSummary summary = summaries[i];
-                DateTime toDate = summary.Direction == AgingSummaryDirection.Before ? fixedPoint - summary.TimeOffset : fixedPoint + summary.TimeOffset;
+                DateTime toDate = summary.Direction == AgingSummaryDirection.InPast ? fixedPoint - summary.TimeOffset : fixedPoint + summary.TimeOffset;
                 if (toDate < minDate)
                 {
                     minDate = toDate;
@@ -293,13 +293,13 @@ namespace TorveNor.Design.Report.Matrix.Dimensions
                     var fieldValue = row[this.fieldName] != DBNull.Value ? (DateTime?)row[this.FieldName] : null;
                     if (fieldValue != null)
                     {
-                        if (summary.Direction == AgingSummaryDirection.Before)
+                        if (summary.Direction == AgingSummaryDirection.InPast)
                         {
                             // A Before bucket covers [toDate, next boundary). For the last summary
                             // the upper limit is the reference point. For example, with only -30d
                             // and -7d, one bucket covers 11 May to before 3 June and the other
                             // covers 3 June to before 10 June.
-                            DateTime? toPreviousDate = i + 1 >= summaries.Length ? fixedPoint : (summaries[i + 1].Direction == AgingSummaryDirection.Before ? fixedPoint - summaries[i + 1].TimeOffset : fixedPoint + summaries[i + 1].TimeOffset);
+                            DateTime? toPreviousDate = i + 1 >= summaries.Length ? fixedPoint : (summaries[i + 1].Direction == AgingSummaryDirection.InPast ? fixedPoint - summaries[i + 1].TimeOffset : fixedPoint + summaries[i + 1].TimeOffset);
                             if (toPreviousDate != null && (toDate <= fieldValue.Value && fieldValue.Value < toPreviousDate.Value))
                             {
                                 matchingDateRows.Add(row);
@@ -524,7 +524,7 @@ namespace TorveNor.Design.Report.Matrix.Dimensions
             {
                 return label;
             }
-            return string.Format("{0}{1}", direction == AgingSummaryDirection.Before ? "-" : "+", timeOffset.ToString());
+            return string.Format("{0}{1}", direction == AgingSummaryDirection.InPast ? "-" : "+", timeOffset.ToString());
         }
     }
 }

@@ -409,7 +409,7 @@ namespace TorveNor.Design.Report.Matrix.Dimensions
                 if (rows != null && rows.Length > 0)
                 {
                     DataDimension dim = new DataDimension(Id, NullFieldName, rows, dataParent, this, dataParent == null ? null : dataParent.Calculator, DataDimensionType.DataSelection, null, IsHidden);
-                    if (this.NullValueBehavior == UnspecifiedValueBehavior.SortToStart)
+                    if (this.NullValueBehavior == UnspecifiedValueBehavior.SortToBeginning)
                     {
                         // Inserting at 0 puts the empty-date bucket ahead of every summary entry
                         // as well as the date groups.

@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using System.Web;
-using ZalvoVia.Mvc.Host.Controllers.Common;
 
 namespace ZalvoVia.Mvc.Host.Models
 {
@@ -23,6 +22,8 @@ namespace ZalvoVia.Mvc.Host.Models
         [Description("Bottom Left")]
         BottomLeft,
         [Description("Bottom Right")]
-        BottomRight
+        BottomRight,
+        [Description("Inline")]
+        Inline
     }
 }

@@ -14,7 +14,7 @@ namespace ZalvoVia.Mvc.Host.Models.Home
 
         protected AbstractDesignersModel()
         {
-            Id = Helpers.Helpers.GenerateDomElementId();
+            Id = ZalvoVia.Mvc.Host.Helpers.Helpers.GenerateDomElementId();
         }
 
         /// <summary>

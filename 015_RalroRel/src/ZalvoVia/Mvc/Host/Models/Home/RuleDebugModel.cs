@@ -10,7 +10,7 @@ namespace ZalvoVia.Mvc.Host.Models.Home
     {
         public RuleDebugModel()
         {
-            Id = Helpers.Helpers.GenerateDomElementId();
+            Id = ZalvoVia.Mvc.Host.Helpers.Helpers.GenerateDomElementId();
         }
 
         public String Id { get; private set; }

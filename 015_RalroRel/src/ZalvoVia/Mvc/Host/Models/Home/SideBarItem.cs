@@ -16,7 +16,7 @@ namespace ZalvoVia.Mvc.Host.Models.Home
     {
         protected SideBarItem(string name)
         {
-            Id = Helpers.Helpers.GenerateDomElementId();
+            Id = ZalvoVia.Mvc.Host.Helpers.Helpers.GenerateDomElementId();
             Name = name;
         }
         public string Id { get; private set; }

@@ -27,7 +27,7 @@ namespace ZalvoVia.Mvc.Host.Models.PropertyGrid
         /// <summary>
         /// Each parameterless instance gets a freshly generated DOM element id.
         /// </summary>
-        public ContextProviderNodeModel() : this(Helpers.Helpers.GenerateDomElementId())
+        public ContextProviderNodeModel() : this(ZalvoVia.Mvc.Host.Helpers.Helpers.GenerateDomElementId())
         {
         }
 

@@ -1,5 +1,5 @@
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.Design.Flow.Mapping.Extenders;
+using static TorveNor.Design.Flow.Mapping.Extenders;
 using TorveNor.Utilities.Data;
 using System.Linq;
 using System.Runtime.Serialization;

@@ -7,6 +7,7 @@ namespace ZalvoVia.Mvc.Host.Models.Debugger
     { 
         Flow,
         Rule, 
-        MatrixRule
+        MatrixRule,
+        Global
     }   
 }

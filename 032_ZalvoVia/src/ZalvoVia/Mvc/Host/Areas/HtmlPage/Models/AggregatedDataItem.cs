@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using ZalvoVia.Mvc.Host.Areas.HtmlPage.Utilities;
 using TorveNor.Design.Report.Matrix;
 using NorbeTix.UI.Utilities;
 

@@ -28,7 +28,7 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
 			SetupNavigation();
 		}
 
-		public ChartSource(Output source) : this(source?.IntersectionData) { }
+		public ChartSource(Output source) : this(source?.IntersectionData?.ToArray()) { }
 		public ChartSource(IntersectionData[] intersectionData, string dimensionName, bool useRow, string dimensionId) : this()
 		{
 			this.intersectionData = intersectionData ?? new IntersectionData[0];

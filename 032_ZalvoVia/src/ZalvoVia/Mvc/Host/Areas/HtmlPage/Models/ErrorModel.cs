@@ -1,6 +1,5 @@
 using ZalvoVia.Mvc.Host.Models;
 using ZalvoVia.Security;
-using ZalvoVia.Resources;
 using TorveNor;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;

@@ -83,7 +83,7 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
         }
 
         /// <summary>
-        /// GrowOnly elements take only positive changes; any other type throws.
+        /// Grow elements take only positive changes; any other type throws.
         /// </summary>
         public bool IsResizeable(double deltaSize)
         {
@@ -91,11 +91,11 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
             {
                 case LayoutElementType.Fixed:
                     return false;
-                case LayoutElementType.GrowOnly:
+                case LayoutElementType.Grow:
                     if (deltaSize > 0)
                         return true;
                     return false;
-                case LayoutElementType.Fluid:
+                case LayoutElementType.Resize:
                     return true;
                 default:
                     throw new Exception("This type is not implemented!");
@@ -199,7 +199,7 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
             foreach (var element in elements)
             {
                 newElements.Add(element.Clone());
-                if (element.Type == LayoutElementType.Fluid)
+                if (element.Type == LayoutElementType.Resize)
                     countResizableElements++;
                 if (element.DesiredSize < 0)
                     throw new Exception("Initial Requested size must be > 0");
@@ -219,7 +219,7 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
                 }
             }
 
-            // Needs at least one Fluid element, otherwise nothing can take up the space left over.
+            // Needs at least one Resize element, otherwise nothing can take up the space left over.
             if (countResizableElements == 0)
                 throw new Exception("Invalid Element List. It must contatin at least one resizable element");
             if (totalSize <= 0)

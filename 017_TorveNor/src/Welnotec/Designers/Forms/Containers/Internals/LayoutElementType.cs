@@ -1,4 +1,4 @@
-namespace Welnotec.Designers.Forms.Containers
+namespace Welnotec.Designers.Forms.Containers.Internals
 {
     /// <summary>
     /// How a grid row or column takes its size: fixed, a share of the room left over as the

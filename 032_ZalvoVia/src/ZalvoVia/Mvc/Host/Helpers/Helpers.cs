@@ -1,0 +1,18 @@
+using System;
+
+namespace ZalvoVia.Mvc.Host.Helpers
+{
+	/// <summary>
+	/// Helpers shared by the portal models and the form components.
+	/// </summary>
+	public static class Helpers
+	{
+		/// <summary>
+		/// A new unique id that is valid as an HTML element id: it starts with a letter.
+		/// </summary>
+		public static string GenerateDomElementId()
+		{
+			return "id" + Guid.NewGuid().ToString("N");
+		}
+	}
+}
