@@ -80,7 +80,7 @@ namespace TorveNor
             {
                 char nextChar;
 
-                if (authenticationType == TwoFactorAuthenticationType.Email)
+                if (authenticationType == TwoFactorAuthenticationType.Numeric)
                 {
                     nextChar = MakeDigit();
                 }

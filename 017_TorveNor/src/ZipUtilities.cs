@@ -51,7 +51,7 @@ namespace TorveNor
                 Directory.Delete(tempDirectory);
             }
             Directory.CreateDirectory(tempDirectory);
-            DirectoryUtilities.CopyDirectory(directory.FullName, tempDirectory, includeSubDirectory);
+            FileUtilities.DirectoryCopy(directory.FullName, tempDirectory, includeSubDirectory);
             // From here on entry names are computed against the temp copy, not the caller's
             // folder.
             directory = new DirectoryInfo(tempDirectory);

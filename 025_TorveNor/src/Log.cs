@@ -8,6 +8,7 @@ using System.Linq;
 using System.Text;
 using System.Collections;
 using System.Threading;
+using Newtonsoft.Json;
 using TorveNor.Utilities;
 using TorveNor.ServiceLayer;
 using TorveNor.Utilities.Data;
@@ -139,6 +140,27 @@ namespace TorveNor
         }
 
         /// <summary>
+        /// The entry as a JSON object carrying its number in the log file; the exception is
+        /// written as its text.
+        /// </summary>
+        public string ToJsonString(long logNumber, bool indented)
+        {
+            Dictionary<string, object> entry = new Dictionary<string, object>
+                {
+                    { "LogNumber", logNumber },
+                    { "TimeStamp", TimeStamp },
+                    { "Level", LevelName },
+                    { "Category", Category },
+                    { "ThreadId", ThreadId },
+                    { "SessionID", SessionID },
+                    { "Message", Message },
+                    { "Exception", Exception?.ToString() },
+                    { "Activity", Activity },
+                };
+            return JsonConvert.SerializeObject(entry, indented ? Formatting.Indented : Formatting.None);
+        }
+
+        /// <summary>
         /// Level padded to 5 characters so "Info" and "Warn" line up with "Error" and "Debug".
         /// </summary>
         public string FormatForDebug()
@@ -170,6 +192,16 @@ namespace TorveNor
         internal static long itemNumber = 0;
         private String name;
         public static bool filterDuplicateMessages = false;
+        /// <summary>
+        /// When set, file writers put a delimiter line before each entry so that entries written
+        /// over several lines can be told apart.
+        /// </summary>
+        public static bool WRITE_LOG_FILE_DELIMITER = false;
+        /// <summary>
+        /// When set, entries are written to log files as indented JSON; otherwise each entry is
+        /// one JSON line.
+        /// </summary>
+        public static bool WRITE_JSON_WITH_INDENTS = false;
 
         /// <summary>
         /// Records a step on this thread's trail, attached to the next Fatal or Error entry. Holds
@@ -1205,6 +1237,39 @@ namespace TorveNor
             set
             {
                 logDebug = value;
+            }
+        }
+
+        /// <summary>
+        /// The level flags as Serilog levels: Fatal, Error, Warning, Information, and Debug with
+        /// Verbose for LogDebug. Setting it sets each flag from the list; null clears them all.
+        /// Not written to the categories file, which keeps the flags.
+        /// </summary>
+        [XmlIgnore]
+        public Serilog.Events.LogEventLevel[] CategoryLevels
+        {
+            get
+            {
+                List<Serilog.Events.LogEventLevel> levels = new List<Serilog.Events.LogEventLevel>();
+                if (logFatal) levels.Add(Serilog.Events.LogEventLevel.Fatal);
+                if (logError) levels.Add(Serilog.Events.LogEventLevel.Error);
+                if (logWarn) levels.Add(Serilog.Events.LogEventLevel.Warning);
+                if (logInfo) levels.Add(Serilog.Events.LogEventLevel.Information);
+                if (logDebug)
+                {
+                    levels.Add(Serilog.Events.LogEventLevel.Debug);
+                    levels.Add(Serilog.Events.LogEventLevel.Verbose);
+                }
+                return levels.ToArray();
+            }
+            set
+            {
+                Serilog.Events.LogEventLevel[] levels = value ?? new Serilog.Events.LogEventLevel[0];
+                logFatal = levels.Contains(Serilog.Events.LogEventLevel.Fatal);
+                logError = levels.Contains(Serilog.Events.LogEventLevel.Error);
+                logWarn = levels.Contains(Serilog.Events.LogEventLevel.Warning);
+                logInfo = levels.Contains(Serilog.Events.LogEventLevel.Information);
+                logDebug = levels.Contains(Serilog.Events.LogEventLevel.Debug) || levels.Contains(Serilog.Events.LogEventLevel.Verbose);
             }
         }
 

@@ -2,6 +2,7 @@ using TorveNor;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.CoreSteps;
+using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Form;
 using System;
 
@@ -32,7 +33,7 @@ namespace TorveNor.ComponentData
                 throw new BusinessRuleException("FromSessionInfoId not found in flow state data");
             }
 
-            IFormSessionInfo formSessionInfo = FormService.GetFormSessionInfo(fromSessionInfoId, true);
+            FormSessionInfo formSessionInfo = FormService.GetFormSessionInfo(fromSessionInfoId, true);
             formSessionInfo.ClearAllValidations();
             return new ResultData("Done");
         }

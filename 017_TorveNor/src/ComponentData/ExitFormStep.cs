@@ -39,7 +39,7 @@ namespace TorveNor.ComponentData
 
             // The session id is checked before the session is looked up, so a flow without a form
             // session fails with a clear business-rule error.
-            IFormSessionInfo formSessionInfo = FormService.GetFormSessionInfo(fromSessionInfoId, true);
+            FormSessionInfo formSessionInfo = FormService.GetFormSessionInfo(fromSessionInfoId, true);
             formSessionInfo.ExitForm(outcomePath);
             return new ResultData("Done");
         }

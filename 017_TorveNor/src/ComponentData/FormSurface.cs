@@ -115,6 +115,13 @@ namespace TorveNor.ComponentData
         [PropertyHidden]
         public bool IsDesignTime { get; set; }
 
+        /// <summary>
+        /// What the designer session edits about the form besides its design (name, description,
+        /// tags); kept for the session only, not stored with the surface.
+        /// </summary>
+        [PropertyHidden]
+        public TorveNor.Design.Flow.Service.Edit.DesignerInfo DesignerInfo { get; set; }
+
         [PropertyHidden]
         public FormSurfaceType FormSurfaceType
         {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using NorbeTix.UI.Core.FormDesignerModel;
 using NorbeTix.UI.Forms;
 
 namespace TorveNor.ComponentData
@@ -84,6 +85,30 @@ namespace TorveNor.ComponentData
         public static T FindControl<T>(this IFormSurface surface, Func<T, bool> predicate) where T : IFormComponent
         {
             return surface.EnumerateChildren<T>().FirstOrDefault(predicate);
+        }
+
+        /// <summary>
+        /// The data name of a component that has one; null for any other component.
+        /// </summary>
+        public static string GetDataName(this IFormComponent component)
+        {
+            return (component as ISilverFormDataName)?.DataName;
+        }
+
+        /// <summary>
+        /// True when every container above the component is visible; a component without a
+        /// container counts as having a visible parent.
+        /// </summary>
+        public static bool IsParentVisible(this IFormComponent component)
+        {
+            for (IFormContainer parent = component?.Container; parent != null; parent = parent.Container)
+            {
+                if (!parent.IsComponentVisible)
+                {
+                    return false;
+                }
+            }
+            return true;
         }
     }
 }

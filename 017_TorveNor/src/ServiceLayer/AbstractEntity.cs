@@ -89,6 +89,14 @@ namespace TorveNor.ServiceLayer
             return StringUtils.SplitCamelCaseString(this.GetType().Name, false);
         }
 
+        /// <summary>
+        /// How prominent the entity is in text search; entities that matter more override this.
+        /// </summary>
+        public virtual TextSearchLevel GetTextSearchLevel()
+        {
+            return TextSearchLevel.Secondary;
+        }
+
         public virtual string GetEntityDescription()
         {
             StringBuilder builder = new StringBuilder();

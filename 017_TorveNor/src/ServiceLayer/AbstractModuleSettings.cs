@@ -17,7 +17,6 @@ using System.ServiceModel;
 using System.Runtime.CompilerServices;
 using System.Net.Mail;
 using TorveNor.Utilities.Extensions;
-using TorveNor.Module;
 
 
 

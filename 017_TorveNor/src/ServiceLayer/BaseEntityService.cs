@@ -11,7 +11,6 @@ using System.Reflection.Emit;
 using System.Security.Principal;
 using System.ServiceModel;
 using System.Xml.Serialization;
-using TorveNor.Module;
 
 namespace TorveNor.ServiceLayer
 {

@@ -6,7 +6,6 @@ using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Services.Folder;
 using System.ServiceModel;
 using System.Web;
-using TorveNor.Module;
 
 namespace TorveNor.ServiceLayer
 {

@@ -1,5 +1,4 @@
 using TorveNor.Data.ORMapper;
-using TorveNor.Data.ORMapper.Expressions;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Actions.Common;
@@ -8,7 +7,6 @@ using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Design.Properties;
 using TorveNor.Utilities.Messaging;
 using TorveNor.ServiceLayer.Services.Email;
-using TorveNor.Data.Group;
 using ExecutionContext = TorveNor.Data.ORMapper.ExecutionContext;
 using TorveNor.Utilities.validation.Rules;
 

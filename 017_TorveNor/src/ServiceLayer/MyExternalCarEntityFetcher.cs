@@ -1,6 +1,5 @@
 using System;
 using TorveNor;
-using TorveNor.Data.ORMapper.Expressions;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Utilities;

@@ -949,7 +949,7 @@ namespace TorveNor.Utilities
                     // A custom permission is listed only when its setting, looked up by the enum
                     // member name, holds a non-empty display name. Unnamed custom rights are left
                     // out.
-                    string name = CustomPermissionsSetting.GetSettingByPropertyName(permission.ToString());
+                    string name = CustomPermissionsSetting.GetSettingByPropertyName(permission.ToString(), null);
 
                     if (!string.IsNullOrEmpty(name))
                     {

@@ -226,7 +226,7 @@ namespace TorveNor.Utilities
 
             // The stored procedure picks the subfolders for this account; each one must still pass
             // the tree-view visibility check.
-            Folder[] temporary_folderArray = Orm.Fetch(new ExecuteStoredProcedureWithReturn("GetSubFoldersForTree", new ProcedureParam("user_id_to_find", account.AccountID), new ProcedureParam("folder_id_to_find", folderId)));
+            Folder[] temporary_folderArray = Orm.Fetch(new ExecuteStoredProcedureWithReturn("GetSubFoldersForTree", new ProcedureParam[] { new ProcedureParam("user_id_to_find", account.AccountID), new ProcedureParam("folder_id_to_find", folderId) }));
             //if the account is valid for any of those subfolders then yes they have access
             if (temporary_folderArray != null && temporary_folderArray.Any(IsVisibleInTreeView))
             {

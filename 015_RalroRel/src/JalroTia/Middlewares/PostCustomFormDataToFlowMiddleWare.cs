@@ -3,7 +3,6 @@ using RalroRel.Helpers;
 using TorveNor;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.CoreSteps;
-using TorveNor.Design.Flow.CoreSteps.HTTP;
 using TorveNor.Design.Flow.Service.Execution;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ContextData;

@@ -3,7 +3,6 @@ using TorveNor;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Services.Folder;
-using TorveNor.ServiceLayer.Services.Report;
 using RalroRel.Areas.HtmlPage.Controllers;
 using RalroRel.Helpers;
 using RalroRel.Utilities;

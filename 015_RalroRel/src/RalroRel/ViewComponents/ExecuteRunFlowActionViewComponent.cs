@@ -13,6 +13,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using ZalvoVia.Mvc.Host.Areas.HtmlPage.Models;
 using TorveNor.Design.Form;
+using TorveNor.Utilities.Data;
 
 namespace RalroRel.ViewComponents
 {

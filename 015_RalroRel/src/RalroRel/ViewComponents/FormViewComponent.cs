@@ -13,6 +13,7 @@ using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using RalroRel.Areas.HtmlPage.Controllers;
 using ZalvoVia.Mvc.Host.Areas.HtmlPage.Models;
 using ZalvoVia.Mvc.Host;
+using TorveNor.Utilities.Data;
 		
 namespace RalroRel.ViewComponents
 {

@@ -2,7 +2,6 @@ using RalroRel.Helpers;
 using RalroRel.Areas.HtmlPage.Controllers;
 using ZalvoVia.Mvc.Host.Areas.HtmlPage.Models;
 using TorveNor;
-using TorveNor.Design.Flow.Domain;
 using TorveNor.Design.Flow.Service.Execution;
 using TorveNor.Design.Form;
 using TorveNor.ServiceLayer.Services.Accounts;

@@ -226,7 +226,7 @@ namespace TorveNor.Data.MongoDataAccess
                 table = new DataTable();
 
             // Add the columns to the provided table
-            table.Columns.AddRange(this.GetColumnsFromReportFields(this.ReportFields));
+            table.Columns.AddRange(GetColumnsFromReportFields(this.ReportFields));
 
             // Get all the stored entity data
             MongoEntityData[] entityInformation = MongoHelperService.Instance.GetAllMongoEntityData(UserContextHolder.GetCurrent());

@@ -11,7 +11,6 @@ using TorveNor.Utilities;
 using System.ServiceModel;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.Utilities.Storage;
 
 
 namespace TorveNor.Data.ORMapper

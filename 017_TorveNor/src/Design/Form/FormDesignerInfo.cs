@@ -300,6 +300,20 @@ namespace TorveNor.Design.Form
         }
 
         /// <summary>
+        /// Gives the component the tab place the designer set; returns its refreshed element.
+        /// </summary>
+        public FormElementInfo SetTabOrder(FormElementTabInfo tabInfo)
+        {
+            IFormComponent component = tabInfo == null ? null : this.GetComponentById(tabInfo.ComponentId);
+            if (component == null)
+                return null;
+
+            component.TabOrder = tabInfo.TabOrder;
+            this.RefreshDesigner();
+            return this.GetFormElementById(tabInfo.ComponentId);
+        }
+
+        /// <summary>
         /// Set numbers the tabbable components in their current order (components without a place
         /// go last, in surface order); reset takes them all out of the tab order. Returns the
         /// refreshed elements.

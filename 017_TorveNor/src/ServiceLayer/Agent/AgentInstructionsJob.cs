@@ -4,7 +4,6 @@ using Serilog;
 using System.Runtime.Serialization;
 using TorveNor.Data.ORMapper;
 using TorveNor;
-using TorveNor.Data.ORMapper.Expressions;
 using TorveNor.Utilities;
 
 namespace TorveNor.ServiceLayer.Agent

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using TorveNor.Data.ORMapper;
 using TorveNor;
-using TorveNor.Data.ORMapper.Expressions;
 using TorveNor.Utilities;
 
 namespace TorveNor.ServiceLayer.Agent

@@ -1,4 +1,3 @@
-using TorveNor.Design.Security;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ContextData;
 using System.Dynamic;

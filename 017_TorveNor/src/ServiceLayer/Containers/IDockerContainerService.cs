@@ -1,5 +1,4 @@
 using System.ServiceModel;
-using TorveNor.Design.Security;
 using TorveNor.ServiceLayer.Utilities;
 
 

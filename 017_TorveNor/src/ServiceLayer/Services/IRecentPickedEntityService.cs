@@ -1,7 +1,5 @@
 using System.ServiceModel;
 using TorveNor.Data.ORMapper;
-using TorveNor.Data.ORMapper.Query;
-using TorveNor.Design.Security;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Utilities;
 

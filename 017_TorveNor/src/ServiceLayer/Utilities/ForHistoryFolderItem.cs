@@ -4,7 +4,6 @@ using TorveNor.Design.Report;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.Data.ORMapper;
 using TorveNor.Data;
-using TorveNor.Data.Database;
 
 namespace TorveNor.ServiceLayer.Utilities
 {

@@ -5,7 +5,6 @@ using TorveNor.Data.ORMapper;
 using System.IO;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
-using TorveNor.Module;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Data.Messaging;
 using System.Data;

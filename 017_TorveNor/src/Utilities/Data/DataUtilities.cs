@@ -350,12 +350,12 @@ public static class DataUtilities
     }
 
     #region Data Member Accessors
-    public static DataMemberAccessor[] GetDataMemberAccessorsForClass(Type dataType)
+    public static DataMemberAccessor[] GetDataMemberAccessorsForClass(this Type dataType)
     {
         return GetDataMemberAccessorsForClass(dataType, true, true);
     }
 
-    public static DataMemberAccessor[] GetDataMemberAccessorsForClass(Type dataType, bool cache)
+    public static DataMemberAccessor[] GetDataMemberAccessorsForClass(this Type dataType, bool cache)
     {
         return GetDataMemberAccessorsForClass(dataType, cache, true);
     }
@@ -432,7 +432,7 @@ public static class DataUtilities
         return writables.ToArray();
     }
 
-    public static DataMemberAccessor GetDataMemberAccessor(Type dataType, string name)
+    public static DataMemberAccessor GetDataMemberAccessor(this Type dataType, string name)
     {
         Dictionary<string, DataMemberAccessor> dictionary = null;
         DataMemberAccessor accessor = null;

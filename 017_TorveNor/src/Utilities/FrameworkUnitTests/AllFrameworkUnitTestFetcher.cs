@@ -13,7 +13,7 @@ namespace TorveNor.Utilities.FrameworkUnitTests
             var className = id.Split('|')[0];
             var methodName = id.Split('|')[1];
             var item = UnitTestController.GetAllUnitTests().FirstOrDefault(i => i.ClassName == className && i.MethodName == methodName);
-            return item ?? new NamedNullEntity("Entity Not Found");
+            return (IPlatformEntity)item ?? new NamedNullEntity("Entity Not Found");
         }
 
         public void Initialize()

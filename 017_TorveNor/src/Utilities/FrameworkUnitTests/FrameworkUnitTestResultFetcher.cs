@@ -13,7 +13,7 @@ namespace TorveNor.Utilities.FrameworkUnitTests
             var className = id.Split('|')[0];
             var methodName = id.Split('|')[1];
             var item = UnitTestController.GetAllTestResults().FirstOrDefault(i => i.ClassName == className && i.MethodName == methodName);
-            return item ?? new NamedNullEntity("Unit Test Result Not Found");
+            return (IPlatformEntity)item ?? new NamedNullEntity("Unit Test Result Not Found");
         }
 
         public void Initialize()

@@ -35,7 +35,7 @@ namespace TorveNor.Utilities.Messaging
 
             switch (ThreadOption)
             {
-                case MessageThreadOption.AutoDetect:
+                case MessageThreadOption.SenderThread:
                     {
                         return predicate((T)args);
                     }

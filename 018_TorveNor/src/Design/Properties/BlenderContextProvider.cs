@@ -8,7 +8,7 @@ namespace TorveNor.Design.Properties
 	/// <summary>
 	/// A context provider that "mixes" existing context providers into one.
 	/// </summary>
-    public sealed class BlenderContextProvider : GeneratorBasedContextProvider
+    public class BlenderContextProvider : GeneratorBasedContextProvider
     {
 	    /// <summary>
 	    /// This is the same object as RootGenerator, kept with its concrete type so providers can

@@ -30,5 +30,17 @@ namespace TorveNor.Data.DataTypes
                 this.FilePathField = value;
             }
         }
+
+        /// <summary>
+        /// Loads the contents from the stored file at FilePath when they are not set yet, and
+        /// returns this same object.
+        /// </summary>
+        public object ConvertToServerValue()
+        {
+            if ((this.Contents == null || this.Contents.Length == 0) && !string.IsNullOrEmpty(this.FilePath) && System.IO.File.Exists(this.FilePath)) {
+                this.Contents = System.IO.File.ReadAllBytes(this.FilePath);
+            }
+            return this;
+        }
     }
 }

@@ -28,6 +28,33 @@ namespace TorveNor.Data.DataTypes
         
         private long LengthField;
         
+        public FileInfoData() {
+        }
+        
+        /// <summary>
+        /// Names a file by its file name; the extension is kept without its dot.
+        /// </summary>
+        public FileInfoData(string fileName) {
+            this.FileName = fileName;
+            this.FileExtension = System.IO.Path.GetExtension(fileName).TrimStart('.');
+        }
+        
+        /// <summary>
+        /// Takes the names from the file info, and its times, size and read-only flag when the
+        /// file exists.
+        /// </summary>
+        public FileInfoData(System.IO.FileInfo fileInfo) : this(fileInfo.Name) {
+            this.FullName = fileInfo.FullName;
+            this.DirectoryName = fileInfo.DirectoryName;
+            if (fileInfo.Exists) {
+                this.CreationTime = fileInfo.CreationTime;
+                this.LastAccessTime = fileInfo.LastAccessTime;
+                this.LastWriteTime = fileInfo.LastWriteTime;
+                this.Length = fileInfo.Length;
+                this.IsReadOnly = fileInfo.IsReadOnly;
+            }
+        }
+        
         public System.Runtime.Serialization.ExtensionDataObject ExtensionData {
             get {
                 return this.extensionDataField;

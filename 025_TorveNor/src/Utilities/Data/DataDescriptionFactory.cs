@@ -258,7 +258,7 @@ namespace TorveNor.Utilities.Data
                 // to the nested variable name if it is set, otherwise to the description name.
                 if (dd.Type is QuameVex && typeof(IDataProviderObject).IsAssignableFrom(((QuameVex)dd.Type).ToNativeType()))
                 {
-                    return new DataDescriptionDynamicFactory(((QuameVex)dd.Type).ToNativeType(),string.IsNullOrEmpty(dd.NestedVariableName) ? dd.Name : dd.NestedVariableName);
+                    return new DataDescriptionDynamicFactory(((QuameVex)dd.Type).ToNativeType(),string.IsNullOrEmpty(dd.NestedVariableName) ? dd.Name : dd.NestedVariableName, dd.TagValue);
                 }
                 else if (dd.Type is QuameVex)
                 {

@@ -1,12 +1,8 @@
 using NorbeTix.UI.Utilities;
 using TorveNor;
 using TorveNor.Design.Report;
-using TorveNor.Design.Report.DataAggregation;
-using TorveNor.Design.Report.Filter;
 using TorveNor.Design.Report.SubcalcFields;
 using TorveNor.ServiceLayer.Services.ContextData;
-using TorveNor.ServiceLayer.Services.ParameterSchemas;
-using TorveNor.ServiceLayer.Services.Reporting;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,10 +1,7 @@
 using TorveNor.Design.Report;
-using TorveNor.Design.Report.DataAggregation;
-using TorveNor.Design.Report.Filter;
 using TorveNor.Design.Report.Matrix;
 using TorveNor.Design.Report.Service.Comunication;
 using TorveNor.Design.Report.SubcalcFields;
-using TorveNor.ServiceLayer.Services.Reporting;
 using System.Web;
 
 namespace Decisions.Models

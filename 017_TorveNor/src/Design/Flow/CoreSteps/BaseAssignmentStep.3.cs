@@ -1,3 +1,4 @@
+using TorveNor.ServiceLayer.Services.ContextData;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

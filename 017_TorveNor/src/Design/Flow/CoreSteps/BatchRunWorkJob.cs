@@ -1,3 +1,4 @@
+using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.Flow.FlowQueues;

@@ -1,3 +1,4 @@
+using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.StepImplementations;

@@ -29,6 +29,7 @@ using TorveNor.Utilities;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Report;
 using TorveNor.Design.Misc;
+using TorveNor.Design.Report.Chart;
 
 namespace TorveNor.Design.Report.Service
 {

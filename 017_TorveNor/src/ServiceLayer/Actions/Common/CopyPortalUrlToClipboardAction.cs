@@ -5,7 +5,6 @@ using TorveNor.ServiceLayer.Actions.Handlers;
 using TorveNor.ServiceLayer.Services.Portal;
 using System.Xml.Serialization;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.Utilities.Notification;
 using System.CodeDom.Compiler;
 
 namespace TorveNor.ServiceLayer.Actions.Common

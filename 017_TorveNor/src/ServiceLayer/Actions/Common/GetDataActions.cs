@@ -2,7 +2,6 @@ using System;
 using TorveNor.ServiceLayer.Utilities;
 using System.Runtime.Serialization;
 using TorveNor.ServiceLayer.Actions.Handlers;
-using TorveNor.Client;
 using TorveNor.Utilities;
 using TorveNor.Data.DataTypes;
 using TorveNor.Design.Properties;

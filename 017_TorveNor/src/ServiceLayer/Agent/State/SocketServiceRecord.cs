@@ -4,7 +4,6 @@ using TorveNor;
 using TorveNor.Data.ORMapper;
 using TorveNor.Utilities;
 using TorveNor.Utilities.Logging;
-using TorveNor.Utilities.Cache;
 
 namespace TorveNor.ServiceLayer.Agent.State
 {

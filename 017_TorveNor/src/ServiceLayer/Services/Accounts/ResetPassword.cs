@@ -6,7 +6,6 @@ using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using System.Text.RegularExpressions;
 using TorveNor.Data.ORMapper;
-using TorveNor.Security;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.ServiceLayer.Services.Portal;
 

@@ -1,13 +1,11 @@
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Data.ORMapper;
-using TorveNor.Data.ORMapper.Query;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.Utilities;
 using TorveNor.Utilities.Logging;
 using System.Web;
-using TorveNor.Design.Security;
 
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.Design.Properties;

@@ -73,9 +73,9 @@ namespace TorveNor.ServiceLayer.Services.Aliases
         {
             // Creates the system alias folder only on the first start, so a folder that already
             // exists is left as it is.
-            if (!orm.Exists(typeof(Folder.Folder), "SYSTEM ALIAS FOLDER", false, false))
+            if (!orm.Exists(typeof(Folder), "SYSTEM ALIAS FOLDER", false, false))
             {
-                ((DynamicORM)orm).Store((IORMEntity)new Folder.Folder("SYSTEM ALIAS FOLDER", "Alias", "FLOW MANAGEMENT FOLDER")
+                ((DynamicORM)orm).Store((IORMEntity)new Folder("SYSTEM ALIAS FOLDER", "Alias", "FLOW MANAGEMENT FOLDER")
                 {
                     FolderBehaviorType = typeof(AliasFolderBehavior).FullName,
                 });

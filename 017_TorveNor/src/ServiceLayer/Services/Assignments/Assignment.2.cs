@@ -342,13 +342,6 @@ namespace TorveNor.ServiceLayer.Services.Assignments
             set { viewInstructions = value; }
         }
 
-        [DataMember]
-        public string AllAssignments
-        {
-            get { return allAssignments; }
-            set { allAssignments = value; }
-        }
-
         /// <summary>
         /// The portal page that runs the assignment.
         /// </summary>

@@ -34,20 +34,6 @@ namespace TorveNor.ServiceLayer.Services.Assignments
         }
 
         [DataMember]
-        public string PriorityId
-        {
-            get
-            {
-                return this.priorityId;
-            }
-
-            set
-            {
-                this.priorityId = value;
-            }
-        }
-
-        [DataMember]
         public int PriorityOrder
         {
             get

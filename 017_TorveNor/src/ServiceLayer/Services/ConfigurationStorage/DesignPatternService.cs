@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.ServiceModel;
 using TorveNor.Data.ORMapper;
-using TorveNor.Data.Utility;
 using TorveNor.Design.DesignPattern;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.Mapping;

@@ -1,7 +1,6 @@
 using System;
 using System.ServiceModel;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.Data.Group;
 using TorveNor.Data.ORMapper;
 
 namespace TorveNor.ServiceLayer.Services.ConfigurationStorage

@@ -8,11 +8,8 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration
         public DatabaseTableAccess(DatabaseTableAccessDefinition definition)
         {
             this.EntityName = definition.Name;
-            this.FieldNames = definition.FieldNames;
         }
 
         public string EntityName { get; private set; }
-
-        public string[] FieldNames { get; private set; }
     }
 }

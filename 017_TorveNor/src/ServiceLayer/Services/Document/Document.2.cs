@@ -247,7 +247,7 @@ namespace TorveNor.ServiceLayer.Services.Document
                 actions.Add(new SimpleAction("Mark Document Public", "Marks Document Public", "Manage", MarkDocumentPublic));
             }
             
-            actions.Add(new GetStringAction("Get Document URL", null, "Manage", null, "Document Direct URL", "URL", DocumentService.Instance.GetDocumentDataURL(userContext, this.documentID, null), Common.GetTextType.LongText) {OkActionName = "DONE", CancelActionName = null});
+            actions.Add(new GetStringAction("Get Document URL", null, "Manage", null, "Document Direct URL", "URL", DocumentService.Instance.GetDocumentDataURL(userContext, this.documentID, null), GetTextType.LongText) {OkActionName = "DONE", CancelActionName = null});
             
             bool canView = FolderPermission.CanView == (FolderPermission.CanView & folderPermission);
             bool canEdit = FolderPermission.CanEdit == (FolderPermission.CanEdit & folderPermission);
@@ -264,7 +264,7 @@ namespace TorveNor.ServiceLayer.Services.Document
                                             "Rename Document", 
                                             "Name", 
                                             this.EntityName, 
-                                            Common.GetTextType.RequiredText) {OkActionName = "RENAME DOCUMENT", CancelActionName = null, RefreshScope = ActionRefreshScope.Self});
+                                            GetTextType.RequiredText) {OkActionName = "RENAME DOCUMENT", CancelActionName = null, RefreshScope = ActionRefreshScope.Self});
                 }
 
                 if (canView)
@@ -305,7 +305,7 @@ namespace TorveNor.ServiceLayer.Services.Document
                                             null, 
                                             "Add Thumbnail", 
                                             "Pick file to add thumbnail", 
-                                            true) {Filter = Common.FileFilter.Images, OkActionName = "SAVE THUMBNAIL", CancelActionName = null});
+                                            true) {Filter = FileFilter.Images, OkActionName = "SAVE THUMBNAIL", CancelActionName = null});
 
                     if (AccountUtility.IsInDesignerOrAdminGroup(userContext))
                     {
@@ -345,7 +345,7 @@ namespace TorveNor.ServiceLayer.Services.Document
                                             "UnArchive",
                                             "Name of the new document",
                                             null,
-                                            Common.GetTextType.ShortText) {OkActionName = "UNARCHIVE DOCUMENT", CancelActionName = null});
+                                            GetTextType.ShortText) {OkActionName = "UNARCHIVE DOCUMENT", CancelActionName = null});
                 }
             }
             

@@ -2,7 +2,6 @@ using System.Dynamic;
 using System.ServiceModel;
 using TorveNor.Data.DataTypes;
 using TorveNor.Data.ORMapper;
-using TorveNor.Data.ORMapper.Query;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;

@@ -5,7 +5,6 @@ using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.ContextData;
-using TorveNor.ServiceLayer.Services.Data;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Utilities;
 

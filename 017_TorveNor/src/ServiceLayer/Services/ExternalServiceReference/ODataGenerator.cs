@@ -4,7 +4,6 @@ using TorveNor.Data.ORMapper;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.Design.Flow.Mapping.ExternalServiceReference;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Services.Accounts;

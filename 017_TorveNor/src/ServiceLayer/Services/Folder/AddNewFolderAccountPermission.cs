@@ -1,11 +1,9 @@
 using System;
-using TorveNor.Security;
 using System.Runtime.Serialization;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.ServiceLayer.Actions.Handlers;
-using TorveNor.Design.Form.Attributes;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 

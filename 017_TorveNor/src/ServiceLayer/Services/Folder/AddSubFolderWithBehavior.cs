@@ -1,5 +1,4 @@
 using System;
-using TorveNor.Security;
 using System.Runtime.Serialization;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Services.Folder;

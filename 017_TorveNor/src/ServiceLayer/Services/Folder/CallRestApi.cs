@@ -1,4 +1,3 @@
-using TorveNor.Security;
 using System.Runtime.Serialization;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Services.Folder;

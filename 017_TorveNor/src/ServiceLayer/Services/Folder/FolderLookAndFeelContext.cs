@@ -3,8 +3,6 @@ using System.Runtime.Serialization;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
-using TorveNor.Module;
-using TorveNor.Security;
 using TorveNor.ServiceLayer.Services.Image;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Xml.Serialization;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.Properties;
-using TorveNor.Security;
 using TorveNor.Utilities;
 using TorveNor.Utilities.AOP;
 using TorveNor.Design.Properties.Attributes;

@@ -6,7 +6,6 @@ using System.ServiceModel;
 using TorveNor;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.Properties;
-using TorveNor.Security;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Services.Accounts;

@@ -36,6 +36,15 @@ namespace TorveNor.ServiceLayer.Services.Organization
         }
         
         public OtherContactType() { }
+
+        /// <summary>
+        /// A contact type that needs no password (the built-in types: Skype, Facebook, ...).
+        /// </summary>
+        public OtherContactType(string otherContactTypeID, string entityName, string entityFolderID)
+            : this(otherContactTypeID, entityName, entityFolderID, false)
+        {
+        }
+
         /// <summary>
         /// Assigns through the property setters, so the EntityName and RequiresPassword change
         /// events fire. At this point no handler can be attached yet.

@@ -1,5 +1,6 @@
 using TorveNor.ServiceLayer.Utilities;
 using System;
+using TorveNor.ServiceLayer.Services.ServerManagement.Instances;
 
 namespace TorveNor.ServiceLayer.Services.ServerManagement
 {

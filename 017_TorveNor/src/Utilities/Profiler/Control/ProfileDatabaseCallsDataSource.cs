@@ -26,7 +26,7 @@ namespace TorveNor.Utilities.Profiler.Control {
                         // Set on every pass, but all results here are Database type, so the last
                         // value equals the first.
                         combinedRow.TypeName = dbCall.Type.ToString();
-                        combinedRow.Count += dbCall.GetCount();
+                        combinedRow.Count += dbCall.Count;
                         combinedRow.TimeWithChildren += dbCall.MillisecondsWithChildren;
                         combinedRow.TimeWithoutChildren += dbCall.MillisecondsWithoutChildren;
                         combinedRow.ObjectsCreatedWithChildren += dbCall.GetCreatedTypeCount(true);

@@ -22,7 +22,7 @@ namespace TorveNor.Utilities.Profiler.Control {
                     lol.TypeName = call.Type.ToString();
                     // Values are copied from one result, not summed, so a name repeated under
                     // different parents appears repeatedly.
-                    lol.Count = call.GetCount();
+                    lol.Count = call.Count;
                     lol.TimeWithChildren = call.MillisecondsWithChildren;
                     lol.TimeWithoutChildren = call.MillisecondsWithoutChildren;
                     lol.ObjectsCreatedWithChildren = call.GetCreatedTypeCount(true);

@@ -28,7 +28,7 @@ namespace TorveNor.Utilities.Profiler.Control {
                         }
                         // Totals across the group, e.g. two results of 10 and 15 ms with children
                         // give 25.
-                        combinedRow.Count += call.GetCount();
+                        combinedRow.Count += call.Count;
                         combinedRow.TimeWithChildren += call.MillisecondsWithChildren;
                         combinedRow.TimeWithoutChildren += call.MillisecondsWithoutChildren;
                         combinedRow.ObjectsCreatedWithChildren += call.GetCreatedTypeCount(true);

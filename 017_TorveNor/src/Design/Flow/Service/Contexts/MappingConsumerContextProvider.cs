@@ -57,7 +57,7 @@ namespace TorveNor.Design.Flow.Service.Contexts
         {
             base.InternalEditComplete(completeType);
 
-            if (completeType == EditCompleteType.Save)
+            if (completeType == EditCompleteType.Saved)
             {
                 this.Submit();
             }

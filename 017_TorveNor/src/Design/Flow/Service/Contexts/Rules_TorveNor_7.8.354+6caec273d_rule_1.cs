@@ -93,7 +93,7 @@ namespace TorveNor.Design.Flow.Service.Contexts
             // The base completion runs first; only an OK result then writes the mappings back, so
             // a cancelled edit leaves the step unchanged.
             base.InternalEditComplete(completeType);
-            if (completeType == EditCompleteType.OK)
+            if (completeType == EditCompleteType.Saved)
             {
                 Submit();
             }

@@ -339,7 +339,7 @@ namespace TorveNor.Design.Flow.Service.Contexts
             
             // Mappings are applied only on OK; a non-mapping context yields an empty array rather
             // than null.
-            if (args.Result == EditCompleteType.OK)
+            if (args.Result == EditCompleteType.Saved)
             {
                 TMapping[] mappings = completedContext is MappingContextProviderBase<TMapping> mappingContext
                     ? mappingContext.NewMappings

@@ -1,3 +1,4 @@
+using TorveNor.Design.Flow.Mapping;
 using System;
 using System.Collections.Generic;
 using System.Linq;

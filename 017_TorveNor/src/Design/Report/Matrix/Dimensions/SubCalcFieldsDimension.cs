@@ -8,11 +8,16 @@ namespace TorveNor.Design.Report.Matrix.Dimensions
     /// <summary>
     /// The column axis of a report's aggregation: one summary entry per subtotal, named by the
     /// subtotal's output name and computed by its calculation. Used only to aggregate grouped
-    /// reports, so it is not offered as a matrix dimension.
+    /// reports; it fits no field, so the designer does not offer it for one.
     /// </summary>
+    [DimensionTypeRestriction(typeof(SubCalcFieldDefinition))]
     internal class SubCalcFieldsDimension : AbstractDimension
     {
         private readonly SubCalcFieldDefinition[] subTotals;
+
+        public SubCalcFieldsDimension() : this(null)
+        {
+        }
 
         public SubCalcFieldsDimension(SubCalcFieldDefinition[] subTotals)
         {

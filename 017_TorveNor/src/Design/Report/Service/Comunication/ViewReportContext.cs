@@ -16,6 +16,7 @@ using NorbeTix.UI.Utilities;
 using System.Xml.Serialization;
 using System.Collections.Generic;
 using Serilog;
+using TorveNor.Design.Report.Chart;
 
 namespace TorveNor.Design.Report.Service.Comunication {
 	/// <summary>

@@ -21,6 +21,7 @@ using TorveNor.Utilities.Data;
 using TorveNor.ServiceLayer.Services.Document;
 using TorveNor.ServiceLayer.Services.Image;
 using TorveNor.ServiceLayer.Utilities;
+using TorveNor.Design.Report.Chart;
 
 namespace TorveNor.Design.Report.Service.Utils
 {

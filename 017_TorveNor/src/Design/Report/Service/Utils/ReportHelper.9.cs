@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Globalization;
 using System.Linq;
@@ -156,6 +157,63 @@ namespace TorveNor.Design.Report.Service.Utils
 
             return result;
         }
+        /// <summary>
+        /// The sorting of the view, in priority order: the fields the view sorts by, each in the
+        /// direction of its column (ascending when the column sets none), then, when the column
+        /// sorting is included, the other columns that set a direction.
+        /// </summary>
+        internal static List<Tuple<string, SortOrder>> GetSortingInfo(ReportViewContext context, bool includeColumnSorting)
+        {
+            List<Tuple<string, SortOrder>> result = new List<Tuple<string, SortOrder>>();
+            if (context?.Configuration == null)
+                return result;
+
+            ReportColumnInfo[] columns = context.Configuration.Columns ?? new ReportColumnInfo[0];
+            foreach (string field in context.Configuration.Sorts ?? new string[0])
+            {
+                if (string.IsNullOrEmpty(field) || result.Any(t => t.Item1 == field))
+                    continue;
+                ReportColumnInfo column = columns.FirstOrDefault(c => c.FieldName == field);
+                SortOrder order = column != null && column.SortingOrder != SortOrder.None ? column.SortingOrder : SortOrder.Ascending;
+                result.Add(new Tuple<string, SortOrder>(field, order));
+            }
+
+            if (includeColumnSorting)
+            {
+                foreach (ReportColumnInfo column in columns.Where(c => c.SortingOrder != SortOrder.None && c.InlineField == null && !string.IsNullOrEmpty(c.FieldName)))
+                {
+                    if (!result.Any(t => t.Item1 == column.FieldName))
+                        result.Add(new Tuple<string, SortOrder>(column.FieldName, column.SortingOrder));
+                }
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Copies the report's view settings into a result: grouping, charts, paging, subtotals,
+        /// order and snapshot schedule.
+        /// </summary>
+        internal static void FillGeneralProperties(string reportContextId, ReportDefinition report, ViewReportResultData result)
+        {
+            if (report == null || result == null)
+                return;
+
+            result.ClientGroupBy = report.ClientGroupBy;
+            result.Charts = report.Charts;
+            result.UsePaging = report.UsePaging;
+            result.RowsPerPage = report.RowsPerPage;
+            result.SubTotals = report.SubTotals;
+            result.Order = report.Order;
+            result.OrderByField = report.OrderByField;
+            result.EnableSnapshot = report.EnableSnapshot;
+            result.TakeSnapshotOnSchedule = report.TakeSnapshotOnSchedule;
+            result.SnapshotScheduleStartImmediately = report.SnapshotScheduleStartImmediately;
+            result.SnapshotScheduleStartOn = report.SnapshotScheduleStartOn;
+            result.SnapshotScheduleHours = report.SnapshotScheduleHours;
+            result.SnapshotScheduleMinutes = report.SnapshotScheduleMinutes;
+            result.SnapshotScheduleDays = report.SnapshotScheduleDays;
+        }
+
         /// <summary>
         /// The culture a column's values are formatted with: the given culture (the user's when
         /// none is given) with the column's own decimals and group separator when the column

@@ -8,7 +8,6 @@ using System.Xml.XPath;
 using TorveNor.Data;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Properties;
-using TorveNor.Utilities.IO;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Services.CMS.Content;

@@ -2,7 +2,6 @@ using System.ServiceModel;
 using TorveNor.Utilities;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
-using TorveNor.Utilities.Cache;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Data.DataTypes;
@@ -12,7 +11,6 @@ using TorveNor.Design.Flow;
 using TorveNor.ServiceLayer.Services.Document;
 using System.Xml.XPath;
 using TorveNor.Data.ORMapper;
-using TorveNor.Data.ORMapper.Query;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Services.ContextData;
 

@@ -1,3 +1,4 @@
+using TorveNor.Design.ConfigurationStorage.Attributes;
 using System;
 using System.Collections.Generic;
 using System.Linq;

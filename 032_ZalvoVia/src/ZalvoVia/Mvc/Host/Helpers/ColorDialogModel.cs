@@ -1,9 +1,3 @@
-using System.Web.UI.WebControls;
-using NorbeTix.DisplayModels;
-using NorbeTix.DisplayModels.Dashboard.Designers.HTMLDesigners.Helpers;
-using NorbeTix.DisplayModels.Dashboard.Designers.HTMLDesigners.Models;
-using NorbeTix.DisplayModels.HTMLDesigners.Models.PropertyGrid;
-using TorveNor.Design.UserInteraction;
 using System;
 using NorbeTix.UI.Utilities;
 

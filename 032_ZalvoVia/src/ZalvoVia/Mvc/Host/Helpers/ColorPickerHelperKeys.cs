@@ -1,4 +1,3 @@
-using ZalvoVia.Mvc.Host.Controllers.Resources;
 using Welnotec.Components.Page;
 
 namespace ZalvoVia.Mvc.Host.Helpers

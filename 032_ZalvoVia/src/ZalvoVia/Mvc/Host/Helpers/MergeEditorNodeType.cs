@@ -1,10 +1,5 @@
 using System.Web;
 using System.Web.UI;
-using ZalvoVia.Mvc.Host.Controllers.Environment;
-using ZalvoVia.Mvc.Host.Controllers.Resources;
-using ZalvoVia.Options;
-using ZalvoVia.Options.Administration;
-using Silverdark.Services;
 
 namespace ZalvoVia.Mvc.Host.Helpers
 {

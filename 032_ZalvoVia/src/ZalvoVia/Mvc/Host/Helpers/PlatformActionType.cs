@@ -4,7 +4,6 @@ using TorveNor.ComponentData.Overrides;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Properties;
-using TorveNor.Design.UI;
 using TorveNor.Utilities;
 
 namespace ZalvoVia.Mvc.Host.Helpers

@@ -3,22 +3,16 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web;
 using TorveNor;
-using TorveNor.Data.Reporting;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Services.ContextData;
-using TorveNor.ServiceLayer.Services.Folder.Permission;
 using Newtonsoft.Json.Linq;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.Design.Flow;
 using System.Security.Permissions;
 using ZalvoVia.Mvc.Host.Models;
-using TorveNor.ServiceLayer.Services.FlowMetrics;
-using TorveNor.Utilities.Time;
 using System.Security.Authentication;
-using ZalvoVia.Mvc.Host.ReportDataProviders;
 using System.Collections;
-using TorveNor.Data.Reporting.ResultTypes;
 using System.Web.Script.Serialization;
 
 namespace ZalvoVia.Mvc.Host.Helpers

@@ -1,7 +1,4 @@
 using System.Web;
-using ZalvoVia.Options;
-using ZalvoVia.Options.Administration;
-using Utility.SearchUtility;
 using Welnotec.Components.Page;
 
 namespace ZalvoVia.Mvc.Host.Models

@@ -1,4 +1,3 @@
-using CSVFiles.DataValidation;
 
 namespace ZalvoVia.Mvc.Host.Models
 {

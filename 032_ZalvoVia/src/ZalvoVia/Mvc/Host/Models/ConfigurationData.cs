@@ -1,7 +1,6 @@
 using ZalvoVia.Mvc.Host.Areas.HtmlPage.Models;
 using ZalvoVia.Mvc.Host.Areas.HtmlPage.Models.ChartSource;
 using ZalvoVia.Mvc.Host.Helpers;
-using ZalvoVia.Mvc.Host.InformationService;
 using System;
 using System.Web;
 using TorveNor.Design.Report.Service.Comunication;

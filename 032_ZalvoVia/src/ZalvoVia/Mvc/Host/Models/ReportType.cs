@@ -1,5 +1,4 @@
 using System;
-using ZalvoVia.Mvc.Host.Controllers.Reporting;
 
 namespace ZalvoVia.Mvc.Host.Models
 {

@@ -4,18 +4,12 @@ using System.Web;
 using Newtonsoft.Json;
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer;
-using TorveNor.ServiceLayer.Actions.Roles;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor;
 using TorveNor.Utilities;
 using TorveNor.ServiceLayer.Services.Document;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services.Comment;
-using TorveNor.ServiceLayer.Services.Tags;
-using TorveNor.ServiceLayer.Presentation;
-using TorveNor.ServiceLayer.Services.Presentation;
-using System.Web.Helpers;
-using ZalvoVia.Mvc.Host.Models.Document;
 
 namespace ZalvoVia.Mvc.Host.Models.Account
 {

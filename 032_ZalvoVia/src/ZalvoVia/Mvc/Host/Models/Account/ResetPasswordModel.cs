@@ -1,4 +1,3 @@
-using TorveNor.AdHocUtils;
 
 namespace ZalvoVia.MVC.Host.Models.Account {
     /// <summary>

@@ -1,5 +1,4 @@
 using System.Web;
-using ZalvoVia.Mvc.Host.Controllers.Resources;
 using Welnotec.Components.Page;
 
 namespace ZalvoVia.Mvc.Host.Models.PropertyGrid

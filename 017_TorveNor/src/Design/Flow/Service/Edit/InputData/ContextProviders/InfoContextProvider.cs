@@ -27,7 +27,7 @@ namespace TorveNor.Design.Flow.Service.Edit.InputData.ContextProviders
         private void OnAfterEditComplete(IContextProvider sender, ContextProviderEditCompleteEventArgs args)
         {
             // Cancelled or failed edits leave the pattern untouched.
-            if (args.Result != EditCompleteType.Ok)
+            if (args.Result != EditCompleteType.Saved)
                 return;
 
             InfoContextProvider infoSender = sender as InfoContextProvider;

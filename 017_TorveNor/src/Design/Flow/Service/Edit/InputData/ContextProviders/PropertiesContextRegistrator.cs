@@ -80,7 +80,7 @@ namespace TorveNor.Design.Flow.Service.Edit.InputData.ContextProviders
 
         private void OnAfterEditComplete(IContextProvider sender, ContextProviderEditCompleteEventArgs args)
         {
-            if (args.Result != EditCompleteType.Ok)
+            if (args.Result != EditCompleteType.Saved)
                 return;
 
             PropertiesContextProvider infoSender = sender as PropertiesContextProvider;

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using NorbeTix.UI.Design;
-using TorveNor.Design.ConfigurationStorage.Impl;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 
 namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models

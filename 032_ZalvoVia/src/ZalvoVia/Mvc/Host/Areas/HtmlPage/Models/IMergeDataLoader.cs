@@ -1,4 +1,3 @@
-using System.Web.UI.WebControls;
 using TorveNor.ServiceLayer.Services.ContextData;
 using Welnotec.Components.Page;
 

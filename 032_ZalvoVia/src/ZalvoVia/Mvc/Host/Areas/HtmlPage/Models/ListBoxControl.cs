@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Windows.Controls;
 
 namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
 {

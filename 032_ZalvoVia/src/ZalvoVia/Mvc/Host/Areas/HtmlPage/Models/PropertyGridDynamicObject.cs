@@ -1,6 +1,5 @@
 using TorveNor.Design.Properties;
 using TorveNor.Design.Flow.CoreSteps;
-using TorveNor.Design.Flow.CoreSteps.Debugging;
 using TorveNor.Utilities;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Properties.Attributes;

@@ -1,7 +1,5 @@
 using System.Collections.Concurrent;
 using NorbeTix.UI;
-using NorbeTix.UI.FormBuilder.ControlLayers;
-using NorbeTix.UI.FormBuilder.FormComponents;
 using NorbeTix.UI.Utilities;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.Utilities.Data;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using CoreServicesClients.Net;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using ZalvoVia.Mvc.Host.Helpers;

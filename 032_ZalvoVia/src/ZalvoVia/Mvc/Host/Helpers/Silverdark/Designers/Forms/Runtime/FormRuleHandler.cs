@@ -5,7 +5,6 @@ using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Services.ContextData;
 using ZalvoVia.Mvc.Host.Helpers;
-using TorveNor.Design.Form.Validation;
 
 
 namespace ZalvoVia.Mvc.Host.Helpers.Silverdark.Designers.Forms.Runtime

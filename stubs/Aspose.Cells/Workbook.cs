@@ -1,0 +1,178 @@
+// Stand-in for Aspose.Cells (not served): a workbook, held as an NPOI workbook (XSSF for xlsx, HSSF for
+// xls); CSV is written from the active worksheet.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using NPOI.HSSF.UserModel;
+using NPOI.SS.UserModel;
+using NPOI.XSSF.UserModel;
+
+namespace Aspose.Cells
+{
+	public class Workbook
+	{
+		private readonly Dictionary<string, ICellStyle> cellStyles = new Dictionary<string, ICellStyle>();
+
+		public Workbook()
+		{
+			Book = new XSSFWorkbook();
+			Book.CreateSheet("Sheet1");
+			Worksheets = new WorksheetCollection(this);
+		}
+
+		public Workbook(Stream stream, LoadOptions loadOptions)
+		{
+			if (loadOptions != null && loadOptions.LoadFormat == LoadFormat.Excel97To2003)
+				Book = new HSSFWorkbook(stream);
+			else
+				Book = new XSSFWorkbook(stream);
+			Worksheets = new WorksheetCollection(this);
+		}
+
+		internal IWorkbook Book { get; private set; }
+
+		public WorksheetCollection Worksheets { get; private set; }
+
+		/// <summary>
+		/// A new style with the workbook's default formatting.
+		/// </summary>
+		public Style CreateStyle()
+		{
+			return new Style();
+		}
+
+		/// <summary>
+		/// Makes this workbook a copy of the source workbook.
+		/// </summary>
+		public void Copy(Workbook source)
+		{
+			using (var stream = new MemoryStream())
+			{
+				source.Book.Write(stream, true);
+				stream.Position = 0;
+				Book = source.Book is HSSFWorkbook ? new HSSFWorkbook(stream) : (IWorkbook)new XSSFWorkbook(stream);
+			}
+			cellStyles.Clear();
+		}
+
+		public void Save(string fileName, SaveFormat saveFormat)
+		{
+			using (var stream = File.Create(fileName))
+				Save(stream, saveFormat);
+		}
+
+		public void Save(Stream stream, SaveFormat saveFormat)
+		{
+			if (saveFormat == SaveFormat.CSV)
+			{
+				Save(stream, new TxtSaveOptions(saveFormat));
+				return;
+			}
+			IWorkbook book = Book;
+			if (saveFormat == SaveFormat.Excel97To2003 && !(book is HSSFWorkbook))
+				book = Convert(new HSSFWorkbook());
+			else if (saveFormat == SaveFormat.Xlsx && !(book is XSSFWorkbook))
+				book = Convert(new XSSFWorkbook());
+			book.Write(stream, true);
+		}
+
+		public void Save(Stream stream, SaveOptions saveOptions)
+		{
+			var txtOptions = saveOptions as TxtSaveOptions;
+			if (txtOptions == null)
+			{
+				Save(stream, saveOptions.SaveFormat);
+				return;
+			}
+			var text = new StringBuilder();
+			if (Book.NumberOfSheets > 0)
+			{
+				ISheet sheet = Book.GetSheetAt(Math.Max(0, Book.ActiveSheetIndex));
+				var formatter = new DataFormatter();
+				IFormulaEvaluator evaluator = Book.GetCreationHelper().CreateFormulaEvaluator();
+				for (int r = 0; r <= sheet.LastRowNum; r++)
+				{
+					IRow row = sheet.GetRow(r);
+					int count = row == null ? 0 : row.LastCellNum;
+					for (int c = 0; c < count; c++)
+					{
+						if (c > 0)
+							text.Append(txtOptions.Separator);
+						ICell cell = row.GetCell(c);
+						string value = cell == null ? string.Empty : formatter.FormatCellValue(cell, evaluator);
+						text.Append(Quote(value, txtOptions));
+					}
+					text.Append("\r\n");
+				}
+			}
+			byte[] bytes = new UTF8Encoding(false).GetBytes(text.ToString());
+			stream.Write(bytes, 0, bytes.Length);
+		}
+
+		private static string Quote(string value, TxtSaveOptions options)
+		{
+			bool quote = options.QuoteType == TxtValueQuoteType.Always
+				|| value.IndexOf(options.Separator) >= 0 || value.IndexOf('"') >= 0 || value.IndexOf('\n') >= 0 || value.IndexOf('\r') >= 0;
+			return quote ? "\"" + value.Replace("\"", "\"\"") + "\"" : value;
+		}
+
+		/// <summary>
+		/// Copies the sheets, values, formulas, styles, column widths and row heights into a workbook of
+		/// the other format.
+		/// </summary>
+		private IWorkbook Convert(IWorkbook target)
+		{
+			var converted = new Workbook(target);
+			for (int i = 0; i < Book.NumberOfSheets; i++)
+			{
+				ISheet from = Book.GetSheetAt(i);
+				ISheet to = target.CreateSheet(from.SheetName);
+				int maxColumn = 0;
+				for (int r = 0; r <= from.LastRowNum; r++)
+				{
+					IRow fromRow = from.GetRow(r);
+					if (fromRow == null)
+						continue;
+					IRow toRow = to.CreateRow(r);
+					if (fromRow.IsFormatted || fromRow.Height != from.DefaultRowHeight)
+						toRow.Height = fromRow.Height;
+					maxColumn = Math.Max(maxColumn, fromRow.LastCellNum);
+					foreach (ICell fromCell in fromRow.Cells)
+					{
+						ICell toCell = toRow.CreateCell(fromCell.ColumnIndex);
+						Cell.CopyValue(fromCell, toCell);
+						toCell.CellStyle = converted.GetCellStyle(StyleConverter.FromNpoi(Book, fromCell.CellStyle));
+					}
+				}
+				for (int c = 0; c < maxColumn; c++)
+					to.SetColumnWidth(c, from.GetColumnWidth(c));
+			}
+			if (target.NumberOfSheets > 0)
+				target.SetActiveSheet(Math.Max(0, Math.Min(Book.ActiveSheetIndex, target.NumberOfSheets - 1)));
+			return target;
+		}
+
+		private Workbook(IWorkbook book)
+		{
+			Book = book;
+			Worksheets = new WorksheetCollection(this);
+		}
+
+		/// <summary>
+		/// One NPOI style per distinct formatting, so that setting styles cell by cell does not run
+		/// into the format's style limit.
+		/// </summary>
+		internal ICellStyle GetCellStyle(Style style)
+		{
+			string key = StyleConverter.Key(style);
+			ICellStyle cellStyle;
+			if (!cellStyles.TryGetValue(key, out cellStyle))
+			{
+				cellStyle = StyleConverter.ToNpoi(Book, style);
+				cellStyles[key] = cellStyle;
+			}
+			return cellStyle;
+		}
+	}
+}

@@ -1,0 +1,65 @@
+// Stand-in for Aspose.Cells (not served): one worksheet.
+using NPOI.SS.UserModel;
+
+namespace Aspose.Cells
+{
+	public class Worksheet
+	{
+		internal Worksheet(Workbook workbook, ISheet sheet)
+		{
+			Workbook = workbook;
+			Sheet = sheet;
+			Cells = new Cells(this);
+			Outline = new Outline(sheet);
+		}
+
+		public Workbook Workbook { get; private set; }
+
+		internal ISheet Sheet { get; private set; }
+
+		public string Name
+		{
+			get { return Sheet.SheetName; }
+			set { Workbook.Book.SetSheetName(Index, value); }
+		}
+
+		public int Index
+		{
+			get { return Workbook.Book.GetSheetIndex(Sheet); }
+		}
+
+		public Cells Cells { get; private set; }
+
+		public Outline Outline { get; private set; }
+
+		public bool IsVisible
+		{
+			get { return !Workbook.Book.IsSheetHidden(Index); }
+			set { Workbook.Book.SetSheetHidden(Index, value ? SheetState.Visible : SheetState.Hidden); }
+		}
+
+		/// <summary>
+		/// Sets the width of the column to fit its widest content.
+		/// </summary>
+		public void AutoFitColumn(int column)
+		{
+			Sheet.AutoSizeColumn(column);
+		}
+
+		/// <summary>
+		/// Sets the height of the row to fit its content, wrapped text included.
+		/// </summary>
+		public void AutoFitRow(int row)
+		{
+			IRow sheetRow = Sheet.GetRow(row);
+			if (sheetRow != null)
+				sheetRow.Height = -1;
+		}
+
+		public void AutoFitRows()
+		{
+			for (int r = 0; r <= Sheet.LastRowNum; r++)
+				AutoFitRow(r);
+		}
+	}
+}
