@@ -143,7 +143,7 @@ namespace Decisions.OpenId
         private OpenIdTokenChoice alternateToken;
         [DataMember]
         [PropertyClassification(17, "Alternate token", OPENID_SECTION_TITLE)]
-        [EnumEditor(SelectStringEditorType.Dropdown, true)]
+        [EnumEditor(SelectStringEditorType.DropdownList, true)]
         [BooleanPropertyHidden(nameof(UseAlternateTokenField), false)]
         public OpenIdTokenChoice AlternateToken { get { return this.alternateToken; } set { this.alternateToken = value; OnPropertyChanged(nameof(AlternateToken)); } }
 

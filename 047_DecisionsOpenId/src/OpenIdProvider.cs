@@ -247,7 +247,7 @@ namespace Decisions.OpenId
         private OpenIdTokenChoice alternateToken;
         [DataMember]
         [PropertyClassification(17, "Alternate token", OPENID_SECTION_TITLE)]
-        [EnumEditor(SelectStringEditorType.Radio, suppressSorting: true)]
+        [EnumEditor(SelectStringEditorType.RadioList, suppressSorting: true)]
         [BooleanPropertyHidden("UseAlternateTokenField", false)]
         public OpenIdTokenChoice AlternateToken 
         {

@@ -68,7 +68,7 @@ namespace Decisions.OpenId
         string primaryIdpName = null;
 
         [PropertyClassification(1, "Primary Identity Provider", new string[] { OPENID_SETTINGS_MAIN_SECTION })]
-        [SelectStringEditor(nameof(AllIdentityProviderNames), SelectStringEditorType.DropDown, true)]
+        [SelectStringEditor(nameof(AllIdentityProviderNames), SelectStringEditorType.DropdownList, true)]
         [BooleanPropertyHidden(nameof(Enabled), false)]
         public string PrimaryIdentityProviderName
         {

@@ -8,10 +8,5 @@ namespace Aspose.Cells
 		public CellBorderType LineStyle { get; set; }
 
 		public Color Color { get; set; }
-
-		internal Border Clone()
-		{
-			return (Border)MemberwiseClone();
-		}
 	}
 }

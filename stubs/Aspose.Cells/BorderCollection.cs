@@ -20,13 +20,5 @@ namespace Aspose.Cells
 				return border;
 			}
 		}
-
-		internal BorderCollection Clone()
-		{
-			var clone = new BorderCollection();
-			foreach (var pair in borders)
-				clone.borders[pair.Key] = pair.Value.Clone();
-			return clone;
-		}
 	}
 }

@@ -23,10 +23,5 @@ namespace Aspose.Cells
 		public int Size { get; set; }
 
 		public Color Color { get; set; }
-
-		internal Font Clone()
-		{
-			return (Font)MemberwiseClone();
-		}
 	}
 }

@@ -4,6 +4,7 @@ namespace Aspose.Cells
 	public enum SaveFormat
 	{
 		CSV,
+		Html,
 		Xlsx,
 		Excel97To2003
 	}

@@ -5,12 +5,34 @@ namespace Aspose.Cells
 {
 	public class Style
 	{
+		private readonly Workbook workbook;
+		private string name;
+
 		public Style()
 		{
 			Font = new Font();
 			Borders = new BorderCollection();
 			ForegroundColor = Color.Empty;
 			VerticalAlignment = TextAlignmentType.Bottom;
+		}
+
+		internal Style(Workbook workbook) : this()
+		{
+			this.workbook = workbook;
+		}
+
+		/// <summary>
+		/// The name of a style that the workbook created; Workbook.GetNamedStyle finds it by this name.
+		/// </summary>
+		public string Name
+		{
+			get { return name; }
+			set
+			{
+				name = value;
+				if (workbook != null && value != null)
+					workbook.SetNamedStyle(value, this);
+			}
 		}
 
 		public Font Font { get; private set; }
@@ -36,14 +58,6 @@ namespace Aspose.Cells
 		{
 			Borders[borderType].LineStyle = lineStyle;
 			Borders[borderType].Color = color;
-		}
-
-		internal Style Clone()
-		{
-			var clone = (Style)MemberwiseClone();
-			clone.Font = Font.Clone();
-			clone.Borders = Borders.Clone();
-			return clone;
 		}
 	}
 }

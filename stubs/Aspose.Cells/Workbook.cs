@@ -13,6 +13,8 @@ namespace Aspose.Cells
 	public class Workbook
 	{
 		private readonly Dictionary<string, ICellStyle> cellStyles = new Dictionary<string, ICellStyle>();
+		private readonly HeaderFooterPictures headerFooterPictures = new HeaderFooterPictures();
+		private readonly Dictionary<string, Style> namedStyles = new Dictionary<string, Style>();
 
 		public Workbook()
 		{
@@ -39,7 +41,21 @@ namespace Aspose.Cells
 		/// </summary>
 		public Style CreateStyle()
 		{
-			return new Style();
+			return new Style(this);
+		}
+
+		/// <summary>
+		/// The style that was given this name, or null.
+		/// </summary>
+		public Style GetNamedStyle(string name)
+		{
+			Style style;
+			return name != null && namedStyles.TryGetValue(name, out style) ? style : null;
+		}
+
+		internal void SetNamedStyle(string name, Style style)
+		{
+			namedStyles[name] = style;
 		}
 
 		/// <summary>
@@ -62,6 +78,12 @@ namespace Aspose.Cells
 				Save(stream, saveFormat);
 		}
 
+		public void Save(string fileName, SaveOptions saveOptions)
+		{
+			using (var stream = File.Create(fileName))
+				Save(stream, saveOptions);
+		}
+
 		public void Save(Stream stream, SaveFormat saveFormat)
 		{
 			if (saveFormat == SaveFormat.CSV)
@@ -69,18 +91,38 @@ namespace Aspose.Cells
 				Save(stream, new TxtSaveOptions(saveFormat));
 				return;
 			}
+			if (saveFormat == SaveFormat.Html)
+			{
+				HtmlWriter.Write(Book, stream);
+				return;
+			}
 			IWorkbook book = Book;
 			if (saveFormat == SaveFormat.Excel97To2003 && !(book is HSSFWorkbook))
+			{
+				if (!headerFooterPictures.IsEmpty)
+					throw new NotSupportedException("Header and footer pictures are written to xlsx files only.");
 				book = Convert(new HSSFWorkbook());
+			}
 			else if (saveFormat == SaveFormat.Xlsx && !(book is XSSFWorkbook))
 				book = Convert(new XSSFWorkbook());
+			if (saveFormat == SaveFormat.Xlsx && !headerFooterPictures.IsEmpty)
+			{
+				using (var package = new MemoryStream())
+				{
+					book.Write(package, true);
+					headerFooterPictures.WriteTo(package, book);
+					package.Position = 0;
+					package.CopyTo(stream);
+				}
+				return;
+			}
 			book.Write(stream, true);
 		}
 
 		public void Save(Stream stream, SaveOptions saveOptions)
 		{
 			var txtOptions = saveOptions as TxtSaveOptions;
-			if (txtOptions == null)
+			if (txtOptions == null || txtOptions.SaveFormat != SaveFormat.CSV)
 			{
 				Save(stream, saveOptions.SaveFormat);
 				return;
@@ -118,7 +160,7 @@ namespace Aspose.Cells
 		}
 
 		/// <summary>
-		/// Copies the sheets, values, formulas, styles, column widths and row heights into a workbook of
+		/// Copies the sheets, values, formulas, styles, column widths, row heights, headers and footers into a workbook of
 		/// the other format.
 		/// </summary>
 		private IWorkbook Convert(IWorkbook target)
@@ -128,6 +170,12 @@ namespace Aspose.Cells
 			{
 				ISheet from = Book.GetSheetAt(i);
 				ISheet to = target.CreateSheet(from.SheetName);
+				to.Header.Left = from.Header.Left;
+				to.Header.Center = from.Header.Center;
+				to.Header.Right = from.Header.Right;
+				to.Footer.Left = from.Footer.Left;
+				to.Footer.Center = from.Footer.Center;
+				to.Footer.Right = from.Footer.Right;
 				int maxColumn = 0;
 				for (int r = 0; r <= from.LastRowNum; r++)
 				{
@@ -157,6 +205,13 @@ namespace Aspose.Cells
 		{
 			Book = book;
 			Worksheets = new WorksheetCollection(this);
+		}
+
+		internal void SetHeaderFooterPicture(ISheet sheet, bool isFirst, bool isEven, bool isHeader, int section, byte[] data)
+		{
+			if (!(sheet is XSSFSheet))
+				throw new NotSupportedException("Header and footer pictures are written to xlsx files only.");
+			headerFooterPictures.Set(sheet, isFirst, isEven, isHeader, section, data);
 		}
 
 		/// <summary>

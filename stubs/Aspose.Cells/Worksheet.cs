@@ -11,6 +11,7 @@ namespace Aspose.Cells
 			Sheet = sheet;
 			Cells = new Cells(this);
 			Outline = new Outline(sheet);
+			PageSetup = new PageSetup(workbook, sheet);
 		}
 
 		public Workbook Workbook { get; private set; }
@@ -31,6 +32,8 @@ namespace Aspose.Cells
 		public Cells Cells { get; private set; }
 
 		public Outline Outline { get; private set; }
+
+		public PageSetup PageSetup { get; private set; }
 
 		public bool IsVisible
 		{

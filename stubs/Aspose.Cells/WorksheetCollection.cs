@@ -42,6 +42,18 @@ namespace Aspose.Cells
 		}
 
 		/// <summary>
+		/// Adds a worksheet named "SheetN" at the end and returns its index.
+		/// </summary>
+		public int Add()
+		{
+			int number = Count + 1;
+			while (workbook.Book.GetSheet("Sheet" + number) != null)
+				number++;
+			workbook.Book.CreateSheet("Sheet" + number);
+			return Count - 1;
+		}
+
+		/// <summary>
 		/// Adds a worksheet at the end.
 		/// </summary>
 		public Worksheet Add(string sheetName)

@@ -32,7 +32,7 @@ namespace Decisions.Docker.Steps
         };
         
         [PropertyClassification(10, "Message Queue", "Settings")]
-        [SelectStringEditor("MessageQueues", SelectStringEditorType.Dropdown, true)]
+        [SelectStringEditor("MessageQueues", SelectStringEditorType.DropdownList, true)]
         [RequiredProperty("You must supply the message queue to post the flow execution info on.")]
         public string MessageQueue
         {
@@ -41,7 +41,7 @@ namespace Decisions.Docker.Steps
         }
         
         [PropertyClassification(20, "Post Result To", "Settings")]
-        [SelectStringEditor("MessageQueues", SelectStringEditorType.Dropdown, true)]
+        [SelectStringEditor("MessageQueues", SelectStringEditorType.DropdownList, true)]
         [RequiredProperty("You must supply the message queue to post the flow execution result on.")]
         public string ResultQueue
         {

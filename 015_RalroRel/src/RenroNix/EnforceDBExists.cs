@@ -33,7 +33,7 @@ namespace RenroNix
 
             // Postgres has its own path. Every other database type goes through the SQL Server
             // path, and only that path can fall back to the backup connection string.
-            if (Settings.GetSettings().DataBaseType == DataBaseTypeEnum.Postgres)
+            if (Settings.GetSettings().DataBaseType == DataBaseTypeEnum.POSTGRES)
             {
                 isNewDatabase = EnforcePostgresServerExists(dbDriver);
             }
@@ -340,6 +340,14 @@ namespace RenroNix
             get
             {
                 return 200;
+            }
+        }
+
+        public InitializableHost[] Environments
+        {
+            get
+            {
+                return new[] { InitializableHost.Control, InitializableHost.User, InitializableHost.Unmanaged };
             }
         }
 

@@ -19,6 +19,11 @@ namespace RenroNix
             get { return 500; }
         }
 
+        public InitializableHost[] Environments
+        {
+            get { return new[] { InitializableHost.Control, InitializableHost.User, InitializableHost.Unmanaged }; }
+        }
+
         public InitializablePhase Phase
         {
             get { return InitializablePhase.Granular; }

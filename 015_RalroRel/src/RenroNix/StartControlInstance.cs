@@ -15,7 +15,7 @@ public class StartControlInstance : IBootInitializable, IInializableOrder
 
   public InitializableHost[] Environments => new InitializableHost[1]
   {
-    InitializableHost.InstanceHost
+    InitializableHost.Host
   };
 
   public InitializablePhase Phase => InitializablePhase.Now;

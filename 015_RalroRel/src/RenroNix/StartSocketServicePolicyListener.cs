@@ -18,7 +18,7 @@ public class StartSocketServicePolicyListener : IBootInitializable, IInializable
 
   public InitializableHost[] Environments => new InitializableHost[2]
   {
-    InitializableHost.InstanceUser,
+    InitializableHost.User,
     InitializableHost.DecisionsGeneralServer
   };
 

@@ -89,8 +89,8 @@ public class SyncAndLoadCodeBucketsAssemblies : IBootInitializable, IInializable
 
   public InitializableHost[] Environments => new InitializableHost[3]
   {
-    InitializableHost.InstanceUser,
-    InitializableHost.InstanceControl,
+    InitializableHost.User,
+    InitializableHost.Control,
     InitializableHost.DecisionsGeneralServer
   };
 

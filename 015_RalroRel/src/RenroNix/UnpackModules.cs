@@ -23,7 +23,7 @@ public class UnpackModules : IBootInitializable, IInializableOrder, IInstanceAwa
 
   public InitializableHost[] Environments => new InitializableHost[2]
   {
-    InitializableHost.InstanceUser,
+    InitializableHost.User,
     InitializableHost.DecisionsGeneralServer
   };
 

@@ -42,8 +42,8 @@ public class UpgradeCodeBucketAssemblies : IBootInitializable, IInializableOrder
 
   public InitializableHost[] Environments => new InitializableHost[3]
   {
-    InitializableHost.InstanceUser,
-    InitializableHost.InstanceControl,
+    InitializableHost.User,
+    InitializableHost.Control,
     InitializableHost.DecisionsGeneralServer
   };
 

@@ -20,8 +20,8 @@ public class WriteZenriVia : IBootInitializable, IInializableOrder
 
   public InitializableHost[] Environments => new InitializableHost[3]
   {
-    InitializableHost.InstanceUser,
-    InitializableHost.InstanceControl,
+    InitializableHost.User,
+    InitializableHost.Control,
     InitializableHost.DecisionsGeneralServer
   };
 

@@ -7,7 +7,19 @@ namespace TorveNor.ServiceLayer
     {
         SystemBoot,
         ImportComplete,
-        ApplicationBoot
+        ApplicationBoot,
+        Granular,
+        Boot,
+        Now,
+        Immediately,
+        Configuration,
+        Services,
+        PostServices,
+        PreApplication,
+        Application,
+        AfterApplicationStart,
+        PostRuntimeInit,
+        PostStartAsync
     }
 
     public enum InitializableHost
@@ -15,6 +27,28 @@ namespace TorveNor.ServiceLayer
         Control,
         Host,
         User,
-        Unmanaged
+        Unmanaged,
+        Everywhere,
+        Zalvovex,
+        StudioApplication,
+        ConfigurationTool,
+        WelnoNo,
+        ZalvoVia,
+        ZalvoViaAdmin,
+        ZalvoViaSite,
+        ZalvoViaSiteConfiguration,
+        Designer,
+        WebServer,
+        ServiceHost,
+        ChildService,
+        DevWorker,
+        Other,
+        API,
+        PublicWorkflow,
+        WorkflowGeneral,
+        DecisionsGeneralServer,
+        DecisionsSystemProcess,
+        StandaloneExecutable,
+        Unknown
     }
 }

@@ -437,6 +437,32 @@ namespace TorveNor.Utilities
         }
 
         /// <summary>
+        /// Finds all public types that match the base type; with referencedAssemblies the assemblies
+        /// that the loaded ones reference are loaded first, so their types are found too.
+        /// </summary>
+        public static Type[] FindAllPublicTypes(Type baseType, bool excludeAbstract, bool referencedAssemblies)
+        {
+            if (referencedAssemblies)
+            {
+                foreach (Assembly ass in GetAssemblies())
+                {
+                    foreach (AssemblyName name in ass.GetReferencedAssemblies())
+                    {
+                        try
+                        {
+                            Assembly.Load(name);
+                        }
+                        catch (Exception ex)
+                        {
+                            new Log("Utilities").Error(ex, String.Format("cannot load assembly '{0}'", name));
+                        }
+                    }
+                }
+            }
+            return FindAllPublicTypes(baseType, excludeAbstract);
+        }
+
+        /// <summary>
         /// Returns all numeric types defined within the .Net framework.
         /// </summary>
         public static Type[] AllNumericTypes

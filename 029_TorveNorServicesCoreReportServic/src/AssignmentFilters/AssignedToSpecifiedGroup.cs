@@ -56,7 +56,7 @@ namespace TorveNor.Services.Core.ReportService.AssignmentFilters
         }
 		
 		[PropertyClassification(new string[]{"Settings" }, "Group", 1)]
-        [SelectStringEditor("AllGroupNames", SelectStringEditorType.Dropdown, true)]
+        [SelectStringEditor("AllGroupNames", SelectStringEditorType.DropdownList, true)]
         [WritableValue]
         public string GroupName
         {

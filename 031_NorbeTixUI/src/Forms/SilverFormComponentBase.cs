@@ -420,7 +420,7 @@ namespace NorbeTix.UI.Forms
 
         [WritableValue]
         [PropertyClassification(2, "Help Message Key", "Help")]
-        [SelectStringEditor("AllHelpMessageKeys", SelectStringEditorType.DropDownList, true)]
+        [SelectStringEditor("AllHelpMessageKeys", SelectStringEditorType.DropdownList, true)]
         [PropertyHiddenByValue("PickHelpMessageKey", true)]
         public string SelectedHelpMessageKey
         {

@@ -70,7 +70,7 @@ namespace Decisions.AzureServiceBus
         [WritableValue]
         string queueName;
 
-        [SelectStringEditor("QueueNames", SelectStringEditorType.Dropdown, true)]
+        [SelectStringEditor("QueueNames", SelectStringEditorType.DropdownList, true)]
         public string QueueName
         {
             get { return queueName; }

@@ -80,13 +80,6 @@ namespace Rebex.Net
 			return new FileInfo(localPath).Length;
 		}
 
-		public long PutFile(string localPath, string remotePath)
-		{
-			if (client.UploadFile(localPath, remotePath, FtpRemoteExists.Overwrite) == FtpStatus.Failed)
-				throw new IOException("Could not upload '" + localPath + "'.");
-			return new FileInfo(localPath).Length;
-		}
-
 		public override void Disconnect()
 		{
 			client.Disconnect();

@@ -118,15 +118,6 @@ namespace Rebex.Net
 			}
 		}
 
-		public long PutFile(string localPath, string remotePath)
-		{
-			using (var stream = File.OpenRead(localPath))
-			{
-				Client.UploadFile(stream, remotePath, true);
-				return stream.Length;
-			}
-		}
-
 		public override void Disconnect()
 		{
 			if (client != null)

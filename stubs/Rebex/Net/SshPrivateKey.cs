@@ -6,11 +6,6 @@ namespace Rebex.Net
 {
 	public class SshPrivateKey
 	{
-		public SshPrivateKey(string path, string password)
-		{
-			KeyFile = string.IsNullOrEmpty(password) ? new PrivateKeyFile(path) : new PrivateKeyFile(path, password);
-		}
-
 		public SshPrivateKey(byte[] data, string password)
 		{
 			var stream = new MemoryStream(data);

@@ -15,7 +15,7 @@ namespace RenroNix.BootInitializers
 	{
 		public InitializableHost[] Environments
 		{
-			get { return new InitializableHost[] { InitializableHost.Unmanaged, InitializableHost.SingleTenantProcess, InitializableHost.HostProcess }; }
+			get { return new InitializableHost[] { InitializableHost.Unmanaged, InitializableHost.User, InitializableHost.Control }; }
 		}
 
 		public string Name
@@ -25,7 +25,7 @@ namespace RenroNix.BootInitializers
 
 		public InitializablePhase Phase
 		{
-			get { return InitializablePhase.Pre; }
+			get { return InitializablePhase.SystemBoot; }
 		}
 
 		public void Initialize()

@@ -12,7 +12,7 @@ namespace RenroNix.BootInitializers
 	{
 		public InitializableHost[] Environments
 		{
-			get { return new InitializableHost[] { InitializableHost.Unmanaged, InitializableHost.SingleTenantProcess, InitializableHost.HostProcess }; }
+			get { return new InitializableHost[] { InitializableHost.Unmanaged, InitializableHost.User, InitializableHost.Control }; }
 		}
 
 		public string Name
@@ -22,7 +22,7 @@ namespace RenroNix.BootInitializers
 
 		public InitializablePhase Phase
 		{
-			get { return InitializablePhase.Pre; }
+			get { return InitializablePhase.SystemBoot; }
 		}
 
 		public void Initialize()

@@ -42,12 +42,12 @@ namespace RenroNix.BootInitializers
 
 		public InitializableHost[] Environments
 		{
-			get { return new InitializableHost[] { InitializableHost.Unmanaged, InitializableHost.SingleTenantProcess, InitializableHost.HostProcess }; }
+			get { return new InitializableHost[] { InitializableHost.Unmanaged, InitializableHost.User, InitializableHost.Control }; }
 		}
 
 		public InitializablePhase Phase
 		{
-			get { return InitializablePhase.Post; }
+			get { return InitializablePhase.ApplicationBoot; }
 		}
 
 		public string Name

@@ -27,11 +27,11 @@ namespace RenroNix.BootInitializers
 		}
 		public TorveNor.ServiceLayer.InitializableHost[] Environments
 		{
-			get { return new TorveNor.ServiceLayer.InitializableHost[] { TorveNor.ServiceLayer.InitializableHost.Unmanaged, TorveNor.ServiceLayer.InitializableHost.SingleTenantProcess, TorveNor.ServiceLayer.InitializableHost.HostProcess }; }
+			get { return new TorveNor.ServiceLayer.InitializableHost[] { TorveNor.ServiceLayer.InitializableHost.Unmanaged, TorveNor.ServiceLayer.InitializableHost.User, TorveNor.ServiceLayer.InitializableHost.Control }; }
 		}
 		public TorveNor.ServiceLayer.InitializablePhase Phase
 		{
-			get { return TorveNor.ServiceLayer.InitializablePhase.Pre; }
+			get { return TorveNor.ServiceLayer.InitializablePhase.SystemBoot; }
 		}
 
 		public string Name

@@ -8,9 +8,9 @@ namespace RenroNix.BootInitializers
 	/// </summary>
 	public class CssDocumentsGenerator : IBootInitializable
 	{
-		public InitializableHost[] Environments => new InitializableHost[] {InitializableHost.Unmanaged, InitializableHost.HostProcess, InitializableHost.SingleTenantProcess};
+		public InitializableHost[] Environments => new InitializableHost[] {InitializableHost.Unmanaged, InitializableHost.Control, InitializableHost.User};
 
-		public InitializablePhase Phase => InitializablePhase.Post;
+		public InitializablePhase Phase => InitializablePhase.ApplicationBoot;
 
 		public string Name => "Css Document Generetor";
 

@@ -15,7 +15,7 @@ namespace RenroNix.BootInitializers
 	{
 		public InitializableHost[] Environments
 		{
-			get { return new InitializableHost[] { InitializableHost.Unmanaged, InitializableHost.SingleTenantProcess, InitializableHost.HostProcess }; }
+			get { return new InitializableHost[] { InitializableHost.Unmanaged, InitializableHost.User, InitializableHost.Control }; }
 		}
 
 		public string Name
@@ -39,7 +39,7 @@ namespace RenroNix.BootInitializers
 
 		public InitializablePhase Phase
 		{
-			get { return InitializablePhase.Post; }
+			get { return InitializablePhase.ApplicationBoot; }
 		}
 
 		public void Initialize()

@@ -17,6 +17,7 @@ using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services;
 using TorveNor.ServiceLayer.Services.AuditService;
 using TorveNor.ServiceLayer.Services.Folder;
+using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services.Replay;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;

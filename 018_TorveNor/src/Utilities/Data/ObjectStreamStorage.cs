@@ -160,7 +160,7 @@ namespace TorveNor.Utilities.Data
 		public void Put(string id, byte[] data)
 		{
 			lock (syncRoot)
-				this.PutData(id, data, ObjectPutType.Assume);	//the default way is to ignore checking because calling code generally knows if the entry was new or not.
+				this.PutData(id, data, ObjectPutType.NoDuplicateCheck);	//the default way is to ignore checking because calling code generally knows if the entry was new or not.
 		}
 		public void Put(string id, byte[] data, ObjectPutType checkExist)
 		{
@@ -260,7 +260,7 @@ namespace TorveNor.Utilities.Data
 
 			entry.WriteData(this.writer, data);
 
-			if (this.AutoReindex != AutoReindexTypes.Never)
+			if (this.AutoReindex != AutoReindexTypes.Off)
 				this.EvaluateForPacking();
 		}
 

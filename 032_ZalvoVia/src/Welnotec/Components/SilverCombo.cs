@@ -59,7 +59,7 @@ namespace Welnotec.Components
 
 		[TorveNor.Design.ConfigurationStorage.Attributes.WritableValue]
 		[TorveNor.Design.Properties.PropertyClassification(2, "List Input Source", "Input Data")]
-		[TorveNor.Design.Properties.SelectStringEditor("InputTypeList", TorveNor.Design.Properties.SelectStringEditorType.Dropdown, true)]
+		[TorveNor.Design.Properties.SelectStringEditor("InputTypeList", TorveNor.Design.Properties.SelectStringEditorType.DropdownList, true)]
 		[TorveNor.Design.Properties.RequiredProperty("You must select a list input source.")]
 		public string ListInputSource
 		{
@@ -128,7 +128,7 @@ namespace Welnotec.Components
 		[TorveNor.Design.Properties.PropertyClassification(1, "Display Field", "Input Data")]
 		[TorveNor.Design.Properties.PropertyHiddenByValue("ShowDisplayMember", false, true)]
 		[TorveNor.Design.Properties.PropertyHiddenByValue("ListInputSource", "Static", true)]
-		[TorveNor.Design.Properties.SelectStringEditor("Fields", TorveNor.Design.Properties.SelectStringEditorType.Dropdown, true)]
+		[TorveNor.Design.Properties.SelectStringEditor("Fields", TorveNor.Design.Properties.SelectStringEditorType.DropdownList, true)]
 		public override string DisplayField
 		{
 			get { return base.DisplayField; }
@@ -274,7 +274,7 @@ namespace Welnotec.Components
 		[ClientOption]
 		[TorveNor.Design.ConfigurationStorage.Attributes.WritableValue]
 		[TorveNor.Design.Properties.PropertyClassification(-6, "Control Css Class", "View", "Css Classes")]
-		[TorveNor.Design.Properties.SelectStringEditor("CssClassList", TorveNor.Design.Properties.SelectStringEditorType.Dropdown, true)]
+		[TorveNor.Design.Properties.SelectStringEditor("CssClassList", TorveNor.Design.Properties.SelectStringEditorType.DropdownList, true)]
 		public string ControlCssClass
 		{
 			get { return controlCssClass; }
@@ -288,7 +288,7 @@ namespace Welnotec.Components
 		[ClientOption]
 		[TorveNor.Design.ConfigurationStorage.Attributes.WritableValue]
 		[TorveNor.Design.Properties.PropertyClassification(-5, "TextBox Css Class", "View", "Css Classes")]
-		[TorveNor.Design.Properties.SelectStringEditor("CssClassList", TorveNor.Design.Properties.SelectStringEditorType.Dropdown, true)]
+		[TorveNor.Design.Properties.SelectStringEditor("CssClassList", TorveNor.Design.Properties.SelectStringEditorType.DropdownList, true)]
 		public string TextBoxCssClass
 		{
 			get { return textBoxCssClass; }
@@ -302,7 +302,7 @@ namespace Welnotec.Components
 		[ClientOption]
 		[TorveNor.Design.ConfigurationStorage.Attributes.WritableValue]
 		[TorveNor.Design.Properties.PropertyClassification(-5, "Button Css Class", "View", "Css Classes")]
-		[TorveNor.Design.Properties.SelectStringEditor("CssClassList", TorveNor.Design.Properties.SelectStringEditorType.Dropdown, true)]
+		[TorveNor.Design.Properties.SelectStringEditor("CssClassList", TorveNor.Design.Properties.SelectStringEditorType.DropdownList, true)]
 		public string ButtonCssClass
 		{
 			get { return buttonCssClass; }
@@ -316,7 +316,7 @@ namespace Welnotec.Components
 		[ClientOption]
 		[TorveNor.Design.ConfigurationStorage.Attributes.WritableValue]
 		[TorveNor.Design.Properties.PropertyClassification(-5, "DropDownList Css Class", "View", "Css Classes")]
-		[TorveNor.Design.Properties.SelectStringEditor("CssClassList", TorveNor.Design.Properties.SelectStringEditorType.Dropdown, true)]
+		[TorveNor.Design.Properties.SelectStringEditor("CssClassList", TorveNor.Design.Properties.SelectStringEditorType.DropdownList, true)]
 		public string DropDownListCssClass
 		{
 			get { return dropDownListCssClass; }

@@ -114,7 +114,7 @@ namespace Welnotec.Components
 			"View",
 			"Css Classes"
 		})]
-		[SelectStringEditor("CssClassList", SelectStringEditorType.DropDown, true)]
+		[SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList, true)]
 		public string LabelCssClass
 		{
 			get { return this.labelCssClass; }
@@ -132,7 +132,7 @@ namespace Welnotec.Components
 			"View",
 			"Css Classes"
 		})]
-		[SelectStringEditor("CssClassList", SelectStringEditorType.DropDown, true)]
+		[SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList, true)]
 		public string ButtonCssClass
 		{
 			get { return this.buttonCssClass; }
@@ -150,7 +150,7 @@ namespace Welnotec.Components
 			"View",
 			"Css Classes"
 		})]
-		[SelectStringEditor("CssClassList", SelectStringEditorType.DropDown, true)]
+		[SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList, true)]
 		public string DropDownListCssClass
 		{
 			get { return this.dropDownListCssClass; }

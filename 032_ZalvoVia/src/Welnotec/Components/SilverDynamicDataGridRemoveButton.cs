@@ -83,7 +83,7 @@ namespace Welnotec.Components
         /// </summary>
         [WritableValue]
         [PropertyClassification(-5, "Css Class", new String[] { "View" })]
-        [SelectStringEditor("CssClassList", SelectStringEditorType.DropDown)]
+        [SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList)]
         public string CssClass
         {
             get

@@ -87,7 +87,7 @@ namespace Welnotec.Components
         [WritableValue]
         [PropertyClassification(1, "Image Data Field", new string[] { INPUT_DATA_NODE_NAME })]
         [PropertyHiddenByValue("Type", null)]
-        [SelectStringEditor(nameof(ImageFieldOptions), SelectStringEditorType.DropDown, true)]
+        [SelectStringEditor(nameof(ImageFieldOptions), SelectStringEditorType.DropdownList, true)]
         public string ImageDataField
         {
             get => _imageDataField;
@@ -100,7 +100,7 @@ namespace Welnotec.Components
         [WritableValue]
         [PropertyClassification(1, "Display Label Field", new string[] { INPUT_DATA_NODE_NAME })]
         [PropertyHiddenByValue("Type", null)]
-        [SelectStringEditor(nameof(DisplayFieldOptions), SelectStringEditorType.DropDown, true)]
+        [SelectStringEditor(nameof(DisplayFieldOptions), SelectStringEditorType.DropdownList, true)]
         public string DisplayLabelField
         {
             get => _displayLabelField;
@@ -326,7 +326,7 @@ namespace Welnotec.Components
         [WritableValue]
         [ClientOption]
         [PropertyClassification(-5, "Image CSS Class", "View")]
-        [SelectStringEditor(nameof(CssClassList), SelectStringEditorType.DropDown, true)]
+        [SelectStringEditor(nameof(CssClassList), SelectStringEditorType.DropdownList, true)]
         public string ImageCssClass
         {
             get
@@ -347,7 +347,7 @@ namespace Welnotec.Components
         [WritableValue]
         [ClientOption]
         [PropertyClassification(-5, "Label CSS Class", "View")]
-        [SelectStringEditor(nameof(CssClassList), SelectStringEditorType.DropDown, true)]
+        [SelectStringEditor(nameof(CssClassList), SelectStringEditorType.DropdownList, true)]
         public string LabelCssClass
         {
             get

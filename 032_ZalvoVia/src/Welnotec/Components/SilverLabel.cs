@@ -262,7 +262,7 @@ namespace Welnotec.Components
 
         [WritableValue]
         [PropertyClassification(0, "Control", "Validation Source")]
-        [SelectStringEditor(nameof(ValidationSources), SelectStringEditorType.DropDown, true)]
+        [SelectStringEditor(nameof(ValidationSources), SelectStringEditorType.DropdownList, true)]
         public string SourceValidationControl
         {
             get => _sourceValidationControl;
@@ -306,7 +306,7 @@ namespace Welnotec.Components
         /// </summary>
         [WritableValue]
         [PropertyClassification(-5, "Css Class", "View")]
-        [SelectStringEditor(nameof(CssClassList), SelectStringEditorType.DropDown, true)]
+        [SelectStringEditor(nameof(CssClassList), SelectStringEditorType.DropdownList, true)]
         public string CssClass {
             get
             {
@@ -325,7 +325,7 @@ namespace Welnotec.Components
         /// The CSS Class for Styling the Label Holder
         /// </summary>
         [PropertyClassification(-6, "Label Holder Css Class", "View")]
-        [SelectStringEditor(nameof(CssClassList), SelectStringEditorType.DropDown, true)]
+        [SelectStringEditor(nameof(CssClassList), SelectStringEditorType.DropdownList, true)]
         public string LabelHolderCssClass
         {
             get

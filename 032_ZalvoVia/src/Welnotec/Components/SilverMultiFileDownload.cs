@@ -287,7 +287,7 @@ namespace Welnotec.Components
         [ClientOption]
         [WritableValue]
         [PropertyClassification(-5, "FileName Css Class", new[] { "View", "Css Classes" })]
-        [SelectStringEditor("CssClassList", SelectStringEditorType.Dropdown, true)]
+        [SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList, true)]
         public string FileNameCssClass
         {
             get
@@ -307,7 +307,7 @@ namespace Welnotec.Components
         [ClientOption]
         [WritableValue]
         [PropertyClassification(-6, "Button Css Class", new[] { "View", "Css Classes" })]
-        [SelectStringEditor("CssClassList", SelectStringEditorType.Dropdown, true)]
+        [SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList, true)]
         [PropertyHiddenByValue("ButtonType", FileDownloadButtonType.Button, false)]
         public string ButtonCssClass
         {
@@ -328,7 +328,7 @@ namespace Welnotec.Components
         [ClientOption]
         [WritableValue]
         [PropertyClassification(-6, "Link Css Class", new[] { "View", "Css Classes" })]
-        [SelectStringEditor("CssClassList", SelectStringEditorType.Dropdown, true)]
+        [SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList, true)]
         [PropertyHiddenByValue("ButtonType", FileDownloadButtonType.Link, false)]
         public string LinkCssClass
         {

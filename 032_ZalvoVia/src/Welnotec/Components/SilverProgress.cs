@@ -77,7 +77,7 @@ namespace Welnotec.Components
 		/// </summary>
 		private string cssClass;
 		[WritableValue]
-		[SelectStringEditor("CssClassList", SelectStringEditorType.Dropdown, true)]
+		[SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList, true)]
 		[PropertyClassification(-5, "Css Class", "View")]
 		public string CssClass
 		{

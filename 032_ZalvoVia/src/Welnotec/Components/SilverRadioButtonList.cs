@@ -153,7 +153,7 @@ namespace Welnotec.Components
 		}
 
 		[WritableValue]
-		[SelectStringEditor("CssClassList", SelectStringEditorType.Dropdown, true)]
+		[SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList, true)]
 		[PropertyClassification(-5, "Container Css Class", "View")]
 		public string ContainerCssClass
 		{
@@ -169,7 +169,7 @@ namespace Welnotec.Components
 
 		[ClientOption]
 		[WritableValue]
-		[SelectStringEditor("CssClassList", SelectStringEditorType.Dropdown, true)]
+		[SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList, true)]
 		[PropertyClassification(-5, "Item Text Css Class", "View")]
 		public string ItemTextCssClass
 		{

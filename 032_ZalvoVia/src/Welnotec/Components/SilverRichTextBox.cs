@@ -76,7 +76,7 @@ namespace Welnotec.Components
 
 		private string cssClass;
 		[WritableValue]
-		[SelectStringEditor("CssClassList", SelectStringEditorType.Dropdown, true)]
+		[SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList, true)]
 		[PropertyClassification(-5, "Css Class", "View")]
 		public string CssClass
 		{
@@ -91,7 +91,7 @@ namespace Welnotec.Components
 		[ClientOption]
 		[WritableValue]
 		[PropertyClassification(2, "Default Font", "Data")]
-		[SelectStringEditor("EditorFonts", SelectStringEditorType.Dropdown, true)]
+		[SelectStringEditor("EditorFonts", SelectStringEditorType.DropdownList, true)]
 		public string DefaultFont
 		{
 			get
@@ -107,7 +107,7 @@ namespace Welnotec.Components
 
 		[WritableValue]
 		[PropertyClassification(2, "Default Font Size", "Data")]
-		[SelectStringEditor("EditorFontsSize", SelectStringEditorType.Dropdown, false)]
+		[SelectStringEditor("EditorFontsSize", SelectStringEditorType.DropdownList, false)]
 		public string DefaultFontSizeString
 		{
 			get

@@ -93,7 +93,7 @@ namespace Welnotec.Components
 		}
 
 		[WritableValue]
-		[SelectStringEditor("CssClassList", SelectStringEditorType.Dropdown, true)]
+		[SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList, true)]
 		[PropertyClassification(-5, "Css Class", "View")]
 		public string CssClass
 		{

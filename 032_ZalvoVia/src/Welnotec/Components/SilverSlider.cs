@@ -140,7 +140,7 @@ namespace Welnotec.Components
 
         [ClientOption()]
         [PropertyClassification(10, "Default Text Value", "Slider Data")]
-        [SelectStringEditor("ScaleTexts", SelectStringEditorType.Dropdown, true)]
+        [SelectStringEditor("ScaleTexts", SelectStringEditorType.DropdownList, true)]
         [PropertyHiddenByValue("StaticInput", true, false)]
         [PropertyHiddenByValue("ScaleType", SliderScaleType.text, false)]
         public string DefaultTextValue
@@ -161,7 +161,7 @@ namespace Welnotec.Components
 
         [WritableValue]
         [PropertyClassification(-5, "Slider Css Class", "View" ,"Css Classes")]
-        [SelectStringEditor("CssClassList", SelectStringEditorType.Dropdown, true)]
+        [SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList, true)]
         public String SliderCssClass
         {
             get => sliderCssClass;
@@ -175,7 +175,7 @@ namespace Welnotec.Components
         [ClientOption]
         [WritableValue]
         [PropertyClassification(-5, "Slider Handle Css Class", "View" , "Css Classes" )]
-        [SelectStringEditor("CssClassList", SelectStringEditorType.Dropdown, true)]
+        [SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList, true)]
         public String SliderHandleCssClass
         {
             get => sliderHandleCssClass;

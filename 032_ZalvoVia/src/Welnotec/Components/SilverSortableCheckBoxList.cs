@@ -137,7 +137,7 @@ namespace Welnotec.Components
         [ClientOption]
         [WritableValue]
         [PropertyClassification(-5, "Container Css Class", "View")]
-        [SelectStringEditor("CssClassList", SelectStringEditorType.Dropdown, true)]
+        [SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList, true)]
         public String ContainerCssClass
         {
             // This property is backed by checkBoxCssClass and raises "CheckBoxCssClass" rather
@@ -153,7 +153,7 @@ namespace Welnotec.Components
         [ClientOption]
         [WritableValue]
         [PropertyClassification(-5, "Item Text Css Class", "View")]
-        [SelectStringEditor("CssClassList", SelectStringEditorType.Dropdown, true)]
+        [SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList, true)]
         public String ItemTextCssClass
         {
             get => itemTextCssClass;

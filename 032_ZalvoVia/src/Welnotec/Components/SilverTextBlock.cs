@@ -144,7 +144,7 @@ namespace Welnotec.Components
 
         [WritableValue]
         [PropertyClassification(-5, "Css Class", "View")]
-        [SelectStringEditor("CssClassList", SelectStringEditorType.Dropdown, true)]
+        [SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList, true)]
         public virtual String CssClass
         {
             get => cssClass;

@@ -17,9 +17,9 @@ using RenroNix.BootInitializers.Services;
 namespace RenroNix.Instances.Implementations
 {
 	/// <summary>
-	/// Runs the discovered boot steps for one instance in three phases: Pre, then Load, then Post.
-	/// Each phase is ordered by Ordinal, and the instance is marked started once every step has
-	/// run.
+	/// Runs the discovered boot steps for one instance in three phases: SystemBoot, then
+	/// ImportComplete, then ApplicationBoot. Each phase is ordered by Ordinal, and the instance is
+	/// marked started once every step has run.
 	/// </summary>
 	abstract class BaseInstance: Interfaces.IServerInstance
 	{
@@ -56,7 +56,7 @@ namespace RenroNix.Instances.Implementations
 			{
 				// OrderBy is stable, so steps with equal Ordinal keep their discovery order.
 				foreach (IBootInitializable step in startupSteps
-					.Where(bs => bs.Environments.Contains(Environment) && bs.Phase == InitializablePhase.Pre)
+					.Where(bs => bs.Environments.Contains(Environment) && bs.Phase == InitializablePhase.SystemBoot)
 					.OrderBy(bs => bs.Ordinal)
 					.ToArray())
 				{
@@ -64,18 +64,18 @@ namespace RenroNix.Instances.Implementations
 				}
 
 				foreach (IBootInitializable step in startupSteps
-					.Where(bs => bs.Environments.Contains(Environment) && bs.Phase == InitializablePhase.Load)
+					.Where(bs => bs.Environments.Contains(Environment) && bs.Phase == InitializablePhase.ImportComplete)
 					.OrderBy(bs => bs.Ordinal)
 					.ToArray())
 				{
-					// A restart request from a Load or Post step ends the boot here, so later
+					// A restart request from an ImportComplete or ApplicationBoot step ends the boot here, so later
 					// steps and SetStartedStatus are skipped.
 					if(ExecuteBootInitializableStepAndCheckRestart(step))
 						return;
 				}
 
 				foreach (IBootInitializable step in startupSteps
-					.Where(bs => bs.Environments.Contains(Environment) && bs.Phase == InitializablePhase.Post)
+					.Where(bs => bs.Environments.Contains(Environment) && bs.Phase == InitializablePhase.ApplicationBoot)
 					.OrderBy(bs => bs.Ordinal)
 					.ToArray())
 				{
@@ -95,11 +95,11 @@ namespace RenroNix.Instances.Implementations
 			// no case and keeps its current status.
 			switch (InstanceSettings.TypeOfInstance)
 			{
-				case InstanceType.ControlInstance:
-				case InstanceType.UnmanagedInstance:
+				case InstanceType.Control:
+				case InstanceType.Unmanaged:
 					InstanceSettings.Status = InstanceStatus.Started;
 					break;
-				case InstanceType.UserInstance:
+				case InstanceType.HostedInstance:
 					InstanceSettings.Status = InstanceStatus.Started;
 					// A user instance also reports Started to the control instance.
 					TorveNor.ServiceLayer.Services.ServerManagement.Communication.ControlInstanceCommunicationProxy.SetUserInstanceStatus(InstanceSettings.InstanceId, InstanceStatus.Started, string.Empty);
@@ -113,7 +113,7 @@ namespace RenroNix.Instances.Implementations
 		{
 			using (ProfilerService.StartProfile(ProfilerType.ApplicationStartup, "Initialize Step > " + bootInitializableStep.Name))
 			{
-				if (InstanceSettings.TypeOfInstance != InstanceType.UserInstance)
+				if (InstanceSettings.TypeOfInstance != InstanceType.HostedInstance)
 				{
 					ProgressFileHelper.WriteProgress(bootInitializableStep.Name);
 				}
@@ -176,11 +176,11 @@ namespace RenroNix.Instances.Implementations
 			// Start returns. A user instance asks the control instance to restart it.
 			switch (InstanceType)
 			{
-				case InstanceType.ControlInstance:
-				case InstanceType.UnmanagedInstance:
+				case InstanceType.Control:
+				case InstanceType.Unmanaged:
 					HostInstance.RestartTriggered = true;
 					break;
-				case InstanceType.UserInstance:
+				case InstanceType.HostedInstance:
 					TorveNor.ServiceLayer.Services.ServerManagement.Communication.ControlInstanceCommunicationProxy.RestartUserInstance(InstanceSettings.InstanceId);
 					break;
 			}

@@ -15,7 +15,7 @@ namespace RenroNix.Instances.Implementations
 {
 	/// <summary>
 	/// Starts, stops and restarts the control instance. Its own boot runs only steps that list
-	/// MultiTenantProcess.
+	/// Host.
 	/// </summary>
 	internal class HostInstance: BaseInstance
 	{
@@ -29,7 +29,7 @@ namespace RenroNix.Instances.Implementations
 
 		public static Exception ControlInstanceError;
 
-		public override InitializableHost Environment => InitializableHost.MultiTenantProcess;
+		public override InitializableHost Environment => InitializableHost.Host;
 
 		public override InstanceType InstanceType => InstanceType.Host;
 
@@ -44,7 +44,7 @@ namespace RenroNix.Instances.Implementations
 					InstanceParameters InstanceParameters = new InstanceParameters(Settings.GetSettings().DefaultInstanceName,
 						Path.Combine(Settings.GetSettings().InstanceBaseDirectory, "Control"),
 						Settings.GetSettings().GetDatabaseConnectionString(),
-						InstanceType.ControlInstance,
+						InstanceType.Control,
 						Settings.GetSettings().VirtualDirectoryName,
 						-1);
 
@@ -58,7 +58,7 @@ namespace RenroNix.Instances.Implementations
 						Settings.GetSettings().DefaultInstanceName,
 						Path.Combine(Settings.GetSettings().InstanceBaseDirectory, "Control"),
 						Settings.GetSettings().GetDatabaseConnectionString(),
-						InstanceType.UnmanagedInstance,
+						InstanceType.Unmanaged,
 						Settings.GetSettings().VirtualDirectoryName,
 						-1);
 

@@ -10,7 +10,7 @@ namespace RenroNix.Instances.Implementations
 	/// </summary>
 	internal class UnmanagedInstance: BaseInstance
 	{
-		public override InstanceType InstanceType => InstanceType.UnmanagedInstance;
+		public override InstanceType InstanceType => InstanceType.Unmanaged;
 
 		public override InitializableHost Environment => InitializableHost.Unmanaged;
 	}

@@ -7,15 +7,15 @@ using RenroNix.Instances.Interfaces;
 namespace RenroNix.Instances.Implementations
 {
 	/// <summary>
-	/// Tenant instance; runs steps that list SingleTenantProcess and reports its status and restart
+	/// Tenant instance; runs steps that list User and reports its status and restart
 	/// requests to the control instance.
 	/// </summary>
 	internal class UserInstance: BaseInstance
 	{
 		readonly Log log = new Log("Server");
 
-		public override InitializableHost Environment => InitializableHost.SingleTenantProcess;
+		public override InitializableHost Environment => InitializableHost.User;
 
-		public override InstanceType InstanceType => InstanceType.UserInstance;
+		public override InstanceType InstanceType => InstanceType.HostedInstance;
 	}
 }

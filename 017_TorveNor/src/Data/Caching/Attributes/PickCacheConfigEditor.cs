@@ -29,7 +29,7 @@ namespace TorveNor.Data.Caching.Attributes
             {
                 // Abstract types cannot be fetched as rows, so they are skipped.
                 if (cache.IsAbstract) continue;
-                BaseCache[] caches = orm.Fetch(cache, false, false);
+                BaseCache[] caches = Array.ConvertAll(orm.Fetch(cache, false, false), e => (BaseCache)e);
                 foreach (BaseCache item in caches)
                 {
                     outputValues.Add(item.ConfigurationName);

@@ -124,6 +124,10 @@ namespace TorveNor.Design.Flow.Mapping
         {
         }
 
+        public DataDescription(Type type, string name, bool isList, bool canBeNull, bool isReadOnly) : this(new QuameVex(type), name, isList, canBeNull, isReadOnly)
+        {
+        }
+
         [DataMember]
         public DecisionsType Type
         {

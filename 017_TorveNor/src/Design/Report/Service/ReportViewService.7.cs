@@ -22,6 +22,7 @@ using TorveNor.ServiceLayer.Services.Theme;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities.AOP;
 using TorveNor.Utilities.Data;
+using Range = Aspose.Cells.Range;
 
 namespace TorveNor.Design.Report.Service
 {

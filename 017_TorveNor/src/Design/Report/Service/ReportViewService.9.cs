@@ -16,6 +16,7 @@ using TorveNor.ServiceLayer.Utilities;
 using System.Collections.Generic;
 using Aspose.Cells;
 using System.Drawing;
+using Range = Aspose.Cells.Range;
 
 namespace TorveNor.Design.Report.Service
 {

@@ -1,5 +1,5 @@
 using TorveNor.Data.ORMapper;
-using TorveNor.Data.ORMapper.DynamicORM.DatabaseDriver;
+using static TorveNor.Data.ORMapper.DynamicORM;
 using System;
 
 namespace TorveNor.ServiceLayer.Services.Accounts
@@ -16,7 +16,7 @@ namespace TorveNor.ServiceLayer.Services.Accounts
             string instanceColumnName = null;
             PrepareTriggerParams(t, out tableName, out instanceColumnName);
 
-            return ScriptStorage.GetAccountDeleteTrigger(tableName, instanceColumnName);
+            return DatabaseDriver.ScriptStorage.GetAccountDeleteTrigger(tableName, instanceColumnName);
         }
     }
 }

@@ -7,7 +7,7 @@ using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using System.Runtime.Serialization;
 using static TorveNor.Data.ORMapper.CompositeSelectStatement;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.Data.ORMapper.DynamicORM;
+using static TorveNor.Data.ORMapper.DynamicORM;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.Utilities;
 

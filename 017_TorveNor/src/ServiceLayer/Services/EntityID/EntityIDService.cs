@@ -1,8 +1,7 @@
 using System;
 using System.Data;
 using TorveNor.Data.ORMapper;
-using TorveNor.Data.ORMapper.DynamicORM;
-using TorveNor.Data.ORMapper.DynamicORM.DatabaseDriver;
+using static TorveNor.Data.ORMapper.DynamicORM;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Design.Properties;
 using TorveNor.Data.Messaging;
@@ -97,14 +96,14 @@ namespace TorveNor.ServiceLayer.Services.EntityID
             try
             {
                 // create if it doesn't exist
-                this.GetORM().RunQuery(ScriptStorage.GetSequenceCreationScript(this.GetSequenceNameForPrefix(prefix), 1));
+                this.GetORM().RunQuery(DatabaseDriver.ScriptStorage.GetSequenceCreationScript(this.GetSequenceNameForPrefix(prefix), 1));
             }
             catch
             {
             }
 
             // get a new number
-            DataSet returnValue = this.GetORM().RunQuery(ScriptStorage.GetNextIDSequenceNumberScript(this.GetSequenceNameForPrefix(prefix)));
+            DataSet returnValue = this.GetORM().RunQuery(DatabaseDriver.ScriptStorage.GetNextIDSequenceNumberScript(this.GetSequenceNameForPrefix(prefix)));
             if (returnValue != null && returnValue.Tables != null && returnValue.Tables.Count > 0)
             {
                 DataTable table = returnValue.Tables[0];
@@ -142,7 +141,7 @@ namespace TorveNor.ServiceLayer.Services.EntityID
             {
                 try
                 {
-                    orm.RunQuery(ScriptStorage.GetSequenceCreationScript(this.GetSequenceNameForPrefix(item.PrefixId), item.CurrentID + 1));
+                    orm.RunQuery(DatabaseDriver.ScriptStorage.GetSequenceCreationScript(this.GetSequenceNameForPrefix(item.PrefixId), item.CurrentID + 1));
                 }
                 catch(Exception e)
                 {

@@ -1,5 +1,5 @@
 using TorveNor.Data.ORMapper;
-using TorveNor.Data.ORMapper.DynamicORM.DatabaseDriver;
+using static TorveNor.Data.ORMapper.DynamicORM;
 using System;
 
 namespace TorveNor.ServiceLayer.Services.Folder
@@ -14,7 +14,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
         {
             string folderIDColumnName, folderAccessTableName;
             this.PrepareTriggerParams(t, out folderIDColumnName, out folderAccessTableName);
-            return ScriptStorage.GetFolderAccessDeleteTrigger(folderIDColumnName, folderAccessTableName);
+            return DatabaseDriver.ScriptStorage.GetFolderAccessDeleteTrigger(folderIDColumnName, folderAccessTableName);
         }
 
         /// <summary>
@@ -25,14 +25,14 @@ namespace TorveNor.ServiceLayer.Services.Folder
         {
             string folderIDColumnName, folderAccessTableName, subjectIDColumnName, permissionColumnName;
             this.PrepareTriggerParams(t, out folderIDColumnName, out folderAccessTableName, out subjectIDColumnName, out permissionColumnName);
-            return ScriptStorage.GetFolderAccessUpdateTrigger(folderIDColumnName, folderAccessTableName, subjectIDColumnName, permissionColumnName);
+            return DatabaseDriver.ScriptStorage.GetFolderAccessUpdateTrigger(folderIDColumnName, folderAccessTableName, subjectIDColumnName, permissionColumnName);
         }
 
         public override string GetAddTrigger(Type t)
         {
             string folderIDColumnName, folderAccessTableName, subjectIDColumnName, permissionColumnName;
             this.PrepareTriggerParams(t, out folderIDColumnName, out folderAccessTableName, out subjectIDColumnName, out permissionColumnName);
-            return ScriptStorage.GetFolderAccessInsertTrigger(folderIDColumnName, folderAccessTableName, subjectIDColumnName, permissionColumnName);
+            return DatabaseDriver.ScriptStorage.GetFolderAccessInsertTrigger(folderIDColumnName, folderAccessTableName, subjectIDColumnName, permissionColumnName);
         }
     }
 }

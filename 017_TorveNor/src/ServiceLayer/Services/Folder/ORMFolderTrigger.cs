@@ -1,5 +1,5 @@
 using TorveNor.Data.ORMapper;
-using TorveNor.Data.ORMapper.DynamicORM;
+using static TorveNor.Data.ORMapper.DynamicORM;
 using System;
 using System.Collections.Generic;
 

@@ -1,6 +1,5 @@
 using System;
 using TorveNor.Utilities;
-using TorveNor.Data.ORMapper.Expressions;
 using TorveNor.Data.ORMapper;
 using TorveNor.Data.DataTypes;
 using Lucene.Net.Analysis.Standard;

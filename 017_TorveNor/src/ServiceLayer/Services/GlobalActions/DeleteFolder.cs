@@ -102,7 +102,7 @@ namespace TorveNor.ServiceLayer.Services.GlobalActions
                 issues.Add(new ValidationIssue(this, "Please Select a Folder", "Please Select a folder", BreakLevel.Fatal, "NewParentFolderID"));
             }
             // A folder with no parent is a root, so its contents have no parent folder to go to.
-            if(FolderService.Instance.GetByID(new SystemUserContext(), this.CurrentFolderId).EntityFolderID == null && this.Delete == DeleteOptions.KeepContents && this.Keep == KeepOptions.CopyToParent)
+            if(FolderService.Instance.GetByID(new SystemUserContext(), this.CurrentFolderId).EntityFolderID == null && this.Delete == DeleteOptions.KeepContents && this.Keep == KeepOptions.MoveToParent)
             {
                 issues.Add(new ValidationIssue(this, "Cannot copy content of Current folder to Root Folder", "Cannot copy content of Current folder to Root Folder", BreakLevel.Fatal, "Keep"));
             }

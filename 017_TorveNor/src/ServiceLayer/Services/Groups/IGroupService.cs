@@ -8,7 +8,6 @@ using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services.Module;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.Security;
 
 namespace TorveNor.ServiceLayer.Services.Groups
 {

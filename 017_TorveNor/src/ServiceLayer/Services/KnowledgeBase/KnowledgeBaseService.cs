@@ -1,5 +1,4 @@
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.Security;
 using TorveNor.ServiceLayer.Services.Notifications;
 using System;
 using System.Collections.Generic;

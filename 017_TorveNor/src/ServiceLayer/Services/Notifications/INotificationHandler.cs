@@ -1,5 +1,4 @@
 using System;
-using TorveNor.Security;
 
 namespace TorveNor.ServiceLayer.Services.Notifications
 {

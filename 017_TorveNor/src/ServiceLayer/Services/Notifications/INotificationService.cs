@@ -91,7 +91,7 @@ namespace TorveNor.ServiceLayer.Services.Notifications
         /// <param name="entityFolderID"></param>
         /// <param name="message"></param>
         [OperationContract]
-        void QueueNotification(AbstractUserContext userContext, string notificationTypeID, string entityID, string entityFolderID, NotificationMessage message, DateTime? sendLater);
+        void QueueNotification(AbstractUserContext userContext, string notificationTypeID, string entityID, string entityFolderID, NotificationMessage message, DateTime? sendLater = null);
 
         /// <summary>
         /// Send a simple notification to a list of users specified via there email addresses

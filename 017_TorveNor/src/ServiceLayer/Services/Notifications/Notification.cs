@@ -61,6 +61,18 @@ namespace TorveNor.ServiceLayer.Services.Notifications
 
         private ORMOneToManyRelationship<NotifyTo> notifyToList = new ORMOneToManyRelationship<NotifyTo>("notification_id", true) { CascadingDelete = true, DeleteOrphans = true };
 
+        public Notification()
+        {
+        }
+
+        /// <summary>
+        /// A new notification rule in the given folder.
+        /// </summary>
+        public Notification(string entityFolderID)
+        {
+            this.EntityFolderID = entityFolderID;
+        }
+
         [DataMember]
         [PropertyHidden]
         [ExcludeInDescription]

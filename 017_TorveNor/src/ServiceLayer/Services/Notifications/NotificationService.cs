@@ -1341,7 +1341,7 @@ namespace TorveNor.ServiceLayer.Services.Notifications
         /// runs.
         /// </summary>
         public void QueueNotification(AbstractUserContext userContext, string notificationTypeID, string entityID,
-            string entityFolderID, NotificationMessage message, DateTime? sendLater)
+            string entityFolderID, NotificationMessage message, DateTime? sendLater = null)
         {
             if (notificationTypeID == null)
                 throw new ArgumentNullException("notificationTypeID");

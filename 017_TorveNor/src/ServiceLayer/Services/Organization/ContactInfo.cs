@@ -1,10 +1,7 @@
 using System.Runtime.Serialization;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.Utilities.Data;
-using EntityPermissions = TorveNor.ServiceLayer.Services.Folder.EntityPermissions;
-using OrmUtility = TorveNor.ServiceLayer.Utilities.OrmUtility;
 using TorveNor.Data.ORMapper;
-using TorveNor.ServiceLayer.Entities;
 using TorveNor.Design.Properties;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Properties.Attributes;

@@ -1,5 +1,4 @@
 using TorveNor.Design.Properties;
-using TorveNor.ServiceLayer.Entities;
 using System.Runtime.Serialization;
 
 namespace TorveNor.ServiceLayer.Services.Organization

@@ -1,5 +1,4 @@
 using TorveNor.Data.ORMapper;
-using TorveNor.ServiceLayer.Actors;
 using TorveNor.ServiceLayer.Utilities;
 using System.ServiceModel;
 using System.Xml.Serialization;

@@ -70,7 +70,7 @@ namespace TorveNor.ServiceLayer.Services.Organization
             AddressForContactEditor.Country = address.Country;
             AddressForContactEditor.County = address.County;
             AddressForContactEditor.IsPreferredAddress = address.IsPrimary;
-            AddressForContactEditor.State = address.State1;
+            AddressForContactEditor.State = address.State;
             AddressForContactEditor.Zip = address.PostalCode;
 
             return AddressForContactEditor;
@@ -91,7 +91,7 @@ namespace TorveNor.ServiceLayer.Services.Organization
             address.County = addressForContactEditor.County;
             address.IsPrimary = addressForContactEditor.IsPreferredAddress;
             address.PostalCode = addressForContactEditor.Zip;
-            address.State1 = addressForContactEditor.State;
+            address.State = addressForContactEditor.State;
             address.TypeOfAddress = addressForContactEditor.AddressLabel;
 
             return address;

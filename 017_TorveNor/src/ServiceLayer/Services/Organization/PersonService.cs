@@ -1,6 +1,5 @@
 using System;
 using TorveNor.Data.ORMapper;
-using TorveNor.Data.SQL;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Design.Properties;
 using System.Linq;

@@ -6,7 +6,6 @@ using System.Reflection;
 using System.ServiceModel;
 using System.Text.RegularExpressions;
 using TorveNor.Data.ORMapper;
-using TorveNor.Data.ORMapper.Mock;
 using TorveNor.ServiceLayer.Services.Portal;
 using TorveNor.Utilities;
 

@@ -6,13 +6,8 @@ using TorveNor.Utilities;
 using System.Xml.Serialization;
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
-using TorveNor.Data.ConfigurationStorage;
-using TorveNor.ServiceLayer.Actors;
-using TorveNor.Events;
-using TorveNor.Design.Randomizer;
 using TorveNor.Utilities.Logging;
 using TorveNor.Design.ConfigurationStorage;
-using StringManager = TorveNor.ServiceLayer.Services.ConfigurationStorage.StringManager;
 using TorveNor.Utilities.Storage;
 
 namespace TorveNor.ServiceLayer.Services.PeerCache

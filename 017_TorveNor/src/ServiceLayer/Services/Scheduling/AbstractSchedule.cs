@@ -222,7 +222,7 @@ namespace TorveNor.ServiceLayer.Services.Scheduling
                         return true;
                 }
             }
-            else if (this.EndType == ScheduleEndType.ByOccurances || this.EndType == ScheduleEndType.AfterOccurances)
+            else if (this.EndType == ScheduleEndType.ByOccurances)
             {
                 if (occurances > this.maxOccurances)
                     return true;

@@ -5,7 +5,6 @@ using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using System.Runtime.Serialization;
-using TorveNor.Data.ORMapper.Expressions;
 using TorveNor.Data.ORMapper;
 using System.ComponentModel;
 using TorveNor.Utilities.validation.Rules;

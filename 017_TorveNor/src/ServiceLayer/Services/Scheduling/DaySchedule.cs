@@ -8,7 +8,6 @@ using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Utilities;
 using System.Linq.Expressions;
 using TorveNor.Design.Properties;
-using TorveNor.Data.ORMapper.Expressions;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 

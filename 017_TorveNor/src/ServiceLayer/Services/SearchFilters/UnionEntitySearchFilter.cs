@@ -8,7 +8,7 @@ namespace TorveNor.ServiceLayer.Services.SearchFilters
     /// </summary>
     public class UnionEntitySearchFilter : CompositeEntitySearchFilter, IEntitySearchFilter
     {
-        public override bool IsAvailableInResults(Data.AbstractEntity entity)
+        public override bool IsAvailableInResults(AbstractEntity entity)
         {
             // Any on an empty filter list is false, so an unfiltered union rejects every entity in
             // memory even though Apply leaves the query unchanged.

@@ -1,6 +1,5 @@
 using System;
 using System.ServiceModel;
-using TorveNor.Utilities.IO;
 
 namespace TorveNor.ServiceLayer.Services.ServerManagement {
     [ServiceContract]

@@ -9,7 +9,6 @@ using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Services.Accounts;
-using TorveNor.ServiceLayer.Services.Data;
 using TorveNor.ServiceLayer.Services.ServerManagement.Sync;
 using TorveNor.ServiceLayer.Utilities;
 
@@ -381,6 +380,33 @@ namespace TorveNor.ServiceLayer.Services.ServerManagement
                 ObjectSynchronizer.SyncObjectToInstance(this.Account, new SyncOptions(this.Account.AccountID, typeof(Account).FullName, SyncType.Add), this.Instance.FolderID);
             }
 
+            ObjectSynchronizer.SyncObjectToInstance(this.GetPermissions(), new SyncOptions(Account.AccountID, typeof(Account).FullName, SyncType.SetPermissions), this.Instance.FolderID);
+        }
+
+        /// <summary>
+        /// Pushes the account, then its permissions, to the instance; used when the account is
+        /// added on the control instance.
+        /// </summary>
+        internal void SyncAccountAdded()
+        {
+            this.SyncMe(true);
+        }
+
+        /// <summary>
+        /// Removes the account from the instance; the join row itself is left to its owner.
+        /// </summary>
+        internal void SyncAccountRemoved()
+        {
+            if (this.Account != null && this.Instance != null)
+                ObjectSynchronizer.SyncObjectToInstance(this.Account, new SyncOptions(this.Account.AccountID, typeof(Account).FullName, SyncType.Remove), this.Instance.FolderID);
+        }
+
+        /// <summary>
+        /// Sends the changed account to the instance, followed by its permissions there.
+        /// </summary>
+        internal void SyncAccountUpdated()
+        {
+            ObjectSynchronizer.SyncObjectToInstance(this.Account, new SyncOptions(this.Account.AccountID, typeof(Account).FullName, SyncType.Update), this.Instance.FolderID);
             ObjectSynchronizer.SyncObjectToInstance(this.GetPermissions(), new SyncOptions(Account.AccountID, typeof(Account).FullName, SyncType.SetPermissions), this.Instance.FolderID);
         }
 

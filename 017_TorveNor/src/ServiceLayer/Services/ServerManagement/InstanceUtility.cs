@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer.Services.Accounts;
-using TorveNor.ServiceLayer.Services.Data;
 using TorveNor.ServiceLayer.Services.Document;
 using TorveNor.ServiceLayer.Services.Email;
 using TorveNor.ServiceLayer.Services.Folder;
@@ -285,7 +284,7 @@ namespace TorveNor.ServiceLayer.Services.ServerManagement
         private static readonly string[] neverSyncingAccounts = {
             "SYSTEM ACCOUNT"
             , "ADMINISTRATOR ACCOUNT"
-            , Decisions.Security.Constants.GUEST_ACCOUNT_ID
+            , Constants.GUEST_ACCOUNT_ID
             , "DESIGNER ACCOUNT"
             , "ALL USER ACCOUNT"
             , "INFRASTRUCTURE ADMIN ACCOUNT"

@@ -331,7 +331,7 @@ namespace TorveNor.ServiceLayer.Services.ServerManagement
 		}
 		private static IUserInstanceCommunicationService GetUserInstanceProxy(string instanceName)
 		{
-			InstanceParameters sip = ControlInstanceCommunicationProxy.GetInstanceParameters (instanceName);
+			InstanceParameters sip = Communication.ControlInstanceCommunicationProxy.GetInstanceParameters (instanceName);
 			// A null result means Control returned no parameters for this name, and no URL can be
 			// built without them.
 			if (sip == null)

@@ -19,7 +19,6 @@ using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Data.ORMapper;
 using TorveNor.Utilities;
 using TorveNor.Utilities.Logging;
-using TorveNor.Data.Database;
 using TorveNor.Utilities.AOP;
 
 namespace TorveNor.ServiceLayer.Services.ServiceManagement

@@ -3,8 +3,6 @@ using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Data.DataTypes;
 
-using TorveNor.Data.ORMapper.Query;
-using TorveNor.Data.ORMapper.Query.LinqConverter;
 using TorveNor.Utilities.Extensions;
 
 namespace TorveNor.ServiceLayer.Services.ServiceManagement

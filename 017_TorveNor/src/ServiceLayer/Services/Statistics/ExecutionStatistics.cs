@@ -1,5 +1,4 @@
 using TorveNor.Data.ORMapper;
-using SelectColumn = TorveNor.ServiceLayer.Services.ConfigurationStorage.SelectColumn;
 using TorveNor.ServiceLayer.Actions.Common;
 using System;
 using System.Runtime.Serialization;

@@ -3,7 +3,6 @@ using TorveNor.ServiceLayer.Services.Document;
 using TorveNor.ServiceLayer.Utilities;
 using Document = TorveNor.ServiceLayer.Services.Document.Document;
 using System.ServiceModel;
-using TorveNor.Data.ORMapper.Query;
 using TorveNor.Data.DataTypes;
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer.Actions;

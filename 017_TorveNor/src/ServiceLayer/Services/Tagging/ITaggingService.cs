@@ -1,7 +1,6 @@
 using System.ServiceModel;
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.Data.ORMapper.Query;
 using TorveNor.Data.DataTypes;
 
 namespace TorveNor.ServiceLayer.Services.Tagging

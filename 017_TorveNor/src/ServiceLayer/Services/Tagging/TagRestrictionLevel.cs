@@ -2,7 +2,6 @@ using System.Drawing.Imaging;
 using System.ServiceModel;
 using TorveNor.ServiceLayer;
 using TorveNor.Data.ORMapper;
-using TorveNor.Data.ORMapper.Expressions;
 using System.Xml.Serialization;
 
 namespace TorveNor.ServiceLayer.Services.Tagging

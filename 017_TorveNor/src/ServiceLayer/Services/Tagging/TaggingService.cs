@@ -6,7 +6,6 @@ using System.Linq;
 using System.ServiceModel;
 using System.ServiceModel.Description;
 using TorveNor.Data.ORMapper;
-using TorveNor.ServiceLayer.DataTypes;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services.ClientEvents;
 using TorveNor.ServiceLayer.Services.Folder;

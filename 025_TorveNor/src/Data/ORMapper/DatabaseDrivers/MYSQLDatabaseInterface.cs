@@ -3,7 +3,6 @@ using MySql.Data.MySqlClient;
 using TorveNor.Data.ORMapper;
 using TorveNor;
 using TorveNor.Data;
-using TorveNor.Data.Database;
 using TorveNor.Data.DataTypes;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ContextData;

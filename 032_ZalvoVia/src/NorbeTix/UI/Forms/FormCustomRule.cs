@@ -69,7 +69,7 @@ namespace NorbeTix.UI.Forms {
 
         [WritableValue]
         [EmptyStringRule]
-        [EnumEditor(SelectStringEditorType.DropDown, true)]
+        [EnumEditor(SelectStringEditorType.DropdownList, true)]
         [PropertyClassification(2, "Validation Source", new string[] { "Validation Setup" })]
         public FormValidationSource ValidationSource {
             get {

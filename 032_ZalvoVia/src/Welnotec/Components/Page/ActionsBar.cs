@@ -156,7 +156,7 @@ namespace Welnotec.Components.Page
         /// </summary>
         [WritableValue]
         [PropertyClassification(-5, "Action Buttons Css Class", new string[] { "View", "Css Classes" })]
-        [SelectStringEditor("CssClassList",SelectStringEditorType.Dropdown, true)]
+        [SelectStringEditor("CssClassList",SelectStringEditorType.DropdownList, true)]
         public string ActionButtonsCssClass
         {
             get { return actionButtonsCssClass; }
@@ -171,7 +171,7 @@ namespace Welnotec.Components.Page
         
         [WritableValue]
         [PropertyClassification(-5, "Menu Css Class", new string[] { "View", "Css Classes" })]
-        [SelectStringEditor("CssClassList",SelectStringEditorType.Dropdown, true)]
+        [SelectStringEditor("CssClassList",SelectStringEditorType.DropdownList, true)]
         public string MenuCssClass
         {
             get { return menuCssClass; }

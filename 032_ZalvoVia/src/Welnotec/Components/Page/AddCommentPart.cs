@@ -20,7 +20,7 @@ namespace Welnotec.Components.Page
 
         [WritableValue]
         [PropertyClassification(-5, "Css Class", new string[] { "View" })]
-        [SelectStringEditor("CssClassList", SelectStringEditorType.Dropdown, true)]
+        [SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList, true)]
         public string CssClass
         {
             get { return cssClass; }

@@ -19,7 +19,7 @@ namespace Welnotec.Components.Page
         private string cssClass;
         [WritableValue]
         [PropertyClassification(-5, "Css Class", new string[] { "View" })]
-        [SelectStringEditor("CssClassList",SelectStringEditorType.Dropdown, true)]
+        [SelectStringEditor("CssClassList",SelectStringEditorType.DropdownList, true)]
         public string CssClass
         {
             get { return cssClass; }

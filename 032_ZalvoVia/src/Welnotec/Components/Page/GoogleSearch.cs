@@ -20,7 +20,7 @@ namespace Welnotec.Components.Page
         /// </summary>
         [WritableValue]
         [PropertyClassificationAttribute(-5, "TextBox Css Class", "View", "Css Classes")]
-        [SelectStringEditorAttribute("CssClassList", SelectStringEditorType.DropDownList, true)]
+        [SelectStringEditorAttribute("CssClassList", SelectStringEditorType.DropdownList, true)]
         public String TextBoxCssClass
         {
             get { return textBoxCssClass; }
@@ -35,7 +35,7 @@ namespace Welnotec.Components.Page
         private String buttonCssClass;
         [WritableValue]
         [PropertyClassificationAttribute(-5, "Button Css Class", "View", "Css Classes")]
-        [SelectStringEditorAttribute("CssClassList", SelectStringEditorType.DropDownList, true)]
+        [SelectStringEditorAttribute("CssClassList", SelectStringEditorType.DropdownList, true)]
         public String ButtonCssClass
         {
             get { return buttonCssClass; }

@@ -62,7 +62,7 @@ namespace Welnotec.Components.Page
         private string cssClass;
         [WritableValue]
         [PropertyClassificationAttribute(-5, "Css Class", "View")]
-        [SelectStringEditorAttribute("CssClassList", SelectStringEditorType.DropDownList, true)]
+        [SelectStringEditorAttribute("CssClassList", SelectStringEditorType.DropdownList, true)]
         public string CssClass
         {
             get { return cssClass; }

@@ -49,7 +49,7 @@ namespace Welnotec.Components.Page
         private String dropDownListCssClass;
         [WritableValue]
         [PropertyClassificationAttribute(-5, "DropDownList Css Class", "View", "Css Classes")]
-        [SelectStringEditorAttribute("CssClassList", SelectStringEditorType.DropDownList, true)]
+        [SelectStringEditorAttribute("CssClassList", SelectStringEditorType.DropdownList, true)]
         public String DropDownListCssClass
         {
             get { return dropDownListCssClass; }
@@ -64,7 +64,7 @@ namespace Welnotec.Components.Page
         private String textBoxCssClass;
         [WritableValue]
         [PropertyClassificationAttribute(-5, "TextBox Css Class", "View", "Css Classes")]
-        [SelectStringEditorAttribute("CssClassList", SelectStringEditorType.DropDownList, true)]
+        [SelectStringEditorAttribute("CssClassList", SelectStringEditorType.DropdownList, true)]
         public String TextBoxCssClass
         {
             get { return textBoxCssClass; }

@@ -54,7 +54,7 @@ namespace Welnotec.Components.Page
         private string cssClass;
         [WritableValue]
         [PropertyClassification(-5, "Css Class", "View")]
-        [SelectStringEditor("CssClassList", SelectStringEditorType.DropDownList, true)]
+        [SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList, true)]
         public string CssClass
         {
             get { return cssClass; }

@@ -27,7 +27,7 @@ namespace Welnotec.Components.Page
         }
 
         [WritableValue]
-        [SelectStringEditor("FilterParts", SelectStringEditorType.Dropdown, true)]
+        [SelectStringEditor("FilterParts", SelectStringEditorType.DropdownList, true)]
         [PropertyClassification(1, "Select Part Name", new string[] {"Date Range Setup"})]
         public string FilterPartName
         {

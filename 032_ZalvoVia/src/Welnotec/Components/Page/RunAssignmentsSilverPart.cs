@@ -142,7 +142,7 @@ namespace Welnotec.Components.Page
         [WritableValue]
         [PropertyHiddenByValue("GetAssignmentIdfromSelectionBus", true, true)]
         [PropertyClassification(-6, "Start Button Css Class", "View", "Css Classes")]
-        [SelectStringEditor("CssClassList", SelectStringEditorType.DropDownList, true)]
+        [SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList, true)]
         public String StartButtonCssClass
         {
             get { return startButtonCssClass; }
@@ -160,7 +160,7 @@ namespace Welnotec.Components.Page
         [WritableValue]
         [PropertyClassification(-6, "Start Button Css Class", "View", "Css Classes")]
         [PropertyHiddenByValue("GetAssignmentIdfromSelectionBus", true, true)]
-        [SelectStringEditor("CssClassList", SelectStringEditorType.DropDownList, true)]
+        [SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList, true)]
         public String NextButtonCssClass
         {
             get { return nextButtonCssClass; }
@@ -177,7 +177,7 @@ namespace Welnotec.Components.Page
         /// </summary>
         [WritableValue]
         [PropertyClassification(-6, "Refresh Link Css Class", "View", "Css Classes")]
-        [SelectStringEditor("CssClassList", SelectStringEditorType.DropDownList, true)]
+        [SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList, true)]
         public String RefreshLinkCssClass
         {
             get { return refreshLinkCssClass; }
@@ -190,7 +190,7 @@ namespace Welnotec.Components.Page
 
         [WritableValue]
         [PropertyClassification(-6, "Flow Container Css Class", "View", "Css Classes")]
-        [SelectStringEditor("CssClassList", SelectStringEditorType.DropDownList, true)]
+        [SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList, true)]
         public String FlowContainerCssClass
         {
             get { return flowContainerCssClass; }

@@ -1,7 +1,7 @@
 using TorveNor.Data.DataTypes;
 using TorveNor.Data.ORMapper;
 using TorveNor.Data.ORMapper.DatabaseDrivers;
-using TorveNor.Data.ORMapper.DynamicORM;
+using static TorveNor.Data.ORMapper.DynamicORM;
 using TorveNor.Design.DataStructure;
 using TorveNor.Design.Report.Service.Attributes;
 using TorveNor.ServiceLayer;

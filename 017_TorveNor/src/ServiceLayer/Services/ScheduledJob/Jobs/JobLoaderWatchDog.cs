@@ -11,7 +11,6 @@ using TorveNor.ServiceLayer.Utilities;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Services.Email;
-using TorveNor.Utilities.Debugging;
 using System.Collections.Concurrent;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor;

@@ -262,7 +262,7 @@ namespace TorveNor.ServiceLayer.Services.ServerManagement.Instances
         void ProxySetContractApplications(AbstractUserContext usercontext, string entityid, string[] answer)
         {
             // Modules are set for the owning customer folder, not for the entity id passed in.
-            ControlInstanceCommunicationProxy.SetContractApplications(usercontext, this.EntityFolderID, answer);
+            Communication.ControlInstanceCommunicationProxy.SetContractApplications(usercontext, this.EntityFolderID, answer);
         }
 
         public override BaseActionType[] GetActions(AbstractUserContext userContext, EntityActionType[] types)
@@ -288,8 +288,8 @@ namespace TorveNor.ServiceLayer.Services.ServerManagement.Instances
                 // Queried each time actions are built, so the checklist reflects the current
                 // state. All modules are listed alphabetically, and the ones already assigned are
                 // preselected.
-                var allApplications = ControlInstanceCommunicationProxy.GetAllApplications();
-                var existingApplications = ControlInstanceCommunicationProxy.GetExistingApplications(this.EntityFolderID);
+                var allApplications = Communication.ControlInstanceCommunicationProxy.GetAllApplications();
+                var existingApplications = Communication.ControlInstanceCommunicationProxy.GetExistingApplications(this.EntityFolderID);
                 actions.Add((new MakeMultiStringSelectionAction("Assign Modules", "Assigns modules to contract", 
                     new InvokeServiceParamMethod<string[]>(ProxySetContractApplications) , 
                      MakeMultiSelectionType.CheckedListBox, 

@@ -147,7 +147,7 @@ namespace TorveNor.ServiceLayer.Services.ServerManagement.Sync
                 return;
 
             // Sent straight to the control instance, with no queue, history record or retry.
-            ControlInstanceCommunicationProxy.SyncObject(data, options);
+            Communication.ControlInstanceCommunicationProxy.SyncObject(data, options);
         }
 
         /// <summary>

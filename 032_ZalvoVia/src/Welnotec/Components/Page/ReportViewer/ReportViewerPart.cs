@@ -726,7 +726,7 @@ namespace Welnotec.Components.Page.ReportViewer
         }
 
         [PropertyClassification(5, "Default View", "View")]
-        [SelectStringEditor("AvailableViewNames", SelectStringEditorType.Dropdown, IgnoreNulls = true, SortValues = false)]
+        [SelectStringEditor("AvailableViewNames", SelectStringEditorType.DropdownList, IgnoreNulls = true, SortValues = false)]
         public string DefaultViewName
         {
             get { return defaultView; }
@@ -848,7 +848,7 @@ namespace Welnotec.Components.Page.ReportViewer
         }
 
         [PropertyClassification(6, "View to Print", "View")]
-        [SelectStringEditor("AvailablePrintViewNames", SelectStringEditorType.Dropdown, IgnoreNulls = true, SortValues = false)]
+        [SelectStringEditor("AvailablePrintViewNames", SelectStringEditorType.DropdownList, IgnoreNulls = true, SortValues = false)]
         public string TabToPrint
         {
             get { return viewToPrint; }
@@ -863,7 +863,7 @@ namespace Welnotec.Components.Page.ReportViewer
         }
 
         [PropertyHidden]
-        [SelectStringEditor(new[] { "Button", "Menu" }, SelectStringEditorType.Dropdown, false, IgnoreNulls = true)]
+        [SelectStringEditor(new[] { "Button", "Menu" }, SelectStringEditorType.DropdownList, false, IgnoreNulls = true)]
         [PropertyClassification(8, "View Switch Mode", "View")]
         public string ViewsChangeMode {
             // Returns the enum member name, so it reads "Buttons" while the editor offers
@@ -2357,7 +2357,7 @@ namespace Welnotec.Components.Page.ReportViewer
         [PropertyHiddenByValue("IsCalendarViewEnabled", false, true)]
         [PropertyClassification(1, "Default View Mode", "View", "Calendar View")]
         [WritableValue]
-        [SelectStringEditor("AvailableCalendarViewNames", SelectStringEditorType.Dropdown, IgnoreNulls = true, SortValues = false)]
+        [SelectStringEditor("AvailableCalendarViewNames", SelectStringEditorType.DropdownList, IgnoreNulls = true, SortValues = false)]
         public string DefaultCalendarViewName
         {
             get

@@ -49,7 +49,7 @@ namespace Welnotec.Designers.Flows.Executioner
         string cssClass;
         [WritableValue]
         [PropertyClassification(-5, "Css Class", new string[] { "View" })]
-        [SelectStringEditor("CssClassList", SelectStringEditorType.Dropdown, true)]
+        [SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList, true)]
         public string CssClass
         {
             get

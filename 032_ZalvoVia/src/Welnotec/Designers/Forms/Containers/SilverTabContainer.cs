@@ -419,7 +419,7 @@ namespace Welnotec.Designers.Forms.Containers
 
     public sealed class DefaultTabEditorAttribute : SelectStringEditorAttribute
     {
-        public DefaultTabEditorAttribute() : base(SelectStringEditorType.DropDown)
+        public DefaultTabEditorAttribute() : base(SelectStringEditorType.DropdownList)
         {
 
         }

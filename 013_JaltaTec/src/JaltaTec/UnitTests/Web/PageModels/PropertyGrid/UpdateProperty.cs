@@ -51,7 +51,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.PropertyGrid
         [DataMember]
         [NullRuleAttribute("Phone should be selected")]
         [PropertyClassificationAttribute(0, "Select Phone",new string[] {"[Settings]"})]
-        [SelectStringEditorAttribute("SmartPhones", TorveNor.Design.Properties.SelectStringEditorType.Dropdown, true)]
+        [SelectStringEditorAttribute("SmartPhones", TorveNor.Design.Properties.SelectStringEditorType.DropdownList, true)]
         public String Phones {
             get { return selectedPhone; }
             // All derived fields are assigned before any notification is raised, so a listener
@@ -461,7 +461,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.PropertyGrid
 
         [DataMember]
         [PropertyClassificationAttribute(new string[] { "Gaming Phones" }, "Phones", 1)]
-        [SelectStringEditorAttribute("GamingPhones", TorveNor.Design.Properties.SelectStringEditorType.Dropdown, true)]
+        [SelectStringEditorAttribute("GamingPhones", TorveNor.Design.Properties.SelectStringEditorType.DropdownList, true)]
         public String GamePhone {
             get { return selectedGamePhone; }
             set
@@ -888,7 +888,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.PropertyGrid
 
         [DataMember]
         [PropertyClassificationAttribute(new string[] { "Mobile Company" }, "Cell Phone", 1)]
-        [SelectStringEditorAttribute("Mobiles", TorveNor.Design.Properties.SelectStringEditorType.Dropdown, true)]
+        [SelectStringEditorAttribute("Mobiles", TorveNor.Design.Properties.SelectStringEditorType.DropdownList, true)]
         public String MobilePhones {
             get { return mobile; }
             // Company is the only field derived from this selection, so it gets the only extra

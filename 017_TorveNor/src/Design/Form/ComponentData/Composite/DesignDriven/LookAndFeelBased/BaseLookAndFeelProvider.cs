@@ -9,6 +9,11 @@ namespace TorveNor.Design.Form.ComponentData.Composite.DesignDriven.LookAndFeelB
     {
         public const string DataCategoryName = "Look And Feel";
 
+        /// <summary>
+        /// Property grid category of the look-and-feel settings of the derived providers.
+        /// </summary>
+        protected const string PROPERTY_CATEGORY_LOOK_AND_FEEL = DataCategoryName;
+
         public BaseLookAndFeelProvider() : base()
         { }
 
