@@ -5,16 +5,16 @@ namespace Aspose.Cells
 {
 	public class Range
 	{
-		private readonly Worksheet worksheet;
-
 		internal Range(Worksheet worksheet, int firstRow, int firstColumn, int rowCount, int columnCount)
 		{
-			this.worksheet = worksheet;
+			Worksheet = worksheet;
 			FirstRow = firstRow;
 			FirstColumn = firstColumn;
 			RowCount = rowCount;
 			ColumnCount = columnCount;
 		}
+
+		public Worksheet Worksheet { get; private set; }
 
 		public int FirstRow { get; private set; }
 
@@ -27,7 +27,7 @@ namespace Aspose.Cells
 		public void Merge()
 		{
 			if (RowCount * ColumnCount > 1)
-				worksheet.Sheet.AddMergedRegion(new CellRangeAddress(FirstRow, FirstRow + RowCount - 1, FirstColumn, FirstColumn + ColumnCount - 1));
+				Worksheet.Sheet.AddMergedRegion(new CellRangeAddress(FirstRow, FirstRow + RowCount - 1, FirstColumn, FirstColumn + ColumnCount - 1));
 		}
 
 		/// <summary>
@@ -39,7 +39,7 @@ namespace Aspose.Cells
 			{
 				for (int c = FirstColumn; c < FirstColumn + ColumnCount; c++)
 				{
-					Cell cell = worksheet.Cells[r, c];
+					Cell cell = Worksheet.Cells[r, c];
 					Style cellStyle = cell.GetStyle();
 					if (flag.FontBold)
 						cellStyle.Font.IsBold = style.Font.IsBold;
@@ -64,7 +64,7 @@ namespace Aspose.Cells
 			for (int r = FirstRow; r < FirstRow + RowCount; r++)
 			{
 				for (int c = FirstColumn; c < FirstColumn + ColumnCount; c++)
-					worksheet.Cells[r, c].SetStyle(style);
+					Worksheet.Cells[r, c].SetStyle(style);
 			}
 		}
 	}

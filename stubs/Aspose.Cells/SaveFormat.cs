@@ -5,6 +5,7 @@ namespace Aspose.Cells
 	{
 		CSV,
 		Html,
+		Pdf,
 		Xlsx,
 		Excel97To2003
 	}

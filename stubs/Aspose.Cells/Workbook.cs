@@ -15,6 +15,7 @@ namespace Aspose.Cells
 		private readonly Dictionary<string, ICellStyle> cellStyles = new Dictionary<string, ICellStyle>();
 		private readonly HeaderFooterPictures headerFooterPictures = new HeaderFooterPictures();
 		private readonly Dictionary<string, Style> namedStyles = new Dictionary<string, Style>();
+		private readonly Dictionary<ISheet, Charts.ChartCollection> charts = new Dictionary<ISheet, Charts.ChartCollection>();
 
 		public Workbook()
 		{
@@ -25,16 +26,25 @@ namespace Aspose.Cells
 
 		public Workbook(Stream stream, LoadOptions loadOptions)
 		{
+			// NPOI may close the stream it reads; the caller's stream stays open for another try.
+			var copy = new MemoryStream();
+			stream.CopyTo(copy);
+			copy.Position = 0;
 			if (loadOptions != null && loadOptions.LoadFormat == LoadFormat.Excel97To2003)
-				Book = new HSSFWorkbook(stream);
+				Book = new HSSFWorkbook(copy);
 			else
-				Book = new XSSFWorkbook(stream);
+				Book = new XSSFWorkbook(copy);
 			Worksheets = new WorksheetCollection(this);
 		}
 
 		internal IWorkbook Book { get; private set; }
 
 		public WorksheetCollection Worksheets { get; private set; }
+
+		public BuiltInDocumentPropertyCollection BuiltInDocumentProperties
+		{
+			get { return new BuiltInDocumentPropertyCollection(this); }
+		}
 
 		/// <summary>
 		/// A new style with the workbook's default formatting.
@@ -96,21 +106,40 @@ namespace Aspose.Cells
 				HtmlWriter.Write(Book, stream);
 				return;
 			}
+			if (saveFormat == SaveFormat.Pdf)
+			{
+				PdfWriter.Write(Book, stream);
+				return;
+			}
 			IWorkbook book = Book;
 			if (saveFormat == SaveFormat.Excel97To2003 && !(book is HSSFWorkbook))
 			{
 				if (!headerFooterPictures.IsEmpty)
 					throw new NotSupportedException("Header and footer pictures are written to xlsx files only.");
+				foreach (var sheetCharts in charts.Values)
+				{
+					if (sheetCharts.Count > 0)
+						throw new NotSupportedException("Charts are written to xlsx files only.");
+				}
 				book = Convert(new HSSFWorkbook());
 			}
 			else if (saveFormat == SaveFormat.Xlsx && !(book is XSSFWorkbook))
 				book = Convert(new XSSFWorkbook());
-			if (saveFormat == SaveFormat.Xlsx && !headerFooterPictures.IsEmpty)
+			bool hasCharts = false;
+			foreach (var sheetCharts in charts.Values)
+				hasCharts |= sheetCharts.Count > 0;
+			if (saveFormat == SaveFormat.Xlsx && (hasCharts || !headerFooterPictures.IsEmpty))
 			{
 				using (var package = new MemoryStream())
 				{
 					book.Write(package, true);
-					headerFooterPictures.WriteTo(package, book);
+					if (!headerFooterPictures.IsEmpty)
+						headerFooterPictures.WriteTo(package, book);
+					if (hasCharts)
+					{
+						using (var document = DocumentFormat.OpenXml.Packaging.SpreadsheetDocument.Open(package, true))
+							Charts.ChartWriter.WriteTo(document, book, charts);
+					}
 					package.Position = 0;
 					package.CopyTo(stream);
 				}
@@ -205,6 +234,17 @@ namespace Aspose.Cells
 		{
 			Book = book;
 			Worksheets = new WorksheetCollection(this);
+		}
+
+		internal Charts.ChartCollection GetCharts(ISheet sheet)
+		{
+			Charts.ChartCollection sheetCharts;
+			if (!charts.TryGetValue(sheet, out sheetCharts))
+			{
+				sheetCharts = new Charts.ChartCollection();
+				charts[sheet] = sheetCharts;
+			}
+			return sheetCharts;
 		}
 
 		internal void SetHeaderFooterPicture(ISheet sheet, bool isFirst, bool isEven, bool isHeader, int section, byte[] data)

@@ -35,6 +35,14 @@ namespace Aspose.Cells
 
 		public PageSetup PageSetup { get; private set; }
 
+		/// <summary>
+		/// The charts of the worksheet; they are kept by the workbook, so every lookup of the sheet sees them.
+		/// </summary>
+		public Charts.ChartCollection Charts
+		{
+			get { return Workbook.GetCharts(Sheet); }
+		}
+
 		public bool IsVisible
 		{
 			get { return !Workbook.Book.IsSheetHidden(Index); }

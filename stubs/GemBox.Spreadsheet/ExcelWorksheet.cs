@@ -14,11 +14,6 @@ namespace GemBox.Spreadsheet
 			Columns = new ExcelColumnCollection(sheet);
 		}
 
-		public string Name
-		{
-			get { return sheet.Name; }
-		}
-
 		public CellRange Cells { get; private set; }
 
 		public ExcelColumnCollection Columns { get; private set; }

@@ -3,8 +3,6 @@ using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Services.Module;
-using TorveNor.ServiceLayer.Services.Resource;
-using TorveNor.ServiceLayer.Services.Security;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities.Data;
 using RalroRel.Security;
@@ -89,7 +87,7 @@ namespace RalroRel
                         System.Threading.Thread.Sleep(TimeSpan.FromSeconds(3));
                     }
                     // Prefer the recorded control-instance error so the real cause is rethrown.
-                    if (Settings.InstanceSettings.Status == InstanceStatus.Error)
+                    if (Settings.InstanceSettings.Status == InstanceStatus.Failed)
                     {
                         if (RenroNix.Instances.Implementations.HostInstance.ControlInstanceError != null)
                         {
@@ -103,7 +101,7 @@ namespace RalroRel
                 }
                 catch (Exception e)
                 {
-                    Settings.InstanceSettings.Status = InstanceStatus.Error;
+                    Settings.InstanceSettings.Status = InstanceStatus.Failed;
                     log.Error(e, "error bootstrapping");
                     throw new Exception("error bootstrapping", e);
                 }

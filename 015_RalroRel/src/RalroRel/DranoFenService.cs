@@ -3,8 +3,6 @@ using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Services.Module;
-using TorveNor.ServiceLayer.Services.Resource;
-using TorveNor.ServiceLayer.Services.Security;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities.Data;
 using RalroRel.Security;

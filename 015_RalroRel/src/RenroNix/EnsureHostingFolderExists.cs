@@ -43,7 +43,7 @@ namespace RenroNix
             // Adds the hosting folder to the root nodes once. The lookup by folder_id stops later
             // boots from adding a second entry.
             var rootFolderOrm = new ORM<RootNodeFolder>();
-            if (!rootFolderOrm.Fetch(new SimpleSelectStatement("root_node_folder", new AndWhereSet(new FieldWhereCondition("folder_id", QueryMatchType.Equals, "HOSTING FOLDER") { FieldConverter = new KeyFieldConverter() })), false, false).Any())
+            if (!rootFolderOrm.Fetch(new SimpleSelectStatement("root_node_folder", new AbstractWhereSet[] { new AndWhereSet(new FieldWhereCondition("folder_id", QueryMatchType.Equals, "HOSTING FOLDER") { FieldConverter = new KeyFieldConverter() }) }, null), false, false).Any())
             {
                 rootFolderOrm.Store(new RootNodeFolder()
                 {
@@ -52,7 +52,7 @@ namespace RenroNix
                     EntityName = "Hosting",
                     EntityFolderID = Constants.ROOT_NODE_FOLDER_ID,
                     FolderIndex = 0,
-                    FolderPosition = FolderPosition.Relative
+                    FolderPosition = FolderPosition.InNormalRootFolders
                 });
             }
         }

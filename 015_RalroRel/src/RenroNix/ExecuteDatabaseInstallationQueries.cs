@@ -5,7 +5,6 @@ using System.Linq;
 using System.Transactions;
 using TorveNor;
 using TorveNor.ServiceLayer;
-using TorveNor.ServiceLayer.Services.Notification;
 using TorveNor.Utilities;
 using RenroNix.Modules;
 

@@ -2,7 +2,6 @@ using TorveNor;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ServiceCatalog;
 using System;
-using TorveNor.ServiceLayer.Runtime;
 
 
 namespace RenroNix

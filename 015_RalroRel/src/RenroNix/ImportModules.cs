@@ -26,7 +26,7 @@ namespace RenroNix
                 ResourcesDirectoriesHelper.ObjectsImporter.StartImport();
             }
 
-            List<string> modulesToSync = ModulesHelper.SortModules(ModulesHelper.GetModulesToSync(InstanceType).ToArray());
+            string[] modulesToSync = ModulesHelper.SortModules(ModulesHelper.GetModulesToSync(InstanceType).ToArray());
 
             foreach (string module in modulesToSync)
             {

@@ -90,6 +90,6 @@ internal class KnownTypesSourceHelper
       FileSize = fileSize,
       ModifiedDate = lastModified
     };
-    new ORM<KnownTypeSource>().Store((object) entity);
+    new ORM<KnownTypeSource>().Store(entity);
   }
 }

@@ -2,7 +2,6 @@ using System;
 using TorveNor;
 using TorveNor.ServiceLayer;
 using TorveNor.Data.ORMapper;
-using TorveNor.ServiceLayer.Runtime;
 using TorveNor.ServiceLayer.Services.ServiceManagement;
 
 namespace RenroNix

@@ -47,7 +47,7 @@ public class StartInstances : IBootInitializable, IInializableOrder
     }
   }
 
-  private Log log = new Log(nameof (BootInitialization));
+  private Log log = new Log("BootInitialization");
 
   public int Ordinal => 9000;
 

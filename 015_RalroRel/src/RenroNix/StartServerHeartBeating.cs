@@ -49,7 +49,7 @@ public class StartServerHeartBeating : IBootInitializable, IInializableOrder
     }
   }
 
-  private Log log = new Log(nameof (BootInitialization));
+  private Log log = new Log("BootInitialization");
 
   public int Ordinal => 540;
 

@@ -83,7 +83,7 @@ public class SyncAndLoadCodeBucketsAssemblies : IBootInitializable, IInializable
     }
   }
 
-  private Log log = new Log(nameof (BootInitialization));
+  private Log log = new Log("BootInitialization");
 
   public int Ordinal => 1500;
 

@@ -36,7 +36,7 @@ public class UpgradeCodeBucketAssemblies : IBootInitializable, IInializableOrder
     }
   }
 
-  private Log log = new Log(nameof (BootInitialization));
+  private Log log = new Log("BootInitialization");
 
   public int Ordinal => 1499;
 

@@ -11,6 +11,20 @@ namespace TorveNor.ServiceLayer
     [DataContract]
     public class InstanceParameters
     {
+        public InstanceParameters()
+        {
+        }
+
+        public InstanceParameters(string appDomainName, string baseDirectory, string databaseConnectString, InstanceType typeOfInstance, string virtualDirectory, int baseEndpointsPort)
+        {
+            AppDomainName = appDomainName;
+            BaseDirectory = baseDirectory;
+            DatabaseConnectString = databaseConnectString;
+            TypeOfInstance = typeOfInstance;
+            VirtualDirectory = virtualDirectory;
+            BaseEndpointsPort = baseEndpointsPort;
+        }
+
         [DataMember]
         public string AppDomainName { get; set; }
 
@@ -70,5 +84,17 @@ namespace TorveNor.ServiceLayer
 
         [DataMember]
         public string TempCompilerDirectory { get; set; }
+
+        [DataMember]
+        public string ServiceDlls { get; set; }
+
+        [DataMember]
+        public string InstanceBaseUrl { get; set; }
+
+        /// <summary>
+        /// First port of the instance's endpoints; -1 when the instance takes none of its own.
+        /// </summary>
+        [DataMember]
+        public int BaseEndpointsPort { get; set; }
     }
 }

@@ -55,7 +55,7 @@ namespace TorveNor.ServiceLayer
             // The first action has no handler. The edit action opens this instance in an editor
             // and runs an empty callback when it finishes.
             return new BaseActionType[]{
-                    new SimpleAction("test", null, null),
+                    new SimpleAction("test", null, (SimpleDelegate)null),
                     new EditObjectAction(typeof(MyExternalCar),"edit me","","edit car",this,delegate() { })
 					
 			};

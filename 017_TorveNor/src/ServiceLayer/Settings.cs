@@ -29,6 +29,7 @@ namespace TorveNor.ServiceLayer
         public string ServiceDLLLocation { get; set; }
         public DataBaseTypeEnum DataBaseType { get; set; }
         public string DatabaseConnectString { get; set; }
+        public string SecondaryDatabaseConnectString { get; set; }
         public bool UseTimeZoneTranslation { get; set; }
         public bool MaintenanceMode { get; set; }
         public bool EnableSingleSignOn { get; set; }
@@ -105,6 +106,20 @@ namespace TorveNor.ServiceLayer
         public int LogSqlStatementsTakingMoreThanSeconds { get; set; }
         public int LogAPICallsTakingMoreThanSeconds { get; set; }
         public int LogFlowStepsTakingMoreThanMilliseconds { get; set; }
+        public long LogFileMaxSize { get; set; } = 10 * 1024 * 1024;
+        public int DuplicateLogMessageTimingInSeconds { get; set; } = 300;
+        public bool WaitForDebugger { get; set; }
+        public bool EnableHttp { get; set; } = true;
+        public bool EnableHttps { get; set; }
+        public bool EnableHttpToHttpsRedirection { get; set; }
+        public string HttpsCertificatePath { get; set; }
+        public string HttpsCertificatePassword { get; set; }
+        public string EnvironmentName { get; set; } = "Production";
+        public bool CaptureAspNetLogs { get; set; }
+        public string HostingConfigurationServerBaseURL { get; set; }
+        public bool RestartStoppedInstances { get; set; }
+        public int ServerHeartBeatIntervalInSeconds { get; set; }
+        public string MSSqlReplicationPublicationName { get; set; }
 
         /// <summary>
         /// ServerType read as the enum; an unset or unknown value is the enum's first value.
@@ -118,6 +133,15 @@ namespace TorveNor.ServiceLayer
         public string GetDatabaseConnectionString()
         {
             return DatabaseConnectString;
+        }
+
+        /// <summary>
+        /// The backup database's connection string; the main one when no backup is set, so a
+        /// server without a backup never switches to one.
+        /// </summary>
+        public string GetSecondaryDatabaseConnectionString()
+        {
+            return string.IsNullOrEmpty(SecondaryDatabaseConnectString) ? DatabaseConnectString : SecondaryDatabaseConnectString;
         }
 
         public int GetHttpEndPointPort()
@@ -162,6 +186,18 @@ namespace TorveNor.ServiceLayer
                 }
                 return settings;
             }
+        }
+
+        /// <summary>
+        /// Drops the settings held in memory and reads Settings.xml again.
+        /// </summary>
+        public static void ReloadSettings()
+        {
+            lock (settingsLock)
+            {
+                settings = null;
+            }
+            GetSettings();
         }
 
         /// <summary>

@@ -68,16 +68,6 @@ namespace Rebex.Mail
 
 		public LinkedResourceCollection Resources { get; private set; }
 
-		public void Load(Stream stream)
-		{
-			Read(MimeMessage.Load(stream));
-		}
-
-		public void Save(Stream stream)
-		{
-			ToMimeMessage().WriteTo(stream);
-		}
-
 		internal static MailMessage FromMimeMessage(MimeMessage mime)
 		{
 			var message = new MailMessage();

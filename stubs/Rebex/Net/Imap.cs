@@ -114,7 +114,7 @@ namespace Rebex.Net
 		{
 			var items = MessageSummaryItems.UniqueId;
 			if ((fields & ImapListFields.Envelope) != 0)
-				items |= MessageSummaryItems.Envelope | MessageSummaryItems.InternalDate | MessageSummaryItems.Size;
+				items |= MessageSummaryItems.Envelope | MessageSummaryItems.InternalDate;
 			return items;
 		}
 	}

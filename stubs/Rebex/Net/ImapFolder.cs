@@ -13,11 +13,6 @@ namespace Rebex.Net
 			this.folder = folder;
 		}
 
-		public string Name
-		{
-			get { return folder.FullName; }
-		}
-
 		public int TotalMessageCount
 		{
 			get { return folder.Count; }

@@ -17,13 +17,14 @@ namespace RalroRel.BootInitializers
     {
         public string Name => "Update Allowed Http Methods for Element Registrations";
         public int Ordinal => 1000;
+        public InitializableHost[] Environments => new[] { InitializableHost.Control, InitializableHost.User, InitializableHost.Unmanaged };
         public InitializablePhase Phase => InitializablePhase.PostServices;
         public Version OnlyRunIfUpgradingFrom => new Version("7.3.0.67560");
 
         public void Initialize()
         {
             // The fetch result is materialized before the loop runs.
-            foreach (var reg in new ORM<ElementRegistration>().Fetch(new FieldWhereCondition("configure_http_methods", QueryMatchType.Equals, true)).ToList())
+            foreach (var reg in new ORM<ElementRegistration>().Fetch(new WhereCondition[] { new FieldWhereCondition("configure_http_methods", QueryMatchType.Equals, true) }).ToList())
             {
                 try
                 {

@@ -16,6 +16,7 @@ namespace RalroRel.BootInitializers
     {
         public string Name => "Update Integration Configuration for Element Registrations";
         public int Ordinal => 900;
+        public InitializableHost[] Environments => new[] { InitializableHost.Control, InitializableHost.User, InitializableHost.Unmanaged };
         public InitializablePhase Phase => InitializablePhase.PostServices;
         public Version OnlyRunIfUpgradingFrom => new Version("7.1.0.67243");
 
@@ -24,10 +25,10 @@ namespace RalroRel.BootInitializers
             // The fetch passes four conditions: allow_restapicalls equal to true, plus
             // integration_type, service_reference_type and service_data_format not equal to true.
             foreach (var reg in new ORM<ElementRegistration>().
-                Fetch(new FieldWhereCondition("allow_restapicalls", QueryMatchType.Equals, true),
-                    new FieldWhereCondition("integration_type", QueryMatchType.NotEqualTo, true),
-                    new FieldWhereCondition("service_reference_type", QueryMatchType.NotEqualTo, true),
-                    new FieldWhereCondition("service_data_format", QueryMatchType.NotEqualTo, true)
+                Fetch(new WhereCondition[] { new FieldWhereCondition("allow_restapicalls", QueryMatchType.Equals, true),
+                    new FieldWhereCondition("integration_type", QueryMatchType.DoesNotEqual, true),
+                    new FieldWhereCondition("service_reference_type", QueryMatchType.DoesNotEqual, true),
+                    new FieldWhereCondition("service_data_format", QueryMatchType.DoesNotEqual, true) }
                 )
                 .ToList())
             {

@@ -1,7 +1,6 @@
 using TorveNor;
 using TorveNor.Data.Utilities;
 using TorveNor.ServiceLayer;
-using TorveNor.ServiceLayer.Data;
 
 namespace RenroNix.BootInitializers
 {

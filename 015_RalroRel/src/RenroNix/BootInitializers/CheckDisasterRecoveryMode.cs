@@ -1,6 +1,6 @@
 using TorveNor;
 using TorveNor.Data.ORMapper.DatabaseDrivers;
-using TorveNor.Data.ORMapper.DynamicORM;
+using static TorveNor.Data.ORMapper.DynamicORM;
 using TorveNor.ServiceLayer;
 using System;
 using System.Data;

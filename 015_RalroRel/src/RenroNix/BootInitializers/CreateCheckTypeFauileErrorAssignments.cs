@@ -1,8 +1,6 @@
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Data.ORMapper.DatabaseDrivers;
-using TorveNor.Data.Messages;
-using TorveNor.ServiceLayer.Services.MessageActions;
 
 namespace RenroNix.BootInitializers
 {

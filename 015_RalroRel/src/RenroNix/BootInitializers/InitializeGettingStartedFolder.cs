@@ -29,12 +29,12 @@ namespace RenroNix.BootInitializers
             if (startupCount <= 1)
             {
                 ORM<RootNodeFolder> rootNodeFolderORM = new ORM<RootNodeFolder>();
-                var gsf = rootNodeFolderORM.Fetch(new SimpleSelectStatement("root_node_folder", new AndWhereSet(
+                var gsf = rootNodeFolderORM.Fetch(new SimpleSelectStatement("root_node_folder", new AbstractWhereSet[] { new AndWhereSet(
                     new FieldWhereCondition("folder_id", QueryMatchType.Equals, GETTING_STARTED_FOLDER)
                     {
                         FieldConverter = new KeyFieldConverter()
                     }
-                )));
+                ) }, null));
 
                 // The existence check keeps a repeated first-boot run from storing a duplicate.
                 if (gsf == null || gsf.Length == 0)
@@ -47,12 +47,13 @@ namespace RenroNix.BootInitializers
                         EntityFolderID = Constants.ROOT_NODE_FOLDER_ID,
                         OverrideName = "Getting Started",
                         FolderIndex = -100,
-                        FolderPosition = FolderPosition.Top
+                        FolderPosition = FolderPosition.AboveNormalRootFolders
                     });
                 }
             }
         }
         public int Ordinal { get { return 20000; } }
+        public InitializableHost[] Environments { get { return new[] { InitializableHost.Control, InitializableHost.User, InitializableHost.Unmanaged }; } }
         public InitializablePhase Phase { get { return InitializablePhase.Application; } }
         public string Name { get { return "Initialize Getting Started"; } }
     }

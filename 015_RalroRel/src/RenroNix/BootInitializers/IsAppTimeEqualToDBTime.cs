@@ -19,5 +19,7 @@ namespace RenroNix.BootInitializers
         }
 
         public int Ordinal => 5000;
+
+        public InitializableHost[] Environments => new[] { InitializableHost.Control, InitializableHost.User, InitializableHost.Unmanaged };
     }
 }

@@ -33,6 +33,8 @@ namespace RenroNix.BootInitializers
 
         public int Ordinal => -1000;
 
+        public InitializableHost[] Environments => new[] { InitializableHost.Control, InitializableHost.User, InitializableHost.Unmanaged };
+
         public InitializablePhase Phase => InitializablePhase.PreApplication;
 
         public string Name => "Move Log Files";

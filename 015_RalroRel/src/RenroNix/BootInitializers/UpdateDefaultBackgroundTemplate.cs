@@ -1,6 +1,5 @@
 using TorveNor.Design;
 using TorveNor.ServiceLayer;
-using TorveNor.ServiceLayer.Services.FormTemplate;
 using TorveNor.ServiceLayer.Services.Theme;
 using TorveNor.ServiceLayer.Utilities;
 using System;

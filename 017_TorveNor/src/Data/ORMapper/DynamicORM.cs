@@ -1397,6 +1397,11 @@ namespace TorveNor.Data.ORMapper
             }
         }
 
+        public IORMEntity[] Fetch(Type T, params WhereCondition[] whereConditions)
+        {
+            return Fetch(T, whereConditions, false, false, false);
+        }
+
         /// <summary>
         /// A single equality condition on the primary key, or on entity_folder_id for folder
         /// entities, is answered from cache or the folder when skipCacheCheck is false. A cache
@@ -1782,7 +1787,7 @@ namespace TorveNor.Data.ORMapper
             }
         }
 
-        public void Delete(Type T, WhereCondition[] conditions)
+        public void Delete(Type T, params WhereCondition[] conditions)
         {
             IORMEntity[] os = Fetch(T, conditions, false, false);
             if (os != null)

@@ -26,7 +26,7 @@ namespace TorveNor.Data.ORMapper
 			this.schemaName = schemaName;
 		}
 
-		public ExecuteStoredProcedureNoReturn(String name, string schemaName, ProcedureParam[] parameters) : this(name, parameters)
+		public ExecuteStoredProcedureNoReturn(String name, string schemaName, params ProcedureParam[] parameters) : this(name, parameters)
 		{
 			this.schemaName = schemaName;
 		}
@@ -37,7 +37,7 @@ namespace TorveNor.Data.ORMapper
 		/// Names are required and must be unique by exact, case-sensitive comparison; a duplicate
 		/// throws before any later parameter is added.
 		/// </summary>
-		public ExecuteStoredProcedureNoReturn(String name, ProcedureParam[] parameters)
+		public ExecuteStoredProcedureNoReturn(String name, params ProcedureParam[] parameters)
 		{
 			if (name == null)
 				throw new ArgumentNullException("name");

@@ -35,7 +35,7 @@ namespace TorveNor.Data.ORMapper
             this.schemaName = schemaName;
         }
 
-        public ExecuteStoredProcedureWithReturn(string name, string schemaName, ProcedureParam[] parameters)
+        public ExecuteStoredProcedureWithReturn(string name, string schemaName, params ProcedureParam[] parameters)
             : this(name, parameters)
         {
             this.schemaName = schemaName;
@@ -111,7 +111,7 @@ namespace TorveNor.Data.ORMapper
         /// </summary>
         /// <param name="name">the name of the procedure in the database</param>
         /// <param name="parameters">parameters of this stored procedure</param>
-        public ExecuteStoredProcedureWithReturn(string name, ProcedureParam[] parameters)
+        public ExecuteStoredProcedureWithReturn(string name, params ProcedureParam[] parameters)
         {
             // An empty name is rejected here too, not only null, and both cases throw
             // ArgumentNullException.

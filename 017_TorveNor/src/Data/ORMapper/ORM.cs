@@ -42,7 +42,7 @@ namespace TorveNor.Data.ORMapper
             Delete(typeof(T), id, forceHardDelete);
         }
 
-        public void Delete(WhereCondition[] conditions)
+        public void Delete(params WhereCondition[] conditions)
         {
             Delete(typeof(T), conditions);
         }
@@ -117,6 +117,22 @@ namespace TorveNor.Data.ORMapper
             bool includeDeleted = false, bool runChecksum = false)
         {
             return (object)base.Fetch(typeof(T), count, field, order, includeDeleted, runChecksum) as T[];
+        }
+
+        public T[] Fetch(params WhereCondition[] whereConditions)
+        {
+            return Fetch(whereConditions, false, false);
+        }
+
+        public T[] Fetch(WhereCondition whereCondition, bool includeDeleted, bool runChecksum = false)
+        {
+            return Fetch(new WhereCondition[] { whereCondition }, includeDeleted, runChecksum);
+        }
+
+        public T[] Fetch(WhereCondition whereCondition, int count, string orderByField,
+            ORMResultOrder order, bool includeDeleted = false, bool runChecksum = false)
+        {
+            return Fetch(new WhereCondition[] { whereCondition }, count, orderByField, order, includeDeleted, runChecksum);
         }
 
         public T[] Fetch(WhereCondition[] whereConditions, int maxCount)

@@ -30,7 +30,7 @@ namespace TorveNor.Data.ORMapper
 		/// <param name="o">The object you are checking.</param>
 		/// <param name="createIfNull">If this is a new object, it will create a primary key, if set to true.</param>
 		/// <returns></returns>
-		public static string GetKeyOnObject(object o, bool createIfNull)
+		public static string GetKeyOnObject(object o, bool createIfNull = false)
 		{
 			// Throws for any object that does not implement IORMEntity, including null.
 			IORMEntity ent = o as IORMEntity;

@@ -128,6 +128,14 @@ namespace TorveNor.Data.ORMapper
             }
         }
 
+        public SimpleSelectStatement(string tableName, params AbstractWhereSet[] whereSets) : this(tableName, whereSets, null)
+        {
+        }
+
+        public SimpleSelectStatement(string tableName, AbstractWhereSet whereSet, List<string> fields) : this(tableName, new AbstractWhereSet[] { whereSet }, fields)
+        {
+        }
+
         public SimpleSelectStatement(string tableName, string schemaName, AbstractWhereSet[] whereSets, List<string> fields)
             :this(tableName,whereSets,fields)
         {

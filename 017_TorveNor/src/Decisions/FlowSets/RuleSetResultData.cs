@@ -223,7 +223,7 @@ namespace Decisions.FlowSets
 
                     // Together with the block below, an intercepted record inside a template
                     // folder gets two "This Instance" actions.
-                    actions.Add(new SimpleAction("This Instance", null, delegate
+                    actions.Add(new SimpleAction("This Instance", null, (SimpleDelegate)delegate
                     {
                         this.RerunRule();
                     })
@@ -237,7 +237,7 @@ namespace Decisions.FlowSets
 
             if (IsInterceptedState && FlowEngineSteps.IsFlowComplete(FlowTrackingId) == BooleanResult.False)
             {
-                actions.Add(new SimpleAction("This Instance", null, delegate
+                actions.Add(new SimpleAction("This Instance", null, (SimpleDelegate)delegate
                 {
                     this.RerunRule();
                 })
@@ -249,7 +249,7 @@ namespace Decisions.FlowSets
             }
 
             // Reruns everything intercepted for this record's rule set id.
-            actions.Add(new SimpleAction("All Intercepted", null, delegate
+            actions.Add(new SimpleAction("All Intercepted", null, (SimpleDelegate)delegate
             {
                 RuleSetUtility.RerunInterceptRules(this.ruleSetId, null);
             })

@@ -18,7 +18,7 @@ namespace Decisions.FlowSets
         {
             List<AbstractFolder> actions = new List<AbstractFolder>();
             actions.AddRange(base.GetFolderActions(folder, proposedActions, types).Where(a => a is NavigateToFolderAction).ToArray());
-            actions.Add(new SimpleAction("Run All", null, delegate
+            actions.Add(new SimpleAction("Run All", null, (SimpleDelegate)delegate
             {
                 // Passes the folder id where the record action passes a rule set id, so
                 // RerunInterceptRules receives a folder id here.

@@ -201,7 +201,7 @@ namespace TorveNor.Design.Flow
             string message = "Forms are not constrained to the Outputs of the Design Pattern. All Data captured will be available in the Flow.";
             return new List<ValidationIssue>(base.RunFormValidation(surface, includeComponentValidations))
             {
-                new ValidationIssue(surface, message, "", BreakLevel.Warning, propertyPath: nameof(FormSurface.InputDataDefinitions))
+                new ValidationIssue(surface, message, "", BreakLevel.Warning, nameof(FormSurface.InputDataDefinitions))
             }
             .ToArray();
         }

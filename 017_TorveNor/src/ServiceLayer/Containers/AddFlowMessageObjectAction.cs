@@ -38,7 +38,7 @@ namespace TorveNor.ServiceLayer.Containers
         {
             // Cancelled edits queue nothing. On save, any missing provider or wrong type skips
             // queuing silently; only a refused AddMessage raises an error to the user.
-            if (args.Result == Design.Properties.ContextProviderEditCompleteResult.Save)
+            if (args.Result == Design.Properties.EditCompleteType.Saved)
             {
                 var compositeSender = sender as Design.Properties.CompositeContextProvider;
                 if (compositeSender != null)

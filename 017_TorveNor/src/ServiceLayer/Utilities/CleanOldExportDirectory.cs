@@ -16,7 +16,7 @@ namespace TorveNor.ServiceLayer.Utilities
     /// Deletes the base Export directory at initialization. A failure is only logged, so startup
     /// carries on.
     /// </summary>
-    internal class CleanOldExportDirectory : TorveNor.IInitializable
+    internal class CleanOldExportDirectory : TorveNor.ServiceLayer.IInitializable
     {
         public void Initialize()
         {

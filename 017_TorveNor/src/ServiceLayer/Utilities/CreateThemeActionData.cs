@@ -11,7 +11,7 @@ using TorveNor.ServiceLayer.Services.Document;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.Theme;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.Utilities.Extenders;
+using static TorveNor.Utilities.Extenders;
 using TorveNor.Utilities.validation.Rules;
 using System.IO;
 using System.Runtime.Serialization.Json;

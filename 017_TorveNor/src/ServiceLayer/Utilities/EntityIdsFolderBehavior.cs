@@ -5,7 +5,6 @@ using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Services;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.Utilities;
-using TorveNor.Utilities.Extenders;
 
 namespace TorveNor.ServiceLayer.Utilities
 {

@@ -13,7 +13,6 @@ using TorveNor.ServiceLayer.Services.Portal;
 using TorveNor.ServiceLayer.Services.Organization;
 using TorveNor.ServiceLayer.Services.ServerManagement;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.Utilities.Extenders;
 using TorveNor.Utilities;
 using System.Collections.Generic;
 using System.Security.Cryptography;

@@ -380,7 +380,7 @@ namespace TorveNor.ServiceLayer.Utilities
             string sessionId = id.Substring(0, id.IndexOf("_", StringComparison.Ordinal));
             string entityId = id.Substring(id.IndexOf("_", StringComparison.Ordinal) + 1);
 
-            return ImportExportSteps.GetImportSessionEntities(sessionId).FirstOrDefault(e => e.DescriptionInfo.ExportDescription.Id == entityId) ?? new NamedNullEntity("Entity Not Found");
+            return (IPlatformEntity)ImportExportSteps.GetImportSessionEntities(sessionId).FirstOrDefault(e => e.DescriptionInfo.ExportDescription.Id == entityId) ?? new NamedNullEntity("Entity Not Found");
         }
 
         public void Initialize()
@@ -397,7 +397,7 @@ namespace TorveNor.ServiceLayer.Utilities
             string sessionId = id.Substring(0, id.IndexOf("_", StringComparison.Ordinal));
             string entityId = id.Substring(id.IndexOf("_", StringComparison.Ordinal) + 1);
 
-            return ImportExportSteps.GetImportSessionEntities(sessionId).FirstOrDefault(e => e.DescriptionInfo.ExportDescription.Id == entityId) ?? new NamedNullEntity("Entity Not Found");
+            return (IPlatformEntity)ImportExportSteps.GetImportSessionEntities(sessionId).FirstOrDefault(e => e.DescriptionInfo.ExportDescription.Id == entityId) ?? new NamedNullEntity("Entity Not Found");
         }
 
         public void Initialize()

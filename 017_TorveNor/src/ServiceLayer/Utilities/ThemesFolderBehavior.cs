@@ -9,7 +9,7 @@ using TorveNor.ServiceLayer.Services.Document;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.Theme;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.Utilities.Extenders;
+using static TorveNor.Utilities.Extenders;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -49,7 +49,7 @@ namespace TorveNor.Utilities.Data
 
 			if(descriptionType == DataDescriptionType.Read)
 			{
-				list.Add(new DataDescription(typeof(int), Property_Read_Count, false, false, true));
+				list.Add(new DataDescription(new QuameVex(typeof(int)), Property_Read_Count, false, false, true));
 				list.Add(new DataDescription(elementType, Property_Read_First, false, false, true));
 				list.Add(new DataDescription(elementType, Property_Read_Last, false, false, true));
 

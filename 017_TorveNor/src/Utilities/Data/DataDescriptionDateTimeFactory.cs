@@ -54,21 +54,21 @@ namespace TorveNor.Utilities.Data
             if (descriptionType == DataDescriptionType.Read)
             {
                 // Sealed, so the designer offers no further drilling into these derived dates.
-                list.Add(new DataDescription(typeof(DateTime), FIRST_OF_MONTH_NAME, false, false, false){IsSealed = true});
-                list.Add(new DataDescription(typeof(DateTime), FIRST_OF_YEAR_NAME, false, false, false){IsSealed = true});
-                list.Add(new DataDescription(typeof(TimeSpan), Property_TimeOfDay, false, false, false));
-                list.Add(new DataDescription(typeof(DayOfWeek), Property_DayOfWeek, false, false, false));
-                list.Add(new DataDescription(typeof(DateTime), Property_Date, false, false, false));
-                list.Add(new DataDescription(typeof(int), Property_DayOfYear, false, false, false));
-                list.Add(new DataDescription(typeof(int), Property_Year, false, false, false));
-                list.Add(new DataDescription(typeof(int), Property_Month, false, false, false));
-                list.Add(new DataDescription(typeof(int), Property_Day, false, false, false));
-                list.Add(new DataDescription(typeof(int), Property_Hour, false, false, false));
-                list.Add(new DataDescription(typeof(int), Property_Minute, false, false, false));
-                list.Add(new DataDescription(typeof(int), Property_Second, false, false, false));
-                list.Add(new DataDescription(typeof(int), Property_Millisecond, false, false, false));
-                list.Add(new DataDescription(typeof(long), Property_Ticks, false, false, false));
-                list.Add(new DataDescription(typeof(DefaultDateTimeFormatProperty), Property_Formatting, false, false, false));
+                list.Add(new DataDescription(typeof(DateTime), FIRST_OF_MONTH_NAME, false){IsSealed = true});
+                list.Add(new DataDescription(typeof(DateTime), FIRST_OF_YEAR_NAME, false){IsSealed = true});
+                list.Add(new DataDescription(typeof(TimeSpan), Property_TimeOfDay, false));
+                list.Add(new DataDescription(typeof(DayOfWeek), Property_DayOfWeek, false));
+                list.Add(new DataDescription(typeof(DateTime), Property_Date, false));
+                list.Add(new DataDescription(typeof(int), Property_DayOfYear, false));
+                list.Add(new DataDescription(typeof(int), Property_Year, false));
+                list.Add(new DataDescription(typeof(int), Property_Month, false));
+                list.Add(new DataDescription(typeof(int), Property_Day, false));
+                list.Add(new DataDescription(typeof(int), Property_Hour, false));
+                list.Add(new DataDescription(typeof(int), Property_Minute, false));
+                list.Add(new DataDescription(typeof(int), Property_Second, false));
+                list.Add(new DataDescription(typeof(int), Property_Millisecond, false));
+                list.Add(new DataDescription(typeof(long), Property_Ticks, false));
+                list.Add(new DataDescription(typeof(DefaultDateTimeFormatProperty), Property_Formatting, false));
             }
 
             return list.ToArray();

@@ -57,7 +57,7 @@ namespace TorveNor.Utilities.Data
 
             if (descriptionType == DataDescriptionType.Read)
             {
-                descriptions.Add(new DataDescription(typeof(int), Property_Read_Count, false, false, true));
+                descriptions.Add(new DataDescription(new QuameVex(typeof(int)), Property_Read_Count, false, false, true));
                 descriptions.Add(new DataDescription(this.elementType, Property_Read_First, false, false, true));
                 descriptions.Add(new DataDescription(this.elementType, Property_Read_Last, false, false, true));
                 // Only this description is marked as a list, because it returns an array of the

@@ -53,10 +53,10 @@ namespace TorveNor.Utilities.Data
 			// passes the check above but returns an empty array.
 			if(descriptionType == DataDescriptionType.Read)
 			{
-				list.Add(new DataDescription(typeof(string), Property_Unformatted, false, false, false));
-			    list.Add(new DataDescription(typeof(DefaultNumberFormatProperty), Property_DefaultFormat, false, false, false));
-			    list.Add(new DataDescription(typeof(CurrencyNumberFormatProperty), Property_Currency, false, false, false));
-			    list.Add(new DataDescription(typeof(PercentNumberFormatProperty), Property_Percent, false, false, false));
+				list.Add(new DataDescription(typeof(string), Property_Unformatted, false));
+			    list.Add(new DataDescription(typeof(DefaultNumberFormatProperty), Property_DefaultFormat, false));
+			    list.Add(new DataDescription(typeof(CurrencyNumberFormatProperty), Property_Currency, false));
+			    list.Add(new DataDescription(typeof(PercentNumberFormatProperty), Property_Percent, false));
 			}
 			return list.ToArray();
 		}

@@ -44,17 +44,17 @@ namespace TorveNor.Utilities.Data
 			// Only an exact Read request lists members; combined flags get an empty array.
 			if(descriptionType == DataDescriptionType.Read)
 			{
-				list.Add(new DataDescription(typeof(int), Property_Days, false, false, false));
-				list.Add(new DataDescription(typeof(int), Property_Hours, false, false, false));
-				list.Add(new DataDescription(typeof(int), Property_Minutes, false, false, false));
-				list.Add(new DataDescription(typeof(int), Property_Seconds, false, false, false));
-				list.Add(new DataDescription(typeof(int), Property_Milliseconds, false, false, false));
-				list.Add(new DataDescription(typeof(long), Property_Ticks, false, false, false));
-				list.Add(new DataDescription(typeof(double), Property_TotalDays, false, false, false));
-				list.Add(new DataDescription(typeof(double), Property_TotalHours, false, false, false));
-				list.Add(new DataDescription(typeof(double), Property_TotalMinutes, false, false, false));
-				list.Add(new DataDescription(typeof(double), Property_TotalSeconds, false, false, false));
-				list.Add(new DataDescription(typeof(double), Property_TotalMilliseconds, false, false, false));
+				list.Add(new DataDescription(typeof(int), Property_Days, false));
+				list.Add(new DataDescription(typeof(int), Property_Hours, false));
+				list.Add(new DataDescription(typeof(int), Property_Minutes, false));
+				list.Add(new DataDescription(typeof(int), Property_Seconds, false));
+				list.Add(new DataDescription(typeof(int), Property_Milliseconds, false));
+				list.Add(new DataDescription(typeof(long), Property_Ticks, false));
+				list.Add(new DataDescription(typeof(double), Property_TotalDays, false));
+				list.Add(new DataDescription(typeof(double), Property_TotalHours, false));
+				list.Add(new DataDescription(typeof(double), Property_TotalMinutes, false));
+				list.Add(new DataDescription(typeof(double), Property_TotalSeconds, false));
+				list.Add(new DataDescription(typeof(double), Property_TotalMilliseconds, false));
 			}
 
 			return list.ToArray();

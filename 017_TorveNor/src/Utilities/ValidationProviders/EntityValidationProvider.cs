@@ -103,7 +103,7 @@ namespace TorveNor.Utilities.ValidationProviders
                     }
                     try
                     {
-                        var rr = RuleExecutionService.Instance.RunRuleWithData(new SystemUserContext(), reg.ComponentRegistrationId, new DataPair("Entity", o));
+                        var rr = RuleExecutionService.Instance.RunRuleWithData(new SystemUserContext(), reg.ComponentRegistrationId, new DataPair[] { new DataPair("Entity", o) });
                         if (rr.Name == "result" && rr.OutputValue != null)
                         {
                             bool isValid;
@@ -140,7 +140,7 @@ namespace TorveNor.Utilities.ValidationProviders
                 try
                 {
 
-                    var rr = RuleExecutionService.Instance.RunRuleWithData(new SystemUserContext(), reg.ComponentRegistrationId, new DataPair("Entity", o));
+                    var rr = RuleExecutionService.Instance.RunRuleWithData(new SystemUserContext(), reg.ComponentRegistrationId, new DataPair[] { new DataPair("Entity", o) });
                     // The exact runtime type must be ValidationIssue[]; a list or any other
                     // collection of issues is ignored.
                     if (rr.Name == "result" && rr.OutputValue != null && rr.OutputValue.GetType() == typeof(ValidationIssue[]))

@@ -225,7 +225,7 @@ namespace Welnotec.Components
             // fatal issue.
             if(string.IsNullOrEmpty(DataName))
             {
-                issues.Add(new ValidationIssue(this, "DataName is required", priority: BreakLevel.Fatal, regardingProperty: "DataName"));
+                issues.Add(new ValidationIssue(this, "DataName is required", null, BreakLevel.Fatal, "DataName"));
 
             }
             return issues.ToArray();

@@ -912,19 +912,19 @@ namespace Welnotec.Components
                 && selectedFile != null
                 && selectedFile.Size / 1024 > this.MaxFileSize)
                 output.Add(new ValidationIssue(this, TranslationServiceHelper.GetMyTranslatedText("File size is greater than MaxFileSize", false),
-                    breakLevel: BreakLevel.Fatal));
+                    null, BreakLevel.Fatal));
 
             // Empty-content checks run only when some outcome requires the file and a file was
             // chosen; a missing selection is left to the required-field handling.
             if (this.RequiredOnOutputs != null && this.RequiredOnOutputs.Length != 0 && selectedFile != null)
             {
                 if (selectedFile.Data == null)
-                    output.Add(new ValidationIssue(this, string.Format(TranslationServiceHelper.GetMyTranslatedText("{0} is not found.", false), selectedFile.FileName), breakLevel: BreakLevel.Fatal));
+                    output.Add(new ValidationIssue(this, string.Format(TranslationServiceHelper.GetMyTranslatedText("{0} is not found.", false), selectedFile.FileName), null, BreakLevel.Fatal));
                 else
                 {
                     // Contents is read without a null check once Data is present.
                     if (selectedFile.Data.Contents.Length == 0)
-                        output.Add(new ValidationIssue(this, string.Format(TranslationServiceHelper.GetMyTranslatedText("{0} cannot be empty.", false), selectedFile.FileName), breakLevel: BreakLevel.Fatal));
+                        output.Add(new ValidationIssue(this, string.Format(TranslationServiceHelper.GetMyTranslatedText("{0} cannot be empty.", false), selectedFile.FileName), null, BreakLevel.Fatal));
                 }
             }
 
@@ -936,22 +936,22 @@ namespace Welnotec.Components
             List<ValidationIssue> output = new List<ValidationIssue>(base.GetValidationIssues() ?? new ValidationIssue[0]);
             // DataName is needed because produced data is keyed by it.
             if (string.IsNullOrEmpty(this.DataName))
-                output.Add(new ValidationIssue(this, "DataName is required", breakLevel: BreakLevel.Fatal, configurationProperty: "DataName"));
+                output.Add(new ValidationIssue(this, "DataName is required", null, BreakLevel.Fatal, "DataName"));
             if (ArrayUtilities.IsEmpty(OutcomePaths))
-                output.Add(new ValidationIssue(OutcomePaths, "No Outcome paths to select", breakLevel: BreakLevel.Fatal, configurationProperty: "OutcomePathsWithOutcomeType"));
+                output.Add(new ValidationIssue(OutcomePaths, "No Outcome paths to select", null, BreakLevel.Fatal, "OutcomePathsWithOutcomeType"));
             else
             {
                 // A control that feeds no outcome would never deliver the file.
                 if (ArrayUtilities.IsEmpty(RequiredOnOutputs) && ArrayUtilities.IsEmpty(OptionalOnOutputs))
-                    output.Add(new ValidationIssue(RequiredOnOutputs, "You have to select at least one path as Required or Optional.", breakLevel: BreakLevel.Fatal, configurationProperty: "OutcomePathsWithOutcomeType"));
+                    output.Add(new ValidationIssue(RequiredOnOutputs, "You have to select at least one path as Required or Optional.", null, BreakLevel.Fatal, "OutcomePathsWithOutcomeType"));
             }
             // 15 * 1024 = 15,360 KB, the 15 MB that the warning text names; only a warning, so the
             // design still saves.
             if (this.OutputType != FileOutputType.FileReference && this.MaxFileSize > 15 * 1024)
-                output.Add(new ValidationIssue(MaxFileSize, "Default installs only accept files smaller than 15 MB. Please use FileReference.", breakLevel: BreakLevel.Warning, configurationProperty: "MaxFileSize"));
+                output.Add(new ValidationIssue(MaxFileSize, "Default installs only accept files smaller than 15 MB. Please use FileReference.", null, BreakLevel.Warning, "MaxFileSize"));
             // With the extension filter on, an empty list would reject every file.
             if (this.SpecifyAllowedExtensions && (ArrayUtilities.IsEmpty(this.AllowedExtensions)))
-                output.Add(new ValidationIssue(this, "At least one extension must be specified.", breakLevel: BreakLevel.Fatal, configurationProperty: "AllowedExtensions"));
+                output.Add(new ValidationIssue(this, "At least one extension must be specified.", null, BreakLevel.Fatal, "AllowedExtensions"));
 
             return output.ToArray();
         }

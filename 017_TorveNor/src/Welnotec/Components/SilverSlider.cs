@@ -309,14 +309,14 @@ namespace Welnotec.Components
                 // When Min equals Max, both this check and the next one fire, so Min 5 and Max 5
                 // report two fatal issues, one on each property.
                 if (this.Min >= this.Max)
-                    issues.Add(new ValidationIssue(this.Min, "Min cannot be greater than or equal to Max", breakLevel: BreakLevel.Fatal, propertyName: nameof(this.Min)));
+                    issues.Add(new ValidationIssue(this.Min, "Min cannot be greater than or equal to Max", null, BreakLevel.Fatal, nameof(this.Min)));
 
                 if (this.Max <= this.Min)
-                    issues.Add(new ValidationIssue(this.Max, "Max cannot be less than or equal to Min", breakLevel: BreakLevel.Fatal, propertyName: nameof(this.Max)));
+                    issues.Add(new ValidationIssue(this.Max, "Max cannot be less than or equal to Min", null, BreakLevel.Fatal, nameof(this.Max)));
 
                 // The range is inclusive: with Min 0 and Max 99, both 0 and 99 pass and 100 fails.
                 if (Convert.ToDouble(this.DefaultValue) > this.Max || Convert.ToDouble(this.DefaultValue) < this.Min)
-                    issues.Add(new ValidationIssue(this.DefaultValue, "Value must be in range of Min and Max", breakLevel: BreakLevel.Fatal, propertyName: nameof(this.DefaultValue)));
+                    issues.Add(new ValidationIssue(this.DefaultValue, "Value must be in range of Min and Max", null, BreakLevel.Fatal, nameof(this.DefaultValue)));
             }
             else
             {
@@ -326,7 +326,7 @@ namespace Welnotec.Components
                 if (staticInput == false)
                 {
                     if (string.IsNullOrEmpty(this.scaleTextsDataName) && this.IsDataNameRequired)
-                        issues.Add(new ValidationIssue(this.scaleTextsDataName, "Scale Texts Data Name cannot be empty", breakLevel: BreakLevel.Fatal, propertyName: nameof(this.ScaleTextsDataName)));
+                        issues.Add(new ValidationIssue(this.scaleTextsDataName, "Scale Texts Data Name cannot be empty", null, BreakLevel.Fatal, nameof(this.ScaleTextsDataName)));
                 }
             }
 

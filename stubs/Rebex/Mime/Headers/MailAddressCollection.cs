@@ -6,15 +6,6 @@ namespace Rebex.Mime.Headers
 {
 	public class MailAddressCollection : List<MailAddress>
 	{
-		public MailAddressCollection()
-		{
-		}
-
-		public MailAddressCollection(string addresses)
-		{
-			Add(addresses);
-		}
-
 		/// <summary>
 		/// Adds every address of a comma or semicolon separated list.
 		/// </summary>
@@ -40,11 +31,6 @@ namespace Rebex.Mime.Headers
 			if (address != null)
 				collection.Add(address);
 			return collection;
-		}
-
-		public static implicit operator MailAddressCollection(string addresses)
-		{
-			return new MailAddressCollection(addresses);
 		}
 
 		internal void CopyTo(InternetAddressList list)

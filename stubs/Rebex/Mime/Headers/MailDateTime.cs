@@ -17,11 +17,6 @@ namespace Rebex.Mime.Headers
 			get { return value.UtcDateTime; }
 		}
 
-		public DateTime LocalTime
-		{
-			get { return value.LocalDateTime; }
-		}
-
 		public override string ToString()
 		{
 			return value.ToString("r");

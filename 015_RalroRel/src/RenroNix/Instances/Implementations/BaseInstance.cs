@@ -1,10 +1,8 @@
 using TorveNor;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.BuildVersion;
-using TorveNor.ServiceLayer.Services.MiniProfiler;
 using TorveNor.ServiceLayer.Utilities;
 using static TorveNor.ServiceLayer.Settings;
-using TorveNor.ServiceLayer.Utilities.Security;
 using TorveNor.Utilities;
 using TorveNor.Utilities.Profiler;
 using System;

@@ -20,6 +20,7 @@ using TorveNor.Design.Report.Service.Utils;
 using TorveNor.Design.Report.Service.Comunication;
 using TorveNor.Design.Report.OutputTemplate;
 using TorveNor.ServiceLayer.Utilities;
+using TorveNor.ServiceLayer.Services.Theme;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.Flow.CoreSteps.StandardSteps;
 using TorveNor.Design.ConfigurationStorage;
@@ -222,12 +223,12 @@ namespace TorveNor.Design.Report.Service
 
                         if (reportColors != null)
                         {
-                            if (reportColors.Foreground != null && reportColors.Foreground.Type == ColorValueType.Color)
+                            if (reportColors.Foreground != null && reportColors.Foreground.Type == ThemeGradientType.SolidColor)
                             {
                                 foregroundColor = reportColors.Foreground;
                             }
 
-                            if (reportColors.Background != null && reportColors.Background.Type == ColorValueType.Color)
+                            if (reportColors.Background != null && reportColors.Background.Type == ThemeGradientType.SolidColor)
                             {
                                 backgroundColor = reportColors.Background;
                             }
@@ -244,12 +245,12 @@ namespace TorveNor.Design.Report.Service
 
                         if (reportColors != null)
                         {
-                            if (reportColors.Foreground != null && reportColors.Foreground.Type == ColorValueType.Color)
+                            if (reportColors.Foreground != null && reportColors.Foreground.Type == ThemeGradientType.SolidColor)
                             {
                                 foregroundColor = reportColors.Foreground;
                             }
 
-                            if (reportColors.Background != null && reportColors.Background.Type == ColorValueType.Color)
+                            if (reportColors.Background != null && reportColors.Background.Type == ThemeGradientType.SolidColor)
                             {
                                 backgroundColor = reportColors.Background;
                             }
@@ -650,12 +651,12 @@ namespace TorveNor.Design.Report.Service
 
                         if (reportColors != null)
                         {
-                            if (reportColors.Foreground != null && reportColors.Foreground.Type == ColorValueType.Color)
+                            if (reportColors.Foreground != null && reportColors.Foreground.Type == ThemeGradientType.SolidColor)
                             {
                                 foregroundColor = reportColors.Foreground;
                             }
 
-                            if (reportColors.Background != null && reportColors.Background.Type == ColorValueType.Color)
+                            if (reportColors.Background != null && reportColors.Background.Type == ThemeGradientType.SolidColor)
                             {
                                 backgroundColor = reportColors.Background;
                             }
@@ -671,12 +672,12 @@ namespace TorveNor.Design.Report.Service
 
                         if (reportColors != null)
                         {
-                            if (reportColors.Foreground != null && reportColors.Foreground.Type == ColorValueType.Color)
+                            if (reportColors.Foreground != null && reportColors.Foreground.Type == ThemeGradientType.SolidColor)
                             {
                                 foregroundColor = reportColors.Foreground;
                             }
 
-                            if (reportColors.Background != null && reportColors.Background.Type == ColorValueType.Color)
+                            if (reportColors.Background != null && reportColors.Background.Type == ThemeGradientType.SolidColor)
                             {
                                 backgroundColor = reportColors.Background;
                             }

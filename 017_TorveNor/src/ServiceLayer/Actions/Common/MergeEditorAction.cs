@@ -112,7 +112,7 @@ namespace TorveNor.ServiceLayer.Actions.Common
 		{
 			// Issues are read before checking the result so a cancelled edit still queries them.
 			ValidationIssue[] issueArray = sender.GetInvalidReasons();
-			if (args.Result == PropertyEditResult.OK && setMergeEditorEditedValue != null)
+			if (args.Result == EditCompleteType.Saved && setMergeEditorEditedValue != null)
 			{
 				// Warnings do not block saving; any Fatal issue suppresses the callback silently.
 				if(issueArray == null || issueArray.All(issue => issue.Level != BreakLevel.Fatal))

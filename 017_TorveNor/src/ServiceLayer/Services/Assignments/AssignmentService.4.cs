@@ -425,7 +425,7 @@ namespace TorveNor.ServiceLayer.Services.Assignments{
 			sqlstatement.NoLock = true;
 
 			sqlstatement.JoinList.Add(new CompositeSelectStatement.JoinDefinition(
-				CompositeSelectStatement.JoinType.Inner,
+				CompositeSelectStatement.JoinType.InnerJoin,
 				new CompositeSelectStatement.TableDefinition("assigned_to_group", "assigngroup"),
 				new AndWhereSet(
 					new FieldToFieldWhereCondition("assign.assignment_id", "assigngroup.assignment_id", QueryMatchType.Equals))));

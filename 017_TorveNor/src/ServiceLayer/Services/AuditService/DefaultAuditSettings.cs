@@ -77,7 +77,7 @@ namespace TorveNor.ServiceLayer.Services.AuditService
         }
         [DataMember]
         [PropertyClassification(1, "Types To Audit", "Data Auditing")]
-        [PropertyHiddenByValue("EnableAuditing", false, IsHidden = true)]
+        [PropertyHiddenByValue("EnableAuditing", false, true)]
         public AuditSettingsType[] TypesToAudit
         {
             get { return this.typeArchiveSettings.Items; }

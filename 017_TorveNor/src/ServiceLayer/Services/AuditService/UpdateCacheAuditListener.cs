@@ -19,7 +19,7 @@ namespace TorveNor.ServiceLayer.Services.AuditService
                 return;
 
             // Other change types touch no cache and send no cluster notice.
-            if (type == ChangeType.Deleted || type == ChangeType.Added ||
+            if (type == ChangeType.Deleted || type == ChangeType.Inserted ||
                 type == ChangeType.Updated || type == ChangeType.Merge)
             {
                 if (type == ChangeType.Deleted)

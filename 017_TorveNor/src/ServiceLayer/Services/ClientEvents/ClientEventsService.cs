@@ -206,7 +206,7 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
 
         internal static void RegisterSessionInternal(AbstractUserContext userContext, String clientEventsSessionId)
         {
-            log.Debug(message: "Registering session {0}", args: clientEventsSessionId);
+            log.Debug(message: "Registering session {0}", arguments: clientEventsSessionId);
             if (!ValidateContext(context: userContext))
             {
                 return;
@@ -219,14 +219,14 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
             Account account = userContext.GetAccount();
             if (session == null || session.UserId != account.AccountID)
             {
-                log.Debug(message: "Registering account {0} to session {1}", args: new object[] { account.AccountID, clientEventsSessionId });
+                log.Debug(message: "Registering account {0} to session {1}", arguments: new object[] { account.AccountID, clientEventsSessionId });
                 registeredSessions[key: clientEventsSessionId] = new ClientEventSession(userId: account.AccountID, id: clientEventsSessionId);
             }
         }
 
         public void UnRegisterSession(AbstractUserContext userContext, String clientEventsSessionId)
         {
-            log.Debug(message: "Unregister session {0}", args: clientEventsSessionId);
+            log.Debug(message: "Unregister session {0}", arguments: clientEventsSessionId);
             if (!ValidateContext(context: userContext))
             {
                 return;
@@ -249,7 +249,7 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
 
         public void RegisterForEvents(AbstractUserContext userContext, String clientEventsSessionId, string[] eventIDs)
         {
-            log.Debug(message: "Register for events {0}", args: clientEventsSessionId);
+            log.Debug(message: "Register for events {0}", arguments: clientEventsSessionId);
             //if local session doesn't exist, call event service remotely
             ClientEventSession session;
             if (GetClientEventSession(userContext: userContext, sessionId: clientEventsSessionId) == null)
@@ -291,7 +291,7 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
 
         public void UnRegisterForEvents(AbstractUserContext userContext, String clientEventsSessionId, string[] eventIDs)
         {
-            log.Debug(message: "UnRegister for events session {0}", args: clientEventsSessionId);
+            log.Debug(message: "UnRegister for events session {0}", arguments: clientEventsSessionId);
             if (!ValidateContext(context: userContext))
             {
                 return;
@@ -337,7 +337,7 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
         {
             if (clientEventsSessionId != userContext.ClientEventSessionId)
             {
-                log.Warn(message: "Session fetching events for a session that is not theirs {0} ", args: userContext.GetAccount().EmailAddress);
+                log.Warn(message: "Session fetching events for a session that is not theirs {0} ", arguments: userContext.GetAccount().EmailAddress);
             }
             if (!ValidateContext(context: userContext))
             {
@@ -351,7 +351,7 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
             var session = GetClientEventSessionInternal(userContext: userContext, clientEventsSessionId: clientEventsSessionId, clientEvents: clientEvents);
             if (session != null && session.UserId != userContext.GetAccount().AccountID)
             {
-                log.Warn(message: "Events not returned for session {0} owned by another account", args: clientEventsSessionId);
+                log.Warn(message: "Events not returned for session {0} owned by another account", arguments: clientEventsSessionId);
                 return new DataPair[0];
             }
             session.LastWakeup = DateTime.MinValue;
@@ -360,7 +360,7 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
             {
                 if (session != null && clientEvents.Length != session.SubscriptionsCount)
                 {
-                    log.Debug(message: "Merging event subscriptions for session {0}", args: clientEventsSessionId);
+                    log.Debug(message: "Merging event subscriptions for session {0}", arguments: clientEventsSessionId);
                     session.MergeSubscriptions(eventIDs: clientEvents);
                 }
             }
@@ -370,7 +370,7 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
             }
             var events = new List<DataPair>();
             events.AddRange(collection: session.GetEvents(eventIDs: clientEvents));
-            log.Debug(message: "Getting events {0} for session {1}", args: new object[] { events.Count == 0 ? "No Events" : events.Count.ToString(), clientEventsSessionId });
+            log.Debug(message: "Getting events {0} for session {1}", arguments: new object[] { events.Count == 0 ? "No Events" : events.Count.ToString(), clientEventsSessionId });
             return events.ToArray();
         }
 
@@ -443,7 +443,7 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
             }
             if (clientEventIds.IsNotEmpty() && clientSession != null && clientEventIds.Length != clientSession.SubscriptionsCount)
             {
-                log.Debug(message: "Merging event subscriptions for session {0}", args: clientEventsSessionId);
+                log.Debug(message: "Merging event subscriptions for session {0}", arguments: clientEventsSessionId);
                 clientSession.MergeSubscriptions(eventIDs: clientEventIds);
             }
 
@@ -457,16 +457,16 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
 
             if (anotherEvent && log.IsDebugEnabled)
             {
-                log.Debug(message: "ping from {0} - with events in client event session", args: clientEventsSessionId);
+                log.Debug(message: "ping from {0} - with events in client event session", arguments: clientEventsSessionId);
             }
             if (log.IsDebugEnabled && !anotherEvent)
             {
-                log.Debug(message: "ping from {0} - no events", args: clientEventsSessionId);
+                log.Debug(message: "ping from {0} - no events", arguments: clientEventsSessionId);
             }
 
             if (clientEventsSessionId != userContext.ClientEventSessionId)
             {
-                log.LogDebugFilteredForDuplicates(callingType: typeof(ClientEventsService), message: "Session pinging for a session that is not theirs {0} ", args: userContext.GetAccount().EmailAddress);
+                log.LogDebugFilteredForDuplicates(sourceObject: typeof(ClientEventsService), message: "Session pinging for a session that is not theirs {0} ", arguments: userContext.GetAccount().EmailAddress);
             }
 
             return anotherEvent;
@@ -574,8 +574,8 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
             CacheRegistry.DeliverEvent(
                 broadcast: true,
                 eventData: new EventData(userId: null, clientEventSessionId: null, eventId: eventID, data: new DataPair(name: "value", value: message)));
-            log.Debug(message: "[Profiling] [{0}] Broadcast Event", args: eventsCount++);
-            log.Debug(message: "event type: {0}", args: message == null ? "null" : message.GetType().Name);
+            log.Debug(message: "[Profiling] [{0}] Broadcast Event", arguments: eventsCount++);
+            log.Debug(message: "event type: {0}", arguments: message == null ? "null" : message.GetType().Name);
             var sessions = GetClienteventSession(func: session => session.ClientEventsSessionId != clientEventsSessionId);
             if (sessions == null)
             {
@@ -692,6 +692,14 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
             }
         }
 
+        /// <summary>
+        /// Sends an event that carries no data.
+        /// </summary>
+        public static void SendEvent(string eventID)
+        {
+            SendEvent(eventID: eventID, data: null, byPassProcessor: false);
+        }
+
         public static void SendEvent(string eventID, IPlatformEvent data)
         {
             SendEvent(eventID: eventID, data: data, byPassProcessor: false);
@@ -721,7 +729,7 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
             }
             if (log.IsDebugEnabled)
             {
-                log.Debug(message: "[Profiling] [{0}] SendEvent [{1}] Event Type: {2} Event Source: {3}", args: 
+                log.Debug(message: "[Profiling] [{0}] SendEvent [{1}] Event Type: {2} Event Source: {3}", arguments: 
                     new object[] { eventsCount++, eventID, data == null ? "null" : data.GetType().Name, new System.Diagnostics.StackTrace() });
             }
             ClientEventSession[] clientEventSessionsSubscribedToEvent = GetClienteventSession(func: session => session.IsSubscribedTo(eventName: eventID)).ToArray();
@@ -831,9 +839,9 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
                     return;
                 }
             }
-            log.Debug(message: "[Profiling] [{0}] SendEvent", args: eventsCount++);
-            log.Info(message: "event type: {0}", args: data == null ? "null" : data.GetType().Name);
-            log.Info(message: "event source: {0}", args: new System.Diagnostics.StackTrace().ToString());
+            log.Debug(message: "[Profiling] [{0}] SendEvent", arguments: eventsCount++);
+            log.Info(message: "event type: {0}", arguments: data == null ? "null" : data.GetType().Name);
+            log.Info(message: "event source: {0}", arguments: new System.Diagnostics.StackTrace().ToString());
 
             var clientEventSessions = GetClienteventSession(func: session => session.UserId == userId);
             if (clientEventSessions == null)
@@ -913,9 +921,9 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
                     return;
                 }
             }
-            log.Debug(message: "[Profiling] [{0}] SendEvent", args: eventsCount++);
-            log.Info(message: "event type: {0}", args: data == null ? "null" : data.GetType().Name);
-            log.Info(message: "event source: {0}", args: new System.Diagnostics.StackTrace().ToString());
+            log.Debug(message: "[Profiling] [{0}] SendEvent", arguments: eventsCount++);
+            log.Info(message: "event type: {0}", arguments: data == null ? "null" : data.GetType().Name);
+            log.Info(message: "event source: {0}", arguments: new System.Diagnostics.StackTrace().ToString());
             var clientEventSessions = GetClienteventSession(func: session => (session.UserId == userId) && session.ClientEventsSessionId == clientEventSessionId);
             if (clientEventSessions == null)
             {
@@ -981,7 +989,7 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
 
                     if (!SessionService.GetInstance().IsValid(sessionValue: sessionValue))
                     {
-                        log.LogDebugFilteredForDuplicates(callingType: null, message: "Invalid Session Value {0}", args: sessionValue);
+                        log.LogDebugFilteredForDuplicates(sourceObject: null, message: "Invalid Session Value {0}", arguments: sessionValue);
                         return false;
                     }
                 }
@@ -994,7 +1002,7 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
             }
             catch (Exception e)
             {
-                log.LogDebugFilteredForDuplicates(callingType: null, message: e.Message);
+                log.LogDebugFilteredForDuplicates(sourceObject: null, message: e.Message);
                 return false;
             }
         }

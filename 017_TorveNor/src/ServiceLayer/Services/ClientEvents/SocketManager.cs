@@ -121,7 +121,7 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents {
                             SendHeartbeat(socket);
                         }
                         catch (Exception e) {
-                            log.LogError(e);
+                            log.Error(e);
                         }
                     }
                 }
@@ -181,17 +181,17 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents {
             if (isProcessThreadShutingDown) return false;
             List<SocketClient> sockets = ClientEvents.SocketManager.GetSockets();
             if (sockets.Count == 0)
-                log.LogDebug("there are no sockets, clientSessionId = " + clientSessionId);
+                log.Debug("there are no sockets, clientSessionId = " + clientSessionId);
             foreach (SocketClient sock in sockets) {
                 ServerSocket serverSocket = sock as ServerSocket;
                 if (serverSocket != null && serverSocket.CanSendTo(clientSessionId)) {
-                    log.LogDebug("sending wakeup signal to socket {0}, clientSessionId = {1}", serverSocket, clientSessionId);
+                    log.Debug("sending wakeup signal to socket {0}, clientSessionId = {1}", serverSocket, clientSessionId);
                     return SocketManager.SendWakeup((SocketClient)serverSocket);
                 }
                 if (serverSocket == null)
-                    log.LogDebug("socket {0} is not a ServerSocket, clientSessionId = {1}", sock, clientSessionId);
+                    log.Debug("socket {0} is not a ServerSocket, clientSessionId = {1}", sock, clientSessionId);
                 else
-                    log.LogDebug("socket {0} cannot send to clientSessionId {1}", serverSocket, clientSessionId);
+                    log.Debug("socket {0} cannot send to clientSessionId {1}", serverSocket, clientSessionId);
             }
             return false;
         }

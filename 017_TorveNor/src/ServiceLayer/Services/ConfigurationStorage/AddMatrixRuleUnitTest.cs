@@ -46,7 +46,7 @@ public class AddMatrixRuleUnitTest : EditProviderAction
             throw new ArgumentException("DynamicObjectContextProvider must be passed in on sender.", nameof(sender));
         try
         {
-            if (args.Result == ContextProviderEditResult.OK)
+            if (args.Result == EditCompleteType.Saved)
             {
                 MatrixRuleDebugService.Instance.AddUnitTestFromContext(UserContextHolder.GetCurrent(), ruleId, dyn);
             }

@@ -267,7 +267,7 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
         /// </summary>
         public ElementType GetPrimaryElementType()
         {
-            return this.ElementAttribute.FirstOrDefault(ea => !this.secondaryElementTypes.Contains(ea));
+            return this.ElementAttribute.FirstOrDefault(ea => !secondaryElementTypes.Contains(ea));
         }
 
         public bool IsFlow => this.isFlow;

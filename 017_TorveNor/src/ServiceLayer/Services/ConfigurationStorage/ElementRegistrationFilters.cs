@@ -310,7 +310,7 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
             {
 
                 var joins = statement.JoinList;
-                var type = CompositeSelectStatement.JoinType.Inner;
+                var type = CompositeSelectStatement.JoinType.InnerJoin;
                 var table1 = new CompositeSelectStatement.TableDefinition("entity_header_data");
                 // Joins entity_header_data on component_registration_id = entity_header_data.id.
                 // The join is added to the statement itself, and the extension_type_name condition

@@ -508,7 +508,7 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
             {
                 TableDefinition folderParentXrefTable = new TableDefinition("folder_parent_xref");
                 folderParentXrefTable.AllFields = false;
-                statement.JoinList.Add(new JoinDefinition(JoinType.Inner,
+                statement.JoinList.Add(new JoinDefinition(JoinType.InnerJoin,
                     folderParentXrefTable, new AndWhereSet(
                     new FieldWhereCondition[] {
                         new FieldWhereCondition(
@@ -572,7 +572,7 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
             // condition below refers to that alias.
             if (!statement.TableExists("pfolder"))
             {
-                statement.JoinList.Add(new JoinDefinition(JoinType.Inner,
+                statement.JoinList.Add(new JoinDefinition(JoinType.InnerJoin,
                     new TableDefinition("entity_folder", "pfolder"), new AndWhereSet(
                     new FieldWhereCondition[] {
                         new FieldWhereCondition(

@@ -130,7 +130,7 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
                 // Outputting Rows
 
                 // Basic Output/Not a ReportDefinition
-                if (reportDefinition == null || OutputType == ReportStructureOutputType.ReportBasic)
+                if (reportDefinition == null || OutputType == ReportStructureOutputType.Basic)
                 {
                     DataRow row = table.NewRow();
                     SetupRow(createdBy, dateModified, dateCreated, modifiedBy,

@@ -12,7 +12,6 @@ using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Form;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
-using FolderActionType = TorveNor.ServiceLayer.Actions.Common.Folders.FolderActionType;
 using TorveNor.Utilities;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Actions.Common;

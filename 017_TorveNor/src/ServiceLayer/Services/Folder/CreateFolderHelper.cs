@@ -92,7 +92,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
         /// The folder is always created with the current user's context, while the events below go
         /// to the account from userContext.
         /// </summary>
-        public static string CreateFolder(string folderName, string parentFolderId, Type behaviorType, Portal.LookAndFeel lookAndFeel, Utilities.AbstractUserContext userContext)
+        public static string CreateFolder(string folderName, string parentFolderId, Type behaviorType, LookAndFeel lookAndFeel, Utilities.AbstractUserContext userContext)
         {
             // A null or empty parentFolderId creates a root folder, otherwise a subfolder of that
             // parent.

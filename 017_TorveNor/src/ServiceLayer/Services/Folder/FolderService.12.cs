@@ -563,7 +563,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
 		{
 			// Only actions whose added type is exactly Folder are kept, so actions adding
 			// subclasses of Folder are excluded.
-			return GlobalActions.GetInstance().GetActions(userContext, actionTypes).Where(a => a.ActionAddsType != null && a.ActionAddsType == typeof(Folder)).ToArray();
+			return TorveNor.ServiceLayer.Actions.GlobalActions.GetInstance().GetActions(userContext, actionTypes).Where(a => a.ActionAddsType != null && a.ActionAddsType == typeof(Folder)).ToArray();
 		}
 
 		/// <summary>

@@ -150,7 +150,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
                 }
                 // Specific requires the item's own folder to be the root; otherwise the parent
                 // chain is walked up to the top, and any ancestor equal to the root passes.
-                if (folderSearchType == FolderSearchType.Specific && item.FolderID != rootFolderId)
+                if (folderSearchType == FolderSearchType.FolderOnly && item.FolderID != rootFolderId)
                 {
                     return false;
                 }

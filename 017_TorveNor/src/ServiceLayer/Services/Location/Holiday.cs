@@ -95,8 +95,8 @@ namespace TorveNor.ServiceLayer.Services.Location
 
             // Each flag is tested by masking, so it holds whenever that bit is set, whatever other
             // permission bits accompany it.
-            bool isCountryAdmin = (FolderPermission.FolderAdmin == (FolderPermission.FolderAdmin & folderPermission));
-            bool canWrite = (FolderPermission.FolderWrite == (FolderPermission.FolderWrite & folderPermission));
+            bool isCountryAdmin = (FolderPermission.CanAdministrate == (FolderPermission.CanAdministrate & folderPermission));
+            bool canWrite = (FolderPermission.CanEdit == (FolderPermission.CanEdit & folderPermission));
 
                 if (isCountryAdmin || canWrite)
                 {

@@ -59,8 +59,8 @@ namespace TorveNor.ServiceLayer.Services.Location
             bool writePermissions = account.GetUserRights<Administration.PortalAdministratorModuleRight>() != null;
             // The permission is a flag set, so the masked value must equal the flag. For example,
             // CanModify|CanAccess & CanModify gives CanModify, which is true.
-            bool modifyPermissions = (int)FolderPermission.CanModify == (int)((int)FolderPermission.CanModify & (int)permissions) || writePermissions;
-            bool viewPermissions = (int)FolderPermission.CanAccess == (int)((int)FolderPermission.CanAccess & (int)permissions) || writePermissions;
+            bool modifyPermissions = (int)FolderPermission.CanEdit == (int)((int)FolderPermission.CanEdit & (int)permissions) || writePermissions;
+            bool viewPermissions = (int)FolderPermission.CanView == (int)((int)FolderPermission.CanView & (int)permissions) || writePermissions;
             var possibleActions = new List<BaseActionType>();
             if (modifyPermissions)
             {
@@ -108,7 +108,7 @@ namespace TorveNor.ServiceLayer.Services.Location
                         "Import/Export",
                         "9a71c902-0861-11e6-bf74-2c56dc3a68d2",
                         new DataPair[] {
-                            new DataPair("entityId", ORMPrimaryKeyFieldAttribute.GetKeyOnObject(folder, useOriginal: false)),
+                            new DataPair("entityId", ORMPrimaryKeyFieldAttribute.GetKeyOnObject(folder)),
                             new DataPair("typeName", folder.GetType().FullName),
                             new DataPair("moduleName", moduleResource.ModuleName) },
                         false)
@@ -122,7 +122,7 @@ namespace TorveNor.ServiceLayer.Services.Location
                         "Import/Export",
                         "ff663d06-2849-4c62-9d9e-15d85b7a576c",
                         new DataPair[] {
-                            new DataPair("id", ORMPrimaryKeyFieldAttribute.GetKeyOnObject(folder, useOriginal: false)),
+                            new DataPair("id", ORMPrimaryKeyFieldAttribute.GetKeyOnObject(folder)),
                             new DataPair("typeName", folder.GetType().FullName) },
                         false));
                 }

@@ -101,7 +101,7 @@ namespace TorveNor.ServiceLayer.Services.Logging
             FolderPermission folderPermission = FolderService.GetAccountEffectivePermissionInternal(new SystemUserContext(), folder.FolderID, account.AccountID);
             // Log actions are offered to folder admins of this folder or to accounts holding the
             // portal administrator right; everyone else gets only the base actions.
-            if ((FolderPermission.FolderAdmin == (FolderPermission.FolderAdmin & folderPermission))
+            if ((FolderPermission.CanAdministrate == (FolderPermission.CanAdministrate & folderPermission))
                 || account.GetUserRights<PortalAdministratorModuleRight>() != null)
             {
                 newActions.Add(new TorveNor.ServiceLayer.Actions.Common.OkCancelAction("Clear Server Log Files", "Clear Server Log Files", new TorveNor.ServiceLayer.Actions.Common.InvokeServiceMethod(ClearServerLogs), "Clear Server Log Files", "Do you want to clear server logs ?")

@@ -128,7 +128,7 @@ namespace TorveNor.ServiceLayer.Services.Organization
                     EntityFolderID,
                     SessionUser.AccountID);
             //this user has permission to edit these settings, OR the user is an administrator in which case they should be able to edit everything
-            if ((perms & FolderPermission.CanWrite) == FolderPermission.CanWrite
+            if ((perms & FolderPermission.CanEdit) == FolderPermission.CanEdit
                 || SessionUser.GetUserRights<PortalAdministratorModuleRight>() != null
                 || SessionUser.IsAdministrator())
             {

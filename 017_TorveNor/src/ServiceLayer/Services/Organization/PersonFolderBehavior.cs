@@ -113,7 +113,7 @@ namespace TorveNor.ServiceLayer.Services.Organization
                 InvokeEntityId = account.AccountID
             });
 
-            if (isAdmin || (FolderPermission.EditPermissions == (FolderPermission.EditPermissions & permission)))
+            if (isAdmin || (FolderPermission.CanAdministrate == (FolderPermission.CanAdministrate & permission)))
             {
                 if (
                     account.AccountID != Constants.GUEST_ACCOUNT_ID &&

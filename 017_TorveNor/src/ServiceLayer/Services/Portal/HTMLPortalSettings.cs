@@ -107,7 +107,7 @@ namespace TorveNor.ServiceLayer.Services.Portal
 			FolderPermission permission = FolderService.Instance.GetAccountEffectivePermission(new SystemUserContext(), this.EntityFolderID, account.AccountID);
 			// Any one of three grants editing: all bits of the Owner flag on the settings folder,
 			// the portal administrator module right, or the administrator role.
-			bool canAdministrate = (permission & FolderPermission.Owner) == FolderPermission.Owner ||
+			bool canAdministrate = (permission & FolderPermission.CanAdministrate) == FolderPermission.CanAdministrate ||
 				account.GetUserRights<PortalAdministratorModuleRight>() != null ||
 				account.IsAdministrator();	
 			if (canAdministrate)

@@ -216,7 +216,7 @@ namespace TorveNor.ServiceLayer.Services.Portal
             // The folder permission is a flag set, so Admin counts only if its bit is present,
             // whatever other bits are set.
             FolderPermission permission = FolderService.GetAccountEffectivePermissionInternal(new SystemUserContext(), EntityFolderID, account.AccountID);
-            bool canAdmin = (((int)permission & (int)FolderPermission.Admin) == (int)FolderPermission.Admin || account.GetUserRights<PortalAdministratorModuleRight>() != null || account.IsAdministrator());
+            bool canAdmin = (((int)permission & (int)FolderPermission.CanAdministrate) == (int)FolderPermission.CanAdministrate || account.GetUserRights<PortalAdministratorModuleRight>() != null || account.IsAdministrator());
 
             var actions = new List<BaseActionType>();
 

@@ -196,15 +196,15 @@ namespace TorveNor.ServiceLayer.Services.Portal
                 }
                 
                  info.RootFolders = FolderService.Instance.GetMyRootFoldersForTree(context);
-                 info.GlobalActions = FolderService.Instance.GetGlobalActions(context, default(EntityActionType));
-                 info.GlobalActionHeaders = FolderService.Instance.GetGlobalActions(context, default(EntityActionType)).Select(item => item.GetHeaderData()).ToArray();
+                 info.GlobalActions = FolderService.Instance.GetGlobalActions(context, new[] { default(EntityActionType) });
+                 info.GlobalActionHeaders = FolderService.Instance.GetGlobalActions(context, new[] { default(EntityActionType) }).Select(item => item.GetHeaderData()).ToArray();
                  info.DefaultFolderID = FolderService.Instance.GetMyDefaultFolderID(context);
                 if (info.DefaultFolderID != null && FolderService.Instance.Exists(new SystemUserContext(), info.DefaultFolderID))
                 {
                     try
                     {
                         info.DefaultFolderViewData = FolderService.Instance.GetFolderViewData(context,
-                            info.DefaultFolderID, default(EntityActionType));
+                            info.DefaultFolderID, new[] { default(EntityActionType) });
                     }
                     catch
                     {

@@ -808,7 +808,7 @@ namespace TorveNor.ServiceLayer.Services.ScheduledJob
 			FolderPermission permission = FolderService.GetAccountEffectivePermissionInternal(new SystemUserContext(), this.EntityFolderID, currentUser.AccountID);
 			// Edit is tested as a bit flag, so it counts when it is combined with other
 			// permissions.
-			bool isFolderEditRightsForCurrentUser = FolderPermission.Edit == (FolderPermission.Edit & permission);
+			bool isFolderEditRightsForCurrentUser = FolderPermission.CanEdit == (FolderPermission.CanEdit & permission);
 			if (isPortalAdmin || (isFolderEditRightsForCurrentUser))
 			{
 				actions.Add(new YesNoAction("Delete Job Schedule", "Delete the current job schedule",

@@ -70,7 +70,7 @@ namespace TorveNor.ServiceLayer.Services.ScheduledJob
 
             // The mask test passes only when every bit of AddEntity is present in perm. Other
             // permission bits do not matter here.
-            if (isAdmin || (FolderPermission.AddEntity == (FolderPermission.AddEntity & perm)))
+            if (isAdmin || (FolderPermission.CanAdd == (FolderPermission.CanAdd & perm)))
             {
                 // Each EditProviderAction pairs a provider builder with the edit callback that
                 // reads the same provider back on save. Swapping one without the other breaks the

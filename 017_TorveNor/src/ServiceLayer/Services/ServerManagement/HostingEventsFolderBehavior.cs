@@ -57,7 +57,7 @@ namespace TorveNor.ServiceLayer.Services.ServerManagement
 
             // Add Flow entries appear only with Write permission. Order 0 puts Before ahead of
             // After within each SubCategory.
-            if ((permission & FolderPermission.Write) == FolderPermission.Write)
+            if ((permission & FolderPermission.CanEdit) == FolderPermission.CanEdit)
             {
                 actions.Add(new CreateFlowAction(BEFORE_INSTANCE_CREATED_TEMPLATED_ID) { Name = "Before", Category = "Add Flow", SubCategory = "Instance Created", DisplayType = ActionDisplayType.Primary, Order = 0 });
                 actions.Add(new CreateFlowAction(AFTER_INSTANCE_CREATED_TEMPLATED_ID) { Name = "After", Category = "Add Flow", SubCategory = "Instance Created", DisplayType = ActionDisplayType.Primary, Order = 1 });

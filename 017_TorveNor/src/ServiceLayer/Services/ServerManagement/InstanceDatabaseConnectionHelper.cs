@@ -27,7 +27,7 @@ namespace TorveNor.ServiceLayer.Services.ServerManagement
             var dbType = Settings.GetSettings().DataBaseType;
             switch (dbType)
             {
-                case DataBaseTypeEnum.SQLSERVER:
+                case DataBaseTypeEnum.MSSQL:
                     connectionStringBuilder["Initial Catalog"] = "[dbname]";
                     connectionStringBuilder["Data Source"] = "[servername]";
                     
@@ -61,7 +61,7 @@ namespace TorveNor.ServiceLayer.Services.ServerManagement
             var dbType = Settings.GetSettings().DataBaseType;
             switch (dbType)
             {
-                case DataBaseTypeEnum.SQLSERVER:
+                case DataBaseTypeEnum.MSSQL:
                 case DataBaseTypeEnum.AZURE:
                     var connectionStringBuilder = DatabaseDriver.CreateConnectionStringBuilder();
                     connectionStringBuilder.ConnectionString = connectionStringTemplate;            

@@ -201,7 +201,7 @@ namespace TorveNor.ServiceLayer.Services.ServerManagement
             bool isAdmin = account.GetUserRights<PortalAdministratorModuleRight>() != null;
             var permission = FolderService.GetAccountEffectivePermissionInternal(new SystemUserContext(), folder.EntityFolderID, account.AccountID);
             // The mask check needs all ViewWriteContents bits, not just one of them.
-            var addFolderPermission = (int)FolderPermission.ViewWriteContents == ((int)FolderPermission.ViewWriteContents & (int)permission);
+            var addFolderPermission = (int)FolderPermission.CanAdd == ((int)FolderPermission.CanAdd & (int)permission);
             if (isAdmin || addFolderPermission)
             {
 

@@ -423,7 +423,7 @@ namespace TorveNor.ServiceLayer.Services.ServerManagement
             {
                 throw new LoggedException(string.Format("Instance {0} is not assigned to current server {1}", folder.EntityName, Settings.GetSettings().ServerName));
             }
-            if (serverInstance.Status != InstanceStatus.NotStarted && serverInstance.Status != InstanceStatus.Failed)
+            if (serverInstance.Status != InstanceStatus.Stopped && serverInstance.Status != InstanceStatus.Failed)
             {
                 throw new LoggedException(string.Format("Instance can not be uninstalled in status " + serverInstance.Status.ToString(), serverInstance.InstanceName));
             }
@@ -509,7 +509,7 @@ namespace TorveNor.ServiceLayer.Services.ServerManagement
 
         public void StartAllInstances(AbstractUserContext userContext)
         {
-            var serverInstances = ServerInstanceService.Instance.GetByServer(UserContextHolder.GetCurrent(), Settings.GetSettings().ServerName).Where(si => si.Status == InstanceStatus.NotStarted && si.InstanceData.AutoStart && !si.InstanceData.IsPrototype()).OrderBy(si => si.Instance.EntityName).ToArray();
+            var serverInstances = ServerInstanceService.Instance.GetByServer(UserContextHolder.GetCurrent(), Settings.GetSettings().ServerName).Where(si => si.Status == InstanceStatus.Stopped && si.InstanceData.AutoStart && !si.InstanceData.IsPrototype()).OrderBy(si => si.Instance.EntityName).ToArray();
             foreach (var instance in serverInstances)
             {
                 if (instance.IsValid())

@@ -47,7 +47,7 @@ namespace TorveNor.ServiceLayer.Services.ServerManagement
             FolderPermission folderPermission = FolderService.GetAccountEffectivePermissionInternal(new SystemUserContext(), "HOSTING FOLDER", account.AccountID);
             //If user has write permission for the hosting folder he has permission to check the ServerInstance stats for the actions. 
             //Since only visible actions are fetched for the client side, not checking any other permission on ServerInstance.
-            if (isAdmin || (folderPermission & FolderPermission.Write) == FolderPermission.Write)
+            if (isAdmin || (folderPermission & FolderPermission.CanEdit) == FolderPermission.CanEdit)
             {
                 // Unassign is offered only when CanBeDeleted passes, matching the check the delete
                 // listener enforces.

@@ -305,7 +305,7 @@ namespace TorveNor.ServiceLayer.Services.ServiceCatalog
             if (!folderRunPermissions.TryGetValue(folderID, out canRun))
             {
                 FolderPermission effectivePermission = FolderService.GetAccountEffectivePermissionInternal(new SystemUserContext(), folderID, accountId);
-                canRun = ((int)effectivePermission & (int)FolderPermission.Run) == (int)FolderPermission.Run;
+                canRun = ((int)effectivePermission & (int)FolderPermission.CanUse) == (int)FolderPermission.CanUse;
                 folderRunPermissions[folderID] = canRun;
             }
             return canRun;
@@ -328,7 +328,7 @@ namespace TorveNor.ServiceLayer.Services.ServiceCatalog
                 // Run is a bit flag; the item set is returned only when that bit is present in the
                 // combined permission, e.g. a value holding Read and Run passes, Read alone does
                 // not.
-                if (((int)effectivePermission & (int)FolderPermission.Run) == (int)FolderPermission.Run)
+                if (((int)effectivePermission & (int)FolderPermission.CanUse) == (int)FolderPermission.CanUse)
                 {
                     whereCondition = new FieldWhereCondition("entity_folder_id", QueryMatchType.Equals, folderID) { FieldConverter = new KeyFieldConverter() };
                 }

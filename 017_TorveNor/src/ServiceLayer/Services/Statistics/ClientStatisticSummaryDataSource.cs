@@ -1,3 +1,4 @@
+using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Report;
 using TorveNor.Design.Report.Service.ORMFilters;
 

@@ -195,7 +195,7 @@ namespace TorveNor.ServiceLayer.Services.Statistics
             var accountFolderPermission = FolderService.GetAccountEffectivePermissionInternal(new SystemUserContext(), this.EntityFolderID, account.AccountID);
 
             //if they have edit permission, or they are an Administrator, show an edit action.
-            if (((int)FolderPermission.Edit == ((int)accountFolderPermission & (int)FolderPermission.Edit)  //is allowed to edit
+            if (((int)FolderPermission.CanEdit == ((int)accountFolderPermission & (int)FolderPermission.CanEdit)  //is allowed to edit
                 || account.GetUserRights<PortalAdministratorModuleRight>() != null                      //is a Portal Administrator
                 || account.IsAdministrator()))                                                          //is an Administrator
             {

@@ -65,7 +65,7 @@ namespace TorveNor.ServiceLayer.Services.Tagging
             FolderPermission permissions = TorveNor.ServiceLayer.Services.Folder.FolderService.GetAccountEffectivePermissionInternal(new SystemUserContext(), this.EntityFolderID, account.AccountID);
             // Editing is allowed when the effective folder permissions include the administer
             // flag, or the account has portal administrator rights, or is an administrator.
-            if ((int)FolderPermission.CanAdminister == ((int)FolderPermission.CanAdminister & (int)permissions) || account.GetUserRights<PortalAdministratorModuleRight>() != null || account.IsAdministrator())
+            if ((int)FolderPermission.CanAdministrate == ((int)FolderPermission.CanAdministrate & (int)permissions) || account.GetUserRights<PortalAdministratorModuleRight>() != null || account.IsAdministrator())
                 return new BaseActionType[]
                 {
                     new EditEntityAction(typeof(TagSettings), "Edit", "Edit Tags Module Settings")

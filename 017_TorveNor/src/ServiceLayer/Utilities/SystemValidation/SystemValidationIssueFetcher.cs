@@ -14,7 +14,7 @@ namespace TorveNor.ServiceLayer.Utilities.SystemValidation
             
             var result = SystemValidationIssues.GetValidationIssues().FirstOrDefault(i => i.Id == id);
             // Returns a named placeholder rather than null when no issue has the id.
-            return result ?? new NamedNullEntity("Validation Issue Not Found");
+            return (IPlatformEntity)result ?? new NamedNullEntity("Validation Issue Not Found");
         }
         public void Initialize()
         {

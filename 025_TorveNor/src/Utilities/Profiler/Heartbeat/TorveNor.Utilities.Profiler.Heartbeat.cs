@@ -7,6 +7,8 @@ using System.Linq;
 using System.Runtime.Serialization;
 using System.Text;
 using TorveNor.ServiceLayer;
+using TorveNor.ServiceLayer.Actions;
+using TorveNor.ServiceLayer.Utilities;
 
 namespace TorveNor.Utilities.Profiler.Heartbeat
 {
@@ -75,7 +77,7 @@ namespace TorveNor.Utilities.Profiler.Heartbeat
     }
 
     [DataContract]
-    public class HeartbeatData
+    public class HeartbeatData : IPlatformEntity
     {
         #region Protected Members
 
@@ -338,6 +340,36 @@ namespace TorveNor.Utilities.Profiler.Heartbeat
         internal static HeartbeatData[] GetCachedData()
         {
             return HEARTBEATCACHE.AllValues.ToArray();
+        }
+
+        /// <summary>
+        /// The written bucket whose event time, as a string in whole seconds, is the given text;
+        /// null when it is not (or no longer) cached.
+        /// </summary>
+        public static HeartbeatData GetHeartbeatDataByEventDate(string eventDate)
+        {
+            HeartbeatData data;
+            if (string.IsNullOrEmpty(eventDate) || !HEARTBEATCACHE.TryGetValue(eventDate, out data))
+                return null;
+            return data;
+        }
+
+        public string GetEntityShortName()
+        {
+            return EventDate.ToString();
+        }
+
+        public string GetEntityDescription()
+        {
+            return "Heartbeat " + EventDate.ToString();
+        }
+
+        /// <summary>
+        /// A heartbeat bucket offers no actions.
+        /// </summary>
+        public BaseActionType[] GetEntityActions(AbstractUserContext userContext, EntityActionType[] types)
+        {
+            return new BaseActionType[0];
         }
 
         long GetUserCount()

@@ -864,11 +864,11 @@ namespace TorveNor.Design.Form.ComponentData.Composite
             List<ValidationIssue> result = new List<ValidationIssue>(base.GetValidationIssues() ?? new ValidationIssue[0]);
 
             if (this.UseMinMax && this.Minimum >= this.Maximum)
-                result.Add(new ValidationIssue(this.Minimum, "Minimum cannot be greater than or equal to Maximum", property: nameof(this.Minimum)));
+                result.Add(new ValidationIssue(this.Minimum, "Minimum cannot be greater than or equal to Maximum", null, BreakLevel.Fatal, nameof(this.Minimum)));
             if (this.UseMinMax && this.Maximum <= this.Minimum)
-                result.Add(new ValidationIssue(this.Maximum, "Maximum cannot be less than or equal to Minimum", property: nameof(this.Maximum)));
+                result.Add(new ValidationIssue(this.Maximum, "Maximum cannot be less than or equal to Minimum", null, BreakLevel.Fatal, nameof(this.Maximum)));
             if (this.FormatOptions == NumberFormatOptions.Custom && this.DecimalDigits > 20)
-                result.Add(new ValidationIssue(this.DecimalDigits, "Please enter a value between 0 and 20", property: nameof(this.DecimalDigits)));
+                result.Add(new ValidationIssue(this.DecimalDigits, "Please enter a value between 0 and 20", null, BreakLevel.Fatal, nameof(this.DecimalDigits)));
 
             return result.ToArray();
         }

@@ -25,7 +25,7 @@ namespace TorveNor.ServiceLayer.Services.AuditService.Default
 			}
 			// The settings check comes after argument checks, so a null entity throws even with
 			// auditing off.
-			if (!ModuleSettingsAccessor<DefaultAuditSettings>.GetSettings().Enabled)
+			if (!ModuleSettingsAccessor<DefaultAuditSettings>.GetSettings().EnableAuditing)
 			{
 				return;
 			}

@@ -1193,7 +1193,7 @@ namespace TorveNor.ServiceLayer.Services.CMS.Content
             var select = new CompositeSelectStatement(
                 new CompositeSelectStatement.TableDefinition("entity_folder", "a") { AllFields = true });
             select.Distinct = true;
-            select.JoinList.Add(new CompositeSelectStatement.JoinDefinition(CompositeSelectStatement.JoinType.LeftOuterJoin, new CompositeSelectStatement.TableDefinition("entity_folder", "b"),
+            select.JoinList.Add(new CompositeSelectStatement.JoinDefinition(CompositeSelectStatement.JoinType.LeftJoin, new CompositeSelectStatement.TableDefinition("entity_folder", "b"),
                                 new AndWhereSet(new WhereCondition[] { new FieldWhereCondition("a.entity_folder_id", QueryMatchType.EqualsToOtherField, "b.folder_id") { FieldConverter = new KeyFieldConverter() } })));
             select.WhereConditions.WhereConditions.Add(new FieldWhereCondition("a.entity_name", QueryMatchType.Equals, name));
             select.WhereConditions.WhereConditions.Add(new FieldWhereCondition("a.folder_behavior_type", QueryMatchType.Equals, typeof(ContentFolderBehavior).FullName));

@@ -116,7 +116,7 @@ namespace TorveNor.ServiceLayer.Services.DesignerRepository.Actions
         /// </summary>
         /// <param name="folderEntity"></param>
         /// <returns></returns>
-        public override bool CanRemoveEntity(TorveNor.ServiceLayer.Services.Folder.AbstractFolderEntity folderEntity)
+        public override bool CanRemoveEntity(TorveNor.ServiceLayer.AbstractFolderEntity folderEntity)
         {
             return true;  
         }

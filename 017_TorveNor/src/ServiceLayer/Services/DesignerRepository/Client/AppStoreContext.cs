@@ -27,7 +27,7 @@ namespace TorveNor.ServiceLayer.Services.DesignerRepository.Client
             {
                 return;
             }
-            if(args.Result == ContextEditResult.OK)
+            if(args.Result == EditCompleteType.Saved)
             {
                 var composite = sender as CompositeContextProvider;
                 if (composite != null)

@@ -186,7 +186,7 @@ namespace TorveNor.ServiceLayer.Services.ScheduledJob.Jobs
 		public static void RebuildLuceneSearchIndex()
 		{
 
-			new Log(typeof(LuceneFullTextListenerJob)).LogDebug("Rebuilding Lucene search index while ZALVOVEX starts");
+			new Log(typeof(LuceneFullTextListenerJob)).Debug("Rebuilding Lucene search index while ZALVOVEX starts");
 			RebuildLuceneSearchIndexes(new SystemUserContext(), 60);
 			
 		}

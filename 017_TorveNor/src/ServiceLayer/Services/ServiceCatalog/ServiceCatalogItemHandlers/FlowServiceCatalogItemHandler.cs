@@ -95,7 +95,7 @@ namespace TorveNor.ServiceLayer.Services.ServiceCatalog.ServiceCatalogItemHandle
                         {
                             var permission = FolderService.GetAccountEffectivePermissionInternal(new SystemUserContext(), registration.EntityFolderID, UserContextHolder.GetCurrent().GetAccount().AccountID);
                             var hasPermission = (permission & FolderPermission.CanUse) == FolderPermission.CanUse;
-                            var isAdmin = (int)FolderPermission.FolderAdmin == ((int)FolderPermission.FolderAdmin & (int)permission);
+                            var isAdmin = (int)FolderPermission.CanAdministrate == ((int)FolderPermission.CanAdministrate & (int)permission);
                             return (hasPermission || isAdmin);
                         }
                     }

@@ -80,7 +80,7 @@ public class InternalLinkServiceCatalogItemHandler : IServiceCatalogItemHandler
                 {
                     var result = FolderService.GetAccountEffectivePermissionInternal(new SystemUserContext(), folderID, UserContextHolder.GetCurrent().GetAccount().AccountID);
                     var hasPermission = (result & FolderPermission.CanOpen) == FolderPermission.CanOpen;
-                    var isAdmin = (int)FolderPermission.FolderAdmin == ((int)FolderPermission.FolderAdmin & (int)result);
+                    var isAdmin = (int)FolderPermission.CanAdministrate == ((int)FolderPermission.CanAdministrate & (int)result);
                     return (hasPermission || isAdmin);
                 }
                 catch

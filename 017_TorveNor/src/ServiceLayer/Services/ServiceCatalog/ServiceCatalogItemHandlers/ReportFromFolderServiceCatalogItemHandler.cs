@@ -66,7 +66,7 @@ namespace TorveNor.ServiceLayer.Services.ServiceCatalog.ServiceCatalogItemHandle
                     {
                         var result = FolderService.GetAccountEffectivePermissionInternal(new SystemUserContext(), this.reportFolderId, UserContextHolder.GetCurrent().GetAccount().AccountID);
                         var hasPermission = (result & FolderPermission.CanUse) == FolderPermission.CanUse;
-                        var isAdmin = (int)FolderPermission.FolderAdmin == ((int)FolderPermission.FolderAdmin & (int)result);
+                        var isAdmin = (int)FolderPermission.CanAdministrate == ((int)FolderPermission.CanAdministrate & (int)result);
                         return (hasPermission || isAdmin);
                     }
                     catch

@@ -84,7 +84,7 @@ public class ReportServiceCatalogItemHandler : IServiceCatalogItemHandler
                     {
                         var permission = FolderService.GetAccountEffectivePermissionInternal(new SystemUserContext(), registration.EntityFolderID, UserContextHolder.GetCurrent().GetAccount().AccountID);
                         var hasPermission = (permission & FolderPermission.CanUse) == FolderPermission.CanUse;
-                        var isAdmin = (int)FolderPermission.FolderAdmin == ((int)FolderPermission.FolderAdmin & (int)permission);
+                        var isAdmin = (int)FolderPermission.CanAdministrate == ((int)FolderPermission.CanAdministrate & (int)permission);
                         return (hasPermission || isAdmin);
                     }
                 }

@@ -1,4 +1,5 @@
 using TorveNor.Design.ConfigurationStorage.Attributes;
+using TorveNor.Design.Flow.Mapping.SelectValue;
 using TorveNor.Design.Flow.Service;
 using TorveNor.Utilities;
 using TorveNor.Utilities.Data;
@@ -7,6 +8,7 @@ using TorveNor.Utilities.validation.Rules;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 
@@ -24,9 +26,80 @@ namespace TorveNor.Design.Flow.Mapping.InputImpl
   {
     private string _dataPath;
 
+    private SelectValuePiece _root;
+
     public SelectValueInputMapping()
     {
     }
+
+    /// <summary>
+    /// Maps the data at <paramref name="path"/> as seen by <paramref name="step"/> to the input
+    /// <paramref name="inputDataName"/>. The pieces of the path are resolved against the step's
+    /// readable data; when they cannot be resolved (yet) only the path is kept, and Root is built
+    /// later from it.
+    /// </summary>
+    public SelectValueInputMapping(string inputDataName, string path, AbstractFlowStep step)
+    {
+      this.InputDataName = inputDataName;
+      this._dataPath = path;
+      if (step != null && !string.IsNullOrEmpty(path))
+      {
+        try
+        {
+          this._root = SelectValueHelper.ConvertPathToPiece(FlowUtilities.GetDataDescriptionsForStep(step, DataDescriptionType.Read), path);
+        }
+        catch (Exception ex)
+        {
+          new Log("Flow").Debug("Path [" + path + "] could not be resolved for step mapping " + inputDataName + ": " + ex.Message);
+          this._root = null;
+        }
+      }
+    }
+
+    /// <summary>Maps the chain of pieces starting at <paramref name="root"/> to the input <paramref name="inputDataName"/>.</summary>
+    public SelectValueInputMapping(SelectValuePiece root, string inputDataName)
+    {
+      this.InputDataName = inputDataName;
+      this.Root = root;
+    }
+
+    /// <summary>Maps the data <paramref name="source"/> as a whole to the input <paramref name="inputDataName"/>.</summary>
+    public SelectValueInputMapping(DataDescription source, string inputDataName)
+      : this(source == null ? null : new SelectValuePiece(source), inputDataName)
+    {
+    }
+
+    /// <summary>
+    /// The selected pieces. Only the path is stored, so after loading Root is null until a user of
+    /// the mapping rebuilds it from GetPathAsString; setting it updates the path.
+    /// </summary>
+    public SelectValuePiece Root
+    {
+      get => this._root;
+      set
+      {
+        this._root = value;
+        this._dataPath = value?.ToPath();
+        this.OnPropertyChanged(nameof (Root));
+        this.OnPropertyChanged(nameof (DataPath));
+      }
+    }
+
+    public string GetPathAsString()
+    {
+      return this._root != null ? this._root.ToPath() : this._dataPath;
+    }
+
+    public bool HasValue()
+    {
+      return !string.IsNullOrEmpty(this.GetPathAsString());
+    }
+
+    /// <summary>
+    /// True when the selection can be shown and typed as a plain path: nothing selected yet, or
+    /// the last piece neither converts nor picks one item of a list.
+    /// </summary>
+    public bool IsEditableAsString => SequenceBuilder.IsEditableAsString(this._root?.AsEnumerable().LastOrDefault());
 
     [WritableValue]
     [EmptyStringRule("You must select a data path.", BreakLevel.Fatal)]
@@ -36,6 +109,9 @@ namespace TorveNor.Design.Flow.Mapping.InputImpl
       set
       {
         this._dataPath = value;
+        // A new path makes the pieces stale; they are rebuilt from the path when needed.
+        if (this._root != null && this._root.ToPath() != value)
+          this._root = null;
         // Raises a change notification even when the value is unchanged, and also when
         // GetDataDescription normalizes the path.
         this.OnPropertyChanged(nameof (DataPath));
@@ -51,7 +127,11 @@ namespace TorveNor.Design.Flow.Mapping.InputImpl
       object parentObject)
     {
       // Data references are returned unconverted so they can be resolved later.
-      object value = DataUtilities.GetValue((IDictionary<string, object>) currentData, this._dataPath, true, true);
+      // Pieces carry list selections and converters the plain path cannot express, so they are
+      // used when present.
+      object value = this._root != null
+        ? this._root.GetValueFromDictionary((IDictionary<string, object>) currentData, true, true)
+        : DataUtilities.GetValue((IDictionary<string, object>) currentData, this._dataPath, true, true);
       if (value is AbstractDataReference)
         return value;
       // The exact-type checks below skip conversion when no work is needed.
@@ -154,9 +234,19 @@ namespace TorveNor.Design.Flow.Mapping.InputImpl
     /// This lookup also normalizes DataPath: it drops ".Value" when the path without it resolves,
     /// and it corrects a top-level name to the casing the description uses.
     /// </summary>
-    private DataDescription GetDataDescription(IFlowStepWrapper step)
+    public DataDescription GetDataDescription(IFlowStepWrapper step)
     {
-      DataDescription[] data = step.GetDataDescriptionsForStep(DataDescriptionType.Read);
+      return this.GetDataDescription(step.GetDataDescriptionsForStep(DataDescriptionType.Read));
+    }
+
+    /// <summary>
+    /// The description of the mapped data within <paramref name="data"/>: the result of the last
+    /// piece when pieces are set, otherwise the data found by path (normalizing the path as above).
+    /// </summary>
+    public DataDescription GetDataDescription(DataDescription[] data)
+    {
+      if (this._root != null)
+        return this._root.AsEnumerable().Last().ResultDataDescription;
       DataDescription dataDescription = DataUtilities.GetDataDescription(data ?? new DataDescription[0], this.DataPath, DataDescriptionType.Read);
       if (dataDescription == null && !string.IsNullOrEmpty(this.DataPath) && this.DataPath.Contains(".Value"))
       {

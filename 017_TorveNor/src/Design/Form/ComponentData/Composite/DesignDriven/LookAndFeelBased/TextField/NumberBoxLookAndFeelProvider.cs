@@ -595,14 +595,14 @@ namespace TorveNor.Design.Form.ComponentData.Composite.DesignDriven.LookAndFeelB
             // Equal bounds are rejected too, so the range must hold at least two values.
             if (UseMinMax && Minimum >= Maximum)
             {
-                issues.Add(new ValidationIssue(Minimum, "Minimum cannot be greater than or equal to Maximum", breakLevel: BreakLevel.Fatal, targetProperty: nameof(Minimum)));
-                issues.Add(new ValidationIssue(Maximum, "Maximum cannot be less than or equal to Minimum", breakLevel: BreakLevel.Fatal, targetProperty: nameof(Maximum)));
+                issues.Add(new ValidationIssue(Minimum, "Minimum cannot be greater than or equal to Maximum", null, BreakLevel.Fatal, nameof(Minimum)));
+                issues.Add(new ValidationIssue(Maximum, "Maximum cannot be less than or equal to Minimum", null, BreakLevel.Fatal, nameof(Maximum)));
             }
             if (FormatOptions == NumberFormatOptions.Custom)
             {
                 if (DecimalDigits > 20 || DecimalDigits < 0)
                 {
-                    issues.Add(new ValidationIssue(DecimalDigits, "Please enter a value between 0 and 20", breakLevel: BreakLevel.Fatal, targetProperty: nameof(DecimalDigits)));
+                    issues.Add(new ValidationIssue(DecimalDigits, "Please enter a value between 0 and 20", null, BreakLevel.Fatal, nameof(DecimalDigits)));
                 }
             }
             return issues.ToArray();
