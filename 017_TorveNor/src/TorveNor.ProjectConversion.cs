@@ -368,7 +368,7 @@ namespace TorveNor
                     IInputMapping newMapping = CreateInputMappingFrom(eachDataMapping);
                     // Mappings are added as given. No validation is done against the step's
                     // declared inputs.
-                    resultFlowStep.AddInputMapping(newMapping, false);
+                    resultFlowStep.AddInputMapping(newMapping);
                 }
             }
 

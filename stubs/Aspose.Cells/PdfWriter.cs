@@ -1,6 +1,6 @@
 // Stand-in for Aspose.Cells (not served): prints the worksheets into a PDF through PDFsharp: the cells'
-// shown text, fonts, fills, alignment, borders and merged areas, each sheet scaled to the page width
-// and run on over as many A4 pages as its rows need.
+// shown text, fonts, fills, alignment, borders and merged areas, and the charts, each sheet scaled to
+// the page width and run on over as many A4 pages as its rows need.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -17,8 +17,9 @@ namespace Aspose.Cells
 		private const double PageHeight = 842;
 		private const double Margin = 36;
 
-		internal static void Write(IWorkbook book, Stream stream)
+		internal static void Write(Workbook workbook, Stream stream)
 		{
+			IWorkbook book = workbook.Book;
 			SystemFontResolver.Register();
 			var document = new PdfDocument();
 			string title = book is NPOI.XSSF.UserModel.XSSFWorkbook xssf ? xssf.GetProperties().CoreProperties.Title : (book as NPOI.HSSF.UserModel.HSSFWorkbook)?.SummaryInformation?.Title;
@@ -30,19 +31,27 @@ namespace Aspose.Cells
 			{
 				if (book.IsSheetHidden(i))
 					continue;
-				WriteSheet(document, book, book.GetSheetAt(i), formatter, evaluator);
+				WriteSheet(document, workbook, book.GetSheetAt(i), formatter, evaluator);
 			}
 			if (document.PageCount == 0)
 				document.AddPage();
 			document.Save(stream, false);
 		}
 
-		private static void WriteSheet(PdfDocument document, IWorkbook book, ISheet sheet, DataFormatter formatter, IFormulaEvaluator evaluator)
+		private static void WriteSheet(PdfDocument document, Workbook workbook, ISheet sheet, DataFormatter formatter, IFormulaEvaluator evaluator)
 		{
+			IWorkbook book = workbook.Book;
+			Charts.ChartCollection charts = workbook.GetCharts(sheet);
 			int lastColumn = -1;
 			for (int r = 0; r <= sheet.LastRowNum; r++)
 				lastColumn = Math.Max(lastColumn, (sheet.GetRow(r)?.LastCellNum ?? 0) - 1);
-			if (lastColumn < 0)
+			int lastRow = sheet.PhysicalNumberOfRows == 0 ? -1 : sheet.LastRowNum;
+			foreach (Charts.Chart chart in charts)
+			{
+				lastColumn = Math.Max(lastColumn, chart.LowerRightColumn);
+				lastRow = Math.Max(lastRow, chart.LowerRightRow);
+			}
+			if (lastColumn < 0 || lastRow < 0)
 				return;
 			// Widths in points: a character of the default font is 7 pixels, a pixel 0.75 points.
 			var left = new double[lastColumn + 2];
@@ -61,41 +70,73 @@ namespace Aspose.Cells
 							covered.Add(Key(r, c));
 			}
 
-			XGraphics graphics = null;
+			// Each row's page and top, the rows running on over new pages.
+			var rowPage = new PdfPage[lastRow + 1];
+			var rowTop = new double[lastRow + 1];
+			var rowHeight = new double[lastRow + 1];
+			PdfPage page = null;
 			double y = 0;
-			for (int r = 0; r <= sheet.LastRowNum; r++)
+			for (int r = 0; r <= lastRow; r++)
 			{
 				IRow row = sheet.GetRow(r);
-				double height = (row == null ? sheet.DefaultRowHeightInPoints : row.HeightInPoints) * scale;
-				if (graphics == null || y + height > PageHeight - Margin)
+				rowHeight[r] = (row == null ? sheet.DefaultRowHeightInPoints : row.HeightInPoints) * scale;
+				if (page == null || y + rowHeight[r] > PageHeight - Margin)
 				{
-					graphics?.Dispose();
-					PdfPage page = document.AddPage();
+					page = document.AddPage();
 					page.Width = XUnit.FromPoint(PageWidth);
 					page.Height = XUnit.FromPoint(PageHeight);
-					graphics = XGraphics.FromPdfPage(page);
 					y = Margin;
 				}
-				for (int c = 0; c <= lastColumn && row != null; c++)
+				rowPage[r] = page;
+				rowTop[r] = y;
+				y += rowHeight[r];
+			}
+
+			XGraphics graphics = null;
+			PdfPage current = null;
+			for (int r = 0; r <= lastRow; r++)
+			{
+				IRow row = sheet.GetRow(r);
+				if (row == null)
+					continue;
+				if (rowPage[r] != current)
+				{
+					graphics?.Dispose();
+					current = rowPage[r];
+					graphics = XGraphics.FromPdfPage(current, XGraphicsPdfPageOptions.Append);
+				}
+				for (int c = 0; c <= lastColumn; c++)
 				{
 					ICell cell = row.GetCell(c);
 					if (cell == null || covered.Contains(Key(r, c)))
 						continue;
 					double width = (left[c + 1] - left[c]) * scale;
-					double cellHeight = height;
+					double cellHeight = rowHeight[r];
 					CellRangeAddress region;
 					if (merged.TryGetValue(Key(r, c), out region))
 					{
 						width = (left[Math.Min(region.LastColumn, lastColumn) + 1] - left[c]) * scale;
-						for (int m = r + 1; m <= region.LastRow; m++)
-							cellHeight += (sheet.GetRow(m)?.HeightInPoints ?? sheet.DefaultRowHeightInPoints) * scale;
+						for (int m = r + 1; m <= Math.Min(region.LastRow, lastRow); m++)
+							cellHeight += rowHeight[m];
 					}
-					var box = new XRect(Margin + left[c] * scale, y, width, cellHeight);
+					var box = new XRect(Margin + left[c] * scale, rowTop[r], width, cellHeight);
 					DrawCell(graphics, StyleConverter.FromNpoi(book, cell.CellStyle), formatter.FormatCellValue(cell, evaluator), box, scale);
 				}
-				y += height;
 			}
 			graphics?.Dispose();
+
+			// A chart stands on the page of its first row, cut to what is left of that page.
+			foreach (Charts.Chart chart in charts)
+			{
+				double height = 0;
+				for (int r = chart.UpperLeftRow; r < chart.LowerRightRow; r++)
+					height += rowHeight[r];
+				double top = rowTop[chart.UpperLeftRow];
+				var box = new XRect(Margin + left[chart.UpperLeftColumn] * scale, top, (left[chart.LowerRightColumn] - left[chart.UpperLeftColumn]) * scale,
+					Math.Min(height, PageHeight - Margin - top));
+				using (XGraphics chartGraphics = XGraphics.FromPdfPage(rowPage[chart.UpperLeftRow], XGraphicsPdfPageOptions.Append))
+					Charts.ChartPainter.Draw(chartGraphics, chart, book, sheet.SheetName, box);
+			}
 		}
 
 		private static void DrawCell(XGraphics graphics, Style style, string text, XRect box, double scale)

@@ -108,7 +108,7 @@ namespace Aspose.Cells
 			}
 			if (saveFormat == SaveFormat.Pdf)
 			{
-				PdfWriter.Write(Book, stream);
+				PdfWriter.Write(this, stream);
 				return;
 			}
 			IWorkbook book = Book;

@@ -202,7 +202,7 @@ namespace TorveNor.ProjectConversion
                         ruleVerbStep.AddInputMapping(new NullInputMapping()
                         {
                             InputDataName = additionalInputData.Name
-                        }, false);
+                        });
                     }
                 }
             }
@@ -249,8 +249,7 @@ namespace TorveNor.ProjectConversion
                         }
 
                         stepWrapper.AddInputMapping(
-                            new SelectValueInputMapping(stepInputData.Name, statementValue.ValueData, stepWrapper), 
-                            false);
+                            new SelectValueInputMapping(stepInputData.Name, statementValue.ValueData, stepWrapper));
                         break;
                     }
                 case DataValueType.Constant:
@@ -308,13 +307,13 @@ namespace TorveNor.ProjectConversion
                     {
                         actionData.AddInputMapping(new ConstantInputMapping(actionInputData.ParameterName, actionInputData.ParameterTypeName, false,
                             RuleImportUtils.ConvertFromString(actionInputData.ValueData!,
-                                TypeUtilities.FindTypeByFullName(actionInputData.ParameterTypeName, true), true), true, false), false);
+                                TypeUtilities.FindTypeByFullName(actionInputData.ParameterTypeName, true), true), true, false));
                     }
                     else if (actionInputData.ValueType == DataValueType.InputData)
                     {
                         actionData.AddInputMapping(new SelectValueInputMapping(new DataDescription(
                             TypeUtilities.FindTypeByFullName(actionInputData.ParameterTypeName, true),
-                            actionInputData.ValueData), actionInputData.ParameterName), false);
+                            actionInputData.ValueData), actionInputData.ParameterName));
                     }
                 }
             }

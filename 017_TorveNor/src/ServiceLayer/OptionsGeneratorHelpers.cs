@@ -32,7 +32,7 @@ namespace TorveNor.ServiceLayer
             missingTypes.Clear();
             foreach (string type in localMissingTypes)
             {
-                GenerateTypeInformation(TypeUtilities.FindTypeByFullName(type, throwOnError: false), null, appendOption: false);
+                GenerateTypeInformation(TypeUtilities.FindTypeByFullName(type, throwExceptionOnNullTypeName: false), null, appendOption: false);
             }
             // Drops names re-added during this pass that were just handled;
             // IsTypeInformationGenerated would skip them anyway.

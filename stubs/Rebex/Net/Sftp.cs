@@ -76,6 +76,12 @@ namespace Rebex.Net
 						connectionInfo.KeyExchangeAlgorithms.Remove(name);
 				}
 			}
+			// Without compression only "none" is offered.
+			if (!parameters.Compression)
+			{
+				foreach (var name in connectionInfo.CompressionAlgorithms.Keys.Where(k => k != "none").ToList())
+					connectionInfo.CompressionAlgorithms.Remove(name);
+			}
 			client = new SftpClient(connectionInfo);
 			client.Connect();
 		}

@@ -91,7 +91,7 @@ namespace TorveNor.Design.EntityActions
             var addActionModel = (AddFlowExecutionActionEditObject)obj;
             FlowExecutionExtensionActionsFolderExtention extension = new FlowExecutionExtensionActionsFolderExtention();
             extension.TypeName = addActionModel.TypeName;
-            Type extensionType = TypeUtilities.FindTypeByFullName(addActionModel.TypeName, throwExceptionOnNoMatch: false);
+            Type extensionType = TypeUtilities.FindTypeByFullName(addActionModel.TypeName, throwExceptionOnNullTypeName: false);
             if (extensionType != null)
             {
                 FlowExecutionExtensionActionsFolderService.Instance.Create(usercontext, $"{extensionType.Name} Configuration Extension", "", addActionModel.FolderId, extension);

@@ -311,7 +311,7 @@ namespace TorveNor.Design.Flow
 				// (Such as "yeah I want to map the data named "VarA" but there's no "VarA" in the sub flow!  Ignore bananas!)
 				// (Client should consider a value name reset instead of throwing an error.
 				// this also attempts to ensure that the step's input data matches the step's input mappings.)
-				fs.AddInputMapping(inputMapping, false);
+				fs.AddInputMapping(inputMapping);
 			}
 		}
 
@@ -343,7 +343,7 @@ namespace TorveNor.Design.Flow
 					if (mapping == null || mapping is IgnoreInputMapping || mapping is NullInputMapping)
 					{
 						mapping = new ConstantInputMapping(targetData);
-						fs.AddInputMapping(mapping, false);
+						fs.AddInputMapping(mapping);
 					}
 
 					mapping.SetInputMappingValueFromString(value, targetData);

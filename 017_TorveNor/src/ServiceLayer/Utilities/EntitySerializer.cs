@@ -601,6 +601,16 @@ namespace TorveNor.ServiceLayer.Utilities
 			return result;
 		}
 
+        public static FileInfo ExportOneEntity(IORMEntity entity, string directory)
+        {
+            return ExportOneEntity(entity, directory, null, false, false);
+        }
+
+        public static FileInfo ExportOneEntity(IORMEntity entity, RenroNix.ModuleResource resource, bool initialImportExpand = false)
+        {
+            return ExportOneEntity(entity, resource, initialImportExpand, false);
+        }
+
         public static FileInfo ExportOneEntity(IORMEntity entity, RenroNix.ModuleResource resource, bool initialImportExpand, bool requiresApproval)
         {
             if (settings == null)

@@ -72,7 +72,7 @@ namespace TorveNor.ServiceLayer.Utilities
             // Clear all memory data Action
             if (UserContextHolder.GetRootUserContext().GetAccount().IsAdministrator())
             {
-                resultActions.Add(new ConfirmAction("Clear All Memory Data", title: "Warning: Data Loss Possible", message: "Non Saved Flows May Lose State.  Continue?", onConfirmation: new SimpleDelegate(() =>
+                resultActions.Add(new ConfirmAction("Clear All Memory Data", category: null, title: "Warning: Data Loss Possible", label: "Non Saved Flows May Lose State.  Continue?", simpleInvoke: new SimpleDelegate(() =>
                 {
                     // Every flow engine returned is cleared, which drops in-memory state for flows
                     // that have not been saved, as the confirmation text warns.
@@ -83,7 +83,7 @@ namespace TorveNor.ServiceLayer.Utilities
                     DisplayType = ActionDisplayType.Primary
                 });
 
-                resultActions.Add(new ConfirmAction("Pack Flow Data", title: "Warning: Data Loss Possible", message: "Database should be backed up and users should not be running flows. Continue?", onConfirmation: new SimpleDelegate(() =>
+                resultActions.Add(new ConfirmAction("Pack Flow Data", category: null, title: "Warning: Data Loss Possible", label: "Database should be backed up and users should not be running flows. Continue?", simpleInvoke: new SimpleDelegate(() =>
                 {
                     // Packing is queued as a thread job to start now instead of running inside the
                     // confirmation callback, so the action returns before the pack work is done.

@@ -685,7 +685,12 @@ public static class DataUtilities
         return null;
     }
 
-    public static DataDescription[] GetDataDescriptions(DataDescription[] data, string path, DataDescriptionType descriptionType, bool throwErrorIfNotFound = true)
+    public static DataDescription[] GetDataDescriptions(DataDescription[] data, string path)
+    {
+        return GetDataDescriptions(data, path, DataDescriptionType.Read);
+    }
+
+    public static DataDescription[] GetDataDescriptions(this DataDescription[] data, string path, DataDescriptionType descriptionType, bool throwErrorIfNotFound = true)
     {
         DataDescription dataDescription = GetDataDescription(data, path, descriptionType);
         if (dataDescription == null)
@@ -699,7 +704,7 @@ public static class DataUtilities
         return GetDataDescriptions(dataDescription, descriptionType);
     }
 
-    public static DataDescription[] GetDataDescriptions(DataDescription description, DataDescriptionType descriptionType, bool forDesigner = true, int limit = -1)
+    public static DataDescription[] GetDataDescriptions(this DataDescription description, DataDescriptionType descriptionType, bool forDesigner = true, int limit = -1)
     {
         if (description == null)
         {
@@ -1861,6 +1866,11 @@ public static class DataUtilities
         }
     }
     #endregion
+
+    public static DataDescription GetDataDescription(DataDescription[] data, string path)
+    {
+        return GetDataDescription(data, path, DataDescriptionType.Read);
+    }
 
     public static DataDescription GetDataDescription( DataDescription[] data, string path, DataDescriptionType descriptionType )
     {

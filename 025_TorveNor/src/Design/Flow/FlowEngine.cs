@@ -114,6 +114,20 @@ namespace TorveNor.Design.Flow
 			throw new Exception("Flow not found " + flowID);
 		}
 
+		public static Flow LoadFlowByID(string flowID)
+		{
+			return LoadFlowByID(flowID, false);
+		}
+
+		public static Flow LoadFlowByID(string flowID, bool returnNewOnEmptyConfiguration, bool useCached, bool returnIamEditing = false)
+		{
+			Flow flow = useCached ? GetFlowFromCache(flowID) : null;
+			if (flow != null) return flow;
+			flow = LoadFlowByID(flowID, returnNewOnEmptyConfiguration);
+			if (useCached) PutFlowInCache(flowID, flow);
+			return flow;
+		}
+
 		public bool HasStorage()
 		{
 			return false;
@@ -1721,6 +1735,11 @@ namespace TorveNor.Design.Flow
 			// With no cached engine, a new one is built from stored tracking data and cached. It
 			// does not start running.
 			return FlowEngine.RegisterFlowEngine(RunData);
+		}
+
+		public static FlowEngine GetEngine(string flowTrackingID, bool assumeFlowIsRunning)
+		{
+			return GetFlowEngineWithoutCreate(flowTrackingID, assumeFlowIsRunning) ?? GetEngine(flowTrackingID);
 		}
 
 		public static FlowEngine GetFlowEngineWithoutCreate(string flowTrackingID, bool assumeFlowIsRunning = true)

@@ -527,6 +527,14 @@ namespace TorveNor.Utilities.Profiler
             }
         }
 
+        /// <summary>
+        /// Profiles every call of the thread, not only top-level service methods.
+        /// </summary>
+        public static void StartThreadProfileSession(string name, TimeSpan maxLength, int ignoreBelow, ThreadProfileEndBehavior endBehavior)
+        {
+            StartThreadProfileSession(name, maxLength, ignoreBelow, false, endBehavior);
+        }
+
         public static string EndThreadProfileSession()
         {
             lock (lockObject)
@@ -625,6 +633,23 @@ namespace TorveNor.Utilities.Profiler
                 {
                     clientEventType.GetMethod("SendFolderChangedMessage").Invoke(null, new object[] { "PROFILER_FOLDER_ID" });
                 }
+            }
+        }
+
+        /// <summary>
+        /// Ends the profile session in progress and saves its data the way that session asks: a
+        /// thread session on this thread first, otherwise the running session. Nothing happens
+        /// when no session is in progress.
+        /// </summary>
+        public static void SaveProfileData()
+        {
+            if (threadLoadedSession != null)
+            {
+                EndThreadProfileSession();
+            }
+            else if (currentSession != null)
+            {
+                EndProfileSession();
             }
         }
 

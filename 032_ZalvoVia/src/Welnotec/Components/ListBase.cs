@@ -210,7 +210,7 @@ namespace Welnotec.Components
         {
             get
             {
-                return GetOutputType() == OutputSelectionType.Single;
+                return GetOutputType() == OutputSelectionType.SingleSelect;
             }
         }
 
@@ -473,7 +473,7 @@ namespace Welnotec.Components
         /// </summary>
         public virtual OutputSelectionType GetOutputType()
         {
-            return OutputSelectionType.Single;
+            return OutputSelectionType.SingleSelect;
         }
 
         public virtual void SetItemsSource(Tuple<string, object>[] source)

@@ -80,7 +80,7 @@ namespace Welnotec.Components
         string cssClass;
         [WritableValue]
         [PropertyClassification(-5, "Css Class", new string[] { "View" })]
-        [SelectStringEditor("CssClassList", SelectStringEditorType.Text, true)]
+        [SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList, true)]
         public string CssClass { get => cssClass; set { cssClass = value; OnPropertyChanged("CssClass"); } }
     }
 }

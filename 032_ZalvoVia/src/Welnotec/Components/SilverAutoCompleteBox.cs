@@ -78,14 +78,14 @@ namespace Welnotec.Components
         [ClientOption]
         [WritableValue]
         [PropertyClassification(-5, "TextBox Css Class", new string[] { "View", "Css Classes" })]
-        [SelectStringEditor("CssClassList", SelectStringEditorType.Text, true)]
+        [SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList, true)]
         public string TextBoxCssClass { get => textBoxCssClass; set { textBoxCssClass = value; OnPropertyChanged("TextBoxCssClass"); } }
 
         string dropDownListCssClass;
         [ClientOption]
         [WritableValue]
         [PropertyClassification(-5, "DropDownList Css Class", new string[] { "View", "Css Classes" })]
-        [SelectStringEditor("CssClassList", SelectStringEditorType.Text, true)]
+        [SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList, true)]
         public string DropDownListCssClass { get => dropDownListCssClass; set { dropDownListCssClass = value; OnPropertyChanged("DropDownListCssClass"); } }
 
         string waterMarkText = string.Empty;

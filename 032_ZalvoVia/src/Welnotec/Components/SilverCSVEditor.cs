@@ -90,7 +90,7 @@ namespace Welnotec.Components
 
         [WritableValue]
         [PropertyClassification(-5, "Css Class", new[] { "View" })]
-        [SelectStringEditor("CssClassList", SelectStringEditorType.Simple)]
+        [SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList)]
         public string CssClass
         {
             get { return this.cssClass; }

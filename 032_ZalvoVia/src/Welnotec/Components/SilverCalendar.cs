@@ -40,7 +40,7 @@ namespace Welnotec.Components
 
 		[WritableValue]
 		[PropertyClassification(-5, "Css Class", new string[] { "View" })]
-		[SelectStringEditor("CssClassList", SelectStringEditorType.ComboboxStrings, true)]
+		[SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList, true)]
 		public string CssClass
 		{
 			get

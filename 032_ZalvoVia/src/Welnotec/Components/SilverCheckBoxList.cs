@@ -149,6 +149,6 @@ namespace Welnotec.Components
             set { itemTextCssClass = value; OnPropertyChanged("ItemTextCssClass"); }
         }
 
-        public override OutputSelectionType GetOutputType() { return OutputSelectionType.Multiple; }
+        public override OutputSelectionType GetOutputType() { return OutputSelectionType.MultipleSelect; }
     }
 }

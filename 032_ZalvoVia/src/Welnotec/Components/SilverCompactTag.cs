@@ -355,7 +355,7 @@ namespace Welnotec.Components
 
 		[WritableValue]
 		[PropertyClassification(-6, "Control Css Class", new[] { "View", "Css Classes" })]
-		[SelectStringEditor("CssClassList", SelectStringEditorType.Simple)]
+		[SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList)]
 		public string ControlCssClass
 		{
 			get { return this.controlCssClass; }
@@ -369,7 +369,7 @@ namespace Welnotec.Components
 		[ClientOption]
 		[WritableValue]
 		[PropertyClassification(-5, "TextBox Css Class", new[] { "View", "Css Classes" })]
-		[SelectStringEditor("CssClassList", SelectStringEditorType.Simple)]
+		[SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList)]
 		public string TextBoxCssClass
 		{
 			get { return this.textBoxCssClass; }
@@ -383,7 +383,7 @@ namespace Welnotec.Components
 		[ClientOption]
 		[WritableValue]
 		[PropertyClassification(-5, "Button Css Class", new[] { "View", "Css Classes" })]
-		[SelectStringEditor("CssClassList", SelectStringEditorType.Simple)]
+		[SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList)]
 		public string ButtonCssClass
 		{
 			get { return this.buttonCssClass; }
@@ -397,7 +397,7 @@ namespace Welnotec.Components
 		[ClientOption]
 		[WritableValue]
 		[PropertyClassification(-5, "DropDownList Css Class", new[] { "View", "Css Classes" })]
-		[SelectStringEditor("CssClassList", SelectStringEditorType.Simple)]
+		[SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList)]
 		public string DropDownListCssClass
 		{
 			get { return this.dropDownListCssClass; }

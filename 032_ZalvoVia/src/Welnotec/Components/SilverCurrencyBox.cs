@@ -21,7 +21,7 @@ namespace Welnotec.Components
 		[PropertyHidden]
 		public override NumericBoxOutputType OutputType
 		{
-			get { return NumericBoxOutputType.Decimal; }
+			get { return NumericBoxOutputType.OutputAsDecimal; }
 		}
 
 		/// <summary>

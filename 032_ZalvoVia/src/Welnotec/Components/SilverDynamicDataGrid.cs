@@ -553,7 +553,7 @@ namespace Welnotec.Components
         [ClientOption, WritableValue]
         [PropertyClassification(30, "Entity ID Field", "Preview & Actions")]
         [PropertyHiddenByValue("ShowEntityIDFieldProperty", true, false)]
-        [SelectStringEditor("Fields", SelectStringEditorType.ComboBox, true)]
+        [SelectStringEditor("Fields", SelectStringEditorType.DropdownList, true)]
         public string EntityIDField
         {
             get { return entityIDField; }
@@ -663,7 +663,7 @@ namespace Welnotec.Components
 
         [ClientOption, WritableValue]
         [PropertyClassification(-5, "Css Class", "View")]
-        [SelectStringEditor("CssClassList", SelectStringEditorType.ComboBox, true)]
+        [SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList, true)]
         public string CssClass
         {
             get { return cssClass; }

@@ -60,7 +60,7 @@ namespace Welnotec.Components
         string text;
         [WritableValue]
         [PropertyClassification(1, "Text", new string[] { "Data" })]
-        [EmptyStringRule(BreakLevel.Hard)]
+        [EmptyStringRule(BreakLevel.Fatal)]
         public string Text
         {
             // Empty text falls back to ComponentName and is kept, so a later rename does not

@@ -217,7 +217,7 @@ namespace Welnotec.Components
         [ClientOption]
         [WritableValue]
         [PropertyClassification(-5, "Css Class", "View")]
-        [SelectStringEditor("CssClassList", SelectStringEditorType.CodeTime)]
+        [SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList)]
         public string CssClass
         {
             get { return cssClass; }

@@ -43,7 +43,7 @@ namespace Welnotec.Components
 		[PropertyHidden]
 		[WritableValue]
 		[PropertyClassification(0, "Display Mode In Silverlight Portal", new[] { DISPLAY_CATEGORY })]
-		[EnumEditor(SelectStringEditorType.ComboBox, true)]
+		[EnumEditor(SelectStringEditorType.DropdownList, true)]
 		public HtmlDisplayModeInSL SLDisplayMode
 		{
 			get
@@ -61,7 +61,7 @@ namespace Welnotec.Components
 		[ClientOption]
 		[WritableValue]
 		[PropertyClassification(1, "Display Mode In Html Portal", new[] { DISPLAY_CATEGORY })]
-		[EnumEditor(SelectStringEditorType.ComboBox, true)]
+		[EnumEditor(SelectStringEditorType.DropdownList, true)]
 		[PropertyHiddenByValue("Source", HtmlSourceEnum.Static)]
 		public HtmlDisplayModeInMVC MvcDisplayMode
 		{
@@ -85,7 +85,7 @@ namespace Welnotec.Components
         /// match in HtmlDisplayModeInMVC.
         /// </summary>
         [PropertyClassification(1, "Display Mode In Html Portal", new[] { DISPLAY_CATEGORY })]
-        [EnumEditor(SelectStringEditorType.ComboBox, true)]
+        [EnumEditor(SelectStringEditorType.DropdownList, true)]
         [PropertyHiddenByValue("Source", HtmlSourceEnum.Static, false)]
         public HtmlDisplayModeInSL MvcDisplayModeExceptStaticURL
         {
@@ -141,7 +141,7 @@ namespace Welnotec.Components
 
 		[WritableValue]
 		[PropertyClassification(-5, "Css Class", new[] { "View" })]
-		[SelectStringEditor("CssClassList", SelectStringEditorType.Both, true)]
+		[SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList, true)]
 		public string CssClass
 		{
 			get

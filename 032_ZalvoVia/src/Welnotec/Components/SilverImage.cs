@@ -113,7 +113,7 @@ namespace Welnotec.Components
 
         [WritableValue]
         [PropertyClassification(-5, "Css Class", "View")]
-        [SelectStringEditor("CssClassList", SelectStringEditorType.ClientOption, true)]
+        [SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList, true)]
         public string CssClass
         {
             get { return cssClass; }

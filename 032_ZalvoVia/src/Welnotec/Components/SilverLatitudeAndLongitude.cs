@@ -355,7 +355,7 @@ namespace Welnotec.Components
 
         [WritableValue]
         [PropertyClassification(-5, "Css Class", new string[] { "View" })]
-        [TorveNor.Design.Properties.SelectStringEditor("CssClassList", TorveNor.Design.Properties.SelectStringEditorType.List, true)]
+        [TorveNor.Design.Properties.SelectStringEditor("CssClassList", TorveNor.Design.Properties.SelectStringEditorType.DropdownList, true)]
         public string CssClass
         {
             get { return cssClass; }

@@ -102,7 +102,7 @@ namespace Welnotec.Components
 
         public override OutputSelectionType GetOutputType()
         {
-            return OutputSelectionType.SingleItem;
+            return OutputSelectionType.SingleSelect;
         }
 
         #endregion
@@ -338,7 +338,7 @@ namespace Welnotec.Components
         [ClientOption]
         [WritableValue]
         [PropertyClassification(-5, "Link Css Class", new string[] { "View" })]
-        [TorveNor.Design.Properties.SelectStringEditor("CssClassList", TorveNor.Design.Properties.SelectStringEditorType.List, true)]
+        [TorveNor.Design.Properties.SelectStringEditor("CssClassList", TorveNor.Design.Properties.SelectStringEditorType.DropdownList, true)]
         [PropertyHiddenByValue("ShowLinks", true, false)]
         public string LinkCssClass
         {
@@ -355,7 +355,7 @@ namespace Welnotec.Components
         [ClientOption]
         [WritableValue]
         [PropertyClassification(-6, "Item Text Css Class", new string[] { "View" })]
-        [TorveNor.Design.Properties.SelectStringEditor("CssClassList", TorveNor.Design.Properties.SelectStringEditorType.List, true)]
+        [TorveNor.Design.Properties.SelectStringEditor("CssClassList", TorveNor.Design.Properties.SelectStringEditorType.DropdownList, true)]
         public string ItemTextCssClass
         {
             get { return itemTextCssClass; }

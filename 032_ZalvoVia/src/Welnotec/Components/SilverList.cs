@@ -23,7 +23,7 @@ namespace Welnotec.Components
     /// </summary>
 	public sealed class SilverList : ListBase<object>
     {
-        private OutputSelectionType outputType = OutputSelectionType.SingleItem;
+        private OutputSelectionType outputType = OutputSelectionType.SingleSelect;
         private NorbeTix.UI.Utilities.LabelAttributes labelAttributes;
         private bool useFormFont = false;
 
@@ -83,7 +83,7 @@ namespace Welnotec.Components
             {
                 // Only MultiItem counts as multi-select; every other output type is treated as
                 // single.
-                return this.OutputType == OutputSelectionType.MultiItem;
+                return this.OutputType == OutputSelectionType.MultipleSelect;
             }
         }
 

@@ -25,7 +25,7 @@ namespace Welnotec.Components
         /// </summary>
         public override OutputSelectionType GetOutputType()
         {
-            return OutputSelectionType.List;
+            return OutputSelectionType.MultipleSelect;
         }
 
 

@@ -41,7 +41,7 @@ namespace Welnotec.Components
         private bool outputOnly;
         private bool autoPopulate = true;
         private LabelAttributes labelAttributes;
-        private NumericBoxOutputType outputType = NumericBoxOutputType.BigDecimal;
+        private NumericBoxOutputType outputType = NumericBoxOutputType.OutputAsDecimal;
         private bool useMinMax;
         private NumberFormatOptions formatOptions;
         private int? decimalDigits;
@@ -305,7 +305,7 @@ namespace Welnotec.Components
                 this.outputAsInt = value;
                 if (this.outputAsInt)
                 {
-                    this.OutputType = NumericBoxOutputType.LegacyInteger;
+                    this.OutputType = NumericBoxOutputType.OutputAsInt;
                 }
             }
         }
@@ -539,7 +539,7 @@ namespace Welnotec.Components
             // DecimalDigits, capped at 20.
             get
             {
-                if (this.OutputType == NumericBoxOutputType.LegacyInteger)
+                if (this.OutputType == NumericBoxOutputType.OutputAsInt)
                 {
                     return 0;
                 }

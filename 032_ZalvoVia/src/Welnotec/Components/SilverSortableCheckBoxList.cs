@@ -167,7 +167,7 @@ namespace Welnotec.Components
         public override OutputSelectionType GetOutputType()
         {
             // Array output matches the multi-select nature of the list.
-            return OutputSelectionType.Array;
+            return OutputSelectionType.MultipleSelect;
         }
     }
 }

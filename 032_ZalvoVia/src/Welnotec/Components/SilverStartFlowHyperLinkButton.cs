@@ -105,7 +105,7 @@ namespace Welnotec.Components
         /// <summary>
         /// Defaults to horizontally centered text.
         /// </summary>
-        LabelAlignment alignment = LabelAlignment.center;
+        LabelAlignment alignment = LabelAlignment.Center;
 
         [WritableValue]
         [PropertyClassification(40, "Vertical Alignment", new string[] { "View" })]
@@ -124,6 +124,6 @@ namespace Welnotec.Components
         /// <summary>
         /// Defaults to vertically middle-aligned text.
         /// </summary>
-        LabelVerticalAlignment labelVerticalAlignment = LabelVerticalAlignment.middle;
+        LabelVerticalAlignment labelVerticalAlignment = LabelVerticalAlignment.Middle;
     }
 }

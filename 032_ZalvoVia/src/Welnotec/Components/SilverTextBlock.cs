@@ -113,7 +113,7 @@ namespace Welnotec.Components
             {
                 // An unset alignment (None) is reported as Left, both in the designer and in
                 // Export.
-                return alignment == LabelAlignment.None ? LabelAlignment.Left : alignment;
+                return alignment == LabelAlignment.Default ? LabelAlignment.Left : alignment;
             }
             set
             {
@@ -129,7 +129,7 @@ namespace Welnotec.Components
             get
             {
                 // An unset vertical alignment (None) is reported as Middle.
-                return labelVerticalAlignment == LabelVerticalAlignment.None ? LabelVerticalAlignment.Middle : labelVerticalAlignment;
+                return labelVerticalAlignment == LabelVerticalAlignment.Default ? LabelVerticalAlignment.Middle : labelVerticalAlignment;
             }
             set
             {

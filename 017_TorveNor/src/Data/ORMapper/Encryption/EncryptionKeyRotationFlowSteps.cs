@@ -147,7 +147,7 @@ namespace TorveNor.Data.ORMapper.Encryption
             return orm.Fetch(new WhereCondition[] { new OrWhereSet(
                         new FieldWhereCondition(ORMFieldAttribute.GetFieldNameFromPropertyName("Status"), QueryMatchType.Equals, "Failed"),
                         new FieldWhereCondition(ORMFieldAttribute.GetFieldNameFromPropertyName("Status"), QueryMatchType.IsNull)
-                    ), }, eagerLoading: false, includeHistoricData: false);
+                    ), }, includeDeleted: false, runChecksum: false);
         }
 
         public void CreateNewEncryptionKeyForInstance(string historyRecordId)
@@ -216,13 +216,13 @@ namespace TorveNor.Data.ORMapper.Encryption
             ORM<EncryptionKeyChangeAuditHistory> orm = new ORM<EncryptionKeyChangeAuditHistory>();
             EncryptionKeyChangeAuditHistory[] records = orm.Fetch(new WhereCondition[] {
                 new FieldWhereCondition(ORMFieldAttribute.GetFieldNameFromPropertyName("HistoryRecordId"), QueryMatchType.Equals, RotationSessionId)
-            }, eagerLoading: false, includeHistoricData: false);
+            }, includeDeleted: false, runChecksum: false);
             result.Messages = records;
 
             ORM<EncryptionKeyChangeIssue> issueOrM = new ORM<EncryptionKeyChangeIssue>();
             EncryptionKeyChangeIssue[] issues = issueOrM.Fetch(new WhereCondition[] {
                 new FieldWhereCondition(ORMFieldAttribute.GetFieldNameFromPropertyName("KeyChangeHistoryId"), QueryMatchType.Equals, RotationSessionId)
-            }, eagerLoading: false, includeHistoricData: false);
+            }, includeDeleted: false, runChecksum: false);
             result.Issues = issues;
 
             result.IsRunning = IsFieldRotationCurrentlyRunningForSession(RotationSessionId);
@@ -469,7 +469,7 @@ namespace TorveNor.Data.ORMapper.Encryption
 
             ORM<EncryptionKeyChangeHistory> orm = new ORM<EncryptionKeyChangeHistory>();
             
-            EncryptionKeyChangeHistory[] historyData = orm.Fetch(wheres.ToArray(), eagerLoading: false, includeHistoricData: false);
+            EncryptionKeyChangeHistory[] historyData = orm.Fetch(wheres.ToArray(), includeDeleted: false, runChecksum: false);
             EncryptionKeyChangeHistory foundFailed = null;
             if (historyData != null && historyData.Length > 0)
             {
@@ -630,7 +630,7 @@ namespace TorveNor.Data.ORMapper.Encryption
                 // last one seen, in ascending key order. With 12000 rows this fetches 5000, 5000
                 // and then 2000. With exactly 10000 rows it fetches 5000, 5000 and then an empty
                 // page.
-                fetchedEntities = dORM.Fetch(eachType, pkWhere, 5000, pkName, ORMResultOrder.Ascending, eagerLoading: false, includeHistoricData: false);
+                fetchedEntities = dORM.Fetch(eachType, pkWhere, 5000, pkName, ORMResultOrder.Ascending, includeDeleted: false, runChecksum: false);
 
                 // set all dirty then save them all
                 if (fetchedEntities != null && fetchedEntities.Length > 0)

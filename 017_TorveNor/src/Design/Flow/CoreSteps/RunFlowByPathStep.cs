@@ -58,7 +58,7 @@ namespace TorveNor.Design.Flow.CoreSteps
                             {
                                 // The designer-chosen flow data value is mapped onto this step's
                                 // custom input of the same name.
-                                InputImpl.SelectValueInputMapping mapping = new InputImpl.SelectValueInputMapping(data.ToDataDescription().CloneData(data.FlowDataName, data.FlowDataName), data.Name);
+                                TorveNor.Design.Flow.Mapping.InputImpl.SelectValueInputMapping mapping = new TorveNor.Design.Flow.Mapping.InputImpl.SelectValueInputMapping(data.ToDataDescription().CloneData(data.FlowDataName, data.FlowDataName), data.Name);
                                 // Any earlier mapping for this input, along with any null entry,
                                 // is removed first so each input keeps a single mapping.
                                 inputMappings.RemoveAll(m => m == null || m.InputDataName == data.Name);

@@ -65,7 +65,7 @@ namespace TorveNor.Design.Flow.CoreSteps
                 // Inputs follow the rule's declared InputData, not the step data; a declared name
                 // missing from the step data is passed as null, and a missing registration gives
                 // no inputs.
-                DataPair[] input = (this.orm.Fetch(GetRegistrationID(data), validate: false, forceUpdate: false)?.InputData ?? new DataDescription[0])
+                DataPair[] input = (this.orm.Fetch(GetRegistrationID(data), includeDeleted: false, runChecksum: false)?.InputData ?? new DataDescription[0])
                     .Select(d => new DataPair(d.Name, !data.Data.ContainsKey(d.Name) ? null : data.Data[d.Name]))
                     .ToArray();
 

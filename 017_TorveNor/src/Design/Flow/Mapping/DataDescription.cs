@@ -116,6 +116,10 @@ namespace TorveNor.Design.Flow.Mapping
             this.name = name;
         }
 
+        public DataDescription(DecisionsType type, string name, bool isList) : this(type, name, isList, false, false)
+        {
+        }
+
         public DataDescription(Type type, string name) : this(new QuameVex(type), name)
         {
         }

@@ -22,6 +22,7 @@ namespace TorveNor.Design.Flow.Mapping
         public DataDescriptionWithValue(DataDescription dataDescription, object value)
         {
             DataDescription = dataDescription;
+            Name = dataDescription?.Name;
             HasValue = value != null;
             ValueText = value == null ? null
                 : FlowConstant.HasPasswordConstant(dataDescription?.Name) ? SelectValueHelper.MASKED_VALUE
@@ -32,11 +33,7 @@ namespace TorveNor.Design.Flow.Mapping
         public DataDescription DataDescription { get; set; }
 
         [DataMember]
-        public string Name
-        {
-            get => DataDescription?.Name;
-            set { }
-        }
+        public string Name { get; set; }
 
         /// <summary>Whether the sample data holds a non-null value for this data.</summary>
         [DataMember]

@@ -144,7 +144,7 @@ namespace TorveNor.Design.Flow.Mapping
                 }
                 else if (!(mappedValue is AbstractDataReference) && mappedValue.GetType() != targetType)
                 {
-                    mappedValue = TypeUtilities.ChangeType(mappedValue, targetType, null);
+                    mappedValue = TypeUtilities.ChangeTypeWithMessage(mappedValue, targetType, null);
                 }
             }
             catch (Exception e)

@@ -47,8 +47,18 @@ namespace TorveNor.Design.Flow.RuleChaining
         /// </summary>
         public static DataDescription[] GetAllRuleChainInputs(string ruleChainId)
         {
-            Flow chain = FlowEngine.GetFlow(ruleChainId);
-            return Distinct(chain.GetStepsOfType(typeof(RuleChainBaseInputDataStep)).SelectMany(s => GetDeclaredInputs(s)));
+            return GetAllRuleChainInputs(FlowEngine.GetFlow(ruleChainId));
+        }
+
+        /// <summary>
+        /// Every input the input data steps of the given chain declare, once per name; for a chain
+        /// being edited, whose steps are not stored yet.
+        /// </summary>
+        public static DataDescription[] GetAllRuleChainInputs(Flow chain)
+        {
+            if (chain == null)
+                return new DataDescription[0];
+            return Distinct((chain.GetStepsOfType(typeof(RuleChainBaseInputDataStep)) ?? new FlowStep[0]).SelectMany(s => GetDeclaredInputs(s)));
         }
 
         /// <summary>

@@ -466,8 +466,7 @@ namespace TorveNor.Design.Flow.Service
                             {
                                 InputDataName = additionalInfo.AnchorDataName,
                                 DataPath = additionalInfo.AnchorDataPath
-                            },
-                            false
+                            }
                         );
                     }
 

@@ -2214,7 +2214,7 @@ namespace TorveNor.Design.Flow.Service
                         // Mapping names carry the path suffix. For example, an output "Total"
                         // gives "Total [False]".
                         oldMappingFalse.InputDataName = String.Format("{0} [False]", newOutputData.Name);
-                        rule.GetDataOverrideStep().AddInputMapping(oldMappingFalse, false);
+                        rule.GetDataOverrideStep().AddInputMapping(oldMappingFalse);
                     }
                 }
 
@@ -2225,7 +2225,7 @@ namespace TorveNor.Design.Flow.Service
                         oldMappingTrue.InputDataIsList = newOutputData.IsList;
                         oldMappingTrue.InputDataTypeName = newOutputData.Type.Name;
                         oldMappingTrue.InputDataName = String.Format("{0} [True]", newOutputData.Name);
-                        rule.GetDataOverrideStep().AddInputMapping(oldMappingTrue, false);
+                        rule.GetDataOverrideStep().AddInputMapping(oldMappingTrue);
                     }
                 }
 

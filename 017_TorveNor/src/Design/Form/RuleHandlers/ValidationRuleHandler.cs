@@ -235,7 +235,7 @@ namespace TorveNor.Design.Form.RuleHandlers
                         {
                             ForData = (control as ISilverFormDataName)?.DataName,
                             BreakLevel =
-                                customRule.RuleExceptionBehavior == CustomRuleNonHandledBehavior.ValidationError ? BreakLevel.Break : BreakLevel.Warning,
+                                customRule.RuleExceptionBehavior == CustomRuleNonHandledBehavior.ValidationError ? BreakLevel.Fatal : BreakLevel.Warning,
                             Message = message,
                             ValidationType = SelvoMex.Custom,
                             RuleID = customRule.Id,

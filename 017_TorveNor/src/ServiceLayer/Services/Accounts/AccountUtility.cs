@@ -38,7 +38,7 @@ namespace TorveNor.ServiceLayer.Services.Accounts
                 throw new ArgumentNullException("accountId");
             }
             // Deleted accounts are never returned.
-            Account acc = orm.Fetch(accountId, fetchDeleted: false, transaction: false);
+            Account acc = orm.Fetch(accountId, includeDeleted: false, runChecksum: false);
             // When throwIfNotFound is false, a missing account comes back as null instead.
             if (throwIfNotFound && acc == null)
             {
@@ -62,7 +62,7 @@ namespace TorveNor.ServiceLayer.Services.Accounts
                 throw new ArgumentNullException("ids");
             }
             // Deleted accounts are left out, so the result can be shorter than the ID list.
-            return orm.Fetch(ids.ToArray<string>(), fetchDeleted: false, transaction: false);
+            return orm.Fetch(ids.ToArray<string>(), includeDeleted: false, runChecksum: false);
         }
 
         internal static string[] GetEmailAddresses(string[] accountIds)

@@ -220,7 +220,7 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
             if (session == null || session.UserId != account.AccountID)
             {
                 log.Debug(message: "Registering account {0} to session {1}", arguments: new object[] { account.AccountID, clientEventsSessionId });
-                registeredSessions[key: clientEventsSessionId] = new ClientEventSession(userId: account.AccountID, id: clientEventsSessionId);
+                registeredSessions[key: clientEventsSessionId] = new ClientEventSession(userId: account.AccountID, clientEventsSessionId: clientEventsSessionId);
             }
         }
 
@@ -241,7 +241,7 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
             var session = registeredSessions[key: clientEventsSessionId];
             if (session != null)
             {
-                session.Unsubscribe(eventIDs: session.Subscriptions.ToArray());
+                session.Unsubscribe(eventIds: session.Subscriptions.ToArray());
                 registeredSessions.Remove(key: clientEventsSessionId);
             }
             SendClientSessionMessage(sessionId: clientEventsSessionId);
@@ -282,10 +282,10 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
                 RegisterSession(userContext: userContext, clientEventsSessionId: clientEventsSessionId);
                 session = registeredSessions[key: clientEventsSessionId];
             }
-            session.SubscribeTo(eventIDs: eventIDs);
+            session.SubscribeTo(eventIds: eventIDs);
             foreach (DataPair pair in GetGlobalEvents(eventIds: eventIDs))
             {
-                session.StoreEvent(id: pair.Name, data: pair.OutputValue, sessionOnlyEvent: false);
+                session.StoreEvent(eventId: pair.Name, data: pair.OutputValue, skipSink: false);
             }
         }
 
@@ -309,7 +309,7 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
 
             if (session != null)
             {
-                session.Unsubscribe(eventIDs: eventIDs);
+                session.Unsubscribe(eventIds: eventIDs);
             }
         }
 
@@ -361,7 +361,7 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
                 if (session != null && clientEvents.Length != session.SubscriptionsCount)
                 {
                     log.Debug(message: "Merging event subscriptions for session {0}", arguments: clientEventsSessionId);
-                    session.MergeSubscriptions(eventIDs: clientEvents);
+                    session.MergeSubscriptions(eventIds: clientEvents);
                 }
             }
             else
@@ -369,7 +369,7 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
                 clientEvents = session.Subscriptions.ToArray();
             }
             var events = new List<DataPair>();
-            events.AddRange(collection: session.GetEvents(eventIDs: clientEvents));
+            events.AddRange(collection: session.GetEvents(eventsIds: clientEvents));
             log.Debug(message: "Getting events {0} for session {1}", arguments: new object[] { events.Count == 0 ? "No Events" : events.Count.ToString(), clientEventsSessionId });
             return events.ToArray();
         }
@@ -383,10 +383,10 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
                 session = registeredSessions[key: clientEventsSessionId];
                 if(session != null)
                 {
-                    session.MergeSubscriptions(eventIDs: clientEvents);
+                    session.MergeSubscriptions(eventIds: clientEvents);
                     foreach (DataPair pair in GetGlobalEvents(eventIds: clientEvents))
                     {
-                        session.StoreEvent(id: pair.Name, data: pair.OutputValue, sessionOnlyEvent: false);
+                        session.StoreEvent(eventId: pair.Name, data: pair.OutputValue, skipSink: false);
                     }
                 }
             }
@@ -435,16 +435,16 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
             var clientSession = GetClientEventSessionInternal(userContext: userContext, sessionId: clientEventsSessionId, createIfMissing: true, throwErrorIfMissing: false);
             if(clientEventIds.IsNotEmpty())
             {
-                clientSession.MergeSubscriptions(eventIDs: clientEventIds);
+                clientSession.MergeSubscriptions(eventIds: clientEventIds);
                 foreach (DataPair pair in GetGlobalEvents(eventIds: clientEventIds))
                 {
-                    clientSession.StoreEvent(id: pair.Name, data: pair.OutputValue, sessionOnlyEvent: false);
+                    clientSession.StoreEvent(eventId: pair.Name, data: pair.OutputValue, skipSink: false);
                 }
             }
             if (clientEventIds.IsNotEmpty() && clientSession != null && clientEventIds.Length != clientSession.SubscriptionsCount)
             {
                 log.Debug(message: "Merging event subscriptions for session {0}", arguments: clientEventsSessionId);
-                clientSession.MergeSubscriptions(eventIDs: clientEventIds);
+                clientSession.MergeSubscriptions(eventIds: clientEventIds);
             }
 
             clientSession.LastPing = DateUtilities.FastNow();
@@ -552,7 +552,7 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
             var session = registeredSessions[key: clientEventSessionId];
             if (session != null)
             {
-                session.Unsubscribe(eventIDs: new string[] { folderID });
+                session.Unsubscribe(eventIds: new string[] { folderID });
             }
             FolderService.RemoveFolderRegistration(userContext: userContext, clientEventsSessionId: clientEventSessionId, folderId: folderID);
             SendVisibleFoldersUpdatedMessage(sessionId: clientEventSessionId);
@@ -585,7 +585,7 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
             
             foreach (var session in sessions)
             {
-                session.StoreEvent(id: eventID, data: message, sessionOnlyEvent: false);
+                session.StoreEvent(eventId: eventID, data: message, skipSink: false);
                 var wPool = threadPooledWakeups.Value;
                 if (wPool != null)
                 {
@@ -642,7 +642,7 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
             {
                 foreach (ClientEventSession session in GetClientEventSessions())
                 {
-                    session.StoreEvent(id: eventID, data: (data as ObjectPlatformEvent) is ObjectPlatformEvent ? (data as ObjectPlatformEvent).Value : data, sessionOnlyEvent: false);
+                    session.StoreEvent(eventId: eventID, data: (data as ObjectPlatformEvent) is ObjectPlatformEvent ? (data as ObjectPlatformEvent).Value : data, skipSink: false);
                     if (threadPooledWakeups.Value != null)
                     {
                         if (!threadPooledWakeups.Value.Contains(item: session.ClientEventsSessionId))
@@ -722,7 +722,7 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
                 eventData: new EventData(userId: null, clientEventSessionId: null, eventId: eventID, data: new DataPair(name: "value", value: data)));
             if (!byPassProcessor && eventProcessor != null)
             {
-                if (!eventProcessor.SendEvent(eventData: new EventData(userId: null, clientEventSessionId: null, eventId: eventID, data: new DataPair(name: "value", value: data))))
+                if (!eventProcessor.SendEvent(data: new EventData(userId: null, clientEventSessionId: null, eventId: eventID, data: new DataPair(name: "value", value: data))))
                 {
                     return;
                 }
@@ -732,7 +732,7 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
                 log.Debug(message: "[Profiling] [{0}] SendEvent [{1}] Event Type: {2} Event Source: {3}", arguments: 
                     new object[] { eventsCount++, eventID, data == null ? "null" : data.GetType().Name, new System.Diagnostics.StackTrace() });
             }
-            ClientEventSession[] clientEventSessionsSubscribedToEvent = GetClienteventSession(func: session => session.IsSubscribedTo(eventName: eventID)).ToArray();
+            ClientEventSession[] clientEventSessionsSubscribedToEvent = GetClienteventSession(func: session => session.IsSubscribedTo(eventId: eventID)).ToArray();
             if (clientEventSessionsSubscribedToEvent.Length == 0)
             {
                 log.Debug(message: "No sessions registered for event id " + eventID + " putting in global queue");
@@ -756,7 +756,7 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
                 clientEventSessionsSubscribedToEvent = clientEventSessionsSubscribedToEvent.Where(ces => EventIsForUser(clientEventSessionId: ces.ClientEventsSessionId, ev: data)).ToArray();
                 foreach (var session in clientEventSessionsSubscribedToEvent)
                 {
-                    if (session.IsSubscribedTo(eventName: eventID))
+                    if (session.IsSubscribedTo(eventId: eventID))
                     {
                         log.Debug("registering events {0} for client: {1}", eventID, session.ClientEventsSessionId);
                         var d = (data as ObjectPlatformEvent) is ObjectPlatformEvent ? (data as ObjectPlatformEvent).Value : data;
@@ -764,7 +764,7 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
                         {
                             store.BeforeStore();
                         }
-                        session.StoreEvent(id: eventID, data: d, sessionOnlyEvent: false);
+                        session.StoreEvent(eventId: eventID, data: d, skipSink: false);
                         var pool = threadPooledWakeups.Value;
                         if (pool != null)
                         {
@@ -834,7 +834,7 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
             if (!byPassProcessor && eventProcessor != null)
             {
                 log.Debug(message: "event processor is handling");
-                if (!eventProcessor.SendEvent(eventData: new EventData(userId: userId, clientEventSessionId: null, eventId: eventID, data: new DataPair(name: "value", value: data))))
+                if (!eventProcessor.SendEvent(data: new EventData(userId: userId, clientEventSessionId: null, eventId: eventID, data: new DataPair(name: "value", value: data))))
                 {
                     return;
                 }
@@ -852,13 +852,13 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
             clientEventSessions = clientEventSessions.Where(ces => EventIsForUser(clientEventSessionId: ces.ClientEventsSessionId, ev: data));
             foreach (var clientSession in clientEventSessions)
             {
-                if (clientSession.IsSubscribedTo(eventName: eventID))
+                if (clientSession.IsSubscribedTo(eventId: eventID))
                 {
                     log.Debug("User/Session " + userId + "/" + clientSession.ClientEventsSessionId + " having event " + eventID + " queued for delivery");
                     clientSession.StoreEvent(
-                        id: eventID, 
+                        eventId: eventID, 
                         data: data as ObjectPlatformEvent is ObjectPlatformEvent ? (data as ObjectPlatformEvent).Value : data, 
-                        sessionOnlyEvent: false);
+                        skipSink: false);
                     var wPool = threadPooledWakeups.Value;
                     if (wPool != null)
                     {
@@ -916,7 +916,7 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
             if (!byPassProcessor && eventProcessor != null)
             {
                 log.Debug(message: "sending event to event processor " + eventID);
-                if (!eventProcessor.SendEvent(eventData: new EventData(userId: userId, clientEventSessionId: clientEventSessionId, eventId: eventID, data: new DataPair(name: "value", value: data))))
+                if (!eventProcessor.SendEvent(data: new EventData(userId: userId, clientEventSessionId: clientEventSessionId, eventId: eventID, data: new DataPair(name: "value", value: data))))
                 {
                     return;
                 }
@@ -933,13 +933,13 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
             clientEventSessions = clientEventSessions.Where(ces => EventIsForUser(clientEventSessionId: ces.ClientEventsSessionId, ev: data));
             foreach (var clientSession in clientEventSessions)
             {
-                if (clientSession.IsSubscribedTo(eventName: eventID))
+                if (clientSession.IsSubscribedTo(eventId: eventID))
                 {
                     log.Debug("User/Session " + userId + "/" + clientSession.ClientEventsSessionId + " is having event " + eventID + " queued for delivery");
                     clientSession.StoreEvent(
-                        id: eventID, 
+                        eventId: eventID, 
                         data: data as ObjectPlatformEvent is ObjectPlatformEvent ? (data as ObjectPlatformEvent).Value : data, 
-                        sessionOnlyEvent: false);
+                        skipSink: false);
                     var wPool = threadPooledWakeups.Value;
                     if (wPool != null)
                     {
@@ -970,7 +970,7 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
 
         public static bool AreSubscriptionForEvent(string eventId)
         {
-            var clientEventSessions = GetClienteventSession(func: session => session.IsSubscribedTo(eventName: eventId));
+            var clientEventSessions = GetClienteventSession(func: session => session.IsSubscribedTo(eventId: eventId));
             return clientEventSessions != null && clientEventSessions.Count() > 0;
         }
 

@@ -390,8 +390,8 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
 					step.Y = 100;
 					flow.AddStep(step);
 
-					step.AddInputMapping(new ConstantInputMapping() { InputDataName = "Folder Name", Value = name }, false);
-					step.AddInputMapping(new ConstantInputMapping() { InputDataName = "Folder Description", Value = name + " Description" }, false);
+					step.AddInputMapping(new ConstantInputMapping() { InputDataName = "Folder Name", Value = name });
+					step.AddInputMapping(new ConstantInputMapping() { InputDataName = "Folder Description", Value = name + " Description" });
 				}
 
 				// The registration and the modified flow are saved together, so the added step and

@@ -45,7 +45,7 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
         /// <returns></returns>
         [OperationContract()]
         [MethodCompressReply()]
-        ElementRegistration[] FindConfigurationsInFolder(AbstractUserContext userContext, string folderID, ElementType[] attributes);
+        ElementRegistration[] FindConfigurationsInFolder(AbstractUserContext userContext, string folderID, params ElementType[] attributes);
 
         /// <summary>
         /// Retrieve all Configurations in the given folder path and subpath associated with the given attributes
@@ -56,7 +56,7 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
         /// <returns></returns>
         [OperationContract()]
         [MethodCompressReply()]
-        ElementRegistration[] FindConfigurationsInFolderAndSubFolders(AbstractUserContext userContext, string folderID, ElementType[] attributes);
+        ElementRegistration[] FindConfigurationsInFolderAndSubFolders(AbstractUserContext userContext, string folderID, params ElementType[] attributes);
 
         /// <summary>
         /// Retrieve all Configurations in the given folder associated with the given behaviorType
@@ -187,7 +187,7 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
         /// <returns></returns>
         [OperationContract()]
         [MethodCompressReply()]
-        ElementRegistration[] FindConfigurationsByClassName(AbstractUserContext userContext, string className, ElementType[] attributes);
+        ElementRegistration[] FindConfigurationsByClassName(AbstractUserContext userContext, string className, params ElementType[] attributes);
 
         /// <summary>
         /// Checks folders in root folder for Configurations of the given type.  If a folder
@@ -206,7 +206,7 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
         /// </summary>
         [OperationContract()]
         [MethodCompressReply()]
-        Folder.Folder[] FindSubFoldersWithConfigurations(AbstractUserContext userContext, string folderID, ElementType[] attributes);
+        Folder.Folder[] FindSubFoldersWithConfigurations(AbstractUserContext userContext, string folderID, params ElementType[] attributes);
 
         /// <summary>
         /// Checks folders in root folder for Configurations of the given type.  If a folder

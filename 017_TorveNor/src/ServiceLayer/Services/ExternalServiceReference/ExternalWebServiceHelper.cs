@@ -134,7 +134,7 @@ namespace TorveNor.ServiceLayer.Services.ExternalServiceReference
 						
 						// Inputs of another type, such as a same-named type from a different
 						// assembly, are converted to the parameter type.
-						args[i] = TypeUtilities.ChangeType(input, parameters[i].ParameterType, null);
+						args[i] = TypeUtilities.ChangeTypeWithMessage(input, parameters[i].ParameterType, null);
 					}
 					inputIndex++;
 				}

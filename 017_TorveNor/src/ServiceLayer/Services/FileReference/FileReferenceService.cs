@@ -1080,6 +1080,11 @@ namespace TorveNor.ServiceLayer.Services.FileReference
 			}
 		}
 
+		internal static void WriteFileInfo(string targetFileName, string typeName, string typeId, DateTime? createdDate = null, DateTime? cleanUpDate = null, DateTime? completedDate = null)
+		{
+			WriteFileInfo(targetFileName, typeName, typeId, createdDate, cleanUpDate, completedDate, true);
+		}
+
 		internal static void WriteFileInfo(string targetFileName, string typeName, string typeId, DateTime? createdDate, DateTime? cleanUpDate, DateTime? completedDate, bool nameContainsFullPath)
 		{
 			string currentFile = nameContainsFullPath ? targetFileName : FileReferenceService.GetFilePathFromIdOrName(targetFileName);

@@ -464,7 +464,7 @@ namespace TorveNor.ServiceLayer.Services.FileReference
         internal static FileReferenceEntity[] GetFileReferencesFromEntities()
         {
             var orm = new ORM<FileReferenceEntity>();
-            return orm.Fetch(withoutBlobs: false);
+            return orm.Fetch(includeDeleted: false);
         }
 
         internal static List<string> GetFileReferenceNamesFromEntities(FileReferenceEntity[] fileReferenceEntities)

@@ -135,13 +135,13 @@ namespace TorveNor.ServiceLayer.Services.KnowledgeBase
 				// non-empty. Group actions are disabled because the handler edits this instance.
 				toReturn.Add(
 					new GetTitleAndDescriptionAction(
-						actionName: "Edit Article", 
+						name: "Edit Article", 
 						description: "Edits an article", 
-                        del: EditArticle,
-						heading: "Edit Article", 
-						subHeading: "Article Information", 
-						defaultVals: new TitleAndDescription(this.EntityName, this.EntityDescription),
-						ttype: TextType.HTML) 
+                        serviceParamMethod: EditArticle,
+						title: "Edit Article", 
+						label: "Article Information", 
+						currentAnswer: new TitleAndDescription(this.EntityName, this.EntityDescription),
+						textType: TextType.HTML) 
 				        { 
 				            EnsureTitleNotEmpty = true,
 				            EnsureDescriptionNotEmpty = true, 
@@ -156,8 +156,8 @@ namespace TorveNor.ServiceLayer.Services.KnowledgeBase
 			// sees only Edit.
 			if ((eep & FolderPermission.CanDelete) == FolderPermission.CanDelete)
 			{
-		        toReturn.Add(new YesNoAction(actionName: "Delete Article", description: "Deletes Article", getButtonSubCategory: "Manage", 
-                    toExecute: DeleteArticle, heading: "Delete Article", message: "Are you sure you want to delete this article?")
+		        toReturn.Add(new YesNoAction(name: "Delete Article", description: "Deletes Article", category: "Manage", 
+                    invokeServiceMethod: DeleteArticle, title: "Delete Article", label: "Are you sure you want to delete this article?")
                     {RefreshScope = ActionRefreshScope.OwningFolder});
 			}
 
@@ -165,11 +165,11 @@ namespace TorveNor.ServiceLayer.Services.KnowledgeBase
 			{
 				toReturn.Add(
 					new SelectFolderAction(
-						actionName: "Move To", 
+						name: "Move To", 
 						description: "Moves to a folder", 
-						getButtonSubCategory: "Manage",
-						toExecute: ((context, id, folderId) => FolderService.Instance.MoveToFolder(context, typeof (Article).FullName, KnowledgeBaseItemID, folderId)),
-						defaultFolderPath: "SYSTEM/KNOWLEDGE BASE")
+						category: "Manage",
+						invokeServiceMethod: ((context, id, folderId) => FolderService.Instance.MoveToFolder(context, typeof (Article).FullName, KnowledgeBaseItemID, folderId)),
+						rootFolderID: "SYSTEM/KNOWLEDGE BASE")
 				        {RefreshScope = ActionRefreshScope.OwningFolder});
 			}
 

@@ -131,13 +131,13 @@ namespace TorveNor.ServiceLayer.Services.KnowledgeBase
 				// This edit action sets no RefreshScope, unlike Delete and Move To.
 				toReturn.Add(
 					new GetTitleAndDescriptionAction(
-						actionName: "Edit FAQ", 
+						name: "Edit FAQ", 
 						description: "Edits a FAQ", 
-                        del: EditFAQ,
-						heading: "Edit FAQ", 
-						subHeading: "FAQ Information", 
-						defaultVals: new TitleAndDescription(this.EntityName, this.EntityDescription),
-						ttype: TextType.HTML) 
+                        serviceParamMethod: EditFAQ,
+						title: "Edit FAQ", 
+						label: "FAQ Information", 
+						currentAnswer: new TitleAndDescription(this.EntityName, this.EntityDescription),
+						textType: TextType.HTML) 
 				        { 
 				            EnsureTitleNotEmpty = true,
 				            EnsureDescriptionNotEmpty = true,
@@ -150,8 +150,8 @@ namespace TorveNor.ServiceLayer.Services.KnowledgeBase
 			// Delete and Move To are both gated on CanDelete.
 			if ((eep & FolderPermission.CanDelete) == FolderPermission.CanDelete)
 			{
-		        toReturn.Add(new YesNoAction(actionName: "Delete", description: "Deletes FAQ", getButtonSubCategory: "Manage", 
-                    toExecute: DeleteFAQ, heading: "Delete FAQ", message: "Are you sure you want to delete this FAQ?")
+		        toReturn.Add(new YesNoAction(name: "Delete", description: "Deletes FAQ", category: "Manage", 
+                    invokeServiceMethod: DeleteFAQ, title: "Delete FAQ", label: "Are you sure you want to delete this FAQ?")
                     {RefreshScope = ActionRefreshScope.OwningFolder});
 			}
 			
@@ -159,11 +159,11 @@ namespace TorveNor.ServiceLayer.Services.KnowledgeBase
 			{
 				toReturn.Add(
 					new SelectFolderAction(
-						actionName: "Move To",
+						name: "Move To",
 						description: "Moves to a folder",
-						getButtonSubCategory: "Manage",
-                        toExecute: ((context, id, folderId) => FolderService.Instance.MoveToFolder(context, typeof (FAQ).FullName, KnowledgeBaseItemID, folderId)),
-                        defaultFolderPath: "SYSTEM/KNOWLEDGE BASE")
+						category: "Manage",
+                        invokeServiceMethod: ((context, id, folderId) => FolderService.Instance.MoveToFolder(context, typeof (FAQ).FullName, KnowledgeBaseItemID, folderId)),
+                        rootFolderID: "SYSTEM/KNOWLEDGE BASE")
 						{ RefreshScope = ActionRefreshScope.OwningFolder });
 			}
 

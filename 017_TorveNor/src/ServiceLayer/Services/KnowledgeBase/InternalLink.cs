@@ -174,7 +174,7 @@ namespace TorveNor.ServiceLayer.Services.KnowledgeBase
 			// Delete and Move To both require every CanDelete flag.
 			if ((eep & FolderPermission.CanDelete) == FolderPermission.CanDelete)
 			{
-		        toReturn.Add(new YesNoAction(actionName: "Delete",  description: "Deletes InternalLink",  getButtonSubCategory: "Manage", toExecute: DeleteInternalLink, heading: "Delete InternalLink",  message: "Are you sure you want to delete this Internal Link?")
+		        toReturn.Add(new YesNoAction(name: "Delete",  description: "Deletes InternalLink",  category: "Manage", invokeServiceMethod: DeleteInternalLink, title: "Delete InternalLink",  label: "Are you sure you want to delete this Internal Link?")
                 { RefreshScope = ActionRefreshScope.OwningFolder });
 			}
 
@@ -183,11 +183,11 @@ namespace TorveNor.ServiceLayer.Services.KnowledgeBase
 			{
 				toReturn.Add(
 					new SelectFolderAction(
-						actionName: "Move To", 
+						name: "Move To", 
 						description: "Moves to a folder", 
-						getButtonSubCategory: "Manage",
-						toExecute: ((context, id, folderId) => FolderService.Instance.MoveToFolder(context, typeof (InternalLink).FullName, KnowledgeBaseItemID, folderId)),
-						defaultFolderPath: "SYSTEM/KNOWLEDGE BASE")
+						category: "Manage",
+						invokeServiceMethod: ((context, id, folderId) => FolderService.Instance.MoveToFolder(context, typeof (InternalLink).FullName, KnowledgeBaseItemID, folderId)),
+						rootFolderID: "SYSTEM/KNOWLEDGE BASE")
 				        {RefreshScope = ActionRefreshScope.OwningFolder});
 			}
 

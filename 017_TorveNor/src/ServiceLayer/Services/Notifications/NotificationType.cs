@@ -300,7 +300,7 @@ namespace TorveNor.ServiceLayer.Services.Notifications
             if (this.NotificationTypeID != null)
             {
                 ORM<NotificationType> typeORM = new ORM<NotificationType>();
-                NotificationType type = typeORM.Fetch(this.NotificationTypeID, fetchLocks: false, fetchOwnerDetails: false);
+                NotificationType type = typeORM.Fetch(this.NotificationTypeID, includeDeleted: false, runChecksum: false);
                 list.Add(type);
             }
 
@@ -328,7 +328,7 @@ namespace TorveNor.ServiceLayer.Services.Notifications
         public static string GetSendingFlowId(string notificationTypeId)
         {
             // An unknown ID gives a null type, and null is returned.
-            NotificationType type = noteTypeORM.Fetch(notificationTypeId, fetchLocks: false, fetchOwnerDetails: false);
+            NotificationType type = noteTypeORM.Fetch(notificationTypeId, includeDeleted: false, runChecksum: false);
             // The sending flow is returned only while SendViaFlowNotification is true. Otherwise
             // the result is null even if a flow ID is stored.
             if( type != null && type.SendViaFlowNotification )

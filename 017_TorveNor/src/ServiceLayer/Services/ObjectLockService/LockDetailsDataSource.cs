@@ -19,7 +19,7 @@ namespace TorveNor.ServiceLayer.Services.ObjectLockService
             // With clustering on, locks are read from the database table that all servers share.
             // Otherwise they come from this server's in-memory cache.
             if (ModuleSettingsAccessor<ClusteringSettings>.GetSettings().TurnOnClustering)
-                return ObjectLockService.orm.Fetch(false, detectRelationships: false);
+                return ObjectLockService.orm.Fetch(false, runChecksum: false);
             return ObjectLockService.cache.Values.ToArray();
         }
 

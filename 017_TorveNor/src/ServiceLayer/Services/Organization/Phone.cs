@@ -246,13 +246,13 @@ namespace TorveNor.ServiceLayer.Services.Organization
 			List<BaseActionType> actions = new List<BaseActionType>();
 			// Edit
 			actions.Add(new EditObjectAction(
-				objectType: typeof(Phone),
+				forType: typeof(Phone),
 				name: "Edit",
 				description: "Edits the phone number",
-				actionIcon: null,
-				dialogTitle: "Edit Phone Number",
-				fetchFunction: FetchPhoneNumber,
-				saveFunction: UpdatePhoneNumber)
+				category: null,
+				title: "Edit Phone Number",
+				getValue: FetchPhoneNumber,
+				setValue: UpdatePhoneNumber)
 			{
 				OkActionName = "SAVE",
 				CancelActionName = null,
@@ -260,9 +260,9 @@ namespace TorveNor.ServiceLayer.Services.Organization
 			// Delete
 			actions.Add(new YesNoAction(name: "Delete",
 				description: "Deletes a phone number",
-				yesAction: DeletePhoneNumber,
+				invokeServiceMethod: DeletePhoneNumber,
 				title: "Delete Phone Number",
-				message: "Are you sure you want to delete this?"));
+				label: "Are you sure you want to delete this?"));
 			return actions.ToArray();
 		}
 

@@ -483,8 +483,8 @@ namespace Welnotec.Components.Page
                                                           "entity_name",
                                                           QueryMatchType.Equals,
                                                           inputName),
-                                                      LogicalDeleteHelper.GetDeletedWhere())),
-                               new List<string>()) != 0)
+                                                      LogicalDeleteHelper.GetDeletedWhere()),
+                               new List<string>())) != 0)
                     {
                         inputName = flowToEditRegistration?.Name + " Input Flow(" + (i++) + ")";
                     }

@@ -21,7 +21,7 @@ namespace Welnotec.Components.Page
         {
             // NotSet reads back as Left. The field keeps NotSet, so the default applies only when
             // the value is read.
-            get { return (LabelAlignment)((alignment == LabelAlignment.NotSet) ? LabelAlignment.Left : alignment); }
+            get { return (LabelAlignment)((alignment == LabelAlignment.Default) ? LabelAlignment.Left : alignment); }
             set
             {
                 alignment = value;
@@ -35,7 +35,7 @@ namespace Welnotec.Components.Page
         public LabelVerticalAlignment LabelVerticalAlignment
         {
             // NotSet reads back as Middle, following the same rule as the horizontal alignment.
-            get { return (LabelVerticalAlignment)((labelVerticalAlignment == LabelVerticalAlignment.NotSet) ? LabelVerticalAlignment.Middle : labelVerticalAlignment); }
+            get { return (LabelVerticalAlignment)((labelVerticalAlignment == LabelVerticalAlignment.Default) ? LabelVerticalAlignment.Middle : labelVerticalAlignment); }
             set
             {
                 labelVerticalAlignment = value;

@@ -234,7 +234,7 @@ namespace NorbeTix.UI.Forms {
             }
         }
 
-        BreakLevel breakLevel = BreakLevel.Critical;
+        BreakLevel breakLevel = BreakLevel.Fatal;
 
         // Each new instance gets a unique id. Read may reset it to null for older stored data.
         string id = Guid.NewGuid().ToString();
@@ -451,7 +451,7 @@ namespace NorbeTix.UI.Forms {
             if (inputs != null) {
                 foreach (FormCustomRuleInput input in inputs) {
                     if (!ValidationEngine.IsValid(input)) {
-                        issues.Add(new ValidationIssue(this, "Input Not Valid: " + input.InputName, null, BreakLevel.Critical, "Validation Setup"));
+                        issues.Add(new ValidationIssue(this, "Input Not Valid: " + input.InputName, null, BreakLevel.Fatal, "Validation Setup"));
                     }
                     // Only InputData inputs with a name take part in the duplicate check. FormData
                     // inputs may share names freely.
@@ -463,7 +463,7 @@ namespace NorbeTix.UI.Forms {
                             // nullability all match. A same-name duplicate with an identical
                             // description is allowed.
                             if (desc.Type != existingDesc.Type || desc.IsList != existingDesc.IsList || desc.CanBeNull != existingDesc.CanBeNull)
-                                issues.Add(new ValidationIssue(this, "Input has declared data that is of different type but same name as other inputs: " + input.InputName, null, BreakLevel.Critical, "Validation Setup"));
+                                issues.Add(new ValidationIssue(this, "Input has declared data that is of different type but same name as other inputs: " + input.InputName, null, BreakLevel.Fatal, "Validation Setup"));
                         }
                         else {
                             dataDescriptions[input.FormInputName] = input.InputDescription;
@@ -473,9 +473,9 @@ namespace NorbeTix.UI.Forms {
             }
             // Only the id for the active source is required; the other id may stay empty.
             if (ValidationSource == FormValidationSource.Flow && String.IsNullOrEmpty(FlowId))
-                issues.Add(new ValidationIssue(this, "Flow not selected ", null, BreakLevel.Critical, "FlowId"));
+                issues.Add(new ValidationIssue(this, "Flow not selected ", null, BreakLevel.Fatal, "FlowId"));
             if (ValidationSource == FormValidationSource.Rule && String.IsNullOrEmpty(RuleId))
-                issues.Add(new ValidationIssue(this, "Rule not selected ", null, BreakLevel.Critical, "RuleId"));
+                issues.Add(new ValidationIssue(this, "Rule not selected ", null, BreakLevel.Fatal, "RuleId"));
 
             return issues.ToArray();
         }

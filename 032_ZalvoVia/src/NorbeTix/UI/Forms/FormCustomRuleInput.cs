@@ -215,10 +215,10 @@ namespace NorbeTix.UI.Forms {
             if (inputType == FormCustomRuleInputType.Form && String.IsNullOrWhiteSpace(this.formDataName)) {
                 // Because IsHTMLPortal is always true, the issue names
                 // "FormDataNameForHtmlPortal".
-                return new ValidationIssue[] { new ValidationIssue(this, "Form Data Name must be supplied", null, BreakLevel.Critical, this.IsHTMLPortal ? "FormDataNameForHtmlPortal" : "FormDataName") };
+                return new ValidationIssue[] { new ValidationIssue(this, "Form Data Name must be supplied", null, BreakLevel.Fatal, this.IsHTMLPortal ? "FormDataNameForHtmlPortal" : "FormDataName") };
             }
             else if (inputType == FormCustomRuleInputType.InputData && String.IsNullOrWhiteSpace(this.formInputName)) {
-                return new ValidationIssue[] { new ValidationIssue(this, "Input Data Name must be supplied", null, BreakLevel.Critical, "FormInputName") };
+                return new ValidationIssue[] { new ValidationIssue(this, "Input Data Name must be supplied", null, BreakLevel.Fatal, "FormInputName") };
             }
             return null;
         }

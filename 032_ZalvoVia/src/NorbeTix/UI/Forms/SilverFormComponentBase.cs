@@ -533,7 +533,7 @@ namespace NorbeTix.UI.Forms
         private string[] allHelpMessageKeys;
         [WritableValue]
         [PropertyClassification(2, "Help Message Key", "Help")]
-        [SelectStringEditorAttribute("AllHelpMessageKeys", SelectStringEditorType.ComboBox, true)]
+        [SelectStringEditorAttribute("AllHelpMessageKeys", SelectStringEditorType.DropdownList, true)]
         [PropertyHiddenByValue("PickHelpMessageKey", true)]
         public string SelectedHelpMessageKey
         {

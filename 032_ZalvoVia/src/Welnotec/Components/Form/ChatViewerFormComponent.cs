@@ -67,7 +67,7 @@ namespace Welnotec.Components.Form
 
         [WritableValue()]
         [PropertyClassification(-5, "Css Class", new string[] { "View" })]
-        [TorveNor.Design.Properties.SelectStringEditor("CssClassList", SelectStringEditorType.MixedList, true)]
+        [TorveNor.Design.Properties.SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList, true)]
         public string CssClass
         {
             get { return this.cssClass; }

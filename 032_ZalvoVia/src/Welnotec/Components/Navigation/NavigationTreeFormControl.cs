@@ -107,7 +107,7 @@ namespace Welnotec.Components.Navigation
         /// </summary>
         [WritableValue()]
         [PropertyClassification(-5, "Css Class", new string[] { "View", "Css Classes" })]
-        [TorveNor.Design.Properties.SelectStringEditor("CssClassList", SelectStringEditorType.MixedList, true)]
+        [TorveNor.Design.Properties.SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList, true)]
         public string CssClass
         {
             get { return this.cssClass; }
@@ -119,7 +119,7 @@ namespace Welnotec.Components.Navigation
         }
         [WritableValue()]
         [PropertyClassification(-5, "Text Css Class", new string[] { "View", "Css Classes" })]
-        [TorveNor.Design.Properties.SelectStringEditor("CssClassList", SelectStringEditorType.MixedList, true)]
+        [TorveNor.Design.Properties.SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList, true)]
         [ClientOption()]
         public string TextCssClass
         {

@@ -114,7 +114,7 @@ namespace Welnotec.Components.Navigation
 
         [WritableValue()]
         [PropertyClassification(-5, "Css Class", new string[] { "View" })]
-        [TorveNor.Design.Properties.SelectStringEditor("CssClassList", SelectStringEditorType.MixedList, true)]
+        [TorveNor.Design.Properties.SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList, true)]
         public string CssClass
         {
             get { return this.cssClass; }

@@ -239,7 +239,7 @@ namespace Welnotec.Components.OpenURLComponents
         [ClientOption()]
         [WritableValue()]
         [PropertyClassification(-5, "Css Class", new string[] { "View" })]
-        [TorveNor.Design.Properties.SelectStringEditor("CssClassList", SelectStringEditorType.MixedList, true)]
+        [TorveNor.Design.Properties.SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList, true)]
         public string CssClass
         {
             get { return this.cssClass; }

@@ -102,7 +102,7 @@ namespace Welnotec.Components.Page
 		
 		[WritableValue]
 		[PropertyClassificationAttribute( -5, "Css Class", "View")]
-		[SelectStringEditor("CssClassList", SelectStringEditorType.TextBox, true)]
+		[SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList, true)]
 		public string CssClass
 		{
 			get { return cssClass; }

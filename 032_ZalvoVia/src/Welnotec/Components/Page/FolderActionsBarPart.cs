@@ -105,7 +105,7 @@ namespace Welnotec.Components.Page
 		
 		[WritableValue]
 		[PropertyClassificationAttribute( -5, "Action Buttons Css Class", "View", "Css Classes")]
-		[SelectStringEditor("CssClassList", SelectStringEditorType.TextBox, true)]
+		[SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList, true)]
 		public string ActionButtonsCssClass
 		{
 			get { return actionButtonsCssClass; }
@@ -119,7 +119,7 @@ namespace Welnotec.Components.Page
 		
 		[WritableValue]
 		[PropertyClassificationAttribute( -5, "Menu Css Class", "View", "Css Classes")]
-		[SelectStringEditor("CssClassList", SelectStringEditorType.TextBox, true)]
+		[SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList, true)]
 		public string MenuCssClass
 		{
 			get { return menuCssClass; }

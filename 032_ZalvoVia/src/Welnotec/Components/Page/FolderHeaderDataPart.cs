@@ -52,7 +52,7 @@ namespace Welnotec.Components.Page
 		
 		[WritableValue]
 		[PropertyClassification( -5, "Css Class", "View")]
-		[SelectStringEditor("CssClassList", SelectStringEditorType.TextBox, true)]
+		[SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList, true)]
 		public string CssClass
 		{
 			get { return cssClass; }

@@ -80,7 +80,7 @@ namespace Welnotec.Components.Page
 
         [WritableValue]
         [PropertyClassification(-5, "Rich TextBox Css Class", new[] { "View", "Css Classes" })]
-        [SelectStringEditor("CssClassList", SelectStringEditorType.ListAndCustom, true)]
+        [SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList, true)]
         public string RichTextBoxCssClass
         {
             get
@@ -96,7 +96,7 @@ namespace Welnotec.Components.Page
 
         [WritableValue]
         [PropertyClassification(-5, "Save Button Css Class", new[] { "View", "Css Classes" })]
-        [SelectStringEditor("CssClassList", SelectStringEditorType.ListAndCustom, true)]
+        [SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList, true)]
         [PropertyHiddenByValue("ShowSaveButton", true)]
         public string SaveButtonCssClass
         {

@@ -18,7 +18,7 @@ namespace Welnotec.Components.Page
         /// </summary>
         [WritableValue]
         [PropertyClassification(-5, "TextBox Css Class", new[] { "View", "Css Classes" })]
-        [SelectStringEditor("CssClassList", SelectStringEditorType.ListAndCustom, true)]
+        [SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList, true)]
         public string TextBoxCssClass
         {
             get
@@ -36,7 +36,7 @@ namespace Welnotec.Components.Page
 
         [WritableValue]
         [PropertyClassification(-5, "Arrow Button Css Class", new[] { "View", "Css Classes" })]
-        [SelectStringEditor("CssClassList", SelectStringEditorType.ListAndCustom, true)]
+        [SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList, true)]
         public string ArrowButtonCssClass
         {
             get
@@ -57,7 +57,7 @@ namespace Welnotec.Components.Page
         /// </summary>
         [WritableValue]
         [PropertyClassification(-5, "Save Button Css Class", new[] { "View", "Css Classes" })]
-        [SelectStringEditor("CssClassList", SelectStringEditorType.ListAndCustom, true)]
+        [SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList, true)]
         public string SaveButtonCssClass
         {
             get

@@ -455,7 +455,7 @@ namespace TorveNor.Design.Flow.CoreSteps.CSV
                 // Reported line numbers are one-based and count non-empty lines only.
                 int lineNumber = y + 1;
 
-                object obj = DataUtilities.CreateInstance(this.outputDataType);
+                object obj = DataUtilities.CreateInstance(this.outputDataType, false);
 
                 foreach (DynamicFixedPositionMapping mapping in mappings)
                 {
@@ -632,7 +632,7 @@ namespace TorveNor.Design.Flow.CoreSteps.CSV
                 {
                     // Creates a throwaway instance up front so that types which cannot be
                     // instantiated fail at design time, not on every row at run time.
-                    DataUtilities.CreateInstance(outputDataType);
+                    DataUtilities.CreateInstance(outputDataType, false);
                 }
                 catch (Exception ex)
                 {

@@ -40,7 +40,7 @@ namespace TorveNor.Design.Flow.CoreSteps.DataForm
                 throw new LoggedException("definition folder id is required");
             }
 
-            var folder = DataFormUtility.folderOrm.Fetch(definitionFolderId, cachedResult: false);
+            var folder = DataFormUtility.folderOrm.Fetch(definitionFolderId, includeDeleted: false);
             return "DataForm." + StringUtils.StripInvalidCharactersFromVariableName(folder.EntityName);
         }
 
@@ -235,7 +235,7 @@ namespace TorveNor.Design.Flow.CoreSteps.DataForm
 
         public static string GetDefaultTypeName(Flow flow)
         {
-            var folder = DataFormUtility.fORM.Fetch(flow.FolderId, cachedResult: false);
+            var folder = DataFormUtility.fORM.Fetch(flow.FolderId, includeDeleted: false);
             // The name is "<parent folder name>_<flow folder name>", with "DataForm" used when the
             // parent has no name.
             var proposedName = (folder.GetFolder().FolderName ?? "DataForm") + "_" + folder.FolderName;

@@ -219,7 +219,7 @@ namespace TorveNor.Design.Flow.CoreSteps.DataForm
             if (entityName == null)
             {
                 var folderOrm = new ORM<Folder>();
-                var folder = folderOrm.Fetch(this.Flow.FolderId, cachedResult: false);
+                var folder = folderOrm.Fetch(this.Flow.FolderId, includeDeleted: false);
 
                 if (folder == null)
                 {

@@ -22,7 +22,7 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
 			// Throws when the type name is empty, so the step fails at run time instead of
 			// clearing nothing; a name that is not empty but resolves to no type skips the clear
 			// and still returns Done.
-			Type type = TypeUtilities.FindTypeByFullName(typeName, throwExceptionOnEmpty: true);
+			Type type = TypeUtilities.FindTypeByFullName(typeName, throwExceptionOnNullTypeName: true);
 			if (type != null)
 				EntityCacheHelper.ClearCaches(type, publishFlush: true);
 			return new ResultData("Done");

@@ -56,7 +56,7 @@ namespace TorveNor.Design.Flow.CoreSteps.Tile
 
                     // Maps the new step's "TileData" output into the end step's "TileData" input,
                     // so the flow returns the built tile without further setup.
-                    endSteps.FirstOrDefault().AddInputMapping(new SelectValueInputMapping(TileDataFromNewStepOutput, "TileData"), false);
+                    endSteps.FirstOrDefault().AddInputMapping(new SelectValueInputMapping(TileDataFromNewStepOutput, "TileData"));
                 }
             }
 

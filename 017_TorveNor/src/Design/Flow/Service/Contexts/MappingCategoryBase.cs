@@ -145,6 +145,11 @@ namespace TorveNor.Design.Flow.Service.Contexts
 
         internal abstract string[] GetMappingTypes();
 
+        internal T TestCurrentMapping<T>(string expectedMappingType, bool force) where T : class
+        {
+            return TestCurrentMapping<T>(expectedMappingType, force, true);
+        }
+
         /// <summary>
         /// When the type differs: force switches the mapping, and any existing one is replaced by a
         /// new one; crash throws; otherwise null is returned. A cast failure only throws when crash

@@ -235,7 +235,7 @@ namespace TorveNor.Design.Flow.Service.StepFactories {
 						continue;
 					}
 
-					invokeParameters.Add(TypeUtilities.ChangeType(input, pi.ParameterType, null));
+					invokeParameters.Add(TypeUtilities.ChangeTypeWithMessage(input, pi.ParameterType, null));
 				}
 			}
 			
@@ -381,7 +381,7 @@ namespace TorveNor.Design.Flow.Service.StepFactories {
 				if (pair == null || string.IsNullOrWhiteSpace(pair.Name))
 					continue;
 
-				FlowStep.AddInputMapping(CreateMapping(pair.Name, pair.OutputValue), false);
+				FlowStep.AddInputMapping(CreateMapping(pair.Name, pair.OutputValue));
 			}
 		}
 

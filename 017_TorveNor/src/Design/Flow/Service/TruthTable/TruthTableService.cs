@@ -912,7 +912,7 @@ namespace TorveNor.Design.Flow.Service.TruthTable
 
                 var value = mapping.SetInputMappingValueFromString(specResult.Value, desc);
 
-                flow.GetDataOverrideStep().AddInputMapping(value, false);
+                flow.GetDataOverrideStep().AddInputMapping(value);
                 // Raising a change with a null property name signals that all properties may have
                 // changed, so bound views refresh.
                 flow.GetDataOverrideStep().OnPropertyChanged(null);
@@ -929,7 +929,7 @@ namespace TorveNor.Design.Flow.Service.TruthTable
                 var mapping = TruthTableHelper.GetDefaultValueMapping(flow, specResult.Name);
                 var value = mapping.SetInputMappingValueFromString(specResult.Value, desc);
 
-                flow.GetDataOverrideStep().AddInputMapping(value, false);
+                flow.GetDataOverrideStep().AddInputMapping(value);
                 flow.GetDataOverrideStep().OnPropertyChanged(null);
             }
 

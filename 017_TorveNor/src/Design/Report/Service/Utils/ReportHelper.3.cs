@@ -228,7 +228,7 @@ namespace TorveNor.Design.Report.Service.Utils
                 // the folder is part of the query.
                 foreach (IFolderAwareFilter filter in (report.Filters ?? new IReportFilter[0]).OfType<IFolderAwareFilter>())
                 {
-                    filter.SetValue("FolderId", folderId);
+                    filter.FolderId = folderId;
                 }
             }
             
@@ -332,7 +332,7 @@ namespace TorveNor.Design.Report.Service.Utils
                 {
                     foreach (IFolderAwareFilter filter in (report.Filters ?? new IReportFilter[0]).OfType<IFolderAwareFilter>())
                     {
-                        filter.SetValue("FolderId", folderId);
+                        filter.FolderId = folderId;
                     }
                 }
 

@@ -34,7 +34,7 @@ namespace TorveNor.ServiceLayer.Services.CMS.Content
 
 			ORM<Services.Folder.Folder> reader = new ORM<Services.Folder.Folder>();
 			// Cached copies are skipped, so the parent's behavior is read as stored.
-			var parentFolder = reader.Fetch(f.EntityFolderID, loadWholeTree: false, allowCached: false);
+			var parentFolder = reader.Fetch(f.EntityFolderID, includeDeleted: false, runChecksum: false);
 
 			if (parentFolder == null)
 				throw new FolderNotFoundException(String.Format("parent folder '{0}' was not found", f.EntityFolderID)) { FolderID = f.EntityFolderID };
@@ -49,7 +49,7 @@ namespace TorveNor.ServiceLayer.Services.CMS.Content
 				throw new System.ArgumentException("pageId cannot be null nor empty", "pageId");
 
 			ORM<Services.Folder.Folder> reader = new ORM<Services.Folder.Folder>();
-			Services.Folder.Folder result = reader.Fetch(pageId, loadWholeTree: false, allowCached: false);
+			Services.Folder.Folder result = reader.Fetch(pageId, includeDeleted: false, runChecksum: false);
 			if (result == null)
 				throw new FolderNotFoundException(String.Format("folder '{0}' was not found", pageId)) { FolderID = pageId };
 
@@ -112,7 +112,7 @@ namespace TorveNor.ServiceLayer.Services.CMS.Content
 				return null;
 
 			ORM<Services.Folder.Folder> reader = new ORM<Services.Folder.Folder>();
-			var parentFolder = reader.Fetch(pageFolder.EntityFolderID, loadWholeTree: false, allowCached: false);
+			var parentFolder = reader.Fetch(pageFolder.EntityFolderID, includeDeleted: false, runChecksum: false);
 			if (parentFolder == null)
 				throw new FolderNotFoundException(String.Format("folder '{0}' was not found", pageFolder.EntityFolderID));
 

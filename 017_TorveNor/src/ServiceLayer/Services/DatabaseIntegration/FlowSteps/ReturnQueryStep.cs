@@ -212,7 +212,7 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration.FlowSteps
 									param =>
 										new DataDescription(
 											new QuameVex(
-												TypeUtilities.FindTypeByFullName(param.TypeName, throwsExeption: true)), param.Name, false,
+												TypeUtilities.FindTypeByFullName(param.TypeName, throwExceptionOnNullTypeName: true)), param.Name, false,
 											false, false)));
 					}
 					inputParameters = lstResult.ToArray();
@@ -241,7 +241,7 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration.FlowSteps
 								param =>
 									new DataDescription(
 										new QuameVex(
-											TypeUtilities.FindTypeByFullName(param.TypeName, throwsExeption: true)), param.Name, false,
+											TypeUtilities.FindTypeByFullName(param.TypeName, throwExceptionOnNullTypeName: true)), param.Name, false,
 										false, false)));
 				}
 				inputParameters = lstResult.ToArray();

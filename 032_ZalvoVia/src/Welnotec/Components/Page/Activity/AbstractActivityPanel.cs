@@ -150,7 +150,7 @@ namespace Welnotec.Components.Page.Activity
         /// </summary>
         [WritableValue]
         [PropertyClassification(-5, "Percentage Bar Css Class", new string[] { "View", "Css Classes" })]
-        [SelectStringEditor("CssClassList", SelectStringEditorType.CreateFromMemberOnTarget)] 
+        [SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList)] 
         public string PercentageBarCssClass   
         {
             get { return percentageBarCssClass; } 
@@ -161,7 +161,7 @@ namespace Welnotec.Components.Page.Activity
 
         [WritableValue]
         [PropertyClassification(-5, "Timeline Item Css Class", new string[] { "View", "Css Classes" })]
-        [SelectStringEditor("CssClassList", SelectStringEditorType.CreateFromMemberOnTarget)]
+        [SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList)]
         public string TimelineItemCssClass   
         {
             get { return timelineItemCssClass; } 

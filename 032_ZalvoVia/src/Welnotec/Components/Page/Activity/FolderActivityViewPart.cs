@@ -116,7 +116,7 @@ namespace Welnotec.Components.Page.Activity
         
         [WritableValue]
         [PropertyClassification(-5, "Css Class", new String[] { "View", "Css Classes" })]
-        [SelectStringEditor("CssClassList", SelectStringEditorType.CreateFromMemberOnTarget)]
+        [SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList)]
         public string CssClass
         {
             get { return cssClass; }
@@ -129,7 +129,7 @@ namespace Welnotec.Components.Page.Activity
 
         [WritableValue]
         [PropertyClassification(-5, "Header Css Class", new String[] { "View", "Css Classes" })]
-        [SelectStringEditor("CssClassList", SelectStringEditorType.CreateFromMemberOnTarget)]
+        [SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList)]
         public string HeaderCssClass
         {
             get { return headerCssClass; }
@@ -142,7 +142,7 @@ namespace Welnotec.Components.Page.Activity
 
         [WritableValue]
         [PropertyClassification(-5, "Header Text Css Class", new String[] { "View", "Css Classes" })]
-        [SelectStringEditor("CssClassList", SelectStringEditorType.CreateFromMemberOnTarget)]
+        [SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList)]
         public string HeaderTextCssClass
         {
             get { return headerTextCssClass; }
@@ -155,7 +155,7 @@ namespace Welnotec.Components.Page.Activity
 
         [WritableValue]
         [PropertyClassification(-5, "Rich Text Area Class", new String[] { "View", "Css Classes" })]
-        [SelectStringEditor("CssClassList", SelectStringEditorType.CreateFromMemberOnTarget)]
+        [SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList)]
         public string RichTextAreaCssClass
         {
             get { return richTextAreaCssClass; }
@@ -168,7 +168,7 @@ namespace Welnotec.Components.Page.Activity
 
         [WritableValue]
         [PropertyClassification(-5, "Buttons Css Class", new String[] { "View", "Css Classes" })]
-        [SelectStringEditor("CssClassList", SelectStringEditorType.CreateFromMemberOnTarget)]
+        [SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList)]
         public string ButtonsCssClass
         {
             get { return buttonsCssClass; }

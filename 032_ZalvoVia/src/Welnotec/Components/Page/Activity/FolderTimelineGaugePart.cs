@@ -60,7 +60,7 @@ namespace Welnotec.Components.Page.Activity
 
         [WritableValue]
         [PropertyClassification(-5, "Css Class", new String[] { "View" })]
-        [SelectStringEditor("CssClassList", SelectStringEditorType.CreateFromMemberOnTarget)]
+        [SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList)]
         public string CssClass
         {
             get { return cssClass; }

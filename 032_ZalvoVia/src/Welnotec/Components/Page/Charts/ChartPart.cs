@@ -414,7 +414,7 @@ namespace Welnotec.Components.Page.Charts
 
         [WritableValue]
         [PropertyClassification(-5, "Chart Css Class", new[] { TorveNor.Design.Form.FormDesignerTabs.View, TorveNor.Design.Form.FormDesignerTabs.CssClasses })]
-        [SelectStringEditor("CssClassList", SelectStringEditorType.String, true)]
+        [SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList, true)]
         public string ChartCssClass
         {
             get { return chartCssClass; }
@@ -427,7 +427,7 @@ namespace Welnotec.Components.Page.Charts
 
         [WritableValue]
         [PropertyClassification(-5, "Show Data Button Css Class", new[] { TorveNor.Design.Form.FormDesignerTabs.View, TorveNor.Design.Form.FormDesignerTabs.CssClasses })]
-        [SelectStringEditor("CssClassList", SelectStringEditorType.String, true)]
+        [SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList, true)]
         public string ShowDataButtonCssClass
         {
             get { return showDataButtonCssClass; }
@@ -440,7 +440,7 @@ namespace Welnotec.Components.Page.Charts
 
         [WritableValue]
         [PropertyClassification(-5, "Title Css Class", new[] { FormDesignerTabs.View, FormDesignerTabs.CssClasses })]
-        [SelectStringEditor("CssClassList", SelectStringEditorType.String, true)]
+        [SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList, true)]
         public string TitleCssClass
         {
             get { return titleCssClass; }
@@ -453,7 +453,7 @@ namespace Welnotec.Components.Page.Charts
 
         [WritableValue]
         [PropertyClassification(-7, "Label Text Css Class", new[] { FormDesignerTabs.View, FormDesignerTabs.CssClasses })]
-        [SelectStringEditor("CssClassList", SelectStringEditorType.String, true)]
+        [SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList, true)]
         public string LabelTextCssClass
         {
             get { return labelTextCssClass; }

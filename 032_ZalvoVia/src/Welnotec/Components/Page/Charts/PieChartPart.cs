@@ -20,7 +20,7 @@ namespace Welnotec.Components.Page.Charts
 
         [WritableValue]
         [PropertyClassification(-6, "Label Background CssClass", new[] { TorveNor.Design.Form.FormDesignerTabs.View, TorveNor.Design.Form.FormDesignerTabs.CssClasses })]
-        [SelectStringEditor("CssClassList", SelectStringEditorType.String, true)]
+        [SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList, true)]
         public string LabelBackgroundCssClass
         {
             get { return labelBackgroundCssClass; }
@@ -33,7 +33,7 @@ namespace Welnotec.Components.Page.Charts
 
         [WritableValue]
         [PropertyClassification(-7, "Label Text Css Class", new[] { TorveNor.Design.Form.FormDesignerTabs.View, TorveNor.Design.Form.FormDesignerTabs.CssClasses })]
-        [SelectStringEditor("CssClassList", SelectStringEditorType.String, true)]
+        [SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList, true)]
         public new string LabelTextCssClass
         {
             get { return labelTextCssClass; }

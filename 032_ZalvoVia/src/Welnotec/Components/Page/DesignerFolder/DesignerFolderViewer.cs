@@ -14,7 +14,7 @@ namespace Welnotec.Components.Page.DesignerFolder
 
         [WritableValue]
         [PropertyClassification(-5, "Css Class", "View")]
-        [SelectStringEditor("CssClassList", SelectStringEditorType.AppendList)]
+        [SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList)]
         public string CssClass
         {
             get { return cssClass; }

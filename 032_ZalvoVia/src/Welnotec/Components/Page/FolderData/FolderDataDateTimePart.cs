@@ -19,7 +19,7 @@ namespace Welnotec.Components.Page.FolderData
         /// </summary>
         [WritableValue]
         [PropertyClassification(-5, "TextBox Css Class", "View", "Css Classes")]
-        [SelectStringEditor("CssClassList", SelectStringEditorType.AppendList)]
+        [SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList)]
         public string TextBoxCssClass
         {
             get { return textBoxCssClass; }
@@ -32,7 +32,7 @@ namespace Welnotec.Components.Page.FolderData
 
         [WritableValue]
         [PropertyClassification(-5, "Button Css Class", "View", "Css Classes")]
-        [SelectStringEditor("CssClassList", SelectStringEditorType.AppendList)]
+        [SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList)]
         public string ButtonCssClass
         {
             get { return buttonCssClass; }
@@ -45,7 +45,7 @@ namespace Welnotec.Components.Page.FolderData
 
         [WritableValue]
         [PropertyClassification(-5, "Calendar Css Class", "View", "Css Classes")]
-        [SelectStringEditor("CssClassList", SelectStringEditorType.AppendList)]
+        [SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList)]
         public string CalendarCssClass
         {
             get { return calendarCssClass; }

@@ -18,7 +18,7 @@ namespace Welnotec.Components.Page.FolderData
         
         [WritableValue]
         [PropertyClassification(-5, "Label Css Class", "View")]
-        [SelectStringEditor("CssClassList", SelectStringEditorType.AppendList)]
+        [SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList)]
         public string LabelCssClass
         {
             get { return labelCssClass; }
@@ -31,7 +31,7 @@ namespace Welnotec.Components.Page.FolderData
 
         [WritableValue]
         [PropertyClassification(-5, "Image Css Class", "View")]
-        [SelectStringEditor("CssClassList", SelectStringEditorType.AppendList)]
+        [SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList)]
         public string ImageCssClass
         {
             get { return imageCssClass; }

@@ -14,7 +14,7 @@ namespace Welnotec.Components.Page.Logging
 
         [WritableValue]
         [PropertyClassification(-5, "Css Class", new string[] { "View" })]
-        [SelectStringEditor("CssClassList", SelectStringEditorType.String, true)]
+        [SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList, true)]
         public string CssClass
         {
             get

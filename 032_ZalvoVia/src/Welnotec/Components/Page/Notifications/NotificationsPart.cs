@@ -39,7 +39,7 @@ namespace Welnotec.Components.Page.Notifications
 
         [WritableValue]
         [PropertyClassification(-5, "Css Class", new[] { "View" })]
-        [SelectStringEditor("CssClassList", SelectStringEditorType.ListAndCustom, true)]
+        [SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList, true)]
         public string CssClass
         {
             get { return cssClass; }

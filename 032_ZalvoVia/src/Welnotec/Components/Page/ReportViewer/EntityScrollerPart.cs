@@ -40,7 +40,7 @@ namespace Welnotec.Components.Page.ReportViewer
 
         [WritableValue]
         [PropertyClassification(100, "Control Css Class", new[] { TorveNor.Design.Form.FormDesignerTabs.View })]
-        [SelectStringEditor("CssClassList", SelectStringEditorType.String, true)]
+        [SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList, true)]
         public string ControlCssClass
         {
             get { return this.controlCssClass; }

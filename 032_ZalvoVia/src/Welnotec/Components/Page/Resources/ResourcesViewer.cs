@@ -126,7 +126,7 @@ namespace Welnotec.Components.Page.Resources
 
         [WritableValue]
         [PropertyClassification(-5, "Css Class", new[] { "View" })]
-        [SelectStringEditor("CssClassList", SelectStringEditorType.ListAndCustom, true)]
+        [SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList, true)]
         public string CssClass
         {
             get

@@ -16,7 +16,7 @@ namespace Welnotec.Components.Page.ServiceCatalog
 
         [WritableValue]
         [PropertyClassification(-5, "Css Class", new[] { "View" })]
-        [SelectStringEditor("CssClassList", SelectStringEditorType.ListAndCustom, true)]
+        [SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList, true)]
         public string CssClass
         {
             get { return cssClass; }

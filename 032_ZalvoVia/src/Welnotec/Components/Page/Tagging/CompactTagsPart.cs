@@ -124,7 +124,7 @@ namespace Welnotec.Components.Page.Tagging
         /// </summary>
         [WritableValue]
         [PropertyClassification(-6, "Control Css Class", "View", "Css Classes")]
-        [SelectStringEditor("CssClassList", SelectStringEditorType.AppendList)]
+        [SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList)]
         public string ControlCssClass
         {
             get { return controlCssClass; }
@@ -137,7 +137,7 @@ namespace Welnotec.Components.Page.Tagging
 
         [WritableValue]
         [PropertyClassification(-5, "TextBox Css Class", "View", "Css Classes")]
-        [SelectStringEditor("CssClassList", SelectStringEditorType.AppendList)]
+        [SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList)]
         public string TextBoxCssClass
         {
             get { return textBoxCssClass; }
@@ -150,7 +150,7 @@ namespace Welnotec.Components.Page.Tagging
 
         [WritableValue]
         [PropertyClassification(-5, "Button Css Class", "View", "Css Classes")]
-        [SelectStringEditor("CssClassList", SelectStringEditorType.AppendList)]
+        [SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList)]
         public string ButtonCssClass
         {
             get { return buttonCssClass; }
@@ -163,7 +163,7 @@ namespace Welnotec.Components.Page.Tagging
 
         [WritableValue]
         [PropertyClassification(-5, "DropDownList Css Class", "View", "Css Classes")]
-        [SelectStringEditor("CssClassList", SelectStringEditorType.AppendList)]
+        [SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList)]
         public string DropDownListCssClass
         {
             get { return dropDownListCssClass; }
@@ -176,7 +176,7 @@ namespace Welnotec.Components.Page.Tagging
 
         [WritableValue]
         [PropertyClassification(-5, "Text Css Class", "View", "Css Classes")]
-        [SelectStringEditor("CssClassList", SelectStringEditorType.AppendList)]
+        [SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList)]
         public string TextCssClass
         {
             get { return textCssClass; }

@@ -128,7 +128,7 @@ namespace Welnotec.Components.Page.Tiles
         /// The choices come from the CssClassList member on this object rather than a fixed list.
         /// </summary>
         [WritableValue, PropertyClassification(0, "Css Class", new String[] { "View" })]
-        [SelectStringEditor("CssClassList", SelectStringEditorType.CreateFromMemberOnTarget)]
+        [SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList)]
         public string CssClass
         {
             get { return cssClass; }
@@ -140,7 +140,7 @@ namespace Welnotec.Components.Page.Tiles
         }
 
         [WritableValue, PropertyClassification(1, "Tile Css Class", new String[] { "View" })]
-        [SelectStringEditor("CssClassList", SelectStringEditorType.CreateFromMemberOnTarget)]
+        [SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList)]
         public string TileCssClass
         {
             get { return tilecssClass; }

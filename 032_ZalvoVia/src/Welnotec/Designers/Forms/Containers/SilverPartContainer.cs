@@ -553,7 +553,7 @@ namespace Welnotec.Designers.Forms.Containers
         [ClientOption]
         [WritableValue]
         [PropertyClassification(-5, "Css Class", "View")]
-        [SelectStringEditor("CssClassList", SelectStringEditorType.ComboBox, true)]
+        [SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList, true)]
         public string CssClass
         {
             get

@@ -31,7 +31,7 @@ namespace TorveNor.Design.Flow.CoreSteps.EMail.Imap
         /// </summary>
         public override IInputMapping[] DefaultInputs =>
             (base.DefaultInputs ?? new IInputMapping[0])
-                .With(new InputImpl.ConstantInputMapping() { InputDataName = PORT_INPUT_NAME, Value = 143 })
+                .With(new TorveNor.Design.Flow.Mapping.InputImpl.ConstantInputMapping() { InputDataName = PORT_INPUT_NAME, Value = 143 })
                 .ToArray();
 
         public override ResultData Run(StepStartData data)

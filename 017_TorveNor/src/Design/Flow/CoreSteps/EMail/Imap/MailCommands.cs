@@ -60,8 +60,8 @@ namespace TorveNor.Design.Flow.CoreSteps.EMail.Imap
 
         public override IInputMapping[] DefaultInputs =>
             (base.DefaultInputs ?? new IInputMapping[0])
-                .With(new InputImpl.ConstantInputMapping() { InputDataName = MESSAGE_ID, Value = "" })
-                .With(new InputImpl.NullInputMapping() { InputDataName = MESSAGE_FOLDER })
+                .With(new TorveNor.Design.Flow.Mapping.InputImpl.ConstantInputMapping() { InputDataName = MESSAGE_ID, Value = "" })
+                .With(new TorveNor.Design.Flow.Mapping.InputImpl.NullInputMapping() { InputDataName = MESSAGE_FOLDER })
                 .ToArray();
 
         protected override ResultData RunImapStep(Rebex.Net.Imap client, StepStartData data)
@@ -148,8 +148,8 @@ namespace TorveNor.Design.Flow.CoreSteps.EMail.Imap
 
         public override IInputMapping[] DefaultInputs =>
             (base.DefaultInputs ?? new IInputMapping[0])
-                .With(new InputImpl.ConstantInputMapping() { InputDataName = UNREAD_VAR_NAME, Value = false })
-                .With(new InputImpl.NullInputMapping() { InputDataName = MESSAGE_FOLDER })
+                .With(new TorveNor.Design.Flow.Mapping.InputImpl.ConstantInputMapping() { InputDataName = UNREAD_VAR_NAME, Value = false })
+                .With(new TorveNor.Design.Flow.Mapping.InputImpl.NullInputMapping() { InputDataName = MESSAGE_FOLDER })
                 .ToArray();
 
         public override string StepName => "Count Imap Emails";
@@ -199,9 +199,9 @@ namespace TorveNor.Design.Flow.CoreSteps.EMail.Imap
 
         public override IInputMapping[] DefaultInputs =>
             (base.DefaultInputs ?? new IInputMapping[0])
-                .With(new InputImpl.ConstantInputMapping() { InputDataName = MESSAGE_ID, Value = "" })
-                .With(new InputImpl.NullInputMapping() { InputDataName = MESSAGE_FOLDER })
-                .With(new InputImpl.ConstantInputMapping() { InputDataName = INLINE_AS_ATCH, Value = true })
+                .With(new TorveNor.Design.Flow.Mapping.InputImpl.ConstantInputMapping() { InputDataName = MESSAGE_ID, Value = "" })
+                .With(new TorveNor.Design.Flow.Mapping.InputImpl.NullInputMapping() { InputDataName = MESSAGE_FOLDER })
+                .With(new TorveNor.Design.Flow.Mapping.InputImpl.ConstantInputMapping() { InputDataName = INLINE_AS_ATCH, Value = true })
                 .ToArray();
 
         protected override ResultData RunImapStep(Rebex.Net.Imap client, StepStartData data)

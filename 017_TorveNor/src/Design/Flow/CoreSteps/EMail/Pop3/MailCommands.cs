@@ -46,7 +46,7 @@ namespace TorveNor.Design.Flow.CoreSteps.EMail.Pop3
         /// </summary>
         public override IInputMapping[] DefaultInputs =>
             (base.DefaultInputs ?? new IInputMapping[0])
-                .With(new InputImpl.ConstantInputMapping() { InputDataName = MESSAGE_ID, Value = "" })
+                .With(new TorveNor.Design.Flow.Mapping.InputImpl.ConstantInputMapping() { InputDataName = MESSAGE_ID, Value = "" })
                 .ToArray();
 
         protected override ResultData RunPop3Step(Rebex.Net.Pop3 client, StepStartData data)
@@ -137,7 +137,7 @@ namespace TorveNor.Design.Flow.CoreSteps.EMail.Pop3
         /// </summary>
         public override IInputMapping[] DefaultInputs =>
             (base.DefaultInputs ?? new IInputMapping[0])
-                .With(new InputImpl.ConstantInputMapping() { InputDataName = MESSAGE_ID, Value = "" }).With(new InputImpl.ConstantInputMapping() { InputDataName = INLINE_AS_ATCH, Value = true })
+                .With(new TorveNor.Design.Flow.Mapping.InputImpl.ConstantInputMapping() { InputDataName = MESSAGE_ID, Value = "" }).With(new TorveNor.Design.Flow.Mapping.InputImpl.ConstantInputMapping() { InputDataName = INLINE_AS_ATCH, Value = true })
                 .ToArray();
 
         protected override ResultData RunPop3Step(Rebex.Net.Pop3 client, StepStartData data)
@@ -205,7 +205,7 @@ namespace TorveNor.Design.Flow.CoreSteps.EMail.Pop3
         /// </summary>
         public override IInputMapping[] DefaultInputs =>
             (base.DefaultInputs ?? new IInputMapping[0])
-                .With(new InputImpl.ConstantInputMapping() { InputDataName = COUNT_INPUT_NAME, Value = 0 })
+                .With(new TorveNor.Design.Flow.Mapping.InputImpl.ConstantInputMapping() { InputDataName = COUNT_INPUT_NAME, Value = 0 })
                 .ToArray();
 
         protected override ResultData RunPop3Step(Rebex.Net.Pop3 client, StepStartData data)

@@ -244,7 +244,7 @@ namespace TorveNor.Design.Flow.Service.Contexts.InputMappingWrappers
         class ConverterFlowHelper
         {
             internal string FlowId { get; set; }
-            internal SelectValue.SelectValuePiece SelectedSequence { get; set; }
+            internal TorveNor.Design.Flow.Mapping.SelectValue.SelectValuePiece SelectedSequence { get; set; }
 
             internal void Set(InputMappingCategory node)
             {
@@ -539,8 +539,8 @@ namespace TorveNor.Design.Flow.Service.Contexts.InputMappingWrappers
             }
         }
 
-        internal SelectValue.SelectValuePiece LastSelectedSequence { get; set; }
-        internal SelectValue.SelectValuePiece SelectedSequence
+        internal TorveNor.Design.Flow.Mapping.SelectValue.SelectValuePiece LastSelectedSequence { get; set; }
+        internal TorveNor.Design.Flow.Mapping.SelectValue.SelectValuePiece SelectedSequence
         {
             get
             {

@@ -1,0 +1,13 @@
+// Stand-in for Aspose.Pdf (not served): the layout settings of a page.
+namespace Aspose.Pdf
+{
+	public class PageInfo
+	{
+		public PageInfo()
+		{
+			Margin = new MarginInfo(72, 72, 72, 72);
+		}
+
+		public MarginInfo Margin { get; set; }
+	}
+}
