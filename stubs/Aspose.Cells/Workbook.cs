@@ -82,6 +82,32 @@ namespace Aspose.Cells
 			cellStyles.Clear();
 		}
 
+		/// <summary>
+		/// Saves in the format that the file's extension names: xls, csv, html, pdf, else xlsx.
+		/// </summary>
+		public void Save(string fileName)
+		{
+			switch (Path.GetExtension(fileName).ToLowerInvariant())
+			{
+				case ".xls":
+					Save(fileName, SaveFormat.Excel97To2003);
+					break;
+				case ".csv":
+					Save(fileName, SaveFormat.CSV);
+					break;
+				case ".htm":
+				case ".html":
+					Save(fileName, SaveFormat.Html);
+					break;
+				case ".pdf":
+					Save(fileName, SaveFormat.Pdf);
+					break;
+				default:
+					Save(fileName, SaveFormat.Xlsx);
+					break;
+			}
+		}
+
 		public void Save(string fileName, SaveFormat saveFormat)
 		{
 			using (var stream = File.Create(fileName))

@@ -17,17 +17,22 @@ namespace Aspose.Pdf
 
 		public Document(Stream input)
 		{
-			PdfDocument = PdfReader.Open(input, PdfDocumentOpenMode.Modify);
+			source = ReadAll(input);
+			PdfDocument = PdfReader.Open(new MemoryStream(source), PdfDocumentOpenMode.Modify);
 			Pages = new PageCollection(this);
 			Form = new Form(this);
 		}
 
 		public Document(Stream input, string password)
 		{
-			PdfDocument = PdfReader.Open(input, password, PdfDocumentOpenMode.Modify);
+			source = ReadAll(input);
+			PdfDocument = PdfReader.Open(new MemoryStream(source), password, PdfDocumentOpenMode.Modify);
 			Pages = new PageCollection(this);
 			Form = new Form(this);
 		}
+
+		private readonly byte[] source;
+		private byte[] saved;
 
 		internal PdfDocument PdfDocument { get; private set; }
 
@@ -41,18 +46,29 @@ namespace Aspose.Pdf
 		/// </summary>
 		public void Encrypt(string userPassword, string ownerPassword, Permissions permissions, CryptoAlgorithm cryptoAlgorithm)
 		{
+			bool print = (permissions & Permissions.PrintDocument) != 0;
+			Encrypt(userPassword, ownerPassword, print, print, false, false, false, false, false);
+		}
+
+		public void Encrypt(string userPassword, string ownerPassword, Facades.DocumentPrivilege privileges, CryptoAlgorithm cryptoAlgorithm, bool usePdf20)
+		{
+			Encrypt(userPassword, ownerPassword, privileges.AllowDegradedPrinting || privileges.AllowPrint, privileges.AllowPrint, privileges.AllowModifyContents,
+				privileges.AllowCopy, privileges.AllowModifyAnnotations, privileges.AllowFillIn, privileges.AllowAssembly);
+		}
+
+		private void Encrypt(string userPassword, string ownerPassword, bool print, bool fullQualityPrint, bool modify, bool copy, bool annotations, bool fillIn, bool assemble)
+		{
 			var security = PdfDocument.SecuritySettings;
 			security.UserPassword = userPassword ?? string.Empty;
 			security.OwnerPassword = string.IsNullOrEmpty(ownerPassword) ? Guid.NewGuid().ToString("N") : ownerPassword;
-			bool print = (permissions & Permissions.PrintDocument) != 0;
 			security.PermitPrint = print;
-			security.PermitFullQualityPrint = print;
-			security.PermitModifyDocument = false;
-			security.PermitExtractContent = false;
-			security.PermitAnnotations = false;
-			security.PermitFormsFill = false;
-			security.PermitAssembleDocument = false;
-			security.SecurityHandler.SetEncryptionToV4UsingAES(true);
+			security.PermitFullQualityPrint = fullQualityPrint;
+			security.PermitModifyDocument = modify;
+			security.PermitExtractContent = copy;
+			security.PermitAnnotations = annotations;
+			security.PermitFormsFill = fillIn;
+			security.PermitAssembleDocument = assemble;
+			PdfDocument.SecurityHandler.SetEncryptionToV4UsingAES(true);
 		}
 
 		/// <summary>
@@ -60,7 +76,13 @@ namespace Aspose.Pdf
 		/// </summary>
 		public void Decrypt()
 		{
-			PdfDocument.SecuritySettings.SecurityHandler.SetEncryptionToNoneAndResetPasswords();
+			PdfDocument.SecurityHandler.SetEncryptionToNoneAndResetPasswords();
+		}
+
+		public void Save(string fileName)
+		{
+			using (var output = File.Create(fileName))
+				Save(output, SaveFormat.Pdf);
 		}
 
 		public void Save(Stream output)
@@ -68,10 +90,54 @@ namespace Aspose.Pdf
 			Save(output, SaveFormat.Pdf);
 		}
 
+		/// <summary>
+		/// PDFsharp writes a document once; later saves write the same bytes again.
+		/// </summary>
 		public void Save(Stream output, SaveFormat format)
 		{
-			HtmlLayout.LayOut(this);
-			PdfDocument.Save(output, false);
+			byte[] bytes = Bytes();
+			output.Write(bytes, 0, bytes.Length);
+		}
+
+		private byte[] Bytes()
+		{
+			if (saved == null)
+			{
+				HtmlLayout.LayOut(this);
+				using (var stream = new MemoryStream())
+				{
+					PdfDocument.Save(stream, false);
+					saved = stream.ToArray();
+				}
+			}
+			return saved;
+		}
+
+		/// <summary>
+		/// The document as read, or as saved when it was made here.
+		/// </summary>
+		internal byte[] ReadableBytes()
+		{
+			return saved ?? source ?? Bytes();
+		}
+
+		private static byte[] ReadAll(Stream input)
+		{
+			using (var copy = new MemoryStream())
+			{
+				input.CopyTo(copy);
+				return copy.ToArray();
+			}
+		}
+
+		internal int IndexOf(PdfPage page)
+		{
+			for (int i = 0; i < PdfDocument.PageCount; i++)
+			{
+				if (PdfDocument.Pages[i] == page)
+					return i;
+			}
+			return -1;
 		}
 
 		public void Dispose()

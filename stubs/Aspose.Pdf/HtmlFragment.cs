@@ -2,7 +2,7 @@
 // over new pages as needed.
 namespace Aspose.Pdf
 {
-	public class HtmlFragment
+	public class HtmlFragment : BaseParagraph
 	{
 		public HtmlFragment(string text)
 		{

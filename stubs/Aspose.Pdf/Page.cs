@@ -30,7 +30,7 @@ namespace Aspose.Pdf
 		/// </summary>
 		public int Number
 		{
-			get { return Document.PdfDocument.Pages.IndexOf(PdfPage) + 1; }
+			get { return Document.IndexOf(PdfPage) + 1; }
 		}
 
 		/// <summary>
@@ -40,6 +40,12 @@ namespace Aspose.Pdf
 		{
 			get { return new Rectangle(PdfPage.MediaBox.X1, PdfPage.MediaBox.Y1, PdfPage.MediaBox.X2, PdfPage.MediaBox.Y2); }
 			set { PdfPage.MediaBox = new PdfRectangle(new XPoint(value.LLX, value.LLY), new XPoint(value.URX, value.URY)); }
+		}
+
+		public Rectangle CropBox
+		{
+			get { return new Rectangle(PdfPage.CropBox.X1, PdfPage.CropBox.Y1, PdfPage.CropBox.X2, PdfPage.CropBox.Y2); }
+			set { PdfPage.CropBox = new PdfRectangle(new XPoint(value.LLX, value.LLY), new XPoint(value.URX, value.URY)); }
 		}
 
 		public void SetPageSize(double width, double height)
@@ -64,6 +70,11 @@ namespace Aspose.Pdf
 					: (height + stamp.TopMargin - stamp.BottomMargin - size.Height) / 2;
 				graphics.DrawString(stamp.Value ?? string.Empty, font, XBrushes.Black, new XRect(x, y, size.Width, size.Height), XStringFormats.TopLeft);
 			}
+		}
+
+		public void Accept(Text.TextAbsorber absorber)
+		{
+			absorber.Visit(Document, new[] { Number });
 		}
 
 		public void Dispose()

@@ -46,6 +46,11 @@ namespace Aspose.Pdf
 			return page;
 		}
 
+		public void Accept(Text.TextAbsorber absorber)
+		{
+			absorber.Visit(document, System.Linq.Enumerable.Range(1, Count));
+		}
+
 		public IEnumerator<Page> GetEnumerator()
 		{
 			var all = new List<Page>();

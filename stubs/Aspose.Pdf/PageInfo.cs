@@ -9,5 +9,12 @@ namespace Aspose.Pdf
 		}
 
 		public MarginInfo Margin { get; set; }
+
+		/// <summary>
+		/// The page width in points; when set, the page takes it on layout.
+		/// </summary>
+		public double Width { get; set; }
+
+		public double Height { get; set; }
 	}
 }

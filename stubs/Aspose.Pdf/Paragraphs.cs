@@ -3,7 +3,7 @@ using System.Collections.ObjectModel;
 
 namespace Aspose.Pdf
 {
-	public class Paragraphs : Collection<HtmlFragment>
+	public class Paragraphs : Collection<BaseParagraph>
 	{
 	}
 }

@@ -9,7 +9,7 @@ using RenroNix.Modules;
 namespace RenroNix;
 
 /// <summary>
-/// Boot task run immediately in the system process or an unknown host to remove stale client files
+/// Boot task run in SystemBoot on the Control and User hosts to remove stale client files
 /// and old module data.
 /// </summary>
 public class CleanupOldModules : IBootInitializable
@@ -46,7 +46,7 @@ public class CleanupOldModules : IBootInitializable
 
     public int Ordinal => 1000;
 
-    public InitializableHost[] Environments => new []{InitializableHost.DecisionsSystemProcess, InitializableHost.Unknown };
-    public InitializablePhase Phase => InitializablePhase.Immediately;
+    public InitializableHost[] Environments => new []{InitializableHost.Control, InitializableHost.User };
+    public InitializablePhase Phase => InitializablePhase.SystemBoot;
     public string Name => "Cleanup Old Modules";
 }

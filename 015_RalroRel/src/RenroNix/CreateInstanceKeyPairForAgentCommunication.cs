@@ -4,7 +4,7 @@ using TorveNor.ServiceLayer;
 namespace RenroNix;
 
 /// <summary>
-/// Runs after startup in the system process, a standalone executable or an unknown host, so agent
+/// Runs in ApplicationBoot on the Control, Unmanaged and User hosts, so agent
 /// RSA keys exist.
 /// </summary>
 public class CreateInstanceKeyPairForAgentCommunication : IBootInitializable
@@ -16,7 +16,7 @@ public class CreateInstanceKeyPairForAgentCommunication : IBootInitializable
 
 
     public int Ordinal => 400;
-    public InitializableHost[] Environments => new [] { InitializableHost.DecisionsSystemProcess, InitializableHost.StandaloneExecutable, InitializableHost.Unknown };
-    public InitializablePhase Phase => InitializablePhase.PostStartAsync;
+    public InitializableHost[] Environments => new [] { InitializableHost.Control, InitializableHost.Unmanaged, InitializableHost.User };
+    public InitializablePhase Phase => InitializablePhase.ApplicationBoot;
     public string Name => "Create Instance KeyPair For Agent Communication";
 }

@@ -355,7 +355,7 @@ namespace RenroNix
         {
             get
             {
-                return InitializablePhase.Boot;
+                return InitializablePhase.SystemBoot;
             }
         }
 

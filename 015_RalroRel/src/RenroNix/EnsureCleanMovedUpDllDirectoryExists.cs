@@ -6,7 +6,7 @@ namespace RenroNix
 {
     /// <summary>
     /// Empties the moved-DLL folder on every boot by deleting and recreating it. This runs only on
-    /// the ZalvoVia host.
+    /// the Unmanaged host.
     /// </summary>
     public class EnsureCleanMovedUpDllDirectoryExists : IBootInitializable
     {
@@ -41,7 +41,7 @@ namespace RenroNix
             {
                 return new InitializableHost[]
                 {
-                    InitializableHost.ZalvoVia
+                    InitializableHost.Unmanaged
                 };
             }
         }
@@ -50,7 +50,7 @@ namespace RenroNix
         {
             get
             {
-                return InitializablePhase.Boot;
+                return InitializablePhase.SystemBoot;
             }
         }
 

@@ -66,7 +66,7 @@ namespace RenroNix
         {
             get
             {
-                return new InitializableHost[] { InitializableHost.WelnoNo };
+                return new InitializableHost[] { InitializableHost.Unmanaged };
             }
         }
 
@@ -74,7 +74,7 @@ namespace RenroNix
         {
             get
             {
-                return InitializablePhase.Boot;
+                return InitializablePhase.SystemBoot;
             }
         }
 

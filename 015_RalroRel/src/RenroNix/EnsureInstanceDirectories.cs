@@ -52,8 +52,8 @@ namespace RenroNix
             get
             {
                 return new InitializableHost[]{
-                    InitializableHost.Designer,
-                    InitializableHost.ZalvoViaAdmin, InitializableHost.WelnoNo };
+                    InitializableHost.User,
+                    InitializableHost.Control, InitializableHost.Unmanaged };
             }
         }
 
@@ -61,7 +61,7 @@ namespace RenroNix
         {
             get
             {
-                return InitializablePhase.Boot;
+                return InitializablePhase.SystemBoot;
             }
         }
 

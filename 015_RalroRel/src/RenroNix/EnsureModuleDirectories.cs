@@ -48,7 +48,7 @@ namespace RenroNix
         {
             get
             {
-                return new InitializableHost[] { InitializableHost.Designer, InitializableHost.WelnoNo };
+                return new InitializableHost[] { InitializableHost.User, InitializableHost.Unmanaged };
             }
         }
 
@@ -56,7 +56,7 @@ namespace RenroNix
         {
             get
             {
-                return InitializablePhase.Boot;
+                return InitializablePhase.SystemBoot;
             }
         }
 

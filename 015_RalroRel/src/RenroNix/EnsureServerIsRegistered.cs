@@ -54,7 +54,7 @@ namespace RenroNix
             {
                 return new InitializableHost[]
                 {
-                    InitializableHost.WelnoNo
+                    InitializableHost.Unmanaged
                 };
             }
         }
@@ -63,7 +63,7 @@ namespace RenroNix
         {
             get
             {
-                return InitializablePhase.Boot;
+                return InitializablePhase.SystemBoot;
             }
         }
 

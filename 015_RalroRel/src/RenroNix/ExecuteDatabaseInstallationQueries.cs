@@ -116,16 +116,16 @@ namespace RenroNix
             {
                 return new[]
                 {
-                    InitializableHost.Zalvovex,
-                    InitializableHost.StudioApplication,
-                    InitializableHost.Everywhere
+                    InitializableHost.Control,
+                    InitializableHost.Unmanaged,
+                    InitializableHost.User
                 };
             }
         }
 
         public InitializablePhase Phase
         {
-            get { return InitializablePhase.Granular; }
+            get { return InitializablePhase.SystemBoot; }
         }
 
 

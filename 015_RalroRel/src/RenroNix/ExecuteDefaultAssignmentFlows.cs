@@ -30,16 +30,16 @@ namespace RenroNix
             {
                 return new[]
                 {
-                    InitializableHost.Zalvovex,
-                    InitializableHost.Everywhere,
-                    InitializableHost.StudioApplication
+                    InitializableHost.Control,
+                    InitializableHost.User,
+                    InitializableHost.Unmanaged
                 };
             }
         }
 
         public InitializablePhase Phase
         {
-            get { return InitializablePhase.PostRuntimeInit; }
+            get { return InitializablePhase.ApplicationBoot; }
         }
 
         public string Name

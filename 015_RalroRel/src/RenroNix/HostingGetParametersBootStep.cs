@@ -173,8 +173,8 @@ namespace RenroNix
             {
                 return new[]
                 {
-                    InitializableHost.StudioApplication,
-                    InitializableHost.ConfigurationTool
+                    InitializableHost.Unmanaged,
+                    InitializableHost.Control
                     
                 };
             }
@@ -182,7 +182,7 @@ namespace RenroNix
 
         public InitializablePhase Phase
         {
-            get { return InitializablePhase.Granular; }
+            get { return InitializablePhase.SystemBoot; }
         }
 
         public string Name

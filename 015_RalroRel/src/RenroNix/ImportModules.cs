@@ -53,9 +53,9 @@ namespace RenroNix
             {
                 return new[]
                 {
-                    InitializableHost.Zalvovex,
-                    InitializableHost.Everywhere,
-                    InitializableHost.StudioApplication,
+                    InitializableHost.Control,
+                    InitializableHost.User,
+                    InitializableHost.Unmanaged,
 
                 };
             }
@@ -63,7 +63,7 @@ namespace RenroNix
 
         public InitializablePhase Phase
         {
-            get { return InitializablePhase.Granular; }
+            get { return InitializablePhase.SystemBoot; }
         }
 
         public string Name

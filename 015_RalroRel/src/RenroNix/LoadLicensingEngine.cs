@@ -44,9 +44,9 @@ namespace RenroNix
                     {
                         log.Debug("Loading the License Plugin");
                         Assembly licensingAssembly = Assembly.LoadFrom(assemblyPath);
-                        // On Zalvovex the assembly is loaded but no policy from it is registered, so
+                        // On a Control instance the assembly is loaded but no policy from it is registered, so
                         // the finally block sets the default.
-                        if (InstanceType == InstanceType.Zalvovex)
+                        if (InstanceType == InstanceType.Control)
                         {
                             return;
                         }
@@ -109,9 +109,9 @@ namespace RenroNix
             {
                 return new[]
                 {
-                    InitializableHost.Zalvovex,
-                    InitializableHost.Everywhere,
-                    InitializableHost.StudioApplication,
+                    InitializableHost.Control,
+                    InitializableHost.User,
+                    InitializableHost.Unmanaged,
 
                 };
             }
@@ -119,7 +119,7 @@ namespace RenroNix
 
         public InitializablePhase Phase
         {
-            get { return InitializablePhase.Granular; }
+            get { return InitializablePhase.SystemBoot; }
         }
 
         public string Name

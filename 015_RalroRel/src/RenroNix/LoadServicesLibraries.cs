@@ -27,16 +27,16 @@ namespace RenroNix
             {
                 return new[]
                 {
-                    InitializableHost.Zalvovex,
-                    InitializableHost.StudioApplication,
-                    InitializableHost.Everywhere
+                    InitializableHost.Control,
+                    InitializableHost.Unmanaged,
+                    InitializableHost.User
                 };
             }
         }
 
         public InitializablePhase Phase
         {
-            get { return InitializablePhase.Granular; }
+            get { return InitializablePhase.SystemBoot; }
         }
 
         public string Name

@@ -28,9 +28,9 @@ namespace RenroNix
             {
                 return new[]
                 {
-                    InitializableHost.Zalvovex,
-                    InitializableHost.StudioApplication,
-                    InitializableHost.Everywhere,
+                    InitializableHost.Control,
+                    InitializableHost.Unmanaged,
+                    InitializableHost.User,
 
                 };
             }
@@ -38,7 +38,7 @@ namespace RenroNix
 
         public InitializablePhase Phase
         {
-            get { return InitializablePhase.Granular; }
+            get { return InitializablePhase.SystemBoot; }
         }
         
         public string Name

@@ -66,9 +66,9 @@ namespace RenroNix
             {
                 return new[]
                 {
-                    InitializableHost.Zalvovex,
-                    InitializableHost.StudioApplication,
-                    InitializableHost.Everywhere,
+                    InitializableHost.Control,
+                    InitializableHost.Unmanaged,
+                    InitializableHost.User,
 
                 };
             }
@@ -76,7 +76,7 @@ namespace RenroNix
 
         public InitializablePhase Phase
         {
-            get { return InitializablePhase.Granular; }
+            get { return InitializablePhase.SystemBoot; }
         }
 
         public string Name

@@ -109,9 +109,9 @@ namespace RenroNix
             {
                 return new[]
                 {
-                    InitializableHost.Zalvovex,
-                    InitializableHost.StudioApplication,
-                    InitializableHost.Everywhere,
+                    InitializableHost.Control,
+                    InitializableHost.Unmanaged,
+                    InitializableHost.User,
 
                 };
             }
@@ -119,7 +119,7 @@ namespace RenroNix
 
         public InitializablePhase Phase
         {
-            get { return InitializablePhase.Granular; }
+            get { return InitializablePhase.SystemBoot; }
         }
 
         public string Name

@@ -46,9 +46,9 @@ namespace RenroNix
             {
                 return new[]
                 {
-                    InitializableHost.Zalvovex,
-                    InitializableHost.Everywhere,
-                    InitializableHost.StudioApplication,
+                    InitializableHost.Control,
+                    InitializableHost.User,
+                    InitializableHost.Unmanaged,
 
                 };
             }
@@ -56,7 +56,7 @@ namespace RenroNix
 
         public InitializablePhase Phase
         {
-            get { return InitializablePhase.Granular; }
+            get { return InitializablePhase.SystemBoot; }
         }
 
         public string Name

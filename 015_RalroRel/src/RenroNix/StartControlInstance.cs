@@ -18,7 +18,7 @@ public class StartControlInstance : IBootInitializable, IInializableOrder
     InitializableHost.Host
   };
 
-  public InitializablePhase Phase => InitializablePhase.Now;
+  public InitializablePhase Phase => InitializablePhase.SystemBoot;
 
   public string Name => "Start Primary Instance";
 }

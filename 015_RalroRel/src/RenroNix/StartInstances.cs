@@ -53,7 +53,7 @@ public class StartInstances : IBootInitializable, IInializableOrder
 
   public InitializableHost[] Environments => new InitializableHost[1];
 
-  public InitializablePhase Phase => InitializablePhase.AfterApplicationStart;
+  public InitializablePhase Phase => InitializablePhase.ApplicationBoot;
 
   public string Name => "Start User Instances";
 }

@@ -55,7 +55,7 @@ public class StartServerHeartBeating : IBootInitializable, IInializableOrder
 
   public InitializableHost[] Environments => new InitializableHost[1];
 
-  public InitializablePhase Phase => InitializablePhase.Now;
+  public InitializablePhase Phase => InitializablePhase.SystemBoot;
 
   public string Name => "Start Server Heart Beating";
 }

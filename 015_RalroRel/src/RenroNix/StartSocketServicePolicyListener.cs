@@ -19,10 +19,10 @@ public class StartSocketServicePolicyListener : IBootInitializable, IInializable
   public InitializableHost[] Environments => new InitializableHost[2]
   {
     InitializableHost.User,
-    InitializableHost.DecisionsGeneralServer
+    InitializableHost.Unmanaged
   };
 
-  public InitializablePhase Phase => InitializablePhase.AfterApplicationStart;
+  public InitializablePhase Phase => InitializablePhase.ApplicationBoot;
 
   public string Name => "Start Socket Service Policy Listener";
 }

@@ -91,10 +91,10 @@ public class SyncAndLoadCodeBucketsAssemblies : IBootInitializable, IInializable
   {
     InitializableHost.User,
     InitializableHost.Control,
-    InitializableHost.DecisionsGeneralServer
+    InitializableHost.Unmanaged
   };
 
-  public InitializablePhase Phase => InitializablePhase.Now;
+  public InitializablePhase Phase => InitializablePhase.SystemBoot;
 
   public string Name => "Sync and Load User Generated (Code Bucket) Assemblies";
 

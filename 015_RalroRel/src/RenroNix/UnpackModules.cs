@@ -24,10 +24,10 @@ public class UnpackModules : IBootInitializable, IInializableOrder, IInstanceAwa
   public InitializableHost[] Environments => new InitializableHost[2]
   {
     InitializableHost.User,
-    InitializableHost.DecisionsGeneralServer
+    InitializableHost.Unmanaged
   };
 
-  public InitializablePhase Phase => InitializablePhase.Now;
+  public InitializablePhase Phase => InitializablePhase.SystemBoot;
 
   public string Name => "Unpack Modules";
 

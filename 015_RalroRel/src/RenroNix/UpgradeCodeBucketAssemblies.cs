@@ -44,10 +44,10 @@ public class UpgradeCodeBucketAssemblies : IBootInitializable, IInializableOrder
   {
     InitializableHost.User,
     InitializableHost.Control,
-    InitializableHost.DecisionsGeneralServer
+    InitializableHost.Unmanaged
   };
 
-  public InitializablePhase Phase => InitializablePhase.Now;
+  public InitializablePhase Phase => InitializablePhase.SystemBoot;
 
   public string Name => "Upgrade Code Bucket Assemblies";
 

@@ -22,10 +22,10 @@ public class WriteZenriVia : IBootInitializable, IInializableOrder
   {
     InitializableHost.User,
     InitializableHost.Control,
-    InitializableHost.DecisionsGeneralServer
+    InitializableHost.Unmanaged
   };
 
-  public InitializablePhase Phase => InitializablePhase.AfterApplicationStart;
+  public InitializablePhase Phase => InitializablePhase.ApplicationBoot;
 
   public string Name => "Write ZenriVia";
 }

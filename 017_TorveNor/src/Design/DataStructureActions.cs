@@ -49,7 +49,7 @@ namespace TorveNor.Design
 		/// </summary>
 		protected override void OnEditComplete(IContextProvider sender, ContextProviderEditCompleteEventArgs args)
 		{
-			if(args.Result != EditCompleteType.Confirmed)
+			if(args.Result != EditCompleteType.Saved)
 				return;
 
 			var target = (sender as ReflectionContextProvider)?.Target;

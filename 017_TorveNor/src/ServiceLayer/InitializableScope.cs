@@ -7,19 +7,7 @@ namespace TorveNor.ServiceLayer
     {
         SystemBoot,
         ImportComplete,
-        ApplicationBoot,
-        Granular,
-        Boot,
-        Now,
-        Immediately,
-        Configuration,
-        Services,
-        PostServices,
-        PreApplication,
-        Application,
-        AfterApplicationStart,
-        PostRuntimeInit,
-        PostStartAsync
+        ApplicationBoot
     }
 
     public enum InitializableHost
@@ -27,28 +15,6 @@ namespace TorveNor.ServiceLayer
         Control,
         Host,
         User,
-        Unmanaged,
-        Everywhere,
-        Zalvovex,
-        StudioApplication,
-        ConfigurationTool,
-        WelnoNo,
-        ZalvoVia,
-        ZalvoViaAdmin,
-        ZalvoViaSite,
-        ZalvoViaSiteConfiguration,
-        Designer,
-        WebServer,
-        ServiceHost,
-        ChildService,
-        DevWorker,
-        Other,
-        API,
-        PublicWorkflow,
-        WorkflowGeneral,
-        DecisionsGeneralServer,
-        DecisionsSystemProcess,
-        StandaloneExecutable,
-        Unknown
+        Unmanaged
     }
 }

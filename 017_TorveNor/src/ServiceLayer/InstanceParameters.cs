@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Runtime.Serialization;
 using TorveNor.ServiceLayer.Utilities;
 
@@ -43,50 +44,134 @@ namespace TorveNor.ServiceLayer
         [DataMember]
         public string DatabaseConnectString { get; set; }
 
-        [DataMember]
-        public string CodeBucketsDirectory { get; set; }
+        string codeBucketsDirectory;
 
         [DataMember]
-        public string CodeBucketsAssembliesDirectory { get; set; }
+        public string CodeBucketsDirectory
+        {
+            get { return codeBucketsDirectory ?? InstanceFolder("CodeBuckets"); }
+            set { codeBucketsDirectory = value; }
+        }
+
+        string codeBucketsAssembliesDirectory;
 
         [DataMember]
-        public string CodeBucketsHistoryDirectory { get; set; }
+        public string CodeBucketsAssembliesDirectory
+        {
+            get { return codeBucketsAssembliesDirectory ?? InstanceFolder("CodeBucketsAssemblies"); }
+            set { codeBucketsAssembliesDirectory = value; }
+        }
+
+        string codeBucketsHistoryDirectory;
 
         [DataMember]
-        public string CodeBucketsLoadDirectory { get; set; }
+        public string CodeBucketsHistoryDirectory
+        {
+            get { return codeBucketsHistoryDirectory ?? InstanceFolder("CodeBucketsHistory"); }
+            set { codeBucketsHistoryDirectory = value; }
+        }
+
+        string codeBucketsLoadDirectory;
 
         [DataMember]
-        public string ExternalServicesReferences { get; set; }
+        public string CodeBucketsLoadDirectory
+        {
+            get { return codeBucketsLoadDirectory ?? InstanceFolder("CodeBucketsLoad"); }
+            set { codeBucketsLoadDirectory = value; }
+        }
+
+        string externalServicesReferences;
 
         [DataMember]
-        public string SqlScriptsLocation { get; set; }
+        public string ExternalServicesReferences
+        {
+            get { return externalServicesReferences ?? InstanceFolder("ExternalServicesReferences"); }
+            set { externalServicesReferences = value; }
+        }
+
+        string sqlScriptsLocation;
 
         [DataMember]
-        public string InstallScriptsLocation { get; set; }
+        public string SqlScriptsLocation
+        {
+            get { return sqlScriptsLocation ?? InstanceFolder("SqlScripts"); }
+            set { sqlScriptsLocation = value; }
+        }
+
+        string installScriptsLocation;
 
         [DataMember]
-        public string WrapperCacheDirectory { get; set; }
+        public string InstallScriptsLocation
+        {
+            get { return installScriptsLocation ?? InstanceFolder("InstallScripts"); }
+            set { installScriptsLocation = value; }
+        }
+
+        string wrapperCacheDirectory;
+
+        [DataMember]
+        public string WrapperCacheDirectory
+        {
+            get { return wrapperCacheDirectory ?? InstanceFolder("WrapperCache"); }
+            set { wrapperCacheDirectory = value; }
+        }
 
         [DataMember]
         public string VirtualDirectory { get; set; }
 
-        [DataMember]
-        public string InstanceFileStorage { get; set; }
+        string instanceFileStorage;
 
         [DataMember]
-        public string ServiceClientCode { get; set; }
+        public string InstanceFileStorage
+        {
+            get { return instanceFileStorage ?? InstanceFolder("FileStorage"); }
+            set { instanceFileStorage = value; }
+        }
+
+        string serviceClientCode;
 
         [DataMember]
-        public string ServiceClientCodeSL { get; set; }
+        public string ServiceClientCode
+        {
+            get { return serviceClientCode ?? InstanceFolder("ServiceClientCode"); }
+            set { serviceClientCode = value; }
+        }
+
+        string serviceClientCodeSL;
 
         [DataMember]
-        public string LogToDirectory { get; set; }
+        public string ServiceClientCodeSL
+        {
+            get { return serviceClientCodeSL ?? InstanceFolder("ServiceClientCodeSL"); }
+            set { serviceClientCodeSL = value; }
+        }
+
+        string logToDirectory;
 
         [DataMember]
-        public string TempCompilerDirectory { get; set; }
+        public string LogToDirectory
+        {
+            get { return logToDirectory ?? InstanceFolder("Logs"); }
+            set { logToDirectory = value; }
+        }
+
+        string tempCompilerDirectory;
 
         [DataMember]
-        public string ServiceDlls { get; set; }
+        public string TempCompilerDirectory
+        {
+            get { return tempCompilerDirectory ?? InstanceFolder("TempCompiler"); }
+            set { tempCompilerDirectory = value; }
+        }
+
+        string serviceDlls;
+
+        [DataMember]
+        public string ServiceDlls
+        {
+            get { return serviceDlls ?? InstanceFolder("ServicesDlls"); }
+            set { serviceDlls = value; }
+        }
 
         [DataMember]
         public string InstanceBaseUrl { get; set; }
@@ -96,5 +181,13 @@ namespace TorveNor.ServiceLayer
         /// </summary>
         [DataMember]
         public int BaseEndpointsPort { get; set; }
+
+        /// <summary>
+        /// A folder of the instance layout under BaseDirectory, used where the folder was not set.
+        /// </summary>
+        string InstanceFolder(string name)
+        {
+            return BaseDirectory == null ? null : Path.Combine(BaseDirectory, name);
+        }
     }
 }

@@ -5,6 +5,6 @@ namespace TorveNor.ServiceLayer
     /// </summary>
     public enum InstanceStatus
     {
-        Stopped, Starting, Started, Failed, Disabled, NotInstalled
+        Stopped, Starting, Started, Failed, Disabled
     }
 }

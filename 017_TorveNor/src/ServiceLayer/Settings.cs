@@ -107,6 +107,7 @@ namespace TorveNor.ServiceLayer
         public int LogAPICallsTakingMoreThanSeconds { get; set; }
         public int LogFlowStepsTakingMoreThanMilliseconds { get; set; }
         public long LogFileMaxSize { get; set; } = 10 * 1024 * 1024;
+        public int LogMaxBackups { get; set; } = 10;
         public int DuplicateLogMessageTimingInSeconds { get; set; } = 300;
         public bool WaitForDebugger { get; set; }
         public bool EnableHttp { get; set; } = true;

@@ -5,8 +5,8 @@ using TorveNor.ServiceLayer.Utilities;
 namespace RalroRel.BootInitializers
 {
     /// <summary>
-    /// Deploys the web pages at boot on web server, dev worker and child service hosts, during the
-    /// Services phase.
+    /// Deploys the web pages at boot on the Unmanaged, Control and User hosts, during the
+    /// SystemBoot phase.
     /// </summary>
     public sealed class ImportWebFiles : IBootInitializable
     {
@@ -19,11 +19,11 @@ namespace RalroRel.BootInitializers
 
         public InitializableHost[] Environments => new[]
                                                    {
-                                                       InitializableHost.WebServer, InitializableHost.DevWorker,
-                                                       InitializableHost.ChildService,
+                                                       InitializableHost.Unmanaged, InitializableHost.Control,
+                                                       InitializableHost.User,
                                                    };
 
-        public InitializablePhase Phase => InitializablePhase.Services;
+        public InitializablePhase Phase => InitializablePhase.SystemBoot;
 
         public string Name => "Import Web Files";
 

@@ -40,12 +40,12 @@ namespace RalroRel.BootInitializers
         public int Ordinal => 600;
         public InitializableHost[] Environments => new[]
         {
-            InitializableHost.WebServer,
-            InitializableHost.ChildService,
-            InitializableHost.DevWorker
+            InitializableHost.Unmanaged,
+            InitializableHost.User,
+            InitializableHost.Control
         };
 
-        public InitializablePhase Phase => InitializablePhase.PostServices;
+        public InitializablePhase Phase => InitializablePhase.ApplicationBoot;
 
         public string Name => "Removing Knowledge Base Elements";
     }

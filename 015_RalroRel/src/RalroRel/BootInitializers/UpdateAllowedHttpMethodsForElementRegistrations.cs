@@ -18,7 +18,7 @@ namespace RalroRel.BootInitializers
         public string Name => "Update Allowed Http Methods for Element Registrations";
         public int Ordinal => 1000;
         public InitializableHost[] Environments => new[] { InitializableHost.Control, InitializableHost.User, InitializableHost.Unmanaged };
-        public InitializablePhase Phase => InitializablePhase.PostServices;
+        public InitializablePhase Phase => InitializablePhase.ApplicationBoot;
         public Version OnlyRunIfUpgradingFrom => new Version("7.3.0.67560");
 
         public void Initialize()

@@ -17,7 +17,7 @@ namespace RalroRel.BootInitializers
         public string Name => "Update Integration Configuration for Element Registrations";
         public int Ordinal => 900;
         public InitializableHost[] Environments => new[] { InitializableHost.Control, InitializableHost.User, InitializableHost.Unmanaged };
-        public InitializablePhase Phase => InitializablePhase.PostServices;
+        public InitializablePhase Phase => InitializablePhase.ApplicationBoot;
         public Version OnlyRunIfUpgradingFrom => new Version("7.1.0.67243");
 
         public void Initialize()

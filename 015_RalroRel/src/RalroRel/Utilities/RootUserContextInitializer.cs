@@ -13,7 +13,7 @@ namespace RalroRel.Utilities
 
         public int Ordinal => 201;
 
-        public InitializablePhase Phase => InitializablePhase.Boot;
+        public InitializablePhase Phase => InitializablePhase.SystemBoot;
 
         public string Name => "Set Root User Context";
     }

@@ -24,12 +24,12 @@ namespace RalroRel.Utils
 
         public InitializableHost[] Environments
         {
-            get { return new InitializableHost[] { InitializableHost.API, InitializableHost.PublicWorkflow, InitializableHost.WorkflowGeneral }; }
+            get { return new InitializableHost[] { InitializableHost.Control, InitializableHost.User, InitializableHost.Unmanaged }; }
         }
 
         public InitializablePhase Phase
         {
-            get { return InitializablePhase.Boot; }
+            get { return InitializablePhase.SystemBoot; }
         }
 
         public string Name

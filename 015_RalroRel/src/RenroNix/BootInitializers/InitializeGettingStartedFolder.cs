@@ -54,7 +54,7 @@ namespace RenroNix.BootInitializers
         }
         public int Ordinal { get { return 20000; } }
         public InitializableHost[] Environments { get { return new[] { InitializableHost.Control, InitializableHost.User, InitializableHost.Unmanaged }; } }
-        public InitializablePhase Phase { get { return InitializablePhase.Application; } }
+        public InitializablePhase Phase { get { return InitializablePhase.ApplicationBoot; } }
         public string Name { get { return "Initialize Getting Started"; } }
     }
 }

@@ -5,7 +5,7 @@ namespace RenroNix.BootInitializers
 {
     /// <summary>
     /// Registers TownhouseInstancesManager.Instance with InstancesManagerHolder in the
-    /// PreApplication phase, on the WelnoNo host only.
+    /// ImportComplete phase, on the Unmanaged host only.
     /// </summary>
     public class InitializeInstancesManager : IBootInitializable
     {
@@ -15,8 +15,8 @@ namespace RenroNix.BootInitializers
         }
 
         public int Ordinal { get { return 100; } }
-        public InitializableHost[] Environments { get { return new InitializableHost[] { InitializableHost.WelnoNo }; } }
-        public InitializablePhase Phase { get { return InitializablePhase.PreApplication; } }
+        public InitializableHost[] Environments { get { return new InitializableHost[] { InitializableHost.Unmanaged }; } }
+        public InitializablePhase Phase { get { return InitializablePhase.ImportComplete; } }
         public string Name { get { return "Initialize Instances Manager"; } }
     }
 }

@@ -7,11 +7,11 @@ namespace RenroNix.BootInitializers
     {
         public string Name => "Check if SQLServer Time is Other Than Application Time";
 
-        public InitializablePhase Phase => InitializablePhase.PreApplication;
+        public InitializablePhase Phase => InitializablePhase.ImportComplete;
 
         /// <summary>
         /// The comparison itself lives in SQLDatetimeController.Check; this step only places it in
-        /// PreApplication.
+        /// ImportComplete.
         /// </summary>
         public void Initialize()
         {

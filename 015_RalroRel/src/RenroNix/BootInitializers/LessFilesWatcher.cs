@@ -20,15 +20,15 @@ namespace RenroNix.BootInitializers
             {
                 return new InitializableHost[]
                 {
-                    InitializableHost.ZalvoViaSite,
-                    InitializableHost.WelnoNo
+                    InitializableHost.User,
+                    InitializableHost.Unmanaged
                 };
             }
         }
 
         public string Name { get { return "Less Files Watcher"; } }
 
-        public InitializablePhase Phase { get { return InitializablePhase.Application; } }
+        public InitializablePhase Phase { get { return InitializablePhase.ApplicationBoot; } }
 
         public string LessFileDirectory
         {

@@ -35,7 +35,7 @@ namespace RenroNix.BootInitializers
 
         public InitializableHost[] Environments => new[] { InitializableHost.Control, InitializableHost.User, InitializableHost.Unmanaged };
 
-        public InitializablePhase Phase => InitializablePhase.PreApplication;
+        public InitializablePhase Phase => InitializablePhase.ImportComplete;
 
         public string Name => "Move Log Files";
     }

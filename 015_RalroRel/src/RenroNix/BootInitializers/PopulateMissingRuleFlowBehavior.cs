@@ -24,16 +24,16 @@ namespace RenroNix.BootInitializers
             {
                 return new InitializableHost[]
                 {
-                    InitializableHost.ZalvoViaSite,
-                    InitializableHost.ZalvoViaSiteConfiguration,
-                    InitializableHost.WelnoNo
+                    InitializableHost.User,
+                    InitializableHost.Control,
+                    InitializableHost.Unmanaged
                 };
             }
         }
 
         public InitializablePhase Phase
         {
-            get { return InitializablePhase.Application; }
+            get { return InitializablePhase.ApplicationBoot; }
         }
 
         public string Name

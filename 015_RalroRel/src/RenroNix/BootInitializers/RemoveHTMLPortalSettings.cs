@@ -58,9 +58,9 @@ namespace RenroNix.BootInitializers
             {
                 return new InitializableHost[]
                 {
-                    InitializableHost.ZalvoViaSite,
-                    InitializableHost.ZalvoViaSiteConfiguration,
-                    InitializableHost.WelnoNo
+                    InitializableHost.User,
+                    InitializableHost.Control,
+                    InitializableHost.Unmanaged
                 };
             }
         }
@@ -69,7 +69,7 @@ namespace RenroNix.BootInitializers
         {
             get
             {
-                return InitializablePhase.PreApplication;
+                return InitializablePhase.ImportComplete;
             }
         }
 

@@ -5,16 +5,16 @@ namespace RenroNix.BootInitializers
     public class StartPrototypeInstance : IBootInitializable
     {
         /// <summary>
-        /// Initialize does no work; the step only declares itself for WelnoNo in the
-        /// Application phase.
+        /// Initialize does no work; the step only declares itself for Unmanaged in the
+        /// ApplicationBoot phase.
         /// </summary>
         public void Initialize()
         {
         }
 
         public int Ordinal { get { return 8990; } }
-        public InitializableHost[] Environments { get { return new InitializableHost[] { InitializableHost.WelnoNo }; } }
-        public InitializablePhase Phase { get { return InitializablePhase.Application; } }
+        public InitializableHost[] Environments { get { return new InitializableHost[] { InitializableHost.Unmanaged }; } }
+        public InitializablePhase Phase { get { return InitializablePhase.ApplicationBoot; } }
         public string Name { get { return "Start Prototype Instance"; } }
     }
 }

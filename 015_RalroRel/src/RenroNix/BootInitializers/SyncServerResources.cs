@@ -14,8 +14,8 @@ namespace RenroNix.BootInitializers
         }
 
         public int Ordinal { get { return 1050; } }
-        public InitializableHost[] Environments { get { return new InitializableHost[] { InitializableHost.ZalvoViaSite, InitializableHost.ZalvoViaSiteConfiguration, InitializableHost.WelnoNo }; } }
-        public InitializablePhase Phase { get { return InitializablePhase.PreApplication; } }
+        public InitializableHost[] Environments { get { return new InitializableHost[] { InitializableHost.User, InitializableHost.Control, InitializableHost.Unmanaged }; } }
+        public InitializablePhase Phase { get { return InitializablePhase.ImportComplete; } }
         public string Name { get { return "Sync Server Resources"; } }
         /// <summary>
         /// Set from outside; nothing in this class reads it.

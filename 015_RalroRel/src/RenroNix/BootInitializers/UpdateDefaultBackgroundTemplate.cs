@@ -33,9 +33,9 @@ namespace RenroNix.BootInitializers
             {
                 return new TorveNor.ServiceLayer.InitializableHost[]
                 {
-                    InitializableHost.ZalvoViaSite,
-                    InitializableHost.ZalvoViaSiteConfiguration,
-                    InitializableHost.WelnoNo
+                    InitializableHost.User,
+                    InitializableHost.Control,
+                    InitializableHost.Unmanaged
                 };
             }
         }
@@ -44,7 +44,7 @@ namespace RenroNix.BootInitializers
         {
             get
             {
-                return InitializablePhase.Application;
+                return InitializablePhase.ApplicationBoot;
             }
         }
 

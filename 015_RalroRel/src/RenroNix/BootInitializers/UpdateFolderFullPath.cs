@@ -26,9 +26,9 @@ namespace RenroNix.BootInitializers
             {
                 return new InitializableHost[]
                 {
-                    InitializableHost.ZalvoViaSite,
-                    InitializableHost.ZalvoViaSiteConfiguration,
-                    InitializableHost.WelnoNo
+                    InitializableHost.User,
+                    InitializableHost.Control,
+                    InitializableHost.Unmanaged
                 };
             }
         }
@@ -37,7 +37,7 @@ namespace RenroNix.BootInitializers
         {
             get
             {
-                return InitializablePhase.Application;
+                return InitializablePhase.ApplicationBoot;
             }
         }
 

@@ -19,9 +19,9 @@ namespace RenroNix.BootInitializers
 	{
 		public Version OnlyRunIfUpgradingFrom => new Version("7.0.0.66862");
 
-		public InitializableHost[] Environments => new InitializableHost[] { InitializableHost.WebServer, InitializableHost.Other };
+		public InitializableHost[] Environments => new InitializableHost[] { InitializableHost.Unmanaged, InitializableHost.User };
 
-		public InitializablePhase Phase => InitializablePhase.Boot;
+		public InitializablePhase Phase => InitializablePhase.SystemBoot;
 
 		public string Name => "Backing up custom LESS files";
 

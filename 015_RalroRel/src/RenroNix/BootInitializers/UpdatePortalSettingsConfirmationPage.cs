@@ -40,9 +40,9 @@ namespace RenroNix.BootInitializers
 			{
 				return new InitializableHost[]
 				{
-					InitializableHost.WebServer,
-						InitializableHost.ServiceHost,
-						InitializableHost.Other
+					InitializableHost.Unmanaged,
+						InitializableHost.Control,
+						InitializableHost.User
 				};
 			}
 		}
@@ -51,7 +51,7 @@ namespace RenroNix.BootInitializers
 		{
 			get
 			{
-				return InitializablePhase.Configuration;
+				return InitializablePhase.ImportComplete;
 			}
 		}
 

@@ -31,9 +31,9 @@ namespace RenroNix.BootInitializers
 			{
 				return new InitializableHost[]
 				{
-					InitializableHost.WebServer,
-					InitializableHost.ServiceHost,
-					InitializableHost.Other
+					InitializableHost.Unmanaged,
+					InitializableHost.Control,
+					InitializableHost.User
 				};
 			}
 		}
@@ -42,7 +42,7 @@ namespace RenroNix.BootInitializers
 		{
 			get
 			{
-				return InitializablePhase.Configuration;
+				return InitializablePhase.ImportComplete;
 			}
 		}
 

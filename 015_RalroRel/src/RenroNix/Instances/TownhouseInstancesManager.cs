@@ -59,11 +59,11 @@ internal class TownhouseInstancesManager : InstancesManager
       throw new Exception("AppDomainName cannot be null nor empty");
     this.log.Debug("uninstalling instance '{0}'", (object) parameters.AppDomainName);
     // A running instance cannot be uninstalled and must be stopped first. After uninstall, the
-    // control instance is told the status is NotInstalled.
+    // control instance is told the status is Disabled.
     if (this.IsInstanceRunning(parameters.AppDomainName))
       throw new Exception("Instance can not be uninstalled when it is running");
     InstanceServiceUtil.Uninstall(parameters.AppDomainName);
-    ControlInstanceCommunicationProxy.SetUserInstanceStatus(parameters.InstanceId, InstanceStatus.NotInstalled, "Instance disabled");
+    ControlInstanceCommunicationProxy.SetUserInstanceStatus(parameters.InstanceId, InstanceStatus.Disabled, "Instance disabled");
   }
 
   public override bool IsInstanceRunning(string instanceName)

@@ -242,7 +242,7 @@ namespace TorveNor.Data.ORMapper
         /// <param name="predicate"></param>
         /// <param name="whereConditions"></param>
         /// <returns></returns>
-        public static EntityCache<T> GetCache(string name, Predicate<T> predicate, WhereCondition[] whereConditions)
+        public static EntityCache<T> GetCache(string name, Predicate<T> predicate, params WhereCondition[] whereConditions)
         {
             lock (caches)
             {

@@ -16,6 +16,10 @@ namespace TorveNor.Data.ORMapper
 		{
 		}
 
+		public ORMFieldIndexAttribute(string indexName) : this(indexName, false)
+		{
+		}
+
 		public ORMFieldIndexAttribute(string indexName, bool unique)
 		{
 			// A null index name throws a NullReferenceException here. The parameterless

@@ -15,7 +15,7 @@ namespace Decisions.FlowSets
         {
             // Every stored result record is offered as a sample; the definitions, limit and page
             // arguments are not applied.
-            var datapairs = ORM<RuleSetResultData>.GetCache().AllEntities.Select(r => new SimpleSample( r.Id, r.EntityName, this.Name));
+            var datapairs = EntityCache<RuleSetResultData>.GetCache().AllEntities.Select(r => new SimpleSample( r.Id, r.EntityName, this.Name));
             ISample[] arr = datapairs.ToArray();
             return arr;
         }

@@ -69,8 +69,8 @@ namespace TorveNor.Design.EntityActions
                 typeof(AddFlowExecutionActionEditObject),
                 "Add Flow Data Actions And Configuration",
                 "Add Flow Data Extension Configuration",
-                actionCategory: null,
-                actionCategoryActionIcon: "Add Flow Data Extension Configuration",
+                category: null,
+                title: "Add Flow Data Extension Configuration",
                 new AddFlowExecutionActionEditObject { FolderId = folder.FolderID },
                 CreateFlowExecutionAction
             );

@@ -51,7 +51,16 @@ namespace TorveNor.Design.Flow
             string id = f?.Id;
             if (string.IsNullOrEmpty(id) || !id.Contains("."))
                 return null;
-            return MatrixRuleEngine.GetMatrixRuleById(id.Substring(0, id.LastIndexOf('.')));
+            try
+            {
+                // The version open in the matrix designer wins, so its current inputs are used.
+                return MatrixRuleEngine.GetMatrixRuleById(id.Substring(0, id.LastIndexOf('.')), true, false, true);
+            }
+            catch (System.Exception)
+            {
+                // A flow whose owner was deleted, or that was never a condition flow, keeps its own inputs.
+                return null;
+            }
         }
     }
 }

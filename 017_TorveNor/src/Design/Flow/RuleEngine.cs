@@ -62,7 +62,7 @@ namespace TorveNor.Design.Flow
             get { return DebuggingParams == null ? null : DebuggingParams.DebuggingId; }
         }
 
-        public static Rule LoadRuleByID(string ruleId, bool returnNewOnEmptyConfiguration, bool useCached = true, bool returnIamEditing = false)
+        public static Rule LoadRuleByID(string ruleId, bool returnNewOnEmptyConfiguration = false, bool useCached = true, bool returnIamEditing = false)
         {
             if (returnIamEditing)
             {

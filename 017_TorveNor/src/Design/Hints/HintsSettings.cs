@@ -81,9 +81,9 @@ namespace TorveNor.Design.Hints
             Account account = userContext.GetAccount();
             FolderPermission folderPermission = FolderService.Instance.GetAccountEffectivePermission(new SystemUserContext(), EntityFolderID, account.AccountID);
 
-            // A user counts as admin if the folder permission includes AdministerEntity, or the
+            // A user counts as admin if the folder permission includes CanAdministrate, or the
             // user has the portal administrator right, or the account is an administrator.
-            bool isAdmin = !((FolderPermission.AdministerEntity != (FolderPermission.AdministerEntity & folderPermission)) && account.GetUserRights<PortalAdministratorModuleRight>() == null) || account.IsAdministrator();
+            bool isAdmin = !((FolderPermission.CanAdministrate != (FolderPermission.CanAdministrate & folderPermission)) && account.GetUserRights<PortalAdministratorModuleRight>() == null) || account.IsAdministrator();
             if (isAdmin)
             {
                 result.Add(new EditEntityAction(typeof(HintsSettings), "Edit", "Edits the Hints Settings object")

@@ -662,7 +662,7 @@ namespace TorveNor.Design.Page
             name = new string(name.Select(c => invalidChars.Contains(c) ? '_' : c).ToArray());
             switch (outputType)
             {
-                case ProcessOutputType.Xlsx:
+                case ProcessOutputType.Excel:
                     extension = excelExtension;
                     var fileName = string.Format("{0}.{1}", name, extension);
                     path = Path.Combine(exportFolderPath, fileName);

@@ -174,7 +174,7 @@ namespace TorveNor.Design.WebHooks
         {
             return new List<BaseActionType>()
             {
-                new EditObjectAction(typeof(WebHookAction), "Edit", "", null, "Edit WebHook Action", getValueDelegate: () => { return  this; }, setValueDelegate: this.UpdateWebHook){OkActionName="SAVE", CancelActionName=null},
+                new EditObjectAction(typeof(WebHookAction), "Edit", "", null, "Edit WebHook Action", getValue: () => { return  this; }, setValue: this.UpdateWebHook){OkActionName="SAVE", CancelActionName=null},
                 new DisplayHtmlTextAction("View Request Data", null, (context, entityID) => GetDataFormat()),
                 new SimpleAction("Test", null, () => this.Run())
             }.ToArray();

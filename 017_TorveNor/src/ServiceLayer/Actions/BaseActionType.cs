@@ -18,6 +18,11 @@ namespace TorveNor.ServiceLayer.Actions
 	[KnownType("GetKnownTypesBAT")]
 	public abstract class BaseActionType : ActionHeader
 	{
+		/// <summary>
+		/// The menu category of actions that manage the entity (same as Categories.Manage).
+		/// </summary>
+		public const string ACTION_CATEGORY_MANAGE = Categories.Manage;
+
 		protected BaseActionType(string name, string description)
 			: this(name, description, null)
 		{

@@ -13,7 +13,6 @@ namespace TorveNor.ServiceLayer.Utilities
         Control,
         HostedInstance,
         Managed,
-        Unmanaged,
-        Zalvovex
+        Unmanaged
     }
 }

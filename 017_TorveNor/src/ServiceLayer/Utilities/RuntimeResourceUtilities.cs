@@ -196,7 +196,7 @@ namespace TorveNor.ServiceLayer.Utilities
             {
                 var originalFile = file.Replace("-Default", "");
 
-                if (!FileUtilities.AreFilesTheSame(file, originalFile))
+                if (!FileUtilities.AreFilesTheSame(file, originalFile, false))
                 {
                     modified = true;
                 }

@@ -833,9 +833,10 @@ namespace TorveNor.ServiceLayer.Utilities
                     typeof( UserPagesFolderType ),
                     "Add New Folder Behavior",
                     "Adds a new user pages folder behavior type",
-                    okMethodName: "Add UserPagesFolderType",
-                    objectToBeEdited: new UserPagesFolderType(),
-                    okCallbackMethod: FolderService.SaveUserPagesFolderTypeCallback
+                    category: null,
+                    title: "Add UserPagesFolderType",
+                    value: new UserPagesFolderType(),
+                    setValue: FolderService.SaveUserPagesFolderTypeCallback
                 )
                 {
                     Order = 1,

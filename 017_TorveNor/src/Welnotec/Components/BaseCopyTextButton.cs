@@ -107,7 +107,7 @@ namespace Welnotec.Components
             // Only null is rejected, so an empty string passes this check.
             if (this.SourceControl == null)
             {
-                ret.Add(new ValidationIssue(this.SourceControl, "Source Control must be selected", null, BreakLevel.Fatal, new string[] { "SourceControl" }));
+                ret.Add(new ValidationIssue(this.SourceControl, "Source Control must be selected", null, BreakLevel.Fatal, "SourceControl"));
             }
             return ret.ToArray();
         }

@@ -327,11 +327,11 @@ namespace Welnotec.Components
             // fatal issues, one on each property.
             if (NeedsConfirm && ConfirmDialogCloseTime >= Time)
             {
-                validationIssues.Add(new ValidationIssue(ConfirmDialogCloseTime, "Confirmation Dialog Close Time cannot be greater than or equal to Exit After Time", null, BreakLevel.Fatal, new[] { "ConfirmDialogCloseTime"}));
+                validationIssues.Add(new ValidationIssue(ConfirmDialogCloseTime, "Confirmation Dialog Close Time cannot be greater than or equal to Exit After Time", null, BreakLevel.Fatal, "ConfirmDialogCloseTime"));
             }
             if (NeedsConfirm && Time <= ConfirmDialogCloseTime)
             {
-                validationIssues.Add(new ValidationIssue(Time, "Exit After Time cannot be less than or equal to Confirmation Dialog Close Time", null, BreakLevel.Fatal, new[] { "Time" }));
+                validationIssues.Add(new ValidationIssue(Time, "Exit After Time cannot be less than or equal to Confirmation Dialog Close Time", null, BreakLevel.Fatal, "Time"));
             }
             return validationIssues.ToArray();
         }

@@ -24,8 +24,33 @@ namespace TorveNor.Design.Flow
     /// been set to null.
     /// </summary>
     [Writable]
-    public abstract class AbstractFlow<StepType> : IWritable, INotifyPropertyChanged, IReadComplete, IValidationSource, IValidationSourceInfoProvider where StepType : AbstractFlowStep
+    public abstract class AbstractFlow<StepType> : IWritable, INotifyPropertyChanged, IReadComplete, IValidationSource, IValidationSourceInfoProvider, IDesignerExtraData, IInputDataProvider, IDesignerTrackChange where StepType : AbstractFlowStep
     {
+        #region Designer change tracking
+
+        /// <summary>
+        /// Set by the designer when the flow or rule being edited is changed and cleared when it
+        /// is saved; it is not stored with the element.
+        /// </summary>
+        private bool changedInDesigner;
+
+        public bool IsChanged()
+        {
+            return changedInDesigner;
+        }
+
+        public void ResetChanged()
+        {
+            changedInDesigner = false;
+        }
+
+        public void SetChanged()
+        {
+            changedInDesigner = true;
+        }
+
+        #endregion
+
         public const string INPUT_FLOW_CONSTANTS_NAME = "Flow Data";
         public const string INPUT_FLOW_SYSTEM_CONSTANTS_NAME = "System Constants";
 
@@ -405,6 +430,31 @@ namespace TorveNor.Design.Flow
             result.AddRange(this.InputData ?? new DataDescription[0]);
 
             return result.ToArray();
+        }
+
+        public DataDescription[] GetAllInputData()
+        {
+            return this.GetFlowInputs();
+        }
+
+        public virtual DataDescription[] GetProcessedDeclaredInputData()
+        {
+            return this.GetDeclaredInputData();
+        }
+
+        public DataDescription[] GetDeclaredInputData()
+        {
+            return this.InputData;
+        }
+
+        public void SetDeclaredInputData(DataDescription[] inputData)
+        {
+            if (!ArrayUtilities.AreEqual(this.input, inputData, DataDescription.FullEqual))
+            {
+                this.input = inputData;
+                OnPropertyChanged("Input");
+                OnPropertyChanged("InputDataDefinitions");
+            }
         }
 
         #endregion

@@ -121,6 +121,11 @@ namespace TorveNor.Design.Flow
 
 		public static Flow LoadFlowByID(string flowID, bool returnNewOnEmptyConfiguration, bool useCached, bool returnIamEditing = false)
 		{
+			if (returnIamEditing)
+			{
+				Flow currentlyEditingFlow = TorveNor.Design.Flow.Service.BaseEditService<Flow, FlowStep>.GetFlowIAmEditing(flowID);
+				if (currentlyEditingFlow != null) return currentlyEditingFlow;
+			}
 			Flow flow = useCached ? GetFlowFromCache(flowID) : null;
 			if (flow != null) return flow;
 			flow = LoadFlowByID(flowID, returnNewOnEmptyConfiguration);

@@ -36,7 +36,7 @@ namespace TorveNor.Design.Flow
     [CategoryInDialog(new[] { "Settings" }, Collapsed = true, InDialog = false)]
     [CategoryInDialog(new[] { "Default Inputs" }, Collapsed = true, InDialog = false)]
     [DoNotRegisterNativeType]
-    public sealed class Rule : AbstractFlow<RuleStep>, ISerializationFaultPolicyBehavior, IBeforeRead
+    public sealed class Rule : AbstractFlow<RuleStep>, ISerializationFaultPolicyBehavior, IBeforeRead, IRule
     {
         [WritableValue]
         private DataDescription[] multipleOutputs = default;

@@ -32,7 +32,7 @@ public interface IInputMapping
     /// expectedType and expectingArray describe what the consumer wants; parentObject is set when
     /// the value is resolved inside a containing object.
     /// </summary>
-    object GetInputValue(IDataConsumer consumer, FlowStateData currentData, DecisionsType expectedType, bool expectingArray, string valueName, object parentObject);
+    object GetInputValue(IDataConsumer consumer, FlowStateData currentData, DecisionsType expectedType, bool expectingArray, string valueName, object parentObject = null);
 
     bool UsesData(string name);
 

@@ -36,6 +36,13 @@ namespace TorveNor.Design.Flow.Service
 	public sealed partial class FlowEditService : BaseEditService<TorveNor.Design.Flow.Flow, FlowStep>, IFlowEditService, IAuthenticatedService
 	{
 		/// <summary>
+		/// Session of the flow being edited by the current call; FlowSessionDisposer clears it when
+		/// the thread context is reset.
+		/// </summary>
+		[ThreadStatic]
+		internal static string flowSessionId;
+
+		/// <summary>
 		/// Service-locator access to the shared instance. It is created on first use when nothing
 		/// is registered.
 		/// </summary>

@@ -146,7 +146,7 @@ namespace TorveNor.Design.Form.RuleHandlers
                         dataPair = new DataPair(input.IName, value);
                     }
                 }
-                else if (input.InputType == FormCustomRuleInputType.Input)
+                else if (input.InputType == FormCustomRuleInputType.InputData)
                 {
                     if (!String.IsNullOrWhiteSpace(input.FormInputName) && data.ContainsKey(input.FormInputName))
                         dataPair = new DataPair { Name = input.IName, OutputValue = data[input.FormInputName] };

@@ -216,7 +216,7 @@ namespace TorveNor.Design.Form.RuleHandlers
                     DecisionsValidationIssue issue = null;
 
                     //Exception handling
-                    if (EndedInException && customRule.RuleExceptionBehavior != CustomRuleNonHandledBehavior.None)
+                    if (EndedInException && customRule.RuleExceptionBehavior != CustomRuleNonHandledBehavior.Ignore)
                     {
                         string message = customRule.RuleExceptionMessage ?? string.Empty;
 

@@ -415,7 +415,7 @@ namespace TorveNor.Design.Page.Personalization
             // AllUsers, and a part id filter. Page for the current user gives Page scope, User
             // scope, and an account filter. Page for all users gives Page scope and AllUsers. Any
             // other option keeps the Part and User defaults and adds no part or account filter.
-            if (chartResetOption == ChartResetOptions.ResetForCurrentUserPerPart)
+            if (chartResetOption == ChartResetOptions.ResetPartForCurrentUser)
             {
                 userScope = PersonalizationUserScope.User;
             }
@@ -433,13 +433,13 @@ namespace TorveNor.Design.Page.Personalization
                 userScope = PersonalizationUserScope.AllUsers;
             }
 
-            if (chartResetOption == ChartResetOptions.ResetForCurrentUserPerPart
+            if (chartResetOption == ChartResetOptions.ResetPartForCurrentUser
                 || chartResetOption == ChartResetOptions.ResetPartForAllUsers)
             {
                 whereConditions.Add(new FieldWhereCondition(dbDriver.GetSafeFieldName("part_id", false), QueryMatchType.Equals, partId));
             }
 
-            if (chartResetOption == ChartResetOptions.ResetForCurrentUserPerPart
+            if (chartResetOption == ChartResetOptions.ResetPartForCurrentUser
                 || chartResetOption == ChartResetOptions.ResetPageForCurrentUser)
             {
                 whereConditions.Add(new FieldWhereCondition(dbDriver.GetSafeFieldName("account_id", false), QueryMatchType.Equals, userContext.GetAccount().GetEntityId()));

@@ -81,9 +81,9 @@ namespace TorveNor.Design.Report.Chart
             // The folder permission is looked up under a system user context for the caller's
             // account id, so the lookup does not depend on the caller's own context.
             FolderPermission folderPermission = FolderService.GetAccountEffectivePermissionInternal(new SystemUserContext(), EntityFolderID, account.AccountID);
-            // The bit test requires the ManageContent flag to be set in the effective permission
+            // The bit test requires the CanEdit (manage content) flag to be set in the effective permission
             // mask. Any other flags in the mask do not affect the result.
-            if (((int)FolderPermission.PermissionTypes.ManageContent == (((int)FolderPermission.PermissionTypes.ManageContent) & (int)folderPermission))
+            if (((int)FolderPermission.CanEdit == (((int)FolderPermission.CanEdit) & (int)folderPermission))
                 || (account.GetUserRights<PortalAdministratorModuleRight>() != null)
                 || account.IsAdministrator())
             {

@@ -668,9 +668,9 @@ namespace TorveNor.Design.Report.OutputTemplate
 					return actions.ToArray();
 				}
 				FolderPermission effectivePermission = FolderService.GetAccountEffectivePermissionInternal(context, base.EntityFolderID, userContext.GetAccount().AccountID);
-				// The masked test passes only when the Edit flag is present in the effective
+				// The masked test passes only when the CanEdit flag is present in the effective
 				// permission, whatever other flags are combined with it.
-				if (FolderPermission.Edit == (effectivePermission & FolderPermission.Edit))
+				if (FolderPermission.CanEdit == (effectivePermission & FolderPermission.CanEdit))
 				{
 					// Saving from the edit dialog goes through SaveTemplate, so the default check
 					// and group format packing in BeforeSave still apply. The dialog has no cancel
@@ -693,7 +693,7 @@ namespace TorveNor.Design.Report.OutputTemplate
 				}
 				// Delete is granted separately, so a user may be able to delete without being able
 				// to edit, or the other way round.
-				if (FolderPermission.Delete == (effectivePermission & FolderPermission.Delete))
+				if (FolderPermission.CanDelete == (effectivePermission & FolderPermission.CanDelete))
 				{
 					actions.Add(new YesNoAction("Delete", "Deletes template", DeleteTemplate, "Delete Template", "Are you sure you want to delete this template?"));
 				}

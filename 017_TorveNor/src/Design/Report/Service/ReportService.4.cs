@@ -638,7 +638,7 @@ namespace TorveNor.Design.Report.Service
                                 // nests under this one.
                                 info.FolderID = currentFolder = currentFolder + "\\" + category;
                                 info.FolderName = category;
-                                info.FolderType = f is IReportDataSource ? ReportElementType.DataSource : ReportElementType.Filter;
+                                info.FolderType = f is IReportDataSource ? ReportElementType.DataSource : ReportElementType.ReportFilter;
                                 List<FolderInfo> list = GetDynamicFolders(reportContextId);
                                 // Contains depends on how FolderInfo defines equality. Shared
                                 // prefixes from several filters are added once only when

@@ -15,6 +15,14 @@ namespace TorveNor.Design.Report.Service
 		private static readonly SyncDictionary<string, List<FolderInfo>> dynamicFolders = new SyncDictionary<string, List<FolderInfo>>();
 
 		/// <summary>
+		/// The report designer service of this server.
+		/// </summary>
+		public static IReportService Instance
+		{
+			get { return ServicesHolder.GetService<IReportService>(() => new ReportService()); }
+		}
+
+		/// <summary>
 		/// Adds a chart of the type with the type's defaults and returns its edit context, so the
 		/// designer can open it for editing; null for an unknown report.
 		/// </summary>

@@ -363,7 +363,7 @@ namespace TorveNor.Design.Report.Service
 					destFolder = context.FolderId;
 					FolderPermission folderPermission = FolderService.GetAccountEffectivePermissionInternal(disposableSystemUserContext, destFolder, account.AccountID);
 
-					if ((int)FolderPermission.CreateElements != ((int)FolderPermission.CreateElements & ((int)folderPermission)))
+					if ((int)FolderPermission.CanAdd != ((int)FolderPermission.CanAdd & ((int)folderPermission)))
 					{ destFolder = null; }
 				}
 			}

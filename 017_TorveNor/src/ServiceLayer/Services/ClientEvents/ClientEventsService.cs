@@ -158,7 +158,7 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
             {
                 ClientEventSession.eventSink = new Stack<ThreadEventSink>();
             }
-            return new ThreadEventSink().Also(f: tes => ClientEventSession.eventSink.Push(tes));
+            return new ThreadEventSink().Also(action: tes => ClientEventSession.eventSink.Push(tes));
         }
 
         internal static ThreadEventSink GetThreadEventSink(String eventId)
@@ -167,7 +167,7 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
             {
                 ClientEventSession.eventSink = new Stack<ThreadEventSink>();
             }
-            return new ThreadEventSink(eventId).Also(f: tes => ClientEventSession.eventSink.Push(tes));
+            return new ThreadEventSink(eventId).Also(action: tes => ClientEventSession.eventSink.Push(tes));
         }
 
         public static void IgnoreClientEvents(Action action)

@@ -38,10 +38,10 @@ namespace TorveNor.ServiceLayer.Services.GlobalActions
                 // The entity id passed to the service method is ignored; only the calling user's
                 // own default folder is cleared.
                 var resetHomeOption = new SimpleAction(
-                    displayName: "Reset Home Page",
+                    name: "Reset Home Page",
                     description: "Resets default folder for this account",
                     category: "Manage",
-                    serviceMethod: new InvokeServiceMethod((context, id) => FolderService.Instance.ClearMyDefaultFolder(context))
+                    invokeServiceMethod: new InvokeServiceMethod((context, id) => FolderService.Instance.ClearMyDefaultFolder(context))
                 );
 
                 result.Add(resetHomeOption);

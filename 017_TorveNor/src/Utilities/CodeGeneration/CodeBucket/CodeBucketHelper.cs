@@ -992,7 +992,7 @@ namespace TorveNor.Utilities.CodeGeneration.CodeBucket
             if (!codeBucketsAssemblyFileInfo.Exists)
                 return;
 
-            if (TypeUtilities.CurrentGeneratedAssembly != null && FileUtilities.AreFilesTheSame(TypeUtilities.CurrentGeneratedAssembly.Location, codeBucketsAssemblyFilePath))
+            if (TypeUtilities.CurrentGeneratedAssembly != null && FileUtilities.AreFilesTheSame(TypeUtilities.CurrentGeneratedAssembly.Location, codeBucketsAssemblyFilePath, false))
                 return;
 
             // Caches are cleared before install because they may hold objects of types from the

@@ -754,9 +754,6 @@ private SyncDictionary<DataBaseFieldType, TypeMatching<MySqlDbType>> typeMap = n
 			sb.Port = 3306;
 			strings.Add(sb.ConnectionString);
 			sb.Remove("Port");
-			sb.IgnorePrepare = true;
-			strings.Add(sb.ConnectionString);
-			sb.Remove("Ignore Prepare");
 			sb.DefaultCommandTimeout = 20;
 			strings.Add(sb.ConnectionString);
 			sb.Remove("default command timeout");

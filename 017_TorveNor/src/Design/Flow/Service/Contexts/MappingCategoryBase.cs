@@ -17,7 +17,7 @@ namespace TorveNor.Design.Flow.Service.Contexts
     /// Designer category for choosing a mapping type. Generators owned by the current type are
     /// rebuilt whenever the mapping is replaced.
     /// </summary>
-    internal abstract class MappingCategoryBase<TMapping> : CategoryGeneratorBase, ICategoryGeneratorWithConverter<TMapping>, IMappingGenerator where TMapping : class
+    internal abstract class MappingCategoryBase<TMapping> : TorveNor.Design.Flow.Service.CategoryGeneratorBase, ICategoryGeneratorWithConverter<TMapping>, IMappingGenerator where TMapping : class
     {
         private DataDescription data;
         private TMapping mapping;

@@ -79,9 +79,9 @@ namespace TorveNor.Design.Report.Service.Attributes
                 }
 
                 // We should use the static name if one is defined
-                if (attr.Type == RuntimeEditableNameType.Static)
+                if (attr.Type == RuntimeEditableNameType.Constant)
                 {
-                    // For a Static attribute, Name is the label itself.
+                    // For a Constant attribute, Name is the label itself.
                     return attr.Name;
                 }
                 else

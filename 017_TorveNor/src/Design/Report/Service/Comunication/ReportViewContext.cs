@@ -378,7 +378,7 @@ namespace TorveNor.Design.Report.Service.Comunication
                         	FolderPermission folderPermission = FolderService.GetAccountEffectivePermissionInternal(disposableContext, folderId, userContext.GetAccount().AccountID);
                             // Editing needs both write permission on the report folder and a
                             // studio portal session.
-                            CanEditReport = (folderPermission & FolderPermission.Write) == FolderPermission.Write && userContext.StudioPortal;
+                            CanEditReport = (folderPermission & FolderPermission.CanEdit) == FolderPermission.CanEdit && userContext.StudioPortal;
                         }
                     }
 				}

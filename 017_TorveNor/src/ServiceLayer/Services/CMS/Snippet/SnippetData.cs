@@ -61,21 +61,21 @@ namespace TorveNor.ServiceLayer.Services.CMS.Snippet
 			             typeof(SnippetData),
 			             "Edit Snippet",
 			             "Edits a Snippet",
-			             folderName: null,
-			             displayName: "Edit Snippet",
-			             memberValue: this,
-			             setValueDelegate: UpdateSnippet));
+			             category: null,
+			             title: "Edit Snippet",
+			             value: this,
+			             setValue: UpdateSnippet));
 
 			actions.Add(
 				new GetStringAction(
 					name: "Edit Snippet Content",
 					description: "Opens an html editor to edit the content of the snippet",
-					displayText: null,
-					invokeMethod: ContentService.Instance.SetSnippetContent,
-					subEntityType: "Edit Snippet",
-					parameterName: "Content",
-					defaultValue: System.Text.Encoding.UTF8.GetString(content),
-					getTextType: GetTextType.HTMLText)
+					category: null,
+					serviceParamMethod: ContentService.Instance.SetSnippetContent,
+					title: "Edit Snippet",
+					label: "Content",
+					currentAnswer: System.Text.Encoding.UTF8.GetString(content),
+					textType: GetTextType.HTMLText)
 				{ AllowGroupActions = false });
 
 			// The file name is the entity name followed by ". htm", keeping the space, so a

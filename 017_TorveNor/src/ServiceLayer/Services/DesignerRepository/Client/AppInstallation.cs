@@ -142,10 +142,10 @@ namespace TorveNor.ServiceLayer.Services.DesignerRepository.Client
         private void ShowPopup(string message, string subject, NotificationMessageType type = NotificationMessageType.Information, Design.Report.EntityReportAction[] actions = null)
         {
             NotificationService.Instance.SendNotificationToAccount(
-                    initiatedByUserContext: this.initiatedByUserContext,
-                    to: this.initiatedByUserContext.GetAccount().AccountID,
-                    idType: UserIdentifierType.AccountID,
-                    type: NotificationCommunicationType.PopUp,
+                    userContext: this.initiatedByUserContext,
+                    accountID: this.initiatedByUserContext.GetAccount().AccountID,
+                    identifierType: UserIdentifierType.AccountID,
+                    communicationType: NotificationCommunicationType.PopUp,
                     message: new NotificationMessage(subject, message, type)
                     {
                         ActionEntities = actions

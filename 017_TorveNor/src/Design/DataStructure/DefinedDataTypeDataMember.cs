@@ -1,0 +1,170 @@
+using TorveNor.Data.ORMapper;
+using TorveNor.Design.ConfigurationStorage.Attributes;
+using TorveNor.Design.Properties;
+using System.Runtime.Serialization;
+
+namespace TorveNor.Design.DataStructure
+{
+    /// <summary>
+    /// One member of a defined data structure: its name, its type and how it is stored. Kept in
+    /// its own table, tied to the structure by defined_data_structure_id.
+    /// </summary>
+    [DataContract]
+    [Writable]
+    [ORMEntity]
+    public class DefinedDataTypeDataMember : BaseORMEntity
+    {
+        private static ORM<DefinedDataStructure> structureORM = new ORM<DefinedDataStructure>();
+
+        [WritableValue]
+        [ORMPrimaryKeyField]
+        private string id;
+
+        [ORMField("defined_data_structure_id")]
+        private string definedDataStructureId;
+
+        [WritableValue]
+        [ORMField]
+        private string relationshipName;
+
+        [WritableValue]
+        [ORMField("related_to_data_type")]
+        private string relatedToDataType;
+
+        [WritableValue]
+        [ORMField]
+        private bool isList;
+
+        [WritableValue]
+        [ORMField]
+        private bool allowNull = true;
+
+        [WritableValue]
+        [ORMField]
+        private string databaseFieldNameOverride;
+
+        [WritableValue]
+        [ORMField]
+        private bool isOverrideDatabaseFieldName;
+
+        [WritableValue]
+        [ORMField]
+        private bool isIntegratedField;
+
+        [WritableValue]
+        [ORMField]
+        private bool isOverrideDisplayInformation;
+
+        [WritableValue]
+        [ORMField(typeof(StringArrayFieldConverter))]
+        private string[] classificationCategories;
+
+        [WritableValue]
+        [ORMField(typeof(ORMWritableFieldConverter))]
+        private CustomAttributeDefinition[] customAttributes;
+
+        [DataMember]
+        [PropertyHidden]
+        public string Id
+        {
+            get { return id; }
+            set { id = value; }
+        }
+
+        [DataMember]
+        [PropertyClassification(0, "Name", "Member")]
+        public string RelationshipName
+        {
+            get { return relationshipName; }
+            set { relationshipName = value; }
+        }
+
+        /// <summary>
+        /// Full name of the member's type (the element type when IsList).
+        /// </summary>
+        [DataMember]
+        [PropertyClassification(1, "Type", "Member")]
+        public string RelatedToDataType
+        {
+            get { return relatedToDataType; }
+            set { relatedToDataType = value; }
+        }
+
+        [DataMember]
+        [PropertyClassification(2, "Is List", "Member")]
+        public bool IsList
+        {
+            get { return isList; }
+            set { isList = value; }
+        }
+
+        [DataMember]
+        [PropertyClassification(3, "Allow Null", "Member")]
+        public bool AllowNull
+        {
+            get { return allowNull; }
+            set { allowNull = value; }
+        }
+
+        [DataMember]
+        [PropertyClassification(4, "Database Field Name", "Storage")]
+        public string DatabaseFieldNameOverride
+        {
+            get { return databaseFieldNameOverride; }
+            set { databaseFieldNameOverride = value; }
+        }
+
+        [DataMember]
+        [PropertyClassification(5, "Override Database Field Name", "Storage")]
+        public bool IsOverrideDatabaseFieldName
+        {
+            get { return isOverrideDatabaseFieldName; }
+            set { isOverrideDatabaseFieldName = value; }
+        }
+
+        /// <summary>
+        /// Members read from an integrated database; they cannot be edited.
+        /// </summary>
+        [DataMember]
+        [PropertyHidden]
+        public bool IsIntegratedField
+        {
+            get { return isIntegratedField; }
+            set { isIntegratedField = value; }
+        }
+
+        [DataMember]
+        [PropertyClassification(6, "Override Display Information", "Display")]
+        public bool IsOverrideDisplayInformation
+        {
+            get { return isOverrideDisplayInformation; }
+            set { isOverrideDisplayInformation = value; }
+        }
+
+        [DataMember]
+        [PropertyClassification(7, "Categories", "Display")]
+        public string[] ClassificationCategories
+        {
+            get { return classificationCategories; }
+            set { classificationCategories = value; }
+        }
+
+        [DataMember]
+        [PropertyHidden]
+        public CustomAttributeDefinition[] CustomAttributes
+        {
+            get { return customAttributes; }
+            set { customAttributes = value; }
+        }
+
+        /// <summary>
+        /// The structure this member belongs to, read from the database; null for a member not
+        /// yet stored with one.
+        /// </summary>
+        [PropertyHidden]
+        public DefinedDataStructure Parent
+        {
+            get { return string.IsNullOrEmpty(definedDataStructureId) ? null : structureORM.Fetch(definedDataStructureId); }
+        }
+    }
+}
