@@ -195,7 +195,7 @@ namespace TorveNor
             }
         }
         
-        public static FileData ZipFiles(string name, FileData[] filesToInclude)
+        public static FileData ZipFiles(string name, params FileData[] filesToInclude)
         {
             return ZipFiles(name, filesToInclude, null);
         }

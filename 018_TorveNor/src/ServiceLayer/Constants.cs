@@ -88,6 +88,11 @@ namespace TorveNor.ServiceLayer
 		};
 
 		/// <summary>
+		/// Types that are never backed by a database table.
+		/// </summary>
+		public static string[] NEVER_DATABASE_STRUCTURES = new[] { "TorveNor.Design.DataStructure.SimpleFlowStructure", "TorveNor.Design.DataStructure.EnumDataType", "TorveNor.Design.DataStructure.DefinedExternalEntity" };
+
+		/// <summary>
 		/// The user-defined type keys plus NativeDataType. Adding a key to
 		/// USER_DEFINED_TYPES_PICKER_INFO adds it here automatically, which gives 12 names today.
 		/// </summary>

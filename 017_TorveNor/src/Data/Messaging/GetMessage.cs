@@ -9,7 +9,7 @@ namespace TorveNor.Data.Messaging
 {
     [Writable]
     [AutoRegisterStep("Get Message", new string[] { "Integration", "Message Queues" })]
-    [ShapeImageAndColorProvider(imageLocation: "flow step images|get_message.svg")]
+    [ShapeImageAndColorProvider(null, "flow step images|get_message.svg")]
     public class GetMessage : BaseMessagingStep, ISyncStep
     {
         const string PATH_DONE = "Done";

@@ -13,7 +13,7 @@ namespace TorveNor.Data.Messaging
 {
     [Writable]
     [AutoRegisterStep("Get String Message", new string[] { "Integration", "Message Queues" })]
-    [ShapeImageAndColorProvider(imageLocation: "flow step images|get_String_message.svg")]
+    [ShapeImageAndColorProvider(null, "flow step images|get_String_message.svg")]
     public class GetStringMessage : BaseMessagingStep, ISyncStep
     {
         const string PATH_DONE = "Done";

@@ -14,7 +14,7 @@ namespace TorveNor.Data.Messaging
 {
     [Writable]
     [AutoRegisterStep("Post String Message", new string[] { "Integration", "Message Queues" })]
-    [ShapeImageAndColorProvider(imageLocation: "flow step images|post_string_message.svg")]
+    [ShapeImageAndColorProvider(null, "flow step images|post_string_message.svg")]
     public class PostStringMessage : BaseMessagingStep, ISyncStep, IDefaultInputMappingStep
     {
         const string PATH_DONE = "Done";

@@ -71,6 +71,14 @@ namespace TorveNor.Design.DataStructure
         }
 
         /// <summary>
+        /// Full names of the user-defined folder entity types.
+        /// </summary>
+        public string[] GetAllFolderEntityTypes(AbstractUserContext userContext)
+        {
+            return EntityCache<FolderEntityDataStructure>.GetCache().AllEntities.Select(ds => ds.DataTypeFullName).ToArray();
+        }
+
+        /// <summary>
         /// A defined type for user-defined structures and value lists, the native type otherwise;
         /// null when fullName names nothing known.
         /// </summary>

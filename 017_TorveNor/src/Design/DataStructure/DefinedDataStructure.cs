@@ -105,6 +105,15 @@ namespace TorveNor.Design.DataStructure
         }
 
         /// <summary>
+        /// The members as the editor shows them.
+        /// </summary>
+        [PropertyHidden]
+        public DefinedMemberEditor[] Properties
+        {
+            get { return (Children ?? new DefinedDataTypeDataMember[0]).Select(member => new DefinedMemberEditor(member)).ToArray(); }
+        }
+
+        /// <summary>
         /// Full name of the base class; DefaultSuperClass when none is set.
         /// </summary>
         [DataMember]
@@ -232,6 +241,15 @@ namespace TorveNor.Design.DataStructure
         {
             get { return extensionFolderId; }
             set { extensionFolderId = value; }
+        }
+
+        /// <summary>
+        /// True when a class is generated for the structure and its code is not marked invalid.
+        /// </summary>
+        [PropertyHidden]
+        public bool HasRealType
+        {
+            get { return GenerateDataType && State != INVALID; }
         }
 
         /// <summary>

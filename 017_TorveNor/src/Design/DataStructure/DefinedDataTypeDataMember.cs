@@ -56,6 +56,18 @@ namespace TorveNor.Design.DataStructure
         private bool isOverrideDisplayInformation;
 
         [WritableValue]
+        [ORMField]
+        private int displayOrder;
+
+        [WritableValue]
+        [ORMField]
+        private bool useJoinTable;
+
+        [WritableValue]
+        [ORMField]
+        private bool isLookupKeyField;
+
+        [WritableValue]
         [ORMField(typeof(StringArrayFieldConverter))]
         private string[] classificationCategories;
 
@@ -142,6 +154,36 @@ namespace TorveNor.Design.DataStructure
         }
 
         [DataMember]
+        [PropertyClassification(8, "Display Order", "Display")]
+        public int DisplayOrder
+        {
+            get { return displayOrder; }
+            set { displayOrder = value; }
+        }
+
+        /// <summary>
+        /// A list member stored through a join table rather than in the member's own table.
+        /// </summary>
+        [DataMember]
+        [PropertyClassification(9, "Use Join Table", "Storage")]
+        public bool UseJoinTable
+        {
+            get { return useJoinTable; }
+            set { useJoinTable = value; }
+        }
+
+        /// <summary>
+        /// The member whose value keys the entries of a lookup list.
+        /// </summary>
+        [DataMember]
+        [PropertyHidden]
+        public bool IsLookupKeyField
+        {
+            get { return isLookupKeyField; }
+            set { isLookupKeyField = value; }
+        }
+
+        [DataMember]
         [PropertyClassification(7, "Categories", "Display")]
         public string[] ClassificationCategories
         {
@@ -155,6 +197,15 @@ namespace TorveNor.Design.DataStructure
         {
             get { return customAttributes; }
             set { customAttributes = value; }
+        }
+
+        /// <summary>
+        /// True when the member's type is a simple type (see DefinedDataStructure.IsSimpleType).
+        /// </summary>
+        [PropertyHidden]
+        public bool IsSimpleType
+        {
+            get { return DefinedDataStructure.IsSimpleType(relatedToDataType); }
         }
 
         /// <summary>

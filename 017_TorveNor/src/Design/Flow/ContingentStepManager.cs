@@ -6,7 +6,7 @@ using TorveNor.Design.Flow.StepImplementations;
 
 namespace TorveNor.Design.Flow
 {
-	[ShapeImageAndColorProvider(iconSet: "flow step images|system.svg")]
+	[ShapeImageAndColorProvider(null, "flow step images|system.svg")]
 	[AutoRegisterMethodsOnClass(true, "Flow Management", "Contingent Steps")]
 	public static class ContingentStepManager
 	{

@@ -706,16 +706,16 @@ namespace TorveNor.Design.Flow
             IFlowBehavior behavior = this.GetFlowBehavior();
 
             if (behavior == null)
-                return this.rollbackEnabled == ClearDataOnException.Inherited || this.rollbackEnabled == ClearDataOnException.Yes;
+                return this.rollbackEnabled == ClearDataOnException.UseDefault || this.rollbackEnabled == ClearDataOnException.Yes;
 
             // When the behavior owns all runtime parameters, its value wins even if this flow's
             // own setting is an explicit Yes or No.
-            if (behavior.AllRuntimeParametersComeFromFlowBehavior || this.rollbackEnabled == ClearDataOnException.Inherited)
+            if (behavior.AllRuntimeParametersComeFromFlowBehavior || this.rollbackEnabled == ClearDataOnException.UseDefault)
             {
                 return behavior.RollbackEnabled;
             }
 
-            return this.rollbackEnabled == ClearDataOnException.Inherited || this.rollbackEnabled == ClearDataOnException.Yes;
+            return this.rollbackEnabled == ClearDataOnException.UseDefault || this.rollbackEnabled == ClearDataOnException.Yes;
         }
 
         /// <summary>
@@ -1466,7 +1466,7 @@ namespace TorveNor.Design.Flow
         /// <summary>
         /// Gets the value that is used for the Designer to be able to remove swimlanes.
         /// </summary>
-        public bool HasSwimlanes => this.SwimlanesType != FlowSwimlanesType.Off;
+        public bool HasSwimlanes => this.SwimlanesType != FlowSwimlanesType.None;
 
         /// <summary>
         /// Updates swimlane information.
@@ -1576,7 +1576,7 @@ namespace TorveNor.Design.Flow
         /// </summary>
         public static void EnsureDefaultSwimlane(Flow flow)
         {
-            if (flow.SwimlanesType == FlowSwimlanesType.Off)
+            if (flow.SwimlanesType == FlowSwimlanesType.None)
             {
                 return;
             }

@@ -10,7 +10,7 @@ namespace TorveNor.Design.Flow
 	/// </summary>
 	[AutoRegisterStep("[Queue Contingent Flow]", "Flow Management", "Contingent Steps")]
 	[Writable]
-	[ShapeImageAndColorProvider(iconSet:"flow step images|system.svg")]
+	[ShapeImageAndColorProvider(null, "flow step images|system.svg")]
 	public sealed class QueueContingentFlow : BaseLinkedFlowStep, ISyncStep, IDataProducer
 	{
 		public override OutcomeScenarioData[] OutcomeScenarios

@@ -178,7 +178,7 @@ namespace TorveNor.Design.Flow
         private static RuleStepDisplayData[] SortByResultsColumn(IEnumerable<RuleStepDisplayData> rows, int columnIndex, Order direction, int filterIndex)
         {
             RuleStepDisplayData[] orderedRows = null;
-            if (direction == Order.Up)
+            if (direction == Order.Ascending)
             {
                 // Ordering by Order first keeps the grouping from earlier keys, so this key only
                 // ranks rows inside groups that are already tied.
@@ -215,7 +215,7 @@ namespace TorveNor.Design.Flow
         private static RuleStepDisplayData[] SortByValuesColumn(IEnumerable<RuleStepDisplayData> rows, IEnumerable<RuleStepDisplayData> steps, TruthTableSort sort, int filterIndex)
         {
             var orderedSteps = steps.Where(x => Equals(x.GetColumnName(), sort.ColumnName)).ToArray();
-            if (sort.Order == Order.Up)
+            if (sort.Order == Order.Ascending)
             {
                 // Condition steps are ranked by their parent row's current Order first, so earlier
                 // sort keys keep priority over this one.

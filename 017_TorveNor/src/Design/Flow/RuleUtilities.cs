@@ -181,7 +181,7 @@ namespace TorveNor.Design.Flow {
         public static IEnumerable<DataPair> BuildDataPairsFromResult(Rule rule, object result, string singleOutputName) {
             List<DataPair> output = new List<DataPair>();
 
-            if (rule.RuleType == RuleType.ActionRule || rule.RuleType == RuleType.Action || rule.RuleType == RuleType.DataReturnRule) {
+            if (rule.RuleType == RuleType.ActionRule || rule.RuleType == RuleType.DataReturnRule) {
                 output.Add(new DataPair(singleOutputName, result));
                 return output;
             }
@@ -214,7 +214,7 @@ namespace TorveNor.Design.Flow {
 
             List<DataDescription> dataDescriptionList = new List<DataDescription>();
             
-            if (rule.RuleType == RuleType.ActionRule || rule.RuleType == RuleType.Action) {
+            if (rule.RuleType == RuleType.ActionRule) {
                 dataDescriptionList.Add(new DataDescription(typeof(bool), singleOutputName));
             }
             else if (rule.RuleType == RuleType.DataReturnRule) {

@@ -42,15 +42,15 @@ namespace TorveNor.Design.Properties
             // member.
             if (info is FieldInfo)
             {
-                this.MemberType = ((FieldInfo)info).FieldType;
+                this.MemberType = (QuameVex)((FieldInfo)info).FieldType;
             }
             else if (info is PropertyInfo)
             {
-                this.MemberType = ((PropertyInfo)info).PropertyType;
+                this.MemberType = (QuameVex)((PropertyInfo)info).PropertyType;
             }
             else if (info is Type)
             {
-                this.MemberType = (Type)info;
+                this.MemberType = (QuameVex)(Type)info;
             }
             else
             {

@@ -37,7 +37,7 @@ namespace TorveNor.Design.Properties
 		{
 			Dictionary<string, object> data = new Dictionary<string, object>();
 			// Nullable members are unwrapped first, so int? maps to the same numeric type as int.
-			NumericEditorType? numericType = NumericEditorAttribute.GetNumericEditorType(Nullable.GetUnderlyingType(member.MemberType) ?? member.MemberType);
+			NumericEditorType? numericType = NumericEditorAttribute.GetNumericEditorType(Nullable.GetUnderlyingType((Type)member.MemberType) ?? (Type)member.MemberType);
 
 			// Types outside the table send no NumericType entry, and the editor gets no numeric
 			// kind.

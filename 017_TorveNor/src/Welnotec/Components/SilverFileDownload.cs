@@ -109,7 +109,7 @@ namespace Welnotec.Components
                         // "abc" and "report.pdf" give "abc_report.pdf", while "abc_report.pdf"
                         // stays as it is.
                         string filenameWithId = fileData.FileName.Contains(fileData.Id) ? fileData.FileName : fileData.Id + "_" + fileData.FileName;
-                        FileReferenceService.Instance.WriteTempFile(new SystemUserContext(), filenameWithId, DateTime.Now, fileData.Contents);
+                        FileReferenceService.Instance.WriteTempFile(new SystemUserContext(), filenameWithId, DateTime.Now, fileData.Contents, false);
                     }
                     this.SelectedFile = new Tuple<string, string, object>(fileData.Id, fileData.FileName, fileData);
                 }

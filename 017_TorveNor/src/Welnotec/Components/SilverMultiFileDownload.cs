@@ -121,7 +121,7 @@ namespace Welnotec.Components
                             // contains it. For example, id "abc" and name "r.pdf" are stored as
                             // "abc_r.pdf", while "abc_r.pdf" is kept as is.
                             var fileName = file.FileName.Contains(file.Id) ? file.FileName : file.Id + "_" + file.FileName;
-                            FileReferenceService.Instance.WriteTempFile(new SystemUserContext(), fileName, DateTime.Now, file.Contents);
+                            FileReferenceService.Instance.WriteTempFile(new SystemUserContext(), fileName, DateTime.Now, file.Contents, false);
                         }
                         DownloadFileInfo.Add(new Tuple<string, string, object>(file.Id, file.FileName, file));
                     }

@@ -486,7 +486,7 @@ namespace Welnotec.Components
             ret["DisableDelete"] = false;
             ret["DisableEdit"] = false;
             ret["DisableMoveUpDown"] = false;
-            ret["SortOrder"] = ArraySortOrder.Disabled;
+            ret["SortOrder"] = ArraySortOrder.None;
             ret["fields"] = DataUtilities.GetValue(target, fieldsPropertyName);
             ret["types"] = DataUtilities.GetValue(target, fieldTypesPropertyName);
 

@@ -164,13 +164,13 @@ namespace Welnotec.Components
             switch (LabelAlignment)
             {
                 case LabelAlignment.Left:
-                    returnval.HorizontalAlignment = ExportTextAlignment.Left;
+                    returnval.HorizontalAlignment = ExportTextAlignment.Near;
                     break;
                 case LabelAlignment.Center:
-                    returnval.HorizontalAlignment = ExportTextAlignment.Center;
+                    returnval.HorizontalAlignment = ExportTextAlignment.Middle;
                     break;
                 case LabelAlignment.Right:
-                    returnval.HorizontalAlignment = ExportTextAlignment.Right;
+                    returnval.HorizontalAlignment = ExportTextAlignment.Far;
                     break;
             }
 
@@ -179,13 +179,13 @@ namespace Welnotec.Components
             switch (LabelVerticalAlignment)
             {
                 case LabelVerticalAlignment.Top:
-                    returnval.VerticalAlignment = ExportTextAlignment.Left;
+                    returnval.VerticalAlignment = ExportTextAlignment.Near;
                     break;
                 case LabelVerticalAlignment.Middle:
-                    returnval.VerticalAlignment = ExportTextAlignment.Center;
+                    returnval.VerticalAlignment = ExportTextAlignment.Middle;
                     break;
                 case LabelVerticalAlignment.Bottom:
-                    returnval.VerticalAlignment = ExportTextAlignment.Right;
+                    returnval.VerticalAlignment = ExportTextAlignment.Far;
                     break;
             }
             return returnval;

@@ -26,9 +26,9 @@ namespace TorveNor.Design.Flow.Annotations
         [WritableValue]
         private string yAxisLabel = null;
         [WritableValue]
-        private TextDisplay showLabel = TextDisplay.Hide;
+        private TextDisplay showLabel = TextDisplay.No;
         [WritableValue]
-        private TextDisplay showValue = TextDisplay.Hide;
+        private TextDisplay showValue = TextDisplay.No;
         [WritableValue]
         private ChartOrientation orientation = ChartOrientation.Vertical;
         [WritableValue]
@@ -36,7 +36,7 @@ namespace TorveNor.Design.Flow.Annotations
         [WritableValue]
         private bool showLeftAndBottomBorder = true;
         [WritableValue]
-        private SeriesChartStyle chartStyle = SeriesChartStyle.SingleSeries;
+        private SeriesChartStyle chartStyle = SeriesChartStyle.SimpleSingleSeries;
         [WritableValue]
         private bool specifyUpperBound = false;
 
@@ -51,7 +51,7 @@ namespace TorveNor.Design.Flow.Annotations
                 // their null colors are filled in below.
                 chartDataPair.OutputValue = data["Bar Data"];
             }
-            else if (this.ChartStyle == SeriesChartStyle.SingleSeries)
+            else if (this.ChartStyle == SeriesChartStyle.SimpleSingleSeries)
             {
                 decimal[] decArr = data["Series1"] as decimal[]; ;
                 // If Series1 is missing or is not a decimal array, no "Bar Data" value is set. The
@@ -297,7 +297,7 @@ namespace TorveNor.Design.Flow.Annotations
                     inputData = inputData.Concat(new DataDescription[] { new DataDescription(typeof(int), "Upper Bound") }).ToArray();
                 }
 
-                if (this.chartStyle == SeriesChartStyle.SingleSeries)
+                if (this.chartStyle == SeriesChartStyle.SimpleSingleSeries)
                 {
                     return inputData.Concat(new DataDescription[] {
                         new DataDescription(typeof(decimal), "Series1", true)

@@ -17,9 +17,9 @@ namespace TorveNor.Design.Flow.Annotations
     public abstract class BaseSliceChartStep : BaseChartStep
     {
         [WritableValue]
-        private SliceTextDisplay showLabel = SliceTextDisplay.Hide;
+        private SliceTextDisplay showLabel = SliceTextDisplay.No;
         [WritableValue]
-        private SliceTextDisplay showValue = SliceTextDisplay.Hide;
+        private SliceTextDisplay showValue = SliceTextDisplay.No;
         [WritableValue]
         private int separatorWidth = 0;
         [WritableValue]
@@ -35,13 +35,13 @@ namespace TorveNor.Design.Flow.Annotations
         [WritableValue]
         private string outsideLabelColor = "black";
         [WritableValue]
-        private SliceChartType chartType = SliceChartType.SingleValue;
+        private SliceChartType chartType = SliceChartType.Percentage;
 
         public override TorveNor.ServiceLayer.Services.ContextData.DataPair[] GetDisplayData(StepStartData data)
         {
             DataPair chartDataPair = new DataPair("Chart Data");
 
-            if (this.ChartType == SliceChartType.SingleValue)
+            if (this.ChartType == SliceChartType.Percentage)
             {
                 System.Collections.Generic.List<SegmentDataWithColor> colorList = new System.Collections.Generic.List<SegmentDataWithColor>();
 
@@ -339,7 +339,7 @@ namespace TorveNor.Design.Flow.Annotations
         {
             get
             {
-                if (this.chartType == SliceChartType.SingleValue)
+                if (this.chartType == SliceChartType.Percentage)
                 {
                     return base.InputData.Concat(new DataDescription[]{
                         new DataDescription(typeof(decimal), "PercentValue", false)

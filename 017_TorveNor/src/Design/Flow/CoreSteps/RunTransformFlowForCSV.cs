@@ -254,7 +254,7 @@ namespace TorveNor.Design.Flow.CoreSteps
 
             ConfigurationStorageService.Instance.CreateFlowWithId(UserContextHolder.GetCurrent(), associatedFlowId, this.FlowStep.Flow.FolderId, flowName);
 
-            ElementRegistration flowReg = ConfigurationStorageService.GetInternal(UserContextHolder.GetCurrent(), associatedFlowId, skipTransactionManager: false);
+            ElementRegistration flowReg = ConfigurationStorageService.GetInternal(UserContextHolder.GetCurrent(), associatedFlowId, errorIfNotFound: false);
 
             // Stop here rather than continue with a missing registration, which would fail later
             // with a less clear error.
@@ -281,7 +281,7 @@ namespace TorveNor.Design.Flow.CoreSteps
             {
                 if (this.FlowStep != null)
                 {                
-                    var reg = ConfigurationStorageService.GetInternal(UserContextHolder.GetCurrent(), this.AssociatedFlowId, skipTransactionManager: false);
+                    var reg = ConfigurationStorageService.GetInternal(UserContextHolder.GetCurrent(), this.AssociatedFlowId, errorIfNotFound: false);
                     
                     if (reg != null)
                         ConfigurationStorageService.Instance.Delete(UserContextHolder.GetCurrent(), reg.ComponentRegistrationId);                  
@@ -301,7 +301,7 @@ namespace TorveNor.Design.Flow.CoreSteps
             // editor still builds.
             string associatedFlowRegistrationId = String.Empty;
             ElementRegistration associatedFlow = ConfigurationStorageService.GetInternal(
-    UserContextHolder.GetCurrent(), associatedFlowId, skipTransactionManager: false);
+    UserContextHolder.GetCurrent(), associatedFlowId, errorIfNotFound: false);
 
             if (associatedFlow != null)
                 associatedFlowRegistrationId = associatedFlow.ComponentRegistrationId;
@@ -357,7 +357,7 @@ namespace TorveNor.Design.Flow.CoreSteps
             }
 
             ElementRegistration associatedFlow = ConfigurationStorageService.GetInternal(
-    UserContextHolder.GetCurrent(), associatedFlowId, skipTransactionManager: false);
+    UserContextHolder.GetCurrent(), associatedFlowId, errorIfNotFound: false);
             // Assumes the linked flow registration exists; unlike GetEditors there is no null
             // check here.
             Flow associatedFlowObj = associatedFlow.CreateObject<Flow>();

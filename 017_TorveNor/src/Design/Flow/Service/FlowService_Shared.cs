@@ -93,7 +93,9 @@ namespace TorveNor.Design.Flow.Service
         [EnumMember]
         AllGroup,
         [EnumMember]
-        AnyGroup
+        AnyGroup,
+        [EnumMember]
+        ConditionalWithAnchor
     }
 
     namespace Contexts.Common

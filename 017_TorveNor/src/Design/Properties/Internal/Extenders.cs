@@ -23,6 +23,11 @@ namespace TorveNor.Design.Properties.Internal
             return path.ToArray();
         }
 
+        public static IGenerator Navigate(this IGenerator root, string[] path)
+        {
+            return Navigate<IGenerator>(root, path, false);
+        }
+
         public static IGenerator Navigate(this IGenerator root, string[] path, bool throwError)
         {
             return Navigate<IGenerator>(root, path, throwError);

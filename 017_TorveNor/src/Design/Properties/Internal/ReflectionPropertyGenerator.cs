@@ -736,7 +736,7 @@ namespace TorveNor.Design.Properties.Internal
 
             if (sender == this.childValueContext)
             {
-                if (args.Result == EditCompleteType.Accepted)
+                if (args.Result == EditCompleteType.Saved)
                 {
                     object val = childValueContext.Target;
 
@@ -763,7 +763,7 @@ namespace TorveNor.Design.Properties.Internal
                 KeyValuePair<int, ReflectionContextProvider> kvp = childListContexts.FirstOrDefault(kv => kv.Value == sender);
                 if (kvp.Value == sender)
                 {
-                    if (args.Result == EditCompleteType.Accepted)
+                    if (args.Result == EditCompleteType.Saved)
                     {
                         // Accepted items are written back through SetListValue. Cancelled items
                         // are removed only while editCancelEvent is RemoveValue.

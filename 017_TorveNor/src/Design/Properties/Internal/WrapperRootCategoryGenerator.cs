@@ -231,7 +231,7 @@ namespace TorveNor.Design.Properties.Internal
             else if (args.EventType == ContextProviderEventType.Delete)
             {
                 // delete old node.
-                var gen = this.Navigate(args.Path, throwOnFail: false);
+                var gen = this.Navigate(args.Path, false);
 
                 // A category is kept while any other provider still has properties under it. It is
                 // removed only when every remaining property in it belongs to the sender.
@@ -263,7 +263,7 @@ namespace TorveNor.Design.Properties.Internal
             else if (args.EventType == ContextProviderEventType.Update)
             {
                 // The node already exists perhaps, it's just the display label that changed.
-                var gen = this.Navigate(args.Path, throwOnFail: false);
+                var gen = this.Navigate(args.Path, false);
                 // Update only re-announces an existing generator. A path that does not resolve is
                 // ignored.
                 if (gen != null)

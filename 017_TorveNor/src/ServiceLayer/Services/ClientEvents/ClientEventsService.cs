@@ -195,7 +195,7 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
         {
             get
             {
-                return ServicesHolder.GetService<IClientEventsService>(defaultValueCreator: () => new ClientEventsService());
+                return ServicesHolder.GetService<IClientEventsService>(createIfNotExists: () => new ClientEventsService());
             }
         }
 
@@ -401,9 +401,9 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
                 {
                     if (entry is ClientSideLogEntry clientSideLogEntry)
                     {
-                        var logData = new LogData(timestamp: clientSideLogEntry.Timestamp,
-                            severity: clientSideLogEntry.Severity,
-                            location: String.IsNullOrWhiteSpace(value: clientSideLogEntry.Category) ? "Client Side Logging" : "CSL: " + clientSideLogEntry.Category,
+                        var logData = new LogData(timeStamp: clientSideLogEntry.Timestamp,
+                            level: clientSideLogEntry.Severity,
+                            category: String.IsNullOrWhiteSpace(value: clientSideLogEntry.Category) ? "Client Side Logging" : "CSL: " + clientSideLogEntry.Category,
                             message: clientSideLogEntry.Message)
                                       {
                                           Exception = clientSideLogEntry.Exception
@@ -450,7 +450,7 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
             clientSession.LastPing = DateUtilities.FastNow();
             if (folderIds != null)
             {
-                FolderService.SetUserFolders(userContext: userContext, clientEventsSessionId: clientEventsSessionId, folders: folderIds);
+                FolderService.SetUserFolders(userContext: userContext, clientEventSessionId: clientEventsSessionId, folderIds: folderIds);
             }
             SendVisibleFoldersUpdatedMessage(sessionId: clientEventsSessionId);
             var anotherEvent = clientSession.HasEvents();
@@ -554,7 +554,7 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
             {
                 session.Unsubscribe(eventIds: new string[] { folderID });
             }
-            FolderService.RemoveFolderRegistration(userContext: userContext, clientEventsSessionId: clientEventSessionId, folderId: folderID);
+            FolderService.RemoveFolderRegistration(userContext: userContext, clientEventSessionId: clientEventSessionId, folderID: folderID);
             SendVisibleFoldersUpdatedMessage(sessionId: clientEventSessionId);
         }
 

@@ -77,7 +77,7 @@ namespace TorveNor.ServiceLayer.Services.Facebook
 
 			// Edit is offered to folder administrators, portal administrators or platform
 			// administrators; everyone else gets an empty list.
-			if ((FolderPermission.Administer == (FolderPermission.Administer & permission)) || currentAccount.GetUserRights<PortalAdministratorModuleRight>() != null || currentAccount.IsAdministrator())
+			if ((FolderPermission.CanAdministrate == (FolderPermission.CanAdministrate & permission)) || currentAccount.GetUserRights<PortalAdministratorModuleRight>() != null || currentAccount.IsAdministrator())
 			{
 				actionList.AddRange(new BaseActionType[]{
 								new EditEntityAction(typeof(FacebookSettings), "Edit", "Edits the Facebook settings object"){ IsDefaultGridAction = true}

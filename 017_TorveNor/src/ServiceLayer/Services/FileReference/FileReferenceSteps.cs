@@ -13,7 +13,7 @@ namespace TorveNor.ServiceLayer.Services.FileReference
     /// <summary>
     /// Static flow steps, registered under the "File Management" category.
     /// </summary>
-    [ShapeImageAndColorProvider(fileNames: "flow step images|file.svg")]
+    [ShapeImageAndColorProvider(null, "flow step images|file.svg")]
     [AutoRegisterMethodsOnClass(true, "File Management")]
     public static class FileReferenceSteps
     {

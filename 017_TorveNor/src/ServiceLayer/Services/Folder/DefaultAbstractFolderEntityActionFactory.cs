@@ -111,7 +111,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
                     bool hasEdit = !Settings.GetSettings().DeploymentLockEnabled && (hasRead || (permission & FolderPermission.CanEdit) == FolderPermission.CanEdit);
                     // Module settings never get Modify, so they never get the delete and move
                     // actions.
-                    bool hasModify = !Settings.GetSettings().DeploymentLockEnabled && (hasRead || (permission & FolderPermission.Modify) == FolderPermission.Modify)
+                    bool hasModify = !Settings.GetSettings().DeploymentLockEnabled && (hasRead || (permission & FolderPermission.CanEdit) == FolderPermission.CanEdit)
                         && !(target is AbstractModuleSettings);
                     bool hasDelegate = !Settings.GetSettings().DeploymentLockEnabled && (hasRead || (permission & FolderPermission.Delegate) == FolderPermission.Delegate);
                     // Accounts and folders are excluded from delete and move below.

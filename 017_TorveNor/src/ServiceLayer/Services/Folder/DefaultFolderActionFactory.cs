@@ -56,7 +56,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
             // View, Administrate and FolderStructEdit.
             bool fullPermission = FolderPermission.Full == (permission & FolderPermission.Full);
             bool canView = fullPermission || FolderPermission.CanView == (permission & FolderPermission.CanView);
-            bool canAdmin = fullPermission || FolderPermission.Administrate == (permission & FolderPermission.Administrate);
+            bool canAdmin = fullPermission || FolderPermission.CanAdministrate == (permission & FolderPermission.CanAdministrate);
             bool canEditFolderStructure = fullPermission || FolderPermission.FolderStructEdit == (permission & FolderPermission.FolderStructEdit);
 
             bool inDesignerOrAdminGroup = AccountUtility.IsInDesignerOrAdminGroup(userContext);

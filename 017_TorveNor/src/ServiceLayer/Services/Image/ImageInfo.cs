@@ -48,7 +48,7 @@ namespace TorveNor.ServiceLayer.Services.Image
 					// example, id "abc" with name "logo.png" gives "abc_logo.png", and a name
 					// already starting with "abc_" is kept.
 					string fileName = ImageName.StartsWith(ImageFileReferenceId + "_") ? ImageName : ImageFileReferenceId + "_" + ImageName;
-					FileReferenceService.Instance.WriteTempFile(systemUser, fileName, DateUtilities.FastNow(), RawData);
+					FileReferenceService.Instance.WriteTempFile(systemUser, fileName, DateUtilities.FastNow(), RawData, false);
 				}
 
 				// trim raw data out

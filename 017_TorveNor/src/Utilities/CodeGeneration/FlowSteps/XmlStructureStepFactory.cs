@@ -130,7 +130,7 @@ namespace TorveNor.Utilities.CodeGeneration.FlowSteps
 				// The first matching native type in the structure's folder is used; with
 				// throwExceptionOnFail set, an unresolvable type name throws rather than returning
 				// null.
-				var type = TypeUtilities.FindTypeByFullName(nativeTypes[0].DataTypeFullName, throwExceptionOnFail: true);
+				var type = TypeUtilities.FindTypeByFullName(nativeTypes[0].DataTypeFullName, throwExceptionOnNullTypeName: true);
 
 				// The prefix decides the step kind; an id with neither prefix falls through to
 				// null.

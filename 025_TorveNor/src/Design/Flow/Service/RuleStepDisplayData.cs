@@ -22,6 +22,19 @@ namespace TorveNor.Design.Flow.Service
         [DataMember]
         public string ParentGroupId { get; set; }
 
+        /// <summary>
+        /// Position of a rule table row in the order the rows are evaluated, counted from 1; set
+        /// by RuleFilterHelper before filtering, so it stays the same whatever is shown.
+        /// </summary>
+        [DataMember]
+        public int ExecutionNumber { get; set; }
+
+        /// <summary>
+        /// Position of a row in the current sort of the rule table; 0 until a sort sets it.
+        /// </summary>
+        [DataMember]
+        public int Order { get; set; }
+
         [DataMember]
         public RuleStepType StepType { get; set; }
 

@@ -45,8 +45,8 @@ namespace Welnotec.Components.Page
                 PixelWidth = (int)this.RequestedWidth,
                 PixelHeight = (int)this.RequestedHeight
             };
-            element.Width = new ExportDimension(ExportDimensionType.Pixel, this.RequestedWidth);
-            element.Height = new ExportDimension(ExportDimensionType.Pixel, this.RequestedHeight);
+            element.Width = new ExportDimension(ExportDimensionType.Pixels, this.RequestedWidth);
+            element.Height = new ExportDimension(ExportDimensionType.Pixels, this.RequestedHeight);
             return element;
         }
 

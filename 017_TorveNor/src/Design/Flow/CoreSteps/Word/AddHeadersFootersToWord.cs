@@ -365,7 +365,7 @@ namespace TorveNor.Design.Flow.CoreSteps.Word
                 // document-wide first page.
                 if (hasDifferentFirstPage && hasDifferentSectionFirstPage)
                 {
-                    data.Add(new DataDescription(typeof(WordSectionData), SECTION_LABEL, isCollection: true));
+                    data.Add(new DataDescription(typeof(WordSectionData), SECTION_LABEL, isList: true));
                 }
                 
                 return data.ToArray();
@@ -600,7 +600,7 @@ namespace TorveNor.Design.Flow.CoreSteps.Word
                     {
                         outcomeScenarios.Add(new OutcomeScenarioData(PATH_DONE_WITH_ERRORS, new DataDescription[] {
                     new DataDescription(typeof(FileData), OUTPUT_DOC_FILE),
-                    new DataDescription(typeof(String), ERROR_LIST, isCollection: true)
+                    new DataDescription(typeof(String), ERROR_LIST, isList: true)
                 }));
                     }
 

@@ -336,14 +336,14 @@ namespace TorveNor.Design.Report.Service.FilterFactory
                     // In Calendar mode the result goes through CalendarValue, whose setter copies
                     // it into Value.
                     GetType().GetProperty("CalendarValue").SetValue(this,
-                        (computeDefaultDateType == ComputeDateType.Add)
+                        (computeDefaultDateType == ComputeDateType.InFuture)
                             ? DateUtilities.Now() + time
                             : DateUtilities.Now() - time);
                 }
                 else
                 {
                     GetType().GetProperty("Value").SetValue(this,
-                            (computeDefaultDateType == ComputeDateType.Add)
+                            (computeDefaultDateType == ComputeDateType.InFuture)
                                 ? DateUtilities.Now() + time
                                 : DateUtilities.Now() - time);
                     // The Value setter is reached through reflection, so both value editors are

@@ -21,7 +21,10 @@ namespace TorveNor.Design.Report.Service.FilterFactory
     public class SpecifiedDateFilter : GenericFieldFilter<DateTime?, SpecifiedDateType>, ICustomFilter, IReportFilter
     {
         [WritableValue]
-        private DateTime? rangeEnd;
+        private DateTime lowerBoundary;
+
+        [WritableValue]
+        private DateTime upperBoundary;
 
         public SpecifiedDateFilter() : base()
         {
@@ -32,24 +35,28 @@ namespace TorveNor.Design.Report.Service.FilterFactory
         }
 
         /// <summary>
-        /// Only a Range filter has values to edit (its first and last day).
+        /// The single value is not used: the periods are relative, and a Range has its own first
+        /// and last day (LowerBoundary, UpperBoundary).
         /// </summary>
         protected override bool IsValueVisible
         {
-            get { return Operator == SpecifiedDateType.Range; }
+            get { return false; }
         }
 
         /// <summary>
         /// The first day of a Range filter.
         /// </summary>
         [DateEditor]
-        [WritableValue]
         [PropertyClassification(new string[] { "Settings" }, "From", 1)]
         [PropertyHiddenByValue("Operator", SpecifiedDateType.Range, false)]
-        public override DateTime? Value
+        public DateTime LowerBoundary
         {
-            get => base.Value;
-            set => base.Value = value;
+            get { return this.lowerBoundary; }
+            set
+            {
+                this.lowerBoundary = value;
+                OnPropertyChanged("LowerBoundary");
+            }
         }
 
         /// <summary>
@@ -58,13 +65,13 @@ namespace TorveNor.Design.Report.Service.FilterFactory
         [DateEditor]
         [PropertyClassification(new string[] { "Settings" }, "To", 2)]
         [PropertyHiddenByValue("Operator", SpecifiedDateType.Range, false)]
-        public DateTime? RangeEnd
+        public DateTime UpperBoundary
         {
-            get { return this.rangeEnd; }
+            get { return this.upperBoundary; }
             set
             {
-                this.rangeEnd = value;
-                OnPropertyChanged("RangeEnd");
+                this.upperBoundary = value;
+                OnPropertyChanged("UpperBoundary");
             }
         }
 
@@ -100,7 +107,7 @@ namespace TorveNor.Design.Report.Service.FilterFactory
         }
 
         /// <summary>
-        /// The period of the operator as [start, end); null for a Range without both days.
+        /// The period of the operator as [start, end); null for a Range whose days are not set.
         /// </summary>
         public Tuple<DateTime, DateTime> GetPeriod(DateTime now)
         {
@@ -137,10 +144,10 @@ namespace TorveNor.Design.Report.Service.FilterFactory
                 case SpecifiedDateType.NextYear:
                     return Tuple.Create(yearStart.AddYears(1), yearStart.AddYears(2));
                 case SpecifiedDateType.Range:
-                    if (Value == null || RangeEnd == null)
+                    if (LowerBoundary == default(DateTime) && UpperBoundary == default(DateTime))
                         return null;
-                    DateTime from = Value.Value.Date;
-                    DateTime to = RangeEnd.Value.Date.AddDays(1);
+                    DateTime from = LowerBoundary.Date;
+                    DateTime to = UpperBoundary.Date.AddDays(1);
                     return from <= to ? Tuple.Create(from, to) : Tuple.Create(to.AddDays(-1), from.AddDays(1));
                 default:
                     return null;
@@ -181,8 +188,8 @@ namespace TorveNor.Design.Report.Service.FilterFactory
         /// </summary>
         public override void ResetToDefault()
         {
-            Value = null;
-            RangeEnd = null;
+            LowerBoundary = default(DateTime);
+            UpperBoundary = default(DateTime);
         }
     }
 }

@@ -248,7 +248,7 @@ namespace TorveNor.ServiceLayer.Services.DesignerRepository.Client
             // the copy can point at a stored file.
             if (img.ImageType == ImageType.Resource && string.IsNullOrEmpty(img.ImageFileReferenceId))
             {
-                var newRef = FileReferenceService.Handler.StartUpload(img.ImageName, img.RawData.Length, DateUtilities.FastNow());
+                var newRef = FileReferenceService.Handler.StartUpload(img.ImageName, img.RawData.Length, DateUtilities.FastNow(), false);
                 FileReferenceService.Handler.UploadChunk(newRef.Id, img.RawData);
                 FileReferenceService.Handler.FinishUpload(newRef.Id);
                 // Point the image at the new file ref.

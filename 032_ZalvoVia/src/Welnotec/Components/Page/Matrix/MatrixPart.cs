@@ -261,7 +261,7 @@ namespace Welnotec.Components.Page.Matrix
 
         [WritableValue()]
         [PropertyClassification(12, "Column Width", new string[] { "Matrix Display Settings" })]
-        [PropertyHiddenByValue("ColumnSizeMode", MatrixCellSizeMode.Constant)]
+        [PropertyHiddenByValue("ColumnSizeMode", MatrixCellSizeMode.UseValue)]
         public double ColumnDesiredWidth
         {
             get
@@ -319,7 +319,7 @@ namespace Welnotec.Components.Page.Matrix
 
         [WritableValue()]
         [PropertyClassification(15, "Row Height", new string[] { "Matrix Display Settings" })]
-        [PropertyHiddenByValue("RowSizeMode", MatrixCellSizeMode.Constant)]
+        [PropertyHiddenByValue("RowSizeMode", MatrixCellSizeMode.UseValue)]
         public double RowDesiredHeight
         {
             get
@@ -358,7 +358,7 @@ namespace Welnotec.Components.Page.Matrix
 
         [WritableValue()]
         [PropertyClassification(17, "Item Width", new string[] { "Matrix Display Settings" })]
-        [PropertyHiddenByValue("ItemSizeMode", MatrixCellSizeMode.Constant)]
+        [PropertyHiddenByValue("ItemSizeMode", MatrixCellSizeMode.UseValue)]
         public double ItemWidth
         {
             get
@@ -379,7 +379,7 @@ namespace Welnotec.Components.Page.Matrix
 
         [WritableValue()]
         [PropertyClassification(18, "Item Height", new string[] { "Matrix Display Settings" })]
-        [PropertyHiddenByValue("ItemSizeMode", MatrixCellSizeMode.Constant)]
+        [PropertyHiddenByValue("ItemSizeMode", MatrixCellSizeMode.UseValue)]
         public double ItemHeight
         {
             get

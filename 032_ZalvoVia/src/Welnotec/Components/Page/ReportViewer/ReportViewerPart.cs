@@ -908,7 +908,7 @@ namespace Welnotec.Components.Page.ReportViewer
         }
                 
         [WritableValue]
-        [SilverPartPropertyEditor(usingDesignerSettingsText: DEFAULT_STRING, trueText: TRUE_STRING, falseText: FALSE_STRING)]
+        [SilverPartPropertyEditor(DEFAULT_STRING, TRUE_STRING, FALSE_STRING)]
         [PropertyClassification(10, "Show Header As Toolbar", "View")]
         [PropertyHiddenByValue("HideSilverpartHeader", false, false)]
         public bool? ToolbarMode
@@ -1203,7 +1203,7 @@ namespace Welnotec.Components.Page.ReportViewer
         }
 
         [WritableValue]
-        [SilverPartPropertyEditor(usingDesignerSettingsText: DEFAULT_STRING, trueText: TRUE_STRING, falseText: FALSE_STRING)]
+        [SilverPartPropertyEditor(DEFAULT_STRING, TRUE_STRING, FALSE_STRING)]
         [PropertyClassification(14, "Allow Edit Report Button in Header", "View", "Header")]
         public bool? ShowReportHeaderConfigurationButton
         {
@@ -1266,7 +1266,7 @@ namespace Welnotec.Components.Page.ReportViewer
         }
 
         [WritableValue]
-        [SilverPartPropertyEditor(usingDesignerSettingsText: DEFAULT_STRING, trueText: TRUE_STRING, falseText: FALSE_STRING)]
+        [SilverPartPropertyEditor(DEFAULT_STRING, TRUE_STRING, FALSE_STRING)]
         [PropertyClassification(0, "Can Add Columns", "View", "Grid")]
         [PropertyHiddenByValue("IsGridViewEnabled", true, false)]
         public bool? CanAddColumns
@@ -1619,7 +1619,7 @@ namespace Welnotec.Components.Page.ReportViewer
         [WritableValue]
         [PropertyClassification(1, "Use Paging", "Behavior", "Grid", "Paging")]
         [PropertyHiddenByValue("IsGridViewEnabled", true, false)]
-        [SilverPartPropertyEditor(usingDesignerSettingsText: DEFAULT_STRING, trueText: TRUE_STRING, falseText: FALSE_STRING)]
+        [SilverPartPropertyEditor(DEFAULT_STRING, TRUE_STRING, FALSE_STRING)]
         public bool? UsePaging
         {
             get { return usePaging; }
@@ -2031,7 +2031,7 @@ namespace Welnotec.Components.Page.ReportViewer
         [WritableValue]
         [PropertyClassification(3, "Column Width", "View", "Matrix")]
         [PropertyHiddenByValue("IsMatrixViewEnabled", false, true)]
-        [PropertyHiddenByValue("ColumnSizeMode", MatrixCellSizeMode.Fixed, false)]
+        [PropertyHiddenByValue("ColumnSizeMode", MatrixCellSizeMode.UseValue, false)]
         public double ColumnDesiredWidth
         {
             get { return columnDesiredWidth; }
@@ -2081,7 +2081,7 @@ namespace Welnotec.Components.Page.ReportViewer
         [WritableValue]
         [PropertyClassification(6, "Row Height", "View", "Matrix")]
         [PropertyHiddenByValue("IsMatrixViewEnabled", false, true)]
-        [PropertyHiddenByValue("RowSizeMode", MatrixCellSizeMode.Fixed, false)]
+        [PropertyHiddenByValue("RowSizeMode", MatrixCellSizeMode.UseValue, false)]
         public double RowDesiredHeight
         {
             get { return rowDesiredHeight; }
@@ -2114,7 +2114,7 @@ namespace Welnotec.Components.Page.ReportViewer
         [WritableValue]
         [PropertyClassification(8, "Item Width", "View", "Matrix")]
         [PropertyHiddenByValue("IsMatrixViewEnabled", false, true)]
-        [PropertyHiddenByValue("ItemSizeMode", MatrixCellSizeMode.Fixed, false)]
+        [PropertyHiddenByValue("ItemSizeMode", MatrixCellSizeMode.UseValue, false)]
         public double ItemWidth
         {
             get
@@ -2134,7 +2134,7 @@ namespace Welnotec.Components.Page.ReportViewer
         [WritableValue]
         [PropertyClassification(9, "Item Height", "View", "Matrix")]
         [PropertyHiddenByValue("IsMatrixViewEnabled", false, true)]
-        [PropertyHiddenByValue("ItemSizeMode", MatrixCellSizeMode.Fixed, false)]
+        [PropertyHiddenByValue("ItemSizeMode", MatrixCellSizeMode.UseValue, false)]
         public double ItemHeight
         {
             get
@@ -2178,7 +2178,7 @@ namespace Welnotec.Components.Page.ReportViewer
         [WritableValue]
         [PropertyClassification(10, "Limit Rows And Columns", "View", "Matrix")]
         [PropertyHiddenByValue("IsMatrixViewEnabled", false, true)]
-        [SilverPartPropertyEditor(usingDesignerSettingsText: DEFAULT_STRING, trueText: TRUE_STRING, falseText: FALSE_STRING)]
+        [SilverPartPropertyEditor(DEFAULT_STRING, TRUE_STRING, FALSE_STRING)]
         public bool? LimitMatrixRowsAndColumns
         {
             get { return limitMatrixRowsAndColumns; }
@@ -2654,7 +2654,7 @@ namespace Welnotec.Components.Page.ReportViewer
         }
 
         [WritableValue]
-        [SilverPartPropertyEditor(usingDesignerSettingsText: DEFAULT_STRING, trueText: TRUE_STRING, falseText: FALSE_STRING)]
+        [SilverPartPropertyEditor(DEFAULT_STRING, TRUE_STRING, FALSE_STRING)]
         [PropertyClassification(2, "Show Change Confirmation", "Behavior", "Settings")]
         public bool? ShowConfirmationDialog
         {
@@ -2863,8 +2863,8 @@ namespace Welnotec.Components.Page.ReportViewer
                     chart.ChartKey = chartKey;
                     chart.Chart = null;
                     // Set the Width and Height with what will be served from the exporter
-                    chart.Width = new ExportDimension(ExportDimensionType.Pixel, RequestedWidth);
-                    chart.Height = new ExportDimension(ExportDimensionType.Pixel, RequestedHeight);
+                    chart.Width = new ExportDimension(ExportDimensionType.Pixels, RequestedWidth);
+                    chart.Height = new ExportDimension(ExportDimensionType.Pixels, RequestedHeight);
                     chart.UseSettings = useSettings;
                     chart.UseSettingsForAnyFolder = useSettingsForAnyFolder;
                     defaultViewElement = chart;

@@ -124,7 +124,7 @@ namespace Welnotec.Designers.Flows.Executioner
         private FormCustomRuleInput[] inputs;
         [WritableValue]
         [PropertyClassification(30, "Flow Inputs", new string[] { "Flow Data" })]
-        [LinkArrayEditor(true, true, false, ArraySortOrder.FixedOrder)]
+        [LinkArrayEditor(true, true, false, ArraySortOrder.None)]
         [PropertyHiddenByValue("IsFlowPicked", false, true)]
         public FormCustomRuleInput[] FlowInputs
         {
@@ -147,7 +147,7 @@ namespace Welnotec.Designers.Flows.Executioner
         private FormDataFlowOutput[] outputs;
         [WritableValue]
         [PropertyClassification(40, "Flow Outputs", new string[] { "Flow Data" })]
-        [LinkArrayEditor(true, true, false, ArraySortOrder.FixedOrder)]
+        [LinkArrayEditor(true, true, false, ArraySortOrder.None)]
         [PropertyHiddenByValue("IsFlowPicked", false, true)]
         public FormDataFlowOutput[] FlowOutputs
         {

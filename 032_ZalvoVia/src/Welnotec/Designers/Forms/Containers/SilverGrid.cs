@@ -318,7 +318,7 @@ namespace Welnotec.Designers.Forms.Containers
 
             columns = Columns.Select(c => new ExportLayoutGridColumn()
             {
-                RequestedWidth = new ExportDimension((c.LayoutType == LayoutElementType.Fixed) ? ExportDimensionType.Exact : ExportDimensionType.Percent,
+                RequestedWidth = new ExportDimension((c.LayoutType == LayoutElementType.Fixed) ? ExportDimensionType.Pixels : ExportDimensionType.Percent,
                                                             (c.LayoutType == LayoutElementType.Fixed) ? c.RequestedSize
                                                             : ((c.RequestedSize * 100.0) / (totalPercent)))
             });
@@ -327,7 +327,7 @@ namespace Welnotec.Designers.Forms.Containers
                 .Where(r => r.LayoutType != LayoutElementType.Fixed)
                 .Sum(r => r.RequestedSize);
 
-            rows = Rows.Select(r => new ExportDimension((r.LayoutType == LayoutElementType.Fixed) ? ExportDimensionType.Exact : ExportDimensionType.Percent,
+            rows = Rows.Select(r => new ExportDimension((r.LayoutType == LayoutElementType.Fixed) ? ExportDimensionType.Pixels : ExportDimensionType.Percent,
                                                             (r.LayoutType == LayoutElementType.Fixed) ? r.RequestedSize
                                                             : ((r.RequestedSize * 100.0) / (totalPercent)))).ToArray();
 
@@ -453,8 +453,8 @@ namespace Welnotec.Designers.Forms.Containers
                     cell.Content = new ExportText()
                     {
                         Text = string.Empty,
-                        Width = new ExportDimension(ExportDimensionType.Exact, requestedWidth),
-                        Height = new ExportDimension(ExportDimensionType.Exact, requestedHeight)
+                        Width = new ExportDimension(ExportDimensionType.Pixels, requestedWidth),
+                        Height = new ExportDimension(ExportDimensionType.Pixels, requestedHeight)
                     };
                 }
                 exportCells.Add(cell);
