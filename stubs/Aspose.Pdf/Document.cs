@@ -85,6 +85,12 @@ namespace Aspose.Pdf
 				Save(output, SaveFormat.Pdf);
 		}
 
+		public void Save(string fileName, SaveFormat format)
+		{
+			using (var output = File.Create(fileName))
+				Save(output, format);
+		}
+
 		public void Save(Stream output)
 		{
 			Save(output, SaveFormat.Pdf);
@@ -95,6 +101,11 @@ namespace Aspose.Pdf
 		/// </summary>
 		public void Save(Stream output, SaveFormat format)
 		{
+			if (format == SaveFormat.DocX)
+			{
+				WordWriter.Write(ReadableBytes(), output);
+				return;
+			}
 			byte[] bytes = Bytes();
 			output.Write(bytes, 0, bytes.Length);
 		}

@@ -3,6 +3,7 @@ namespace Aspose.Pdf
 {
 	public enum SaveFormat
 	{
-		Pdf
+		Pdf,
+		DocX
 	}
 }

@@ -3,6 +3,7 @@ namespace Aspose.Words
 {
 	public enum SaveFormat
 	{
-		Docx
+		Docx,
+		Html
 	}
 }

@@ -141,10 +141,14 @@ namespace TorveNor.Design.DataStructure
             Store();
         }
 
-        public override string EntityName
+        /// <summary>
+        /// A type stored without a name of its own is listed in its folder under its type name.
+        /// </summary>
+        public override void BeforeSave()
         {
-            get { return dataTypeName; }
-            set { DataTypeName = value; }
+            if (string.IsNullOrEmpty(EntityName))
+                EntityName = dataTypeName;
+            base.BeforeSave();
         }
     }
 }

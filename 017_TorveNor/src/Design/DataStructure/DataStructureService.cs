@@ -71,6 +71,44 @@ namespace TorveNor.Design.DataStructure
         }
 
         /// <summary>
+        /// The base classes of the structure fullName, nearest first, through defined structures
+        /// and then the .NET base types, and its members; null when fullName is not a structure.
+        /// </summary>
+        public DefinedTypeInfo GetDefinedDataStructureInfo(AbstractUserContext user, string fullName)
+        {
+            DefinedDataStructure structure = GetDataStructureByName(fullName) as DefinedDataStructure;
+            if (structure == null)
+                return null;
+
+            List<string> baseClasses = new List<string>();
+            string superClass = structure.SuperClass;
+            while (!string.IsNullOrEmpty(superClass) && !baseClasses.Contains(superClass))
+            {
+                baseClasses.Add(superClass);
+                DefinedDataStructure superStructure = GetDataStructureByName(superClass) as DefinedDataStructure;
+                if (superStructure != null)
+                {
+                    superClass = superStructure.SuperClass;
+                    continue;
+                }
+                Type superType = TypeUtilities.FindTypeByFullName(superClass, true);
+                for (Type t = superType?.BaseType; t != null; t = t.BaseType)
+                    baseClasses.Add(t.FullName);
+                break;
+            }
+
+            List<DataDescription> properties = new List<DataDescription>();
+            foreach (DefinedDataTypeDataMember member in structure.Children ?? new DefinedDataTypeDataMember[0])
+            {
+                DecisionsType memberType = GetDecisionsTypeByFullName(member.RelatedToDataType);
+                if (memberType != null)
+                    properties.Add(new DataDescription(memberType, member.RelationshipName, member.IsList, member.AllowNull, member.IsIntegratedField));
+            }
+
+            return new DefinedTypeInfo { BaseClasses = baseClasses.ToArray(), Properties = properties.ToArray() };
+        }
+
+        /// <summary>
         /// Full names of the user-defined folder entity types.
         /// </summary>
         public string[] GetAllFolderEntityTypes(AbstractUserContext userContext)

@@ -6,6 +6,7 @@ using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Linq;
 using System.Runtime.Serialization;
 
@@ -19,7 +20,7 @@ namespace TorveNor.Design.DataStructure
     [Writable]
     [Exportable]
     [ORMEntity]
-    public class DefinedDataStructure : AbstractDataType
+    public class DefinedDataStructure : AbstractDataType, INotifyPropertyChanged, IExportable
     {
         /// <summary>
         /// Set while a folder is deleted with its types, so the reference check is skipped.
@@ -85,6 +86,18 @@ namespace TorveNor.Design.DataStructure
         [ORMField(typeof(KeyFieldConverter))]
         private string extensionFolderId;
 
+        [WritableValue]
+        [ORMField]
+        private bool addAction = true;
+
+        [WritableValue]
+        [ORMField]
+        private bool editAction = true;
+
+        [WritableValue]
+        [ORMField]
+        private bool deleteAction = true;
+
         private ORMOneToManyRelationship<DefinedDataTypeDataMember> children = new ORMOneToManyRelationship<DefinedDataTypeDataMember>("defined_data_structure_id", false);
 
         [DataMember]
@@ -102,6 +115,14 @@ namespace TorveNor.Design.DataStructure
             {
                 children.Items = value;
             }
+        }
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        protected void OnPropertyChanged(string propertyName)
+        {
+            if (PropertyChanged != null)
+                PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
         }
 
         /// <summary>
@@ -244,6 +265,33 @@ namespace TorveNor.Design.DataStructure
         }
 
         /// <summary>
+        /// Whether add, edit and delete actions are offered for instances of the type.
+        /// </summary>
+        [DataMember]
+        [PropertyHidden]
+        public bool AddAction
+        {
+            get { return addAction; }
+            set { addAction = value; }
+        }
+
+        [DataMember]
+        [PropertyHidden]
+        public bool EditAction
+        {
+            get { return editAction; }
+            set { editAction = value; }
+        }
+
+        [DataMember]
+        [PropertyHidden]
+        public bool DeleteAction
+        {
+            get { return deleteAction; }
+            set { deleteAction = value; }
+        }
+
+        /// <summary>
         /// True when a class is generated for the structure and its code is not marked invalid.
         /// </summary>
         [PropertyHidden]
@@ -361,6 +409,13 @@ namespace TorveNor.Design.DataStructure
             }
         }
 
+        public override void BeforeSave()
+        {
+            base.BeforeSave();
+            foreach (DefinedDataTypeDataMember member in Children ?? new DefinedDataTypeDataMember[0])
+                member.SetParent(this);
+        }
+
         public override void BeforeDelete()
         {
             CheckIfDataStructureCanBeDeleted();
@@ -398,6 +453,19 @@ namespace TorveNor.Design.DataStructure
         public static bool IsValidType(string typeName)
         {
             return !string.IsNullOrEmpty(typeName) && TypeUtilities.FindTypeByFullName(typeName, true) != null;
+        }
+
+        /// <summary>
+        /// Exports the types the structure is built on with it: its base class and the types of
+        /// its members, when they are data types not already exported.
+        /// </summary>
+        public virtual IORMEntity[] GetExportEntities(IORMEntity[] entities)
+        {
+            List<IORMEntity> additionalEntities = new List<IORMEntity>();
+            ProcessDataStructureNameForExport(entities, superClass, additionalEntities);
+            foreach (DefinedDataTypeDataMember member in Children ?? new DefinedDataTypeDataMember[0])
+                ProcessDataStructureNameForExport(entities, member.RelatedToDataType, additionalEntities);
+            return additionalEntities.ToArray();
         }
 
         /// <summary>

@@ -7,21 +7,19 @@ namespace TorveNor.Design.DataStructure
 {
     /// <summary>
     /// One member of a defined data structure: its name, its type and how it is stored. Kept in
-    /// its own table, tied to the structure by defined_data_structure_id.
+    /// its own table; the structure's full name is kept with it for Parent.
     /// </summary>
     [DataContract]
     [Writable]
     [ORMEntity]
     public class DefinedDataTypeDataMember : BaseORMEntity
     {
-        private static ORM<DefinedDataStructure> structureORM = new ORM<DefinedDataStructure>();
-
         [WritableValue]
         [ORMPrimaryKeyField]
         private string id;
 
-        [ORMField("defined_data_structure_id")]
-        private string definedDataStructureId;
+        [ORMField]
+        private string parentDataTypeFullName;
 
         [WritableValue]
         [ORMField]
@@ -215,7 +213,12 @@ namespace TorveNor.Design.DataStructure
         [PropertyHidden]
         public DefinedDataStructure Parent
         {
-            get { return string.IsNullOrEmpty(definedDataStructureId) ? null : structureORM.Fetch(definedDataStructureId); }
+            get { return string.IsNullOrEmpty(parentDataTypeFullName) ? null : DataStructureService.GetDataStructureByName(parentDataTypeFullName) as DefinedDataStructure; }
+        }
+
+        internal void SetParent(DefinedDataStructure parent)
+        {
+            parentDataTypeFullName = parent.DataTypeFullName;
         }
     }
 }

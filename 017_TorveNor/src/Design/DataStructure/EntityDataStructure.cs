@@ -22,9 +22,6 @@ namespace TorveNor.Design.DataStructure
         private bool showDescriptionOnAdd;
         [WritableValue]
         [ORMField]
-        private bool addAction = true;
-        [WritableValue]
-        [ORMField]
         private bool overrideCreateActionName = false;
         [WritableValue]
         [ORMField]
@@ -35,12 +32,6 @@ namespace TorveNor.Design.DataStructure
         [WritableValue]
         [ORMField]
         private string addSubCategoryName = null;
-        [WritableValue]
-        [ORMField]
-        private bool showEditAction = true;
-        [WritableValue]
-        [ORMField]
-        private bool showDeleteAction = true;
 
         public EntityDataStructure()
         {
@@ -61,13 +52,6 @@ namespace TorveNor.Design.DataStructure
             set => showDescriptionOnAdd = value;
         }
 
-        [DataMember]
-        [PropertyClassification(new string[] { "Actions" }, "Add Action", 1)]
-        public bool AddAction
-        {
-            get => addAction;
-            set => addAction = value;
-        }
 
         [DataMember]
         [PropertyClassification(new string[] { "Actions" }, "Override Create Action Name", 2)]
@@ -101,20 +85,24 @@ namespace TorveNor.Design.DataStructure
             set => addSubCategoryName = value;
         }
 
-        [DataMember]
-        [PropertyClassification(new string[] { "Actions" }, "Show Edit Action", 7)]
+        /// <summary>
+        /// The same flag as EditAction, under the name the folder actions read.
+        /// </summary>
+        [PropertyHidden]
         public bool ShowEditAction
         {
-            get => showEditAction;
-            set => showEditAction = value;
+            get => EditAction;
+            set => EditAction = value;
         }
 
-        [DataMember]
-        [PropertyClassification(new string[] { "Actions" }, "Show Delete Action", 8)]
+        /// <summary>
+        /// The same flag as DeleteAction, under the name the folder actions read.
+        /// </summary>
+        [PropertyHidden]
         public bool ShowDeleteAction
         {
-            get => showDeleteAction;
-            set => showDeleteAction = value;
+            get => DeleteAction;
+            set => DeleteAction = value;
         }
     }
 }

@@ -39,9 +39,6 @@ namespace TorveNor.Design.DataStructure
         private string defaultPageName = null;
         [WritableValue]
         [ORMField]
-        private bool addAction = false;
-        [WritableValue]
-        [ORMField]
         private bool showAddAction = false;
         [WritableValue]
         [ORMField]
@@ -58,12 +55,6 @@ namespace TorveNor.Design.DataStructure
         [WritableValue]
         [ORMField]
         private string addSubCategoryName = null;
-        [WritableValue]
-        [ORMField]
-        private bool showEditAction = true;
-        [WritableValue]
-        [ORMField]
-        private bool showDeleteAction = true;
         [WritableValue]
         [ORMField]
         private bool addCommentAction = false;
@@ -159,13 +150,6 @@ namespace TorveNor.Design.DataStructure
             set => defaultPageName = value;
         }
 
-        [DataMember]
-        [PropertyClassification(new string[] { "Actions" }, "Add Action", 7)]
-        public bool AddAction
-        {
-            get => addAction;
-            set => addAction = value;
-        }
 
         [DataMember]
         [PropertyClassification(new string[] { "Actions" }, "Show Add Action", 8)]
@@ -215,21 +199,7 @@ namespace TorveNor.Design.DataStructure
             set => addSubCategoryName = value;
         }
 
-        [DataMember]
-        [PropertyClassification(new string[] { "Actions" }, "Show Edit Action", 14)]
-        public bool ShowEditAction
-        {
-            get => showEditAction;
-            set => showEditAction = value;
-        }
 
-        [DataMember]
-        [PropertyClassification(new string[] { "Actions" }, "Show Delete Action", 15)]
-        public bool ShowDeleteAction
-        {
-            get => showDeleteAction;
-            set => showDeleteAction = value;
-        }
 
         [DataMember]
         [PropertyClassification(new string[] { "Actions" }, "Add Comment Action", 16)]
@@ -285,6 +255,26 @@ namespace TorveNor.Design.DataStructure
         {
             get => managePermissions;
             set => managePermissions = value;
+        }
+
+        /// <summary>
+        /// The same flag as EditAction, under the name the folder actions read.
+        /// </summary>
+        [PropertyHidden]
+        public bool ShowEditAction
+        {
+            get => EditAction;
+            set => EditAction = value;
+        }
+
+        /// <summary>
+        /// The same flag as DeleteAction, under the name the folder actions read.
+        /// </summary>
+        [PropertyHidden]
+        public bool ShowDeleteAction
+        {
+            get => DeleteAction;
+            set => DeleteAction = value;
         }
 
         /// <summary>

@@ -42,6 +42,10 @@ namespace TorveNor.Design.DataStructure
         [ORMField(typeof(KeyFieldConverter))]
         private string dataStructuresFolderId;
 
+        [WritableValue]
+        [ORMField(typeof(StringArrayFieldConverter))]
+        private string[] definedDataStructureIds;
+
         [DataMember]
         [PropertyHidden]
         public string JsonDataStructureId
@@ -94,6 +98,17 @@ namespace TorveNor.Design.DataStructure
         {
             get { return dataStructuresFolderId; }
             set { dataStructuresFolderId = value; }
+        }
+
+        /// <summary>
+        /// Full names of the data structures generated from the sample.
+        /// </summary>
+        [DataMember]
+        [PropertyHidden]
+        public string[] DefinedDataStructureIds
+        {
+            get { return definedDataStructureIds; }
+            set { definedDataStructureIds = value; }
         }
     }
 }

@@ -38,6 +38,11 @@ namespace TorveNor.Design.Properties
         }
 
 
+        public PropertyClassificationAttribute(string node, string overridePropertyName, int order)
+            : this(new string[] { node }, overridePropertyName, order)
+        {
+        }
+
         public PropertyClassificationAttribute(string[] node, string overridePropertyName, int order)
             : this(node)
         {

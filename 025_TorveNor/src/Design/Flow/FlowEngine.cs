@@ -119,6 +119,19 @@ namespace TorveNor.Design.Flow
 			return LoadFlowByID(flowID, false);
 		}
 
+		public static Flow LoadFlowByID(FlowLoadParameters parameters)
+		{
+			try
+			{
+				return LoadFlowByID(parameters.FlowId, parameters.ReturnNewOnEmptyConfiguration, parameters.UseCached, parameters.ReturnIamEditing);
+			}
+			catch (Exception) when (!parameters.ThrowErrorIfNotFound)
+			{
+				// A flow that no loader finds gives null instead of failing.
+				return null;
+			}
+		}
+
 		public static Flow LoadFlowByID(string flowID, bool returnNewOnEmptyConfiguration, bool useCached, bool returnIamEditing = false)
 		{
 			if (returnIamEditing)

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.DataStructure;
 using TorveNor.Design.Flow.Mapping;
@@ -13,8 +14,9 @@ using TorveNor.Utilities;
 namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
 {
     /// <summary>
-    /// The Find* and Search* queries over the element registrations, the element previews, the
-    /// lookups by id and url, and the new registration template favourites.
+    /// The Find* and Search* queries over the element registrations, the lookups by id, url and
+    /// path, the previews, the input and output type descriptions, element creation, the new
+    /// registration factories and the new registration template favourites.
     /// </summary>
     public partial class ConfigurationStorageService
     {
@@ -293,6 +295,100 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
         public ImageInfo GetElementTypeIcon(AbstractUserContext userContext, ElementType elementType)
         {
             return elementType.GetIcon();
+        }
+        #endregion
+
+        #region Type descriptions
+        public ElementInputTypeDescription GetElementInputTypeDescription(AbstractUserContext userContext, string elementRegistrationID)
+        {
+            ElementRegistration registration = GetInternal(userContext, elementRegistrationID, true);
+            return new ElementInputTypeDescription { TypeDescription = (registration.InputData ?? new DataDescription[0]).Select(GetTypeDescription).ToArray() };
+        }
+
+        /// <summary>
+        /// One description per output path of the element, holding the data that path gives;
+        /// outputs whose data type cannot be found are left out, as for the inputs.
+        /// </summary>
+        public ElementOutputTypeDescription[] GetElementOutputTypeDescription(AbstractUserContext userContext, string elementRegistrationID)
+        {
+            ElementRegistration registration = GetInternal(userContext, elementRegistrationID, true);
+            List<ElementOutputTypeDescription> result = new List<ElementOutputTypeDescription>();
+            foreach (OutputScenario scenario in registration.Outputs ?? new OutputScenario[0])
+            {
+                List<TypeDescription> descriptions = new List<TypeDescription>();
+                foreach (DataDeclaration output in scenario.DataOutputs ?? new DataDeclaration[0])
+                {
+                    DecisionsType type = null;
+                    try
+                    {
+                        type = DataStructureService.GetDecisionsTypeByFullName(output.DataType);
+                    }
+                    catch (Exception e)
+                    {
+                        log.Warn(e, "could not find data type: " + output.DataType);
+                    }
+                    if (type != null)
+                    {
+                        descriptions.Add(GetTypeDescription(new DataDescription(type, output.Name, output.IsList)));
+                    }
+                }
+                result.Add(new ElementOutputTypeDescription { PathName = scenario.Name, TypeDescriptions = descriptions.ToArray() });
+            }
+            return result.ToArray();
+        }
+
+        /// <summary>
+        /// The description of one piece of data; a complex .NET type gets a child node for each
+        /// public readable property, a type already on the path is not expanded again.
+        /// </summary>
+        public static TypeDescription GetTypeDescription(DataDescription description)
+        {
+            return GetTypeDescription(description, new HashSet<Type>());
+        }
+
+        private static TypeDescription GetTypeDescription(DataDescription description, HashSet<Type> path)
+        {
+            TypeDescription typeDescription = new TypeDescription { NodeInfo = description, ChildNodes = new TypeDescription[0] };
+            QuameVex nativeType = description.Type as QuameVex;
+            Type type = nativeType != null && nativeType.IsValidNativeType() ? (Type)nativeType : null;
+            if (type == null || !IsComplex(type))
+            {
+                return typeDescription;
+            }
+            typeDescription.IsComplexType = true;
+            if (path.Add(type))
+            {
+                typeDescription.ChildNodes = type.GetProperties(BindingFlags.Public | BindingFlags.Instance)
+                    .Where(p => p.CanRead && p.GetIndexParameters().Length == 0)
+                    .Select(p => GetTypeDescription(GetPropertyDataDescription(p), path))
+                    .ToArray();
+                path.Remove(type);
+            }
+            return typeDescription;
+        }
+
+        private static DataDescription GetPropertyDataDescription(PropertyInfo property)
+        {
+            Type propertyType = property.PropertyType;
+            if (propertyType.IsArray)
+            {
+                return new DataDescription(propertyType.GetElementType(), property.Name, true);
+            }
+            return new DataDescription(propertyType, property.Name);
+        }
+
+        /// <summary>
+        /// A complex type is one with members of its own: not a primitive, string, enum, date,
+        /// time span, decimal, guid or byte array (nor a nullable of these).
+        /// </summary>
+        public static bool IsComplex(Type type)
+        {
+            Type underlying = Nullable.GetUnderlyingType(type) ?? type;
+            return !(underlying.IsPrimitive || underlying.IsEnum
+                || underlying == typeof(string) || underlying == typeof(decimal)
+                || underlying == typeof(DateTime) || underlying == typeof(DateTimeOffset)
+                || underlying == typeof(TimeSpan) || underlying == typeof(Guid)
+                || underlying == typeof(byte[]) || underlying == typeof(object));
         }
         #endregion
 

@@ -488,7 +488,7 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage {
             // Validate that the name is not used in that folder with that classname if it is new
             if (new ORM<ElementRegistration>().Fetch(configuration.ComponentRegistrationId, false, false) == null)
             {
-                var existingConfig = FindConfigurationInFolderByNameAndClassName(configuration.EntityFolderID, configuration.Name, configuration.ClassName, configuration.GetPrimaryElementType());
+                var existingConfig = Instance.FindConfigurationInFolderByNameAndClassName(UserContextHolder.GetCurrent(), configuration.EntityFolderID, configuration.Name, configuration.ClassName, configuration.GetPrimaryElementType());
                 if (existingConfig != null)
                 {
                     throw new LoggedException($"An ElementRegistration with the name '{configuration.Name}' and classname '{configuration.ClassName}' already exists in folder '{configuration.EntityFolderID}'");

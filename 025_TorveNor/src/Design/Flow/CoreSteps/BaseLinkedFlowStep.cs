@@ -105,6 +105,8 @@ namespace TorveNor.Design.Flow.CoreSteps
 
         public BaseLinkedFlowStep(string flowId) : base(flowId, false) {}
 
+        public BaseLinkedFlowStep(ElementRegistration flowData) : base(flowData) {}
+
         protected void RunLinkedFlow(StepStartData data, bool runAsyncAndWait)
         {
             AbstractFlowTrackingData flowTracking = FlowEngine.GetFlowTrackingData(data.FlowTrackingID);

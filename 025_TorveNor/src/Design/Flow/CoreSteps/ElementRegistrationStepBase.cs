@@ -39,6 +39,7 @@ namespace TorveNor.Design.Flow.CoreSteps
 
         protected ElementRegistrationStepBase () { }
         protected ElementRegistrationStepBase (string registrationId) : this(registrationId, false) { }
+        protected ElementRegistrationStepBase (ElementRegistration registration) : this(registration.ComponentRegistrationId) { }
         /// <summary>
         /// Passing true stores the id without calling RefreshRegistration. This lets a caller build
         /// the step without loading the registered element.

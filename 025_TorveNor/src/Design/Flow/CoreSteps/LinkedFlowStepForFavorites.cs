@@ -69,6 +69,11 @@ namespace TorveNor.Design.Flow.CoreSteps
         {
         }
 
+        public LinkedFlowStep(ElementRegistration flowData)
+            : base(flowData)
+        {
+        }
+
         public void Start(StepStartData data)
         {
             //causes of run -- 1) user designtime selects the flow they want to source use -- manual run button causes the rT flow selection, 2) dynamic preexisting rT flow selection

@@ -52,6 +52,17 @@ namespace TorveNor.Design.Flow.Mapping.InputImpl
 			this.isTemporary = temp;
 		}
 
+		public ConstantInputMapping(DataDescription data)
+			: this(data.Name, data.FullTypeName, data.IsList, null, true)
+		{
+		}
+
+		public ConstantInputMapping(DataDescription data, bool isTemporary)
+			: this(data)
+		{
+			this.isTemporary = isTemporary;
+		}
+
 		public ConstantInputMapping(string name, string typeName, bool isList, object value, bool createDefaultIfNull = true, bool temp = false)
 		{
 			this.isTemporary = temp;
