@@ -15,8 +15,7 @@ namespace Aspose.Words
 		{
 			foreach (OpenXmlElement story in document.Stories)
 				foreach (W.BookmarkStart start in story.Descendants<W.BookmarkStart>())
-					if (start.Name?.Value != "_GoBack")
-						bookmarks.Add(new Bookmark(start, story));
+					bookmarks.Add(new Bookmark(start, story));
 		}
 
 		public int Count
