@@ -204,7 +204,7 @@ namespace Decisions.FlowSets
                     foreach (string path in folderData.DefinedOutcomePaths)
                     {
                         i++;
-                        actions.Add(new SimpleAction(path, null, delegate
+                        actions.Add(new SimpleAction(path, null, (SimpleDelegate)delegate
                         {
                             // Resumes the paused step along the chosen outcome path, then tells
                             // the folder to refresh so the list reflects the change.
