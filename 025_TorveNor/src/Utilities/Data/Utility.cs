@@ -289,6 +289,82 @@ namespace TorveNor.Utilities.Data
 			return provider;
 		}
 		
+		/// <summary>
+		/// Creates an editable provider that represents the specified properties, filled with the given values.
+		/// </summary>
+		/// <param name="properties"></param>
+		/// <param name="values">Values to set; pairs whose name matches no property are ignored.</param>
+		/// <returns></returns>
+		public static TorveNor.Design.Properties.DynamicObjectContextProvider GetEditableDynamicObjectContextProvider(this DataDescription[] properties, DataPair[] values)
+		{
+			TorveNor.Design.Properties.DynamicObjectContextProvider provider = GetEditableDynamicObjectContextProvider(properties);
+			if (values != null)
+				provider.UpdateValues(values);
+			return provider;
+		}
+		
+		/// <summary>
+		/// Gets a copy of the data in the form the client can read: values of native classes become
+		/// <see cref="DynamicObject"/>s and arrays of them <see cref="DynamicObject"/> arrays.
+		/// </summary>
+		/// <param name="data"></param>
+		/// <returns></returns>
+		public static DataPair[] EnsureClientSideData(DataPair[] data)
+		{
+			if (data == null)
+				return null;
+			return data.Select(EnsureClientSideData).ToArray();
+		}
+		
+		public static DataPair EnsureClientSideData(DataPair data)
+		{
+			if (data == null)
+				return null;
+			return new DataPair(data.Name, ToClientSideValue(data.OutputValue));
+		}
+		
+		public static DynamicObject EnsureClientSideData(DynamicObject obj)
+		{
+			if (obj == null)
+				return null;
+			return new DynamicObject()
+			{
+				Type = obj.Type,
+				NativeTypeName = obj.NativeTypeName,
+				Data = EnsureClientSideData(obj.Data)
+			};
+		}
+		
+		private static object ToClientSideValue(object value)
+		{
+			if (value == null || value is string || value.GetType().IsValueType)
+				return value;
+			if (value is DynamicObject)
+				return EnsureClientSideData((DynamicObject)value);
+			if (value is Array)
+			{
+				Array array = (Array)value;
+				Type elementType = array.GetType().GetElementType();
+				// Arrays of simple values are sent as they are.
+				if (elementType == typeof(string) || elementType.IsValueType)
+					return value;
+				Array result = Array.CreateInstance(elementType == typeof(object) ? typeof(object) : typeof(DynamicObject), array.Length);
+				for (int i = 0; i < array.Length; i++)
+					result.SetValue(ToClientSideValue(array.GetValue(i)), i);
+				return result;
+			}
+			// A native object is sent as a dynamic object of its type holding its readable properties.
+			Type type = value.GetType();
+			return new DynamicObject()
+			{
+				NativeTypeName = type.FullName,
+				Data = type.GetProperties(BindingFlags.Public | BindingFlags.Instance)
+					.Where(p => p.CanRead && p.GetIndexParameters().Length == 0)
+					.Select(p => new DataPair(p.Name, ToClientSideValue(p.GetValue(value, null))))
+					.ToArray()
+			};
+		}
+		
 		private static void provider_AfterEditComplete(TorveNor.Design.Properties.IContextProvider sender, TorveNor.Design.Properties.ContextProviderEditCompleteEventArgs args)
 		{
 			var prov = sender as TorveNor.Design.Properties.DynamicObjectContextProvider;

@@ -495,5 +495,28 @@ namespace Welnotec.Components
 		{
 			return new ValidationIssue[0];
 		}
+
+		/// <summary>
+		/// Gets the message of the runtime "value required" issue.
+		/// </summary>
+		/// <param name="reasonParams">The values for the message's format placeholders.</param>
+		/// <returns>The overriding required message, translated, when one is set; otherwise the
+		/// built-in message, whose {0} is the data name given in reasonParams.</returns>
+		protected string GetRuntimeErrorMessage(out string[] reasonParams)
+		{
+			reasonParams = new string[0];
+			string message;
+			if (OverrideRequiredMessage && !string.IsNullOrEmpty(RequiredMessage))
+			{
+				message = TranslationServiceHelper.GetMyTranslatedText(RequiredMessage);
+			}
+			else
+			{
+				reasonParams = new string[] { DataName };
+				message = "'{0}' must be specified";
+			}
+
+			return message;
+		}
 	}
 }

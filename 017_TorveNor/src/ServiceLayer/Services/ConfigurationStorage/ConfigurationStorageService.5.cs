@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using TorveNor.Data.ORMapper;
+using TorveNor.Design;
 using TorveNor.Design.DataStructure;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.ServiceLayer.Services.Document;
@@ -504,6 +505,49 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
         public void RemoveFavorite(AbstractUserContext userContext, string templateId)
         {
             NewRegistrationFactories.RemoveFavorite(templateId);
+        }
+        #endregion
+
+        #region Element usages
+        public ElementRegistrationUsage[] GetElementUsages(AbstractUserContext context, string elementRegistrationId)
+        {
+            return ElementUsageStorage.GetElementUsagesFor(elementRegistrationId);
+        }
+
+        /// <summary>
+        /// Replaces the stored usages of the element with the given ones.
+        /// </summary>
+        public void StoreElementUsages(AbstractUserContext context, string elementRegistrationId, ElementRegistrationUsage[] elementRegistrationUsages)
+        {
+            ElementUsageStorage.StoreUsages(elementRegistrationId, elementRegistrationUsages);
+        }
+
+        /// <summary>
+        /// Replaces the stored usages of the element with those of the usage data whose entity exists.
+        /// </summary>
+        public void StoreElementUsageDatas(AbstractUserContext context, string elementRegistrationId, ElementUsageData[] elementRegistrationUsages)
+        {
+            ElementUsageStorage.StoreFromUsageData(elementRegistrationId, elementRegistrationUsages);
+        }
+
+        /// <summary>
+        /// Adds one usage of the element, kept beside its other usages; nothing is stored when the
+        /// element or the used entity is not there.
+        /// </summary>
+        public void StoreElementUsage(AbstractUserContext context, string fromElementRegistrationId, string toEntityId, ElementUsageRole role)
+        {
+            ElementRegistration element = ElementRegistrationUtils.Fetch(fromElementRegistrationId, false, false);
+            EntityHeaderData header = new ORM<EntityHeaderData>().Fetch(toEntityId, false, false);
+            if (element == null || header == null)
+            {
+                return;
+            }
+            new ElementRegistrationUsage(element, header, role).Store();
+        }
+
+        public void RemoveElementUsage(AbstractUserContext context, string elementRegistrationUsageId)
+        {
+            ElementUsageStorage.RemoveUsageById(elementRegistrationUsageId);
         }
         #endregion
     }

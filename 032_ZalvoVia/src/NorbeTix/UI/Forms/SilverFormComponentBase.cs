@@ -5,6 +5,7 @@ using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using Welnotec.Components;
+using Welnotec.Designers.Forms.Containers;
 using System;
 using System.ComponentModel;
 using System.Linq;
@@ -750,6 +751,27 @@ namespace NorbeTix.UI.Forms
 
         [JsonIgnore, System.Web.Script.Serialization.ScriptIgnore(ApplyToOverrides = true)]
         public IFormContainer Container { get; set; }
+
+        /// <summary>
+        /// True when the component sits in a vertical stack, which sizes its width itself.
+        /// </summary>
+        [PropertyHidden]
+        public bool IsVerticalStack
+        {
+            get => Container is SilverVerticalStack;
+        }
+
+        /// <summary>
+        /// Makes the control's requested height follow the given height. NaN (no maximum) leaves
+        /// the requested height as it is.
+        /// </summary>
+        /// <param name="height">The height to request.</param>
+        protected void SetControlRequestedHeight(double height)
+        {
+            if (double.IsNaN(height))
+                return;
+            RequestedHeight = height;
+        }
 
         private IFormSurface surface;
 
