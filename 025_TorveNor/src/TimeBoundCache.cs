@@ -158,6 +158,15 @@ namespace TorveNor
 			}
 		}
 
+		/// <summary>
+		/// Changes both time spans; they apply to items already cached as well as to later ones.
+		/// </summary>
+		public void UpdateTimeouts(TimeSpan cleanCacheTime, TimeSpan keepObjectsTimespan)
+		{
+			_cleanCacheTime = cleanCacheTime;
+			_keepObjectsTimespan = keepObjectsTimespan;
+		}
+
 		public void Clean()
 		{
 			try

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Actions.Common;
-using TorveNor.ServiceLayer.DataTypes;
 using TorveNor.ServiceLayer.Services;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;

@@ -7,7 +7,7 @@ using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.Image;
 using TorveNor.Utilities;
-using TorveNor.Design.ConfigurationStorage.DataGraph;
+using static TorveNor.Design.ConfigurationStorage.DataGraph;
 
 namespace TorveNor.Design
 {

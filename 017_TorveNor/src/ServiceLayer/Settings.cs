@@ -1,4 +1,5 @@
 using System;
+using System.Data.Common;
 using System.IO;
 using System.Xml.Serialization;
 using TorveNor.ServiceLayer.Utilities;
@@ -13,6 +14,13 @@ namespace TorveNor.ServiceLayer
     public class Settings
     {
         public const string SETTINGS_FILE_NAME = "Settings.xml";
+
+        /// <summary>
+        /// Marks a value encrypted by Encrypt; what follows it is the cipher text in hex.
+        /// </summary>
+        private const string ENCRYPTED_PREFIX = "ENCRYPTED:";
+        private const string ENCRYPTION_KEY_CATEGORY = "Settings";
+        private const int ENCRYPTION_KEY_SIZE = 256;
 
         private static readonly object settingsLock = new object();
         private static Settings settings;
@@ -121,6 +129,15 @@ namespace TorveNor.ServiceLayer
         public bool RestartStoppedInstances { get; set; }
         public int ServerHeartBeatIntervalInSeconds { get; set; }
         public string MSSqlReplicationPublicationName { get; set; }
+        public FullTextStatus FullTextSearch { get; set; }
+        public MailSettings Mail { get; set; }
+
+        /// <summary>
+        /// Connection string templates for the databases of new instances; [dbname] and
+        /// [servername] are filled in per instance.
+        /// </summary>
+        public string InstanceDatabaseConnectStringTemplate { get; set; }
+        public string InstanceSecondaryDatabaseConnectStringTemplate { get; set; }
 
         /// <summary>
         /// ServerType read as the enum; an unset or unknown value is the enum's first value.
@@ -145,6 +162,42 @@ namespace TorveNor.ServiceLayer
             return string.IsNullOrEmpty(SecondaryDatabaseConnectString) ? DatabaseConnectString : SecondaryDatabaseConnectString;
         }
 
+        /// <summary>
+        /// The database (catalog) named in the main connection string.
+        /// </summary>
+        public string GetCurrentDatabaseName()
+        {
+            DbConnectionStringBuilder builder = new DbConnectionStringBuilder();
+            builder.ConnectionString = DatabaseConnectString ?? string.Empty;
+            object name;
+            if (builder.TryGetValue("Database", out name) || builder.TryGetValue("Initial Catalog", out name))
+            {
+                return Convert.ToString(name);
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Switches this server to the backup database: the backup connection string becomes the
+        /// main one, and the former main one is kept as the backup.
+        /// </summary>
+        public void UseBackupConnectionString()
+        {
+            string primary = DatabaseConnectString;
+            DatabaseConnectString = GetSecondaryDatabaseConnectionString();
+            SecondaryDatabaseConnectString = primary;
+        }
+
+        public string GetInstanceDatabaseConnectionStringTemplate()
+        {
+            return InstanceDatabaseConnectStringTemplate;
+        }
+
+        public string GetInstanceSecondaryDatabaseConnectionStringTemplate()
+        {
+            return InstanceSecondaryDatabaseConnectStringTemplate;
+        }
+
         public int GetHttpEndPointPort()
         {
             return HttpPort;
@@ -160,6 +213,40 @@ namespace TorveNor.ServiceLayer
         public static string SettingsFilePath
         {
             get { return Path.Combine(BaseDirectoryConstant.BaseDirectory, SETTINGS_FILE_NAME); }
+        }
+
+        /// <summary>
+        /// Encrypts a value with this installation's settings key; IsEncrypted tells the result
+        /// from plain text.
+        /// </summary>
+        public static string Encrypt(string value)
+        {
+            if (value == null)
+            {
+                return null;
+            }
+            byte[] key = EncryptionKeys.Instance.GetKey(ENCRYPTION_KEY_CATEGORY, SymetricalCryptographyTypes.Aes, ENCRYPTION_KEY_SIZE);
+            EncryptionHelper helper = new EncryptionHelper { Encoding = System.Text.Encoding.UTF8 };
+            return ENCRYPTED_PREFIX + EncryptionHelper.ToHexString(helper.EncryptString(key, value, SymetricalCryptographyTypes.Aes));
+        }
+
+        public static bool IsEncrypted(string value)
+        {
+            return value != null && value.StartsWith(ENCRYPTED_PREFIX, StringComparison.Ordinal);
+        }
+
+        /// <summary>
+        /// The plain text of a value made by Encrypt; a value that is not encrypted is returned as it is.
+        /// </summary>
+        public static string DecryptedString(string value)
+        {
+            if (!IsEncrypted(value))
+            {
+                return value;
+            }
+            byte[] key = EncryptionKeys.Instance.GetKey(ENCRYPTION_KEY_CATEGORY, SymetricalCryptographyTypes.Aes, ENCRYPTION_KEY_SIZE);
+            EncryptionHelper helper = new EncryptionHelper { Encoding = System.Text.Encoding.UTF8 };
+            return helper.DecryptString(key, EncryptionHelper.FromHexString(value.Substring(ENCRYPTED_PREFIX.Length)), SymetricalCryptographyTypes.Aes);
         }
 
         /// <summary>

@@ -590,6 +590,14 @@ namespace TorveNor.Utilities
             return target;
         }
 
+        /// <summary>
+        /// True when every item of values is in source.
+        /// </summary>
+        public static bool ContainsAll<T>(this T[] source, params T[] values)
+        {
+            return values.All(value => source.Contains(value));
+        }
+
         public static bool ContainsAny(this string str, params string[] values)
         {
             // A null values array throws here only when str is non-empty; a null entry in values

@@ -66,6 +66,24 @@ namespace TorveNor.ServiceLayer
 		public const string WORK_QUEUE_WORKER_FOLDER_ID = "WORK_QUEUE_WORKER_FOLDER_ID";
 		public const string CSS_FOLDER_ID = "CSS FOLDER";
 		public const string GUEST_ACCOUNT_ID = "GUEST ACCOUNT";
+		public const string GUEST_ACCOUNT_EMAIL = "GUEST";
+		public const string ADMIN_ACCOUNT_DEFAULT_EMAIL = "admin@vendor.example";
+		public const string SUPPORT_EMAIL_ADDRESS = "support@examplesoft.example";
+
+		/// <summary>
+		/// Top-level folders have no parent, so the root folder id is null.
+		/// </summary>
+		public const string ROOT_FOLDER_ID = null;
+
+		public const string UI_NOTIFICATION_QUEUE_NAME = "UI_NOTIFICATION_QUEUE_NAME";
+
+		public const string DEFAULT_ORM_TIME_CACHE_CONFIG = "Default.ORMTimeCache";
+		public const string DEFAULT_WEAK_CACHE_CONFIG = "Default.WeakCache";
+
+		public const string ACTION_CATEGORY_CREATE_FORM = "Create Form";
+		public const string ACTION_CATEGORY_CREATE_RULE = "Create Rule";
+		public const string ACTION_CATEGORY_CREATE_REPORT = "Create Report";
+		public const string ACTION_CATEGORY_DATATYPES_INT = "DataTypes/Integration";
 
 		/// <summary>
 		/// Maps each data-structure type name to its picker label. The labels duplicate the

@@ -13,6 +13,8 @@ namespace RalroRel.Utilities
 
         public int Ordinal => 201;
 
+        public InitializableHost[] Environments => new[] { InitializableHost.Control, InitializableHost.User, InitializableHost.Unmanaged };
+
         public InitializablePhase Phase => InitializablePhase.SystemBoot;
 
         public string Name => "Set Root User Context";

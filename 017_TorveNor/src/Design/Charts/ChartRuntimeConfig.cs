@@ -231,7 +231,7 @@ namespace TorveNor.Design.Charts
         {
             get
             {
-                return (chartType == ChartType.Pies || chartType == ChartType.Ring || chartType == ChartType.Dots || chartType == ChartType.Lines || chartType == ChartType.Area || chartType == ChartType.Bars || chartType == ChartType.StackedBars || chartType == ChartType.Columns || chartType == ChartType.Bubbles);
+                return (chartType == ChartType.Pies || chartType == ChartType.Ring || chartType == ChartType.Dots || chartType == ChartType.Lines || chartType == ChartType.Areas || chartType == ChartType.Bars || chartType == ChartType.StackedBars || chartType == ChartType.Columns || chartType == ChartType.Bubbles);
             }
         }
 
@@ -242,7 +242,7 @@ namespace TorveNor.Design.Charts
             {
                 // This list differs from CanToggleElementLabels. It adds the SimpleBars, MixedBars
                 // and WinLossBars types and leaves out Pies and Ring.
-                return (chartType == ChartType.Dots || chartType == ChartType.Lines || chartType == ChartType.Area || chartType == ChartType.Bars || chartType == ChartType.SimpleBars || chartType == ChartType.MixedBars || chartType == ChartType.StackedBars || chartType == ChartType.WinLossBars || chartType == ChartType.Columns || chartType == ChartType.Bubbles);
+                return (chartType == ChartType.Dots || chartType == ChartType.Lines || chartType == ChartType.Areas || chartType == ChartType.Bars || chartType == ChartType.SimpleBars || chartType == ChartType.MixedBars || chartType == ChartType.StackedBars || chartType == ChartType.WinLossBars || chartType == ChartType.Columns || chartType == ChartType.Bubbles);
             }
         }
 
@@ -319,7 +319,7 @@ namespace TorveNor.Design.Charts
         /// </summary>
         private PersonalizationScopeDef scope = new PersonalizationScopeDef
         {
-            Scope = PersonalizationScope.Part,
+            Scope = TorveNor.Design.Page.Personalization.PersonalizationScope.Part,
             UserScope = PersonalizationUserScope.User
         };
 

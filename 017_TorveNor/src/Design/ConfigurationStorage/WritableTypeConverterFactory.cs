@@ -155,7 +155,7 @@ namespace TorveNor.Design.ConfigurationStorage
             // Only a Dictionary whose key and value types are both writable and both not simple
             // goes to the dictionary converter, so Dictionary<string,int> falls through to the
             // normal lookup.
-            if (t != null && t.IsGenericType && t.GetGenericTypeDefinition() == typeof(Dictionary<,>) && t.GetGenericArguments()[0].IsWritable() && t.GetGenericArguments()[0].IsSimpleType() == false && t.GetGenericArguments()[1].IsWritable() && t.GetGenericArguments()[1].IsSimpleType() == false)
+            if (t != null && t.IsGenericType && t.GetGenericTypeDefinition() == typeof(Dictionary<,>) && WritableHelper.IsWritable(t.GetGenericArguments()[0]) && t.GetGenericArguments()[0].IsSimpleType() == false && WritableHelper.IsWritable(t.GetGenericArguments()[1]) && t.GetGenericArguments()[1].IsSimpleType() == false)
             {
                 return dictConverter;
             }

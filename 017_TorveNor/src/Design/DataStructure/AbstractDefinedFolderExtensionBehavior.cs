@@ -133,7 +133,7 @@ namespace TorveNor.Design.DataStructure
                 if (extensionDataType.ShowEditAction)
                 {
                     //Add the editor action.
-                    readyList.Add(new EditProviderAction($"Edit {GetStructure().DataTypeName}", $"Edit {GetStructure().DataTypeName}", null, GetProvider(folder.FolderID, extensionDataType.ShowDescriptionOnAdd), EditObject)
+                    readyList.Add(new EditProviderAction($"Edit {GetStructure().DataTypeName}", $"Edit {GetStructure().DataTypeName}", null, GetProvider(folder.FolderID, extensionDataType.ShowDescriptionOnAdd), EditObject, null)
                         { OkActionName = "SAVE", CancelActionName = null});
                 }
 

@@ -72,7 +72,7 @@ namespace TorveNor.Design.DataStructure
 
                 if (dataStructure.ShowAddAction)
                 {
-                    retVal.Add(new EditUserProviderAction(actionName, actionName, createMethodCategory, GetProvider(folder.FolderID, dataStructure.ShowDescriptionOnAdd), EditObject)
+                    retVal.Add(new EditUserProviderAction(actionName, actionName, createMethodCategory, GetProvider(folder.FolderID, dataStructure.ShowDescriptionOnAdd), EditObject, null)
                     {
                         ActionAddsType = typeof(FD),
                         SubCategory = createMethodSubCategory

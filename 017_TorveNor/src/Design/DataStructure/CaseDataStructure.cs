@@ -2,18 +2,16 @@ using NorbeTix.UI.Utilities;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.Design.ConfigurationStorage.DataGraph;
+using static TorveNor.Design.ConfigurationStorage.DataGraph;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer.Actions;
-using TorveNor.ServiceLayer.Actions.Folder;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Utilities;
 using System;
 using System.Linq;
 using System.Runtime.Serialization;
 using TorveNor.Design.Flow;
-using TorveNor.Design.Flow.Debugging;
 using TorveNor.ServiceLayer.Services.ClientEvents;
 
 namespace TorveNor.Design.DataStructure

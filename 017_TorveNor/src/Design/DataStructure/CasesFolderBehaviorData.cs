@@ -8,7 +8,6 @@ using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer.Services.Assignments;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.Design.Form.Validation;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.Administration;
 using TorveNor.ServiceLayer.Utilities;

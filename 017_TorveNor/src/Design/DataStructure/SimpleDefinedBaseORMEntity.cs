@@ -3,7 +3,6 @@ using System.Runtime.Serialization;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.Security;
 using TorveNor.ServiceLayer.Utilities;
 
 namespace TorveNor.Design.DataStructure

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using TorveNor.Utilities.Extenders;
+using static TorveNor.Utilities.Extenders;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow;

@@ -14,15 +14,12 @@ using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.Design.ConfigurationStorage.Serialization.XmlDataContract;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.DataStructure;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.ContextData;
 using System.IO.Compression;
-using TorveNor.Data.ORMapper.Expressions;
-using TorveNor.Design.ConfigurationTesting;
 using TorveNor.ServiceLayer;
 
 namespace TorveNor.Design.EntityActions

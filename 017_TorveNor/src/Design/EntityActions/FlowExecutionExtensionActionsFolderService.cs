@@ -63,7 +63,7 @@ namespace TorveNor.Design.EntityActions
                 throw new LoggedException(string.Format("flow '{0}' was not created", flow));
             }
 
-            Flow f = newFlowEntity.CreateObject<Flow>();
+            Flow.Flow f = newFlowEntity.CreateObject<Flow.Flow>();
             // The behavior type is set on the deserialized flow and saved back, so the stored flow
             // carries it.
             f.SetFlowBehaviorType(typeof(FlowExecutionExtensionActionsFlowBehavior));

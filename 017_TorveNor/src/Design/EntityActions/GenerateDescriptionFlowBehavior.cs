@@ -13,7 +13,6 @@ using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.Design.ConfigurationStorage.Serialization.XmlDataContract;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.DataStructure;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
@@ -26,12 +25,12 @@ namespace TorveNor.Design.EntityActions
     /// Flow behavior for flows that must return a single string named "Description" through exactly
     /// one outcome.
     /// </summary>
-    internal class GenerateDescriptionFlowBehavior : DefaultFlowBehavior, ISaveAwareFlowBehavior, IDesignerBehavior<Flow>, IAllowDesignPatternBehavior
+    internal class GenerateDescriptionFlowBehavior : DefaultFlowBehavior, ISaveAwareFlowBehavior, IDesignerBehavior<Flow.Flow>, IAllowDesignPatternBehavior
     {
         /// <summary>
         /// Nothing to do on save; settings are stored through the edit action instead.
         /// </summary>
-        public void OnSave(ElementRegistration elementRegistration, Flow flow)
+        public void OnSave(ElementRegistration elementRegistration, Flow.Flow flow)
         {
         }
 
@@ -41,7 +40,7 @@ namespace TorveNor.Design.EntityActions
         /// Creates and stores empty settings the first time, so the edit action always has an
         /// object to bind to.
         /// </summary>
-        public BaseActionType[] GetAdditionalActions(ElementRegistration elementRegistration, Flow flow)
+        public BaseActionType[] GetAdditionalActions(ElementRegistration elementRegistration, Flow.Flow flow)
         {
 
             if (elementRegistration.ExtensionData == null)
@@ -98,7 +97,7 @@ namespace TorveNor.Design.EntityActions
 
         public override string Name => "Generate Description For Entity Flow";
 
-        public override ValidationIssue[] RunFlowValidation(Flow flow)
+        public override ValidationIssue[] RunFlowValidation(Flow.Flow flow)
         {
             List<ValidationIssue> result = new List<ValidationIssue>();
             Folder folder = FolderService.Instance.GetByID(new SystemUserContext(), flow.FolderId);

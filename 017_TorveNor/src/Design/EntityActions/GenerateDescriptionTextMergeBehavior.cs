@@ -11,7 +11,6 @@ using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.Design.ConfigurationStorage.Serialization.XmlDataContract;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.DataStructure;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;

@@ -280,16 +280,16 @@ namespace TorveNor.Design.Flow
             }
         }
 
-        public override Actions.BaseActionType[] GetActions(ServiceLayer.Utilities.AbstractUserContext userContext, Actions.EntityActionType[] types)
+        public override ServiceLayer.Actions.BaseActionType[] GetActions(ServiceLayer.Utilities.AbstractUserContext userContext, ServiceLayer.Actions.EntityActionType[] types)
         {
-            var actions = new List<Actions.BaseActionType>(base.GetActions(userContext, types));
+            var actions = new List<ServiceLayer.Actions.BaseActionType>(base.GetActions(userContext, types));
             // Editing needs CanEdit on the folder, while the create-from-pattern actions need
             // CanAdd.
             if (ServiceLayer.Services.Accounts.AccountUtility.CanDesignWithFolderPermission(userContext, EntityFolderID, ServiceLayer.Services.Folder.FolderPermission.CanEdit))
             {
                 var editAction = new Design.DesignPattern.EditDeclaredInterfaceAction(this);
                 editAction.IsDefaultGridAction = true;
-                editAction.DisplayType = Actions.ActionDisplayType.Primary;
+                editAction.DisplayType = ServiceLayer.Actions.ActionDisplayType.Primary;
                 actions.Add(editAction);
             }
 

@@ -406,7 +406,7 @@ namespace TorveNor.Design.Flow
 					ret = new InlineMapping()
 					{
 						MappingType = "Unknown",
-						MappingTypes = provider.GetInputMappingTypes(FlowUtilitiesCore.GetInputsCategory(this, stepId), inputName),
+						MappingTypes = provider.GetInputMappingTypes(new string[] { FlowUtilitiesCore.GetInputsCategory(this, stepId), inputName }),
 					};
 				}
 			}

@@ -58,7 +58,7 @@ namespace TorveNor.Design.Flow
     [CategoryInDialog(new string[] { "Settings" }, Collapsed = true, InDialog = false)]
     [CategoryInDialog(new string[] { "Settings", "Enabled" }, Collapsed = true, InDialog = false)]
     [CategoryInDialog(new string[] { "Settings", "Service Settings" }, Collapsed = true, InDialog = false)]
-    [DoNotRegisterNativeType]
+    [TorveNor.Utilities.DoNotRegisterNativeType]
     public sealed partial class Flow : AbstractFlow<FlowStep>, IExportAssembly, IElementLinkProvider, 
             ISerializationFaultPolicyBehavior, IBeforeWrite, IDataDefinitionsEditMappingsProvider, 
             IInputMappingsProvider, IInputDataProvider, IDataDescriptionsProvider, IDesignPatternEntity
@@ -320,7 +320,7 @@ namespace TorveNor.Design.Flow
         }
 
         /// <summary>
-        /// Clears the result caches of the flow steps and the caches of their converter mappings.
+        /// Clears the result caches of the flow steps.
         /// </summary>
         public void ClearStepCache()
         {
@@ -338,13 +338,6 @@ namespace TorveNor.Design.Flow
                     // peers drop their copies of the same named cache as well.
                     NotifyClusterHelper.AddClearingToList(new ClearPeerCacheData() { CacheName = cacheName }, false);
                     step.FlowResultCache.RemoveAll();
-                }
-
-                // A step with no input mappings is handled as an empty list. Only
-                // RunConverterInputMapping entries carry a cache to clear.
-                foreach (IInputMapping mapping in step.InputMapping ?? new IInputMapping[0])
-                {
-                    (mapping as RunConverterInputMapping)?.cache?.ClearCacheItem();
                 }
             }
         }

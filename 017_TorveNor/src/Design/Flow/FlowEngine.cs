@@ -8,21 +8,17 @@ using TorveNor.Data;
 using TorveNor.Data.DataTypes;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.Design.Flow.Debugging;
 using TorveNor.Design.Flow.Service.Execution;
 using TorveNor.Design.Flow.StepImplementations;
 using TorveNor.Design.Flow.CoreSteps.StandardSteps;
 using TorveNor.Design.Form;
-using TorveNor.Security;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
-using TorveNor.Data.ORMapper.Query;
 using TorveNor.Design.Flow.Service;
 using TorveNor.Utilities.Data;
 using TorveNor.Utilities.Threading;
-using FunctionCondition = TorveNor.Data.ORMapper.FunctionCondition;
 using TorveNor.Utilities.Extensions;
 using Newtonsoft.Json;
 
@@ -36,11 +32,8 @@ namespace TorveNor.Design.Flow
     {
         public override void Reset()
         {
-            FlowEngine.toAdd = null;
             RuleEngine.toAdd = null;
             RuleStep.displayDataCache = null;
-            Rule.threadCachedExternalData = null;
-            TelvaVan.dataToEvaluate = null;
         }
     }
 
@@ -103,22 +96,16 @@ namespace TorveNor.Design.Flow
     internal sealed class ClearThreadVariables : AutoRegisteredAsyncResettable
     {
         /// <summary>
-        /// Resets the per-thread flow caches, the nesting depth and the flow stack, plus the
-        /// ExternalFileDataWriter statics, so a reused thread starts at depth 0.
+        /// Resets the flow engine's unit testing marker and the ExternalFileDataWriter statics, so
+        /// a reused thread starts clean.
         /// </summary>
         public override void Reset()
         {
-            FlowEngine.immediateFlowCache1 = null;
-            FlowEngine.immediateFlowCache2 = null;
-            FlowEngine.immediateFlowCache3 = null;
-            FlowEngine.immediateFlowCache4 = null;
             FlowEngine.UnitTesting = null;
             ExternalFileDataWriter.fetchedData = null;
             ExternalFileDataWriter.EntityId = null;
             ExternalFileDataWriter.EntityDirectory = null;
             ExternalFileDataWriter.EntityType = null;
-            FlowEngine.flowDepth = 0;
-            FlowEngine.flowsStack = null;
         }
     }
 
@@ -207,7 +194,7 @@ namespace TorveNor.Design.Flow
     }
 
     /// <summary>
-    /// Tick action that keeps a long-running flow's auto-restart time in the future while the flow
+    /// Step-run action that keeps a long-running flow's auto-restart time in the future while the flow
     /// is still alive.
     /// </summary>
     [Writable]
@@ -235,8 +222,8 @@ namespace TorveNor.Design.Flow
 
         public ActionResult Run(ActionType typeOfAction)
         {
-            // Non-tick events are ignored, and the action stays registered for them.
-            if (typeOfAction != ActionType.Tick)
+            // Only step runs are counted, and the action stays registered for other events.
+            if (typeOfAction != ActionType.RunStep)
             {
                 return ActionResult.Keep;
             }

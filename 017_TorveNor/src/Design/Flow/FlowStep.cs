@@ -2,7 +2,6 @@ using TorveNor.Data.ORMapper;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow.CoreSteps;
-using TorveNor.Design.Flow.Editors;
 using TorveNor.Design.Flow.Interface;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.Mapping.InputImpl;
@@ -451,7 +450,7 @@ namespace TorveNor.Design.Flow
     {
       if (WrappedStep != null)
       {
-        var attr = WrappedStep.GetType().GetCustomAttributes(true).OfType<Design.Flow.StepImplementations.ShapeImageAndColorProviderAttribute>().FirstOrDefault() ?? new Design.Flow.StepImplementations.ShapeImageAndColorProviderAttribute(image: "flow step images|general.svg");
+        var attr = WrappedStep.GetType().GetCustomAttributes(true).OfType<Design.Flow.StepImplementations.ShapeImageAndColorProviderAttribute>().FirstOrDefault() ?? new Design.Flow.StepImplementations.ShapeImageAndColorProviderAttribute(backgroundColor: null, imageId: "flow step images|general.svg");
 
 
         FlowStepShapeSettings stepShapeSettings = new FlowStepShapeSettings(this);
@@ -2493,7 +2492,7 @@ namespace TorveNor.Design.Flow
           // Business rule and API exceptions reach the engine unchanged. Everything else is
           // wrapped with step name, flow name and step type.
           engine.Error(flowTrackingID, stepTrackingID, //backward compat for unit tests - NonCatchableFlowException or APIException do not get wrapped
-            ex is BusinessRuleException || ex is Decisions.OData.Core.APIException ? ex : new ErrorRunningFlowStep(string.Format("Error running step {0}[{3}] in flow [{1}]: {2}", Name, Flow.Name, ex.Message, wrappedStepName), ex, stepTrackingID, flowTrackingID, ex.Message),
+            ex is BusinessRuleException || ex is APIException ? ex : new ErrorRunningFlowStep(string.Format("Error running step {0}[{3}] in flow [{1}]: {2}", Name, Flow.Name, ex.Message, wrappedStepName), ex, stepTrackingID, flowTrackingID, ex.Message),
               this.Name, this.Flow.Name, this.WrappedStep == null ? "No Step" : this.WrappedStep.GetType().Name, this, currentStepData);
         }
       }
@@ -3812,7 +3811,7 @@ namespace TorveNor.Design.Flow
 
             mappingData.resultData["StepDataChanges"] = vals.ToArray();
 
-            FlowEngine.GetFlowTrackingData(mappingData.runningStepData.FlowTrackingId).SetStepRunResult(mappingData.runningStepData.StepTrackingId, mappingData.resultData);
+            FlowEngine.GetFlowTrackingData(mappingData.runningStepData.FlowTrackingId).SetStepRunResult(mappingData.runningStepData.StepTrackingId, new ResultData[] { mappingData.resultData });
           }
         }
       }

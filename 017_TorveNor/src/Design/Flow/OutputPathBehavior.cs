@@ -1,12 +1,14 @@
 namespace TorveNor.Design.Flow
 {
     /// <summary>
-    /// Contexts in which an output path may be taken: production, debugger or unit tests.
+    /// Contexts in which an output path may be taken: production, debugger, unit tests or the
+    /// designer.
     /// </summary>
     public enum OutputPathBehavior
     {
         InProduction,
         InDebugger,
-        InUnitTests
+        InUnitTests,
+        InDesigner
     }
 }

@@ -562,7 +562,7 @@ namespace TorveNor.Design.Flow
             }
 
             List<KeyValuePairDataStructure> constants = new List<KeyValuePairDataStructure>();
-            foreach(var constantSet in FlowConstant.GetConstantsObject())
+            foreach(var constantSet in FlowConstant.GetConstantsObject(false))
             {
                 constants.Add(new KeyValuePairDataStructure(constantSet.Item1, new FlowConstantDataReference(constantSet.Item1, constantSet.Item2)));
             }
@@ -596,7 +596,7 @@ namespace TorveNor.Design.Flow
         {
             // Duplicate input names are rejected before the rule is loaded, so the error lists
             // every duplicated value at once.
-            var dupes = inputData.GetDuplicateValues();
+            var dupes = DataUtilities.GetDuplicateValues(inputData);
             if(dupes.Length > 0)
             {
                 throw new BusinessRuleException("Duplicate values in rule execution: " + string.Join(", ", dupes));

@@ -4,7 +4,6 @@ using TorveNor.Data.DataTypes;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.CoreSteps;
-using TorveNor.Utilities.Notification;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Actions.Common;

@@ -14,7 +14,7 @@ using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.ConfigurationStorage.Providers;
 using TorveNor.Design.Flow.Service.Execution;
 using TorveNor.Data.DataTypes;
-using TorveNor.Design.ConfigurationStorage.DataGraph;
+using static TorveNor.Design.ConfigurationStorage.DataGraph;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.Design.Flow.Mapping;

@@ -4,7 +4,7 @@ using TorveNor.Design.Flow.Service.Execution;
 using TorveNor.ServiceLayer.Services.ClientEvents;
 using TorveNor.ServiceLayer.Services.Assignments;
 using TorveNor.Utilities;
-using TorveNor.Utilities.Data.Extenders;
+using static TorveNor.Utilities.Data.Extenders;
 using TorveNor.Design.Properties;
 
 namespace TorveNor.Design.Form

@@ -1,5 +1,4 @@
 using TorveNor.Design.Form;
-using TorveNor.Design.Form.Validation;
 using TorveNor.Design.Page.Layouts;
 
 namespace TorveNor.Design.Page

@@ -10,7 +10,6 @@ using TorveNor.Utilities;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 
-using TypeConverter = TorveNor.Design.ConfigurationStorage.Serializers.TypeConverter;
 
 namespace TorveNor.Design.Report
 {

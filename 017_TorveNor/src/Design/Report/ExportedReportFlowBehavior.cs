@@ -29,7 +29,7 @@ namespace TorveNor.Design.Report
             }
         }
 
-        public override DataDescription[] ProcessInputDeclaration(Flow flow, DataDescription[] inputData)
+        public override DataDescription[] ProcessInputDeclaration(Flow.Flow flow, DataDescription[] inputData)
         {
             // Adds a FileData input named "ExcelFile" to the base inputs; Union drops an input
             // equal to one already declared.

@@ -11,7 +11,6 @@ using System.Xml.Serialization;
 using TorveNor.Utilities;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.ServiceLayer.Actions.Common;
-using TorveNor.Data.ORMapper.Expressions;
 using TorveNor;
 using System.Text.Json.Serialization;
 using TorveNor.Utilities.validation.Rules;

@@ -6,7 +6,6 @@ using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.Data.DataTypes;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.ServiceLayer;
-using TorveNor.Data.ORMapper.Expressions;
 
 namespace TorveNor.Design.Report
 {

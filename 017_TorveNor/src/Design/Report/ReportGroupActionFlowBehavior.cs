@@ -37,7 +37,7 @@ namespace TorveNor.Design.Report
             get { return true; }
         }
 
-        public override bool ShowFlowInputData(Flow f)
+        public override bool ShowFlowInputData(Flow.Flow f)
         {
             // Hides the input editor, since the input is fixed and supplied by the report.
             return false;
@@ -47,7 +47,7 @@ namespace TorveNor.Design.Report
         /// Ignores the declared inputs and always gives exactly one input, the selected row as a
         /// DynamicDataRow named SelectedReportData. Flows must read their data from it.
         /// </summary>
-        public override DataDescription[] ProcessInputDeclaration(Flow flow, DataDescription[] inputData)
+        public override DataDescription[] ProcessInputDeclaration(Flow.Flow flow, DataDescription[] inputData)
         {
             DataDescription[] inputs = new DataDescription[1];
             inputs[0] = new DataDescription(typeof(DynamicDataRow), "SelectedReportData", true);

@@ -7,7 +7,7 @@ using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.Design.Flow;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.Design.Report.Service.DaltaBex;
+using static TorveNor.Design.Report.Service.DaltaBex;
 using TorveNor.Utilities.Data;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.Service.Execution;

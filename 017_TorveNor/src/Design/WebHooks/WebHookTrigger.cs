@@ -1,7 +1,7 @@
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.ConfigurationStorage;
-using TorveNor.Design.ConfigurationStorage.DataGraph;
+using static TorveNor.Design.ConfigurationStorage.DataGraph;
 using TorveNor.Design.Flow.CoreSteps;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Services.Folder;

@@ -4,7 +4,6 @@ using TorveNor.Design.Flow.Interface;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.StepImplementations;
 using TorveNor.Design.Properties;
-using TorveNor.Design.ProjectStorage;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Utilities.Data.ObjectComparison;
 using System;

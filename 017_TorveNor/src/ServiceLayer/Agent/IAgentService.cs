@@ -1,8 +1,6 @@
 using System.ServiceModel;
 using TorveNor.Data.DataTypes;
 using TorveNor.Data.ORMapper;
-using TorveNor.Data.ORMapper.Query;
-using TorveNor.Design.Security;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Services;
 using TorveNor.ServiceLayer.Services.ContextData;

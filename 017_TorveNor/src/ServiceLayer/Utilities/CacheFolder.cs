@@ -1,5 +1,3 @@
-using TorveNor.Data.Caching.Impl;
-using TorveNor.Data.Caching.Impl.Redis;
 using TorveNor.Data.Caching.Interface;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Actions.Common;

@@ -4,7 +4,6 @@ using TorveNor.Data.DataTypes;
 using TorveNor.Data.Messaging;
 using TorveNor.Data.ORMapper;
 using TorveNor.Data.ORMapper.Encryption;
-using TorveNor.Data.Serialization;
 using TorveNor.Design;
 using TorveNor.Design.DataStructure;
 using TorveNor.Design.EntityActions;
@@ -70,7 +69,6 @@ using TorveNor.ServiceLayer.Services.Relations;
 using TorveNor.ServiceLayer.Services.Replay;
 using TorveNor.ServiceLayer.Services.RootNodes;
 using TorveNor.ServiceLayer.Services.Statistics;
-using TorveNor.Utilities.IO;
 using TorveNor.Utilities.Profiler;
 using RenroNix;
 

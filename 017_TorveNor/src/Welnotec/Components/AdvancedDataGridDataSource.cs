@@ -5,7 +5,6 @@ using System.Linq;
 using TorveNor;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.Design.Flow.CoreSteps.DataStep;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Form;
 using TorveNor.Design.Properties;

@@ -82,7 +82,7 @@ namespace Welnotec.Components
         [OutcomePathNameValidation]
         [PropertyClassification(10, "Outcome Name", new[] { "Common Properties" })]
         [PropertyHiddenByValue("SyncTextAndPath", true)]
-        public string OutcomePathName
+        public virtual string OutcomePathName
         {
             // An empty outcome name is filled from GetDefaultOutcomeName, which is the component
             // name here, and stored.

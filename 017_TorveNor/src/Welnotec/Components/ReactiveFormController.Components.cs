@@ -509,6 +509,8 @@ namespace Welnotec.Components
         }
         #endregion
 
+        public object ConsumeDataReturnValue { get; set; }
+
         public void ConsumeData(IDictionary<string, object> data) {
             // In dynamic mode with a matching, non-null value, the value is cast to string. A
             // non-string value throws here. If the key is missing or the value is null,

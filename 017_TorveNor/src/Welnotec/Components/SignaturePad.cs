@@ -7,7 +7,6 @@ using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Services.Image;
-using TorveNor.ServiceLayer.Services.OEM;
 using TorveNor.Utilities;
 using TorveNor.Utilities.Data;
 using System;

@@ -846,6 +846,8 @@ namespace Welnotec.Components
             return result.ToArray();
         }
 
+        public object ConsumeDataReturnValue { get; set; }
+
         /// <summary>
         /// Same steps as the ServerData setter, but it runs at startup. The resulting events are
         /// stored for GetEvent and not raised, because no ValueChanged handler is attached yet.

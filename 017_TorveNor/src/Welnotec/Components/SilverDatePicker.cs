@@ -18,7 +18,6 @@ using ArrayUtilities = TorveNor.Utilities.ArrayUtilities;
 using System.Collections;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
-using TorveNor.Design.Form.Validation;
 
 namespace Welnotec.Components
 {

@@ -1,13 +1,10 @@
-using NorbeTix.UI.Components;
 using NorbeTix.UI.Controls;
 using NorbeTix.UI.Core.FormDesignerModel;
-using NorbeTix.UI.Core.FormInformation;
 using NorbeTix.UI.Forms;
 using NorbeTix.UI.Utilities;
 using TorveNor;
 using TorveNor.ComponentData;
 using TorveNor.Design;
-using TorveNor.Design.Accessibility;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.DataStructure;
@@ -1607,6 +1604,8 @@ namespace Welnotec.Components
 			}
 			return list.ToArray();
 		}
+
+		public object ConsumeDataReturnValue { get; set; }
 
 		public void ConsumeData(IDictionary<string, object> data)
 		{

@@ -209,6 +209,8 @@ namespace Welnotec.Components
         /// </summary>
         string _entityId;
         string _entityType;
+        public object ConsumeDataReturnValue { get; set; }
+
         /// <summary>
         /// A missing key leaves the previously consumed value in place rather than clearing it. A
         /// present key with a non-string value sets the field to null through the "as" cast. Static

@@ -58,6 +58,8 @@ namespace Welnotec.Components
 
         #region ISilverFormDataConsumer Members
 
+        public object ConsumeDataReturnValue { get; set; }
+
         public virtual void ConsumeData(IDictionary<string, object> data)
         {
             object fileValue = null;

@@ -5,7 +5,6 @@ using System.Xml.Schema;
 using TorveNor;
 using TorveNor.ComponentData;
 using TorveNor.Data.DataTypes;
-using TorveNor.Design.Attributes;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow.Mapping;

@@ -254,6 +254,8 @@ namespace Welnotec.Components
             return issues.ToArray();
         }
 
+        public object ConsumeDataReturnValue { get; set; }
+
         public virtual void ConsumeData(IDictionary<string, object> data)
         {
             // Static inputs are set in the designer, so bound data is ignored for them.

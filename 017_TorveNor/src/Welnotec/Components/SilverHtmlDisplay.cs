@@ -2,8 +2,6 @@ using NorbeTix.UI.Core.FormDesignerModel;
 using NorbeTix.UI.Utilities;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Form;
-using TorveNor.Design.Form.Attributes;
-using TorveNor.Design.Form.GlobalResources.HTML;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
@@ -457,6 +455,8 @@ namespace Welnotec.Components
 		}
 
 		#region ISilverFormDataConsumer Members
+
+		public object ConsumeDataReturnValue { get; set; }
 
 		/// <summary>
 		/// Sets this object's ValueObject based on the Source Type and the given data

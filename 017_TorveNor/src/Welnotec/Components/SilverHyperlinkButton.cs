@@ -539,6 +539,8 @@ public class SilverHyperlinkButton : ContentButtonBase<object>, IActionableFormC
 		stream.Add("Translate", Translate);
 	}
 
+	public object ConsumeDataReturnValue { get; set; }
+
 	/// <summary>
 	/// Only keys present in the data update the stored texts. A missing key keeps the previous
 	/// text, and a null value becomes an empty string.

@@ -255,6 +255,8 @@ namespace Welnotec.Components
 
 		#region IDataConsumer Members
 
+		public object ConsumeDataReturnValue { get; set; }
+
 		public virtual void ConsumeData(IDictionary<string, object> data)
         {
             // Values of the wrong type for the current UseImageInfo mode are ignored and the

@@ -505,6 +505,8 @@ namespace Welnotec.Components
             return result.ToArray();
         }
 
+        public object ConsumeDataReturnValue { get; set; }
+
         /// <summary>
         /// Keys that are absent leave the previous text in place; a present key with a null value
         /// becomes an empty string. The flags must be set for a value to be read.

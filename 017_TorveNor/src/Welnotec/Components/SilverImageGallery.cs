@@ -13,7 +13,6 @@ using TorveNor.Design.Properties;
 using TorveNor.Utilities;
 using TorveNor;
 using TorveNor.ServiceLayer.Actions.Common;
-using TorveNor.Design.Flow.CoreSteps.DataStep;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.ComponentData;

@@ -433,6 +433,8 @@ namespace Welnotec.Components {
             }
         }
 
+        public object ConsumeDataReturnValue { get; set; }
+
         public void ConsumeData(IDictionary<string, object> data) {
             if (!string.IsNullOrEmpty(DataName) && data.ContainsKey(DataName)) {
                 IEnumerable e = data[DataName] as IEnumerable;

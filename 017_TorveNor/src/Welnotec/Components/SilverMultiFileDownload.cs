@@ -12,7 +12,6 @@ using TorveNor;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.ServiceLayer.Services.ContextData;
 using NorbeTix.UI.Core.FormDesignerModel;
-using TorveNor.Security;
 using TorveNor.Data.DataTypes;
 using System.IO;
 using System.Net.Http;
@@ -55,6 +54,8 @@ namespace Welnotec.Components
             // object. GetFile, GetFileName and GetFileData all look entries up by the id.
             DownloadFileInfo = new List<Tuple<string, string, object>>(); //id, filename, filedata or filereference
         }
+
+        public object ConsumeDataReturnValue { get; set; }
 
         /// <summary>
         /// With StaticInput set, the design-time files are used and the incoming data is ignored.

@@ -943,6 +943,8 @@ namespace Welnotec.Components
             return files.ToArray();
         }
 
+        public object ConsumeDataReturnValue { get; set; }
+
         public virtual void ConsumeData(IDictionary<string, object> data)
         {
             // Input is taken only when SpecifyInputs is on and the key exists; a null value keeps

@@ -619,7 +619,7 @@ namespace Welnotec.Components
                         // non-nullable. Only optional-only outcomes are marked nullable.
                         foreach (string outcomePath in (this.OptionalOnOutputs ?? new string[]{}).Except(this.RequiredOnOutputs ?? new string[]{}))
                         {
-                            outcomeScenarios.Add(new OutcomeScenarioData(outcomePath, new[] { new DataDescription(decisionsType, this.DataName, isNullable: true) }));
+                            outcomeScenarios.Add(new OutcomeScenarioData(outcomePath, new[] { new DataDescription(decisionsType, this.DataName, false, true, false) }));
                         }
                     }
                 }
@@ -705,7 +705,7 @@ namespace Welnotec.Components
                 {
                     // The bound value is declared as double whatever OutputType is. The int or
                     // decimal conversion happens only on output.
-                    inputData.Add(new DataDescription((QuameVex)typeof(double), this.DataName, isList: false, isNullable: AllowNullValue, isSelected: true));
+                    inputData.Add(new DataDescription((QuameVex)typeof(double), this.DataName, false, AllowNullValue, true));
                 }
                 // The extra boolean input under VariableName is what ConsumeData reads to promote
                 // optional outcomes to required.

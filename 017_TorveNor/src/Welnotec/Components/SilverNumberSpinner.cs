@@ -8,7 +8,6 @@ using NorbeTix.UI.Utilities;
 using System.Linq;
 using TorveNor;
 using TorveNor.ServiceLayer.Services.ContextData;
-using TorveNor.Design.Form.Attributes;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.ServiceLayer;
 using TorveNor.Utilities;

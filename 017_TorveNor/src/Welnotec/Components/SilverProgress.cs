@@ -15,7 +15,6 @@ using TorveNor.Design.Flow.Mapping;
 using TorveNor.Utilities;
 using TorveNor;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.Design.Form.Attributes;
 
 namespace Welnotec.Components
 {
@@ -145,6 +144,8 @@ namespace Welnotec.Components
         {
             return new string[] { "DataName" };
         }
+
+        public object ConsumeDataReturnValue { get; set; }
 
         public void ConsumeData(IDictionary<string, object> data)
         {

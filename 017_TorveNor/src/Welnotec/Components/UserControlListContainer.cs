@@ -229,6 +229,8 @@ namespace Welnotec.Components
             return produceData;
         }
 
+        public object ConsumeDataReturnValue { get; set; }
+
         public void ConsumeData(IDictionary<string, object> data)
         {
             if (!string.IsNullOrEmpty(this.DataName))

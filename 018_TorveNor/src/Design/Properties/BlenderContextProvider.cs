@@ -93,6 +93,17 @@ namespace TorveNor.Design.Properties
 	        return true;
         }
 
+		/// <summary>
+		/// Removes every provider added so far, so the context can be built again.
+		/// </summary>
+		public void RemoveChildContexts()
+		{
+			foreach (var provider in GetProviders())
+			{
+				RemoveProvider(provider);
+			}
+		}
+
 	    public IContextProvider[] GetProviders()
 	    {
 		    if (root == null)

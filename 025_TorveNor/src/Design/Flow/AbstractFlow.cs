@@ -12,6 +12,8 @@ using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Design.Flow.CoreSteps;
 using TorveNor.Utilities.Data.ObjectComparison;
 using TorveNor.Utilities;
+using TorveNor.Data.ORMapper;
+using TorveNor.ServiceLayer.Utilities;
 using System.Xml.Serialization;
 using System.ServiceModel;
 using System.Runtime.CompilerServices;
@@ -328,6 +330,269 @@ namespace TorveNor.Design.Flow
         protected abstract DecisionsType FlowConstantDataType { get; }
         protected abstract string DefaultServiceMethodName { get; }
 
+
+        #region Integration settings
+
+        [WritableValue]
+        IntegrationType integrationType = IntegrationType.None;
+        [WritableValue]
+        ServiceDataFormat serviceDataFormat;
+        [WritableValue]
+        ServiceReferenceType serviceReferenceType;
+        [WritableValue]
+        bool overrideServiceUrl;
+        [WritableValue]
+        string serviceUrl;
+        [WritableValue]
+        bool configureHttpMethods;
+        [WritableValue]
+        string[] allowedHttpMethods;
+
+        [PropertyHidden]
+        public IntegrationType IntegrationType
+        {
+            get { return this.integrationType; }
+            set { ChangeServiceSetting(ref this.integrationType, value, "IntegrationType"); }
+        }
+
+        [PropertyHidden]
+        public ServiceDataFormat ServiceDataFormat
+        {
+            get { return this.serviceDataFormat; }
+            set { ChangeServiceSetting(ref this.serviceDataFormat, value, "ServiceDataFormat"); }
+        }
+
+        [PropertyHidden]
+        public ServiceReferenceType ServiceReferenceType
+        {
+            get { return this.serviceReferenceType; }
+            set { ChangeServiceSetting(ref this.serviceReferenceType, value, "ServiceReferenceType"); }
+        }
+
+        [PropertyHidden]
+        public bool OverrideServiceUrl
+        {
+            get { return this.overrideServiceUrl; }
+            set { ChangeServiceSetting(ref this.overrideServiceUrl, value, "OverrideServiceUrl"); }
+        }
+
+        [PropertyHidden]
+        public string ServiceUrl
+        {
+            get { return this.serviceUrl; }
+            set { ChangeServiceSetting(ref this.serviceUrl, value, "ServiceUrl"); }
+        }
+
+        [PropertyHidden]
+        public bool ConfigureHttpMethods
+        {
+            get { return this.configureHttpMethods; }
+            set { ChangeServiceSetting(ref this.configureHttpMethods, value, "ConfigureHttpMethods"); }
+        }
+
+        [PropertyHidden]
+        public string[] AllowedHttpMethods
+        {
+            get { return this.allowedHttpMethods ?? new string[0]; }
+            set { ChangeServiceSetting(ref this.allowedHttpMethods, value, "AllowedHttpMethods"); }
+        }
+
+        private void ChangeServiceSetting<T>(ref T field, T value, string propertyName)
+        {
+            if (ChangeProperty(ref field, value, propertyName))
+            {
+                this.OnServiceSettingsChanged();
+            }
+        }
+
+        /// <summary>
+        /// Called after one of the integration (service) settings changed.
+        /// </summary>
+        protected virtual void OnServiceSettingsChanged()
+        {
+        }
+
+        #endregion
+
+        #region Element, behavior and settings
+
+        /// <summary>
+        /// The registration this flow or rule was loaded from; set by whoever loads it and not
+        /// stored with the element.
+        /// </summary>
+        [PropertyHidden]
+        public virtual TorveNor.ServiceLayer.Services.ConfigurationStorage.ElementRegistration Source { get; set; }
+
+        [WritableValue]
+        bool hideServiceSettings;
+
+        [PropertyHidden]
+        public virtual bool HideServiceSettings
+        {
+            get
+            {
+                return this.hideServiceSettings;
+            }
+            set
+            {
+                this.hideServiceSettings = value;
+                this.OnPropertyChanged("HideServiceSettings");
+            }
+        }
+
+        [WritableValue]
+        bool showEnableDisableSettings = true;
+
+        [PropertyHidden]
+        protected virtual bool ShowEnableDisableSettings
+        {
+            get
+            {
+                return this.showEnableDisableSettings;
+            }
+            set
+            {
+                this.showEnableDisableSettings = value;
+                this.OnPropertyChanged("ShowEnableDisableSettings");
+            }
+        }
+
+        [WritableValue]
+        bool showOrderSettings;
+
+        [PropertyHidden]
+        public virtual bool ShowOrderSettings
+        {
+            get
+            {
+                return this.showOrderSettings;
+            }
+            set
+            {
+                this.showOrderSettings = value;
+                this.OnPropertyChanged("ShowOrderSettings");
+            }
+        }
+
+        /// <summary>
+        /// The display name of the behavior in use; setting it swaps the behavior through
+        /// SetCurrentBehavior.
+        /// </summary>
+        [PropertyHidden]
+        public virtual string BehaviorType
+        {
+            get
+            {
+                return this.GetCurrentBehaviorName();
+            }
+            set
+            {
+                if (this.SetCurrentBehavior(value))
+                {
+                    this.OnPropertyChanged("BehaviorType");
+                }
+            }
+        }
+
+        /// <summary>
+        /// The display name of the current behavior; none without behaviors.
+        /// </summary>
+        protected virtual string GetCurrentBehaviorName()
+        {
+            return string.Empty;
+        }
+
+        /// <summary>
+        /// Swaps in the behavior of the given display name; returns whether anything changed.
+        /// </summary>
+        protected virtual bool SetCurrentBehavior(string value)
+        {
+            return false;
+        }
+
+        /// <summary>
+        /// The behavior names a user can select from.
+        /// </summary>
+        [PropertyHidden(true)]
+        protected virtual string[] AvailableBehaviors
+        {
+            get
+            {
+                return new string[0];
+            }
+        }
+
+        /// <summary>
+        /// How the inputs of this element are edited.
+        /// </summary>
+        public virtual EditInputsType GetEditInputsType()
+        {
+            return EditInputsType.Additional;
+        }
+
+        /// <summary>
+        /// Called before the element is written.
+        /// </summary>
+        public virtual void BeforeWrite()
+        {
+        }
+
+        /// <summary>
+        /// The entities the steps of this element need exported along with it.
+        /// </summary>
+        public virtual IORMEntity[] GetExportEntities(IORMEntity[] entities)
+        {
+            List<IORMEntity> result = new List<IORMEntity>();
+            foreach (StepType step in steps)
+            {
+                IExportable exportableStep = step as IExportable;
+                if (exportableStep != null)
+                {
+                    result.AddRange(exportableStep.GetExportEntities(entities) ?? new IORMEntity[0]);
+                }
+                IExportable exportableWrapped = step.WrappedStep as IExportable;
+                if (exportableWrapped != null)
+                {
+                    result.AddRange(exportableWrapped.GetExportEntities(entities) ?? new IORMEntity[0]);
+                }
+            }
+            return result.ToArray();
+        }
+
+        /// <summary>
+        /// The mapping of an input of the step with the given id.
+        /// </summary>
+        public virtual IInputMapping GetInputMapping(string inputName, string stepId = null)
+        {
+            StepType step = stepId == null ? null : this.GetStepById(stepId);
+            if (step == null) return null;
+            return (step.InputMapping ?? new IInputMapping[0]).FirstOrDefault(m => m != null && m.InputDataName == inputName);
+        }
+
+        /// <summary>
+        /// Sets the mapping of an input of the step with the given id.
+        /// </summary>
+        public virtual void SetInputMapping(IInputMapping inputMapping, string stepId = null)
+        {
+            StepType step = stepId == null ? null : this.GetStepById(stepId);
+            if (step != null)
+            {
+                step.AddInputMapping(inputMapping);
+            }
+        }
+
+        /// <summary>
+        /// Tells listeners that the declared input data changed.
+        /// </summary>
+        internal virtual void InvokeInputChanged()
+        {
+            this.OnPropertyChanged("Input");
+            this.OnPropertyChanged("InputDataDefinitions");
+            this.OnPropertyChanged("InputData");
+        }
+
+        #endregion
+
         #region Constants
 
         [PropertyClassification(new string[] { "Default" }, "Flow Input Data", 10)]
@@ -417,6 +682,10 @@ namespace TorveNor.Design.Flow
                 }
 
                 return dataDescriptions;
+            }
+            set
+            {
+                this.SetDeclaredInputData(value);
             }
         }
 
@@ -784,12 +1053,7 @@ namespace TorveNor.Design.Flow
             }
         }
 
-        public virtual ValidationIssue[] GetValidationIssues()
-        {
-            return GetValidationIssues(false);
-        }
-
-        public virtual ValidationIssue[] GetValidationIssues(bool initialLoad)
+        public ValidationIssue[] ValidateDates()
         {
             List<ValidationIssue> issues = new List<ValidationIssue>();
             // Lifted comparison of nullables: when either date is null the result is false and no
@@ -798,6 +1062,18 @@ namespace TorveNor.Design.Flow
             {
                 issues.Add(new ValidationIssue(this, "End Date should be higher than Begin Date", "", BreakLevel.Fatal, "EndDate"));
             }
+            return issues.ToArray();
+        }
+
+        public virtual ValidationIssue[] GetValidationIssues()
+        {
+            return GetValidationIssues(false);
+        }
+
+        public virtual ValidationIssue[] GetValidationIssues(bool initialLoad)
+        {
+            List<ValidationIssue> issues = new List<ValidationIssue>();
+            issues.AddRange(ValidateDates());
             // Steps gives a copy, so validation rules may add or remove steps without breaking
             // this loop.
             foreach (StepType step in this.Steps)
@@ -837,7 +1113,7 @@ namespace TorveNor.Design.Flow
             return result;
         }
 
-        public void LoadComplete()
+        public virtual void LoadComplete()
         {
             foreach (var w in Steps.OfType<StepType>())
             {

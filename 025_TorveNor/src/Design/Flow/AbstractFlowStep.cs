@@ -15,7 +15,6 @@ using TorveNor.Utilities;
 using TorveNor.Utilities.Data;
 using System.Runtime.CompilerServices;
 using TorveNor.ServiceLayer;
-using TypeMetadata = TorveNor.Design.Flow.Service.TypeMetadata;
 using TorveNor.Utilities.Data.ObjectComparison;
 using NorbeTix.UI.Utilities;
 using TorveNor.Design.Flow.Mapping.InputImpl;

@@ -3,7 +3,6 @@ using TorveNor.Design.Flow.CoreSteps;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Services.ContextData;
-using TorveNor.Data.ORMapper.Expressions;
 using System;
 using System.Collections.Generic;
 using System.Linq;

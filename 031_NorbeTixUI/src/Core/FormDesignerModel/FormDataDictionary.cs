@@ -32,7 +32,7 @@ namespace NorbeTix.UI.Core.FormDesignerModel
                 if( data.ContainsKey( key ) )
                     return data[key];
 
-                return data.GetValue( key, true );
+                return DataUtilities.GetValue( data, key, true );
             }
             set
             {
@@ -54,7 +54,7 @@ namespace NorbeTix.UI.Core.FormDesignerModel
                     else
                     {
                         // use it has base.
-                        data[firstKey].SetValue( key.Substring( firstKey.Length + 1 ), value );
+                        DataUtilities.SetValue( data[firstKey], key.Substring( firstKey.Length + 1 ), value );
                     }
                 }
                 else

@@ -72,7 +72,7 @@ namespace Welnotec.Components
             if (!string.IsNullOrWhiteSpace(FlowID))
                 return new[]
                 {
-                    new ElementUsageData { ToEntityId = FlowID, Role = "Linked Flow" }
+                    new ElementUsageData { ToEntityId = FlowID, Role = ElementUsageRole.Flow }
                 };
             return null;
         }

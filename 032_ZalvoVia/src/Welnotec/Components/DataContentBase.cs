@@ -16,6 +16,8 @@ using TorveNor.Design;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.Utilities;
+using TorveNor.ComponentData;
+using TorveNor.ServiceLayer;
 
 namespace Welnotec.Components
 {
@@ -47,12 +49,44 @@ namespace Welnotec.Components
         /// <summary>
         /// Gets control value
         /// </summary>
-        protected abstract DT GetValue();
+        protected virtual DT GetValue()
+        {
+            return GetConvertedValue(this.ValueObject);
+        }
 
         /// <summary>
         /// Sets control value
         /// </summary>
-        protected abstract void SetValue(DT value);
+        /// <returns>true when the value changed</returns>
+        protected virtual bool SetValue(DT value)
+        {
+            if (!TorveNor.Utilities.Data.DataUtilities.IsSame(this.ValueObject, value))
+            {
+                this.ValueObject = value;
+                return true;
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Converts a flow, client or server value to DT. IConvertible values go through
+        /// Convert.ChangeType (to the inner type for Nullable), others are cast as they are.
+        /// </summary>
+        protected internal virtual DT GetConvertedValue(object value)
+        {
+            object valueToSet = value;
+            if (typeof(DT).IsNullable())
+            {
+                valueToSet = value as IConvertible != null ? Convert.ChangeType(value, typeof(DT).GetInnerType()) : value;
+            }
+            else if (value as IConvertible != null && typeof(IConvertible).IsAssignableFrom(typeof(DT)))
+            {
+                valueToSet = Convert.ChangeType(value, typeof(DT));
+            }
+            if (valueToSet != null)
+                return (DT)valueToSet;
+            return default(DT);
+        }
 
         /// <summary>
         /// Reads component
@@ -447,7 +481,115 @@ namespace Welnotec.Components
 		[ClientOption]
 		public virtual string[] SyncableDataNames => new[] { DataName };
 
-		public virtual SilverFormEvent[] ProvidedEvents => new[] { SilverFormEvents.ValueChanged, SilverFormEvents.Exit};
+		public virtual FormTriggerType[] ProvidedEvents => new[] { FormTriggerType.ValueChanged, FormTriggerType.Exit };
+
+		/// <summary>
+		/// Gets and sets the outcome paths with the way this control outputs on each
+		/// </summary>
+		[PropertyHidden]
+		public OutcomeScenario[] OutcomePathsWithOutcomeType
+		{
+			get
+			{
+				return OutcomeScenario.GetOutcomeScenarios(this.OutcomePaths, this.RequiredOnOutputs, this.OptionalOnOutputs);
+			}
+			set
+			{
+				this.RequiredOnOutputs = (value ?? new OutcomeScenario[0]).Where(os => os.OutcomeType == OutcomeType.Required).Select(os => os.OutcomePath).ToArray();
+				this.OptionalOnOutputs = (value ?? new OutcomeScenario[0]).Where(os => os.OutcomeType == OutcomeType.Optional).Select(os => os.OutcomePath).ToArray();
+				OnPropertyChanged(nameof(OutcomePathsWithOutcomeType));
+			}
+		}
+
+		/// <summary>
+		/// Gets whether DefaultValue is set on the control when the flow gives no value
+		/// </summary>
+		[PropertyHidden]
+		public virtual bool ReadFromDefaultValue
+		{
+			get { return this.DefaultValue != null; }
+		}
+
+		/// <summary>
+		/// Gets the data the control takes from the flow
+		/// </summary>
+		[PropertyHidden]
+		public virtual DataDescription[] InputData
+		{
+			get
+			{
+				List<DataDescription> inputData = new List<DataDescription>();
+				if (!this.OutputOnly && !this.StaticInput && !string.IsNullOrEmpty(this.DataName))
+				{
+					bool isNullable = false;
+					Type type = typeof(DT);
+					if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Nullable<>))
+					{
+						type = type.GetGenericArguments()[0];
+						isNullable = true;
+					}
+					inputData.Add(new DataDescription(type, this.DataName, false, isNullable, true));
+				}
+				if (this.UseAdditionalOutputProperties && this.GetRequiredFromInputData)
+				{
+					inputData.Add(new DataDescription(typeof(bool), this.VariableName));
+				}
+				return inputData.ToArray();
+			}
+		}
+
+		/// <summary>
+		/// Sets the control value from the flow data, or from DefaultValue when the flow gives none
+		/// </summary>
+		public virtual void ConsumeData(IDictionary<string, object> data)
+		{
+			if (this.UseAdditionalOutputProperties && this.GetRequiredFromInputData &&
+				data.TryGetValue(this.VariableName, out var req) && req is bool && (bool)req)
+			{
+				this.RequiredOnOutputs = (this.RequiredOnOutputs ?? new string[] { }).Concat(this.OptionalOnOutputs ?? new string[] { }).ToArray();
+			}
+
+			if (!this.StaticInput && !string.IsNullOrEmpty(this.DataName) && data.ContainsKey(this.DataName))
+			{
+				lastSetValue = GetConvertedValue(data[this.DataName]);
+				SetValue(lastSetValue);
+			}
+			else if (this.ReadFromDefaultValue)
+			{
+				lastSetValue = this.DefaultValue;
+				SetValue(lastSetValue);
+			}
+		}
+
+		/// <summary>
+		/// Gets the control data for an outcome path it is required or optional on
+		/// </summary>
+		public virtual Dictionary<string, object> ProduceData(string outcomePath)
+		{
+			Dictionary<string, object> outputs = new Dictionary<string, object>();
+			if (!string.IsNullOrEmpty(this.DataName) &&
+				((RequiredOnOutputs != null && Array.IndexOf(RequiredOnOutputs, outcomePath) != -1) ||
+				(OptionalOnOutputs != null && Array.IndexOf(OptionalOnOutputs, outcomePath) != -1)))
+			{
+				outputs.Add(this.DataName, this.GetValue());
+			}
+			return outputs;
+		}
+
+		/// <summary>
+		/// Gets the control data for each of the outcome paths it is required or optional on
+		/// </summary>
+		public virtual Dictionary<string, Dictionary<string, object>> ProduceData(string[] outcomePaths)
+		{
+			Dictionary<string, Dictionary<string, object>> outputs = new Dictionary<string, Dictionary<string, object>>();
+			foreach (string path in outcomePaths ?? new string[0])
+			{
+				Dictionary<string, object> data = ProduceData(path);
+				if (data.Count > 0)
+					outputs[path] = data;
+			}
+			return outputs;
+		}
 
 		/// <summary>
 		/// Fills the outcome paths.

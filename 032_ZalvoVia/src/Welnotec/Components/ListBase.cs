@@ -489,11 +489,11 @@ namespace Welnotec.Components
         {
         }
 
-        public virtual SilverFormEvent[] ProvidedEvents
+        public virtual TorveNor.ComponentData.FormTriggerType[] ProvidedEvents
         {
             get
             {
-                return new[] { SilverFormEvents.SelectionChanged };
+                return new[] { TorveNor.ComponentData.FormTriggerType.SelectionChanged };
             }
         }
 

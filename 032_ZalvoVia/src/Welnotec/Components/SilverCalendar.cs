@@ -131,9 +131,12 @@ namespace Welnotec.Components
 			return DefaultValue;
 		}
 
-		protected override void SetValue(DateTime value)
+		protected override bool SetValue(DateTime value)
 		{
+			if (DefaultValue == value)
+				return false;
 			DefaultValue = value;
+			return true;
 		}
 	}
 }

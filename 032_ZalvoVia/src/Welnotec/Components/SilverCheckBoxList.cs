@@ -1,7 +1,6 @@
 using Welnotec.Components;
 using TorveNor.ServiceLayer;
 using System;
-using TorveNor.ServiceLayer.DataTypes;
 using System.Web.Mvc;
 using ZalvoVia.Security;
 using NorbeTix.UI.Utilities;

@@ -4,7 +4,6 @@ using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer;
-using TorveNor.ServiceLayer.DataTypes;
 using TorveNor.Utilities.validation.Rules;
 
 namespace Welnotec.Components

@@ -269,7 +269,7 @@ namespace Welnotec.Components
 		public TorveNor.Design.ElementUsageData[] GetElementUsages()
 		{
 			if (string.IsNullOrWhiteSpace(this.FlowId)) return null;
-			return new TorveNor.Design.ElementUsageData[] { new TorveNor.Design.ElementUsageData() { ToEntityId = this.FlowId, Role = "Data Flow" } };
+			return new TorveNor.Design.ElementUsageData[] { new TorveNor.Design.ElementUsageData() { ToEntityId = this.FlowId, Role = TorveNor.Design.ElementUsageRole.DataFlow } };
 		}
 		[ClientOption]
 		[TorveNor.Design.ConfigurationStorage.Attributes.WritableValue]

@@ -103,7 +103,7 @@ namespace Welnotec.Components
 					new ElementUsageData
 					{
 						ToEntityId = this.ReferenceID,
-						Role = "Contact"
+						Role = ElementUsageRole.Contact
 					}
 				};
 			return null;

@@ -1,6 +1,5 @@
 using NorbeTix.UI.Core.FormDesignerModel;
 using TorveNor.Design.Properties;
-using ContentAlignment = NorbeTix.UI.Forms.ContentAlignment;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using NorbeTix.UI.Forms;
 using TorveNor.Utilities.validation.Rules;
@@ -103,13 +102,13 @@ namespace Welnotec.Components
             set { _textDataName = value; this.OnPropertyChanged("TextDataName"); }
         }
 
-        public SilverFormEvent[] ProvidedEvents
+        public TorveNor.ComponentData.FormTriggerType[] ProvidedEvents
         {
             get
             {
                 // A new array is built on each read, so callers may not rely on reference
                 // equality.
-                return new SilverFormEvent[] { SilverFormEvents.Click};
+                return new TorveNor.ComponentData.FormTriggerType[] { TorveNor.ComponentData.FormTriggerType.Click};
             }
 
         }

@@ -1,6 +1,5 @@
 using NorbeTix.UI.Core.FormDesignerModel;
 using TorveNor.Design.Properties;
-using ContentAlignment = NorbeTix.UI.Forms.ContentAlignment;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using NorbeTix.UI.Forms;
 using TorveNor.Utilities.validation.Rules;
@@ -83,12 +82,12 @@ namespace Welnotec.Components
         }
 
                 
-        public SilverFormEvent[] ProvidedEvents
+        public TorveNor.ComponentData.FormTriggerType[] ProvidedEvents
         {
             get
             {
                 // Only Click is exposed, allocated fresh on each read.
-                return new SilverFormEvent[] { SilverFormEvents.Click };
+                return new TorveNor.ComponentData.FormTriggerType[] { TorveNor.ComponentData.FormTriggerType.Click };
             }
         }
 

@@ -156,19 +156,19 @@ namespace Welnotec.Components
             }
         }
 
-        public override SilverFormEvent[] ProvidedEvents
+        public override TorveNor.ComponentData.FormTriggerType[] ProvidedEvents
         {
             get
             {
                 // A new array is built on each read, in the order listed.
                 return
-                    new SilverFormEvent[]
+                    new TorveNor.ComponentData.FormTriggerType[]
                     {
-                        SilverFormEvents.Enter,
-                        SilverFormEvents.Exit,
-                        SilverFormEvents.Clear,
-                        SilverFormEvents.ValueChanged,
-                        SilverFormEvents.StoppedTyping
+                        TorveNor.ComponentData.FormTriggerType.Enter,
+                        TorveNor.ComponentData.FormTriggerType.Exit,
+                        TorveNor.ComponentData.FormTriggerType.Clear,
+                        TorveNor.ComponentData.FormTriggerType.ValueChanged,
+                        TorveNor.ComponentData.FormTriggerType.StoppedTyping
                     };
             }
         }

@@ -75,7 +75,7 @@ namespace Welnotec.Components {
         public ElementUsageData[] GetElementUsages()
         {
             if (!string.IsNullOrWhiteSpace(FlowId))
-                return new ElementUsageData[] { new ElementUsageData() { ToEntityId = FlowId, Role = "Flow" } };
+                return new ElementUsageData[] { new ElementUsageData() { ToEntityId = FlowId, Role = ElementUsageRole.Flow } };
             // Returns null rather than an empty array when no flow is chosen.
             return null;
         }

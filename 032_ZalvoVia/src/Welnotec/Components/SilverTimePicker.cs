@@ -9,7 +9,6 @@ using TorveNor.Design.Properties;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design;
 using TorveNor.Design.Properties.Attributes;
-using TorveNor.Design.Form.Attributes;
 
 namespace Welnotec.Components {
     /// <summary>

@@ -77,7 +77,7 @@ namespace Welnotec.Components
                     new ElementUsageData()
                     {
                         ToEntityId = FormId,
-                        Role = "Data Repeater"
+                        Role = ElementUsageRole.DataRepeater
                     }
                 };
             // Null when no form is chosen, meaning no usage is reported.

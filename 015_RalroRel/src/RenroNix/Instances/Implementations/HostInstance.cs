@@ -6,7 +6,6 @@ using RenroNix.Instances.Interfaces;
 using System.Web;
 using System.IO;
 using System.Diagnostics;
-using RenroNix.ControlInstances;
 using RenroNix.Instances;
 using TorveNor.Data.Caching;
 using RenroNix;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
@@ -389,7 +390,7 @@ namespace TorveNor.Design.ConfigurationStorage.Attributes
             // that format.
             if (TorveNor.Utilities.Data.JsonStorage.IsJsonStorage(bytes))
             {
-                DataGraph dg = new DataGraph(bytes, null, false);
+                DataGraph dg = new DataGraph(bytes, null, false, DataGraph.ReferenceUpdatePolicy.Inherit);
                 var js = dg.jsonStorage;
 
                 foreach (var jsonStorageObject in js.Objects)

@@ -259,7 +259,7 @@ namespace TorveNor.Design.DataStructure.CaseEditor
 				if ((entity as ElementRegistration)?.BehaviorType == typeof(EntityActionFlowBehavior).FullName)
 				{
 					// load the flow
-					Flow flow = FlowEngine.LoadFlowByID(entity.GetPrimaryKeyValue(false), false, true, false);
+					Flow.Flow flow = FlowEngine.LoadFlowByID(entity.GetPrimaryKeyValue(false), false, true, false);
 					// Action-flow steps take their order from the flow's
 					// ActionClassificationExtension, not the registration. This cast assumes the
 					// loaded flow carries that extension type.
@@ -318,7 +318,7 @@ namespace TorveNor.Design.DataStructure.CaseEditor
 			{
 				// For an element registration the order lives inside the flow definition, which is
 				// loaded, edited and saved back with the registration as configuration data.
-				Flow flow = FlowEngine.LoadFlowByID(elem.ComponentRegistrationId, false, true, false);
+				Flow.Flow flow = FlowEngine.LoadFlowByID(elem.ComponentRegistrationId, false, true, false);
 				(flow.Source.ExtensionData as ActionClassificationExtension).Order = this.Order;
 				ConfigurationStorageService.Instance.SaveWithConfigurationData(UserContextHolder.GetCurrent(), elem, WritableHelper.Write(flow));
 				// The configuration save already stores the registration with the new name and

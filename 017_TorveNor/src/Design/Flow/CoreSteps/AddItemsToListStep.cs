@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using TorveNor.Design.Flow;
-using TorveNor.Design.Flow.CoreSteps.ExecutableSDKSupport;
 using TorveNor.Design.Flow.Interface;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.Mapping.InputImpl;

@@ -6,7 +6,6 @@ using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.Service;
 using TorveNor.Design.Properties;
 using TorveNor.Utilities;
-using DMLib.TasksAndEvents;
 using System;
 
 namespace TorveNor.Design.Flow.CoreSteps

@@ -10,7 +10,6 @@ using TorveNor.ServiceLayer;
 using TorveNor.Utilities;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.Flow.CoreRuleSteps;
-using Option = TorveNor.Design.Flow.Mapping.Option;
 using TorveNor.Design.Flow.Service.Debugging.Samples;
 
 namespace TorveNor.Design.Flow.CoreSteps

@@ -110,7 +110,7 @@ namespace TorveNor.Design.Flow.CoreSteps
         {
             if (this.AvoidBusinessRuleExceptions)
             {
-                if (ex is Decisions.BusinessRules.BusinessRuleException)
+                if (ex is BusinessRuleException)
                 {
                     return false;
                 }
@@ -121,7 +121,7 @@ namespace TorveNor.Design.Flow.CoreSteps
                 while (subEx.InnerException != null)
                 {
                     subEx = subEx.InnerException;
-                    if (subEx is Decisions.BusinessRules.BusinessRuleException)
+                    if (subEx is BusinessRuleException)
                     {
                         return false;
                     }

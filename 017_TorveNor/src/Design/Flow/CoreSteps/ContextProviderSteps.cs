@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 
-using FlowStepExecutionContext = TorveNor.Design.Flow.Runtime.FlowStepExecutionContext;
 
 namespace TorveNor.Design.Flow.CoreSteps
 {

@@ -13,7 +13,6 @@ using TorveNor.Design.Flow.CoreSteps.CSV;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow.CoreSteps.StandardSteps;
 using TorveNor.Design.Flow.StepImplementations;
-using TorveNor.Design.Flow.StepImplementations.ValueProviders;
 
 namespace TorveNor.Design.Flow.CoreSteps
 {

@@ -1,7 +1,6 @@
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.Service.Debugging;
 using TorveNor.Design.Flow.StepImplementations;
-using TorveNor.Design.Flow.StepImplementations.ValueProviders;
 using TorveNor.ServiceLayer.Services.ClientEvents;
 
 namespace TorveNor.Design.Flow.CoreSteps

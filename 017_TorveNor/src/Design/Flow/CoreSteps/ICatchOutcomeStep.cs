@@ -1,6 +1,5 @@
 using System;
 using TorveNor.Design.Flow.Service.Debugging;
-using TorveNor.Data.EntityFramework;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.ServiceLayer.Utilities;
 

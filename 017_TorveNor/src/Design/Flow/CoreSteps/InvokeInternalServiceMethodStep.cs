@@ -11,7 +11,6 @@ using TorveNor.Design.Flow.Interface;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.ServiceLayer.Services.Session;
-using TorveNor.Design.Flow.Runtime;
 using TorveNor.Design.Flow.Service;
 
 namespace TorveNor.Design.Flow.CoreSteps

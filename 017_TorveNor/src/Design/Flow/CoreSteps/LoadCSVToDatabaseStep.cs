@@ -6,7 +6,6 @@ using TorveNor.Design.Flow.CoreSteps.CSV;
 using TorveNor.Design.Flow.CoreSteps.DataBase;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.StepImplementations;
-using TorveNor.Design.Flow.StepImplementations.ValueProviders;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer.Services.ContextData;

@@ -2,7 +2,6 @@ using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.Mapping.InputImpl;
 using TorveNor.Design.Flow.StepImplementations;
-using TorveNor.Design.Flow.StepImplementations.ValueProviders;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using System.Linq;

@@ -71,7 +71,7 @@ namespace TorveNor.Design.Flow.CoreSteps
         /// </summary>
         [PropertyClassification(3, "Target", new[] {"Advanced"})]
         [ElementRegistrationPickerEditor(ElementType.RuleTable)]
-        [Utilities.validation.Rules.EmptyStringRule("No registration selected.", NorbeTix.UI.Refactoring.BreakLevel.Fatal)]
+        [Utilities.validation.Rules.EmptyStringRule("No registration selected.", BreakLevel.Fatal)]
         public override string RegistrationId
         {
             get

@@ -24,7 +24,7 @@ namespace TorveNor.Design.Flow.CoreSteps
     /// </summary>
     [Writable]
     [ShapeImageAndColorProvider(TableTypeToHideStencil: null, StencilImage: "flow step images|rule.svg")]
-    [TorveNor.Design.Flow.StepImplementations.AutoRegisterStep("[Pick or Create Truth Table]", "Designer Entities", "Rules")]
+    [TorveNor.Design.Flow.AutoRegisterStep("[Pick or Create Truth Table]", "Designer Entities", "Rules")]
     public class RunTruthTableFlowStep : ElementRegistrationStepBase, IStepWithDefaultShapeSettings, ISyncStep, IElementLinkProvider, IStepWithDefaultHtmlEditor
     {
         public FlowStepShapeSettings DefaultShapeSettings

@@ -1,7 +1,6 @@
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.Mapping.InputImpl;
-using TorveNor.Design.Flow.Runtime;
 using TorveNor.Design.Flow.Service;
 using TorveNor.Design.Flow.StepImplementations;
 using TorveNor.Utilities.Notification;

@@ -4,7 +4,6 @@ using TorveNor.Design.Flow.Service;
 using TorveNor.Design.Flow.StepImplementations;
 using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer;
-using DMLib.TasksAndEvents;
 using Serilog.Events;
 using System;
 using System.Collections.Generic;

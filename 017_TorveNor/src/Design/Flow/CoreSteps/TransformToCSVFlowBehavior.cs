@@ -12,7 +12,6 @@ using TorveNor.ServiceLayer;
 using System.Data;
 using TorveNor.ServiceLayer.Services.ContextData;
 using System.Xml.Serialization;
-using TorveNor.Data.ORMapper.Expressions;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.Design.DataStructure;
 using TorveNor.Design.Flow.Service;

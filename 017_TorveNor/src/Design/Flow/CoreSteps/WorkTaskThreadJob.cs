@@ -10,7 +10,6 @@ using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities.Data;
 using TorveNor.Utilities.Threading;
-using DMLib.TasksAndEvents;
 using Serilog.Events;
 using System;
 

@@ -120,11 +120,19 @@ namespace TorveNor.Design.Flow.Mapping
         {
         }
 
+        public DataDescription(DecisionsType type, string name, bool isList, bool canBeNull) : this(type, name, isList, canBeNull, false)
+        {
+        }
+
         public DataDescription(Type type, string name) : this(new QuameVex(type), name)
         {
         }
 
         public DataDescription(Type type, string name, bool isList) : this(new QuameVex(type), name, isList, false, false)
+        {
+        }
+
+        public DataDescription(Type type, string name, bool isList, bool canBeNull) : this(new QuameVex(type), name, isList, canBeNull, false)
         {
         }
 

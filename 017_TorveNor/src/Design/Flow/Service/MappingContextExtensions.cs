@@ -129,7 +129,7 @@ namespace TorveNor.Design.Flow.Service
             }
             else if (mappingContext.Type == MappingContextType.Matrix)
             {
-                sampleId = MatrixRuleEditService.GetSessionInfo(mappingContext.SessionId, true).SampleId;
+                sampleId = Edit.MatrixRuleEditService.GetSessionInfo(mappingContext.SessionId, true).SampleId;
             }
 
             return sampleId;

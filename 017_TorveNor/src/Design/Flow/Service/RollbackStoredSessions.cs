@@ -23,7 +23,7 @@ namespace TorveNor.Design.Flow.Service
                         {
                             Directory.CreateDirectory(InstanceSettings.InstanceFileStorage);
                         }
-                        sessions = new DataStore<byte[]>(Path.Combine(InstanceSettings.InstanceFileStorage, "EditSessions.data"), TimeSpan.FromMinutes(10));
+                        sessions = new DataStore<byte[]>(Path.Combine(InstanceSettings.InstanceFileStorage, "EditSessions.data"), TimeSpan.FromMinutes(10), TimeSpan.FromMinutes(10));
                     }
                     catch(Exception e)
                     {

@@ -95,7 +95,7 @@ namespace TorveNor.Design.Flow.Service
         private void OnEditContextForStepCompleted(IContextProvider sender, ContextProviderEditCompleteEventArgs args)
         {
             // Cancelled or failed edits leave the step unchanged.
-            if(args.Result != ContextProviderEditCompleteEventArgs.EditResult.OK)
+            if(args.Result != EditCompleteType.Saved)
                 return;
 
             string converterFlowId = anchorWrapper.ConverterMapping.ConverterFlowId;

@@ -24,7 +24,7 @@ internal abstract class BaseRuleAnchorWrapper : IFlowStepWrapper, INotifyPropert
         private set;
     }
 
-    [RuleStepAnchorConverterFlowIdPicker]
+    [TorveNor.Design.Flow.CoreSteps.ConverterFlowIdPicker]
     public string ConverterFlowId
     {
         get => MappingUtility.GetConverterFlowId(this.ConverterMapping);

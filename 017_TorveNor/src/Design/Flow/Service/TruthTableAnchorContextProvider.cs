@@ -93,7 +93,7 @@ namespace TorveNor.Design.Flow.Service
 			anchorWrapper = new RuleStepAnchorWrapper(step);
 
 			AddProvider(new ReflectionContextProvider(anchorWrapper));
-			AddProvider(new MappingConsumerContextProvider(anchorWrapper, excludeInputs: true, currentData: null, previousMappingProducerContext: null));
+			AddProvider(new MappingConsumerContextProvider(anchorWrapper, useCategories: true, anchorData: null, producerContext: null));
 
 			this.AfterEditComplete += new ContextProviderEditCompleteEventHandler(this.OnEditContextForStepCompleted);
 		}
@@ -104,7 +104,7 @@ namespace TorveNor.Design.Flow.Service
 		/// </summary>
 		private void OnEditContextForStepCompleted(IContextProvider sender, ContextProviderEditCompleteEventArgs args)
 		{
-			if (args.Result != ContextProviderEditResult.Save)
+			if (args.Result != EditCompleteType.Saved)
 				return;
 
 			string converterId = anchorWrapper.ConverterMapping.ConverterFlowId;

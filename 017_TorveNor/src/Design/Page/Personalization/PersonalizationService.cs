@@ -14,7 +14,6 @@ using TorveNor.ServiceLayer.Services.ClientEvents;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Utilities;
-using XmlSchemaClassGenerator;
 using NorbeTix.UI.Controls;
 using TorveNor.Utilities;
 using TorveNor.Utilities.AOP;

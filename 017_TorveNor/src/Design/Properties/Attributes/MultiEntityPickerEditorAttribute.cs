@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using ArrayEditorType = TorveNor.ServiceLayer.Services.ContextData.EditPropertyData.ArrayEditorType;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Actions.Common;

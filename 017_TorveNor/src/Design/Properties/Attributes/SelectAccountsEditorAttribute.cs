@@ -1,5 +1,4 @@
 using System;
-using ArrayEditorType = TorveNor.ServiceLayer.Services.ContextData.EditPropertyData.ArrayEditorType;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Services.Accounts;

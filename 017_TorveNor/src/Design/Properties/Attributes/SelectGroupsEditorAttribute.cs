@@ -1,5 +1,4 @@
 using System;
-using ArrayEditorType = TorveNor.ServiceLayer.Services.ContextData.EditPropertyData.ArrayEditorType;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.Accounts;
 

@@ -17,7 +17,6 @@ using TorveNor.ServiceLayer.Actions.Common;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 using TorveNor.Utilities.Data;
-using TorveNor.Design.Flow.Debugging;
 
 namespace TorveNor.Design.Properties.Help
 {

@@ -1,6 +1,5 @@
 using TorveNor.Design.Report.Service.Comunication;
 using System;
-using ReportViewer.Comunication;
 using System.Runtime.Serialization;
 
 namespace TorveNor.Design.Report.Calendar {

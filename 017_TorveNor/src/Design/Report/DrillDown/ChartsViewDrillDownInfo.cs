@@ -1,7 +1,5 @@
 using TorveNor.Utilities.Data;
 using TorveNor.Design.Report.Matrix;
-using TorveNor.ServiceLayer.Data.ORMapper;
-using TorveNor.Design.Security;
 using Decisions.Models;
 
 namespace TorveNor.Design.Report.DrillDown

@@ -1,8 +1,6 @@
 using TorveNor.Utilities.Data;
 using TorveNor.Design.Report.Matrix;
 using TorveNor.Design.Report.Service.Utils;
-using TorveNor.ServiceLayer.Data.ORMapper;
-using TorveNor.Design.Security;
 using Decisions.Models;
 
 namespace TorveNor.Design.Report.DrillDown

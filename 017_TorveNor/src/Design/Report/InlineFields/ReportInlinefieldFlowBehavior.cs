@@ -27,7 +27,7 @@ namespace TorveNor.Design.Report.InlineFields
         /// Stays string until FlowLoaded reads the first output of the first outcome.
         /// </summary>
         internal DecisionsType OutputType { get; set; } = new QuameVex(typeof(string));
-        public override void ProcessInputValues(Flow flow, FlowStateData data)
+        public override void ProcessInputValues(Flow.Flow flow, FlowStateData data)
         {
           
         }
@@ -54,7 +54,7 @@ namespace TorveNor.Design.Report.InlineFields
         /// type falls back to string, and a blank exit name keeps the current one. The first end
         /// step is kept so Target_PropertyChanged can rename it later.
         /// </summary>
-        public override void FlowLoaded(Flow flow)
+        public override void FlowLoaded(Flow.Flow flow)
         {
             base.FlowLoaded(flow);
             OutcomeScenarioData outcomeScenarioData = flow.Source.OutcomeData?.FirstOrDefault();
@@ -91,7 +91,7 @@ namespace TorveNor.Design.Report.InlineFields
         /// Renames the first end step and its outcome to the exit point name so they match
         /// DefaultOutputs.
         /// </summary>
-        public override void OnBehaviorAssigned(Flow flow)
+        public override void OnBehaviorAssigned(Flow.Flow flow)
         {
             if (flow.Steps.Where((f) => f.Step is EndStep).Any()) 
             { 
@@ -109,7 +109,7 @@ namespace TorveNor.Design.Report.InlineFields
             }
         }
 
-        public override ValidationIssue[] RunFlowValidation(Flow flow)
+        public override ValidationIssue[] RunFlowValidation(Flow.Flow flow)
         {
             return Array.Empty<ValidationIssue>();
         }
@@ -120,7 +120,7 @@ namespace TorveNor.Design.Report.InlineFields
         /// <summary>
         /// The row and the page context id come after the declared inputs, whose order is kept.
         /// </summary>
-        public override DataDescription[] ProcessInputDeclaration(Flow flow, DataDescription[] inputData)
+        public override DataDescription[] ProcessInputDeclaration(Flow.Flow flow, DataDescription[] inputData)
         {
             return new List<DataDescription>(inputData)
             {

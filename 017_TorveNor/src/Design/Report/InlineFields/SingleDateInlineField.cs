@@ -6,7 +6,6 @@ using System.Linq;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
 using TorveNor.Utilities;
-using TorveNor.Utilities.Parsing;
 namespace TorveNor.Design.Report.InlineFields
 {
     /// <summary>

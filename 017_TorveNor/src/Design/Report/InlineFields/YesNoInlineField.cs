@@ -4,7 +4,6 @@ using System;
 using System.Runtime.Serialization;
 using TorveNor.Utilities;
 using System.Data;
-using TorveNor.Utilities.Parsing;
 using TorveNor.Design.Report.Service.Comunication;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;

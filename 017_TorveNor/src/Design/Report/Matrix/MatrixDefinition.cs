@@ -12,7 +12,6 @@ using TorveNor.Utilities;
 using TorveNor.Utilities.Data;
 using System.Xml.Serialization;
 using System.Runtime.Serialization.Json;
-using TorveNor.Data.ORMapper.Expressions;
 using TorveNor.ServiceLayer;
 
 namespace TorveNor.Design.Report.Matrix

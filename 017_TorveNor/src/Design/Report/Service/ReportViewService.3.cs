@@ -1,4 +1,3 @@
-using TorveNor.Data.Utility;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Report;
 using TorveNor.Design.Report.Calendar;

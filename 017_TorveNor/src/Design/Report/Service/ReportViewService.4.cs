@@ -12,7 +12,6 @@ using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.Service.Execution;
 using TorveNor.Design.Flow.CoreSteps.StandardSteps;
 using TorveNor.Design.Report.Service.Comunication;
-using TorveNor.Design.Report.Data;
 using TorveNor.Design.Report.Service.Attributes;
 using TorveNor.Design.Report.Service.Utils;
 using TorveNor.Design.Form;

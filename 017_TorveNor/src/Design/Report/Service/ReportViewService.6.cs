@@ -25,10 +25,8 @@ using TorveNor.Data.ORMapper;
 using TorveNor.Design.Flow.CoreSteps.StandardSteps;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Utilities;
-using Decisions.Charts;
 using TorveNor.Design.Charts;
 using TorveNor.Design.Charts.ChartRenderer;
-using Core.Dynamic.Table;
 
 namespace TorveNor.Design.Report.Service
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Reflection;
-using Evletia.Common.Attributes;
 using TorveNor.ServiceLayer.Services.ContextData;
 namespace TorveNor.Design.Report.Tiles
 {

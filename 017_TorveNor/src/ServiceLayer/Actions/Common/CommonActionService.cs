@@ -81,7 +81,7 @@ namespace TorveNor.ServiceLayer.Actions.Common {
                 foreach (var navigateActionsInFolder in groupedActions) {
                     FolderPermission permission = FolderService.GetAccountEffectivePermissionInternal(userContext, navigateActionsInFolder.Key, userContext.GetAccount().AccountID);
                     // check for read permissoins.
-                    if (!((permission & FolderPermission.ReadFolder) == FolderPermission.ReadFolder)) {
+                    if (!((permission & FolderPermission.CanOpen) == FolderPermission.CanOpen)) {
                         if (actionsToRemove == null) {
                             actionsToRemove = new List<BaseActionType>();
                         }

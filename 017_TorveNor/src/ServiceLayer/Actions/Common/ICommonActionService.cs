@@ -5,20 +5,9 @@ namespace TorveNor.ServiceLayer.Actions.Common
     using System.ServiceModel;
     using System.Xml.Serialization;
     using Data.DataTypes;
-    using Data.EntityActions;
-    using Design.Core;
-    using Design.Flow.Action;
     using Design.Flow.Service;
-    using Design.Flow.Editor.Mapping;
     using Design.Flow.Service.Execution;
-    using ConfigurationStorage;
-    using ConfigurationStorage.Attributes;
     using Utilities;
-    using CommonActions;
-    using Accounts;
-    using AdaptiveForm;
-    using AdaptiveForm.Service;
-    using Folder;
     using Design.Report;
     using TorveNor;
     using TorveNor.Data.ORMapper;
@@ -28,7 +17,6 @@ namespace TorveNor.ServiceLayer.Actions.Common
     using TorveNor.Design.Flow;
     using TorveNor.Utilities;
     using TorveNor.Design.ConfigurationStorage.Attributes;
-    using AdaptiveForm.Cache.Master;
     using TorveNor.Design.ConfigurationStorage;
     using System.Linq.Expressions;
     using TorveNor.ServiceLayer.Services.FileReference;

@@ -214,7 +214,7 @@ namespace TorveNor.ServiceLayer.Services.AuditService
             // Folder permission is looked up under a system context, for the caller's account id.
             FolderPermission matchingPermission = FolderService.GetAccountEffectivePermissionInternal(new SystemUserContext(), this.EntityFolderID, account.AccountID);
 
-            if (FolderPermission.FULL == (FolderPermission.FULL & matchingPermission) ||
+            if (FolderPermission.All == (FolderPermission.All & matchingPermission) ||
                 account.GetUserRights<PortalAdministratorModuleRight>() != null ||
                 account.IsAdministrator())
             {

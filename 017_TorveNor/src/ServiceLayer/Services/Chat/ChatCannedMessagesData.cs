@@ -70,7 +70,7 @@ namespace TorveNor.ServiceLayer.Services.Chat
             Account account = userContext.GetAccount();
             FolderPermission permission = FolderService.GetAccountEffectivePermissionInternal(new SystemUserContext(), this.EntityFolderID, account.AccountID);
             // Every bit of EditPermission must be set in permission. Other flags are ignored.
-            if ( FolderPermission.EditPermission == ( FolderPermission.EditPermission & permission ) )
+            if ( FolderPermission.CanEdit == ( FolderPermission.CanEdit & permission ) )
             {
                 // The prompt is prefilled with the current text, and the cancel button has no
                 // label.

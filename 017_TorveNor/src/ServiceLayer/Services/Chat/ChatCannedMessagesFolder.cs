@@ -44,7 +44,7 @@ namespace TorveNor.ServiceLayer.Services.Chat
             Account account = UserContextHolder.GetCurrent().GetAccount();
             FolderPermission permission = FolderService.GetAccountEffectivePermissionInternal(new SystemUserContext(), folder.FolderID, account.AccountID);
             // All EditPermission bits must be present. Other flags do not matter.
-            if ( FolderPermission.EditPermission == (FolderPermission.EditPermission & permission) )
+            if ( FolderPermission.CanEdit == (FolderPermission.CanEdit & permission) )
             {
 
                 // Shown as the primary action with an empty prompt, since the message is new.

@@ -193,10 +193,10 @@ namespace TorveNor.ServiceLayer.Services.Chat
             var perm = FolderService.GetAccountEffectivePermissionInternal(new SystemUserContext(), folder.FolderID, user.AccountID);
 
             // Each flag counts only when all of its bits are set in the effective permission, for
-            // example Owner & perm == Owner.
-            bool op = FolderPermission.Owner == (FolderPermission.Owner & perm);
+            // example CanAdministrate & perm == CanAdministrate.
+            bool op = FolderPermission.CanAdministrate == (FolderPermission.CanAdministrate & perm);
             bool write = FolderPermission.CanEdit == (FolderPermission.CanEdit & perm);
-            bool writePermissions = FolderPermission.WritePermissions == (FolderPermission.WritePermissions & perm);
+            bool writePermissions = FolderPermission.CanAdministrate == (FolderPermission.CanAdministrate & perm);
             bool delete = FolderPermission.CanDelete == (FolderPermission.CanDelete & perm);
 
             if (op)

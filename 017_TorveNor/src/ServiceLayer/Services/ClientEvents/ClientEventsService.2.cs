@@ -7,7 +7,6 @@ using TorveNor.Data.Messaging;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.Security;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Utilities.Logging;
 using TorveNor.Utilities.Messaging;

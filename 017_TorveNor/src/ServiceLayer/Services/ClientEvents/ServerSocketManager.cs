@@ -2,7 +2,6 @@ using System.ServiceModel;
 using System.ServiceModel.Description;
 
 using TorveNor.ServiceLayer.Services.ContextData;
-using TorveNor.ServiceLayer.Services.Data;
 using TorveNor.ServiceLayer.Services.ServiceManagement;
 using TorveNor.Design.Flow;
 using TorveNor.Design;
@@ -10,7 +9,6 @@ using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.ServiceLayer.Services.Folder;
-using TorveNor.Utilities.Cache;
 using TorveNor.Utilities.Logging;
 
 namespace TorveNor.ServiceLayer.Services.ClientEvents

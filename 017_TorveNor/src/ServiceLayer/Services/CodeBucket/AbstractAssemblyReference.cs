@@ -4,7 +4,7 @@ using System.Linq;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.Design.ConfigurationStorage.DataGraph;
+using static TorveNor.Design.ConfigurationStorage.DataGraph;
 using TorveNor.Utilities;
 using TorveNor.Utilities.CodeGeneration.CodeBucket;
 

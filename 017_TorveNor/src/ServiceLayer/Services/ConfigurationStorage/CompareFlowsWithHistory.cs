@@ -3,7 +3,7 @@ using System.Linq;
 using System.Text;
 using TorveNor.Annotations;
 using TorveNor.Design;
-using TorveNor.Design.ConfigurationStorage.DataGraph;
+using static TorveNor.Design.ConfigurationStorage.DataGraph;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.Service;
 using TorveNor.Design.Properties;

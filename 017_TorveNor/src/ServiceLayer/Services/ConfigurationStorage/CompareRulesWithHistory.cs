@@ -1,4 +1,4 @@
-using TorveNor.Design.ConfigurationStorage.DataGraph;
+using static TorveNor.Design.ConfigurationStorage.DataGraph;
 using TorveNor.Utilities.Data.ObjectComparison;
 using System.ComponentModel;
 using System.Text;

@@ -15,7 +15,6 @@ using TorveNor.ServiceLayer.Services.ImportExport;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor;
-using TorveNor.Data.ORMapper.Expressions;
 using System.Linq.Expressions;
 using TorveNor.ServiceLayer.Services.Aliases;
 using TorveNor.Design.Flow;

@@ -11,7 +11,7 @@ using TorveNor.Data.ORMapper;
 
 
 using TorveNor.ServiceLayer.Services.Notifications;
-using TorveNor.Design.ConfigurationStorage.DataGraph;
+using static TorveNor.Design.ConfigurationStorage.DataGraph;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.ServiceLayer.Services.Folder;
 using System.Xml.Serialization;
@@ -24,7 +24,6 @@ using TorveNor.ServiceLayer.Services;
 
 using TorveNor.Design;
 
-using TorveNor.ServiceLayer.Services.Data;
 using TorveNor.ServiceLayer.Services.ClientEvents;
 using TorveNor.Design.Flow.Interface;
 using System.Linq.Expressions;

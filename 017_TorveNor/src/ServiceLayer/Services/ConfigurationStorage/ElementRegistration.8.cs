@@ -2,7 +2,6 @@ using TorveNor.Data.DataTypes;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.Design.Configuration.History;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services;
@@ -17,7 +16,6 @@ using TorveNor.Utilities.validation;
 using TorveNor.Utilities.validation.Rules;
 using System;
 using System.Linq;
-using TorveNor.Design.Environment;
 using TorveNor.Design.Properties;
 #if NETSTANDARD
 using System.Runtime.Versioning;

@@ -1,4 +1,3 @@
-using TorveNor.Security;
 using System;
 using System.Runtime.Serialization;
 using System.Xml.Serialization;

@@ -35,6 +35,10 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration
         [WritableValue]
         private ParameterDefinition[] fields;
 
+        [ORMField(typeof(StringArrayFieldConverter))]
+        [WritableValue]
+        private string[] keys;
+
         [ORMField(typeof(ORMBinaryFieldConverter))]
         [WritableValue]
         private DatabaseTableAccessDefinition[] accessDefinitions;
@@ -54,6 +58,16 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration
         [ORMField]
         [WritableValue]
         private bool getById;
+
+        /// <summary>
+        /// Names of the key columns.
+        /// </summary>
+        [DataMember]
+        public string[] Keys
+        {
+            get { return keys; }
+            set { keys = value; }
+        }
 
         [DataMember]
         public string TableName

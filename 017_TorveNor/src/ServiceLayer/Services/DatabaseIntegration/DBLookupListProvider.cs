@@ -5,6 +5,7 @@ using TorveNor.Design.Flow.CoreSteps;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.ToolboxFilter;
 using TorveNor.ServiceLayer.Services.DatabaseIntegration.DefinitionServices;
+using TorveNor.ServiceLayer.Services.DatabaseIntegration.FlowSteps;
 using TorveNor.ServiceLayer.Services.DatabaseIntegration.IntegrationDefinitions;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;

@@ -19,10 +19,6 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration
     [Exportable]
     public class DatabaseTableDefinition : BaseDatabaseTableDefinition
     {
-        [ORMField(typeof(StringArrayFieldConverter))]
-        [WritableValue]
-        private string[] keys;
-
         [ORMField]
         [WritableValue]
         private string identityColumn;
@@ -42,16 +38,6 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration
         [ORMField]
         [WritableValue]
         private bool delete;
-
-        /// <summary>
-        /// Names of the key columns.
-        /// </summary>
-        [DataMember]
-        public string[] Keys
-        {
-            get { return keys; }
-            set { keys = value; }
-        }
 
         [DataMember]
         public string IdentityColumn

@@ -17,6 +17,9 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration
         DynamicDataRow,
 
         [Description("CSV Data Rows")]
-        CSVFileData
+        CSVFileData,
+
+        [Description("None")]
+        None
     } // enum OutputQueryOption
 }

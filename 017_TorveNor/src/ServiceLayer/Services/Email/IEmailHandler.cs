@@ -11,7 +11,6 @@ using TorveNor.ServiceLayer.Services.Image;
 using TorveNor.ServiceLayer.Actions.Common;
 using System.Xml.Schema;
 using TorveNor.ServiceLayer.Services.Document;
-using TorveNor.Data.ORMapper.Query;
 using TorveNor.ServiceLayer.Services.Email;
 
 namespace TorveNor.ServiceLayer.Services.Email

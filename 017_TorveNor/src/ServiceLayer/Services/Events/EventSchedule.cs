@@ -339,7 +339,7 @@ namespace TorveNor.ServiceLayer.Services.Events
 			// limited by the caller's rights.
 			FolderPermission folderPermission = FolderService.GetAccountEffectivePermissionInternal(new ServiceLayer.Utilities.SystemUserContext(), EntityFolderID, acct.AccountID);
 
-			if (hasAdmin || ((FolderPermission.GrantAssociated & folderPermission) == FolderPermission.GrantAssociated))
+			if (hasAdmin || ((FolderPermission.CanAdministrate & folderPermission) == FolderPermission.CanAdministrate))
 			{
 				actions.Add(new YesNoAction("Delete Event", "Delete the current event",
 					new InvokeServiceMethod(DeleteScheduledEvent), "Delete Event",

@@ -16,7 +16,6 @@ using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.CoreSteps;
 using TorveNor.Design.Flow.Service.Execution;
 using TorveNor.Design.Form;
-using TorveNor.Design.ProjectStorage;
 using TorveNor.Data.DataTypes;
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer.Services.Assignments;

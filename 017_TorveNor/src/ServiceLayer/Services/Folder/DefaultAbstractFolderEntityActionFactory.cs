@@ -105,7 +105,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
 
                     // Read is the widest grant here: any account with Read also gets Edit, Modify
                     // and Delegate, unless the deployment lock is on.
-                    bool hasRead = userContext.GetAccount().IsAdministrator() || (permission & FolderPermission.Read) == FolderPermission.Read;
+                    bool hasRead = userContext.GetAccount().IsAdministrator() || (permission & FolderPermission.CanUse) == FolderPermission.CanUse;
                     // With the deployment lock enabled, every editing right is false, even for
                     // administrators.
                     bool hasEdit = !Settings.GetSettings().DeploymentLockEnabled && (hasRead || (permission & FolderPermission.CanEdit) == FolderPermission.CanEdit);
@@ -113,7 +113,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
                     // actions.
                     bool hasModify = !Settings.GetSettings().DeploymentLockEnabled && (hasRead || (permission & FolderPermission.CanEdit) == FolderPermission.CanEdit)
                         && !(target is AbstractModuleSettings);
-                    bool hasDelegate = !Settings.GetSettings().DeploymentLockEnabled && (hasRead || (permission & FolderPermission.Delegate) == FolderPermission.Delegate);
+                    bool hasDelegate = !Settings.GetSettings().DeploymentLockEnabled && (hasRead || (permission & FolderPermission.CanAdministrate) == FolderPermission.CanAdministrate);
                     // Accounts and folders are excluded from delete and move below.
                     bool isIndexableType = target is Account || target is Folder;
                     bool noExportOrDelete = false;

@@ -52,12 +52,12 @@ namespace TorveNor.ServiceLayer.Services.Folder
             List<BaseActionType> returnActions = new List<BaseActionType>();
 
             // A flag counts only when every bit of it is set in the effective permission, so a
-            // partial overlap with a multi-bit flag such as Full does not grant it. Full implies
-            // View, Administrate and FolderStructEdit.
-            bool fullPermission = FolderPermission.Full == (permission & FolderPermission.Full);
+            // partial overlap with a multi-bit flag such as All does not grant it. All implies
+            // View, Administrate and CanEdit.
+            bool fullPermission = FolderPermission.All == (permission & FolderPermission.All);
             bool canView = fullPermission || FolderPermission.CanView == (permission & FolderPermission.CanView);
             bool canAdmin = fullPermission || FolderPermission.CanAdministrate == (permission & FolderPermission.CanAdministrate);
-            bool canEditFolderStructure = fullPermission || FolderPermission.FolderStructEdit == (permission & FolderPermission.FolderStructEdit);
+            bool canEditFolderStructure = fullPermission || FolderPermission.CanEdit == (permission & FolderPermission.CanEdit);
 
             bool inDesignerOrAdminGroup = AccountUtility.IsInDesignerOrAdminGroup(userContext);
             // The deployment lock hides the rename, import and template actions even for

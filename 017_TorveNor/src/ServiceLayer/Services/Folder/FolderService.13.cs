@@ -2,7 +2,6 @@ namespace TorveNor.ServiceLayer.Services.Folder
 {
     using TorveNor.Data.ORMapper;
     using TorveNor.Design.Report;
-    using TorveNor.Install;
     using TorveNor.ServiceLayer.Actions;
     using TorveNor.ServiceLayer.Actions.Common;
     using TorveNor.ServiceLayer.Services.Accounts;

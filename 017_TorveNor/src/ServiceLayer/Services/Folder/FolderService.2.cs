@@ -99,7 +99,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
                             bool isAdmin = userContext.GetAccount().IsAdministrator();
 
                             // Administrators skip the folder check. Other users count as admin
-                            // only if they hold ViewAllItems on the item's folder, or if the item
+                            // only if they hold CanSeeHidden on the item's folder, or if the item
                             // has no folder at all.
                             if (!isAdmin && l is AbstractFolderEntity)
                             {
@@ -107,9 +107,9 @@ namespace TorveNor.ServiceLayer.Services.Folder
                                 if (!string.IsNullOrWhiteSpace((l as AbstractFolderEntity).EntityFolderID))
                                 {
                                     FolderPermission fp = GetAccountEffectivePermissionInternal(userContext, (l as AbstractFolderEntity).EntityFolderID, userContext.GetAccount().AccountID);
-                                    // FolderPermission is a flag set, so the ViewAllItems bit is
+                                    // FolderPermission is a flag set, so the CanSeeHidden bit is
                                     // tested with a mask rather than with equality.
-                                    if ((fp & FolderPermission.ViewAllItems) == FolderPermission.ViewAllItems)
+                                    if ((fp & FolderPermission.CanSeeHidden) == FolderPermission.CanSeeHidden)
                                     {
                                         isAdmin = true;
                                     }

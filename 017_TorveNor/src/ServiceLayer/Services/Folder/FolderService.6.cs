@@ -7,7 +7,6 @@ using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services.Assignments;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
-using TorveNor.ServiceLayer.Services.Data;
 using TorveNor.ServiceLayer.Services.Groups;
 using TorveNor.ServiceLayer.Services.Module;
 using TorveNor.ServiceLayer.Services.Modules;

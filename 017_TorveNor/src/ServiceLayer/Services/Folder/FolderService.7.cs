@@ -8,15 +8,12 @@ using System.Linq;
 using System.Reflection;
 using TorveNor.Data.DataTypes;
 using TorveNor.Data.ORMapper;
-using TorveNor.Data.ORMapper.ORMStorageBehaviorTypes;
 using TorveNor.Design.EntityActions;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Form;
-using TorveNor.Design.Forms;
 using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Actions.Common;
-using TorveNor.ServiceLayer.Entities;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services.AuditService;
 using TorveNor.ServiceLayer.Services.ContextData;
@@ -27,7 +24,6 @@ using TorveNor.Utilities;
 using TorveNor.Utilities.AOP;
 using TorveNor.Utilities.Data;
 using TorveNor.Utilities.Logging;
-using TorveNor.Utilities.IO;
 using TorveNor.Utilities.Service;
 
 namespace TorveNor.ServiceLayer.Services.Folder

@@ -8,10 +8,8 @@ using TorveNor.Data.ORMapper;
 
 using System.Security.Cryptography.X509Certificates;
 using TorveNor.ServiceLayer.Services.Portal;
-using TorveNor.Design.Security;
 using TorveNor;
 using TorveNor.ServiceLayer.Services.ClientEvents;
-using TorveNor.Security;
 using TorveNor.Utilities;
 using TorveNor.Utilities.Logging;
 using TorveNor.Utilities.AOP;

@@ -17,7 +17,6 @@ using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
 using TorveNor.Utilities.AOP;
 using TorveNor.Data.Utilities;
-using TorveNor.DEVPackages;
 
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.CoreSteps.DataForm;

@@ -1,9 +1,5 @@
-using TorveNor.Data.Group;
 using TorveNor.Data.ORMapper;
-using TorveNor.Design.ProcessExtensibility;
 using TorveNor.Design.Properties.Attributes;
-using TorveNor.ServiceLayer.Actions.Folder;
-using TorveNor.ServiceLayer.Actions.Folder.Results;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Services.RootNodes;

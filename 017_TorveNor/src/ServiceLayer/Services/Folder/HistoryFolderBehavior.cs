@@ -107,7 +107,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
             bool canOpen = canDoEverything || (FolderPermission.CanOpen == (permissions & FolderPermission.CanOpen));
 
             // open documentation/history folder
-            if (canDoEverything || FolderPermission.Browse == (permissions & FolderPermission.Browse))
+            if (canDoEverything || FolderPermission.CanViewBrowsePage == (permissions & FolderPermission.CanViewBrowsePage))
             {
                 definedActions.Add(new NavigateToFolderAction("Open Documentation/History Folder", "Goes to history of selected folder", null, folder.FolderID)
                 {

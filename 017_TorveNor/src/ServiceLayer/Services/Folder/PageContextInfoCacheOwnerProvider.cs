@@ -2,7 +2,6 @@ using System.Linq;
 using TorveNor;
 using TorveNor.AOP;
 using TorveNor.CacheOwnerProviders;
-using TorveNor.Installer;
 using TorveNor.ServiceLayer.Services.Portal;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities.Data;

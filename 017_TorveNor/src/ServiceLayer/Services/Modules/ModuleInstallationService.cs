@@ -7,7 +7,6 @@ using TorveNor;
 using TorveNor.Data.DataTypes;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.Properties;
-using TorveNor.Install;
 using TorveNor.LicensingCore;
 using TorveNor.Modules;
 using TorveNor.ServiceLayer;

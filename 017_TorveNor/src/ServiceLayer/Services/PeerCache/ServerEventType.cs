@@ -1,7 +1,6 @@
 namespace TorveNor.ServiceLayer.Services.PeerCache
 {
     using TorveNor;
-    using TorveNor.Utilities.Cache;
     using System.ServiceModel;
     
     /// <summary>

@@ -1,5 +1,4 @@
 using System;
-using TorveNor.ServiceLayer.Modules;
 using System.Collections.Generic;
 using System.Net.Sockets;
 using System.ServiceModel;

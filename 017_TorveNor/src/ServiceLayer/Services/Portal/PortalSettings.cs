@@ -408,6 +408,21 @@ namespace TorveNor.ServiceLayer.Services.Portal
         }
 
         [ORMField]
+        private int? reportAutoPagingThreshold;
+
+        /// <summary>
+        /// Reports in the portal show at most this many rows at a time and page the rest; none
+        /// when empty.
+        /// </summary>
+        [DataMember]
+        [PropertyClassification(new string[] { "Pages" }, "Report Auto Paging Threshold", 14)]
+        public int? ReportAutoPagingThreshold
+        {
+            get { return reportAutoPagingThreshold; }
+            set { reportAutoPagingThreshold = value; }
+        }
+
+        [ORMField]
         private string defaultFolderId;
 
         [DataMember]
@@ -537,6 +552,21 @@ namespace TorveNor.ServiceLayer.Services.Portal
         {
             get { return registeredUsersMustConfirm; }
             set { registeredUsersMustConfirm = value; }
+        }
+
+        [ORMField]
+        private string confirmationPageLocation = "/Account/ConfirmAccount";
+
+        /// <summary>
+        /// Portal page, relative to the portal's base url, that confirms a registered account; the
+        /// confirmation mail links to it with the confirmation code as its id parameter.
+        /// </summary>
+        [DataMember]
+        [PropertyClassification(new string[] { "Accounts" }, "Confirmation Page Location", 18)]
+        public string ConfirmationPageLocation
+        {
+            get { return confirmationPageLocation; }
+            set { confirmationPageLocation = value; }
         }
 
         [ORMField]

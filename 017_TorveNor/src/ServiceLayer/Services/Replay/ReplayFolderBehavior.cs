@@ -12,7 +12,6 @@ using TorveNor.ServiceLayer.Services.Email;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
-using TorveNor.Data.ORMapper.Expressions;
 using TorveNor.Utilities.Profiler;
 
 namespace TorveNor.ServiceLayer.Services.Replay

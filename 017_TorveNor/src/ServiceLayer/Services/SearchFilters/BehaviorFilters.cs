@@ -21,7 +21,6 @@ using TorveNor.ComponentData;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.Data.ORMapper.DatabaseDrivers;
 using TorveNor.Design.Flow.CoreSteps.StandardSteps;
-using TorveNor.Data.ORMapper.DatabaseDrivers.SQL;
 using TorveNor.ServiceLayer.Services;
 
 namespace TorveNor.ServiceLayer.Services.SearchFilters

@@ -1,10 +1,7 @@
 using System.ServiceModel;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Data.ORMapper;
-using TorveNor.Data.ORMapper.Query;
 using TorveNor.Utilities.Extensions;
-using TorveNor.Data.ORMapper.Query.LinqConverter;
-using TorveNor.Data.ORMapper.TypeMapping;
 using TorveNor.Data.DataTypes;
 using TorveNor.ServiceLayer.Services.ContextData;
 

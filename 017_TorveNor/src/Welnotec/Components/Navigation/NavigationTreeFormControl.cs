@@ -140,7 +140,7 @@ namespace Welnotec.Components.Navigation
             List<ValidationIssue> issues = new List<ValidationIssue>(base.GetRuntimeValidationIssues() ?? new ValidationIssue[0]);
             // An empty selection is reported as an issue only when some output requires this
             // value.
-            if (string.IsNullOrEmpty(this.GetValue()) && !(ArrayUtilities.IsEmpty<string>(base.RequiredOnOutputs)))
+            if (string.IsNullOrEmpty(this.GetValue()) && !(ArrayUtilities.IsEmpty(base.RequiredOnOutputs)))
             {
                 string[] validatorComponents;
                 string message = this.GetRuntimeErrorMessage(out validatorComponents);

@@ -183,6 +183,8 @@ namespace Welnotec.Components.Page
             }
         }
 
+        public object ConsumeDataReturnValue { get; set; }
+
         public void ConsumeData(IDictionary<string, object> data)
         {
             var concreteDataObject = new List<DataPair>();

@@ -1,7 +1,6 @@
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Properties;
 using SilverUtil = NorbeTix.UI.Utilities;
-using SilverLayout = Windows.UI.Xaml.Controls.Grid;
 using TorveNor.Design.Properties.Attributes;
 using NorbeTix.UI.Controls;
 

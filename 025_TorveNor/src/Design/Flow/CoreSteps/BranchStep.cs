@@ -8,7 +8,6 @@ using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.Interface;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.Design.Flow.Runtime;
 using TorveNor.Design.Flow.StepImplementations;
 using TorveNor.Design.Flow.CoreSteps;
 using TorveNor.ServiceLayer.Utilities;

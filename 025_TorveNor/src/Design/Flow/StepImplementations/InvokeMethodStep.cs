@@ -12,7 +12,7 @@ using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Design.Properties.Attributes;
-using ExceptionUtilities = TorveNor.Utilities.ExceptionUtilities;
+using ExceptionUtilities = TorveNor.ExceptionUtilities;
 using System.ServiceModel;
 
 namespace TorveNor.Design.Flow.StepImplementations

@@ -266,6 +266,16 @@ namespace NorbeTix.UI.Forms
         }
 
         /// <summary>
+        /// The short name of the component kind that generated names end with, e.g. "TextBox"
+        /// for SilverTextBox: the derived type's default name, else the type name without "Silver".
+        /// </summary>
+        [PropertyHidden]
+        public virtual string QuickComponentName
+        {
+            get { return DefaultComponentName ?? this.GetType().Name.Replace("Silver", ""); }
+        }
+
+        /// <summary>
         /// True while the component still carries a default name (the derived type's, or the type
         /// name without "Silver") rather than one given to it.
         /// </summary>
@@ -709,7 +719,7 @@ namespace NorbeTix.UI.Forms
         [PropertyClassification(9, "Key Triggers", "Triggers")]
         [PropertyHiddenByValue("IsPage", false)]
         [PropertyHiddenByValue("ShowKeyTriggers", true)]
-        public KeyTriggerDefinition[] KeyTriggers
+        public virtual KeyTriggerDefinition[] KeyTriggers
         {
             get => this.keyTriggers;
             set
@@ -791,10 +801,34 @@ namespace NorbeTix.UI.Forms
             }
         }
 
+        /// <summary>
+        /// The css classes the surface offers, to pick the component's classes from.
+        /// </summary>
+        [PropertyHidden]
+        public string[] CssClassList => Surface?.CssClassList;
+
+        /// <summary>
+        /// Carries a renamed outcome path of this component into the required and optional
+        /// outputs of the form's data components, so they keep their setting for the path.
+        /// </summary>
+        protected void OnOutComePathChanged(string oldOutcomePathName, string newOutcomePathName)
+        {
+            if (string.IsNullOrEmpty(oldOutcomePathName) || oldOutcomePathName == newOutcomePathName || this.Surface == null)
+                return;
+
+            foreach (var producer in this.Surface.FilterChildren(c => c is NorbeTix.UI.Core.FormDesignerModel.ISilverFormDataProducer).OfType<NorbeTix.UI.Core.FormDesignerModel.ISilverFormDataProducer>().ToArray())
+            {
+                if (producer.RequiredOnOutputs != null && producer.RequiredOnOutputs.Contains(oldOutcomePathName))
+                    producer.RequiredOnOutputs = producer.RequiredOnOutputs.Select(p => p == oldOutcomePathName ? newOutcomePathName : p).ToArray();
+                if (producer.OptionalOnOutputs != null && producer.OptionalOnOutputs.Contains(oldOutcomePathName))
+                    producer.OptionalOnOutputs = producer.OptionalOnOutputs.Select(p => p == oldOutcomePathName ? newOutcomePathName : p).ToArray();
+            }
+        }
+
         private double availableWidth = Double.NaN;
         private double availableHeight = Double.NaN;
 
-        public object ValueObject { get; set; } = null;
+        public virtual object ValueObject { get; set; } = null;
 
         protected LabelAttributes GetLabelAttributes(bool useFormFont, ref LabelAttributes instanceAttributes)
         {

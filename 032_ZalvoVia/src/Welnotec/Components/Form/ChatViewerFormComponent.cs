@@ -85,7 +85,7 @@ namespace Welnotec.Components.Form
         public ElementUsageData[] GetElementUsages()
         {
             if (!String.IsNullOrWhiteSpace(StaticChatId))
-                return new[] { new ElementUsageData() { ToEntityId = StaticChatId, Role = "Folder" } };
+                return new[] { new ElementUsageData() { ToEntityId = StaticChatId, Role = ElementUsageRole.Folder } };
             else
                 return null;
         }

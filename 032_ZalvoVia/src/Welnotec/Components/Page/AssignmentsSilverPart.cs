@@ -7,7 +7,6 @@ using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Form;
-using TorveNor.Design.Form.Validation;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.Utilities;

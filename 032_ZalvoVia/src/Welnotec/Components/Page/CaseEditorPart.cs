@@ -3,7 +3,6 @@ using TorveNor.Design.Flow;
 using TorveNor.Design.Form;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.Design.Form.Validation;
 using Plugin = NorbeTix.UI.Controls.SilverPart;
 
 namespace Welnotec.Components.Page

@@ -59,7 +59,7 @@ namespace Welnotec.Components.Page
                 baseUsages.Add(new TorveNor.Design.ElementUsageData()
                 {
                     ToEntityId = this.Folder,
-                    Role = "Folder"
+                    Role = TorveNor.Design.ElementUsageRole.Folder
                 });
             return baseUsages.ToArray();
         }

@@ -119,7 +119,7 @@ namespace Welnotec.Components.Page
             if (!string.IsNullOrWhiteSpace(PageId))
                 return new TorveNor.Design.ElementUsageData[] {
                     new TorveNor.Design.ElementUsageData() {
-                        ToEntityId = this.PageId, Role="Page"
+                        ToEntityId = this.PageId, Role=ElementUsageRole.Page
                         }
                     };
             return null;

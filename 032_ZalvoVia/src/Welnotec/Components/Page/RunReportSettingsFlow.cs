@@ -60,7 +60,7 @@ namespace Welnotec.Components.Page
 
             // Blank or whitespace ids are left out, so only a picked flow is reported.
             if (!string.IsNullOrWhiteSpace(FlowId))
-                startingList.Add(new ElementUsageData() { ToEntityId = FlowId, Role = "Flow" });
+                startingList.Add(new ElementUsageData() { ToEntityId = FlowId, Role = ElementUsageRole.Flow });
 
             return startingList.ToArray();
         }

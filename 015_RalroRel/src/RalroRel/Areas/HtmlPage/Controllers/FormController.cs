@@ -6,6 +6,7 @@ using RalroRel.ViewComponents;
 using ZalvoVia.Mvc.Host.Areas.HtmlPage.Models;
 using ZalvoVia.Mvc.Host.Models.PropertyGrid;
 using ZalvoVia.Mvc.Host.Tree;
+using ZalvoVia.Mvc.Host.Models.Tree;
 using TorveNor;
 using TorveNor.Design;
 using TorveNor.Design.Flow.Mapping;

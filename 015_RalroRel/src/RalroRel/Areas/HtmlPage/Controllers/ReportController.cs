@@ -39,7 +39,6 @@ using Welnotec.Components;
 using Welnotec.Components.Page.Matrix;
 using Welnotec.Components.Page.ReportViewer;
 using RalroRel.Areas.HtmlPage.Models.Page;
-using RalroRel.Area.HtmlPage;
 using RalroRel.Areas.HtmlPage.Models.Report;
 using System.Net.Http;
 using TorveNor.Design.Report.Writers;

@@ -1,4 +1,5 @@
 using ZalvoVia.Mvc.Host.Tree;
+using ZalvoVia.Mvc.Host.Models.Tree;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Report.Service.Comunication;
 

@@ -1,4 +1,5 @@
 using System.Diagnostics;
+using ZalvoVia.Mvc.Host.Models.Tree;
 
 namespace ZalvoVia.Mvc.Host.Tree
 {

@@ -5,7 +5,7 @@ namespace TorveNor.Design.Flow.CoreSteps.DataBase
 {
 	#region DEFINE: AutoBatchInsertSteps
 	[AutoRegisterMethodsOnClass( true, "Database" )]
-	[StepImplementations.ShapeImageAndColorProvider( resourceLocator = "flow step images|database.svg" )]
+	[StepImplementations.ShapeImageAndColorProvider( null, "flow step images|database.svg" )]
 	public class AutoBatchInsertSteps
 	{
         #region DEFINE: Instance Methods

@@ -15,7 +15,7 @@ using TorveNor.Design.Flow.StepImplementations;
 namespace TorveNor.Design.Flow.CoreSteps.DataBase
 {
 	[Writable]
-	[StepImplementations.ShapeImageAndColorProvider( resourceLocator = "flow step images|database.svg" ), AutoRegisterStep( "Get Sample File", new string[]{ "Database" } )]
+	[StepImplementations.ShapeImageAndColorProvider( null, "flow step images|database.svg" ), AutoRegisterStep( "Get Sample File", new string[]{ "Database" } )]
 	public class GetSampleFileStep : AbstractImportStep, IDataConsumer
     {
 

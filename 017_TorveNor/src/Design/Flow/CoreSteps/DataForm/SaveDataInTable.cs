@@ -6,7 +6,6 @@ using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer.Services.ContextData;
-using TorveNor.ServiceLayer.Services.Data;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.Utilities;
 using System;

@@ -15,6 +15,8 @@ namespace TorveNor.Design.Flow.CoreSteps.Excel
     [DataContract]
     public class ExcelTextAttributes : LabelAttributes
     { 
+        public const string DEFAULT_FONT_FAMILY = "Arial";
+
         public ExcelTextAttributes()
         {
             FontFamily = DEFAULT_FONT_FAMILY;

@@ -7,7 +7,6 @@ using TorveNor.Utilities;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.Design.Form;
 using TorveNor.Design.Flow.Service.Execution;
-using TorveNor.Design.Flow.Runtime;
 
 namespace TorveNor.Design.Flow.CoreSteps.Metro
 {

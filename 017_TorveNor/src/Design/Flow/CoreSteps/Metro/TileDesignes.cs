@@ -284,7 +284,7 @@ namespace TorveNor.Design.Flow.CoreSteps.Metro
 					// of the matching class, so earlier text, colors and percent are lost.
 					switch (value)
 					{
-						case TileLineType.SingleLine:
+						case TileLineType.Text:
 							Line = new TextWithIconLine();
 							break;
 						case TileLineType.ProgressBar:

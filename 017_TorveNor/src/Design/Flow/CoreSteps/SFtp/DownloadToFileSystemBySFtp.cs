@@ -6,7 +6,6 @@ using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.ServiceLayer;
-using TorveNor.Utilities.Storage.Repository;
 using Rebex;
 using Rebex.Net;
 using TorveNor.Design.ConfigurationStorage;

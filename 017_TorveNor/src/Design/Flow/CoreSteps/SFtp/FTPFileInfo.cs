@@ -1,7 +1,6 @@
 using System;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.Utilities.Storage;
 using System.Runtime.Serialization;
 
 namespace TorveNor.Design.Flow.CoreSteps.SFtp

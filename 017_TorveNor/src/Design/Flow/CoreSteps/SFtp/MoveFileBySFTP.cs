@@ -4,7 +4,6 @@ using System.Linq;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.Utilities.Storage;
 using Rebex.Net;
 using TorveNor.Design.Flow.Service;
 

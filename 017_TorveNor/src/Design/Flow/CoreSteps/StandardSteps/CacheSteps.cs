@@ -7,7 +7,7 @@ using TorveNor.Design.Flow.SystemConstants;
 namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
 {
     [AutoRegisterMethodsOnClass( true, "System", "Caching" )]
-    [StepImplementations.ShapeImageAndColorProvider(resourceLocator = "flow step images|system.svg")]
+    [StepImplementations.ShapeImageAndColorProvider(null, "flow step images|system.svg")]
     public class CacheSteps
     {
 	    /// <summary>
@@ -41,7 +41,7 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
         /// <summary>
         /// Clears all flow step caches for all flows.
         /// </summary>
-        [StepImplementations.ShapeImageAndColorProvider( resourceLocator = "flow step images|system.svg" )]
+        [StepImplementations.ShapeImageAndColorProvider( null, "flow step images|system.svg" )]
         [AutoRegisterMethod("Clear Flow Step Cache [All Flows]", false)]
         public static void ClearAllFlowsStepCache()
         {

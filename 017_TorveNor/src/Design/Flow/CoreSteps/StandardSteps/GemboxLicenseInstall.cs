@@ -2,8 +2,6 @@ using System;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Design.Properties;
-using TorveNor.Design.Flow.StepDisplayInfo;
-using TorveNor.Design.Flow.ValidationMessages;
 using TorveNor.Design.Flow;
 using TorveNor.Utilities.Data;
 using System.Drawing.Design;

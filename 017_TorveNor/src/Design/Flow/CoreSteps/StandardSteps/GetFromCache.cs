@@ -16,7 +16,7 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
 			{
 				// Resolved without throwing so the designer can list outcomes before a type is
 				// picked.
-				Type type = TypeUtilities.FindTypeByFullName(TypeName, throwExceptionOnEmpty: false);
+				Type type = TypeUtilities.FindTypeByFullName(TypeName, throwExceptionOnNullTypeName: false);
 				if (type != null)
 				{
 					return new OutcomeScenarioData[]

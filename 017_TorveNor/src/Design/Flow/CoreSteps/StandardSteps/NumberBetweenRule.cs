@@ -101,7 +101,7 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
 			// Controls whether an anchor equal to either bound counts as inside the range.
 			bool include = data.GetData<bool>(EQUALS_HIGH_OR_LOW_INCLUDED);
 
-			var steps = new Decisions.Steps.NumberRule.Steps.NumberSteps();
+			var steps = new NumberSteps();
 			// The comparison itself is delegated, with high passed before low.
 			return steps.BetweenNumericRangeRule(anchor, high, low, include);
 		}

@@ -35,7 +35,7 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
 				List<DataDescription> inputDataDescriptions = new List<DataDescription>(base.InputData);
 				// No exception here because the designer reads this while the type name may still
 				// be empty or unresolved.
-				Type type = TypeUtilities.FindTypeByFullName(TypeName, throwExceptionOnEmpty: false);
+				Type type = TypeUtilities.FindTypeByFullName(TypeName, throwExceptionOnNullTypeName: false);
 				// The Value input appears only once TypeName resolves, so Run reads
 				// data.Data["Value"] only when that input was declared.
 				if (type != null)

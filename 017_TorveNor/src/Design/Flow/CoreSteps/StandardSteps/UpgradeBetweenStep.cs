@@ -1,10 +1,7 @@
 using System;
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
-using TorveNor.Data.ORMapper.Profiling;
 using TorveNor.ServiceLayer;
-using TorveNor.ServiceLayer.Modules;
-using Auditing.Steps;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 
 namespace TorveNor.Design.Flow.CoreSteps.StandardSteps

@@ -53,10 +53,10 @@ namespace TorveNor.Design.Flow.CoreSteps.Tile
         {
             if (!string.IsNullOrWhiteSpace(flowId))
             {
-                FlowExecutionStateInstruction result = FlowExecutionService.Instance.StartFlowWithData(userContext, flowId,
+                FlowExecutionStateInstruction result = FlowExecutionService.Instance.StartFlowWithData(userContext, flowId, new[] {
                     new ServiceLayer.Services.ContextData.DataPair("FolderId", folderId),
                     new ServiceLayer.Services.ContextData.DataPair("PageName", pageName),
-                    new ServiceLayer.Services.ContextData.DataPair("PageContextId", pageContextId));
+                    new ServiceLayer.Services.ContextData.DataPair("PageContextId", pageContextId) });
 
                 if (result is FlowCompletedInstruction completedInstruction)
                 {

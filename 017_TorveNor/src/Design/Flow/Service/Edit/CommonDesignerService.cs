@@ -99,7 +99,7 @@ namespace TorveNor.Design.Flow.Service.Edit {
 		public void SetDesignerChanged(AbstractUserContext userContext, MappingContext mappingContext) {
 			// The null-conditional call makes this do nothing for entities that do not track
 			// changes.
-			mappingContext.GetObject<IDesignerTrackChange>(throwException: false)?.SetChanged();
+			mappingContext.GetObject<IDesignerTrackChange>(throwIfNull: false)?.SetChanged();
 		}
 
 		/// <param name="patternId">id of entity we must apply</param>
@@ -116,14 +116,14 @@ namespace TorveNor.Design.Flow.Service.Edit {
 				throw new EntityNotFoundException { EntityTypeName = typeof(DeclaredInterface).FullName, EntityID = patternId };
 			}
 
-			mappingContext.GetObject<IDesignPatternEntity>(throwException: true).ApplyDesignPattern(patternId);
+			mappingContext.GetObject<IDesignPatternEntity>(throwIfNull: true).ApplyDesignPattern(patternId);
 		}
 
 		public void UnApplyDesignPattern(AbstractUserContext userContext, MappingContext mappingContext) {
 			if (mappingContext == null)
 				throw new ArgumentNullException("mappingContext");
 
-			mappingContext.GetObject<IDesignPatternEntity>(throwException: true).UnApplyDesignPattern();
+			mappingContext.GetObject<IDesignPatternEntity>(throwIfNull: true).UnApplyDesignPattern();
 		}
 
 		public SaveDesignerInfo GetSaveDesignerInfo(AbstractUserContext userContext, MappingContext mappingContext) {

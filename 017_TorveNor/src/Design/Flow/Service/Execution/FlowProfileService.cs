@@ -61,7 +61,7 @@ namespace TorveNor.Design.Flow.Service.Execution
                     FlowExecutionStateInstruction instruction = null;
                     FlowEngine.RememberToRecentResult(profileParameters.RememberToRecents, () =>
                     {
-                        instruction = FlowExecutionService.StartFlowWithData(jobContext, flow, Extenders.ToDataPairArray(inputs), profileParameters.TrackingId, false);
+                        instruction = FlowExecutionService.StartFlowWithData(jobContext, flow, TorveNor.Utilities.Data.Extenders.ToDataPairArray(inputs), profileParameters.TrackingId, false);
                     });
 
                     // This assumes StartFlowWithData gave an instruction. A null result would
@@ -87,7 +87,7 @@ namespace TorveNor.Design.Flow.Service.Execution
         /// </summary>
         private static Dictionary<string, object> GetFlowInputsFromProfileParameters(FlowProfileParameters parameters, Flow flow)
         {
-            Dictionary<string, object> inputs = Extenders.ToDictionary(parameters.InputData ?? new DataPair[0]);
+            Dictionary<string, object> inputs = TorveNor.Utilities.Data.Extenders.ToDictionary(parameters.InputData ?? new DataPair[0]);
 
             if (!string.IsNullOrWhiteSpace(parameters.ContextId))
             {

@@ -1,7 +1,6 @@
 using TorveNor.ServiceLayer;
 using System.ServiceModel;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.Design.Flow.Debugging;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.ServiceLayer.Services.ContextData;

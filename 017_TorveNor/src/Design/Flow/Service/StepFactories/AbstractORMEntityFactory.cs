@@ -275,14 +275,14 @@ namespace TorveNor.Design.Flow.Service.StepFactories
                         // id.
                         var effectivePerm = FolderService.GetAccountEffectivePermissionInternal(new SystemUserContext(), entityFolderId, UserContextHolder.GetCurrent().GetAccount().AccountID);
                         //checking for read permissions to see parent folder.
-                        if ((FolderPermission.Read & effectivePerm) == FolderPermission.Read)
+                        if ((FolderPermission.CanUse & effectivePerm) == FolderPermission.CanUse)
                         {
                             var parentFolder = FolderService.Instance.GetByID(UserContextHolder.GetCurrent(), entityFolderId);
                             if (parentFolder != null && !String.IsNullOrWhiteSpace(parentFolder.EntityFolderID))
                             {
                                 var parentFolderEffectivePerm = FolderService.GetAccountEffectivePermissionInternal(new SystemUserContext(), parentFolder.EntityFolderID, UserContextHolder.GetCurrent().GetAccount().AccountID);
                                 //checking for read permissions to see parent folder.
-                                if ((FolderPermission.Read & parentFolderEffectivePerm) == FolderPermission.Read)
+                                if ((FolderPermission.CanUse & parentFolderEffectivePerm) == FolderPermission.CanUse)
                                 {
                                     folders.Insert(0, new Storage<string, string>(PARENT_FOLDER_NAME, entityFolderId));
                                 }

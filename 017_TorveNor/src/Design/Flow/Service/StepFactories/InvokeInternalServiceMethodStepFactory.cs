@@ -82,7 +82,7 @@ namespace TorveNor.Design.Flow.Service.StepFactories
 
             List<FlowStepToolboxInformation> result = new List<FlowStepToolboxInformation>();
 
-            ServiceClientDefinition clientDef = ServiceClientDefinition.ParseClientType(serviceInterface);
+            ServiceClientDefinition clientDef = ServiceClientDefinition.ParseClientType(serviceInterface, null);
 
             List<string> alreadyAddedMethodNames = new List<string>();
             foreach (ServiceMethodDefinition methodDefinition in clientDef.Methods)

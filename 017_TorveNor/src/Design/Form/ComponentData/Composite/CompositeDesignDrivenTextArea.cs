@@ -17,7 +17,7 @@ using TorveNor.Design.Properties.Attributes;
 using System.ComponentModel;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Utilities;
-using TorveNor.Utilities.Translation;
+using static TorveNor.Utilities.Translation;
 
 namespace TorveNor.Design.Form.ComponentData.Composite
 {

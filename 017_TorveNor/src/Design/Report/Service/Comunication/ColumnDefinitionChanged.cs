@@ -1,5 +1,4 @@
 using TorveNor.ServiceLayer.Services.ClientEvents;
-using TorveNor.Utilities.Debugging;
 using TorveNor.Utilities.Logging;
 using Newtonsoft.Json;
 using System.Runtime.Serialization;

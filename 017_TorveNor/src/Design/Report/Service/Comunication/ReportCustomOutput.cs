@@ -1,6 +1,5 @@
 using System.Runtime.Serialization;
 using TorveNor.Design.Properties;
-using TorveNor.Design.Flow.Runtime;
 using TorveNor.ServiceLayer.Services.ContextData;
 
 namespace TorveNor.Design.Report.Service.Comunication

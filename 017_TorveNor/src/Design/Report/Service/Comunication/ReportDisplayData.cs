@@ -7,7 +7,7 @@ using NVelocity;
 using TorveNor.Design.Report.Service.Comunication;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
-using TorveNor.Design.ConfigurationStorage.DataGraph;
+using static TorveNor.Design.ConfigurationStorage.DataGraph;
 using TorveNor.Design.Report.Matrix;
 using TorveNor.Design.Report.Matrix.IntersectionTemplate;
 using TorveNor.Utilities.Logging;

@@ -10,7 +10,7 @@ using System.Runtime.Serialization;
 using System.Web;
 using TorveNor.Design.Report.Service.Comunication;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.Design.ConfigurationStorage.DataGraph;
+using static TorveNor.Design.ConfigurationStorage.DataGraph;
 using TorveNor.Utilities;
 using System.Reflection;
 

@@ -3,7 +3,7 @@ using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using NVelocity;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.Design.ConfigurationStorage.DataGraph;
+using static TorveNor.Design.ConfigurationStorage.DataGraph;
 using System.Runtime.Serialization;
 
 namespace TorveNor.Design.Report.Service.Comunication

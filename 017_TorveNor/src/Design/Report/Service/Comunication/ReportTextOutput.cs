@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Runtime.Serialization;
 using TorveNor.Design.Properties;
-using TorveNor.Design.Flow.Runtime;
 using TorveNor.Design.Report.Tiles;
 using TorveNor.ServiceLayer.Services.ContextData;
 

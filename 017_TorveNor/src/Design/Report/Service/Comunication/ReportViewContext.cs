@@ -25,7 +25,6 @@ using TorveNor.Design.Report.Service.Utils;
 using System.Data;
 using TorveNor.Design.ConfigurationStorage;
 using System.Globalization;
-using TorveNor.Data.Sources;
 using System.Runtime.CompilerServices;
 using TorveNor.Data.ORMapper;
 using TorveNor.Data.Caching.Interface;

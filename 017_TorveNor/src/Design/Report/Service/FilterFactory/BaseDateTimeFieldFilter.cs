@@ -13,7 +13,6 @@ using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.Design.Report.Service.Attributes;
 using TorveNor.Design.Report.Service.Utils;
-using TorveNor.Design.Serialization;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Utilities;
 

@@ -3,7 +3,6 @@ using TorveNor.Data.ORMapper;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.Design.Report.Service.Utils;
-using TorveNor.Design.Serialization;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Utilities;
 using TorveNor.Design.Report.Service.FilterFactory;

@@ -7,7 +7,6 @@ using System.Data;
 using System.Web;
 using Newtonsoft.Json;
 using TorveNor;
-using TorveNor.Data.Reporting.Filters;
 using TorveNor.Design.Report.Matrix;
 using TorveNor.Design.Page.Layouts;
 using TorveNor.Design.Report.Service.Comunication;

@@ -1,6 +1,4 @@
-using DatabaseDriver;
 using TorveNor.Data.ORMapper;
-using TorveNor.Data.ORMapper.Queries;
 using TorveNor.Design.Flow.CoreSteps.StandardSteps;
 using TorveNor.Design.Report;
 using TorveNor.Design.Report.InlineFields;

@@ -38,7 +38,7 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration.DefinitionServices
         {
             AbstractUserContext systemUser = new SystemUserContext();
             //check that root folders of type exist, if not - create it
-            string dataTypesFolderId = FolderService.Instance.GetSystemFolderID(systemUser, SystemFolder.DataStructures);
+            string dataTypesFolderId = FolderService.Instance.GetSystemFolderID(systemUser, WelnoNoLayer.Services.Folder.SystemFolder.DataStructures);
             WelnoNoLayer.Services.Folder.Folder definitionTypesFolder = FolderService.Instance.GetFolderByParentIDAndName(systemUser, dataTypesFolderId, folderName);
             
             if (definitionTypesFolder == null)
@@ -50,6 +50,15 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration.DefinitionServices
             }
 
             return definitionTypesFolder;
+        }
+
+        /// <summary>
+        /// A server on the connection of the database folder with the given id.
+        /// </summary>
+        internal static IDatabaseServer GetServer(string databaseId)
+        {
+            DatabaseData data = DatabaseDataService.Instance.GetDataBaseData(new SystemUserContext(), databaseId);
+            return new ExternalDatabaseServer(DatabaseDataService.Instance.GetDriver(new SystemUserContext(), databaseId), data.ConnectionString);
         }
 
         internal static WelnoNoLayer.Services.Folder.Folder GetTableDefinitionTypesFolder()

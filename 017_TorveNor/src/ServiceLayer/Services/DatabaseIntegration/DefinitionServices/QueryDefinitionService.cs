@@ -225,7 +225,7 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration.DefinitionServices
 
             // In the agent path, a result still Pending after the standard wait is reported as a
             // timeout. The agent request itself is not cancelled.
-            RequestStatus status = AsyncRequestHolder.WaitForRequest(requestId, AsyncRequest.CHECK_STATUS_PERIOD, AsyncRequest.CHECK_STATUS_FAILSAFE);
+            RequestStatus status = AsyncRequestHolder.WaitForRequest(requestId, AsyncRequest.CHECK_STATUS_PERIOD, AsyncRequest.MAX_NUMBER_CHECK_STATUS);
 
             switch (status)
             {
@@ -322,7 +322,7 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration.DefinitionServices
 
             string requestId = DirectInstance.StartRunQueryForCount(context, dbType, connectionString, query, parameters, agentId, databaseFolderId);
 
-            RequestStatus status = AsyncRequestHolder.WaitForRequest(requestId, AsyncRequest.CHECK_STATUS_PERIOD, AsyncRequest.CHECK_STATUS_FAILSAFE);
+            RequestStatus status = AsyncRequestHolder.WaitForRequest(requestId, AsyncRequest.CHECK_STATUS_PERIOD, AsyncRequest.MAX_NUMBER_CHECK_STATUS);
 
             switch (status)
             {
@@ -416,7 +416,7 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration.DefinitionServices
 
             string requestId = DirectInstance.StartRunQueryForResults(context, dbType, connectionString, query, parameters, limit, agentId, databaseFolderId);
 
-            RequestStatus status = AsyncRequestHolder.WaitForRequest(requestId, AsyncRequest.CHECK_STATUS_PERIOD, AsyncRequest.CHECK_STATUS_FAILSAFE);
+            RequestStatus status = AsyncRequestHolder.WaitForRequest(requestId, AsyncRequest.CHECK_STATUS_PERIOD, AsyncRequest.MAX_NUMBER_CHECK_STATUS);
 
             switch (status)
             {
@@ -529,7 +529,7 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration.DefinitionServices
                 }
             }
 
-            RequestStatus status = AsyncRequestHolder.WaitForRequest(requestId, timeout, AsyncRequest.CHECK_STATUS_FAILSAFE);
+            RequestStatus status = AsyncRequestHolder.WaitForRequest(requestId, timeout, AsyncRequest.MAX_NUMBER_CHECK_STATUS);
 
             switch (status)
             {
@@ -617,7 +617,7 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration.DefinitionServices
             // Unlike the other Sync methods, this one goes async even when no agent is given. The
             // local branch still runs on a background thread and is waited for here with the
             // standard period.
-            RequestStatus status = AsyncRequestHolder.WaitForRequest(requestId, AsyncRequest.CHECK_STATUS_PERIOD, AsyncRequest.CHECK_STATUS_FAILSAFE);
+            RequestStatus status = AsyncRequestHolder.WaitForRequest(requestId, AsyncRequest.CHECK_STATUS_PERIOD, AsyncRequest.MAX_NUMBER_CHECK_STATUS);
 
             switch (status)
             {
@@ -731,7 +731,7 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration.DefinitionServices
             }
 
             // this allows the agent a long time to execute the statement
-            RequestStatus status = AsyncRequestHolder.WaitForRequest(requestId, timeout, AsyncRequest.CHECK_STATUS_FAILSAFE);
+            RequestStatus status = AsyncRequestHolder.WaitForRequest(requestId, timeout, AsyncRequest.MAX_NUMBER_CHECK_STATUS);
 
             switch (status)
             {
@@ -840,7 +840,7 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration.DefinitionServices
             }
 
             // this allows the agent a long time to execute the statement
-            RequestStatus status = AsyncRequestHolder.WaitForRequest(requestId, timeout, AsyncRequest.CHECK_STATUS_FAILSAFE);
+            RequestStatus status = AsyncRequestHolder.WaitForRequest(requestId, timeout, AsyncRequest.MAX_NUMBER_CHECK_STATUS);
 
             switch (status)
             {
@@ -982,7 +982,7 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration.DefinitionServices
                 string requestId = this.StartRunQueryForResults(context, dbData.DBType, dbData.ConnectionString, query.Query, queryParams, 1, dbData.AgentId, dbData.EntityId);
 
                 // wait until the request is handled
-                RequestStatus status = AsyncRequestHolder.WaitForRequest(requestId, AsyncRequest.CHECK_STATUS_PERIOD, AsyncRequest.CHECK_STATUS_FAILSAFE);
+                RequestStatus status = AsyncRequestHolder.WaitForRequest(requestId, AsyncRequest.CHECK_STATUS_PERIOD, AsyncRequest.MAX_NUMBER_CHECK_STATUS);
 
                 switch (status)
                 {
@@ -1104,7 +1104,7 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration.DefinitionServices
             }
 
             // wait until the request is handled
-            RequestStatus status = AsyncRequestHolder.WaitForRequest(requestId, timeout, AsyncRequest.CHECK_STATUS_FAILSAFE);
+            RequestStatus status = AsyncRequestHolder.WaitForRequest(requestId, timeout, AsyncRequest.MAX_NUMBER_CHECK_STATUS);
             QueryResultsForPreview results = new QueryResultsForPreview();
             // All outcomes return a results object instead of throwing. Failures are shown in
             // Message with empty columns and data.
@@ -1186,7 +1186,7 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration.DefinitionServices
             {
                 // A parameter's type is taken from its default value's runtime type, with string
                 // used when there is no default.
-                parameters = query.Parameters.Select(p => DatabaseDrivers.DatabaseDriversHelper.CreateParameter(driver, p.Name, p.DefaultValue != null ? p.DefaultValue.GetType().FullName : typeof(string).FullName, p.DefaultValue, ParameterDirection.Input)).ToArray();
+                parameters = query.Parameters.Select(p => DatabaseDrivers.DatabaseDriversHelper.CreateParameter(driver, p.Name, p.DefaultValue != null ? p.DefaultValue.GetType().FullName : typeof(string).FullName, p.DefaultValue)).ToArray();
             }
 
             SqlQueryWithParams sqlQueryWithParams = new SqlQueryWithParams(query.Query, parameters) { CommandTimeout = query.Timeout };
@@ -1205,7 +1205,7 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration.DefinitionServices
             CommandParam[] parameters = new CommandParam[0];
             if (query.Parameters != null && query.Parameters.Length > 0)
             {
-                parameters = query.Parameters.Select(p => DatabaseDrivers.DatabaseDriversHelper.CreateParameter(driver, p.Name, p.DefaultValue != null ? p.DefaultValue.GetType().FullName : typeof(string).FullName, p.DefaultValue, ParameterDirection.Input)).ToArray();
+                parameters = query.Parameters.Select(p => DatabaseDrivers.DatabaseDriversHelper.CreateParameter(driver, p.Name, p.DefaultValue != null ? p.DefaultValue.GetType().FullName : typeof(string).FullName, p.DefaultValue)).ToArray();
             }
 
             return new SqlCommandWithParams(query.Query, parameters) { CommandTimeout = query.Timeout };

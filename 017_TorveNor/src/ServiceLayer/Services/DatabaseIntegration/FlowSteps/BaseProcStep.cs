@@ -13,7 +13,6 @@ using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer.Services.Folder;
 using System.Data;
 using System.Linq;
-using TorveNor.Data.ORMapper.Expressions;
 using TorveNor.Utilities;
 
 namespace TorveNor.ServiceLayer.Services.DatabaseIntegration.FlowSteps
@@ -65,6 +64,8 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration.FlowSteps
 				return procedure;
 			}
 		}
+
+		protected override AbstractDatabaseDefinition DatabaseObjectDefinition => Procedure;
 
 		/// <summary>
 		/// Cached after first lookup, using the folder of the procedure and the current user

@@ -7,6 +7,7 @@ using TorveNor.Design.Flow;
 using TorveNor.Utilities;
 using TorveNor.ServiceLayer.Services.DatabaseIntegration.DefinitionServices;
 using TorveNor.Design.Flow.Mapping;
+using TorveNor.Utilities.validation.Rules;
 
 namespace TorveNor.ServiceLayer.Services.DatabaseIntegration.FlowSteps
 {
@@ -43,7 +44,7 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration.FlowSteps
                 // With a custom connection string the value must arrive in step input under
                 // CONNECTION_STRING; otherwise the stored database connection is used.
                 TorveNor.Data.DataTypes.QueryPreview queryPreview = TorveNor.ServiceLayer.Services.DatabaseIntegration.DefinitionServices.QueryDefinitionService.Instance.RunReturnSetSQLStatementSync(ServiceLayer.Utilities.UserContextHolder.GetCurrent(), this.CurrentDatabaseData.DBType, UseCustomConnectionString ? (string)data.Data[CONNECTION_STRING]: this.CurrentDatabaseData.ConnectionString, statement,
-                   (this.GetAgentIdAtRuntime ? this.GetAgentId(data) : AgentID));
+                   (this.GetAgentIdAtRuntime ? this.GetAgentId(data) : AgentID), this.CurrentDatabaseData.EntityId);
                 ArrayList resultObject = new ArrayList();
 
                 foreach (TorveNor.Data.DataTypes.RowInfo rowInfo in queryPreview.Rows)

@@ -4,7 +4,6 @@ using TorveNor.Design.Flow;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.Utilities.IO;
 
 namespace TorveNor.ServiceLayer.Services.DatabaseIntegration.FlowSteps
 {

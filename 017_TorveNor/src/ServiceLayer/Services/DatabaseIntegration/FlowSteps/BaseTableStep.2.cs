@@ -98,6 +98,8 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration.FlowSteps
 			}
 		}
 
+		protected override AbstractDatabaseDefinition DatabaseObjectDefinition => TableDefinition;
+
 		protected override DatabaseData CurrentDatabaseData
 		{
 			get

@@ -65,7 +65,7 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration.FlowSteps
                 // An empty list skips the copy entirely and still returns the Inserted outcome.
                 if(valuesList.Count > 0)
                 {
-                    (DatabaseDriver as IBulkCopy).BulkCopy(this.TableDefinition.connectionString, this.TableDefinition.TableName, GetSourceTable(valuesList), BulkCopyOptions.Default);
+                    (DatabaseDriver as IBulkCopy).BulkCopy(this.TableDefinition.ConnectionString, this.TableDefinition.TableName, GetSourceTable(valuesList), BulkCopyOptions.Default);
                 }
                 
                 return new ResultData(BulkInsertStep.OUTCOME_PATH);

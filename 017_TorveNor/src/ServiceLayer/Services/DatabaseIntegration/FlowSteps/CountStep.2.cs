@@ -40,7 +40,7 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration.FlowSteps
                 // The connection string comes from input under CONNECTION_STRING when a custom one
                 // is used, otherwise from the stored database data.
                 long queryResult = DefinitionServices.QueryDefinitionService.Instance.RunReturnCountSQLStatementSync(UserContextHolder.GetCurrent(), this.CurrentDatabaseData.DBType, UseCustomConnectionString ? (string)data.Data[CONNECTION_STRING]: this.CurrentDatabaseData.ConnectionString, statement,
-                    (GetAgentIdAtRuntime ? GetAgentId(data) : AgentID));
+                    (GetAgentIdAtRuntime ? GetAgentId(data) : AgentID), this.CurrentDatabaseData.EntityId);
 
                 Dictionary<string, object> resultObject = new Dictionary<string, object>();
                 resultObject.Add(MESSAGES_COUNT_VAR_NAME, queryResult);

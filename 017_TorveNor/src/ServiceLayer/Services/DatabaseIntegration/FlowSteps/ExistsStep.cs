@@ -82,7 +82,7 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration.FlowSteps
                 simpleSelectStatement.WhereSets.Add((AbstractWhereSet)andWhereSet);
                 // The connection string comes from the step input only when a custom one is
                 // configured; otherwise the stored database connection is used.
-                var count = QueryDefinitionService.Instance.RunReturnCountSQLStatementSync(UserContextHolder.GetCurrent(), CurrentDatabaseData.DBType, this.UseCustomConnectionString ? (string)data.Data[CONNECTION_STRING] : CurrentDatabaseData.ConnectionString, simpleSelectStatement, this.GetAgentIdAtRuntime ? this.GetAgentId(data) : this.AgentID);
+                var count = QueryDefinitionService.Instance.RunReturnCountSQLStatementSync(UserContextHolder.GetCurrent(), CurrentDatabaseData.DBType, this.UseCustomConnectionString ? (string)data.Data[CONNECTION_STRING] : CurrentDatabaseData.ConnectionString, simpleSelectStatement, this.GetAgentIdAtRuntime ? this.GetAgentId(data) : this.AgentID, CurrentDatabaseData.EntityId);
 
                 var outputData = new Dictionary<string, object>();
                 // Any count above zero means the row exists, so duplicate matches still give true.

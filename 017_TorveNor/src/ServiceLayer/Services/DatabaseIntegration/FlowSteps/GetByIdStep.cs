@@ -88,7 +88,7 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration.FlowSteps
                 }
 
                 selectStatement.WhereSets.Add((AbstractWhereSet)andWhereSet);
-                QueryPreview queryPreview = QueryDefinitionService.Instance.RunReturnSetSQLStatementSync(UserContextHolder.GetCurrent(), CurrentDatabaseData.DBType, this.UseCustomConnectionString ? (string)data.Data[CONNECTION_STRING] : CurrentDatabaseData.ConnectionString, (ReturnSetSQLStatement)selectStatement, this.GetAgentIdAtRuntime ? this.GetAgentId(data) : this.AgentID);
+                QueryPreview queryPreview = QueryDefinitionService.Instance.RunReturnSetSQLStatementSync(UserContextHolder.GetCurrent(), CurrentDatabaseData.DBType, this.UseCustomConnectionString ? (string)data.Data[CONNECTION_STRING] : CurrentDatabaseData.ConnectionString, (ReturnSetSQLStatement)selectStatement, this.GetAgentIdAtRuntime ? this.GetAgentId(data) : this.AgentID, CurrentDatabaseData.EntityId);
                 
                 // No match is a normal outcome, not an error: the Done path is taken with a null
                 // output value.

@@ -287,7 +287,7 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration.FlowSteps
                 if (_agentList == null)
 	            {
 	                _agentList = new List<Tuple<string, string>>();
-	                String systemFolderID = FolderService.Instance.GetSystemFolderID(UserContextHolder.GetCurrent(), SystemFolder.System);
+	                String systemFolderID = FolderService.Instance.GetSystemFolderID(UserContextHolder.GetCurrent(), TorveNor.ServiceLayer.Services.Folder.SystemFolder.System);
 	                TorveNor.ServiceLayer.Services.Folder.Folder agentsFolder = FolderService.Instance.GetFolderByParentIDAndName(UserContextHolder.GetCurrent(), systemFolderID, "Agents");
                     if (agentsFolder != null)
                         _agentList.AddRange((FolderService.Instance.GetSubFoldersForTree(UserContextHolder.GetCurrent(), agentsFolder.FolderID) ?? new FolderForTree[0]).Select(f => new Tuple<string, string>(f.Folder.EntityName, f.Folder.FolderID)));

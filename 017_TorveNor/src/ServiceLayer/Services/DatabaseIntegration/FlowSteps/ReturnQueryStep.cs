@@ -74,7 +74,7 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration.FlowSteps
 				case OutputQueryOption.CSVFileData:
 					this.ReturnDataOption = QueryDataReturnOption.ReturnFileData;
 					this.OutputHeaderRow = Query.OutputHeaderRow;
-					this.Delimiter = Query.CSVDelimiter;
+					this.Delimiter = Enum.GetValues(typeof(TorveNor.Design.Flow.CoreSteps.CSV.CSVSeparator)).Cast<TorveNor.Design.Flow.CoreSteps.CSV.CSVSeparator>().FirstOrDefault(s => ReturnStepHelper.GetDelimiter(s) == Query.CSVDelimiter);
 					break;
 				default:
 					this.ReturnDataOption = QueryDataReturnOption.ReturnListData;

@@ -11,7 +11,6 @@ using TorveNor.ServiceLayer.Services.Folder;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Entity = TorveNor.ServiceLayer.Services.Entity;
 using TorveNor.Design.Properties;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 

@@ -10,7 +10,6 @@ using TorveNor;
 using TorveNor.ComponentData;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.Design.Flow.CoreSteps.Subflow;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Form;
 using TorveNor.Design.Properties;
@@ -219,9 +218,8 @@ namespace Welnotec.Designers.Forms.Containers
             }
             set
             {
-                // InputData and OutcomeScenarios both depend on DataName and are refreshed with
-                // it.
-                ChangeProperty(ref this.dataName, value, nameof(DataName), nameof(InputData), nameof(OutcomeScenarios));
+                // InputData depends on DataName and is refreshed with it.
+                ChangeProperty(ref this.dataName, value, nameof(DataName), nameof(InputData));
             }
         }
 
@@ -569,7 +567,7 @@ namespace Welnotec.Designers.Forms.Containers
                 // page with a blank PageId never matches, so it is seen as removed from the old
                 // list and added to the new one. A changed Header on a matched page marks it as
                 // modified.
-                List<Difference<T>> diffs = new List<Difference<T>>(ArrayUtilities.GetDifferences(tabs ?? new T[0],
+                List<Difference<T>> diffs = new List<Difference<T>>(ArrayUtilities.GetDifferences((IEnumerable<T>)tabs ?? new T[0],
                     newTabs, (x, y) => !string.IsNullOrWhiteSpace(x.PageId) && x.PageId == y.PageId,
                     (x, y) => x.Header != y.Header));
 
@@ -579,7 +577,7 @@ namespace Welnotec.Designers.Forms.Containers
                     // remove from children
                     SilverTabChildInfo child = Children.FirstOrDefault(t => t.TabId == diff.First.PageId);
                     if (child != null && child.Child != null)
-                        ((IFormContainerEx)this).RemoveChild(child.Child);
+                        ((IFormContainerEx)this).RemoveChild((IFormComponent)child.Child);
                 }
 
                 // handle moved ones

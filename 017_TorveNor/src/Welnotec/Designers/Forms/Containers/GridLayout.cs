@@ -5,7 +5,6 @@ using NorbeTix.UI.Forms;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Form;
-using TorveNor.Design.Form.Validation;
 using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer;
 using TorveNor.Utilities;

@@ -1,12 +1,10 @@
 using System;
 using TorveNor.Design.Flow.StepImplementations;
 using TorveNor;
-using System.Shared.Contracts.Provisioning.Flow;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.Mapping.InputImpl;
 using TorveNor.Utilities.Data;
-using System.Shared;
 using TorveNor.Utilities;
 using NCalc;
 using TorveNor.Data.Caching;

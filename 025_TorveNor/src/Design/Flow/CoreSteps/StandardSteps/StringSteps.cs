@@ -25,7 +25,7 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
     /// registered "CaseSensitive" form whose flag set to true means ordinal ignore-case.
     /// </summary>
     [ShapeImageAndColorProvider(null, "flow step images|string.svg")]
-    [TorveNor.Design.ConfigurationStorage.Attributes.EmbeddedElement]
+    [TorveNor.Design.Flow.EmbeddedElement]
     [AutoRegisterMethodsOnClass(true, new string[] { "Data", "Text" })]
     [AutoRegisterMethodsAsRuleSteps(false, new string[] { "Text Rules" })]
     public class StringSteps

@@ -10,7 +10,6 @@ using TorveNor.Design;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.Design.Flow;
 using Welnotec.Components.Page.Components;
-using TorveNor.Design.ConfigurationStorage.Documentation;
 
 namespace Welnotec.Components.Page.ActionButtons
 {
@@ -144,7 +143,7 @@ namespace Welnotec.Components.Page.ActionButtons
                 result.Add(new ElementUsageData
                 {
                     ToEntityId = FolderId,
-                    Role = "Folder"
+                    Role = ElementUsageRole.Folder
                 });
             return result.ToArray();
         }

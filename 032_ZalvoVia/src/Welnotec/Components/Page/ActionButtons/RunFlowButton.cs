@@ -8,7 +8,6 @@ using TorveNor.Design.Properties.Attributes;
 using TorveNor.Design.Page;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.Design.Flow;
-using TorveNor.Design.ConfigurationStorage.Documentation;
 using Welnotec.Components.Page.Components;
 using TorveNor.Design;
 
@@ -102,7 +101,7 @@ namespace Welnotec.Components.Page.ActionButtons
                 result.Add(new ElementUsageData
                 {
                     ToEntityId = FlowId,
-                    Role = "Flow"
+                    Role = ElementUsageRole.Flow
                 });
             return result.ToArray();
         }

@@ -1,6 +1,5 @@
 using TorveNor.Design;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.Design.ConfigurationStorage.Documentation;
 using TorveNor.Design.Page;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
@@ -122,7 +121,7 @@ namespace Welnotec.Components.Page.ActionButtons
                 result.Add(new ElementUsageData
                 {
                     ToEntityId = FolderId,
-                    Role = "Folder"
+                    Role = ElementUsageRole.Folder
                 });
             return result.ToArray();
         }

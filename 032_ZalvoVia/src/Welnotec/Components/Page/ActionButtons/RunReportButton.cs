@@ -10,7 +10,6 @@ using TorveNor.Design;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.Design.Flow;
 using Welnotec.Components.Page.Components;
-using TorveNor.Design.ConfigurationStorage.Documentation;
 
 namespace Welnotec.Components.Page.ActionButtons
 {
@@ -92,7 +91,7 @@ namespace Welnotec.Components.Page.ActionButtons
                 result.Add(new ElementUsageData
                 {
                     ToEntityId = ReportId,
-                    Role = "Report"
+                    Role = ElementUsageRole.Report
                 });
             return result.ToArray();
         }

@@ -55,7 +55,7 @@ namespace Welnotec.Components.Page.ActionButtons
                 result.Add(new ElementUsageData
                 {
                     ToEntityId = CatalogItemId,
-                    Role = "Catalog Item"
+                    Role = ElementUsageRole.CatalogItem
                 });
             return result.ToArray();
         }

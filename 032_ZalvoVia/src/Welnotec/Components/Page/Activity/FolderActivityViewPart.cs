@@ -190,9 +190,9 @@ namespace Welnotec.Components.Page.Activity
         {
             List<ElementUsageData> retval = new List<ElementUsageData>();
             if (!String.IsNullOrWhiteSpace(CommentsReportId))
-                retval.Add(new ElementUsageData() { ToEntityId = CommentsReportId, Role = "Comments Report" });
+                retval.Add(new ElementUsageData() { ToEntityId = CommentsReportId, Role = ElementUsageRole.CommentsReport });
             if (!String.IsNullOrWhiteSpace(AllEntitiesReportId))
-                retval.Add(new ElementUsageData() { ToEntityId = AllEntitiesReportId, Role = "All Entities Report" });
+                retval.Add(new ElementUsageData() { ToEntityId = AllEntitiesReportId, Role = ElementUsageRole.EntitiesReport });
             return retval.ToArray();
         }
         #endregion

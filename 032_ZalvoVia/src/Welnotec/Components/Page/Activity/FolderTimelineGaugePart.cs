@@ -4,12 +4,10 @@ using NorbeTix.UI.Controls;
 using TorveNor.Design.Properties;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.ServiceLayer;
-using TorveNor.Design.ConfigurationStorage.Messages;
 using TorveNor.Design;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.Design.ConfigurationStorage;
 using NorbeTix.UI.Forms;
-using TorveNor.Design.ConfigurationStorage.UserFilter;
 using System.Linq;
 
 

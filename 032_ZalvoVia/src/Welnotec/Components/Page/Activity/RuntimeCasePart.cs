@@ -2,7 +2,6 @@ using System;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.Design.Properties;
-using TorveNor.Design.ConfigurationStorage.Messages;
 using NorbeTix.UI.Controls;
 using TorveNor.Utilities;
 using TorveNor;

@@ -542,7 +542,7 @@ namespace Welnotec.Components.Page.Charts
             if (this.ChartSource != null)
             {
                 if (!string.IsNullOrWhiteSpace(this.ChartSource.ReportId))
-                    return new[] { new ElementUsageData { ToEntityId = this.ChartSource.ReportId, Role = "Report" } };
+                    return new[] { new ElementUsageData { ToEntityId = this.ChartSource.ReportId, Role = ElementUsageRole.Report } };
             }
             return null;
         }

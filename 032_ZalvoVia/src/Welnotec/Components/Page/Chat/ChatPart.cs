@@ -31,7 +31,7 @@ namespace Welnotec.Components.Page.Chat
         }
         public ElementUsageData[] GetElementUsages()
         {
-            return string.IsNullOrWhiteSpace(ChatId) ? null : new[] {new ElementUsageData {ToEntityId = ChatId, Role = "Folder"}};
+            return string.IsNullOrWhiteSpace(ChatId) ? null : new[] {new ElementUsageData {ToEntityId = ChatId, Role = ElementUsageRole.Folder}};
         }
     }
 }

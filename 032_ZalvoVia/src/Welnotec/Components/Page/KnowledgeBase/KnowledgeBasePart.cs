@@ -73,7 +73,7 @@ namespace Welnotec.Components.Page.KnowledgeBase
             return new ElementUsageData[] {
                 new ElementUsageData() {
                      ToEntityId = this.FolderID,
-                     Role ="Folder"
+                     Role =ElementUsageRole.Folder
                 }
             };
         }

@@ -912,7 +912,7 @@ namespace Welnotec.Components.Page.Matrix
             return new ElementUsageData[] {
                 new ElementUsageData() {
                      ToEntityId = this.ReportId,
-                     Role ="Report"
+                     Role =ElementUsageRole.Report
                 }
             };
         }

@@ -2970,9 +2970,9 @@ namespace Welnotec.Components.Page.ReportViewer
         {
             List<ElementUsageData> usages = new List<ElementUsageData>();
             if (!string.IsNullOrWhiteSpace(DefaultReportID))
-                usages.Add(new ElementUsageData { ToEntityId = DefaultReportID, Role = "Report" });
+                usages.Add(new ElementUsageData { ToEntityId = DefaultReportID, Role = ElementUsageRole.Report });
             if (!string.IsNullOrWhiteSpace(DefaultFolderID))
-                usages.Add(new ElementUsageData { ToEntityId = DefaultFolderID, Role = "Folder" });
+                usages.Add(new ElementUsageData { ToEntityId = DefaultFolderID, Role = ElementUsageRole.Folder });
             return usages.ToArray();
         }
         #endregion

@@ -148,7 +148,7 @@ namespace Welnotec.Components.Page.Resources
         {
             return string.IsNullOrWhiteSpace(EntitiesReportId)
                 ? null
-                : new[] {new ElementUsageData() {ToEntityId = EntitiesReportId, Role = "Entities Report"}};
+                : new[] {new ElementUsageData() {ToEntityId = EntitiesReportId, Role = ElementUsageRole.EntitiesReport}};
         }
     }
 }

@@ -128,7 +128,7 @@ namespace Welnotec.Components.Page.Tiles
             return string.IsNullOrWhiteSpace(this.FlowId) ? null : new ElementUsageData[] { new ElementUsageData
             {
                 ToEntityId = this.FlowId,
-                Role = "Flow"
+                Role = ElementUsageRole.Flow
             }};
         }
 

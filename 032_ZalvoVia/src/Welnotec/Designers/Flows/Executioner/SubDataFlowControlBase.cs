@@ -160,7 +160,7 @@ namespace Welnotec.Designers.Flows.Executioner
         [WritableValue]
         [PropertyClassification(1, "Text", new string[] { "Data" })]
         [EmptyStringRule(BreakLevel.Medium)]
-        public string Text
+        public virtual string Text
         {
             get
             {
@@ -222,7 +222,7 @@ namespace Welnotec.Designers.Flows.Executioner
         public ElementUsageData[] GetElementUsages()
         {
             if (!String.IsNullOrWhiteSpace(FlowId))
-                return new[] { new ElementUsageData { ToEntityId = FlowId, Role = "Flow" } };
+                return new[] { new ElementUsageData { ToEntityId = FlowId, Role = ElementUsageRole.Flow } };
             else
                 return null;
         }

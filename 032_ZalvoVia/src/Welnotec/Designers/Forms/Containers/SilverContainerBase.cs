@@ -298,12 +298,6 @@ namespace Welnotec.Designers.Forms.Containers
 			}
 		}
 		
-		/// <summary>
-		/// The css classes the surface offers, to pick the container's class from.
-		/// </summary>
-		[PropertyHidden]
-		public string[] CssClassList => Surface?.CssClassList;
-
 		[ClientOption]
 		[WritableValue]
 		[PropertyClassification(-5, "Css Class", "View")]

@@ -7,7 +7,6 @@ using System.Windows;
 using NorbeTix.UI.Forms;
 using NorbeTix.UI.Utilities;
 using TorveNor.Design.Flow.Mapping;
-using NorbeTix.UI.Forms.Components;
 using NorbeTix.UI.Core.FormDesignerModel;
 using System.Linq;
 using System.ComponentModel;
@@ -19,7 +18,7 @@ namespace Welnotec.Designers.Forms.Containers
     /// Tabbed container. Each child is tied to a page by TabId, with TabIndex kept as a fallback
     /// for older saved data that has no id.
     /// </summary>
-    public sealed class SilverTabContainer : SilverContainerBase, ISilverFormEventsProvider, IFormComponent, ISilverFormDataConsumer, IDataConsumer, IBeforeRead, IReadComplete, IFormContainer
+    public sealed class SilverTabContainer : SilverContainerBase, ISilverFormEventsProvider, IFormComponent, ISilverFormDataConsumer, IDataConsumer, IBeforeRead, IReadComplete, IFormContainer, ITabContainer
     {
         [ClientOption]
         public override SilverContainerChildInfo[] ClientChildrenInfo
@@ -224,7 +223,7 @@ namespace Welnotec.Designers.Forms.Containers
 
         #endregion
 
-        public SilverFormEvent[] ProvidedEvents => new[] { SilverFormEvents.TabChanged };
+        public TorveNor.ComponentData.FormTriggerType[] ProvidedEvents => new[] { TorveNor.ComponentData.FormTriggerType.TabChanged };
 
         string dataName;
         [WritableValue]
@@ -235,9 +234,8 @@ namespace Welnotec.Designers.Forms.Containers
             get => dataName;
             set
             {
-                // InputData and OutcomeScenarios depend on DataName and are refreshed along with
-                // it.
-                this.ChangeProperty(ref dataName, value, nameof(DataName), nameof(InputData), nameof(OutcomeScenarios));
+                // InputData depends on DataName and is refreshed along with it.
+                this.ChangeProperty(ref dataName, value, nameof(DataName), nameof(InputData));
             }
         }
         [PropertyHidden]
@@ -424,7 +422,7 @@ namespace Welnotec.Designers.Forms.Containers
 
         }
 
-        protected override string[] GetValues(object target, MemberInformation member)
+        protected override string[] GetValues(object target, TorveNor.Design.Properties.MemberInformation member)
         {
             var silverTabs = target as SilverTabContainer;
 
@@ -437,7 +435,7 @@ namespace Welnotec.Designers.Forms.Containers
     }
 
     [Writable]
-    public sealed class TabPageInformation : INotifyPropertyChanged
+    public class TabPageInformation : INotifyPropertyChanged, ITabPageInformation
     {
         [PropertyHidden]
         [WritableValue]
@@ -472,9 +470,21 @@ namespace Welnotec.Designers.Forms.Containers
             }
         }
 
+        /// <summary>
+        /// Whether the tab is shown; a form rule may hide it at run time.
+        /// </summary>
+        [PropertyHidden]
+        public bool IsVisible { get; set; } = true;
+
+        /// <summary>
+        /// Whether the tab can be selected; a form rule may disable it at run time.
+        /// </summary>
+        [PropertyHidden]
+        public bool IsEnable { get; set; } = true;
+
         public event PropertyChangedEventHandler PropertyChanged;
 
-        void OnPropertyChanged(string propertyName)
+        protected void OnPropertyChanged(string propertyName)
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }

@@ -1,6 +1,7 @@
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Utilities.Data;
 using ZalvoVia.Mvc.Host.Tree;
+using ZalvoVia.Mvc.Host.Models.Tree;
 using System;
 using System.Linq;
 

@@ -1,6 +1,5 @@
 namespace TorveNor.Design.Flow.Service.Edit.Mapping
 {
-    using AdditionalWCFHelpers;
     using Data;
     using TorveNor.Design.Flow.Mapping;
     using TorveNor.Design.Flow.Mapping.SelectValue;

@@ -9,7 +9,7 @@ using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Utilities;
 using TorveNor.Utilities.Data;
-using TorveNor.Utilities.Data.Extenders;
+using static TorveNor.Utilities.Data.Extenders;
 using Newtonsoft.Json;
 using Welnotec.Components;
 using System;

@@ -73,7 +73,7 @@ namespace TorveNor.Design.Flow.Service.Debugging.Samples.Entity
 			// Insert is batched with a half-second window, so the row may not be stored yet when
 			// the step returns.
 			this.orm.AutoBatchInsert(sample, TimeSpan.FromSeconds(0.500));
-			return new ResultData("Done", new DataPair("SampleData", sample));
+			return new ResultData("Done", new DataPair[] { new DataPair("SampleData", sample) });
 		}
 
 		public DataDescription[] InputData
