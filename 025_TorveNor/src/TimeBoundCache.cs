@@ -219,6 +219,14 @@ namespace TorveNor
 			get { return internalStructure.Count; }
 		}
 
+		/// <summary>
+		/// True when the key is held; unlike a read, this does not extend the item's life.
+		/// </summary>
+		public bool Exists(T key)
+		{
+			return internalStructure.ContainsKey(key);
+		}
+
 		public bool TryGetValue(T key, out T2 value)
 		{
 			StorageType<T2> item = null;

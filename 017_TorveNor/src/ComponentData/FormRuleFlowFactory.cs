@@ -5,7 +5,6 @@ using System.Linq;
 using TorveNor.Design.Flow.Mapping;
 using FlowStepToolboxInformation = TorveNor.Design.Flow.FlowStepToolboxInformation;
 using TorveNor.Utilities;
-using ThreadJobService = TorveNor.ServiceLayer.Services.ThreadJobs.ThreadJobService;
 using NorbeTix.UI.Forms;
 
 

@@ -8,6 +8,7 @@ using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.CoreSteps;
 using TorveNor.Design.Flow.Service.Edit;
+using TorveNor.Design.Flow.Service;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.Module;
 using TorveNor.Design.ToolboxFilter;

@@ -2,7 +2,6 @@ using System;
 using System.Resources;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Actions.Common;
-using TorveNor.ServiceLayer.Modules;
 
 namespace TorveNor.Modules
 {

@@ -1,6 +1,5 @@
 using System.Data;
 using TorveNor;
-using DranoFen.Utilities;
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer;
 using TorveNor.Utilities.Data;

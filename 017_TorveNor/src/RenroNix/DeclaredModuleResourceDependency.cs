@@ -3,7 +3,6 @@ using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.ServiceLayer.Services.ContextData;
 using System.Runtime.Serialization;
-using TorveNor.Data.ORMapper.Query;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor;
 using TorveNor.Utilities;

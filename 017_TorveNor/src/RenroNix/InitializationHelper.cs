@@ -6,7 +6,7 @@ using TorveNor;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Services.ServiceManagement;
-using TorveNor.ServiceLayer.Settings;
+using static TorveNor.ServiceLayer.Settings;
 using TorveNor.Utilities;
 using Microsoft.Win32;
 using TorveNor.ServiceLayer.Actions.Common;

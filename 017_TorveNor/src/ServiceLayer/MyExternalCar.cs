@@ -7,7 +7,6 @@ using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Design.Properties;
 using TorveNor.Utilities.Messaging;
 using TorveNor.ServiceLayer.Services.Email;
-using ExecutionContext = TorveNor.Data.ORMapper.ExecutionContext;
 using TorveNor.Utilities.validation.Rules;
 
 namespace TorveNor.ServiceLayer

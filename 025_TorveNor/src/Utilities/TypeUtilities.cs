@@ -692,6 +692,21 @@ namespace TorveNor.Utilities
         }
 
         /// <summary>
+        /// Copies the values into an array whose element type is the native type of the given
+        /// type, so a list collected as objects can be handed on as a typed list.
+        /// </summary>
+        public static Array ToTypedArray(this IEnumerable<object> values, TorveNor.Design.Flow.Mapping.DecisionsType type)
+        {
+            List<object> list = values == null ? new List<object>() : values.ToList();
+            Array result = Array.CreateInstance(TorveNor.Design.Flow.Mapping.DecisionsTypeExtensions.GetNativeType(type), list.Count);
+            for (int i = 0; i < list.Count; i++)
+            {
+                result.SetValue(list[i], i);
+            }
+            return result;
+        }
+
+        /// <summary>
         /// Finds a type by its full name.
         /// </summary>
         /// <param name="typeName">The full name of the type.</param>

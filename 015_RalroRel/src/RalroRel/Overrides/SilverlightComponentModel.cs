@@ -4,11 +4,10 @@ using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.Html;
 using TorveNor.ServiceLayer.Utilities;
-using Silverdark;
+using ZalvoVia.Mvc.Host.Areas.HtmlPage.Models;
 using Welnotec.Designers.Forms.Containers;
 using Svg.Transforms;
 using System.Collections.Generic;
-using UIEsential.Forms;
 
 namespace RalroRel.Overrides
 {

@@ -1,4 +1,3 @@
-using TorveNor.Security;
 using TorveNor.ServiceLayer;
 using System;
 using TorveNor.ServiceLayer.Utilities;

@@ -212,7 +212,7 @@ namespace Decisions.DesignerRepository
                     {
                         using (MemoryStream memoryStream = new MemoryStream(fileData.Contents))
                         {
-                            XmlSerializer serializer = XmlSerializerFactory.GetSerializerForType(typeof(ExportDescription));
+                            XmlSerializer serializer = TorveNor.XmlSerializerFactory.GetSerializerForType(typeof(ExportDescription));
                             var exportDesc = (ExportDescription)serializer.Deserialize(memoryStream);
                             var fileType = exportDesc.ShortTypeName;
 
@@ -839,7 +839,7 @@ namespace Decisions.DesignerRepository
                 ExportDescription exportDescription = null;
                 try
                 {
-                    XmlSerializer serializer = XmlSerializerFactory.GetSerializerForType(typeof(ExportDescription));
+                    XmlSerializer serializer = TorveNor.XmlSerializerFactory.GetSerializerForType(typeof(ExportDescription));
                     exportDescription = (ExportDescription)serializer.Deserialize(memStream);
                     RepositoryModule repModule = RepositoryHelper.GetModuleByRevision(checkin);
                     if (exportDescription.ModuleName != repModule.ModuleName)
@@ -1214,7 +1214,7 @@ namespace Decisions.DesignerRepository
                 {
                     FileData fileData = RepositoryHelper.GetResourceFileData(res, toRevisionId);
                     MemoryStream memStream = new MemoryStream(fileData.Contents);
-                    XmlSerializer serializer = XmlSerializerFactory.GetSerializerForType(typeof(ExportDescription));
+                    XmlSerializer serializer = TorveNor.XmlSerializerFactory.GetSerializerForType(typeof(ExportDescription));
                     ExportDescription exportDescription = (ExportDescription)serializer.Deserialize(memStream);
                     checkin.TrackResource(new ResourceDescription()
                     {
@@ -1478,7 +1478,7 @@ namespace Decisions.DesignerRepository
 
         public void UpdateModuleList(AbstractUserContext context, string revisionId, ModuleReference[] reference)
         {
-            XmlSerializer serializer = XmlSerializerFactory.GetSerializerForType(typeof(ModuleReference[]));
+            XmlSerializer serializer = TorveNor.XmlSerializerFactory.GetSerializerForType(typeof(ModuleReference[]));
             MemoryStream memStream = new MemoryStream();
             serializer.Serialize(memStream, reference);
             this.UpdateModuleFile(context, revisionId, null,
@@ -1497,7 +1497,7 @@ namespace Decisions.DesignerRepository
             FileData data = this.GetModuleFile(context, serverName, RepositoryHelper.DefaultBranchName, typeof(ModuleReference).FullName, RepositoryHelper.MODULE_LIST_ID);
             if (data != null)
             {
-                return XmlSerializerFactory.GetSerializerForType(typeof(ModuleReference[])).Deserialize(new MemoryStream(data.Contents)) as ModuleReference[];
+                return TorveNor.XmlSerializerFactory.GetSerializerForType(typeof(ModuleReference[])).Deserialize(new MemoryStream(data.Contents)) as ModuleReference[];
             }
             return new ModuleReference[] { };
         }
@@ -1509,7 +1509,7 @@ namespace Decisions.DesignerRepository
             FileData data = this.GetModuleFileAsOfRevision(context, serverName, RepositoryHelper.DefaultBranchName, typeof(ModuleReference).FullName, RepositoryHelper.MODULE_LIST_ID, revisionId);
             if (data != null)
             {
-                return XmlSerializerFactory.GetSerializerForType(typeof(ModuleReference[])).Deserialize(new MemoryStream(data.Contents)) as ModuleReference[];
+                return TorveNor.XmlSerializerFactory.GetSerializerForType(typeof(ModuleReference[])).Deserialize(new MemoryStream(data.Contents)) as ModuleReference[];
             }
             return new ModuleReference[] { };
         }
@@ -1521,14 +1521,14 @@ namespace Decisions.DesignerRepository
             FileData data = this.GetModuleFileAsOfDate(context, serverName, RepositoryHelper.DefaultBranchName, typeof(ModuleReference).FullName, RepositoryHelper.MODULE_LIST_ID, date);
             if (data != null)
             {
-                return XmlSerializerFactory.GetSerializerForType(typeof(ModuleReference[])).Deserialize(new MemoryStream(data.Contents)) as ModuleReference[];
+                return TorveNor.XmlSerializerFactory.GetSerializerForType(typeof(ModuleReference[])).Deserialize(new MemoryStream(data.Contents)) as ModuleReference[];
             }
             return new ModuleReference[] { };
         }
 
         public void UpdateRepositoryReference(AbstractUserContext context, string revisionId, RepositoryReference[] reference)
         {
-            XmlSerializer serializer = XmlSerializerFactory.GetSerializerForType(typeof(RepositoryReference[]));
+            XmlSerializer serializer = TorveNor.XmlSerializerFactory.GetSerializerForType(typeof(RepositoryReference[]));
             MemoryStream memStream = new MemoryStream();
             serializer.Serialize(memStream, reference);
             this.UpdateModuleFile(context, revisionId, null,
@@ -1547,7 +1547,7 @@ namespace Decisions.DesignerRepository
             FileData data = this.GetModuleFile(context, serverName, RepositoryHelper.DefaultBranchName, typeof(RepositoryReference).FullName, RepositoryHelper.REPOSITORY_LIST_ID);
             if (data != null)
             {
-                return XmlSerializerFactory.GetSerializerForType(typeof(RepositoryReference[])).Deserialize(new MemoryStream(data.Contents)) as RepositoryReference[];
+                return TorveNor.XmlSerializerFactory.GetSerializerForType(typeof(RepositoryReference[])).Deserialize(new MemoryStream(data.Contents)) as RepositoryReference[];
             }
             return new RepositoryReference[] { };
         }
@@ -1559,7 +1559,7 @@ namespace Decisions.DesignerRepository
             FileData data = this.GetModuleFileAsOfRevision(context, serverName, RepositoryHelper.DefaultBranchName, typeof(RepositoryReference).FullName, RepositoryHelper.REPOSITORY_LIST_ID, revisionId);
             if (data != null)
             {
-                return XmlSerializerFactory.GetSerializerForType(typeof(RepositoryReference[])).Deserialize(new MemoryStream(data.Contents)) as RepositoryReference[];
+                return TorveNor.XmlSerializerFactory.GetSerializerForType(typeof(RepositoryReference[])).Deserialize(new MemoryStream(data.Contents)) as RepositoryReference[];
             }
             return new RepositoryReference[] { };
         }
@@ -1571,7 +1571,7 @@ namespace Decisions.DesignerRepository
             FileData data = this.GetModuleFileAsOfDate(context, serverName, RepositoryHelper.DefaultBranchName, typeof(RepositoryReference).FullName, RepositoryHelper.REPOSITORY_LIST_ID, date);
             if (data != null)
             {
-                return XmlSerializerFactory.GetSerializerForType(typeof(RepositoryReference[])).Deserialize(new MemoryStream(data.Contents)) as RepositoryReference[];
+                return TorveNor.XmlSerializerFactory.GetSerializerForType(typeof(RepositoryReference[])).Deserialize(new MemoryStream(data.Contents)) as RepositoryReference[];
             }
             return new RepositoryReference[] { };
         }

@@ -3,7 +3,7 @@ using TorveNor;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.Design.ConfigurationStorage.DataGraph;
+using static TorveNor.Design.ConfigurationStorage.DataGraph;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.StepImplementations;

@@ -2,7 +2,6 @@ using TorveNor.Design.Flow;
 using TorveNor.Design.Properties;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.Data.ORMapper.Query;
 using TorveNor.Data.DataTypes;
 using TorveNor.Design.Flow.RuleSet;
 

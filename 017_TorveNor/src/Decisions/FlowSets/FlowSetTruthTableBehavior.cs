@@ -1,6 +1,5 @@
 using TorveNor.Data;
 using TorveNor.Design.Flow;
-using TorveNor.Design.Flow.Debugging;
 using TorveNor.Design.Flow.RuleSet;
 using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer;

@@ -11,6 +11,15 @@ namespace TorveNor.Design.DataStructure
     public class AbstractDefinedEntity : BaseORMEntity, IPlatformEntity
     {
         /// <summary>
+        /// Descriptions set for this entity in place of its type name; empty when none is set.
+        /// </summary>
+        [DataMember]
+        public string CustomShortDescription { get; set; }
+
+        [DataMember]
+        public string CustomLongDescription { get; set; }
+
+        /// <summary>
         /// Custom descriptions take priority; otherwise the type name is used, split at its
         /// camel-case words.
         /// </summary>

@@ -115,7 +115,7 @@ namespace TorveNor.Design.DataStructure
             // "Loan Application" gives "Loan Applications".
             if (CasesFolderBehavior.GetFolderForCaseType(this.DataTypeFullName) == null)
             {
-                Folder.Folder action = new Folder.Folder();
+                Folder action = new Folder();
                 action.FolderBehaviorType = typeof(CasesFolderBehavior).FullName;
                 action.EntityName = StringUtils.SplitCamelCaseString(DataTypeName, false) + "s";
                 action.EntityFolderID = ServiceLayer.Constants.CASES_FOLDER_ID;
@@ -130,7 +130,7 @@ namespace TorveNor.Design.DataStructure
             // own states and seeding here would add extra ones.
             if (!ObjectsImporter.IsInImportSession && !FlowUtilitiesCore.IsInDeepCopyProcess.Value)
             {
-                var existing = Folder.Folder.GetEntitiesInFolder<ExpectedFolderState>(this.ExtensionFolderId);
+                var existing = Folder.GetEntitiesInFolder<ExpectedFolderState>(this.ExtensionFolderId);
                 // Seeds the defaults only when the folder has no states, so states that users have
                 // edited are never overwritten.
                 if(existing == null || existing.Length == 0)

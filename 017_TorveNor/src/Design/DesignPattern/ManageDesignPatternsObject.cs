@@ -63,7 +63,7 @@ namespace TorveNor.Design.DesignPattern
     [ValidationRules]
     public class DesignPatternPickerObject
     {
-        [EntityPickerEditor(typeof(DeclaredInterface), "Add Design Pattern")]
+        [EntityPickerEditor(new[] { typeof(DeclaredInterface) }, "Add Design Pattern")]
         [PropertyClassification(new[]{"Design Pattern"}, "Design Pattern", 1)]
         [RequiredProperty("Design Pattern is Required Field")]
         public string DeclaredInterfaceId

@@ -191,7 +191,7 @@ namespace TorveNor.Design.ElementRegistrationUnitTest
             erTable.AllFields = true;
             var composite = new TorveNor.Data.ORMapper.CompositeSelectStatement(erTable);
             composite.JoinList.Add(
-                new TorveNor.Data.ORMapper.CompositeSelectStatement.JoinDefinition(TorveNor.Data.ORMapper.CompositeSelectStatement.JoinType.INNERJOIN, fooTable, new TorveNor.Data.ORMapper.AndWhereSet(new TorveNor.Data.ORMapper.FieldToFieldWhereCondition("ut.for_element_registration_id", "er.component_registration_id", TorveNor.Data.ORMapper.QueryMatchType.Equals)))
+                new TorveNor.Data.ORMapper.CompositeSelectStatement.JoinDefinition(TorveNor.Data.ORMapper.CompositeSelectStatement.JoinType.InnerJoin, fooTable, new TorveNor.Data.ORMapper.AndWhereSet(new TorveNor.Data.ORMapper.FieldToFieldWhereCondition("ut.for_element_registration_id", "er.component_registration_id", TorveNor.Data.ORMapper.QueryMatchType.Equals)))
 
             );
 

@@ -18,8 +18,8 @@ namespace TorveNor.Design.ElementUsage
         /// </summary>
         internal static IEnumerable<Difference<DataDescription>> CompareDataDescriptions(DataDescription[] inputData, DataDescription[] usageInputData)
         {
-            return (usageInputData ?? Array.Empty<DataDescription>())
-                    .GetDifferences(inputData ?? Array.Empty<DataDescription>(),
+            return ArrayUtilities.GetDifferences(usageInputData ?? Array.Empty<DataDescription>(),
+                                    inputData ?? Array.Empty<DataDescription>(),
                                     (first, second) => first.Name == second.Name,
                                     (first, second) => !first.EqualsWithoutReadonlyCheck(second))
                     .Where(p => p.Type != DifferenceType.Moved);
@@ -79,8 +79,8 @@ namespace TorveNor.Design.ElementUsage
         /// </summary>
         internal static IEnumerable<Difference<OutcomeScenarioData>> CompareOutcomes(OutcomeScenarioData[] outcomes, OutcomeScenarioData[] usageOutcomes)
         {
-            return (usageOutcomes ?? Array.Empty<OutcomeScenarioData>())
-                    .GetDifferences(outcomes ?? Array.Empty<OutcomeScenarioData>(),
+            return ArrayUtilities.GetDifferences(usageOutcomes ?? Array.Empty<OutcomeScenarioData>(),
+                                    outcomes ?? Array.Empty<OutcomeScenarioData>(),
                                     (first, second) => first.ExitPointName == second.ExitPointName,
                                     (first, second) => CompareDataDescriptions(first.OutputData, second.OutputData).Any())
                     .Where(p => p.Type != DifferenceType.Moved);

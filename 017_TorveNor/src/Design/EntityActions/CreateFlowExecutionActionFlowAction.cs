@@ -16,7 +16,7 @@ namespace TorveNor.Design.EntityActions {
         /// action is built.
         /// </summary>
         public CreateFlowExecutionActionFlowAction(string folderId) 
-            : base("Create User Action", "Creates an User Action", actionCategory: null, actionCategoryActionIcon: "Create User Action", folderId, 
+            : base("Create User Action", "Creates an User Action", category: null, title: "Create User Action", folderId, 
             (info) => FlowExecutionExtensionActionsFolderService.Instance.CreateFlowExecutionExtentionActionFlow(TorveNor.ServiceLayer.Utilities.UserContextHolder.GetCurrent(), info.FolderId, info.TemplateId, info.Name)) {
         }
     }

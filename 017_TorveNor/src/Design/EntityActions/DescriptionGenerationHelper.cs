@@ -109,7 +109,7 @@ namespace TorveNor.Design.EntityActions
 			if (generation.ElementAttribute.Contains(ElementType.Flow))
 			{
 				log.Debug("Starting flow {0} [id: {1}] to generate EntityDescription", generation.Name, generation.ComponentRegistrationId);
-				FlowCompletedInstruction result = FlowEngine.StartSyncFlow(generation.ComponentRegistrationId, new DataPair("Entity", ent));
+				FlowCompletedInstruction result = FlowEngine.StartSyncFlow(generation.ComponentRegistrationId, new[] { new DataPair("Entity", ent) });
 				// A flow with no result data yields null; otherwise only the first output is read,
 				// and a non-string value also yields null.
 				if (result.ResultData != null && result.ResultData.Length > 0)
@@ -122,7 +122,7 @@ namespace TorveNor.Design.EntityActions
 			else if(generation.ElementAttribute.Contains(ElementType.TextMerge))
             {
 				log.Debug("Doing HTML Merge for TextMerge {0} [id: {1}] to generate EntityDescription", generation.Name, generation.ComponentRegistrationId);
-				return TextMergeService.Instance.DoHTMLMerge(new SystemUserContext(), generation.ComponentRegistrationId, new DataPair("Entity", ent));
+				return TextMergeService.Instance.DoHTMLMerge(new SystemUserContext(), generation.ComponentRegistrationId, new[] { new DataPair("Entity", ent) });
 			}
 			else
 				throw new NotSupportedException($"The element registration {generation.Name} [id: {generation.ComponentRegistrationId}] can't generate description");

@@ -14,7 +14,6 @@ using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.Tagging;
-using SearchParameter = TorveNor.ServiceLayer.Services.Entity.SearchParameter;
 using TorveNor.Utilities.Data;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.Flow;
@@ -120,7 +119,7 @@ namespace TorveNor.Design.EntityActions
             value.Input = new Design.Flow.FlowInputDataDescription[]
                                     {
 
-                        new Design.Flow.FlowInputDataDescription("Entity", false,false, type.GetDecisionsTypeByName())
+                        new Design.Flow.FlowInputDataDescription("Entity", false,false, SelveNo.GetDecisionsTypeByName(type))
 
                                     };
 
@@ -230,7 +229,7 @@ namespace TorveNor.Design.EntityActions
                 flow.Input = flow.Input.Concat(new[]
                                     {
                                         new Design.Flow.FlowInputDataDescription ("EntityId", false, false,new Design.Flow.Mapping.QuameVex(typeof(string))),
-                                        new Design.Flow.FlowInputDataDescription("Entity", false,false, type.GetDecisionsTypeByName()),
+                                        new Design.Flow.FlowInputDataDescription("Entity", false,false, SelveNo.GetDecisionsTypeByName(type)),
                                     }).ToArray();
             }
 
@@ -460,7 +459,7 @@ namespace TorveNor.Design.EntityActions
             {
                 flow.Input = flow.Input.Concat(new[]
                                     {
-                                        new Design.Flow.FlowInputDataDescription("Entity", false,false, type.GetDecisionsTypeByName()),
+                                        new Design.Flow.FlowInputDataDescription("Entity", false,false, SelveNo.GetDecisionsTypeByName(type)),
                                     }).ToArray();
             }
 
@@ -539,7 +538,7 @@ namespace TorveNor.Design.EntityActions
             {
                 textMerge.Input = textMerge.Input.Concat(new[]
                                     {
-                                        new Design.Flow.FlowInputDataDescription("Entity", false,false, type.GetDecisionsTypeByName()),
+                                        new Design.Flow.FlowInputDataDescription("Entity", false,false, SelveNo.GetDecisionsTypeByName(type)),
                                     }).ToArray();
             }
 

@@ -36,7 +36,7 @@ namespace TorveNor.Design.EntityActions
             Type entityType = TypeUtilities.FindTypeByFullName(folderExtension.TypeName, true);
 
             //add the default input data if it isn't there
-            if (!inputData.Any(i => i.Name == "Entity" && i.Type.Equals(entityType.GetDecisionsTypeByName())))
+            if (!inputData.Any(i => i.Name == "Entity" && i.Type.Equals(SelveNo.GetDecisionsTypeByName(entityType))))
             {
                 ExtensionHelper.ProcessInputsForEntity(entityType, inputData);
             }

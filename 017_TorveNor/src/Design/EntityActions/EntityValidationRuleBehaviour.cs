@@ -43,7 +43,7 @@ namespace TorveNor.Design.EntityActions
             // declaration order is kept.
             List<DataDescription> inputDataDesc = new List<DataDescription>(inputData);
             //add the default input data if it isn't there
-            if (!inputData.Any(f => f.Name == "Entity" && f.Type.Equals(entityType.GetDecisionsTypeByName()))) 
+            if (!inputData.Any(f => f.Name == "Entity" && f.Type.Equals(SelveNo.GetDecisionsTypeByName(entityType)))) 
             {
                 ExtensionHelper.ProcessInputsForEntity(entityType, inputData);
             }

@@ -48,7 +48,7 @@ namespace TorveNor.Design.EntityActions
             }
 
             
-            actions.Add(new NavigateToFolderAction("Goto Actions Folder", "Goto Actions Folder", folderId: folder.FolderID) 
+            actions.Add(new NavigateToFolderAction("Goto Actions Folder", "Goto Actions Folder", null, folderId: folder.FolderID) 
             {
                 IsDefaultGridAction = true
             });

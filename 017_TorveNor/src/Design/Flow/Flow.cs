@@ -1462,6 +1462,16 @@ namespace TorveNor.Design.Flow
         public bool HasSwimlanes => this.SwimlanesType != FlowSwimlanesType.None;
 
         /// <summary>
+        /// Raises the same notifications as setting Swimlanes, so the designer redraws lanes that
+        /// were rearranged in place.
+        /// </summary>
+        public void OnSwimlanesChanged()
+        {
+            this.OnPropertyChanged("Swimlanes");
+            this.FlowSettingsChanged(true);
+        }
+
+        /// <summary>
         /// Updates swimlane information.
         /// </summary>
         public void UpdateSwimlanes(FlowSwimlaneInfo[] lanes)

@@ -102,7 +102,6 @@ namespace TorveNor.Design.Flow
         public override void Reset()
         {
             FlowEngine.UnitTesting = null;
-            ExternalFileDataWriter.fetchedData = null;
             ExternalFileDataWriter.EntityId = null;
             ExternalFileDataWriter.EntityDirectory = null;
             ExternalFileDataWriter.EntityType = null;

@@ -225,7 +225,7 @@ namespace TorveNor.Design.Flow
     
     public class SelectPropertyEditorAttribute : SelectStringEditorAttribute
     {
-        protected override string[] GetValues(object target, MemberInformation member)
+        protected override string[] GetValues(object target, TorveNor.Design.Properties.MemberInformation member)
         {
             // The editor table is initialized before its keys are read, and the dropdown lists
             // them in alphabetical order.

@@ -209,7 +209,7 @@ namespace TorveNor.Design.Flow
                     this.ShapeType = FlowStepShapeType.TriangleRight;
                     break;
 
-                case StepShapeType.Step:
+                case StepShapeType.Action:
                 case StepShapeType.LinkedFlow:
                 default:
                     // NewSquare triggers the setter's 24x24 image at opacity 60. An override image

@@ -1,5 +1,4 @@
 using TorveNor.Design.Flow.Mapping;
-using RuleEngine;
 
 namespace TorveNor.Design.Flow
 {

@@ -1,5 +1,4 @@
 using TorveNor.Design.Flow.Service.Debugging;
-using TorveNor.Data.EntityFramework;
 
 using TorveNor.Design.Flow.Mapping;
 

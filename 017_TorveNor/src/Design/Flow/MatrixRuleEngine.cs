@@ -15,7 +15,6 @@ using TorveNor.Design.Flow.StepImplementations;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities.Data;
 using TorveNor.Design.Flow.Service.Debugging.DebugData;
-using TorveNor.Security;
 using TorveNor.Data.Caching;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.Runtime;

@@ -5,7 +5,6 @@ using System.Runtime.CompilerServices;
 using TorveNor;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.StepImplementations;
-using TorveNor.Design.ProjectStorage;
 using TorveNor.Design.Report;
 using TorveNor.Design.Report.Service;
 using TorveNor.ServiceLayer.Actions;

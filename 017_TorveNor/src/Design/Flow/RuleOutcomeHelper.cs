@@ -17,7 +17,7 @@ namespace TorveNor.Design.Flow
 
 		public static OutcomeScenarioData[] GetOutcomeScenarios(Rule rule)
 		{
-			if (rule.RuleType == RuleType.MultipleDataRuleValueOutput && ArrayUtilities.IsNotEmpty(rule.GetMultipleOutputDataDescriptions()))
+			if (rule.RuleType == RuleType.MultipleDataRuleValueOutput && ArrayUtilities.IsNotEmpty(rule.MultipleOutputDataDescriptions))
 			{
 				return GetMultipleDataOutcomeScenarios(rule);
 			}
@@ -43,7 +43,7 @@ namespace TorveNor.Design.Flow
 			}
 
 			// A null description list still yields an empty Done path.
-			return new[] { new OutcomeScenarioData(DONE_OUTCOME_NAME, rule.GetMultipleOutputDataDescriptions() ?? new DataDescription[0]) };
+			return new[] { new OutcomeScenarioData(DONE_OUTCOME_NAME, rule.MultipleOutputDataDescriptions ?? new DataDescription[0]) };
 		}
 
 		private static OutcomeScenarioData[] GetOutcomeScenariosForSingleOutput(Rule rule)
@@ -59,7 +59,7 @@ namespace TorveNor.Design.Flow
 			}
 
 			// Cloned so renaming to "Result" leaves the rule's own description untouched.
-			var dataDescription = rule.GetMultipleOutputDataDescriptions()[0].CloneData();
+			var dataDescription = rule.MultipleOutputDataDescriptions[0].CloneData();
 			dataDescription.Name = "Result";
 			return new[] { new OutcomeScenarioData(DONE_OUTCOME_NAME, new[] { dataDescription }) };
 		}
@@ -69,7 +69,7 @@ namespace TorveNor.Design.Flow
 			// Per-outcome paths only when a single value can be extracted, missing input is
 			// possible, and the first output is Boolean; otherwise the caller falls through to a
 			// single Done path.
-			return rule.CanExtractSingleOutputValue() && rule.HasMissingOutput && rule.GetMultipleOutputDataDescriptions()[0].Type.GetNativeType() == typeof(Boolean);
+			return rule.CanExtractSingleOutputValue() && rule.HasMissingOutput && rule.MultipleOutputDataDescriptions[0].Type.GetNativeType() == typeof(Boolean);
 		}
 	}
 }

@@ -136,7 +136,7 @@ namespace TorveNor.Design.Flow
         internal void RemoveOutputDataMappingValue(DataDescription dataDesc, string mask)
         {
             // Only names that the rule declares as outputs are accepted.
-            if (!rule.GetMultipleOutputDataDescriptions().Any(d => d.Equals(dataDesc)))
+            if (!rule.MultipleOutputDataDescriptions.Any(d => d.Equals(dataDesc)))
             {
                 throw new LoggedException("No such data defined as Output: " + dataDesc.ToString());
             }
@@ -894,10 +894,10 @@ namespace TorveNor.Design.Flow
                             AddActionsOutputData(result);
                         }
                     }
-                    else if (rule.IsMultipleType)
+                    else if (rule.IsMultiOutcomes)
                     {
                         var index = 0;
-                        foreach (var outputData in rule.GetMultipleOutputDataDescriptions() ?? new DataDescription[0])
+                        foreach (var outputData in rule.MultipleOutputDataDescriptions ?? new DataDescription[0])
                         {
                             if (outputData.IsValid())
                             {
@@ -1227,7 +1227,7 @@ namespace TorveNor.Design.Flow
         private DataPair[] GetDataFromMapping(FlowStateData flowState, string mask)
         {
             var results = new List<DataPair>();
-            var mappedData = rule.GetMultipleOutputDataDescriptions();
+            var mappedData = rule.MultipleOutputDataDescriptions;
             // The masked input is matched either by the raw name or by the name with invalid
             // variable characters stripped. Both forms can appear.
             var mappings = Rule.DummyDataStep.FilterMappings(mappedData, this.InputMapping, mask, false);
@@ -1392,7 +1392,7 @@ namespace TorveNor.Design.Flow
                 HasRuleResultInfo = GetHasResultInfo(),
                 RuleResultInfo = (IsRoot && this.Rule != null) ? this.Rule.GetTrueResultInfo() : GetResultInfo(),
                 RuleFalseResultInfo = (IsRoot && this.Rule != null) ? this.Rule.GetFalseResultInfo() : string.Empty,
-                HasMultipleResultData = this.Rule.IsMultipleType,
+                HasMultipleResultData = this.Rule.IsMultiOutcomes,
                 ParentGroupId = ParentGroupId,
                 StepType = StepType,
                 ValidationIssues = IgnorableValidationSourceExtender.ProcessValidationIssues(
@@ -1456,7 +1456,7 @@ namespace TorveNor.Design.Flow
 
             // Step and default results are shown only where outcomes are chosen, namely the root
             // or a row. They apply only to data-return or multiple-output rules.
-            if ((this.IsRoot || TruthTableHelper.IsRow(this)) && (this.Rule.IsMultipleType || this.Rule.RuleType == RuleType.DataReturnRule))
+            if ((this.IsRoot || TruthTableHelper.IsRow(this)) && (this.Rule.IsMultiOutcomes || this.Rule.RuleType == RuleType.DataReturnRule))
             {
                 result.StepResults = GetStepResults();
                 result.DefaultResults = GetDefaultResults();
@@ -1521,7 +1521,7 @@ namespace TorveNor.Design.Flow
 
             if (IsRoot)
             {
-                return rule.RuleType == RuleType.DataReturnRule || Rule.IsMultipleType;
+                return rule.RuleType == RuleType.DataReturnRule || Rule.IsMultiOutcomes;
             }
 
             if (TruthTableHelper.IsRow(this))
@@ -1555,10 +1555,10 @@ namespace TorveNor.Design.Flow
                         var anchorMapping = FlowUtilities.GetMappingForInput(InputMapping ?? new IInputMapping[0], TRUE_OVERRIDE_DATA_NAME);
                         return Rule.GetMappingAlias(anchorMapping);
                     }
-                    if (rule.IsMultipleType)
+                    if (rule.IsMultiOutcomes)
                     {
                         System.Text.StringBuilder result = new System.Text.StringBuilder();
-                        var mappedData = rule.GetMultipleOutputDataDescriptions();
+                        var mappedData = rule.MultipleOutputDataDescriptions;
                         foreach (var data in mappedData ?? new DataDescription[0])
                         {
                             var overrideName = string.Format(TRUE_OVERRIDE_MASK, data.Name);
@@ -1593,7 +1593,7 @@ namespace TorveNor.Design.Flow
                     var mapping = FlowUtilities.GetMappingForInput(InputMapping ?? new IInputMapping[0], TRUE_OVERRIDE_DATA_NAME);
                     result = new[] { CreateRuleResultForSingle(mapping) };
                 }
-                else if (this.Rule.IsMultipleType)
+                else if (this.Rule.IsMultiOutcomes)
                 {
                     var mappedData = new List<DataDescription>(rule.DefinedOutputDataDescriptions ?? new DataDescription[0]);
                     // Each result's index is its position in the defined outputs, starting at
@@ -1620,7 +1620,7 @@ namespace TorveNor.Design.Flow
                     var mapping = TruthTableHelper.GetDefaultValueMapping(rule, "Outcome Data");
                     result = new[] { CreateRuleResultForSingle(mapping) };
                 }
-                else if (this.Rule.IsMultipleType)
+                else if (this.Rule.IsMultiOutcomes)
                 {
                     var mappedData = new List<DataDescription>(rule.DefinedOutputDataDescriptions ?? new DataDescription[0]);
                     result = mappedData.Select((data, index) =>

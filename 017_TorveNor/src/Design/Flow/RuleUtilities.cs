@@ -223,11 +223,11 @@ namespace TorveNor.Design.Flow {
             else if (rule.CanExtractSingleOutputValue()) {
                 // The extract branch assumes at least one multiple-output description exists; a
                 // null or empty list throws here.
-                DataDescription typeToExtractFrom = rule.GetMultipleOutputDataDescriptions()?[0];
+                DataDescription typeToExtractFrom = rule.MultipleOutputDataDescriptions?[0];
                 dataDescriptionList.Add(new DataDescription(typeToExtractFrom.Type, singleOutputName, typeToExtractFrom.IsList, false, false));
             }
             else {
-                foreach (DataDescription dd in rule.GetMultipleOutputDataDescriptions() ?? new DataDescription[]{}) {
+                foreach (DataDescription dd in rule.MultipleOutputDataDescriptions ?? new DataDescription[]{}) {
                     dataDescriptionList.Add(new DataDescription(dd.Type, dd.Name, dd.IsList, false, false));
                 }
             }

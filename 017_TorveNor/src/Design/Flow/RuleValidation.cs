@@ -63,7 +63,7 @@ namespace TorveNor.Design.Flow {
                 // Create output data descriptions may have been expressive to the UI designer but do not have backing
                 // fields and will break the composite type. These properties are not present in compiled flows where the
                 // issue would occur
-                IEnumerable<ValidationIssue> invalidNameIssues = (rule.GetMultipleOutputDataDescriptions() ?? new DataDescription[0])
+                IEnumerable<ValidationIssue> invalidNameIssues = (rule.MultipleOutputDataDescriptions ?? new DataDescription[0])
                     .ToList().Where((prop) => {
                         return !string.IsNullOrEmpty(prop.Name.ValidateDataTypeName());
                     }).Select((prop) => {
@@ -87,22 +87,22 @@ namespace TorveNor.Design.Flow {
         private static ValidationIssue[] GetOutputMappingIssues(Rule rule) {
             List<ValidationIssue> issuesList = new List<ValidationIssue>();
             
-            if (rule.IsMultipleType && !rule.DefinedOutputDataDescriptions.IsEmpty()) {
+            if (rule.IsMultiOutcomes && !rule.DefinedOutputDataDescriptions.IsEmpty()) {
                 foreach (DataDescription outputData in rule.DefinedOutputDataDescriptions) {
                     if (outputData != null) {
                         string mappingOutputName = string.Format(Rule.GetOutputDataMask(RuleOutputPath.True, rule.IsTruthTable), outputData.Name);
-                        IInputMapping trueMapping = FlowUtilities.GetMappingForInput(rule.dummyStep.InputMapping ?? new IInputMapping[0], mappingOutputName);
+                        IInputMapping trueMapping = FlowUtilities.GetMappingForInput(rule.GetDataOverrideStep().InputMapping ?? new IInputMapping[0], mappingOutputName);
                         issuesList.AddRange(GetOutputDataMappingIssues(rule, outputData, trueMapping));
 
                         if (rule.CanShowElse) {
                             string elseMappingOutputName = string.Format(Rule.GetOutputDataMask(RuleOutputPath.False, rule.IsTruthTable), outputData.Name);
-                            IInputMapping elseMapping = FlowUtilities.GetMappingForInput(rule.dummyStep.InputMapping ?? new IInputMapping[0], elseMappingOutputName);
+                            IInputMapping elseMapping = FlowUtilities.GetMappingForInput(rule.GetDataOverrideStep().InputMapping ?? new IInputMapping[0], elseMappingOutputName);
                             issuesList.AddRange(GetOutputDataMappingIssues(rule, outputData, elseMapping));
                         }
 
                         if (rule.HasMissingOutput) {
                             string missingMappingOutputName = string.Format(Rule.GetOutputDataMask(RuleOutputPath.MissingData, rule.IsTruthTable), outputData.Name);
-                            IInputMapping missingDataMapping = FlowUtilities.GetMappingForInput(rule.dummyStep.InputMapping ?? new IInputMapping[0], missingMappingOutputName);
+                            IInputMapping missingDataMapping = FlowUtilities.GetMappingForInput(rule.GetDataOverrideStep().InputMapping ?? new IInputMapping[0], missingMappingOutputName);
                             issuesList.AddRange(GetOutputDataMappingIssues(rule, outputData, missingDataMapping));
                         }
                     }

@@ -367,7 +367,7 @@ namespace TorveNor.Design.Flow
             // A rule with no output data gets a single fatal issue. The wording depends on whether
             // a design pattern is applied; otherwise it uses Name, so subclasses report their own
             // behavior name.
-            if (ArrayUtilities.IsEmpty(rule.GetMultipleOutputDataDescriptions()))
+            if (ArrayUtilities.IsEmpty(rule.MultipleOutputDataDescriptions))
             {
                 string message = DesignPatternUtils.HasDesignPatternApplied(rule)
                         ? "Design Pattern has no output data defined, at least one output data is required."

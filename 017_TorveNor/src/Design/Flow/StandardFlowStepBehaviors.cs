@@ -5,7 +5,6 @@ using TorveNor.Design.Properties;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.ServiceLayer;
 using TorveNor.Design.Flow.Service.Execution;
-using TorveNor.Security;
 using System.Threading.Tasks;
 using TorveNor.Design.Flow.StepImplementations;
 

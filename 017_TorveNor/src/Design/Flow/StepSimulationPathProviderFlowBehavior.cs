@@ -6,7 +6,6 @@ using TorveNor.Design.Flow.Mapping;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor;
-using IconResource = TorveNor.Design.Data.ResourceAlias;
 using System.Collections.Generic;
 
 namespace TorveNor.Design.Flow

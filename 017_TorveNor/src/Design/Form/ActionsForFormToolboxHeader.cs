@@ -92,7 +92,7 @@ namespace TorveNor.Design.Form
             {
                 FavoritesManager.SaveAsPersonalFavorite(toSave.Type, toSave.ReferenceId, toSave.OverrideName, toSave.ReferenceIdType);
             }
-            else if (toSave.TypeOfFavorite == FavoriteType.System)
+            else if (toSave.TypeOfFavorite == FavoriteType.ForAllUsers)
             {
                 FavoritesManager.SaveAsGlobalFavorite(toSave.Type, toSave.ReferenceId, toSave.OverrideName, toSave.ReferenceIdType);
             }

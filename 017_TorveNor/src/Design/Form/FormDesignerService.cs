@@ -404,7 +404,7 @@ namespace TorveNor.Design.Form
 				
 				provider.AfterEditComplete += delegate ( IContextProvider sender, ContextProviderEditCompleteEventArgs args )
 				{
-					if( args.Result == EditCompleteResultOption.Accept )
+					if( args.Result == EditCompleteType.Saved )
 					{
 						designerInfo.Surface.InputData = ( designerInfo.Surface.InputData ?? new FormInputDataDescription[ 0 ] ).Concat( new FormInputDataDescription[] { formData } ).ToArray();
 					}
@@ -1957,7 +1957,7 @@ namespace TorveNor.Design.Form
 			{
 				throw new ArgumentException( "fullName" );
 			}
-			return TypeUtilities.FindTypeByFullName( fullName, false ).GetDecisionsTypeByName().GetDataDescriptionsForType( descriptionType );
+			return SelveNo.GetDecisionsTypeByName(TypeUtilities.FindTypeByFullName( fullName, false )).GetDataDescriptionsForType( descriptionType );
 		}
 
 		public string GetBeforeSaveNotes( AbstractUserContext context, string formDesignerSessionInfoId )

@@ -22,7 +22,7 @@ namespace TorveNor.Design.Form
             this.Intruction = instruction;
             // Mobile HTML clients always open the flow in a new window. Other display types keep
             // the default of false unless it is set later.
-            if (UserContextHolder.GetRootUserContext().DisplayType == DisplayType.HtmlMobile)
+            if (UserContextHolder.GetRootUserContext().DisplayType == TorveNor.ServiceLayer.Services.Folder.DisplayType.HtmlMobile)
             {
                 RunInNewWindow = true;
             }

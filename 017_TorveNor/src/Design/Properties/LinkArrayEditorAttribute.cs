@@ -43,7 +43,7 @@ namespace TorveNor.Design.Properties
         /// All edit actions are allowed unless a flag turns them off; moving items up and down
         /// stays allowed by default.
         /// </summary>
-        public LinkArrayEditorAttribute(bool disableAdd, bool disableDelete, bool disableEdit, ArraySortOrder sortOrder = ArraySortOrder.Ascending, bool disableMoveUpDown = false)
+        public LinkArrayEditorAttribute(bool disableAdd, bool disableDelete = false, bool disableEdit = false, ArraySortOrder sortOrder = ArraySortOrder.Ascending, bool disableMoveUpDown = false)
             : base(EDITOR_TYPE_NAME, MVC_EDITOR_NAME, disableAdd, disableDelete, disableEdit, disableMoveUpDown, sortOrder)
         {
         }

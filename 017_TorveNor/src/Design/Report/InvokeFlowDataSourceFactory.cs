@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.Properties;
-using TorveNor.Security;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;

@@ -185,6 +185,15 @@ namespace TorveNor.Design.Report
             get { return this.FieldData?.DataType != null && (Nullable.GetUnderlyingType(this.FieldData.DataType) ?? this.FieldData.DataType) == typeof(DateTime); }
         }
 
+        /// <summary>
+        /// The type of the column's values: the inline field's type, else the field's; null when
+        /// neither is set.
+        /// </summary>
+        public Type ColumnType
+        {
+            get { return this.InlineField != null ? this.InlineField.DataType : this.FieldData?.DataType; }
+        }
+
         public void ResetSorting()
         {
             this.SortingOrder = SortOrder.None;

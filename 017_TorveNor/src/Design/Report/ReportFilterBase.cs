@@ -18,7 +18,7 @@ namespace TorveNor.Design.Report
     public abstract class ReportFilterBase : ISqlReportFilter, INotifyPropertyChanged, IObjectEditorSource
     {
 
-        private string name;
+        protected string name;
 
         public ReportFilterBase()
         {

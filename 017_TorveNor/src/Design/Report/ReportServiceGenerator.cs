@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Text;
-using Decisions.DataStructures.MapSteps.ReportRunService;
 using TorveNor.Data.DataTypes;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.DataStructure;
@@ -119,7 +118,7 @@ namespace TorveNor.Design.Report
                 throw new InvalidOperationException($"Type '{report.ReportNamespace}.{report.GeneratedDataTypeName}' is not a defined data structure.");
 
             var reportDataFolderId =
-                FolderService.Instance.GetSystemFolderID(userContext, SystemFolder.DataStructures);
+                FolderService.Instance.GetSystemFolderID(userContext, TorveNor.ServiceLayer.Services.Folder.SystemFolder.DataStructures);
 
             // A namespace such as "A.B" becomes the subfolder path "A/B" under the data structures
             // system folder.

@@ -192,7 +192,7 @@ namespace TorveNor.Design.Report
         private void SetExtensionData(AbstractUserContext usercontext, object obj)
         {
             (obj as IORMEntity).SetDirty();
-            new DynamicORM().Store(obj);
+            new DynamicORM().Store(obj as IORMEntity);
         }
 
         public override string GetUserMessage(Flow.Flow f)

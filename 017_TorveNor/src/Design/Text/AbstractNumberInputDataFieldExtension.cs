@@ -195,7 +195,7 @@ namespace TorveNor.Design.Text
         public override string GetMergeText(DataPair[] data)
         {
             object outData;
-            if (this.TextMerge.TryToGetDataByPath(data, DataPath, out outData, true))
+            if (Utilities.Data.MergeDataUtility.TryToGetDataByPath(this.TextMerge, data, DataPath, out outData, true))
             {
                 // With no explicit format, the digit count follows the value itself, so a real
                 // value keeps its own decimals instead of the culture default. This writes into

@@ -83,9 +83,9 @@ namespace TorveNor.Design.Text
             System.Collections.Generic.List<ValidationIssue> list = new System.Collections.Generic.List<ValidationIssue>(base.GetValidationIssues());
             // Empty selections are skipped, so only a chosen field is checked for a DateTime type.
             if (!string.IsNullOrEmpty(this.StartDate))
-                list.AddRange(this.GetValidationIssuesForDataPath(this.StartDate, typeof(System.DateTime), "StartDate"));
+                list.AddRange(this.GetValidationIssuesForDataPath(this.StartDate, "StartDate", typeof(System.DateTime)));
             if (!string.IsNullOrEmpty(this.EndDate))
-                list.AddRange(this.GetValidationIssuesForDataPath(this.EndDate, typeof(System.DateTime), "EndDate"));
+                list.AddRange(this.GetValidationIssuesForDataPath(this.EndDate, "EndDate", typeof(System.DateTime)));
             return list.ToArray();
         }
     }

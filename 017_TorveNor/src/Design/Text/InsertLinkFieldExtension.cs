@@ -165,7 +165,7 @@ namespace TorveNor.Design.Text
             string encodedUrl = WebUtility.HtmlEncode(urlText);
             string encodedTitle = WebUtility.HtmlEncode(titleText);
 
-            return this.StringUtils.WrapInHtmlParagraph($"<a href='{encodedUrl}'>{encodedTitle}</a>");
+            return StringUtils.WrapInHtmlParagraph($"<a href='{encodedUrl}'>{encodedTitle}</a>");
         }
 
         /// <summary>

@@ -38,7 +38,7 @@ namespace TorveNor.Design.Text
             // An empty DateField adds no path issue here; the RequiredProperty attribute is what
             // reports it as missing.
             if (!string.IsNullOrEmpty(DateField))
-                issues.AddRange(GetValidationIssuesForDataPath(DateField, typeof(DateTime), "DateField"));
+                issues.AddRange(GetValidationIssuesForDataPath(DateField, "DateField", typeof(DateTime)));
             return issues.ToArray();
         }
 

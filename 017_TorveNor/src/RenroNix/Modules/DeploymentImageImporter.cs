@@ -1,5 +1,4 @@
 using TorveNor;
-using TorveNor.Utilities.Storage;
 using System.IO;
 
 namespace RenroNix.Modules
@@ -12,7 +11,7 @@ namespace RenroNix.Modules
         /// </summary>
         public static DirectoryInfo GetLocalExportDirectoryBase()
         {
-            DirectoryInfo dir = new DirectoryInfo(Path.Combine(ServiceLayer.Settings.InstanceSettings.BaseDirectory, "ExportDeployment"));
+            DirectoryInfo dir = new DirectoryInfo(Path.Combine(TorveNor.ServiceLayer.Settings.InstanceSettings.BaseDirectory, "ExportDeployment"));
             if (!dir.Exists)
             {
                 dir.Create();

@@ -6,7 +6,6 @@ using TorveNor.Design.Flow;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.Utilities;
 using TorveNor.Design.Properties.Attributes;
-using LogicalOperator = TorveNor.Data.ORMapper.LogicalOperator;
 
 namespace TorveNor.ServiceLayer.Actions
 {

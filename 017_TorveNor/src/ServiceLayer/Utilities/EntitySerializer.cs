@@ -805,7 +805,7 @@ namespace TorveNor.ServiceLayer.Utilities
                 
                 if (moduleName != null)
                 {
-                    var currentExport = ExportDescription.GetObjectFileById(desc.Id);
+                    var currentExport = ExportDescription.GetObjectFileById(desc.Id, false, null);
                     if (currentExport != null)
                     {
                         var description = EntitySerializer.GetDescription(currentExport.FullName);

@@ -73,7 +73,7 @@ namespace TorveNor.ServiceLayer.Utilities
                         throw new Exception($"Account not found for email '{userName}'");
                     }
 
-                    var sessions = SessionDataStorage.GetSessionsForAccount(theAccount.AccountID);
+                    var sessions = SessionDataStorage.GetSessionsForAccount(theAccount.AccountID, null);
 
                     if (sessions.FirstOrDefault(a => a.IsValidForTime()) != null)
                         return this.Account = theAccount;

@@ -1,5 +1,6 @@
 using TorveNor.Design;
 using NorbeTix.UI.Core.FormDesignerModel;
+using NorbeTix.UI.Forms;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Properties;
 using TorveNor.Utilities.validation.Rules;

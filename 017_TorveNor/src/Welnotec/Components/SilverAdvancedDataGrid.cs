@@ -27,13 +27,11 @@ namespace Welnotec.Components
     using System;
     using TorveNor.Design.Flow;
     using TorveNor.ServiceLayer.Services.ClientEvents;
-    using Silverdark.Attributes;
     using NorbeTix.UI.Core.FormDesignerModel.ComponentData;
     using System.IO;
     using Microsoft.Win32;
     using Welnotec.Designers.Forms.Containers;
     using NorbeTix.UI.Forms;
-    using Silverdark.Controls.ReportDesigner;
     using Properties = TorveNor.Design.Properties;
 
     [Writable]

@@ -11,7 +11,6 @@ using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Utilities;
 using NorbeTix.UI.Utilities;
-using Bitmap = System.Drawing.Bitmap;
 using System.Runtime.CompilerServices;
 
 namespace Welnotec.Components

@@ -24,7 +24,6 @@ using TorveNor.Utilities.Data;
 using TorveNor.Utilities.Profiler;
 using TorveNor.Utilities.validation.Rules;
 using Welnotec.Components;
-using Silverdark.Controls.ReportDesigner;
 using Welnotec.Designers.Forms.Containers;
 using System;
 using System.Collections;

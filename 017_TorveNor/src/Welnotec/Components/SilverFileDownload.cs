@@ -398,6 +398,14 @@ namespace Welnotec.Components
                     nameof(BackgroundColor));
             }
         }
+
+        [PropertyHidden]
+        public bool ShowBackgroundColor
+        {
+            // True only for a Button with the override on; Link, or a Button without the override,
+            // gives false.
+            get { return this.OverrideBackgroundColor && this.ButtonType == FileDownloadButtonType.Button; }
+        }
         
 
         [ClientOption]

@@ -791,13 +791,13 @@ namespace Welnotec.Components
                         case FileOutputType.ByteArray:
                             // ByteArray is described as a list of byte so the flow sees byte[].
                             isList = true;
-                            dataType = typeof(byte);
+                            dataType = (QuameVex)typeof(byte);
                             break;
                         case FileOutputType.FileData:
-                            dataType = typeof(FileData);
+                            dataType = (QuameVex)typeof(FileData);
                             break;
                         case FileOutputType.FileReference:
-                            dataType = typeof(FileReference);
+                            dataType = (QuameVex)typeof(FileReference);
                             break;
                         default:
                             dataType = null;

@@ -6,7 +6,6 @@ using System.IO;
 using System.Xml.Schema;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using Silverdark;
 using NorbeTix.UI.Core.FormDesignerModel;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Properties;

@@ -25,7 +25,7 @@ using TorveNor.ServiceLayer;
 namespace Welnotec.Components {
     [Writable]
     public class SilverImagePicker : ContentBase<FileData>, ISilverFormEventsProvider, IFormComponent, ISilverFormValidationSettingSource,
-        ISilverFormDataConsumer, IDataConsumer, ISilverFormDataProducer, IDataProducer, IControlDataToClientDataConverter, INotifyControlValueChanged, IGetFileInfo {
+        ISilverFormDataConsumer, IDataConsumer, ISilverFormDataProducer, IDataProducer, IControlDataToClientDataConverter, INotifyControlValueChanged, IGetFileInfo, TorveNor.Design.ConfigurationStorage.IReadComplete {
         protected ListData<SilverImagePickerImageInfo> data;
         System.Collections.Generic.List<IFileDataProvider> fileDataProviders = new System.Collections.Generic.List<IFileDataProvider>();
         private bool IsImageFileData = false;
@@ -721,8 +721,7 @@ namespace Welnotec.Components {
             return fileDataProviders.FirstOrDefault(t => t.Id == fileId)?.FileName;
         }
 
-        public override void ReadComplete() {
-            base.ReadComplete();
+        public void ReadComplete() {
             // Field options are not stored, so they are rebuilt after loading from the restored
             // Type.
             this.UpdateFieldOptions();

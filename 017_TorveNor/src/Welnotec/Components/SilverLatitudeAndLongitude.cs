@@ -362,7 +362,7 @@ namespace Welnotec.Components
 			get { return dataName; }
 			set
 			{
-				if (ChangeProperty(ref dataName, value, nameof(DataName), nameof(InputData), nameof(OutcomeScenarios)))
+				if (ChangeProperty(ref dataName, value, nameof(DataName), nameof(OutcomeScenarios)))
 				{ 
 					// UX Decision, updating component name automatically if user has not specified it
 					// supposed to highlight that this component, in this role, is assigning data to form data

@@ -157,7 +157,7 @@ namespace Welnotec.Components
                     object value = data[this.DataName];
                     // Null or non-numeric data falls back to Min, so the bar shows as empty rather
                     // than holding a value it cannot draw.
-                    this.ValueObject = value != null && TypeExtensions.IsNumeric(value.GetType()) ? Convert.ToDouble(value) : this.Min;
+                    this.ValueObject = value != null && TorveNor.Utilities.TypeExtensions.IsNumeric(value.GetType()) ? Convert.ToDouble(value) : this.Min;
                 }
             }
         }

@@ -27,7 +27,7 @@ namespace TorveNor.Design.Properties
 	    public BlenderContextProvider()
 	    {
 			// The provider starts with no sources. Sources are added later through AddProvider.
-			RootGenerator = root = new WrapperRootCategoryGenerator(new IContextProvider[] { });
+			RootGenerator = root = new WrapperRootCategoryGenerator(this, new IContextProvider[] { });
 		}
 
 		/// <summary>

@@ -293,7 +293,7 @@ namespace TorveNor.Design.ConfigurationStorage
 				return TorveNor.Utilities.Data.SerializationUtilities.DeserializeData(data, type);
 		}
 		internal JsonStorage jsonStorage = new JsonStorage();
-		internal ObjectMemoryStorage storage = new ObjectMemoryStorage(INDEX_TYPE, AutoReindexTypes.Never, 100, 100);
+		internal ObjectMemoryStorage storage = new ObjectMemoryStorage(INDEX_TYPE, AutoReindexTypes.Off, 100, 100);
 
 		Stack<object> toSerialize = new Stack<object>();
 		Stack<int> toDeserialize = new Stack<int>();

@@ -190,6 +190,19 @@ namespace TorveNor.Design.Flow
                 this.FlowStepAdded(this, new FlowStepEventArgs<StepType>(this, step));
         }
 
+        /// <summary>
+        /// Adds the step as AddStep does and puts it at the given position of the step list (at
+        /// the end when the position is past it).
+        /// </summary>
+        public StepType AddStep(StepType step, int position)
+        {
+            step = this.AddStep(step);
+            this.steps.Remove(step);
+            this.steps.Insert(Math.Max(0, Math.Min(position, this.steps.Count)), step);
+            this.stepDict = null;
+            return step;
+        }
+
         public virtual void RemoveStep(StepType step)
         {
             if (step == null)
@@ -579,6 +592,33 @@ namespace TorveNor.Design.Flow
             {
                 step.AddInputMapping(inputMapping);
             }
+        }
+
+        [WritableValue]
+        private TorveNor.Design.Flow.Service.Edit.InputData.DataDesignerSurface inputDataDesign;
+
+        /// <summary>
+        /// The designer surface of the declared input data; built from the declared inputs until
+        /// one is saved.
+        /// </summary>
+        public virtual TorveNor.Design.Flow.Service.Edit.InputData.DataDesignerSurface GetInputDataDesign()
+        {
+            if (this.inputDataDesign == null)
+            {
+                this.inputDataDesign = new TorveNor.Design.Flow.Service.Edit.InputData.DataDesignerSurface();
+                this.inputDataDesign.Replace(this.GetDeclaredInputData() ?? new DataDescription[0]);
+            }
+            return this.inputDataDesign;
+        }
+
+        /// <summary>
+        /// Stores the designer surface and takes its data descriptions as the declared inputs.
+        /// </summary>
+        public virtual void SaveInputDataDesign(TorveNor.Design.Flow.Service.Edit.InputData.DataDesignerSurface design)
+        {
+            this.inputDataDesign = design;
+            this.SetDeclaredInputData(design?.GetDataDescriptions() ?? new DataDescription[0]);
+            this.InvokeInputChanged();
         }
 
         /// <summary>

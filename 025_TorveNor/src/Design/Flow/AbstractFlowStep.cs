@@ -125,7 +125,7 @@ namespace TorveNor.Design.Flow
                 }
                 else if (mappedValue is DynamicObject)
                 {
-                    mappedValue = mappedValue.ChangeType(new QuameVex(targetType), true, true, null);
+                    mappedValue = SelveNo.ChangeType(mappedValue, new QuameVex(targetType), true, true, null);
                 }
                 else if (mappedValue is AbstractDataReference)
                 {

@@ -68,7 +68,7 @@ namespace TorveNor.Design.Flow
 		[ThreadStatic]
 		private static FlowEngine _current;
 
-		private static Flow GetFlowFromCache(string flowId)
+		internal static Flow GetFlowFromCache(string flowId)
 		{
 			return null; 
 		}

@@ -140,7 +140,7 @@ namespace TorveNor.Design.Flow
             {
                 // Get out the possible values.
                 var wrapped = new Tuple<object>(DataUtilities.CreateInstance(type, false));
-                var info = new MemberInformation(wrapped.GetType().GetProperty("Item1"));
+                var info = new TorveNor.Design.Properties.MemberInformation(wrapped.GetType().GetProperty("Item1"));
                 info.MemberType = (QuameVex)type;
                 var data = editor.GetEditorData(wrapped, info);
                 if (data.ContainsKey("values"))

@@ -1079,6 +1079,59 @@ namespace TorveNor.Design.Flow
             }
         }
 
+        [WritableValue]
+        private bool allowActions;
+
+        /// <summary>
+        /// Whether rows of the rule may run actions; behaviors that cannot have actions turn it
+        /// off.
+        /// </summary>
+        [PropertyHidden]
+        public bool AllowActions
+        {
+            get { return this.allowActions; }
+            set { ChangeProperty(ref this.allowActions, value, nameof(AllowActions)); }
+        }
+
+        [WritableValue]
+        private string externalDataSourceId;
+
+        /// <summary>
+        /// The report the rows of an external data truth table are read from.
+        /// </summary>
+        [PropertyHidden]
+        public string ExternalDataSourceId
+        {
+            get { return this.externalDataSourceId; }
+            set { ChangeProperty(ref this.externalDataSourceId, value, nameof(ExternalDataSourceId)); }
+        }
+
+        [WritableValue]
+        private bool hasNoMatchOutcome;
+
+        /// <summary>
+        /// Whether the rule has its own outcome for data that matches no row.
+        /// </summary>
+        [PropertyHidden]
+        public bool HasNoMatchOutcome
+        {
+            get { return this.hasNoMatchOutcome; }
+            set { ChangeProperty(ref this.hasNoMatchOutcome, value, nameof(HasNoMatchOutcome)); }
+        }
+
+        [WritableValue]
+        private bool hasMissingOutput;
+
+        /// <summary>
+        /// Whether the rule has its own output for input data that is missing.
+        /// </summary>
+        [PropertyHidden]
+        public bool HasMissingOutput
+        {
+            get { return this.hasMissingOutput; }
+            set { ChangeProperty(ref this.hasMissingOutput, value, nameof(HasMissingOutput)); }
+        }
+
         [PropertyHidden]
         internal bool SetOutputValueForEndSteps
         {
@@ -1101,7 +1154,7 @@ namespace TorveNor.Design.Flow
 
             if (dummyStep != null && ruleType == RuleType.DataReturnRule)
             {
-                IInputMapping mapping = FlowUtilities.GetMappingForInput(dummyStep.InputMapping ?? new IInputMapping[0], mask: String.Format(@"Outcome Data [True]"));
+                IInputMapping mapping = FlowUtilities.GetMappingForInput(dummyStep.InputMapping ?? new IInputMapping[0], name: String.Format(@"Outcome Data [True]"));
                 if (mapping != null)
                 {
                     return dummyStep.GetInputMappingValue(data, (IDataConsumer)dummyStep.WrappedStep, dummyStep.GetDataDescriptionForMapping(mapping), mapping);
@@ -1161,9 +1214,9 @@ namespace TorveNor.Design.Flow
                 IInputMapping mapping = null;
 
                 if (this.IsTruthTable)
-                    mapping = FlowUtilities.GetMappingForInput(dummyStep.InputMapping ?? new IInputMapping[0], mask: String.Format(@"Outcome Data [Default]"));
+                    mapping = FlowUtilities.GetMappingForInput(dummyStep.InputMapping ?? new IInputMapping[0], name: String.Format(@"Outcome Data [Default]"));
                 else
-                    mapping = FlowUtilities.GetMappingForInput(dummyStep.InputMapping ?? new IInputMapping[0], mask: String.Format(@"Outcome Data [False]"));
+                    mapping = FlowUtilities.GetMappingForInput(dummyStep.InputMapping ?? new IInputMapping[0], name: String.Format(@"Outcome Data [False]"));
 
                 if (mapping != null)
                 {
@@ -1796,8 +1849,8 @@ namespace TorveNor.Design.Flow
                 // Entries without categories fall under "Output", and a zero sort index goes to
                 // 1000 so they sort after indexed entries.
                 return new DataDescriptionInformation(
-                    categories: (data.Categories != null && data.Categories.Length > 0 ? data.Categories : new[] { "Output" }),
-                    sortIndex: (data.SortIndex == 0 ? 1000 : data.SortIndex));
+                    path: (data.Categories != null && data.Categories.Length > 0 ? data.Categories : new[] { "Output" }),
+                    sortKey: (data.SortIndex == 0 ? 1000 : data.SortIndex));
             }
 
             internal static IInputMapping[] FilterTrueMappings(DataDescription[] data, IInputMapping[] inputMappings, bool removeSpaces)
@@ -1819,7 +1872,7 @@ namespace TorveNor.Design.Flow
                 List<IInputMapping> mappings = new List<IInputMapping>();
                 foreach (DataDescription item in data ?? new DataDescription[0])
                 {
-                    IInputMapping result = FlowUtilities.GetMappingForInput(inputMappings ?? new IInputMapping[0], mask: String.Format(mask, item.Name));
+                    IInputMapping result = FlowUtilities.GetMappingForInput(inputMappings ?? new IInputMapping[0], name: String.Format(mask, item.Name));
                     if (result != null)
                     {
                         mappings.Add(new NameChangeInputMapping(result,

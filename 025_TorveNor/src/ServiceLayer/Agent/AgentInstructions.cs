@@ -43,6 +43,12 @@ namespace TorveNor.ServiceLayer.Agent
             set { this.id = value; }
         }
 
+        /// <summary>
+        /// Short name of the work asked for, such as "Database ExecuteNonQuery".
+        /// </summary>
+        [DataMember]
+        public string EntityName { get; set; }
+
         [DataMember]
         public DateTime? MustBeCompletedBy
         {

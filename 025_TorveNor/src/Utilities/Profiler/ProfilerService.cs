@@ -815,6 +815,25 @@ namespace TorveNor.Utilities.Profiler
             }
         }
 
+        /// <summary>
+        /// Counts one occurrence of the named event in the active profile session, without a
+        /// duration.
+        /// </summary>
+        public static void Increment(ProfilerType type, string profileName, string details)
+        {
+            Increment(type, profileName, details, TimeSpan.Zero, 0);
+        }
+
+        /// <summary>
+        /// Counts one occurrence of the named event in the active profile session with the given
+        /// duration (TimeSpan.MinValue counts as none).
+        /// </summary>
+        public static void Increment(ProfilerType type, string profileName, string details, TimeSpan time, int depth)
+        {
+            ProfileObject profileObject = StartProfile(type, profileName, details, depth);
+            RecordEndProfile(profileObject, time == TimeSpan.MinValue ? TimeSpan.Zero : time, depth);
+        }
+
         public static void AddDetail(ProfilerDetailType detailType, string s)
         {
             if(profileStack != null && profileStack.Count != 0)

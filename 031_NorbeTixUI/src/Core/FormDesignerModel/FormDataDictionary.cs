@@ -32,7 +32,7 @@ namespace NorbeTix.UI.Core.FormDesignerModel
                 if( data.ContainsKey( key ) )
                     return data[key];
 
-                return DataUtilities.GetValue( data, key, true );
+                return data.GetValue( key, true );
             }
             set
             {
@@ -54,7 +54,7 @@ namespace NorbeTix.UI.Core.FormDesignerModel
                     else
                     {
                         // use it has base.
-                        DataUtilities.SetValue( data[firstKey], key.Substring( firstKey.Length + 1 ), value );
+                        data[firstKey].SetValue( key.Substring( firstKey.Length + 1 ), value );
                     }
                 }
                 else

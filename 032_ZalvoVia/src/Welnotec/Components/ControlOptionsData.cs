@@ -140,7 +140,7 @@ namespace Welnotec.Components
                     {
                         // Overwrites each Header in place with its translation. Calling this twice
                         // on the same control translates an already translated header.
-                        tabControlComponent.Pages[i].Header = TranslationHelper.GetTranslation(tabControlComponent.Pages[i].Header);
+                        tabControlComponent.Pages[i].Header = TranslationServiceHelper.GetMyTranslatedText(tabControlComponent.Pages[i].Header);
                     }
                 }
             }

@@ -309,7 +309,7 @@ namespace Welnotec.Components
         [PropertyHiddenByValue(nameof(UseAdditionalOutputProperties), false, true)]
         [WritableValue]
         [PropertyClassification(6, "Get required from input data", new string[] { "Data" })]
-        public bool GetRequiredFromInputData
+        public virtual bool GetRequiredFromInputData
         {
             get
             {
@@ -427,7 +427,7 @@ namespace Welnotec.Components
 		/// </summary>
 		[WritableValue]
 		[PropertyClassification(9, "Control Validation Settings", new[] { "View", "Validations" })]
-		public ControlValidationSetting FormValidationSetting { get; set; }
+		public virtual ControlValidationSetting FormValidationSetting { get; set; }
 
 		/// <summary>
 		/// Gets data names of defined outputs
@@ -559,6 +559,46 @@ namespace Welnotec.Components
 				lastSetValue = this.DefaultValue;
 				SetValue(lastSetValue);
 			}
+		}
+
+		/// <summary>
+		/// Takes the text typed in the designer's quick edit as the data name, and names the
+		/// component after it.
+		/// </summary>
+		public virtual void SetQuickEditValue(string value)
+		{
+			this.DataName = value;
+			this.ComponentName = value + " [" + this.QuickComponentName + "]";
+		}
+
+		/// <summary>
+		/// Gets the control value under its data name
+		/// </summary>
+		[PropertyHidden]
+		public override TorveNor.ServiceLayer.Services.ContextData.DataPair[] ControlValues
+		{
+			get { return new[] { new TorveNor.ServiceLayer.Services.ContextData.DataPair(this.DataName, this.GetValue()) }; }
+		}
+
+		/// <summary>
+		/// Takes the control value from the form data held under its data name
+		/// </summary>
+		public override void SetControlValue(TorveNor.Utilities.Data.FormDataDictionary dataDictionary)
+		{
+			if (dataDictionary != null && !string.IsNullOrEmpty(this.DataName) && dataDictionary.ContainsKey(this.DataName))
+				SetValue(GetConvertedValue(dataDictionary[this.DataName]));
+		}
+
+		/// <summary>
+		/// Takes the value from the client's form data and gives back the value the control now holds
+		/// </summary>
+		public virtual TorveNor.Design.Form.NewFormDataEvent Sync(TorveNor.Utilities.Data.FormDataDictionary data)
+		{
+			this.SetControlValue(data);
+			return new TorveNor.Design.Form.NewFormDataEvent()
+			{
+				Data = this.ControlValues
+			};
 		}
 
 		/// <summary>

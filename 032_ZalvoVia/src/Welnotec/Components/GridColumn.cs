@@ -227,7 +227,7 @@ namespace Welnotec.Components
         /// to a non-date field stays hidden.
         /// </summary>
         [PropertyHidden]
-        public bool IsCustomDateFormat => DateTimeFormat == DateTimeFormat.Custom && IsDateTime;
+        public bool IsCustomDateFormat => DateTimeFormat == DateTimeFormat.Other && IsDateTime;
 
         string customDateFormat;
 

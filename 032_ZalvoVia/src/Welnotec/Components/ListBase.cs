@@ -196,7 +196,7 @@ namespace Welnotec.Components
         [PropertyHiddenByValue("IsSingleSelect", true, false)]
         [PropertyHiddenByValue("StaticDefaultItem", true, false)]
         [SelectStringEditor("Items")]
-        public string SelectedItem
+        public virtual string SelectedItem
         {
             get { return (this.selectedItem ?? string.Empty); }
             set
@@ -221,7 +221,7 @@ namespace Welnotec.Components
         [PropertyHiddenByValue("IsSingleSelect", true)]
         [PropertyHiddenByValue("StaticDefaultItem", true, false)]
         [StringList("Items")]
-        public string[] SelectedItems
+        public virtual string[] SelectedItems
         {
             get
             {
@@ -270,7 +270,7 @@ namespace Welnotec.Components
         [EmptyStringRule("You must fill in the data name.", BreakLevel.Fatal)]
         [PropertyClassification(1, "Selected Item(s) Data Name", new string[] { "Output Data" })]
         [PropertyEditor("Silverdark.Designers.Forms.Editors.FormDataPickerEditor, silverdark.designer, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null", "FormDataPickerEditor")]
-        public string SelectedItemDataName
+        public virtual string SelectedItemDataName
         {
             get
             {
@@ -437,9 +437,9 @@ namespace Welnotec.Components
 
         [WritableValue]
         [PropertyClassification(9, "Control Validation Settings", "View", "Validations")]
-        public ControlValidationSetting FormValidationSetting { get; set; }
+        public virtual ControlValidationSetting FormValidationSetting { get; set; }
 
-        public global::ListBoxControl TypedContent = new global::ListBoxControl();
+        public ZalvoVia.Mvc.Host.Areas.HtmlPage.Models.ListBoxControl TypedContent = new ZalvoVia.Mvc.Host.Areas.HtmlPage.Models.ListBoxControl();
 
         protected ListBase()
             : base()
@@ -559,7 +559,7 @@ namespace Welnotec.Components
                                 new OutcomeScenarioData(path,
                                                         new[]
                                                             {new DataDescription(nType, this.SelectedItemDataName, !IsSingleSelect, 
-                                                                                 !(this.RequiredOnOutputs ?? new string[0]).Contains(path))}))
+                                                                                 !(this.RequiredOnOutputs ?? new string[0]).Contains(path), false)}))
                     .ToArray();
             }
         }

@@ -1,14 +1,11 @@
 using Welnotec.Components;
 using TorveNor.ServiceLayer;
 using System;
-using System.Web.Mvc;
-using ZalvoVia.Security;
 using TorveNor.Design.Properties;
 using TorveNor;
 using System.ComponentModel;
 using NorbeTix.UI.Utilities;
 using TorveNor.Design.ConfigurationStorage;
-using ZalvoVia.MVC;
 using System.Web.UI;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 

@@ -196,7 +196,7 @@ namespace Welnotec.Components
 		[TorveNor.Design.ConfigurationStorage.Attributes.WritableValue]
 		[TorveNor.Design.Properties.PropertyHiddenByValue("ListInputSource", "Flow", false)]
 		[TorveNor.Design.Properties.PropertyClassification(4, "Flow Input Data", "Input Data")]
-		[TorveNor.Design.Properties.LinkArrayEditor(addNew: true, allowDelete: true, singleLine: false)]
+		[TorveNor.Design.Properties.LinkArrayEditor(disableAdd: false, disableDelete: false)]
 		public SilverComboInputData[] FlowInputData
 		{
 			// Never returns null. An unset array reads as empty, so callers can enumerate it

@@ -1,5 +1,6 @@
 using NorbeTix.UI.Core.FormDesignerModel;
 using TorveNor.Design.Properties;
+using TorveNor.Design.Properties.Attributes;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using NorbeTix.UI.Forms;
 using TorveNor.Utilities.validation.Rules;

@@ -6,6 +6,7 @@ using NorbeTix.UI.Core.FormDesignerModel;
 using NorbeTix.UI.Utilities;
 
 using TorveNor;
+using TorveNor.Utilities;
 using ZalvoVia.Mvc.Host.Helpers;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow;
@@ -214,7 +215,7 @@ namespace Welnotec.Components
         {
             if (translate)
             {
-                DisplayText = TranslationHelper.GetTranslation(Text);
+                DisplayText = TranslationServiceHelper.GetMyTranslatedText(Text);
             }
             else
             {

@@ -197,7 +197,7 @@ namespace Welnotec.Components
         /// <summary>
         /// Returns at most one name and value pair, built from the current ValueObject.
         /// </summary>
-        public override Tuple<string, object>[] GetValue()
+        public Tuple<string, object>[] GetValue()
         {
             // With no typed content there is nothing to read the value into.
             if (TypedContent == null)

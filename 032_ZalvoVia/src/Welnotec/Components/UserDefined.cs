@@ -13,6 +13,7 @@ using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Utilities;
+using TorveNor.Utilities.Data;
 using NorbeTix.UI.Core.FormDesignerModel;
 using NorbeTix.UI.Forms;
 using ZalvoVia.Mvc.Host.Areas.HtmlPage.Controllers;
@@ -406,7 +407,7 @@ namespace Welnotec.Components
                         // A missing key and a null value are both reported as "must be specified".
                         if (!data.ContainsKey(outputDescription.Name) || data[outputDescription.Name] == null)
                         {
-                            string message = string.Format(TranslationHelper.GetTranslation("'{0}' must be specified"), outputDescription.Name ?? "");
+                            string message = string.Format(TranslationServiceHelper.GetMyTranslatedText("'{0}' must be specified"), outputDescription.Name ?? "");
                             formDataValidationIssues.Add(new ValidationIssue(producer, message, ""));
                         }
                     }

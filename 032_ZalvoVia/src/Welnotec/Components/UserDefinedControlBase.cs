@@ -14,6 +14,7 @@ using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer;
 using TorveNor;
 using TorveNor.Utilities;
+using TorveNor.Utilities.Data;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.Form.ComponentData.CompositeControls;
 using TorveNor.Design.Flow.Mapping;
@@ -411,7 +412,7 @@ namespace Welnotec.Components
                         {
                             if (!description.CanBeNull && (!formData.ContainsKey(description.Name) || formData[description.Name] == null))
                             {
-                                string message = String.Format(TranslationHelper.GetTranslation("'{0}' must be specified"),
+                                string message = String.Format(TranslationServiceHelper.GetMyTranslatedText("'{0}' must be specified"),
                                     (description.Name ?? ""));
 
                                 wholeValidationIssues[component] = wholeValidationIssues[component].Concat(

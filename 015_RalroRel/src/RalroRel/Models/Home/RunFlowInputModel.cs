@@ -1,5 +1,5 @@
 using ZalvoVia.Mvc.Host.Models;
-using Welnotec.Core;
+using TorveNor.Design.Flow.CoreSteps;
 
 namespace RalroRel.Models.Home
 {

@@ -1,6 +1,6 @@
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Http;
-using Silverdark.Core;
+using TorveNor.Design.Flow.CoreSteps;
 
 // ReSharper disable CheckNamespace
 

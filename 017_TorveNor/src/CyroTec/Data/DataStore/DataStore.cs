@@ -1,7 +1,6 @@
 #pragma warning disable CS0612 // Type or member is obsolete OK because we need to make sure we don't break anything for later versions
 using TorveNor;
 using TorveNor.ServiceLayer;
-using TorveNor.ServiceLayer.Services.Cluster;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Services.PeerCache;
 using TorveNor.ServiceLayer.Services.Portal;
@@ -46,7 +45,7 @@ namespace CyroTec.Data.DataStore
 
                 // Each server has its own file, named by its server id, inside the shared store's
                 // folder.
-                DataStore<T> store = new DataStore<T>(Path.Combine(path, PlatformServer.GetMe(makeCopy: true).PlatformServerId + ".data"), garbageCollectTimespan,
+                DataStore<T> store = new DataStore<T>(Path.Combine(path, PlatformServer.GetMe().PlatformServerId + ".data"), garbageCollectTimespan,
                     objectRetentionTimespan, indexDef, null);
                 store.shareName = name;
                 sharedDataStores[name] = store;

@@ -87,7 +87,7 @@ namespace Decisions.DesignerRepository.Actions
         {
             List<ValidationIssue> issues = new List<ValidationIssue>();
 
-            if (this.State == RepositoryState.UNDEFINED)
+            if (this.State == RepositoryState.Unknown)
             {
                 issues.Add(new ValidationIssue(this, "State for Tag is not specified","", BreakLevel.Fatal, "State"));
             }

@@ -310,7 +310,8 @@ namespace TorveNor.Design.DataStructure.CaseEditor
                         UserContextHolder.GetCurrent(),
                         folderId,
                         createStateActionDto.Name,
-                        null
+                        null,
+                        false
                         );
                     
                     FlowExtensionData.SaveDefinedValidStates(userContext, fullStepName, stateName);

@@ -36,7 +36,7 @@ namespace TorveNor.Design.EntityActions.Shared
             // A setup flow id is returned only when the flow opts in through the UseSetupFlow
             // extra data and a registration with the ".edit" suffix exists; otherwise callers get
             // null.
-            return flow.GetExtraData(nameof(SharedFlowScenarioAttribute.UseSetupFlow)) != null
+            return flow.GetExtraData(ConfigurableFlowSharedDataEditor.USE_SETUP_FLOW_KEY) != null
                     && new ORM<ElementRegistration>().Fetch(flow.Id + ".edit") != null
                 ? flow.Id + ".edit"
                 : null;
@@ -46,7 +46,7 @@ namespace TorveNor.Design.EntityActions.Shared
         {
             // The shared registration id is passed as the setup flow's input under
             // SHARED_REGISTRATION_INPUT_ID; the userContext argument is not used.
-            RunFlowMessage.SendMe(setupFlowId, new DataPair(SharedFlowConsts.SHARED_REGISTRATION_INPUT_ID, sharedRegistrationId));
+            RunFlowMessage.SendMe(setupFlowId, new[] { new DataPair(SharedFlowConsts.SHARED_REGISTRATION_INPUT_ID, sharedRegistrationId) });
         }
     }
 }

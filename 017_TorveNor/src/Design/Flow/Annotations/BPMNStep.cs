@@ -1,5 +1,4 @@
 using TorveNor.Data.ORMapper;
-using TorveNor.Data.ORMapper.Expressions;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 
 namespace TorveNor.Design.Flow.Annotations

@@ -4,7 +4,6 @@ using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.CoreSteps;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.Design.Flow.Runtime;
 using TorveNor.Design.Flow.Service;
 using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer;

@@ -46,7 +46,7 @@ namespace TorveNor.Design.Flow.CoreRuleSteps
 
                 // Keeps the displayed verb in step with the test type: "is" for Equals, "is not"
                 // otherwise.
-                this.VerbInfo = (this.TestType == EqualsRuleStepTestType.Equals) ? "is" : "is not";
+                this.VerbInfo = (this.TestType == EqualsRuleStepTestType.Equality) ? "is" : "is not";
             }
         }
 
@@ -95,7 +95,7 @@ namespace TorveNor.Design.Flow.CoreRuleSteps
             if (!isEqual && value is Array && anchor is Array)
                 isEqual = ArrayUtilities.AreArraysEqualWithSorting((Array)value, (Array)anchor, true, true);
 
-            if (TestType == EqualsRuleStepTestType.NotEquals)
+            if (TestType == EqualsRuleStepTestType.Inequality)
                 return !isEqual;
             else
                 return isEqual;

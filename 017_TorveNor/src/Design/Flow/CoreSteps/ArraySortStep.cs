@@ -261,8 +261,8 @@ namespace TorveNor.Design.Flow.CoreSteps
 		public int Compare(object x, object y)
 		{
 			// A blank sort path compares the items themselves.
-			object xVal = x == null ? null : hasSortPath ? x.GetValue(this.sortPath) : x;
-			object yVal = y == null ? null : hasSortPath ? y.GetValue(this.sortPath) : y;
+			object xVal = x == null ? null : hasSortPath ? DataUtilities.GetValue(x, this.sortPath) : x;
+			object yVal = y == null ? null : hasSortPath ? DataUtilities.GetValue(y, this.sortPath) : y;
 
 			int comparison;
 			if (xVal == null && yVal == null)

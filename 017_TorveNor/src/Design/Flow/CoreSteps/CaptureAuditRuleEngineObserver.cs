@@ -7,6 +7,7 @@ using TorveNor.Design.Flow.Service.Debugging.Events;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer;
+using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.Utilities;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.Flow.CoreRuleSteps;

@@ -96,7 +96,7 @@ namespace TorveNor.Design.Flow.CoreSteps
 		public DataPair[] GetDefaultHtmlEditorData()
 		{
 			// The HTML editor gets a context limited to the "Data Definitions" branch of the step.
-			string context = FlowEditService.Instance.GetEditContextForStep(UserContextHolder.GetCurrent(), Flow.EditSessionId, FlowStep.Id);
+			string context = FlowEditService.Instance.GetEditContextForStep(UserContextHolder.GetCurrent(), Flow.EditSessionId, FlowStep.Id, false);
 			FilteredContextProvider defaultDataContext = new FilteredContextProvider((cp, path) =>
 			{
 				if (path != null && path.Length > 0 && path[0] == "Data Definitions")

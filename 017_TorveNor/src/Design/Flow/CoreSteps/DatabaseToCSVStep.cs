@@ -50,7 +50,7 @@ namespace TorveNor.Design.Flow.CoreSteps
             {
                 // Each output type exposes a different output shape under the same "Done" outcome:
                 // a file, a list of rows, or, for any other value, a file reference.
-                if (this.outputType == DatabaseToCSVOutputType.File)
+                if (this.outputType == DatabaseToCSVOutputType.FileData)
                 {
                     return new OutcomeScenarioData[] {  
                         new OutcomeScenarioData("Done", new DataDescription(typeof(FileData),"File")),
@@ -64,7 +64,7 @@ namespace TorveNor.Design.Flow.CoreSteps
                     };
                 }
                return new OutcomeScenarioData[] {  
-                    new OutcomeScenarioData("Done", new DataDescription(typeof(FileDataReference),"File")),
+                    new OutcomeScenarioData("Done", new DataDescription(typeof(TorveNor.ServiceLayer.Services.FileReference.FileReference),"File")),
                 };
             }
         }

@@ -158,7 +158,7 @@ namespace TorveNor.Design.Flow.CoreSteps
                 return null;
             }
 
-            return ContextProviderRegistration.Get(FlowEditService.Instance.GetEditContextForStep(UserContextHolder.GetCurrent(), this.Flow.EditSessionId, this.FlowStep.Id), true, true);
+            return ContextProviderRegistration.Get(FlowEditService.Instance.GetEditContextForStep(UserContextHolder.GetCurrent(), this.Flow.EditSessionId, this.FlowStep.Id, true), true, true);
         }
 
         // Entity inputs start ignored, so a new step needs only Subject and Message mapped.

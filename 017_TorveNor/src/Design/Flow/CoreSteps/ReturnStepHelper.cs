@@ -261,7 +261,7 @@ namespace TorveNor.Design.Flow.CoreSteps
                         // argument, with surrounding quotes stripped; an attribute without a
                         // usable argument makes the member be skipped instead of falling back to
                         // the relationship name.
-                        var attr = member.CustomAttributes == null ? null : member.CustomAttributes.FirstOrDefault(m => m.Name == typeof(ReportFieldInfoAttribute).FullName);
+                        var attr = member.CustomAttributes == null ? null : member.CustomAttributes.FirstOrDefault(m => m.AttributeTypeName == typeof(ReportFieldInfoAttribute).FullName);
                         if (attr != null)
                         {
                             fieldName = ArrayUtilities.IsEmpty(attr.Arguments) || attr.Arguments[0] == null ? null : attr.Arguments[0].TrimStart('\"').TrimEnd('\"');

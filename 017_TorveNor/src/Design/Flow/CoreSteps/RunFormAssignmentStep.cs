@@ -71,7 +71,7 @@ namespace TorveNor.Design.Flow.CoreSteps
                 var handler = assignment.Handler as FormAssignmentHandler;
                 // Only assignments whose handler is a FormAssignmentHandler carry a form
                 // instruction; any other handler type ends up as null here.
-                BaseFormInSessionInstruction formInSessionInstruction = handler == null ? null : handler.Instruction;
+                BaseFormInSessionInstruction formInSessionInstruction = handler == null ? null : handler.Instruction as BaseFormInSessionInstruction;
                 if (formInSessionInstruction == null) throw new InvalidOperationException("Assignment not linked to a form.");
 
                 // The form's existing data is reused, or an empty set when none comes back, and
@@ -150,7 +150,7 @@ namespace TorveNor.Design.Flow.CoreSteps
                     throw new InvalidOperationException("Assignment not found or not linked to an executing flow.");
 
                 var handler = assignment.Handler as FormAssignmentHandler;
-                BaseFormInSessionInstruction formInSessionInstruction = handler == null ? null : handler.Instruction;
+                BaseFormInSessionInstruction formInSessionInstruction = handler == null ? null : handler.Instruction as BaseFormInSessionInstruction;
                 if (formInSessionInstruction == null) throw new InvalidOperationException("Assignment not linked to a form.");
 
                 // Advance the specific waiting assignment on the correct flow/step

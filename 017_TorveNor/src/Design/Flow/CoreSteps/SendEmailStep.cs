@@ -144,7 +144,7 @@ namespace TorveNor.Design.Flow.CoreSteps {
         [ReadonlyEditor, PropertyLabelPosition(ContextPropertyNodeLabelPosition.None)]
         public string WarningText { get => "Your SMTP server may not respect the 'From' setting below."; set { } }
 
-        [PropertyClassification((string[]) new string[1]
+        [PropertyClassification(new string[1]
         {
             "SMTP Settings"
         }, "Use Default SMTP Settings", 0)]
@@ -161,7 +161,7 @@ namespace TorveNor.Design.Flow.CoreSteps {
             }
         }
 
-        [PropertyClassification((string[]) new string[1]
+        [PropertyClassification(new string[1]
         {
             "SMTP Settings"
         }, "SMTP Server Settings", 1)]
@@ -179,7 +179,7 @@ namespace TorveNor.Design.Flow.CoreSteps {
             }
         }
 
-        [PropertyClassification((string[]) new string[1]
+        [PropertyClassification(new string[1]
         {
             "Settings - Contents"
         }, "Clean Up HTML", 0)]
@@ -196,7 +196,7 @@ namespace TorveNor.Design.Flow.CoreSteps {
             }
         }
 
-        [PropertyClassification((string[]) new string[1]
+        [PropertyClassification(new string[1]
         {
             "Settings - Contents"
         }, "Send Raw HTML", 1)]
@@ -212,7 +212,7 @@ namespace TorveNor.Design.Flow.CoreSteps {
             }
         }
 
-        [PropertyClassification((string[]) new string[1]
+        [PropertyClassification(new string[1]
         {
             "Settings - Contents"
         }, "Email Content Type", 2)]

@@ -6,7 +6,7 @@ namespace TorveNor.Design.Flow.Mapping
     /// <summary>
     /// Implemented by steps that declare outcome paths and the data each path outputs.
     /// </summary>
-    [DoNotRegisterNativeType]
+    [TorveNor.Utilities.DoNotRegisterNativeType]
     public interface IDataProducer
     {
         OutcomeScenarioData[] OutcomeScenarios { get; }

@@ -1,7 +1,6 @@
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.Design.Flow.Debugging;
 using TorveNor.Design.Flow.Service.Debugging.DebugData;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Design.Flow.Service.Execution;

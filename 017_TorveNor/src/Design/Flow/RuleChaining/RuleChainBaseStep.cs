@@ -3,7 +3,6 @@ using TorveNor;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow.Annotations;
 using TorveNor.Design.Flow.CoreSteps;
-using TorveNor.Design.Flow.Debugging;
 using TorveNor.Design.Flow.Interface;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.Service.Debugging;

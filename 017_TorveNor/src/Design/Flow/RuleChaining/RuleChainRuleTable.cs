@@ -13,7 +13,6 @@ using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow;
 using TorveNor.ServiceLayer;
 using TorveNor.Data.ORMapper;
-using Definitions = TorveNor.ServiceLayer.Services.DMN.Model.Definitions;
 
 namespace TorveNor.Design.Flow.RuleChaining
 {

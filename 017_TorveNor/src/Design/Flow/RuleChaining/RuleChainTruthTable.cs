@@ -1,7 +1,6 @@
 using TorveNor.Design.Flow;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Data.ORMapper;
-using TorveNor.Security;
 using TorveNor.Design.Flow.Service;
 
 namespace TorveNor.Design.Flow.RuleChaining

@@ -146,7 +146,7 @@ namespace TorveNor.Design.Flow.RuleExternalData
 
 			List<DataDescription> inputDataDescriptions = new List<DataDescription>();
 			inputDataDescriptions.AddRange(ExternalTruthTableHelper.GetStepsRequiredFields(rule));
-			inputDataDescriptions.AddRange(rule.GetMultipleOutputDataDescriptions());
+			inputDataDescriptions.AddRange(rule.MultipleOutputDataDescriptions);
 
 			// A value of -1 marks an input or output with no matching report column. Such a field
 			// gets a null value in every row.

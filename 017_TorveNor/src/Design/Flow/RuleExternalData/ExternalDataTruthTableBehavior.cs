@@ -199,9 +199,9 @@ namespace TorveNor.Design.Flow.RuleExternalData
                 }
                 
                 // output:
-                for (int i = 0; i < externalTruthTable.GetMultipleOutputDataDescriptions().Length; i++)
+                for (int i = 0; i < externalTruthTable.MultipleOutputDataDescriptions.Length; i++)
                 {
-                    var outputData = externalTruthTable.GetMultipleOutputDataDescriptions()[i];
+                    var outputData = externalTruthTable.MultipleOutputDataDescriptions[i];
                     // Skips the leading step fields so an output can't match a step input with the
                     // same name; this assumes the row keeps step fields first, in the order of
                     // GetRequiredFields.
@@ -293,7 +293,7 @@ namespace TorveNor.Design.Flow.RuleExternalData
 
         private static IEnumerable<DataDescription> GetOutputHeaders(Rule rule)
         {
-            return rule.GetMultipleOutputDataDescriptions().Select(d =>
+            return rule.MultipleOutputDataDescriptions.Select(d =>
             {
                 // Outputs are cloned before renaming, so the rule's own descriptions keep their
                 // names.

@@ -219,7 +219,7 @@ namespace TorveNor.Design.Flow.RuleExternalData
             {
                 resultValue = rule.GetSingleValueIfAllowed(externalData.Data[0].RowData
                     // Filter out "add" columns e.g. 'Result' - it's internal and should not be in the final result.
-                    .Where(x => rule.GetMultipleOutputDataDescriptions().Any(d => object.Equals(d.Name, x.Name))).ToArray());
+                    .Where(x => rule.MultipleOutputDataDescriptions.Any(d => object.Equals(d.Name, x.Name))).ToArray());
                 outputPath = RuleOutputPath.True;
             }
             else if (rule.HasNoMatchOutcome)
@@ -320,7 +320,7 @@ namespace TorveNor.Design.Flow.RuleExternalData
                 {
                     IEnumerable<DataPair> outData = dataResult.RowData
                         // Filter out "add" columns e.g. 'Result' - it's internal and should not be in the final result.
-                        .Where((x) => rule.GetMultipleOutputDataDescriptions().Any((d) => object.Equals(d.Name, x.Name)));
+                        .Where((x) => rule.MultipleOutputDataDescriptions.Any((d) => object.Equals(d.Name, x.Name)));
                     // In composite mode a row whose built value is null is dropped; otherwise
                     // every row adds a result, even one with no output columns.
                     if (rule.CompileCompositeType)
@@ -540,7 +540,7 @@ namespace TorveNor.Design.Flow.RuleExternalData
             rule.HasNoMatchOutcome = externalTruthTable.HasNoMatchOutcome;
             // The dummy step's input mapping is copied so that the new table maps its inputs the
             // way the source does.
-            rule.dummyStep.InputMapping = externalTruthTable.dummyStep.InputMapping;
+            rule.GetDataOverrideStep().InputMapping = externalTruthTable.GetDataOverrideStep().InputMapping;
 
             List<RuleEditStructureList> RuleEditStructureList = ExternalTruthTableHelper.CreateRuleStructure(externalTruthTable, headers);
 

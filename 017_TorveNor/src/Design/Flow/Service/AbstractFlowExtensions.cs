@@ -11,5 +11,13 @@ namespace TorveNor.Design.Flow.Service
         {
             return flow.InputData.ToDisplayText();
         }
+
+        /// <summary>
+        /// True when the flow declares any input data.
+        /// </summary>
+        public static bool HasInputData<T>(this AbstractFlow<T> flow) where T: AbstractFlowStep
+        {
+            return flow.GetDeclaredInputData().Length != 0;
+        }
     }
 }

@@ -336,7 +336,7 @@ namespace TorveNor.Design.Flow.Service {
             // Debug sessions are never cached; the flow is loaded by id each time. Replace strips
             // every occurrence of the suffix, not only the trailing one.
             if (flowSessionId.EndsWith(DEBUG_SESSION_SUFFIX)){
-                AbstractFlow abstractFlow = FlowEngine.LoadFlowByID(flowSessionId.Replace(DEBUG_SESSION_SUFFIX, ""), false, true,true);
+                object abstractFlow = FlowEngine.LoadFlowByID(flowSessionId.Replace(DEBUG_SESSION_SUFFIX, ""), false, true,true);
                 // The cast yields null when the loaded flow is not of FlowType.
                 return abstractFlow as FlowType;
             }

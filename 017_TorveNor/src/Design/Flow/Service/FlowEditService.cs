@@ -19,7 +19,6 @@ using TorveNor.Data.ORMapper;
 using TorveNor.Design.Flow.CoreSteps;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.Flow.Service.StepFactories;
-using TorveNor.Design.Flow.Runtime;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;

@@ -20,6 +20,8 @@ namespace TorveNor.Design.Form.ComponentData
     /// </summary>
     public abstract class BaseCloseButton : ContentBase<object>, ISilverFormDataConsumer, IDataConsumer
     {
+        public object ConsumeDataReturnValue { get; set; }
+
         public void ConsumeData(IDictionary<string, object> data)
         {
             // Only applies a value when the flag is on, the name is set and the key is present; a

@@ -157,7 +157,7 @@ namespace TorveNor.Design.Form.JSBased
 
         private void OnDataAfterEditComplete(IContextProvider sender, ContextProviderEditCompleteEventArgs args)
         {
-            if (args.Result == ContextProviderEditCompleteEventArgs.ResultTypes.Updated 
+            if (args.Result == EditCompleteType.Saved 
                 && sender is DynamicObjectContextProvider)
             {
                 // A null Target clears the pairs; the getter then yields an empty array.

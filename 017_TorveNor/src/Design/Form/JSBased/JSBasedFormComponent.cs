@@ -78,7 +78,7 @@ namespace TorveNor.Design.Form.JSBased
         {
             // Only an OK result stores the edits; any other result leaves the previous mappings
             // unchanged.
-            if(args.Result == ContextProviderResult.OK)
+            if(args.Result == EditCompleteType.Saved)
             {
                 PropertyMappings = (sender as DynamicObjectContextProvider)?.Target?.Data;
             }

@@ -17,7 +17,9 @@ namespace TorveNor.Design.Page.Layouts
         [EnumMember]
         Percent,
         [EnumMember]
-        Auto
+        Auto,
+        [EnumMember]
+        Fixed
     }
 
     [DataContract]
@@ -32,7 +34,9 @@ namespace TorveNor.Design.Page.Layouts
         [EnumMember]
         Cells,
         [EnumMember]
-        Calendar
+        Calendar,
+        [EnumMember]
+        Layout
     }
 
     [DataContract]

@@ -1,5 +1,4 @@
 using NonBreaking = TorveNor.ServiceLayer.Services.ContextData;
-using Decisions = NorbeTix.UI.Utilities;
 
 namespace TorveNor.Design.Properties.Attributes
 {
@@ -30,7 +29,7 @@ namespace TorveNor.Design.Properties.Attributes
 						.Select(s => new UserDefinedColorsEditorFacade
 						{
 							Name = s.Name,
-							Color = (Decisions.DesignerColor)s.OutputValue
+							Color = (NorbeTix.UI.Utilities.DesignerColor)s.OutputValue
 						})
 						.ToArray();
 				}
@@ -76,7 +75,7 @@ namespace TorveNor.Design.Properties.Attributes
 
 		[DataMember]
 		[PropertyClassification(2, "Color", "User Defined Color")]
-		public Decisions.DesignerColor Color { get; set; }
+		public NorbeTix.UI.Utilities.DesignerColor Color { get; set; }
 
 		/// <summary>
 		/// A missing name blocks saving as fatal, while a missing color is only a warning.

@@ -35,7 +35,7 @@ namespace TorveNor.Design.Properties.Help
 
                 var data = new
                 {
-                    VersionId = Version.CurrentVersion.VersionNumber,
+                    VersionId = ZenriVia.VERSION,
                     Key = key,
                     ElementType = elementType,
                     ElementName = elementName,

@@ -54,7 +54,7 @@ namespace TorveNor.Design.Properties.Internal
                     // list and int? when the field can be null.
                     if (data.IsList)
                         nativeType = nativeType.MakeArrayType();
-                    else if (nativeType.IsPrimitiveType() && data.CanBeNull)
+                    else if (DataUtilities.IsPrimitiveType(nativeType) && data.CanBeNull)
                         nativeType = typeof(Nullable<>).MakeGenericType(nativeType);
 
                     this.propertyEditorAttribute = DefaultEditorRegistry.GetEditorForType(nativeType);

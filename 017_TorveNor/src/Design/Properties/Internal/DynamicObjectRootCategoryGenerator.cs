@@ -74,7 +74,7 @@ namespace TorveNor.Design.Properties.Internal
         private void OnChildProviderAfterEditComplete(IContextProvider sender, ContextProviderEditCompleteEventArgs args)
         {
             if (sender == null) return;
-            if (sender is ReflectionContextProvider && this.nativeProviders.ContainsKey(sender.ContextID) && args.Result == EditResult.OK && this.Target != null)
+            if (sender is ReflectionContextProvider && this.nativeProviders.ContainsKey(sender.ContextID) && args.Result == EditCompleteType.Saved && this.Target != null)
             {
                 DataDescription originalDescription = this.nativeProviders[sender.ContextID];
 

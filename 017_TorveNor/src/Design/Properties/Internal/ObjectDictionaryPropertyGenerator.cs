@@ -119,7 +119,7 @@ namespace TorveNor.Design.Properties.Internal
 		public int InsertListValue(int index, String itemType)
 		{
 			var list = CheckListProperty();
-			Type elementType = list.GetType().GetListElementType();
+			Type elementType = ArrayUtilities.GetListElementType(list.GetType());
 
 			object newValue = Activator.CreateInstance(this.type);
 			if (list.GetType().IsArray)
@@ -145,7 +145,7 @@ namespace TorveNor.Design.Properties.Internal
 			if (IsList)
 			{
 				IList list = CheckListProperty();
-				Type elementType = list.GetType().GetListElementType();
+				Type elementType = ArrayUtilities.GetListElementType(list.GetType());
 
 				return Array.CreateInstance(elementType, list.Count - 1);
 			}
@@ -156,7 +156,7 @@ namespace TorveNor.Design.Properties.Internal
 		public void RemoveListValue(int index)
 		{
 			var list = CheckListProperty();
-			Type elementType = list.GetType().GetListElementType();
+			Type elementType = ArrayUtilities.GetListElementType(list.GetType());
 
 			if (list.GetType().IsArray)
 			{

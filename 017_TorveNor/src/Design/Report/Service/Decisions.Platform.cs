@@ -137,7 +137,7 @@ namespace TorveNor.Design.Report.Service{
                 // result is looked up again on the next read.
                 if (string.IsNullOrEmpty(systemFolderID))
                 {
-                    systemFolderID = FolderService.Instance.GetSystemFolderID(UserContextHolder.GetCurrent(), SystemFolder.Components);
+                    systemFolderID = FolderService.Instance.GetSystemFolderID(UserContextHolder.GetCurrent(), TorveNor.ServiceLayer.Services.Folder.SystemFolder.Components);
                 }
 
                 return systemFolderID;

@@ -9,7 +9,6 @@ using TorveNor.Design.Report.Service.FilterFactory;
 using TorveNor.Design.Report.Matrix.IntersectionTemplate;
 using System.ComponentModel;
 using TorveNor.Design.Properties;
-using TorveNor.Security;
 using TorveNor.ServiceLayer.Services.ClientEvents;
 using TorveNor.Utilities.Data;
 using TorveNor.ServiceLayer;
@@ -72,7 +71,7 @@ namespace TorveNor.Design.Report.Service
                 {
                     // Only an Ok result writes the model back through UpdateTemplate. Any other
                     // result leaves the template as it was.
-                    if (args.Result == PropertyEditResult.Ok)
+                    if (args.Result == EditCompleteType.Saved)
                     {
                         model.UpdateTemplate();
                     }

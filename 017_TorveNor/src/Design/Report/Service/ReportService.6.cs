@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using TorveNor.Design.Report.Service.Comunication;
 using TorveNor.Design.Report.Service.Utils;
 using TorveNor.Utilities.Data;
+using TorveNor.Utilities;
 
 namespace TorveNor.Design.Report.Service
 {

@@ -30,6 +30,11 @@ namespace TorveNor.Design.Report.Service
     public partial class ReportService : AuthenticatedService, IReportService
     {
         /// <summary>
+        /// Sub folders holding reports, per folder id, kept while anything else still holds them.
+        /// </summary>
+        private static TorveNor.Utilities.Data.WeakCache<string, Folder.Folder[]> foldersCache = new TorveNor.Utilities.Data.WeakCache<string, Folder.Folder[]>();
+
+        /// <summary>
         /// Removes given filter and filters, which depend on it
         /// </summary>
         /// <param name="userContext"></param>
@@ -504,7 +509,7 @@ namespace TorveNor.Design.Report.Service
                     folderID = DaltaBex.SystemFolderID + @"\" + folder.EntityName;
             }
 
-            FolderInfo[] folderInfos = GetChildFolders(reportContextId, folderID, folderType);
+            FolderInfo[] folderInfos = GetChildFolders(reportContextId, folderID, folderType).ToArray();
 
             foreach (FolderInfo info in folderInfos)
             {

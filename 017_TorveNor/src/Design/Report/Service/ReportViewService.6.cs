@@ -515,7 +515,7 @@ namespace TorveNor.Design.Report.Service
             }
 
             // Output the data
-            DataRow[] dataRows = ReportHelper.GetAllRowsOfDataSource(context) ?? new DataRow[0];
+            DataRow[] dataRows = ReportHelper.GetAllRowsOfDataSource(context)?.ToArray() ?? new DataRow[0];
             foreach (DataRow row in dataRows)
             {
                 DynamicDataRow dynamicDataRow = GetDynamicDataRow(context, columnInfo, row);

@@ -195,7 +195,7 @@ namespace TorveNor.Design.Report.Service
             {
                 // Only data-bound cells whose fields all came back null, and whose behaviour is
                 // not Default, are shifted and hidden here.
-                if (layoutInfo.NullValueBehavior == CellBehavior.Default)
+                if (layoutInfo.NullValueBehavior == CellBehavior.None)
                     continue;
 
                 if (!layoutInfo.UseMergeData)

@@ -2,11 +2,16 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.Organization;
+using TorveNor.ServiceLayer.Services.Portal;
+using TorveNor.ServiceLayer.Services.Session;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
+using TorveNor.Utilities.Notification;
 
 namespace TorveNor.ServiceLayer.Services.Accounts
 {
@@ -174,6 +179,25 @@ namespace TorveNor.ServiceLayer.Services.Accounts
             return Instance.AddNewAccount(userContext, account, null, null);
         }
 
+        /// <summary>
+        /// Adds a self-registered account: stored as the system user, with its address and phone
+        /// number put into the contact info of its home folder.
+        /// </summary>
+        public Account AddNewAccountWithoutUserContext(Account account, Group[] groups, string password, Address address, string phoneNumberString)
+        {
+            AbstractUserContext systemUser = new SystemUserContext();
+            AddNewAccount(systemUser, account, groups, password);
+            if (address != null)
+            {
+                ContactInfoService.Instance.AddAddressToContactInfoInFolder(systemUser, account.HomeFolderID, address);
+            }
+            if (!string.IsNullOrEmpty(phoneNumberString))
+            {
+                ContactInfoService.Instance.AddPhoneToContactInfoInFolder(systemUser, account.HomeFolderID, new Phone { PhoneNumber = phoneNumberString, IsPrimary = true });
+            }
+            return account;
+        }
+
         public string UpdateAccount(AbstractUserContext userContext, Account account)
         {
             orm.Store(account);
@@ -225,6 +249,366 @@ namespace TorveNor.ServiceLayer.Services.Accounts
             string homeFolderId = FolderService.Instance.CreateSubFolder(systemUser, Guid.NewGuid().ToString(), account.EmailAddress, typeof(PersonFolderBehavior).FullName, accountsFolderId);
             account.HomeFolderID = homeFolderId;
             new ORM<Account>().Store(account);
+        }
+
+        #endregion
+
+        #region Login and sessions
+
+        /// <summary>
+        /// Logs the context in: its credentials are checked when its account is read, and a session
+        /// of that account is returned (a new one, unless the context already is a session).
+        /// </summary>
+        public SessionUserContext LoginUser(AbstractUserContext context)
+        {
+            if (context == null)
+            {
+                throw new NullContextException();
+            }
+            string sessionId = SessionService.Instance.GetSessionForUserContext(context, true);
+            if (string.IsNullOrEmpty(sessionId))
+            {
+                throw new InvalidUserAndPasswordException("The user could not be logged in.");
+            }
+            return new SessionUserContext { SessionValue = sessionId };
+        }
+
+        /// <summary>
+        /// Like LoginUser, for a caller at the given address: the address must be allowed for the
+        /// account, and the session remembers it.
+        /// </summary>
+        public SessionUserContext LoginUserWithIP(AbstractUserContext context, string userIPAddress)
+        {
+            if (context == null)
+            {
+                throw new NullContextException();
+            }
+            Account account = context.GetAccount();
+            if (!string.IsNullOrEmpty(userIPAddress) && !IPVerifier.IPAddressIsAllowed(userIPAddress, account))
+            {
+                throw new UserNotAuthorizedException(string.Format("Logins from address '{0}' are not allowed for this account.", userIPAddress));
+            }
+            SessionUserContext session = LoginUser(context);
+            SessionDataStorage sessionData = SessionService.Instance.GetSessionData(session.SessionValue);
+            if (sessionData != null && !string.IsNullOrEmpty(userIPAddress))
+            {
+                sessionData.ForceIP(userIPAddress);
+                new ORM<SessionDataStorage>().Store(sessionData);
+            }
+            return session;
+        }
+
+        /// <summary>
+        /// Throws when the context does not stand for a valid account (or session).
+        /// </summary>
+        public void CheckUserContext(AbstractUserContext context)
+        {
+            if (context == null)
+            {
+                throw new NullContextException();
+            }
+            SessionUserContext sessionContext = context as SessionUserContext;
+            if (sessionContext != null && !SessionService.Instance.IsValid(sessionContext.SessionValue))
+            {
+                throw new InvalidUserSessionException("Invalid Session") { SessionID = sessionContext.SessionValue };
+            }
+            if (context.GetAccount() == null)
+            {
+                throw new InvalidUserSessionException("The user context has no account.");
+            }
+        }
+
+        /// <summary>
+        /// Checks contextToCheck as CheckUserContextWithIpAddressWithoutLogin does, on behalf of the
+        /// calling context, which must itself be valid.
+        /// </summary>
+        public void CheckUserContextWithIpAddress(AbstractUserContext context, AbstractUserContext contextToCheck, string callerIPAddress)
+        {
+            CheckUserContext(context);
+            CheckUserContextWithIpAddressWithoutLogin(callerIPAddress, contextToCheck);
+        }
+
+        /// <summary>
+        /// Throws when the context is not valid, when its account may not be used from the caller's
+        /// address, or when its session is locked to another address.
+        /// </summary>
+        public void CheckUserContextWithIpAddressWithoutLogin(string callerIPAddress, AbstractUserContext contextToCheck)
+        {
+            CheckUserContext(contextToCheck);
+            if (string.IsNullOrEmpty(callerIPAddress))
+            {
+                return;
+            }
+            if (!IPVerifier.IPAddressIsAllowed(callerIPAddress, contextToCheck.GetAccount()))
+            {
+                throw new UserNotAuthorizedException(string.Format("Address '{0}' is not allowed for this account.", callerIPAddress));
+            }
+            SessionUserContext sessionContext = contextToCheck as SessionUserContext;
+            if (sessionContext != null && !IPVerifier.IPAdressIsAllowedForSession(callerIPAddress, sessionContext))
+            {
+                throw new UserNotAuthorizedException(string.Format("The session is not allowed from address '{0}'.", callerIPAddress));
+            }
+        }
+
+        public void Logout(SessionUserContext context)
+        {
+            if (context != null)
+            {
+                LogoutBySessionId(context.SessionValue);
+            }
+        }
+
+        public void LogoutBySessionId(string sessionId)
+        {
+            SessionService.Instance.Logout(sessionId);
+        }
+
+        /// <summary>
+        /// A key for a SecuredUserContext that acts as the account with the given email address (or
+        /// id), valid only on the named instance when one is given.
+        /// </summary>
+        public static string CreateSecuredUserContextKey(string userEmail, string instanceName)
+        {
+            Account account = GetByEmail(userEmail) ?? new ORM<Account>().Fetch(userEmail);
+            if (account == null)
+            {
+                throw new EntityNotFoundException(string.Format("account '{0}' was not found", userEmail)) { EntityTypeName = typeof(Account).FullName, EntityID = userEmail };
+            }
+            return SecuredUserContext.GenerateSecuredUserContextKey(account.AccountID, instanceName);
+        }
+
+        #endregion
+
+        #region Passwords and security questions
+
+        /// <summary>
+        /// True when the password keeps the password rules of the portal settings.
+        /// </summary>
+        public bool IsValidPassword(string password)
+        {
+            PortalSettings settings = ModuleSettingsAccessor<PortalSettings>.GetSettings();
+            if (string.IsNullOrEmpty(password) || password.Length < settings.MinPasswordChars)
+            {
+                return false;
+            }
+            if (settings.IsUpperLowerCase && (!password.Any(char.IsUpper) || !password.Any(char.IsLower)))
+            {
+                return false;
+            }
+            if (settings.IsNumber && !password.Any(char.IsDigit))
+            {
+                return false;
+            }
+            if (settings.IsSymbole && password.All(char.IsLetterOrDigit))
+            {
+                return false;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Sets a new password for the account with the given email address once its current
+        /// password is given.
+        /// </summary>
+        public void ChangeUserPassword(string emailAddress, string oldPassword, string newPassword)
+        {
+            Account account = GetByEmail(emailAddress);
+            if (account == null || !account.CheckPassword(oldPassword))
+            {
+                throw new InvalidUserAndPasswordException("The user name or password is not correct.");
+            }
+            SetPassword(new SystemUserContext(), account.AccountID, newPassword);
+        }
+
+        public string GetSecurityQuestionForAccount(string emailAddress)
+        {
+            Account account = GetByEmail(emailAddress);
+            if (account == null)
+            {
+                throw new LoggedException(string.Format("account '{0}' was not found", emailAddress));
+            }
+            return account.SecurityQuestion;
+        }
+
+        /// <summary>
+        /// True when the answer matches the account's security answer (case and surrounding
+        /// blanks aside).
+        /// </summary>
+        public bool ConfirmSecurityAnswerForAccount(string emailAddress, string securityAnswer)
+        {
+            Account account = GetByEmail(emailAddress);
+            if (account == null || string.IsNullOrEmpty(account.SecurityAnswer) || securityAnswer == null)
+            {
+                return false;
+            }
+            return string.Equals(account.SecurityAnswer.Trim(), securityAnswer.Trim(), StringComparison.OrdinalIgnoreCase);
+        }
+
+        public void CheckSecurityAnswerAndSetPassword(string emailAddress, string securityAnswer, string newPassword)
+        {
+            if (!ConfirmSecurityAnswerForAccount(emailAddress, securityAnswer))
+            {
+                throw new InvalidUserAndPasswordException("The security answer is not correct.");
+            }
+            SetPassword(new SystemUserContext(), GetByEmail(emailAddress).AccountID, newPassword);
+        }
+
+        /// <summary>
+        /// Mails the account a link to the reset password page that carries a new reset token.
+        /// </summary>
+        public void SendResetPasswordLink(string emailAddress)
+        {
+            Account account = GetByEmail(emailAddress);
+            if (account == null)
+            {
+                throw new LoggedException(string.Format("account '{0}' was not found", emailAddress));
+            }
+            ResetPasswordToken token = new ResetPasswordToken
+            {
+                Id = Guid.NewGuid().ToString(),
+                ForEmailAddress = account.EmailAddress,
+                GeneratedToken = Guid.NewGuid().ToString("N"),
+                CreatedOn = DateTime.UtcNow
+            };
+            new ORM<ResetPasswordToken>().Store(token);
+
+            string url = PortalHelper.MakePortalUrl("/Account/ResetPassword?t=" + Uri.EscapeDataString(token.GeneratedToken), Settings.InstanceSettings == null);
+            MailHelper.SendHtmlMail(ModuleSettingsAccessor<PortalSettings>.GetSettings().DefaultEmailAddress, account.EmailAddress, "Reset your password",
+                string.Format("To set a new password, open <a href=\"{0}\">{0}</a>. The link can be used for {1} hours.", url, RESET_PASSWORD_TOKEN_HOURS), null);
+        }
+
+        /// <summary>
+        /// Throws unless the key is a reset token that has not expired.
+        /// </summary>
+        public void AuthenticateResetPasswordTokenKey(string tokenKey)
+        {
+            if (string.IsNullOrEmpty(tokenKey))
+            {
+                throw new LoggedException("The reset password link is not valid.");
+            }
+            ResetPasswordToken token = new ORM<ResetPasswordToken>().Fetch(new FieldWhereCondition(ORMFieldAttribute.GetFieldNameFromPropertyName("GeneratedToken"), QueryMatchType.Equals, tokenKey)).FirstOrDefault();
+            if (token == null || token.CreatedOn.AddHours(RESET_PASSWORD_TOKEN_HOURS) < DateTime.UtcNow)
+            {
+                throw new LoggedException("The reset password link is not valid or has expired.");
+            }
+        }
+
+        private const int RESET_PASSWORD_TOKEN_HOURS = 24;
+
+        #endregion
+
+        #region Confirmation
+
+        /// <summary>
+        /// The code that confirms the account: its id, and a signature of the id with this
+        /// installation's key, both in hex.
+        /// </summary>
+        public static string GetConfirmationCodeForAccount(string accountId)
+        {
+            return EncryptionHelper.ToHexString(Encoding.UTF8.GetBytes(accountId)) + "." + EncryptionHelper.ToHexString(SignConfirmation(accountId));
+        }
+
+        /// <summary>
+        /// The portal url (confirmation page of the portal settings) that confirms the account with
+        /// the given email address.
+        /// </summary>
+        public static string GetConfirmationURLForAccount(string emailAddress)
+        {
+            Account account = GetByEmail(emailAddress);
+            if (account == null)
+            {
+                throw new LoggedException(string.Format("account '{0}' was not found", emailAddress));
+            }
+            string page = ModuleSettingsAccessor<PortalSettings>.GetSettings().ConfirmationPageLocation;
+            return PortalHelper.MakePortalUrl(page + "?id=" + GetConfirmationCodeForAccount(account.AccountID), Settings.InstanceSettings == null);
+        }
+
+        /// <summary>
+        /// The account the code confirms; null when the code is not a valid one.
+        /// </summary>
+        public Account GetAccountByConfirmationCode(string confirmationCode)
+        {
+            if (string.IsNullOrEmpty(confirmationCode))
+            {
+                return null;
+            }
+            string[] parts = confirmationCode.Split('.');
+            if (parts.Length != 2)
+            {
+                return null;
+            }
+            string accountId;
+            byte[] signature;
+            try
+            {
+                accountId = Encoding.UTF8.GetString(EncryptionHelper.FromHexString(parts[0]));
+                signature = EncryptionHelper.FromHexString(parts[1]);
+            }
+            catch (FormatException)
+            {
+                return null;
+            }
+            if (!CryptographicOperations.FixedTimeEquals(signature, SignConfirmation(accountId)))
+            {
+                return null;
+            }
+            return orm.Fetch(accountId);
+        }
+
+        /// <summary>
+        /// Marks the account the code confirms as confirmed; returns its id.
+        /// </summary>
+        public string ConfirmAccount(string confirmationCode)
+        {
+            Account account = GetAccountByConfirmationCode(confirmationCode);
+            if (account == null)
+            {
+                throw new LoggedException("The confirmation code is not valid.");
+            }
+            account.IsConfirmed = true;
+            orm.Store(account);
+            return account.AccountID;
+        }
+
+        /// <summary>
+        /// Mails the account the link that confirms it.
+        /// </summary>
+        public void SendConfirmationEmailToAccount(string emailAddress)
+        {
+            string url = GetConfirmationURLForAccount(emailAddress);
+            MailHelper.SendHtmlMail(ModuleSettingsAccessor<PortalSettings>.GetSettings().DefaultEmailAddress, emailAddress, "Confirm your account",
+                string.Format("To confirm your account, open <a href=\"{0}\">{0}</a>.", url), null);
+        }
+
+        private static byte[] SignConfirmation(string accountId)
+        {
+            byte[] key = EncryptionKeys.Instance.GetKey("AccountConfirmation", SymetricalCryptographyTypes.Aes, 256);
+            using (HMACSHA256 hmac = new HMACSHA256(key))
+            {
+                return hmac.ComputeHash(Encoding.UTF8.GetBytes(accountId));
+            }
+        }
+
+        #endregion
+
+        #region Impersonation
+
+        /// <summary>
+        /// The accounts that allow the caller's account to impersonate them now.
+        /// </summary>
+        public EntityIdentifier[] GetAccountIdsICanImpersonate(AbstractUserContext context)
+        {
+            string myAccountId = context.GetAccount().AccountID;
+            bool anyAllowed = new ORM<AllowedAccountImpersonations>()
+                .Fetch(new FieldWhereCondition("impersonation_from_account_id", QueryMatchType.Equals, myAccountId)).Length > 0;
+            if (!anyAllowed)
+            {
+                return new EntityIdentifier[0];
+            }
+            return orm.Fetch()
+                .Where(a => a.CanBeImpersonatedFrom(myAccountId) == true)
+                .Select(a => new EntityIdentifier { Id = a.AccountID, Name = a.EntityName })
+                .ToArray();
         }
 
         #endregion

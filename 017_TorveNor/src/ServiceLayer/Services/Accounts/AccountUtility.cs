@@ -95,7 +95,7 @@ namespace TorveNor.ServiceLayer.Services.Accounts
             // Designing needs the studio portal, access to the Components folder, and no
             // deployment lock.
             return userContext.StudioPortal &&
-                    FolderSecurityHelper.CanUseFolder(SystemFolder.Components) &&
+                    FolderSecurityHelper.CanUseFolder(Folder.SystemFolder.Components) &&
                     !Settings.GetSettings().DeploymentLockEnabled;
         }
 

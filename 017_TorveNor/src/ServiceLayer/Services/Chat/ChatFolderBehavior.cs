@@ -179,7 +179,7 @@ namespace TorveNor.ServiceLayer.Services.Chat
                     tempActions.Add(ba);
                 }
             }
-            ChatService chatService = ChatService.Instance;
+            IChatService chatService = ChatService.Instance;
 
             // Closing a chat removes posting, inviting and closing, but moving the summary and
             // deleting stay available.

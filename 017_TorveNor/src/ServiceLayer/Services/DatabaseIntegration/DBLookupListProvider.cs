@@ -204,7 +204,7 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration
                 return null;
             }
 
-            var ssEditor = new SqlQueryWithParams(def.Query);
+            var ssEditor = new SqlQueryWithParams(def.Query, new CommandParam[0]);
             // The query text is used as is, so the cap is applied through MaxResultSetSize instead
             // of a Top clause.
             ssEditor.MaxResultSetSize = TorveNor.Design.DesignerSettings.Instance.MaxLookupListSize;

@@ -48,7 +48,7 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration
         
         internal void CreateConstant()
         {
-            Folder.Folder folder = GetEntity();
+            Folder.Folder folder = GetEntity<Folder.Folder>();
             if (folder == null)
             {
                 // It's very possible the entity hasn't been saved yet.
@@ -139,9 +139,9 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration
                 } else {
                     // Checked before IsEncrypted, so a plain value that was cached as a key is
                     // returned as that cached mapping.
-                    if (DECRYPTED_CONN_STR_CACHE.Exists(connectionString))
+                    if (DECRYPTED_CONN_STR_CACHE.TryGetValue(connectionString, out string decrypted))
                     {
-                        return DECRYPTED_CONN_STR_CACHE[connectionString];
+                        return decrypted;
                     }
                     if (Settings.IsEncrypted(connectionString))
                     {

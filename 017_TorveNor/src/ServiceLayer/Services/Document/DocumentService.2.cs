@@ -47,6 +47,87 @@ namespace TorveNor.ServiceLayer.Services.Document
             return document.DocumentID;
         }
 
+        /// <summary>
+        /// Stores the given document in its folder with the given contents; returns its id.
+        /// </summary>
+        public string AddDocumentInFolder(AbstractUserContext userContext, Document d, FileData data)
+        {
+            if (d == null)
+            {
+                throw new ArgumentNullException("d");
+            }
+            if (data != null)
+            {
+                d.Data = CreateStorage(data);
+                if (string.IsNullOrEmpty(d.DocumentType))
+                {
+                    d.DocumentType = data.FileType;
+                }
+                if (string.IsNullOrEmpty(d.EntityName))
+                {
+                    d.EntityName = data.FileName;
+                }
+            }
+            orm.Store(d);
+            return d.DocumentID;
+        }
+
+        public Document GetDocument(AbstractUserContext userContext, string documentID)
+        {
+            return orm.Fetch(documentID);
+        }
+
+        /// <summary>
+        /// The current documents of a folder; archived versions are left out.
+        /// </summary>
+        public Document[] GetDocumentsByFolderId(AbstractUserContext userContext, string folderId)
+        {
+            return orm.Fetch(new WhereCondition[] { new FieldWhereCondition("entity_folder_id", QueryMatchType.Equals, folderId) { FieldConverter = new KeyFieldConverter() } })
+                .Where(d => d.DocumentReferenceID == null)
+                .ToArray();
+        }
+
+        /// <summary>
+        /// Name, size and times of the document's file.
+        /// </summary>
+        public FileInfoData GetDocumentFileInfo(AbstractUserContext userContext, string documentID)
+        {
+            Document document = GetDocumentOrThrow(documentID);
+            return new FileInfoData(document.DocumentFileName ?? document.EntityName ?? string.Empty)
+            {
+                Length = document.DocumentSize,
+                CreationTime = document.CreatedOnDate,
+                LastWriteTime = document.ModifiedDate
+            };
+        }
+
+        /// <summary>
+        /// Like GetDocumentData, for callers without a user: only documents marked public.
+        /// </summary>
+        public FileData GetPublicDocumentData(string documentId)
+        {
+            return GetPublicDocumentOrThrow(documentId).Data?.GetFileData();
+        }
+
+        /// <summary>
+        /// Like GetDocumentFileInfo, for callers without a user: only documents marked public.
+        /// </summary>
+        public FileInfoData GetPublicDocumentFileInfo(string documentId)
+        {
+            GetPublicDocumentOrThrow(documentId);
+            return GetDocumentFileInfo(new SystemUserContext(), documentId);
+        }
+
+        private Document GetPublicDocumentOrThrow(string documentId)
+        {
+            Document document = GetDocumentOrThrow(documentId);
+            if (!document.IsPublic)
+            {
+                throw new UserNotAuthorizedException(string.Format("document '{0}' is not public", documentId));
+            }
+            return document;
+        }
+
         public void DeleteDocument(AbstractUserContext userContext, string documentID)
         {
             Delete(userContext, documentID);

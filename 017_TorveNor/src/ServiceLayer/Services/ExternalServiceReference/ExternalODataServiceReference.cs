@@ -302,7 +302,7 @@ namespace TorveNor.ServiceLayer.Services.ExternalServiceReference
                 // The cached assembly for this path is unloaded before the new one is generated,
                 // and the type cache is cleared first so no stale types stay reachable from it.
                 // Cache entries are keyed by GeneratedAssemblyPath.
-                TypeUtilities.UnLoadAssembly(ODataUtility.ODataAssemblyCache[GeneratedAssemblyPath]);
+                AssemblyHandling.UnLoadAssembly(ODataUtility.ODataAssemblyCache[GeneratedAssemblyPath]);
             }
 
             log.Debug("Generating assembly for " + EntityName);
@@ -318,7 +318,7 @@ namespace TorveNor.ServiceLayer.Services.ExternalServiceReference
             if (ODataUtility.ODataAssemblyCache.ContainsKey(GeneratedAssemblyPath))
             {
                 ODataUtility.ClearTypeCacheInLib();
-                TypeUtilities.UnLoadAssembly(ODataUtility.ODataAssemblyCache[GeneratedAssemblyPath]);
+                AssemblyHandling.UnLoadAssembly(ODataUtility.ODataAssemblyCache[GeneratedAssemblyPath]);
             }
 
             log.Debug("Writing assembly for " + EntityName);
@@ -379,7 +379,7 @@ namespace TorveNor.ServiceLayer.Services.ExternalServiceReference
                 {
                     AssemblyHandling.UnLoadAssembly(assemblyToUnload);
                 }
-                AssemblyDeployer.MoveAssembly(GeneratedAssemblyPath);
+                AssemblyHandling.MoveFile(GeneratedAssemblyPath);
             }
         }
 

@@ -3,7 +3,6 @@ using TorveNor.Data;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.Design.Flow.Mapping.ExternalServiceReference;
 using TorveNor.Design.Flow.Mapping.OutputImpl;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;

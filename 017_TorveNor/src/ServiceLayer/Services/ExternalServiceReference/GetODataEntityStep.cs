@@ -224,7 +224,7 @@ namespace TorveNor.ServiceLayer.Services.ExternalServiceReference {
             // the request.
             object entity = queryOrEntity.GetType().GetMethod("GetValue").Invoke(queryOrEntity, null);
             string outputDataName = this.isSingleton ? this.EntitySetName : entityType.Name;
-            return new ResultData("Success", new DataPair(outputDataName, entity));
+            return new ResultData("Success", new DataPair[] { new DataPair(outputDataName, entity) });
         }
 
         public ValidationIssue[] GetValidationIssues() {

@@ -16,7 +16,7 @@ namespace TorveNor.ServiceLayer.Services.ExternalServiceReference
     /// <summary>
     /// Generic class to represent a service component.
     /// </summary>
-    [ORMEntity(fullyQualifiedTableName: "net_tcp_service_binding", OldName = "net_tcp_service_binding_definition")]
+    [ORMEntity("net_tcp_service_binding", OldName = "net_tcp_service_binding_definition")]
     [DataContract]
     [Writable]
     public class NetTcpServiceBindingDefinition : ServiceBindingDefinition, IDataAccessorSetFast

@@ -108,7 +108,7 @@ namespace TorveNor.ServiceLayer.Services.ExternalServiceReference
             // The old assembly is unloaded only when more than one loaded assembly shares its full
             // name, meaning the new copy now takes its place.
             if (oldAssembly != null && TypeUtilities.GetAssemblies().Where(a => a.FullName == oldAssembly.FullName).ToArray().Length > 1)
-                TypeUtilities.UnLoadAssembly(oldAssembly);
+                AssemblyHandling.UnLoadAssembly(oldAssembly);
 
             var contractAssembly = parser.Assembly;
             // The cache keys on the install path, so later lookups for this path get the new

@@ -249,7 +249,7 @@ namespace TorveNor.ServiceLayer.Services.ExternalServiceReference
             // full name, that is, after the new one with the same identity has been loaded.
             if (oldAssembly != null && TypeUtilities.GetAssemblies().Where(a=>a.FullName == oldAssembly.FullName).ToArray().Count() > 1)
             {
-                TypeUtilities.UnLoadAssembly(oldAssembly);
+                AssemblyHandling.UnLoadAssembly(oldAssembly);
             }
             var assembly = parser.Assembly;
             ExternalServiceReferenceService.ExternalServiceReferencesCache[installTo] = assembly;

@@ -14,7 +14,7 @@ namespace TorveNor.ServiceLayer.Services.ExternalServiceReference
     /// <summary>
     /// Generic class to represent a service component.
     /// </summary>
-    [ORMEntity(fullyQualifiedTableName: "wshttp_service_binding", OldName = "wshttp_service_binding_definition")]
+    [ORMEntity("wshttp_service_binding", OldName = "wshttp_service_binding_definition")]
     [DataContract]
     [Writable]
     public class WSHttpServiceBindingDefinition : ServiceBindingDefinition, IDataAccessorSetFast

@@ -88,6 +88,14 @@ namespace TorveNor.ServiceLayer.Services.Folder
         }
 
         /// <summary>
+        /// A new folder with the given behavior.
+        /// </summary>
+        public Folder(string name, string parentFolderId, IFolderBehavior behavior) : this(null, name, parentFolderId)
+        {
+            this.folderBehaviorType = behavior == null ? null : behavior.GetType().FullName;
+        }
+
+        /// <summary>
         /// An empty or null id is replaced by a new sequential id.
         /// </summary>
         public Folder(string folderId, string name, string parentFolderId) : this()

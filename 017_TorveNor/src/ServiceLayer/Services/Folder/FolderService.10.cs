@@ -38,7 +38,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
             }
 
             //check permission
-            this.EnsureUserContextPermissions(userContext, folderid, FolderPermission.CanUse);
+            EnsureUserContextPermissions(userContext, folderid, FolderPermission.CanUse);
             EntitySearchReturn searchResult = new EntitySearchReturn();
 
             OrWhereSet orWhereTypes = new OrWhereSet();
@@ -259,7 +259,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
             }
 
             //check permission
-            this.EnsureUserContextPermissions(userContext, folderId, FolderPermission.CanView);
+            EnsureUserContextPermissions(userContext, folderId, FolderPermission.CanView);
             Account account = userContext.GetAccount();
             if (account == null)
             {

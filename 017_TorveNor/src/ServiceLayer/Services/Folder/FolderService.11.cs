@@ -1,5 +1,5 @@
 using TorveNor.Data.ORMapper;
-using TorveNor.Data.Caching.LocalCaches;
+using static TorveNor.Data.Caching.LocalCaches;
 using TorveNor.Data.Messaging;
 using TorveNor.Design;
 using TorveNor.Design.Flow.Service.Execution;
@@ -868,7 +868,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
                 );
             }
 
-            Group group = (Group)folderOrm.Fetch(typeof(Group), groupId, false, false);
+            Accounts.Group group = (Accounts.Group)folderOrm.Fetch(typeof(Accounts.Group), groupId, false, false);
             if (group == null)
             {
                 throw new GroupNotFoundException(
@@ -966,7 +966,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
             }
 
             // The group must exist, otherwise a group-not-found error is raised.
-            Group group = (Group)folderOrm.Fetch(typeof(Group), groupId, false, false);
+            Accounts.Group group = (Accounts.Group)folderOrm.Fetch(typeof(Accounts.Group), groupId, false, false);
             if (group == null)
             {
                 throw new GroupNotFoundException(

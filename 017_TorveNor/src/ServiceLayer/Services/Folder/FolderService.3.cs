@@ -92,7 +92,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
             // sub-folders or as root folders.
             if (Settings.GetSettings().GetServerType() == ServerType.Repository)
                 filteredActionList = filteredActionList.Where(r => !(r is CreateFolderAction createFolder && createFolder.BehaviorType == typeof(DesignerProjectFolder))
-                    && !(r is CreateRootFolderAction createRootFolder && createRootFolder.BehaviorType == typeof(DesignerProjectFolder)));
+                    && !(r is CreateRootFolderAction createRootFolder && createRootFolder.BehaviorType == typeof(DesignerProjectFolder))).ToList();
 
             // Set Unique Action Headers
             foreach (var action in filteredActionList)

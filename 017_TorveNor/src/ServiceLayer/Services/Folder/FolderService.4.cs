@@ -236,7 +236,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
                 throw ex;
             }
 
-            this.EnsureUserContextPermissions(userContext, parentFolderId, FolderPermission.CanAdd);
+            EnsureUserContextPermissions(userContext, parentFolderId, FolderPermission.CanAdd);
 
             Folder folder = new Folder(folderId, name, parentFolderId);
 
@@ -550,7 +550,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
             Account account;
             try
             {
-                account = folderOrm.Fetch<Account>(accountId);
+                account = (Account)folderOrm.Fetch(typeof(Account), accountId);
             }
             catch (Exception ex)
             {
@@ -569,7 +569,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
 
             try
             {
-                folderAccessRight = folderOrm.Fetch<AccountFolderAccessRight>(recordID);
+                folderAccessRight = (AccountFolderAccessRight)folderOrm.Fetch(typeof(AccountFolderAccessRight), recordID);
             }
             catch (Exception ex)
             {
@@ -693,7 +693,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
             Group group;
             try
             {
-                group = folderOrm.Fetch<Group>(groupId);
+                group = (Group)folderOrm.Fetch(typeof(Group), groupId);
             }
             catch (Exception ex)
             {
@@ -712,7 +712,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
 
             try
             {
-                folderAccessRight = folderOrm.Fetch<GroupFolderAccessRight>(recordID);
+                folderAccessRight = (GroupFolderAccessRight)folderOrm.Fetch(typeof(GroupFolderAccessRight), recordID);
             }
             catch (Exception ex)
             {
@@ -859,7 +859,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
             AccountFolderAccessRight folderAccessRight;
             try
             {
-                folderAccessRight = folderOrm.Fetch<AccountFolderAccessRight>(recordID);
+                folderAccessRight = (AccountFolderAccessRight)folderOrm.Fetch(typeof(AccountFolderAccessRight), recordID);
             }
             catch(Exception ex)
             {

@@ -5,7 +5,7 @@ using System.Linq;
 using System.Security.Cryptography;
 
 using TorveNor.Data;
-using TorveNor.Data.Caching.LocalCaches;
+using static TorveNor.Data.Caching.LocalCaches;
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Actions;

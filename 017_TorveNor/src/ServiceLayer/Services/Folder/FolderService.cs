@@ -368,7 +368,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
 
             log.Debug("getting subfolders for folder '{0}' and account '{1}'", id, account.AccountID);
 
-            return this.folderOrm.Fetch(new ExecuteStoredProcedureWithReturn(
+            return folderOrm.Fetch(new ExecuteStoredProcedureWithReturn(
                 SP_GET_SUB_FOLDERS_FOR_ACCOUNT, new ProcedureParam[]
                 {
                     new ProcedureParam(SP_PARAM_USER_ID_TO_FIND, account.AccountID),
@@ -441,7 +441,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
                 };
             }
 
-            Folder[] foldersLocal = this.folderOrm.Fetch(new ExecuteStoredProcedureWithReturn(
+            Folder[] foldersLocal = folderOrm.Fetch(new ExecuteStoredProcedureWithReturn(
                FolderService.SP_GET_SUB_FOLDERS_FOR_TREE,
                new ProcedureParam[]
                {
@@ -495,14 +495,14 @@ namespace TorveNor.ServiceLayer.Services.Folder
         {
             var folder = this.GetByID(userContext, folderId);
             if (folder == null) 
-                throw new TorveNor.Utilities.LoggedException("Folder Not Found");
+                throw new TorveNor.LoggedException("Folder Not Found");
             return FolderUtilities.ShowFolderInSession(folder);
         }
 
         public EntityHeaderData[] GetAllEntities(AbstractUserContext userContext, string id)
         {
             //- make sure the user has 'CanUse' permissions to the folder
-            this.EnsureUserContextPermissions(userContext, id, FolderPermission.CanUse);
+            EnsureUserContextPermissions(userContext, id, FolderPermission.CanUse);
 
             Account account = userContext.GetAccount();
             if (account == null)
@@ -550,7 +550,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
             var visibleSubFoldersIds = new System.Collections.Generic.HashSet<string>();
 
             log.Debug("getting visible subfolders ids");
-            Array.ForEach(this.folderOrm.Fetch(new ExecuteStoredProcedureWithReturn(
+            Array.ForEach(folderOrm.Fetch(new ExecuteStoredProcedureWithReturn(
                 SP_GET_SUB_FOLDERS_FOR_ACCOUNT, new ProcedureParam[]
                 {
                     new ProcedureParam(SP_PARAM_USER_ID_TO_FIND, account.AccountID),

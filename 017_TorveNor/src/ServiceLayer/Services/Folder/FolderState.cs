@@ -18,7 +18,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
 {
     [DataContract]
     [ORMEntity]
-    public class FolderState : TorveNor.ServiceLayer.Services.Folder.AbstractFolderEntity, INeverIndex, System.IComparable
+    public class FolderState : TorveNor.ServiceLayer.AbstractFolderEntity, INeverIndex, System.IComparable
     {
         [ORMPrimaryKeyField]
         string folderStateId;

@@ -8,7 +8,6 @@ using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.Utilities.Logging;
 using TorveNor.Design.ConfigurationStorage;
-using TorveNor.Utilities.Storage;
 
 namespace TorveNor.ServiceLayer.Services.PeerCache
 {

@@ -10,7 +10,6 @@ using TorveNor.ServiceLayer.Utilities;
 using System.ComponentModel;
 using System.ServiceModel;
 using System.Runtime.Serialization;
-using TorveNor.Utilities.Storage;
 
 namespace TorveNor.ServiceLayer.Services.Portal
 {

@@ -91,7 +91,7 @@ namespace TorveNor.ServiceLayer.Services.ScheduledJob
         public override BaseActionType[] GetActions(AbstractUserContext userContext, EntityActionType[] types)
         {
             List<BaseActionType> list = base.GetActions(userContext, types).ToList();
-            list.Add(new EditEntityAction(GetType(), nameof(Edit), null));
+            list.Add(new EditEntityAction(GetType(), "Edit", null));
             return list.ToArray();
         }
 

@@ -88,7 +88,7 @@ namespace TorveNor.ServiceLayer.Services.SearchFilters
         private WhereCondition[] GetWhereConditions(string tableName)
         {
             if (string.IsNullOrEmpty(BehaviorTypeName))
-                return EmptyArray<WhereCondition>.Instance;
+                return Array.Empty<WhereCondition>();
 
             FieldWhereCondition behaviorQuery = new FieldWhereCondition(String.Format("{0}.folder_behavior_type", tableName), QueryMatchType.Equals, BehaviorTypeName);
             return new WhereCondition[] { behaviorQuery };
@@ -165,7 +165,7 @@ namespace TorveNor.ServiceLayer.Services.SearchFilters
         private WhereCondition[] GetWhereConditions(string tableName)
         {
             if (BehaviorTypeNames == null || BehaviorTypeNames.Length == 0)
-                return EmptyArray<WhereCondition>.Instance;
+                return Array.Empty<WhereCondition>();
 
             FieldInListCondition behaviorQuery = new FieldInListCondition(String.Format("{0}.folder_behavior_type", tableName));
             // All names go into one IN list, which gives an OR across behavior types inside a

@@ -60,7 +60,7 @@ namespace TorveNor.ServiceLayer.Services.SearchFilters
         /// </summary>
         public override WhereCondition[] GetConditions(CompositeSelectStatement statement)
         {
-            return EmptyArray<WhereCondition>.Instance;
+            return System.Array.Empty<WhereCondition>();
         }
     }
 

@@ -60,7 +60,7 @@ namespace TorveNor.ServiceLayer.Services.Statistics
                 table = new DataTable();
             }
             
-            table.Columns.AddRange(this.GetColumnsFromReportFields(this.ReportFields));
+            table.Columns.AddRange(GetColumnsFromReportFields(this.ReportFields));
 
             // Instances that are not in Started status are skipped.
             foreach (ServerInstance s in ServerInstanceService.Instance.GetAll(UserContextHolder.GetCurrent()).Where(s => s.Status == InstanceStatus.Started).ToArray())

@@ -12,7 +12,6 @@ using TorveNor.ServiceLayer.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TorveNor.Security;
 using TorveNor.Data.ORMapper;
 
 namespace TorveNor.Utilities.CodeGeneration.FlowSteps

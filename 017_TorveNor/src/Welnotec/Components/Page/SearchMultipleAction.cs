@@ -1,3 +1,4 @@
+using TorveNor;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Properties;
 using System.ComponentModel;

@@ -64,6 +64,24 @@ namespace TorveNor.Design.Flow.Mapping
         {
         }
 
+        /// <summary>
+        /// Takes values first and then adds each pair of additionalValues whose name is not already
+        /// held, so values win over additionalValues of the same name.
+        /// </summary>
+        public FlowStateData(DataPair[] values, DataPair[] additionalValues) : base(values)
+        {
+            if (additionalValues != null)
+            {
+                foreach (var item in additionalValues)
+                {
+                    if (item != null && !this.ContainsKey(item.Name))
+                    {
+                        this[item.Name] = item.OutputValue;
+                    }
+                }
+            }
+        }
+
         public FlowStateData(params KeyValuePair<string, object>[] values) : base(values)
         {
         }

@@ -44,6 +44,22 @@ namespace TorveNor.Design.Page.Layouts
 		
 		[DataMember]
 		public ExportDimension Height { get; set; }
+
+		/// <summary>
+		/// Writes the element into an HTML export; null for elements that have no HTML form.
+		/// </summary>
+		public virtual IHtmlRenderer HtmlRenderer
+		{
+			get { return null; }
+		}
+
+		/// <summary>
+		/// Draws the element into a PDF export; null for elements that have no PDF form.
+		/// </summary>
+		public virtual IPDFRenderer PDFRenderer
+		{
+			get { return null; }
+		}
 	}
 
 }

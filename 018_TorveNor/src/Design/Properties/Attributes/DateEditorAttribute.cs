@@ -12,6 +12,11 @@ namespace TorveNor.Design.Properties.Attributes
     [RuntimeSelectablePropertyEditor]
     public class DateEditorAttribute : PropertyEditorDataProviderAttribute, IRuntimeSelectablePropertyEditor
     {
+        /// <summary>
+        /// Name of the portal (MVC) editor view.
+        /// </summary>
+        public const string EDITOR_NAME = "DateEditor";
+
         public DateEditorAttribute() : base("Silverdark.Editors.DatePickerEditor,Silverdark.Editors, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null", "DateEditor"){ }
 
         public override Type TypeOverride

@@ -8,6 +8,9 @@ using TorveNor.Design.Flow.Mapping.InputImpl;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
+using TorveNor.ServiceLayer.Services.Image;
+using TorveNor.ServiceLayer.Services.Theme;
+using NorbeTix.UI.Utilities;
 
 namespace TorveNor.Design.Flow.CoreSteps
 {
@@ -174,10 +177,10 @@ namespace TorveNor.Design.Flow.CoreSteps
                 // With runtime selection the target can differ on each run, so the answer is
                 // worked out every time and not cached.
                 if (AllowRuntimeSelection)
-                    return FlowEngine.GetFlow(flowID).CanClearIfSubFlow() == false || this.FlowStep.CacheType != CacheType.None;
+                    return FlowEngine.GetFlow(flowID).CanClearIfSubFlow() == false || this.FlowStep.CacheType != CachingType.None;
                 else
                 {
-                    this.keepData = FlowEngine.GetFlow(flowID).CanClearIfSubFlow() == false || this.FlowStep.CacheType != CacheType.None;
+                    this.keepData = FlowEngine.GetFlow(flowID).CanClearIfSubFlow() == false || this.FlowStep.CacheType != CachingType.None;
                     return this.keepData.Value;
                 }
             }
@@ -191,5 +194,35 @@ namespace TorveNor.Design.Flow.CoreSteps
             return this.AllowRuntimeSelection == false;
         }
         #endregion
+
+        /// <summary>
+        /// The shape of steps that run another flow: a Flow shape, 86 wide by 110 high, black
+        /// border on a white fill, showing the flow image only when hasImage is true.
+        /// </summary>
+        public static FlowStepShapeSettings CreateFlowShape(bool hasImage)
+        {
+            return new FlowStepShapeSettings()
+            {
+                HasImage = hasImage,
+                ShapeType = FlowStepShapeType.Flow,
+                Image = new ImageInfo() { ImageId = "flow step images|flow.svg", ImageType = ImageInfoType.StoredImage },
+                ShapeSettings = new FlowStepCustomShapeSettings
+                {
+                    BorderColor = new DesignerColor()
+                    {
+                        Type = ThemeGradientType.SolidColor,
+                        ColorName = "black"
+                    },
+                    BackgroundColor = new DesignerColor()
+                    {
+                        Type = ThemeGradientType.SolidColor,
+                        ColorName = "white"
+                    },
+                    BorderWidth = 1
+                },
+                Width = 86,
+                Height = 110
+            };
+        }
     }
 }

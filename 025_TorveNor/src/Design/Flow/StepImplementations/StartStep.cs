@@ -130,7 +130,7 @@ namespace TorveNor.Design.Flow.StepImplementations
 
             foreach (var issue in flowStepValidationIssues)
             {
-                if (issue.Reason != NAME_VALIDATION_REASON && issue.Reason != NO_INPUT_VALIDATION_REASON)
+                if (issue.Reason != AbstractFlowStep.NAME_VALIDATION_REASON && issue.Reason != AbstractFlowStep.NO_INPUT_VALIDATION_REASON)
                 {
                     issues.Add(issue);
                 }

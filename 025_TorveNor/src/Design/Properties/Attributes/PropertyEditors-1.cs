@@ -8,6 +8,11 @@ namespace TorveNor.Design.Properties.Attributes
     [RuntimeSelectablePropertyEditor]
     public class DateTimeEditorAttribute : PropertyEditorDataProviderAttribute, IRuntimeSelectablePropertyEditor
     {
+        /// <summary>
+        /// Name of the portal (MVC) editor view.
+        /// </summary>
+        public const string EDITOR_NAME = "DateAndTimeEditor";
+
         public DateTimeEditorAttribute()
             : base(
                 "Silverdark.Editors.DateAndTimeEditor,Silverdark.Editors, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null",

@@ -1,6 +1,5 @@
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Form;
-using TorveNor.Design.Form.Validation;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using System.Runtime.Serialization;

@@ -14,7 +14,6 @@ namespace TorveNor.ServiceLayer.Services.ServiceManagement
     using TorveNor.Design.Form;
     using TorveNor.Data.ORMapper;
     using TorveNor.Data.Messaging;
-    using TorveNor.Security;
     using TorveNor.ServiceLayer.Actions.Common;
     using TorveNor.Design.ConfigurationStorage;
     using TorveNor.Design.ConfigurationStorage.Attributes;

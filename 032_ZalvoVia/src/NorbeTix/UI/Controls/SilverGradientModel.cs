@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows;
-using System.Windows.Controls;
 using NorbeTix.UI.Utilities;
 
 namespace NorbeTix.UI.Controls

@@ -282,9 +282,9 @@ namespace NorbeTix.UI.Forms {
 		/// </summary>
 		private FormVisibilityRuleType behavior = FormVisibilityRuleType.EnableDisable;
 
-		private FormEnableDisableBehavior enableDisableBehavior = FormEnableDisableBehavior.EnableWhenRuleMet;
+		private FormEnableDisableBehavior enableDisableBehavior = FormEnableDisableBehavior.DisableIfFalse;
 
-		private FormHideShowBehavior hideShowBehavior = FormHideShowBehavior.HideWhenRuleMet;
+		private FormHideShowBehavior hideShowBehavior = FormHideShowBehavior.HideIfTrue;
 
 		private string id = Guid.NewGuid().ToString();
 
@@ -331,7 +331,7 @@ namespace NorbeTix.UI.Forms {
 		/// switching the type keeps the values of the other fields.
 		/// </summary>
 		[PropertyClassification( "Control To Focus", 2 )]
-		[PropertyHiddenByValue( "TriggerType", TriggerType.FocusControl )]
+		[PropertyHiddenByValue( "TriggerType", TriggerType.GoToControl )]
 		[SelectStringEditor("AllControls", ReadOnly=true)]
 		public string ControlToFocus {
 			get { return this.controlToFocus; }
@@ -340,7 +340,7 @@ namespace NorbeTix.UI.Forms {
 
 
 		[PropertyClassification("Control To Trigger",2)]
-		[PropertyHiddenByValue("TriggerType", TriggerType.TriggerControl)]
+		[PropertyHiddenByValue("TriggerType", TriggerType.TriggerAction)]
 		[SelectStringEditor("TrigerableControls", ReadOnly = true)]
 		public string ControlToTrigger {
 			get { return controlToTrigger; }
@@ -351,7 +351,7 @@ namespace NorbeTix.UI.Forms {
 		/// The second argument is the text shown when DataFlows has no entries.
 		/// </summary>
 		[PropertyClassification("Data Flows",2)]
-		[PropertyHiddenByValue( "TriggerType", TriggerType.ProcessDataFlows )]
+		[PropertyHiddenByValue( "TriggerType", TriggerType.RunDataFlow )]
 		[CheckboxListEditor("DataFlows","no dataflow on surface")]
 		public string[] SelectedDataFlows {
 			get { return this.selectedDataFlows; }
@@ -359,7 +359,7 @@ namespace NorbeTix.UI.Forms {
 		}
 		
 		[PropertyClassification( "Validation Rules" ,2)]
-		[PropertyHiddenByValue( "TriggerType", TriggerType.Validate )]
+		[PropertyHiddenByValue( "TriggerType", TriggerType.RunValidation )]
 		[CheckboxListEditor("ValidationRules","no Validation Rules on surface")]
 		public string[] SelectedValidationRules {
 			get { return this.selectedValidationRules; }

@@ -22,7 +22,7 @@ namespace NorbeTix.UI.Forms
                 paths = paths.Where(o => (!string.IsNullOrWhiteSpace(o))).ToArray();
             
             if(paths == null || paths.Length == 0)
-                return new ValidationIssue[] { new ValidationIssue(owningObject, TranslationHelper.GetTranslation("No outcome path specified."), string.Empty, BreakLevel.Fatal) };
+                return new ValidationIssue[] { new ValidationIssue(owningObject, TranslationServiceHelper.GetMyTranslatedText("No outcome path specified."), string.Empty, BreakLevel.Fatal) };
             return new ValidationIssue[0];
         }
     }

@@ -186,6 +186,14 @@ namespace NorbeTix.UI.Forms
         public string OriginalComponentId { get;set; }
 
         /// <summary>
+        /// Gives the component a new id, as a copy placed on a form needs one of its own.
+        /// </summary>
+        public virtual void ResetComponentId()
+        {
+            this.ComponentId = Guid.NewGuid().ToString();
+        }
+
+        /// <summary>
         /// The index same-level tab controlls.
         /// When the form submits the contained controls it will
         /// do so based on this.
@@ -321,7 +329,7 @@ namespace NorbeTix.UI.Forms
         /// </summary>
         [PropertyClassification(0, "Set Min Size", "Size and Tabs", "Minimum")]
         [WritableValue]
-        public bool SetMinSize
+        public virtual bool SetMinSize
         {
             get => setMinSize;
             set
@@ -355,7 +363,7 @@ namespace NorbeTix.UI.Forms
         /// </summary>
         [PropertyClassification(0, "Set Max Size", "Size and Tabs", "Maximum")]
         [WritableValue]
-        public bool SetMaxSize
+        public virtual bool SetMaxSize
         {
             get => setMaxSize;
             set
@@ -703,6 +711,29 @@ namespace NorbeTix.UI.Forms
         [PropertyHidden]
         public virtual bool CanBeInitiallyEnabled { get { return true; } }
 
+        /// <summary>
+        /// Shows or hides and enables or disables the component as it starts on the form: from the
+        /// constant set in the designer, or from the form data named for it. Form data that does
+        /// not hold the named value leaves the state as it is.
+        /// </summary>
+        public virtual void SetInitiallyVisibleEnable(FormDataDictionary data)
+        {
+            if (this.CanBeInitiallyVisible)
+            {
+                if (this.InitiallyVisibleSource == SilverFormComponentInitialSource.Constant)
+                    this.IsComponentVisible = this.InitiallyVisible;
+                else if (!string.IsNullOrEmpty(this.InitiallyVisibleData) && data != null && data.ContainsKey(this.InitiallyVisibleData) && data[this.InitiallyVisibleData] != null)
+                    this.IsComponentVisible = Convert.ToBoolean(data[this.InitiallyVisibleData]);
+            }
+            if (this.CanBeInitiallyEnabled)
+            {
+                if (this.InitiallyEnabledSource == SilverFormComponentInitialSource.Constant)
+                    this.IsEnabled = this.InitiallyEnabled;
+                else if (!string.IsNullOrEmpty(this.InitiallyEnabledData) && data != null && data.ContainsKey(this.InitiallyEnabledData) && data[this.InitiallyEnabledData] != null)
+                    this.IsEnabled = Convert.ToBoolean(data[this.InitiallyEnabledData]);
+            }
+        }
+
         [PropertyHidden]
         [ClientOption, WritableValue]
         public bool IsViewOnlyMode { get; set; }
@@ -760,7 +791,7 @@ namespace NorbeTix.UI.Forms
         }
 
         [JsonIgnore, System.Web.Script.Serialization.ScriptIgnore(ApplyToOverrides = true)]
-        public IFormContainer Container { get; set; }
+        public virtual IFormContainer Container { get; set; }
 
         /// <summary>
         /// True when the component sits in a vertical stack, which sizes its width itself.

@@ -10,7 +10,6 @@ using TorveNor.Design.Form;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.Utilities;
-using TorveNor.Utilities.Storage;
 using Plugin = NorbeTix.UI.Controls.SilverPart;
 using System.Xml.Serialization;
 

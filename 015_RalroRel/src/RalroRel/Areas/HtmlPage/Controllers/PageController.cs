@@ -47,7 +47,6 @@ using System.ServiceModel;
 using System.Text;
 using System.Threading.Tasks;
 using System.Web;
-using RalroRel.Models.Folder;
 using TorveNor.Design.Flow.CoreSteps.Metro;
 using TorveNor.Design.Flow.Service.Execution;
 using TorveNor.Design.Page;

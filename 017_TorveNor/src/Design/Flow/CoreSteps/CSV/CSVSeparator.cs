@@ -12,6 +12,7 @@ namespace TorveNor.Design.Flow.CoreSteps.CSV
         Tab,
         VerticalBar,
         Semicolon,
-        Tilde
+        Tilde,
+        None
     };
 }

@@ -620,7 +620,7 @@ namespace TorveNor.Design.Flow.CoreSteps.CSV
 								// For a Number mapping that is 0m, and for a Boolean mapping it is
 								// false. A Date mapping has convertTo left as string, so it
 								// receives null.
-								if (string.IsNullOrEmpty(value) && fieldMapping.FieldType != ImportCSVType.Text)
+								if (string.IsNullOrEmpty(value) && fieldMapping.FieldType != ImportCSVType.String)
 								{
 									DataUtilities.SetValue(instance, fieldMapping.FieldName, convertTo.IsValueType ? Activator.CreateInstance(convertTo) : null);
 								}

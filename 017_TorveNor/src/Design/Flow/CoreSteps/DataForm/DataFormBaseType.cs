@@ -89,9 +89,9 @@ namespace TorveNor.Design.Flow.CoreSteps.DataForm
                             new DataPair(DataFormUtility.DATA_FORM_ENTITY_ID, id),
                             new DataPair(DataFormUtility.DATA_FORM_FOLDER_ID, this.EntityFolderID)
                         }, false));
-                actions.Add(new DeleteEntityAction(this.GetType(), "Delete"));
+                actions.Add(new DeleteEntityAction(this.GetType(), "Delete", null));
                 // Copy is built with the same action type as Delete, differing only in its name.
-                actions.Add(new DeleteEntityAction(this.GetType(), "Copy"));
+                actions.Add(new DeleteEntityAction(this.GetType(), "Copy", null));
             }
 
             return actions.ToArray();

@@ -16,5 +16,8 @@ public enum DistanceUnits
     Miles,
     
     [EnumMember]
-    Kilometers
+    Kilometers,
+
+    [EnumMember]
+    NauticalMiles
 }

@@ -83,7 +83,7 @@ namespace TorveNor.Design.Flow.CoreSteps.Enums
             // user context is used for each lookup.
             if (!String.IsNullOrEmpty(enumTypeName))
             {
-                ISystemUserContext context = new SystemUserContext();
+                SystemUserContext context = new SystemUserContext();
                 retType = DataStructureService.Instance.GetDecisionsTypeByFullName(context, EnumTypeName);
             }
 

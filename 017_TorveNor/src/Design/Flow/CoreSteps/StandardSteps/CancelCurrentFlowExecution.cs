@@ -18,7 +18,7 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
         {
             // This cancels the top-level flow's tracking id, so a subflow ends its whole flow
             // tree, not just itself.
-            FlowManagementSteps.CancelFlowExecution(FlowEngine.CurrentEngine.GetTopFlowTrackingData().FlowTrackingID);
+            FlowEngine.CancelFlowExecution(FlowEngine.CurrentEngine.GetTopFlowTrackingData().FlowTrackingID);
         }
 
         public OutcomeScenarioData[] OutcomeScenarios

@@ -24,7 +24,7 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
 			// and still returns Done.
 			Type type = TypeUtilities.FindTypeByFullName(typeName, throwExceptionOnNullTypeName: true);
 			if (type != null)
-				EntityCacheHelper.ClearCaches(type, publishFlush: true);
+				EntityCacheHelper.ClearCaches(type, notifyCluster: true);
 			return new ResultData("Done");
 		}
 

@@ -49,7 +49,7 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
         }
 
         [PropertyClassification(2, "Options", "Regex")]
-        [CheckboxListEditor(
+        [CheckboxListEditor(new[] {
             "Culture Invariant",
             "ECMA Script",
             "Explicit Capture",
@@ -58,7 +58,7 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
             "Multiline",
             "Right To Left",
             "Singleline"
-            )]
+            })]
         public string[] RegexOptionsStrings
         {
             get { return _regexOptionsStrings; }
@@ -389,7 +389,7 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
 	public class SelectValueOnlyEditorAttribute : PropertyEditorDataProviderAttribute
 	{
         public SelectValueOnlyEditorAttribute() : base("Silverdark.Designers.Common.Mapping.Editors.DataDescriptionPathEditor, silverdark.designer, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null") { }
-        public override Dictionary<string, object> GetEditorData(object target, MemberInformation member)
+        public override Dictionary<string, object> GetEditorData(object target, TorveNor.Design.Properties.MemberInformation member)
         {
             return new Dictionary<string, object>()
             {

@@ -158,7 +158,7 @@ namespace TorveNor.Design.Flow.CoreSteps.Word
             }
         }
 
-        [BooleanPropertyHidden(nameof(SpecifyCheckboxNamesManually), returnValue: false)]
+        [BooleanPropertyHidden(nameof(SpecifyCheckboxNamesManually), false)]
         [PropertyClassification(new[] { "Configuration", }, "Checkbox Names to Set", 5)]
         public string[] ManualCheckboxNames
         {

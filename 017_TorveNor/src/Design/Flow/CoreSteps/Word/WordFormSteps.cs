@@ -91,7 +91,7 @@ namespace TorveNor.Design.Flow.CoreSteps.Word
         /// </summary>
         internal static void SetOffice2010CheckboxValue(SCB checkbox, bool value)
         {
-            Text t = checkbox.Parent.Parent.Descendants<Run>().First().GetFirstChild<Text>();
+            DocumentFormat.OpenXml.Wordprocessing.Text t = checkbox.Parent.Parent.Descendants<Run>().First().GetFirstChild<DocumentFormat.OpenXml.Wordprocessing.Text>();
             if (value)
             {
                 checkbox.Checked.Val = OnOffValues.One;

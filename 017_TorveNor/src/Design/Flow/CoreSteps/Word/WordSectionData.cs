@@ -4,6 +4,7 @@ using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Text;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Utilities;
+using TorveNor.Utilities.Data;
 using TorveNor.Utilities.validation.Rules;
 using System.Runtime.Serialization;
 using TorveNor.Design.Properties;

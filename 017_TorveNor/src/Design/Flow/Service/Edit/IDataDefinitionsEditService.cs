@@ -13,23 +13,23 @@ namespace TorveNor.Design.Flow.Service.Edit
     public interface IDataDefinitionsEditService : TorveNor.ServiceLayer.IAuthenticatedService
     {
         [OperationContract]
-        EditDataDefinitionContext GetEditDataDefinitionContext(TorveNor.ServiceLayer.Utilities.AbstractUserContext userContext, Flow.Service.Edit.DataDefinitions.DataDefinitionContext context);
+        EditDataDefinitionContext GetEditDataDefinitionContext(TorveNor.ServiceLayer.Utilities.AbstractUserContext userContext, TorveNor.Design.Flow.Service.Edit.DataDefinitions.DataDefinitionContext context);
 
         [OperationContract]
-        DataDefinitionForEdit AddDataDefinition(TorveNor.ServiceLayer.Utilities.AbstractUserContext userContext, Flow.Service.Edit.DataDefinitions.DataDefinitionContext context);
+        DataDefinitionForEdit AddDataDefinition(TorveNor.ServiceLayer.Utilities.AbstractUserContext userContext, TorveNor.Design.Flow.Service.Edit.DataDefinitions.DataDefinitionContext context);
 
         [OperationContract]
-        DataDefinitionForEdit[] GetAllDataDefinitions(TorveNor.ServiceLayer.Utilities.AbstractUserContext userContext, Flow.Service.Edit.DataDefinitions.DataDefinitionContext context);
+        DataDefinitionForEdit[] GetAllDataDefinitions(TorveNor.ServiceLayer.Utilities.AbstractUserContext userContext, TorveNor.Design.Flow.Service.Edit.DataDefinitions.DataDefinitionContext context);
 
         [OperationContract]
-        DataDefinitionForEdit GetDataDefinition(TorveNor.ServiceLayer.Utilities.AbstractUserContext userContext, Flow.Service.Edit.DataDefinitions.DataDefinitionContext context);
+        DataDefinitionForEdit GetDataDefinition(TorveNor.ServiceLayer.Utilities.AbstractUserContext userContext, TorveNor.Design.Flow.Service.Edit.DataDefinitions.DataDefinitionContext context);
 
         /// <summary>
         /// Replaces the name, type and list flag together in one call, so a client has to send all
         /// three values even when only one of them changes.
         /// </summary>
         [OperationContract]
-        DataDefinitionForEdit SetDataDefinition(TorveNor.ServiceLayer.Utilities.AbstractUserContext userContext, Flow.Service.Edit.DataDefinitions.DataDefinitionContext context, String name, TorveNor.Design.Flow.Mapping.DecisionsType type, bool isList);
+        DataDefinitionForEdit SetDataDefinition(TorveNor.ServiceLayer.Utilities.AbstractUserContext userContext, TorveNor.Design.Flow.Service.Edit.DataDefinitions.DataDefinitionContext context, String name, TorveNor.Design.Flow.Mapping.DecisionsType type, bool isList);
 
         /// <summary>
         /// Commits the edits held under this context. Until Submit is called, Add and Set only
@@ -68,10 +68,10 @@ namespace TorveNor.Design.Flow.Service.Edit
         /// caller.
         /// </summary>
         [OperationContract]
-        Flow.Service.Debugging.Samples.SampleCategory UploadSampleSet(TorveNor.ServiceLayer.Utilities.AbstractUserContext user, DataDefinitions.DataDefinitionContext context, String fileId);
+        TorveNor.Design.Flow.Service.Debugging.Samples.SampleCategory UploadSampleSet(TorveNor.ServiceLayer.Utilities.AbstractUserContext user, DataDefinitions.DataDefinitionContext context, String fileId);
 
         [OperationContract]
-        Flow.Service.Debugging.Samples.SampleCategory PickSampleSet(TorveNor.ServiceLayer.Utilities.AbstractUserContext user, DataDefinitions.DataDefinitionContext context, String reportId);
+        TorveNor.Design.Flow.Service.Debugging.Samples.SampleCategory PickSampleSet(TorveNor.ServiceLayer.Utilities.AbstractUserContext user, DataDefinitions.DataDefinitionContext context, String reportId);
 
         [OperationContract]
         ValidationIssue[] GetAllValidationIssues(TorveNor.ServiceLayer.Utilities.AbstractUserContext user, DataDefinitions.DataDefinitionContext context);

@@ -121,7 +121,7 @@ namespace TorveNor.Design.Flow.Service.Edit
         /// Pair each call with StopSampling on the same session.
         /// </summary>
         [OperationContract]
-        Flow.Service.Debugging.DebugData.FlowProgressData[] StartSampling(TorveNor.ServiceLayer.Utilities.AbstractUserContext userContext, string sessionId, string samplingId);
+        TorveNor.Design.Flow.Service.Debugging.DebugData.FlowProgressData[] StartSampling(TorveNor.ServiceLayer.Utilities.AbstractUserContext userContext, string sessionId, string samplingId);
 
         [OperationContract]
         void StopSampling(TorveNor.ServiceLayer.Utilities.AbstractUserContext userContext, string sessionId);
@@ -130,7 +130,7 @@ namespace TorveNor.Design.Flow.Service.Edit
         /// Pair each call with StopSampleSet on the same session.
         /// </summary>
         [OperationContract]
-        Flow.Service.Debugging.Samples.SampleSetDataCoverage StartSamplingSet(TorveNor.ServiceLayer.Utilities.AbstractUserContext user, string sessionId, string sampleSetId);
+        TorveNor.Design.Flow.Service.Debugging.Samples.SampleSetDataCoverage StartSamplingSet(TorveNor.ServiceLayer.Utilities.AbstractUserContext user, string sessionId, string sampleSetId);
 
         [OperationContract]
         void StopSampleSet(TorveNor.ServiceLayer.Utilities.AbstractUserContext user, string sessionId);

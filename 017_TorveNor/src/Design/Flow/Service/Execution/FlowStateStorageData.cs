@@ -339,7 +339,7 @@ namespace TorveNor.Design.Flow.Service.Execution
                                     throw new LoggedException("Data corrupted in flow delta storage");
 
                                 if (delta.DeltaObjects != null)
-                                    foreach (var item in delta.DeltaObjects)
+                                    foreach (IFlowDeltaAction item in delta.DeltaObjects)
                                         actions.Add(item);
 
                                 deltaCount++;

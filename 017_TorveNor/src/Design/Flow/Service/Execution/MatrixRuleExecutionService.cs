@@ -7,7 +7,6 @@ using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.Service.Debugging;
 using TorveNor.Design.Flow.Service.Debugging.Samples;
 using TorveNor.Design.Properties;
-using TorveNor.Module;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Utilities;

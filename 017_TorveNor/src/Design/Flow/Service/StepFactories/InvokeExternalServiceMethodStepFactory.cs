@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using TorveNor.Data.ORMapper;
-using TorveNor.Data.ORMapper.Expressions;
 using TorveNor.Design.Flow.StepImplementations;
 using TorveNor.ServiceLayer.Services.ExternalServiceReference;
 

@@ -49,7 +49,7 @@ namespace TorveNor.Design.Flow.Service.StepFactories
             // Reference names are leaves, so depth three and beyond has no subcategories.
             if (nodes.Length >= 3) return new String[0];
 
-            UserImpersonationContext context = UserContextHolder.GetCurrent();
+            AbstractUserContext context = UserContextHolder.GetCurrent();
             // Null from the service becomes an empty list.
             return ExternalServiceReferenceService.Instance.GetWebServiceReferencesNames(context) ?? new String[0];
         }
@@ -57,7 +57,7 @@ namespace TorveNor.Design.Flow.Service.StepFactories
         public override FlowStepToolboxInformation[] GetStepsInformation(string[] nodes, string flowId, string folderId)
         {
             if (nodes == null || nodes.Length != 3 || nodes[1] != ROOT || String.IsNullOrEmpty(nodes[2])) return new FlowStepToolboxInformation[0];
-            UserImpersonationContext context = UserContextHolder.GetCurrent();
+            AbstractUserContext context = UserContextHolder.GetCurrent();
             ExternalWebServiceReference reference = ExternalServiceReferenceService.Instance.GetWebServiceReferenceByName(context, nodes[2]);
             if (reference == null) return new FlowStepToolboxInformation[0];
 
@@ -92,7 +92,7 @@ namespace TorveNor.Design.Flow.Service.StepFactories
             if (nodes == null || nodes.Length != 3 || nodes[1] != ROOT || String.IsNullOrEmpty(nodes[2])) return null;
             if (String.IsNullOrEmpty(stepId)) return null;
 
-            UserImpersonationContext context = UserContextHolder.GetCurrent();
+            AbstractUserContext context = UserContextHolder.GetCurrent();
             ExternalWebServiceReference reference = ExternalServiceReferenceService.Instance.GetWebServiceReferenceByName(context, nodes[2]);
             if (reference == null) return null;
 

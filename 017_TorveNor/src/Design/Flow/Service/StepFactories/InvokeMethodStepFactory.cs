@@ -67,7 +67,7 @@ namespace TorveNor.Design.Flow.Service.StepFactories
             List<String> result = new List<String>();
 
             log.Debug("getting all available classes for namespace '{0}'", prefix);
-            UserImpersonationContext context = UserContextHolder.GetCurrent();
+            AbstractUserContext context = UserContextHolder.GetCurrent();
             String[] allTypes = ConfigurationStorageService.Instance.GetAvailableClassesForInvokeMethodStep(context, prefix) ?? new string[0];
 
             foreach (String type in allTypes)
@@ -156,7 +156,7 @@ namespace TorveNor.Design.Flow.Service.StepFactories
         {
             if (this.cachedNamespaces == null)
             {
-                UserImpersonationContext context = UserContextHolder.GetCurrent();
+                AbstractUserContext context = UserContextHolder.GetCurrent();
                 this.cachedNamespaces = ConfigurationStorageService.Instance.GetAvailableNamespacesForInvokeMethodStep(context) ?? new string[0];
             }
 

@@ -12,7 +12,6 @@ using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.Utilities;
-using TorveNor.Utilities.Cache;
 using TorveNor.Utilities.Data;
 using TorveNor.Utilities.Profiler;
 using TorveNor.Utilities.Profiler.Heartbeat;

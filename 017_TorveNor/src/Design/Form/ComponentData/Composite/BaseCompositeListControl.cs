@@ -174,6 +174,8 @@ namespace TorveNor.Design.Form.ComponentData.Composite
             }
         }
 
+        public object ConsumeDataReturnValue { get; set; }
+
         public override void ConsumeData(IDictionary<string, object> data)
         {
             base.ConsumeData(data);

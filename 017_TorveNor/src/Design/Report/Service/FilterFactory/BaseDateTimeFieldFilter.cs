@@ -169,7 +169,7 @@ namespace TorveNor.Design.Report.Service.FilterFactory
                 tmpTimeZone = DateTime.SpecifyKind(tmpTimeZone, DateTimeKind.Unspecified);
                 switch (translation)
                 {
-                    case TimeTranslation.ExecutionTime:
+                    case TimeTranslation.UsersTimezone:
                         translatedDay = DateUtilities.ToUTC(tmpTimeZone, DateUtilities.timezones.UserTimeZone);
                         break;
                     case TimeTranslation.SystemTimezone:

@@ -227,7 +227,7 @@ namespace TorveNor.Design.Report.Service.FilterFactory
                 {
                     try
                     {
-                        FlowCompletedInstruction result = FlowEngine.StartSyncFlow(this.FlowId);
+                        FlowCompletedInstruction result = FlowEngine.StartSyncFlow(this.FlowId, new TorveNor.ServiceLayer.Services.ContextData.DataPair[0]);
                         if (result.ResultData.Length > 0)
                         {
                             foreach (var resultData in result.ResultData)

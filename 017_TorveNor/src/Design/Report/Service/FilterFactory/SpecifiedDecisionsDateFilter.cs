@@ -113,7 +113,7 @@ namespace TorveNor.Design.Report.Service.FilterFactory
 
             // Each branch adds the UTC offset for that day to its midnight, so a bound set for one
             // day in a zone still points at that same local day.
-            if (transType == TimeTranslation.CurrentUserTimezone)
+            if (transType == TimeTranslation.UsersTimezone)
             {
                 //translate from the current user's timezone
                 return day.Date.Add(DateUtilities.UserUtcOffset(day.Date));

@@ -155,7 +155,7 @@ namespace TorveNor.Design.Report.Service.FilterFactory
                         
                         Array.ForEach(values, value =>
                         {
-                            var fieldWhereCondition = new FieldWhereCondition(prefixedFieldName, Operator.Translate<QueryMatchType>(), value);
+                            var fieldWhereCondition = new FieldWhereCondition(prefixedFieldName, EnumUtility.Translate<QueryMatchType>(Operator), value);
                             fieldWhereCondition.FieldConverter = GetFieldConverter();
                             callback.WhereConditions.Add(fieldWhereCondition);
                         });
@@ -168,7 +168,7 @@ namespace TorveNor.Design.Report.Service.FilterFactory
                     else
                     {
                         // With no values, a single condition compares the field against null.
-                        whereSet.WhereConditions.Add(new FieldWhereCondition(prefixedFieldName, Operator.Translate<QueryMatchType>(), null));
+                        whereSet.WhereConditions.Add(new FieldWhereCondition(prefixedFieldName, EnumUtility.Translate<QueryMatchType>(Operator), null));
                     }
                     break;
                 // Each value adds its own (not equal OR is null) group to the outer set, so rows
@@ -179,7 +179,7 @@ namespace TorveNor.Design.Report.Service.FilterFactory
                     {
                         Array.ForEach(values, value =>
                         {
-                            FieldWhereCondition condition = new FieldWhereCondition(prefixedFieldName, Operator.Translate<QueryMatchType>(), value);
+                            FieldWhereCondition condition = new FieldWhereCondition(prefixedFieldName, EnumUtility.Translate<QueryMatchType>(Operator), value);
                             // The null check is passed the whole Value array rather than the
                             // single value being tested.
                             FieldWhereCondition nullCondition = new FieldWhereCondition(prefixedFieldName, QueryMatchType.IsNull, this.Value);

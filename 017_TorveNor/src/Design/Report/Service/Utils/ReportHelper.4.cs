@@ -186,7 +186,7 @@ namespace TorveNor.Design.Report.Service.Utils
                     // null rule list means no coloring.
                     foreach (var rule in report.RowColorRules?.Where(rule => rule != null && 
                                                                      ((!String.IsNullOrWhiteSpace(rule.RuleId) && rule.RuleExists) || 
-                                                                      (rule.FlowExists && !String.IsNullOrWhiteSpace(rule.ColorFlowId))) ?? new ReportRuleColor[0]))
+                                                                      (rule.FlowExists && !String.IsNullOrWhiteSpace(rule.ColorFlowId)))) ?? new ReportRuleColor[0])
                     {
                         row.RowColors = RunReportColorRule(rule, drv.Row);
                         if (row.RowColors != null)
@@ -217,7 +217,7 @@ namespace TorveNor.Design.Report.Service.Utils
                                 // giving at most one color entry per cell.
                                 foreach (var rule in colInfo.ReportColumn.ColorRules?.Where(rule => rule != null && 
                                                                                               ((!String.IsNullOrWhiteSpace(rule.RuleId) && rule.RuleExists) || 
-                                                                                               (rule.FlowExists && !String.IsNullOrWhiteSpace(rule.ColorFlowId))) ?? new ReportRuleColor[0]))
+                                                                                               (rule.FlowExists && !String.IsNullOrWhiteSpace(rule.ColorFlowId)))) ?? new ReportRuleColor[0])
                                 {
                                     var colors = RunReportColorRule(rule, drv.Row);
                                     if (colors != null)
@@ -413,7 +413,7 @@ namespace TorveNor.Design.Report.Service.Utils
                     throw new ArgumentNullException(nameof(rep));
                 }
 
-                ViewReportResultData datatableData = GetViewResultReportData(rep, reportContextId, folderId);
+                ViewReportResultData datatableData = GetViewResultReportData(rep, reportContextId, folderId, null);
 
                 ReportRow[] rows = GetTextOutputReportRows(rep, null);
 

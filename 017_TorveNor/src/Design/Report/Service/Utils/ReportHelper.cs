@@ -13,7 +13,6 @@ using System.Xml.Linq;
 using TorveNor.Design.Report.InlineFields;
 using TorveNor.Design.Form;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.Security;
 using TorveNor.Utilities;
 
 namespace TorveNor.Design.Report.Service.Utils
@@ -671,6 +670,37 @@ namespace TorveNor.Design.Report.Service.Utils
             return filter.Length > 0
                 ? filter.ToString()
                 : null;
+        }
+
+        /// <summary>
+        /// Escapes a value for use inside a quoted LIKE literal of a DataColumn expression: quotes
+        /// are doubled, and the wildcard and bracket characters are wrapped in brackets so they
+        /// match themselves.
+        /// </summary>
+        private static string EscapeLikeValue(string value)
+        {
+            if (string.IsNullOrEmpty(value))
+                return value;
+            StringBuilder sb = new StringBuilder(value.Length);
+            foreach (char c in value)
+            {
+                switch (c)
+                {
+                    case '*':
+                    case '%':
+                    case '[':
+                    case ']':
+                        sb.Append('[').Append(c).Append(']');
+                        break;
+                    case '\'':
+                        sb.Append("''");
+                        break;
+                    default:
+                        sb.Append(c);
+                        break;
+                }
+            }
+            return sb.ToString();
         }
     }
 }

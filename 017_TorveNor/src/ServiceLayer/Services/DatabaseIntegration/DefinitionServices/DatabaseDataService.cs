@@ -63,6 +63,7 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration.DefinitionServices
             AgentInstructions instructions = new AgentInstructions
             {
                 Id = Guid.NewGuid().ToString(),
+                EntityName = "Database TestConnection",
                 MustBeCompletedBy = DateUtilities.Now(),
                 Priority = 4,
                 AgentInstructionHanlderType = "Decisions.Agent.Handlers.DatabaseIntegration.TestConnectionHandler",

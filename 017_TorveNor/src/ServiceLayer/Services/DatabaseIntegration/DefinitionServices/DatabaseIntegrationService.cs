@@ -197,7 +197,7 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration.DefinitionServices
           Filtered = true,
           CreateGalleryBehaviorIcon = "database-view"
         },
-        (BaseActionType) new EditObjectAction(typeof (TableRelationshipContext), "Add Relationship", "Add Table Relationship", Constants.ACTION_CATEGORY_DATATYPES_INT, "Add Relationship", (object) new TableRelationshipContext(folderId), (SetValueDelegate) ((context, o) => ((TableRelationshipContext) o).Store()))
+        (BaseActionType) new EditObjectAction(typeof (AddEditTableRelationship), "Add Relationship", "Add Table Relationship", Constants.ACTION_CATEGORY_DATATYPES_INT, "Add Relationship", (object) new AddEditTableRelationship(folderId), (SetValueDelegate) ((context, o) => ((AddEditTableRelationship) o).Store()))
         {
           AllowGroupActions = false,
           Order = 23,

@@ -10,7 +10,6 @@ using TorveNor.Design.DataStructure;
 using TorveNor.Design.Properties;
 using TorveNor.Utilities;
 using TorveNor.Utilities.AOP;
-using TorveNor.Security;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Agent;
 using TorveNor.ServiceLayer.Utilities;

@@ -13,7 +13,8 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration.FlowSteps
     /// Selects all rows whose fields equal the step inputs named by one access definition of the
     /// table.
     /// </summary>
-    internal class AccessPatternStep : BaseResultStep, IDataConsumer
+    internal class AccessPatternStep<T> : BaseResultStep<T>, IDataConsumer
+        where T : BaseDatabaseTableDefinition
     {
 		[WritableValue]
 		private string accessName;

@@ -18,7 +18,8 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration.FlowSteps
     /// the row itself.
     /// </summary>
     [Writable]
-    public class ExistsStep : BaseTableStep, ISyncStep
+    public class ExistsStep<T> : BaseTableStep<T>, ISyncStep
+        where T : BaseDatabaseTableDefinition
     {
         private const string OUTCOME_PATH = "Done";
         private const string MESSAGES_ISEXIST_VAR_NAME = "DoesExist";

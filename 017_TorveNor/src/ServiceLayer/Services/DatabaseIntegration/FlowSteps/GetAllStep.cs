@@ -13,7 +13,8 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration.FlowSteps
     /// run time.
     /// </summary>
     [Writable]
-    public class GetAllStep : BaseResultStep
+    public class GetAllStep<T> : BaseResultStep<T>
+        where T : BaseDatabaseTableDefinition
     {
         private const string TOP_VAR_NAME = "Limit count";
 

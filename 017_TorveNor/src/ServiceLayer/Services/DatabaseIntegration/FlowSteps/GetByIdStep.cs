@@ -21,7 +21,8 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration.FlowSteps
     /// Flow step that reads the row matching the configured keys and returns it as a typed object.
     /// </summary>
     [Writable]
-    internal class GetByIdStep : BaseTableStep, ISyncStep
+    internal class GetByIdStep<T> : BaseTableStep<T>, ISyncStep
+        where T : BaseDatabaseTableDefinition
     {
         private const string OUTCOME_PATH = "Done"; 
 

@@ -31,6 +31,7 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration.IntegrationDefiniti
         private Log log = new Log("AddTableRelationship");
         private bool isNew = true;
         private string databaseId;
+        private string definitionId;
         private string nameDefinition;
         private string fromTable;
         private string fromField;
@@ -61,6 +62,7 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration.IntegrationDefiniti
             else
             {
                 isNew = false;
+                definitionId = definition.DefinitionId;
                 NameDefinition = definition.EntityName;
                 databaseId = definition.EntityFolderID;
 
@@ -408,6 +410,18 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration.IntegrationDefiniti
             }
 
             return null;
+        }
+
+        // Saves the edited relationship: a new definition when adding, the stored one (same id)
+        // when editing.
+        public void Store()
+        {
+            TableRelationshipDefinition definition = GetDefinition();
+            if (definition == null)
+                return;
+            if (!isNew)
+                definition.DefinitionId = definitionId;
+            definition.Store();
         }
 
         public ValidationIssue[] GetValidationIssues()

@@ -143,6 +143,12 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration.IntegrationDefiniti
             set { this.toTableName = value; }
         }
         [DataMember]
+        public String FromTableId
+        {
+            get { return this.fromTableId; }
+            set { this.fromTableId = value; }
+        }
+        [DataMember]
         public String FromField
         {
             get { return this.fromField; }
@@ -209,8 +215,8 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration.IntegrationDefiniti
                 if (AccountUtility.HasAdminRights(userContext) || AccountUtility.CanDesignWithFolderPermission(userContext, this.EntityFolderID, FolderPermission.CanEdit))
                 {
                     // Saving the dialog runs EditTableRelationshipCallback, which stores the
-                    // edited TableRelationshipContext.
-                    actions.Add(new EditObjectAction(typeof(TableRelationshipContext), "Edit Table Relationship", "Edits table relationship", null, "Edit Relationship", new TableRelationshipContext(this), EditTableRelationshipCallback) { AllowGroupActions = false, Order = 0, OkActionName = "SAVE RELATIONSHIP", CancelActionName = null });
+                    // edited AddEditTableRelationship.
+                    actions.Add(new EditObjectAction(typeof(AddEditTableRelationship), "Edit Table Relationship", "Edits table relationship", null, "Edit Relationship", new AddEditTableRelationship(this), EditTableRelationshipCallback) { AllowGroupActions = false, Order = 0, OkActionName = "SAVE RELATIONSHIP", CancelActionName = null });
                 }
             }
 
@@ -229,7 +235,7 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration.IntegrationDefiniti
 
         private void EditTableRelationshipCallback(AbstractUserContext userContext, object data)
         {
-            ((TableRelationshipContext)data).Store();
+            ((AddEditTableRelationship)data).Store();
         }
 
         protected override Folder.Folder GetTypesFolder()

@@ -634,7 +634,7 @@ namespace TorveNor.ServiceLayer.Services.ExternalServiceReference.RESTService
                 EntityFolderID = EntityId
             }, SaveRestMethod) { Order = 10 });
 
-            actions.Add(new EditUserProviderAction("Edit Service", "", "", GetRESTServiceProvider(EntityId, this), EditRESTServiceCallback)
+            actions.Add(new EditUserProviderAction("Edit Service", "", "", GetRESTServiceProvider(EntityId, this), EditRESTServiceCallback, null)
             {
                 Order = 20,
                 RefreshScope = ActionRefreshScope.Self,

@@ -9,7 +9,6 @@ using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.Design.ConfigurationStorage.Referential;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 

@@ -124,7 +124,7 @@ namespace TorveNor.ServiceLayer.Services.Folder.FolderCount
                 // the same kind the first in the cache is used.
                 FolderCountExtensionData[] all = AllCountFlows;
                 // First, look for counter with exact folder only match
-                FolderCountExtensionData flow = all.FirstOrDefault(ff => ff.CounterType == FolderCountType.ForExactFolder && ff.FolderId == f.FolderID);
+                FolderCountExtensionData flow = all.FirstOrDefault(ff => ff.CounterType == FolderCountType.ForFolder && ff.FolderId == f.FolderID);
                 if (flow == null)
                 {
                     // Next, look for counter with FolderTypeOnly matcher.

@@ -7,9 +7,7 @@ using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using NorbeTix.UI.Controls;
 using TorveNor.Design;
 using System.Linq;
-using Columns = TorveNor.Design.Properties.Attributes.ColumnLayoutAttribute;
 using System.Windows;
-using Rows = TorveNor.Design.Properties.Attributes.TableLayoutAttribute;
 
 namespace Welnotec.Designers.Flows.Executioner {
 	[Writable]

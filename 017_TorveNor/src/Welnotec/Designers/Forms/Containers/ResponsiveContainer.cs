@@ -62,7 +62,7 @@ namespace Welnotec.Designers.Forms.Containers
                 IsFullWidth = info.IsFullWidth
             };
 
-            ((IFormContainerEx)this).AddChild(info.Child, componentInfo);
+            ((IFormContainerEx)this).AddChild((IFormComponent)info.Child, componentInfo);
         }
 
         #endregion
@@ -171,8 +171,8 @@ namespace Welnotec.Designers.Forms.Containers
                 int ix = FormContainerHelper.FindChildIndex(Children, child);
                 if (ix > 0)
                 {
-                    Children[ix - 1].Child.RequestedWidth += componentInfo.Left;
-                    Children[ix - 1].Child.RequestedHeight += componentInfo.Top;
+                    ((IFormComponent)Children[ix - 1].Child).RequestedWidth += componentInfo.Left;
+                    ((IFormComponent)Children[ix - 1].Child).RequestedHeight += componentInfo.Top;
                 }
             }
 
@@ -307,7 +307,7 @@ namespace Welnotec.Designers.Forms.Containers
                         // The section belongs to a child at another index. That child is swapped
                         // into position i, so the order of value becomes the order of Children. If
                         // no child has that id, nothing is changed.
-                        int otherIndex = Children.FindIndex(p => p.Child.ComponentId == value[i].GetComponentId());
+                        int otherIndex = Children.FindIndex(p => ((IFormComponent)p.Child).ComponentId == value[i].GetComponentId());
 
                         if (otherIndex != -1)
                         {

@@ -59,7 +59,7 @@ namespace Welnotec.Designers.Forms.Containers
             {
                 PanelIndex = this.Children.Count()
             };
-            ((IFormContainerEx)this).AddChild(info.Child, componentInfo);
+            ((IFormContainerEx)this).AddChild((IFormComponent)info.Child, componentInfo);
         }
         public override void ReadComplete()
         {
@@ -131,8 +131,8 @@ namespace Welnotec.Designers.Forms.Containers
                 int index = FormContainerHelper.FindChildIndex<SilverStackChildInfo>(this.Children, child);
                 if (index > 0)
                 {
-                    this.Children[index - 1].Child.RequestedWidth += componentInfo.Left;
-                    this.Children[index - 1].Child.RequestedHeight += componentInfo.Top;
+                    ((IFormComponent)this.Children[index - 1].Child).RequestedWidth += componentInfo.Left;
+                    ((IFormComponent)this.Children[index - 1].Child).RequestedHeight += componentInfo.Top;
                 }
             }
             child.RequestedWidth = componentInfo.Width;

@@ -29,6 +29,8 @@ using System.Xml;
 using System.Net.Http;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Dispatcher;
+using TorveNor.Design.Flow.CoreRuleSteps;
+using TorveNor.Design.Properties.Attributes;
 
 namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
 {
@@ -850,7 +852,7 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
             DateTime anchorDate = data.GetData<DateTime>(this.AnchorData.Name);
             DateTime relDate;
             // Any value other than Before counts as after today.
-            if (RelativeDateEnum == RelativeDateEnum.Before)
+            if (RelativeDateEnum == RelativeDateEnum.InPast)
             {
                 // Now minus days is the same as AddDays(-days), so a negative number of days
                 // reverses the direction.

@@ -279,11 +279,11 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
         {
           if (criterion.MatchesFile(file))
           {
-            return new ResultData(criterion.OutcomePathName, new DataPair(FILE_OUTPUT, file));
+            return new ResultData(criterion.OutcomePathName, new[] { new DataPair(FILE_OUTPUT, file) });
           }
         }
       }
-      return new ResultData(NO_MATCH_OUTCOME, new DataPair(FILE_OUTPUT, file));
+      return new ResultData(NO_MATCH_OUTCOME, new[] { new DataPair(FILE_OUTPUT, file) });
     }
 
     #endregion

@@ -1,6 +1,5 @@
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.Design.Context;
 using TorveNor.Design.Flow.Mapping.InputImpl;
 using TorveNor.Design.Flow.Service;
 using TorveNor.Design.Flow.Service.Debugging.DebugData;
@@ -534,7 +533,7 @@ namespace TorveNor.Design.Flow.Mapping.InputImpl
 			// Returns null, not an empty array, when no converter flow is set.
 			return string.IsNullOrWhiteSpace(this.ConverterFlowId) ? null : new ElementUsageData[]
 			{
-				new ElementUsageData { ToEntityId = this.ConverterFlowId, Role = "Converter Flow" }
+				new ElementUsageData { ToEntityId = this.ConverterFlowId, Role = ElementUsageRole.ConverterFlow }
 			};
 		}
 		#endregion
@@ -591,8 +590,8 @@ namespace TorveNor.Design.Flow.Mapping.InputImpl
 
 					// The element type is checked before adding, so a wrongly typed element fails
 					// here, naming the array builder, rather than failing in the conversion below.
-					if (!SelveNo.IsAssignableFrom(expectedType,
-						value is DynamicObject ? (value as DynamicObject).GetDataType(true) : value.GetType()))
+					if (!(value is DynamicObject ? SelveNo.IsAssignableFrom(expectedType, (value as DynamicObject).GetDataType(true))
+						: SelveNo.IsAssignableFrom(expectedType, value.GetType())))
 					{
 						throw new InvalidOperationException("A sub-mapping of the array builder returned invalid data.");
 					}
@@ -779,7 +778,7 @@ namespace TorveNor.Design.Flow.Mapping.InputImpl
 			}
 
 			if (result == null)
-				result = expectedType.CreateInstance(false);
+				result = DataUtilities.CreateInstance(expectedType, false);
 
 			if (!ArrayUtilities.IsEmpty(this.SubMappings))
 			{
@@ -999,8 +998,8 @@ namespace TorveNor.Design.Flow.Mapping.InputImpl
 
 			// Both mappings are evaluated before either result is checked for null, so an offset
 			// mapping with side effects runs even when the base date is null.
-			object baseDate = DateTimeMapping.GetInputValue(consumer, currentData, typeof(DateTime), false, valueName, parentObject);
-			object offset = OffsetMapping.GetInputValue(consumer, currentData, typeof(TimeSpan), false, valueName, parentObject);
+			object baseDate = DateTimeMapping.GetInputValue(consumer, currentData, new QuameVex(typeof(DateTime)), false, valueName, parentObject);
+			object offset = OffsetMapping.GetInputValue(consumer, currentData, new QuameVex(typeof(TimeSpan)), false, valueName, parentObject);
 
 			if (baseDate == null)
 			{

@@ -53,6 +53,9 @@ namespace Welnotec.Components.Page.Charts
         private string showDataButtonCssClass;
         private string titleCssClass;
         private string labelTextCssClass;
+        private string chartDataFlowId;
+        private bool updateDatafromSelectionBus;
+        private string selectionBusName;
 
 
         #region Design properties
@@ -73,15 +76,15 @@ namespace Welnotec.Components.Page.Charts
         {
             // Mode is not stored separately. It is derived from ChartInfo.UseMatrixAsSource, so
             // replacing ChartInfo also changes Mode.
-            get { return this.ChartInfo.UseMatrixAsSource ? ChartDataSourceMode.MatrixReport : ChartDataSourceMode.SqlReport; }
+            get { return this.ChartInfo.UseMatrixAsSource ? ChartDataSourceMode.Matrix : ChartDataSourceMode.SqlReport; }
             set
             {
-                var oldValue = this.ChartInfo.UseMatrixAsSource ? ChartDataSourceMode.MatrixReport : ChartDataSourceMode.SqlReport;
+                var oldValue = this.ChartInfo.UseMatrixAsSource ? ChartDataSourceMode.Matrix : ChartDataSourceMode.SqlReport;
                 // A real mode change drops the current source, because a report of one mode cannot
                 // feed the other. Setting the same mode keeps the source.
                 if (oldValue != value)
                 {
-                    this.ChartInfo.UseMatrixAsSource = ( value == ChartDataSourceMode.MatrixReport );
+                    this.ChartInfo.UseMatrixAsSource = ( value == ChartDataSourceMode.Matrix );
                     this.ChartSource = new ChartDataSource {ReportId = null, Series = new SubCalcFieldDefinition[]{}, Mode = value};
                 }
             }
@@ -388,6 +391,58 @@ namespace Welnotec.Components.Page.Charts
                     OnPropertyChanged("RefreshReportByKey");
                     OnPropertyChanged("EditReportKeys");
                 }
+            }
+        }
+
+        /// <summary>
+        /// The flow whose output feeds the chart when the chart takes its data from a flow
+        /// rather than a report.
+        /// </summary>
+        [WritableValue]
+        [PropertyHidden]
+        public string ChartDataFlowId
+        {
+            get { return chartDataFlowId; }
+            set
+            {
+                chartDataFlowId = value;
+                OnPropertyChanged("ChartDataFlowId");
+            }
+        }
+
+        /// <summary>
+        /// True when the chart's data comes from a flow; the chart settings hold the choice.
+        /// </summary>
+        [PropertyHidden]
+        public bool SourceIsFlow
+        {
+            get { return this.ChartInfo.SourceIsFlow; }
+        }
+
+        [ClientOption]
+        [WritableValue]
+        [PropertyClassification(32, "Update on selection bus change", new[] { TorveNor.Design.Form.FormDesignerTabs.Behavior })]
+        public bool UpdateDatafromSelectionBus
+        {
+            get { return updateDatafromSelectionBus; }
+            set
+            {
+                updateDatafromSelectionBus = value;
+                OnPropertyChanged("UpdateDatafromSelectionBus");
+            }
+        }
+
+        [ClientOption]
+        [WritableValue]
+        [PropertyClassification(33, "Selection Bus Name", new[] { TorveNor.Design.Form.FormDesignerTabs.Behavior })]
+        [PropertyHiddenByValue("UpdateDatafromSelectionBus", true, false)]
+        public string SelectionBusName
+        {
+            get { return selectionBusName; }
+            set
+            {
+                selectionBusName = value;
+                OnPropertyChanged("SelectionBusName");
             }
         }
 

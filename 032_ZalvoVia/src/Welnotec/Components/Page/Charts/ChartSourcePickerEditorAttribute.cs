@@ -32,7 +32,7 @@ namespace Welnotec.Components.Page.Charts
                     break;
                 // Any unlisted mode falls through to the matrix report filter.
                 default:
-                case ChartDataSourceMode.MatrixReport:
+                case ChartDataSourceMode.Matrix:
                     filterNames = new[] { typeof(ReportWithMatrixElementTypeFilter).FullName };
                     break;
             }

@@ -7,7 +7,6 @@ namespace Welnotec.Components.Page.Chat
     using TorveNor.ServiceLayer.Services.Chat;
     using NorbeTix.UI.Controls;
     using System.Windows;
-    using System.Windows.Controls;
 
     public class ChatPart : NorbeTix.UI.Controls.SilverPart, IElementLinkProvider
     {

@@ -32,7 +32,6 @@ namespace Welnotec.Components.Page.ReportViewer
     using ZalvoVia.Mvc.Host.Areas.HtmlPage.Models;
     using ZalvoVia.Mvc.Host.Models;
 
-    using Silverdark.Controls.ReportDesigner;
 
     #endregion
 

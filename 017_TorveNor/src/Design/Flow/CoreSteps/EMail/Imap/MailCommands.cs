@@ -54,7 +54,7 @@ namespace TorveNor.Design.Flow.CoreSteps.EMail.Imap
                 .With(new DataDescription(FrameworkType.Text, MESSAGE_ID))
                 .With(new DataDescription(FrameworkType.Text, MESSAGE_FOLDER)
                 {
-                    AllowNull = true,
+                    CanBeNull = true,
                 })
                 .ToArray();
 
@@ -116,7 +116,7 @@ namespace TorveNor.Design.Flow.CoreSteps.EMail.Imap
             base.InputData.ToList()
                 .With(new DataDescription(FrameworkType.Boolean, UNREAD_VAR_NAME) { DisplayName = "Unread Messages Only" }) 
                 .With(new DataDescription(FrameworkType.Text, 
-                    MESSAGE_FOLDER){AllowNull = true})
+                    MESSAGE_FOLDER){CanBeNull = true})
                 .ToArray();
 
         public override OutcomeScenarioData[] OutcomeScenarios =>
@@ -192,7 +192,7 @@ namespace TorveNor.Design.Flow.CoreSteps.EMail.Imap
                 .With(new DataDescription(FrameworkType.Text, MESSAGE_ID))
                 .With(new DataDescription(FrameworkType.Text, MESSAGE_FOLDER)
                 { 
-                    AllowNull = true,
+                    CanBeNull = true,
                 })
                 .With(new DataDescription(FrameworkType.Boolean, INLINE_AS_ATCH)))
                 .ToArray();

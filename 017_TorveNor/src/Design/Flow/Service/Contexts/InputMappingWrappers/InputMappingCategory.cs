@@ -539,6 +539,27 @@ namespace TorveNor.Design.Flow.Service.Contexts.InputMappingWrappers
             }
         }
 
+        /// <summary>
+        /// The name the step input is exposed under, for an "Expose Input" mapping.
+        /// </summary>
+        internal string ExposeAs
+        {
+            get
+            {
+                var result = TestCurrentMapping<ExposeInputMapping>("Expose Input", false);
+                return result.ExposeAsName;
+            }
+            set
+            {
+                var mapping = GetMapping();
+                if (!(mapping is ExposeInputMapping))
+                {
+                    throw new InvalidOperationException("Invalid mapping type.");
+                }
+                ((ExposeInputMapping)mapping).ExposeAsName = value;
+            }
+        }
+
         internal TorveNor.Design.Flow.Mapping.SelectValue.SelectValuePiece LastSelectedSequence { get; set; }
         internal TorveNor.Design.Flow.Mapping.SelectValue.SelectValuePiece SelectedSequence
         {

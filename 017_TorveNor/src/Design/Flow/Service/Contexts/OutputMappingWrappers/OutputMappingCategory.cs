@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using TorveNor.Data.ORMapper;
-using TorveNor.Design.Flow.CoreSteps.System.CalculateValue;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.Service.Contexts.Common;
 using TorveNor.Design.Properties;
@@ -573,6 +572,24 @@ namespace TorveNor.Design.Flow.Service.Contexts.OutputMappingWrappers
                 radrMapping.TargetId = value;
                 // Notifies the node so dependent generators, such as the converter's output
                 // mappings, can refresh.
+                this.CurrentMappingPropertiesChanged();
+            }
+        }
+
+        /// <summary>
+        /// The mappings of the items of an "Array - Items" mapping, one per item index.
+        /// </summary>
+        internal IOutputMapping[] ArrayItemsMappings
+        {
+            get { return TestCurrentMapping<ArrayOutputMapping>("Array - Items", false, true).SubMappings; }
+            set
+            {
+                var arrayMapping = this.GetMapping() as ArrayOutputMapping;
+                if (arrayMapping == null)
+                {
+                    throw new InvalidOperationException("Invalid mapping type.");
+                }
+                arrayMapping.SubMappings = value;
                 this.CurrentMappingPropertiesChanged();
             }
         }

@@ -201,7 +201,7 @@ namespace TorveNor.Design.Flow.Service.Edit.InputData
 			if (!string.IsNullOrEmpty(SampleSetId) && MappingContext.GetObject() is ISampleSetConsumer sampleSetConsumer)
 			{
 				var reportSampleDataProvider = new ReportSampleDataProvider(SampleSetId);
-				sampleSetConsumer.AddSampleSetProvider(reportSampleDataProvider);
+				SampleSetHelper.AddSampleSetProvider(sampleSetConsumer, reportSampleDataProvider);
 				sampleSetConsumer.SetSampleSet(SampleSetId);
 			}
 			// Saves sanitized clones, so the live surfaces keep their current names and diagrams.

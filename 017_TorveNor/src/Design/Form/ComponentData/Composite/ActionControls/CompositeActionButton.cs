@@ -225,6 +225,8 @@ namespace TorveNor.Design.Form.ComponentData.Composite.ActionControls
 
         #region interfaces implementation
 
+        public object ConsumeDataReturnValue { get; set; }
+
         public void ConsumeData(IDictionary<string, object> data)
         {
             if (SelectedLookAndFeel is ISilverFormDataConsumer dataConsumer)

@@ -222,6 +222,8 @@ namespace TorveNor.Design.Form.ComponentData.Composite.DisplayControls
 
 
         #region ISilverFormDataConsumer
+        public object ConsumeDataReturnValue { get; set; }
+
         /// <summary>
         /// Consumes the data. <para />
         /// Passes the data to the <see cref="SelectedLookAndFeel"/>.

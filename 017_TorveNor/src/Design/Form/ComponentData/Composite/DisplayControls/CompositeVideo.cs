@@ -234,6 +234,8 @@ namespace TorveNor.Design.Form.ComponentData.Composite.DisplayControls
 			SetLabelValueFromFlow(dataDictionary);
 		}
 
+		public object ConsumeDataReturnValue { get; set; }
+
 		public override void ConsumeData(IDictionary<string, object> data)
 		{
 			base.ConsumeData(data);

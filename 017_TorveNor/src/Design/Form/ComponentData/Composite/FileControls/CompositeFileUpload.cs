@@ -87,6 +87,8 @@ public class CompositeFileUpload : SilverFileUpload, ICompositeControl
     }
 
 
+    public object ConsumeDataReturnValue { get; set; }
+
     public void ConsumeData(IDictionary<string, object> data)
     {
         SetLabelValueFromFlow(data);

@@ -168,6 +168,8 @@ public class CompositeFileUploadArea : SilverFileUploadArea, ICompositeControl
         }
     }
 
+    public object ConsumeDataReturnValue { get; set; }
+
     public void ConsumeData(IDictionary<string, object> data)
     {
         SetLabelValueFromFlow(data);

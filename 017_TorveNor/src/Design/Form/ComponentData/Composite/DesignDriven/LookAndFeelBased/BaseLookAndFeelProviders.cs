@@ -272,6 +272,8 @@ namespace TorveNor.Design.Form.ComponentData.Composite.DesignDriven.LookAndFeelB
 
         
 
+        public object ConsumeDataReturnValue { get; set; }
+
         public virtual void ConsumeData(IDictionary<string, object> data)
         {
             if (!string.IsNullOrEmpty(DataName) && data.ContainsKey(DataName))

@@ -1,7 +1,6 @@
 using NorbeTix.UI.Core.FormDesignerModel;
 using NorbeTix.UI.Forms;
 using NorbeTix.UI.Utilities;
-using RalroRel.Utilities;
 using ZalvoVia.Mvc.Host.Helpers;
 using TorveNor;
 using TorveNor.Design;

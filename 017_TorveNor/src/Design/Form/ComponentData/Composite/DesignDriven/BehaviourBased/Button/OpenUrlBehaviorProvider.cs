@@ -168,6 +168,8 @@ namespace TorveNor.Design.Form.ComponentData.Composite.DesignDriven.BehaviourBas
 
         #region Implementation of ISilverFormDataConsumer
 
+        public object ConsumeDataReturnValue { get; set; }
+
         /// <summary>
         /// Overwrites Url with the incoming value only in data-name mode; a null value becomes an
         /// empty Url, and an absent key leaves Url as it was.

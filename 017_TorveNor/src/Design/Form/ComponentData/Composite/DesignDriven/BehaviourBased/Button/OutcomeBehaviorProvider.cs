@@ -328,6 +328,8 @@ namespace TorveNor.Design.Form.ComponentData.Composite.DesignDriven.BehaviourBas
             return validationIssues.ToArray();
         }
 
+        public object ConsumeDataReturnValue { get; set; }
+
         /// <summary>
         /// Only data-driven parts are overwritten; a null value becomes an empty string and a
         /// missing key keeps the current text.

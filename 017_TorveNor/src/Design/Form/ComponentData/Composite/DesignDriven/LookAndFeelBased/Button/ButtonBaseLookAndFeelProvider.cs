@@ -134,6 +134,8 @@ namespace TorveNor.Design.Form.ComponentData.Composite.DesignDriven.LookAndFeelB
             return issues.ToArray();
         }
 
+        public object ConsumeDataReturnValue { get; set; }
+
         public void ConsumeData(IDictionary<string, object> data)
         {
             // In static mode, incoming data never changes the text.

@@ -101,6 +101,8 @@ namespace TorveNor.Design.Form.ComponentData.Composite.DesignDriven.LookAndFeelB
             return result.ToArray();
         }
 
+        public object ConsumeDataReturnValue { get; set; }
+
         /// <summary>
         /// Static labels ignore incoming data; a missing key leaves the last value in place, and a
         /// null value is stored as null.
