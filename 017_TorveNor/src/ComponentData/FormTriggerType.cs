@@ -26,6 +26,8 @@ namespace TorveNor.ComponentData
 		[Description("Row Removed")]
 		RowRemoved,
 		[Description("Tab Changed")]
-		TabChanged
+		TabChanged,
+		[Description("Event")]
+		Event
 	}
 }

@@ -707,6 +707,19 @@ namespace TorveNor.Utilities
         }
 
         /// <summary>
+        /// Makes an instance of the type with its parameterless constructor and returns what func
+        /// gives for it as an I.
+        /// </summary>
+        public static R InvokeInstanceFunc<I, R>(this Type type, Func<I, R> func)
+        {
+            if (type == null)
+            {
+                throw new ArgumentNullException("type");
+            }
+            return func((I)Activator.CreateInstance(type));
+        }
+
+        /// <summary>
         /// Finds a type by its full name.
         /// </summary>
         /// <param name="typeName">The full name of the type.</param>

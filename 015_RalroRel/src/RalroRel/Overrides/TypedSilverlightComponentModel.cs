@@ -1,5 +1,6 @@
 using NorbeTix.UI.Forms;
 using RalroRel.Models;
+using ZalvoVia.Mvc.Host.Areas.HtmlPage.Models;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Utilities;
 using Welnotec.Designers.Forms.Containers;

@@ -51,7 +51,7 @@ namespace TorveNor.Design.DataStructure
 
                 // The check is recorded even when full-text search is off or not Lucene, so
                 // enabling it later does not trigger this rebuild.
-                if (FolderService.USE_FULL_TEXT_SEARCH && Settings.GetSettings().FullTextSearch == FullTextSearchSetting.Lucene)
+                if (FolderService.USE_FULL_TEXT_SEARCH && Settings.GetSettings().UseLuceneFullTextSearch)
                     global::TorveNor.ServiceLayer.Services.Folder.InitFullText.StartRebuildFullTextIndex();
             }
             

@@ -2,7 +2,6 @@ using TorveNor;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.EntityActions;
 using TorveNor.Design.Flow;
-using TorveNor.Design.Flow.CoreSteps.DataStep;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;

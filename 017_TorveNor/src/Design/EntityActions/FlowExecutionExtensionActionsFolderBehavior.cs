@@ -156,7 +156,7 @@ namespace TorveNor.Design.EntityActions
                 DisplayType = ActionDisplayType.Primary,
                 FlowBehaviourType = typeof(FlowExecutionDiagramTileFlowBehavior).FullName
             });
-            actions.Add(new NavigateToFolderAction("Goto Actions Folder", "Goto Actions Folder", folderId: folder.FolderID)
+            actions.Add(new NavigateToFolderAction("Goto Actions Folder", "Goto Actions Folder", null, folderId: folder.FolderID)
             {
                 IsDefaultGridAction = true
             });

@@ -47,6 +47,16 @@ namespace TorveNor.Design.Flow
         /// The data is new in the right flow.
         /// </summary>
         [EnumMember]
-        New
+        New,
+        /// <summary>
+        /// The step was only moved a little or resized; it is shown once, at its right position.
+        /// </summary>
+        [EnumMember]
+        MovedLabel,
+        /// <summary>
+        /// The step was modified in place; it is shown once, at its right position.
+        /// </summary>
+        [EnumMember]
+        ModifiedLabel
     }
 }

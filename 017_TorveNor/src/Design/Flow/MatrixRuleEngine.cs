@@ -17,7 +17,6 @@ using TorveNor.Utilities.Data;
 using TorveNor.Design.Flow.Service.Debugging.DebugData;
 using TorveNor.Data.Caching;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.Design.Flow.Runtime;
 using TorveNor.Design.Flow.Service.Execution;
 using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer;

@@ -16,6 +16,7 @@ namespace TorveNor.Design.Flow
         History,
         UndoRedoButtons,
         CreateCheckpoints,
-        CustomActions
+        CustomActions,
+        Mocks
     }
 }

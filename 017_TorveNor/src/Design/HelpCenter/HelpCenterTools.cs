@@ -20,7 +20,7 @@ namespace TorveNor.Design.HelpCenter
                 actions.Add(new SimpleAction("Stop Global Debugger", string.Empty, () => DebugDataService.Instance.TurnOffGlobalDebugging(UserContextHolder.GetCurrent())));
             }
             // Opens the profiler folder in a new window.
-            actions.Add(new NavigateToFolderAction("Show Profiler", "Redirects to profiler page.", string.Empty, Constants.PROFILER_FOLDER_ID) { NavigationType = NavigateType.NewWindow });
+            actions.Add(new NavigateToFolderAction("Show Profiler", "Redirects to profiler page.", string.Empty, Constants.PROFILER_FOLDER_ID) { NavigationType = TorveNor.ServiceLayer.Actions.Common.NavigateType.NewWindow });
             return actions.ToArray();
         }
 

@@ -7,7 +7,6 @@ using TorveNor.Design.Flow;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Data.ORMapper;
-using TorveNor.Data.ORMapper.Expressions;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 

@@ -7,5 +7,6 @@ namespace TorveNor.ServiceLayer.Actions
 	{
 		public const string Open = "Open";
 		public const string Manage = "Manage";
+		public const string Add = "Add";
 	}
 }

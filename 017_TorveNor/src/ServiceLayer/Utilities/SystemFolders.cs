@@ -951,7 +951,7 @@ namespace TorveNor.ServiceLayer.Utilities
         /// </summary>
         private static void EnsureAllUsersGroupCanViewSharedImagesFolder()
         {
-            AbstractEntity abstractEntity = orm.Fetch(typeof(Group), "ALL USERS GROUP", false, false);
+            AbstractEntity abstractEntity = (AbstractEntity)orm.Fetch(typeof(Group), "ALL USERS GROUP", false, false);
             Group allUsers = abstractEntity as Group;
 
             // The right's ID is built from the folder and group IDs, so each folder and group pair
@@ -979,7 +979,7 @@ namespace TorveNor.ServiceLayer.Utilities
         /// </summary>
         private static void EnforceDesignersGroupCanViewDatabasesFolder()
         {
-            AbstractEntity abstractEntity = orm.Fetch(typeof(Group), "DESIGNERS GROUP", false, false);
+            AbstractEntity abstractEntity = (AbstractEntity)orm.Fetch(typeof(Group), "DESIGNERS GROUP", false, false);
             Group designers = abstractEntity as Group;
             if (designers == null)
             {
@@ -1020,7 +1020,7 @@ namespace TorveNor.ServiceLayer.Utilities
         /// </summary>
         private static void EnforceAllUsersCanSeeInbox()
         {
-            AbstractEntity abstractEntity = orm.Fetch(typeof(Group), "ALL USERS GROUP", false, false);
+            AbstractEntity abstractEntity = (AbstractEntity)orm.Fetch(typeof(Group), "ALL USERS GROUP", false, false);
             // The variable is named designers but holds the All Users group.
             Group designers = abstractEntity as Group;
 
@@ -1060,7 +1060,7 @@ namespace TorveNor.ServiceLayer.Utilities
         /// </summary>
         public static void SetCanUsePermission(string groupId, string folderId)
         {
-            AbstractEntity abstractEntity = orm.Fetch(typeof(Group), groupId, false, false);
+            AbstractEntity abstractEntity = (AbstractEntity)orm.Fetch(typeof(Group), groupId, false, false);
             Group autoCreateGroup = abstractEntity as Group;
 
             string allUsersPermissionId = FolderPermissionHelper.MakeFolderAccessRightID(folderId, groupId);
@@ -1086,7 +1086,7 @@ namespace TorveNor.ServiceLayer.Utilities
         /// </summary>
         private static Group EnforceDesignersGroup()
         {
-            AbstractEntity abstractEntity = orm.Fetch(typeof(Group), "DESIGNERS GROUP", false, false);
+            AbstractEntity abstractEntity = (AbstractEntity)orm.Fetch(typeof(Group), "DESIGNERS GROUP", false, false);
             Group designers = abstractEntity as Group;
             if (designers == null)
             {

@@ -1147,7 +1147,7 @@ namespace Welnotec.Components
 
             provider.AfterEditComplete += (IContextProvider sender, ContextProviderEditCompleteEventArgs args) =>
             {
-                if (args.Result == ContextProviderEditCompleteResult.OK)
+                if (args.Result == EditCompleteType.Saved)
                 {
                     Tuple<string, ValidationIssue[], object> addedRow;
                     // The cast assumes the wrapped provider is a reflection provider. For

@@ -1254,7 +1254,7 @@ namespace Welnotec.Components
 				{
 					try
 					{
-						this._dataDescriptionForType = this.Type.GetDataDescriptionsForType(DataDescriptionType.Read);
+						this._dataDescriptionForType = DataUtilities.GetDataDescriptionsForType(this.Type, DataDescriptionType.Read);
 					}
 					catch (Exception ex)
 					{
@@ -1712,7 +1712,7 @@ namespace Welnotec.Components
 
 		private object OrderByKeySelector(object row, string fieldName)
 		{
-			return row.GetValue(fieldName, false, true);
+			return DataUtilities.GetValue(row, fieldName, false, true);
 		}
 
 		private IDecisionsControlServerEvent[] SelectRows(IEnumerable selectedRowsData)
@@ -1775,7 +1775,7 @@ namespace Welnotec.Components
 
 		private IEnumerable<DataDescription> GetDatadescriptions()
 		{
-			return this.Type.GetDataDescriptionsForType(DataDescriptionType.Read);
+			return DataUtilities.GetDataDescriptionsForType(this.Type, DataDescriptionType.Read);
 		}
 
 		private void FillRow(object obj, ReportRow row, string id = null)
@@ -1816,7 +1816,7 @@ namespace Welnotec.Components
 				// keeps a field shown in two columns distinct and matches the names built in
 				// GetJqGridColumns.
 				dataPair.Name = string.Format("{0}_{1}", gridColumn.FieldName, i);
-				dataPair.OutputValue = item.GetValue(gridColumn.FieldName, false, false);
+				dataPair.OutputValue = DataUtilities.GetValue(item, gridColumn.FieldName, false, false);
 				if (dataPair.OutputValue != null && dataPair.OutputValue.GetType().IsEnum)
 				{
 					dataPair.OutputValue = dataPair.OutputValue.ToString();
@@ -1863,7 +1863,7 @@ namespace Welnotec.Components
 			if (!string.IsNullOrWhiteSpace(this.EntityIDField) && this.Type is QuameVex)
 			{
 				EntityReportAction entityReportAction = new EntityReportAction();
-				entityReportAction.EntityID = string.Format("{0}", item.GetValue(this.EntityIDField, false, true));
+				entityReportAction.EntityID = string.Format("{0}", DataUtilities.GetValue(item, this.EntityIDField, false, true));
 				entityReportAction.EntityTypeName = (this.Type as QuameVex).FullName;
 				item2.EntityActions = new EntityReportAction[]
 				{
@@ -2113,7 +2113,7 @@ namespace Welnotec.Components
 			select s.FieldName).ToArray<string>() : null);
 			((IContextProvider)contextProviderForReportRow).AfterEditComplete += delegate(IContextProvider sender, ContextProviderEditCompleteEventArgs args)
 			{
-				if (args.Result == ContextProviderEditCompleteResult.OK)
+				if (args.Result == EditCompleteType.Saved)
 				{
 					object target = ((sender as FilteredContextProvider).WrappedContext as ReflectionContextProvider).Target;
 					if (isAddMode)
@@ -2329,7 +2329,7 @@ namespace Welnotec.Components
 					"--"
 				}, StringSplitOptions.RemoveEmptyEntries);
 				GridColumn col = this.Columns.FirstOrDefault((GridColumn s) => s.FieldName == sp[0]);
-				DataDescription dataDescription = this.Type.GetDataDescriptionsForType(DataDescriptionType.Read).FirstOrDefault((DataDescription s) => s.Name == col.FieldName);
+				DataDescription dataDescription = DataUtilities.GetDataDescriptionsForType(this.Type, DataDescriptionType.Read).FirstOrDefault((DataDescription s) => s.Name == col.FieldName);
 				Type type = TypeUtilities.FindTypeByFullName(dataDescription.Type.Descriptor, true);
 				object obj = null;
 				string text = dataPair.OutputValue as string;
@@ -2337,7 +2337,7 @@ namespace Welnotec.Components
 				{
 					if (!type.IsNullable() && !dataDescription.CanBeNull)
 					{
-						obj = dataDescription.Type.CreateInstance(dataDescription.IsList);
+						obj = DataUtilities.CreateInstance(dataDescription.Type, dataDescription.IsList);
 					}
 				}
 				else if (type.BaseType != null && type.BaseType.FullName == typeof(Enum).ToString())
@@ -2346,7 +2346,7 @@ namespace Welnotec.Components
 				}
 				else if (type == typeof(DateTime) || type == typeof(DateTime?))
 				{
-					DateTimeFormat dateTimeFormat = col.IsDateTime ? col.DateTimeFormat : DateTimeFormat.General;
+					DateTimeFormat dateTimeFormat = col.IsDateTime ? col.DateTimeFormat : DateTimeFormat.ShortDateTime;
 					obj = DateTime.ParseExact(text, CultureHelper.GetDateTimeFormat(dateTimeFormat, this.CurrentCulture), null);
 				}
 				else

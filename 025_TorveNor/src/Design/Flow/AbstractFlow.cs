@@ -273,6 +273,16 @@ namespace TorveNor.Design.Flow
             return pair.OutputValue;
         }
 
+        /// <summary>
+        /// The extra data of the given name as T; default(T) when there is none or it is of
+        /// another type.
+        /// </summary>
+        public T GetExtraData<T>(string name)
+        {
+            object value = GetExtraData(name);
+            return value is T ? (T)value : default(T);
+        }
+
         public void SetExtraData(string name, object value)
         {
             if (extraDesignerData == null)

@@ -49,6 +49,12 @@ namespace TorveNor.ServiceLayer.Agent
         [DataMember]
         public string EntityName { get; set; }
 
+        /// <summary>
+        /// One of the STATE_ values below.
+        /// </summary>
+        [DataMember]
+        public string State { get; set; }
+
         [DataMember]
         public DateTime? MustBeCompletedBy
         {

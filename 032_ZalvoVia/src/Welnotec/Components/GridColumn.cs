@@ -104,6 +104,18 @@ namespace Welnotec.Components
         public bool IsReadOnly { get; set; }
 
         /// <summary>
+        /// Taken from the field's data description; a nullable boolean column edits with a
+        /// three-state check box.
+        /// </summary>
+        [WritableValue]
+        [PropertyHidden]
+        public bool CanBeNull { get; set; }
+
+        [WritableValue]
+        [PropertyHidden]
+        public bool AllowUnsafeJavascript { get; set; }
+
+        /// <summary>
         /// Parallel to Fields: FieldTypes[i] is the type name of Fields[i]. With Fields = {"Age"}
         /// and FieldTypes = {"System.Int32"}, picking "Age" sets FullTypeName to "System.Int32".
         /// </summary>

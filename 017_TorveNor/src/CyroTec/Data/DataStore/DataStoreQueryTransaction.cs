@@ -71,7 +71,7 @@ namespace CyroTec.Data.DataStore
 				}
 
 				string[] keys = null;
-				if (q.Type == DataStoreQueryType.Equals)
+				if (q.Type == DataStoreQueryType.Match)
 				{
 					keys = indDef.Search(q.Value, maxNumber);
 				}

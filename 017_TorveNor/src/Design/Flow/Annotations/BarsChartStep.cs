@@ -43,7 +43,7 @@ namespace TorveNor.Design.Flow.Annotations
 
         public override DataPair[] GetDisplayData(StepStartData data)
         {
-            DataPair chartDataPair = new DataPair("Bar Data");
+            DataPair chartDataPair = new DataPair("Bar Data", null);
 
             if (this.ChartStyle == SeriesChartStyle.MultipleSeries)
             {

@@ -39,7 +39,7 @@ namespace TorveNor.Design.Flow.Annotations
 
         public override TorveNor.ServiceLayer.Services.ContextData.DataPair[] GetDisplayData(StepStartData data)
         {
-            DataPair chartDataPair = new DataPair("Chart Data");
+            DataPair chartDataPair = new DataPair("Chart Data", null);
 
             if (this.ChartType == SliceChartType.Percentage)
             {

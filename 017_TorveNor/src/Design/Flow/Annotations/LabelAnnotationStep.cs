@@ -93,7 +93,7 @@ namespace TorveNor.Design.Flow.Annotations
         /// <summary>
         /// The anchor point is hidden while word wrap is on.
         /// </summary>
-        [PropertyHiddenByValue(nameof(WordWrap), true, hide: true)]
+        [PropertyHiddenByValue(nameof(WordWrap), true, hidden: true)]
         public LabelAnchorPoint AnchorPoint
         {
             get => this.anchorPoint;

@@ -137,7 +137,7 @@ namespace TorveNor.Design.Flow.RuleChaining
         }
         private static void SetCompleteViewForDebugger(StepStartData stepdata, AbstractFlowTrackingData trackingdata, RunningStepData runningData, ResultData[] resultData)
         {
-            OutcomeFollowedEvent outcomeEvent = new OutcomeFollowedEvent(trackingdata.FullFlowTrackingID, runningData.FlowStepId, Outcome.GetOutcomes(resultData));
+            OutcomeFollowedEvent outcomeEvent = new OutcomeFollowedEvent(trackingdata.FullFlowTrackingID, runningData.FlowStepId, TorveNor.Design.Flow.Service.Debugging.Events.Outcome.GetOutcomes(resultData));
 
             DebugDataStorage.UpdateFlowStepVisuals(trackingdata.DebuggingId, stepdata.StepTrackingID, true, null, null, null, true);
             var flowInstance = DebugDataStorage.FindFlowInstance(trackingdata.DebuggingId)?.GetStepById(runningData.FlowStepId);

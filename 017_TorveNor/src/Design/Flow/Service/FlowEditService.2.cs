@@ -521,7 +521,7 @@ namespace TorveNor.Design.Flow.Service
                 // refreshes; no step is notified when sourceId does not match a step.
                 flow.GetStepById(issue.sourceId)?.OnPropertyChanged("__validation");
 
-                var issues = IgnorableValidationSourceExtender.ProcessValidationIssues(flow, flow.GetValidationIssues(true, false));
+                var issues = flow.ProcessValidationIssues(flow.GetValidationIssues(true, false));
                 var notification = new FlowServiceNotification(flow.Id, FlowServiceNotificationType.Update)
                 {
                     ValidationIssues = issues
@@ -546,7 +546,7 @@ namespace TorveNor.Design.Flow.Service
                 flow.RemoveIgnoredIssue(issue);
                 flow.GetStepById(issue.sourceId)?.OnPropertyChanged("__validation");
 
-                var issues = IgnorableValidationSourceExtender.ProcessValidationIssues(flow, flow.GetValidationIssues(true, false));
+                var issues = flow.ProcessValidationIssues(flow.GetValidationIssues(true, false));
                 var notification = new FlowServiceNotification(flow.Id, FlowServiceNotificationType.Update)
                 {
                     ValidationIssues = issues

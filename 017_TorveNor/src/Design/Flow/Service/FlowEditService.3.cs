@@ -61,10 +61,10 @@ namespace TorveNor.Design.Flow.Service
 
                 ObjectNodeReturn nodeResult = nodeService.CompareObjects(leftStep, rightStep, true);
 
-                if (nodeResult.Node2.Difference != ObjectDifference.Same || nodeResult.Node1.Difference != ObjectDifference.Same)
+                if (nodeResult.Node2.Difference != ValueDifferences.None || nodeResult.Node1.Difference != ValueDifferences.None)
                 {
                     // see if we've moved the step
-                    var propertyNames = nodeResult.Node2.Children.Where(c => c.Difference != ObjectDifference.Same).Select(c => c.PropertyName).ToArray();
+                    var propertyNames = nodeResult.Node2.Children.Where(c => c.Difference != ValueDifferences.None).Select(c => c.PropertyName).ToArray();
 
                     var sizeProperties = new string[] { "X", "Y", "ZOrder", "Width", "WidthProxy", "Height", "HeightProxy", "Angle" };
                     bool movedIcon = propertyNames.All(p => sizeProperties.Contains(p));
@@ -133,7 +133,7 @@ namespace TorveNor.Design.Flow.Service
 
                 ObjectNodeReturn nodeResult = nodeService.CompareObjects(leftStepLink, rightStepLink, true);
 
-                if (nodeResult.Node2.Difference != ObjectDifference.Same || nodeResult.Node1.Difference != ObjectDifference.Same)
+                if (nodeResult.Node2.Difference != ValueDifferences.None || nodeResult.Node1.Difference != ValueDifferences.None)
                 {
                     StepConnection leftVersion = ObjectGraphSerializer.Clone(leftStepLink).Also(s => s.Id = "L_" + s.Id);
                     stepLinks.Add(leftVersion);
@@ -298,6 +298,22 @@ namespace TorveNor.Design.Flow.Service
         internal FlowStep[] Steps;
         [WritableValue]
         internal StepConnection[] Connections;
+
+        /// <summary>
+        /// The outcomes of the snippet are the outcome paths of its steps that no connection
+        /// inside the snippet leaves from.
+        /// </summary>
+        public OutcomeScenarioData[] OutcomeScenarios
+        {
+            get
+            {
+                StepConnection[] links = Connections ?? new StepConnection[0];
+                return (Steps ?? new FlowStep[0])
+                    .SelectMany(s => (s.OutcomeScenarios ?? new OutcomeScenarioData[0])
+                        .Where(o => !links.Any(l => l.FromStep == s && l.FromOutcomeName == o.ExitPointName)))
+                    .ToArray();
+            }
+        }
 
         public void Unpack(Design.Flow.Flow flow, int? newx = null, int? newy = null)
         {

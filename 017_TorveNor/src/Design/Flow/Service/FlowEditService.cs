@@ -354,7 +354,7 @@ namespace TorveNor.Design.Flow.Service
 				new DataPair("steps", GetStepDisplayData(userContext, flowSessionId)),
 				new DataPair("links", GetStepConnectionData(userContext, flowSessionId)),
 				new DataPair("annotations", (GetAnnotations(userContext, flowSessionId) ?? new FlowAnnotation[0]).Select( a => new FlowServiceAnnotationNotification("", a, FlowServiceNotificationType.Add) ).ToArray() ),
-				new DataPair("validations", IgnorableValidationSourceExtender.ProcessValidationIssues(flow, flow.GetValidationIssues(true, true))),
+				new DataPair("validations", flow.ProcessValidationIssues(flow.GetValidationIssues(true, true))),
 				new DataPair("displayData", new FlowDisplayData(GetFlowFromSession(flowSessionId, true)))
 			};
 		}

@@ -155,7 +155,7 @@ namespace TorveNor.Design.Flow.StepImplementations
                 stepStepNode = stepStepNode.Take(nodes.Length).ToArray();
             }
 
-            return ArrayUtilities.ArraysMatch<object>(nodes, stepStepNode);
+            return ArrayUtilities.ArraysMatch(nodes, stepStepNode);
         }
 
         // Valid output, passed to the user on the Toolbox

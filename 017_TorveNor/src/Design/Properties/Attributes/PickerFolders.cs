@@ -42,6 +42,10 @@ namespace TorveNor.Design.Properties.Attributes
 		/// </summary>
         All=1<<6,
 		/// <summary>
+		/// Show the folder of elements defined in code
+		/// </summary>
+        Code=1<<7,
+		/// <summary>
 		/// The defaul show flags
 		/// </summary>
         DefaultShow=Recent | Favorites | Root | Parent | Current | All,

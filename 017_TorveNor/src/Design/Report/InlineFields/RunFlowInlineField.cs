@@ -39,7 +39,7 @@ namespace TorveNor.Design.Report.InlineFields
 
         [DataMember]
         [PropertyClassification(0, "Flow Id", new string[] { "Column Action" })]
-        [ElementRegistrationPickerEditor(ServiceLayer.Services.ConfigurationStorage.ElementType.Flow, typeof(ReportFieldActionFlowBehavior), Properties.Attributes.PickerActions.All)]
+        [ElementRegistrationPickerEditor(new[] { ServiceLayer.Services.ConfigurationStorage.ElementType.Flow }, typeof(ReportFieldActionFlowBehavior), Properties.Attributes.PickerActions.All)]
 
         public string Flow
         {

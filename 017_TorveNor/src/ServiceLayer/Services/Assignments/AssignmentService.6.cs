@@ -12,7 +12,6 @@ using TorveNor.ServiceLayer.Services.Assignments.Exclude;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.Portal;
-using TorveNor.Utilities.Storage;
 using TorveNor.Utilities;
 
 
@@ -31,7 +30,7 @@ namespace TorveNor.ServiceLayer.Services.Assignments
             // both report not found.
             Assignment assignment = orm.Fetch(assignmentId) as Assignment;
             if (assignment == null)
-                throw new EntityNotFoundException("assignment '{0}' does not exist".FormatWith(assignmentId))
+                throw new EntityNotFoundException(string.Format("assignment '{0}' does not exist", assignmentId))
                 {
                     EntityID = assignmentId,
                     EntityTypeName = typeof (Assignment).FullName
@@ -489,7 +488,7 @@ namespace TorveNor.ServiceLayer.Services.Assignments
             var assignment = orm.Fetch(assignmentID) as Assignment;
 
             if (assignment == null)
-                throw new EntityNotFoundException("assignment '{0}' does not exist".FormatWith(assignmentID))
+                throw new EntityNotFoundException(string.Format("assignment '{0}' does not exist", assignmentID))
                 {
                     EntityID = assignmentID,
                     EntityTypeName = typeof(Assignment).FullName

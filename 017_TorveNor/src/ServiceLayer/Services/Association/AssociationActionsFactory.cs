@@ -75,7 +75,7 @@ namespace TorveNor.ServiceLayer.Services.Association
             foreach (AssociationType associationType in entityAssociationTypes)
             {
                 if (systemUserContext == null)
-                    systemUserContext = SessionService.GetInstance().GetSystemUserContext();
+                    systemUserContext = (SessionUserContext)SessionService.GetInstance().GetSystemUserContext();
 
                 // A role with a blank name gives no Add action, though it still counts toward
                 // showing the existing links below.

@@ -28,13 +28,13 @@ namespace TorveNor.ServiceLayer.Services.Association
     [Exportable]
     public class AssociationType : AbstractFolderEntity, IExportable
     {
-        [ORMPrimaryKeyField(FieldName = "association_type_id")]
+        [ORMPrimaryKeyField("association_type_id")]
         [WritableValue()]
         internal string associationTypeID;
 
         // Holds only the ID of the inverse type; RelatedAssociationType reloads the full entity
         // from it on every get.
-        [ORMField(FieldName = "inverse_type_id", FieldConverterType = typeof(KeyFieldConverter))]
+        [ORMField("inverse_type_id", typeof(KeyFieldConverter))]
         [WritableValue]
         private string inverseTypeId;
         
@@ -47,35 +47,35 @@ namespace TorveNor.ServiceLayer.Services.Association
         [WritableValue()]
         private string relatedToRoleName;
                 
-        [ORMField(FieldName = "from_type_name")]
+        [ORMField("from_type_name")]
         [WritableValue()]
         private string fromTypeName;
 
-        [ORMField(FieldName = "from_extension_type_name")]
+        [ORMField("from_extension_type_name")]
         [WritableValue()]
         private string fromExtensionTypeName;
 
-        [ORMField(FieldName = "to_type_name")]
+        [ORMField("to_type_name")]
         [WritableValue()]
         private string toTypeName;
 
-        [ORMField(FieldName = "to_extension_type_name")]
+        [ORMField("to_extension_type_name")]
         [WritableValue()]
         private string toExtensionTypeName;
 
-        [ORMField(FieldName = "look_for_type_subclasses")]
+        [ORMField("look_for_type_subclasses")]
         [WritableValue()]
         private bool lookForTypeSub;
 
-        [ORMField(FieldName = "look_for_extension_subclasses")]
+        [ORMField("look_for_extension_subclasses")]
         [WritableValue()]
         private bool lookForExtensionSub;
 
-        [ORMField(FieldName = "look_from_type_subclasses")]
+        [ORMField("look_from_type_subclasses")]
         [WritableValue()]
         private bool lookFromTypeSub;
 
-        [ORMField(FieldName = "look_from_extension_subclasses")]
+        [ORMField("look_from_extension_subclasses")]
         [WritableValue()]
         private bool lookFromExtensionSub;
 

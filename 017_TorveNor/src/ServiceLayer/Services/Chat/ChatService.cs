@@ -591,7 +591,7 @@ namespace TorveNor.ServiceLayer.Services.Chat
             }
         }
 
-        private void CheckGroupAccess(AbstractUserContext userContext, Group group, string folderId)
+        private void CheckGroupAccess(AbstractUserContext userContext, Accounts.Group group, string folderId)
         {
             if (string.IsNullOrEmpty(folderId))
             {

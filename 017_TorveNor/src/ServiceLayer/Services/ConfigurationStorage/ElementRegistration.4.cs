@@ -148,7 +148,7 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
                           (int) FolderPermission.CanAdd;
 
             // Check if we can edit within component folder
-            bool canEditComponentsFolder = !deploymentLock && FolderSecurityHelper.CanUseFolder(SystemFolder.Components);
+            bool canEditComponentsFolder = !deploymentLock && FolderSecurityHelper.CanUseFolder(Folder.SystemFolder.Components);
 
             // A truth table counts as default only when its behavior type name equals
             // DefaultTruthTableBehaviour's full name. This gates Convert to Rule Table.
@@ -1046,7 +1046,7 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
                     if (historyFolder.EntityFolderID != this.EntityFolderID)
                     {
                         historyFolder.EntityFolderID = this.EntityFolderID;
-                        folderORM.Store(historyFolder, "entity_folder_id");
+                        folderORM.Store(historyFolder, false, false, "entity_folder_id");
                     }
 
                     // Now goto folder

@@ -318,7 +318,7 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
             // if not locked and the user has write permission in folder
             bool allowEdit = !isLocked && (FolderPermission.CanEdit == (FolderPermission.CanEdit & userPermission));
             // check security (must have access to "Components" folder)
-            bool hasAccess = FolderSecurityHelper.CanUseFolder(SystemFolder.Components);
+            bool hasAccess = FolderSecurityHelper.CanUseFolder(Folder.SystemFolder.Components);
 
             if (!allowEdit || !hasAccess)
             {

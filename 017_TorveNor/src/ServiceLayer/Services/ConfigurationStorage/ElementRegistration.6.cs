@@ -254,7 +254,7 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
                             sb.Append(fromEmail);
                             sb.Append("</span></p>");
                             sb.Append("<p><span>Comments: </span><span>");
-                            sb.Append(this.LastComment);
+                            sb.Append(LastComment);
                             sb.Append("</span></p>");
                             sb.Append("</body></html>");
                             message.Text = sb.ToString();
@@ -345,7 +345,7 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
 
             if (IsRule)
             {
-                var ruleObj = this.GetObject<Rule>();
+                var ruleObj = this.GetObject<Design.Flow.Rule>();
                 // Only multiple data rules regenerate their data structures; hasBeenRefreshed is
                 // reset afterwards.
                 if (ruleObj?.RuleType == RuleType.MultipleDataRule)
@@ -661,7 +661,7 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
                 // Failures removing rule data structures are only logged, so deletion continues.
                 try
                 {
-                    var rule = this.CreateObject<Rule>();
+                    var rule = this.CreateObject<Design.Flow.Rule>();
                     rule.RemoveRuleDataStructures();
                 }
                 catch (Exception ex)

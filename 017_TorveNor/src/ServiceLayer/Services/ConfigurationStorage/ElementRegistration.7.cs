@@ -210,10 +210,10 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
 
             // A caller-supplied save description replaces the default text. It is cleared after
             // one use so it never leaks into the next edit.
-            if (this.SaveCommentDescription != null)
+            if (SaveCommentDescription != null)
             {
-                comment.CommentDescription = this.SaveCommentDescription;
-                this.SaveCommentDescription = null;
+                comment.CommentDescription = SaveCommentDescription;
+                SaveCommentDescription = null;
             }
 
             CommentService.Instance.AddComment(UserContextHolder.GetCurrent(), HistoryFolderID, comment);
@@ -428,7 +428,7 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
                     }
                     catch (Exception ex)
                     {
-                        this.log.Warn(ex, $"The configuration data for {this.Name} was not updated.");
+                        log.Warn(ex, $"The configuration data for {this.Name} was not updated.");
                     }
                 } // end set default integration config
 
@@ -459,7 +459,7 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
                     }
                     catch (Exception ex)
                     {
-                        this.log.Warn(ex, $"The configuration data for {this.Name} was not updated.");
+                        log.Warn(ex, $"The configuration data for {this.Name} was not updated.");
                     }
                 }
 

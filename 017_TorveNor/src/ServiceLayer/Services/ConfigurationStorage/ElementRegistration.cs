@@ -587,7 +587,7 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
 							Type[] allowedFolderMoveBehaviors = {
 																	typeof(DesignerProjectFolder),
 																	typeof(ComponentsFolder),
-																	typeof(AppStoreFolderBehavior),
+																	typeof(TorveNor.Design.AppStoreFolderBehavior),
 																	typeof(EntityActionsFolderBehavior),
 																	typeof(FlowExecutionExtensionActionsFolderBehavior),
 																	typeof(FolderBehaviorActionsFolderBehavior)

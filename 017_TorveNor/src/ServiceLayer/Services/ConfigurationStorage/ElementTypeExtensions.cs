@@ -59,7 +59,7 @@ public static class ElementTypeExtensions
             case ElementType.RuleTable:
                 return typeof(RuleTableBehavior);
             case ElementType.Form:
-                return typeof(DefaultFormBehavior);
+                return typeof(ComponentData.DefaultFormBehavior);
             case ElementType.EndForm:
                 return typeof(EndFormBehavior);
             case ElementType.FormBackground:

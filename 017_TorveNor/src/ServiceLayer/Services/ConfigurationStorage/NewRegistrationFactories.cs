@@ -173,7 +173,7 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
                         ItemCategory = "Normal Form", 
                         BehavioursListGetter = () => new[]
                         {
-                            new TypeDisplayItem(typeof(DefaultFormBehavior), "Form") 
+                            new TypeDisplayItem(typeof(ComponentData.DefaultFormBehavior), "Form") 
                         }
                     },
                     new SimpleRegistrationFactory("Primary", ElementType.Page)
@@ -190,17 +190,17 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
                 );
 
                 // Having an instance of the behavior doesn't seem very rest friendly, but just try to find what the next call will look like
-                var categoryObj = TypeUtilities.InvokeInstanceFunc(typeof(DefaultFormBehavior), (IDesignerBehavior i) => i.Category);
+                var categoryObj = TypeUtilities.InvokeInstanceFunc(typeof(ComponentData.DefaultFormBehavior), (IDesignerBehavior i) => i.Category);
                 // Both values are read from an instance of the behaviour, so the factory below
                 // takes the behaviour's own category as its name, rather than a fixed string.
-                var behaviorName = TypeUtilities.InvokeInstanceFunc(typeof(DefaultFormBehavior), (IDesignerBehavior i) => i.Name);
+                var behaviorName = TypeUtilities.InvokeInstanceFunc(typeof(ComponentData.DefaultFormBehavior), (IDesignerBehavior i) => i.Name);
                
                 RegisterFactoryInternal(ElementType.Form.ToString(),
                 new SimpleRegistrationFactory(categoryObj, ElementType.Form)
                 {
                     BehavioursListGetter = () => new[]
                     {
-                        new TypeDisplayItem(typeof(DefaultFormBehavior), behaviorName) 
+                        new TypeDisplayItem(typeof(ComponentData.DefaultFormBehavior), behaviorName) 
                     }
                 });
 

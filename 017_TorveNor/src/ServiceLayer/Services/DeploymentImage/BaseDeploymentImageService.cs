@@ -289,7 +289,7 @@ namespace TorveNor.ServiceLayer.Services.DeploymentImage
             }
             processedLog.Write(LogEventLevel.Information, "Project entities added.");
 
-            Type[] folderTypes = { typeof(DesignerProjectFolder), typeof(ComponentsFolder), typeof(AppStoreFolderBehavior) };
+            Type[] folderTypes = { typeof(DesignerProjectFolder), typeof(ComponentsFolder), typeof(TorveNor.Design.AppStoreFolderBehavior) };
             ORM<ElementRegistration> ormElementRegistrations = new ORM<ElementRegistration>(instanceConnectionString);
             ORM<EntityHeaderData> ormEntityHeaderData = new ORM<EntityHeaderData>(instanceConnectionString);
             ORM<TorveNor.ServiceLayer.Services.Folder.Folder> ormFolder = new ORM<TorveNor.ServiceLayer.Services.Folder.Folder>(instanceConnectionString);

@@ -465,7 +465,7 @@ namespace TorveNor.ServiceLayer.Services.FileReference
 
                         AddFilesToListsForFlowData(inFlight, true, relevantFilePathsFromFileDatas, primaryFlowData);
 
-                        AbstractFlowTrackingData[] trackingDatas = primaryFlowData.GetAllTrackingDatas();
+                        AbstractFlowTrackingData[] trackingDatas = primaryFlowData.GetAllTrackingDatas(true);
                         // A failure while reading child step data is caught apart from the rest,
                         // so the last-state files already added for this flow are kept.
                         try

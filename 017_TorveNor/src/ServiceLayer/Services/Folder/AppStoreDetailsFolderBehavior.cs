@@ -1,7 +1,6 @@
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer.Actions.Common;
 using Newtonsoft.Json;
-using TorveNor.Utilities.Storage;
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer.Utilities;
 

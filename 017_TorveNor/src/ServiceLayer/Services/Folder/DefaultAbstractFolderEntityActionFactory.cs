@@ -238,7 +238,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
                                 ServiceLayer.Services.AuditService.Default.DefaultAuditListenerDataSource.GetParamsForEntityId(checkId)
                                 },
                                 RefreshScope = ActionRefreshScope.None,
-                                NavigationType = NavigateType.NewWindow
+                                NavigationType = Actions.Common.NavigateType.NewWindow
                             });
                         }
                     }
@@ -518,7 +518,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
                 // exported together. A null SelectedItems throws here.
                 if (s.SelectedItems.Contains(GetNameForEntity(subEntity)))
                 {
-                    ImportExportService.Instance.ExportEntityToServer(usercontext, ORMPrimaryKeyFieldAttribute.GetKeyOnObject(subEntity,true),false, res.ModuleName,false);
+                    ImportExportService.Instance.ExportEntityToServer(usercontext, ORMPrimaryKeyFieldAttribute.GetKeyOnObject(subEntity,true),false, res.ModuleName,false, false);
                 }
 
             }
@@ -560,7 +560,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
         {
             HashSet<IORMEntity> newEntities = new HashSet<IORMEntity>();
             // Fills newEntities with the entity's export graph; the dictionary is a throwaway.
-            EntitySerializer.MakeGraph(entity, newEntities, new Dictionary<IORMEntity, Storage<string,ModuleResource>>(), null);
+            EntitySerializer.MakeGraph(entity, newEntities, new Dictionary<IORMEntity, Storage<string,ModuleResource>>(), null, false);
             return newEntities;
         }
 
@@ -609,7 +609,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
                 moduleResource.ModuleName = answer;
                 orm.Store(moduleResource);
             }
-            ImportExportService.Instance.ExportEntityToServer(usercontext, entityid, false, answer);
+            ImportExportService.Instance.ExportEntityToServer(usercontext, entityid, false, answer, false, false);
         }
         
         private void AddCommentToEntity(AbstractUserContext usercontext, AbstractFolderEntity entity, TitleAndDescription commentInfo)

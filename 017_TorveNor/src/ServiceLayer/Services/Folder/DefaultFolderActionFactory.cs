@@ -80,10 +80,10 @@ namespace TorveNor.ServiceLayer.Services.Folder
                     // a new tab. Only the label differs, because NavigationType is NewWindow
                     // either way.
                     string navigationActionString = userContext.DisplayType == DisplayType.Silverlight ? "Dialog" : "New Tab";
-                    returnActions.Add(new NavigateToFolderAction($"[{navigationActionString}] Open {folder.GetFolderBehavior().GetFolderShortTypeName(folder)} : {folder.EntityName}", "Goes to selected folder", Categories.Open, folder.FolderID) { RefreshScope = ActionRefreshScope.None, NavigationType = NavigateType.NewWindow});
+                    returnActions.Add(new NavigateToFolderAction($"[{navigationActionString}] Open {folder.GetFolderBehavior().GetFolderShortTypeName(folder)} : {folder.EntityName}", "Goes to selected folder", Categories.Open, folder.FolderID) { RefreshScope = ActionRefreshScope.None, NavigationType = Actions.Common.NavigateType.NewWindow});
                 }
                 
-                returnActions.Add(new NavigateToFolderAction("Open " + folder.GetFolderBehavior().GetFolderShortTypeName(folder) + " : " + folder.EntityName, "Goes to selected folder", Categories.Open, folder.FolderID) {RefreshScope = ActionRefreshScope.None, NavigationType = NavigateType.Portal });
+                returnActions.Add(new NavigateToFolderAction("Open " + folder.GetFolderBehavior().GetFolderShortTypeName(folder) + " : " + folder.EntityName, "Goes to selected folder", Categories.Open, folder.FolderID) {RefreshScope = ActionRefreshScope.None, NavigationType = Actions.Common.NavigateType.Portal });
 
                 // The folder id is HTML-encoded before it goes into the query string, and the URL
                 // is resolved against the portal's absolute path.

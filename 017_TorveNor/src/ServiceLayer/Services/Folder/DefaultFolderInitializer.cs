@@ -17,14 +17,14 @@ namespace TorveNor.ServiceLayer.Services.Folder
         public void Initialize()
         {
 			// make sure there can be only one root folder
-			if (!new ORM<Folder>().Fetch(new WhereCondition[] { new FieldWhereCondition("entity_folder_id", QueryMatchType.IsNull, true) }, false, false).Where(rf => rf.FolderBehaviorType != null && (rf.FolderBehaviorType.Equals(typeof(DesignerProjectFolder).FullName) || rf.FolderBehaviorType.Equals(typeof(AppStoreFolderBehavior).FullName))).Any())
+			if (!new ORM<Folder>().Fetch(new WhereCondition[] { new FieldWhereCondition("entity_folder_id", QueryMatchType.IsNull, true) }, false, false).Where(rf => rf.FolderBehaviorType != null && (rf.FolderBehaviorType.Equals(typeof(DesignerProjectFolder).FullName) || rf.FolderBehaviorType.Equals(typeof(TorveNor.Design.AppStoreFolderBehavior).FullName))).Any())
             {
                 // Reached only when no root folder (null parent) has the designer project or app
                 // store behavior; any such root, whatever its ID, suppresses creating this one.
                 Folder folder = new Folder
                 {
                     FolderID = "MY__DESIGNS__FOLDER__ID",
-                    FolderBehaviorType = typeof(AppStoreFolderBehavior).FullName,
+                    FolderBehaviorType = typeof(TorveNor.Design.AppStoreFolderBehavior).FullName,
                     EntityName = "My Apps"
                 };
                 folder.Store();

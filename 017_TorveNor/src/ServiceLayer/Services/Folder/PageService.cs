@@ -488,7 +488,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
 			}
 
 			log.Debug("creating Page Configuration Copy");
-			String configurationID = ConfigurationStorageService.Instance.CreatePageCopy(new SystemUserContext(), data.ConfigurationStorageID, newPageName);
+			String configurationID = ConfigurationStorageService.Instance.CreatePageCopy(new SystemUserContext(), data.ConfigurationStorageID, newPageName, null);
 			if (string.IsNullOrEmpty(configurationID))
 			{
 				throw new LoggedException("returned id from CreatePageCopy api cannot be null nor empty");

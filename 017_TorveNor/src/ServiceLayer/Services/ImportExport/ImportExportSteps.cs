@@ -247,7 +247,7 @@ namespace TorveNor.ServiceLayer.Services.ImportExport
             if (entity is IExportable)
             {
                 HashSet<IORMEntity> graph = new HashSet<IORMEntity>();
-                EntitySerializer.MakeGraph(entity as IExportable, graph, new Dictionary<IORMEntity, TorveNor.Utilities.Storage<string, ModuleResource>>(), null);
+                EntitySerializer.MakeGraph(entity as IExportable, graph, new Dictionary<IORMEntity, TorveNor.Utilities.Storage<string, ModuleResource>>(), null, false);
                 // An empty graph gives null, while a non-exportable entity gives an empty array.
                 // Callers must handle both.
                 if (graph.Count == 0)

@@ -731,11 +731,11 @@ namespace TorveNor.ServiceLayer.Services.ScheduledJob
 			// left without an assignee.
 			if (!string.IsNullOrEmpty(this.assignFailureToUser) && new ORM<Account>().Fetch(this.assignFailureToUser) != null)
 			{
-				AssignmentService.Instance.AddAssignmentForUser(new SystemUserContext(), assignment.AssignmentId, this.assignFailureToUser);
+				AssignmentService.Instance.AddAssignmentForUser(new SystemUserContext(), assignment.AssignmentId, this.assignFailureToUser, UserIdentifierType.AccountID);
 			}
 			else
 			{
-				AssignmentService.Instance.AddAssignmentForGroup(new SystemUserContext(), assignment.AssignmentId, groupName);
+				AssignmentService.Instance.AddAssignmentForGroup(new SystemUserContext(), assignment.AssignmentId, groupName, GroupIdentifierType.GroupID);
 			}
 		}
 
@@ -755,7 +755,7 @@ namespace TorveNor.ServiceLayer.Services.ScheduledJob
 			AssignmentService.Instance.Save(new SystemUserContext(), assignment);
 			string groupName = "ADMINISTRATORS GROUP";
 
-			AssignmentService.Instance.AddAssignmentForGroup(new SystemUserContext(), assignment.AssignmentId, groupName);
+			AssignmentService.Instance.AddAssignmentForGroup(new SystemUserContext(), assignment.AssignmentId, groupName, GroupIdentifierType.GroupID);
 
 		}
 

@@ -30,7 +30,7 @@ namespace TorveNor.ServiceLayer.Services.Statistics
         /// </summary>
         [DataMember]
         [ORMPrimaryKeyField(
-            FieldName="entity_id"
+            "entity_id"
             )]
         public string EntityId
         {
@@ -55,8 +55,8 @@ namespace TorveNor.ServiceLayer.Services.Statistics
         /// </summary>
         [DataMember]
         [ORMField(
-            FieldName="alternate_id",
-            CustomConverter=typeof(KeyFieldConverter)
+            "alternate_id",
+            typeof(KeyFieldConverter)
             )]
         public string AlternateId
         {

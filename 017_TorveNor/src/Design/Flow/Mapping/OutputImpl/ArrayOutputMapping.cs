@@ -180,7 +180,7 @@ namespace TorveNor.Design.Flow.Mapping.OutputImpl
             var parameters = new List<DataDescription>();
             var mappings = SubMappings;
             // Outputs from every sub-mapping are combined in the order of SubMappings.
-            if (!mappings.IsNullOrEmpty())
+            if (!mappings.IsEmpty())
             {
                 foreach (IOutputMapping mapping in mappings)
                 {

@@ -362,7 +362,7 @@ namespace TorveNor.Design.Form.ComponentData.Composite
         }
 
         private bool useMinMax = false;
-        private NumberFormatOptions formatOptions = NumberFormatOptions.CurrentCultureFormat;
+        private NumberFormatOptions formatOptions = NumberFormatOptions.Default;
         private int? decimalDigits = null;
         private bool? useNumberGroupSeparator = null;
         private string numberGroupSeparator = null;
@@ -951,7 +951,7 @@ namespace TorveNor.Design.Form.ComponentData.Composite
                 {
                     return 0;
                 }
-                else if (this.FormatOptions == NumberFormatOptions.CurrentCultureFormat)
+                else if (this.FormatOptions == NumberFormatOptions.Default)
                 {
                     return AccountService.GetUserCulture(UserContextHolder.GetCurrent()).NumberFormat.NumberDecimalDigits;
                 }

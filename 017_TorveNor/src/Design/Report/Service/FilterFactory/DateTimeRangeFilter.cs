@@ -225,7 +225,7 @@ namespace TorveNor.Design.Report.Service.FilterFactory {
         /// BetweenDay, Older, Within and Younger are made here. BeforeDays and AfterDays come only
         /// from DaysFilterFactory.
         /// </summary>
-        public static IEnumerable<IReportFilter> CreateFilters(Report.Service.ReportFieldData data) {
+        public static IEnumerable<IReportFilter> CreateFilters(ReportFieldData data) {
             yield return new DateTimeRangeFilter(data, DateTimeRangeMatchType.BetweenDay);
             yield return new DateTimeRangeFilter(data, DateTimeRangeMatchType.OlderThanTimespan);
             yield return new DateTimeRangeFilter(data, DateTimeRangeMatchType.WithinTimespan);

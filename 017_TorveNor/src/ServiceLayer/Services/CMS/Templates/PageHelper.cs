@@ -26,7 +26,7 @@ namespace TorveNor.ServiceLayer.Services.CMS.Templates
                 throw new ArgumentException("pageId cannot be null nor empty", "pageID");
             Folder.Folder folder = folderOrm.Fetch(pageID);
             if (folder == null)
-                throw new FolderNotFoundException("folder '{0}' was not found".FormatWith(pageID)) { FolderID = pageID };
+                throw new FolderNotFoundException(string.Format("folder '{0}' was not found", pageID)) { FolderID = pageID };
 
             ContentData contentData = folder.GetExtensionData<ContentData>();
 
@@ -88,11 +88,11 @@ namespace TorveNor.ServiceLayer.Services.CMS.Templates
             Folder.Folder fromFolder = folderOrm.Fetch(basePageID);
 
             if (fromFolder == null)
-                throw new FolderNotFoundException("folder '{0}' was not found".FormatWith(basePageID)) { FolderID = basePageID };
+                throw new FolderNotFoundException(string.Format("folder '{0}' was not found", basePageID)) { FolderID = basePageID };
 
             // double-check that the from folder is a page
             if (fromFolder.FolderBehaviorType != typeof(ContentFolderBehavior).FullName)
-                throw new Exception("folder '{0}' is not a page.".FormatWith(basePageID));
+                throw new Exception(string.Format("folder '{0}' is not a page.", basePageID));
 
 
             string toSitePath = ContentService.Instance.GetSitePathFromPageID(UserContextHolder.GetCurrent(), pageID);
@@ -162,7 +162,7 @@ namespace TorveNor.ServiceLayer.Services.CMS.Templates
                     // A missing parent ID means the chain is broken, so this throws rather than
                     // returning a partial path.
                     if (folder == null)
-                        throw new FolderNotFoundException("folder '{0}' was not found".FormatWith(parentFolderID)) { FolderID = parentFolderID };   // its a page but was it deleted accidently?
+                        throw new FolderNotFoundException(string.Format("folder '{0}' was not found", parentFolderID)) { FolderID = parentFolderID };   // its a page but was it deleted accidently?
 
                     // is this folder a page?
                     if (folder.FolderBehaviorType != typeof(ContentFolderBehavior).FullName)

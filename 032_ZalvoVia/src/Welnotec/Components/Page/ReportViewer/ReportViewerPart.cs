@@ -9,7 +9,6 @@ namespace Welnotec.Components.Page.ReportViewer
 
     using TorveNor;
     using TorveNor.Design;
-    using TorveNor.Design.Alerts;
     using TorveNor.Design.ConfigurationStorage;
     using TorveNor.Design.ConfigurationStorage.Attributes;
     using TorveNor.Design.Form;
@@ -17,20 +16,18 @@ namespace Welnotec.Components.Page.ReportViewer
     using TorveNor.Design.Properties.Attributes;
     using TorveNor.Design.Properties;
     using TorveNor.Design.Report;
-    using TorveNor.Design.Report.Data;
     using TorveNor.Design.Report.OutputTemplate;
     using TorveNor.Design.Report.Service.Comunication;
-    using TorveNor.Design.ConfigurationStorage.Tracking;
     using TorveNor.Design.Page.Layouts;
     using TorveNor.Design.Report.Service;
     using TorveNor.ServiceLayer.Services.ConfigurationStorage;
     using TorveNor.ServiceLayer.Services.ContextData;
+    using TorveNor.ServiceLayer.Utilities;
     using TorveNor.Utilities;
     using TorveNor.Utilities.validation.Rules;
     using NorbeTix.UI.Controls;
     using NorbeTix.UI.Controls.Matrix;
     using ZalvoVia.Mvc.Host.Areas.HtmlPage.Models;
-    using ZalvoVia.Mvc.Host.Models;
 
 
     #endregion
@@ -55,7 +52,7 @@ namespace Welnotec.Components.Page.ReportViewer
         #region properties
         private bool showSearch = true;
         private ViewSwitchMode viewSwitchMode = ViewSwitchMode.Buttons;
-        private ShowSnapshotMode showSnapshotMode = ShowSnapshotMode.No;
+        private ShowSnapshotMode showSnapshotMode = ShowSnapshotMode.None;
         private TimeSpan snapshotTimespan = new TimeSpan();
         private bool showGroupActionsButton = true;
         private bool allowReportSelection = true;
@@ -805,11 +802,11 @@ namespace Welnotec.Components.Page.ReportViewer
                 return Views.Tabular;
             else if (reportView == ReportView.Matrix)
                 return Views.Matrix;
-            else if (reportView == ReportView.Chart)
+            else if (reportView == ReportView.Charts)
                 return Views.Charting;
             else if (reportView == ReportView.Tiles)
                 return Views.Tiles;
-            else if (reportView == ReportView.RichText)
+            else if (reportView == ReportView.Blurb)
                 return Views.Blurb;
             else if (reportView == ReportView.Text)
                 return Views.Text;
@@ -2729,7 +2726,7 @@ namespace Welnotec.Components.Page.ReportViewer
         [WritableValue]
         [PropertyClassification(1000, "Selected Row Flow", "Behavior")]
         [PropertyHiddenByValue("IsGridViewEnabled", true, false)]
-        [ElementRegistrationPickerEditor(ElementType.PageComponent, BehaviorTypeName = "TorveNor.Design.Report.ReportSelectedRowFlowBehavior" )]
+        [ElementRegistrationPickerEditor(ElementType.PageElement, BehaviorTypeName = "TorveNor.Design.Report.ReportSelectedRowFlowBehavior" )]
         public string SelectedRowFlowHandler
         {
             get { return selectedRowHandlerFlow; }
@@ -2745,7 +2742,7 @@ namespace Welnotec.Components.Page.ReportViewer
 
         [WritableValue]
         [PropertyClassification(2, "Excel Default Template", "Behavior", "Print")]
-        [EntityPickerEditor("TorveNor.Design.Report.OutputTemplate.ExcelOutputTemplate", null, "SYSTEM/DESIGNERS/REPORT_OUTPUT_TEMPLATE", "Excel Templates", PickerFolders.Root | PickerFolders.Recent | PickerFolders.Favorites | PickerFolders.Code, PickerActions.ViewAndSelect)]
+        [EntityPickerEditor("TorveNor.Design.Report.OutputTemplate.ExcelOutputTemplate", null, "SYSTEM/DESIGNERS/REPORT_OUTPUT_TEMPLATE", "Excel Templates", PickerFolders.Root | PickerFolders.Recent | PickerFolders.Favorites | PickerFolders.Code, PickerActions.Pick)]
         public string DefaultExcelTemplateId
         {
             get { return defaultExcelTemplateId; }
@@ -2754,6 +2751,33 @@ namespace Welnotec.Components.Page.ReportViewer
                 defaultExcelTemplateId = value;
                 OnPropertyChanged("DefaultExcelTemplateId");
             }
+        }
+
+        /// <summary>
+        /// The first report in the default report list the picker shows for the folder, or null
+        /// when the list holds no report.
+        /// </summary>
+        private string GetDefaultFolderReportId(string folderId)
+        {
+            ReportForTree[] reports = ReportViewService.Instance.GetReportsForTree(UserContextHolder.GetCurrent(), null, this.DefaultFolderID, folderId, true, false, false, null, null, null);
+            return FindFirstReportId(reports);
+        }
+
+        private static string FindFirstReportId(ReportForTree[] reports)
+        {
+            if (reports == null)
+                return null;
+            foreach (ReportForTree report in reports)
+            {
+                if (report == null)
+                    continue;
+                if (report.IsReport)
+                    return report.Id;
+                string childReportId = FindFirstReportId(report.Children);
+                if (childReportId != null)
+                    return childReportId;
+            }
+            return null;
         }
 
         /// <summary>
@@ -2987,20 +3011,13 @@ namespace Welnotec.Components.Page.ReportViewer
         /// <summary>
         /// Lists the views that can be printed. A view appears only if it is both selected and
         /// supported by the cached report context, and the order is fixed: Data, Matrix, Text, Rich
-        /// Text, Layout, Calendar, Charts. An empty array is returned when no ReportContextInfo is
-        /// cached for contextId.
+        /// Text, Layout, Calendar, Charts. An empty array is returned when no report view context is
+        /// stored for contextId.
         /// </summary>
         public static ReportView[] GetPrintViews(string contextId, string[] SelectedReportViews)
         {
             List<ReportView> reportViews = new List<ReportView>();
-            ReportViewContext context = null;
-
-            ControlDataModel controlData = ControlDataCache.GetControlData(contextId);
-            ReportContextInfo reportControlData = controlData.Model as ReportContextInfo;
-            if (reportControlData != null)
-            {
-                context = reportControlData.ReportViewContext;
-            }
+            ReportViewContext context = TorveNor.Design.Report.Service.Utils.ReportViewContextStorage.GetById(contextId);
 
             if (context != null)
             {
@@ -3021,7 +3038,7 @@ namespace Welnotec.Components.Page.ReportViewer
                 }
                 if (selectedViews.Contains("Rich Text") && context.HasBlurbSummary)
                 {
-                    reportViews.Add(ReportView.RichText);
+                    reportViews.Add(ReportView.Blurb);
                 }
                 if (selectedViews.Contains("Layout Based View") && context.ShowCellsTemplate)
                 {
@@ -3035,7 +3052,7 @@ namespace Welnotec.Components.Page.ReportViewer
                 // with no names gets no chart entry.
                 if (selectedViews.Contains("Charts") && context.HasCharts && ArrayUtilities.IsNotEmpty(context.ChartNames))
                 {
-                    reportViews.Add(ReportView.Chart);
+                    reportViews.Add(ReportView.Charts);
                 }
             }
 

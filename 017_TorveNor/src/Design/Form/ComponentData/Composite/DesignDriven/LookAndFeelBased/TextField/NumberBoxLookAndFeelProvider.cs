@@ -371,7 +371,7 @@ namespace TorveNor.Design.Form.ComponentData.Composite.DesignDriven.LookAndFeelB
 
                 // Inherited formatting takes the digits from the current user's culture rather
                 // than from DecimalDigits.
-                if (FormatOptions == NumberFormatOptions.InheritFromDecisions)
+                if (FormatOptions == NumberFormatOptions.Default)
                 {
                     return AccountService.GetUserCulture(UserContextHolder.GetCurrent()).NumberFormat.NumberDecimalDigits;
                 }
@@ -724,14 +724,14 @@ namespace TorveNor.Design.Form.ComponentData.Composite.DesignDriven.LookAndFeelB
                     switch (OutputType)
                     {
                         case NumericBoxOutputType.OutputAsInt:
-                            output = typeof(Int32);
+                            output = new QuameVex(typeof(Int32));
                             break;
                         case NumericBoxOutputType.OutputAsDecimal:
-                            output = typeof(Decimal);
+                            output = new QuameVex(typeof(Decimal));
                             break;
                         // OutputAsDouble and any unknown type both produce double output.
                         default:
-                            output = typeof(double);
+                            output = new QuameVex(typeof(double));
                             break;
                     }
                     if (output != null)

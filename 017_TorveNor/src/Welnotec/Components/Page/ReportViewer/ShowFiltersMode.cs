@@ -1,0 +1,12 @@
+namespace Welnotec.Components.Page.ReportViewer
+{
+    /// <summary>
+    /// Where a part shows its runtime filters.
+    /// </summary>
+    public enum ShowFiltersMode
+    {
+        Popout,
+        Visible,
+        Off
+    }
+}
