@@ -407,7 +407,7 @@ namespace TorveNor
         private IInputMapping CreateInputMappingFrom(StepInput dataDef)
         {
             log.Warn("Checking Mapping Type {0}", dataDef.MappingType);
-            if (dataDef.MappingType == InputMappingType.SelectPath)
+            if (dataDef.MappingType == InputMappingType.SelectValue)
             {
                 log.Warn("Creating a select value mapping");
                 return new SelectValueInputMapping

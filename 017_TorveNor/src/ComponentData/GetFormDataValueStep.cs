@@ -89,7 +89,7 @@ namespace TorveNor.ComponentData
                 value = sessionInfo.SurfaceData[formFieldName];
             }
 
-            return new ResultData("Done", new DataPair("Value", value));
+            return new ResultData("Done", new DataPair[] { new DataPair("Value", value) });
         }
     }
 }

@@ -73,7 +73,7 @@ namespace TorveNor.ComponentData
                     string[] parsed = tag.Split(new[] { "----||----" }, StringSplitOptions.RemoveEmptyEntries);
                     string FormKey = parsed.FirstOrDefault();
                     string ComponentId = parsed.LastOrDefault();
-                    Form form = FormRuleFlowBehavior.GetFormFromFlow(FormKey);
+                    FormSurface form = FormRuleFlowBehavior.GetFormFromFlow(FormKey);
                     IFormComponent control = form.RootContainer.EnumerateChildren().FirstOrDefault(c => c.ComponentId == ComponentId);
                     data.AddRange(FormControlData.GetControlDataDescriptions(control, false, false, false, true, false));
                 }

@@ -9,7 +9,6 @@ using TorveNor.Design.Properties.Attributes;
 using TorveNor;
 using TorveNor.ServiceLayer.Services.ClientEvents;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.Utilities.Storage;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.Flow;
 

@@ -44,8 +44,8 @@ namespace TorveNor.Design
 
                 // Null mappings and null results are both treated as empty so one bare step cannot
                 // stop the scan.
-                results.AddRange(Extenders.GetElementUsageData(step.InputMapping ?? new IInputMapping[0]) ?? new ElementUsageData[0]);
-                results.AddRange(Extenders.GetElementUsageData(step.OutputMapping ?? new IOutputMapping[0]) ?? new ElementUsageData[0]);
+                results.AddRange(Flow.Mapping.Extenders.GetElementUsageData(step.InputMapping ?? new IInputMapping[0]) ?? new ElementUsageData[0]);
+                results.AddRange(Flow.Mapping.Extenders.GetElementUsageData(step.OutputMapping ?? new IOutputMapping[0]) ?? new ElementUsageData[0]);
 
                 // data types that are read don't actually show up in the output data
                 var dataDescriptionsForStep = FlowUtilities.GetDataDescriptionsForStep(step, DataDescriptionType.Read, true);
@@ -93,10 +93,10 @@ namespace TorveNor.Design
 
                 if (step.AnchorDataMapping != null)
                 {
-                    results.AddRange(Extenders.GetElementUsageData(step.AnchorDataMapping) ?? new ElementUsageData[0]);
+                    results.AddRange(Flow.Mapping.Extenders.GetElementUsageData(step.AnchorDataMapping) ?? new ElementUsageData[0]);
                 }
 
-                results.AddRange(Extenders.GetElementUsageData(step.InputMapping ?? new IInputMapping[0]) ?? new ElementUsageData[0]);
+                results.AddRange(Flow.Mapping.Extenders.GetElementUsageData(step.InputMapping ?? new IInputMapping[0]) ?? new ElementUsageData[0]);
             }
 
             // Action providers are only scanned when actions are allowed; GetElementUsages is not
@@ -160,7 +160,7 @@ namespace TorveNor.Design
                 {
                     // Unlike the flow and rule paths, a null result here is not replaced with an
                     // empty array.
-                    results.AddRange(Extenders.GetElementUsageData(cell.Mapping));
+                    results.AddRange(Flow.Mapping.Extenders.GetElementUsageData(cell.Mapping));
                 }
             }
 

@@ -111,7 +111,7 @@ namespace TorveNor.Hubs
             {
                 if (sessionIdsDict.TryGetValue(Context.ConnectionId, out var clientEventsSessionId))
                 {
-                    ClientEventsService.PingWithFoldersInternal(UserContextHolder.GetCurrent(), clientEventsSessionId, folderIds);
+                    ClientEventsService.PingWithFoldersInternal(UserContextHolder.GetCurrent(), clientEventsSessionId, folderIds, null);
                 }
             }
             catch (Exception ex)

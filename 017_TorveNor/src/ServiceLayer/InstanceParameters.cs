@@ -164,6 +164,19 @@ namespace TorveNor.ServiceLayer
             set { tempCompilerDirectory = value; }
         }
 
+        string importedResourceFileName;
+
+        /// <summary>
+        /// Name of the XML file in a resources directory that records which of its files were
+        /// imported.
+        /// </summary>
+        [DataMember]
+        public string ImportedResourceFileName
+        {
+            get { return importedResourceFileName ?? "ImportedResources.xml"; }
+            set { importedResourceFileName = value; }
+        }
+
         string serviceDlls;
 
         [DataMember]

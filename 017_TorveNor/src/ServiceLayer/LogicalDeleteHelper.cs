@@ -14,8 +14,8 @@ namespace TorveNor.ServiceLayer
             if (String.IsNullOrEmpty(tableName))
             {
                 return new OrWhereSet(
-                            new FieldWhereCondition("deleted".GetSafeFieldName(), QueryMatchType.Equals, false),
-                            new FieldWhereCondition("deleted".GetSafeFieldName(), QueryMatchType.IsNull, true)
+                            new FieldWhereCondition(ORMHelper.GetSafeFieldName("deleted"), QueryMatchType.Equals, false),
+                            new FieldWhereCondition(ORMHelper.GetSafeFieldName("deleted"), QueryMatchType.IsNull, true)
                         );
             }
             else

@@ -1135,6 +1135,211 @@ namespace TorveNor.Utilities
         // error messages of types that could not be loaded, keyed by assembly
         internal static ConcurrentDictionary<string, string[]> loadErrors = new ConcurrentDictionary<string, string[]>();
 
+        /// <summary>
+        /// Short name of a type given by full name: the part after the last dot, without assembly
+        /// and generic arguments.
+        /// </summary>
+        public static string GetTypeName(string typeFullName)
+        {
+            if (string.IsNullOrEmpty(typeFullName))
+                return typeFullName;
+            string name = TypeName.Parse(typeFullName).FullNameWithoutAssembly;
+            int genericStart = name.IndexOf('[');
+            if (genericStart > 0)
+                name = name.Substring(0, genericStart);
+            int lastDot = name.LastIndexOf('.');
+            return lastDot >= 0 ? name.Substring(lastDot + 1) : name;
+        }
+
+        /// <summary>
+        /// True when the object's type, or a base of it below object, declares its own ToString.
+        /// </summary>
+        public static bool ToStringIsOverwrittenForObject(object value)
+        {
+            if (value == null)
+                return false;
+            MethodInfo toString = value.GetType().GetMethod("ToString", Type.EmptyTypes);
+            return toString != null && toString.DeclaringType != typeof(object);
+        }
+
+        /// <summary>
+        /// The types the given type names in its KnownType attributes (of its inner type for arrays
+        /// and nullables), including those handed out by a KnownType method.
+        /// </summary>
+        public static Type[] GetKnownTypes(Type type)
+        {
+            if (type == null)
+                return new Type[0];
+            Type innerType = type.GetInnerType();
+            List<Type> knownTypes = new List<Type>();
+            foreach (KnownTypeAttribute attribute in innerType.GetCustomAttributes(typeof(KnownTypeAttribute), true))
+            {
+                if (attribute.Type != null)
+                {
+                    knownTypes.Add(attribute.Type);
+                }
+                else if (!string.IsNullOrEmpty(attribute.MethodName))
+                {
+                    MethodInfo method = innerType.GetMethod(attribute.MethodName, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
+                    IEnumerable<Type> methodTypes = method == null ? null : method.Invoke(null, null) as IEnumerable<Type>;
+                    if (methodTypes != null)
+                        knownTypes.AddRange(methodTypes);
+                }
+            }
+            return knownTypes.Distinct().ToArray();
+        }
+
+        /// <summary>
+        /// The data types a method hands in and out: its parameter types and return type (inner
+        /// types of arrays and nullables), without void, generic parameters and open generics.
+        /// </summary>
+        private static IEnumerable<Type> GetTypesForMethod(MethodInfo method)
+        {
+            foreach (Type type in method.GetParameters().Select(p => p.ParameterType.IsByRef ? p.ParameterType.GetElementType() : p.ParameterType).Concat(new[] { method.ReturnType }))
+            {
+                Type innerType = type.GetInnerType();
+                if (innerType == typeof(void) || innerType.IsGenericParameter || innerType.ContainsGenericParameters || innerType.FullName == null)
+                    continue;
+                yield return innerType;
+            }
+        }
+
+        /// <summary>
+        /// The known types of an assembly: the data types used by the operations of the service
+        /// contracts it hosts, with the known types those name.
+        /// </summary>
+        public static Type[] GetKnownTypesFromAssembly(Assembly assembly)
+        {
+            HashSet<Type> knownTypes = new HashSet<Type>();
+            foreach (Type serviceType in ServiceTypeUtility.FindAllServiceTypes(assembly))
+            {
+                foreach (Type contract in ServiceTypeUtility.GetAllInterfaces(serviceType).Values)
+                {
+                    foreach (MethodInfo method in contract.GetMethods())
+                    {
+                        foreach (Type type in GetTypesForMethod(method))
+                        {
+                            if (knownTypes.Add(type))
+                            {
+                                foreach (Type knownType in GetKnownTypes(type))
+                                    knownTypes.Add(knownType);
+                            }
+                        }
+                    }
+                }
+            }
+            return knownTypes.ToArray();
+        }
+
+        /// <summary>
+        /// Registers the known types of the assembly as native types.
+        /// </summary>
+        public static void UpdateNativeTypesInAssembly(Assembly assembly)
+        {
+            foreach (Type type in GetKnownTypesFromAssembly(assembly))
+            {
+                try
+                {
+                    RegisterNativeType(type, false, false);
+                }
+                catch (Exception ex)
+                {
+                    log.Warn(ex, "could not register type {0}", type.FullName);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Registers the parameter and return types of a method as native types, so the data it
+        /// uses can be picked in the designers.
+        /// </summary>
+        public static void RegisterTypesForMethod(MethodInfo method)
+        {
+            foreach (Type type in GetTypesForMethod(method))
+            {
+                RegisterNativeType(type, false, false);
+            }
+        }
+
+        /// <summary>
+        /// Registers a type as a native data type. Unless typeIsAlreadyRegistered, it is first made a
+        /// known type of data pairs (which registers it again with typeIsAlreadyRegistered set). The
+        /// NativeDataType row is stored when there is none yet, or always with forceSave.
+        /// </summary>
+        public static void RegisterNativeType(Type type, bool typeIsAlreadyRegistered = false, bool forceSave = false)
+        {
+            if (type == null || type == typeof(void) || type.IsGenericParameter || type.ContainsGenericParameters || type.FullName == null)
+                return;
+            if (!typeIsAlreadyRegistered)
+            {
+                TorveNor.ServiceLayer.Services.ContextData.DataPairKnownTypes.RegisterType(type);
+            }
+            StoreNativeType(type.Namespace, type.FullName.Substring(string.IsNullOrEmpty(type.Namespace) ? 0 : type.Namespace.Length + 1), type.FullName, forceSave);
+        }
+
+        /// <summary>
+        /// Registers a type by full name, for a type that may not be loaded yet (for example one a
+        /// code bucket is compiling). The row is stored when there is none yet, or always with forceSave.
+        /// </summary>
+        public static void RegisterNativeType(string typeFullName, bool forceSave)
+        {
+            if (string.IsNullOrEmpty(typeFullName))
+                return;
+            int lastDot = typeFullName.LastIndexOf('.');
+            StoreNativeType(lastDot >= 0 ? typeFullName.Substring(0, lastDot) : null, typeFullName.Substring(lastDot + 1), typeFullName, forceSave);
+        }
+
+        private static void StoreNativeType(string typeNamespace, string typeName, string typeFullName, bool forceSave)
+        {
+            TorveNor.Design.DataStructure.NativeDataType nativeType = TorveNor.Data.ORMapper.EntityCache<TorveNor.Design.DataStructure.NativeDataType>.GetCache().GetById(typeFullName);
+            if (nativeType != null && !forceSave)
+                return;
+            if (nativeType == null)
+            {
+                nativeType = new TorveNor.Design.DataStructure.NativeDataType();
+                nativeType.EntityFolderID = "DATA STRUCTURES FOLDER";
+            }
+            nativeType.DataTypeNameSpace = typeNamespace;
+            nativeType.DataTypeName = typeName;
+            nativeType.DataTypeFullName = typeFullName;
+            log.Debug("registering native type '{0}'", typeFullName);
+            new TorveNor.Data.ORMapper.ORM<TorveNor.Design.DataStructure.NativeDataType>().Store(nativeType);
+        }
+
+        /// <summary>
+        /// Types of the loaded assemblies that earlier calls have not handed out yet; the first
+        /// call hands out the types of every loaded assembly.
+        /// </summary>
+        public static Type[] GetNewTypes()
+        {
+            List<Type> newTypes = new List<Type>();
+            lock (assembliesWithTypesHandedOut)
+            {
+                foreach (Assembly ass in GetAssemblies())
+                {
+                    if (assembliesWithTypesHandedOut.Add(ass))
+                        newTypes.AddRange(GetAllTypes(ass, false));
+                }
+            }
+            return newTypes.ToArray();
+        }
+
+        private static HashSet<Assembly> assembliesWithTypesHandedOut = new HashSet<Assembly>();
+
+        /// <summary>
+        /// Marks an assembly as unloaded: its types are no longer found by name, and the assembly
+        /// list is built anew.
+        /// </summary>
+        public static void UnLoadAssembly(Assembly assembly)
+        {
+            if (assembly == null || DataCaches.UnloadedAssemblies.Contains(assembly))
+                return;
+            DataCaches.UnloadedAssemblies = DataCaches.UnloadedAssemblies.Concat(new[] { assembly }).ToArray();
+            DataCaches.UnloadedAssemblyCount++;
+            DataCaches.AssemblyCount = -1;
+            DataUtilities.ClearCaches();
+        }
+
         private static Assembly _currentGeneratedAssembly;
 
         /// <summary>

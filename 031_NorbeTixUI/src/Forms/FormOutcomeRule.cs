@@ -66,7 +66,7 @@ namespace NorbeTix.UI.Forms
         private FormCustomRuleInput[] inputs;
         [PropertyClassification(50, "Inputs", new string[] { "Rule Data" })]
         [WritableValue]
-        [ArrayTypeEditor(addButton: true, removeButton: true, editButton: false, dragAndDrop: true)]
+        [ArrayTypeEditor(false, false, true, false)]
         public FormCustomRuleInput[] Inputs
         {
             get { return this.inputs; }
@@ -116,7 +116,7 @@ namespace NorbeTix.UI.Forms
                 foreach (FormCustomRuleInput oi in this.inputs)
                 {
                     if (!ValidationEngine.IsValid(oi))
-                        issues.Add(new ValidationIssue(this, "Input Not Valid: " + oi.InputName, null, BreakLevel.Save, "Inputs"));
+                        issues.Add(new ValidationIssue(this, "Input Not Valid: " + oi.InputName, null, BreakLevel.Fatal, "Inputs"));
                 }
             }
 
@@ -148,15 +148,7 @@ namespace NorbeTix.UI.Forms
                 this.Inputs = new FormCustomRuleInput[0];
                 return;
             }
-            if (TorveNor.SL.SilverDispatcher.IsOnUIThread)
-            {
-                // The service call blocks, so from the UI thread this method restarts itself on a
-                // background thread and returns at once; Inputs is then set from that thread.
-                TorveNor.SL.SilverDispatcher.StartSafeThread<string>(UpdateInputData, ruleId);
-                return;
-            }
-            var config = new ConfigurationStorageServiceClient();
-            ElementRegistration element = config.GetByID(NorbeTix.UI.SilverServices.Context, ruleId);
+            ElementRegistration element = ConfigurationStorageService.Instance.GetByID(TorveNor.ServiceLayer.Utilities.UserContextHolder.GetCurrent(), ruleId);
             DataDescription[] inputDescriptions = null;
             // An unknown rule id leaves no descriptions, which empties Inputs.
             if (element != null)

@@ -5,10 +5,6 @@ using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.RuleSet;
 using TorveNor.Utilities;
-using TorveNor.Utilities.IO;
-using TorveNor.Utilities.Storage;
-using TorveNor.Utilities.Storage.Shared;
-using Constants = TorveNor.Utilities.Storage.Constants;
 
 namespace Decisions.FlowSets {
 	/// <summary>

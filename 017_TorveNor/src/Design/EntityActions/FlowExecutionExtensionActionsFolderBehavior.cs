@@ -101,10 +101,10 @@ namespace TorveNor.Design.EntityActions
 
             actions.Add(new CreateFlowExecutionActionFlowAction(folder.FolderID) { DisplayType = ActionDisplayType.Primary, Category = "User Actions" });
             actions.Add(new CreateEntityGroupActionFlowAction(folder.FolderID) { DisplayType = ActionDisplayType.Primary });
-            actions.Add(new AddEntityAction(typeof(RegisterSharedActionFlow), "Use Shared User Action", category: "User Actions", parentCategory: "Setup User Action") { DisplayType = ActionDisplayType.Primary });
-            actions.Add(new AddEntityAction(typeof(RegisterSharedTransitionFlow), "Use Shared Auto Trigger Flow", category: "State Triggers", parentCategory: "Setup Auto Trigger") { DisplayType = ActionDisplayType.Primary });
+            actions.Add(new AddEntityAction(typeof(RegisterSharedActionFlow), "Use Shared User Action", null, "Setup User Action", "Use Shared User Action") { SubCategory = "User Actions", DisplayType = ActionDisplayType.Primary });
+            actions.Add(new AddEntityAction(typeof(RegisterSharedTransitionFlow), "Use Shared Auto Trigger Flow", null, "Setup Auto Trigger", "Use Shared Auto Trigger Flow") { SubCategory = "State Triggers", DisplayType = ActionDisplayType.Primary });
             actions.Add(new CreateFolderTransitionFlowAction(folder.FolderID) { DisplayType = ActionDisplayType.Primary });
-            actions.Add(new AddEntityAction(typeof(ExpectedFolderState), "Add Expected State", category: "Expected State"));
+            actions.Add(new AddEntityAction(typeof(ExpectedFolderState), "Add Expected State", null, "Expected State", "Add Expected State"));
 
             BaseActionType export = starterActions.FirstOrDefault(act => act.Name == "Export");
             if (export != null)

@@ -2,7 +2,6 @@ using TorveNor;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.CoreSteps;
-using TorveNor.Design.Flow.Debugging;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.Service.Execution;
 using TorveNor.Design.ToolboxFilter;

@@ -139,7 +139,7 @@ namespace TorveNor.Design.Flow
         {
             // Inputs come from the element's declared inputs minus flow constants; with no
             // provider they become an empty array.
-            var inputDataProvider = element.GetObject<IInputDataProvider>(throwException: true);
+            var inputDataProvider = element.GetObject<IInputDataProvider>(throwIfError: true);
             var inputData = inputDataProvider?.GetDeclaredInputData()?.SkipFlowConstants()?.ToArray();
             inputData = inputData ?? new DataDescription[0];
 

@@ -68,7 +68,7 @@ namespace TorveNor.Design.Flow
             DataDescription anchorDataClone = anchorData.CloneData();
             anchorDataClone.Name = "Anchor";
             step.AnchorData = anchorDataClone;
-            step.TestType = (stepId == StepIsEqualId) ? EqualsRuleStepTestType.IsEqual : EqualsRuleStepTestType.IsNotEqual;
+            step.TestType = (stepId == StepIsEqualId) ? EqualsRuleStepTestType.Equality : EqualsRuleStepTestType.Inequality;
             return step;
         }
 

@@ -61,7 +61,7 @@ namespace TorveNor.Design.Flow
     [TorveNor.Utilities.DoNotRegisterNativeType]
     public sealed partial class Flow : AbstractFlow<FlowStep>, IExportAssembly, IElementLinkProvider, 
             ISerializationFaultPolicyBehavior, IBeforeWrite, IDataDefinitionsEditMappingsProvider, 
-            IInputMappingsProvider, IInputDataProvider, IDataDescriptionsProvider, IDesignPatternEntity
+            IInputMappingsProvider, IInputDataProvider, IDataDescriptionsProvider, IDesignPatternEntity, IIgnorableValidationSource
     {
         #region Properties fields
 
@@ -1685,6 +1685,27 @@ namespace TorveNor.Design.Flow
             }
         }
         #endregion
+
+        [WritableValue]
+        private IgnoredValidationList ignoredValidations;
+
+        /// <summary>
+        /// The validation issues the designer chose to ignore on this flow.
+        /// </summary>
+        public IgnoredValidationList GetIgnoredValidations()
+        {
+            return ignoredValidations ?? (ignoredValidations = new IgnoredValidationList());
+        }
+
+        public void AddIgnoredIssue(ValidationIssue issue)
+        {
+            GetIgnoredValidations().AddIgnoredIssue(issue);
+        }
+
+        public void RemoveIgnoredIssue(ValidationIssue issue)
+        {
+            GetIgnoredValidations().RemoveIgnoredIssue(issue);
+        }
 
         /// <summary>
         /// Validates the object property data that is unique to this flow type. Then calls the

@@ -68,7 +68,7 @@ namespace TorveNor.Design.Flow
             }
             // Only a Constrained design style turns simulation on; a null behaviour gives
             // NoSimulation.
-            DesignerType = flow.GetFlowBehavior()?.GetFlowDesignStyle(flow) == FlowDesignStyle.Constrained ? FlowDesignerType.HasSimulation : FlowDesignerType.NoSimulation;
+            DesignerType = flow.GetFlowBehavior()?.GetFlowDesignStyle(flow) == FlowDesignStyle.Constrained ? FlowDesignerType.ConstrainedBinaryTree : FlowDesignerType.Default;
             this.DesiredWidth = flow.DesiredWidth;
             this.DesiredHeight = flow.DesiredHeight;
             this.CustomCss = flow.GetFlowBehavior()?.FlowDesignerCustomCss;

@@ -352,7 +352,7 @@ namespace TorveNor.Design.Flow
                 // The primary key is excluded from the copy, so the new instance keeps its own key
                 // and does not overwrite the source.
                 var dmA = DataUtilities.GetDataMemberAccessorsForClass(entity.GetType())
-                    .FirstOrDefault(d => d.GetCustomAttribute<ORMPrimaryKeyFieldAttribute>() != null);
+                    .FirstOrDefault(d => d.GetCustomAttribute<ORMPrimaryKeyFieldAttribute>(true) != null);
                 if (dmA == null)
                     throw new LoggedException("could not find primary key attribute");
 
@@ -478,6 +478,32 @@ namespace TorveNor.Design.Flow
         /// <summary>
         /// History folders and unit-test folders are never deep-copied.
         /// </summary>
+        /// <summary>
+        /// Searches a rule step factory that has no search of its own: walks all its categories
+        /// from the root and returns the steps whose label contains the search string (ignoring
+        /// case); an empty search string returns every step.
+        /// </summary>
+        public static IEnumerable<FlowStepToolboxInformation> ForceSearchStepsInformation(this IRuleStepFactory factory, string ruleId, DataDescription data, string folderId, string searchString)
+        {
+            List<FlowStepToolboxInformation> found = new List<FlowStepToolboxInformation>();
+            ForceSearchStepsInformation(factory, new string[0], ruleId, data, folderId, searchString, found);
+            return found;
+        }
+
+        private static void ForceSearchStepsInformation(IRuleStepFactory factory, string[] nodes, string ruleId, DataDescription data, string folderId, string searchString, List<FlowStepToolboxInformation> found)
+        {
+            foreach (FlowStepToolboxInformation step in factory.GetStepsInformation(nodes, ruleId, data, folderId) ?? new FlowStepToolboxInformation[0])
+            {
+                if (string.IsNullOrEmpty(searchString) || (step.Label ?? string.Empty).IndexOf(searchString, StringComparison.OrdinalIgnoreCase) >= 0)
+                    found.Add(step);
+            }
+            string[] categories = nodes.Length == 0 ? factory.GetRootCategories(ruleId, data, folderId) : factory.GetSubCategories(nodes, ruleId, data, folderId);
+            foreach (string category in categories ?? new string[0])
+            {
+                ForceSearchStepsInformation(factory, nodes.Concat(new[] { category }).ToArray(), ruleId, data, folderId, searchString, found);
+            }
+        }
+
         private static bool IncludeFolderInDeepCopy(Folder folder)
         {
             return !folder.IsHistoryFolder() && !(folder.GetFolderBehavior() is UnitTestFolder);
@@ -487,7 +513,7 @@ namespace TorveNor.Design.Flow
         /// Mirrors the kinds that CloneEntities handles, except ExpectedFolderState, which is
         /// cloned when passed in but not reported here.
         /// </summary>
-        public static bool IncludeInDeepCopy(EntityHeaderData entityHeaderData)
+        public static bool IncludeInDeepCopy(this EntityHeaderData entityHeaderData)
         {
             AbstractEntity entity = entityHeaderData.GetEntity();
             if (entity is ElementRegistration)

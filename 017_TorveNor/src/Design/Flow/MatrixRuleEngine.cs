@@ -225,13 +225,13 @@ namespace TorveNor.Design.Flow
             {
                 if (RuleAuditCapture.CurrentCaptureDetails != null)
                     RuleAuditCapture.EndRuleCapture(
-                        innerAuditId: matrixRule.MatrixRuleId,
-                        ruleValueHtml: string.Join("</p></p>", RuleAuditCapture.CurrentCaptureDetails.Phrases
+                        matrixRule.MatrixRuleId,
+                        string.Join("</p></p>", RuleAuditCapture.CurrentCaptureDetails.Phrases
                             .Select(p => p.PhraseRuleValueTextHtml)),
-                        ruleValueText: string.Join(System.Environment.NewLine, RuleAuditCapture.CurrentCaptureDetails.Phrases
+                        string.Join(System.Environment.NewLine, RuleAuditCapture.CurrentCaptureDetails.Phrases
                             .Select(p => p.PhraseRuleValueText)),
-                        matrixRuleResult: result,
-                        executeTime: DateTime.UtcNow.Subtract(startTime));
+                        result,
+                        DateTime.UtcNow.Subtract(startTime));
                 if (selfDebugging) 
                     DebugRuleFinished(result);
             }
@@ -320,7 +320,7 @@ namespace TorveNor.Design.Flow
             if (RuleAuditCapture.CurrentCapture != null)
                 primaryFlowTrackingData.CaptureAllHistory = true;
 
-            PrimaryFlowTrackingData rundata = FlowEngine.Start(flow, stateData, IsDebugging, primaryFlowTrackingData.FlowTrackingID, primaryFlowTrackingData: primaryFlowTrackingData);
+            PrimaryFlowTrackingData rundata = FlowEngine.Start(flow, stateData, IsDebugging, primaryFlowTrackingData.FlowTrackingID, null, false, null, primaryFlowTrackingData);
 
             if (RuleAuditCapture.CurrentCaptureDetails != null)
             {

@@ -734,7 +734,7 @@ namespace TorveNor.Design.Flow
                     // do we have a missing flag? if not, then just directly run
                     if (rule.HasMissingOutput &&
                         (rule.GetRuleBehavior() != null &&
-                         rule.GetRuleBehavior().EvaluteMissingPolicy != ErrorMissingPolicy.ParsePartialData))
+                         rule.GetRuleBehavior().EvaluteMissingPolicy != EvaluateMissing.ChangesRuleOutcome))
                     {
                         var out_ = GetMissingDataRuleIds(rule, startData);
 

@@ -6,6 +6,7 @@ using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow.CoreRuleSteps;
 using TorveNor.Design.Flow.Interface;
 using TorveNor.Design.Flow.Mapping;
+using TorveNor.Design.Flow.RuleExternalData;
 using TorveNor.Design.Flow.Mapping.InputImpl;
 using TorveNor.Design.Flow.Mapping.SelectValue;
 using TorveNor.Design.Flow.RuleAction;

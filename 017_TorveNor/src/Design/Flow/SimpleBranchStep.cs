@@ -39,7 +39,7 @@ namespace TorveNor.Design.Flow
                 // count; both property notifications follow so the designer refreshes outcomes.
                 if (Flow.GetFlowBehavior() is SimpleFlow)
                 {
-                    SimpleFlow.EnsureStructure(Flow);
+                    SimpleFlow.EnsureStructure(Flow, FlowStep);
                 }
 
                 OnPropertyChanged("NumberOfBranches");

@@ -78,7 +78,7 @@ namespace TorveNor.Design.Flow
 
         public ResultData Run(StepStartData data)
         {
-            using (var DebugFlowContext = DebugData.DebugFlowContext.CreateDebugContext(data.FlowTrackingID))
+            using (var DebugFlowContext = Service.Debugging.DebugData.DebugFlowContext.CreateDebugContext(data.FlowTrackingID))
             {
 
                 // The rule sees the flow's last state data as inputs.

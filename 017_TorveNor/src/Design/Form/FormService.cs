@@ -4,11 +4,9 @@ using TorveNor.ComponentData;
 using TorveNor.CoreUtilities;
 using TorveNor.Data.ORMapper;
 using TorveNor.Data.DataTypes;
-using TorveNor.Data.ORMapper.Query;
 using TorveNor.Design;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.CoreSteps;
-using TorveNor.Design.Flow.Debugging;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.Service.Debugging;
 using TorveNor.Design.Flow.Service.Debugging.DebugData;
@@ -16,7 +14,6 @@ using TorveNor.Design.Flow.Service.Execution;
 using TorveNor.Design.Form;
 using TorveNor.Design.Form.RuleHandlers;
 using TorveNor.Design.Properties;
-using TorveNor.Design.ProjectStorage;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Services.Folder;
@@ -25,15 +22,11 @@ using TorveNor.ServiceLayer.Services.Document;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.Statistics;
 using TorveNor.ServiceLayer.Utilities;
-using Decisions.Office.Documents;
-using Decisions.Office.Documents.ExportReports;
-using Decisions.Cells;
 using TorveNor.ServiceLayer.Services.Assignments;
 using System.IO;
 using Welnotec.Components;
 using Welnotec.Designers.Flows.Executioner;
 using System.Net.Mime;
-using TorveNor.ServiceLayer.Services.Data;
 using System.Collections.Concurrent;
 using System;
 using TorveNor.Design.Flow.CoreSteps;
@@ -547,6 +540,50 @@ namespace TorveNor.Design.Form
 		{
 			return FlowEngine.GetInstructionForCurrentUser(flowTrackingId);
 		}
+
+		/// <summary>
+		/// Saves the form the flow is paused on as a restore point assigned to the calling user.
+		/// </summary>
+		public void SaveInProcessFormSession(AbstractUserContext userContext, string flowTrackingId, string notes)
+		{
+			SaveAndAssignInProcessFormSession(userContext, flowTrackingId, userContext.GetAccount().AccountID, UserIdentifierType.AccountID, notes);
+		}
+
+		/// <summary>
+		/// Saves the form the flow is paused on as a restore point and assigns it to the given user.
+		/// </summary>
+		public void SaveAndAssignInProcessFormSession(AbstractUserContext userContext, string flowTrackingId, string userIdentifer, UserIdentifierType userIDType, string notes)
+		{
+			FlowExecutionStateInstruction instruction = FlowEngine.GetInstructionForCurrentUser(flowTrackingId);
+			IFormInstructionWithStepTrackingId withStepTrackingId = instruction as IFormInstructionWithStepTrackingId;
+			if (withStepTrackingId == null)
+				throw new BusinessRuleException("The flow is not paused on a form.");
+
+			RunningStepData stepData = FlowEngine.GetFlowTrackingData(flowTrackingId)?.GetFlowStepRunData(withStepTrackingId.StepTrackingId, false);
+			BaseAssignmentStep step = stepData?.GetFlowStep(false)?.WrappedStep as BaseAssignmentStep;
+			if (step == null)
+				throw new BusinessRuleException("The flow is not paused on a form.");
+
+			Assignment assignment = step.CreateRestorePointAssignment(instruction, null, AutoExpireType.EndFlow);
+			assignment.Notes = notes;
+			AssignmentService.Instance.Save(userContext, assignment);
+			AssignmentService.Instance.AddAssignmentForUser(userContext, assignment.AssignmentId, userIdentifer, userIDType);
+
+			// The assignment id is kept in the step custom data so the assignment is cleaned up
+			// when the step goes on.
+			FormWrapperStepData customData = stepData.GetStepCustomData<FormWrapperStepData>() ?? new FormWrapperStepData();
+			customData.AssignmentId = assignment.AssignmentId;
+			stepData.SetStepCustomData(customData);
+			FlowEngine.GetEngine(flowTrackingId, true).StoreFlow(true);
+		}
+
+		/// <summary>
+		/// Hands the form the flow is paused on to the given user as an assignment.
+		/// </summary>
+		public void AssignForm(AbstractUserContext userContext, string flowTrackingId, string userIdentifer, UserIdentifierType userIDType, string notes)
+		{
+			SaveAndAssignInProcessFormSession(userContext, flowTrackingId, userIdentifer, userIDType, notes);
+		}
 		
 		/// <summary>
 		/// Not ready for use
@@ -558,7 +595,7 @@ namespace TorveNor.Design.Form
 		{
 			try
 			{
-				FlowExecutionStateInstruction ins1 = FlowEngine.Start(flowId);
+				FlowExecutionStateInstruction ins1 = FlowEngine.Start(flowId, new DataPair[0]);
 
 				string strFlowTrackingID = ins1.FlowTrackingId;
 				string sessionFormID = ((BaseFormInSessionInstruction)ins1).FormSessionId ?? string.Empty;
@@ -583,7 +620,7 @@ namespace TorveNor.Design.Form
 		{
 			try
 			{
-				FlowExecutionStateInstruction ins1 = FlowEngine.Start(flowId);
+				FlowExecutionStateInstruction ins1 = FlowEngine.Start(flowId, new DataPair[0]);
 				string sessionFormID = ((BaseFormInSessionInstruction)ins1).FormSessionId ?? string.Empty;
 				if (String.IsNullOrEmpty(sessionFormID))
 				{
@@ -1505,7 +1542,7 @@ namespace TorveNor.Design.Form
 
 			if (!string.IsNullOrEmpty(surfaceComponentInfo.ComponentProviderId))
 			{
-				IChildSurfaceProvider surfaceProviderControl = formSessionInfo.GetControlByComponentId(surfaceComponentInfo.ComponentProviderId) as IChildSurfaceProvider;
+				IChildSurfaceProvider surfaceProviderControl = formSessionInfo.GetControlByComponentId<IFormComponent>(surfaceComponentInfo.ComponentProviderId) as IChildSurfaceProvider;
 				if (surfaceProviderControl != null)
 				{
 					surface = surfaceProviderControl.GetSurface(surfaceComponentInfo.SurfaceId);
@@ -1514,7 +1551,7 @@ namespace TorveNor.Design.Form
 			}
 			else
 			{
-				subDialogControl = formSessionInfo.GetControlByComponentId(surfaceComponentInfo.ComponentId);
+				subDialogControl = formSessionInfo.GetControlByComponentId<IFormComponent>(surfaceComponentInfo.ComponentId);
 				surface = formSessionInfo;
 			}
 
@@ -1558,7 +1595,7 @@ namespace TorveNor.Design.Form
 			IFormSessionSurface surface = null;
 			if(!string.IsNullOrEmpty(surfaceComponentInfo.ComponentProviderId))
 			{
-				IChildSurfaceProvider surfaceProviderControl = formSessionInfo.GetControlByComponentId(surfaceComponentInfo.ComponentProviderId) as IChildSurfaceProvider;
+				IChildSurfaceProvider surfaceProviderControl = formSessionInfo.GetControlByComponentId<IFormComponent>(surfaceComponentInfo.ComponentProviderId) as IChildSurfaceProvider;
 				if (surfaceProviderControl != null)
 				{
 					surface = surfaceProviderControl.GetSurface(surfaceComponentInfo.SurfaceId);
@@ -1567,7 +1604,7 @@ namespace TorveNor.Design.Form
 			}
 			else
 			{
-				subDialogControl = formSessionInfo.GetControlByComponentId(surfaceComponentInfo.ComponentId);
+				subDialogControl = formSessionInfo.GetControlByComponentId<IFormComponent>(surfaceComponentInfo.ComponentId);
 			}
 
 			if (subDialogControl is ISubDataFlowControl)
@@ -1716,7 +1753,7 @@ namespace TorveNor.Design.Form
 				fileName = zipName + ".zip";
 			}
 
-			IFormComponent control = formSessionInfo.GetControlByComponentId(componentId);
+			IFormComponent control = formSessionInfo.GetControlByComponentId<IFormComponent>(componentId);
 			if (!(control is IGetFileDetails))
 			{
 				throw new BusinessRuleException($"{control.GetType().Name} does not implement interface 'IGetFileDetails'.");

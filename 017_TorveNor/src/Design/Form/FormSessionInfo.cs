@@ -4,7 +4,6 @@ using NorbeTix.UI.Core;
 using NorbeTix.UI.Core.FormDesignerModel;
 using NorbeTix.UI.Forms;
 using TorveNor;
-using TorveNor.AddInUtilities;
 using TorveNor.ComponentData;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.ConfigurationStorage.Attributes;

@@ -65,15 +65,15 @@ namespace TorveNor.Design.Properties
 			restPars.Add(new RestParameter("contextProviderRegistrationId", contextProviderRegistrationId));
 			RestServiceHelper.Call(url, restPars.ToArray());
 		}
-		public TorveNor.ServiceLayer.Services.ContextData.ContextProviderNode GetSnapshot(TorveNor.ServiceLayer.Utilities.AbstractUserContext userContext,string contextProviderRegistrationId)
+		public TorveNor.Design.Properties.ContextProviderNode GetSnapshot(TorveNor.ServiceLayer.Utilities.AbstractUserContext userContext,string contextProviderRegistrationId)
 		{
 			string url = ServiceBaseUrl + "/API/ContextProviderService/JS/GetSnapshot";
 			List<RestParameter> restPars = new List<RestParameter>();
 			restPars.Add(new RestParameter("userContext", userContext));
 			restPars.Add(new RestParameter("contextProviderRegistrationId", contextProviderRegistrationId));
-			return RestServiceHelper.Call<TorveNor.ServiceLayer.Services.ContextData.ContextProviderNode>(url, restPars.ToArray());
+			return RestServiceHelper.Call<TorveNor.Design.Properties.ContextProviderNode>(url, restPars.ToArray());
 		}
-		public TorveNor.ServiceLayer.Services.ContextData.ContextProviderNode RegisterEditorAndGetSnapshot(TorveNor.ServiceLayer.Utilities.AbstractUserContext userContext,string contextProviderRegistrationId)
+		public TorveNor.Design.Properties.ContextProviderNode RegisterEditorAndGetSnapshot(TorveNor.ServiceLayer.Utilities.AbstractUserContext userContext,string contextProviderRegistrationId)
 		{
 			// This call sends its id under "contextProviderRegistrationId", not
 			// "contextProviderId" as RegisterEditor does. Keep the name as it is, because the
@@ -82,9 +82,9 @@ namespace TorveNor.Design.Properties
 			List<RestParameter> restPars = new List<RestParameter>();
 			restPars.Add(new RestParameter("userContext", userContext));
 			restPars.Add(new RestParameter("contextProviderRegistrationId", contextProviderRegistrationId));
-			return RestServiceHelper.Call<TorveNor.ServiceLayer.Services.ContextData.ContextProviderNode>(url, restPars.ToArray());
+			return RestServiceHelper.Call<TorveNor.Design.Properties.ContextProviderNode>(url, restPars.ToArray());
 		}
-		public TorveNor.ServiceLayer.Services.ContextData.ContextProviderNode GetPartialSnapshot(TorveNor.ServiceLayer.Utilities.AbstractUserContext userContext,string contextProviderRegistrationId,string[] path)
+		public TorveNor.Design.Properties.ContextProviderNode GetPartialSnapshot(TorveNor.ServiceLayer.Utilities.AbstractUserContext userContext,string contextProviderRegistrationId,string[] path)
 		{
 			string url = ServiceBaseUrl + "/API/ContextProviderService/JS/GetPartialSnapshot";
 			List<RestParameter> restPars = new List<RestParameter>();
@@ -93,9 +93,9 @@ namespace TorveNor.Design.Properties
 			// The path is an array of property-name segments from the snapshot root, sent as one
 			// array parameter. An empty or null array is passed through unchanged.
 			restPars.Add(new RestParameter("path", path));
-			return RestServiceHelper.Call<TorveNor.ServiceLayer.Services.ContextData.ContextProviderNode>(url, restPars.ToArray());
+			return RestServiceHelper.Call<TorveNor.Design.Properties.ContextProviderNode>(url, restPars.ToArray());
 		}
-		public TorveNor.ServiceLayer.Services.ContextData.ContextProviderNode[] GetPartialSnapshots(TorveNor.ServiceLayer.Utilities.AbstractUserContext userContext,string contextProviderRegistrationId,string[] paths)
+		public TorveNor.Design.Properties.ContextProviderNode[] GetPartialSnapshots(TorveNor.ServiceLayer.Utilities.AbstractUserContext userContext,string contextProviderRegistrationId,string[] paths)
 		{
 			string url = ServiceBaseUrl + "/API/ContextProviderService/JS/GetPartialSnapshots";
 			List<RestParameter> restPars = new List<RestParameter>();
@@ -105,7 +105,7 @@ namespace TorveNor.Design.Properties
 			// calling GetPartialSnapshot in a loop. Expect the results to be indexed like the
 			// input paths.
 			restPars.Add(new RestParameter("paths", paths));
-			return RestServiceHelper.Call<TorveNor.ServiceLayer.Services.ContextData.ContextProviderNode[]>(url, restPars.ToArray());
+			return RestServiceHelper.Call<TorveNor.Design.Properties.ContextProviderNode[]>(url, restPars.ToArray());
 		}
 		public void SetValue(TorveNor.ServiceLayer.Utilities.AbstractUserContext userContext,string contextProviderRegistrationId,string[] path,TorveNor.ServiceLayer.Services.ContextData.DataPair value)
 		{
@@ -201,7 +201,7 @@ namespace TorveNor.Design.Properties
 			// Same contract as MoveValueUp, but moving toward the end of the list.
 			return RestServiceHelper.Call<int>(url, restPars.ToArray());
 		}
-		public TorveNor.ServiceLayer.Services.Context.ValidationIssue[] GetInvalidReasons(TorveNor.ServiceLayer.Utilities.AbstractUserContext userContext,string contextProviderRegistrationId)
+		public TorveNor.ValidationIssue[] GetInvalidReasons(TorveNor.ServiceLayer.Utilities.AbstractUserContext userContext,string contextProviderRegistrationId)
 		{
 			string url = ServiceBaseUrl + "/API/ContextProviderService/JS/GetInvalidReasons";
 			List<RestParameter> restPars = new List<RestParameter>();
@@ -209,7 +209,7 @@ namespace TorveNor.Design.Properties
 			restPars.Add(new RestParameter("contextProviderRegistrationId", contextProviderRegistrationId));
 			// Validation issues for the whole registration, as opposed to
 			// GetInvalidReasonsForPath, which limits them to one property path.
-			return RestServiceHelper.Call<TorveNor.ServiceLayer.Services.Context.ValidationIssue[]>(url, restPars.ToArray());
+			return RestServiceHelper.Call<TorveNor.ValidationIssue[]>(url, restPars.ToArray());
 		}
 		public void RemoveCommand(TorveNor.ServiceLayer.Utilities.AbstractUserContext userContext,string contextProviderRegistrationId)
 		{
@@ -219,16 +219,16 @@ namespace TorveNor.Design.Properties
 			restPars.Add(new RestParameter("contextProviderRegistrationId", contextProviderRegistrationId));
 			RestServiceHelper.Call(url, restPars.ToArray());
 		}
-		public TorveNor.ServiceLayer.Services.Context.ValidationIssue[] GetInvalidReasonsForPath(TorveNor.ServiceLayer.Utilities.AbstractUserContext userContext,string contextProviderRegistrationId,string[] path)
+		public TorveNor.ValidationIssue[] GetInvalidReasonsForPath(TorveNor.ServiceLayer.Utilities.AbstractUserContext userContext,string contextProviderRegistrationId,string[] path)
 		{
 			string url = ServiceBaseUrl + "/API/ContextProviderService/JS/GetInvalidReasonsForPath";
 			List<RestParameter> restPars = new List<RestParameter>();
 			restPars.Add(new RestParameter("userContext", userContext));
 			restPars.Add(new RestParameter("contextProviderRegistrationId", contextProviderRegistrationId));
 			restPars.Add(new RestParameter("path", path));
-			return RestServiceHelper.Call<TorveNor.ServiceLayer.Services.Context.ValidationIssue[]>(url, restPars.ToArray());
+			return RestServiceHelper.Call<TorveNor.ValidationIssue[]>(url, restPars.ToArray());
 		}
-		public void EditComplete(TorveNor.ServiceLayer.Utilities.AbstractUserContext userContext,string contextProviderRegistrationId,TorveNor.ServiceLayer.Services.ContextData.EditCompleteType completeType)
+		public void EditComplete(TorveNor.ServiceLayer.Utilities.AbstractUserContext userContext,string contextProviderRegistrationId,TorveNor.Design.Properties.EditCompleteType completeType)
 		{
 			string url = ServiceBaseUrl + "/API/ContextProviderService/JS/EditComplete";
 			List<RestParameter> restPars = new List<RestParameter>();
@@ -239,7 +239,7 @@ namespace TorveNor.Design.Properties
 			restPars.Add(new RestParameter("completeType", completeType));
 			RestServiceHelper.Call(url, restPars.ToArray());
 		}
-		public TorveNor.ServiceLayer.Services.Debug.ResultWithEvents EditCompleteWithEvents(TorveNor.ServiceLayer.Utilities.AbstractUserContext userContext,string eventId,string contextProviderRegistrationId,TorveNor.ServiceLayer.Services.ContextData.EditCompleteType completeType)
+		public TorveNor.Design.Properties.ResultWithEvents EditCompleteWithEvents(TorveNor.ServiceLayer.Utilities.AbstractUserContext userContext,string eventId,string contextProviderRegistrationId,TorveNor.Design.Properties.EditCompleteType completeType)
 		{
 			string url = ServiceBaseUrl + "/API/ContextProviderService/JS/EditCompleteWithEvents";
 			List<RestParameter> restPars = new List<RestParameter>();
@@ -250,9 +250,9 @@ namespace TorveNor.Design.Properties
 			restPars.Add(new RestParameter("eventId", eventId));
 			restPars.Add(new RestParameter("contextProviderRegistrationId", contextProviderRegistrationId));
 			restPars.Add(new RestParameter("completeType", completeType));
-			return RestServiceHelper.Call<TorveNor.ServiceLayer.Services.Debug.ResultWithEvents>(url, restPars.ToArray());
+			return RestServiceHelper.Call<TorveNor.Design.Properties.ResultWithEvents>(url, restPars.ToArray());
 		}
-		public void AllEditComplete(TorveNor.ServiceLayer.Utilities.AbstractUserContext userContext,string[] editingContexts,TorveNor.ServiceLayer.Services.ContextData.EditCompleteType completeType)
+		public void AllEditComplete(TorveNor.ServiceLayer.Utilities.AbstractUserContext userContext,string[] editingContexts,TorveNor.Design.Properties.EditCompleteType completeType)
 		{
 			string url = ServiceBaseUrl + "/API/ContextProviderService/JS/AllEditComplete";
 			List<RestParameter> restPars = new List<RestParameter>();
@@ -306,13 +306,13 @@ namespace TorveNor.Design.Properties
 			// id rather than the index that AddValue returns.
 			return RestServiceHelper.Call<string>(url, restPars.ToArray());
 		}
-		public TorveNor.ServiceLayer.Services.Context.ObjectEditorInformation GetObjectEditors(TorveNor.ServiceLayer.Utilities.AbstractUserContext userContext,string contextProviderRegistrationId)
+		public TorveNor.Design.Properties.ObjectEditorInformation GetObjectEditors(TorveNor.ServiceLayer.Utilities.AbstractUserContext userContext,string contextProviderRegistrationId)
 		{
 			string url = ServiceBaseUrl + "/API/ContextProviderService/JS/GetObjectEditors";
 			List<RestParameter> restPars = new List<RestParameter>();
 			restPars.Add(new RestParameter("userContext", userContext));
 			restPars.Add(new RestParameter("contextProviderRegistrationId", contextProviderRegistrationId));
-			return RestServiceHelper.Call<TorveNor.ServiceLayer.Services.Context.ObjectEditorInformation>(url, restPars.ToArray());
+			return RestServiceHelper.Call<TorveNor.Design.Properties.ObjectEditorInformation>(url, restPars.ToArray());
 		}
 		public void Cancel(TorveNor.ServiceLayer.Utilities.AbstractUserContext userContext,string contextProviderRegistrationId)
 		{
@@ -417,7 +417,7 @@ namespace TorveNor.Design.Properties
 			restPars.Add(new RestParameter("content", content));
 			RestServiceHelper.Call(url, restPars.ToArray());
 		}
-		public TorveNor.ServiceLayer.Services.ContextData.ContextProviderNode EditExistingSuggestionList(TorveNor.ServiceLayer.Utilities.AbstractUserContext userContext,string listName,string propertyName,bool addPropertyToList)
+		public TorveNor.Design.Properties.ContextProviderNode EditExistingSuggestionList(TorveNor.ServiceLayer.Utilities.AbstractUserContext userContext,string listName,string propertyName,bool addPropertyToList)
 		{
 			string url = ServiceBaseUrl + "/API/ContextProviderService/JS/EditExistingSuggestionList";
 			List<RestParameter> restPars = new List<RestParameter>();
@@ -427,7 +427,7 @@ namespace TorveNor.Design.Properties
 			// When addPropertyToList is true, the server is also asked to attach propertyName to
 			// the list. The returned node is the list being edited.
 			restPars.Add(new RestParameter("addPropertyToList", addPropertyToList));
-			return RestServiceHelper.Call<TorveNor.ServiceLayer.Services.ContextData.ContextProviderNode>(url, restPars.ToArray());
+			return RestServiceHelper.Call<TorveNor.Design.Properties.ContextProviderNode>(url, restPars.ToArray());
 		}
 		public void UnHookPropertyFromSuggestions(TorveNor.ServiceLayer.Utilities.AbstractUserContext userContext,string listName,string propertyName)
 		{
@@ -485,13 +485,13 @@ namespace TorveNor.Design.Properties
 			restPars.Add(new RestParameter("contextProviderRegistrationId", contextProviderRegistrationId));
 			return RestServiceHelper.Call<bool>(url, restPars.ToArray());
 		}
-		public TorveNor.ServiceLayer.Services.ContextData.ContextProviderRegistrationInfo GetContextProvider(TorveNor.ServiceLayer.Utilities.AbstractUserContext userContext,string contextProviderRegistrationId)
+		public TorveNor.Design.Properties.ContextProviderRegistrationInfo GetContextProvider(TorveNor.ServiceLayer.Utilities.AbstractUserContext userContext,string contextProviderRegistrationId)
 		{
 			string url = ServiceBaseUrl + "/API/ContextProviderService/JS/GetContextProvider";
 			List<RestParameter> restPars = new List<RestParameter>();
 			restPars.Add(new RestParameter("userContext", userContext));
 			restPars.Add(new RestParameter("contextProviderRegistrationId", contextProviderRegistrationId));
-			return RestServiceHelper.Call<TorveNor.ServiceLayer.Services.ContextData.ContextProviderRegistrationInfo>(url, restPars.ToArray());
+			return RestServiceHelper.Call<TorveNor.Design.Properties.ContextProviderRegistrationInfo>(url, restPars.ToArray());
 		}
 	}
 }

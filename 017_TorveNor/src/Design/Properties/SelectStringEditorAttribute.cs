@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer.Services.ContextData;
 
@@ -21,6 +22,10 @@ namespace TorveNor.Design.Properties {
         private bool labelAtTop;
         private bool sortValues = true;
         private SelectStringEditorType editorType;
+        private bool required;
+        private bool autoRefresh;
+        private bool multiSelect;
+        private bool useAutoSubmit;
         
         /// <summary>
         /// Constructs a attribute without a combolist.
@@ -49,10 +54,18 @@ namespace TorveNor.Design.Properties {
         /// Construct the attribute and read the combolist values from a property of the class.
         /// </summary>
         /// <param name="valuesPropertyName">The name of the property that returns the array of values.</param>
-        public SelectStringEditorAttribute(string valuesPropertyName, SelectStringEditorType editorType = SelectStringEditorType.DropdownList, bool sortValues = true) : this(editorType)
+        /// <param name="required">True if a value must be selected.</param>
+        /// <param name="autoRefresh">True if the editor is refreshed when the selection changes.</param>
+        /// <param name="multiSelect">True if several values may be selected.</param>
+        /// <param name="useAutoSubmit">True if a selection is submitted as soon as it is made.</param>
+        public SelectStringEditorAttribute(string valuesPropertyName, SelectStringEditorType editorType = SelectStringEditorType.DropdownList, bool sortValues = true, bool required = false, bool autoRefresh = false, bool multiSelect = false, bool useAutoSubmit = false) : this(editorType)
         {
             this.valuesPropertyName = valuesPropertyName;
             this.sortValues = sortValues;
+            this.required = required;
+            this.autoRefresh = autoRefresh;
+            this.multiSelect = multiSelect;
+            this.useAutoSubmit = useAutoSubmit;
         }
     
         /// <summary>
@@ -79,6 +92,14 @@ namespace TorveNor.Design.Properties {
                 dict["IgnoreNulls"] = true;
             dict["LabelAtTop"] = LabelAtTop;
             dict["AllowFreeText"] = AllowFreeText;
+            if (required)
+                dict["Required"] = true;
+            if (autoRefresh)
+                dict["AutoRefresh"] = true;
+            if (multiSelect)
+                dict["MultiSelect"] = true;
+            if (useAutoSubmit)
+                dict["UseAutoSubmit"] = true;
 
             return dict;
         }
@@ -104,6 +125,52 @@ namespace TorveNor.Design.Properties {
         {
             get { return labelAtTop; }
             set { labelAtTop = value; }
+        }
+
+        /// <summary>
+        /// True if a value must be selected.
+        /// </summary>
+        public bool Required
+        {
+            get { return required; }
+            set { required = value; }
+        }
+
+        /// <summary>
+        /// True if the editor is refreshed when the selection changes.
+        /// </summary>
+        public bool AutoRefresh
+        {
+            get { return autoRefresh; }
+            set { autoRefresh = value; }
+        }
+
+        /// <summary>
+        /// True if several values may be selected.
+        /// </summary>
+        public bool MultiSelect
+        {
+            get { return multiSelect; }
+            set { multiSelect = value; }
+        }
+
+        /// <summary>
+        /// True if a selection is submitted as soon as it is made.
+        /// </summary>
+        public bool UseAutoSubmit
+        {
+            get { return useAutoSubmit; }
+            set { useAutoSubmit = value; }
+        }
+
+        /// <summary>
+        /// A required editor with no selection gives one issue.
+        /// </summary>
+        public override ValidationIssue[] GetValidationIssues(object value, DataDescription data)
+        {
+            if (required && string.IsNullOrEmpty(value as string))
+                return new ValidationIssue[] { new ValidationIssue(this, "A value must be selected.", "", BreakLevel.Fatal, data?.Name) };
+            return base.GetValidationIssues(value, data);
         }
     
         /// <summary>

@@ -38,8 +38,8 @@ public sealed class ToolboxHelpDisplayData
 	[DataMember]
 	public string ToolboxHelpId { get; set; }
 	[DataMember]
-	public Outcome[] Outcomes { get; set; }
+	public Help.Outcome[] Outcomes { get; set; }
 	[DataMember]
-	public PropertyDefinition[] Inputs { get; set; }
+	public Help.PropertyDefinition[] Inputs { get; set; }
 
 }

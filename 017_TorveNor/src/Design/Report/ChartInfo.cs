@@ -17,7 +17,6 @@ using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Utilities;
 using TorveNor.Utilities.Data.ObjectComparison;
 using System.Runtime.Serialization;
-using PropertyHidden = TorveNor.Design.Properties.PropertyHiddenAttribute;
 
 namespace TorveNor.Design.Report
 {

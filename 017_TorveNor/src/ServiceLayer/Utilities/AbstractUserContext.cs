@@ -93,7 +93,7 @@ namespace TorveNor.ServiceLayer.Utilities
 		/// Rejects inactive accounts, enforces password expiry and forced password changes. The
 		/// system account is exempt from all three.
 		/// </summary>
-		public void SetAdminAccountAndCheckExpires(Account account, Log log)
+		public static void SetAdminAccountAndCheckExpires(Account account, Log log)
 		{
 			if (!account.IsActive && account.AccountID != "SYSTEM ACCOUNT")
 			{
@@ -139,7 +139,7 @@ namespace TorveNor.ServiceLayer.Utilities
         /// Only applies when registered users must confirm; system, administrator and admin-right
         /// accounts are exempt.
         /// </summary>
-        public void CheckIsConfirmed(Account account, Log log)
+        public static void CheckIsConfirmed(Account account, Log log)
         {
             if (!account.IsConfirmed && 
                 !(account.AccountID == "SYSTEM ACCOUNT") && 

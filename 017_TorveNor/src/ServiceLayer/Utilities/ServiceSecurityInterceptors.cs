@@ -407,8 +407,8 @@ namespace TorveNor.ServiceLayer.Utilities
 
                     // The handler is optional; when it is not set, credentials are not checked
                     // here.
-                    if (TorveNor.ServiceLayer.PasswordCredentialsUserContext.PasswordHandler != null) {
-                        TorveNor.ServiceLayer.PasswordCredentialsUserContext.PasswordHandler.CheckUserContext(userContext);
+                    if (PasswordCredentialsUserContext.PasswordHandler != null) {
+                        PasswordCredentialsUserContext.PasswordHandler.CheckUserContext(userContext);
                     }
 
 
@@ -547,7 +547,7 @@ namespace TorveNor.ServiceLayer.Utilities
                 // base directory.
                 System.Xml.XmlTextWriter xmlWriter = null;
                 // Turn the object into XML
-                xmlWriter = new System.Xml.XmlTextWriter(System.IO.Path.Combine(TorveNor.BaseDirectoryConstant.BaseDirectory, afterInvokeData.MethodName + "_" + TorveNor.Utilities.DateUtilities.Now().Ticks.ToString() + ".xml"), System.Text.Encoding.UTF8);
+                xmlWriter = new System.Xml.XmlTextWriter(System.IO.Path.Combine(BaseDirectoryConstant.BaseDirectory, afterInvokeData.MethodName + "_" + TorveNor.Utilities.DateUtilities.Now().Ticks.ToString() + ".xml"), System.Text.Encoding.UTF8);
 
                 // The serializer is built for the runtime type of the result, not the declared
                 // return type.

@@ -1313,7 +1313,7 @@ public static class DataUtilities
         DynamicObject dobj = new DynamicObject(expectedType);
         List<DataPair> values = new List<DataPair>();
 
-        var props = expectedType.GetProperties(); // the props don't really have explanations.
+        var props = GetDataDescriptionsForType(expectedType, DataDescriptionType.Write); // the props don't really have explanations.
 
         foreach (DataDescription typeProperty in props)
         {
@@ -1360,7 +1360,7 @@ public static class DataUtilities
     #endregion
 
     #region Object Property Iteration
-    public static bool CompareObjects(object o1, object o2)
+    public static bool CompareObjects(this object o1, object o2)
     {
         // Both null is the same, one null is different, equals is the same
         if (o1 == null && o2 == null)

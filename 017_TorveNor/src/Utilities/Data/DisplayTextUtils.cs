@@ -14,7 +14,7 @@ namespace TorveNor.Utilities.Data
         /// <summary>
         /// Null when the value is not one of the enum's declared values.
         /// </summary>
-        public static string GetTextForEnum(Enum value)
+        public static string GetTextForEnum(this Enum value)
         {
             if (value == null)
             {

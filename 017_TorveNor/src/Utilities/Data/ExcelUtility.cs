@@ -18,6 +18,7 @@ using TorveNor.Design.Flow.CoreSteps.StandardSteps;
 using TorveNor.Design.Flow.CoreSteps.Excel;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.ServiceLayer.Services.Image;
+using TorveNor.ServiceLayer.Services.Theme;
 
 
 namespace TorveNor.Utilities.Data
@@ -1246,7 +1247,7 @@ namespace TorveNor.Utilities.Data
 				throw new BusinessRuleException($"Worksheet {worksheetNumber} is invalid. Valid worksheet{(efInput.Worksheets.Count == 1 ? " is 0" : $"s are 0 to {efInput.Worksheets.Count - 1}")}.");
 			}
 
-			if (color.Type == DesignerColorType.Custom)
+			if (color.Type == ThemeGradientType.SolidColor)
 			{
 				SetBackground(efInput.Worksheets[worksheetNumber], row, col, color);
 			}
@@ -1295,7 +1296,7 @@ namespace TorveNor.Utilities.Data
 				throw new BusinessRuleException($"Worksheet {worksheetNumber} is invalid. Valid worksheet{(efInput.Worksheets.Count == 1 ? " is 0" : $"s are 0 to {efInput.Worksheets.Count - 1}")}.");
 			}
 
-			if (color.Type == DesignerColorType.Custom)
+			if (color.Type == ThemeGradientType.SolidColor)
 			{
 				SetFontColor(efInput.Worksheets[worksheetNumber], row, col, color);
 			}
@@ -1956,7 +1957,7 @@ namespace TorveNor.Utilities.Data
 		private static bool IsDesignerColorValid(DesignerColor designerColor)
 		{
 			return designerColor != null &&
-				designerColor.Type == DesignerColorType.Custom &&
+				designerColor.Type == ThemeGradientType.SolidColor &&
 				designerColor.ColorName != null;
 		}
 
@@ -2246,7 +2247,7 @@ namespace TorveNor.Utilities.Data
 			{
 				case CsvFileType.Csv:
 					// CSV bytes are decoded as UTF-8 here, whatever encoding the file had.
-					return CSVParser.SplitLines(Encoding.UTF8.GetString(fileData.Contents))
+					return CSVParser.SplitLines(Encoding.UTF8.GetString(fileData.Contents), '"')
 						.Select(line => new RowData() { Cells = StringUtils.ParseCSVRow(line, ExcelUtility.SeparatorToString(separator)) }).ToArray();
 
 				case CsvFileType.Excel_xls:
@@ -2717,7 +2718,7 @@ namespace TorveNor.Utilities.Data
 					}
 				}
 
-				if (appendType == AppendHeaderFooterType.Append)
+				if (appendType == AppendHeaderFooterType.AppendBeginning)
 				{
 					data = data + value;
 				}
@@ -2817,7 +2818,7 @@ namespace TorveNor.Utilities.Data
 		{
 			return GetAsposeHtmlFieldsTuple().Select(asposeField => new DataDescription()
 			{
-				Type = typeof(string),
+				Type = (QuameVex)typeof(string),
 				Name = asposeField.Item1,
 			}).ToArray();
 		}
@@ -2869,7 +2870,7 @@ namespace TorveNor.Utilities.Data
 		{
 			// The section indexes for left, center and right.
 			List<int> values = new List<int>() { 0, 1, 2 };
-			if (worksheet != null && handling != ExistingHeaderFooterHandling.DoNothing)
+			if (worksheet != null && handling != ExistingHeaderFooterHandling.None)
 			{
 				if (handling == ExistingHeaderFooterHandling.ClearAll || handling == ExistingHeaderFooterHandling.ClearHeaders)
 				{

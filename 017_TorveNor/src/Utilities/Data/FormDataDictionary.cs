@@ -12,6 +12,10 @@ namespace TorveNor.Utilities.Data
     {
         private IDictionary<string, object> data;
 
+        public FormDataDictionary() : this(null)
+        {
+        }
+
         public FormDataDictionary(IDictionary<string, object> data)
         {
             // A null source is replaced with an empty dictionary, so the wrapper never holds null.

@@ -136,6 +136,30 @@ namespace Welnotec.Components
             }
         }
 
+        /// <summary>
+        /// The keys of the values the control expects in its server data: the items and the
+        /// selection.
+        /// </summary>
+        [PropertyHidden]
+        [ClientOption]
+        public virtual string[] ServerDataKeys
+        {
+            get { return new[] { this.DataName, this.SelectedItemsDataName }; }
+        }
+
+        public event ControlValueChangedEventHandler ValueChanged;
+
+        /// <summary>
+        /// Tells the listeners about the changes; nothing is raised when there are no events.
+        /// </summary>
+        protected void RaiseControlEvents(params IDecisionsControlServerEvent[] events)
+        {
+            if ((events ?? new IDecisionsControlServerEvent[0]).Any(ev => ev != null) && ValueChanged != null)
+            {
+                ValueChanged(this, new ControlValueChangedEventArgs(this, events));
+            }
+        }
+
         public override void ConsumeData(IDictionary<string, object> data)
         {
             // Static list items never get overwritten by flow data or DefaultValue; the items set

@@ -106,7 +106,7 @@ namespace Welnotec.Components
         private string cssClass;
         [WritableValue]
         [PropertyClassification(-5, "Css Class", new[] { "View" })]
-        [SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList, allowNone: true)]
+        [SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList, required: false)]
         [ClientOption]
         public string CssClass
         {

@@ -71,6 +71,14 @@ namespace Welnotec.Components
         }
 
         /// <summary>
+        /// True when one of the items has the given source object.
+        /// </summary>
+        public bool ContainsItem(object item)
+        {
+            return ItemsSource.Any(t => AreEqual(item, t.Item3));
+        }
+
+        /// <summary>
         /// The source object of the item with the key, or null.
         /// </summary>
         public object GetObjectById(string id)

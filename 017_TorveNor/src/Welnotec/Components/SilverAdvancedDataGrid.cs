@@ -16,7 +16,7 @@ namespace Welnotec.Components
     using TorveNor.Design.Properties.Attributes;
     using TorveNor.Design.Report;
     using TorveNor.Design.Report.Service.Comunication;
-    using TorveNor.Design.Report.Service.DaltaBex;
+    using static TorveNor.Design.Report.Service.DaltaBex;
     using TorveNor.Design.Report.Service.Utils;
     using TorveNor.ServiceLayer;
     using TorveNor.ServiceLayer.Services.ConfigurationStorage;
@@ -27,7 +27,6 @@ namespace Welnotec.Components
     using System;
     using TorveNor.Design.Flow;
     using TorveNor.ServiceLayer.Services.ClientEvents;
-    using NorbeTix.UI.Core.FormDesignerModel.ComponentData;
     using System.IO;
     using Microsoft.Win32;
     using Welnotec.Designers.Forms.Containers;
@@ -541,7 +540,7 @@ namespace Welnotec.Components
                     foreach (var out_Scenario in osd)
                     {
                         out_Scenario.OutputData = (out_Scenario.OutputData ?? new DataDescription[0]).Concat(new DataDescription[]{
-                            new DataDescription(this.Type, this.OutputSelectedItemDataName, isCollection: false, alwaysThere: true)
+                            new DataDescription(this.Type, this.OutputSelectedItemDataName, false, false)
                         }).ToArray();
                     }
                 }
@@ -926,7 +925,7 @@ namespace Welnotec.Components
         /// </summary>
         private bool CloneAndSetItemSource(IEnumerable rows)
         {
-            if (this.Type != null && this.Type.GetNativeType().IsWritable())
+            if (this.Type != null && WritableHelper.IsWritable(this.Type.GetNativeType()))
             {
                 var clonedRows = new List<object>();
                 foreach (var row in rows ?? new object[0])

@@ -173,7 +173,7 @@ namespace Welnotec.Components
         {
             if (value is FileDataWithReferencePath)
             {
-                CSVFile = value.ConvertToServerValue() as FileData;
+                CSVFile = (value as FileDataWithReferencePath).ConvertToServerValue() as FileData;
             }
             else
             {
@@ -572,7 +572,7 @@ namespace Welnotec.Components
         public string GetRowsFromFile(string fileId)
         {
             CSVFile = FileReferenceService.Instance.GetFileDataWithPath(UserContextHolder.GetCurrent(), fileId);
-            CSVFile.ConvertToServerValue();
+            (CSVFile as FileDataWithReferencePath)?.ConvertToServerValue();
             stringData = string.Empty;
             pageIndex = 0;
             SetLinesAndHeader();

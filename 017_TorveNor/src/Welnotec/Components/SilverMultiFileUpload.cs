@@ -850,7 +850,7 @@ namespace Welnotec.Components
                         { 
                             if (file is FileDataWithReferencePath)
                             {
-                                values.Add((file as FileDataWithReferencePath).GetFileData());
+                                values.Add((file as FileDataWithReferencePath).ConvertToServerValue() as FileData);
                             }
                             else if (file is FileData)
                             {
@@ -1075,7 +1075,7 @@ namespace Welnotec.Components
                         FileData fileData = (FileData)file.Item3;
                         if (file.Item3 is FileDataWithReferencePath)
                         {
-                            fileData = (file.Item3 as FileDataWithReferencePath).GetFileData();
+                            fileData = (file.Item3 as FileDataWithReferencePath).ConvertToServerValue() as FileData;
                         }
                         // Integer division truncates, so with MaxFileSize 1024 a file of 1,049,599
                         // bytes gives 1024 and passes; only from 1,049,600 bytes (1025 KB) does it

@@ -1177,6 +1177,11 @@ namespace TorveNor.Design.Flow
             return ignoredValidations ?? (ignoredValidations = new IgnoredValidationList());
         }
 
+        public IgnoredValidationList GetIgnoredValidations()
+        {
+            return EnsureIgnoredValidations();
+        }
+
         public void AddIgnoredIssue(ValidationIssue issue)
         {
             EnsureIgnoredValidations().AddIgnoredIssue(issue);

@@ -16,6 +16,15 @@ namespace TorveNor.Design.Flow
     using TorveNor.Utilities;
     using TorveNor.Design.Flow.CoreSteps;
     using TorveNor.ServiceLayer.Utilities;
+    using TorveNor.Design.DesignPattern;
+    using TorveNor.Design.Flow.RuleAction;
+    using TorveNor.Design.Flow.RuleExternalData;
+    using TorveNor.Design.Flow.RuleTable;
+    using TorveNor.Design.Flow.Service.Debugging.Samples;
+    using TorveNor.Design.Flow.Service.Edit;
+    using TorveNor.Design.Flow.Service.TruthTable;
+    using TorveNor.ServiceLayer.Services.ConfigurationStorage;
+    using TorveNor.Utilities.Data;
 
     /// <summary>
     /// The Rule class contains all the data that describes a Decisions Rule.  This includes a list of rule elements.
@@ -36,7 +45,7 @@ namespace TorveNor.Design.Flow
     [CategoryInDialog(new[] { "Settings" }, Collapsed = true, InDialog = false)]
     [CategoryInDialog(new[] { "Default Inputs" }, Collapsed = true, InDialog = false)]
     [DoNotRegisterNativeType]
-    public sealed class Rule : AbstractFlow<RuleStep>, ISerializationFaultPolicyBehavior, IBeforeRead, IRule
+    public sealed class Rule : AbstractFlow<RuleStep>, ISerializationFaultPolicyBehavior, IBeforeRead, IRule, ISampleSetConsumer, IDesignPatternEntity, IIgnorableValidationSource
     {
         [WritableValue]
         private DataDescription[] multipleOutputs = default;
@@ -196,6 +205,13 @@ namespace TorveNor.Design.Flow
             this.dummyStep.Rule = this;
             this.dummyStep.PropertyChanged += OnDummyDataStepPropertyChanged;
             ((DummyDataStep)this.dummyStep.WrappedStep).Rule = this;
+
+            // Headers do not store their rule, so it is given back after reading.
+            foreach (RuleTableHeader header in this.RuleTableHeaders)
+            {
+                if (header != null)
+                    header.Rule = this;
+            }
         }
 
         public override RuleStep AddStep(RuleStep step)
@@ -1302,7 +1318,7 @@ namespace TorveNor.Design.Flow
             return buffer.ToString();
         }
 
-        public string[] GetAllIndexPhrases(Dictionary<string, string> executionResults)
+        public string[] GetAllIndexPhrases(Dictionary<string, string> executionResults = null)
         {
             List<string> indexPhrases = new List<string>();
 
@@ -1322,7 +1338,7 @@ namespace TorveNor.Design.Flow
 
         #region - Rule to Text Generation -
 
-        public string GetRuleText(string titleText, bool html, Dictionary<string, string> executionResults)
+        public string GetRuleText(string titleText, bool html = false, Dictionary<string, string> executionResults = null)
         {
             // Verbose constant output is switched on only for the text generation and always
             // switched back off in the finally block, even when rendering throws; it is a static
@@ -1622,6 +1638,825 @@ namespace TorveNor.Design.Flow
 
         #endregion TruthTable
 
+        #region - Rule Table -
+
+        [WritableValue]
+        private RuleTableHeader[] ruleTableHeaders;
+
+        /// <summary>
+        /// The columns of a rule table. The stored array itself is returned, so callers may swap
+        /// its items in place.
+        /// </summary>
+        [PropertyHidden]
+        public RuleTableHeader[] RuleTableHeaders
+        {
+            get { return this.ruleTableHeaders ?? (this.ruleTableHeaders = new RuleTableHeader[0]); }
+            set
+            {
+                this.ruleTableHeaders = value;
+                this.OnPropertyChanged(nameof(RuleTableHeaders));
+            }
+        }
+
+        public bool IsRuleTable()
+        {
+            return this.GetRuleBehavior() is IRuleTableBehavior;
+        }
+
+        /// <summary>
+        /// Rule tables take a column for each rule input.
+        /// </summary>
+        [PropertyHidden]
+        public bool UseInputDataAsHeaders
+        {
+            get { return this.IsRuleTable(); }
+        }
+
+        public RuleStep[] GetRows()
+        {
+            return TruthTableHelper.GetRows(this);
+        }
+
+        public RuleStep GetRowsParentStep()
+        {
+            return TruthTableHelper.GetRowsParentStep(this);
+        }
+
+        public DataDescription[] GetAllDataDescriptions(DataDescriptionType dataDescriptionType)
+        {
+            return this.GetAllInputData();
+        }
+
+        #endregion
+
+        #region - Statement Rule -
+
+        public bool IsStatementRule()
+        {
+            return !this.IsTruthTable && !(this.GetRuleBehavior() is ITruthTableBehavior);
+        }
+
+        // A statement rule always has its root all-group; a rule without a root gets the default
+        // steps again.
+        public void EnsureStatementRuleStructure()
+        {
+            if (this.GetRoot() == null)
+                this.CreateDefaultSteps();
+        }
+
+        public bool ContainsPhrase()
+        {
+            return (this.Steps ?? new RuleStep[0]).Any(s => s != null && s.StepType == RuleStepType.Step && s.WrappedStep != null);
+        }
+
+        #endregion
+
+        #region - External Data -
+
+        private const int DISPLAY_ROWS_PAGE_SIZE = 50;
+
+        private int displayRowsCount = DISPLAY_ROWS_PAGE_SIZE;
+
+        [WritableValue]
+        private bool ignoreRulesWithNullValues;
+
+        [WritableValue]
+        private bool ignoreRulesWithEmptyValues;
+
+        [WritableValue]
+        private string[] ignoreRulesWithValuesMatching;
+
+        public bool IsExternalDataRule()
+        {
+            return this.GetRuleBehavior() is IExternalDataRuleBehavior;
+        }
+
+        /// <summary>
+        /// The rows last read from the external data source; not stored, and dropped whenever the
+        /// table or its source changes.
+        /// </summary>
+        [PropertyHidden]
+        public ExternalDataRuleDataSet CachedExternalData { get; set; }
+
+        [PropertyClassification(new[] { "Settings" }, "Ignore Rules With Null Values", 10)]
+        [BooleanPropertyHidden("IsTruthTable", false)]
+        public bool IgnoreRulesWithNullValues
+        {
+            get { return this.ignoreRulesWithNullValues; }
+            set { ChangeProperty(ref this.ignoreRulesWithNullValues, value, nameof(IgnoreRulesWithNullValues)); }
+        }
+
+        [PropertyClassification(new[] { "Settings" }, "Ignore Rules With Empty Values", 20)]
+        [BooleanPropertyHidden("IsTruthTable", false)]
+        public bool IgnoreRulesWithEmptyValues
+        {
+            get { return this.ignoreRulesWithEmptyValues; }
+            set { ChangeProperty(ref this.ignoreRulesWithEmptyValues, value, nameof(IgnoreRulesWithEmptyValues)); }
+        }
+
+        [PropertyClassification(new[] { "Settings" }, "Ignore Rules With Values Matching", 30)]
+        [BooleanPropertyHidden("IsTruthTable", false)]
+        public string[] IgnoreRulesWithValuesMatching
+        {
+            get { return this.ignoreRulesWithValuesMatching; }
+            set
+            {
+                this.ignoreRulesWithValuesMatching = value;
+                this.OnPropertyChanged(nameof(IgnoreRulesWithValuesMatching));
+            }
+        }
+
+        /// <summary>
+        /// The search and sorting the designer applies to the rows it shows.
+        /// </summary>
+        [PropertyHidden]
+        public DisplayFilter DisplayFilter { get; set; }
+
+        /// <summary>
+        /// How many external rows the designer shows; grows a page at a time.
+        /// </summary>
+        [PropertyHidden]
+        public int DisplayRowsCount
+        {
+            get { return this.displayRowsCount; }
+        }
+
+        public void IncreaseDisplayRowsCount(int count)
+        {
+            this.displayRowsCount += count;
+        }
+
+        // A live evaluation reads the external rows again instead of the designer's cached copy.
+        public void BeforeLiveEvaluate()
+        {
+            this.CachedExternalData = null;
+        }
+
+        #endregion
+
+        #region - Outputs -
+
+        /// <summary>
+        /// The name under which an output's mapping of the given path is kept on the data override
+        /// step, e.g. "{0} [True]"; in a truth table the else path is the default row.
+        /// </summary>
+        public static string GetOutputDataMask(RuleOutputPath outputPath, bool isTruthTable)
+        {
+            switch (outputPath)
+            {
+                case RuleOutputPath.True:
+                    return DummyDataStep.TRUE_MASK;
+                case RuleOutputPath.False:
+                    return isTruthTable ? DummyDataStep.TRUTHTABLE_DEFAULT_MASK : DummyDataStep.FALSE_MASK;
+                case RuleOutputPath.MissingData:
+                    return DummyDataStep.MISSING_MASK;
+                default:
+                    throw new ArgumentOutOfRangeException(nameof(outputPath));
+            }
+        }
+
+        public RuleResult[] GetOutputDisplayData(RuleOutputPath outputPath)
+        {
+            return this.GetResult(GetOutputDataMask(outputPath, this.IsTruthTable));
+        }
+
+        /// <summary>
+        /// The valid outputs the user defined for a multiple outcome rule.
+        /// </summary>
+        [PropertyHidden]
+        public DataDescription[] DefinedOutputDataDescriptions
+        {
+            get
+            {
+                return (this.multipleOutputs ?? new DataDescription[0])
+                    .Where(dd => dd != null && dd.IsValid())
+                    .ToArray();
+            }
+        }
+
+        [PropertyHidden]
+        public bool HasMultipleOutputData
+        {
+            get { return (this.MultipleOutputDataDescriptions?.Length ?? 0) > 1; }
+        }
+
+        /// <summary>
+        /// Multiple data rules with a behavior that allows it get a generated composite type as
+        /// their result.
+        /// </summary>
+        [PropertyHidden]
+        public bool CompileCompositeType
+        {
+            get { return this.RuleType == RuleType.MultipleDataRule && this.GetRuleBehavior().CanCreateCompositeType; }
+        }
+
+        /// <summary>
+        /// A value output rule with a single output returns that value alone.
+        /// </summary>
+        public bool CanExtractSingleOutputValue()
+        {
+            return this.RuleType == RuleType.MultipleDataRuleValueOutput && this.MultipleOutputDataDescriptions?.Length == 1;
+        }
+
+        [PropertyHidden]
+        public bool CanShowElse
+        {
+            get { return this.GetRuleBehavior().ShowElse; }
+        }
+
+        /// <summary>
+        /// A truth table has an else result only with a no-match outcome.
+        /// </summary>
+        [PropertyHidden]
+        public bool HasElseOutput
+        {
+            get { return this.IsTruthTable ? this.HasNoMatchOutcome : this.CanShowElse; }
+        }
+
+        // Truth table cells without inputs of their own take a true/false value; rule tables fold
+        // that value into the step's negation instead.
+        public bool AllowEvaluatesTrueMapping()
+        {
+            return this.IsTruthTable && !this.IsRuleTable();
+        }
+
+        public string GetMultipleDataTypeName()
+        {
+            return "FlowOutcomes." + this.GetMultipleDataTypeId();
+        }
+
+        public IEnumerable<(DataDescription result, IInputMapping mapping)> GetDefaultOutputs()
+        {
+            return TruthTableHelper.GetDefaultOutputs(this);
+        }
+
+        /// <summary>
+        /// Stores the generated outcome type of a multiple data rule ("FlowOutcomes." and the rule
+        /// name): one member per defined output plus the bool "Result" the run sets. compile
+        /// rebuilds the data structure code right away.
+        /// </summary>
+        public void GenerateRuleDataStructures(bool compile)
+        {
+            if (this.RuleType != RuleType.MultipleDataRule)
+                return;
+
+            List<TorveNor.Design.DataStructure.DefinedDataTypeDataMember> members = this.DefinedOutputDataDescriptions
+                .Select(dd => new TorveNor.Design.DataStructure.DefinedDataTypeDataMember
+                {
+                    RelationshipName = dd.Name.StripInvalidCharactersFromVariableName(),
+                    RelatedToDataType = dd.Type.GetTypeName(),
+                    IsList = dd.IsList,
+                    AllowNull = true
+                })
+                .ToList();
+            if (!members.Any(m => m.RelationshipName == "Result"))
+            {
+                members.Add(new TorveNor.Design.DataStructure.DefinedDataTypeDataMember
+                {
+                    RelationshipName = "Result",
+                    RelatedToDataType = typeof(bool).FullName,
+                    AllowNull = false
+                });
+            }
+
+            TorveNor.Design.DataStructure.DefinedDataStructure structure = TorveNor.Design.DataStructure.DataStructureService.GetDataStructureByName(this.GetMultipleDataTypeName()) as TorveNor.Design.DataStructure.DefinedDataStructure
+                ?? new TorveNor.Design.DataStructure.SimpleFlowStructure { DataTypeNameSpace = "FlowOutcomes", DataTypeName = this.GetMultipleDataTypeId() };
+            structure.Children = members.ToArray();
+            structure.Store();
+
+            if (compile)
+                TorveNor.Design.DataStructure.DataStructureService.UpdateDataStructureCodeBuckets();
+        }
+
+        public void RemoveRuleDataStructures()
+        {
+            TorveNor.Design.DataStructure.DefinedDataStructure structure = TorveNor.Design.DataStructure.DataStructureService.GetDataStructureByName(this.GetMultipleDataTypeName()) as TorveNor.Design.DataStructure.DefinedDataStructure;
+            if (structure == null)
+                return;
+
+            structure.Delete();
+            TorveNor.Design.DataStructure.DataStructureService.UpdateDataStructureCodeBuckets();
+        }
+
+        public void SetMultipleOutputData(RuleOutputPath outputPath, string name, string value)
+        {
+            this.SetMultipleOutputItem(GetOutputDataMask(outputPath, this.IsTruthTable), name, value);
+        }
+
+        public void UnsetMultipleOutputData(RuleOutputPath outputPath, string name)
+        {
+            this.UnsetMultipleOutputItem(GetOutputDataMask(outputPath, this.IsTruthTable), name);
+        }
+
+        /// <summary>
+        /// The values the rule's own mappings give for an outcome path: "RuleResult" for simple
+        /// rules, "Outcome Data" for data return rules, else one pair per mapped output.
+        /// </summary>
+        public DataPair[] GetResultsForOutcomePath(FlowStateData data, RuleOutputPath outputPath)
+        {
+            if (this.IsSimpleRule)
+                return new[] { new DataPair("RuleResult", outputPath == RuleOutputPath.True) };
+
+            string mask = GetOutputDataMask(outputPath, this.IsTruthTable);
+            IInputMapping[] inputMappings = this.dummyStep.InputMapping ?? new IInputMapping[0];
+
+            if (this.RuleType == RuleType.DataReturnRule)
+            {
+                IInputMapping mapping = FlowUtilities.GetMappingForInput(inputMappings, String.Format(mask, "Outcome Data"));
+                object value = mapping == null ? null
+                    : this.dummyStep.GetInputMappingValue(data, (IDataConsumer)this.dummyStep.WrappedStep, this.dummyStep.GetDataDescriptionForMapping(mapping), mapping);
+                return new[] { new DataPair("Outcome Data", value) };
+            }
+
+            List<DataPair> pairs = new List<DataPair>();
+            foreach (IInputMapping mapping in DummyDataStep.FilterMappings(this.MultipleOutputDataDescriptions, inputMappings, mask, false))
+            {
+                DataDescription description = this.dummyStep.InputData.FirstOrDefault(m => m.Name == String.Format(mask, mapping.InputDataName));
+                pairs.Add(new DataPair(mapping.InputDataName, this.dummyStep.GetInputMappingValue(data, (IDataConsumer)this.dummyStep.WrappedStep, description, mapping)));
+            }
+            return pairs.ToArray();
+        }
+
+        /// <summary>
+        /// Builds the rule's result from output values: a bool for simple rules, the value for
+        /// data return rules and single value outputs, name/value pairs for value output rules and
+        /// an instance of the generated outcome type for multiple data rules. Action outputs join
+        /// the outputs when the behavior allows it; the additional values only fill members the
+        /// outcome type has.
+        /// </summary>
+        public object BuildResultOutputData(DataPair[] outputValues, DataPair[] actionValues, DataPair[] additionalValues, RuleOutputPath outputPath)
+        {
+            if (this.IsSimpleRule)
+                return outputPath == RuleOutputPath.True;
+
+            List<DataPair> values = new List<DataPair>(outputValues ?? new DataPair[0]);
+            if (this.AllowActionsToOutputData && actionValues != null)
+                values.AddRange(actionValues);
+
+            if (this.RuleType == RuleType.DataReturnRule)
+                return values.FirstOrDefault()?.OutputValue;
+
+            if (this.RuleType == RuleType.MultipleDataRuleValueOutput)
+            {
+                if (this.CanExtractSingleOutputValue())
+                    return values.FirstOrDefault()?.OutputValue;
+                return values.ToArray();
+            }
+
+            DecisionsType outcomeType = new DecisionsDefinedType { DefinitionId = this.GetMultipleDataTypeName(), Name = this.GetMultipleDataTypeName() };
+            object result = DataUtilities.CreateInstance(outcomeType, false);
+            if (result == null)
+                return null;
+
+            Type resultType = result.GetType();
+            foreach (DataPair pair in values.Concat(additionalValues ?? new DataPair[0]))
+            {
+                if (pair == null || string.IsNullOrEmpty(pair.Name))
+                    continue;
+
+                string memberName = resultType.GetDataMemberAccessor(pair.Name) != null ? pair.Name : pair.Name.StripInvalidCharactersFromVariableName();
+                if (resultType.GetDataMemberAccessor(memberName) != null)
+                    DataUtilities.SetValue(result, memberName, pair.OutputValue);
+            }
+            return result;
+        }
+
+        public object GetSingleValueIfAllowed(DataPair[] outputValues)
+        {
+            if (this.CanExtractSingleOutputValue())
+                return outputValues?.FirstOrDefault()?.OutputValue;
+            return this.BuildResultOutputData(outputValues, null, null, RuleOutputPath.True);
+        }
+
+        /// <summary>
+        /// A rule result as name/value pairs: pairs stay as they are, a single value becomes
+        /// "Result" and an object gives one pair per data member.
+        /// </summary>
+        public static DataPair[] EnsureResultAsDataPairs(object result)
+        {
+            if (result == null)
+                return new DataPair[0];
+            if (result is DataPair[] pairs)
+                return pairs;
+
+            Type resultType = result.GetType();
+            if (resultType.IsPrimitive || resultType.IsEnum || resultType.IsArray || result is string || result is decimal || result is DateTime)
+                return new[] { new DataPair("Result", result) };
+
+            return resultType.GetDataMemberAccessorsForClass()
+                .Select(d => new DataPair(d.Name, d.GetValue(result)))
+                .ToArray();
+        }
+
+        #endregion
+
+        #region - Actions -
+
+        [PropertyHidden]
+        public bool AllowActionsToOutputData
+        {
+            get { return this.GetRuleBehavior().AllowActionsToOutputData; }
+        }
+
+        public bool CanRunActions()
+        {
+            return this.AllowActions && this.GetRuleBehavior().CanAllowActions;
+        }
+
+        public IRuleAction[] GetAllActions()
+        {
+            return (this.Steps ?? new RuleStep[0])
+                .Where(s => s != null)
+                .SelectMany(s => s.GetAllActions())
+                .Where(a => a != null)
+                .ToArray();
+        }
+
+        /// <summary>
+        /// The actions of an outcome path, on the given truth table row or else on the root.
+        /// </summary>
+        public IRuleAction[] GetActions(RuleOutputPath outputPath, RuleStep row)
+        {
+            RuleStep step = row ?? this.GetRootStep();
+            if (step == null)
+                return new IRuleAction[0];
+
+            switch (outputPath)
+            {
+                case RuleOutputPath.True:
+                    return step.PositiveActions;
+                case RuleOutputPath.False:
+                    return step.NegativeActions;
+                default:
+                    return step.MissingDataActions;
+            }
+        }
+
+        public IRuleAction FindAction(string actionId)
+        {
+            return this.GetAllActions().FirstOrDefault(a => a.Id == actionId);
+        }
+
+        private RuleStep FindStepOfAction(string actionId)
+        {
+            return (this.Steps ?? new RuleStep[0]).FirstOrDefault(s => s != null && s.GetAllActions().Any(a => a != null && a.Id == actionId));
+        }
+
+        [PropertyHidden]
+        public bool HasActionsOutput
+        {
+            get { return this.AllowActions && this.AllowActionsToOutputData && this.GetOutputProvidedByActions().Length > 0; }
+        }
+
+        public DataDescription[] GetOutputProvidedByActions()
+        {
+            return this.GetAllActions()
+                .OfType<IAddOutputRuleAction>()
+                .SelectMany(a => a.GetAdditionalOutputs(this) ?? new DataDescription[0])
+                .ToArray();
+        }
+
+        private void AddActionToStep(RuleStep step, IRuleAction action, RuleOutputPath outputPath)
+        {
+            switch (outputPath)
+            {
+                case RuleOutputPath.True:
+                    step.PositiveActions = step.PositiveActions.Concat(new[] { action }).ToArray();
+                    break;
+                case RuleOutputPath.False:
+                    step.NegativeActions = step.NegativeActions.Concat(new[] { action }).ToArray();
+                    break;
+                default:
+                    step.MissingDataActions = step.MissingDataActions.Concat(new[] { action }).ToArray();
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// Creates an action of the named type on an outcome path of the given step and returns
+        /// the action with the step that holds it.
+        /// </summary>
+        public Tuple<IRuleAction, RuleStep> AddActionOfType(string actionTypeName, string parentGroupId, RuleOutputPath outputPath)
+        {
+            Type actionType = TypeUtilities.FindTypeByFullName(actionTypeName, true);
+            if (actionType == null)
+                throw new ArgumentException(string.Format("Cannot find rule action type '{0}'.", actionTypeName), nameof(actionTypeName));
+
+            RuleStep step = this.GetStepById(parentGroupId);
+            if (step == null)
+                throw new ArgumentException("Rule step not found: " + parentGroupId, nameof(parentGroupId));
+
+            IRuleAction action = (IRuleAction)Activator.CreateInstance(actionType);
+            (action as IRuleInitializableAction)?.Initialize(this);
+            this.AddActionToStep(step, action, outputPath);
+            return Tuple.Create(action, step);
+        }
+
+        public RunFlowRuleAction AddRunFlowActionWithFlow(string stepId, RuleOutputPath outputPath, string flowId)
+        {
+            RuleStep step = this.GetStepById(stepId);
+            if (step == null)
+                throw new ArgumentException("Rule step not found: " + stepId, nameof(stepId));
+
+            RunFlowRuleAction action = new RunFlowRuleAction(flowId);
+            action.Initialize(this);
+            this.AddActionToStep(step, action, outputPath);
+            return action;
+        }
+
+        public void ChangeActionValue(string actionId, string value)
+        {
+            IChangeRuleAction action = this.FindAction(actionId) as IChangeRuleAction;
+            if (action == null)
+                throw new ArgumentException("Rule action not found or cannot be changed: " + actionId, nameof(actionId));
+            action.Change(this, value);
+            this.InvokeRootStepPropertyChanged("DisplayData");
+        }
+
+        public void SetActionDataValue(string actionId, string value)
+        {
+            IChangeDataRuleAction action = this.FindAction(actionId) as IChangeDataRuleAction;
+            if (action == null)
+                throw new ArgumentException("Rule action not found or has no data value: " + actionId, nameof(actionId));
+            action.SetConstantValue(value);
+            this.InvokeRootStepPropertyChanged("DisplayData");
+        }
+
+        public void RemoveAction(string actionId)
+        {
+            RuleStep step = this.FindStepOfAction(actionId);
+            if (step == null)
+                return;
+
+            IRuleAction action = step.GetAllActions().First(a => a != null && a.Id == actionId);
+            step.PositiveActions = step.PositiveActions.Where(a => a != action).ToArray();
+            step.NegativeActions = step.NegativeActions.Where(a => a != action).ToArray();
+            step.MissingDataActions = step.MissingDataActions.Where(a => a != action).ToArray();
+            (action as IRuleActionRemoved)?.RemovedFromRule(this);
+        }
+
+        public DataDescription[] GetDataDescriptionsForAction(string actionId, string path)
+        {
+            IRuleAction action = this.FindAction(actionId);
+            if (action == null)
+                throw new LoggedException("No rule step or action found with Id: " + actionId);
+
+            if (action is IContextEditorRuleAction contextEditorAction)
+                return contextEditorAction.GetDataDescriptionsForEditContext(this, path);
+
+            return this.GetAllInputData();
+        }
+
+        #endregion
+
+        #region - Editing -
+
+        public void InvokeRootStepPropertyChanged(string propertyName)
+        {
+            RuleStep root = this.GetRoot();
+            if (root != null)
+                this.InvokePropertyChanged(root, new PropertyChangedEventArgs(propertyName));
+        }
+
+        /// <summary>
+        /// Puts the step right before the target step in the step order; false when either step
+        /// is missing or they are the same.
+        /// </summary>
+        public bool MoveStepBeforeStep(string stepId, string targetStepId)
+        {
+            return this.MoveStep(stepId, targetStepId, 0);
+        }
+
+        public bool MoveStepAfterStep(string stepId, string targetStepId)
+        {
+            return this.MoveStep(stepId, targetStepId, 1);
+        }
+
+        private bool MoveStep(string stepId, string targetStepId, int offset)
+        {
+            RuleStep step = this.GetStepById(stepId);
+            RuleStep target = this.GetStepById(targetStepId);
+            if (step == null || target == null || object.ReferenceEquals(step, target))
+                return false;
+
+            this.steps.Remove(step);
+            this.steps.Insert(this.steps.IndexOf(target) + offset, step);
+            this.stepDict = null;
+
+            this.InvokePropertyChanged(step, new PropertyChangedEventArgs("DisplayData"));
+            this.InvokePropertyChanged(target, new PropertyChangedEventArgs("DisplayData"));
+            return true;
+        }
+
+        public void HookEditingEvents()
+        {
+            this.PropertyChanged -= OnEditingPropertyChanged;
+            this.PropertyChanged += OnEditingPropertyChanged;
+        }
+
+        public void UnHookEditingEvents()
+        {
+            this.PropertyChanged -= OnEditingPropertyChanged;
+        }
+
+        // While the rule is edited, rule table columns follow the inputs and changed outputs drop
+        // the cached external rows.
+        private void OnEditingPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (!object.ReferenceEquals(sender, this))
+                return;
+
+            if ((e.PropertyName == "Input" || e.PropertyName == "InputData" || e.PropertyName == "InputDataDefinitions") && this.UseInputDataAsHeaders)
+                RuleTableHelper.SyncHeadersWithInputData(this);
+            else if (e.PropertyName == nameof(MultipleOutputData) || e.PropertyName == nameof(ExternalDataSourceId))
+                this.CachedExternalData = null;
+        }
+
+        [PropertyHidden]
+        public bool CanChangeBehaviorType
+        {
+            get { return this.GetRuleBehavior().CanChangeBehavior; }
+        }
+
+        // The behavior sees the rule once more before it is stored, and a rule table keeps its
+        // element type on the registration.
+        public void BeforeSaveToRegistration(ElementRegistration registration)
+        {
+            this.GetRuleBehavior().OnRuleStore(this);
+
+            if (registration != null && this.IsRuleTable() && !(registration.ElementAttribute ?? new ElementType[0]).Contains(ElementType.RuleTable))
+                registration.ElementAttribute = (registration.ElementAttribute ?? new ElementType[0]).Concat(new[] { ElementType.RuleTable }).ToArray();
+        }
+
+        public ElementRegistration GetElementRegistration()
+        {
+            if (this.Source == null && !string.IsNullOrEmpty(this.Id))
+                this.Source = ConfigurationStorageService.GetInternal(new SystemUserContext(), this.Id, false);
+            return this.Source;
+        }
+
+        /// <summary>
+        /// The folders the rule is in, from the top.
+        /// </summary>
+        public string[] GetEntityPath()
+        {
+            return this.GetElementRegistration()?.FolderFullPath?.Split('/') ?? new string[0];
+        }
+
+        public byte[] Write()
+        {
+            return WritableHelper.Write(this);
+        }
+
+        /// <summary>
+        /// The data the designer resolves anchors and values against: the rule constants and the
+        /// default values mapped for the rule inputs.
+        /// </summary>
+        public FlowStateData GetResolvedStateData()
+        {
+            FlowStateData data = new FlowStateData();
+            data.Add(INPUT_FLOW_CONSTANTS_NAME, new RuleConstantData());
+
+            if (this.SpecifyDefaultInputs && this.dummyStep != null)
+            {
+                IInputMapping[] inputMappings = this.dummyStep.InputMapping ?? new IInputMapping[0];
+                foreach (DataDescription input in this.InputData ?? new DataDescription[0])
+                {
+                    IInputMapping mapping = FlowUtilities.GetMappingForInput(inputMappings, input.Name);
+                    if (mapping == null || mapping is IgnoreInputMapping)
+                        continue;
+                    data[input.Name] = this.dummyStep.GetInputMappingValue(data, (IDataConsumer)this.dummyStep.WrappedStep, input, mapping);
+                }
+            }
+            return data;
+        }
+
+        #endregion
+
+        #region - Sample Sets -
+
+        [WritableValue]
+        private ISampleSetDataProvider[] sampleSetProviders;
+
+        [WritableValue]
+        private string defaultSampleSetId;
+
+        [WritableValue]
+        private SyncSampleDataPolicy syncSamplePolicy;
+
+        [PropertyHidden]
+        public ISampleSetDataProvider[] SampleSetProviders
+        {
+            get { return this.sampleSetProviders ?? new ISampleSetDataProvider[0]; }
+            set { this.sampleSetProviders = value; }
+        }
+
+        [PropertyHidden]
+        public string DefaultSampleSetId
+        {
+            get { return this.defaultSampleSetId; }
+            set { ChangeProperty(ref this.defaultSampleSetId, value, nameof(DefaultSampleSetId)); }
+        }
+
+        [PropertyHidden]
+        public SyncSampleDataPolicy SyncSamplePolicy
+        {
+            get { return this.syncSamplePolicy; }
+            set { ChangeProperty(ref this.syncSamplePolicy, value, nameof(SyncSamplePolicy)); }
+        }
+
+        [PropertyHidden]
+        public bool CanLoadSampleSet
+        {
+            get { return this.GetRuleBehavior().CanLoadSampleSet; }
+        }
+
+        public void SetSampleSet(string reportId)
+        {
+            this.DefaultSampleSetId = reportId;
+        }
+
+        public ISampleSetDataProvider GetSampleSetProvider(string sampleSetId)
+        {
+            return this.SampleSetProviders.FirstOrDefault(sp => string.Equals(sp.ID, sampleSetId));
+        }
+
+        public ISampleSetDataProvider GetDefaultSampleSetProvider()
+        {
+            return this.GetSampleSetProvider(this.DefaultSampleSetId);
+        }
+
+        #endregion
+
+        #region - Design Pattern -
+
+        public string GetDesignPatternId()
+        {
+            return this.GetDeclaredInterface()?.Id;
+        }
+
+        public bool CanApplyDesignPattern()
+        {
+            return this.GetRuleBehavior() is IAllowDesignPatternBehavior allow && allow.AllowDesignPattern;
+        }
+
+        public void ApplyDesignPattern(string patternId)
+        {
+            TorveNor.Utilities.Extenders.Assert(this.CanApplyDesignPattern(), "Design Pattern is not allowed by current behavior");
+            this.SetExtraData(DeclaredInterface.INTERFACE_ID_NAME, patternId);
+            this.OnDesignPatternChanged();
+        }
+
+        public void UnApplyDesignPattern()
+        {
+            this.SetExtraData(DeclaredInterface.INTERFACE_ID_NAME, null);
+            this.OnDesignPatternChanged();
+        }
+
+        public void OnDesignPatternChanged()
+        {
+            this.OnPropertyChanged(nameof(InputDataDefinitions));
+            this.OnPropertyChanged(nameof(MultipleOutputData));
+        }
+
+        #endregion
+
+        #region - Audit -
+
+        /// <summary>
+        /// Closes the audit entry of a truth table run with the conditions of the matched row (or
+        /// the root, when no row matched) and the row's result.
+        /// </summary>
+        public void CaptureTruthTableRuleAudit(string stepId, FlowStateData startData, object outputData)
+        {
+            if (RuleAuditCapture.CurrentCapture == null)
+                return;
+
+            if (RuleAuditCapture.CurrentCaptureDetails?.RuleId != this.Id)
+                RuleAuditCapture.StartRuleCapture(this.Id, this.Name, "Truth Table", startData?.ToDataPairs());
+
+            RuleStep row = this.GetStepById(stepId);
+            string textOnly;
+            string textForHtml;
+            if (row == null || string.IsNullOrEmpty(row.ParentGroupId))
+            {
+                textOnly = "No row matched";
+                textForHtml = "<p>No row matched</p>";
+            }
+            else
+            {
+                RuleStepDisplayData[] cells = this.GetStepsByParentId(row.Id, RuleStepType.Step)
+                    .Select(step => step.GetDisplayData(true))
+                    .ToArray();
+                textOnly = "if " + string.Join(" and ", cells.Select(c => this.GetSimpleRuleStepText(c, false, false, null)));
+                textForHtml = "<p>if " + string.Join(" and ", cells.Select(c => this.GetSimpleRuleStepText(c, true, false, null))) + "</p>";
+            }
+
+            RuleAuditCapture.EndRuleCapture(this.Id, textForHtml, textOnly, outputData, TimeSpan.Zero);
+        }
+
+        #endregion
+
         TorveNor.Design.ConfigurationStorage.SerializationFaultPolicy ISerializationFaultPolicyBehavior.GetDeserializationFaultBehavior()
         {
             return TorveNor.Design.ConfigurationStorage.SerializationFaultPolicy.Tolerant;
@@ -1661,6 +2496,9 @@ namespace TorveNor.Design.Flow
 
             internal const string TRUTHTABLE_DEFAULT_NAME = "Outcome Data [Default]";
             internal const string TRUTHTABLE_DEFAULT_MASK = @"{0} [Default]";
+
+            internal const string MISSING_NAME = "Outcome Data [Missing Data]";
+            internal const string MISSING_MASK = @"{0} [Missing Data]";
 
             // For Stat Options
             internal const string Parameter1 = "Parameter 1";
@@ -1813,6 +2651,18 @@ namespace TorveNor.Design.Flow
                                 });
                             }
 
+                            // Outputs of the missing data path are listed only when the rule has
+                            // that path.
+                            if (this.rule.HasMissingOutput)
+                            {
+                                descriptions.Add(new DataDescription(item.Type, String.Format(MISSING_MASK, item.Name), item.IsList, item.CanBeNull, item.IsReadOnly)
+                                {
+                                    DisplayName = item.Name,
+                                    Categories = new[] { "Output", "Missing Data" },
+                                    SortIndex = sortIndex
+                                });
+                            }
+
                             sortIndex += 10;
                         }
                         return descriptions.ToArray();
@@ -1822,7 +2672,6 @@ namespace TorveNor.Design.Flow
                         if (this.rule.IsTruthTable)
                         {
                             descriptions.Add(new DataDescription(this.rule.OverrideOutputType, TRUTHTABLE_DEFAULT_NAME, this.rule.IsList, false, false));
-                            return descriptions.ToArray();
                         }
                         else
                         {
@@ -1831,8 +2680,12 @@ namespace TorveNor.Design.Flow
                                 new DataDescription(this.rule.OverrideOutputType, TRUE_NAME, this.rule.IsList, false, false){ DisplayName = TRUE_NAME, Categories = new[] { "Output", "True" } },
                                 new DataDescription(this.rule.OverrideOutputType, FALSE_NAME, this.rule.IsList, false, false) { DisplayName = FALSE_NAME, Categories = new[] { "Output", "False" } }
                             });
-                            return descriptions.ToArray();
                         }
+                        if (this.rule.HasMissingOutput)
+                        {
+                            descriptions.Add(new DataDescription(this.rule.OverrideOutputType, MISSING_NAME, this.rule.IsList, false, false) { DisplayName = MISSING_NAME, Categories = new[] { "Output", "Missing Data" } });
+                        }
+                        return descriptions.ToArray();
                     }
                 }
             }

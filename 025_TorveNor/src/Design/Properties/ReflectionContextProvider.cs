@@ -96,6 +96,23 @@ namespace TorveNor.Design.Properties
         }
 
         /// <summary>
+        /// The events threshold that the edited object's class, or an interface it implements,
+        /// asks for with RefreshPropertyGridEventThreshholdProviderAttribute; null when none does.
+        /// </summary>
+        public int? GetRefreshProprtyGridThreshhold()
+        {
+            if (this.target == null)
+                return null;
+            Type type = this.target.GetType();
+            RefreshPropertyGridEventThreshholdProviderAttribute attribute =
+                type.GetCustomAttributes(typeof(RefreshPropertyGridEventThreshholdProviderAttribute), true)
+                    .Concat(type.GetInterfaces().SelectMany(i => i.GetCustomAttributes(typeof(RefreshPropertyGridEventThreshholdProviderAttribute), true)))
+                    .OfType<RefreshPropertyGridEventThreshholdProviderAttribute>()
+                    .FirstOrDefault();
+            return attribute?.Threshhold;
+        }
+
+        /// <summary>
         /// Gets the object editors providing runtime discoverable object editor factories.
         /// </summary>
         /// <returns></returns>
@@ -117,7 +134,7 @@ namespace TorveNor.Design.Properties
                 resp = ((IObjectEditorSource)this.target).GetEditors();
             }
             // Null, not an empty container, means the object has no object editors.
-            if (attr.IsEmpty() && resp.IsEmpty())
+            if (TorveNor.Utilities.ArrayUtilities.IsEmpty(attr) && TorveNor.Utilities.ArrayUtilities.IsEmpty(resp))
                 return null;
             // Editors from attributes come first, then editors from the source. Union removes
             // duplicates by EditorInformation equality.

@@ -583,7 +583,7 @@ namespace TorveNor.Utilities.Data
 		/// </summary>
 		/// <param name="type"></param>
 		/// <returns></returns>
-		public static string GetSilverlightAssemblyQualifiedName(Type type)
+		public static string GetSilverlightAssemblyQualifiedName(this Type type)
 		{
 			return type.AssemblyQualifiedName;
 		}

@@ -143,12 +143,7 @@ namespace NorbeTix.UI.Core.FormDesignerModel
 
         public DataDescription GetDataDescription()
         {
-            // The lookup below is a blocking service call, so it is refused on the UI thread.
-            if (TorveNor.SL.SilverDispatcher.IsOnUIThread)
-            {
-                throw new InvalidOperationException("This method cannot be called on the UI thread.");
-            }
-            DecisionsType type = SilverServices.DataStructureService.GetDecisionsTypeByFullName(SilverServices.Context, this.TypeId);
+            DecisionsType type = TorveNor.Design.DataStructure.DataStructureService.GetDecisionsTypeByFullName(this.TypeId);
             if (type == null)
             {
                 // An unknown type yields null rather than an exception; callers must skip null

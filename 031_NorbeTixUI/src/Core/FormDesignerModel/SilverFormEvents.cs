@@ -1,5 +1,7 @@
+#if SILVERLIGHT
 using System.Windows;
 using NorbeTix.UI.Providers;
+#endif
 
 namespace NorbeTix.UI.Core.FormDesignerModel
 {
@@ -56,6 +58,7 @@ namespace NorbeTix.UI.Core.FormDesignerModel
         public static SilverFormEvent RowAdded = new SilverFormEvent("Row Added", true);
         public static SilverFormEvent RowRemoved = new SilverFormEvent("Row Removed", true);
 
+#if SILVERLIGHT
         /// <summary>
         /// Returns false when the component is not a DependencyObject or no runtime surface is
         /// provided to it; true once events are handed over.
@@ -74,5 +77,6 @@ namespace NorbeTix.UI.Core.FormDesignerModel
             surface.RaiseEvents(component, events ?? new SilverFormEvent[0]);
             return true;
         }
+#endif
     }
 }

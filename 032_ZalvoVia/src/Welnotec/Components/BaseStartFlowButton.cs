@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using NorbeTix.UI.Core.FormDesignerModel;
 using NorbeTix.UI.Forms;
 using TorveNor.Design.ConfigurationStorage.Attributes;
@@ -89,6 +90,15 @@ namespace Welnotec.Components
         }
 
         public object ConsumeDataReturnValue { get; set; }
+
+        /// <summary>
+        /// With FlowReference the flow to start is the id found in the form data under DataName.
+        /// </summary>
+        public void ConsumeData(IDictionary<string, object> data)
+        {
+            if (FlowType == StartFlowType.FlowReference && !string.IsNullOrEmpty(DataName) && data != null && data.ContainsKey(DataName))
+                FlowID = data[DataName] as string;
+        }
 
         /// <summary>
         /// A string input named after DataName is declared only for FlowReference with a data name

@@ -10,6 +10,8 @@ using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.Utilities;
+using TorveNor.Utilities.Data;
+using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Utilities.validation.Rules;
 using NorbeTix.UI.Core.FormDesignerModel;
 using NorbeTix.UI.Forms;
@@ -487,6 +489,174 @@ namespace Welnotec.Components
 
         public virtual void ConsumeData(System.Collections.Generic.IDictionary<string, object> data)
         {
+        }
+
+        /// <summary>
+        /// A bound list takes its items from DataName; every list can take its selection from
+        /// SelectedItemDataName.
+        /// </summary>
+        [PropertyHidden]
+        public virtual DataDescription[] InputData
+        {
+            get
+            {
+                List<DataDescription> inputs = new List<DataDescription>();
+                if (Type == null)
+                    return inputs.ToArray();
+                if (!StaticListItems && !string.IsNullOrEmpty(DataName))
+                    inputs.Add(new DataDescription(Type, DataName, true, true, false));
+                if (!string.IsNullOrEmpty(SelectedItemDataName))
+                    inputs.Add(new DataDescription(Type, SelectedItemDataName, !IsSingleSelect, true, false));
+                return inputs.ToArray();
+            }
+        }
+
+        /// <summary>
+        /// The run-time items and selection. Each item is its key, its display text and its
+        /// source object.
+        /// </summary>
+        protected ListData<string> data = new ListData<string>(null);
+
+        /// <summary>
+        /// Display texts of selected values that are not in the item list.
+        /// </summary>
+        protected List<string> outsideValues = new List<string>();
+
+        /// <summary>
+        /// Turns source objects into items: a new key for each, and the display field's value (or
+        /// the object itself) as text.
+        /// </summary>
+        protected Tuple<string, string, object>[] EvaluateDataSource(IEnumerable source)
+        {
+            List<Tuple<string, string, object>> tuples = new List<Tuple<string, string, object>>();
+            foreach (object sourceItem in source ?? new object[0])
+            {
+                string text = string.IsNullOrWhiteSpace(DisplayField) ? $"{sourceItem}" : $"{DataUtilities.GetValue(sourceItem, DisplayField, false, true)}";
+                tuples.Add(new Tuple<string, string, object>(Guid.NewGuid().ToString(), text, sourceItem));
+            }
+            return tuples.ToArray();
+        }
+
+        /// <summary>
+        /// Static list items are the items until run-time data replaces them.
+        /// </summary>
+        private void EnsureStaticItems()
+        {
+            if (StaticListItems && data.ItemsSource.Count == 0 && Items.Length > 0)
+            {
+                data.SetItems(EvaluateDataSource(Items));
+                if (StaticDefaultItem)
+                    data.SetSelected(IsSingleSelect ? new object[] { SelectedItem } : SelectedItems);
+            }
+        }
+
+        /// <summary>
+        /// Selects the items whose source objects are given; returns true when the selection
+        /// changed.
+        /// </summary>
+        protected virtual bool SetSelected(IEnumerable selected)
+        {
+            return data.SetSelected(selected);
+        }
+
+        /// <summary>
+        /// Runs after the client sent its selection, so subclasses can keep selected values that
+        /// are not in the item list.
+        /// </summary>
+        protected virtual void UpdateExtenalValues()
+        {
+        }
+
+        /// <summary>
+        /// The selected source objects, or the display field's values with "Output Member Only",
+        /// followed by the selected values outside the list. Single select gives the first one.
+        /// </summary>
+        protected object GetServerValue()
+        {
+            bool memberOnly = ShowDisplayMember && OutputSelectedMemberOnly && !string.IsNullOrEmpty(DisplayField);
+            object[] selected = data.SelectedItems
+                .Select(t => memberOnly ? DataUtilities.GetValue(t.Item3, DisplayField, false, true) : t.Item3)
+                .Concat(outsideValues ?? new List<string>())
+                .ToArray();
+            if (IsSingleSelect)
+                return selected.FirstOrDefault();
+            return selected.Length > 0 ? selected : null;
+        }
+
+        /// <summary>
+        /// The selection goes out only on paths marked Required or Optional.
+        /// </summary>
+        public virtual Dictionary<string, object> ProduceData(string outcomePath)
+        {
+            EnsureStaticItems();
+            Dictionary<string, object> result = new Dictionary<string, object>();
+            if (!string.IsNullOrWhiteSpace(SelectedItemDataName)
+                && ((RequiredOnOutputs ?? new string[0]).Contains(outcomePath) || (OptionalOnOutputs ?? new string[0]).Contains(outcomePath)))
+            {
+                result.Add(SelectedItemDataName, GetServerValue());
+            }
+            return result;
+        }
+
+        [PropertyHidden]
+        public virtual IDictionary<string, object> ServerData
+        {
+            get
+            {
+                EnsureStaticItems();
+                return new Dictionary<string, object>() { { SelectedItemDataName, GetServerValue() } };
+            }
+            set
+            {
+                if (value == null)
+                    return;
+                if (!string.IsNullOrEmpty(DataName) && value.ContainsKey(DataName) && !StaticListItems)
+                {
+                    // New items get new keys, so the selection is applied again by source object.
+                    object[] previous = data.SelectedItems.Select(t => t.Item3).ToArray();
+                    data.SetItems(EvaluateDataSource(value[DataName] as IEnumerable));
+                    SetSelected(previous);
+                }
+                if (!string.IsNullOrEmpty(SelectedItemDataName) && value.ContainsKey(SelectedItemDataName))
+                {
+                    object val = value[SelectedItemDataName];
+                    if (val == null)
+                        SetSelected(new object[0]);
+                    else if (IsSingleSelect || !(val is IEnumerable) || val is string)
+                        SetSelected(new object[] { val });
+                    else
+                        SetSelected(val as IEnumerable);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The client gets the items as key and text pairs and the keys of the selected items; it
+        /// sends back the selected keys.
+        /// </summary>
+        [PropertyHidden]
+        public virtual DataPair[] ClientData
+        {
+            get
+            {
+                EnsureStaticItems();
+                return new DataPair[]
+                {
+                    new DataPair(ComponentId, data.ItemsSource.Select(t => new DataPair(t.Item1, t.Item2)).ToArray()),
+                    new DataPair(SelectedItemDataNameKey, data.SelectedItems.Select(t => t.Item1).ToArray())
+                };
+            }
+            set
+            {
+                if (value == null)
+                    return;
+                DataPair selectedKeys = value.FirstOrDefault(dp => dp.Name == SelectedItemDataNameKey);
+                if (selectedKeys != null)
+                {
+                    data.SetSelectedByKey(((object[])selectedKeys.OutputValue)?.Cast<string>().ToArray());
+                    UpdateExtenalValues();
+                }
+            }
         }
 
         public virtual TorveNor.ComponentData.FormTriggerType[] ProvidedEvents

@@ -9,7 +9,7 @@ namespace Welnotec.Components
     /// <summary>
     /// Settings for the data grid's add-row button.
     /// </summary>
-    public class SilverDynamicDataGridAddButton : ContentBase<object>
+    public class SilverDynamicDataGridAddButton : ContentBase<object>, IDataGridAddButton
     {
          #region TextFont
 

@@ -9,7 +9,7 @@ namespace Welnotec.Components
     /// <summary>
     /// Settings for the data grid's remove-row button.
     /// </summary>
-    public class SilverDynamicDataGridRemoveButton : ContentBase<object>
+    public class SilverDynamicDataGridRemoveButton : ContentBase<object>, IDataGridRemoveButton
     {
         #region TextFont
 

@@ -6,11 +6,10 @@ using NorbeTix.UI.Core.FormDesignerModel;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using NorbeTix.UI.Forms;
 using System.Windows;
-using NorbeTix.UI.Core.FormDesignerModel.Validation.Rule;
 using TorveNor.Design.Properties;
 using Welnotec.Designers;
+using Welnotec.Designers.Forms.Containers;
 using TorveNor.Utilities.Data;
-using System.Windows.Controls;
 using NorbeTix.UI.Utilities;
 using System.Globalization;
 using TorveNor.Design.Flow.Mapping;
@@ -181,7 +180,7 @@ namespace Welnotec.Components
         [PropertyClassification(52, "Decimal Digits", "View")]
         [PropertyHiddenByValue("ShowFormattingOptions", false)]
         [PropertyHiddenByValue("FormatAsNumber", true, false)]
-        [PropertyHiddenByValue("FormatOptions", NumberFormatOptions.Currency, false)]
+        [PropertyHiddenByValue("FormatOptions", NumberFormatOptions.Custom, false)]
         public int DecimalDigits
         {
             get
@@ -211,7 +210,7 @@ namespace Welnotec.Components
         [PropertyClassification(53, "Show Number Group Separator", "View")]
         [PropertyHiddenByValue("ShowFormattingOptions", false)]
         [PropertyHiddenByValue("FormatAsNumber", true, false)]
-        [PropertyHiddenByValue("FormatOptions", NumberFormatOptions.Currency, false)]
+        [PropertyHiddenByValue("FormatOptions", NumberFormatOptions.Custom, false)]
         public bool UseNumberGroupSeparator
         {
             get
@@ -237,7 +236,7 @@ namespace Welnotec.Components
         [PropertyHiddenByValue("ShowFormattingOptions", false)]
         [PropertyHiddenByValue("FormatAsNumber", true, false)]
         [PropertyHiddenByValue("UseNumberGroupSeparator", false, true)]
-        [PropertyHiddenByValue("FormatOptions", NumberFormatOptions.Currency, false)]
+        [PropertyHiddenByValue("FormatOptions", NumberFormatOptions.Custom, false)]
         public string NumberGroupSeparator
         {
             get
@@ -258,12 +257,40 @@ namespace Welnotec.Components
             }
         }
 
+        /// <summary>
+        /// Supplies the choices for the validation source Control dropdown: the named
+        /// data-producing components on the same surface.
+        /// </summary>
+        [PropertyHidden(true)]
+        public string[] ValidationSources
+        {
+            get
+            {
+                var surface = Surface;
+                if (surface?.RootContainer == null || Container == null)
+                    return new string[0];
+                return surface.FilterChildren<ISilverFormDataProducer>().OfType<IFormComponent>()
+                    .Where(s => !string.IsNullOrWhiteSpace(s.ComponentName))
+                    .Select(s => s.ComponentName).ToArray();
+            }
+        }
+
+        /// <summary>
+        /// The text typed in the designer's quick edit becomes the label text, and the component
+        /// is named after it.
+        /// </summary>
+        public virtual void SetQuickEditValue(string value)
+        {
+            this.Text = value;
+            this.ComponentName = value + " [" + this.QuickComponentName + "]";
+        }
+
         private string _sourceValidationControl;
 
         [WritableValue]
         [PropertyClassification(0, "Control", "Validation Source")]
         [SelectStringEditor(nameof(ValidationSources), SelectStringEditorType.DropdownList, true)]
-        public string SourceValidationControl
+        public virtual string SourceValidationControl
         {
             get => _sourceValidationControl;
             set
@@ -283,7 +310,7 @@ namespace Welnotec.Components
         [ClientOption]
         [WritableValue]
         [PropertyClassification(1, "Asterisk for required field", "Validation Source")]
-        public LabelAsterisk LabelAsterisk
+        public virtual LabelAsterisk LabelAsterisk
         {
             get => _labelAsterisk;
             set { _labelAsterisk = value; OnPropertyChanged("LabelAsterisk"); }
@@ -307,7 +334,7 @@ namespace Welnotec.Components
         [WritableValue]
         [PropertyClassification(-5, "Css Class", "View")]
         [SelectStringEditor(nameof(CssClassList), SelectStringEditorType.DropdownList, true)]
-        public string CssClass {
+        public override string CssClass {
             get
             {
                 return cssClass;

@@ -6,12 +6,10 @@ using NorbeTix.UI.Utilities;
 using System.Linq;
 using System.Linq.Expressions;
 
+using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Form;
-using TorveNor.Data.DataTypes.Reports;
-using TorveNor.Design.Form.Attributes;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.Design.Form.Validation;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.Utilities;

@@ -75,7 +75,7 @@ namespace Welnotec.Components
         [WritableValue]
         [PropertyClassification(20, "Label Attributes", "View")]
         [PropertyHiddenByValue("UseFormFont", true, true)]
-        public LabelAttributes Attributes
+        public virtual LabelAttributes Attributes
         {
             get
             {
@@ -93,7 +93,7 @@ namespace Welnotec.Components
 
         [WritableValue]
         [PropertyClassification(15, "Use Form Font", "View")]
-        public bool UseFormFont
+        public virtual bool UseFormFont
         {
             get
             {

@@ -96,6 +96,25 @@ namespace Welnotec.Components
             set { }
         }
 
+        /// <summary>
+        /// The outcome paths with whether each is required, optional or not used; setting it
+        /// sets the required and optional lists.
+        /// </summary>
+        [PropertyHidden]
+        public OutcomeScenario[] OutcomePathsWithOutcomeType
+        {
+            get
+            {
+                return OutcomeScenario.GetOutcomeScenarios(this.OutcomePaths, this.RequiredOnOutputs, this.OptionalOnOutputs);
+            }
+            set
+            {
+                this.RequiredOnOutputs = (value ?? new OutcomeScenario[0]).Where(os => os.OutcomeType == OutcomeType.Required).Select(os => os.OutcomePath).ToArray();
+                this.OptionalOnOutputs = (value ?? new OutcomeScenario[0]).Where(os => os.OutcomeType == OutcomeType.Optional).Select(os => os.OutcomePath).ToArray();
+                OnPropertyChanged(nameof(OutcomePathsWithOutcomeType));
+            }
+        }
+
         [PropertyClassification(3, "Required Outcome Scenarios", new string[] {"Output Data"})]
         [StringList("OutcomePaths", "no outcome paths")]
         public string[] RequiredOnOutputs

@@ -4,7 +4,6 @@ using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Form;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
-using TorveNor.Security;
 using System;
 using TorveNor.Utilities;
 using System.Collections.Generic;
@@ -198,7 +197,7 @@ namespace Welnotec.Components
 		{
 			"Common Properties"
 		})]
-		[FilePickerEditor(FileType.Image)]
+		[FilePickerEditor(FileType.ImageType)]
 		[WritableValue]
 		[PropertyHiddenByValue("StaticInput", true, false)]
 		[PropertyHiddenByValue("IsDocumentType", false, false)]

@@ -19,6 +19,7 @@ using TorveNor.ServiceLayer.Services.Image;
 using TorveNor.ServiceLayer.Services.Statistics;
 using TorveNor.Utilities;
 using TorveNor.Utilities.Data.ObjectComparison;
+using NorbeTix.UI.Utilities;
 
 namespace TorveNor.Design.Flow.Annotations
 {
@@ -34,7 +35,7 @@ namespace TorveNor.Design.Flow.Annotations
         private string flowId = null;
         
         [WritableValue]
-        private ActionSource actionSource = ActionSource.None;
+        private ActionSource actionSource = ActionSource.NoActions;
         [WritableValue]
         private string[] outcomePaths = null;
         
@@ -406,7 +407,7 @@ namespace TorveNor.Design.Flow.Annotations
             // HasActions is true for any action source other than None.
             return new ServiceLayer.Services.ContextData.DataPair[]
                 {
-                    new ServiceLayer.Services.ContextData.DataPair("HasActions", actionSource != ActionSource.None)
+                    new ServiceLayer.Services.ContextData.DataPair("HasActions", actionSource != ActionSource.NoActions)
                 };
         }
 

@@ -393,8 +393,7 @@ namespace TorveNor.Design.Flow.CoreRuleSteps
                    dt,
                    name: param.Name,
                    isList: param.ParameterType.IsArray,
-                   isNullable: param.ParameterType.IsNullable(),
-                   isInterface: false);
+                   canBeNull: param.ParameterType.IsNullable());
         }
 
         /// <summary>
@@ -562,11 +561,11 @@ namespace TorveNor.Design.Flow.CoreRuleSteps
                     // no default, so its constant mapping starts empty.
                     if (param != null && param.DefaultValue != null && param.DefaultValue.GetType() != typeof(DBNull))
                     {
-                        mappings.Add(new ConstantInputMapping(input.Name, input.Type?.GetTypeName(), input.IsList, param.DefaultValue, enterManually: true));
+                        mappings.Add(new ConstantInputMapping(input.Name, input.Type?.GetTypeName(), input.IsList, param.DefaultValue));
                     }
                     else
                     {
-                        mappings.Add(new ConstantInputMapping(input.Name, input.Type?.GetTypeName(), input.IsList, null, enterManually: true));
+                        mappings.Add(new ConstantInputMapping(input.Name, input.Type?.GetTypeName(), input.IsList, null));
                     }
                 }
 
@@ -613,8 +612,8 @@ namespace TorveNor.Design.Flow.CoreRuleSteps
             // to expression text, and joins them around the verb. Trim removes the outer spaces
             // when either side is empty, so a verb "contains" with value2 "x" and no value1 gives
             // "contains x".
-            string value1 = TruthTableHelper.GetRuleStepConstantValue(step, "value1");
-            string value2 = TruthTableHelper.GetRuleStepConstantValue(step, "value2");
+            string value1 = TruthTableHelper.GetRuleStepConstantValue(step, "value1")?.ToString();
+            string value2 = TruthTableHelper.GetRuleStepConstantValue(step, "value2")?.ToString();
 
             value1 = DmnConversion.GetDmnExpressionText(value1);
             value2 = DmnConversion.GetDmnExpressionText(value2);
@@ -696,8 +695,8 @@ namespace TorveNor.Design.Flow.CoreRuleSteps
 
                 return new IInputMapping[]
                 {
-                    new ConstantInputMapping("Before", typeof (string).FullName, false, enterManually: true),
-                    new ConstantInputMapping("After", typeof (string).FullName, false, enterManually: true)
+                    new ConstantInputMapping("Before", typeof (string).FullName, false, null),
+                    new ConstantInputMapping("After", typeof (string).FullName, false, null)
                 };
             }
         }

@@ -105,8 +105,7 @@ namespace TorveNor.Design.Flow.CoreSteps
                         {
                             InputDataName = "Assignment Name",
                             Value = value
-                        },
-                        false);
+                        });
                 }
                 else
                 {

@@ -6,8 +6,6 @@ using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Form;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
-using TorveNor.Design.ProjectStorage;
-using TorveNor.Events;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Services.Assignments;

@@ -145,7 +145,7 @@ namespace TorveNor.Design.Flow.CoreSteps
                                         runningStepData.FlowTrackingId, eventName, dataresults[0].ResultPath);
                             // The action is added to the top-level flow's tracking data, not the
                             // current subflow's, so it runs when the outermost flow saves.
-                            FlowTrackingData flowTrackingData = FlowEngine.GetTopFlowTrackingData(runningStepData.FlowTrackingId);
+                            PrimaryFlowTrackingData flowTrackingData = FlowEngine.GetTopFlowTrackingData(runningStepData.FlowTrackingId);
                             flowTrackingData.AddExecutionAction(execAction);
                         }
                         // we are taking the abandoned assignment and assigning it to the system to finish it out.
@@ -435,7 +435,7 @@ namespace TorveNor.Design.Flow.CoreSteps
                 // is not mapped. Anonymous forms skip them.
                 if (this.FormAssignmentType != FormAssignmentType.Anonymous && !string.IsNullOrEmpty(this.StartFlowToRunId))
                 {
-                    var dataDescription = this.GetDataDescriptionsByFlowId(StartFlowToRunId, true) ?? new DataDescription[0];
+                    var dataDescription = GetDataDescriptionsByFlowId(StartFlowToRunId, true) ?? new DataDescription[0];
                     inputs.AddRange(dataDescription.Where(inputDataDescription=> inputDataDescription.Name!=UrlParameterDataName));
                 }
 

@@ -189,7 +189,7 @@ namespace TorveNor.Design.Flow.CoreSteps
             // source other than ExternalForm or FlowConstant leaves data unchanged.
             if (ExternalFormReference.UrlSource != UrlSource.FlowInput)
             {
-                if (ExternalFormReference.UrlSource == UrlSource.ExternalForm)
+                if (ExternalFormReference.UrlSource == UrlSource.Specified)
                 {
                     data.Data[HANDLER_URL_NAME] = ExternalFormReference.Url;
                 }

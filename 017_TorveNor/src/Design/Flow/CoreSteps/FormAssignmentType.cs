@@ -8,6 +8,8 @@ namespace TorveNor.Design.Flow.CoreSteps
         InSession,
         Assigned,
         AssignedToGuest,
-        AssignedToNamedSession
+        AssignedToNamedSession,
+        Anonymous,
+        Core
     }
 }

@@ -5,7 +5,6 @@ using TorveNor.Design.Flow;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Actions.Common;
-using TorveNor.ServiceLayer.Actions.Dynamic;
 using TorveNor.ServiceLayer.Services.Assignments;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.ContextData;
@@ -65,7 +64,7 @@ namespace TorveNor.Design.Flow.CoreSteps
             // engine is cleared.
             if (stepData != null && stepData.AssignmentId != null)
             {
-                IAssignment assignment = AssignmentService.Instance.GetByID(new SystemUserContext(), stepData.AssignmentId);
+                Assignment assignment = AssignmentService.Instance.GetByID(new SystemUserContext(), stepData.AssignmentId);
                 // The existence check uses a system context, while the lock check and release use
                 // the root user context; a lock held by someone else is left alone.
                 if (assignment != null && ObjectLockService.Instance.IsLockedByMe(UserContextHolder.GetRootUserContext(), stepData.AssignmentId))

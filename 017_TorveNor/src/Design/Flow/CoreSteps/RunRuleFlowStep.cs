@@ -1,8 +1,6 @@
-using NorbeTix.UI.Refactoring;
 using NorbeTix.UI.Utilities;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow;
-using TorveNor.Design.Flow.Debugging;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.Service.Debugging.DebugData;
 using TorveNor.Design.Flow.StepImplementations;
@@ -166,7 +164,7 @@ namespace TorveNor.Design.Flow.CoreSteps
                         return RunWithChampionChallenger(regId, data);
                     // With a non-static pick type the registration id comes from the start data,
                     // so it is checked against the configured rule before loading.
-                    if (PickType != ElementRegistrationPickType.Static)
+                    if (PickType != ElementRegistrationPickType.Pick)
                     {
                         CheckRuntimeSwitch(RegistrationId, regId);
                     }
@@ -174,7 +172,8 @@ namespace TorveNor.Design.Flow.CoreSteps
                     var output =
                         RuleEngine.RunRuleWithOutcomeAndRuleEvaluation(
                             rule,
-                            data.ToDataPairArray()
+                            data.ToDataPairArray(),
+                            Guid.NewGuid().ToString()
                         );
 
                     // Rules without outcome paths always leave through "Done", whatever output
@@ -190,7 +189,7 @@ namespace TorveNor.Design.Flow.CoreSteps
                         output.OutputData == null)
                     {
                         // if output is null and no 'NO_DATA_ON_RULE_RETURN_PATH' is defined throw an exception (that was the old way of doing it)
-                        FlowStepOutcome noDataOutcome = this.FlowStep.GetOutcomeScenarioByName(TorveNor.Design.Flow.FlowStep.NO_DATA_ON_RULE_RETURN_PATH, false);
+                        OutcomeScenarioData noDataOutcome = this.FlowStep.GetOutcomeScenarioByName(TorveNor.Design.Flow.FlowStep.NO_DATA_ON_RULE_RETURN_PATH, false);
                         if (noDataOutcome != null)
                         {
                             return new ResultData(TorveNor.Design.Flow.FlowStep.NO_DATA_ON_RULE_RETURN_PATH);
@@ -235,7 +234,7 @@ namespace TorveNor.Design.Flow.CoreSteps
             Dictionary<string, object> returnData = new Dictionary<string, object>();
 
             // If the setting is to run the other rule, then run it:
-            if (this.ChallengerBehavior != ChallengerBehavior.None)
+            if (this.ChallengerBehavior != ChallengerBehavior.AB)
             {
                 // If regId is the challenger, the champion (RegistrationId) runs as the
                 // comparison, otherwise the challenger does.

@@ -23,7 +23,7 @@ namespace TorveNor.Design.Flow.CoreSteps
     /// Truth Table Flow Step
     /// </summary>
     [Writable]
-    [ShapeImageAndColorProvider(TableTypeToHideStencil: null, StencilImage: "flow step images|rule.svg")]
+    [ShapeImageAndColorProvider(null, "flow step images|rule.svg")]
     [TorveNor.Design.Flow.AutoRegisterStep("[Pick or Create Truth Table]", "Designer Entities", "Rules")]
     public class RunTruthTableFlowStep : ElementRegistrationStepBase, IStepWithDefaultShapeSettings, ISyncStep, IElementLinkProvider, IStepWithDefaultHtmlEditor
     {
@@ -161,7 +161,7 @@ namespace TorveNor.Design.Flow.CoreSteps
                     string runRegistrationId = this.GetRegistrationID(data);
                     if (!this.RunAsRule)
                     {
-                        if (PickType != ElementRegistrationPickType.Designer)
+                        if (PickType != ElementRegistrationPickType.Pick)
                         {
                             // Not doing anything with this at the moment.
                             base.IsCompatibleSwitch(RegistrationId, runRegistrationId);
@@ -197,7 +197,7 @@ namespace TorveNor.Design.Flow.CoreSteps
                         {
                             // Tells downstream steps which of the two tables actually ran.
                             outputDictionary[IS_CHALLENGER] = (runRegistrationId == ChallengerRegistrationId);
-                            if (this.ChallengerBehavior == ChampionChallengerBehavior.Together)
+                            if (this.ChallengerBehavior != ChallengerBehavior.AB)
                             {
                                 string otherTruthTableId = runRegistrationId == ChallengerRegistrationId ? RegistrationId : ChallengerRegistrationId;
                                 var challengerRawResults = TruthTableEngine.RunTruthTableForMultipleResults(otherTruthTableId, dataPairs, Guid.NewGuid().ToString());
@@ -249,7 +249,7 @@ namespace TorveNor.Design.Flow.CoreSteps
                         if (PickType == ElementRegistrationPickType.ChampionChallenger)
                         {
                             outputDictionary[IS_CHALLENGER] = (runRegistrationId == ChallengerRegistrationId);
-                            if (this.ChallengerBehavior == ChampionChallengerBehavior.Together)
+                            if (this.ChallengerBehavior != ChallengerBehavior.AB)
                             {
                                 object challengerRuleResult = RuleEngine.RunRule(runRegistrationId == ChallengerRegistrationId ? RegistrationId : ChallengerRegistrationId, dataPairs);
                                 if (challengerRuleResult is DataPair[])

@@ -28,6 +28,34 @@ namespace TorveNor.Design.Flow.Mapping
         }
 
         /// <summary>
+        /// Gives every item a name no earlier item has: the first item with a name keeps it, a later
+        /// one gets the lowest number appended that makes it unique (Name, Name1, Name2 ...). Items
+        /// without a name are left as they are.
+        /// </summary>
+        public static IEnumerable<T> FixDuplicatedNames<T>(this IEnumerable<T> items, Func<T, string> getName, Action<T, string> setName)
+        {
+            var list = items.ToList();
+            var usedNames = new HashSet<string>(list.Select(getName).Where(n => n != null));
+            var seenNames = new HashSet<string>();
+            foreach (var item in list)
+            {
+                string name = getName(item);
+                if (name == null)
+                    continue;
+                if (seenNames.Add(name))
+                    continue;
+                int number = 1;
+                while (usedNames.Contains(name + number))
+                    number++;
+                string newName = name + number;
+                usedNames.Add(newName);
+                seenNames.Add(newName);
+                setName(item, newName);
+            }
+            return list;
+        }
+
+        /// <summary>
         /// The new names are written back into the items themselves.
         /// </summary>
         public static IEnumerable<DataDescription> FixDuplicatedNames(this IEnumerable<DataDescription> inputData)

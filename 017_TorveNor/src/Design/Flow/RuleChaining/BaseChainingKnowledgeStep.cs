@@ -124,7 +124,7 @@ namespace TorveNor.Design.Flow.RuleChaining
         {
             // Builds a filtered context limited to the "Data Definitions" branch and registers it,
             // and its ID is handed to the HTML editor.
-            string context = FlowEditService.Instance.GetEditContextForStep(UserContextHolder.GetCurrent(), Flow.EditSessionId, FlowStep.Id);
+            string context = FlowEditService.Instance.GetEditContextForStep(UserContextHolder.GetCurrent(), Flow.EditSessionId, FlowStep.Id, false);
             FilteredContextProvider defaultDataContext = new FilteredContextProvider((cp, path) =>
             {
                 if (path != null && path.Length > 0 && path[0] == "Data Definitions")

@@ -54,7 +54,7 @@ namespace TorveNor.Design.Flow.RuleChaining
             // Opens a debug context for this flow run around the rule call.
             using (DebugFlowContext.CreateDebugContext(data.FlowTrackingID))
             {
-                Flow flow = FlowEngine.GetFlowTrackingData(data.FlowTrackingID);
+                AbstractFlowTrackingData flow = FlowEngine.GetFlowTrackingData(data.FlowTrackingID);
                 String resultId = System.Guid.NewGuid().ToString();
                 // Reads the backing field directly, so running the rule never triggers creation of
                 // one.

@@ -2,6 +2,7 @@ using System.Linq;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow.Service.Debugging.DebugData;
+using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer.Services;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;

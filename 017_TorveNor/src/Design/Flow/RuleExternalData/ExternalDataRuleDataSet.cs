@@ -5,12 +5,10 @@ using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using System.Runtime.Serialization;
 using TorveNor;
-using TorveNor.Design.Flow.ImpactedStepsAnalysis;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.Mapping.InputImpl;
 using TorveNor.Design.Flow.RuleExternalData;
 using TorveNor.Design.Flow.Service.TruthTable;
-using TorveNor.Design.ProjectStorage;
 using TorveNor.Design.Report;
 using TorveNor.Design.Report.Service;
 using TorveNor.Design.Report.Service.Comunication;
@@ -49,7 +47,7 @@ namespace TorveNor.Design.Flow.RuleExternalData
 				return ReportViewService.BuildReportViewInfo(
 						UserContextHolder.GetCurrent(),
 						reportDefinition,
-						rule.FolderId);
+						rule.FolderId, null, null, 0, ReportTextOutputType.Default);
 			}
 			var context = Search(rule, reportDefinition);
 
@@ -74,7 +72,7 @@ namespace TorveNor.Design.Flow.RuleExternalData
 					var column = reportDefinition.Columns.FirstOrDefault(c => c.Title == search.ColumnName);
 					if (column != null)
 					{
-						var textFilter = new FilterFactory.TextFieldFilter(column.FieldData, FilterFactory.StringMatchType.Contains)
+						var textFilter = new TorveNor.Design.Report.Service.FilterFactory.TextFieldFilter(column.FieldData, TorveNor.Design.Report.Service.FilterFactory.StringMatchType.Contains)
 						{
 							Value = search.SearchText
 						};
@@ -86,7 +84,7 @@ namespace TorveNor.Design.Flow.RuleExternalData
 				viewContext = ReportViewService.BuildReportViewInfo(
 						UserContextHolder.GetCurrent(),
 						reportDefinition,
-						rule.FolderId);
+						rule.FolderId, null, null, 0, ReportTextOutputType.Default);
 				// ResetTextFilter is set to false so the free text filter set below is kept.
 				if (search.ColumnName == null)
 				{
@@ -99,7 +97,7 @@ namespace TorveNor.Design.Flow.RuleExternalData
 				viewContext = ReportViewService.BuildReportViewInfo(
 						UserContextHolder.GetCurrent(),
 						reportDefinition,
-						rule.FolderId);
+						rule.FolderId, null, null, 0, ReportTextOutputType.Default);
 			}
 			return viewContext;
 		}
@@ -120,7 +118,7 @@ namespace TorveNor.Design.Flow.RuleExternalData
 				if (viewColumn != null)
 				{
 					sortingColumns.Add(viewColumn.FieldName);
-					viewColumn.SortingOrder = sort.Order == TruthTableOrderDirection.Asc ? SortOrder.Ascending : SortOrder.Descending;
+					viewColumn.SortingOrder = sort.Order == Order.Ascending ? SortOrder.Ascending : SortOrder.Descending;
 				}
 			}
 			context.Configuration.Sorts = sortingColumns.ToArray();
@@ -164,7 +162,7 @@ namespace TorveNor.Design.Flow.RuleExternalData
 				context = ReportViewService.BuildReportViewInfo(
 						UserContextHolder.GetCurrent(),
 						definition,
-						rule.FolderId);
+						rule.FolderId, null, null, 0, ReportTextOutputType.Default);
 			}
 
 			// A null RowsPerPage is set before the fill so that all rows are loaded.
@@ -327,14 +325,14 @@ namespace TorveNor.Design.Flow.RuleExternalData
 						return new ConstantInputMapping(input, true) { Value = value };
 					}).ToArray();
 
-					string value = RuleUtilities.GetValueDisplayValue(rule, step?.WrappedStep as IRuleStep, inputMappings);
+					string value = RuleUtilities.GetValueDisplayValue(rule, step?.WrappedStep as IRuleStep, inputMappings, step?.IsDisabled == true);
 					rowData.Add(new DataPair(step?.GetAnchorAndVerbDisplayInfo(), value));
 				}
 
 				var results = row.ColumnData
 					.Where(item => item.ColumnId == "RESULT")
 					.SelectMany(item => item.Values
-					.Select(value => new DataPair(value.Name, value.OutputValue.ConvertToDisplayText())));
+					.Select(value => new DataPair(value.Name, CultureHelper.ConvertToDisplayText(value.OutputValue))));
 
 				rowData.AddRange(results);
 

@@ -120,8 +120,8 @@ namespace TorveNor.Design.Flow.RuleExternalData
             // Headers and step properties come from the external data, so these two issue types
             // are dropped for this behavior.
             return issues
-                .Where(issue => issue.ValidationCode != ValidationIssue.IssueType.NoHeaders 
-                                && !(issue.ValidationCode == ValidationIssue.IssueType.MissingStepProperty))
+                .Where(issue => issue.ValidationCode != RuleStep.ANCHOR_VALIDATION_CODE 
+                                && !(issue.ValidationCode == RuleStep.VALUE_VALIDATION_CODE))
                 .ToArray();
         }
     }

@@ -476,7 +476,7 @@ namespace TorveNor.Design.Flow.RuleExternalData
 
                 if (RuleEngine.IsDebugging)
                 {
-                    RuleEngine.SendRuleStepExecutedEvent(ruleId, ruleTrackingId, ruleStep, data, canRun, evaluated: true, externalData.Data[i].Id);
+                    RuleEngine.SendRuleStepExecutedEvent(ruleId, ruleTrackingId, ruleStep, data, canRun, beyondThePath: false, externalData.Data[i].Id);
                 }
 
                 if (canRun)

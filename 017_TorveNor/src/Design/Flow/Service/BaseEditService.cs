@@ -199,7 +199,7 @@ namespace TorveNor.Design.Flow.Service {
             if (String.IsNullOrEmpty(session.SampleSetId))
                 return false;
 
-            return session.flow.SampleSetProviders.Any<ISampleSetDataProvider>(item => item.ID == session.SampleSetId);
+            return ((session.flow as ISampleSetConsumer)?.SampleSetProviders ?? new ISampleSetDataProvider[0]).Any<ISampleSetDataProvider>(item => item.ID == session.SampleSetId);
         }
 
         private bool HasSample(FlowInfo session)

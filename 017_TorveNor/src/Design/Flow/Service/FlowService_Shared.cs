@@ -11,7 +11,8 @@ namespace TorveNor.Design.Flow.Service
         StatementRule,
         TruthTable,
         ExternalTruthTable,
-        RuleTable
+        RuleTable,
+        Classic
     }
 
     namespace Contexts

@@ -39,7 +39,7 @@ namespace TorveNor.Design.Flow.Service
         public object LastEditObject { get; set; }
 
 
-        public void AddRollbackPoint(IDesignerEditService<T> service, T flow, string eventName, bool forceRollback = false)
+        public void AddRollbackPoint(IDesignerEditService<T> service, T flow, string eventName, bool forceRollback = false, bool trackForUndo = true)
         {
             if (UnitTestController.IsRunningTest) 
             {
@@ -68,9 +68,13 @@ namespace TorveNor.Design.Flow.Service
                 {
                     lock (syncRoot)
                     {
-                        // A new edit discards all redo points.
-                        this.rollForwardPoints = new Stack<RollbackPoint>();
-                        this.lastRollbackPointName = string.Empty;
+                        // A new edit discards all redo points. A point not tracked for undo
+                        // only refreshes the stored session and leaves undo and redo as they are.
+                        if (trackForUndo)
+                        {
+                            this.rollForwardPoints = new Stack<RollbackPoint>();
+                            this.lastRollbackPointName = string.Empty;
+                        }
                         var point = new RollbackPoint
                         {
                             EventName = eventName,
@@ -93,6 +97,10 @@ namespace TorveNor.Design.Flow.Service
                             log.Exception(e);
                         }
                         // A failed disk backup is only logged; the point is still kept in memory.
+                        if (!trackForUndo)
+                        {
+                            return;
+                        }
                         queue.Add(point);
 
                         // Memory holds at most 30 undo points; the oldest go first.

@@ -33,7 +33,6 @@ using TorveNor.Utilities.Logging;
 using TorveNor.Design.Flow.Service.Edit.Mapping;
 using TorveNor.Design.Flow.Service.Edit;
 using TorveNor.Design.Flow.Service.Contexts;
-using TorveNor.Data.InMemory;
 
 namespace TorveNor.Design.Flow.Service
 {
@@ -838,7 +837,7 @@ namespace TorveNor.Design.Flow.Service
         {
            // Constant entries are excluded before searching. This search goes down at most 5
            // levels.
-           return DataUtilities.SearchDataDescriptions(GetDataDescriptionsForStep(userContext, ruleSessionId, ruleStepId, String.Empty).Where(d => !Flow.IsConstantName(d.Name)).ToArray(), criteria, maxDepth: 5).ToDataPairs().ToArray();
+           return DataUtilities.SearchDataDescriptions(GetDataDescriptionsForStep(userContext, ruleSessionId, ruleStepId, String.Empty).Where(d => !Flow.IsConstantName(d.Name)).ToArray(), criteria, 5, DataDescriptionType.Read).ToDataPairs().ToArray();
         }
 
         public ValidationIssue[] GetValidationIssues(AbstractUserContext userContext, String ruleSessionId)
@@ -1661,7 +1660,7 @@ namespace TorveNor.Design.Flow.Service
         /// </summary>
         public virtual void Initialize()
         {
-            String componentsFolderId = FolderService.Instance.GetSystemFolderID(UserContextHolder.GetCurrent(), SystemFolder.Components);
+            String componentsFolderId = FolderService.Instance.GetSystemFolderID(UserContextHolder.GetCurrent(), TorveNor.ServiceLayer.Services.Folder.SystemFolder.Components);
             CompositeRuleStepFactory factory = new CompositeRuleStepFactory();
             factory.AddFactory(new EqualsRuleStepFactory());
             factory.AddFactory(new EvaluateRuleStepFactory());
@@ -1976,7 +1975,7 @@ namespace TorveNor.Design.Flow.Service
                 rule.AddIgnoredIssue(issue);
 
                 var emptyStep = rule.GetStepById(issue.sourceId);
-                emptyStep?.OnPropertyChanged(nameof(RuleStep.__validation));
+                emptyStep?.OnPropertyChanged("__validation");
 
                 ClientEventsService.SendEvent(sessionId, new SetEvents { Events = collector.GetEvents(sessionId) });
             }
@@ -1990,7 +1989,7 @@ namespace TorveNor.Design.Flow.Service
                 rule.RemoveIgnoredIssue(issue);
 
                 var emptyStep = rule.GetStepById(issue.sourceId);
-                emptyStep?.OnPropertyChanged(nameof(RuleStep.__validation));
+                emptyStep?.OnPropertyChanged("__validation");
 
                 ClientEventsService.SendEvent(sessionId, new SetEvents { Events = collector.GetEvents(sessionId) });
             }
@@ -2076,7 +2075,7 @@ namespace TorveNor.Design.Flow.Service
         public string GetContextToAddOutputData(AbstractUserContext userContext, string ruleSessionId, RuleOutputPath outputPath)
         {
             var newOutput = new FlowInputDataDescription();
-            IContextProvider newContextProvider = new RuleContextProvider(this.GetFlowFromSession(ruleSessionId), new ReflectionContextProvider(newOutput));
+            IContextProvider newContextProvider = new RuleContextProvider(GetFlowFromSession(ruleSessionId), new ReflectionContextProvider(newOutput));
             newContextProvider.AfterEditComplete += (sender, args) =>
             {
                 if (sender.CompletedType != EditCompleteType.Saved)
@@ -2193,7 +2192,7 @@ namespace TorveNor.Design.Flow.Service
             var oldMappingFalse = rule.GetFalseMappingForMultipleOutput(oldDataDescription?.Name);
             var oldMappingTrue = rule.GetTrueMappingForMultipleOutput(oldDataDescription?.Name);
 
-            dataContext = new RuleContextProvider(this.GetFlowFromSession(ruleSessionId), dataContext);
+            dataContext = new RuleContextProvider(GetFlowFromSession(ruleSessionId), dataContext);
             dataContext.AfterEditComplete += (sender, args) =>
             {
                 if (sender.CompletedType == EditCompleteType.Canceled)

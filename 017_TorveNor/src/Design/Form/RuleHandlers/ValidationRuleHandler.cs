@@ -21,7 +21,7 @@ namespace TorveNor.Design.Form.RuleHandlers
         /// The base handler gets the rule id when the validation source is a rule, otherwise the
         /// flow id.
         /// </summary>
-        public ValidationRuleHandler(FormSessionInfo info, FormCustomRule customRule, IFormSessionSurface surface) : base(info, surface, customRule.ValidationSource == ValidationSources.Rule ? customRule.RuleId : customRule.FlowId)
+        public ValidationRuleHandler(FormSessionInfo info, FormCustomRule customRule, IFormSessionSurface surface) : base(info, surface, customRule.ValidationSource == FormValidationSource.Rule ? customRule.RuleId : customRule.FlowId)
         {
             this.customRule = customRule;
         }
@@ -31,7 +31,7 @@ namespace TorveNor.Design.Form.RuleHandlers
         /// the new set arrives. The stored issues for this rule are always replaced, even by an
         /// empty set.
         /// </summary>
-        public IEnumerable<DecisionsFormInfoServerEvent> ProcessResults(ContextData.DataPair[] validationResults,  IEnumerable<ISilverFormOutcomePathProvider> outcomeProviders)
+        public IEnumerable<DecisionsFormInfoServerEvent> ProcessResults(ServiceLayer.Services.ContextData.DataPair[] validationResults,  IEnumerable<ISilverFormOutcomePathProvider> outcomeProviders)
         {
             List <FormInfoValidationIssue> issues = new List<FormInfoValidationIssue>();
             List<DecisionsFormInfoServerEvent> events = new List<DecisionsFormInfoServerEvent>();
@@ -40,7 +40,7 @@ namespace TorveNor.Design.Form.RuleHandlers
             string[] componentIds = null;
 
             //Rule or Flow
-            if (customRule.ValidationSource == ValidationSources.Rule)
+            if (customRule.ValidationSource == FormValidationSource.Rule)
             {
                 // Only the rule path returns ids of controls that passed and should get an
                 // explicit no-issue clear. The flow path returns none.
@@ -86,7 +86,7 @@ namespace TorveNor.Design.Form.RuleHandlers
             return events;
         }
 
-        public override IEnumerable<DecisionsFormInfoServerEvent> ProcessResults(ContextData.DataPair[] validationResults)
+        public override IEnumerable<DecisionsFormInfoServerEvent> ProcessResults(ServiceLayer.Services.ContextData.DataPair[] validationResults)
         {
             return ProcessResults(validationResults, null);
         }
@@ -114,9 +114,9 @@ namespace TorveNor.Design.Form.RuleHandlers
         /// Only the first result whose output is a FormValidationIssues is used; the break below
         /// stops at it. Issues without a ReferenceProperty are dropped.
         /// </summary>
-        private void ProcessFlowValidations(ContextData.DataPair[] validationResults, List<FormInfoValidationIssue> issues, IEnumerable<ISilverFormOutcomePathProvider> outcomeProviders)
+        private void ProcessFlowValidations(ServiceLayer.Services.ContextData.DataPair[] validationResults, List<FormInfoValidationIssue> issues, IEnumerable<ISilverFormOutcomePathProvider> outcomeProviders)
         {
-            foreach (ContextData.DataPair dpr in validationResults)
+            foreach (ServiceLayer.Services.ContextData.DataPair dpr in validationResults)
             {
                 if (dpr.OutputValue is FormValidationIssues issuesz)
                 {
@@ -194,7 +194,7 @@ namespace TorveNor.Design.Form.RuleHandlers
         /// at least one such control is visible, or when the rule runs on all outcomes and names no
         /// controls.
         /// </summary>
-        private string[] ProcessRuleValidations(ContextData.DataPair[] validationResults, List<FormInfoValidationIssue> issues, IEnumerable<ISilverFormOutcomePathProvider> outcomeProviders)
+        private string[] ProcessRuleValidations(ServiceLayer.Services.ContextData.DataPair[] validationResults, List<FormInfoValidationIssue> issues, IEnumerable<ISilverFormOutcomePathProvider> outcomeProviders)
         {
             IFormComponent[] currentlyVisible = GetAllVisibleComponents().Where((c) => (customRule.ApplyToControls ?? new string[0]).Contains(c.ComponentName)).ToArray() ?? new List<IFormComponent>().ToArray();
 
@@ -241,7 +241,7 @@ namespace TorveNor.Design.Form.RuleHandlers
                             RuleID = customRule.Id,
                         };
                     }
-                    else if (customRule.ValidationSource == ValidationSources.Rule)
+                    else if (customRule.ValidationSource == FormValidationSource.Rule)
                     {
                         // The rule must return exactly one bool. A null, empty, multi-value or
                         // non-bool result becomes a fixed error message at the rule's break level.

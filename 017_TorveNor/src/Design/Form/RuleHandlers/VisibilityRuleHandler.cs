@@ -14,7 +14,7 @@ namespace TorveNor.Design.Form.RuleHandlers
             this.rule = rule;
         }
 
-        public override IEnumerable<DecisionsFormInfoServerEvent> ProcessResults(ContextData.DataPair[] result)
+        public override IEnumerable<DecisionsFormInfoServerEvent> ProcessResults(ServiceLayer.Services.ContextData.DataPair[] result)
         {
             // Anything but a single true result counts as false, so a null or non-bool result
             // shows or enables the target unless the rule inverts it.

@@ -15,7 +15,7 @@ namespace TorveNor.Design.Properties.Attributes
                     new ElementType[] { 
                         ElementType.Rule
                     }, "TorveNor.Design.Form.FormRuleBehavior", null, false, "Pick Rule",
-                    TorveNor.ServiceLayer.Services.ContextData.EditPropertyData.PickerActions.All
+                    PickerActions.All
                     )
         {
         }

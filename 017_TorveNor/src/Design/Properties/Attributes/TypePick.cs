@@ -11,6 +11,8 @@ namespace TorveNor.Design.Properties.Attributes
 		ORMEntity, // Persistent Entity
 		FolderEntity, // Folder Entity
 		EntityExtension, // Entity Extension
-		Enum // Enumeration
+		Enum, // Enumeration
+		Class, // Class
+		TagsOnly // Tag Types
     }
 }

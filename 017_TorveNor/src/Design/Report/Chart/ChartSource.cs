@@ -331,7 +331,7 @@ namespace TorveNor.Design.Report.Chart
         /// Builds the name path from the root down to the dimension. For example, "West" under
         /// "Region" gives ["Region","West"]. A null dimension gives an empty path.
         /// </summary>
-        private static PathInfo BuildDataDimensionPath(DataDimension dimension)
+        internal static PathInfo BuildDataDimensionPath(DataDimension dimension)
         {
             if (dimension == null) { return new PathInfo(); }
             var fragments = new List<string>();

@@ -31,7 +31,7 @@ namespace TorveNor.Design.Report.Matrix
         public decimal? Calculate(DataRow[] rows, DataDimension dimension, DataDimension opposingDimension, Output output)
         {
             // find siblings for dimension
-            var dimensions = dimension.Parent?.Children;
+            IList<DataDimension> dimensions = dimension.Parent?.Children;
             // A dimension without a parent is a top-level row or column, so its siblings are the
             // whole top-level list that contains it. Columns are checked first.
             if (dimension.Parent == null)

@@ -31,7 +31,7 @@ namespace TorveNor.Design.Report.Matrix
         public decimal? Calculate(DataRow[] rows, DataDimension dimension, DataDimension opposingDimension, Output output)
         {
             // find siblings for dimension
-            var dimensions = dimension.Parent?.Children;
+            IList<DataDimension> dimensions = dimension.Parent?.Children;
             if (dimension.Parent == null)
             {
                 // Both axes must have entries, even though only the axis holding the dimension is
@@ -84,13 +84,13 @@ namespace TorveNor.Design.Report.Matrix
             DataDimension priorDimension = null;
             int dataDimensions = 0;
 
-            // This walks backwards and counts only Data-type siblings. The second Data sibling
+            // This walks backwards and counts only DataSelection siblings. The second such sibling
             // found is the baseline, not the nearest one. For siblings [D0, S, D1, D2] with the
             // current one at D2, D1 is the first hit and D0 becomes the prior.
             for (var i = dataDimensionIndex - 1; i >= 0; i--)
             {
                 var sibling = dimensions[i];
-                if (sibling.DimensionType == DataDimensionType.Data)
+                if (sibling.DimensionType == DataDimensionType.DataSelection)
                 {
                     dataDimensions++;
                     if (dataDimensions == 2)

@@ -470,11 +470,11 @@ namespace TorveNor.Design.Report.Matrix
                         //in other words, once a detail row has been used once, don't use it again. if they are all summaries, then leave it in.
                         var isFirstLevelDetail = true;
                         // Walks from the column up through its ancestors; the column counts as
-                        // first-level detail only if every ancestor is Detail.
+                        // first-level detail only if every ancestor is a DataSelection.
                         var parent = colDimension;
                         while (parent != null)
                         {
-                            if (parent.DimensionType != DataDimensionType.Detail)
+                            if (parent.DimensionType != DataDimensionType.DataSelection)
                             {
                                 isFirstLevelDetail = false;
                                 break;
@@ -566,7 +566,7 @@ namespace TorveNor.Design.Report.Matrix
                         var parent = colDimension;
                         while (parent != null)
                         {
-                            if (parent.DimensionType != DataDimensionType.Detail)
+                            if (parent.DimensionType != DataDimensionType.DataSelection)
                             {
                                 isFirstLevelDetail = false;
                                 break;

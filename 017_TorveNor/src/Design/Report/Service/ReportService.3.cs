@@ -1,12 +1,10 @@
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.Design.ConfigurationStorage.Interfaces;
 using TorveNor.Utilities;
 using TorveNor.Utilities.AOP;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Report.Matrix;
-using TorveNor.Design.Report.Dataflow;
 using TorveNor.Design.Report.Matrix.Dimensions;
 using TorveNor.Design.Report.Service.Attributes;
 using TorveNor.Design.Report.Service.Comunication;
@@ -585,7 +583,7 @@ namespace TorveNor.Design.Report.Service
             if (template != null)
             {
                 // A null slot gives back a null context id, and nothing is registered.
-                TableSlotInfo slot = template.GetTableSlotInfo(index, isRow);
+                TableSlotInfo slot = template.GetTableSlotInfo(index, isRow, true);
                 if (slot != null)
                 {
                     ReflectionContextProvider provider = new ReflectionContextProvider(slot);
@@ -615,7 +613,7 @@ namespace TorveNor.Design.Report.Service
             TableTemplate template = GetReportTableTemplate(userContext, reportContextId);
             if (template != null)
             {
-                CellTemplate cell = template.GetTableCellTemplate(row, column);
+                CellTemplate cell = template.GetTableCellTemplate(row, column, true);
                 if (cell != null)
                 {
                     ReflectionContextProvider provider = new ReflectionContextProvider(cell);
@@ -664,7 +662,7 @@ namespace TorveNor.Design.Report.Service
             TableTemplate template = GetTableTemplate(userContext, reportContextId, isSummaryTemplate);
             if (template != null)
             {
-                TableSlotInfo slot = template.GetTableSlotInfo(index, isRow);
+                TableSlotInfo slot = template.GetTableSlotInfo(index, isRow, true);
                 // Unlike EditTableTemplateSlot, this does not check for a null slot here, so
                 // RegisterContext is given whatever the lookup returns.
                 contextId = RegisterContext(slot);
@@ -681,7 +679,7 @@ namespace TorveNor.Design.Report.Service
             TableTemplate template = GetTableTemplate(userContext, reportContextId, isSummaryTemplate);
             if (template != null)
             {
-                CellTemplate cell = template.GetTableCellTemplate(row, column);
+                CellTemplate cell = template.GetTableCellTemplate(row, column, true);
                 contextId = RegisterContext(cell);
             }
 

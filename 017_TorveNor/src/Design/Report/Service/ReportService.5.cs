@@ -52,7 +52,7 @@ namespace TorveNor.Design.Report.Service
 			if (reportViewContext == null)
 				return null;
 
-			GridViewResultData viewData = ReportHelper.GetGridViewResultData(reportViewContext, null, ignoreDirectives: true);
+			GridViewResultData viewData = ReportHelper.GetGridViewResultData(reportViewContext, null, isInDesignMode: true);
 			// The preview is always one page, so paging controls see a single page whatever the
 			// query holds.
 			viewData.TotalPages = 1;

@@ -6,7 +6,6 @@ using TorveNor;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.Properties;
 using TorveNor.Design.ConfigurationStorage;
-using TorveNor.Design.Report.Data;
 using TorveNor.Design.Report.Service.Attributes;
 using TorveNor.Design.Report.Service.Comunication;
 using TorveNor.Design.Report.Service.Utils;
@@ -28,11 +27,6 @@ using Newtonsoft.Json;
 
 namespace TorveNor.Design.Report.Service
 {
-	[RegisterUser]
-	[LogBeforeMethod, LogAfterMethod]
-	[RecordReplay]
-	[AutoRegisterService("ReportViewService", typeof(IReportViewService))]
-	[HoldEvents]
 	public partial class ReportViewService : AuthenticatedService, IReportViewService
 	{
 		/// <summary>
@@ -71,7 +65,7 @@ namespace TorveNor.Design.Report.Service
 						column.IsAdjustedColumnProperties = true;
 						column.IsHideFieldNameProperty = false;
 
-						if (args.Result == ContextResult.OK)
+						if (args.Result == EditCompleteType.Saved)
 						{
 							ValidationIssue[] issues = sender.GetInvalidReasons();
 							if (issues == null || issues.All(issue => issue.Level != BreakLevel.Fatal))
@@ -243,7 +237,7 @@ namespace TorveNor.Design.Report.Service
 				if (editModel == null)
 					editModel = dimension;
 
-				ContextProvider contextProvider = new ReflectionContextProvider(editModel);
+				ReflectionContextProvider contextProvider = new ReflectionContextProvider(editModel);
 				contextId = ContextProviderRegistration.RegisterContext(contextProvider);
 
 				// The dimension is only appended to the row or column definitions after an OK
@@ -251,7 +245,7 @@ namespace TorveNor.Design.Report.Service
 				// unregistered in both cases.
 				contextProvider.AfterEditComplete += delegate(IContextProvider sender, ContextProviderEditCompleteEventArgs args)
 					{
-						if (args.Result == ContextResult.OK)
+						if (args.Result == EditCompleteType.Saved)
 						{
 							if (isRowDimension)
 								report.MatrixDefinition.RowDefinitions = report.MatrixDefinition.RowDefinitions.Concat(new AbstractDimension[]{ dimension }).ToArray();

@@ -26,12 +26,6 @@ using Range = Aspose.Cells.Range;
 
 namespace TorveNor.Design.Report.Service
 {
-    [AutoRegisterService("ReportViewService", typeof(IReportViewService))]
-    [RegisterUser]
-    [LogBeforeMethod]
-    [LogAfterMethod]
-    [RecordReplay]
-    [HoldEvents]
     public partial class ReportViewService : AuthenticatedService, IReportViewService
     {
        

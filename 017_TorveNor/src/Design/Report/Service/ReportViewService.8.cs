@@ -1,4 +1,3 @@
-using TorveNor.Data.ChangeTracking;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ContextData;
 using System;
@@ -10,8 +9,6 @@ using System.Data;
 using System.Linq;
 using System.Reflection;
 using System.Xml.Serialization;
-using TorveNor.Data.EntityFramework;
-using TorveNor.Data.Providers;
 using TorveNor.Design.Report.Calendar;
 using TorveNor.Design.Report.Service.Utils;
 using TorveNor.Design.Flow.CoreSteps.StandardSteps;
@@ -28,7 +25,6 @@ using TorveNor;
 using TorveNor.Utilities;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Report;
-using TorveNor.Design.Misc;
 using TorveNor.Design.Report.Chart;
 
 namespace TorveNor.Design.Report.Service
@@ -387,7 +383,7 @@ namespace TorveNor.Design.Report.Service
                 if (context.HasSubTotals)
                 {
                     List<DynamicDataRow> subTotalRows = new List<DynamicDataRow>();
-                    PathInfo pathInfo = ChartSource.BuildDataDimensionPath(row);
+                    ChartSource.PathInfo pathInfo = ChartSource.BuildDataDimensionPath(row);
                     if (pathInfo != null)
                     {
                         var groupAggregation =
@@ -430,9 +426,9 @@ namespace TorveNor.Design.Report.Service
                     var groups = new List<ReportGroup>();
                     foreach (var child in row.Children)
                     {
-                        // Only editable children become sub-groups; other child dimension types
+                        // Only DataSelection children become sub-groups; summary children
                         // are skipped.
-                        if (child.DimensionType == DataDimensionType.Editable)
+                        if (child.DimensionType == DataDimensionType.DataSelection)
                         {
                             var subGroup = GetReportGroup(context, columns, data, child, allRows);
                             groups.Add(subGroup);

@@ -18,7 +18,6 @@ using System.Linq;
 using Newtonsoft.Json;
 using TorveNor.ServiceLayer.Services.Statistics;
 using TorveNor.Utilities;
-using TorveNor.Utilities.Debugging;
 using TorveNor.ServiceLayer.Services.Replay;
 using TorveNor.Design.Flow.CoreSteps.Metro;
 using TorveNor.Utilities.AOP;
@@ -73,7 +72,7 @@ namespace TorveNor.Design.Report.Service
 
 			var accountId = userContext.GetAccount().AccountID;
 
-			FavoritesManager.SaveAsPersonalFavorite(FavoriteReferenceType.Report, reportRegistrationID);
+			FavoritesManager.SaveAsPersonalFavorite(FavoriteReferenceType.Report, reportRegistrationID, null);
 		}
 
 		[UserCheck]
@@ -138,10 +137,10 @@ namespace TorveNor.Design.Report.Service
 			// The summary counter and the per-run statistic are controlled by separate settings,
 			// and either one may be on alone. GetReportDefinitionByReportId repeats the same
 			// block.
-			if (Statistics.ClientStatisticsSettings.Instance.ReportRunSummary)
+			if (ClientStatisticsSettings.Instance.ReportRunSummary)
 				RecordStatThreadJob.ReportRunSummary++;
 
-			if (Statistics.ClientStatisticsSettings.Instance.ReportRun)
+			if (ClientStatisticsSettings.Instance.ReportRun)
 			{
 				var rootUserContext = UserContextHolder.GetRootUserContext();
 				ClientStatisticService.QueueClientStats(UserContextHolder.GetRootUserContext(),
@@ -239,10 +238,10 @@ namespace TorveNor.Design.Report.Service
 
 			ReportHelper.CheckForInvalidDataSource(definition);
 
-			if (Statistics.ClientStatisticsSettings.Instance.ReportRunSummary)
+			if (ClientStatisticsSettings.Instance.ReportRunSummary)
 				RecordStatThreadJob.ReportRunSummary++;
 
-			if (Statistics.ClientStatisticsSettings.Instance.ReportRun)
+			if (ClientStatisticsSettings.Instance.ReportRun)
 			{
 				var rootUserContext = UserContextHolder.GetRootUserContext();
 				ClientStatisticService.QueueClientStats(UserContextHolder.GetRootUserContext(),
@@ -339,7 +338,7 @@ namespace TorveNor.Design.Report.Service
 
 			// Unlike the paged build, the matrix output is computed before the context is stored.
 			// Storage happens only after the computation succeeds.
-			ComputeOutputMatrix(context);
+			ComputeOutputMatrix(context, null);
 
 			ReportViewContextStorage.Store(context);
 
@@ -480,7 +479,7 @@ namespace TorveNor.Design.Report.Service
 					   // refreshes the configured columns. A completed edit with Fatal issues
 					   // keeps the column but does not refresh. A cancelled edit removes the
 					   // column.
-					   if (args.Result == EditCompleteType.Completed)
+					   if (args.Result == EditCompleteType.Saved)
 					   {
 						   var invalidReasons = sender.GetInvalidReasons();
 						   var hasValidReasons = invalidReasons == null ||

@@ -53,7 +53,7 @@ namespace NorbeTix.UI.Forms
             if (fParent != null)
             {
                 this.Surface = fParent;
-                AllControlTriggers = fParent.GetControlTriggersOnSurfaceAsString();
+                AllControlTriggers = FormSurfaceHelpers.GetControlTriggersOnSurfaceAsString(fParent);
             }
             else
             {
@@ -101,7 +101,7 @@ namespace NorbeTix.UI.Forms
                     if (!TorveNor.ValidationEngine.IsValid(input))
                         issues.Add(new ValidationIssue(this, "Input Not Valid: " + input.InputName, null, TorveNor.BreakLevel.Fatal, "Inputs"));
 
-                    if (input.InputType == CustomRuleInputTypes.FormInput && input.FormInputName != null)
+                    if (input.InputType == FormCustomRuleInputType.Form && input.FormInputName != null)
                     {
                         // Several inputs may share one FormInputName only if they agree on type,
                         // list flag and nullability. The first input seen with a name is the

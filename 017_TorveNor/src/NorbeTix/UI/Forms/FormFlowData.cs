@@ -171,7 +171,7 @@ namespace NorbeTix.UI.Forms
 
         [PropertyClassification(40, "Flow Outputs", "Advanced")]
         [BooleanPropertyHidden("OutputDataToFormOutput", false)]
-        [LinkArrayEditor(allowDelete: true, allowRename: true, fixedArraySize: false, sortOrder: ArraySortOrder.Ascending, useTypedEditor: false)]
+        [LinkArrayEditor(sortOrder: ArraySortOrder.Ascending)]
         [WritableValue]
         public override FormDataFlowOutput[] FlowOutputs
         {

@@ -227,6 +227,11 @@ namespace TorveNor.ServiceLayer.Actions.Common
         /// Both shorter overloads pass their defaults down the chain: category null, then
         /// showCopyText false.
         /// </summary>
+        public GetStringAction(string name, string description, InvokeServiceParamMethod<string> serviceParamMethod, string title, string label)
+            : this(name, description, null, serviceParamMethod, title, label, null, GetTextType.ShortText)
+        {
+        }
+
         public GetStringAction(string name, string description, InvokeServiceParamMethod<string> serviceParamMethod, string title, string label, string currentAnswer, GetTextType textType)
             // ReSharper disable once IntroduceOptionalParameters.Local
             : this(name, description, null, serviceParamMethod, title, label, currentAnswer, textType)
@@ -638,6 +643,16 @@ namespace TorveNor.ServiceLayer.Actions.Common
     [DataContract]
     public class GetTitleAndDescriptionAction : BaseGetDataAction<TitleAndDescription>
     {
+        public GetTitleAndDescriptionAction(string name, string description, InvokeServiceParamMethod<TitleAndDescription> serviceParamMethod, string title, string label)
+            : this(name, description, null, serviceParamMethod, title, label, (TitleAndDescription)null)
+        {
+        }
+
+        public GetTitleAndDescriptionAction(string name, string description, string category, InvokeServiceParamMethod<TitleAndDescription> serviceParamMethod, string title, string label)
+            : this(name, description, category, serviceParamMethod, title, label, (TitleAndDescription)null)
+        {
+        }
+
         public GetTitleAndDescriptionAction(string name, string description, InvokeServiceParamMethod<TitleAndDescription> serviceParamMethod, string title, string label, TitleAndDescription currentAnswer)
             : this(name, description, null, serviceParamMethod, title, label, currentAnswer)
         {

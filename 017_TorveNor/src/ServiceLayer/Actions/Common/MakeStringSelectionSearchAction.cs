@@ -13,6 +13,22 @@ namespace TorveNor.ServiceLayer.Actions.Common
 		/// Only stored and serialized here; the search-based Process does not look at it.
 		/// </summary>
 		private bool allowOther;
+
+		public MakeStringSelectionSearchAction(string name, string description, InvokeServiceParamMethod<string> serviceParamMethod, SearchMethodInvoke searchMethod, string title, string label, string processButtonText, string currentSelection, string[] itemsToChooseFrom)
+			: base(name, description, serviceParamMethod, searchMethod, title, label, processButtonText, currentSelection, itemsToChooseFrom) { }
+
+		public MakeStringSelectionSearchAction(string name, string description, string category, InvokeServiceParamMethod<string> serviceParamMethod, SearchMethodInvoke searchMethod, string title, string label, string processButtonText, string currentSelection, string[] itemsToChooseFrom)
+			: base(name, description, category, serviceParamMethod, searchMethod, title, label, processButtonText, currentSelection, itemsToChooseFrom) { }
+
+		public MakeStringSelectionSearchAction(string name, string description, InvokeServiceParamMethod<string> serviceParamMethod, SearchMethodInvoke searchMethod, string title, string label, string processButtonText, string currentSelection, string[] itemsToChooseFrom, bool allowOther)
+			: this(name, description, null, serviceParamMethod, searchMethod, title, label, processButtonText, currentSelection, itemsToChooseFrom, allowOther) { }
+
+		public MakeStringSelectionSearchAction(string name, string description, string category, InvokeServiceParamMethod<string> serviceParamMethod, SearchMethodInvoke searchMethod, string title, string label, string processButtonText, string currentSelection, string[] itemsToChooseFrom, bool allowOther)
+			: base(name, description, category, serviceParamMethod, searchMethod, title, label, processButtonText, currentSelection, itemsToChooseFrom)
+		{
+			this.allowOther = allowOther;
+		}
+
 		[DataMember]
 		public bool AllowOther
 		{

@@ -74,19 +74,19 @@ namespace TorveNor.ServiceLayer.Actions.Common
                 // segment in the URL.
                 string module = "";
                 var userContext = UserContextHolder.GetCurrent();
-                if (userContext.DisplayType == DisplayType.Silverlight)
+                if (userContext.DisplayType == TorveNor.ServiceLayer.Services.Folder.DisplayType.Silverlight)
                 {
                     module = userContext.StudioPortal ? "studios" : "sl";
                 }
-                if (userContext.DisplayType == DisplayType.Html || userContext.DisplayType == DisplayType.HtmlWithSilverlight)
+                if (userContext.DisplayType == TorveNor.ServiceLayer.Services.Folder.DisplayType.Html || userContext.DisplayType == TorveNor.ServiceLayer.Services.Folder.DisplayType.HtmlWithSilverlight)
                 {
                     module = userContext.StudioPortal ? "studioh" : "h";
                 }
-				if (userContext.DisplayType == DisplayType.HtmlMobile)
+				if (userContext.DisplayType == TorveNor.ServiceLayer.Services.Folder.DisplayType.HtmlMobile)
                 {
 					module = "M";
                 }
-				if (userContext.DisplayType == DisplayType.HtmlTablet)
+				if (userContext.DisplayType == TorveNor.ServiceLayer.Services.Folder.DisplayType.HtmlTablet)
 				{
 					module = "T";
 				}

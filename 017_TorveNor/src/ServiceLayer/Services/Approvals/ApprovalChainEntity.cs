@@ -3,6 +3,7 @@ namespace TorveNor.ServiceLayer.Services.Approvals
     using TorveNor.Data.ORMapper;
     using TorveNor.Design.ConfigurationStorage;
     using TorveNor.Design.ConfigurationStorage.Attributes;
+    using TorveNor.Design.Flow;
     using TorveNor.Design.Properties;
     using TorveNor.ServiceLayer.Utilities;
     using System;

@@ -63,7 +63,9 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
             }
             if (inputData != null && inputData.Length > 0)
             {
-                registrations = registrations.Where(r => inputData.All(query => (r.InputData ?? new DataDescription[0]).Any(input => IsMatchingData(input, query))));
+                string key = string.Join("|", folderID, behaviourType.GetTypeName(), fetchOnlyValids, string.Join(",", attributes ?? new ElementType[0]),
+                    string.Join(",", inputData.Select(query => query.DataType?.GetTypeName() + ":" + query.IsArray + ":" + query.AllowCompatibleType)));
+                return registrationsByInputTypeCache.GetOrAdd(key, k => registrations.Where(r => inputData.All(query => (r.InputData ?? new DataDescription[0]).Any(input => IsMatchingData(input, query)))).ToArray());
             }
             return registrations.ToArray();
         }

@@ -79,7 +79,7 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
         {
             // Only MVC folder actions of the configured category are kept. Actions with a blank
             // subcategory are dropped because the subcategory becomes the factory name.
-            return FolderService.GetActionsForAnyEntity(userContext, new EntityActionType[] { EntityActionType.Mvc }, typeof(Folder.Folder).FullName, folderId)
+            return FolderService.Instance.GetActionsForAnyEntity(userContext, new EntityActionType[] { EntityActionType.Mvc }, typeof(Folder.Folder).FullName, folderId)
                 .ToArray()
                 .Where(x => x.Category == actionCategory)
                 .GroupBy(x => x.SubCategory)
@@ -357,7 +357,7 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
 
         public INewRegistrationFactory[] GetRegistrationFactories(AbstractUserContext userContext, string folderId)
         {
-            return FolderService.GetActionsForAnyEntity(userContext, new EntityActionType[] { EntityActionType.Mvc }, typeof(Folder.Folder).FullName, folderId)
+            return FolderService.Instance.GetActionsForAnyEntity(userContext, new EntityActionType[] { EntityActionType.Mvc }, typeof(Folder.Folder).FullName, folderId)
                 .GroupBy(x => filter.Invoke(x))
                 .Where(x => !string.IsNullOrWhiteSpace(x.Key))
                 .Select(g => new ActionBasedRegistrationFactory(g.Key, g.ToArray()))

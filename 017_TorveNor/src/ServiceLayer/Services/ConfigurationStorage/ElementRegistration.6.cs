@@ -98,12 +98,12 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
             if (isRule)
             {
                 // Clear rule cache
-                Design.Caching.LocalCaches.RuleCache.Remove(this.componentRegistrationId);
+                Data.Caching.LocalCaches.RuleCache.Remove(this.componentRegistrationId);
             }
 
             if (isTextMerge)
             {
-                Design.Caching.LocalCaches.TextMergeCache.Remove(this.componentRegistrationId);
+                Data.Caching.LocalCaches.TextMergeCache.Remove(this.componentRegistrationId);
             }
 
             // When the caller has not set data, it is loaded here so behavior type and flags are
@@ -307,6 +307,7 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
         public override void AfterSave()
         {
             base.AfterSave();
+            ConfigurationStorageService.PurgeRegistrationsByInputTypeCache();
 
             // A pending preview image also needs a history folder, because SavePreviewImage below
             // stores it under HistoryFolderID.

@@ -9,6 +9,7 @@ using ServiceLayer.Utilities;
 using TorveNor.ComponentData;
 using TorveNor.Design.Flow.DiagramTile;
 using TorveNor.Design.Flow.RuleChaining;
+using TorveNor.Design.Flow.RuleTable;
 using TorveNor.Design.Report;
 using TorveNor.Design.Text;
 using TorveNor.ServiceLayer.Agent;

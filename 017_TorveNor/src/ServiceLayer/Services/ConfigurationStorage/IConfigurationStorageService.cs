@@ -86,7 +86,9 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
         SimpleForm,
         SimpleFormRepeater,
         [BasicElementType]
-        JavascriptDataControl
+        JavascriptDataControl,
+        FormRepeater,
+        Permissions
     }
 
     public enum CreateElementBasedOn

@@ -28,7 +28,7 @@ namespace TorveNor.ServiceLayer.Services.ContextData
                 Type theType = TypeUtilities.FindTypeByFullName(nativeType.DataTypeFullName, true);
                 if (theType == null)
                     log.Debug("type " + nativeType.DataTypeFullName + " was not found");
-                else if (nativeType.InClientDll || InterfaceTypes.Contains(theType) || theType.Assembly == typeof(TorveNor.Settings).Assembly || theType.Assembly == typeof(string).Assembly)
+                else if (nativeType.InClientDll || InterfaceTypes.Contains(theType) || theType.Assembly == typeof(TorveNor.ServiceLayer.Settings).Assembly || theType.Assembly == typeof(string).Assembly)
                     types.Add(theType);
             }
             // Every public IPlatformEvent type is added as well.

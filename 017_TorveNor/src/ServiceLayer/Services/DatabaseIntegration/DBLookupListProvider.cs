@@ -69,6 +69,18 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration
             return returnProvider.GetLookupItems(t, implementingType);
         }
 
+        /// <summary>
+        /// The types generated for database definitions, whose lookup items GetLookupItems finds:
+        /// the short type name with the full name as value.
+        /// </summary>
+        public ICollection<ILookupListValue> GetLookupListValues()
+        {
+            return new ORM<DatabaseDefinitionType>().Fetch()
+                .Where(d => !string.IsNullOrEmpty(d.DefinitionTypeFullName))
+                .Select(d => (ILookupListValue)new LookupListValue(d.DefinitionTypeFullName.Substring(d.DefinitionTypeFullName.LastIndexOf('.') + 1), d.DefinitionTypeFullName))
+                .ToList();
+        }
+
         public void Initialize()
         {
             // Registered for BaseProfiledObject so lookups for derived types can reach this

@@ -5,7 +5,6 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration
     using TorveNor.Data.ORMapper;
     using TorveNor.Design.Properties;
     using TorveNor.ServiceLayer.Utilities;
-    using DefinitionServices = TorveNor.ServiceLayer.Services.DatabaseIntegration.DefinitionServices;
     using TorveNor.ServiceLayer.Services.DatabaseIntegration.IntegrationDefinitions;
 
     /// <summary>

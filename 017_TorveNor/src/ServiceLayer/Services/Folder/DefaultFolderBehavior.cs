@@ -256,7 +256,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
         {
             if (this.RecordStateChange && oldState != newState)
             {
-                UserContext currentContext = UserContextHolder.GetCurrent();
+                AbstractUserContext currentContext = UserContextHolder.GetCurrent();
                 if (currentContext != null)
                 {
                     if (currentContext.GetAccount() != null)
@@ -591,7 +591,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
         public virtual ViewPageData[] GetViewPages(Folder folder)
         {
 
-            UserContext currentContext = UserContextHolder.GetCurrent();
+            AbstractUserContext currentContext = UserContextHolder.GetCurrent();
 
             if (currentContext == null)
             {

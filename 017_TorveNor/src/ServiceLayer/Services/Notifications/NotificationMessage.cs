@@ -2,6 +2,7 @@ using System.Runtime.Serialization;
 using TorveNor.Data.DataTypes;
 using TorveNor.Design.Flow.CoreSteps;
 using TorveNor.Design.Report;
+using TorveNor.ServiceLayer.Services.ClientEvents;
 
 namespace TorveNor.ServiceLayer.Services.Notifications
 {
@@ -10,7 +11,7 @@ namespace TorveNor.ServiceLayer.Services.Notifications
     /// carries no recipients; those come from the notification rules or from the caller.
     /// </summary>
     [DataContract]
-    public class NotificationMessage
+    public class NotificationMessage : IPlatformEvent
     {
         public NotificationMessage()
         {

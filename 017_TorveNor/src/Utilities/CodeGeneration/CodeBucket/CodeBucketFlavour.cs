@@ -6,6 +6,7 @@ namespace TorveNor.Utilities.CodeGeneration.CodeBucket
     public enum CodeBucketFlavour
     {
         Framework,
-        Core
+        Core,
+        ClassicBinary
     }
 }

@@ -65,7 +65,7 @@ namespace TorveNor.Utilities.CodeGeneration.CodeBucket
                 if (CodeBucketHelper.loadError != value)
                 {
                     CodeBucketHelper.loadError = value;
-                    SystemValidation.SystemValidationIssues.Update();
+                    TorveNor.ServiceLayer.Utilities.SystemValidation.SystemValidationIssues.Update();
                 }
             }
         }
@@ -82,7 +82,7 @@ namespace TorveNor.Utilities.CodeGeneration.CodeBucket
                 if (CodeBucketHelper.compileError != value)
                 {
                     CodeBucketHelper.compileError = value;
-                    SystemValidation.SystemValidationIssues.Update();
+                    TorveNor.ServiceLayer.Utilities.SystemValidation.SystemValidationIssues.Update();
                 }
             }
         }
@@ -286,7 +286,7 @@ namespace TorveNor.Utilities.CodeGeneration.CodeBucket
                         try
                         {
                             if (File.Exists(destFile.FullName) &&
-                                !ArrayUtilities.AreArraysEqual(File.ReadAllBytes(destFile.FullName), file.Contents, sortArraysSoTheyMatchDoesntMatter: true))
+                                !ArrayUtilities.AreArraysEqualWithSorting(File.ReadAllBytes(destFile.FullName), file.Contents, true))
                             {
                                 log.Debug($"Code File Changed: {destFile.FullName}");
                             }
@@ -465,7 +465,7 @@ namespace TorveNor.Utilities.CodeGeneration.CodeBucket
                 //checking if the folder is empty, if its empty then it has no usage, therefore delete the folder:
                 if (!Directory.EnumerateFileSystemEntries(path).Any())
                 {
-                    FileUtilities.DirectoryDelete(path); //deletes the entire codeBucket
+                    FileUtilities.DirectoryDelete(path, false); //deletes the entire codeBucket
                 }
             }
         }
@@ -478,7 +478,7 @@ namespace TorveNor.Utilities.CodeGeneration.CodeBucket
         /// </summary>
         public static void BuildAndCompileAllCodeBuckets(CodeBucketData canidateCodeBucket = null, bool hostServices = true, Action<Exception> onComplete = null)
         {
-            if (InstanceSettings.GetSettings().DeploymentLockEnabled)
+            if (Settings.GetSettings().DeploymentLockEnabled)
             {
                 onComplete?.Invoke(null);
                 return;
@@ -561,7 +561,7 @@ namespace TorveNor.Utilities.CodeGeneration.CodeBucket
                 foreach(var directory in Directory.GetDirectories(InstanceSettings.CodeBucketsDirectory)){
                     if(!sortedBucketsTree.Contains(directory.Split(Path.DirectorySeparatorChar).Last())) {
                         if(Directory.Exists(directory)) {
-                            FileUtilities.DirectoryDelete(directory);
+                            FileUtilities.DirectoryDelete(directory, false);
                         }
                     }
                 }
@@ -619,7 +619,7 @@ namespace TorveNor.Utilities.CodeGeneration.CodeBucket
                     //delete the directory if empty and doesn't exist in ORM:
                     var directoryInfo = new DirectoryInfo(Path.Combine(InstanceSettings.CodeBucketsDirectory, name));
                     if (directoryInfo.Exists)
-                        FileUtilities.DirectoryDelete(Path.Combine(InstanceSettings.CodeBucketsDirectory, name), deleteEmptyFilesAndFolders:true);
+                        FileUtilities.DirectoryDelete(Path.Combine(InstanceSettings.CodeBucketsDirectory, name), false);
 
                     continue;
                 }
@@ -632,7 +632,7 @@ namespace TorveNor.Utilities.CodeGeneration.CodeBucket
                     log.Info(string.Format("bucket '{0}' has no code files", bucket.Name));
                     //delete no longer used code files
                     if (new DirectoryInfo(Path.Combine(InstanceSettings.CodeBucketsDirectory, name)).Exists)
-                        FileUtilities.DirectoryDelete(Path.Combine(InstanceSettings.CodeBucketsDirectory, name), deleteEmptyFilesAndFolders:true);
+                        FileUtilities.DirectoryDelete(Path.Combine(InstanceSettings.CodeBucketsDirectory, name), false);
 
                     continue;
                 }

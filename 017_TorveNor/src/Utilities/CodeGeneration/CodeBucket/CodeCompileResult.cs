@@ -44,7 +44,7 @@ namespace TorveNor.Utilities.CodeGeneration.CodeBucket
 		{
 			List<BaseActionType> toReturn = new List<BaseActionType>
 			{
-				new DeleteEntityAction(typeof(CodeCompileResult), "Delete Result")
+				new DeleteEntityAction(typeof(CodeCompileResult), "Delete Result", null)
 			};
 			// A backup download is offered only for failed compiles that recorded a backup file.
 			if (HasError && !string.IsNullOrWhiteSpace(BackupFileName))

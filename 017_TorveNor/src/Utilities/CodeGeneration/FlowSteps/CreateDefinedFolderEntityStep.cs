@@ -38,7 +38,7 @@ namespace TorveNor.Utilities.CodeGeneration.FlowSteps
             {
                 return new List<DataDescription>(base.InputData)
                 {
-                    new DataDescription(TypeUtilities.String, "FolderId")
+                    new DataDescription(typeof(string), "FolderId")
                     {
 						// Shows a folder picker in the designer instead of free text.
 						EditorAttribute = new FolderPickerEditorAttribute()

@@ -81,7 +81,7 @@ namespace TorveNor.Utilities.CodeGeneration.FlowSteps
             {
                 return new List<DataDescription>
                 {
-                    new DataDescription(TypeUtilities.String, "Id")
+                    new DataDescription(typeof(string), "Id")
                 }.ToArray();
             }
         }

@@ -319,7 +319,7 @@ namespace Welnotec.Components.Page
 
         private void OnDataAfterEditComplete(IContextProvider sender, ContextProviderEditCompleteEventArgs args)
         {
-            if (args.Result == ContextResult.Ok)
+            if (args.Result == EditCompleteType.Saved)
             {
                 if(sender is DynamicObjectContextProvider dynProvider)
                 {
@@ -510,7 +510,7 @@ namespace Welnotec.Components.Page
                 };
                 ConfigurationStorageService.Instance.SaveWithConfigurationData(UserContextHolder.GetCurrent(),
                                                                                newFlow,
-                                                                               WritableHelper.Write<Flow>(flowDef));
+                                                                               WritableHelper.Write(flowDef));
             }
             else
             {

@@ -90,6 +90,10 @@ namespace TorveNor.Design.Flow.Mapping
         {
         }
 
+        public FlowStateData(IList<KeyValuePairDataStructure> values) : base(values)
+        {
+        }
+
         /// <summary>
         /// Each entry becomes a DataPair carrying its value as OutputValue.
         /// </summary>

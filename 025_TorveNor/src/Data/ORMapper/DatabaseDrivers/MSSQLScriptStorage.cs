@@ -18,6 +18,626 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
             return "inserted";
         }
 
+        #region Triggers
+
+        /// <summary>
+        /// Trigger templates: {0} is the entity table, {1} its id column, {2} and {3} the SQL
+        /// expressions of the entity type name and short name. The NOT_INDEX variants are for tables
+        /// with a do_not_index_content flag, whose flagged rows have no entity_header_data row.
+        /// </summary>
+        protected static readonly string REMOVE_NOT_INDEXED_ENTITY =
+                       "DELETE entity_header_data FROM entity_header_data, inserted" + Environment.NewLine +
+                       "WHERE entity_header_data.id = inserted.{1} AND NOT (inserted.do_not_index_content IS NULL OR inserted.do_not_index_content = 0)" + Environment.NewLine;
+
+        protected virtual string DELETE_ENTITY_TRIGGER_TEMPLATE
+        {
+            get
+            {
+                return "if exists(select * from sysobjects where type = 'TR' and name = 'DELETE_{0}')" + Environment.NewLine +
+                       "DROP TRIGGER DELETE_{0}" + Environment.NewLine +
+                       "GO" + Environment.NewLine +
+                       "CREATE TRIGGER DELETE_{0} ON {0}" + Environment.NewLine +
+                       "FOR DELETE AS" + Environment.NewLine +
+                       "DELETE entity_header_data FROM  entity_header_data, deleted " + Environment.NewLine +
+                       "WHERE    entity_header_data.id = deleted.{1}" + Environment.NewLine;
+            }
+        }
+
+        protected virtual string UPDATE_ENTITY_TRIGGER_TEMPLATE
+        {
+            get
+            {
+                return "if exists(select * from sysobjects where type = 'TR' and name = 'UPDATE_{0}')" + Environment.NewLine +
+                       "DROP TRIGGER UPDATE_{0}" + Environment.NewLine +
+                       "GO" + Environment.NewLine +
+                       "CREATE TRIGGER UPDATE_{0} ON {0}" + Environment.NewLine +
+                       "FOR UPDATE AS" + Environment.NewLine +
+                       "  IF NOT(EXISTS (SELECT 1 FROM inserted) AND EXISTS (SELECT 1 FROM deleted)) BEGIN return; END" + Environment.NewLine +
+                       "DECLARE @rowCount INT" + Environment.NewLine +
+                       "DECLARE @updatedRowCount INT" + Environment.NewLine +
+                       "IF NOT (UPDATE(entity_name) OR UPDATE(entity_description) OR UPDATE(created_by) OR UPDATE(archived) OR UPDATE(archived_date) OR UPDATE(archived_by) OR UPDATE(modified_by) OR UPDATE(created_on_date) OR UPDATE(modified_date) OR UPDATE(state) OR UPDATE(deleted) OR UPDATE(deleted_on) OR UPDATE(deleted_by) OR UPDATE(extension_id_type) OR UPDATE(all_tags_data)) BEGIN return; END" + Environment.NewLine +
+                       "UPDATE   entity_header_data " + Environment.NewLine +
+                       "SET   " + Environment.NewLine +
+                       "entity_name= inserted.entity_name," + Environment.NewLine +
+                       "entity_description = inserted.entity_description," + Environment.NewLine +
+                       "created_by = inserted.created_by," + Environment.NewLine +
+                       "archived = inserted.archived," + Environment.NewLine +
+                       "archived_date = inserted.archived_date," + Environment.NewLine +
+                       "archived_by = inserted.archived_by," + Environment.NewLine +
+                       "modified_by = inserted.modified_by," + Environment.NewLine +
+                       "created_on_date = inserted.created_on_date," + Environment.NewLine +
+                       "modified_date = inserted.modified_date," + Environment.NewLine +
+                       "entity_type_name = {2}," + Environment.NewLine +
+                       "entity_type_short_name = {3}," + Environment.NewLine +
+                       "state = inserted.state," + Environment.NewLine +
+                       "deleted=inserted.deleted, deleted_on=inserted.deleted_on,deleted_by=inserted.deleted_by,table_name = '{0}'," + Environment.NewLine +
+                       "extension_type_name = inserted.extension_id_type," + Environment.NewLine +
+                       "all_tags_data = inserted.all_tags_data" + Environment.NewLine +
+                       "FROM entity_header_data, inserted" + Environment.NewLine +
+                       "WHERE   entity_header_data.id = inserted.{1} " + Environment.NewLine + Environment.NewLine +
+                       "SET @rowCount = @@ROWCOUNT" + Environment.NewLine +
+                       "SET @updatedRowCount = (select count(*) from inserted)" + Environment.NewLine + Environment.NewLine +
+                       "IF not(@rowCount=@updatedRowCount) BEGIN" + Environment.NewLine + Environment.NewLine +
+                       "INSERT INTO entity_header_data" + Environment.NewLine +
+                       "(id,entity_name, entity_description, created_by, archived, archived_date, archived_by, " + Environment.NewLine +
+                       "modified_by, created_on_date, modified_date, entity_type_name, entity_type_short_name, state, table_name, extension_type_name, all_tags_data,deleted,deleted_by,deleted_on)" + Environment.NewLine +
+                       "SELECT  {1}, entity_name,entity_description,created_by,archived, archived_date, archived_by," + Environment.NewLine +
+                       "modified_by, created_on_date, modified_date, {2}, {3}, state, '{0}', extension_id_type, all_tags_data,deleted,deleted_by,deleted_on" + Environment.NewLine +
+                       "FROM " + Environment.NewLine +
+                       "inserted" + Environment.NewLine +
+                       "WHERE NOT EXISTS (" + Environment.NewLine +
+                       "SELECT entity_header_data.id FROM entity_header_data " + Environment.NewLine +
+                       "WHERE entity_header_data.id = inserted.{1})" + Environment.NewLine +
+                       "END" + Environment.NewLine +
+                       "IF COL_LENGTH('{0}', 'search_contents') IS NOT NULL BEGIN " + Environment.NewLine +
+                       "SELECT * INTO #inserted FROM inserted;" + Environment.NewLine +
+                       "EXEC('UPDATE entity_header_data SET search_contents=i.search_contents" + Environment.NewLine +
+                       "    FROM entity_header_data, #inserted i" + Environment.NewLine +
+                       "    WHERE entity_header_data.id = i.{1}')" + Environment.NewLine +
+                       "DROP TABLE #inserted;" + Environment.NewLine +
+                       "END" + Environment.NewLine;
+            }
+        }
+
+        protected virtual string INSERT_ENTITY_TEMPLATE { get { return "if exists(select * from sysobjects where type = 'TR' and name = 'INSERT_{0}')" + Environment.NewLine +
+                                                                         "DROP TRIGGER INSERT_{0}" + Environment.NewLine +
+                                                                         "GO" + Environment.NewLine +
+                                                                         "CREATE TRIGGER INSERT_{0} ON {0}" + Environment.NewLine +
+                                                                         "AFTER INSERT AS" + Environment.NewLine +
+                                                                         "IF NOT(EXISTS (SELECT 1 FROM inserted) AND NOT EXISTS (SELECT 1 FROM deleted))  BEGIN  Return;  END" + Environment.NewLine +
+                                                                         "/* rollback for only wrong instruction*/" + Environment.NewLine +
+                                                                         "SET XACT_ABORT OFF;" + Environment.NewLine +
+                                                                         "/* try to insert rows*/" + Environment.NewLine +
+                                                                         "BEGIN TRY" + Environment.NewLine +
+                                                                         "INSERT INTO entity_header_data" + Environment.NewLine +
+                                                                         "(id,entity_name, entity_description, created_by, archived, archived_date, archived_by," + Environment.NewLine +
+                                                                         "modified_by, created_on_date, modified_date, entity_type_name, entity_type_short_name, state, table_name, extension_type_name, all_tags_data,deleted,deleted_by,deleted_on)" + Environment.NewLine +
+                                                                         "SELECT  {1}, entity_name,entity_description,created_by,archived, archived_date, archived_by," + Environment.NewLine +
+                                                                         "modified_by, created_on_date, modified_date, {2}, {3}, state, '{0}', extension_id_type, all_tags_data,deleted,deleted_by,deleted_on" + Environment.NewLine +
+                                                                         "FROM " + Environment.NewLine +
+                                                                         "inserted" + Environment.NewLine +
+                                                                         "END TRY" + Environment.NewLine +
+                                                                         "BEGIN CATCH" + Environment.NewLine +
+                                                                         "/*update existing rows */" + Environment.NewLine +
+                                                                         "UPDATE   entity_header_data " + Environment.NewLine +
+                                                                         "SET   " + Environment.NewLine +
+                                                                         "entity_name= inserted.entity_name," + Environment.NewLine +
+                                                                         "entity_description = inserted.entity_description," + Environment.NewLine +
+                                                                         "created_by = inserted.created_by," + Environment.NewLine +
+                                                                         "archived = inserted.archived," + Environment.NewLine +
+                                                                         "archived_date = inserted.archived_date," + Environment.NewLine +
+                                                                         "archived_by = inserted.archived_by," + Environment.NewLine +
+                                                                         "modified_by = inserted.modified_by," + Environment.NewLine +
+                                                                         "created_on_date = inserted.created_on_date," + Environment.NewLine +
+                                                                         "modified_date = inserted.modified_date," + Environment.NewLine +
+                                                                         "entity_type_name = {2}," + Environment.NewLine +
+                                                                         "entity_type_short_name = {3}," + Environment.NewLine +
+                                                                         "state = inserted.state," + Environment.NewLine +
+                                                                         "deleted=inserted.deleted, deleted_on=inserted.deleted_on,deleted_by=inserted.deleted_by,table_name = '{0}'," + Environment.NewLine +
+                                                                         "extension_type_name = inserted.extension_id_type," + Environment.NewLine +
+                                                                         "all_tags_data = inserted.all_tags_data" + Environment.NewLine +
+                                                                         "FROM entity_header_data, inserted" + Environment.NewLine +
+                                                                         "WHERE   entity_header_data.id = inserted.{1}" + Environment.NewLine +
+                                                                         "DECLARE @rowCount INT" + Environment.NewLine +
+                                                                         "DECLARE @updatedRowCount INT" + Environment.NewLine +
+                                                                         "SET @rowCount = @@ROWCOUNT" + Environment.NewLine +
+                                                                         "SET @updatedRowCount = (select count(*) from inserted)" + Environment.NewLine +
+                                                                         "/*if we have not updated rows, insert them*/" + Environment.NewLine +
+                                                                         "IF (@rowCount <>@updatedRowCount)" + Environment.NewLine +
+                                                                         "INSERT INTO entity_header_data" + Environment.NewLine +
+                                                                         "(id,entity_name, entity_description, created_by, archived, archived_date, archived_by," + Environment.NewLine +
+                                                                         "modified_by, created_on_date, modified_date, entity_type_name, entity_type_short_name, state, table_name, extension_type_name, all_tags_data,deleted,deleted_by,deleted_on)" + Environment.NewLine +
+                                                                         "SELECT  {1}, entity_name,entity_description,created_by,archived, archived_date, archived_by," + Environment.NewLine +
+                                                                         "modified_by, created_on_date, modified_date, {2}, {3}, state, '{0}', extension_id_type, all_tags_data,deleted,deleted_by,deleted_on" + Environment.NewLine +
+                                                                         "FROM " + Environment.NewLine +
+                                                                         "inserted" + Environment.NewLine +
+                                                                         "WHERE NOT EXISTS (" + Environment.NewLine +
+                                                                         "SELECT entity_header_data.id FROM entity_header_data " + Environment.NewLine +
+                                                                         "WHERE entity_header_data.id = inserted.{1})" + Environment.NewLine +
+                                                                         "END CATCH" + Environment.NewLine +
+                                                                         "IF COL_LENGTH('{0}', 'search_contents') IS NOT NULL BEGIN " + Environment.NewLine +
+                                                                         "SELECT * INTO #inserted FROM inserted;" + Environment.NewLine +
+                                                                         "EXEC('UPDATE entity_header_data SET search_contents=i.search_contents" + Environment.NewLine +
+                                                                         "    FROM entity_header_data, #inserted i" + Environment.NewLine +
+                                                                         "    WHERE entity_header_data.id = i.{1}')" + Environment.NewLine +
+                                                                         "DROP TABLE #inserted;" + Environment.NewLine +
+                                                                         "END" + Environment.NewLine; } }
+
+        protected virtual string UPDATE_FOLDER_ENTITY_TRIGGER_TEMPLATE
+        {
+            get
+            {
+                return "if exists(select * from sysobjects where type = 'TR' and name = 'UPDATE_{0}')" + Environment.NewLine +
+                       "DROP TRIGGER UPDATE_{0}" + Environment.NewLine +
+                       "GO" + Environment.NewLine +
+                       "CREATE TRIGGER UPDATE_{0} ON {0}" + Environment.NewLine +
+                       "FOR UPDATE AS" + Environment.NewLine +
+                       "  IF NOT(EXISTS (SELECT 1 FROM inserted) AND EXISTS (SELECT 1 FROM deleted)) BEGIN return; END" + Environment.NewLine +
+                       "DECLARE @rowCount INT" + Environment.NewLine +
+                       "DECLARE @updatedRowCount INT" + Environment.NewLine +
+                       "IF NOT (UPDATE(entity_name) OR UPDATE(entity_description) OR UPDATE(entity_folder_id) OR UPDATE(created_by) OR UPDATE(archived) OR UPDATE(archived_date) OR UPDATE(archived_by) OR UPDATE(administrator_view_only) OR UPDATE(modified_by) OR UPDATE(created_on_date) OR UPDATE(modified_date) OR UPDATE(hidden) OR UPDATE(state) OR UPDATE(deleted) OR UPDATE(deleted_on) OR UPDATE(deleted_by) OR UPDATE(extension_id_type) OR UPDATE(all_tags_data)) BEGIN return; END" + Environment.NewLine +
+                       "UPDATE   entity_header_data " + Environment.NewLine +
+                       "SET   " + Environment.NewLine +
+                       "entity_name= inserted.entity_name," + Environment.NewLine +
+                       "entity_description = inserted.entity_description," + Environment.NewLine +
+                       "entity_folder_id =inserted.entity_folder_id," + Environment.NewLine +
+                       "created_by = inserted.created_by," + Environment.NewLine +
+                       "archived = inserted.archived," + Environment.NewLine +
+                       "archived_date = inserted.archived_date," + Environment.NewLine +
+                       "archived_by = inserted.archived_by," + Environment.NewLine +
+                       "administrator_view_only = inserted.administrator_view_only," + Environment.NewLine +
+                       "modified_by = inserted.modified_by," + Environment.NewLine +
+                       "created_on_date = inserted.created_on_date," + Environment.NewLine +
+                       "modified_date = inserted.modified_date," + Environment.NewLine +
+                       "entity_type_name = {2}," + Environment.NewLine +
+                       "entity_type_short_name = {3}," + Environment.NewLine +
+                       "hidden = inserted.hidden," + Environment.NewLine +
+                       "state = inserted.state," + Environment.NewLine +
+                       "deleted=inserted.deleted, deleted_on=inserted.deleted_on,deleted_by=inserted.deleted_by,table_name = '{0}'," + Environment.NewLine +
+                       "extension_type_name = inserted.extension_id_type," + Environment.NewLine +
+                       "all_tags_data = inserted.all_tags_data" + Environment.NewLine +
+                       "FROM entity_header_data, inserted" + Environment.NewLine +
+                       "WHERE   entity_header_data.id = inserted.{1} " + Environment.NewLine + Environment.NewLine +
+                       "SET @rowCount = @@ROWCOUNT" + Environment.NewLine +
+                       "SET @updatedRowCount = (select count(*) from inserted)" + Environment.NewLine + Environment.NewLine +
+                       "IF not(@rowCount=@updatedRowCount) BEGIN" + Environment.NewLine + Environment.NewLine +
+                       "INSERT INTO entity_header_data" + Environment.NewLine +
+                       "   (id,entity_name, entity_description, entity_folder_id, created_by, archived,  archived_date, archived_by,administrator_view_only," + Environment.NewLine +
+                       "   modified_by, created_on_date, modified_date, entity_type_name, entity_type_short_name, hidden, state, table_name, extension_type_name, all_tags_data,deleted,deleted_by,deleted_on)" + Environment.NewLine +
+                       "SELECT  {1}, entity_name,entity_description,entity_folder_id,created_by,archived, archived_date, archived_by,administrator_view_only," + Environment.NewLine +
+                       "   modified_by, created_on_date, modified_date, {2}, {3}, hidden, state, '{0}', extension_id_type, all_tags_data,deleted,deleted_by,deleted_on" + Environment.NewLine +
+                       "FROM " + Environment.NewLine +
+                       "inserted" + Environment.NewLine +
+                       "WHERE NOT EXISTS (" + Environment.NewLine +
+                       "SELECT entity_header_data.id FROM entity_header_data " + Environment.NewLine +
+                       "WHERE entity_header_data.id = inserted.{1})" + Environment.NewLine +
+                       "END" + Environment.NewLine;
+            }
+        }
+
+        protected virtual string INSERT_FOLDER_ENTITY_TRIGGER_TEMPLATE
+        {
+            get
+            {
+                return "if exists(select * from sysobjects where type = 'TR' and name = 'INSERT_{0}')" + Environment.NewLine +
+                       "DROP TRIGGER INSERT_{0}" + Environment.NewLine +
+                       "GO" + Environment.NewLine +
+                       "CREATE TRIGGER INSERT_{0} ON {0}" + Environment.NewLine +
+                       "AFTER INSERT AS" + Environment.NewLine +
+                       "IF NOT(EXISTS (SELECT 1 FROM inserted) AND NOT EXISTS (SELECT 1 FROM deleted))  BEGIN  Return;  END" + Environment.NewLine +
+                       "/* rollback for only wrong instruction*/" + Environment.NewLine +
+                       "SET XACT_ABORT OFF;" + Environment.NewLine +
+                       "/* try to insert rows*/" + Environment.NewLine +
+                       "BEGIN TRY" + Environment.NewLine +
+                       "INSERT INTO entity_header_data" + Environment.NewLine +
+                       "(id,entity_name, entity_description, entity_folder_id, created_by, archived,  archived_date, archived_by,administrator_view_only," + Environment.NewLine +
+                       "modified_by, created_on_date, modified_date, entity_type_name, entity_type_short_name, hidden, state, table_name, extension_type_name, all_tags_data,deleted,deleted_by,deleted_on)" + Environment.NewLine +
+                       "SELECT  {1}, entity_name,entity_description,entity_folder_id,created_by,archived, archived_date, archived_by,administrator_view_only," + Environment.NewLine +
+                       "modified_by, created_on_date, modified_date, {2}, {3}, hidden, state, '{0}', extension_id_type, all_tags_data,deleted,deleted_by,deleted_on" + Environment.NewLine +
+                       "FROM " + Environment.NewLine +
+                       "inserted " + Environment.NewLine +
+                       "END TRY" + Environment.NewLine +
+                       "BEGIN CATCH" + Environment.NewLine +
+                       "/*update existing rows */" + Environment.NewLine +
+                       "UPDATE   entity_header_data " + Environment.NewLine +
+                       "SET   " + Environment.NewLine +
+                       "entity_name= inserted.entity_name," + Environment.NewLine +
+                       "entity_description = inserted.entity_description," + Environment.NewLine +
+                       "entity_folder_id =inserted.entity_folder_id," + Environment.NewLine +
+                       "created_by = inserted.created_by," + Environment.NewLine +
+                       "archived = inserted.archived," + Environment.NewLine +
+                       "archived_date = inserted.archived_date," + Environment.NewLine +
+                       "archived_by = inserted.archived_by," + Environment.NewLine +
+                       "administrator_view_only = inserted.administrator_view_only," + Environment.NewLine +
+                       "modified_by = inserted.modified_by," + Environment.NewLine +
+                       "created_on_date = inserted.created_on_date," + Environment.NewLine +
+                       "modified_date = inserted.modified_date," + Environment.NewLine +
+                       "deleted=inserted.deleted,deleted_by= inserted.deleted_by,deleted_on=inserted.deleted_on," + Environment.NewLine +
+                       "entity_type_name = {2}," + Environment.NewLine +
+                       "entity_type_short_name = {3}," + Environment.NewLine +
+                       "hidden = inserted.hidden," + Environment.NewLine +
+                       "state = inserted.state," + Environment.NewLine +
+                       "table_name = '{0}'," + Environment.NewLine +
+                       "extension_type_name = inserted.extension_id_type," + Environment.NewLine +
+                       "all_tags_data = inserted.all_tags_data" + Environment.NewLine +
+                       "FROM entity_header_data, inserted" + Environment.NewLine +
+                       "WHERE   entity_header_data.id = inserted.{1}" + Environment.NewLine +
+                       "DECLARE @rowCount INT" + Environment.NewLine +
+                       "DECLARE @updatedRowCount INT" + Environment.NewLine +
+                       "SET @rowCount = @@ROWCOUNT" + Environment.NewLine +
+                       "SET @updatedRowCount = (select count(*) from inserted)" + Environment.NewLine +
+                       "/*if we have not updated rows, insert them*/" + Environment.NewLine +
+                       "IF (@rowCount <>@updatedRowCount)" + Environment.NewLine +
+                       "INSERT INTO entity_header_data" + Environment.NewLine +
+                       "(id,entity_name, entity_description, entity_folder_id, created_by, archived,  archived_date, archived_by,administrator_view_only," + Environment.NewLine +
+                       "modified_by, created_on_date, modified_date, entity_type_name, entity_type_short_name, hidden, state, table_name, extension_type_name, all_tags_data,deleted,deleted_by,deleted_on)" + Environment.NewLine +
+                       "SELECT  {1}, entity_name,entity_description,entity_folder_id,created_by,archived, archived_date, archived_by,administrator_view_only," + Environment.NewLine +
+                       "modified_by, created_on_date, modified_date, {2}, {3}, hidden, state, '{0}', extension_id_type, all_tags_data,deleted,deleted_by,deleted_on" + Environment.NewLine +
+                       "FROM " + Environment.NewLine +
+                       "inserted" + Environment.NewLine +
+                       "WHERE NOT EXISTS (" + Environment.NewLine +
+                       "SELECT entity_header_data.id FROM entity_header_data " + Environment.NewLine +
+                       "WHERE entity_header_data.id = inserted.{1})" + Environment.NewLine +
+                       "END CATCH" + Environment.NewLine;
+            }
+        }
+
+        protected virtual string UPDATE_ENTITY_TRIGGER_TEMPLATE_NOT_INDEX
+        {
+            get
+            {
+                return "if exists(select * from sysobjects where type = 'TR' and name = 'UPDATE_{0}')" + Environment.NewLine +
+                       "DROP TRIGGER UPDATE_{0}" + Environment.NewLine +
+                       "GO" + Environment.NewLine +
+                       "CREATE TRIGGER UPDATE_{0} ON {0}" + Environment.NewLine +
+                       "FOR UPDATE" + Environment.NewLine +
+                       "AS" + Environment.NewLine +
+                       "  IF NOT(EXISTS (SELECT 1 FROM inserted) AND EXISTS (SELECT 1 FROM deleted)) BEGIN return; END" + Environment.NewLine +
+                       "DECLARE @rowCount INT" + Environment.NewLine +
+                       "DECLARE @updatedRowCount INT" + Environment.NewLine +
+                       "IF NOT (UPDATE(entity_name) OR UPDATE(entity_description) OR UPDATE(created_by) OR UPDATE(archived) OR UPDATE(archived_date) OR UPDATE(archived_by) OR UPDATE(modified_by) OR UPDATE(created_on_date) OR UPDATE(modified_date) OR UPDATE(state) OR UPDATE(deleted) OR UPDATE(deleted_on) OR UPDATE(deleted_by) OR UPDATE(extension_id_type) OR UPDATE(all_tags_data)) BEGIN return; END" + Environment.NewLine +
+                       REMOVE_NOT_INDEXED_ENTITY +
+
+                       "UPDATE   entity_header_data " + Environment.NewLine +
+                       "SET   " + Environment.NewLine +
+                       "entity_name= inserted.entity_name," + Environment.NewLine +
+                       "entity_description = inserted.entity_description," + Environment.NewLine +
+                       "created_by = inserted.created_by," + Environment.NewLine +
+                       "archived = inserted.archived," + Environment.NewLine +
+                       "archived_date = inserted.archived_date," + Environment.NewLine +
+                       "archived_by = inserted.archived_by," + Environment.NewLine +
+                       "modified_by = inserted.modified_by," + Environment.NewLine +
+                       "created_on_date = inserted.created_on_date," + Environment.NewLine +
+                       "modified_date = inserted.modified_date," + Environment.NewLine +
+                       "entity_type_name = {2}," + Environment.NewLine +
+                       "entity_type_short_name = {3}," + Environment.NewLine +
+                       "state = inserted.state," + Environment.NewLine +
+                       "deleted=inserted.deleted, deleted_on=inserted.deleted_on,deleted_by=inserted.deleted_by,table_name = '{0}'," + Environment.NewLine +
+                       "extension_type_name = inserted.extension_id_type," + Environment.NewLine +
+                       "all_tags_data = inserted.all_tags_data" + Environment.NewLine +
+                       "FROM entity_header_data, inserted" + Environment.NewLine +
+                       "WHERE   entity_header_data.id = inserted.{1}  and (inserted.do_not_index_content is null or inserted.do_not_index_content = 0)" + Environment.NewLine + Environment.NewLine +
+                       "SET @rowCount = @@ROWCOUNT" + Environment.NewLine +
+                       "SET @updatedRowCount = (select count(*) from inserted)" + Environment.NewLine + Environment.NewLine +
+                       "IF not(@rowCount=@updatedRowCount) BEGIN" + Environment.NewLine + Environment.NewLine +
+                       "INSERT INTO entity_header_data" + Environment.NewLine +
+                       "(id,entity_name, entity_description, created_by, archived, archived_date, archived_by," + Environment.NewLine +
+                       "modified_by, created_on_date, modified_date, entity_type_name, entity_type_short_name, state, table_name, extension_type_name, all_tags_data,deleted,deleted_by,deleted_on)" + Environment.NewLine +
+                       "SELECT  {1}, entity_name,entity_description,created_by,archived, archived_date, archived_by," + Environment.NewLine +
+                       "modified_by, created_on_date, modified_date, {2}, {3}, state, '{0}', extension_id_type, all_tags_data,deleted,deleted_by,deleted_on" + Environment.NewLine +
+                       "FROM " + Environment.NewLine +
+                       "inserted" + Environment.NewLine +
+                       "WHERE (inserted.do_not_index_content is null or inserted.do_not_index_content = 0) and NOT EXISTS (" + Environment.NewLine +
+                       "SELECT entity_header_data.id FROM entity_header_data " + Environment.NewLine +
+                       "WHERE entity_header_data.id = inserted.{1} )" + Environment.NewLine +
+                       "END" + Environment.NewLine;
+            }
+        }
+
+        protected virtual string INSERT_ENTITY_TEMPLATE_NOT_INDEX
+        {
+            get
+            {
+                return "if exists(select * from sysobjects where type = 'TR' and name = 'INSERT_{0}')" + Environment.NewLine +
+                           "DROP TRIGGER INSERT_{0}" + Environment.NewLine +
+                           "GO" + Environment.NewLine +
+                           "CREATE TRIGGER INSERT_{0} ON {0}" + Environment.NewLine +
+                           "AFTER INSERT" + Environment.NewLine +
+                           " AS" + Environment.NewLine +
+                           "IF NOT(EXISTS (SELECT 1 FROM inserted) AND NOT EXISTS (SELECT 1 FROM deleted))  BEGIN  Return;  END" + Environment.NewLine +
+                           "/* rollback for only wrong instruction*/" + Environment.NewLine +
+                           "SET XACT_ABORT OFF;" + Environment.NewLine +
+                           "/* try to insert rows*/" + Environment.NewLine +
+                           "BEGIN TRY" + Environment.NewLine +
+                           "INSERT INTO entity_header_data" + Environment.NewLine +
+                           "(id,entity_name, entity_description, created_by, archived, archived_date, archived_by," + Environment.NewLine +
+                           "modified_by, created_on_date, modified_date, entity_type_name, entity_type_short_name, state, table_name, extension_type_name, all_tags_data,deleted,deleted_by,deleted_on)" + Environment.NewLine +
+                           "SELECT  {1}, entity_name,entity_description,created_by,archived, archived_date, archived_by," + Environment.NewLine +
+                           "modified_by, created_on_date, modified_date, {2}, {3}, state, '{0}', extension_id_type, all_tags_data,deleted,deleted_by,deleted_on" + Environment.NewLine +
+                           "FROM " + Environment.NewLine +
+                           "inserted WHERE (inserted.do_not_index_content is null or inserted.do_not_index_content = 0)" + Environment.NewLine +
+                           "END TRY" + Environment.NewLine +
+                           "BEGIN CATCH" + Environment.NewLine +
+                           "/*update existing rows */" + Environment.NewLine +
+                           "UPDATE   entity_header_data " + Environment.NewLine +
+                           "SET   " + Environment.NewLine +
+                           "entity_name= inserted.entity_name," + Environment.NewLine +
+                           "entity_description = inserted.entity_description," + Environment.NewLine +
+                           "created_by = inserted.created_by," + Environment.NewLine +
+                           "archived = inserted.archived," + Environment.NewLine +
+                           "archived_date = inserted.archived_date," + Environment.NewLine +
+                           "archived_by = inserted.archived_by," + Environment.NewLine +
+                           "modified_by = inserted.modified_by," + Environment.NewLine +
+                           "created_on_date = inserted.created_on_date," + Environment.NewLine +
+                           "modified_date = inserted.modified_date," + Environment.NewLine +
+                           "entity_type_name = {2}," + Environment.NewLine +
+                           "entity_type_short_name = {3}," + Environment.NewLine +
+                           "state = inserted.state," + Environment.NewLine +
+                           "deleted=inserted.deleted, deleted_on=inserted.deleted_on,deleted_by=inserted.deleted_by,table_name = '{0}'," + Environment.NewLine +
+                           "extension_type_name = inserted.extension_id_type," + Environment.NewLine +
+                           "all_tags_data = inserted.all_tags_data" + Environment.NewLine +
+                           "FROM entity_header_data, inserted" + Environment.NewLine +
+                           "WHERE   entity_header_data.id = inserted.{1} and (inserted.do_not_index_content is null or inserted.do_not_index_content = 0)" + Environment.NewLine +
+                           "DECLARE @rowCount INT" + Environment.NewLine +
+                           "DECLARE @updatedRowCount INT" + Environment.NewLine +
+                           "SET @rowCount = @@ROWCOUNT" + Environment.NewLine +
+                           "SET @updatedRowCount = (select count(*) from inserted)" + Environment.NewLine +
+                           "/*if we have not updated rows, insert them*/" + Environment.NewLine +
+                           "IF (@rowCount <>@updatedRowCount)" + Environment.NewLine +
+                           "INSERT INTO entity_header_data" + Environment.NewLine +
+                           "(id,entity_name, entity_description, created_by, archived, archived_date, archived_by," + Environment.NewLine +
+                           "modified_by, created_on_date, modified_date, entity_type_name, entity_type_short_name, state, table_name, extension_type_name, all_tags_data,deleted,deleted_by,deleted_on)" + Environment.NewLine +
+                           "SELECT  {1}, entity_name,entity_description,created_by,archived, archived_date, archived_by," + Environment.NewLine +
+                           "modified_by, created_on_date, modified_date, {2}, {3}, state, '{0}', extension_id_type, all_tags_data,deleted,deleted_by,deleted_on" + Environment.NewLine +
+                           "FROM " + Environment.NewLine +
+                           "inserted" + Environment.NewLine +
+                           "WHERE (inserted.do_not_index_content is null or inserted.do_not_index_content = 0) and NOT EXISTS (" + Environment.NewLine +
+                           "SELECT entity_header_data.id FROM entity_header_data " + Environment.NewLine +
+                           "WHERE entity_header_data.id = inserted.{1} )" + Environment.NewLine +
+                           "END CATCH";
+            }
+        }
+
+        protected virtual string INSERT_FOLDER_ENTITY_TRIGGER_TEMPLATE_NOT_INDEX
+        {
+            get
+            {
+                return "if exists(select * from sysobjects where type = 'TR' and name = 'INSERT_{0}')" + Environment.NewLine +
+                       "DROP TRIGGER INSERT_{0}" + Environment.NewLine +
+                       "GO" + Environment.NewLine +
+                       "CREATE TRIGGER INSERT_{0} ON {0}" + Environment.NewLine +
+                       "AFTER INSERT" + Environment.NewLine +
+                       "AS" + Environment.NewLine +
+                       "IF NOT(EXISTS (SELECT 1 FROM inserted) AND NOT EXISTS (SELECT 1 FROM deleted))  BEGIN  Return;  END" + Environment.NewLine +
+                       "/* rollback for only wrong instruction*/" + Environment.NewLine +
+                       "SET XACT_ABORT OFF;" + Environment.NewLine +
+                       "/* try to insert rows*/" + Environment.NewLine +
+                       "BEGIN TRY" + Environment.NewLine +
+                       "INSERT INTO entity_header_data" + Environment.NewLine +
+                       "(id,entity_name, entity_description, entity_folder_id, created_by, archived, archived_date, archived_by, administrator_view_only," + Environment.NewLine +
+                       "modified_by, created_on_date, modified_date, entity_type_name, entity_type_short_name, hidden, state, table_name, extension_type_name, all_tags_data,deleted,deleted_by,deleted_on)" + Environment.NewLine +
+                       "SELECT  {1}, entity_name,entity_description,entity_folder_id,created_by,archived, archived_date, archived_by,administrator_view_only," + Environment.NewLine +
+                       "modified_by, created_on_date, modified_date, {2}, {3}, hidden, state, '{0}', extension_id_type, all_tags_data,deleted,deleted_by,deleted_on" + Environment.NewLine +
+                       "FROM " + Environment.NewLine +
+                       "inserted WHERE (inserted.do_not_index_content is null or inserted.do_not_index_content = 0)" + Environment.NewLine +
+                       "END TRY" + Environment.NewLine +
+                       "BEGIN CATCH" + Environment.NewLine +
+                       "/*update existing rows */" + Environment.NewLine +
+                       "UPDATE   entity_header_data " + Environment.NewLine +
+                       "SET   " + Environment.NewLine +
+                       "entity_name= inserted.entity_name," + Environment.NewLine +
+                       "entity_description = inserted.entity_description," + Environment.NewLine +
+                       "entity_folder_id =inserted.entity_folder_id," + Environment.NewLine +
+                       "created_by = inserted.created_by," + Environment.NewLine +
+                       "archived = inserted.archived," + Environment.NewLine +
+                       "archived_date = inserted.archived_date," + Environment.NewLine +
+                       "archived_by = inserted.archived_by," + Environment.NewLine +
+                       "administrator_view_only = inserted.administrator_view_only," + Environment.NewLine +
+                       "modified_by = inserted.modified_by," + Environment.NewLine +
+                       "created_on_date = inserted.created_on_date," + Environment.NewLine +
+                       "modified_date = inserted.modified_date," + Environment.NewLine +
+                       "deleted=inserted.deleted,deleted_by= inserted.deleted_by,deleted_on=inserted.deleted_on," + Environment.NewLine +
+                       "entity_type_name = {2}," + Environment.NewLine +
+                       "entity_type_short_name = {3}," + Environment.NewLine +
+                       "hidden = inserted.hidden," + Environment.NewLine +
+                       "state = inserted.state," + Environment.NewLine +
+                       "table_name = '{0}'," + Environment.NewLine +
+                       "extension_type_name = inserted.extension_id_type," + Environment.NewLine +
+                       "all_tags_data = inserted.all_tags_data" + Environment.NewLine +
+                       "FROM entity_header_data, inserted" + Environment.NewLine +
+                       "WHERE   entity_header_data.id = inserted.{1} and (inserted.do_not_index_content is null or inserted.do_not_index_content = 0)" + Environment.NewLine +
+                       "DECLARE @rowCount INT" + Environment.NewLine +
+                       "DECLARE @updatedRowCount INT" + Environment.NewLine +
+                       "SET @rowCount = @@ROWCOUNT" + Environment.NewLine +
+                       "SET @updatedRowCount = (select count(*) from inserted)" + Environment.NewLine +
+                       "/*if we have not updated rows, insert them*/" + Environment.NewLine +
+                       "IF (@rowCount <>@updatedRowCount)" + Environment.NewLine +
+                       "INSERT INTO entity_header_data" + Environment.NewLine +
+                       "(id,entity_name, entity_description, entity_folder_id, created_by, archived,  archived_date, archived_by,administrator_view_only," + Environment.NewLine +
+                       "modified_by, created_on_date, modified_date, entity_type_name, entity_type_short_name, hidden, state, table_name, extension_type_name, all_tags_data,deleted,deleted_by,deleted_on)" + Environment.NewLine +
+                       "SELECT  {1}, entity_name,entity_description,entity_folder_id,created_by,archived, archived_date, archived_by,administrator_view_only," + Environment.NewLine +
+                       "modified_by, created_on_date, modified_date, {2}, {3}, hidden, state, '{0}', extension_id_type, all_tags_data,deleted,deleted_by,deleted_on" + Environment.NewLine +
+                       "FROM " + Environment.NewLine +
+                       "inserted" + Environment.NewLine +
+                       "WHERE (inserted.do_not_index_content is null or inserted.do_not_index_content = 0) and NOT EXISTS (" + Environment.NewLine +
+                       "SELECT entity_header_data.id FROM entity_header_data " + Environment.NewLine +
+                       "WHERE entity_header_data.id = inserted.{1})" + Environment.NewLine +
+                       "END CATCH" + Environment.NewLine;
+            }
+        }
+
+        protected virtual string UPDATE_FOLDER_ENTITY_TRIGGER_TEMPLATE_NOT_INDEX
+        {
+            get
+            {
+                return "if exists(select * from sysobjects where type = 'TR' and name = 'UPDATE_{0}')" + Environment.NewLine +
+                       "DROP TRIGGER UPDATE_{0}" + Environment.NewLine +
+                       "GO" + Environment.NewLine +
+                       "CREATE TRIGGER UPDATE_{0} ON {0}" + Environment.NewLine +
+                       "FOR UPDATE" + Environment.NewLine +
+                       "AS" + Environment.NewLine +
+                       "  IF NOT(EXISTS (SELECT 1 FROM inserted) AND EXISTS (SELECT 1 FROM deleted)) BEGIN return; END" + Environment.NewLine +
+                       "DECLARE @rowCount INT" + Environment.NewLine +
+                       "DECLARE @updatedRowCount INT" + Environment.NewLine +
+                       "IF NOT (UPDATE(entity_name) OR UPDATE(entity_description) OR UPDATE(entity_folder_id) OR UPDATE(created_by) OR UPDATE(archived) OR UPDATE(archived_date) OR UPDATE(archived_by) OR UPDATE(administrator_view_only) OR UPDATE(modified_by) OR UPDATE(created_on_date) OR UPDATE(modified_date) OR UPDATE(hidden) OR UPDATE(state) OR UPDATE(deleted) OR UPDATE(deleted_on) OR UPDATE(deleted_by) OR UPDATE(extension_id_type) OR UPDATE(all_tags_data)) BEGIN return; END" + Environment.NewLine +
+                       REMOVE_NOT_INDEXED_ENTITY +
+                       "UPDATE   entity_header_data " + Environment.NewLine +
+                       "SET   " + Environment.NewLine +
+                       "entity_name= inserted.entity_name," + Environment.NewLine +
+                       "entity_description = inserted.entity_description," + Environment.NewLine +
+                       "entity_folder_id =inserted.entity_folder_id," + Environment.NewLine +
+                       "created_by = inserted.created_by," + Environment.NewLine +
+                       "archived = inserted.archived," + Environment.NewLine +
+                       "archived_date = inserted.archived_date," + Environment.NewLine +
+                       "archived_by = inserted.archived_by," + Environment.NewLine +
+                       "administrator_view_only = inserted.administrator_view_only," + Environment.NewLine +
+                       "modified_by = inserted.modified_by," + Environment.NewLine +
+                       "created_on_date = inserted.created_on_date," + Environment.NewLine +
+                       "modified_date = inserted.modified_date," + Environment.NewLine +
+                       "entity_type_name = {2}," + Environment.NewLine +
+                       "entity_type_short_name = {3}," + Environment.NewLine +
+                       "hidden = inserted.hidden," + Environment.NewLine +
+                       "state = inserted.state," + Environment.NewLine +
+                       "deleted=inserted.deleted, deleted_on=inserted.deleted_on,deleted_by=inserted.deleted_by,table_name = '{0}'," + Environment.NewLine +
+                       "extension_type_name = inserted.extension_id_type," + Environment.NewLine +
+                       "all_tags_data = inserted.all_tags_data" + Environment.NewLine +
+                       "FROM entity_header_data, inserted" + Environment.NewLine +
+                       "WHERE   entity_header_data.id = inserted.{1} and (inserted.do_not_index_content is null or inserted.do_not_index_content = 0)" + Environment.NewLine + Environment.NewLine +
+                       "SET @rowCount = @@ROWCOUNT" + Environment.NewLine +
+                       "SET @updatedRowCount = (select count(*) from inserted)" + Environment.NewLine + Environment.NewLine +
+                       "IF not(@rowCount=@updatedRowCount) BEGIN" + Environment.NewLine + Environment.NewLine +
+                       "INSERT INTO entity_header_data" + Environment.NewLine +
+                       "   (id,entity_name, entity_description, entity_folder_id, created_by, archived, archived_date, archived_by, administrator_view_only," + Environment.NewLine +
+                       "   modified_by, created_on_date, modified_date, entity_type_name, entity_type_short_name, hidden, state, table_name, extension_type_name, all_tags_data,deleted,deleted_by,deleted_on)" + Environment.NewLine +
+                       "SELECT  {1}, entity_name,entity_description,entity_folder_id,created_by,archived, archived_date, archived_by,administrator_view_only," + Environment.NewLine +
+                       "   modified_by, created_on_date, modified_date, {2}, {3}, hidden, state, '{0}', extension_id_type, all_tags_data,deleted,deleted_by,deleted_on" + Environment.NewLine +
+                       "FROM " + Environment.NewLine +
+                       "inserted" + Environment.NewLine +
+                       "WHERE  (inserted.do_not_index_content is null or inserted.do_not_index_content = 0) and NOT EXISTS (" + Environment.NewLine +
+                       "SELECT entity_header_data.id FROM entity_header_data " + Environment.NewLine +
+                       "WHERE entity_header_data.id = inserted.{1})" + Environment.NewLine +
+                       "END" + Environment.NewLine;
+            }
+        }
+
+        public String GetEntityDeleteTrigger(String tableName, String pkName)
+        {
+            return String.Format(DELETE_ENTITY_TRIGGER_TEMPLATE, tableName, pkName);
+        }
+
+        public String GetEntityInsertTrigger(String tableName, String pkName, String entityTypeName, String entityTypeShortName, bool notIndexed = false)
+        {
+            return String.Format(notIndexed ? INSERT_ENTITY_TEMPLATE_NOT_INDEX : INSERT_ENTITY_TEMPLATE, tableName, pkName, entityTypeName, entityTypeShortName);
+        }
+
+        public String GetEntityUpdateTrigger(String tableName, String pkName, String entityTypeName, String entityTypeShortName, bool notIndexed = false)
+        {
+            return String.Format(notIndexed ? UPDATE_ENTITY_TRIGGER_TEMPLATE_NOT_INDEX : UPDATE_ENTITY_TRIGGER_TEMPLATE, tableName, pkName, entityTypeName, entityTypeShortName);
+        }
+
+        public String GetFolderEntityDeleteTrigger(String tableName, String pkName)
+        {
+            return String.Format(DELETE_ENTITY_TRIGGER_TEMPLATE, tableName, pkName);
+        }
+
+        public String GetFolderEntityInsertTrigger(String tableName, String pkName, String entityTypeName, String entityTypeShortName, bool notIndexed = false)
+        {
+            return String.Format(notIndexed ? INSERT_FOLDER_ENTITY_TRIGGER_TEMPLATE_NOT_INDEX : INSERT_FOLDER_ENTITY_TRIGGER_TEMPLATE, tableName, pkName, entityTypeName, entityTypeShortName);
+        }
+
+        public String GetFolderEntityUpdateTrigger(String tableName, String pkName, String entityTypeName, String entityTypeShortName, bool notIndexed = false)
+        {
+            return String.Format(notIndexed ? UPDATE_FOLDER_ENTITY_TRIGGER_TEMPLATE_NOT_INDEX : UPDATE_FOLDER_ENTITY_TRIGGER_TEMPLATE, tableName, pkName, entityTypeName, entityTypeShortName);
+        }
+
+        public String GetAccountDeleteTrigger(String tableName, String pkName)
+        {
+            return String.Format(DELETE_ENTITY_TRIGGER_TEMPLATE, tableName, pkName);
+        }
+
+        public String GetElementRegistrationDeleteTrigger(String tableName, String pkName)
+        {
+            return String.Format(DELETE_ENTITY_TRIGGER_TEMPLATE, tableName, pkName);
+        }
+
+        public String GetAssignmentDeleteTrigger(String tableName, String pkName)
+        {
+            return String.Format(DELETE_ENTITY_TRIGGER_TEMPLATE, tableName, pkName);
+        }
+
+        // Assignments are entities in folders.
+        public String GetAssignmentUpdateTrigger(String tableName, String pkName, String entityTypeName, String entityTypeShortName)
+        {
+            return String.Format(UPDATE_FOLDER_ENTITY_TRIGGER_TEMPLATE, tableName, pkName, entityTypeName, entityTypeShortName);
+        }
+
+        public String GetAssignmentInsertTrigger(String tableName, String pkName, String entityTypeName, String entityTypeShortName)
+        {
+            return String.Format(INSERT_FOLDER_ENTITY_TRIGGER_TEMPLATE, tableName, pkName, entityTypeName, entityTypeShortName);
+        }
+
+        /// <summary>
+        /// Removes what refers to the deleted folders: their header rows, the rows of the referring
+        /// tables (table name to column) and their parent links.
+        /// </summary>
+        public String GetFolderDeleteTrigger(String tableName, String pkName, System.Collections.Generic.Dictionary<String, String> ref_tables)
+        {
+            String script = String.Format(DELETE_ENTITY_TRIGGER_TEMPLATE, tableName, pkName);
+            foreach (System.Collections.Generic.KeyValuePair<String, String> reference in ref_tables ?? new System.Collections.Generic.Dictionary<String, String>())
+            {
+                script += String.Format("DELETE {0} FROM {0}, deleted WHERE {0}.{1} = deleted.{2}", reference.Key, reference.Value, pkName) + Environment.NewLine;
+            }
+            script += String.Format("DELETE folder_parent_xref FROM folder_parent_xref, deleted WHERE folder_parent_xref.folder_id = deleted.{0} OR folder_parent_xref.child_folder_id = deleted.{0}", pkName) + Environment.NewLine;
+            return script;
+        }
+
+        public String GetFolderUpdateTrigger(String tableName, String pkName, String entityTypeName, String entityTypeShortName)
+        {
+            return String.Format(UPDATE_FOLDER_ENTITY_TRIGGER_TEMPLATE, tableName, pkName, entityTypeName, entityTypeShortName);
+        }
+
+        public String GetFolderInsertTrigger(String tableName, String pkName, String entityTypeName, String entityTypeShortName)
+        {
+            return String.Format(INSERT_FOLDER_ENTITY_TRIGGER_TEMPLATE, tableName, pkName, entityTypeName, entityTypeShortName);
+        }
+
+        public String GetFolderAccessDeleteTrigger(String tableName, String pkName)
+        {
+            return String.Format(DELETE_ENTITY_TRIGGER_TEMPLATE, tableName, pkName);
+        }
+
+        public String GetFolderAccessInsertTrigger(String tableName, String pkName, String entityTypeName, String entityTypeShortName)
+        {
+            return String.Format(INSERT_FOLDER_ENTITY_TRIGGER_TEMPLATE, tableName, pkName, entityTypeName, entityTypeShortName);
+        }
+
+        public String GetFolderAccessUpdateTrigger(String tableName, String pkName, String entityTypeName, String entityTypeShortName)
+        {
+            return String.Format(UPDATE_FOLDER_ENTITY_TRIGGER_TEMPLATE, tableName, pkName, entityTypeName, entityTypeShortName);
+        }
+
+        public String GetLastScopedInsertedID()
+        {
+            return "SELECT SCOPE_IDENTITY()";
+        }
+
+        public String GetSequenceCreationScript(String sequenceName, int initialValue)
+        {
+            return String.Format("CREATE SEQUENCE [{0}] AS BIGINT START WITH {1} INCREMENT BY 1", sequenceName, initialValue);
+        }
+
+        public String GetNextIDSequenceNumberScript(String sequenceName)
+        {
+            return String.Format("SELECT NEXT VALUE FOR [{0}]", sequenceName);
+        }
+
+        public String GetDropDatabaseScript(String databaseName)
+        {
+            return String.Format("DROP DATABASE [{0}]", databaseName);
+        }
+
+        #endregion
+
         #region Database
 
         private static String CREATE_TEMP_DB_SCRIPT_TEMPLATE = "   create database \"{0}\" COLLATE SQL_Latin1_General_CP1_CI_AS;";
@@ -33,7 +653,7 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
             return String.Format(CREATE_TEMP_DB_SCRIPT_TEMPLATE, databaseName);
         }
 
-        public String GetSetDatabaseRecoveryModelScript(String databaseName, Data.ORMapper.DatabaseRecoveryModelEnum model)
+        public String GetSetDatabaseRecoveryModelScript(String databaseName, DatabaseRecoveryModelEnum model)
         {
             // The enum name is lowercased to form the keyword, e.g. Simple becomes "simple".
             return String.Format(SET_DATABASE_RECOVERY_MODEL_SCRIPT_TEMPLATE, databaseName, model.ToString().ToLower());

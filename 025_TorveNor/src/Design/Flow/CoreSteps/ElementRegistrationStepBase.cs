@@ -3,6 +3,9 @@ using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow.Interface;
 using TorveNor.Design.Flow.Mapping;
 using System.Collections.Generic;
+using System.Linq;
+using TorveNor.Design.Flow.CoreSteps.StandardSteps;
+using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Design.Flow.Mapping.InputImpl;
 using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
@@ -73,7 +76,7 @@ namespace TorveNor.Design.Flow.CoreSteps
         protected virtual string EditorShowDesignerName => $"Edit {EditorRegistrationType}";
 
         [WritableValue]
-        private bool allowRuntimeSelection = false;
+        protected bool allowRuntimeSelection = false;
         
         [PropertyClassification(2, "Runtime Selection Enabled", new []{"Advanced"})]
         public virtual bool AllowRuntimeSelection { 
@@ -93,6 +96,15 @@ namespace TorveNor.Design.Flow.CoreSteps
         /// </summary>
         public string GetRegistrationID(StepStartData data)
         {
+            // Champion/challenger: the sampling picks the challenger for about ChallengerPercentage
+            // of the runs; with OutputBoth the champion always drives and the challenger runs beside it.
+            if (PickType == ElementRegistrationPickType.ChampionChallenger)
+            {
+                if (ChallengerBehavior != ChallengerBehavior.OutputBoth && !string.IsNullOrEmpty(ChallengerRegistrationId)
+                    && new BoolSteps().SamplingRule(this.FlowStep?.Id ?? RegistrationId, ChallengerPercentage))
+                    return ChallengerRegistrationId;
+                return RegistrationId;
+            }
             if (!allowRuntimeSelection)
                 return RegistrationId;
             else
@@ -147,9 +159,175 @@ namespace TorveNor.Design.Flow.CoreSteps
         {
             get
             {
-                return outcomeData ?? new OutcomeScenarioData[0];
+                return ProcessOutcomeData(outcomeData ?? new OutcomeScenarioData[0]);
             }
         }
+
+        /// <summary>
+        /// Inherit and override to change the outcomes read from the registered element.
+        /// </summary>
+        protected virtual OutcomeScenarioData[] ProcessOutcomeData(OutcomeScenarioData[] scenarios)
+        {
+            return scenarios;
+        }
+
+        #region Champion/Challenger
+
+        public const string IS_CHALLENGER = "IsChallenger";
+
+        [WritableValue]
+        private ElementRegistrationPickType pickType;
+
+        [WritableValue]
+        private string challengerRegistrationId;
+
+        [WritableValue]
+        private ChallengerBehavior challengerBehavior;
+
+        [WritableValue]
+        private int challengerPercentage = 20;
+
+        [PropertyClassification(1, "Selection Type", new[] { "Advanced" })]
+        public virtual ElementRegistrationPickType PickType
+        {
+            get
+            {
+                return pickType;
+            }
+            set
+            {
+                pickType = value;
+                OnPropertyChanged(nameof(PickType));
+                OnPropertyChanged(nameof(InputData));
+                OnPropertyChanged(nameof(OutcomeScenarios));
+                OnPropertyChanged(nameof(ShowChallengerPercentage));
+            }
+        }
+
+        [PropertyHiddenByValue(nameof(PickType), ElementRegistrationPickType.ChampionChallenger, false)]
+        [PropertyClassification(3, "Challenger", new[] { "Advanced" })]
+        public virtual string ChallengerRegistrationId
+        {
+            get
+            {
+                return challengerRegistrationId;
+            }
+            set
+            {
+                if (challengerRegistrationId == value) return;
+                challengerRegistrationId = value;
+                OnPropertyChanged(nameof(ChallengerRegistrationId));
+            }
+        }
+
+        [PropertyHiddenByValue(nameof(PickType), ElementRegistrationPickType.ChampionChallenger, false)]
+        [PropertyClassification(4, "Challenger Type", new[] { "Advanced" })]
+        public virtual ChallengerBehavior ChallengerBehavior
+        {
+            get
+            {
+                return challengerBehavior;
+            }
+            set
+            {
+                challengerBehavior = value;
+                OnPropertyChanged(nameof(ChallengerBehavior));
+                OnPropertyChanged(nameof(ShowChallengerPercentage));
+                OnPropertyChanged(nameof(OutcomeScenarios));
+            }
+        }
+
+        [PropertyHidden]
+        public bool ShowChallengerPercentage
+        {
+            get
+            {
+                return PickType == ElementRegistrationPickType.ChampionChallenger && ChallengerBehavior != ChallengerBehavior.OutputBoth;
+            }
+        }
+
+        [PropertyHiddenByValue(nameof(ShowChallengerPercentage), true, false)]
+        [PropertyClassification(5, "Challenger Percentage", new[] { "Advanced" })]
+        public virtual int ChallengerPercentage
+        {
+            // A stored value outside 1 to 100 reads as 50, so the sampling always gets a valid share.
+            get
+            {
+                if (challengerPercentage < 1 || challengerPercentage > 100)
+                    challengerPercentage = 50;
+                return challengerPercentage;
+            }
+            set
+            {
+                challengerPercentage = value;
+                OnPropertyChanged(nameof(ChallengerPercentage));
+            }
+        }
+
+        /// <summary>
+        /// In champion/challenger mode every output gets a "_Challenger" twin, unless only the
+        /// selected result is returned (A/B), and every path gets a bool IsChallenger. In other
+        /// modes the scenarios are returned as they are.
+        /// </summary>
+        protected OutcomeScenarioData[] ProcessChampionChallenger(OutcomeScenarioData[] scenarios)
+        {
+            if (PickType != ElementRegistrationPickType.ChampionChallenger)
+                return scenarios;
+
+            List<OutcomeScenarioData> newScenarios = new List<OutcomeScenarioData>();
+            foreach (OutcomeScenarioData outcomeScenarioData in scenarios ?? new OutcomeScenarioData[0])
+            {
+                List<DataDescription> dataDescriptionList = new List<DataDescription>();
+                foreach (DataDescription dataDescription in outcomeScenarioData.OutputData ?? new DataDescription[0])
+                {
+                    dataDescriptionList.Add(dataDescription);
+                    if (ChallengerBehavior != ChallengerBehavior.AB)
+                    {
+                        dataDescriptionList.Add(new DataDescription(dataDescription.Type, dataDescription.Name + "_Challenger", dataDescription.IsList, dataDescription.CanBeNull, dataDescription.CanBeNull));
+                    }
+                }
+                dataDescriptionList.Add(new DataDescription(typeof(bool), IS_CHALLENGER));
+                newScenarios.Add(new OutcomeScenarioData(outcomeScenarioData.ExitPointName, dataDescriptionList.ToArray()));
+            }
+            return newScenarios.ToArray();
+        }
+
+        /// <summary>
+        /// Whether the element picked at run time can stand in for the one picked in the designer:
+        /// it must exist and offer every outcome path the designed element offers.
+        /// </summary>
+        protected bool IsCompatibleSwitch(string registrationId, string toRegistrationId)
+        {
+            if (registrationId == toRegistrationId || string.IsNullOrEmpty(registrationId))
+                return true;
+            if (string.IsNullOrEmpty(toRegistrationId))
+                return false;
+
+            ElementRegistration from = ConfigurationStorageService.GetInternal(UserContextHolder.GetCurrent(), registrationId, false);
+            ElementRegistration to = ConfigurationStorageService.GetInternal(UserContextHolder.GetCurrent(), toRegistrationId, false);
+            if (to == null)
+                return false;
+            if (from == null)
+                return true;
+
+            string[] toOutcomes = (to.OutcomeData ?? new OutcomeScenarioData[0]).Select(o => o.ExitPointName).ToArray();
+            return (from.OutcomeData ?? new OutcomeScenarioData[0]).All(o => toOutcomes.Contains(o.ExitPointName));
+        }
+
+        /// <summary>
+        /// A champion/challenger step needs its challenger picked.
+        /// </summary>
+        public virtual ValidationIssue[] GetValidationIssues()
+        {
+            List<ValidationIssue> issues = new List<ValidationIssue>();
+            if (PickType == ElementRegistrationPickType.ChampionChallenger && string.IsNullOrEmpty(ChallengerRegistrationId))
+            {
+                issues.Add(new ValidationIssue(this, "No challenger selected.", "", BreakLevel.Warning, nameof(ChallengerRegistrationId)));
+            }
+            return issues.ToArray();
+        }
+
+        #endregion
 
         #region IAddedToFlow Members
 

@@ -96,6 +96,63 @@ namespace TorveNor.Design.Flow.CoreSteps
 			}
 		}
 
+		[WritableValue]
+		private string accountId;
+
+		[WritableValue]
+		private string groupId;
+
+		[WritableValue]
+		private string assignmentRoleId;
+
+		/// <summary>
+		/// The account that gets the tasks of the steps in this lane.
+		/// </summary>
+		[PropertyClassification(2, "Account", new[] { "Swimlane Assignment" })]
+		[PropertyHiddenByValue("TypeOfAssignment", AssignmentType.Account, false)]
+		public string AccountId
+		{
+			get
+			{
+				return this.typeOfAssignment == AssignmentType.Account ? this.accountId : null;
+			}
+			set
+			{
+				this.accountId = value;
+				this.OnPropertyChanged("AccountId");
+			}
+		}
+
+		[PropertyClassification(3, "Group", new[] { "Swimlane Assignment" })]
+		[PropertyHiddenByValue("TypeOfAssignment", AssignmentType.Group, false)]
+		public string GroupId
+		{
+			get
+			{
+				return this.typeOfAssignment == AssignmentType.Group ? this.groupId : null;
+			}
+			set
+			{
+				this.groupId = value;
+				this.OnPropertyChanged("GroupId");
+			}
+		}
+
+		[PropertyClassification(4, "Assignment Role", new[] { "Swimlane Assignment" })]
+		[PropertyHiddenByValue("TypeOfAssignment", AssignmentType.AssignmentRole, false)]
+		public string AssignmentRoleId
+		{
+			get
+			{
+				return this.typeOfAssignment == AssignmentType.AssignmentRole ? this.assignmentRoleId : null;
+			}
+			set
+			{
+				this.assignmentRoleId = value;
+				this.OnPropertyChanged("AssignmentRoleId");
+			}
+		}
+
 		public override OutcomeScenarioData[] OutcomeScenarios
 		{
 			get { return new OutcomeScenarioData[] { }; }

@@ -51,7 +51,7 @@ namespace TorveNor.Design.Properties.Attributes
         /// </summary>
         protected virtual string[] GetValues(object target, MemberInformation member)
         {
-            if (!StringUtilities.IsNullOrWhiteSpace(this.propertyname) && target != null)
+            if (!string.IsNullOrWhiteSpace(this.propertyname) && target != null)
             {
                 // Private properties are matched as well, and only by exact, case-sensitive name.
                 var matchingMembers = target.GetType().FindMembers(System.Reflection.MemberTypes.Property, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, delegate(System.Reflection.MemberInfo m, object c) { return m.Name == (string)c && m as System.Reflection.PropertyInfo != null; }, propertyname);

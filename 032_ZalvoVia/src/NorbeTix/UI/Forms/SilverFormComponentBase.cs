@@ -839,6 +839,12 @@ namespace NorbeTix.UI.Forms
         public string[] CssClassList => Surface?.CssClassList;
 
         /// <summary>
+        /// True when the component sits on a page surface rather than on a form.
+        /// </summary>
+        [PropertyHidden, JsonIgnore]
+        public bool IsPage => (Surface as TorveNor.ComponentData.FormSurface)?.IsPage ?? false;
+
+        /// <summary>
         /// Carries a renamed outcome path of this component into the required and optional
         /// outputs of the form's data components, so they keep their setting for the path.
         /// </summary>

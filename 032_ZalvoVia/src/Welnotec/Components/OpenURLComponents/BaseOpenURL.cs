@@ -192,7 +192,7 @@ namespace Welnotec.Components.OpenURLComponents
         [WritableValue()]
         [PropertyClassification(10, "Text", new string[] { "Common Properties" })]
         [PropertyHiddenByValue("TextDataNameRequired", true, true)]
-        [TorveNor.Utilities.validation.Rules.EmptyStringRule(TorveNor.BreakLevel.Compile)]
+        [TorveNor.Utilities.validation.Rules.EmptyStringRule(TorveNor.BreakLevel.Fatal)]
         public string Text
         {
             get { return this.ComponentName; }

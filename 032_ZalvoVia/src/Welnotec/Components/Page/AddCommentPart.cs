@@ -3,9 +3,6 @@ using TorveNor.Design.Flow;
 using TorveNor.Design.Form;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Page;
-using TorveNor.Design.ConfigurationStorage.Databinding.ValueInformation;
-using TorveNor.Design.ConfigurationStorage.Databinding;
-using TorveNor.Design.Form.Validation;
 using Plugin = NorbeTix.UI.Controls.SilverPart;
 
 namespace Welnotec.Components.Page

@@ -4,6 +4,7 @@ using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer.Actions;
 using NorbeTix.UI.Controls;
+using Welnotec.Components.Page.Components;
 
 namespace Welnotec.Components.Page
 {
@@ -21,7 +22,7 @@ namespace Welnotec.Components.Page
 		/// <summary>
 		/// New parts start with primary buttons.
 		/// </summary>
-		private ButtonType selectedButtonType = ButtonType.Primary;
+		private ButtonType selectedButtonType = ButtonType.PrimaryActionButton;
 		
 		private string searchText;
 		private ActionSearchType searchType;

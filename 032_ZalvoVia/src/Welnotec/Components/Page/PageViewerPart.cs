@@ -24,7 +24,7 @@ namespace Welnotec.Components.Page
         /// </summary>
         [WritableValue]
         [PropertyClassification(1, "Page", "Page Settings")]
-        [ElementRegistrationPickerEditor(ElementType.PageFlow)]
+        [ElementRegistrationPickerEditor(ElementType.Page)]
         [PropertyHiddenByValue("Specify", PageInput.PageName, true)]
         public string PageId
         {

@@ -579,7 +579,7 @@ namespace TorveNor.Design.Flow.CoreSteps.PDF
                     foreach (int page in pages)
                     {
                         // Page numbers are 1-based, the same numbering as the Range above.
-                        Page pdfPage = pdfDocument.Pages[page];
+                        Aspose.Pdf.Page pdfPage = pdfDocument.Pages[page];
 
                         // Rect gives the page size in points. Every box and offset below is
                         // computed per page, so pages of different sizes each get their own box.

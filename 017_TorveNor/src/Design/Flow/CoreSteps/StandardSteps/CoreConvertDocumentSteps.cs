@@ -155,7 +155,7 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
                 return new ResultData(PATH_ERROR, new KeyValuePair<string, object>(ERROR_MESSAGE_OUTPUT, "Unexpected conversion error."));
             }
 
-            return new ResultData(PATH_SUCCESS, new DataPair(CONVERTED_DOCUMENT_OUTPUT, convertedDocument));
+            return new ResultData(PATH_SUCCESS, new DataPair[] { new DataPair(CONVERTED_DOCUMENT_OUTPUT, convertedDocument) });
         }
 
         public ValidationIssue[] GetValidationIssues()
@@ -443,7 +443,7 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
                 return new ResultData(PATH_ERROR, new KeyValuePair<string, object>(ERROR_MESSAGE_OUTPUT, "Unexpected conversion error."));
             }
 
-            return new ResultData(PATH_SUCCESS, new DataPair(CONVERTED_DOCUMENT_OUTPUT, convertedDocument));
+            return new ResultData(PATH_SUCCESS, new DataPair[] { new DataPair(CONVERTED_DOCUMENT_OUTPUT, convertedDocument) });
         }
 
         public ValidationIssue[] GetValidationIssues()

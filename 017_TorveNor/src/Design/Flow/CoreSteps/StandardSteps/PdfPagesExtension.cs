@@ -14,7 +14,6 @@ using System.Linq;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.Runtime.Serialization;
-using TorveNor.Design.Flow.CoreSteps.FlowControl;
 using Rectangle = Aspose.Pdf.Rectangle;
 
 namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
@@ -129,7 +128,7 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
                 // inclusive.
                 for (int i = 1; i <= pages.Count; i++)
                 {
-                    Page page = pages[i];
+                    Aspose.Pdf.Page page = pages[i];
                     string path = DocumentManagementMethods.CreateTemporaryFile(".png");
                     // The path is recorded before rendering, so the finally block deletes it even
                     // if Process throws.

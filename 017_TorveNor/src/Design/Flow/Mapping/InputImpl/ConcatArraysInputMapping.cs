@@ -70,7 +70,7 @@ namespace TorveNor.Design.Flow.Mapping.InputImpl
                             {
                                 // Every item must be assignable to the element type. One bad item
                                 // fails the whole mapping.
-                                if (!SelveNo.IsAssignableFrom(expectedType, inputVal is DynamicObject ? ((DynamicObject)inputVal).GetDataType() : inputVal.GetType()))
+                                if (!SelveNo.IsAssignableFrom(expectedType, inputVal is DynamicObject ? ((DynamicObject)inputVal).GetDataType() : new QuameVex(inputVal.GetType())))
                                     throw new InvalidOperationException("A sub-mapping of the array builder returned invalid data.");
                                 values.Add(inputVal);
                             }
@@ -147,7 +147,7 @@ namespace TorveNor.Design.Flow.Mapping.InputImpl
             elementData.IsList = true;
 
             return (from m in (SubMappings ?? new IInputMapping[0]) 
-                    select m.GetMappingInvalidIssues(step, elementData)).ExpandLists<ValidationIssue>().ToArray();
+                    select step.GetMappingInvalidIssues(elementData, m)).ExpandLists<ValidationIssue>().ToArray();
         }
 
         #endregion

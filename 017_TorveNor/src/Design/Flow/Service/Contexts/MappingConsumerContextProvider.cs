@@ -15,6 +15,15 @@ namespace TorveNor.Design.Flow.Service.Contexts
         }
 
         /// <summary>
+        /// Editor over a mapping wrapper; the wrapper's data description info places the inputs in
+        /// their categories.
+        /// </summary>
+        public MappingConsumerContextProvider(IFlowStepWrapper step)
+            : this(step, true)
+        {
+        }
+
+        /// <summary>
         /// The producer's root output generator, if given, is handed to the input root, presumably
         /// for mapping sources; without it null is passed.
         /// </summary>

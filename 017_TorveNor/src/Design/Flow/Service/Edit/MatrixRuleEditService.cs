@@ -503,7 +503,7 @@ namespace TorveNor.Design.Flow.Service.Edit
             MatrixRuleEvent @event = new MatrixRuleEvent()
             {
                 EventType = MatrixRuleEventType.Update,
-                EntityType = MatrixRuleEventEntityType.Intersection,
+                EntityType = MatrixRuleEventEntityType.Cell,
                 DimensionId = rowId,
                 Data = new[] { new MatrixRuleEventData(columnId, intersection, session.matrixRule) },
             };

@@ -89,7 +89,7 @@ namespace TorveNor.Design.Flow.Service.Execution
 
         public FlowExecutionStateInstruction StartFlowWithPositionalData(AbstractUserContext context, String flowID, DataPair[] data)
         {
-            return FlowExecutionService.StartFlowWithPositionalDataAndExternalID(context, flowID, data, Guid.NewGuid().ToString());
+            return StartFlowWithPositionalDataAndExternalID(context, flowID, data, Guid.NewGuid().ToString());
         }
         public FlowExecutionStateInstruction StartFlowWithExternalID(AbstractUserContext context, String flowID, String flowTrackingID)
         {

@@ -372,6 +372,24 @@ namespace TorveNor.Design.Flow.Service.Execution
             return RunRuleWithData(context, inputData.RelatedEntityId, inputData.Data ?? new DataPair[0]);
         }
 
+        public DataPair[] GetRuleInputDataValues(AbstractUserContext userContext, string ruleInputDataId)
+        {
+            return InputDataService.Instance.GetInputData(userContext, ruleInputDataId);
+        }
+
+        public void SaveRuleInputData(AbstractUserContext userContext, string ruleInputDataId, DataPair[] values)
+        {
+            InputDataService.Instance.SaveInputData(userContext, ruleInputDataId, values);
+        }
+
+        /// <summary>
+        /// The stored input set is placed beside the rule, in the rule's folder.
+        /// </summary>
+        public string AddRuleInputData(AbstractUserContext userContext, string folderId, string ruleId, string name, DataPair[] values)
+        {
+            return InputDataService.Instance.AddRuleInputData(userContext, ruleId, name, values);
+        }
+
         /// <summary>
         /// This is a test function designed to test if the Execute function in Flow util worked.
         /// </summary>

@@ -144,7 +144,7 @@ namespace TorveNor.Design.Flow.Service.TruthTable
 
             // Insert row
             var rowAllGroup = new RuleStep(new AllGroupStep()) {ParentGroupId = any.Id};
-            rule.AddStep(rowAllGroup, stepPosition);
+            rule.AddStep(rowAllGroup, stepPosition ?? rule.Steps.Length);
 
             foreach (var condition in conditionSteps)
             {
@@ -817,7 +817,7 @@ namespace TorveNor.Design.Flow.Service.TruthTable
             // Default results are stored on the data override step under the result name followed
             // by " [Default]"; for example, a result named Price uses "Price [Default]".
             string fullResultName = $"{resultName} [Default]";
-            return (rule.GetDataOverrideStep().InputMapping ?? Array.Empty<IInputMapping>()).GetMappingForInput(fullResultName);
+            return FlowUtilities.GetMappingForInput((rule.GetDataOverrideStep().InputMapping ?? Array.Empty<IInputMapping>()), fullResultName);
         }
 
         internal static IEnumerable<(DataDescription result, IInputMapping mapping)> GetDefaultOutputs(Rule rule)
@@ -855,7 +855,7 @@ namespace TorveNor.Design.Flow.Service.TruthTable
             RuleStep rowStep = GetRowByIndex(rule, rowIndex);
             // Row outputs are read from the mapping named "Specified " followed by the output
             // name; anything other than a constant gives null.
-            var mapping = rowStep.InputMapping.GetMappingForInput($"Specified {outputDataName}");
+            var mapping = FlowUtilities.GetMappingForInput(rowStep.InputMapping, $"Specified {outputDataName}");
             if (mapping is ConstantInputMapping cMapping)
             {
                 return cMapping.Value;
@@ -889,7 +889,7 @@ namespace TorveNor.Design.Flow.Service.TruthTable
             // names are ignored for data return rules.
             if (rule.RuleType == RuleType.DataReturnRule && outputDataName == "Specified Outcome Data")
             {
-                IInputMapping mapping = (rowStep.InputMapping ?? Array.Empty<IInputMapping>()).GetMappingForInput("Specified Outcome Data");
+                IInputMapping mapping = FlowUtilities.GetMappingForInput((rowStep.InputMapping ?? Array.Empty<IInputMapping>()), "Specified Outcome Data");
                 var outputDescription = new DataDescription(rule.OverrideOutputType, "Specified Outcome Data", rule.IsList, true, false);
                 rowStep.AddInputMapping(mapping.SetInputMappingValueFromString(outputValue, outputDescription));
             }
@@ -900,7 +900,7 @@ namespace TorveNor.Design.Flow.Service.TruthTable
                 var outputDescription = rule.DefinedOutputDataDescriptions?.FirstOrDefault(m => m.Name == outputDataName) ?? throw new InvalidOperationException("No editable output data found for the specified result.");
                 
                 //If a single value expected on this particular input, just set the first item
-                var mapping = rowStep.InputMapping.GetMappingForInput($"Specified {outputDataName}");
+                var mapping = FlowUtilities.GetMappingForInput(rowStep.InputMapping, $"Specified {outputDataName}");
                 rowStep.AddInputMapping(mapping.SetInputMappingValueFromString(outputValue, outputDescription));    
             }
             
@@ -934,7 +934,7 @@ namespace TorveNor.Design.Flow.Service.TruthTable
                 throw new InvalidOperationException("No input data found for the specified step.");
             }
             
-            IInputMapping mapping = step.InputMapping.GetMappingForInput(step.InputData[inputNum]);
+            IInputMapping mapping = FlowUtilities.GetMappingForInput(step.InputMapping, step.InputData[inputNum]);
             if (mapping is ConstantInputMapping constMapping)
             {
                 return constMapping.Value;
@@ -994,7 +994,7 @@ namespace TorveNor.Design.Flow.Service.TruthTable
         {
             // The value replaces an existing mapping, so each input must already have one; a
             // missing mapping throws.
-            IInputMapping mapping = step.InputMapping.GetMappingForInput(input);
+            IInputMapping mapping = FlowUtilities.GetMappingForInput(step.InputMapping, input);
             if (mapping == null)
                 throw new LoggedException($"The corresponding input mapping is not found for {input}");
 

@@ -15,11 +15,8 @@ using TorveNor.Utilities;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.Mapping.InputImpl;
 using TorveNor.Design.DataStructure;
-using TorveNor.Design.Flow.Runtime;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Design.Flow.RuleExternalData;
-using TorveNor.Design.Flow.Mapping.InputImpl.UIMapping;
-using TorveNor.Design.Flow.CoreSteps.DataManagement;
 using TorveNor.Design.Flow.Service.Debugging.Samples;
 
 namespace TorveNor.Design.Flow.Service.TruthTable

@@ -22,7 +22,7 @@ namespace TorveNor.Design.Form.ComponentData.Composite
     /// Increment must be zero or more; this validation reference and the NumberAboveRule on the
     /// property describe the same limit.
     /// </summary>
-    [ValidationReference( typeof(NumberAboveRule), FieldName = "Increment", MinValue = "0", Inclusive = true)]
+    [ValidationReference( typeof(NumberAboveRuleAttribute), FieldName = "Increment", MinValue = "0", Inclusive = true)]
     [ProvidesTriggerAction(typeof(ValueChangedAction), FormTriggerType.ValueChanged)]
     [AutoRegisterMethodsOnClass(true, "Data", "Editable - Number Spinner")]
     public class CompositeNumberSpinner :  BaseCompositeDataControl<double>

@@ -12,7 +12,7 @@ namespace TorveNor.Design.Report.Matrix.Dimensions
     {
         MatrixDefinition matrixDefinition;
 
-        public decimal? Calculate(DataRow[] rows, DataDimension dimension, DataDimension opposingDimension, MatrixFramework.Output.Output output)
+        public decimal? Calculate(DataRow[] rows, DataDimension dimension, DataDimension opposingDimension, Output output)
         {
             if (CalculateSummary(this.matrixDefinition.RowDefinitions) &&
                 CalculateSummary(this.matrixDefinition.ColDefinitions))

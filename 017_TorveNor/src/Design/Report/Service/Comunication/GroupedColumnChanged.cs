@@ -1,4 +1,5 @@
 using System.Runtime.Serialization;
+using TorveNor.ServiceLayer.Services.ClientEvents;
 
 namespace TorveNor.Design.Report.Service.Comunication
 {
@@ -7,7 +8,7 @@ namespace TorveNor.Design.Report.Service.Comunication
     /// receiver can compare them.
     /// </summary>
     [DataContract]
-    public class GroupedColumnChanged
+    public class GroupedColumnChanged : IPlatformEvent
     {
         [DataMember]
         public string ReportContextId { get; set; }

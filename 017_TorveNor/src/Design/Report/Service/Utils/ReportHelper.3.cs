@@ -88,7 +88,7 @@ namespace TorveNor.Design.Report.Service.Utils
                             if (dma != null)
                             {
                                 log.Debug("setting property '{0}' on filter '{1}' to value '{2}'", dma.Name, filter.Name, value);
-                                filter.SetValue(dma.Name, value);
+                                dma.SetValue(filter, value);
                             }
                         }
                     }
@@ -102,7 +102,7 @@ namespace TorveNor.Design.Report.Service.Utils
 
                         // Every data member of the filter is tried against the page keys, not only
                         // members that appeared in the request values.
-                        DataMemberAccessor[] members = filter.GetType().GetDataMemberAccessorsForClass(true, inherit: true) ?? new DataMemberAccessor[0];
+                        DataMemberAccessor[] members = filter.GetType().GetDataMemberAccessorsForClass(true) ?? new DataMemberAccessor[0];
                         foreach (DataMemberAccessor dma in members)
                         {
                             // Page parameters win over additional folder data. Folder data is only
@@ -120,7 +120,7 @@ namespace TorveNor.Design.Report.Service.Utils
                                 // and filters still get applied.
                                 try
                                 {
-                                    filter.SetValue(dma.Name, d.OutputValue);
+                                    dma.SetValue(filter, d.OutputValue);
                                 }
                                 catch (Exception ex)
                                 {
@@ -474,13 +474,13 @@ namespace TorveNor.Design.Report.Service.Utils
 
             // The summary is merged from raw typed values rather than strings, so the preview text
             // keeps the data types.
-            if (!String.IsNullOrEmpty(report.ReportDefaultSummary) && !report.ReportDefaultSummary.IsEmpty() && result.Rows != null)
+            if (!String.IsNullOrEmpty(report.ReportDefaultSummary) && !StringUtils.IsHTMLEmpty(report.ReportDefaultSummary) && result.Rows != null)
             {
                 // we want to see real datatype information at the code level, so 
                 // we're bypassing the string forro readable, using the MergeDataUtility 
                 // directly
                 foreach (var row in result.Rows)
-                    row.PreviewText = report.ReportDefaultSummary.GetRawMergedString(row.Data.ToDictionary(dp => dp.Name, dp => dp.OutputValue), convertToString: false);
+                    row.PreviewText = MergeDataUtility.GetRawMergedString(report.ReportDefaultSummary, row.Data.ToDictionary(dp => dp.Name, dp => dp.OutputValue));
                 
             }
 
@@ -529,9 +529,9 @@ namespace TorveNor.Design.Report.Service.Utils
                 // count.
                 foreach (ICustomReportDataSource dataSource in report.GetCustomDataSources())
                 {
-                    dt = dataSource.GetData(dt, report.Filters, report.RowsPerPage);
+                    dt = dataSource.GetData(dt, report.Filters, report.RowsPerPage, 0);
                 }
-                dt = RunCustomFilters(report.Filters, dt);
+                dt = RunCustomFilters(report.Filters, dt, true);
 
                 summary.TotalRows = dt.Rows.Count;
             }

@@ -270,12 +270,11 @@ namespace TorveNor.Design.Report.Service.Utils
 
                 if (usePreview)
                 {
-                    // Preview text merges the summary template with this row's output values;
-                    // ToDictionary throws if two pairs share a name.
+                    // Preview text merges the summary template with this row's output values,
+                    // text values sanitized of HTML; ToDictionary throws if two pairs share a name.
                     row.PreviewText = MergeDataUtility.GetRawMergedString(
                         report.ReportDefaultSummary,
-                        row.Data.ToDictionary(dp => dp.Name, dp => (object)dp.OutputValue), 
-                        useHTMLSanitizer:true);
+                        row.Data.ToDictionary(dp => dp.Name, dp => dp.OutputValue is string text ? StringUtils.SanitizeHtml(text) : dp.OutputValue));
                 }
 
                 // RowId is the index in the sorted view, not the position after the custom value

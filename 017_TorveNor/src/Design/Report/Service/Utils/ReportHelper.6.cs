@@ -22,6 +22,37 @@ namespace TorveNor.Design.Report.Service.Utils
 {
     public static partial class ReportHelper
     {
+        /// <summary>
+        /// The output of one of the report's charts for the view context: built on the matrix
+        /// when the chart uses it as source, else on the report's aggregation of the loaded data.
+        /// </summary>
+        internal static ChartOutputData BuildChartOutputData(ReportViewContext context, ChartInfo chartInfo)
+        {
+            Matrix.Output data = chartInfo.UseMatrixAsSource ? ReportMatrixHelper.ComputeMatrix(context) : ReportMatrixHelper.GetAggregationOutput(context, true);
+            return BuildChartOutputData(data, chartInfo, CultureInfo.CurrentCulture);
+        }
+
+        /// <summary>
+        /// A chart output holding the chart's display settings; its data source is filled by the
+        /// caller.
+        /// </summary>
+        private static ChartOutputData BuildChartOutputData(ChartInfo chartInfo, CultureInfo culture)
+        {
+            return new ChartOutputData()
+            {
+                Title = chartInfo.Title,
+                OutputType = chartInfo.ChartType,
+                LegendPosition = chartInfo.ChartLegendPosition,
+                ElementsBorderColor = chartInfo.ElementsBorderColor,
+                ShowDataTable = chartInfo.ShowDataTable,
+                ChartLabelType = chartInfo.ChartLabelType,
+                ChartLegentType = chartInfo.ChartLegendType,
+                MinValue = chartInfo.SetMinimum ? chartInfo.MinimumBarsValue : (decimal?)null,
+                MaxValue = chartInfo.SetMaximum ? chartInfo.MaximumBarsValue : (decimal?)null,
+                Culture = culture
+            };
+        }
+
         private static ChartOutputData BuildChartOutputData(Matrix.Output data, ChartInfo chartInfo, CultureInfo culture, string path = null)
         {
             var perSeriesPerDimensionData = new Dictionary<string, List<AggregatedValueStorage>>();

@@ -295,6 +295,15 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration.DefinitionServices
 
 		private Log log = new Log("Database");
 
+		/// <summary>
+		/// Whether another procedure definition of the database, not excludedDefinitionId, has this
+		/// name.
+		/// </summary>
+		public bool ExistsProcedure(AbstractUserContext context, string databaseId, string name, string excludedDefinitionId)
+		{
+			return this.GetProcedures(context, databaseId).Any(p => p.EntityName == name && p.DefinitionId != excludedDefinitionId);
+		}
+
 		[UserCheck]
 		public bool DoesDBProcedureExist(AbstractUserContext context, string databaseId, string procedureId)
 		{

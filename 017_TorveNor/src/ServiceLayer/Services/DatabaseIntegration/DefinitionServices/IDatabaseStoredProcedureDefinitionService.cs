@@ -26,5 +26,8 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration.DefinitionServices
 
         [OperationContract]
         bool DoesDBProcedureExist(AbstractUserContext context, String databaseId, String procedureId);
+
+        [OperationContract]
+        bool ExistsProcedure(AbstractUserContext context, String databaseId, String name, String excludedDefinitionId);
     }
 }

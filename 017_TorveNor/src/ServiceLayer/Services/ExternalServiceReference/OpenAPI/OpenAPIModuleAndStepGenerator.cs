@@ -3,7 +3,6 @@ using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.Utilities;
-using CodeBucket = TorveNor.Utilities.CodeGeneration.CodeBucket;
 using NVelocity;
 using NVelocity.App;
 using NVelocity.Runtime.Log;
@@ -18,6 +17,8 @@ using TorveNor.ServiceLayer.Services.ExternalServiceReference.OpenAPI;
 
 namespace TorveNor.ServiceLayer.Services.ExternalServiceReference.OpenAPI
 {
+    using CodeBucket = TorveNor.Utilities.CodeGeneration.CodeBucket;
+
     /// <summary>
     /// Turns an OpenAPI JSON definition into a compiled client, stored data type and method
     /// records, rendered step and data type source, and one installed library named after the
@@ -621,7 +622,7 @@ namespace TorveNor.ServiceLayer.Services.ExternalServiceReference.OpenAPI
             {
                 CreateNoWindow = false,
                 UseShellExecute = false,
-                FileName = Path.Combine(Utilities.BaseDirectoryConstant.BinariesRootDirectory, "SHMCBC.exe"),
+                FileName = Path.Combine(BaseDirectoryConstant.BinariesRootDirectory, "SHMCBC.exe"),
                 WindowStyle = ProcessWindowStyle.Hidden
             };
 

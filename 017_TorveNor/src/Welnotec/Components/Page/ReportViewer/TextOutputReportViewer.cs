@@ -9,13 +9,12 @@ namespace Welnotec.Components.Page.ReportViewer
     using AngleSharp.Dom;
     using AngleSharp.Html.Parser;
 
-    using NorbeTix.Utilities;
     using TorveNor;
+    using TorveNor.Design.ConfigurationStorage.Attributes;
+    using TorveNor.Design.Flow;
     using TorveNor.Design.Properties;
     using TorveNor.ServiceLayer;
     using TorveNor.ServiceLayer.Actions;
-    using TorveNor.ServiceLayer.Actions.ActionRuntime;
-    using TorveNor.Utilities.IO;
 
     /// <summary>
     /// Registers the class's methods under the "Welnotec" prefix and lists it among the report

@@ -23,7 +23,7 @@ namespace Welnotec.Designers.Forms.Containers
 	{
 		"Advanced Layout"
 	})]
-	public class GridLayout : SilverContainerBase, IBeforeRead, IReadComplete, IFormContainerEx, IFormContainer, IFormComponent, IBeforeWrite
+	public class GridLayout : SilverContainerBase, IBeforeRead, IReadComplete, IFormContainerEx, IFormContainer, IFormComponent, IBeforeWrite, IObjectEditorSource
 	{
 		[FormOnlyClientOption]
 		public List<GridLayoutChildInfo> Children { get; private set; }
@@ -154,7 +154,7 @@ namespace Welnotec.Designers.Forms.Containers
 			// The comparer pairs entries by Id and flags an entry modified when MinSize, MaxSize,
 			// RequestedSize or LayoutType changed; a null list on either side counts as empty, so
 			// any entry in the other list yields a difference.
-			foreach (var diff in (first ?? new SilverGridLayoutEntity[0]).GetDifferences(second ?? new SilverGridLayoutEntity[0], (a, b) => a.Id == b.Id, (a, b) => a.MinSize != b.MinSize || a.MaxSize != b.MaxSize || a.RequestedSize != b.RequestedSize || a.LayoutType != b.LayoutType))
+			foreach (var diff in ArrayUtilities.GetDifferences(first ?? new SilverGridLayoutEntity[0], second ?? new SilverGridLayoutEntity[0], (a, b) => a.Id == b.Id, (a, b) => a.MinSize != b.MinSize || a.MaxSize != b.MaxSize || a.RequestedSize != b.RequestedSize || a.LayoutType != b.LayoutType))
 			{
 				hasDifferences = true;
 
@@ -203,7 +203,7 @@ namespace Welnotec.Designers.Forms.Containers
 		// The handler is attached only for the duration of a read and detached in ReadComplete;
 		// ReadChildInfo raises ChildRead only while it is attached, so children are collected only
 		// during a read.
-		public override void BeforeRead()
+		public void BeforeRead()
 		{
 			Children.Clear();
 			ChildRead += OnChildRead;
@@ -426,7 +426,7 @@ namespace Welnotec.Designers.Forms.Containers
 		[ClientOption]
 		[PropertyClassification(0, "Columns", new[] { "Grid Setup" })]
 		[WritableValue]
-		[LayoutEntityEditor()]
+		[LayoutEntityEditor(false)]
 		public GridLayoutColumn[] Columns
 		{
 			get
@@ -740,7 +740,7 @@ namespace Welnotec.Designers.Forms.Containers
 			return layout;
 		}
 
-		public override EditorInformation[] GetEditors()
+		public EditorInformation[] GetEditors()
 		{
 			EditorInformation[] editors = new FormComponentEditorInformation[]
 			{

@@ -45,7 +45,7 @@ namespace Welnotec.Designers.Forms.Containers
             // An entry whose child could not be read is dropped rather than added with a null
             // child.
             if (info.Child == null) return;
-            (this as IFormContainerEx).AddChild(info.Child, new FormComponentInfo { Left = info.Left, Top = info.Top });
+            (this as IFormContainerEx).AddChild(info.Child as IFormComponent, new FormComponentInfo { Left = info.Left, Top = info.Top });
         }
         public override void ReadComplete()
         {
@@ -66,14 +66,14 @@ namespace Welnotec.Designers.Forms.Containers
 
         void IFormContainerEx.AddChild(IFormComponent child, FormComponentInfo componentInfo)
         {
-            // When the anchor is not Left, the given point is taken as the child's right and
+            // When the anchor is not TopLeft, the given point is taken as the child's right and
             // bottom edge and converted to a top-left position. For example, Left 300 with
             // RequestedWidth 100 is stored as 200. Stored Left and Top are always the top-left
             // corner.
             Children.Add(new SilverCanvasChildInfo(
                 child, 
-                componentInfo.AnchorPoint == CanvasAnchor.Left ? componentInfo.Left : componentInfo.Left - child.RequestedWidth, 
-                componentInfo.AnchorPoint == CanvasAnchor.Left ? componentInfo.Top : componentInfo.Top - child.RequestedHeight
+                componentInfo.AnchorPoint == CreationAnchorPoint.TopLeft ? componentInfo.Left : componentInfo.Left - child.RequestedWidth, 
+                componentInfo.AnchorPoint == CreationAnchorPoint.TopLeft ? componentInfo.Top : componentInfo.Top - child.RequestedHeight
                 ));
             child.Container = (IFormContainer)this;
         }

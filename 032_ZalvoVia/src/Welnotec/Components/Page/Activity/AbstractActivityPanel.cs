@@ -2,16 +2,12 @@ using Decisions.Models;
 using System.Linq;
 using NorbeTix.UI.Controls;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.Design.ConfigurationStorage.Messages;
-using TorveNor.Design.ConfigurationStorage.UserFilter;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor;
-using TorveNor.Design.Flow.Strategy.UserEvents;
 using TorveNor.Design.Properties;
 using TorveNor.Data.ORMapper;
-using NorbeTix.UI.Controls.Responsive;
 
 namespace Welnotec.Components.Page.Activity
 { 

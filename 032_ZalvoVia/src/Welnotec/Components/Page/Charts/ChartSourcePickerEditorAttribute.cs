@@ -41,7 +41,7 @@ namespace Welnotec.Components.Page.Charts
             {
                 Types = new TorveNor.ServiceLayer.Services.Folder.EntityTypeInfo[]{ new TorveNor.ServiceLayer.Services.Folder.EntityTypeInfo{ EntityTypeName = typeof(TorveNor.ServiceLayer.Services.ConfigurationStorage.ElementRegistration).FullName } },
                 FilterNames = filterNames,
-                Actions = PickerActions.New | PickerActions.Browse | PickerActions.Select
+                Actions = PickerActions.Create | PickerActions.Pick
             };
 
             // The mode is also passed to the editor, so sources it creates can carry the same

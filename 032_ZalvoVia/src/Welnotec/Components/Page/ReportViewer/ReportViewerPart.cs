@@ -2726,7 +2726,7 @@ namespace Welnotec.Components.Page.ReportViewer
         [WritableValue]
         [PropertyClassification(1000, "Selected Row Flow", "Behavior")]
         [PropertyHiddenByValue("IsGridViewEnabled", true, false)]
-        [ElementRegistrationPickerEditor(ElementType.PageElement, BehaviorTypeName = "TorveNor.Design.Report.ReportSelectedRowFlowBehavior" )]
+        [ElementRegistrationPickerEditor(ElementType.Flow, BehaviorTypeName = "TorveNor.Design.Report.ReportSelectedRowFlowBehavior" )]
         public string SelectedRowFlowHandler
         {
             get { return selectedRowHandlerFlow; }

@@ -6,11 +6,8 @@ using NorbeTix.UI.Utilities;
 using NorbeTix.UI.Forms;
 using TorveNor.Design.Properties.Attributes;
 using System;
-using TorveNor.Design.Flow.Strategy.UserEvents;
-using NorbeTix.UI.Controls.Responsive;
-using NorbeTix.UI.Forms.Responsive;
-using NorbeTix.UI.Controls.Responsive.Backgrounds;
 using TorveNor.ServiceLayer;
+using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 
 namespace Welnotec.Components.Page.Tiles
 {
@@ -34,7 +31,7 @@ namespace Welnotec.Components.Page.Tiles
         /// chosen before the part is valid.
         /// </summary>
         [WritableValue]
-        [ElementRegistrationPickerEditor(new ElementType[] {ElementType.FlowBehavior},
+        [ElementRegistrationPickerEditor(new ElementType[] {ElementType.Flow},
             BehaviorTypeName = "TorveNor.Design.Flow.CoreSteps.Metro.TilesReturnFlowBehavior")]
         [RequiredProperty("Please select the flow")]
         [PropertyClassification(0, "Flow", new string[] {"Common Properties"})]

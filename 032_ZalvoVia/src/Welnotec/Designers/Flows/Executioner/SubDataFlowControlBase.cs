@@ -159,7 +159,7 @@ namespace Welnotec.Designers.Flows.Executioner
         private string text = "Sub Dialog Button";
         [WritableValue]
         [PropertyClassification(1, "Text", new string[] { "Data" })]
-        [EmptyStringRule(BreakLevel.Medium)]
+        [EmptyStringRule(BreakLevel.Warning)]
         public virtual string Text
         {
             get
@@ -251,7 +251,7 @@ namespace Welnotec.Designers.Flows.Executioner
         /// Form data names come first, then passed-in input names, in that order.
         /// </summary>
         [ClientOption, PropertyHidden]
-        public string[] InputDataNames { get { return FlowInputs?.Where(fi => fi.InputType == FormCustomRuleInputType.Form).Select(fi => fi.FormDataName).Concat(FlowInputs?.Where(fi => fi.InputType == FormCustomRuleInputType.PassedInData).Select(fi => fi.FormInputName))?.ToArray(); } }
+        public string[] InputDataNames { get { return FlowInputs?.Where(fi => fi.InputType == FormCustomRuleInputType.Form).Select(fi => fi.FormDataName).Concat(FlowInputs?.Where(fi => fi.InputType == FormCustomRuleInputType.InputData).Select(fi => fi.FormInputName))?.ToArray(); } }
 
         [ClientOption, PropertyHidden]
         public string[] OutcomeDataNames { get { return FlowOutputs?.Select(s => s.OutputName)?.ToArray(); } }

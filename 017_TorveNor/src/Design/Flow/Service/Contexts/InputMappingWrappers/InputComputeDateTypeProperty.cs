@@ -37,7 +37,7 @@ namespace TorveNor.Design.Flow.Service.Contexts.InputMappingWrappers
 
         public override IDictionary<string, object> EditorData
         {
-            get { return attribute.GetEditorData(context: null, member: new MemberInformation((MemberInfo)typeof(string))); }
+            get { return attribute.GetEditorData(target: null, member: new MemberInformation((MemberInfo)typeof(string))); }
         }
 
         public override object Value

@@ -202,6 +202,25 @@ namespace TorveNor.Design.Flow.Service.Debugging.DebugData
 
         #endregion
 
+        /// <summary>
+        /// Drops a top debug node, its parameters and the tracking ids that point at it.
+        /// </summary>
+        public static void Remove(string debuggingId)
+        {
+            if (string.IsNullOrEmpty(debuggingId))
+                return;
+
+            AbstractDebugEntity removed;
+            entities.TryRemove(debuggingId, out removed);
+            DebugParameters parameters;
+            parametersById.TryRemove(debuggingId, out parameters);
+            foreach (var pair in trackingIds.Where(p => p.Value == debuggingId).ToArray())
+            {
+                string id;
+                trackingIds.TryRemove(pair.Key, out id);
+            }
+        }
+
         #region Lookup
 
         /// <summary>

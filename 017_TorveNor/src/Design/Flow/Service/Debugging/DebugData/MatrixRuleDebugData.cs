@@ -86,6 +86,17 @@ namespace TorveNor.Design.Flow.Service.Debugging.DebugData
                     "Done", 
                     new [] { new DataPair("Result", result)})};
         }
+        /// <summary>
+        /// Records the error of a failed run as an "Error" outcome carrying the message.
+        /// </summary>
+        public void AddException(string message)
+        {
+            this.OutputValues = new [] { 
+                new Tuple<string, DataPair[]>( 
+                    "Error", 
+                    new [] { new DataPair("Message", message)})};
+        }
+
         public void SetMatrixRule(MatrixRule rule)
         {
             this.rule = rule;

@@ -3,6 +3,7 @@ using System.Linq;
 using TorveNor.Design.Flow.Service.Debugging.Samples;
 using TorveNor.Design.Flow.Service.Edit;
 using TorveNor.Design.Flow.Service.Edit.Mapping;
+using TorveNor.Design.Flow.RuleExternalData;
 using TorveNor.Design.Flow.Service.TruthTable;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Actions;

@@ -109,7 +109,7 @@ namespace TorveNor.Design.Form.ComponentData.Composite.DesignDriven.LookAndFeelB
 
             set
             {
-                this.Value = this.GetValue(new FormDataDictionary(Extenders.ToDictionary(value)));
+                this.Value = this.GetValue(new FormDataDictionary(TorveNor.Utilities.Data.Extenders.ToDictionary(value)));
             }
         }
         #endregion

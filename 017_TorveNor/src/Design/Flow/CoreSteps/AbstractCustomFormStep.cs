@@ -1,0 +1,281 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using TorveNor.Design.ConfigurationStorage.Attributes;
+using TorveNor.Design.Flow.Mapping;
+using TorveNor.Design.Flow.Service.Execution;
+using TorveNor.Design.Properties;
+using TorveNor.ServiceLayer.Services.ContextData;
+using TorveNor.ServiceLayer.Services.Portal;
+
+namespace TorveNor.Design.Flow.CoreSteps
+{
+    /// <summary>
+    /// Base for steps that show a form kept outside the platform: the step sends the form's
+    /// handler URL and data, and the form completes the step by calling back the callback URL
+    /// with an outcome path.
+    /// </summary>
+    [Writable]
+    public abstract class AbstractCustomFormStep : BaseAssignmentStep, IValidationSource
+    {
+        /// <summary>
+        /// The input that holds the URL of the form.
+        /// </summary>
+        public const string HANDLER_URL_NAME = "Handler Url";
+
+        /// <summary>
+        /// The page of the server that completes the step from the form's post.
+        /// </summary>
+        public const string CALLBACK_HANDLER = "PostCustomFormDataToFlow";
+
+        [WritableValue]
+        private PlaceholderData[] dataDefinitions;
+
+        [WritableValue]
+        private ReturnUrlType returnUrlType = ReturnUrlType.Html;
+
+        [WritableValue]
+        private bool setCustomCallbackParamName;
+
+        [WritableValue]
+        private string callbackParamName = "CallbackUrl";
+
+        [WritableValue]
+        private bool urlEncodeCallbackURL;
+
+        [WritableValue]
+        private bool openInNewWindow;
+
+        [WritableValue]
+        private bool formBased;
+
+        [WritableValue]
+        private string serviceName;
+
+        [WritableValue]
+        private bool generateServiceForStep;
+
+        /// <summary>
+        /// The data the form is sent, besides the handler URL.
+        /// </summary>
+        [PropertyClassification(10, "Data", "Inputs")]
+        [LinkArrayEditor()]
+        public virtual PlaceholderData[] DataDefinitions
+        {
+            get { return dataDefinitions ?? new PlaceholderData[0]; }
+            set
+            {
+                dataDefinitions = value;
+                OnPropertyChanged(nameof(DataDefinitions));
+                OnPropertyChanged(nameof(InputData));
+            }
+        }
+
+        [PropertyClassification(20, "Return Url Type", "Inputs")]
+        public virtual ReturnUrlType ReturnUrlType
+        {
+            get { return returnUrlType; }
+            set
+            {
+                returnUrlType = value;
+                OnPropertyChanged(nameof(ReturnUrlType));
+            }
+        }
+
+        [PropertyClassification(30, "Set Custom Callback Parameter Name", "Inputs")]
+        public virtual bool SetCustomCallbackParamName
+        {
+            get { return setCustomCallbackParamName; }
+            set
+            {
+                setCustomCallbackParamName = value;
+                OnPropertyChanged(nameof(SetCustomCallbackParamName));
+            }
+        }
+
+        /// <summary>
+        /// The name under which the form gets the callback URL; "CallbackUrl" unless set.
+        /// </summary>
+        [PropertyClassification(31, "Callback Parameter Name", "Inputs")]
+        [BooleanPropertyHidden(nameof(SetCustomCallbackParamName), false)]
+        public virtual string CallbackParamName
+        {
+            get { return SetCustomCallbackParamName && !string.IsNullOrEmpty(callbackParamName) ? callbackParamName : "CallbackUrl"; }
+            set
+            {
+                callbackParamName = value;
+                OnPropertyChanged(nameof(CallbackParamName));
+            }
+        }
+
+        [PropertyClassification(32, "URL Encode Callback URL", "Inputs")]
+        public virtual bool URLEncodeCallbackURL
+        {
+            get { return urlEncodeCallbackURL; }
+            set
+            {
+                urlEncodeCallbackURL = value;
+                OnPropertyChanged(nameof(URLEncodeCallbackURL));
+            }
+        }
+
+        [PropertyClassification(40, "Open In New Window", "Inputs")]
+        public virtual bool OpenInNewWindow
+        {
+            get { return openInNewWindow; }
+            set
+            {
+                openInNewWindow = value;
+                OnPropertyChanged(nameof(OpenInNewWindow));
+            }
+        }
+
+        [PropertyClassification(5, "External System is Form Based", "Inputs")]
+        public virtual bool FormBased
+        {
+            get { return formBased; }
+            set
+            {
+                formBased = value;
+                OnPropertyChanged(nameof(FormBased));
+            }
+        }
+
+        [PropertyClassification(60, "Generate Service", "Inputs")]
+        public virtual bool GenerateServiceForStep
+        {
+            get { return generateServiceForStep; }
+            set
+            {
+                generateServiceForStep = value;
+                OnPropertyChanged(nameof(GenerateServiceForStep));
+            }
+        }
+
+        [PropertyClassification(61, "Service Name", "Inputs")]
+        [BooleanPropertyHidden(nameof(GenerateServiceForStep), false)]
+        public virtual string ServiceName
+        {
+            get { return serviceName; }
+            set
+            {
+                serviceName = value;
+                OnPropertyChanged(nameof(ServiceName));
+            }
+        }
+
+        /// <summary>
+        /// Whether the form's URL is an input of the step; a step that knows its URL fills it in
+        /// itself.
+        /// </summary>
+        protected virtual bool IncludeUrlInInputs
+        {
+            get { return true; }
+        }
+
+        /// <summary>
+        /// The assignment inputs, the handler URL (when it is an input) and the data definitions.
+        /// </summary>
+        public override DataDescription[] InputData
+        {
+            get
+            {
+                List<DataDescription> inputs = new List<DataDescription>(base.InputData ?? new DataDescription[0]);
+                if (IncludeUrlInInputs)
+                {
+                    inputs.Add(new DataDescription(new QuameVex(typeof(string)), HANDLER_URL_NAME));
+                }
+                foreach (PlaceholderData definition in DataDefinitions)
+                {
+                    if (inputs.All(i => i.Name != definition.DataName))
+                    {
+                        inputs.Add(definition.ToDataDescription());
+                    }
+                }
+                return inputs.ToArray();
+            }
+        }
+
+        /// <summary>
+        /// One outcome path per outcome of the step, with the outcome's parameters as its data.
+        /// </summary>
+        public override OutcomeScenarioData[] OutcomeScenarios
+        {
+            get
+            {
+                return Outcomes
+                    .Where(o => !string.IsNullOrEmpty(o.Name))
+                    .Select(o => new OutcomeScenarioData(o.Name, (o.Parameters ?? new FlowInputDataDescription[0]).Select(p => p.ToDataDescription()).ToArray()))
+                    .ToArray();
+            }
+        }
+
+        public abstract CustomFormInstruction CreateInstruction(StepStartData data);
+
+        protected override FlowExecutionStateInstruction CreateStepInstruction(StepStartData data)
+        {
+            return CreateInstruction(data);
+        }
+
+        /// <summary>
+        /// The URL the form calls to complete this step; the form adds the outcome path.
+        /// </summary>
+        protected string GetCallbackUrl(StepStartData data)
+        {
+            string url = PortalHelper.GetBaseUrl().TrimEnd('/') + "/" + CALLBACK_HANDLER
+                + "?flowTrackingId=" + Uri.EscapeDataString(data.FlowTrackingID ?? string.Empty)
+                + "&stepTrackingId=" + Uri.EscapeDataString(data.StepTrackingID ?? string.Empty);
+            return URLEncodeCallbackURL ? Uri.EscapeDataString(url) : url;
+        }
+
+        /// <summary>
+        /// The instruction that opens the form at the handler URL from the step data, sending it
+        /// the data definitions and the callback URL.
+        /// </summary>
+        protected CustomFormInstruction CreateDefaultCustomFormInstruction(StepStartData data)
+        {
+            List<DataPair> pairs = new List<DataPair>();
+            foreach (PlaceholderData definition in DataDefinitions)
+            {
+                pairs.Add(new DataPair(definition.DataName, data[definition.DataName]));
+            }
+            return CreateDefaultCustomFormInstruction(data, pairs.ToArray());
+        }
+
+        protected CustomFormInstruction CreateDefaultCustomFormInstruction(StepStartData data, DataPair[] formData)
+        {
+            List<DataPair> pairs = new List<DataPair>(formData ?? new DataPair[0]);
+            pairs.Add(new DataPair(CallbackParamName, GetCallbackUrl(data)));
+
+            CustomFormInstruction instruction = new CustomFormInstruction(data.FlowTrackingID, data.StepTrackingID, data[HANDLER_URL_NAME] as string, pairs.ToArray());
+            instruction.OpenUrlInNewWindow = OpenInNewWindow;
+            return instruction;
+        }
+
+        /// <summary>
+        /// A custom form needs at least one outcome, and a generated service needs a name.
+        /// </summary>
+        public virtual ValidationIssue[] GetValidationIssues()
+        {
+            List<ValidationIssue> issues = new List<ValidationIssue>();
+            if (Outcomes.Length == 0)
+            {
+                issues.Add(new ValidationIssue(this, "No outcomes defined.", "", BreakLevel.Warning, nameof(Outcomes)));
+            }
+            if (GenerateServiceForStep && string.IsNullOrEmpty(ServiceName))
+            {
+                issues.Add(new ValidationIssue(this, "No service name given.", "", BreakLevel.Fatal, nameof(ServiceName)));
+            }
+            return issues.ToArray();
+        }
+
+        public virtual DataDescriptionInformation GetDataDescriptionInfo(DataDescription data)
+        {
+            if (data.Name == HANDLER_URL_NAME)
+            {
+                return new DataDescriptionInformation(new[] { "Form" }, 0);
+            }
+            return null;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Welnotec.Components.Page
+{
+    /// <summary>
+    /// Where an image part takes its image from.
+    /// </summary>
+    public enum ImageSource
+    {
+    }
+}

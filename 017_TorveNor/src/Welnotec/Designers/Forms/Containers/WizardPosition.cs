@@ -1,0 +1,9 @@
+namespace Welnotec.Designers.Forms.Containers
+{
+    /// <summary>
+    /// Where a wizard panel shows its step navigation.
+    /// </summary>
+    public enum WizardPosition
+    {
+    }
+}
