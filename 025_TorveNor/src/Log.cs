@@ -230,6 +230,43 @@ namespace TorveNor
                 loggingLevel = value;
             }
         }
+        /// <summary>
+        /// The last RECENT_ENTRIES_KEPT entries written, oldest first, with the number each got;
+        /// kept in memory so the portal can show recent log entries.
+        /// </summary>
+        private const int RECENT_ENTRIES_KEPT = 1000;
+        private static readonly Queue<Tuple<long, LogData>> recentEntries = new Queue<Tuple<long, LogData>>();
+        private static long recentEntryNumber = 0;
+
+        private static void KeepRecent(LogData data)
+        {
+            lock (recentEntries)
+            {
+                recentEntries.Enqueue(new Tuple<long, LogData>(++recentEntryNumber, data));
+                if (recentEntries.Count > RECENT_ENTRIES_KEPT) recentEntries.Dequeue();
+            }
+        }
+
+        /// <summary>
+        /// The recent entries of this process, oldest first; the id of each is its number.
+        /// </summary>
+        public static TorveNor.ServiceLayer.Services.Logging.LogEntry[] GetLogs()
+        {
+            lock (recentEntries)
+            {
+                return recentEntries.Select(e => new TorveNor.ServiceLayer.Services.Logging.LogEntry()
+                {
+                    Id = e.Item1.ToString(CultureInfo.InvariantCulture),
+                    Category = e.Item2.Category,
+                    Severity = e.Item2.Level,
+                    TimeStamp = e.Item2.TimeStamp,
+                    Message = e.Item2.Message,
+                    Exception = e.Item2.Exception?.ToString(),
+                    MachineName = Environment.MachineName
+                }).ToArray();
+            }
+        }
+
         private static List<ILogWriter> writers = new List<ILogWriter>();
         public static void AddLogWriter(ILogWriter writer)
         {
@@ -283,6 +320,7 @@ namespace TorveNor
         /// </summary>
         private void Write(LogData data)
         {
+            KeepRecent(data);
             foreach (ILogWriter writer in writers)
             {
                 try

@@ -91,6 +91,14 @@ namespace Aspose.Pdf
 				Save(output, format);
 		}
 
+		/// <summary>
+		/// Writes the document as HTML to the file; see HtmlWriter.
+		/// </summary>
+		public void Save(string fileName, HtmlSaveOptions options)
+		{
+			HtmlWriter.Write(ReadableBytes(), fileName, options ?? new HtmlSaveOptions());
+		}
+
 		public void Save(Stream output)
 		{
 			Save(output, SaveFormat.Pdf);
@@ -104,6 +112,11 @@ namespace Aspose.Pdf
 			if (format == SaveFormat.DocX)
 			{
 				WordWriter.Write(ReadableBytes(), output);
+				return;
+			}
+			if (format == SaveFormat.Excel)
+			{
+				ExcelWriter.Write(ReadableBytes(), output);
 				return;
 			}
 			byte[] bytes = Bytes();

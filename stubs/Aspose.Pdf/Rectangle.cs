@@ -15,5 +15,15 @@ namespace Aspose.Pdf
 		public double LLY { get; private set; }
 		public double URX { get; private set; }
 		public double URY { get; private set; }
+
+		public double Width
+		{
+			get { return URX - LLX; }
+		}
+
+		public double Height
+		{
+			get { return URY - LLY; }
+		}
 	}
 }

@@ -4,6 +4,7 @@ namespace Aspose.Pdf
 	public enum SaveFormat
 	{
 		Pdf,
-		DocX
+		DocX,
+		Excel
 	}
 }

@@ -85,7 +85,7 @@ namespace RalroRel
 			services.AddHttpContextAccessor();
 			services.AddSingleton<ContextHolder>(); // Needed by the TorsanixPage_Pathway
 			services.AddScoped<FormHelper>();
-			services.AddScoped<PageInfo>();
+			services.AddScoped<TorveNor.ServiceLayer.Services.DBQuery.PageInfo>();
 			services.AddScoped<UserSpecificCache>(); // Needed by the UserService
 			services.AddSingleton<TorveNor.ServiceLayer.Services.ServerManagement.ServerConfiguration>();
 			services.AddScoped<PageController>(); // Needed by the Page_Controller
@@ -374,6 +374,7 @@ namespace RalroRel
 			services.AddSingleton<TorveNor.ServiceLayer.Services.ObjectLockService.ObjectLockService>();                        // Needed by the ObjectLockingController
 			services.AddSingleton<TorveNor.ServiceLayer.Services.Support.SupportService>();                        // Needed by the DesignerModel
 			services.AddSingleton<TorveNor.Design.Text.TextMergeService>();                        // Needed by the TextMergeController
+			services.AddSingleton<TorveNor.Utilities.Profiler.Control.ProfileSessionService>();                  // Needed by the ProfileController
 			services.AddSingleton<TorveNor.ServiceLayer.Services.Translation.TranslationService>();                        // Needed by the translate tag
 			services.AddSingleton<TorveNor.ServiceLayer.Services.Comment.CommentService>();                        // Needed by the HTML Page
 			services.AddSingleton<TorveNor.Design.Page.Personalization.PersonalizationService>();                        // Needed by the Page

@@ -44,6 +44,12 @@ namespace TorveNor.ServiceLayer
         [DataMember]
         public string DatabaseConnectString { get; set; }
 
+        /// <summary>
+        /// The port of the instance's socket server for client events, handed to the portal.
+        /// </summary>
+        [DataMember]
+        public int SocketsPort { get; set; }
+
         string codeBucketsDirectory;
 
         [DataMember]

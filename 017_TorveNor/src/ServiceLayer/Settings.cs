@@ -43,6 +43,7 @@ namespace TorveNor.ServiceLayer
         public bool EnableSingleSignOn { get; set; }
         public bool HideSystemValidationWarning { get; set; }
         public bool UseLuceneFullTextSearch { get; set; }
+        public bool UserIdCaseSensitive { get; set; }
         public bool NoLockReads { get; set; }
 
         /// <summary>

@@ -598,6 +598,11 @@ namespace TorveNor.Utilities
             return values.All(value => source.Contains(value));
         }
 
+        public static bool ContainsAny<T>(this T[] source, params T[] values)
+        {
+            return source != null && values.Any(value => source.Contains(value));
+        }
+
         public static bool ContainsAny(this string str, params string[] values)
         {
             // A null values array throws here only when str is non-empty; a null entry in values

@@ -240,5 +240,18 @@ namespace TorveNor.Utilities
                 .Also(list => list.Remove(item))
                 .ToArray();
         }
+    
+
+        /// <summary>
+        /// The type itself, then its base types up to object, then the interfaces it implements:
+        /// every type a value of this type can be taken for.
+        /// </summary>
+        public static IEnumerable<Type> DigChildren(Type type)
+        {
+            for (Type current = type; current != null; current = current.BaseType)
+                yield return current;
+            foreach (Type implemented in type.GetInterfaces())
+                yield return implemented;
+        }
     }
 }

@@ -47,13 +47,13 @@ namespace NorbeTix.UI.Logging
 			initialized = false;
 
 			// Create debug log writer
-			Log.AddWriter(new OutputDebugLogWriter());
+			Log.AddLogWriter(new OutputDebugLogWriter());
 
 			// Create silver light logs writer
-			Log.AddWriter( new SilverLogWriter());
+			Log.AddLogWriter( new SilverLogWriter());
 
 			// Create session logs
-			Log.AddWriter(sessionLogs);
+			Log.AddLogWriter(sessionLogs);
 			
 			// Create a persistent log writer to the Isolated Storage
 			if (IsolatedStorageFile.IsEnabled)
@@ -71,7 +71,7 @@ namespace NorbeTix.UI.Logging
 						25600,
 						2,
 						3);
-					Log.AddWriter(fileLogWriter);
+					Log.AddLogWriter(fileLogWriter);
 				}
 				catch (IsolatedStorageException)
 				{

@@ -14,17 +14,13 @@ namespace Aspose.Pdf.Devices
 		public Resolution Resolution { get; private set; }
 
 		/// <summary>
-		/// The document is rendered as it stands, with the changes made so far; pages count from 1.
+		/// The document is rendered as it was read (or as saved, when it was made here); pages count
+		/// from 1.
 		/// </summary>
 		public override void Process(Page page, Stream output)
 		{
-			byte[] pdf;
-			using (MemoryStream current = new MemoryStream())
-			{
-				page.Document.Save(current);
-				pdf = current.ToArray();
-			}
-			Conversion.SavePng(output, pdf, page.Number - 1, null, new RenderOptions(Dpi: Resolution.X));
+			int index = page.Number - 1;
+			Conversion.SavePng(output, page.Document.ReadableBytes(), index, null, new RenderOptions(Dpi: Resolution.X));
 		}
 	}
 }

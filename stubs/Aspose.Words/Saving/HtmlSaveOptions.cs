@@ -32,5 +32,11 @@ namespace Aspose.Words.Saving
 		public string ImagesFolder { get; set; }
 
 		public string ImagesFolderAlias { get; set; }
+
+		// Pictures are written inside the HTML file as data URIs instead of as files beside it.
+		internal virtual bool EmbedImages
+		{
+			get { return false; }
+		}
 	}
 }

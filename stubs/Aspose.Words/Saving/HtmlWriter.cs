@@ -132,6 +132,7 @@ namespace Aspose.Words.Saving
 		}
 
 		// The picture is written to the images folder under the document's name and linked by the folder's alias.
+		// When the options embed images, it is written into the HTML as a data URI instead.
 		private void Picture(W.Drawing drawing, StringBuilder html)
 		{
 			OpenXmlElement blip = drawing.Descendants().FirstOrDefault(entry => entry.LocalName == "blip");
@@ -139,6 +140,18 @@ namespace Aspose.Words.Saving
 			if (string.IsNullOrEmpty(id) || !(main.GetPartById(id) is ImagePart image))
 				return;
 			string extension = Path.GetExtension(image.Uri.OriginalString);
+			DocumentFormat.OpenXml.Drawing.Wordprocessing.Extent extent = drawing.Descendants<DocumentFormat.OpenXml.Drawing.Wordprocessing.Extent>().FirstOrDefault();
+			string size = extent?.Cx != null && extent.Cy != null ? " width=\"" + (extent.Cx.Value / 9525) + "\" height=\"" + (extent.Cy.Value / 9525) + "\"" : "";
+			if (options.EmbedImages)
+			{
+				using (Stream input = image.GetStream())
+				using (MemoryStream bytes = new MemoryStream())
+				{
+					input.CopyTo(bytes);
+					html.Append("<img src=\"data:").Append(image.ContentType).Append(";base64,").Append(System.Convert.ToBase64String(bytes.ToArray())).Append('"').Append(size).Append(" alt=\"\" />");
+				}
+				return;
+			}
 			string name = baseName + "." + (++imageCount).ToString("000") + extension;
 			string folder = string.IsNullOrEmpty(options.ImagesFolder) ? outputFolder : options.ImagesFolder;
 			Directory.CreateDirectory(folder);
@@ -147,8 +160,6 @@ namespace Aspose.Words.Saving
 				input.CopyTo(output);
 			string alias = options.ImagesFolderAlias ?? (string.IsNullOrEmpty(options.ImagesFolder) ? "" : Path.GetFileName(options.ImagesFolder));
 			string source = string.IsNullOrEmpty(alias) || alias == "." ? name : alias.TrimEnd('/', '\\') + "/" + name;
-			DocumentFormat.OpenXml.Drawing.Wordprocessing.Extent extent = drawing.Descendants<DocumentFormat.OpenXml.Drawing.Wordprocessing.Extent>().FirstOrDefault();
-			string size = extent?.Cx != null && extent.Cy != null ? " width=\"" + (extent.Cx.Value / 9525) + "\" height=\"" + (extent.Cy.Value / 9525) + "\"" : "";
 			html.Append("<img src=\"").Append(Attribute(source)).Append('"').Append(size).Append(" alt=\"\" />");
 		}
 

@@ -134,7 +134,7 @@ namespace JalroTia.Middlewares
                             GuestUserContext userContext = new GuestUserContext();
                             string folderId = (string)context.Request.Query["folderid"];
                             var effectivePermissions = folderService.GetAccountEffectivePermission(userContext, folderId, GUEST_ACCOUNT_ID);
-                            if ((effectivePermissions & FolderPermission.View) == FolderPermission.View)
+                            if ((effectivePermissions & FolderPermission.CanView) == FolderPermission.CanView)
                             {
                                 suc = accountUtilities.CheckAndGetAuthenticationKey(userContext);
                             }

@@ -1,3 +1,4 @@
+using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Utilities;
 using Microsoft.AspNetCore.Http;
@@ -37,13 +38,9 @@ namespace RalroRel.ViewComponents
         public async Task<IViewComponentResult> InvokeAsync(string folderId, string defaultPageName, bool isSLPage = false, string navigationBehavior = "Default", bool isDrillView = false, bool isFromDialog = false)
 	    {
 		    AbstractUserContext userContext = contextHolder.GetCurrentUserContext();
-		    // The read check uses the folders readable by the user across all folders. Without
-		    // read access, the page list is empty.
-		    bool userHasRead =
-			    System.Linq.Enumerable.Any<TorveNor.ServiceLayer.Services.Folder.FolderSecurityMember>(
-				    this.contextHolder.GetCurrentUserContext().GetUserSecurityReadableFolders(FolderService.Instance.GetAllFolders()),
-				    (Func<TorveNor.ServiceLayer.Services.Folder.FolderSecurityMember, bool>) ((m => m.FolderID.ToString() == folderId)));
-		    TorveNor.ServiceLayer.Services.Folder.ViewPageData[] pageDataArray = userHasRead ? this.folderService.GetPagesFromFolder(this.contextHolder.GetCurrentUserContext(), folderId, true, false) : new TorveNor.ServiceLayer.Services.Folder.ViewPageData[0];
+		    // Without read (CanUse) access to the folder, the page list is empty.
+		    bool userHasRead = this.folderService.VerifyIHavePermissionToFolder(this.contextHolder.GetCurrentUserContext(), folderId, FolderPermission.CanUse);
+		    TorveNor.ServiceLayer.Services.Folder.ViewPageData[] pageDataArray = userHasRead ? this.folderService.GetFolderViewData(this.contextHolder.GetCurrentUserContext(), folderId, new EntityActionType[0]).Pages : new TorveNor.ServiceLayer.Services.Folder.ViewPageData[0];
 
 		    string pageName = await this.pageController.GetPage(folderId, defaultPageName, isSLPage, navigationBehavior);
 

@@ -3,6 +3,11 @@ using RalroRel.Helpers;
 using RalroRel.Models;
 using RalroRel.Overrides;
 using RalroRel.Utilities;
+using RalroRel.Areas.HtmlPage.Controllers;
+using ZalvoVia.Mvc.Host.Areas.HtmlPage.Models;
+using TorveNor.Design.ConfigurationStorage;
+using TorveNor.ServiceLayer.Actions;
+using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Utilities;
@@ -59,6 +64,32 @@ namespace RalroRel.ViewComponents
             pageService.SetPageParameters(userContext, model.PageContextId, parameters.ToArray());
 
             return View(Helpers.Helpers.GetView(deviceUtilities, @"~/Areas/HtmlPage/Views/Page/HtmlPageView.cshtml"), model);
+        }
+
+        /// <summary>
+        /// The model of the folder's page with the given (decoded) name; for a portal page its surface is loaded
+        /// and filled like any shown page. Null when the folder has no page of that name.
+        /// </summary>
+        public Task<object> GetModelFromPageAndFolderId(string folderId, string pageName)
+        {
+            AbstractUserContext userContext = contextHolder.GetCurrentUserContext();
+            FolderViewData folderViewData = FolderService.Instance.GetFolderViewData(userContext, folderId, new EntityActionType[0]);
+            ViewPageData page = (folderViewData?.Pages ?? new ViewPageData[0]).FirstOrDefault(p => Helpers.Helpers.GetDecodedPageName(Helpers.Helpers.DecodeStyleAndScriptTag(p.ViewPageName)) == pageName);
+            if (page == null)
+            {
+                return Task.FromResult<object>(null);
+            }
+
+            PageModel model = new PageModel { FolderId = folderId, PageName = pageName, Page = page };
+            SilverlightPortalPage portalPage = page as SilverlightPortalPage;
+            if (portalPage != null)
+            {
+                SilverlightPageViewModel pageViewModel = new SilverlightPageViewModel();
+                ObjectGraphSerializer.Deserialize<SilverlightPageViewModel>(ConfigurationStorageService.Instance.GetAnyConfigurationData(userContext, portalPage.ConfigurationStorageID), pageViewModel);
+                model.PageViewModel = PageController.FillSilverlightPageViewModel(pageViewModel, folderViewData, portalPage.ConfigurationStorageID, false, pageName, "Default");
+            }
+
+            return Task.FromResult<object>(model);
         }
 
         private void CheckMissingViews(SilverlightPageViewModel model)

@@ -68,12 +68,11 @@ namespace TorveNor.Data.Messaging
             return new DataDescription[]
             {
                 new DataDescription(new QuameVex(typeof(string)), "Message Text"),
-                new DataDescription(new QuameVex(typeof(bool)), INPUT_ALWAYS_OVERRIDE_BOOL, isList: false, isNullable: false, isDictionary: false),
+                new DataDescription(new QuameVex(typeof(bool)), INPUT_ALWAYS_OVERRIDE_BOOL, isList: false, canBeNull: false),
                 new DataDescription(new QuameVex(typeof(string)), 
                                     "Override Message Id", 
                                     isList: false, 
-                                    isNullable:false,
-                                    isDictionary: false)
+                                    canBeNull: false)
             };
         }
 

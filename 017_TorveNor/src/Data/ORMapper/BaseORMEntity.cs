@@ -20,6 +20,26 @@ namespace TorveNor.Data.ORMapper
     [Writable]
     public abstract class BaseORMEntity : IORMEntity
     {
+        protected BaseORMEntity()
+        {
+            ProfileObjectCreated();
+        }
+
+        /// <summary>
+        /// Reports the new entity to the innermost running profile entry while a profile session
+        /// captures memory details. Entities the profiler stores itself override it to do nothing.
+        /// </summary>
+        protected virtual void ProfileObjectCreated()
+        {
+            if (!TorveNor.Utilities.Profiler.ProfilerService.IsProfilingOn())
+                return;
+            var session = TorveNor.Utilities.Profiler.ProfilerService.GetLoadedSession();
+            if (session != null && session.CaptureMemoryDetails)
+            {
+                TorveNor.Utilities.Profiler.ProfilerService.GetBottomProfileObject()?.ObjectCreated(GetType().FullName);
+            }
+        }
+
         /// <summary>
         /// The ORM skips this member when it copies a refetched entity onto the cached one.
         /// </summary>

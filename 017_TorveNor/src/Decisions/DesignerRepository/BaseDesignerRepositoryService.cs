@@ -913,7 +913,7 @@ namespace Decisions.DesignerRepository
                 throw new LoggedException("GetMergeInfo - Source branch name " + sourceBranchName + " not found ");
             }
 
-            Folder sourceBranchFolder = sourceBranch.GetEntity();
+            Folder sourceBranchFolder = sourceBranch.GetEntity<Folder>();
             if (sourceBranchFolder == null)
             {
                 throw new LoggedException("GetMergeInfo - Source branch folder not found ");
@@ -930,7 +930,7 @@ namespace Decisions.DesignerRepository
             {
                 throw new LoggedException("GetMergeInfo - Destination branch name " + destinationBranchName + " not found ");
             }
-            Folder destinationBranchFolder = destinationBranch.GetEntity();
+            Folder destinationBranchFolder = destinationBranch.GetEntity<Folder>();
             if (destinationBranchFolder == null)
             {
                 throw new LoggedException("GetMergeInfo - Destination branch folder not found ");
@@ -1332,7 +1332,7 @@ namespace Decisions.DesignerRepository
                 throw new BusinessRuleException(string.Format("Revision ID {0} does not exist in branch {1} of project {2}",
                     revisionId, branchName, moduleName));
             }
-            IEnumerable<RepositoryCheckin> afterRevision = branch.GetEntity()
+            IEnumerable<RepositoryCheckin> afterRevision = branch.GetEntity<Folder>()
                 .GetFolderObjects<RepositoryCheckin>().Where(ch => ch.State == "Completed" && RevisionComparer.XLessY(revisionId, ch.RevisionId));
 
             RepositoryCheckin[] checkins = afterRevision as RepositoryCheckin[] ?? afterRevision.ToArray();
@@ -1415,7 +1415,7 @@ namespace Decisions.DesignerRepository
                         Path = resource.ResourceFolderPath
                     });
                 }
-                else if (resource.GetEntity().GetEntitiesOfType<RepositoryResourceDelete>().Any(d => d.RevisionId == revisionId))
+                else if (resource.GetEntity<Folder>().GetEntitiesOfType<RepositoryResourceDelete>().Any(d => d.RevisionId == revisionId))
                 {
                     info.Add(new ResourceCheckinInfo()
                     {
@@ -1833,7 +1833,7 @@ namespace Decisions.DesignerRepository
         {
             Stack<List<Folder>> s = new Stack<List<Folder>>();
 
-            Folder branchFolder = branch.GetEntity();
+            Folder branchFolder = branch.GetEntity<Folder>();
             var parentFolders = FolderParentXref.GetAllChildrenOrderbyNestingLevel((branchFolder).FolderID).Where(s1 => s1.GetFolderBehavior() is RepositoryFolderFacadeBehavior).ToArray();
             if (parentFolders.IsEmpty()) return;
             foreach (var k in parentFolders.GroupBy(sub => sub.NestingLevel).ToDictionary(sub => sub.Key, sub => sub.ToList()).OrderBy(k => k.Key))
@@ -1871,7 +1871,7 @@ namespace Decisions.DesignerRepository
         {
             string oldFullPath = null;
             string newFullName = null;
-            Folder resourceFolder = resource.GetEntity();
+            Folder resourceFolder = resource.GetEntity<Folder>();
             if (resource.TypeName == typeof(Folder).FullName)
             {
                 oldFullPath = string.IsNullOrEmpty(resource.ResourceFolderPath) ? resourceFolder.EntityName : string.Format("{0}/{1}", resource.ResourceFolderPath, resourceFolder.EntityName);

@@ -10,7 +10,7 @@ namespace Decisions.DesignerRepository
     [DataContract]
     public class ProjectDependency
     {
-        [PropertyClassification(new[] { "Project" }, "Project Name")]
+        [PropertyClassification(new[] { "Project" }, "Project Name", 0)]
         [WritableValue(), DataMember()]
         [SelectStringEditor("AllProjects", true, SelectStringEditorType.DropdownList, true)]
         public string ProjectName { get; set; }

@@ -14,7 +14,6 @@ using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
-using Permission = Decisions.DesignerRepository.Actions.Permission;
 
 namespace Decisions.DesignerRepository
 {

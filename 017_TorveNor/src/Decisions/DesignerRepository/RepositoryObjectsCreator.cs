@@ -12,7 +12,6 @@ using TorveNor.ServiceLayer.Services.Tagging;
 using System.Linq.Expressions;
 using TorveNor.ServiceLayer.Services.Image;
 using TorveNor.ServiceLayer.Utilities;
-using ApplicationState = TorveNor.ServiceLayer.Services.Folder.ApplicationState;    
 
 namespace Decisions.DesignerRepository
 {

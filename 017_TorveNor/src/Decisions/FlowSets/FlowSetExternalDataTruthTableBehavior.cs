@@ -1,7 +1,7 @@
 using TorveNor;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.Design.Flow.RuleEngine;
+using static TorveNor.Design.Flow.RuleEngine;
 using TorveNor.Design.Flow.RuleExternalData;
 using TorveNor.Design.Flow.Service.Debugging;
 using TorveNor.Design.Properties;

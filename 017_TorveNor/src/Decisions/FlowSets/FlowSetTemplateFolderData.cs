@@ -44,8 +44,8 @@ namespace Decisions.FlowSets
     [CategoryClassification(3, "Outcome Options")]
     [CategoryClassification(4, "Data Storage")]
     [CategoryClassification(5, "API")]
-    [CategoryInDialog(new[] { "Setup", "Advanced" }, false, Collapsed = true)]
-    [CategoryInDialog(new[] { "API" }, false, Collapsed = true)]
+    [CategoryInDialog(new[] { "Setup", "Advanced" }, Collapsed = true, InDialog = false)]
+    [CategoryInDialog(new[] { "API" }, Collapsed = true, InDialog = false)]
     public class FlowSetTemplateFolderData : AbstractEntityExtensionData, INotifyPropertyChanged, IBeforeWrite, IReadComplete, IInputDataProvider, ISampleSetConsumer, IInputDataDesigner, IEntityPathProvider
     {
         // Used only for existence checks on folders and registrations by id.

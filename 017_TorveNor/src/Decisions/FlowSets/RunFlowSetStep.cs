@@ -788,7 +788,7 @@ namespace Decisions.FlowSets
                 return new BaseActionType[]
                 {
                     new NavigateToFolderAction("Open Rule Set", null, null, this.templateId)
-                        {NavigationType = NavigateType.NewWindow}
+                        {NavigationType = TorveNor.ServiceLayer.Actions.Common.NavigateType.NewWindow}
                 };
             }
 
@@ -815,7 +815,7 @@ namespace Decisions.FlowSets
         /// </summary>
         private void CreateRuleSet(IContextProvider sender, ContextProviderEditCompleteEventArgs args)
         {
-            if (args.Result == DialogResult.OK)
+            if (args.Result == EditCompleteType.Saved)
             {
                 ReflectionContextProvider provider = sender as ReflectionContextProvider;
                 if (provider.Target is CreateRuleSetObject newRuleSetObject)

@@ -6,6 +6,7 @@ using TorveNor.Design.Properties.Attributes;
 using TorveNor.Data;
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer.Services.Twitter;
+using TorveNor.OAuth;
 using Newtonsoft.Json;
 using System;
 

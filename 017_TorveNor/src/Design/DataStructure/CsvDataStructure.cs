@@ -9,17 +9,14 @@ using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Actions.Common;
-using TorveNor.ServiceLayer.Actions.Folder;
 using TorveNor.ServiceLayer.Utilities;
 using System.Linq;
-using Decisions.SerializationFix;
 using TorveNor.Design.Flow.Mapping;
 using System.Xml.Serialization;
 using TorveNor.Design.Flow.CoreSteps.StandardSteps;
 using System.Data.Common;
 using System.Text;
 using TorveNor.Design.Flow.CoreSteps.CSV;
-using TorveNor.Design.Flow.Runtime;
 
 namespace TorveNor.Design.DataStructure
 {

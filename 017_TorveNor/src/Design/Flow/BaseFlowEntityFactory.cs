@@ -12,7 +12,6 @@ using TorveNor.Design.Properties;
 #if Internal
 using Product_Internal;
 #else
-using Product_Public;
 #endif
 
 namespace TorveNor.Design.Flow

@@ -53,6 +53,25 @@ namespace TorveNor.Design.Flow
             this.FlowSettingsChanged();
         }
 
+        public void HookEditingEvents()
+        {
+            this.PropertyChanged -= OnEditingPropertyChanged;
+            this.PropertyChanged += OnEditingPropertyChanged;
+        }
+
+        public void UnHookEditingEvents()
+        {
+            this.PropertyChanged -= OnEditingPropertyChanged;
+        }
+
+        // While the flow is edited, a change on one of its end steps changes the flow's own
+        // outcomes, so the designer gets the flow's display data again.
+        private void OnEditingPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        {
+            if (sender is FlowStep step && step.WrappedStep is StepImplementations.EndStep)
+                this.FlowSettingsChanged(false);
+        }
+
         #region QuickAdd
         internal QuickAddTree QuickAddTree
         {

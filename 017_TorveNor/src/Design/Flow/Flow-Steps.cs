@@ -591,6 +591,49 @@ namespace TorveNor.Design.Flow
             }
             return outcomes.ToArray();
         }
+
+        /// <summary>
+        /// Follows the links from the given step (from the start steps when none is given) and
+        /// returns each reached step that has outcomes with no outbound connection, together with
+        /// those outcome names.
+        /// </summary>
+        public Tuple<FlowStep, string[]>[] FindLeafSteps(FlowStep fromStep = null)
+        {
+            List<Tuple<FlowStep, string[]>> leaves = new List<Tuple<FlowStep, string[]>>();
+            HashSet<FlowStep> visited = new HashSet<FlowStep>();
+            Queue<FlowStep> work = new Queue<FlowStep>(fromStep != null ? new[] { fromStep } : this.GetStepsOfType(typeof(StartStep)));
+            while (work.Count > 0)
+            {
+                FlowStep step = work.Dequeue();
+                if (step == null || !visited.Add(step))
+                {
+                    continue;
+                }
+
+                string[] unhandled = this.GetUnhandledOutcomesFromStep(step);
+                if (unhandled.Length > 0)
+                {
+                    leaves.Add(Tuple.Create(step, unhandled));
+                }
+
+                foreach (StepConnection conn in this.GetOutboundConnectionsFromStep(step))
+                {
+                    work.Enqueue(conn.ToStep);
+                }
+            }
+            return leaves.ToArray();
+        }
+
+        /// <summary>
+        /// Returns the steps of the flow except the ones whose wrapped step is of one of the given
+        /// types.
+        /// </summary>
+        public FlowStep[] GetSteps(params Type[] excludedStepTypes)
+        {
+            return this.Steps
+                .Where(s => s != null && (s.WrappedStep == null || !excludedStepTypes.Any(t => t.IsAssignableFrom(s.WrappedStep.GetType()))))
+                .ToArray();
+        }
   		#endregion
 
 		/// <summary>

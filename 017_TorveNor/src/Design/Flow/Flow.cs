@@ -320,6 +320,18 @@ namespace TorveNor.Design.Flow
         }
 
         /// <summary>
+        /// The registration the flow was loaded from; fetched by the flow's id when it is not set.
+        /// </summary>
+        public ElementRegistration GetElementRegistration()
+        {
+            if (Source == null && !string.IsNullOrEmpty(Id))
+            {
+                Source = ConfigurationStorageService.GetInternal(new SystemUserContext(), Id, false);
+            }
+            return Source;
+        }
+
+        /// <summary>
         /// Clears the result caches of the flow steps.
         /// </summary>
         public void ClearStepCache()

@@ -38,7 +38,7 @@ namespace TorveNor.Design.Flow
         internal long time;
 
         /// <summary>
-        /// Deliberately empty: no defaults are set when the entity is created.
+        /// Deliberately empty: the profiler's own run records are not reported as created objects.
         /// </summary>
         protected override void ProfileObjectCreated()
         {

@@ -25,18 +25,29 @@ namespace TorveNor.Design.Flow
             // Formatting is allowed unless the other constructor says otherwise.
             this.AllowFormatting = true;
         }
-        public FlowTextMergeEditorAttribute(bool allowFormatting) : this()
+        public FlowTextMergeEditorAttribute(bool allowFormatting = true, bool isMultiLine = false) : this()
         {
             this.AllowFormatting = allowFormatting;
+            this.IsMultiLine = isMultiLine;
         }
 
         /// <summary>
-        /// Ignores target and member. The result always holds the single key "allowFormatting".
+        /// Whether the editor takes text of several lines.
+        /// </summary>
+        public bool IsMultiLine
+        {
+            get;
+            private set;
+        }
+
+        /// <summary>
+        /// Ignores target and member. The result holds the keys "allowFormatting" and "isMultiLine".
         /// </summary>
         public override Dictionary<string, object> GetEditorData(object target, MemberInformation member)
         {
             Dictionary<string, object> dictionary = new Dictionary<string, object>();
             dictionary["allowFormatting"] = this.AllowFormatting;
+            dictionary["isMultiLine"] = this.IsMultiLine;
             return dictionary;
         }
     }

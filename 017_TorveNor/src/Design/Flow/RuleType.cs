@@ -26,5 +26,10 @@ namespace TorveNor.Design.Flow
         MultipleDataRule,
         [Description("Data Return Rule (Multiple)")]
         MultipleDataRuleValueOutput,
+        /// <summary>
+        /// Decides which branch to take; a condition without a value reads as "[true]".
+        /// </summary>
+        [Description("Branch Rule")]
+        BranchRule,
     }
 }

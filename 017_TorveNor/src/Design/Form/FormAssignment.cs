@@ -11,7 +11,6 @@ using System.Diagnostics.Contracts;
 using TorveNor.Design.Flow;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.Design.ConfigurationStorage.Providers;
 using TorveNor.Design.Flow.Service.Execution;
 using TorveNor.Data.DataTypes;
 using static TorveNor.Design.ConfigurationStorage.DataGraph;
@@ -96,7 +95,7 @@ namespace TorveNor.Design.Form
             if (formStep == null)
                 return new BaseActionType[0];
 
-            if (formStep.EmailHandling != EmailHandling.DoNotConfigure)
+            if (formStep.EmailHandling != BaseAssignmentStep.EmailHandlingEnum.None)
             {
                 actions.Add(new ConfirmAction("Resend Emails", "Manage Assignment", "Resend Assignment Email", "Do you want to resend the emails?", () =>
                 {
@@ -168,7 +167,7 @@ namespace TorveNor.Design.Form
                 if (step != null)
                 {
                     var flow = FlowEngine.LoadFlowByID(instruction.FlowId);
-                    var useSidePanel = FormHostType.SidePanel == FormHost.FormHostHelper.GetForFlow(flow);
+                    var useSidePanel = FormHost.FormHostType.SidePanel == FormHost.FormHostHelper.GetForFlow(flow);
 
                     actions.Add(new RunFlowWithFormAction(this.assignmentActionName ?? $"Review: {this.formName ?? ""}", null, null, instruction)
                     {
@@ -201,7 +200,7 @@ namespace TorveNor.Design.Form
                                     CancelActionName = null
                                 });
                             }
-                            else if (extraResponse.FilePolicy != FilePolicy.NoFile)
+                            else if (extraResponse.FilePolicy != ExtraFileAcceptance.NotAllow)
                             {
                                 actions.Add(new GetTitleDescriptionAndFileAction(String.IsNullOrEmpty(extraResponse.ActionName) ? extraResponse.OutcomeName : extraResponse.ActionName,
                                    "",
@@ -235,7 +234,7 @@ namespace TorveNor.Design.Form
                 {
                     var access = FolderService.GetAccountEffectivePermissionInternal(new SystemUserContext(), OpenFolderId, UserContextHolder.GetRootUserContext().GetAccount().AccountID);
 
-                    if ((access & FolderPermission.Read) == FolderPermission.Read)
+                    if ((access & FolderPermission.CanView) == FolderPermission.CanView)
                     {
                         actions.Add(new NavigateToFolderAction("View", null, null, this.OpenFolderId) { DisplayType = ActionDisplayType.Primary });
                     }

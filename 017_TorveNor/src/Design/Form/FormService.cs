@@ -1873,7 +1873,7 @@ namespace TorveNor.Design.Form
 				
 		public StandAloneFormInstruction ExecuteForm(AbstractUserContext userContext, FormExecutionData executionData)
 		{
-			StandAloneFormInstruction instruction = new StandAloneFormInstruction(executionData);
+			StandAloneFormInstruction instruction = new StandAloneFormInstruction() { ExecutionData = executionData };
 			BaseFormStep.InitalizeFormSessionInfo(instruction);
 			return instruction;
 		}

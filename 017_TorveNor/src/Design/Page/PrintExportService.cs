@@ -107,7 +107,7 @@ namespace TorveNor.Design.Page
                     FileData = forDownload ? FileData.ReadFileData(job.FileInfoData.FullName) : null,
                     FileName = job.FileInfoData.FileName,
                     FileExtension = job.FileInfoData.FileExtension,
-                    FileSize = job.FileInfoData.FileInfo.Length
+                    FileSize = job.FileInfoData.Length
                 };
             }
 
@@ -584,7 +584,7 @@ namespace TorveNor.Design.Page
                 FileData = forDownload ? FileData.ReadFileData(fileInfoData.FullName) : null,
                 FileName = fileInfoData.FileName,
                 FileExtension = fileInfoData.FileExtension,
-                FileSize = fileInfoData.FileInfo.Length
+                FileSize = fileInfoData.Length
 
             };
         }

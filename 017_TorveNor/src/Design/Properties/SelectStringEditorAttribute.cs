@@ -92,6 +92,8 @@ namespace TorveNor.Design.Properties {
                 dict["IgnoreNulls"] = true;
             dict["LabelAtTop"] = LabelAtTop;
             dict["AllowFreeText"] = AllowFreeText;
+            if (ReadOnly)
+                dict["ReadOnly"] = true;
             if (required)
                 dict["Required"] = true;
             if (autoRefresh)
@@ -105,6 +107,11 @@ namespace TorveNor.Design.Properties {
         }
 
         public bool AllowFreeText { get; set; }
+
+        /// <summary>
+        /// True if the selected value is shown but cannot be changed.
+        /// </summary>
+        public bool ReadOnly { get; set; }
 
         /// <summary>
         /// True if dont show anything for a null selection.

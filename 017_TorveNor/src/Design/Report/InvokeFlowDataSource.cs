@@ -13,7 +13,6 @@ using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Report.Service.Attributes;
-using TorveNor.Security;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Services.ContextData;
@@ -255,7 +254,7 @@ namespace TorveNor.Design.Report
                 }
             }
 
-            FlowExecutionResult flowResult = FlowEngine.StartSyncFlow(_flowId, flowInput.ToArray());
+            Design.Flow.Service.Execution.FlowCompletedInstruction flowResult = FlowEngine.StartSyncFlow(_flowId, flowInput.ToArray());
             // Assumes the single outcome from GetOutputType, so only ResultData[0] is read.
             object result = flowResult.ResultData[0].OutputValue;
             if (result != null)

@@ -123,11 +123,11 @@ namespace TorveNor.Design.Text
             var data = GetData(textMerge, inputData);
             if (TextMergeVariableTreeHelper.TryToRemoveRootCategory(path, out dataPath, new string[] { FolderPath }))
             {                
-                MergeDataUtility.TryToGetDataByPath(data, dataPath, out value, true);
+                MergeDataUtility.TryToGetDataByPath(data.ToDictionary(), dataPath, out value, true);
             }
             else
             {
-                MergeDataUtility.TryToGetDataByPath(data, path, out value, true);
+                MergeDataUtility.TryToGetDataByPath(data.ToDictionary(), path, out value, true);
             }
             return value;
         }

@@ -1,5 +1,6 @@
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer;
+using TorveNor.Utilities;
 using TorveNor.Utilities.Data;
 using System;
 using System.Collections.Generic;
@@ -36,6 +37,18 @@ namespace TorveNor.Design.ToolboxFilter
             }
             else foreach (var item in fetched) ret[item.ToString()] = item;
             return ret;
+        }
+
+        /// <summary>
+        /// The lookup list types this provider serves: the short type name with the full name as
+        /// value.
+        /// </summary>
+        public ICollection<ILookupListValue> GetLookupListValues()
+        {
+            return TypeUtilities.FindAllPublicTypeWithAttribute(typeof(LookupListAttribute))
+                .Where(t => typeof(BaseORMEntity).IsAssignableFrom(t))
+                .Select(t => (ILookupListValue)new LookupListValue(t.Name, t.FullName))
+                .ToList();
         }
 
         public void Initialize()

@@ -33,10 +33,28 @@ namespace TorveNor.ProjectConversion.RuleImport
                 new EvaluateRuleStepFactory(),
                 new ListsRuleStepFactory(),
                 new ExistsRuleStepFactory(),
-                new RegisteredRuleStepFactory(FolderService.Instance.GetSystemFolderID(new SystemUserContext(), SystemFolder.Components)),
+                new RegisteredRuleStepFactory(FolderService.Instance.GetSystemFolderID(new SystemUserContext(), TorveNor.ServiceLayer.Services.Folder.SystemFolder.Components)),
                 new RuleEngineExtensionsFactory(),
                 new ListRuleStepFactory()
             };
+        }
+
+        /// <summary>
+        /// The categories of all factories, each name once, in factory order.
+        /// </summary>
+        public string[] GetRootCategories(string ruleId, DataDescription anchorData, string folderId)
+        {
+            return searchableFactories.SelectMany(f => f.GetRootCategories(ruleId, anchorData, folderId) ?? new string[0]).Distinct().ToArray();
+        }
+
+        public string[] GetSubCategories(string[] nodes, string ruleId, DataDescription anchorData, string folderId)
+        {
+            return searchableFactories.SelectMany(f => f.GetSubCategories(nodes, ruleId, anchorData, folderId) ?? new string[0]).Distinct().ToArray();
+        }
+
+        public FlowStepToolboxInformation[] GetStepsInformation(string[] nodes, string ruleId, DataDescription anchorData, string folderId)
+        {
+            return searchableFactories.SelectMany(f => f.GetStepsInformation(nodes, ruleId, anchorData, folderId) ?? new FlowStepToolboxInformation[0]).ToArray();
         }
 
         public IRuleStep? CreateStep(string?[]? nodes, DataDescription? anchorData, string stepId)

@@ -7,8 +7,9 @@ using TorveNor.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TorveNor.Utilities.Extenders;
+using static TorveNor.Utilities.Extenders;
 using TorveNor.Data.ORMapper;
+using TorveNor.ServiceLayer.Services.Administration;
 
 namespace TorveNor.ServiceLayer.Utilities
 {

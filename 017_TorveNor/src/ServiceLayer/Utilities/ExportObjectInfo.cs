@@ -1,7 +1,7 @@
 using TorveNor.Data.ORMapper;
 using System;
 using System.Runtime.Serialization;
-using static TorveNor.ServiceLayer.RenroNix;
+using RenroNix;
 
 namespace TorveNor.ServiceLayer.Utilities
 {

@@ -49,7 +49,8 @@ namespace TorveNor.ServiceLayer.Utilities
                     "Add REST Service Endpoint",
                     null,
                     RESTService.GetRESTServiceProvider(folder.FolderID),
-                    RESTService.CreateRESTServiceCallback)
+                    RESTService.CreateRESTServiceCallback,
+                    null)
                 {
                     ActionAddsType = typeof(RESTService),
                     RefreshScope = ActionRefreshScope.OwningFolder,

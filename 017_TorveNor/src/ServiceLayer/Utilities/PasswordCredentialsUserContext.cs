@@ -103,7 +103,7 @@ namespace TorveNor.ServiceLayer.Utilities
             }
 
             // Otherwise, last check
-            if (ServiceLayer.Services.Session.SessionService.Settings.GetSettings().UserIdCaseSensitive)
+            if (Settings.GetSettings().UserIdCaseSensitive)
             {
                 // do a true string comparison
                 if (!string.Equals(account.EmailAddress, this.userID, StringComparison.InvariantCulture) && !string.Equals(account.UserIdentifier, this.userID, StringComparison.InvariantCulture))
@@ -125,14 +125,14 @@ namespace TorveNor.ServiceLayer.Utilities
                 {
                     Boolean isValidUser = false;
 
-                    if (account.AuthenticationType == AccountAuthenticationType.ActiveDirectory)
+                    if (account.AuthenticationType == UserAuthenticationType.ActiveDirectory)
                     {
                         isValidUser = AccountService.Instance.IsValidActiveDirectoryUser(this.UserID, this.Password);
                     }
 
                     // check AD either because it's authenticating on AD OR it's already determined the user is AD user but they want to authenticate manually instead of SSO
 
-                    if ((!isValidUser && account.AuthenticationType == AccountAuthenticationType.ActiveDirectory) || (account.AuthenticationType != AccountAuthenticationType.ActiveDirectory && !account.CheckPassword(this.password)))
+                    if ((!isValidUser && account.AuthenticationType == UserAuthenticationType.ActiveDirectory) || (account.AuthenticationType != UserAuthenticationType.ActiveDirectory && !account.CheckPassword(this.password)))
                     {
                         account.NumberOfAttempts += 1;
                         if (ModuleSettingsAccessor<DefaultAuditSettings>.GetSettings().UserLogin)

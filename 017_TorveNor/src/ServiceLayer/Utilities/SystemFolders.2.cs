@@ -5,7 +5,6 @@ using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.Data;
 using TorveNor.Utilities;
-using TorveNor.Utilities.Storage.Paths;
 using TorveNor.ServiceLayer.Actions.Common;
 using System.IO;
 using TorveNor.ServiceLayer.Actions;

@@ -52,7 +52,7 @@ namespace Decisions.DesignerRepository
         public static void EnsureFacadeFolder(string folderId, string path)
         {
             string[] pathPieces = path.Split('/');
-            UserContext user = new SystemUserContext();
+            AbstractUserContext user = new SystemUserContext();
             string parentFolderId = folderId;
 
             foreach (string piece in pathPieces)
@@ -121,7 +121,7 @@ namespace Decisions.DesignerRepository
             if (Folder.GetEntitiesInFolder<Folder>(folderId).FirstOrDefault(f =>
                            f.EntityName != null && f.EntityName.Contains(FACADE_SUFIX) && f.EntityName.Replace(FACADE_SUFIX, "").TrimEnd() == folderName.TrimEnd()) == null)
             {
-                UserContext user = new SystemUserContext();
+                AbstractUserContext user = new SystemUserContext();
                 FolderService.Instance.CreateSubFolder(user, SequentialGuid.NewGuid().ToString(), string.Format("{0} {1}", folderName, FACADE_SUFIX), typeof(RepositoryFolderFacadeBehavior).FullName, folderId);
             }
         }

@@ -1718,7 +1718,7 @@ namespace TorveNor.Utilities.Data
                 {
 					// Flushes the Tag workbook into the byte contents first. The bytes read below
 					// then reflect edits, because a bare Workbook Tag has no holder.
-					ExcelAndCSVSteps.UpdateFileWithData(input, fileType);
+					UpdateFileWithData(input, fileType);
                 }
 
 				// GetRawContents is read once for the binary formats through this stream, and

@@ -1815,9 +1815,55 @@ namespace TorveNor.Design.Flow
             }
         }
 
-        public RuleResult[] GetOutputDisplayData(RuleOutputPath outputPath)
+        /// <summary>
+        /// What the designer shows for the rule's own outputs of a path: one entry for a data
+        /// return rule, one per defined output for a multiple outcome rule, none otherwise.
+        /// </summary>
+        public RuleOutputDisplayData[] GetOutputDisplayData(RuleOutputPath outputPath)
         {
-            return this.GetResult(GetOutputDataMask(outputPath, this.IsTruthTable));
+            string mask = GetOutputDataMask(outputPath, this.IsTruthTable);
+            IInputMapping[] inputMappings = this.dummyStep?.InputMapping ?? new IInputMapping[0];
+
+            if (this.RuleType == RuleType.DataReturnRule)
+            {
+                string mappingName = String.Format(mask, "Outcome Data");
+                IInputMapping mapping = FlowUtilities.GetMappingForInput(inputMappings, mappingName);
+                return new[]
+                {
+                    new RuleOutputDisplayData
+                    {
+                        Index = 0,
+                        DataDescriptionName = mappingName,
+                        DisplayName = "Result",
+                        DataType = this.OverrideOutputType?.GetNameForIntersectionEditor(this.IsList),
+                        Value = mapping?.GetStringValueForIntersectionEditor(this.OverrideOutputType, this.IsList),
+                        MappingType = mapping?.GetType().Name,
+                        MappingText = this.GetMappingAlias(mapping),
+                        IsList = this.IsList,
+                    }
+                };
+            }
+
+            if (this.IsMultiOutcomes)
+            {
+                return this.DefinedOutputDataDescriptions.Select((data, index) =>
+                {
+                    IInputMapping mapping = FlowUtilities.GetMappingForInput(inputMappings, String.Format(mask, data.Name));
+                    return new RuleOutputDisplayData
+                    {
+                        Index = index,
+                        DataDescriptionName = data.Name,
+                        DisplayName = data.DisplayName,
+                        DataType = data.Type?.GetNameForIntersectionEditor(data.IsList),
+                        Value = mapping?.GetStringValueForIntersectionEditor(data.Type, data.IsList),
+                        MappingType = mapping?.GetType().Name,
+                        MappingText = this.GetMappingAlias(mapping),
+                        IsList = data.IsList,
+                    };
+                }).ToArray();
+            }
+
+            return new RuleOutputDisplayData[0];
         }
 
         /// <summary>

@@ -12,6 +12,7 @@ namespace TorveNor.Design.Properties
     {
         Log log = new Log(typeof(ComplexTypeEditorAttribute));
         private ObjectSelectionOptions? objectSelection;
+        private bool canBePicked = true;
 
         private void SetupObjectSelection(object target, MemberInformation member)
         {
@@ -28,6 +29,11 @@ namespace TorveNor.Design.Properties
         {
             this.objectSelection = objectSelection;
         }
+        public ComplexTypeEditorAttribute(ObjectSelectionOptions objectSelection, bool canBePicked)
+            : this(objectSelection)
+        {
+            this.canBePicked = canBePicked;
+        }
         public override Dictionary<string, object> GetEditorData(object target, MemberInformation member)
         {
             var data = new Dictionary<string, object>();
@@ -38,7 +44,7 @@ namespace TorveNor.Design.Properties
                     // Unlike the array editor this reports the type itself, not an element type,
                     // and always marks it pickable.
                     data["TypeName"] = member.MemberType.ToNativeType()?.FullName;
-                    data["CanBePicked"] = true;
+                    data["CanBePicked"] = canBePicked;
                     if (!objectSelection.HasValue) SetupObjectSelection(target, member);
                 }
             }

@@ -304,6 +304,15 @@ namespace TorveNor.Utilities.Data
 		}
 		
 		/// <summary>
+		/// Creates an editable provider as above; with <paramref name="ensureClientSideData"/> the values are first
+		/// brought to the form the client reads (see <see cref="EnsureClientSideData(DataPair[])"/>).
+		/// </summary>
+		public static TorveNor.Design.Properties.DynamicObjectContextProvider GetEditableDynamicObjectContextProvider(this DataDescription[] properties, DataPair[] values, bool ensureClientSideData)
+		{
+			return GetEditableDynamicObjectContextProvider(properties, ensureClientSideData ? EnsureClientSideData(values) : values);
+		}
+		
+		/// <summary>
 		/// Gets a copy of the data in the form the client can read: values of native classes become
 		/// <see cref="DynamicObject"/>s and arrays of them <see cref="DynamicObject"/> arrays.
 		/// </summary>

@@ -674,6 +674,18 @@ namespace TorveNor.Utilities.Profiler
 
         [ThreadStatic]
         internal static string userSessionName;
+
+        /// <summary>
+        /// The user the calls on this thread run for, as first registered on it.
+        /// </summary>
+        [ThreadStatic]
+        internal static string currentUserId;
+
+        /// <summary>
+        /// Set on this thread when a service call was left out of profiling (DoNotProfile).
+        /// </summary>
+        [ThreadStatic]
+        internal static bool excludeInProfile;
         public static Tuple<Stack<ProfileObject>, ProfileSession, string> ProfileContext
         {
             get

@@ -34,7 +34,9 @@ namespace Welnotec.Components
     public class UserDefinedControlBase : SilverFormComponentBase, IFormController
     {
         protected const string DEFAULT_OUTCOME_SCENARIO = "Completed";
-        public const string FORM_DATA_NAME = "Form Data.";
+        public const string FORM_DATA_NAME = "Form Data";
+        public const string FORM_DATA_NAME_WITH_DOT = FORM_DATA_NAME + ".";
+        public const string CURRENT_INSTANCE_ITEM = "CURRENT ITEM";
         private bool isReadOnly;
         protected string[] requiredOnOutputs;
         protected string[] optionalOnOutputs;
@@ -42,8 +44,48 @@ namespace Welnotec.Components
         protected string[] outcomePaths;
         protected string dataName;
 
+        /// <summary>
+        /// Set once the control has consumed its input data.
+        /// </summary>
+        protected bool isControlInitialized;
+
+        private string formSessionInfoId;
+
+        /// <summary>
+        /// The form session the control runs in; child surfaces are created in the same session.
+        /// </summary>
+        [PropertyHidden]
+        public string FormSessionInfoID
+        {
+            get { return formSessionInfoId; }
+            set
+            {
+                formSessionInfoId = value;
+                OnPropertyChanged("FormSessionInfoID");
+            }
+        }
+
+        public event ControlValueChangedEventHandler ValueChanged;
+
+        /// <summary>
+        /// Set when a control inside one of the child surfaces changed its value.
+        /// </summary>
+        [PropertyHidden]
+        public bool RaiseValueChangedEvent { get; set; }
+
+        /// <summary>
+        /// Tells the listeners about the changes; nothing is raised when there are no events.
+        /// </summary>
+        public void RaiseControlEvents(params IDecisionsControlServerEvent[] events)
+        {
+            if ((events ?? new IDecisionsControlServerEvent[0]).Any(ev => ev != null) && ValueChanged != null)
+            {
+                ValueChanged(this, new ControlValueChangedEventArgs(this, events));
+            }
+        }
+
         [PropertyHidden] [Obsolete("Please use ChildSurface instead of Children")]
-        public List<RuntimeChildrenProviderChildInfo> Children { get; set; } = new List<RuntimeChildrenProviderChildInfo>();
+        public ConcurrentQueue<RuntimeChildrenProviderChildInfo> Children { get; set; } = new ConcurrentQueue<RuntimeChildrenProviderChildInfo>();
         
         [PropertyHidden] 
         public virtual ConcurrentQueue<RuntimeChildrenProviderChildInfo> ChildSurfaces {

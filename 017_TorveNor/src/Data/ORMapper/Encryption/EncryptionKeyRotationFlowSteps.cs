@@ -247,7 +247,7 @@ namespace TorveNor.Data.ORMapper.Encryption
             if (!PlatformServer.GetMe(true).IsJobServer)
             {
 #pragma warning disable
-                UserContext userContext = UserContextHolder.GetCurrent();
+                AbstractUserContext userContext = UserContextHolder.GetCurrent();
                 if(userContext != null)
                 {
                     Account eachAccount = userContext.GetAccount();
@@ -454,7 +454,7 @@ namespace TorveNor.Data.ORMapper.Encryption
         }
 
         
-        public static EncryptionKeyChangeHistory GetKeyRotationStatus(string RotationStatusId)
+        public static EncryptionKeyChangeHistory GetKeyRotationStatus(string RotationStatusId = null)
         {
             List<WhereCondition> wheres = new List<WhereCondition>();
             if (!string.IsNullOrEmpty(RotationStatusId))

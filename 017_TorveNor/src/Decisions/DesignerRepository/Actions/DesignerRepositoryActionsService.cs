@@ -353,7 +353,7 @@ namespace Decisions.DesignerRepository.Actions
             if (repositoryResource != null)
             {
                ORM<RepositoryResource> ormResource = new ORM<RepositoryResource>();
-               List<RepositoryResource> resourceList = ormResource.Fetch(new WhereCondition[] { new FieldWhereCondition("id", QueryMatchType.Equals, repositoryResource.Id) { FieldConverter = new KeyFieldConverter() } });
+               RepositoryResource[] resourceList = ormResource.Fetch(new WhereCondition[] { new FieldWhereCondition("id", QueryMatchType.Equals, repositoryResource.Id) { FieldConverter = new KeyFieldConverter() } });
                foreach (var resource in resourceList)
                {
                   Folder entityFolder = resource.GetEntity<Folder>();

@@ -479,9 +479,9 @@ namespace Decisions.DesignerRepository.Actions
             // parts: "6.2" passes, "6" fails.
             if(IsInAppStore && !string.IsNullOrEmpty(AppSupportedOnVersion))
             {
-                Version version = null;
+                System.Version version = null;
 
-                if(!Version.TryParse(AppSupportedOnVersion, out version))
+                if(!System.Version.TryParse(AppSupportedOnVersion, out version))
                 {
                     issues.Add(new ValidationIssue(this, "Version number is not valid.", "Version number is not valid.", BreakLevel.Fatal, nameof(AppSupportedOnVersion)));
                 }
@@ -556,7 +556,7 @@ namespace Decisions.DesignerRepository.Actions
                             Title = moduleName + "_" + img.FileName
                         });
 
-                    string url = DocumentService.Instance.GetDocumentDataURL(ctx, previewImageDocID);
+                    string url = DocumentService.Instance.GetDocumentDataURL(ctx, previewImageDocID, null);
                     imagesURLs.Add(url);
                 }
 

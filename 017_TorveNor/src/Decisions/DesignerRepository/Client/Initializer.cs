@@ -81,7 +81,7 @@ namespace Decisions.DesignerRepository.Client
 
         private void DeleteObsoleteSettings()
         {
-            if (TorveNor.Data.ORMapper.DynamicORM.DatabaseDriver.DoesTableExistInSchema(TorveNor.Data.ORMapper.DynamicORM.ConnectionString, "repository_settings"))
+            if (TorveNor.Data.ORMapper.DynamicORM.DatabaseDriver.DoesTableExist(TorveNor.Data.ORMapper.DynamicORM.ConnectionString, "repository_settings"))
             {
                 // Deleting old settings table
                 TorveNor.Data.ORMapper.DeleteStatement statement = new TorveNor.Data.ORMapper.DeleteStatement() { TableName = "repository_settings" };

@@ -1794,6 +1794,9 @@ namespace TorveNor.Design.Flow.CoreSteps
             }
 
             trackingData.PushInstruction(instruction, false);
+            // A custom form instruction is recorded on the running step the same way a form
+            // instruction records itself when pushed.
+            (instruction as CustomFormInstruction)?.InstructionPushed(trackingData);
         }
 
         /// <summary>

@@ -95,7 +95,7 @@ namespace TorveNor.Design.Flow.QuickAdd
         {
             // Searches only steps that apply to the data at dataPath in the step's output for the
             // given outcome.
-            var context = FlowEditService.Instance.GetOutboundDataForStep(UserContextHolder.GetCurrent(), flowSessionId, step.Id, outcomePath);
+            var context = FlowEditService.Instance.GetOutboundDataForStep(UserContextHolder.GetCurrent(), flowSessionId, step.Id, outcomePath, null, DataDescriptionType.Read, true);
 
             var dataDescription = DataUtilities.GetDataDescription(context, dataPath);
 
@@ -375,7 +375,7 @@ namespace TorveNor.Design.Flow.QuickAdd
             }
 
             // Get read data
-            DataDescription[] readData = FlowEditService.Instance.GetOutboundDataForStep(UserContextHolder.GetCurrent(), sessionId, step.Id, path);
+            DataDescription[] readData = FlowEditService.Instance.GetOutboundDataForStep(UserContextHolder.GetCurrent(), sessionId, step.Id, path, null, DataDescriptionType.Read, true);
             
             // Cache these
             List<DataNode> updatedNodes = new List<DataNode>();

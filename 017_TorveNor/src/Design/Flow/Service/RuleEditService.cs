@@ -2188,7 +2188,7 @@ namespace TorveNor.Design.Flow.Service
             IContextProvider dataContext = CreateContextToEditOutputData(rule, index);
             // The old description is cloned before editing so that the type comparison after the
             // edit has a fixed baseline.
-            var oldDataDescription = rule.IsMultipleType ? ((dataContext as ReflectionContextProvider)?.Target as FlowInputDataDescription)?.Clone() : null;
+            var oldDataDescription = rule.IsMultiOutcomes ? ((dataContext as ReflectionContextProvider)?.Target as FlowInputDataDescription)?.Clone() : null;
             var oldMappingFalse = rule.GetFalseMappingForMultipleOutput(oldDataDescription?.Name);
             var oldMappingTrue = rule.GetTrueMappingForMultipleOutput(oldDataDescription?.Name);
 
@@ -2204,7 +2204,7 @@ namespace TorveNor.Design.Flow.Service
                 var newOutputData = ((sender as RuleContextProvider).GetProviders()[0] as ReflectionContextProvider)?.Target as FlowInputDataDescription;
                 var sameType = newOutputData.IsList == oldDataDescription.IsList && newOutputData.Type.Equals(oldDataDescription.Type);
 
-                if (oldMappingFalse != null && rule.IsMultipleType)
+                if (oldMappingFalse != null && rule.IsMultiOutcomes)
                 {
                     if ((oldMappingFalse is NullInputMapping || oldMappingFalse is IgnoreInputMapping) || sameType)
                     {
@@ -2217,7 +2217,7 @@ namespace TorveNor.Design.Flow.Service
                     }
                 }
 
-                if (oldMappingTrue != null && rule.IsMultipleType)
+                if (oldMappingTrue != null && rule.IsMultiOutcomes)
                 {
                     if ((oldMappingTrue is NullInputMapping || oldMappingTrue is IgnoreInputMapping) || sameType)
                     {

@@ -113,14 +113,14 @@ namespace TorveNor.Design.Form.FormHost
         {
             // Breadth-first search: each call checks one frontier of step ids, and the first match
             // in flow.Steps order is returned, not necessarily the closest by path.
-            BaseStep foundFormStep = null;
+            object foundFormStep = null;
             if (checkedSteps == null)
             {
                 checkedSteps = new List<string>();
             }
             if (assignedFormsOnly)
             {
-                foundFormStep = flow.Steps.FirstOrDefault(s => (stepIds.Any(x => x.Equals(s.Id)) && s.WrappedStep is BaseFormStep && (s.WrappedStep as BaseFormStep).FormAssignmentType != FormAssignmentType.None))?.WrappedStep;
+                foundFormStep = flow.Steps.FirstOrDefault(s => (stepIds.Any(x => x.Equals(s.Id)) && s.WrappedStep is BaseFormStep && (s.WrappedStep as BaseFormStep).FormAssignmentType != FormAssignmentType.InSession))?.WrappedStep;
             }
             else
             {

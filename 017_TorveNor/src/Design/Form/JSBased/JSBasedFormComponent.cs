@@ -95,7 +95,7 @@ namespace TorveNor.Design.Form.JSBased
             }
             else
             {
-                InputData = registration.InputData?.Select(d => FormInputDataDescription.Create(d, null)).ToArray();
+                InputData = registration.InputData?.Select(d => FormInputDataDescription.Create(d)).ToArray();
             }
 
             // Runs after InputData is replaced so the base refresh and the mapping rebuild below

@@ -28,7 +28,6 @@ using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using Serilog;
 using Welnotec.Components;
 
-using ScenarioKeys = NorbeTix.UI.Core.FormDesignerModel.ScenarioKeys;
 
 namespace TorveNor.Design.Form.JSBased
 {

@@ -297,10 +297,10 @@ namespace TorveNor.Design.Form.JavaScriptControls
             {
                 ControlType = objectType,
                 ControlClassName = this.registration.ClassName,
-                InputData = this.registration.InputData?.Select(i => FormInputDataDescription.Create(i, null)).ToArray(),
-                OutputData = this.registration.OutcomeData?.FirstOrDefault()?.OutputData?.Select(i => FormInputDataDescription.Create(i, null)).ToArray(),
+                InputData = this.registration.InputData?.Select(i => FormInputDataDescription.Create(i)).ToArray(),
+                OutputData = this.registration.OutcomeData?.FirstOrDefault()?.OutputData?.Select(i => FormInputDataDescription.Create(i)).ToArray(),
                 PossibleOutcomePaths = this.registration.OutcomeData?.Select(o => o.ExitPointName).ToArray(),
-                DesignTimeData = storedData?.DesignTimeData?.Select(d => FormInputDataDescription.Create(d, null)).ToArray(),
+                DesignTimeData = storedData?.DesignTimeData?.Select(d => FormInputDataDescription.Create(d)).ToArray(),
                 DefaultWidth = storedData?.DefaultWidth ?? 200,
                 DefaultHeight = storedData?.DefaultHeight ?? 200,
                 JSFile = new Data.DataTypes.FileData(string.IsNullOrEmpty(storedData?.FileName) ? "JS Control File" : storedData.FileName, storedData?.JSFileData)

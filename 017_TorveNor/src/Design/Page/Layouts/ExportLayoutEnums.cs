@@ -82,6 +82,9 @@ namespace TorveNor.Design.Page.Layouts
         CurrentUserEmail,
         [EnumMember]
         [Description("Page Number")]
-        PageNumber
+        PageNumber,
+        [EnumMember]
+        [Description("As Of")]
+        AsOf
     }
 }

@@ -188,7 +188,7 @@ namespace TorveNor.Design.Page.PDF
 
         internal void Render(XGraphics canvas)
         {
-            XFont renderFont = Font == null ? new XFont("Verdana", 7, XFontStyle.Regular) : new XFont(Font.Name, Font.Size, Font.XFontStyle);
+            XFont renderFont = Font == null ? new XFont("Verdana", 7, XFontStyleEx.Regular) : new XFont(Font.Name, Font.Size, Font.XFontStyle);
             XBrush renderBrush = XBrushes.Black;
             // The colour's alpha is passed on, so a colour with A = 0 is drawn fully transparent.
             if (Color != null) renderBrush = new XSolidBrush(XColor.FromArgb(Color.A, Color.R, Color.G, Color.B));

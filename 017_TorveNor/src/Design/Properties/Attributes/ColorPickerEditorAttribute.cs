@@ -11,9 +11,11 @@ namespace TorveNor.Design.Properties.Attributes
 		/// </summary>
 		public const string UseHexStringKey = "GetSetHexCode";
 		public const string PickOnlySolidColorKey = "PickSolidColorOnly";
+		public const string HideOpacitySelectorKey = "HideOpacitySelector";
 
 		private bool useHexString;
 		private bool pickOnlySolidColor;
+		private bool hideOpacitySelector;
 
 		private const string EDITOR_CLASS_NAME = "Silverdark.Editors.ColorEditor,Silverdark.Editors, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null";
 		private const string MVC_EDITOR_NAME = "ColorEditor";
@@ -48,6 +50,16 @@ namespace TorveNor.Design.Properties.Attributes
 			this.pickOnlySolidColor = pickOnlySolidColor;
 		}
 
+		/// <summary>
+		/// Creates a ColorPickerEditorAttribute whose editor can hide its opacity selector; singleColor
+		/// picks only solid colors.
+		/// </summary>
+		public ColorPickerEditorAttribute(bool hideOpacitySelector, bool singleColor, bool useHexString = true)
+			: this(useHexString, singleColor)
+		{
+			this.hideOpacitySelector = hideOpacitySelector;
+		}
+
 		#endregion
 
 		#region Methods
@@ -57,7 +69,8 @@ namespace TorveNor.Design.Properties.Attributes
 			return new Dictionary<string, object>
 				{
 					{ UseHexStringKey, this.useHexString },
-					{ PickOnlySolidColorKey, this.pickOnlySolidColor }
+					{ PickOnlySolidColorKey, this.pickOnlySolidColor },
+					{ HideOpacitySelectorKey, this.hideOpacitySelector }
 				};
 		}
 

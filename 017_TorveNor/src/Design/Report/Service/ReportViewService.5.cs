@@ -277,11 +277,11 @@ namespace TorveNor.Design.Report.Service
                 {
                     int shiftedColumnIndex = startColumnIndex + columnIndex;
                     ColumnData column = outputData.Columns[columnIndex];
-                    worksheet.SetColumnWidth(shiftedColumnIndex, column.Width);
+                    ExcelUtility.SetColumnWidth(worksheet, shiftedColumnIndex, column.Width);
                     Aspose.Cells.Cell columnValueCell = worksheet.Cells[startRowIndex, shiftedColumnIndex];
                     columnValueCell.SetStyle(viewHeaderStyle);
-                    columnValueCell.SetValue(column.Name);
-                    columnValueCell.SetBorders(template.GetTitleSeparatorColor(), false, false, (headerTitleStartColumn < startColumnIndex), (columnIndex < outputData.Columns.Length), LineWeight.Light);
+                    ExcelUtility.SetValue(columnValueCell, column.Name);
+                    ExcelUtility.SetBorders(columnValueCell, template.GetTitleSeparatorColor(), false, false, (headerTitleStartColumn < startColumnIndex), (columnIndex < outputData.Columns.Length), LineWeight.Light);
                 }
                 if (headerTitleStartColumn < startColumnIndex)
                 {
@@ -321,6 +321,52 @@ namespace TorveNor.Design.Report.Service
                     startRowIndex = OutputData(startRowIndex, startColumnIndex, outputData.AllData, outputData.Columns, worksheet, 0, template.ResizeRows, false, dataCellStyle, altDataCellStyle, rowBorderColor);
                 }
             }
+        }
+
+        /// <summary>
+        /// A new workbook with one sheet per name, in the given order. When the template repeats on
+        /// each page, its top rows and left columns are printed on every page of each sheet.
+        /// </summary>
+        private static Workbook CreateExcelFile(ExcelOutputTemplate template, List<string> workSheetNames)
+        {
+            Workbook workbook = new Workbook();
+            for (int i = 0; i < workSheetNames.Count; i++)
+            {
+                Worksheet worksheet;
+                if (i == 0)
+                {
+                    worksheet = workbook.Worksheets[0];
+                    worksheet.Name = workSheetNames[0];
+                }
+                else
+                {
+                    worksheet = workbook.Worksheets.Add(workSheetNames[i]);
+                }
+
+                if (template != null && template.RepeatTemplateOnEachPage)
+                {
+                    if (template.RowsToRepeatAtTop > 0)
+                        worksheet.PageSetup.PrintTitleRows = string.Format("$1:${0}", template.RowsToRepeatAtTop);
+                    if (template.ColumnsToRepeatAtLeft > 0)
+                        worksheet.PageSetup.PrintTitleColumns = string.Format("$A:${0}", GetExcelColumnName(template.ColumnsToRepeatAtLeft));
+                }
+            }
+            return workbook;
+        }
+
+        /// <summary>
+        /// The letters of a 1-based column number: 1 is "A", 27 is "AA".
+        /// </summary>
+        private static string GetExcelColumnName(int columnNumber)
+        {
+            string name = string.Empty;
+            while (columnNumber > 0)
+            {
+                int remainder = (columnNumber - 1) % 26;
+                name = (char)('A' + remainder) + name;
+                columnNumber = (columnNumber - 1) / 26;
+            }
+            return name;
         }
 
         private static void ExportExcelTextView(Worksheet worksheet, ExcelOutputTemplate template, ReportOutputData outputData, int startRowIndex, int startColumnIndex)
@@ -477,7 +523,7 @@ namespace TorveNor.Design.Report.Service
                     }
 
                     Aspose.Cells.Cell gridColumn = worksheet.Cells[currentRow, currentCol];
-                    gridColumn.SetValue(dimension.Source.Name);
+                    ExcelUtility.SetValue(gridColumn, dimension.Source.Name);
                     // A leaf header is stretched down to the last header row. A parent header
                     // takes one row. Either way it spans as many columns as it has leaves.
                     Aspose.Cells.Range placeholderRange = ExcelUtility.CreateRangeFromIndices(worksheet.Cells, currentRow, currentCol, currentRow + ((dimension.Children == null || dimension.Children.Length == 0) ? maxColDepth - (currentRow - startRowIndex) : 1) - 1, currentCol + dimension.ChildrenCountAtLeastOne - 1);
@@ -572,7 +618,7 @@ namespace TorveNor.Design.Report.Service
                             // A copy of the culture is used, so building the number format does
                             // not change the report culture.
                             CultureInfo tempCulture = (CultureInfo)cultureInfo.Clone();
-                            NumberFormatInfo numberFormatInfo = CultureHelper.GetNumberFormat(numFormat, tempCulture);
+                            var numberFormatInfo = CultureHelper.GetNumberFormat(numFormat, tempCulture);
                             cellNumFormat = ExcelUtility.GetExcelNumberFormatString(numberFormatInfo, cultureInfo, data.ComputedValue.GetType());
                         }
                         ExcelUtility.SetValue(newCell, (decimal?)data.ComputedValue, cellNumFormat);

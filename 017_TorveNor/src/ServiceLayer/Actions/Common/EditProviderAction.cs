@@ -33,6 +33,11 @@ namespace TorveNor.ServiceLayer.Actions.Common
             // For example, category null and name "Edit" give "NoCat||Edit".
             PersistWindowSizeKey = (this.Category == null ? "NoCat" : this.Category) + "||" + this.Name;
         }
+
+        public EditProviderAction(String name, IContextProvider provider, ContextProviderEditCompleteEventHandler editComplete) : this(name, (String) null, provider, editComplete)
+        {
+        }
+
         /// <summary>
         /// Chains with null success and cancel delegates, so BeforeEditCompleted is not subscribed.
         /// Only the caller's editComplete handler is hooked.

@@ -26,7 +26,7 @@ namespace TorveNor.ServiceLayer.Services.Accounts
     {
         public const string SystemAccountID = "SYSTEM ACCOUNT";
         public const string ADMINISTRATORS_GROUP_ID = "ADMINISTRATORS GROUP";
-        private const string ACCOUNT_GROUP_JOIN_TABLE = "account_group_join";
+        internal const string ACCOUNT_GROUP_JOIN_TABLE = "account_group_join";
 
         /// <summary>
         /// Group ids per account id, direct and linked; see ClearUserCaches.

@@ -8,6 +8,7 @@ using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Utilities;
+using TorveNor.ServiceLayer.Services.Portal;
 
 namespace TorveNor.ServiceLayer.Services.Accounts
 {
@@ -38,6 +39,9 @@ namespace TorveNor.ServiceLayer.Services.Accounts
 
         [ORMField("default_folder_id", typeof(KeyFieldConverter)), WritableValue]
         private string defaultFolderId;
+
+        [ORMField("browser_behavior", typeof(EnumFieldConverter)), WritableValue]
+        private GroupBrowserSilverlightBehavior browserBehavior;
 
         private ORMOneToManyRelationship<AbstractModuleRights> rights = new ORMOneToManyRelationship<AbstractModuleRights>("group_id", true) { CascadingDelete = true, DeleteOrphans = true };
 
@@ -96,6 +100,18 @@ namespace TorveNor.ServiceLayer.Services.Accounts
         {
             get { return defaultFolderId; }
             set { defaultFolderId = value; }
+        }
+
+        /// <summary>
+        /// How members of this group see the portal; an account takes the most liberal of its
+        /// groups.
+        /// </summary>
+        [DataMember]
+        [ExcludeInDescription]
+        public GroupBrowserSilverlightBehavior BrowserBehavior
+        {
+            get { return browserBehavior; }
+            set { browserBehavior = value; }
         }
 
         [DataMember]

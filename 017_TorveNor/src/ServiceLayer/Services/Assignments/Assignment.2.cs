@@ -28,6 +28,8 @@ namespace TorveNor.ServiceLayer.Services.Assignments
 
         [WritableValue, ORMField(typeof(ORMWritableFieldConverter))]
         private IAssignmentHandler handler;
+        [WritableValue, ORMField(typeof(ORMWritableFieldConverter))]
+        private IAssignmentEscalationHandler[] escalationHandlers;
 
         [WritableValue, ORMField]
         private string assignmentType;
@@ -136,6 +138,16 @@ namespace TorveNor.ServiceLayer.Services.Assignments
         {
             get { return handler; }
             set { handler = value; }
+        }
+
+        /// <summary>
+        /// The handlers told when the assignment becomes current, warns, is late, escalates,
+        /// expires or completes.
+        /// </summary>
+        public IAssignmentEscalationHandler[] EscalationHandlers
+        {
+            get { return escalationHandlers; }
+            set { escalationHandlers = value; }
         }
 
         /// <summary>

@@ -169,7 +169,7 @@ namespace TorveNor.ServiceLayer.Services.Assignments
             var assignmentTableName = ORMEntityAttribute.Of(typeof (Assignment)).GetTableName(typeof (Assignment));
             var assignedToAccountTableName = ORMEntityAttribute.Of(typeof (AssignedToAccount)).GetTableName(typeof (AssignedToAccount));
             var assignedToGroupTableName = ORMEntityAttribute.Of(typeof (AssignedToGroup)).GetTableName(typeof (AssignedToGroup));
-            var accountGroupJoinTableName = ORMEntityAttribute.Of(typeof (AccountGroupJoin)).GetTableName(typeof (AccountGroupJoin));
+            var accountGroupJoinTableName = Account.ACCOUNT_GROUP_JOIN_TABLE;
             var assignedToRoleTableName = ORMEntityAttribute.Of(typeof (AssignedToRole)).GetTableName(typeof (AssignedToRole));
 
             // get those from the individual, assigned to user

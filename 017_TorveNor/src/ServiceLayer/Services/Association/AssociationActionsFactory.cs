@@ -21,7 +21,7 @@ namespace TorveNor.ServiceLayer.Services.Association
         /// Builds a one-row, two-column report for a single link. Both columns sort ascending and
         /// have width 10.
         /// </summary>
-        public static ResultData GetResultData(TorveNor.Association association)
+        public static ResultData GetResultData(TorveNor.ServiceLayer.Services.Association.Association association)
         {
             ResultData resultData = new ResultData();
             ReportRow reportRow = new ReportRow();
@@ -84,7 +84,7 @@ namespace TorveNor.ServiceLayer.Services.Association
 
                 androidActionTypes.Add(new SelectEntityAction(associationType.GetActionName(), $"Add {associationType.RoleName} association", "Add", associationType.ToTypes, null, new InvokeServiceParamMethod<string>(SaveAssociation))
                 {
-                    ActionAddsType = typeof(TorveNor.Association),
+                    ActionAddsType = typeof(TorveNor.ServiceLayer.Services.Association.Association),
                     RefreshScope = ActionRefreshScope.Self,
                     SubCategory = "Associations"
                 });
@@ -97,13 +97,13 @@ namespace TorveNor.ServiceLayer.Services.Association
             {
                 // Here the lookup uses the target's runtime type name, while the roles above use
                 // the entity's type plus its extension type.
-                TorveNor.Association[] entityAssociations = AssociationService.Instance.GetAssociationsFromEntityAndTypeName(userContext, entityId, target.GetType().FullName);
+                TorveNor.ServiceLayer.Services.Association.Association[] entityAssociations = AssociationService.Instance.GetAssociationsFromEntityAndTypeName(userContext, entityId, target.GetType().FullName);
                 if (entityAssociations.Length > 0)
                 {
                     // One view action carries the link count, followed by one delete action per
                     // link.
-                    androidActionTypes.Add(TorveNor.Association.ViewAssociationAction(userContext, entityId, entityAssociations.Length));
-                    foreach (TorveNor.Association entityAssociation in entityAssociations)
+                    androidActionTypes.Add(TorveNor.ServiceLayer.Services.Association.Association.ViewAssociationAction(userContext, entityId, entityAssociations.Length));
+                    foreach (TorveNor.ServiceLayer.Services.Association.Association entityAssociation in entityAssociations)
                     {
                         androidActionTypes.Add(entityAssociation.DeleteAssociationAction(userContext));
                     }
@@ -129,7 +129,7 @@ namespace TorveNor.ServiceLayer.Services.Association
                 throw new LoggedException($"The association type was not found between '{entityId}' and '{selectedEntityId}'");
             }
 
-            TorveNor.Association association = new TorveNor.Association
+            TorveNor.ServiceLayer.Services.Association.Association association = new TorveNor.ServiceLayer.Services.Association.Association
             {
                 AssociationFromID = entityId,
                 AssociationFromType = entityData.TypeName,
@@ -156,7 +156,7 @@ namespace TorveNor.ServiceLayer.Services.Association
                 // selected record back to this one under the paired type. The duplicate check
                 // above covers only the forward direction, so a reverse link that already exists
                 // is not detected here.
-                TorveNor.Association relatedAssociation = new TorveNor.Association()
+                TorveNor.ServiceLayer.Services.Association.Association relatedAssociation = new TorveNor.ServiceLayer.Services.Association.Association()
                 {
                     AssociationFromID = selectedEntityId,
                     AssociationFromType = selectedEntityData.TypeName,

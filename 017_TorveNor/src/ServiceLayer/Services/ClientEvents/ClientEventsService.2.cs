@@ -210,6 +210,14 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
         }
 
         /// <summary>
+        /// Returns all the events pending for the session as data pairs.
+        /// </summary>
+        public DataPair[] GetEventsForSession(AbstractUserContext userContext, string clientEventsSessionId)
+        {
+            return GetEventsForSession(userContext, clientEventsSessionId, null);
+        }
+
+        /// <summary>
         /// Returns the events pending for the session as data pairs, limited to the given client
         /// event names.
         /// </summary>

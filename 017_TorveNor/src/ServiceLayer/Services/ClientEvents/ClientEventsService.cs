@@ -406,7 +406,7 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
                             category: String.IsNullOrWhiteSpace(value: clientSideLogEntry.Category) ? "Client Side Logging" : "CSL: " + clientSideLogEntry.Category,
                             message: clientSideLogEntry.Message)
                                       {
-                                          Exception = clientSideLogEntry.Exception
+                                          Exception = String.IsNullOrEmpty(clientSideLogEntry.Exception) ? null : new Exception(clientSideLogEntry.Exception)
                                       };
                         CLIENT_SIDE_LOG.Write(data: logData);
                     }

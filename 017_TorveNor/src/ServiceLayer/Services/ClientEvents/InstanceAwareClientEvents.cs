@@ -21,7 +21,7 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
             if (InstanceService.CurrentInstanceIsHosted() || includeControlInstance)
             {
                 InstanceAwareEventData instanceAwareData = new InstanceAwareEventData(data);
-                ControlInstanceCommunicationProxy.SendEvent(new Services.ContextData.DataPair(eventID, instanceAwareData));
+                ServerManagement.Communication.ControlInstanceCommunicationProxy.SendEvent(new Services.ContextData.DataPair(eventID, instanceAwareData));
             }
         }
         /// <summary>
@@ -31,7 +31,7 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
         {
             if (InstanceService.CurrentInstanceIsHosted() || includeControlInstance)
             {
-                ControlInstanceCommunicationProxy.SendEvent(new Services.ContextData.DataPair(eventID, eventData));
+                ServerManagement.Communication.ControlInstanceCommunicationProxy.SendEvent(new Services.ContextData.DataPair(eventID, eventData));
             }
         }
     }
@@ -49,7 +49,7 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
         public InstanceAwareEventData(object value)
         {
             // Records the app domain that raised the event so receivers can tell instances apart.
-            InstanceName = InstanceSettings.AppDomainName;
+            InstanceName = Settings.InstanceSettings.AppDomainName;
             Value = value;
         }
         public InstanceAwareEventData(object value, string userid) : this(value)

@@ -153,7 +153,7 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
                 flow2.FolderId = er.EntityFolderID;
                 // The flow counts as an agent flow only when BehaviorType equals the full name of
                 // AgentFlowBehavior.
-                flow2.IsAgentFlow = typeof(Agent.AgentFlowBehavior).FullName.Equals(er.BehaviorType);
+                flow2.IsAgentFlow = typeof(TorveNor.ServiceLayer.Agent.AgentFlowBehavior).FullName.Equals(er.BehaviorType);
                 // IntegrationType is forced to None only when REST calls are not allowed;
                 // otherwise the deserialized value stays.
                 if (!er.AllowRESTAPICalls)

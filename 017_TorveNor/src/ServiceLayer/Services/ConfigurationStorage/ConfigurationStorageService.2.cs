@@ -71,7 +71,7 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
 
 			// The stored configuration holds only the class full name and the method name. The
 			// method is resolved again by name when the step is used.
-			InvokeMethodStep invokeStep = new InvokeMethodStep(invokeClass.FullName, invokeMethod.Name);
+			InvokeMethodStep invokeStep = new InvokeMethodStep(invokeClass.FullName, invokeMethod.Name, InvokeMethodStep.GetParmString(invokeMethod));
 
 			ElementRegistration elementRegistration = GetInternal(new SystemUserContext(), stepElementId);
 			if (elementRegistration == null)
@@ -396,7 +396,7 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
 
 				// The registration and the modified flow are saved together, so the added step and
 				// inputs persist in one call.
-				Instance.SaveWithConfigurationData(UserContextHolder.GetCurrent(), elementRegis, flow.Write());
+				Instance.SaveWithConfigurationData(UserContextHolder.GetCurrent(), elementRegis, WritableHelper.Write(flow));
 				return flowId;
 			}
 			catch (Exception ex)

@@ -591,6 +591,8 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
             AddCommentToHistoryFolder(userContext, "Comment on Save", comment, historyFolderId);
         }
 
+        private static readonly ORM<TorveNor.ServiceLayer.Services.Comment.Comment> comORM = new ORM<TorveNor.ServiceLayer.Services.Comment.Comment>();
+
         /// <summary>
         /// Writes one comment into the given history folder. The comment id is a sequential GUID,
         /// and its content is not indexed.

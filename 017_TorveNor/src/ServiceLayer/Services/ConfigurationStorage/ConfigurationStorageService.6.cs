@@ -3,12 +3,16 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Xml;
 using System.Xml.Linq;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using TorveNor.Data.ORMapper;
 using TorveNor.Design.Flow.Mapping;
+using TorveNor.ServiceLayer.Services.Accounts;
+using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.ExternalServiceReference.RESTService;
 using TorveNor.ServiceLayer.Services.ServiceInformation;
 using TorveNor.ServiceLayer.Services.ServiceManagement;
@@ -36,6 +40,69 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
         {
             registrationsByInputTypeCache.Clear();
         }
+
+        /// <summary>
+        /// Registers a new invoke method step for the method in the folder and returns its id.
+        /// </summary>
+        public static string CreateInvokeMethodStep(string name, Type invokeClass, MethodInfo invokeMethod, bool registerForAgentFlows, string parentFolderID, bool matrixStep = false)
+        {
+            ElementRegistration registration = ElementRegistrationUtils.Create(new SystemUserContext(), parentFolderID, name, null, ElementType.FlowElement);
+            return UpdateInvokeMethodStep(registration.ComponentRegistrationId, invokeClass, invokeMethod, registerForAgentFlows, matrixStep);
+        }
+
+        #region Folder statements
+        /// <summary>
+        /// The folders the account may view (every folder for an administrator), each joined to
+        /// its parent links, so a folder can also match through one of the folders below it.
+        /// </summary>
+        private static CompositeSelectStatement GetFolderWithPermissionsStatement(string folderID, Account account)
+        {
+            string folderTable = ORMEntityAttribute.Of(typeof(Folder.Folder)).GetTableName(typeof(Folder.Folder));
+            CompositeSelectStatement statement = new CompositeSelectStatement(new CompositeSelectStatement.TableDefinition(folderTable) { AllFields = true });
+            CompositeSelectStatement.TableDefinition xrefTable = new CompositeSelectStatement.TableDefinition(FolderParentXref.GetTableName()) { AllFields = false };
+            statement.JoinList.Add(new CompositeSelectStatement.JoinDefinition(CompositeSelectStatement.JoinType.LeftJoin, xrefTable, new AndWhereSet(
+                new FieldToFieldWhereCondition(String.Format("{0}.{1}", folderTable, "folder_id"), String.Format("{0}.{1}", FolderParentXref.GetTableName(), "folder_id"), QueryMatchType.Equals)
+                    { FieldConverter = new KeyFieldConverter() })));
+            if (!account.IsAdministrator())
+            {
+                CompositeSelectStatement.TableDefinition securityTable = new CompositeSelectStatement.TableDefinition(FolderService.VIEW_GETFOLDERPERMS, "perms") { AllFields = false };
+                statement.JoinList.Add(new CompositeSelectStatement.JoinDefinition(CompositeSelectStatement.JoinType.InnerJoin, securityTable, new AndWhereSet(
+                    new FieldWhereCondition(folderTable + ".security_folder_id", QueryMatchType.EqualsToOtherField, "perms.folder_id"),
+                    new FieldWhereCondition("perms.account_id", QueryMatchType.Equals, account.AccountID) { FieldConverter = new KeyFieldConverter() })));
+                statement.WhereConditions.WhereConditions.Add(new FieldWhereCondition("perms.can_view", QueryMatchType.Equals, true));
+            }
+            return statement;
+        }
+
+        /// <summary>
+        /// The folders the account may view that hold a registration with all the given element
+        /// types, or have one in a folder below them; with a folderID only the folders in it.
+        /// </summary>
+        private static CompositeSelectStatement GetFolderWithElementRegistrationStatement(string folderID, ElementType[] attributes, Account account)
+        {
+            string folderTable = ORMEntityAttribute.Of(typeof(Folder.Folder)).GetTableName(typeof(Folder.Folder));
+            string registrationTable = ORMEntityAttribute.Of(typeof(ElementRegistration)).GetTableName(typeof(ElementRegistration));
+            CompositeSelectStatement statement = GetFolderWithPermissionsStatement(folderID, account);
+            string alias = "er";
+            CompositeSelectStatement.TableDefinition registrations = new CompositeSelectStatement.TableDefinition(registrationTable, alias) { AllFields = false };
+            AndWhereSet joinConditions = new AndWhereSet(new OrWhereSet(
+                new FieldToFieldWhereCondition(String.Format("{0}.{1}", folderTable, "folder_id"), String.Format("{0}.{1}", alias, "entity_folder_id"), QueryMatchType.Equals)
+                    { FieldConverter = new KeyFieldConverter() },
+                new FieldToFieldWhereCondition(String.Format("{0}.{1}", FolderParentXref.GetTableName(), "child_folder_id"), String.Format("{0}.{1}", alias, "entity_folder_id"), QueryMatchType.Equals)
+                    { FieldConverter = new KeyFieldConverter() }));
+            foreach (ElementType attribute in attributes ?? new ElementType[0])
+            {
+                joinConditions.WhereConditions.Add(new FieldWhereCondition(String.Format("{0}.{1}", alias, ElementRegistration.GetFieldTypeName(attribute)), QueryMatchType.Equals, true));
+            }
+            statement.JoinList.Add(new CompositeSelectStatement.JoinDefinition(CompositeSelectStatement.JoinType.InnerJoin, registrations, joinConditions));
+            if (folderID != null)
+            {
+                statement.WhereConditions.WhereConditions.Add(new FieldWhereCondition(String.Format("{0}.{1}", folderTable, "entity_folder_id"), QueryMatchType.Equals, folderID) { FieldConverter = new KeyFieldConverter() });
+            }
+            statement.Distinct = true;
+            return statement;
+        }
+        #endregion
 
         #region Type descriptions of steps
         /// <summary>

@@ -17,6 +17,7 @@ using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.Utilities.AOP;
 using TorveNor.Design.Form;
 using TorveNor.Design.Flow.Service.Execution;
+using TorveNor.Design;
 
 namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
 {

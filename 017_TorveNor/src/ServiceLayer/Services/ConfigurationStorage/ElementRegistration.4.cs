@@ -29,14 +29,11 @@ using Newtonsoft.Json.Linq;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer.Services.Portal;
-using AuthenticationMode = TorveNor.Design.Flow.Service.Execution.AuthenticationMode;
 using TorveNor.Design;
 using TorveNor.Design.Flow.Service.Debugging;
 using Microsoft.AspNetCore.Http;
 using System.Net.Http;
 using TorveNor.Design.Flow.RuleTable;
-using ImportService = TorveNor.ServiceLayer.Services.ImportExport.ImportService;
-using FolderSecurityService = TorveNor.ServiceLayer.Services.Folder.FolderSecurityService;
 using TorveNor.Design.Report;
 using TorveNor.Design.Text;
 using TorveNor.ServiceLayer.Services.Notifications;
@@ -410,7 +407,7 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
                     string odataFunctionParameters = string.Empty;
                     if (HasConfiguratonData)
                     {
-                        GetRuleORFlowData(out mustUseOdataFunctionParameters, out restAPICallEnabled, out odataFunctionParameters, InputData);
+                        GetRuleORFlowData(ref mustUseOdataFunctionParameters, ref restAPICallEnabled, ref odataFunctionParameters, InputData);
                     }
                     string parameters = GetURLParams(InputData);
                     string elementIdParameter = string.Empty;
@@ -652,7 +649,7 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
                                     var allBehaviorTypes = FlowBehaviorHelper.MakeUserSettableFlowBehaviorsList();
                                     TypeDisplayItem currentBehaviorType = new TypeDisplayItem(flow.GetFlowBehavior().GetType(), flow.GetFlowBehavior().Name);
                                     permanentActions.Add(new MakeObjectSelectionAction("Set Flow Behavior", "Sets a flow behavior to this flow", "Edit", new InvokeServiceParamMethod<object>(SetFlowBehaviorCallBack),
-                                        MakeSelectionType.ComboBox, "Set Flow Behavior", "Select a flow behavior", "Set", currentBehaviorType, allBehaviorTypes){ SubCategory = "Advanced"});
+                                        MakeSelectionType.DropDown, "Set Flow Behavior", "Select a flow behavior", "Set", currentBehaviorType, allBehaviorTypes){ SubCategory = "Advanced"});
                                 }
                                 
                                 // Publish to service catalog
@@ -861,7 +858,7 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
                             var allBehaviorTypes = RuleBehaviorHelper.MakeUserSettableRuleBehaviorsList();
                             var currentBehaviorType = new TypeDisplayItem(behavior.GetType(), behavior.Name);
                             permanentActions.Add(new MakeObjectSelectionAction("Set Rule Behavior", "Sets a rule behavior to this rule", "Edit", new InvokeServiceParamMethod<object>(SetRuleBehaviorCallBack),
-                               MakeSelectionType.ComboBox, "Set Rule Behavior", "Select a rule behavior", "Set", currentBehaviorType, allBehaviorTypes){ SubCategory = "Advanced"});
+                               MakeSelectionType.DropDown, "Set Rule Behavior", "Select a rule behavior", "Set", currentBehaviorType, allBehaviorTypes){ SubCategory = "Advanced"});
                         }
                     }
                 }
@@ -1160,7 +1157,7 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
             {
                 permanentActions.Add(new EditProviderAction("Replace Data In Configuration (Advanced)", null, "Manage", new ReflectionContextProvider(new RenameVariables()), (sender, args) =>
                 {
-                    if (args.Result == MessageResult.OK)
+                    if (args.Result == EditCompleteType.Saved)
                     {
                         var target = (sender as ReflectionContextProvider)?.Target as RenameVariables;
                         if (target != null && target.UnderstandRisk)

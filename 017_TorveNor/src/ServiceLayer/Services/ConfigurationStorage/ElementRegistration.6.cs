@@ -32,6 +32,8 @@ using TorveNor.Design.Flow.Mapping;
 using TorveNor.Utilities;
 using Serilog.Events;
 using TorveNor.ServiceLayer.Services.Agent;
+using TorveNor.ServiceLayer.Services.ImportExport;
+using TorveNor.Utilities.Data;
 using TorveNor.Design.Flow.Service.Debugging;
 
 namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
@@ -140,7 +142,7 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
                     // simple flow or agent flow flag.
                     this.isDiagramTile = this.BehaviorType == typeof(Design.Flow.DiagramTile.DiagramTileFlowBehavior).FullName;
                     Type behavorType = null;
-                    if (!this.BehaviorType.IsEmpty())
+                    if (!string.IsNullOrEmpty(this.BehaviorType))
                     {
                         // The type is resolved by full name; when it cannot be resolved,
                         // behavorType stays null and all three flags below become false.

@@ -20,6 +20,7 @@ using TorveNor.Design.Properties;
 #if NETSTANDARD
 using System.Runtime.Versioning;
 #endif
+using TorveNor.Design.ConfigurationStorage;
 
 namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
 {

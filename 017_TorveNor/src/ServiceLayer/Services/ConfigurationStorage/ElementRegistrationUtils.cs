@@ -597,7 +597,7 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
                 {
                     foreach (var test in tests)
                     {
-                        test.CopyTo(newRegistration);
+                        UnitTestHelper.CopyTo(test, newRegistration);
                     }
                 }
             }
@@ -747,7 +747,7 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
         /// the registration has no actions or none matches.
         /// </summary>
         internal static RegistrationElementAction GetEditAction(ElementRegistration reg) =>
-            reg.GetEntityActions(UserContextHolder.GetCurrent(), EntityActionType.Mvc)?.OfType<RegistrationElementAction>()?.FirstOrDefault(act => String.IsNullOrEmpty(act.Category) && act.Name.StartsWith("Edit"));
+            reg.GetEntityActions(UserContextHolder.GetCurrent(), new[] { EntityActionType.Mvc })?.OfType<RegistrationElementAction>()?.FirstOrDefault(act => String.IsNullOrEmpty(act.Category) && act.Name.StartsWith("Edit"));
 
     }
 }

@@ -15,6 +15,7 @@ using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Services.Portal;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
+using System.Linq;
 
 namespace TorveNor.ServiceLayer.Services.Folder
 {
@@ -74,7 +75,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
                 // under a Silverlight or None display; under other display types it is left out
                 // for designer project folders. The check compares type full names, so a behavior
                 // subclass of DesignerProjectFolder still gets the action.
-                if (userContext.DisplayType == DisplayType.Silverlight || userContext.DisplayType == DisplayType.None || folder.GetFolderBehavior().GetType().FullName != typeof(DesignerProjectFolder).FullName)
+                if (userContext.DisplayType == DisplayType.Silverlight || userContext.DisplayType == DisplayType.Unknown || folder.GetFolderBehavior().GetType().FullName != typeof(DesignerProjectFolder).FullName)
                 {
                     // Silverlight opens the folder in a dialog, and other display types open it in
                     // a new tab. Only the label differs, because NavigationType is NewWindow
@@ -183,7 +184,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
                         // flow action, and it is passed the target folder as "FolderId". Disabled
                         // registrations are skipped, so a type can have zero, one or several
                         // create flows.
-                        ElementRegistration[] registrations = ConfigurationExtensionCache.GetElementRegistrationsForType(addType, typeof(CreateEntityFlowBehavior), false);
+                        ElementRegistration[] registrations = ConfigurationExtensionCache.GetElementRegistrationsForType(addType, typeof(CreateEntityFlowBehavior), false).ToArray();
                         foreach (ElementRegistration registration in registrations)
                         {
                             if (registration.Enabled)
@@ -209,7 +210,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
                         if (addType != null)
                         {
 
-                            ElementRegistration[] registrations = ConfigurationExtensionCache.GetElementRegistrationsForType(addType, typeof(CreateEntityFlowBehavior), false);
+                            ElementRegistration[] registrations = ConfigurationExtensionCache.GetElementRegistrationsForType(addType, typeof(CreateEntityFlowBehavior), false).ToArray();
                             foreach (ElementRegistration registration in registrations)
                             {
                                 if (registration.Enabled)
@@ -233,7 +234,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
                         Type dsType = TypeUtilities.FindTypeByFullName(dataStructure.DataTypeFullName, true);
                         if(dsType != null)
                         {
-                            ElementRegistration[] registrations = ConfigurationExtensionCache.GetElementRegistrationsForType(dsType, typeof(CreateEntityFlowBehavior), false);
+                            ElementRegistration[] registrations = ConfigurationExtensionCache.GetElementRegistrationsForType(dsType, typeof(CreateEntityFlowBehavior), false).ToArray();
                             foreach(ElementRegistration registration in registrations)
                             {
                                 if(registration.Enabled)
@@ -255,7 +256,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
                         Type dsType = TypeUtilities.FindTypeByFullName(dataStructure.DataTypeFullName, true);
                         if (dsType != null)
                         {
-                            ElementRegistration[] registrations = ConfigurationExtensionCache.GetElementRegistrationsForType(dsType, typeof(CreateEntityFlowBehavior), false);
+                            ElementRegistration[] registrations = ConfigurationExtensionCache.GetElementRegistrationsForType(dsType, typeof(CreateEntityFlowBehavior), false).ToArray();
                             foreach (ElementRegistration registration in registrations)
                             {
                                 if (registration.Enabled)
@@ -277,7 +278,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
                         Type dsType = TypeUtilities.FindTypeByFullName(dataStructure.DataTypeFullName, true);
                         if (dsType != null)
                         {
-                            ElementRegistration[] registrations = ConfigurationExtensionCache.GetElementRegistrationsForType(dsType, typeof(CreateEntityFlowBehavior), false);
+                            ElementRegistration[] registrations = ConfigurationExtensionCache.GetElementRegistrationsForType(dsType, typeof(CreateEntityFlowBehavior), false).ToArray();
                             foreach (ElementRegistration registration in registrations)
                             {
                                 if (registration.Enabled)

@@ -268,7 +268,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
 
             string userId = account.AccountID;
 
-            var exists = Favorite.GetCache().FindAll(f => f.ReferenceId == folderId && ((f.UserId == userId) || (String.IsNullOrEmpty(userId)))).FirstOrDefault();
+            var exists = EntityCache<Favorite>.GetCache().FindAll(f => f.ReferenceId == folderId && ((f.UserId == userId) || (String.IsNullOrEmpty(userId)))).FirstOrDefault();
             // Check if existing before add
             if (exists != null)
             {
@@ -508,7 +508,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
                 throw new LoggedException("account cannot be null");
             }
 
-            var exists = Favorite.GetCache().FindAll(f => f.ReferenceId == folderId && ((f.UserId == account.AccountID) || (String.IsNullOrEmpty(f.UserId)))).FirstOrDefault();
+            var exists = EntityCache<Favorite>.GetCache().FindAll(f => f.ReferenceId == folderId && ((f.UserId == account.AccountID) || (String.IsNullOrEmpty(f.UserId)))).FirstOrDefault();
             return exists != null;
         }
 

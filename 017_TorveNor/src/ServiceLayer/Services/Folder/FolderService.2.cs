@@ -51,7 +51,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
             actionTypes = DisplayTypeHelper.ConvertDisplayTypeToEntityActionType(userContext.DisplayType);
 
             // Store a reference into the Replay Service
-            ReplayService.RegisterSavedObjectKey(entityID, nameof(ReplayService.SavedObjectTypeEnum.EntityActions));
+            ReplayService.RegisterSavedObjectKey(entityID, "EntityActions");
 
             log.Debug($"looking for type '{typeName}'");
 

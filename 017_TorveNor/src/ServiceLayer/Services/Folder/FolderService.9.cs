@@ -428,7 +428,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
             folderOrm.Exists(typeof(Favorite), "0", false, false);
 
             // register folder and entity actions
-            GlobalActions.GetInstance().RegisterActionFactory(new DefaultGlobalActionsFactory());
+            TorveNor.ServiceLayer.Actions.GlobalActions.GetInstance().RegisterActionFactory(new TorveNor.ServiceLayer.Services.GlobalActions.DefaultGlobalActionsFactory());
             EntityActionFactoriesHolder.GetInstance().RegisterObjectForType(typeof(AbstractFolderEntity), new DefaultAbstractFolderEntityActionFactory());
             EntityActionFactoriesHolder.GetInstance().RegisterObjectForType(typeof(Folder), new DefaultFolderActionFactory());
             // Two action factories are registered for Folder, so both contribute folder actions.

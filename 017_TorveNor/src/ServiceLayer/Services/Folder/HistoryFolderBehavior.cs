@@ -378,7 +378,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
             DynamicORM orm = new DynamicORM();
             // Rows pointing at this folder as their history folder; only the first one found feeds
             // the view data.
-            ElementRegistration[] regs = orm.Fetch<ElementRegistration>(new FieldWhereCondition(
+            ElementRegistration[] regs = new ORM<ElementRegistration>().Fetch(new FieldWhereCondition(
                 "history_folder_id", QueryMatchType.Equals, f.FolderID
             ));
             if (regs != null && regs.Length > 0) {
@@ -399,7 +399,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
             }
 
             // add backups
-            ElementRegistration[] backups = orm.Fetch<ElementRegistration> (new FieldWhereCondition(
+            ElementRegistration[] backups = new ORM<ElementRegistration>().Fetch(new FieldWhereCondition(
                 "entity_folder_id", QueryMatchType.Equals, f.FolderID
             ));
             fields.Add(new DataPair("BackupCount", backups.Length));

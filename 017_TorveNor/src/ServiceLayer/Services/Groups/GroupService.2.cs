@@ -295,7 +295,7 @@ namespace TorveNor.ServiceLayer.Services.Groups
             // most 20 accounts.
             select.Top = count;
 
-            string accountGroupTableName = ORMEntityAttribute.Of(typeof(AccountGroupJoin)).GetTableName(typeof(AccountGroupJoin));
+            string accountGroupTableName = Account.ACCOUNT_GROUP_JOIN_TABLE;
             var accountGroupTableDef = new CompositeSelectStatement.TableDefinition(accountGroupTableName) { AllFields = false };
             // The inner join keeps only accounts that have a join row for this group. The group id
             // is passed through KeyFieldConverter so it matches the key format in the join table.

@@ -21,7 +21,7 @@ using RenroNix;
 using RenroNix.Modules;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.UnitTesting;
-using Settings = TorveNor.Design.ConfigurationStorage.Settings;
+using Settings = TorveNor.ServiceLayer.Settings;
 using TorveNor.Design.Flow.Service.Debugging;
 using TorveNor.ServiceLayer.Services.FileReference;
 using TorveNor.Data.DataTypes;
@@ -1160,7 +1160,7 @@ namespace TorveNor.ServiceLayer.Services.ImportExport
             {
                 throw new BusinessRuleException("Import Session Id not found");
             }
-            return importSessions[importSessionId].GetCurrentImportDirectory();
+            return importSessions[importSessionId].GetCurrentImportDirectory().FullName;
         }
         #endregion
     }

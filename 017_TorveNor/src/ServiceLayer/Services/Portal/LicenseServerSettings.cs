@@ -16,6 +16,7 @@ using TorveNor.ServiceLayer.Services.Administration;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.Notifications;
 using TorveNor.ServiceLayer.Utilities;
+using TorveNor.LicensingCore;
 
 namespace TorveNor.ServiceLayer.Services.Portal
 {
@@ -222,20 +223,20 @@ namespace TorveNor.ServiceLayer.Services.Portal
 
             if (canAdmin)
             {
-                actions.Add(new EditEntityAction(this.GetType()) { Name = "Edit Licensing Settings" });
+                actions.Add(new EditEntityAction(this.GetType(), "Edit Licensing Settings", null));
                 // The license text is captured now, when the action list is built, not when the
                 // action is clicked.
-                actions.Add(new DisplayStringAction("Display License Data", CurrentLicenseData(), false));
+                actions.Add(new DisplayStringAction("Display License Data", null, CurrentLicenseData(), false));
                 if (requestLicense)
                 {
-                    actions.Add(new SimpleAction("Check For License", () => AutoLicenseCheckThreadJob.RequestLicense(true)));
+                    actions.Add(new SimpleAction("Check For License", null, () => AutoLicenseCheckThreadJob.RequestLicense(true)));
                     // This flag is in-memory process state. "Force Request Now" appears only after
                     // a request has already been made since the process started.
                     if (AutoLicenseCheckThreadJob.askedForLicense)
                     {
                         // Passing false skips the "already asked" guard, so a request is always
                         // issued.
-                        actions.Add(new SimpleAction("Force Request Now", () => AutoLicenseCheckThreadJob.RequestLicense(false)));
+                        actions.Add(new SimpleAction("Force Request Now", null, () => AutoLicenseCheckThreadJob.RequestLicense(false)));
                     }
                 }
                 // Release is offered for every product family except Personal.

@@ -79,7 +79,7 @@ namespace TorveNor.ServiceLayer.Services.Portal
                 // bytes, or reading yields null, defaults are used, such as a border width of 2.
                 if (pagePartSettings == null && settingsData != null)
                 {
-                    pagePartSettings = settingsData.Read<PagePartSettings>(ReferenceUpdatePolicy.Inherit);
+                    pagePartSettings = WritableHelper.Read<PagePartSettings>(settingsData, ReferenceUpdatePolicy.Inherit);
                 }
                 if (pagePartSettings == null)
                 {

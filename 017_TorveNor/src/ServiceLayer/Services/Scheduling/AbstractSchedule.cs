@@ -20,9 +20,7 @@ namespace TorveNor.ServiceLayer.Services.Scheduling
     /// common start, end and limit rules plus a per-instance cache of results.
     /// </summary>
     [Writable]
-    [ORMEntity(
-        StorageType = ORMEntityStorageType.Normal
-        )]
+    [ORMEntity]
     public abstract class AbstractSchedule : AbstractFolderEntity, IManualArchiveEntity
     {
         public static CalculationResult[] EMPTY = new CalculationResult[] { };

@@ -98,7 +98,7 @@ namespace TorveNor.ServiceLayer.Services.ServiceInformation
             get
             {
                 if (string.IsNullOrEmpty(url))
-                    url = Configuration.Settings.GetSettings().PortalBaseUrl.TrimEnd('/') + "/" + Settings.InstanceSettings.AppDomainName + "/API/" + StringUtils.StripInvalidCharactersFromLanguageName(Name);
+                    url = Settings.GetSettings().PortalBaseUrl.TrimEnd('/') + "/" + Settings.InstanceSettings.AppDomainName + "/API/" + StringUtils.StripInvalidCharactersFromLanguageName(Name);
                 return url;
             }
             set { url = value; }

@@ -28,7 +28,7 @@ namespace TorveNor.ServiceLayer.Services.Support
 
         //Starts the user startup flow in the background for designers when the new user wizard is enabled.
         //No form instruction is returned.
-        public NextFormInSessionInstruction GetStartupInstruction(AbstractUserContext context)
+        public FlowExecutionStateInstruction GetStartupInstruction(AbstractUserContext context)
         {
             // Each check below ends the method early with null; no form is ever shown by this
             // provider.
@@ -57,7 +57,7 @@ namespace TorveNor.ServiceLayer.Services.Support
                             // for the flow.
                             ThreadJobService.AddToQueue(DateUtilities.FastNow(), new DefaultThreadJob(() =>
                             {
-                                FlowEngine.Start(USER_STARTUP_FLOW_ID, new DataPair("UserAccountId", accountId));
+                                FlowEngine.Start(USER_STARTUP_FLOW_ID, new DataPair[] { new DataPair("UserAccountId", accountId) });
                             }));
 
                         }

@@ -4,7 +4,6 @@ using System.Data;
 using System.Diagnostics;
 using System.IO;
 using System.Text;
-using System.Xml;
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer.Services.DeploymentImage;
 using TorveNor.ServiceLayer.Utilities;

@@ -271,7 +271,7 @@ namespace TorveNor.ServiceLayer.Utilities.SystemValidation
                 issues.Add(new SystemValidationIssue
                 {
                     Id = pair.Item2,
-                    EntityType = pair.Item1,
+                    EntityType = TypeUtilities.FindTypeByFullName(pair.Item1),
                     Name = pair.Item2 != null ? TypeUtilities.GetTypeName(pair.Item2) : "",
                     Details = "Invalid Data Type",
                     ValidationItemType = "Data Structure"

@@ -133,5 +133,44 @@ namespace TorveNor.Design.Flow.Service
 
         [DataMember]
         public RuleOutputVisibility OutputVisibility { get; set; }
+
+        /// <summary>
+        /// The first page of rows of an external data table; set on the root only.
+        /// </summary>
+        [DataMember]
+        public TorveNor.Design.Flow.RuleExternalData.ExternalDataRuleDataSet ExternalDataSet { get; set; }
+
+        [DataMember]
+        public Boolean CanChangeOutputData { get; set; }
+
+        [DataMember]
+        public RuleOutputDisplayData [] RuleMissingDataResult { get; set; }
+
+        /// <summary>
+        /// The anchor's value resolved against the rule's current data, shown beside the anchor.
+        /// </summary>
+        [DataMember]
+        public string ResolvedAnchorData { get; set; }
+
+        [DataMember]
+        public RuleActionDisplayData [] MissingDataActions { get; set; }
+
+        /// <summary>
+        /// The default outputs of a truth table row, shown next to its StepResults.
+        /// </summary>
+        [DataMember]
+        public RuleOutputDisplayData [] DefaultResults { get; set; }
+
+        [DataMember]
+        public Boolean HasNoMatchOutcome { get; set; }
+
+        /// <summary>
+        /// The title of the table column a condition step sits in: its anchor and verb, e.g.
+        /// "Amount is greater than".
+        /// </summary>
+        public string GetColumnName()
+        {
+            return string.Join(" ", AnchorInfo, VerbInfo).Trim();
+        }
     }
 }

@@ -980,6 +980,56 @@ namespace RalroRel.Areas.HtmlPage.Controllers
             return filteredModel;
         }
 
+        /// <summary>
+        /// The designer items of the folder that have one of the chosen element types and one of the chosen tags
+        /// (nothing chosen keeps all) and whose name holds the search text, sorted by "Name", "Type", "Create Date"
+        /// or "Modify Date", with the number of the folder's items of each element type.
+        /// </summary>
+        private DesignerFilteredModel DesignerFilter(string instanceId, string folderId, string sortBy, DesignerFolderItem[] designerFolderItems, string[] filterByTypes = null, string[] filterByTags = null, string searchText = null)
+        {
+            DesignerFolderItem[] allItems = designerFolderItems ?? new DesignerFolderItem[0];
+            string[] types = (filterByTypes ?? new string[0]).Where(t => !String.IsNullOrEmpty(t)).ToArray();
+            string[] tags = (filterByTags ?? new string[0]).Where(t => !String.IsNullOrEmpty(t)).ToArray();
+
+            IEnumerable<DesignerFolderItem> items = allItems;
+            if (types.Length > 0)
+            {
+                items = items.Where(i => (i.ElementType ?? new string[0]).Intersect(types).Any());
+            }
+            if (tags.Length > 0)
+            {
+                items = items.Where(i => (i.Tags ?? new string[0]).Intersect(tags).Any());
+            }
+            if (!String.IsNullOrWhiteSpace(searchText))
+            {
+                items = items.Where(i => i.Name != null && i.Name.IndexOf(searchText, StringComparison.OrdinalIgnoreCase) >= 0);
+            }
+
+            switch (sortBy)
+            {
+                case "Type":
+                    items = items.OrderBy(i => i.ShortTypeName).ThenBy(i => i.Name);
+                    break;
+                case "Create Date":
+                    items = items.OrderBy(i => i.CreatedOn);
+                    break;
+                case "Modify Date":
+                    items = items.OrderBy(i => i.ModifiedOn);
+                    break;
+                default:
+                    items = items.OrderBy(i => i.Name);
+                    break;
+            }
+
+            return new DesignerFilteredModel
+            {
+                InstanceId = instanceId,
+                FolderId = folderId,
+                ItemSource = items.ToList(),
+                ElementTypeFilters = allItems.SelectMany(i => i.ElementType ?? new string[0]).GroupBy(t => t).ToDictionary(g => g.Key, g => g.Count())
+            };
+        }
+
         public EntityDescriptionAndActions GetFilterdReportRowDescriptionAndAction(string actionEntityName, string actionEntityID, string folderId, bool ignoreNavigateToParent = true, bool getActionsOfSpecificCategory = false, string filterActionCategoryName = null)
         {
             EntityDescriptionAndActions retVal = folderService.GetDescriptionAndActionsForAnyEntity(userContext, new EntityActionType[] { EntityActionType.Grid }, actionEntityName, actionEntityID);
@@ -1144,7 +1194,27 @@ namespace RalroRel.Areas.HtmlPage.Controllers
 
         public Task<FolderViewData> GetFolderViewData(string folderId)
         {
-            return GetFolderViewData(folderId, folderId, String.Empty, false);
+            return Task.FromResult(folderService.GetFolderViewData(userContext, folderId, new EntityActionType[0]));
+        }
+
+        /// <summary>
+        /// The name of the page to show in the folder: the requested page name, else the folder's default page
+        /// (decoded like the page names it is compared with); null lets the caller take the first page.
+        /// </summary>
+        public async Task<string> GetPage(string folderId, string defaultPageName, bool isSLPage, string navigationBehavior)
+        {
+            if (!String.IsNullOrWhiteSpace(defaultPageName))
+            {
+                return defaultPageName;
+            }
+
+            FolderViewData folderViewData = await GetFolderViewData(folderId);
+            if (folderViewData == null || String.IsNullOrWhiteSpace(folderViewData.DefaultPageName))
+            {
+                return null;
+            }
+
+            return Helpers.Helpers.GetDecodedPageName(Helpers.Helpers.DecodeStyleAndScriptTag(folderViewData.DefaultPageName));
         }
         #endregion
     }

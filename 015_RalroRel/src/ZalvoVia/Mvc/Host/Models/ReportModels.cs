@@ -71,6 +71,32 @@ namespace ZalvoVia.Mvc.Host.Models
         /// </summary>
         private const int MAX_NO_DATA_MESSAGE_LENGTH = 500;
         public ReportHeaderModel() { }
+
+        /// <summary>
+        /// Takes the report, folder, context, paging, chart and runtime filter state of the report context and the
+        /// report's part; without a context the model keeps its defaults.
+        /// </summary>
+        public ReportHeaderModel(ReportContextInfo reportContextInfo)
+        {
+            if (reportContextInfo == null)
+            {
+                return;
+            }
+
+            ReportId = reportContextInfo.ReportId;
+            FolderId = reportContextInfo.FolderId;
+            ReportContextId = reportContextInfo.ReportViewContext?.ContextId;
+            ReportName = reportContextInfo.ReportName;
+            ReportViewerPart = reportContextInfo.ReportViewerSilverPart;
+            Charts = reportContextInfo.Charts;
+            PageIndex = reportContextInfo.PageIndex;
+            PageCount = reportContextInfo.PageCount;
+            IsFavouriteReport = reportContextInfo.IsReportFavorite;
+            RuntimeFiltersCount = reportContextInfo.RuntimeFilters.Length;
+            HasRuntimeFilters = RuntimeFiltersCount > 0;
+            RowsPerPage = reportContextInfo.RowsPerPage ?? 0;
+            GroupingFields = reportContextInfo.Groups;
+        }
         /// <summary>
         /// Chains to the context-info constructor first, so base state is set before the row count
         /// and report name below are filled in.

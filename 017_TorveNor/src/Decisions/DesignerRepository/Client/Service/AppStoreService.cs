@@ -18,7 +18,6 @@ using TorveNor.Data.ORMapper;
 using CustomSteps;
 using TorveNor.Utilities;
 using TorveNor.ServiceLayer.Actions.Common;
-using ActionHistoryItem = TorveNor.ServiceLayer.Services.DesignerRepository.ActionHistoryItem;
 using Folder = TorveNor.ServiceLayer.Services.Folder.Folder;
 using TorveNor.ServiceLayer.Services.DesignerRepository.Client;
 using System.Text.RegularExpressions;
@@ -431,7 +430,7 @@ namespace Decisions.DesignerRepository.Client.Service
             return AppStorage.GetFromAppstore(AppStoreHelper.GetAppStoreConfigurations().FirstOrDefault(appstore => appstore.Id == appStoreID)).FirstOrDefault(m => m.ModuleName == moduleName);
         }
 
-        public ModuleInfo[] GetModules(AbstractUserContext userContext)
+        public TorveNor.ServiceLayer.Services.Module.ModuleInfo[] GetModules(AbstractUserContext userContext)
         {
             return RenroNix.Modules.ModulesHelper.GetModuleInfos();
         }

@@ -2974,7 +2974,7 @@ namespace Decisions.DesignerRepository.Client.Service
             DynamicORM dynOrm = new DynamicORM();
             // The local deletes run in one transaction. A server removal failure is only logged,
             // so the local removal still commits.
-            dynOrm.StartTransaction();
+            dynOrm.StartTransaction(IsolationLevel.ReadCommitted);
             try
             {
                 foreach (ModuleResource res in moduleResources)

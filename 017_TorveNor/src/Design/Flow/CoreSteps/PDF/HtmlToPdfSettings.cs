@@ -76,7 +76,7 @@ namespace TorveNor.Design.Flow.CoreSteps.PDF
             var permission = FolderService.GetAccountEffectivePermissionInternal(new SystemUserContext(), this.EntityFolderID, acc.AccountID);
             // Permission is read with a system context so the check is not itself limited by the
             // caller's rights.
-            if (((int)FolderPermission.ModifyFlag != (((int)FolderPermission.ModifyFlag) & ((int)permission))
+            if (((int)FolderPermission.CanEdit != (((int)FolderPermission.CanEdit) & ((int)permission))
                 && (null == acc.GetUserRights<TorveNor.ServiceLayer.Services.Administration.PortalAdministratorModuleRight>()))
                 && (false == acc.IsAdministrator()))
             {

@@ -8,7 +8,9 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
 		Csv,
 		Excel_xls,
 		Excel_xlsx,
-		AutoSelect
+		AutoSelect,
+		// CSV text typed in rather than a file
+		Empty
 	}
 
     public enum DocumentType

@@ -58,8 +58,8 @@ namespace TorveNor.Design.Flow.Service.Debugging
                 throw new BusinessRuleException("'FlowOrRuleId' not specified.");
 
             // retrieve the matrix rule
-            MatrixRule matrixRule = MatrixRuleEngine.GetMatrixRuleById(matrixRuleId, true, readOnly: false, cache: true);
-            // The rule is loaded with readOnly false and served from cache. A missing id is
+            MatrixRule matrixRule = MatrixRuleEngine.GetMatrixRuleById(matrixRuleId, true);
+            // The rule is served from cache. A missing id is
             // reported as a business error, not a null result.
             if (matrixRule == null)
                 throw new BusinessRuleException("A matrix rule with id '" + matrixRuleId + "' was not found.");

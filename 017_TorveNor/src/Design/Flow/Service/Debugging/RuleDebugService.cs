@@ -316,7 +316,7 @@ namespace TorveNor.Design.Flow.Service.Debugging
 		{
             // Loads a fresh copy, not the cached one, so the evaluation sees the current rule
             // definition.
-            Rule rule = RuleEngine.LoadRuleByID(ruleId, includeInputData: false, includeFlowData: true, returnCachedCopy: false);
+            Rule rule = RuleEngine.LoadRuleByID(ruleId, useCached: false);
 			return UnitTestHelper.EvaluateUnitTestForRule(unitTestId, rule, false);
 		}
 
@@ -401,7 +401,7 @@ namespace TorveNor.Design.Flow.Service.Debugging
 			{
 				throw new BusinessRuleException("'FlowOrRuleId' not specified.");
 			}
-            Rule rule = RuleEngine.LoadRuleByID(flowOrRuleId, includeInputData: false, includeFlowData: true, returnCachedCopy: true);
+            Rule rule = RuleEngine.LoadRuleByID(flowOrRuleId, useCached: true);
             if (rule == null)
 			{
 				throw new BusinessRuleException("A rule with id '" + flowOrRuleId + "' was not found.");

@@ -749,7 +749,7 @@ namespace TorveNor.Design.Flow.Service.Edit
                 provider.AfterEditComplete += (sender, args) =>
                 {
                     if (sender == null) return;
-                    if (args.Result == EditResult.OK)
+                    if (args.Result == EditCompleteType.Saved)
                     {
                         SendIntersectionUpdatedEvent(info, action.Item2, action.Item2.RowId, action.Item2.ColumnId);
                     }

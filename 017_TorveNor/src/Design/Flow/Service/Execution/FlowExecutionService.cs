@@ -188,12 +188,12 @@ namespace TorveNor.Design.Flow.Service.Execution
             }
             var instructionsDic = StartFlowAndGetPrimaryFlowTrackingData(flow, data, flowTrackingId, startedViaRunFlowAction);
 
-            var instructions = instructionsDic.GetInstructionForCurrentUser(UserContextHolder.GetRootUserContext().GetAccount().AccountID);
+            var instructions = instructionsDic.GetInstructionForCurrentUser();
             if (instructions != null)
             {
                 instructions.BeingProcessed = true;
             }
-            return instructions ?? new CloseFormSessionInstruction(flowTrackingId);
+            return instructions ?? new CloseFormSessionInstruction(flowTrackingId, null);
         }
         internal static PrimaryFlowTrackingData StartFlowAndGetPrimaryFlowTrackingData(Flow flow, DataPair[] data, String flowTrackingId, bool startedViaRunFlowAction, bool isDebugging = false)
         {
@@ -652,7 +652,7 @@ namespace TorveNor.Design.Flow.Service.Execution
                 return instruction;
             }
             var newInstruction = Activator.CreateInstance(instruction.GetType()) as FlowExecutionStateInstruction;
-            DataUtilities.CopyProperties(instruction, newInstruction, excludeNulls: false, throwExceptions: false, destinationToSourceMapping: new Dictionary<string, string>(), propertiesToSkip: new string[] { "FormData", "ResultData" } );
+            DataUtilities.CopyProperties(instruction, newInstruction, false, false, new Dictionary<string, string>(), new string[] { "FormData", "ResultData" } );
             instruction = newInstruction;
             if (instruction is FlowCompletedInstruction)
             {

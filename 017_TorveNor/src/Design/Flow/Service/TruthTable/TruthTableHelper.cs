@@ -417,7 +417,7 @@ namespace TorveNor.Design.Flow.Service.TruthTable
                     // A multiple-output rule gets one mapping per defined output, each named
                     // "Specified " followed by the output name; outputs with no value in the map
                     // keep their existing mapping.
-                    if (rule.IsMultipleType) // MultipleOutputRule
+                    if (rule.IsMultiOutcomes) // MultipleOutputRule
                     {
                         // Loop across all defined outputs, and if there is data for it,
                         // create a constant input, otherwise a NullInput
@@ -831,7 +831,7 @@ namespace TorveNor.Design.Flow.Service.TruthTable
                 IInputMapping defaultMapping = GetDefaultValueMapping(rule, result.Name);
                 return new (DataDescription result, IInputMapping mapping)[] { (result, defaultMapping) };
             }
-            else if(rule.IsMultipleType) // multi
+            else if(rule.IsMultiOutcomes) // multi
             {
                 return (rule.DefinedOutputDataDescriptions ?? Array.Empty<DataDescription>())                    
                     .Select(dd=>
@@ -893,7 +893,7 @@ namespace TorveNor.Design.Flow.Service.TruthTable
                 var outputDescription = new DataDescription(rule.OverrideOutputType, "Specified Outcome Data", rule.IsList, true, false);
                 rowStep.AddInputMapping(mapping.SetInputMappingValueFromString(outputValue, outputDescription));
             }
-            if (rule.IsMultipleType)
+            if (rule.IsMultiOutcomes)
             {
                 // For a multiple-output rule the name must match a defined output, otherwise the
                 // call throws.

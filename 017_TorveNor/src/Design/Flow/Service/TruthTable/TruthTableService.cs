@@ -302,7 +302,7 @@ namespace TorveNor.Design.Flow.Service.TruthTable
                 // Multiple-value rules read one mapping per defined output, named "Specified "
                 // plus the output name. Single-value rules read "Specified Outcome Data" only when
                 // the row overrides the output. Otherwise the output cell carries no values.
-                if (rule.IsMultipleType)
+                if (rule.IsMultiOutcomes)
                 {
                     foreach (var input in rule.DefinedOutputDataDescriptions ?? new DataDescription[0])
                     {
@@ -725,7 +725,7 @@ namespace TorveNor.Design.Flow.Service.TruthTable
         private DataPair[] ExpandCompositeTypeToDataPairs(Rule rule, object value)
         {
             List<DataPair> pairs = new List<DataPair>();
-            foreach (DataDescription desc in rule.GetMultipleOutputDataDescriptions() ?? new DataDescription[0])
+            foreach (DataDescription desc in rule.MultipleOutputDataDescriptions ?? new DataDescription[0])
             {
                 // Each declared output is read as a same-named member of the composite value, so
                 // outputs with no matching member are read from the value by name as the helper
@@ -915,7 +915,7 @@ namespace TorveNor.Design.Flow.Service.TruthTable
                 flow.GetDataOverrideStep().OnPropertyChanged(null);
             }
 
-            if (flow.IsMultipleType)
+            if (flow.IsMultiOutcomes)
             {
                 DataDescription desc = (flow.DefinedOutputDataDescriptions)?.FirstOrDefault(m => m.Name == specResult.Name);
                 if (desc == null)

@@ -201,7 +201,7 @@ namespace TorveNor.Design.Page.PDF.HtmlText
                 Color fontColor = System.Drawing.ColorTranslator.FromHtml(
                     finalAttr == null || string.IsNullOrWhiteSpace(finalAttr.Color) ? "Black" : finalAttr.Color);
 
-                XFont font2 = new XFont(fontName, fontSize, finalAttr == null ? XFontStyle.Regular : finalAttr.XFontStyle);
+                XFont font2 = new XFont(fontName, fontSize, finalAttr == null ? XFontStyleEx.Regular : finalAttr.XFontStyle);
                 XBrush brush = new XSolidBrush(XColor.FromArgb(fontColor));
                 XTextFormatter text = new XTextFormatter(canvas);
 
@@ -283,19 +283,19 @@ namespace TorveNor.Design.Page.PDF.HtmlText
             }
         }
 
-        public PdfSharp.Drawing.XFontStyle XFontStyle
+        public PdfSharp.Drawing.XFontStyleEx XFontStyle
         {
             get
             {
-                PdfSharp.Drawing.XFontStyle style = this.IsBold == true ? PdfSharp.Drawing.XFontStyle.Bold : PdfSharp.Drawing.XFontStyle.Regular;
+                PdfSharp.Drawing.XFontStyleEx style = this.IsBold == true ? PdfSharp.Drawing.XFontStyleEx.Bold : PdfSharp.Drawing.XFontStyleEx.Regular;
                 if (this.IsItalic == true)
                 {
-                    style |= PdfSharp.Drawing.XFontStyle.Italic;
+                    style |= PdfSharp.Drawing.XFontStyleEx.Italic;
                 }
 
                 if (this.IsUnderline == true)
                 {
-                    style |= PdfSharp.Drawing.XFontStyle.Underline;
+                    style |= PdfSharp.Drawing.XFontStyleEx.Underline;
                 }
 
                 return style;

@@ -58,7 +58,7 @@ namespace TorveNor.Design.Report.Service.Comunication
                     reportColumn.Id = column.Id;
             }
 
-            return ReportViewService.BuildReportViewInfo(UserContextHolder.GetCurrent(), reportDefinition, this.FolderId, this.ReportName, this.Configuration);
+            return ReportViewService.BuildReportViewInfo(UserContextHolder.GetCurrent(), reportDefinition, this.FolderId, this.ReportName, this.Configuration, 0, ReportTextOutputType.Default);
         }
     }
 }

@@ -37,7 +37,7 @@ namespace TorveNor.Design.Report.Service.Utils
                     // index 0. The caller's cellId must use the same format.
                     string cellId = $"{cellInfo.OwningRow.Id}_{cellInfo.OwningColumn.Id}_{cellInfo.ColumnIndex}_{cellInfo.RowIndex}";
 
-                    newList.Add(new IntersectionDataHolder { CellId = cellId, IntersectionData = cellInfo.IntersectionData, IntersectionDataParentType = IntersectionDataParentType.Matrix });
+                    newList.Add(new IntersectionDataHolder { CellId = cellId, IntersectionData = cellInfo.IntersectionData, IntersectionDataParentType = Matrix.IntersectionDataParentType.Matrix });
                 }
         }
             catch(Exception e)
@@ -84,7 +84,7 @@ namespace TorveNor.Design.Report.Service.Utils
                 foreach (AggregatedDataItem aggregatedDataItem in seriesItem.Value)
                 {
                     string chartAggregatedDataItemId = ChartAggregatedItem.GenerateKey(aggregatedDataItem);
-                        interSectionDataHolderList.Add(new IntersectionDataHolder { CellId = chartAggregatedDataItemId, IntersectionData = aggregatedDataItem.Intersection, IntersectionDataParentType = IntersectionDataParentType.Chart });
+                        interSectionDataHolderList.Add(new IntersectionDataHolder { CellId = chartAggregatedDataItemId, IntersectionData = aggregatedDataItem.Intersection, IntersectionDataParentType = Matrix.IntersectionDataParentType.Chart });
                     }
                 }
             }

@@ -561,7 +561,7 @@ namespace TorveNor.Design.Report.Service.Utils
             {
                 // With no options, the decimals follow the value itself, so 1.25 is shown with 2
                 // places.
-                newNumberFormat.NumberDecimalDigits = value.GetDecimalPlacesFromValue();
+                newNumberFormat.NumberDecimalDigits = FormatUtilities.GetDecimalPlacesFromValue(value);
             }
             else
             {

@@ -58,6 +58,21 @@ namespace TorveNor.Design.Report.Service.Utils {
 
         #region DataSource methods
         /// <summary>
+        /// The in-memory row filter of the custom filters that apply to the report: a row is kept
+        /// only when every one of them includes it. Null when none applies, so no in-memory
+        /// filtering is needed.
+        /// </summary>
+        private static Func<DataRow, bool> BuildRowFilterHandler(ReportViewContext context, IEnumerable<ICustomFilter> filters)
+        {
+            ICustomFilter[] applying = (filters ?? Enumerable.Empty<ICustomFilter>())
+                .Where(filter => filter.Applies(context.ReportDefinition))
+                .ToArray();
+            if (applying.Length == 0)
+                return null;
+            return row => applying.All(filter => filter.IncludeRow(row));
+        }
+
+        /// <summary>
         /// This method fetches the data from the datasource provided. It makes sure the datasource has a proper schema and that only
         /// requested rows are imported.
         /// If the data generation fails it will raise an exception.

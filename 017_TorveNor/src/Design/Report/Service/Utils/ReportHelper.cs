@@ -389,7 +389,7 @@ namespace TorveNor.Design.Report.Service.Utils
                         // This lookup runs only for template fields that are not columns of the
                         // view's table. It searches every name/value pair taken from the row, and
                         // a null value adds no pair at all.
-                        object o = allData.ToDictionary().GetValue(fieldName, false);
+                        object o = allData.FirstOrDefault(p => p.Name == fieldName)?.OutputValue;
                         if (o != null)
                             AddWithDuplicateCheck(new DataPair(fieldName, FormService.ConvertToClientData(o)), data);
                     }

@@ -244,7 +244,7 @@ namespace TorveNor.ServiceLayer.Services.ExternalServiceReference.RESTService
                 OAuthToken token = null;
                 if (authConfig.AuthType == RestServiceAuthType.OAuth && !authConfig.UseSignedOAuth1)
                 {
-                    string tokenId = authConfig.UseStaticTokenId ? authConfig.TokenId : data.Data[OAUTH_TOKEN_INPUT] as string;
+                    string tokenId = authConfig.UseStaticTokenId ? authConfig.TokenId : GetInput(data, OAUTH_TOKEN_INPUT) as string;
                     token = new ORM<OAuthToken>().Fetch(tokenId);
                     if (token == null)
                     {

@@ -141,10 +141,10 @@ namespace TorveNor.ServiceLayer.Services.ScheduledJob.Jobs
             log.Debug("Running SendReport flow");
             // The flow receives the report id and the recipient array under these exact field
             // names, which must match the flow's inputs.
-            FlowEngine.Start(elementRegistration.ComponentRegistrationId,
+            FlowEngine.Start(elementRegistration.ComponentRegistrationId, new DataPair[] {
                 new DataPair(REPORT_ID_FIELD_NAME, reportId),
                 new DataPair(EMAIL_TO_FIELD_NAME, GetEmailToFromAccountAndGroup())
-            );            
+            });            
         }
 
         /// <summary>

@@ -13,7 +13,7 @@ namespace Welnotec.Components.Page.Chat
         private string chatId;
         
         [WritableValue]
-        [FolderPickerEditorAttribute("TorveNor.ServiceLayer.Services.Chat.ChatData", null, "Chat", PickerFolderVisibility.Default)]
+        [FolderPickerEditorAttribute("TorveNor.ServiceLayer.Services.Chat.ChatData", null, "Chat", PickerFolderVisibility.Visible)]
         [PropertyClassification(new string[] { "Chat" }, "Select Chat", 1)]
         [RequiredProperty("Chat is not selected")]
         public string ChatId

@@ -42,7 +42,7 @@ namespace TorveNor.Design.Flow.Service.Debugging.Samples
             {
                 // Each provider is asked for its full unpaged list; the first one holding the id
                 // supplies the data, so order decides between duplicate ids.
-                var defs = inputDataProvider.GetProcessedDeclaredInputData().GetDataDefinitionsFromDataDescriptions();
+                var defs = ProjectConversionService.GetDataDefinitionsFromDataDescriptions(inputDataProvider.GetProcessedDeclaredInputData());
                 if (provider.GetSampleList(defs, null, 0).Any(s => Equals(s.Id, id)))
                 {
                     return provider.GetSampleDataById(id);
@@ -58,7 +58,7 @@ namespace TorveNor.Design.Flow.Service.Debugging.Samples
         /// <returns>All sample data of the registered provider.</returns>
         public static ISample[] GetSamples(IInputDataProvider inputDataProvider, string categoryId, bool includeSampleSets, int? limitCount, int pageIndex)
         {
-            var defs = inputDataProvider.GetProcessedDeclaredInputData().GetDataDefinitionsFromDataDescriptions();
+            var defs = ProjectConversionService.GetDataDefinitionsFromDataDescriptions(inputDataProvider.GetProcessedDeclaredInputData());
             var sampleData = new List<ISample>();
 
             if (includeSampleSets)
@@ -170,7 +170,7 @@ namespace TorveNor.Design.Flow.Service.Debugging.Samples
 
             // Uses the declared inputs as they stand, unlike GetSamples, which uses the processed
             // ones.
-            var defs = host.GetDeclaredInputData().GetDataDefinitionsFromDataDescriptions();
+            var defs = ProjectConversionService.GetDataDefinitionsFromDataDescriptions(host.GetDeclaredInputData());
 
             var sampleSetHost = host as ISampleSetConsumer;
             if (sampleSetHost != null)

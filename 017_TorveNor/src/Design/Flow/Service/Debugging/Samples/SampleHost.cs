@@ -50,7 +50,7 @@ namespace TorveNor.Design.Flow.Service.Debugging.Samples
             Rule rule = BaseEditService<Rule, RuleStep>.GetFlowFromSession(ruleOrSessionId);
             if (rule == null)
             {
-                rule = RuleEngine.LoadRuleByID(ruleOrSessionId, loadSubRules: false, keepInCache: true);
+                rule = RuleEngine.LoadRuleByID(ruleOrSessionId, useCached: true);
                 if (rule == null)
                 {
                     throw new Exception("Rule is not found by rule or sessionId: " + ruleOrSessionId);
@@ -68,7 +68,7 @@ namespace TorveNor.Design.Flow.Service.Debugging.Samples
             Flow flow = BaseEditService<Flow, FlowStep>.GetFlowFromSession(flowOrSessionId);
             if (flow == null)
             {
-                flow = FlowEngine.LoadFlowByID(flowOrSessionId, loadSubFlows: false, keepInCache: true);
+                flow = FlowEngine.LoadFlowByID(flowOrSessionId, false, true);
                 if (flow == null)
                 {
                     throw new Exception("Flow is not found by flow or sessionId: " + flowOrSessionId);

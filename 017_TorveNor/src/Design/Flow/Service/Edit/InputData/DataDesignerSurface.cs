@@ -216,6 +216,82 @@ namespace TorveNor.Design.Flow.Service.Edit.InputData
 		/// <summary>
 		/// Swaps the diagram with the one after it; the last diagram stays in place.
 		/// </summary>
+		/// <summary>
+		/// Registers an input mapping editor for the value of one diagram and returns its context
+		/// id; the host's data is what the value can be mapped from.
+		/// </summary>
+		public string GetEditDiagramMappingContextId(string diagramId)
+		{
+			DataDiagram diagram = GetDiagram(diagramId, true);
+			Properties.IContextProvider provider = new Contexts.MappingConsumerContextProvider(new DiagramMappingWrapper(this, diagram));
+			return Properties.ContextProviderRegistration.RegisterContext(provider);
+		}
+
+		/// <summary>
+		/// Presents one diagram's data as the only input, so the mapping editor edits the diagram's
+		/// InputMapping.
+		/// </summary>
+		private class DiagramMappingWrapper : IFlowStepWrapper
+		{
+			private readonly DataDesignerSurface surface;
+			private readonly DataDiagram diagram;
+
+			public DiagramMappingWrapper(DataDesignerSurface surface, DataDiagram diagram)
+			{
+				this.surface = surface;
+				this.diagram = diagram;
+			}
+
+			public DataDescription[] InputData
+			{
+				get { return diagram.DataDescription == null ? new DataDescription[0] : new DataDescription[] { diagram.DataDescription }; }
+			}
+
+			public IInputMapping[] InputMapping
+			{
+				get { return diagram.InputMapping == null ? new IInputMapping[0] : new IInputMapping[] { diagram.InputMapping }; }
+				set { diagram.InputMapping = (value ?? new IInputMapping[0]).FirstOrDefault(); }
+			}
+
+			public event PropertyChangedEventHandler PropertyChanged;
+
+			public AbstractFlowStep InnerStep
+			{
+				get { return null; }
+			}
+
+			public OutcomeScenarioData[] OutcomeScenarios
+			{
+				get { return null; }
+			}
+
+			public IOutputMapping[] OutputMapping
+			{
+				get { return null; }
+				set { }
+			}
+
+			public DataDescription GetDataDescriptionForMapping(object rawMapping)
+			{
+				return null;
+			}
+
+			public DataDescriptionInformation GetDataDescriptionInfo(DataDescription data)
+			{
+				return null;
+			}
+
+			public DataDescription[] GetDataDescriptionsForStep(TorveNor.Utilities.Data.DataDescriptionType dataDescriptionType)
+			{
+				return surface.GetHostDataDescriptions?.Invoke() ?? new DataDescription[0];
+			}
+
+			public OutcomeScenarioInformation GetOutcomeScenarioInfo(OutcomeScenarioData data)
+			{
+				return null;
+			}
+		}
+
 		public void MoveDiagramDown(string diagramId)
 		{
 			var list = Diagrams.ToList();

@@ -7,7 +7,6 @@ using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Utilities.Data;
 using Welnotec.Components;
-using ClientOption = Welnotec.Components.ClientOption;
 
 namespace TorveNor.Design.Form.ComponentData.Composite.FileControls;
 

@@ -6,7 +6,6 @@ using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer.Services.ContextData;
 using Welnotec.Components;
-using ClientOption = Welnotec.Components.ClientOption;
 
 namespace TorveNor.Design.Form.ComponentData.Composite.FileControls;
 

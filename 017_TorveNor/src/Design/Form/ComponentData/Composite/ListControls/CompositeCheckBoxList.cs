@@ -15,9 +15,9 @@ namespace TorveNor.Design.Form.ComponentData.Composite.ListControls
             this.defaultComponentName = "CheckBox List";
         }
 
-        public override Welnotec.Components.OutputSelectionType GetOutputType()
+        public override TorveNor.Design.Properties.OutputSelectionType GetOutputType()
         {
-            return Welnotec.Components.OutputSelectionType.MultipleSelect;
+            return TorveNor.Design.Properties.OutputSelectionType.MultipleSelect;
         }
 
         /// <summary>

@@ -10,6 +10,11 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
         ChartFieldsViewModel viewModel;
         SubCalcFieldDefinition[] fieldDefinitions;
 
+        public string InstanceId { get; set; }
+        public string ReportId { get; set; }
+        public string GroupBy { get; set; }
+        public string ComponentId { get; set; }
+
         /// <summary>
         /// Leaves the view model null, so ChartInfo needs a constructor that takes field
         /// definitions.
@@ -30,7 +35,7 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
                 // Copies name, output name and calculation into plain definitions, dropping Color;
                 // in single-field mode only the first field is included.
                 result.FieldsDefinition = this.viewModel.Fields
-                    .Select(field => new SubCalcFieldDefinition() { FieldName = field.FieldName, OutputName = field.OutputName, TypeOfCalc = field.TypeOfCalc })
+                    .Select(@field => new SubCalcFieldDefinition() { FieldName = @field.FieldName, OutputName = @field.OutputName, TypeOfCalc = @field.TypeOfCalc })
                     .ToArray();
                 return result;
             }

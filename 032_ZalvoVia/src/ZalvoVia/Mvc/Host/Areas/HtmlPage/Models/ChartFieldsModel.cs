@@ -91,10 +91,10 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
             {
                 // Builds new wrappers on each enumeration and filters by ChartFieldModel.Equals,
                 // so the result follows the current selection and ignores color.
-                foreach (var field in availableFields.Select(field => new ChartFieldModel(this, field)))
+                foreach (var @field in availableFields.Select(@field => new ChartFieldModel(this, @field)))
                 {
-                    if (!this.items.Contains(field))
-                        yield return field;
+                    if (!this.items.Contains(@field))
+                        yield return @field;
                 }
             }
         }

@@ -1,0 +1,9 @@
+// Stand-in for Aspose.Pdf (not served): the compression of the pages of a TIFF file.
+namespace Aspose.Pdf.Devices
+{
+	public enum CompressionType
+	{
+		None,
+		LZW
+	}
+}
