@@ -318,7 +318,7 @@ namespace TorveNor
         /// <summary>
         /// A failing writer is skipped so it cannot stop the others or throw into the caller.
         /// </summary>
-        private void Write(LogData data)
+        internal void Write(LogData data)
         {
             KeepRecent(data);
             foreach (ILogWriter writer in writers)

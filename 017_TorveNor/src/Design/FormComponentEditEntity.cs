@@ -45,7 +45,7 @@ namespace TorveNor.Design
             FormDesignerInfo formDesignerInfo = FormDesignerService.GetFormDesignerInfo(sessionId);
             if (formDesignerInfo != null)
             {
-                FormComponent comp = formDesignerInfo.GetComponentById(componentId);
+                var comp = formDesignerInfo.GetComponentById(componentId);
                 if (comp != null)
                 {
                     var action = new CreateComponentTemplateAction(sessionId, componentId);

@@ -834,9 +834,9 @@ namespace TorveNor.ServiceLayer
                     UserContextHolder.GetRootUserContext().GetAccount().AccountID,
                     UserIdentifierType.AccountID,
 
-                    new NotificationMessage("Delete Warning", null,
-                        $"{GetType().Name}:{GetPrimaryKeyValue(false)} is used by {ModuleResourceDependency.GetDependenciesToObject(GetType().FullName, GetPrimaryKeyValue(false)).Length} entities.  Click to undelete.",
-                        (FileData[])null, new[] { new EntityReportAction(GetType(), GetPrimaryKeyValue(false)) })
+                    new NotificationMessage("Delete Warning",
+                        $"{GetType().Name}:{GetPrimaryKeyValue(false)} is used by {ModuleResourceDependency.GetDependenciesToObject(GetType().FullName, GetPrimaryKeyValue(false)).Length} entities.  Click to undelete.")
+                        { ActionEntities = new[] { new EntityReportAction(GetType(), GetPrimaryKeyValue(false)) } }
                 );
             }
         }

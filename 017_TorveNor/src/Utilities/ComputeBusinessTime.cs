@@ -4,7 +4,7 @@ using System.Linq;
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer.Services.Location;
 using TorveNor.ServiceLayer.Utilities;
-using LocationData = TorveNor.ServiceLayer.Services.Location.Data.Location;
+using LocationData = TorveNor.ServiceLayer.Services.Location.Location;
 
 namespace TorveNor.Utilities
 {

@@ -27,7 +27,7 @@ namespace RalroRel.BootInitializers
             // Toolbox elements are named by full assembly-qualified type name, so version, culture
             // and token are part of each string. One page part and four report data sources are
             // removed.
-            ConfigurationStorageService.UnRegisterToolboxElement("Silverdark.Components.Page.KnowledgeBase.KnowledgeBasePart, silverdark.components.page, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null", ElementType.WebServicePart);
+            ConfigurationStorageService.UnRegisterToolboxElement("Silverdark.Components.Page.KnowledgeBase.KnowledgeBasePart, silverdark.components.page, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null", ElementType.PageElement);
             ConfigurationStorageService.UnRegisterToolboxElement("TorveNor.Services.Core.ReportService.KnowledgeFilters.FAQDataSource, TorveNor.Services.Core, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null", ElementType.Report);
             ConfigurationStorageService.UnRegisterToolboxElement("TorveNor.Services.Core.ReportService.KnowledgeFilters.ExternalLinkDataSource, TorveNor.Services.Core, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null", ElementType.Report);
             ConfigurationStorageService.UnRegisterToolboxElement("TorveNor.Services.Core.ReportService.KnowledgeFilters.ArticleDataSource, TorveNor.Services.Core, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null", ElementType.Report);

@@ -443,8 +443,8 @@ namespace RalroRel.Controllers
                         Account account = new Account
                         {
                             EmailAddress = model.EmailAddress,
-                            AuthenticationType = UserAuthenticationType.Local,
-                            UserType = AccountType.User,
+                            AuthenticationType = UserAuthenticationType.Password,
+                            UserType = AccountType.Person,
                             CanUsePortal = true,
                             IsActive = true,
                             FirstName = model.FirstName,

@@ -917,7 +917,7 @@ namespace RalroRel.Controllers
             {
                 Enum.TryParse(displayType, out displayTypeValue);
             }
-            var context = new ImpersonateUserContext() { Type = UserIdentifierType.Username, Identifier = accountId, RealUserContext = userContext, ClientEventSessionId = Guid.NewGuid().ToString(), DisplayType = displayTypeValue };
+            var context = new ImpersonateUserContext() { Type = UserIdentifierType.AccountID, Identifier = accountId, RealUserContext = userContext, ClientEventSessionId = Guid.NewGuid().ToString(), DisplayType = displayTypeValue };
             SessionUserContext session = accountUtilities.GetSessionForUserContext(context, true);
             await this.accountUtilities.SignIn(context, account, true, "ImpersonateUserContext");
             context.SessionId = session.SessionId;

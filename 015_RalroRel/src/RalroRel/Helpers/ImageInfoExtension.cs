@@ -81,20 +81,20 @@ namespace RalroRel.Helpers
                             return contextAccessor.HttpContext.Request.GetPortalApiUrl() + "FileReferenceService/JS/DownloadFile?id=" + imageInfo.ImageFileReferenceId + "&fileName=" + imageName;
                             }
                         break;
-                    case ImageInfoType.URL:
+                    case ImageInfoType.Url:
                         if (!String.IsNullOrWhiteSpace(imageInfo.ImageUrl))
                             {
                             return imageInfo.ImageUrl;
                             }
                         break;
-                    case ImageInfoType.ImageServerImage:
+                    case ImageInfoType.StoredImage:
                         if (!String.IsNullOrWhiteSpace(imageInfo.ImageId))
                             {
                             var data = imageService.GetStoredImageById(contextHolder.GetCurrentUserContext(), imageInfo.ImageId);
                             return GenerateControllerImageLoaderUrl(data, imageid);
                             }
                         break;
-                    case ImageInfoType.DocumentImage:
+                    case ImageInfoType.Document:
                         if (!String.IsNullOrWhiteSpace(imageInfo.DocumentId))
                             {
                             var data = documentService.GetDocumentDataAsPng(contextHolder.GetCurrentUserContext(), imageInfo.DocumentId).Contents;

@@ -56,13 +56,13 @@ namespace RalroRel.Helpers
                                 cacheId = HtmlHelperExtensions.CreateMD5(key);
                                 }
                             break;
-                        case ImageInfoType.ImageServerImage:
+                        case ImageInfoType.StoredImage:
                             if (!String.IsNullOrWhiteSpace(imageInfo.ImageId))
                                 {
                                 cacheId = HtmlHelperExtensions.CreateMD5(imageInfo.ImageType.ToString() + imageInfo.ImageId);
                                 }
                             break;
-                        case ImageInfoType.DocumentImage:
+                        case ImageInfoType.Document:
                             if (!String.IsNullOrWhiteSpace(imageInfo.DocumentId))
                                 {
                                 cacheId = HtmlHelperExtensions.CreateMD5(imageInfo.ImageType.ToString() + imageInfo.DocumentId);

@@ -2,7 +2,6 @@ using RalroRel.Models;
 using TorveNor;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.Folder;
-using TorveNor.ServiceLayer.Services.Html;
 using TorveNor.ServiceLayer.Utilities;
 using ZalvoVia.Mvc.Host.Areas.HtmlPage.Models;
 using Welnotec.Designers.Forms.Containers;

@@ -118,19 +118,19 @@ namespace RalroRel.Utilities
                 case DateTimeFormat.FullDateTime:
                     format = dtFormat.FullDateTimePattern;
                     break;
-                case DateTimeFormat.YearMonthDay:
+                case DateTimeFormat.YearMonth:
                     format = dtFormat.YearMonthPattern;
                     break;
                 case DateTimeFormat.MonthDay:
                     format = dtFormat.MonthDayPattern;
                     break;
-                case DateTimeFormat.YearOnly:
+                case DateTimeFormat.Year:
                     format = "yyyy";
                     break;
-                case DateTimeFormat.MonthOnly:
+                case DateTimeFormat.Month:
                     format = "MM";
                     break;
-                case DateTimeFormat.DayOnly:
+                case DateTimeFormat.Day:
                     format = "dd";
                     break;
                 default:

@@ -52,11 +52,11 @@ namespace TorveNor.Data.Messaging
 
             var account = UserContextHolder.GetCurrent().GetAccount();
             var accountPerm = FolderService.GetAccountEffectivePermissionInternal(new SystemUserContext(), folder.FolderID, account.AccountID);
-            // Queue actions are offered only with CreateMessageQueue permission on this folder,
+            // Queue actions are offered only with CanAdd permission on this folder,
             // portal administrator rights or full administrator status. The folder permission is
             // read under a system context so the check itself is not blocked by the caller's own
             // rights.
-            if ((accountPerm & FolderPermission.CreateMessageQueue) == FolderPermission.CreateMessageQueue ||
+            if ((accountPerm & FolderPermission.CanAdd) == FolderPermission.CanAdd ||
                 account.GetUserRights<PortalAdministratorModuleRight>() != null ||
                 account.IsAdministrator())
             {

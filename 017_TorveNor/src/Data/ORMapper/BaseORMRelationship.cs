@@ -63,7 +63,7 @@ namespace TorveNor.Data.ORMapper
         [NonSerialized()]
         protected long freshAsOf = 0;
 
-        private ORMRelationshipUpdatePolicy updatePolicy = ORMRelationshipUpdatePolicy.Save;
+        private ORMRelationshipUpdatePolicy updatePolicy = ORMRelationshipUpdatePolicy.OnlyDirty;
         [NonSerialized()]
         protected bool ormManaged = false;
         /// <summary>

@@ -5,8 +5,6 @@ using System.Runtime.Serialization;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Page.Filters;
 using TorveNor.Design.Page.Personalization;
-using TorveNor.Design.Page.Personalization.Settings;
-using TorveNor.Design.Page.RuntimeFilters;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.Design.Report;

@@ -2,7 +2,6 @@ using TorveNor.Design.DataStructure.CaseEditor;
 using TorveNor.Design.Flow.CoreSteps.CSV;
 using TorveNor.Design.Flow.CoreSteps.StandardSteps;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.Design.Page.PageElements;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Utilities;

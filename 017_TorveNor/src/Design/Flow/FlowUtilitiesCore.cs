@@ -382,7 +382,7 @@ namespace TorveNor.Design.Flow
                 {
                     var data = ConfigurationStorageService.Instance.GetConfigurationData(new SystemUserContext(),
                         elementRegistration.ComponentRegistrationId);
-                    data = data.ReplaceReferences(newTypeNames, elementRegistration, allowToReplaceAnyPartOfId);
+                    data = WritableHelper.ReplaceReferences(data, newTypeNames, elementRegistration, allowToReplaceAnyPartOfId);
 
                     elementRegistration.ResetConfigDataId();
                     ConfigurationStorageService.Instance.SetConfigurationData(new SystemUserContext(),
@@ -394,8 +394,7 @@ namespace TorveNor.Design.Flow
             // copy.
             if (allEntities.OfType<AbstractDataType>().Any())
             {
-                DataStructureService.RebuildCodeBucket(new string[0],
-                    CodeBucketHelper.CODE_BUCKETS_ASSEMBLY_FILE_NAME, false, true);
+                DataStructureService.UpdateDataStructureCodeBuckets();
             }
         }
 

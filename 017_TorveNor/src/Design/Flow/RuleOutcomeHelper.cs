@@ -25,11 +25,11 @@ namespace TorveNor.Design.Flow
 			var dataDescriptions = new List<DataDescription>();
 			if (rule.RuleType == RuleType.MultipleDataRule)
 			{
-				dataDescriptions.Add(new DataDescription(new DecisionsDefinedType() { DefinitionId = rule.GetMultipleDataTypeName(), Name = rule.GetMultipleDataTypeName() }, "Result", isList: false, isNative: false, isStatic: false));
+				dataDescriptions.Add(new DataDescription(new DecisionsDefinedType() { DefinitionId = rule.GetMultipleDataTypeName(), Name = rule.GetMultipleDataTypeName() }, "Result", false));
 			}
 			else
 			{
-				dataDescriptions.Add(new DataDescription(rule.OverrideOutputType, "Result", rule.IsList, isNative: false, isStatic: false));
+				dataDescriptions.Add(new DataDescription(rule.OverrideOutputType, "Result", rule.IsList));
 			}
 
 			return new[] { new OutcomeScenarioData(DONE_OUTCOME_NAME, dataDescriptions.ToArray()) };

@@ -48,7 +48,7 @@ namespace TorveNor.Design.Flow
             inputs.AddRange(refRule.GetFlowInputs()
                 .Where(dd => !allNames.Contains(dd.Name) && !Flow.IsConstantName(dd.Name)));
             
-			var outputs = RuleUtilities.GetRuleOutputDataDescriptions(refRule);
+			var outputs = RuleUtilities.GetRuleOutputDataDescriptions(refRule, "RuleRunResult");
 			// A rule output whose name matches an input replaces that input in place; other
 			// outputs are appended.
 			foreach (var output in outputs)

@@ -65,11 +65,11 @@ namespace TorveNor.Design.Flow {
                 // issue would occur
                 IEnumerable<ValidationIssue> invalidNameIssues = (rule.MultipleOutputDataDescriptions ?? new DataDescription[0])
                     .ToList().Where((prop) => {
-                        return !string.IsNullOrEmpty(prop.Name.ValidateDataTypeName());
+                        return !string.IsNullOrEmpty(StringUtils.ValidateDataTypeName(prop.Name));
                     }).Select((prop) => {
                         return new ValidationIssue(rule.GetRootStep(),
                             $"Output Data name '{prop.Name}' can not be used in Composite Type",
-                            prop.Name.ValidateDataTypeName()) {
+                            StringUtils.ValidateDataTypeName(prop.Name)) {
                             IsBreakingIssue = true
                         };
                     });

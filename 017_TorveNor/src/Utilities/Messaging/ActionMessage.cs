@@ -30,5 +30,8 @@ namespace TorveNor.Utilities.Messaging
 
         [DataMember]
         public EntityActionInfo[] Entities { get; set; }
+
+        [DataMember]
+        public string SenderSessionId { get; set; }
     }
 }

@@ -142,22 +142,9 @@ namespace Welnotec.Components
         /// </summary>
         [PropertyHidden]
         [ClientOption]
-        public virtual string[] ServerDataKeys
+        public override string[] ServerDataKeys
         {
             get { return new[] { this.DataName, this.SelectedItemsDataName }; }
-        }
-
-        public event ControlValueChangedEventHandler ValueChanged;
-
-        /// <summary>
-        /// Tells the listeners about the changes; nothing is raised when there are no events.
-        /// </summary>
-        protected void RaiseControlEvents(params IDecisionsControlServerEvent[] events)
-        {
-            if ((events ?? new IDecisionsControlServerEvent[0]).Any(ev => ev != null) && ValueChanged != null)
-            {
-                ValueChanged(this, new ControlValueChangedEventArgs(this, events));
-            }
         }
 
         public override void ConsumeData(IDictionary<string, object> data)

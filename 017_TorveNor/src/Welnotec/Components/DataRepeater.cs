@@ -474,14 +474,14 @@ namespace Welnotec.Components
 
                     foreach (var requiredOutcome in RequiredOnOutputs ?? new string[0])
                     {
-                        outcomes.Add(new OutcomeScenarioData(requiredOutcome, new DataDescription(type, dataName, required: true)));
+                        outcomes.Add(new OutcomeScenarioData(requiredOutcome, new DataDescription(type, dataName, isList: true)));
                         outcomes.Add(new OutcomeScenarioData(requiredOutcome, new DataDescription(type, SelectedItemDataName)));
                         outcomes.Add(new OutcomeScenarioData(requiredOutcome, new DataDescription(new QuameVex(typeof(int)), SelectedItemLineNumberDataName)));
                     }
                     foreach (var optionalOnOutputs in OptionalOnOutputs ?? new string[0])
                     {
-                        outcomes.Add(new OutcomeScenarioData(optionalOnOutputs, new DataDescription(type, dataName, required: true, provided: true)));
-                        outcomes.Add(new OutcomeScenarioData(optionalOnOutputs, new DataDescription(type, SelectedItemDataName, provided: true)));
+                        outcomes.Add(new OutcomeScenarioData(optionalOnOutputs, new DataDescription(type, dataName, isList: true, canBeNull: true)));
+                        outcomes.Add(new OutcomeScenarioData(optionalOnOutputs, new DataDescription(type, SelectedItemDataName, isList: false, canBeNull: true)));
                         outcomes.Add(new OutcomeScenarioData(optionalOnOutputs, new DataDescription(new QuameVex(typeof(int)), SelectedItemLineNumberDataName)));
                     }
                 }
@@ -534,10 +534,10 @@ namespace Welnotec.Components
 
                 if (formDataDescription != null)
                 {
-                    list.Add(new DataDescription(formDataDescription.Type, this.dataName, required: true));
+                    list.Add(new DataDescription(formDataDescription.Type, this.dataName, isList: true));
 
                     if (this.ShowSelectedItemLineNumberDataNameInput)
-                        list.Add(new DataDescription(new QuameVex(typeof(int)), SelectedItemLineNumberDataName, required: false, provided: true, readOnly: true));
+                        list.Add(new DataDescription(new QuameVex(typeof(int)), SelectedItemLineNumberDataName, isList: false, canBeNull: true, isReadOnly: true));
                 }
 
                 var elementRegistration = GetFormElementRegistration();

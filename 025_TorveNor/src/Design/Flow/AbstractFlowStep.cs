@@ -460,6 +460,15 @@ namespace TorveNor.Design.Flow
         /// </summary>
         public void AddInputMapping(IInputMapping mapping)
         {
+            this.AddInputMapping(mapping, true);
+        }
+
+        /// <summary>
+        /// As AddInputMapping(mapping); with raisePropertyChanged false the step raises no
+        /// "InputMapping" change, as when many mappings are set outside the designer.
+        /// </summary>
+        public void AddInputMapping(IInputMapping mapping, bool raisePropertyChanged)
+        {
             var m = new List<IInputMapping>();
 
             var remove = new List<IInputMapping>();
@@ -489,7 +498,8 @@ namespace TorveNor.Design.Flow
 
             }
 
-            OnPropertyChanged("InputMapping");
+            if (raisePropertyChanged)
+                OnPropertyChanged("InputMapping");
         }        
 
 		[PropertyHidden]

@@ -89,13 +89,5 @@ namespace Welnotec.Components
             }
             return dataName;
         }
-
-        /// <summary>
-        /// Runs after the component has been read. The base has nothing to rebuild; grids
-        /// override it to rebuild their fields from the loaded settings.
-        /// </summary>
-        public virtual void ReadComplete()
-        {
-        }
     }
 }

@@ -27,7 +27,7 @@ namespace Welnotec.Components
     /// <typeparam name="CT">Component class that inherits DataContentBase. Used for designer type association</typeparam>
     /// <typeparam name="DT">Target datatype for data container</typeparam>
     [Writable]
-    public abstract class DataContentBase<CT, DT> : ContentBase<CT>, ISilverFormDataProducerEx, IRuntimeValidationProvider, ISilverFormEventsProvider, ISilverFormValidationSettingSource
+    public abstract class DataContentBase<CT, DT> : ContentBase<CT>, ISilverFormDataProducerEx, IRuntimeValidationProvider, ISilverFormEventsProvider, ISilverFormValidationSettingSource, INotifyControlValueChanged
     {
         private bool staticInput;
         private string dataName;
@@ -484,6 +484,26 @@ namespace Welnotec.Components
 		public virtual FormTriggerType[] ProvidedEvents => new[] { FormTriggerType.ValueChanged, FormTriggerType.Exit };
 
 		/// <summary>
+		/// The keys of the values the control expects in its server data: its data name.
+		/// </summary>
+		[PropertyHidden]
+		[ClientOption]
+		public virtual string[] ServerDataKeys => new[] { DataName };
+
+		public event ControlValueChangedEventHandler ValueChanged;
+
+		/// <summary>
+		/// Tells the listeners about the changes; nothing is raised when there are no events.
+		/// </summary>
+		protected void RaiseControlEvents(params IDecisionsControlServerEvent[] events)
+		{
+			if ((events ?? new IDecisionsControlServerEvent[0]).Any(ev => ev != null) && ValueChanged != null)
+			{
+				ValueChanged(this, new ControlValueChangedEventArgs(this, events));
+			}
+		}
+
+		/// <summary>
 		/// Gets and sets the outcome paths with the way this control outputs on each
 		/// </summary>
 		[PropertyHidden]
@@ -570,6 +590,13 @@ namespace Welnotec.Components
 			this.DataName = value;
 			this.ComponentName = value + " [" + this.QuickComponentName + "]";
 		}
+
+		/// <summary>
+		/// The quick edit value is a data name, so a label can be made from it.
+		/// </summary>
+		public virtual bool CanGenerateLabel => true;
+
+		public virtual string EditorWatermark => "Set Data Name";
 
 		/// <summary>
 		/// Gets the control value under its data name

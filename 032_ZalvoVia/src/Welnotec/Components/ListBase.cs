@@ -492,6 +492,20 @@ namespace Welnotec.Components
         }
 
         /// <summary>
+        /// Takes the text typed in the designer's quick edit as the data name of the bound items,
+        /// and names the component after it.
+        /// </summary>
+        public virtual void SetQuickEditValue(string value)
+        {
+            this.DataName = value;
+            this.ComponentName = value + " [" + this.QuickComponentName + "]";
+        }
+
+        public virtual bool CanGenerateLabel => true;
+
+        public virtual string EditorWatermark => "Set Data Name";
+
+        /// <summary>
         /// A bound list takes its items from DataName; every list can take its selection from
         /// SelectedItemDataName.
         /// </summary>

@@ -17,7 +17,7 @@ namespace Welnotec.Components
 	/// through the setters below.
 	/// </summary>
 	[Writable]
-	public sealed class SilverButton : ContentButtonBase<object>
+	public class SilverButton : ContentButtonBase<object>
 	{
 		LabelAttributes buttonFontAttributes;
 		bool useFormFont = false;
@@ -89,7 +89,7 @@ namespace Welnotec.Components
 		bool overrideBackgroundColor = false;
 		[WritableValue]
 		[PropertyClassification(45, "Override Background Color", new string[] { "View" })]
-		public bool OverrideBackgroundColor
+		public virtual bool OverrideBackgroundColor
 		{
 			get
 			{
@@ -215,7 +215,7 @@ namespace Welnotec.Components
 		[ClientOption]
 		[WritableValue]
 		[PropertyClassification(50, "Specify Visibility", new string[] { "Behavior" })]
-		public bool SpecifyVisibility
+		public virtual bool SpecifyVisibility
 		{
 			get { return specifyVisibility; }
 			set { this.ChangeProperty(ref specifyVisibility, value, "SpecifyVisibility"); }
@@ -240,7 +240,7 @@ namespace Welnotec.Components
 		[WritableValue]
 		[PropertyClassification(20, "Button Font Attributes", new string[] { "View" })]
 		[PropertyHiddenByValue("UseFormFont", true, true)]
-		public LabelAttributes TextFont
+		public virtual LabelAttributes TextFont
 		{
 			get
 			{
@@ -262,7 +262,7 @@ namespace Welnotec.Components
 
 		[WritableValue]
 		[PropertyClassification(15, "Use Form Font", new string[] { "View" })]
-		public bool UseFormFont
+		public virtual bool UseFormFont
 		{
 			get
 			{
@@ -300,7 +300,7 @@ namespace Welnotec.Components
 		[WritableValue]
 		[PropertyClassification(-5, "Css Class", new string[] { "View" })]
 		[SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList, true)]
-		public string CssClass
+		public virtual string CssClass
 		{
 			get
 			{

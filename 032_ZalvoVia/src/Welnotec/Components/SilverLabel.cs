@@ -285,6 +285,26 @@ namespace Welnotec.Components
             this.ComponentName = value + " [" + this.QuickComponentName + "]";
         }
 
+        private string labelFor;
+
+        /// <summary>
+        /// The control this label describes, picked among the same data controls as the
+        /// validation source.
+        /// </summary>
+        [ClientOption]
+        [WritableValue]
+        [PropertyClassification(1, "Label For", "Common Properties")]
+        [SelectStringEditor(nameof(ValidationSources), SelectStringEditorType.DropdownList, true)]
+        public virtual string LabelFor
+        {
+            get => labelFor;
+            set
+            {
+                labelFor = value;
+                OnPropertyChanged("LabelFor");
+            }
+        }
+
         private string _sourceValidationControl;
 
         [WritableValue]

@@ -14,6 +14,8 @@ using NorbeTix.UI.Forms;
 using TorveNor.Data.DataTypes;
 using System.IO;
 using System.Data;
+using System.Collections.Generic;
+using TorveNor.ServiceLayer.Services.ContextData;
 
 namespace Welnotec.Components
 {
@@ -21,7 +23,7 @@ namespace Welnotec.Components
     /// Video control whose source is either an uploaded file or a URL, chosen by PickVideoFile.
     /// </summary>
     [WritableAttribute]
-    public sealed class SilverVideo : ContentBase<object>, IReadComplete
+    public class SilverVideo : ContentBase<object>, IReadComplete
     {
         byte[] videoFile;
         string videoURL;
@@ -155,7 +157,7 @@ namespace Welnotec.Components
 		[WritableValue]
 		[PropertyClassification(-5, "Css Class", new string[] { "View" })]
         [SelectStringEditor("CssClassList", SelectStringEditorType.DropdownList, true)]
-		public string CssClass
+		public virtual string CssClass
 		{
 			get { return cssClass; }
 			set {
@@ -163,5 +165,46 @@ namespace Welnotec.Components
 				OnPropertyChanged("CssClass");
 			}
 		}
+
+        /// <summary>
+        /// The video source is chosen in the designer (file or URL), so the video itself reads no
+        /// flow data; derived controls add their own inputs.
+        /// </summary>
+        public virtual DataDescription[] InputData
+        {
+            get
+            {
+                return new DataDescription[0];
+            }
+        }
+
+        public virtual void ConsumeData(IDictionary<string, object> data)
+        {
+            // Nothing to take from the data: the source does not come from the flow.
+        }
+
+        /// <summary>
+        /// The video holds no runtime value of its own, so it sends no pairs to the client.
+        /// </summary>
+        [PropertyHidden]
+        public virtual DataPair[] ClientData
+        {
+            get
+            {
+                return new DataPair[0];
+            }
+            set
+            {
+                // let the framework not choke on restoring these pairs.. although this control doesn't read them to set
+            }
+        }
+
+        /// <summary>
+        /// Returns false: the video has no server data to take, derived controls report their own.
+        /// </summary>
+        public virtual bool SetServerData(IDictionary<string, object> serverData)
+        {
+            return false;
+        }
     }
 }

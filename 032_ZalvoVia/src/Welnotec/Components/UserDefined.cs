@@ -12,13 +12,13 @@ using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.ContextData;
+using TorveNor.ServiceLayer.Utilities;
+using TorveNor.ComponentData;
 using TorveNor.Utilities;
 using TorveNor.Utilities.Data;
 using NorbeTix.UI.Core.FormDesignerModel;
 using NorbeTix.UI.Forms;
-using ZalvoVia.Mvc.Host.Areas.HtmlPage.Controllers;
 using ZalvoVia.Mvc.Host.Areas.HtmlPage.Models;
-using ZalvoVia.Security;
 using Welnotec.Designers.Flows.Executioner;
 using System;
 using System.Collections.Generic;
@@ -28,7 +28,7 @@ using System.Reflection;
 namespace Welnotec.Components
 {
     [Writable]
-    public class UserDefined : UserDefinedControlBase, ISilverFormDataProducer, IDataProducer, ISilverFormDataConsumer, IDataConsumer, IElementLinkProvider, IReadComplete, IChildrenRuntimeValidationProvider
+    public class UserDefined : UserDefinedControlBase, ISilverFormDataProducer, IDataProducer, ISilverFormDataConsumer, IDataConsumer, IElementLinkProvider, IReadComplete
     {
 
              /// <summary> Behavior type for the dataName </summary>
@@ -36,7 +36,7 @@ namespace Welnotec.Components
 
         private string formId;
 
-        private ContextData.DataPair[] propertyMappings;
+        private DataPair[] propertyMappings;
 
         #region Properties
         /// <summary> The id of the form shown by this control </summary>
@@ -56,12 +56,12 @@ namespace Welnotec.Components
         /// <summary> Maps the inputs and outputs of the form to data names. This setting is case sensitive </summary>
         [WritableValue]
         [PropertyHidden]
-        public ContextData.DataPair[] PropertyMappings
+        public DataPair[] PropertyMappings
         {
             get
             {
               // Never returns null; with no mappings stored, an empty array is returned.
-              return propertyMappings ?? new ContextData.DataPair[0];
+              return propertyMappings ?? new DataPair[0];
             }
             set
             {
@@ -102,8 +102,7 @@ namespace Welnotec.Components
         {
             if (this.FormId != null)
             {
-                SilverlightPageViewModel model = UserDataCache.GetModelValue(this.FormId);
-                ContentRoot = model.Root;
+                ContentRoot = FormSurface.RootContainer as SilverFormComponentBase;
                 rootComponents.Add(ContentRoot,null);
             }
         }
@@ -117,7 +116,7 @@ namespace Welnotec.Components
             DataDescription[] inputs = GetForm().InputData;
             if (propertyMappings == null && !string.IsNullOrEmpty(oldDatanameValue) && inputs?.Length > 0)
             {
-                List<ContextData.DataPair> newPropertyMappings = new List<ContextData.DataPair>();
+                List<DataPair> newPropertyMappings = new List<DataPair>();
                 foreach (var input in inputs)
                 {
                     // If the outer form has an input named by the old data name, every inner input
@@ -125,12 +124,12 @@ namespace Welnotec.Components
                     // with input "Id" becomes "Data Id".
                     if (hasFormInput(oldDatanameValue))
                     {
-                        newPropertyMappings.Add(new ContextData.DataPair(input.Name, oldDatanameValue));
+                        newPropertyMappings.Add(new DataPair(input.Name, oldDatanameValue));
 
                     }
                     else
                     {
-                        newPropertyMappings.Add(new ContextData.DataPair(input.Name, $"{oldDatanameValue} {input.Name}"));
+                        newPropertyMappings.Add(new DataPair(input.Name, $"{oldDatanameValue} {input.Name}"));
                     }
                 }
                 // Going through the property setter so the change is reported through
@@ -146,14 +145,14 @@ namespace Welnotec.Components
             //This means the FormInput will not be directly available. 
             //Perhaps the best check to make is if current form has this FormInput in its input data.
             //That will be the cleanest way to verify:
-            if (Surface is SilverlightPageViewModel) 
+            if (Surface is FormSurface) 
             {
                 // Only the part before the first dot is compared against the form's inputs.
                 if (dName.Contains("."))
                 {
                     dName = dName.Split(new string[] { "." }, StringSplitOptions.None).FirstOrDefault();
                 }
-                var current = Surface as SilverlightPageViewModel;
+                var current = Surface as FormSurface;
                 return (current.InputData ?? new FormInputDataDescription[0]).Any(s => s.Name == dName);
             }
             // When the surface is not a page view model the inputs can't be checked, so the old
@@ -173,14 +172,14 @@ namespace Welnotec.Components
             }
         }
 
-        Dictionary<SilverFormComponentBase, ValidationIssue[]> IChildrenRuntimeValidationProvider.GetChildrenRuntimeValidationIssues(BaseFormRunSurface surface)
+        public Dictionary<SilverFormComponentBase, ValidationIssue[]> GetChildrenRuntimeValidationIssues()
         {
             Dictionary<SilverFormComponentBase, ValidationIssue[]> groupedRuntimeValidationIssues = new Dictionary<SilverFormComponentBase, ValidationIssue[]>();
             // Issues are grouped by their source component and only kept when that component and
-            // its parent are visible on the given surface.
+            // its parent are visible.
             foreach (ValidationIssue validationIssue in formDataValidationIssues.Concat(formRuntimeValidationIssues))
             {
-                if (validationIssue.Source is SilverFormComponentBase && BaseFormRunSurface.IsFormComponentAndParentVisible(validationIssue.Source as IFormComponent, surface.FormCollection))
+                if (validationIssue.Source is SilverFormComponentBase && ((SilverFormComponentBase)validationIssue.Source).IsComponentVisible && ((IFormComponent)validationIssue.Source).IsParentVisible())
                 {
                     SilverFormComponentBase silverFormComponent = validationIssue.Source as SilverFormComponentBase;
                         if (!groupedRuntimeValidationIssues.ContainsKey(silverFormComponent))
@@ -228,7 +227,7 @@ namespace Welnotec.Components
                 {
                     var executioner = component as IProcessInputsForUserControls;
                     //Call GetFlowInputs once, since it might be re-calculated for each call.
-                    var inputs = executioner.GetFlowInputs()?.Distinct(new FormCustomRuleInputDataComparer())?.ToArray();
+                    var inputs = executioner.GetFlowInputs()?.GroupBy(i => new { i.InputType, i.FormInputName }).Select(g => g.First()).ToArray();
 
                     foreach(var input in inputs ?? new FormCustomRuleInput[0])
                     {
@@ -247,7 +246,7 @@ namespace Welnotec.Components
                     // map the already mapped data names a second time.
                     if (preProcessingDone == false)
                 {
-                    component.Surface = PageViewModel;
+                    component.Surface = FormSurface;
                     component.ControlValidationModel = new FormControlValidationModel(component);
                     PropertyInfo controlIdProperty = component.GetType().GetProperty("ComponentId");
                     object id = controlIdProperty.GetValue(component);
@@ -316,9 +315,9 @@ namespace Welnotec.Components
 
         private void ConvertInputName(FormCustomRuleInput inp)
         {
-            if (inp.InputType == FormCustomRuleInputType.FormInput)
+            if (inp.InputType == FormCustomRuleInputType.InputData)
                 inp.FormDataName = GetFlowDataName(inp.FormDataName);
-            else if (inp.InputType == FormCustomRuleInputType.FormDataName)
+            else if (inp.InputType == FormCustomRuleInputType.Form)
                 inp.FormInputName = GetFlowDataName(inp.FormInputName);
         }
 
@@ -339,7 +338,7 @@ namespace Welnotec.Components
         private ElementRegistration GetForm()
         {
             if (currentForm == null)
-                currentForm = ServiceHolder.ConfigurationStorageService.GetByID(ContextHolder.GetCurrentUserContext(), FormId);
+                currentForm = ConfigurationStorageService.GetInternal(UserContextHolder.GetCurrent(), FormId, false);
             return currentForm;
         }
 
@@ -448,12 +447,6 @@ namespace Welnotec.Components
                     ISilverFormDataProducer producer = component as ISilverFormDataProducer;
                     if (producer == null)
                         continue;
-                        // The child's current value is taken from the running surface's form
-                        // collection, looked up by its regenerated ComponentId.
-                        if (BaseFormRunSurface.CurrentSurface != null && producer is SilverFormComponentBase)
-                        {
-                            ((SilverFormComponentBase)producer).ValueObject = BaseFormRunSurface.CurrentSurface.FormCollection[((SilverFormComponentBase)producer).ComponentId];
-                        }
                     // Children are always asked for "Completed" whatever path the outer form took,
                     // so their required outputs are checked.
                     Dictionary<string, object> results = producer.ProduceData("Completed");

@@ -1,4 +1,3 @@
-using NorbeTix.UI.Core.Json;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -7,7 +6,6 @@ using NorbeTix.UI.Core.FormDesignerModel;
 using NorbeTix.UI.Forms;
 using TorveNor.Data.ORMapper;
 using ZalvoVia.Mvc.Host.Helpers;
-using NorbeTix.UI.Forms.Components;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
@@ -21,9 +19,13 @@ using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow;
 using TorveNor.ServiceLayer.Services.Folder;
 using DataPair = TorveNor.ServiceLayer.Services.ContextData.DataPair;
-using ZalvoVia.Mvc.Host.Areas.HtmlPage.Models;
-using ZalvoVia.Mvc.Host.Areas.HtmlPage.Controllers;
 using Newtonsoft.Json;
+using TorveNor.ComponentData;
+using TorveNor.Design.Form;
+using TorveNor.Design.Form.ComponentData.FormRules;
+using TorveNor.ServiceLayer.Services.ConfigurationStorage;
+using TorveNor.ServiceLayer.Utilities;
+using TorveNor.Utilities.Extensions;
 
 namespace Welnotec.Components
 {
@@ -31,7 +33,7 @@ namespace Welnotec.Components
     /// Base for user-built form controls: splits outcome scenarios into required, optional and
     /// unused, exposes the page's rules and data flows, and checks required outputs.
     /// </summary>
-    public class UserDefinedControlBase : SilverFormComponentBase, IFormController
+    public class UserDefinedControlBase : SilverFormComponentBase, IChildSurfaceProvider, IChildEventsProvider, IControlDataToClientDataConverter, IExportable, IOnFormSurfaceSaved
     {
         protected const string DEFAULT_OUTCOME_SCENARIO = "Completed";
         public const string FORM_DATA_NAME = "Form Data";
@@ -300,7 +302,8 @@ namespace Welnotec.Components
             get { return rootComponents; }
         }
 
-        private SilverlightPageViewModel model = null;
+        private FormSurface formSurface;
+        private byte[] serializedFormSurface;
 
         public DataPair[] FormCollection { get; set; }
         public string ParentFormId { get; set; }
@@ -339,22 +342,22 @@ namespace Welnotec.Components
         }
         public virtual FormCustomRule[] CustomRules
         {
-            get { return PageViewModel?.CustomRules; }
+            get { return FormSurface?.CustomRules; }
         }
 
         public virtual FormDataFlow[] DataFlows
         {
-            get { return PageViewModel?.DataFlows; }
+            get { return FormSurface?.DataFlows; }
         }
 
         public virtual FormVisibilityRule[] VisibilityRules
         {
-            get { return PageViewModel?.VisibilityRules; }
+            get { return FormSurface?.VisibilityRules; }
         }
         
         public virtual FormOutcomeRuleGroup[] OutcomeRuleGroups
         {
-            get { return PageViewModel?.OutcomeRuleGroups; }
+            get { return FormSurface?.OutcomeRuleGroups; }
         }
         /// <summary>
         /// Builds a fresh list on every read with one timer for each auto-run data flow; empty when
@@ -376,14 +379,29 @@ namespace Welnotec.Components
             }
         }
 
-        public SilverlightPageViewModel PageViewModel
+        /// <summary>
+        /// The surface of the form named by FormId, loaded once and then kept; while FormId is
+        /// empty it stays null, and the rule getters then return null.
+        /// </summary>
+        [PropertyHidden]
+        public FormSurface FormSurface
         {
             get
             {
-                // Loaded from the cache once and then kept; while FormId is empty it stays null,
-                // and the rule getters then return null.
-                if(model == null && !string.IsNullOrEmpty(FormId)) model = UserDataCache.GetModelValue(FormId);
-                return model;
+                if(formSurface == null && !string.IsNullOrEmpty(FormId)) formSurface = FormSurfaceHelpers.GetFormSurfaceById(FormId);
+                return formSurface;
+            }
+        }
+
+        /// <summary>
+        /// FormSurface serialized once; each new row deserializes its own copy from it.
+        /// </summary>
+        protected byte[] SerializedFormSurface
+        {
+            get
+            {
+                if (serializedFormSurface == null && FormSurface != null) serializedFormSurface = ObjectGraphSerializer.Serialize(FormSurface);
+                return serializedFormSurface;
             }
         }
 
@@ -400,7 +418,7 @@ namespace Welnotec.Components
                 toProcess.AddRange(DataFlows ?? new FormDataFlow[0]);
                 toProcess.AddRange(OutcomeRuleGroups ?? new FormOutcomeRuleGroup[0]);
 
-                IFormRuleInfo[] ruleInfos = toProcess.Select(FormRuleInfoFactory.GetRuleInfo).ToArray();
+                IFormRuleInfo[] ruleInfos = toProcess.Select(r => r is FormDataFlow ? new FormDataFlowInfo((FormDataFlow)r) : new FormRuleInfo(r)).ToArray();
                 return ruleInfos;
             }
         }
@@ -410,11 +428,8 @@ namespace Welnotec.Components
         {
             get
             {
-                // Unlike PageViewModel this reads the cache on every call and doesn't keep the
-                // model.
-                if (String.IsNullOrEmpty(FormId)) return new KeyTriggerDefinition[0];
-                SilverlightPageViewModel pageViewModel = UserDataCache.GetModelValue(FormId);
-                return pageViewModel.KeyTriggers ?? new KeyTriggerDefinition[0];
+                if (String.IsNullOrEmpty(FormId) || FormSurface == null) return new KeyTriggerDefinition[0];
+                return FormSurface.KeyTriggers ?? new KeyTriggerDefinition[0];
             }
         }
 
@@ -430,81 +445,352 @@ namespace Welnotec.Components
             return events;
         }
 
+        #region form session runtime
+
         /// <summary>
-        /// Checks each visible data producer under the surface's root: every non-nullable output of
-        /// the "Completed" scenario must have a non-null value in the form data.
+        /// The value for the data name, taken from the rows: the values the producers of each row
+        /// give for "Completed", merged by data name.
         /// </summary>
-        public virtual Dictionary<SilverFormComponentBase, ValidationIssue[]> GetValidationIssues(BaseFormRunSurface surface)
+        internal virtual Dictionary<string, object> GetValue()
         {
-            Dictionary<SilverFormComponentBase, ValidationIssue[]> wholeValidationIssues =
-                new Dictionary<SilverFormComponentBase, ValidationIssue[]>();
-
-            KeyValuePair<IFormComponent, object> rootComponent = rootComponents.Where(s => s.Key.ComponentId == surface.ControllerComponentItemId).FirstOrDefault();
-
-            IDictionary<string, object> formData = surface.ParentFormSurface.CurrentFormData;
-
-            // A root with a data object is checked against that object under "Form Data" instead
-            // of the parent form's current data.
-            if (rootComponent.Value != null)
+            Dictionary<string, object> data = new Dictionary<string, object>();
+            foreach (RuntimeChildrenProviderChildInfo child in Children)
             {
-                formData = new FormDataDictionary(
-                    new Dictionary<string, object>() { { "Form Data", rootComponent.Value } });
-            }
-
-            var components = GetComponents(surface.ControllerComponentItemId)
-            .Where(cmp => cmp is ISilverFormDataProducer && BaseFormRunSurface.IsFormComponentAndParentVisible(cmp, surface.ParentFormSurface.FormCollection)); ;
-            if (components != null && components.Count() > 0)
-            {
-                foreach (SilverFormComponentBase component in components)
+                foreach (ISilverFormDataProducer producer in child.FormSurface.RootContainer.EnumerateChildrenAndSelf().OfType<ISilverFormDataProducer>())
                 {
-                    if (!wholeValidationIssues.ContainsKey(component))
+                    foreach (KeyValuePair<string, object> result in producer.ProduceData(DEFAULT_OUTCOME_SCENARIO))
                     {
-                        // Every checked component gets an entry, empty if it has no issues, so the
-                        // UI refresh below can clear old errors.
-                        wholeValidationIssues[component] = new ValidationIssue[0];
+                        data[GetDataName(result.Key)] = result.Value;
                     }
-                    ISilverFormDataProducer producer = component as ISilverFormDataProducer;
-
-                    OutcomeScenarioData successOutcome = (producer.OutcomeScenarios ?? new OutcomeScenarioData[0])
-                        .FirstOrDefault(item => item.ExitPointName == DEFAULT_OUTCOME_SCENARIO);
-                    if (successOutcome != null)
-                    {
-                        foreach (DataDescription description in successOutcome.OutputData)
-                        {
-                            if (!description.CanBeNull && (!formData.ContainsKey(description.Name) || formData[description.Name] == null))
-                            {
-                                string message = String.Format(TranslationServiceHelper.GetMyTranslatedText("'{0}' must be specified"),
-                                    (description.Name ?? ""));
-
-                                wholeValidationIssues[component] = wholeValidationIssues[component].Concat(
-                                    new ValidationIssue[] {new ValidationIssue(
-                                    producer,
-                                message, "")}).ToArray();
-                            }
-                        }
-                    }
-                    if(producer != null && producer is IRuntimeValidationProvider) 
-                    {
-                        ValidationIssue[] runtimeIssues = ((IRuntimeValidationProvider) producer).GetRuntimeValidationIssues();
-                        if(runtimeIssues.IsNotEmpty())
-                        {
-                            wholeValidationIssues[component] = wholeValidationIssues[component].Concat(runtimeIssues).ToArray();
-                        }
-                        
-                    }
-                    // Runs for every checked component, including those with no issues.
-                    surface.RefreshValidationUI(component, wholeValidationIssues[component]);
                 }
             }
-            return wholeValidationIssues;
+            return data;
         }
 
-        protected void AddChildFormSurface(string controllerItemId)
+        /// <summary>
+        /// Takes the value under DataName as the rows (an array gives one row per item, any other
+        /// value one row), keeps the existing rows in order and drops the rows past the new
+        /// count. Returns true when a row was added, changed or dropped.
+        /// </summary>
+        public bool SetValue(IDictionary<string, object> data)
         {
-            if (BaseFormRunSurface.CurrentSurface != null)
+            object value;
+            if (string.IsNullOrEmpty(DataName) || data == null || !data.TryGetValue(DataName, out value))
+                return false;
+
+            bool changed = false;
+            IEnumerable<KeyValuePair<string, object>> additionalData = data.Where(kvp => kvp.Key != DataName).ToArray();
+            object[] rows = value is Array ? ((Array)value).Cast<object>().ToArray() : (value == null ? new object[0] : new object[] { value });
+            RuntimeChildrenProviderChildInfo[] existing = Children.ToArray();
+            for (int i = 0; i < rows.Length; i++)
             {
-                FormController.AddChildFormSurface(FormId, BaseFormRunSurface.CurrentSurface, this, controllerItemId);
+                if (AddRow(rows[i], additionalData, existing.ElementAtOrDefault(i)?.Id))
+                    changed = true;
             }
+            foreach (RuntimeChildrenProviderChildInfo removed in existing.Skip(rows.Length))
+            {
+                Children = Children.RemoveItem(removed);
+                changed = true;
+            }
+            return changed;
+        }
+
+        /// <summary>
+        /// Adds a row for the value, or updates the row with rowId. Returns false only when that
+        /// row exists and its value did not change.
+        /// </summary>
+        internal virtual bool AddRow(object row, IEnumerable<KeyValuePair<string, object>> additionalData, string rowId = null)
+        {
+            if (row == null)
+                return true;
+
+            RuntimeChildrenProviderChildInfo childInfo = Children.FirstOrDefault(s => s.Id == rowId);
+            bool hasRowChange = !(childInfo != null && childInfo.CheckIfValueChangedAndSetDataInstanceCopy(row));
+            FormSurface surface = childInfo?.FormSurface ?? GetInitialFormSurface(row);
+            if (surface == null)
+                return hasRowChange;
+
+            FormDataDictionary surfaceData = new FormDataDictionary(additionalData.ToDictionary(kvp => kvp.Key, kvp => kvp.Value));
+            surfaceData[FORM_DATA_NAME] = row;
+            AddOrUpdateChildSurface(row, surfaceData, surface, childInfo);
+            return hasRowChange;
+        }
+
+        /// <summary>
+        /// A new row gets its own copy of the form surface, so rows never share components.
+        /// </summary>
+        public virtual FormSurface GetInitialFormSurface(object instance)
+        {
+            return SerializedFormSurface == null ? null : ObjectGraphSerializer.Deserialize<FormSurface>(SerializedFormSurface);
+        }
+
+        protected virtual RuntimeChildrenProviderChildInfo GetRunTimeChildFormSurfaceInfo(FormSurface formSurface)
+        {
+            return new RuntimeChildrenProviderChildInfo(this, formSurface, new DataPair[0], null, null)
+            {
+                FormSessionInfoId = this.FormSessionInfoID
+            };
+        }
+
+        /// <summary>
+        /// Gives a component of a new row its own id; the design-time id is kept in
+        /// OriginalComponentId.
+        /// </summary>
+        public virtual IFormComponent UpdateComponentId(IFormComponent child, string surfaceId)
+        {
+            SilverFormComponentBase component = child as SilverFormComponentBase;
+            if (component != null)
+            {
+                component.OriginalComponentId = component.ComponentId;
+                component.ResetComponentId();
+            }
+            return child;
+        }
+
+        /// <summary>
+        /// Creates the row for a new value (at index when given, else at the end) or updates the
+        /// given row, and feeds the surface data to the row's consumers.
+        /// </summary>
+        protected void AddOrUpdateChildSurface(object dataInstance, FormDataDictionary surfaceData, FormSurface surface, RuntimeChildrenProviderChildInfo childInfo, int? index = null)
+        {
+            if (childInfo == null)
+            {
+                childInfo = GetRunTimeChildFormSurfaceInfo(surface);
+                foreach (IFormComponent component in surface.RootContainer.EnumerateChildrenAndSelf().ToArray())
+                {
+                    UpdateComponentId(component, childInfo.Id);
+                }
+                if (index.HasValue)
+                    Children.InsertAt(childInfo, index.Value);
+                else
+                    Children.Enqueue(childInfo);
+            }
+            childInfo.DataInstance = dataInstance;
+            childInfo.SurfaceData = surfaceData;
+
+            foreach (ISilverFormDataConsumer consumer in surface.RootContainer.EnumerateChildrenAndSelf().OfType<ISilverFormDataConsumer>())
+            {
+                consumer.ConsumeData(surfaceData);
+            }
+            childInfo.ResetRootContainer();
+        }
+
+        /// <summary>
+        /// The rows, each carrying this control serialized as its parent.
+        /// </summary>
+        public RuntimeChildrenProviderChildInfo[] GetChildInfo()
+        {
+            byte[] parent = ObjectGraphSerializer.Serialize(this);
+            RuntimeChildrenProviderChildInfo[] childInfos = Children.ToArray();
+            foreach (RuntimeChildrenProviderChildInfo childInfo in childInfos)
+            {
+                childInfo.Parent = parent;
+            }
+            return childInfos;
+        }
+
+        public RuntimeChildrenProviderChildInfoWrapper GetChildInfoForClient()
+        {
+            return new RuntimeChildrenProviderChildInfoWrapper(Children.ToArray(), ObjectGraphSerializer.Serialize(this));
+        }
+
+        #endregion
+
+        #region IChildSurfaceProvider
+
+        public virtual IFormSessionSurface GetSurface(string id)
+        {
+            return Children.FirstOrDefault(t => t.Id == id);
+        }
+
+        public virtual IFormSessionSurface[] GetAllSurfaces()
+        {
+            return Children.ToArray();
+        }
+
+        /// <summary>
+        /// The form data of the session reaches every row; each row keeps its own item.
+        /// </summary>
+        public void UpdateFormData(DataPair[] formData)
+        {
+            UpdateSurfaceData((formData ?? new DataPair[0]).ToDictionary());
+        }
+
+        /// <summary>
+        /// Values a row's surface produced under FORM_DATA_NAME go into that row's item.
+        /// </summary>
+        public virtual void ProcessSurfaceData(IFormSessionSurface surface, FormDataDictionary formDataDictionary)
+        {
+            RuntimeChildrenProviderChildInfo childInfo = surface as RuntimeChildrenProviderChildInfo;
+            if (childInfo == null || childInfo.DataInstance == null)
+                return;
+            foreach (KeyValuePair<string, object> kvp in formDataDictionary)
+            {
+                if (kvp.Key.StartsWith(FORM_DATA_NAME_WITH_DOT))
+                    DataUtilities.SetValue(childInfo.DataInstance, kvp.Key.Substring(FORM_DATA_NAME_WITH_DOT.Length), kvp.Value);
+            }
+            childInfo.SetDataInstanceClone();
+        }
+
+        /// <summary>
+        /// A data name of a row's surface under this control's name: FORM_DATA_NAME (or its
+        /// members) maps to DataName.
+        /// </summary>
+        public virtual string GetDataName(string dataName)
+        {
+            if (dataName == FORM_DATA_NAME || string.IsNullOrEmpty(DataName))
+                return dataName == FORM_DATA_NAME ? (DataName ?? dataName) : dataName;
+            if (dataName != null && dataName.StartsWith(FORM_DATA_NAME_WITH_DOT))
+                return DataName + "." + dataName.Substring(FORM_DATA_NAME_WITH_DOT.Length);
+            return dataName;
+        }
+
+        public void UpdateControlsState(string[] hiddenControlIds, string[] disableControlIds)
+        {
+            foreach (IFormSessionSurface surface in GetAllSurfaces())
+            {
+                foreach (SilverFormComponentBase component in surface.FormSurface.RootContainer.EnumerateChildrenAndSelf().OfType<SilverFormComponentBase>())
+                {
+                    if (hiddenControlIds.Contains(component.ComponentId))
+                        component.IsComponentVisible = false;
+                    if (disableControlIds.Contains(component.ComponentId))
+                        component.IsEnabled = false;
+                }
+            }
+        }
+
+        public virtual string[] GetSurfaceDocumentIds(IDictionary<string, object> formDataDictionary)
+        {
+            return FormSurface == null ? new string[0] : FormSurfaceHelpers.GetSurfaceDocumentIds(FormSurface, formDataDictionary);
+        }
+
+        /// <summary>
+        /// Each row gets a copy of the data without this control's own list, plus its item under
+        /// FORM_DATA_NAME.
+        /// </summary>
+        public virtual void UpdateSurfaceData(IDictionary<string, object> surfaceData)
+        {
+            foreach (RuntimeChildrenProviderChildInfo child in Children)
+            {
+                child.SurfaceData = surfaceData.Where(pair => pair.Key != DataName).ToDictionary(pair => pair.Key, pair => pair.Value);
+                child.SurfaceData[FORM_DATA_NAME] = child.DataInstance;
+            }
+        }
+
+        /// <summary>
+        /// Raises a value change of the rows when the caller says data changed or a control in a
+        /// row changed its value since the last check.
+        /// </summary>
+        public void CheckAndRaiseValueChangedEvent(bool isDataChanged)
+        {
+            if (isDataChanged || RaiseValueChangedEvent)
+            {
+                RaiseValueChangedEvent = false;
+                if (ValueChanged != null)
+                {
+                    ValueChanged(this, new ChildSurfaceValueChangedEventArgs(this,
+                        new DataChangedServerEvent(new[] { new DataPair(DataName, Children.Select(c => c.DataInstance).ToArray()) })));
+                }
+            }
+        }
+
+        #endregion
+
+        #region IControlDataToClientDataConverter
+
+        /// <summary>
+        /// The rows go to the client under ComponentId; from the client each pair under DataName
+        /// holds a row id with the values of that row's controls.
+        /// </summary>
+        [PropertyHidden]
+        public virtual DataPair[] ClientData
+        {
+            get
+            {
+                return new DataPair[] { new DataPair(ComponentId ?? "", Children.ToArray()) };
+            }
+            set
+            {
+                DataPair rows = value?.FirstOrDefault(t => t.Name == DataName);
+                foreach (DataPair row in ((object[])rows?.OutputValue)?.Cast<DataPair>().ToArray() ?? new DataPair[0])
+                {
+                    IFormSessionSurface surface = row.OutputValue == null ? null : GetSurface(row.Name);
+                    if (surface == null)
+                        continue;
+                    DataPair[] rowValues = ((object[])row.OutputValue).Cast<DataPair>().ToArray();
+                    foreach (IFormComponent component in surface.FormSurface.RootContainer.EnumerateChildrenAndSelf())
+                    {
+                        if (component is IControlDataToClientDataConverter converter)
+                            converter.ClientData = rowValues;
+                        else
+                            component.SetControlValue(new FormDataDictionary(rowValues.ToDictionary()));
+                    }
+                }
+            }
+        }
+
+        public virtual bool SetServerData(IDictionary<string, object> serverData)
+        {
+            return SetValue(serverData);
+        }
+
+        public IDictionary<string, object> GetServerData()
+        {
+            return GetValue();
+        }
+
+        private string RowsStateKey
+        {
+            get { return ComponentId + "_rows"; }
+        }
+
+        /// <summary>
+        /// Keeps the rows (id and item) so the session can rebuild them after a reload.
+        /// </summary>
+        public virtual DataPair[] GetServerStateData()
+        {
+            return new DataPair[] { new DataPair(RowsStateKey, Children.Select(c => new DataPair(c.Id, c.DataInstance)).ToArray()) };
+        }
+
+        public virtual void SetServerStateData(IDictionary<string, object> serverStateData)
+        {
+            object rows;
+            if (!serverStateData.TryGetValue(RowsStateKey, out rows) || !(rows is Array))
+                return;
+            Children = new ConcurrentQueue<RuntimeChildrenProviderChildInfo>();
+            foreach (DataPair row in ((Array)rows).OfType<DataPair>())
+            {
+                AddRow(row.OutputValue, new Dictionary<string, object>(), null);
+                RuntimeChildrenProviderChildInfo added = Children.LastOrDefault();
+                if (added != null)
+                    added.Id = row.Name;
+            }
+        }
+
+        #endregion
+
+        /// <summary>
+        /// The registration of the form this control shows goes with the export.
+        /// </summary>
+        public virtual IORMEntity[] GetExportEntities(IORMEntity[] entities)
+        {
+            if (string.IsNullOrEmpty(FormId))
+                return new IORMEntity[0];
+            return new DynamicORM().Fetch(typeof(ElementRegistration), new[] { FormId }, false, false);
+        }
+
+        /// <summary>
+        /// After the form is saved the kept surface is dropped, so it is loaded again.
+        /// </summary>
+        internal virtual void OnFormSurfaceSave()
+        {
+            formSurface = null;
+            serializedFormSurface = null;
+        }
+
+        void IOnFormSurfaceSaved.AfterFormSurfaceSaved()
+        {
+            OnFormSurfaceSave();
         }
 
         /// <summary>
@@ -521,7 +807,7 @@ namespace Welnotec.Components
                 {
                     DEFAULT_OUTCOME_SCENARIO
                 };
-                string[] paths = (PageViewModel?.RunOutcomeRulesAtStartup ?? new string[0]).Intersect(outcomes).ToArray();
+                string[] paths = (FormSurface?.RunOutcomeRulesAtStartup ?? new string[0]).Intersect(outcomes).ToArray();
                 FormCustomRule[] customRules = (CustomRules ?? new FormCustomRule[0]).Where(r => r.ProcessOnFormShow).ToArray();
                 if (paths != null && paths.Length > 0)
                 {

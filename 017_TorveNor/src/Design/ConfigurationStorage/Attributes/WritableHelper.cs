@@ -386,6 +386,16 @@ namespace TorveNor.Design.ConfigurationStorage.Attributes
         /// <returns>The data with the ids replaced.</returns>
         public static byte[] ReplaceReferences(byte[] bytes, Dictionary<string, string> idMap)
         {
+            return ReplaceReferences(bytes, idMap, null, false);
+        }
+
+        /// <summary>
+        /// Same as ReplaceReferences(bytes, idMap) for the data of the given registration; with
+        /// allowToReplaceAnyPartOfId an old id is replaced wherever it occurs in a value, not only
+        /// at its start.
+        /// </summary>
+        public static byte[] ReplaceReferences(byte[] bytes, Dictionary<string, string> idMap, TorveNor.ServiceLayer.Services.ConfigurationStorage.ElementRegistration registration, bool allowToReplaceAnyPartOfId)
+        {
             // Data that is not json storage is returned unchanged, so the id swap only applies to
             // that format.
             if (TorveNor.Utilities.Data.JsonStorage.IsJsonStorage(bytes))
@@ -416,6 +426,10 @@ namespace TorveNor.Design.ConfigurationStorage.Attributes
                                     if (kvp.Value.ToString().StartsWith(key))
                                     {
                                         jsonStorageObject.Value.V[kvp.Key] = StringUtils.ReplaceStart(kvp.Value.ToString(), key, idMap[key]);
+                                    }
+                                    else if (allowToReplaceAnyPartOfId && kvp.Value.ToString().Contains(key))
+                                    {
+                                        jsonStorageObject.Value.V[kvp.Key] = kvp.Value.ToString().Replace(key, idMap[key]);
                                     }
                                 }
                             }

@@ -13,7 +13,7 @@ namespace TorveNor.Design.Flow.CoreRuleSteps
     /// A custom rule step that will be used to execute rules with extenral data.
     /// Extend this and mark it with a RuleStep attribute to begin. 
     /// </summary>
-    public abstract class AbstractExternalDataRuleStep : AbstractRuleStep, TorveNor.Design.Flow.RuleExternalData.IExternalDataRuleStep
+    public abstract class AbstractExternalDataRuleStep : AbstractRuleStep, TorveNor.Design.Flow.IExternalDataRuleStep
     {
         public AbstractExternalDataRuleStep()
             : base()

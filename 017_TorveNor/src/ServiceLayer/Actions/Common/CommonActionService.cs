@@ -617,7 +617,7 @@ namespace TorveNor.ServiceLayer.Actions.Common {
         /// An empty name is rejected here as well as null. An unknown name is not turned into
         /// ActionNotFoundException, because the result is used directly.
         /// </summary>
-        public Common.ValidationIssue[] GetCreateFolderActionIssues(AbstractUserContext userContext, string actionUniqueName, string folderName, bool addAtRoot) {
+        public ValidationIssue[] GetCreateFolderActionIssues(AbstractUserContext userContext, string actionUniqueName, string folderName, bool addAtRoot) {
             if (string.IsNullOrEmpty(actionUniqueName)) { throw new ArgumentNullException("actionUniqueName"); }
 
             CreateFolderAction action = ActionIdentifierHelper.GetActionByUniqueName<CreateFolderAction>(userContext, actionUniqueName);

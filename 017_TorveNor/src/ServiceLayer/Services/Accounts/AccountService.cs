@@ -672,6 +672,49 @@ namespace TorveNor.ServiceLayer.Services.Accounts
 
         #endregion
 
+        #region Active Directory
+        /// <summary>
+        /// Binds to the directory of the user's domain (the "DOMAIN\user" prefix or the part after
+        /// "@") with the user's own name and password; true when the directory accepts them. A
+        /// name without a domain cannot be checked and is refused.
+        /// </summary>
+        public bool IsValidActiveDirectoryUser(string username, string password)
+        {
+            if (string.IsNullOrEmpty(username) || string.IsNullOrEmpty(password))
+            {
+                return false;
+            }
+            string domain = null;
+            if (username.Contains("\\"))
+            {
+                domain = username.Split('\\')[0];
+            }
+            else if (username.Contains("@"))
+            {
+                domain = username.Substring(username.IndexOf('@') + 1);
+            }
+            if (string.IsNullOrEmpty(domain))
+            {
+                LogConstants.LDAP.Warn("Cannot check '{0}' against Active Directory: the user name has no domain.", username);
+                return false;
+            }
+            try
+            {
+                using (System.DirectoryServices.DirectoryEntry entry = new System.DirectoryServices.DirectoryEntry("LDAP://" + domain, username, password))
+                {
+                    // Reading NativeObject forces the bind, so a rejected password throws here.
+                    object bound = entry.NativeObject;
+                    return bound != null;
+                }
+            }
+            catch (Exception e)
+            {
+                LogConstants.LDAP.Error(e, "Active Directory sign in failed for " + username);
+                return false;
+            }
+        }
+        #endregion
+
         private Account GetAccountOrThrow(string accountId)
         {
             Account account = orm.Fetch(accountId);

@@ -13,10 +13,10 @@ using TorveNor.ServiceLayer.Services.Session;
 using TorveNor.ServiceLayer.Services.PeerCache;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.Data.Monitoring;
 using TorveNor.Utilities;
 using TorveNor.Utilities.AOP;
 using TorveNor.Utilities.Messaging;
+using TorveNor.Utilities.Profiler;
 using System.ServiceModel;
 
 namespace TorveNor.ServiceLayer.Services.ClientEvents
@@ -34,7 +34,6 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
         void SaveClientSideMonitoringEntries(AbstractUserContext userContext, TorveNor.Utilities.Logging.ClientSideMonitoringEntry[] logEntries);
         bool PingWithFolders(AbstractUserContext userContext, String clientEventsSessionId, String[] folderIds, string[] clientEventIds);
         bool Ping(AbstractUserContext userContext, String clientEventsSessionId);
-        UserPreferences[] GetSessionParameters(AbstractUserContext userContext, string clientEventsSessionId, string[] tenantIds);
         bool PingWithFoldersAndClientParameters(AbstractUserContext userContext, String clientEventsSessionId, String[] folderIds, String[] clientEvents, SessionParameters[] parms);
         void SetSessionParameters(AbstractUserContext userContext, String clientEventsSessionId, SessionParameters[] parms);
         void SetSessionParameter(AbstractUserContext userContext, String clientEventsSessionId, String name, String value);
@@ -111,11 +110,11 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
 
         static ClientEventsService()
         {
-            registeredSessions = new TimeBoundCache<string, ClientEventSession>(timeSpanToKeepAlive: TimeSpan.FromMinutes(value: 20.0), timeSpanToCacheOutSilently: TimeSpan.FromMinutes(value: 25.0))
+            registeredSessions = new TimeBoundCache<string, ClientEventSession>(keepObjectsTimespan: TimeSpan.FromMinutes(value: 20.0), cleanCacheTime: TimeSpan.FromMinutes(value: 25.0))
                                        {
                                            DisposeExpiredItems = true
                                        };
-            globalQueues = new TimeBoundCache<string, List<Object>>(timeSpanToKeepAlive: TimeSpan.FromMinutes(value: 5.0), timeSpanToCacheOutSilently: TimeSpan.FromMinutes(1.0));
+            globalQueues = new TimeBoundCache<string, List<Object>>(keepObjectsTimespan: TimeSpan.FromMinutes(value: 5.0), cleanCacheTime: TimeSpan.FromMinutes(1.0));
             registeredSessions.OnCleanItemFromCache += OnRegisteredSessionsRemovedFromCache;
         }
 
@@ -414,13 +413,13 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
             }
         }
 
-        [Profiler.DoNotProfile]
+        [DoNotProfile]
         public bool Ping(AbstractUserContext userContext, String clientEventsSessionId)
         {
             return this.PingWithFolders(userContext: userContext, clientEventsSessionId: clientEventsSessionId, folderIds: null, clientEventIds: null);
         }
 
-        [Profiler.DoNotProfile()]
+        [DoNotProfile()]
         public bool PingWithFolders(AbstractUserContext userContext, String clientEventsSessionId, String[] folderIds, string[] clientEventIds)
         {
             return PingWithFoldersInternal(userContext: userContext, clientEventsSessionId: clientEventsSessionId, folderIds: folderIds, clientEventIds: clientEventIds);
@@ -570,7 +569,7 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
             {
                 return;
             }
-            InstanceAwareClientEventHelper.SendEvent(eventName: eventID + ".FOR_INSTANCE", data: message, onlySameUser: false);
+            InstanceAwareClientEventHelper.SendEvent(eventID: eventID + ".FOR_INSTANCE", data: message);
             CacheRegistry.DeliverEvent(
                 broadcast: true,
                 eventData: new EventData(userId: null, clientEventSessionId: null, eventId: eventID, data: new DataPair(name: "value", value: message)));
@@ -738,13 +737,13 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
                 log.Debug(message: "No sessions registered for event id " + eventID + " putting in global queue");
                 lock (lockObject)
                 {
-                    var events = globalQueues.Get(key: eventID);
+                    var events = globalQueues[eventID];
                     if (events == null)
                     {
                         events = new List<object>();
                     }
                     events.Add(item: data as ObjectPlatformEvent is ObjectPlatformEvent ? (data as ObjectPlatformEvent).Value : data);
-                    globalQueues.Put(key: eventID, value: events);
+                    globalQueues[eventID] = events;
                 }
             }
             else
@@ -1010,7 +1009,7 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
         private static IEnumerable<ClientEventSession> GetClienteventSession(Func<ClientEventSession, bool> func)
         {
             return registeredSessions
-                        .GetAll()
+                        .GetAllRaw()
                         .Where(func);
         }
 
@@ -1025,14 +1024,14 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
                     {
                         if (eventId != null)
                         {
-                            var globalEvents = globalQueues.Get(key: eventId);
+                            var globalEvents = globalQueues[eventId];
                             if (globalEvents != null)
                             {
                                 events.AddRange(collection: globalEvents
                                     .Where(predicate: data => data != null)
                                     .Select(selector: data => new DataPair(name: eventId, value: data)));
                                 globalEvents.Clear();
-                                globalQueues.Put(key: eventId, value: globalEvents);
+                                globalQueues[eventId] = globalEvents;
                             }
                         }
                     }
@@ -1043,7 +1042,7 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
 
         public static ClientEventSession[] GetClientEventSessions()
         {
-            return registeredSessions.GetAll();
+            return registeredSessions.GetAllRaw();
         }
 
         public static void SendWakeup(params ClientEventSession[] session)

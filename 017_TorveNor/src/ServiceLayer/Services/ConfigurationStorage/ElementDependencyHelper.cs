@@ -30,8 +30,8 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
                 var fixedIssueIds = new List<string>();
                 // Dependents are examined only if the stored inputs or outcomes differ from the
                 // current ones.
-                var broken = reg.InputData.CompareDataDescriptions(currentInputData).Any()
-                                   || reg.OutcomeData.CompareOutcomes(currentOutcomes).Any();
+                var broken = DependencyValidation.CompareDataDescriptions(reg.InputData, currentInputData).Any()
+                                   || DependencyValidation.CompareOutcomes(reg.OutcomeData, currentOutcomes).Any();
                 if (broken)
                 {
                     foreach (var dep in ModuleResourceDependency.GetDependenciesToObject(typeof(ElementRegistration).FullName, reg.ComponentRegistrationId))
@@ -40,8 +40,8 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
                         {
                             // Each usage is compared with the new data. A dependent can appear in
                             // both lists if one of its usages breaks and another does not.
-                            var inputIssue = currentInputData.CompareDataDescriptions(paramUsage.ToInputData).Any();
-                            var outcomeIssue = currentOutcomes.CompareOutcomes(paramUsage.ToOutcomeScenarios).Any();
+                            var inputIssue = DependencyValidation.CompareDataDescriptions(currentInputData, paramUsage.ToInputData).Any();
+                            var outcomeIssue = DependencyValidation.CompareOutcomes(currentOutcomes, paramUsage.ToOutcomeScenarios).Any();
                             if (inputIssue || outcomeIssue)
                             {
                                 if (!brokenIds.Contains(dep.FromEntityId))
@@ -224,9 +224,9 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
         internal static int GetNumberOfDependencies(string elementId)
         {
             ModuleResourceDependency[] forward = ModuleResourceDependency.GetDependenciesFromObject(typeof(ElementRegistration).FullName, elementId);
-            ModuleResourceDependency[] forwardDesign = ModuleResourceDependency.GetDeclaredDependenciesFromObject(typeof(ElementRegistration).FullName, elementId);
+            DeclaredModuleResourceDependency[] forwardDesign = ModuleResourceDependency.GetDeclaredDependenciesFromObject(typeof(ElementRegistration).FullName, elementId);
             ModuleResourceDependency[] backward = ModuleResourceDependency.GetDependenciesToObject(typeof(ElementRegistration).FullName, elementId);
-            ModuleResourceDependency[] backwardDesign = ModuleResourceDependency.GetDeclaredDependenciesToObject(typeof(ElementRegistration).FullName, elementId);
+            DeclaredModuleResourceDependency[] backwardDesign = ModuleResourceDependency.GetDeclaredDependenciesToObject(typeof(ElementRegistration).FullName, elementId);
             // A null array makes the whole sum null because lifted addition propagates null. The
             // result is then 0, even if the other arrays have items.
             return (forward?.Length + forwardDesign?.Length + backward?.Length + backwardDesign?.Length) ?? 0;

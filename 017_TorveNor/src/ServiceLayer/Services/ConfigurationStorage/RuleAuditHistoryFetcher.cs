@@ -30,6 +30,8 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
         private string entityFolderID;
         [ORMField]
         private string ruleName;
+        [ORMField]
+        private bool result;
         /// <summary>
         /// Defaults to local time at construction, so a record saved without a set time keeps its
         /// creation time.
@@ -79,6 +81,15 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
         {
             get { return entityFolderID; }
             set { entityFolderID = value; }
+        }
+
+        /// <summary>
+        /// The outcome of the rule for the audited run.
+        /// </summary>
+        public bool Result
+        {
+            get { return result; }
+            set { result = value; }
         }
         
         public DateTime ExecutionDateTime

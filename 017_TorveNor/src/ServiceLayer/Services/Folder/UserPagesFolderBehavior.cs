@@ -25,7 +25,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
         /// <summary>
         /// Overridds the base funciton adding the user created page techniquely is view pages at index 0 (the home page) is what the users will consider 'The Default Page'.
         /// </summary>
-        public override ViewPageData[] GetViewPages(Decisions.Data.Folder folder)
+        public override ViewPageData[] GetViewPages(Folder folder)
         {
             // The base pages are copied into a list so the user page can be inserted and the
             // orders changed.
@@ -96,7 +96,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
         /// gets the name of the default page that will load when the folder is selected, for the user created page 
         /// we will get it by the element id.
         /// </summary>
-        public override string GetDefaultPageName(Decisions.Data.Folder folder)
+        public override string GetDefaultPageName(Folder folder)
         {
             // Unlike GetViewPages there is no null check on the id here; the null case is left to
             // the lookup.
@@ -185,7 +185,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
             string path = DEFAULT_NAMESPACE + "." +
                 StringUtils.StripInvalidCharactersFromLanguageName(info.EntityName) + ".cs";
             // entity
-            code = Utilities.TemplateGenerator.GetCodeFromTemplate(context,
+            code = TorveNor.Utilities.TemplateGenerator.GetCodeFromTemplate(context,
                 "TorveNor.Utilities.CodeGeneration.Templates.CustomUserPageFolderBehavior.vm");
             fileData = new Data.DataTypes.FileData(path, Encoding.UTF8.GetBytes(code));
 
@@ -197,7 +197,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
 
             // Every code bucket is rebuilt, not just this one, so the new behavior type is
             // available only after this full compile.
-            Utilities.CodeGeneration.CodeBucket.CodeBucketHelper.BuildAndCompileAllCodeBuckets();
+            TorveNor.Utilities.CodeGeneration.CodeBucket.CodeBucketHelper.BuildAndCompileAllCodeBuckets();
         }
 
     }

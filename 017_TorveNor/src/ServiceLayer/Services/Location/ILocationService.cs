@@ -8,21 +8,21 @@ namespace TorveNor.ServiceLayer.Services.Location
     /// <summary>
     /// Service contract for locations. The entity definition ties it to Location extension data.
     /// </summary>
-    [ServiceEntityDefinition(typeof(Data.Location))]
+    [ServiceEntityDefinition(typeof(Location))]
     [AuthenticatedService()]
-    public interface ILocationService: IExtensibleFolderService<Data.Location>
+    public interface ILocationService: IExtensibleFolderService<Location>
     {
         /// <summary>
         /// Marks a location as default without clearing any other default.
         /// </summary>
         void SetDefaultLocation(AbstractUserContext usercontext, string locationID);
-        Data.Location GetDefaultLocation(AbstractUserContext userContext);
+        Location GetDefaultLocation(AbstractUserContext userContext);
         /// <summary>
         /// Throws InvalidOperationException when the location is the default.
         /// </summary>
         void DeleteLocation(AbstractUserContext usercontext, string entityid);
-        Data.Location GetLocationByName(AbstractUserContext userContext, string locationName);
-        Data.Location GetLocationByID(AbstractUserContext userContext, string entityid);
-        Data.Location[] GetLocations(AbstractUserContext userContext);
+        Location GetLocationByName(AbstractUserContext userContext, string locationName);
+        Location GetLocationByID(AbstractUserContext userContext, string entityid);
+        Location[] GetLocations(AbstractUserContext userContext);
     }
 }

@@ -40,7 +40,7 @@ namespace TorveNor.ServiceLayer.Services.Location
         /// </summary>
         public override BaseActionType[] GetFolderActions(Folder.Folder folder, BaseActionType[] proposedActions, EntityActionType[] types)
         {
-            var locationData = folder.GetExtensionData<Data.Location>();
+            var locationData = folder.GetExtensionData<Location>();
             // Only the first address owned by the folder is used. If there is none, the address
             // fields and AddressId stay at their defaults, so AddressId keeps the fresh Guid set
             // by the LocationParams initializer.
@@ -146,7 +146,7 @@ namespace TorveNor.ServiceLayer.Services.Location
         private void EditLocation(AbstractUserContext usercontext, object obj)
         {
             LocationParams locationParams = (LocationParams) obj;
-            Data.Location editLocation = LocationService.Instance.FetchData(usercontext, locationParams.FolderID);
+            Location editLocation = LocationService.Instance.FetchData(usercontext, locationParams.FolderID);
             // AddressId comes from the params. If the location had no address when the form was
             // built, this is a new Guid and the lookup may find nothing.
             Address editAddress = AddressService.Instance.GetByID(usercontext, locationParams.AddressId);
@@ -161,7 +161,7 @@ namespace TorveNor.ServiceLayer.Services.Location
 
         public override Type GetFolderExtensionDataType()
         {
-            return typeof(Data.Location);
+            return typeof(Location);
         }
 
         public override string GetFolderEntityDescription(Folder.Folder f, string currentDescription, bool forHeader)
@@ -180,7 +180,7 @@ namespace TorveNor.ServiceLayer.Services.Location
             builder.Append("<p><span style=\"font-weight:bold\">Name: </span><span>");
             builder.Append(System.Net.WebUtility.HtmlEncode(f.EntityName ?? "n/a"));
             builder.Append("</span></p>");
-            Data.Location location = f.GetExtensionData<Data.Location>();
+            Location location = f.GetExtensionData<Location>();
             if (location.IsWorkingMonday)
             {
                 builder.Append("<p><span style=\"font-weight:bold\">Monday: </span>");

@@ -8,7 +8,7 @@ namespace TorveNor.ServiceLayer.Services.Location
     /// </summary>
     public static class LocationHelper
     {
-        public static void PopulateLocationFromLocationParams(Data.Location location, LocationParams locationParams)
+        public static void PopulateLocationFromLocationParams(Location location, LocationParams locationParams)
         {
             location.Timezone = locationParams.Timezone;
             location.IsDefault = locationParams.IsDefault;
@@ -48,7 +48,7 @@ namespace TorveNor.ServiceLayer.Services.Location
             location.EndTimeSunday = locationParams.EndTimeSunday;
         }
 
-        public static void PopulateLocationParamsFromLocation(LocationParams locationParams, Data.Location location)
+        public static void PopulateLocationParamsFromLocation(LocationParams locationParams, Location location)
         {
             locationParams.Timezone = location.Timezone;
             locationParams.IsDefault = location.IsDefault;

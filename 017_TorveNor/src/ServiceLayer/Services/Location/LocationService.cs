@@ -14,7 +14,7 @@ namespace TorveNor.ServiceLayer.Services.Location
     /// </summary>
     [AutoRegisterService("Location", typeof(ILocationService))]
     [RegisterUser]
-    public class LocationService : BaseExtensibleFolderService<Data.Location, LocationFolderBehavior>, ILocationService
+    public class LocationService : BaseExtensibleFolderService<Location, LocationFolderBehavior>, ILocationService
     {
         public static new ILocationService Instance => ServicesHolder.GetService<ILocationService>(() => new LocationService());
 
@@ -26,9 +26,9 @@ namespace TorveNor.ServiceLayer.Services.Location
         /// </summary>
         public override void Initialize()
         {
-            if (orm.Fetch(typeof(Data.Location), false, false).Length == 0)
+            if (orm.Fetch(typeof(Location), false, false).Length == 0)
             {
-                TorveNor.ServiceLayer.Services.Location.Data.Location location = new Data.Location();
+                Location location = new Location();
 
                 location.LocationName = "Default Location";
 
@@ -84,7 +84,7 @@ namespace TorveNor.ServiceLayer.Services.Location
             log.Debug("Set location default - {0}", locationID);
             if (this.Exists(usercontext, locationID))
             {
-                var location = this.GetByID(usercontext, locationID).GetExtensionData<Data.Location>();
+                var location = this.GetByID(usercontext, locationID).GetExtensionData<Location>();
                 location.IsDefault = true;
                 this.SaveFolderWithData(usercontext, locationID, location);
             }
@@ -94,9 +94,9 @@ namespace TorveNor.ServiceLayer.Services.Location
         /// Returns the first row with is_default true, or null when there is none. If several rows
         /// match, which one comes back is whatever the fetch returns first.
         /// </summary>
-        public Data.Location GetDefaultLocation(AbstractUserContext userContext)
+        public Location GetDefaultLocation(AbstractUserContext userContext)
         {
-            ORM<Data.Location> orm = new ORM<Data.Location>();
+            ORM<Location> orm = new ORM<Location>();
             var result = orm.Fetch(new WhereCondition[] { new FieldWhereCondition("is_default", QueryMatchType.Equals, true) }, false, false);
             if (result.Length > 0) return result[0];
             return null;
@@ -115,14 +115,14 @@ namespace TorveNor.ServiceLayer.Services.Location
         /// The match is exact. Names are not unique, so only the first match is returned. Returns
         /// null when nothing matches, and throws when the name is null.
         /// </summary>
-        public Data.Location GetLocationByName(AbstractUserContext userContext, string locationName)
+        public Location GetLocationByName(AbstractUserContext userContext, string locationName)
         {
             if (locationName == null)
                 throw new ArgumentNullException("locationName");
             log.Debug("Get location by name {0}", locationName);
 
-            ORM<Data.Location> orm = new ORM<Data.Location>();
-            Data.Location[] locations = orm.Fetch(new WhereCondition[] { new FieldWhereCondition("location_name", QueryMatchType.Equals, locationName) }, false, false);
+            ORM<Location> orm = new ORM<Location>();
+            Location[] locations = orm.Fetch(new WhereCondition[] { new FieldWhereCondition("location_name", QueryMatchType.Equals, locationName) }, false, false);
 
             if (locations.Length > 0)
                 return locations[0];
@@ -133,25 +133,25 @@ namespace TorveNor.ServiceLayer.Services.Location
         /// <summary>
         /// Returns null when no location has this entity_id. Throws when the ID is null.
         /// </summary>
-        public Data.Location GetLocationByID(AbstractUserContext userContext, string locationId)
+        public Location GetLocationByID(AbstractUserContext userContext, string locationId)
         {
             if (locationId == null)
                 throw new ArgumentNullException("locationId");
 
             log.Debug("Get location for the id {0}", locationId);
 
-            var orm = new ORM<Data.Location>();
-            Data.Location[] locations = orm.Fetch(new WhereCondition[] { new FieldWhereCondition("entity_id", QueryMatchType.Equals, locationId) }, false, false);
+            var orm = new ORM<Location>();
+            Location[] locations = orm.Fetch(new WhereCondition[] { new FieldWhereCondition("entity_id", QueryMatchType.Equals, locationId) }, false, false);
             if (locations != null && locations.Length > 0)
                 return locations[0];
             else
                 return null;
         }
 
-        public Data.Location[] GetLocations(AbstractUserContext userContext)
+        public Location[] GetLocations(AbstractUserContext userContext)
         {
             log.Debug("Get all locations");
-            var orm = new ORM<Data.Location>();
+            var orm = new ORM<Location>();
             return orm.Fetch(false, false);
         }
     }

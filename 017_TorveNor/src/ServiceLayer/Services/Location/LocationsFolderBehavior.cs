@@ -39,7 +39,7 @@ namespace TorveNor.ServiceLayer.Services.Location
         private void SaveLocation(AbstractUserContext usercontext, object obj)
         {
             LocationParams locationParams = (LocationParams) obj;
-            Data.Location newLocation = new Data.Location();
+            Location newLocation = new Location();
             LocationHelper.PopulateLocationFromLocationParams(newLocation, locationParams);
 
             string folderId = LocationService.Instance.Create(usercontext, newLocation.LocationName, null, "LOCATIONS_SYSTEM_FOLDER", newLocation);

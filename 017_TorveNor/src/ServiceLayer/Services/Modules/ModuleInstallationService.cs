@@ -79,7 +79,7 @@ namespace TorveNor.ServiceLayer.Services.Modules
             {
         (WhereCondition) new FieldWhereCondition("entity_folder_id", QueryMatchType.Equals, (object) "MODULES FOLDER")
         {
-          FieldConverter = (IQueryFieldConverter) new KeyFieldConverter()
+          FieldConverter = new KeyFieldConverter()
         },
         (WhereCondition) new FieldWhereCondition("entity_name", QueryMatchType.Equals, (object) moduleName)
             }, false, false);
@@ -137,7 +137,7 @@ namespace TorveNor.ServiceLayer.Services.Modules
             log.Debug("Deinstalling Module");
             ModuleInstallation moduleInstallation = FetchData(context, modulefolderId);
             moduleInstallation.IsInstalled = false;
-            this.moduleORM.Store((Entity)moduleInstallation);
+            this.moduleORM.Store(moduleInstallation);
         }
 
         [LicenseLevelCheck(LicenseActions.InstallModules)]
@@ -262,7 +262,7 @@ namespace TorveNor.ServiceLayer.Services.Modules
             {
         (WhereCondition) new FieldWhereCondition("entity_folder_id", QueryMatchType.Equals, (object) "MODULES FOLDER")
         {
-          FieldConverter = (IQueryFieldConverter) new KeyFieldConverter()
+          FieldConverter = new KeyFieldConverter()
         }
             }, false, false) ?? new Folder[0];
         }

@@ -197,7 +197,7 @@ namespace TorveNor.ServiceLayer.Services.Organization
             var account = UserContextHolder.GetRootUserContext().GetAccount();
             account.LanguageName = answer;
             var orm = new DynamicORM();
-            orm.Store(account, fieldsToSerialize: "language_name");
+            orm.Store(account, false, false, "language_name");
         }
 
         public static void SetMyNotifcations(AbstractUserContext userContext, object manageNotifyData)

@@ -24,7 +24,7 @@ namespace TorveNor.ServiceLayer.Services.Organization
         [ORMPrimaryKeyField]
         [WritableValue]
         private string stateID;
-        private ORMRelationship<CountryInfo> countryInfo = new ORMRelationship<CountryInfo>("country_id", ORMRelationshipType.KeyContained);
+        private ORMRelationship<CountryInfo> countryInfo = new ORMRelationship<CountryInfo>("country_id", ORMRelationshipType.KeyContained, false);
 
         [DataMember]
         [PropertyHidden]

@@ -216,7 +216,7 @@ namespace TorveNor.ServiceLayer.Services.Portal
         /// Loaded lazily and keyed by platform_server_id. Items removed from the relationship are
         /// marked as orphans to delete.
         /// </summary>
-        private ORMOneToManyRelationship<PlatformServerQueues> workQueues = new ORMOneToManyRelationship<PlatformServerQueues>("platform_server_id") { Lazy = true, DeleteOrphans = true };
+        private ORMOneToManyRelationship<PlatformServerQueues> workQueues = new ORMOneToManyRelationship<PlatformServerQueues>("platform_server_id", false) { Lazy = true, DeleteOrphans = true };
 
         [ORMField]
         private bool runSpecificQueues;

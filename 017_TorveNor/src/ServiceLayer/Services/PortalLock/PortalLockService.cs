@@ -74,7 +74,7 @@ namespace TorveNor.ServiceLayer.Services.PortalLock
                 bool success = false;
                 try
                 {
-                    if (account.AuthenticationType == AuthenticationType.ActiveDirectory)
+                    if (account.AuthenticationType == UserAuthenticationType.ActiveDirectory)
                     {
                         success = AccountService.Instance.IsValidActiveDirectoryUser(account.UserIdentifier, password);
                     }

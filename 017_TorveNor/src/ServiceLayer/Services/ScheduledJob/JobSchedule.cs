@@ -266,7 +266,7 @@ namespace TorveNor.ServiceLayer.Services.ScheduledJob
 	    }
 
 	    [DataMember]
-		[PropertyClassification(new [] { "Schedule Properties" }, "Start date", weight: 0)]
+		[PropertyClassification(new [] { "Schedule Properties" }, "Start date", order: 0)]
 		public DateTime ScheduleBaseDate
 		{
 			get { return this.scheduleBaseDate; }
@@ -396,7 +396,7 @@ namespace TorveNor.ServiceLayer.Services.ScheduledJob
 		/// Whether the job should ever stop; default is false.
 		/// </summary>
 		[DataMember]
-		[PropertyClassification(new [] { "Schedule Properties" }, "Specify expiration", weight: 1)]
+		[PropertyClassification(new [] { "Schedule Properties" }, "Specify expiration", order: 1)]
 		public bool UseEndBoundary
 		{
 			get { return this.useEndBoundary; }
@@ -407,7 +407,7 @@ namespace TorveNor.ServiceLayer.Services.ScheduledJob
 		/// When this job will end, if ever (only takes effect when UseEndBoundary is true)
 		/// </summary>
 		[DataMember]
-		[PropertyClassification(new [] { "Schedule Properties" }, "Expire", weight: 2)]
+		[PropertyClassification(new [] { "Schedule Properties" }, "Expire", order: 2)]
 		[PropertyHiddenByValue("UseEndBoundary", true, true)]
 		public DateTime? EndBoundary
 		{

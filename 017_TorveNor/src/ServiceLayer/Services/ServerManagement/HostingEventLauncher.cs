@@ -138,11 +138,11 @@ namespace TorveNor.ServiceLayer.Services.ServerManagement
             {
                 // Flows receive three named values: instanceId, assignedInstanceName and
                 // userEmail.
-                FlowExecutionService.Instance.StartFlowWithData(UserContextHolder.GetCurrent(), USER_ASSIGNED_TO_INSTANCE_FLOWID,
+                FlowExecutionService.Instance.StartFlowWithData(UserContextHolder.GetCurrent(), USER_ASSIGNED_TO_INSTANCE_FLOWID, new DataPair[] {
                     new DataPair("instanceId", instanceData.EntityId),
                     new DataPair("assignedInstanceName", instanceData.InstanceName),
                     new DataPair("userEmail", account.EmailAddress)
-                );
+                });
             }
         }
 

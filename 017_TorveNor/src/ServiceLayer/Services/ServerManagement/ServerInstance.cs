@@ -36,8 +36,8 @@ namespace TorveNor.ServiceLayer.Services.ServerManagement
         private static ORM<ServerInstance> orm = new ORM<ServerInstance>();
 
         // Fields for parent/child navigation
-        private readonly ORMRelationship<Server> server = new ORMRelationship<Server>("server_id", ORMRelationshipType.KeyContained);
-        private readonly ORMRelationship<TorveNor.ServiceLayer.Services.Folder.Folder> hostInstance = new ORMRelationship<TorveNor.ServiceLayer.Services.Folder.Folder>("instance_id", ORMRelationshipType.KeyContained);
+        private readonly ORMRelationship<Server> server = new ORMRelationship<Server>("server_id", ORMRelationshipType.KeyContained, false);
+        private readonly ORMRelationship<TorveNor.ServiceLayer.Services.Folder.Folder> hostInstance = new ORMRelationship<TorveNor.ServiceLayer.Services.Folder.Folder>("instance_id", ORMRelationshipType.KeyContained, false);
         [ORMField]
         private InstanceStatus status;
         [ORMField]

@@ -135,7 +135,7 @@ namespace TorveNor.ServiceLayer.Services.Theme
 
     public enum ThemeGradientType
     {
-        SolidColor, LinearGradient, RadialGradient, Key
+        SolidColor, LinearGradient, RadialGradient, Key, LinearHorizontal, LinearDiagonalTopLeftToBottomRight
     }
 
     public enum FragmentType

@@ -114,7 +114,7 @@ namespace TorveNor.ServiceLayer.Services.Theme
             {
                 actions.Add(new EditThemeAction(ThemeName));
                 actions.Add(new DownloadFileAction("Download Theme Data As XML", null, "Manage", new InvokeServiceMethodWithReturn<FileData>(this.GetThemeData), new FileInfoData("Theme.xml")));
-                GetFileAction loadDataAction = new GetFileAction("Load Theme Data From XML", null, "Manage", new InvokeServiceParamMethod<FileData>(this.UploadData), "Theme Data", "File") { OkActionName = "LOAD THEME DATA", CancelActionName = null };
+                GetFileAction loadDataAction = new GetFileAction("Load Theme Data From XML", null, "Manage", new InvokeServiceParamMethod<FileData>(this.UploadData), "Theme Data", "File", true, null) { OkActionName = "LOAD THEME DATA", CancelActionName = null };
                 actions.Add(loadDataAction);
             }
             return actions.ToArray();

@@ -47,6 +47,8 @@ namespace TorveNor.Design.Properties.Attributes
 
         private const string DEFAULT_NAME_KEY = "DefaultName";
 
+        private const string SHOW_EDITOR_WITH_LINKS_KEY = "ShowEditorWithLinks";
+
         private string elementTypesPropertyName;
     
         private string behaviorTypePropertyName;
@@ -153,6 +155,8 @@ namespace TorveNor.Design.Properties.Attributes
 
         public string DefaultName { get; set; }
 
+        public bool ShowEditorWithLinks { get; set; }
+
         private void SetCreateOptions(object target, Dictionary<string, object> data)
         {
         }
@@ -174,6 +178,7 @@ namespace TorveNor.Design.Properties.Attributes
             // Explicit FilterNames take precedence over filters built from the type constraints.
             ret[FILTER_NAMES_KEY] = FilterNames ?? EntitySearchFiltersRegistry.BuildElementRegistrationFilters(ElementTypes, SubElementType, includeEmptySubElementType, BehaviorTypeName);
             ret[DEFAULT_NAME_KEY] = this.DefaultName;
+            ret[SHOW_EDITOR_WITH_LINKS_KEY] = this.ShowEditorWithLinks;
             if(((PickerActions)Actions) .HasFlag(PickerActions.Create)) SetCreateOptions(target, ret);
             return ret;
         }

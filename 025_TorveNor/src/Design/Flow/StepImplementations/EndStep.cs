@@ -355,6 +355,14 @@ namespace TorveNor.Design.Flow.StepImplementations
 			}
 		}
 
+		/// <summary>
+		/// The input data as stored, without the filtering of InputData.
+		/// </summary>
+		public DataDescription[] GetStoredInputData()
+		{
+			return this.inputData;
+		}
+
 		internal void SetInputData(DataDescription[] data)
 		{
 			// Assigns the field directly, with no equality check, no change events and no mapping

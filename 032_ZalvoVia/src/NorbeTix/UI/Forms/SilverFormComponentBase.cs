@@ -37,7 +37,7 @@ namespace NorbeTix.UI.Forms
     [CategoryInDialog("Behavior", Collapsed = true, InDialog = false)]
     [CategoryInDialog("View", Collapsed = true, InDialog = false)]
     [CategoryInDialog("Triggers", Collapsed = true, InDialog = false)]
-    public abstract class SilverFormComponentBase : INotifyPropertyChanged, IWritable, IValidationSource, IFormComponent
+    public abstract class SilverFormComponentBase : INotifyPropertyChanged, IWritable, IValidationSource, IFormComponent, IBeforeRead, IReadComplete
     {
         /// <summary>
         /// The category name for commn properties.
@@ -63,6 +63,12 @@ namespace NorbeTix.UI.Forms
         /// The default component name taken from derived type.
         /// </summary>
         protected string defaultComponentName;
+
+        /// <summary>
+        /// False while the component is being read from storage, so setters can tell loaded values
+        /// from designer changes; true for a new component and once reading is done.
+        /// </summary>
+        protected bool isReadComplete = true;
 
         /// <summary>
         /// Left null until Read assigns it; the ComponentId getter reports the empty Guid string
@@ -141,6 +147,16 @@ namespace NorbeTix.UI.Forms
             if (stream.ContainsValue("OriginalComponentId"))
                 this.OriginalComponentId = stream.GetValue<string>("OriginalComponentId");
             
+        }
+
+        public virtual void BeforeRead()
+        {
+            this.isReadComplete = false;
+        }
+
+        public virtual void ReadComplete()
+        {
+            this.isReadComplete = true;
         }
 
         // Possible to have empty Guid, or full Guid.

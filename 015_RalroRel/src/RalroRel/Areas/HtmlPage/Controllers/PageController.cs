@@ -63,7 +63,6 @@ using TorveNor.Design.ReportElement.DataGrid.OverrideProperties.Totaling;
 using TorveNor.Design.ReportElement.DataGrid.RowAction;
 using TorveNor.Design.Text;
 using TorveNor.Design.Text.Cells;
-using TorveNor.ServiceLayer.Services.Organization.Exceptions;
 using RalroRel.Areas.HtmlPage.Models;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer.Services.ContextData;

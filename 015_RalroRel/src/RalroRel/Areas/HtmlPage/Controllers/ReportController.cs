@@ -41,14 +41,12 @@ using Welnotec.Components.Page.ReportViewer;
 using RalroRel.Areas.HtmlPage.Models.Page;
 using RalroRel.Areas.HtmlPage.Models.Report;
 using System.Net.Http;
-using TorveNor.Design.Report.Writers;
 using System.Xml.Serialization;
 using System.Security.Claims;
 using Svg;
 using Decisions.Models;
 using NorbeTix.UI.Controls;
 using Silverdark.Controls.ReportDesigner;
-using Welnotec.Components.ReportDesigner;
 using NorbeTix.UI.Utilities;
 
 namespace RalroRel.Areas.HtmlPage.Controllers

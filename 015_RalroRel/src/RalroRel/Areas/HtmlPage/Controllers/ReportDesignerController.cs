@@ -19,7 +19,6 @@ using System.Runtime.InteropServices;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Welnotec.Components.Page.Matrix;
-using Welnotec.Controls.ReportDesigner;
 using Welnotec.Components.Page.ReportViewer;
 
 namespace RalroRel.Areas.HtmlPage.Controllers

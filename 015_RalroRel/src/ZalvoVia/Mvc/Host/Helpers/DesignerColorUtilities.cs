@@ -16,22 +16,22 @@ namespace ZalvoVia.Mvc.Host.Helpers
         /// </summary>
         private static DesignerColor[] colors =
         {
-            new DesignerColor {ColorName = "#659CD2", Type = ThemeGradientType.Solid, Opacity = 1},
-            new DesignerColor {ColorName = "#C45F41", Type = ThemeGradientType.Solid, Opacity = 1},
-            new DesignerColor {ColorName = "#FFCF2D", Type = ThemeGradientType.Solid, Opacity = 1},
-            new DesignerColor {ColorName = "#8AC153", Type = ThemeGradientType.Solid, Opacity = 1},
-            new DesignerColor {ColorName = "#A9A3BD", Type = ThemeGradientType.Solid, Opacity = 1},
-            new DesignerColor {ColorName = "#B1A1B1", Type = ThemeGradientType.Solid, Opacity = 1},
-            new DesignerColor {ColorName = "#9DC2B3", Type = ThemeGradientType.Solid, Opacity = 1},
-            new DesignerColor {ColorName = "#B5B5B5", Type = ThemeGradientType.Solid, Opacity = 1},
-            new DesignerColor {ColorName = "#98C1DC", Type = ThemeGradientType.Solid, Opacity = 1},
-            new DesignerColor {ColorName = "#C1C0AE", Type = ThemeGradientType.Solid, Opacity = 1},
-            new DesignerColor {ColorName = "#ADBDC0", Type = ThemeGradientType.Solid, Opacity = 1},
-            new DesignerColor {ColorName = "#2F8CE2", Type = ThemeGradientType.Solid, Opacity = 1},
-            new DesignerColor {ColorName = "#DCDCDC", Type = ThemeGradientType.Solid, Opacity = 1},
-            new DesignerColor {ColorName = "#F4F4F4", Type = ThemeGradientType.Solid, Opacity = 1},
-            new DesignerColor {ColorName = "#F4F4F4", Type = ThemeGradientType.Solid, Opacity = 1},
-            new DesignerColor {ColorName = "#A3A3A3", Type = ThemeGradientType.Solid, Opacity = 1},
+            new DesignerColor {ColorName = "#659CD2", Type = ThemeGradientType.SolidColor, Opacity = 1},
+            new DesignerColor {ColorName = "#C45F41", Type = ThemeGradientType.SolidColor, Opacity = 1},
+            new DesignerColor {ColorName = "#FFCF2D", Type = ThemeGradientType.SolidColor, Opacity = 1},
+            new DesignerColor {ColorName = "#8AC153", Type = ThemeGradientType.SolidColor, Opacity = 1},
+            new DesignerColor {ColorName = "#A9A3BD", Type = ThemeGradientType.SolidColor, Opacity = 1},
+            new DesignerColor {ColorName = "#B1A1B1", Type = ThemeGradientType.SolidColor, Opacity = 1},
+            new DesignerColor {ColorName = "#9DC2B3", Type = ThemeGradientType.SolidColor, Opacity = 1},
+            new DesignerColor {ColorName = "#B5B5B5", Type = ThemeGradientType.SolidColor, Opacity = 1},
+            new DesignerColor {ColorName = "#98C1DC", Type = ThemeGradientType.SolidColor, Opacity = 1},
+            new DesignerColor {ColorName = "#C1C0AE", Type = ThemeGradientType.SolidColor, Opacity = 1},
+            new DesignerColor {ColorName = "#ADBDC0", Type = ThemeGradientType.SolidColor, Opacity = 1},
+            new DesignerColor {ColorName = "#2F8CE2", Type = ThemeGradientType.SolidColor, Opacity = 1},
+            new DesignerColor {ColorName = "#DCDCDC", Type = ThemeGradientType.SolidColor, Opacity = 1},
+            new DesignerColor {ColorName = "#F4F4F4", Type = ThemeGradientType.SolidColor, Opacity = 1},
+            new DesignerColor {ColorName = "#F4F4F4", Type = ThemeGradientType.SolidColor, Opacity = 1},
+            new DesignerColor {ColorName = "#A3A3A3", Type = ThemeGradientType.SolidColor, Opacity = 1},
         };
 
         /// <summary>
@@ -45,7 +45,7 @@ namespace ZalvoVia.Mvc.Host.Helpers
             }
             switch (color.Type)
             {
-                case ThemeGradientType.Solid:
+                case ThemeGradientType.SolidColor:
                     return ConvertToSolidColorBrush(color);
                 case ThemeGradientType.LinearHorizontal:
                     break;
@@ -56,8 +56,8 @@ namespace ZalvoVia.Mvc.Host.Helpers
         }
 
         /// <summary>
-        /// Same type rules as GetColorString, but the RGBA string is built by the shared
-        /// HtmlHelperExtensions.GetRGBAColor.
+        /// Same type rules as GetColorString, but the RGBA string is built by GetRGBAColor,
+        /// as in the server's HtmlHelperExtensions.
         /// </summary>
         public static String GetRGBAColorString(this DesignerColor color)
         {
@@ -68,8 +68,8 @@ namespace ZalvoVia.Mvc.Host.Helpers
 
             switch (color.Type)
             {
-                case ThemeGradientType.Solid:
-                    return RalroRel.Utilities.HtmlHelperExtensions.GetRGBAColor(null, color.ColorName, color.Opacity);
+                case ThemeGradientType.SolidColor:
+                    return GetRGBAColor(color.ColorName, color.Opacity);
                 case ThemeGradientType.LinearHorizontal:
                     break;
                 case ThemeGradientType.LinearDiagonalTopLeftToBottomRight:
@@ -125,9 +125,27 @@ namespace ZalvoVia.Mvc.Host.Helpers
             return true;
         }
 
+        /// <summary>
+        /// Same as HtmlHelperExtensions.GetRGBAColor of the server: for "#AARRGGBB" the alpha
+        /// comes from opacity on a 0 to 255 scale; other names pass through. Ends in ';'.
+        /// </summary>
+        private static string GetRGBAColor(string colorName, double opacity)
+        {
+            if (string.IsNullOrEmpty(colorName))
+            {
+                return string.Empty;
+            }
+            if (colorName.Contains("#") && colorName.Length == 9)
+            {
+                Color color = ColorTranslator.FromHtml(colorName);
+                return string.Format(CultureInfo.InvariantCulture, "rgba({0},{1},{2},{3:n1});", color.R, color.G, color.B, opacity / 255d);
+            }
+            return String.Format("{0};", colorName);
+        }
+
         private static String ConvertToSolidColorBrush(DesignerColor color)
         {
-            if (color.Type != ThemeGradientType.Solid)
+            if (color.Type != ThemeGradientType.SolidColor)
             {
                 throw new ArgumentException("color is not a SolidColorBrush");
             }
@@ -221,8 +239,8 @@ namespace ZalvoVia.Mvc.Host.Helpers
             }
             switch (color.Type)
             {
-                case ThemeGradientType.Solid:
-                    backgroundColorCSS = string.Format("background-color:{0};",RalroRel.Utilities.HtmlHelperExtensions.GetRGBAColor(null, color.ColorName, color.Opacity));
+                case ThemeGradientType.SolidColor:
+                    backgroundColorCSS = string.Format("background-color:{0};",GetRGBAColor(color.ColorName, color.Opacity));
                     break;
                 case ThemeGradientType.LinearHorizontal:
                 case ThemeGradientType.LinearDiagonalTopLeftToBottomRight:

@@ -2,8 +2,6 @@ using System;
 using System.Linq;
 using System.Web;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
-using Welnotec.Core;
-using Welnotec.Designer;
 
 namespace ZalvoVia.Mvc.Host.Models
 {

@@ -7,17 +7,14 @@ using System.Collections.Generic;
 using System.Linq;
 using Welnotec.Components.Page.Activity;
 using Silverlight.UI.Helpers;
-using TorveNor.Security;
 using TorveNor.Data;
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer;
 using NorbeTix.UI.Controls;
-using NorbeTix.UI.DataModel;
 using TorveNor.ServiceLayer.Services.Assignments;
 using TorveNor.ServiceLayer.Services.Document;
 using Newtonsoft.Json;
-using NorbeTix.UI.Utilities.Json.Converters;
 namespace ZalvoVia.Mvc.Host.Models
 {
     /// <summary>
@@ -201,7 +198,7 @@ namespace ZalvoVia.Mvc.Host.Models
                 // Picks the latest column with the item's state name that was created no later
                 // than the item. With merged columns this is the single match, as long as it
                 // existed by then.
-                FolderStateModel folderStateModel = stateModels.LastOrDefault(s => s.StateName == dataItem.State.ConvertCustomHtmlToAscii() && s.CreatedOnDate <= dataItem.SortDate);
+                FolderStateModel folderStateModel = stateModels.LastOrDefault(s => s.StateName == StringUtils.ConvertCustomHtmlToAscii(dataItem.State) && s.CreatedOnDate <= dataItem.SortDate);
 
                 if (folderStateModel == null)
                 {

@@ -3,12 +3,7 @@ using RalroRel.Helpers;
 using NorbeTix.UI.Forms;
 using TorveNor.Design.Report.Service;
 using TorveNor.Design.Report.Service.Comunication;
-using TorveNor.Design.ServiceLayer.Services.ReportView;
-using TorveNor.ServiceLayer.Services.Report.DataInfo;
 using Welnotec.Components.Page.ReportViewer;
-using Welnotec.Components.Page.ViewDefinition;
-using Welnotec.Components.Page.ViewDefinition.Module;
-using Template = Welnotec.Components.Page.ViewDefinition.Module.Template;
 
 namespace ZalvoVia.Mvc.Host.Models
 {

@@ -937,7 +937,7 @@ namespace Decisions.DesignerRepository.Client.Service
                 {
                     if (rebuildDataStructures)
                     {
-                        DataStructureService.RebuildCodeBucket(new string[0], CodeBucketHelper.CODE_BUCKETS_ASSEMBLY_FILE_NAME, false, true);
+                        DataStructureService.UpdateDataStructureCodeBuckets();
                     }
                     // The import is finished after the deletions, so the imported content cannot
                     // be removed by the delete pass.

@@ -258,7 +258,7 @@ namespace TorveNor.Design.Flow.RuleAction.Actions
                 return issues;
             }
 
-            var valueMappingValidations = RuleUtilities.GetMappingValidations(this.ValueMapping, this.ValueData, new ChangeValueMappingWrapper(rule, this));
+            var valueMappingValidations = RuleUtilities.GetMappingValidations(this.ValueMapping, this.ValueData, new ChangeValueMappingWrapper(rule, this), RuleStep.VALUE_VALIDATION_CODE);
 
             return issues.Concat(valueMappingValidations).ToArray();
         }

@@ -33,7 +33,7 @@ namespace TorveNor.ServiceLayer.Services.CMS.Content
       string sitePath = page.GetExtensionData<ContentData>().SitePath;
       if (sitePath == null)
         throw new Exception(string.Format("ContentData.SitePath cannot be null. Page id : '{0}'", page.FolderID));
-      ContentPublisher.log.LogDebug((AuthData) null, "publishing page '{0}'", new object[1]
+      ContentPublisher.log.Debug("publishing page '{0}'", new object[1]
       {
         (object) sitePath
       });
@@ -46,7 +46,7 @@ namespace TorveNor.ServiceLayer.Services.CMS.Content
       if (directory == null)
         throw new Exception(string.Format("no directory was returned when creating '{0}' subdirectory", (object) sitePath));
       string content = ContentService.Instance.GetContentData(UserContextHolder.GetCurrent(), page.FolderID);
-      ContentPublisher.log.LogDebug((AuthData) null, "publishing file '{0}' at subfolder '{1}'", new object[2]
+      ContentPublisher.log.Debug("publishing file '{0}' at subfolder '{1}'", new object[2]
       {
         (object) "default.html",
         (object) sitePath
@@ -58,7 +58,7 @@ namespace TorveNor.ServiceLayer.Services.CMS.Content
       {
         (WhereCondition) new FieldWhereCondition("entity_folder_id", QueryMatchType.Equals, (object) page.FolderID)
         {
-          FieldConverter = ((IFieldConverter) new KeyFieldConverter())
+          FieldConverter = new KeyFieldConverter()
         }
       }, false, false) ?? new Document[0];
       int index = 0;
@@ -68,11 +68,11 @@ namespace TorveNor.ServiceLayer.Services.CMS.Content
         FileData fileData = document.Data.GetFileData();
         // Documents without file data are logged and skipped rather than failing the whole page.
         if (fileData == null)
-          ContentPublisher.log.LogWarn((AuthData) null, string.Format("document '{0}' has no file data", (object) document.DocumentID));
+          ContentPublisher.log.Warn(string.Format("document '{0}' has no file data", (object) document.DocumentID));
         else
         {
           string fileName = document.EntityName + "." + document.DocumentType;
-          ContentPublisher.log.LogDebug((AuthData) null, "publishing file '{0}' at subfolder '{1}'", new object[2]
+          ContentPublisher.log.Debug("publishing file '{0}' at subfolder '{1}'", new object[2]
           {
             (object) fileName,
             (object) sitePath
@@ -95,7 +95,7 @@ namespace TorveNor.ServiceLayer.Services.CMS.Content
       string sitePath = page.GetExtensionData<ContentData>().SitePath;
       if (sitePath == null)
         throw new Exception(string.Format("ContentData.SitePath cannot be null. Page id : '{0}'", page.FolderID));
-      ContentPublisher.log.LogDebug((AuthData) null, "publishing page '{0}'", new object[1]
+      ContentPublisher.log.Debug("publishing page '{0}'", new object[1]
       {
         (object) sitePath
       });
@@ -109,20 +109,20 @@ namespace TorveNor.ServiceLayer.Services.CMS.Content
     {
       if (string.IsNullOrEmpty(pageSitePath))
         throw new ArgumentException("pageSitePath cannot be null nor empty", "pageSitePath");
-      ContentPublisher.log.LogDebug((AuthData) null, "deleting page '{0}'", new object[1]
+      ContentPublisher.log.Debug("deleting page '{0}'", new object[1]
       {
         (object) pageSitePath
       });
       IPublishedDirectory directory = baseDir.GetSubDirectory(pageSitePath);
       if (directory != null)
       {
-        ContentPublisher.log.LogDebug((AuthData) null, string.Format("deleting published directory for page '{0}'", (object) pageSitePath));
+        ContentPublisher.log.Debug(string.Format("deleting published directory for page '{0}'", (object) pageSitePath));
         // Non-recursive delete, so a directory that still holds files or subdirectories makes the
         // underlying delete throw.
         directory.Delete(false);
       }
       else
-        ContentPublisher.log.LogDebug((AuthData) null, string.Format("no published directory exists for page '{0}'", (object) pageSitePath));
+        ContentPublisher.log.Debug(string.Format("no published directory exists for page '{0}'", (object) pageSitePath));
     }
 
     /// <summary>
@@ -152,11 +152,11 @@ namespace TorveNor.ServiceLayer.Services.CMS.Content
       Folder page = Helper.GetPage(siteId);
       if (!Helper.IsSite(page))
         throw new Exception(string.Format("page '{0}' is not a site", (object) page.FolderID));
-      ContentPublisher.log.LogDebug((AuthData) null, "publishing site '{0}'", new object[1]
+      ContentPublisher.log.Debug("publishing site '{0}'", new object[1]
       {
         (object) page.EntityName
       });
-      ContentPublisher.log.LogDebug((AuthData) null, "publishing css directory");
+      ContentPublisher.log.Debug("publishing css directory");
       ContentPublisher.PublishCssDirectory(baseDir);
       Queue<Folder> folderQueue = new Queue<Folder>();
       folderQueue.Enqueue(page);
@@ -186,7 +186,7 @@ namespace TorveNor.ServiceLayer.Services.CMS.Content
         throw new Exception("no directory was returned when creating 'css'");
       foreach (CssData cssData in new ORM<CssData>().Fetch(false, false))
       {
-        ContentPublisher.log.LogDebug((AuthData) null, "publishing '{0}'.css", new object[1]
+        ContentPublisher.log.Debug("publishing '{0}'.css", new object[1]
         {
           (object) cssData.EntityName
         });
@@ -213,7 +213,7 @@ namespace TorveNor.ServiceLayer.Services.CMS.Content
         directory = baseDir.CreateSubDirectory("css");
       if (directory == null)
         throw new Exception("no directory was returned when creating 'css'");
-      ContentPublisher.log.LogDebug((AuthData) null, "publishing '{0}'.css", new object[1]
+      ContentPublisher.log.Debug("publishing '{0}'.css", new object[1]
       {
         (object) cssData.EntityName
       });

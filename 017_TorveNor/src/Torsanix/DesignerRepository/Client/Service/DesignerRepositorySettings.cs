@@ -355,9 +355,9 @@ namespace Decisions.DesignerRepository.Client.Service
             // The lookup runs under a system context so the check reads the caller's effective
             // folder rights, regardless of what the caller may query.
             FolderPermission permission = FolderService.GetAccountEffectivePermissionInternal(new SystemUserContext(), this.EntityFolderID, currentUser.AccountID);
-            // This is a mask test, so it is true only when every ManageFolder bit is present in
+            // This is a mask test, so it is true only when every CanAdministrate bit is present in
             // the combined permission.
-            bool canSeeValue = FolderPermission.ManageFolder == (FolderPermission.ManageFolder & permission);
+            bool canSeeValue = FolderPermission.CanAdministrate == (FolderPermission.CanAdministrate & permission);
             // Folder managers, portal administrators (the module right is present) and
             // administrators all get the same edit action.
             if (canSeeValue || currentUser.GetUserRights<PortalAdministratorModuleRight>() != null || currentUser.IsAdministrator())

@@ -322,30 +322,73 @@ namespace TorveNor.Design.Flow.Mapping.InputImpl
 	#region RunConverterInputMapping
 
 	[Writable]
-	public sealed class RunConverterInputMapping : InputMappingBase, IComplexInputMapping, IElementLinkProvider
+	public sealed class RunConverterInputMapping : InputMappingBase, IComplexInputMapping, IElementLinkProvider, IFlowAwareMapping
 	{
 		private Log log = new Log(typeof(RunConverterInputMapping));
 
 		/// <summary>
-		/// Always reports a miss without asking for null, so every call to GetInputValue runs the
-		/// converter flow.
+		/// Converter results kept as the converter flow's cache settings (ConverterFlowExtensionData)
+		/// ask, each with its expiry. Saving those settings clears it.
+		/// </summary>
+		internal static readonly System.Collections.Concurrent.ConcurrentDictionary<string, Tuple<object, DateTime>> extensionCache = new System.Collections.Concurrent.ConcurrentDictionary<string, Tuple<object, DateTime>>();
+
+		/// <summary>
+		/// Returns the cached result of the converter flow for these start data while it has not
+		/// expired; a cached null sets returnNull. A miss returns null with returnNull false.
 		/// </summary>
 		protected object GetCachedValue(Flow f, Dictionary<string, object> startData, IDataConsumer consumer,
 			FlowStateData currentData, DecisionsType expectedType, bool expectingArray,
 			string valueName, object parentObject, out bool returnNull)
 		{
 			returnNull = false;
+			ConverterFlowExtensionData settings;
+			string key = GetCacheKey(f, startData, out settings);
+			Tuple<object, DateTime> cached;
+			if (key != null && extensionCache.TryGetValue(key, out cached) && cached.Item2 > DateUtilities.FastNow())
+			{
+				returnNull = cached.Item1 == null;
+				return cached.Item1;
+			}
 			return null;
 		}
 
 		/// <summary>
-		/// Kept as the partner of GetCachedValue. It stores nothing.
+		/// Keeps the result for the flow's cache timespan when the flow caches its outcomes.
 		/// </summary>
 		protected void SetCachedValue(Flow f, Dictionary<string, object> startData, IDataConsumer consumer,
 			FlowStateData currentData, DecisionsType expectedType, bool expectingArray,
 			string valueName, object parentObject, object value)
 		{
-			//noop
+			ConverterFlowExtensionData settings;
+			string key = GetCacheKey(f, startData, out settings);
+			if (key != null)
+			{
+				extensionCache[key] = Tuple.Create(value, DateUtilities.FastNow().Add(settings.CacheTimeSpan));
+			}
+		}
+
+		/// <summary>
+		/// Flow id, then "|name=value" for each start value by name, plus the user for PerUser;
+		/// null when the flow does not cache.
+		/// </summary>
+		private static string GetCacheKey(Flow f, Dictionary<string, object> startData, out ConverterFlowExtensionData settings)
+		{
+			settings = f?.Source?.ExtensionData as ConverterFlowExtensionData;
+			if (settings == null || settings.CacheType == CachingType.None)
+			{
+				return null;
+			}
+
+			System.Text.StringBuilder b = new System.Text.StringBuilder(f.Id);
+			foreach (var pair in startData.OrderBy(p => p.Key))
+			{
+				b.Append("|").Append(pair.Key).Append("=").Append(pair.Value ?? "novalue");
+			}
+			if (settings.CacheType == CachingType.PerUser)
+			{
+				b.Append("|").Append(UserContextHolder.GetRootUserContext().GetAccount().AccountID);
+			}
+			return b.ToString();
 		}
 
 		#region public RunConverterInputMapping()
@@ -535,6 +578,41 @@ namespace TorveNor.Design.Flow.Mapping.InputImpl
 			{
 				new ElementUsageData { ToEntityId = this.ConverterFlowId, Role = ElementUsageRole.ConverterFlow }
 			};
+		}
+		#endregion
+
+		#region IFlowAwareMapping
+		/// <summary>
+		/// The converter flow must be set and found; issues about it refer to ConverterFlowId. The
+		/// mappings of the flow's declared inputs are checked against those inputs.
+		/// </summary>
+		public ValidationIssue[] GetValidationIssues(IFlowStepWrapper step, DataDescription mappedData)
+		{
+			if (string.IsNullOrWhiteSpace(this.ConverterFlowId))
+			{
+				return new ValidationIssue[] { new ValidationIssue(this, "No converter flow selected.", string.Empty, BreakLevel.Fatal, nameof(ConverterFlowId)) };
+			}
+
+			Flow flow;
+			try
+			{
+				flow = FlowEngine.GetFlow(this.ConverterFlowId);
+			}
+			catch (Exception e)
+			{
+				return new ValidationIssue[] { new ValidationIssue(this, "Converter flow not found.", e.Message, BreakLevel.Fatal, nameof(ConverterFlowId)) };
+			}
+
+			List<ValidationIssue> issues = new List<ValidationIssue>();
+			foreach (var m in this.ConverterFlowMappings ?? new IInputMapping[0])
+			{
+				var d = FlowUtilities.GetDataDescriptionForInput(flow.InputData, m);
+				if (d != null)
+				{
+					issues.AddRange(step.GetMappingInvalidIssues(d, m));
+				}
+			}
+			return issues.ToArray();
 		}
 		#endregion
 

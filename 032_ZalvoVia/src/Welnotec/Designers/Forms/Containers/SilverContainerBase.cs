@@ -330,8 +330,9 @@ namespace Welnotec.Designers.Forms.Containers
 
 		#region Interface
 
-		public virtual void ReadComplete()
+		public override void ReadComplete()
 		{
+			base.ReadComplete();
 			// Lets every child reach its parent container after loading. A container without
 			// IFormContainer has no children to link.
 			if (this is IFormContainer)

@@ -1,5 +1,4 @@
 using ZalvoVia.Mvc.Host.Helpers;
-using ZalvoVia.Security;
 using TorveNor;
 using TorveNor.ServiceLayer;
 using System;
@@ -7,6 +6,7 @@ using System.Security.Principal;
 using System.Web;
 using System.Web.Mvc;
 using System.Web.Routing;
+using TorveNor.ServiceLayer.Utilities;
 
 namespace ZalvoVia.Mvc.Host.Attributes
 {
@@ -31,7 +31,7 @@ namespace ZalvoVia.Mvc.Host.Attributes
             if (httpContext.Session != null && httpContext.Handler is System.Web.SessionState.IRequiresSessionState)
             {
                 ServiceClientsAspNetHelper.Setup();
-                var context = ContextHolder.GetCurrentUserContext();
+                var context = UserContextHolder.GetCurrent();
                 bool isLocked = ServiceHolder.LockUtilsService.IsPortalLocked(context, httpContext.Session.SessionID);
                 if (isLocked)
                 {

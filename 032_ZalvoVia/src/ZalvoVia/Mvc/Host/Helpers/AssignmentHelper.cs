@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ZalvoVia.Security;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.Assignments;
 using TorveNor.ServiceLayer.Services.Folder;
+using TorveNor.ServiceLayer.Utilities;
 
 namespace ZalvoVia.Mvc.Host.Helpers {
     public class AssignmentResult {
@@ -28,34 +28,47 @@ namespace ZalvoVia.Mvc.Host.Helpers {
         /// it uses the folder's entity summaries, filtered to Assignment entries.
         /// </summary>
         public static List<AssignmentResult> GetAssignments(bool isCurrent, string folderId, string stateName) {
-            List<AssignmentResult> finalResults = new List<AssignmentResult>();
             if (isCurrent) {
-                Assignment[] assignments = ServiceHolder.AssignmentService.GetAssignmentsInFolderByAssignmentState(ContextHolder.GetCurrentUserContext(), folderId, stateName);
-                // A null service result is treated as no assignments.
-                foreach (var assignment in assignments ?? new Assignment[0]) {
-                    AssignmentResult result = new AssignmentResult();
-                    result.Name = assignment.EntityName;
-                    // Assignees are split on commas with empty parts dropped. Only the whole
-                    // string is trimmed, so names after a comma keep their leading spaces.
-                    result.Assignments = assignment.AllAssignments != null ? assignment.AllAssignments.Trim().Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries) : null;
-                    finalResults.Add(result);
-                }
-            } else {
-                FolderEntitySummaryData[] entities = ServiceHolder.FolderService.GetFolderEntitySummaries(ContextHolder.GetCurrentUserContext(), folderId);
-                if (entities != null) {
-                    FolderEntitySummaryData[] relevantEntries = entities.Where(f => f.EntityFullTypeName == typeof(Assignment).FullName).ToArray();
-                    if (relevantEntries.Length > 0) {
-                        foreach (var entry in relevantEntries) {
-                            // Summaries whose data is missing or is not an Assignment are skipped.
-                            Assignment assignment = entry.EntityData == null ? null : entry.EntityData.OutputValue as Assignment;
-                            if (assignment != null) {
-                                AssignmentResult result = new AssignmentResult();
-                                result.Name = assignment.EntityName;
-                                // Empty parts are kept here, so "a,,b" yields three entries, one
-                                // of them empty.
-                                result.Assignments = !String.IsNullOrEmpty(entry.AssignedTo) ? entry.AssignedTo.Split(new[] {','}) : null;
-                                finalResults.Add(result);
-                            }
+                return GetCurrentAssignments(AssignmentService.Instance.GetAssignmentsInFolderByAssignmentState(UserContextHolder.GetCurrent(), folderId, stateName));
+            }
+            return GetAllAssignments(FolderService.Instance.GetFolderEntitySummaries(UserContextHolder.GetCurrent(), folderId));
+        }
+
+        /// <summary>
+        /// The assignments found in a state by the assignment service.
+        /// </summary>
+        public static List<AssignmentResult> GetCurrentAssignments(Assignment[] assignments) {
+            List<AssignmentResult> finalResults = new List<AssignmentResult>();
+            // A null service result is treated as no assignments.
+            foreach (var assignment in assignments ?? new Assignment[0]) {
+                AssignmentResult result = new AssignmentResult();
+                result.Name = assignment.EntityName;
+                // Assignees are split on commas with empty parts dropped. Only the whole
+                // string is trimmed, so names after a comma keep their leading spaces.
+                result.Assignments = assignment.AllAssignments != null ? assignment.AllAssignments.Trim().Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries) : null;
+                finalResults.Add(result);
+            }
+            return finalResults;
+        }
+
+        /// <summary>
+        /// The Assignment entries among a folder's entity summaries.
+        /// </summary>
+        public static List<AssignmentResult> GetAllAssignments(FolderEntitySummaryData[] entities) {
+            List<AssignmentResult> finalResults = new List<AssignmentResult>();
+            if (entities != null) {
+                FolderEntitySummaryData[] relevantEntries = entities.Where(f => f.EntityFullTypeName == typeof(Assignment).FullName).ToArray();
+                if (relevantEntries.Length > 0) {
+                    foreach (var entry in relevantEntries) {
+                        // Summaries whose data is missing or is not an Assignment are skipped.
+                        Assignment assignment = entry.EntityData == null ? null : entry.EntityData.OutputValue as Assignment;
+                        if (assignment != null) {
+                            AssignmentResult result = new AssignmentResult();
+                            result.Name = assignment.EntityName;
+                            // Empty parts are kept here, so "a,,b" yields three entries, one
+                            // of them empty.
+                            result.Assignments = !String.IsNullOrEmpty(entry.AssignedTo) ? entry.AssignedTo.Split(new[] {','}) : null;
+                            finalResults.Add(result);
                         }
                     }
                 }

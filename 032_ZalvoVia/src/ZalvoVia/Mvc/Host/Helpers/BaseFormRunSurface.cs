@@ -8,7 +8,6 @@ using NorbeTix.UI.Core;
 using NorbeTix.UI.Core.FormDesignerModel;
 using NorbeTix.UI.Forms;
 using ZalvoVia.Mvc.Host.Areas.HtmlPage.Models;
-using ZalvoVia.Security;
 using ZalvoVia.Mvc.Host.Helpers.Silverdark.Designers.Forms.Runtime;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Actions.Common;
@@ -30,6 +29,7 @@ using System.Web.Mvc;
 using System.Web.Script.Serialization;
 using ZalvoVia.Mvc.Host.Areas.HtmlPage.Controllers;
 using ZalvoVia.Mvc.Host.Helpers;
+using TorveNor.ServiceLayer.Utilities;
 
 namespace ZalvoVia.Mvc.Host.Helpers
 {
@@ -713,7 +713,7 @@ namespace ZalvoVia.Mvc.Host.Helpers
             if (nonBlockingHandlers.Length > 0)
             {
                 baseFormRunSurface.FormIssues.IsProcessingInBackground = true;
-                ServiceHolder.ClientEventService.RegisterForEvent(ContextHolder.GetCurrentUserContext(), ContextHolder.GetCurrentUserContext().ClientEventSessionId, baseFormRunSurface.ProcessingInBackgroundEventId);
+                ServiceHolder.ClientEventService.RegisterForEvent(UserContextHolder.GetCurrent(), UserContextHolder.GetCurrent().ClientEventSessionId, baseFormRunSurface.ProcessingInBackgroundEventId);
                 var ctx = HttpContext.Current;
                 var eventId = baseFormRunSurface.ProcessingInBackgroundEventId;
                 new Thread((() => {
@@ -722,7 +722,7 @@ namespace ZalvoVia.Mvc.Host.Helpers
                         HttpContext.Current = ctx;
                         FormRuleHandlerFactory.RunRules(nonBlockingHandlers, baseFormRunSurface.flowTrackingId, baseFormRunSurface.stepTrackingId, formData);
                         FormRuleHandlerFactory.ProcessRules(nonBlockingHandlers, baseFormRunSurface, null);
-                        var userContext = ContextHolder.GetCurrentUserContext();
+                        var userContext = UserContextHolder.GetCurrent();
                         ServiceHolder.ClientEventService.BroadcastEvent(userContext, null, eventId, new ActionMessage());
                     }
                     catch (Exception ex)
@@ -1363,7 +1363,7 @@ namespace ZalvoVia.Mvc.Host.Helpers
         public void SelectPath(string outcomePath, Dictionary<string, object> data)
         {
             var innerClient = ServiceHolder.FormService;
-            var instruction = innerClient.ProcessForm(ContextHolder.GetCurrentUserContext(), flowTrackingId, stepTrackingId, outcomePath, Extenders.ToDataPairArray(data));
+            var instruction = innerClient.ProcessForm(UserContextHolder.GetCurrent(), flowTrackingId, stepTrackingId, outcomePath, Extenders.ToDataPairArray(data));
             this.SubmitInstruction = instruction;
             this.IsFormSumbit = true;
             this.FormIssues.IsFormSumbit = true;

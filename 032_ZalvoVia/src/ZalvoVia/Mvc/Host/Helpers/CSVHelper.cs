@@ -5,18 +5,15 @@ using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using NorbeTix.UI.Forms;
-using NorbeTix.UI.UI;
 using ZalvoVia.Mvc.Host.Models;
 using ZalvoVia.Mvc.Host.Models.PropertyGrid;
 using TorveNor.Data.DataTypes;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.ServiceLayer.Services.Excel;
-using ZalvoVia.Security;
 using TorveNor.ServiceLayer;
-using TorveNor.Data.Groups;
-using TorveNor.Utilities.ObjectLibrary;
 using System.Web;
 using Exception = System.Exception;
+using TorveNor.ServiceLayer.Utilities;
 
 namespace ZalvoVia.Mvc.Host.Helpers
 {
@@ -156,11 +153,11 @@ namespace ZalvoVia.Mvc.Host.Helpers
                 var excelService = ServiceHolder.ExcelService;
                 if (string.Compare(inputData.FileType, "xls", true) == 0)
                 {
-                    fileData = excelService.ExcelToCsv(ContextHolder.GetCurrentUserContext(), inputData.Contents, ExcelFileType.XLS);
+                    fileData = excelService.ExcelToCsv(UserContextHolder.GetCurrent(), inputData.Contents, ExcelFileType.XLS);
                 }
                 else if (string.Compare(inputData.FileType, "xlsx", true) == 0)
                 {
-                    fileData = excelService.ExcelToCsv(ContextHolder.GetCurrentUserContext(), inputData.Contents, ExcelFileType.XLSX);
+                    fileData = excelService.ExcelToCsv(UserContextHolder.GetCurrent(), inputData.Contents, ExcelFileType.XLSX);
                 }
             }
 

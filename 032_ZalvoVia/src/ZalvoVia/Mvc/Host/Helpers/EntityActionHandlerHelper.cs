@@ -1,5 +1,4 @@
 using ZalvoVia.Mvc.Host.Models.PropertyGrid;
-using ZalvoVia.Security;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer;
@@ -8,6 +7,7 @@ using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.Utilities;
 using System;
 using System.Linq;
+using TorveNor.ServiceLayer.Utilities;
 
 namespace ZalvoVia.Mvc.Host.Helpers
 {
@@ -78,7 +78,7 @@ namespace ZalvoVia.Mvc.Host.Helpers
 					return false;
 				}
 
-				return ServiceHolder.FolderService.FilterEntity(ContextHolder.GetCurrentUserContext(), entity.Id, pickerModel.Filters);
+				return ServiceHolder.FolderService.FilterEntity(UserContextHolder.GetCurrent(), entity.Id, pickerModel.Filters);
 			}
 			catch (Exception)
 			{

@@ -5,13 +5,10 @@ using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services;
 using TorveNor.ServiceLayer.Services.Folder;
-using TorveNor.ServiceLayer.Services.FormEntity;
-using TorveNor.ServiceLayer.Services.Security;
 using TorveNor.ServiceLayer.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ZalvoVia.Security;
 
 namespace ZalvoVia.Mvc.Host.Helpers
 {
@@ -37,7 +34,7 @@ namespace ZalvoVia.Mvc.Host.Helpers
         {
             get
             {
-                return ContextHolder.GetCurrentUserContext();
+                return UserContextHolder.GetCurrent();
             }
         }
 
@@ -138,7 +135,7 @@ namespace ZalvoVia.Mvc.Host.Helpers
 					// A null reply is replaced by an empty array so the service is called at most
 					// once.
 					recentItems = ServiceHolder.RecentPickedEntityService.GetMyRecentPickedEntities(
-							 ContextHolder.GetCurrentUserContext(), types, filters);
+							 UserContextHolder.GetCurrent(), types, filters);
 											
 					if (recentItems == null)
 					{
@@ -155,7 +152,7 @@ namespace ZalvoVia.Mvc.Host.Helpers
             get
             {
                 if(favoritesData == null)
-                    favoritesData = ServiceHolder.FolderService.GetMyFavoriteEntities(ContextHolder.GetCurrentUserContext(), types, filters);
+                    favoritesData = ServiceHolder.FolderService.GetMyFavoriteEntities(UserContextHolder.GetCurrent(), types, filters);
                 
                 return favoritesData;
             }
@@ -213,7 +210,7 @@ namespace ZalvoVia.Mvc.Host.Helpers
 					folder = this.foldersCache[folderId];
 				else
 				{
-					folder = ServiceHolder.FolderService.GetFolderForTreeById(ContextHolder.GetCurrentUserContext(), folderId);
+					folder = ServiceHolder.FolderService.GetFolderForTreeById(UserContextHolder.GetCurrent(), folderId);
 					if (folder != null)
 						this.foldersCache[folderId] = folder;
 				}
@@ -232,7 +229,7 @@ namespace ZalvoVia.Mvc.Host.Helpers
 					ehdata = this.entitiesCache[entityId];
 				else
 				{
-					ehdata = ServiceHolder.FolderService.GetEntityByID(ContextHolder.GetCurrentUserContext(), entityId);
+					ehdata = ServiceHolder.FolderService.GetEntityByID(UserContextHolder.GetCurrent(), entityId);
 					if (ehdata != null)
 						this.entitiesCache[entityId] = ehdata;
 				}

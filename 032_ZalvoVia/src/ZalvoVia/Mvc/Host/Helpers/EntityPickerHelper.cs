@@ -9,7 +9,6 @@ using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Utilities;
 using System.Collections.Generic;
 using TorveNor;
-using ZalvoVia.Security;
 using TorveNor.Utilities;
 
 namespace ZalvoVia.Mvc.Host.Helpers
@@ -70,7 +69,7 @@ namespace ZalvoVia.Mvc.Host.Helpers
             {   
                 if((string)value == string.Empty) return string.Empty;
 
-                var entityHeader = folderService.GetEntityByID(ContextHolder.GetCurrentUserContext(), (string)value);
+                var entityHeader = folderService.GetEntityByID(UserContextHolder.GetCurrent(), (string)value);
                 if(entityHeader == null) return "[not found]";
                 return entityHeader.EntityName;
             }
@@ -81,7 +80,7 @@ namespace ZalvoVia.Mvc.Host.Helpers
         public static bool CheckEntityCanBeEdit(string entityId)
         {
             string accountId = UserSpecificCache.GetCurrentAccount(null).AccountID;
-            var entityHeader = ServiceHolder.FolderService.GetEntityByID(ContextHolder.GetCurrentUserContext(), entityId);
+            var entityHeader = ServiceHolder.FolderService.GetEntityByID(UserContextHolder.GetCurrent(), entityId);
             // An entity the folder service cannot find is treated as not editable rather than
             // raising an error.
             if (entityHeader == null)
@@ -89,7 +88,7 @@ namespace ZalvoVia.Mvc.Host.Helpers
                 return false;      
             }
 
-            var permission = ServiceHolder.FolderService.GetAccountEffectivePermission(ContextHolder.GetCurrentUserContext(), entityHeader.FolderID, accountId);
+            var permission = ServiceHolder.FolderService.GetAccountEffectivePermission(UserContextHolder.GetCurrent(), entityHeader.FolderID, accountId);
 
             // Passes only when the 8 bit is set in the effective permission on the entity's
             // folder; other bits are ignored, so a value of 12 passes and 4 fails.
@@ -569,7 +568,7 @@ namespace ZalvoVia.Mvc.Host.Helpers
                     {
                         if (!string.IsNullOrWhiteSpace(entityHeaderData.FolderID))
                         {
-                            Folder folder = ServiceHolder.FolderService.GetByID(ContextHolder.GetCurrentUserContext(), entityHeaderData.FolderID);
+                            Folder folder = ServiceHolder.FolderService.GetByID(UserContextHolder.GetCurrent(), entityHeaderData.FolderID);
                             entityHeaderData.EntityName = string.Format("{0} [{1}]", entityHeaderData.EntityName, folder.EntityName);
                         }
                         correctedResult.Add(entityHeaderData);

@@ -5,8 +5,8 @@ using System.Linq;
 using TorveNor.Data.DataTypes;
 using TorveNor.Utilities;
 using System.Collections.Generic;
-using ZalvoVia.Security;
 using System.Web;
+using TorveNor.ServiceLayer.Utilities;
 
 
 namespace ZalvoVia.Mvc.Host.Helpers
@@ -55,7 +55,7 @@ namespace ZalvoVia.Mvc.Host.Helpers
         {
             var id = GetIdFromUploadedFileName(fileName);
 
-            FileDataWithReferencePath fileData = ServiceHolder.FileReferenceService.GetFileDataWithPath(ContextHolder.GetCurrentUserContext(),id);
+            FileDataWithReferencePath fileData = ServiceHolder.FileReferenceService.GetFileDataWithPath(UserContextHolder.GetCurrent(),id);
             return fileData;
         }
 
@@ -91,7 +91,7 @@ namespace ZalvoVia.Mvc.Host.Helpers
         static internal FileReference GetFileReference(string fileName)
         {
             var id = GetIdFromUploadedFileName(fileName);
-            var fileReference = ServiceHolder.FileReferenceService.GetFile(ContextHolder.GetCurrentUserContext(), id);
+            var fileReference = ServiceHolder.FileReferenceService.GetFile(UserContextHolder.GetCurrent(), id);
             return fileReference;
         }
 
@@ -137,7 +137,7 @@ namespace ZalvoVia.Mvc.Host.Helpers
         internal static FileReference UploadContentInChunk(FileData fileData)
         {
             FileReferenceServiceClient fileReferenceService = ServiceHolder.FileReferenceService;
-            var fileReference = fileReferenceService.StartUpload(ContextHolder.GetCurrentUserContext(), fileData.FileName, fileData.Length, DateUtilities.Now());
+            var fileReference = fileReferenceService.StartUpload(UserContextHolder.GetCurrent(), fileData.FileName, fileData.Length, DateUtilities.Now());
 
             int chunkSize = 1000000;
             int offset = 0;
@@ -158,11 +158,11 @@ namespace ZalvoVia.Mvc.Host.Helpers
                 byte[] chunk = new byte[Math.Min(chunkSize, remainingBytes)];
 
                 Array.ConstrainedCopy(fileContent, chunkNumber, chunk, 0, chunkSize);
-                fileReferenceService.UploadChunk(ContextHolder.GetCurrentUserContext(), fileReference.Id, chunk);
+                fileReferenceService.UploadChunk(UserContextHolder.GetCurrent(), fileReference.Id, chunk);
 
                 if (lastChunk)
                 {
-                    fileReferenceService.FinishUpload(ContextHolder.GetCurrentUserContext(), fileReference.Id);
+                    fileReferenceService.FinishUpload(UserContextHolder.GetCurrent(), fileReference.Id);
                 }
 
                 remainingBytes -= chunkSize;
@@ -174,7 +174,7 @@ namespace ZalvoVia.Mvc.Host.Helpers
         internal static FileData DownloadContentInChunk(string fileReferenceId)
         {
             FileReferenceServiceClient fileReferenceService = ServiceHolder.FileReferenceService;
-            var fileReference = fileReferenceService.GetFile(ContextHolder.GetCurrentUserContext(), fileReferenceId);
+            var fileReference = fileReferenceService.GetFile(UserContextHolder.GetCurrent(), fileReferenceId);
 
             return GetFileDataFromFileReference(fileReference);
 
@@ -206,7 +206,7 @@ namespace ZalvoVia.Mvc.Host.Helpers
                     chunkSize = remainingBytes;
                 }
 
-                fileData = ServiceHolder.FileReferenceService.GetData(ContextHolder.GetCurrentUserContext(), fileReference,
+                fileData = ServiceHolder.FileReferenceService.GetData(UserContextHolder.GetCurrent(), fileReference,
                                                  chunkNumber, chunkSize);
                 if (fileData != null)
                 {

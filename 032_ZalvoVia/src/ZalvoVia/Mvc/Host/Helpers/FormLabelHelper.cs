@@ -2,7 +2,6 @@ using NorbeTix.UI.Utilities;
 using System;
 using System.Linq;
 using Welnotec.Components;
-using Welnotec.Components.Datasources;
 
 namespace ZalvoVia.Mvc.Host.Helpers
 {
@@ -65,7 +64,7 @@ namespace ZalvoVia.Mvc.Host.Helpers
             // properties overlap, the gradient's come later in the string.
             if (Attributes.LabelColor.GradientDefinition != null)
             {
-                gradientColorStyle = Helpers.GetStyleForLinearGradientColor(Attributes.LabelColor.GradientDefinition, Attributes.LabelColor.GradientDirection);
+                gradientColorStyle = RalroRel.Utilities.HtmlHelperExtensions.GetStyleForLinearGradientColor(Attributes.LabelColor.GradientDefinition, Attributes.LabelColor.GradientDirection);
             }
 
             finalStyle += gradientColorStyle;

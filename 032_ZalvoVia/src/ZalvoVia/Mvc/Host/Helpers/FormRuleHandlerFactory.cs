@@ -2,10 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using NorbeTix.UI.Forms;
-using ZalvoVia.Security;
 using TorveNor.Design.Form;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Utilities;
+using TorveNor.ServiceLayer.Utilities;
 
 namespace ZalvoVia.Mvc.Host.Helpers {
     /// <summary>
@@ -86,7 +86,7 @@ namespace ZalvoVia.Mvc.Host.Helpers {
 
             // One round trip for every handler; results are matched back by rule id and handler id
             // together, since two handlers may run the same rule id.
-            var results = formService.RunComplexRulesOrFlows(ContextHolder.GetCurrentUserContext(), flowTrackingId, flowStepTrackingId, rulesToRun.ToArray());
+            var results = formService.RunComplexRulesOrFlows(UserContextHolder.GetCurrent(), flowTrackingId, flowStepTrackingId, rulesToRun.ToArray());
 
             // update rule handlers
             foreach (var handler in handlers) {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using ZalvoVia.Mvc.Host.Areas.HtmlPage.Models;
 using ZalvoVia.Mvc.Host.Tree;
+using ZalvoVia.Mvc.Host.Models.Tree;
 using System.Linq;
 
 namespace ZalvoVia.Mvc.Host.Helpers

@@ -1,4 +1,3 @@
-using NorbeTix.DisplayModels;
 using Newtonsoft.Json;
 
 namespace ZalvoVia.Mvc.Host.Helpers

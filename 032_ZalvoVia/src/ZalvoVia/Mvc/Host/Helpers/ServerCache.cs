@@ -17,7 +17,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web;
-using ZalvoVia.Security;
 
 namespace ZalvoVia.Mvc.Host.Helpers
 {
@@ -103,7 +102,7 @@ namespace ZalvoVia.Mvc.Host.Helpers
                 themeCache = new SyncDictionary<string, ThemeData>();
                 instanceCache[THEME_KEY] = themeCache;
             }
-            AbstractUserContext userContext = ContextHolder.GetCurrentUserContext();
+            AbstractUserContext userContext = UserContextHolder.GetCurrent();
             ThemeData themeData = null;
             if (!string.IsNullOrEmpty(themeName))
             {
@@ -211,7 +210,7 @@ namespace ZalvoVia.Mvc.Host.Helpers
             if (cache.ContainsKey("AllThemes"))
                 return (ThemeNameAndId[])cache["AllThemes"];
             else
-                return (ThemeNameAndId[])(cache["AllThemes"] = ServiceHolder.ThemeService.GetThemeNameAndIds(ContextHolder.GetCurrentUserContext()));
+                return (ThemeNameAndId[])(cache["AllThemes"] = ServiceHolder.ThemeService.GetThemeNameAndIds(UserContextHolder.GetCurrent()));
         }
 
         public static PortalSettings GetPortalSettings()
@@ -230,7 +229,7 @@ namespace ZalvoVia.Mvc.Host.Helpers
 
         public static FlowExecutionStateInstruction GetStartupInstruction()
         {
-            return ServiceHolder.PortalSettingsService.GetStartupInstruction(ContextHolder.GetCurrentUserContext());
+            return ServiceHolder.PortalSettingsService.GetStartupInstruction(UserContextHolder.GetCurrent());
         }
 
 
@@ -240,7 +239,7 @@ namespace ZalvoVia.Mvc.Host.Helpers
             if (cache.ContainsKey(DESIGNER_SETTING_KEY))
                 return cache[DESIGNER_SETTING_KEY] as DesignerSettings;
             else
-                return cache[DESIGNER_SETTING_KEY] = ServiceHolder.PortalSettingsService.GetDesignerSettings(ContextHolder.GetCurrentUserContext());
+                return cache[DESIGNER_SETTING_KEY] = ServiceHolder.PortalSettingsService.GetDesignerSettings(UserContextHolder.GetCurrent());
         }
 
         public static DecisionsSettingInfo GetDecisionsSettings()
@@ -249,7 +248,7 @@ namespace ZalvoVia.Mvc.Host.Helpers
             if (cache.ContainsKey(DECISIONS_SETTINGS))
                 return cache[DECISIONS_SETTINGS] as DecisionsSettingInfo;
             else
-                return cache[DECISIONS_SETTINGS] = ServiceHolder.PortalSettingsService.GetDecisionsSettingInfo(ContextHolder.GetCurrentUserContext());
+                return cache[DECISIONS_SETTINGS] = ServiceHolder.PortalSettingsService.GetDecisionsSettingInfo(UserContextHolder.GetCurrent());
         }
 
         public static string GetDefaultTheme()
@@ -290,7 +289,7 @@ namespace ZalvoVia.Mvc.Host.Helpers
                     log.Exception(e);
                 }
             cache[configurationId] =
-                ServiceHolder.ConfigurationStorageService.GetAnyConfigurationData(ContextHolder.GetCurrentUserContext(), configurationId);
+                ServiceHolder.ConfigurationStorageService.GetAnyConfigurationData(UserContextHolder.GetCurrent(), configurationId);
 
             ObjectGraphSerializer.Deserialize(cache[configurationId] as byte[], viewModel, ReferenceUpdatePolicy.Local);
             return viewModel;

@@ -5,7 +5,6 @@ using TorveNor;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.Utilities.Data;
-using ZalvoVia.Security;
 using System.Linq;
 using TorveNor.ServiceLayer.Utilities;
 
@@ -25,7 +24,7 @@ namespace ZalvoVia.Mvc.Host.Helpers
             if(string.IsNullOrEmpty(instanceName))
             {
                 instanceName=ServiceClientsAspNetHelper.GetCurrentInstanceName();
-                AbstractUserContext userContext = ContextHolder.GetCurrentUserContext();
+                AbstractUserContext userContext = UserContextHolder.GetCurrent();
                 if (userContext != null)
                 {
                     instanceName=$"{userContext.DisplayType}_{instanceName}";
@@ -45,7 +44,7 @@ namespace ZalvoVia.Mvc.Host.Helpers
         }
         public static T GetValue<T>(string key) where T : class
         {
-            AbstractUserContext userContext = ContextHolder.GetCurrentUserContext();
+            AbstractUserContext userContext = UserContextHolder.GetCurrent();
             // this could come back null for users on sessions that were started without a DecisionsIdentity
             Dictionary<string, object> container = GetInstanceCache()[userContext.ClientEventSessionId];
             if (container == null)
@@ -60,7 +59,7 @@ namespace ZalvoVia.Mvc.Host.Helpers
 
         public static void Store(string key, object value)
         {
-            AbstractUserContext userContext = ContextHolder.GetCurrentUserContext();
+            AbstractUserContext userContext = UserContextHolder.GetCurrent();
             if (userContext != null)
             {
                 Dictionary<string, object> container = GetInstanceCache()[userContext.ClientEventSessionId];
@@ -136,7 +135,7 @@ namespace ZalvoVia.Mvc.Host.Helpers
         // This is called during logout - could be passed the session id of the user logging out
         public static void ClearSessionDataForMe()
         {
-            AbstractUserContext userContext = ContextHolder.GetCurrentUserContext();
+            AbstractUserContext userContext = UserContextHolder.GetCurrent();
             GetInstanceCache().Remove(userContext.ClientEventSessionId);
         }
     }

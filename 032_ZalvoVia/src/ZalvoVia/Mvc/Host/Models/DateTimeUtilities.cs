@@ -1,18 +1,15 @@
 namespace ZalvoVia.Mvc.Host.Models
 {
     using System;
-    using Welnotec.Web.Validation;
-    using System.Linq;
+        using System.Linq;
     using TorveNor;
     using System.Timers;
     using TorveNor.ServiceLayer;
     using TorveNor.ServiceLayer.Actions.Common;
     using TorveNor.ServiceLayer.Services.ConfigurationStorage;
-    using TorveNor.ServiceLayer.Services.Parsing;
-    using TorveNor.ServiceLayer.Utilities;
+        using TorveNor.ServiceLayer.Utilities;
     using TorveNor.Utilities;
-    using TorveNor.Utilities.Caching;
-    using TorveNor.Utilities.Data;
+        using TorveNor.Utilities.Data;
     using System.Globalization;
     using System.Resources;
     using ZalvoVia.Mvc.Host.Helpers;
@@ -277,10 +274,10 @@ namespace ZalvoVia.Mvc.Host.Models
                     return f.ShortDatePattern;
                 case DateTimeFormat.LongDate:
                     return f.LongDatePattern;
-                case DateTimeFormat.DateAndTime:
+                case DateTimeFormat.ShortDateTime:
                     // For example, in en-US this gives "M/d/yyyy h:mm tt".
                     return string.Format("{0} {1}", f.ShortDatePattern, f.ShortTimePattern);
-                case DateTimeFormat.LongDateAndTime:
+                case DateTimeFormat.LongDateTime:
                     return string.Format("{0} {1}", f.LongDatePattern, f.LongTimePattern);
                 case DateTimeFormat.FullDateTime:
                     return f.FullDateTimePattern;

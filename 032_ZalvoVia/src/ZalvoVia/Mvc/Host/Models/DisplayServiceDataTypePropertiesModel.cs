@@ -26,7 +26,7 @@ namespace ZalvoVia.Mvc.Host.Models
             // context.
             var serv = ServiceHolder.ServiceInformationService;
 
-            this.UsedDataTypes = serv.GetServiceUsedDataTypes(ContextHolder.GetCurrentUserContext(), typeName);
+            this.UsedDataTypes = serv.GetServiceUsedDataTypes(UserContextHolder.GetCurrent(), typeName);
         }
 
         /// <summary>

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ZalvoVia.Mvc.Host.Tree;
+using ZalvoVia.Mvc.Host.Models.Tree;
 using TorveNor.ServiceLayer.Utilities;
 
 namespace ZalvoVia.Mvc.Host.Models
@@ -33,7 +34,7 @@ namespace ZalvoVia.Mvc.Host.Models
             this.initialized = false;
 
             // The user context is captured here and used for every service call below.
-            UserContext = ZalvoVia.Security.ContextHolder.GetCurrentUserContext();
+            UserContext = UserContextHolder.GetCurrent();
             InitializeAsync();
         }
 

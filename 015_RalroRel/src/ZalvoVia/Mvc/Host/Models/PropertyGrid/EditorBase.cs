@@ -1,4 +1,4 @@
-using System.Web.UI.WebControls;
+using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using ZalvoVia.Mvc.Host.Helpers;
 
@@ -17,11 +17,11 @@ namespace ZalvoVia.Mvc.Host.Models.PropertyGrid
                 return PropertyEditorLabelPlacement.None;
             }
         }
-        public virtual VerticalAlign LabelVerticalAlign
+        public virtual LabelVerticalAlignment LabelVerticalAlign
         {
             get
             {
-                return VerticalAlign.Middle;
+                return LabelVerticalAlignment.Middle;
             }
         }
     }

@@ -13,5 +13,6 @@ namespace ZalvoVia.Mvc.Host.Models.Home
         public string RuleId { get; set; }
         public bool IsTruthTable { get; set; }
         public string SampleId { get; set; }
+        public bool OpenTableAsStatementRule { get; set; }
     }
 }

@@ -7,10 +7,11 @@ using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.Design;
 using TorveNor.Design.Properties;
 using ZalvoVia.Mvc.Host.Tree;
-using ZalvoVia.Security;
+using ZalvoVia.Mvc.Host.Models.Tree;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.Utilities;
+using TorveNor.ServiceLayer.Utilities;
 
 namespace ZalvoVia.Mvc.Host.Areas.Dialog.Models
 {
@@ -201,7 +202,7 @@ namespace ZalvoVia.Mvc.Host.Areas.Dialog.Models
                     if (FolderFrom == GetElementRegistrationFrom.None)
                     {
                         // display home folder
-                        string homeFolderId = ServiceHolder.FolderService.GetSystemFolderID(ContextHolder.GetCurrentUserContext(), SystemFolder.Home);
+                        string homeFolderId = ServiceHolder.FolderService.GetSystemFolderID(UserContextHolder.GetCurrent(), SystemFolder.Home);
                         this.GetItemsFromFolder(homeFolderId, Query);
                     }
                     else if (FolderFrom == GetElementRegistrationFrom.FoldersWithConfiguration)
@@ -230,7 +231,7 @@ namespace ZalvoVia.Mvc.Host.Areas.Dialog.Models
             if (types != null)
             {
                 // get all root folders that contain a valid registered element type
-                var listRootFolders = ServiceHolder.ConfigurationStorageService.FindRootFoldersWithConfigurationsByQuery(ContextHolder.GetCurrentUserContext(), query);
+                var listRootFolders = ServiceHolder.ConfigurationStorageService.FindRootFoldersWithConfigurationsByQuery(UserContextHolder.GetCurrent(), query);
                 nodes.AddRange(listRootFolders.Where(f => f.ShowInTree)
                                 .Select(f => new ElementRegistrationFolderNodeModel(f.FolderID, f.EntityName, false, types, folderFrom, query)).ToArray());
             }
@@ -249,13 +250,13 @@ namespace ZalvoVia.Mvc.Host.Areas.Dialog.Models
                 // set and when the designer setting allows it.
                 if (!string.IsNullOrWhiteSpace(this.currentFolderId) && this.isRoot && settings.ShowCurrentFolderInPickers)
                 {
-                    Folder currentFolder = fs.GetByID(ContextHolder.GetCurrentUserContext(), this.currentFolderId);
+                    Folder currentFolder = fs.GetByID(UserContextHolder.GetCurrent(), this.currentFolderId);
                     if (currentFolder != null)
                         nodes.Add(new ElementRegistrationFolderNodeModel(currentFolder.FolderID, "Current: " + currentFolder.EntityName, false, types, folderFrom, filter));
                 }
                 if (isParentLink && settings.ShowParentFolderInPickers)
                 {
-                    var currentFolder = fs.GetByID(ContextHolder.GetCurrentUserContext(), folderID);
+                    var currentFolder = fs.GetByID(UserContextHolder.GetCurrent(), folderID);
                     if (currentFolder != null)
                     {
                         // A folder whose parent folder ID is empty sits at the top level, so the
@@ -263,7 +264,7 @@ namespace ZalvoVia.Mvc.Host.Areas.Dialog.Models
                         // ID and the FoldersWithConfiguration mode.
                         if (!string.IsNullOrWhiteSpace(currentFolder.EntityFolderID))
                         {
-                            ParentFolderData[] parents = fs.GetParentFolders(ContextHolder.GetCurrentUserContext(), folderID);
+                            ParentFolderData[] parents = fs.GetParentFolders(UserContextHolder.GetCurrent(), folderID);
                             if (!ArrayUtilities.IsEmpty(parents) && parents[0].ShowInTree)
                                 nodes.Add(new ElementRegistrationFolderNodeModel(parents[0].FolderId, "Parent: " + parents[0].FolderDisplayName, true, types, folderFrom, filter));
                         }
@@ -274,14 +275,14 @@ namespace ZalvoVia.Mvc.Host.Areas.Dialog.Models
                         }
                     }
                 }
-                Folder[] childFolders = fs.GetSubFolders(ContextHolder.GetCurrentUserContext(), folderID);
+                Folder[] childFolders = fs.GetSubFolders(UserContextHolder.GetCurrent(), folderID);
                 // Keeps only direct children of folderID that are flagged ShowInTree and are not
                 // null; folders go ahead of elements, and elements are sorted by name.
                 nodes.AddRange(childFolders.Where(f => f != null && f.EntityFolderID == folderID && f.ShowInTree)
                     .Select(f => new ElementRegistrationFolderNodeModel(f.FolderID, f.EntityName, false, types, folderFrom, filter)).ToArray());
 
                 // get items in folder
-                ElementRegistration[] listElementRegistrations = cs.FindConfigurationsInFolderByQuery(ContextHolder.GetCurrentUserContext(), folderID, filter);
+                ElementRegistration[] listElementRegistrations = cs.FindConfigurationsInFolderByQuery(UserContextHolder.GetCurrent(), folderID, filter);
 
                 // components
                 nodes.AddRange(listElementRegistrations.OrderBy(e => e.EntityName).Select(r => new ElementRegistrationNode(r.EntityName, r.ComponentRegistrationId)).ToArray());

@@ -77,7 +77,7 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
                         case ThemeGradientType.LinearGradient:
                             {
                                 Style =
-                                    ZalvoVia.Mvc.Host.Helpers.Helpers.GetStyleForLinearGradientColor(
+                                    RalroRel.Utilities.HtmlHelperExtensions.GetStyleForLinearGradientColor(
                                         container.BorderDesignerColor.GradientDefinition,
                                         container.BorderDesignerColor.GradientDirection, true);
                             }
@@ -122,7 +122,7 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
                         case ThemeGradientType.LinearGradient:
                             {
                                 Style =
-                                    ZalvoVia.Mvc.Host.Helpers.Helpers.GetStyleForLinearGradientColor(
+                                    RalroRel.Utilities.HtmlHelperExtensions.GetStyleForLinearGradientColor(
                                         container.BackgroundDesignerColor.GradientDefinition,
                                         container.BackgroundDesignerColor.GradientDirection,false);
                             }

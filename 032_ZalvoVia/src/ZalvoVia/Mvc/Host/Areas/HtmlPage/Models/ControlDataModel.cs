@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using TorveNor;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ContextData;
-using ZalvoVia.Security;
+using TorveNor.ServiceLayer.Utilities;
 
 namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models {
 
@@ -92,7 +92,7 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models {
 		{
 			try
 			{
-				return ContextHolder.GetCurrentUserContext().ClientEventSessionId;
+				return UserContextHolder.GetCurrent().ClientEventSessionId;
 
 			}
 			catch (Exception)

@@ -3,17 +3,15 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using Decisions.Models;
-using NorbeTix.UI.HTML;
-using NorbeTix.UI.Report;
 using ZalvoVia.Mvc.Host.Helpers;
 using ZalvoVia.Mvc.Host.Models;
-using ZalvoVia.Security;
 using TorveNor;
 using TorveNor.Design.Report.Matrix;
 using TorveNor.Design.Report.Service;
 using TorveNor.Utilities.Data;
 using ZalvoVia.Mvc.Host.Areas.HtmlPage.Models;
 using ZalvoVia.Mvc.Host.Areas.HtmlPage.Controllers;
+using TorveNor.ServiceLayer.Utilities;
 
 namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
 {
@@ -151,7 +149,7 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
 	        var intersectionDataHolders = new List<IntersectionDataHolder>();
 	        try
 	        {
-		        var context = ContextHolder.GetCurrentUserContext();
+		        var context = UserContextHolder.GetCurrent();
 		        var service = ServiceHolder.ReportViewService;
 		        var model = service.ComputeReportViewInfoMatrix(context, reportContextId);
 

@@ -7,20 +7,12 @@ using System.Web;
 using System.Linq;
 using ZalvoVia.Mvc.Host.Controllers;
 using ZalvoVia.Mvc.Host.Models;
-using ZalvoVia.Resources;
 using TorveNor;
-using TorveNor.Data.Encryption;
-using TorveNor.ScheduledTasks;
-using TorveNor.Security;
 using TorveNor.ServiceLayer;
-using TorveNor.ServiceLayer.Actions.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
-using TorveNor.ServiceLayer.Services.ConfigurationStorage.Impl;
-using TorveNor.ServiceLayer.Services.Context;
-using TorveNor.ServiceLayer.Services.Utility;
-using ZalvoVia.Security;
 using ZalvoVia.Mvc.Host.Helpers;
 using TorveNor.ServiceLayer.Services.Folder;
+using TorveNor.ServiceLayer.Utilities;
 
 namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
 {
@@ -43,7 +35,7 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
         {
 	        string knowledgeBaseFolderPath = "SYSTEM/KNOWLEDGE BASE";
 
-	        var context = ContextHolder.GetCurrentUserContext();
+	        var context = UserContextHolder.GetCurrent();
 	        var service = ServiceHolder.FolderService;
 	        var folders = service.GetSubFolders(context, knowledgeBaseFolderPath);
 

@@ -4,6 +4,7 @@ using TorveNor.Design.Flow.CoreSteps.Start.HTML;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Form;
 using TorveNor.Design.Properties;
+using TorveNor.ServiceLayer.Utilities;
 
 
 namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Utilities
@@ -23,7 +24,7 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Utilities
             object registeredObject =  ZalvoVia.Mvc.Host.Models.PropertyGrid.DynamicObjectContextProvider.GetRegisteredObject(splitValue[1]);
 
             FormEditServiceClient formEditService = ZalvoVia.Mvc.Host.Helpers.ServiceHolder.FormEditService;
-            TorveNor.ServiceLayer.Utilities.AbstractUserContext userCtx = ZalvoVia.Security.ContextHolder.GetCurrentUserContext();
+            TorveNor.ServiceLayer.Utilities.AbstractUserContext userCtx = UserContextHolder.GetCurrent();
             TorveNor.ServiceLayer.Services.ContextData.DataPair obj = formEditService.GetEditedObject(userCtx, splitValue[0]);
 
             // The registered object looked up above is replaced, so the result is always the

@@ -27,7 +27,7 @@ using System.Xml.Linq;
 using System.Web.Configuration;
 using NorbeTix.UI.Utilities;
 using TorveNor.ServiceLayer.Services.Assignments;
-using ZalvoVia.Security;
+using TorveNor.ServiceLayer.Utilities;
 
 namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Utilities
 {
@@ -162,7 +162,7 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Utilities
                         if (!string.IsNullOrWhiteSpace(imageInfo.ImageId))
                         {
                             var imageService = ServiceHolder.ImageService;
-                            var imageInfoByteArr = imageService.GetStoredImageById(ContextHolder.GetCurrentUserContext(),
+                            var imageInfoByteArr = imageService.GetStoredImageById(UserContextHolder.GetCurrent(),
                                 imageInfo.ImageId);
 
                             return GenerateControllerImageLoaderUrl(imageInfoByteArr, imageid);
@@ -172,7 +172,7 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Utilities
                         if (!string.IsNullOrWhiteSpace(imageInfo.DocumentId))
                         {
                             var documentService = ServiceHolder.DocumentService;
-                            var imageInfoByteArr = documentService.GetDocumentDataAsPng(ContextHolder.GetCurrentUserContext(), imageInfo.DocumentId).Contents;
+                            var imageInfoByteArr = documentService.GetDocumentDataAsPng(UserContextHolder.GetCurrent(), imageInfo.DocumentId).Contents;
 
                             return GenerateControllerImageLoaderUrl(imageInfoByteArr, imageid);
                         }
@@ -759,7 +759,7 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Utilities
                         if (!string.IsNullOrWhiteSpace(imageInfo.ImageId))
                         {
                             var imageService = ServiceHolder.ImageService;
-                            var imageByteArr = imageService.GetStoredImageById(ContextHolder.GetCurrentUserContext(),
+                            var imageByteArr = imageService.GetStoredImageById(UserContextHolder.GetCurrent(),
                                 imageInfo.ImageId);
                             imageDimension = GetImageSize(imageByteArr, requestedWidth, requestedHeight);
                         }
@@ -768,7 +768,7 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Utilities
                         if (!string.IsNullOrWhiteSpace(imageInfo.DocumentId))
                         {
                             var documentService = ServiceHolder.DocumentService;
-                            var imageByteArr = documentService.GetDocumentDataAsPng(ContextHolder.GetCurrentUserContext(), imageInfo.DocumentId).Contents;
+                            var imageByteArr = documentService.GetDocumentDataAsPng(UserContextHolder.GetCurrent(), imageInfo.DocumentId).Contents;
                             imageDimension = GetImageSize(imageByteArr, requestedWidth, requestedHeight);
                         }
                         break;
@@ -843,7 +843,7 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Utilities
         public static object GetPrimaryAssignmentActions(string assignmentId)
         {
             var assignmentService = ServiceHolder.AssignmentService;
-            return assignmentService.GetPrimaryAssignmentActions(ContextHolder.GetCurrentUserContext(), assignmentId) ?? new BaseActionType[] { };
+            return assignmentService.GetPrimaryAssignmentActions(UserContextHolder.GetCurrent(), assignmentId) ?? new BaseActionType[] { };
         }
         
         /// <summary>
