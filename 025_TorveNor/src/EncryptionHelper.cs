@@ -221,6 +221,75 @@ namespace TorveNor {
             }
         }
 
+        #region Encrypted data validation
+        /// <summary>
+        /// Known bytes put in front of the plain data before it is encrypted, so a decryption can
+        /// be told correct (the prefix comes back) from one made with the wrong key.
+        /// </summary>
+        public static readonly byte[] ENCRYPTED_DATA_VALIDATION_PREFIX = System.Text.Encoding.ASCII.GetBytes("<DVP>");
+
+        /// <summary>
+        /// True once the one-time upgrade has put the validation prefix on all encrypted data.
+        /// </summary>
+        public static bool EncryptedDataHasBeenUpgraded()
+        {
+            return TorveNor.Data.ORMapper.Encryption.EncryptionKeyRotationFlowSteps.EncryptedDataPrefixExists();
+        }
+
+        /// <summary>
+        /// True when the decrypted bytes start with the validation prefix.
+        /// </summary>
+        public static bool IsByteArrayValid(byte[] decryptedValue)
+        {
+            if (decryptedValue == null || decryptedValue.Length < ENCRYPTED_DATA_VALIDATION_PREFIX.Length)
+                return false;
+            for (int i = 0; i < ENCRYPTED_DATA_VALIDATION_PREFIX.Length; i++)
+            {
+                if (decryptedValue[i] != ENCRYPTED_DATA_VALIDATION_PREFIX[i])
+                    return false;
+            }
+            return true;
+        }
+
+        public static byte[] AddValidationPrefix(byte[] value)
+        {
+            byte[] prefixed = new byte[ENCRYPTED_DATA_VALIDATION_PREFIX.Length + value.Length];
+            Array.Copy(ENCRYPTED_DATA_VALIDATION_PREFIX, prefixed, ENCRYPTED_DATA_VALIDATION_PREFIX.Length);
+            Array.Copy(value, 0, prefixed, ENCRYPTED_DATA_VALIDATION_PREFIX.Length, value.Length);
+            return prefixed;
+        }
+
+        /// <summary>
+        /// Removes the validation prefix; bytes without it are returned as they are.
+        /// </summary>
+        public static byte[] RemoveValidationPrefix(byte[] decryptedValue)
+        {
+            if (!IsByteArrayValid(decryptedValue))
+                return decryptedValue;
+            byte[] value = new byte[decryptedValue.Length - ENCRYPTED_DATA_VALIDATION_PREFIX.Length];
+            Array.Copy(decryptedValue, ENCRYPTED_DATA_VALIDATION_PREFIX.Length, value, 0, value.Length);
+            return value;
+        }
+
+        /// <summary>
+        /// True when the value decrypts with the key to data carrying the validation prefix. A
+        /// null or empty value holds nothing to check and counts as valid.
+        /// </summary>
+        public bool IsEncryptedByteArrayValidForKey(byte[] key, byte[] encryptedValue, SymetricalCryptographyTypes type)
+        {
+            if (encryptedValue == null || encryptedValue.Length == 0)
+                return true;
+            try
+            {
+                return IsByteArrayValid(DecryptByteArray(key, encryptedValue, type));
+            }
+            catch (CryptographicException)
+            {
+                return false;
+            }
+        }
+        #endregion
+
         public static string ToHexString(byte[] value)
         {
             StringBuilder outStringBuilder = new StringBuilder(value.Length * 2);

@@ -108,5 +108,67 @@ namespace TorveNor{
                 return keySizeKey;
             }
         }
+
+        /// <summary>
+        /// The ORM keys (ORM, ORM-OLD, ORM-NEW and those of a rotation) are AES keys of 256 bits.
+        /// </summary>
+        public const SymetricalCryptographyTypes ORM_KEY_TYPE = SymetricalCryptographyTypes.Aes;
+        public const int ORM_KEY_SIZE = 256;
+
+        /// <summary>
+        /// The key of the given name with the algorithm and size the ORM keys use; made and saved
+        /// when absent.
+        /// </summary>
+        public byte[] GetKeyRespectingSettings(string keyName){
+            return GetKey(keyName, ORM_KEY_TYPE, ORM_KEY_SIZE);
+        }
+
+        public byte[] GetORMKey(){
+            return GetKeyRespectingSettings("ORM");
+        }
+
+        public byte[] GetORMOldKey(){
+            return GetKeyRespectingSettings("ORM-OLD");
+        }
+
+        /// <summary>
+        /// Stores the keys held under fromName also under toName, replacing what toName held; the
+        /// keys under fromName stay. Nothing changes when fromName holds no keys.
+        /// </summary>
+        public void ReplaceKeyByName(string fromName, string toName){
+            lock (_symetricalKeyDictionaryLock){
+                Dictionary<SymetricalCryptographyTypes, Dictionary<int, byte[]>> keyDictionary;
+                if (!_symetricalKeyDictionary.TryGetValue(fromName, out keyDictionary))
+                    return;
+
+                var copy = new Dictionary<SymetricalCryptographyTypes, Dictionary<int, byte[]>>();
+                foreach (var typeKeys in keyDictionary)
+                    copy.Add(typeKeys.Key, new Dictionary<int, byte[]>(typeKeys.Value));
+                _symetricalKeyDictionary[toName] = copy;
+                Save();
+            }
+        }
+
+        /// <summary>
+        /// Sets the ORM-type key of the given name to the given bytes and saves the store.
+        /// </summary>
+        public void ReplaceKeyData(string keyName, byte[] key){
+            lock (_symetricalKeyDictionaryLock){
+                Dictionary<SymetricalCryptographyTypes, Dictionary<int, byte[]>> keyDictionary;
+                if (!_symetricalKeyDictionary.TryGetValue(keyName, out keyDictionary)){
+                    keyDictionary = new Dictionary<SymetricalCryptographyTypes, Dictionary<int, byte[]>>();
+                    _symetricalKeyDictionary.Add(keyName, keyDictionary);
+                }
+
+                Dictionary<int, byte[]> typeKeyDictionary;
+                if (!keyDictionary.TryGetValue(ORM_KEY_TYPE, out typeKeyDictionary)){
+                    typeKeyDictionary = new Dictionary<int, byte[]>();
+                    keyDictionary.Add(ORM_KEY_TYPE, typeKeyDictionary);
+                }
+
+                typeKeyDictionary[ORM_KEY_SIZE] = key;
+                Save();
+            }
+        }
     }
 }

@@ -22,7 +22,7 @@ namespace NorbeTix.UI.Forms
         /// <summary>
         /// Outcome rules declare no triggers.
         /// </summary>
-        string[] IFormRule.Triggers => new string[0];
+        string[] IBaseRuleInfo.Triggers => new string[0];
 
         #region Properties
         private string ruleName;

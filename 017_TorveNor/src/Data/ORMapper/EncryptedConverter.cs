@@ -136,7 +136,7 @@ namespace TorveNor.Data.ORMapper
 			{
 				var helper = new EncryptionHelper(EncryptionScheme.Deterministic);
 				var key = EncryptionKeys.Instance.GetORMKey();
-				return helper.EncryptByteArray(key, bytes, SymetricalCryptographyTypes.Aes);
+				return helper.EncryptByteArray(key, EncryptionHelper.AddValidationPrefix(bytes), SymetricalCryptographyTypes.Aes);
 			}
 			else
 				return null;
@@ -199,6 +199,9 @@ namespace TorveNor.Data.ORMapper
 					decryptedBytes = encryptedValue;
 					// this exception can happen when attempting to decrypt data that isn't encryped yet, i.e., an upgrade from older versions.
 				}
+
+				if (stripValidPrefix)
+					decryptedBytes = EncryptionHelper.RemoveValidationPrefix(decryptedBytes);
 
 				TypeCode typeCode = Type.GetTypeCode(type);
 

@@ -145,7 +145,7 @@ namespace TorveNor.Design.Form
 			}
 
 			var chartsToMarkFavorite = new string[]{ "Bars", "Lines", "Pie" };
-			var componentsFolder = FolderService.Instance.GetSystemFolderID( context, SystemFolder.Components );
+			var componentsFolder = FolderService.Instance.GetSystemFolderID( context, TorveNor.ServiceLayer.Services.Folder.SystemFolder.Components );
 			var reportsFolder = FolderService.Instance.GetFolderByParentIDAndName( context, componentsFolder, "Reports" );
 			if( reportsFolder != null )
 			{
@@ -830,7 +830,7 @@ namespace TorveNor.Design.Form
 			{
 				if( gridLayout != null )
 				{
-					int? rowIndex = gridLayout.Children.Where( item => item.Child.ComponentId == componentId ).FirstOrDefault()?.Row;
+					int? rowIndex = gridLayout.Children.Where( item => ( item.Child as IFormComponent )?.ComponentId == componentId ).FirstOrDefault()?.Row;
 					indexToInsert = ( ( insertAt == InsertColumnRowAt.Before ) ?
 						( rowIndex ?? currentRowIndex ) : ( rowIndex + 1 ) ?? (currentRowIndex + 1 ) );
 
@@ -916,7 +916,7 @@ namespace TorveNor.Design.Form
 			{
 				if( gridLayout != null )
 				{
-					int? columnIndex = gridLayout.Children.Where( item => item.Child.ComponentId == componentId ).FirstOrDefault()?.Column;
+					int? columnIndex = gridLayout.Children.Where( item => ( item.Child as IFormComponent )?.ComponentId == componentId ).FirstOrDefault()?.Column;
 					indexToInsert = ( insertAt == InsertColumnRowAt.Before ) ?
 						( columnIndex ?? currentColumnIndex ) : ( columnIndex + 1 ) ?? ( currentColumnIndex + 1 );
 
@@ -1920,7 +1920,7 @@ namespace TorveNor.Design.Form
 				}
 				foreach( DataDescription desc in result )
 				{
-					desc.HasReadableSubElements = desc.HasSubElements( DataDescriptionType.Read );
+					desc.HasReadableSubElements = DataUtilities.HasSubElements( desc, DataDescriptionType.Read );
 				}
 				IFormContainer rootComponent = info.Surface.RootContainer;
 				if( rootComponent != null && rootComponent.Children != null && rootComponent.Children.Length > 0 )
@@ -1957,7 +1957,7 @@ namespace TorveNor.Design.Form
 			{
 				throw new ArgumentException( "fullName" );
 			}
-			return SelveNo.GetDecisionsTypeByName(TypeUtilities.FindTypeByFullName( fullName, false )).GetDataDescriptionsForType( descriptionType );
+			return DataUtilities.GetDataDescriptionsForType( SelveNo.GetDecisionsTypeByName(TypeUtilities.FindTypeByFullName( fullName, false )), descriptionType );
 		}
 
 		public string GetBeforeSaveNotes( AbstractUserContext context, string formDesignerSessionInfoId )

@@ -789,7 +789,7 @@ namespace TorveNor.Design.Form
 				}
 				if (dyno.Length == 0 || (dyno.All(a => a == null || a.Type == null)))
 					return new object[0];
-				return SelveNo.ChangeType(dyno, SelveNo.MakeArray(dyno.FirstOrDefault(a => a != null && a.Type != null).Type));	
+				return SelveNo.ChangeType(dyno, new DataDescription(dyno.FirstOrDefault(a => a != null && a.Type != null).Type, "data", true));	
 			}
 			obj = ContextProviderCheckAndChangeValueHelper.ChangeToServerValue(obj);
 			return obj;
@@ -887,7 +887,7 @@ namespace TorveNor.Design.Form
 								EntityId = ruleOrFlowId,
 								EntityType = DebugDataRootType.Rule,
 								TrackingId = topTrackingId
-							}, autoEvaluationEnabled: true)
+							})
 					};
 				}
 				try

@@ -448,7 +448,7 @@ namespace TorveNor.Design.Form
                     HoveredImage = FORM_CONTROLS_IMAGE_DIRECTORY + "|form_steps-hover.svg",
                 }
             },
-            { typeof(SilverHorizontalFolderTimeline).FullName, new FormControlImageInfo()
+            { typeof(Welnotec.Components.SilverHorizontalFolderTimeline).FullName, new FormControlImageInfo()
                 {
                     DefaultImage = FORM_CONTROLS_IMAGE_DIRECTORY + "|horizontal_timeline.svg",
                     HoveredImage = FORM_CONTROLS_IMAGE_DIRECTORY + "|horizontal_timeline-hover.svg",

@@ -7,7 +7,7 @@ namespace TorveNor.Design.Properties
     /// Sets the category path, the display name override and the sort order of a member in the
     /// grid.
     /// </summary>
-    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property | AttributeTargets.Parameter, AllowMultiple = false, Inherited = false)]
+    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property | AttributeTargets.Parameter | AttributeTargets.Class, AllowMultiple = false, Inherited = false)]
     public class PropertyClassificationAttribute : Attribute
     {
         string[] node;

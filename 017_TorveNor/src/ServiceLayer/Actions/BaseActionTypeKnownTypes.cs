@@ -22,7 +22,7 @@ namespace TorveNor.ServiceLayer.Actions
 			List<Type> derivedTypes = new List<Type>();
 			// Generic type definitions are skipped because a known-type list cannot hold open
 			// generics.
-			foreach (Type type in TypeUtilities.FindAllPublicTypes(typeof(T), includePrimitives: true, bcl: false))
+			foreach (Type type in TypeUtilities.FindAllPublicTypes(typeof(T), true, false))
 			{
 				// Only added "constructed" type because this list is used as KnownTypeAttributes 
 				// and thus can't be applied to generic types even if those types have serializable type arguments

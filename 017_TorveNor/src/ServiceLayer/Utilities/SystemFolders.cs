@@ -404,10 +404,9 @@ namespace TorveNor.ServiceLayer.Utilities
             }
             finally
             {
-                // ignoreInvalidPop lets cleanup go ahead even when the context stack no longer has
-                // this context on top, so an exception from the body is not replaced by one from
-                // here.
-                UserContextHolder.UnRegister(systemInitializerCtx, ignoreInvalidPop: true);
+                // UnRegister lets cleanup go ahead even when the context stack no longer has this
+                // context on top, so an exception from the body is not replaced by one from here.
+                UserContextHolder.UnRegister(systemInitializerCtx);
                 // This runs even after a failure, so Initialized means startup has ended, not that
                 // it succeeded.
                 startupProgress = StartupProgressData.Initialized;

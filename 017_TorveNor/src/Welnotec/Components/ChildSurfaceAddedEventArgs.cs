@@ -40,6 +40,11 @@ namespace Welnotec.Components
 
     internal class ChildSurfaceAddedEventArgs : ControlValueChangedEventArgs
     {
+        public ChildSurfaceAddedEventArgs(IChildSurfaceProvider surfaceProviderControl, params IDecisionsControlServerEvent[] events) : base(surfaceProviderControl as IFormComponent, events)
+        {
+            SurfaceProviderControl = surfaceProviderControl;
+        }
+
         public IChildSurfaceProvider SurfaceProviderControl { get; }
         /// <summary>
         /// Reports that several of these events may be present together.

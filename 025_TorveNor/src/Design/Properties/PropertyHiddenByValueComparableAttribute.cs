@@ -111,7 +111,7 @@ namespace TorveNor.Design.Properties
     /// <summary>
     /// Attribute specifying this property should be hidden from editor based on the value of another property
     /// </summary>
-    [System.AttributeUsage(System.AttributeTargets.Property | System.AttributeTargets.Field, AllowMultiple = true, Inherited = true)]
+    [System.AttributeUsage(System.AttributeTargets.Property | System.AttributeTargets.Field | System.AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
     public class PropertyHiddenByValueAttribute : ConditionalPropertyHiddenAttribute
     {
         /// <summary>

@@ -155,7 +155,7 @@ namespace Welnotec.Components
                 var current = Surface as FormSurface;
                 return (current.InputData ?? new FormInputDataDescription[0]).Any(s => s.Name == dName);
             }
-            // When the surface is not a page view model the inputs can't be checked, so the old
+            // When the surface is not a form surface the inputs can't be checked, so the old
             // data name is taken as present.
             return true;
         }

@@ -31,7 +31,8 @@ namespace Welnotec.Components
 {
     /// <summary>
     /// Base for user-built form controls: splits outcome scenarios into required, optional and
-    /// unused, exposes the page's rules and data flows, and checks required outputs.
+    /// unused, exposes the rules and data flows of its form, and runs that form as child
+    /// surfaces (rows) in the form session.
     /// </summary>
     public class UserDefinedControlBase : SilverFormComponentBase, IChildSurfaceProvider, IChildEventsProvider, IControlDataToClientDataConverter, IExportable, IOnFormSurfaceSaved
     {
@@ -638,9 +639,11 @@ namespace Welnotec.Components
         /// </summary>
         public virtual string GetDataName(string dataName)
         {
-            if (dataName == FORM_DATA_NAME || string.IsNullOrEmpty(DataName))
-                return dataName == FORM_DATA_NAME ? (DataName ?? dataName) : dataName;
-            if (dataName != null && dataName.StartsWith(FORM_DATA_NAME_WITH_DOT))
+            if (string.IsNullOrEmpty(DataName) || dataName == null)
+                return dataName;
+            if (dataName == FORM_DATA_NAME)
+                return DataName;
+            if (dataName.StartsWith(FORM_DATA_NAME_WITH_DOT))
                 return DataName + "." + dataName.Substring(FORM_DATA_NAME_WITH_DOT.Length);
             return dataName;
         }
@@ -745,25 +748,24 @@ namespace Welnotec.Components
         }
 
         /// <summary>
-        /// Keeps the rows (id and item) so the session can rebuild them after a reload.
+        /// Keeps the row ids. After a reload the rows are built again from the form data, and
+        /// take back their ids in order, so the ids the client holds stay valid.
         /// </summary>
         public virtual DataPair[] GetServerStateData()
         {
-            return new DataPair[] { new DataPair(RowsStateKey, Children.Select(c => new DataPair(c.Id, c.DataInstance)).ToArray()) };
+            return new DataPair[] { new DataPair(RowsStateKey, Children.Select(c => c.Id).ToArray()) };
         }
 
         public virtual void SetServerStateData(IDictionary<string, object> serverStateData)
         {
-            object rows;
-            if (!serverStateData.TryGetValue(RowsStateKey, out rows) || !(rows is Array))
+            object rowIds;
+            if (!serverStateData.TryGetValue(RowsStateKey, out rowIds) || !(rowIds is Array))
                 return;
-            Children = new ConcurrentQueue<RuntimeChildrenProviderChildInfo>();
-            foreach (DataPair row in ((Array)rows).OfType<DataPair>())
+            string[] ids = ((Array)rowIds).OfType<string>().ToArray();
+            RuntimeChildrenProviderChildInfo[] rows = Children.ToArray();
+            for (int i = 0; i < rows.Length && i < ids.Length; i++)
             {
-                AddRow(row.OutputValue, new Dictionary<string, object>(), null);
-                RuntimeChildrenProviderChildInfo added = Children.LastOrDefault();
-                if (added != null)
-                    added.Id = row.Name;
+                rows[i].Id = ids[i];
             }
         }
 

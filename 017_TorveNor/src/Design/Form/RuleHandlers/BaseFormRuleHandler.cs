@@ -1,3 +1,4 @@
+using TorveNor.ComponentData;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ClientEvents;
 using TorveNor.ServiceLayer.Services.ContextData;

@@ -167,6 +167,37 @@ namespace TorveNor.Design.Report.Service
             }
         }
         #endregion
+        public String GetOutputReportUrl(AbstractUserContext userContext, string reportId, string reportViewContextId, string currentFolderId, string host, OutputReportType type)
+        {
+            return ReportOutputHelper.GetOutputReportUrl(new OutputReportParam(userContext, reportId, reportViewContextId, currentFolderId), host, type);
+        }
+
+        /// <summary>
+        /// The rows of the stored view context with the report's name and description; an unknown
+        /// or expired context id yields null.
+        /// </summary>
+        public OutputReportResultData GetOutputPreviewReport(AbstractUserContext userContext, string reportId, string reportViewContextId, string currentFolderId)
+        {
+            var viewContext = ReportViewContextStorage.GetById(reportViewContextId);
+            if (viewContext == null)
+                return null;
+
+            return new OutputReportResultData
+            {
+                ReportName = viewContext.ReportDefinition.ReportName,
+                ReportDescription = viewContext.ReportDefinition.ReportDescription,
+                Folder = currentFolderId,
+                ViewResultData = viewContext.ReportDefinition.GetViewResultReportData(reportViewContextId, currentFolderId, null)
+            };
+        }
+
+        public OutputReportResultData GetOutputPreviewReportByKey(String key)
+        {
+            OutputReportParam paramReport;
+            ReportOutputHelper.GetParamsSessionFromKey(key, out paramReport);
+            return GetOutputPreviewReport(paramReport.User, paramReport.ReportId, paramReport.ReportContextId, paramReport.CurrentFolderId);
+        }
+
         public bool IsReportViewContextCacheOwner(AbstractUserContext userContext, string reportViewContextId)
         {
             // This only reports whether the id resolves in ReportViewContextStorage. It does not

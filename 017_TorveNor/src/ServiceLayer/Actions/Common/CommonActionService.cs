@@ -205,7 +205,7 @@ namespace TorveNor.ServiceLayer.Actions.Common {
             // action sees it. This conversion runs before the null check on actionUniqueName.
             if (value.File is FileDataWithReferencePath) {
                 //just upload as normal.
-                value.File = (value.File.ConvertToServerValue() as FileData);
+                value.File = (((FileDataWithReferencePath)value.File).ConvertToServerValue() as FileData);
             }
             if (actionUniqueName == null) { throw new ArgumentNullException("actionUniqueName"); }
             GetTitleDescriptionAndFileAction getBoolAction = ActionIdentifierHelper.GetActionByUniqueName<GetTitleDescriptionAndFileAction>(userContext, actionUniqueName);

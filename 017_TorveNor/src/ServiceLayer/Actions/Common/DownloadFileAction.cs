@@ -110,7 +110,7 @@ namespace TorveNor.ServiceLayer.Actions.Common
         {
             // A converted value that is not FileData becomes null because of the "as" cast,
             // instead of throwing.
-            return invokeServiceMethod(context, entityID).ConvertToClientValue() as FileData;
+            return CheckAndChangeValue.ChangeToClientValue(invokeServiceMethod(context, entityID)) as FileData;
         }
 
         /// <summary>
@@ -119,7 +119,7 @@ namespace TorveNor.ServiceLayer.Actions.Common
         /// </summary>
         public FileData ProcessMultiple(AbstractUserContext context, EntityAction[] entities )
         {
-            return invokeMultipleServiceMethod(context,entities).ConvertToClientValue() as FileData;
+            return CheckAndChangeValue.ChangeToClientValue(invokeMultipleServiceMethod(context,entities)) as FileData;
         }
 
         /// <summary>

@@ -616,6 +616,12 @@ namespace TorveNor.ServiceLayer.Actions.Common
             set { this.isDragDropTarget = value; }
         }
 
+        /// <summary>
+        /// When true, an empty file is not accepted as the answer.
+        /// </summary>
+        [DataMember]
+        public bool EnsureFileNotEmpty { get; set; }
+
         [DataMember]
         public FileFilter Filter
         {

@@ -6,16 +6,24 @@ namespace TorveNor.ServiceLayer.Actions.Handlers
 	public class MvcActionHandler : ActionHandler
 	{
 		/// <summary>
-		/// Dialog mode is on by default.
+		/// Dialog mode is on by default, and so is running the handler on the server.
 		/// </summary>
-		public MvcActionHandler(string handlerName, bool isDialog = true)
+		public MvcActionHandler(string handlerName, bool isDialog = true, bool serverSide = true)
 		{
 			this.HandlerName = handlerName;
 			this.IsDialog = isDialog;
+			this.ServerSide = serverSide;
 		}
 
 		[DataMember]
 		public bool IsDialog
+		{
+			get;
+			set;
+		}
+
+		[DataMember]
+		public bool ServerSide
 		{
 			get;
 			set;

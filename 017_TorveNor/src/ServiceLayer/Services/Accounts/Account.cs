@@ -144,6 +144,13 @@ namespace TorveNor.ServiceLayer.Services.Accounts
         [WritableValue, ORMField("security_answer3")]
         private string securityAnswer3;
 
+        /// <summary>
+        /// Addresses this account may log in from, in the notation of the system allow list;
+        /// empty means the system lists decide.
+        /// </summary>
+        [WritableValue, ORMField("allowed_ip_addresses")]
+        private string allowedIPAddresses;
+
         private ORMOneToManyRelationship<AbstractModuleRights> rights = new ORMOneToManyRelationship<AbstractModuleRights>("account_id", true) { CascadingDelete = true, DeleteOrphans = true };
 
         private ORMOneToManyRelationship<AllowedAccountImpersonations> allowedImpersonations = new ORMOneToManyRelationship<AllowedAccountImpersonations>("account_id", false) { CascadingDelete = true, DeleteOrphans = true };
@@ -401,6 +408,21 @@ namespace TorveNor.ServiceLayer.Services.Accounts
         {
             get { return securityAnswer3; }
             set { securityAnswer3 = value; }
+        }
+
+        [DataMember]
+        public string AllowedIPAddresses
+        {
+            get { return allowedIPAddresses; }
+            set { allowedIPAddresses = value; }
+        }
+
+        /// <summary>
+        /// The account's allowed addresses as a list; null when the account has none.
+        /// </summary>
+        public TorveNor.Utilities.IPList AllowedIPList
+        {
+            get { return string.IsNullOrEmpty(allowedIPAddresses) ? null : TorveNor.Utilities.IPVerifier.ProcessIPList(allowedIPAddresses, new TorveNor.Utilities.IPList()); }
         }
 
         /// <summary>

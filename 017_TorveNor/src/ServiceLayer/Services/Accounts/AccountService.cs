@@ -180,6 +180,22 @@ namespace TorveNor.ServiceLayer.Services.Accounts
         }
 
         /// <summary>
+        /// Creates a password account from the form data, stored in the folder the form was
+        /// started from.
+        /// </summary>
+        public static string AddAccountData(AbstractUserContext userContext, AddAccount addAccount)
+        {
+            Account account = new Account();
+            account.EmailAddress = addAccount.Email;
+            account.FirstName = addAccount.FirstName;
+            account.LastName = addAccount.LastName;
+            account.EntityFolderID = addAccount.FolderID;
+            account.AuthenticationType = UserAuthenticationType.Password;
+            account.UserType = AccountType.Person;
+            return Instance.AddNewAccount(userContext, account, null, addAccount.Password);
+        }
+
+        /// <summary>
         /// Adds a self-registered account: stored as the system user, with its address and phone
         /// number put into the contact info of its home folder.
         /// </summary>

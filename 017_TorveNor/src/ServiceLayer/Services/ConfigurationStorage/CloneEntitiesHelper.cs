@@ -1,5 +1,6 @@
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.ConfigurationStorage.Attributes;
+using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.Service;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;

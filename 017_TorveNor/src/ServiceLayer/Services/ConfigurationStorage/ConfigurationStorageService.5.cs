@@ -32,6 +32,15 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
             return new ORM<ElementRegistration>().Fetch(new WhereCondition[] { new FieldWhereCondition("behavior_type", QueryMatchType.Equals, behaviourType) }, false, false) ?? new ElementRegistration[0];
         }
 
+        /// <summary>
+        /// The registrations with this behaviour whose one input is of the given type.
+        /// </summary>
+        public static ElementRegistration[] GetRegistrationsByInputAndBehaviourType(DecisionsType inputType, Type behaviourType)
+        {
+            ElementRegistration[] registrations = new ORM<ElementRegistration>().Fetch(new WhereCondition[] { new FieldWhereCondition("behavior_type", QueryMatchType.Equals, behaviourType.FullName) }, false, false) ?? new ElementRegistration[0];
+            return registrations.Where(r => r.InputData?.Length == 1 && r.InputData[0]?.Type?.ToString() == inputType.ToString()).ToArray();
+        }
+
         public ElementRegistration[] FindConfigurationsInFolder(AbstractUserContext userContext, string folderID, params ElementType[] attributes)
         {
             return FetchConfigurations(folderID, attributes);

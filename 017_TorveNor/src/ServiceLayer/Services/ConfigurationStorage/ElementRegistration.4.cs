@@ -855,7 +855,7 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
                         // merge paths.
                         if (behavior.CanChangeBehavior)
                         {
-                            var allBehaviorTypes = RuleBehaviorHelper.MakeUserSettableRuleBehaviorsList();
+                            var allBehaviorTypes = TorveNor.Design.EntityActions.RuleBehaviorHelper.MakeUserSettableRuleBehaviorsList();
                             var currentBehaviorType = new TypeDisplayItem(behavior.GetType(), behavior.Name);
                             permanentActions.Add(new MakeObjectSelectionAction("Set Rule Behavior", "Sets a rule behavior to this rule", "Edit", new InvokeServiceParamMethod<object>(SetRuleBehaviorCallBack),
                                MakeSelectionType.DropDown, "Set Rule Behavior", "Select a rule behavior", "Set", currentBehaviorType, allBehaviorTypes){ SubCategory = "Advanced"});

@@ -130,7 +130,7 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
 
             var declarations = new List<DataDeclaration>();
 
-            foreach (var declaration in this.dataOutputs)
+            foreach (DataDeclaration declaration in this.dataOutputs)
             {
                 declarations.Add((DataDeclaration)declaration.CloneData());
             }

@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.Serialization;
+using Microsoft.AspNetCore.StaticFiles;
 using TorveNor.Data.ORMapper;
 
 namespace TorveNor.ServiceLayer.Services.Document
@@ -40,6 +41,16 @@ namespace TorveNor.ServiceLayer.Services.Document
         {
             get { return openInInternalViewer; }
             set { openInInternalViewer = value; }
+        }
+
+        /// <summary>
+        /// The MIME type of a file extension (without the dot), from the table the server's static
+        /// files use; null for an unknown extension.
+        /// </summary>
+        public static string GetMimeType(string extension)
+        {
+            string mimeType;
+            return new FileExtensionContentTypeProvider().TryGetContentType("." + extension, out mimeType) ? mimeType : null;
         }
     }
 }

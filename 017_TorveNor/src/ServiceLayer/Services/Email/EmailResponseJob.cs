@@ -178,7 +178,7 @@ namespace TorveNor.ServiceLayer.Services.Email
 
         [DataMember]
         [PropertyClassification(2, "Flow for when ID is missing", new string[] { "Email Response Settings" })]
-        [ElementRegistrationPickerEditor(ServiceLayer.Services.ConfigurationStorage.ElementType.Flow, typeof(EmailResponseFlowBehavior), PickerActions.All)]
+        [ElementRegistrationPickerEditor(new[] { ServiceLayer.Services.ConfigurationStorage.ElementType.Flow }, typeof(EmailResponseFlowBehavior), PickerActions.All)]
         public string FlowWhenIdIsMissing
         {
             get { return flowWhenNoId; }
@@ -193,7 +193,7 @@ namespace TorveNor.ServiceLayer.Services.Email
 
         [DataMember]
         [PropertyClassification(3, "Flow for when ID is not matching", new string[] { "Email Response Settings" })]
-        [ElementRegistrationPickerEditor(ServiceLayer.Services.ConfigurationStorage.ElementType.Flow, typeof(EmailResponseFlowBehavior), PickerActions.All)]
+        [ElementRegistrationPickerEditor(new[] { ServiceLayer.Services.ConfigurationStorage.ElementType.Flow }, typeof(EmailResponseFlowBehavior), PickerActions.All)]
         public string FlowWhenIdIsNotMatching
         {
             get { return flowWhenIdIsNotMatching; }
@@ -206,7 +206,7 @@ namespace TorveNor.ServiceLayer.Services.Email
 
         [DataMember]
         [PropertyClassification(4, "Flow for when email address is not a valid user", new string[] { "Email Response Settings" })]
-        [ElementRegistrationPickerEditor(ServiceLayer.Services.ConfigurationStorage.ElementType.Flow, typeof(EmailResponseFlowBehavior), PickerActions.All)]
+        [ElementRegistrationPickerEditor(new[] { ServiceLayer.Services.ConfigurationStorage.ElementType.Flow }, typeof(EmailResponseFlowBehavior), PickerActions.All)]
         public string FlowIdWhenEmailDoesntMatchUser
         {
             get { return flowWhenEmailDoesntMatchUser; }

@@ -54,11 +54,11 @@ namespace TorveNor.ServiceLayer.Services.EntityDetails
                 {
                     if (string.IsNullOrEmpty(detailsAttribute.CustomAttributeValue))
                     {
-                        dataPair.OutputValue = propertyInfo.GetValue(platformEntity).ConvertToDisplayText();
+                        dataPair.OutputValue = CultureHelper.ConvertToDisplayText(propertyInfo.GetValue(platformEntity));
                     }
                     else
                     {
-                        dataPair.OutputValue = detailsAttribute.GetCustomValue(platformEntity).ConvertToDisplayText();
+                        dataPair.OutputValue = CultureHelper.ConvertToDisplayText(detailsAttribute.GetCustomValue(platformEntity));
                     }
 
                     if (string.IsNullOrEmpty(detailsAttribute.CustomName))

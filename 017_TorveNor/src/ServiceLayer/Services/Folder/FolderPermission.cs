@@ -83,6 +83,11 @@ namespace TorveNor.ServiceLayer.Services.Folder
         [EnumMember]
         CustomPermission20 = 536870912,
         /// <summary>
+        /// Allows creating modules in the folder; it is not part of All.
+        /// </summary>
+        [EnumMember]
+        AllowCreateModules = 1073741824,
+        /// <summary>
         /// Also ORs in AllButAdmin, whose bits are already listed, so the value is every bit from 1
         /// through 536870912, which is 1073741823.
         /// </summary>

@@ -8,6 +8,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
     using TorveNor.ServiceLayer.Services.ConfigurationStorage;
     using TorveNor.ServiceLayer.Services.ContextData;
     using TorveNor.ServiceLayer.Services.Document;
+    using TorveNor.ServiceLayer.Services.FileReference;
     using TorveNor.ServiceLayer.Services.Portal;
     using TorveNor.ServiceLayer.Utilities;
     using TorveNor.Utilities;

@@ -28,7 +28,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
                 throw new ArgumentNullException("actionTypes");
             log.Debug("getting global actions");
 
-            var actions = GlobalActions.GetInstance().GetActions(userContext, actionTypes);
+            var actions = TorveNor.ServiceLayer.Actions.GlobalActions.GetInstance().GetActions(userContext, actionTypes);
             if (actions == null)
             {
                 actions = new BaseActionType[0];

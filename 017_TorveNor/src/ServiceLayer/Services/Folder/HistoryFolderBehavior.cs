@@ -98,11 +98,10 @@ namespace TorveNor.ServiceLayer.Services.Folder
 
             // get folder permissions, the following actions can only be performed if the user has the correct permissions on the folder
             var permissions = FolderService.GetAccountEffectivePermissionInternal(new SystemUserContext(), folder.FolderID, UserContextHolder.GetCurrent().GetAccount().AccountID);
-            // Holding Download is treated as holding every permission, so it alone unlocks Browse,
-            // Add and Open below.
-            bool canDoEverything = FolderPermission.Download == (permissions & FolderPermission.Download);
+            // Holding every permission alone unlocks Browse, Add and Open below.
+            bool canDoEverything = FolderPermission.All == (permissions & FolderPermission.All);
 
-            // Adding is refused while the deployment lock is on, even for users with Download.
+            // Adding is refused while the deployment lock is on, even for users with every permission.
             bool canAdd = (canDoEverything || (FolderPermission.CanAdd == (permissions & FolderPermission.CanAdd))) && !Settings.GetSettings().DeploymentLockEnabled;
             bool canOpen = canDoEverything || (FolderPermission.CanOpen == (permissions & FolderPermission.CanOpen));
 

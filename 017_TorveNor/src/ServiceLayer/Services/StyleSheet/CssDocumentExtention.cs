@@ -80,8 +80,9 @@ namespace TorveNor.ServiceLayer.Services.StyleSheet
             }
             // Group actions are disabled, so the update applies to a single document at a time.
             currentActions.Add(new GetFileAction("Update Document", "Updates the document file", null,
-                    new InvokeServiceParamMethod<FileData>(UpdateDocument), null, "Upload Document Version", "Pick file to upload",ensureFileNotEmpty:true)
+                    new InvokeServiceParamMethod<FileData>(UpdateDocument), null, "Upload Document Version", "Pick file to upload", true)
             {
+                EnsureFileNotEmpty = true,
                 AllowGroupActions = false,
                 DisplayType = ActionDisplayType.Primary
                 ,

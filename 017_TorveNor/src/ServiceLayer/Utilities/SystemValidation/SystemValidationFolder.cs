@@ -100,7 +100,7 @@ namespace TorveNor.ServiceLayer.Utilities.SystemValidation
                         INotificationService instance = NotificationService.Instance;
                         SystemUserContext systemContext = new SystemUserContext();
                         string to = "ADMINISTRATOR ACCOUNT";
-                        UserIdentifierType toType = UserIdentifierType.GroupName;
+                        UserIdentifierType toType = UserIdentifierType.AccountID;
                         NotificationMessage instructions = new NotificationMessage("System Validation Issues", $"There are {issues.Length} validation issues that need to be addressed.  Click action below to view.");
                         instructions.ActionEntities = new TorveNor.Design.Report.EntityReportAction[]{
                                 new TorveNor.Design.Report.EntityReportAction(typeof(NavigateToValidationFolder), "DummyId")

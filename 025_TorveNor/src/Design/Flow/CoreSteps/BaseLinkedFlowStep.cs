@@ -196,6 +196,11 @@ namespace TorveNor.Design.Flow.CoreSteps
         #endregion
 
         /// <summary>
+        /// The shape a step that runs another flow gets when it is put on a flow.
+        /// </summary>
+        public virtual FlowStepShapeSettings DefaultShapeSettings => CreateFlowShape(false);
+
+        /// <summary>
         /// The shape of steps that run another flow: a Flow shape, 86 wide by 110 high, black
         /// border on a white fill, showing the flow image only when hasImage is true.
         /// </summary>

@@ -33,7 +33,7 @@ namespace TorveNor.Design.Flow.Service
         /// Position of a row in the current sort of the rule table; 0 until a sort sets it.
         /// </summary>
         [DataMember]
-        public int Order { get; set; }
+        public double Order { get; set; }
 
         [DataMember]
         public RuleStepType StepType { get; set; }
@@ -88,10 +88,10 @@ namespace TorveNor.Design.Flow.Service
         /// be shown on its own.
         /// </summary>
         [DataMember]
-        public RuleResult [] RuleFalseResult { get; set; }
+        public RuleOutputDisplayData [] RuleFalseResult { get; set; }
 
         [DataMember]
-        public RuleResult [] RuleTrueResult { get; set; }
+        public RuleOutputDisplayData [] RuleTrueResult { get; set; }
 
         [DataMember]
         public Boolean HasMultipleResultData { get; set; }
@@ -100,7 +100,7 @@ namespace TorveNor.Design.Flow.Service
         /// Used alongside HasMultipleResultData; this class does not check that the two agree.
         /// </summary>
         [DataMember]
-        public RuleResult [] StepResults { get; set; }
+        public RuleOutputDisplayData [] StepResults { get; set; }
 
         [DataMember]
         public Boolean IsIgnored { get; set; }

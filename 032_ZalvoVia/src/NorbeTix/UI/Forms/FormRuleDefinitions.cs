@@ -26,6 +26,7 @@ namespace NorbeTix.UI.Forms {
 		private string[] controlsToWatch;
 		private string[] applyToControls;
 		private FormCustomRuleInput[] ruleInputs;
+		private bool hideValueWhenControlIsDisabled;
 		
 		[PropertyHidden]
 		[WritableValue]
@@ -42,7 +43,7 @@ namespace NorbeTix.UI.Forms {
 		/// when nothing is watched.
 		/// </summary>
 		[PropertyHidden]
-		string[] IFormRule.Triggers {
+		string[] IBaseRuleInfo.Triggers {
 			get { return this.ControlsToWatch; }
 		}
 		
@@ -204,6 +205,26 @@ namespace NorbeTix.UI.Forms {
 
 				this.enableDisableBehavior = value;
 				OnPropertyChanged( "EnableDisableBehavior" );
+			}
+		}
+
+		/// <summary>
+		/// Shown only for EnableDisable behaviour: a control this rule disables also has its value
+		/// hidden.
+		/// </summary>
+		[WritableValue]
+		[PropertyClassification( 16, "Hide Value When Control Is Disabled", "Behavior" )]
+		[PropertyHiddenByValue("Behavior", FormVisibilityRuleType.HideShow)]
+		public bool HideValueWhenControlIsDisabled {
+			get {
+				return this.hideValueWhenControlIsDisabled;
+			}
+			set {
+				if( this.hideValueWhenControlIsDisabled == value )
+					return;
+
+				this.hideValueWhenControlIsDisabled = value;
+				OnPropertyChanged( "HideValueWhenControlIsDisabled" );
 			}
 		}
 

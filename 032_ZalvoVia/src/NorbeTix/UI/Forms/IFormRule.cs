@@ -1,15 +1,11 @@
 namespace NorbeTix.UI.Forms
 {
     /// <summary>
-    /// Contains rule ID to process and extracted rule inputs mapped to current values
+    /// Contains rule ID to process and extracted rule inputs mapped to current values; the Id
+    /// and Triggers come from IBaseRuleInfo.
     /// </summary>
-    public interface IFormRule
+    public interface IFormRule : IBaseRuleInfo
     {
-        /// <summary>
-        /// Id of this petition for rule
-        /// </summary>
-        string Id { get; }
-
         /// <summary>
         /// Rule ID to process
         /// </summary>
@@ -19,11 +15,6 @@ namespace NorbeTix.UI.Forms
         /// Rule inputs and their current values
         /// </summary>
         FormCustomRuleInput[] RuleInputs { get; }
-
-        /// <summary>
-        /// Names that cause this rule to be evaluated.
-        /// </summary>
-        string[] Triggers { get; }
 
         /// <summary>
         /// Refreshes the rule inputs from the current form values.

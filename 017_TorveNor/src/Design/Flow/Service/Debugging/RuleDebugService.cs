@@ -128,7 +128,7 @@ namespace TorveNor.Design.Flow.Service.Debugging
 			{
                 // The inputs come from the data currently being edited in the context, not from a
                 // stored unit test.
-                return SelveNo.EnsureClientSideData(RuleExecutionService.RunRule(userContext, ruleId, UnitTestHelper.GetInputsFromUnitTestDynamicObjData(dynamicObjectContextProvider.Target.Data, true), ruleTrackingId, true));
+                return SelveNo.EnsureClientSideData(RuleExecutionService.RunRule(userContext, ruleId, UnitTestHelper.GetInputsFromUnitTestDynamicObjData(dynamicObjectContextProvider.Target.Data), ruleTrackingId, true));
 			}
 			catch (Exception e)
 			{

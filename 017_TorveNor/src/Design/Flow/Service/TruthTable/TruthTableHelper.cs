@@ -27,7 +27,7 @@ namespace TorveNor.Design.Flow.Service.TruthTable
         /// </summary>
         /// <param name="step"></param>
         /// <returns></returns>
-        public static bool IsRow(RuleStep step)
+        public static bool IsRow(this RuleStep step)
         {
             return step.StepType == RuleStepType.AllGroup 
                    && step.Rule != null

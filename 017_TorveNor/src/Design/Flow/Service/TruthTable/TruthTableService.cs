@@ -1001,7 +1001,7 @@ namespace TorveNor.Design.Flow.Service.TruthTable
         }
     }
 
-    [DataContract(Namespace = Namespaces.RULE_ENGINE_SERVICE_NAMESPACE)]
+    [DataContract(Namespace = TorveNor.ServiceLayer.Services.ServiceLayerServicesCommon.DecisionsContractNamespace)]
     public class RuleExtension
     {
         [CrossRef("ComponentRegistrationId", Entity.ComponentType.Behavior)]

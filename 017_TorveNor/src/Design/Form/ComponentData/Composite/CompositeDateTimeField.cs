@@ -17,7 +17,7 @@ using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Utilities;
 using TorveNor.Utilities.Data;
 using Welnotec.Components;
-using ValidationIssue = TorveNor.Utilities.ValidationIssue;
+using ValidationIssue = TorveNor.ValidationIssue;
 
 namespace TorveNor.Design.Form.ComponentData.Composite
 {

@@ -639,28 +639,28 @@ namespace TorveNor.Design.Form.ComponentData.Composite
                     switch (OutputType)
                     {
                         case NumericBoxOutputType.OutputAsInt:
-                            decisionsType = typeof(int);
+                            decisionsType = new QuameVex(typeof(int));
                             break;
                         case NumericBoxOutputType.OutputAsDecimal:
-                            decisionsType = typeof(decimal);
+                            decisionsType = new QuameVex(typeof(decimal));
                             break;
                         // OutputAsDouble and any other value map to double here.
                         default:
-                            decisionsType = typeof(double);
+                            decisionsType = new QuameVex(typeof(double));
                             break;
                     }
                     if (decisionsType == null)
                         return result.ToArray();
                     foreach (string path in this.RequiredOnOutputs ?? new string[0])
                     {
-                        result.Add(new OutcomeScenarioData(path, new DataDescription[] { new DataDescription(decisionsType, this.DataName, false, asList: false) }));
+                        result.Add(new OutcomeScenarioData(path, new DataDescription[] { new DataDescription(decisionsType, this.DataName, false) }));
                     }
 
                     // Optional paths that also appear in the required list are left out, so each
                     // path is described only once and keeps its required status.
                     foreach (string path in (this.OptionalOnOutputs ?? new string[0]).Except(this.RequiredOnOutputs ?? new string[0]))
                     {
-                        result.Add(new OutcomeScenarioData(path, new DataDescription[] { new DataDescription(decisionsType, this.DataName, false, true, asList: false) }));
+                        result.Add(new OutcomeScenarioData(path, new DataDescription[] { new DataDescription(decisionsType, this.DataName, false, true) }));
                     }
                 }
 
@@ -766,7 +766,7 @@ namespace TorveNor.Design.Form.ComponentData.Composite
                 }
                 if (!OutputOnly && !string.IsNullOrWhiteSpace(DataName))
                 {
-                    result.Add(new DataDescription(typeof(double), DataName, false, allowNull: AllowNullValue));
+                    result.Add(new DataDescription(typeof(double), DataName, false, AllowNullValue));
                 }
                 if (UseAdditionalOutputProperties && GetRequiredFromInputData)
                 {
@@ -879,7 +879,7 @@ namespace TorveNor.Design.Form.ComponentData.Composite
         /// </summary>
         string[] IComponentReplacement.GetMergeProperties()
         {
-            return new string[] { nameof(this.DataName), nameof(this.UseFormFont) };
+            return new string[] { nameof(this.DataName), "UseFormFont" };
         }
 
         [PropertyHidden]

@@ -37,7 +37,7 @@ namespace TorveNor.ServiceLayer.Services.DesignerRepository.Client
         {
             // The cache is replaced only when it is still unset or the fetched set differs, so
             // listeners get a change event only on a real change.
-            if(cachedApps == null || !realApps.IsSame(cachedApps))
+            if(cachedApps == null || !DataUtilities.IsSame(realApps, cachedApps))
             {
                 // A null fetch result is stored as an empty array, so later reads never see null
                 // once a fetch has run.

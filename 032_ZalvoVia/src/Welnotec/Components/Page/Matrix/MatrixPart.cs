@@ -242,7 +242,7 @@ namespace Welnotec.Components.Page.Matrix
 
         [WritableValue()]
         [PropertyClassification(11, "Minimum Column Width", new string[] { "Matrix Display Settings" })]
-        [PropertyHiddenByValue("ColumnSizeMode", MatrixCellSizeMode.Uniform)]
+        [PropertyHiddenByValue("ColumnSizeMode", MatrixCellSizeMode.UseMinimum)]
         public double MinimumColumnWidth
         {
             get
@@ -300,7 +300,7 @@ namespace Welnotec.Components.Page.Matrix
 
         [WritableValue()]
         [PropertyClassification(14, "Minimum Row Height", new string[] { "Matrix Display Settings" })]
-        [PropertyHiddenByValue("RowSizeMode", MatrixCellSizeMode.Uniform)]
+        [PropertyHiddenByValue("RowSizeMode", MatrixCellSizeMode.UseMinimum)]
         public double MinimumRowHeight
         {
             get

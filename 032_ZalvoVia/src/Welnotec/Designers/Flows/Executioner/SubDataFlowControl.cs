@@ -17,6 +17,12 @@ namespace Welnotec.Designers.Flows.Executioner
     public interface ISubDataFlowControl
     {
         string FlowId { get; set; }
+        /// <summary>
+        /// True while the control runs the flow picked in FlowId; otherwise it runs its own hidden
+        /// rule flow, FormFlowId.
+        /// </summary>
+        bool UseLegacy { get; }
+        string FormFlowId { get; }
         FormCustomRuleInput[] FlowInputs { get; set; }
         FormDataFlowOutput[] FlowOutputs { get; set; }
         /// <summary>

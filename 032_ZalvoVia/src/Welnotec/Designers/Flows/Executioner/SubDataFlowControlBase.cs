@@ -13,6 +13,11 @@ using System.ComponentModel;
 using System.Linq;
 using TorveNor.ComponentData;
 using System.Collections.Generic;
+using TorveNor.Design.Flow;
+using TorveNor.Design.Form;
+using TorveNor.Design.Form.RuleHandlers;
+using TorveNor.ServiceLayer.Services.ClientEvents;
+using TorveNor.ServiceLayer.Services.ContextData;
 
 namespace Welnotec.Designers.Flows.Executioner
 {
@@ -86,6 +91,21 @@ namespace Welnotec.Designers.Flows.Executioner
                 }
             }
         }
+
+        /// <summary>
+        /// Copies the outputs of a finished sub-dialog flow into the form through the control's
+        /// output mappings, the way a form data flow does, and sends the resulting data events to
+        /// the form session.
+        /// </summary>
+        public static void ProcessResult(ISubDataFlowControl subDataFlowControl, IFormSessionSurface surface, DataPair[] resultData, FormSessionInfo formSessionInfo)
+        {
+            DecisionsFormInfoServerEvent[] events = DataFlowHandler.ProcessFlowHandler(surface, subDataFlowControl.FlowOutputs, formSessionInfo, resultData, false, false,
+                (sender, e) => formSessionInfo.ValueChangedEventCollection.Add(e)).Where(ev => ev != null).ToArray();
+            if (events.Length > 0)
+            {
+                ClientEventsService.SendEvent(formSessionInfo.FormSessionInfoID, new DranoFenControlEventsHolder(formSessionInfo.FormSessionInfoID, events));
+            }
+        }
     }
 
     /// <summary>
@@ -99,9 +119,87 @@ namespace Welnotec.Designers.Flows.Executioner
         public abstract FormCustomRuleInput[] GetFlowInputs();
         public abstract FormDataFlowOutput[] GetFlowOutputs();
 
+        /// <summary>
+        /// New controls start in legacy mode, so FormFlowId does not create a hidden flow until
+        /// UseLegacy is cleared.
+        /// </summary>
+        [WritableValue]
+        private bool useLegacy = true;
+
+        [WritableValue]
+        private string formFlowId;
+
+        [PropertyClassification(0, "Use Legacy", new string[] { "Input Data" })]
+        [ClientOption]
+        public bool UseLegacy
+        {
+            get
+            {
+                return useLegacy;
+            }
+            set
+            {
+                // Switching legacy mode also raises FlowId and FormFlowId, since their visibility
+                // depends on UseLegacy.
+                ChangeProperty(ref useLegacy, value, "UseLegacy", "FlowId", "FormFlowId");
+            }
+        }
+
+        [PropertyClassification(1, "Flow ID", new string[] { "Input Data" })]
+        [ElementRegistrationPickerEditor(new[] { ElementType.Flow }, typeof(FormRuleFlowBehavior), PickerActions.Edit)]
+        [BooleanPropertyHidden("UseLegacy", true)]
+        public string FormFlowId
+        {
+            // Reading this property can save a new hidden flow to configuration storage the first
+            // time it is read outside legacy mode.
+            get
+            {
+                CreateFormFlow();
+                return formFlowId;
+            }
+            set
+            {
+                formFlowId = value;
+            }
+        }
+
+        /// <summary>
+        /// Creates and saves the hidden rule flow at most once. It does nothing once formFlowId is
+        /// set or while UseLegacy is true.
+        /// </summary>
+        private void CreateFormFlow()
+        {
+            if (!(formFlowId == null) || UseLegacy) return;
+            var surface = Surface as FormSurface;
+            // With no FormSurface the name starts with the empty result of the null-conditional,
+            // so it becomes " Subdialog Rule Flow".
+            string name = surface?.Name + " Subdialog Rule Flow";
+            Flow flow = new Flow(name);
+            flow.SetFlowBehaviorType(typeof(FormRuleFlowBehavior));
+            // A new flow holds only a start step and an end step, so it can be opened and edited
+            // straight away.
+            flow.AddStep(new FlowStep(new TorveNor.Design.Flow.StepImplementations.StartStep()) { X = 100, Y = 100 });
+            flow.AddStep(new FlowStep(new TorveNor.Design.Flow.StepImplementations.EndStep()) { X = 300, Y = 300});
+            var reg = new ElementRegistration();
+            // Falls back to a fixed folder id when the surface is not a FormSurface or has no
+            // folder id.
+            reg.EntityFolderID = surface?.FolderId ?? "MY__DESIGNS__FOLDER__ID";
+            reg.Name = name;
+            // The registration id is built from the surface registration id and ComponentId. Each
+            // control therefore gets its own id, and the same control always gets the same one.
+            reg.ComponentRegistrationId = Surface?.RegistrationId + "." + ComponentId + ".subdialogruleflow";
+            reg.ElementAttribute = new[] { ElementType.Flow };
+            reg.Hidden = true;
+            // The registration is saved before formFlowId is assigned. If the save throws, the
+            // field stays null and the next read tries again.
+            ConfigurationStorageService.Instance.SaveWithConfigurationData(TorveNor.ServiceLayer.Utilities.UserContextHolder.GetCurrent(), reg, WritableHelper.Write(flow));
+            formFlowId = reg.ComponentRegistrationId;
+        }
+
         [WritableValue]
         [PropertyClassification(1, "Flow ID", new string[] { "Input Data" })]
         [ElementRegistrationPickerEditor(ElementType.Flow, BehaviorTypeName = "TorveNor.Design.Flow.SubDialogDataFlowBehaviour")]
+        [BooleanPropertyHidden("UseLegacy", false)]
         [EmptyStringRule]
         public string FlowId
         {

@@ -240,6 +240,63 @@ namespace Welnotec.Designers.Forms.Containers
             Children = new List<SilverGridChildInfo>();
         }
 
+        /// <summary>
+        /// Sets up the grid in one go: its rows, its columns and the children placed in them.
+        /// </summary>
+        public void Initialize(SilverGridRow[] rows, SilverGridColumn[] columns, SilverGridChildInfo[] children)
+        {
+            Rows = rows;
+            Columns = columns;
+            Children = new List<SilverGridChildInfo>(children);
+        }
+
+        /// <summary>
+        /// Adds a row sized like the last one. For an empty or null row list, a default row is
+        /// used as the template and kept, so the result has two rows.
+        /// </summary>
+        public void DuplicateLastRow()
+        {
+            SilverGridRow[] currentRows = this.Rows;
+            if (currentRows == null || currentRows.Length == 0)
+            {
+                currentRows = new SilverGridRow[] { new SilverGridRow() };
+            }
+
+            SilverGridRow last = currentRows.Last();
+            SilverGridRow newRow = new SilverGridRow
+            {
+                Id = Guid.NewGuid(),
+                LayoutType = last.LayoutType,
+                MaxSize = last.MaxSize,
+                MinSize = last.MinSize,
+                RequestedSize = last.RequestedSize
+            };
+            this.Rows = currentRows.Concat(new SilverGridRow[] { newRow }).ToArray();
+        }
+
+        /// <summary>
+        /// Adds a column sized like the last one, the same way as DuplicateLastRow.
+        /// </summary>
+        public void DuplicateLastColumn()
+        {
+            SilverGridColumn[] currentColumns = this.Columns;
+            if (currentColumns == null || currentColumns.Length == 0)
+            {
+                currentColumns = new SilverGridColumn[] { new SilverGridColumn() };
+            }
+
+            SilverGridColumn last = currentColumns.Last();
+            SilverGridColumn newColumn = new SilverGridColumn
+            {
+                Id = Guid.NewGuid(),
+                LayoutType = last.LayoutType,
+                MaxSize = last.MaxSize,
+                MinSize = last.MinSize,
+                RequestedSize = last.RequestedSize
+            };
+            this.Columns = currentColumns.Concat(new SilverGridColumn[] { newColumn }).ToArray();
+        }
+
         #region methods
         private void SetColumns(SilverGridColumn[] value)
         {

@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace Welnotec.Designers.Forms.Containers
 {
-    public sealed class SilverVerticalStack : SilverStackBase, IPrintExport
+    public class SilverVerticalStack : SilverStackBase, IPrintExport
     {
         public ExportElement Export(PrintExportContext context)
         {
