@@ -170,5 +170,26 @@ namespace TorveNor{
                 Save();
             }
         }
+
+        /// <summary>
+        /// One report row per stored key: its name, algorithm and size, and a check value (the
+        /// start of the key's SHA-256 hash) to compare keys between servers without showing them.
+        /// </summary>
+        public object[] GetKeysForReportDataSource(){
+            lock (_symetricalKeyDictionaryLock){
+                var rows = new List<object>();
+                foreach (var category in _symetricalKeyDictionary)
+                    foreach (var typeKeys in category.Value)
+                        foreach (var sizeKey in typeKeys.Value)
+                            rows.Add(new TorveNor.Data.ORMapper.Encryption.ReportKeyData(category.Key, typeKeys.Key.ToString(), sizeKey.Key, GetKeyCheck(sizeKey.Value)));
+                return rows.ToArray();
+            }
+        }
+
+        private static string GetKeyCheck(byte[] key){
+            using (var sha = SHA256.Create()){
+                return EncryptionHelper.ToHexString(sha.ComputeHash(key)).Substring(0, 6);
+            }
+        }
     }
 }

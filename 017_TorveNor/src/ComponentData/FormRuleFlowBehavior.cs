@@ -168,7 +168,7 @@ namespace TorveNor.ComponentData
 			{
 				// The toolbox root is the system Components folder, looked up for the current user
 				// context.
-				string rootToolboxFolderId = FolderService.Instance.GetSystemFolderID(UserContextHolder.GetCurrent(), SystemFolder.Components);
+				string rootToolboxFolderId = FolderService.Instance.GetSystemFolderID(UserContextHolder.GetCurrent(), TorveNor.ServiceLayer.Services.Folder.SystemFolder.Components);
 				rootToolboxFactory = FlowEditService.CreateRootToolboxFactory(rootToolboxFolderId);
 			}
 		}

@@ -60,6 +60,13 @@ namespace TorveNor.Data.ORMapper
         [NoApplyToDirty]
         protected internal bool runCheckSumAfterSave = true;
 
+        /// <summary>
+        /// The primary key the entity was read with; the ORM sets it beside the key itself when it
+        /// builds the entity from its row.
+        /// </summary>
+        [NoApplyToDirty]
+        protected internal string pkValueForCache;
+
         [NoApplyToDirty]
         private bool isNew = true;
 

@@ -173,7 +173,22 @@ namespace TorveNor.Design.Form
 			
 			// this is imporatant because the UI will call this thread to wait
 			InstructionStack.IsBackground = false;
-			return FlowExecutionService.Instance.StartFlowWithData(userContext, flowID, data);
+			FlowExecutionStateInstruction instruction = FlowExecutionService.Instance.StartFlowWithData(userContext, flowID, data);
+
+			// in studio, remember this run so the next start for the same page cancels it
+			if (data?.FirstOrDefault(d => d.Name == FORM_FOLDER_ID) != null &&
+				data?.FirstOrDefault(d => d.Name == FORM_PAGE_NAME) != null &&
+				data?.FirstOrDefault(d => d.Name == FLOW_EXECUTION_CONTEXTID) != null)
+			{
+				FlowEngine.RecordPriorExecution(
+					userContext.ClientEventSessionId,
+					flowID,
+					data.FirstOrDefault(d => d.Name == FORM_FOLDER_ID)?.OutputValue as string,
+					data.FirstOrDefault(d => d.Name == FORM_PAGE_NAME)?.OutputValue as string,
+					data.FirstOrDefault(d => d.Name == FLOW_EXECUTION_CONTEXTID)?.OutputValue as string,
+					instruction?.FlowTrackingId);
+			}
+			return instruction;
 		}
 
 		private DataPair[] GetFormDataInternal(string flowTrackingId, string stepTrackingId, bool convertStepStartDataToClientData)

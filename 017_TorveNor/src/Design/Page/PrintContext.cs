@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.Serialization; // DataMember
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.ServiceLayer.Services.Folder;
@@ -108,5 +109,45 @@ namespace TorveNor.Design.Page
         #endregion
         [DataMember]
         public Dictionary<string, DataPair[]> RuntimeData { get; set; }
+
+        /// <summary>
+        /// Looks the element up by id in the printed layout, then in its template. When nothing
+        /// matches, null is returned unless throwIfNotFound is set.
+        /// </summary>
+        public ExportElement GetElementById(string id, bool throwIfNotFound)
+        {
+            ExportElement element = FindElementById(Root, id) ?? FindElementById(TemplateRoot, id);
+            if (element == null && throwIfNotFound)
+            {
+                throw new KeyNotFoundException(string.Format("Export element '{0}' not found", id));
+            }
+            return element;
+        }
+
+        static ExportElement FindElementById(ExportElement element, string id)
+        {
+            if (element == null)
+                return null;
+            if (element.Id == id)
+                return element;
+
+            IEnumerable<ExportElement> children = new ExportElement[0];
+            if (element is ExportLayoutStack)
+                children = ((ExportLayoutStack)element).Children ?? new ExportElement[0];
+            else if (element is ExportLayoutCanvas)
+                children = (((ExportLayoutCanvas)element).Children ?? new ExportLayoutCanvasChild[0]).Where(c => c != null).Select(c => c.Content);
+            else if (element is ExportLayoutGrid)
+                children = (((ExportLayoutGrid)element).Rows ?? new ExportLayoutGridRow[0]).Where(r => r != null && r.Cells != null).SelectMany(r => r.Cells).Where(c => c != null).Select(c => c.Content);
+            else if (element is ExportTemplateContent)
+                children = new[] { ((ExportTemplateContent)element).Content };
+
+            foreach (ExportElement child in children)
+            {
+                ExportElement found = FindElementById(child, id);
+                if (found != null)
+                    return found;
+            }
+            return null;
+        }
     }
 }

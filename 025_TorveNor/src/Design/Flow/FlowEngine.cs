@@ -1885,6 +1885,57 @@ namespace TorveNor.Design.Flow
 			ClearStorage(flowTrackingID);
 		}
 
+		/// <summary>
+		/// Maps a client event session id to the tracking id of the last run of each flow started
+		/// for a page (flow id, folder id, page name and context id); an entry is dropped after 60
+		/// minutes.
+		/// </summary>
+		private static TimeBoundCache<string, ConcurrentDictionary<string, string>> priorPageExecutions = new TimeBoundCache<string, ConcurrentDictionary<string, string>>(TimeSpan.FromMinutes(60), TimeSpan.FromMinutes(60));
+
+		private static string GetPriorExecutionKey(string flowId, string folderId, string pageName, string contextId)
+		{
+			return string.Join("|", flowId, folderId, pageName, contextId);
+		}
+
+		/// <summary>
+		/// Cancels the earlier run of the flow that the same client session started for the same
+		/// folder, page and context, as recorded by RecordPriorExecution.
+		/// </summary>
+		public static void CancelPriorExecutions(string clientEventSessionId, string flowId, string folderId, string pageName, string contextId)
+		{
+			if (string.IsNullOrEmpty(clientEventSessionId) || string.IsNullOrEmpty(flowId))
+			{
+				return;
+			}
+
+			ConcurrentDictionary<string, string> priors = priorPageExecutions[clientEventSessionId];
+			string flowTrackingId;
+			if (priors != null && priors.TryRemove(GetPriorExecutionKey(flowId, folderId, pageName, contextId), out flowTrackingId) && !string.IsNullOrEmpty(flowTrackingId))
+			{
+				CancelFlowExecution(flowTrackingId);
+			}
+		}
+
+		/// <summary>
+		/// Records the run just started for a page, so the next start of the same flow for the same
+		/// folder, page and context cancels it.
+		/// </summary>
+		public static void RecordPriorExecution(string clientEventSessionId, string flowId, string folderId, string pageName, string contextId, string flowTrackingId)
+		{
+			if (string.IsNullOrEmpty(clientEventSessionId) || string.IsNullOrEmpty(flowId) || string.IsNullOrEmpty(flowTrackingId))
+			{
+				return;
+			}
+
+			ConcurrentDictionary<string, string> priors = priorPageExecutions[clientEventSessionId];
+			if (priors == null)
+			{
+				priors = new ConcurrentDictionary<string, string>();
+				priorPageExecutions[clientEventSessionId] = priors;
+			}
+			priors[GetPriorExecutionKey(flowId, folderId, pageName, contextId)] = flowTrackingId;
+		}
+
 		internal static void StartUnitTesting()
 		{
 			UnitTesting = true;

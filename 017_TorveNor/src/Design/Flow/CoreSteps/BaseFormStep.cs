@@ -262,6 +262,12 @@ namespace TorveNor.Design.Flow.CoreSteps
         [WritableValue]
         string formTitle;
         /// <summary>
+        /// The style of the Form's title bar, set for all forms of the flow by the Set Forms Title
+        /// Style action.
+        /// </summary>
+        [WritableValue]
+        FormTitleSettings titleSettings;
+        /// <summary>
         /// The size for the Form when opened in a new Browser or Windows Forms Window.
         /// </summary>
         [WritableValue]
@@ -656,6 +662,7 @@ namespace TorveNor.Design.Flow.CoreSteps
             // form title may be replaced with null.
             instruction.OverrideFormTitle = FormTitleSource != FormTitleSource.UseFormTitle;
             instruction.FormTitle = GetTitle(data);
+            instruction.TitleSettings = titleSettings;
             instruction.SizeTypeInOwnWindow = FormSizeInOwnWindow;
             instruction.SizeTypeInSubDialog = FormSizeInSubDialog;
             instruction.SubDialogWidth = SubDialogWidth;
@@ -768,6 +775,24 @@ namespace TorveNor.Design.Flow.CoreSteps
         /// <summary>
         /// Opens a form session for the instruction's form and keeps its id on the instruction.
         /// </summary>
+        /// <summary>
+        /// Gives every form step of the flow the title settings and stores the flow.
+        /// </summary>
+        public static void SetTitleSettings(ElementRegistration flowRegistration, FormTitleSettings settings)
+        {
+            TorveNor.Design.Flow.Flow flow = flowRegistration.CreateObject<TorveNor.Design.Flow.Flow>();
+            if (flow == null)
+            {
+                return;
+            }
+            foreach (FlowStep step in flow.GetStepsOfType(typeof(BaseFormStep)))
+            {
+                ((BaseFormStep)step.WrappedStep).titleSettings = settings;
+            }
+            flowRegistration.SetData(TorveNor.Design.ConfigurationStorage.ObjectGraphSerializer.Serialize(flow));
+            ConfigurationStorageService.Instance.Save(UserContextHolder.GetCurrent(), flowRegistration);
+        }
+
         public static void InitalizeFormSessionInfo(IFormSessionInfoBasedInstruction instruction)
         {
             if (instruction == null)

@@ -716,11 +716,13 @@ namespace TorveNor.ServiceLayer.Services.Accounts
             }
             try
             {
-                using (System.DirectoryServices.DirectoryEntry entry = new System.DirectoryServices.DirectoryEntry("LDAP://" + domain, username, password))
+                using (System.DirectoryServices.Protocols.LdapConnection connection = new System.DirectoryServices.Protocols.LdapConnection(domain))
                 {
-                    // Reading NativeObject forces the bind, so a rejected password throws here.
-                    object bound = entry.NativeObject;
-                    return bound != null;
+                    connection.AuthType = System.DirectoryServices.Protocols.AuthType.Basic;
+                    connection.SessionOptions.ProtocolVersion = 3;
+                    // Bind checks the credentials, so a rejected password throws here.
+                    connection.Bind(new System.Net.NetworkCredential(username, password));
+                    return true;
                 }
             }
             catch (Exception e)

@@ -553,8 +553,8 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
             // so the same context ID cannot be completed a second time.
             try
             {
-                TorveNor.Design.Properties.ContextEditCompleteResult result = args.Result;
-                if (result == TorveNor.Design.Properties.ContextEditCompleteResult.OK)
+                TorveNor.Design.Properties.EditCompleteType result = args.Result;
+                if (result == TorveNor.Design.Properties.EditCompleteType.Saved)
                 {
                     TorveNor.Design.Flow.Service.Debugging.RuleDebugService.Instance.AddUnitTestFromContext(ServiceLayer.Utilities.UserContextHolder.GetCurrent(), ruleId, provider);
                 }

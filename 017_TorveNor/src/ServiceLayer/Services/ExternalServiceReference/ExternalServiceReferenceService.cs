@@ -101,5 +101,21 @@ namespace TorveNor.ServiceLayer.Services.ExternalServiceReference
 
             return ServiceClientDefinition.ParseWebClientType(clientType);
         }
+
+        /// <summary>
+        /// The operations of the generated contract of the WCF service reference with this id.
+        /// </summary>
+        public static ServiceClientDefinition GetClientDefinition(string id)
+        {
+            ExternalServiceReference reference = new ORM<ExternalServiceReference>().Fetch(id);
+            if (reference == null)
+                throw new EntityNotFoundException(string.Format("External service reference {0} not found", id));
+
+            Type contractType = ExternalWebServiceHelper.GetClientType(reference.ContractTypeName, reference.GetClientAssemblyPath());
+            if (contractType == null)
+                throw new LoggedException(string.Format("The service contract type not found: '{0}'", reference.ContractTypeName));
+
+            return ServiceClientDefinition.ParseClientType(contractType, reference.ClassName);
+        }
     }
 }

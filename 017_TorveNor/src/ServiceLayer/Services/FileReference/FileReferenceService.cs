@@ -909,7 +909,7 @@ namespace TorveNor.ServiceLayer.Services.FileReference
 
 			if (flowTrackingId != null)
 			{
-				FlowTrackingData trackingData = FlowEngine.GetFlowTrackingData(flowTrackingId);
+				AbstractFlowTrackingData trackingData = FlowEngine.GetFlowTrackingData(flowTrackingId);
 				foreach (RunningStepData item in trackingData.GetTopTrackingData().GetCurrentSteps())
 				{
 					FormWrapperStepData formSettings = item.GetStepCustomData<FormWrapperStepData>();

@@ -249,7 +249,7 @@ namespace TorveNor.ServiceLayer.Services.SearchFilters
             // syntax of the configured database.
             DataBaseTypeEnum dataBaseType = Settings.GetSettings().DataBaseType;
             string connectionString = Settings.GetSettings().DatabaseConnectString;
-            IDatabaseDriver database = DatabaseDriversHelper.GetDriver(dataBaseType, connectionString, null);
+            IORMDatabaseInterface database = DatabaseDriversHelper.GetDriver(dataBaseType, connectionString, null);
 
             string componentIdField = database.GetSafeFieldName("component_registration_id", false);
             // The column is qualified with the table alias, for example "t0.<quoted column>", so

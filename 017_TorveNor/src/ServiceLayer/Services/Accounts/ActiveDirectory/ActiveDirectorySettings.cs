@@ -1,4 +1,6 @@
 using System.Runtime.Serialization;
+using TorveNor.Data.ORMapper;
+using TorveNor.Design.Properties;
 
 namespace TorveNor.ServiceLayer.Services.Accounts.ActiveDirectory
 {
@@ -27,5 +29,41 @@ namespace TorveNor.ServiceLayer.Services.Accounts.ActiveDirectory
 		SelectedOrgUnits,
 		[EnumMember]
 		SelectedGroups,
+	}
+
+	/// <summary>
+	/// The Active Directory servers users sign in against and are synced from, and whether
+	/// Chrome single sign on is offered on the login page.
+	/// </summary>
+	[DataContract]
+	[ORMEntity("active_directory_settings")]
+	public class ActiveDirectorySettings : AbstractModuleSettings
+	{
+		[ORMField(typeof(ORMXmlSerializedFieldConverter))]
+		private ActiveDirectoryServerRegistation[] activeDirectoryServers;
+
+		[ORMField]
+		private bool useChromeSSO;
+
+		[DataMember]
+		[PropertyClassification(new string[] { "Active Directory" }, "Servers", 0)]
+		public ActiveDirectoryServerRegistation[] ActiveDirectoryServers
+		{
+			get { return activeDirectoryServers ?? new ActiveDirectoryServerRegistation[0]; }
+			set { activeDirectoryServers = value; }
+		}
+
+		[DataMember]
+		[PropertyClassification(new string[] { "Active Directory" }, "Use Chrome SSO", 1)]
+		public bool USEChromeSSO
+		{
+			get { return useChromeSSO; }
+			set { useChromeSSO = value; }
+		}
+
+		public static ActiveDirectorySettings GetSettings()
+		{
+			return ModuleSettingsAccessor<ActiveDirectorySettings>.GetSettings();
+		}
 	}
 }

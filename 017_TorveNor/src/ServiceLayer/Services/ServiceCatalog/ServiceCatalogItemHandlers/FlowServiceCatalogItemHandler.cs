@@ -48,7 +48,7 @@ namespace TorveNor.ServiceLayer.Services.ServiceCatalog.ServiceCatalogItemHandle
                 if (ElementRegistrationUtils.Exists(flowId, false))
                 {
                     Flow flow = FlowEngine.LoadFlowByID(flowId, false);
-                    runFlowAction.RunInSidePanel = FormHostType.SidePanel == flow.GetForPublishedFlow(item.PublishFormHost);
+                    runFlowAction.RunInSidePanel = FormHostType.SidePanel == FormHostHelper.GetForPublishedFlow(flow, item.PublishFormHost);
                 }
 
                 actions.Add(runFlowAction);
