@@ -1,6 +1,7 @@
 using TorveNor.Data.DataTypes;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Actions.Common;
+using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.Folder;
 
 namespace TorveNor.Design
@@ -33,6 +34,27 @@ namespace TorveNor.Design
                 fileInfo)
             {
                 AllowGroupActions = false
+            };
+        }
+
+        /// <summary>
+        /// The actions that create the designed elements (flows, rules, forms, pages, reports and
+        /// texts) in the given folder.
+        /// </summary>
+        protected BaseActionType[] GetDesignerActions(Folder folder, EntityActionType[] types)
+        {
+            return new BaseActionType[]
+            {
+                new CreateFlowAction() { FolderId = folder.FolderID },
+                new CreateRuleAction() { FolderId = folder.FolderID },
+                new CreateTableAction() { FolderId = folder.FolderID },
+                new CreateTreeRuleAction(folder.FolderID),
+                new CreateFormAction() { FolderId = folder.FolderID },
+                new CreateUserControl() { FolderId = folder.FolderID },
+                new CreateDataRepeaterControl() { FolderId = folder.FolderID },
+                new CreatePageAction() { FolderId = folder.FolderID },
+                new CreateReportAction() { FolderId = folder.FolderID },
+                new CreateTextMergeAction() { FolderId = folder.FolderID }
             };
         }
     }

@@ -89,9 +89,23 @@ namespace TorveNor.Data.ORMapper
 
         public virtual void BeforeSave()
         {
+            CheckPKChange(GetPrimaryKeyValue(false));
             foreach (IORMEntityEventHandler handler in ORMEntityEventHandlerRegistration.Instance.GetAll(GetType()))
             {
                 handler.BeforeSave(this);
+            }
+        }
+
+        /// <summary>
+        /// A key changed on an entity that was read under another key: the caches drop the entry
+        /// under the old key, and the new key becomes the one the entity is cached under.
+        /// </summary>
+        protected virtual void CheckPKChange(string pkValueOnProperty)
+        {
+            if (pkValueForCache != null && pkValueOnProperty != null && pkValueForCache != pkValueOnProperty)
+            {
+                EntityCacheHelper.UpdateAllCaches(GetType(), pkValueForCache, UpdateType.Delete, this, null);
+                pkValueForCache = pkValueOnProperty;
             }
         }
 

@@ -209,6 +209,18 @@ namespace TorveNor.Design.Flow
 			flowEngines.Remove(flowTrackingId);
 		}
 
+		/// <summary>
+		/// Packs the flow data: the stored states of completed flows are deleted.
+		/// </summary>
+		public static void PackAllFlows()
+		{
+			ORM<FlowStateStorageData> orm = new ORM<FlowStateStorageData>();
+			foreach (FlowStateStorageData storage in orm.Fetch(new FieldWhereCondition("completed", QueryMatchType.Equals, true)))
+			{
+				storage.Delete();
+			}
+		}
+
 		public static PrimaryFlowTrackingData GetStoredTopFlowTrackingData(string flowTrackingID, bool returnNullIfNotFound = false)
 		{
 			// Only the part before the first ':' is used for the lookup.

@@ -269,6 +269,14 @@ namespace TorveNor.Design.Flow.CoreSteps
             return issues.ToArray();
         }
 
+        /// <summary>
+        /// The editors of the flow step that holds this step; none while it is in no flow.
+        /// </summary>
+        public EditorInformation[] GetEditors()
+        {
+            return FlowStep == null ? new EditorInformation[0] : FlowStep.GetEditors();
+        }
+
         public virtual DataDescriptionInformation GetDataDescriptionInfo(DataDescription data)
         {
             if (data.Name == HANDLER_URL_NAME)

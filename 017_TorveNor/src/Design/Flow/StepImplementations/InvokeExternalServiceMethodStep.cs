@@ -127,7 +127,17 @@ namespace TorveNor.Design.Flow.StepImplementations
         {
             if (methodInfo != null) return methodInfo;
 
-            Type type = GetClientType();
+            Type type;
+            try
+            {
+                type = GetClientType();
+            }
+            catch (LoggedException e)
+            {
+                // A generated dll that is gone counts as a client that cannot be found.
+                log.Warn(e.Message);
+                return null;
+            }
             if (type == null)
             {
                 log.Warn("could not find type: {0}", className);
@@ -267,7 +277,7 @@ namespace TorveNor.Design.Flow.StepImplementations
             }
             catch (TargetInvocationException e)
             {
-                log.Error(e, "error calling service client method '{0}'", method.Name);
+                log.Error(e, string.Format("error calling service client method '{0}'", method.Name));
                 throw new LoggedException("Exception invoking method " + method.Name + " on service client " + className, e.GetFirstNonReflectionException());
             }
             finally

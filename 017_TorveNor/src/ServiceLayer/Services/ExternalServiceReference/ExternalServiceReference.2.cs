@@ -1,9 +1,9 @@
-using System;
 using System.IO;
 using System.Runtime.Serialization;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Properties;
+using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
 
 namespace TorveNor.ServiceLayer.Services.ExternalServiceReference

@@ -101,7 +101,7 @@ namespace TorveNor.ServiceLayer.Services.Organization
 		/// Gets or sets the Phone's identifier.
 		/// </summary>
 		[DataMember]
-		[PropertyHidden(isHidden: false)]
+		[PropertyHidden(false)]
 		public string PhoneId
 		{
 			get { return phoneID; }
@@ -163,7 +163,7 @@ namespace TorveNor.ServiceLayer.Services.Organization
 		/// </summary>
 		[DataMember]
 		[PropertyClassification(new string[] { "Phone Information" }, "SMS Carrier", 4)]
-		[SelectStringEditor(customOptionsFunctionName: "SMSCarriers", SelectStringEditorType.DropdownList, mustMatchACustomOption: true)]
+		[SelectStringEditor("SMSCarriers", SelectStringEditorType.DropdownList)]
 		[BooleanPropertyHidden(nameof(AcceptSMS), false)]
 		public string SmsCarrier
 		{

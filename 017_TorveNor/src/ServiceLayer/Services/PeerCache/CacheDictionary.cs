@@ -102,9 +102,9 @@ namespace TorveNor.ServiceLayer.Services.PeerCache
         public static byte[] GetObjectContents(string source, string cacheName, string id)
         {
             // The indexer throws KeyNotFoundException for an unregistered name, unlike the other
-            // lookups here. Contents are returned only when the cache type is not SharedContent.
+            // lookups here. Contents are returned only when the cache is not NonPortable.
             ISharedContentCache sharedCache = dictionary[cacheName] as ISharedContentCache;
-            if (sharedCache != null && sharedCache.CacheType != SharedCacheControl.SharedContent)
+            if (sharedCache != null && sharedCache.CacheType != SharedCacheType.NonPortable)
             {
                 return sharedCache.GetObjectContents(id);
             }

@@ -36,7 +36,7 @@ namespace TorveNor.ServiceLayer.Services.SearchFilters
         /// <see cref="IEntitySearchOnServerFilter.Apply(CompositeSelectStatement)"/> &amp;&amp; <see cref="GetConditions(CompositeSelectStatement)"/>
         /// </summary>
         /// <param name="statement">The statement to apply this filter to</param>
-        public void Apply(CompositeSelectStatement statement)
+        public virtual void Apply(CompositeSelectStatement statement)
         {
             // GetConditions runs again in ModifiesDatabaseQuery, so it should stay free of side
             // effects on the statement.
@@ -54,7 +54,7 @@ namespace TorveNor.ServiceLayer.Services.SearchFilters
         /// </summary>
         /// <param name="statement">The statement to determine if it modifies it</param>
         /// <returns>True if <see cref="GetConditions(CompositeSelectStatement)"/> is not empty, otherwise false</returns>
-        public bool ModifiesDatabaseQuery(CompositeSelectStatement statement)
+        public virtual bool ModifiesDatabaseQuery(CompositeSelectStatement statement)
         {
             // The union and intersect bases always return one wrapper set, so for them this is
             // true even when the wrapper is empty.

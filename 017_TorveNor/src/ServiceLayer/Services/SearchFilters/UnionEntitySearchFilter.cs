@@ -6,7 +6,7 @@ namespace TorveNor.ServiceLayer.Services.SearchFilters
     /// <summary>
     /// Check whether any of the sub-filters is satisfied, combine the filters into one where condition, and apply to query
     /// </summary>
-    public class UnionEntitySearchFilter : CompositeEntitySearchFilter, IEntitySearchFilter
+    public class UnionEntitySearchFilter : BaseEntitySearchIterationFilter, IEntitySearchFilter
     {
         public override bool IsAvailableInResults(AbstractEntity entity)
         {
@@ -16,7 +16,7 @@ namespace TorveNor.ServiceLayer.Services.SearchFilters
         }
         public bool IsUnfiltered()
         {
-            return base.SubFilters.Length == 0;
+            return SubFilters.Length == 0;
         }
 
         public override void Apply(CompositeSelectStatement statement)
@@ -24,7 +24,7 @@ namespace TorveNor.ServiceLayer.Services.SearchFilters
             // An OR set with no members is not added, which leaves the query unrestricted when
             // there are no sub-filters.
             if(!IsUnfiltered())
-                statement.WhereConditions.WhereConditions.Add(new OrWhereSet(GetFilterConditions(statement.PrimaryTable.AliasName)));
+                statement.WhereConditions.WhereConditions.Add(new OrWhereSet(GetConditions(statement)));
         }
 
         /// <summary>
