@@ -1,7 +1,8 @@
 // Stand-in for System.ServiceModel.NetNamedPipe (not served): opens the named pipe that a net.pipe address
 // names. Pipes are local, so the host is not used; the path, its slashes turned into dots, is the pipe name
 // (net.pipe://localhost/decisions/socketmanager -> pipe "decisions.socketmanager"; on Linux .NET makes it the
-// Unix domain socket /tmp/CoreFxPipe_decisions.socketmanager).
+// Unix domain socket /tmp/CoreFxPipe_decisions.socketmanager). Where no such socket is there, the endpoint is
+// not found at once, as the .NET Framework finds no pipe of that name, instead of waiting out the timeout.
 using System.IO;
 using System.IO.Pipes;
 using System.Threading;
@@ -26,6 +27,9 @@ namespace System.ServiceModel.Channels
 		public async ValueTask<IConnection> ConnectAsync(Uri uri, TimeSpan timeout)
 		{
 			string pipeName = GetPipeName(uri);
+			if (!OperatingSystem.IsWindows() && !File.Exists(Path.Combine(Path.GetTempPath(), "CoreFxPipe_" + pipeName)))
+				throw new EndpointNotFoundException(string.Format("There was no endpoint listening at {0} (pipe '{1}').", uri, pipeName));
+
 			NamedPipeClientStream pipe = new NamedPipeClientStream(".", pipeName, PipeDirection.InOut, PipeOptions.Asynchronous);
 			try
 			{

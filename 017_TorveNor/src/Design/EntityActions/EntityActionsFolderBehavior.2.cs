@@ -130,6 +130,26 @@ namespace TorveNor.Design.EntityActions
 		}
 
 		/// <summary>
+		/// Gives the folder its entity event flows (before/after save and delete): each one the
+		/// folder does not hold yet is created under the name its create action offers.
+		/// </summary>
+		public static void EnsureBaseFlows(Folder folder)
+		{
+			ElementRegistration[] registrations = folder.GetEntitiesOfType<ElementRegistration>() ?? new ElementRegistration[0];
+			AbstractUserContext userContext = UserContextHolder.GetRootUserContext();
+			IEntityActionsFolderService service = EntityActionsFolderService.Instance;
+
+			if (!registrations.Any(r => r.BehaviorType == typeof(EntityBeforeSaveFlowBehavior).FullName))
+				service.CreateEntityBeforeSaveFlow(userContext, folder.FolderID, "Before Save Flow", null);
+			if (!registrations.Any(r => r.BehaviorType == typeof(EntityAfterSaveFlowBehavior).FullName))
+				service.CreateEntityAfterSaveFlow(userContext, folder.FolderID, "After Save Flow", null);
+			if (!registrations.Any(r => r.BehaviorType == typeof(EntityBeforeDeleteFlowBehavior).FullName))
+				service.CreateEntityBeforeDeleteFlow(userContext, folder.FolderID, "Before Delete Flow", null);
+			if (!registrations.Any(r => r.BehaviorType == typeof(EntityAfterDeleteFlowBehavior).FullName))
+				service.CreateEntityAfterDeleteFlow(userContext, folder.FolderID, "After Delete Flow", null);
+		}
+
+		/// <summary>
 		/// Offers a Generate Description flow and text merge for each description field of the
 		/// type that has no generator yet.
 		/// </summary>

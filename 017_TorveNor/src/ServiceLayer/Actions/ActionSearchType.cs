@@ -9,6 +9,8 @@ namespace TorveNor.ServiceLayer.Actions
 	public enum ActionSearchType
 	{
 		Contains,
-		Matches
+		Matches,
+		Type,
+		Name
 	}
 }

@@ -584,6 +584,14 @@ namespace TorveNor.Utilities.Profiler
             }
         }
 
+        /// <summary>
+        /// Starts a session that runs until EndProfileSession; depth is a ProfilerDepth value.
+        /// </summary>
+        public static void StartProfileSession(string name, int depth)
+        {
+            StartProfileSession(name, DateTime.MaxValue, 0, depth != (int)ProfilerDepth.All);
+        }
+
         public static void StartProfileSession(string name, DateTime until, int ignoreBelow, bool onlyProfileTopLevelServiceMethods, bool captureMemory = false)
         {
             lock (lockObject)

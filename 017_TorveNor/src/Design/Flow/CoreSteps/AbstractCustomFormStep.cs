@@ -1,12 +1,18 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.Service.Execution;
 using TorveNor.Design.Properties;
+using TorveNor.ServiceLayer.Services.CodeBucket;
+using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Services.Portal;
+using TorveNor.ServiceLayer.Utilities;
+using TorveNor.Utilities;
+using TorveNor.Utilities.CodeGeneration.CodeBucket;
 
 namespace TorveNor.Design.Flow.CoreSteps
 {
@@ -267,6 +273,44 @@ namespace TorveNor.Design.Flow.CoreSteps
                 issues.Add(new ValidationIssue(this, "No service name given.", "", BreakLevel.Fatal, nameof(ServiceName)));
             }
             return issues.ToArray();
+        }
+
+        /// <summary>
+        /// Adds what keeps a service from being generated for the step: the service name must be
+        /// a valid class name and the step must sit in a flow.
+        /// </summary>
+        public static void DoServiceGenerationValidation(AbstractCustomFormStep step, List<ValidationIssue> issues)
+        {
+            if (string.IsNullOrEmpty(step.ServiceName) || StringUtils.IsInvalidFieldName(step.ServiceName))
+            {
+                issues.Add(new ValidationIssue(step, "'" + step.ServiceName + "' is not a valid service name.", "", BreakLevel.Fatal, nameof(ServiceName)));
+            }
+            if (step.FlowStep == null || step.FlowStep.Flow == null)
+            {
+                issues.Add(new ValidationIssue(step, "The step is in no flow.", "", BreakLevel.Fatal, nameof(FlowStep)));
+            }
+        }
+
+        /// <summary>
+        /// Compiles into the flow services' code bucket a service under the step's service name
+        /// that serves this step's form: a CustomFormBaseService that knows its flow and step.
+        /// </summary>
+        public static void GenerateService(AbstractCustomFormStep step)
+        {
+            string flowId = step.FlowStep.Flow.Id;
+            string stepId = step.FlowStep.Id;
+            string code = "namespace " + CodeCompiler.BuildNamespaceForRegistrationId(stepId) + "\n{\n"
+                + "\t[TorveNor.ServiceLayer.Utilities.AutoRegisterService(\"" + step.ServiceName + "\", typeof(TorveNor.Design.Flow.CoreSteps.ICustomFormBaseService))]\n"
+                + "\tpublic class " + step.ServiceName + " : TorveNor.Design.Flow.CoreSteps.CustomFormBaseService, TorveNor.Design.Flow.CoreSteps.ICustomFormsService\n\t{\n"
+                + "\t\tpublic string FlowId { get { return \"" + flowId + "\"; } }\n"
+                + "\t\tpublic string StepId { get { return \"" + stepId + "\"; } }\n\t}\n}\n";
+
+            // The step id is the file id, so a regenerated step replaces its own file.
+            CodeBucketHelper.RemoveCodeBucketWithId(FlowServiceGenerator.CODE_BUCKET_NAME, stepId);
+            CodeBucketService.Instance.AddOrUpdateCodeBucket(UserContextHolder.GetCurrent(), FlowServiceGenerator.CODE_BUCKET_NAME,
+                new[] { new CodeFileData(stepId, Encoding.UTF8.GetBytes(code), typeof(ElementRegistration).FullName, stepId) },
+                new AbstractAssemblyReference[] { new AssemblyNameReference("TorveNor.dll") });
+            CodeBucketHelper.BuildAndCompileAllCodeBuckets();
         }
 
         /// <summary>

@@ -376,12 +376,18 @@ namespace TorveNor.ServiceLayer.Services.Folder
 				foreach(var searchActionText in searchActionTextList)
 				{
 					// Contains and Matches are case-sensitive and test both the name and, when
-					// present, the category.
+					// present, the category; Name tests the name only and Type the action's type name.
 					if (searchType == ActionSearchType.Contains && !String.IsNullOrEmpty(searchActionText))
 						if (action.Name.Contains(searchActionText) || (!string.IsNullOrEmpty(action.Category) && action.Category.Contains(searchActionText)))
 							searchedActions.Add(action);
 					if (searchType == ActionSearchType.Matches && !String.IsNullOrEmpty(searchActionText))
 						if (action.Name.Equals(searchActionText) || (!string.IsNullOrEmpty(action.Category) && action.Category.Equals(searchActionText)))
+							searchedActions.Add(action);
+					if (searchType == ActionSearchType.Name && !String.IsNullOrEmpty(searchActionText))
+						if (action.Name.Equals(searchActionText))
+							searchedActions.Add(action);
+					if (searchType == ActionSearchType.Type && !String.IsNullOrEmpty(searchActionText))
+						if (action.GetType().Name.Equals(searchActionText) || action.GetType().FullName.Equals(searchActionText))
 							searchedActions.Add(action);
 				}
 						

@@ -3,6 +3,7 @@ using TorveNor.Data.ORMapper;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.DataStructure;
 using TorveNor.Design.Flow.CoreSteps;
+using TorveNor.Design.Flow.Mapping;
 
 namespace TorveNor.Utilities.CodeGeneration.FlowSteps
 {
@@ -47,6 +48,15 @@ namespace TorveNor.Utilities.CodeGeneration.FlowSteps
 
             return EntityCache<CsvDataStructure>.GetCache().AllEntities
                 .FirstOrDefault(s => s != null && s.DataTypeFullName == this.csvStructureDataTypeFullName);
+        }
+
+        /// <summary>
+        /// The type generated for this step's CSV structure, or null without a structure.
+        /// </summary>
+        protected DecisionsType GetGeneratedCsvType()
+        {
+            ICsvDataStructure structure = GetCsvDataStructure();
+            return structure == null ? null : DataStructureService.GetDecisionsTypeByFullName(structure.DataTypeFullName);
         }
     }
 }
