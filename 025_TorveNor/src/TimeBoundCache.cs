@@ -220,6 +220,21 @@ namespace TorveNor
 		}
 
 		/// <summary>
+		/// Number of items held, after removing the expired ones when a cleanup is due.
+		/// </summary>
+		public int CacheCount
+		{
+			get
+			{
+				if (DateTime.UtcNow.Ticks > _lastCleanTime.Add(_cleanCacheTime).Ticks)
+				{
+					Clean();
+				}
+				return internalStructure.Count;
+			}
+		}
+
+		/// <summary>
 		/// True when the key is held; unlike a read, this does not extend the item's life.
 		/// </summary>
 		public bool Exists(T key)

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Runtime.Serialization;
 
@@ -11,6 +12,16 @@ namespace TorveNor.Utilities.Data
     /// </summary>
     public static class SerializationUtilities
     {
+        private static readonly ConcurrentDictionary<Type, ICustomSerializer> customSerializers = new ConcurrentDictionary<Type, ICustomSerializer>();
+
+        /// <summary>
+        /// Values of the given type are then written and read by the serializer instead.
+        /// </summary>
+        public static void RegisterCustomSerializer(Type type, ICustomSerializer serializer)
+        {
+            customSerializers[type] = serializer;
+        }
+
         /// <summary>
         /// Null gives null.
         /// </summary>
@@ -19,6 +30,10 @@ namespace TorveNor.Utilities.Data
             if (o == null)
             {
                 return null;
+            }
+            if (customSerializers.TryGetValue(o.GetType(), out ICustomSerializer custom))
+            {
+                return custom.Serialize(o.GetType(), o);
             }
             DataContractSerializer serializer = new DataContractSerializer(o.GetType());
             using (MemoryStream stream = new MemoryStream())
@@ -40,6 +55,10 @@ namespace TorveNor.Utilities.Data
             if (data == null || data.Length == 0)
             {
                 return null;
+            }
+            if (customSerializers.TryGetValue(type, out ICustomSerializer custom))
+            {
+                return custom.Deserialize(type, data);
             }
             DataContractSerializer serializer = new DataContractSerializer(type);
             using (MemoryStream stream = new MemoryStream(data))

@@ -147,14 +147,4 @@ namespace Welnotec.Components
         }
         
     }
-    #region Classes
-    /// <summary>
-    /// Holds the list of step names and the name of the current step.
-    /// </summary>
-    public class SilverFormStepsList
-    {
-        public List<string> ItemsSource = new List<string>();
-        public string CurrentStep { get; set; }
-    }
-    #endregion
 }

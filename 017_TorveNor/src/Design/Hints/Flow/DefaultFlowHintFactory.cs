@@ -64,10 +64,10 @@ namespace TorveNor.Design.Hints.Flow
                                     hints.Add(new FlowStepCenterHintData() { HintID = "FLOW.STEP.LINKED_FORM", Hint = "Your form can be edited from within the flow.", FlowStepId = step.Id });
 
                     FormWrapperStep wrappedStep = (Design.Flow.CoreSteps.FormWrapperStep)step.WrappedStep;
-                    FormAssignmentTypeEnum assignmentType = wrappedStep.FormAssignmentType;
+                    FormAssignmentType assignmentType = wrappedStep.FormAssignmentType;
                                     // Any assignment type other than LinkedToForm gets the two
                                     // extra assignment tips.
-                                    if (assignmentType != FormAssignmentTypeEnum.LinkedToForm)
+                                    if (assignmentType != FormAssignmentType.InSession)
                 {
                                         // These share HintID "FLOW.STEP.LINKED_FORM" with the tip
                                         // above, so hiding it hides all three.

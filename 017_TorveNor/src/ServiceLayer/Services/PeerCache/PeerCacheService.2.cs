@@ -81,6 +81,47 @@ namespace TorveNor.ServiceLayer.Services.PeerCache
         /// </summary>
         [OperationContract(IsOneWay = true)]
         void ApplyUpdates(string sourceIp, IPeerUpdateEvent[] updates);
+
+        /// <summary>
+        /// Server event
+        /// </summary>
+        /// <param name="sourceIp">source ip address</param>
+        /// <param name="serverEvent">server event</param>
+        [OperationContract(IsOneWay = true)]
+        void ServerEvent(string sourceIp, NotifyServerEvent serverEvent);
+
+        /// <summary>
+        /// Publish event
+        /// </summary>
+        /// <param name="sourceIp">source ip address</param>
+        /// <param name="events">events</param>
+        [OperationContract(IsOneWay = true)]
+        void PublishEvent(string sourceIp, EventInfo[] events);
+
+        /// <summary>
+        /// Cached entities changed
+        /// </summary>
+        /// <param name="sourceIp">source ip address</param>
+        /// <param name="changes">changes</param>
+        [OperationContract(IsOneWay = true)]
+        void CachedEntitiesChanged(string sourceIp, PeerCacheData[] changes);
+
+        /// <summary>
+        /// Clear cache
+        /// </summary>
+        /// <param name="sourceIp">source ip address</param>
+        /// <param name="cacheName">cache name</param>
+        [OperationContract(IsOneWay = true)]
+        void ClearCache(string sourceIp, string cacheName);
+
+        /// <summary>
+        /// Restart instance
+        /// </summary>
+        /// <param name="sourceIp">source ip address</param>
+        /// <param name="instanceType">instance type</param>
+        /// <param name="instanceId">instance id</param>
+        [OperationContract(IsOneWay = true)]
+        void RestartInstance(string sourceIp, InstanceType instanceType, string instanceId);
     }
 
     /// <summary>

@@ -7,6 +7,7 @@ using System.ServiceModel;
 using System.Linq;
 using TorveNor.Data.DataTypes;
 using TorveNor.ServiceLayer.Services.ImportExport;
+using TorveNor.ServiceLayer.Services.ClientEvents;
 
 namespace TorveNor.ServiceLayer.Services.PeerCache
 {
@@ -15,6 +16,18 @@ namespace TorveNor.ServiceLayer.Services.PeerCache
     public class PeerCacheService : IPeerCacheService
     {
         private static Log log = new Log("PeerCache");
+
+        /// <summary>
+        /// Set while data received from a peer is applied here, so NotifyServersJob does not send
+        /// the resulting changes back around the cluster.
+        /// </summary>
+        internal static bool deliveringCache = false;
+
+        /// <summary>
+        /// Set while server events received from a peer are applied here; events raised meanwhile
+        /// are not queued again.
+        /// </summary>
+        internal static bool deliveringServerEvents = false;
 
         public byte[] GetObjectContents( string source, string cacheName, string id )
         {
@@ -89,6 +102,87 @@ namespace TorveNor.ServiceLayer.Services.PeerCache
             {
                 NotifyClusterHelper.EndDoNotUpdate();
             }
+        }
+
+        public void ServerEvent(string sourceIp, NotifyServerEvent serverEvent)
+        {
+            deliveringServerEvents = true;
+            try
+            {
+                serverEvent.Apply(sourceIp);
+            }
+            catch (Exception ex)
+            {
+                log.Error(ex, "Cannot apply server event from " + sourceIp + ": " + serverEvent);
+            }
+            finally
+            {
+                deliveringServerEvents = false;
+            }
+        }
+
+        public void PublishEvent(string sourceIp, EventInfo[] events)
+        {
+            deliveringCache = true;
+            try
+            {
+                foreach (EventInfo eventInfo in events ?? new EventInfo[0])
+                {
+                    try
+                    {
+                        ClientEventsService.DeliverEvent(eventInfo.EventData, eventInfo.BroadCast);
+                    }
+                    catch (Exception ex)
+                    {
+                        log.Error(ex, "Cannot deliver event from " + sourceIp);
+                    }
+                }
+            }
+            finally
+            {
+                deliveringCache = false;
+            }
+        }
+
+        public void CachedEntitiesChanged(string sourceIp, PeerCacheData[] changes)
+        {
+            deliveringCache = true;
+            try
+            {
+                foreach (PeerCacheData change in changes ?? new PeerCacheData[0])
+                {
+                    try
+                    {
+                        change.Apply(sourceIp);
+                    }
+                    catch (Exception ex)
+                    {
+                        log.Error(ex, "Cannot apply cache change from " + sourceIp + ": " + change);
+                    }
+                }
+            }
+            finally
+            {
+                deliveringCache = false;
+            }
+        }
+
+        public void ClearCache(string sourceIp, string cacheName)
+        {
+            deliveringCache = true;
+            try
+            {
+                CacheDictionary.ClearDictionaryItem(cacheName);
+            }
+            finally
+            {
+                deliveringCache = false;
+            }
+        }
+
+        public void RestartInstance(string sourceIp, InstanceType instanceType, string instanceId)
+        {
+            new RestartInstanceEvent(instanceType, instanceId).Apply(sourceIp);
         }
 
         public bool TestEncryptionKey(byte[] value, string key)

@@ -83,5 +83,61 @@ namespace TorveNor.ServiceLayer.Services.PeerCache
             
             RestServiceHelper.Call(url, paramsList.ToArray());
         }
+
+        public void ServerEvent(string sourceIp, NotifyServerEvent serverEvent)
+        {
+            string url = this.ServiceBaseUrl + "/API/PeerCacheService/JS/ServerEvent";
+            System.Collections.Generic.List<RestParameter> paramsList = new System.Collections.Generic.List<RestParameter>();
+            
+			paramsList.Add(new RestParameter("sourceIp", sourceIp));
+            paramsList.Add(new RestParameter("serverEvent", serverEvent));
+            
+            RestServiceHelper.Call(url, paramsList.ToArray());
+        }
+
+        public void PublishEvent(string sourceIp, EventInfo[] events)
+        {
+            string url = this.ServiceBaseUrl + "/API/PeerCacheService/JS/PublishEvent";
+            System.Collections.Generic.List<RestParameter> paramsList = new System.Collections.Generic.List<RestParameter>();
+            
+			paramsList.Add(new RestParameter("sourceIp", sourceIp));
+            paramsList.Add(new RestParameter("events", events));
+            
+            RestServiceHelper.Call(url, paramsList.ToArray());
+        }
+
+        public void CachedEntitiesChanged(string sourceIp, PeerCacheData[] changes)
+        {
+            string url = this.ServiceBaseUrl + "/API/PeerCacheService/JS/CachedEntitiesChanged";
+            System.Collections.Generic.List<RestParameter> paramsList = new System.Collections.Generic.List<RestParameter>();
+            
+			paramsList.Add(new RestParameter("sourceIp", sourceIp));
+            paramsList.Add(new RestParameter("changes", changes));
+            
+            RestServiceHelper.Call(url, paramsList.ToArray());
+        }
+
+        public void ClearCache(string sourceIp, string cacheName)
+        {
+            string url = this.ServiceBaseUrl + "/API/PeerCacheService/JS/ClearCache";
+            System.Collections.Generic.List<RestParameter> paramsList = new System.Collections.Generic.List<RestParameter>();
+            
+			paramsList.Add(new RestParameter("sourceIp", sourceIp));
+            paramsList.Add(new RestParameter("cacheName", cacheName));
+            
+            RestServiceHelper.Call(url, paramsList.ToArray());
+        }
+
+        public void RestartInstance(string sourceIp, InstanceType instanceType, string instanceId)
+        {
+            string url = this.ServiceBaseUrl + "/API/PeerCacheService/JS/RestartInstance";
+            System.Collections.Generic.List<RestParameter> paramsList = new System.Collections.Generic.List<RestParameter>();
+            
+			paramsList.Add(new RestParameter("sourceIp", sourceIp));
+            paramsList.Add(new RestParameter("instanceType", instanceType));
+            paramsList.Add(new RestParameter("instanceId", instanceId));
+            
+            RestServiceHelper.Call(url, paramsList.ToArray());
+        }
     }
 }
