@@ -373,7 +373,7 @@ namespace RalroRel
 			services.AddSingleton<TorveNor.ServiceLayer.Services.ClientEvents.ClientEventsService>();                        // Needed by the FlowController
 			services.AddSingleton<TorveNor.ServiceLayer.Services.ObjectLockService.ObjectLockService>();                        // Needed by the ObjectLockingController
 			services.AddSingleton<TorveNor.ServiceLayer.Services.Support.SupportService>();                        // Needed by the DesignerModel
-			services.AddSingleton<TorveNor.Design.Text.TextMergeService>();                        // Needed by the TextMergeController
+			services.AddSingleton<TorveNor.ServiceLayer.TextMergeService>();                        // Needed by the TextMergeController
 			services.AddSingleton<TorveNor.Utilities.Profiler.Control.ProfileSessionService>();                  // Needed by the ProfileController
 			services.AddSingleton<TorveNor.ServiceLayer.Services.Translation.TranslationService>();                        // Needed by the translate tag
 			services.AddSingleton<TorveNor.ServiceLayer.Services.Comment.CommentService>();                        // Needed by the HTML Page

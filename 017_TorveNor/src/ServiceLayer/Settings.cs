@@ -74,6 +74,8 @@ namespace TorveNor.ServiceLayer
         public string PrototypeInstanceBaseDirectory { get; set; }
         public string HostName { get; set; }
         public string VirtualDirectoryName { get; set; }
+        public string SelfHostingVirtualDirectoryName { get; set; }
+        public string ApplicationName { get; set; }
         public string LocallyAddressableIISWebsiteIPOrDNSName { get; set; }
         public string ClusterAddressableIP { get; set; }
         public string ClusterPortalBaseUrl { get; set; }
