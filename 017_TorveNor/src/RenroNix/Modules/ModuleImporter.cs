@@ -274,6 +274,8 @@ namespace RenroNix.Modules
             Folder moduleFolder = ModuleInstallationService.GetModuleFolder(moduleName);
             if (moduleFolder == null)
             {
+                // CreateModule's licence check is an aspect, which a direct call does not run.
+                new TorveNor.Utilities.LicenseLevelCheckAttribute(TorveNor.LicensingCore.LicenseActions.InstallModules).BeforeInvoke(null);
                 string folderId = ModuleInstallationService.Instance.CreateModule(new SystemUserContext(), moduleName, true);
                 moduleFolder = new ORM<Folder>().Fetch(folderId, false, false);
             }
