@@ -5,7 +5,6 @@ using TorveNor.Design;
 using System.DirectoryServices.AccountManagement;
 
 using TorveNor.Design.ConfigurationStorage;
-using TorveNor.ComponentModel;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 
 namespace ActiveDirectory
@@ -20,7 +19,7 @@ namespace ActiveDirectory
         {
             // isPlatformOnTempLicense and moduleLicenses are ignored; only the global policy
             // decides.
-            if (!LicensePolicyRegistry.GetLicensePolicy().IsAllowed(LicensingCore.LicenseActions.IntegrationWithActiveDirectory))
+            if (!LicensePolicyRegistry.GetLicensePolicy().IsAllowed(TorveNor.LicensingCore.LicenseActions.ActiveDirectoryLDAP))
             {
                 throw new LicensePolicyExceededException("Your license does not grant access to the RalvoRia Module.  Please contact support for a license.");
             }

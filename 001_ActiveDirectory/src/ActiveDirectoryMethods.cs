@@ -138,7 +138,7 @@ namespace ActiveDirectory
             entry.Rename("CN=" + newName);
         }
 
-        public static DirectorySearcher GetSearcher(ADStepSettings connectionSettings, ADEntity entityToSearchThrough)
+        public static DirectorySearcher GetSearcher(ADStepSettings connectionSettings, ADEntity entityToSearchThrough = null)
         {
             return GetSearcher(connectionSettings.ServerIPorName, connectionSettings.User, connectionSettings.Password, entityToSearchThrough);
         }

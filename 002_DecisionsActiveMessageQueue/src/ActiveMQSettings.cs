@@ -19,7 +19,6 @@ using TorveNor.ServiceLayer.Utilities;
 using System.Collections;
 using System.Runtime.Serialization;
 using System.ComponentModel;
-using Decisions.ActiveMessageQueue.ActiveMQCommon;
 using System.Timers;
 using System.Text;
 using System.Net.Mail;
@@ -149,11 +148,11 @@ namespace Decisions.ActiveMessageQueue
             FolderPermission perm = FolderService.Instance.GetAccountEffectivePermission(new SystemUserContext(), this.EntityFolderID, acc.AccountID);
 			// Folder permission is read with a system context. Any one of the three grants gives
 			// the full action set; otherwise no actions are offered.
-			if (perm.HasFlag(FolderPermission.Read) || acc.GetUserRights<PortalAdministratorModuleRight>() != null || acc.IsAdministrator())
+			if (perm.HasFlag(FolderPermission.CanView) || acc.GetUserRights<PortalAdministratorModuleRight>() != null || acc.IsAdministrator())
 			{
 				return new BaseActionType[]
 				{
-					new EditEntityAction(GetType(), "Edit") { IsDefaultGridAction = true },
+					new EditEntityAction(GetType(), "Edit", "Edit") { IsDefaultGridAction = true },
 					new SimpleAction("Resync Queues", "Manage", SyncQueues),
 					new SimpleAction("Test Queues", "Manage", TestQueues),
 					new SimpleAction("Stop Queues", "Control", StopQueues),

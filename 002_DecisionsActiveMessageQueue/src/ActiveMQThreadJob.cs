@@ -76,7 +76,7 @@ namespace Decisions.ActiveMessageQueue
                     // message as handled once it is received, whether or not the workflow starts;
                     // the other fetch types acknowledge each message by hand after a successful
                     // start.
-                    if (this.registration.FetchType == MessageFetchType.Transactional) {
+                    if (this.registration.FetchType == MessageFetchType.PopMessage) {
                         mode = AcknowledgementMode.AutoAcknowledge;
                     } else {
                         mode = AcknowledgementMode.IndividualAcknowledge;

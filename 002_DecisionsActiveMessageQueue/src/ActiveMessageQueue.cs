@@ -304,7 +304,7 @@ namespace Decisions.ActiveMessageQueue
 
             // Any one of three grants shows the actions: the Admin bit on the folder, the portal
             // administrator right, or an administrator account. Everyone else gets an empty list.
-            if (FolderPermission.Admin == (effectivePermission & FolderPermission.Admin) || isAdmin != null || account.IsAdministrator())
+            if (FolderPermission.CanAdministrate == (effectivePermission & FolderPermission.CanAdministrate) || isAdmin != null || account.IsAdministrator())
             {
                 return new BaseActionType[]
                 {

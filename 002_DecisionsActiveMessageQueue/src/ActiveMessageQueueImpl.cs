@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 
-using DranoFen.Cluster;
-
 using TorveNor;
 using TorveNor.ServiceLayer;
 using System.Collections.Concurrent;
@@ -74,7 +72,7 @@ namespace Decisions.ActiveMessageQueue
             {
                 // PopLock uses client acknowledgement, so the message is not acknowledged here.
                 // Once the session is disposed it is left unacknowledged.
-                using (ISession session = conn.CreateSession(messageFetchType == MessageFetchType.PopLock ? AcknowledgementMode.ClientAcknowledge : AcknowledgementMode.AutoAcknowledge))
+                using (ISession session = conn.CreateSession(messageFetchType == MessageFetchType.LockMessage ? AcknowledgementMode.ClientAcknowledge : AcknowledgementMode.AutoAcknowledge))
                 {
 
                     IQueue queue = session.GetQueue(QueueDefinition.QueueName);
@@ -95,7 +93,7 @@ namespace Decisions.ActiveMessageQueue
                     msgQueueMessage.Id = msg.Properties["DeliveryTag"] as string;
                     msgQueueMessage.Payload = msg.Properties["Body"] as byte[];
 
-                    if (messageFetchType != MessageFetchType.PopLock)
+                    if (messageFetchType != MessageFetchType.LockMessage)
                     {
                         msg.Acknowledge();
                     }
@@ -180,7 +178,7 @@ namespace Decisions.ActiveMessageQueue
         /// </summary>
         internal void Start() {
             LOG.Warn("Starting ActiveMQ for: {0}", this.QueueDefinition.QueueName);
-            var regs = new ORM<MessageQueueFlowRegistration>().Fetch(fields: false, childRelationship: false);
+            var regs = new ORM<MessageQueueFlowRegistration>().Fetch();
             if (regs == null || regs.Length == 0)
             {
                 return;

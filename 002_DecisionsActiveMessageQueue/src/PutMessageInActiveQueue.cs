@@ -1,5 +1,3 @@
-using Decisions.ActiveMessageQueue.Core;
-using Decisions.ActiveMessageQueue.Services;
 using TorveNor;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow;
@@ -29,7 +27,7 @@ namespace Decisions.ActiveMessageQueue
 
         [WritableValue]
         private String queueName = null;
-        [SelectStringEditor(nameof(QueueNames), SelectStringEditorType.Options, true)]
+        [SelectStringEditor(nameof(QueueNames), SelectStringEditorType.DropdownList, true)]
         public String QueueName { get => queueName; set => queueName = value; }
         public IInputMapping[] DefaultInputs => null;
 

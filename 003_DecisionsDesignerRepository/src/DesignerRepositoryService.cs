@@ -1,17 +1,12 @@
 using TorveNor;
 using TorveNor.Design.Flow;
 using TorveNor.Utilities;
-using TorveNor.Utilities.IO;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.Folder;
-using TorveNor.ServiceLayer.Services.Folder.Roles;
-using TorveNor.ServiceLayer.Services.Context;
-using TorveNor.ServiceLayer.Services.ResourceManager;
 using TorveNor.ServiceLayer.Services.Accounts;
-using TorveNor.ServiceLayer.Services.Folder.Types;
 using TorveNor.Design.Flow.CoreSteps;
 using TorveNor.ServiceLayer.Actions;
 

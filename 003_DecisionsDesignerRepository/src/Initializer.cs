@@ -3,7 +3,6 @@ using TorveNor.Design;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services.Folder;
-using TorveNor.ServiceLayer.Services.Folder.Types;
 using TorveNor.ServiceLayer.Services.Groups;
 using TorveNor.ServiceLayer.Services.RootNodes;
 using TorveNor.ServiceLayer.Utilities;
@@ -61,7 +60,7 @@ namespace Decisions.DesignerRepository
                     EntityName = "Designer Repository",
                     EntityFolderID = TorveNor.ServiceLayer.Constants.ROOT_NODE_FOLDER_ID,
                     FolderIndex = 4,
-                    FolderPosition = TorveNor.ServiceLayer.Services.RootNodes.FolderPosition.BottomLeft,
+                    FolderPosition = TorveNor.ServiceLayer.Services.RootNodes.FolderPosition.BelowNormalRootFolders,
 
                 });
 
@@ -78,7 +77,7 @@ namespace Decisions.DesignerRepository
                 adminGroup.Store();
             }
             // Have to set permissions such that admins can still administer the root folder
-            FolderService.Instance.AddGroupPermission(new SystemUserContext(), ServiceRepositoryConstants.ROOT_FOLDER_ID, ServiceRepositoryConstants.REPOSITORY_ADMIN_ID, folderPermission: FolderPermission.ADMINISTER);
+            FolderService.Instance.AddGroupPermission(new SystemUserContext(), ServiceRepositoryConstants.ROOT_FOLDER_ID, ServiceRepositoryConstants.REPOSITORY_ADMIN_ID, permissionType: FolderPermission.CanAdministrate);
 
             // The project folder lives under the components folder, separate from the root folder
             // created above.
@@ -91,7 +90,7 @@ namespace Decisions.DesignerRepository
                     "COMPONENTS FOLDER");
 
             // On this folder the admin group is given Read, not Administer.
-            FolderService.Instance.AddGroupPermission(new SystemUserContext(), "2a705a62-36df-11e5-bf20-d850e6bbcdbe", ServiceRepositoryConstants.REPOSITORY_ADMIN_ID, folderPermission: FolderPermission.READ);
+            FolderService.Instance.AddGroupPermission(new SystemUserContext(), "2a705a62-36df-11e5-bf20-d850e6bbcdbe", ServiceRepositoryConstants.REPOSITORY_ADMIN_ID, permissionType: FolderPermission.CanView);
 
             // Unlike the admin grant, the user group's root folder permission is set only when the
             // group is first created.
@@ -103,7 +102,7 @@ namespace Decisions.DesignerRepository
                 userGroup.EntityFolderID = "GROUPS FOLDER";
                 userGroup.Store();
 
-                FolderService.Instance.AddGroupPermission(new SystemUserContext(), ServiceRepositoryConstants.ROOT_FOLDER_ID, ServiceRepositoryConstants.REPOSITORY_USERS_ID, TorveNor.ServiceLayer.Services.Folder.FolderPermission.REMOVE_ADMIN & TorveNor.ServiceLayer.Services.Folder.FolderPermission.ADMINISTER);
+                FolderService.Instance.AddGroupPermission(new SystemUserContext(), ServiceRepositoryConstants.ROOT_FOLDER_ID, ServiceRepositoryConstants.REPOSITORY_USERS_ID, TorveNor.ServiceLayer.Services.Folder.FolderPermission.AllButAdmin & TorveNor.ServiceLayer.Services.Folder.FolderPermission.CanAdministrate);
             }
 
             // Runs last, after the folders and groups are in place.

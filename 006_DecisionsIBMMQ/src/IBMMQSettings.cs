@@ -211,7 +211,7 @@ public class IBMMQSettings : AbstractModuleSettings, IInitializable, INotifyProp
     {
         var account = userContext.GetAccount();
         var permission = FolderService.Instance.GetAccountEffectivePermission(new SystemUserContext(), EntityFolderID, account.AccountID);
-        if ((permission & FolderPermission.Administer) == FolderPermission.Administer || account.GetUserRights<PortalAdministratorModuleRight>() != null || account.IsAdministrator())
+        if ((permission & FolderPermission.CanAdministrate) == FolderPermission.CanAdministrate || account.GetUserRights<PortalAdministratorModuleRight>() != null || account.IsAdministrator())
         {
             return new BaseActionType[]
                 {

@@ -146,7 +146,7 @@ namespace Decisions.IBMMQ
             // administrator status each unlock the control actions.
             var perms = FolderService.Instance.GetAccountEffectivePermission(new SystemUserContext(), this.EntityFolderID, acc.AccountID);
 
-            var canEdit = (perms & FolderPermission.Edit) == FolderPermission.Edit;
+            var canEdit = (perms & FolderPermission.CanEdit) == FolderPermission.CanEdit;
             if (canEdit || acc.GetUserRights<PortalAdministratorModuleRight>() != null || acc.IsAdministrator())
             {
                 return new BaseActionType[]
@@ -257,11 +257,11 @@ namespace Decisions.IBMMQ
 
             if (string.IsNullOrEmpty(this.DisplayName))
             {
-                validationIssues.Add(new ValidationIssue("Display name is required", "", BreakLevel.Save));
+                validationIssues.Add(new ValidationIssue("Display name is required", "", BreakLevel.Fatal));
             }
             if (string.IsNullOrEmpty(this.Queue))
             {
-                validationIssues.Add(new ValidationIssue("Queue is required", "", BreakLevel.Save));
+                validationIssues.Add(new ValidationIssue("Queue is required", "", BreakLevel.Fatal));
             }
             return validationIssues.ToArray();
         }

@@ -7,6 +7,10 @@ namespace Decisions.USPS {
     [DataContractAttribute(Name="USPSSettings", Namespace="http://schemas.datacontract.org/2004/07/Decisions.USPS")]
     public partial class USPSSettings : global::TorveNor.ServiceLayer.AbstractModuleSettings {
         
+        [global::TorveNor.Data.ORMapper.ORMField]
+        [global::TorveNor.Design.ConfigurationStorage.Attributes.WritableValue]
+        private string UserIdField;
+        
         [DataMember]
         public string UserId {
             get {

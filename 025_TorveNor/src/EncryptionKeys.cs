@@ -34,6 +34,8 @@ namespace TorveNor{
 
         private object _symetricalKeyDictionaryLock = new object();
 
+        private EncryptionKeyPair _agentKeyPair;
+
         public static EncryptionKeys Instance => _instance.Value;
 
         public static string KeyFilePath => _keyFilePath.Value;
@@ -106,6 +108,19 @@ namespace TorveNor{
                     Save();
 
                 return keySizeKey;
+            }
+        }
+
+        /// <summary>
+        /// Makes the RSA key pair of the communication with agents, and saves it, when the store
+        /// holds none yet.
+        /// </summary>
+        public void EnsureAgentRSABasedKeys(){
+            lock (_symetricalKeyDictionaryLock){
+                if (_agentKeyPair != null)
+                    return;
+                _agentKeyPair = new EncryptionHelper { Encoding = System.Text.Encoding.UTF8 }.GenerateRSAKey();
+                Save();
             }
         }
 

@@ -39,14 +39,14 @@ namespace TorveNor
 		/// </summary>
 		public static string InstanceName
 		{
-			get { return HttpContext.Current.Items["CurrentInstanceName"] as string; }
-			set { HttpContext.Current.Items["CurrentInstanceName"] = value; }
+			get { return TorveNor.ServiceLayer.Utilities.DecisionsApplicationContext.Current.Items["CurrentInstanceName"] as string; }
+			set { TorveNor.ServiceLayer.Utilities.DecisionsApplicationContext.Current.Items["CurrentInstanceName"] = value; }
 		}
 
 		public static string Scheme
 		{
-			get { return HttpContext.Current.Items["CurrentScheme"] as string; }
-			set { HttpContext.Current.Items["CurrentScheme"] = value; }
+			get { return TorveNor.ServiceLayer.Utilities.DecisionsApplicationContext.Current.Items["CurrentScheme"] as string; }
+			set { TorveNor.ServiceLayer.Utilities.DecisionsApplicationContext.Current.Items["CurrentScheme"] = value; }
 		}		
 
 		static Log log = new Log("ServiceClientFactory");

@@ -1,8 +1,8 @@
-using TorveNor.Design.Flow.CoreSteps.FlowStep;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow;
 using TorveNor;
 using TorveNor.ServiceLayer.Services.Accounts.ActiveDirectory;
+using TorveNor.ServiceLayer.Services.ContextData;
 using System;
 using System.Linq;
 

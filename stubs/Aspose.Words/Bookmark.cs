@@ -18,6 +18,11 @@ namespace Aspose.Words
 			this.story = story;
 		}
 
+		internal W.BookmarkStart Start
+		{
+			get { return start; }
+		}
+
 		public string Name
 		{
 			get { return start.Name?.Value; }

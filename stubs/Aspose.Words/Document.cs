@@ -96,6 +96,26 @@ namespace Aspose.Words
 			get { return new Range(this); }
 		}
 
+		// No layout is done here: the page count Word stored with the document (docProps/app.xml) when there is
+		// one, else one page plus one for each explicit page break and each section break that starts a new page.
+		public int PageCount
+		{
+			get
+			{
+				int stored;
+				if (int.TryParse(word.ExtendedFilePropertiesPart?.Properties?.Pages?.Text, out stored) && stored > 0)
+					return stored;
+				W.Body body = word.MainDocumentPart?.Document?.Body;
+				if (body == null)
+					return 1;
+				int breaks = body.Descendants<W.Break>().Count(b => b.Type != null && b.Type.Value == W.BreakValues.Page);
+				breaks += body.Descendants<W.ParagraphProperties>().Count(p => p.PageBreakBefore != null);
+				breaks += body.Descendants<W.ParagraphProperties>().Select(p => p.GetFirstChild<W.SectionProperties>())
+					.Count(s => s != null && (s.GetFirstChild<W.SectionType>()?.Val == null || s.GetFirstChild<W.SectionType>().Val.Value != W.SectionMarkValues.Continuous));
+				return breaks + 1;
+			}
+		}
+
 		// The parts whose text the document holds: the body, then each header and footer.
 		internal IEnumerable<OpenXmlElement> Stories
 		{

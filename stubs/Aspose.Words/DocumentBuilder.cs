@@ -10,6 +10,8 @@ namespace Aspose.Words
 		private Story story;
 		private W.Paragraph paragraph;
 		private bool atEnd;
+		// Set when the cursor is inside a paragraph, after this element (a bookmark start or an inserted image).
+		private OpenXmlElement insertAfter;
 
 		public DocumentBuilder(Document doc)
 		{
@@ -32,6 +34,72 @@ namespace Aspose.Words
 			story = null;
 			paragraph = null;
 			atEnd = false;
+			insertAfter = null;
+		}
+
+		// To the start of the first paragraph of the document's body.
+		public void MoveToDocumentStart()
+		{
+			CurrentSection = Document.FirstSection;
+			story = null;
+			W.Body body = Document.Word.MainDocumentPart.Document.Body;
+			paragraph = body.Descendants<W.Paragraph>().FirstOrDefault();
+			if (paragraph == null)
+				paragraph = body.InsertAt(new W.Paragraph(), 0);
+			atEnd = false;
+			insertAfter = null;
+		}
+
+		// Just after the start of the bookmark; false when the document has no bookmark of that name.
+		public bool MoveToBookmark(string bookmarkName)
+		{
+			Bookmark bookmark = Document.Range.Bookmarks[bookmarkName];
+			if (bookmark == null)
+				return false;
+			story = null;
+			W.BookmarkStart start = bookmark.Start;
+			paragraph = start.Ancestors<W.Paragraph>().FirstOrDefault();
+			if (paragraph != null)
+			{
+				insertAfter = start;
+			}
+			else
+			{
+				// A bookmark between paragraphs: the cursor goes to the start of the next one.
+				paragraph = start.ElementsAfter().OfType<W.Paragraph>().FirstOrDefault();
+				if (paragraph == null)
+				{
+					paragraph = new W.Paragraph();
+					start.InsertAfterSelf(paragraph);
+				}
+				insertAfter = null;
+			}
+			atEnd = false;
+			return true;
+		}
+
+		// The image goes in at the cursor as an inline shape of its own size; the cursor stays after it.
+		public Drawing.Shape InsertImage(byte[] imageBytes)
+		{
+			if (paragraph == null)
+				MoveToDocumentStart();
+			Drawing.Shape shape = new Drawing.Shape(Document, Drawing.ShapeType.Image);
+			shape.WrapType = Drawing.WrapType.Inline;
+			shape.ImageData.SetImage(imageBytes);
+			shape.Width = shape.ImageData.ImageSize.WidthPoints;
+			shape.Height = shape.ImageData.ImageSize.HeightPoints;
+			W.Run run = new W.Run();
+			if (insertAfter != null)
+				insertAfter.InsertAfterSelf(run);
+			else if (atEnd)
+				paragraph.AppendChild(run);
+			else if (paragraph.ParagraphProperties != null)
+				paragraph.ParagraphProperties.InsertAfterSelf(run);
+			else
+				paragraph.PrependChild(run);
+			insertAfter = run;
+			shape.Attach(run);
+			return shape;
 		}
 
 		// To the start of the current section's header or footer of that kind, made when the section has none.
@@ -48,13 +116,15 @@ namespace Aspose.Words
 			if (paragraph == null)
 				paragraph = headerFooter.StoryRoot.AppendChild(new W.Paragraph());
 			atEnd = false;
+			insertAfter = null;
 		}
 
 		// To the end of the paragraph.
 		public void MoveTo(Paragraph node)
 		{
-			paragraph = node.Element;
+			paragraph = node.ParagraphElement;
 			atEnd = true;
+			insertAfter = null;
 		}
 
 		// The HTML's paragraphs go in at the cursor: before the paragraph it is at the start of, after the one it is
@@ -85,6 +155,7 @@ namespace Aspose.Words
 				paragraph.Remove();
 			paragraph = paragraphs[paragraphs.Count - 1];
 			atEnd = true;
+			insertAfter = null;
 		}
 	}
 }

@@ -59,5 +59,14 @@ namespace Aspose.Words
 		{
 			get { return new NodeCollection(root); }
 		}
+
+		// The node goes in at the end of the header or footer; a paragraph's shapes get their images in this part.
+		public Node AppendChild(Node newChild)
+		{
+			root.AppendChild(newChild.Element);
+			if (newChild is Paragraph paragraph)
+				paragraph.Placed();
+			return newChild;
+		}
 	}
 }

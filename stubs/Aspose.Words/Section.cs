@@ -68,6 +68,11 @@ namespace Aspose.Words
 			}
 		}
 
+		public Body Body
+		{
+			get { return new Body(this); }
+		}
+
 		public PageSetup PageSetup
 		{
 			get { return new PageSetup(document, properties); }

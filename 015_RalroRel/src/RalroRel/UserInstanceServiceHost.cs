@@ -3,7 +3,6 @@ using RalroRel.Utils;
 using TorveNor;
 using TorveNor.Design.Flow;
 using TorveNor.ServiceLayer;
-using TorveNor.ServiceLayer.Services.DataStore;
 using TorveNor.ServiceLayer.Services.Document;
 using TorveNor.ServiceLayer.Services.ServerManagement.Communication;
 using TorveNor.ServiceLayer.Utilities;

@@ -7,6 +7,7 @@ using TorveNor.Data.ORMapper;
 using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
+using Welnotec.Components.Page.ReportViewer;
 
 namespace TorveNor.Design
 {
@@ -182,6 +183,20 @@ namespace TorveNor.Design
         {
             get { return projectDocumentationTemplate; }
             set { projectDocumentationTemplate = value; }
+        }
+
+        [ORMField]
+        private string defaultFormBackgroundTemplate;
+
+        /// <summary>
+        /// The id of the form that new form backgrounds are made from.
+        /// </summary>
+        [DataMember]
+        [PropertyClassification(new string[] { "Studio" }, "Default Form Background Template", 12)]
+        public string DefaultFormBackgroundTemplate
+        {
+            get { return defaultFormBackgroundTemplate; }
+            set { defaultFormBackgroundTemplate = value; }
         }
 
         /// <summary>
@@ -510,6 +525,204 @@ namespace TorveNor.Design
         {
             get { return inMemoryDataPaging; }
             set { inMemoryDataPaging = value; }
+        }
+
+        [ORMField]
+        private ReportGridType reportGridType;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Reports", "Grid" }, "Grid Style", 1)]
+        public ReportGridType ReportGridType
+        {
+            get { return reportGridType; }
+            set { reportGridType = value; }
+        }
+
+        [ORMField]
+        private GridIconType gridIconType;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Reports", "Grid" }, "Grid Icon Type", 2)]
+        public GridIconType GridIconType
+        {
+            get { return gridIconType; }
+            set { gridIconType = value; }
+        }
+
+        [ORMField]
+        private bool isAlternateRowsBackground;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Reports", "Grid" }, "Alternate Rows Background", 3)]
+        public bool IsAlternateRowsBackground
+        {
+            get { return isAlternateRowsBackground; }
+            set { isAlternateRowsBackground = value; }
+        }
+
+        [ORMField]
+        private SelectedRowsStyle selectedRowsStyle;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Reports", "Grid" }, "Selected Rows Style", 4)]
+        public SelectedRowsStyle SelectedRowsStyle
+        {
+            get { return selectedRowsStyle; }
+            set { selectedRowsStyle = value; }
+        }
+
+        [ORMField]
+        private NewGridActionType newGridActionType;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Reports", "Grid" }, "Grid Actions", 5)]
+        public NewGridActionType NewGridActionType
+        {
+            get { return newGridActionType; }
+            set { newGridActionType = value; }
+        }
+
+        [ORMField]
+        private string actionButtonName;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Reports", "Grid" }, "Action Button Name", 6)]
+        public string ActionButtonName
+        {
+            get { return actionButtonName; }
+            set { actionButtonName = value; }
+        }
+
+        [ORMField]
+        private bool isRowNumerationEnable;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Reports", "Grid" }, "Enable Row Numbering", 7)]
+        public bool IsRowNumerationEnable
+        {
+            get { return isRowNumerationEnable; }
+            set { isRowNumerationEnable = value; }
+        }
+
+        [ORMField]
+        private ReportRowNumberingOptions reportRowNumbering;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Reports", "Grid" }, "Row Numbering", 8)]
+        public ReportRowNumberingOptions ReportRowNumbering
+        {
+            get { return reportRowNumbering; }
+            set { reportRowNumbering = value; }
+        }
+
+        [ORMField]
+        private bool showSelectedRowIndicator;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Reports", "Grid" }, "Show Selected Row Indicator", 9)]
+        public bool ShowSelectedRowIndicator
+        {
+            get { return showSelectedRowIndicator; }
+            set { showSelectedRowIndicator = value; }
+        }
+
+        [ORMField]
+        private GridRowClickActionType rowLeftClickActionType;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Reports", "Grid" }, "Row Left Click Action", 10)]
+        public GridRowClickActionType RowLeftClickActionType
+        {
+            get { return rowLeftClickActionType; }
+            set { rowLeftClickActionType = value; }
+        }
+
+        [ORMField]
+        private GridRowClickActionType rowRightClickActionType;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Reports", "Grid" }, "Row Right Click Action", 11)]
+        public GridRowClickActionType RowRightClickActionType
+        {
+            get { return rowRightClickActionType; }
+            set { rowRightClickActionType = value; }
+        }
+
+        [ORMField]
+        private bool isGroupingEnable;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Reports", "Grid" }, "Enable Grouping", 12)]
+        public bool IsGroupingEnable
+        {
+            get { return isGroupingEnable; }
+            set { isGroupingEnable = value; }
+        }
+
+        [ORMField]
+        private bool isSortingEnable;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Reports", "Grid" }, "Enable Sorting", 13)]
+        public bool IsSortingEnable
+        {
+            get { return isSortingEnable; }
+            set { isSortingEnable = value; }
+        }
+
+        [ORMField]
+        private bool isGridStretchModeEnable;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Reports", "Grid" }, "Stretch Columns To Grid Width", 14)]
+        public bool IsGridStretchModeEnable
+        {
+            get { return isGridStretchModeEnable; }
+            set { isGridStretchModeEnable = value; }
+        }
+
+        [ORMField]
+        private RightSideIndicatorOptions rightIndicatorDisplay;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Reports", "Grid" }, "Right Side Indicator", 15)]
+        public RightSideIndicatorOptions RightIndicatorDisplay
+        {
+            get { return rightIndicatorDisplay; }
+            set { rightIndicatorDisplay = value; }
+        }
+
+        [ORMField]
+        private ShowGroupTitleDefaultOptions showGroupTitle;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Reports", "Grid" }, "Show Group Title", 16)]
+        public ShowGroupTitleDefaultOptions ShowGroupTitle
+        {
+            get { return showGroupTitle; }
+            set { showGroupTitle = value; }
+        }
+
+        [ORMField]
+        private bool? canAddColumns;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Reports", "Grid" }, "Can Add Columns", 17)]
+        public bool? CanAddColumns
+        {
+            get { return canAddColumns; }
+            set { canAddColumns = value; }
+        }
+
+        [ORMField]
+        private bool showReportHeaderConfigurationButton;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Reports", "Grid" }, "Show Report Header Configuration Button", 18)]
+        public bool ShowReportHeaderConfigurationButton
+        {
+            get { return showReportHeaderConfigurationButton; }
+            set { showReportHeaderConfigurationButton = value; }
         }
 
         #endregion

@@ -48,6 +48,12 @@ namespace TorveNor.Design
         /// Element does not have any specific integration-related behaviors.
         /// </summary>
         [Description("None")]
-        None
+        None,
+
+        /// <summary>
+        /// Element's integration is enabled system wide; the boot gives such elements the default integration configuration.
+        /// </summary>
+        [Description("System Wide")]
+        SystemWideEnabled
     }
 }

@@ -55,6 +55,36 @@ namespace TorveNor.Design
         /// implementations, and will make the step only be useable with Some APIs (the ones the script can run for)
         /// </summary>
         [Description("All")]
-        All
+        All,
+
+        /// <summary>
+        /// Handle input data as posted form fields
+        /// </summary>
+        [Description("Form")]
+        Form,
+
+        /// <summary>
+        /// Handle input data in a format the service reads itself
+        /// </summary>
+        [Description("Other")]
+        Other,
+
+        /// <summary>
+        /// Detect the format of the input data from the request
+        /// </summary>
+        [Description("Auto")]
+        Auto,
+
+        /// <summary>
+        /// Report output as a list of URLs
+        /// </summary>
+        [Description("URL List")]
+        URLList,
+
+        /// <summary>
+        /// Report output as a JSON list of rows
+        /// </summary>
+        [Description("JSON List")]
+        JsonList
     }
 }

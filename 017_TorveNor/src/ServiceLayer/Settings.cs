@@ -33,6 +33,17 @@ namespace TorveNor.ServiceLayer
         public string ServerName { get; set; }
         public string ServerType { get; set; }
         public string PortalBaseUrl { get; set; }
+
+        /// <summary>
+        /// When set, the portal's base URL used in place of the one taken from the request (a server
+        /// behind a proxy).
+        /// </summary>
+        public string ForceBaseURI { get; set; }
+
+        /// <summary>
+        /// The SameSite mode of the cookies the portal sets; Unspecified leaves it to the browser.
+        /// </summary>
+        public SameSiteCookieMode DefaultSameSiteCookieMode { get; set; } = SameSiteCookieMode.Unspecified;
         public string FileStorageLocation { get; set; }
         public string ServiceDLLLocation { get; set; }
         public DataBaseTypeEnum DataBaseType { get; set; }
@@ -126,6 +137,7 @@ namespace TorveNor.ServiceLayer
         public bool EnableHttpToHttpsRedirection { get; set; }
         public string HttpsCertificatePath { get; set; }
         public string HttpsCertificatePassword { get; set; }
+        public string ServiceAccountPassword { get; set; }
         public string EnvironmentName { get; set; } = "Production";
         public bool CaptureAspNetLogs { get; set; }
         public string HostingConfigurationServerBaseURL { get; set; }
@@ -149,6 +161,14 @@ namespace TorveNor.ServiceLayer
         {
             Utilities.ServerType type;
             return Enum.TryParse(ServerType, true, out type) ? type : default(Utilities.ServerType);
+        }
+
+        /// <summary>
+        /// The password of the account the instance services run as, decrypted when it was saved encrypted.
+        /// </summary>
+        public string GetServiceAccountPassword()
+        {
+            return DecryptedString(ServiceAccountPassword);
         }
 
         public string GetDatabaseConnectionString()

@@ -2,12 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using TorveNor.Utilities.Data;
-using Microsoft.AspNet.SignalR;
-using Microsoft.AspNet.SignalR.Hubs;
+using Microsoft.AspNetCore.SignalR;
 
 namespace TorveNor.SignalR
 {
-    [HubName("DecisionsSignalRHub")]
+    /// <summary>
+    /// ASP.NET Core names a hub by the path Startup maps it to (/SignalRListener), so it needs no
+    /// HubName.
+    /// </summary>
     public class DecisionsSignalRHub : Hub
     {
         /// <summary>

@@ -1,4 +1,4 @@
-using Microsoft.AspNet.SignalR;
+using Microsoft.AspNetCore.SignalR;
 using System;
 using System.Threading;
 
@@ -11,6 +11,11 @@ namespace TorveNor.SignalR
         private static Timer hearbeatTimer;
 
         /// <summary>
+        /// Context of the hub that SignalR.Initialize started; null until then, and nothing is sent.
+        /// </summary>
+        internal static IHubContext<DecisionsSignalRHub> HubContext { get; set; }
+
+        /// <summary>
         /// This method sends a wake up signal to the clients specified by the <paramref name="clientSessionIDs"/>
         /// if there is a corresponding clientId in the signalr hub.
         /// </summary>
@@ -18,12 +23,12 @@ namespace TorveNor.SignalR
         public static void SendWakeUp(string[] clientSessionIDs)
         {
             string[] clientIDs = DecisionsSignalRHub.GetClientIDs(clientSessionIDs);
-            if (clientIDs != null && clientIDs.Length > 0)
+            if (clientIDs != null && clientIDs.Length > 0 && HubContext != null)
             {
-                var context = GlobalHost.ConnectionManager.GetHubContext<DecisionsSignalRHub>();
+                var context = HubContext;
 
                 // Invoke a method on the connected clients
-                context.Clients.Clients(clientIDs).WakeUp(); 
+                context.Clients.Clients(clientIDs).SendAsync("WakeUp"); 
             }
         }
 
@@ -38,12 +43,12 @@ namespace TorveNor.SignalR
             try
             {
                 string[] clientIDs = DecisionsSignalRHub.GetConnectedClientIDs();
-                if (clientIDs != null && clientIDs.Length > 0)
+                if (clientIDs != null && clientIDs.Length > 0 && HubContext != null)
                 {
-                    var context = GlobalHost.ConnectionManager.GetHubContext<DecisionsSignalRHub>();
+                    var context = HubContext;
                 
                     // Invoke a method on the connected clients
-                    context.Clients.Clients(clientIDs).HeartBeat(); 
+                    context.Clients.Clients(clientIDs).SendAsync("HeartBeat"); 
                 }
             }
             catch (Exception ex)

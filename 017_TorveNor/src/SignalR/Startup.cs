@@ -1,27 +1,29 @@
-using Microsoft.AspNet.SignalR;
-using Microsoft.AspNet.SignalR.Hubs;
-using Microsoft.Owin.Cors;
-using Owin;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.DependencyInjection;
 
 namespace TorveNor.SignalR
 {
     public class Startup
     {
-        public void Configuration(IAppBuilder app)
+        public void ConfigureServices(IServiceCollection services)
         {
-            app.Map("/SignalRListener", map =>
+            services.AddCors();
+            services.AddRouting();
+            services.AddSignalR(hubOptions =>
             {
-                // Setup the CORS middleware to run before SignalR.
-                // By default this will allow all origins. You can 
-                // configure the set of origins and/or http verbs by
-                // providing a cors options with a different policy.
-                map.UseCors(CorsOptions.AllowAll);
-                var hubConfiguration = new HubConfiguration
-                {
-                    EnableDetailedErrors = true
-                };
+                hubOptions.EnableDetailedErrors = true;
+            });
+        }
 
-                map.RunSignalR(hubConfiguration);
+        public void Configure(IApplicationBuilder app)
+        {
+            // Setup the CORS middleware to run before SignalR.
+            // This allows all origins, with credentials, as the listener did before.
+            app.UseCors(policy => policy.SetIsOriginAllowed(origin => true).AllowAnyHeader().AllowAnyMethod().AllowCredentials());
+            app.UseRouting();
+            app.UseEndpoints(endpoints =>
+            {
+                endpoints.MapHub<DecisionsSignalRHub>("/SignalRListener");
             });
         }
     }

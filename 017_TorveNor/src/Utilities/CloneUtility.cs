@@ -22,5 +22,22 @@ namespace TorveNor.Utilities
 				return formatter.Deserialize(output);
 			}
 		}
+
+		/// <summary>
+		/// A copy of a data contract object (such as an ActionHeader), made by writing it out and
+		/// reading it back with its own data contract.
+		/// </summary>
+		public static T Clone<T>(T o)
+		{
+			if (o == null)
+				return default(T);
+			DataContractSerializer serializer = new DataContractSerializer(o.GetType());
+			using (MemoryStream stream = new MemoryStream())
+			{
+				serializer.WriteObject(stream, o);
+				stream.Position = 0;
+				return (T)serializer.ReadObject(stream);
+			}
+		}
 	}
 }

@@ -61,12 +61,6 @@ namespace TorveNor.Utilities
 
         public virtual IDataStructureCode GenerateCodeFromDefinedDataStructure(DefinedDataStructure datatype, string codeDirectory)
         {
-			// NOTE: This is unnecessary since the same function is called in the AfterSave
-			//       It is done here again to ensure that the override is saved to disk
-			//       before the code is generated for the underlying table
-			if ( datatype.StorageOption == DataStructureStorageOption.CodeFirst )
-				DataStructureService.UpdateDefinedStructureTableOverrideName ( datatype );
-
             DataStructureCode code = new DataStructureCode();
 
             // Element 0 is always the data type file; element 1 exists only when a data service
@@ -123,9 +117,6 @@ namespace TorveNor.Utilities
         /// </summary>
         public virtual FileData[] GenerateCodeFromDefinedDataStructure(DefinedDataStructure datatype)
         {
-            if (datatype.IncludeDatabaseMarkups)
-                DataStructureService.UpdateDefinedStructureTableOverrideName(datatype);
-
             List<FileData> retVal = new List<FileData>();
             VelocityContext context = this.GetContext(datatype);
             context.Put("includeDatabaseMarkups", datatype.IncludeDatabaseMarkups);

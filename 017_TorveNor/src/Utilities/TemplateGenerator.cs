@@ -68,7 +68,7 @@ namespace TorveNor.Utilities
             }
         }
 
-        private static String GetCodeFromTemplateTempFile(VelocityContext context, String templateName)
+        public static String GetCodeFromTemplateTempFile(VelocityContext context, String templateName)
         {
 
             VelocityEngine engineToUse = null;

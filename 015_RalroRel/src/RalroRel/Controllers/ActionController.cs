@@ -181,7 +181,7 @@ namespace RalroRel.Controllers
             entityId = HttpUtility.UrlDecode(entityId);
             entityTypeName = HttpUtility.UrlDecode(entityTypeName);
 
-            EntityDescriptionAndActions entityActions = folderService.GetDescriptionAndActionsForAnyEntity(userContext, new[] { EntityActionType.Grid }, entityTypeName, entityId);
+            EntityDescriptionAndActions entityActions = folderService.GetDescriptionAndActionsForAnyEntity(userContext, new[] { EntityActionType.Mvc }, entityTypeName, entityId);
 
             if (filterByCategories)
             {
@@ -931,7 +931,7 @@ namespace RalroRel.Controllers
             var documentType = documentService.GetDocumentTypeByExtension(userContext, fileType);
             if (documentType != null)
             {
-                return new FileContentResult(content, documentType.MIMEType) { EnableRangeProcessing = true };
+                return new FileContentResult(content, TorveNor.ServiceLayer.Services.Document.DocumentType.GetMimeType(documentType.Extension) ?? "application/octet-stream") { EnableRangeProcessing = true };
             }
 
             return new EmptyResult();
@@ -1176,12 +1176,12 @@ namespace RalroRel.Controllers
             if (importEntitiesActionModel == null)
                 return Content("");
 
-            TorveNor.ServiceLayer.Services.ImportExport.ImportOptions selectedOption = TorveNor.ServiceLayer.Services.ImportExport.ImportOptions.ImportWithHierarchy;
+            TorveNor.ServiceLayer.Services.ImportExport.ImportOptions selectedOption = TorveNor.ServiceLayer.Services.ImportExport.ImportOptions.ImportInCurrentFolderIfParentMissing;
 
             if (importEntitiesActionModel.SelectedOption == "Import all here (No Folder Hierarchy will be created)")
-                selectedOption = TorveNor.ServiceLayer.Services.ImportExport.ImportOptions.ImportToSingleFolder;
+                selectedOption = TorveNor.ServiceLayer.Services.ImportExport.ImportOptions.ImportAllInCurrentFolder;
             else if (importEntitiesActionModel.SelectedOption == "Import any with Parent Folder Missing as Root Folder")
-                selectedOption = TorveNor.ServiceLayer.Services.ImportExport.ImportOptions.OrphanToRootFolder;
+                selectedOption = TorveNor.ServiceLayer.Services.ImportExport.ImportOptions.ImportInRootFolderIfParentMissing;
 
             var result = importExportService.Import(ContextHolder.GetCurrentUserContext(), importEntitiesActionModel.filesToImport.ToArray(), importEntitiesActionModel.FolderId, selectedOption);
             return Json(result);
@@ -1239,7 +1239,7 @@ namespace RalroRel.Controllers
         {
             var elementTypeIcon = configurationStorageService.GetElementTypeIcon(userContext, elementType);
 
-            if (elementTypeIcon.ImageType == TorveNor.ServiceLayer.Services.Image.ImageInfoType.EmbeddedImage)
+            if (elementTypeIcon.ImageType == TorveNor.ServiceLayer.Services.Image.ImageInfoType.StoredImage)
             {
                 return new RalroRel.Models.ImageResult(imageService.GetStoredImageByIdWithSizeAndColor(userContext, elementTypeIcon.ImageId, width, height, color));
             }

@@ -17,7 +17,7 @@ using JalroTia.Models;
 using TorveNor;
 using TorveNor.Data.DataTypes;
 using TorveNor.Design.ConfigurationStorage;
-using TorveNor.Design.ConfigurationStorage.DataGraph;
+using static TorveNor.Design.ConfigurationStorage.DataGraph;
 using TorveNor.Design.Flow.CoreSteps;
 using TorveNor.Design.Report.Service;
 using TorveNor.Design.Text;
@@ -39,6 +39,7 @@ using Microsoft.AspNetCore.Http.Extensions;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Configuration;
 using DisplayLocation = ZalvoVia.Mvc.Host.Models.DisplayLocation;
+using ChromeSetting = Welnotec.Core.ChromeSetting;
 using DisplayType = TorveNor.ServiceLayer.Services.Folder.DisplayType;
 
 namespace RalroRel.Controllers
@@ -641,7 +642,7 @@ namespace RalroRel.Controllers
                 model.HeaderModel = new DesignerHeaderModel
                 {
                     Name = regForm.Name,
-                    ElementAttribute = model.IsPage ? ElementType.WebPage : regForm.ElementAttribute.Contains(ElementType.Portlet) ? ElementType.Portlet : ElementType.MobileForm,
+                    ElementAttribute = model.IsPage ? ElementType.Page : ElementType.Form, // this version has no portlet or mobile form kinds
                     CanSave = true,
                     CanClose = true,
                     NoDebuggerAvailable = true,
@@ -814,7 +815,7 @@ namespace RalroRel.Controllers
                     if (data != null)
                     {
                         SilverlightPageViewModel pageViewModel = new SilverlightPageViewModel();
-                        ObjectGraphSerializer.Deserialize(data, pageViewModel, ReferenceUpdatePolicy.RetainReferences);
+                        ObjectGraphSerializer.Deserialize(data, pageViewModel, ReferenceUpdatePolicy.NoUpdate);
 
                         if (string.IsNullOrWhiteSpace(pageViewModel.PageContextId))
                         {

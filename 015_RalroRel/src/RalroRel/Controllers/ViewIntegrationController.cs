@@ -28,6 +28,7 @@ using Microsoft.AspNetCore.Mvc;
 using RalroRel.Models;
 using RalroRel.Utilities;
 using DisplayType = ZalvoVia.Mvc.Host.Models.DisplayType;
+using ChromeSetting = Welnotec.Core.ChromeSetting;
 
 namespace RalroRel.Controllers
 {
@@ -121,19 +122,12 @@ namespace RalroRel.Controllers
 
                 if (element.ElementAttribute != null && element.ElementAttribute.Any())
                 {
-                    // The first match in this order decides the type. SubFlow is shown as IdFlow.
+                    // The first match in this order decides the type. This platform's element
+                    // kinds have no connectors, HTTP handlers or id flows.
                     if (element.ElementAttribute.Contains(ElementType.Flow))
                         model.ElementType = ElementType.Flow;
                     else if (element.ElementAttribute.Contains(ElementType.Report))
                         model.ElementType = ElementType.Report;
-                    else if (element.ElementAttribute.Contains(ElementType.Connector))
-                        model.ElementType = ElementType.Connector;
-                    else if (element.ElementAttribute.Contains(ElementType.WebserviceHTTPHandler))
-                        model.ElementType = ElementType.WebserviceHTTPHandler;
-                    else if (element.ElementAttribute.Contains(ElementType.IdFlow))
-                        model.ElementType = ElementType.IdFlow;
-                    else if (element.ElementAttribute.Contains(ElementType.SubFlow))
-                        model.ElementType = ElementType.IdFlow;
                 }
 
                 if (model.ElementType == ElementType.Flow)
@@ -170,7 +164,7 @@ namespace RalroRel.Controllers
                 model.IsFolder = true;
                 model.EntityId = folderId;
                 model.ElementName = folderViewData.FolderName;
-                model.IntegrationType = IntegrationType.Rest;
+                model.IntegrationType = IntegrationType.ExternalService; // called over REST from outside
                 model.ServiceReferenceType = ServiceReferenceType.Id;
 
                 if (folderViewData.Pages != null && folderViewData.Pages.Length > 0)
@@ -244,12 +238,6 @@ namespace RalroRel.Controllers
                     ruleOrFlowModel.ElementType = ElementType.Flow;
                 else if (elementRegistration.ElementAttribute.Contains(ElementType.Report))
                     ruleOrFlowModel.ElementType = ElementType.Report;
-                else if (elementRegistration.ElementAttribute.Contains(ElementType.WebserviceHTTPHandler))
-                    ruleOrFlowModel.ElementType = ElementType.WebserviceHTTPHandler;
-                else if (elementRegistration.ElementAttribute.Contains(ElementType.IdFlow))
-                    ruleOrFlowModel.ElementType = ElementType.IdFlow;
-                else if (elementRegistration.ElementAttribute.Contains(ElementType.SubFlow))
-                    ruleOrFlowModel.ElementType = ElementType.IdFlow;
             }
 
             if (apiModel.ServiceApiDisplayType == DisplayType.REST)
@@ -270,21 +258,9 @@ namespace RalroRel.Controllers
                     ElementInputTypeDescription ruleTypeDescription = configurationStorageService.GetElementInputTypeDescription(userContext, elementRegistration.ComponentRegistrationId);
 
                     RestContentType outputType = RestContentType.Json;
-                    if (apiModel.ServiceDataFormat == ServiceDataFormat.Xml)
+                    if (apiModel.ServiceDataFormat == ServiceDataFormat.XML)
                     {
                         outputType = RestContentType.Xml;
-                    }
-                    else if (apiModel.ServiceDataFormat == ServiceDataFormat.GensenJson)
-                    {
-                        outputType = RestContentType.GensenJson;
-                    }
-                    else if (apiModel.ServiceDataFormat == ServiceDataFormat.Protobuf)
-                    {
-                        outputType = RestContentType.Protobuf;
-                    }
-                    else if (apiModel.ServiceDataFormat == ServiceDataFormat.MessagePack)
-                    {
-                        outputType = RestContentType.MessagePack;
                     }
 
                     ElementRegistrationIntegrationModel where = new ElementRegistrationIntegrationModel();
@@ -292,7 +268,7 @@ namespace RalroRel.Controllers
                     where.AuthParamInUrl = false;
                     if (apiModel.Credential == Credential.UserId)
                     {
-                        where.CredentialType = CredentialType.UserID;
+                        where.CredentialType = CredentialType.UserIdPwd;
                     }
                     else
                     {
@@ -303,25 +279,9 @@ namespace RalroRel.Controllers
                     where.Password = apiModel.Password;
                     where.UserID = apiModel.UserID;
                     where.SessionId = apiModel.SessionValue;
-                    // For MessagePack no text sample can be produced. Instead, separate XML and
-                    // JSON samples are requested by reusing the same request object and changing
-                    // only OutputType between the calls.
-                    if (where.OutputType == RestContentType.MessagePack)
-                    {
-                        where.OutputType = RestContentType.Xml;
-                        ElementRegistrationIntegrationStructure xmlResult = configurationStorageService.GetElementRegistrationIntegrationData(userContext, where);
-                        ruleOrFlowModel.XmlInputString = xmlResult.XmlOrJsonSerializedString;
-
-                        where.OutputType = RestContentType.Json;
-                        ElementRegistrationIntegrationStructure jsonResult = configurationStorageService.GetElementRegistrationIntegrationData(userContext, where);
-                        ruleOrFlowModel.JsonInputString = jsonResult.XmlOrJsonSerializedString;
-                    }
-                    else
-                    {
-                        ElementRegistrationIntegrationStructure results = configurationStorageService.GetElementRegistrationIntegrationData(userContext, where);
-                        ruleOrFlowModel.InputString = results.XmlOrJsonSerializedString;
-                        ruleOrFlowModel.IntegrationSchemaStructures = results.SchemaStructure;
-                    }
+                    ElementRegistrationIntegrationStructure results = configurationStorageService.GetElementRegistrationIntegrationData(userContext, where);
+                    ruleOrFlowModel.InputString = results.XmlOrJsonSerializedString;
+                    ruleOrFlowModel.IntegrationSchemaStructures = results.SchemaStructure;
 
                     ruleOrFlowModel.OutputTypeDescriptions = configurationStorageService.GetElementOutputTypeDescriptionString(userContext, elementRegistration.ComponentRegistrationId, outputType);
 
@@ -581,9 +541,9 @@ namespace RalroRel.Controllers
                     url = string.Format("{0}&Location={1}", url, model.Location);
                 }
 
-                if (model.ElementType == ElementType.Flow || model.ElementType == ElementType.Report || model.ElementType == ElementType.Connector)
+                if (model.ElementType == ElementType.Flow || model.ElementType == ElementType.Report)
                 {
-                    // Flows, reports and connectors only choose between the Fixed and Box chrome
+                    // Flows and reports only choose between the Fixed and Box chrome
                     // settings. Other types pass the model's Chrome value through.
                     url = string.Format("{0}&Chrome={1}", url, model.ShowSmallTopBar ? ChromeSetting.Fixed : ChromeSetting.Box);
                 }
@@ -753,10 +713,10 @@ namespace RalroRel.Controllers
             }
 
             var results = configurationStorageService.FindConfigurationsInFolderByName(userContext, folderId, elementName);
-            // Only flows, id flows and reports match. The first match is returned, or null if
+            // Only flows and reports match. The first match is returned, or null if
             // there is none.
             var resultByIntegrationTypes = from s in results
-                                           where s.ElementAttribute.Any(p => p == ElementType.Flow || p == ElementType.IdFlow || p == ElementType.Report)
+                                           where s.ElementAttribute.Any(p => p == ElementType.Flow || p == ElementType.Report)
                                            select s;
             return resultByIntegrationTypes.FirstOrDefault();
         }
@@ -811,13 +771,9 @@ namespace RalroRel.Controllers
                 {
                     addParam += "&" + apiModel.AuthenticationParam;
                 }
-                // outputtype is added whenever a data format is chosen. It is also added for Id,
-                // Path and Alias references when no format is chosen, in which case it carries the
-                // Unspecified value.
-                if (apiModel.ServiceDataFormat != ServiceDataFormat.Unspecified || (!apiModel.OverrideServiceUrl && apiModel.ReferBy != ReferBy.Unspecified && apiModel.ReferBy != ReferBy.Url))
-                {
-                    addParam += String.Format("&outputtype={0}", apiModel.ServiceDataFormat);
-                }
+                // outputtype is added whenever a data format is chosen; this platform's element
+                // always has one (JSON by default).
+                addParam += String.Format("&outputtype={0}", apiModel.ServiceDataFormat);
             }
 
             string url = "";

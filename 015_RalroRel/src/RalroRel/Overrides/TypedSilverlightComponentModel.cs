@@ -31,15 +31,15 @@ namespace RalroRel.Overrides
 
             get
             {
-                // On a page, the source is forced to Boolean, which changes the component itself,
+                // On a page, the source is forced to Constant, which changes the component itself,
                 // so later reads ignore any data parameter.
                 if (this.IsPage)
                 {
-                    ((SilverFormComponentBase)this.TypedComponent).InitiallyEnabledSource = SilverFormComponentInitialSource.Boolean;
+                    ((SilverFormComponentBase)this.TypedComponent).InitiallyEnabledSource = SilverFormComponentInitialSource.Constant;
                 }
                 bool initiallyEnabled = true;
                 object initiallyEnableValue = null;
-                if (((SilverFormComponentBase)this.TypedComponent).InitiallyEnabledSource == SilverFormComponentInitialSource.DataParameter)
+                if (((SilverFormComponentBase)this.TypedComponent).InitiallyEnabledSource == SilverFormComponentInitialSource.FromData)
                 {
                     // With a data parameter, a missing FormData, a missing key or a null value all
                     // give false. A present value that is not a bool throws on the cast.
@@ -58,15 +58,15 @@ namespace RalroRel.Overrides
         {
             get
             {
-                // Same rules as InitiallyEnabled: pages are forced to Boolean, and a missing or
+                // Same rules as InitiallyEnabled: pages are forced to Constant, and a missing or
                 // null data value means hidden.
                 if (this.IsPage)
                 {
-                    ((SilverFormComponentBase)this.TypedComponent).InitiallyVisibleSource = SilverFormComponentInitialSource.Boolean;
+                    ((SilverFormComponentBase)this.TypedComponent).InitiallyVisibleSource = SilverFormComponentInitialSource.Constant;
                 }
                 bool initiallyVisible = true;
                 object initiallyVisibleValue = null;
-                if (((SilverFormComponentBase)this.TypedComponent).InitiallyVisibleSource == SilverFormComponentInitialSource.DataParameter)
+                if (((SilverFormComponentBase)this.TypedComponent).InitiallyVisibleSource == SilverFormComponentInitialSource.FromData)
                 {
                     if (this.FormData != null)
                         this.FormData.TryGetValue(((SilverFormComponentBase)this.TypedComponent).InitiallyVisibleData, out initiallyVisibleValue);

@@ -93,7 +93,8 @@ namespace RalroRel.Utilities
             {
                 throw new Exception("AuthId is invalid");
             }
-            string[] split = new EncryptionHelper(EncryptionScheme.DefaultThreeDES).DefaultDecryptString(data, SymetricalCryptographyTypes.TripleDES).Split('|');
+            // The auth key is made by ElementRegistration.GetAuthKey: "user|password", DES, probabilistic.
+            string[] split = new EncryptionHelper(EncryptionScheme.Probabilistic).DefaultDecryptString(data, SymetricalCryptographyTypes.DES).Split('|');
 
             username = split[0].Trim();
             password = split[1].Trim();

@@ -126,7 +126,7 @@ namespace RalroRel.Utilities
         /// as a plain text colour. FontFamily must not be null, since the font stack lookup throws
         /// on a null key.
         /// </summary>
-        public static string GetFontStyleFromLabelAttribute(LabelAttributes labelAttributes)
+        public static string GetFontStyleFromLabelAttribute(this LabelAttributes labelAttributes)
         {
             string fontStyle = string.Empty;
             if (labelAttributes != null)
@@ -136,7 +136,7 @@ namespace RalroRel.Utilities
                 {
                     switch (labelAttributes.LabelColor.Type)
                     {
-                        case ThemeGradientType.Color:
+                        case ThemeGradientType.SolidColor:
                             foreColorStyle = String.Format("color:{0}", HtmlHelperExtensions.GetSixDigitHexColorWithOpacity(null, labelAttributes));
                             break;
                         case ThemeGradientType.LinearGradient:
@@ -314,7 +314,7 @@ namespace RalroRel.Utilities
                 // An unlisted direction throws.
                 switch (direction)
                 {
-                    case DesignerGradientDirection.Up:
+                    case DesignerGradientDirection.North:
                         linearGradient = String.Format("background-image: -ms-linear-gradient(bottom {0});" +
                                                  "background-image: -moz-linear-gradient(bottom {0});" +
                                                  "background-image: -o-linear-gradient(bottom {0});" +
@@ -327,7 +327,7 @@ namespace RalroRel.Utilities
                         if (count >= 2)
                             linearGradient += String.Format("filter: progid:DXImageTransform.Microsoft.gradient( startColorstr='{0}', endColorstr='{1}',GradientType=0 )", GetSixDigitHexColor(null, designerGradients[count - 1].Color), GetSixDigitHexColor(null, designerGradients[0].Color));
                         break;
-                    case DesignerGradientDirection.UpLeft:
+                    case DesignerGradientDirection.NorthEast:
                         linearGradient = String.Format("background-image: -ms-linear-gradient(bottom left {0});" +
                                                        "background-image: -moz-linear-gradient(bottom left {0});" +
                                                        "background-image: -o-linear-gradient(bottom left {0});" +
@@ -342,7 +342,7 @@ namespace RalroRel.Utilities
                         if (count >= 2)
                             linearGradient += String.Format("filter: progid:DXImageTransform.Microsoft.gradient( startColorstr='{0}', endColorstr='{1}',GradientType=0 )", GetSixDigitHexColor(null, designerGradients[count - 1].Color), GetSixDigitHexColor(null, designerGradients[0].Color));
                         break;
-                    case DesignerGradientDirection.Left:
+                    case DesignerGradientDirection.East:
                         linearGradient = String.Format("background-image: -ms-linear-gradient(left {0});" +
                                                        "background-image: -moz-linear-gradient(left {0});" +
                                                        "background-image: -o-linear-gradient(left {0});" +
@@ -357,7 +357,7 @@ namespace RalroRel.Utilities
                         if (count >= 2)
                             linearGradient += String.Format("filter: progid:DXImageTransform.Microsoft.gradient( startColorstr='{0}', endColorstr='{1}',GradientType=1 )", GetSixDigitHexColor(null, designerGradients[0].Color), GetSixDigitHexColor(null, designerGradients[count - 1].Color));
                         break;
-                    case DesignerGradientDirection.UpRight:
+                    case DesignerGradientDirection.SouthEast:
                         linearGradient = String.Format("background-image: -ms-linear-gradient(top left {0});" +
                                                        "background-image: -moz-linear-gradient(top left {0});" +
                                                        "background-image: -o-linear-gradient(top left {0});" +
@@ -371,7 +371,7 @@ namespace RalroRel.Utilities
                         if (count >= 2)
                             linearGradient += String.Format("filter: progid:DXImageTransform.Microsoft.gradient( startColorstr='{0}', endColorstr='{1}',GradientType=0 )", GetSixDigitHexColor(null, designerGradients[0].Color), GetSixDigitHexColor(null, designerGradients[count - 1].Color));
                         break;
-                    case DesignerGradientDirection.Down:
+                    case DesignerGradientDirection.South:
                         linearGradient = String.Format("background-image: -ms-linear-gradient(top {0});" +
                                                        "background-image: -moz-linear-gradient(top {0});" +
                                                        "background-image: -o-linear-gradient(top {0});" +
@@ -384,7 +384,7 @@ namespace RalroRel.Utilities
                         if (count >= 2)
                             linearGradient += String.Format("filter: progid:DXImageTransform.Microsoft.gradient( startColorstr='{0}', endColorstr='{1}',GradientType=0 )", GetSixDigitHexColor(null, designerGradients[0].Color), GetSixDigitHexColor(null, designerGradients[count - 1].Color));
                         break;
-                    case DesignerGradientDirection.DownLeft:
+                    case DesignerGradientDirection.SouthWest:
                         linearGradient = String.Format("background-image: -ms-linear-gradient(top right {0});" +
                                                        "background-image: -moz-linear-gradient(top right {0});" +
                                                        "background-image: -o-linear-gradient(top right {0});" +
@@ -398,7 +398,7 @@ namespace RalroRel.Utilities
                         if (count >= 2)
                             linearGradient += String.Format("filter: progid:DXImageTransform.Microsoft.gradient( startColorstr='{0}', endColorstr='{1}',GradientType=0 )", GetSixDigitHexColor(null, designerGradients[0].Color), GetSixDigitHexColor(null, designerGradients[count - 1].Color));
                         break;
-                    case DesignerGradientDirection.Right:
+                    case DesignerGradientDirection.West:
                         linearGradient = String.Format("background-image: -ms-linear-gradient(right {0});" +
                                                        "background-image: -moz-linear-gradient(right {0});" +
                                                        "background-image: -o-linear-gradient(right {0});" +
@@ -412,7 +412,7 @@ namespace RalroRel.Utilities
                         if (count >= 2)
                             linearGradient += String.Format("filter: progid:DXImageTransform.Microsoft.gradient( startColorstr='{0}', endColorstr='{1}',GradientType=1 )", GetSixDigitHexColor(null, designerGradients[count - 1].Color), GetSixDigitHexColor(null, designerGradients[0].Color));
                         break;
-                    case DesignerGradientDirection.DownRight:
+                    case DesignerGradientDirection.NorthWest:
                         linearGradient = String.Format("background-image: -ms-linear-gradient(bottom right {0});" +
                                                        "background-image: -moz-linear-gradient(bottom right {0});" +
                                                        "background-image: -o-linear-gradient(bottom right {0});" +
@@ -474,7 +474,7 @@ namespace RalroRel.Utilities
                 string finalColor = string.Empty;
                 switch (designerColor.Type)
                 {
-                    case ThemeGradientType.Color:
+                    case ThemeGradientType.SolidColor:
                     finalColor = String.Format("{0}:{1};", colorType, GetRGBAColor(html, designerColor.ColorName, designerColor.Opacity));
                         break;
                     case ThemeGradientType.LinearGradient:

@@ -129,7 +129,8 @@ namespace RalroRel.Utilities
             EncryptionHelper encryptionHelper = new EncryptionHelper();
             // The decrypted text must contain at least one '|'. Otherwise userData[1] throws
             // IndexOutOfRangeException.
-            var userData = encryptionHelper.DefaultDecryptString(userDataBytes).Split('|');
+            // The auth key is made by ElementRegistration.GetAuthKey with DES.
+            var userData = encryptionHelper.DefaultDecryptString(userDataBytes, SymetricalCryptographyTypes.DES).Split('|');
 
             string user = userData[0].Trim();
             string pass = userData[1].Trim();

@@ -32,7 +32,7 @@ namespace RalroRel.ViewComponents
 		public async Task<IViewComponentResult> InvokeAsync(ReportChartModel model)
 		{
 			ChartDisplayModel obj = new ChartDisplayModel();
-			ReportTextOutputType type = ReportTextOutputType.GroupedRows;
+			ReportTextOutputType type = ReportTextOutputType.Text; // the grouped rows, as the platform's chart drill down reads them
 			ReportViewContext reportViewContext = null;
 			if (!String.IsNullOrEmpty(model.ReportContextId))
 			{
@@ -73,7 +73,7 @@ namespace RalroRel.ViewComponents
 				}
 			}
 			// With no stored chart, a default is built from the type name. Spaces are removed and
-			// case is ignored, so "stacked bar" parses as StackedBar. An unknown name throws.
+			// case is ignored, so "stacked bars" parses as StackedBars. An unknown name throws.
 			if (obj.ChartInformation == null)
 			{
 				ChartType chartType = (ChartType)Enum.Parse(typeof(ChartType), model.ChartType.Trim().Replace(" ", ""), true);
@@ -85,15 +85,15 @@ namespace RalroRel.ViewComponents
 				{
 					obj.ChartInformation = new CountersChartInfo();
 				}
-				else if (chartType == ChartType.Gauge)
+				else if (chartType == ChartType.Gauges)
 				{
 					obj.ChartInformation = new GaugeChartInfo();
 				}
-				else if (chartType == ChartType.Bullets)
+				else if (chartType == ChartType.Bullet)
 				{
 					obj.ChartInformation = new BulletsChartInfo();
 				}
-				else if(chartType == ChartType.StackedBar)
+				else if(chartType == ChartType.StackedBars)
 				{
 					obj.ChartInformation = new ChartInfo
 					{
@@ -101,7 +101,7 @@ namespace RalroRel.ViewComponents
 						CanUseCustomColors = true
 					};
 				}
-				else if (chartType == ChartType.SimpleBar)
+				else if (chartType == ChartType.SimpleBars)
 				{
 					obj.ChartInformation = new ChartInfo
 					{
@@ -109,7 +109,7 @@ namespace RalroRel.ViewComponents
 						CanUseCustomColors = true
 					};
 				}
-				else if (chartType == ChartType.Bubble)
+				else if (chartType == ChartType.Bubbles)
 				{
 					obj.ChartInformation = new ChartInfo
 					{
@@ -117,7 +117,7 @@ namespace RalroRel.ViewComponents
 						CanUseCustomColors = true
 					};
 				}
-				else if(chartType == ChartType.StackedColumn)
+				else if(chartType == ChartType.MixedBars)
 				{
 					obj.ChartInformation = new ChartInfo
 					{
@@ -125,7 +125,7 @@ namespace RalroRel.ViewComponents
 						CanUseCustomColors = true
 					};
 				}
-				else if(chartType == ChartType.Pie || chartType == ChartType.Ring)
+				else if(chartType == ChartType.Pies || chartType == ChartType.Ring)
 				{
 					obj.ChartInformation = new ChartInfo
 					{
@@ -191,16 +191,16 @@ namespace RalroRel.ViewComponents
 			ViewBag.noDataMessege = model.NoDataMessage;
 			switch (obj.ChartInformation.ChartType)
 			{
-				case ChartType.Area:
+				case ChartType.Areas:
 					return View("~/Areas/HtmlPage/Views/Report/_AreaChartView.cshtml", obj);
-				case ChartType.ClusteredBar:
-				case ChartType.StackedColumn:
+				case ChartType.Bars:
+				case ChartType.MixedBars:
 					return View("~/Areas/HtmlPage/Views/Report/_BarChartView.cshtml", obj);
-				case ChartType.Bubble:
+				case ChartType.Bubbles:
 					return View("~/Areas/HtmlPage/Views/Report/_BubbleChartView.cshtml", obj);
-				case ChartType.Bullets:
+				case ChartType.Bullet:
 					return View("~/Areas/HtmlPage/Views/Report/_BulletChartView.cshtml", obj);
-				case ChartType.ClusteredColumn:
+				case ChartType.Columns:
 					return View("~/Areas/HtmlPage/Views/Report/_ColumnsChartView.cshtml", obj);
 				case ChartType.Counter:
 					return View("~/Areas/HtmlPage/Views/Report/_CounterChartView.cshtml", obj);
@@ -208,16 +208,16 @@ namespace RalroRel.ViewComponents
 					return View("~/Areas/HtmlPage/Views/Report/_CountersChartView.cshtml", obj);
 				case ChartType.Dots:
 					return View("~/Areas/HtmlPage/Views/Report/_DotsChartView.cshtml", obj);
-				case ChartType.Gauge:
+				case ChartType.Gauges:
 					return View("~/Areas/HtmlPage/Views/Report/_GaugesChartView.cshtml", obj);
-				case ChartType.Line:
+				case ChartType.Lines:
 					return View("~/Areas/HtmlPage/Views/Report/_LineChartView.cshtml", obj);
-				case ChartType.Pie:
+				case ChartType.Pies:
 					return View("~/Areas/HtmlPage/Views/Report/_PieChartView.cshtml", obj);
 				case ChartType.Ring:
 					return View("~/Areas/HtmlPage/Views/Report/_RingChartView.cshtml", obj);
-				case ChartType.StackedBar:
-				case ChartType.SimpleBar:
+				case ChartType.StackedBars:
+				case ChartType.SimpleBars:
 					return View("~/Areas/HtmlPage/Views/Report/_SimpleBarChart.cshtml", obj);
 				case ChartType.WinLossBars:
 					return View("~/Areas/HtmlPage/Views/Report/_WinLossBarsChart.cshtml", obj);

@@ -8,7 +8,6 @@ using TorveNor.Design.Flow.Service.Execution;
 using Microsoft.AspNetCore.Http;
 using RalroRel.Areas.HtmlPage.Controllers;
 using ZalvoVia.Mvc.Host;
-using static TorveNor.ExtensionMethods;
 using RalroRel.Utilities;
 
 namespace RalroRel.ViewComponents

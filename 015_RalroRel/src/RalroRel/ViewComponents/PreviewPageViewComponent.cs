@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using RalroRel.Areas.HtmlPage.Controllers;
@@ -5,6 +6,11 @@ using RalroRel.Helpers;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Utilities;
 using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.Http.Extensions;
+using RalroRel.Models;
+using TorveNor.Design.ConfigurationStorage;
+using TorveNor.ServiceLayer.Actions;
+using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 
 namespace RalroRel.ViewComponents
 {
@@ -30,17 +36,22 @@ namespace RalroRel.ViewComponents
 
 		public async Task<IViewComponentResult> InvokeAsync(string pageFolderId, string elementRegistrationId, string basePageContextId = null)
 		{
-			// The search asks for a preview of a single page, filtered by the element registration
-			// id.
-			var search = this.pageService.SearchPagePreview(userContext, 1, pageFolderId, new Dictionary<string, object>() { { "elementRegistrationId", elementRegistrationId } }, basePageContextId);
-			// The generic view applies only when the search returns null. Otherwise the project
-			// file named after the page id is rendered.
-			IViewComponentResult returnValue = View("PageViewComponent", search);
-			if (search != null)
+			// The page element is shown in the folder as a window, like any shown page.
+			FolderViewData folderData = string.IsNullOrWhiteSpace(pageFolderId) ? null : this.folderService.GetFolderViewData(userContext, pageFolderId, new EntityActionType[0]);
+			if (folderData == null)
 			{
-				returnValue = View("ProjectFiles/" + search.PageId + ".cshtml", search);
+				throw new Exception(string.Format("Folder not found with folderID={0}", pageFolderId));
 			}
-            return returnValue;
+			SilverlightPageViewModel model = new SilverlightPageViewModel();
+			ObjectGraphSerializer.Deserialize<SilverlightPageViewModel>(ConfigurationStorageService.Instance.GetAnyConfigurationData(userContext, elementRegistrationId), model);
+			model = PageController.FillSilverlightPageViewModel(model, folderData, elementRegistrationId, false, null, "Window");
+			// With a base context, the page context is made a child of it before ShowPage runs, so
+			// ShowPage does not create another one.
+			if (!string.IsNullOrWhiteSpace(basePageContextId))
+			{
+				model.PageContextId = this.pageService.CreatePageContext(userContext, string.Empty, model.FolderId, basePageContextId, UriHelper.GetDisplayUrl(HttpContext.Request));
+			}
+			return await this.showPage.InvokeAsync(model);
 		}
 	}
 }

@@ -1,5 +1,6 @@
 using RalroRel.Helpers;
 using RalroRel.Models;
+using Decisions.Model;
 using RalroRel.Utilities;
 using TorveNor.Design.Report.Service;
 using TorveNor.ServiceLayer.Utilities;
@@ -32,7 +33,7 @@ namespace RalroRel.ViewComponents
             CalenderModel calenderModel = date.HasValue ? new CalenderModel(date) : new CalenderModel();
             var userCulture = cultureInfoModel.GetUserCulture();
             var firstDateOfMonth = calenderModel.FirstDateOfMonth();
-            int previousMonthDays = calenderModel.PreviousMonthDays(userCulture, firstDateOfMonth);
+            int previousMonthDays = calenderModel.PreviousMonthDays(firstDateOfMonth); // in the current user's culture
             DateTime startDate;
             //To Make sure first 7 days of month that were belongs to Sunday of Previous Month rendered again.
             if (DateTimeUtilities.CompareYearMonth(firstDateOfMonth, DateTime.MinValue) > 0)
@@ -50,7 +51,7 @@ namespace RalroRel.ViewComponents
             var monthLastDay = calenderModel.LastDateOfMonth();
             // Only items between the month's first and last day are fetched, so leading and
             // trailing days from neighbouring months get no calendar items.
-            var calendarItems = reportViewService.GetCalendarForCalendarSummary(contextHolder.GetCurrentUserContext(), reportContextId,monthFirstDay,monthLastDay);
+            var calendarItems = reportViewService.GetCalendarForCalendarSummary(contextHolder.GetCurrentUserContext(), reportContextId,monthFirstDay,monthLastDay, null);
 
             // 42 cells, indexes 7 to 48, so any month fits in six rows however its first weekday
             // falls.

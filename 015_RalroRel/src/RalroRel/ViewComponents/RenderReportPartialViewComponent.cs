@@ -54,18 +54,18 @@ namespace RalroRel.ViewComponents
             // earlier one is empty.
             if(!string.IsNullOrEmpty(reportViewerPartCompact.ContextId))
             {
-                reportViewInfo = reportViewService.UpdateReportViewInfo(userContext, reportViewerPartCompact.ContextId, configuration);
+                reportViewInfo = reportViewService.UpdateReportViewInfo(userContext, reportViewerPartCompact.ContextId, configuration, 0, ReportTextOutputType.Default);
             }
             else if (!string.IsNullOrEmpty(reportViewerPartCompact.ReportId))
             {
-                reportViewInfo = reportViewService.BuildReportViewInfo(userContext, reportViewerPartCompact.ReportId, reportViewerPartCompact.FolderId, null, null, configuration);
+                reportViewInfo = reportViewService.BuildReportViewInfo(userContext, reportViewerPartCompact.ReportId, reportViewerPartCompact.FolderId, null, null, configuration, 0, ReportTextOutputType.Default);
             }
             else if (reportViewerPartCompact.ReportViewerPart != null)
             {
                 var reportId = reportViewerPartCompact.ReportViewerPart.DefaultReportID;
                 if (!string.IsNullOrEmpty(reportId))
                 {
-                    reportViewInfo = reportViewService.BuildReportViewInfo(userContext, reportId, reportViewerPartCompact.FolderId, null, null, configuration);
+                    reportViewInfo = reportViewService.BuildReportViewInfo(userContext, reportId, reportViewerPartCompact.FolderId, null, null, configuration, 0, ReportTextOutputType.Default);
                 }
             }
 

@@ -95,7 +95,7 @@ namespace RalroRel.ViewComponents
         private void CheckMissingViews(SilverlightPageViewModel model)
         {
             var missingViews = new List<string>();
-            foreach (IFormComponent formComponent in model.Root.GetChildrenAndSelf<IFormComponent>())
+            foreach (IFormComponent formComponent in NorbeTix.UI.Forms.FormComponentExtenders.GetChildrenAndSelf<IFormComponent>(model.Root))
             {
                 if (String.IsNullOrEmpty(GetViewName(formComponent)))
                 {

@@ -76,7 +76,7 @@ namespace RenroNix.BootInitializers
                             IFlowBehavior fb = new DefaultFlowBehavior();
                             try
                             {
-                                Flow fl = (Flow)ObjectGraphSerializer.Deserialize(flow.GetData(), DataGraph.ReferenceUpdatePolicy.UpdateDataGraph);
+                                Flow fl = (Flow)ObjectGraphSerializer.Deserialize(flow.GetData(), DataGraph.ReferenceUpdatePolicy.ForceUpdate);
                                 fb = fl.GetFlowBehavior();
                             }
                             catch (Exception ex)
@@ -105,7 +105,7 @@ namespace RenroNix.BootInitializers
                             }
                             try
                             {
-                                Rule rule = (Rule)ObjectGraphSerializer.Deserialize(flow.GetData(), DataGraph.ReferenceUpdatePolicy.UpdateDataGraph);
+                                Rule rule = (Rule)ObjectGraphSerializer.Deserialize(flow.GetData(), DataGraph.ReferenceUpdatePolicy.ForceUpdate);
                                 rb = rule.GetRuleBehavior();
                             }
                             catch (Exception ex)

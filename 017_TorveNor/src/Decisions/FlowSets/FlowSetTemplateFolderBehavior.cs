@@ -179,7 +179,7 @@ namespace Decisions.FlowSets
 
             StringBuilder sb = new StringBuilder();
             // Any type other than Rule or Simple is shown as a hierarchy set.
-            if (data.FlowSetType == FlowSetTemplateType.Rule)
+            if (data.FlowSetType == FlowSetTemplateType.Parameterized)
             {
                 sb.AppendLine("<b>Parameterized Rule/Flow Set</b><br/>");
             }

@@ -193,7 +193,7 @@ namespace Decisions.FlowSets
 
                 // Outcome paths are offered only when paths are defined and the paused flow has
                 // not completed.
-                if(!ArrayUtilities.IsEmpty(folderData.DefinedOutcomePaths) && IsInterceptedState && FlowEngineSteps.IsFlowComplete(FlowTrackingId) == BooleanResult.False)
+                if(!ArrayUtilities.IsEmpty(folderData.DefinedOutcomePaths) && IsInterceptedState && FlowEngineSteps.IsFlowComplete(FlowTrackingId) == TorveNor.Design.Flow.CoreSteps.StandardSteps.RunResult.InProgress)
                 {
                     // Outcome data is computed once here and shared by every path action below.
                     Dictionary<string, object> resultData = RuleSetEngine.ProcessOutcomeData(folderData.ToRuleSetConfigData(), this.GetRuleSetResults().Results);
@@ -235,7 +235,7 @@ namespace Decisions.FlowSets
                 }
             }
 
-            if (IsInterceptedState && FlowEngineSteps.IsFlowComplete(FlowTrackingId) == BooleanResult.False)
+            if (IsInterceptedState && FlowEngineSteps.IsFlowComplete(FlowTrackingId) == TorveNor.Design.Flow.CoreSteps.StandardSteps.RunResult.InProgress)
             {
                 actions.Add(new SimpleAction("This Instance", null, (SimpleDelegate)delegate
                 {

@@ -27,7 +27,7 @@ namespace Decisions.FlowSets
             // handle a null array.
             if (resultData != null && resultData.StartData != null)
             {
-                StartData startData = resultData.GetStartData();
+                TorveNor.Design.Flow.StepStartData startData = resultData.GetStartData();
                 return startData.GetDataValues().Select(v => new DataPair(v.Key, v.Value)).ToArray();
             }
 

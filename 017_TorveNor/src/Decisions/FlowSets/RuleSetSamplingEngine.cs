@@ -51,7 +51,7 @@ namespace Decisions.FlowSets
 				throw new Exception("Sample Set provider is not found by Id: " + sampleSetProviderId);
 			}
 			DataDefinition[] dataDefinitions = ProjectConversionService.GetDataDefinitionsFromDataDescriptions(runFlow.GetDeclaredInputData());
-			ISample[] samples = sampleSetProvider.GetSampleList(dataDefinitions);
+			ISample[] samples = sampleSetProvider.GetSampleList(dataDefinitions, null, 0);
 			
             RuleSetSampleSetEvaluation results = new RuleSetSampleSetEvaluation();
             results.RuleSetId = rulesetFolderId;
@@ -74,7 +74,7 @@ namespace Decisions.FlowSets
 
                     // Rule-set flows also get the instance id as a RuleFlowSetId input, added as
                     // an extra pair after the sample's own data.
-                    if (exten.FlowSetType == FlowSetType.RuleSet)
+                    if (exten.FlowSetType == FlowSetTemplateType.Parameterized)
                     {
                         var list = data.ToList();
                         list.Add(new DataPair("RuleFlowSetId", instanceId));

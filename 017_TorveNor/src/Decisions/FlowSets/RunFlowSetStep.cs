@@ -77,7 +77,7 @@ namespace Decisions.FlowSets
                 {
                     return true;
                 }
-                return flowSetData.FlowSetType != FlowSetType.Normal;
+                return flowSetData.FlowSetType != FlowSetTemplateType.Simple;
             }
         }
 
@@ -159,7 +159,7 @@ namespace Decisions.FlowSets
                     foreach (DataDescription dataDescription in outcomeScenarioData.OutputData ?? new DataDescription[0])
                     {
                         dataDescriptionList.Add(dataDescription);
-                        if (ChallengerBehavior != ChallengerBehavior.ResultIfSelected)
+                        if (ChallengerBehavior != ChallengerBehavior.AB)
                         {
                             dataDescriptionList.Add(new DataDescription(dataDescription.Type, dataDescription.Name + "_Challenger", dataDescription.IsList, dataDescription.CanBeNull, dataDescription.CanBeNull));
                         }
@@ -297,7 +297,7 @@ namespace Decisions.FlowSets
 
                     // In the challenger-only-if-selected mode just one rule set runs, so there are
                     // no "_Challenger" outputs to merge.
-                    if (ChallengerBehavior != ChallengerBehavior.ResultIfSelected)
+                    if (ChallengerBehavior != ChallengerBehavior.AB)
                     {
                         try
                         {
@@ -424,8 +424,8 @@ namespace Decisions.FlowSets
             if (FlowStep != null)
             {
                 DataDescription[] sourceDataDescriptions =
-                    FlowStep.GetDataDescriptionsForStep(DataDescriptionType.Read, includeConstants: true,
-                        includeUsings: true, reverseScopes: true);
+                    FlowStep.GetDataDescriptionsForStep(DataDescriptionType.Read, createMappings: false,
+                        enforceReadOnly: true, includeFlowInputs: true);
                 foreach (DataDescription targetDataDescription in GetDataDescriptions() ?? new DataDescription[0])
                 {
                     DataDescription match;
@@ -542,7 +542,7 @@ namespace Decisions.FlowSets
                     inputData.Add(new DataDescription(typeof(string), "RuleSetId"));
                 if (GetData() != null)
                 {
-                    if (GetData().FlowSetType == FlowSetType.Normal && !this.AutoMapData)
+                    if (GetData().FlowSetType == FlowSetTemplateType.Simple && !this.AutoMapData)
                     {
                         inputData.Add(new DataDescription(typeof(string), "RuleFlowSetId"));
                     }
@@ -560,7 +560,7 @@ namespace Decisions.FlowSets
 
                     // Run name and description are only asked for when result detail is stored.
                     // The description also has a null default in DefaultInputs.
-                    if (GetData().ResultDetailStorage != ResultDetail.None)
+                    if (GetData().ResultDetailStorage != RunResultDetails.None)
                     {
                         inputData.Add(new DataDescription(typeof(string), RULE_SET_RUN_NAME));
                         inputData.Add(new DataDescription(typeof(string), RULE_SET_RUN_DESCRIPTION));

@@ -94,6 +94,38 @@ namespace Decisions.OAuth
 
         [ORMField]
         [WritableValue]
+        private string authorizeURL;
+
+        /// <summary>
+        /// Where the user grants access: OAuth 2 sends the user here for an authorization code,
+        /// OAuth 1.x for the verifier of a request token.
+        /// </summary>
+        [DataMember]
+        [PropertyClassification(new string[] { "Provider Information" }, "Authorize URL", 4)]
+        public string AuthorizeURL
+        {
+            get { return authorizeURL; }
+            set { authorizeURL = value; }
+        }
+
+        [ORMField]
+        [WritableValue]
+        private string requestTokenURL;
+
+        /// <summary>
+        /// OAuth 1.x only: where the request token is got before the user authorizes it. The token
+        /// request URL is then where it is exchanged for the access token.
+        /// </summary>
+        [DataMember]
+        [PropertyClassification(new string[] { "Provider Information" }, "Request Token URL (OAuth 1.x)", 4)]
+        public string RequestTokenURL
+        {
+            get { return requestTokenURL; }
+            set { requestTokenURL = value; }
+        }
+
+        [ORMField]
+        [WritableValue]
         private string tokenRefreshURL;
 
         [DataMember]

@@ -1,4 +1,6 @@
 using TorveNor.Data.ORMapper;
+using TorveNor.Design.ConfigurationStorage.Attributes;
+using TorveNor.Design.Properties;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
@@ -184,6 +186,156 @@ namespace TorveNor.Design.DataStructure
             else
                 Instance.UpdateDataStructure(new SystemUserContext(), data);
         }
+
+        #region Edit sessions
+
+        /// <summary>
+        /// Starts an edit session for a new structure of the given kind (the full name of a
+        /// DefinedDataStructure class) in the folder.
+        /// </summary>
+        public DataStructureSessionValue CreateDefinedDataStructure(AbstractUserContext user, string folderId, string dataStructureTypeName)
+        {
+            Type type = string.IsNullOrEmpty(dataStructureTypeName) ? typeof(DefinedDataStructure) : TypeUtilities.FindTypeByFullName(dataStructureTypeName, false);
+            if (type == null || !typeof(DefinedDataStructure).IsAssignableFrom(type))
+                throw new BusinessRuleException(string.Format("{0} is not a kind of data structure", dataStructureTypeName));
+            DefinedDataStructure structure = (DefinedDataStructure)Activator.CreateInstance(type);
+            structure.EntityFolderID = folderId;
+            structure.IsAddMode = true;
+            structure.UpdateDefaultNamespace();
+            return DataStructureEditSession.Start(structure, true).GetValue();
+        }
+
+        /// <summary>
+        /// Starts an edit session on a working copy of the stored structure with this full name.
+        /// </summary>
+        public DataStructureSessionValue EditDefinedDataStructureByName(AbstractUserContext user, string id, string entityType)
+        {
+            DefinedDataStructure stored = GetDataStructureByName(id) as DefinedDataStructure;
+            if (stored == null)
+                throw new BusinessRuleException(string.Format("Data structure {0} was not found", id));
+            return DataStructureEditSession.Start(WritableHelper.Clone(stored, false), false).GetValue();
+        }
+
+        public string GetDataStructureEditorId(AbstractUserContext user, string sessionId)
+        {
+            return DataStructureEditSession.Get(sessionId).GetStructureEditorId();
+        }
+
+        public string GetEditorIdForMember(AbstractUserContext user, string sessionId, string id)
+        {
+            return DataStructureEditSession.Get(sessionId).GetMemberEditorId(id);
+        }
+
+        /// <summary>
+        /// An editor for adding several members at once; the returned id names it.
+        /// </summary>
+        public string GetEditContextForQuickAdd(AbstractUserContext user, bool isEnumDataType)
+        {
+            return ContextProviderRegistration.RegisterContext(new ReflectionContextProvider(new DataMemberQuickAdd { IsEnumDataType = isEnumDataType }));
+        }
+
+        public DataMemberSessionValue SetDataMemberName(AbstractUserContext user, string sessionId, string id, string name)
+        {
+            DataStructureEditSession session = DataStructureEditSession.Get(sessionId);
+            DefinedMemberEditor member = session.GetMember(id);
+            member.RelationshipName = name;
+            return member.GetDataMemberSessionValue(session.GetMemberEditorId(id));
+        }
+
+        /// <summary>
+        /// Sets a simple type: a DefinedFieldType name, or the full name of a type.
+        /// </summary>
+        public DataMemberSessionValue SetDataMemberType(AbstractUserContext user, string sessionId, string id, string value)
+        {
+            DataStructureEditSession session = DataStructureEditSession.Get(sessionId);
+            DefinedMemberEditor member = session.GetMember(id);
+            DefinedFieldType fieldType;
+            if (Enum.TryParse(value, out fieldType))
+            {
+                member.Advanced.IsList = fieldType == DefinedFieldType.StringList;
+                member.RelatedToDataType = GetFieldTypeFullName(fieldType) ?? member.RelatedToDataType;
+            }
+            else
+            {
+                member.RelatedToDataType = value;
+            }
+            return member.GetDataMemberSessionValue(session.GetMemberEditorId(id));
+        }
+
+        private static string GetFieldTypeFullName(DefinedFieldType fieldType)
+        {
+            switch (fieldType)
+            {
+                case DefinedFieldType.Text:
+                case DefinedFieldType.LongText:
+                case DefinedFieldType.RichText:
+                case DefinedFieldType.Password:
+                case DefinedFieldType.StringList:
+                    return typeof(string).FullName;
+                case DefinedFieldType.Logical:
+                    return typeof(bool).FullName;
+                case DefinedFieldType.IntNumber:
+                    return typeof(int).FullName;
+                case DefinedFieldType.DecimalNumber:
+                    return typeof(decimal).FullName;
+                case DefinedFieldType.DateTime:
+                    return typeof(DateTime).FullName;
+                default:
+                    return null;
+            }
+        }
+
+        /// <summary>
+        /// Sets a data structure (its full name) as the member's type.
+        /// </summary>
+        public DataMemberSessionValue SetDataMemberComplexType(AbstractUserContext user, string sessionId, string id, string value)
+        {
+            DataStructureEditSession session = DataStructureEditSession.Get(sessionId);
+            DefinedMemberEditor member = session.GetMember(id);
+            member.RelatedToDataType = value;
+            return member.GetDataMemberSessionValue(session.GetMemberEditorId(id));
+        }
+
+        public DataMemberSessionValue SetDataMemberIsList(AbstractUserContext user, string sessionId, string id, bool isList)
+        {
+            DataStructureEditSession session = DataStructureEditSession.Get(sessionId);
+            DefinedMemberEditor member = session.GetMember(id);
+            member.Advanced.IsList = isList;
+            return member.GetDataMemberSessionValue(session.GetMemberEditorId(id));
+        }
+
+        public DataStructureSessionInfo CheckDataStructureValidationIssues(AbstractUserContext user, string sessionId)
+        {
+            ValidationIssue[] issues = DataStructureEditSession.Get(sessionId).GetValidationIssues();
+            return new DataStructureSessionInfo { Issues = issues, HasValidationIssues = issues.Any(v => v.Level == BreakLevel.Fatal) };
+        }
+
+        public DataStructureSessionInfo CheckDataMemberValidationIssues(AbstractUserContext user, string sessionId, string id)
+        {
+            ValidationIssue[] issues = DataStructureEditSession.Get(sessionId).GetMember(id).GetValidationIssues();
+            return new DataStructureSessionInfo { Issues = issues, HasValidationIssues = issues.Any(v => v.Level == BreakLevel.Fatal) };
+        }
+
+        /// <summary>
+        /// Stores the session's structure (new or changed) and ends the session. A structure with
+        /// fatal issues is refused and the session stays open.
+        /// </summary>
+        public void CommitDataStructureEditSession(AbstractUserContext context, string sessionId)
+        {
+            DataStructureEditSession session = DataStructureEditSession.Get(sessionId);
+            ValidationIssue fatal = session.GetValidationIssues().FirstOrDefault(v => v.Level == BreakLevel.Fatal);
+            if (fatal != null)
+                throw new BusinessRuleException(string.Format("Data structure {0} cannot be saved: {1}", session.Structure.DataTypeName, fatal.Reason));
+            session.ApplyMembers();
+            session.Structure.IsAddMode = false;
+            if (session.IsNew)
+                AddDataStructure(context, session.Structure);
+            else
+                UpdateDataStructure(context, session.Structure);
+            DataStructureEditSession.End(sessionId);
+        }
+
+        #endregion
 
         /// <summary>
         /// Stores a new value list; one that already exists under the same full name is refused.

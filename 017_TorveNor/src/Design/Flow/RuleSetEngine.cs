@@ -190,7 +190,7 @@ namespace TorveNor.Design.Flow
 			{
 				// A Rules-type set runs just one child subset, matched by SubsetId or by Name.
 				// Other types run the whole tree from the root.
-				if (d.FlowSetType == FlowSetType.Rules)
+				if (d.FlowSetType == FlowSetTemplateType.Parameterized)
 				{
 					string subsetToRun = data.Data["RuleFlowSetId"] as string;
 					if (string.IsNullOrEmpty(subsetToRun) && step.AutoMapData)

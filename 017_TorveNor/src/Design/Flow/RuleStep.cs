@@ -345,7 +345,25 @@ namespace TorveNor.Design.Flow
         public Rule Rule
         {
             get => rule;
-            set => rule = value;
+            set
+            {
+                // Moves the PropertyChanged subscription to the new rule, so a replaced rule no
+                // longer raises CanSetOverride on this step.
+                if (rule == value)
+                    return;
+                if (rule != null)
+                    rule.PropertyChanged -= OnParentRulePropertyChanged;
+                rule = value;
+                if (rule != null)
+                    rule.PropertyChanged += OnParentRulePropertyChanged;
+            }
+        }
+
+        private void OnParentRulePropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (rule != sender || e.PropertyName != "SetOutputValueForEndSteps")
+                return;
+            OnPropertyChanged(nameof(CanSetOverride));
         }
 
         [PropertyHidden]

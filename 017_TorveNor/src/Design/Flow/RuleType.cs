@@ -31,5 +31,7 @@ namespace TorveNor.Design.Flow
         /// </summary>
         [Description("Branch Rule")]
         BranchRule,
+        [Description("Decision Table Rule")]
+        DecisionTableRule,
     }
 }

@@ -123,7 +123,7 @@ namespace TorveNor.Design.Flow
 					this.StepTypeName = flowStep.WrappedStep.GetType().Name;
 				}
 			}
-			SimpleFlow flow = data.GetFlow();
+			Flow flow = data.GetFlow();
 			this.FlowName = flow == null ? null : flow.Name;
 
 			this.startedDate = data.StartDateTime;

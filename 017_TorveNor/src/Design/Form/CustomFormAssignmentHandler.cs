@@ -32,7 +32,7 @@ namespace TorveNor.Design.Form
 
         /// <summary>
         /// Offers no administration actions when the form step cannot be loaded. It offers the
-        /// resend action only when email handling is not NextFormStep.
+        /// resend action only when email handling is not None.
         /// </summary>
         public override BaseActionType[] GetAdministrationActions(AbstractUserContext userContext, Assignment assignment)
         {
@@ -48,7 +48,7 @@ namespace TorveNor.Design.Form
                 return new BaseActionType[] { };
             }
 
-            if (formStep.EmailHandling != EmailHandlingOption.NextFormStep)
+            if (formStep.EmailHandling != BaseAssignmentStep.EmailHandlingEnum.None)
             {
                 acts.Add(new ConfirmAction("Resend Emails", "Manage Assignment", "Resend Assignment Email", "Do you want to resend the emails?", delegate ()
                 {

@@ -1,4 +1,4 @@
-using Aspose.Cells;
+using GemBox.Spreadsheet;
 using System;
 
 namespace TorveNor.Design.Page
@@ -8,9 +8,9 @@ namespace TorveNor.Design.Page
         /// <summary>
         /// The workbook is only set in the constructor, so an instance never holds a null workbook.
         /// </summary>
-        public Workbook File { get; private set; }
+        public ExcelFile File { get; private set; }
 
-        public ExcelExportContainer(Workbook file)
+        public ExcelExportContainer(ExcelFile file)
         {
             if (file == null)
                 throw new ArgumentNullException("file");

@@ -1,4 +1,4 @@
-using MigraDoc.DocumentObjectModel;
+using Unit = PdfSharp.Drawing.XUnit;
 using PdfSharp.Drawing;
 
 namespace TorveNor.Design.Page

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services;
 using TorveNor.ServiceLayer.Services.ContextData;
@@ -59,6 +60,29 @@ namespace TorveNor.Design.Properties
         {
             IContextProvider provider = GetProvider(contextProviderRegistrationId);
             return ContextProviderNode.CreateNode(provider, new string[0], provider.CanCancel());
+        }
+
+        /// <summary>
+        /// An editor on the named suggestion list (a new one when there is none of that name),
+        /// optionally hooking the property to it first. Saving the editor stores the list.
+        /// </summary>
+        public ContextProviderNode EditExistingSuggestionList(AbstractUserContext userContext, string listName, string propertyName, bool addPropertyToList)
+        {
+            if (string.IsNullOrWhiteSpace(listName))
+                throw new ArgumentNullException("listName");
+            SuggestionList list = new ORM<SuggestionList>().Fetch(listName) ?? new SuggestionList { ListName = listName };
+            if (addPropertyToList)
+                list.AddPropertyName(propertyName);
+            ReflectionContextProvider provider = new ReflectionContextProvider(list);
+            provider.AfterEditComplete += (IContextProvider sender, ContextProviderEditCompleteEventArgs args) =>
+            {
+                if (args.Result == EditCompleteType.Saved)
+                    new ORM<SuggestionList>().Store(list);
+            };
+            string editorId = ContextProviderRegistration.RegisterContext(provider);
+            ContextProviderNode node = GetSnapshot(userContext, editorId);
+            node.EditingContextId = editorId;
+            return node;
         }
 
         public ContextProviderNode RegisterEditorAndGetSnapshot(AbstractUserContext userContext, string contextProviderRegistrationId)

@@ -94,7 +94,7 @@ namespace TorveNor.Design.Report
         public Design.Flow.Flow GetFlow()
         {
             // Throws instead of returning null, so the null check in GetData never fires.
-            Design.Flow.Flow flow = FlowEngine.LoadFlowByID(_flowId, false, inLayout: true, allVersions: false);
+            Design.Flow.Flow flow = FlowEngine.LoadFlowByID(_flowId, false);
             if (flow == null)
             {
                 throw new LoggedException("could not find flow by " + _flowId);

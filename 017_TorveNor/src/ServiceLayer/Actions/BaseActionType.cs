@@ -148,6 +148,14 @@ namespace TorveNor.ServiceLayer.Actions
 		[DataMember]
 		public bool Filtered { get; set; }
 
+		// Whether the action is one of the user's favorites: its header then carries a favorite
+		// name (the action's own name until an override name is given).
+		public bool Favorite
+		{
+			get { return FavoriteName != null; }
+			set { FavoriteName = value ? (FavoriteName ?? Name) : null; }
+		}
+
 		/// <summary>
 		/// Builds a fresh header and copies this action's identity onto it, so subclasses override
 		/// BuildActionHeader to return a richer header type.

@@ -31,21 +31,9 @@ namespace TorveNor.ServiceLayer.Agent
                 if (Settings.GetSettings().Offline)
                     return;
 
-                ORM<AgentInstructions> ormInstruction = new ORM<AgentInstructions>();
-                // Top-level conditions are combined, so the filter reads: older than 7 days AND
-                // (Complete OR Failed).
-                foreach (AgentInstructions agentInstruction in ormInstruction.Fetch(new WhereCondition[] {
-                                                                                new FieldWhereCondition(ORMFieldAttribute.GetFieldNameFromPropertyName("ModifiedDate"), QueryMatchType.LessThan, DateUtilities.FastNow().AddDays(-7)),
-                                                                                new OrWhereSet(
-                                                                                                new FieldWhereCondition(ORMFieldAttribute.GetFieldNameFromPropertyName("State"), QueryMatchType.Equals, "Complete"),
-                                                                                                new FieldWhereCondition(ORMFieldAttribute.GetFieldNameFromPropertyName("State"), QueryMatchType.Equals, "Failed")
-                                                                                                )
-                                                                                                        }, false, false
-                                                                                            )
-                                                                                            )
-                {
-                    agentInstruction.Delete();
-                }
+                // Instructions live in the agent service until they are cleaned up here: those that
+                // are Complete or Failed and were last changed over 7 days ago go.
+                TorveNor.ServiceLayer.Services.Agent.AgentService.Instance.DeleteFinishedInstructions(DateUtilities.FastNow().AddDays(-7));
             }
             finally
             {

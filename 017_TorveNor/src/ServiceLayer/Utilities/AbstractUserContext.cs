@@ -155,6 +155,15 @@ namespace TorveNor.ServiceLayer.Utilities
             return this.GetAccount().EmailAddress;
         }
 
+        /// <summary>
+        /// True when the context stands for the guest account: a guest context, or a session of the
+        /// guest account.
+        /// </summary>
+        public bool IsAnonymous
+        {
+            get { return this is GuestUserContext || GetAccount()?.AccountID == Constants.GUEST_ACCOUNT_ID; }
+        }
+
         [System.Runtime.Serialization.DataMember]
         public bool StudioPortal { get; set; }
 

@@ -14,5 +14,13 @@ namespace System.ServiceModel {
             get { return _includeExceptionDetailInFaults; }
             set { _includeExceptionDetailInFaults = value; }
         }
+
+        public InstanceContextMode InstanceContextMode { get; set; } = InstanceContextMode.PerSession;
+
+        public ConcurrencyMode ConcurrencyMode { get; set; } = ConcurrencyMode.Single;
+
+        public bool UseSynchronizationContext { get; set; } = true;
+
+        public bool AutomaticSessionShutdown { get; set; } = true;
     }
 }

@@ -152,6 +152,30 @@ namespace TorveNor.Utilities.Data
             return value;
         }
         /// <summary>
+        /// The text must match a DateTimeFormat member name; anything else returns null.
+        /// </summary>
+        public static string GetDateTimeFormatString(string dateTimeFormat, CultureInfo cultureInfo)
+        {
+            DateTimeFormat format;
+            if (Enum.TryParse<DateTimeFormat>(dateTimeFormat, out format))
+                return GetDateTimeFormatString(format, cultureInfo);
+            else
+                return null;
+        }
+
+        /// <summary>
+        /// The text must match a NumberFormat member name; anything else returns null.
+        /// </summary>
+        public static string GetNumberFormatString(string numberFormat)
+        {
+            NumberFormat format;
+            if (Enum.TryParse<NumberFormat>(numberFormat, out format))
+                return GetNumberFormatString(format);
+            else
+                return null;
+        }
+
+        /// <summary>
         /// Get a formatted date string
         /// </summary>
         /// <param name="dateTimeFormat"></param>

@@ -78,6 +78,10 @@ namespace TorveNor.Utilities.Data
         /// This member has no XML doc comment, unlike the others in this enum.
         /// </summary>
         [Description("Date")]
-        Date
+        Date,
+        /// <summary>The culture's default date and time pattern.</summary>
+        Default,
+        /// <summary>The culture's default date followed by its time.</summary>
+        DefaultDateWithTime
     }
 }

@@ -22,12 +22,57 @@ namespace TorveNor.Utilities.Data
         {
         }
 
+        private static System.Threading.SemaphoreSlim conversionSlots;
+        private static int? maxConcurrentConversions;
+
+        /// <summary>
+        /// How many HTML to PDF conversions may run at once (set from HtmlToPdfSettings); null or
+        /// less than 1 leaves them unbounded.
+        /// </summary>
+        public static int? MaxConcurrentConversions
+        {
+            get { return maxConcurrentConversions; }
+            set
+            {
+                maxConcurrentConversions = value;
+                conversionSlots = value.HasValue && value.Value >= 1 ? new System.Threading.SemaphoreSlim(value.Value) : null;
+            }
+        }
+
+        /// <summary>
+        /// Waits for a free conversion slot; disposing the result frees it.
+        /// </summary>
+        private static IDisposable AcquireConversionSlot()
+        {
+            System.Threading.SemaphoreSlim slots = conversionSlots;
+            if (slots == null)
+                return null;
+            slots.Wait();
+            return new ConversionSlot(slots);
+        }
+
+        private sealed class ConversionSlot : IDisposable
+        {
+            private System.Threading.SemaphoreSlim slots;
+
+            public ConversionSlot(System.Threading.SemaphoreSlim slots)
+            {
+                this.slots = slots;
+            }
+
+            public void Dispose()
+            {
+                System.Threading.Interlocked.Exchange(ref this.slots, null)?.Release();
+            }
+        }
+
         /// <summary>
         /// Renders the HTML onto one new page; Aspose flows overflowing content onto further pages.
         /// Empty or null HTML still yields a valid single blank page.
         /// </summary>
         public static byte[] ConvertHtmlToPdf(String html)
         {
+            using IDisposable slot = AcquireConversionSlot();
             byte[] pdfBytes = new byte[0];
             using (Aspose.Pdf.Document doc = GetPdfDocument())
             {
@@ -54,6 +99,7 @@ namespace TorveNor.Utilities.Data
         /// </summary>
         public static byte[] ConvertHtmlToPdfWithPageSize(String html, float leftMargin, float rightMargin, float topMargin, float bottomMargin, float footerHeight, float pageWidth, float pageHeight, bool paginator, String pageFooter, HorizontalPlacement pageNumberAlignment)
         {
+            using IDisposable slot = AcquireConversionSlot();
             byte[] pdfBytes = new byte[0];
             using (Aspose.Pdf.Document doc = GetPdfDocument())
             {

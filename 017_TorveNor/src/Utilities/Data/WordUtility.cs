@@ -305,7 +305,7 @@ namespace TorveNor.Utilities.Data
         {
             // Exposes the field names as string merge fields, so they can be offered with the
             // other mappable data.
-            return GetAsposeHtmlFieldsTuple().Select(asposeField => new DataDescription() { Type = typeof(string), Name = asposeField.Item1 }).ToArray();
+            return GetAsposeHtmlFieldsTuple().Select(asposeField => new DataDescription() { Type = new QuameVex(typeof(string)), Name = asposeField.Item1 }).ToArray();
         }
 
         //Static method to remove the headers and/or footers in a document
@@ -478,7 +478,7 @@ namespace TorveNor.Utilities.Data
                 Aspose.Words.Replacing.FindReplaceOptions findReplaceOptions = new Aspose.Words.Replacing.FindReplaceOptions();
 
                 //Creates a callback object for Aspose.Words to manage processing and return every instance of the value being searched for. The bool tells Aspose to return non duplicated values in the document (in the contents and in the matched values both)
-                AggregateResultsReplacingCallback aggregateValuesCallback = new AggregateResultsReplacingCallback(returnDisaggregatedResults: true);
+                AggregateResultsReplacingCallback aggregateValuesCallback = new AggregateResultsReplacingCallback(skipReplacing: true);
 
                 //Sets the Replace Callback object on the FindReplaceOptions object to the callback object created for this run
                 findReplaceOptions.ReplacingCallback = aggregateValuesCallback;

@@ -580,9 +580,48 @@ namespace Welnotec.Components
         }
 
         /// <summary>
+        /// Read from the portal settings on each access; if no settings are returned, it falls back
+        /// to the enum default.
+        /// </summary>
+        [ClientOption]
+        public TorveNor.ServiceLayer.Services.Portal.TimeFormats TimeFormatType
+        {
+            get { return TorveNor.ServiceLayer.Services.Portal.PortalSettingsService.GetInternalPortalSettings()?.TimeFormat ?? default(TorveNor.ServiceLayer.Services.Portal.TimeFormats); }
+        }
+
+        /// <summary>
         /// Cached format string. It is rebuilt only while null or empty, so later changes to
         /// HideSeconds or the portal time setting are not picked up.
         /// </summary>
         string _format;
+        [ClientOption]
+        public string Format // Note: this is the dateTime format used by the data picker compenent (from JS)
+        {
+            get
+            {
+                if (string.IsNullOrEmpty(_format))
+                {
+                    _format = GetDateTimeFormat();
+                }
+                return _format;
+            }
+        }
+
+        /// <summary>
+        /// With seconds hidden, the format is the date format plus the hour and minute, e.g. a date
+        /// format of "MM/dd/yyyy" gives "MM/dd/yyyy h:mm tt" in 12-hour mode and "MM/dd/yyyy H:mm"
+        /// otherwise. With seconds shown, the user's full date-time format is used unchanged.
+        /// </summary>
+        private string GetDateTimeFormat()
+        {
+            if (this.HideSeconds)
+            {
+                var timeFormat = "H:mm";
+                if (TimeFormatType == TorveNor.ServiceLayer.Services.Portal.TimeFormats.Use12HourFormat)
+                    timeFormat = "h:mm tt";
+                return CultureHelper.GetDateFormat() + " " + timeFormat;
+            }
+            return CultureHelper.GetDateTimeFormat();
+        }
     }
 }

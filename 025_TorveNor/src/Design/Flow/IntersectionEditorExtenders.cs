@@ -129,6 +129,45 @@ namespace TorveNor.Design.Flow
         }
 
         /// <summary>
+        /// Converts editor text to a value of the native type, reading numbers and dates in the
+        /// current user's culture. Empty text gives the type's default (now for a date); text that
+        /// does not parse gives null, except for bool, where anything but "true" is false. The
+        /// flag tells whether a date carries a time of day.
+        /// </summary>
+        public static (object value, bool dateContainsTime) ConvertToNativeType(string value, Type type)
+        {
+            if (type == null)
+                throw new ArgumentNullException(nameof(type));
+            if (type == typeof(string))
+                return (value ?? string.Empty, false);
+            if (type == typeof(bool))
+                return (string.Equals(value?.Trim(), "true", StringComparison.OrdinalIgnoreCase), false);
+
+            var culture = TorveNor.ServiceLayer.Utilities.UserContextHolder.GetCurrent()?.GetUserCulture() ?? System.Globalization.CultureInfo.CurrentCulture;
+            var nativeType = Nullable.GetUnderlyingType(type) ?? type;
+            if (nativeType == typeof(DateTime))
+            {
+                if (string.IsNullOrWhiteSpace(value))
+                    return (DateTime.Now, true);
+                if (!DateTime.TryParse(value.Replace("#", "T"), culture, System.Globalization.DateTimeStyles.None, out DateTime date))
+                    return (null, false);
+                return (date, date.TimeOfDay != TimeSpan.Zero);
+            }
+            if (string.IsNullOrWhiteSpace(value))
+                return (nativeType.IsValueType ? Activator.CreateInstance(nativeType) : null, false);
+            if (nativeType.IsEnum)
+                return (Enum.TryParse(nativeType, value, true, out object enumValue) ? enumValue : null, false);
+            try
+            {
+                return (Convert.ChangeType(value, nativeType, culture), false);
+            }
+            catch (Exception ex) when (ex is FormatException || ex is InvalidCastException || ex is OverflowException)
+            {
+                return (null, false);
+            }
+        }
+
+        /// <summary>
         /// Fixed-choice types are described as "ENUM:" plus comma-joined choices, e.g.
         /// "ENUM:Low,High"; others use the type name plus "[]" for arrays.
         /// </summary>

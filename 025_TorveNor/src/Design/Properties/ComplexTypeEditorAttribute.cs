@@ -10,6 +10,11 @@ namespace TorveNor.Design.Properties
     /// </summary>
     public class ComplexTypeEditorAttribute : PropertyEditorDataProviderAttribute
     {
+        /// <summary>
+        /// Keys of the editor data that name the edited type and the object selection option.
+        /// </summary>
+        protected const string TYPE_NAME_KEY = "TypeName";
+        protected const string OBJECT_SELECTION_OPTIONS_KEY = "ObjectSelectionOptions";
         Log log = new Log(typeof(ComplexTypeEditorAttribute));
         private ObjectSelectionOptions? objectSelection;
         private bool canBePicked = true;
@@ -21,6 +26,14 @@ namespace TorveNor.Design.Properties
 
         public ComplexTypeEditorAttribute()
             : base("default:gridPopup")
+        {
+
+        }
+        /// <summary>
+        /// For an editor of its own class name instead of the grid popup.
+        /// </summary>
+        protected ComplexTypeEditorAttribute(string className)
+            : base(className)
         {
 
         }
@@ -43,7 +56,7 @@ namespace TorveNor.Design.Properties
                 {
                     // Unlike the array editor this reports the type itself, not an element type,
                     // and always marks it pickable.
-                    data["TypeName"] = member.MemberType.ToNativeType()?.FullName;
+                    data[TYPE_NAME_KEY] = member.MemberType.ToNativeType()?.FullName;
                     data["CanBePicked"] = canBePicked;
                     if (!objectSelection.HasValue) SetupObjectSelection(target, member);
                 }
@@ -53,7 +66,7 @@ namespace TorveNor.Design.Properties
                 log.Error(e);
             }
 
-            data["ObjectSelectionOptions"] = objectSelection ?? ObjectSelectionOptions.Define;
+            data[OBJECT_SELECTION_OPTIONS_KEY] = objectSelection ?? ObjectSelectionOptions.Define;
             return data;
         }
 

@@ -167,6 +167,14 @@ namespace TorveNor.ServiceLayer.Actions
                 }
                 return display;
             }
+            set
+            {
+                // Writes position 2 of Flg back: '1' for Primary, '2' for Secondary and '0' for any
+                // other type, which then reads back as None. A short Flg is padded with '0'.
+                char[] flags = (Flg ?? string.Empty).PadRight(3, '0').ToCharArray();
+                flags[2] = value == ActionDisplayType.Primary ? '1' : (value == ActionDisplayType.Secondary ? '2' : '0');
+                Flg = new string(flags);
+            }
         }
 
         public bool IsDefaultGridAction

@@ -621,6 +621,22 @@ namespace TorveNor.Utilities.Data
 		}
 		
 		/// <summary>
+		/// The name shown for a type name: without assembly qualification, generic arguments or
+		/// namespace, e.g. "System.Int32" gives "Int32" and "Acme.Case.Order" gives "Order".
+		/// </summary>
+		public static string GetFriendlyTypeName(string fullTypeName)
+		{
+			if (string.IsNullOrWhiteSpace(fullTypeName))
+				return fullTypeName;
+			string name = fullTypeName;
+			int cut = name.IndexOfAny(new[] { ',', '[', '`' });
+			if (cut > 0)
+				name = name.Substring(0, cut);
+			name = name.Substring(name.LastIndexOf('.') + 1);
+			return name.Substring(name.LastIndexOf('+') + 1);
+		}
+		
+		/// <summary>
 		/// Changes one object into another. 
 		/// Can be used for casting a defined type, or for converting the type of an object, etc
 		/// </summary>

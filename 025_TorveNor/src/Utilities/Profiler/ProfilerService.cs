@@ -290,6 +290,50 @@ namespace TorveNor.Utilities.Profiler
             return total;
         }
 
+        /// <summary>
+        /// The types created while this was profiled with their counts; without children, less
+        /// what its child results recorded of each type (as GetCreatedTypeCount reckons), leaving
+        /// out types that then count nothing.
+        /// </summary>
+        public ProfileTypeData[] GetAllCreatedTypes(bool withChildren)
+        {
+            Dictionary<string, int> counts = new Dictionary<string, int>();
+            foreach (ProfileTypeData t in CreatedTypes ?? new ProfileTypeData[0])
+            {
+                int count;
+                counts.TryGetValue(t.TypeName, out count);
+                counts[t.TypeName] = count + t.Count;
+            }
+            if (!withChildren)
+            {
+                foreach (var c in Children.ToArray())
+                {
+                    if (c == null)
+                        continue;
+                    foreach (ProfileTypeData t in c.GetAllCreatedTypes(true))
+                    {
+                        if (counts.ContainsKey(t.TypeName))
+                            counts[t.TypeName] -= t.Count;
+                    }
+                }
+            }
+            return counts.Where(c => c.Value > 0).Select(c => new ProfileTypeData() { TypeName = c.Key, Count = c.Value }).ToArray();
+        }
+
+        /// <summary>
+        /// Calls and time per user session name, the users that spent most time first, at most
+        /// maxUsers of them.
+        /// </summary>
+        public ProfileUserData[] GetAllUserTiming(int maxUsers)
+        {
+            return Times.Where(t => t.UserSessionName != null)
+                .GroupBy(t => t.UserSessionName)
+                .Select(g => new ProfileUserData() { UserID = g.Key, Count = g.Count(), UserTime = (long)g.Sum(t => t.Milliseconds) })
+                .OrderByDescending(u => u.UserTime)
+                .Take(maxUsers)
+                .ToArray();
+        }
+
         public bool Insignificant { get { return this.MillisecondsWithChildren < 5; } }
 
         public double MinTime
@@ -463,6 +507,14 @@ namespace TorveNor.Utilities.Profiler
         }
 
         #endregion
+    }
+
+    /// <summary>
+    /// Number of live instances of one type, for ProfilerService.counts.
+    /// </summary>
+    public class LiveObjectCount
+    {
+        public int count;
     }
 
     public static class ProfilerService
@@ -661,6 +713,22 @@ namespace TorveNor.Utilities.Profiler
             }
         }
 
+        /// <summary>
+        /// Run by ProfileSummaryJob every minute: a running session whose end time has passed is
+        /// ended, which writes its text summary and stores its results, even when nothing has been
+        /// profiled since (StartProfile only ends it on the next profiled call).
+        /// </summary>
+        public static void SummarizeCurrentSession()
+        {
+            lock (lockObject)
+            {
+                if (currentSession != null && currentSession.EndedOn < DateUtilities.Now())
+                {
+                    EndProfileSession();
+                }
+            }
+        }
+
         public static void ClearProfileSessions()
         {
             loadedSession = null;
@@ -682,6 +750,23 @@ namespace TorveNor.Utilities.Profiler
 
         [ThreadStatic]
         internal static string userSessionName;
+
+        /// <summary>
+        /// Instances of each BaseProfiledObject type created in this process and not yet finalized.
+        /// </summary>
+        public static readonly System.Collections.Concurrent.ConcurrentDictionary<Type, LiveObjectCount> counts = new System.Collections.Concurrent.ConcurrentDictionary<Type, LiveObjectCount>();
+
+        internal static void ObjectCreated(object obj)
+        {
+            Interlocked.Increment(ref counts.GetOrAdd(obj.GetType(), t => new LiveObjectCount()).count);
+        }
+
+        internal static void ObjectDisposed(object obj)
+        {
+            LiveObjectCount liveCount;
+            if (counts.TryGetValue(obj.GetType(), out liveCount))
+                Interlocked.Decrement(ref liveCount.count);
+        }
 
         /// <summary>
         /// The user the calls on this thread run for, as first registered on it.
@@ -805,6 +890,12 @@ namespace TorveNor.Utilities.Profiler
             }
         }
 
+        /// <summary>
+        /// Also receives each finished profile entry with its details (set by a monitoring module);
+        /// null when nothing does.
+        /// </summary>
+        public static IProfilerDetailWriter DetailWriter { get; set; }
+
         public static void RecordEndProfile(ProfileObject profileObject, TimeSpan time, int depth = 0)
         {
             lock (lockObject)
@@ -830,6 +921,11 @@ namespace TorveNor.Utilities.Profiler
                     profileObject.Result.AddCreatedTypes(profileObject.GetCreatedTypes());
                 if(profileObject.HasDetails)
                     profileObject.Result.AddDetails(profileObject.ProfileDetails.ToArray());
+
+                IProfilerDetailWriter writer = DetailWriter;
+                if (writer != null)
+                    writer.WriteDetail(new ProfileWriterData(profileObject.ProfileName, profileObject.Result.Parents, profileObject.ProfileType),
+                        profileObject.HasDetails ? profileObject.ProfileDetails.ToArray() : new ProfilerDetail[0], time);
 
                 profileStack.Pop();
             }

@@ -440,11 +440,20 @@ namespace TorveNor.Utilities.Profiler
 		/// </summary>
 		public BaseProfiledObject()
         {
+            ProfilerService.ObjectCreated(this);
             if (ProfilerService.IsProfilingOn() && ProfilerService.GetLoadedSession().CaptureMemoryDetails)
             {
                 ProfilerService.profileStack.Peek().ObjectCreated(GetType().FullName);
 
             }
+        }
+
+        /// <summary>
+        /// Counted out of ProfilerService.counts when the collector finalizes the instance.
+        /// </summary>
+        ~BaseProfiledObject()
+        {
+            ProfilerService.ObjectDisposed(this);
         }
     }
 

@@ -187,7 +187,7 @@ namespace NorbeTix.UI.Controls.PropertyGrid
                 container.SetValue( LabelWidthProperty, (double)0 );
             else
             {
-                double percent = Math.Max( 10, Math.Min( 90, container.FormModeLabelWidthPercent ) );
+                double percent = Math.Max( 10, Math.Min( 90, (int)container.FormModeLabelWidthPercent ) );
                 container.SetValue( LabelWidthProperty, container.ActualWidth * percent / 100 );
             }
 
@@ -211,7 +211,7 @@ namespace NorbeTix.UI.Controls.PropertyGrid
                     ((DependencyObject)sender).SetValue( LabelWidthProperty, (e.NewSize.Width * 30f / 100) );
                 else
                 {
-                    double percent = Math.Max( 10, Math.Min( 90, container.FormModeLabelWidthPercent ) );
+                    double percent = Math.Max( 10, Math.Min( 90, (int)container.FormModeLabelWidthPercent ) );
                     container.SetValue( LabelWidthProperty, container.ActualWidth * percent / 100 );
 
                 }

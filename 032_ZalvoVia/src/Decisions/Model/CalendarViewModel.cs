@@ -309,7 +309,7 @@ namespace Decisions.Model
 
   public class CalendarItemModel
   {
-    public CalendarItemModel(CalendarItem calendarItem, System.Web.Mvc.ControllerContext controllerContext)
+    public CalendarItemModel(CalendarItem calendarItem, Microsoft.AspNetCore.Mvc.ControllerContext controllerContext)
     {
       EntityId = calendarItem.EntityId;
       EntityType = calendarItem.EntityType;
@@ -319,15 +319,15 @@ namespace Decisions.Model
       EndDate = calendarItem.EndDate;
       InstanceId = ZalvoVia.Mvc.Host.Helpers.Helpers.GenerateDomElementId();
 
-      // Style and Color are filled only when the item has colours; otherwise both stay null.
+      // Color and StyleBuilder are filled only when the item has colours; otherwise both stay null.
       if ( calendarItem.Colors != null )
       {
         // The CSS class name is built from the per-item generated InstanceId, so each item's
         // colour style is unique on the page.
         Color = String.Format( "rowStyle__{0}", InstanceId );
         var wijmoCalendarEventStyle = String.Format("wijmo-wijev-event-color-{0}", Color );
-        var rowStyleGenrator = new ReportRowStyleGenrator( controllerContext, calendarItem.Colors, wijmoCalendarEventStyle, "" );
-        Style = rowStyleGenrator.ToHtmlString().ToString();
+        // The view renders the row style from StyleBuilder, as the report rows do.
+        StyleBuilder = new RalroRel.Areas.HtmlPage.Models.Report.ReportRowStyleGenrator( controllerContext, calendarItem.Colors, wijmoCalendarEventStyle, "" );
       }
     }
 
@@ -348,5 +348,7 @@ namespace Decisions.Model
     public String Color { get; set; }
 
     public String Style { get; set; }
+
+    public RalroRel.Areas.HtmlPage.Models.Report.ReportRowStyleGenrator StyleBuilder { get; set; }
   }
 }

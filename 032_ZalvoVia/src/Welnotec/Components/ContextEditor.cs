@@ -1,6 +1,6 @@
 using NorbeTix.UI.Forms;
 using ZalvoVia.Mvc.Host.Helpers;
-using ZalvoVia.Security;
+using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Design.Properties;
 
 namespace Welnotec.Components
@@ -21,7 +21,7 @@ namespace Welnotec.Components
         {
             IsObject = false;
             // Each call registers a new editor and replaces the id; IsObject is reset to false.
-            DynamicEditingContextId = ServiceHolder.ContextProviderService.RegisterEditor(ContextHolder.GetCurrentUserContext(), contextProviderId);
+            DynamicEditingContextId = ContextProviderService.Instance.RegisterEditor(UserContextHolder.GetCurrent(), contextProviderId);
         }
 
     }

@@ -1,5 +1,5 @@
 using ZalvoVia.Mvc.Host.Models;
-using TorveNor.Design.Flow.CoreSteps;
+using ChromeSetting = Welnotec.Core.ChromeSetting;
 
 namespace RalroRel.Models.Home
 {

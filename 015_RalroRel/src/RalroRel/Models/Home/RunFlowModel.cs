@@ -1,6 +1,6 @@
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Http;
-using TorveNor.Design.Flow.CoreSteps;
+using ChromeSetting = Welnotec.Core.ChromeSetting;
 
 // ReSharper disable CheckNamespace
 

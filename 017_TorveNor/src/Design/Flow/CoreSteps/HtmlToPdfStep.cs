@@ -107,15 +107,15 @@ namespace TorveNor.Design.Flow.CoreSteps
             {
                 List<DataDescription> dataDescriptions = new List<DataDescription>();
 
-                dataDescriptions.Add(new DataDescription(new QuameVex(typeof(string)), INPUT_PDF_FILE_NAME, isList: false, canBeNull: false, defaultValue: true) { DisplayName = "PDF File Name" });
+                dataDescriptions.Add(new DataDescription(new QuameVex(typeof(string)), INPUT_PDF_FILE_NAME, isList: false, canBeNull: false) { DisplayName = "PDF File Name" });
 
                 if (GetFromFile)
                 {
-                    dataDescriptions.Add(new DataDescription(new QuameVex(typeof(byte)), INPUT_HTML_FILE, isList: true, canBeNull: false, defaultValue: true));
+                    dataDescriptions.Add(new DataDescription(new QuameVex(typeof(byte)), INPUT_HTML_FILE, isList: true, canBeNull: false));
                 }
                 else
                 {
-                    dataDescriptions.Add(new DataDescription(new QuameVex(typeof(string)), INPUT_HTML, isList: false, canBeNull: false, defaultValue: true));
+                    dataDescriptions.Add(new DataDescription(new QuameVex(typeof(string)), INPUT_HTML, isList: false, canBeNull: false));
                 }
 
                 if (SetPageDimensions)

@@ -267,7 +267,7 @@ namespace TorveNor.Design.Flow.RuleSet
 
             FlowSetFolderData folderData = null;
             // Elements are collected only when the folder is not a rule-flow set template.
-            if (!(folder.ExtensionData is FlowSetTemplateFolderData data) || data.FlowSetType != FlowSetTemplateType.RuleFlowSet)
+            if (!(folder.ExtensionData is FlowSetTemplateFolderData data) || data.FlowSetType != FlowSetTemplateType.Parameterized)
             {
                 if (folder.ExtensionData != null && folder.ExtensionData is FlowSetFolderData)
                     folderData = folder.ExtensionData as FlowSetFolderData;
@@ -285,7 +285,7 @@ namespace TorveNor.Design.Flow.RuleSet
                 // For a child folder of a rule-flow set, elements from the parent folder are also
                 // added. Each one is skipped only when this folder's parameters mark it with
                 // RunFlow false. An element with no parameter entry always runs.
-                if(folderData != null && d.FlowSetType == FlowSetTemplateType.RuleFlowSet) {
+                if(folderData != null && d.FlowSetType == FlowSetTemplateType.Parameterized) {
                     foreach (RuleSetElementToRun parentElement in Folder.GetEntitiesInFolder<ElementRegistration>(folder.EntityFolderID)
                         .Where(e => !e.Hidden && IsExecutionElement(e))
                         .Select(er =>  new RuleSetElementToRun(

@@ -204,7 +204,7 @@ namespace TorveNor.Design.Form.SimpleDataForms
                 rows.Insert(rows.Count - 1, new SilverGridRow() { RequestedSize = buttonStack.RequestedHeight, LayoutType = LayoutElementType.Fixed });
             }
 
-            root.Initialize(rows.ToArray(), cols.ToArray(), childInfos);
+            root.Initialize(rows.ToArray(), cols.ToArray(), childInfos.ToArray());
 
             surface.DesignerWidth = 500;
             double h = 0;

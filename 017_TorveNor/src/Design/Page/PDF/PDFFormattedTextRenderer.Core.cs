@@ -147,6 +147,16 @@ namespace TorveNor.Design.Page.PDF
             return (lines == null || lines.Length == 0) ? 0 : lines.Sum(l => l.Height);
         }
 
+        /// <summary>
+        /// As wide as the widest line and as tall as all lines together.
+        /// </summary>
+        public XSize Measure(double availableWidth, XGraphics canvas, PrintContext context)
+        {
+            var lines = GetTextLines(availableWidth, canvas);
+            if (lines == null || lines.Length == 0) return new XSize(0, 0);
+            return new XSize(lines.Max(l => l.Width), lines.Sum(l => l.Height));
+        }
+
         public PDFRendererResult Render(XRect area, XGraphics canvas, PrintContext context)
         {
             // Render needs a layout built at exactly this width; with any other width the
@@ -196,7 +206,6 @@ namespace TorveNor.Design.Page.PDF
             XStringFormat format2 = new XStringFormat();
             format2.Alignment = XStringAlignment.Near;
             format2.LineAlignment = XLineAlignment.Near;
-            format2.FormatFlags = XStringFormatFlags.MeasureTrailingSpaces;
             formatter.DrawString(this.Text, renderFont, renderBrush, new XRect(Area.Left, Area.Top, Area.Width, Area.Height), format2);
         }
     }
@@ -214,6 +223,18 @@ namespace TorveNor.Design.Page.PDF
             {
                 if (Areas == null || Areas.Length == 0) return 0f;
                 return Areas.Max(x => x.Area.Height);
+            }
+        }
+
+        /// <summary>
+        /// Where the last run of the line ends; an empty line has a width of 0.
+        /// </summary>
+        internal float Width
+        {
+            get
+            {
+                if (Areas == null || Areas.Length == 0) return 0f;
+                return Areas.Max(x => x.Area.Right);
             }
         }
 
@@ -238,47 +259,37 @@ namespace TorveNor.Design.Page.PDF
         }
 
         /// <summary>
-        /// Splits a paragraph into lines using GDI+ measurement. NoWrap with word trimming fits as
-        /// many whole words as the rest of the line allows.
+        /// Splits a paragraph into lines, measuring in points as PDFsharp draws. Each line takes
+        /// as many whole words as the rest of the line allows.
         /// </summary>
         internal static TextAreaLine[] GetLines(Paragraph p, XGraphics canvas, float width, float offsetTop = 0)
         {
-            System.Drawing.StringFormat formatter = (System.Drawing.StringFormat)System.Drawing.StringFormat.GenericDefault.Clone();
-            formatter.Trimming = System.Drawing.StringTrimming.Word;
-            formatter.FormatFlags |= System.Drawing.StringFormatFlags.NoWrap;
-
-            System.Drawing.StringFormat formatterChar = (System.Drawing.StringFormat)formatter.Clone();
-            formatterChar.Trimming = System.Drawing.StringTrimming.Character;
-
-            //Measure in points, as PDFSharp does
-            canvas.Graphics.PageUnit = System.Drawing.GraphicsUnit.Point;
-
             List<TextAreaLine> result = new List<TextAreaLine>();
             float offsetLeft = 0;
             List<TextArea> areas = new List<TextArea>();
             foreach (TextPart part in p.Parts ?? new TextPart[0])
             {
                 int charactersFitted;
-                int lineFilled;
-                using (System.Drawing.Font renderFont = part.Font == null ? new System.Drawing.Font("Verdana", 7, System.Drawing.FontStyle.Regular) : new System.Drawing.Font(part.Font.Name, (float)part.Font.Size, part.FontStyle))
+                XFont renderFont = part.Font == null ? new XFont("Verdana", 7, XFontStyleEx.Regular) : new XFont(part.Font.Name, part.Font.Size, part.Font.XFontStyle);
+                string text = part.Text;
+                // Text that is empty or only whitespace is skipped, so whitespace left over
+                // after a break is dropped.
+                while (!String.IsNullOrWhiteSpace(text))
                 {
-                    string text = part.Text;
-                    // Text that is empty or only whitespace is skipped, so whitespace left over
-                    // after a break is dropped.
-                    while (!String.IsNullOrWhiteSpace(text))
-                    {
-                        System.Drawing.SizeF textSize = canvas.Graphics.MeasureString(text, renderFont, new System.Drawing.SizeF(width - offsetLeft, float.MaxValue), formatter, out charactersFitted, out lineFilled);
+                    charactersFitted = FitCharacters(canvas, text, renderFont, width - offsetLeft, true);
 
-                        // If we couldn't fit anything into the line, force with character by character mode. (handles strings longer than line, or appending to the end of empty lines)
-                        if (charactersFitted == 0 && areas.Count == 0)
-                            textSize = canvas.Graphics.MeasureString(text, renderFont, new System.Drawing.SizeF(width - offsetLeft, float.MaxValue), formatterChar, out charactersFitted, out lineFilled);
+                    // If we couldn't fit anything into the line, force with character by character mode. (handles strings longer than line, or appending to the end of empty lines)
+                    if (charactersFitted == 0 && areas.Count == 0)
+                        charactersFitted = FitCharacters(canvas, text, renderFont, width - offsetLeft, false);
 
-                        AppendArea(result, areas, width, ref offsetLeft, ref offsetTop, part, textSize,
-                            charactersFitted == 0 ? String.Empty : text.Substring(0, Math.Min(text.Length, charactersFitted)), charactersFitted < text.Length);
+                    XSize measured = canvas.MeasureString(charactersFitted == 0 ? " " : text.Substring(0, charactersFitted).TrimEnd(), renderFont);
+                    System.Drawing.SizeF textSize = new System.Drawing.SizeF(charactersFitted == 0 ? 0f : (float)measured.Width, (float)measured.Height);
 
-                        //Pop off the characters we just wrote
-                        text = charactersFitted >= text.Length ? String.Empty : text.Substring(charactersFitted);
-                    }
+                    AppendArea(result, areas, width, ref offsetLeft, ref offsetTop, part, textSize,
+                        charactersFitted == 0 ? String.Empty : text.Substring(0, Math.Min(text.Length, charactersFitted)), charactersFitted < text.Length);
+
+                    //Pop off the characters we just wrote
+                    text = charactersFitted >= text.Length ? String.Empty : text.Substring(charactersFitted);
                 }
             }
 
@@ -291,6 +302,29 @@ namespace TorveNor.Design.Page.PDF
             }
 
             return result.ToArray();
+        }
+
+        /// <summary>
+        /// How many characters of the text go on a line of the given width: whole words with the
+        /// spaces after them, or, when wholeWords is false, single characters but at least one so
+        /// that the text always moves on.
+        /// </summary>
+        private static int FitCharacters(XGraphics canvas, string text, XFont font, float width, bool wholeWords)
+        {
+            int fitted = 0;
+            for (int end = 1; end <= text.Length; end++)
+            {
+                if (wholeWords && end < text.Length && !char.IsWhiteSpace(text[end]))
+                    continue;
+                if (canvas.MeasureString(text.Substring(0, end).TrimEnd(), font).Width > width)
+                    break;
+                fitted = end;
+            }
+            if (!wholeWords)
+                return Math.Max(1, fitted);
+            while (fitted > 0 && fitted < text.Length && char.IsWhiteSpace(text[fitted]))
+                fitted++;
+            return fitted;
         }
 
         private static void AppendArea(List<TextAreaLine> lines, List<TextArea> line, float width,
@@ -341,7 +375,6 @@ namespace TorveNor.Design.Page.PDF
             try
             {
                 canvas.TranslateTransform(offsetLeft, offsetTop);
-                canvas.Graphics.PageUnit = System.Drawing.GraphicsUnit.Point;
                 foreach (TextArea area in Areas ?? (new TextArea[0]))
                 {
                     area.Render(canvas);

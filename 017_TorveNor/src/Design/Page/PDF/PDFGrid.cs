@@ -360,4 +360,195 @@ namespace TorveNor.Design.Page.PDF
             return this.state = new PDFGridExportState(this.grid, availableWidth, availableHeight, canvas, context, this.grid.FixedRows);
         }
     }
+
+    /// <summary>
+    /// The layout of one grid export at one width: where each cell sits, the widths of the columns
+    /// and heights of the rows in points, and how many rows have been drawn so far.
+    /// </summary>
+    internal sealed class PDFGridExportState
+    {
+        private readonly ExportLayoutGrid grid;
+        private readonly double availableHeight;
+
+        internal PDFGridInfo Grid { get; private set; }
+
+        internal int TotalColumns { get; private set; }
+
+        internal int TotalRows { get; private set; }
+
+        /// <summary>
+        /// Header rows, repeated at the top of every continuation page.
+        /// </summary>
+        internal int FixedRows { get; private set; }
+
+        internal double[] ColumnWidths { get; private set; }
+
+        internal double[] RowHeights { get; private set; }
+
+        /// <summary>
+        /// The width the layout was made for; NaN when the width is not bounded.
+        /// </summary>
+        internal double InitialWidth { get; private set; }
+
+        internal int RenderedRows { get; set; }
+
+        internal PDFGridExportState(ExportLayoutGrid grid, double availableWidth, double availableHeight, XGraphics canvas, PrintContext context, int fixedRows)
+        {
+            this.grid = grid;
+            this.availableHeight = availableHeight;
+            this.InitialWidth = availableWidth;
+
+            ExportLayoutGridRow[] rows = grid.Rows ?? new ExportLayoutGridRow[0];
+            this.TotalRows = rows.Length;
+            this.TotalColumns = Math.Max((grid.Columns ?? new ExportLayoutGridColumn[0]).Length,
+                rows.Select(r => (r.Cells ?? new ExportLayoutGridCell[0]).Sum(c => Math.Max(1, c.ColumnSpan))).DefaultIfEmpty(0).Max());
+            this.FixedRows = Math.Max(0, Math.Min(fixedRows, this.TotalRows));
+
+            this.Grid = PlaceCells(rows, this.TotalColumns);
+            this.ColumnWidths = this.GetColumnWidths(availableWidth, canvas, context);
+            this.RowHeights = new double[this.TotalRows];
+            this.MeasureRows(0, canvas, context);
+        }
+
+        /// <summary>
+        /// Cells of a row take the next columns that no cell spanning down from an earlier row
+        /// holds; spans are cut at the edge of the grid.
+        /// </summary>
+        private static PDFGridInfo PlaceCells(ExportLayoutGridRow[] rows, int columns)
+        {
+            PDFGridInfo info = new PDFGridInfo(columns, rows.Length);
+            for (int r = 0; r < rows.Length; r++)
+            {
+                int column = 0;
+                foreach (ExportLayoutGridCell cell in rows[r].Cells ?? new ExportLayoutGridCell[0])
+                {
+                    while (column < columns && info[column, r] != null)
+                    {
+                        column++;
+                    }
+                    if (column >= columns)
+                    {
+                        break;
+                    }
+                    int columnSpan = Math.Min(Math.Max(1, cell.ColumnSpan), columns - column);
+                    int rowSpan = Math.Min(Math.Max(1, cell.RowSpan), rows.Length - r);
+                    info.SetCell(new PDFGridCellInfo { Content = cell }, column, columnSpan, r, rowSpan);
+                    column += columnSpan;
+                }
+            }
+            return info;
+        }
+
+        /// <summary>
+        /// Points, pixels and percentages of the available width are taken as they are; the other
+        /// columns get the width their widest single-column cell asks for, shrunk in proportion
+        /// when together they would not fit the width that is left.
+        /// </summary>
+        private double[] GetColumnWidths(double availableWidth, XGraphics canvas, PrintContext context)
+        {
+            ExportLayoutGridColumn[] columns = this.grid.Columns ?? new ExportLayoutGridColumn[0];
+            double[] widths = new double[this.TotalColumns];
+            bool[] sized = new bool[this.TotalColumns];
+            for (int c = 0; c < this.TotalColumns; c++)
+            {
+                ExportDimension requested = c < columns.Length ? columns[c].RequestedWidth : null;
+                if (requested != null && (requested.DimensionType == ExportDimensionType.Points || requested.DimensionType == ExportDimensionType.Pixels
+                    || (requested.DimensionType == ExportDimensionType.Percent && !double.IsNaN(availableWidth))))
+                {
+                    widths[c] = requested.GetPoints(availableWidth);
+                    sized[c] = true;
+                }
+            }
+
+            double left = double.IsNaN(availableWidth) ? double.NaN : Math.Max(0, availableWidth - widths.Sum());
+            for (int c = 0; c < this.TotalColumns; c++)
+            {
+                if (sized[c])
+                {
+                    continue;
+                }
+                for (int r = 0; r < this.TotalRows; r++)
+                {
+                    PDFGridCellInfo cell = this.Grid[c, r];
+                    if (cell != null && cell.ColumnSpan == 1 && cell.RowTop == r)
+                    {
+                        widths[c] = Math.Max(widths[c], cell.GetRequestedWidth(left, canvas, context));
+                    }
+                }
+            }
+
+            double autoWidth = Enumerable.Range(0, this.TotalColumns).Where(c => !sized[c]).Sum(c => widths[c]);
+            if (!double.IsNaN(left) && autoWidth > left && autoWidth > 0)
+            {
+                for (int c = 0; c < this.TotalColumns; c++)
+                {
+                    if (!sized[c])
+                    {
+                        widths[c] = widths[c] * left / autoWidth;
+                    }
+                }
+            }
+            return widths;
+        }
+
+        private double GetColumnsWidth(int column, int span)
+        {
+            double width = 0;
+            for (int c = column, e = Math.Min(this.TotalColumns, column + span); c < e; c++)
+            {
+                width += this.ColumnWidths[c];
+            }
+            return width;
+        }
+
+        /// <summary>
+        /// Sets the heights of the rows from the given one on: a row with a height in points,
+        /// pixels or percent of the available height keeps it, any other row is as tall as its
+        /// tallest cell, and the last row of a spanning cell grows to what the cell still needs.
+        /// </summary>
+        private void MeasureRows(int fromRow, XGraphics canvas, PrintContext context)
+        {
+            ExportLayoutGridRow[] rows = this.grid.Rows ?? new ExportLayoutGridRow[0];
+            for (int r = fromRow; r < this.TotalRows; r++)
+            {
+                ExportDimension requested = rows[r].RequestedHeight;
+                if (requested != null && (requested.DimensionType == ExportDimensionType.Points || requested.DimensionType == ExportDimensionType.Pixels
+                    || (requested.DimensionType == ExportDimensionType.Percent && !double.IsNaN(this.availableHeight))))
+                {
+                    this.RowHeights[r] = requested.GetPoints(this.availableHeight);
+                    continue;
+                }
+
+                double height = 0;
+                for (int c = 0; c < this.TotalColumns; c++)
+                {
+                    PDFGridCellInfo cell = this.Grid[c, r];
+                    if (cell == null || cell.ColumnLeft != c || cell.RowBottom != r)
+                    {
+                        continue;
+                    }
+                    double cellHeight = cell.GetRequestedHeight(this.GetColumnsWidth(c, cell.ColumnSpan), canvas, context);
+                    // Rows above that the cell spans already give it part of its height.
+                    for (int above = Math.Max(cell.RowTop, fromRow); above < r; above++)
+                    {
+                        cellHeight -= this.RowHeights[above];
+                    }
+                    height = Math.Max(height, cellHeight);
+                }
+                this.RowHeights[r] = height;
+            }
+        }
+
+        /// <summary>
+        /// Measures again the rows that are not drawn yet, the partly drawn one included, so that
+        /// they ask only for the space their cells still need.
+        /// </summary>
+        internal void RecomputeHeights(XGraphics canvas, PrintContext context)
+        {
+            if (this.RenderedRows < this.TotalRows)
+            {
+                this.MeasureRows(Math.Max(this.RenderedRows, this.FixedRows), canvas, context);
+            }
+        }
+    }
 }

@@ -12,7 +12,7 @@ namespace TorveNor.Design.Page.PDF
     {
         private bool askedForMoreSpace;
         private bool rendered;
-        private System.Drawing.Image gdiImage;
+        private XImage pdfImage;
         private ExportImage image = new ExportImage();
 
         public PDFImageRenderer(ExportImage image)
@@ -32,15 +32,15 @@ namespace TorveNor.Design.Page.PDF
 
         public PDFRendererResult Render(XRect area, XGraphics canvas, PrintContext context)
         {
-            System.Drawing.Image image = this.GetImage();
+            XImage image = this.GetImage();
             if (image == null || rendered)
             {
                 return PDFRendererResult.Empty;
             }
             
             // Additional code to resize the image if it's too large to fit in the remaining area
-            double origImageWidth = image.Width;
-            double origImageHeight = image.Height;
+            double origImageWidth = image.PixelWidth;
+            double origImageHeight = image.PixelHeight;
 
             // Apply scaling factor to width if it is too large
             if (area.Width < origImageWidth)
@@ -60,8 +60,7 @@ namespace TorveNor.Design.Page.PDF
             double left = area.Left + (area.Width - origImageWidth) / 2;
             double top = area.Top + (area.Height - origImageHeight) / 2;
 
-            XImage pdfImage = XImage.FromGdiPlusImage(image);
-            canvas.DrawImage(pdfImage, left, top, origImageWidth, origImageHeight);
+            canvas.DrawImage(image, left, top, origImageWidth, origImageHeight);
 
             // The image is drawn only once until Reset is called; later calls return an empty
             // result.
@@ -83,14 +82,14 @@ namespace TorveNor.Design.Page.PDF
         {
             // Measure scales only by width. Height is not limited here, so the measured height can
             // be larger than the height Render will draw.
-            System.Drawing.Image image = this.GetImage();
+            XImage image = this.GetImage();
             if (image == null || rendered)
             {
                 return new XSize(0, 0);
             }
 
-            double origImageWidth = image.Width;
-            double origImageHeight = image.Height;
+            double origImageWidth = image.PixelWidth;
+            double origImageHeight = image.PixelHeight;
 
             // Apply scaling factor to width if it is too large
             if (!double.IsNaN(availableWidth) && availableWidth < origImageWidth)
@@ -102,19 +101,19 @@ namespace TorveNor.Design.Page.PDF
             return new XSize(origImageWidth, origImageHeight);
         }
 
-        private System.Drawing.Image GetImage()
+        private XImage GetImage()
         {
-            if (this.gdiImage != null)
+            if (this.pdfImage != null)
             {
-                return this.gdiImage;
+                return this.pdfImage;
             }
 
             // The decoded image is cached after the first call. Missing data is turned into an
-            // empty stream, and Image.FromStream throws an ArgumentException when it cannot read
+            // empty stream, and XImage.FromStream throws when it cannot read
             // image data from it.
             MemoryStream stream = new MemoryStream(this.image.GetData() ?? new byte[0]);
-            this.gdiImage = System.Drawing.Image.FromStream(stream);
-            return this.gdiImage;
+            this.pdfImage = XImage.FromStream(stream);
+            return this.pdfImage;
         }
     }
 }

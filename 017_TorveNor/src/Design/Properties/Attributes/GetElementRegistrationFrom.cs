@@ -9,6 +9,10 @@ namespace TorveNor.Design.Properties.Attributes
     public enum GetElementRegistrationFrom
     {
         SharedDesignerOnly,
-        AnyFolder
+        AnyFolder,
+        /// <summary>Element pickers open on the user's home folder.</summary>
+        None,
+        /// <summary>Element pickers browse the root folders that hold elements of the wanted kinds.</summary>
+        FoldersWithConfiguration
     }
 }

@@ -19,8 +19,6 @@ namespace TorveNor.Design.Properties.Attributes
 
 		public bool UseOverridenType { get => true; }
 
-		public override bool ValidateType { get => false; }
-
 		/// <summary>
 		/// Converts both ways between the stored thickness and the editor facade; any other value,
 		/// or null, passes through unchanged.

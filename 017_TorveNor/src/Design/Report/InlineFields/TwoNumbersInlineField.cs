@@ -2,7 +2,6 @@ using System;
 using System.Runtime.Serialization;
 using TorveNor.Design.Properties;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.Utilities.Parsing;
 namespace TorveNor.Design.Report.InlineFields
 {
     /// <summary>

@@ -8,7 +8,7 @@ namespace RenroNix.Instances.Implementations
         public static IClientEventManagerService GetService(string instanceName)
         {
             var channelFactory = new ChannelFactory<IClientEventManagerService>(new NetNamedPipeBinding(NetNamedPipeSecurityMode.None),
-                $"net.pipe://localhost/decisions/{instanceName}/clientevents");
+                new EndpointAddress($"net.pipe://localhost/decisions/{instanceName}/clientevents"));
 
             var serviceHost = channelFactory.CreateChannel();
             return serviceHost;

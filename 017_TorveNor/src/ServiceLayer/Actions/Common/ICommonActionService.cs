@@ -469,7 +469,11 @@ namespace TorveNor.ServiceLayer.Actions.Common
         /// PropertyGrid and TabForm are further editor types beyond the two the summary names.
         /// </summary>
         PropertyGrid,
-		TabForm
+		TabForm,
+        /// <summary>
+        /// Shows the values without editing them.
+        /// </summary>
+        ReadOnly
     }
     
     /// <summary>

@@ -379,6 +379,83 @@ namespace TorveNor.ServiceLayer.Services.Accounts
             SessionService.Instance.Logout(sessionId);
         }
 
+        private const string JWT_KEY_CATEGORY = "JWT";
+        private const int JWT_KEY_SIZE = 256;
+
+        /// <summary>
+        /// Logs the user in and gives the new session as a JSON Web Token (HS256, signed with the
+        /// installation's JWT key): "sub" is the user name, "sid" the session id.
+        /// </summary>
+        public string LoginAndGetJWTToken(string userName, string password)
+        {
+            SessionUserContext session = LoginUser(new PasswordCredentialsUserContext { UserID = userName, Password = password });
+            string header = JwtEncode(Encoding.UTF8.GetBytes("{\"alg\":\"HS256\",\"typ\":\"JWT\"}"));
+            Dictionary<string, object> claims = new Dictionary<string, object>
+            {
+                { "sub", userName },
+                { "sid", session.SessionValue },
+                { "iat", DateTimeOffset.UtcNow.ToUnixTimeSeconds() }
+            };
+            string payload = JwtEncode(Encoding.UTF8.GetBytes(Newtonsoft.Json.JsonConvert.SerializeObject(claims)));
+            string signed = header + "." + payload;
+            return signed + "." + JwtEncode(JwtSign(signed));
+        }
+
+        /// <summary>
+        /// The session a token of LoginAndGetJWTToken stands for; a token that is malformed or not
+        /// signed with this installation's key is refused. The session itself is checked where the
+        /// context is used.
+        /// </summary>
+        public SessionUserContext GetContextFromJWTToken(string token)
+        {
+            string[] parts = (token ?? string.Empty).Trim().Split('.');
+            if (parts.Length != 3)
+            {
+                throw new UserNotAuthorizedException("The token is not a JSON Web Token.");
+            }
+            byte[] expected = JwtSign(parts[0] + "." + parts[1]);
+            byte[] actual;
+            try
+            {
+                actual = JwtDecode(parts[2]);
+            }
+            catch (FormatException)
+            {
+                throw new UserNotAuthorizedException("The token is not a JSON Web Token.");
+            }
+            if (!CryptographicOperations.FixedTimeEquals(expected, actual))
+            {
+                throw new UserNotAuthorizedException("The token's signature is not valid.");
+            }
+            Newtonsoft.Json.Linq.JObject claims = Newtonsoft.Json.Linq.JObject.Parse(Encoding.UTF8.GetString(JwtDecode(parts[1])));
+            string sessionId = (string)claims["sid"];
+            if (string.IsNullOrEmpty(sessionId))
+            {
+                throw new UserNotAuthorizedException("The token names no session.");
+            }
+            return new SessionUserContext { SessionValue = sessionId };
+        }
+
+        private static byte[] JwtSign(string headerAndPayload)
+        {
+            byte[] key = EncryptionKeys.Instance.GetKey(JWT_KEY_CATEGORY, SymetricalCryptographyTypes.Aes, JWT_KEY_SIZE);
+            using (HMACSHA256 hmac = new HMACSHA256(key))
+            {
+                return hmac.ComputeHash(Encoding.ASCII.GetBytes(headerAndPayload));
+            }
+        }
+
+        private static string JwtEncode(byte[] data)
+        {
+            return Convert.ToBase64String(data).TrimEnd('=').Replace('+', '-').Replace('/', '_');
+        }
+
+        private static byte[] JwtDecode(string text)
+        {
+            string base64 = text.Replace('-', '+').Replace('_', '/');
+            return Convert.FromBase64String(base64.PadRight(base64.Length + (4 - base64.Length % 4) % 4, '='));
+        }
+
         /// <summary>
         /// A key for a SecuredUserContext that acts as the account with the given email address (or
         /// id), valid only on the named instance when one is given.

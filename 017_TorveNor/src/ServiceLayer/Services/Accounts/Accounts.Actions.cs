@@ -12,6 +12,15 @@ namespace TorveNor.ServiceLayer.Services.Accounts
     public class AddRemoveAccountsAction : AbstractMakeMultiSelectionAction<Account>
     {
         static ORM<Account> orm = new ORM<Account>();
+
+        /// <summary>
+        /// The choices are every account but the system account; the selection given is checked.
+        /// </summary>
+        public AddRemoveAccountsAction(string name, string description, string category, InvokeServiceParamMethod<Account[]> serviceParamMethod, MakeMultiSelectionType selectionType, string title, string label, string processButtonText, Account[] currentSelection)
+            : base(name, description, category, serviceParamMethod, selectionType, title, label, processButtonText, ExcludeSystemAccount(currentSelection ?? new Account[0]), ExcludeSystemAccount(orm.Fetch(false)))
+        {
+        }
+
         /// <summary>
         /// Drops the system account by its fixed account id and keeps the order of the rest. Null
         /// entries are passed through unchanged.

@@ -31,6 +31,7 @@ namespace TorveNor.ServiceLayer.Services.Agent
 		private readonly ConcurrentDictionary<string, ConcurrentQueue<AgentInstructions>> agentQueues = new ConcurrentDictionary<string, ConcurrentQueue<AgentInstructions>>();
 		private readonly ConcurrentDictionary<string, string> errors = new ConcurrentDictionary<string, string>();
 		private readonly ConcurrentDictionary<string, ManualResetEventSlim> waitHandles = new ConcurrentDictionary<string, ManualResetEventSlim>();
+		private readonly ConcurrentDictionary<string, DateTime> modifiedDates = new ConcurrentDictionary<string, DateTime>();
 
 		public static AgentService Instance
 		{
@@ -81,6 +82,7 @@ namespace TorveNor.ServiceLayer.Services.Agent
 			agent.State = AgentInstructions.STATE_QUEUED;
 
 			this.instructions[agent.Id] = agent;
+			this.modifiedDates[agent.Id] = DateUtilities.FastNow();
 			this.waitHandles.GetOrAdd(agent.Id, id => new ManualResetEventSlim(false));
 			this.agentQueues.GetOrAdd(agentId, id => new ConcurrentQueue<AgentInstructions>()).Enqueue(agent);
 			LogConstants.AGENT.Debug("Instructions [{0}] queued for agent [{1}]", agent.Id, agentId);
@@ -120,6 +122,7 @@ namespace TorveNor.ServiceLayer.Services.Agent
 			while (queue.TryDequeue(out next))
 			{
 				next.State = AgentInstructions.STATE_SENT_TO_AGENT;
+				this.modifiedDates[next.Id] = DateUtilities.FastNow();
 				result.Add(next);
 			}
 			return result.OrderByDescending(i => i.Priority).ToArray();
@@ -167,7 +170,32 @@ namespace TorveNor.ServiceLayer.Services.Agent
 			agentInstructions.ResultData = r == null ? null : r.Data;
 			agentInstructions.ClientIdSentResult = agentId;
 			agentInstructions.State = AgentInstructions.STATE_COMPLETE;
+			this.modifiedDates[instructionId] = DateUtilities.FastNow();
 			this.Release(instructionId);
+		}
+
+		/// <summary>
+		/// Forgets the instructions that are Complete or Failed and were last changed before the
+		/// given time, with their errors; returns how many went.
+		/// </summary>
+		public int DeleteFinishedInstructions(DateTime modifiedBefore)
+		{
+			int deleted = 0;
+			foreach (AgentInstructions agentInstructions in this.instructions.Values.ToArray())
+			{
+				DateTime modified;
+				if ((agentInstructions.State != AgentInstructions.STATE_COMPLETE && agentInstructions.State != AgentInstructions.STATE_FAILED)
+					|| !this.modifiedDates.TryGetValue(agentInstructions.Id, out modified) || modified >= modifiedBefore)
+					continue;
+
+				AgentInstructions removed;
+				string error;
+				if (this.instructions.TryRemove(agentInstructions.Id, out removed))
+					deleted++;
+				this.modifiedDates.TryRemove(agentInstructions.Id, out modified);
+				this.errors.TryRemove(agentInstructions.Id, out error);
+			}
+			return deleted;
 		}
 
 		private void Fail(string instructionId, string error)
@@ -175,6 +203,7 @@ namespace TorveNor.ServiceLayer.Services.Agent
 			AgentInstructions agentInstructions;
 			if (this.instructions.TryGetValue(instructionId, out agentInstructions))
 				agentInstructions.State = AgentInstructions.STATE_FAILED;
+			this.modifiedDates[instructionId] = DateUtilities.FastNow();
 			this.errors[instructionId] = error;
 			LogConstants.AGENT.Error(error);
 			this.Release(instructionId);

@@ -25,6 +25,12 @@ namespace TorveNor.ServiceLayer.Services.Approvals
         public ApprovalChain()
         {
         }
+
+        /// <summary>
+        /// Persisted only through Read and Save under the key "_isSimple".
+        /// </summary>
+        bool _isSimple;
+
         ApprovalData[] levels;
         [WritableValue]
         public virtual ApprovalData[] Levels
@@ -64,6 +70,7 @@ namespace TorveNor.ServiceLayer.Services.Approvals
             // zero levels.
             this.approvalData = stream.GetValue("ApprovalData", new FlowInputDataDescription[0]);
             this.levels = stream.GetValue<ApprovalData[]>("Levels", new ApprovalData[0]);
+            this._isSimple = stream.GetValue<bool>("_isSimple", false);
         }
 
         public void Save(WriteStream stream)
@@ -72,6 +79,7 @@ namespace TorveNor.ServiceLayer.Services.Approvals
             // empty.
             stream.Add("ApprovalData", this.approvalData ?? new FlowInputDataDescription[0]);
             stream.Add("Levels", this.levels ?? new ApprovalData[0]);
+            stream.Add("_isSimple", this._isSimple);
         }
         public override string ToString()
         {

@@ -289,6 +289,24 @@ namespace TorveNor.ServiceLayer.Services.Approvals
             }
         }
 
+        /// <summary>
+        /// When the approvers of this level are notified: on rejection (the default), on
+        /// completion, after each approval, or never.
+        /// </summary>
+        [PropertyClassification(32, "Notify Approvers", "Settings")]
+        [DataMember]
+        [WritableValue]
+        public NotifyWhen NotificationPolicy
+        {
+            get { return notificationPolicy; }
+            set
+            {
+                if (notificationPolicy == value) return;
+                this.notificationPolicy = value;
+                OnPropertyChanged("NotificationPolicy");
+            }
+        }
+
         [BooleanPropertyHidden("IsSimple", false)]
         [PropertyClassification(10, "Require Comment on Approve", "Settings")]
         [DataMember]
@@ -341,6 +359,8 @@ namespace TorveNor.ServiceLayer.Services.Approvals
         HowManyApprovers howMany = HowManyApprovers.All;
 
         bool isEscalationLevel = false;
+
+        NotifyWhen notificationPolicy = NotifyWhen.OnRejection;
 
         bool requireCommentOnApprove = false;
 

@@ -102,7 +102,7 @@ namespace TorveNor.ServiceLayer.Services.Approvals
                     continue;
                 // Each policy listed here matches exactly one notification type. Any policy value
                 // not named in these checks passes for all types.
-                if (approvalData.NotificationPolicy == NotifyWhen.OnDenial && NotificationType != ApprovalNotificationType.Rejection)
+                if (approvalData.NotificationPolicy == NotifyWhen.OnRejection && NotificationType != ApprovalNotificationType.Rejection)
                     continue;
                 if (approvalData.NotificationPolicy == NotifyWhen.AfterEachApproval && NotificationType != ApprovalNotificationType.NewLevel)
                     continue;

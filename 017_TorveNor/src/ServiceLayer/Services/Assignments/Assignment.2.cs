@@ -219,6 +219,38 @@ namespace TorveNor.ServiceLayer.Services.Assignments
             set { completedDateTime = value; }
         }
 
+        /// <summary>
+        /// Names of everyone the assignment is given to (see allAssignments).
+        /// </summary>
+        [DataMember]
+        public string AllAssignments
+        {
+            get { return allAssignments; }
+            set { allAssignments = value; }
+        }
+
+        /// <summary>
+        /// Seconds from the assignment's creation to its completion, or to now while it is open.
+        /// </summary>
+        public double AssignmentTimeInSeconds
+        {
+            get { return ((completed && completedDateTime.HasValue ? completedDateTime.Value : DateUtilities.Now()) - CreatedOnDate).TotalSeconds; }
+        }
+
+        /// <summary>
+        /// Seconds from the first opening of the assignment's form to its completion, or to now while
+        /// it is open; 0 when the form was never opened.
+        /// </summary>
+        public double AssignmentInteractionTimeInSeconds
+        {
+            get
+            {
+                if (!interactionStartedDate.HasValue)
+                    return 0;
+                return ((completed && completedDateTime.HasValue ? completedDateTime.Value : DateUtilities.Now()) - interactionStartedDate.Value).TotalSeconds;
+            }
+        }
+
         [DataMember]
         public string CompletedBy
         {

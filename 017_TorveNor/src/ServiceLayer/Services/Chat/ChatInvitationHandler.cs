@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Actions.Common;
-using static TorveNor.ServiceLayer.Actions.Common.GetStringActionWithInstructionsAction;
 using TorveNor.ServiceLayer.Services.Accounts;
 
 namespace TorveNor.ServiceLayer.Services.Chat

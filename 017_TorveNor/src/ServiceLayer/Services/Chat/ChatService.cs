@@ -627,7 +627,7 @@ namespace TorveNor.ServiceLayer.Services.Chat
 
         public void DeleteChat(AbstractUserContext userContext, string chatId)
         {
-            FolderService.Instance.DeleteFolder(userContext, chatId, deleteData: false);
+            FolderService.Instance.DeleteFolder(userContext, chatId, preserveSubFolders: true);
         }
 
         private void DeleteChatData(AbstractUserContext userContext, string chatId)

@@ -160,6 +160,8 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
         internal void Wakeup()
         {
             ClientEventsHub.SendEvent(this);
+            // A WaitForEvents call holding the request open for this session returns now.
+            this._waitHandle?.Set();
         }
 
         public void Unsubscribe(string[] eventIds)

@@ -373,6 +373,56 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
             return events.ToArray();
         }
 
+        /// <summary>
+        /// How long a WaitForEvents call holds the request open when the session has no events.
+        /// </summary>
+        private static readonly TimeSpan WAIT_FOR_EVENTS_TIMEOUT = TimeSpan.FromSeconds(25);
+
+        /// <summary>
+        /// Long poll: registers the folders and events like a ping, then, when the session holds no
+        /// events, waits until one is stored (the session's wakeup) or the timeout passes, and
+        /// returns the session's events.
+        /// </summary>
+        internal static DataPair[] WaitForEventsInternal(AbstractUserContext userContext, string clientEventsSessionId, string[] folderIds, string[] clientEvents)
+        {
+            if (!ValidateContext(context: userContext))
+            {
+                return new DataPair[0];
+            }
+            if (!PingWithFoldersInternal(userContext: userContext, clientEventsSessionId: clientEventsSessionId, folderIds: folderIds, clientEventIds: clientEvents))
+            {
+                var session = GetClientEventSessionInternal(userContext: userContext, sessionId: clientEventsSessionId, createIfMissing: false, throwErrorIfMissing: false);
+                if (session != null)
+                {
+                    // Not disposed here: a wakeup on another thread may still set it after the wait.
+                    var waitHandle = new System.Threading.ManualResetEvent(false);
+                    session.WaitHandle = waitHandle;
+                    try
+                    {
+                        if (!session.HasEvents())
+                        {
+                            waitHandle.WaitOne(WAIT_FOR_EVENTS_TIMEOUT);
+                        }
+                    }
+                    finally
+                    {
+                        session.WaitHandle = null;
+                    }
+                }
+            }
+            return GetEventsForSessionInternal(userContext: userContext, clientEventsSessionId: clientEventsSessionId, clientEvents: clientEvents);
+        }
+
+        /// <summary>
+        /// Writes the client's monitoring entries to the client side log, then waits for events as
+        /// WaitForEventsInternal does.
+        /// </summary>
+        internal static DataPair[] WaitForEventsWithLoggingInternal(AbstractUserContext userContext, string clientEventsSessionId, string[] folderIds, string[] clientEvents, ClientSideMonitoringEntry[] entries)
+        {
+            Instance.SaveClientSideMonitoringEntries(userContext, entries);
+            return WaitForEventsInternal(userContext, clientEventsSessionId, folderIds, clientEvents);
+        }
+
         internal static ClientEventSession GetClientEventSessionInternal(AbstractUserContext userContext, string clientEventsSessionId, string[] clientEvents)
         {
             var session = registeredSessions[key: clientEventsSessionId];

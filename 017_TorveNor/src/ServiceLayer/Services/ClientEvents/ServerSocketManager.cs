@@ -24,7 +24,7 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
             // the configurable endpoint definitions.
             ChannelFactory<IServerSocketManagerService> factory = new ChannelFactory<IServerSocketManagerService>(
                 new NetNamedPipeBinding(NetNamedPipeSecurityMode.None),
-                    "net.pipe://localhost/decisions/socketmanager");
+                    new EndpointAddress("net.pipe://localhost/decisions/socketmanager"));
 
             // Every call makes a new factory and channel; closing them is the caller's job.
             return factory.CreateChannel();

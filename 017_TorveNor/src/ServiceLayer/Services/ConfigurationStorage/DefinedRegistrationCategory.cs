@@ -44,12 +44,12 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
         public INewRegistrationFactory[] GetRegistrationFactories(AbstractUserContext userContext, string folderId)
         {
             // Interfaces are read with a system context, not the caller's, so userContext and
-            // folderId do not limit the list. A null Category falls into "User Defined", and each
-            // factory is named like "User Defined [suffix]".
+            // folderId do not limit the list. Declared interfaces carry no category, so all fall
+            // into "User Defined", and the factory is named like "User Defined [suffix]".
             return
                 FolderService.Instance.GetTypeEntities(new SystemUserContext(), typeof(DeclaredInterface).FullName)
                     .OfType<DeclaredInterface>()
-                    .GroupBy(thing => thing.Category ?? "User Defined")
+                    .GroupBy(thing => "User Defined")
                     .Select(
                         group =>
                         new DefinedRegistrationFactory(

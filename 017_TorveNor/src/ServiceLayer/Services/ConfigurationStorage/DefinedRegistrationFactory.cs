@@ -43,13 +43,19 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
                         Id = thing.Id,
                         Name = thing.EntityName,
                         Kind = "declared",
-                        ThumbnailColor = thing.Color ?? this.defaultColor,
-                        ThumbnailIcon = thing.Image?.GetRelativeURL()
-                                        ?? this.defaultIcon
-                                        ?? "##behavior icons|no-preview.svg",
+                        // The interface's own image; without one, the default icon of this
+                        // factory (or the interface's default image when none is given).
+                        Icon = thing.HasImage() || this.defaultIcon == null
+                            ? thing.Image
+                            : new Image.ImageInfo() { ImageId = this.defaultIcon, ImageType = Image.ImageInfoType.StoredImage },
                         SuggestedName = "New " + thing.EntityName,
                     })
                     .ToArray();
+        }
+
+        public bool HasItems(string folderId)
+        {
+            return this.things != null && this.things.Any();
         }
 
         /// <summary>

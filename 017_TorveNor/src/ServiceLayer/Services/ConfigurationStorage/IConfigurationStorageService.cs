@@ -88,7 +88,8 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
         [BasicElementType]
         JavascriptDataControl,
         FormRepeater,
-        Permissions
+        Permissions,
+        CellsMerge
     }
 
     public enum CreateElementBasedOn

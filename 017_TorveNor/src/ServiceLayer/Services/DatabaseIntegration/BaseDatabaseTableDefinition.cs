@@ -59,6 +59,18 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration
         [WritableValue]
         private bool getById;
 
+        [ORMField]
+        [WritableValue]
+        private bool overrideActionContext;
+
+        [ORMField]
+        [WritableValue]
+        private string overrideActionContextType;
+
+        [ORMField]
+        [WritableValue]
+        private string overrideActionContextID;
+
         /// <summary>
         /// Names of the key columns.
         /// </summary>
@@ -133,6 +145,31 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration
         {
             get { return getById; }
             set { getById = value; }
+        }
+
+        /// <summary>
+        /// When set, report rows of this table act on the entity of type OverrideActionContextType
+        /// whose id is in the column named OverrideActionContextID.
+        /// </summary>
+        [DataMember]
+        public bool OverrideActionContext
+        {
+            get { return overrideActionContext; }
+            set { overrideActionContext = value; }
+        }
+
+        [DataMember]
+        public string OverrideActionContextType
+        {
+            get { return overrideActionContextType; }
+            set { overrideActionContextType = value; }
+        }
+
+        [DataMember]
+        public string OverrideActionContextID
+        {
+            get { return overrideActionContextID; }
+            set { overrideActionContextID = value; }
         }
 
         /// <summary>

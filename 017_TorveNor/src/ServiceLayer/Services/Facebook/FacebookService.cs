@@ -4,7 +4,7 @@ using System.Text;
 using System.Web;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.ServiceLayer.Services.ClientEvents;
-using TorveNor.ServiceLayer.Services.OAuth2;
+using TorveNor.ServiceLayer.Services.OAuth.OAuth2;
 using TorveNor.Utilities;
 using TorveNor.ServiceLayer.Services.Replay;
 using TorveNor.ServiceLayer.Services.Facebook.GraphApi;

@@ -5,7 +5,7 @@ using TorveNor.ServiceLayer;
 using TorveNor.Utilities.Logging;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.ServiceLayer.Services.Facebook.GraphApi;
-using TorveNor.ServiceLayer.Services.OAuth2;
+using TorveNor.ServiceLayer.Services.OAuth.OAuth2;
 
 namespace TorveNor.ServiceLayer.Services.Facebook
 {

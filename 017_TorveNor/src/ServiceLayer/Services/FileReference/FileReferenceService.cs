@@ -110,6 +110,33 @@ namespace TorveNor.ServiceLayer.Services.FileReference
 		public static HashSet<Type> TypesWithFileReferenceProperties = new HashSet<Type>();
 		public static List<Tuple<string, Type>> DataFieldsToTypes = new List<Tuple<string, Type>>();
 
+		/// <summary>
+		/// Associates the files that the entity's file reference member (field.Item1, a single
+		/// FileReference or a list of them) points at with the entity, moving each into the
+		/// persistent directory; references whose file is not found are skipped.
+		/// </summary>
+		public static void CheckFileReferenceProperties(IORMEntity entity, Type type, Tuple<string, Type> field, string entityId)
+		{
+			if (entity == null || type == null || field == null || string.IsNullOrEmpty(field.Item1))
+				return;
+
+			const System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.IgnoreCase;
+			System.Reflection.PropertyInfo property = type.GetProperty(field.Item1, flags);
+			object value = property != null ? property.GetValue(entity) : type.GetField(field.Item1, flags)?.GetValue(entity);
+
+			IEnumerable<FileReference> references = value is FileReference single ? new[] { single } : value as IEnumerable<FileReference>;
+			if (references == null)
+				return;
+
+			foreach (FileReference reference in references.Where(r => r != null && !string.IsNullOrEmpty(r.Id)))
+			{
+				string filePath = GetFilePathFromIdOrName(reference.Id, reference.FileDateTime, true, true);
+				if (filePath == null)
+					continue;
+				Instance.MoveFileAndAssociateToEntity(filePath, StringUtils.MergeStringArrays(new[] { PersistentDir }, GetRelativeDirForFile(reference.Id)), type, entityId, reference.Id);
+			}
+		}
+
 		private static readonly string JOB_ID = "InfoFileJob";
 
 		/// <summary>

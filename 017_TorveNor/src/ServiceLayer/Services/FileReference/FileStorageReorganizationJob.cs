@@ -368,7 +368,7 @@ namespace TorveNor.ServiceLayer.Services.FileReference
                         IORMEntity[] ormEntities = dOrm.Fetch(type);
                         foreach (IORMEntity ormEntity in ormEntities)
                         {
-                            BaseORMEntity.CheckFileReferenceProperties(ormEntity, type, tuple, ormEntity.GetPrimaryKeyValue());
+                            FileReferenceService.CheckFileReferenceProperties(ormEntity, type, tuple, ormEntity.GetPrimaryKeyValue());
                         }
                     }
                 }
@@ -627,7 +627,7 @@ namespace TorveNor.ServiceLayer.Services.FileReference
         }
 
         //Returns a list of file paths found in the data list
-        private static IEnumerable<string> GetRelevantFilePathsFromDataList(DataList dataList, bool isFileData)
+        private static IEnumerable<string> GetRelevantFilePathsFromDataList(IEnumerable<KeyValuePairDataStructure> dataList, bool isFileData)
         {
             List<string> relevantFilePaths = new List<string>();
 
@@ -645,7 +645,7 @@ namespace TorveNor.ServiceLayer.Services.FileReference
                             // The real type is resolved before reading the value. If it cannot be
                             // resolved, the error is logged at Info level and the entry is
                             // skipped.
-                            dataReferenceType = dataReference.ConvertToRealType().GetType();
+                            dataReferenceType = dataReference.GetValue()?.GetType();
                         }
                         catch (LoggedException ex)
                         {

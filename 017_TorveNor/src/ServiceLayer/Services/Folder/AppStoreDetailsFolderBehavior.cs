@@ -25,7 +25,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
             // in the tree.
             return false;
         }
-        public override ViewPageData[] GetViewPages(TorveNor.Design.ConfigurationStorage.Folder folder)
+        public override ViewPageData[] GetViewPages(Folder folder)
         {
             return new ViewPageData[]
             {
@@ -39,7 +39,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
                 }
             };
         }
-        public override bool IsVisible(TorveNor.Design.ConfigurationStorage.Folder f)
+        public override bool IsVisible(Folder f)
         {
             return true;
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.Serialization;
+using TorveNor.ServiceLayer.Services.Image;
 
 namespace TorveNor.ServiceLayer.Services.Folder
 {
@@ -32,6 +33,20 @@ namespace TorveNor.ServiceLayer.Services.Folder
             this.OrderNum = folder.FolderOrder;
             this.HasSubFolders = hasSubFolders;
             this.CanBeExpanded = canBeExpanded ?? hasSubFolders;
+            this.EntityFolderID = folder.EntityFolderID;
+            this.FullPath = folder.FullPath;
+            this.ShowInTree = folder.ShowInTree;
+            IFolderBehavior behavior = folder.GetFolderBehavior();
+            this.SubMenuBehavior = behavior.GetSubMenuBehavior();
+            this.SubMenuGroupName = behavior.SubMenuGroupName;
+            // The look and feel gives the node's color and icon; IconUrl is left for the caller,
+            // which turns the icon into a URL.
+            LookAndFeel lookAndFeel = LookAndFeelHelper.GetForFolder(folder.FolderID);
+            if (lookAndFeel != null)
+            {
+                this.Color = lookAndFeel.Color;
+                this.Icon = lookAndFeel.Icon;
+            }
         }
 
         [DataMember]
@@ -57,5 +72,32 @@ namespace TorveNor.ServiceLayer.Services.Folder
 
         [DataMember]
         public int OrderNum { get; set; }
+
+        /// <summary>
+        /// The id of the parent folder.
+        /// </summary>
+        [DataMember]
+        public string EntityFolderID { get; set; }
+
+        [DataMember]
+        public string FullPath { get; set; }
+
+        [DataMember]
+        public bool ShowInTree { get; set; }
+
+        [DataMember]
+        public SubMenuBehavior SubMenuBehavior { get; set; }
+
+        [DataMember]
+        public string SubMenuGroupName { get; set; }
+
+        [DataMember]
+        public string Color { get; set; }
+
+        [DataMember]
+        public ImageInfo Icon { get; set; }
+
+        [DataMember]
+        public string IconUrl { get; set; }
     }
 }

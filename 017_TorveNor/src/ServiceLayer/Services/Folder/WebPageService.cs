@@ -72,7 +72,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
             if (webPageID == null)
                 throw new ArgumentNullException("webPageID");
 
-            WebPageReference toBeMoved = dae.Fetch(webPageID, false, false);
+            WebPageReference toBeMoved = orm.Fetch(webPageID, false, false);
             if (toBeMoved == null)
             {
                 EntityNotFoundException ex = new EntityNotFoundException(string.Format("WebPageReference '{0}' was not found", webPageID));
@@ -93,7 +93,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
             if (webPageID == null)
                 throw new ArgumentNullException("webPageID");
 
-            WebPageReference toBeMoved = dae.Fetch(webPageID, false, false);
+            WebPageReference toBeMoved = orm.Fetch(webPageID, false, false);
             if (toBeMoved == null)
             {
                 EntityNotFoundException ex = new EntityNotFoundException(string.Format("WebPageReference '{0}' was not found", webPageID));
@@ -117,7 +117,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
             if (String.IsNullOrEmpty(name))
                 throw new ArgumentException("name cannot be null nor empty", "name");
 
-            WebPageReference webPageReference = dae.Fetch(webPageReferenceId, false, false);
+            WebPageReference webPageReference = orm.Fetch(webPageReferenceId, false, false);
             if (webPageReference == null)
             {
                 EntityNotFoundException ex = new EntityNotFoundException(string.Format("WebPageReference '{0}' was not found", webPageReferenceId));
@@ -129,7 +129,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
 
             webPageReference.EntityName = name;
             log.Debug(string.Format("updating WebPageReference '{0}'. Setting EntityName = '{1}'", webPageReferenceId, name));
-            dae.Store(webPageReference);
+            orm.Store(webPageReference);
         }
 
         #endregion

@@ -60,6 +60,35 @@ namespace TorveNor.ServiceLayer.Services.Image
 		}
 
 		/// <summary>
+		/// A stored image drawn at the given size and color: an SVG image gets the size (a value of
+		/// zero or less is left as stored) and, when a color is given, the color as its fill. Other
+		/// images are returned as stored. Null when there is no such image.
+		/// </summary>
+		public byte[] GetStoredImageByIdWithSizeAndColor(AbstractUserContext userContext, string storedImageId, int width, int height, string color)
+		{
+			byte[] image = this.GetStoredImageById(userContext, storedImageId);
+			string text = image == null ? null : Encoding.UTF8.GetString(image);
+			if (text == null || text.IndexOf("<svg", StringComparison.OrdinalIgnoreCase) < 0)
+			{
+				return image;
+			}
+			System.Xml.Linq.XDocument svg = System.Xml.Linq.XDocument.Parse(text);
+			if (width > 0)
+			{
+				svg.Root.SetAttributeValue("width", width);
+			}
+			if (height > 0)
+			{
+				svg.Root.SetAttributeValue("height", height);
+			}
+			if (!string.IsNullOrWhiteSpace(color))
+			{
+				svg.Root.SetAttributeValue("fill", color);
+			}
+			return Encoding.UTF8.GetBytes(svg.ToString(System.Xml.Linq.SaveOptions.DisableFormatting));
+		}
+
+		/// <summary>
 		/// The SVG text of a stored image.
 		/// </summary>
 		public string GetStoredSvgImageById(AbstractUserContext userContext, string storedImageId)

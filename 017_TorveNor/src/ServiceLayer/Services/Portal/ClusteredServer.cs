@@ -7,7 +7,6 @@ using System.ComponentModel;
 using System.Text.RegularExpressions;
 using TorveNor.Utilities;
 using TorveNor.Utilities.validation.Rules;
-using RuleBasedValidationSystem;
 
 using TorveNor.Data.ORMapper;
 using TorveNor;

@@ -199,6 +199,20 @@ namespace TorveNor.ServiceLayer.Services.Portal
         }
 
         [ORMField]
+        private bool useMobilePortalonTablet;
+
+        /// <summary>
+        /// Tablets get the mobile portal instead of the desktop one.
+        /// </summary>
+        [DataMember]
+        [PropertyClassification(new string[] { "Appearance" }, "Use Mobile Portal On Tablet", 30)]
+        public bool UseMobilePortalonTablet
+        {
+            get { return useMobilePortalonTablet; }
+            set { useMobilePortalonTablet = value; }
+        }
+
+        [ORMField]
         private string submitFeedbackAddress;
 
         [DataMember]
@@ -420,6 +434,578 @@ namespace TorveNor.ServiceLayer.Services.Portal
         {
             get { return reportAutoPagingThreshold; }
             set { reportAutoPagingThreshold = value; }
+        }
+
+        [ORMField]
+        private bool silverPartBaseShowActionsOnHeader;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Pages" }, "Show Actions On Base Part Header", 15)]
+        public bool SilverPartBaseShowActionsOnHeader
+        {
+            get { return silverPartBaseShowActionsOnHeader; }
+            set { silverPartBaseShowActionsOnHeader = value; }
+        }
+
+        [ORMField]
+        private bool silverPartContainerShowActionsOnHeader;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Pages" }, "Show Actions On Container Part Header", 16)]
+        public bool SilverPartContainerShowActionsOnHeader
+        {
+            get { return silverPartContainerShowActionsOnHeader; }
+            set { silverPartContainerShowActionsOnHeader = value; }
+        }
+
+        [ORMField]
+        private bool silverPartChildShowActionsOnHeader;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Pages" }, "Show Actions On Child Part Header", 17)]
+        public bool SilverPartChildShowActionsOnHeader
+        {
+            get { return silverPartChildShowActionsOnHeader; }
+            set { silverPartChildShowActionsOnHeader = value; }
+        }
+
+        [ORMField]
+        private bool silverPartChromelessShowActionsOnHeader;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Pages" }, "Show Actions On Chromeless Part Header", 18)]
+        public bool SilverPartChromelessShowActionsOnHeader
+        {
+            get { return silverPartChromelessShowActionsOnHeader; }
+            set { silverPartChromelessShowActionsOnHeader = value; }
+        }
+
+        [ORMField]
+        private bool silverPartBaseHasDarkTheme;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Pages" }, "Base Part Has Dark Theme", 19)]
+        public bool SilverPartBaseHasDarkTheme
+        {
+            get { return silverPartBaseHasDarkTheme; }
+            set { silverPartBaseHasDarkTheme = value; }
+        }
+
+        [ORMField]
+        private bool silverPartContainerHasDarkTheme;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Pages" }, "Container Part Has Dark Theme", 20)]
+        public bool SilverPartContainerHasDarkTheme
+        {
+            get { return silverPartContainerHasDarkTheme; }
+            set { silverPartContainerHasDarkTheme = value; }
+        }
+
+        [ORMField]
+        private bool silverPartChildHasDarkTheme;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Pages" }, "Child Part Has Dark Theme", 21)]
+        public bool SilverPartChildHasDarkTheme
+        {
+            get { return silverPartChildHasDarkTheme; }
+            set { silverPartChildHasDarkTheme = value; }
+        }
+
+        [ORMField]
+        private bool silverPartChromelessHasDarkTheme;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Pages" }, "Chromeless Part Has Dark Theme", 22)]
+        public bool SilverPartChromelessHasDarkTheme
+        {
+            get { return silverPartChromelessHasDarkTheme; }
+            set { silverPartChromelessHasDarkTheme = value; }
+        }
+
+        [ORMField]
+        private bool silverPartBaseHideActionMenu;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Pages" }, "Base Part Hide Action Menu", 23)]
+        public bool SilverPartBaseHideActionMenu
+        {
+            get { return silverPartBaseHideActionMenu; }
+            set { silverPartBaseHideActionMenu = value; }
+        }
+
+        [ORMField]
+        private bool silverPartContainerHideActionMenu;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Pages" }, "Container Part Hide Action Menu", 24)]
+        public bool SilverPartContainerHideActionMenu
+        {
+            get { return silverPartContainerHideActionMenu; }
+            set { silverPartContainerHideActionMenu = value; }
+        }
+
+        [ORMField]
+        private bool silverPartChildHideActionMenu;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Pages" }, "Child Part Hide Action Menu", 25)]
+        public bool SilverPartChildHideActionMenu
+        {
+            get { return silverPartChildHideActionMenu; }
+            set { silverPartChildHideActionMenu = value; }
+        }
+
+        [ORMField]
+        private bool silverPartChromelessHideActionMenu;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Pages" }, "Chromeless Part Hide Action Menu", 26)]
+        public bool SilverPartChromelessHideActionMenu
+        {
+            get { return silverPartChromelessHideActionMenu; }
+            set { silverPartChromelessHideActionMenu = value; }
+        }
+
+        [ORMField]
+        private bool silverPartBaseHideHeader;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Pages" }, "Base Part Hide Header", 27)]
+        public bool SilverPartBaseHideHeader
+        {
+            get { return silverPartBaseHideHeader; }
+            set { silverPartBaseHideHeader = value; }
+        }
+
+        [ORMField]
+        private bool silverPartContainerHideHeader;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Pages" }, "Container Part Hide Header", 28)]
+        public bool SilverPartContainerHideHeader
+        {
+            get { return silverPartContainerHideHeader; }
+            set { silverPartContainerHideHeader = value; }
+        }
+
+        [ORMField]
+        private bool silverPartChildHideHeader;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Pages" }, "Child Part Hide Header", 29)]
+        public bool SilverPartChildHideHeader
+        {
+            get { return silverPartChildHideHeader; }
+            set { silverPartChildHideHeader = value; }
+        }
+
+        [ORMField]
+        private bool silverPartChromelessHideHeader;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Pages" }, "Chromeless Part Hide Header", 30)]
+        public bool SilverPartChromelessHideHeader
+        {
+            get { return silverPartChromelessHideHeader; }
+            set { silverPartChromelessHideHeader = value; }
+        }
+
+        [ORMField]
+        private bool silverPartBaseShowActionsAsIcons;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Pages" }, "Base Part Show Actions As Icons", 31)]
+        public bool SilverPartBaseShowActionsAsIcons
+        {
+            get { return silverPartBaseShowActionsAsIcons; }
+            set { silverPartBaseShowActionsAsIcons = value; }
+        }
+
+        [ORMField]
+        private bool silverPartContainerShowActionsAsIcons;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Pages" }, "Container Part Show Actions As Icons", 32)]
+        public bool SilverPartContainerShowActionsAsIcons
+        {
+            get { return silverPartContainerShowActionsAsIcons; }
+            set { silverPartContainerShowActionsAsIcons = value; }
+        }
+
+        [ORMField]
+        private bool silverPartChildShowActionsAsIcons;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Pages" }, "Child Part Show Actions As Icons", 33)]
+        public bool SilverPartChildShowActionsAsIcons
+        {
+            get { return silverPartChildShowActionsAsIcons; }
+            set { silverPartChildShowActionsAsIcons = value; }
+        }
+
+        [ORMField]
+        private bool silverPartChromelessShowActionsAsIcons;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Pages" }, "Chromeless Part Show Actions As Icons", 34)]
+        public bool SilverPartChromelessShowActionsAsIcons
+        {
+            get { return silverPartChromelessShowActionsAsIcons; }
+            set { silverPartChromelessShowActionsAsIcons = value; }
+        }
+
+        [ORMField]
+        private bool silverPartBaseSmallTitle;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Pages" }, "Base Part Small Title", 35)]
+        public bool SilverPartBaseSmallTitle
+        {
+            get { return silverPartBaseSmallTitle; }
+            set { silverPartBaseSmallTitle = value; }
+        }
+
+        [ORMField]
+        private bool silverPartContainerSmallTitle;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Pages" }, "Container Part Small Title", 36)]
+        public bool SilverPartContainerSmallTitle
+        {
+            get { return silverPartContainerSmallTitle; }
+            set { silverPartContainerSmallTitle = value; }
+        }
+
+        [ORMField]
+        private bool silverPartChildSmallTitle;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Pages" }, "Child Part Small Title", 37)]
+        public bool SilverPartChildSmallTitle
+        {
+            get { return silverPartChildSmallTitle; }
+            set { silverPartChildSmallTitle = value; }
+        }
+
+        [ORMField]
+        private bool silverPartChromelessSmallTitle;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Pages" }, "Chromeless Part Small Title", 38)]
+        public bool SilverPartChromelessSmallTitle
+        {
+            get { return silverPartChromelessSmallTitle; }
+            set { silverPartChromelessSmallTitle = value; }
+        }
+
+        [ORMField]
+        private bool silverPartBaseIsClosable;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Pages" }, "Base Part Is Closable", 39)]
+        public bool SilverPartBaseIsClosable
+        {
+            get { return silverPartBaseIsClosable; }
+            set { silverPartBaseIsClosable = value; }
+        }
+
+        [ORMField]
+        private bool silverPartContainerIsClosable;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Pages" }, "Container Part Is Closable", 40)]
+        public bool SilverPartContainerIsClosable
+        {
+            get { return silverPartContainerIsClosable; }
+            set { silverPartContainerIsClosable = value; }
+        }
+
+        [ORMField]
+        private bool silverPartChildIsClosable;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Pages" }, "Child Part Is Closable", 41)]
+        public bool SilverPartChildIsClosable
+        {
+            get { return silverPartChildIsClosable; }
+            set { silverPartChildIsClosable = value; }
+        }
+
+        [ORMField]
+        private bool silverPartChromelessIsClosable;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Pages" }, "Chromeless Part Is Closable", 42)]
+        public bool SilverPartChromelessIsClosable
+        {
+            get { return silverPartChromelessIsClosable; }
+            set { silverPartChromelessIsClosable = value; }
+        }
+
+        [ORMField]
+        private bool silverPartBaseIsCollapsable;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Pages" }, "Base Part Is Collapsable", 43)]
+        public bool SilverPartBaseIsCollapsable
+        {
+            get { return silverPartBaseIsCollapsable; }
+            set { silverPartBaseIsCollapsable = value; }
+        }
+
+        [ORMField]
+        private bool silverPartContainerIsCollapsable;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Pages" }, "Container Part Is Collapsable", 44)]
+        public bool SilverPartContainerIsCollapsable
+        {
+            get { return silverPartContainerIsCollapsable; }
+            set { silverPartContainerIsCollapsable = value; }
+        }
+
+        [ORMField]
+        private bool silverPartChildIsCollapsable;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Pages" }, "Child Part Is Collapsable", 45)]
+        public bool SilverPartChildIsCollapsable
+        {
+            get { return silverPartChildIsCollapsable; }
+            set { silverPartChildIsCollapsable = value; }
+        }
+
+        [ORMField]
+        private bool silverPartChromelessIsCollapsable;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Pages" }, "Chromeless Part Is Collapsable", 46)]
+        public bool SilverPartChromelessIsCollapsable
+        {
+            get { return silverPartChromelessIsCollapsable; }
+            set { silverPartChromelessIsCollapsable = value; }
+        }
+
+        [ORMField]
+        private bool silverPartBaseIsTransparent;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Pages" }, "Base Part Is Transparent", 47)]
+        public bool SilverPartBaseIsTransparent
+        {
+            get { return silverPartBaseIsTransparent; }
+            set { silverPartBaseIsTransparent = value; }
+        }
+
+        [ORMField]
+        private bool silverPartContainerIsTransparent;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Pages" }, "Container Part Is Transparent", 48)]
+        public bool SilverPartContainerIsTransparent
+        {
+            get { return silverPartContainerIsTransparent; }
+            set { silverPartContainerIsTransparent = value; }
+        }
+
+        [ORMField]
+        private bool silverPartChildIsTransparent;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Pages" }, "Child Part Is Transparent", 49)]
+        public bool SilverPartChildIsTransparent
+        {
+            get { return silverPartChildIsTransparent; }
+            set { silverPartChildIsTransparent = value; }
+        }
+
+        [ORMField]
+        private bool silverPartChromelessIsTransparent;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Pages" }, "Chromeless Part Is Transparent", 50)]
+        public bool SilverPartChromelessIsTransparent
+        {
+            get { return silverPartChromelessIsTransparent; }
+            set { silverPartChromelessIsTransparent = value; }
+        }
+
+        [ORMField]
+        private int silverPartBaseVerticalMarginAtBorder;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Pages" }, "Base Part Vertical Margin At Border", 51)]
+        public int SilverPartBaseVerticalMarginAtBorder
+        {
+            get { return silverPartBaseVerticalMarginAtBorder; }
+            set { silverPartBaseVerticalMarginAtBorder = value; }
+        }
+
+        [ORMField]
+        private int silverPartContainerVerticalMarginAtBorder;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Pages" }, "Container Part Vertical Margin At Border", 52)]
+        public int SilverPartContainerVerticalMarginAtBorder
+        {
+            get { return silverPartContainerVerticalMarginAtBorder; }
+            set { silverPartContainerVerticalMarginAtBorder = value; }
+        }
+
+        [ORMField]
+        private int silverPartChildVerticalMarginAtBorder;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Pages" }, "Child Part Vertical Margin At Border", 53)]
+        public int SilverPartChildVerticalMarginAtBorder
+        {
+            get { return silverPartChildVerticalMarginAtBorder; }
+            set { silverPartChildVerticalMarginAtBorder = value; }
+        }
+
+        [ORMField]
+        private int silverPartChromelessVerticalMarginAtBorder;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Pages" }, "Chromeless Part Vertical Margin At Border", 54)]
+        public int SilverPartChromelessVerticalMarginAtBorder
+        {
+            get { return silverPartChromelessVerticalMarginAtBorder; }
+            set { silverPartChromelessVerticalMarginAtBorder = value; }
+        }
+
+        [ORMField]
+        private int silverPartBaseHorizontalMarginAtBorder;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Pages" }, "Base Part Horizontal Margin At Border", 55)]
+        public int SilverPartBaseHorizontalMarginAtBorder
+        {
+            get { return silverPartBaseHorizontalMarginAtBorder; }
+            set { silverPartBaseHorizontalMarginAtBorder = value; }
+        }
+
+        [ORMField]
+        private int silverPartContainerHorizontalMarginAtBorder;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Pages" }, "Container Part Horizontal Margin At Border", 56)]
+        public int SilverPartContainerHorizontalMarginAtBorder
+        {
+            get { return silverPartContainerHorizontalMarginAtBorder; }
+            set { silverPartContainerHorizontalMarginAtBorder = value; }
+        }
+
+        [ORMField]
+        private int silverPartChildHorizontalMarginAtBorder;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Pages" }, "Child Part Horizontal Margin At Border", 57)]
+        public int SilverPartChildHorizontalMarginAtBorder
+        {
+            get { return silverPartChildHorizontalMarginAtBorder; }
+            set { silverPartChildHorizontalMarginAtBorder = value; }
+        }
+
+        [ORMField]
+        private int silverPartChromelessHorizontalMarginAtBorder;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Pages" }, "Chromeless Part Horizontal Margin At Border", 58)]
+        public int SilverPartChromelessHorizontalMarginAtBorder
+        {
+            get { return silverPartChromelessHorizontalMarginAtBorder; }
+            set { silverPartChromelessHorizontalMarginAtBorder = value; }
+        }
+
+        [ORMField]
+        private int silverPartBaseVerticalMarginInside;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Pages" }, "Base Part Vertical Margin Inside", 59)]
+        public int SilverPartBaseVerticalMarginInside
+        {
+            get { return silverPartBaseVerticalMarginInside; }
+            set { silverPartBaseVerticalMarginInside = value; }
+        }
+
+        [ORMField]
+        private int silverPartContainerVerticalMarginInside;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Pages" }, "Container Part Vertical Margin Inside", 60)]
+        public int SilverPartContainerVerticalMarginInside
+        {
+            get { return silverPartContainerVerticalMarginInside; }
+            set { silverPartContainerVerticalMarginInside = value; }
+        }
+
+        [ORMField]
+        private int silverPartChildVerticalMarginInside;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Pages" }, "Child Part Vertical Margin Inside", 61)]
+        public int SilverPartChildVerticalMarginInside
+        {
+            get { return silverPartChildVerticalMarginInside; }
+            set { silverPartChildVerticalMarginInside = value; }
+        }
+
+        [ORMField]
+        private int silverPartChromelessVerticalMarginInside;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Pages" }, "Chromeless Part Vertical Margin Inside", 62)]
+        public int SilverPartChromelessVerticalMarginInside
+        {
+            get { return silverPartChromelessVerticalMarginInside; }
+            set { silverPartChromelessVerticalMarginInside = value; }
+        }
+
+        [ORMField]
+        private int silverPartBaseHorizontalMarginInside;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Pages" }, "Base Part Horizontal Margin Inside", 63)]
+        public int SilverPartBaseHorizontalMarginInside
+        {
+            get { return silverPartBaseHorizontalMarginInside; }
+            set { silverPartBaseHorizontalMarginInside = value; }
+        }
+
+        [ORMField]
+        private int silverPartContainerHorizontalMarginInside;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Pages" }, "Container Part Horizontal Margin Inside", 64)]
+        public int SilverPartContainerHorizontalMarginInside
+        {
+            get { return silverPartContainerHorizontalMarginInside; }
+            set { silverPartContainerHorizontalMarginInside = value; }
+        }
+
+        [ORMField]
+        private int silverPartChildHorizontalMarginInside;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Pages" }, "Child Part Horizontal Margin Inside", 65)]
+        public int SilverPartChildHorizontalMarginInside
+        {
+            get { return silverPartChildHorizontalMarginInside; }
+            set { silverPartChildHorizontalMarginInside = value; }
+        }
+
+        [ORMField]
+        private int silverPartChromelessHorizontalMarginInside;
+
+        [DataMember]
+        [PropertyClassification(new string[] { "Pages" }, "Chromeless Part Horizontal Margin Inside", 66)]
+        public int SilverPartChromelessHorizontalMarginInside
+        {
+            get { return silverPartChromelessHorizontalMarginInside; }
+            set { silverPartChromelessHorizontalMarginInside = value; }
         }
 
         [ORMField]

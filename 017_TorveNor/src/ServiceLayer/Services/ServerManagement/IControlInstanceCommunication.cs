@@ -30,5 +30,17 @@ namespace TorveNor.ServiceLayer.Services.ServerManagement
 
         [OperationContract]
         string GetInfrastructureAdminEmail();
+
+        [OperationContract]
+        AccountInfo[] GetAccountsForInstance(string instanceId);
+
+        [OperationContract]
+        void SyncAccounts(string instanceId, AccountSync[] accounts);
+
+        [OperationContract]
+        void UpdateServerInstanceStatus(string serverName, string instanceId, InstanceStatus status);
+
+        [OperationContract]
+        void NotifyUserInstanceStarted(string instanceId);
     }
 }

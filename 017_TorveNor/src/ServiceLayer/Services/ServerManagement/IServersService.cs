@@ -8,7 +8,7 @@ namespace TorveNor.ServiceLayer.Services.ServerManagement {
     /// </summary>
     [RestrictServerType(InstanceType.Control)]
     [ServiceContract]
-	public interface IServersService : IBaseEntityService<Server>
+	public interface IServersService : IBaseEntityService<Server>, IInitializableService
 	{
 		[OperationContract]
 		void RegisterServer(AbstractUserContext context, Server server);

@@ -41,5 +41,14 @@ namespace TorveNor.ServiceLayer.Services.ServerManagement
 
 		[OperationContract]
 		InstanceStatus GetInstanceStatus();
+
+		[OperationContract]
+		void SyncAccounts(AccountSync[] accounts);
+
+		[OperationContract]
+		void ManageStatisticalTracking(bool trackStat);
+
+		[OperationContract]
+		void ManageClustering(bool enableCluster);
 	}
 }

@@ -95,7 +95,7 @@ namespace TorveNor.ServiceLayer.Services.ServerManagement
             if (this.Account == null)
                 throw new Exception("Account property must be set");
 
-            if (!account.FirstLoginDate.HasValue)
+            if (account.FirstLoginDate == default(DateTime))
                 account.FirstLoginDate = this.Account.FirstLoginDate;
 
             account.LastLoginDate = this.Account.LastLoginDate;
@@ -328,7 +328,7 @@ namespace TorveNor.ServiceLayer.Services.ServerManagement
 
             try
             {
-                return proxy.CheckAccountExistsByEmail(emailAddress);
+                return proxy.AccountExistsByEmail(emailAddress);
             }
             catch (Exception ex)
             {

@@ -99,7 +99,7 @@ namespace TorveNor.Utilities.CodeGeneration.FlowSteps
             if (string.IsNullOrWhiteSpace(primaryKeyValue))
                 throw new BusinessRuleException(string.Format("Primary key field {0} cannot be left empty", pkFieldInfo.Name));
 
-            DataList values = data.GetDataValues();
+            IList<KeyValuePairDataStructure> values = data.GetDataValues();
 
             // With no mapped values nothing is fetched or saved, yet the step still leaves by
             // "Done".

@@ -48,6 +48,12 @@ namespace TorveNor.Design.Properties.Attributes
         [DataMember]
         public string CreateEntityFolderId { get;  set; }
 
+        /// <summary>
+        /// Session of the client the picker is shown to, when the editor names one.
+        /// </summary>
+        [DataMember]
+        public string SessionId { get; set; }
+
         [DataMember]
         public string PickedEntityId { get; set; }
 

@@ -9,22 +9,9 @@ namespace TorveNor.ServiceLayer.Services.Ping
     public class PingServiceWCFClient : System.ServiceModel.ClientBase<IPingService>, IPingService
     {
 
+        // Endpoints come from a binding and an address: the client has no configuration file to
+        // name an endpoint configuration from.
         public PingServiceWCFClient()
-        {
-        }
-
-        public PingServiceWCFClient(string endpointConfigurationName) : 
-                base(endpointConfigurationName)
-        {
-        }
-
-        public PingServiceWCFClient(string endpointConfigurationName, string remoteAddress) : 
-                base(endpointConfigurationName, remoteAddress)
-        {
-        }
-
-        public PingServiceWCFClient(string endpointConfigurationName, System.ServiceModel.EndpointAddress remoteAddress) : 
-                base(endpointConfigurationName, remoteAddress)
         {
         }
 
@@ -36,6 +23,26 @@ namespace TorveNor.ServiceLayer.Services.Ping
         public void TestConnection()
         {
             base.Channel.TestConnection();
+        }
+
+        public void TestCall(int sleepSeconds)
+        {
+            base.Channel.TestCall(sleepSeconds);
+        }
+
+        public TorveNor.ServiceLayer.Utilities.SessionUserContext GetSessionUserContext(string userId, string password)
+        {
+            return base.Channel.GetSessionUserContext(userId, password);
+        }
+
+        public TorveNor.ServiceLayer.Utilities.PasswordCredentialsUserContext GetPasswordUserContext(string userId, string password)
+        {
+            return base.Channel.GetPasswordUserContext(userId, password);
+        }
+
+        public TorveNor.ServiceLayer.Utilities.GuestUserContext GetGuestUserContext()
+        {
+            return base.Channel.GetGuestUserContext();
         }
     }
 }

@@ -315,22 +315,9 @@ namespace TorveNor.ServiceLayer.Services.ServiceManagement
     public class ServiceFetcherWCFClient : System.ServiceModel.ClientBase<IServiceFetcher>, IServiceFetcher
     {
 
+        // Endpoints come from a binding and an address: the client has no configuration file to
+        // name an endpoint configuration from.
         public ServiceFetcherWCFClient() 
-        {
-        }
-
-        public ServiceFetcherWCFClient(string endpointConfigurationName) : 
-                base(endpointConfigurationName)
-        {
-        }
-
-        public ServiceFetcherWCFClient(string endpointConfigurationName, string remoteAddress) : 
-                base(endpointConfigurationName, remoteAddress)
-        {
-        }
-
-        public ServiceFetcherWCFClient(string endpointConfigurationName, System.ServiceModel.EndpointAddress remoteAddress) : 
-                base(endpointConfigurationName, remoteAddress)
         {
         }
 

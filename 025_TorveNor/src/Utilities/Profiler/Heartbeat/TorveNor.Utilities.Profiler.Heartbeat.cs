@@ -67,6 +67,11 @@ namespace TorveNor.Utilities.Profiler.Heartbeat
                     {
                         ret.Write();
                     }
+                    IProfilerDetailWriter writer = ProfilerService.DetailWriter;
+                    if (writer != null)
+                    {
+                        writer.WriteHeartbeatData(ret);
+                    }
                 }
                 // The new bucket is returned, not ret, so counts that come in after the roll-over
                 // go to the fresh bucket.

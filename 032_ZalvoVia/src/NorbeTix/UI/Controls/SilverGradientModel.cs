@@ -162,6 +162,78 @@ namespace NorbeTix.UI.Controls
         }
         #endregion
 
+        /// <summary>
+        /// At least two stops must remain; with exactly two, removal is disabled.
+        /// </summary>
+        public bool CanRemoveGradient
+        {
+            get
+            {
+                return GradientStops.Count > 2;
+            }
+        }
+
+        /// <summary>
+        /// Set while the colour is copied from another element, to disable the element picker.
+        /// </summary>
+        public bool CanCopyFromAnotherElement
+        {
+            get
+            {
+                return copyFrom;
+            }
+            set
+            {
+                copyFrom = value;
+                OnPropertyChanged( "CanCopyFromAnotherElement" );
+            }
+        }
+
+        /// <summary>
+        /// Adds a stop for the given gradient; the stop checks its offset edits against its
+        /// neighbours through this model.
+        /// </summary>
+        public void Add(DesignerGradient designerGradient)
+        {
+            GradientStops.Add(new SilverGradientStop(designerGradient, this));
+        }
+
+        /// <summary>
+        /// Removes the first stop with the same colour and offset; an unmatched stop is ignored.
+        /// </summary>
+        public void Remove(DesignerGradient designerGradient)
+        {
+            int stopIndex = IndexOf(designerGradient);
+            if (stopIndex > -1)
+                GradientStops.RemoveAt(stopIndex);
+        }
+
+        /// <summary>
+        /// Index of the stop with the same colour and offset (compared exactly), or -1.
+        /// </summary>
+        public int IndexOf(DesignerGradient designerGradient)
+        {
+            for (int i = 0; i < GradientStops.Count; i++)
+            {
+                if (GradientStops[i].Color == designerGradient.Color && GradientStops[i].Offset == designerGradient.Offset)
+                    return i;
+            }
+            return -1;
+        }
+
+        /// <summary>
+        /// A linear DesignerColor built from copies of the current stops, in the current direction.
+        /// </summary>
+        public DesignerColor ToDesignerColor()
+        {
+            return new DesignerColor()
+            {
+                Type = TorveNor.ServiceLayer.Services.Theme.ThemeGradientType.LinearGradient,
+                GradientDirection = this.DesignerColor.GradientDirection,
+                GradientDefinition = this.GradientStops.Select(item => new DesignerGradient() { Color = item.Color, Offset = item.Offset }).ToArray()
+            };
+        }
+
         public event PropertyChangedEventHandler PropertyChanged;
 
         private void OnPropertyChanged( string propertyName ) {

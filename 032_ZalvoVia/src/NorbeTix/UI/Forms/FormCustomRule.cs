@@ -492,8 +492,43 @@ namespace NorbeTix.UI.Forms {
 
         }
 
-        public void UpdateFormRuleData() {
+        /// <summary>
+        /// Acts as a button: the getter always returns 0, and any non-zero value written by the
+        /// editor refreshes the inputs from the rule.
+        /// </summary>
+        [PropertyClassification(55, "Update Flow Data Trigger", new string[] { "Validation Setup" })]
+        [UpdateInputTriggered]
+        [PropertyHiddenByValue("ValidationSource", FormValidationSource.Rule, false)]
+        public int UpdateRuleDataTrigger {
+            get { return 0; }
+            set {
+                if (value != 0)
+                    this.UpdateFormRuleData();
+            }
+        }
 
+        public void UpdateFormRuleData() {
+            this.UpdateInputData(this.RuleId);
+        }
+
+        private void UpdateInputData(string ruleId) {
+            // A blank rule id clears the inputs without looking the rule up.
+            if (String.IsNullOrWhiteSpace(ruleId)) {
+                this.Inputs = new FormCustomRuleInput[] { };
+                return;
+            }
+            var reg = TorveNor.ServiceLayer.Services.ConfigurationStorage.ConfigurationStorageService.GetInternal(TorveNor.ServiceLayer.Utilities.UserContextHolder.GetCurrent(), ruleId, false);
+
+            DataDescription[] returnData = null;
+            if (reg != null)
+                returnData = reg.InputData;
+
+            // Existing inputs are kept by name so their mappings survive a refresh; inputs the
+            // rule no longer declares are dropped, and new ones start unmapped.
+            FormCustomRuleInput[] oldInputs = this.Inputs ?? new FormCustomRuleInput[] { };
+            this.Inputs = (returnData ?? new DataDescription[] { })
+                .Select(dd => oldInputs.FirstOrDefault(oi => oi.IName == dd.Name) ?? new FormCustomRuleInput() { InputDescription = dd })
+                .ToArray();
         }
 
         // Always true, so the HTML-portal variants of the paired properties are the ones shown.

@@ -11,6 +11,7 @@ using TorveNor.Utilities.validation.Rules;
 using TorveNor.Design;
 using System;
 using System.ComponentModel;
+using System.Linq;
 
 #endregion
 
@@ -293,8 +294,41 @@ namespace NorbeTix.UI.Forms {
 		public void Save(WriteStream stream) {
 		}
 
-		public void UpdateFormRuleData() {
+		/// <summary>
+		/// Nothing is stored here: reads always give 0, and any nonzero write reloads the inputs.
+		/// Because the value never changes, the editor can trigger the reload again and again.
+		/// </summary>
+		[PropertyClassification( 35, "Update Flow Data Trigger", "Rule Data" )]
+		[UpdateInputTriggered]
+		public int UpdateRuleDataTrigger {
+			get { return 0; }
+			set { if( value != 0 ) this.UpdateFormRuleData(); }
+		}
 
+		public void UpdateFormRuleData() {
+			this.UpdateInputData( this.RuleId );
+		}
+
+		/// <summary>
+		/// An empty or whitespace id clears the inputs. Otherwise inputs are matched by name: an
+		/// input whose name is still in the rule keeps its existing object and values, a new name
+		/// gets a fresh input, and inputs whose names are gone are dropped.
+		/// </summary>
+		private void UpdateInputData( string ruleId ) {
+			if( string.IsNullOrWhiteSpace( ruleId ) ) {
+				RuleInputs = new FormCustomRuleInput[] { };
+				return;
+			}
+			var rule = TorveNor.ServiceLayer.Services.ConfigurationStorage.ConfigurationStorageService.GetInternal( TorveNor.ServiceLayer.Utilities.UserContextHolder.GetCurrent(), ruleId, false );
+
+			TorveNor.Design.Flow.Mapping.DataDescription[] inputData = null;
+			if( rule != null )
+				inputData = rule.InputData;
+
+			var oldInputs = this.RuleInputs ?? new FormCustomRuleInput[0];
+			RuleInputs = ( inputData ?? new TorveNor.Design.Flow.Mapping.DataDescription[0] )
+				.Select( dd => oldInputs.FirstOrDefault( oi => oi.IName == dd.Name ) ?? new FormCustomRuleInput() { InputDescription = dd } )
+				.ToArray();
 		}
 
 

@@ -584,6 +584,20 @@ namespace NorbeTix.UI.Forms
             }
         }
 
+        /// <summary>
+        /// The help message keys offered by the picker. Filled on first read and kept for the
+        /// life of the instance; a null result is fetched again on the next read.
+        /// </summary>
+        public string[] AllHelpMessageKeys
+        {
+            get
+            {
+                if (this.allHelpMessageKeys == null)
+                    this.allHelpMessageKeys = TorveNor.ServiceLayer.Services.Translation.TranslationService.Instance.GetAllHelpMessages(TorveNor.ServiceLayer.Utilities.UserContextHolder.GetCurrent());
+                return this.allHelpMessageKeys;
+            }
+        }
+
         [ClientOption]
         [WritableValue]
         [PropertyHidden]
@@ -930,6 +944,102 @@ namespace NorbeTix.UI.Forms
         }
 
         #endregion
+
+        private bool isBusy = false;
+
+        [PropertyHidden]
+        public virtual bool IsBusy
+        {
+            get
+            {
+                return this.isBusy;
+            }
+            set
+            {
+                if (this.isBusy == value) return;
+                this.isBusy = value;
+                OnPropertyChanged("IsBusy");
+                OnPropertyChanged("IsReady");
+            }
+        }
+
+        public bool IsReady
+        {
+            get
+            {
+                return !this.isBusy;
+            }
+        }
+
+        /// <summary>
+        /// Returns a string representation of the current component (for
+        /// form debugging purposes)
+        /// </summary>
+        public virtual string GetInformation()
+        {
+            return String.Empty;
+        }
+
+        public override string ToString()
+        {
+            return String.Format("{0} <{1}>",
+                String.IsNullOrEmpty(this.ComponentName) ? "n/a" : this.ComponentName,
+                this.QuickComponentName);
+        }
+
+        public virtual void RefreshValidation()
+        {
+            // Fake update. Call this method only if you cannot be sure that your control
+            // already do that.
+            this.OnPropertyChanged("DUMMY");
+        }
+
+        /// <summary>
+        /// Call this method when a component is dropped onto the Form/FlowExecutor designer
+        /// to generate the inputs it wants. This method will then consume those inputs and
+        /// change its configuration (for this designer session only) according to how the
+        /// page will run.
+        /// </summary>
+        public void FakeConsumeData(IDictionary<string, object> data)
+        {
+            // Only a boolean false hides or disables the component; any other value shows or
+            // enables it, and a missing key changes nothing.
+            if (this.CanBeInitiallyVisible && this.InitiallyVisibleSource == SilverFormComponentInitialSource.FromData && !String.IsNullOrWhiteSpace(this.InitiallyVisibleData) && data.ContainsKey(this.InitiallyVisibleData))
+            {
+                object obj = data[this.InitiallyVisibleData];
+                this.IsComponentVisible = !(obj is bool && (bool)obj == false);
+            }
+
+            if (this.CanBeInitiallyEnabled && this.InitiallyEnabledSource == SilverFormComponentInitialSource.FromData && !String.IsNullOrWhiteSpace(this.InitiallyEnabledData) && data.ContainsKey(this.InitiallyEnabledData))
+            {
+                object obj = data[this.InitiallyEnabledData];
+                this.IsEnabled = !(obj is bool && (bool)obj == false);
+            }
+        }
+
+        /// <summary>
+        /// Returns all of the inputs this component would like to receive: the bool data that
+        /// FakeConsumeData reads.
+        /// </summary>
+        public TorveNor.Design.Flow.Mapping.DataDescription[] FakeInputData
+        {
+            get
+            {
+                List<TorveNor.Design.Flow.Mapping.DataDescription> inputs = new List<TorveNor.Design.Flow.Mapping.DataDescription>();
+
+                if (this.CanBeInitiallyVisible && this.InitiallyVisibleSource == SilverFormComponentInitialSource.FromData && !String.IsNullOrWhiteSpace(this.InitiallyVisibleData))
+                {
+                    inputs.Add(new TorveNor.Design.Flow.Mapping.DataDescription(new TorveNor.Design.Flow.Mapping.QuameVex(typeof(bool)), this.InitiallyVisibleData));
+                }
+
+                if (this.CanBeInitiallyEnabled && this.InitiallyEnabledSource == SilverFormComponentInitialSource.FromData && !String.IsNullOrWhiteSpace(this.InitiallyEnabledData))
+                {
+                    inputs.Add(new TorveNor.Design.Flow.Mapping.DataDescription(new TorveNor.Design.Flow.Mapping.QuameVex(typeof(bool)), this.InitiallyEnabledData));
+                }
+
+                return inputs.ToArray();
+            }
+        }
 
         public object ControlData { get; set; }
 

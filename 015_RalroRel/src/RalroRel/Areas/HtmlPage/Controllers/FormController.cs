@@ -7,6 +7,7 @@ using ZalvoVia.Mvc.Host.Areas.HtmlPage.Models;
 using ZalvoVia.Mvc.Host.Models.PropertyGrid;
 using ZalvoVia.Mvc.Host.Tree;
 using ZalvoVia.Mvc.Host.Models.Tree;
+using ZalvoVia.Mvc.Host.Areas.Dialog.Models;
 using TorveNor;
 using TorveNor.Design;
 using TorveNor.Design.Flow.Mapping;
@@ -26,6 +27,7 @@ using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.Portal;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
+using TorveNor.Utilities.Data;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using System;
@@ -175,12 +177,12 @@ namespace RalroRel.Areas.HtmlPage.Controllers
             };
 
             var types = new[] { ElementType.Flow };
-            GetElementRegistrationFrom folderFrom = GetElementRegistrationFrom.Others;
+            GetElementRegistrationFrom folderFrom = GetElementRegistrationFrom.None;
             // The client sends "0" to browse by folders. Any other value, including null, browses
             // from other sources.
             if (folderFromValue == "0")
             {
-                folderFrom = GetElementRegistrationFrom.Folders;
+                folderFrom = GetElementRegistrationFrom.FoldersWithConfiguration;
             }
 
             DesignerSettings designerSettings = portalSettingsService.GetDesignerSettings(userContext);
@@ -218,7 +220,7 @@ namespace RalroRel.Areas.HtmlPage.Controllers
                     }
                     else
                     {
-						items.Add(new ElementRegistrationFolderNodeModel(String.Empty, "Parent: [root]", false, types, GetElementRegistrationFrom.Others, filter));
+						items.Add(new ElementRegistrationFolderNodeModel(String.Empty, "Parent: [root]", false, types, GetElementRegistrationFrom.None, filter));
                     }
                 }
             }

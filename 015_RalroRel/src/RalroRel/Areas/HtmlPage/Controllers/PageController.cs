@@ -52,15 +52,6 @@ using TorveNor.Design.Flow.Service.Execution;
 using TorveNor.Design.Page;
 using TorveNor.Design.Page.Personalization;
 using TorveNor.Design.Report;
-using TorveNor.Design.ReportElement.DataGrid.Columns;
-using TorveNor.Design.ReportElement.DataGrid.Columns.Set;
-using TorveNor.Design.ReportElement.DataGrid.InMemoryDataAdapter;
-using TorveNor.Design.ReportElement.DataGrid.OverrideProperties;
-using TorveNor.Design.ReportElement.DataGrid.OverrideProperties.Coloring;
-using TorveNor.Design.ReportElement.DataGrid.OverrideProperties.DynamicPageViewer;
-using TorveNor.Design.ReportElement.DataGrid.OverrideProperties.FolderActivity;
-using TorveNor.Design.ReportElement.DataGrid.OverrideProperties.Totaling;
-using TorveNor.Design.ReportElement.DataGrid.RowAction;
 using TorveNor.Design.Text;
 using TorveNor.Design.Text.Cells;
 using RalroRel.Areas.HtmlPage.Models;
@@ -304,7 +295,7 @@ namespace RalroRel.Areas.HtmlPage.Controllers
         {
             if (!string.IsNullOrEmpty(currentEditContextId))
             {
-                contextProviderService.EditComplete(userContext,currentEditContextId, EditCompleteType.Cancel);
+                contextProviderService.EditComplete(userContext,currentEditContextId, EditCompleteType.Canceled);
                 contextProviderService.UnregisterEditor(userContext,currentEditContextId);
             }
             var contextId = contextProviderService.RegisterEditor(userContext,newRemoteContextId);
@@ -498,7 +489,7 @@ namespace RalroRel.Areas.HtmlPage.Controllers
             {
                 try
                 {
-                    actions = folderService.GetDescriptionAndActionsForAnyEntity(userContext, new EntityActionType[] { EntityActionType.Grid }, actionEntityName, actionEntityID);
+                    actions = folderService.GetDescriptionAndActionsForAnyEntity(userContext, new EntityActionType[] { EntityActionType.Mvc }, actionEntityName, actionEntityID);
                 }
                 catch (Exception ex)
                 {
@@ -526,41 +517,21 @@ namespace RalroRel.Areas.HtmlPage.Controllers
 
         public async Task<JsonResult> GetFilteredGlobalActionsForMobile([FromServices] CommonActionService commonActionService)
         {
-            ActionHeader[] response = commonActionService.GetGlobalActionHeaders(userContext, new EntityActionType[] { EntityActionType.Folder });
+            ActionHeader[] response = commonActionService.GetGlobalActionHeaders(userContext, new EntityActionType[] { EntityActionType.MvcMobile });
             response = ActionBarHelper.FilterActionsMobile(response);
             return Json(response);
         }
 
         public async Task<JsonResult> GetFilteredFolderViewDataForMobile(string folderId)
         {
-            try
+            // The folder's view data with only the actions that run on a mobile device.
+            FolderViewData folderViewData = folderService.GetFolderViewData(userContext, folderId, new EntityActionType[] { EntityActionType.MvcMobile });
+            if (folderViewData != null)
             {
-                FolderActivityReportPagingData response = null;
-                bool filterForMobile = true;
-                response = pageService.GetFolderActivityReportPagedFilteredRecords(userContext, folderId, folderId, string.Empty, FolderViewTabFilterType.None);               
-
-                if (filterForMobile)
-                {
-                    Column[] columns = response.Columns;
-                    Column[] mobilecols = columns.Where(x => x.Display == true).ToList<Column>().Take(1).ToArray();
-                    response.Columns = mobilecols;
-
-                    if (response.DataRow.Length > 0)
-                    {
-                        DataGridRow[] dataGridRows = response.DataRow;
-                        DataGridRow row = dataGridRows[0];
-                        DataGridCell[] replacedataGridCell = row.Cells.Where(x => mobilecols.Any(y => y.ID == x.ColumnID)).ToArray<DataGridCell>();
-                        row.Cells = replacedataGridCell;
-                        response.DataRow = new DataGridRow[] { row };
-                    }
-                }
-
-                return Json(response);
+                folderViewData.ActionHeaders = ActionBarHelper.FilterActionsMobile(folderViewData.ActionHeaders);
             }
-            catch (Exception ex)
-            {
-                throw;
-            }
+
+            return Json(folderViewData);
         }
 
         [HttpPost]
@@ -674,7 +645,7 @@ namespace RalroRel.Areas.HtmlPage.Controllers
                 comment.CommentId = createCommentAndSaveDataModel.CommentId;
                 comment.CommentDescription = HttpUtility.UrlDecode(createCommentAndSaveDataModel.CommentDescription);
                 comment.CommentName = "ScratchPad";
-                comment.Type = CommentType.ScratchPad;
+                comment.Type = CommentType.User; // the scratch pad note is the user's own comment
                 commentService.AddComment(userContext, createCommentAndSaveDataModel.FolderId, comment);
                 return Json(comment);
             }
@@ -951,9 +922,9 @@ namespace RalroRel.Areas.HtmlPage.Controllers
             model.HasAllViews = true;
             model.ConfigurationStorageId = pageId;
             model.IsSLPage = isSLPage;
-            model.DateRangeAwareComponents = model.Root.GetChildrenAndSelf<IFormComponent>().Where(s => s is IDateRangeAware && (s as IDateRangeAware).ShowDateRangePicker).ToArray();
+            model.DateRangeAwareComponents = NorbeTix.UI.Forms.FormComponentExtenders.GetChildrenAndSelf<IFormComponent>(model.Root).Where(s => s is IDateRangeAware && (s as IDateRangeAware).ShowDateRangePicker).ToArray();
             var userContext = UserContextHolder.GetCurrent();
-            model.Personalization = PersonalizationService.Instance.GetPagePersonalizationModel(UserContextHolder.GetCurrent(), model.FolderId, pageId, PersonalizationUserScope.ALL);
+            model.Personalization = PersonalizationService.Instance.GetPagePersonalizationModel(UserContextHolder.GetCurrent(), model.FolderId, pageId, PersonalizationUserScope.AllUsers);
             model.InitialPartsData = PageService.Instance.GetInitialPartsData(userContext, pageId, model.FolderId, "");
             return model;
         }
@@ -1031,7 +1002,7 @@ namespace RalroRel.Areas.HtmlPage.Controllers
 
         public EntityDescriptionAndActions GetFilterdReportRowDescriptionAndAction(string actionEntityName, string actionEntityID, string folderId, bool ignoreNavigateToParent = true, bool getActionsOfSpecificCategory = false, string filterActionCategoryName = null)
         {
-            EntityDescriptionAndActions retVal = folderService.GetDescriptionAndActionsForAnyEntity(userContext, new EntityActionType[] { EntityActionType.Grid }, actionEntityName, actionEntityID);
+            EntityDescriptionAndActions retVal = folderService.GetDescriptionAndActionsForAnyEntity(userContext, new EntityActionType[] { EntityActionType.Mvc }, actionEntityName, actionEntityID);
             Predicate<ActionHeader> includeitemspredicate = (ActionHeader item) =>
             {
                 if (item is NavigateActionHeader
@@ -1109,7 +1080,7 @@ namespace RalroRel.Areas.HtmlPage.Controllers
                 throw new ArgumentNullException(nameof(filterActionsModel));
             }
 
-            EntityDescriptionAndActions actions = folderService.GetDescriptionAndActionsForAnyEntity(userContext, new EntityActionType[] { EntityActionType.Grid },
+            EntityDescriptionAndActions actions = folderService.GetDescriptionAndActionsForAnyEntity(userContext, new EntityActionType[] { EntityActionType.Mvc },
                 filterActionsModel.ActionEntityName, filterActionsModel.ActionEntityId);
 
             if (actions.Actions != null)

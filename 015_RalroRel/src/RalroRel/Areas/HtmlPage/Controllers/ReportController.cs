@@ -46,8 +46,11 @@ using System.Security.Claims;
 using Svg;
 using Decisions.Models;
 using NorbeTix.UI.Controls;
-using Silverdark.Controls.ReportDesigner;
 using NorbeTix.UI.Utilities;
+using AggregatedDataItem = TorveNor.Design.Report.Chart.AggregatedDataItem;
+using ChartSource = TorveNor.Design.Report.Chart.ChartSource;
+using IntersectionDataHolder = TorveNor.Design.Report.Matrix.IntersectionDataHolder;
+using SaveReportMode = ZalvoVia.Mvc.Host.Areas.HtmlPage.Controllers.SaveReportMode;
 
 namespace RalroRel.Areas.HtmlPage.Controllers
 {
@@ -184,7 +187,7 @@ namespace RalroRel.Areas.HtmlPage.Controllers
                         commonModel.ReportContextInfo.Configuration.FilterValues = rcm.SerializedFilters;
                     }
                     commonModel.ReportContextInfo.Configuration.PageContextId = rcm.PageContextId;
-                    commonModel.ReportContextInfo.Configuration.SaveGridSettings = reportViewer.SaveGridSettingsMode != SettingsSaveMode.Never;
+                    commonModel.ReportContextInfo.Configuration.SaveGridSettings = reportViewer.SaveGridSettingsMode != SettingsSaveMode.None;
                     commonModel.ReportContextInfo.Configuration.SaveGridSettingsForAnyFolder = reportViewer.SaveGridSettingsMode == SettingsSaveMode.SaveForAnyFolder;
                     commonModel.ReportContextInfo.Configuration.ComponentId = reportViewer.ComponentId;
                     commonModel.ReportContextInfo.Configuration.ResetTextFilter = true;
@@ -219,7 +222,7 @@ namespace RalroRel.Areas.HtmlPage.Controllers
                 // When the viewer defers to designer settings and the designer default is not the
                 // grid, the default mode and output type are switched and the context is built a
                 // second time with that output type.
-                if (commonModel.ReportViewerPart.DefaultViewName == "Use Designer Settings" && commonModel.ReportContextInfo.ReportViewContext.DefaultView != ReportView.Grid
+                if (commonModel.ReportViewerPart.DefaultViewName == "Use Designer Settings" && commonModel.ReportContextInfo.ReportViewContext.DefaultView != ReportView.Data
                     && rcm.ReportTextOutputType == ZalvoVia.Mvc.Host.Models.ReportViews.Default)// adding for the report desiger settings
                 {
                     string DefaultView = ReportHeaderModel.GetReportDisplayMode(commonModel.ReportContextInfo.ReportViewContext.DefaultView);
@@ -350,7 +353,7 @@ namespace RalroRel.Areas.HtmlPage.Controllers
             // The client sends a 1-based page index and the service takes a 0-based one. Example:
             // 3 becomes 2, and 0 or 1 both become 0. PageIndex on the model is then set back to
             // the client value.
-            ReportViewContext reportViewContext = reportViewService.GetReportViewData(this.userContext, model.ReportContextId, Math.Max(0, model.PageIndex - 1), ReportTextOutputType.RichText);
+            ReportViewContext reportViewContext = reportViewService.GetReportViewData(this.userContext, model.ReportContextId, Math.Max(0, model.PageIndex - 1), ReportTextOutputType.Blurb);
             var richTextViewModel = new RichTextViewModel();
             richTextViewModel.FolderId = model.FolderId;
             richTextViewModel.ReportViewContext = reportViewContext;
@@ -369,7 +372,7 @@ namespace RalroRel.Areas.HtmlPage.Controllers
         [Route("Page/RenderCellsView")]
         public IActionResult RenderCellsView([FromBody] LoadReportDataModel model)
         {
-            ReportViewContext reportViewContext = reportViewService.GetReportViewData(this.userContext, model.ReportContextId, Math.Max(0, model.PageIndex - 1), ReportTextOutputType.Cell);
+            ReportViewContext reportViewContext = reportViewService.GetReportViewData(this.userContext, model.ReportContextId, Math.Max(0, model.PageIndex - 1), ReportTextOutputType.Cells);
             var richCellViewModel = new CellViewModel();
             richCellViewModel.ReportViewContext = reportViewContext;
             richCellViewModel.CellsMinPrimaryActions = model.MinPrimaryActions;
@@ -524,8 +527,8 @@ namespace RalroRel.Areas.HtmlPage.Controllers
 
             subCalcSchema.Insert(0, cntField);
 
-            // Pivot tables are left out of the chart types that can be added here.
-            var chartModel = new AddChartDialogContent(subCalcSchema.ToArray(), ChartHost.KnownCharts.Where(kvp => kvp.Key != ChartType.PivotTable));
+            // Every known chart type can be added here.
+            var chartModel = new AddChartDialogContent(subCalcSchema.ToArray(), ChartHost.KnownCharts);
             chartModel.InstanceId = adHocChartModel.InstanceId;
             chartModel.ReportId = adHocChartModel.ReportId;
             chartModel.GroupBy = adHocChartModel.GroupBy;
@@ -566,8 +569,8 @@ namespace RalroRel.Areas.HtmlPage.Controllers
             var commonModel = new ReportViewCommonModel(new ReportViewerPart
             {
                 HideSilverpartHeader = true,
-                StartInMultiSelectMode = silverAdvancedDataGridModel.Component.GridMode == AdvancedDataGridMode.Select,
-                ShowGroupActionsButton = silverAdvancedDataGridModel.Component.GridMode == AdvancedDataGridMode.Select,
+                StartInMultiSelectMode = silverAdvancedDataGridModel.Component.GridMode == AdvancedDataGridMode.MultipleSelect,
+                ShowGroupActionsButton = silverAdvancedDataGridModel.Component.GridMode == AdvancedDataGridMode.MultipleSelect,
                 PreviewDisplayMode = silverAdvancedDataGridModel.Component.ShowPreview
                     ? silverAdvancedDataGridModel.Component.PreviewMode
                     : PreviewDisplayMode.None,
@@ -594,7 +597,7 @@ namespace RalroRel.Areas.HtmlPage.Controllers
 
 
             commonModel.ReportContextInfo.ReportViewContext = reportViewService.BuildFormSessionBasedReportViewInfo(userContext, silverAdvancedDataGridModel.ReportId
-              , "", "", "", commonModel.ReportContextInfo.Configuration, 0, ReportTextOutputType.Grid, silverAdvancedDataGridModel.FormSessionInfoId);
+              , "", "", "", commonModel.ReportContextInfo.Configuration, 0, ReportTextOutputType.Data, silverAdvancedDataGridModel.FormSessionInfoId);
 
             commonModel.ReportViewerModel.PostData = new
             {
@@ -695,7 +698,7 @@ namespace RalroRel.Areas.HtmlPage.Controllers
 
             var reportCompactModel = new ReportCompactModel();
             reportCompactModel.ReportId = reportId;
-            reportCompactModel.ReportTextOutputType = Mvc.Host.Models.ReportViews.Default;
+            reportCompactModel.ReportTextOutputType = ZalvoVia.Mvc.Host.Models.ReportViews.Default;
             reportCompactModel.ReportViewerPart = model.InitialData;
             reportCompactModel.FolderId = folderId;
             reportCompactModel.InstanceId = model.InstanceID;
@@ -835,7 +838,7 @@ namespace RalroRel.Areas.HtmlPage.Controllers
         {
             var configuration = new ReportViewConfiguration();
             ReportViewContext reportViewContext = reportViewService.BuildReportViewInfo(userContext, matrixPartModel.ReportId,
-                matrixPartModel.FolderId, null, null, configuration, 0, ReportTextOutputType.SimpleMatrix);
+                matrixPartModel.FolderId, null, null, configuration, 0, ReportTextOutputType.Matrix);
             var matrix = JsonConvert.DeserializeObject<MatrixPart>(matrixPartModel.MatrixPartData);
 
             dynamic matrixModel = new ExpandoObject();
@@ -945,8 +948,8 @@ namespace RalroRel.Areas.HtmlPage.Controllers
             ViewData["folderId"] = textModel.folderId;
             ViewData["groupNo"] = textModel.groupNo;
             ViewData["NoDataMessage"] = textModel.NoDataMessage;
-            ViewData["hasBlurbSummary"] = outputMode == ReportTextOutputType.RichText || reportViewContext.HasBlurbSummary;
-            ViewData["hasTextSummary"] = outputMode == ReportTextOutputType.TextList || reportViewContext.HasTextSummary;
+            ViewData["hasBlurbSummary"] = outputMode == ReportTextOutputType.Blurb || reportViewContext.HasBlurbSummary;
+            ViewData["hasTextSummary"] = outputMode == ReportTextOutputType.Text || reportViewContext.HasTextSummary;
 
             return View("~/Areas/HtmlPage/Views/Page/_TextReportItemsView.Mobile.cshtml"
                          , new
@@ -977,15 +980,15 @@ namespace RalroRel.Areas.HtmlPage.Controllers
             ReportTextOutputType textOutputType = ReportTextOutputType.Data;
 
             var silverPart = new ReportViewerPart();
-            silverPart.SilverPartType = SilverPartType.Modal;
+            silverPart.SilverPartType = SilverPartType.Chromeless; // the drill down shows in a modal dialog
             silverPart.AllowReportSelection = false;
-            silverPart.SaveSelectedReportMode = SettingsSaveMode.Never;
-            silverPart.SaveGridSettingsMode = SettingsSaveMode.Never;
-            silverPart.ShowReportSaveButton = OptionShowMode.Never;
-            silverPart.ShowRTEButton = OptionShowMode.Never;
-            silverPart.ReportViews = Views.Text | Views.Blurb | Views.Cells | Views.Grid; // show report view options for drill down
+            silverPart.SaveSelectedReportMode = SettingsSaveMode.None;
+            silverPart.SaveGridSettingsMode = SettingsSaveMode.None;
+            silverPart.ShowReportSaveButton = OptionShowMode.Off;
+            silverPart.ShowRTEButton = OptionShowMode.Off;
+            silverPart.ReportViews = Views.Text | Views.Blurb | Views.Cells | Views.Tabular; // show report view options for drill down
             silverPart.GridModeNavigateBehavior = NavigateBehavior.Popup;
-            silverPart.ShowFiltersMode = ShowFiltersMode.Sidebox;
+            silverPart.ShowFiltersMode = ShowFiltersMode.Visible;
             silverPart.DefaultViewName = drillModel.DrillDownMode;
             silverPart.PreviewDisplayMode = PreviewDisplayMode.Dialog;
 
@@ -1004,19 +1007,19 @@ namespace RalroRel.Areas.HtmlPage.Controllers
             {
                 case "Data":
                 case "Grid":
-                    textOutputType = ReportTextOutputType.Grid;
+                    textOutputType = ReportTextOutputType.Data;
                     break;
 
                 case "Text List":
-                    textOutputType = ReportTextOutputType.TextList;
+                    textOutputType = ReportTextOutputType.Text;
                     break;
 
                 case "Rich Text":
-                    textOutputType = ReportTextOutputType.RichText;
+                    textOutputType = ReportTextOutputType.Blurb;
                     break;
 
                 case "Layout Based View":
-                    textOutputType = ReportTextOutputType.Cell;
+                    textOutputType = ReportTextOutputType.Cells;
                     break;
             }
             commonModel.ReportViewerModel.SelectedReportViews = new[] { "Data", "Text List", "Rich Text", "Layout Based View" };
@@ -1140,7 +1143,7 @@ namespace RalroRel.Areas.HtmlPage.Controllers
         [Route("Page/RenderMatrixPartView")]
         public IActionResult RenderMatrixPartView([FromBody] MatrixPartInfo matrixPartInfo)
         {
-            ReportViewContext reportViewContext = reportViewService.GetReportViewData(userContext, matrixPartInfo.ReportContextId, 0, ReportTextOutputType.SimpleMatrix);
+            ReportViewContext reportViewContext = reportViewService.GetReportViewData(userContext, matrixPartInfo.ReportContextId, 0, ReportTextOutputType.Matrix);
             if (reportViewContext != null)
             {
                 dynamic matrixModel = new ExpandoObject();
@@ -1273,7 +1276,7 @@ namespace RalroRel.Areas.HtmlPage.Controllers
                 commonModel.ReportContextInfo.Configuration.Groups = null;
                 commonModel.ReportContextInfo.Configuration.Sorts = null;
                 commonModel.ReportContextInfo.Configuration.TextFilter = rcm.TextFilter;
-                commonModel.ReportContextInfo.Configuration.SaveGridSettings = reportViewer.SaveGridSettingsMode != SettingsSaveMode.Never;
+                commonModel.ReportContextInfo.Configuration.SaveGridSettings = reportViewer.SaveGridSettingsMode != SettingsSaveMode.None;
                 commonModel.ReportContextInfo.Configuration.ComponentId = rcm.ComponentId;
                 commonModel.ReportContextInfo.Configuration.SaveGridSettingsForAnyFolder = reportViewer.SaveGridSettingsMode == SettingsSaveMode.SaveForAnyFolder;
                
@@ -1379,7 +1382,7 @@ namespace RalroRel.Areas.HtmlPage.Controllers
                     reportViewContext = this.reportViewService.GetReportViewContextById(this.userContext, chartArrayModel.ReportContextId);
 
                     if (reportViewContext == null)
-                        reportViewContext = this.reportViewService.UpdateReportViewInfo(userContext, chartArrayModel.ReportContextId, configuration, 0, ReportTextOutputType.TextList);
+                        reportViewContext = this.reportViewService.UpdateReportViewInfo(userContext, chartArrayModel.ReportContextId, configuration, 0, ReportTextOutputType.Text);
                 }
                 else
                 {
@@ -1390,7 +1393,7 @@ namespace RalroRel.Areas.HtmlPage.Controllers
             }
             else
             {
-                reportViewContext = reportViewService.BuildReportViewInfo(userContext, chartArrayModel.ReportId, chartArrayModel.FolderId, chartArrayModel.OldContextId, "", configuration, 0, ReportTextOutputType.TextList);
+                reportViewContext = reportViewService.BuildReportViewInfo(userContext, chartArrayModel.ReportId, chartArrayModel.FolderId, chartArrayModel.OldContextId, "", configuration, 0, ReportTextOutputType.Text);
             }
 
             if (reportViewContext == null)
@@ -1491,7 +1494,7 @@ namespace RalroRel.Areas.HtmlPage.Controllers
                     {
                         CellId = source2.IntersectionDataKey,
                         IntersectionData = aggregatedDataItem.Intersection,
-                        IntersectionDataParentType = TorveNor.Design.Report.Matrix.IntersectionDataParentType.Other
+                        IntersectionDataParentType = TorveNor.Design.Report.Matrix.IntersectionDataParentType.Chart
                     });
                 }
                 // Other is added only for a positive total, so a bucket whose values sum to zero
@@ -1547,25 +1550,12 @@ namespace RalroRel.Areas.HtmlPage.Controllers
         }
 
         /// <summary>
-        /// These stacked and clustered types take every series; all other types use only the first
-        /// series.
+        /// Multi-series chart types (the platform's ChartInfo list) take every series; the others use
+        /// only the first series.
         /// </summary>
         private bool IsMultiseriesChart(ChartType chartType)
         {
-            switch (chartType)
-            {
-                case ChartType.Stacked:
-                case ChartType.ClusteredBar:
-                case ChartType.StackedBar:
-                case ChartType.StackedArea:
-                case ChartType.ClusteredArea:
-                case ChartType.StackedBarPercents:
-                case ChartType.StackedAreaPercents:
-                    {
-                        return true;
-                    }
-            }
-            return false;
+            return ChartInfo.ChartTypeIsMultiSeries(chartType);
         }
 
         /// <summary>
@@ -1745,7 +1735,7 @@ namespace RalroRel.Areas.HtmlPage.Controllers
             Views mode = defaultMode;
             switch (mode)
             {
-                 case Views.Tile:
+                 case Views.Tiles:
                     if (reportViewerPart.IsTileViewEnabled && reportViewContext.HasTiles)
                         return true;
                     break;
@@ -1761,11 +1751,11 @@ namespace RalroRel.Areas.HtmlPage.Controllers
                     if (reportViewerPart.IsCellsViewEnabled && reportViewContext.ShowCellsTemplate)
                         return true;
                     break;
-                case Views.SimpleMatrix:
+                case Views.Matrix:
                     if (reportViewerPart.IsMatrixViewEnabled && reportViewContext.HasMatrix)
                         return true;
                     break;
-                case Views.Charts:
+                case Views.Charting:
                     if (reportViewerPart.IsChartViewEnabled && reportViewContext.HasCharts)
                         return true;
                     break;
@@ -1797,17 +1787,17 @@ namespace RalroRel.Areas.HtmlPage.Controllers
             {
                 var selected = selectedReportViews;
                 if (selectedReportViews.Contains("Data") && context.HasColumns == true)
-                    reportViews.Add(ReportView.Grid);
+                    reportViews.Add(ReportView.Data);
                 if (selected.Contains("Hierarchical View") && context.HasHierarchicalView == true)
-                    reportViews.Add(ReportView.Hierarchical);
+                    reportViews.Add(ReportView.HierarchicalView);
                 if (selected.Contains("Matrix") && context.HasMatrix == true)
                     reportViews.Add(ReportView.Matrix);
                 if (selected.Contains("Text List") && context.HasTextSummary == true)
                     reportViews.Add(ReportView.Text);
                 if (selected.Contains("Rich Text") && context.HasBlurbSummary == true)
-                    reportViews.Add(ReportView.RichText);
+                    reportViews.Add(ReportView.Blurb);
                 if (selected.Contains("Layout Based View") && context.ShowCellsTemplate == true)
-                    reportViews.Add(ReportView.Cell);
+                    reportViews.Add(ReportView.Cells);
                 if (selected.Contains("Calendar") && context.HasCalendar == true)
                     reportViews.Add(ReportView.Calendar);
                 if (selected.Contains("Charts") && context.HasCharts == true)
@@ -1869,7 +1859,7 @@ namespace RalroRel.Areas.HtmlPage.Controllers
                 {
                     CellId = temp.IntersectionDataKey,
                     IntersectionData = item.Intersection,
-                    IntersectionDataParentType = TorveNor.Design.Report.Matrix.IntersectionDataParentType.Other
+                    IntersectionDataParentType = TorveNor.Design.Report.Matrix.IntersectionDataParentType.Chart
                 });
             }
 

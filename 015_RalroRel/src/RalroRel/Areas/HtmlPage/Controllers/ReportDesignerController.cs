@@ -20,6 +20,7 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Welnotec.Components.Page.Matrix;
 using Welnotec.Components.Page.ReportViewer;
+using Welnotec.Components;
 
 namespace RalroRel.Areas.HtmlPage.Controllers
 {
@@ -157,11 +158,11 @@ namespace RalroRel.Areas.HtmlPage.Controllers
         [Route("HtmlPage/Page/EditTableTemplateSlot")]
         public IActionResult EditTableTemplateSlot(string reportContextId, int index, bool isRow, TableTemplateType templateType, bool isSummaryTemplate)
         {
-            // Any template type other than frommain is treated as an intersection template, and
+            // Any template type other than CellTemplate (the main table) is treated as an intersection template, and
             // only that path uses isSummaryTemplate.
             string resultEditorId = null;
 
-            if (templateType == TableTemplateType.frommain)
+            if (templateType == TableTemplateType.CellTemplate)
             {
                 resultEditorId = reportService.EditTableTemplateSlot(userContext, reportContextId, index, isRow);
             }
@@ -178,7 +179,7 @@ namespace RalroRel.Areas.HtmlPage.Controllers
         {
             string resultEditorId = null;
 
-            if (templateType == TableTemplateType.frommain)
+            if (templateType == TableTemplateType.CellTemplate)
             {
                 resultEditorId = reportService.EditTableTemplateCell(userContext, reportContextId, row, column);
             }
@@ -195,7 +196,7 @@ namespace RalroRel.Areas.HtmlPage.Controllers
         {
             string contextId = null;
 
-            if (templateType == TableTemplateType.frommain)
+            if (templateType == TableTemplateType.CellTemplate)
             {
                 contextId = reportService.EditTableTemplateCellData(userContext, reportContextId, row, column, index);
             }

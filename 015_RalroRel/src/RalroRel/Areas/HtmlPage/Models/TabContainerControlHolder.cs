@@ -44,7 +44,7 @@ namespace RalroRel.Areas.HtmlPage.Models
 			// the component lookup below then fails.
 			Key k = new Key(key);
 			model.PageContextId = k.PageContextId;
-			SilverFormComponentBase printCopy = model.Root.GetChildrenAndSelf().FirstOrDefault(s=>s.ComponentId.ToString()==k.ComponentId);
+			SilverFormComponentBase printCopy = NorbeTix.UI.Forms.FormComponentExtenders.GetChildrenAndSelf<SilverFormComponentBase>(model.Root).FirstOrDefault(s=>s.ComponentId.ToString()==k.ComponentId);
 			if(printCopy == null)
 			{
 				// The key names a component that is not in this page's tree, so no panel data can

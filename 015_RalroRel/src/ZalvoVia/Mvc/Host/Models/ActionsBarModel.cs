@@ -80,7 +80,7 @@ namespace ZalvoVia.Mvc.Host.Models
             else
             {
                 ActionsForEntityId = model.FolderId;
-                EntityTypeName = String.IsNullOrEmpty(model.EntityTypeName) ? typeof(Folder).ToString() : model.EntityTypeName ;
+                EntityTypeName = String.IsNullOrEmpty(model.EntityTypeName) ? typeof(TorveNor.ServiceLayer.Services.Folder.Folder).ToString() : model.EntityTypeName ;
                 
             }
 

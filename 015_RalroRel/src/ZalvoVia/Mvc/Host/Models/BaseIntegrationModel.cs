@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Web;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
+using Welnotec.Core;
 
 namespace ZalvoVia.Mvc.Host.Models
 {

@@ -6,7 +6,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Welnotec.Components.Page.Activity;
-using Silverlight.UI.Helpers;
 using TorveNor.Data;
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer.Actions;

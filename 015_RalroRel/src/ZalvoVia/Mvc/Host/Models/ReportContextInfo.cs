@@ -8,7 +8,6 @@ using RalroRel.Overrides;
 using Welnotec.Components.Page;
 using Welnotec.Components.Page.Matrix;
 using Welnotec.Components.Page.ReportViewer;
-using Silverdark.Controls.ReportDesigner;
 using Newtonsoft.Json;
 using System;
 
@@ -106,8 +105,8 @@ namespace ZalvoVia.Mvc.Host.Models
                 RefreshReportByFolderAndKey = MatrixSilverPart.RefreshReportByFolderAndKey,
                 RefreshReportByKey = MatrixSilverPart.RefreshReportByKey,
                 RefreshReportKeys = MatrixSilverPart.RefreshReportKeys,
-                ReportViews = Welnotec.Components.Page.ReportViewer.Views.Data,
-                ShowExportButton = MatrixSilverPart.ShowExportButton ? OptionShowMode.Visible : OptionShowMode.None,
+                ReportViews = Welnotec.Components.Page.ReportViewer.Views.Tabular,
+                ShowExportButton = MatrixSilverPart.ShowExportButton ? OptionShowMode.Show : OptionShowMode.Off,
                 ShowFiltersMode = MatrixSilverPart.ShowFiltersMode,
             };
         }

@@ -3,7 +3,6 @@ using TorveNor.Design.Report.Service.Comunication;
 using TorveNor.ServiceLayer.Services.ContextData;
 using Welnotec.Components.Page.ReportViewer;
 using Welnotec.Components.Page;
-using Silverdark.Controls.ReportDesigner;
 using Newtonsoft.Json;
 using System;
 using System.Linq;

@@ -136,25 +136,25 @@ namespace ZalvoVia.Mvc.Host.Models
             switch (reportView)
             {
                 case ReportView.Data:
-                    return Views.GridView;
+                    return Views.Tabular;
                 case ReportView.Matrix:
-                    return Views.MatrixView;
+                    return Views.Matrix;
                 case ReportView.Charts:
-                    return Views.ChartView;
+                    return Views.Charting;
                 case ReportView.Tiles:
-                    return Views.TilesView;
+                    return Views.Tiles;
                 case ReportView.Blurb:
-                    return Views.BlurbView;
+                    return Views.Blurb;
                 case ReportView.Text:
-                    return Views.TextView;
+                    return Views.Text;
                 case ReportView.Cells:
-                    return Views.CellsView;
+                    return Views.Cells;
                 case ReportView.Calendar:
-                    return Views.CalendarView;
-                case ReportView.Hierarchical:
-                    return Views.HierarchicalView;
-                case ReportView.Columns:
-                    return Views.ColumnsView;
+                    return Views.Calendar;
+                case ReportView.HierarchicalView:
+                    return Views.Hierarchical;
+                case ReportView.ColumnsView:
+                    return Views.Columns;
                 default:
                     return Views.None;
             }
@@ -169,23 +169,23 @@ namespace ZalvoVia.Mvc.Host.Models
             switch (viewName)
             {
                 case "Data":
-                    return Views.GridView;
+                    return Views.Tabular;
                 case "Matrix":
-                    return Views.MatrixView;
+                    return Views.Matrix;
                 case "Charts":
-                    return Views.ChartView;
+                    return Views.Charting;
                 case "Tiles":
-                    return Views.TilesView;
+                    return Views.Tiles;
                 case "Rich Text":
-                    return Views.BlurbView;
+                    return Views.Blurb;
                 case "Text List":
-                    return Views.TextView;
+                    return Views.Text;
                 case "Layout Based View":
-                    return Views.CellsView;
+                    return Views.Cells;
                 case "Calendar":
-                    return Views.CalendarView;
+                    return Views.Calendar;
                 case "Hierarchical View":
-                    return Views.HierarchicalView;
+                    return Views.Hierarchical;
                 default:
                     return Views.None;
             }
@@ -200,7 +200,7 @@ namespace ZalvoVia.Mvc.Host.Models
             switch (viewName)
             {
                 case "Data":
-                    return ReportTextOutputType.DataTable;
+                    return ReportTextOutputType.Data;
                 case "Matrix":
                     return ReportTextOutputType.Matrix;
                 case "Tiles":
@@ -216,7 +216,7 @@ namespace ZalvoVia.Mvc.Host.Models
                 case "Hierarchical View":
                     return ReportTextOutputType.Hierarchical;
                 case "Columns":
-                    return ReportTextOutputType.ColumnsReport;
+                    return ReportTextOutputType.Columns;
                 default:
                     return ReportTextOutputType.Default;
             }
@@ -259,8 +259,8 @@ namespace ZalvoVia.Mvc.Host.Models
                 case ReportView.Cells: return "Layout Based View";
                 case ReportView.Calendar: return "Calendar";
                 case ReportView.Charts: return "Charts";
-                case ReportView.Columns: return "Columns";
-                case ReportView.Hierarchical: return "Hierarchical View";
+                case ReportView.ColumnsView: return "Columns";
+                case ReportView.HierarchicalView: return "Hierarchical View";
             }
             return null;
 

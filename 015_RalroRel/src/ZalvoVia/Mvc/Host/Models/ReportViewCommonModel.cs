@@ -105,7 +105,7 @@ namespace ZalvoVia.Mvc.Host.Models
                         return new
                         {
                             width = column.Width,
-                            hidden = column.Hidden || (isNewGridstyle == false && column.FieldName == "__id_"),
+                            hidden = !column.IsVisible || (isNewGridstyle == false && column.FieldName == "__id_"),
                             locked = column.Locked,
                             attrs = new
                             {
@@ -114,26 +114,26 @@ namespace ZalvoVia.Mvc.Host.Models
                                     index = Array.IndexOf(model.ReportContextInfo.ReportViewContext.Configuration.Columns, column),
                                     colName = column.FieldName,
                                     table = "Report",
-                                    extraData = EntityIdFormatter.Format(column.ExtraData),
+                                    extraData = column.ExtraData,
                                     additionalSorting = column.AdditionalSorting,
                                 }
                             },
                             cells = new
                             {
                                 editable = false,
-                                content = column.DisplayName
+                                content = column.Title
                             },
                             style = new {
-                                    labelAttributes = column.LabelAttributes,
-                                    labelFontStyle = column.LabelFontStyle,
-                                    textAlignment = column.TextAlignment.ToString(),
-                                    textWrapping = column.TextWrapping.ToString(),
-                                    underline = column.Underline,
-                                    labelFont = column.LabelFont,
-                                    foregroundColor = column.ForegroundColor,
+                                    labelAttributes = column.FontAttributes,
+                                    labelFontStyle = column.FontAttributes != null && column.FontAttributes.IsItalic ? "italic" : "normal",
+                                    textAlignment = column.Alignment.ToString(),
+                                    textWrapping = column.Wrapping.ToString(),
+                                    underline = column.FontAttributes != null && column.FontAttributes.IsUnderlined,
+                                    labelFont = column.FontAttributes?.FontFamily,
+                                    foregroundColor = column.FontAttributes?.LabelColor,
                                     backgroundColor = column.Backgroundcolor,
                                     labelLinkURL = column.LabelLinkURL,
-                                    dateFormat = column.DateFormat,
+                                    dateFormat = column.DateTimeFormat,
                                     numberFormat = column.NumberFormat
                                 },
                         };
@@ -203,10 +203,10 @@ namespace ZalvoVia.Mvc.Host.Models
 
                     switch (col.SortingOrder)
                     {
-                        case SortOrder.ascending:
+                        case SortOrder.Ascending:
                             sortingOrder.Add(column + "@asc");
                             break;
-                        case SortOrder.descending:
+                        case SortOrder.Descending:
                             sortingOrder.Add(column + "@desc");
                             break;
                     }

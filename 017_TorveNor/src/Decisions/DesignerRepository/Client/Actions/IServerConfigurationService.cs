@@ -11,5 +11,11 @@ namespace Decisions.DesignerRepository.Client.Actions
         /// </summary>
         [OperationContract]
         string CreateSecuredUserContextKey(string emailAddress, string instanceName);
+
+        /// <summary>
+        /// The names of the instances running for the user with this email address.
+        /// </summary>
+        [OperationContract]
+        string[] GetRunningUserInstances(string userEmail);
     }
 }

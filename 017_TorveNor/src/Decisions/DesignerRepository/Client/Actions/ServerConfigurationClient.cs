@@ -36,6 +36,23 @@ namespace Decisions.DesignerRepository.Client.Actions
             }
         }
 
+        internal static string[] GetRunningUserInstances(string userEmail)
+        {
+            IServerConfigurationService proxy = CreateProxy();
+            try
+            {
+                return proxy.GetRunningUserInstances(userEmail);
+            }
+            catch(EndpointNotFoundException)
+            {
+                throw new LoggedException("Unable to connect to Service Host Manager");
+            }
+            finally
+            {
+                HandleProxyState(proxy);
+            }
+        }
+
         static IChannelFactory<IServerConfigurationService> GetFactory()
         {
             // Built on first use and kept in a static field from then on.

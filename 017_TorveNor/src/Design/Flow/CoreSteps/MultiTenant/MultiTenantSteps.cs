@@ -1,4 +1,4 @@
-using ZenreLia;
+using Decisions.DesignerRepository.Client.Actions;
 using TorveNor.Design.Flow;
 
 namespace TorveNor.Design.Flow.CoreSteps.MultiTenant
@@ -12,8 +12,7 @@ namespace TorveNor.Design.Flow.CoreSteps.MultiTenant
         /// </summary>
         public string[] GetRunningInstancesForUser(string userEmail)
         {
-            var ws = new ServerConfigurationService();
-            return ws.GetRunningUserInstances(userEmail);
+            return ServerConfigurationClient.GetRunningUserInstances(userEmail);
         }
     }
 }

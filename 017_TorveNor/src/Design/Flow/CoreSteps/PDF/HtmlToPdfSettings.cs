@@ -7,7 +7,7 @@ using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Utilities;
-using EO.Pdf;
+using TorveNor.Utilities.Data;
 
 namespace TorveNor.Design.Flow.CoreSteps.PDF
 {
@@ -46,7 +46,7 @@ namespace TorveNor.Design.Flow.CoreSteps.PDF
         }
 
         /// <summary>
-        /// Pushes the saved limit into the process-wide EO.Pdf setting. A null value leaves the
+        /// Pushes the saved limit into the process-wide PDFUtility setting. A null value leaves the
         /// current limit untouched, and failures are logged, not thrown, so saving or initialising
         /// still completes.
         /// </summary>
@@ -56,7 +56,7 @@ namespace TorveNor.Design.Flow.CoreSteps.PDF
             {
                 if (this.MaxConcurrentConversions.HasValue)
                 {
-                    HtmlToPdf.MaxConcurrentTaskCount = this.MaxConcurrentConversions.Value;
+                    PDFUtility.MaxConcurrentConversions = this.MaxConcurrentConversions.Value;
                 }
             }
             catch (System.Exception exc)

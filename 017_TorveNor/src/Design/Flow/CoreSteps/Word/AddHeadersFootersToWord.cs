@@ -359,7 +359,7 @@ namespace TorveNor.Design.Flow.CoreSteps.Word
             get
             {
                 List<DataDescription> data = new List<DataDescription>();
-                data.Add(new DataDescription(new QuameVex(typeof(FileData)), INPUT_DOC_FILE, isPrimaryInput: false, isRequired: false, isCollection: false){ SortIndex = 0 });
+                data.Add(new DataDescription(new QuameVex(typeof(FileData)), INPUT_DOC_FILE, isList: false, canBeNull: true){ SortIndex = 0 });
 
                 // The section input needs both flags; per-section first pages replace the
                 // document-wide first page.

@@ -8,7 +8,6 @@ using TorveNor.Design.Flow.StepImplementations;
 using TorveNor.Design.Properties;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Drawing;
 using System.IO;
 using System.Runtime.Serialization;
 using Aspose.Words;
@@ -577,7 +576,7 @@ public class AddImageToWordDocStep : ISyncStep, System.ComponentModel.INotifyPro
             
         // The aspect ratio is kept only for sizes chosen by points or percentage. DetectImageSize
         // already uses the image's own proportions. The image is read a second time with
-        // System.Drawing, and only the ratio of its pixel width to height is used.
+        // SkiaSharp, and only the ratio of its pixel width to height is used.
         if (maintainImageAspectRatio && ImageSizePreference != ImageSizePreference.DetectImageSize)
         {
             float imageWidth, imageHeight;
@@ -585,10 +584,10 @@ public class AddImageToWordDocStep : ISyncStep, System.ComponentModel.INotifyPro
             {
                 try
                 {
-                    using (var img = Image.FromStream(imageStream))
+                    using (var img = SKCodec.Create(imageStream))
                     {
-                        imageWidth = img.Width;
-                        imageHeight = img.Height;
+                        imageWidth = img.Info.Width;
+                        imageHeight = img.Info.Height;
                     }
                 }
                 catch

@@ -83,7 +83,7 @@ namespace TorveNor.Design.Flow.Service.Edit
 				// the run flow behaviour itself. The null check on BehaviorType must stay before
 				// the comparer sort.
 				var elementsToRun = registrations.Where(e => !e.Hidden && RuleSetUtility.IsRuleSetElement(e) &&
-					e.BehaviorType != null && !e.BehaviorType.Equals(typeof(RunFlowSetFlowBehavior).FullName)).Select(er => new RuleSetElementToRun(er.ComponentRegistrationId, RuleSetUtility.GetExecutionType(er), TaggingService.GetTagsForEntity(er.ComponentRegistrationId, typeof(ElementRegistration).FullName),RuleSetUtility.GetPathToFlowSetTemplateFolder(er.GetFolder()))).ToList();
+					e.BehaviorType != null && !e.BehaviorType.Equals(typeof(RunFlowSetFlowBehavior).FullName)).Select(er => new RuleSetElementToRun(er.ComponentRegistrationId, RuleSetUtility.GetExecutionType(er), TaggingService.GetTagsForEntity(er.ComponentRegistrationId, typeof(ElementRegistration).FullName),RuleSetUtility.GetPathToFlowSetTemplateFolder(er.GetFolder()), null)).ToList();
 				elementsToRun.Sort(new RuleSetEngine.FlowSetFlowRuleComparer()); //nullchecked above.
 				elementsToRun.ForEach(e => rsDto.AddTileData(registrations.FirstOrDefault(d => d.ComponentRegistrationId == e.ExecutionItemId)));
 			}
@@ -115,7 +115,7 @@ namespace TorveNor.Design.Flow.Service.Edit
 
 		public FolderViewData GetRuleSetInfo(AbstractUserContext userContext, string rulesetFolderId)
 		{
-			return FolderService.Instance.GetFolderViewData(userContext,rulesetFolderId);
+			return FolderService.Instance.GetFolderViewData(userContext,rulesetFolderId, new[] { default(TorveNor.ServiceLayer.Actions.EntityActionType) });
 		}
 
 		public Debugging.DebugData.DebugDataInfo RunWithSamplingData(AbstractUserContext userContext,
@@ -142,7 +142,7 @@ namespace TorveNor.Design.Flow.Service.Edit
 			var dataPairs = SamplingDataHelper.GetSamplingData(parameters.SampleId, folderData, true);
 
 			// Rule type sets also pass the chosen instance id to the run flow as RuleFlowSetId.
-			if (folderData.FlowSetType == FlowSetType.Rule)
+			if (folderData.FlowSetType == FlowSetTemplateType.Parameterized)
 			{
 				var pairs = dataPairs.ToList();
 				pairs.Add(new DataPair("RuleFlowSetId", instanceId));

@@ -83,10 +83,10 @@ namespace TorveNor.Design.Flow.Service.Execution
                         {
                             lastFormStep = step;
                         }
-                        // An assigned form is a form step whose FormAssignmentType is anything
-                        // other than None; lastFormStep and lastAssignedFormStep can be the same
-                        // step.
-                        if (lastAssignedFormStep == null && step.GetFlowStep(false).WrappedStep is BaseFormStep && (step.GetFlowStep(false).WrappedStep as BaseFormStep).FormAssignmentType != FormAssignmentEnum.None)
+                        // An assigned form is a form step whose FormAssignmentType makes an
+                        // assignment (ShowAssignments); lastFormStep and lastAssignedFormStep can
+                        // be the same step.
+                        if (lastAssignedFormStep == null && step.GetFlowStep(false).WrappedStep is BaseFormStep && (step.GetFlowStep(false).WrappedStep as BaseFormStep).ShowAssignments)
                         {
                             lastAssignedFormStep = step;
                         }
@@ -140,7 +140,7 @@ namespace TorveNor.Design.Flow.Service.Execution
                             // engine is then stored.
                             FlowEngine.RestartAtStep(lastAssignedFormStep.FlowTrackingId, lastAssignedFormStep.StepTrackingId);
                             FlowEngine engine = FlowEngine.GetEngine(trackingDataTop.FullFlowTrackingID);
-                            engine.StoreFlow();
+                            engine.StoreFlow(true);
                         }) { Category = "Try Again" });
                         returnValue.Add(new SimpleAction("Retry Last Form", null, delegate () {
                             FlowEngine.RestartAtStep(lastFormStep.FlowTrackingId, lastFormStep.StepTrackingId);
@@ -234,7 +234,7 @@ namespace TorveNor.Design.Flow.Service.Execution
                 // The engine is stored after the assignment so the flow state it points to is
                 // saved.
                 engine.StoreFlow(true);
-                NotificationService.Instance.SendPopupNotificationToAccount(UserContextHolder.GetRootUserContext(), UserContextHolder.GetRootUserContext().GetAccount().AccountID, UserIdentifierType.AccountID, new NotificationMessage("Form: " + formStep.GetFlowStep(false).Name, null, "Available in task list for 7 days", null, new Report.EntityReportAction(typeof(Assignment), assignment.AssignmentId)));
+                NotificationService.Instance.SendPopupNotificationToAccount(UserContextHolder.GetRootUserContext(), UserContextHolder.GetRootUserContext().GetAccount().AccountID, UserIdentifierType.AccountID, new NotificationMessage("Form: " + formStep.GetFlowStep(false).Name, "Available in task list for 7 days") { ActionEntities = new[] { new Report.EntityReportAction(typeof(Assignment), assignment.AssignmentId) } });
 
             } finally
             {

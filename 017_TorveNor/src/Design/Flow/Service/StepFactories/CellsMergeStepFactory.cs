@@ -10,6 +10,8 @@ namespace TorveNor.Design.Flow.Service.StepFactories
 	/// </summary>
 	public sealed class CellsMergeStepFactory : AbstractElementRegistrationFactory
 	{
+        internal CellsMergeStepFactory(string rootFolderId) : base(rootFolderId, new ElementType[] { ElementType.CellsMerge }) { }
+
         protected override String[] RootFolderName
         {
             get

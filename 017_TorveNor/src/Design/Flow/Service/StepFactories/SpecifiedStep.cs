@@ -215,7 +215,7 @@ namespace TorveNor.Design.Flow.Service.StepFactories {
 
 
 			List<object> invokeParameters = new List<object>();
-			DataList inputData = data.GetDataValues();
+			IList<KeyValuePairDataStructure> inputData = data.GetDataValues();
 			// With no mapped input data no arguments are built, so a method that takes parameters
 			// fails with TargetParameterCountException below.
 			if (inputData != null && inputData.Count > 0) {

@@ -143,14 +143,11 @@ namespace TorveNor.Design.Page.PDF.HtmlText
             // black colour in Render.
             string fontName = finalAttr == null || string.IsNullOrWhiteSpace(finalAttr.FontName) ? "Verdana" : finalAttr.FontName;
             float fontSize = finalAttr == null || finalAttr.FontSize.HasValue == false ? 7 : (float)(finalAttr.FontSize.Value);
-            System.Drawing.FontStyle style = finalAttr == null ? System.Drawing.FontStyle.Regular : finalAttr.FontStyle;
+            XFont font = new XFont(fontName, fontSize, finalAttr == null ? XFontStyleEx.Regular : finalAttr.XFontStyle);
 
-            using (Font font = new Font(fontName, fontSize, style))
-            {
-                // Measuring in points keeps the size in the same units as the PDF layout areas.
-                canvas.Graphics.PageUnit = GraphicsUnit.Point;
-                result = canvas.Graphics.MeasureString(this.Content, font, int.MaxValue, StringFormat.GenericTypographic);
-            }
+            // PDFsharp measures in points, the same units as the PDF layout areas.
+            XSize size = canvas.MeasureString(this.Content, font);
+            result = new SizeF((float)size.Width, (float)size.Height);
         }
 
         /// <summary>
@@ -170,61 +167,48 @@ namespace TorveNor.Design.Page.PDF.HtmlText
 
             string fontName = finalAttr == null || string.IsNullOrWhiteSpace(finalAttr.FontName) ? "Verdana" : finalAttr.FontName;
             float fontSize = finalAttr == null || finalAttr.FontSize.HasValue == false ? 7 : (float)(finalAttr.FontSize.Value);
-            System.Drawing.FontStyle style = finalAttr == null ? System.Drawing.FontStyle.Regular : finalAttr.FontStyle;
-
-            using (Font font = new Font(fontName, fontSize, style))
+            XFont font2 = new XFont(fontName, fontSize, finalAttr == null ? XFontStyleEx.Regular : finalAttr.XFontStyle);
+            // The text stays on one line, so charsFitted counts the characters that fit the
+            // area width.
+            int charsFitted = 0;
+            while (charsFitted < this.Content.Length && canvas.MeasureString(this.Content.Substring(0, charsFitted + 1), font2).Width <= tokenArea.Width)
             {
-                canvas.Graphics.PageUnit = GraphicsUnit.Point;
-                StringFormat formatter = new StringFormat(StringFormat.GenericTypographic);
-                // NoWrap keeps the text on one line, so charsFitted reports how much of it fits
-                // the area width.
-                formatter.FormatFlags = StringFormatFlags.FitBlackBox | StringFormatFlags.NoWrap;
-                formatter.Trimming = StringTrimming.Character;
-
-                int charsFitted;
-                int linesFitted;
-                SizeF contentSize = canvas.Graphics.MeasureString(
-                    this.Content,
-                    font,
-                    new SizeF((float)tokenArea.Width, (float)tokenArea.Height),
-                    formatter,
-                    out charsFitted,
-                    out linesFitted);
-
-                // Adjust the content such that it fits only in an area.
-                string resultContent = string.IsNullOrWhiteSpace(this.Content) || charsFitted <= 0
-                    ? this.Content
-                    : this.Content.Substring(0, charsFitted);
-
-                // Accepts HTML colour names and #RRGGBB values; a value ColorTranslator cannot
-                // read throws here.
-                Color fontColor = System.Drawing.ColorTranslator.FromHtml(
-                    finalAttr == null || string.IsNullOrWhiteSpace(finalAttr.Color) ? "Black" : finalAttr.Color);
-
-                XFont font2 = new XFont(fontName, fontSize, finalAttr == null ? XFontStyleEx.Regular : finalAttr.XFontStyle);
-                XBrush brush = new XSolidBrush(XColor.FromArgb(fontColor));
-                XTextFormatter text = new XTextFormatter(canvas);
-
-                XStringFormat tf = new XStringFormat();
-                tf.Alignment = XStringAlignment.Near;
-                tf.LineAlignment = XLineAlignment.Near;
-                tf.FormatFlags = XStringFormatFlags.MeasureTrailingSpaces;
-
-                text.DrawString(
-                    resultContent,
-                    font2,
-                    brush,
-                    new XRect(
-                        tokenArea.Left,
-                        tokenArea.Top + ((tokenArea.Height - contentSize.Height) / 2.0),
-                        Math.Min(contentSize.Width, tokenArea.Width),
-                        contentSize.Height),
-                    tf);
-
-                // The full measured width is returned even when the drawn text was cut to fit, so
-                // later tokens are offset by the untrimmed width.
-                result = contentSize.Width;
+                charsFitted++;
             }
+            XSize measured = canvas.MeasureString(this.Content, font2);
+            SizeF contentSize = new SizeF((float)measured.Width, (float)measured.Height);
+
+            // Adjust the content such that it fits only in an area.
+            string resultContent = string.IsNullOrWhiteSpace(this.Content) || charsFitted <= 0
+                ? this.Content
+                : this.Content.Substring(0, charsFitted);
+
+            // Accepts HTML colour names and #RRGGBB values; a value ColorTranslator cannot
+            // read throws here.
+            Color fontColor = System.Drawing.ColorTranslator.FromHtml(
+                finalAttr == null || string.IsNullOrWhiteSpace(finalAttr.Color) ? "Black" : finalAttr.Color);
+
+            XBrush brush = new XSolidBrush(XColor.FromArgb(fontColor.A, fontColor.R, fontColor.G, fontColor.B));
+            XTextFormatter text = new XTextFormatter(canvas);
+
+            XStringFormat tf = new XStringFormat();
+            tf.Alignment = XStringAlignment.Near;
+            tf.LineAlignment = XLineAlignment.Near;
+
+            text.DrawString(
+                resultContent,
+                font2,
+                brush,
+                new XRect(
+                    tokenArea.Left,
+                    tokenArea.Top + ((tokenArea.Height - contentSize.Height) / 2.0),
+                    Math.Min(contentSize.Width, tokenArea.Width),
+                    contentSize.Height),
+                tf);
+
+            // The full measured width is returned even when the drawn text was cut to fit, so
+            // later tokens are offset by the untrimmed width.
+            result = contentSize.Width;
         }
     }
 
@@ -649,6 +633,22 @@ namespace TorveNor.Design.Page.PDF.HtmlText
             }
 
             this.rendered = true;
+        }
+    }
+
+    /// <summary>
+    /// One visual line of parsed HTML: its words in order, and the style its tokens fall back on
+    /// where they set none (null when the line has no style of its own).
+    /// </summary>
+    internal sealed class HtmlParagraphToken
+    {
+        internal HtmlWordToken[] Words { get; private set; }
+
+        internal HtmlTokenAttributes Attributes { get; set; }
+
+        internal HtmlParagraphToken(HtmlWordToken[] words)
+        {
+            this.Words = words;
         }
     }
 }

@@ -28,5 +28,56 @@ namespace TorveNor.Design.Report.Service.Comunication
 
         [DataMember]
         public bool ShowTileView { get; set; }
+
+        [DataMember]
+        public string[] GroupedCols { get; set; }
+
+        [DataMember]
+        public string SummaryMergeData { get; set; }
+
+        [DataMember]
+        public string TextMergeData { get; set; }
+
+        [DataMember]
+        public string BlurbMergeData { get; set; }
+
+        [DataMember]
+        public string CalendarMergeData { get; set; }
+
+        [DataMember]
+        public bool ShowDataView { get; set; }
+
+        [DataMember]
+        public bool CanAddChartView { get; set; }
+
+        [DataMember]
+        public bool CanAddMatrixView { get; set; }
+
+        [DataMember]
+        public bool CanAddRowSummaryView { get; set; }
+
+        [DataMember]
+        public bool CanAddBlurbSummaryView { get; set; }
+
+        [DataMember]
+        public bool CanAddTextSummaryView { get; set; }
+
+        [DataMember]
+        public bool CanAddCalendarSummaryView { get; set; }
+
+        [DataMember]
+        public bool CanAddCellSummaryView { get; set; }
+
+        [DataMember]
+        public bool CanAddTileView { get; set; }
+
+        [DataMember]
+        public bool ShowHierarchicalView { get; set; }
+
+        [DataMember]
+        public bool ShowColumnsView { get; set; }
+
+        [DataMember]
+        public bool AutoRefreshPreview { get; set; }
     }
 }

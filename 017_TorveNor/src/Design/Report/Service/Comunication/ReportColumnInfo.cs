@@ -115,6 +115,12 @@ namespace TorveNor.Design.Report.Service.Comunication
         [DataMember]
         public bool AllowLineBreaks { get; set; }
 
+        /// <summary>
+        /// The column's values are rich text (HTML) and are shown as such rather than as plain text.
+        /// </summary>
+        [DataMember]
+        public bool IsRichText { get; set; }
+
         [DataMember]
         public bool OverrideFont { get; set; }
 
@@ -159,5 +165,35 @@ namespace TorveNor.Design.Report.Service.Comunication
 
         [DataMember]
         public string FilterChangeSourceName { get; set; }
+
+        /// <summary>
+        /// The column stays fixed at the left while the grid scrolls sideways.
+        /// </summary>
+        [DataMember]
+        public bool Locked { get; set; }
+
+        [DataMember]
+        public DesignerColor Backgroundcolor { get; set; }
+
+        [DataMember]
+        public string LabelLinkURL { get; set; }
+
+        /// <summary>
+        /// Data the grid client keeps with the column and sends back with it.
+        /// </summary>
+        [DataMember]
+        public string ExtraData { get; set; }
+
+        /// <summary>
+        /// A further sort the client applies within this column's sort.
+        /// </summary>
+        [DataMember]
+        public string AdditionalSorting { get; set; }
+
+        /// <summary>
+        /// The runtime filter values the user picked on this column.
+        /// </summary>
+        [DataMember]
+        public RuntimeFilterInfo[] RuntimeFiltersValues { get; set; }
     }
 }

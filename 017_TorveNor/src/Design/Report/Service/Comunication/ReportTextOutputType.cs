@@ -15,6 +15,8 @@ namespace TorveNor.Design.Report.Service.Comunication
         Matrix,
         None,
         Hierarchical,
-        Columns
+        Columns,
+        MediaEntity,
+        ExcelEntity
     }
 }

@@ -82,7 +82,7 @@ namespace TorveNor.Design.Report.Service.FilterFactory
 
                 foreach (ServiceLayer.Services.DatabaseIntegration.IntegrationDefinitions.ParameterDefinition @field in Table.Fields)
                 {
-                    Type netType = TorveNor.Driver.Driver.ConvertDBTypeToNetType(@field.DBTypeName);
+                    Type netType = Driver.Driver.ConvertDBTypeToNetType(@field.DBTypeName);
 
                     // Display name comes from the column name with underscores turned into spaces,
                     // e.g. "order_id" becomes "Order id" or similar per CapitalizeString.

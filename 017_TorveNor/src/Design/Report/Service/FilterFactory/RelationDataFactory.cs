@@ -19,7 +19,7 @@ namespace TorveNor.Design.Report.Service.FilterFactory
             foreach (DatabaseData database in databases)
             {
                 var notUniqueNames = new List<string>();
-                var relationships = DefinitionServices.TableRelationshipService.Instance.GetRelationships(UserContextHolder.GetCurrent(), database.EntityId);
+                var relationships = ServiceLayer.Services.DatabaseIntegration.DefinitionServices.TableRelationshipService.Instance.GetRelationships(UserContextHolder.GetCurrent(), database.EntityId);
                 foreach (TableRelationshipDefinition relationship in relationships)
                 {
                     var relData = new RelationshipDataSource(relationship, database);

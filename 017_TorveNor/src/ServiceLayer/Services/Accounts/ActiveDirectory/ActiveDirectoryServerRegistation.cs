@@ -136,7 +136,7 @@ namespace TorveNor.ServiceLayer.Services.Accounts.ActiveDirectory
 			}
 		}
 
-		private static string EscapeFilterValue(string value)
+		internal static string EscapeFilterValue(string value)
 		{
 			StringBuilder escaped = new StringBuilder();
 			foreach (char c in value)

@@ -45,6 +45,9 @@ namespace TorveNor.ServiceLayer.Services.Accounts.ActiveDirectory
 		[ORMField]
 		private bool useChromeSSO;
 
+		[ORMField]
+		private bool autoSignIn;
+
 		[DataMember]
 		[PropertyClassification(new string[] { "Active Directory" }, "Servers", 0)]
 		public ActiveDirectoryServerRegistation[] ActiveDirectoryServers
@@ -59,6 +62,17 @@ namespace TorveNor.ServiceLayer.Services.Accounts.ActiveDirectory
 		{
 			get { return useChromeSSO; }
 			set { useChromeSSO = value; }
+		}
+
+		/// <summary>
+		/// The login page signs the user in with Windows at once, without waiting for a click.
+		/// </summary>
+		[DataMember]
+		[PropertyClassification(new string[] { "Active Directory" }, "Auto Sign In", 2)]
+		public bool AutoSignIn
+		{
+			get { return autoSignIn; }
+			set { autoSignIn = value; }
 		}
 
 		public static ActiveDirectorySettings GetSettings()

@@ -111,7 +111,7 @@ namespace TorveNor.ServiceLayer.Services.Accounts.ActiveDirectory
 		/// Adds or updates the account of one directory user, found by its login name
 		/// (DomainLoginPrefix\sAMAccountName), and returns the user's update sequence number.
 		/// </summary>
-		private static long SyncUser(AbstractUserContext userContext, ActiveDirectoryServerRegistation server, SearchResultEntry entry)
+		internal static long SyncUser(AbstractUserContext userContext, ActiveDirectoryServerRegistation server, SearchResultEntry entry)
 		{
 			string samAccountName = GetValue(entry, UserProperties.SAMACCOUNTNAME);
 			string userIdentifier = server.UseNoLoginPrefix ? samAccountName : server.DomainLoginPrefix + "\\" + samAccountName;

@@ -31,9 +31,9 @@ namespace TorveNor.ServiceLayer.Services.AmazonCloud.EC2
                 request.Prefix = prefix;
             }
 
-            ListObjectsResponse response = client.ListObjects(request);
+            ListObjectsResponse response = client.ListObjectsAsync(request).GetAwaiter().GetResult();
 
-            return response.S3Objects.Select(o => S3ObjectData.Create(o)).ToArray();
+            return (response.S3Objects ?? new System.Collections.Generic.List<S3Object>()).Select(o => S3ObjectData.Create(o)).ToArray();
         }
 
         public void CreateFolder(string bucket, string folder)
@@ -45,7 +45,7 @@ namespace TorveNor.ServiceLayer.Services.AmazonCloud.EC2
             putObjectRequest.BucketName = bucket;
             putObjectRequest.Key = folderName;
             putObjectRequest.InputStream = new System.IO.MemoryStream();
-            GetClient().PutObject(putObjectRequest);
+            GetClient().PutObjectAsync(putObjectRequest).GetAwaiter().GetResult();
         }
 
         public void GetFileFromS3AndStoreAt(string bucketName, string fileName, string localFileToStore)
@@ -53,8 +53,8 @@ namespace TorveNor.ServiceLayer.Services.AmazonCloud.EC2
             GetObjectRequest request = new GetObjectRequest();
             request.BucketName = bucketName;
             request.Key = fileName;
-            GetObjectResponse response = GetClient().GetObject(request);
-            response.WriteResponseStreamToFile(localFileToStore);
+            GetObjectResponse response = GetClient().GetObjectAsync(request).GetAwaiter().GetResult();
+            response.WriteResponseStreamToFileAsync(localFileToStore, false, System.Threading.CancellationToken.None).GetAwaiter().GetResult();
         }
 
         public string PutFileInS3(string BucketName, string FileNameToStore, TorveNor.Data.DataTypes.FileData File)
@@ -65,7 +65,7 @@ namespace TorveNor.ServiceLayer.Services.AmazonCloud.EC2
             {
                 request.InputStream = stream;
                 request.Key = FileNameToStore;
-                PutObjectResponse response = GetClient().PutObject(request);
+                PutObjectResponse response = GetClient().PutObjectAsync(request).GetAwaiter().GetResult();
                 return response.ETag;
             }
         }
@@ -76,7 +76,7 @@ namespace TorveNor.ServiceLayer.Services.AmazonCloud.EC2
             request.BucketName = BucketName;
             request.Key = FileNameToStore;
             request.FilePath = PathToFileOnWorkflowServer;
-            PutObjectResponse response = GetClient().PutObject(request);
+            PutObjectResponse response = GetClient().PutObjectAsync(request).GetAwaiter().GetResult();
             return response.ETag;
         }
         
@@ -86,7 +86,7 @@ namespace TorveNor.ServiceLayer.Services.AmazonCloud.EC2
             DeleteObjectRequest req = new DeleteObjectRequest();
             req.BucketName = bucketName;
             req.Key = key;
-            client.DeleteObject(req);
+            client.DeleteObjectAsync(req).GetAwaiter().GetResult();
         }
 
         public byte[] GetFileContents(string bucketName, string fileName)

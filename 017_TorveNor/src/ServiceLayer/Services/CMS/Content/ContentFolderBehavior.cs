@@ -433,7 +433,7 @@ namespace TorveNor.ServiceLayer.Services.CMS.Content
 			{
 				// The publishing directory is resolved when the actions are built, and the
 				// callback uses that captured value when it runs.
-				string publishedDirectory = ContentService.GetPublishingDirectory();
+				IPublishedDirectory publishedDirectory = ContentService.GetPublishingDirectory();
 				retVal.Add(new SimpleAction("Publish Site", "Publishes site", "Publishing", (context, siteId) =>
 				{
 					ContentPublisher.PublishSiteAsync(siteId, publishedDirectory);

@@ -44,7 +44,7 @@ namespace TorveNor.ServiceLayer.Services.CMS.Content
     {
       if (PublishSiteThreadJob.PublicationIsRunning)
         throw new Exception("a site publication is already running...");
-      this.log.LogDebug((CoreObject) null, "publishing site '{0}'", new object[1]
+      this.log.LogDebug((object) null, "publishing site '{0}'", new object[1]
       {
         (object) this.siteId
       });
@@ -72,7 +72,7 @@ namespace TorveNor.ServiceLayer.Services.CMS.Content
         }
         return;
       }
-      this.log.LogDebug((CoreObject) null, "sending 'site published' notification");
+      this.log.LogDebug((object) null, "sending 'site published' notification");
       // Sent outside the try, so an exception here propagates from Run and is not reported as a
       // publishing failure.
       ContentPublisher.SendSitePublishedNotification(this.siteId, this.accountId);

@@ -9,7 +9,6 @@ using TorveNor.ServiceLayer.Services.CMS.Content;
 using TorveNor.ServiceLayer.Services.Document;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Utilities;
-using BravaDor;
 
 namespace TorveNor.ServiceLayer.Services.CMS.Templates
 {

@@ -28,5 +28,20 @@ namespace TorveNor.ServiceLayer.Services.OAuth.OAuth2
 
         [DataMember]
         public string issued_at { get; set; }
+
+        /// <summary>
+        /// The access token, under the name the Facebook service uses.
+        /// </summary>
+        public string Token
+        {
+            get { return access_token; }
+            set { access_token = value; }
+        }
+
+        /// <summary>
+        /// When the access token expires, for endpoints that give its lifetime; null otherwise.
+        /// </summary>
+        [DataMember]
+        public System.DateTime? Exprires { get; set; }
     }
 }

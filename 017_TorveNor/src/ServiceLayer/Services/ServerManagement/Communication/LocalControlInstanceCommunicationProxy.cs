@@ -25,7 +25,7 @@ namespace TorveNor.ServiceLayer.Services.ServerManagement.Communication
             }
             finally
             {
-                CloseProxy(proxy);
+                CloseProxy((ICommunicationObject)proxy);
             }
         }
 
@@ -44,7 +44,7 @@ namespace TorveNor.ServiceLayer.Services.ServerManagement.Communication
             }
             finally
             {
-                CloseProxy(proxy);
+                CloseProxy((ICommunicationObject)proxy);
             }
         }
 
@@ -64,7 +64,7 @@ namespace TorveNor.ServiceLayer.Services.ServerManagement.Communication
 			}
 			finally
 			{
-				CloseProxy(proxy);
+				CloseProxy((ICommunicationObject)proxy);
 			}
 		}
 

@@ -5,10 +5,7 @@ using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Properties;
 using System.ComponentModel;
-using TorveNor.Design.Flow.Strategies.Attributes;
 using Welnotec.Components.Page.Components;
-using TorveNor.Design.Flow.CoreSteps.DataSource;
-using NorbeTix.Properties;
 using System;
 using TorveNor;
 
@@ -18,8 +15,6 @@ namespace Welnotec.Components.Page.ActionButtons
     [ComponentVisibilityType(ComponentVisibilityType.Part | ComponentVisibilityType.Designer | ComponentVisibilityType.ReportViewer)]
     [Category("Actions")]
     [DevelopmentState(DevelopmentState.Complete)]
-    [PropertyClassification(3, PropertyCategoryConstants.CommonProperties, new string[] { "Data" })]
-    [PropertyClassification(4, PropertyCategoryConstants.StyleProperties, new string[] { "Style" })]
     public class RunActionButtonPart : BaseRunActionPart
     {
         // This default caption means a new button already satisfies the required Text rule.

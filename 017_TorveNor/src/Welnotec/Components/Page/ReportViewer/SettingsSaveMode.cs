@@ -7,6 +7,10 @@ namespace Welnotec.Components.Page.ReportViewer
     {
         None,
         Individual,
-        Everyone
+        Everyone,
+        /// <summary>Nothing is saved and the current user's saved settings of the report are removed.</summary>
+        RemoveCurrentUserReportSettings,
+        /// <summary>Saved per user, one copy for the report in whatever folder it is shown.</summary>
+        SaveForAnyFolder
     }
 }

@@ -14,6 +14,8 @@ namespace Welnotec.Components.Page.ReportViewer
         Blurb = 16,
         Text = 32,
         Calendar = 64,
-        Cells = 128
+        Cells = 128,
+        Hierarchical = 256,
+        Columns = 512
     }
 }

@@ -23,6 +23,10 @@ namespace TorveNor.Design.Flow.Mapping.InputImpl
 	[Writable]
 	public sealed class ConstantInputMapping : InputMappingBase, IWritable, IFlowAwareMapping
 	{
+		/// <summary>
+		/// A single ORM instance is shared by every constant mapping.
+		/// </summary>
+		private static TorveNor.Data.ORMapper.DynamicORM orm = new TorveNor.Data.ORMapper.DynamicORM();
 
 		internal static int listOutLength = 10;
 
@@ -37,8 +41,24 @@ namespace TorveNor.Design.Flow.Mapping.InputImpl
 
 		JsonStorage cloneData;
 
+		object freshedValue;
+		DateTime? freshedDateTime;
+
 		public object VerifyValueFresh(object value)
 		{
+			if (value is TorveNor.Data.ORMapper.BaseORMEntity entity)
+			{
+				// An entity is fetched again only when its type has changed since the last fetch;
+				// otherwise the cached copy is returned.
+				if (freshedDateTime.HasValue && !TorveNor.Data.ORMapper.DynamicORM.HasValueChangedSince(value.GetType(), freshedDateTime.Value))
+					return freshedValue ?? value;
+				string key = entity.GetPrimaryKeyValue(false);
+				// Without a primary key nothing is fetched, and the given value is returned.
+				if (key != null)
+					freshedValue = orm.Fetch(value.GetType(), key, false, false);
+				freshedDateTime = DateUtilities.FastNow();
+				return freshedValue ?? value;
+			}
 			return value;
 		}
 

@@ -6,6 +6,15 @@ namespace TorveNor.ServiceLayer.Services.Accounts.ActiveDirectory
     public class ActiveDirectoryUtilities
     {
         /// <summary>
+        /// The registered Active Directory server that a login name (DOMAIN\user, user@domain or a
+        /// bare name) belongs to; null when none matches.
+        /// </summary>
+        public ActiveDirectoryServerRegistation GetServerByUserName(string userName)
+        {
+            return ActiveDirectoryServices.Instance.GetActiveDirectoryServerRegistationForUser(userName);
+        }
+
+        /// <summary>
         /// Filters and returns the list of usersIdentifiersFromAccounts who don't exist in any of the specified OUs in the serverReg
         /// </summary>
         /// <param name="serverReg">Active Directory Server Registration containing the OU filters</param>

@@ -33,6 +33,7 @@ namespace Welnotec.Components.Page.Activity
         /// </summary>
         private int maxStatesBeforeForcedExpand = 10;
         private bool turnOffTimeStamps = false;
+        private bool hideStates;
         private string percentageBarCssClass;
         private string timelineItemCssClass;
 
@@ -137,6 +138,20 @@ namespace Welnotec.Components.Page.Activity
             {
                 this.turnOffTimeStamps = value;
                 OnPropertyChanged("TurnOffTimeStamps");
+            }
+        }
+
+        /// <summary>
+        /// Lists the entities without their state headers; the timeline then sorts by state.
+        /// </summary>
+        [WritableValue, PropertyClassification(10, "Hide States", new string[] { "Data Display" })]
+        public bool HideStates
+        {
+            get { return this.hideStates; }
+            set
+            {
+                this.hideStates = value;
+                OnPropertyChanged("HideStates");
             }
         }
 

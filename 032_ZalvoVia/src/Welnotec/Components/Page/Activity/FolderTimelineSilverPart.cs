@@ -9,6 +9,17 @@ namespace Welnotec.Components.Page.Activity
 	/// </summary>
 	public class FolderTimelineSilverPart : AbstractActivityPanel
 	{
-        
+        private FolderTimelineSortOrder orderBy;
+
+        [WritableValue, PropertyClassification(10, "Order By", new string[] { "Data Display" })]
+        public FolderTimelineSortOrder OrderBy
+        {
+            get { return this.orderBy; }
+            set
+            {
+                this.orderBy = value;
+                OnPropertyChanged("OrderBy");
+            }
+        }
 	}
 }

@@ -660,6 +660,39 @@ namespace Welnotec.Components.Page.ReportViewer
         }
 
         [PropertyHidden]
+        public bool IsHierarchicalViewEnabled
+        {
+            get { return (reportViews & Views.Hierarchical) == Views.Hierarchical; }
+        }
+
+        [PropertyHidden]
+        public bool IsColumnsViewEnabled
+        {
+            get { return (reportViews & Views.Columns) == Views.Columns; }
+        }
+
+        /// <summary>
+        /// The viewer's own title for drill down views, used in place of the report's when set.
+        /// </summary>
+        [WritableValue]
+        [PropertyClassification(0, "Override Drill Down Title", "View", "Drill Down")]
+        public bool OverrideDrillDownTitle { get; set; }
+
+        [WritableValue]
+        [PropertyClassification(1, "Drill Down Title", "View", "Drill Down")]
+        [PropertyHiddenByValue("OverrideDrillDownTitle", false, true)]
+        public string DrillDownTitle { get; set; }
+
+        [WritableValue]
+        [PropertyClassification(2, "Override Drill Down Report Title", "View", "Drill Down")]
+        public bool OverrideDrillDownReportTitle { get; set; }
+
+        [WritableValue]
+        [PropertyClassification(3, "Drill Down Report Title", "View", "Drill Down")]
+        [PropertyHiddenByValue("OverrideDrillDownReportTitle", false, true)]
+        public string DrillDownReportTitle { get; set; }
+
+        [PropertyHidden]
         [WritableValue]
         public string DesignTimeInfoText
         {
@@ -1500,6 +1533,31 @@ namespace Welnotec.Components.Page.ReportViewer
                 OnPropertyChanged("RightIndicatorDisplay");
             }
         }
+
+        [WritableValue]
+        [PropertyClassification(15, "Show Selected Row Indicator", "View", "Grid")]
+        [PropertyHiddenByValue("IsGridViewEnabled", true, false)]
+        public bool ShowSelectedRowIndicator { get; set; }
+
+        [WritableValue]
+        [PropertyClassification(15, "Row Left Click Action", "View", "Grid")]
+        [PropertyHiddenByValue("IsGridViewEnabled", true, false)]
+        [PropertyHiddenByValue("ReportGridStyle", ReportGridStyles.CustomSilverlight, false)]
+        public GridRowClickActionType RowLeftClickActionType { get; set; }
+
+        [WritableValue]
+        [PropertyClassification(15, "Row Right Click Action", "View", "Grid")]
+        [PropertyHiddenByValue("IsGridViewEnabled", true, false)]
+        [PropertyHiddenByValue("ReportGridStyle", ReportGridStyles.CustomSilverlight, false)]
+        public GridRowClickActionType RowRightClickActionType { get; set; }
+
+        /// <summary>
+        /// Rows that have no actions show no action menu.
+        /// </summary>
+        [WritableValue]
+        [PropertyClassification(15, "Hide Empty Action Menu", "View", "Grid")]
+        [PropertyHiddenByValue("IsGridViewEnabled", true, false)]
+        public bool HideNoActionMenu { get; set; }
 
         [WritableValue]
         [PropertyClassification(16, "Action Type", "View", "Grid")]
@@ -2398,6 +2456,11 @@ namespace Welnotec.Components.Page.ReportViewer
                 OnPropertyChanged("IsCalendarNavigationBarVisible");
             }
         }
+
+        [PropertyHiddenByValue("IsCalendarViewEnabled", false, true)]
+        [PropertyClassification(3, "Navigation Bar Position", "View", "Calendar View")]
+        [WritableValue]
+        public CalendarNavigationBarPosition CalendarNavigationBarPosition { get; set; }
 
         [PropertyHidden]
         public override bool? HideTitleBar

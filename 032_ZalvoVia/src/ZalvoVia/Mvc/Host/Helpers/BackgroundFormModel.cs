@@ -1,3 +1,4 @@
+using RalroRel.Overrides;
 using ZalvoVia.Mvc.Host.Areas.HtmlPage.Models;
 
 namespace ZalvoVia.Mvc.Host.Helpers

@@ -144,7 +144,7 @@ namespace ZalvoVia.Mvc.Host.Helpers
 	    public static string GetFileData(FileData inputData)
 	    {
 	        string fileData = string.Empty;
-            if (string.Compare(inputData.FileType, ExcelFileType.CSV.ToString(), true) == 0)
+            if (string.Compare(inputData.FileType, ExcelFileType.Csv.ToString(), true) == 0)
             {
                 fileData = Encoding.UTF8.GetString(inputData.Contents, 0, inputData.Contents.Length);
             }
@@ -153,11 +153,11 @@ namespace ZalvoVia.Mvc.Host.Helpers
                 var excelService = ServiceHolder.ExcelService;
                 if (string.Compare(inputData.FileType, "xls", true) == 0)
                 {
-                    fileData = excelService.ExcelToCsv(UserContextHolder.GetCurrent(), inputData.Contents, ExcelFileType.XLS);
+                    fileData = excelService.ExcelToCsv(UserContextHolder.GetCurrent(), inputData.Contents, ExcelFileType.Excel_xls);
                 }
                 else if (string.Compare(inputData.FileType, "xlsx", true) == 0)
                 {
-                    fileData = excelService.ExcelToCsv(UserContextHolder.GetCurrent(), inputData.Contents, ExcelFileType.XLSX);
+                    fileData = excelService.ExcelToCsv(UserContextHolder.GetCurrent(), inputData.Contents, ExcelFileType.Excel_xlsx);
                 }
             }
 

@@ -134,18 +134,18 @@ namespace ZalvoVia.Mvc.Host.Helpers
             {
                 switch (DesignerColor.Type)
                 {
-                    case TorveNor.ServiceLayer.Services.Theme.ThemeGradientType.SolidColorBrush:
+                    case TorveNor.ServiceLayer.Services.Theme.ThemeGradientType.SolidColor:
                         CurrentTabSelected = "Color";
                         ColorPanel.DesignerColor = designerColor;
                         break;
-                    case TorveNor.ServiceLayer.Services.Theme.ThemeGradientType.LinearGradientBrush:
+                    case TorveNor.ServiceLayer.Services.Theme.ThemeGradientType.LinearGradient:
                         CurrentTabSelected = "Gradient";
                         GradientsPanelModel.DesignerColor = designerColor;
                         break;
-                    case TorveNor.ServiceLayer.Services.Theme.ThemeGradientType.RadialGradientBrush:
+                    case TorveNor.ServiceLayer.Services.Theme.ThemeGradientType.RadialGradient:
                         CurrentTabSelected = "Gradient";
                         break;
-                    case TorveNor.ServiceLayer.Services.Theme.ThemeGradientType.ThemeBrush:
+                    case TorveNor.ServiceLayer.Services.Theme.ThemeGradientType.Key:
                         CurrentTabSelected = "Theme";
                         BrushesPanel.DesignerColor = designerColor;
                         break;

@@ -136,7 +136,7 @@ namespace ZalvoVia.Mvc.Host.Helpers
         /// </summary>
         internal static FileReference UploadContentInChunk(FileData fileData)
         {
-            FileReferenceServiceClient fileReferenceService = ServiceHolder.FileReferenceService;
+            IFileReferenceService fileReferenceService = ServiceHolder.FileReferenceService;
             var fileReference = fileReferenceService.StartUpload(UserContextHolder.GetCurrent(), fileData.FileName, fileData.Length, DateUtilities.Now());
 
             int chunkSize = 1000000;
@@ -173,7 +173,7 @@ namespace ZalvoVia.Mvc.Host.Helpers
 
         internal static FileData DownloadContentInChunk(string fileReferenceId)
         {
-            FileReferenceServiceClient fileReferenceService = ServiceHolder.FileReferenceService;
+            IFileReferenceService fileReferenceService = ServiceHolder.FileReferenceService;
             var fileReference = fileReferenceService.GetFile(UserContextHolder.GetCurrent(), fileReferenceId);
 
             return GetFileDataFromFileReference(fileReference);

@@ -154,7 +154,7 @@ namespace ZalvoVia.Mvc.Host.Helpers {
             else {
 
                 // A custom regex replaces the length check and the built-in patterns.
-                if (txtCompontent.TextType == TextType.CustomRegexString) {
+                if (txtCompontent.TextType == TextType.Custom) {
                     if (string.IsNullOrEmpty(txtCompontent.CustomRegex)) {
                         issues.Add(new ValidationIssue(txtCompontent, TranslationHelper.GetTranslation("Please Provide the valid custom mask"), null, BreakLevel.Fatal, "CustomRegex"));
                     }
@@ -183,14 +183,14 @@ namespace ZalvoVia.Mvc.Host.Helpers {
         }
 
         /// <summary>
-        /// TextType.None accepts any value, and an unknown type throws.
+        /// TextType.Any accepts any value, and an unknown type throws.
         /// </summary>
         private bool IsValueValidForMaskedText(TextType textType, string valueToTest, string customRegex = null) {
             string Matcher = string.Empty;
             switch (textType) {
-                case TextType.None:
+                case TextType.Any:
                     return true;
-                case TextType.Numeric:
+                case TextType.Number:
                     // Only digits, and an empty string matches.
                     Matcher = @"^\d*[0-9]?$";
                     break;
@@ -204,7 +204,7 @@ namespace ZalvoVia.Mvc.Host.Helpers {
                     // dot is present: "$10.99" passes and "10.9" fails.
                     Matcher = @"^\$?\d+(\.(\d{2}))?$";
                     break;
-                case TextType.Email:
+                case TextType.EmailAddress:
                     // Not anchored, so any substring shaped like an address is enough to match.
                     Matcher = @"\w+([-+.']\w+)*@\w+([-.]\w+)*\.\w+([-.]\w+)*";
                     break;
@@ -212,7 +212,7 @@ namespace ZalvoVia.Mvc.Host.Helpers {
                     // Exactly three, two and four digits joined by hyphens, such as "123-45-6789".
                     Matcher = @"^\d{3}-\d{2}-\d{4}$";
                     break;
-                case TextType.CustomRegexString:
+                case TextType.Custom:
                     if (string.IsNullOrEmpty(customRegex))
                         return false;
                     Matcher = customRegex;

@@ -1,5 +1,5 @@
-using System.Web.Mvc;
-using ZalvoVia.Mvc.Host.Areas.HtmlPage.Models;
+using RalroRel.Models;
+using RalroRel.Overrides;
 using Welnotec.Components;
 
 namespace ZalvoVia.Mvc.Host.Helpers

@@ -1,5 +1,6 @@
 using NorbeTix.UI.Utilities;
 using System;
+using TorveNor.Design.Properties;
 using System.Linq;
 using Welnotec.Components;
 

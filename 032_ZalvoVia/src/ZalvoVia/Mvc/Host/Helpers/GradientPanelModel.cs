@@ -21,8 +21,8 @@ namespace ZalvoVia.Mvc.Host.Helpers
 			// offset 1, so the dialog always opens with two stops.
 			this.InitialDesignerColor = new DesignerColor()
                         {
-                                 Type = ThemeGradientType.Linear
-                               , GradientDirection = DesignerGradientDirection.FromTopLeft
+                                 Type = ThemeGradientType.LinearGradient
+                               , GradientDirection = DesignerGradientDirection.SouthEast
                                , GradientDefinition = new DesignerGradient[] {
                                                          new DesignerGradient()
                                                          {

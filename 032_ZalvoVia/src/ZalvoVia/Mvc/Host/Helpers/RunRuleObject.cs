@@ -34,7 +34,7 @@ namespace ZalvoVia.Mvc.Host.Helpers
     public class RunRulesResult
     {
         public string[] ComponentKeys{get;set;}
-        public Areas.HtmlPage.Models.FormIssues FormIssues{get;set;}
+        public Areas.Webform.Models.FormIssues FormIssues{get;set;}
         
         public FormDataChangedControls[] DataChangedControls { get; set; }
 

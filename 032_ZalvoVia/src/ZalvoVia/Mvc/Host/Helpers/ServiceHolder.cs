@@ -41,168 +41,167 @@ using TorveNor.ServiceLayer.Services.PortalLock;
 using TorveNor.ServiceLayer.Services.StyleSheet;
 using Decisions.DesignerRepository.Client.Service;
 using TorveNor.ServiceLayer.Services.Image;
-using TorveNor.ServiceLayer.Services.Logging;
 using TorveNor.ServiceLayer.Services.Support;
 using TorveNor.ServiceLayer.Services.ServiceCatalog;
+using TorveNor.Utilities;
 
 namespace ZalvoVia.Mvc.Host.Helpers
 {
     public static class ServiceHolder
     {
         /// <summary>This is used to access the System.InformationRouting.ServiceLayer.Services.AccountService</summary>
-        public static AccountServiceClient AccountService => new AccountServiceClient();
+        public static AccountService AccountService => global::TorveNor.ServiceLayer.Services.Accounts.AccountService.Instance;
 
         /// <summary>This is used to access the TorveNor.ServiceLayer.Services.Aliases.EntityAliasServices</summary>
-        public static EntityAliasServiceClient AliasService => new EntityAliasServiceClient();
+        public static IEntityAliasService AliasService => global::TorveNor.ServiceLayer.Services.Aliases.EntityAliasService.Instance;
 
         /// <summary>This is used to access the System.InformationRouting.Services.AssignmentService</summary>
-        public static AssignmentServiceClient AssignmentService => new AssignmentServiceClient();
+        public static IAssignmentService AssignmentService => global::TorveNor.ServiceLayer.Services.Assignments.AssignmentService.Instance;
 
         /// <summary>This is used to access the ChatServices</summary>
-        public static ChatServiceClient ChatService => new ChatServiceClient();
+        public static IChatService ChatService => global::TorveNor.ServiceLayer.Services.Chat.ChatService.Instance;
 
 
         /// <summary>This is used to access the System.InformationRouting.ServiceLayer.ServiceLayerClientEventsService</summary>
-        public static ClientEventsServiceClient ClientEventService => new ClientEventsServiceClient();
+        public static IClientEventsService ClientEventService => global::TorveNor.ServiceLayer.Services.ClientEvents.ClientEventsService.Instance;
 
         /// <summary>This is used to access the System.InformationRouting.ServiceLayer.Services.CommentService</summary>
-        public static CommentServiceClient CommentService => new CommentServiceClient();
+        public static ICommentService CommentService => global::TorveNor.ServiceLayer.Services.Comment.CommentService.Instance;
 
         /// <summary>This is used to access the System.InformationRouting.ServiceLayer.Actions.CommonActionService</summary>
-        public static CommonActionServiceClient CommonActionService => new CommonActionServiceClient();
+        public static ICommonActionService CommonActionService => global::TorveNor.ServiceLayer.Actions.Common.CommonActionService.Instance;
 
         /// <summary>This is used to access the System.InformationRouting.ServiceLayer.Services.ConfigurationStorage.ConfigurationStorageService</summary>
-        public static ConfigurationStorageServiceClient ConfigurationStorageService => new ConfigurationStorageServiceClient();
+        public static IConfigurationStorageService ConfigurationStorageService => global::TorveNor.ServiceLayer.Services.ConfigurationStorage.ConfigurationStorageService.Instance;
 
        /// <summary>This is used to access the System.InformationRouting.ContextProvider.ContextProviderService</summary>
-        public static ContextProviderServiceClient ContextProviderService => new ContextProviderServiceClient();
+        public static ContextProviderService ContextProviderService => global::TorveNor.Design.Properties.ContextProviderService.Instance;
 
         /// <summary>This is used to access the TorveNor.ServiceLayer.Services.DataStructureService</summary>
-        public static DataStructureServiceClient DataStructureService => new DataStructureServiceClient();
+        public static DataStructureService DataStructureService => global::TorveNor.Design.DataStructure.DataStructureService.Instance;
 
         /// <summary>This is used to access the System.InformationRouting.ServiceLayer.Services.ExternalServiceReferenceService</summary>
-        public static ExternalServiceReferenceServiceClient ExternalServiceReferenceService => new ExternalServiceReferenceServiceClient();
+        public static ExternalServiceReferenceService ExternalServiceReferenceService => global::TorveNor.ServiceLayer.Services.ExternalServiceReference.ExternalServiceReferenceService.Instance;
 
         /// <summary>This is used to access the System.InformationRouting.ServiceLayer.FileReferenceService</summary>
-        public static FileReferenceServiceClient FileReferenceService => new FileReferenceServiceClient();
+        public static IFileReferenceService FileReferenceService => global::TorveNor.ServiceLayer.Services.FileReference.FileReferenceService.Instance;
 
         /// <summary>This is used to access the System.InformationRouting.Service.Flow.FlowEditService</summary>
-        public static FlowEditServiceClient FlowEditService => new FlowEditServiceClient();
+        public static IFlowEditService FlowEditService => global::TorveNor.Design.Flow.Service.FlowEditService.Instance;
 
         /// <summary>This is used to access the System.InformationRouting.Services.MatrixRuleEditService</summary>
-        public static MatrixRuleEditServiceClient MatrixRuleEditService => new MatrixRuleEditServiceClient();
+        public static IMatrixRuleEditService MatrixRuleEditService => global::TorveNor.Design.Flow.Service.Edit.MatrixRuleEditService.Instance;
 
         /// <summary>This is used to access the System.InformationRouting.Services.Flow.FlowExecutionService</summary>
-        public static FlowExecutionServiceClient FlowExecutionService => new FlowExecutionServiceClient();
+        public static IFlowExecutionService FlowExecutionService => global::TorveNor.Design.Flow.Service.Execution.FlowExecutionService.Instance;
 
         /// <summary>This is used to access the System.InformationRouting.ServiceLayer.FolderService</summary>
-        public static FolderServiceClient FolderService => new FolderServiceClient();
+        public static IFolderService FolderService => global::TorveNor.ServiceLayer.Services.Folder.FolderService.Instance;
 
         /// <summary>This is used to access the System.InformationRouting.Services.Form.FormService</summary>
-        public static FormServiceClient FormService => new FormServiceClient();
+        public static IFormService FormService => global::TorveNor.Design.Form.FormService.Instance;
 
 
-        public static ImportExportServiceClient ImportExportService => new ImportExportServiceClient();
+        public static IImportExportService ImportExportService => global::TorveNor.ServiceLayer.Services.ImportExport.ImportExportService.Instance;
 
-        public static KnowledgeBaseServiceClient KnowledgeBaseService => new KnowledgeBaseServiceClient();
+        public static IKnowledgeBaseService KnowledgeBaseService => global::TorveNor.ServiceLayer.Services.KnowledgeBase.KnowledgeBaseService.Instance;
 
         /// <summary>
         /// This is used to access the System.InformationRouting.Services.LockUtilsService
         /// </summary>
-        public static PortalLockUtilsServiceClient LockUtilsService => new PortalLockUtilsServiceClient();
+        public static IPortalLockUtilsService LockUtilsService => ServicesHolder.GetService<IPortalLockUtilsService>(() => new global::TorveNor.ServiceLayer.Services.PortalLock.PortalLockUtilsService());
 
         /// <summary>This is used to obtain a service client for the System.InformationRouting.Services.NamedSessionService.</summary>
-        public static NamedSessionServiceClient NamedSessionService => new NamedSessionServiceClient();
+        public static NamedSessionService NamedSessionService => global::TorveNor.ServiceLayer.Utilities.NamedSessionService.Instance;
 
         /// <summary>
         /// Notification Service Client
         /// </summary>
-        public static NotificationServiceClient NotificationService => new NotificationServiceClient();
+        public static INotificationService NotificationService => global::TorveNor.ServiceLayer.Services.Notifications.NotificationService.Instance;
 
         /// <summary>
         /// Returns an client to the popular entities service.
         /// </summary>
-        public static PopularEntitiesServiceClient PopularEntitiesService => new PopularEntitiesServiceClient();
+        public static IPopularEntitiesService PopularEntitiesService => ServicesHolder.GetService<IPopularEntitiesService>(() => new global::TorveNor.ServiceLayer.Services.PopularEntities.PopularEntitiesService());
 
         /// <summary>This is used to access the System.InformationRouting.ServiceLayer.Services.PortalSettings.PortalSettingsService</summary>
-        public static PortalSettingsServiceClient PortalSettingsService => new PortalSettingsServiceClient();
+        public static IPortalSettingsService PortalSettingsService => global::TorveNor.ServiceLayer.Services.Portal.PortalSettingsService.Instance;
 
         /// <summary>This is used to access the System.InformationRouting.ServiceLayer.Services.ReportService</summary>
-        public static ReportServiceClient ReportService => new ReportServiceClient();
+        public static IReportService ReportService => global::TorveNor.Design.Report.Service.ReportService.Instance;
 
-        public static ReportViewServiceClient ReportViewService => new ReportViewServiceClient();
+        public static IReportViewService ReportViewService => global::TorveNor.Design.Report.Service.ReportViewService.Instance;
 
         /// <summary>This is used to access the TorveNor.ServiceLayer.Services.RuleEditService</summary>
-        public static RuleEditServiceClient RuleEditService => new RuleEditServiceClient();
+        public static IRuleEditService RuleEditService => global::TorveNor.Design.Flow.Service.RuleEditService.Instance;
 
         /// <summary>This is used to access the System.InformationRouting.ServiceLayer.Services.ServiceInformationService</summary>
-        public static ServiceInformationServiceClient ServiceInformationService => new ServiceInformationServiceClient();
+        public static IServiceInformationService ServiceInformationService => global::TorveNor.ServiceLayer.Services.ServiceInformation.ServiceInformationService.Instance;
 
         /// <summary>This is used to access the System.InformationRouting.ServiceLayer.Services.Theme.ThemeService</summary>
-        public static ThemeServiceClient ThemeService => new ThemeServiceClient();
+        public static IThemeService ThemeService => global::TorveNor.ServiceLayer.Services.Theme.ThemeService.Instance;
         /// <summary>This is used to access the System.InformationRouting.ServiceLayer.Services.Excel.ExcelService</summary>
-        public static ExcelServiceClient ExcelService => new ExcelServiceClient();
+        public static IExcelService ExcelService => global::TorveNor.ServiceLayer.Services.Excel.ExcelService.Instance;
         
-        public static DocumentServiceClient DocumentService => new DocumentServiceClient();
-        public static TextMergeEditServiceClient TextMergeEditService => new TextMergeEditServiceClient();
-        public static ServiceCatalogServiceClient ServiceCatalogService => new ServiceCatalogServiceClient();
-        public static ImageServiceClient ImageService => new ImageServiceClient();
+        public static DocumentService DocumentService => global::TorveNor.ServiceLayer.Services.Document.DocumentService.Instance;
+        public static ITextMergeEditService TextMergeEditService => global::TorveNor.Design.Text.TextMergeEditService.Instance;
+        public static IServiceCatalogService ServiceCatalogService => global::TorveNor.ServiceLayer.Services.ServiceCatalog.ServiceCatalogService.Instance;
+        public static ImageService ImageService => global::TorveNor.ServiceLayer.Services.Image.ImageService.Instance;
 
-        public static PrintExportServiceClient PrintExportService => new PrintExportServiceClient();
+        public static IPrintExportService PrintExportService => ServicesHolder.GetService<IPrintExportService>(() => new global::TorveNor.Design.Page.PrintExportService());
 
         /// <summary>This is used to access the System.InformationRouting.ServiceLayer.Services.Groups.GroupService</summary>
-        public static GroupServiceClient GroupService => new GroupServiceClient();
+        public static IGroupService GroupService => global::TorveNor.ServiceLayer.Services.Groups.GroupService.Instance;
 
   
-        public static RelationServiceClient RelationService => new RelationServiceClient();
-        public static FormEditServiceClient FormEditService => new FormEditServiceClient();
-        public static FormDesignerServiceClient FormDesignerService => new FormDesignerServiceClient();
+        public static IRelationService RelationService => global::TorveNor.ServiceLayer.Services.Relations.RelationService.Instance;
+        public static IFormEditService FormEditService => global::TorveNor.Design.Form.FormEditService.Instance;
+        public static IFormDesignerService FormDesignerService => global::TorveNor.Design.Form.FormDesignerService.Instance;
 
         /// <summary>This is used to access the System.InformationRouting.ServiceLayer.Services.Organization.AddressService</summary>
-        public static AddressServiceClient AddressService => new AddressServiceClient();
+        public static IAddressService AddressService => global::TorveNor.ServiceLayer.Services.Organization.AddressService.Instance;
 
         /// <summary>This is used to access the System.InformationRouting.ServiceLayer.Services.Organization.PhoneService</summary>
-        public static PhoneServiceClient PhoneService => new PhoneServiceClient();
+        public static IPhoneService PhoneService => global::TorveNor.ServiceLayer.Services.Organization.PhoneService.Instance;
 
         /// <summary>This is used to access the System.InformationRouting.ServiceLayer.Services.Organization.EmailAddressService</summary>
-        public static EmailAddressServiceClient EmailAddressService => new EmailAddressServiceClient();
+        public static IEmailAddressService EmailAddressService => global::TorveNor.ServiceLayer.Services.Organization.EmailAddressService.Instance;
 
         /// <summary>This is used to access the System.InformationRouting.ServiceLayer.Services.Organization.InstantMessengerService</summary>
-        public static InstantMessengerServiceClient InstantMessengerService => new InstantMessengerServiceClient();
+        public static IInstantMessengerService InstantMessengerService => global::TorveNor.ServiceLayer.Services.Organization.InstantMessengerService.Instance;
 
         /// <summary>This is used to access the System.InformationRouting.ServiceLayer.Services.Organization.OtherContactService</summary>
-        public static OtherContactServiceClient OtherContactService => new OtherContactServiceClient();
-        public static LoggingServiceClient LoggingService => new LoggingServiceClient();
-        public static SupportServiceClient SupportService => new SupportServiceClient();
-        public static TaggingServiceClient TaggingService => new TaggingServiceClient();
+        public static IOtherContactService OtherContactService => global::TorveNor.ServiceLayer.Services.Organization.OtherContactService.Instance;
+        public static SupportService SupportService => global::TorveNor.ServiceLayer.Services.Support.SupportService.Instance;
+        public static ITaggingService TaggingService => global::TorveNor.ServiceLayer.Services.Tagging.TaggingService.Instance;
 
         /// <summary>This is used to access the System.InformationRouting.ServiceLayer.Services.Organization.ContactInfoService</summary>
-        public static ContactInfoServiceClient ContactInfoService => new ContactInfoServiceClient();
+        public static IContactInfoService ContactInfoService => global::TorveNor.ServiceLayer.Services.Organization.ContactInfoService.Instance;
 
         /// <summary>This is used to access the System.InformationRouting.ServiceLayer.Services.TextMerge.TextMergeService</summary>
-        public static TextMergeServiceClient TextMergeService => new TextMergeServiceClient();
+        public static ITextMergeService TextMergeService => global::TorveNor.ServiceLayer.TextMergeService.Instance;
 
         /// <summary>This is the service used to manage sessions of the profiler.</summary>
-        public static ProfileSessionServiceClient ProfileSessionService => new ProfileSessionServiceClient();
+        public static ProfileSessionService ProfileSessionService => new ProfileSessionService();
 
-        public static PortalLockServiceClient PortalLockService => new PortalLockServiceClient();
-        public static ActiveDirectoryServicesClient ActiveDirectoryService => new ActiveDirectoryServicesClient();
+        public static IPortalLockService PortalLockService => global::TorveNor.ServiceLayer.Services.PortalLock.PortalLockService.Instance;
+        public static IActiveDirectoryServices ActiveDirectoryService => ServicesHolder.GetService<IActiveDirectoryServices>();
 
-        public static RecentPickedEntityServiceClient RecentPickedEntityService => new RecentPickedEntityServiceClient();
+        public static IRecentPickedEntityService RecentPickedEntityService => global::TorveNor.ServiceLayer.Services.RecentPickedEntityService.Instance;
         
         
-        public static EntityPickerServiceClient EntityPickerService => new EntityPickerServiceClient();
+        public static IEntityPickerService EntityPickerService => global::TorveNor.ServiceLayer.Services.EntityPickerService.Instance;
         
-        public static CssServiceClient CssService => new CssServiceClient();
+        public static ICssService CssService => global::TorveNor.ServiceLayer.Services.StyleSheet.CssService.Instance;
 
-        public static AppStoreServiceClient AppStoreService => new AppStoreServiceClient();
+        public static IAppStoreService AppStoreService => ServicesHolder.GetService<IAppStoreService>(() => new global::Decisions.DesignerRepository.Client.Service.AppStoreService());
 
-        public static ApprovalChainEntityServiceClient ApprovalChainEntityService => new ApprovalChainEntityServiceClient();
+        public static IApprovalChainEntityService ApprovalChainEntityService => global::TorveNor.ServiceLayer.Services.Approvals.ApprovalChainEntityService.Instance;
 
-        public static UserDefinedControlServiceClient UserDefinedControlService => new UserDefinedControlServiceClient();
+        public static IUserDefinedControlService UserDefinedControlService => ServicesHolder.GetService<IUserDefinedControlService>(() => new global::TorveNor.Design.Form.UserDefinedControlService());
 
         /// <summary>This is used to access the System.InformationRouting.ServiceLayer.Services.ClientEvents.WaitForEventService</summary>
-        public static WaitForEventServiceClient WaitForEventService => new WaitForEventServiceClient();
+        public static IWaitForEventService WaitForEventService => ServicesHolder.GetService<IWaitForEventService>(() => new global::TorveNor.ServiceLayer.Services.ClientEvents.WaitForEventService());
         
     }
 }

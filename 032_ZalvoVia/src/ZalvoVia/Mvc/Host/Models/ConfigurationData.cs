@@ -1,5 +1,4 @@
 using ZalvoVia.Mvc.Host.Areas.HtmlPage.Models;
-using ZalvoVia.Mvc.Host.Areas.HtmlPage.Models.ChartSource;
 using ZalvoVia.Mvc.Host.Helpers;
 using System;
 using System.Web;

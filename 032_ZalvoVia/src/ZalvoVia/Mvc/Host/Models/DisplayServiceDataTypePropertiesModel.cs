@@ -6,8 +6,6 @@ namespace ZalvoVia.Mvc.Host.Models
     using TorveNor.ServiceLayer.Utilities;
     using ZalvoVia.Mvc.Host.Helpers;
     using ZalvoVia.Security;
-    using System.Web.Routing;
-    using System.Web.Mvc;
 
     /// <summary>
     /// This Model has used data types of element (service).
@@ -27,6 +25,14 @@ namespace ZalvoVia.Mvc.Host.Models
             var serv = ServiceHolder.ServiceInformationService;
 
             this.UsedDataTypes = serv.GetServiceUsedDataTypes(UserContextHolder.GetCurrent(), typeName);
+        }
+
+        /// <summary>
+        /// Takes data types the caller has already fetched from the service information service.
+        /// </summary>
+        public DisplayServiceDataTypePropertiesModel(ServiceUsedDataType[] usedDataTypes)
+        {
+            this.UsedDataTypes = usedDataTypes;
         }
 
         /// <summary>

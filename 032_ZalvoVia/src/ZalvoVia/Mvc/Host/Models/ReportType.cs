@@ -29,6 +29,8 @@ namespace ZalvoVia.Mvc.Host.Models
         Blurb = 5,
         Text = 6,
         Calendar = 7,
-        Cells = 8
+        Cells = 8,
+        Columns = 9,
+        Hierarchical = 10
     }
 }

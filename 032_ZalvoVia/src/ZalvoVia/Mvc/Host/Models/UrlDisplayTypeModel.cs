@@ -24,10 +24,11 @@ namespace ZalvoVia.Mvc.Host.Models
     }
 
     /// <summary>
-    /// How an item is referenced: by Id, by Path or by Alias.
+    /// How an item is referenced: by Id, by Path, by Alias, or by the element's own service URL;
+    /// Unspecified when the reference is not chosen.
     /// </summary>
     public enum ReferBy
     {
-        Id, Path, Alias
+        Id, Path, Alias, Url, Unspecified
     }
 }

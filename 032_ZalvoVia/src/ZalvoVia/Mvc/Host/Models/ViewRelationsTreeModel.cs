@@ -43,7 +43,7 @@ namespace ZalvoVia.Mvc.Host.Models
         {
             try
             {
-                var service = Helpers.ServiceHolder.RelationService;
+                var service = global::ZalvoVia.Mvc.Host.Helpers.ServiceHolder.RelationService;
 
                 Relation[] relations = null;
 
@@ -60,15 +60,15 @@ namespace ZalvoVia.Mvc.Host.Models
                 {
                     // Shown when the target has no type match or cannot be found.
                     var accountGourpName = "n/a";
-                    if (r.RelationType == RelationType.Account)
+                    if (r.RelationType == RelationType.ToAccount)
                     {
-                        var acc = Helpers.ServiceHolder.AccountService.GetByID(UserContext, r.ToAccountId);
+                        var acc = global::ZalvoVia.Mvc.Host.Helpers.ServiceHolder.AccountService.GetByID(UserContext, r.ToAccountId);
                         if (acc != null)
                             accountGourpName = acc.EntityName;
                     }
-                    else if (r.RelationType == RelationType.Group)
+                    else if (r.RelationType == RelationType.ToGroup)
                     {
-                        var group = Helpers.ServiceHolder.GroupService.GetByID(UserContext, r.ToGroupId);
+                        var group = global::ZalvoVia.Mvc.Host.Helpers.ServiceHolder.GroupService.GetByID(UserContext, r.ToGroupId);
                         if (group != null)
                             accountGourpName = group.EntityName;
                     }
@@ -80,8 +80,8 @@ namespace ZalvoVia.Mvc.Host.Models
                         r is AccountRelation ? ViewRelationsActionSourceType.Account : ViewRelationsActionSourceType.Group,
                         relation == null ? "n/a" : relation.EntityName,
 
-                        r.RelationType == RelationType.Account ? ViewRelationsActionSourceType.Account : ViewRelationsActionSourceType.Group,
-                        r.RelationType == RelationType.Account ? r.ToAccountId : r.ToGroupId,
+                        r.RelationType == RelationType.ToAccount ? ViewRelationsActionSourceType.Account : ViewRelationsActionSourceType.Group,
+                        r.RelationType == RelationType.ToAccount ? r.ToAccountId : r.ToGroupId,
                         accountGourpName
                         ));
                 }
@@ -90,12 +90,15 @@ namespace ZalvoVia.Mvc.Host.Models
 
                 this.initialized = true;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                InitializeError?.Invoke(this, new HtmlTreeAsyncModelErrorArgs(ex));
             }
         }
 
         public event EventHandler Initialized;
+
+        public event EventHandler<HtmlTreeAsyncModelErrorArgs> InitializeError;
 
         public bool IsInitialized { get { return this.initialized == true; } }
 

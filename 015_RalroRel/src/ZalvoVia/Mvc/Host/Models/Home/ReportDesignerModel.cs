@@ -265,7 +265,7 @@ namespace ZalvoVia.Mvc.Host.Models.Home
             // preview.
             if (Context.ShowTileView)
             {
-                string viewTitle = EnumUtility.GetName(typeof(ReportView), ReportView.Tile);
+                string viewTitle = EnumUtility.GetName(typeof(ReportView), ReportView.Tiles);
                 tabs.Add(
                     new
                     {

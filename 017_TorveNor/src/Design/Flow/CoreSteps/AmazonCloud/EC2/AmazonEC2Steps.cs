@@ -1,13 +1,11 @@
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.ServiceLayer.Actions.ScriptTask;
 using TorveNor.ServiceLayer.Services.AmazonCloud.EC2;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor;
-using TorveNor.ServiceLayer.CoreServiceProvider;
 
 using System.Collections.Generic;
 using System.Linq;
-using TorveNor.ServiceLayer.Services.AmazonCloud.S3;
+using InstanceType = TorveNor.ServiceLayer.Services.AmazonCloud.EC2.InstanceType;
 
 namespace TorveNor.Design.Flow.CoreSteps.AmazonCloud.EC2
 {

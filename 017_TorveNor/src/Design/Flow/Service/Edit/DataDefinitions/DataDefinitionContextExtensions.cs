@@ -248,7 +248,7 @@ namespace TorveNor.Design.Flow.Service.Edit.DataDefinitions
         public static void SubmitReduceDataContext(this DataDefinitionContext context, String reduceDataContextId)
         {
             var (wrapper, formType) = ReduceDataContext.GetTypeByContextId(reduceDataContextId, context.MappingContext);
-            var dataDef = new PlaceholderData(wrapper.DataName, isArray:false, isParams:false, dataType:formType);
+            var dataDef = new PlaceholderData(wrapper.DataName, isList:false, canBeNull:false, dataType:formType);
             // Submitting a reduce form replaces all definitions with a single non-array input
             // typed as the generated form.
             context.EditingContext.SetList(new PlaceholderData[] {dataDef});
@@ -355,7 +355,7 @@ namespace TorveNor.Design.Flow.Service.Edit.DataDefinitions
 
         internal static IEnumerable<ValidationIssue> GetValidationForItem(IEnumerable<PlaceholderData> dataDefs, PlaceholderData issueSource)
         {
-            var register = issueSource.GetValidationIssues().ToList();
+            var register = ValidationEngine.RunRulesOnObject(issueSource).ToList();
             foreach (var validation in register)
             {
                 // Issues are tagged with the data name so the editor can attach them to the right

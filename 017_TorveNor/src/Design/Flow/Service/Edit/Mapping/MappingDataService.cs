@@ -85,7 +85,7 @@ namespace TorveNor.Design.Flow.Service.Edit.Mapping
         {
             mappingContext.Deconstruct(out MappingContextType _, out string _, out string _);
 
-            return mappingContext.GetDataDescriptions(showStage: false).SearchDataDescriptions(searchString, maxLevels, DataDescriptionType.Read).ToDataPairs().ToArray();
+            return DataUtilities.SearchDataDescriptions(mappingContext.GetDataDescriptions(), searchString, maxLevels, DataDescriptionType.Read).ToDataPairs().ToArray();
         }
 
         /// <summary>
@@ -94,11 +94,11 @@ namespace TorveNor.Design.Flow.Service.Edit.Mapping
         /// </summary>
         public void AddInput(AbstractUserContext userContext, AddInputParams param)
         {
-            DataDescription dataDescription = ContextProviderService.Instance.GetPartialSnapshot(userContext, param.EditingContext, param.EditorPath).EditorConfigurationValues.GetValue<DataDescription>("dataDescription");
+            DataDescription dataDescription = DataPair.GetValue<DataDescription>(ContextProviderService.Instance.GetPartialSnapshot(userContext, param.EditingContext, param.EditorPath).EditorConfigurationValues, "dataDescription");
 
             var tuple = param.MappingContext.AddInput(dataDescription, param.NewInputName);
 
-            var dd = tuple.newDataDescription;
+            var dd = tuple.createdDataDescription;
 
             // A null description means no input was added, so nothing is set and no message is
             // sent.
@@ -109,7 +109,7 @@ namespace TorveNor.Design.Flow.Service.Edit.Mapping
                 ContextProviderService.Instance.SetValue(userContext, param.EditingContext, param.EditorPath, new DataPair("value", svp));
 
                 // The data-definitions editor is notified only when the step outputs changed.
-                if (tuple.stepOutputsChanged)
+                if (tuple.inputDataChanged)
                     DataDefinitionsEditorMessage.SendMe();
             }
         }

@@ -208,11 +208,11 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
             return !Equals(x, y);
         }
 
-        private static TemplateVerticalAlignment DefaultVerticalAlignment => TemplateVerticalAlignment.Default;
+        private static TemplateVerticalAlignment DefaultVerticalAlignment => default(TemplateVerticalAlignment);
 
-        private static TemplateHorizontalAlignment DefaultHorizontalAlignment => TemplateHorizontalAlignment.Default;
+        private static TemplateHorizontalAlignment DefaultHorizontalAlignment => default(TemplateHorizontalAlignment);
 
-        private static TextWrapping DefaultTextWrapping => TextWrapping.Default;
+        private static TextWrapping DefaultTextWrapping => default(TextWrapping);
 
         /// <summary>
         /// Margins, sizes and flags keep their type defaults. Text attributes start as a fresh

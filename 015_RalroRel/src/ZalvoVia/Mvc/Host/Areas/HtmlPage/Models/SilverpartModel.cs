@@ -11,7 +11,6 @@ using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Services.Portal;
 using TorveNor.Utilities;
 using Newtonsoft.Json;
-using TorveNor.ServiceLayer.Services.Form;
 
 namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
 {
@@ -111,7 +110,7 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
                 // have dark theme
                 if(SilverPart.HasDarkTheme == null)
                 {
-                    if(SilverPart.SilverPartType == SilverPartType.Base)
+                    if(SilverPart.SilverPartType == SilverPartType.BaseContent)
                     {
                         this.HasDarkTheme = portalSettings.SilverPartBaseHasDarkTheme;
                     }
@@ -136,7 +135,7 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
                 // hide actionmenu
                 if (SilverPart.HideActionMenu == null)
                 {
-                    if (SilverPart.SilverPartType == SilverPartType.Base)
+                    if (SilverPart.SilverPartType == SilverPartType.BaseContent)
                     {
                         this.HideActionMenu = portalSettings.SilverPartBaseHideActionMenu;
                     }
@@ -161,7 +160,7 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
                 // actions as icons
                 if (SilverPart.ActionsAsIcons == null)
                 {
-                    if (SilverPart.SilverPartType == SilverPartType.Base)
+                    if (SilverPart.SilverPartType == SilverPartType.BaseContent)
                     {
                         this.ActionsAsIcons = portalSettings.SilverPartBaseShowActionsAsIcons;
                     }
@@ -186,7 +185,7 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
                 // title bar visisble
                 if (SilverPart.HideTitleBar == null)
                 {
-                    if (SilverPart.SilverPartType == SilverPartType.Base)
+                    if (SilverPart.SilverPartType == SilverPartType.BaseContent)
                     {
                         this.HideTitleBar = portalSettings.SilverPartBaseHideHeader;
                     }
@@ -218,7 +217,7 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
                 // small title bar
                 if (SilverPart.HasSmallTitleBar == null)
                 {
-                    if (SilverPart.SilverPartType == SilverPartType.Base)
+                    if (SilverPart.SilverPartType == SilverPartType.BaseContent)
                     {
                         this.HasSmallTitlebar = portalSettings.SilverPartBaseSmallTitle;
                     }
@@ -243,7 +242,7 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
                 // actions on titlebar
                 if (SilverPart.ActionsOnTitlebar == null)
                 {
-                    if (SilverPart.SilverPartType == SilverPartType.Base)
+                    if (SilverPart.SilverPartType == SilverPartType.BaseContent)
                     {
                         this.ActionsOnTitlebar = portalSettings.SilverPartBaseShowActionsOnHeader;
                     }
@@ -268,7 +267,7 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
                 // is closable
                 if (SilverPart.IsSilverPartClosable == null)
                 {
-                    if (SilverPart.SilverPartType == SilverPartType.Base)
+                    if (SilverPart.SilverPartType == SilverPartType.BaseContent)
                     {
                         this.IsClosable = portalSettings.SilverPartBaseIsClosable;
                     }
@@ -293,7 +292,7 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
                 // is collapsable
                 if (SilverPart.IsSilverPartCollapsable == null)
                 {
-                    if (SilverPart.SilverPartType == SilverPartType.Base)
+                    if (SilverPart.SilverPartType == SilverPartType.BaseContent)
                     {
                         this.IsCollapsable = portalSettings.SilverPartBaseIsCollapsable;
                     }
@@ -321,7 +320,7 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
                 // is transparent
                 if (SilverPart.IsTransparent == null)
                 {
-                    if (SilverPart.SilverPartType == SilverPartType.Base)
+                    if (SilverPart.SilverPartType == SilverPartType.BaseContent)
                     {
                         this.IsTransparent = portalSettings.SilverPartBaseIsTransparent;
                     }
@@ -359,7 +358,7 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
             {
                 if (!silverPart.IgnorePortalSettingsForMargin && portalSettings != null)
                 {
-                    if (silverPart.SilverPartType == SilverPartType.Base)
+                    if (silverPart.SilverPartType == SilverPartType.BaseContent)
                     {
                         this.VerticalOuterMargin = portalSettings.SilverPartBaseVerticalMarginAtBorder;
                         this.HorizontalOuterMargin = portalSettings.SilverPartBaseHorizontalMarginAtBorder;

@@ -168,6 +168,23 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
             return string.Format(format, value);
         }
 
+        /// <summary>
+        /// The element of one template of a cell: static text, a field's formatted value, an image,
+        /// or an empty styled element for a spacer; null for a template of another kind.
+        /// </summary>
+        private object BuildCellDataTemplateElement(CellDataTemplate template, DataPair[] dataSource, ImageInfoExtension imageInfoExtension)
+        {
+            if (template is CellTextTemplate textTemplate)
+                return BuildTextElement(textTemplate, dataSource);
+            if (template is CellImageTemplate imageTemplate)
+                return BuildImageElement(imageTemplate, dataSource, imageInfoExtension);
+            if (template is CellFieldTemplate fieldTemplate)
+                return BuildDataElement(fieldTemplate, dataSource);
+            if (template is CellSpacerTemplate)
+                return BuildCellTextElement(template);
+            return null;
+        }
+
         private object BuildTextElement(CellTextTemplate template, DataPair[] dataSource)
         {
             var cellElement = BuildCellTextElement(template);
@@ -396,7 +413,7 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
                     // Example: a row has cells in columns 0, 1 and 2, and the cell in column 1 is
                     // empty with ColumnShiftLeft. The cell in column 2 moves to column 1, and the
                     // empty cell is marked -1.
-                    if (layoutInfo.NullValueBehavior == CellBehavior.ColumnShiftLeft)
+                    if (layoutInfo.NullValueBehavior == CellBehavior.MoveRightCellLeft)
                     {
                         for (int index = layoutInfo.Column + 1; index <= maxColumn; index++)
                         {
@@ -407,7 +424,7 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
                             }
                         }
                     }
-                    else if (layoutInfo.NullValueBehavior == CellBehavior.RowShiftUp)
+                    else if (layoutInfo.NullValueBehavior == CellBehavior.MoveBottomCellUp)
                     {
                         // Same as the left shift, but it moves the cells below in the same column
                         // up by one.
@@ -430,7 +447,7 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
 
             foreach (var slotInfo in tableTemplate.ConfiguredRows ?? new TableSlotInfo[0])
             {
-                if (slotInfo.NullValueBehavior == TableSlotBehavior.Delete)
+                if (slotInfo.NullValueBehavior == TableSlotBehavior.CollapseWhenNull)
                 {
                     // A row is deleted only if every cell still in it shows data and has no value.
                     // A single static text cell keeps the row.
@@ -457,7 +474,7 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
             }
             foreach (var slotInfo in tableTemplate.ConfiguredColumns ?? new TableSlotInfo[0])
             {
-                if (slotInfo.NullValueBehavior == TableSlotBehavior.Delete)
+                if (slotInfo.NullValueBehavior == TableSlotBehavior.CollapseWhenNull)
                 {
                     var useEmptyData = true;
                     foreach (var item in result.Where(item => item.Column == slotInfo.Index))
@@ -487,14 +504,14 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
                 {
                     layoutInfo.ColumnSpan = 0;
                 }
-                else if (layoutInfo.ColumnSpanBehavior == SpanBehavior.Hide)
+                else if (layoutInfo.ColumnSpanBehavior == SpanBehavior.Specified)
                 {
                     foreach (var item in result.Where(item => item.Row == layoutInfo.Row && item.Column > layoutInfo.Column && item.Column < layoutInfo.Column + layoutInfo.ColumnSpan))
                     {
                         item.Column = -1;
                     }
                 }
-                else if (layoutInfo.ColumnSpanBehavior == SpanBehavior.ExpandToEnd)
+                else if (layoutInfo.ColumnSpanBehavior == SpanBehavior.AllCells)
                 {
                     // Example: with maxColumn 3, a cell in column 1 gets ColumnSpan 3, and every
                     // later cell in that row is hidden.
@@ -504,7 +521,7 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
                         item.Column = -1;
                     }
                 }
-                else if (layoutInfo.ColumnSpanBehavior == SpanBehavior.Expand)
+                else if (layoutInfo.ColumnSpanBehavior == SpanBehavior.AllFreeCells)
                 {
                     // Takes the first later cell in the row, in list order, that has templates.
                     // The span stops just before that cell's column. If there is none, the span
@@ -524,14 +541,14 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
                 {
                     layoutInfo.RowSpan = 0;
                 }
-                else if (layoutInfo.RowSpanBehavior == SpanBehavior.Hide)
+                else if (layoutInfo.RowSpanBehavior == SpanBehavior.Specified)
                 {
                     foreach (var item in result.Where(item => item.Column == layoutInfo.Column && item.Row > layoutInfo.Row && item.Row < layoutInfo.Row + layoutInfo.RowSpan))
                     {
                         item.Row = -1;
                     }
                 }
-                else if (layoutInfo.RowSpanBehavior == SpanBehavior.ExpandToEnd)
+                else if (layoutInfo.RowSpanBehavior == SpanBehavior.AllCells)
                 {
                     // Example: with maxRow 4, a cell in row 2 gets RowSpan 3, and the cells below
                     // it in that column are hidden.
@@ -541,7 +558,7 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
                         item.Row = -1;
                     }
                 }
-                else if (layoutInfo.RowSpanBehavior == SpanBehavior.Expand)
+                else if (layoutInfo.RowSpanBehavior == SpanBehavior.AllFreeCells)
                 {
                     // Row counterpart of the column Expand rule. It uses the first later cell in
                     // the column, in list order, that has templates.

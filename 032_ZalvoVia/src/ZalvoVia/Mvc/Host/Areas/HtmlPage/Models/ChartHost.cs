@@ -24,13 +24,13 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
             knownCharts.Add(ChartType.Counter, "Counter");
             knownCharts.Add(ChartType.Counters, "Counters");
             knownCharts.Add(ChartType.Dots, "Dots");
-            knownCharts.Add(ChartType.Gauge, "Gauge");
+            knownCharts.Add(ChartType.Gauges, "Gauge");
             knownCharts.Add(ChartType.Lines, "Lines");
             knownCharts.Add(ChartType.MixedBars, "Mixed Bars");
             knownCharts.Add(ChartType.SimpleBars, "Simple Bars");
             knownCharts.Add(ChartType.StackedBars, "Stacked Bars");
             knownCharts.Add(ChartType.WinLossBars, "Win Loss Bars");
-            knownCharts.Add(ChartType.Pie, "Pie");
+            knownCharts.Add(ChartType.Pies, "Pie");
             knownCharts.Add(ChartType.Ring, "Ring");
         }
 

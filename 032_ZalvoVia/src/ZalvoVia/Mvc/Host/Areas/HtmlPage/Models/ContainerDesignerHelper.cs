@@ -68,7 +68,7 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
                 {
                     switch (container.BorderDesignerColor.Type)
                     {
-                        case ThemeGradientType.Solid:
+                        case ThemeGradientType.SolidColor:
                             {
                                 Style = string.Format("border-color:{0};",
                                        HtmlHelperExtensions.GetRGBAColor(null, container.BorderDesignerColor.ColorName, container.BorderDesignerColor.Opacity));
@@ -113,7 +113,7 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
                 {
                     switch (container.BackgroundDesignerColor.Type)
                     {
-                        case ThemeGradientType.Solid:
+                        case ThemeGradientType.SolidColor:
                             {
                                 Style = string.Format("background-color:{0};",
                                          HtmlHelperExtensions.GetRGBAColor(null, container.BackgroundDesignerColor.ColorName, container.BackgroundDesignerColor.Opacity));

@@ -7,16 +7,16 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
     internal static class ExtensionMethods
     {
         /// <summary>
-        /// Returns null when there is no child info or no serialized root container. Otherwise it
-        /// deserializes RootContainer with ObjectGraphSerializer.
+        /// Returns null when there is no child info or no form surface. Otherwise it gives the root
+        /// container of the child's form surface.
         /// </summary>
         public static SilverFormComponentBase GetRootContainer(this RuntimeChildrenProviderChildInfo childInfo)
         {
-            if (childInfo == null || childInfo.RootContainer == null)
+            if (childInfo == null || childInfo.FormSurface == null)
             {
                 return null;
             }
-            return ObjectGraphSerializer.Deserialize<SilverFormComponentBase>(childInfo.RootContainer);
+            return childInfo.FormSurface.RootContainer as SilverFormComponentBase;
         }
     }
 }

@@ -15,14 +15,14 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
 		{
 			this.Row = cellTemplate.Row;
 			this.Column = cellTemplate.Column;
-			// Only one span applies, chosen by direction: horizontal-downward keeps the row span,
-			// vertical-left the column span. For any other direction both spans stay 0.
-			if (cellTemplate.SpanDirection == MatrixTemplate.SpanDirection.HorizontalDownward)
+			// Only one span applies, chosen by direction: vertical keeps the row span,
+			// horizontal the column span. For any other direction both spans stay 0.
+			if (cellTemplate.SpanDirection == MatrixTemplate.SpanDirection.Vertical)
 			{
 				this.RowSpan = cellTemplate.RowSpan;
 				this.RowSpanBehavior = cellTemplate.RowSpanBehavior;
 			}
-			else if (cellTemplate.SpanDirection == MatrixTemplate.SpanDirection.VerticalLeft)
+			else if (cellTemplate.SpanDirection == MatrixTemplate.SpanDirection.Horizontal)
 			{
 				this.ColumnSpan = cellTemplate.ColumnSpan;
 				this.ColumnSpanBehavior = cellTemplate.ColumnSpanBehavior;

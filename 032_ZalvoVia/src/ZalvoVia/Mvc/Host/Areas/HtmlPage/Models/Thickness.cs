@@ -8,6 +8,13 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
 	public class Thickness
 	{
 		/// <summary>
+		/// All four sides 0, to be set one by one.
+		/// </summary>
+		public Thickness()
+		{
+		}
+
+		/// <summary>
 		/// The constructor to use when all four sides recieve the same thickness
 		/// </summary>
 		public Thickness(double value)

@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.Design.Properties;

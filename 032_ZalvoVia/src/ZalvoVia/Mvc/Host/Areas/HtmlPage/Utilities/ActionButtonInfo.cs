@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics.CodeAnalysis;
 using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer.Actions;
 using Welnotec.Components.Page;

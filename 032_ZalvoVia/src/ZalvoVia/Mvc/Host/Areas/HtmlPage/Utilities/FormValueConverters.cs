@@ -1,6 +1,5 @@
 using System;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.Design.Flow.CoreSteps.Start.HTML;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Form;
 using TorveNor.Design.Properties;
@@ -23,7 +22,7 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Utilities
 
             object registeredObject =  ZalvoVia.Mvc.Host.Models.PropertyGrid.DynamicObjectContextProvider.GetRegisteredObject(splitValue[1]);
 
-            FormEditServiceClient formEditService = ZalvoVia.Mvc.Host.Helpers.ServiceHolder.FormEditService;
+            var formEditService = ZalvoVia.Mvc.Host.Helpers.ServiceHolder.FormEditService;
             TorveNor.ServiceLayer.Utilities.AbstractUserContext userCtx = UserContextHolder.GetCurrent();
             TorveNor.ServiceLayer.Services.ContextData.DataPair obj = formEditService.GetEditedObject(userCtx, splitValue[0]);
 
@@ -44,7 +43,7 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Utilities
 
             // EditComplete is called with Save, so the edit is committed as part of the
             // conversion.
-            var magicResult = ZalvoVia.Mvc.Host.Models.PropertyGrid.DynamicObjectContextProvider.EditComplete(value, EditCompleteType.Save);
+            var magicResult = ZalvoVia.Mvc.Host.Models.PropertyGrid.DynamicObjectContextProvider.EditComplete(value, EditCompleteType.Saved);
 
             var reflector = magicResult as ReflectionContextProvider;
 
