@@ -13,23 +13,15 @@ using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Services.Accounts;
-using TorveNor.ServiceLayer.Services.ContentManagement;
-using TorveNor.ServiceLayer.Services.Security.Roles;
-using TorveNor.ServiceLayer.Services.Security.Tokens;
 using TorveNor.ServiceLayer.Services.SSO;
-using TorveNor.ServiceLayer.Services.Blob;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
-using TorveNor.Utilities.Encryption;
-using TorveNor.Utilities.ORMapping;
 
 using IdentityModel;
 using Decisions.OpenId.Service;
-using Decisions.OpenId.Model;
 using Microsoft.AspNetCore.Http;
 using System.Security.Claims;
 using System.Web;
-using TorveNor.ServiceLayer.Properties;
 using Microsoft.IdentityModel.Tokens;
 
 namespace Decisions.OpenId
@@ -243,6 +235,21 @@ namespace Decisions.OpenId
         {
             log.Debug("No code found, registering new OpenID auth request.");
             return OpenIdSsoService.Instance.RegisterNewAuthRequest(LocalUserContext);
+        }
+
+        /// <summary>
+        /// Logs the session out as GetLogoutUrl does (the platform session and any impersonation)
+        /// and sends the browser on to the provider's end-session URL when there is one. The logout
+        /// is complete, so this returns true.
+        /// </summary>
+        public bool HandleLogoutRequest(HttpRequest request)
+        {
+            string url = GetLogoutUrl(request.HttpContext);
+            if (!string.IsNullOrEmpty(url))
+            {
+                request.HttpContext.Response.Redirect(url, false);
+            }
+            return true;
         }
 
     }

@@ -256,7 +256,7 @@ namespace Decisions.OpenId
         [DataMember]
         [PropertyClassification(70, "Login Flow", OPENID_SECTION_TITLE)]
         [BooleanPropertyHidden(nameof(RunFlowOnLogin), false)]
-        [ElementRegistrationPickerEditor(ElementType.Flow, typeof(OpenIdFlowBehavior), PickerActions.ConfigureNew | PickerActions.DropdownSelect, Actions=PickerActions.Configure)]
+        [ElementRegistrationPickerEditor(new ElementType[] { ElementType.Flow }, typeof(OpenIdFlowBehavior), PickerActions.Create | PickerActions.Pick | PickerActions.Edit)]
         public string FlowId
         {
             // Reading this getter can create and store a flow. When RunFlowOnLogin is true and no

@@ -12,7 +12,6 @@ using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.Design.ConfigurationStorage.Settings;
 using TorveNor.Utilities;
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer.Services.Accounts;
@@ -51,6 +50,14 @@ namespace Decisions.OpenId
 
 
         public OpenIdSettings() { EntityName = OPENID_SETTINGS_MAIN_SECTION; }
+
+        /// <summary>
+        /// The stored module settings (created with defaults the first time).
+        /// </summary>
+        public static OpenIdSettings GetSettings()
+        {
+            return ModuleSettingsAccessor<OpenIdSettings>.GetSettings();
+        }
         [DataMember]
         [PropertyClassification(0, "Enabled", new[] { "OpenID Settings" })]
         public bool Enabled
@@ -174,7 +181,7 @@ namespace Decisions.OpenId
                     var account = fetchedAccount;
                     // Only Basic accounts with no provider and a password equal to their email
                     // address are moved to the primary provider.
-                    if (account.AuthenticationType == UserAuthenticationType.Basic &&
+                    if (account.AuthenticationType == UserAuthenticationType.Password &&
                         account.IdentityProviderID == null && account.CheckPassword(account.EmailAddress))
                     {
                         // as a precaution, change to IdProvLogin for the use of the email address, but with the idP ID set.
@@ -184,7 +191,7 @@ namespace Decisions.OpenId
                         // there is no reason to block them from remaining able to login.
                         // also clear the password, for security.  if they want to set up an external password, they
                         // should use the external system / reset email functionality.
-                        account.AuthenticationType = UserAuthenticationType.IdProviderLogin;
+                        account.AuthenticationType = UserAuthenticationType.OpenID;
                         account.IdentityProviderID = primaryIdpId;
                         // This clears the private field "passwordHash" by name. If Account renames
                         // that field, GetField returns null and this line throws.
@@ -261,7 +268,7 @@ namespace Decisions.OpenId
             // on the entity's folder.
             if (account.GetUserRights<PortalAdministratorModuleRight>() != null
                 || FolderPermissionHelper.VerifyAccountPermission(EntityFolderID, account,
-                    FolderPermission.Execute))
+                    FolderPermission.CanUse))
             {
                 actions.AddRange(new BaseActionType[]
                 {
@@ -318,12 +325,12 @@ namespace Decisions.OpenId
             {
                 if (IdentityProviders.Length == 0)
                 {
-                    issues.Add(new ValidationIssue(this, "No providers configured", "Configure an identity provider", BreakLevel.Critical));
+                    issues.Add(new ValidationIssue(this, "No providers configured", "Configure an identity provider", BreakLevel.Fatal));
                 }
                 else if(IdentityProviders.Length >= 2 && 
                         IdentityProviders.FirstOrDefault(idP => idP.Name == this.PrimaryIdentityProviderName) == null)
                 {
-                    issues.Add(new ValidationIssue(this, "No primary provider chosen", "Choose a primary identity provider", BreakLevel.Critical));
+                    issues.Add(new ValidationIssue(this, "No primary provider chosen", "Choose a primary identity provider", BreakLevel.Fatal));
                 }
             }
             return issues.ToArray();

@@ -1,3 +1,5 @@
+using Decisions.SymantecSMP.com.altiris.ASDK.Task;
+
 [System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.Tools.ServiceModel.Svcutil", "2.0.1")]
 [System.Diagnostics.DebuggerStepThroughAttribute()]
 public class TaskManagementServiceSoapClient : System.ServiceModel.ClientBase<TaskManagementServiceSoap>, TaskManagementServiceSoap {

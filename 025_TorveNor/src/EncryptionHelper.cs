@@ -471,8 +471,10 @@ namespace TorveNor {
             PasswordDeriveBytes pdb = new PasswordDeriveBytes(password, salt);
 
 
-            // TripleDes always uses a 192 bit key
-            byte[] saltedPassword = pdb.CryptDeriveKey("TripleDES", "SHA1", 192, ivLimited);
+            // TripleDes always uses a 192 bit key. CryptDeriveKey needs the Windows CryptoAPI;
+            // elsewhere the key is derived the way its documentation gives for a key longer than
+            // the hash.
+            byte[] saltedPassword = OperatingSystem.IsWindows() ? pdb.CryptDeriveKey("TripleDES", "SHA1", 192, ivLimited) : DeriveKeyFromHash(password);
 
 
             byte[] salted = new byte[passLength];
@@ -483,6 +485,27 @@ namespace TorveNor {
 
 
             return salted;
+        }
+
+        /// <summary>
+        /// The SHA-1 hash of the password XORed into 64 bytes of 0x36, hashed, followed by the same
+        /// with 0x5C: 40 bytes, of which the caller takes what the key needs.
+        /// </summary>
+        private static byte[] DeriveKeyFromHash(byte[] password)
+        {
+            byte[] hash = SHA1.HashData(password);
+            byte[] inner = new byte[64];
+            byte[] outer = new byte[64];
+            for (int i = 0; i < 64; i++)
+            {
+                byte h = i < hash.Length ? hash[i] : (byte)0;
+                inner[i] = (byte)(0x36 ^ h);
+                outer[i] = (byte)(0x5C ^ h);
+            }
+            byte[] derived = new byte[40];
+            SHA1.HashData(inner).CopyTo(derived, 0);
+            SHA1.HashData(outer).CopyTo(derived, 20);
+            return derived;
         }
 
         private static byte[] GenerateRandomBytes(int count)

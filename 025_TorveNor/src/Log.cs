@@ -1164,7 +1164,7 @@ namespace TorveNor
     /// Per-category level flags and own-file choice, serialised as an array to the categories XML
     /// file. All flags start false.
     /// </summary>
-    public class LogCategorySetting
+    public class LogCategorySetting : IValidationSource
     {
 
         private String categoryName = null;
@@ -1328,6 +1328,23 @@ namespace TorveNor
 
         public override string ToString() {
             return CategoryName;
+        }
+
+        public ValidationIssue[] GetValidationIssues() {
+            List<ValidationIssue> issues = new List<ValidationIssue>();
+
+            if (string.IsNullOrEmpty(CategoryName)) {
+                issues.Add(new ValidationIssue(this, "CategoryName can not be empty", "", BreakLevel.Fatal, "CategoryName"));
+            }
+
+            // Both null and empty level lists are fatal, because either one disables all logging
+            // for the category.
+            if (CategoryLevels == null || !CategoryLevels.Any())
+            {
+                issues.Add(new ValidationIssue(this, "Please select any level", "", BreakLevel.Fatal, "CategoryLevels"));
+            }
+
+            return issues.ToArray();
         }
 
         protected string[] AllLoggingCategoriesName {

@@ -3,7 +3,6 @@ using System.Reflection;
 using System.Linq;
 using TorveNor;
 using TorveNor.Design.Flow.StepImplementations;
-using TorveNor.Design.Flow.ActionsCore;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Design.Flow.Mapping;
@@ -63,7 +62,7 @@ namespace Scripting
             if (storage != null && storage.GetError() != null)
             {
                 return new ValidationIssue[] {
-                    new ValidationIssue(this, storage.GetError(), "", BreakLevel.Med, "ScriptCode")
+                    new ValidationIssue(this, storage.GetError(), "", BreakLevel.Warning, "ScriptCode")
                 };
             }
 

@@ -1,6 +1,5 @@
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.Design.Flow.ActionsCore;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.StepImplementations;
 using TorveNor.ServiceLayer.Services.ContextData;
@@ -61,7 +60,7 @@ namespace Scripting
             if (storage != null && storage.GetError() != null)
             {
                 return new ValidationIssue[] {
-                    new ValidationIssue(this, storage.GetError(), "", BreakLevel.Med, "ScriptCode")
+                    new ValidationIssue(this, storage.GetError(), "", BreakLevel.Warning, "ScriptCode")
                 };
             }
 

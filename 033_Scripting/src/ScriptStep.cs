@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using TorveNor.Design.Flow.StepImplementations;
-using TorveNor.Design.Flow.ActionsCore;
+using TorveNor;
 using TorveNor.Design.Flow;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Properties.Attributes;
@@ -60,7 +60,7 @@ namespace Scripting
                 // the code.
                 OnPropertyChanged(nameof(OutcomeScenarios));
                 OnPropertyChanged(nameof(InputData));
-                OnPropertyChanged(nameof(InputMapping));
+                OnPropertyChanged("InputMapping");
 
             }
         }
@@ -70,7 +70,7 @@ namespace Scripting
             if (h.error != null)
             {
                 return new ValidationIssue[] {
-                    new ValidationIssue(this, h.error, "", BreakLevel.Med, "ScriptCode")
+                    new ValidationIssue(this, h.error, "", BreakLevel.Warning, "ScriptCode")
                 };
             }
 

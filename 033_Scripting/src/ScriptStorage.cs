@@ -45,7 +45,7 @@ namespace Scripting
             if (h.error != null)
             {
                 return new ValidationIssue[] {
-                    new ValidationIssue(this, h.error, "", BreakLevel.Med, "ScriptCode")
+                    new ValidationIssue(this, h.error, "", BreakLevel.Warning, "ScriptCode")
                 };
             }
             return null;

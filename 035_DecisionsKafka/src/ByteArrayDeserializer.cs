@@ -1,4 +1,5 @@
-using Confluent.Kafka.Serialization;
+using System;
+using Confluent.Kafka;
 
 namespace Decisions.Kafka
 {
@@ -8,10 +9,10 @@ namespace Decisions.Kafka
     /// </summary>
     internal class ByteArrayDeserializer : IDeserializer<byte[]>
     {
-        public byte[] Deserialize(byte[] data)
+        public byte[] Deserialize(ReadOnlySpan<byte> data, bool isNull, SerializationContext context)
         {
            
-            return data;
+            return isNull ? null : data.ToArray();
         }
     }
 }

@@ -1,4 +1,4 @@
-using Confluent.Kafka.Serialization;
+using Confluent.Kafka;
 
 namespace Decisions.Kafka
 {
@@ -8,7 +8,7 @@ namespace Decisions.Kafka
     /// </summary>
     internal class ByteArraySerializer : ISerializer<byte[]>
     {
-        public byte[] Serialize(byte[] data)
+        public byte[] Serialize(byte[] data, SerializationContext context)
         {
             
             return data;

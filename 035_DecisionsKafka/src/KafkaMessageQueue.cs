@@ -187,9 +187,9 @@ namespace Decisions.Kafka
         [DataMember]
         [ExcludeInDescription]
         [ElementRegistrationPickerEditor(
-            new ElementType[] { ElementType.FlowAction },
+            new ElementType[] { ElementType.Flow },
             typeof(KafkaKeyFlowBehavior),
-            PickerActions.ClearOnly
+            PickerActions.Reset
         )]
         [PropertyClassification(160, "Key Flow", SECTION_SETTINGS, SECTION_ADVANCED_SETTINGS)]
         [BooleanPropertyHidden("ShowAdvanced", false)]
@@ -228,7 +228,7 @@ namespace Decisions.Kafka
             // administrator right, or is an administrator. The folder permission is looked up
             // under a system context so the lookup itself isn't limited by the caller's own
             // rights.
-            bool useCheck = !((FolderPermission.Execute != (FolderPermission.Execute & permission)) &&
+            bool useCheck = !((FolderPermission.CanUse != (FolderPermission.CanUse & permission)) &&
                 (account.GetUserRights<PortalAdministratorModuleRight>() == null)) || account.IsAdministrator();
             if (useCheck) return new BaseActionType[] {
                 new EditEntityAction(typeof(KafkaMessageQueue), "Edit Queue", "Edit Queue"),
@@ -470,15 +470,15 @@ namespace Decisions.Kafka
         public ValidationIssue[] GetValidationIssues()
         {
             List<ValidationIssue> ret = new List<ValidationIssue>();
-            if (string.IsNullOrEmpty(this.DisplayName)) ret.Add(new ValidationIssue("Display name is required", "", BreakLevel.Level1));
-            if (string.IsNullOrEmpty(this.Topic)) ret.Add(new ValidationIssue("Topic is required", "", BreakLevel.Level1));
-            if (this.topicAfterRead != null && this.topicAfterRead != this.Topic) ret.Add(new ValidationIssue("Topic can't be changed after creation. Create a new queue instead.", "", BreakLevel.Level1));
+            if (string.IsNullOrEmpty(this.DisplayName)) ret.Add(new ValidationIssue("Display name is required", "", BreakLevel.Fatal));
+            if (string.IsNullOrEmpty(this.Topic)) ret.Add(new ValidationIssue("Topic is required", "", BreakLevel.Fatal));
+            if (this.topicAfterRead != null && this.topicAfterRead != this.Topic) ret.Add(new ValidationIssue("Topic can't be changed after creation. Create a new queue instead.", "", BreakLevel.Fatal));
 
             if (this.UseSsl)
             {
-                if (string.IsNullOrEmpty(this.SslFileCa)) ret.Add(new ValidationIssue("CA file is missing", "", BreakLevel.Level1));
-                if (string.IsNullOrEmpty(this.SslFileCert)) ret.Add(new ValidationIssue("Cert file is missing", "", BreakLevel.Level1));
-                if (string.IsNullOrEmpty(this.SslFileKey)) ret.Add(new ValidationIssue("Private key file is missing", "", BreakLevel.Level1));
+                if (string.IsNullOrEmpty(this.SslFileCa)) ret.Add(new ValidationIssue("CA file is missing", "", BreakLevel.Fatal));
+                if (string.IsNullOrEmpty(this.SslFileCert)) ret.Add(new ValidationIssue("Cert file is missing", "", BreakLevel.Fatal));
+                if (string.IsNullOrEmpty(this.SslFileKey)) ret.Add(new ValidationIssue("Private key file is missing", "", BreakLevel.Fatal));
             }
 
             return ret.ToArray();

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Confluent.Kafka;
-using Confluent.Kafka.Serialization;
 using TorveNor;
 using TorveNor.Data.Messaging;
 using TorveNor.Data.Messaging.Implementations;
@@ -24,11 +23,11 @@ namespace Decisions.Kafka
     public class KafkaMessageQueueImpl : BaseMessageQueue, IDisposable
     {
         public KafkaMessageQueue QueueDefinition { get; set; }
-        private Consumer<byte[], byte[]> consumer;
+        private IConsumer<byte[], byte[]> consumer;
         private bool consumerEOF;
-        private Message<byte[], byte[]> consumerLastMessage;
+        private ConsumeResult<byte[], byte[]> consumerLastMessage;
         private object consumerLock = new object();
-        private Producer<byte[], byte[]> producer;
+        private IProducer<byte[], byte[]> producer;
         private object producerLock = new object();
 
         public KafkaMessageQueueImpl() : base(string.Empty)
@@ -77,8 +76,17 @@ namespace Decisions.Kafka
         }
 
         /// <summary>
-        /// Created lazily under consumerLock and reused until Dispose. The callbacks write shared
-        /// fields that GetMessage reads, so Poll must only be called while that lock is held.
+        /// The client configuration as the Kafka client takes it: every value as text, booleans in
+        /// lower case.
+        /// </summary>
+        private static IEnumerable<KeyValuePair<string, string>> ToClientConfig(Dictionary<string, object> config)
+        {
+            return config.Where(x => x.Value != null).Select(x => new KeyValuePair<string, string>(x.Key, x.Value is bool b ? (b ? "true" : "false") : Convert.ToString(x.Value, System.Globalization.CultureInfo.InvariantCulture)));
+        }
+
+        /// <summary>
+        /// Created lazily under consumerLock and reused until Dispose. Poll writes shared fields
+        /// that GetMessage reads, so it must only be called while that lock is held.
         /// </summary>
         private void EnsureConsumer()
         {
@@ -86,51 +94,65 @@ namespace Decisions.Kafka
             
             LOG.Debug("Creating consumer for '" + QueueDefinition.DisplayName + "'");
             var config = QueueDefinition.GetConfigDictionary();
-            consumer = new Consumer<byte[], byte[]>(config, new ByteArrayDeserializer(), new ByteArrayDeserializer());
-            consumer.Subscribe(QueueDefinition.Topic);
-            // Poll delivers through this event, so the last message seen is how GetMessage learns
-            // what a Poll returned.
-            consumer.OnMessage += (src, msg) => { consumerLastMessage = msg; };
-            consumer.OnPartitionsAssigned += (src, partitions) => {
-                try
+            // End of partition is reported, so GetMessage can tell it from an empty poll.
+            config["enable.partition.eof"] = true;
+            consumer = new ConsumerBuilder<byte[], byte[]>(ToClientConfig(config))
+                .SetKeyDeserializer(new ByteArrayDeserializer())
+                .SetValueDeserializer(new ByteArrayDeserializer())
+                .SetPartitionsAssignedHandler((src, partitions) =>
                 {
-                    LOG.Debug("Got partitions for '" + QueueDefinition.DisplayName + "' (" + string.Join(",", partitions.Select(x => x.Partition)) + ")");
-                    // With a fixed partition the broker's suggested set is ignored and only that
-                    // partition is read, starting from its stored next offset.
-                    if (QueueDefinition.GetMessagesFromSpecificPartition)
+                    try
                     {
-                        var partition = QueueDefinition.GetFromPartition;
-                        consumer.Assign(new TopicPartitionOffset[] { new TopicPartitionOffset(QueueDefinition.Topic, partition, QueueDefinition.GetNextOffset(partition)) });
-                    }
-                    else
-                    {
+                        LOG.Debug("Got partitions for '" + QueueDefinition.DisplayName + "' (" + string.Join(",", partitions.Select(x => x.Partition.Value)) + ")");
+                        // With a fixed partition the broker's suggested set is ignored and only that
+                        // partition is read, starting from its stored next offset.
+                        if (QueueDefinition.GetMessagesFromSpecificPartition)
+                        {
+                            var partition = QueueDefinition.GetFromPartition;
+                            return new TopicPartitionOffset[] { new TopicPartitionOffset(QueueDefinition.Topic, partition, QueueDefinition.GetNextOffset(partition)) };
+                        }
                         // Each assigned partition resumes from the offset stored for it, never
                         // from the broker's committed position.
-                        consumer.Assign(partitions.Select(p => new TopicPartitionOffset(p, QueueDefinition.GetNextOffset(p.Partition))));
+                        return partitions.Select(p => new TopicPartitionOffset(p, QueueDefinition.GetNextOffset(p.Partition.Value))).ToList();
                     }
-                }
-                catch (Exception ex)
+                    catch (Exception ex)
+                    {
+                        LOG.Error(ex, "Exception while assigning partitions - might already be shut down.");
+                        return new TopicPartitionOffset[0];
+                    }
+                })
+                // The client unassigns the revoked partitions itself once this returns.
+                .SetPartitionsRevokedHandler((src, partitions) => { LOG.Debug("Partitions revoked for '" + QueueDefinition.DisplayName + "' (" + string.Join(",", partitions.Select(x => x.Partition.Value)) + ")"); })
+                .SetErrorHandler((src, error) => { string errorType = (error.IsBrokerError ? "(broker error)" : "") + (error.IsLocalError ? "(local error)" : ""); LOG.Debug($"OnError: {error.Code} [{errorType}] - {error.Reason}"); })
+                .Build();
+            consumer.Subscribe(QueueDefinition.Topic);
+        }
+
+        /// <summary>
+        /// Waits up to millisecondsTimeout for one event: a message is kept as the last message
+        /// seen, reaching the end of a partition sets consumerEOF so GetMessage polls again, and a
+        /// consume error is only logged.
+        /// </summary>
+        private void Poll(int millisecondsTimeout)
+        {
+            try
+            {
+                var result = consumer.Consume(millisecondsTimeout);
+                if (result == null) return;
+                if (result.IsPartitionEOF)
                 {
-                    LOG.Error(ex, "Exception while assigning partitions - might already be shut down.");
+                    LOG.Debug($"End of partition reached on: {result.Topic} - {result.Partition.Value} - {result.Offset.Value}, trying another.");
+                    consumerEOF = true;
                 }
-            };
-            // Failures here are only logged, since a revoke can arrive while the consumer is
-            // already being shut down.
-            consumer.OnPartitionsRevoked += (src, partitions) => {
-                try
+                else
                 {
-                    consumer.Unassign();
+                    consumerLastMessage = result;
                 }
-                catch (Exception ex)
-                {
-                    LOG.Error(ex, "Exception while revoking partitions - might already be shut down.");
-                }
-            };
-            // Reaching the end of one partition sets the flag so GetMessage polls again instead of
-            // treating end of partition as an empty result.
-            consumer.OnPartitionEOF += (src, p) => { LOG.Debug($"End of partition reached on: {p.Topic} - {p.Partition} - {p.Offset}, trying another."); consumerEOF = true; };
-            consumer.OnConsumeError += (src, error) => { LOG.Debug($"OnConsumeError: {error.Topic} - {error.Partition} - {error.Offset} - {error.Error}"); };
-            consumer.OnError += (src, error) => { string errorType = (error.IsBrokerError ? "(broker error)" : "") + (error.IsLocalError ? "(local error)" : ""); LOG.Debug($"OnError: {error.Code} [{errorType}] - {error.Reason}"); };
+            }
+            catch (ConsumeException error)
+            {
+                LOG.Debug($"OnConsumeError: {error.ConsumerRecord?.Topic} - {error.ConsumerRecord?.Partition.Value} - {error.ConsumerRecord?.Offset.Value} - {error.Error}");
+            }
         }
 
         /// <summary>
@@ -158,7 +180,7 @@ namespace Decisions.Kafka
                         do
                         {
                             consumerEOF = false;
-                            consumer.Poll(8000);
+                            Poll(8000);
                         } while (consumerEOF);
                         
                         // A second, shorter round of polling before giving up, so one non-blocking
@@ -168,7 +190,7 @@ namespace Decisions.Kafka
                             do
                             {
                                 consumerEOF = false;
-                                consumer.Poll(5000);
+                                Poll(5000);
                             } while (consumerEOF);
                         }
 
@@ -176,17 +198,17 @@ namespace Decisions.Kafka
                         {
                             // The id joins queue id, topic, partition and offset, such as
                             // "q1--orders--2--57", and is unique per stored message.
-                            var id = $"{QueueDefinition.Id}--{QueueDefinition.Topic}--{consumerLastMessage.Partition}--{consumerLastMessage.Offset.Value}";
-                            var msg = new MessageQueueMessage(id, consumerLastMessage.Value);
+                            var id = $"{QueueDefinition.Id}--{QueueDefinition.Topic}--{consumerLastMessage.Partition.Value}--{consumerLastMessage.Offset.Value}";
+                            var msg = new MessageQueueMessage(id, consumerLastMessage.Message.Value);
                             // The offset is recorded as soon as the message is handed over, so a
                             // handler that fails afterwards does not see the message again.
-                            CommitOffset(consumerLastMessage.Partition, consumerLastMessage.Offset.Value);
+                            CommitOffset(consumerLastMessage.Partition.Value, consumerLastMessage.Offset.Value);
                             consumerLastMessage = null;
                             return msg;
                         }
                         else
                         {
-                            LOG.Debug("No message received for '" + QueueDefinition.DisplayName + "'. Current partitions: (" + string.Join(",", consumer.Assignment.Select(x => x.Partition)) + ")");
+                            LOG.Debug("No message received for '" + QueueDefinition.DisplayName + "'. Current partitions: (" + string.Join(",", consumer.Assignment.Select(x => x.Partition.Value)) + ")");
                         }
                     }
                     finally
@@ -228,7 +250,11 @@ namespace Decisions.Kafka
                     EnsureConsumer();
 
                     LOG.Debug("MessageCount retrieving offset data from consumer...");
-                    var meta = consumer.GetMetadata(false, TimeSpan.FromSeconds(30));
+                    Metadata meta;
+                    using (var admin = new DependentAdminClientBuilder(consumer.Handle).Build())
+                    {
+                        meta = admin.GetMetadata(QueueDefinition.Topic, TimeSpan.FromSeconds(30));
+                    }
                     if (meta == null)
                     {
                         var mePorPorString = "Error while retrieving message count: Could not connect within 30 seconds.";
@@ -306,8 +332,11 @@ namespace Decisions.Kafka
                         // No retries and a 10 second message timeout, so a failed send surfaces
                         // quickly instead of being retried in the background.
                         config["message.send.max.retries"] = 0;
-                        config["default.topic.config"] = new Dictionary<string, object>() { { "message.timeout.ms", 10000 } };
-                        producer = new Producer<byte[], byte[]>(config, new ByteArraySerializer(), new ByteArraySerializer());
+                        config["message.timeout.ms"] = 10000;
+                        producer = new ProducerBuilder<byte[], byte[]>(ToClientConfig(config))
+                            .SetKeySerializer(new ByteArraySerializer())
+                            .SetValueSerializer(new ByteArraySerializer())
+                            .Build();
                     }
 
                     byte[] key = null;
@@ -335,21 +364,22 @@ namespace Decisions.Kafka
                         }
                     }
 
-                    Task<Message<byte[], byte[]>> pResult;
+                    Task<DeliveryResult<byte[], byte[]>> pResult;
+                    var kafkaMessage = new Message<byte[], byte[]> { Key = key, Value = message };
                     if (QueueDefinition.MessagePartitionPreference == KafkaMessagePartitionPreference.SpecificPartition)
                     {
-                        pResult = producer.ProduceAsync(QueueDefinition.Topic, key, message, QueueDefinition.PostToPartition);
+                        pResult = producer.ProduceAsync(new TopicPartition(QueueDefinition.Topic, new Partition(QueueDefinition.PostToPartition)), kafkaMessage);
                     }
                     else
                     {
-                        pResult = producer.ProduceAsync(QueueDefinition.Topic, key, message);
+                        pResult = producer.ProduceAsync(QueueDefinition.Topic, kafkaMessage);
                     }
 
                     // Blocks inside producerLock, so sends from different threads go out one at a
                     // time.
                     var result = pResult.GetAwaiter().GetResult();
                     if (result != null)
-                        LOG.Debug($"Sent Kafka message. Partition: {result.Partition}, Offset: {result.Offset} ");
+                        LOG.Debug($"Sent Kafka message. Partition: {result.Partition.Value}, Offset: {result.Offset.Value} ");
                     else
                         LOG.Debug("Failed to send Kafka message.");
                 }
@@ -523,6 +553,8 @@ namespace Decisions.Kafka
                 {
                     try
                     {
+                        // Close leaves the consumer group before the client is released.
+                        consumer.Close();
                         consumer.Dispose();
                     }
                     catch (Exception ex)

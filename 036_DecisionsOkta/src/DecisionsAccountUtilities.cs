@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Decisions.SAML.Service;
 using TorveNor;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.Flow;

@@ -109,7 +109,7 @@ namespace Decisions.Okta
         string apiToken;
 
         [PropertyClassification(2, "Sync User Flow", MANAGE_SECTION_TITLE)]
-        [ElementRegistrationPickerEditor(new ElementType[] { ElementType.UserFlow }, typeof(OktaSyncUserFlowBehavior), PickerActions.SelectEditCreate, Actions = PickerActions.Create)]
+        [ElementRegistrationPickerEditor(new ElementType[] { ElementType.Flow }, typeof(OktaSyncUserFlowBehavior), PickerActions.Pick | PickerActions.Edit | PickerActions.Create)]
         public string SyncUserFlowId
         {
             get 
@@ -127,7 +127,7 @@ namespace Decisions.Okta
         string syncUserFlowId;
 
         [PropertyClassification(3, "Sync Group Flow", MANAGE_SECTION_TITLE)]
-        [ElementRegistrationPickerEditor(new ElementType[] { ElementType.UserFlow }, typeof(OktaSyncGroupFlowBehavior), PickerActions.SelectEditCreate, Actions = PickerActions.Create)]
+        [ElementRegistrationPickerEditor(new ElementType[] { ElementType.Flow }, typeof(OktaSyncGroupFlowBehavior), PickerActions.Pick | PickerActions.Edit | PickerActions.Create)]
         public string SyncGroupFlowId 
         {
             get 
@@ -799,7 +799,7 @@ namespace Decisions.Okta
             Account account = userContext.GetAccount();
             // Editing is offered to portal administrators or to accounts with edit access on the
             // entity's folder. Anyone else gets an empty action list.
-            if (account.GetUserRights<PortalAdministratorModuleRight>() != null || FolderPermissionHelper.VerifyAccountPermission(EntityFolderID, account, FolderPermission.EditAccess))
+            if (account.GetUserRights<PortalAdministratorModuleRight>() != null || FolderPermissionHelper.VerifyAccountPermission(EntityFolderID, account, FolderPermission.CanEdit))
             {
                 actions.AddRange(new BaseActionType[] { new EditEntityAction(GetType(), "Edit", "Edits the Okta settings object") { IsDefaultGridAction = true } });
             }
@@ -826,30 +826,30 @@ namespace Decisions.Okta
                     if(UseMetadata)
                     {
                         if(string.IsNullOrEmpty(MetadataUrl))
-                            retVal.Add(new ValidationIssue(this, "No metadata URL supplied", "", BreakLevel.Level1FullBreak));
+                            retVal.Add(new ValidationIssue(this, "No metadata URL supplied", "", BreakLevel.Fatal));
                     }
                     else
                     {
                         if (string.IsNullOrWhiteSpace(LoginUrl))
                         {
-                            retVal.Add(new ValidationIssue(this, "Login Url is required", "", BreakLevel.Level1FullBreak));
+                            retVal.Add(new ValidationIssue(this, "Login Url is required", "", BreakLevel.Fatal));
                         }
     
                         if (Certificates == null || Certificates.Length == 0)
                         {
-                            retVal.Add(new ValidationIssue(this, "At least one certificate is required", "", BreakLevel.Level1FullBreak));
+                            retVal.Add(new ValidationIssue(this, "At least one certificate is required", "", BreakLevel.Fatal));
                         }
                         if (string.IsNullOrWhiteSpace(IdpIssuer))
                         {
                             // A missing IdP issuer is only a warning (Level0NoBreak). Per the
                             // message, only logins started by the identity provider need it, so
                             // the settings still save.
-                            retVal.Add(new ValidationIssue(this, "IdP-initiated login requires a valid Identity Provider Issuer", "", BreakLevel.Level0NoBreak));
+                            retVal.Add(new ValidationIssue(this, "IdP-initiated login requires a valid Identity Provider Issuer", "", BreakLevel.Warning));
                         }
                     }
                     if (string.IsNullOrWhiteSpace(Issuer))
                     {
-                        retVal.Add(new ValidationIssue(this, "SP Issuer ID is required", "", BreakLevel.Level1FullBreak));
+                        retVal.Add(new ValidationIssue(this, "SP Issuer ID is required", "", BreakLevel.Fatal));
                     }
                     if (EnableSLO)
                     {
@@ -857,11 +857,11 @@ namespace Decisions.Okta
                         // blank value is accepted. The PFX file is required in both modes.
                         if (string.IsNullOrWhiteSpace(LogoutUrl) && !UseMetadata)
                         {
-                            retVal.Add(new ValidationIssue(this, "Single logout requires a logout URL", "", BreakLevel.Level1FullBreak));
+                            retVal.Add(new ValidationIssue(this, "Single logout requires a logout URL", "", BreakLevel.Fatal));
                         }
                         if (string.IsNullOrWhiteSpace(PfxFilename))
                         {
-                            retVal.Add(new ValidationIssue(this, "Single logout requires a PFX file to sign with", "", BreakLevel.Level1FullBreak));
+                            retVal.Add(new ValidationIssue(this, "Single logout requires a PFX file to sign with", "", BreakLevel.Fatal));
                         }
                     }
                     // Per the messages, the manager attribute needs the management subdomain and
@@ -869,9 +869,9 @@ namespace Decisions.Okta
                     if(!string.IsNullOrWhiteSpace(ManagerAttributeName) || !string.IsNullOrWhiteSpace(ManagerAttributeNameInAssertion))
                     {
                         if (string.IsNullOrWhiteSpace(OktaSubdomain))
-                            retVal.Add(new ValidationIssue(this, "Subdomain/URL is required to use manager attribute", "", BreakLevel.Level1FullBreak));
+                            retVal.Add(new ValidationIssue(this, "Subdomain/URL is required to use manager attribute", "", BreakLevel.Fatal));
                         if (string.IsNullOrWhiteSpace(ApiToken))
-                            retVal.Add(new ValidationIssue(this, "API token is required to use manager attribute", "", BreakLevel.Level1FullBreak));
+                            retVal.Add(new ValidationIssue(this, "API token is required to use manager attribute", "", BreakLevel.Fatal));
                     }
                 }
             }
@@ -880,9 +880,9 @@ namespace Decisions.Okta
                 // A missing SAML module blocks saving only when SSO is enabled. Otherwise it is
                 // reported as a warning.
                 if(Enabled)
-                    retVal.Add(new ValidationIssue(this, "Can't find SAML Settings. Verify that the Decisions.SAML module is installed.", "", BreakLevel.Level1FullBreak));
+                    retVal.Add(new ValidationIssue(this, "Can't find SAML Settings. Verify that the Decisions.SAML module is installed.", "", BreakLevel.Fatal));
                 else
-                    retVal.Add(new ValidationIssue(this, "Can't find SAML Settings. Okta SSO requires the Decisions.SAML module.", "", BreakLevel.Level0NoBreak));
+                    retVal.Add(new ValidationIssue(this, "Can't find SAML Settings. Okta SSO requires the Decisions.SAML module.", "", BreakLevel.Warning));
             }
             return retVal.ToArray();
         }

@@ -1,4 +1,3 @@
-using Decisions.SAML;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using Okta.Core.Models;
 using System;

@@ -2,8 +2,8 @@ using TorveNor;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow;
-using TorveNor.Design.Flow.Flowchart;
 using TorveNor.Design.Flow.Mapping;
+using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Utilities;
@@ -85,7 +85,7 @@ namespace Decisions.R
 			// to delete.
 			if (string.IsNullOrEmpty(rScriptPath))
 			{
-				return new ResultData(SCRIPT_ERROR_PATH, new DataPair(SCRIPT_ERROR_OUTPUT_NAME, "RScript path not defined. Please add it in designer settings or in script."));
+				return new ResultData(SCRIPT_ERROR_PATH, new DataPair[] { new DataPair(SCRIPT_ERROR_OUTPUT_NAME, "RScript path not defined. Please add it in designer settings or in script.") });
 			}
 			try
 			{
@@ -124,14 +124,14 @@ namespace Decisions.R
 				// wrote output. The exit code is not consulted.
 				if (!string.IsNullOrEmpty(error))
 				{
-					return new ResultData(SCRIPT_ERROR_PATH, new DataPair(SCRIPT_ERROR_OUTPUT_NAME, error));
+					return new ResultData(SCRIPT_ERROR_PATH, new DataPair[] { new DataPair(SCRIPT_ERROR_OUTPUT_NAME, error) });
 				}
-				return new ResultData(SCRIPT_SUCCESS_PATH, new DataPair(SCRIPT_SUCCESS_OUTPUT_NAME, output));
+				return new ResultData(SCRIPT_SUCCESS_PATH, new DataPair[] { new DataPair(SCRIPT_SUCCESS_OUTPUT_NAME, output) });
 			}
 			catch (Exception ex)
 			{
 				logger.Error(ex);
-				return new ResultData(SCRIPT_ERROR_PATH, new DataPair(SCRIPT_ERROR_OUTPUT_NAME, ex.Message));
+				return new ResultData(SCRIPT_ERROR_PATH, new DataPair[] { new DataPair(SCRIPT_ERROR_OUTPUT_NAME, ex.Message) });
 			}
 			finally
 			{

@@ -49,7 +49,7 @@ namespace Decisions.R
 
 			// Edit is offered with Execute permission on the settings folder, the portal
 			// administrator right, or an administrator account. Otherwise no actions are returned.
-			bool hasAdminOverride = (((int)folderPermission & (int)FolderPermission.Execute) == (int)FolderPermission.Execute
+			bool hasAdminOverride = (((int)folderPermission & (int)FolderPermission.CanUse) == (int)FolderPermission.CanUse
 					|| account.GetUserRights<PortalAdministratorModuleRight>() != null) || account.IsAdministrator();
 
 			if (hasAdminOverride)

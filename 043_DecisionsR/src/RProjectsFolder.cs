@@ -30,7 +30,7 @@ namespace Decisions.R
 				}
 			}
 			// Prompts for a name, and the typed answer becomes the new project folder's name.
-			newActions.Add(new GetStringAction("Add Script Project", "", AddScriptProject, "Add Script Project", "Name", "") { OkActionName = "SAVE", CancelActionName = null });
+			newActions.Add(new GetStringAction("Add Script Project", "", AddScriptProject, "Add Script Project", "Name", "", GetTextType.ShortText) { OkActionName = "SAVE", CancelActionName = null });
 			return newActions.ToArray();
 		}
 

@@ -7,7 +7,6 @@ using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services.Administration;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.Folder;
-using TorveNor.ServiceLayer.Services.Security;
 using TorveNor.ServiceLayer.Services.SearchFilters;
 using TorveNor.ServiceLayer.Utilities;
 
@@ -23,7 +22,7 @@ namespace Decisions.Exchange
         {
             get
             {
-                return FolderPermissionBehavior.UseParent;
+                return FolderPermissionBehavior.InheritPermissions;
             }
         }
         public override bool CanBeRecent => true;

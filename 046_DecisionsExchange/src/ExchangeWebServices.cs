@@ -1,4 +1,3 @@
-using TorveNor.Design.Flow.CoreSteps.Attributes;
 using TorveNor.Design.Properties;
 using System;
 using System.Collections.Generic;
@@ -17,7 +16,6 @@ using TorveNor.ServiceLayer.Services.Folder;
 using Decisions.Exchange;
 using TorveNor.ServiceLayer.Services.SearchFilters;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.ServiceLayer.Services.ContentRepository;
 using TorveNor.Data.Messaging;
 using System.Web;
 

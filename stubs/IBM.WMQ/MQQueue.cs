@@ -19,9 +19,15 @@ namespace IBM.WMQ
 		private const int NO_WAIT_GRACE_MS = 500;
 
 		/// <summary>
-		/// Counting the depth browses the queue until the broker has sent nothing more for this long.
+		/// Counting the depth takes the waiting messages without settling them until the broker has
+		/// sent nothing more for this long; closing the session then hands them all back.
 		/// </summary>
 		private static readonly TimeSpan BROWSE_WAIT = TimeSpan.FromSeconds(1);
+
+		/// <summary>
+		/// The most messages a depth count looks at.
+		/// </summary>
+		private const int MAX_DEPTH_COUNT = 10000;
 
 		private readonly MQQueueManager queueManager;
 		private readonly int openOptions;
@@ -36,7 +42,9 @@ namespace IBM.WMQ
 		public string Name { get; private set; }
 
 		/// <summary>
-		/// The number of messages on the queue, counted by browsing it (the messages stay on it).
+		/// The number of messages on the queue (at most MAX_DEPTH_COUNT), counted by browsing it: a
+		/// broker that browses with the "copy" distribution mode sends copies, any other lends the
+		/// messages, which go back to the queue unsettled when the session closes.
 		/// </summary>
 		public int CurrentDepth
 		{
@@ -48,12 +56,10 @@ namespace IBM.WMQ
 				{
 					Source source = new Source { Address = Name, DistributionMode = new Symbol("copy") };
 					ReceiverLink link = new ReceiverLink(session, "browse-" + Guid.NewGuid().ToString("N"), source, null);
-					link.SetCredit(100, true);
+					link.SetCredit(MAX_DEPTH_COUNT, false);
 					int count = 0;
-					Message message;
-					while ((message = link.Receive(BROWSE_WAIT)) != null)
+					while (count < MAX_DEPTH_COUNT && link.Receive(BROWSE_WAIT) != null)
 					{
-						link.Accept(message);
 						count++;
 					}
 					return count;

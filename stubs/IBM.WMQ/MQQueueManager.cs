@@ -26,7 +26,7 @@ namespace IBM.WMQ
 			string user = properties[MQC.USER_ID_PROPERTY] as string;
 			string password = properties[MQC.PASSWORD_PROPERTY] as string;
 			ChannelName = properties[MQC.CHANNEL_PROPERTY] as string;
-			address = new Address(host, port, string.IsNullOrEmpty(user) ? null : user, string.IsNullOrEmpty(user) ? null : password);
+			address = new Address(host, port, string.IsNullOrEmpty(user) ? null : user, string.IsNullOrEmpty(user) ? null : password, "/", "AMQP");
 			key = string.Format("{0}:{1}:{2}:{3}", host, port, user, password == null ? 0 : password.GetHashCode());
 			GetConnection();
 			IsConnected = true;

@@ -18,7 +18,6 @@ using TorveNor.ServiceLayer.Services.Portal;
 using TorveNor.ServiceLayer.Services.Session;
 using TorveNor.ServiceLayer.Services.SSO;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.ServiceLayer.Utilities.EncryptedData;
 using TorveNor.Utilities;
 using System.ServiceModel;
 using System.Collections.Specialized;
@@ -94,7 +93,6 @@ namespace Decisions.OpenId.Service
                 ClientSecret = idp.ClientSecret,
                 Scope = scope,
                 RedirectUri = PortalHelper.MakePortalUrl("Login", true),
-                Flow = OidcClientOptions.AuthenticationFlow.Hybrid,
             };
             // Access token hash checking is turned off, and issuer name checking follows the
             // provider's setting. Extra endpoint base addresses allow discovery endpoints hosted
@@ -138,7 +136,7 @@ namespace Decisions.OpenId.Service
             // The prompt parameter is always set, and is an empty string when no prompt behaviour
             // is configured.
             customParams["prompt"] = string.Join(" ", prompts);
-            IdentityModel.OidcClient.AuthorizeState state = client.PrepareLoginAsync(customParams).GetAwaiter().GetResult();
+            IdentityModel.OidcClient.AuthorizeState state = client.PrepareLoginAsync(new Parameters(customParams)).GetAwaiter().GetResult();
 
             if (settings.LogOpenID)
             {
@@ -251,7 +249,7 @@ namespace Decisions.OpenId.Service
             }
             else
             {
-                if (account.AuthenticationType != UserAuthenticationType.OpenId)
+                if (account.AuthenticationType != UserAuthenticationType.OpenID)
                     throw new Exception($"Account '{account.AccountID}'({account.EmailAddress}) isn't configured to use OpenID");
 
                 if (account.IdentityProviderID == null)
@@ -297,7 +295,7 @@ namespace Decisions.OpenId.Service
             log.Debug($"Creating session for OpenID user {account.EmailAddress}");
 
             SsoUserContext context = new SsoUserContext() { AccountID = account.AccountID };
-            TorveNor.ServiceLayer.Services.Authentication.AuthenticationResult loginResult = AccountService.Instance.LoginUser(context);
+            SessionUserContext loginResult = AccountService.Instance.LoginUser(context);
             string sessionId = loginResult.SessionValue;
 
             
@@ -336,7 +334,7 @@ namespace Decisions.OpenId.Service
                 throw new Exception("Cannot create account: no primary identity provider set.");
             string accountId = AccountService.AddNewAccount(userContext, new Account()
             {
-                AuthenticationType = UserAuthenticationType.OpenId,
+                AuthenticationType = UserAuthenticationType.OpenID,
                 EmailAddress = email,
                 UserIdentifier = email,
                 IdentityProviderID = idp.Id,
@@ -441,7 +439,7 @@ namespace Decisions.OpenId.Service
             if (String.IsNullOrEmpty(idp.EndSessionEndpoint))
                 return null;
             
-            var oidSessionList = sessionInfoOrm.Fetch(new FieldWhereCondition("session_id", QueryMatchType.Exact, sessionId));
+            var oidSessionList = sessionInfoOrm.Fetch(new FieldWhereCondition("session_id", QueryMatchType.Equals, sessionId));
             
             
             var entry = oidSessionList.FirstOrDefault();
@@ -470,7 +468,7 @@ namespace Decisions.OpenId.Service
             return assembledUrl;
         }
 
-        [RestrictServerType(InstanceType.Oatbash)]
+        [RestrictServerType(InstanceType.Control)]
         public void RegisterInstanceAuthRequest(AbstractUserContext userContext, string instanceName, string requestState)
         {
             if (String.IsNullOrEmpty(instanceName))
@@ -480,7 +478,7 @@ namespace Decisions.OpenId.Service
             OpenIdRequestHolder.RegisterInstanceRequest(instanceName, requestState);
         }
 
-        [RestrictServerType(InstanceType.Oatbash)]
+        [RestrictServerType(InstanceType.Control)]
         public string GetInstanceNameFromAuthResponse(AbstractUserContext userContext, string authResponse)
         {
 

@@ -24,7 +24,7 @@ namespace Decisions.OpenId.Service
         public string id_token;
         
         private ORMRelationship<SessionDataStorage> sessionDataStorage = new("session_id",
-                                                                            ORMRelationshipType.ManyToOne,
+                                                                            ORMRelationshipType.KeyContained,
                                                                             false);
         public SessionDataStorage SessionDataStorage
         {

@@ -30,7 +30,7 @@ namespace Decisions.Python
       }
 
       // The entered name becomes the new project folder's name; there is no cancel action.
-      actions.Add(new GetStringAction("Add Script Project", "", AddScriptProject, "Add Script Project", "Name", "") { OkActionName = "SAVE", CancelActionName = null });
+      actions.Add(new GetStringAction("Add Script Project", "", AddScriptProject, "Add Script Project", "Name", "", GetTextType.ShortText) { OkActionName = "SAVE", CancelActionName = null });
       return actions.ToArray();
     }
 

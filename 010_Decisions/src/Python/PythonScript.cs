@@ -1,6 +1,5 @@
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.Data.ORM;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using System.ComponentModel;
@@ -143,7 +142,7 @@ namespace Decisions.Python
             {
                 if (string.IsNullOrEmpty(pythonPath))
                 {
-                    if (PythonLocation == PythonLocation.System)
+                    if (PythonLocation == PythonLocation.Default)
                     {
                         var settings = ModuleSettingsAccessor<PythonModuleSettings>.GetSettings();
                         pythonPath = settings.PythonPath;

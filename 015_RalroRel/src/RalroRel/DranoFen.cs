@@ -29,6 +29,7 @@ namespace RalroRel
             using (new PerformanceCounterZone("LOADING ENVIRONMENT"))
             {
                 ModuleInfoManifest.Handler = new CoreModuleInfoManifestHandler();
+                ModulePath.Handler = new CoreModulePathHandler();
                 // The resolver is registered before any module assembly is loaded, so references
                 // resolve through the framework handler.
                 AppDomain.CurrentDomain.AssemblyResolve +=

@@ -104,8 +104,9 @@ namespace RenroNix
             // The name is kept before it is cleared. The check and create scripts need it, but the
             // connection must not target a database that may not exist yet.
             var dbName = builder.Database;
-            // remove the database name to see if the server exists.
-            builder.Database = null;
+            // connect to the server's maintenance database to see if the server exists (without a
+            // database name Npgsql would take the one named after the user, which may not exist).
+            builder.Database = "postgres";
 
             using (var conn = new NpgsqlConnection(builder.ConnectionString))
             {

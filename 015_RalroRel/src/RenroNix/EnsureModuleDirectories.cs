@@ -31,7 +31,7 @@ namespace RenroNix
 
             // The custom modules folder sits under the base directory and is resolved separately
             // from the ModulePath deploy path.
-            var directoryPath = Path.Combine(BaseDirectoryConstant.BaseDirectory, ".\\CustomModules");
+            var directoryPath = Path.Combine(BaseDirectoryConstant.BaseDirectory, "./CustomModules");
             if (!Directory.Exists(directoryPath))
             {
                 log.Debug("creating custom modules directory");

@@ -11,6 +11,9 @@ namespace RenroNix
     {
         public void Initialize()
         {
+            // The installation: groups, the SYSTEM and admin accounts and the system folders, which a
+            // new database does not hold yet (each is made only when missing).
+            SystemFolders.CheckAndInitialize();
             UserContextHolder.Register(new SystemUserContext());
         }
 

@@ -10,7 +10,7 @@ namespace RenroNix
     /// Runs any new install scripts inside a single initialization session. Every failure is logged
     /// and rethrown with a message, which stops boot.
     /// </summary>
-    public class RunInitialization
+    public class RunInitialization : IBootInitializable
     {
         private Log log = new Log("BootInitialization");
 

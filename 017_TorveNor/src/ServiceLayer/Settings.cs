@@ -253,9 +253,12 @@ namespace TorveNor.ServiceLayer
             return ENCRYPTED_PREFIX + EncryptionHelper.ToHexString(helper.EncryptString(key, value, SymetricalCryptographyTypes.Aes));
         }
 
+        /// <summary>
+        /// A null value holds nothing to encrypt, so it counts as encrypted.
+        /// </summary>
         public static bool IsEncrypted(string value)
         {
-            return value != null && value.StartsWith(ENCRYPTED_PREFIX, StringComparison.Ordinal);
+            return value == null || value.StartsWith(ENCRYPTED_PREFIX, StringComparison.Ordinal);
         }
 
         /// <summary>
@@ -263,7 +266,7 @@ namespace TorveNor.ServiceLayer
         /// </summary>
         public static string DecryptedString(string value)
         {
-            if (!IsEncrypted(value))
+            if (value == null || !IsEncrypted(value))
             {
                 return value;
             }

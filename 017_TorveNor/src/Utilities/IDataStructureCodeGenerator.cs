@@ -10,6 +10,11 @@ namespace TorveNor.Utilities
         IDataStructureCode GenerateCodeFromDefinedDataStructure(DefinedDataStructure datatype, string codeDirectory);
         IDataStructureCode GenerateCodeFromEnumDataType(EnumDataType datatype, string codeDirectory);
         FileData[] GenerateCodeFromDefinedDataStructure(DefinedDataStructure datatype);
+        FileData GenerateCodeFromEnumDataType(EnumDataType datatype);
+        /// <summary>
+        /// Assembly references needed to build the code generated for the structure.
+        /// </summary>
+        TorveNor.ServiceLayer.Services.CodeBucket.AbstractAssemblyReference[] GetReferencedAssembliesFromDefinedDataStructure(DefinedDataStructure datatype);
     }
 
     public interface IDataStructureCode

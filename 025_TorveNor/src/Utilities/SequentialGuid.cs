@@ -16,6 +16,10 @@ namespace TorveNor.Utilities
 
         public static Guid NewGuid()
         {
+            // rpcrt4 is Windows only; elsewhere a version 7 GUID is the time-ordered one.
+            if (!OperatingSystem.IsWindows())
+                return Guid.CreateVersion7();
+
             Guid g;
             int result = UuidCreateSequential(out g);
             if (result != 0)

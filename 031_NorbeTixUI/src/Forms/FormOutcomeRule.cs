@@ -16,7 +16,7 @@ using TorveNor.Utilities.validation.Rules;
 namespace NorbeTix.UI.Forms
 {
     [Writable]
-    public sealed class FormOutcomeRule : INotifyPropertyChanged, IValidationSource, IFormRule, IBeforeRead, IReadComplete
+    public sealed class FormOutcomeRule : INotifyPropertyChanged, IValidationSource, IFormRule, IBeforeRead, IReadComplete, TorveNor.Design.ConfigurationStorage.IWritable
     {
         FormCustomRuleInput[] IFormRule.RuleInputs => this.Inputs;
         /// <summary>

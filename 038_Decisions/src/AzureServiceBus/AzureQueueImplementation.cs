@@ -88,7 +88,7 @@ namespace Decisions.AzureServiceBus
         {
             MessageQueueMessage returnMessage = null;
             LOG.Info("Message Received from handler {0}", handlerId);
-            ReceiveMode receiveMode = messageFetchType == MessageFetchType.Destructive ? ReceiveMode.ReceiveAndDelete : ReceiveMode.PeekLock;
+            ReceiveMode receiveMode = messageFetchType == MessageFetchType.PopMessage ? ReceiveMode.ReceiveAndDelete : ReceiveMode.PeekLock;
             MessageReceiver messageReceiver = GetClientForReceiving(receiveMode);
             BrokeredMessage receivedMessage = messageReceiver.Receive(TimeSpan.FromSeconds(10));
 
@@ -181,7 +181,7 @@ namespace Decisions.AzureServiceBus
             LOG.Warn("Starting Azure Service Bus for: {0}", QueueDefinition.QueueName);
 
             ORM<MessageQueueFlowRegistration> orm = new ORM<MessageQueueFlowRegistration>();
-            MessageQueueFlowRegistration[] registrationArray = orm.Fetch(applyIncludeRestrictions: false, fetchActionItems: false);
+            MessageQueueFlowRegistration[] registrationArray = orm.Fetch(false, false);
 
             if (registrationArray == null || registrationArray.Length == 0)
             {

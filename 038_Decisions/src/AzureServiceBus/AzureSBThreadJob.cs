@@ -253,8 +253,8 @@ namespace Decisions.AzureServiceBus
         /// </summary>
         private bool ThreadWillAck()
         {
-            return registration.FetchType == MessageFetchType.PeekLock 
-                || registration.FetchType == MessageFetchType.ReceiveAndKeep;
+            return registration.FetchType == MessageFetchType.LockMessage 
+                || registration.FetchType == MessageFetchType.PeekMessage;
         }
 
         /// <summary>

@@ -67,7 +67,7 @@ namespace Decisions.AzureServiceBus
             if (isAdmin)
                 return new BaseActionType[] 
                 { 
-                    new EditEntityAction(this.GetType(), "Edit"),
+                    new EditEntityAction(this.GetType(), "Edit", "Edit"),
                     new SimpleAction("Resync Queues", "Manage", this.SyncQueues),
                     new SimpleAction("Test Queues", "Manage", this.TestQueues),
                     new SimpleAction("Stop Queues", "Control", this.StopQueues),
@@ -100,7 +100,7 @@ namespace Decisions.AzureServiceBus
             AzureServiceBusSettings settings = ModuleSettingsAccessor<AzureServiceBusSettings>.GetSettings();
 
             AddEntityAction AddQueueAction = new AddEntityAction(typeof(AzureMessageQueue), "Add Azure Queue", "Add Azure Queue", "Add Azure Queue");
-            AddQueueAction.DisplayType = ActionDisplayType.NavigateToWindow;
+            AddQueueAction.DisplayType = ActionDisplayType.Secondary;
             MessageQueueFolderBehavior.RegisterMessageQueueCreateAction(AddQueueAction);
             MessageQueueFolderBehavior.RegisterMessageQueueControlAction(new SimpleAction("Resync Queues", "Control", this.SyncQueues), "Azure");
             MessageQueueFolderBehavior.RegisterMessageQueueControlAction(new SimpleAction("Start Queues", "Control", this.StartQueues), "Azure");
@@ -122,7 +122,7 @@ namespace Decisions.AzureServiceBus
             // Matches on display_name because queues are keyed by display name everywhere else.
             return this.orm.Fetch(new WhereCondition[]
             {
-                new FieldWhereCondition("display_name", QueryMatchType.Regular, name)
+                new FieldWhereCondition("display_name", QueryMatchType.Equals, name)
             }).FirstOrDefault();
         }
 

@@ -100,7 +100,7 @@ namespace Decisions.AzureServiceBus
 				{
 					// The whole blob is buffered in memory before ToArray copies it out, so memory
 					// use grows with blob size.
-					blob.DownloadToStream(ms);
+					blob.DownloadToStreamAsync(ms).GetAwaiter().GetResult();
 					return new ResultData(
 						PATH_SUCCESS,
 						new[] { new KeyValuePair<string, object>(BLOB_FILE_DATA_OUTPUT,
@@ -197,7 +197,7 @@ namespace Decisions.AzureServiceBus
                 // The existence check only runs when the setting is on, so no extra request is
                 // made otherwise. The check and the upload are separate calls, so a blob created
                 // in between is still overwritten.
-                if (errorIfBlobAlreadyExists && blob.Exists(null, null))
+                if (errorIfBlobAlreadyExists && blob.ExistsAsync(null, null).GetAwaiter().GetResult())
                     return new ResultData(
                         PATH_ERROR,
                         new[] { new KeyValuePair<string, object>(ERROR_MESSAGE_OUTPUT,
@@ -207,7 +207,7 @@ namespace Decisions.AzureServiceBus
                 // The stream wraps the input array directly, so the uploaded content is exactly
                 // the bytes passed in.
                 using (var ms = new MemoryStream(data_array))
-					blob.UploadFromStream(ms);
+					blob.UploadFromStreamAsync(ms).GetAwaiter().GetResult();
 
 				return new ResultData(PATH_SUCCESS);
 			}

@@ -193,7 +193,7 @@ namespace Decisions.AzureServiceBus
                 {
                     // With no delimiter every blob under the prefix is listed, subfolders
                     // included; the prefix is raw text, so "in" also matches "inbox/x".
-                    resultSegment = container.GetBlobsByHierarchy(prefix: directory).Select(b => b.Blob);
+                    resultSegment = container.GetBlobsByHierarchy(BlobTraits.None, BlobStates.None, null, directory).Select(b => b.Blob);
                 }
 
                 return resultSegment.Select(b => b.Name).ToList().ToArray();
@@ -217,7 +217,7 @@ namespace Decisions.AzureServiceBus
 
                 // The "/" delimiter returns only top-level virtual folders as prefixes, such as
                 // "in/".
-                Pageable<BlobHierarchyItem> resultSegment = container.GetBlobsByHierarchy(delimiter: "/", prefix: "");
+                Pageable<BlobHierarchyItem> resultSegment = container.GetBlobsByHierarchy(BlobTraits.None, BlobStates.None, "/", "");
 
                 List<string> directoryNamesList = new List<string>();
 

@@ -27,7 +27,7 @@ namespace Decisions.AzureServiceBus
             get
             {
                 List<DataDescription> inputData = new List<DataDescription>();
-                inputData.Add(new DataDescription(new QuameVex(typeof(AzureDocumentDBSettings)), INPUT_SETTINGS, isList: false, key: false, isSavedInput: false));
+                inputData.Add(new DataDescription(new QuameVex(typeof(AzureDocumentDBSettings)), INPUT_SETTINGS, false));
 
                 return inputData.ToArray();
             }

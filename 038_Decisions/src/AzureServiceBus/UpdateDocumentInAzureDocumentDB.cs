@@ -27,8 +27,8 @@ namespace Decisions.AzureServiceBus
             get
             {
                 List<DataDescription> inputData = new List<DataDescription>();
-                inputData.Add(new DataDescription(new QuameVex(typeof(AzureDocumentDBSettings)), INPUT_SETTINGS, isList: false, key: false, isSavedInput: false));
-                inputData.Add(new DataDescription(new QuameVex(typeof(string)), INPUT_DOCUMENT_DATA, isList: false, key: false, isSavedInput: false));
+                inputData.Add(new DataDescription(new QuameVex(typeof(AzureDocumentDBSettings)), INPUT_SETTINGS, false));
+                inputData.Add(new DataDescription(new QuameVex(typeof(string)), INPUT_DOCUMENT_DATA, false));
 
                 return inputData.ToArray();
             }

@@ -1,19 +1,28 @@
-// Stand-in for Apache.NMS.ActiveMQ (not served): messages and their properties, mapped to AMQP 1.0 as
-// the broker maps JMS: NMSMessageId to message-id, NMSType to subject, properties to application
-// properties, a bytes body to a data section and a text body to an AMQP string value.
+// Stand-in for Apache.NMS.ActiveMQ (not served): messages and their properties, carried as ActiveMQ maps
+// JMS to STOMP: a bytes message has a content-length header, a text message none; NMSType is the
+// "type" header, properties are the other headers.
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Amqp;
-using Amqp.Framing;
+using System.Text;
 
 namespace Apache.NMS.ActiveMQ
 {
 	public class ActiveMQMessage : IMessage
 	{
+		/// <summary>
+		/// Headers of the protocol itself; every other header of a received frame is a property.
+		/// </summary>
+		private static readonly HashSet<string> FRAME_HEADERS = new HashSet<string>
+		{
+			"destination", "message-id", "subscription", "ack", "content-length", "content-type", "type",
+			"persistent", "priority", "expires", "timestamp", "redelivered", "correlation-id", "reply-to",
+			"receipt", "transformation", "browser"
+		};
+
 		private readonly PrimitiveMap properties = new PrimitiveMap();
-		private Message received;
-		private ReceiverLink receivedOn;
+		private string ackId;
+		private StompTransport ackTransport;
 
 		public string NMSMessageId { get; set; }
 
@@ -25,79 +34,80 @@ namespace Apache.NMS.ActiveMQ
 		}
 
 		/// <summary>
-		/// Settles a received message with the broker, which removes it from the queue. A message that
-		/// was created here, or is already settled, is left as it is.
+		/// Settles a message received in a client-acknowledge session with the broker, which removes
+		/// it from the queue; otherwise nothing is left to settle.
 		/// </summary>
 		public void Acknowledge()
 		{
-			if (received != null && receivedOn != null)
+			if (ackId != null && ackTransport != null)
 			{
-				receivedOn.Accept(received);
-				received = null;
+				StompFrame ack = new StompFrame("ACK");
+				ack.Headers["id"] = ackId;
+				ackTransport.Send(ack);
+				ackId = null;
 			}
 		}
 
-		protected virtual object Body
+		protected virtual byte[] BodyBytes
 		{
 			get { return null; }
 		}
 
-		internal Message ToAmqp(bool durable)
+		protected virtual bool IsBytes
 		{
-			Message message;
-			object body = Body;
-			if (body is byte[])
-			{
-				message = new Message { BodySection = new Data { Binary = (byte[])body } };
-			}
-			else
-			{
-				message = new Message(body);
-			}
-			message.Header = new Header { Durable = durable };
-			message.Properties = new Amqp.Framing.Properties { MessageId = NMSMessageId ?? Guid.NewGuid().ToString(), Subject = NMSType };
-			if (properties.Count > 0)
-			{
-				message.ApplicationProperties = new ApplicationProperties();
-				foreach (string key in properties.Keys)
-				{
-					message.ApplicationProperties[key] = properties[key];
-				}
-			}
-			return message;
+			get { return false; }
 		}
 
-		internal static ActiveMQMessage FromAmqp(Message message, ReceiverLink link)
+		internal StompFrame ToFrame(string destination, bool persistent)
+		{
+			StompFrame frame = new StompFrame("SEND");
+			frame.Headers["destination"] = destination;
+			frame.Headers["persistent"] = persistent ? "true" : "false";
+			if (!string.IsNullOrEmpty(NMSType))
+			{
+				frame.Headers["type"] = NMSType;
+			}
+			foreach (string key in properties.Keys)
+			{
+				object value = properties[key];
+				if (value != null)
+				{
+					frame.Headers[key] = Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
+				}
+			}
+			frame.Body = BodyBytes ?? new byte[0];
+			if (IsBytes)
+			{
+				frame.Headers["content-length"] = frame.Body.Length.ToString();
+			}
+			return frame;
+		}
+
+		internal static ActiveMQMessage FromFrame(StompFrame frame, StompTransport acknowledgeOn)
 		{
 			ActiveMQMessage result;
-			object body = message.Body;
-			if (body is byte[])
+			if (frame.Header("content-length") != null)
 			{
-				result = new BytesMessage { Content = (byte[])body };
-			}
-			else if (body is string)
-			{
-				result = new TextMessage { Text = (string)body };
+				result = new BytesMessage { Content = frame.Body };
 			}
 			else
 			{
-				result = new ActiveMQMessage();
+				result = new TextMessage { Text = Encoding.UTF8.GetString(frame.Body ?? new byte[0]) };
 			}
-			if (message.Properties != null)
+			result.NMSMessageId = frame.Header("message-id");
+			result.NMSType = frame.Header("type");
+			foreach (KeyValuePair<string, string> header in frame.Headers)
 			{
-				object id = message.Properties.GetMessageId();
-				result.NMSMessageId = id == null ? null : id.ToString();
-				result.NMSType = message.Properties.Subject;
-			}
-			if (message.ApplicationProperties != null)
-			{
-				foreach (KeyValuePair<object, object> entry in message.ApplicationProperties.Map)
+				if (!FRAME_HEADERS.Contains(header.Key))
 				{
-					result.properties.SetValue(entry.Key.ToString(), entry.Value);
+					result.properties[header.Key] = header.Value;
 				}
 			}
-			result.received = message;
-			result.receivedOn = link;
+			if (acknowledgeOn != null)
+			{
+				result.ackId = frame.Header("ack") ?? frame.Header("message-id");
+				result.ackTransport = acknowledgeOn;
+			}
 			return result;
 		}
 	}
@@ -106,9 +116,14 @@ namespace Apache.NMS.ActiveMQ
 	{
 		public byte[] Content { get; set; }
 
-		protected override object Body
+		protected override byte[] BodyBytes
 		{
 			get { return Content; }
+		}
+
+		protected override bool IsBytes
+		{
+			get { return true; }
 		}
 	}
 
@@ -116,15 +131,14 @@ namespace Apache.NMS.ActiveMQ
 	{
 		public string Text { get; set; }
 
-		protected override object Body
+		protected override byte[] BodyBytes
 		{
-			get { return Text; }
+			get { return Text == null ? null : Encoding.UTF8.GetBytes(Text); }
 		}
 	}
 
 	/// <summary>
-	/// Message properties; values that AMQP cannot carry (anything but text, numbers, booleans, dates,
-	/// GUIDs and byte arrays) are kept as their text.
+	/// Message properties; they travel as text, so a received value is a string.
 	/// </summary>
 	public class PrimitiveMap : IPrimitiveMap
 	{
@@ -137,7 +151,7 @@ namespace Apache.NMS.ActiveMQ
 				object value;
 				return values.TryGetValue(key, out value) ? value : null;
 			}
-			set { SetValue(key, value); }
+			set { values[key] = value; }
 		}
 
 		public ICollection Keys
@@ -148,15 +162,6 @@ namespace Apache.NMS.ActiveMQ
 		public int Count
 		{
 			get { return values.Count; }
-		}
-
-		internal void SetValue(string key, object value)
-		{
-			if (value != null && !(value is string || value is byte[] || value is bool || value is char || value is DateTime || value is Guid || value.GetType().IsPrimitive || value is decimal))
-			{
-				value = value.ToString();
-			}
-			values[key] = value;
 		}
 	}
 }

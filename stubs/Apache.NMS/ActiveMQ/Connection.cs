@@ -1,16 +1,13 @@
-// Stand-in for Apache.NMS.ActiveMQ (not served): one AMQP 1.0 connection to the first broker endpoint
-// that answers (failover on connect); sessions are AMQP sessions on it.
+// Stand-in for Apache.NMS.ActiveMQ (not served): a connection to the first broker endpoint that
+// answers (failover on connect), speaking STOMP; its sessions share it.
 using System;
 using System.Collections.Generic;
-using Amqp;
-using Amqp.Framing;
-using Amqp.Sasl;
 
 namespace Apache.NMS.ActiveMQ
 {
 	public class Connection : IConnection
 	{
-		internal Amqp.Connection AmqpConnection { get; private set; }
+		internal StompTransport Transport { get; private set; }
 
 		private bool started;
 
@@ -21,13 +18,12 @@ namespace Apache.NMS.ActiveMQ
 			{
 				try
 				{
-					bool anonymous = string.IsNullOrEmpty(userName);
-					Address address = new Address(endpoint.Host, endpoint.Port, anonymous ? null : userName, anonymous ? null : password, "/", endpoint.Secure ? "AMQPS" : "AMQP");
-					Open open = new Open { ContainerId = string.IsNullOrEmpty(clientId) ? Guid.NewGuid().ToString() : clientId, HostName = endpoint.Host };
-					AmqpConnection = anonymous
-						? new Amqp.Connection(address, SaslProfile.Anonymous, open, null)
-						: new Amqp.Connection(address, null, open, null);
+					Transport = new StompTransport(endpoint.Host, endpoint.Port, endpoint.Secure, userName, password, clientId);
 					return;
+				}
+				catch (NMSConnectionException)
+				{
+					throw;
 				}
 				catch (Exception e)
 				{
@@ -49,7 +45,7 @@ namespace Apache.NMS.ActiveMQ
 
 		public ISession CreateSession(AcknowledgementMode acknowledgementMode)
 		{
-			if (AmqpConnection == null || AmqpConnection.IsClosed)
+			if (Transport.IsClosed)
 			{
 				throw new NMSConnectionException("The connection is closed.");
 			}
@@ -57,8 +53,7 @@ namespace Apache.NMS.ActiveMQ
 		}
 
 		/// <summary>
-		/// Consumers take messages with Receive, which asks the broker for them itself; Start only marks
-		/// the connection as delivering.
+		/// Consumers take their messages with Receive; Start only marks the connection as delivering.
 		/// </summary>
 		public void Start()
 		{
@@ -68,10 +63,7 @@ namespace Apache.NMS.ActiveMQ
 		public void Close()
 		{
 			started = false;
-			if (AmqpConnection != null && !AmqpConnection.IsClosed)
-			{
-				AmqpConnection.Close();
-			}
+			Transport.Dispose();
 		}
 
 		public void Dispose()

@@ -1,6 +1,6 @@
 // Stand-in for Apache.NMS.ActiveMQ (not served): the connection factory of a broker URI such as
-// "activemq:tcp://host:61616" or "failover:(tcp://a:61616,tcp://b:61616)"; it connects over AMQP 1.0
-// (AMQPNetLite) to the broker's AMQP connector on each host and port named, in order.
+// "activemq:tcp://host:61613" or "failover:(tcp://a:61613,tcp://b:61613)"; it connects with STOMP to
+// the broker's STOMP connector on the hosts and ports named, the first that answers.
 using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
@@ -9,7 +9,7 @@ namespace Apache.NMS.ActiveMQ
 {
 	public class ConnectionFactory : IConnectionFactory
 	{
-		private static readonly Regex ENDPOINT = new Regex(@"(tcp|amqp|amqps|ssl)://([^:/,()\s]+):(\d+)", RegexOptions.IgnoreCase);
+		private static readonly Regex ENDPOINT = new Regex(@"(tcp|stomp|ssl)://([^:/,()\s]+):(\d+)", RegexOptions.IgnoreCase);
 
 		private readonly List<Endpoint> endpoints = new List<Endpoint>();
 
@@ -23,7 +23,7 @@ namespace Apache.NMS.ActiveMQ
 			foreach (Match m in ENDPOINT.Matches(brokerUri ?? string.Empty))
 			{
 				string scheme = m.Groups[1].Value.ToLowerInvariant();
-				endpoints.Add(new Endpoint(m.Groups[2].Value, int.Parse(m.Groups[3].Value), scheme == "amqps" || scheme == "ssl"));
+				endpoints.Add(new Endpoint(m.Groups[2].Value, int.Parse(m.Groups[3].Value), scheme == "ssl"));
 			}
 			if (endpoints.Count == 0)
 			{

@@ -1,49 +1,46 @@
-// Stand-in for Apache.NMS.ActiveMQ (not served): a consumer is an AMQP receiver link with one message
-// of credit, so several consumers on a queue share its messages.
+// Stand-in for Apache.NMS.ActiveMQ (not served): a consumer is a STOMP subscription with a prefetch of
+// one message, so several consumers on a queue share its messages; the producer sends and waits for
+// the broker's receipt.
 using System;
-using Amqp;
+using System.Collections.Concurrent;
 
 namespace Apache.NMS.ActiveMQ
 {
 	public class MessageConsumer : IMessageConsumer
 	{
 		/// <summary>
-		/// AMQP has no local prefetch to look into without asking the broker, so ReceiveNoWait waits
-		/// this long for the broker's answer.
+		/// The broker pushes messages to the subscription, so ReceiveNoWait waits this long for one
+		/// that is on its way.
 		/// </summary>
 		private static readonly TimeSpan NO_WAIT_GRACE = TimeSpan.FromMilliseconds(500);
 
 		private readonly Session session;
-		private readonly ReceiverLink link;
+		private readonly string subscriptionId;
+		private readonly BlockingCollection<StompFrame> delivered;
+		private bool closed;
 
-		internal MessageConsumer(Session session, string address)
+		internal MessageConsumer(Session session, string destination)
 		{
 			this.session = session;
-			link = new ReceiverLink(session.AmqpSession, Session.NewLinkName("consumer", address), address);
-			link.SetCredit(1, true);
+			StompTransport transport = session.Connection.Transport;
+			subscriptionId = "sub-" + transport.NextId();
+			delivered = transport.Subscribe(subscriptionId);
+			StompFrame subscribe = new StompFrame("SUBSCRIBE");
+			subscribe.Headers["id"] = subscriptionId;
+			subscribe.Headers["destination"] = destination;
+			subscribe.Headers["ack"] = session.AcknowledgementMode == AcknowledgementMode.AutoAcknowledge ? "auto" : "client-individual";
+			subscribe.Headers["activemq.prefetchSize"] = "1";
+			transport.SendWithReceipt(subscribe);
 		}
 
 		public IMessage Receive(TimeSpan timeout)
 		{
-			Message received;
-			try
-			{
-				received = link.Receive(timeout);
-			}
-			catch (AmqpException e)
-			{
-				throw new NMSConnectionException("The consumer was closed: " + e.Message, e);
-			}
-			if (received == null)
+			StompFrame frame = session.Connection.Transport.Take(delivered, timeout);
+			if (frame == null)
 			{
 				return null;
 			}
-			ActiveMQMessage message = ActiveMQMessage.FromAmqp(received, link);
-			if (session.AcknowledgementMode == AcknowledgementMode.AutoAcknowledge)
-			{
-				message.Acknowledge();
-			}
-			return message;
+			return ActiveMQMessage.FromFrame(frame, session.AcknowledgementMode == AcknowledgementMode.AutoAcknowledge ? null : session.Connection.Transport);
 		}
 
 		public IMessage ReceiveNoWait()
@@ -53,9 +50,18 @@ namespace Apache.NMS.ActiveMQ
 
 		public void Close()
 		{
-			if (!link.IsClosed)
+			if (closed)
 			{
-				link.Close();
+				return;
+			}
+			closed = true;
+			StompTransport transport = session.Connection.Transport;
+			transport.Unsubscribed(subscriptionId);
+			if (!transport.IsClosed)
+			{
+				StompFrame unsubscribe = new StompFrame("UNSUBSCRIBE");
+				unsubscribe.Headers["id"] = subscriptionId;
+				transport.Send(unsubscribe);
 			}
 		}
 
@@ -67,18 +73,20 @@ namespace Apache.NMS.ActiveMQ
 
 	public class MessageProducer : IMessageProducer
 	{
-		private readonly SenderLink link;
+		private readonly Session session;
+		private readonly string destination;
 
-		internal MessageProducer(Session session, string address)
+		internal MessageProducer(Session session, string destination)
 		{
-			link = new SenderLink(session.AmqpSession, Session.NewLinkName("producer", address), address);
+			this.session = session;
+			this.destination = destination;
 			DeliveryMode = MsgDeliveryMode.Persistent;
 		}
 
 		public MsgDeliveryMode DeliveryMode { get; set; }
 
 		/// <summary>
-		/// Returns once the broker has accepted the message.
+		/// Returns once the broker has taken the message.
 		/// </summary>
 		public void Send(IMessage message)
 		{
@@ -87,22 +95,11 @@ namespace Apache.NMS.ActiveMQ
 			{
 				throw new NMSException("Only messages created by a session can be sent.");
 			}
-			try
-			{
-				link.Send(nmsMessage.ToAmqp(DeliveryMode == MsgDeliveryMode.Persistent));
-			}
-			catch (AmqpException e)
-			{
-				throw new NMSException("The broker refused the message: " + e.Message, e);
-			}
+			session.Connection.Transport.SendWithReceipt(nmsMessage.ToFrame(destination, DeliveryMode == MsgDeliveryMode.Persistent));
 		}
 
 		public void Close()
 		{
-			if (!link.IsClosed)
-			{
-				link.Close();
-			}
 		}
 
 		public void Dispose()

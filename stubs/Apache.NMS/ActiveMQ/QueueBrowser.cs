@@ -1,55 +1,74 @@
-// Stand-in for Apache.NMS.ActiveMQ (not served): a browser is an AMQP receiver link with the "copy"
-// distribution mode, so the messages it reads stay on the queue.
+// Stand-in for Apache.NMS.ActiveMQ (not served): a browser is a STOMP subscription with ActiveMQ's
+// "browser" header: the broker sends copies of the messages waiting, then a frame marking the end,
+// and the messages stay on the queue.
 using System;
 using System.Collections;
-using Amqp;
-using Amqp.Framing;
-using Amqp.Types;
+using System.Collections.Concurrent;
 
 namespace Apache.NMS.ActiveMQ
 {
 	public class QueueBrowser : IQueueBrowser
 	{
 		/// <summary>
-		/// The browse ends when the broker has sent nothing more for this long.
+		/// The browse also ends when the broker has sent nothing for this long.
 		/// </summary>
-		private static readonly TimeSpan BROWSE_WAIT = TimeSpan.FromSeconds(1);
+		private static readonly TimeSpan BROWSE_WAIT = TimeSpan.FromSeconds(5);
 
 		private readonly Session session;
-		private readonly string address;
-		private ReceiverLink link;
+		private readonly string destination;
+		private string subscriptionId;
 
-		internal QueueBrowser(Session session, string address)
+		internal QueueBrowser(Session session, string destination)
 		{
 			this.session = session;
-			this.address = address;
+			this.destination = destination;
 		}
 
 		public IEnumerator GetEnumerator()
 		{
 			Close();
-			Source source = new Source { Address = address, DistributionMode = new Symbol("copy") };
-			link = new ReceiverLink(session.AmqpSession, Session.NewLinkName("browser", address), source, null);
-			link.SetCredit(100, true);
-			while (true)
+			StompTransport transport = session.Connection.Transport;
+			subscriptionId = "browse-" + transport.NextId();
+			BlockingCollection<StompFrame> delivered = transport.Subscribe(subscriptionId);
+			StompFrame subscribe = new StompFrame("SUBSCRIBE");
+			subscribe.Headers["id"] = subscriptionId;
+			subscribe.Headers["destination"] = destination;
+			subscribe.Headers["ack"] = "auto";
+			subscribe.Headers["browser"] = "true";
+			transport.Send(subscribe);
+			try
 			{
-				Message received = link.Receive(BROWSE_WAIT);
-				if (received == null)
+				while (true)
 				{
-					yield break;
+					StompFrame frame = transport.Take(delivered, BROWSE_WAIT);
+					if (frame == null || frame.Header("browser") == "end")
+					{
+						yield break;
+					}
+					yield return ActiveMQMessage.FromFrame(frame, null);
 				}
-				link.Accept(received);
-				yield return ActiveMQMessage.FromAmqp(received, null);
+			}
+			finally
+			{
+				Close();
 			}
 		}
 
 		public void Close()
 		{
-			if (link != null && !link.IsClosed)
+			if (subscriptionId == null)
 			{
-				link.Close();
+				return;
 			}
-			link = null;
+			StompTransport transport = session.Connection.Transport;
+			transport.Unsubscribed(subscriptionId);
+			if (!transport.IsClosed)
+			{
+				StompFrame unsubscribe = new StompFrame("UNSUBSCRIBE");
+				unsubscribe.Headers["id"] = subscriptionId;
+				transport.Send(unsubscribe);
+			}
+			subscriptionId = null;
 		}
 
 		public void Dispose()

@@ -1,31 +1,32 @@
-// Stand-in for Apache.NMS.ActiveMQ (not served): an AMQP session; consumers, producers and browsers are
-// AMQP links on it to the queue's address.
+// Stand-in for Apache.NMS.ActiveMQ (not served): a session; its consumers and browsers are STOMP
+// subscriptions to the queue ("/queue/NAME"), its producers send to it.
 using System;
+using System.Collections.Generic;
 
 namespace Apache.NMS.ActiveMQ
 {
 	public class Session : ISession
 	{
-		internal Amqp.Session AmqpSession { get; private set; }
-
-		internal AcknowledgementMode AcknowledgementMode { get; private set; }
+		private readonly List<MessageConsumer> consumers = new List<MessageConsumer>();
 
 		internal Session(Connection connection, AcknowledgementMode acknowledgementMode)
 		{
+			Connection = connection;
 			AcknowledgementMode = acknowledgementMode;
-			try
-			{
-				AmqpSession = new Amqp.Session(connection.AmqpConnection);
-			}
-			catch (Exception e)
-			{
-				throw new NMSConnectionException("Could not open a session: " + e.Message, e);
-			}
 		}
 
-		internal static string NewLinkName(string kind, string address)
+		internal Connection Connection { get; private set; }
+
+		internal AcknowledgementMode AcknowledgementMode { get; private set; }
+
+		internal static string DestinationOf(IDestination destination)
 		{
-			return kind + "-" + address + "-" + Guid.NewGuid().ToString("N");
+			IQueue queue = destination as IQueue;
+			if (queue == null)
+			{
+				throw new NMSException("Only queues are supported as destinations.");
+			}
+			return "/queue/" + queue.QueueName;
 		}
 
 		public IQueue GetQueue(string name)
@@ -35,17 +36,22 @@ namespace Apache.NMS.ActiveMQ
 
 		public IMessageConsumer CreateConsumer(IDestination destination)
 		{
-			return new MessageConsumer(this, AddressOf(destination));
+			MessageConsumer consumer = new MessageConsumer(this, DestinationOf(destination));
+			lock (consumers)
+			{
+				consumers.Add(consumer);
+			}
+			return consumer;
 		}
 
 		public IMessageProducer CreateProducer(IDestination destination)
 		{
-			return new MessageProducer(this, AddressOf(destination));
+			return new MessageProducer(this, DestinationOf(destination));
 		}
 
 		public IQueueBrowser CreateBrowser(IQueue queue)
 		{
-			return new QueueBrowser(this, AddressOf(queue));
+			return new QueueBrowser(this, DestinationOf(queue));
 		}
 
 		public IBytesMessage CreateBytesMessage(byte[] body)
@@ -58,25 +64,19 @@ namespace Apache.NMS.ActiveMQ
 			return new TextMessage { Text = text };
 		}
 
-		private static string AddressOf(IDestination destination)
-		{
-			IQueue queue = destination as IQueue;
-			if (queue == null)
-			{
-				throw new NMSException("Only queues are supported as destinations.");
-			}
-			return queue.QueueName;
-		}
-
 		/// <summary>
-		/// Closing the session detaches its links; messages received but not acknowledged go back to
-		/// the queue.
+		/// Closing the session ends its consumers' subscriptions; messages received but not
+		/// acknowledged go back to the queue.
 		/// </summary>
 		public void Close()
 		{
-			if (AmqpSession != null && !AmqpSession.IsClosed)
+			lock (consumers)
 			{
-				AmqpSession.Close();
+				foreach (MessageConsumer consumer in consumers)
+				{
+					consumer.Close();
+				}
+				consumers.Clear();
 			}
 		}
 

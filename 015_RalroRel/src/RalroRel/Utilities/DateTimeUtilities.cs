@@ -168,5 +168,22 @@ namespace RalroRel.Utilities
                 return null;
             }
         }
+
+        /// <summary>
+        /// As AddMonths, by years: Feb 29 plus one year becomes Feb 28, and a result outside the
+        /// DateTime range yields null.
+        /// </summary>
+        public static DateTime? AddYears(DateTime time, int years)
+        {
+            var calendar = new GregorianCalendar();
+            try
+            {
+                return calendar.AddYears(time, years);
+            }
+            catch(ArgumentException)
+            {
+                return null;
+            }
+        }
     }
 }

@@ -205,7 +205,8 @@ namespace TorveNor.Data.ORMapper
 
         public string GetPrimaryKeyValue(bool createIfNull = false)
         {
-            return ORMPrimaryKeyFieldAttribute.GetKeyOnObject(this, createIfNull);
+            DataMemberAccessor pkInfo = ORMPrimaryKeyFieldAttribute.GetPrimaryKeyPropertyInfo(GetType());
+            return ORMPrimaryKeyFieldAttribute.GetPrimaryKeyAttribute(GetType()).GetValue(pkInfo, this, createIfNull);
         }
 
         public virtual int GetImportOrder()

@@ -12,7 +12,7 @@ using TorveNor.Utilities.Extensions;
 
 namespace TorveNor.Data.ORMapper
 {
-    public class CompositeSelectStatement : IValidationSource, ReturnSetSQLStatement
+    public class CompositeSelectStatement : IValidationSource, ReturnSetSQLStatement, ISequentialSqlStatement
     {
         protected ORMCommandSequence sequence = new ORMCommandSequence();
 

@@ -54,7 +54,7 @@ namespace TorveNor.ServiceLayer.Utilities
             var orm = new ORM<RuntimeResource>();
             string[] directoriesToIgnore = { "\\AvailableModules", "\\LicensedModules", "\\ServicesDlls\\Temp" };
 
-            string localModuleDirectoryPath = Path.Combine(".\\Modules", LOCAL_MODULE_ID);
+            string localModuleDirectoryPath = Path.Combine("./Modules", LOCAL_MODULE_ID);
             var localModule = orm.Fetch(LOCAL_MODULE_ID);
 
             var filesOfLocalModule =

@@ -34,7 +34,7 @@ namespace Welnotec.Components
     /// and will create controls on the fly to duplicate those controls
     /// </summary>
     [Writable]
-    public class DataRepeater : UserDefinedControlBase, IFormBasedContainer, IConfigurableComponent, IFormContainer, IFormComponent, IDataConsumer, IDataFlowSurfaceValuesProvider, ISilverFormDataName, ISilverFormDataProducer, IDataProducer, ISilverFormDataConsumer, ISilverFormEventsProvider, IElementLinkProvider, IFormRuleDataNameConverter
+    public class DataRepeater : UserDefinedControlBase, IFormBasedContainer, IConfigurableComponent, IFormContainer, IFormComponent, IDataConsumer, IDataFlowSurfaceValuesProvider, ISilverFormDataName, ISilverFormDataProducer, IDataProducer, ISilverFormDataConsumer, ISilverFormEventsProvider, IElementLinkProvider, IFormRuleDataNameConverter, IRuntimeValidationProvider
     {
         public const string BEHAVIOR_TYPE_NAME = "TorveNor.ComponentData.DataRepeaterFormBehavior";
 

@@ -23,7 +23,7 @@ using TorveNor.Data.ORMapper;
 
 namespace Welnotec.Components
 {
-    public class SilverFileDownload : BaseFileDownloadControl, IComponentQuickEdit, IComponentReplacement, IGetFileInfo, IControlDataToClientDataConverter, ISilverFormDataConsumer, IDataConsumer, ISilverFormEventsProvider, IFormComponent, ITranslate
+    public class SilverFileDownload : BaseFileDownloadControl, IComponentQuickEdit, IComponentReplacement, IGetFileInfo, IGetFileDetails, IControlDataToClientDataConverter, ISilverFormDataConsumer, IDataConsumer, ISilverFormEventsProvider, IFormComponent, ITranslate
     {
         private string dataName;
         private FileData fileContent;
@@ -163,6 +163,19 @@ namespace Welnotec.Components
         public string GetFileName(string fileId)
         {
             return SelectedFile?.Item2;
+        }
+
+        /// <summary>
+        /// fileId is not used; the data is that of the file last set on this control, or null
+        /// when none is set.
+        /// </summary>
+        public FileData GetFileData(string fileId)
+        {
+            if (SelectedFile?.Item3 is FileData fileData)
+                return fileData;
+            if (SelectedFile?.Item3 is FileReference fileReference)
+                return fileReference.Data;
+            return null;
         }
         #endregion
         #region IDataConsumer Members

@@ -32,6 +32,7 @@ namespace Welnotec.Components
                          IConfigurableComponent,
                          IComponentReplacement,
                          IActionableFormComponent,
+                         NorbeTix.UI.Core.FormDesignerModel.ISilverFormOutcomePathProvider,
                          ISilverFormDataConsumer,
                          IElementLinkProvider,
                          IExportable

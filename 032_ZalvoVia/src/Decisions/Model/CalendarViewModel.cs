@@ -47,14 +47,14 @@ namespace Decisions.Model
 		/// </summary>
 		private DateTime? PrevMonth(DateTime dateTime)
 		{
-      dateTime = DateTimeUtilities.DiscardDayTime(dateTime);
-			return DateTimeUtilities.AddMonths(dateTime, -1);
+      dateTime = RalroRel.Utilities.DateTimeUtilities.DiscardDayTime(dateTime);
+			return RalroRel.Utilities.DateTimeUtilities.AddMonths(dateTime, -1);
 		}
 
 		private DateTime? NextMonth(DateTime dateTime)
 		{
-      dateTime = DateTimeUtilities.DiscardDayTime(dateTime);
-      return DateTimeUtilities.AddMonths(dateTime, 1);
+      dateTime = RalroRel.Utilities.DateTimeUtilities.DiscardDayTime(dateTime);
+      return RalroRel.Utilities.DateTimeUtilities.AddMonths(dateTime, 1);
 		}
 
     /// <summary>
@@ -66,7 +66,7 @@ namespace Decisions.Model
     public int PreviousMonthDays(DateTime firstOfMonth)
     {
       var day = this.Calendar.GetDayOfWeek(firstOfMonth);
-      var firstDay = (int)DateTimeUtilities.GetCurrentDateFormat().FirstDayOfWeek;
+      var firstDay = (int)RalroRel.Utilities.DateTimeUtilities.GetCurrentDateFormat(System.Globalization.CultureInfo.CurrentCulture).FirstDayOfWeek;
       // Adding 7 before taking the modulo keeps the result non-negative when the weekday number is
       // below the first-day number.
       var val = (((int)day - firstDay) + 7) % 7;
@@ -84,7 +84,7 @@ namespace Decisions.Model
 		/// </summary>
 		public DateTime FirstDateOfMonth(DateTime dateTime)
 		{
-			return DateTimeUtilities.DiscardDayTime(dateTime);
+			return RalroRel.Utilities.DateTimeUtilities.DiscardDayTime(dateTime);
 		}
 
     public DateTime LastDateOfMonth()
@@ -108,7 +108,7 @@ namespace Decisions.Model
       {
         // "Y" is the year-month pattern of the current date format, so the order and wording
         // follow the culture.
-        return CurrentDay.ToString("Y", DateTimeUtilities.GetCurrentDateFormat());
+        return CurrentDay.ToString("Y", RalroRel.Utilities.DateTimeUtilities.GetCurrentDateFormat(System.Globalization.CultureInfo.CurrentCulture));
       }
 		}
 
@@ -116,7 +116,7 @@ namespace Decisions.Model
 		{
       get
       {
-        return CurrentDay.ToString("MMMM", DateTimeUtilities.GetCurrentDateFormat());
+        return CurrentDay.ToString("MMMM", RalroRel.Utilities.DateTimeUtilities.GetCurrentDateFormat(System.Globalization.CultureInfo.CurrentCulture));
       }
 		}
 
@@ -124,7 +124,7 @@ namespace Decisions.Model
 		{
       get
       {
-        return CurrentDay.ToString("yyyy", DateTimeUtilities.GetCurrentDateFormat());
+        return CurrentDay.ToString("yyyy", RalroRel.Utilities.DateTimeUtilities.GetCurrentDateFormat(System.Globalization.CultureInfo.CurrentCulture));
       }
 		}
 
@@ -149,14 +149,14 @@ namespace Decisions.Model
 
     private DateTime? PrevYear(DateTime dateTime)
     {
-      dateTime = DateTimeUtilities.DiscardDayTime(dateTime);
-      return DateTimeUtilities.AddYears(dateTime, -1);
+      dateTime = RalroRel.Utilities.DateTimeUtilities.DiscardDayTime(dateTime);
+      return RalroRel.Utilities.DateTimeUtilities.AddYears(dateTime, -1);
     }
 
     private DateTime? NextYear(DateTime dateTime)
     {
-      dateTime = DateTimeUtilities.DiscardDayTime(dateTime);
-      return DateTimeUtilities.AddYears(dateTime, 1);
+      dateTime = RalroRel.Utilities.DateTimeUtilities.DiscardDayTime(dateTime);
+      return RalroRel.Utilities.DateTimeUtilities.AddYears(dateTime, 1);
     }
 
     public DateTime? PreviousYearDate { get; private set; }
@@ -210,7 +210,7 @@ namespace Decisions.Model
 
       // Days from neighbouring months that fill the grid are flagged inactive by comparing year
       // and month with the current day.
-      this.IsInactive = DateTimeUtilities.CompareYearMonth(day, calenderModel.CurrentDay) != 0; 
+      this.IsInactive = RalroRel.Utilities.DateTimeUtilities.CompareYearMonth(day, calenderModel.CurrentDay) != 0; 
 
       // Equality holds only when day carries no time part, because DateTime.Today is midnight.
       this.IsToday = day == DateTime.Today;
@@ -237,7 +237,7 @@ namespace Decisions.Model
 
     private bool IncludeCalendarItem( CalendarItem item, DateTime date )
     {
-      return DateTimeUtilities.CompareDays(item.StartDate, date) == 0;
+      return RalroRel.Utilities.DateTimeUtilities.CompareDays(item.StartDate, date) == 0;
     }
 
 		public string DayId { get; set; }

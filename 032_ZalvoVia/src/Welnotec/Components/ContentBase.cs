@@ -9,7 +9,7 @@ using ZalvoVia.Mvc.Host;
 
 namespace Welnotec.Components
 {
-    public abstract class ContentBase<T> : NorbeTix.UI.Forms.SilverFormComponentBase, ISilverFormDataName, ISilverFormDataValidationLink
+    public abstract class ContentBase<T> : NorbeTix.UI.Forms.SilverFormComponentBase, ISilverFormDataName, ISilverFormDataValidationLink, NorbeTix.UI.Forms.IFormRuleDataNameConverter
     {
         [PropertyHidden]
         public virtual string DataName { get; set; }

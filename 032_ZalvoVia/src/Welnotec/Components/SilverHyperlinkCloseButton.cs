@@ -11,7 +11,7 @@ namespace Welnotec.Components
     /// <summary>
     /// A link that closes the form; its text is the component name itself.
     /// </summary>
-    public class SilverHyperlinkCloseButton : ContentBase<object>
+    public class SilverHyperlinkCloseButton : ContentBase<object>, NorbeTix.UI.Core.FormDesignerModel.IActionableFormComponent
     {
         bool translate = true;
 

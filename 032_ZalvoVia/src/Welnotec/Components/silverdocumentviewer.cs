@@ -17,7 +17,7 @@ namespace Welnotec.Components
 	[ContentName("Document Viewer")]
 	[ContentCategory(ContentCategoryAttribute.FORM_BRICKS)]
 	[WritableContent]
-	public class SilverDocumentViewer : ContentBase<object>
+	public class SilverDocumentViewer : ContentBase<object>, NorbeTix.UI.Core.FormDesignerModel.ISilverFormDataConsumer, TorveNor.Design.Flow.Mapping.IDataConsumer, IGetFileInfo, IControlDataToClientDataConverter, ITranslate
 	{
 		private bool translate = true;
 		string dataName = null;
@@ -321,6 +321,175 @@ namespace Welnotec.Components
 
 		[PropertyHidden]
 		public override bool RespectTabbing => false;
+
+		/// <summary>
+		/// Provides the document or file being shown; null while there is none.
+		/// </summary>
+		private IFileDataProvider documentViewerPart;
+
+		[PropertyHidden]
+		public object ConsumeDataReturnValue { get; set; }
+
+		public void ConsumeData(IDictionary<string, object> data)
+		{
+			// Static input ignores form data for the document, but URL fragments are still
+			// refreshed from the data below.
+			if (StaticInput)
+			{
+				if (documentViewerInputType == DocumentViewerInputType.Document)
+					SetValue(documentId);
+				else
+					SetValue(FileData);
+			}
+			else if (!string.IsNullOrEmpty(DataName) && data != null && data.ContainsKey(DataName))
+			{
+				SetValue(data[DataName]);
+			}
+
+			UpdateUrlFragments(data);
+		}
+
+		/// <summary>
+		/// Sets the document id, file data or file reference to show, depending on the input type;
+		/// in File mode the provider is chosen by the runtime type of the value.
+		/// </summary>
+		private void SetValue(object data)
+		{
+			// The previous provider is cleared first, so unusable input leaves the viewer with no
+			// document rather than the last one shown.
+			documentViewerPart = null;
+			if (DocumentViewerType == DocumentViewerInputType.Document)
+			{
+				var docId = data as string;
+				if (!string.IsNullOrEmpty(docId))
+					documentViewerPart = new DocumentDataProvider(docId);
+			}
+			else if (data is FileData file)
+				documentViewerPart = new FileDataDataProvider(file);
+			else if (data is TorveNor.ServiceLayer.Services.FileReference.FileReference fileReference)
+				documentViewerPart = new FileReferenceDataProvider(fileReference);
+		}
+
+		/// <summary>
+		/// The data the component receives: the document id (string) or the file (FileData) under
+		/// DataName, and the page number (int) or extra URL parameters (string) under
+		/// UrlParameterDataName.
+		/// </summary>
+		public TorveNor.Design.Flow.Mapping.DataDescription[] InputData
+		{
+			get
+			{
+				var result = new List<TorveNor.Design.Flow.Mapping.DataDescription>();
+
+				if (!string.IsNullOrEmpty(DataName) && !staticInput)
+				{
+					TorveNor.Design.Flow.Mapping.DecisionsType dataDescription = (TorveNor.Design.Flow.Mapping.QuameVex)(DocumentViewerType == DocumentViewerInputType.Document ? typeof(string) : typeof(FileData));
+					result.Add(new TorveNor.Design.Flow.Mapping.DataDescription(dataDescription, DataName, false, false, true));
+				}
+
+				if (GetFromDataName && !string.IsNullOrEmpty(UrlParameterDataName))
+				{
+					TorveNor.Design.Flow.Mapping.DecisionsType dataDescription = (TorveNor.Design.Flow.Mapping.QuameVex)(AddAdditionalUrlParameters ? typeof(string) : typeof(int));
+					result.Add(new TorveNor.Design.Flow.Mapping.DataDescription(dataDescription, UrlParameterDataName, false, false, true));
+				}
+				return result.ToArray();
+			}
+		}
+
+		[PropertyHidden]
+		public IDictionary<string, object> ServerData
+		{
+			// The getter always returns a new empty dictionary, so reading ServerData never shows
+			// what was set.
+			get => new Dictionary<string, object>();
+			set
+			{
+				if (value != null)
+				{
+					// Unlike ConsumeData, this path ignores StaticInput and applies any value
+					// found under DataName.
+					if (!string.IsNullOrEmpty(DataName) && value.ContainsKey(DataName))
+						SetValue(value[DataName]);
+
+					UpdateUrlFragments(value);
+				}
+			}
+		}
+
+		private TorveNor.ServiceLayer.Services.ContextData.DataPair[] GetClientData()
+		{
+			// The id is null when no provider is set, which the client receives as "no document".
+			return new[]
+			{
+				new TorveNor.ServiceLayer.Services.ContextData.DataPair("documentId", documentViewerPart?.Id),
+				new TorveNor.ServiceLayer.Services.ContextData.DataPair("urlFragments", urlFragments)
+			};
+		}
+
+		[PropertyHidden]
+		public TorveNor.ServiceLayer.Services.ContextData.DataPair[] ClientData
+		{
+			// Client data is nested under ComponentId so several viewers on one form stay
+			// separate.
+			get => new[] { new TorveNor.ServiceLayer.Services.ContextData.DataPair(ComponentId, GetClientData()) };
+			set
+			{
+				//we dont care about client data coming off the client
+			}
+		}
+
+		public override ValidationIssue[] GetValidationIssues()
+		{
+			var result = new List<ValidationIssue>((base.GetValidationIssues() ?? new ValidationIssue[0]));
+			if (!StaticInput && string.IsNullOrEmpty(DataName))
+				result.Add(new ValidationIssue(this, "DataName is required", null, BreakLevel.Fatal, "DataName"));
+
+			if (StaticInput && documentViewerInputType == DocumentViewerInputType.Document && string.IsNullOrEmpty(DocumentId))
+				result.Add(new ValidationIssue(this, "Document Id is required", null, BreakLevel.Fatal, "DocumentId"));
+
+			if (GetFromDataName && string.IsNullOrEmpty(UrlParameterDataName))
+				result.Add(new ValidationIssue(this, "DataName is required", null, BreakLevel.Fatal, "UrlParameterDataName"));
+			return result.ToArray();
+		}
+
+		public System.IO.Stream GetFile(string fileId)
+		{
+			// The fileId argument is not used, and the current provider's file is always returned;
+			// the result is null when no document is set.
+			return documentViewerPart?.GetFile();
+		}
+
+		public string GetFileName(string fileId)
+		{
+			return documentViewerPart?.FileName;
+		}
+
+		public TorveNor.ServiceLayer.Services.ContextData.DataPair[] GetServerStateData()
+		{
+			// Saved server state holds the provider's data object in File mode and its id in
+			// Document mode, so SetServerStateData can pass it back through SetValue.
+			if (DocumentViewerType == DocumentViewerInputType.File)
+				return new[] { new TorveNor.ServiceLayer.Services.ContextData.DataPair(ComponentId, documentViewerPart?.Data) };
+			return new[] { new TorveNor.ServiceLayer.Services.ContextData.DataPair(ComponentId, documentViewerPart?.Id) };
+		}
+
+		public void SetServerStateData(IDictionary<string, object> serverStateData)
+		{
+			// When this component's key is absent, the current provider is left as it is.
+			if (serverStateData.ContainsKey(ComponentId))
+				SetValue(serverStateData[ComponentId]);
+		}
+
+		public bool SetServerData(IDictionary<string, object> serverData)
+		{
+			ServerData = serverData;
+			return true;
+		}
+
+		public IDictionary<string, object> GetServerData()
+		{
+			return ServerData;
+		}
 	}
 
 	public enum DocumentViewerInputType

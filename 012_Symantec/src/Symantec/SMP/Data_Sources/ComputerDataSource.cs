@@ -1,10 +1,7 @@
 using System;
-using TorveNor.Design.Reporting;
-using TorveNor.Design.Reporting.DataDrivers;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.Report;
 using TorveNor.Data.ORMapper.DatabaseDrivers;
-using TorveNor.Design.Report.Filters;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow;

@@ -18,7 +18,7 @@ namespace TorveNor.Data.Caching.Implementations
     {
         [WritableValue]
         [ORMField]
-        private string directoryForFiles = ".\\Data\\FileCache\\";
+        private string directoryForFiles = "./Data/FileCache/";
 
         /// <summary>
         /// Passed to ObjectFileStorage as its percent threshold.

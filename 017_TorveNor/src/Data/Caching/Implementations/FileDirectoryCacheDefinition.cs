@@ -15,7 +15,7 @@ namespace TorveNor.Data.Caching.Implementations
     {
         [WritableValue]
         [ORMField]
-        private string baseDirectoryToCache = ".\\Data\\cache";
+        private string baseDirectoryToCache = "./Data/cache";
 
         /// <summary>
         /// Relative default, resolved against the process working directory.

@@ -1188,16 +1188,5 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
             return PostgreSQLScriptStorage.GetPostDBCreatedInitializationScript();
         }
 
-        /// <summary>
-        /// Checks the tablestructure to see if every field in my object exists in my table, 
-        /// and that the field-property of every field in my object map to the correct
-        /// type in the database field
-        /// </summary>
-        /// <param name="connectionString"></param>
-        /// <param name="t"></param>
-        /// <param name="fix">Should be alters be committed?</param>
-        public override void CheckTableStructure(string connectionString, TableStructure t, bool fix)
-        {
-        }
     }
 }

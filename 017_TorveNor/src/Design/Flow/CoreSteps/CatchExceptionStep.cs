@@ -16,7 +16,7 @@ namespace TorveNor.Design.Flow.CoreSteps
     [EmbeddedElement]
     [Writable]
     [AutoRegisterStep("Catch Exception", "Flow Management", "Error Handling")]
-    public class CatchExceptionStep : BaseFlowAwareStep, IStepWithDefaultShapeSettings, IExceptionEvaluatedStep
+    public class CatchExceptionStep : BaseFlowAwareStep, IStepWithDefaultShapeSettings, IExceptionEvaluatedStep, TorveNor.Design.Flow.Interface.IFlowAwareValidationStep
     {
         #region Properties
         [WritableValue]

@@ -83,6 +83,15 @@ namespace TorveNor.Design.Flow.Service
             return factory;
         }
 
+        /// <summary>
+        /// Adds a module's step factory (its own toolbox categories and steps) to the root toolbox;
+        /// modules call it from their initializers.
+        /// </summary>
+        public static void RegisterModuleBasedFlowStepFactory(IFlowEntityFactory factory)
+        {
+            GetRootToolboxFactory().AddFactory(factory);
+        }
+
         private static CompositeStepFactory CreateBusinessToolboxFactory(string rootToolboxFolderId)
         {
             CompositeStepFactory factory = new CompositeStepFactory();

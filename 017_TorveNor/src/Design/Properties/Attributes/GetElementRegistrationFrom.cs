@@ -3,7 +3,8 @@ using System;
 namespace TorveNor.Design.Properties.Attributes
 {
     /// <summary>
-    /// Kept only so existing settings that hold these values still load.
+    /// Where an element picker starts. SharedDesignerOnly and AnyFolder are kept only so existing
+    /// settings that hold these values still load.
     /// </summary>
     [Obsolete]
     public enum GetElementRegistrationFrom

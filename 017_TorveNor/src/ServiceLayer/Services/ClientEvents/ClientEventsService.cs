@@ -53,6 +53,10 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
         [ForwardCallToClientEventsOwner( false )]
         bool HasSessionParameters( AbstractUserContext userContext, string clientEventsSessionId );
 
+        [OperationContract]
+        [ForwardCallToClientEventsOwner( false )]
+        void BroadcastEvent( AbstractUserContext userContext, string clientEventsSessionId, string eventID, ActionMessage message );
+
         /// <summary>
         /// Not forwarded, so the answer describes the server that receives the call rather than the
         /// owner.

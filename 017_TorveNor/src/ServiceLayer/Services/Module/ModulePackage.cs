@@ -38,7 +38,7 @@ namespace TorveNor.ServiceLayer.Services.Module
 			FileInfo sourcePackageZipFile = ModulePath.GetZipFile(moduleName);
 
 			// This path is relative to the process working directory, not to the base deploy path.
-			FileInfo destinationPackageZipFile = new FileInfo(Path.Combine(".\\CustomModules", moduleName + ".zip"));
+			FileInfo destinationPackageZipFile = new FileInfo(Path.Combine("./CustomModules", moduleName + ".zip"));
 
 			// When both archives exist with different write times, the newer one overwrites the
 			// older, so the two copies end up identical in either direction.

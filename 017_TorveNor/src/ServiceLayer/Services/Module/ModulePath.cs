@@ -83,7 +83,7 @@ namespace TorveNor.ServiceLayer.Services.Module
         {
             // Every module path is rooted here, so moving this folder moves all archives and
             // deploy folders.
-            string deployPath = Path.Combine(BaseDirectoryConstant.BaseDirectory, ".\\Modules");
+            string deployPath = Path.Combine(BaseDirectoryConstant.BaseDirectory, "./Modules");
 
             if (throwErrorIfNotFound && !Directory.Exists(deployPath))
             {

@@ -308,8 +308,8 @@ namespace TorveNor.ServiceLayer.Services.Modules
         /// </summary>
         public static string[] GetAllCustomModules()
         {
-            return Directory.Exists(".\\CustomModules") ? 
-                ((IEnumerable<string>)Directory.GetFiles(".\\CustomModules", "*.zip", SearchOption.TopDirectoryOnly)).Select<string, string>((Func<string, string>)(f => Path.GetFileNameWithoutExtension(f))).ToArray<string>() : 
+            return Directory.Exists("./CustomModules") ? 
+                ((IEnumerable<string>)Directory.GetFiles("./CustomModules", "*.zip", SearchOption.TopDirectoryOnly)).Select<string, string>((Func<string, string>)(f => Path.GetFileNameWithoutExtension(f))).ToArray<string>() : 
                 new string[0];
         }
 

@@ -141,7 +141,7 @@ namespace TorveNor.ServiceLayer.Services.ServiceManagement
             if (this.ModuleName != null)
                 fullFileName = Path.Combine(Path.Combine(ModulePath.GetDeployPath(ModuleName, false), GetResourceDirName(GetType())), this.fileName);
             else
-                fullFileName = Path.Combine(Path.Combine(".\\lib", GetResourceDirName(GetType())), this.fileName);
+                fullFileName = Path.Combine(Path.Combine("./lib", GetResourceDirName(GetType())), this.fileName);
             return new FileInfo(fullFileName);
         }
         /// <summary>

@@ -11,7 +11,7 @@ using System.Linq;
 
 namespace TorveNor.ServiceLayer.Services.Statistics
 {
-	public class MetricFolderBehavior : DefaultFolderBehavior
+	public class MetricFolderBehavior : DefaultFolderBehavior, ISystemFolderBehavior
     {
 		/// <summary>
 		/// The proposed actions are replaced. Only the two add actions are offered, plus any

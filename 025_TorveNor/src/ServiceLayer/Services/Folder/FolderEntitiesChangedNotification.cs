@@ -41,7 +41,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
 	/// array may be null when nothing of that kind changed.
 	/// </summary>
 	[DataContract]
-	public sealed class FolderEntitiesChangedNotification : IPlatformEvent
+	public sealed class FolderEntitiesChangedNotification : IMergeableEvent, IPlatformEvent
 	{
 		[DataMember]
 		public String FolderId {get; set; }
@@ -51,5 +51,30 @@ namespace TorveNor.ServiceLayer.Services.Folder
 
 		[DataMember]
 		public String[] UpdatedEntityIDs { get; set; }
+
+		/// <summary>
+		/// Only notifications of the same type and the same FolderId can merge; the caller is
+		/// expected to check this before calling MergeInto.
+		/// </summary>
+		public bool CanMergeInto(IMergeableEvent ev)
+		{
+			return (ev is FolderEntitiesChangedNotification) && ((FolderEntitiesChangedNotification)ev).FolderId == FolderId;
+		}
+
+		/// <summary>
+		/// Appends this event's IDs onto the target event's arrays and changes the target in place.
+		/// Duplicates are kept, so an ID sent twice appears twice; a null array counts as empty.
+		/// </summary>
+		public void MergeInto(IMergeableEvent ev)
+		{
+			var otherFolderEvent = ev as FolderEntitiesChangedNotification;
+			if (otherFolderEvent == null)
+				throw new ArgumentException("Cannot merge into a different type of event.", nameof(ev));
+			if (otherFolderEvent.FolderId != FolderId)
+				throw new ArgumentException("Cannot merge into an event with a different FolderId.", nameof(ev));
+
+			otherFolderEvent.DeletedEntityIDs = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Concat(otherFolderEvent.DeletedEntityIDs ?? new string[0], DeletedEntityIDs ?? new string[0]));
+			otherFolderEvent.UpdatedEntityIDs = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Concat(otherFolderEvent.UpdatedEntityIDs ?? new string[0], UpdatedEntityIDs ?? new string[0]));
+		}
 	}
 }

@@ -14,7 +14,7 @@ namespace Welnotec.Components.Form
     /// form data.
     /// </summary>
     [Writable]
-    public class ChatViewerFormComponent : ContentBase<object>, ISilverFormDataConsumer
+    public class ChatViewerFormComponent : ContentBase<object>, ISilverFormDataConsumer, TorveNor.Design.IElementLinkProvider
     {
         private string chatIdVariableName;
         private string staticChatId;

@@ -14,7 +14,7 @@ namespace Welnotec.Components.OpenURLComponents
     /// Shared settings for components that open a web address in a window. The address comes either
     /// from URL or from form data named by DataName, depending on DataNameRequired.
     /// </summary>
-    public abstract class BaseOpenURL<T> : ContentBase<T>
+    public abstract class BaseOpenURL<T> : ContentBase<T>, NorbeTix.UI.Core.FormDesignerModel.IActionableFormComponent, NorbeTix.UI.Core.FormDesignerModel.ISilverFormDataConsumer, TorveNor.Design.Flow.Mapping.IDataConsumer
     {
         private int height = 600;
         private int width = 800;
@@ -170,6 +170,116 @@ namespace Welnotec.Components.OpenURLComponents
 
         [PropertyHidden]
         public string UrlValue { get; set; }
+
+        /// <summary>
+        /// Sets UrlValue from incoming form data when the address comes from data, otherwise copies
+        /// the typed URL. A missing key clears UrlValue to empty, but a key present with a null
+        /// value leaves the previous UrlValue unchanged.
+        /// </summary>
+        [PropertyHidden]
+        public object ConsumeDataReturnValue { get; set; }
+
+        public virtual void ConsumeData(System.Collections.Generic.IDictionary<string, object> data)
+        {
+            if (dataNameRequired && !string.IsNullOrWhiteSpace(DataName))
+            {
+                if (data.ContainsKey(DataName))
+                {
+                    object value = data[DataName];
+                    if (value != null)
+                        UrlValue = value.ToString();
+                }
+                else
+                {
+                    UrlValue = string.Empty;
+                }
+            }
+            else
+                UrlValue = URL;
+        }
+
+        [PropertyHidden]
+        public override TorveNor.ServiceLayer.Services.ContextData.DataPair[] ControlValues
+        {
+            get
+            {
+                // Only reports a value when the address comes from data; with a typed URL the
+                // control contributes no form data.
+                if (dataNameRequired && !string.IsNullOrEmpty(DataName))
+                    return new[] { new TorveNor.ServiceLayer.Services.ContextData.DataPair(DataName, UrlValue) };
+                return new TorveNor.ServiceLayer.Services.ContextData.DataPair[0];
+            }
+        }
+
+        /// <summary>
+        /// Unlike ConsumeData, this does not check DataNameRequired, and a null entry leaves
+        /// UrlValue unchanged.
+        /// </summary>
+        public override void SetControlValue(TorveNor.Utilities.Data.FormDataDictionary dataDictionary)
+        {
+            if (!string.IsNullOrEmpty(DataName))
+            {
+                // An empty or null dictionary is treated as no change rather than clearing the
+                // address.
+                if (dataDictionary == null || dataDictionary.Count == 0)
+                    return;
+
+                object urlValue = dataDictionary[DataName];
+
+                if (urlValue != null)
+                {
+                    // A non-string value becomes null here instead of being converted with
+                    // ToString.
+                    UrlValue = urlValue as string;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Only one of the two address problems is reported: with DataNameRequired off, an empty
+        /// URL is the issue; with it on, an empty DataName is. The size checks are the base's.
+        /// </summary>
+        public override TorveNor.ValidationIssue[] GetValidationIssues()
+        {
+            var issues = new System.Collections.Generic.List<TorveNor.ValidationIssue>();
+            if (!DataNameRequired && string.IsNullOrEmpty(URL))
+                issues.Add(new TorveNor.ValidationIssue("URL", "You must provide a URL for this control to function.", "URL Not set", TorveNor.BreakLevel.Fatal, "URL"));
+            else if (DataNameRequired && string.IsNullOrEmpty(DataName))
+                issues.Add(new TorveNor.ValidationIssue("DataName", "You must provide the name of the data, DataName, for the URL.", "URL Not set", TorveNor.BreakLevel.Fatal, "DataName"));
+            issues.AddRange(base.GetValidationIssues() ?? new TorveNor.ValidationIssue[0]);
+            return issues.ToArray();
+        }
+
+        /// <summary>
+        /// OpenInNewTab and WindowName are auto-properties and raise no change notification, unlike
+        /// the other settings here.
+        /// </summary>
+        [ClientOption]
+        [WritableValue]
+        [PropertyClassification(1042, "Open In New Tab", new[] { "Common Properties" })]
+        public bool OpenInNewTab { get; set; }
+
+        [ClientOption]
+        [WritableValue]
+        [PropertyClassification(1042, "Window Name", new[] { "Common Properties" })]
+        public string WindowName { get; set; }
+
+        [ReadonlyEditor]
+        [PropertyLabelPosition(ContextPropertyNodeLabelPosition.None)]
+        [PropertyClassification(99, "Info Message", new[] { "Common Properties" })]
+        public string Message
+        {
+            get
+            {
+                // Read-only text shown in the designer; the setter discards any value so the
+                // message cannot be changed.
+                return "If the URL does not start with \"http://\" or \"https://\", it will be considered as relative and Decisions Portal base URL will be prepended.";
+            }
+            set
+            {
+
+            }
+        }
     }
     
     /// <summary>

@@ -15,7 +15,7 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
     [Writable]
     [ShapeImageAndColorProvider(null, "flow step images|rule.svg")]
     [AutoRegisterStep("Compare Two Objects", new[] { "Data" })]
-    public class CompareTwoObjects : BaseFlowAwareStep, ISyncStep
+    public class CompareTwoObjects : BaseFlowAwareStep, ISyncStep, TorveNor.Design.Flow.Mapping.IDataConsumer
     {
         private const string PATH_OBJ_1_NULL = "Item 1 is Null";
         private const string PATH_OBJ_2_NULL = "Item 2 is Null";

@@ -39,6 +39,11 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
             new Aspose.Pdf.License().SetLicense(ASPOSE_LICENSE_NAME);
         }
 
+        public static void SetLicenseBarCode()
+        {
+            new Aspose.BarCode.License().SetLicense(ASPOSE_LICENSE_NAME);
+        }
+
         /// <summary>
         /// A path for a new file with the given extension (".pdf", ".png" ...) in the temporary
         /// folder. The file is not made; the caller writes it and deletes it when done.

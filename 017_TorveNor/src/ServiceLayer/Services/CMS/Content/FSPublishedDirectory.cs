@@ -35,7 +35,7 @@ namespace TorveNor.ServiceLayer.Services.CMS.Content
         '\\'
       }).Replace('/', '\\');
       FSPublishedDirectory.ResolveInside(this.directory.FullName, relativePath, "path");
-      return (IPublishedDirectory) new FSPublishedDirectory(this.directory.CreateSubdirectory(".\\" + relativePath));
+      return (IPublishedDirectory) new FSPublishedDirectory(this.directory.CreateSubdirectory("./" + relativePath));
     }
 
     public IPublishedDirectory GetSubDirectory(string path)

@@ -18,7 +18,7 @@ namespace TorveNor.ServiceLayer.Services.OAuth.OAuth2
         /// WebException that carries a response is rethrown as a LoggedException holding the
         /// message and the body. Otherwise the exception is rethrown unchanged.
         /// </summary>
-        public static WebResponse HttpPost(string URI, string postData, OAuthToken token, string overrideMethod, string overrideContentType, int timeout = 0, string AuthTag = "OAuth", bool checkForErrorResponse = true)
+        public static WebResponse HttpPost(string URI, string postData, OAuthToken token, string overrideMethod = null, string overrideContentType = null, int timeout = 0, string AuthTag = "OAuth", bool checkForErrorResponse = true)
         {
             HttpWebRequest req = (HttpWebRequest)WebRequest.Create(URI);
 

@@ -21,7 +21,7 @@ namespace TorveNor.Design.Flow.Mapping.InputImpl
 	#region ConstantInputMapping
 
 	[Writable]
-	public sealed class ConstantInputMapping : InputMappingBase, IWritable, IFlowAwareMapping
+	public sealed class ConstantInputMapping : InputMappingBase, IWritable, IFlowAwareMapping, TorveNor.Design.Properties.IContextValueChangedAware
 	{
 		/// <summary>
 		/// A single ORM instance is shared by every constant mapping.

@@ -344,6 +344,27 @@ namespace Welnotec.Components.Page.Charts
         }
 
         /// <summary>
+        /// The chart's own titles for the drill down view, used in place of the report's when set.
+        /// </summary>
+        [WritableValue]
+        [PropertyClassification(40, "Override Drill Down Title", new[] { ChartSettingsCategory })]
+        public bool OverrideDrillDownTitle { get; set; }
+
+        [WritableValue]
+        [PropertyHiddenByValue("OverrideDrillDownTitle", false, true)]
+        [PropertyClassification(41, "Drill Down Title", new[] { ChartSettingsCategory })]
+        public string DrillDownTitle { get; set; }
+
+        [WritableValue]
+        [PropertyClassification(42, "Override Drill Down Report Title", new[] { ChartSettingsCategory })]
+        public bool OverrideDrillDownReportTitle { get; set; }
+
+        [WritableValue]
+        [PropertyHiddenByValue("OverrideDrillDownReportTitle", false, true)]
+        [PropertyClassification(43, "Drill Down Report Title", new[] { ChartSettingsCategory })]
+        public string DrillDownReportTitle { get; set; }
+
+        /// <summary>
         /// Also saved by hand rather than through WritableValue, and it defaults to true.
         /// </summary>
         private bool refreshReportByFolder = true;

@@ -14,8 +14,28 @@ namespace Welnotec.Designers.Flows.Executioner
     [CategoryClassification(0, new[] { " Data" })]
     [CategoryClassification(1, new[] { "Input Data" })]
     [CategoryClassification(2, new[] { "Flow Data" })]
-    public class SilverSubDataFlowButton : SubDataFlowControlBase
+    public class SilverSubDataFlowButton : SubDataFlowControlBase, NorbeTix.UI.Forms.ISurfaceAware, NorbeTix.UI.Core.FormDesignerModel.IActionableFormComponent
     {
+        public SilverSubDataFlowButton()
+            : base()
+        {
+            // Registers the lookup handler the base class raises to resolve the configured flow.
+            GetFlow += OnGetFlowById;
+            // Each new button gets a fresh component id; the default size is 120 by 25.
+            this.ComponentId = System.Guid.NewGuid().ToString();
+            this.RequestedWidth = 120;
+            this.RequestedHeight = 25;
+        }
+
+        /// <summary>
+        /// Looks the configured flow up as the current thread's user and hands it to the callback.
+        /// </summary>
+        public void OnGetFlowById(System.Action<TorveNor.ServiceLayer.Services.ConfigurationStorage.ElementRegistration> callBack)
+        {
+            var registeredFlow = TorveNor.ServiceLayer.Services.ConfigurationStorage.ConfigurationStorageService.GetInternal(TorveNor.ServiceLayer.Utilities.UserContextHolder.GetCurrent(), this.FlowId, false);
+            callBack(registeredFlow);
+        }
+
         LabelAttributes buttonFontAttributes;
         bool overrideBackgroundColor = false;
         DesignerColor backgroundColor = null;

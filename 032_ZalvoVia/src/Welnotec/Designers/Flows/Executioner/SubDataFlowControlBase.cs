@@ -112,7 +112,7 @@ namespace Welnotec.Designers.Flows.Executioner
     /// Base for button, link and image controls that open a sub-flow. Picking a flow rebuilds the
     /// mapping lists through the GetFlow event.
     /// </summary>
-    public abstract class SubDataFlowControlBase : Welnotec.Components.ContentBase<object>, ISubDataFlowControl, INotifyPropertyChanged, IElementLinkProvider, IProcessInputsForUserControls
+    public abstract class SubDataFlowControlBase : Welnotec.Components.ContentBase<object>, ISubDataFlowControl, INotifyPropertyChanged, IElementLinkProvider, IProcessInputsForUserControls, ITranslate, NorbeTix.UI.Core.FormDesignerModel.ISilverFormDataConsumer, TorveNor.Design.Flow.Mapping.IDataConsumer, NorbeTix.UI.Core.FormDesignerModel.ISilverFormEventsProvider
     {
         protected string flowId;
         public abstract string GetFlowId();
@@ -293,6 +293,39 @@ namespace Welnotec.Designers.Flows.Executioner
             }
         }
 
+        private bool translate;
+        [PropertyClassification(40, "Translate Text", new string[] { "View" })]
+        [WritableValue]
+        public bool Translate
+        {
+            get
+            {
+                return translate;
+            }
+            set
+            {
+                ChangeProperty(ref translate, value, "Translate");
+            }
+        }
+
+        private bool setFocusonPreviousControl;
+        [WritableValue,
+        PropertyClassification(100, "Set Focus On Previous Control", new string[] { "Behavior" })]
+        [ClientOption]
+        public bool SetFocusOnPreviousControl
+        {
+            get
+            {
+                return this.setFocusonPreviousControl;
+            }
+
+            set
+            {
+                this.setFocusonPreviousControl = value;
+                this.OnPropertyChanged("SetFocusOnPreviousControl");
+            }
+        }
+
         public event Action<Action<TorveNor.ServiceLayer.Services.ConfigurationStorage.ElementRegistration>> GetFlow;
 
         protected void UpdateFlowData()
@@ -374,6 +407,9 @@ namespace Welnotec.Designers.Flows.Executioner
             SetValue(data);
         }
 
+        [PropertyHidden]
+        public object ConsumeDataReturnValue { get; set; }
+
         private void SetValue(IDictionary<string, object> data)
         {
             // A missing key leaves DisplayText unchanged. A value that is not a string sets it to
@@ -382,6 +418,40 @@ namespace Welnotec.Designers.Flows.Executioner
             {
                 DisplayText = data[TextDataName] as string;
             }
+        }
+
+        /// <summary>
+        /// Sets the control value with the provided data dictionary.
+        /// </summary>
+        public override void SetControlValue(TorveNor.Utilities.Data.FormDataDictionary dataDictionary)
+        {
+            SetValue(dataDictionary);
+        }
+
+        /// <summary>
+        /// The text read from data, under TextDataName, when the text comes from data.
+        /// </summary>
+        public override DataPair[] ControlValues
+        {
+            get
+            {
+                if (TextFromDataName && !string.IsNullOrEmpty(TextDataName))
+                    return new[] { new DataPair(TextDataName, DisplayText) };
+                return new DataPair[0];
+            }
+        }
+
+        public override ValidationIssue[] GetValidationIssues()
+        {
+            List<ValidationIssue> result = new List<ValidationIssue>(base.GetValidationIssues() ?? new ValidationIssue[0]);
+
+            // Reading text from data requires a data name. Without one, the control reports a
+            // fatal issue on TextDataName.
+            if (TextFromDataName && string.IsNullOrEmpty(TextDataName))
+            {
+                result.Add(new ValidationIssue(this, "Please enter data name.", "Please enter data name.", BreakLevel.Fatal, "TextDataName"));
+            }
+            return result.ToArray();
         }
 
         [ClientOption]

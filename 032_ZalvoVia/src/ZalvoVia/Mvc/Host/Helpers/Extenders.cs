@@ -10,7 +10,9 @@ using System.Linq;
 using System.Text;
 using TorveNor.Utilities;
 using ZalvoVia.Security;
-using ZalvoVia.Mvc.Host.Areas.HtmlPage.Controllers;
+using RalroRel.Helpers;
+using RalroRel.Models;
+using TorveNor.ServiceLayer.Utilities;
 
 namespace ZalvoVia.Mvc.Host.Helpers
 {
@@ -50,12 +52,12 @@ namespace ZalvoVia.Mvc.Host.Helpers
         /// Returns an empty string unless the background type is Image and an image is set, so
         /// callers can always append the result.
         /// </summary>
-        public static string BackgroundImageStyle(this SilverContainerBase containerBase)
+        public static string BackgroundImageStyle(this SilverContainerBase containerBase, ImageInfoExtension imageInfoExtension)
         {
             if (containerBase.BackgroundType == SilverContainerBackgroundType.Image
                     && containerBase.BackgroundImage != null)
             {
-                string imageUrl = HtmlHelperExtensions.GetImage(null, containerBase.BackgroundImage);
+                string imageUrl = imageInfoExtension.GetImage(containerBase.BackgroundImage);
                 StringBuilder style = new StringBuilder();
                 style.AppendFormat("background-image:url({0}); background-repeat:no-repeat; ", imageUrl);
                 // Stretching fills the container and ignores the X and Y alignment; otherwise the
@@ -80,7 +82,7 @@ namespace ZalvoVia.Mvc.Host.Helpers
         /// </summary>
         public static string[] GetCssPaths(this SilverlightPageViewModel silverlightPageViewModel, Dictionary<string, object> formData = null)
         {
-            string[] cssDefaultDocIds = ServiceHolder.CssService.GetAllDefaultCssDocumentIds(UserContextHolder.GetCurrentUserContext()) ?? new string[0];
+            string[] cssDefaultDocIds = ServiceHolder.CssService.GetAllDefaultCssDocumentIds(UserContextHolder.GetCurrent()) ?? new string[0];
             string[] cssDocIds = new string[0];
 
             if (!silverlightPageViewModel.StaticCssFiles)
@@ -101,7 +103,7 @@ namespace ZalvoVia.Mvc.Host.Helpers
 
             if (allCSSDocs.Any())
             {
-                Document[] docs = ServiceHolder.CssService.GetDocumentsByDocumentIds(UserContextHolder.GetCurrentUserContext(), allCSSDocs.ToArray());
+                Document[] docs = ServiceHolder.CssService.GetDocumentsByDocumentIds(UserContextHolder.GetCurrent(), allCSSDocs.ToArray());
 
                 if (docs != null && docs.Any())
                 {

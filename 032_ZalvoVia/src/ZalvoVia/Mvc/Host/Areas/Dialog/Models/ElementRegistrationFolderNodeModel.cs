@@ -202,7 +202,7 @@ namespace ZalvoVia.Mvc.Host.Areas.Dialog.Models
                     if (FolderFrom == GetElementRegistrationFrom.None)
                     {
                         // display home folder
-                        string homeFolderId = ServiceHolder.FolderService.GetSystemFolderID(UserContextHolder.GetCurrent(), SystemFolder.Home);
+                        string homeFolderId = ServiceHolder.FolderService.GetMyHomeFolderID(UserContextHolder.GetCurrent());
                         this.GetItemsFromFolder(homeFolderId, Query);
                     }
                     else if (FolderFrom == GetElementRegistrationFrom.FoldersWithConfiguration)
@@ -243,9 +243,9 @@ namespace ZalvoVia.Mvc.Host.Areas.Dialog.Models
             if (types != null)
             {
                 // folders first
-                ConfigurationStorageServiceClient cs = ServiceHolder.ConfigurationStorageService;
-                FolderServiceClient fs = ServiceHolder.FolderService;
-                DesignerSettings settings = ServerCache.GetDesignerSettings();
+                IConfigurationStorageService cs = ServiceHolder.ConfigurationStorageService;
+                IFolderService fs = ServiceHolder.FolderService;
+                DesignerSettings settings = DesignerSettings.GetSettings();
                 // The "Current:" entry is shown only on a root tree, once a current folder ID is
                 // set and when the designer setting allows it.
                 if (!string.IsNullOrWhiteSpace(this.currentFolderId) && this.isRoot && settings.ShowCurrentFolderInPickers)

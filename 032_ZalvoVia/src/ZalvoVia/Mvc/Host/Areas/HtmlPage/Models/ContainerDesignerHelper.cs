@@ -71,7 +71,7 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
                         case ThemeGradientType.SolidColor:
                             {
                                 Style = string.Format("border-color:{0};",
-                                       HtmlHelperExtensions.GetRGBAColor(null, container.BorderDesignerColor.ColorName, container.BorderDesignerColor.Opacity));
+                                       RalroRel.Utilities.HtmlHelperExtensions.GetRGBAColor(null, container.BorderDesignerColor.ColorName, container.BorderDesignerColor.Opacity));
                             }
                             break;
                         case ThemeGradientType.LinearGradient:
@@ -116,7 +116,7 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
                         case ThemeGradientType.SolidColor:
                             {
                                 Style = string.Format("background-color:{0};",
-                                         HtmlHelperExtensions.GetRGBAColor(null, container.BackgroundDesignerColor.ColorName, container.BackgroundDesignerColor.Opacity));
+                                         RalroRel.Utilities.HtmlHelperExtensions.GetRGBAColor(null, container.BackgroundDesignerColor.ColorName, container.BackgroundDesignerColor.Opacity));
                             }
                             break;
                         case ThemeGradientType.LinearGradient:
@@ -165,10 +165,10 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
             return Style;
         }
 
-        public static string CreateContainerPanelStyle(SilverStackBase container)
+        public static string CreateContainerPanelStyle(SilverStackBase container, RalroRel.Helpers.ImageInfoExtension imageInfoExtension)
         {
             string style = string.Format("min-width:{0}px;min-height:{1}px;max-width:{2}px;max-height:{3}px;table;border: 0px;border-spacing: 0px;border-collapse:collapse;position:relative;", container.RequestedMinWidth, container.RequestedMinHeight, container.RequestedMaxWidth, container.RequestedMaxHeight);
-            style += ZalvoVia.Mvc.Host.Helpers.Extenders.BackgroundImageStyle(container);
+            style += ZalvoVia.Mvc.Host.Helpers.Extenders.BackgroundImageStyle(container, imageInfoExtension);
             return style;
         }
         
