@@ -130,7 +130,7 @@ namespace TorveNor.Design
             set { userDefinedTypeAddMenuCategory = value; }
         }
 
-        [ORMField]
+        [ORMField("warn_if_related_to_more_than_x_rules_and_flows")]
         private int showWarningIfItemIsRelatedToMoreThanXOtherRulesandFlows = 5;
 
         [DataMember]

@@ -3595,7 +3595,7 @@ namespace TorveNor.Data.ORMapper
                 PKDataMemberInfo = ORMPrimaryKeyFieldAttribute.GetPrimaryKeyPropertyInfo(t);
                 PKExtraDatamemberInfo = DataUtilities.GetDataMemberAccessor(t, "pkValueForCache");
                 KeyName = EntityAttribute.GetKeyName(t);
-                ChildDatas = DataUtilities.GetDataMemberAccessorsForClass(t);
+                ChildDatas = DataUtilities.GetDataMemberAccessorsForClass(t, true, false);
                 // Only relationship members and non-key ORM fields are kept. The primary key is
                 // set separately.
                 ChildDatas = ChildDatas.Where(cd => typeof(IORMBaseRelationship).IsAssignableFrom(cd.DataType) || ORMFieldAttribute.Of(cd) != null && !(ORMFieldAttribute.Of(cd) is ORMPrimaryKeyFieldAttribute)).ToArray();

@@ -118,10 +118,10 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
             // Parameter names and all-lower-case names are only shortened, never quoted.
             if (fieldName.StartsWith(this.ParameterPrefix) || !isQuoted)
             {
-                return this.EnsureIdentifierLength(fieldName, 48);
+                return this.EnsureIdentifierLength(fieldName, MaxPostgresLengthIdentifier);
             }
             // A qualified name such as schema.column is quoted one part at a time. Each part is
-            // then shortened on its own, so the 48-character limit applies per part, not to the
+            // then shortened on its own, so the identifier limit applies per part, not to the
             // whole name.
             if (fieldName.Contains("."))
             {
@@ -134,12 +134,12 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
                         // part such as "abc becomes "abc" and not ""abc".
                         array[i] = this.QuotePrefix + array[i].Trim(this.QuotePrefix.ToCharArray().Concat(this.QuoteSuffix.ToCharArray()).ToArray()) + this.QuoteSuffix;
                     }
-                    array[i] = this.EnsureIdentifierLength(array[i], 48);
+                    array[i] = this.EnsureIdentifierLength(array[i], MaxPostgresLengthIdentifier);
                 }
                 return string.Join(".", array);
             }
             fieldName = this.QuotePrefix + fieldName.Trim(this.QuotePrefix.ToCharArray().Concat(this.QuoteSuffix.ToCharArray()).ToArray()) + this.QuoteSuffix;
-            fieldName = this.EnsureIdentifierLength(fieldName, 48);
+            fieldName = this.EnsureIdentifierLength(fieldName, MaxPostgresLengthIdentifier);
             return fieldName;
         }
 

@@ -2545,8 +2545,9 @@ namespace Decisions.DesignerRepository.Client.Service
         {
             string universalSessionId = SessionService.GetInstance().GetSessionForUserContext(userContext);
             // Only the cached copy is dropped. Credentials stored on the account are read again on
-            // the next call.
-            RepositoryCredentialsCache.Remove(universalSessionId);
+            // the next call. A context without a session has nothing cached.
+            if (universalSessionId != null)
+                RepositoryCredentialsCache.Remove(universalSessionId);
         }
         /// <summary>
         /// Entries expire after 10 minutes. This static initializer reads the const declared below
