@@ -378,6 +378,10 @@ namespace RalroRel
 			services.AddSingleton<TorveNor.ServiceLayer.Services.Translation.TranslationService>();                        // Needed by the translate tag
 			services.AddSingleton<TorveNor.ServiceLayer.Services.Comment.CommentService>();                        // Needed by the HTML Page
 			services.AddSingleton<TorveNor.Design.Page.Personalization.PersonalizationService>();                        // Needed by the Page
+			services.AddSingleton<TorveNor.ServiceLayer.Services.Accounts.ActiveDirectory.ActiveDirectoryServices>();              // Needed by the WindowsLoginController
+			services.AddSingleton<TorveNor.Design.Flow.Service.Execution.FlowProfileService>();                          // Needed by the ExecuteProfileFlowAction
+			services.AddSingleton<TorveNor.ServiceLayer.Services.ImportExport.ImportExportService>();                     // Needed by the ActionController
+			services.AddSingleton<TorveNor.ServiceLayer.Services.Organization.PhoneService>();                            // Needed by the PageController
 			services.AddSingleton<ExecuteRunFlowActionViewComponent>();
 		}
 

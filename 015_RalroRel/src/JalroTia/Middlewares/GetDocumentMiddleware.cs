@@ -150,11 +150,11 @@ namespace JalroTia.Middlewares
 
         private bool GetDocumentAndSessionIdFromRequestInfo(string b4Base64, out string documentId, out string sessionId)
         {
-            var eh = new EncryptionHelper(EncryptionScheme.Default);
+            var eh = new EncryptionHelper(EncryptionScheme.Probabilistic);
             try
             {
                 byte[] bytes = Convert.FromBase64String(b4Base64);
-                var decrypted = eh.DefaultDecryptString(bytes).Split('|');
+                var decrypted = eh.DefaultDecryptString(bytes, SymetricalCryptographyTypes.DES).Split('|');
                 sessionId = decrypted[0];
                 // There maybe a pipe within the document path.
                 if (decrypted.Length != 2)
@@ -300,7 +300,7 @@ namespace JalroTia.Middlewares
                 DocumentType docType = documentService.GetDocumentTypeByExtension(userContext, doc.DocumentType);
                 if (docType != null)
                 {
-                    mimetype = docType.MIMEType;
+                    mimetype = DocumentType.GetMimeType(docType.Extension);
                     disposition = "inline";
                 }
             }

@@ -88,7 +88,7 @@ namespace JalroTia.ViewComponents
                         // A cache id is built only for raw-stream images; other image types pass
                         // null.
                         ViewData["ThumbnailSource"] = imageInfoExtension.GetImage(imageInfo,
-                            imageInfo.ImageType == TorveNor.ServiceLayer.Services.Image.ImageInfoType.RawStream ? PageController.CreateEntityImageCacheId(reportRowDescriptionAndActionModel.ActionEntityID, imageInfo.RawData, EntityImageType.Icon) : null);
+                            imageInfo.ImageType == TorveNor.ServiceLayer.Services.Image.ImageInfoType.RawData ? PageController.CreateEntityImageCacheId(reportRowDescriptionAndActionModel.ActionEntityID, imageInfo.RawData, EntityImageType.Icon) : null);
                     }
                 }
                 catch (Exception ex)
@@ -107,7 +107,7 @@ namespace JalroTia.ViewComponents
         public async Task<EntityDescriptionAndActions> GetFilterdReportRowDescriptionAndAction(ReportRowDescriptionAndActionModel reportRowDescriptionAndActionModel)
         {
             var currentContext = contextHolder.GetCurrentUserContext();
-            var entityDescriptionAndActions = folderService.GetDescriptionAndActionsForAnyEntity(currentContext, new [] { EntityActionType.Record }, reportRowDescriptionAndActionModel.ActionEntityName, reportRowDescriptionAndActionModel.ActionEntityID);
+            var entityDescriptionAndActions = folderService.GetDescriptionAndActionsForAnyEntity(currentContext, new [] { EntityActionType.Mvc }, reportRowDescriptionAndActionModel.ActionEntityName, reportRowDescriptionAndActionModel.ActionEntityID);
             Predicate<ActionHeader> includeitemspredicate = delegate (ActionHeader item)
             {
                 // A navigate action is dropped when it is a default grid action, or, when

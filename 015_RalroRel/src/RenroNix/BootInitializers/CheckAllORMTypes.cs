@@ -28,6 +28,10 @@ namespace RenroNix.BootInitializers
 
 		public void Initialize()
 		{
+			// The tables the ORM has no entity type for (orm_table_index, folder_parent_xref) are
+			// checked first; folders stored later in the boot fill folder_parent_xref.
+			TorveNor.ServiceLayer.Utilities.GeneratedTables.CheckTableStucture();
+
 			// A nonzero upgrade-from code version that differs from the running one means an
 			// upgrade boot. In that case only the table structure is checked and the mapping build
 			// is skipped. Otherwise, including zero, the type mapping is built.

@@ -352,6 +352,12 @@ namespace Decisions.DesignerRepository
             }
 
             //Proceed with the normal processing - NOTE: this only runs if the pre-project create flow returned something other than Not Allowed
+            // Projects are folders under the repository folder; on a server without the Designer Repository
+            // module nothing has made that folder yet, so it is made here as that module's initializer makes it.
+            if (!FolderService.Instance.Exists(context, repositoryFolderId))
+            {
+                FolderService.Instance.CreateSubFolder(context, repositoryFolderId, ServiceRepositoryConstants.ROOT_FOLDER_NAME, typeof(RepositoriesFolderBehavior).FullName, "FLOW MANAGEMENT FOLDER");
+            }
             DynamicORM dynamic = new DynamicORM();
             dynamic.StartTransaction(IsolationLevel.ReadCommitted, "Create Module");
             try

@@ -19,6 +19,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
     /// FolderBehaviorType.
     /// </summary>
     [ORMEntity("entity_folder")]
+    [ORMFolderTrigger]
     [DataContract]
     [Writable]
     [Exportable]
