@@ -91,14 +91,15 @@ namespace TorveNor
 
         /// <summary>
         /// Database field (and table) name of a property or type name: "EntityFolderID" gives
-        /// "entity_folder_id" and "ServiceURL" gives "service_url".
+        /// "entity_folder_id" and "ServiceURL" gives "service_url"; the leading underscore of a
+        /// field name is dropped ("_doNotIndexContent" gives "do_not_index_content").
         /// </summary>
         public static string GetDataBaseFieldNameFromPropertyName(string propertyName)
         {
             if (string.IsNullOrEmpty(propertyName))
                 return propertyName;
 
-            string name = Regex.Replace(propertyName.Trim(), @"[\s\-]+", "_");
+            string name = Regex.Replace(propertyName.Trim().TrimStart('_'), @"[\s\-]+", "_");
             name = Regex.Replace(name, "([a-z0-9])([A-Z])", "$1_$2");
             name = Regex.Replace(name, "([A-Z])([A-Z][a-z])", "$1_$2");
             name = Regex.Replace(name, "_{2,}", "_");

@@ -35,6 +35,12 @@ namespace Aspose.Words
 			get { return new SectionCollection(this); }
 		}
 
+		// The nodes of the given type in the document's body; isDeep also takes those nested in others.
+		public NodeCollection GetChildNodes(NodeType nodeType, bool isDeep)
+		{
+			return new NodeCollection(word.MainDocumentPart.Document.Body, nodeType, isDeep);
+		}
+
 		public Section FirstSection
 		{
 			get { SectionCollection sections = Sections; return sections.Count == 0 ? null : sections[0]; }

@@ -19,7 +19,7 @@ namespace Decisions.FlowSets {
   /// </summary>
   [Writable]
   [AutoRegisterStep("Rerun Intercept Rules", "Designer Entities", "Rules", "Intercept")]
-  public class ReRunInterceptRules : BaseFlowAwareStep {
+  public class ReRunInterceptRules : BaseFlowAwareStep, ISyncStep {
     private ORM<Folder> ormFolder = new ORM<Folder>();
 
     [WritableValue]

@@ -51,7 +51,8 @@ namespace TorveNor.Design.Flow
             // With no categories the steps go straight into the components folder. Otherwise empty
             // entries are dropped and the rest joined as a subpath, so { "Math", "", "Int" }
             // becomes "Math/Int" under the components folder.
-            var globalCategoryPath = ArrayUtilities.IsEmpty(Categories) ? "COMPONENTS FOLDER" : FolderService.CreateSubPath(new SystemUserContext(), "COMPONENTS FOLDER", string.Join("/", (Categories ?? new string[0]).Where(c => !string.IsNullOrEmpty(c)).ToArray()), typeof(ComponentsFolder).FullName);
+            var categoryPath = string.Join("/", (Categories ?? new string[0]).Where(c => !string.IsNullOrEmpty(c)).ToArray());
+            var globalCategoryPath = string.IsNullOrEmpty(categoryPath) ? "COMPONENTS FOLDER" : FolderService.CreateSubPath(new SystemUserContext(), "COMPONENTS FOLDER", categoryPath, typeof(ComponentsFolder).FullName);
 
             // Snapshot of every flow-element registration already stored for this class, taken
             // before any create or update. Anything in it that is not matched again below is

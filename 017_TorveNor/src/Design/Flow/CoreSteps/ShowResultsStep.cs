@@ -8,7 +8,7 @@ namespace TorveNor.Design.Flow.CoreSteps
     /// </summary>
     [AutoRegisterStep("Debugging Results", "Flow Management", "Debugging")]
     [ShapeImageAndColorProvider(null, "flow step images|debugging_results.svg")]
-    public class ShowResultsStep : BaseAnnotationStep, IStepWithDefaultShapeSettings
+    public class ShowResultsStep : BaseAnnotationStep, IAsyncStep, IStepWithDefaultShapeSettings
     {
 
         public override void AddedToFlow()

@@ -8,10 +8,11 @@ namespace TorveNor.ServiceLayer.Services.Folder
     /// <summary>
     /// The permissions that one account or group holds on the folder the right is stored in
     /// (EntityFolderID). FolderPermissionHelper reads and sets them as FolderPermission flags.
+    /// Every folder can hold permissions, so a right is saved whatever the folder's behavior allows.
     /// </summary>
     [DataContract]
     [Writable]
-    public abstract class AbstractFolderAccessRight : AbstractFolderEntity
+    public abstract class AbstractFolderAccessRight : AbstractFolderEntity, ISystemFolderEntity
     {
         [WritableValue, ORMField("can_view")]
         private bool canView;

@@ -19,8 +19,8 @@ namespace TorveNor.ServiceLayer.Services.Theme
         /// </summary>
         private static int DEPENDENCY_LIMIT = 2;
         private static Log log = new Log("Theme Editor");
-        internal static string StyleFileDirectory => Path.Combine(BaseDirectoryConstant.BaseDirectory,
-            "../ZalvoVia Host/styles");
+        internal static string StyleFileDirectory => Path.Combine(BaseDirectoryConstant.ContentRootDirectory,
+            "styles");
         internal static string LessFileDirectory => Path.Combine(StyleFileDirectory, "Less/themes");
         internal static string IconsDirectoryFilePath => Path.Combine(StyleFileDirectory, LessFileDirectory);
         private List<ThemeVariable> themeVariableList;

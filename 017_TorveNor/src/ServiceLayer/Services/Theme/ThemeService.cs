@@ -31,7 +31,7 @@ namespace TorveNor.ServiceLayer.Services.Theme
         /// <summary>
         /// The web host's style folder, where the compiled style sheets are written.
         /// </summary>
-        public static string StyleFileDirectory => Path.Combine(BaseDirectoryConstant.BaseDirectory, "../ZalvoVia Host/styles");
+        public static string StyleFileDirectory => Path.Combine(BaseDirectoryConstant.ContentRootDirectory, "styles");
 
         /// <summary>
         /// The working less files; conflict copies of locally edited files are left here.
