@@ -91,8 +91,10 @@ namespace TorveNor
 
         /// <summary>
         /// Database field (and table) name of a property or type name: "EntityFolderID" gives
-        /// "entity_folder_id" and "ServiceURL" gives "service_url"; the leading underscore of a
-        /// field name is dropped ("_doNotIndexContent" gives "do_not_index_content").
+        /// "entity_folder_id" and "ServiceURL" gives "service_url"; words split only where a lower
+        /// case letter or digit meets an upper case one ("allowRESTAPICalls" gives
+        /// "allow_restapicalls"), and the leading underscore of a field name is dropped
+        /// ("_doNotIndexContent" gives "do_not_index_content").
         /// </summary>
         public static string GetDataBaseFieldNameFromPropertyName(string propertyName)
         {
@@ -101,7 +103,6 @@ namespace TorveNor
 
             string name = Regex.Replace(propertyName.Trim().TrimStart('_'), @"[\s\-]+", "_");
             name = Regex.Replace(name, "([a-z0-9])([A-Z])", "$1_$2");
-            name = Regex.Replace(name, "([A-Z])([A-Z][a-z])", "$1_$2");
             name = Regex.Replace(name, "_{2,}", "_");
             return name.ToLowerInvariant();
         }

@@ -54,6 +54,9 @@ namespace RalroRel
                 BaseDirectory = Path.Combine(Settings.GetSettings().InstanceBaseDirectory, "Control"),
                 DatabaseConnectString = Settings.GetSettings().GetDatabaseConnectionString(),
             };
+            // Known types of the data contracts are read from the instance's KnownTypes folder; the
+            // System.Web host set this at its start (Global.asax), this host before the boot.
+            TorveNor.Net.DynamicKnownTypes.GetInstance().Initialize(Path.Combine(Settings.InstanceSettings.BaseDirectory, "KnownTypes"));
 
             // Translation assumes server local time equals UTC. Any local zone with different
             // rules stops startup here.

@@ -243,7 +243,9 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
                    Delimiter +
                    string.Format("DROP TRIGGER IF EXISTS {0} ON {1}", Quote(triggerName), Quote(tableName)) +
                    Delimiter +
-                   string.Format("CREATE TRIGGER {0} {1} ON {2} FOR EACH ROW EXECUTE PROCEDURE {3}()", Quote(triggerName), timing, Quote(tableName), Quote(functionName));
+                   string.Format("CREATE TRIGGER {0} {1} ON {2} FOR EACH ROW EXECUTE PROCEDURE {3}()", Quote(triggerName), timing, Quote(tableName), Quote(functionName)) +
+                   // Ends with a delimiter, so statements a trigger attribute appends run on their own.
+                   Delimiter;
         }
 
         /// <summary>
