@@ -1,12 +1,15 @@
 using System;
+using System.Linq;
 using TorveNor.Data.ORMapper;
 using TorveNor.Utilities;
+using TorveNor.Utilities.Data;
 
 namespace TorveNor.Data.Utilities
 {
     /// <summary>
-    /// Boot-time work over every ORM entity type of the loaded assemblies: the map of table names
-    /// to types, and, when upgrading, the check of each type's tables against the database.
+    /// Work over every ORM entity type of the loaded assemblies: at boot the map of table names to
+    /// types and, when upgrading, the check of each type's tables against the database; for key
+    /// rotation the fields stored encrypted.
     /// </summary>
     public static class CheckAllORMTypesUtilities
     {
@@ -41,6 +44,42 @@ namespace TorveNor.Data.Utilities
                 {
                     log.Error(ex, "could not check the tables of type " + type.FullName);
                 }
+            }
+        }
+
+        /// <summary>
+        /// The ORM fields of the type, public or not, that are stored through an EncryptedConverter.
+        /// </summary>
+        public static DataMemberAccessor[] GetEncryptedFieldsForType(Type type)
+        {
+            return DataUtilities.GetDataMemberAccessorsForClass(type, true, false)
+                .Where(accessor => IsEncryptedField(accessor))
+                .ToArray();
+        }
+
+        /// <summary>
+        /// Every loaded ORM entity type, abstract ones left out, that has at least one encrypted field.
+        /// </summary>
+        public static Type[] GetAllTypesWithEncryptedFields()
+        {
+            return TypeUtilities.FindAllPublicTypeWithAttribute(typeof(ORMEntityAttribute))
+                .Where(type => !type.IsAbstract && GetEncryptedFieldsForType(type).Length > 0)
+                .ToArray();
+        }
+
+        private static bool IsEncryptedField(DataMemberAccessor accessor)
+        {
+            ORMFieldAttribute field = accessor.GetCustomAttribute<ORMFieldAttribute>(true);
+            if (field == null)
+                return false;
+            try
+            {
+                return field.GetConverter(accessor) is EncryptedConverter;
+            }
+            catch (InvalidFieldTypeException)
+            {
+                // A field without any converter is not stored encrypted.
+                return false;
             }
         }
 

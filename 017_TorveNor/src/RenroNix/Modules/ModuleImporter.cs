@@ -274,11 +274,8 @@ namespace RenroNix.Modules
             Folder moduleFolder = ModuleInstallationService.GetModuleFolder(moduleName);
             if (moduleFolder == null)
             {
-                // CreateModule's licence check is an aspect, which a direct call does not run. The local
-                // module is built in (its record is kept like the core module's, see
-                // ModulesHelper.DeleteOldModuleInstallations): recording it installs no feature.
-                if (moduleName != LOCAL_MODULE_NAME)
-                    new TorveNor.Utilities.LicenseLevelCheckAttribute(TorveNor.LicensingCore.LicenseActions.InstallModules).BeforeInvoke(null);
+                // CreateModule's licence check is an aspect, which a direct call does not run.
+                new TorveNor.Utilities.LicenseLevelCheckAttribute(TorveNor.LicensingCore.LicenseActions.InstallModules).BeforeInvoke(null);
                 string folderId = ModuleInstallationService.Instance.CreateModule(new SystemUserContext(), moduleName, true);
                 moduleFolder = new ORM<Folder>().Fetch(folderId, false, false);
             }
