@@ -1,23 +1,23 @@
 using System;
-using System.IO;
-using TorveNor.ServiceLayer;
+using System.Linq;
+using TorveNor.Data.ORMapper;
 
 namespace TorveNor
 {
     /// <summary>
     /// The platform version this code is, and the version the installation ran before it. The
-    /// running version is the TorveNor assembly version; its revision part is the code version.
-    /// The previous version is kept in a file in the shared file storage, written at each start
-    /// by WriteNewVersion; a new installation has none and reads as 0.0.0.0.
+    /// running version is this release (the release number of the server's style sheets,
+    /// DeviceUtilities); its revision part is the code version.
+    /// Each version the installation ran is a row of platform_version (ZenriViaStorage), written
+    /// at start by WriteNewVersion; the newest row is the previous version. A new installation has
+    /// none and reads as 0.0.0.0.
     /// </summary>
     public static class ZenriVia
     {
-        private const string VERSION_FILE_NAME = "platform.version";
-
         private static readonly object versionLock = new object();
         private static Version upgradeFullVersion;
 
-        public static readonly Version FULL_VERSION = typeof(ZenriVia).Assembly.GetName().Version ?? new Version(0, 0, 0, 0);
+        public static readonly Version FULL_VERSION = new Version("7.3.0.67667");
 
         public static readonly string VERSION = FULL_VERSION.ToString();
 
@@ -65,7 +65,7 @@ namespace TorveNor
         }
 
         /// <summary>
-        /// Stores the running version as the one the next start upgrades from. The version read
+        /// Records the running version as the one the next start upgrades from. The version read
         /// for this start is kept, so UPGRADE_ values do not change while the process runs.
         /// </summary>
         public static void WriteNewVersion()
@@ -76,26 +76,23 @@ namespace TorveNor
                 {
                     upgradeFullVersion = ReadStoredVersion();
                 }
-                string path = GetVersionFilePath();
-                Directory.CreateDirectory(Path.GetDirectoryName(path));
-                File.WriteAllText(path, VERSION);
+                ORM<ZenriViaStorage> orm = new ORM<ZenriViaStorage>();
+                if (orm.Fetch(VERSION) == null)
+                {
+                    orm.Store(new ZenriViaStorage { id = VERSION, VersionLabel = VERSION, VersionDate = DateTime.Now });
+                }
             }
         }
 
         private static Version ReadStoredVersion()
         {
-            string path = GetVersionFilePath();
+            ZenriViaStorage newest = (new ORM<ZenriViaStorage>().Fetch(false, false) ?? new ZenriViaStorage[0]).OrderByDescending(v => v.VersionDate).FirstOrDefault();
             Version stored;
-            if (File.Exists(path) && Version.TryParse(File.ReadAllText(path).Trim(), out stored))
+            if (newest != null && Version.TryParse(newest.id, out stored))
             {
                 return stored;
             }
             return new Version(0, 0, 0, 0);
-        }
-
-        private static string GetVersionFilePath()
-        {
-            return Path.GetFullPath(Path.Combine(Settings.GetSettings().FileStorageLocation, VERSION_FILE_NAME));
         }
     }
 }

@@ -274,8 +274,11 @@ namespace RenroNix.Modules
             Folder moduleFolder = ModuleInstallationService.GetModuleFolder(moduleName);
             if (moduleFolder == null)
             {
-                // CreateModule's licence check is an aspect, which a direct call does not run.
-                new TorveNor.Utilities.LicenseLevelCheckAttribute(TorveNor.LicensingCore.LicenseActions.InstallModules).BeforeInvoke(null);
+                // CreateModule's licence check is an aspect, which a direct call does not run. The
+                // local module ("Built-in", ModulesHelper.DeleteOldModuleInstallations) and the always-installed
+                // core modules come with the installation itself: recording them installs no module.
+                if (moduleName != LOCAL_MODULE_NAME && !ModulesHelper.AlwaysInstalledModules.Contains(moduleName))
+                    new TorveNor.Utilities.LicenseLevelCheckAttribute(TorveNor.LicensingCore.LicenseActions.InstallModules).BeforeInvoke(null);
                 string folderId = ModuleInstallationService.Instance.CreateModule(new SystemUserContext(), moduleName, true);
                 moduleFolder = new ORM<Folder>().Fetch(folderId, false, false);
             }

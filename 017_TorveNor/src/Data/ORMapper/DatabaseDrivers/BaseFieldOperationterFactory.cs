@@ -98,6 +98,7 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
 			// case-sensitive operations.
 			RegisterFieldOperations(DataBaseFieldType.t_Text, new PGSqlSimpleTextOperations());
 			RegisterFieldOperations(DataBaseFieldType.t_String, new PGSqlSimpleTextOperations());
+			RegisterFieldOperations(DataBaseFieldType.t_bool, new PGSqlBoolOperations());
 		}
 		public static PGSqlFieldOperationterFactory GetInstance()
 		{
