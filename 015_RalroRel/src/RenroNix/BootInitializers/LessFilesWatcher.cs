@@ -34,7 +34,7 @@ namespace RenroNix.BootInitializers
         {
             get
             {
-                return Path.Combine(ThemeService.StyleFileDirectory, "Less");
+                return ThemeService.LessFileDirectory;
             }
         }
 
@@ -47,7 +47,7 @@ namespace RenroNix.BootInitializers
             watcher.IncludeSubdirectories = true;
             watcher.Path = LessFileDirectory;
             watcher.NotifyFilter = NotifyFilters.FileName | NotifyFilters.LastWrite | NotifyFilters.CreationTime;
-            watcher.Filter = "*.Less";
+            watcher.Filter = "*.less";
             watcher.Created += LocalFileAdded;
             watcher.Changed += LocalFileAdded; 
             watcher.EnableRaisingEvents = true;
