@@ -2,8 +2,8 @@
 -- names of the folders above it and its own, as Folder.UpdateFullPath builds it) and nesting
 -- level (0 for a root folder, one deeper than the parent below it). FolderService rebuilds them
 -- for every folder below a folder (SystemFolders.UpdateFoldersPath after the system folders move).
-CREATE OR REPLACE PROCEDURE "ReviseChildrenPathAndLevel"(folder_id_to_find varchar)
-LANGUAGE plpgsql AS $$
+CREATE OR REPLACE FUNCTION "ReviseChildrenPathAndLevel"(folder_id_to_find varchar)
+RETURNS void LANGUAGE plpgsql AS $$
 BEGIN
     WITH RECURSIVE tree (folder_id, full_path, nesting_level) AS (
         SELECT f.folder_id, COALESCE(f.full_path, '/' || f.entity_name), f.nesting_level
@@ -16,8 +16,8 @@ BEGIN
     FROM tree t WHERE f.folder_id = t.folder_id AND NOT t.is_cycle AND f.folder_id <> folder_id_to_find;
 END $$
 GO
-CREATE OR REPLACE PROCEDURE "RebuildFullPathForChildren"(folder_id_to_find varchar)
-LANGUAGE plpgsql AS $$
+CREATE OR REPLACE FUNCTION "RebuildFullPathForChildren"(folder_id_to_find varchar)
+RETURNS void LANGUAGE plpgsql AS $$
 BEGIN
     WITH RECURSIVE tree (folder_id, full_path) AS (
         SELECT f.folder_id, COALESCE(f.full_path, '/' || f.entity_name)

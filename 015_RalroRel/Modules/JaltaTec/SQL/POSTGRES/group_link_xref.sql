@@ -12,10 +12,6 @@ CREATE TABLE IF NOT EXISTS group_link_xref (
     PRIMARY KEY (publishing_group_id, target_group_id)
 )
 GO
-DROP PROCEDURE IF EXISTS onaddgrouplink(varchar)
-GO
-DROP PROCEDURE IF EXISTS ondeletegrouplink(varchar, varchar)
-GO
 -- Makes the table again from entity_group and group_link.
 CREATE OR REPLACE FUNCTION "RebuildGroupLinkXref"()
 RETURNS void LANGUAGE plpgsql AS $$
