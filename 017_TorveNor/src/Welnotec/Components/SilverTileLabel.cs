@@ -12,9 +12,11 @@ using TorveNor.Design.Form.ComponentData;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
-using TorveNor.ServiceLayer.Services.Flow;
+using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Design;
-using TorveNor.Design.Flow.Service.MetaData;
+using TorveNor.Design.Flow.CoreSteps.Metro;
+using TorveNor.Design.Flow.Service.Execution;
+using TorveNor.Design.Form;
 using TorveNor.ServiceLayer.Utilities;
 
 namespace Welnotec.Components
@@ -132,6 +134,104 @@ namespace Welnotec.Components
             }
 
             return validationIssues.ToArray();
+        }
+
+        public TileReturn Result;
+
+        /// <summary>
+        /// Runs the flow once with the data of this label's form session; with no session found
+        /// the dictionaries are empty, so every input resolves to null.
+        /// </summary>
+        public void Load()
+        {
+            FormSessionInfo formSessionInfo = String.IsNullOrWhiteSpace(this.FormSessionInfoID) ? null : FormService.GetFormSessionInfo(this.FormSessionInfoID, false);
+            Dictionary<string, object> formData = (formSessionInfo != null && formSessionInfo.SurfaceData != null)
+                ? new Dictionary<string, object>(formSessionInfo.SurfaceData)
+                : new Dictionary<string, object>();
+
+            PerformFlowSearch("", formData, formData);
+        }
+
+        /// <summary>
+        /// Any exception from building inputs or running the flow is caught. The label then gets a
+        /// null result, which leaves its current text and style unchanged.
+        /// </summary>
+        private void PerformFlowSearch(string text, Dictionary<string, object> currentFormData, Dictionary<string, object> formData)
+        {
+            FlowCompletedInstruction output = null;
+            try
+            {
+                List<DataPair> inputs = new List<DataPair>();
+                foreach (SilverLabelInputData input in this.FlowInputData)
+                {
+                    inputs.Add(new DataPair() { Name = input.InputName, OutputValue = input.GetValue(currentFormData, formData, text) });
+                }
+                output = FlowExecutionService.Instance.RunSyncFlowWithData(UserContextHolder.GetCurrent(), this.FlowId, inputs.ToArray());
+            }
+            catch (Exception)
+            {
+                output = null;
+            }
+
+            // Only the first result value is displayed.
+            if (output != null && output.ResultData != null && output.ResultData.Length > 0)
+                this.DisplayFlowResult(output.ResultData[0].OutputValue);
+            else
+                this.DisplayFlowResult(null);
+        }
+
+        /// <summary>
+        /// Non-TileReturn results, null included, change nothing, including Result and
+        /// FormDataChangedParameter.
+        /// </summary>
+        private void DisplayFlowResult(object obj)
+        {
+            if (obj is TileReturn)
+            {
+                this.Result = obj as TileReturn;
+
+                // Becomes FormDataChangedParameter. It holds the entity id and type name, plus
+                // LabelText when the details are a TileLabel.
+                Dictionary<string, string> dict = new Dictionary<string, string>();
+                dict.Add("EntityId", this.Result.EntityId);
+                dict.Add("EntityTypeName", this.Result.EntityTypeName);
+
+                if (this.Result.TileDetails is TileLabel)
+                {
+                    TileLabel details = this.Result.TileDetails as TileLabel;
+                    dict.Add("LabelText", details.Text);
+
+                    this.Text = details.Text;
+                    this.Attributes.FontSize = details.FontSize;
+                    this.Attributes.FontFamily = details.FontFamily;
+                    this.Attributes.LabelColor = details.FontColor;
+                    switch (details.VerticalAlign)
+                    {
+                        case TileVerticalAlign.Bottom:
+                            this.LabelVerticalAlignment = LabelVerticalAlignment.Bottom;
+                            break;
+                        case TileVerticalAlign.Center:
+                            this.LabelVerticalAlignment = LabelVerticalAlignment.Middle;
+                            break;
+                        case TileVerticalAlign.Top:
+                            this.LabelVerticalAlignment = LabelVerticalAlignment.Top;
+                            break;
+                    }
+                    switch (details.HorizontalAlign)
+                    {
+                        case TileHorizontalAlign.Left:
+                            this.LabelAlignment = LabelAlignment.Left;
+                            break;
+                        case TileHorizontalAlign.Right:
+                            this.LabelAlignment = LabelAlignment.Right;
+                            break;
+                        case TileHorizontalAlign.Center:
+                            this.LabelAlignment = LabelAlignment.Center;
+                            break;
+                    }
+                }
+                this.FormDataChangedParameter = dict;
+            }
         }
     }
 
@@ -254,6 +354,19 @@ namespace Welnotec.Components
         {
             // Entries with no input name therefore display as "[not set]".
             return string.Format("{0}", this.InputName);
+        }
+
+        /// <summary>
+        /// Returns null when the name is blank, FormData is null or the key is absent, so a missing
+        /// value reaches the flow as null. CurrentFormData and the typed text are not read.
+        /// </summary>
+        public Object GetValue(Dictionary<string, object> CurrentFormData, Dictionary<string, object> FormData, string currentTypedInText)
+        {
+            if (FormData != null && !String.IsNullOrWhiteSpace(this.formDataName) && FormData.ContainsKey(this.formDataName))
+            {
+                return FormData[this.formDataName];
+            }
+            return null;
         }
     }
 }
