@@ -6,8 +6,9 @@
 -- Assignment.GetSQLAssignmentXrefForAssignment). Roles are also turned into calculated
 -- assigned_to_account / assigned_to_group rows (is_calculated) by BuildAssignmentsForRole.
 -- The functions that return whole rows of entity_assignment, entity_account or
--- flow_tracking_folder_data need the table when they are made: they are made below only when it
--- is there (it is when this script runs after the ORM has made the tables).
+-- flow_tracking_folder_data list the table's columns as the ORM makes them (RETURNS TABLE), so they
+-- can be made before the ORM makes the tables (this script runs before it on a new database);
+-- columns the ORM adds later are not returned.
 CREATE OR REPLACE FUNCTION "AssignmentAccountXref"(ass_id varchar)
 RETURNS TABLE (assignment_id varchar, account_id varchar) LANGUAGE plpgsql STABLE AS $$
 #variable_conflict use_column
@@ -186,88 +187,179 @@ BEGIN
     END LOOP;
 END $$
 GO
-DO $do$
+-- An older version of this script made the next functions RETURNS SETOF the table; a function's
+-- result type cannot be replaced, so they are dropped first.
+DROP FUNCTION IF EXISTS "GetCurrentAssignmentsForAccount"(varchar, boolean, boolean, varchar, varchar, varchar)
+GO
+DROP FUNCTION IF EXISTS "GetExcludedAssignmentsForAccount"(varchar)
+GO
+DROP FUNCTION IF EXISTS "GetSQLAssignmentXrefForAssignment"(varchar)
+GO
+DROP FUNCTION IF EXISTS "SetUnsetIsAssigned"(varchar)
+GO
+-- The assignments of an account, filtered by the arguments that are not null: is_curr (current
+-- ones), is_comp (false leaves completed ones out), assign_type, assign_state (the assignment's
+-- state) and parent_folder (its folder). Rows of entity_assignment.
+CREATE OR REPLACE FUNCTION "GetCurrentAssignmentsForAccount"(account_id varchar, is_curr boolean DEFAULT NULL,
+    is_comp boolean DEFAULT NULL, assign_type varchar DEFAULT NULL, assign_state varchar DEFAULT NULL, parent_folder varchar DEFAULT NULL)
+RETURNS TABLE (assignment_id varchar, handler bytea, escalation_handlers bytea, assignment_type varchar,
+    start_date timestamp, warn_date timestamp, late_date timestamp, escalate_date timestamp, expiration_date timestamp,
+    is_current boolean, completed boolean, completed_date_time timestamp, completed_by varchar, completed_result varchar,
+    notes text, priority varchar, flow_id varchar, step_id varchar, flow_tracking_id varchar, step_tracking_id varchar,
+    assignment_start_flow_id varchar, assignment_warn_flow_id varchar, assignment_late_flow_id varchar,
+    assignment_escalte_flow_id varchar, do_not_send_default_notification boolean, notification_subject varchar,
+    notification_message text, bring_up_on_login boolean, folder_state varchar, valid_only_in_folder_state varchar,
+    view_instructions bytea, all_assignments text, interaction_started_date timestamp, hidden boolean,
+    administrator_view_only boolean, entity_folder_id varchar, history_folder_id varchar, entity_name varchar,
+    entity_description text, created_on_date timestamp, created_by varchar, modified_date timestamp, modified_by varchar,
+    state varchar, archived boolean, archived_by varchar, archived_date timestamp, all_tags_data varchar,
+    deleted boolean, deleted_by varchar, deleted_on timestamp, extension_id varchar, extension_id_type varchar)
+LANGUAGE plpgsql STABLE AS $$
+#variable_conflict use_column
 BEGIN
-    IF to_regclass('entity_assignment') IS NOT NULL THEN
-        -- The assignments of an account, filtered by the arguments that are not null: is_curr
-        -- (current ones), is_comp (false leaves completed ones out), assign_type, assign_state (the
-        -- assignment's state) and parent_folder (its folder).
-        EXECUTE $f$
-        CREATE OR REPLACE FUNCTION "GetCurrentAssignmentsForAccount"(account_id varchar, is_curr boolean DEFAULT NULL,
-            is_comp boolean DEFAULT NULL, assign_type varchar DEFAULT NULL, assign_state varchar DEFAULT NULL, parent_folder varchar DEFAULT NULL)
-        RETURNS SETOF entity_assignment LANGUAGE plpgsql STABLE AS $b$
-        BEGIN
-            RETURN QUERY
-            SELECT a.* FROM entity_assignment a
-            WHERE a.assignment_id IN (SELECT x.assignment_id FROM "AccountAssignmentIds"("GetCurrentAssignmentsForAccount".account_id) x)
-              AND NOT a.deleted
-              AND (is_curr IS NULL OR a.is_current = is_curr)
-              AND (is_comp IS NULL OR is_comp OR NOT a.completed)
-              AND (assign_type IS NULL OR a.assignment_type = assign_type)
-              AND (assign_state IS NULL OR a.state = assign_state)
-              AND (parent_folder IS NULL OR a.entity_folder_id = parent_folder)
-            ORDER BY a.start_date DESC NULLS LAST;
-        END $b$
-        $f$;
-        -- The assignments the account is excluded from.
-        EXECUTE $f$
-        CREATE OR REPLACE FUNCTION "GetExcludedAssignmentsForAccount"(account_id varchar)
-        RETURNS SETOF entity_assignment LANGUAGE plpgsql STABLE AS $b$
-        BEGIN
-            RETURN QUERY
-            SELECT a.* FROM entity_assignment a
-            WHERE a.assignment_id IN (SELECT x.assignment_id FROM "ExcludedAccountXref"(NULL, "GetExcludedAssignmentsForAccount".account_id) x)
-              AND NOT a.deleted;
-        END $b$
-        $f$;
+    RETURN QUERY
+    SELECT a.assignment_id, a.handler, a.escalation_handlers, a.assignment_type,
+        a.start_date, a.warn_date, a.late_date, a.escalate_date, a.expiration_date,
+        a.is_current, a.completed, a.completed_date_time, a.completed_by, a.completed_result,
+        a.notes, a.priority, a.flow_id, a.step_id, a.flow_tracking_id, a.step_tracking_id,
+        a.assignment_start_flow_id, a.assignment_warn_flow_id, a.assignment_late_flow_id,
+        a.assignment_escalte_flow_id, a.do_not_send_default_notification, a.notification_subject,
+        a.notification_message, a.bring_up_on_login, a.folder_state, a.valid_only_in_folder_state,
+        a.view_instructions, a.all_assignments, a.interaction_started_date, a.hidden,
+        a.administrator_view_only, a.entity_folder_id, a.history_folder_id, a.entity_name,
+        a.entity_description, a.created_on_date, a.created_by, a.modified_date, a.modified_by,
+        a.state, a.archived, a.archived_by, a.archived_date, a.all_tags_data,
+        a.deleted, a.deleted_by, a.deleted_on, a.extension_id, a.extension_id_type
+    FROM entity_assignment a
+    WHERE a.assignment_id IN (SELECT x.assignment_id FROM "AccountAssignmentIds"("GetCurrentAssignmentsForAccount".account_id) x)
+      AND NOT a.deleted
+      AND (is_curr IS NULL OR a.is_current = is_curr)
+      AND (is_comp IS NULL OR is_comp OR NOT a.completed)
+      AND (assign_type IS NULL OR a.assignment_type = assign_type)
+      AND (assign_state IS NULL OR a.state = assign_state)
+      AND (parent_folder IS NULL OR a.entity_folder_id = parent_folder)
+    ORDER BY a.start_date DESC NULLS LAST;
+END $$
+GO
+-- The assignments the account is excluded from (rows of entity_assignment).
+CREATE OR REPLACE FUNCTION "GetExcludedAssignmentsForAccount"(account_id varchar)
+RETURNS TABLE (assignment_id varchar, handler bytea, escalation_handlers bytea, assignment_type varchar,
+    start_date timestamp, warn_date timestamp, late_date timestamp, escalate_date timestamp, expiration_date timestamp,
+    is_current boolean, completed boolean, completed_date_time timestamp, completed_by varchar, completed_result varchar,
+    notes text, priority varchar, flow_id varchar, step_id varchar, flow_tracking_id varchar, step_tracking_id varchar,
+    assignment_start_flow_id varchar, assignment_warn_flow_id varchar, assignment_late_flow_id varchar,
+    assignment_escalte_flow_id varchar, do_not_send_default_notification boolean, notification_subject varchar,
+    notification_message text, bring_up_on_login boolean, folder_state varchar, valid_only_in_folder_state varchar,
+    view_instructions bytea, all_assignments text, interaction_started_date timestamp, hidden boolean,
+    administrator_view_only boolean, entity_folder_id varchar, history_folder_id varchar, entity_name varchar,
+    entity_description text, created_on_date timestamp, created_by varchar, modified_date timestamp, modified_by varchar,
+    state varchar, archived boolean, archived_by varchar, archived_date timestamp, all_tags_data varchar,
+    deleted boolean, deleted_by varchar, deleted_on timestamp, extension_id varchar, extension_id_type varchar)
+LANGUAGE plpgsql STABLE AS $$
+#variable_conflict use_column
+BEGIN
+    RETURN QUERY
+    SELECT a.assignment_id, a.handler, a.escalation_handlers, a.assignment_type,
+        a.start_date, a.warn_date, a.late_date, a.escalate_date, a.expiration_date,
+        a.is_current, a.completed, a.completed_date_time, a.completed_by, a.completed_result,
+        a.notes, a.priority, a.flow_id, a.step_id, a.flow_tracking_id, a.step_tracking_id,
+        a.assignment_start_flow_id, a.assignment_warn_flow_id, a.assignment_late_flow_id,
+        a.assignment_escalte_flow_id, a.do_not_send_default_notification, a.notification_subject,
+        a.notification_message, a.bring_up_on_login, a.folder_state, a.valid_only_in_folder_state,
+        a.view_instructions, a.all_assignments, a.interaction_started_date, a.hidden,
+        a.administrator_view_only, a.entity_folder_id, a.history_folder_id, a.entity_name,
+        a.entity_description, a.created_on_date, a.created_by, a.modified_date, a.modified_by,
+        a.state, a.archived, a.archived_by, a.archived_date, a.all_tags_data,
+        a.deleted, a.deleted_by, a.deleted_on, a.extension_id, a.extension_id_type
+    FROM entity_assignment a
+    WHERE a.assignment_id IN (SELECT x.assignment_id FROM "ExcludedAccountXref"(NULL, "GetExcludedAssignmentsForAccount".account_id) x)
+      AND NOT a.deleted;
+END $$
+GO
+-- The accounts an assignment reaches (AssignmentService.GetAccountsByAssignment), rows of
+-- entity_account.
+CREATE OR REPLACE FUNCTION "GetSQLAssignmentXrefForAssignment"(assignment_id varchar)
+RETURNS TABLE (account_id varchar, password_hash bytea, email_address varchar, first_name varchar,
+    middle_initial varchar, last_name varchar, job_title varchar, employee_id varchar, department varchar,
+    company varchar, user_identifier varchar, identity_provider_id varchar, account_picture_id varchar,
+    home_folder_id varchar, default_folder_id varchar, language_name varchar, user_culture varchar,
+    timezone_name varchar, last_usn bigint, authentication_type varchar, user_type varchar, is_active boolean,
+    is_confirmed boolean, never_expires boolean, show_hints boolean, can_use_portal boolean,
+    must_change_password_on_next_login boolean, number_of_attempts integer, last_password_reset_date timestamp,
+    first_login_date timestamp, last_login_date timestamp, security_question varchar, security_answer varchar,
+    security_question2 varchar, security_answer2 varchar, security_question3 varchar, security_answer3 varchar,
+    allowed_ip_addresses varchar, hidden boolean, administrator_view_only boolean, entity_folder_id varchar,
+    history_folder_id varchar, entity_name varchar, entity_description text, created_on_date timestamp,
+    created_by varchar, modified_date timestamp, modified_by varchar, state varchar, archived boolean,
+    archived_by varchar, archived_date timestamp, all_tags_data varchar, deleted boolean, deleted_by varchar,
+    deleted_on timestamp, extension_id varchar, extension_id_type varchar)
+LANGUAGE plpgsql STABLE AS $$
+#variable_conflict use_column
+BEGIN
+    RETURN QUERY
+    SELECT acc.account_id, acc.password_hash, acc.email_address, acc.first_name,
+        acc.middle_initial, acc.last_name, acc.job_title, acc.employee_id, acc.department,
+        acc.company, acc.user_identifier, acc.identity_provider_id, acc.account_picture_id,
+        acc.home_folder_id, acc.default_folder_id, acc.language_name, acc.user_culture,
+        acc.timezone_name, acc.last_usn, acc.authentication_type, acc.user_type, acc.is_active,
+        acc.is_confirmed, acc.never_expires, acc.show_hints, acc.can_use_portal,
+        acc.must_change_password_on_next_login, acc.number_of_attempts, acc.last_password_reset_date,
+        acc.first_login_date, acc.last_login_date, acc.security_question, acc.security_answer,
+        acc.security_question2, acc.security_answer2, acc.security_question3, acc.security_answer3,
+        acc.allowed_ip_addresses, acc.hidden, acc.administrator_view_only, acc.entity_folder_id,
+        acc.history_folder_id, acc.entity_name, acc.entity_description, acc.created_on_date,
+        acc.created_by, acc.modified_date, acc.modified_by, acc.state, acc.archived,
+        acc.archived_by, acc.archived_date, acc.all_tags_data, acc.deleted, acc.deleted_by,
+        acc.deleted_on, acc.extension_id, acc.extension_id_type
+    FROM entity_account acc
+    WHERE acc.account_id IN (SELECT x.account_id FROM "AssignmentAccountXref"("GetSQLAssignmentXrefForAssignment".assignment_id) x)
+      AND NOT acc.deleted;
+END $$
+GO
+-- After an assignment's assignees were saved: the flow tracking data of its folder shows the open
+-- assignments of that folder (assignees, start, next milestone, name); the changed row of
+-- flow_tracking_folder_data is returned (AssignedTo.SetUnsetIsAssigned puts it on the cached
+-- folder).
+CREATE OR REPLACE FUNCTION "SetUnsetIsAssigned"(id varchar)
+RETURNS TABLE (percent_complete integer, is_complete boolean, flow_id varchar, flow_tracking_id varchar,
+    view_page_id varchar, view_page_name varchar, flow_name varchar, process_type_name varchar,
+    sub_process_type_name varchar, current_assigned_user varchar, current_assigned_date timestamp,
+    next_assignment_milestone_date timestamp, current_assignment_name varchar, status_reason varchar,
+    flow_run_id varchar, anticipated_flow_end_time timestamp, end_time timestamp, expected_states text,
+    extension_id varchar, entity_id varchar, entity_type_name varchar, deleted boolean, deleted_by varchar,
+    deleted_on timestamp, flow_tracking_ex_id varchar, flow_tracking_ex_id_type varchar)
+LANGUAGE plpgsql AS $$
+#variable_conflict use_column
+DECLARE
+    folder_id_of varchar;
+BEGIN
+    SELECT a.entity_folder_id INTO folder_id_of FROM entity_assignment a WHERE a.assignment_id = "SetUnsetIsAssigned".id;
+    IF folder_id_of IS NULL THEN
+        RETURN;
     END IF;
-    IF to_regclass('entity_account') IS NOT NULL THEN
-        -- The accounts an assignment reaches (AssignmentService.GetAccountsByAssignment).
-        EXECUTE $f$
-        CREATE OR REPLACE FUNCTION "GetSQLAssignmentXrefForAssignment"(assignment_id varchar)
-        RETURNS SETOF entity_account LANGUAGE plpgsql STABLE AS $b$
-        BEGIN
-            RETURN QUERY
-            SELECT acc.* FROM entity_account acc
-            WHERE acc.account_id IN (SELECT x.account_id FROM "AssignmentAccountXref"("GetSQLAssignmentXrefForAssignment".assignment_id) x)
-              AND NOT acc.deleted;
-        END $b$
-        $f$;
-    END IF;
-    IF to_regclass('flow_tracking_folder_data') IS NOT NULL THEN
-        -- After an assignment's assignees were saved: the flow tracking data of its folder shows
-        -- the open assignments of that folder (assignees, start, next milestone, name); the
-        -- changed row is returned (AssignedTo.SetUnsetIsAssigned puts it on the cached folder).
-        EXECUTE $f$
-        CREATE OR REPLACE FUNCTION "SetUnsetIsAssigned"(id varchar)
-        RETURNS SETOF flow_tracking_folder_data LANGUAGE plpgsql AS $b$
-        DECLARE
-            folder_id_of varchar;
-        BEGIN
-            SELECT a.entity_folder_id INTO folder_id_of FROM entity_assignment a WHERE a.assignment_id = "SetUnsetIsAssigned".id;
-            IF folder_id_of IS NULL THEN
-                RETURN;
-            END IF;
-            RETURN QUERY
-            WITH open_a AS (
-                SELECT a.assignment_id, a.entity_name, a.start_date,
-                       (SELECT min(d) FROM unnest(ARRAY[a.warn_date, a.late_date, a.escalate_date, a.expiration_date]) d WHERE d > LOCALTIMESTAMP) AS next_date
-                FROM entity_assignment a
-                WHERE a.entity_folder_id = folder_id_of AND a.is_current AND NOT a.completed AND NOT a.deleted
-            ), who AS (
-                SELECT string_agg(DISTINCT COALESCE(NULLIF(acc.entity_name, ''), acc.account_id), ', ') AS names
-                FROM open_a o
-                CROSS JOIN LATERAL "AssignmentAccountXref"(o.assignment_id) x
-                JOIN entity_account acc ON acc.account_id = x.account_id
-            )
-            UPDATE flow_tracking_folder_data t SET
-                current_assigned_user = left((SELECT who.names FROM who), 500),
-                current_assigned_date = (SELECT min(o.start_date) FROM open_a o),
-                next_assignment_milestone_date = (SELECT min(o.next_date) FROM open_a o),
-                current_assignment_name = left((SELECT string_agg(o.entity_name, ', ' ORDER BY o.start_date) FROM open_a o), 500)
-            WHERE t.entity_id = folder_id_of
-            RETURNING t.*;
-        END $b$
-        $f$;
-    END IF;
-END $do$
+    RETURN QUERY
+    WITH open_a AS (
+        SELECT a.assignment_id, a.entity_name, a.start_date,
+               (SELECT min(d.d) FROM unnest(ARRAY[a.warn_date, a.late_date, a.escalate_date, a.expiration_date]) d (d) WHERE d.d > LOCALTIMESTAMP) AS next_date
+        FROM entity_assignment a
+        WHERE a.entity_folder_id = folder_id_of AND a.is_current AND NOT a.completed AND NOT a.deleted
+    ), who AS (
+        SELECT string_agg(DISTINCT COALESCE(NULLIF(acc.entity_name, ''), acc.account_id), ', ') AS names
+        FROM open_a o
+        CROSS JOIN LATERAL "AssignmentAccountXref"(o.assignment_id) x
+        JOIN entity_account acc ON acc.account_id = x.account_id
+    )
+    UPDATE flow_tracking_folder_data t SET
+        current_assigned_user = left((SELECT who.names FROM who), 500),
+        current_assigned_date = (SELECT min(o.start_date) FROM open_a o),
+        next_assignment_milestone_date = (SELECT min(o.next_date) FROM open_a o),
+        current_assignment_name = left((SELECT string_agg(o.entity_name, ', ' ORDER BY o.start_date) FROM open_a o), 500)
+    WHERE t.entity_id = folder_id_of
+    RETURNING t.percent_complete, t.is_complete, t.flow_id, t.flow_tracking_id,
+        t.view_page_id, t.view_page_name, t.flow_name, t.process_type_name,
+        t.sub_process_type_name, t.current_assigned_user, t.current_assigned_date,
+        t.next_assignment_milestone_date, t.current_assignment_name, t.status_reason,
+        t.flow_run_id, t.anticipated_flow_end_time, t.end_time, t.expected_states,
+        t.extension_id, t.entity_id, t.entity_type_name, t.deleted, t.deleted_by,
+        t.deleted_on, t.flow_tracking_ex_id, t.flow_tracking_ex_id_type;
+END $$
