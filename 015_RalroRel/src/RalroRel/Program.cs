@@ -116,6 +116,12 @@ namespace RalroRel
                     urls.Add(string.Format("{0}://0.0.0.0:{1}", uri.Scheme, uri.Port));
                 }
             }
+            // On Linux a listener on 0.0.0.0 cannot share its port with one on a single address, so
+            // there the every-interface binding on the base URL's port serves the base URL too.
+            if (OperatingSystem.IsLinux() && urls.Skip(1).Any(u => new Uri(u).Host == "0.0.0.0" && new Uri(u).Port == new Uri(baseUrl).Port))
+            {
+                urls.RemoveAt(0);
+            }
             builder
                 .UseUrls(urls.ToArray())
                 .UseEnvironment(Settings.GetSettings().EnvironmentName)

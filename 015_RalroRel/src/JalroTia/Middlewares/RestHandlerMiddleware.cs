@@ -55,7 +55,8 @@ namespace JalroTia.Middlewares
             {
                 log.Error(ex);
                 context.Response.Clear();
-                await context.WriteCustomResponse(ex.Message, 500);
+                // A service method's own fault reaches here wrapped by the reflective call.
+                await context.WriteCustomResponse((ex is TargetInvocationException && ex.InnerException != null ? ex.InnerException : ex).Message, 500);
             }
 
             if (!context.Response.HasStarted)

@@ -99,6 +99,26 @@ namespace RalroRel.Controllers
         }
 
         /// <summary>
+        /// The portal's start page: the user's portal setup, the tree's root folders and the folder
+        /// to open (given by path or id, else the default, home or inbox folder).
+        /// </summary>
+        public async Task<IActionResult> Index(string id, FolderNavType folderType = FolderNavType.Default)
+        {
+            Account account = this.userContext.GetAccount();
+            IndexViewModel model = new IndexViewModel
+            {
+                PortalSetupInfo = this.portalSettingsService.GetPortalSetupInfo(this.userContext),
+                PortalSetup = await this.portalSetUpInformationForUser.GeneratePortalSetUpInformationForUser(),
+                HomeFolder = this.GetHomeFolder(this.portalSettingsModel.PortalSettings, account)
+            };
+            List<FolderForTreeViewModel> folders = new List<FolderForTreeViewModel>();
+            this.GetRootFolders(folders, new List<FolderNavigationItem>(), new FolderNavigationItem { Label = "Root", IsWellKnownNode = true }, account);
+            await this.SetCurrentFolder(this.folderService, model.PortalSetupInfo, account, id, folderType, folders, model, this.deviceUtilities.IsMobileOrMobileTablet());
+            model.Folders = folders;
+            return this.View(model);
+        }
+
+        /// <summary>
         /// Gets the current user's root folders for the tree, one per folder id.
         /// </summary>
         public TorveNor.ServiceLayer.Services.Folder.FolderForTree[] GetUsersRootFolders()

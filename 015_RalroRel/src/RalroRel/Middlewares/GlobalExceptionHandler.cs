@@ -118,7 +118,18 @@ namespace RalroRel.Middlewares
 
                 errorModel.IsServiceAvailable = true;
 
-                string renderedMessage = viewToStringRenderer.Render("/Views/Shared/CommonErrorPage.cshtml", errorModel);
+                string renderedMessage;
+                try
+                {
+                    renderedMessage = viewToStringRenderer.Render("/Views/Shared/CommonErrorPage.cshtml", errorModel);
+                }
+                catch (Exception renderException)
+                {
+                    // This handler must not throw: without its error page the (encoded) message is
+                    // the answer.
+                    log.Exception(renderException);
+                    renderedMessage = errorModel.ErrorMessage;
+                }
                 context.Response.ContentType = "text/html";
                 await context.Response.WriteAsync(renderedMessage);
             }

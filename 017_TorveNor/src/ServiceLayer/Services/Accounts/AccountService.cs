@@ -20,11 +20,15 @@ namespace TorveNor.ServiceLayer.Services.Accounts
     /// creation, group membership, passwords, activation, module rights and the user's culture.
     /// Accounts are kept in entity_account; group membership in the account/group join.
     /// </summary>
+    [AutoRegisterService("AccountService", typeof(IAccountService))]
     public class AccountService : BaseEntityService<Account>
     {
         private static readonly Log log = new Log("Accounts");
 
-        public static AccountService Instance => ServicesHolder.GetService(() => new AccountService());
+        // One instance of the class: ServicesHolder keeps services by their contract interface only.
+        private static readonly Lazy<AccountService> instance = new Lazy<AccountService>(() => new AccountService());
+
+        public static AccountService Instance => instance.Value;
 
         #region Lookup
 
@@ -255,13 +259,13 @@ namespace TorveNor.ServiceLayer.Services.Accounts
         }
 
         /// <summary>
-        /// Creates the account's home folder under the accounts folder, named after its email
-        /// address, and stores the account with it.
+        /// Creates the account's home folder under the users' home folders folder, named after its
+        /// email address, and stores the account with it.
         /// </summary>
         public static void SetupAccountHomeFolder(Account account)
         {
             AbstractUserContext systemUser = new SystemUserContext();
-            string accountsFolderId = FolderService.Instance.GetSystemFolderID(systemUser, Folder.SystemFolder.Accounts);
+            string accountsFolderId = FolderService.Instance.GetSystemFolderID(systemUser, Folder.SystemFolder.Users);
             string homeFolderId = FolderService.Instance.CreateSubFolder(systemUser, Guid.NewGuid().ToString(), account.EmailAddress, typeof(PersonFolderBehavior).FullName, accountsFolderId);
             account.HomeFolderID = homeFolderId;
             new ORM<Account>().Store(account);
