@@ -1,21 +1,82 @@
+using System;
+using System.Net.Http;
+using System.Text.Json;
+using System.Threading;
+using RalroRel;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Utilities;
 using Xunit;
 
 namespace RalroRel.Tests
 {
-	public class BootTests
+	/// <summary>
+	/// The server as its Main starts it (boot against the PostgreSQL of Settings.xml, then the web
+	/// host on the portal's address), once for the tests of this class.
+	/// </summary>
+	public class ServerFixture
 	{
+		public readonly Exception Failure;
+
+		public ServerFixture()
+		{
+			Thread server = new Thread(() =>
+			{
+				try { Program.Main(new string[0]); }
+				catch (Exception e) { failure = e; }
+			}) { IsBackground = true };
+			server.Start();
+			using (HttpClient client = new HttpClient())
+			{
+				for (DateTime until = DateTime.Now.AddMinutes(10); failure == null && DateTime.Now < until; Thread.Sleep(500))
+				{
+					try { client.GetAsync(Settings.GetSettings().PortalBaseUrl).Wait(); break; }
+					catch (AggregateException) { }
+				}
+			}
+			Failure = failure;
+		}
+
+		private volatile Exception failure;
+	}
+
+	public class BootTests : IClassFixture<ServerFixture>
+	{
+		private readonly ServerFixture server;
+
+		public BootTests(ServerFixture server)
+		{
+			this.server = server;
+		}
+
 		/// <summary>
-		/// The server's boot against the PostgreSQL of Settings.xml: every boot step runs and the
-		/// instance leaves the Starting state as Started.
+		/// Every boot step runs and the instance leaves the Starting state as Started.
 		/// </summary>
 		[Fact]
 		public void TheBootRunsEveryStepAndTheInstanceStarts()
 		{
-			new DranoFen().Start();
-
+			Assert.Null(server.Failure);
 			Assert.Equal(InstanceStatus.Started, Settings.InstanceSettings.Status);
+		}
+
+		/// <summary>
+		/// Through /REST/{Service}/{Method}: the installation's admin account logs in, and the session
+		/// lists the system folder's subfolders.
+		/// </summary>
+		[Fact]
+		public void TheRestLoginGivesASessionThatListsFolders()
+		{
+			Assert.Null(server.Failure);
+			string baseUrl = Settings.GetSettings().PortalBaseUrl;
+			using (HttpClient client = new HttpClient())
+			{
+				string login = client.GetStringAsync(baseUrl + "/REST/AccountService/LoginUser?userid=admin@vendor.example&password=admin&outputtype=JSON").Result;
+				string session = JsonDocument.Parse(login).RootElement.GetProperty("LoginUserResult").GetProperty("SessionValue").GetString();
+
+				string listing = client.GetStringAsync(baseUrl + "/REST/FolderService/GetSubFolders?SessionId=" + session + "&id=SYSTEM%20FOLDER&outputtype=JSON").Result;
+				JsonElement folders = JsonDocument.Parse(listing).RootElement.GetProperty("GetSubFoldersResult");
+
+				Assert.Contains(folders.EnumerateArray(), f => f.GetProperty("FolderID").GetString() == "SETTINGS_SYSTEM_FOLDER");
+			}
 		}
 	}
 }
