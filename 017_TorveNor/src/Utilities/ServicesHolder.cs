@@ -68,7 +68,8 @@ namespace TorveNor.Utilities
             {
                 throw new ArgumentNullException("serviceInstance");
             }
-            if (!serviceInterface.IsInterface)
+            // A service without a contract of its own (GetService(() => new X())) is kept by its class.
+            if (!serviceInterface.IsInterface && serviceInterface != serviceInstance.GetType())
             {
                 throw new LoggedException(serviceInterface.FullName + " is not an interface");
             }

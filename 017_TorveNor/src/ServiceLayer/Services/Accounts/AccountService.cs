@@ -25,10 +25,7 @@ namespace TorveNor.ServiceLayer.Services.Accounts
     {
         private static readonly Log log = new Log("Accounts");
 
-        // One instance of the class: ServicesHolder keeps services by their contract interface only.
-        private static readonly Lazy<AccountService> instance = new Lazy<AccountService>(() => new AccountService());
-
-        public static AccountService Instance => instance.Value;
+        public static AccountService Instance => ServicesHolder.GetService(() => new AccountService());
 
         #region Lookup
 
