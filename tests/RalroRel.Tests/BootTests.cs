@@ -1,8 +1,13 @@
 using System;
+using System.IO;
+using System.Net;
 using System.Net.Http;
 using System.Text.Json;
 using System.Threading;
 using RalroRel;
+using RenroNix.Modules;
+using TorveNor;
+using TorveNor.ServiceLayer.Services.Module;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Utilities;
 using Xunit;
@@ -76,6 +81,47 @@ namespace RalroRel.Tests
 				JsonElement folders = JsonDocument.Parse(listing).RootElement.GetProperty("GetSubFoldersResult");
 
 				Assert.Contains(folders.EnumerateArray(), f => f.GetProperty("FolderID").GetString() == "SETTINGS_SYSTEM_FOLDER");
+			}
+		}
+
+		/// <summary>
+		/// A wrong password gets no session, and a session id that was never given lists nothing.
+		/// </summary>
+		[Fact]
+		public void TheRestRefusesAWrongPasswordAndAnUnknownSession()
+		{
+			Assert.Null(server.Failure);
+			string baseUrl = Settings.GetSettings().PortalBaseUrl;
+			using (HttpClient client = new HttpClient())
+			{
+				HttpResponseMessage login = client.GetAsync(baseUrl + "/REST/AccountService/LoginUser?userid=admin@vendor.example&password=wrong&outputtype=JSON").Result;
+				Assert.Equal(HttpStatusCode.InternalServerError, login.StatusCode);
+				Assert.Contains("Username/Password is invalid", login.Content.ReadAsStringAsync().Result);
+
+				HttpResponseMessage listing = client.GetAsync(baseUrl + "/REST/FolderService/GetSubFolders?SessionId=" + Guid.NewGuid() + "&id=SYSTEM%20FOLDER&outputtype=JSON").Result;
+				Assert.Equal(HttpStatusCode.InternalServerError, listing.StatusCode);
+				Assert.Contains("InvalidUserSession", listing.Content.ReadAsStringAsync().Result);
+			}
+		}
+
+		/// <summary>
+		/// Without a licence a deployed module is not installed: recording it is refused, while the
+		/// boot recorded the installation's own local module.
+		/// </summary>
+		[Fact]
+		public void WithoutALicenceADeployedModuleIsNotInstalled()
+		{
+			Assert.Null(server.Failure);
+			string deployPath = ModulePath.GetDeployPath("Licence.Check.Module");
+			Directory.CreateDirectory(deployPath);
+			try
+			{
+				Assert.Throws<BusinessRuleException>(() => ModuleImporter.SyncModule("Licence.Check.Module"));
+				Assert.NotNull(TorveNor.ServiceLayer.Services.Modules.ModuleInstallationService.GetModuleFolder(ModuleImporter.LOCAL_MODULE_NAME));
+			}
+			finally
+			{
+				Directory.Delete(deployPath, true);
 			}
 		}
 	}
