@@ -26,7 +26,7 @@ namespace TorveNor
         public static readonly int CODE_VERSION = Math.Max(FULL_VERSION.Revision, 0);
 
         /// <summary>
-        /// The version the installation ran before this start, read once from the version file.
+        /// The version the installation ran before this start, read once from platform_version.
         /// </summary>
         public static Version UPGRADE_FULL_VERSION
         {

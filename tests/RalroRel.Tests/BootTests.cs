@@ -4,7 +4,6 @@ using System.Net;
 using System.Net.Http;
 using System.Text.Json;
 using System.Threading;
-using RalroRel;
 using RenroNix.Modules;
 using TorveNor;
 using TorveNor.ServiceLayer.Services.Module;
@@ -21,6 +20,8 @@ namespace RalroRel.Tests
 	public class ServerFixture
 	{
 		public readonly Exception Failure;
+
+		private volatile Exception failure;
 
 		public ServerFixture()
 		{
@@ -40,8 +41,6 @@ namespace RalroRel.Tests
 			}
 			Failure = failure;
 		}
-
-		private volatile Exception failure;
 	}
 
 	public class BootTests : IClassFixture<ServerFixture>

@@ -274,9 +274,9 @@ namespace RenroNix.Modules
             Folder moduleFolder = ModuleInstallationService.GetModuleFolder(moduleName);
             if (moduleFolder == null)
             {
-                // CreateModule's licence check is an aspect, which a direct call does not run. The
-                // local module ("Built-in", ModulesHelper.DeleteOldModuleInstallations) and the always-installed
-                // core modules come with the installation itself: recording them installs no module.
+                // CreateModule's licence check is an aspect, which a direct call does not run, so it
+                // is made here. The local module and the always-installed core modules come with the
+                // installation itself: they are recorded as installed without the InstallModules check.
                 if (moduleName != LOCAL_MODULE_NAME && !ModulesHelper.AlwaysInstalledModules.Contains(moduleName))
                     new TorveNor.Utilities.LicenseLevelCheckAttribute(TorveNor.LicensingCore.LicenseActions.InstallModules).BeforeInvoke(null);
                 string folderId = ModuleInstallationService.Instance.CreateModule(new SystemUserContext(), moduleName, true);
