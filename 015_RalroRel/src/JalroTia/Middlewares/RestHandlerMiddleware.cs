@@ -240,7 +240,8 @@ namespace JalroTia.Middlewares
 
             string output = restAPIExecutionService.ExecuteServiceMethod(userContext, outputType, serviceName, methodName, body, GetDataPairFromQueryString(httpContext));
             httpContext.Response.ContentType = "text/" + outputType;
-            httpContext.Response.ContentLength = output?.Length;
+            // The length in bytes of the UTF-8 text that WriteCustomResponse writes.
+            httpContext.Response.ContentLength = output == null ? (long?)null : System.Text.Encoding.UTF8.GetByteCount(output);
             await httpContext.WriteCustomResponse(output, 200);
             
         }

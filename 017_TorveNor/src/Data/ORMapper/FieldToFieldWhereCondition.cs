@@ -136,6 +136,11 @@ namespace TorveNor.Data.ORMapper
 
             IFieldConditionOperations fieldOperations = GetFieldOperations(driver);
 
+            // Both names are made safe as FieldWhereCondition does, so a mixed-case table or view
+            // name (vwGetFolderPerms) keeps its case where the database folds unquoted names.
+            this.FirstFieldName = driver.GetSafeFieldName(this.FirstFieldName);
+            this.SecondFieldName = driver.GetSafeFieldName(this.SecondFieldName);
+
             switch (ConditionMatchType)
             {
                 case QueryMatchType.Equals:

@@ -26,7 +26,6 @@ namespace TorveNor.Design.Report.Chart
 
         [DataMember]
         [PropertyClassification(0, "Default Colors", new string[] { "Chart Settings" })]
-        [ORMField(typeof(ORMXmlSerializedFieldConverter))]
         public DesignerColor[] DefaultColors
         {
             get

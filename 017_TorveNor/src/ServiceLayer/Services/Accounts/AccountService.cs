@@ -21,11 +21,15 @@ namespace TorveNor.ServiceLayer.Services.Accounts
     /// Accounts are kept in entity_account; group membership in the account/group join.
     /// </summary>
     [AutoRegisterService("AccountService", typeof(IAccountService))]
-    public class AccountService : BaseEntityService<Account>
+    public partial class AccountService : BaseEntityService<Account>, IAccountService
     {
         private static readonly Log log = new Log("Accounts");
 
         public static AccountService Instance => ServicesHolder.GetService(() => new AccountService());
+
+        public void Initialize()
+        {
+        }
 
         #region Lookup
 
@@ -213,6 +217,21 @@ namespace TorveNor.ServiceLayer.Services.Accounts
                 ContactInfoService.Instance.AddPhoneToContactInfoInFolder(systemUser, account.HomeFolderID, new Phone { PhoneNumber = phoneNumberString, IsPrimary = true });
             }
             return account;
+        }
+
+        /// <summary>
+        /// The contract's form: person data is not stored apart, PersonData reads and writes the
+        /// account's own name fields, which the account brings.
+        /// </summary>
+        public Account AddNewAccountWithoutUserContext(Account accountObj, Group[] memberOf, string password, Address addressObj, PersonData persoData, string phoneNumber)
+        {
+            return AddNewAccountWithoutUserContext(accountObj, memberOf, password, addressObj, phoneNumber);
+        }
+
+        [Obsolete("Deprecated, please use AddNewAccountWithoutUserContext instead.")]
+        public Account AddNewAccountWihtoutUserContext(Account accountObj, Group[] memberOf, string password, Address addressObj, PersonData persoData, string phoneNumber)
+        {
+            return AddNewAccountWithoutUserContext(accountObj, memberOf, password, addressObj, persoData, phoneNumber);
         }
 
         public string UpdateAccount(AbstractUserContext userContext, Account account)
@@ -690,6 +709,20 @@ namespace TorveNor.ServiceLayer.Services.Accounts
         /// <summary>
         /// The accounts that allow the caller's account to impersonate them now.
         /// </summary>
+        /// <summary>
+        /// A portal administrator right that may impersonate any user allows any account; else the
+        /// accounts that name this one as allowed to impersonate them (GetAccountIdsICanImpersonate).
+        /// </summary>
+        public ImpersonationAllowedReturn ImpersonationAllowedForContext(AbstractUserContext context)
+        {
+            Account account = context.GetAccount();
+            if (account.GetUserRights<Administration.PortalAdministratorModuleRight>()?.CanImpersonateAnyUser == true)
+            {
+                return ImpersonationAllowedReturn.AnyUser;
+            }
+            return GetAccountIdsICanImpersonate(context).Length > 0 ? ImpersonationAllowedReturn.SelectedUsers : ImpersonationAllowedReturn.NotAllowed;
+        }
+
         public EntityIdentifier[] GetAccountIdsICanImpersonate(AbstractUserContext context)
         {
             string myAccountId = context.GetAccount().AccountID;

@@ -62,6 +62,12 @@ namespace TorveNor.ServiceLayer.Services.Session
         [DataMember]
         public string UserCulture { get; set; }
 
+        /// <summary>
+        /// Time zone the client gave for this session (AccountService.SpecifySessionTimezone).
+        /// </summary>
+        [DataMember]
+        public string TimeZoneId { get; set; }
+
         [DataMember]
         public EntityActionType[] ActionType
         {
