@@ -64,7 +64,7 @@ namespace RalroRel.Tests
 
 		/// <summary>
 		/// Through /REST/{Service}/{Method}: the installation's admin account logs in, and the session
-		/// lists the system folder's subfolders.
+		/// lists the system folder's subfolders, all the folders it may see and the cultures.
 		/// </summary>
 		[Fact]
 		public void TheRestLoginGivesASessionThatListsFolders()
@@ -80,6 +80,13 @@ namespace RalroRel.Tests
 				JsonElement folders = JsonDocument.Parse(listing).RootElement.GetProperty("GetSubFoldersResult");
 
 				Assert.Contains(folders.EnumerateArray(), f => f.GetProperty("FolderID").GetString() == "SETTINGS_SYSTEM_FOLDER");
+
+				string all = client.GetStringAsync(baseUrl + "/REST/FolderService/GetAllMyFolders?SessionId=" + session + "&outputtype=JSON").Result;
+				Assert.Contains(JsonDocument.Parse(all).RootElement.GetProperty("GetAllMyFoldersResult").EnumerateArray(), f => f.GetProperty("FolderID").GetString() == "SYSTEM FOLDER");
+
+				// Culture names hold letters outside ASCII: the answer arrives whole.
+				string cultures = client.GetStringAsync(baseUrl + "/REST/PortalSettings/GetAllCulture?SessionId=" + session + "&outputtype=JSON").Result;
+				Assert.True(JsonDocument.Parse(cultures).RootElement.GetProperty("GetAllCultureResult").GetArrayLength() > 100);
 			}
 		}
 

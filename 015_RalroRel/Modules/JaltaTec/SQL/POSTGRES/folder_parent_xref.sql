@@ -25,9 +25,16 @@ BEGIN
 END $$
 GO
 -- A new folder is placed like a folder moved under its parent, so folders stored before their
--- parent (the system folders are) get the folders above it too.
+-- parent (the system folders are) get the folders above it too. A new folder without a security
+-- folder takes the one FolderSecurityHelper.GetSecurityFolderId gives: its own when it does not
+-- inherit permissions or has no parent, else its parent's (the parent itself when that has none).
 CREATE OR REPLACE FUNCTION "ReviseFolderParentForNewFolder"(new_folder_id varchar)
 RETURNS void LANGUAGE plpgsql AS $$
 BEGIN
     PERFORM "ReviseFolderParentByMoveFolder"(new_folder_id, (SELECT f.entity_folder_id FROM entity_folder f WHERE f.folder_id = new_folder_id));
+    UPDATE entity_folder f
+    SET security_folder_id = CASE WHEN f.inherit_permissions IS NOT TRUE OR p.folder_id IS NULL THEN f.folder_id
+                                  ELSE COALESCE(NULLIF(p.security_folder_id, ''), p.folder_id) END
+    FROM entity_folder n LEFT JOIN entity_folder p ON p.folder_id = n.entity_folder_id AND p.folder_id <> n.folder_id
+    WHERE f.folder_id = new_folder_id AND n.folder_id = new_folder_id AND COALESCE(f.security_folder_id, '') = '';
 END $$
