@@ -448,7 +448,7 @@ namespace TorveNor.Data.ORMapper
             List<string> fieldList = new List<string>();
             if (primaryTable.AllFields)
             {
-                fieldList.Add(primaryTable.AliasName + ".*");
+                fieldList.Add(driver.GetSafeTableName(primaryTable.AliasName, primaryTable.IsQuoted) + ".*");
             }
             else
             {
@@ -464,7 +464,7 @@ namespace TorveNor.Data.ORMapper
             {
                 if (joinDef.ToJoinTableSource.AllFields)
                 {
-                    fieldList.Add(joinDef.ToJoinTableSource.AliasName + ".*");
+                    fieldList.Add(driver.GetSafeTableName(joinDef.ToJoinTableSource.AliasName, joinDef.ToJoinTableSource.IsQuoted) + ".*");
                 }
                 else
                 {
@@ -596,7 +596,7 @@ namespace TorveNor.Data.ORMapper
             // true only while no fields are defined.
             if (primaryTable.AllFields)
             {
-                fieldList.Add(primaryTable.AliasName + ".*");
+                fieldList.Add(driver.GetSafeTableName(primaryTable.AliasName, primaryTable.IsQuoted) + ".*");
             }
             else {
                 foreach (FieldDefinition fd in primaryTable.Fields)
@@ -612,7 +612,7 @@ namespace TorveNor.Data.ORMapper
             {
                 if (joinDef.ToJoinTableSource.AllFields)
                 {
-                    fieldList.Add(joinDef.ToJoinTableSource.AliasName + ".*");
+                    fieldList.Add(driver.GetSafeTableName(joinDef.ToJoinTableSource.AliasName, joinDef.ToJoinTableSource.IsQuoted) + ".*");
                 }
                 else
                 {
@@ -654,7 +654,7 @@ namespace TorveNor.Data.ORMapper
 
             if (primaryTable.AllFields)
             {
-                fieldList.Add(primaryTable.AliasName + ".*");
+                fieldList.Add(driver.GetSafeTableName(primaryTable.AliasName, primaryTable.IsQuoted) + ".*");
             }
             else
             {
@@ -670,7 +670,7 @@ namespace TorveNor.Data.ORMapper
             {
                 if (joinDef.ToJoinTableSource.AllFields)
                 {
-                    fieldList.Add(joinDef.ToJoinTableSource.AliasName + ".*");
+                    fieldList.Add(driver.GetSafeTableName(joinDef.ToJoinTableSource.AliasName, joinDef.ToJoinTableSource.IsQuoted) + ".*");
                 }
                 else
                 {
@@ -687,7 +687,7 @@ namespace TorveNor.Data.ORMapper
             // select with an empty column list.
             if (fieldList.Count == 0)                // At least one field needs to be present for the query to be valid.
             {
-                fieldList.Add(primaryTable.AliasName + ".*");
+                fieldList.Add(driver.GetSafeTableName(primaryTable.AliasName, primaryTable.IsQuoted) + ".*");
             }
           
             // Order by is left out because the statement is only used inside a count, where row
