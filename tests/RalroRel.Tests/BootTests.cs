@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Http;
@@ -6,9 +7,20 @@ using System.Text.Json;
 using System.Threading;
 using RenroNix.Modules;
 using TorveNor;
+using TorveNor.Data.ORMapper;
+using TorveNor.Design.ConfigurationStorage;
+using TorveNor.Design.Flow;
+using TorveNor.Design.Flow.CoreSteps.StandardSteps;
+using TorveNor.Design.Flow.Mapping;
+using TorveNor.Design.Flow.Mapping.InputImpl;
+using TorveNor.Design.Flow.Service.Execution;
+using TorveNor.Design.Flow.StepImplementations;
+using TorveNor.ServiceLayer.Services.ConfigurationStorage;
+using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Services.Module;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Utilities;
+using TorveNor.Utilities;
 using Xunit;
 
 namespace RalroRel.Tests
@@ -128,6 +140,49 @@ namespace RalroRel.Tests
 			finally
 			{
 				Directory.Delete(deployPath, true);
+			}
+		}
+
+		/// <summary>
+		/// A flow built in code as the platform builds its own (start step, the core text step
+		/// "Replace Text" fed from the flow data and two constants, end step handing on its output),
+		/// stored as a flow element and run by the flow engine as a service interceptor runs one: it
+		/// completes and gives back the computed text.
+		/// </summary>
+		[Fact]
+		public void AFlowBuiltInCodeRunsThroughTheFlowEngine()
+		{
+			Assert.Null(server.Failure);
+			Flow flow = new Flow("Boot Test Replace Text");
+			flow.Id = SequentialGuid.NewGuid().ToString();
+			FlowStep start = flow.AddStep(new FlowStep(new StartStep()));
+			FlowStep replace = flow.AddStep(new FlowStep(new InvokeMethodStep(typeof(StringSteps).FullName, nameof(StringSteps.ReplaceText), null)) { Name = "Replace" });
+			replace.AddInputMapping(new SelectValueInputMapping { InputDataName = "source", DataPath = "Text" });
+			replace.AddInputMapping(new ConstantInputMapping { InputDataName = "toReplace", Value = "flow" });
+			replace.AddInputMapping(new ConstantInputMapping { InputDataName = "replaceWith", Value = "engine" });
+			FlowStep end = flow.AddStep(new FlowStep(new EndStep("Done")));
+			(end.WrappedStep as EndStep).InputDataDefinitions = new EndStepDataDescription[] { new EndStepDataDescription { Name = "Result", Type = new QuameVex(typeof(string)), FlowDataName = "Replace_Output" } };
+			flow.AddStepConnection(start, "done", 0, replace, 0);
+			flow.AddStepConnection(replace, "Done", 0, end, 0);
+
+			DynamicORM orm = new DynamicORM();
+			using (UserContextHolder.Register(new SystemUserContext()))
+			{
+				string elementId = ConfigurationStorageService.Instance.CreateFlowWithId(new SystemUserContext(), flow.Id, "COMPONENTS FOLDER", flow.Name);
+				ElementRegistration registration = (ElementRegistration)orm.Fetch(typeof(ElementRegistration), elementId);
+				registration.SetData(ObjectGraphSerializer.Serialize(flow));
+				orm.Store(registration);
+				try
+				{
+					FlowExecutionStateInstruction instruction = FlowEngine.Start(FlowEngine.LoadFlowByID(flow.Id, false, true, false), new FlowStateData(new[] { new KeyValuePair<string, object>("Text", "a flow run") }), false, SequentialGuid.NewGuid().ToString()).GetInstructionForCurrentUser();
+					Assert.Null((instruction as ExceptionResultInstruction)?.ExceptionValue);
+					FlowCompletedInstruction completed = Assert.IsType<FlowCompletedInstruction>(instruction);
+					Assert.Equal("a engine run", DataPair.GetValue<string>(completed.ResultData, "Result"));
+				}
+				finally
+				{
+					orm.Delete(registration);
+				}
 			}
 		}
 	}

@@ -111,6 +111,9 @@ namespace TorveNor.Design.Flow
 				var flow = eng.LoadFlowById(flowID);
 				if (flow != null) return flow;
             }
+			// No loader holds it: the flow is the one its element in the configuration storage keeps.
+			ElementRegistration element = ConfigurationStorageService.GetInternal(new TorveNor.ServiceLayer.Utilities.SystemUserContext(), flowID, false);
+			if (element != null && element.HasConfiguratonData) return element.CreateObject<Flow>();
 			throw new Exception("Flow not found " + flowID);
 		}
 

@@ -184,6 +184,14 @@ namespace TorveNor.ServiceLayer.Services.Session
             return IsValid(sessionValue) ? GetSessionData(sessionValue).AccountId : null;
         }
 
+        /// <summary>
+        /// The number of sessions that have not expired (the user count of the heartbeat).
+        /// </summary>
+        public long GetSessionCount()
+        {
+            return orm.Fetch().LongCount(s => s.IsValidForTime());
+        }
+
         public bool IsAccountLoggedIn(string accountId)
         {
             return SessionDataStorage.GetSessionsForAccount(accountId, null).Any(s => s.IsValidForTime());

@@ -18,7 +18,7 @@ using System.ServiceModel;
 namespace TorveNor.Design.Flow.StepImplementations
 {
     [Writable]
-    public class InvokeMethodStep : BaseFlowAwareStep, ISyncStep, IDataConsumerMetadataProvider, IHandlesCreationInfo, IDefaultInputMappingStep, IBeforeWrite
+    public class InvokeMethodStep : BaseFlowAwareStep, ISyncStep, IDataConsumer, IDataConsumerMetadataProvider, IHandlesCreationInfo, IDefaultInputMappingStep, IBeforeWrite
     {
 
         [WritableValue]
