@@ -10,6 +10,7 @@ using TorveNor;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.Flow;
+using TorveNor.Design.Flow.CoreRuleSteps;
 using TorveNor.Design.Flow.CoreSteps.StandardSteps;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.Mapping.InputImpl;
@@ -178,6 +179,46 @@ namespace RalroRel.Tests
 					Assert.Null((instruction as ExceptionResultInstruction)?.ExceptionValue);
 					FlowCompletedInstruction completed = Assert.IsType<FlowCompletedInstruction>(instruction);
 					Assert.Equal("a engine run", DataPair.GetValue<string>(completed.ResultData, "Result"));
+				}
+				finally
+				{
+					orm.Delete(registration);
+				}
+			}
+		}
+
+		/// <summary>
+		/// A rule built in code as the platform's rule import builds one (rule input "Number", under
+		/// the root group the number rule step "Greater Than" anchored on it and compared with the
+		/// constant 10), stored as a rule element and evaluated through the rule execution service as
+		/// the REST RuleExecutionService runs one: 15 makes it true, 5 makes it false.
+		/// </summary>
+		[Fact]
+		public void ARuleBuiltInCodeEvaluatesThroughTheRuleEngine()
+		{
+			Assert.Null(server.Failure);
+			Rule rule = new Rule();
+			rule.Id = SequentialGuid.NewGuid().ToString();
+			rule.Name = "Boot Test Number Greater Than 10";
+			rule.InputData = new[] { new DataDescription(typeof(decimal), "Number", false) };
+			RuleStep greaterThan = new RuleStep(new InvokeMethodRuleStep(typeof(NumberSteps).FullName, nameof(NumberSteps.GreaterThan), "Greater Than"));
+			greaterThan.ParentGroupId = rule.GetRootStep().Id;
+			greaterThan.AnchorData = rule.InputData[0].CloneData();
+			rule.AddStep(greaterThan);
+			greaterThan.SetMappingByPath("Number");
+			greaterThan.AddInputMapping(new ConstantInputMapping { InputDataName = "value2", Value = 10m });
+
+			DynamicORM orm = new DynamicORM();
+			using (UserContextHolder.Register(new SystemUserContext()))
+			{
+				string elementId = ConfigurationStorageService.Instance.CreateRuleWithId(new SystemUserContext(), rule.Id, "COMPONENTS FOLDER", rule.Name);
+				ElementRegistration registration = (ElementRegistration)orm.Fetch(typeof(ElementRegistration), elementId);
+				registration.SetData(ObjectGraphSerializer.Serialize(rule));
+				orm.Store(registration);
+				try
+				{
+					Assert.Equal(true, RuleExecutionService.Instance.RunRuleWithData(new SystemUserContext(), rule.Id, new[] { new DataPair("Number", 15m) }).OutputValue);
+					Assert.Equal(false, RuleExecutionService.Instance.RunRuleWithData(new SystemUserContext(), rule.Id, new[] { new DataPair("Number", 5m) }).OutputValue);
 				}
 				finally
 				{

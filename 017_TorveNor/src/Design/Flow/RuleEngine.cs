@@ -907,7 +907,7 @@ namespace TorveNor.Design.Flow
             // because their anchor depends on the element being iterated.
             foreach (RuleStep ruleStep in rule.Steps)
             {
-                if (ruleStep.StepType == RuleStepType.ConditionalWithAnchor &&
+                if (ruleStep.StepType == RuleStepType.Step &&
                     !ruleStep.IsEnumeratorChild &&
                     ruleStep.WrappedStep != null &&
                     ruleStep.AnchorDataMapping != null &&
@@ -944,7 +944,7 @@ namespace TorveNor.Design.Flow
             bool partialEvaluation;
             RuleStep lastStep;
 
-            if (root.StepType == RuleStepType.ConditionalWithAnchor)
+            if (root.StepType == RuleStepType.Step)
             {
                 partialEvaluation = RunStep(rule, root, rule.Id, ruleTrackingId, startData);
                 lastStep = root;
@@ -1210,7 +1210,7 @@ namespace TorveNor.Design.Flow
             bool isTrue = true;
             // Only conditions and Any groups count toward an All group. Other child types are
             // ignored, so an All group with no counted children is true.
-            foreach (var item in children.Where(s => s.StepType == RuleStepType.ConditionalWithAnchor || s.StepType == RuleStepType.AnyGroup))
+            foreach (var item in children.Where(s => s.StepType == RuleStepType.Step || s.StepType == RuleStepType.AnyGroup))
             {
                 if (!beyondThePath)
                 {
@@ -1219,7 +1219,7 @@ namespace TorveNor.Design.Flow
                     endStep = item;
                     bool res = false;
 
-                    if (item.StepType == RuleStepType.ConditionalWithAnchor)
+                    if (item.StepType == RuleStepType.Step)
                     {
                         res = RunStep(rule, item, ruleId, ruleTrackingId, data);
                     }
@@ -1251,7 +1251,7 @@ namespace TorveNor.Design.Flow
                 else
                 {
                     //leaving steps false
-                    if (item.StepType == RuleStepType.ConditionalWithAnchor)
+                    if (item.StepType == RuleStepType.Step)
                     {
                         RunStep(rule, item, ruleId, ruleTrackingId, data, true);
                     }
@@ -1393,7 +1393,7 @@ namespace TorveNor.Design.Flow
 
         public static void AddInitialData(FlowStateData data)
         {
-
+            AddInitialData(data, null);
         }
 
         /// <summary>
@@ -1415,8 +1415,9 @@ namespace TorveNor.Design.Flow
                 if (rule != null) return rule;
             }
 
-            // A rule no loader can supply throws, so callers never receive null from here.
-            throw new Exception("Rule Not Found " + ruleId);
+            // A rule no loader supplies is read from the configuration storage, which throws when
+            // it is not there, so callers never receive null from here.
+            return LoadRuleByID(ruleId, returnNewOnEmptyConfiguration, true, false);
         }
 
         public static void RuleStarted(Rule rule)

@@ -94,9 +94,7 @@ namespace TorveNor.Design.Flow.Service
         [EnumMember]
         AllGroup,
         [EnumMember]
-        AnyGroup,
-        [EnumMember]
-        ConditionalWithAnchor
+        AnyGroup
     }
 
     namespace Contexts.Common

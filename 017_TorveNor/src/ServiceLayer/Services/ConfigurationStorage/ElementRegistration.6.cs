@@ -348,7 +348,7 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
 
             if (IsRule)
             {
-                var ruleObj = this.GetObject<Design.Flow.Rule>();
+                var ruleObj = this.GetObject<Design.Flow.Rule>(false);
                 // Only multiple data rules regenerate their data structures; hasBeenRefreshed is
                 // reset afterwards.
                 if (ruleObj?.RuleType == RuleType.MultipleDataRule)
