@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Text.Json;
@@ -16,6 +17,9 @@ using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.Mapping.InputImpl;
 using TorveNor.Design.Flow.Service.Execution;
 using TorveNor.Design.Flow.StepImplementations;
+using TorveNor.Design.Report;
+using TorveNor.Design.Report.Service;
+using TorveNor.Design.Report.Service.Comunication;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Services.Module;
@@ -219,6 +223,42 @@ namespace RalroRel.Tests
 				{
 					Assert.Equal(true, RuleExecutionService.Instance.RunRuleWithData(new SystemUserContext(), rule.Id, new[] { new DataPair("Number", 15m) }).OutputValue);
 					Assert.Equal(false, RuleExecutionService.Instance.RunRuleWithData(new SystemUserContext(), rule.Id, new[] { new DataPair("Number", 5m) }).OutputValue);
+				}
+				finally
+				{
+					orm.Delete(registration);
+				}
+			}
+		}
+
+		/// <summary>
+		/// A report built in code over the account data source of TorveNor.Services.Core (named by its
+		/// type string as the platform registers it) with the email address column, stored as a report
+		/// element and run as the portal's report view runs one (default output): a row holds the
+		/// administrator's address.
+		/// </summary>
+		[Fact]
+		public void AReportBuiltInCodeListsTheAccounts()
+		{
+			Assert.Null(server.Failure);
+			ReportDefinition report = new ReportDefinition { ReportName = "Boot Test Accounts" };
+			IReportFilter dataSource = (IReportFilter)Activator.CreateInstance(Type.GetType("TorveNor.Services.Core.ReportService.AccountFilters.AccountDataSource, TorveNor.Services.Core, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null", true));
+			dataSource.Report = report;
+			report.AddFilter(dataSource, false);
+			Assert.NotNull(report.AddColumn("email_address"));
+			string reportId = SequentialGuid.NewGuid().ToString();
+
+			DynamicORM orm = new DynamicORM();
+			using (UserContextHolder.Register(new SystemUserContext()))
+			{
+				string elementId = ConfigurationStorageService.Instance.CreateReportWithId(new SystemUserContext(), reportId, "COMPONENTS FOLDER", report.ReportName);
+				ElementRegistration registration = (ElementRegistration)orm.Fetch(typeof(ElementRegistration), elementId);
+				registration.SetData(ObjectGraphSerializer.Serialize(report));
+				orm.Store(registration);
+				try
+				{
+					ReportViewContext context = ReportViewService.Instance.BuildReportViewInfo(new SystemUserContext(), elementId, "COMPONENTS FOLDER", null, null, null, 0, ReportTextOutputType.Default);
+					Assert.Contains(context.ReportViewResult.Rows, row => row.Data.Any(pair => "admin@vendor.example".Equals(pair.OutputValue)));
 				}
 				finally
 				{

@@ -318,7 +318,7 @@ namespace TorveNor.Design.ConfigurationStorage
 			{
 				try
 				{
-					result = Activator.CreateInstance(type);
+					result = HasDataContractAttribute(type) && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null ? System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type) : Activator.CreateInstance(type);
 				}
 				catch
 				{
@@ -354,7 +354,7 @@ namespace TorveNor.Design.ConfigurationStorage
             object result;
 			if (this.storage.Get(id.ToString() + BINARYSERIALIZATIONSUFFIX) == null)
 			{
-				result = Activator.CreateInstance(type);
+				result = HasDataContractAttribute(type) && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null ? System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type) : Activator.CreateInstance(type);
 				toDeserialize.Push(id);
 			}
 			else

@@ -166,7 +166,7 @@ namespace TorveNor.Design.ConfigurationStorage
                         return ToTypedArray(values, t.GetElementType());
                     }
 
-                    if (WritableHelper.IsWritable(t))
+                    if (WritableHelper.IsWritable(t) || t.IsInterface)
                     {
                         return _container.GetWritable((int)intConverter.GetValue(bytes, _container, typeof(int)));
                     }
@@ -221,7 +221,7 @@ namespace TorveNor.Design.ConfigurationStorage
 
                     // A stored id that does not convert to an int is rethrown with the raw value
                     // in the message.
-                    if (WritableHelper.IsWritable(t))
+                    if (WritableHelper.IsWritable(t) || t.IsInterface)
                     {
                         int writableId = 0;
                         try
@@ -277,7 +277,7 @@ namespace TorveNor.Design.ConfigurationStorage
                         return ToTypedArray(values, t.GetElementType());
                     }
 
-                    if (WritableHelper.IsWritable(t))
+                    if (WritableHelper.IsWritable(t) || t.IsInterface)
                     {
                         return _container.GetJsonWritable(Convert.ToInt32(stored));
                     }
@@ -328,7 +328,7 @@ namespace TorveNor.Design.ConfigurationStorage
                         return ToTypedArray(values, t.GetElementType());
                     }
 
-                    if (WritableHelper.IsWritable(t))
+                    if (WritableHelper.IsWritable(t) || t.IsInterface)
                     {
                         return _container.GetWritable((int)intConverter.GetValue(bytes, _container, typeof(int)));
                     }

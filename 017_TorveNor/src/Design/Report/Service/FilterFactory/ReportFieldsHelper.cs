@@ -27,7 +27,7 @@ namespace TorveNor.Design.Report.Service.FilterFactory
         {
             List<ReportFieldData> fields = new List<ReportFieldData>();
             // Passing true here differs from DynamicTypeDataSource, which passes false.
-            foreach (DataMemberAccessor accessor in type.GetDataMemberAccessorsForClass(true))
+            foreach (DataMemberAccessor accessor in DataUtilities.GetDataMemberAccessorsForClass(type, true, false))
             {
                 ORMFieldAttribute fieldAttribute = ORMFieldAttribute.Of(accessor);
 
@@ -69,7 +69,7 @@ namespace TorveNor.Design.Report.Service.FilterFactory
                 excludedFieldsFromTranslate = new List<string>();
 
             List<ReportFieldData> fields = new List<ReportFieldData>();
-            foreach (DataMemberAccessor accessor in type.GetDataMemberAccessorsForClass(true))
+            foreach (DataMemberAccessor accessor in DataUtilities.GetDataMemberAccessorsForClass(type, true, false))
             {
                 ORMFieldAttribute fieldAttribute = ORMFieldAttribute.Of(accessor);
 
