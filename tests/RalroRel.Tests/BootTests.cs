@@ -32,7 +32,7 @@ namespace RalroRel.Tests
 {
 	/// <summary>
 	/// The server as its Main starts it (boot against the PostgreSQL of Settings.xml, then the web
-	/// host on the portal's address), once for the tests of this class.
+	/// host on the portal's address), once for the tests of the "Server" collection.
 	/// </summary>
 	public class ServerFixture
 	{
@@ -60,7 +60,16 @@ namespace RalroRel.Tests
 		}
 	}
 
-	public class BootTests : IClassFixture<ServerFixture>
+	/// <summary>
+	/// The test classes that share the one server of <see cref="ServerFixture"/>.
+	/// </summary>
+	[CollectionDefinition("Server")]
+	public class ServerCollection : ICollectionFixture<ServerFixture>
+	{
+	}
+
+	[Collection("Server")]
+	public class BootTests
 	{
 		private readonly ServerFixture server;
 
