@@ -1,11 +1,12 @@
 namespace Decisions.QRCodes
 {
-    using System.Drawing;
-    using System.Drawing.Imaging;
+    using System;
     using System.IO;
 
     using Aspose.BarCode.BarCodeRecognition;
     using Aspose.BarCode.Generation;
+
+    using SkiaSharp;
 
     using TorveNor.Design.Flow;
 
@@ -41,27 +42,26 @@ namespace Decisions.QRCodes
             };
             // Caption is hidden so the image holds only the code, with each module drawn 0.75 inch
             // wide.
-            Bitmap image = barcodeGenerator.GenerateBarCodeImage();
             using (MemoryStream ms = new MemoryStream())
             {
-                ImageFormat imageFormat = null;
+                BarCodeImageFormat imageFormat = null;
 
                 if (format == ImageFormatTypes.JPG)
                 {
-                    imageFormat = ImageFormat.Jpeg;
+                    imageFormat = BarCodeImageFormat.Jpeg;
                 }
                 else if (format == ImageFormatTypes.PNG)
                 {
-                    imageFormat = ImageFormat.Png;
+                    imageFormat = BarCodeImageFormat.Png;
                 }
                 else if (format == ImageFormatTypes.GIF)
                 {
-                    imageFormat = ImageFormat.Gif;
+                    imageFormat = BarCodeImageFormat.Gif;
                 }
 
                 // Every enum member maps to a format above; a new member without a branch would
                 // pass a null format here.
-                image.Save(ms, imageFormat);
+                barcodeGenerator.Save(ms, imageFormat);
 
                 return ms.ToArray();
             }
@@ -73,8 +73,7 @@ namespace Decisions.QRCodes
 
             try
             {
-                ImageConverter converter = new ImageConverter();
-                using BarCodeReader reader = new BarCodeReader((Bitmap) converter.ConvertFrom(data), DecodeType.QR);
+                using BarCodeReader reader = new BarCodeReader(SKBitmap.Decode(data), DecodeType.QR);
                 // This first read's result is discarded; only the second read decides the answer.
                 reader.ReadBarCodes();
 
@@ -103,10 +102,9 @@ namespace Decisions.QRCodes
         {
             string qrValue = string.Empty;
 
-            ImageConverter converter = new ImageConverter();
             // Conversion sits outside the try, so invalid image bytes throw here instead of
             // returning empty.
-            Bitmap img = (Bitmap) converter.ConvertFrom(data);
+            SKBitmap img = SKBitmap.Decode(data) ?? throw new ArgumentException("The data is not an image");
 
             try
             {

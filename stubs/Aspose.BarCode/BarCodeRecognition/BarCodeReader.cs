@@ -1,10 +1,8 @@
 // Stand-in for Aspose.BarCode (not served): finds the barcodes of an image with ZXing.Net.
 using System;
 using System.Collections.Generic;
-using System.Drawing;
-using System.Drawing.Imaging;
 using System.Linq;
-using System.Runtime.InteropServices;
+using SkiaSharp;
 using ZXing;
 using ZXing.Common;
 
@@ -12,10 +10,10 @@ namespace Aspose.BarCode.BarCodeRecognition
 {
 	public class BarCodeReader : IDisposable
 	{
-		private readonly Bitmap image;
+		private readonly SKBitmap image;
 		private readonly BaseDecodeType decodeType;
 
-		public BarCodeReader(Bitmap image, BaseDecodeType decodeType)
+		public BarCodeReader(SKBitmap image, BaseDecodeType decodeType)
 		{
 			this.image = image;
 			this.decodeType = decodeType;
@@ -40,22 +38,11 @@ namespace Aspose.BarCode.BarCodeRecognition
 			return results.Select(r => new BarCodeResult(r.Text, r.BarcodeFormat.ToString())).ToArray();
 		}
 
-		private static LuminanceSource LuminanceOf(Bitmap bitmap)
+		private static LuminanceSource LuminanceOf(SKBitmap bitmap)
 		{
-			Rectangle area = new Rectangle(0, 0, bitmap.Width, bitmap.Height);
-			BitmapData data = bitmap.LockBits(area, ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
-			try
+			using (SKBitmap bgra = bitmap.Copy(SKColorType.Bgra8888))
 			{
-				byte[] pixels = new byte[bitmap.Width * bitmap.Height * 4];
-				for (int row = 0; row < bitmap.Height; row++)
-				{
-					Marshal.Copy(data.Scan0 + row * data.Stride, pixels, row * bitmap.Width * 4, bitmap.Width * 4);
-				}
-				return new RGBLuminanceSource(pixels, bitmap.Width, bitmap.Height, RGBLuminanceSource.BitmapFormat.BGRA32);
-			}
-			finally
-			{
-				bitmap.UnlockBits(data);
+				return new RGBLuminanceSource(bgra.Bytes, bgra.Width, bgra.Height, RGBLuminanceSource.BitmapFormat.BGRA32);
 			}
 		}
 
