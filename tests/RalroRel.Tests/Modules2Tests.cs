@@ -1,0 +1,161 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using Decisions.Monitoring.DataDog;
+using Decisions.Python;
+using Decisions.R;
+using Decisions.USPS;
+using TorveNor.Data.ORMapper;
+using TorveNor.Design.Flow;
+using TorveNor.Design.Flow.Service;
+using TorveNor.ServiceLayer;
+using TorveNor.ServiceLayer.Services.ContextData;
+using TorveNor.ServiceLayer.Services.Folder;
+using TorveNor.ServiceLayer.Utilities;
+using TorveNor.Utilities.Profiler;
+using Xunit;
+
+namespace RalroRel.Tests
+{
+	/// <summary>
+	/// Modules behind the licence, in the booted platform: each module's initializer and
+	/// registrations run as the platform runs them after an install, then its step or service is
+	/// called as the platform calls it, against its outside program on this machine.
+	/// </summary>
+	[Collection("Server")]
+	public class Modules2Tests
+	{
+		private readonly ServerFixture server;
+
+		public Modules2Tests(ServerFixture server)
+		{
+			this.server = server;
+		}
+
+		/// <summary>
+		/// The toolbox step a module's factory offers for a script stored in a project folder under
+		/// the module's root folder, made by the platform's root toolbox and run with the inputs.
+		/// </summary>
+		private static ResultData RunScriptStep(string rootFolderId, string behaviorType, string category, AbstractFolderEntity script, params (string Name, object Value)[] inputs)
+		{
+			string project = "Project " + Guid.NewGuid().ToString("N");
+			string projectId = FolderService.Instance.CreateSubFolder(new SystemUserContext(), null, project, behaviorType, rootFolderId);
+			script.EntityFolderID = projectId;
+			DynamicORM orm = new DynamicORM();
+			orm.Store(script);
+			try
+			{
+				string[] nodes = { "Integration", category, project };
+				FlowStepToolboxInformation info = Assert.Single(FlowEditService.GetRootToolboxFactory().GetStepsInformation(nodes, null, null));
+				ISyncStep step = (ISyncStep)FlowEditService.GetRootToolboxFactory().CreateStep(nodes, info.StepId, null);
+				return step.Run(new StepStartData(inputs.ToDictionary(i => i.Name, i => i.Value), "flow", "step"));
+			}
+			finally
+			{
+				orm.Delete(script);
+			}
+		}
+
+		/// <summary>
+		/// Python module: a script step reads its two inputs as arguments and prints their product,
+		/// run by python3 (the module setting's path); a script that fails takes the Error path.
+		/// </summary>
+		[Fact]
+		public void APythonScriptStepRunsWithItsInputs()
+		{
+			Assert.Null(server.Failure);
+			using (UserContextHolder.Register(new SystemUserContext()))
+			{
+				new PythonProjectsFolder().Initialize();
+				ModuleSettingsAccessor<PythonModuleSettings>.GetSettings().PythonPath = "python3";
+				ModuleSettingsAccessor<PythonModuleSettings>.SaveSettings();
+
+				ResultData result = RunScriptStep(PythonProjectsFolder.PYTHON_FOLDER_ID, typeof(PythonProjectFolder).FullName, "Python", new PythonScript
+				{
+					PythonScriptId = Guid.NewGuid().ToString(), EntityName = "Multiply", Inputs = new[] { "a", "b" },
+					ScriptFile = Encoding.UTF8.GetBytes("import sys\nprint(int(sys.argv[1]) * int(sys.argv[2]))\n")
+				}, ("a", "6"), ("b", "7"));
+				Assert.Equal("Success", result.ResultPath);
+				Assert.Equal("42", result["ScriptOutput"]);
+
+				ResultData failed = RunScriptStep(PythonProjectsFolder.PYTHON_FOLDER_ID, typeof(PythonProjectFolder).FullName, "Python", new PythonScript
+				{
+					PythonScriptId = Guid.NewGuid().ToString(), EntityName = "Fail", Inputs = new[] { "a" },
+					ScriptFile = Encoding.UTF8.GetBytes("raise ValueError('no ' + __import__('sys').argv[1])\n")
+				}, ("a", "luck"));
+				Assert.Equal("Error", failed.ResultPath);
+				Assert.Contains("ValueError: no luck", (string)failed["ScriptError"]);
+			}
+		}
+
+		/// <summary>
+		/// R module: a script step reads its two inputs as arguments and writes their sum, run by
+		/// Rscript (the module setting's path).
+		/// </summary>
+		[Fact]
+		public void AnRScriptStepRunsWithItsInputs()
+		{
+			Assert.Null(server.Failure);
+			using (UserContextHolder.Register(new SystemUserContext()))
+			{
+				new RProjectsFolder().Initialize();
+				ModuleSettingsAccessor<RModuleSettings>.GetSettings().RPath = "Rscript";
+				ModuleSettingsAccessor<RModuleSettings>.SaveSettings();
+
+				ResultData result = RunScriptStep(RProjectsFolder.R_FOLDER_ID, typeof(RProjectFolder).FullName, "R", new RScript
+				{
+					RScriptId = Guid.NewGuid().ToString(), EntityName = "Sum", Inputs = new[] { "x", "y" },
+					ScriptFile = Encoding.UTF8.GetBytes("args <- commandArgs(trailingOnly = TRUE)\ncat(sum(as.numeric(args)))\n")
+				}, ("x", "2.5"), ("y", "40"));
+				Assert.Equal("Success", result.ResultPath);
+				Assert.Equal("42.5", result["ScriptOutput"]);
+			}
+		}
+
+		/// <summary>
+		/// DataDog module: once initialized it writes the profiler's counters; the agent's UDP port
+		/// on this machine (a socket of the test's own) receives a counted event as a DogStatsD
+		/// counter.
+		/// </summary>
+		[Fact]
+		public void CountedEventsReachTheDataDogAgent()
+		{
+			Assert.Null(server.Failure);
+			using (UdpClient agent = new UdpClient(new IPEndPoint(IPAddress.Loopback, 8125)))
+			{
+				agent.Client.ReceiveTimeout = 10000;
+				new MetricsForDataDog().Initialize();
+				ProfilerService.StartProfileSession("DataDog", DateTime.Now.AddMinutes(5), 0, false);
+				try
+				{
+					ProfilerService.Increment(ProfilerType.Count, "FlowStarted", "Order Flow");
+				}
+				finally
+				{
+					ProfilerService.EndProfileSession();
+					ProfilerService.DetailWriter = null;
+				}
+
+				IPEndPoint from = null;
+				Assert.Equal("ZALVOVEX.FlowStarted:1|c|#FlowStarted:Order Flow", Encoding.UTF8.GetString(agent.Receive(ref from)));
+			}
+		}
+
+		/// <summary>
+		/// USPS module: its settings are saved and read back from the database.
+		/// </summary>
+		[Fact]
+		public void TheUspsSettingsAreSavedAndReadBack()
+		{
+			Assert.Null(server.Failure);
+			string userId = "USER" + Guid.NewGuid().ToString("N").Substring(0, 8);
+			ModuleSettingsAccessor<USPSSettings>.GetSettings().UserId = userId;
+			ModuleSettingsAccessor<USPSSettings>.SaveSettings();
+
+			USPSSettings stored = (USPSSettings)new DynamicORM().Fetch(typeof(USPSSettings), typeof(USPSSettings).FullName + "__INSTANCE");
+			Assert.Equal(userId, stored.UserId);
+		}
+	}
+}
