@@ -3,18 +3,23 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using Decisions.HubSpot;
+using Decisions.HubSpot.DataTypes;
 using Decisions.Monitoring.DataDog;
+using Decisions.OAuth;
 using Decisions.Python;
 using Decisions.R;
 using Decisions.USPS;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.Service;
+using TorveNor.Design.Flow.StepImplementations;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities.Profiler;
+using HubSpot.Api;
 using Xunit;
 
 namespace RalroRel.Tests
@@ -56,6 +61,15 @@ namespace RalroRel.Tests
 			{
 				orm.Delete(script);
 			}
+		}
+
+		/// <summary>
+		/// A module's method step run as the flow engine runs it; its output, if it gives one.
+		/// </summary>
+		private static object RunMethodStep(Type type, string method, params (string Name, object Value)[] inputs)
+		{
+			ResultData result = new InvokeMethodStep(type.FullName, method, null).Run(new StepStartData(inputs.ToDictionary(i => i.Name, i => i.Value), "flow", "step"));
+			return result.DataNames.Contains("Output") ? result["Output"] : null;
 		}
 
 		/// <summary>
@@ -156,6 +170,51 @@ namespace RalroRel.Tests
 
 			USPSSettings stored = (USPSSettings)new DynamicORM().Fetch(typeof(USPSSettings), typeof(USPSSettings).FullName + "__INSTANCE");
 			Assert.Equal(userId, stored.UserId);
+		}
+	
+		/// <summary>
+		/// HubSpot module: with an OAuth token whose instance URL points at the HubSpot API stand-in
+		/// on this machine, the contact steps create a contact, read it by id, update it, find it by
+		/// email and list it, and the company steps create a company and read it back.
+		/// </summary>
+		[Fact]
+		public void TheHubSpotStepsKeepContactsAndCompanies()
+		{
+			Assert.Null(server.Failure);
+			TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+			free.Start();
+			string url = "http://localhost:" + ((IPEndPoint)free.LocalEndpoint).Port;
+			free.Stop();
+			using (new HubSpotApiServer(url + "/", "hs-access"))
+			using (UserContextHolder.Register(new SystemUserContext()))
+			{
+				new HubSpotInitializer().ValidateLicenseData(false, null);
+				OAuthToken token = new OAuthToken { TokenId = Guid.NewGuid().ToString(), EntityName = "HubSpot", TokenData = "hs-access", InstanceUrl = url, EntityFolderID = OAuthConstants.OAUTH_TOKENS_FOLDER };
+				DynamicORM orm = new DynamicORM();
+				orm.Store(token);
+				try
+				{
+					int vid = (int)RunMethodStep(typeof(HubSpotSteps), nameof(HubSpotSteps.CreateContact), ("TokenId", token.TokenId),
+						("Contact", new Contact { Email = "ada@example.org", FirstName = "Ada", LastName = "Byron", Company = "Engines" }));
+					Contact contact = (Contact)RunMethodStep(typeof(HubSpotSteps), nameof(HubSpotSteps.GetContactById), ("TokenId", token.TokenId), ("ContactId", vid));
+					Assert.Equal(("Ada", "Byron", vid), (contact.FirstName, contact.LastName, contact.ID));
+
+					contact.LastName = "King";
+					RunMethodStep(typeof(HubSpotSteps), nameof(HubSpotSteps.UpdateContact), ("TokenId", token.TokenId), ("Contact", contact));
+					Contact byEmail = (Contact)RunMethodStep(typeof(HubSpotSteps), nameof(HubSpotSteps.GetContactByEmail), ("TokenId", token.TokenId), ("EmailAddress", "ada@example.org"));
+					Assert.Equal(("King", vid), (byEmail.LastName, byEmail.ID));
+					Contact[] all = (Contact[])RunMethodStep(typeof(HubSpotSteps), nameof(HubSpotSteps.GetAllContacts), ("TokenId", token.TokenId));
+					Assert.Equal("ada@example.org", Assert.Single(all).Email);
+
+					int companyId = (int)RunMethodStep(typeof(HubSpotSteps), nameof(HubSpotSteps.CreateCompany), ("TokenId", token.TokenId), ("Company", new Company { Name = "Engines", City = "London" }));
+					Company company = (Company)RunMethodStep(typeof(HubSpotSteps), nameof(HubSpotSteps.GetCompanyById), ("TokenId", token.TokenId), ("CompanyId", companyId));
+					Assert.Equal(("Engines", "London"), (company.Name, company.City));
+				}
+				finally
+				{
+					orm.Delete(token);
+				}
+			}
 		}
 	}
 }

@@ -27,6 +27,9 @@ namespace RalroRel
         
         public static void Main(string[] args)
         {
+            // The platform and its modules read web answers in Windows code pages (1252), which
+            // .NET gives only through this provider.
+            System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
             // "--service" selects Windows service mode. Without it the process boots and serves in
             // the foreground.
             bool isService = args.Contains("--service");
