@@ -20,6 +20,8 @@ using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities.Profiler;
 using HubSpot.Api;
+using Symantec.SMP;
+using SymantecSMP.Api;
 using Xunit;
 
 namespace RalroRel.Tests
@@ -173,6 +175,54 @@ namespace RalroRel.Tests
 		}
 	
 		/// <summary>
+		/// A URL on a free port of this machine.
+		/// </summary>
+		private static (string Url, int Port) FreeLocalUrl()
+		{
+			TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+			free.Start();
+			int port = ((IPEndPoint)free.LocalEndpoint).Port;
+			free.Stop();
+			return ("http://localhost:" + port, port);
+		}
+
+		/// <summary>
+		/// Symantec SMP module: with its settings pointing at the SMP task service stand-in on this
+		/// machine, the task step runs a task on the given computers with its input parameters (the
+		/// step's own list of resources wins over one among the parameters); an unknown task is
+		/// refused.
+		/// </summary>
+		[Fact]
+		public void TheSmpTaskStepRunsATaskOnItsComputers()
+		{
+			Assert.Null(server.Failure);
+			(string url, int port) = FreeLocalUrl();
+			using (TaskManagementServer smp = new TaskManagementServer(url))
+			using (UserContextHolder.Register(new SystemUserContext()))
+			{
+				new SMPInitializer().ValidateLicenseData(false, null);
+				new SMPSettings().Initialize();
+				SMPSettings settings = ModuleSettingsAccessor<SMPSettings>.GetSettings();
+				(settings.IPOrFQDN, settings.UseHTTPS, settings.UseAlternatePort, settings.AlternatePort) = ("localhost", false, true, port);
+				ModuleSettingsAccessor<SMPSettings>.SaveSettings();
+				Guid task = smp.AddTask("Restart Computer");
+				Guid[] computers = { Guid.NewGuid(), Guid.NewGuid() };
+
+				Guid instance = (Guid)RunMethodStep(typeof(TaskComponents), nameof(TaskComponents.ExecuteTaskWithInputs), ("auc", new SystemUserContext()), ("taskId", task),
+					("runName", "Nightly restart"), ("targetResources", computers),
+					("inputParameters", new[] { new InputParameter { Name = "Delay", Value = "<5 min>" }, new InputParameter { Name = "@AssignedResources", Value = Guid.NewGuid().ToString() } }));
+				TaskInstance run = smp.Instances[instance];
+				Assert.Equal(("Restart Computer", "Nightly restart"), (run.TaskName, run.ExecutionName));
+				Assert.Equal(computers, run.Resources);
+				Assert.Equal(("Delay", "<5 min>"), (Assert.Single(run.Inputs).Key, run.Inputs["Delay"]));
+
+				Exception refused = Assert.ThrowsAny<Exception>(() => RunMethodStep(typeof(TaskComponents), nameof(TaskComponents.ExecuteTaskWithoutInputs), ("auc", new SystemUserContext()),
+					("taskId", Guid.NewGuid()), ("runName", "Nothing"), ("targetResources", computers)));
+				Assert.Contains("does not exist", refused.ToString());
+			}
+		}
+
+		/// <summary>
 		/// HubSpot module: with an OAuth token whose instance URL points at the HubSpot API stand-in
 		/// on this machine, the contact steps create a contact, read it by id, update it, find it by
 		/// email and list it, and the company steps create a company and read it back.
@@ -181,10 +231,7 @@ namespace RalroRel.Tests
 		public void TheHubSpotStepsKeepContactsAndCompanies()
 		{
 			Assert.Null(server.Failure);
-			TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-			free.Start();
-			string url = "http://localhost:" + ((IPEndPoint)free.LocalEndpoint).Port;
-			free.Stop();
+			string url = FreeLocalUrl().Url;
 			using (new HubSpotApiServer(url + "/", "hs-access"))
 			using (UserContextHolder.Register(new SystemUserContext()))
 			{
