@@ -1,0 +1,117 @@
+using System;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using Decisions.ActiveMessageQueue;
+using TorveNor;
+using TorveNor.Data.Messaging;
+using TorveNor.Data.ORMapper;
+using TorveNor.Design.ConfigurationStorage;
+using TorveNor.Design.Flow;
+using TorveNor.Design.Flow.CoreSteps.StandardSteps;
+using TorveNor.Design.Flow.StepImplementations;
+using TorveNor.Design.Flow.Mapping;
+using TorveNor.Design.Flow.Mapping.InputImpl;
+using TorveNor.ServiceLayer;
+using TorveNor.ServiceLayer.Utilities;
+using TorveNor.ServiceLayer.Services.ConfigurationStorage;
+using TorveNor.ServiceLayer.Services.ContextData;
+using TorveNor.Utilities;
+using Xunit;
+
+namespace RalroRel.Tests
+{
+	/// <summary>
+	/// The message queue modules behind the licence: the module's initializer and settings as the
+	/// boot and the settings editor run them, a queue definition saved in the message queues folder,
+	/// a flow registered on it, a message sent to the queue, and the flow the received message
+	/// starts (it sends the message's body on to a reply queue, read back with the module's step).
+	/// </summary>
+	[Collection("Server")]
+	public class MessageQueueModuleTests
+	{
+		private const string QUEUES_FOLDER = "MESSAGE_QUEUES_FOLDER_ID";
+
+		private readonly ServerFixture server;
+
+		public MessageQueueModuleTests(ServerFixture server)
+		{
+			this.server = server;
+		}
+
+		/// <summary>
+		/// Stores a flow built in code: start, the given step fed with the received message's body,
+		/// end. The caller deletes the returned element.
+		/// </summary>
+		private static ElementRegistration StoreForwardingFlow(string name, IStep step, string bodyInput, out string flowId)
+		{
+			Flow flow = new Flow(name);
+			flow.Id = SequentialGuid.NewGuid().ToString();
+			FlowStep start = flow.AddStep(new FlowStep(new StartStep()));
+			FlowStep forward = flow.AddStep(new FlowStep(step) { Name = "Forward" });
+			forward.AddInputMapping(new SelectValueInputMapping { InputDataName = bodyInput, DataPath = "Message.Payload" });
+			FlowStep end = flow.AddStep(new FlowStep(new EndStep("Done")));
+			flow.AddStepConnection(start, "done", 0, forward, 0);
+			flow.AddStepConnection(forward, "Done", 0, end, 0);
+			string elementId = ConfigurationStorageService.Instance.CreateFlowWithId(new SystemUserContext(), flow.Id, "COMPONENTS FOLDER", flow.Name);
+			DynamicORM orm = new DynamicORM();
+			ElementRegistration registration = (ElementRegistration)orm.Fetch(typeof(ElementRegistration), elementId);
+			registration.SetData(ObjectGraphSerializer.Serialize(flow));
+			orm.Store(registration);
+			flowId = flow.Id;
+			return registration;
+		}
+
+		/// <summary>
+		/// ActiveMQ (Debian's activemq, STOMP connector on 127.0.0.1:61613): a message pushed to the
+		/// inbound queue through the platform's messaging is received by the module's consumer job,
+		/// which starts the registered flow; its "Put Message in Active Queue" step sends the body to
+		/// the reply queue, where "Get String from Active Queue" reads it.
+		/// </summary>
+		[Fact]
+		public void AnActiveMQMessageStartsTheRegisteredFlow()
+		{
+			Assert.Null(server.Failure);
+			string suffix = Guid.NewGuid().ToString("N").Substring(0, 8);
+			DynamicORM orm = new DynamicORM();
+			using (UserContextHolder.Register(new SystemUserContext()))
+			{
+				new ActiveMQSettings().Initialize();
+				ActiveMQSettings settings = ModuleSettingsAccessor<ActiveMQSettings>.GetSettings();
+				settings.Server = "127.0.0.1";
+				settings.UseDefaultPort = false;
+				settings.PortNumber = 61613;
+				ModuleSettingsAccessor<ActiveMQSettings>.SaveSettings();
+
+				ActiveMessageQueue reply = new ActiveMessageQueue(null, "i24.reply." + suffix) { EntityFolderID = QUEUES_FOLDER };
+				orm.Store(reply);
+				ElementRegistration flow = StoreForwardingFlow("ActiveMQ forward " + suffix, new PutMessageInActiveQueue { QueueName = reply.DisplayName }, "Message Data", out string flowId);
+				MessageQueueFlowRegistration listening = new MessageQueueFlowRegistration { MessageQueueName = "i24.in." + suffix, FlowId = flowId, NumberOfActiveFlows = 1, FetchType = MessageFetchType.PopMessage, EntityFolderID = QUEUES_FOLDER };
+				orm.Store(listening);
+				ActiveMessageQueue inbound = new ActiveMessageQueue(null, "i24.in." + suffix) { EntityFolderID = QUEUES_FOLDER };
+				try
+				{
+					orm.Store(inbound);
+					MessagingService.GetQueueByName(inbound.DisplayName).PushMessage(Guid.NewGuid().ToString(), "order 42 shipped");
+
+					string[] received = null;
+					for (DateTime until = DateTime.Now.AddSeconds(60); received == null && DateTime.Now < until; Thread.Sleep(500))
+					{
+						ResultData result = new GetStringFromActiveQueue { QueueName = reply.DisplayName, MessageCount = 10 }.Run(new StepStartData());
+						if (result.ResultPath == "Done")
+							received = (string[])result["Messages"];
+					}
+					Assert.Equal(new[] { "order 42 shipped" }, received);
+				}
+				finally
+				{
+					inbound.StopQueue();
+					orm.Delete(listening);
+					orm.Delete(inbound);
+					orm.Delete(reply);
+					orm.Delete(flow);
+				}
+			}
+		}
+	}
+}
