@@ -1,8 +1,10 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading;
 using Decisions.ActiveMessageQueue;
+using Decisions.IBMMQ;
 using TorveNor;
 using TorveNor.Data.Messaging;
 using TorveNor.Data.ORMapper;
@@ -40,16 +42,17 @@ namespace RalroRel.Tests
 		}
 
 		/// <summary>
-		/// Stores a flow built in code: start, the given step fed with the received message's body,
-		/// end. The caller deletes the returned element.
+		/// Stores a flow built in code: start, the given step with the given inputs (the received
+		/// message is the flow's "Message"), end. The caller deletes the returned element.
 		/// </summary>
-		private static ElementRegistration StoreForwardingFlow(string name, IStep step, string bodyInput, out string flowId)
+		private static ElementRegistration StoreFlow(string name, IStep step, out string flowId, params IInputMapping[] inputs)
 		{
 			Flow flow = new Flow(name);
 			flow.Id = SequentialGuid.NewGuid().ToString();
 			FlowStep start = flow.AddStep(new FlowStep(new StartStep()));
 			FlowStep forward = flow.AddStep(new FlowStep(step) { Name = "Forward" });
-			forward.AddInputMapping(new SelectValueInputMapping { InputDataName = bodyInput, DataPath = "Message.Payload" });
+			foreach (IInputMapping input in inputs)
+				forward.AddInputMapping(input);
 			FlowStep end = flow.AddStep(new FlowStep(new EndStep("Done")));
 			flow.AddStepConnection(start, "done", 0, forward, 0);
 			flow.AddStepConnection(forward, "Done", 0, end, 0);
@@ -60,6 +63,33 @@ namespace RalroRel.Tests
 			orm.Store(registration);
 			flowId = flow.Id;
 			return registration;
+		}
+
+		/// <summary>
+		/// A flow that writes the received message's body to the file, with the core step
+		/// "Create File".
+		/// </summary>
+		private static ElementRegistration StoreFileWritingFlow(string name, string file, out string flowId)
+		{
+			return StoreFlow(name, new InvokeMethodStep(typeof(FileSteps).FullName, nameof(FileSteps.CreateFile), null), out flowId,
+				new ConstantInputMapping { InputDataName = "fileName", Value = file },
+				new SelectValueInputMapping { InputDataName = "data", DataPath = "Message.Payload" });
+		}
+
+		/// <summary>
+		/// Waits up to a minute for the file the flow writes and gives its text.
+		/// </summary>
+		private static string WaitForFile(string file)
+		{
+			for (DateTime until = DateTime.Now.AddSeconds(60); DateTime.Now < until; Thread.Sleep(500))
+			{
+				if (File.Exists(file))
+				{
+					Thread.Sleep(200);
+					return File.ReadAllText(file);
+				}
+			}
+			return null;
 		}
 
 		/// <summary>
@@ -85,7 +115,8 @@ namespace RalroRel.Tests
 
 				ActiveMessageQueue reply = new ActiveMessageQueue(null, "i24.reply." + suffix) { EntityFolderID = QUEUES_FOLDER };
 				orm.Store(reply);
-				ElementRegistration flow = StoreForwardingFlow("ActiveMQ forward " + suffix, new PutMessageInActiveQueue { QueueName = reply.DisplayName }, "Message Data", out string flowId);
+				ElementRegistration flow = StoreFlow("ActiveMQ forward " + suffix, new PutMessageInActiveQueue { QueueName = reply.DisplayName }, out string flowId,
+					new SelectValueInputMapping { InputDataName = "Message Data", DataPath = "Message.Payload" });
 				MessageQueueFlowRegistration listening = new MessageQueueFlowRegistration { MessageQueueName = "i24.in." + suffix, FlowId = flowId, NumberOfActiveFlows = 1, FetchType = MessageFetchType.PopMessage, EntityFolderID = QUEUES_FOLDER };
 				orm.Store(listening);
 				ActiveMessageQueue inbound = new ActiveMessageQueue(null, "i24.in." + suffix) { EntityFolderID = QUEUES_FOLDER };
@@ -110,6 +141,44 @@ namespace RalroRel.Tests
 					orm.Delete(inbound);
 					orm.Delete(reply);
 					orm.Delete(flow);
+				}
+			}
+		}
+
+		/// <summary>
+		/// IBM MQ (its queue manager's AMQP channel, here the AMQP 1.0 broker stand-in of
+		/// stubs/AmqpBroker on 127.0.0.1:5672): a message pushed to the queue definition through the
+		/// platform's messaging is taken by the module's handler job, which starts the registered
+		/// flow; the flow writes the message's body to a file.
+		/// </summary>
+		[Fact]
+		public void AnIBMMQMessageStartsTheRegisteredFlow()
+		{
+			Assert.Null(server.Failure);
+			string suffix = Guid.NewGuid().ToString("N").Substring(0, 8);
+			string file = Path.Combine(Path.GetTempPath(), "ibmmq-" + suffix + ".txt");
+			DynamicORM orm = new DynamicORM();
+			using (UserContextHolder.Register(new SystemUserContext()))
+			{
+				new IBMMQSettings().Initialize();
+				ElementRegistration flow = StoreFileWritingFlow("IBM MQ to file " + suffix, file, out string flowId);
+				MessageQueueFlowRegistration listening = new MessageQueueFlowRegistration { MessageQueueName = "IBM " + suffix, FlowId = flowId, NumberOfActiveFlows = 1, FetchType = MessageFetchType.PopMessage, EntityFolderID = QUEUES_FOLDER };
+				orm.Store(listening);
+				IBMMessageQueue queue = new IBMMessageQueue { DisplayName = "IBM " + suffix, Queue = "DEV.QUEUE." + suffix, Host = "127.0.0.1", Port = 5672, QueueManager = "QM1", Channel = "DEV.APP.SVRCONN", EntityFolderID = QUEUES_FOLDER };
+				try
+				{
+					orm.Store(queue);
+					// An MQ message id is 24 bytes, given as Base64.
+					MessagingService.GetQueueByName(queue.DisplayName).PushMessage(Convert.ToBase64String(Guid.NewGuid().ToByteArray().Concat(new byte[8]).ToArray()), "invoice 7 paid");
+					Assert.Equal("invoice 7 paid", WaitForFile(file));
+				}
+				finally
+				{
+					queue.StopQueue();
+					orm.Delete(listening);
+					orm.Delete(queue);
+					orm.Delete(flow);
+					File.Delete(file);
 				}
 			}
 		}
