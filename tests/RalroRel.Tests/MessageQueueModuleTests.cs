@@ -5,6 +5,7 @@ using System.Text;
 using System.Threading;
 using Decisions.ActiveMessageQueue;
 using Decisions.IBMMQ;
+using Decisions.Kafka;
 using TorveNor;
 using TorveNor.Data.Messaging;
 using TorveNor.Data.ORMapper;
@@ -171,6 +172,43 @@ namespace RalroRel.Tests
 					// An MQ message id is 24 bytes, given as Base64.
 					MessagingService.GetQueueByName(queue.DisplayName).PushMessage(Convert.ToBase64String(Guid.NewGuid().ToByteArray().Concat(new byte[8]).ToArray()), "invoice 7 paid");
 					Assert.Equal("invoice 7 paid", WaitForFile(file));
+				}
+				finally
+				{
+					queue.StopQueue();
+					orm.Delete(listening);
+					orm.Delete(queue);
+					orm.Delete(flow);
+					File.Delete(file);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Kafka (the Kafka broker stand-in of stubs/KafkaBroker on 127.0.0.1:9092, through
+		/// Confluent.Kafka): a message pushed to the queue definition is produced to its topic, the
+		/// module's handler job consumes it in the queue's group and starts the registered flow,
+		/// which writes the message's body to a file.
+		/// </summary>
+		[Fact]
+		public void AKafkaMessageStartsTheRegisteredFlow()
+		{
+			Assert.Null(server.Failure);
+			string suffix = Guid.NewGuid().ToString("N").Substring(0, 8);
+			string file = Path.Combine(Path.GetTempPath(), "kafka-" + suffix + ".txt");
+			DynamicORM orm = new DynamicORM();
+			using (UserContextHolder.Register(new SystemUserContext()))
+			{
+				new KafkaMQSettings().Initialize();
+				ElementRegistration flow = StoreFileWritingFlow("Kafka to file " + suffix, file, out string flowId);
+				MessageQueueFlowRegistration listening = new MessageQueueFlowRegistration { MessageQueueName = "Kafka " + suffix, FlowId = flowId, NumberOfActiveFlows = 1, FetchType = MessageFetchType.PopMessage, EntityFolderID = QUEUES_FOLDER };
+				orm.Store(listening);
+				KafkaMessageQueue queue = new KafkaMessageQueue { DisplayName = "Kafka " + suffix, Topic = "orders-" + suffix, GroupID = "i24-" + suffix, OverrideConnection = true, BootstrapServers = new[] { new KafkaServerInfo { Host = "127.0.0.1", Port = "9092" } }, EntityFolderID = QUEUES_FOLDER };
+				try
+				{
+					orm.Store(queue);
+					MessagingService.GetQueueByName(queue.DisplayName).PushMessage(Guid.NewGuid().ToString(), Encoding.UTF8.GetBytes("parcel 9 delivered"));
+					Assert.Equal("parcel 9 delivered", WaitForFile(file));
 				}
 				finally
 				{
