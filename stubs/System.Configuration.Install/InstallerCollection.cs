@@ -12,6 +12,12 @@ namespace System.Configuration.Install
 			this.owner = owner;
 		}
 
+		public void AddRange(Installer[] value)
+		{
+			foreach (Installer installer in value)
+				Add(installer);
+		}
+
 		protected override void InsertItem(int index, Installer item)
 		{
 			item.Parent = owner;

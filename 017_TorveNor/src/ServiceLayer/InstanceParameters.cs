@@ -26,6 +26,12 @@ namespace TorveNor.ServiceLayer
             BaseEndpointsPort = baseEndpointsPort;
         }
 
+        public InstanceParameters(string appDomainName, string baseDirectory, string databaseConnectString, InstanceType typeOfInstance, string virtualDirectory, string instanceBaseUrl, int baseEndpointsPort)
+            : this(appDomainName, baseDirectory, databaseConnectString, typeOfInstance, virtualDirectory, baseEndpointsPort)
+        {
+            InstanceBaseUrl = instanceBaseUrl;
+        }
+
         [DataMember]
         public string AppDomainName { get; set; }
 

@@ -13,6 +13,7 @@ namespace TorveNor.ServiceLayer.Utilities
         Control,
         HostedInstance,
         Managed,
-        Unmanaged
+        Unmanaged,
+        Service
     }
 }
