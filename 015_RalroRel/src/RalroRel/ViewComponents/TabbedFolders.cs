@@ -8,6 +8,8 @@ using TorveNor.ServiceLayer.Services.ContextData;
 using RalroRel.Models;
 using Microsoft.AspNetCore.Http.Extensions;
 using Microsoft.AspNetCore.Http;
+using System;
+using System.Linq;
 
 namespace RalroRel.ViewComponents
 {
@@ -21,6 +23,17 @@ namespace RalroRel.ViewComponents
         {
             this.contextHolder = contextHolder;
             this.folderService = folderService;
+        }
+
+        /// <summary>
+        /// Renders a folder into a portlet: its pages, with the named page (matched ignoring case)
+        /// or else the folder's default page selected.
+        /// </summary>
+        public IViewComponentResult Invoke(string folderId, string pageName = null)
+        {
+            FolderViewData folderViewData = folderService.GetFolderViewData(contextHolder.GetCurrentUserContext(), folderId, new TorveNor.ServiceLayer.Actions.EntityActionType[0]);
+            ViewPageData selectedPageData = string.IsNullOrWhiteSpace(pageName) ? null : folderViewData.Pages.FirstOrDefault(p => string.Equals(pageName, p.ViewPageName, StringComparison.OrdinalIgnoreCase));
+            return View(new TabbedFolderModel(folderViewData, folderId, selectedPageData?.ViewPageName ?? folderViewData.DefaultPageName));
         }
     }
 }
