@@ -5,14 +5,15 @@ using RalroRel.Helpers;
 namespace RalroRel.Security
 {
     /// <summary>
-    /// The antiforgery cookie. Its path, Secure flag and SameSite mode follow the portal's cookie
-    /// options (HttpContextExtension.GetCookieOptions); the antiforgery setup names it when no name is
-    /// given. It is essential: forms cannot be posted without it.
+    /// The antiforgery cookie, named "{ApplicationName}.AFKey" (the name that the logout keeps when it
+    /// clears the cookies). Its path, Secure flag and SameSite mode follow the portal's cookie options
+    /// (HttpContextExtension.GetCookieOptions). It is essential: forms cannot be posted without it.
     /// </summary>
     public class TorsanixAntiforgeryCookieBuilder : CookieBuilder
     {
         public TorsanixAntiforgeryCookieBuilder()
         {
+            Name = TorveNor.ServiceLayer.Settings.GetSettings().ApplicationName + ".AFKey";
             HttpOnly = true;
             IsEssential = true;
         }
