@@ -56,6 +56,14 @@ namespace NorbeTix.UI
 			return new GlobalPoint(element, new Point(element.RenderSize.Width / 2, element.RenderSize.Height / 2));
 		}
 
+		/// <summary>
+		/// The mouse position in the root visual's coordinates.
+		/// </summary>
+		public static GlobalPoint GetRootVisualPoint(this System.Windows.Input.MouseEventArgs e)
+		{
+			return new GlobalPoint(e).GetRootVisualPoint();
+		}
+
 		public static Point CenterOf(this FrameworkElement element, UIElement targetElement)
 		{
 			Point p = new Point(element.RenderSize.Width / 2, element.RenderSize.Height / 2);

@@ -1,3 +1,5 @@
+extern alias wpf;
+
 namespace NorbeTix.UI.Export
 {
 	using System;
@@ -8,6 +10,7 @@ namespace NorbeTix.UI.Export
 	using System.Windows.Controls;
 	using System.Windows.Browser;
 	using System.Windows;
+	using Thickness = wpf::System.Windows.Thickness;
 	using System.Windows.Media;
 	using System.Windows.Resources;
 

@@ -1,7 +1,10 @@
+extern alias wpf;
+
 namespace NorbeTix.UI.XamlConverters
 {
     using System;
     using System.Windows;
+    using CornerRadius = wpf::System.Windows.CornerRadius;
     using System.Windows.Data;
     using Controls;
 

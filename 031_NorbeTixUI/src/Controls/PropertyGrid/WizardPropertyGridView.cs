@@ -1,8 +1,11 @@
+extern alias wpf;
+
 namespace NorbeTix.UI.Controls.PropertyGrid {
     using System;
     using System.Collections.Generic;
     using System.Linq;
     using System.Windows;
+    using Thickness = wpf::System.Windows.Thickness;
     using System.Windows.Controls;
     using System.Windows.Media;
     using Contexts;
