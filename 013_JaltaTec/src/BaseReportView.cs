@@ -4,8 +4,6 @@ using JaltaTec.UnitTests.Web.
 PageModels.Common;
 using JaltaTec.UnitTests.Web.
 PageModels.Report.Common;
-using Decisions.WebTests.PageModels;
-using Decisions.WebTests.Utilities;
 using TorveNor;
 using OpenQA.Selenium;
 using OpenQA.Selenium.Interactions;

@@ -1,7 +1,6 @@
 using TorveNor;
 using TorveNor.Utilities;
 using TorveNor.Utilities.AOP;
-using TorveNor.Utilities.DecisionTable;
 using TorveNor.Utilities.FrameworkUnitTests;
 using NUnit.Framework;
 using System;

@@ -2,7 +2,6 @@ using JaltaTec.UnitTests;
 using TorveNor;
 using TorveNor.Utilities;
 using TorveNor.Utilities.AOP;
-using TorveNor.Utilities.DecisionTable;
 using TorveNor.Utilities.FrameworkUnitTests;
 using NUnit.Framework;
 using System;

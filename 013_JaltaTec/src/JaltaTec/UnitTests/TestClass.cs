@@ -2,7 +2,6 @@ using TorveNor;
 using TorveNor.AOP;
 using TorveNor.Utilities;
 using TorveNor.Utilities.AOP;
-using TorveNor.Utilities.DecisionTable;
 using TorveNor.Utilities.FrameworkUnitTests;
 using NUnit.Framework;
 using System;

@@ -5,7 +5,6 @@ using TorveNor.Utilities.Data;
 using TorveNor.ServiceLayer;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.ServiceLayer.Services.ContextData;
-using TorveNor.Design.Flow.Runtime;
 using TorveNor.Utilities.FrameworkUnitTests;
 using TorveNor.Utilities;
 using TorveNor.Design;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using TorveNor;
-using TorveNor.Design.Flow.Validation;
 using TorveNor.Utilities.FrameworkUnitTests;
 
 namespace JaltaTec.UnitTests.Tests

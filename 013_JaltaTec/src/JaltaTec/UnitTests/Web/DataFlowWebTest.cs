@@ -2,8 +2,6 @@ using JaltaTec.UnitTests.Web.Extenders;
 using JaltaTec.UnitTests.Web.PageModels;
 using JaltaTec.UnitTests.Web.PageModels.Common.Action;
 using JaltaTec.UnitTests.Web.PageModels.Controls;
-using JaltaTec.UnitTests.Web.PageModels.Dialogs.Adapters;
-using JaltaTec.UnitTests.Web.PageModels.FullScreenEditor.EntityEditor;
 using TorveNor.Utilities.FrameworkUnitTests;
 using NUnit.Framework;
 using OpenQA.Selenium;

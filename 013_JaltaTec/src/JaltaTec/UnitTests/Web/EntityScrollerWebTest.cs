@@ -3,11 +3,8 @@ using NUnit.Framework;
 
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.ServiceLayer.Actions.DataActions;
 using TorveNor.Design.Properties;
-using TorveNor.ServiceLayer.Services.ContentRepository;
 using TorveNor;
-using TorveNor.ServiceLayer.Data;
 using TorveNor.Data;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.Utilities.FrameworkUnitTests;

@@ -3,7 +3,6 @@ using NUnit.Framework;
 
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.ServiceLayer.Data;
 using TorveNor.Data;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.Utilities.FrameworkUnitTests;

@@ -13,7 +13,6 @@ using OpenQA.Selenium;
 using OpenQA.Selenium.Remote;
 using OpenQA.Selenium.Support.UI;
 using JaltaTec.UnitTests.Web.PageModels.Report;
-using JaltaTec.UnitTests.Tests.Utilities.Extensions;
 
 namespace JaltaTec.UnitTests.Web
 {

@@ -11,7 +11,6 @@ using OpenQA.Selenium.Support.UI;
 using System;
 using System.Text.RegularExpressions;
 using JaltaTec.UnitTests.Tests.Utilities;
-using JaltaTec.UnitTests.Tests.Utilities.Extenders;
 
 namespace JaltaTec.UnitTests.Web
 {

@@ -5,7 +5,6 @@ using System.Net.Sockets;
 using TorveNor.ServiceLayer;
 using TorveNor.Utilities.FrameworkUnitTests;
 using TorveNor.ServiceLayer.Services.ClientEvents;
-using Microsoft.AspNetCore.SignalR.Client;
 using System.Threading;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Data.ORMapper;

@@ -20,7 +20,7 @@ namespace Decisions.UnitTests.Tests.Portal
     /// effect through that account's own password credentials. Each test removes the account, and
     /// any folders it made, in a finally block.
     /// </summary>
-    class FolderPermissionsTests : Core.UnitTests.Tests.Design.AuthenticatedTest
+    class FolderPermissionsTests : JaltaTec.UnitTests.Tests.Design.AuthenticatedTest
     {
         public FolderPermissionsTests() : base(true)
         {

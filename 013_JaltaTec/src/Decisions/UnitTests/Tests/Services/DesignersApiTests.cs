@@ -8,15 +8,10 @@ using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities.FrameworkUnitTests;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.RuleTable;
-using TorveNor.Design.Flow.ValidationItems;
-using TorveNor.Design.ProjectConversion;
-using TorveNor.Design.ProjectConversion.Items;
 using TorveNor.Design.Properties;
-using TorveNor.Design.Workspaces;
 using TorveNor.Design.Flow.Service;
 using TorveNor.Design.Flow.Service.Edit;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.ServiceLayer.CrossCutting;
 using System.ServiceModel;
 
 namespace Decisions.UnitTests.Tests.Services

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
-using TorveNor.Design.ProjectConversion;
-using TorveNor.Design.ProjectConversion.Items;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.Utilities;
 using TorveNor.Utilities.FrameworkUnitTests;

@@ -6,19 +6,16 @@ using System.Linq;
 using JaltaTec.UnitTests.Tests.Design.Reporting;
 using TorveNor;
 using TorveNor.Design.Flow;
-using TorveNor.Design.Flow.AssemblyServices;
 using TorveNor.Design.Report;
 using TorveNor.Design.Report.Service;
 using TorveNor.Design.Report.Service.Comunication;
 using TorveNor.Design.Report.Service.FilterFactory;
 using TorveNor.Design.Report.Service.Utils;
-using TorveNor.Design.Report.Service.Utils.ConditionalFormatting;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
 using TorveNor.Utilities.FrameworkUnitTests;
 using TorveNor.Data;
 using TorveNor.Data.ORMapper;
-using TorveNor.Design.Report.Charting;
 using TorveNor.ServiceLayer.Services.ContextData;
 
 namespace JaltaTec.UnitTests.Design.Flow

@@ -18,7 +18,7 @@ namespace JaltaTec.UnitTests.Design.Flow
     /// Each test builds a view context through the runtime service and releases it by context id at
     /// the end; the folder tests compare column 0 of the report with names listed from a folder.
     /// </summary>
-    public class ReportingTests : AbstractReportTest
+    public partial class ReportingTests : AbstractReportTest
     {
         private const string BASE_REPORT_ID = "ce628a11-86d7-4029-bdbd-9fd6529a44ef";
         private const string RTE_REPORT_ID = "6a46d345-5050-4706-8601-3120d17bbe61";

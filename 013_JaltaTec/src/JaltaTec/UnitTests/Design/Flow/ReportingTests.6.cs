@@ -15,7 +15,6 @@ namespace JaltaTec.UnitTests.Design.Flow
     using TorveNor.Design.Report.Service;
     using TorveNor.Design.Report.Service.Comunication;
     using TorveNor.Design.Report.Service.FilterFactory;
-    using TorveNor.Design.Reporting.PdfGeneration;
     using TorveNor.Design.WebHooks;
     using TorveNor.ServiceLayer.Services.ContextData;
     using TorveNor.ServiceLayer.Utilities;

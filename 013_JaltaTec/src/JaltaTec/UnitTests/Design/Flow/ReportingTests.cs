@@ -5,7 +5,6 @@ using System.Linq;
 using JaltaTec.UnitTests.Tests.Design.Reporting;
 using TorveNor.Design;
 using TorveNor.Design.Report;
-using TorveNor.Design.Report.Designer;
 using TorveNor.Design.Report.Service;
 using TorveNor.Design.Report.Service.Comunication;
 using TorveNor.Design.Report.Service.FilterFactory;
@@ -16,7 +15,7 @@ using NUnit.Framework;
 namespace JaltaTec.UnitTests.Design.Flow
 {
     [TestFixture]
-    public class ReportingTests : AbstractReportTest
+    public partial class ReportingTests : AbstractReportTest
     {
         #region SQL Report
 

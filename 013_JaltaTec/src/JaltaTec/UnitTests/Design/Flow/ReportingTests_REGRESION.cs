@@ -14,13 +14,11 @@ namespace JaltaTec.UnitTests.Design.Flow
 	using TorveNor.Design.Report.Service.Comunication;
 	using TorveNor.Design.Report.Service.Filters;
 	using TorveNor.Design.Report.Service.FilterFactory;
-	using TorveNor.Design.TypeProvider;
 	using TorveNor.Design.WebHooks;
 	using TorveNor.ServiceLayer;
 	using TorveNor.ServiceLayer.Utilities;
 	using TorveNor.ServiceLayer.Services.Accounts;
 	using TorveNor.ServiceLayer.Services.ContextData;
-	using TorveNor.ServiceLayer.Services.Ontology;
 	using TorveNor.Design.Properties;
 	using global::JaltaTec.UnitTests.Tests.Design.Reporting;
 	using JaltaTec.UnitTests;

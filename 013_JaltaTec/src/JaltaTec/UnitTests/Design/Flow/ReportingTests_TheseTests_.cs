@@ -1,6 +1,5 @@
 using JaltaTec.UnitTests.Design.Flow;
 using JaltaTec.UnitTests.Web.PageModels.PageControls.Data;
-using JaltaTec.UnitTests.Web.PageModels.PageControls.Report;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Report;
 using TorveNor.Design.Report.Service.FilterFactory;

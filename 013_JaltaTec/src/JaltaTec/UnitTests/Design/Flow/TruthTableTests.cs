@@ -6,7 +6,6 @@ using TorveNor.ServiceLayer.Services.ContextData;
 using JaltaTec.UnitTests.Tests.Design;
 using TorveNor.Utilities.FrameworkUnitTests;
 using TorveNor.Design.Flow.CoreSteps.StandardSteps;
-using TorveNor.Kernel;
 using TorveNor.ServiceLayer;
 
 namespace JaltaTec.UnitTests.Design.Flow

@@ -1,5 +1,4 @@
 using TorveNor.Data.ORMapper;
-using TorveNor.Data.QueryParameters;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.Utilities.FrameworkUnitTests;

@@ -1,4 +1,3 @@
-using Decisions.TestsResources;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design;
 using TorveNor.Design.ConfigurationStorage;

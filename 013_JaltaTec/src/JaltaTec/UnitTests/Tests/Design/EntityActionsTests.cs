@@ -1,6 +1,5 @@
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer;
-using TorveNor.ServiceLayer.Entities;
 using TorveNor.ServiceLayer.Services;
 using TorveNor.ServiceLayer.Services.Comment;
 using TorveNor.ServiceLayer.Utilities;

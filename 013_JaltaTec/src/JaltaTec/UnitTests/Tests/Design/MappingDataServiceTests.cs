@@ -7,7 +7,6 @@ using TorveNor.Design.Flow.Service.Edit.Mapping;
 using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
-using TorveNor.ServiceLayer.Services.Entity;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities.FrameworkUnitTests;
 

@@ -5,7 +5,6 @@ using System.Linq;
 using TorveNor.ServiceLayer.Services.Theme;
 using TorveNor.Utilities.FrameworkUnitTests;
 using TorveNor.ServiceLayer.Services.Theme.ThemeEdit;
-using Decisions.TestsResources;
 
 namespace JaltaTec.UnitTests.Tests.Design
 {

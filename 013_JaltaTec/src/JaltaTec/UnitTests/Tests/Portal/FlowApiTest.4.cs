@@ -3,13 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using TorveNor.Utilities.FrameworkUnitTests;
-using TorveNor.Utilities.Http;
 using JaltaTec.UnitTests.Tests.Utilities;
-using TorveNor.Utilities.WebConfiguration;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services.ExternalServiceReference.RESTService;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
-using TorveNor.ServiceLayer.Services.Entity;
 using TorveNor.ServiceLayer.Utilities;
 
 namespace JaltaTec.UnitTests.Tests.Portal

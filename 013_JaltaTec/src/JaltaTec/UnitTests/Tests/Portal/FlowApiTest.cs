@@ -11,7 +11,7 @@ namespace JaltaTec.UnitTests.Tests.Portal
     /// Action=api, a named restapi path, and restapi/Flow/{id}. The asserts require every route to
     /// return the same output, so a change on one route fails the whole test.
     /// </summary>
-    public class FlowApiTest : IUnitTest
+    public partial class FlowApiTest : IUnitTest
     {
         #region Variables
         /// <summary>

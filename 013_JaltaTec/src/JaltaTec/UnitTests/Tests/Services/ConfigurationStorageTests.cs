@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.Linq;
-using JaltaTec.UnitTests.Tests.Behaviour;
 using JaltaTec.UnitTests.Tests.Services.ConfigurationStorage;
 using JaltaTec.UnitTests.Tests.Utilities;
 using NorbeTix.UI.Forms;

@@ -1,13 +1,10 @@
 using System;
 using TorveNor;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.Design.ViewStorage;
 using System.Linq;
 using System.Runtime.Serialization;
 using TorveNor.Design.Flow.CoreSteps.Metro;
-using TorveNor.ServiceLayer.Data;
 using TorveNor.ServiceLayer.Services.ContextData;
-using TorveNor.TestUtilities;
 using TorveNor.Utilities;
 using TorveNor.Utilities.FrameworkUnitTests;
 using Settings = TorveNor.ServiceLayer.Settings;

@@ -1,7 +1,6 @@
 using TorveNor.Utilities.FrameworkUnitTests;
 
 using TorveNor;
-using TorveNor.Security;
 
 namespace JaltaTec.UnitTests.Tests.Utilities
 {

@@ -7,7 +7,6 @@ using TorveNor;
 using TorveNor.Utilities.FrameworkUnitTests;
 using TorveNor.Utilities;
 using TorveNor.Data.ORMapper;
-using TorveNor.Security;
 
 namespace JaltaTec.UnitTests.Tests.Utilities
 {

@@ -1,6 +1,5 @@
 using TorveNor;
 using TorveNor.Utilities.FrameworkUnitTests;
-using TorveNor.Security;
 
 namespace JaltaTec.UnitTests.Tests.Utilities
 {

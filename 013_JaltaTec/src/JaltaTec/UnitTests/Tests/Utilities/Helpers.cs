@@ -9,8 +9,6 @@ using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.Groups;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.TestUtil;
-using TorveNor.ServiceLayer.Services.DocumentGeneration.APIFeatures;
 using OpenQA.Selenium.Firefox;
 using OpenQA.Selenium.Support;
 using TorveNor.Utilities.FrameworkUnitTests;

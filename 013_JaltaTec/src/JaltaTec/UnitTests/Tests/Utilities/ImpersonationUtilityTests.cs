@@ -1,11 +1,9 @@
 using System;
 using System.Linq;
 using TorveNor.Data.ORMapper;
-using TorveNor.ServiceLayer.DataTypes.Assignments;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services.Administration;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.TestUtil;
 using TorveNor.Utilities;
 using TorveNor.Utilities.FrameworkUnitTests;
 

@@ -5,8 +5,6 @@ using TorveNor.Design.Properties;
 using TorveNor.Design.Flow.Service;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Design.Flow;
-using TorveNor.Design.Flow.Service.Edit.Provider;
-using TorveNor.Design.Properties.Providers;
 
 namespace JaltaTec.UnitTests.Tests.Utilities
 {

@@ -21,20 +21,17 @@ using PhysicalModifiedDate = TorveNor.ServiceLayer.Services.Folder.PhysicalModif
 using JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors;
 using JaltaTec.UnitTests.Web.PageModels.Common;
 using JaltaTec.UnitTests.Web.PageModels.PageControls;
-using TorveNor.Design.DataStructure.Pages;
 using TorveNor.Data.ORMapper;
 using TorveNor.Utilities;
 using System.Threading;
 using JaltaTec.UnitTests.Web.PageModels.PageControls.FolderTimeLineSilverPart;
 using JaltaTec.UnitTests.Web.PageModels.Common.Action;
-using JaltaTec.UnitTests.Web.PageModels.Common.EnvironmentPanel;
 using JaltaTec.UnitTests.Web.PageModels.Sliders;
 using Decisions.UnitTests.Web.PageModels;
 using OpenQA.Selenium.Remote;
 using TorveNor.ServiceLayer.Services.Portal;
 using TorveNor.Design.Flow.Service.Execution;
 using TorveNor.Design.Flow;
-using TorveNor.Data.ORMapper.Expressions;
 
 namespace JaltaTec.UnitTests.Web.Datatypes_Test
 {

@@ -5,7 +5,6 @@ using OpenQA.Selenium.Remote;
 using OpenQA.Selenium.Support.Extensions;
 using OpenQA.Selenium.Support.UI;
 using JaltaTec.UnitTests.Web.Extenders;
-using JaltaTec.UnitTests.Web.Pages;
 
 namespace JaltaTec.UnitTests.Web.Designers
 {

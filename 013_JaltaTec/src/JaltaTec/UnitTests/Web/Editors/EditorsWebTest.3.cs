@@ -1,13 +1,10 @@
 using JaltaTec.UnitTests.Web.PageModels;
-using JaltaTec.UnitTests.Web.PageModels.CaseManagement;
 using JaltaTec.UnitTests.Web.PageModels.Common.Action;
 using JaltaTec.UnitTests.Web.PageModels.Controls;
-using JaltaTec.UnitTests.Web.PageModels.Controls.MenuBar;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;
 using JaltaTec.UnitTests.Web.PageModels.PageControls;
 using JaltaTec.UnitTests.Web.PageModels.PropertyGrid;
 using JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors;
-using JaltaTec.UnitTests.Web.PropertyEditorCustomTypes;
 using TorveNor;
 using TorveNor.Design.Properties.Attributes;
 using NUnit.Framework;
@@ -17,7 +14,6 @@ using System;
 using TorveNor.Utilities.FrameworkUnitTests;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using JaltaTec.UnitTests.Web.PageModels.Report;
-using JaltaTec.UnitTests.Web.PageModels.Dialogs.Common;
 
 namespace JaltaTec.UnitTests.Web.Editors
 {

@@ -1,10 +1,7 @@
-using JaltaTec.UnitTests.Web.Enums;
 using JaltaTec.UnitTests.Web.PageModels.Designer;
 using JaltaTec.UnitTests.Web.PageModels.Designer.Helper;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;
 using JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors;
-using JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Validation;
-using JaltaTec.UnitTests.Web.PageModels.Toolbox;
 using JaltaTec.UnitTests.Web.Designers.Flow;
 using Decisions.UnitTests.Web.Designers.InputDataDesigner;
 using TorveNor.ComponentData;

@@ -5,7 +5,6 @@ using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.Data.ORMapper;
 using OpenQA.Selenium.Remote;
 using JaltaTec.UnitTests.Web.PageModels;
-using JaltaTec.UnitTests.Web.PageModels.Editors.ApprovalChain;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;
 using JaltaTec.UnitTests.Web.PageModels.Report;
 using JaltaTec.UnitTests.Web.Designers.Rule;

@@ -1,9 +1,7 @@
 using TorveNor.ServiceLayer;
-using TorveNor.ServiceLayer.MetaData;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
 using TorveNor.Utilities.FrameworkUnitTests;
-using TorveNor.Utilities.UnitTests.Reporting;
 using NUnit.Framework;
 using OpenQA.Selenium;
 using OpenQA.Selenium.Interactions;

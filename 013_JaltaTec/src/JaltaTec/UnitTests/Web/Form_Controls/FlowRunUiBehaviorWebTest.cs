@@ -1,8 +1,6 @@
 using System;
 using NUnit.Framework;
 using OpenQA.Selenium;
-using TorveNor.Utilities.TestSetup;
-using JaltaTec.UnitTests.Test_Helpers;
 using TorveNor.Utilities.FrameworkUnitTests;
 using JaltaTec.UnitTests.Web.Extenders;
 using OpenQA.Selenium.Support.UI;

@@ -1,4 +1,3 @@
-using TorveNor.Utilities.Testing;
 using TorveNor.Utilities.FrameworkUnitTests;
 using JaltaTec.UnitTests.Web.PageModels;
 using OpenQA.Selenium;

@@ -4,7 +4,6 @@ using TorveNor.Utilities.Data;
 using TorveNor.Utilities.FrameworkUnitTests;
 using JaltaTec.UnitTests.Web.Extenders;
 using JaltaTec.UnitTests.Web.PageModels;
-using JaltaTec.UnitTests.Web.PageModels.WebControls;
 using NUnit.Framework;
 using OpenQA.Selenium;
 using OpenQA.Selenium.Remote;

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Decisions.UnitTests.Base;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities.FrameworkUnitTests;

@@ -18,7 +18,7 @@ namespace Decisions.UnitTests.Tests.Design.UnitTests
     /// to pass and the second to fail.
     /// </summary>
     [FrameworkUnitTestCategory("Unit Tests")]
-    public class RuleChainUnitTestTests : Core.UnitTests.Tests.Design.AuthenticatedTest
+    public class RuleChainUnitTestTests : JaltaTec.UnitTests.Tests.Design.AuthenticatedTest
     {
         #region Constructors
 

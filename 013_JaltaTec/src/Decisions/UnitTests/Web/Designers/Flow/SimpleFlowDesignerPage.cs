@@ -15,18 +15,12 @@ using OpenQA.Selenium;
 using OpenQA.Selenium.Remote;
 using SeleniumExtras.PageObjects;
 using Decisions.UnitTests.Web.PageModels.Action;
-using JaltaTec.UnitTests.Web.PageModels.Designer.ToolBox;
-using JaltaTec.UnitTests.Web.Designers.Process;
 using TorveNor;
 using JaltaTec.UnitTests.Web.PageModels.Action;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Utilities;
 using JaltaTec.UnitTests.Web.Designers.Rule;
-using JaltaTec.UnitTests.Web.WebElements;
-using Decisions.UnitTests.Web.WebElements;
 using JaltaTec.UnitTests.Web.PageModels.Designer.Helper;
-using JaltaTec.UnitTests.Web.PageModels.Controls.Composite_Form_Controls;
-using Decisions.UnitTests.Web.PageModels.PropertyGrid.CompositeForm_Controls;
 
 namespace Decisions.UnitTests.Web.Designers.Flow
 {

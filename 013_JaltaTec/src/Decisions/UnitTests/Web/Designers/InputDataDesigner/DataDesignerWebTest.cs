@@ -6,7 +6,6 @@ using JaltaTec.UnitTests.Web.PageModels.Dialogs;
 using JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors;
 using JaltaTec.UnitTests.Web.PageModels.Report;
 using JaltaTec.UnitTests.Web.PageModels.Report.Views;
-using Decisions.UnitTests.Web.PageModels.Designers;
 using Decisions.UnitTests.Web.PageModels.Dialogs;
 using Decisions.UnitTests.Web.PageModels.Tests.Portal;
 using TorveNor;

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using TorveNor.Design.Flow.Entity;
 using TorveNor.Design.Flow.CoreSteps.Metro;
 using TorveNor.Utilities.FrameworkUnitTests;
 using JaltaTec.UnitTests.Web.Extenders;

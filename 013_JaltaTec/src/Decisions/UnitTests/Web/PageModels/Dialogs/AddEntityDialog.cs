@@ -2,7 +2,6 @@ using JaltaTec.UnitTests.Web;
 using JaltaTec.UnitTests.Web.Extenders;
 using JaltaTec.UnitTests.Web.PageModels.Common;
 using JaltaTec.UnitTests.Web.PageModels.Controls;
-using JaltaTec.UnitTests.Web.PageModels.Common.Grid;
 using TorveNor.Utilities.FrameworkUnitTests;
 using OpenQA.Selenium;
 

@@ -1,10 +1,8 @@
 using System;
 using JaltaTec.UnitTests.Web;
-using JaltaTec.UnitTests.Web.Extenders.WebControls;
 using JaltaTec.UnitTests.Web.PageModels.Controls;
 using JaltaTec.UnitTests.Web.PageModels.PropertyGrid;
 using Decisions.UnitTests.Web.PageModels.Common;
-using Decisions.UnitTests.Web.PageModels.Editors.PropertyEditors.PropertyChildForm;
 using TorveNor.Utilities.FrameworkUnitTests;
 using OpenQA.Selenium;
 

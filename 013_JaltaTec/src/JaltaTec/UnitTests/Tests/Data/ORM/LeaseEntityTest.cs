@@ -1,4 +1,3 @@
-using JaltaTec.UnitTests.Tests.Data.ORM.TestEntities;
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer;
 using TorveNor.Utilities.FrameworkUnitTests;

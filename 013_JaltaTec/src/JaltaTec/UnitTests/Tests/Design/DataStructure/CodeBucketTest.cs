@@ -1,10 +1,7 @@
 using System.Text;
-using JaltaTec.UnitTests.Utilities;
 using TorveNor.Data.DataTypes;
 using TorveNor.Data.ORMapper;
-using TorveNor.Design.ConfigurationStorage.Assets;
 using TorveNor.ServiceLayer.Services.CodeBucket;
-using TorveNor.ServiceLayer.Services.ObjectData;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities.FrameworkUnitTests;
 

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using JaltaTec.UnitTests.Tests.Execution.Step.Utils;
-using Decisions.Helpers.UnitTests.Utils;
 using TorveNor;
 using TorveNor.Data.ORMapper;
 using TorveNor.Data.ORMapper.DynamicORM;
@@ -21,7 +19,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
     /// structure through DataStructureService, then checks both the stored definition and the
     /// runtime type generated from it.
     /// </summary>
-    public class DataStructureTests : AuthenticatedTest, IUnitTest
+    public partial class DataStructureTests : AuthenticatedTest, IUnitTest
     {
         /// <summary>
         /// Every structure these tests create is placed in this folder through EntityFolderID.

@@ -23,7 +23,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
     /// Tests run as an authenticated user; most calls use the current user context and the
     /// permission test switches to a new account.
     /// </summary>
-    public class DataStructureTests : AuthenticatedTest, IUnitTest
+    public partial class DataStructureTests : AuthenticatedTest, IUnitTest
     {
         /// <summary>
         /// Folder that holds the data structures created by these tests and the Test01

@@ -4,28 +4,14 @@ using DataStructureAlteration;
 using TorveNor.Design.DataStructure;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.Service;
-using TorveNor.Design.ProjectManagement;
 using TorveNor.Design.Properties.Attributes;
-using TorveNor.Design.Solution;
-using TorveNor.Design.Solution.Workspace;
-using TorveNor.Design.Workspaces.Utilities;
-using TorveNor.MigratedCDCode;
 using TorveNor.Data.ORMapper;
 using TorveNor.Data.ORMapper.DynamicORM;
-using TorveNor.Data.ORMapper.QueryStructures;
 using TorveNor.ServiceLayer;
-using TorveNor.ServiceLayer.Actions.Database;
-using TorveNor.ServiceLayer.Services.ContentManagement;
-using TorveNor.ServiceLayer.Services.ContentManagement.Impl;
-using TorveNor.ServiceLayer.Services.CustomProperties;
 using TorveNor.ServiceLayer.Services.Folder;
-using TorveNor.ServiceLayer.Services.Integration.WCF;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.ServiceLayer.Validation;
 using TorveNor.Utilities;
-using TorveNor.Utilities.DDL;
 using TorveNor.Utilities.FrameworkUnitTests;
-using TorveNor.Utilities.IO;
 
 namespace JaltaTec.UnitTests.Tests.Design.DataStructure
 {
@@ -34,7 +20,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
     /// namespace, so each one clears leftovers first and again at the end. The tests must not run
     /// in parallel against the same database.
     /// </summary>
-    public class DataStructureTests : AuthenticatedTest, IUnitTest
+    public partial class DataStructureTests : AuthenticatedTest, IUnitTest
     {
         #region Test Constants
 

@@ -1,6 +1,3 @@
-using JaltaTec.UnitTests.Utils;
-using Decisions.JsonStructures;
-using Decisions.TestUtilities;
 using TorveNor;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.DataStructure;
@@ -9,7 +6,6 @@ using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
 using TorveNor.Utilities.FrameworkUnitTests;
-using TorveNor.Utilities.Json;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -18,7 +14,7 @@ using System.Text;
 
 namespace JaltaTec.UnitTests.Tests.Design.DataStructure
 {
-    public class DataStructureTests : AuthenticatedTest, IUnitTest
+    public partial class DataStructureTests : AuthenticatedTest, IUnitTest
     {
         /// <summary>
         /// All generated structures are placed in this one folder id.

@@ -8,12 +8,9 @@ using TorveNor.Data.ORMapper.DynamicORM;
 using TorveNor.Design.DataStructure;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.ServiceLayer;
-using TorveNor.ServiceLayer.DataContracts;
 using TorveNor.ServiceLayer.Services.Folder;
-using TorveNor.ServiceLayer.Services.Security;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities.FrameworkUnitTests;
-using TorveNor.Tests.Tests;
 
 namespace JaltaTec.UnitTests.Tests.Design.DataStructure
 {

@@ -3,8 +3,6 @@ using System.Data;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Xml;
-using JaltaTec.UnitTests.Helpers;
-using JaltaTec.UnitTests.Utilities;
 using TorveNor;
 using TorveNor.Design.DataStructure;
 using TorveNor.Utilities.FrameworkUnitTests;
@@ -21,7 +19,7 @@ using AssertionException = TorveNor.Utilities.FrameworkUnitTests.FrameworkUnitTe
 
 namespace JaltaTec.UnitTests.Tests.Design.DataStructure
 {
-	public class DataStructureTests : AuthenticatedTest, IUnitTest
+	public partial class DataStructureTests : AuthenticatedTest, IUnitTest
     {
         #region Contants
 

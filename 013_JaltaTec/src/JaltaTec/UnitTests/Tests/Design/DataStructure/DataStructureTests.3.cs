@@ -16,7 +16,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
     /// These tests run against a live data store and database as an authenticated user. Each Tmp
     /// test creates its record under TEST_NAMESPACE and removes it afterward.
     /// </summary>
-    public class DataStructureTests : AuthenticatedTest, IUnitTest
+    public partial class DataStructureTests : AuthenticatedTest, IUnitTest
     {
         /// <summary>
         /// This folder ID is where every test record is placed. It must refer to a folder that

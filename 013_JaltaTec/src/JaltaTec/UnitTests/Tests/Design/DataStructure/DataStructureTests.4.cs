@@ -3,9 +3,7 @@ using NUnit.Framework;
 using UnitTestsHelper;
 using TorveNor.Design.DataStructure;
 using TorveNor.Data.ORMapper;
-using TorveNor.ServiceLayer.Services.DataStructure;
 using System;
-using TorveNor.Data.Messaging.MessageQueue;
 using TorveNor;
 using TorveNor.Utilities.Data;
 using TorveNor.Utilities.CodeGeneration;
@@ -20,7 +18,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
     /// <summary>
     /// This class contains all the tests that are related to DataStructures and their functions
     /// </summary>
-    public class DataStructureTests : AuthenticatedTest, IUnitTest
+    public partial class DataStructureTests : AuthenticatedTest, IUnitTest
     {
 
         /// <summary>

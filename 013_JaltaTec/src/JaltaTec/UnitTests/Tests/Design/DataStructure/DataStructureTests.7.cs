@@ -1,13 +1,7 @@
 using JaltaTec.UnitTests.Tests.Design.Flow;
-using JaltaTec.UnitTests.Tests.Persistence;
-using JaltaTec.UnitTests.Tests.Security;
 using TorveNor.Data.ORMapper.DynamicORM;
 using TorveNor.Design.DataStructure;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.Design.Flow.Mapping.InputImplementations;
-using TorveNor.Design.Flow.Service.Flows;
-using TorveNor.Design.ProjectandEnvironment;
-using TorveNor.Design.Security;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services;
 using TorveNor.ServiceLayer.Services.Folder;
@@ -17,9 +11,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using TorveNor.Utilities.Data;
-using TorveNor.Test.ORMDataObjects;
-using JaltaTec.UnitTests.Tests.Service;
-using JaltaTec.UnitTests.Tests.Design.Flow.Mapping;
 using TorveNor.Utilities;
 using TorveNor.Data.ORMapper;
 

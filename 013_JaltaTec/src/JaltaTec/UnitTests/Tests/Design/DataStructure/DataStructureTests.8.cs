@@ -1,23 +1,13 @@
 using System;
 using System.Linq;
-using JaltaTec.UnitTests.TestUtilities;
-using JaltaTec.UnitTests.Tests.DataAccessLayer.Security;
 using TorveNor;
 using TorveNor.Design.DataStructure;
 using TorveNor.Utilities.FrameworkUnitTests;
 using TorveNor.Data.ORMapper;
 using TorveNor.Data.ORMapper.DynamicORM;
 using TorveNor.ServiceLayer;
-using TorveNor.ServiceLayer.Actions.Steps;
-using TorveNor.ServiceLayer.DataTypes;
-using TorveNor.ServiceLayer.LogicFlows;
-using TorveNor.ServiceLayer.LogicFlows.RunTime;
-using TorveNor.ServiceLayer.LogicFlows.Tools;
-using TorveNor.ServiceLayer.LogicFlows.Tools.Design.Adapters.ToolActionValidation;
-using TorveNor.ServiceLayer.Services.Membership;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
-using TorveNor.Utilities.ObjectPersistence;
 
 namespace JaltaTec.UnitTests.Tests.Design.DataStructure
 {
@@ -25,7 +15,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
 	/// Each test sets up and cleans up its own structures and tables under TEST_NAMESPACE inside a
 	/// fixed folder, so the tests can run in any order against a shared database.
 	/// </summary>
-	public class DataStructureTests : AuthenticatedTest, IUnitTest
+	public partial class DataStructureTests : AuthenticatedTest, IUnitTest
 	{
 		/// <summary>
 		/// All test structures are stored in this folder, which is expected to exist already.

@@ -1,18 +1,14 @@
 using System;
 using System.Linq;
-using JaltaTec.UnitTests.Core;
-using JaltaTec.UnitTests.Tests.ServiceLayer.Services.Accounts;
 using TorveNor;
 using TorveNor.Data.ORMapper;
 using TorveNor.Data.ORMapper.DynamicORM;
 using TorveNor.Design.DataStructure;
-using TorveNor.Security;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
 using TorveNor.Utilities.FrameworkUnitTests;
-using TorveNor.Utilities.ObjectReference;
 
 namespace JaltaTec.UnitTests.Tests.Design.DataStructure
 {
@@ -21,7 +17,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
     /// Each test clears leftovers from earlier runs before it starts and cleans up again
     /// afterwards.
     /// </summary>
-    public class DataStructureTests : AuthenticatedTest, IUnitTest
+    public partial class DataStructureTests : AuthenticatedTest, IUnitTest
     {
         /// <summary>
         /// This is the folder that every data structure created by these tests is placed in.

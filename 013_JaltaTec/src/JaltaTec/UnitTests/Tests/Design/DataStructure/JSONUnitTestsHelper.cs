@@ -3,7 +3,6 @@ using TorveNor.Data.DataTypes;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.DataStructure;
 using TorveNor.ServiceLayer.Services.CodeBucket;
-using TorveNor.ServiceLayer.Services.ContentManagement;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;

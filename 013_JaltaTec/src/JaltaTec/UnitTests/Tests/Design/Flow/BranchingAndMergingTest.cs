@@ -9,17 +9,13 @@ using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services.Assignments;
 using TorveNor.ServiceLayer.Services.ContextData;
-using TorveNor.ServiceLayer.Services.Currents;
 using TorveNor.Utilities.FrameworkUnitTests;
 using JaltaTec.UnitTests.Tests.Utilities;
 using JaltaTec.UnitTests.Tests.Design;
 using NUnit.Framework;
-using TorveNor.Design.Flow.CoreSteps.Debug;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.ServiceLayer.Services.DataLabels;
 using TorveNor.ServiceLayer.Utilities;
 using JaltaTec.UnitTests;
-using JaltaTec.UnitTests.ServiceLayer.Services.Delegates;
 
 
 namespace JaltaTec.UnitTests.Tests.Design.Flow

@@ -2,7 +2,6 @@ using System;
 using System.Net.Http;
 using TorveNor;
 using TorveNor.ServiceLayer;
-using TorveNor.ServiceLayer.Services.ViewStorage;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
 using TorveNor.Utilities.FrameworkUnitTests;

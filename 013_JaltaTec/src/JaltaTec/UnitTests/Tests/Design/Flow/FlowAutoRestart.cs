@@ -4,20 +4,13 @@ using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities.FrameworkUnitTests;
 using JaltaTec.UnitTests.Tests.Utilities;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
-using TorveNor.ServiceLayer.Services.Routing;
-using TorveNor.ServiceLayer.Services.Routing.Data;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow;
-using TorveNor.Design.Flow.CaseManagement;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.Service;
-using TorveNor.Design.Flow.Service.ConfigurationStorage;
 using TorveNor.Design.Flow.Service.Execution;
-using TorveNor.Design.Flow.Service.Routing;
 using TorveNor.Design.Flow.StepImplementations;
-using TorveNor.Design.Forms;
-using TorveNor.Design.Forms.StepImplementations;
 namespace JaltaTec.UnitTests.Tests.Design.Flow
 {
     [FrameworkUnitTestCategory("Flows (No Leasing)", "Flows")]

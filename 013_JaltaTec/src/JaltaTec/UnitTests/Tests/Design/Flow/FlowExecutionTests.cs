@@ -18,7 +18,6 @@ using TorveNor.Design.Flow.Service.Debugging;
 using TorveNor.Design.Flow.Service.Execution;
 using TorveNor.Design.Form;
 using TorveNor.Design.Properties;
-using TorveNor.Design.Reporting.Datasources;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services.Assignments;
 using TorveNor.ServiceLayer.Services.ContextData;

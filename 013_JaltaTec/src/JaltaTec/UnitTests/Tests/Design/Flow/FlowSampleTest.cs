@@ -1,9 +1,7 @@
-using JaltaTec.UnitTests.Utilities;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.Service;
-using TorveNor.Design.Flow.Service.Debugging.Memory;
 using TorveNor.Design.Flow.Service.Debugging.Samples;
 using TorveNor.Design.Flow.Service.Execution;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;

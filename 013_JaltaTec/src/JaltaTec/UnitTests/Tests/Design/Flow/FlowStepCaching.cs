@@ -2,7 +2,6 @@ using System.Linq;
 
 using TorveNor;
 using TorveNor.Design.Flow;
-using TorveNor.Data.Collections;
 using TorveNor.Utilities.FrameworkUnitTests;
 using TorveNor.Utilities.Logging;
 using TorveNor.ServiceLayer.Services.ContextData;

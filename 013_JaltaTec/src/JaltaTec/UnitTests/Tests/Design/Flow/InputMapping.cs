@@ -3,7 +3,6 @@ using System.Data;
 
 using TorveNor;
 using TorveNor.Design.Flow;
-using TorveNor.Data.Collections;
 using TorveNor.Utilities.FrameworkUnitTests;
 using TorveNor.Utilities.Logging;
 using TorveNor.ServiceLayer.Services.ContextData;

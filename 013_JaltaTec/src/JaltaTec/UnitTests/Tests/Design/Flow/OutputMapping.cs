@@ -1,6 +1,5 @@
 using TorveNor;
 using TorveNor.Design.Flow;
-using TorveNor.Data.Collections;
 using TorveNor.Utilities.FrameworkUnitTests;
 using TorveNor.Utilities.Logging;
 using TorveNor.ServiceLayer.Services.ContextData;

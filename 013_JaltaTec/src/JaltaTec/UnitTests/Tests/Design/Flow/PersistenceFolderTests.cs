@@ -9,13 +9,10 @@ namespace JaltaTec.UnitTests.Tests.Design.Flow
     using JaltaTec.UnitTests.Tests.Utilities;
     using TorveNor.Design.Flow;
     using TorveNor.Design.Flow.Service.Execution;
-    using TorveNor.ServiceLayer.AuthenticationContext;
     using TorveNor.ServiceLayer.Services.Comment;
     using TorveNor.ServiceLayer.Services.ContextData;
     using TorveNor.ServiceLayer.Services.Document;
     using TorveNor.ServiceLayer.Services.Folder;
-    using TorveNor.ServiceLayer.Services.Persistence;
-    using TorveNor.ServiceLayer.Services.Persistence.Coordinators;
     using TorveNor.Data.ORMapper;
 
     /// <summary>

@@ -14,7 +14,6 @@ using TorveNor.Design.Flow.Service;
 using TorveNor.Design.Flow.StepImplementations;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
-using TorveNor.ServiceLayer.Services.Security;
 using TorveNor.Utilities.FrameworkUnitTests;
 using TorveNor.Utilities.Logging;
 using EndStepDataDescription = TorveNor.Design.Flow.EndStepDataDescription;

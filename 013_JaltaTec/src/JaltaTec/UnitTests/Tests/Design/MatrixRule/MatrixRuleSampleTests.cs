@@ -4,13 +4,10 @@ using TorveNor.Design.Flow.Service;
 using TorveNor.Design.Flow.Service.Debugging.Samples;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.Design.Flow.Service.Debugging.Samples.Data;
 using TorveNor.Design.Flow.Service.Execution;
-using TorveNor.Design.Flow.Service.Identifiers;
 using TorveNor.Utilities.FrameworkUnitTests;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.Data.ORMapper;
-using TorveNor.Design.Flow.Service.Configuration;
 using TorveNor.Design.Flow.Service.Edit;
 using Decisions.UnitTests.Tests.Design.MatrixRule;
 

@@ -9,18 +9,14 @@ using TorveNor.Design.Flow.Mapping.InputImpl;
 using TorveNor.Design.Flow.Service;
 using TorveNor.Design.Flow.Service.Edit;
 using TorveNor.Design.Flow.Service.Execution;
-using TorveNor.Design.Flow.Service.Execution.Actions;
-using TorveNor.Design.Flow.Service.Execution.FlowExceptions;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Actions;
-using TorveNor.ServiceLayer.AppEntry;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
 using TorveNor.Utilities.FrameworkUnitTests;
-using TorveNor.Utilities.FrameworkUnitTests.Attributes;
 using System;
 using System.Linq;
 

@@ -6,7 +6,6 @@ using TorveNor.Design.Flow.Service.Debugging;
 using TorveNor.Design.Flow.Service.Debugging.DebugData;
 using TorveNor.Design.Flow.Service.Edit;
 using TorveNor.Design.Flow.Service.Execution;
-using TorveNor.Design.ProcessModel.Persistence;
 using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Actions.Common;
@@ -14,7 +13,6 @@ using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.UnitTesting;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
-using TorveNor.Utilities.CategorizedActions;
 using TorveNor.Utilities.FrameworkUnitTests;
 using TorveNor.Utilities.Service;
 

@@ -1,6 +1,5 @@
 using TorveNor.Utilities.FrameworkUnitTests;
 using TorveNor.Design.Report.Service;
-using TorveNor.Test.Infrastructure.Suites.Common;
 
 namespace JaltaTec.UnitTests.Tests.Design.Reporting
 {

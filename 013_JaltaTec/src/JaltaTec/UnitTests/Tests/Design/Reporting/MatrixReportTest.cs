@@ -1,23 +1,19 @@
 using System;
 using NUnit.Framework;
 using TorveNor.Design.Report;
-using TorveNor.Checks;
 using TorveNor.Design.Report.Matrix;
 using TorveNor.Data.ORMapper;
-using CyroTec.Tests;
 using System.Diagnostics;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Design.Report.Service;
 using System.Data;
 using System.Linq;
-using TorveNor.Design.Report.Boxes;
 using TorveNor.Design.Report.Service.Comunication;
 
 using TorveNor.Design.Report.Matrix.Dimensions;
 using System.Collections.Generic;
 using TorveNor.Utilities;
 using TorveNor.Utilities.FrameworkUnitTests;
-using TorveNor.Data.ORMapper.Expressions;
 using CyroTec;
 using TorveNor.Design.Report.Service.FilterFactory;
 using TorveNor.Design.Report.SubcalcFields;

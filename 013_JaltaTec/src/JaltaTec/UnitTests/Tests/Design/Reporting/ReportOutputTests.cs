@@ -4,7 +4,6 @@ using System.Net.Http;
 using TorveNor;
 using TorveNor.Design.Report;
 using TorveNor.Design.Report.OutputTemplate;
-using TorveNor.ServiceLayer.Services.CommandExecution.Actions;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Actions.Common;

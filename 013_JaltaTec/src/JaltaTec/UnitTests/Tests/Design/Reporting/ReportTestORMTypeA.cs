@@ -3,7 +3,6 @@ using System.Linq;
 using System.Linq.Expressions;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.DataStructure;
-using TorveNor.Design.Project;
 using TorveNor.ServiceLayer;
 using System.Runtime.Serialization;
 

@@ -7,7 +7,6 @@ using TorveNor.Design.Flow.Service;
 using TorveNor.Design.Flow.Service.Execution;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Utilities.Data;
-using TorveNor.Utilities.Files;
 
 namespace JaltaTec.UnitTests.Tests.Design.Rule
 {

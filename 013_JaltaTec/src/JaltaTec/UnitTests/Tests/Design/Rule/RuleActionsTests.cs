@@ -5,9 +5,6 @@ using TorveNor;
 using JaltaTec.UnitTests.Tests.Design.Flow;
 using JaltaTec.UnitTests.Tests.Services.ConfigurationStorage;
 using TorveNor.Design.ConfigurationStorage;
-using TorveNor.Design.ConfigurationStorage.Database;
-using TorveNor.Design.ConfigurationStorage.Helpers;
-using TorveNor.Design.ConfigurationStorage.Rules;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.CoreSteps;
 using TorveNor.Design.Flow.Mapping;
@@ -15,13 +12,8 @@ using TorveNor.Design.Flow.RuleAction;
 using TorveNor.Design.Flow.RuleAction.Actions;
 using TorveNor.Design.Flow.Service;
 using TorveNor.Design.Flow.Service.Execution;
-using TorveNor.Design.Flow.ServiceImpl.RuleServices;
-using TorveNor.Design.Flow.Strategies;
-using TorveNor.Security;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Actions.Common;
-using TorveNor.ServiceLayer.Actions.Common.Settings;
-using TorveNor.ServiceLayer.Actions.ContextData.RoutingContextData;
 using TorveNor.ServiceLayer.Services;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
@@ -29,9 +21,7 @@ using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
-using TorveNor.Utilities.ConditionEvaluation;
 using TorveNor.Utilities.FrameworkUnitTests;
-using TorveNor.Utilities.Strategies;
 
 
 namespace JaltaTec.UnitTests.Tests.Design.Rule

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.Flow;
-using TorveNor.Design.Flow.Assembler;
 using TorveNor.Design.Flow.CoreSteps;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.RuleChaining;
@@ -14,7 +13,6 @@ using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities.FrameworkUnitTests;
-using Decisions.IntegrationTestHelpers;
 
 namespace JaltaTec.UnitTests.Tests.Design.Rule
 {

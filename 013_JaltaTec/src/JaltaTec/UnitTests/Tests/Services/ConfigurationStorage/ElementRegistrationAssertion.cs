@@ -4,8 +4,6 @@ using System.Linq;
 using System.Reflection;
 
 using JaltaTec.UnitTests.Tests.Data.ORM;
-using JaltaTec.UnitTests.Tests.FileSystem;
-using JaltaTec.UnitTests.Tests.ServiceLayer;
 using Decisions.FlowSets;
 using Decisions.Logging;
 using TorveNor;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using TorveNor.ProjectConversion.DMN;
-using TorveNor.ProjectConversion.DMN.Corrections.FEEL;
 using TorveNor.Utilities.FrameworkUnitTests;
 
 namespace JaltaTec.UnitTests.Tests.Services.ProjectConversion

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using JaltaTec.UnitTests.Tests.Design.Rule;
-using JaltaTec.UnitTests.Tests.Types;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.CoreRuleSteps;
 using TorveNor.Design.Flow.CoreSteps.StandardSteps;
@@ -14,7 +13,6 @@ using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities.FrameworkUnitTests;
-using TorveNor.Utilities.TypeMappings;
 
 namespace JaltaTec.UnitTests.Tests.Services.ProjectConversion
 {

@@ -1,22 +1,17 @@
 using System;
 using JaltaTec.UnitTests.Web.PageModels;
 using JaltaTec.UnitTests.Web.PageModels.Action;
-using JaltaTec.UnitTests.Web.PageModels.ConfigurationStorage;
 using JaltaTec.UnitTests.Web.PageModels.Designer.Helper;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;
 using JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors;
 using JaltaTec.UnitTests.Web.PageModels.Report;
-using JaltaTec.UnitTests.Web.PageModels.Report.ReportViewer;
 using TorveNor.Utilities.FrameworkUnitTests;
 using NUnit.Framework;
 using JaltaTec.UnitTests.Web.PageModels.Common;
 using CyroTec;
 using ElementRegistrationDialog = JaltaTec.UnitTests.Web.PageModels.Dialogs.ElementRegistrationDialog;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
-using TorveNor.ServiceLayer.Services.ConfigurationStorage.Folders;
-using TorveNor.ServiceLayer.Services.ConfigurationStorage.Folders.FolderTypes;
 using TorveNor.ServiceLayer.Utilities;
-using Decisions.UnitTests.Core.Common;
 using Decisions.UnitTests.Web.PageModels.Dialogs;
 
 namespace JaltaTec.UnitTests.Web.Designers.Flow

@@ -10,7 +10,6 @@ using JaltaTec.UnitTests.Web.PageModels.PropertyGrid;
 using JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors;
 using Decisions.UnitTests.Web.Designers.InputDataDesigner;
 using Decisions.UnitTests.Web.PageModels.PropertyGrid.Editors;
-using Decisions.UnitTests.Web.Portal;
 using TorveNor.Utilities.FrameworkUnitTests;
 using NUnit.Framework;
 

@@ -13,7 +13,6 @@ using JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors;
 using JaltaTec.UnitTests.Web.PageModels.Report;
 using NUnit.Framework;
 using OpenQA.Selenium.Remote;
-using Torsanix.UnitTests.Web.Designers.InputDataDesigner;
 using Torsanix.UnitTests.Web.PageModels.Dialogs;
 
 namespace JaltaTec.UnitTests.Web.Designers.Flow

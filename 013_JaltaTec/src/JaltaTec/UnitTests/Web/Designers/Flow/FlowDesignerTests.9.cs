@@ -1,11 +1,8 @@
 using JaltaTec.UnitTests.Web.PageModels.Designer;
-using JaltaTec.UnitTests.Web.PageModels.Designer.Flow;
 using JaltaTec.UnitTests.Web.PageModels.Designer.Helper;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;
-using JaltaTec.UnitTests.Web.PageModels.Message;
 using JaltaTec.UnitTests.Web.PageModels.PropertyGrid;
 using JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors;
-using JaltaTec.UnitTests.Web.PageModels.Validations;
 using JaltaTec.UnitTests.Web.Designers.Rule;
 using Decisions.UnitTests.Web.PageModels;
 using Decisions.UnitTests.Web.PageModels.Action;
@@ -23,9 +20,6 @@ using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor;
 using System.Linq.Expressions;
-using Decisions.UnitTests.Core.BasicTests.Web.PageModels.Connectors;
-using Decisions.UnitTests.Core.PageModels;
-using Decisions.UnitTests.Infrastructure.PageObject;
 
 namespace JaltaTec.UnitTests.Web.Designers.Flow {
     public partial class FlowDesignerTests : BaseUnitTest {

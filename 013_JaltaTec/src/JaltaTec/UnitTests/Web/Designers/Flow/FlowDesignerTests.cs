@@ -6,15 +6,12 @@ using TorveNor.Utilities.FrameworkUnitTests;
 using NUnit.Framework;
 using OpenQA.Selenium;
 using OpenQA.Selenium.Interactions;
-using JaltaTec.UnitTests.Web.Designers.InputData;
 using JaltaTec.UnitTests.Web.PageModels.Designer.Helper;
 using JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors;
 using JaltaTec.UnitTests.Web.PageModels.Designer;
-using JaltaTec.UnitTests.Web.PageModels.Grid;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;
 using OpenQA.Selenium.Remote;
 using JaltaTec.UnitTests.Tests.Utilities;
-using TorveNor.Data.Security.DirectorySecurity;
 using Decisions.UnitTests.Web.Designers.InputDataDesigner;
 using Decisions.UnitTests.Web.Designers;
 

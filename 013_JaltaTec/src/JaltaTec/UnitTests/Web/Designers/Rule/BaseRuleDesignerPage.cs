@@ -1,5 +1,3 @@
-using JaltaTec.UnitTests.Web.Controls;
-using JaltaTec.UnitTests.Web.Controls.ContriReportViewer;
 using JaltaTec.UnitTests.Web.Extenders;
 using JaltaTec.UnitTests.Web.PageModels;
 using JaltaTec.UnitTests.Web.PageModels.Controls;

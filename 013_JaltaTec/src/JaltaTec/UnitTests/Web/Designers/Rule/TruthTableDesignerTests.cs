@@ -19,14 +19,11 @@ using System.Globalization;
 using System.Linq;
 using TorveNor;
 using TorveNor.Design.Flow;
-using TorveNor.Design.Flow.CoreSteps.Logic;
 using TorveNor.Design.Flow.Service.TruthTable;
 using TorveNor.ServiceLayer;
-using TorveNor.ServiceLayer.Actions.RecordHistory;
 using TorveNor.Utilities.FrameworkUnitTests;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.Design.ConfigurationStorage.Categories;
 
 namespace JaltaTec.UnitTests.Web.Designers.Rule
 {

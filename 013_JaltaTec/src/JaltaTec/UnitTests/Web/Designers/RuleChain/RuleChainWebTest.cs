@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Linq;
 using JaltaTec.UnitTests.Web.Designers.Flow;
 using JaltaTec.UnitTests.Web.Designers.Rule;
-using JaltaTec.UnitTests.Web.Designers.Rule.Pages;
 using JaltaTec.UnitTests.Web.PageModels.Designer.Helper;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;
 using JaltaTec.UnitTests.Web.PageModels.PropertyGrid;

@@ -1,6 +1,5 @@
 using JaltaTec.UnitTests.Web.Designers.Flow;
 using JaltaTec.UnitTests.Web.Designers.Rule;
-using JaltaTec.UnitTests.Web.Designers.Rule.Pages;
 using JaltaTec.UnitTests.Tests.Utilities;
 using JaltaTec.UnitTests.Web.PageModels;
 using JaltaTec.UnitTests.Web.PageModels.Action;

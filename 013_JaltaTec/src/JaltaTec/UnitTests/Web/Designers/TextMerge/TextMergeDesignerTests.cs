@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using System.Linq;
 using JaltaTec.UnitTests.Web;
 using JaltaTec.UnitTests.Web.Extenders;
-using TorveNor.Utilities.Testing;
 using JaltaTec.UnitTests.Web.PageModels;
 
 using NUnit.Framework;

@@ -1,5 +1,4 @@
 using JaltaTec.UnitTests.Web.Extenders;
-using JaltaTec.UnitTests.Web.PageModels.App;
 using TorveNor.Utilities.FrameworkUnitTests;
 using OpenQA.Selenium;
 using OpenQA.Selenium.Remote;

@@ -1,4 +1,3 @@
-using JaltaTec.UnitTests.Framework.Common;
 using TorveNor;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Actions;

@@ -3,7 +3,6 @@ using TorveNor.Utilities.FrameworkUnitTests;
 using OpenQA.Selenium;
 using System;
 using System.Linq;
-using JaltaTec.UnitTests.Web.PageModels.Rule;
 using JaltaTec.UnitTests.Web.PageModels.Designer;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Common

@@ -6,7 +6,6 @@ using OpenQA.Selenium;
 using TorveNor.Utilities.FrameworkUnitTests;
 using JaltaTec.UnitTests.Web.Extenders;
 using JaltaTec.UnitTests.Web.PageModels.Validation;
-using TorveNor.Utilities.UnitTests;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Controls {
     /// <summary>

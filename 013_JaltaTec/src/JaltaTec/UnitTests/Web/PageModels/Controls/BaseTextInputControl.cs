@@ -1,13 +1,10 @@
 using System;
-using JaltaTec.UnitTests.Web.AccessStrategies;
 using JaltaTec.UnitTests.Web.Extenders;
 using NUnit.Framework;
 using OpenQA.Selenium;
 using OpenQA.Selenium.Interactions;
 using SeleniumExtras.PageObjects;
 using System.Security.Cryptography;
-using JaltaTec.UnitTests.DecisionsComponents.Utilities;
-using JaltaTec.UnitTests.Web.Common;
 using TorveNor.Utilities.FrameworkUnitTests;
 using OpenQA.Selenium.Support.UI;
 

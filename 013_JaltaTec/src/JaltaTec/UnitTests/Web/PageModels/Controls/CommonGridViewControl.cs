@@ -1,9 +1,7 @@
 using OpenQA.Selenium;
 using OpenQA.Selenium.Remote;
 using OpenQA.Selenium.Support.Extensions;
-using JaltaTec.UnitTests.Web.Assertions;
 using JaltaTec.UnitTests.Web.Extenders;
-using JaltaTec.UnitTests.Web.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Linq;

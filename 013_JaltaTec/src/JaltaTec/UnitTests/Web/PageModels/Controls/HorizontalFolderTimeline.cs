@@ -1,10 +1,6 @@
 using OpenQA.Selenium;
-using JaltaTec.UnitTests.Web.Assertions;
 using JaltaTec.UnitTests.Web.Extenders;
-using JaltaTec.UnitTests.Web.Helpers;
 using JaltaTec.UnitTests.Web.PageModels.Common;
-using JaltaTec.UnitTests.Web.PageModels.Interfaces;
-using JaltaTec.UnitTests.Web.PageModels.Web.Common;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,6 +1,5 @@
 using OpenQA.Selenium;
 using JaltaTec.UnitTests.Web.Extenders;
-using JaltaTec.UnitTests.Web.Helpers;
 using System;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Controls

@@ -1,6 +1,5 @@
 using JaltaTec.UnitTests.Web.Extenders;
 using JaltaTec.UnitTests.Web.PageModels.PageControls.Folders;
-using TorveNor.ServiceLayer.UnitTesting;
 using OpenQA.Selenium;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Controls

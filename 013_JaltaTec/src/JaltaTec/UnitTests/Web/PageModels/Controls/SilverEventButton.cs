@@ -1,5 +1,4 @@
 using System;
-using JaltaTec.UnitTests.Web.Models;
 using TorveNor.Utilities.FrameworkUnitTests;
 using OpenQA.Selenium;
 using JaltaTec.UnitTests.Web.Extenders;

@@ -2,7 +2,6 @@ using JaltaTec.UnitTests.Web.Extenders;
 using TorveNor.Utilities.FrameworkUnitTests;
 using OpenQA.Selenium;
 using Welnotec.Components;
-using Welnotec.Components.Controls.Models.Framework;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Controls
 {

@@ -7,7 +7,6 @@ using JaltaTec.UnitTests.Tests.Utilities;
 using JaltaTec.UnitTests.Web.PageModels.Controls.File_Handling;
 using System.Drawing;
 using JaltaTec.UnitTests.Web.Extenders;
-using JaltaTec.UnitTests.Web.PageModels.Framework;
 using JaltaTec.UnitTests.Web.Utilities;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Controls

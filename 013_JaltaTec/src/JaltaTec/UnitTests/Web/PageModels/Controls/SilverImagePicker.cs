@@ -4,7 +4,6 @@ using TorveNor.Utilities.FrameworkUnitTests;
 using JaltaTec.UnitTests.Tests.Utilities;
 using JaltaTec.UnitTests.Web.Extenders;
 using JaltaTec.UnitTests.Web.PageModels.Common;
-using JaltaTec.UnitTests.Web.PageModels.Framework;
 using OpenQA.Selenium;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Controls

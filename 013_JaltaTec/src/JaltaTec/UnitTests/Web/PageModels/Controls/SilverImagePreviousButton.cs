@@ -1,4 +1,3 @@
-using JaltaTec.UnitTests.Web.PageModels.Framework;
 using OpenQA.Selenium;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Controls

@@ -4,7 +4,6 @@ using JaltaTec.UnitTests.Web.Extenders;
 using TorveNor.Utilities.FrameworkUnitTests;
 using JaltaTec.UnitTests.Web.PageModels.Controls;
 using JaltaTec.UnitTests.Web.PageModels.Controls.Layouts;
-using JaltaTec.UnitTests.Web.PageModels.Controls.Splitters;
 using OpenQA.Selenium;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Dialogs

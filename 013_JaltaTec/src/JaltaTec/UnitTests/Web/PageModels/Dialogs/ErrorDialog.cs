@@ -1,4 +1,3 @@
-using JaltaTec.UnitTests.Extensions;
 using JaltaTec.UnitTests.Web.Extenders;
 using TorveNor.Utilities.FrameworkUnitTests;
 using OpenQA.Selenium;

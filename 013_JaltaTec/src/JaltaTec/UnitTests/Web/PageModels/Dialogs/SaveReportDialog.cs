@@ -1,6 +1,5 @@
 using JaltaTec.UnitTests.Web.Designers;
 using JaltaTec.UnitTests.Web.Extenders;
-using JaltaTec.UnitTests.Web.PageModels.Report.Main;
 
 using TorveNor.Utilities.FrameworkUnitTests;
 

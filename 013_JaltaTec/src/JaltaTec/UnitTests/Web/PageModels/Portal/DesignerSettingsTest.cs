@@ -13,7 +13,6 @@ using JaltaTec.UnitTests.Web.PageModels.Common.Action;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;
 using JaltaTec.UnitTests.Web.PageModels.PageControls;
 using JaltaTec.UnitTests.Web.PageModels.Portal;
-using JaltaTec.UnitTests.Web.Setup;
 using JaltaTec.UnitTests.Tests.Utilities;
 using Decisions.UnitTests.Web.PageModels.Dialogs;
 using NUnit.Framework;

@@ -11,7 +11,6 @@ using JaltaTec.UnitTests.Web.PageModels.Common.Action;
 using JaltaTec.UnitTests.Web.PageModels.PageControls;
 using JaltaTec.UnitTests.Tests.Utilities;
 using TorveNor.Utilities;
-using JaltaTec.UnitTests.Tests.Web;
 using TorveNor.ServiceLayer.Services.Portal;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.Accounts;

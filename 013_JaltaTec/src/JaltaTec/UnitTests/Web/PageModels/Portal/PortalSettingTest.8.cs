@@ -1,9 +1,7 @@
 using System;
-using TorveNor.ServiceLayer.Actions.System.Session;
 using NUnit.Framework;
 using JaltaTec.UnitTests.Web.PageModels;
 using TorveNor.Utilities.FrameworkUnitTests;
-using TorveNor.Utilities.Testing;
 using TorveNor.ServiceLayer.Services.Portal;
 using TorveNor.ServiceLayer;
 using OpenQA.Selenium.Remote;

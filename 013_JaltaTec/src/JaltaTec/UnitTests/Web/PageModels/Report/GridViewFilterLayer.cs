@@ -5,7 +5,6 @@ using JaltaTec.UnitTests.Web.PageModels.Report.Views;
 using TorveNor.Utilities.FrameworkUnitTests;
 using JaltaTec.UnitTests.Web.Extenders;
 using OpenQA.Selenium.Interactions;
-using JaltaTec.UnitTests.Web.PageModels.KendoFields;
 using JaltaTec.UnitTests.Web.PageModels.PropertyGrid;
 using OpenQA.Selenium.Remote;
 using JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors;

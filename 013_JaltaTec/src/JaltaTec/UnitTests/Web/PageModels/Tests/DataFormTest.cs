@@ -2,11 +2,9 @@ using JaltaTec.UnitTests.Web.PageModels.Action;
 using JaltaTec.UnitTests.Web.PageModels.Controls;
 using JaltaTec.UnitTests.Web.PageModels.Controls.Layouts;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;
-using JaltaTec.UnitTests.Web.PageModels.MenuContextDialog;
 using JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors;
 using can = JaltaTec.UnitTests.Web.PageModels.Controls.Layouts.SilverCanvas;
 using JaltaTec.UnitTests.Web.PageModels.Report;
-using JaltaTec.UnitTests.Web.PageModels.Report.ReportViewerGrid;
 using TorveNor.Utilities.FrameworkUnitTests;
 using NUnit.Framework;
 using System;
@@ -17,7 +15,6 @@ using fl = JaltaTec.UnitTests.Web.PageModels.Controls.Layouts.SilverFlowHorizont
 using grid = JaltaTec.UnitTests.Web.PageModels.Controls.Layouts.SilverGrid;
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
-using JaltaTec.UnitTests.Web.PageModels.Controls.ControlHelpers;
 using System.Drawing;
 
 /// <summary>

@@ -6,7 +6,6 @@ using OpenQA.Selenium;
 using Decisions.UnitTests.Web.PageModels.Tests;
 using JaltaTec.UnitTests.Web.PageModels.Controls;
 using TorveNor.Utilities.FrameworkUnitTests;
-using JaltaTec.UnitTests.Web.PageModels.FlowResponses;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests
 {

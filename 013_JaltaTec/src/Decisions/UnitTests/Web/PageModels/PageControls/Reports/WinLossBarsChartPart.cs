@@ -3,25 +3,15 @@ using Decisions.UnitTests.Web.PageModels.Common;
 using Decisions.UnitTests.Web.PageModels.Action;
 using Decisions.UnitTests.Web.PageModels.Dialogs;
 using JaltaTec.UnitTests.Web;
-using JaltaTec.UnitTests.Web.Extenders.WebControls;
-using JaltaTec.Utilities;
 using TorveNor.Utilities;
 using OpenQA.Selenium;
 using TorveNor.Utilities.FrameworkUnitTests;
 using JaltaTec.UnitTests.Web.Extenders;
-using JaltaTec.UnitTests.Web.PageModels.Common.BasicControls;
 using OpenQA.Selenium.Support.PageObjects;
-using JaltaTec.UnitTests.Web.Extenders.WebControls.Charts.Chart3D;
-using JaltaTec.UnitTests.Web.Extenders.Repeaters;
 using JaltaTec.UnitTests.Web.PageModels.PropertyGrid;
 using JaltaTec.UnitTests.Web.PageModels.Report;
 using JaltaTec.UnitTests.Web.PageModels.Report.Common;
-using JaltaTec.UnitTests.Web.PageModels.Report.Common.DataLabel;
-using JaltaTec.UnitTests.Web.PageModels.Report.Common.Horizontal3DCharts;
-using JaltaTec.UnitTests.Web.PageModels.Report.Common.Position3D;
-using JaltaTec.UnitTests.Web.PageModels.Report.Common.Vertical3DCharts;
 using Decisions.UnitTests.Web.PageModels.PageControls.Reports;
-using TorveNor.Utilities.ConfigurationStorage.Attributes;
 
 namespace Decisions.UnitTests.Web.PageModels.PageControls.Reports
 {

@@ -10,7 +10,6 @@ using JaltaTec.UnitTests.Web;
 using JaltaTec.UnitTests.Web.Extenders;
 using JaltaTec.UnitTests.Web.PageModels;
 using JaltaTec.UnitTests.Web.Utilities;
-using Decisions.UnitTests.Web.HelperClasses;
 
 using OpenQA.Selenium;
 namespace Decisions.UnitTests.Web.PageModels.PageControls.Tiles

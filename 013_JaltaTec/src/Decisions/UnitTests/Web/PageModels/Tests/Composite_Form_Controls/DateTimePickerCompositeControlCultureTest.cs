@@ -2,7 +2,6 @@ using TorveNor.Utilities.FrameworkUnitTests;
 using NUnit.Framework;
 using TorveNor.ServiceLayer.Services.Portal;
 using JaltaTec.UnitTests.Web;
-using JaltaTec.UnitTests.Web.Controls;
 using JaltaTec.UnitTests.Web.PageModels;
 using OpenQA.Selenium.Remote;
 using OpenQA.Selenium;

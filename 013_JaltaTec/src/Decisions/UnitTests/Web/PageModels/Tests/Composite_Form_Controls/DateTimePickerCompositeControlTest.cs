@@ -3,7 +3,6 @@ using NUnit.Framework;
 using TorveNor.ServiceLayer.Services.Portal;
 using System;
 using JaltaTec.UnitTests.Web;
-using JaltaTec.UnitTests.Web.Controls;
 using JaltaTec.UnitTests.Web.PageModels;
 using Decisions.UnitTests.Web.PageModels.Controls.Composite_Form_Controls;
 using OpenQA.Selenium.Remote;

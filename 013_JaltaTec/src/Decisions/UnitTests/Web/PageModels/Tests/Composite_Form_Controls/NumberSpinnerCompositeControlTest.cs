@@ -7,10 +7,7 @@ using OpenQA.Selenium;
 using OpenQA.Selenium.Support.UI;
 
 using TorveNor.Utilities.FrameworkUnitTests;
-using Decisions.UnitTests.Web.PageModels.Controls.Simple_Form_Controls;
 using Decisions.UnitTests.Web.PageModels.Controls.Composite_Form_Controls;
-using Decisions.UnitTests.Web.PageModels.Dummy_Controls;
-using Decisions.UnitTests.Web.PageModels.Extension;
 using JaltaTec.UnitTests.Web;
 using JaltaTec.UnitTests.Web.PageModels;
 

@@ -2,7 +2,6 @@ using JaltaTec.UnitTests.Web;
 using JaltaTec.UnitTests.Web.PageModels;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;
 using TorveNor.Utilities.FrameworkUnitTests;
-using JaltaTec.UnitTests.Web.PageModels.Dialogs.SaveToTestLocation;
 using Decisions.UnitTests.Web.PageModels.Controls.Composite_Form_Controls;
 using NUnit.Framework;
 using OpenQA.Selenium;

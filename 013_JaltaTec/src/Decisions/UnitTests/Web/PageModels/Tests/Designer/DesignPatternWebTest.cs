@@ -25,7 +25,6 @@ using JaltaTec.UnitTests.Web.PageModels.Action;
 using JaltaTec.UnitTests.Web.PageModels.PageControls;
 using JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors;
 using JaltaTec.UnitTests.Web.PageModels.Designer.Helper;
-using JaltaTec.UnitTests.Web.PageModels.Portal.Widget.DesignPattern;
 using OpenQA.Selenium.Remote;
 
 namespace Decisions.UnitTests.Web.PageModels.Tests.Designer

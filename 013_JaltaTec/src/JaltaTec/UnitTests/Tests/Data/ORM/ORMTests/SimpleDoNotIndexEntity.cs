@@ -1,14 +1,11 @@
 using TorveNor;
 using TorveNor.Data.ORMapper;
 using TorveNor.Utilities;
-using TorveNor.Utilities.Deployments.Common;
 using TorveNor.Utilities.Xml;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Actions;
-using TorveNor.ServiceLayer.Services.ResourceHistory;
 using TorveNor.ServiceLayer.Actions.Common;
-using TorveNor.ServiceLayer.DataTags.OperationDescriptors;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow;
 using TorveNor.ServiceLayer.Utilities;

@@ -5,7 +5,6 @@ using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.Service.Execution;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services.ContextData;
-using TorveNor.ServiceLayer.Services.DecisionsNative.Types;
 using TorveNor.Utilities.FrameworkUnitTests;
 using JaltaTec.UnitTests;
 

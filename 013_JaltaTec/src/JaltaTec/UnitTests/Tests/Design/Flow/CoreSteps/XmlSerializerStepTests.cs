@@ -1,15 +1,10 @@
 using System.Linq;
 using JaltaTec.UnitTests.Design;
 using TorveNor.Design.Flow;
-using TorveNor.Design.Flow.AbstractClasses.FlowStep;
 using TorveNor.Design.Flow.CoreSteps;
 using TorveNor.Design.Flow.CoreSteps.XML;
 using TorveNor.Design.Flow.Mapping;
-using TorveNor.Design.Flow.Runner.ExecuteData.EventData;
-using TorveNor.Design.Flow.ServiceProvider;
 using TorveNor.Design.Flow.StepImplementations;
-using TorveNor.Design.ObjectStorage;
-using TorveNor.ServiceLayer.Services.ObjectStorage;
 using TorveNor.Utilities.FrameworkUnitTests;
 
 namespace JaltaTec.UnitTests.Tests.Design.Flow.CoreSteps

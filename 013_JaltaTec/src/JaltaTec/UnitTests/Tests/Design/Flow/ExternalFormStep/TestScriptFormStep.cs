@@ -1,5 +1,4 @@
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.Design.Flow.AutoStepTesting;
 using TorveNor.Design.Flow.CoreSteps;
 
 namespace JaltaTec.UnitTests.Tests.Design.Flow.ExternalFormStep

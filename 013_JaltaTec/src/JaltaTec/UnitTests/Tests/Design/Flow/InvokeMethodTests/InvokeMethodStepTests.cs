@@ -10,7 +10,6 @@ using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.Utilities.FlowUnitTests.Mocks;
 using TorveNor.Utilities.FrameworkUnitTests;
 using NUnit.Framework;
 

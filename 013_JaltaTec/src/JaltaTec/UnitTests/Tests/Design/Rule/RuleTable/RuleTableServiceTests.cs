@@ -6,7 +6,6 @@ using TorveNor.Design.Flow.Mapping.InputImpl;
 using TorveNor.Design.Flow.RuleTable;
 using TorveNor.Design.Flow.Service;
 using TorveNor.Design.Flow.Service.Edit;
-using TorveNor.Design.Flow.Service.Edit.Contexts;
 using TorveNor.Design.Flow.Service.Edit.Mapping;
 using TorveNor.Design.Flow.Service.TruthTable;
 using TorveNor.Design.Properties;

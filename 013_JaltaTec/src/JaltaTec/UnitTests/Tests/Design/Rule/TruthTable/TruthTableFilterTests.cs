@@ -7,7 +7,6 @@ using TorveNor.Design.Flow.Service;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities.FrameworkUnitTests;
-using Decisions.TestHelper;
 using NUnit.Framework;
 using System.Collections.Generic;
 

@@ -3,7 +3,6 @@ using System.Linq.Expressions;
 using JaltaTec.UnitTests.Tests.Utilities;
 using JaltaTec.UnitTests.Web.PageModels.ActionHandler.Controls;
 using JaltaTec.UnitTests.Web.PageModels.ActionHandler.Controls.StringAction;
-using JaltaTec.UnitTests.Web.PageModels.ActionHandler.Controls.StringAction.InputControls;
 using JaltaTec.UnitTests.Web.PageModels.Common.Action;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;
 using TorveNor.ServiceLayer.Actions.Common;

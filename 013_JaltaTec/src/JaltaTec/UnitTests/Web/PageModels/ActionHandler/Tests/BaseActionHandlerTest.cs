@@ -1,16 +1,13 @@
 #region Using Directives
 
-using JaltaTec.UnitTests.Logger;
 using JaltaTec.UnitTests.Web.Extenders;
 using TorveNor;
-using TorveNor.Utilities.ErrorHandling;
 using TorveNor.Utilities.FrameworkUnitTests;
 using NUnit.Framework;
 using OpenQA.Selenium;
 using OpenQA.Selenium.Remote;
 using OpenQA.Selenium.Support.UI;
 using System;
-using TorveNor.ServiceLayer.Services.Folder.Common;
 
 #endregion
 

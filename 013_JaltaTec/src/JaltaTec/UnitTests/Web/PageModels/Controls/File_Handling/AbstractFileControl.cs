@@ -1,6 +1,5 @@
 using System;
 using System.Net;
-using JaltaTec.UnitTests.PageModels;
 using static JaltaTec.UnitTests.Web.Extenders.WebDriverExtender;
 using static JaltaTec.UnitTests.Web.Extenders.WebElementExtender;
 using TorveNor.Utilities.FrameworkUnitTests;

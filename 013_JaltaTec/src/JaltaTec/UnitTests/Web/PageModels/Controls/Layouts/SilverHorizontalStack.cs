@@ -1,7 +1,6 @@
 using OpenQA.Selenium;
 using System.Drawing;
 using System.Linq;
-using JaltaTec.UnitTests.PageModels;
 using static JaltaTec.UnitTests.Web.Extenders.WebElementExtender;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Controls.Layouts

@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Linq;
-using JaltaTec.UnitTests.PageModels;
 using TorveNor.Utilities.FrameworkUnitTests;
 using OpenQA.Selenium;
 using OpenQA.Selenium.Interactions;

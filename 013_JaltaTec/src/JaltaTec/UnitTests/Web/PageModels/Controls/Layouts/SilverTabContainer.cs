@@ -1,4 +1,3 @@
-using JaltaTec.UnitTests.PageModels;
 using TorveNor.Utilities.FrameworkUnitTests;
 using OpenQA.Selenium;
 using OpenQA.Selenium.Interactions;

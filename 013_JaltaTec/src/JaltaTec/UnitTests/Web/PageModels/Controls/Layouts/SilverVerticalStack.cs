@@ -1,6 +1,5 @@
 using System.Drawing;
 using System.Linq;
-using JaltaTec.UnitTests.PageModels;
 using OpenQA.Selenium;
 using OpenQA.Selenium.Interactions;
 using static JaltaTec.UnitTests.Web.Extenders.WebElementExtender;

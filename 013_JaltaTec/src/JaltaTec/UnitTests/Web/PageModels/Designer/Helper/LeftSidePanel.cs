@@ -15,8 +15,6 @@ using DocumentFormat.OpenXml;
 using OpenQA.Selenium.Support.Extensions;
 using OpenQA.Selenium.Support.UI;
 using JaltaTec.UnitTests.Web.PageModels.ActionHandler.Controls;
-using Decisions.UnitTests.Web.PageModels.PageControls.FormDesigner;
-using Decisions.UnitTests.Web.PageModels.PageControls.Core.Steps;
 using TorveNor.Design.Form;
 using JaltaTec.UnitTests.Web.PageModels.Controls.Layouts;
 using Decisions.UnitTests.Web.PageModels.Action;

@@ -1,4 +1,3 @@
-using JaltaTec.UnitTests.Web.PageModels.CustomMethod;
 using JaltaTec.UnitTests.Web.Extenders;
 using System;
 

@@ -1,5 +1,4 @@
 using JaltaTec.UnitTests.Web.PageModels.Controls;
-using JaltaTec.UnitTests.Web.PageModels.CustomMethod;
 using TorveNor.Utilities.FrameworkUnitTests;
 using Welnotec.Components;
 using OpenQA.Selenium;

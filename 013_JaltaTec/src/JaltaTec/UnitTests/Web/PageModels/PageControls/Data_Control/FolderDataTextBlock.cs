@@ -2,7 +2,6 @@ using OpenQA.Selenium;
 using Welnotec.Components;
 using TorveNor.Utilities.FrameworkUnitTests;
 using JaltaTec.UnitTests.Web.Extenders;
-using JaltaTec.UnitTests.Web.PageModels.CustomMethod;
 
 namespace JaltaTec.UnitTests.Web.PageModels.PageControls.Data_Control
 {

@@ -1,5 +1,4 @@
 using System;
-using JaltaTec.UnitTests.Utils;
 using JaltaTec.UnitTests.Web.Extenders;
 using JaltaTec.UnitTests.Web.PageModels.Validation;
 using OpenQA.Selenium;

@@ -1,6 +1,5 @@
 using JaltaTec.UnitTests.Web.Extenders;
 using JaltaTec.UnitTests.Web.PageModels.Controls;
-using JaltaTec.UnitTests.Web.PageModels.WebDrivers;
 
 namespace JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors;
 

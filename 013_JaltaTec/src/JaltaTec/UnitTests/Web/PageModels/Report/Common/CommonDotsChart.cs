@@ -1,5 +1,4 @@
 using JaltaTec.UnitTests.Web.Extenders;
-using JaltaTec.UnitTests.Web.Matchers;
 using OpenQA.Selenium;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Report.Common

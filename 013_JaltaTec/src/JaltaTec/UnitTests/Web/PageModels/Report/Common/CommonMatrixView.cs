@@ -9,7 +9,6 @@ using System.Linq;
 
 using TorveNor.Utilities.FrameworkUnitTests;
 
-using TorveNor.Utilities.Testing;
 
 using OpenQA.Selenium;
 

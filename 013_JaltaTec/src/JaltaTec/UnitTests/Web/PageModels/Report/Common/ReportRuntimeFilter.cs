@@ -1,4 +1,3 @@
-using TorveNor.Utilities.Testing;
 using OpenQA.Selenium;
 using JaltaTec.UnitTests.Web.Extenders;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;

@@ -1,7 +1,6 @@
 using JaltaTec.UnitTests.Web.Extenders;
 using JaltaTec.UnitTests.Web.PageModels.Common;
 using JaltaTec.UnitTests.Web.PageModels.Report.Views;
-using TorveNor.Utilities.Testing;
 using OpenQA.Selenium;
 using System;
 using System.Collections.Generic;

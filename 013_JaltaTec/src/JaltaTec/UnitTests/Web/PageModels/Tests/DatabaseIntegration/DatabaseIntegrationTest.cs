@@ -7,7 +7,6 @@ using JaltaTec.UnitTests.Web.PageModels.PageControls;
 using JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors;
 using JaltaTec.UnitTests.Web.PageModels.Report;
 using JaltaTec.UnitTests.Web.PageModels.Sliders;
-using JaltaTec.UnitTests.Web.PageModels.Tests.Utilities;
 using TorveNor.Data.ORMapper;
 using TorveNor.Utilities.FrameworkUnitTests;
 using NUnit.Framework;

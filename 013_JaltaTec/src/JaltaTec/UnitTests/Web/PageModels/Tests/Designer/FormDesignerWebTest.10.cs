@@ -4,7 +4,6 @@ using JaltaTec.UnitTests.Web.PageModels.Designer.Helper;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;
 using JaltaTec.UnitTests.Web.PageModels.PropertyGrid;
 using JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors;
-using JaltaTec.UnitTests.Web.PageModels.PropertyGrid.ExpressionEditor;
 using JaltaTec.UnitTests.Web.Designers.Flow;
 using Decisions.UnitTests.Web.PageModels.Dialogs;
 using TorveNor;

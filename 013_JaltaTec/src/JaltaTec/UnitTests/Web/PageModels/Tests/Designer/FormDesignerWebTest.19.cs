@@ -9,17 +9,12 @@ using JaltaTec.UnitTests.Web.PageModels.Designer.Helper;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;
 using JaltaTec.UnitTests.Web.PageModels.PropertyGrid;
 using JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors;
-using JaltaTec.UnitTests.Web.Tests.Flow;
 using JaltaTec.UnitTests.Web.Utilities;
-using JaltaTec.UnitTests.Web.Utilities.GeneralTask;
 using JaltaTec.UnitTests.Tests.Utilities;
 using JaltaTec.UnitTests.Web.Designers.Flow;
-using JaltaTec.UnitTests.Utility;
-using Decisions.Portal;
 using Decisions.UnitTests.Web.PageModels.Action;
 using Decisions.UnitTests.Web.PageModels.Dialogs;
 using TorveNor.ComponentData;
-using TorveNor.ComponentSource;
 using TorveNor.Design;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Form;
@@ -27,12 +22,8 @@ using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.Utilities.FrameworkUnitTests;
 using NorbeTix.UI.Forms;
-using TorveNor.Design.Form.DataSource;
-using TorveNor.Design.ProcessData;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Utilities;
-using JaltaTec.UnitTests.Web.PageModels.Designer.Commands;
-using JaltaTec.UnitTests.Utility.Data.Designer;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
 {

@@ -6,7 +6,6 @@ using NUnit.Framework;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.Data.ORMapper;
 using JaltaTec.UnitTests.Web.PageModels.Designer;
-using JaltaTec.UnitTests.Web.PageModels.Controls.Containers;
 using JaltaTec.UnitTests.Web.PageModels.Controls;
 using JaltaTec.UnitTests.Web.PageModels.PropertyGrid;
 using JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors;

@@ -17,14 +17,12 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
     using JaltaTec.UnitTests.Web.PageModels.Designer.Helper;
     using JaltaTec.UnitTests.Web.PageModels.Dialogs;
     using JaltaTec.UnitTests.Web.PageModels.PageControls;
-    using JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Data;
     using JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors;
     using JaltaTec.UnitTests.Web.PageModels.Report;
     using NorbeTix.UI.Forms;
     using Welnotec.Designers.Forms.Containers;
     using Decisions.UnitTests.Web.Designers.InputDataDesigner;
     using Decisions.UnitTests.Web.PageModels.Dialogs;
-    using Decisions.UnitTests.Web.PageModels.PortalControls;
 
     public partial class FormDesignerWebTest : BaseUnitTest
     {

@@ -4,7 +4,6 @@ using JaltaTec.UnitTests.Web.PageModels.Designer;
 using JaltaTec.UnitTests.Web.PageModels.Designer.Helper;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;
 using JaltaTec.UnitTests.Web.PageModels.Controls.Layouts;
-using JaltaTec.UnitTests.Web.PageModels.Dialogs.DynamicTable;
 using JaltaTec.UnitTests.Web.PageModels.PropertyGrid;
 using JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors;
 using TorveNor.Utilities.FrameworkUnitTests;

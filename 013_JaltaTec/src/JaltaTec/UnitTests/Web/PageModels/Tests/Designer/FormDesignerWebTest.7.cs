@@ -9,12 +9,9 @@ using System.Collections.Generic;
 using System.Drawing;
 using JaltaTec.UnitTests.Web.PageModels.Controls;
 using JaltaTec.UnitTests.Web.PageModels.Controls.Layouts;
-using JaltaTec.UnitTests.Web.PageModels.Controls.ToolboxItems;
 using JaltaTec.UnitTests.Web.PageModels.Designer;
-using JaltaTec.UnitTests.Web.PageModels.Designer.ExplorerNodes;
 using JaltaTec.UnitTests.Web.PageModels.Designer.Helper;
 using JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors;
-using JaltaTec.UnitTests.Web.PageModels.ReportViewer;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer {
     public partial class FormDesignerWebTest : BaseUnitTest {

@@ -11,31 +11,20 @@ using JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors;
 using JaltaTec.UnitTests.Web.PageModels.PropertyGrid;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;
 using JaltaTec.UnitTests.Web.PageModels.Designer;
-using TorveNor.Utilities.Testing.WebAuto;
 using NorbeTix.UI.Forms;
 using JaltaTec.UnitTests.Web.PageModels.Report;
 using JaltaTec.UnitTests.Web.PageModels.Controls;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow;
-using TorveNor.Design.ConfigurationStorage.Attributes.Properties;
-using TorveNor.Design.Flow.StepProperties;
-using TorveNor.Design.Flow.Mapping.EntityDefinitions;
-using TorveNor.Design.Flow.Entity;
-using JaltaTec.UnitTests.Web.PageModels.Settings;
 using TorveNor.Design;
 using TorveNor.Design.Form;
-using TorveNor.Design.Reports;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.Flow.CoreSteps;
 using TorveNor.ServiceLayer;
-using TorveNor.Design.Flow.CoreSteps.DataAction;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.Identity;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.Portal;
-using TorveNor.Design.Flow.StepProperties.EntityActions.ListActions;
-using TorveNor.Design.Form.StepProperties;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
 {

@@ -1,10 +1,8 @@
 using TorveNor.ComponentData;
-using TorveNor.ServiceLayer.Actions.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities.FrameworkUnitTests;
 using JaltaTec.UnitTests.Web.PageModels.Action;
-using JaltaTec.UnitTests.Web.PageModels.Controls.Form;
 using JaltaTec.UnitTests.Web.PageModels.Controls.Layouts;
 using JaltaTec.UnitTests.Web.PageModels.Designer;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;
@@ -20,7 +18,6 @@ using OpenQA.Selenium.Remote;
 using System;
 using System.Drawing;
 using System.Linq;
-using TorveNor.Utilities.UnitTests;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
 {

@@ -6,18 +6,13 @@ using JaltaTec.UnitTests.Web.PageModels.Controls.Layouts;
 using JaltaTec.UnitTests.Web.PageModels.Designer;
 using JaltaTec.UnitTests.Web.PageModels.Designer.Helper;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;
-using JaltaTec.UnitTests.Web.PageModels.Dialogs.Execution;
-using JaltaTec.UnitTests.Web.PageModels.Dialogs.PickList;
-using JaltaTec.UnitTests.Web.PageModels.Dialogs.PickList.Pages;
 using JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors;
 using JaltaTec.UnitTests.Web.PageModels.Report;
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Actions.Common;
-using TorveNor.ServiceLayer.Actions.Data;
 using TorveNor.ServiceLayer.Services.Translation;
 using TorveNor.Utilities.FrameworkUnitTests;
-using TorveNor.Utilities.FrameworkUnitTests.Attribute;
 using NUnit.Framework;
 using Desi = JaltaTec.UnitTests.Web.PageModels.Designer;
 

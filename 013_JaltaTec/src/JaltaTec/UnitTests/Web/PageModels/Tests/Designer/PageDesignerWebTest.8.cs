@@ -1,31 +1,19 @@
-using JaltaTec.UnitTests.Web.PageModels.Controls.Forms;
 using JaltaTec.UnitTests.Web.PageModels.Controls.Layouts;
 using JaltaTec.UnitTests.Web.PageModels.Designer;
 using JaltaTec.UnitTests.Web.PageModels.Designer.Helper;
-using JaltaTec.UnitTests.Web.PageModels.Designer.Properties;
-using JaltaTec.UnitTests.Web.PageModels.Designer.ToolBox;
 using JaltaTec.UnitTests.Web.PageModels.PageControls.Flows;
-using JaltaTec.UnitTests.Web.PageModels.PageControls.Tables;
 using JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors;
 using JaltaTec.UnitTests.Web.PageModels.Report;
-using JaltaTec.UnitTests.Web.PageModels.SecurityEditor;
 using TorveNor.Utilities.FrameworkUnitTests;
-using TorveNor.Web.UnitTests.Web.PageModels.DefaultLayout;
 using FormLayout = TorveNor.Utilities.Types.FormLayout;
 using GridMargin = TorveNor.Utilities.Types.GridMargin;
-using TorveNor.Utilities.Types;
-using TorveNor.Utilities.FrameworkUnitTests.Attributes;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using TorveNor.ServiceLayer.Actions.MessageQueue.Protocol;
 using NUnit.Framework;
 using OpenQA.Selenium.Remote;
-using JaltaTec.UnitTests.Web.PageModels.Designer.Toolbar;
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
-using JaltaTec.UnitTests.Web.PageModels.Controls.Reorder;
-using JaltaTec.UnitTests.Web.PageModels.Controls.Conceptualize;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
 {

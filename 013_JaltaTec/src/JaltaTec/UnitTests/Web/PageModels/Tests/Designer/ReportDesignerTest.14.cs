@@ -1,14 +1,9 @@
-using Decisions.Common.Utilities;
-using JaltaTec.UnitTests.Web.PageModels.Components;
 using JaltaTec.UnitTests.Web.PageModels.Designer;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;
-using JaltaTec.UnitTests.Web.PageModels.Forms;
-using JaltaTec.UnitTests.Web.PageModels.Layout;
 using JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors;
 using JaltaTec.UnitTests.Web.PageModels.Report;
 using JaltaTec.UnitTests.Web.PageModels.Report.Views;
 using Decisions.UnitTests.Web.PageModels.Dialogs;
-using Decisions.UnitTests.Web.PageModels.Layout;
 using TorveNor;
 using TorveNor.Design.Flow;
 using TorveNor.ServiceLayer;

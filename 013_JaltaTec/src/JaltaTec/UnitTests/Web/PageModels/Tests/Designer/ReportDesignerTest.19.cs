@@ -1,8 +1,6 @@
 using JaltaTec.UnitTests.Web.PageModels.ActionHandler.Controls;
-using JaltaTec.UnitTests.Web.PageModels.CommonComponents;
 using JaltaTec.UnitTests.Web.PageModels.Controls;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;
-using JaltaTec.UnitTests.Web.PageModels.Designer.LeftSideWindow.Widgets;
 using JaltaTec.UnitTests.Web.PageModels.PropertyGrid;
 using JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors;
 using JaltaTec.UnitTests.Web.PageModels.Report;

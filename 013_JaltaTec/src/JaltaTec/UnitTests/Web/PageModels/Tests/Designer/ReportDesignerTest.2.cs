@@ -1,7 +1,5 @@
-using JaltaTec.UnitTests.Helpers;
 using JaltaTec.UnitTests.Web.PageModels.ActionHandler.Controls;
 using JaltaTec.UnitTests.Web.PageModels.Common.Action;
-using JaltaTec.UnitTests.Web.PageModels.Common.ActionBar;
 using JaltaTec.UnitTests.Web.PageModels.Designer;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;
 using JaltaTec.UnitTests.Web.PageModels.Editors.Data_Structure_Editor;

@@ -8,7 +8,6 @@ using TorveNor.Design.Properties;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;
 using JaltaTec.UnitTests.Web.PageModels.Report;
 using JaltaTec.UnitTests.Web.PageModels.Common;
-using JaltaTec.UnitTests.Web.PageModels.Dialogs.Common;
 using JaltaTec.UnitTests.Web.PageModels.Controls;
 using JaltaTec.UnitTests.Web.PageModels.Action;
 

@@ -4,8 +4,6 @@ using JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors;
 using JaltaTec.UnitTests.Web.PageModels.Report.Views;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.Utilities.FrameworkUnitTests;
-using TorveNor.Utilities.FrameworkUnitTests.Utilities;
-using TorveNor.Utilities.FrameworkUnitTests.WebDriver;
 using NUnit.Framework;
 using OpenQA.Selenium.Remote;
 

@@ -1,6 +1,5 @@
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;
 using JaltaTec.UnitTests.Web.PageModels.Report;
-using JaltaTec.UnitTests.Web.PageModels.Report.Interfaces;
 using JaltaTec.UnitTests.Web.PageModels.Report.Views;
 using TorveNor.Utilities.FrameworkUnitTests;
 using NUnit.Framework;

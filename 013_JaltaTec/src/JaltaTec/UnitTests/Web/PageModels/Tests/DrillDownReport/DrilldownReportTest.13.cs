@@ -7,7 +7,6 @@ using TorveNor.ServiceLayer.Services.Portal;
 using JaltaTec.UnitTests.Web.PageModels.Report;
 using TorveNor.ServiceLayer.Utilities;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;
-using JaltaTec.UnitTests.Web.PageModels.Fields;
 using JaltaTec.UnitTests.Web.PageModels.Report.Views;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.DrillDownReport

@@ -10,7 +10,6 @@ using OpenQA.Selenium.Remote;
 using System;
 using System.Diagnostics;
 using System.Linq;
-using JaltaTec.UnitTests.Web.PageModels.TestPages;
 
 using TorveNor.ServiceLayer.Services.Portal;
 using TorveNor.Design;

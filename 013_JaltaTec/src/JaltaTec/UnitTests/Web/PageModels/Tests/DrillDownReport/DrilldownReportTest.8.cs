@@ -1,10 +1,5 @@
-using JaltaTec.UnitTests.Web.PageModels.AlertBanner;
-using JaltaTec.UnitTests.Web.PageModels.Button;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;
-using JaltaTec.UnitTests.Web.PageModels.Link;
 using JaltaTec.UnitTests.Web.PageModels.Report;
-using JaltaTec.UnitTests.Web.PageModels.Text;
-using JaltaTec.UnitTests.Web.PageModels.TextBox;
 using JaltaTec.UnitTests.Web.PageModels.Tests.Report;
 using TorveNor.Utilities.FrameworkUnitTests;
 using NUnit.Framework;

@@ -8,9 +8,7 @@ using JaltaTec.UnitTests.Web.PageModels.Controls;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;
 using JaltaTec.UnitTests.Web.PageModels.Designer.Helper;
 using JaltaTec.UnitTests.Web.Designers.Flow;
-using Torsanix.UnitTests.Web.Designers.InputDataDesigner;
 using JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors;
-using Torsanix.UnitTests.Web.PageModels.PropertyGrid.Editors;
 using JaltaTec.UnitTests.Web.PageModels.Sliders;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.FlowSteps

@@ -8,11 +8,9 @@ using JaltaTec.UnitTests.Web.PageModels.Common.Action;
 using JaltaTec.UnitTests.Web.PageModels.Controls;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;
 using JaltaTec.UnitTests.Web.PageModels.PageControls.Flows;
-using JaltaTec.UnitTests.Web.PageModels.PageControls.Forms;
 using JaltaTec.UnitTests.Web.PageModels.Report;
 using JaltaTec.UnitTests.Web.PageModels.Sliders;
 using JaltaTec.UnitTests.Web.PageModels.Tests.Report;
-using JaltaTec.UnitTests.Web.PageModels.Tests.Sliders;
 using OpenQA.Selenium.Interactions;
 using OpenQA.Selenium.Remote;
 

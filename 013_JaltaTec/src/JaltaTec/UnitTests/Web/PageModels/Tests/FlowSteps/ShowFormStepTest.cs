@@ -9,7 +9,6 @@ using JaltaTec.UnitTests.Web.PageModels.Designer.Helper;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;
 using JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors;
 using JaltaTec.UnitTests.Web.PageModels.Report;
-using JaltaTec.UnitTests.Web.PageModels.Report.ReportGrid.Rows;
 using Decisions.UnitTests.Web.PageModels.Dialogs;
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;

@@ -2,7 +2,6 @@ using System;
 using System.Net.Http;
 
 using Newtonsoft.Json;
-using Microsoft.AspNetCore.SignalR.Client;
 
 using NUnit.Framework;
 
@@ -12,11 +11,8 @@ using JaltaTec.UnitTests.Web.PageModels.Report;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services;
 using TorveNor.Data.ORMapper;
-using TorveNor.Tests.Utilities;
-using TorveNor.Server.Security;
 using NUnit.Framework.Legacy;
 using TorveNor.Tests;
-using TorveNor.DesignerUnitTests.Tests.Utilities;
 using TorveNor.ServiceLayer;
 using JaltaTec.UnitTests.Tests.Utilities;
 using TorveNor.ServiceLayer.Utilities;

@@ -18,29 +18,12 @@ using JaltaTec.UnitTests.Web.PageModels.PageControls;
 using System.Linq;
 using JaltaTec.UnitTests.Web.PageModels.Designer;
 using TorveNor.ServiceLayer.Actions.Common;
-using JaltaTec.UnitTests.Web.Designers.Form;
 using TorveNor.Design.Flow;
-using TorveNor.ServiceLayer.Services.User;
 using TorveNor.Design;
-using JaltaTec.UnitTests.Web.PageModels.Designers.Form.Sections;
-using TorveNor.Design.Form.SectionParts.TextParts;
-using TorveNor.Design.Form.SectionParts.Buttons;
 using TorveNor.Design.Form;
-using TorveNor.Design.Configuration;
-using TorveNor.Design.Flow.Service.DataLabels;
 using System.Collections.Generic;
-using JaltaTec.UnitTests.Web.PageModels.Action.ActionInvoker;
-using TorveNor.Design.Flow.Strategies;
-using JaltaTec.UnitTests.Web.PageModels.Common.Properties;
-using Decisions.UnitTests.Web.PageModels.Designers.Flow;
-using JaltaTec.UnitTests.Web.PageModels.Dialogs.PortalDialogs;
-using Decisions.UnitTests.Web.PageModels.Designers.Form.Sections;
 using OpenQA.Selenium.Support.UI;
 using OpenQA.Selenium;
-using TorveNor.ServiceLayer.Actions.Common.Properties;
-using TorveNor.Design.ConfigurationStorage.Settings.DashboardLayout;
-using TorveNor.Design.ConfigurationStorage.Settings;
-using JaltaTec.UnitTests.Web.PageModels.HomePages.Sections.RecentView;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Portal
 {

@@ -13,7 +13,6 @@ using JaltaTec.UnitTests.Web.PageModels.Common.Action;
 using JaltaTec.UnitTests.Web.PageModels.Action;
 using JaltaTec.UnitTests.Web.PageModels.Report;
 using NUnit.Framework;
-using TorveNor.Utilities.Testing;
 using TorveNor.ServiceLayer.Utilities;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Portal

@@ -5,13 +5,11 @@ using JaltaTec.UnitTests.Web.PageModels.Report;
 using JaltaTec.UnitTests.Web.PageModels.Common.Action;
 using JaltaTec.UnitTests.Web.PageModels.Action;
 using TorveNor.ServiceLayer.Services.Folder;
-using TorveNor.ServiceLayer.Services.UserContext.SessionUser;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Data.ORMapper;
 using OpenQA.Selenium.Remote;
 using NUnit.Framework;
 using System;
-using TorveNor.Utilities.Testing;
 using TorveNor.Utilities.FrameworkUnitTests;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 

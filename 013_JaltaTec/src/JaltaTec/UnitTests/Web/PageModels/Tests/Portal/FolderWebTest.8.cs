@@ -7,7 +7,6 @@ using JaltaTec.UnitTests.Web.PageModels.PageControls;
 using JaltaTec.UnitTests.Web.PageModels.Controls;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;
 using JaltaTec.UnitTests.Web.PageModels.Report;
-using JaltaTec.UnitTests.Web.PageModels.Popover;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.Folder.FolderUserActions;

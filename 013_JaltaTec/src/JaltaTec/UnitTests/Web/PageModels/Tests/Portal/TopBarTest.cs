@@ -1,6 +1,5 @@
 using JaltaTec.UnitTests.Tests;
 using JaltaTec.UnitTests.Tests.Utilities;
-using JaltaTec.UnitTests.Tests.Utilities.AdvancedReflection;
 using JaltaTec.UnitTests.Web;
 using JaltaTec.UnitTests.Web.PageModels.Action;
 using JaltaTec.UnitTests.Web.PageModels.Common;
@@ -15,7 +14,6 @@ using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.Groups;
 using TorveNor.ServiceLayer.Services.Portal;
-using TorveNor.ServiceLayer.Services.Rules;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities.FrameworkUnitTests;
 using NUnit.Framework;

@@ -7,8 +7,6 @@ using Decisions.UnitTests.Web.PageModels.Dialogs;
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.Accounts;
-using TorveNor.ServiceLayer.Services.ContentRepository;
-using TorveNor.ServiceLayer.Services.Context.LogContext;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.Groups;
 using TorveNor.ServiceLayer.Utilities;

@@ -1,13 +1,8 @@
-using JaltaTec.UnitTests.Web.PageModels.Adapters;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;
-using JaltaTec.UnitTests.Web.PageModels.Paging;
-using JaltaTec.UnitTests.Web.PageModels.Panels;
 using JaltaTec.UnitTests.Web.PageModels.PageControls.FolderTimeLineSilverPart;
 using JaltaTec.UnitTests.Web.PageModels.Report;
 using JaltaTec.UnitTests.Web.PageModels.Report.Views;
-using JaltaTec.UnitTests.Web.PageModels.Runtime;
 using TorveNor.Design.Flow;
-using TorveNor.ServiceLayer.Actions.ContextData;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Utilities.FrameworkUnitTests;
 using NUnit.Framework;

@@ -2,7 +2,6 @@ using JaltaTec.UnitTests.Web.PageModels.Dialogs;
 using JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors;
 using JaltaTec.UnitTests.Web.PageModels.Report;
 using JaltaTec.UnitTests.Web.PageModels.Tests.Report;
-using Decisions.Data.Tests;
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer;
 using TorveNor.Utilities.FrameworkUnitTests;

@@ -3,15 +3,12 @@
 using System;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.Utilities.FrameworkUnitTests;
-using TorveNor.Utilities.FrameworkUnitTests.Attributes;
 using Newtonsoft.Json;
 using NUnit.Framework;
 using OpenQA.Selenium.Remote;
 using JaltaTec.UnitTests.Web.PageModels.Common;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;
-using JaltaTec.UnitTests.Web.PageModels.Interfaces;
 using JaltaTec.UnitTests.Web.PageModels.PropertyGrid;
-using JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Controls;
 using JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors;
 using JaltaTec.UnitTests.Web.PageModels.Report;
 using JaltaTec.UnitTests.Web.PageModels.Tests.Report;

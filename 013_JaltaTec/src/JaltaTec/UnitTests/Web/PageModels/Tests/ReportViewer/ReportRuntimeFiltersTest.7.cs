@@ -7,7 +7,6 @@ using SeleniumExtras.PageObjects;
 
 using JaltaTec.UnitTests.Web.PageModels.Report;
 using JaltaTec.UnitTests.Web.PageModels.Report.Views;
-using TorveNor.DataMapping;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow;
 using TorveNor.Utilities;

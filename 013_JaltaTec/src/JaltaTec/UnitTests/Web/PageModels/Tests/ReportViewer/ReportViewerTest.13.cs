@@ -2,7 +2,6 @@ using System;
 using OpenQA.Selenium.Remote;
 using NUnit.Framework;
 using TorveNor.Utilities.FrameworkUnitTests;
-using JaltaTec.UnitTests.Web.PageModels.Page;
 using JaltaTec.UnitTests.Web.PageModels.PageControls.Action;
 using JaltaTec.UnitTests.Web.PageModels.Report;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;

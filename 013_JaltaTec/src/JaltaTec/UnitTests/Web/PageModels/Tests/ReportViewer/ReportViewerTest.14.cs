@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Linq;
 using TorveNor.Data;
-using TorveNor.Data.Database;
-using TorveNor.Data.Database.Utility;
 using TorveNor.Utilities.FrameworkUnitTests;
 using NUnit.Framework;
 using OpenQA.Selenium;
@@ -13,7 +11,6 @@ using JaltaTec.UnitTests.Web.PageModels.Common;
 using JaltaTec.UnitTests.Web.PageModels.Report;
 using OpenQA.Selenium.Support.Extensions;
 using TorveNor;
-using TorveNor.Utilities.FrameworkUnitTests.WebTest;
 using JaltaTec.UnitTests.Web.PageModels.Tests.Report;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.ReportViewer {

@@ -6,7 +6,6 @@ using OpenQA.Selenium.Remote;
 using JaltaTec.UnitTests.Web.PageModels;
 using JaltaTec.UnitTests.Web.PageModels.Report;
 using JaltaTec.UnitTests.Web.PageModels.Tests.Report;
-using TorveNor.Utilities.Tests.PageModels.RichText;
 using NUnit.Framework;
 using OpenQA.Selenium;
 using TestingFlows.JaltaTec.UnitTests;

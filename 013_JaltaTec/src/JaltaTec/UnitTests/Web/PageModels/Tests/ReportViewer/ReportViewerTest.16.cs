@@ -1,7 +1,6 @@
 using System;
 using TorveNor.Design.Flow;
 using TorveNor.Utilities.FrameworkUnitTests;
-using JaltaTec.UnitTests.Web.PageModels.Core;
 using NUnit.Framework;
 using TorveNor.ServiceLayer.Services.ContextData;
 using JaltaTec.UnitTests.Web.PageModels.Report;

@@ -3,12 +3,10 @@ using TorveNor.Design.Flow;
 using TorveNor.ServiceLayer.Services;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.Utilities.FrameworkUnitTests;
-using TorveNor.Utilities.FrameworkUnitTests.Assertions;
 using NUnit.Framework;
 using OpenQA.Selenium.Remote;
 using System;
 using JaltaTec.UnitTests.Web.PageModels.Report;
-using TorveNor.ServiceLayer.UtilityServices.Logging;
 using System.Collections.Generic;
 using JaltaTec.UnitTests.Web.PageModels;
 

@@ -3,7 +3,6 @@
 using TorveNor.Utilities.FrameworkUnitTests;
 using NUnit.Framework;
 using OpenQA.Selenium.Remote;
-using JaltaTec.UnitTests.Web.PageModels.Report.Controllers;
 using JaltaTec.UnitTests.Web.PageModels.Report.Views;
 using System;
 using TorveNor.Design.Flow;

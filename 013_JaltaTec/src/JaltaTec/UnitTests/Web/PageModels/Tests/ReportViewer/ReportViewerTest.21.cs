@@ -1,4 +1,3 @@
-using JaltaTec.UnitTests.Web.PageModels.Components;
 using JaltaTec.UnitTests.Web.PageModels.Report;
 using JaltaTec.UnitTests.Web.PageModels.Report.Views;
 using TorveNor.Design.Flow;
@@ -8,7 +7,6 @@ using NUnit.Framework;
 using OpenQA.Selenium.Remote;
 using System;
 using OpenQA.Selenium;
-using JaltaTec.UnitTests.Web.Views;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.ReportViewer
 {

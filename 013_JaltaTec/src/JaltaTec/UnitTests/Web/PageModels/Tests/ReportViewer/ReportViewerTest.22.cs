@@ -7,7 +7,6 @@ using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities.FrameworkUnitTests;
-using TorveNor.Utilities.Testing;
 using NUnit.Framework;
 using OpenQA.Selenium.Remote;
 using System;

@@ -5,7 +5,6 @@ using NUnit.Framework;
 using System;
 using OpenQA.Selenium.Remote;
 using TorveNor.Design.Flow;
-using JaltaTec.UnitTests.Web.PageBase.Utilities;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.ReportViewer
 {

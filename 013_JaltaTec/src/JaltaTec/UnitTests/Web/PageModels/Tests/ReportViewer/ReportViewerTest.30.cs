@@ -3,22 +3,14 @@ using System.Linq;
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.Accounts;
-using TorveNor.ServiceLayer.Services.ContentRepository;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities.FrameworkUnitTests;
-using TorveNor.ServiceLayer.Services.Folder.Permissions;
-using TorveNor.TestUtilities;
-using JaltaTec.UnitTests.Tests.Base;
 using JaltaTec.UnitTests.Tests.Utilities;
 using JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors;
 using JaltaTec.UnitTests.Web.PageModels.Report;
 using JaltaTec.UnitTests.Web.PageModels.Report.Common;
-using JaltaTec.UnitTests.Web.PageModels.ReportViewer.Common;
-using JaltaTec.UnitTests.Web.Controllers;
 using JaltaTec.UnitTests.Web.PageModels.Tests;
-using JaltaTec.UnitTests.Web.PageModels.Tests.Base;
-using JaltaTec.UnitTests.Web.PageModels.Tests.PageController;
 using NUnit.Framework;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.ReportViewer

@@ -1,15 +1,11 @@
 using Decisions.UnitTests.Web;
-using JaltaTec.UnitTests.Web.PageElements.Shared;
-using JaltaTec.UnitTests.Web.PageElements.Dashboard;
 using JaltaTec.UnitTests.Web.PageModels.Report;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;
-using JaltaTec.UnitTests.Web.PageModels.Tests.Dashboard;
 using JaltaTec.UnitTests.Web.PageModels.Tests.Report;
 using TorveNor.Utilities.FrameworkUnitTests;
 using NUnit.Framework;
 using OpenQA.Selenium.Remote;
 using System;
-using JaltaTec.UnitTests.Web.PageElements.Grid;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.ReportViewer
 {

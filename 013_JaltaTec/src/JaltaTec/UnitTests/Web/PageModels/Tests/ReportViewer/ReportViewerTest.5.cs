@@ -3,7 +3,6 @@ using NUnit.Framework;
 using OpenQA.Selenium.Remote;
 using JaltaTec.UnitTests.Web.PageModels.Report;
 using JaltaTec.UnitTests.Web.PageModels.Tests.Report;
-using JaltaTec.UnitTests.Web.PageModels.Inputs;
 using TorveNor.Utilities.FrameworkUnitTests;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.ReportViewer

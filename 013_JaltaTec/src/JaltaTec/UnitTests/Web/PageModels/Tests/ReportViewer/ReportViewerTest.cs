@@ -3,7 +3,6 @@ using NUnit.Framework;
 using OpenQA.Selenium;
 using OpenQA.Selenium.Support.Extensions;
 using SeleniumExtras.WaitHelpers;
-using Decisions.UnitTests.Web.PageModels.User;
 using System;
 using JaltaTec.UnitTests.Web.PageModels;
 using JaltaTec.UnitTests.Web.PageModels.Action;
@@ -11,7 +10,6 @@ using JaltaTec.UnitTests.Web.PageModels.Report;
 using JaltaTec.UnitTests.Web.PageModels.Report.Common;
 using JaltaTec.UnitTests.Web.PageModels.Tests.Report;
 using OpenQA.Selenium.Support.UI;
-using JaltaTec.UnitTests.Web.PageModels.Page;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.ReportViewer
 {

@@ -20,7 +20,6 @@ using Decisions.UnitTests.Web.PageModels.Dialogs;
 using JaltaTec.UnitTests.Web.Designers.Flow;
 using JaltaTec.UnitTests.Web.Designers.Rule;
 using TorveNor.Design.Flow.Service.Debugging;
-using JaltaTec.UnitTests.Web.PageCommon;
 using TorveNor.Design;
 using System.Linq;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;

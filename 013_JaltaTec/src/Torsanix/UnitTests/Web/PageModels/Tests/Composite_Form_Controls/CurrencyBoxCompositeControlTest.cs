@@ -1,10 +1,7 @@
 using JaltaTec.UnitTests.Web;
 using JaltaTec.UnitTests.Web.PageModels;
-using Torsanix.UnitTests.Web.PageModels.Controls.Composite_Form_Controls;
 using TorveNor.Design.Report;
 using TorveNor.Utilities.FrameworkUnitTests;
-using TorveNor.Utilities.FrameworkUnitTests.Web;
-using TorveNor.Utilities.FrameworkUnitTests.Web.Extensions;
 using NUnit.Framework;
 using OpenQA.Selenium;
 using OpenQA.Selenium.Remote;

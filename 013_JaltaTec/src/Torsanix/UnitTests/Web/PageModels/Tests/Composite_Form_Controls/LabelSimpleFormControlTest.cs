@@ -1,6 +1,5 @@
 using JaltaTec.UnitTests.Web;
 using JaltaTec.UnitTests.Web.PageModels;
-using Torsanix.UnitTests.Web.PageModels.Controls.Composite_Form_Controls;
 using TorveNor.Utilities.FrameworkUnitTests;
 using NUnit.Framework;
 using OpenQA.Selenium.Remote;

@@ -2,7 +2,6 @@ namespace Torsanix.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
 {
     using JaltaTec.UnitTests.Web;
     using JaltaTec.UnitTests.Web.PageModels;
-    using Torsanix.UnitTests.Web.PageModels.Controls.Composite_Form_Controls;
     using TorveNor.Utilities.FrameworkUnitTests;
     using NUnit.Framework;
     using OpenQA.Selenium.Interactions;

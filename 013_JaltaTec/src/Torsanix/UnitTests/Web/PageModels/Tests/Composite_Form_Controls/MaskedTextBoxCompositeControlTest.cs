@@ -4,7 +4,6 @@ using TorveNor.Utilities.FrameworkUnitTests;
 using NUnit.Framework;
 using JaltaTec.UnitTests.Web;
 using JaltaTec.UnitTests.Web.PageModels;
-using Torsanix.UnitTests.Web.PageModels.Controls.Composite_Form_Controls;
 
 namespace Torsanix.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
 {

@@ -5,8 +5,6 @@ using JaltaTec.UnitTests.Web.PageModels;
 using JaltaTec.UnitTests.Web.PageModels.Controls;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;
 using JaltaTec.UnitTests.Web.PageModels.PageControls;
-using JaltaTec.UnitTests.Web.PageModels.PageControls.Base;
-using JaltaTec.UnitTests.Web.PageModels.PageControls.Base.Dialogs;
 using JaltaTec.UnitTests.Web.PageModels.PageControls.Navigation;
 using Decisions.UnitTests.Web.PageModels.PageControls.Data;
 using JaltaTec.UnitTests.Web.PageModels.Report;

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using JaltaTec.UnitTests.Web.PageModels.Application;
 using JaltaTec.UnitTests.Web.PageModels.Controls;
 using JaltaTec.UnitTests.Web.PageModels.Controls.UserControls;
 using TorveNor.Utilities.FrameworkUnitTests;

@@ -4,8 +4,6 @@ using NUnit.Framework;
 using TorveNor.Utilities.FrameworkUnitTests;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;
 using JaltaTec.UnitTests.Web.PageModels.Controls;
-using JaltaTec.UnitTests.Web.PageModels.Pages;
-using JaltaTec.UnitTests.Web.PageModels.Components;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Action_Controls
 {

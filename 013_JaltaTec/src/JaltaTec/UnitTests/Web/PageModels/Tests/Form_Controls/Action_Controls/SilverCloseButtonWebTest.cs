@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using JaltaTec.UnitTests.Web.PageModels.Controls;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;
-using JaltaTec.UnitTests.Web.PageModels.Controls.Grid;
 using JaltaTec.UnitTests.Web.PageModels.Report;
 using OpenQA.Selenium.Remote;
 

@@ -3,7 +3,6 @@ using Welnotec.Components;
 using OpenQA.Selenium;
 using NUnit.Framework;
 using System.Linq;
-using JaltaTec.UnitTests.Web.ComponentInterfaces;
 using JaltaTec.UnitTests.Web.PageModels.Controls;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;
 using TorveNor.Utilities.FrameworkUnitTests;

@@ -1,6 +1,5 @@
 using System;
 
-using JaltaTec.UnitTests.Web.PageModels.Containers;
 using JaltaTec.UnitTests.Web.PageModels.Controls;
 using OpenQA.Selenium;
 using TorveNor.Utilities.FrameworkUnitTests;

@@ -1,6 +1,5 @@
 using System;
 using JaltaTec.UnitTests.Web.PageModels.Controls;
-using JaltaTec.UnitTests.Web.PageModels.Pages;
 using TorveNor.Utilities.FrameworkUnitTests;
 using NUnit.Framework;
 using OpenQA.Selenium.Remote;

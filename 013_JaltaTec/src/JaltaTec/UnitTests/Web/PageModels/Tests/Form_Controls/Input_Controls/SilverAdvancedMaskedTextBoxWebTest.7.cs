@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 
-using JaltaTec.UnitTests.Web.PageModels.Forms;
 using JaltaTec.UnitTests.Web.PageModels.Controls;
 using TorveNor.Utilities.FrameworkUnitTests;
 using NUnit.Framework;

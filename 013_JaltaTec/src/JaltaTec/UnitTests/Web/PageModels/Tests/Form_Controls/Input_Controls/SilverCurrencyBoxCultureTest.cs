@@ -1,7 +1,6 @@
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.Utilities.DesignerUnitTesting;
 using TorveNor.Utilities.FrameworkUnitTests;
 using NUnit.Framework;
 

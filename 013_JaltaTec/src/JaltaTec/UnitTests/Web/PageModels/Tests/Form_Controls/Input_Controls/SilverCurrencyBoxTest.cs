@@ -1,10 +1,8 @@
 using System;
 using System.Linq;
 using JaltaTec.UnitTests.Web.PageModels.Controls;
-using Decisions.DecisionsUnitTestFramework.Utilities;
 using TorveNor;
 using TorveNor.Design.ConfigurationStorage.Attributes;
-using TorveNor.Design.ConfigurationStorage.Participants;
 using TorveNor.Design.Flow;
 using TorveNor.Utilities.FrameworkUnitTests;
 using TorveNor.Data.DataTypes;

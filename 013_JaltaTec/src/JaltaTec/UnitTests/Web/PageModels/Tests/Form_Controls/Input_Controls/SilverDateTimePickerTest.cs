@@ -6,7 +6,6 @@ using OpenQA.Selenium;
 using OpenQA.Selenium.Remote;
 using TorveNor.ServiceLayer.Services.Portal;
 using TorveNor.Utilities.FrameworkUnitTests;
-using JaltaTec.UnitTests.Web.PageModels.Controls.DateSpin;
 using JaltaTec.UnitTests.Web.PageModels.Controls;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Input_Controls

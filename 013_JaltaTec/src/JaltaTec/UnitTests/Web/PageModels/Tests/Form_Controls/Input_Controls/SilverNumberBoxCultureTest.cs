@@ -1,11 +1,6 @@
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities.FrameworkUnitTests;
-using TorveNor.Web.PageObjects.ActionComponents;
-using TorveNor.Web.PageObjects.Forms.FormControls;
-using TorveNor.Web.PageObjects.Forms.FormControls.Input;
-using TorveNor.Web.PageObjects.Forms.FormResponse;
-using TorveNor.Web.PageObjects.Login;
 using NUnit.Framework;
 using OpenQA.Selenium;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using JaltaTec.Utilities;
 using TorveNor.Utilities.FrameworkUnitTests;
 using NUnit.Framework;
 using OpenQA.Selenium.Remote;

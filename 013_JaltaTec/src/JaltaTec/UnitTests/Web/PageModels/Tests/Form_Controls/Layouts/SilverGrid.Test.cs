@@ -12,7 +12,6 @@ using JaltaTec.UnitTests.Web.PageModels.Dialogs;
 using JaltaTec.UnitTests.Web.PageModels.Validation;
 using LabelAlignment = Welnotec.Components.LabelAlignment;
 using LabelVerticalAlignment = Welnotec.Components.LabelVerticalAlignment;
-using Decisions.UnitTests.Web.PageModels.Precondition;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Layouts
 {

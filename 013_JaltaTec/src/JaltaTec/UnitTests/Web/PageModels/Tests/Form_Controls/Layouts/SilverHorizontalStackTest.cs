@@ -1,6 +1,5 @@
 using JaltaTec.UnitTests.Web.PageModels.Controls;
 using JaltaTec.UnitTests.Web.PageModels.Controls.Layouts;
-using JaltaTec.UnitTests.Web.PageModels.Logic;
 using JaltaTec.UnitTests.Web.PageModels.Validation;
 using TorveNor.Utilities.FrameworkUnitTests;
 using NUnit.Framework;

@@ -4,12 +4,10 @@ using OpenQA.Selenium;
 using OpenQA.Selenium.Interactions;
 using TorveNor.Utilities.FrameworkUnitTests;
 using JaltaTec.UnitTests.Web.PageModels.Controls;
-using JaltaTec.UnitTests.Web.PageModels.ManageFlow;
 using JaltaTec.UnitTests.Web.PageModels.PropertyGrid;
 using JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;
 using System.Collections.Generic;
-using JaltaTec.UnitTests.Web.PageModels.ManageFlow.PropertiesWindow;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
 {

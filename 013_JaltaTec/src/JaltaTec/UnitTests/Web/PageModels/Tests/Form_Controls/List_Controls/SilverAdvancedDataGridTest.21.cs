@@ -1,5 +1,4 @@
 using JaltaTec.UnitTests.Web.PageModels.Controls;
-using JaltaTec.UnitTests.Web.PageModels.Platform;
 using JaltaTec.UnitTests.Web.PageModels.Report;
 using JaltaTec.UnitTests.Web.PageModels.Report.Views;
 using JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views;

@@ -1,5 +1,4 @@
 using System;
-using JaltaTec.UnitTests.Web.PageModels.Components.Page;
 using JaltaTec.UnitTests.Web.PageModels.Controls;
 using TorveNor.Utilities.FrameworkUnitTests;
 using OpenQA.Selenium.Remote;
@@ -7,9 +6,6 @@ using Silverdark.Tools;
 using NUnit.Framework;
 using JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views;
 using System.Collections.Generic;
-using JaltaTec.UnitTests.Web.Components;
-using JaltaTec.UnitTests.Web.PageModels.Tests.Components.Page;
-using JaltaTec.UnitTests.Web.Steps;
 using Welnotec.Components;
 using Welnotec.Components.Page.ReportViewer;
 

@@ -1,11 +1,6 @@
-using TorveNor.ServiceLayer.Services.FormData.PropertyModification;
 using TorveNor.Utilities.Data;
 using TorveNor.Utilities.FrameworkUnitTests;
-using JaltaTec.UnitTests.Web.Components;
-using JaltaTec.UnitTests.Web.RemoteObjects;
 using JaltaTec.UnitTests.Web.PageModels.Controls;
-using JaltaTec.UnitTests.Web.PageModels.Pages;
-using JaltaTec.UnitTests.Web.PageModels.Tests.Report.Reports;
 using JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views;
 using NUnit.Framework;
 using OpenQA.Selenium.Chrome;
@@ -15,7 +10,6 @@ using System;
 using OpenQA.Selenium;
 using DataPair = TorveNor.ServiceLayer.Services.ContextData.DataPair;
 using TorveNor.Design.Flow;
-using TorveNor.Utilities.ErrorHandling;
 using SeleniumExtras.WaitHelpers;
 using OpenQA.Selenium.Support.UI;
 

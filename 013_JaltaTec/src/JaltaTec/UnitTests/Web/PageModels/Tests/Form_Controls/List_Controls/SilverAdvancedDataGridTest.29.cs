@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using JaltaTec.UnitTests.Web.PageModels.Controls;
-using JaltaTec.UnitTests.Web.PageModels.Controls.SilverAdvancedDataGridColumns;
 using TorveNor.Utilities.FrameworkUnitTests;
 using NUnit.Framework;
 using OpenQA.Selenium;

@@ -4,7 +4,6 @@ using JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors;
 using TorveNor.Utilities.FrameworkUnitTests;
 using NUnit.Framework;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;
-using JaltaTec.UnitTests.Web.PageModels.Enum;
 using static JaltaTec.UnitTests.Web.PageModels.UI;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls

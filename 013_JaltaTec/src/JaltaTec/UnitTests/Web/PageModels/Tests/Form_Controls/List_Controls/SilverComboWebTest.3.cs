@@ -3,15 +3,12 @@
 using System;
 using System.Collections.Generic;
 
-using Decisions.UI.UnitTests.AbstractClass;
-using Decisions.UI.UnitTests.ExtensionClass;
 using JaltaTec.UnitTests.Web.PageModels.Controls;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;
 
 using NUnit.Framework;
 
 using TorveNor.Utilities.FrameworkUnitTests;
-using TorveNor.Utilities.Testing.TestAttributes;
 using System.Reflection.Metadata;
 
 #endregion

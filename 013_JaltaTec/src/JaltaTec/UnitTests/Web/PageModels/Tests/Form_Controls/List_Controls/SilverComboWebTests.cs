@@ -1,6 +1,5 @@
 using System;
 using TorveNor.Utilities.FrameworkUnitTests;
-using JaltaTec.UnitTests.Web.Commands;
 using JaltaTec.UnitTests.Web.PageModels.Controls;
 using NUnit.Framework;
 using OpenQA.Selenium.Remote;

@@ -7,10 +7,8 @@ using TorveNor.Utilities.Data;
 using TorveNor.Utilities.FrameworkUnitTests;
 using TorveNor.ServiceLayer.Utilities;
 using OpenQA.Selenium.Remote;
-using TorveNor.Utilities.Testing.WebAutomation;
 using JaltaTec.UnitTests.Web.PageModels;
 using JaltaTec.UnitTests.Web.PageModels.Controls;
-using JaltaTec.UnitTests.Web.PageModels.Flows;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
 {

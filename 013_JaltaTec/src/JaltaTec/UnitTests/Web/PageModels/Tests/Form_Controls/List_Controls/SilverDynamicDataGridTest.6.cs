@@ -5,9 +5,6 @@ using NUnit.Framework;
 using OpenQA.Selenium.Remote;
 using System;
 using System.Data.SqlClient;
-using JaltaTec.UnitTests.DatabaseHelper;
-using JaltaTec.UnitTests.Web.PageModels.Controls.SilverNavigation.InfinityCardView;
-using JaltaTec.UnitTests.Web.PageModels.Tests.Helpers;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
 {

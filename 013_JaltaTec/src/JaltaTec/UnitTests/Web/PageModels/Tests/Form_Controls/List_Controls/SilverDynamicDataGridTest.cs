@@ -5,12 +5,8 @@ using System;
 using TorveNor.Utilities.FrameworkUnitTests;
 using JaltaTec.UnitTests.Web.PageModels.Controls;
 using System.Linq;
-using TorveNor.ServiceLayer.Utilities.LegacyFormRule;
-using TorveNor.ServiceLayer.Services.Context;
 using TorveNor;
-using Decisions.Tests.CoreUnitTests;
 using OpenQA.Selenium.Support.UI;
-using TorveNor.ServiceLayer.Services.Form;
 using TorveNor.ServiceLayer.Services.Portal;
 using JaltaTec.UnitTests.Web.PageModels.Action;
 

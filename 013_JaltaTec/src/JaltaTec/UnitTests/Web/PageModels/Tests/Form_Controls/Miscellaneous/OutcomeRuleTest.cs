@@ -3,12 +3,9 @@ using JaltaTec.UnitTests.Web.PageModels;
 using NUnit.Framework;
 using OpenQA.Selenium.Interactions;
 using JaltaTec.UnitTests.Web.PageModels.Controls;
-using JaltaTec.UnitTests.Web.PageModels.Pages;
 using OpenQA.Selenium;
 using OpenQA.Selenium.Remote;
-using JaltaTec.UnitTests.ClientAdmin.PageModels.Dialogs;
 using TorveNor.Utilities;
-using JaltaTec.UnitTests.Web.Pages;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Miscellaneous
 {

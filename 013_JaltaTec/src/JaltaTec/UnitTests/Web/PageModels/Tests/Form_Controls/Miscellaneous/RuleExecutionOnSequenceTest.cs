@@ -1,9 +1,5 @@
-using JaltaTec.UnitTests.ClientAdmin.PageModels;
-using JaltaTec.UnitTests.ClientAdmin.PageModels.Dialogs;
 using JaltaTec.UnitTests.Web.PageModels;
 using JaltaTec.UnitTests.Web.PageModels.Controls;
-using JaltaTec.UnitTests.Web.PageModels.Pages;
-using JaltaTec.UnitTests.Web.Pages;
 using TorveNor.Utilities;
 using TorveNor.Utilities.FrameworkUnitTests;
 using Newtonsoft.Json;

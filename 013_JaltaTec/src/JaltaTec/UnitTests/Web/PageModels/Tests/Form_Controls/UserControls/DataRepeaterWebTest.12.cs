@@ -8,7 +8,6 @@ using OpenQA.Selenium.Support.UI;
 using JaltaTec.UnitTests.Web.Extenders;
 using JaltaTec.UnitTests.Web.PageModels.Controls.UserControls;
 using JaltaTec.UnitTests.Web.PageModels.Controls;
-using JaltaTec.UnitTests.Web.PageModels.Services;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.UserControls
 {

@@ -1,5 +1,4 @@
 using JaltaTec.UnitTests.Web.Extenders;
-using JaltaTec.UnitTests.Web.Models;
 using TorveNor.Utilities.FrameworkUnitTests;
 using NUnit.Framework;
 using OpenQA.Selenium;

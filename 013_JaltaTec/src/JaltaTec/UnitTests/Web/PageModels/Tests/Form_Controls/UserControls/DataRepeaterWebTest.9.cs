@@ -8,7 +8,6 @@ using JaltaTec.UnitTests.Web.PageModels.Controls;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;
 using System.Collections.Generic;
 using OpenQA.Selenium.Remote;
-using JaltaTec.UnitTests.Web.PagesModels.Dialogs;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.UserControls {
     /// <summary>

@@ -1,6 +1,5 @@
 using TorveNor;
 using TorveNor.Utilities.FrameworkUnitTests;
-using TorveNor.Utilities.FrameworkUnitTests.Interfaces;
 using OpenQA.Selenium;
 using OpenQA.Selenium.Remote;
 using NUnit.Framework;

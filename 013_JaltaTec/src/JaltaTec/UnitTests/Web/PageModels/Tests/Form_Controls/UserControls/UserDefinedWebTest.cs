@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading;
 using TorveNor;
 using TorveNor.Utilities.FrameworkUnitTests;
-using TorveNor.Utilities.Testing;
 using NUnit.Framework;
 using OpenQA.Selenium.Remote;
 using JaltaTec.UnitTests.Web.PageModels.Controls;

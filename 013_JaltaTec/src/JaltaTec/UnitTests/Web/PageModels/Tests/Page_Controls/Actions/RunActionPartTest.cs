@@ -4,7 +4,6 @@ using NUnit.Framework;
 using OpenQA.Selenium;
 using OpenQA.Selenium.Remote;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;
-using JaltaTec.UnitTests.Web.PageModels.PageControls.Part;
 using JaltaTec.UnitTests.Web.PageModels.PageControls.Action;
 using JaltaTec.UnitTests.Web.PageModels.PageControls;
 

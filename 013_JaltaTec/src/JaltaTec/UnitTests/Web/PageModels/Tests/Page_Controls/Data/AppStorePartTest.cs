@@ -2,7 +2,6 @@ using TorveNor.Utilities.FrameworkUnitTests;
 using NUnit.Framework;
 using System;
 using System.Collections.Generic;
-using Decisions.UnitTestFramework;
 using JaltaTec.UnitTests.Web.PageModels.PageControls;
 using JaltaTec.UnitTests.Web.PageModels.PageControls.Data;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;

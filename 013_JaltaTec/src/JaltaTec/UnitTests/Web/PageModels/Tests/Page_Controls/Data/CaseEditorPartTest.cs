@@ -3,7 +3,6 @@ using OpenQA.Selenium.Support.UI;
 using TorveNor.Utilities.FrameworkUnitTests;
 using NUnit.Framework;
 using System;
-using Decisions.UnitTestFramework;
 using JaltaTec.UnitTests.Web.PageModels.PageControls;
 using JaltaTec.UnitTests.Web.PageModels.PageControls.Data;
 using JaltaTec.UnitTests.Web.PageModels.Action;

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using TorveNor.Design.Folder;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.Assignments;
 using TorveNor.ServiceLayer.Services.Folder;
@@ -12,8 +11,6 @@ using OpenQA.Selenium;
 using JaltaTec.UnitTests.Web.PageModels.Action;
 using JaltaTec.UnitTests.Web.PageModels.ActionHandler.Controls;
 using JaltaTec.UnitTests.Web.PageModels.Common.Action;
-using JaltaTec.UnitTests.Web.PageModels.Common.Datagrid.DataSource;
-using JaltaTec.UnitTests.Web.PageModels.Common.Event;
 using JaltaTec.UnitTests.Web.PageModels.Controls;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;
 using TorveNor.Data.ORMapper;

@@ -9,8 +9,6 @@ using OpenQA.Selenium;
 using OpenQA.Selenium.Interactions;
 using TorveNor.Utilities.FrameworkUnitTests;
 using JaltaTec.UnitTests.Web.PageModels.PageControls;
-using JaltaTec.UnitTests.Web.PageModels.PageControls.Forms;
-using JaltaTec.UnitTests.Web.PageModels.Controls.List_Controls;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;
 using JaltaTec.UnitTests.Web.PageModels.PageControls.Flows;
 using JaltaTec.UnitTests.Web.PageModels.Action;

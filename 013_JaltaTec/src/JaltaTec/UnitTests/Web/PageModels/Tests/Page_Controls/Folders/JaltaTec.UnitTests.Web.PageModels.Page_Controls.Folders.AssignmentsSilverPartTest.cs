@@ -1,7 +1,5 @@
 using JaltaTec.UnitTests.Web.PageModels.PageControls;
-using JaltaTec.UnitTests.Web.PageModels.PageControls.AddIn;
 using JaltaTec.UnitTests.Web.PageModels.PageControls.Folders;
-using JaltaTec.UnitTests.Web.PageModels.TestSuites;
 using Decisions.UnitTests;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.Flow;

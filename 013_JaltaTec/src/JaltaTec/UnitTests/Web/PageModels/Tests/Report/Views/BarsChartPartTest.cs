@@ -1,6 +1,5 @@
 using TorveNor.Utilities.FrameworkUnitTests;
 using JaltaTec.UnitTests.Tests;
-using JaltaTec.AppBuilderExtensions;
 using TorveNor.Data.ORMapper;
 using Decisions.UnitTests.Web.PageModels.PageControls.Reports;
 using Decisions.UnitTests.Web.PageModels.PropertyGrid.Editors;
@@ -15,7 +14,6 @@ using JaltaTec.UnitTests.Web.PageModels.Dialogs;
 using JaltaTec.UnitTests.Web.PageModels.PageControls;
 using JaltaTec.UnitTests.Web.PageModels.PageControls.Reports;
 using JaltaTec.UnitTests.Web.PageModels.Report;
-using JaltaTec.UnitTests.Web.PageModels.Toolbar;
 using OpenQA.Selenium.Remote;
 using Account = TorveNor.ServiceLayer.Services.Accounts.Account;
 using JaltaTec.UnitTests.Web.PageModels.Action;

@@ -3,7 +3,6 @@ using System;
 using System.Globalization;
 using NUnit.Framework;
 using JaltaTec.UnitTests.Web.PageModels.Report;
-using JaltaTec.UnitTests.Html;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;
 using OpenQA.Selenium;
 using TorveNor.Design.Flow;

@@ -1,11 +1,9 @@
 using System;
-using JaltaTec.UnitTests.Web.Helpers;
 using JaltaTec.UnitTests.Web.PageModels.Controls;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;
 using JaltaTec.UnitTests.Web.PageModels.PageControls.Flows;
 using JaltaTec.UnitTests.Web.PageModels.PageControls.Reports;
 using JaltaTec.UnitTests.Web.PageModels.Report;
-using JaltaTec.UnitTests.Web.PageModels.Report.Filters;
 using JaltaTec.UnitTests.Web.PageModels.Report.Views;
 using TorveNor.Utilities.FrameworkUnitTests;
 using NUnit.Framework;

@@ -2,7 +2,6 @@ using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities.FrameworkUnitTests;
-using TorveNor.Utilities.Testing.Web.PageModels.Controls.Actions;
 using NUnit.Framework;
 using OpenQA.Selenium.Remote;
 using System;

@@ -6,14 +6,10 @@ using System.Globalization;
 using OpenQA.Selenium.Remote;
 using TorveNor.Utilities.Data;
 using JaltaTec.UnitTests.Web.PageModels.Report.Common;
-using JaltaTec.UnitTests.Web.Portal.Components.Report;
 using OpenQA.Selenium;
-using JaltaTec.UnitTests.Web.PageModels.Report.ExportToFile.Types;
 using TorveNor.ServiceLayer.Utilities;
 using NUnit.Framework;
 using JaltaTec.UnitTests;
-using TorveNor.Utilities.MultiTargeting;
-using JaltaTec.UnitTests.Pages;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 {

@@ -10,7 +10,6 @@ using JaltaTec.UnitTests.Web.PageModels.Sliders;
 using JaltaTec.UnitTests.Web.PageModels.Controls;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;
 using TorveNor.ServiceLayer.Services.ContextData;
-using JaltaTec.UnitTests.Web.PageModels.Exceptions;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 {

@@ -1,5 +1,4 @@
 using NUnit.Framework;
-using TorveNor.Utilities.Testing;
 using TorveNor.Utilities.FrameworkUnitTests;
 using OpenQA.Selenium;
 using JaltaTec.UnitTests.Web.PageModels.Report.Views;

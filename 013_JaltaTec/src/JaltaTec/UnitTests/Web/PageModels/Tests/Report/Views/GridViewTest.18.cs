@@ -7,10 +7,8 @@ using JaltaTec.UnitTests.Web.PageModels.Report;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;
 using TorveNor.Utilities.FrameworkUnitTests;
 using JaltaTec.UnitTests.Web.PageModels.Report.Views;
-using TorveNor.Design.ConfigurationStorage.Providers;
 using OpenQA.Selenium.Remote;
 using TorveNor;
-using TorveNor.Design.ConfigurationStorage.HelperClasses;
 using System.Linq;
 using TorveNor.Design.Flow;
 

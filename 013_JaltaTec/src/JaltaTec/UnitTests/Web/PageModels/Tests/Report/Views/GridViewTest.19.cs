@@ -5,7 +5,6 @@ using JaltaTec.UnitTests.Web.PageModels.Report.Views;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.Portal;
 using TorveNor.ServiceLayer.Utilities;
-using TorveNor.Design.UnitTests;
 using TorveNor.Utilities.FrameworkUnitTests;
 using TorveNor.Design;
 using System;

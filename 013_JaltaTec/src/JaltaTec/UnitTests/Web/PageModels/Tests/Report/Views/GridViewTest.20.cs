@@ -1,8 +1,6 @@
 using JaltaTec.UnitTests.Web.PageModels.Report;
 using JaltaTec.UnitTests.Web.PageModels.Report.Common;
 using JaltaTec.UnitTests.Web.PageModels.Report.Views;
-using JaltaTec.UnitTests.Web.PageModels.Tests.Report.Common;
-using JaltaTec.UnitTests.Web.PageModels.Tests.Report.Controls;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.Portal;
 using TorveNor.ServiceLayer.Utilities;

@@ -1,17 +1,11 @@
 using System;
 using System.Collections.Generic;
 using JaltaTec.UnitTests.Web.PageModels.Action;
-using JaltaTec.UnitTests.Web.PageModels.Browser;
-using JaltaTec.UnitTests.Web.PageModels.CMSPages;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;
-using JaltaTec.UnitTests.Web.PageModels.Dialogs.EntityValidation;
 using JaltaTec.UnitTests.Web.PageModels.PageControls;
 using JaltaTec.UnitTests.Web.PageModels.Report;
-using JaltaTec.UnitTests.Web.PageModels.Report.GridView;
-using JaltaTec.UnitTests.Web.PageModels.Report.GridView.ReportHeaderPanel;
 using JaltaTec.UnitTests.Web.PageModels.Sliders;
 using TorveNor;
-using TorveNor.Design.ConfigurationStorage.Utility;
 using TorveNor.Utilities;
 using TorveNor.Utilities.FrameworkUnitTests;
 using NUnit.Framework;

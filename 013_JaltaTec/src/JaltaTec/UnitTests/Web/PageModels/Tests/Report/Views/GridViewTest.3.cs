@@ -1,8 +1,4 @@
 using NUnit.Framework;
-using JaltaTec.UnitTests.Web.RestApi;
-using JaltaTec.UnitTests.Web.RestApi.Folders.Responses;
-using JaltaTec.UnitTests.Web.RestApi.Reflection.Responses;
-using JaltaTec.UnitTests.Web.PageModels.Report.Tests;
 using TorveNor.Utilities.FrameworkUnitTests;
 using JaltaTec.UnitTests.Web.PageModels.Report;
 using System;

@@ -4,7 +4,6 @@ using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities.FrameworkUnitTests;
-using JaltaTec.UnitTests.Constants;
 using JaltaTec.UnitTests.Web.PageModels.Action;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;
 using JaltaTec.UnitTests.Web.PageModels.Report;

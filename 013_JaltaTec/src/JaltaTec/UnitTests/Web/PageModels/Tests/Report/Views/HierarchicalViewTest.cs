@@ -8,7 +8,6 @@ using JaltaTec.UnitTests.Web.PageModels.Common;
 using JaltaTec.UnitTests.Web.PageModels.Report;
 using TorveNor.Design.Flow;
 using JaltaTec.UnitTests.Web.PageModels.Report.Common;
-using JaltaTec.UnitTests.Web.PageModels.Navigation;
 using TorveNor.ServiceLayer.Services.ContextData;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;
 using JaltaTec.UnitTests.Web.PageModels.Report.Views;

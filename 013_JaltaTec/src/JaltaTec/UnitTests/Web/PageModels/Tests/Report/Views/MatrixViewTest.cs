@@ -3,7 +3,6 @@ using System.Linq;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;
 using JaltaTec.UnitTests.Web.PageModels.Report;
 using JaltaTec.UnitTests.Web.PageModels.Report.Views;
-using JaltaTec.UnitTests.Web.PageModels.Interfaces;
 using TorveNor.Design.Flow;
 using TorveNor.Utilities.FrameworkUnitTests;
 using NUnit.Framework;

@@ -3,7 +3,6 @@ using JaltaTec.UnitTests.Web.PageModels.Report;
 using JaltaTec.UnitTests.Web.PageModels.Report.Views;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.Utilities.FrameworkUnitTests;
-using TorveNor.Utilities.FrameworkUnitTests.Settings;
 using NUnit.Framework;
 using System;
 using System.Linq;

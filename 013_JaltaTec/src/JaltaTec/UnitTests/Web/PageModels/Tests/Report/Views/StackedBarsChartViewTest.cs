@@ -5,10 +5,8 @@ using NUnit.Framework;
 using TorveNor.ServiceLayer;
 using JaltaTec.UnitTests.Web.PageModels.Report;
 using TorveNor.Utilities.FrameworkUnitTests;
-using TorveNor.Design.Reporting.DataProviders;
 using TorveNor.Design.Properties;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;
-using TorveNor.Design.Reporting;
 using OpenQA.Selenium;
 using JaltaTec.UnitTests.Web.PageModels.Action;
 

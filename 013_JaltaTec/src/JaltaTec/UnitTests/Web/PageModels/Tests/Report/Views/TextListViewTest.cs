@@ -1,5 +1,4 @@
 using JaltaTec.UnitTests.Web.PageModels.Action;
-using JaltaTec.UnitTests.Web.PageModels.Author;
 using JaltaTec.UnitTests.Web.PageModels.Report;
 using JaltaTec.UnitTests.Web.PageModels.Report.Common;
 using JaltaTec.UnitTests.Web.PageModels.Report.Views;

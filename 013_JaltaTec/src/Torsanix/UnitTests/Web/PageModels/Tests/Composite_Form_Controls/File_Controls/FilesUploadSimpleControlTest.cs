@@ -4,8 +4,6 @@ using System.Linq;
 using TorveNor.Utilities.FrameworkUnitTests;
 using JaltaTec.UnitTests.Web;
 using JaltaTec.UnitTests.Web.PageModels;
-using Torsanix.UnitTests.Web.PageModels.Controls.Composite_Form_Controls;
-using Torsanix.UnitTests.Web.PageModels.Controls.Composite_Form_Controls.File_Controls;
 using NUnit.Framework;
 using OpenQA.Selenium.Remote;
 using Welnotec.Components;
