@@ -98,6 +98,9 @@ namespace TorveNor.Design.Report.Service.Comunication
         public bool IsVisible { get; set; }
 
         [DataMember]
+        public bool IsHidden { get; set; }
+
+        [DataMember]
         public bool AllowSort { get; set; }
 
         [DataMember]

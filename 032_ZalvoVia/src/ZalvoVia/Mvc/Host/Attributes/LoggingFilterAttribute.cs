@@ -3,7 +3,8 @@ using System;
 using System.Diagnostics;
 using System.Linq;
 using System.Text;
-using System.Web.Mvc;
+using Microsoft.AspNetCore.Mvc.Controllers;
+using Microsoft.AspNetCore.Mvc.Filters;
 
 namespace ZalvoVia.Mvc.Host.Attributes
 {
@@ -17,11 +18,11 @@ namespace ZalvoVia.Mvc.Host.Attributes
             if (log.IsDebugEnabled)
             {
                 var timer = Stopwatch.StartNew();
-                var controllerContext = (ControllerContext)filterContext;
+                var controllerContext = filterContext;
                 controllerContext.HttpContext.Items.Add(StopwatchKey, timer);
 
                 var builder = new StringBuilder();
-                builder.Append(string.Format("Executing controller {0}, action {1}", filterContext.ActionDescriptor.ControllerDescriptor.ControllerName, filterContext.ActionDescriptor.ActionName));
+                builder.Append(string.Format("Executing controller {0}, action {1}", ((ControllerActionDescriptor)filterContext.ActionDescriptor).ControllerName, ((ControllerActionDescriptor)filterContext.ActionDescriptor).ActionName));
 
                 log.LogDebug(null, builder.ToString());
             }
@@ -31,7 +32,7 @@ namespace ZalvoVia.Mvc.Host.Attributes
         {
             if (log.IsDebugEnabled)
             {
-                var controllerContext = (ControllerContext)filterContext;
+                var controllerContext = filterContext;
                 if (controllerContext.HttpContext.Items[StopwatchKey] != null)
                 {
                     var timer = (Stopwatch)controllerContext.HttpContext.Items[StopwatchKey];
@@ -39,7 +40,7 @@ namespace ZalvoVia.Mvc.Host.Attributes
                     TimeSpan timeSpan = timer.Elapsed;
 
                     var builder = new StringBuilder();
-                    builder.Append(string.Format("Finished executing controller {0}, action {1} - [END] : {2}s", filterContext.ActionDescriptor.ControllerDescriptor.ControllerName, filterContext.ActionDescriptor.ActionName, Math.Round(timeSpan.TotalSeconds, 4)));
+                    builder.Append(string.Format("Finished executing controller {0}, action {1} - [END] : {2}s", ((ControllerActionDescriptor)filterContext.ActionDescriptor).ControllerName, ((ControllerActionDescriptor)filterContext.ActionDescriptor).ActionName, Math.Round(timeSpan.TotalSeconds, 4)));
                     log.LogDebug(null, builder.ToString());
                     controllerContext.HttpContext.Items.Remove(StopwatchKey);
 

@@ -1,73 +1,40 @@
 using System;
 using System.Collections.Generic;
-using System.Web;
-using System.Web.Mvc;
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.Extensions.DependencyInjection;
+using RalroRel.Utilities;
+using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Utilities;
 using ZalvoVia.Mvc.Host.Attributes;
 using ZalvoVia.Mvc.Host.Helpers;
 using ZalvoVia.Mvc.Host.Models.Theme;
-using ZalvoVia.Security;
 using TorveNor.ServiceLayer.Services.Portal;
 using TorveNor.ServiceLayer.Services.Theme;
 using TorveNor.Utilities.Data;
-using System.Web.Routing;
 using System.IO;
-using System.Threading;
 using System.Linq;
-using System.CodeDom;
+using System.Threading;
+using Microsoft.AspNetCore.Mvc.Rendering;
+using Microsoft.AspNetCore.Mvc.ViewFeatures;
+using Microsoft.AspNetCore.Mvc.ViewEngines;
 
 namespace ZalvoVia.Mvc.Host.Controllers
 {
     /// <summary>
-    /// Base controller for the portal; every action of a derived controller passes through the
-    /// header tagging in BeginExecute.
+    /// Base controller for the portal. The client event session id and the Force-Studio header that
+    /// the older host added in BeginExecute are added to every request by AuthenticateRequestMiddleware,
+    /// the server headers of AttachServerHeader by UpdateHeadersMiddleware.
     /// </summary>
-    [AttachServerHeader]
     [LoggingFilter]
     public class DecisionsController : Controller
     {
-        private readonly bool _isMobileRequest = Helpers.Helpers.IsMobileOrMobileTablet();
+        public bool IsMobileRequest => DeviceUtilities.IsMobileOrMobileTablet();
 
-        public bool IsMobileRequest => _isMobileRequest;
+        /// <summary>The request's context holder; derived controllers call ContextHolder.GetCurrentUserContext().</summary>
+        protected RalroRel.Helpers.ContextHolder ContextHolder => HttpContext.RequestServices.GetRequiredService<RalroRel.Helpers.ContextHolder>();
 
-        protected override IAsyncResult BeginExecute(RequestContext requestContext, AsyncCallback callback, object state)
-        {
-            // Add the client session id to en event so that we can do distributed logging when a client initiates multiple requests.
-            string eventSessionId = requestContext.HttpContext.Request.Headers["JS-Client-Event-Session-Id"];
-
-            // Only requests without a client session id get one; an id sent by the client is kept
-            // untouched and not echoed back.
-            if (string.IsNullOrWhiteSpace(eventSessionId))
-            {
-                string parentEventSessionId = requestContext.HttpContext.Request.QueryString["ParentClientEventSessionId"];
-                eventSessionId = Guid.NewGuid().ToString();
-
-                if (!string.IsNullOrEmpty(parentEventSessionId))
-                {
-                    // Chaining the parent id gives ids like "parent|new", so logs can follow a
-                    // request back to the one that spawned it.
-                    eventSessionId = parentEventSessionId + "|" + eventSessionId;
-                }
-
-                // Writing into the request headers lets later code in this request read the id the
-                // same way as a client-sent one.
-                requestContext.HttpContext.Request.Headers.Add("JS-Client-Event-Session-Id", eventSessionId);
-                requestContext.HttpContext.Response.Headers.Add("JS-Client-Event-Session-Id", eventSessionId);
-            }
-
-            //Add forced studio header
-            string forceStudioHeader = requestContext.HttpContext.Request.Headers["Force-Studio"];
-            // The query-string value is only a fallback; an explicit Force-Studio header wins and
-            // is not echoed.
-            if (string.IsNullOrWhiteSpace(forceStudioHeader) && requestContext.HttpContext.Request.QueryString["ForceStudio"] != null)
-            {
-                forceStudioHeader = requestContext.HttpContext.Request.QueryString["ForceStudio"];
-                requestContext.HttpContext.Request.Headers.Add("Force-Studio", forceStudioHeader);
-                requestContext.HttpContext.Response.Headers.Add("Force-Studio", forceStudioHeader);
-            }
-            
-            return base.BeginExecute(requestContext, callback, state);
-        }
+        protected DeviceUtilities DeviceUtilities => HttpContext.RequestServices.GetRequiredService<DeviceUtilities>();
 
         [AllowAnonymous]
         public void GenerateCssFromTheme()
@@ -113,19 +80,21 @@ namespace ZalvoVia.Mvc.Host.Controllers
             ThemeData themeData = Helpers.ServerCache.GetUserThemeData(ref themeName, true, ThemeHelper, true);
             var m = new ThemeViewModel(themeData, ThemeHelper);
             var r = View("~/Views/Theme/LessGenerator.cshtml", m);
+            r.ViewData = ViewData;
+            r.TempData = TempData;
             return GenerateCSSFile(r, this.ControllerContext);
         }
 
         public string GenerateThemeData(string themeName = null, string forcedThemeName = null, ThemeData themeData = null)
         {
             var userContext = ContextHolder.GetCurrentUserContext();
-            var pathToUserPortalLess = System.IO.Path.Combine(System.Web.HttpRuntime.AppDomainAppPath, "Styles");
+            var pathToUserPortalLess = System.IO.Path.Combine(BaseDirectoryConstant.ContentRootDirectory, "Styles");
             var studioLessPath = System.IO.Path.Combine(pathToUserPortalLess, "Studio.css");
             var userPortalLessPath = System.IO.Path.Combine(pathToUserPortalLess, "UserPortal.css");
             // Appended as a query value so browsers fetch fresh stylesheets when it changes.
             string r = "5.20.1.61570";
             // Mobile requests get one fixed stylesheet regardless of theme or portal mode.
-            if (Helpers.Helpers.IsMobileOrMobileTablet())
+            if (DeviceUtilities.IsMobileOrMobileTablet())
                 return Url.Content(string.Format("~/styles/mobile.css", r));
             else if (userContext != null && userContext.StudioPortal)
             {
@@ -161,41 +130,27 @@ namespace ZalvoVia.Mvc.Host.Controllers
                 // default.
                 if (string.IsNullOrEmpty(result.ViewName))
                 {
-                    result.ViewName = context.RouteData.GetRequiredString("action");
+                    result.ViewName = (string)context.RouteData.Values["action"];
                 }
 
-                ViewEngineResult viewEngineResult = null;
-                if (result.View == null)
-                {
-                    viewEngineResult = result.ViewEngineCollection.FindPartialView(context, result.ViewName);
-                    if (viewEngineResult.View == null)
-                        throw new InvalidOperationException(string.Format("Unable to find view. Searched in: {0}", String.Join(",", viewEngineResult.SearchedLocations)));
+                IViewEngine engine = result.ViewEngine ?? context.HttpContext.RequestServices.GetRequiredService<ICompositeViewEngine>();
+                ViewEngineResult viewEngineResult = engine.GetView(null, result.ViewName, false);
+                if (!viewEngineResult.Success)
+                    viewEngineResult = engine.FindView(context, result.ViewName, false);
+                if (viewEngineResult.View == null)
+                    throw new InvalidOperationException(string.Format("Unable to find view. Searched in: {0}", String.Join(",", viewEngineResult.SearchedLocations)));
+                IView view = viewEngineResult.View;
+                ViewContext viewContext = new ViewContext(context, view, result.ViewData, result.TempData, sw, new HtmlHelperOptions());
 
-                    result.View = viewEngineResult.View;
-                }
-                IView view = result.View;
-                ViewContext viewContext = new ViewContext(context, view, result.ViewData, result.TempData, sw);
-
-                //set up a thread with a large stack size...
-                HttpContext ctx = HttpContext.Current;
-
-                // Rendering runs on a thread with a 5 MB stack (5 * 1024 * 1024 bytes);
-                // HttpContext.Current is thread-local, so it is copied in for the view to use.
+                // Rendering runs on a thread with a 5 MB stack (5 * 1024 * 1024 bytes).
                 var thread = new Thread((() =>
                 {
-                    HttpContext.Current = ctx;
-                    view.Render(viewContext, sw);
+                    view.RenderAsync(viewContext).GetAwaiter().GetResult();
                 }), 5 * 1024 * 1024);
                 thread.Start();
                 // Join blocks until rendering finishes, so the writer is complete before it is
                 // read.
                 thread.Join();
-                // Only views found through the engine here are released; a view already set on the
-                // result is left to its owner.
-                if (viewEngineResult != null)
-                {
-                    viewEngineResult.ViewEngine.ReleaseView(context, view);
-                }
                 string result2 = sw.ToString();
                 return result2;
             }
@@ -208,7 +163,7 @@ namespace ZalvoVia.Mvc.Host.Controllers
             // A theme cookie takes precedence over the portal setting; any failure reading
             // settings falls back to "Default".
             if (Request.Cookies["themename"] != null)
-                themeName = Request.Cookies["themename"].Value;
+                themeName = Request.Cookies["themename"];
             else
             {
                 try
@@ -229,7 +184,7 @@ namespace ZalvoVia.Mvc.Host.Controllers
                 themeName = "Default";
             }
 
-            var pathToStyleFolder = System.IO.Path.Combine(System.Web.HttpRuntime.AppDomainAppPath, "styles");
+            var pathToStyleFolder = System.IO.Path.Combine(BaseDirectoryConstant.ContentRootDirectory, "styles");
             var lessFilename = string.Format("{0}.login.mobile", themeName);
             var cssFilename = string.Format("{0}.css", lessFilename);
             var cssPath = System.IO.Path.Combine(pathToStyleFolder, cssFilename);

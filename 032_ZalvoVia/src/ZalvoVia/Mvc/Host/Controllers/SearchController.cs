@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Web.Mvc;
+using Microsoft.AspNetCore.Mvc;
 using TorveNor.Design.Report;
 using TorveNor.Design.Report.Service.Comunication;
 using ZalvoVia.Mvc.Host.Models;
@@ -14,7 +14,6 @@ namespace ZalvoVia.Mvc.Host.Controllers
 {
     public class SearchController : DecisionsController
     {
-        [ChildActionOnly]
         public ActionResult AdvancedSearch()
         {
             return View("~/Views/Search/_AdvancedSearch.cshtml", new EntitySearchViewModel { ExcludeHidden = true });
@@ -42,12 +41,12 @@ namespace ZalvoVia.Mvc.Host.Controllers
             if (folderType == "0")
             {
                 searchFolderId = folderId;
-                folderSearchType = FolderSearchType.ThisFolderOnly;
+                folderSearchType = FolderSearchType.FolderOnly;
             }
             if (folderType == "1")
             {
                 searchFolderId = folderId;
-                folderSearchType = FolderSearchType.ThisFolderAndSubfolders;
+                folderSearchType = FolderSearchType.FolderAndSubFolders;
             }
             // A null search text becomes an empty string and null entity types become an empty
             // array. Tags are passed on as given, even when null.
@@ -119,7 +118,7 @@ namespace ZalvoVia.Mvc.Host.Controllers
                 suggestions.AddRange(results.GetFoldersByPath(ContextHolder.GetCurrentUserContext(), searchTerm).Select(f => new EntitySearchSuggestionModel(f) ));
             }
             catch { }
-            var tempResult = Json(suggestions, JsonRequestBehavior.AllowGet);
+            var tempResult = Json(suggestions);
             return tempResult;
         }
 
@@ -135,14 +134,14 @@ namespace ZalvoVia.Mvc.Host.Controllers
                 {
                     // Results are capped at ten, and tags are fetched for each one, so every
                     // suggestion costs one extra tagging call.
-                    suggestions.AddRange(results.SearchEntities(ContextHolder.GetCurrentUserContext(), searchTerm, null, true, true )
+                    suggestions.AddRange(results.SearchEntities(ContextHolder.GetCurrentUserContext(), searchTerm, null, true, true, null, null, false, false, null, null, null, null, null)
                         .Take(10)
                         .Select(e => new EntitySearchSuggestionModel(e, tagService.GetTags(ContextHolder.GetCurrentUserContext(), e.Id, e.TypeName))));
                 }
                 catch { }
             }
 
-            var tempResult = Json(suggestions, JsonRequestBehavior.AllowGet);
+            var tempResult = Json(suggestions);
             return tempResult;
         }
     }

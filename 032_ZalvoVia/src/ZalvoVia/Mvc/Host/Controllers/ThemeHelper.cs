@@ -2,7 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Web;
+using TorveNor.ServiceLayer;
+using TorveNor.ServiceLayer.Utilities;
 using System.Xml;
 using System.Xml.Linq;
 using TorveNor.ServiceLayer.Services.Theme;
@@ -127,8 +128,8 @@ namespace ZalvoVia.MVC.Host.Controllers {
         /// </summary>
         private static string WebPhysicalPath {
             get {
-                if (HttpContext.Current != null)
-                    return Path.Combine(Directory.GetParent(HttpContext.Current.Server.MapPath("~")).FullName, "SLUI");
+                if (DecisionsApplicationContext.Current != null)
+                    return Path.Combine(Directory.GetParent(BaseDirectoryConstant.ContentRootDirectory).FullName, "SLUI");
 
                 return Directory.GetCurrentDirectory();
             }

@@ -14,5 +14,13 @@ namespace ZalvoVia.Mvc.Host.Helpers
 		{
 			return "id" + Guid.NewGuid().ToString("N");
 		}
+
+		/// <summary>
+		/// True while the platform's unit test runner runs a test.
+		/// </summary>
+		public static bool IsUnitTesting()
+		{
+			return TorveNor.Design.Flow.FlowEngine.IsUnitTesting();
+		}
 	}
 }

@@ -1,10 +1,10 @@
-using ZalvoVia.Mvc.Host.Areas.HtmlPage.Models;
+using RalroRel.Helpers;
+using RalroRel.Models;
+using Microsoft.Extensions.DependencyInjection;
 using TorveNor;
 using TorveNor.Design;
 using TorveNor.Design.ConfigurationStorage;
-using TorveNor.Design.ConfigurationStorage.DataGraph;
 using TorveNor.Design.Flow.Service.Execution;
-using TorveNor.Design.UserSettings;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
@@ -16,7 +16,6 @@ using TorveNor.Utilities.Data;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Web;
 
 namespace ZalvoVia.Mvc.Host.Helpers
 {
@@ -46,7 +45,7 @@ namespace ZalvoVia.Mvc.Host.Helpers
         /// </summary>
         public static SyncDictionary<string, dynamic> GetInstanceCache(string instanceName = null)
         {
-            if (String.IsNullOrEmpty(instanceName)) instanceName = ServiceClientsAspNetHelper.GetCurrentInstanceName();
+            if (String.IsNullOrEmpty(instanceName)) instanceName = DecisionsApplicationContext.Current?.Request.GetCurrentInstanceName() ?? Settings.InstanceSettings.AppDomainName;
             if (!instanceDataCache.ContainsKey(instanceName))
             {
                 instanceDataCache.Add(instanceName, new SyncDictionary<string, dynamic>());
@@ -80,7 +79,7 @@ namespace ZalvoVia.Mvc.Host.Helpers
             if (elementRegistrationChanged is ElementRegistrationChanged)
             {
                 Remove((elementRegistrationChanged as ElementRegistrationChanged).RegistrationId, instanceName);
-                ImagesCache.RemoveImage((elementRegistrationChanged as ElementRegistrationChanged).RegistrationId);
+                DecisionsApplicationContext.Current?.RequestServices.GetService<ImagesCache>()?.RemoveImage((elementRegistrationChanged as ElementRegistrationChanged).RegistrationId);
             }
         }
 
@@ -112,14 +111,16 @@ namespace ZalvoVia.Mvc.Host.Helpers
                 throw new Exception($"Theme not found for theme : {themeName}");
             // The query-string "theme" is only consulted when the name passed in did not resolve;
             // a resolved caller-supplied name always wins over the request.
-            if (themeData == null && HttpContext.Current.Request["theme"] != null)
+            string requestTheme = DecisionsApplicationContext.Current?.Request.Query["theme"];
+            if (themeData == null && requestTheme != null)
             {
-                themeName = HttpContext.Current.Request["theme"];
+                themeName = requestTheme;
                 themeData = GetThemeDataFromCache(userContext, themeName, instanceCache[THEME_KEY] as SyncDictionary<string, ThemeData>);
             }
             if (themeData == null)
             {
-                themeName = UserSpecificCache.GetUserPortalThemeName();
+                // Accounts and groups hold no theme of their own here: the portal's default theme.
+                themeName = ServiceHolder.PortalSettingsService.GetDefaultTheme();
                 themeData = GetThemeDataFromCache(userContext, themeName, instanceCache[THEME_KEY] as SyncDictionary<string, ThemeData>);
             }
             if (themeData == null)
@@ -186,10 +187,6 @@ namespace ZalvoVia.Mvc.Host.Helpers
         public static string GetThemeName()
         {
             string themeName = string.Empty;
-            Account currentUser = UserSpecificCache.GetCurrentAccount();
-            if (currentUser != null && !string.IsNullOrEmpty(currentUser.Theme))
-                themeName = currentUser.Theme;
-            else
             {
                 PortalSettings portalSettings = GetPortalSettings();
                 if (portalSettings != null && !string.IsNullOrEmpty(portalSettings.Theme))
@@ -218,13 +215,13 @@ namespace ZalvoVia.Mvc.Host.Helpers
             // Unit tests bypass the cache so each call sees the service's current settings.
             if (Helpers.IsUnitTesting())
             {
-                return ServiceHolder.PortalSettingsService.GetPortalSettings(new LocalMachineUserContext());
+                return ((PortalSettingsService)PortalSettingsService.Instance).GetPortalSettings(new LocalMachineUserContext());
             }
             SyncDictionary<string, dynamic> cache = GetInstanceCache();
             if (cache.ContainsKey(PORTAL_SETTING_KEY))
                 return cache[PORTAL_SETTING_KEY] as PortalSettings;
             else
-                return cache[PORTAL_SETTING_KEY] = ServiceHolder.PortalSettingsService.GetPortalSettings(new LocalMachineUserContext());
+                return cache[PORTAL_SETTING_KEY] = ((PortalSettingsService)PortalSettingsService.Instance).GetPortalSettings(new LocalMachineUserContext());
         }
 
         public static FlowExecutionStateInstruction GetStartupInstruction()
@@ -281,7 +278,7 @@ namespace ZalvoVia.Mvc.Host.Helpers
                 try
                 {
                     byte[] serializedData = cache[configurationId] as byte[];
-                    ObjectGraphSerializer.Deserialize<SilverlightPageViewModel>(serializedData, viewModel, ReferenceUpdatePolicy.Local);
+                    ObjectGraphSerializer.Deserialize<SilverlightPageViewModel>(serializedData, viewModel, DataGraph.ReferenceUpdatePolicy.NoUpdate);
                     return viewModel;
                 }
                 catch (Exception e)
@@ -291,7 +288,7 @@ namespace ZalvoVia.Mvc.Host.Helpers
             cache[configurationId] =
                 ServiceHolder.ConfigurationStorageService.GetAnyConfigurationData(UserContextHolder.GetCurrent(), configurationId);
 
-            ObjectGraphSerializer.Deserialize(cache[configurationId] as byte[], viewModel, ReferenceUpdatePolicy.Local);
+            ObjectGraphSerializer.Deserialize(cache[configurationId] as byte[], viewModel, DataGraph.ReferenceUpdatePolicy.NoUpdate);
             return viewModel;
         }
 

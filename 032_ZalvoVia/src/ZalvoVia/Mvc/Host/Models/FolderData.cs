@@ -27,7 +27,7 @@ namespace ZalvoVia.Mvc.Host.Models
                 Width = 100,
                 FullTypeName = typeof(string).FullName,
                 IsVisible = false,
-                Wrapping = TextWrapping.Default
+                Wrapping = TextWrapping.NoWrap
             },
             new ReportColumnInfo
             {
@@ -40,7 +40,7 @@ namespace ZalvoVia.Mvc.Host.Models
                 Width = 100,
                 FullTypeName = typeof(string).FullName,
                 IsVisible = true,
-                Wrapping = TextWrapping.Default
+                Wrapping = TextWrapping.NoWrap
             },
             new ReportColumnInfo
             {
@@ -53,7 +53,7 @@ namespace ZalvoVia.Mvc.Host.Models
                 Width = 50,
                 FullTypeName = typeof(string).FullName,
                 IsVisible = true,
-                Wrapping = TextWrapping.Default
+                Wrapping = TextWrapping.NoWrap
             },
             new ReportColumnInfo
             {
@@ -66,7 +66,7 @@ namespace ZalvoVia.Mvc.Host.Models
                 Width = 100,
                 FullTypeName = typeof(System.DateTime).FullName,
                 IsVisible = true,
-                Wrapping = TextWrapping.Default
+                Wrapping = TextWrapping.NoWrap
             },
             new ReportColumnInfo
             {
@@ -79,7 +79,7 @@ namespace ZalvoVia.Mvc.Host.Models
                 Width = 50,
                 FullTypeName = typeof(string).FullName,
                 IsVisible = true,
-                Wrapping = TextWrapping.Default
+                Wrapping = TextWrapping.NoWrap
             },
             new ReportColumnInfo
             {
@@ -92,7 +92,7 @@ namespace ZalvoVia.Mvc.Host.Models
                 Width = 100,
                 FullTypeName = typeof(System.DateTime).FullName,
                 IsVisible = true,
-                Wrapping = TextWrapping.Default
+                Wrapping = TextWrapping.NoWrap
             },
             new ReportColumnInfo
             {
@@ -105,7 +105,7 @@ namespace ZalvoVia.Mvc.Host.Models
                 Width = 100,
                 FullTypeName = typeof(string).FullName,
                 IsVisible = true,
-                Wrapping = TextWrapping.Default
+                Wrapping = TextWrapping.NoWrap
             },
             new ReportColumnInfo
             {
@@ -118,7 +118,7 @@ namespace ZalvoVia.Mvc.Host.Models
                 Width = 50,
                 FullTypeName = typeof(string).FullName,
                 IsVisible = true,
-                Wrapping = TextWrapping.Default
+                Wrapping = TextWrapping.NoWrap
             },
             new ReportColumnInfo
             {
@@ -132,7 +132,7 @@ namespace ZalvoVia.Mvc.Host.Models
                 FullTypeName = typeof(bool).FullName,
                 IsVisible = true,
                 IsHidden = true,
-                Wrapping = TextWrapping.Default
+                Wrapping = TextWrapping.NoWrap
             }
         };
     }

@@ -67,7 +67,7 @@ namespace ZalvoVia.Mvc.Host.Models.Theme
                 }
             }
 
-            var isWrongBrowser = ZalvoVia.Mvc.Host.Helpers.Helpers.IsIEBrowser();
+            var isWrongBrowser = TorveNor.ServiceLayer.Utilities.DecisionsApplicationContext.Current != null && RalroRel.Helpers.HttpContextExtension.IsIEBrowser(TorveNor.ServiceLayer.Utilities.DecisionsApplicationContext.Current.Request);
             // In IE, an 8-digit #AARRGGBB drops its alpha: "#FF112233" becomes "#112233".
             var conv = isWrongBrowser && result.Length > 7
                         ? string.Format("#{0}", result.Substring(3))
@@ -103,7 +103,7 @@ namespace ZalvoVia.Mvc.Host.Models.Theme
         /// </summary>
         public override string ToString()
         {
-            var isWrongBrowser = ZalvoVia.Mvc.Host.Helpers.Helpers.IsIEBrowser();
+            var isWrongBrowser = TorveNor.ServiceLayer.Utilities.DecisionsApplicationContext.Current != null && RalroRel.Helpers.HttpContextExtension.IsIEBrowser(TorveNor.ServiceLayer.Utilities.DecisionsApplicationContext.Current.Request);
             return isWrongBrowser
                         ? GetArgbFromColor(Color, _themeData)
                         : GetRgbaFromColor(Color, _themeData);

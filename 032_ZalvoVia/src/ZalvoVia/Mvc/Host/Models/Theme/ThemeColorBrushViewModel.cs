@@ -2,6 +2,7 @@ using ZalvoVia.MVC.Host.Controllers;
 using TorveNor.ServiceLayer.Services.Theme;
 using System;
 using System.Linq;
+using ThemeHelper = ZalvoVia.MVC.Host.Controllers.ThemeHelper;
 
 namespace ZalvoVia.Mvc.Host.Models.Theme
 {

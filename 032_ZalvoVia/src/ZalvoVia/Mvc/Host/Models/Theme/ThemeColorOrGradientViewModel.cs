@@ -3,6 +3,7 @@ using TorveNor.ServiceLayer.Services.Theme;
 using System;
 using System.Dynamic;
 using System.Linq;
+using ThemeHelper = ZalvoVia.MVC.Host.Controllers.ThemeHelper;
 
 namespace ZalvoVia.Mvc.Host.Models.Theme
 {

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Dynamic;
 using System.Linq;
+using ThemeHelper = ZalvoVia.MVC.Host.Controllers.ThemeHelper;
 
 namespace ZalvoVia.Mvc.Host.Models.Theme
 {

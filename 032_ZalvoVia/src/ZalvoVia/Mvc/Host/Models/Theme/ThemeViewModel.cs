@@ -2,6 +2,7 @@ using System.Dynamic;
 using System;
 using TorveNor.ServiceLayer.Services.Theme;
 using ZalvoVia.MVC.Host.Controllers;
+using ThemeHelper = ZalvoVia.MVC.Host.Controllers.ThemeHelper;
 
 namespace ZalvoVia.Mvc.Host.Models.Theme
 {
