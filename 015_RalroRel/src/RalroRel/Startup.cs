@@ -139,6 +139,7 @@ namespace RalroRel
 			                                  {
 				                                  options.EnableEndpointRouting = false;
 				                                  options.Filters.Add(typeof(InvalidUserSessionExceptionFilter));
+				                                  options.ModelBinderProviders.Insert(0, new ZalvoVia.Mvc.Host.Model_Binders.CommaSeperatedStringArrayModelBinderProvider());
 			                                  } )
 				.SetCompatibilityVersion( CompatibilityVersion.Version_3_0 )
 				.AddNewtonsoftJson( options =>

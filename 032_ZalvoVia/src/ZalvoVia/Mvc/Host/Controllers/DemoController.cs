@@ -8,8 +8,7 @@ using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Utilities;
-using System.Web;
-using System.Web.Mvc;
+using Microsoft.AspNetCore.Mvc;
 
 namespace ZalvoVia.Mvc.Host.Controllers
 {
@@ -72,7 +71,7 @@ namespace ZalvoVia.Mvc.Host.Controllers
 		public ActionResult TypePicker()
 		{
 			ViewBag.ThemeFilePath = GenerateThemeData();
-			DecisionsTypePickerSettings settings = ServiceHolder.EntityPickerService.GetDecisionsTypePickerSettings(ContextHolder.GetCurrentUserContext());
+			DecisionsTypePickerSettings settings = ServiceHolder.EntityPickerService.GetDecisionsTypePickerSettings(ContextHolder.GetCurrentUserContext(), null);
 			return View("EntityPickerDemo", new DecisionsTypePickerModel(settings));
 		}
 		public ActionResult FolderPicker()
@@ -86,7 +85,7 @@ namespace ZalvoVia.Mvc.Host.Controllers
 			ViewBag.ThemeFilePath = GenerateThemeData();
 			// Only rule registrations are offered, and the empty string is passed as the last
 			// argument.
-			ElementRegistrationPickerSettings settings = ServiceHolder.EntityPickerService.GetElementRegistrationPickerSettings(ContextHolder.GetCurrentUserContext(), new ElementType[] { ElementType.Rule }, "");
+			ElementRegistrationPickerSettings settings = ServiceHolder.EntityPickerService.GetElementRegistrationPickerSettings(ContextHolder.GetCurrentUserContext(), new ElementType[] { ElementType.Rule }, "", false, null);
 			// The picker opens with this fixed entity id preselected, so the demo only shows a
 			// selection if that rule exists.
 			settings.PickedEntityId = "06552adb-3819-493c-9179-17c4a341dcae";

@@ -1,24 +1,14 @@
-using Decisions.Security;
 using ZalvoVia.Mvc.Host.Controllers;
 using ZalvoVia.Mvc.Host.Helpers;
 using ZalvoVia.Mvc.Host.Models;
 using ZalvoVia.Mvc.Host.Models.Theme;
 using TorveNor;
-using TorveNor.DomainSpecific;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Actions.Common;
-using TorveNor.ServiceLayer.Data;
-using TorveNor.ServiceLayer.DocumentData;
-using TorveNor.ServiceLayer.Services.Cloud;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
-using TorveNor.ServiceLayer.Services.ConfigurationStorage.ConfigurationStorageDocumentStore;
-using TorveNor.ServiceLayer.Services.ConfigurationStorage.Providers;
 using TorveNor.ServiceLayer.Services.Folder;
-using TorveNor.ServiceLayer.Services.Membership;
 using TorveNor.ServiceLayer.Services.Portal;
-using TorveNor.ServiceLayer.Services.Resource;
-using TorveNor.ServiceLayer.Services.Role;
 using TorveNor.ServiceLayer.Services.Theme;
 using TorveNor.Utilities;
 using Newtonsoft.Json;
@@ -27,9 +17,10 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using System.Web;
-using System.Web.Configuration;
-using System.Web.Mvc;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.Extensions.DependencyInjection;
+using RalroRel.Models;
 
 namespace ZalvoVia.MVC.Host.Controllers
 {
@@ -94,7 +85,7 @@ namespace ZalvoVia.MVC.Host.Controllers
 
             if (Request.Cookies["themename"] != null)
             {
-                themeName = Request.Cookies["themename"].Value;
+                themeName = Request.Cookies["themename"];
             }
             else
             {
@@ -115,26 +106,16 @@ namespace ZalvoVia.MVC.Host.Controllers
                 }
             }
 
-            // Adding to Request.Cookies only affects this request's collection; nothing here
-            // writes the cookie to Response, so the browser's stored theme is not changed by this
-            // step.
-            if (Request.Cookies["themename"] == null)
-                Request.Cookies.Add(new HttpCookie("themename", themeName));
-
-            // Runs even when the cookie already existed, so the value may be set to null when no
-            // cookie, settings theme or fallback applied.
-            Request.Cookies["themename"].Value = themeName;
-
-            ThemeServiceClient themeService = ServiceHolder.ThemeService;
+            IThemeService themeService = ServiceHolder.ThemeService;
             // A null theme name reaches this point when the cookie is absent and portal settings
             // have no theme without throwing; the fallback covers that case.
             ThemeCss css = themeService.GetMobileTheme(themeName ?? DefaultThemeName);
             if (css != null)
             {
                 if (!String.IsNullOrEmpty(css.StartColor))
-                    Session["StartColor"] = css.StartColor;
+                    HttpContext.Session.SetString("StartColor", css.StartColor);
                 if (!String.IsNullOrEmpty(css.StopColor))
-                    Session["StopColor"] = css.StopColor;
+                    HttpContext.Session.SetString("StopColor", css.StopColor);
             }
             // A null theme result yields an empty response rather than an error, so the page
             // simply loads without mobile styling.
@@ -150,7 +131,7 @@ namespace ZalvoVia.MVC.Host.Controllers
             //page without a theme name
             if (Request.Cookies["themename"] != null)
             {
-                themeName = Request.Cookies["themename"].Value;
+                themeName = Request.Cookies["themename"];
             }
             else
             {
@@ -173,22 +154,16 @@ namespace ZalvoVia.MVC.Host.Controllers
                 }
             }
 
-            //Adding cookie back in since it may have been removed or the user doesn't have one set to access the CSS
-            if (Request.Cookies["themename"] == null)
-                Request.Cookies.Add(new HttpCookie("themename", themeName));
-
-            Request.Cookies["themename"].Value = themeName;
-
-            ThemeServiceClient themeService = ServiceHolder.ThemeService;
+            IThemeService themeService = ServiceHolder.ThemeService;
             ThemeCss css = themeService.GetThemeCss(themeName ?? DefaultThemeName);
             // The gradient colours are kept in session only when non-empty, so an earlier theme's
             // colours survive a theme that omits them.
             if (css != null)
             {
                 if (!String.IsNullOrEmpty(css.StartColor))
-                    Session["StartColor"] = css.StartColor;
+                    HttpContext.Session.SetString("StartColor", css.StartColor);
                 if (!String.IsNullOrEmpty(css.StopColor))
-                    Session["StopColor"] = css.StopColor;
+                    HttpContext.Session.SetString("StopColor", css.StopColor);
             }
             // A null theme result yields an empty response, so the stylesheet link loads nothing
             // instead of failing the page.
@@ -202,7 +177,7 @@ namespace ZalvoVia.MVC.Host.Controllers
             {
                 // Any exception from the user lookup is swallowed so unauthenticated requests fall
                 // through to the theme's file logo.
-                MvcUserPortalSetupInfo userInfo = UserSpecificCache.GetUserPortalSetupInfo();
+                RalroRel.Models.Home.MvcUserPortalSetupInfo userInfo = HttpContext.RequestServices.GetRequiredService<PortalSetUpInformationForUser>().GetUserPortalSetupInfo();
                 if (userInfo != null)
                     return File(userInfo.Logo, PngMimeType);
             }
@@ -211,13 +186,13 @@ namespace ZalvoVia.MVC.Host.Controllers
                 // not authenticated, so ignore this
             }
 
-            string logopath = ThemeUtils.GetThemeResourceUrl(Server.MapPath("~"), "LogoImage");
+            string logopath = ThemeUtils.GetThemeResourceUrl(BaseDirectoryConstant.ContentRootDirectory, "LogoImage");
             // The resource URL is absolute; only its path is mapped back to a physical file under
             // the application root.
-            string str = Server.MapPath(System.Web.VirtualPathUtility.ToAppRelative(new Uri(logopath).AbsolutePath));
+            string str = Path.Combine(BaseDirectoryConstant.ContentRootDirectory, new Uri(logopath).AbsolutePath.Substring(Request.PathBase.Value.Length).TrimStart('/'));
             // When no file exists the response is empty rather than not-found.
             if (System.IO.File.Exists(str))
-                return File(str, PngMimeType);
+                return PhysicalFile(str, PngMimeType);
 
             // Logo no longer resides in db. 
             return new EmptyResult();
@@ -231,18 +206,18 @@ namespace ZalvoVia.MVC.Host.Controllers
             if (setup != null && setup.Logo != null)
                 return File(setup.Logo, PngMimeType);
             else
-                return File(System.IO.Path.Combine(Server.MapPath("~"), DEFAULT_MOBILE_LOGO_PATH), JpgMimeType);
+                return PhysicalFile(System.IO.Path.Combine(BaseDirectoryConstant.ContentRootDirectory, DEFAULT_MOBILE_LOGO_PATH), JpgMimeType);
         }
 
         public ActionResult GetLogoOrReturnDefaultPath()
         {
             // this getter uses impersonation so it will return user profile logo
 
-            var setup = UserSpecificCache.GetUserPortalSetupInfo();
+            var setup = HttpContext.RequestServices.GetRequiredService<PortalSetUpInformationForUser>().GetUserPortalSetupInfo();
             if (setup != null && setup.Logo != null)
                 return File(setup.Logo, PngMimeType);
             else
-                return File(System.IO.Path.Combine(Server.MapPath("~"), DEFAULT_LOGO_PATH), PngMimeType);
+                return PhysicalFile(System.IO.Path.Combine(BaseDirectoryConstant.ContentRootDirectory, DEFAULT_LOGO_PATH), PngMimeType);
         }
 
         /// <summary>
@@ -253,12 +228,12 @@ namespace ZalvoVia.MVC.Host.Controllers
         {
             if (!string.IsNullOrWhiteSpace(documentId))
             {
-                ThemeServiceClient themeService = ServiceHolder.ThemeService;
+                IThemeService themeService = ServiceHolder.ThemeService;
                 byte[] documentData = themeService.GetDocumentData(documentId);
                 if (documentData != null && documentData.Length > 0)
                     return File(documentData, PngMimeType);
             }
-            return HttpNotFound();
+            return NotFound();
         }
     }
 

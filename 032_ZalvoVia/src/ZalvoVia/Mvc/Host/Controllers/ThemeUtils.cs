@@ -4,7 +4,8 @@ using System.Linq;
 using System.Xml;
 using System.Xml.Linq;
 using System.Collections.Generic;
-using System.Web;
+using TorveNor.ServiceLayer;
+using TorveNor.ServiceLayer.Utilities;
 using System.Security.Principal;
 using ZalvoVia.Mvc.Host.Helpers;
 using ZalvoVia.Security;
@@ -71,8 +72,8 @@ namespace ZalvoVia.MVC.Host.Controllers
         {
             get 
             {
-                if (HttpContext.Current != null)
-                    return Directory.GetParent(HttpContext.Current.Server.MapPath(HttpContext.Current.Request.Url.LocalPath)).FullName;
+                if (DecisionsApplicationContext.Current != null)
+                    return Directory.GetParent(Path.Combine(BaseDirectoryConstant.ContentRootDirectory, DecisionsApplicationContext.Current.Request.Path.Value.TrimStart('/'))).FullName;
                 else
                     return Directory.GetCurrentDirectory();
             }
@@ -100,7 +101,7 @@ namespace ZalvoVia.MVC.Host.Controllers
                 else
                     themeNames.Add(themeName);
             }
-            var context = ContextHolder.GetCurrentUserContext();
+            var context = UserContextHolder.GetCurrent();
             var themeService = ServiceHolder.ThemeService;
             string defaultService = ServerCache.GetDefaultTheme();
 
@@ -140,7 +141,7 @@ namespace ZalvoVia.MVC.Host.Controllers
             var defaults = new List<Pair>(1);
 
             //Get the theme collection
-            var context = ContextHolder.GetCurrentUserContext();
+            var context = UserContextHolder.GetCurrent();
             var themeService = ServiceHolder.ThemeService;
             ThemeData themeData = null;
 
@@ -575,7 +576,7 @@ namespace ZalvoVia.MVC.Host.Controllers
         public static string GetThemeTimestamp(string themeName)
         {
             //Get the theme collection
-            var context = ContextHolder.GetCurrentUserContext();
+            var context = UserContextHolder.GetCurrent();
             var themeService = ServiceHolder.ThemeService;
             ThemeData themeData = null;
 
@@ -637,7 +638,7 @@ namespace ZalvoVia.MVC.Host.Controllers
 
 
             //Get the theme collection
-            var context = ContextHolder.GetCurrentUserContext();
+            var context = UserContextHolder.GetCurrent();
             var themeService = ServiceHolder.ThemeService;
             ThemeData themeData = null;
 
@@ -1047,7 +1048,7 @@ namespace ZalvoVia.MVC.Host.Controllers
             string pathToTest = Path.Combine(Path.Combine(serverPath, themePath), fileName);
             string pathToThemeRoot = Path.Combine(Path.Combine(serverPath, themeRootPath), fileName);
 
-            UriBuilder builder = new UriBuilder(HttpContext.Current.Request.Url.GetComponents(UriComponents.SchemeAndServer, UriFormat.Unescaped));
+            UriBuilder builder = new UriBuilder(DecisionsApplicationContext.Current.Request.Scheme + "://" + DecisionsApplicationContext.Current.Request.Host);
 
             // before we assume that the file is in the same folder as whatever theme fragment foldr it's located in,
             // first see if it's in the root theme folder
@@ -1055,13 +1056,13 @@ namespace ZalvoVia.MVC.Host.Controllers
             {
                 // Path.Combine uses '\' on Windows, so the URL path can contain backslashes;
                 // UriBuilder is left to normalise them.
-                builder.Path = Path.Combine(HttpContext.Current.Request.ApplicationPath, themeRootPath);
+                builder.Path = Path.Combine(DecisionsApplicationContext.Current.Request.PathBase.Value + "/", themeRootPath);
                 builder.Path = Path.Combine(builder.Path, fileName);
                 element.Value = builder.Uri.AbsoluteUri;
             }
             else if (File.Exists(pathToTest))
             {
-                builder.Path = Path.Combine(HttpContext.Current.Request.ApplicationPath, themePath);
+                builder.Path = Path.Combine(DecisionsApplicationContext.Current.Request.PathBase.Value + "/", themePath);
                 builder.Path = Path.Combine(builder.Path, fileName);
                 element.Value = builder.Uri.AbsoluteUri;
             }
@@ -1100,7 +1101,7 @@ namespace ZalvoVia.MVC.Host.Controllers
 
         static XElement GetElementForThemeGradient(ThemeGradient themeGradient)
         {
-            if (themeGradient.GradientType == ThemeGradientType.Linear)
+            if (themeGradient.GradientType == ThemeGradientType.LinearGradient)
             {
                 return new XElement(RootNamespace + "LinearGradientBrush",
                     GetAttributeForKey(themeGradient.Name),
@@ -1108,7 +1109,7 @@ namespace ZalvoVia.MVC.Host.Controllers
                     new XAttribute("EndPoint", themeGradient.EndPoint),
                     themeGradient.GetElementForThemeGradientBreak());
             }
-            else if (themeGradient.GradientType == ThemeGradientType.Solid)
+            else if (themeGradient.GradientType == ThemeGradientType.SolidColor)
             {
                 return new XElement(RootNamespace + "SolidColorBrush",
                     GetAttributeForKey(themeGradient.Name),

@@ -3,7 +3,8 @@ using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ContextData;
 using System;
 using System.Text.RegularExpressions;
-using System.Web.Mvc;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.Mvc.ModelBinding;
 
 namespace ZalvoVia.Mvc.Host.Model_Binders
 {
@@ -13,39 +14,66 @@ namespace ZalvoVia.Mvc.Host.Model_Binders
     /// </summary>
     public class CommaSeperatedStringArrayModelBinder : IModelBinder
     {
-        public object BindModel(ControllerContext controllerContext, ModelBindingContext bindingContext)
+        public Task BindModelAsync(ModelBindingContext bindingContext)
+        {
+            bindingContext.Result = ModelBindingResult.Success(BindModel(bindingContext));
+            return Task.CompletedTask;
+        }
+
+        public object BindModel(ModelBindingContext bindingContext)
         {
             string key = bindingContext.ModelName;
             ValueProviderResult val = bindingContext.ValueProvider.GetValue(key);
 
-            if (val == null || String.IsNullOrEmpty(val.AttemptedValue))
+            if (val == ValueProviderResult.None || String.IsNullOrEmpty(val.ToString()))
                 return null;
 
-            return val.AttemptedValue.Split(',');
+            return val.ToString().Split(',');
+        }
+    }
+
+    /// <summary>
+    /// Gives every string[] parameter that is not read from the request body the comma separated
+    /// binder, as the older host registered it for string[]; a repeated key's values arrive joined by
+    /// commas, as in the attempted value.
+    /// </summary>
+    public class CommaSeperatedStringArrayModelBinderProvider : IModelBinderProvider
+    {
+        public IModelBinder GetBinder(ModelBinderProviderContext context)
+        {
+            if (context.Metadata.ModelType == typeof(string[]) && context.BindingInfo.BindingSource != BindingSource.Body)
+                return new CommaSeperatedStringArrayModelBinder();
+            return null;
         }
     }
 
     public class DynamicParameterModelBinder : IModelBinder
     {
-        public object BindModel(ControllerContext controllerContext, ModelBindingContext bindingContext) {
+        public Task BindModelAsync(ModelBindingContext bindingContext)
+        {
+            bindingContext.Result = ModelBindingResult.Success(BindModel(bindingContext));
+            return Task.CompletedTask;
+        }
+
+        public object BindModel(ModelBindingContext bindingContext) {
             string key = bindingContext.ModelName;
             ValueProviderResult val = bindingContext.ValueProvider.GetValue(key);
 
-            if (val == null || String.IsNullOrEmpty(val.AttemptedValue))
+            if (val == ValueProviderResult.None || String.IsNullOrEmpty(val.ToString()))
                 return null;
 
             // Any value that parses as a date binds as a DateTime. Everything else falls through
             // and stays a string, so the bound type depends on the input.
             try
             {
-                DateTime dateValue = DateTime.Parse(val.AttemptedValue);
+                DateTime dateValue = DateTime.Parse(val.ToString());
                 return dateValue;
             }
             catch(Exception)
             {
                 
             }
-            return val.AttemptedValue;
+            return val.ToString();
         }
     }
 
@@ -56,7 +84,13 @@ namespace ZalvoVia.Mvc.Host.Model_Binders
         /// pattern is unanchored, such as the "20240115" inside a longer token.
         /// </summary>
         const string ISODateRegex = @"\w*(\d{4})\D?(0[1-9]|1[0-2])\D?([12]\d|0[1-9]|3[01])(\D?([01]\d|2[0-3])\D?([0-5]\d)\D?([0-5]\d)?\D?(\d{3})?([zZ]|([\+-])([01]\d|2[0-3])\D?([0-5]\d)?)?)?\w*";
-        public object BindModel(ControllerContext controllerContext, ModelBindingContext bindingContext)
+        public Task BindModelAsync(ModelBindingContext bindingContext)
+        {
+            bindingContext.Result = ModelBindingResult.Success(BindModel(bindingContext));
+            return Task.CompletedTask;
+        }
+
+        public object BindModel(ModelBindingContext bindingContext)
         {
             string Valuekey = string.Format("{0}.OutputValue", bindingContext.ModelName);
             ValueProviderResult val = bindingContext.ValueProvider.GetValue(Valuekey);
@@ -66,14 +100,14 @@ namespace ZalvoVia.Mvc.Host.Model_Binders
 
             // Both Name and OutputValue must be posted under the model prefix. If either is
             // missing, no pair is bound.
-            if (val == null || valName == null)
+            if (val == ValueProviderResult.None || valName == ValueProviderResult.None)
                 return null;
 
             // RawValue is used so a non-string posted value passes through ParseDate unchanged.
-            object parsed = ParseDate(val.RawValue);
+            object parsed = ParseDate(val.FirstValue);
             DataPair retVal = new DataPair
             {
-                Name = valName.AttemptedValue,
+                Name = valName.ToString(),
                 OutputValue = parsed
             };
             return retVal;

@@ -17,6 +17,13 @@ namespace ZalvoVia.Mvc.Host.Models.FlowDesigner
             Id = id;
         }
 
+        /// <summary>
+        /// Called when the designer opens in a layer; the model keeps nothing more.
+        /// </summary>
+        public void Initialize()
+        {
+        }
+
         public override void LoadSideBarGroup()
         {
             SideBarGroup = new SideBarGroup(new SideBarItem[]
