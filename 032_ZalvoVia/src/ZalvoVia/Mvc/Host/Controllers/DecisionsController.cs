@@ -80,8 +80,6 @@ namespace ZalvoVia.Mvc.Host.Controllers
             ThemeData themeData = Helpers.ServerCache.GetUserThemeData(ref themeName, true, ThemeHelper, true);
             var m = new ThemeViewModel(themeData, ThemeHelper);
             var r = View("~/Views/Theme/LessGenerator.cshtml", m);
-            r.ViewData = ViewData;
-            r.TempData = TempData;
             return GenerateCSSFile(r, this.ControllerContext);
         }
 

@@ -85,7 +85,7 @@ namespace ZalvoVia.Mvc.Host.Helpers
 
         /// <summary>
         /// Resolves the theme in a fixed order: the name passed in, the "theme" request parameter,
-        /// the user's portal theme, the portal settings theme, then "Default". themeName is
+        /// the portal's default theme, the portal settings theme, then "Default". themeName is
         /// rewritten to whichever name matched, so callers see the name actually used.
         /// </summary>
         public static ThemeData GetUserThemeData(ref string themeName, bool loadThemeIfNotPresent = false, ZalvoVia.MVC.Host.Controllers.ThemeHelper themeHelper = null, bool throwErrorIfThemeNotFount = false)
@@ -187,11 +187,10 @@ namespace ZalvoVia.Mvc.Host.Helpers
         public static string GetThemeName()
         {
             string themeName = string.Empty;
-            {
-                PortalSettings portalSettings = GetPortalSettings();
-                if (portalSettings != null && !string.IsNullOrEmpty(portalSettings.Theme))
-                    themeName = portalSettings.Theme;
-            }
+            // Accounts hold no theme of their own here: the portal settings' theme.
+            PortalSettings portalSettings = GetPortalSettings();
+            if (portalSettings != null && !string.IsNullOrEmpty(portalSettings.Theme))
+                themeName = portalSettings.Theme;
 
             themeName = string.IsNullOrEmpty(themeName) ? "Default" : themeName;
             return themeName;
