@@ -2,8 +2,8 @@
 -- (ElementRegistrationBackup) and rules that look like duplicates (RuleEditService).
 -- CreateElementRegistrationBackup copies the registration element_registration_id, and its
 -- element_configuration_data row, under the ids new_comp_id (a new id when null) and
--- new_config_data_id (else the new id + '.Data') into the registration's history folder; the copy
--- is named checkpoint when one is given, described by comment and marked as modified by
+-- new_config_data_id (else the new id + '.Data') into the registration's history folder as an
+-- archive; the copy is named checkpoint when one is given, described by comment and marked as modified by
 -- modified_by. Returns the id of the copy.
 CREATE OR REPLACE FUNCTION "CreateElementRegistrationBackup"(element_registration_id varchar, checkpoint varchar,
     comment varchar, new_comp_id varchar, new_config_data_id varchar, modified_by varchar)
@@ -33,6 +33,7 @@ BEGIN
         'component_registration_data_id', new_data_id,
         'entity_folder_id', COALESCE(src ->> 'history_folder_id', src ->> 'entity_folder_id'),
         'history_folder_id', NULL,
+        'is_archive', true,
         'entity_name', COALESCE(NULLIF(checkpoint, ''), src ->> 'entity_name'),
         'entity_description', COALESCE(comment, src ->> 'entity_description'),
         'created_by', COALESCE("CreateElementRegistrationBackup".modified_by, src ->> 'created_by'),
