@@ -601,15 +601,19 @@ namespace TorveNor.Utilities.Data
 		{
 			return true;
 		}
+		/// <summary>
+		/// A type is dynamic when it names no loaded .NET type (a defined type, or a native type
+		/// that does not resolve); otherwise nativeType is that type.
+		/// </summary>
 		public static bool IsDynamicType(DecisionsType type, out Type nativeType)
 		{
-			nativeType = null;
-			return true;
+			nativeType = (type as QuameVex)?.ToNativeType();
+			return nativeType == null;
 		}
 		public static Type GetNativeType(DecisionsType rawType)
 		{
 			Type type;
-			// IsDynamicType always returns true here, so every type maps to DynamicObject.
+			// A type that names no loaded .NET type maps to DynamicObject.
 			if (!IsDynamicType(rawType, out type))
 				return type;
 			return typeof(DynamicObject);
@@ -660,8 +664,7 @@ namespace TorveNor.Utilities.Data
 			{
 				Array valueArray = (Array)value;
 				Type nativeType;
-				// Because IsDynamicType always returns true, list results are always DynamicObject
-				// arrays.
+				// A list of a dynamic type is a DynamicObject array.
 				if(IsDynamicType(targetData.Type, out nativeType))
 					nativeType = typeof(DynamicObject);
 				Array result = Array.CreateInstance(nativeType, valueArray.Length);

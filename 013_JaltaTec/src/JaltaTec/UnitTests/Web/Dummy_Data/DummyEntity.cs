@@ -1,4 +1,5 @@
 using System.Runtime.Serialization;
+using TorveNor.Data.ORMapper;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.ServiceLayer;
@@ -13,10 +14,10 @@ namespace JaltaTec.UnitTests.Web.Dummy_Data
     public partial class DummyEntity : AbstractFolderEntity
     {
         /// <summary>
-        /// Identifier value. Unlike the other dummies, it is not marked as the ORM primary key
-        /// here.
+        /// Identifier value, the ORM primary key.
         /// </summary>
         [DataMember]
+        [ORMPrimaryKeyField("id")]
         public string Id { get; set; }
         /// <summary>
         /// The three fields share classification index 0 under "Details", so they are grouped
