@@ -28,7 +28,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
 		/// Checks that a definition rejected by a business rule is still stored, marked INVALID,
 		/// and that no partial commit stays around to break the next valid add.
 		/// </summary>
-		[UnitTest]
+		[UnitTestMethod]
 		public void InvalidCodeBucketStructureTest()
 		{
 			string TestName = "TmpTest_InvalidBadSimpleData";
@@ -129,7 +129,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
 		/// Checks that a nullable int member marked as a list produces a generated property whose
 		/// inner element type is Int32.
 		/// </summary>
-		[UnitTest]
+		[UnitTestMethod]
 		public void TestSimpleDataStructureWithNullableListMembers()
 		{
 			string TestName = "TmpTest_NullableListSimpleData";
@@ -205,7 +205,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
 		/// Copies an existing structure under a new name and checks that the copy is a working type
 		/// that can store a record and fetch it back by ID.
 		/// </summary>
-		[UnitTest]
+		[UnitTestMethod]
 		public void CopySimpleDataStructure()
 		{
 			SessionUserContext sessionUserContext = Helpers.LoginAndGetSessionUserContext();
@@ -264,7 +264,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
 		/// Relies on a stored structure whose member was defined with a name that is not a valid
 		/// identifier. The generated property name is expected to be "Apiplatform", of type String.
 		/// </summary>
-		[UnitTest]
+		[UnitTestMethod]
 		public void TestSimpleDataStructureWithInvalidPropertyName()
 		{
 			string testName = "SimpleDataStructureWithInvalidPropertyName";
@@ -302,7 +302,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
 		/// Creates a flow structure with a string member and an int member, then checks that it can
 		/// be read back with both members.
 		/// </summary>
-		[UnitTest]
+		[UnitTestMethod]
 		public void TestSimpleFlowStructurePass()
 		{
 			string TestName = "TmpTest_SimpleFlowData";

@@ -29,7 +29,7 @@ namespace JaltaTec.UnitTests.Tests.Design.MatrixRule
         {
         }
 
-        [FrameworkUnitTestMethod]
+        [UnitTestMethod]
         public void OpenningAllExisting()
         {
             AbstractUserContext userContext = UserContextHolder.GetRootUserContext();
@@ -68,7 +68,7 @@ namespace JaltaTec.UnitTests.Tests.Design.MatrixRule
             }
         }
 
-        [FrameworkUnitTestMethod]
+        [UnitTestMethod]
         public void RunInFlow()
         {
             FlowCompletedInstruction result = FlowExecutionService.Instance.RunSyncFlow(UserContextHolder.GetCurrent(), "fee77a40-a0a5-11e8-934d-f8633fd1a537");
@@ -83,7 +83,7 @@ namespace JaltaTec.UnitTests.Tests.Design.MatrixRule
         /// Tests that changing sub-data on a long path will correctly modify a nested
         /// account object, complete with an array of objects
         /// </summary>
-        [FrameworkUnitTestMethod]
+        [UnitTestMethod]
         public void ChangeLongPathSubData()
         {
             // "top" and "left" are passed as null so the outcome depends only on the nested
@@ -116,7 +116,7 @@ namespace JaltaTec.UnitTests.Tests.Design.MatrixRule
             FrameworkUnitTestAssertion.Assert((string)result.OutputValue == "ChangedDescription", "Matrix rule should return changed PermittedIPAddresses field");
         }
 
-        [FrameworkUnitTestMethod]
+        [UnitTestMethod]
         public void RunRunFlowActions()
         {
             const string FLOW_ENCAPSULATION_MATRIX_ID = "c8c1b9a7-a53b-11e8-934e-f8633fd1a537";
@@ -155,7 +155,7 @@ namespace JaltaTec.UnitTests.Tests.Design.MatrixRule
             FrameworkUnitTestAssertion.Assert(UnitTestController.GetTokenValue("Flow") == "False_False_Flow", "Flow must be executed");
         }
 
-        [FrameworkUnitTestMethod]
+        [UnitTestMethod]
         public void ExportWithDependencies()
         {
             const string FLOW_ENCAPSULATION_MATRIX_ID = "c8c1b9a7-a53b-11e8-934e-f8633fd1a537";
@@ -184,7 +184,7 @@ namespace JaltaTec.UnitTests.Tests.Design.MatrixRule
             FrameworkUnitTestAssertion.Assert(flowsOfActions.Count() == 4, "Flows of actions must be exported");
         }
 
-        [FrameworkUnitTestMethod]
+        [UnitTestMethod]
         public void CheckTreeRuleResult()
         {
             string matrixId = "a4b37d68-a5de-11e8-934f-f8633fd1a537";
@@ -207,7 +207,7 @@ namespace JaltaTec.UnitTests.Tests.Design.MatrixRule
             FrameworkUnitTestAssertion.Assert((bool)result.OutputValue == false, "Tree rule must return false");
         }
 
-        [FrameworkUnitTestMethod]
+        [UnitTestMethod]
         public void ShouldReturnSeveralOutput()
         {
             string matrixId = "3e32a107-a622-11e8-9350-f8633fd1a537";
@@ -218,7 +218,7 @@ namespace JaltaTec.UnitTests.Tests.Design.MatrixRule
             FrameworkUnitTestAssertion.Assert((res.OutputValue as DataPair[])?.Length == 2, "Matrix should return 2 outputs");
         }
 
-        [FrameworkUnitTestMethod]
+        [UnitTestMethod]
         public void IntersectionChanges()
         {
             string matrixId = "1343d2a2-2adb-11e9-9e7e-08606edaf372";
@@ -270,7 +270,7 @@ namespace JaltaTec.UnitTests.Tests.Design.MatrixRule
             reg.Store();
         }
 
-        [FrameworkUnitTestMethod]
+        [UnitTestMethod]
         public void HasChangesWhenFlowStepIsRemoved()
         {
             const string matrixId = "1c82baee-9142-11eb-aadf-f8633fd1a537";

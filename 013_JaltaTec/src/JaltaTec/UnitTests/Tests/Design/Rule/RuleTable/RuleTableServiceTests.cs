@@ -38,7 +38,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule.RuleTable
         {
         }
 
-        [FrameworkUnitTestMethod]
+        [UnitTestMethod]
         public void ConvertToRuleTable()
         {
             string truthTableId = "4e0614be-ccee-11ea-941f-f8633fdc1c65";
@@ -69,7 +69,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule.RuleTable
             RuleTableService.Instance.Delete(userContext, ruleTable.ComponentRegistrationId);
         }
 
-        [FrameworkUnitTestMethod]
+        [UnitTestMethod]
         public void RemovesIgnoredSteps_ConvertTruthTableToRuleTable()
         {
             string truthTableId = RESTAURANT_TRUTH_TABLE;
@@ -172,7 +172,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule.RuleTable
 			}
 		}
 
-        [FrameworkUnitTestMethod]
+        [UnitTestMethod]
 		public void AddRemoveHeaders()
 		{
 			CreateAssertAndDelete((ruleSessionId, rule) =>
@@ -196,7 +196,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule.RuleTable
 
 		}
 
-		[FrameworkUnitTestMethod]
+		[UnitTestMethod]
 		public void SetupRuleUnderTheNewHeader()
 		{
 			CreateAssertAndDelete((ruleSessionId, rule) =>
@@ -222,7 +222,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule.RuleTable
 			);
 		}
 
-		[FrameworkUnitTestMethod]
+		[UnitTestMethod]
 		public void AddRowsAndSetupSteps()
 		{
 			CreateAssertAndDelete((ruleSessionId, rule) =>
@@ -266,7 +266,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule.RuleTable
 			);
 		}
 
-		[FrameworkUnitTestMethod]
+		[UnitTestMethod]
 		public void ResolvesAnchorValuesInHeader()
 		{
 			RuleTableHeaderDisplayData[] headerData = RuleTableService.Instance.GetHeaders(userContext, RULE_TABLE_RESOLVED_ANCHOR_ID);
@@ -280,7 +280,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule.RuleTable
 			FrameworkUnitTestAssertion.AssertEqual(headerData[1].ResolvedAnchorValue, "admin@sample.example");
 		}
 
-		[FrameworkUnitTestMethod]
+		[UnitTestMethod]
 		public void RunRuleTableTest_ReturnsHasNoMatchOutcomeValue()
 		{
 			//Arrange
@@ -298,7 +298,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule.RuleTable
 
 		}
 
-		[FrameworkUnitTestMethod]
+		[UnitTestMethod]
 		public void RunRuleTableTest_FirstRowIsTruth()
 		{
 			//Arrange
@@ -315,7 +315,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule.RuleTable
 
 		}
 
-		[FrameworkUnitTestMethod]
+		[UnitTestMethod]
 		public void PickConverterFlowAsAnchor()
 		{
 			//Arrange
@@ -365,7 +365,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule.RuleTable
 			FrameworkUnitTestAssertion.Assert(stepsForHeader.All(item => item.WrappedStep == null), "Verb should be reset for all steps");
 		}
 
-		[FrameworkUnitTestMethod]
+		[UnitTestMethod]
 		public void SyncHeadersWithInputData()
 		{
 			CreateAssertAndDelete((ruleSessionId, rule) =>
