@@ -21,15 +21,6 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
     /// </summary>
     public partial class DataStructureTests : AuthenticatedTest, IUnitTest
     {
-        /// <summary>
-        /// Every structure these tests create is placed in this folder through EntityFolderID.
-        /// </summary>
-        public const string UNITTESTS_DATASTRUCTURES_FOLDER_ID = "865d90f6-59e3-11e4-8d5b-002713cdf0f6";
-        /// <summary>
-        /// Shared namespace for the tests below, except the dotted-namespace test, which uses its
-        /// own.
-        /// </summary>
-        public const string TEST_NAMESPACE = "UnitTests.DataStructuresTesting";
 
         /// <summary>
         /// Creates a structure with two members, then replaces them with three different members

@@ -25,17 +25,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
     /// </summary>
     public partial class DataStructureTests : AuthenticatedTest, IUnitTest
     {
-        /// <summary>
-        /// Folder that holds the data structures created by these tests and the Test01
-        /// Configuration folder.
-        /// </summary>
-        public const string UNITTESTS_DATASTRUCTURES_FOLDER_ID = "865d90f6-59e3-11e4-8d5b-002713cdf0f6";
 
-        /// <summary>
-        /// All structures made here use this namespace, so their names and tables do not mix with
-        /// other data.
-        /// </summary>
-        public const string TEST_NAMESPACE = "UnitTests.DataStructuresTesting";
 
         public void TestActionsForFlowExecutionExtension()
         {

@@ -24,9 +24,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
     {
         #region Test Constants
 
-        public const string UNITTESTS_DATASTRUCTURES_FOLDER_ID = "865d90f6-59e3-11e4-8d5b-002713cdf0f6";
 
-        public const string TEST_NAMESPACE = "UnitTests.DataStructuresTesting";
 
         #endregion
 

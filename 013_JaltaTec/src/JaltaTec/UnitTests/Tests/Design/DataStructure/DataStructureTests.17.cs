@@ -16,10 +16,6 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
 {
     public partial class DataStructureTests : AuthenticatedTest, IUnitTest
     {
-        /// <summary>
-        /// All generated structures are placed in this one folder id.
-        /// </summary>
-        public const string UNITTESTS_DATASTRUCTURES_FOLDER_ID = "865d90f6-59e3-11e4-8d5b-002713cdf0f6";
 
         public void TestJSONBadlyFormed()
         {

@@ -23,8 +23,6 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
     {
         #region Contants
 
-        public const String UNITTESTS_DATASTRUCTURES_FOLDER_ID = "865d90f6-59e3-11e4-8d5b-002713cdf0f6";
-        public const String TEST_NAMESPACE = "UnitTests.DataStructuresTesting";
 
         #endregion
 

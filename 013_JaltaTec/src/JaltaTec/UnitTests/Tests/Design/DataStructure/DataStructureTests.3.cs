@@ -18,12 +18,6 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
     /// </summary>
     public partial class DataStructureTests : AuthenticatedTest, IUnitTest
     {
-        /// <summary>
-        /// This folder ID is where every test record is placed. It must refer to a folder that
-        /// already exists in the target environment.
-        /// </summary>
-        public const string UNITTESTS_DATASTRUCTURES_FOLDER_ID = "865d90f6-59e3-11e4-8d5b-002713cdf0f6";
-        public const string TEST_NAMESPACE = "UnitTests.DataStructuresTesting";
         
         public void TestDefinedDataStructureIsGenerated()
         {

@@ -21,15 +21,6 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
     public partial class DataStructureTests : AuthenticatedTest, IUnitTest
     {
 
-        /// <summary>
-        /// Folder that every structure made by these tests is placed in.
-        /// </summary>
-        public const string UNITTESTS_DATASTRUCTURES_FOLDER_ID = "865d90f6-59e3-11e4-8d5b-002713cdf0f6";
-        /// <summary>
-        /// Shared namespace for the temporary structures; the imported structure with custom
-        /// attributes must live here as well.
-        /// </summary>
-        public const string TEST_NAMESPACE = "UnitTests.DataStructuresTesting";
 
         /// <summary>
         /// Creates an ORM-stored structure with a FileData list member, then checks that it can be

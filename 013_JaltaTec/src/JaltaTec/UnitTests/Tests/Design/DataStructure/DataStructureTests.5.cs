@@ -16,8 +16,6 @@ using TorveNor.Utilities.Xml;
 
 namespace JaltaTec.UnitTests.Tests.Design.DataStructure {
     public partial class DataStructureTests : AuthenticatedTest, IUnitTest {
-        public const String UNITTESTS_DATASTRUCTURES_FOLDER_ID = "865d90f6-59e3-11e4-8d5b-002713cdf0f6";
-        public const string TEST_NAMESPACE = "UnitTests.DataStructuresTesting";
 
 
         #region TestDefinedDataStructureWithOneToManyRelationship

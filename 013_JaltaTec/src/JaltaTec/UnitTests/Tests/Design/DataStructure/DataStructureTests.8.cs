@@ -17,17 +17,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
 	/// </summary>
 	public partial class DataStructureTests : AuthenticatedTest, IUnitTest
 	{
-		/// <summary>
-		/// All test structures are stored in this folder, which is expected to exist already.
-		/// </summary>
-		public const string UNITTESTS_DATASTRUCTURES_FOLDER_ID = "865d90f6-59e3-11e4-8d5b-002713cdf0f6";
-		public const string TEST_NAMESPACE = "UnitTests.DataStructuresTesting";
 		
-		/// <summary>
-		/// Expected reason text for the too-long type name check; it is compared with Equals, not
-		/// Contains.
-		/// </summary>
-		private string typeNameTooLongValidationMessage;
 		
 		public void TestFlowExecutionExtensionDataStructureDuplicateNameAndNamespace()
 		{

@@ -1,0 +1,105 @@
+using System;
+using OpenQA.Selenium;
+using OpenQA.Selenium.Chrome;
+using OpenQA.Selenium.Firefox;
+using OpenQA.Selenium.IE;
+using OpenQA.Selenium.Remote;
+using TorveNor.Data.ORMapper;
+using TorveNor.ServiceLayer;
+using TorveNor.ServiceLayer.Services.Accounts;
+using TorveNor.ServiceLayer.Utilities;
+using TorveNor.Utilities.FrameworkUnitTests;
+
+namespace JaltaTec.UnitTests
+{
+    /// <summary>
+    /// Runs a browser test: opens the browser the test runner chose (NUnitTestExecutionSettings,
+    /// Chrome when none is chosen) on the portal, hands the driver to the test and closes the
+    /// browser afterwards.
+    /// </summary>
+    public static class WebTestRunner
+    {
+        private const string ADMINISTRATOR_ACCOUNT_ID = "ADMINISTRATOR ACCOUNT";
+        private const string ADMINISTRATOR_PASSWORD = "admin";
+
+        /// <summary>
+        /// Opens the portal (at subUrl below its base address when given) and runs the test; the test
+        /// logs in itself.
+        /// </summary>
+        public static void RunTest(Action<RemoteWebDriver> test, string subUrl = null, bool closeBrowser = true, bool runInHeadless = true)
+        {
+            Run(test, subUrl, null, closeBrowser, runInHeadless);
+        }
+
+        /// <summary>
+        /// Runs the test only in a browser whose capabilities the condition accepts.
+        /// </summary>
+        public static void RunTest(Action<RemoteWebDriver> test, Func<ICapabilities, bool> runOnBrowser)
+        {
+            Run(driver =>
+            {
+                if (runOnBrowser(driver.Capabilities))
+                    test(driver);
+            }, null, null, true, true);
+        }
+
+        /// <summary>
+        /// Logs the installation's administrator in and opens the portal in that session, then runs
+        /// the test.
+        /// </summary>
+        public static void LoginUserAndRunTest(Action<RemoteWebDriver> test, string subUrl = null, bool closeBrowser = true)
+        {
+            Account admin = new ORM<Account>().Fetch(ADMINISTRATOR_ACCOUNT_ID);
+            SessionUserContext session = AccountService.Instance.LoginUser(new PasswordCredentialsUserContext { UserID = admin.EmailAddress, Password = ADMINISTRATOR_PASSWORD });
+            Run(test, subUrl, session.SessionValue, closeBrowser, true);
+        }
+
+        private static void Run(Action<RemoteWebDriver> test, string subUrl, string sessionId, bool closeBrowser, bool runInHeadless)
+        {
+            string[] browsers = NUnitTestExecutionSettings.CurrentSettings?.CertainBrowsers;
+            string browser = browsers != null && browsers.Length > 0 ? browsers[0] : "Chrome";
+            DriverService service;
+            DriverOptions options;
+            switch (browser)
+            {
+                case "Firefox":
+                    service = FirefoxDriverService.CreateDefaultService();
+                    FirefoxOptions firefox = new FirefoxOptions();
+                    if (runInHeadless)
+                        firefox.AddArgument("-headless");
+                    options = firefox;
+                    break;
+                case "InternetExplorer":
+                    service = InternetExplorerDriverService.CreateDefaultService();
+                    options = new InternetExplorerOptions();
+                    break;
+                default:
+                    service = ChromeDriverService.CreateDefaultService();
+                    ChromeOptions chrome = new ChromeOptions();
+                    if (runInHeadless)
+                        chrome.AddArgument("--headless=new");
+                    options = chrome;
+                    break;
+            }
+            // The browser's own driver runs as a local service that the remote driver speaks to.
+            service.StartAsync(default).GetAwaiter().GetResult();
+            RemoteWebDriver driver = new RemoteWebDriver(service.ServiceUrl, options);
+            try
+            {
+                string url = Settings.GetSettings().PortalBaseUrl.TrimEnd('/') + "/" + (subUrl ?? string.Empty).TrimStart('/');
+                if (sessionId != null)
+                    url += (url.Contains("?") ? "&" : "?") + "sessionId=" + Uri.EscapeDataString(sessionId);
+                driver.Navigate().GoToUrl(url);
+                test(driver);
+            }
+            finally
+            {
+                if (closeBrowser)
+                {
+                    driver.Quit();
+                    service.Dispose();
+                }
+            }
+        }
+    }
+}
