@@ -7,7 +7,7 @@ namespace JaltaTec.UnitTests.Web {
   /// Holds the labels and test credentials that this class's browser tests share for the workflow
   /// integration details page.
   /// </summary>
-  public class ViewIntegrationDetailsWebTest : BaseUnitTest {
+  public partial class ViewIntegrationDetailsWebTest : BaseUnitTest {
     private const string CALL_VIA_GET = "Call via GET";
     private const string CALL_VIA_POST = "Call via POST";
     private const string TEST_USER_ID = "test@testcompany.example";

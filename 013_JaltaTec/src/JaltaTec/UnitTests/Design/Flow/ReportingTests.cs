@@ -20,21 +20,17 @@ namespace JaltaTec.UnitTests.Design.Flow
         #region SQL Report
 
         private const string BASE_REPORT_NAME = "Movies Report";
-        private const string BASE_REPORT_ID = "ce628a11-86d7-4029-bdbd-9fd6529a44ef";
 
         private const string NO_PAGING_REPORT_NAME = "Movie Report No Paging";
         private const string NO_PAGING_REPORT_ID = "f63e658c-f6f3-4cf2-8560-448da95236b0";
 
         private const string RTE_REPORT_NAME = "Movies Report with RTE filters";
-        private const string RTE_REPORT_ID = "6a46d345-5050-4706-8601-3120d17bbe61";
 
         private const string SHARED_FILTER_REPORT_NAME = "Movie Report with Shared filters";
         private const string SHARED_FILTER_REPORT_ID = "d769a8b1-31c4-4405-9e98-04821f2a7c4b";
 
         private const string DATETIME_FILTERS_REPORT_NAME = "Movie Report with DateTime filters";
-        private const string DATETIME_FILTERS_REPORT_ID = "599b3665-3467-4541-9176-733948694a17";
 
-        private const string IN_FOLDER_FILTER_TEST_FOLDER_ID = "707c579a-e685-11e9-9c41-e0d55e923878";
 
 #pragma warning disable 618
         [Test]

@@ -29,7 +29,7 @@ namespace JaltaTec.UnitTests.Web.Editors
 {
     [FrameworkUnitTestCategory("Editors")]
     [TestFixture]
-    public class EditorsWebTest : BaseUnitTest
+    public partial class EditorsWebTest : BaseUnitTest
     {
         [Test]
         public void DefinedTypeEditor()

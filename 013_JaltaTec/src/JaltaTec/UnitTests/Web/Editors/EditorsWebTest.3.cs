@@ -17,9 +17,8 @@ using JaltaTec.UnitTests.Web.PageModels.Report;
 
 namespace JaltaTec.UnitTests.Web.Editors
 {
-    [FrameworkUnitTestCategory("Editors")]
     [TestFixture]
-    public class EditorsWebTest : BaseUnitTest
+    public partial class EditorsWebTest : BaseUnitTest
     {
         [Test]
         public void ComplexTypeGridPopupEditorTest()

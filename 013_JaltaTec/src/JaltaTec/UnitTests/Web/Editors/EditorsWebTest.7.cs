@@ -28,9 +28,8 @@ namespace JaltaTec.UnitTests.Web.Editors
     ///  All Editors Test Cases
     ///  Covers - Editors test cases for Classic 5.9 including editors added in branch DEC-312_NewEditors
     /// </summary>
-    [FrameworkUnitTestCategory("Editors")]
     [TestFixture]
-    public class EditorsWebTest : BaseUnitTest
+    public partial class EditorsWebTest : BaseUnitTest
     {
         /// <summary>
         ///  Test Coverage - All Editors - ReadOnlyEditor

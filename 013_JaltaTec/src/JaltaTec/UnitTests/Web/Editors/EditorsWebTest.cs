@@ -15,7 +15,6 @@ namespace JaltaTec.UnitTests.Web.Editors
     /// <summary>
     /// This test class verifies the functionality of different editors in decisions.
     /// </summary>
-    [FrameworkUnitTestCategory("Editors")]
     [TestFixture]
     public partial class EditorsWebTest : BaseUnitTest
     {

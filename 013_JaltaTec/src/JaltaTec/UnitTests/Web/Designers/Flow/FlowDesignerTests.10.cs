@@ -26,7 +26,7 @@ namespace JaltaTec.UnitTests.Web.Designers.Flow
 
     [FrameworkUnitTestCategory(tags: new[] { "Designer", "Flow Designer" })]
     [TestFixture]
-    public class FlowDesignerTests : BaseUnitTest
+    public partial class FlowDesignerTests : BaseUnitTest
     {
         // Flow that every test in this fixture opens except MultipleAssignedFormTest;
         // RecycleBinTest reverts it to a checkpoint so later tests find it unchanged.

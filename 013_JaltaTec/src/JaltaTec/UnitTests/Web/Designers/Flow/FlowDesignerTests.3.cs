@@ -28,13 +28,8 @@ namespace JaltaTec.UnitTests.Web.Designers.Flow
     /// </summary>
     [FrameworkUnitTestCategory("Designer", "Flow Designer")]
     [TestFixture]
-    public class FlowDesignerTests : BaseUnitTest
+    public partial class FlowDesignerTests : BaseUnitTest
     {
-        /// <summary>
-        /// Every test opens or creates flows inside this folder. The fixture flows used below must
-        /// already exist here with the exact step IDs, names, styles and links the tests assert.
-        /// </summary>
-        private const string FLOW_DESIGNER_TEST_FOLDER_ID = "c2c16337-c25f-11e9-9eb6-902b34b80ee3";
 
         [Test]
         public void FlowAnnotationsStepsTest()

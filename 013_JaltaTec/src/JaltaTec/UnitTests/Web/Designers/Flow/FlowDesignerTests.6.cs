@@ -17,11 +17,9 @@ using Keys = OpenQA.Selenium.Keys;
 
 namespace JaltaTec.UnitTests.Web.Designers.Flow
 {
-    [FrameworkUnitTestCategory("Designer", "Flow Designer")]
     [TestFixture]
-    public class FlowDesignerTests : BaseUnitTest
+    public partial class FlowDesignerTests : BaseUnitTest
     {
-        private const string FLOW_DESIGNER_TEST_FOLDER_ID = "c2c16337-c25f-11e9-9eb6-902b34b80ee3";
         #region Tests
 
         [Test]

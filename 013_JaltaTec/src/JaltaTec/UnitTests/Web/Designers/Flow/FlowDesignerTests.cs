@@ -17,7 +17,6 @@ using Decisions.UnitTests.Web.Designers;
 
 namespace JaltaTec.UnitTests.Web.Designers.Flow
 {
-    [FrameworkUnitTestCategory("Designer", "Flow Designer")]
     [TestFixture]
     public partial class FlowDesignerTests : BaseUnitTest
     {
@@ -25,9 +24,6 @@ namespace JaltaTec.UnitTests.Web.Designers.Flow
 
         private const string MAPPING_TYPE_TESTFLOW = "a296952c-57ae-11e9-9e90-08606edaf372";
 
-        private const string TEST_DESIGNER_FLOW_ID = "d47fdf10-c25f-11e9-9eb6-902b34b80ee3";
-        private const string FLOW_DESIGNER_TEST_FOLDER_ID = "c2c16337-c25f-11e9-9eb6-902b34b80ee3";
-        private const string EMPTY_FLOW_ID = "58cf330a-9e74-11eb-aa99-408d5c973c5c";
         #endregion
 
         #region Private Fields

@@ -22,7 +22,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Portal {
     /// </summary>
     [TestFixture]
     [FrameworkUnitTestCategory("Portal Setting", "Settings")]
-    public class PortalSettingTest : BaseUnitTest {
+    public partial class PortalSettingTest : BaseUnitTest {
         [Test]
         public void AllowSelfRegisteredUsers() {
             // Settings are read and saved through ModuleSettingsAccessor on the test process side,

@@ -32,9 +32,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Portal
     /// <summary>
     /// Groups these tests under the portal settings category for the framework's test runner.
     /// </summary>
-    [FrameworkUnitTestCategory("Portal Setting", "Settings")]
     [TestFixture]
-    public class PortalSettingTest : BaseUnitTest
+    public partial class PortalSettingTest : BaseUnitTest
     {
         [Test]
         public void DisableSupportChat()

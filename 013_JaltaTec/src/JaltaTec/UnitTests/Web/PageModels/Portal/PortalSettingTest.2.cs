@@ -21,9 +21,8 @@ using JaltaTec.UnitTests.Web.PageModels.PageControls.Flows;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Portal
 {
-    [FrameworkUnitTestCategory("Portal Setting", "Settings")]
     [TestFixture]
-    public class PortalSettingTest : BaseUnitTest
+    public partial class PortalSettingTest : BaseUnitTest
     {
         [Test]
         public void LoginUserFlowWithForms()

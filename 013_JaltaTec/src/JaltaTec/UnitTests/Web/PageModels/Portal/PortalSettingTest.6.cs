@@ -15,9 +15,8 @@ using System;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Portal
 {
-    [FrameworkUnitTestCategory("Portal Setting", "Settings")]
     [TestFixture]
-    public class PortalSettingTest: BaseUnitTest
+    public partial class PortalSettingTest: BaseUnitTest
     {
         [Test]
         public void PagePartSettings()

@@ -15,8 +15,7 @@ using NUnit.Framework;
 namespace JaltaTec.UnitTests.Web.PageModels.Portal
 {
     [TestFixture]
-    [FrameworkUnitTestCategory("Portal Setting", "Settings")]
-    public class PortalSettingTest : BaseUnitTest
+    public partial class PortalSettingTest : BaseUnitTest
     {
         [Test]
         public void GlobalActions()

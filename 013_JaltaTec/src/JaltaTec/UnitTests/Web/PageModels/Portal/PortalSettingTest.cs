@@ -17,9 +17,8 @@ using Silverdark.Core;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Portal
 {
-  [FrameworkUnitTestCategory("Portal Setting", "Settings")]
 	[TestFixture]
-	public class PortalSettingTest: BaseUnitTest
+	public partial class PortalSettingTest: BaseUnitTest
 	{
 
 			[Test]

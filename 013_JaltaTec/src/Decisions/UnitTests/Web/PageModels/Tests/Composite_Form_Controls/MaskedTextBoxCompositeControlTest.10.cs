@@ -12,7 +12,7 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
     /// </summary>
     [FrameworkUnitTestCategory("Simple Form Controls")]
     [TestFixture]
-    public class MaskedTextBoxCompositeControlTest : BaseUnitTest
+    public partial class MaskedTextBoxCompositeControlTest : BaseUnitTest
     {
         /// <summary>
         /// This test covers three stages in order: invalid input is blocked, valid input clears the

@@ -12,9 +12,8 @@ using TextBoxCompositeControl = Decisions.UnitTests.Web.PageModels.Controls.Comp
 
 namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
 {
-    [FrameworkUnitTestCategory("Simple Form Controls")]
     [TestFixture]
-    public class MaskedTextBoxCompositeControlTest : Core.UnitTests.Web.BaseUnitTest
+    public partial class MaskedTextBoxCompositeControlTest : Core.UnitTests.Web.BaseUnitTest
     {
         [Test]
         public void VisibilityRuleForNumberValueType()

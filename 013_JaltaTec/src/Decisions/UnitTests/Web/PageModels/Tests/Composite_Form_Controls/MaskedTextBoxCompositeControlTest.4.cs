@@ -7,9 +7,8 @@ using Decisions.UnitTests.Web.PageModels.Controls.Composite_Form_Controls;
 
 namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
 {
-    [FrameworkUnitTestCategory("Simple Form Controls")]
     [TestFixture]
-    public class MaskedTextBoxCompositeControlTest : BaseUnitTest
+    public partial class MaskedTextBoxCompositeControlTest : BaseUnitTest
     {
         [Test]
         public void ValidationRuleTestForCurrencyValueType()

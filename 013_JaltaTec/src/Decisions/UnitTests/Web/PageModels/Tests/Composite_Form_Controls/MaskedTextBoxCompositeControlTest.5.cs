@@ -14,9 +14,8 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
     /// its ID and finds controls by their component IDs, so those IDs must match the designed
     /// forms.
     /// </summary>
-    [FrameworkUnitTestCategory("Simple Form Controls")]
     [TestFixture]
-    public class MaskedTextBoxCompositeControlTest : BaseUnitTest
+    public partial class MaskedTextBoxCompositeControlTest : BaseUnitTest
     {
         /// <summary>
         /// The outcome rule must submit the form on a value change for one box, and on exit for the

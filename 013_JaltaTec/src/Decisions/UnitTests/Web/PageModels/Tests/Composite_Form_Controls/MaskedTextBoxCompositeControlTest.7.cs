@@ -11,9 +11,8 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
     /// <summary>
     /// A selenium test file to verify masked text box control provided on decisons forms.
     /// </summary>
-    [FrameworkUnitTestCategory("Simple Form Controls")]
     [TestFixture]
-    public class MaskedTextBoxCompositeControlTest : BaseUnitTest
+    public partial class MaskedTextBoxCompositeControlTest : BaseUnitTest
     {
         /// <summary>
         /// Testing other configuration property settings of Masked Text Box.

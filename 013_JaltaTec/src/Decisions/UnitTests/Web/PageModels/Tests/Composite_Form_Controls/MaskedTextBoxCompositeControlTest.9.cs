@@ -10,9 +10,8 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
     using UnitTests.Web.PageModels.Controls.Composite_Form_Controls;
     using JaltaTec.UnitTests.Web.PageModels;
 
-    [FrameworkUnitTestCategory("Simple Form Controls")]
     [TestFixture]
-    public class MaskedTextBoxCompositeControlTest : BaseUnitTest
+    public partial class MaskedTextBoxCompositeControlTest : BaseUnitTest
     {
         [Test]
         public void ValidationRuleTestForEmailAddressValueType()

@@ -7,9 +7,8 @@ using TorveNor.Utilities.FrameworkUnitTests;
 using OpenQA.Selenium.Remote;
 
 namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls {
-    [FrameworkUnitTestCategory("Simple Form Controls")]
     [TestFixture]
-    public class MaskedTextBoxCompositeControlTest: BaseUnitTest {
+    public partial class MaskedTextBoxCompositeControlTest: BaseUnitTest {
 
         [Test]
         public void DataFlowTestForGeneralValueType() {

@@ -22,7 +22,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
 {
     [FrameworkUnitTestCategory("Designer", "Form Designer")]
     [TestFixture]
-    public class FormDesignerWebTest : BaseUnitTest
+    public partial class FormDesignerWebTest : BaseUnitTest
     {
         /// <summary>
         /// These folder and form IDs must match entities that already exist on the test server.

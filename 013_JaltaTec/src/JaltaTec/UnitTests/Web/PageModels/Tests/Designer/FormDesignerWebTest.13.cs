@@ -20,14 +20,9 @@ using NUnit.Framework;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
 {
-    [FrameworkUnitTestCategory("Designer", "Form Designer")]
     [TestFixture]
-    public class FormDesignerWebTest: BaseUnitTest
+    public partial class FormDesignerWebTest: BaseUnitTest
     {
-        /// <summary>
-        /// This is the id of the designer folder that holds the test form.
-        /// </summary>
-        private const string FORM_DESIGNER_FOLDER_ID = "a86011e7-82e0-11e9-9eac-902b34b80ee3";
 
         [Test]
         public void RadioButtonControlAsTemplate()

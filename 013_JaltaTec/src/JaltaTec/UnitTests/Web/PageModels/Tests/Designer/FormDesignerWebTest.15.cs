@@ -19,11 +19,9 @@ using Decisions.UnitTests.Web.PageModels.Tests.Portal;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
 {
-    [FrameworkUnitTestCategory("Designer", "Form Designer")]
     [TestFixture]
-    public class FormDesignerWebTest : BaseUnitTest
+    public partial class FormDesignerWebTest : BaseUnitTest
     {
-        private const string FORM_DESIGNER_FOLDER_ID = "a86011e7-82e0-11e9-9eac-902b34b80ee3";
 
         [Test]
         public void AllowRunTimeCSSFileNameTest()

@@ -17,10 +17,8 @@ using OpenQA.Selenium.Remote;
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
 {
     [TestFixture]
-	[FrameworkUnitTestCategory("Designer", "Form Designer")]
-	public class FormDesignerWebTest : BaseUnitTest
+	public partial class FormDesignerWebTest : BaseUnitTest
 	{
-		private const string FORM_DESIGNER_FOLDER_ID = "a86011e7-82e0-11e9-9eac-902b34b80ee3";
 
 
 		[Test]

@@ -29,12 +29,10 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
     /// Steps: i) Open URL and verify title of the page.
     ///        ii) Enter username and password and log in, and verify the home page is being loaded.
     /// </summary>    
-    [FrameworkUnitTestCategory("Designer", "Form Designer")]
     [TestFixture]
-    public class FormDesignerWebTest : BaseUnitTest
+    public partial class FormDesignerWebTest : BaseUnitTest
     {
         #region Test data
-        private const string FORM_DESIGNER_FOLDER_ID = "a86011e7-82e0-11e9-9eac-902b34b80ee3";
         private const string FORM_ID = "ed704b26-82e5-11e9-9eac-902b34b80ee3";
         private const string GRID_ROOT_CONTAINER_ID = "5a6a7b68-33d8-423d-b9d5-88173b53492e";
         #endregion

@@ -31,12 +31,9 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
     /// Browser tests for the form designer: static initial values at design time, picking from the
     /// Recent tab, and data grid columns after Clear All.
     /// </summary>
-    [FrameworkUnitTestCategory("Designer", "Form Designer")]
     [TestFixture]
-    public class FormDesignerWebTest : BaseUnitTest
+    public partial class FormDesignerWebTest : BaseUnitTest
     {
-        const string FORM_DESIGNER_FOLDER_ID = "a86011e7-82e0-11e9-9eac-902b34b80ee3";
-        const string FORM_ID = "ed704b26-82e5-11e9-9eac-902b34b80ee3";
 
         #region[Form Designer Tests]
 

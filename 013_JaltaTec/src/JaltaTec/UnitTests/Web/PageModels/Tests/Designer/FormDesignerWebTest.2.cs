@@ -23,13 +23,9 @@ using TorveNor.ComponentData;
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
 {
     [TestFixture]
-    [FrameworkUnitTestCategory("Designer", "Form Designer")]
-    public class FormDesignerWebTest : BaseUnitTest
+    public partial class FormDesignerWebTest : BaseUnitTest
     {
         #region Page Model Constant variables
-        private const string FORM_DESIGNER_FOLDER_ID = "a86011e7-82e0-11e9-9eac-902b34b80ee3";
-        private const string FORM_ID = "ed704b26-82e5-11e9-9eac-902b34b80ee3";
-        private const string GRID_ROOT_CONTAINER_ID = "5a6a7b68-33d8-423d-b9d5-88173b53492e";
         private const string HEADER_TEST_FORM_ID = "eb66ee4e-bceb-11e9-a3ae-902b34bb47a3";
         private const string LEFTSIDE_TEST_FORM_ID = "9c99bd6b-bceb-11e9-a3ae-902b34bb47a3";
         #endregion

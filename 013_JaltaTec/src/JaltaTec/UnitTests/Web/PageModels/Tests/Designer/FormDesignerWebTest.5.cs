@@ -22,14 +22,10 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
     /// Represents the tests for the form designer. It tests the form designer by performing
     /// some actions on the page and assert the result.
     /// </summary>
-    [FrameworkUnitTestCategory("Designer", "Form Designer")]
     [TestFixture]
-    public class FormDesignerWebTest : BaseUnitTest
+    public partial class FormDesignerWebTest : BaseUnitTest
     {
-        private const string FORM_DESIGNER_FOLDER_ID = "a86011e7-82e0-11e9-9eac-902b34b80ee3";
-        private const string FORM_ID = "ed704b26-82e5-11e9-9eac-902b34b80ee3";
         private const string FORM_ID_INPUT_DATA = "2491f581-e6f2-11e9-b10c-9078415702be";
-        private const string GRID_ROOT_CONTAINER_ID = "5a6a7b68-33d8-423d-b9d5-88173b53492e";
 
         [Test]
         public void OutcomeScenarioValidationTest()

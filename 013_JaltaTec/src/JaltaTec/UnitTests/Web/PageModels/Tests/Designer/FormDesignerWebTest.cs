@@ -17,28 +17,14 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
 	/// <summary>
 	/// This file contains a series of tests for testing the various controls in the form designer.
 	/// </summary>
-	[FrameworkUnitTestCategory("Designer", "Form Designer")]
 	[TestFixture]
 	public partial class FormDesignerWebTest : BaseUnitTest
 	{
-		/// <summary>
-		/// These ids refer to a folder, forms and containers that must already exist on the server
-		/// the tests run against. Changing one points a test at a different item.
-		/// </summary>
-		private const string FORM_DESIGNER_FOLDER_ID = "a86011e7-82e0-11e9-9eac-902b34b80ee3";
 		private const string FORM_ID = "ed704b26-82e5-11e9-9eac-902b34b80ee3"; // Form used to test controls.
 		private const string FORM_ID_WHICH_USED_IN_MULTIPLE_ENTITIES = "681dac9f-adf7-11e9-9eb4-902b34b80ee3";
 		private const string FORM_ID_WHICH_USED_IN_SINGLE_ENTITIES = "9a98779f-adf8-11e9-9eb4-902b34b80ee3";
-		private const string FORM_ID_INPUT_DATA = "2491f581-e6f2-11e9-b10c-9078415702be";
-		/// <summary>
-		/// This is the id of the grid that every test in this region drops controls into.
-		/// </summary>
-		private const string GRID_ROOT_CONTAINER_ID = "5a6a7b68-33d8-423d-b9d5-88173b53492e";
 		private const string VERTICAL_STACK_FORM_ID = "bc274645-ade0-11e9-a3ab-902b34bb47a3";
 		private const string DEPENDENCY_ENTITY_FOLDER_ID = "8ae1f162-af92-11e9-9eb4-902b34b80ee3";
-		private const string HEADER_TEST_FORM_ID = "eb66ee4e-bceb-11e9-a3ae-902b34bb47a3";
-		private const string LEFTSIDE_TEST_FORM_ID = "9c99bd6b-bceb-11e9-a3ae-902b34bb47a3";
-		private const string FORM_SURFACE_PROPERTIES_TEST_FORM_ID = "1bf3e124-c58f-11e9-9eb7-902b34b80ee3";
 		private const string DEFAULT_OUTCOME_SCENARIO_TEST_FORM_ID = "4977c1b8-e68d-11e9-9ec8-902b34b80ee3";
 
 		#region Test Custom Controls

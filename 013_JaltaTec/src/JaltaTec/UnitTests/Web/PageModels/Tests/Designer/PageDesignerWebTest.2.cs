@@ -22,7 +22,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
     /// </summary>
     [FrameworkUnitTestCategory("Designer", "Page Designer")]
     [TestFixture]
-    public class PageDesignerWebTest : BaseUnitTest
+    public partial class PageDesignerWebTest : BaseUnitTest
     {
         /// <summary>
         /// These ids must match the seeded folder, page and root grid. The page's expected name,

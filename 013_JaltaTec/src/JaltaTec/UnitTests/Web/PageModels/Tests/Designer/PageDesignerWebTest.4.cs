@@ -21,14 +21,10 @@ using System.Linq;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
 {
-    [FrameworkUnitTestCategory(new string[] { "Designer", "Page Designer" })]
     [TestFixture]
-    public class PageDesignerWebTest : BaseUnitTest
+    public partial class PageDesignerWebTest : BaseUnitTest
     {
         #region Variables
-        private const string PAGE_DESIGNER_FOLDER_ID = "d8d747b7-8ddb-11e9-9eb0-902b34b80ee3";
-        private const string PAGE_ID = "ef344625-8ddb-11e9-9eb0-902b34b80ee3";
-        private const string GRID_ROOT_CONTAINER_ID = "1f316d8c-7b4b-40a7-9c49-daa619d78296";
         #endregion
 
         [Test]

@@ -21,11 +21,9 @@ using Welnotec.Components;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
 {
-    [FrameworkUnitTestCategory("Designer", "Page Designer")]
     [TestFixture]
-    public class PageDesignerWebTest : BaseUnitTest
+    public partial class PageDesignerWebTest : BaseUnitTest
     {
-        private const string PAGE_DESIGNER_FOLDER_ID = "d8d747b7-8ddb-11e9-9eb0-902b34b80ee3";
 
         [Test]
         public void RootContainerBackgroundTypeTest()

@@ -14,7 +14,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
     /// </summary>
     [FrameworkUnitTestCategory("Designer", "Report Designer")]
     [TestFixture]
-    public class ReportDesignerTest : BaseUnitTest
+    public partial class ReportDesignerTest : BaseUnitTest
     {
         /// <summary>
         /// Folder and report ids used to open the designer. Every step below assumes this report

@@ -36,9 +36,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
     /// </summary>
     [FrameworkUnitTestCategoryAttribute("Designer", "Report Designer")]
     [TestFixture]
-    public class ReportDesignerTest : BaseUnitTest
+    public partial class ReportDesignerTest : BaseUnitTest
     {
-        private const string REPORT_DESIGNER_FOLDER_ID = "96cec6ea-99a7-11ea-aa29-408d5c973c5c";
 
         #region Private methods
 

@@ -15,12 +15,9 @@ using OpenQA.Selenium.Remote;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
 {
-    [FrameworkUnitTestCategory("Designer", "Report Designer")]
     [TestFixture]
     public partial class ReportDesignerTest : BaseUnitTest
     {
-        private const string REPORT_DESIGNER_FOLDER_ID = "96cec6ea-99a7-11ea-aa29-408d5c973c5c";
-        private const string BLANK_REPORT_ID = "db3a915c-99a7-11ea-aa29-408d5c973c5c";
 
 
         [Test]

@@ -16,7 +16,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.DrillDownReport
     /// </summary>
     [FrameworkUnitTestCategory("Report Viewer", "Report Drill Down")]
     [TestFixture]
-    class DrilldownReportTest : BaseUnitTest
+    partial class DrilldownReportTest : BaseUnitTest
     {
         #region Constants
         /// <summary>

@@ -11,14 +11,9 @@ using JaltaTec.UnitTests.Web.PageModels.Report.Views;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.DrillDownReport
 {
-    [FrameworkUnitTestCategory("Report Viewer", "Report Drill Down")]
     [TestFixture]
-    class DrilldownReportTest : BaseUnitTest
+    partial class DrilldownReportTest : BaseUnitTest
     {
-        /// <summary>
-        /// This is the folder that holds the test page. HomePage opens the named page from it.
-        /// </summary>
-        private const string RVSP_LIST_FOLDER_ID = "39305ddc-e3dc-11e7-b04a-902b34bb47a3";
 
         /// <summary>
         /// Test verifies the behaviour of drilling into Gird View & Matrix View section for 'Date Information'

@@ -11,14 +11,8 @@ using JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors;
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.DrillDownReport
 {
     [TestFixture]
-    [FrameworkUnitTestCategory("Report Viewer", "Report Drill Down")]
-    class DrilldownReportTest : BaseUnitTest
+    partial class DrilldownReportTest : BaseUnitTest
     {
-        /// <summary>
-        /// Both field tests pass this folder id together with their page name to open their report
-        /// page.
-        /// </summary>
-        private const string RVSP_LIST_FOLDER_ID = "39305ddc-e3dc-11e7-b04a-902b34bb47a3";
 
         /// <summary>
         /// Represents a test case for verifying the functionality of drill down with the 'PercentField' field.

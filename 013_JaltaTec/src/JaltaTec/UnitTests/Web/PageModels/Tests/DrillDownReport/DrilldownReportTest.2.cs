@@ -10,9 +10,8 @@ using NUnit.Framework;
 using OpenQA.Selenium.Remote;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.DrillDownReport {
-    [FrameworkUnitTestCategory("Report Viewer", "Report Drill Down")]
     [TestFixture]
-    internal class DrilldownReportTest : BaseUnitTest {
+    internal partial class DrilldownReportTest : BaseUnitTest {
         /// <summary>
         /// FOLDER_ID is the folder holding the test pages. Every test opens its HomePage under it.
         /// </summary>

@@ -17,13 +17,10 @@ using JaltaTec.UnitTests.Web;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.DrillDownReport
 {
-    [FrameworkUnitTestCategory("Report Viewer", "Report Drill Down")]
     [TestFixture]
-    class DrilldownReportTest : BaseUnitTest
+    partial class DrilldownReportTest : BaseUnitTest
     {
         #region Test Data
-        const string FOLDER_ID = "a2f90638-e183-11e7-b04a-902b34bb47a3";
-        const string RVSP_LIST_FOLDER_ID = "39305ddc-e3dc-11e7-b04a-902b34bb47a3";
         #endregion
         
         #region DrillDown Tests

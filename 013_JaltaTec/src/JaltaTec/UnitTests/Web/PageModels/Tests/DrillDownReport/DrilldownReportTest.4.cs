@@ -13,11 +13,9 @@ using OpenQA.Selenium.Remote;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.DrillDownReport {
     [TestFixture]
-    [FrameworkUnitTestCategory(new[] { "Report Viewer", "Report Drill Down" })]
-    internal class DrilldownReportTest: BaseUnitTest {
+    internal partial class DrilldownReportTest: BaseUnitTest {
         // Folder that holds every test page opened by this fixture; HomePage is given it together
         // with the page name.
-        private const string RVSP_LIST_FOLDER_ID = "39305ddc-e3dc-11e7-b04a-902b34bb47a3";
 
         [Test]
         public void BasicSortingOnDrillTest() {

@@ -16,12 +16,10 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.DrillDownReport
     /// the report header in a finally block, so the page's saved configuration is left as the next
     /// test expects it.
     /// </summary>
-    [FrameworkUnitTestCategory("Report Viewer", "Report Drill Down")]
     [TestFixture]
     // ReSharper disable once InconsistentNaming
-    internal class DrilldownReportTest : BaseUnitTest
+    internal partial class DrilldownReportTest : BaseUnitTest
     {
-        private const string RVSP_LIST_FOLDER_ID = "39305ddc-e3dc-11e7-b04a-902b34bb47a3";
 
         [Test]
         public void MultiSelectTest()

@@ -16,13 +16,10 @@ using TorveNor.Design;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.DrillDownReport
 {
-    [FrameworkUnitTestCategory("Report Viewer", "Report Drill Down")]
     [TestFixture]
-    class DrilldownReportTest : BaseUnitTest
+    partial class DrilldownReportTest : BaseUnitTest
     {
-        private const string GRID_VIEW_LIST_PAGE = "List";
         //RVSP Test page in our dev server folder
-        private const string RVSP_LIST_FOLDER_ID = "39305ddc-e3dc-11e7-b04a-902b34bb47a3";
 
         [Test]
         public void RowCollapseExpandWithRuntimeGrouping()

@@ -13,17 +13,10 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.DrillDownReport
     /// Drill-down tests for the report viewer. Each test opens a report from a folder listing,
     /// switches it to the Matrix view, drills into a cell and checks the grid in the drill dialog.
     /// </summary>
-    [FrameworkUnitTestCategory("Report Viewer", "Report Drill Down")]
     [TestFixture]
-    class DrilldownReportTest : BaseUnitTest
+    partial class DrilldownReportTest : BaseUnitTest
     {
 
-        /// <summary>
-        /// FOLDER_ID is used only by PaginationTest. The other two tests open RVSP_LIST_FOLDER_ID.
-        /// </summary>
-        private const string FOLDER_ID = "a2f90638-e183-11e7-b04a-902b34bb47a3";
-        private const string GRID_VIEW_LIST_PAGE = "List";
-        private const string RVSP_LIST_FOLDER_ID = "39305ddc-e3dc-11e7-b04a-902b34bb47a3";
 
         /// <summary>
         /// Runs four reports in turn: two and three check row colours and icons, one and the

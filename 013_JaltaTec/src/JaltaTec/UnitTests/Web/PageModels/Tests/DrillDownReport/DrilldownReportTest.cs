@@ -12,19 +12,9 @@ using System.Linq;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.DrillDownReport
 {
-    [FrameworkUnitTestCategory("Report Viewer", "Report Drill Down")]
     [TestFixture]
-    class DrilldownReportTest: BaseUnitTest
+    partial class DrilldownReportTest: BaseUnitTest
     {
-        /// <summary>
-        /// Shared folder that holds every test page opened by this fixture.
-        /// </summary>
-        private const string FOLDER_ID = "a2f90638-e183-11e7-b04a-902b34bb47a3";
-        private const string GRID_VIEW_LIST_PAGE = "List";
-        /// <summary>
-        /// Declared but not read by any test shown here.
-        /// </summary>
-        private const string RVSP_LIST_FOLDER_ID = "39305ddc-e3dc-11e7-b04a-902b34bb47a3";
         [Test]
         public void SearchTest()
         {

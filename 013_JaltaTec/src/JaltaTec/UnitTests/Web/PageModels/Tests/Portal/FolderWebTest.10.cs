@@ -21,7 +21,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Portal
 {
     [FrameworkUnitTestCategory("Folders Action Test")]
     [TestFixture]
-    class FolderWebTest : BaseUnitTest
+    partial class FolderWebTest : BaseUnitTest
     {
         [Test]
         public void ApplyLookAndFeelTest()

@@ -16,7 +16,6 @@ using Folder = TorveNor.ServiceLayer.Services.Folder.Folder;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Portal
 {
-    [FrameworkUnitTestCategory("Folders Action Test")]
     [TestFixture]
     partial class FolderWebTest : BaseUnitTest
     {

@@ -22,11 +22,9 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Portal
     /// place: the "Unit Tests", "Flow Testing", "User Test Folder" and "My Documents" folders, and
     /// the pages and flow named by id below.
     /// </summary>
-    [FrameworkUnitTestCategory("Folders Action Test")]
     [TestFixture]
-    internal class FolderWebTest : BaseUnitTest
+    internal partial class FolderWebTest : BaseUnitTest
     {
-        ORM<Folder> orm = new ORM<Folder>();
 
         [Test]
         public void FolderAdditionDeletionTest()

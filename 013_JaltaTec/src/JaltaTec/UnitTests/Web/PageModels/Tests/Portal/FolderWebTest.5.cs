@@ -14,9 +14,8 @@ using JaltaTec.UnitTests.Web.PageModels.Report;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Portal
 {
-    [FrameworkUnitTestCategory("Folders Action Test")]
     [TestFixture]
-    internal class FolderWebTest : BaseUnitTest
+    internal partial class FolderWebTest : BaseUnitTest
     {
         [Test]
         public void AddFlowAsPageActionTest()

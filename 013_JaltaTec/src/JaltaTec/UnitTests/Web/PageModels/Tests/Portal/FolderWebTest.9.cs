@@ -17,7 +17,6 @@ using NUnit.Framework;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Portal
 {
-    [FrameworkUnitTestCategory("Folders Action Test")]
     [TestFixture]
     partial class FolderWebTest : BaseUnitTest
     {

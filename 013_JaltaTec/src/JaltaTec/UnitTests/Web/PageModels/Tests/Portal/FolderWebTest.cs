@@ -18,7 +18,6 @@ using System;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Portal
 {
-    [FrameworkUnitTestCategory("Folders Action Test")]
     [TestFixture]
     partial class FolderWebTest : BaseUnitTest
     {

@@ -11,15 +11,9 @@ using System;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.ReportViewer
 {
-    [FrameworkUnitTestCategory("Page Controls", "Page Reports")]
     [TestFixture]
-    public class ReportRuntimeFiltersTest : BaseUnitTest
+    public partial class ReportRuntimeFiltersTest : BaseUnitTest
     {
-        /// <summary>
-        /// Every page opened by the first test is looked up under this folder id, together with the
-        /// page name.
-        /// </summary>
-        private const string RUNTIME_FILTER_FOLDER_ID = "d14e2793-3f1a-11e8-9bd3-902b34bb47a3";
 
         [Test]
         public void BooleanTypeFilterOnCalculatedColumns()

@@ -17,14 +17,12 @@ using JaltaTec.UnitTests.Web.PageModels.Report;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.ReportViewer
 {
-    [FrameworkUnitTestCategory("Page Controls", "Page Reports")]
     [TestFixture]
-    public class ReportRuntimeFiltersTest : BaseUnitTest
+    public partial class ReportRuntimeFiltersTest : BaseUnitTest
     {
         // REQUIRED: 
         // For Test: ForFolderAndSubfolderFilterTest
         // Folder Id "RuntimeFilterFolderId" with more than 1 sub folder contains page or simple reports
-        private const string RUNTIME_FILTER_FOLDER_ID = "d14e2793-3f1a-11e8-9bd3-902b34bb47a3"; 
 
         /// <summary>
         /// Checks that each runtime filter on the dashboard shows every row while its value is

@@ -11,15 +11,9 @@ using OpenQA.Selenium.Remote;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.ReportViewer
 {
-    [FrameworkUnitTestCategory("Page Controls", "Page Reports")]
     [TestFixture]
-    public class ReportRuntimeFiltersTest : BaseUnitTest
+    public partial class ReportRuntimeFiltersTest : BaseUnitTest
     {
-        /// <summary>
-        /// This folder holds all the runtime filter test pages except the special character page,
-        /// which is opened from its own folder ID.
-        /// </summary>
-        private const string RUNTIME_FILTER_FOLDER_ID = "d14e2793-3f1a-11e8-9bd3-902b34bb47a3";
 
         [Test]
         public void RuntimeFilterWithCalendarAsDefaultView()

@@ -9,15 +9,9 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.ReportViewer
     /// <summary>
     /// This test used to verify if run time filters implemented correctly in the Report Viewer part
     /// </summary>
-    [FrameworkUnitTestCategory("Page Controls", "Page Reports")]
     [TestFixture]
-    public class ReportRuntimeFiltersTest : BaseUnitTest
+    public partial class ReportRuntimeFiltersTest : BaseUnitTest
     {
-        /// <summary>
-        /// Every test opens its page from this folder, so moving or re-creating the folder breaks
-        /// all of them at once.
-        /// </summary>
-        private const string RUNTIME_FILTER_FOLDER_ID = "d14e2793-3f1a-11e8-9bd3-902b34bb47a3";
         /// <summary>
         /// The report list page lists the reports. InRangeRuntimeFilter runs its report from a row
         /// action on this page instead of from a page that already holds a report viewer.

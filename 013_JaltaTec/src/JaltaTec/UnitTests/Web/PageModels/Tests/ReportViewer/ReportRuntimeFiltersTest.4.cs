@@ -11,14 +11,8 @@ using System;
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.ReportViewer
 {
     [NUnit.Framework.TestFixture]
-    [FrameworkUnitTestCategory("Page Controls", "Page Reports")]
-    public class ReportRuntimeFiltersTest : BaseUnitTest
+    public partial class ReportRuntimeFiltersTest : BaseUnitTest
     {
-        /// <summary>
-        /// Folder that holds every page opened by this fixture; each HomePage is built from this
-        /// folder plus a page name.
-        /// </summary>
-        const string RUNTIME_FILTER_FOLDER_ID = "d14e2793-3f1a-11e8-9bd3-902b34bb47a3";
 
         [NUnit.Framework.Test]
         public void TestClearOnNullableAndNonNullableDateTimeField()

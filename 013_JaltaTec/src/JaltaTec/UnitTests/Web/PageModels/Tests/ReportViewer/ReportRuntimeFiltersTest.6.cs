@@ -20,16 +20,11 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.ReportViewer
     /// <summary>
     /// These categories group this test with the other page control and report tests.
     /// </summary>
-    [FrameworkUnitTestCategory("Page Controls", "Page Reports")]
     [TestFixture]
-    public class ReportRuntimeFiltersTest : BaseUnitTest
+    public partial class ReportRuntimeFiltersTest : BaseUnitTest
     {
         #region Test Constant
 
-        /// <summary>
-        /// This is the folder that holds the "RuleFilterPage" page opened by the test.
-        /// </summary>
-        private const string RUNTIME_FILTER_FOLDER_ID = "d14e2793-3f1a-11e8-9bd3-902b34bb47a3";
 
         #endregion
 

@@ -22,13 +22,11 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.ReportViewer
     /// Class for Testing Run time filters
     /// </summary>
     
-    [FrameworkUnitTestCategory(new[] { "Page Controls", "Page Reports" })]
     [TestFixture]
-    public class ReportRuntimeFiltersTest : BaseUnitTest
+    public partial class ReportRuntimeFiltersTest : BaseUnitTest
     {
         // Folder that holds the test page and all four reports. Every component ID below has to
         // exist under this folder, or GetComponentByID finds nothing.
-        private const string RUNTIME_FILTER_FOLDER_ID = "d14e2793-3f1a-11e8-9bd3-902b34bb47a3";
 
         [Test]
         public void RunTimeFilterWithGroupingAndSorting()

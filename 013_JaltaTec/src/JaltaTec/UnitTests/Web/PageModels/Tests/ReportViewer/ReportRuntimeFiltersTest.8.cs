@@ -7,16 +7,9 @@ using NUnit.Framework;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.ReportViewer
 {
-    [FrameworkUnitTestCategory("Page Controls", "Page Reports")]
     [TestFixture]
-    public class ReportRuntimeFiltersTest : BaseUnitTest
+    public partial class ReportRuntimeFiltersTest : BaseUnitTest
     {
-        /// <summary>
-        /// All three tests open pages from this one folder; the page name given with it selects
-        /// which page loads.
-        /// </summary>
-        const string RUNTIME_FILTER_FOLDER_ID = "d14e2793-3f1a-11e8-9bd3-902b34bb47a3";
-        const string LIST_PAGE = "List";
 
         [Test]
         public void DistinctListFilterTest()

@@ -12,12 +12,9 @@ using TorveNor.ServiceLayer.Services.ContextData;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.ReportViewer
 {
-    [FrameworkUnitTestCategory("Page Controls", "Page Reports")]
     [TestFixture]
-    public class ReportRuntimeFiltersTest : BaseUnitTest
+    public partial class ReportRuntimeFiltersTest : BaseUnitTest
     {
-        const string RUNTIME_FILTER_FOLDER_ID = "d14e2793-3f1a-11e8-9bd3-902b34bb47a3";
-        const string LIST_PAGE = "List";
 
         [Test]
         public void CaseInSensitiveFilteringOnCustomDataSource() => WebTestRunner.RunTest(driver =>

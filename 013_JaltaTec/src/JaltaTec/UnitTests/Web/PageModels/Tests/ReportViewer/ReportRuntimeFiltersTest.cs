@@ -11,12 +11,9 @@ using TorveNor.Utilities.FrameworkUnitTests;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.ReportViewer
 {
-	[FrameworkUnitTestCategory("Page Controls", "Page Reports")]
     [TestFixture]
-	public class ReportRuntimeFiltersTest : BaseUnitTest
+	public partial class ReportRuntimeFiltersTest : BaseUnitTest
 	{
-		private const string RUNTIME_FILTER_FOLDER_ID = "d14e2793-3f1a-11e8-9bd3-902b34bb47a3";
-		private const string LIST_PAGE = "List";
 
         [Test]
 		public void TextContainsAndEqualsFiltresTest()

@@ -8,9 +8,8 @@ using System;
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.ReportViewer;
 
 
-[FrameworkUnitTestCategory("Page Controls", "Page Reports")]
 [TestFixture]
-public class ReportViewerTest : BaseUnitTest
+public partial class ReportViewerTest : BaseUnitTest
 {	
 	/// <summary>
 	/// Checks that one value submitted from the embedded form filters all eight report grids

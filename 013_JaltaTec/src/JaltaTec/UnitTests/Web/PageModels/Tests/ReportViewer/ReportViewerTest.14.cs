@@ -14,9 +14,8 @@ using TorveNor;
 using JaltaTec.UnitTests.Web.PageModels.Tests.Report;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.ReportViewer {
-    [FrameworkUnitTestCategory("Page Controls", "Page Reports")]
     [TestFixture]
-    public class ReportViewerTest : BaseUnitTest {
+    public partial class ReportViewerTest : BaseUnitTest {
 
         [Test]
         public void SelectRowFromParameterTest() {

@@ -12,9 +12,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.ReportViewer
     /// starts in a different default view and then cycles through every other view while keeping
     /// the same search.
     /// </summary>
-    [FrameworkUnitTestCategory("Page Controls", "Page Reports")]
     [TestFixture]
-    public class ReportViewerTest : BaseUnitTest
+    public partial class ReportViewerTest : BaseUnitTest
     {
         [Test]
         public void SearchTest()

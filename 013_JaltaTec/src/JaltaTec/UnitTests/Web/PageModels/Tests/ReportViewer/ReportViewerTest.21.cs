@@ -14,9 +14,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.ReportViewer
     /// Registers the test under the page controls and page reports categories of the framework test
     /// runner.
     /// </summary>
-    [FrameworkUnitTestCategory("Page Controls", "Page Reports")]
     [TestFixture]
-    public class ReportViewerTest : BaseUnitTest
+    public partial class ReportViewerTest : BaseUnitTest
     {
           #region Test Report Viewer
 

@@ -13,9 +13,8 @@ using System;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.ReportViewer
 {
-    [FrameworkUnitTestCategory("Page Controls", "Page Reports")]
     [TestFixture]
-    public class ReportViewerTest : BaseUnitTest
+    public partial class ReportViewerTest : BaseUnitTest
     {
         /// <summary>
         /// Test case to check that ReportViewerPart should be refresh when running a flow with Key which has specified Group.

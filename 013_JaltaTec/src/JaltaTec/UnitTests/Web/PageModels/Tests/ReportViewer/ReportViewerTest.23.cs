@@ -11,9 +11,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.ReportViewer
     /// <summary>
     /// The category puts this test in the page-report group of the framework test runner.
     /// </summary>
-    [FrameworkUnitTestCategory("Page Controls", "Page Reports")]
     [TestFixture]
-    public class ReportViewerTest : BaseUnitTest
+    public partial class ReportViewerTest : BaseUnitTest
     {
         [Test]        
         public void ReportUpdateByFolderEvent()

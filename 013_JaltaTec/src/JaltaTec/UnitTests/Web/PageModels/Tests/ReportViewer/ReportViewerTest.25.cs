@@ -17,9 +17,8 @@ using TorveNor.ServiceLayer.Services.Accounts;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.ReportViewer
 {
-    [FrameworkUnitTestCategory("Page Controls", "Page Reports")]
     [TestFixture]
-    public class ReportViewerTest :BaseUnitTest
+    public partial class ReportViewerTest :BaseUnitTest
     {
         [Test]
         public void ReportUpdateByFolderEventForGroup()

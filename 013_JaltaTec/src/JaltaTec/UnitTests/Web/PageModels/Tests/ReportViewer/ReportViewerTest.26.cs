@@ -11,8 +11,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.ReportViewer
     /// A collection of report related tests.
     /// </summary>
     [TestFixture]
-    [FrameworkUnitTestCategory("Page Controls", "Page Reports")]
-    public class ReportViewerTest : BaseUnitTest
+    public partial class ReportViewerTest : BaseUnitTest
     {
         /// <summary>
         /// To verify report viewer part refresh if the key and folder are matching and also not refresh if folder is not matching

@@ -24,9 +24,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.ReportViewer
 	/// a live browser against pages and component ids fixed in portal configuration, so renaming a
 	/// page or re-creating a component breaks the matching test.
 	/// </summary>
-	[FrameworkUnitTestCategory("Page Controls", "Page Reports")]
 	[TestFixture]
-	public class ReportViewerTest : BaseUnitTest
+	public partial class ReportViewerTest : BaseUnitTest
 	{
         [Test]
         public void ReportNavigationDefaultTest() 

@@ -10,9 +10,8 @@ using OpenQA.Selenium.Remote;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.ReportViewer
 {
-    [FrameworkUnitTestCategory("Page Controls", "Page Reports")]
     [TestFixture]
-    public class ReportViewerTest : BaseUnitTest
+    public partial class ReportViewerTest : BaseUnitTest
     {
     
         /// <summary>

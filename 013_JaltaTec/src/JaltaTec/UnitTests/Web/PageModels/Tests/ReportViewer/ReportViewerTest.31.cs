@@ -8,9 +8,8 @@ using OpenQA.Selenium.Remote;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.ReportViewer
 {
-    [FrameworkUnitTestCategory("Page Controls", "Page Reports")]
     [TestFixture]
-    public class ReportViewerTest : BaseUnitTest
+    public partial class ReportViewerTest : BaseUnitTest
     {
         [Test]
         public void HideNoActionMenuPropertyTest()

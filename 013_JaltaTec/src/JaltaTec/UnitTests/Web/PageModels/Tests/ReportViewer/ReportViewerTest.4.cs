@@ -12,9 +12,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.ReportViewer
     /// <summary>
     /// The category attribute groups these tests under the portal's page controls and page reports.
     /// </summary>
-    [FrameworkUnitTestCategory("Page Controls", "Page Reports")]
     [TestFixture]
-    public class ReportViewerTest : BaseUnitTest
+    public partial class ReportViewerTest : BaseUnitTest
     {
         [Test]
         public void ShowReportSelectionAndChangeReportAtRuntimeTest()

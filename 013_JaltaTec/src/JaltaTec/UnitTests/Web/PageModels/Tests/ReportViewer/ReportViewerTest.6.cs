@@ -14,8 +14,7 @@ using JaltaTec.UnitTests.Web.PageModels.Tests.Report;
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.ReportViewer
 {
 	[TestFixture]
-	[FrameworkUnitTestCategory("Page Controls", "Page Reports")]
-	public class ReportViewerTest : BaseUnitTest
+	public partial class ReportViewerTest : BaseUnitTest
 	{
 		[Test]
 		public void SearchOptionHideShowTest()

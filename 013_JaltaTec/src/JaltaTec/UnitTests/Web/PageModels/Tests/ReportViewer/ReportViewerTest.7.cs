@@ -20,9 +20,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.ReportViewer
     /// folder ID, page names and component IDs below must match that content, or the lookups fail
     /// before any assertion runs.
     /// </summary>
-    [FrameworkUnitTestCategory("Page Controls", "Page Reports")]
     [TestFixture]
-    public class ReportViewerTest : BaseUnitTest
+    public partial class ReportViewerTest : BaseUnitTest
     {
         [Test]
         public void ReportViewerCustomStyle()

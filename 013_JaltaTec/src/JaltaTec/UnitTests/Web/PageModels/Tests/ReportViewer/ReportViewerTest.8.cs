@@ -9,9 +9,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.ReportViewer
     /// <summary>
     /// Category used by the framework runner to group these page control tests.
     /// </summary>
-    [FrameworkUnitTestCategory("Page Controls","Page Reports")]
     [NUnit.Framework.TestFixture]
-    public class ReportViewerTest : BaseUnitTest
+    public partial class ReportViewerTest : BaseUnitTest
     {
         /// <summary>
         /// Folder that holds the pages for the CSV and Excel data source test. It must match the

@@ -11,7 +11,7 @@ namespace Torsanix.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
 
     [FrameworkUnitTestCategory("Simple Form Controls")]
     [TestFixture]
-    public class MaskedTextBoxCompositeControlTest : BaseUnitTest
+    public partial class MaskedTextBoxCompositeControlTest : BaseUnitTest
     {
         #region Outcome Rule
         [Test]

@@ -11,9 +11,8 @@ namespace Torsanix.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
     /// Browser test for the masked text box control: value types, validation messages, a custom
     /// required message, passing values on only when focus leaves, and mapping onto the next form.
     /// </summary>
-    [FrameworkUnitTestCategory("Simple Form Controls")]
     [TestFixture]
-    public class MaskedTextBoxCompositeControlTest : BaseUnitTest
+    public partial class MaskedTextBoxCompositeControlTest : BaseUnitTest
     {
         /// <summary>
         /// One long test on a single run of the flow; later steps depend on the state left by

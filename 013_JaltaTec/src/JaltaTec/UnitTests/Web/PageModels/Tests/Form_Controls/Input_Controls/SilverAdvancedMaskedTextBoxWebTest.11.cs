@@ -14,9 +14,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Input_Controls
     /// its own flow form by key and finds controls by their component IDs, so these GUIDs must
     /// match the designed forms.
     /// </summary>
-    [FrameworkUnitTestCategory("Form Controls", "Form Input Controls")]
     [TestFixture]
-    public class SilverAdvancedMaskedTextBoxWebTest : BaseUnitTest
+    public partial class SilverAdvancedMaskedTextBoxWebTest : BaseUnitTest
     {
 
         /// <summary>

@@ -12,9 +12,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Input_Controls
     /// This category attribute places the fixture with the form input control tests in the
     /// framework's test grouping.
     /// </summary>
-    [FrameworkUnitTestCategory("Form Controls", "Form Input Controls")]
     [TestFixture]
-    public class SilverAdvancedMaskedTextBoxWebTest : BaseUnitTest
+    public partial class SilverAdvancedMaskedTextBoxWebTest : BaseUnitTest
     {
         [Test]
         public void MaskingTest()

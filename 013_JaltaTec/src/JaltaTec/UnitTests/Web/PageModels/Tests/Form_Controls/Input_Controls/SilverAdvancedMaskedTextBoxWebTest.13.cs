@@ -11,9 +11,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Input_Controls
     /// <summary>
     /// Functional tests of the SilverMaskedTextBox
     /// </summary>
-    [FrameworkUnitTestCategory("Form Controls", "Form Input Controls")]
     [TestFixture]
-    public class SilverAdvancedMaskedTextBoxWebTest: BaseUnitTest
+    public partial class SilverAdvancedMaskedTextBoxWebTest: BaseUnitTest
     {
         /// <summary>
         /// Walks one flow through three screens and checks which outcome rule setting decides the

@@ -9,9 +9,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Input_Controls
     /// Category pair lets the runner group this fixture with other form input checks; the class
     /// body declares no tests.
     /// </summary>
-    [FrameworkUnitTestCategory("Form Controls", "Form Input Controls")]
     [TestFixture]
-    public class SilverAdvancedMaskedTextBoxWebTest : BaseUnitTest
+    public partial class SilverAdvancedMaskedTextBoxWebTest : BaseUnitTest
     {
     }
 }

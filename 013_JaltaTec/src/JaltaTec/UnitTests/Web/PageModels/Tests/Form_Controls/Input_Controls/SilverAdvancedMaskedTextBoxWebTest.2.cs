@@ -8,9 +8,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Input_Controls
 	/// <summary>
 	/// Silver Advanced Masked TextBox Unit Test cases
 	/// </summary>
-	[FrameworkUnitTestCategory("Form Controls", "Form Input Controls")]
 	[TestFixture]
-	public class SilverAdvancedMaskedTextBoxWebTest : BaseUnitTest
+	public partial class SilverAdvancedMaskedTextBoxWebTest : BaseUnitTest
 	{
 		/// <summary>
 		/// Test cases for Silver Advanced Masked TextBox, Asserting General Value Type and Input Name

@@ -7,9 +7,8 @@ using System.Linq;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Input_Controls
 {
-    [FrameworkUnitTestCategory(new[] { "Form Controls", "Form Input Controls" })]
     [TestFixture]
-    public class SilverAdvancedMaskedTextBoxWebTest : BaseUnitTest
+    public partial class SilverAdvancedMaskedTextBoxWebTest : BaseUnitTest
     {
         [Test]
         public void TriggersTestForGeneralValueType()

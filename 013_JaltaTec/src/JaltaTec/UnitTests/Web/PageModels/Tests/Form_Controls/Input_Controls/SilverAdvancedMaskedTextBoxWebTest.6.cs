@@ -12,9 +12,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Input_Controls
     /// <summary>
     /// Advanced MaskedTextBox is a wrapper for silver TextBox control. This class contains tests for SilverAdvancedMaskedTextBox.
     /// </summary>
-    [FrameworkUnitTestCategory("Form Controls", "Form Input Controls")]
     [TestFixture]
-    public class SilverAdvancedMaskedTextBoxWebTest : BaseUnitTest
+    public partial class SilverAdvancedMaskedTextBoxWebTest : BaseUnitTest
     {
 		/// <summary>
         /// Test for Trigger type:

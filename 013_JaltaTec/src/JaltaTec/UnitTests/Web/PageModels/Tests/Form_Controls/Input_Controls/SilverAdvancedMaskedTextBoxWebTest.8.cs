@@ -11,9 +11,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Input_Controls
     /// The fixture opens fixed flows by ID, and each test depends on the controls and rules set up
     /// in those flows.
     /// </summary>
-    [FrameworkUnitTestCategory("Form Controls", "Form Input Controls")]
     [TestFixture]
-    public class SilverAdvancedMaskedTextBoxWebTest : BaseUnitTest
+    public partial class SilverAdvancedMaskedTextBoxWebTest : BaseUnitTest
     {
 
         [Test]

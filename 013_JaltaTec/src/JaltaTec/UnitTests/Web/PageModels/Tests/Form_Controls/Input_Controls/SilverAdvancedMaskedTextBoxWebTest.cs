@@ -11,7 +11,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Input_Controls
     [FrameworkUnitTestCategoryAttribute("Form Controls", "Form Input Controls")]
     //Advanced Masked TextBox : Applied Silver 
     [TestFixture]
-    public class SilverAdvancedMaskedTextBoxWebTest : BaseUnitTest
+    public partial class SilverAdvancedMaskedTextBoxWebTest : BaseUnitTest
     {
         [Test]
         public void BasicTestOfAllValueTypes()

@@ -21,7 +21,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
     /// </summary>
     [FrameworkUnitTestCategory("Form Controls", "Form List Controls")]
     [TestFixture]
-    public class SilverAdvancedDataGridTest : BaseUnitTest
+    public partial class SilverAdvancedDataGridTest : BaseUnitTest
     {
         CultureInfo cultureInfo;
 

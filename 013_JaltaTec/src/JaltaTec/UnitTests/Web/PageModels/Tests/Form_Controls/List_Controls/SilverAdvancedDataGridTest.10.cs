@@ -11,10 +11,8 @@ using System.Globalization;
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
 {
     [TestFixture]
-    [FrameworkUnitTestCategory(new[] { "Form Controls", "Form List Controls" })]
-    public class SilverAdvancedDataGridTest : BaseUnitTest
+    public partial class SilverAdvancedDataGridTest : BaseUnitTest
     {
-        private CultureInfo cultureInfo;
 
         public virtual string Culture { get; } = "English (United States)";
 

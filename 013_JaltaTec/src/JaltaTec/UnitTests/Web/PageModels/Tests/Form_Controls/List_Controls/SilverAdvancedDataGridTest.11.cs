@@ -9,11 +9,9 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
     /// <summary>
     /// These attributes place the fixture under the form list controls category.
     /// </summary>
-    [FrameworkUnitTestCategory("Form Controls", "Form List Controls")]
     [TestFixture]
-    public class SilverAdvancedDataGridTest : BaseUnitTest
+    public partial class SilverAdvancedDataGridTest : BaseUnitTest
     {
-        private CultureInfo cultureInfo;
 
         /// <summary>
         /// This returns the name of cultureInfo. It is virtual so a derived fixture can run the

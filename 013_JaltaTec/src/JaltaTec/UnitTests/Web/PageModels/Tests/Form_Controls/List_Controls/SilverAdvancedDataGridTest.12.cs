@@ -18,8 +18,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
     /// must match the flows that are opened.
     /// </summary>
     [TestFixture]
-    [FrameworkUnitTestCategory("Form Controls", "Form List Controls")]
-    public class SilverAdvancedDataGridTest : BaseUnitTest
+    public partial class SilverAdvancedDataGridTest : BaseUnitTest
     {
         // the following properties are templated with their defaults
         // since tests are commonly run inside a parent master unit test; flipping these will override the parent test's settings during execution

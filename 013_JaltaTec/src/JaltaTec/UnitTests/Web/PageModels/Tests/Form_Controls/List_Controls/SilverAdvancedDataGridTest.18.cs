@@ -13,11 +13,9 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
     /// The category attribute groups this fixture under form list controls in the framework's test
     /// listing.
     /// </summary>
-    [FrameworkUnitTestCategory("Form Controls", "Form List Controls")]
     [TestFixture]
-    public class SilverAdvancedDataGridTest : BaseUnitTest
+    public partial class SilverAdvancedDataGridTest : BaseUnitTest
     {
-        CultureInfo cultureInfo;
 
         /// <summary>
         /// Culture is virtual so a derived fixture can rerun the same steps under another culture.

@@ -15,9 +15,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
 	/// The category attribute groups this fixture with the other form list control tests in the
 	/// framework's test listing.
 	/// </summary>
-	[FrameworkUnitTestCategory("Form Controls", "Form List Controls")]
 	[TestFixture]
-	public class SilverAdvancedDataGridTest : BaseUnitTest
+	public partial class SilverAdvancedDataGridTest : BaseUnitTest
 	{
 		#region Culture
 		/// <summary>

@@ -14,7 +14,6 @@ using System.Linq;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
 {
-    [FrameworkUnitTestCategory("Form Controls", "Form List Controls")]
     [TestFixture]
     public partial class SilverAdvancedDataGridTest : BaseUnitTest
     {

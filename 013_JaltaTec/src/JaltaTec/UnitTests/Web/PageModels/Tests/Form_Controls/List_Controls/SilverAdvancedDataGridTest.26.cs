@@ -12,9 +12,8 @@ using System;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
 {
-	[FrameworkUnitTestCategory(new string[] { "Form Controls", "Form List Controls" })]
 	[TestFixture]
-	public class SilverAdvancedDataGridTest : BaseUnitTest
+	public partial class SilverAdvancedDataGridTest : BaseUnitTest
 	{
 		// These virtual getter-only properties are meant to be overridden by derived fixtures that
 		// run the same tests with other users or cultures.

@@ -10,9 +10,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls {
     /// Every test opens the same "ADG - ADG Configurations" flow from Test Inputs. Renaming that
     /// flow or its controls breaks every test in this class.
     /// </summary>
-    [FrameworkUnitTestCategory("Form Controls", "Form List Controls")]
     [TestFixture]
-    public class SilverAdvancedDataGridTest : BaseUnitTest
+    public partial class SilverAdvancedDataGridTest : BaseUnitTest
     {
         [Test]
         [Author("Jordan Example")]

@@ -12,9 +12,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
     /// This fixture drives a multi-select advanced data grid through fatal, required and warning
     /// validation rules across two forms in one browser session.
     /// </summary>
-    [FrameworkUnitTestCategory("Form Controls", "Form List Controls")]
     [TestFixture]
-    public class SilverAdvancedDataGridTest : BaseUnitTest
+    public partial class SilverAdvancedDataGridTest : BaseUnitTest
     {
         /// <summary>
         /// These members are virtual so a derived fixture can rerun the same steps under another

@@ -11,9 +11,8 @@ using OpenQA.Selenium.Remote;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;
 using JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors;
 
-[FrameworkUnitTestCategory("Form Controls", "Form List Controls")]
 [TestFixture]
-public class SilverAdvancedDataGridTest : BaseUnitTest
+public partial class SilverAdvancedDataGridTest : BaseUnitTest
 {
     /// <summary>
     /// These three properties have no body here, so they return null unless a derived fixture

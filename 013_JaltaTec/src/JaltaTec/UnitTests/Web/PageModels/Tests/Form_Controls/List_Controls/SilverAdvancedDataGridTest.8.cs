@@ -11,9 +11,8 @@ using System.Linq;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
 {
-    [FrameworkUnitTestCategory("Form Controls", "Form List Controls")]
     [TestFixture]
-    public class SilverAdvancedDataGridTest: BaseUnitTest
+    public partial class SilverAdvancedDataGridTest: BaseUnitTest
     {
         public virtual string Culture => "it-IT";
 

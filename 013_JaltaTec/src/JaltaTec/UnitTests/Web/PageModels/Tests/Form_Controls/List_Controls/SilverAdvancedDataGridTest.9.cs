@@ -18,11 +18,9 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
     /// id and finds controls by component id, so the tests depend on those flows being present with
     /// these exact controls and data.
     /// </summary>
-    [FrameworkUnitTestCategory("Form Controls", "Form List Controls")]
     [TestFixture]
-    public class SilverAdvancedDataGridTest : BaseUnitTest
+    public partial class SilverAdvancedDataGridTest : BaseUnitTest
     {
-        private CultureInfo cultureInfo;
         /// <summary>
         /// Culture, UserId and Password are virtual so a derived fixture can run the same steps
         /// under another culture or account. Every grid gets Culture assigned right after it is

@@ -13,7 +13,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
     /// </summary>
     [FrameworkUnitTestCategory("Form Controls", "Form List Controls")]
     [TestFixture]
-    public class SilverComboWebTest : BaseUnitTest
+    public partial class SilverComboWebTest : BaseUnitTest
     {
         /// <summary>
         /// Works through the rules in a fixed order. Each step relies on the selections made before

@@ -7,9 +7,8 @@ using OpenQA.Selenium.Remote;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
 {
-    [FrameworkUnitTestCategory("Form Controls", "Form List Controls")]
     [TestFixture]
-    public class SilverComboWebTest : BaseUnitTest
+    public partial class SilverComboWebTest : BaseUnitTest
     {
         [Test]
         public void BasicPropertyTestUsingValueType()

@@ -11,7 +11,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
 {
 	[FrameworkUnitTestCategory("Form Controls", "Form List Controls")]
 	[TestFixture]
-	public class SilverDynamicDataGridTest : BaseUnitTest
+	public partial class SilverDynamicDataGridTest : BaseUnitTest
 	{		
 		/// <summary>
 		/// Copied onto every grid before its rows are read, so value matching and row counts work

@@ -14,8 +14,7 @@ using System.Collections.Generic;
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
 {
     [TestFixture]
-    [FrameworkUnitTestCategory("Form Controls", "Form List Controls")]
-    public class SilverDynamicDataGridTest : BaseUnitTest
+    public partial class SilverDynamicDataGridTest : BaseUnitTest
     {
 
         public virtual string Culture { get; }

@@ -12,9 +12,8 @@ using JaltaTec.UnitTests.Web.PageModels.Controls;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
 {
-    [FrameworkUnitTestCategory("Form Controls", "Form List Controls")]
     [TestFixture]
-    public class SilverDynamicDataGridTest : BaseUnitTest
+    public partial class SilverDynamicDataGridTest : BaseUnitTest
     {
         /// <summary>
         /// Getter-only auto-properties with no initializer, so this fixture returns null for

@@ -15,7 +15,6 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
     /**
 	 * Unit Test Class for Silver.DynamicDataGrid
 	 */
-    [FrameworkUnitTestCategory("Form Controls", "Form List Controls")]
     [TestFixture]
     public partial class SilverDynamicDataGridTest : BaseUnitTest
     {

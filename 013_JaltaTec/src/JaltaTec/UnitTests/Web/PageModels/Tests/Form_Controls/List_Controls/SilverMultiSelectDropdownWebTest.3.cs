@@ -7,7 +7,6 @@ using OpenQA.Selenium.Remote;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
 {
-    [FrameworkUnitTestCategory("Form Controls", "Form List Controls")]
     [TestFixture]
     public partial class SilverMultiSelectDropdownWebTest : BaseUnitTest
     {

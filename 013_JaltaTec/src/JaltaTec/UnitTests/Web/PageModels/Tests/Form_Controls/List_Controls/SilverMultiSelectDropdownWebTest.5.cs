@@ -10,9 +10,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
     /// Each test drives one flow through WebTestRunner and finds its controls by fixed ids, so the
     /// flows must keep those ids.
     /// </summary>
-    [FrameworkUnitTestCategory("Form Controls", "Form List Controls")]
     [TestFixture]
-    public class SilverMultiSelectDropdownWebTest : BaseUnitTest
+    public partial class SilverMultiSelectDropdownWebTest : BaseUnitTest
     {
         [Test]
         public void DisplayAttributesTest()

@@ -10,9 +10,8 @@ using OpenQA.Selenium;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
 {
-	[FrameworkUnitTestCategory("Form Controls", "Form List Controls")]
 	[TestFixture]
-	public class SilverMultiSelectDropdownWebTest : BaseUnitTest
+	public partial class SilverMultiSelectDropdownWebTest : BaseUnitTest
 	{
 		[Test]
 		public void BasicPropertyTest()

@@ -10,9 +10,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
     /// Groups this fixture under the form list control tests. Both tests drive a real browser
     /// through WebTestRunner against stored flows.
     /// </summary>
-    [FrameworkUnitTestCategory("Form Controls", "Form List Controls")]
     [TestFixture]
-    public class SilverMultiSelectDropdownWebTest : BaseUnitTest
+    public partial class SilverMultiSelectDropdownWebTest : BaseUnitTest
     {
         /// <summary>
         /// Test Validations, Labels, HelpMessage

@@ -13,7 +13,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.UserControls
 {
     [FrameworkUnitTestCategory("Form Controls", "Form User Controls")]
     [TestFixture]
-    public class DataRepeaterWebTest : BaseUnitTest
+    public partial class DataRepeaterWebTest : BaseUnitTest
     {
         [Test]
         public void DataRepeaterWithListControlsTest()

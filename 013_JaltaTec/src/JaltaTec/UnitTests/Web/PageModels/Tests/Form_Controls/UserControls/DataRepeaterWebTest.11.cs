@@ -10,9 +10,8 @@ using JaltaTec.UnitTests.Web.PageModels.Dialogs;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.UserControls
 {
-    [FrameworkUnitTestCategory("Form Controls", "Form User Controls")]
     [TestFixture]
-    public class DataRepeaterWebTest : BaseUnitTest
+    public partial class DataRepeaterWebTest : BaseUnitTest
     {
         [Test]
         public void DataGridRowAddRemoveTest()

@@ -9,7 +9,6 @@ using TorveNor.Utilities.FrameworkUnitTests;
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.UserControls
 {
     [TestFixture]
-    [FrameworkUnitTestCategory("Form Controls", "Form User Controls")]
     public partial class DataRepeaterWebTest : BaseUnitTest
     {
         /// <summary>

@@ -8,9 +8,8 @@ using System;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.UserControls
 {
-    [FrameworkUnitTestCategory("Form Controls", "Form User Controls")]
     [TestFixture]
-    public class DataRepeaterWebTest : BaseUnitTest
+    public partial class DataRepeaterWebTest : BaseUnitTest
     {
 
         [Test]

@@ -7,7 +7,6 @@ using System.Linq;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.UserControls
 {
-    [FrameworkUnitTestCategory("Form Controls", "Form User Controls")]
     [TestFixture]
     public partial class DataRepeaterWebTest: BaseUnitTest
     {

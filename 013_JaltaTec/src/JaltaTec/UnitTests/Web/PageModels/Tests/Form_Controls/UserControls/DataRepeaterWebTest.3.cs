@@ -9,9 +9,8 @@ using NUnit.Framework;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.UserControls
 {
-    [FrameworkUnitTestCategory("Form Controls", "Form User Controls")]
     [TestFixture]
-    public class DataRepeaterWebTest : BaseUnitTest
+    public partial class DataRepeaterWebTest : BaseUnitTest
     {
         /// <summary>
         /// Walks several forms of one flow in sequence, each ending in a submit that loads the next

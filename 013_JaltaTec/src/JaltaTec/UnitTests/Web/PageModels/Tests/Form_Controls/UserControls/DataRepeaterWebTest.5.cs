@@ -12,9 +12,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.UserControls
     /// Puts the fixture under the "Form Controls" / "Form User Controls" category of the
     /// framework's unit test listing.
     /// </summary>
-    [FrameworkUnitTestCategory("Form Controls", "Form User Controls")]
     [TestFixture]
-    public class DataRepeaterWebTest : BaseUnitTest
+    public partial class DataRepeaterWebTest : BaseUnitTest
     {
         /// <summary>
         /// Walks one running flow form by form, in a fixed order. Every component is looked up by

@@ -15,9 +15,8 @@ using JaltaTec.UnitTests.Web.PageModels.Controls;
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.UserControls
 {
     // BVT 2634
-    [FrameworkUnitTestCategory("Form Controls", "Form User Controls")]
     [TestFixture]
-    public class DataRepeaterWebTest : BaseUnitTest
+    public partial class DataRepeaterWebTest : BaseUnitTest
     {
         /// <summary>
         /// Walks one flow through six forms in a fixed order, and each form is reached only by

@@ -13,9 +13,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.UserControls {
     /// <summary>
     /// Category under which the framework's runner lists and groups this test.
     /// </summary>
-    [FrameworkUnitTestCategory("Form Controls", "Form User Controls")]   
     [TestFixture]
-    public class DataRepeaterWebTest : BaseUnitTest {
+    public partial class DataRepeaterWebTest : BaseUnitTest {
         
         [Test]
         public void DataRepeaterWithAllControlsInIt() {

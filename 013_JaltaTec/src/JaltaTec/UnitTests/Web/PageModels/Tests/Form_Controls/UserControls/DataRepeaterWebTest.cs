@@ -14,9 +14,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.UserControls
     /// The category attribute places this fixture under the form user-control group that the
     /// framework test runner filters on.
     /// </summary>
-    [FrameworkUnitTestCategory("Form Controls", "Form User Controls")]
     [TestFixture]
-    public class DataRepeaterWebTest : BaseUnitTest
+    public partial class DataRepeaterWebTest : BaseUnitTest
     {
         [Test]
         public void BasicTest()

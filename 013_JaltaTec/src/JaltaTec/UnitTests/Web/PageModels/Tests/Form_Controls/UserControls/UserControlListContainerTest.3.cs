@@ -15,7 +15,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.UserControls
     /// </summary>
     [FrameworkUnitTestCategory("Form Controls", "Form User Controls")]
     [TestFixture]
-    public class UserControlListContainerTest : BaseUnitTest
+    public partial class UserControlListContainerTest : BaseUnitTest
     {
 
         /// <summary>

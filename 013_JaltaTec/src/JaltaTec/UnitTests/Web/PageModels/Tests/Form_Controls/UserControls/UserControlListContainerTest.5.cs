@@ -10,9 +10,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.UserControls
     /// <summary>
     /// Contains User Control List Container Test.
     /// </summary>
-    [FrameworkUnitTestCategory("Form Controls", "Form User Controls")]
     [TestFixture]
-    public class UserControlListContainerTest : BaseUnitTest
+    public partial class UserControlListContainerTest : BaseUnitTest
     {
         /// <summary>
         /// Test case to verify tabbing in a user control repeater.

@@ -10,9 +10,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.UserControls
     /// Browser test of a repeating list of embedded sub-forms: the controls in one row must load
     /// and show the fonts, borders and colours set by a style sheet.
     /// </summary>
-    [FrameworkUnitTestCategory("Form Controls", "Form User Controls")]
     [TestFixture]
-    public class UserControlListContainerTest: BaseUnitTest
+    public partial class UserControlListContainerTest: BaseUnitTest
     {
         [Test]
         public void DisplayAttributeTest()

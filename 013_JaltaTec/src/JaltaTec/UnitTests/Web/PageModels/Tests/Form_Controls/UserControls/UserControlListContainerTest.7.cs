@@ -15,9 +15,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.UserControls
     /// sub-dialog form. It then covers adding rows with event buttons and removing a chosen row
     /// through a dialog.
     /// </summary>
-    [FrameworkUnitTestCategory("Form Controls", "Form User Controls")]
     [TestFixture]
-    public class UserControlListContainerTest : BaseUnitTest
+    public partial class UserControlListContainerTest : BaseUnitTest
     {
         [Test]
         public void SubDialogTest()

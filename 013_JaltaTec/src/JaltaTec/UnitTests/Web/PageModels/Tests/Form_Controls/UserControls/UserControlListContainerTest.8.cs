@@ -9,9 +9,8 @@ using System.Linq;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.UserControls
 {
-    [FrameworkUnitTestCategory("Form Controls", "Form User Controls")]
     [TestFixture]
-    public class UserControlListContainerTest:BaseUnitTest
+    public partial class UserControlListContainerTest:BaseUnitTest
     {
         /// <summary>
         /// Checks that each row of a repeated user-control list loads a control of its own data

@@ -10,9 +10,8 @@ using JaltaTec.UnitTests.Web.PageModels.Controls.UserControls;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.UserControls
 {
-    [FrameworkUnitTestCategory("Form Controls", "Form User Controls")]
     [TestFixture]
-    public class UserControlListContainerTest : BaseUnitTest
+    public partial class UserControlListContainerTest : BaseUnitTest
     {
         [Test]
         public void BasicTest()

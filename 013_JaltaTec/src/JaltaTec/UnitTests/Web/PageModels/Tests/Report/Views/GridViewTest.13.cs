@@ -16,9 +16,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views {
     /// Every test opens pages stored under GRID_VIEW_FOLDER_ID and finds report viewers by fixed
     /// component IDs. Those pages and IDs must exist in the portal under test.
     /// </summary>
-    [FrameworkUnitTestCategory("Page Controls", "Page Reports", "Report Viewer")]
     [TestFixture]
-    public class GridViewTest : BaseUnitTest {
+    public partial class GridViewTest : BaseUnitTest {
         #region Constant Fields
 
         private const string GRID_VIEW_FOLDER_ID = "39305ddc-e3dc-11e7-b04a-902b34bb47a3";

@@ -9,15 +9,9 @@ using JaltaTec.UnitTests.Web.PageModels;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 {
-    [FrameworkUnitTestCategory("Page Controls", "Page Reports", "Report Viewer")]
     [TestFixture]
-    public class GridViewTest : BaseUnitTest
+    public partial class GridViewTest : BaseUnitTest
     {
-        /// <summary>
-        /// Both tests open the same page in this folder and depend on its report returning five
-        /// rows, shown two per page, in the first-name order asserted below.
-        /// </summary>
-        private const string GRID_VIEW_FOLDER_ID = "39305ddc-e3dc-11e7-b04a-902b34bb47a3";
 
         [Test]
         public void PaginationTest()

@@ -17,14 +17,10 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
     /// </summary>
     [FrameworkUnitTestCategory(TestConstants.PAGE_CONTROLS, TestConstants.PAGE_REPORTS, TestConstants.REPORT_VIEWER)]
     [TestFixture]
-    public class GridViewTest : BaseUnitTest
+    public partial class GridViewTest : BaseUnitTest
     {
         #region Test Asset files
 
-        /// <summary>
-        /// SET20__Grid_Pagination.zip
-        /// </summary> 
-        private const string GRID_VIEW_FOLDER_ID = "39305ddc-e3dc-11e7-b04a-902b34bb47a3";
 
         #endregion
 

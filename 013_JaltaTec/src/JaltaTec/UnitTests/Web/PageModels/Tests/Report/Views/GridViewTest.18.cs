@@ -18,15 +18,9 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
     /// These tests change a shared report layout and data through the browser. Each test restores
     /// that state in a finally block so later tests start from the same layout and data.
     /// </summary>
-    [FrameworkUnitTestCategory("Page Controls", "Page Reports", "Report Viewer")]
     [TestFixture()]
-    public class GridViewTest : BaseUnitTest
+    public partial class GridViewTest : BaseUnitTest
     {
-        /// <summary>
-        /// This folder holds the page used by the column editor tests. The paging test uses its own
-        /// folder instead.
-        /// </summary>
-        const string GRID_VIEW_FOLDER_ID = "39305ddc-e3dc-11e7-b04a-902b34bb47a3";
 
         [Test()]
         public void PaginationTestWhenAddingOrDeletingData()

@@ -11,15 +11,9 @@ using SeleniumExtras.PageObjects;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 {
-    [FrameworkUnitTestCategory("Page Controls", "Page Reports", "Report Viewer")]
     [TestFixture]
-    public class GridViewTest : BaseUnitTest
+    public partial class GridViewTest : BaseUnitTest
     {
-         /// <summary>
-         /// Shared by both tests, so both open the same page in this folder and expect the same
-         /// starting rows.
-         /// </summary>
-         private const string GRID_VIEW_FOLDER_ID = "39305ddc-e3dc-11e7-b04a-902b34bb47a3";
 
         [Test]
         public void SortingWithDifferentDataTypes()

@@ -14,15 +14,9 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
     /// <summary>
     /// The category attribute groups these tests under page controls and the report viewer.
     /// </summary>
-    [FrameworkUnitTestCategory("Page Controls", "Page Reports", "Report Viewer")]
     [TestFixture]
-    public class GridViewTest : BaseUnitTest
+    public partial class GridViewTest : BaseUnitTest
     {
-        /// <summary>
-        /// All test pages used by this fixture are opened from this folder, together with a page
-        /// name.
-        /// </summary>
-        const string GRID_VIEW_FOLDER_ID = "39305ddc-e3dc-11e7-b04a-902b34bb47a3";
 
         [Test]
         public void SelectedRowStyleSettingOnDesignerStudio()

@@ -18,10 +18,8 @@ using OpenQA.Selenium.Support.UI;
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 {
     [TestFixture]
-    [FrameworkUnitTestCategory("Page Controls", "Page Reports", "Report Viewer")]
-    public class GridViewTest : BaseUnitTest
+    public partial class GridViewTest : BaseUnitTest
     {
-        private const string GRID_VIEW_FOLDER_ID = "39305ddc-e3dc-11e7-b04a-902b34bb47a3";
 
         //Unit test for checking normal column and live update(duration) column of first and second row according to their pre defined colors.
         [Test]

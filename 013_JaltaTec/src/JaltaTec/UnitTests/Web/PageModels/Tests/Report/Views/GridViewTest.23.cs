@@ -15,15 +15,9 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
      * We don't need to test the report viewer configuration here.
      * That functionality is already covered by GridViewConfigTest.cs test.
      **/
-    [FrameworkUnitTestCategory("Page Controls", "Page Reports", "Report Viewer")]
     [TestFixture]
-    public class GridViewTest : BaseUnitTest
+    public partial class GridViewTest : BaseUnitTest
     {
-        /// <summary>
-        /// This folder holds the reports for the first two tests. The third test uses its own
-        /// folder.
-        /// </summary>
-        private const string GRID_VIEW_FOLDER_ID = "39305ddc-e3dc-11e7-b04a-902b34bb47a3";
 
         [Test]
         public void SubTotalSummaryUpdatesOnDataChange()

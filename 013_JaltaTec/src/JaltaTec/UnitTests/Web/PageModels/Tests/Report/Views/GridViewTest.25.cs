@@ -20,11 +20,9 @@ using JaltaTec.UnitTests.Web.PageModels.Sliders;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 {
-    [FrameworkUnitTestCategory("Page Controls", "Page Reports", "Report Viewer")]
     [TestFixture]
-    public class GridViewTest : BaseUnitTest
+    public partial class GridViewTest : BaseUnitTest
     {
-        private const string GRID_VIEW_FOLDER_ID = "39305ddc-e3dc-11e7-b04a-902b34bb47a3";
         
         [Test]
         public void BasicTestWithInvalidData()

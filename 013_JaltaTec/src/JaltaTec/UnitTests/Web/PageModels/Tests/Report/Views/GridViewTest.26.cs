@@ -14,8 +14,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
     /// Test class to test report viewer grid view
     /// </summary>
     [TestFixture]
-    [FrameworkUnitTestCategory("Page Controls", "Page Reports", "Report Viewer")]
-    public class GridViewTest : BaseUnitTest
+    public partial class GridViewTest : BaseUnitTest
     {
         #region Tests
 

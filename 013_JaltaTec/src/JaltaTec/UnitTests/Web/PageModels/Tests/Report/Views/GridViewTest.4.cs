@@ -7,17 +7,11 @@ using System;
 using System.Collections.Generic;
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 {
-    [FrameworkUnitTestCategory("Page Controls", "Page Reports", "Report Viewer")]
     [TestFixture]
-    public class GridViewTest : BaseUnitTest
+    public partial class GridViewTest : BaseUnitTest
     {
         #region Variables
 
-        /// <summary>
-        /// All four tests open their pages from this folder; the page names and component IDs used
-        /// below are expected to exist inside it.
-        /// </summary>
-        private const string GRID_VIEW_FOLDER_ID = "39305ddc-e3dc-11e7-b04a-902b34bb47a3";
 
         #endregion
 

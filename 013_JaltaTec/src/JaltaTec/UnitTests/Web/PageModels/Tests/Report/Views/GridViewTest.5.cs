@@ -17,15 +17,9 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
     /// Every test opens a page from the same folder, switches a report viewer to Grid, and resets
     /// its header settings in finally so the next test sees the saved report state.
     /// </summary>
-    [FrameworkUnitTestCategory("Page Controls", "Page Reports", "Report Viewer")]
     [TestFixture]
-    public class GridViewTest:BaseUnitTest
+    public partial class GridViewTest:BaseUnitTest
     {
-        /// <summary>
-        /// All pages used by these tests are looked up in this folder, together with the page name
-        /// passed to HomePage.
-        /// </summary>
-        private const string GRID_VIEW_FOLDER_ID = "39305ddc-e3dc-11e7-b04a-902b34bb47a3";
 
         [Test]
         public void GroupingRowFieldNameTest()

@@ -12,15 +12,9 @@ using OpenQA.Selenium.Remote;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 {
-    [FrameworkUnitTestCategory("Page Controls", "Page Reports", "Report Viewer")]
     [TestFixture]
-    public class GridViewTest : BaseUnitTest
+    public partial class GridViewTest : BaseUnitTest
     {
-        /// <summary>
-        /// This is the id of the folder that holds every page used in this fixture; all three tests
-        /// open their page from it.
-        /// </summary>
-        private const string GRID_VIEW_FOLDER_ID = "39305ddc-e3dc-11e7-b04a-902b34bb47a3";
 
         [Test]
         public void GroupingAfterColumnFilteringTest()

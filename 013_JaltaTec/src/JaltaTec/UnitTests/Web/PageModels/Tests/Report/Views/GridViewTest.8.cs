@@ -11,9 +11,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
     /// Runs as an NUnit fixture and is also filed under the framework's report viewer categories.
     /// Every test opens a page from the same folder and works only in Grid mode.
     /// </summary>
-    [FrameworkUnitTestCategory("Page Controls", "Page Reports", "Report Viewer")]
     [TestFixture]
-    public class GridViewTest : BaseUnitTest
+    public partial class GridViewTest : BaseUnitTest
     {       
         /// <summary>
         /// All three pages live in this one folder. Each test passes the folder ID together with

@@ -11,15 +11,9 @@ using System.Linq;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 {
-    [FrameworkUnitTestCategory("Page Controls", "Page Reports", "Report Viewer")]
     [TestFixture]
-    public class GridViewTest : BaseUnitTest
+    public partial class GridViewTest : BaseUnitTest
     {
-        /// <summary>
-        /// Shared folder holding every page these tests open; all four tests navigate into it, so
-        /// moving the pages means changing this one value.
-        /// </summary>
-        private const string GRID_VIEW_FOLDER_ID = "39305ddc-e3dc-11e7-b04a-902b34bb47a3";
 
         #region Tests
 

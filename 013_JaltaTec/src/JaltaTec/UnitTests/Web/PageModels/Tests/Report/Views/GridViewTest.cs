@@ -12,14 +12,9 @@ using OpenQA.Selenium.Remote;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 {
-    [TestFixture, FrameworkUnitTestCategory("Page Controls", "Page Reports", "Report Viewer")]
-    public class GridViewTest : BaseUnitTest
+    [TestFixture]
+    public partial class GridViewTest : BaseUnitTest
     {
-        /// <summary>
-        /// Folder holding the grid view test pages used by ResetSelectionOnRefresh and
-        /// BasicSortingTest.
-        /// </summary>
-        private const string GRID_VIEW_FOLDER_ID = "39305ddc-e3dc-11e7-b04a-902b34bb47a3";
         private const string NEW_GRID_VIEW_FOLDER_ID = "c60483b5-8ed7-11ea-94a5-1c1b0d5450bd";
 
         [Test]

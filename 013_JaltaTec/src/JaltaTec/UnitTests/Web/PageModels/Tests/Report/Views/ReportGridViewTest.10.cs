@@ -14,7 +14,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 {
     [FrameworkUnitTestCategory("Page Controls", "Page Reports", "Report Viewer")]
     [TestFixture]
-    internal class ReportGridViewTest : BaseUnitTest
+    internal partial class ReportGridViewTest : BaseUnitTest
     {
         /// <summary>
         /// Every test opens its page from this one folder, so all the page names below must exist

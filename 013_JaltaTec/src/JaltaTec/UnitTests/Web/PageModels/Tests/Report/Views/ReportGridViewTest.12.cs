@@ -13,16 +13,9 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
     /// rows with a column filter or the runtime filter dialog, and then resets the report in a
     /// finally block so later tests start unfiltered.
     /// </summary>
-    [FrameworkUnitTestCategory("Page Controls", "Page Reports", "Report Viewer")]
     [TestFixture]
-    internal class ReportGridViewTest : BaseUnitTest
+    internal partial class ReportGridViewTest : BaseUnitTest
     {
-        /// <summary>
-        /// All four tests open their pages from this portal folder. Each page is looked up by name
-        /// and each report viewer by its component id, so renaming either in the portal breaks the
-        /// lookup.
-        /// </summary>
-        private const string GRID_VIEW_FOLDER_ID = "39305ddc-e3dc-11e7-b04a-902b34bb47a3";
 
         [Test]
         public void ArithmeticOperationOnFieldTest()

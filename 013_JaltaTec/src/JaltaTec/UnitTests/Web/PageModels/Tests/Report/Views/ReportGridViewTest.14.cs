@@ -6,11 +6,9 @@ using OpenQA.Selenium.Remote;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 {
-    [FrameworkUnitTestCategory("Page Controls", "Page Reports", "Report Viewer")]
     [TestFixture]
-    class ReportGridViewTest : BaseUnitTest
+    partial class ReportGridViewTest : BaseUnitTest
     {
-        private const string GRID_VIEW_FOLDER_ID = "39305ddc-e3dc-11e7-b04a-902b34bb47a3";
 
         [Test]
         public void PercentageBarTest()

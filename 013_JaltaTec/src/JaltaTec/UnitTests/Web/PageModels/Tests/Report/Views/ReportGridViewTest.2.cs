@@ -10,15 +10,9 @@ using static TorveNor.Utilities.FrameworkUnitTests.FrameworkUnitTestRegion;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 {
-    [FrameworkUnitTestCategory("Page Controls", "Page Reports", "Report Viewer")]
     [TestFixture]
-    class ReportGridViewTest : BaseUnitTest
+    partial class ReportGridViewTest : BaseUnitTest
     {
-        /// <summary>
-        /// All tests open the home page on this folder, and the report viewer part they use is
-        /// looked up inside it.
-        /// </summary>
-        private const string GRID_VIEW_FOLDER_ID = "39305ddc-e3dc-11e7-b04a-902b34bb47a3";
 
         #region Private Methods for Test Cases
 

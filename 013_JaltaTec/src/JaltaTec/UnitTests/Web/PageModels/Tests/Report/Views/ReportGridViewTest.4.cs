@@ -15,12 +15,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                                "Page Reports",
                                "Report Viewer")]
     [TestFixture]
-    internal class ReportGridViewTest : BaseUnitTest
+    internal partial class ReportGridViewTest : BaseUnitTest
     {
-        /// <summary>
-        /// Grid View Folder ID
-        /// </summary>
-        private const string GRID_VIEW_FOLDER_ID = "39305ddc-e3dc-11e7-b04a-902b34bb47a3";
 
         /// <summary>
         ///     Test for Sorting functionality with different type of data.

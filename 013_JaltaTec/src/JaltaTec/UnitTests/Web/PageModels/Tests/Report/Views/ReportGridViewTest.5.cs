@@ -12,15 +12,9 @@ using System.Linq;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 {
-	[FrameworkUnitTestCategory("Page Controls", "Page Reports", "Report Viewer")]
 	[TestFixture]
-	class ReportGridViewTest : BaseUnitTest
+	partial class ReportGridViewTest : BaseUnitTest
 	{
-		/// <summary>
-		/// This folder ID must match the portal folder holding the report viewer component used by
-		/// both tests.
-		/// </summary>
-		private const string GRID_VIEW_FOLDER_ID = "39305ddc-e3dc-11e7-b04a-902b34bb47a3";
 
 		[Test]
 		public void MultiSelectionTest()

@@ -13,9 +13,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
     /// Groups these tests under the page-control and report-viewer categories used by the framework
     /// test runner.
     /// </summary>
-    [FrameworkUnitTestCategory("Page Controls", "Page Reports", "Report Viewer")]
     [TestFixture]
-    class ReportGridViewTest : BaseUnitTest
+    partial class ReportGridViewTest : BaseUnitTest
     {
         /// <summary>
         /// Folder that holds every saved report these tests open; each test starts its home page

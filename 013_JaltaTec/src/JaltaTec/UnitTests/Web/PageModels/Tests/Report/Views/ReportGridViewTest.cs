@@ -18,15 +18,9 @@ using JaltaTec.UnitTests.Web.PageModels.Report.Views;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 {
-    [FrameworkUnitTestCategory("Page Controls", "Page Reports", "Report Viewer")]
     [TestFixture]
-    internal class ReportGridViewTest : BaseUnitTest
+    internal partial class ReportGridViewTest : BaseUnitTest
     {
-        /// <summary>
-        /// Folder holding the reports used by the grouping tests; BasicTest opens a different
-        /// folder.
-        /// </summary>
-        private const string GRID_VIEW_FOLDER_ID = "39305ddc-e3dc-11e7-b04a-902b34bb47a3";
         [Test]
         public void BasicTest()
         {
