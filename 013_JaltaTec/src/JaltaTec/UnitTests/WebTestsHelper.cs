@@ -18,12 +18,12 @@ namespace JaltaTec.UnitTests
         /// </summary>
         public const int TimeOut = 60;
 
-        public static WebDriverWait GetWaitableDriver(IWebDriver driver, int timeoutSeconds = TimeOut)
+        public static WebDriverWait GetWaitableDriver(this IWebDriver driver, int timeoutSeconds = TimeOut)
         {
             return new WebDriverWait(driver, TimeSpan.FromSeconds(timeoutSeconds));
         }
 
-        public static WebDriverWait GetWaitableDriver(IWebDriver driver, double timeout)
+        public static WebDriverWait GetWaitableDriver(this IWebDriver driver, double timeout)
         {
             return new WebDriverWait(driver, TimeSpan.FromSeconds(timeout));
         }

@@ -10,6 +10,7 @@ using TorveNor.ServiceLayer.Services.Assignments;
 using TorveNor.Utilities.FrameworkUnitTests;
 using NUnit.Framework;
 using OpenQA.Selenium.Remote;
+using JaltaTec.UnitTests;
 
 namespace Decisions.UnitTests.Web
 {

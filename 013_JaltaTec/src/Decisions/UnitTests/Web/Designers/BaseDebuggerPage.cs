@@ -10,6 +10,7 @@ using OpenQA.Selenium;
 using OpenQA.Selenium.Remote;
 using System;
 using System.Linq;
+using JaltaTec.UnitTests;
 
 namespace Decisions.UnitTests.Web.Designers
 {

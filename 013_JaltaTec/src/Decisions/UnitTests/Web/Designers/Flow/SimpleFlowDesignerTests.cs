@@ -26,6 +26,7 @@ using JaltaTec.UnitTests.Web.PageModels.PropertyGrid;
 using Decisions.UnitTests.Web.PageModels.Controls.Composite_Form_Controls;
 using SeleniumExtras.PageObjects;
 using JaltaTec.UnitTests.Web.Designers.Rule;
+using JaltaTec.UnitTests;
 
 namespace Decisions.UnitTests.Web.Designers.Flow
 {

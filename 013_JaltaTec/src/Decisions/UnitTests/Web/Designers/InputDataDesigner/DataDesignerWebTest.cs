@@ -21,6 +21,7 @@ using NUnit.Framework;
 using OpenQA.Selenium.Remote;
 using System;
 using System.Drawing;
+using JaltaTec.UnitTests;
 
 namespace Decisions.UnitTests.Web.Designers.InputDataDesigner
 {

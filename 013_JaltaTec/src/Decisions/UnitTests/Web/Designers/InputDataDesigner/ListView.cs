@@ -17,6 +17,7 @@ using JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors;
 using Decisions.UnitTests.Web.PageModels.Dialogs;
 using TorveNor.Design.Flow.Mapping;
 using Decisions.UnitTests.Web.PageModels.Common;
+using JaltaTec.UnitTests;
 
 namespace Decisions.UnitTests.Web.Designers.InputDataDesigner
 {

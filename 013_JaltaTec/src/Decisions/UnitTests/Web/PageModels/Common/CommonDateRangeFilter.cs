@@ -6,6 +6,7 @@ using JaltaTec.UnitTests.Web.Extenders;
 using JaltaTec.UnitTests.Web.PageModels.Controls;
 using OpenQA.Selenium;
 using JaltaTec.UnitTests.Web;
+using JaltaTec.UnitTests;
 
 namespace Decisions.UnitTests.Web.PageModels.Common
 {

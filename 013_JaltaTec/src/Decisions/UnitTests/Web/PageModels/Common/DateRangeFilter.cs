@@ -3,6 +3,7 @@ using JaltaTec.UnitTests.Web;
 using JaltaTec.UnitTests.Web.Extenders;
 using Decisions.UnitTests.Web.PageModels;
 using OpenQA.Selenium;
+using JaltaTec.UnitTests;
 
 namespace Decisions.UnitTests.Web.PageModels.Common
 {

@@ -4,6 +4,7 @@ using System;
 using JaltaTec.UnitTests.Web;
 using JaltaTec.UnitTests.Web.Extenders;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;
+using JaltaTec.UnitTests;
 
 namespace Decisions.UnitTests.Web.PageModels.Dialogs {
   public class CreateFromDesignPatternDialog : CreateEntityNameDialog {

@@ -7,6 +7,7 @@ using JaltaTec.UnitTests.Web.PageModels.Dialogs;
 using JaltaTec.UnitTests.Web.Utilities;
 using TorveNor.Utilities.FrameworkUnitTests;
 using OpenQA.Selenium;
+using JaltaTec.UnitTests;
 
 namespace Decisions.UnitTests.Web.PageModels.Dialogs
 {

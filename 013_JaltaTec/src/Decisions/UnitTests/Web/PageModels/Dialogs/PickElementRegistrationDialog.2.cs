@@ -7,6 +7,7 @@ using JaltaTec.UnitTests.Web;
 using JaltaTec.UnitTests.Web.Extenders;
 using JaltaTec.UnitTests.Web.PageModels.Common;
 using JaltaTec.UnitTests.Web.PageModels.Controls;
+using JaltaTec.UnitTests;
 
 namespace Decisions.UnitTests.Web.PageModels.Dialogs
 {

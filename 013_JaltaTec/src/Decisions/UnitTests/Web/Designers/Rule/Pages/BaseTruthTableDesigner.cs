@@ -19,6 +19,7 @@ using JaltaTec.UnitTests.Web.PageModels.PropertyGrid;
 using JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors;
 using JaltaTec.UnitTests.Web.Utilities;
 using Decisions.UnitTests.Web.PageModels.Common;
+using JaltaTec.UnitTests;
 
 namespace Decisions.UnitTests.Web.Designers.Rule.Pages
 {

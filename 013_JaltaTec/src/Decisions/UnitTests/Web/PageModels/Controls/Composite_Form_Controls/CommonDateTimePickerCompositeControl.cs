@@ -6,6 +6,7 @@ using JaltaTec.UnitTests.Web.Extenders;
 using TorveNor.ServiceLayer.Services.Portal;
 using TorveNor.Utilities.FrameworkUnitTests;
 using OpenQA.Selenium;
+using JaltaTec.UnitTests;
 
 namespace Decisions.UnitTests.Web.PageModels.Controls.Composite_Form_Controls
 {

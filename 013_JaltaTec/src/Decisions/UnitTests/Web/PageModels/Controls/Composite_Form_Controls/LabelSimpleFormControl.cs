@@ -4,6 +4,7 @@ using OpenQA.Selenium;
 using Welnotec.Components;
 using JaltaTec.UnitTests.Web.Extenders;
 using TorveNor.Utilities.FrameworkUnitTests;
+using JaltaTec.UnitTests;
 using static TorveNor.Utilities.FrameworkUnitTests.FrameworkUnitTestAssertion;
 
 

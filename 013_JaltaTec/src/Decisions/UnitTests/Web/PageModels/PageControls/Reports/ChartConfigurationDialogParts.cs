@@ -8,6 +8,7 @@ using JaltaTec.UnitTests.Web.PageModels.Report.Views;
 using OpenQA.Selenium;
 using OpenQA.Selenium.Remote;
 using System.Linq;
+using JaltaTec.UnitTests;
 
 namespace Decisions.UnitTests.Web.PageModels.PageControls.Reports
 {

@@ -12,6 +12,7 @@ using JaltaTec.UnitTests.Web.PageModels;
 using JaltaTec.UnitTests.Web.Utilities;
 
 using OpenQA.Selenium;
+using JaltaTec.UnitTests;
 namespace Decisions.UnitTests.Web.PageModels.PageControls.Tiles
 {
   /// <summary>

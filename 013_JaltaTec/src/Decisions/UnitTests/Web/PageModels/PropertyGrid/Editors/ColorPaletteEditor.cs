@@ -12,6 +12,7 @@ using JaltaTec.UnitTests.Web.PageModels.PropertyGrid;
 using JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors;
 
 using OpenQA.Selenium;
+using JaltaTec.UnitTests;
 
 #endregion
 

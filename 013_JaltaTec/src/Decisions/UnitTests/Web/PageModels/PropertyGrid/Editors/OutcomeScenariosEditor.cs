@@ -12,6 +12,7 @@ using JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors;
 using JaltaTec.UnitTests.Web.Extenders;
 
 using OpenQA.Selenium;
+using JaltaTec.UnitTests;
 
 #endregion
 

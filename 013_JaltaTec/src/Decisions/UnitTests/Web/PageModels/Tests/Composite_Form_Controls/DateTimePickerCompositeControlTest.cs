@@ -7,6 +7,7 @@ using JaltaTec.UnitTests.Web.PageModels;
 using Decisions.UnitTests.Web.PageModels.Controls.Composite_Form_Controls;
 using OpenQA.Selenium.Remote;
 using OpenQA.Selenium;
+using JaltaTec.UnitTests;
 
 namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
 {

@@ -4,6 +4,7 @@ using JaltaTec.UnitTests.Web.PageModels;
 using NUnit.Framework;
 using OpenQA.Selenium.Remote;
 using Decisions.UnitTests.Web.PageModels.Controls.Composite_Form_Controls;
+using JaltaTec.UnitTests;
 
 namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
 {

@@ -4,6 +4,7 @@ using TorveNor.Utilities.FrameworkUnitTests;
 using NUnit.Framework;
 using System;
 using Decisions.UnitTests.Web.PageModels.Controls.Composite_Form_Controls;
+using JaltaTec.UnitTests;
 
 namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
 {

@@ -5,6 +5,7 @@ using OpenQA.Selenium.Remote;
 using JaltaTec.UnitTests.Web;
 using Decisions.UnitTests.Web.PageModels.Controls.Composite_Form_Controls;
 using JaltaTec.UnitTests.Web.PageModels;
+using JaltaTec.UnitTests;
 
 namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
 {

@@ -10,6 +10,7 @@ using TorveNor.Utilities.FrameworkUnitTests;
 using Decisions.UnitTests.Web.PageModels.Controls.Composite_Form_Controls;
 using JaltaTec.UnitTests.Web;
 using JaltaTec.UnitTests.Web.PageModels;
+using JaltaTec.UnitTests;
 
 namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
 {

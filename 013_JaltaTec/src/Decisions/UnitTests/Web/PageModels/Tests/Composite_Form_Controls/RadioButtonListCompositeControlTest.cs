@@ -6,6 +6,7 @@ using Decisions.UnitTests.Web.PageModels.Controls.Composite_Form_Controls;
 using TorveNor.Utilities.FrameworkUnitTests;
 using NUnit.Framework;
 using OpenQA.Selenium.Remote;
+using JaltaTec.UnitTests;
 
 namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
 {

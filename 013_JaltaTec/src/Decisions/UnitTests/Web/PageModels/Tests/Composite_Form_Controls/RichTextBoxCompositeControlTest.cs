@@ -6,6 +6,7 @@ using Decisions.UnitTests.Web.PageModels.Controls.Composite_Form_Controls;
 using System;
 using JaltaTec.UnitTests.Web.PageModels;
 using OpenQA.Selenium;
+using JaltaTec.UnitTests;
 
 namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
 {

@@ -6,6 +6,7 @@ using JaltaTec.UnitTests.Web.PageModels;
 using OpenQA.Selenium;
 using OpenQA.Selenium.Interactions;
 using Decisions.UnitTests.Web.PageModels.Controls.Composite_Form_Controls;
+using JaltaTec.UnitTests;
 
 namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
 {

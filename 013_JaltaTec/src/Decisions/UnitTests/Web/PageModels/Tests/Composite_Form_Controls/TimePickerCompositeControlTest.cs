@@ -8,6 +8,7 @@ using Newtonsoft.Json.Linq;
 using NUnit.Framework;
 using OpenQA.Selenium.Remote;
 using System;
+using JaltaTec.UnitTests;
  namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls {
      [FrameworkUnitTestCategory("Simple Form Controls")]
     [TestFixture()]

@@ -30,6 +30,7 @@ using OpenQA.Selenium.Interactions;
 using OpenQA.Selenium.Remote;
 using SeleniumExtras.PageObjects;
 using Welnotec.Designers.Forms.Containers;
+using JaltaTec.UnitTests;
 using SilverVerticalStack = JaltaTec.UnitTests.Web.PageModels.Controls.Layouts.SilverVerticalStack;
 
 namespace Decisions.UnitTests.Web.PageModels.Tests.Designer

@@ -5,6 +5,7 @@ using JaltaTec.UnitTests.Web.PageModels.Controls;
 using TorveNor.Utilities.FrameworkUnitTests;
 using NUnit.Framework;
 using OpenQA.Selenium.Remote;
+using JaltaTec.UnitTests;
 namespace Decisions.UnitTests.Web.PageModels.Tests.End_Form_Controls {
     /// <summary>
     /// Test cases in this class wil test various scenario / cases to validate framework End Form Controls.

@@ -5,6 +5,7 @@ using JaltaTec.UnitTests.Web.PageModels.Validation;
 using TorveNor.Utilities.FrameworkUnitTests;
 using NUnit.Framework;
 using OpenQA.Selenium.Remote;
+using JaltaTec.UnitTests;
 
 namespace Decisions.UnitTests.Web.PageModels.Tests.Form_Controls
 {

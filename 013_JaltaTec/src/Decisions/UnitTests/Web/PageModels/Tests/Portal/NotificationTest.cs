@@ -26,6 +26,7 @@ using Decisions.UnitTests.Web.PageModels.Dialogs;
 using NUnit.Framework;
 using OpenQA.Selenium.Remote;
 using System.Collections.Generic;
+using JaltaTec.UnitTests;
 
 namespace Decisions.UnitTests.Web.PageModels.Tests.Portal
 {

@@ -18,6 +18,7 @@ using JaltaTec.UnitTests.Web.PageModels.Designer;
 using JaltaTec.UnitTests.Web.PageModels.PageControls.Flows;
 using JaltaTec.UnitTests.Web.PageModels.Report;
 using Decisions.UnitTests.Web.PageModels.Dialogs;
+using JaltaTec.UnitTests;
 
 namespace Decisions.UnitTests.Web.PageModels.Tests.Portal
 {

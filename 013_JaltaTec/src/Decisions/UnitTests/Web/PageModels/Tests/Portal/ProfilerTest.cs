@@ -6,6 +6,7 @@ using JaltaTec.UnitTests.Web.PageModels.Common.Action;
 using JaltaTec.UnitTests.Web.PageModels.PageControls;
 using JaltaTec.UnitTests.Web.PageModels.Report;
 using NUnit.Framework;
+using JaltaTec.UnitTests;
 using ContextMenu = JaltaTec.UnitTests.Web.PageModels.Action.ContextMenu;
 
 namespace Decisions.UnitTests.Web.PageModels.Tests.Portal

@@ -7,6 +7,7 @@ using OpenQA.Selenium;
 using OpenQA.Selenium.Remote;
 using OpenQA.Selenium.Support.UI;
 using System;
+using JaltaTec.UnitTests;
 
 namespace Torsanix.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
 {

@@ -4,6 +4,7 @@ using TorveNor.Utilities.FrameworkUnitTests;
 using NUnit.Framework;
 using OpenQA.Selenium.Remote;
 using Welnotec.Components;
+using JaltaTec.UnitTests;
 
 namespace Torsanix.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
 {

@@ -1,3 +1,4 @@
+using JaltaTec.UnitTests;
 namespace Torsanix.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
 {
     using JaltaTec.UnitTests.Web;

@@ -4,6 +4,7 @@ using TorveNor.Utilities.FrameworkUnitTests;
 using NUnit.Framework;
 using JaltaTec.UnitTests.Web;
 using JaltaTec.UnitTests.Web.PageModels;
+using JaltaTec.UnitTests;
 
 namespace Torsanix.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
 {

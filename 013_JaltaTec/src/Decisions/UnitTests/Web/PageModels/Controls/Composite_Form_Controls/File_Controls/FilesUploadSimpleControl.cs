@@ -3,6 +3,7 @@ using JaltaTec.UnitTests.Web.Extenders;
 using TorveNor.Utilities.FrameworkUnitTests;
 using OpenQA.Selenium;
 using Welnotec.Components;
+using JaltaTec.UnitTests;
 
 namespace Decisions.UnitTests.Web.PageModels.Controls.Composite_Form_Controls.File_Controls
 {

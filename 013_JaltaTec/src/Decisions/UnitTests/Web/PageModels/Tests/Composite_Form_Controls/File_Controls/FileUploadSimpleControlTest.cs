@@ -1,3 +1,4 @@
+using JaltaTec.UnitTests;
 namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls.File_Controls
 {
     using JaltaTec.UnitTests.Web;

@@ -6,6 +6,7 @@ using TorveNor.Utilities.FrameworkUnitTests;
 using NUnit.Framework;
 using OpenQA.Selenium;
 using OpenQA.Selenium.Remote;
+using JaltaTec.UnitTests;
 
 namespace Decisions.UnitTests.Web.PageModels.Tests.Form_Controls.Action_Controls
 {

@@ -1,3 +1,4 @@
+using JaltaTec.UnitTests;
 namespace Decisions.UnitTests.Web.PageModels.Tests.Form_Controls.Action_Controls
 {
     using TorveNor.Utilities.FrameworkUnitTests;

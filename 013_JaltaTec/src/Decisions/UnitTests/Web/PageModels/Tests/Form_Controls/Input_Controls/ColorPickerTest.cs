@@ -7,6 +7,7 @@ using JaltaTec.UnitTests.Web.PageModels.Dialogs;
 using NUnit.Framework;
 using OpenQA.Selenium;
 using Decisions.UnitTests.Web.PageModels.Controls;
+using JaltaTec.UnitTests;
 
 namespace Decisions.UnitTests.Web.PageModels.Tests.Form_Controls.Input_Controls
 {

@@ -9,6 +9,7 @@ using NUnit.Framework;
 using JaltaTec.UnitTests.Web.PageModels.Controls.UserControls;
 using System.Linq;
 using OpenQA.Selenium.Remote;
+using JaltaTec.UnitTests;
 
 namespace Decisions.UnitTests.Web.PageModels.Tests.Form_Controls.Miscellaneous
 {

@@ -9,6 +9,7 @@ using JaltaTec.UnitTests.Web.PageModels.Report;
 using TorveNor.Utilities.FrameworkUnitTests;
 using NUnit.Framework;
 using OpenQA.Selenium.Remote;
+using JaltaTec.UnitTests;
 
 namespace Decisions.UnitTests.Web.PageModels.Tests.Page_Controls.Actions
 {

@@ -10,6 +10,7 @@ using Decisions.UnitTests.Web.PageModels.PageControls.Data;
 using JaltaTec.UnitTests.Web.PageModels.Report;
 using NUnit.Framework;
 using OpenQA.Selenium.Remote;
+using JaltaTec.UnitTests;
 
 namespace Decisions.UnitTests.Web.PageModels.Tests.Page_Controls.Data {
 

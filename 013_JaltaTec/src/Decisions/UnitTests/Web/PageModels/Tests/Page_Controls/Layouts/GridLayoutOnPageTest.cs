@@ -6,6 +6,7 @@ using JaltaTec.UnitTests.Web.PageModels.PageControls.Navigation;
 using Decisions.UnitTests.Web.PageModels.Controls.Layouts;
 using TorveNor.Utilities.FrameworkUnitTests;
 using NUnit.Framework;
+using JaltaTec.UnitTests;
 
 namespace Decisions.UnitTests.Web.PageModels.Tests.Page_Controls.Layouts
 {

@@ -7,6 +7,7 @@ using Decisions.UnitTests.Web.PageModels.PageControls.Reports;
 using TorveNor.ServiceLayer;
 using TorveNor.Utilities.FrameworkUnitTests;
 using NUnit.Framework;
+using JaltaTec.UnitTests;
 
 namespace Decisions.UnitTests.Web.PageModels.Tests.Page_Controls.Reports
 {

@@ -9,6 +9,7 @@ using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Utilities.FrameworkUnitTests;
 using NUnit.Framework;
+using JaltaTec.UnitTests;
 
 namespace Decisions.UnitTests.Web.PageModels.Tests.Page_Controls.Reports
 {

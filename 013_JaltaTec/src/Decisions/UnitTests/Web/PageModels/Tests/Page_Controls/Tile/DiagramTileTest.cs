@@ -23,6 +23,7 @@ using OpenQA.Selenium;
 using OpenQA.Selenium.Remote;
 using System;
 using System.Drawing;
+using JaltaTec.UnitTests;
 using static Decisions.UnitTests.Web.PageModels.PageControls.Tiles.DiagramTileControl;
 
 namespace Decisions.UnitTests.Web.PageModels.Tests.Page_Controls.Tile

@@ -2,6 +2,7 @@ using JaltaTec.UnitTests.Web;
 using JaltaTec.UnitTests.Web.PageModels;
 using TorveNor.Utilities.FrameworkUnitTests;
 using NUnit.Framework;
+using JaltaTec.UnitTests;
 
 namespace Torsanix.UnitTests.Web.PageModels.Tests.Composite_Form_Controls.File_Controls
 {

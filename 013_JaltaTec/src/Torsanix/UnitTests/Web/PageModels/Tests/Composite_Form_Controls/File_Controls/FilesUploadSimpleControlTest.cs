@@ -7,6 +7,7 @@ using JaltaTec.UnitTests.Web.PageModels;
 using NUnit.Framework;
 using OpenQA.Selenium.Remote;
 using Welnotec.Components;
+using JaltaTec.UnitTests;
 
 namespace Torsanix.UnitTests.Web.PageModels.Tests.Composite_Form_Controls.File_Controls
 {
