@@ -3,6 +3,7 @@ using JaltaTec.UnitTests.Web.PageModels;
 using Decisions.UnitTests.Web.PageModels.Controls.Composite_Form_Controls;
 using JaltaTec.UnitTests.Web;
 using NUnit.Framework;
+using JaltaTec.UnitTests;
 
 namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
 {
@@ -12,7 +13,7 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
     /// </summary>
     [FrameworkUnitTestCategory("Simple Form Controls")]
     [TestFixture]
-    public class MaskedTextBoxCompositeControlTest : BaseUnitTest
+    public partial class MaskedTextBoxCompositeControlTest : BaseUnitTest
     {
         /// <summary>
         /// This test covers three stages in order: invalid input is blocked, valid input clears the

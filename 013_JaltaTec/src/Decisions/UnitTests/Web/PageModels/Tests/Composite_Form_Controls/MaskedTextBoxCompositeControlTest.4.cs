@@ -4,12 +4,12 @@ using System;
 using JaltaTec.UnitTests.Web;
 using JaltaTec.UnitTests.Web.PageModels;
 using Decisions.UnitTests.Web.PageModels.Controls.Composite_Form_Controls;
+using JaltaTec.UnitTests;
 
 namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
 {
-    [FrameworkUnitTestCategory("Simple Form Controls")]
     [TestFixture]
-    public class MaskedTextBoxCompositeControlTest : BaseUnitTest
+    public partial class MaskedTextBoxCompositeControlTest : BaseUnitTest
     {
         [Test]
         public void ValidationRuleTestForCurrencyValueType()

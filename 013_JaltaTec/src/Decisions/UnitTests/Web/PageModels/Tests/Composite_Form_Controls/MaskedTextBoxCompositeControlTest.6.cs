@@ -4,12 +4,12 @@ using Decisions.UnitTests.Web.PageModels.Controls.Composite_Form_Controls;
 using TorveNor.Utilities.FrameworkUnitTests;
 using NUnit.Framework;
 using System;
+using JaltaTec.UnitTests;
 
 namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
 {
-    [FrameworkUnitTestCategory("Simple Form Controls")]
     [TestFixture]
-    public class MaskedTextBoxCompositeControlTest : BaseUnitTest
+    public partial class MaskedTextBoxCompositeControlTest : BaseUnitTest
     {
         [Test]
         public void DataFlowTestForPhoneNumberValueType()

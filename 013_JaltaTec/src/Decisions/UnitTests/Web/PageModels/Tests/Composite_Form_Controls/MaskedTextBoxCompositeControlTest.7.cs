@@ -5,15 +5,15 @@ using OpenQA.Selenium.Remote;
 using JaltaTec.UnitTests.Web;
 using Decisions.UnitTests.Web.PageModels.Controls.Composite_Form_Controls;
 using JaltaTec.UnitTests.Web.PageModels;
+using JaltaTec.UnitTests;
 
 namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
 {
     /// <summary>
     /// A selenium test file to verify masked text box control provided on decisons forms.
     /// </summary>
-    [FrameworkUnitTestCategory("Simple Form Controls")]
     [TestFixture]
-    public class MaskedTextBoxCompositeControlTest : BaseUnitTest
+    public partial class MaskedTextBoxCompositeControlTest : BaseUnitTest
     {
         /// <summary>
         /// Testing other configuration property settings of Masked Text Box.

@@ -1,3 +1,4 @@
+using JaltaTec.UnitTests;
 namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
 {
     using System;
@@ -10,9 +11,8 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
     using UnitTests.Web.PageModels.Controls.Composite_Form_Controls;
     using JaltaTec.UnitTests.Web.PageModels;
 
-    [FrameworkUnitTestCategory("Simple Form Controls")]
     [TestFixture]
-    public class MaskedTextBoxCompositeControlTest : BaseUnitTest
+    public partial class MaskedTextBoxCompositeControlTest : BaseUnitTest
     {
         [Test]
         public void ValidationRuleTestForEmailAddressValueType()
