@@ -365,7 +365,7 @@ namespace NorbeTix.UI.Actions
         , string[] actionsToUse)
 		{
 			List<ActionHeader> actionHeaders = new List<ActionHeader>();
-			CommonActionServiceClient commonActionService = SilverServices.CommonActionService;
+			ICommonActionService commonActionService = SilverServices.CommonActionService;
 			AbstractUserContext Context = SilverServices.Context;
 			ActionHeader[] actions = commonActionService.GetActionHeadersForAnyEntity(Context, new EntityActionType[1], entityTypeName, entityId);
 			bool filter;

@@ -28,7 +28,7 @@ namespace NorbeTix.UI.Actions
             SilverDispatcher.StartSafeThread(
                 () =>
                     {
-                        var folderClient = new FolderServiceClient();
+                        var folderClient = FolderService.Instance;
 
                         // Only actions of the Multiple type are asked for, because a single action
                         // is applied to every selected entity at once.

@@ -179,7 +179,7 @@ namespace NorbeTix.UI.Controls
 		{
 			SilverDispatcher.StartThread(delegate
 			{
-				FolderServiceClient serviceClient = SilverServices.FolderService;
+				IFolderService serviceClient = SilverServices.FolderService;
 				var context = SilverServices.Context;
 				BaseActionType[] actions = serviceClient.GetActionsForAnyEntity(context, new EntityActionType[1], typeof(ActionsForActionHeader).FullName, item.ActionReferenceId);
 

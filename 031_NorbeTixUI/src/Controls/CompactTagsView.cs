@@ -752,10 +752,10 @@ namespace NorbeTix.UI.Controls
                 // never used on either path.
                 if (showAllTags)
                 {
-                    return TaggingService.GetAllTagsForTree(SilverServices.SilverServices.Context);
+                    return TaggingService.GetAllTagsForTree(SilverServices.Context);
                 }
 
-                return TaggingService.GetCategoriesAndTagsForTree(SilverServices.SilverServices.Context, ownerEntityTypeName);                
+                return TaggingService.GetCategoriesAndTagsForTree(SilverServices.Context, ownerEntityTypeName);                
             }
             
 

@@ -60,8 +60,8 @@ namespace NorbeTix.UI.Controls
 
         private bool isDetailedView;
         private string editorId;
-        private FormEditServiceClient formEditService = new FormEditServiceClient();
-        private ContextProviderServiceClient contextProviderService = new ContextProviderServiceClient();
+        private IFormEditService formEditService = FormEditService.Instance;
+        private ContextProviderService contextProviderService = ContextProviderService.Instance;
         private static string addressListenerID;
         private static string phoneListenerID;
         private static string emailListenerID;

@@ -185,7 +185,7 @@ namespace NorbeTix.UI.Controls
 				byte[] bits = LocalServicesHelper.CachingService.GetData<byte[]>(thumbFileName);
 				if (bits == null || bits.Length == 0)
 				{
-					ConfigurationStorageServiceClient service = new ConfigurationStorageServiceClient();
+					IConfigurationStorageService service = ConfigurationStorageService.Instance;
 					bits = service.GetThumbnail(SilverServices.Context, designerItem.EntityId);
 
 					// Whatever the service returns is cached, so the next load finds it in the

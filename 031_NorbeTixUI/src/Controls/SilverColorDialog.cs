@@ -392,14 +392,14 @@ namespace NorbeTix.UI.Controls
 			bool color_selected = false;
 			// Picks the tab matching the colour type only when that tab is enabled; Linear and
 			// Radial both map to the gradients tab.
-			if (designerColor.Type == ThemeGradientType.Solid && ShowColors)
+			if (designerColor.Type == ThemeGradientType.SolidColor && ShowColors)
 			{
 				if (tabColors != null)
 				{
 					tabColors.IsSelected = color_selected = true;
 				}
 			}
-			else if ((designerColor.Type == ThemeGradientType.Linear || designerColor.Type == ThemeGradientType.Radial) && ShowGradients)
+			else if ((designerColor.Type == ThemeGradientType.LinearGradient || designerColor.Type == ThemeGradientType.Radial) && ShowGradients)
 			{
 				if (tabGradients != null)
 				{

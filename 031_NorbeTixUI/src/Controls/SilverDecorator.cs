@@ -250,7 +250,7 @@ namespace NorbeTix.UI.Controls
                 return;
 
             // Zero pixels hides the content; one star restores it to take the remaining space.
-            contentRow.Height = IsMinimized ? new GridLength(0, GridUnitType.Pixel) : new GridLength(1, GridUnitType.Star);
+            contentRow.Height = IsMinimized ? new GridLength(0, System.Windows.GridUnitType.Pixel) : new GridLength(1, System.Windows.GridUnitType.Star);
         }
 
         private void ChangeVisualState()

@@ -345,7 +345,7 @@ namespace NorbeTix.UI.Controls {
             // The message text is built on the UI thread from the window's properties; only the
             // service call runs on the background thread.
             TorveNor.SL.SilverDispatcher.StartSafeThread(() => {
-                TorveNor.ServiceLayer.Services.Notifications.NotificationServiceClient client = new TorveNor.ServiceLayer.Services.Notifications.NotificationServiceClient();
+                TorveNor.ServiceLayer.Services.Notifications.INotificationService client = TorveNor.ServiceLayer.Services.Notifications.NotificationService.Instance;
                 client.SendNotificationToServerAdmin(
                     NorbeTix.UI.SilverServices.Context,
                     new TorveNor.ServiceLayer.Services.Notifications.NotificationMessage() {

@@ -39,7 +39,7 @@ namespace NorbeTix.UI.Controls
             // offset 0 and black at offset 1.
             initialdesignerColor = new DesignerColor()
             {
-                Type = ThemeGradientType.Linear,
+                Type = ThemeGradientType.LinearGradient,
                 GradientDirection = DesignerGradientDirection.S,
                 GradientDefinition = new DesignerGradient[]{
                     new DesignerGradient()
@@ -76,7 +76,7 @@ namespace NorbeTix.UI.Controls
                 // Null and non-linear colours are ignored and the current gradient stays, since
                 // this panel only edits linear gradients.
                 if (value == null) return;
-                if (value.Type != ThemeGradientType.Linear) return;
+                if (value.Type != ThemeGradientType.LinearGradient) return;
 
                 // Stored even without a template. OnApplyTemplate later pushes it into the view
                 // model through UpdateGradientViewModel.

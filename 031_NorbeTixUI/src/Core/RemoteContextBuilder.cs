@@ -77,7 +77,7 @@ namespace NorbeTix.UI.Core
             // constructed.
             if (contextProvider != null)
                 this.contextId = contextProvider();
-            ContextProviderServiceClient client = new ContextProviderServiceClient();
+            ContextProviderService client = ContextProviderService.Instance;
             editingContextId = client.RegisterEditor(SilverServices.Context, contextId);
         }
     }

@@ -39,7 +39,7 @@ namespace NorbeTix.UI.Core
         private KeepAliveProxy keepAliveProxy = null;
 
         // We have a global static service client.
-        private readonly static ContextProviderServiceClient service = new ContextProviderServiceClient();
+        private readonly static ContextProviderService service = ContextProviderService.Instance;
 
         private readonly AutoResetEvent rootNodesEvent = new AutoResetEvent(false);
 
@@ -135,7 +135,7 @@ namespace NorbeTix.UI.Core
         /// thread it is sent to a pool or a new thread so the UI never waits on the service.
         /// actionName is not used.
         /// </summary>
-        private void ExecuteAsync(Action<ContextProviderServiceClient> action, String actionName)
+        private void ExecuteAsync(Action<ContextProviderService> action, String actionName)
         {
             // If we're not on the ui thread, do this synchronously.
             if (!SilverDispatcher.IsOnUIThread)
@@ -151,7 +151,7 @@ namespace NorbeTix.UI.Core
             IThreadPool threadPool = LocalServicesHelper.RemoteContextPool;
             if (threadPool == null)
             {
-                SilverDispatcher.StartThread((Action<ContextProviderServiceClient> x) =>
+                SilverDispatcher.StartThread((Action<ContextProviderService> x) =>
                 {
                     x.Invoke(service);
                     this.ResetKeepAliveTimer();

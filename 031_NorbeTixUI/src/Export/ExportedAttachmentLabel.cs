@@ -36,7 +36,7 @@ namespace NorbeTix.UI.Export
         {
             try
             {
-                var svc = new PrintExportServiceClient();
+                var svc = new PrintExportService();
                 var fileSize = svc.GetExportedFileSize(SilverServices.Context, folderId);
                 // The label may only be changed on the UI thread.
                 SilverDispatcher.Send(() =>

@@ -81,7 +81,7 @@ namespace NorbeTix.UI.Export
 					printContext.OutputHandlers = outputHandlers;
 					printContext.Views = exportViews;
 				}
-				PrintExportServiceClient client = new PrintExportServiceClient();
+				IPrintExportService client = new PrintExportService();
 				printContext.ContextId = client.BuildRuntimePrintContext(SilverServices.Context, printContext);
 				// ContextId is passed to the dialog only when the service returned one.
 				if (!String.IsNullOrEmpty(printContext.ContextId))

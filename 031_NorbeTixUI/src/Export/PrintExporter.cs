@@ -33,7 +33,7 @@ namespace NorbeTix.UI.Export
 		private string folderId;
 		private string selectedView;
 
-		private PrintExportServiceClient printExportServiceClient = null;
+		private IPrintExportService printExportServiceClient = null;
 		private PrintContext printContext = null;
 		private bool isNeedToSendNotification = false;
 
@@ -140,7 +140,7 @@ namespace NorbeTix.UI.Export
 				else if (settings.ExportType == PrintExporterType.CSV) printContext.ExportType = PrintContextType.CSV;
 				else printContext.ExportType = PrintContextType.PDF;
 
-				printExportServiceClient = new PrintExportServiceClient();
+				printExportServiceClient = new PrintExportService();
 				var jobId = printExportServiceClient.StartExportJob(SilverServices.Context, printContext);
 
 				Thread.Sleep(1000);

@@ -68,7 +68,7 @@ namespace NorbeTix.UI.Export
         /// completion notification instead of offering a save link.
         /// </summary>
         bool isNeedToSendNotification = false;
-        PrintExportServiceClient printExportServiceClient = null;
+        IPrintExportService printExportServiceClient = null;
 
         private void ShowCloseButton(IInteractiveBackgroundWorker worker)
         {
@@ -149,7 +149,7 @@ namespace NorbeTix.UI.Export
                         }
                     }
                 }
-                printExportServiceClient = new PrintExportServiceClient();
+                printExportServiceClient = new PrintExportService();
                 string jobKey = printExportServiceClient.StartExportJobEx(SilverServices.Context, printContext.ContextId, runtimeData);              
                 PrintExportJobResult jobResult = null;
                 // Polls every 500 ms with no timeout; the loop ends only when the service reports

@@ -35,7 +35,7 @@ namespace NorbeTix.UI.Export
 
         protected override void SendEmail(SimpleEmail mail)
         {
-            var svc = new PrintExportServiceClient();
+            var svc = new PrintExportService();
             // fileName is set only by the three-argument constructor, and it decides which service
             // call sends the mail.
             if(string.IsNullOrEmpty(fileName))

@@ -78,7 +78,7 @@ namespace NorbeTix.UI.Themes
         /// when the editor context is set.
         /// </summary>
         public Dictionary<string, string> documentDictionary = new Dictionary<string, string>();
-        private DocumentServiceClient documentServiceClient = new DocumentServiceClient();
+        private DocumentService documentServiceClient = DocumentService.Instance;
 
         #region ThemeData
 

@@ -205,7 +205,7 @@ namespace NorbeTix.UI.Themes
 				returnValue = new ThemeGradient()
 				{
 					Name = element.Attribute(KeyNamespace + "Key").Value,
-					GradientType = ThemeGradientType.Solid,
+					GradientType = ThemeGradientType.SolidColor,
 					Color = element.Attribute((XName)"Color").Value
 				};
 			}
@@ -214,7 +214,7 @@ namespace NorbeTix.UI.Themes
 				returnValue = new ThemeGradient()
 				{
 					Name = element.Attribute(KeyNamespace + "Key").Value,
-					GradientType = ThemeGradientType.Linear,
+					GradientType = ThemeGradientType.LinearGradient,
 					StartPoint = element.Attribute((XName)"StartPoint").Value,
 					EndPoint = element.Attribute((XName)"EndPoint").Value
 				};

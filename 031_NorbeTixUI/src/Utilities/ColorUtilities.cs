@@ -288,7 +288,7 @@ namespace NorbeTix.UI.Utilities
             // Opacity is always full; any transparency must come from the color value itself.
             DesignerColor desColor = new DesignerColor
             {
-                Type = ThemeGradientType.Solid,
+                Type = ThemeGradientType.SolidColor,
                 Opacity = 1.0,
                 ColorName = themeColor.Color,
             };
@@ -303,12 +303,12 @@ namespace NorbeTix.UI.Utilities
 
             // Only Solid and Linear are filled in. Any other type comes back with just Type and
             // Opacity set.
-            if (desColor.Type == ThemeGradientType.Solid)
+            if (desColor.Type == ThemeGradientType.SolidColor)
             {
                 desColor.ColorName = themeGradient.Color;
             }
 
-            if (desColor.Type == ThemeGradientType.Linear)
+            if (desColor.Type == ThemeGradientType.LinearGradient)
             {
                 desColor.GradientDirection = DesignerColorUtilities.FromPoints(themeGradient.StartPoint, themeGradient.EndPoint);
                 List<DesignerGradient> desGradients = new List<DesignerGradient>();

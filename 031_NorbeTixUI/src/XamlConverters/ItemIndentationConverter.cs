@@ -76,7 +76,7 @@ namespace NorbeTix.UI.XamlConverters
             }
             else if (targetType == typeof(GridLength))
             {
-                return new GridLength(indentation, GridUnitType.Pixel);
+                return new GridLength(indentation, System.Windows.GridUnitType.Pixel);
             }
 
             // Unlisted target types get the bare double.

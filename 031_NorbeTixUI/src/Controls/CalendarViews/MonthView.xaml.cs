@@ -402,11 +402,11 @@ namespace NorbeTix.UI.Controls.CalendarViews
 				RowDefinition rowDef = layoutRoot.RowDefinitions[rowIndex];
 				// Set row size mode
 				if (RowSizeMode == RowSizeMode.Auto)
-					rowDef.Height = new GridLength(1, GridUnitType.Star);
+					rowDef.Height = new GridLength(1, System.Windows.GridUnitType.Star);
 				else if (RowSizeMode == RowSizeMode.Specified)
 					rowDef.Height = new GridLength(RowHeight);
 				else if (RowSizeMode == RowSizeMode.GrowToFit)
-					rowDef.Height = new GridLength(1, GridUnitType.Auto);
+					rowDef.Height = new GridLength(1, System.Windows.GridUnitType.Auto);
 			}
 		}
 

@@ -123,31 +123,31 @@ namespace NorbeTix.UI.Controls.Charting
 					{
 						case ChartLegendPosition.Top:
 							grid.RowDefinitions.Clear();
-							grid.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(75, GridUnitType.Star) });
-							grid.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(25, GridUnitType.Star) });
+							grid.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(75, System.Windows.GridUnitType.Star) });
+							grid.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(25, System.Windows.GridUnitType.Star) });
 							legendRow = 1;
 							break;
 
 						case ChartLegendPosition.Bottom:
 							grid.RowDefinitions.Clear();
-							grid.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(25, GridUnitType.Star) });
-							grid.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(75, GridUnitType.Star) });
+							grid.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(25, System.Windows.GridUnitType.Star) });
+							grid.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(75, System.Windows.GridUnitType.Star) });
 							
 							Grid.SetRow(chart, 1);
 							break;
 
 						case ChartLegendPosition.Left:
 							grid.ColumnDefinitions.Clear();
-							grid.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(75, GridUnitType.Star) });
-							grid.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(25, GridUnitType.Star) });
+							grid.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(75, System.Windows.GridUnitType.Star) });
+							grid.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(25, System.Windows.GridUnitType.Star) });
 
 							legendColumn = 1;
 							break;
 
 						case ChartLegendPosition.Right:
 							grid.ColumnDefinitions.Clear();
-							grid.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(25, GridUnitType.Star) });
-							grid.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(75, GridUnitType.Star) });
+							grid.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(25, System.Windows.GridUnitType.Star) });
+							grid.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(75, System.Windows.GridUnitType.Star) });
 							
 							Grid.SetColumn(chart, 1);
 							break;

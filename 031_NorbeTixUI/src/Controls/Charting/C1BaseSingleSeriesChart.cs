@@ -126,29 +126,29 @@ namespace NorbeTix.UI.Controls.Charting
                         grid.RowDefinitions.Clear();
                         // The split is 75/25 star sizing, so the chart gets three quarters of the
                         // height and the legend the bottom quarter.
-                        grid.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(75, GridUnitType.Star) });
-                        grid.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(25, GridUnitType.Star) });
+                        grid.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(75, System.Windows.GridUnitType.Star) });
+                        grid.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(25, System.Windows.GridUnitType.Star) });
                         legendRow = 1;
                     }
                     else if (this.chartInfo.ChartLegendPosition == ChartLegendPosition.Top)
                     {                        
                         grid.RowDefinitions.Clear();
-                        grid.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(25, GridUnitType.Star) });
-                        grid.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(75, GridUnitType.Star) });
+                        grid.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(25, System.Windows.GridUnitType.Star) });
+                        grid.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(75, System.Windows.GridUnitType.Star) });
                         Grid.SetRow(this.chart, 1);
                     }
                     else if (this.chartInfo.ChartLegendPosition == ChartLegendPosition.Right)
                     {
                         grid.ColumnDefinitions.Clear();
-                        grid.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(75, GridUnitType.Star) });
-                        grid.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(25, GridUnitType.Star) });
+                        grid.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(75, System.Windows.GridUnitType.Star) });
+                        grid.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(25, System.Windows.GridUnitType.Star) });
                         legendColumn = 1;
                     }
                     else if (this.chartInfo.ChartLegendPosition == ChartLegendPosition.Left)
                     {
                         grid.ColumnDefinitions.Clear();
-                        grid.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(25, GridUnitType.Star) });
-                        grid.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(75, GridUnitType.Star) });
+                        grid.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(25, System.Windows.GridUnitType.Star) });
+                        grid.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(75, System.Windows.GridUnitType.Star) });
                         Grid.SetColumn(this.chart, 1);
                     }
                     // The legend scrolls vertically when there are more entries than its 25% share

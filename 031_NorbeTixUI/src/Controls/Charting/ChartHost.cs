@@ -126,22 +126,22 @@ namespace NorbeTix.UI.Controls.Charting
 
 		private List<DesignerColor> colors = new List<DesignerColor>()
 		{
-			new DesignerColor(){ ColorName = "#659CD2" ,Type = ThemeGradientType.Solid , Opacity = 1 },
-			new DesignerColor(){ ColorName = "#C45F41" ,Type = ThemeGradientType.Solid, Opacity = 1 },
-			new DesignerColor(){ ColorName = "#FFCF2D" ,Type = ThemeGradientType.Solid, Opacity = 1 },
-			new DesignerColor(){ ColorName = "#8AC153" ,Type = ThemeGradientType.Solid, Opacity = 1 },
-			new DesignerColor(){ ColorName = "#A9A3BD" ,Type = ThemeGradientType.Solid, Opacity = 1 },
-			new DesignerColor(){ ColorName = "#B1A1B1" ,Type = ThemeGradientType.Solid, Opacity = 1 },
-			new DesignerColor(){ ColorName = "#9DC2B3" ,Type = ThemeGradientType.Solid, Opacity = 1 },
-			new DesignerColor(){ ColorName = "#B5B5B5" ,Type = ThemeGradientType.Solid, Opacity = 1 },
-			new DesignerColor(){ ColorName = "#98C1DC" ,Type = ThemeGradientType.Solid, Opacity = 1 },
-			new DesignerColor(){ ColorName = "#C1C0AE" ,Type = ThemeGradientType.Solid, Opacity = 1 },
-			new DesignerColor(){ ColorName = "#ADBDC0" ,Type = ThemeGradientType.Solid, Opacity = 1 },
-			new DesignerColor(){ ColorName = "#2F8CE2" ,Type = ThemeGradientType.Solid, Opacity = 1 },
-			new DesignerColor(){ ColorName = "#DCDCDC" ,Type = ThemeGradientType.Solid, Opacity = 1 },
-			new DesignerColor(){ ColorName = "#F4F4F4" ,Type = ThemeGradientType.Solid, Opacity = 1 },
-			new DesignerColor(){ ColorName = "#F4F4F4" ,Type = ThemeGradientType.Solid, Opacity = 1 },
-			new DesignerColor(){ ColorName = "#A3A3A3" ,Type = ThemeGradientType.Solid, Opacity = 1 }
+			new DesignerColor(){ ColorName = "#659CD2" ,Type = ThemeGradientType.SolidColor , Opacity = 1 },
+			new DesignerColor(){ ColorName = "#C45F41" ,Type = ThemeGradientType.SolidColor, Opacity = 1 },
+			new DesignerColor(){ ColorName = "#FFCF2D" ,Type = ThemeGradientType.SolidColor, Opacity = 1 },
+			new DesignerColor(){ ColorName = "#8AC153" ,Type = ThemeGradientType.SolidColor, Opacity = 1 },
+			new DesignerColor(){ ColorName = "#A9A3BD" ,Type = ThemeGradientType.SolidColor, Opacity = 1 },
+			new DesignerColor(){ ColorName = "#B1A1B1" ,Type = ThemeGradientType.SolidColor, Opacity = 1 },
+			new DesignerColor(){ ColorName = "#9DC2B3" ,Type = ThemeGradientType.SolidColor, Opacity = 1 },
+			new DesignerColor(){ ColorName = "#B5B5B5" ,Type = ThemeGradientType.SolidColor, Opacity = 1 },
+			new DesignerColor(){ ColorName = "#98C1DC" ,Type = ThemeGradientType.SolidColor, Opacity = 1 },
+			new DesignerColor(){ ColorName = "#C1C0AE" ,Type = ThemeGradientType.SolidColor, Opacity = 1 },
+			new DesignerColor(){ ColorName = "#ADBDC0" ,Type = ThemeGradientType.SolidColor, Opacity = 1 },
+			new DesignerColor(){ ColorName = "#2F8CE2" ,Type = ThemeGradientType.SolidColor, Opacity = 1 },
+			new DesignerColor(){ ColorName = "#DCDCDC" ,Type = ThemeGradientType.SolidColor, Opacity = 1 },
+			new DesignerColor(){ ColorName = "#F4F4F4" ,Type = ThemeGradientType.SolidColor, Opacity = 1 },
+			new DesignerColor(){ ColorName = "#F4F4F4" ,Type = ThemeGradientType.SolidColor, Opacity = 1 },
+			new DesignerColor(){ ColorName = "#A3A3A3" ,Type = ThemeGradientType.SolidColor, Opacity = 1 }
 		};
 
 		private bool hideNoDataMessage = false;

@@ -749,9 +749,9 @@ namespace NorbeTix.UI.Controls.Matrix
                 {
                     layerRoot = new Grid();
                     layerRoot.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
-                    layerRoot.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Star) });
+                    layerRoot.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, System.Windows.GridUnitType.Star) });
                     layerRoot.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
-                    layerRoot.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
+                    layerRoot.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, System.Windows.GridUnitType.Star) });
                 }
 
                 // The button is recreated after every hide, because HideConfigurationAdorner sets

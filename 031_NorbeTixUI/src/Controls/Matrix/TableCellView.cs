@@ -60,7 +60,7 @@ namespace NorbeTix.UI.Controls.Matrix
 				for (int i = 0; i < widths.Count; i++)
 				{
 					GridLength width = widths[i];
-					if (width.GridUnitType == GridUnitType.Star)
+					if (width.GridUnitType == System.Windows.GridUnitType.Star)
 					{
 						double measure = double.IsPositiveInfinity(availableSize.Width)
 												? size.Width * width.Value
@@ -98,14 +98,14 @@ namespace NorbeTix.UI.Controls.Matrix
 					{
 						if (TableView.GetIsWidthPercent(element))
 						{
-							width = new GridLength(element.Width, GridUnitType.Star);
+							width = new GridLength(element.Width, System.Windows.GridUnitType.Star);
 							// The width is reset so the child's own value no longer counts as
 							// pixels once MeasureOverride assigns it a size.
 							element.Width = double.NaN;
 						}
 						else
 						{
-							width = new GridLength(element.Width, GridUnitType.Pixel);
+							width = new GridLength(element.Width, System.Windows.GridUnitType.Pixel);
 						}
 
 					}

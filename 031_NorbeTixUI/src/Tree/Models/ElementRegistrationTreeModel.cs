@@ -78,7 +78,7 @@ namespace NorbeTix.UI.Tree.Models
                 TorveNor.Design.DesignerSettings designerSettings = LocalServices.LocalServicesHelper.DesignerSettingsService.DesignerSettings;
                 // get current folder element is in
 
-                ConfigurationStorageServiceClient configurationStorage = new ConfigurationStorageServiceClient();
+                IConfigurationStorageService configurationStorage = ConfigurationStorageService.Instance;
                 // Without a current registration, only the shared folder node is listed.
                 if (!string.IsNullOrWhiteSpace(currentRegistrationId))
                 {
@@ -236,7 +236,7 @@ namespace NorbeTix.UI.Tree.Models
                 }
 
                 //get sub folders
-                ConfigurationStorageServiceClient configurationStorage = new ConfigurationStorageServiceClient();
+                IConfigurationStorageService configurationStorage = ConfigurationStorageService.Instance;
                 // Only subfolders that contain configurations of this element type are returned,
                 // which keeps empty branches out of the picker.
                 TorveNor.ServiceLayer.Services.Folder.Folder[] subFolders = configurationStorage.FindSubFoldersWithConfigurations(

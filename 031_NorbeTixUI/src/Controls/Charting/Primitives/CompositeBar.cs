@@ -97,7 +97,7 @@ namespace NorbeTix.UI.Controls.Charting.Primitives
                     double widthByPercentage = totalSum != 0 ? data.Item2 / totalSum : 1;
                     seriesHost.ColumnDefinitions.Add(new ColumnDefinition()
                     {
-                        Width = new GridLength(widthByPercentage, GridUnitType.Star),
+                        Width = new GridLength(widthByPercentage, System.Windows.GridUnitType.Star),
                     });
 
                     Border barPart = new Border

@@ -412,7 +412,7 @@ namespace NorbeTix.UI.Controls.RichText.Internal
             {
                 var colorObject = new DesignerColor()
                 {
-                    Type = TorveNor.ServiceLayer.Services.Theme.ThemeGradientType.Solid,
+                    Type = TorveNor.ServiceLayer.Services.Theme.ThemeGradientType.SolidColor,
                     Opacity = 1,
                     ColorName = Color
                 };
@@ -462,7 +462,7 @@ namespace NorbeTix.UI.Controls.RichText.Internal
             {
                 var colorObject = new DesignerColor()
                 {
-                    Type = TorveNor.ServiceLayer.Services.Theme.ThemeGradientType.Solid,
+                    Type = TorveNor.ServiceLayer.Services.Theme.ThemeGradientType.SolidColor,
                     Opacity = 1,
                     ColorName = Color
                 };
