@@ -16,3 +16,6 @@ using System.Runtime.InteropServices;
 [assembly: Guid("00000000-0000-0000-0000-000000000000")]
 
 [assembly: AssemblyVersion("1.0.0.0")]
+
+// The library's WPF part (NorbeTix.UI) is built apart from its WPF-free part, which TorveNor compiles
+[assembly: InternalsVisibleTo("NorbeTix.UI")]

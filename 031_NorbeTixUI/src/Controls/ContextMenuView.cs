@@ -125,7 +125,7 @@ namespace NorbeTix.UI.Controls
             ThemeManager.SetStyleKey(this, MenuStyleKey);
         }
 
-        public ContextMenuView(IEnumerable<ContextMenuItem> items)
+        public ContextMenuView(params IEnumerable<ContextMenuItem> items)
             : this()
         {
             this.rootItem = new ContextMenuItem();

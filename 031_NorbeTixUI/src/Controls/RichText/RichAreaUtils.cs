@@ -37,7 +37,7 @@ namespace NorbeTix.UI.Controls.RichText
                 return;
             }
 
-            ConvertXmlToDocumentExtenders.FillFromXml(area.Blocks, xmlText, isRuntime);
+            ConvertXmlToDocumentExtenders.FillFromXml(area.Document.Blocks, xmlText, isRuntime);
         }
 
         public static void LoadBlockCollectionFromXml(this RichTextBox area, string xmlText)
@@ -52,7 +52,7 @@ namespace NorbeTix.UI.Controls.RichText
 
         public static string GetXmlFromBlockCollection(this RichTextBox area)
         {
-            return ExtendersConvertDocumentToXmlExtenders.ConvertToXml(area.Blocks);
+            return ExtendersConvertDocumentToXmlExtenders.ConvertToXml(area.Document.Blocks);
         }
 
         public static void SetHtml(this C1RichTextBox richTextBox, string html)
@@ -70,17 +70,17 @@ namespace NorbeTix.UI.Controls.RichText
         /// <summary>
         /// True only when the point lies inside a hyperlink that LinkElement reports runnable.
         /// </summary>
-        public static bool HasHyperlinkAtPoint(this System.Windows.Controls.RichTextBlock block, Point point)
+        public static bool HasHyperlinkAtPoint(this RichTextBox block, Point point)
         {
             bool ret = false;
 
             if (block != null)
             {
-                TextPointer position = block.GetPositionFromPoint(point);
+                TextPointer position = block.GetPositionFromPoint(point, true);
                 List<Hyperlink> hyperlinks = new List<Hyperlink>();
-                if (block.Blocks != null)
+                if (block.Document.Blocks != null)
                 {
-                    foreach (var b in block.Blocks)
+                    foreach (var b in block.Document.Blocks)
                     {
                         GetChildHyperlinks(b, hyperlinks);
                     }

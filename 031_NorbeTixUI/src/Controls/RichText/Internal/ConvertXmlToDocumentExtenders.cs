@@ -1,4 +1,3 @@
-using NorbeTix.UI.Controls.RichText.Internal.Visuals;
 using NorbeTix.UI.Logging;
 using System;
 using System.Collections.Generic;

@@ -113,7 +113,7 @@ namespace NorbeTix.UI.Controls.RichText.Internal
                 label = value;
                 // A blank label shows "n/a" so the button never renders with empty content and can
                 // still be clicked.
-                link.Content = ( !String.IsNullOrWhiteSpace( label ) ? label : "n/a" );
+                link.Inlines.Clear(); link.Inlines.Add( !String.IsNullOrWhiteSpace( label ) ? label : "n/a" );
             }
         }
 
@@ -200,7 +200,6 @@ namespace NorbeTix.UI.Controls.RichText.Internal
             Hyperlink visual = new Hyperlink();
             
             visual.SetValue(Inline.ForegroundProperty, ThemeManager.Instance.GetBrushByKey("Common.Link.OnDefaultText"));
-            visual.SetValue(Hyperlink.MouseOverForegroundProperty, ThemeManager.Instance.GetBrushByKey("Common.Link.OnDefaultText"));
 
             if ( Label != null )
                 visual.Inlines.Add( Label );
