@@ -100,7 +100,7 @@ namespace NorbeTix.UI
             // Clearing the placeholder also tells the container that the image loaded, before
             // decoding errors can be reported.
             SetImagePlaceholderProperty(image, null);
-            image.Stretch = Stretch.Uniform;
+            image.Stretch = System.Windows.Media.Stretch.Uniform;
             // Decoding failures are raised asynchronously, so the error placeholder can replace
             // the loaded state afterwards.
             src.ImageFailed += (s, args) =>

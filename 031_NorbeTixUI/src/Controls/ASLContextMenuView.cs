@@ -9,7 +9,6 @@ using TorveNor.Utilities;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Actions;
 using NorbeTix.UI.Actions;
-using UserType = TorveNor.ServiceLayer.Services.Organization.User;
 
 namespace NorbeTix.UI.Controls
 {

@@ -456,7 +456,7 @@ namespace NorbeTix.UI.Controls
                 textBox.FontFamily = new FontFamily(FontSettingProperties.FontFamily);
                 textBox.FontSize = FontSettingProperties.FontSize;
                 textBox.FontStyle = FontSettingProperties.IsItalic ? FontStyles.Italic : FontStyles.Normal;
-                textBox.FontWeight = FontSettingProperties.IsBold ? FontWeights.Bold : FontWeights.Normal;
+                textBox.FontWeight = FontSettingProperties.IsBold ? System.Windows.FontWeights.Bold : System.Windows.FontWeights.Normal;
                 textBox.Foreground = ColorUtilities.GetBrush(FontSettingProperties.LabelColor);
             }
         }
@@ -886,7 +886,7 @@ namespace NorbeTix.UI.Controls
                         newStyle.BasedOn = itemStyle;
                         newStyle.Setters.Add(new Setter(ListBoxItem.ForegroundProperty, ColorUtilities.GetBrush(FontSettingProperties.LabelColor)));
                         newStyle.Setters.Add(new Setter(ListBoxItem.FontFamilyProperty, FontSettingProperties.FontFamily));
-                        newStyle.Setters.Add(new Setter(ListBoxItem.FontWeightProperty, FontSettingProperties.IsBold ? FontWeights.Bold : FontWeights.Normal));
+                        newStyle.Setters.Add(new Setter(ListBoxItem.FontWeightProperty, FontSettingProperties.IsBold ? System.Windows.FontWeights.Bold : System.Windows.FontWeights.Normal));
                         newStyle.Setters.Add(new Setter(ListBoxItem.FontStyleProperty, FontSettingProperties.IsItalic ? FontStyles.Italic : FontStyles.Normal));
                         newStyle.Setters.Add(new Setter(ListBoxItem.FontSizeProperty, FontSettingProperties.FontSize));
                         dialog.listBox.ItemContainerStyle = newStyle;

@@ -167,7 +167,7 @@ namespace NorbeTix.UI.Controls
 
         protected virtual void OnIsBoldChanged(DependencyPropertyChangedEventArgs e)
         {
-            textBlock.FontWeight = (bool)e.NewValue ? FontWeights.Bold : FontWeights.Normal;
+            textBlock.FontWeight = (bool)e.NewValue ? System.Windows.FontWeights.Bold : System.Windows.FontWeights.Normal;
             InvalidateMeasure();
         }
 

@@ -142,7 +142,7 @@ namespace NorbeTix.UI.Controls
                 leftRun.Text = leftText;
                 Run highlightedRun = new Run();
                 highlightedRun.Text = matchSubText;
-                highlightedRun.FontWeight = FontWeights.Bold;
+                highlightedRun.FontWeight = System.Windows.FontWeights.Bold;
                 highlightedRun.Foreground = HighlightBrush;
 
                 textBlock.Inlines.Add(leftRun);

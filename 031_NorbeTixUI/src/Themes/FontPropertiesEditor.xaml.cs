@@ -126,7 +126,7 @@ namespace NorbeTix.UI.Themes
 			var themeLabel = (ThemeLabel)themeFont;
 			if(themeLabel != null)
 			{
-				textPreview.TextDecorations = themeLabel.Underlined ? TextDecorations.Underline : null;
+				textPreview.TextDecorations = themeLabel.Underlined ? System.Windows.TextDecorations.Underline : null;
 				// Enum.Parse with ignoreCase false needs the stored string to be an exact enum
 				// member name such as "NoWrap" or "Wrap"; a null, empty or misspelled value throws
 				// here, so the combo lists must stay limited to valid member names.

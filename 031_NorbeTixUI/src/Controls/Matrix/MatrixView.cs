@@ -887,7 +887,7 @@ namespace NorbeTix.UI.Controls.Matrix
                 {
                     FontFamily = new FontFamily("Trebuchet MS"),
                     FontSize = 12,
-                    FontWeight = FontWeights.Bold
+                    FontWeight = System.Windows.FontWeights.Bold
                 };
                 additionalRectange = new Rectangle() { Width = 14, Height = 18 };
                 cellCollapser = new Rectangle() { Width = 14, Height = 18 };
@@ -990,7 +990,7 @@ namespace NorbeTix.UI.Controls.Matrix
                 {
                     FontFamily = new FontFamily("Trebuchet MS"),
                     FontSize = 12,
-                    FontWeight = FontWeights.Bold
+                    FontWeight = System.Windows.FontWeights.Bold
                 };
                 additionalRectange = new Rectangle() { Width = 7, Height = 7 };
                 panel.Children.Add(textBlock);

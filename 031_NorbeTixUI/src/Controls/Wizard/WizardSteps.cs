@@ -130,7 +130,7 @@ namespace NorbeTix.UI.Controls.Wizard
 				{
 					item.FontFamily = new FontFamily(this.StepFontSettings.FontFamily);
 					item.FontSize = this.StepFontSettings.FontSize;
-					item.FontWeight = this.StepFontSettings.IsBold ? FontWeights.Bold : FontWeights.Normal;
+					item.FontWeight = this.StepFontSettings.IsBold ? System.Windows.FontWeights.Bold : System.Windows.FontWeights.Normal;
 					item.FontStyle = this.StepFontSettings.IsItalic ? FontStyles.Italic : FontStyles.Normal;
 					// Only pending steps take the label color, so done and current steps keep the
 					// colors from their visual states.
