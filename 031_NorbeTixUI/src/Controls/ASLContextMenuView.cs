@@ -9,7 +9,6 @@ using TorveNor.Utilities;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Actions;
 using NorbeTix.UI.Actions;
-using UserType = TorveNor.ServiceLayer.Services.Organization.User;
 
 namespace NorbeTix.UI.Controls
 {
@@ -179,7 +178,7 @@ namespace NorbeTix.UI.Controls
 		{
 			SilverDispatcher.StartThread(delegate
 			{
-				FolderServiceClient serviceClient = SilverServices.FolderService;
+				IFolderService serviceClient = SilverServices.FolderService;
 				var context = SilverServices.Context;
 				BaseActionType[] actions = serviceClient.GetActionsForAnyEntity(context, new EntityActionType[1], typeof(ActionsForActionHeader).FullName, item.ActionReferenceId);
 
