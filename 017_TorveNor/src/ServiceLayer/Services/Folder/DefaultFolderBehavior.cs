@@ -1415,7 +1415,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
 
             // Reports registered in this fixed folder are offered for every folder: "All Folder
             // Entities" at order 100, and all others at 101.
-            foreach (var registration in Folder.GetEntitiesInFolder<ElementRegistration>("74bc3562-a120-4e0f-bd9f-54704240f20a")
+            foreach (var registration in (Folder.GetEntitiesInFolder<ElementRegistration>("74bc3562-a120-4e0f-bd9f-54704240f20a") ?? new ElementRegistration[0])
                 .Where(p => p.ElementAttribute.Contains(ElementType.Report)))
             {
                 if (registration.EntityName == "All Folder Entities")

@@ -365,7 +365,7 @@ namespace TorveNor.Design.Report.Service.Utils
 
 				// Tiles are built only for Text output, and only for providers whose field is
 				// among the available fields. Providers with an unknown field are dropped.
-				foreach (ITileProvider tileProvider in context.ReportDefinition.TileProviders)
+				foreach (ITileProvider tileProvider in context.ReportDefinition.TileProviders ?? new ITileProvider[0])
 				{
 					ReportFieldData fieldData = availableFields.FirstOrDefault(item => item.Name.Equals(tileProvider.FieldName));
 
