@@ -3,14 +3,21 @@ using System.Net;
 using System.Net.Http;
 using System.Text;
 using System.Text.Json;
+using NorbeTix.UI.Forms;
+using RalroRel.Models;
 using TorveNor.Data.ORMapper;
+using TorveNor.Design.EntityActions;
+using TorveNor.Design.Form;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.Report;
 using TorveNor.Design.Report.Service;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
+using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
+using Welnotec.Components.Page.ReportViewer;
+using Welnotec.Designers.Forms.Containers;
 using Xunit;
 
 namespace RalroRel.Tests
@@ -34,6 +41,57 @@ namespace RalroRel.Tests
 		public void TheReportViewerListsTheAdminAccount()
 		{
 			Assert.Null(server.Failure);
+			WithAccountsReport(reportId =>
+			{
+				string html = SignedIn(client => client.PostAsync(Settings.GetSettings().PortalBaseUrl + "/HtmlPage/Page/RenderReportPartial", new StringContent(JsonSerializer.Serialize(new { ReportId = reportId, FolderId = "COMPONENTS FOLDER" }), Encoding.UTF8, "application/json")).Result);
+				Assert.Contains("<td>admin@vendor.example</td>", html);
+			});
+		}
+
+		/// <summary>
+		/// A folder page built with the platform's classes (a page element whose canvas holds a report
+		/// viewer part over the accounts report, and the folder's page data) opens through
+		/// PageController.Index and shows its part with the admin row.
+		/// </summary>
+		[Fact]
+		public void AFolderPageShowsItsReportViewerPart()
+		{
+			Assert.Null(server.Failure);
+			WithAccountsReport(reportId =>
+			{
+				DynamicORM orm = new DynamicORM();
+				Folder folder = new Folder(SequentialGuid.NewGuid().ToString(), "Report Page Folder", "COMPONENTS FOLDER");
+				orm.Store(folder);
+				string pageId = ConfigurationStorageService.Instance.CreatePage(new SystemUserContext(), folder.FolderID, "Accounts Page");
+				try
+				{
+					SilverCanvas canvas = new SilverCanvas();
+					((IFormContainerEx)canvas).AddChild(new ReportViewerPart { DefaultReportID = reportId, DefaultFolderID = "COMPONENTS FOLDER" }, new FormComponentInfo());
+					ElementRegistration page = (ElementRegistration)orm.Fetch(typeof(ElementRegistration), pageId);
+					page.SetData(ObjectGraphSerializer.Serialize(new SilverlightPageViewModel { RootContainer = canvas }));
+					orm.Store(page);
+					EntityActionsFolderBehavior.EnsurePageData(folder.FolderID, page);
+
+					string html = SignedIn(client => client.GetAsync(Settings.GetSettings().PortalBaseUrl + "/HtmlPage/Page/Index?folderId=" + folder.FolderID).Result);
+					Assert.Contains("<h1>Accounts Page</h1>", html);
+					Assert.Contains("data-part=\"ReportViewerPart\"", html);
+					Assert.Contains("<td>admin@vendor.example</td>", html);
+				}
+				finally
+				{
+					orm.Delete(orm.Fetch(typeof(PageData), pageId + ".data"));
+					orm.Delete(orm.Fetch(typeof(ElementRegistration), pageId));
+					orm.Delete(folder);
+				}
+			});
+		}
+
+		/// <summary>
+		/// Runs the check with the id of a report over the account data source of TorveNor.Services.Core
+		/// with the email address column, stored as a report element.
+		/// </summary>
+		private static void WithAccountsReport(Action<string> check)
+		{
 			ReportDefinition report = new ReportDefinition { ReportName = "Report Page Accounts" };
 			IReportFilter dataSource = (IReportFilter)Activator.CreateInstance(Type.GetType("TorveNor.Services.Core.ReportService.AccountFilters.AccountDataSource, TorveNor.Services.Core", true));
 			dataSource.Report = report;
@@ -49,24 +107,31 @@ namespace RalroRel.Tests
 				orm.Store(registration);
 				try
 				{
-					string baseUrl = Settings.GetSettings().PortalBaseUrl;
-					using (HttpClient client = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer(), AllowAutoRedirect = false }))
-					{
-						string login = client.GetStringAsync(baseUrl + "/REST/AccountService/LoginUser?userid=admin@vendor.example&password=admin&outputtype=JSON").Result;
-						string session = JsonDocument.Parse(login).RootElement.GetProperty("LoginUserResult").GetProperty("SessionValue").GetString();
-						client.GetAsync(baseUrl + "/Account/Login?sessionId=" + session).Result.Dispose();
-
-						string body = JsonSerializer.Serialize(new { ReportId = elementId, FolderId = "COMPONENTS FOLDER" });
-						HttpResponseMessage page = client.PostAsync(baseUrl + "/HtmlPage/Page/RenderReportPartial", new StringContent(body, Encoding.UTF8, "application/json")).Result;
-						string html = page.Content.ReadAsStringAsync().Result;
-						Assert.Equal(HttpStatusCode.OK, page.StatusCode);
-						Assert.Contains("<td>admin@vendor.example</td>", html);
-					}
+					check(elementId);
 				}
 				finally
 				{
 					orm.Delete(registration);
 				}
+			}
+		}
+
+		/// <summary>
+		/// The answer's page to a request of the admin signed in to the portal (the REST login's session
+		/// handed to Account/Login, as the portal signs a session in); it must be 200 OK.
+		/// </summary>
+		private static string SignedIn(Func<HttpClient, HttpResponseMessage> request)
+		{
+			string baseUrl = Settings.GetSettings().PortalBaseUrl;
+			using (HttpClient client = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer(), AllowAutoRedirect = false }))
+			{
+				string login = client.GetStringAsync(baseUrl + "/REST/AccountService/LoginUser?userid=admin@vendor.example&password=admin&outputtype=JSON").Result;
+				string session = JsonDocument.Parse(login).RootElement.GetProperty("LoginUserResult").GetProperty("SessionValue").GetString();
+				client.GetAsync(baseUrl + "/Account/Login?sessionId=" + session).Result.Dispose();
+				HttpResponseMessage response = request(client);
+				string html = response.Content.ReadAsStringAsync().Result;
+				Assert.True(response.StatusCode == HttpStatusCode.OK, html);
+				return html;
 			}
 		}
 	}
