@@ -86,7 +86,7 @@ namespace TorveNor.Utilities
         {
             string[] files = Directory.GetFiles(codeDirectory, filePattern ?? "*.cs",
                 includeSubdirectories ? SearchOption.AllDirectories : SearchOption.TopDirectoryOnly);
-            SyntaxTree[] trees = files.Select(file => CSharpSyntaxTree.ParseText(File.ReadAllText(file), path: file)).ToArray();
+            SyntaxTree[] trees = files.Select(file => CSharpSyntaxTree.ParseText(File.ReadAllText(file), path: file, encoding: System.Text.Encoding.UTF8)).ToArray();
 
             CSharpCompilation compilation = CSharpCompilation.Create(Path.GetFileNameWithoutExtension(outputAssemblyPath))
                 .WithOptions(new CSharpCompilationOptions(OutputKind.DynamicallyLinkedLibrary,

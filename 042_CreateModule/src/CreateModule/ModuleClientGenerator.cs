@@ -80,7 +80,7 @@ namespace CreateModule
 
                     // The client library is expected at "<module>\ServiceClientDlls\<folder
                     // name>.ServicesClients.SL.dll". If it is absent, it is silently left out.
-                    string clientAssemblyPath = module + "\\ServiceClientDlls\\" + moduleName + ".ServicesClients.SL.dll";
+                    string clientAssemblyPath = Path.Combine(module, "ServiceClientDlls", moduleName + ".ServicesClients.SL.dll");
 
                     // if nothing found, then don't add it.
                     if (File.Exists(clientAssemblyPath))
@@ -127,7 +127,7 @@ namespace CreateModule
             client.ReferencedClientsAssemblies = uniqueClientAssemblyNames.Distinct().ToArray();
             client.MaxDegreeOfParallelism = createInfo.MaxDegreeOfParallelism;
             client.IncludeDebugInfo = true;
-            client.Platform = TargetFramework.Silverlight;
+            client.Platform = TargetFramework.SilverLightFramework;
 
             client.SilverlightLibsDirectory = createInfo.Clients.SilverLightsSDKAssembliesPath;
 
@@ -200,7 +200,7 @@ namespace CreateModule
 
                     // Looks for "<module>\ServiceClientDlls\<folder
                     // name>.ServicesClients.Net.dll"; a missing file is skipped.
-                    string clientAssemblyPath = module + "\\ServiceClientDlls\\" + moduleName + ".ServicesClients.Net.dll";
+                    string clientAssemblyPath = Path.Combine(module, "ServiceClientDlls", moduleName + ".ServicesClients.Net.dll");
 
                     // if nothing found, then don't add it.
                     if (File.Exists(clientAssemblyPath))
@@ -242,7 +242,7 @@ namespace CreateModule
             client.ReferencedClientsAssemblies = uniqueClientAssemblyNames.Distinct().ToArray();
             client.MaxDegreeOfParallelism = createInfo.MaxDegreeOfParallelism;
             client.IncludeDebugInfo = true;
-            client.Platform = TargetFramework.DotNet;
+            client.Platform = TargetFramework.DotNetFramework;
 
             if (createInfo.MaxDegreeOfParallelism.HasValue)
                 output.WriteLine("creating {0}.ServicesClients.Net.dll, MaxDegreeOfParallelism = {1}....", createInfo.ModuleName, createInfo.MaxDegreeOfParallelism);

@@ -12,8 +12,6 @@ using System.Reflection;
 using System.Diagnostics;
 using TorveNor.Utilities;
 using TorveNor.ServiceLayer.Services.ServiceManagement;
-using TorveNor.Configuration.Config;
-using TorveNor.ServiceLayer.Services.Context;
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer.Services.Module;
 
@@ -776,8 +774,8 @@ namespace CreateModule
                     {
                         log.Warn("services directory '{0}' does not exist", Path.Combine(dependencyPath, "ServicesDlls"));
                     }
-                    string dependencyNetClientDllPath = dependencyPath + "\\ServiceClientDlls\\" + dependencyModuleName + ".ServicesClients.Net.dll";
-                    string dependencySLClientDllPath = dependencyPath + "\\ServiceClientDlls\\" + dependencyModuleName + ".ServicesClients.SL.dll";
+                    string dependencyNetClientDllPath = Path.Combine(dependencyPath, "ServiceClientDlls", dependencyModuleName + ".ServicesClients.Net.dll");
+                    string dependencySLClientDllPath = Path.Combine(dependencyPath, "ServiceClientDlls", dependencyModuleName + ".ServicesClients.SL.dll");
                     if (!File.Exists(dependencyNetClientDllPath) || !File.Exists(dependencySLClientDllPath))
                         throw new ToolException(string.Format("module '{0}' does not contains all it's services clients assemblies", dependencyModuleName));
 
@@ -837,7 +835,7 @@ namespace CreateModule
         /// </summary>
         private static void WriteModuleDataTypesFile(string moduleDirectory, string[] datatypes)
         {
-            File.WriteAllLines(Path.Combine((moduleDirectory + "\\ServiceClientDlls"), MODULE_DATATYPES_FILENAME), datatypes);            
+            File.WriteAllLines(Path.Combine(moduleDirectory, "ServiceClientDlls", MODULE_DATATYPES_FILENAME), datatypes);            
         }
 
         /// <summary>
@@ -1082,8 +1080,8 @@ namespace CreateModule
 
                         // Dependency client dlls are optional here; a missing one is skipped
                         // rather than failing the build.
-                        string netClientDll = dependencyDirPath + "\\ServiceClientDlls\\" + dependencyDir.Name + ".ServicesClients.Net.dll";
-                        string slClientDll = dependencyDirPath + "\\ServiceClientDlls\\" + dependencyDir.Name + ".ServicesClients.SL.dll";
+                        string netClientDll = Path.Combine(dependencyDirPath, "ServiceClientDlls", dependencyDir.Name + ".ServicesClients.Net.dll");
+                        string slClientDll = Path.Combine(dependencyDirPath, "ServiceClientDlls", dependencyDir.Name + ".ServicesClients.SL.dll");
 
                         if( File.Exists(netClientDll) )
                             netLibsSetRef.Add(netClientDll);
@@ -1095,7 +1093,7 @@ namespace CreateModule
 
                 // Created even when there are no services, so the module always contains the
                 // folder.
-                DirectoryInfo clientDlls = Directory.CreateDirectory(tempDir.FullName + "\\ServiceClientDlls");
+                DirectoryInfo clientDlls = Directory.CreateDirectory(Path.Combine(tempDir.FullName, "ServiceClientDlls"));
 
                 // Reads the copied service dlls back from the temp folder, so client generation
                 // works on exactly what ships, with absolute paths.
@@ -1370,7 +1368,7 @@ namespace CreateModule
             clientsBuilder.FrontendFrameworkDll = createInfo.Clients.DotNetFrontendFrameworkDll;
             clientsBuilder.IncludeDebugInfo = true;
             clientsBuilder.ModulesServicesClientsDlls = createInfo.Clients.References;
-            clientsBuilder.Platform = TorveNor.Utilities.TargetFramework.Net;
+            clientsBuilder.Platform = TorveNor.Utilities.TargetFramework.DotNetFramework;
 
             try
             {
@@ -1389,7 +1387,7 @@ namespace CreateModule
             clientsBuilder.FrontendFrameworkDll = createInfo.Clients.SLFrontendFrameworkDll;
             clientsBuilder.IncludeDebugInfo = true;
             clientsBuilder.ModulesServicesClientsDlls = createInfo.Clients.References;
-            clientsBuilder.Platform = TorveNor.Utilities.TargetFramework.Silverlight;
+            clientsBuilder.Platform = TorveNor.Utilities.TargetFramework.SilverLightFramework;
             clientsBuilder.SilverlightLibsDirectory = createInfo.Clients.SilverLightsSDKAssembliesPath;
 
             try

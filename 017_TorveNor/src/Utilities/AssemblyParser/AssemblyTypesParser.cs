@@ -69,32 +69,14 @@ namespace TorveNor.Utilities.AssemblyParser
         /// <returns> The string array of all types detected. </returns>
         private static string[] ParseAssemblies(string[] assemblies, string sdkAssembliesDirectory)
         {
-            // Loads the assemblies into a temporary domain so they can be unloaded afterwards.
-            // Only type names come back across the boundary, so no Assembly object is kept in the
-            // calling domain.
+            // .NET has one application domain per process: the assemblies are loaded and parsed
+            // in this one, with the resolver set up for the SDK directory; only type names come
+            // back.
             log.Debug("SDK AssembliesDirectory: {0}", sdkAssembliesDirectory);
-            // create new application domain:
-            var appDomain = AppDomain.CreateDomain(PARSER_DOMAIN_NAME);
-
-            // It's odd but we need to call this to overcome a certain fuse problem:
-            var setupObject = (AppDomainResolverSetup)
-                appDomain.CreateInstanceAndUnwrap(
-                    typeof(AppDomainResolverSetup).Assembly.FullName,
-                    typeof(AppDomainResolverSetup).FullName);
-            // The resolve handler must be registered inside the new domain before any assembly is
-            // loaded there. Otherwise references that cannot be resolved make the loads or the
-            // type listing fail.
-            setupObject.Setup(sdkAssembliesDirectory);
-
-            // Records whether the body failed, so a later unload error does not hide the original
-            // exception.
-            bool encounteredException = false;
+            new AppDomainResolverSetup().Setup(sdkAssembliesDirectory);
             try
             {
-                // Create a new remote parser
-                var parser = (RemoteAssemblyTypesParser)appDomain.CreateInstanceAndUnwrap(
-                        typeof(RemoteAssemblyTypesParser).Assembly.FullName,
-                        typeof(RemoteAssemblyTypesParser).FullName);
+                var parser = new RemoteAssemblyTypesParser();
 
                 // load all the assemblies explicitly:
                 foreach (var assembly in assemblies)
@@ -109,26 +91,7 @@ namespace TorveNor.Utilities.AssemblyParser
             }
             catch (Exception ex)
             {
-                encounteredException = true;
-                throw new LoggedException("error parsing assembly types in separate appdomain", ex);
-            }
-            finally
-            {
-                // Unload runs whether the parse succeeded or failed, so the loaded files are not
-                // left held in memory.
-                try
-                {
-                    AppDomain.Unload(appDomain);
-                }
-                catch (Exception ex)
-                {
-                    // An unload failure is only rethrown when the body succeeded. After a body
-                    // failure the parse exception is the one that propagates.
-                    if (!encounteredException)
-                    {
-                        throw new LoggedException("error unloading Assembly Types Parser AppDomain", ex);
-                    }
-                }
+                throw new LoggedException("error parsing assembly types", ex);
             }
         }
     }

@@ -27,7 +27,8 @@ namespace TorveNor.ServiceLayer.Services.ServiceManagement
     public enum ComponentType
     {
         FormComponent,
-        PageComponent
+        PageComponent,
+        SilverPart
     }
 
     public enum CredentialType

@@ -10,24 +10,8 @@ using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Actions.Common;
 
 using TorveNor.ServiceLayer.Services;
-using TorveNor.ServiceLayer.Services.Caching;
-using TorveNor.ServiceLayer.Services.ObjectScripting;
-using TorveNor.ServiceLayer.Services.ApplicationSettings;
-using TorveNor.ServiceLayer.Services.ClassExtention;
-using TorveNor.ServiceLayer.Services.Client;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
-using TorveNor.ServiceLayer.Services.ConfigurationStorage.Persistance;
-using TorveNor.ServiceLayer.Services.Contracts;
-using TorveNor.ServiceLayer.Services.Dashboards;
-using TorveNor.ServiceLayer.Services.Debugging;
-using TorveNor.ServiceLayer.Services.Diagram;
-using TorveNor.ServiceLayer.Services.ExceptionLogging;
-using TorveNor.ServiceLayer.Services.ExceptionLogging.Context;
-using TorveNor.ServiceLayer.Services.License;
-using TorveNor.ServiceLayer.Services.MetaData;
-using TorveNor.ServiceLayer.Services.Security;
 using TorveNor.ServiceLayer.Services.Statistics;
-using TorveNor.ServiceLayer.Services.TypeMapping;
 
 namespace Decisions.CLI.Host.Utilities
 {
