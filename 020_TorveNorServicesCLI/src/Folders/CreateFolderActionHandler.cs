@@ -4,7 +4,6 @@ using System.IO;
 using Decisions.CLI.UI;
 using Decisions.CLI.UI.Interfaces;
 using TorveNor.ServiceLayer.Actions;
-using TorveNor.ServiceLayer.Entity;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Utilities;
 

@@ -104,7 +104,15 @@ namespace TorsanixDotNet.Middlewares
             }).ToArray();
 
             object serviceObject = Activator.CreateInstance(implementationClass);
-            return methodInfo.Invoke(serviceObject, arguments);
+            // A caller known only by the user context in the body (a service client) is the current
+            // user for the call, as a caller known by its session is.
+            AbstractUserContext bodyContext = callerContext == null ? arguments.OfType<AbstractUserContext>().FirstOrDefault() : null;
+            if (bodyContext == null)
+                return methodInfo.Invoke(serviceObject, arguments);
+            using (UserContextHolder.Register(bodyContext))
+            {
+                return methodInfo.Invoke(serviceObject, arguments);
+            }
         }
 
         /// <summary>

@@ -312,7 +312,7 @@ namespace RenroNix.Modules
                 if (!File.Exists(deployedPath))
                 {
                     // Otherwise, see if the module is somewhere in /ProcessHub/CustomModules
-                    deployedPath = Path.Combine(@".\CustomModules", moduleName + ".zip");
+                    deployedPath = Path.Combine("./CustomModules", moduleName + ".zip");
 
                     // If still not found, go with the installation path, hopefully the module is zipped there
                     if (!File.Exists(deployedPath))

@@ -13,5 +13,11 @@ namespace TorveNor.Utilities.RESTServices
         }
 
         public string ServiceBaseUrl { get; protected set; }
+
+        /// <summary>
+        /// The base URL (with the instance name) of the clients made without one; the program
+        /// that makes them sets it.
+        /// </summary>
+        public static string DefaultServiceBaseUrl { get; set; }
     }
 }

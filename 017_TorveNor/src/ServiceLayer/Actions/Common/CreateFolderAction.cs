@@ -44,6 +44,7 @@ namespace TorveNor.ServiceLayer.Actions.Common
         protected CreateFolderAction() : base(NAME, "Creates either a " + "Designer Project".ToLower() + " or default folder")
         {
             MvcActionHandler = new MvcActionHandler("CreateFolderActionHandler", true);
+            CLIActionHandler = new CLIActionHandler("TorveNor.Services.CLI.Folders.CreateFolderActionHandler");
             ActionAddsType = typeof(Folder);
             ShowAddAtRoot = CreateFolderHelper.IsAllowedToCreateRootFolder();
             ClientActionId = CLIENT_ACTION_ID;
