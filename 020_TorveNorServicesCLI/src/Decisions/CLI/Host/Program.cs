@@ -95,11 +95,14 @@ namespace Decisions.CLI.Host
             Type actionType = tag.Length == 2 ? TypeUtilities.FindTypeByFullName(tag[1] + "." + tag[0]) : null;
             if (actionType == null)
                 return null;
-            return (BaseActionType)action.ToObject(actionType, JsonSerializer.Create(new JsonSerializerSettings
+            // Made without its constructor, which reads the server's settings, and filled from the
+            // members the server sent.
+            BaseActionType result = (BaseActionType)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(actionType);
+            using (JsonReader reader = action.CreateReader())
             {
-                ConstructorHandling = ConstructorHandling.AllowNonPublicDefaultConstructor,
-                Error = (sender, e) => e.ErrorContext.Handled = true
-            }));
+                JsonSerializer.Create(new JsonSerializerSettings { Error = (sender, e) => e.ErrorContext.Handled = true }).Populate(reader, result);
+            }
+            return result;
         }
     }
 }
