@@ -1,0 +1,64 @@
+using System;
+using System.Linq;
+using Decisions.Exchange;
+using Microsoft.Exchange.WebServices.Data;
+using TorveNor.ServiceLayer.Utilities;
+using Xunit;
+
+namespace RalroRel.Tests
+{
+	/// <summary>
+	/// Modules whose steps call an outside service, behind the licence: the module's initializers as
+	/// the boot runs them, then its steps as the flow engine calls them, against the service's
+	/// stand-in on loopback that .ci/run starts.
+	/// </summary>
+	[Collection("Server")]
+	public class ModuleServiceTests
+	{
+		private readonly ServerFixture server;
+
+		public ModuleServiceTests(ServerFixture server)
+		{
+			this.server = server;
+		}
+
+		/// <summary>
+		/// Exchange (the EWS stand-in of stubs/EwsServer on 127.0.0.1:8025, Basic authentication):
+		/// an appointment made with the calendar step is listed by the calendar search, a contact
+		/// made with the contact step is found by the contact search and resolves to its address,
+		/// out-of-office settings set are read back, and a wrong password is refused.
+		/// </summary>
+		[Fact]
+		public void ExchangeCalendarContactsNamesAndOutOfOfficeRun()
+		{
+			Assert.Null(server.Failure);
+			new Initializer().Initialize();
+			new ExchangeWebServicesInit().Initialize();
+			ExchangeServerDefinition mailbox = new ExchangeServerDefinition { UserName = "mailbox@example.test", Password = "mailbox", ExchangeServerVersion = "Exchange2013_SP1", ExchangeServerURL = "http://127.0.0.1:8025/EWS/Exchange.asmx" };
+			string tag = Guid.NewGuid().ToString("N").Substring(0, 8);
+
+			DateTime start = DateTime.Today.AddDays(3).AddHours(10);
+			ExchangeCalendarItem created = CalendarSteps.CreateExchangeCalendarItem(mailbox, "Budget review " + tag, "Third quarter", start, start.AddHours(1), "Room 4", new[] { "ann@example.test" }, null);
+			ExchangeCalendarItem listed = Assert.Single(CalendarSteps.SearchExchangeCalendar(mailbox, start.AddMinutes(-30), start.AddMinutes(30), 10), i => i.Subject == "Budget review " + tag);
+			Assert.Equal(created.Id, listed.Id);
+			Assert.Equal("Room 4", listed.Location);
+			Assert.Equal(start, listed.StartTime);
+			Assert.Equal(new[] { "ann@example.test" }, listed.RequiredAttendees);
+
+			ContactSteps.CreateExchangeContact(mailbox, "Ann Lee " + tag, "ann." + tag + "@example.test", "Ann", "Lee");
+			ExchangeContact contact = Assert.Single(ContactSteps.SearchExchangeContacts(mailbox, tag, 10, 0));
+			Assert.Equal("ann." + tag + "@example.test", contact.EmailAddress);
+			Assert.Equal(new[] { "ann." + tag + "@example.test" }, ContactSteps.ResolveExchangeAddress(mailbox, "Ann Lee " + tag));
+
+			ExchangeServerSteps.SetOutOfOfficeState(mailbox, "mailbox@example.test", OofState.Scheduled, start, start.AddDays(2), "Back on Monday", "Away", OofExternalAudience.Known);
+			OofSettings oof = ExchangeServerSteps.GetOutOfOfficeState(mailbox, "mailbox@example.test");
+			Assert.Equal(OofState.Scheduled, oof.State);
+			Assert.Equal("Back on Monday", oof.InternalReply.Message);
+			Assert.Equal(start, oof.Duration.StartTime);
+
+			ExchangeServerDefinition wrongPassword = new ExchangeServerDefinition { UserName = mailbox.UserName, Password = "wrong", ExchangeServerVersion = mailbox.ExchangeServerVersion, ExchangeServerURL = mailbox.ExchangeServerURL };
+			Exception refused = Assert.Throws<Exception>(() => CalendarSteps.SearchExchangeCalendar(wrongPassword, start, start.AddHours(1), 10));
+			Assert.IsType<ServiceRequestException>(refused.InnerException);
+		}
+	}
+}
