@@ -1,7 +1,9 @@
 using System;
 using System.Linq;
 using Decisions.Exchange;
+using Decisions.Okta;
 using Microsoft.Exchange.WebServices.Data;
+using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Utilities;
 using Xunit;
 
@@ -59,6 +61,42 @@ namespace RalroRel.Tests
 			ExchangeServerDefinition wrongPassword = new ExchangeServerDefinition { UserName = mailbox.UserName, Password = "wrong", ExchangeServerVersion = mailbox.ExchangeServerVersion, ExchangeServerURL = mailbox.ExchangeServerURL };
 			Exception refused = Assert.Throws<Exception>(() => CalendarSteps.SearchExchangeCalendar(wrongPassword, start, start.AddHours(1), 10));
 			Assert.IsType<ServiceRequestException>(refused.InnerException);
+		}
+
+		/// <summary>
+		/// Okta (the management API stand-in of stubs/OktaApiServer on 127.0.0.1:8026, SSWS token),
+		/// with the module's settings saved as the settings editor saves them (the SAML settings
+		/// stand-in beside them): a group made with the group step, a user made into it with the
+		/// user step, found by login, listed among the group's members and given the group; a second
+		/// user with the same login is refused.
+		/// </summary>
+		[Fact]
+		public void OktaUsersGroupsAndMembershipsRun()
+		{
+			Assert.Null(server.Failure);
+			using (UserContextHolder.Register(new SystemUserContext()))
+			{
+				OktaSettings settings = ModuleSettingsAccessor<OktaSettings>.GetSettings();
+				settings.OktaSubdomain = "http://127.0.0.1:8026";
+				settings.ApiToken = "i24-okta-token";
+				ModuleSettingsAccessor<OktaSettings>.SaveSettings();
+			}
+			string tag = Guid.NewGuid().ToString("N").Substring(0, 8);
+			string login = "ann." + tag + "@example.test";
+
+			OktaGroup group = OktaGroupManagementMethods.CreateGroup("Finance " + tag, "Finance team");
+			OktaUser created = OktaUserManagementMethods.CreateUser(new OktaUser { Profile = new OktaUserProfile { FirstName = "Ann", LastName = "Lee", Email = login, Login = login } }, new[] { group.Name }, true);
+			Assert.Equal("ACTIVE", created.Status);
+
+			OktaUser found = OktaUserManagementMethods.GetUserByUsername(login);
+			Assert.Equal(created.Id, found.Id);
+			Assert.Equal("Lee", found.Profile.LastName);
+			Assert.Equal(new[] { login }, OktaGroupManagementMethods.GetUsersInGroup(group.Name).Select(u => u.Profile.Login));
+			Assert.Equal(new[] { group.Id }, OktaUserManagementMethods.GetGroupsForUser(found).Select(g => g.Id));
+			Assert.Null(OktaUserManagementMethods.GetUserByUsername("nobody." + tag + "@example.test"));
+
+			Exception refused = Assert.Throws<Exception>(() => OktaUserManagementMethods.CreateUser(new OktaUser { Profile = new OktaUserProfile { FirstName = "Ann", LastName = "Lee", Email = login, Login = login } }, null, true));
+			Assert.Contains("E0000001", refused.Message);
 		}
 	}
 }

@@ -6,6 +6,7 @@ namespace Okta.Core.Models
 {
 	public class User : OktaObject
 	{
+		// Times the API gives as null (a user that never logged in) read as DateTime.MinValue.
 		[JsonProperty("id", NullValueHandling = NullValueHandling.Ignore)]
 		public string Id { get; set; }
 
@@ -16,22 +17,22 @@ namespace Okta.Core.Models
 		public string TransitioningToStatus { get; set; }
 
 		[JsonProperty("created", NullValueHandling = NullValueHandling.Ignore)]
-		public DateTime? Created { get; set; }
+		public DateTime Created { get; set; }
 
 		[JsonProperty("activated", NullValueHandling = NullValueHandling.Ignore)]
-		public DateTime? Activated { get; set; }
+		public DateTime Activated { get; set; }
 
 		[JsonProperty("statusChanged", NullValueHandling = NullValueHandling.Ignore)]
-		public DateTime? StatusChanged { get; set; }
+		public DateTime StatusChanged { get; set; }
 
 		[JsonProperty("lastLogin", NullValueHandling = NullValueHandling.Ignore)]
-		public DateTime? LastLogin { get; set; }
+		public DateTime LastLogin { get; set; }
 
 		[JsonProperty("lastUpdated", NullValueHandling = NullValueHandling.Ignore)]
-		public DateTime? LastUpdated { get; set; }
+		public DateTime LastUpdated { get; set; }
 
 		[JsonProperty("passwordChanged", NullValueHandling = NullValueHandling.Ignore)]
-		public DateTime? PasswordChanged { get; set; }
+		public DateTime PasswordChanged { get; set; }
 
 		[JsonProperty("profile", NullValueHandling = NullValueHandling.Ignore)]
 		public UserProfile Profile { get; set; }
@@ -63,11 +64,13 @@ namespace Okta.Core.Models
 
 	public class LoginCredentials : OktaObject
 	{
+		// The API leaves out a password or recovery question the user does not have (and never
+		// gives their values); they read as empty.
 		[JsonProperty("password", NullValueHandling = NullValueHandling.Ignore)]
-		public Password Password { get; set; }
+		public Password Password { get; set; } = new Password();
 
 		[JsonProperty("recovery_question", NullValueHandling = NullValueHandling.Ignore)]
-		public RecoveryQuestion RecoveryQuestion { get; set; }
+		public RecoveryQuestion RecoveryQuestion { get; set; } = new RecoveryQuestion();
 
 		[JsonProperty("provider", NullValueHandling = NullValueHandling.Ignore)]
 		public Provider Provider { get; set; }
