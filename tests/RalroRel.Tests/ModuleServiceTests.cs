@@ -1,8 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Text;
+using Decisions.AzureServiceBus;
 using Decisions.Exchange;
 using Decisions.Okta;
 using Microsoft.Exchange.WebServices.Data;
+using TorveNor.Design.Flow;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Utilities;
 using Xunit;
@@ -97,6 +101,43 @@ namespace RalroRel.Tests
 
 			Exception refused = Assert.Throws<Exception>(() => OktaUserManagementMethods.CreateUser(new OktaUser { Profile = new OktaUserProfile { FirstName = "Ann", LastName = "Lee", Email = login, Login = login } }, null, true));
 			Assert.Contains("E0000001", refused.Message);
+		}
+
+		/// <summary>
+		/// Runs a step as the flow engine runs it, with the given inputs.
+		/// </summary>
+		private static ResultData Run(ISyncStep step, params (string Name, object Value)[] inputs)
+		{
+			return step.Run(new StepStartData(inputs.Select(i => new KeyValuePair<string, object>(i.Name, i.Value)).ToArray(), null, null));
+		}
+
+		/// <summary>
+		/// Azure blob storage (npm's Azurite on 127.0.0.1:10000, its well-known development account):
+		/// the storage steps make a container, upload a file into a directory of it, list the
+		/// directory's files and the account's containers; making the same container again ends on the
+		/// error path.
+		/// </summary>
+		[Fact]
+		public void AzureBlobStorageStepsRun()
+		{
+			Assert.Null(server.Failure);
+			const string connection = "DefaultEndpointsProtocol=http;AccountName=devstoreaccount1;AccountKey=Eby8vdM02xNOcqFlqUwJPLlmEtlCDXJ1OUzFT50uSRZ6IFsuFq2UVErCz4I6tq/K1SZFPTOtr/KBHBeksoGMGw==;BlobEndpoint=http://127.0.0.1:10000/devstoreaccount1;";
+			string container = "reports-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+
+			ResultData created = Run(new CreateAzureBlobContainerStep(), ("Connection String", connection), ("Container Name", container));
+			Assert.Equal("Success", created.ResultPath);
+			Assert.Equal(true, created["Container Was Created"]);
+			Assert.Equal("Success", Run(new UploadWithDirectoryAzureStorageBlobStep(), ("Connection String", connection), ("Container Name", container),
+				("Directory Name", "2026/q3"), ("Blob Name", "summary.txt"), ("Blob Data", Encoding.UTF8.GetBytes("revenue up"))).ResultPath);
+
+			ResultData files = Run(new GetListFilesFromAzureStorageBlobStep(), ("Connection String", connection), ("Container Name", container), ("Directory", "2026/q3"));
+			Assert.Equal("Success", files.ResultPath);
+			Assert.Contains("summary.txt", Assert.Single((string[])files["Blob File List"]));
+			Assert.Contains(container, (string[])Run(new GetContainersFromAzureStorageStep(), ("Connection String", connection))["Container List"]);
+
+			ResultData again = Run(new CreateAzureBlobContainerStep(), ("Connection String", connection), ("Container Name", container));
+			Assert.Equal("Error", again.ResultPath);
+			Assert.Equal("The specified container already exists.", again["Error Message"]);
 		}
 	}
 }
