@@ -1,13 +1,18 @@
 using System;
 using System.Collections.Generic;
+using System.DirectoryServices.Protocols;
 using System.Linq;
+using System.Net;
 using System.Text;
+using ActiveDirectory;
 using Decisions.AzureServiceBus;
 using Decisions.Exchange;
 using Decisions.Okta;
 using Microsoft.Exchange.WebServices.Data;
+using TorveNor;
 using TorveNor.Design.Flow;
 using TorveNor.ServiceLayer;
+using TorveNor.ServiceLayer.Services.Accounts.ActiveDirectory;
 using TorveNor.ServiceLayer.Utilities;
 using Xunit;
 
@@ -138,6 +143,48 @@ namespace RalroRel.Tests
 			ResultData again = Run(new CreateAzureBlobContainerStep(), ("Connection String", connection), ("Container Name", container));
 			Assert.Equal("Error", again.ResultPath);
 			Assert.Equal("The specified container already exists.", again["Error Message"]);
+		}
+
+		/// <summary>
+		/// Active Directory (Debian's slapd on 127.0.0.1:3389 with the directory of
+		/// tests/RalroRel.Tests/ldap): without a licence the module's initializer refuses it; behind
+		/// that, with the directory registered as the platform's Active Directory server, the "Set
+		/// New Password" step sets the account's password (its unicodePwd, as the directory reads
+		/// it back) and ends on Failed for a user of a domain no server is registered for.
+		/// </summary>
+		[Fact]
+		public void ActiveDirectorySetPasswordStepSetsTheDirectoryPassword()
+		{
+			Assert.Null(server.Failure);
+			Assert.Throws<LicensePolicyExceededException>(() => new ActiveDirectoryInitializer().ValidateLicenseData(false, new ModuleLicenseDetail[0]));
+			using (UserContextHolder.Register(new SystemUserContext()))
+			{
+				ActiveDirectorySettings settings = ActiveDirectorySettings.GetSettings();
+				ActiveDirectoryServerRegistation[] registered = settings.ActiveDirectoryServers;
+				settings.ActiveDirectoryServers = new[] { new ActiveDirectoryServerRegistation { Server = "127.0.0.1:3389", DomainName = "example.test", DomainLoginPrefix = "EXAMPLE", BaseDN = "dc=example,dc=test", ElevatedUserName = "cn=admin,dc=example,dc=test", ElevatedUserPassword = "admin", LDAPSchema = LDAPSchema.OpenLDAP, DefaultEmailDomain = "example.test" } };
+				ModuleSettingsAccessor<ActiveDirectorySettings>.SaveSettings();
+				try
+				{
+					string password = "Pw-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+					Assert.Equal("Done", Run(new SetPasswordStep(), ("User Name", "EXAMPLE\\ann"), ("New Password", password)).ResultPath);
+					using (LdapConnection directory = new LdapConnection("127.0.0.1:3389") { AuthType = AuthType.Basic })
+					{
+						directory.SessionOptions.ProtocolVersion = 3;
+						directory.Bind(new NetworkCredential("cn=admin,dc=example,dc=test", "admin"));
+						SearchResponse found = (SearchResponse)directory.SendRequest(new SearchRequest("dc=example,dc=test", "(sAMAccountName=ann)", SearchScope.Subtree, "unicodePwd"));
+						Assert.Equal(Encoding.Unicode.GetBytes("\"" + password + "\""), (byte[])found.Entries[0].Attributes["unicodePwd"].GetValues(typeof(byte[]))[0]);
+					}
+
+					ResultData refused = Run(new SetPasswordStep(), ("User Name", "OTHER\\ann"), ("New Password", password));
+					Assert.Equal("Failed", refused.ResultPath);
+					Assert.Equal("Server could not be found for this user.", refused["Error Message"]);
+				}
+				finally
+				{
+					settings.ActiveDirectoryServers = registered;
+					ModuleSettingsAccessor<ActiveDirectorySettings>.SaveSettings();
+				}
+			}
 		}
 	}
 }
