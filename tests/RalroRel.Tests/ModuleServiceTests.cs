@@ -186,5 +186,27 @@ namespace RalroRel.Tests
 				}
 			}
 		}
+
+		/// <summary>
+		/// Active Directory's user and group steps (through the System.DirectoryServices stand-in)
+		/// against slapd: a user looked up by account name, the users of an OU, a group found by
+		/// name; a user that does not exist is not found, a group that does not exist is refused.
+		/// </summary>
+		[Fact]
+		public void ActiveDirectoryStepsFindUsersAndGroups()
+		{
+			Assert.Null(server.Failure);
+			ADStepSettings directory = new ADStepSettings("127.0.0.1:3389/dc=example,dc=test", "cn=admin,dc=example,dc=test", "admin");
+
+			ADUser ann = ActiveDirectoryUserSteps.FindUserBySAMAccountName(directory, "ann");
+			Assert.Equal("ann@example.test", ann.Email);
+			Assert.Equal("LDAP://127.0.0.1:3389/cn=Ann Lee,ou=Staff,dc=example,dc=test", ann.Path);
+			Assert.Null(ActiveDirectoryUserSteps.FindUserBySAMAccountName(directory, "nobody"));
+			Assert.Equal(new[] { "ann" }, ActiveDirectorySteps.ListUsersInOU(directory, "LDAP://127.0.0.1:3389/ou=Staff,dc=example,dc=test", -1).Select(u => u.SAMAccountName));
+
+			ADGroup finance = ActiveDirectorySteps.FindGroupByName(directory, "Finance");
+			Assert.Equal("LDAP://127.0.0.1:3389/cn=Finance,ou=Staff,dc=example,dc=test", finance.Path);
+			Assert.Contains("Group not found.", Assert.Throws<BusinessRuleException>(() => ActiveDirectorySteps.FindGroupByName(directory, "Fin")).Message);
+		}
 	}
 }
