@@ -55,12 +55,21 @@ namespace AmqpBroker
 		private readonly LinkedList<ByteBuffer> messages = new LinkedList<ByteBuffer>();
 		private readonly List<TakeEndpoint> takers = new List<TakeEndpoint>();
 
+		private long sequenceNumber;
+
+		/// <summary>
+		/// Takes a message in, numbered in its queue and stamped with its enqueue time (the
+		/// x-opt-sequence-number and x-opt-enqueued-time annotations that Service Bus clients read).
+		/// </summary>
 		public void Put(Message message)
 		{
-			ByteBuffer encoded = message.Encode();
 			lock (this)
 			{
-				messages.AddLast(encoded);
+				if (message.MessageAnnotations == null)
+					message.MessageAnnotations = new MessageAnnotations();
+				message.MessageAnnotations[new Symbol("x-opt-sequence-number")] = ++sequenceNumber;
+				message.MessageAnnotations[new Symbol("x-opt-enqueued-time")] = DateTime.UtcNow;
+				messages.AddLast(message.Encode());
 			}
 			Deliver();
 		}
@@ -206,9 +215,16 @@ namespace AmqpBroker
 			queue.AddTaker(this);
 		}
 
+		/// <summary>
+		/// Sends a taken message, locked for this link until it is settled (the x-opt-locked-until
+		/// annotation gives a minute).
+		/// </summary>
 		public void Send(ByteBuffer encoded)
 		{
 			Message message = Queue.Decode(encoded);
+			if (message.MessageAnnotations == null)
+				message.MessageAnnotations = new MessageAnnotations();
+			message.MessageAnnotations[new Symbol("x-opt-locked-until")] = DateTime.UtcNow.AddMinutes(1);
 			unsettled[message] = encoded;
 			link.SendMessage(message);
 		}

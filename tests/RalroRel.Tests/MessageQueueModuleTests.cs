@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text;
 using System.Threading;
 using Decisions.ActiveMessageQueue;
+using Decisions.AzureServiceBus;
 using Decisions.IBMMQ;
 using Decisions.Kafka;
 using TorveNor;
@@ -209,6 +210,44 @@ namespace RalroRel.Tests
 					orm.Store(queue);
 					MessagingService.GetQueueByName(queue.DisplayName).PushMessage(Guid.NewGuid().ToString(), Encoding.UTF8.GetBytes("parcel 9 delivered"));
 					Assert.Equal("parcel 9 delivered", WaitForFile(file));
+				}
+				finally
+				{
+					queue.StopQueue();
+					orm.Delete(listening);
+					orm.Delete(queue);
+					orm.Delete(flow);
+					File.Delete(file);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Azure Service Bus (the AMQP broker stand-in over TLS on 127.0.0.1:5671, with its
+		/// claims-based security node, through the Service Bus client): a message pushed to the
+		/// queue definition is sent to the queue, received by the module's handler job and starts
+		/// the registered flow, which writes its body to a file.
+		/// </summary>
+		[Fact]
+		public void AnAzureServiceBusMessageStartsTheRegisteredFlow()
+		{
+			Assert.Null(server.Failure);
+			string suffix = Guid.NewGuid().ToString("N").Substring(0, 8);
+			string file = Path.Combine(Path.GetTempPath(), "servicebus-" + suffix + ".txt");
+			DynamicORM orm = new DynamicORM();
+			using (UserContextHolder.Register(new SystemUserContext()))
+			{
+				new AzureServiceBusSettings().Initialize();
+				ElementRegistration flow = StoreFileWritingFlow("Service Bus to file " + suffix, file, out string flowId);
+				MessageQueueFlowRegistration listening = new MessageQueueFlowRegistration { MessageQueueName = "Service Bus " + suffix, FlowId = flowId, NumberOfActiveFlows = 1, FetchType = MessageFetchType.PopMessage, EntityFolderID = QUEUES_FOLDER };
+				orm.Store(listening);
+				AzureMessageQueue queue = new AzureMessageQueue { DisplayName = "Service Bus " + suffix, QueueName = "orders-" + suffix, MessagingType = AzureMessagingType.Queue, EntityFolderID = QUEUES_FOLDER,
+					CustomConnectionString = "Endpoint=sb://127.0.0.1/;SharedAccessKeyName=RootManageSharedAccessKey;SharedAccessKey=" + Convert.ToBase64String(Encoding.UTF8.GetBytes("ralrorel-test-key")) };
+				try
+				{
+					orm.Store(queue);
+					MessagingService.GetQueueByName(queue.DisplayName).PushMessage(Guid.NewGuid().ToString(), Encoding.UTF8.GetBytes("crate 3 loaded"));
+					Assert.Equal("crate 3 loaded", WaitForFile(file));
 				}
 				finally
 				{
