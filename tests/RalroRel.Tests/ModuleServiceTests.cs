@@ -6,6 +6,7 @@ using System.Net;
 using System.Text;
 using ActiveDirectory;
 using Decisions.AzureServiceBus;
+using Decisions.AzureServices;
 using Decisions.Exchange;
 using Decisions.Okta;
 using Microsoft.Exchange.WebServices.Data;
@@ -207,6 +208,28 @@ namespace RalroRel.Tests
 			ADGroup finance = ActiveDirectorySteps.FindGroupByName(directory, "Finance");
 			Assert.Equal("LDAP://127.0.0.1:3389/cn=Finance,ou=Staff,dc=example,dc=test", finance.Path);
 			Assert.Contains("Group not found.", Assert.Throws<BusinessRuleException>(() => ActiveDirectorySteps.FindGroupByName(directory, "Fin")).Message);
+		}
+
+		/// <summary>
+		/// Azure DocumentDB (the gateway stand-in of stubs/CosmosServer on 127.0.0.1:8081, master key
+		/// authorization): the update step upserts a document given as JSON text, the get step lists
+		/// it; a wrong key ends on the error path.
+		/// </summary>
+		[Fact]
+		public void AzureDocumentDBStepsRun()
+		{
+			Assert.Null(server.Failure);
+			AzureDocumentDBSettings orders = new AzureDocumentDBSettings { Endpoint = "http://127.0.0.1:8081/", AuthKey = "cmFscm9yZWwtY29zbW9zLWtleQ==", Database = "sales", Collection = "orders" };
+			string id = Guid.NewGuid().ToString("N");
+
+			ResultData upserted = Run(new UpdateDocumentInAzureDocumentDB(), ("Azure Document DB Settings", orders), ("Document to Upsert", "{\"id\":\"" + id + "\",\"customer\":\"Ann Lee\"}"));
+			Assert.Equal("Success", upserted.ResultPath);
+			ResultData listed = Run(new GetDocumentFromAzureDocumentDB(), ("Azure Document DB Settings", orders));
+			Assert.Equal("Success", listed.ResultPath);
+			Assert.Contains(((IEnumerable<string>)listed["Documents"]), d => d.Contains(id) && d.Contains("Ann Lee"));
+
+			AzureDocumentDBSettings wrongKey = new AzureDocumentDBSettings { Endpoint = orders.Endpoint, AuthKey = Convert.ToBase64String(Encoding.UTF8.GetBytes("wrong")), Database = "sales", Collection = "orders" };
+			Assert.Equal("Error", Run(new GetDocumentFromAzureDocumentDB(), ("Azure Document DB Settings", wrongKey)).ResultPath);
 		}
 	}
 }

@@ -62,7 +62,7 @@ namespace Decisions.AzureServiceBus
 
                 DocumentClient client = settings.GetClient();
                 client.UpsertDocumentAsync(
-                    UriFactory.CreateDocumentCollectionUri(settings.Database, settings.Collection), doc).GetAwaiter().GetResult();
+                    UriFactory.CreateDocumentCollectionUri(settings.Database, settings.Collection), Newtonsoft.Json.Linq.JObject.Parse(doc)).GetAwaiter().GetResult();
 
                 return new ResultData(PATH_SUCCESS);
 
