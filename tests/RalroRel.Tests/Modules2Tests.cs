@@ -3,6 +3,8 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using Decisions.DesignerRepository;
+using Decisions.DesignerRepository.Client.Service;
 using Decisions.HubSpot;
 using Decisions.HubSpot.DataTypes;
 using Decisions.Monitoring.DataDog;
@@ -10,6 +12,8 @@ using Decisions.OAuth;
 using Decisions.Python;
 using Decisions.R;
 using Decisions.USPS;
+using RenroNix.Modules;
+using TorveNor.Data.DataTypes;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.Service;
@@ -17,8 +21,11 @@ using TorveNor.Design.Flow.StepImplementations;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Services.Folder;
+using TorveNor.ServiceLayer.Services.Modules;
+using TorveNor.ServiceLayer.Services.ServiceManagement;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities.Profiler;
+using TorveNor.Utilities.Service;
 using HubSpot.Api;
 using Symantec.SMP;
 using SymantecSMP.Api;
@@ -262,6 +269,58 @@ namespace RalroRel.Tests
 					orm.Delete(token);
 				}
 			}
+		}
+	
+		/// <summary>
+		/// Designer repository module: its service is registered as the platform registers a module's
+		/// services (under the installation's local module, the install itself being refused without a
+		/// licence) and its initializer makes the repository's folders and groups; the platform's
+		/// repository client, pointed by the serviceLocation setting at this server, checks a project
+		/// in, lists its history and checks the project's file out.
+		/// </summary>
+		[Fact]
+		public void TheDesignerRepositoryKeepsACheckedInProject()
+		{
+			Assert.Null(server.Failure);
+			using (UserContextHolder.Register(new SystemUserContext()))
+			{
+				AssemblyParser parser = new AssemblyParser();
+				parser.Load(System.IO.File.ReadAllBytes(typeof(DesignerRepositoryService).Assembly.Location));
+				Folder local = ModuleInstallationService.GetModuleFolder(ModuleImporter.LOCAL_MODULE_NAME);
+				foreach (ServiceRegistration registration in parser.Parse())
+				{
+					(registration.ModuleName, registration.EntityFolderID) = (ModuleImporter.LOCAL_MODULE_NAME, local.FolderID);
+					new DynamicORM().Store(registration);
+				}
+				((IInitializable)Activator.CreateInstance(typeof(DesignerRepositoryService).Assembly.GetType("Decisions.DesignerRepository.Initializer"), true)).Initialize();
+				ModuleSettingsAccessor<DesignerRepositorySettings>.GetSettings().ServiceLocation = Settings.GetSettings().PortalBaseUrl;
+				ModuleSettingsAccessor<DesignerRepositorySettings>.SaveSettings();
+			}
+
+			string location = ModuleSettingsAccessor<DesignerRepositorySettings>.GetSettings().ServiceLocation;
+			IDesignerRepositoryService repository = RepositoryProxyHelper.GetProxy(location);
+			Assert.True(RepositoryProxyHelper.IsServerAccessible(repository, location));
+			AbstractUserContext designer = new PasswordCredentialsUserContext { UserID = "admin@vendor.example", Password = "admin" };
+			SessionClientInfo session = new SessionClientInfo { IpAddress = "127.0.0.1", MachineName = Environment.MachineName };
+			string project = "Project " + Guid.NewGuid().ToString("N");
+			string fileId = Guid.NewGuid().ToString();
+			byte[] contents = Encoding.UTF8.GetBytes("the order flow, first version");
+
+			repository.CreateModule(designer, session, project);
+			string revision = repository.StartCheckin(designer, session, project, "Trunk", "first version");
+			repository.UpdateModuleFile(designer, revision, null, "Flow", fileId, "Order Flow", "Order Flow", new FileData("Order Flow.txt", contents), null);
+			repository.Commit(designer, revision);
+
+			ModuleCheckinInfo[] history = repository.GetCheckinInfos(designer, project, "Trunk", 10);
+			Assert.Equal(2, history.Length);
+			Assert.Equal(("first version", revision), (history[0].Note, history[0].RevisionId));
+			Assert.StartsWith("Creating a new project", history[1].Note);
+			string checkout = repository.StartCheckout(designer, session, project, "Trunk");
+			Assert.Equal(contents, repository.GetModuleFile(designer, project, "Trunk", "Flow", fileId).Contents);
+			repository.CommitCheckout(designer, checkout);
+
+			Exception refused = Assert.ThrowsAny<Exception>(() => repository.StartCheckin(new PasswordCredentialsUserContext { UserID = "admin@vendor.example", Password = "wrong" }, session, project, "Trunk", "second version"));
+			Assert.Contains("Password", refused.Message);
 		}
 	}
 }
