@@ -4,6 +4,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using Decisions.DesignerRepository;
+using Decisions.Docker.Steps;
 using Decisions.DesignerRepository.Client.Service;
 using Decisions.HubSpot;
 using Decisions.HubSpot.DataTypes;
@@ -13,7 +14,9 @@ using Decisions.Python;
 using Decisions.R;
 using Decisions.USPS;
 using RenroNix.Modules;
+using Newtonsoft.Json.Linq;
 using TorveNor.Data.DataTypes;
+using TorveNor.Data.Messaging;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.Service;
@@ -321,6 +324,35 @@ namespace RalroRel.Tests
 
 			Exception refused = Assert.ThrowsAny<Exception>(() => repository.StartCheckin(new PasswordCredentialsUserContext { UserID = "admin@vendor.example", Password = "wrong" }, session, project, "Trunk", "second version"));
 			Assert.Contains("Password", refused.Message);
+		}
+	
+		/// <summary>
+		/// Docker module: its "Execute Flow" step puts the flow's work (its data, the result queue)
+		/// on the platform's message queue that the step names; a queue that no longer exists is
+		/// refused.
+		/// </summary>
+		[Fact]
+		public void TheDockerStepQueuesTheFlowsWork()
+		{
+			Assert.Null(server.Failure);
+			LocalMessageQueue work = new LocalMessageQueue(new LocalMessageQueueConfiguration { EntityName = "Docker Work " + Guid.NewGuid().ToString("N"), StorageType = StorageType.InMemory });
+			MessageServerEndpoint.AddQueue(work);
+			try
+			{
+				EnqueueFlowExecutionStep step = new EnqueueFlowExecutionStep { MessageQueue = work.Name, ResultQueue = "Docker Results" };
+				Assert.Equal("Done", step.Run(new StepStartData(new System.Collections.Generic.Dictionary<string, object> { ["Order"] = 42 }, "flow", "step")).ResultPath);
+
+				MessageQueueMessage message = work.GetMessage("test", MessageFetchType.PopMessage, false);
+				JObject body = JObject.Parse(message.StringPayload);
+				Assert.Equal((message.Id, work.Name, "Docker Results", 42), ((string)body["Id"], (string)body["flowName"], (string)body["resultQueue"], (int)body["payload"]["Order"]));
+
+				step.MessageQueue = "Docker Gone";
+				Assert.Throws<InvalidOperationException>(() => step.Run(new StepStartData(new System.Collections.Generic.Dictionary<string, object>(), "flow", "step")));
+			}
+			finally
+			{
+				MessageServerEndpoint.RemoveQueue(work.Name);
+			}
 		}
 	}
 }
