@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Net;
+using System.Net.Http;
 using System.Net.Sockets;
 using System.Text;
 using Decisions.DesignerRepository;
@@ -10,6 +11,8 @@ using Decisions.HubSpot;
 using Decisions.HubSpot.DataTypes;
 using Decisions.Monitoring.DataDog;
 using Decisions.OAuth;
+using Decisions.OpenId;
+using Decisions.OpenId.Service;
 using Decisions.Python;
 using Decisions.R;
 using Decisions.USPS;
@@ -23,13 +26,16 @@ using TorveNor.Design.Flow.Service;
 using TorveNor.Design.Flow.StepImplementations;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ContextData;
+using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services.Folder;
+using TorveNor.ServiceLayer.Services.Portal;
 using TorveNor.ServiceLayer.Services.Modules;
 using TorveNor.ServiceLayer.Services.ServiceManagement;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities.Profiler;
 using TorveNor.Utilities.Service;
 using HubSpot.Api;
+using OidcProvider;
 using Symantec.SMP;
 using SymantecSMP.Api;
 using Xunit;
@@ -352,6 +358,52 @@ namespace RalroRel.Tests
 			finally
 			{
 				MessageServerEndpoint.RemoveQueue(work.Name);
+			}
+		}
+	
+		/// <summary>
+		/// OpenID module: with the OpenID provider stand-in on this machine as the primary provider,
+		/// the sign-in round trip runs as the portal's login page runs it: the module's start URL
+		/// shows the provider's sign-in page, the user's credentials give a code back to the
+		/// portal's login address, and the module exchanges it for tokens and maps the user to a
+		/// platform account (made for the first sign-in) with a session.
+		/// </summary>
+		[Fact]
+		public async System.Threading.Tasks.Task TheOpenIdSignInMapsTheUserToAnAccount()
+		{
+			Assert.Null(server.Failure);
+			string url = FreeLocalUrl().Url + "/";
+			string email = "grace" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.org";
+			await using (new OidcProviderServer(url, new OpenIdClient("ralrorel", "oidc-secret", PortalHelper.MakePortalUrl("Login", true)), new OpenIdUser(email, "pass", "Grace")))
+			using (HttpClient browser = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }))
+			using (UserContextHolder.Register(new SystemUserContext()))
+			{
+				// The OpenID folder goes into the folder of the core module's shipped elements, which
+				// comes with that module's content (not in this repository).
+				if (!FolderService.Instance.Exists(new SystemUserContext(), "40f1522a-a028-47b9-a1d5-6e58c0a1ee35"))
+					FolderService.Instance.CreateSubFolder(new SystemUserContext(), "40f1522a-a028-47b9-a1d5-6e58c0a1ee35", "Core Module Elements", typeof(DefaultFolderBehavior).FullName, "COMPONENTS FOLDER");
+				new OpenIdInitializer().Initialize();
+				OpenIdSettings settings = OpenIdSettings.GetSettings();
+				OpenIdProvider idp = settings.IdentityProviders.FirstOrDefault(p => p.Name == "Stand-in");
+				if (idp == null)
+					settings.IdentityProviders = settings.IdentityProviders.Append(idp = new OpenIdProvider { Name = "Stand-in" }).ToArray();
+				(idp.ClientId, idp.ClientSecret, idp.DiscoveryUrl, idp.CanCreateAccounts, idp.EmailAddressesTrusted) = ("ralrorel", "oidc-secret", url, true, true);
+				(settings.PrimaryIdentityProviderName, settings.Enabled) = ("Stand-in", true);
+				ModuleSettingsAccessor<OpenIdSettings>.SaveSettings();
+
+				string startUrl = OpenIdSsoService.Instance.RegisterNewAuthRequest(new SystemUserContext());
+				string signInPage = await browser.GetStringAsync(startUrl);
+				System.Collections.Generic.Dictionary<string, string> form = System.Text.RegularExpressions.Regex.Matches(signInPage, "<input type=\"hidden\" name=\"([^\"]*)\" value=\"([^\"]*)\"/>")
+					.ToDictionary(m => WebUtility.HtmlDecode(m.Groups[1].Value), m => WebUtility.HtmlDecode(m.Groups[2].Value));
+				form["email"] = email;
+				form["password"] = "pass";
+				HttpResponseMessage code = await browser.PostAsync(url + "connect/authorize", new FormUrlEncodedContent(form));
+				Assert.Equal(HttpStatusCode.Redirect, code.StatusCode);
+				Assert.StartsWith(PortalHelper.MakePortalUrl("Login", true) + "?code=", code.Headers.Location.ToString());
+
+				string sessionId = OpenIdSsoService.Instance.GetSessionFromAuthResponse(new SystemUserContext(), code.Headers.Location.ToString());
+				Account account = new SessionUserContext { SessionValue = sessionId }.GetAccount();
+				Assert.Equal((email, UserAuthenticationType.OpenID), (account.EmailAddress, account.AuthenticationType));
 			}
 		}
 	}

@@ -99,8 +99,10 @@ namespace TorveNor.ServiceLayer.Services.Accounts
         [WritableValue, ORMField("is_active")]
         private bool isActive = true;
 
+        // A new account is confirmed (AccountSteps.CreateAccount); an invited one is made
+        // unconfirmed by its caller.
         [WritableValue, ORMField("is_confirmed")]
-        private bool isConfirmed;
+        private bool isConfirmed = true;
 
         [WritableValue, ORMField("never_expires")]
         private bool neverExpires;
