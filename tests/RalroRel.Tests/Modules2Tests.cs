@@ -1,25 +1,41 @@
 using System;
 using System.Linq;
 using System.Net;
+using System.Net.Http;
 using System.Net.Sockets;
 using System.Text;
+using Decisions.DesignerRepository;
+using Decisions.Docker.Steps;
+using Decisions.DesignerRepository.Client.Service;
 using Decisions.HubSpot;
 using Decisions.HubSpot.DataTypes;
 using Decisions.Monitoring.DataDog;
 using Decisions.OAuth;
+using Decisions.OpenId;
+using Decisions.OpenId.Service;
 using Decisions.Python;
 using Decisions.R;
 using Decisions.USPS;
+using RenroNix.Modules;
+using Newtonsoft.Json.Linq;
+using TorveNor.Data.DataTypes;
+using TorveNor.Data.Messaging;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.Service;
 using TorveNor.Design.Flow.StepImplementations;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ContextData;
+using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services.Folder;
+using TorveNor.ServiceLayer.Services.Portal;
+using TorveNor.ServiceLayer.Services.Modules;
+using TorveNor.ServiceLayer.Services.ServiceManagement;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities.Profiler;
+using TorveNor.Utilities.Service;
 using HubSpot.Api;
+using OidcProvider;
 using Symantec.SMP;
 using SymantecSMP.Api;
 using Xunit;
@@ -261,6 +277,133 @@ namespace RalroRel.Tests
 				{
 					orm.Delete(token);
 				}
+			}
+		}
+	
+		/// <summary>
+		/// Designer repository module: its service is registered as the platform registers a module's
+		/// services (under the installation's local module, the install itself being refused without a
+		/// licence) and its initializer makes the repository's folders and groups; the platform's
+		/// repository client, pointed by the serviceLocation setting at this server, checks a project
+		/// in, lists its history and checks the project's file out.
+		/// </summary>
+		[Fact]
+		public void TheDesignerRepositoryKeepsACheckedInProject()
+		{
+			Assert.Null(server.Failure);
+			using (UserContextHolder.Register(new SystemUserContext()))
+			{
+				AssemblyParser parser = new AssemblyParser();
+				parser.Load(System.IO.File.ReadAllBytes(typeof(DesignerRepositoryService).Assembly.Location));
+				Folder local = ModuleInstallationService.GetModuleFolder(ModuleImporter.LOCAL_MODULE_NAME);
+				foreach (ServiceRegistration registration in parser.Parse())
+				{
+					(registration.ModuleName, registration.EntityFolderID) = (ModuleImporter.LOCAL_MODULE_NAME, local.FolderID);
+					new DynamicORM().Store(registration);
+				}
+				((IInitializable)Activator.CreateInstance(typeof(DesignerRepositoryService).Assembly.GetType("Decisions.DesignerRepository.Initializer"), true)).Initialize();
+				ModuleSettingsAccessor<DesignerRepositorySettings>.GetSettings().ServiceLocation = Settings.GetSettings().PortalBaseUrl;
+				ModuleSettingsAccessor<DesignerRepositorySettings>.SaveSettings();
+			}
+
+			string location = ModuleSettingsAccessor<DesignerRepositorySettings>.GetSettings().ServiceLocation;
+			IDesignerRepositoryService repository = RepositoryProxyHelper.GetProxy(location);
+			Assert.True(RepositoryProxyHelper.IsServerAccessible(repository, location));
+			AbstractUserContext designer = new PasswordCredentialsUserContext { UserID = "admin@vendor.example", Password = "admin" };
+			SessionClientInfo session = new SessionClientInfo { IpAddress = "127.0.0.1", MachineName = Environment.MachineName };
+			string project = "Project " + Guid.NewGuid().ToString("N");
+			string fileId = Guid.NewGuid().ToString();
+			byte[] contents = Encoding.UTF8.GetBytes("the order flow, first version");
+
+			repository.CreateModule(designer, session, project);
+			string revision = repository.StartCheckin(designer, session, project, "Trunk", "first version");
+			repository.UpdateModuleFile(designer, revision, null, "Flow", fileId, "Order Flow", "Order Flow", new FileData("Order Flow.txt", contents), null);
+			repository.Commit(designer, revision);
+
+			ModuleCheckinInfo[] history = repository.GetCheckinInfos(designer, project, "Trunk", 10);
+			Assert.Equal(2, history.Length);
+			Assert.Equal(("first version", revision), (history[0].Note, history[0].RevisionId));
+			Assert.StartsWith("Creating a new project", history[1].Note);
+			string checkout = repository.StartCheckout(designer, session, project, "Trunk");
+			Assert.Equal(contents, repository.GetModuleFile(designer, project, "Trunk", "Flow", fileId).Contents);
+			repository.CommitCheckout(designer, checkout);
+
+			Exception refused = Assert.ThrowsAny<Exception>(() => repository.StartCheckin(new PasswordCredentialsUserContext { UserID = "admin@vendor.example", Password = "wrong" }, session, project, "Trunk", "second version"));
+			Assert.Contains("Password", refused.Message);
+		}
+	
+		/// <summary>
+		/// Docker module: its "Execute Flow" step puts the flow's work (its data, the result queue)
+		/// on the platform's message queue that the step names; a queue that no longer exists is
+		/// refused.
+		/// </summary>
+		[Fact]
+		public void TheDockerStepQueuesTheFlowsWork()
+		{
+			Assert.Null(server.Failure);
+			LocalMessageQueue work = new LocalMessageQueue(new LocalMessageQueueConfiguration { EntityName = "Docker Work " + Guid.NewGuid().ToString("N"), StorageType = StorageType.InMemory });
+			MessageServerEndpoint.AddQueue(work);
+			try
+			{
+				EnqueueFlowExecutionStep step = new EnqueueFlowExecutionStep { MessageQueue = work.Name, ResultQueue = "Docker Results" };
+				Assert.Equal("Done", step.Run(new StepStartData(new System.Collections.Generic.Dictionary<string, object> { ["Order"] = 42 }, "flow", "step")).ResultPath);
+
+				MessageQueueMessage message = work.GetMessage("test", MessageFetchType.PopMessage, false);
+				JObject body = JObject.Parse(message.StringPayload);
+				Assert.Equal((message.Id, work.Name, "Docker Results", 42), ((string)body["Id"], (string)body["flowName"], (string)body["resultQueue"], (int)body["payload"]["Order"]));
+
+				step.MessageQueue = "Docker Gone";
+				Assert.Throws<InvalidOperationException>(() => step.Run(new StepStartData(new System.Collections.Generic.Dictionary<string, object>(), "flow", "step")));
+			}
+			finally
+			{
+				MessageServerEndpoint.RemoveQueue(work.Name);
+			}
+		}
+	
+		/// <summary>
+		/// OpenID module: with the OpenID provider stand-in on this machine as the primary provider,
+		/// the sign-in round trip runs as the portal's login page runs it: the module's start URL
+		/// shows the provider's sign-in page, the user's credentials give a code back to the
+		/// portal's login address, and the module exchanges it for tokens and maps the user to a
+		/// platform account (made for the first sign-in) with a session.
+		/// </summary>
+		[Fact]
+		public async System.Threading.Tasks.Task TheOpenIdSignInMapsTheUserToAnAccount()
+		{
+			Assert.Null(server.Failure);
+			string url = FreeLocalUrl().Url + "/";
+			string email = "grace" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.org";
+			await using (new OidcProviderServer(url, new OpenIdClient("ralrorel", "oidc-secret", PortalHelper.MakePortalUrl("Login", true)), new OpenIdUser(email, "pass", "Grace")))
+			using (HttpClient browser = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }))
+			using (UserContextHolder.Register(new SystemUserContext()))
+			{
+				// The OpenID folder goes into the folder of the core module's shipped elements, which
+				// comes with that module's content (not in this repository).
+				if (!FolderService.Instance.Exists(new SystemUserContext(), "40f1522a-a028-47b9-a1d5-6e58c0a1ee35"))
+					FolderService.Instance.CreateSubFolder(new SystemUserContext(), "40f1522a-a028-47b9-a1d5-6e58c0a1ee35", "Core Module Elements", typeof(DefaultFolderBehavior).FullName, "COMPONENTS FOLDER");
+				new OpenIdInitializer().Initialize();
+				OpenIdSettings settings = OpenIdSettings.GetSettings();
+				OpenIdProvider idp = settings.IdentityProviders.FirstOrDefault(p => p.Name == "Stand-in");
+				if (idp == null)
+					settings.IdentityProviders = settings.IdentityProviders.Append(idp = new OpenIdProvider { Name = "Stand-in" }).ToArray();
+				(idp.ClientId, idp.ClientSecret, idp.DiscoveryUrl, idp.CanCreateAccounts, idp.EmailAddressesTrusted) = ("ralrorel", "oidc-secret", url, true, true);
+				(settings.PrimaryIdentityProviderName, settings.Enabled) = ("Stand-in", true);
+				ModuleSettingsAccessor<OpenIdSettings>.SaveSettings();
+
+				string startUrl = OpenIdSsoService.Instance.RegisterNewAuthRequest(new SystemUserContext());
+				string signInPage = await browser.GetStringAsync(startUrl);
+				System.Collections.Generic.Dictionary<string, string> form = System.Text.RegularExpressions.Regex.Matches(signInPage, "<input type=\"hidden\" name=\"([^\"]*)\" value=\"([^\"]*)\"/>")
+					.ToDictionary(m => WebUtility.HtmlDecode(m.Groups[1].Value), m => WebUtility.HtmlDecode(m.Groups[2].Value));
+				form["email"] = email;
+				form["password"] = "pass";
+				HttpResponseMessage code = await browser.PostAsync(url + "connect/authorize", new FormUrlEncodedContent(form));
+				Assert.Equal(HttpStatusCode.Redirect, code.StatusCode);
+				Assert.StartsWith(PortalHelper.MakePortalUrl("Login", true) + "?code=", code.Headers.Location.ToString());
+
+				string sessionId = OpenIdSsoService.Instance.GetSessionFromAuthResponse(new SystemUserContext(), code.Headers.Location.ToString());
+				Account account = new SessionUserContext { SessionValue = sessionId }.GetAccount();
+				Assert.Equal((email, UserAuthenticationType.OpenID), (account.EmailAddress, account.AuthenticationType));
 			}
 		}
 	}
