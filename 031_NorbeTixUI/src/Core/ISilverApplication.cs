@@ -31,7 +31,7 @@ namespace NorbeTix.UI.Core
         IDesignerService DesignerService { get; }
         IPortalSettingsService PortalSettingsService { get; }
         IDesignerSettingsService DesignerSettingsService { get; }
-        IAccountService AccountService { get; }
+        LocalServices.IAccountService AccountService { get; }
         INavigationService NavigationService { get; }
         ICachingService CachingService { get; }
 		IEditObjectService EditObjectService { get; }

@@ -130,7 +130,7 @@ namespace NorbeTix.UI.Dialogs
                 // the text must stay an exact member name.
                 btn.Tag = text;
                 btn.Click += btn_Click;
-                btn.TabNavigation = KeyboardNavigationMode.Cycle;
+                System.Windows.Input.KeyboardNavigation.SetTabNavigation(btn, System.Windows.Input.KeyboardNavigationMode.Cycle);
                 btn.IsTabStop = true;
                 // Focus is deferred to the dispatcher because the button is added to the panel
                 // only after this point.
