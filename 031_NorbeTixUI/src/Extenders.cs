@@ -228,7 +228,7 @@ namespace NorbeTix.UI
 		/// <param name="searchInSubTreeCondition">The condition to search in the sub elements of the current element. Default null means search all elements.</param>
 		/// <returns>Returns the first object found, or the default value if there is none</returns>
 		[SuppressMessage("Microsoft.Design", "CA1004:GenericMethodsShouldProvideTypeParameter", Justification = "Design decision to make this signature")]
-		public static T FindFirstChild<T>(this DependencyObject element, Func<UIElement, bool> searchInSubTreeCondition) where T : class
+		public static T FindFirstChild<T>(this DependencyObject element, Func<UIElement, bool> searchInSubTreeCondition = null) where T : class
 		{
 			// Stops the walk at the first match because FindChildren is lazy.
 			return FindChildren<T>(element, searchInSubTreeCondition).FirstOrDefault();

@@ -49,7 +49,7 @@ namespace NorbeTix.UI.Core
 
         /// <summary>
         /// Repeat calls are harmless because the context is cleared. A context never read is
-        /// cancelled with NotSaveCanceled before being disposed.
+        /// cancelled with Canceled before being disposed.
         /// </summary>
         public void Dispose()
         {
@@ -57,7 +57,7 @@ namespace NorbeTix.UI.Core
             {
                 if (!wasContextSent)
                 {
-                    createdContext.EditComplete(EditCompleteType.NotSaveCanceled);
+                    createdContext.EditComplete(EditCompleteType.Canceled);
                 }
 
                 if (createdContext is IDisposable)

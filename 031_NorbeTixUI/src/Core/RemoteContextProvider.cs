@@ -568,7 +568,7 @@ namespace NorbeTix.UI.Core
             {
                 // A persistent context saves an accepted edit with Submit. Every other case goes
                 // through EditComplete with the chosen type.
-                if (this.persistent && completeType == EditCompleteType.Accept)
+                if (this.persistent && completeType == EditCompleteType.Saved)
                     service.Submit(SilverServices.Context, this.contextId);
                 else
                     service.EditComplete(SilverServices.Context, this.contextId, completeType);
@@ -577,9 +577,9 @@ namespace NorbeTix.UI.Core
             {
                 SilverDispatcher.Send(() => SilverErrorPopup.ShowException("Error when saving data", "Your data could not be saved successfully due to an error", ex));
 
-                // After a failure, AfterEditComplete listeners are told DoNotSave, so they do not
+                // After a failure, AfterEditComplete listeners are told Canceled, so they do not
                 // treat the data as saved.
-                completeType = EditCompleteType.DoNotSave;
+                completeType = EditCompleteType.Canceled;
             }
 
             // The Before and After events are sent to the UI thread and wait there, so handlers

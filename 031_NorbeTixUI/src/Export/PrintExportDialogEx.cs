@@ -77,7 +77,7 @@ namespace NorbeTix.UI.Export
 			// When the dialog closes without a true DialogResult, the remote edit is ended as
 			// cancelled.
 			if( DialogResult != true && editor.Context != null )
-				editor.Context.EditComplete( EditCompleteType.Cancel );
+				editor.Context.EditComplete( EditCompleteType.Canceled );
 		}
 
 		void CreateContext()

@@ -272,11 +272,11 @@ namespace NorbeTix.UI.Controls.PropertyGrid
                     // cancels silently, while an inline editor with no Save button commits what
                     // was typed.
                     if (ShowOkCancelButtons)
-                        context.EditComplete(EditCompleteType.Cancel);
+                        context.EditComplete(EditCompleteType.Canceled);
                     else
                     {
                         context.Submit();
-                        context.EditComplete(EditCompleteType.OK);    
+                        context.EditComplete(EditCompleteType.Saved);    
                     }
                 }
                 if (disposeContext && this.context is IDisposable) ((IDisposable)this.context).Dispose();
@@ -581,7 +581,7 @@ namespace NorbeTix.UI.Controls.PropertyGrid
         {
             // The result is recorded before EditComplete is raised so handlers can read
             // DialogResult.
-            dialogResult = (args.Result == EditCompleteType.OK);
+            dialogResult = (args.Result == EditCompleteType.Saved);
             this.OnEditComplete();
             // The context is released without a second EditComplete, since this handler runs from
             // the provider's own completion.
@@ -664,7 +664,7 @@ namespace NorbeTix.UI.Controls.PropertyGrid
             // could be different ways to test this, but the most generic and direct is to test the IsAsync of the provider
             if (!context.IsAsync)
             {
-                this.context.EditComplete(EditCompleteType.OK);
+                this.context.EditComplete(EditCompleteType.Saved);
             }
             else
             {
@@ -673,7 +673,7 @@ namespace NorbeTix.UI.Controls.PropertyGrid
                 this.busySpinner.IsSpinning = true;
                 // Save completes through the provider's AfterEditComplete, which closes the
                 // window. The spinner blocks input until then.
-                SilverDispatcher.StartSafeThread<EditCompleteType>(this.context.EditComplete, EditCompleteType.OK);            
+                SilverDispatcher.StartSafeThread<EditCompleteType>(this.context.EditComplete, EditCompleteType.Saved);            
                 
             }
         }
@@ -690,14 +690,14 @@ namespace NorbeTix.UI.Controls.PropertyGrid
             }
             if (!context.IsAsync)
             {
-                this.context.EditComplete(EditCompleteType.Cancel);
+                this.context.EditComplete(EditCompleteType.Canceled);
             }
             else
             {
                 // An async cancel does not wait for the provider: the result and window close
                 // happen at once, and the context is released while EditComplete may still be
                 // running on the worker thread.
-                SilverDispatcher.StartSafeThread<EditCompleteType>(context.EditComplete, EditCompleteType.Cancel);
+                SilverDispatcher.StartSafeThread<EditCompleteType>(context.EditComplete, EditCompleteType.Canceled);
                 this.dialogResult = false;
                 this.OnEditComplete();
                 this.ReleaseCurrentContext(false, true);

@@ -251,7 +251,7 @@ namespace NorbeTix.UI.Controls.PropertyGrid
             // Cancels any edit still pending in the reused context before starting a new one.
             if (popContext != null && popContext.Context != null)
             {
-                popContext.Context.EditComplete(EditCompleteType.Cancelled);
+                popContext.Context.EditComplete(EditCompleteType.Canceled);
             }
             if (popContext == null)
             {
@@ -314,7 +314,7 @@ namespace NorbeTix.UI.Controls.PropertyGrid
                 // Closing without a true DialogResult, such as with the close button, cancels the
                 // edit.
                 if (!result.HasValue || !result.Value)
-                    popContext.Context.EditComplete(EditCompleteType.Cancelled);
+                    popContext.Context.EditComplete(EditCompleteType.Canceled);
             };
             popWindow.Show();
 

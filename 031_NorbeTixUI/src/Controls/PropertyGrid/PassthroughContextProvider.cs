@@ -296,7 +296,7 @@ namespace NorbeTix.UI.Controls.PropertyGrid
                         // Children still in the dictionary never reported completion. They are
                         // cancelled unless this context itself was completed.
                         if (editComplete == null)
-                            context.EditComplete(EditCompleteType.Cancel);
+                            context.EditComplete(EditCompleteType.Canceled);
                         if (context is IDisposable)
                             ((IDisposable)context).Dispose();
                     }
