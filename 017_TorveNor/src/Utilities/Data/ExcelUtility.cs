@@ -1696,7 +1696,7 @@ namespace TorveNor.Utilities.Data
 			if (excelFile != null)
 			{
 				excelFile.Save(filePath, format);
-				returnData = new FileInfoData(filePath);
+				returnData = new FileInfoData(new FileInfo(filePath));
 			}
 			return returnData;
 		}
