@@ -168,7 +168,7 @@ namespace TorveNor.ServiceLayer.Services.Module
 			}
 
 			string modulePath = ModulePath.GetDeployPath(moduleName);
-			string dllPath = modulePath + "\\ServiceClientDlls";
+			string dllPath = Path.Combine(modulePath, "ServiceClientDlls");
 
 			//Copy the ServiceClientsDlls over
 			string fileName = moduleName + ".ServicesClients.Net.dll";
@@ -177,7 +177,7 @@ namespace TorveNor.ServiceLayer.Services.Module
 			log.Debug("copying services clients to resources dirs");
 
 			// Overwrites any existing copy in the web library resource folder.
-			File.Copy(copyFromFileName, modulePath + "\\" + AbstractServiceResource.GetResourceDirName(typeof(WebLibrary)) + "\\" + fileName, true);
+			File.Copy(copyFromFileName, Path.Combine(modulePath, AbstractServiceResource.GetResourceDirName(typeof(WebLibrary)), fileName), true);
 		}
 
 		/// <summary>
