@@ -48,8 +48,14 @@ namespace CosmosServer
 				return AccountInfo();
 			if (path.Length < 4 || path[0] != "dbs" || path[2] != "colls")
 				return Reply.Error(404, "NotFound", "Resource Not Found");
-			if (!collections.TryGetValue(path[1] + "/" + path[3], out Collection collection))
+			Collection collection = collections.TryGetValue(path[1] + "/" + path[3], out Collection named) ? named
+				: collections.Values.FirstOrDefault(c => c.DatabaseRid == path[1] && c.RidText == path[3]);
+			if (collection == null)
 				return Reply.Error(404, "NotFound", "Resource Not Found");
+			if (path.Length == 5 && path[4] == "docs" && method == "POST" && string.Equals(headers["x-ms-cosmos-is-query-plan-request"], "true", StringComparison.OrdinalIgnoreCase))
+				return QueryPlan();
+			if (path.Length == 5 && path[4] == "docs" && method == "POST" && headers["x-ms-documentdb-isquery"] != null)
+				return Query(collection, headers, body);
 			if (path.Length == 4 && method == "GET")
 				return new Reply { Body = CollectionInfo(collection) };
 			if (path.Length == 5 && path[4] == "docs" && method == "POST" && headers["x-ms-documentdb-isquery"] == null)
@@ -132,12 +138,106 @@ namespace CosmosServer
 		/// </summary>
 		private static Reply Feed(Collection collection, NameValueCollection headers)
 		{
+			return Page(collection, collection.Documents, headers);
+		}
+
+		/// <summary>
+		/// The plan of a query over the one partition key range: nothing for the client to do
+		/// itself (no ordering, aggregates or paging across ranges).
+		/// </summary>
+		private static Reply QueryPlan()
+		{
+			return new Reply
+			{
+				Body = new JsonObject
+				{
+					["partitionedQueryExecutionInfoVersion"] = 2,
+					["queryInfo"] = new JsonObject
+					{
+						["distinctType"] = "None", ["top"] = null, ["offset"] = null, ["limit"] = null, ["orderBy"] = new JsonArray(), ["orderByExpressions"] = new JsonArray(),
+						["groupByExpressions"] = new JsonArray(), ["groupByAliases"] = new JsonArray(), ["aggregates"] = new JsonArray(),
+						["groupByAliasToAggregateType"] = new JsonObject(), ["rewrittenQuery"] = "", ["hasSelectValue"] = false
+					},
+					["queryRanges"] = new JsonArray(new JsonObject { ["min"] = "", ["max"] = "FF", ["isMinInclusive"] = true, ["isMaxInclusive"] = false })
+				}
+			};
+		}
+
+		/// <summary>
+		/// A query of the form SELECT * FROM alias [WHERE alias.path op value [AND ...]] (op one of
+		/// = != &lt;&gt; &lt; &gt; &lt;= &gt;=, value a string, number, true, false, null or a
+		/// parameter); another form is refused as the service refuses a syntax error.
+		/// </summary>
+		private static Reply Query(Collection collection, NameValueCollection headers, string body)
+		{
+			JsonObject request = JsonNode.Parse(body) as JsonObject;
+			string text = (string)request?["query"] ?? string.Empty;
+			Dictionary<string, JsonNode> parameters = new Dictionary<string, JsonNode>();
+			foreach (JsonNode parameter in request?["parameters"] as JsonArray ?? new JsonArray())
+				parameters[(string)parameter["name"]] = parameter["value"];
+			System.Text.RegularExpressions.Match query = System.Text.RegularExpressions.Regex.Match(text,
+				@"^\s*SELECT\s+\*\s+FROM\s+(\w+)(?:\s+WHERE\s+(.+?))?\s*$", System.Text.RegularExpressions.RegexOptions.IgnoreCase | System.Text.RegularExpressions.RegexOptions.Singleline);
+			if (!query.Success)
+				return Reply.Error(400, "BadRequest", "Syntax error or a query form this gateway does not serve: " + text);
+			string alias = query.Groups[1].Value;
+			List<Func<JsonObject, bool>> conditions = new List<Func<JsonObject, bool>>();
+			if (query.Groups[2].Success)
+			{
+				foreach (string term in System.Text.RegularExpressions.Regex.Split(query.Groups[2].Value, @"\s+AND\s+", System.Text.RegularExpressions.RegexOptions.IgnoreCase))
+				{
+					System.Text.RegularExpressions.Match condition = System.Text.RegularExpressions.Regex.Match(term.Trim(),
+						"^" + alias + @"((?:\.\w+)+)\s*(=|!=|<>|<=|>=|<|>)\s*('(?:[^']|\\')*'|""[^""]*""|-?\d+(?:\.\d+)?|true|false|null|@\w+)$");
+					if (!condition.Success)
+						return Reply.Error(400, "BadRequest", "Syntax error or a condition this gateway does not serve: " + term);
+					string[] names = condition.Groups[1].Value.Trim('.').Split('.');
+					string op = condition.Groups[2].Value;
+					string literal = condition.Groups[3].Value;
+					JsonNode value = literal.StartsWith("@") ? (parameters.TryGetValue(literal, out JsonNode p) ? p : null)
+						: literal.StartsWith("'") ? JsonValue.Create(literal.Substring(1, literal.Length - 2).Replace("\\'", "'"))
+						: JsonNode.Parse(literal);
+					conditions.Add(document =>
+					{
+						JsonNode node = document;
+						foreach (string name in names)
+							node = (node as JsonObject)?[name];
+						return Compare(node, op, value);
+					});
+				}
+			}
+			return Page(collection, collection.Documents.Where(d => conditions.All(c => c(d))).ToList(), headers);
+		}
+
+		private static bool Compare(JsonNode left, string op, JsonNode right)
+		{
+			if (left == null || right == null)
+				return op == "=" ? left == null && right == null : (op == "!=" || op == "<>") && (left == null) != (right == null);
+			int order;
+			if (left.GetValueKind() == System.Text.Json.JsonValueKind.Number && right.GetValueKind() == System.Text.Json.JsonValueKind.Number)
+				order = left.GetValue<double>().CompareTo(right.GetValue<double>());
+			else if (left.GetValueKind() == right.GetValueKind())
+				order = string.CompareOrdinal(left.ToJsonString(), right.ToJsonString());
+			else
+				return op == "!=" || op == "<>";
+			switch (op)
+			{
+				case "=": return order == 0;
+				case "!=":
+				case "<>": return order != 0;
+				case "<": return order < 0;
+				case ">": return order > 0;
+				case "<=": return order <= 0;
+				default: return order >= 0;
+			}
+		}
+
+		private static Reply Page(Collection collection, List<JsonObject> documents, NameValueCollection headers)
+		{
 			int start = int.TryParse(headers["x-ms-continuation"], out int s) ? s : 0;
 			int size = int.TryParse(headers["x-ms-max-item-count"], out int m) && m > 0 ? m : 100;
-			List<JsonObject> page = collection.Documents.Skip(start).Take(size).ToList();
+			List<JsonObject> page = documents.Skip(start).Take(size).ToList();
 			Reply reply = new Reply { Body = new JsonObject { ["_rid"] = collection.RidText, ["Documents"] = new JsonArray(page.Select(d => d.DeepClone()).ToArray()), ["_count"] = page.Count } };
 			reply.Headers["x-ms-item-count"] = page.Count.ToString();
-			if (start + size < collection.Documents.Count)
+			if (start + size < documents.Count)
 				reply.Headers["x-ms-continuation"] = (start + size).ToString();
 			return reply;
 		}

@@ -82,11 +82,14 @@ namespace CosmosServer
 			if (!token.StartsWith("type=master") || signature == null)
 				return false;
 			string type = segments.Length == 0 ? string.Empty : segments.Length % 2 == 0 ? segments[segments.Length - 2] : segments[segments.Length - 1];
-			string link = string.Join("/", segments.Length % 2 == 0 ? segments : segments.Take(segments.Length - 1));
+			string[] owner = segments.Length % 2 == 0 ? segments : segments.Take(segments.Length - 1).ToArray();
+			// A request by resource ids signs the id of the resource (or the feed's owner) alone, in
+			// lower case; one by names signs the whole path.
+			string[] links = { string.Join("/", owner), owner.Length == 0 ? string.Empty : owner[owner.Length - 1].ToLowerInvariant() };
 			string date = request.Headers["x-ms-date"] ?? request.Headers["date"] ?? string.Empty;
-			string payload = request.HttpMethod.ToLowerInvariant() + "\n" + type.ToLowerInvariant() + "\n" + link + "\n" + date.ToLowerInvariant() + "\n\n";
 			using (HMACSHA256 hmac = new HMACSHA256(key))
-				return Convert.ToBase64String(hmac.ComputeHash(Encoding.UTF8.GetBytes(payload))) == signature;
+				return links.Any(link => Convert.ToBase64String(hmac.ComputeHash(Encoding.UTF8.GetBytes(
+					request.HttpMethod.ToLowerInvariant() + "\n" + type.ToLowerInvariant() + "\n" + link + "\n" + date.ToLowerInvariant() + "\n\n"))) == signature);
 		}
 	}
 

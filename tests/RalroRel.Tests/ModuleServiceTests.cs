@@ -213,7 +213,7 @@ namespace RalroRel.Tests
 		/// <summary>
 		/// Azure DocumentDB (the gateway stand-in of stubs/CosmosServer on 127.0.0.1:8081, master key
 		/// authorization): the update step upserts a document given as JSON text, the get step lists
-		/// it; a wrong key ends on the error path.
+		/// it and the query step finds it by its fields; a wrong key ends on the error path.
 		/// </summary>
 		[Fact]
 		public void AzureDocumentDBStepsRun()
@@ -227,6 +227,8 @@ namespace RalroRel.Tests
 			ResultData listed = Run(new GetDocumentFromAzureDocumentDB(), ("Azure Document DB Settings", orders));
 			Assert.Equal("Success", listed.ResultPath);
 			Assert.Contains(((IEnumerable<string>)listed["Documents"]), d => d.Contains(id) && d.Contains("Ann Lee"));
+			ResultData queried = Run(new QueryDocumentsFromAzureDocumentDB(), ("Azure Document DB Settings", orders), ("Query", "SELECT * FROM c WHERE c.id = '" + id + "' AND c.customer = 'Ann Lee'"));
+			Assert.Contains(id, Assert.Single((IEnumerable<string>)queried["Documents"]));
 
 			AzureDocumentDBSettings wrongKey = new AzureDocumentDBSettings { Endpoint = orders.Endpoint, AuthKey = Convert.ToBase64String(Encoding.UTF8.GetBytes("wrong")), Database = "sales", Collection = "orders" };
 			Assert.Equal("Error", Run(new GetDocumentFromAzureDocumentDB(), ("Azure Document DB Settings", wrongKey)).ResultPath);
