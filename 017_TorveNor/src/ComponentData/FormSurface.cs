@@ -602,8 +602,8 @@ namespace TorveNor.ComponentData
         #region Outcomes
 
         /// <summary>
-        /// Outcome paths offered by the components of the form, and the behavior's own outcome
-        /// path, each once.
+        /// Outcome paths offered by the components of the form (its buttons' outcome names among
+        /// them), and the behavior's own outcome path, each once.
         /// </summary>
         [PropertyHidden]
         public string[] OutboundScenarioNames
@@ -611,6 +611,13 @@ namespace TorveNor.ComponentData
             get
             {
                 List<string> names = new List<string>(this.GetOutcomes());
+                foreach (string buttonPath in this.FilterChildren<Welnotec.Components.IContentButton>().Select(button => button.OutcomePathName))
+                {
+                    if (!string.IsNullOrEmpty(buttonPath) && !names.Contains(buttonPath))
+                    {
+                        names.Add(buttonPath);
+                    }
+                }
                 string behaviorPath = this.GetBehavior()?.OutcomePath;
                 if (!string.IsNullOrEmpty(behaviorPath) && !names.Contains(behaviorPath))
                 {

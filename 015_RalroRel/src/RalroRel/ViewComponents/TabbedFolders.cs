@@ -1,3 +1,5 @@
+using System;
+using System.Linq;
 using NorbeTix.UI.Forms;
 using RalroRel.Helpers;
 using TorveNor.ServiceLayer.Services.Folder;
@@ -21,6 +23,18 @@ namespace RalroRel.ViewComponents
         {
             this.contextHolder = contextHolder;
             this.folderService = folderService;
+        }
+
+        /// <summary>
+        /// A folder's pages as tabs. The page name is matched ignoring case; a blank or unknown name
+        /// falls back to the folder's default page.
+        /// </summary>
+        public IViewComponentResult Invoke(string folderId, string pageName = null)
+        {
+            FolderViewData folderViewData = folderService.GetFolderViewData(contextHolder.GetCurrentUserContext(), folderId, null);
+            ViewPageData selectedPageData = string.IsNullOrWhiteSpace(pageName) ? null : folderViewData.Pages?.FirstOrDefault(p => string.Equals(pageName, p.ViewPageName, StringComparison.OrdinalIgnoreCase));
+            string selectedPageName = selectedPageData != null ? selectedPageData.ViewPageName : folderViewData.DefaultPageName;
+            return View(new TabbedFolderModel(folderViewData, folderId, selectedPageName));
         }
     }
 }

@@ -1996,6 +1996,7 @@ namespace TorveNor.Design.Flow
 			flow.endDate = element.endDate;
 			flow.disabled = !element.Enabled;
 			flow.FolderId = element.EntityFolderID;
+			flow.Source = element;
 			flow.HasBreakingIssues = element.ElementAttribute.Contains(ElementType.HasBreakingIssues);
 
 			flow.LoadComplete();

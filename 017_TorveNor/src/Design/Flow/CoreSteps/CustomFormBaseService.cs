@@ -25,12 +25,16 @@ namespace TorveNor.Design.Flow.CoreSteps
 
         /// <summary>
         /// The form's data becomes the step's result on the outcome path; the returned instruction
-        /// is what the flow shows the current user next.
+        /// is what the flow shows the current user next. It is read from the engine that ran the
+        /// step, which keeps its tracking data after a flow that ends is cleared from the store.
         /// </summary>
         public FlowExecutionStateInstruction CompleteStep(AbstractUserContext userContext, String flowTrackingId, String stepTrackingId, String outcomePath, DataPair[] resultData)
         {
-            FlowEngine.GetEngine(flowTrackingId, true).Done(flowTrackingId, stepTrackingId, new ResultData(outcomePath, resultData ?? new DataPair[0]));
-            return FlowEngine.GetTopFlowTrackingData(flowTrackingId).GetInstructionForCurrentUser();
+            FlowEngine engine = FlowEngine.GetEngine(flowTrackingId, true);
+            engine.Done(flowTrackingId, stepTrackingId, new ResultData(outcomePath, resultData ?? new DataPair[0]));
+            // the completed step's own instruction is no longer waiting (as FormService.ProcessForm drops it)
+            InstructionStack.RemoveInstructionById(flowTrackingId, stepTrackingId);
+            return engine.GetTopFlowTrackingData().GetInstructionForCurrentUser();
         }
     }
 }
