@@ -9,8 +9,8 @@ namespace JalroTia.Middlewares.RewriteURL.Rules
 {
     /// <summary>
     /// The portal's own addresses: "/studio/..." (where the login sends designers) is the portal in the
-    /// studio mode, and "/{instance}/{H|StudioH|M|T}/..." (the portal base URL of each display) is the
-    /// portal itself. Both are rewritten to the path after the prefix; the studio ones carry
+    /// studio mode, and "/{instance}/..." and "/{instance}/{H|StudioH|M|T}/..." (the portal base URL of
+    /// each display) are the portal itself. Both are rewritten to the path after the prefix; the studio ones carry
     /// ForceStudio=true, which AuthenticateRequestMiddleware turns into the Force-Studio header.
     /// </summary>
     public class PortalPathRewriteRule : ITorsanixRewriteRule
@@ -35,11 +35,10 @@ namespace JalroTia.Middlewares.RewriteURL.Rules
                 prefixLength = 1;
                 studio = true;
             }
-            else if (segments.Length > 2 && string.Equals(segments[1], TorveNor.ServiceLayer.Settings.GetSettings().DefaultInstanceName, StringComparison.OrdinalIgnoreCase)
-                && displayPrefixes.Contains(segments[2], StringComparer.OrdinalIgnoreCase))
+            else if (segments.Length > 1 && string.Equals(segments[1], TorveNor.ServiceLayer.Settings.GetSettings().DefaultInstanceName, StringComparison.OrdinalIgnoreCase))
             {
-                prefixLength = 2;
-                studio = string.Equals(segments[2], "StudioH", StringComparison.OrdinalIgnoreCase);
+                prefixLength = segments.Length > 2 && displayPrefixes.Contains(segments[2], StringComparer.OrdinalIgnoreCase) ? 2 : 1;
+                studio = prefixLength == 2 && string.Equals(segments[2], "StudioH", StringComparison.OrdinalIgnoreCase);
             }
             else
             {
