@@ -1,3 +1,5 @@
+using System;
+using System.Linq;
 using NorbeTix.UI.Forms;
 using RalroRel.Helpers;
 using TorveNor.ServiceLayer.Services.Folder;
