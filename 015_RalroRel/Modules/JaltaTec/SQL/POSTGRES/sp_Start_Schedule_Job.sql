@@ -4,6 +4,10 @@
 -- machine_ip are set, and its job schedule gets last_run_date and last_run_on_server, only when
 -- the run has not started yet, so of servers calling it at once only one gets true. Nothing calls
 -- it yet; ScheduledJobWorker marks its runs through the ORM.
+-- The job schedule triggers (ORMJobScheduleTriggerAttribute) give pending runs ids with
+-- uuid_generate_v4, of the uuid-ossp extension.
+CREATE EXTENSION IF NOT EXISTS "uuid-ossp"
+GO
 CREATE OR REPLACE FUNCTION "StartScheduledJob"(id varchar, machine_name varchar, machine_ip varchar)
 RETURNS boolean LANGUAGE plpgsql AS $$
 DECLARE

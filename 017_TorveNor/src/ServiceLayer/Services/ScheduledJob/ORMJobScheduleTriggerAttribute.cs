@@ -15,10 +15,11 @@ namespace TorveNor.ServiceLayer.Services.ScheduledJob
         /// <inheritdoc/>
         public override string GetAddTrigger(Type t)
         {
-            // The JobScheduleLog type is checked before any trigger text is built, because the
-            // delete trigger on this table writes to job_schedule_log.
+            // The JobScheduleLog and JobPending types are checked before any trigger text is built,
+            // because the triggers on this table write to job_schedule_log and job_pending.
             DynamicORM orm = new();
             orm.CheckType(typeof(JobScheduleLog), true);
+            orm.CheckType(typeof(JobPending), true);
 
             PrepareTriggerParams(t, out string tableName, out string primaryKeyName, out string folderFieldName, out string reviewStatusFieldName);
             string createTriggerQuery = DynamicORM.DatabaseDriver.ScriptStorage.GetFolderEntityInsertTrigger(tableName, primaryKeyName, folderFieldName, reviewStatusFieldName, false);
