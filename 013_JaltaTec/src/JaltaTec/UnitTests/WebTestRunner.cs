@@ -14,8 +14,8 @@ namespace JaltaTec.UnitTests
 {
     /// <summary>
     /// Runs a browser test: opens the browser the test runner chose (NUnitTestExecutionSettings,
-    /// Chrome when none is chosen) on the portal, hands the driver to the test and closes the
-    /// browser afterwards.
+    /// Chrome when none is chosen), through its installed driver, on the portal, hands the driver to
+    /// the test and closes the browser afterwards.
     /// </summary>
     public static class WebTestRunner
     {
@@ -56,25 +56,26 @@ namespace JaltaTec.UnitTests
 
         private static void Run(Action<RemoteWebDriver> test, string subUrl, string sessionId, bool closeBrowser, bool runInHeadless)
         {
-            string[] browsers = NUnitTestExecutionSettings.CurrentSettings?.CertainBrowsers;
-            string browser = browsers != null && browsers.Length > 0 ? browsers[0] : "Chrome";
+            WebTestsHelper.CheckIfSelenimumIsConfigured();
+            string browser = WebTestsHelper.GetRunnerBrowser();
+            string driverPath = WebTestsHelper.FindBrowserDriver(browser);
             DriverService service;
             DriverOptions options;
             switch (browser)
             {
                 case "Firefox":
-                    service = FirefoxDriverService.CreateDefaultService();
+                    service = FirefoxDriverService.CreateDefaultService(driverPath);
                     FirefoxOptions firefox = new FirefoxOptions();
                     if (runInHeadless)
                         firefox.AddArgument("-headless");
                     options = firefox;
                     break;
                 case "InternetExplorer":
-                    service = InternetExplorerDriverService.CreateDefaultService();
+                    service = InternetExplorerDriverService.CreateDefaultService(driverPath);
                     options = new InternetExplorerOptions();
                     break;
                 default:
-                    service = ChromeDriverService.CreateDefaultService();
+                    service = ChromeDriverService.CreateDefaultService(driverPath);
                     ChromeOptions chrome = new ChromeOptions();
                     if (runInHeadless)
                         chrome.AddArgument("--headless=new");

@@ -1,9 +1,11 @@
 using System;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using OpenQA.Selenium;
 using OpenQA.Selenium.Interactions;
 using OpenQA.Selenium.Support.UI;
+using TorveNor.Utilities.FrameworkUnitTests;
 
 namespace JaltaTec.UnitTests
 {
@@ -89,6 +91,45 @@ namespace JaltaTec.UnitTests
         public static void PressKey(IWebDriver driver, string key)
         {
             new Actions(driver).SendKeys(key).Perform();
+        }
+
+        /// <summary>
+        /// The browser the test runner chose (NUnitTestExecutionSettings), Chrome when none is chosen.
+        /// </summary>
+        internal static string GetRunnerBrowser()
+        {
+            string[] browsers = NUnitTestExecutionSettings.CurrentSettings?.CertainBrowsers;
+            return browsers != null && browsers.Length > 0 ? browsers[0] : "Chrome";
+        }
+
+        /// <summary>
+        /// The installed driver program of the browser (chromedriver, geckodriver, IEDriverServer) on
+        /// the PATH; null when it is not installed.
+        /// </summary>
+        internal static string FindBrowserDriver(string browser)
+        {
+            string name = browser == "Firefox" ? "geckodriver" : browser == "InternetExplorer" ? "IEDriverServer" : "chromedriver";
+            foreach (string directory in (Environment.GetEnvironmentVariable("PATH") ?? string.Empty).Split(Path.PathSeparator))
+            {
+                foreach (string file in new[] { name, name + ".exe" })
+                {
+                    string path = Path.Combine(directory, file);
+                    if (directory.Length > 0 && File.Exists(path))
+                        return path;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Fails the browser tests of a fixture at once when the driver of the runner's browser is
+        /// not installed.
+        /// </summary>
+        public static void CheckIfSelenimumIsConfigured()
+        {
+            string browser = GetRunnerBrowser();
+            if (FindBrowserDriver(browser) == null)
+                throw new InvalidOperationException("Selenium is not configured: no driver for " + browser + " is installed on the PATH.");
         }
     }
 }

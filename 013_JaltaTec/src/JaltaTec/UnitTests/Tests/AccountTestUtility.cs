@@ -17,7 +17,7 @@ namespace JaltaTec.UnitTests.Tests
             account.EmailAddress = email;
             account.EntityFolderID = "ACCOUNTS FOLDER";
             account.CanUsePortal = true;
-            account.AuthenticationType = UserAuthenticationType.Native;
+            account.AuthenticationType = UserAuthenticationType.Password;
             account.UserCulture = culture;
             account.LanguageName = language;
 

@@ -150,7 +150,7 @@ namespace JaltaTec.UnitTests.Tests.Services
             account.EntityDescription = "Designer account";
             account.UserType = AccountType.Designer;
             account.CanUsePortal = true;
-            account.AuthenticationType = UserAuthenticationType.DecisionsAccount;
+            account.AuthenticationType = UserAuthenticationType.Password;
             AccountService.Instance.AddNewAccount
                 (new SystemUserContext(), account, null, "<password>");
             return account;

@@ -6,6 +6,7 @@ using System.Text.RegularExpressions;
 using System.Xml;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.Accounts;
+using Group = TorveNor.ServiceLayer.Services.Accounts.Group;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.Groups;
 using TorveNor.ServiceLayer.Utilities;
@@ -58,7 +59,7 @@ namespace JaltaTec.UnitTests.Tests.Utilities
             newAccount.EntityFolderID = "ACCOUNTS FOLDER";
             newAccount.CanUsePortal = true;
             newAccount.UserIdentifier = newAccount.AccountID + "user12";
-            newAccount.AuthenticationType = UserAuthenticationType.Forms;
+            newAccount.AuthenticationType = UserAuthenticationType.Password;
             AccountService.Instance.AddNewAccount(new SystemUserContext(), newAccount, null, "decisions");
             return newAccount;
         }

@@ -54,7 +54,7 @@ namespace JaltaTec.UnitTests.Tests.Utilities
             // in with.
             testAccount.SetPassword("test");
 
-            testAccount.AuthenticationType = UserAuthenticationType.Forms;
+            testAccount.AuthenticationType = UserAuthenticationType.Password;
             testAccount.UserType = AccountType.Person;
             
             orm.Store(testAccount);

@@ -27,12 +27,12 @@ namespace Decisions.UnitTests.Tests.Design.InputData
                 FrameworkUnitTestAssertion.Assert(hasChanges, "Session should should be marked as Changed");
         }
 
-        public static void AssertDataDescriptions(this DataDesignSession session, DataDescription[] expectedInputData, DataDesignerSurfaceType surfaceType = DataDesignerSurfaceType.InputData)
+        public static void AssertDataDescriptions(this DataDesignSession session, DataDescription[] expectedInputData, DataDesignerSurfaceType surfaceType = DataDesignerSurfaceType.Input)
         {
             // Reads the diagrams from the side chosen by surfaceType; any value other than
             // InputData selects the output diagrams.
             var diagramsDataDescriptions
-                    = (surfaceType == DataDesignerSurfaceType.InputData ? session.InputDiagrams : session.OutputDiagrams)
+                    = (surfaceType == DataDesignerSurfaceType.Input ? session.InputDiagrams : session.OutputDiagrams)
                         .Select(dg => dg.DataDescription)
                         .ToArray();
             FrameworkUnitTestAssertion.AssertEqual(diagramsDataDescriptions, expectedInputData, "Diagrams data description do not match expected data descriptions");

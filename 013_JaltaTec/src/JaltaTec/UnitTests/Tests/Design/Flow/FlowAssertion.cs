@@ -133,7 +133,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Flow
             {
                 Array.ForEach(inputData, input =>
                 {
-                    DataDesignerService.Instance.AddDiagram(UserContextHolder.GetCurrent(), session.SessionId, DataDesignerSurfaceType.Diagram, new AddDiagramDisplayData(input), false);
+                    DataDesignerService.Instance.AddDiagram(UserContextHolder.GetCurrent(), session.SessionId, DataDesignerSurfaceType.Input, new AddDiagramDisplayData(input), false);
                 });
                 // The returned flag tells the data designer whether to save the session after the
                 // diagrams are added.
