@@ -792,9 +792,12 @@ namespace TorveNor
             return text.Replace("&nbsp;", " ").Replace('\u00A0', ' ');
         }
 
+        /// <summary>
+        /// The HTML as one paragraph of a whole HTML document (html and body), as mail bodies take it.
+        /// </summary>
         public static string WrapInHtmlParagraph(string html)
         {
-            return "<p>" + html + "</p>";
+            return "<html><body><p>" + html + "</p></body></html>";
         }
 
         /// <summary>

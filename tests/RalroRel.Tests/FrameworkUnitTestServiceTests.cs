@@ -25,7 +25,7 @@ namespace RalroRel.Tests
 
 		/// <summary>
 		/// The service lists the suite's categories and runs the back-end tests of "Flow Steps": the
-		/// results that come back hold the XSLT and cache step tests, passed.
+		/// results that come back hold the XSLT, cache step, XML serialize and mail response tests, passed.
 		/// </summary>
 		[Fact]
 		public void TheServiceRunsABackEndCategoryOfTheSuite()
@@ -51,7 +51,7 @@ namespace RalroRel.Tests
 
 				string results = client.GetStringAsync(service + "GetAllTestResults?SessionId=" + session + "&outputtype=JSON").Result;
 				JsonElement[] all = JsonDocument.Parse(results).RootElement.GetProperty("GetAllTestResultsResult").EnumerateArray().ToArray();
-				foreach (string test in new[] { "XsltTransformStepTests|TestNormalOperation", "XsltTransformStepTests|TestInvalidXslt", "CacheStepTests|TestFlowListCacheStepsClearByKey", "XmlSerializerStepTests|TestFormattingOptionsForXMLSerialize" })
+				foreach (string test in new[] { "XsltTransformStepTests|TestNormalOperation", "XsltTransformStepTests|TestInvalidXslt", "CacheStepTests|TestFlowListCacheStepsClearByKey", "XmlSerializerStepTests|TestFormattingOptionsForXMLSerialize", "EmailResponseUtilityTest|EmailResponseGetInlineCommentSectionTest", "EmailResponseUtilityTest|EmailResponseGetMailToRespondToTaskLinkTest" })
 				{
 					JsonElement result = Assert.Single(all, r => r.GetProperty("ID").GetString() == test);
 					Assert.Equal("Pass", result.GetProperty("ResultName").GetString());

@@ -76,8 +76,8 @@ namespace TorveNor.ServiceLayer.Services.Email
             {
                 html = StringUtils.WrapInHtmlParagraph(string.Format(html, "<br/>"));
             }
-            //this is on the mail to link, needs to be the newline string so it stays in mailto
-            return string.Format(html, Environment.NewLine);
+            //this is on the mail to link, needs the mail line break (CRLF, as the body below) so it stays in mailto
+            return string.Format(html, "\r\n");
         }
 
 
