@@ -23,7 +23,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
     [DataContract]
     [Writable]
     [Exportable]
-    public class Folder : AbstractFolderEntity
+    public class Folder : AbstractFolderEntity, IExportable, IConditionalExportable
     {
         /// <summary>
         /// Cache configurations used per folder id, so that ClearCacheForFolder can drop them.
@@ -358,6 +358,15 @@ namespace TorveNor.ServiceLayer.Services.Folder
         public bool IsExportable()
         {
             return GetFolderBehavior().IsExportable(this);
+        }
+
+        /// <summary>
+        /// A folder depends on nothing of its own; the export takes its contents from its behavior's
+        /// suggested exports.
+        /// </summary>
+        public IORMEntity[] GetExportEntities(IORMEntity[] entities)
+        {
+            return new IORMEntity[0];
         }
 
         public bool HasAnyDefaultPattern()
