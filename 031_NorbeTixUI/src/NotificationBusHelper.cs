@@ -64,7 +64,7 @@ namespace NorbeTix.UI
         /// <typeparam name="T">Message type</typeparam>
         public static string AddListener<T>(this FrameworkElement element, string bus, Action<T> callback)
         {
-            return element.AddListener(bus, callback, MessageThreadOption.Direct);
+            return element.AddListener(bus, callback, MessageThreadOption.SenderThread);
         }
         public static string AddListener<T>(this FrameworkElement element, string bus, Action<T> callback, MessageThreadOption threadOption)
         {
@@ -74,7 +74,7 @@ namespace NorbeTix.UI
         // UIElement isn't really adequate in silverlight. collapsed elements aren't unloaded in SL using OnFinishedRenderingSubTree
         public static string AddListener<T>(this UIElement element, string bus, Action<T> callback)
         {
-            return element.AddListener(bus, callback, MessageThreadOption.Direct);
+            return element.AddListener(bus, callback, MessageThreadOption.SenderThread);
         }
         public static string AddListener<T>(this UIElement element, string bus, Action<T> callback, MessageThreadOption threadOption)
         {

@@ -264,7 +264,8 @@ namespace NorbeTix.UI.Controls {
                         title ?? "Error",
                         errorMessage,
                         NorbeTix.UI.Dialogs.MessageDialogButton.OK,
-                        NorbeTix.UI.Dialogs.MessageDialogIcon.Warning);
+                        NorbeTix.UI.Dialogs.MessageDialogIcon.Warning,
+                        null);
                 }
                 else {
                     // with developer-level errors enabled we show the stacktrace, in all other cases we don't

@@ -188,7 +188,7 @@ namespace NorbeTix.UI.Logging
 				return;
 			initialized = true;
 			// an easier way to log things - just put the thing in a bus
-			tram.AddConverter<object, LogData>((input) => LogDataSink(input));
+			tram.AddConverter<object, LogData>((input) => LogDataSink(input), MessageThreadOption.SenderThread);
 
 			LoadSettings();
 		}
@@ -309,12 +309,12 @@ namespace NorbeTix.UI.Logging
             LogData[] logList = LogRead();
             ResultData result = new ResultData();
             List<ReportRow> rows = new List<ReportRow>();
-            ReportColumnInfo column1 = new ReportColumnInfo() { Title = "Category", FieldName = "Category", AllowSort=true, AllowGroup=true, FullTypeName = typeof(string).FullName, IsVisible = true, Width = 150, SortingOrder=SortOrder.None, Alignment = TextAlignment.Default };
-            ReportColumnInfo column2 = new ReportColumnInfo() { Title = "Level", FieldName = "Level", AllowSort = true, AllowGroup = true, FullTypeName = typeof(string).FullName, IsVisible = true, Width = 85, SortingOrder = SortOrder.None, Alignment = TextAlignment.Default };
+            ReportColumnInfo column1 = new ReportColumnInfo() { Title = "Category", FieldName = "Category", AllowSort=true, AllowGroup=true, FullTypeName = typeof(string).FullName, IsVisible = true, Width = 150, SortingOrder=SortOrder.None, Alignment = TextAlignment.Left };
+            ReportColumnInfo column2 = new ReportColumnInfo() { Title = "Level", FieldName = "Level", AllowSort = true, AllowGroup = true, FullTypeName = typeof(string).FullName, IsVisible = true, Width = 85, SortingOrder = SortOrder.None, Alignment = TextAlignment.Left };
             // Rows are sorted newest first by default on this column.
-            ReportColumnInfo column3 = new ReportColumnInfo() { Title = "Date Time", FieldName = "Date Time", AllowSort = true, AllowGroup = true, FullTypeName = typeof(DateTime).FullName, IsVisible = true, Width = 135, SortingOrder = SortOrder.Descending, Alignment = TextAlignment.Default, DateTimeFormat = default(DateTimeFormat) };
+            ReportColumnInfo column3 = new ReportColumnInfo() { Title = "Date Time", FieldName = "Date Time", AllowSort = true, AllowGroup = true, FullTypeName = typeof(DateTime).FullName, IsVisible = true, Width = 135, SortingOrder = SortOrder.Descending, Alignment = TextAlignment.Left, DateTimeFormat = default(DateTimeFormat) };
             // Infinite width lets the message column take the remaining space.
-            ReportColumnInfo column4 = new ReportColumnInfo() { Title = "Message", FieldName = "Message", AllowSort = false, AllowGroup = false, FullTypeName = typeof(string).FullName, IsVisible = true, Width = double.PositiveInfinity, SortingOrder = SortOrder.None, Alignment = TextAlignment.Default };
+            ReportColumnInfo column4 = new ReportColumnInfo() { Title = "Message", FieldName = "Message", AllowSort = false, AllowGroup = false, FullTypeName = typeof(string).FullName, IsVisible = true, Width = double.PositiveInfinity, SortingOrder = SortOrder.None, Alignment = TextAlignment.Left };
             result.Columns = new ReportColumnInfo[] { column1, column2, column3, column4 };
             foreach (LogData log in logList)
             {

@@ -63,7 +63,7 @@ namespace TorveNor.ServiceLayer.Services.Notifications
                 body = EmailTemplateService.Instance.GetTemplatedBody(new SystemUserContext(), EmailTemplateId, body);
             }
 
-            string from = PortalSettingsService.GetInternalPortalSettings().DefaultEmailAddress;
+            string from = string.IsNullOrEmpty(message.From) ? PortalSettingsService.GetInternalPortalSettings().DefaultEmailAddress : message.From;
             MailHelper.SendHtmlMail(from, EmailAddress, message.Subject, body, message.Attachments);
         }
 

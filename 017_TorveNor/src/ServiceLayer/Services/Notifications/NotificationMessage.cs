@@ -29,6 +29,12 @@ namespace TorveNor.ServiceLayer.Services.Notifications
             NotificationMessageType = notificationMessageType;
         }
 
+        /// <summary>
+        /// The sender's address; when empty, email goes out from the portal's default address.
+        /// </summary>
+        [DataMember]
+        public string From { get; set; }
+
         [DataMember]
         public string Subject { get; set; }
 
