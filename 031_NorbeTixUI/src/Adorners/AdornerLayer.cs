@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -386,7 +387,7 @@ namespace NorbeTix.UI.Adorners
     {
       // The children are copied first because RemoveAdorner changes the collection during the
       // loop.
-      List<UIElement> adorners = new List<UIElement>( this.Children );
+      List<UIElement> adorners = new List<UIElement>( this.Children.OfType<UIElement>() );
       foreach( UIElement adorner in adorners )
       {
         UIElement attachedTo = this.GetAttachedToElement( adorner );
@@ -400,7 +401,7 @@ namespace NorbeTix.UI.Adorners
     /// </summary>
     public void RemoveAllAdorners()
     {
-      List<UIElement> adorners = new List<UIElement>( this.Children );
+      List<UIElement> adorners = new List<UIElement>( this.Children.OfType<UIElement>() );
       foreach( UIElement adorner in adorners )
       {
         UIElement attachedTo = this.GetAttachedToElement( adorner );

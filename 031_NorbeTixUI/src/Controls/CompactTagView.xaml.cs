@@ -365,7 +365,7 @@ namespace NorbeTix.UI.Controls
 				return;
 			// The press position is stored and the mouse captured, so the release still reaches
 			// this element even if the pointer has left it.
-			mouseDownLocation = e;
+			mouseDownLocation = (GlobalPoint)e;
 			deleteElement.CaptureMouse();
 			e.Handled = true;
 		}

@@ -344,7 +344,7 @@ namespace NorbeTix.UI.Controls
 
         private bool HasFocus()
         {
-            object focusedElement = FocusManager.GetFocusedElement();
+            object focusedElement = Keyboard.FocusedElement;
             if (focusedElement == textBox || focusedElement == searchButton || focusedElement == clearButton)
                 return true;
 

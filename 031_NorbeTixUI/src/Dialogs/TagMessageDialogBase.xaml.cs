@@ -104,7 +104,7 @@ namespace NorbeTix.UI.Dialogs
 				b.Click += this.btn_Click;
 
                 // Set keyboard options
-                b.TabNavigation = KeyboardNavigationMode.Once;
+                System.Windows.Input.KeyboardNavigation.SetTabNavigation(b, System.Windows.Input.KeyboardNavigationMode.Once);
                 b.IsTabStop = true;
                 // Tab order follows the declaration order returned by GetSelectedButtons, starting
                 // at 0.

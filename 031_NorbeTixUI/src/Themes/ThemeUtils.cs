@@ -159,7 +159,7 @@ namespace NorbeTix.UI.Themes
 										{
 											// The ".Net" to ".SL" replacement is applied to the
 											// element's full markup before it is parsed as XAML.
-											val = System.Windows.Markup.XamlReader.Load(s.Replace(".Net", ".SL"));
+											val = System.Windows.Markup.XamlReader.Parse(s.Replace(".Net", ".SL"));
 										}
 										catch { }
 										finally

@@ -4,7 +4,6 @@ using System.Windows.Input;
 using TorveNor.SL;
 using NorbeTix.UI.Utilities;
 using NorbeTix.UI.Actions;
-using NorbeTix.UI.SubmitChanges;
 
 /// <summary>
 /// Controller for CalendarView and CompactDayView.

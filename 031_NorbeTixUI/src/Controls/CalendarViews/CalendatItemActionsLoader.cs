@@ -3,7 +3,6 @@ using System.Windows;
 using TorveNor.SL;
 using TorveNor.Design.Report.Calendar;
 using NorbeTix.UI.Actions;
-using NorbeTix.UI.SubmitChanges;
 
 namespace NorbeTix.UI.Controls.CalendarViews
 {

@@ -59,7 +59,7 @@ namespace NorbeTix.UI.Controls.DataGrid
             checkBox.IsHitTestVisible = false;
             checkBox.ClickMode = ClickMode.Press;
             checkBox.Margin = new Thickness(0, 3, 0, 0);
-            if(Binding != null || !DesignerProperties.IsInDesignTool)
+            if(Binding != null || !DesignerProperties.GetIsInDesignMode(checkBox))
             {
                 checkBox.SetBinding(ToggleButton.IsCheckedProperty, Binding);
             }

@@ -104,7 +104,7 @@ namespace NorbeTix.UI.Controls.DataGrid
 				return;
 
 			// show next state
-			if (SortOrder == SortOrder.NotSpecified)
+			if (SortOrder == SortOrder.None)
 			{
 				if (ascIndicator != null)
 					ascIndicator.Visibility = Visibility.Visible;

@@ -226,7 +226,7 @@ namespace NorbeTix.UI.Controls.Matrix
         /// <summary>
         /// Never scrolls; the rectangle comes back unchanged.
         /// </summary>
-        public Rect MakeVisible(UIElement visual, Rect rectangle)
+        public Rect MakeVisible(Visual visual, Rect rectangle)
         {
             return rectangle;
         }
@@ -423,7 +423,7 @@ namespace NorbeTix.UI.Controls.Matrix
         /// </summary>
         internal T GetChildrenInsidePoint<T>(GlobalPoint point) where T : DependencyObject
         {
-            foreach (var child in content.Children)
+            foreach (UIElement child in content.Children)
             {
                 if (point.IsInside(child))
                     return child as T;

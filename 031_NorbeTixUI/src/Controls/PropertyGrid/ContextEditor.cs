@@ -18,7 +18,7 @@ using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.Design.Properties.Attributes;
-using BooleanToVisibilityConverter = NorbeTix.UI.XamlConverters.BooleanToVisibilityConverter;
+using BooleanToVisibilityConverter = System.Windows.Controls.BooleanToVisibilityConverter;
 
 namespace NorbeTix.UI.Controls.PropertyGrid
 {
@@ -245,7 +245,7 @@ namespace NorbeTix.UI.Controls.PropertyGrid
             }
             // Children are copied first because removing from the live collection while
             // enumerating it would throw.
-            var uiElements = new List<UIElement>(this.contentZone.Children);
+            var uiElements = new List<UIElement>(this.contentZone.Children.OfType<UIElement>());
             foreach(var element in uiElements)
             {
                 if (element == null) continue;
@@ -404,11 +404,11 @@ namespace NorbeTix.UI.Controls.PropertyGrid
                     // and Bottom ones are.
                     if (editorInformation == null || editorInformation.EditorType == ObjectEditorType.ToolbarButton)
                         continue;
-                    if (editorInformation.EditorType == ObjectEditorType.Bottom)
+                    if (editorInformation.EditorType == ObjectEditorType.BelowProperties)
                         bottom.Add(editorInformation);
-                    else if (editorInformation.EditorType == ObjectEditorType.Middle)
+                    else if (editorInformation.EditorType == ObjectEditorType.InsteadOfProperties)
                         middle.Add(editorInformation);
-                    else if (editorInformation.EditorType == ObjectEditorType.Top)
+                    else if (editorInformation.EditorType == ObjectEditorType.AboveProperties)
                         top.Add(editorInformation);
                 }
             }
@@ -571,7 +571,7 @@ namespace NorbeTix.UI.Controls.PropertyGrid
             // Count below re-runs the query.
             this.globalIssuesList.ItemsSource = (issues ?? new ValidationIssue[0]).Where(v => v != null && !paths.Contains(v.ReferenceProperty)).Select((v, i) =>
                                                                                                                        new Tuple<string, bool, bool, ValidationIssue>(v.Reason,
-                                                                                                                                                      v.Level == BreakLevel.Error,
+                                                                                                                                                      v.Level == BreakLevel.Fatal,
                                                                                                                                                       i == 0,
                                                                                                                                                       v));
             this.globalIssuesContainer.Visibility = this.globalIssuesList.ItemsSource != null && this.globalIssuesList.ItemsSource.Count() > 0 ? Visibility.Visible : Visibility.Collapsed;
@@ -626,7 +626,7 @@ namespace NorbeTix.UI.Controls.PropertyGrid
             string message = "";
             foreach (ValidationIssue issue in issues)
             {
-                if (issue.Level == BreakLevel.Error)
+                if (issue.Level == BreakLevel.Fatal)
                 {
                     message += issue.Reason + System.Environment.NewLine;
                 }
@@ -651,7 +651,7 @@ namespace NorbeTix.UI.Controls.PropertyGrid
                 var validationState = this.context.GetInvalidReasons();
                 if ((validationState != null) && (validationState.Length > 0))
                 {
-                    var conutErrors = validationState.Count(x => (x.Level == BreakLevel.Error));
+                    var conutErrors = validationState.Count(x => (x.Level == BreakLevel.Fatal));
                     if (conutErrors > 0)
                     {
                         MessageDialog.Show(String.Format("{0} validation break(s)", conutErrors), BuildValidationIssuesMessage(validationState));

@@ -48,7 +48,7 @@ namespace NorbeTix.UI.Controls.PropertyGrid
             // FailOnError is false, so a sub-context that cannot be built does not stop the parent
             // grid. A new builder is made on each read so the nested grid reloads the current
             // value.
-            SubContextBuilder scb = new SubContextBuilder(context.ContextProvider, context.PropertyPath){ FailOnError = false };
+            SubContextBuilder scb = new SubContextBuilder(context.ContextProvider, context.PropertyPath, null){ FailOnError = false };
             editor.SetContextBuilder(scb);
         }
     }

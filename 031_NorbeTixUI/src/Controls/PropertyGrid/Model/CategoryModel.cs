@@ -172,7 +172,7 @@ namespace NorbeTix.UI.Controls.PropertyGrid.Model
                 // Settings using this editor are shown as an embedded sub-grid built from the same
                 // provider at the child path, with errors not failing the build.
                 if (contextPropertyNode.EditorClassName == "default:gridEmbed")
-                    newNodes.Insert(newIndex, new PropertyGridModel(new SubContextBuilder(provider, newPath) { FailOnError = false }, newPath));
+                    newNodes.Insert(newIndex, new PropertyGridModel(new SubContextBuilder(provider, newPath, null) { FailOnError = false }, newPath));
                 else
                     newNodes.Insert(newIndex, new PropertyNode(provider, newPath, contextPropertyNode));
             }
