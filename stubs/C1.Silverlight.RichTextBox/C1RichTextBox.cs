@@ -12,6 +12,14 @@ namespace C1.Silverlight.RichTextBox
     public class C1RichTextBox : System.Windows.Controls.RichTextBox
     {
         /// <summary>
+        /// The document's plain text, without the line break that ends its last paragraph.
+        /// </summary>
+        public string Text
+        {
+            get { return new TextRange(this.Document.ContentStart, this.Document.ContentEnd).Text.TrimEnd('\r', '\n'); }
+        }
+
+        /// <summary>
         /// The document as HTML. Setting it parses the HTML: block elements (p, div, h1-h6, li) become
         /// paragraphs, b/strong, i/em and u bold, italic and underlined spans, a hyperlinks, br line breaks,
         /// and text runs; reading it writes the paragraphs back in the same elements.

@@ -88,7 +88,7 @@ namespace NorbeTix.UI.Themes
 		/// </summary>
 		private void UpdateFontForeground(DesignerColor designerColor)
 		{
-			if (designerColor.Type == ThemeGradientType.Custom)
+			if (designerColor.Type == ThemeGradientType.Key)
 			{
 				((ThemeLabel)themeFont).Foreground = string.Format("{{StaticResource {0}}}" , designerColor.ThemeBrushKey);
 			}

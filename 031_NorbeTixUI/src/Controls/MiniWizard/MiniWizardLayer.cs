@@ -75,7 +75,7 @@ namespace NorbeTix.UI.Controls.MiniWizard
 
             double contentWidth = content.DesiredSize.Width;
             double contentHeight = content.DesiredSize.Height;
-            Rect host = new Rect(0, 0, Application.Current.Host.Content.ActualWidth, Application.Current.Host.Content.ActualHeight);
+            Rect host = new Rect(0, 0, Application.Current.MainWindow.ActualWidth, Application.Current.MainWindow.ActualHeight);
             // Starts centred under the target. For example, target x 300 and width 200 give area.X
             // 200.
             Rect area = ComputeFinalArea(pt, contentWidth, contentHeight,
