@@ -53,7 +53,7 @@ namespace NorbeTix.UI.Actions
 			{
 				BaseActionType baseActionType = SilverServices.FolderService.GetActionByUniqueName(user, action.ActionUniqueName);
 				if (action is NavigateActionHeader)
-					((NavigateToFolderAction)baseActionType).NavigationType = ((NavigateActionHeader)action).NavigationType;
+					((NavigateToFolderAction)baseActionType).NavigationType = (TorveNor.ServiceLayer.Actions.Common.NavigateType)((NavigateActionHeader)action).NavigationType;
 				// If no action matches the unique name, nothing runs and no error is shown.
 				if (baseActionType != null)
 				{
@@ -417,11 +417,11 @@ namespace NorbeTix.UI.Actions
 				}
                 else if (navigateBehavior == NavigateBehavior.Portal)
                 {
-                    nah.NavigationType = NavigateType.LayoutPortal;
+                    nah.NavigationType = TorveNor.ServiceLayer.Actions.NavigateType.Portal;
                 }
                 else if (navigateBehavior == NavigateBehavior.Window)
                 {
-                    nah.NavigationType = NavigateType.NewWindow;
+                    nah.NavigationType = TorveNor.ServiceLayer.Actions.NavigateType.NewWindow;
                 }
                 else if (navigateBehavior == NavigateBehavior.Default)
                 {
@@ -430,11 +430,11 @@ namespace NorbeTix.UI.Actions
                     // header's own navigation type is kept.
                     if(LocalServicesHelper.SilverApplication != null && !LocalServicesHelper.SilverApplication.RunInPortal)
                     {
-                        nah.NavigationType = NavigateType.NewWindow;
+                        nah.NavigationType = TorveNor.ServiceLayer.Actions.NavigateType.NewWindow;
                     }
                     else if (host.GetProvidedStuff<SilverWindowContent>() != null)
                     {
-                        nah.NavigationType = NavigateType.NewWindow;
+                        nah.NavigationType = TorveNor.ServiceLayer.Actions.NavigateType.NewWindow;
                     }
                 }
 

@@ -102,7 +102,7 @@ namespace NorbeTix.UI.Controls.Charting
 		{
 			if (chartInfo.ChartLabelType == ChartLabelType.None)
 				return "";
-			else if (chartInfo.ChartLabelType == ChartLabelType.Label)
+			else if (chartInfo.ChartLabelType == ChartLabelType.Name)
 				return adi.Label;
 			else if (chartInfo.ChartLabelType == ChartLabelType.Value)
 				return string.Format("{0}", adi.Value);

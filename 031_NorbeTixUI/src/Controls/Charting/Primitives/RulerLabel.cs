@@ -86,9 +86,9 @@ namespace NorbeTix.UI.Controls.Charting.Primitives
 			// to the plain text.
 			switch (RulerFormat)
 			{
-				case BulletLabelFormat.None:
+				case BulletLabelFormat.Number:
 					break;
-				case BulletLabelFormat.Percentage:
+				case BulletLabelFormat.Percent:
 					FormattedValue = Value + "%";
 					return;
 			}
