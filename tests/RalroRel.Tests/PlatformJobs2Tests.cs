@@ -53,6 +53,74 @@ namespace RalroRel.Tests
 		}
 
 		/// <summary>
+		/// A folder holding a flow and a rule is exported with its contents to a zip file, the file is
+		/// imported into another folder (every object in it), and the imported flow runs from there;
+		/// exporting an id that is no entity is refused through /REST (ImportExportService.ExportEntity).
+		/// </summary>
+		[Fact]
+		public void AFolderIsExportedToAFileImportedElsewhereAndItsFlowRuns()
+		{
+			Assert.Null(server.Failure);
+			SystemUserContext system = new SystemUserContext();
+			using (UserContextHolder.Register(system))
+			{
+				IConfigurationStorageService storage = ConfigurationStorageService.Instance;
+				string source = FolderService.Instance.CreateSubFolder(system, SequentialGuid.NewGuid().ToString(), "Export Test " + Guid.NewGuid(), null, "COMPONENTS FOLDER");
+				string target = FolderService.Instance.CreateSubFolder(system, SequentialGuid.NewGuid().ToString(), "Import Test " + Guid.NewGuid(), null, "COMPONENTS FOLDER");
+
+				Flow flow = new Flow("Export Test Flow");
+				flow.Id = SequentialGuid.NewGuid().ToString();
+				FlowStep start = flow.AddStep(new FlowStep(new StartStep()));
+				FlowStep replace = flow.AddStep(new FlowStep(new InvokeMethodStep(typeof(StringSteps).FullName, nameof(StringSteps.ReplaceText), null)) { Name = "Replace" });
+				replace.AddInputMapping(new SelectValueInputMapping { InputDataName = "source", DataPath = "Text" });
+				replace.AddInputMapping(new ConstantInputMapping { InputDataName = "toReplace", Value = "here" });
+				replace.AddInputMapping(new ConstantInputMapping { InputDataName = "replaceWith", Value = "there" });
+				FlowStep end = flow.AddStep(new FlowStep(new EndStep("Done")));
+				(end.WrappedStep as EndStep).InputDataDefinitions = new EndStepDataDescription[] { new EndStepDataDescription { Name = "Result", Type = new QuameVex(typeof(string)), FlowDataName = "Replace_Output" } };
+				flow.AddStepConnection(start, "done", 0, replace, 0);
+				flow.AddStepConnection(replace, "Done", 0, end, 0);
+				string flowId = storage.CreateFlowWithId(system, flow.Id, source, flow.Name);
+				storage.SaveWithHistory(system, storage.GetByID(system, flowId), ObjectGraphSerializer.Serialize(flow), null, null);
+
+				Rule rule = new Rule { Id = SequentialGuid.NewGuid().ToString(), Name = "Export Test Rule" };
+				rule.InputData = new[] { new DataDescription(typeof(decimal), "Number", false) };
+				RuleStep greaterThan = new RuleStep(new InvokeMethodRuleStep(typeof(NumberSteps).FullName, nameof(NumberSteps.GreaterThan), "Greater Than"));
+				greaterThan.ParentGroupId = rule.GetRootStep().Id;
+				greaterThan.AnchorData = rule.InputData[0].CloneData();
+				rule.AddStep(greaterThan);
+				greaterThan.SetMappingByPath("Number");
+				greaterThan.AddInputMapping(new ConstantInputMapping { InputDataName = "value2", Value = 10m });
+				string ruleId = storage.CreateRuleWithId(system, rule.Id, source, rule.Name);
+				storage.SaveWithHistory(system, storage.GetByID(system, ruleId), ObjectGraphSerializer.Serialize(rule), null, null);
+
+				FileData export = ImportExportService.Instance.ExportEntities(system, new[] { source }, true, null, false, false);
+				string file = Path.Combine(Path.GetTempPath(), "export-" + Guid.NewGuid() + ".zip");
+				File.WriteAllBytes(file, export.Contents);
+
+				ImportResult result = ImportExportService.Instance.Import(system, new[] { new FileData(Path.GetFileName(file), File.ReadAllBytes(file)) }, target, ImportOptions.ImportAllInCurrentFolder);
+				File.Delete(file);
+				Assert.Empty(result.Errors ?? new string[0]);
+
+				// Listed as the portal lists it, in a request of its own.
+				ElementRegistration[] imported = Task.Run(() => storage.FindConfigurationsInFolder(system, target, ElementType.Flow)).Result;
+				Assert.Contains(imported, e => e.ComponentRegistrationId == flowId);
+				Assert.Contains(Task.Run(() => storage.FindConfigurationsInFolder(system, target, ElementType.Rule)).Result, e => e.ComponentRegistrationId == ruleId);
+
+				FlowExecutionStateInstruction instruction = FlowEngine.Start(FlowEngine.LoadFlowByID(flowId, false, true, false), new FlowStateData(new[] { new KeyValuePair<string, object>("Text", "from here") }), false, SequentialGuid.NewGuid().ToString()).GetInstructionForCurrentUser();
+				Assert.Null((instruction as ExceptionResultInstruction)?.ExceptionValue);
+				Assert.Equal("from there", DataPair.GetValue<string>(Assert.IsType<FlowCompletedInstruction>(instruction).ResultData, "Result"));
+			}
+
+			string baseUrl = Settings.GetSettings().PortalBaseUrl;
+			using (HttpClient client = new HttpClient())
+			{
+				HttpResponseMessage refused = client.GetAsync(baseUrl + "/REST/ImportExportService/ExportEntity?SessionId=" + Login(client, baseUrl) + "&entityID=" + Guid.NewGuid() + "&includeSubEntities=true&moduleName=&requiresApproval=false&changedEntitiesOnly=false&outputtype=JSON").Result;
+				Assert.Equal(HttpStatusCode.InternalServerError, refused.StatusCode);
+				Assert.Contains("was not found", refused.Content.ReadAsStringAsync().Result);
+			}
+		}
+
+		/// <summary>
 		/// A folder is renamed and the change posted to the audit service; the audit messages of that
 		/// folder (the "Get Audit Messages" step) list it with the account that made it, and an id that
 		/// was never audited lists none.

@@ -733,7 +733,7 @@ namespace TorveNor.ServiceLayer.Utilities
                     //Include a list of all of the steps in a flow so that if a element is exported during a flow step, the entities on the flow are marked exported.
                     if (elementRegistration.ElementAttribute.Contains(ElementType.Flow))
                     {
-                        Flow flow = FlowEngine.LoadFlowByID(elementRegistration.ComponentRegistrationId, true, true);
+                        Flow flow = FlowEngine.LoadFlowByID(elementRegistration.ComponentRegistrationId, false, true);
                         desc.RelatedIds = String.Join(",", flow.Steps.Select(s => s.FlowStepId));
                     }
                 }
