@@ -2,11 +2,19 @@ using System;
 using System.Net.Http;
 using System.Text;
 using System.Text.Json;
+using TorveNor.Data.Messaging;
 using TorveNor.Data.ORMapper;
+using TorveNor.Data.ORMapper.DatabaseDrivers;
 using TorveNor.Design.ConfigurationStorage;
+using TorveNor.Design.Flow;
 using TorveNor.Design.Text;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
+using TorveNor.ServiceLayer.Services.ContextData;
+using TorveNor.ServiceLayer.Services.DatabaseIntegration.DefinitionServices;
+using TorveNor.ServiceLayer.Services.Document;
+using TorveNor.ServiceLayer.Services.ExternalServiceReference.RESTService;
+using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
 using TorveNor.ServiceLayer.Services.Portal;
@@ -179,6 +187,157 @@ namespace RalroRel.Tests
 				{
 					orm.Delete(registration);
 				}
+			}
+		}
+
+		/// <summary>
+		/// A local queue stored as its configuration is found by the messaging service once the
+		/// stored configurations are synced (the configurations' entity cache follows the store); a
+		/// message added to it is handed to the pickup handler added after it.
+		/// </summary>
+		[Fact]
+		public void AMessageAddedToAStoredQueueIsHandled()
+		{
+			Assert.Null(server.Failure);
+			string name = "i27queue" + Guid.NewGuid().ToString("N");
+			using (UserContextHolder.Register(new SystemUserContext()))
+			{
+				new ORM<LocalMessageQueueConfiguration>().Store(new LocalMessageQueueConfiguration { EntityName = name, StorageType = TorveNor.Data.Messaging.StorageType.ImmediateStored });
+				MessageServerEndpoint.SyncQueues();
+				IMessageQueue queue = MessagingService.GetQueueByName(name);
+				Assert.NotNull(queue);
+
+				new MessagingService().AddMessage(new SystemUserContext(), name, "m1", Encoding.UTF8.GetBytes("hello queue"));
+				RecordingHandler handler = new RecordingHandler();
+				queue.AddPickupHandler(handler);
+				Assert.Equal("hello queue", Encoding.UTF8.GetString(handler.Received.Payload));
+			}
+		}
+
+		private class RecordingHandler : IMessagePickupHandler
+		{
+			public MessageQueueMessage Received;
+			public string Id => "i27 handler";
+			public MessageFetchType FetchType => MessageFetchType.PopMessage;
+			public void HandleMessage(IMessageQueue messageQueue, MessageQueueMessage message)
+			{
+				Received = message;
+			}
+		}
+
+		/// <summary>
+		/// The portal theme saved through ThemeService writes its custom less file and compiles the
+		/// style folder's less sheets through lessc (one made here uses the saved variable); a less style document added through CssService is stored,
+		/// compiled into its style sheet, and on an update the old contents stay as a version.
+		/// </summary>
+		[Fact]
+		public void AThemeAndAStyleDocumentAreSavedAndCompiled()
+		{
+			Assert.Null(server.Failure);
+			using (HttpClient client = new HttpClient())
+			{
+				string session = Login(client);
+				string less = System.IO.Path.Combine(TorveNor.ServiceLayer.Services.Theme.ThemeService.StyleFileDirectory, "less");
+				string sheet = "i27" + Guid.NewGuid().ToString("N");
+				System.IO.File.WriteAllText(System.IO.Path.Combine(less, sheet + ".less"), "@import \"themes/theme.portal-custom.less\"; .i27 { color: @i27-accent; }");
+				try
+				{
+					Call(client, session, "ThemeService/SetUserPortalTheme", new { variables = new[] { new { FullName = "@i27-accent", Value = "#123456" } } });
+					Assert.Contains("@i27-accent: #123456;", System.IO.File.ReadAllText(System.IO.Path.Combine(less, "themes", "theme.portal-custom.less")));
+					Assert.Contains(".i27{color:#123456}", System.IO.File.ReadAllText(System.IO.Path.Combine(less, "..", sheet + ".css")));
+				}
+				finally
+				{
+					System.IO.File.Delete(System.IO.Path.Combine(less, sheet + ".less"));
+				}
+
+				string name = "i27" + Guid.NewGuid().ToString("N");
+				var file = new { FileName = name + ".less", Contents = Encoding.UTF8.GetBytes("@c: #123456; .i27 { .x { color: @c; } }") };
+				string id = Call(client, session, "CssService/AddCssDocument", new { folderId = "CSS FOLDER", fileData = new { Title = name, File = file } }).GetString();
+				Assert.Contains(".i27 .x { color: rgba(18, 52, 86, 1)", Call(client, session, "CssService/GetCssByDocumentIds", new { documentIds = new[] { id } }).GetString());
+
+				Call(client, session, "CssService/UpdateCssDocument", new { documentId = id, fileData = new { FileName = name + ".less", Contents = Encoding.UTF8.GetBytes("@c: #654321; .i27 { color: @c; }") } });
+				Assert.Contains(".i27 { color: rgba(101, 67, 33, 1)", Call(client, session, "CssService/GetCssByDocumentIds", new { documentIds = new[] { id } }).GetString());
+				using (UserContextHolder.Register(new SystemUserContext()))
+				{
+					Document version = Assert.Single(DocumentService.Instance.GetArchivedDocumentData(new SystemUserContext(), id));
+					Assert.Contains("@c: #123456", Encoding.UTF8.GetString(version.Data.GetFileData().Contents));
+				}
+			}
+		}
+
+		/// <summary>
+		/// A database definition pointing at a second PostgreSQL database on this machine: its
+		/// tables and columns are read, a row is inserted and read back by a query with a parameter
+		/// through QueryDefinitionService.
+		/// </summary>
+		[Fact]
+		public void ADatabaseDefinitionReadsTablesInsertsAndQueries()
+		{
+			Assert.Null(server.Failure);
+			Npgsql.NpgsqlConnectionStringBuilder builder = new Npgsql.NpgsqlConnectionStringBuilder(Settings.GetSettings().DatabaseConnectString);
+			string database = builder.Database + "_ext";
+			using (Npgsql.NpgsqlConnection connection = new Npgsql.NpgsqlConnection(builder.ConnectionString))
+			{
+				connection.Open();
+				using (Npgsql.NpgsqlCommand exists = new Npgsql.NpgsqlCommand("select count(*) from pg_database where datname = @name", connection))
+				{
+					exists.Parameters.AddWithValue("name", database);
+					if ((long)exists.ExecuteScalar() == 0)
+					{
+						new Npgsql.NpgsqlCommand("create database " + database, connection).ExecuteNonQuery();
+					}
+				}
+			}
+			builder.Database = database;
+			string table = "i27_items_" + Guid.NewGuid().ToString("N").Substring(0, 8);
+			using (Npgsql.NpgsqlConnection connection = new Npgsql.NpgsqlConnection(builder.ConnectionString))
+			{
+				connection.Open();
+				new Npgsql.NpgsqlCommand("create table " + table + " (id serial primary key, name text not null, amount int)", connection).ExecuteNonQuery();
+			}
+
+			using (UserContextHolder.Register(new SystemUserContext()))
+			{
+				string databaseId = DatabaseDataService.Instance.CreateDatabaseData(new SystemUserContext(), DataBaseTypeEnum.POSTGRES, builder.ConnectionString, "i27 " + table, null, false, null);
+				string connectionString = DatabaseDataService.Instance.GetDataBaseData(new SystemUserContext(), databaseId).ConnectionString;
+				Assert.Contains(DatabaseDriversHelper.GetAllTableInfo(DataBaseTypeEnum.POSTGRES, connectionString, null, databaseId), t => t.TableName == table);
+				Assert.Contains(DatabaseDriversHelper.GetAllTableColumns(DataBaseTypeEnum.POSTGRES, connectionString, table, "public", null, databaseId), c => c.Name == "amount");
+
+				using (HttpClient client = new HttpClient())
+				{
+					string session = Login(client);
+					Assert.Equal(1, Call(client, session, "QueryDefinitionService/RunQuerySync", new { type = "POSTGRES", connectionString, query = "insert into " + table + " (name, amount) values (@name, 5)", parameters = new[] { new { Name = "name", OutputValue = "ada" } }, databaseFolderId = databaseId }).GetInt64());
+					JsonElement preview = Call(client, session, "QueryDefinitionService/RunQueryForResultsSync", new { type = "POSTGRES", connectionString, query = "select amount from " + table + " where name = @name", parameters = new[] { new { Name = "name", OutputValue = "ada" } }, databaseFolderId = databaseId });
+					Assert.Equal(5, preview.GetProperty("Rows")[0].GetProperty("Data")[0].GetProperty("OutputValue").GetInt32());
+				}
+			}
+		}
+
+		/// <summary>
+		/// A REST service reference whose base is the server's own /REST layer: its method, with
+		/// variables in the URL, is run as the flow engine runs the REST method step and answers with
+		/// the login's result; a wrong password takes the step's error path.
+		/// </summary>
+		[Fact]
+		public void ARestServiceReferenceIsCalledAsAStep()
+		{
+			Assert.Null(server.Failure);
+			using (UserContextHolder.Register(new SystemUserContext()))
+			{
+				string folderId = FolderService.Instance.CreateRootFolder(new SystemUserContext(), null, "i27 rest " + Guid.NewGuid(), typeof(RESTServiceFolderBehavior).FullName);
+				ORM<Folder> folders = new ORM<Folder>();
+				Folder folder = folders.Fetch(folderId);
+				folder.ExtensionData = new RESTService { RestServiceUrl = baseUrl + "/REST" };
+				folders.Store(folder);
+				RESTMethod method = new RESTMethod { EntityName = "Login", EntityFolderID = folderId, UrlSegment = "AccountService/LoginUser?userid={User}&password={Password}&outputtype=JSON", Method = RestInputMethod2.Get, OutputType = RestOutputType2.RawValue };
+				new ORM<RESTMethod>().Store(method);
+
+				RestServiceMethodStep step = new RestServiceMethodStep(method.RestMethodId);
+				ResultData result = step.Run(new StepStartData(new[] { new DataPair("User", "admin@vendor.example"), new DataPair("Password", "admin") }, null, null));
+				Assert.Equal("Done", result.ResultPath);
+				Assert.Contains("SessionValue", result["Result"] as string);
+				Assert.Equal("Error", step.Run(new StepStartData(new[] { new DataPair("User", "admin@vendor.example"), new DataPair("Password", "wrong") }, null, null)).ResultPath);
 			}
 		}
 	}

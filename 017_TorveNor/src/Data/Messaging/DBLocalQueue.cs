@@ -91,6 +91,7 @@ namespace TorveNor.Data.Messaging
             MessageQueueMessage mqMessage = new MessageQueueMessage();
             mqMessage.Id = id;
             mqMessage.Payload = message;
+            mqMessage.MessageQueueName = q.Name;
             PushMessage(mqMessage);
         }
 
@@ -119,8 +120,6 @@ namespace TorveNor.Data.Messaging
             MessageQueueMessage mqMessage = new MessageQueueMessage();
             mqMessage.Id = id;
             mqMessage.StringPayload = message;
-            // Only this overload sets MessageQueueName on the message; the byte overload leaves it
-            // as the message carries it.
             mqMessage.MessageQueueName = q.Name;
             PushMessage(mqMessage);
         }

@@ -221,7 +221,6 @@ namespace TorveNor.ServiceLayer.Services.StyleSheet
             FieldWhereCondition fieldWhereCondition = new FieldWhereCondition("entity_name", QueryMatchType.Equals, documentName);
             fieldWhereCondition.FieldConverter = new KeyFieldConverter();
             FieldWhereCondition notDeleted = new FieldWhereCondition("deleted", QueryMatchType.Equals, false);
-            notDeleted.FieldConverter = new KeyFieldConverter();
 
             WhereCondition[] conditions = new WhereCondition[]
             {

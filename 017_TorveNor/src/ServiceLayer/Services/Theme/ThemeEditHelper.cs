@@ -18,7 +18,7 @@ namespace TorveNor.ServiceLayer.Services.Theme
 
         public static string THEME_SYSTEM_FILE_NAME = "theme.system.less";
 
-        internal static string LessFileDirectory => Path.Combine(ThemeService.StyleFileDirectory, "Less/themes");
+        internal static string LessFileDirectory => Path.Combine(ThemeService.StyleFileDirectory, "less/themes");
 
 
         public static int PATH_DEEP_LIMIT = 1;

@@ -21,7 +21,7 @@ namespace TorveNor.ServiceLayer.Services.Theme
         private static Log log = new Log("Theme Editor");
         internal static string StyleFileDirectory => Path.Combine(BaseDirectoryConstant.ContentRootDirectory,
             "styles");
-        internal static string LessFileDirectory => Path.Combine(StyleFileDirectory, "Less/themes");
+        internal static string LessFileDirectory => Path.Combine(StyleFileDirectory, "less/themes");
         internal static string IconsDirectoryFilePath => Path.Combine(StyleFileDirectory, LessFileDirectory);
         private List<ThemeVariable> themeVariableList;
 

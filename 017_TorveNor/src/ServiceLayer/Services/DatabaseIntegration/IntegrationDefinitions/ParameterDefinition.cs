@@ -15,6 +15,7 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration.IntegrationDefiniti
 {
     [Writable] 
     [DataContract] 
+    [Serializable]
     public class ParameterDefinition
     {
         [WritableValue]
@@ -115,6 +116,7 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration.IntegrationDefiniti
 
     [Writable]
     [DataContract]
+    [Serializable]
     public class ProcedureParameterDefinition : ParameterDefinition, IValidationSource, INotifyPropertyChanged
     {
         [WritableValue]
@@ -210,6 +212,7 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration.IntegrationDefiniti
             return issues.ToArray();
         }
 
+        [field: NonSerialized]
         public event PropertyChangedEventHandler PropertyChanged;
         protected void OnPropertyChanged(string name)
         {
