@@ -1807,6 +1807,8 @@ namespace TorveNor.Design.Flow.CoreSteps
         {
             RunFlowWithFormInstruction runFlow = new RunFlowWithFormInstruction(formInstruction.FlowTrackingId, data.StepTrackingID, formInstruction.FormID);
             DataUtilities.CopyProperties(formInstruction, runFlow, false, false, new Dictionary<string, string>());
+            runFlow.FlowId = this.Flow?.Id;
+            runFlow.StepId = this.FlowStep?.Id;
 
             DateTime now = DateUtilities.Now();
             Assignment assignment = new Assignment();
