@@ -110,8 +110,10 @@ namespace RalroRel.Tests
 
 						HttpResponseMessage approve = client.GetAsync(baseUrl + "/REST/Assignment/ProcessFormAssignmentResponse?SessionId=" + session + "&assignmentId=" + assignmentId + "&response=Approve&outputtype=JSON").Result;
 						Assert.Equal(HttpStatusCode.OK, approve.StatusCode);
-						// The flow ran on to its end: its engine is gone.
+						// The flow ran on to its end: its engine is gone and the task is no longer current.
 						Assert.Null(FlowEngine.GetFlowEngineWithoutCreate(flowTrackingId));
+						listing = client.GetStringAsync(baseUrl + "/REST/Assignment/GetMyCurrentAssignments?SessionId=" + session + "&outputtype=JSON").Result;
+						Assert.DoesNotContain(JsonDocument.Parse(listing).RootElement.GetProperty("GetMyCurrentAssignmentsResult").EnumerateArray(), a => a.GetProperty("AssignmentId").GetString() == assignmentId);
 					}
 				}
 				finally

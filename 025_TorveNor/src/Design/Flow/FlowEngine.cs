@@ -868,6 +868,9 @@ namespace TorveNor.Design.Flow
 					AddToRecentResults(flowResult);
 				}
 
+				// Actions waiting for the flow's completion (completing its assignments) run now.
+				((PrimaryFlowTrackingData)trackingData).RunActions(ActionType.Complete);
+
 				// The top-level flow has finished, so its engine is removed from the cache. A
 				// child flow only removes its own tracking data from its parent.
 				ClearStorage(FlowTrackingID, true);

@@ -9,6 +9,7 @@ using NorbeTix.UI.Forms;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.CoreSteps;
+using TorveNor.Design.Flow.Interface;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.Service.Execution;
 using TorveNor.Design.Form;
@@ -24,7 +25,7 @@ using Welnotec.Components;
 
 namespace TorveNor.Design.Flow.CoreSteps
 {
-    public abstract partial class BaseAssignmentStep : BaseFlowAwareStep, IAsyncStep
+    public abstract partial class BaseAssignmentStep : BaseFlowAwareStep, IAsyncStepComplete
     {
         #region IStep Members
         public virtual void OnComplete(RunningStepData runningStepData, params ResultData[] dataresults)
