@@ -1,0 +1,111 @@
+using System;
+using System.Net;
+using System.Net.Http;
+using System.Text.Json;
+using TorveNor;
+using TorveNor.Design.Flow;
+using TorveNor.ServiceLayer;
+using TorveNor.ServiceLayer.Services.ConfigurationStorage;
+using TorveNor.ServiceLayer.Utilities;
+using TorveNor.Utilities;
+using Xunit;
+
+namespace RalroRel.Tests
+{
+	[Collection("Server")]
+	public class PortedHandlerTests
+	{
+		private readonly ServerFixture server;
+
+		public PortedHandlerTests(ServerFixture server)
+		{
+			this.server = server;
+		}
+
+		private static string Login(HttpClient client, string baseUrl)
+		{
+			string login = client.GetStringAsync(baseUrl + "/REST/AccountService/LoginUser?userid=admin@vendor.example&password=admin&outputtype=JSON").Result;
+			return JsonDocument.Parse(login).RootElement.GetProperty("LoginUserResult").GetProperty("SessionValue").GetString();
+		}
+
+		/// <summary>
+		/// ThemeController's style sheets: Css fills the css.vm template (no theme image colours: the
+		/// default background), MobileCss fills MobilCss.vm from the brushes of the "Default" theme
+		/// that the core module's install step imports.
+		/// </summary>
+		[Fact]
+		public void TheThemeStyleSheetsAreFilledFromTheDefaultTheme()
+		{
+			Assert.Null(server.Failure);
+			string baseUrl = Settings.GetSettings().PortalBaseUrl;
+			using (HttpClient client = new HttpClient())
+			{
+				string session = Login(client, baseUrl);
+
+				HttpResponseMessage css = client.GetAsync(baseUrl + "/Theme/Css?SessionID=" + session).Result;
+				Assert.Equal("text/css", css.Content.Headers.ContentType.MediaType);
+				Assert.Contains("body { background: #667380 url(css/images/bg.gif) repeat-x; }", css.Content.ReadAsStringAsync().Result);
+
+				string mobile = client.GetStringAsync(baseUrl + "/Theme/MobileCss?SessionID=" + session).Result;
+				Assert.Contains(".ui-page, .ui-content { Background:#FFF2F2F2; }", mobile);
+			}
+		}
+
+		/// <summary>
+		/// The portal lock style sheet: the PortalLock-styles view renders the Default theme's page brush
+		/// through ThemeViewModel as rgba.
+		/// </summary>
+		[Fact]
+		public void ThePortalLockStylesComeFromTheThemeView()
+		{
+			Assert.Null(server.Failure);
+			string baseUrl = Settings.GetSettings().PortalBaseUrl;
+			using (HttpClient client = new HttpClient())
+			{
+				string styles = client.GetStringAsync(baseUrl + "/Theme/IndexPortalLock?themeName=Default&SessionID=" + Login(client, baseUrl)).Result;
+				Assert.Contains("background-color: rgba(242, 242, 242, 1)", styles);
+			}
+		}
+
+		/// <summary>
+		/// The flow designer opened in a layer shows the flow's name, read from its element registration;
+		/// an empty flow id is refused.
+		/// </summary>
+		[Fact]
+		public void TheFlowDesignerShowsTheFlowOpened()
+		{
+			Assert.Null(server.Failure);
+			SystemUserContext system = new SystemUserContext();
+			string id;
+			using (UserContextHolder.Register(system))
+			{
+				id = ConfigurationStorageService.Instance.CreateFlowWithId(system, SequentialGuid.NewGuid().ToString(), "COMPONENTS FOLDER", "Designer Test Flow " + Guid.NewGuid().ToString("N"));
+			}
+			string name = ConfigurationStorageService.Instance.GetByID(system, id).Name;
+			string baseUrl = Settings.GetSettings().PortalBaseUrl;
+			using (HttpClient client = new HttpClient())
+			{
+				string session = Login(client, baseUrl);
+				string page = client.GetStringAsync(baseUrl + "/FlowDesigner/FlowDesigner?inLayer=true&flowId=" + id + "&SessionID=" + session).Result;
+				Assert.Contains("<h1>Flow: " + name + "</h1>", page);
+
+				Assert.NotEqual(HttpStatusCode.OK, client.GetAsync(baseUrl + "/FlowDesigner/FlowDesigner?flowId=&SessionID=" + session).Result.StatusCode);
+			}
+		}
+
+		/// <summary>
+		/// A picker demo: the folder picker's settings come from the platform's entity picker service.
+		/// </summary>
+		[Fact]
+		public void TheFolderPickerDemoShowsThePickerSettings()
+		{
+			Assert.Null(server.Failure);
+			string baseUrl = Settings.GetSettings().PortalBaseUrl;
+			using (HttpClient client = new HttpClient())
+			{
+				string page = client.GetStringAsync(baseUrl + "/Demo/FolderPicker?SessionID=" + Login(client, baseUrl)).Result;
+				Assert.Contains("<h1>Demo: FolderPickerModel</h1>", page);
+			}
+		}
+	}
+}
