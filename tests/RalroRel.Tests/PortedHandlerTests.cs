@@ -1,9 +1,15 @@
 using System;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Text.Json;
 using TorveNor;
+using TorveNor.Data.DataTypes;
 using TorveNor.Design.Flow;
+using TorveNor.Design.Report;
+using TorveNor.Design.Report.Service;
+using TorveNor.ServiceLayer.Actions.Common;
+using TorveNor.ServiceLayer.Services.Document;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Utilities;
@@ -48,6 +54,57 @@ namespace RalroRel.Tests
 
 				string mobile = client.GetStringAsync(baseUrl + "/Theme/MobileCss?SessionID=" + session).Result;
 				Assert.Contains(".ui-page, .ui-content { Background:#FFF2F2F2; }", mobile);
+			}
+		}
+
+		/// <summary>
+		/// A theme image is the document it names; an unknown document is not found.
+		/// </summary>
+		[Fact]
+		public void TheThemeImageIsTheDocumentItNames()
+		{
+			Assert.Null(server.Failure);
+			byte[] image = { 0x89, 0x50, 0x4E, 0x47, 1, 2, 3 };
+			SystemUserContext system = new SystemUserContext();
+			string id;
+			using (UserContextHolder.Register(system))
+			{
+				id = DocumentService.Instance.AddDocument(system, "THEMES_SYSTEM_FOLDER", new TitleDescriptionAndFile { Title = "Theme Image", File = new FileData("image.png", image) });
+			}
+			string baseUrl = Settings.GetSettings().PortalBaseUrl;
+			using (HttpClient client = new HttpClient())
+			{
+				string session = Login(client, baseUrl);
+				HttpResponseMessage answer = client.GetAsync(baseUrl + "/Theme/Image?documentId=" + id + "&SessionID=" + session).Result;
+				Assert.Equal("image/png", answer.Content.Headers.ContentType.MediaType);
+				Assert.Equal(image, answer.Content.ReadAsByteArrayAsync().Result);
+
+				Assert.Equal(HttpStatusCode.NotFound, client.GetAsync(baseUrl + "/Theme/Image?documentId=" + Guid.NewGuid() + "&SessionID=" + session).Result.StatusCode);
+			}
+		}
+
+		/// <summary>
+		/// The HtmlPage designer's quick add column list: the columns a report offers, the one it shows
+		/// marked used.
+		/// </summary>
+		[Fact]
+		public void TheQuickAddColumnListMarksTheReportsColumns()
+		{
+			Assert.Null(server.Failure);
+			ReportDefinition report = new ReportDefinition { ReportName = "Quick Add Accounts" };
+			IReportFilter dataSource = (IReportFilter)Activator.CreateInstance(Type.GetType("TorveNor.Services.Core.ReportService.AccountFilters.AccountDataSource, TorveNor.Services.Core", true));
+			dataSource.Report = report;
+			report.AddFilter(dataSource, false);
+			report.AddColumn("email_address");
+			string contextId = InMemoryRegistration.AddObjectToRegistration(report);
+
+			string baseUrl = Settings.GetSettings().PortalBaseUrl;
+			using (HttpClient client = new HttpClient())
+			{
+				string answer = client.GetStringAsync(baseUrl + "/HtmlPage/Designer/GetQuickAddColumnStep?reportContextId=" + contextId + "&SessionID=" + Login(client, baseUrl)).Result;
+				JsonElement[] columns = JsonDocument.Parse(answer).RootElement.EnumerateArray().ToArray();
+				Assert.True(columns.Single(c => c.GetProperty("FieldName").GetString() == "email_address").GetProperty("IsUsed").GetBoolean());
+				Assert.Contains(columns, c => !c.GetProperty("IsUsed").GetBoolean());
 			}
 		}
 
@@ -105,6 +162,7 @@ namespace RalroRel.Tests
 			{
 				string page = client.GetStringAsync(baseUrl + "/Demo/FolderPicker?SessionID=" + Login(client, baseUrl)).Result;
 				Assert.Contains("<h1>Demo: FolderPickerModel</h1>", page);
+				Assert.Contains("TorveNor.ServiceLayer.Services.Folder.Folder", page);
 			}
 		}
 	}
