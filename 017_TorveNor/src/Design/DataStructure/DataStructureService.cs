@@ -1,7 +1,9 @@
+using TorveNor.Data.DataTypes;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Flow.Mapping;
+using TorveNor.ServiceLayer.Services.CodeBucket;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
 using TorveNor.Utilities.CodeGeneration.CodeBucket;
@@ -382,11 +384,27 @@ namespace TorveNor.Design.DataStructure
         }
 
         /// <summary>
-        /// Regenerates and compiles the code of all data types.
+        /// The code bucket that holds the generated classes (and data services) of the defined data
+        /// structures.
+        /// </summary>
+        public const string CODE_BUCKET_NAME = "DataStructures";
+
+        /// <summary>
+        /// Regenerates the code of every defined data structure that has a class of its own into
+        /// its code bucket, and compiles all code buckets.
         /// </summary>
         public static void UpdateDataStructureCodeBuckets()
         {
             log.Debug("rebuilding data structure code buckets");
+            DataStructureCodeGenerator generator = new DataStructureCodeGenerator();
+            List<FileData> files = new List<FileData>();
+            List<AbstractAssemblyReference> references = new List<AbstractAssemblyReference>();
+            foreach (DefinedDataStructure structure in new ORM<DefinedDataStructure>().Fetch().Where(s => s.HasRealType))
+            {
+                files.AddRange(generator.GenerateCodeFromDefinedDataStructure(structure));
+                references.AddRange(generator.GetReferencedAssembliesFromDefinedDataStructure(structure).Where(r => !references.Contains(r)));
+            }
+            CodeBucketService.UpdateCodeBucketData(CODE_BUCKET_NAME, files.ToArray(), references.ToArray(), BucketUpdateType.Override, true);
             CodeBucketHelper.BuildAndCompileAllCodeBuckets();
         }
     }

@@ -163,8 +163,13 @@ namespace TorveNor.Design.Flow
 		{
 		}
 
+		/// <summary>
+		/// The engine keeps its flows in memory: storing a flow runs the actions waiting for its
+		/// save (completing the assignments answered since).
+		/// </summary>
 		public void StoreFlow(bool stillExecuting, ResultData autoRestartResultData = null, DateTime? autoRestoreDateTime = null, DateTime? autoExpireDate = null)
 		{
+			GetTopFlowTrackingData().RunActions(ActionType.Save);
 		}
 
 		private void UpdateStorageWithLastRunning()
@@ -594,6 +599,9 @@ namespace TorveNor.Design.Flow
 						}
 
 						PrimaryFlowTrackingData td = GetTopFlowTrackingData();
+						// A flow left waiting is stored.
+						if (td.Result == null && !isStopped)
+							StoreFlow(true);
 						// A flow whose behavior is ISyncFlowBehavior must have produced a result
 						// by the time the queue drains. A missing result means some step left the
 						// flow waiting.
