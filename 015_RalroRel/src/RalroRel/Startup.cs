@@ -159,6 +159,7 @@ namespace RalroRel
 		public void Configure( IApplicationBuilder app )
 		{
 			TorveNor.ServiceLayer.Utilities.DecisionsApplicationContext.Configure( app.ApplicationServices.GetRequiredService< Microsoft.AspNetCore.Http.IHttpContextAccessor >() );
+			TorveNor.CoreUtilities.HttpContextProxy.Proxy = new RalroRel.Helpers.HttpContextProxyAccessor( app.ApplicationServices.GetRequiredService< Microsoft.AspNetCore.Http.IHttpContextAccessor >(), app.ApplicationServices.GetRequiredService< RalroRel.Helpers.ContextHolder >() );
 			TorveNor.ServiceLayer.Settings dSettings = TorveNor.ServiceLayer.Settings.GetSettings();
 			if ( !string.IsNullOrEmpty( dSettings.SelfHostingVirtualDirectoryName ) )
 			{

@@ -239,6 +239,9 @@ namespace JalroTia.Middlewares
             }
 
             string output = restAPIExecutionService.ExecuteServiceMethod(userContext, outputType, serviceName, methodName, body, GetDataPairFromQueryString(httpContext));
+            // The service wrote its answer itself (a stream).
+            if (httpContext.Response.HasStarted)
+                return;
             httpContext.Response.ContentType = "text/" + outputType;
             // The length in bytes of the UTF-8 text that WriteCustomResponse writes.
             httpContext.Response.ContentLength = output == null ? (long?)null : System.Text.Encoding.UTF8.GetByteCount(output);

@@ -404,7 +404,7 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
         {
             return string.Format("SELECT p.* FROM information_schema.parameters p INNER JOIN information_schema.routines r " +
                                  "ON r.specific_name = p.specific_name AND r.specific_schema = p.specific_schema " +
-                                 "WHERE r.routine_name = {0} AND r.routine_schema = {1} ORDER BY p.ordinal_position", Literal(procedureName), Schema(schemaName));
+                                 "WHERE r.specific_name = {0} AND r.routine_schema = {1} ORDER BY p.ordinal_position", Literal(procedureName), Schema(schemaName));
         }
 
         public string GetPrimaryKeys()

@@ -307,6 +307,15 @@ namespace TorveNor.ServiceLayer.Services.APIService
 
             object invokeResult = invoker(methodParameters);
 
+            // A stream answer (a file download) is the response body itself.
+            Stream streamResult = invokeResult as Stream;
+            if (streamResult != null && TorveNor.CoreUtilities.HttpContextProxy.Context != null)
+            {
+                using (streamResult)
+                    streamResult.CopyTo(TorveNor.CoreUtilities.HttpContextProxy.Context.Response.Body);
+                return null;
+            }
+
             if (!String.IsNullOrEmpty(contentType))
             {
                 contentType = contentType.ToUpper();
