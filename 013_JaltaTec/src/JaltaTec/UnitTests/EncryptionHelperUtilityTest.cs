@@ -35,7 +35,7 @@ namespace JaltaTec.UnitTests
         [UnitTestSetupMethod]
         public void Init()
         {
-            encryptionHelper = new EncryptionHelper(EncryptionScheme.Symetric);
+            encryptionHelper = new EncryptionHelper(EncryptionScheme.Probabilistic);
             // UTF8 is used both to turn the key into bytes and to encode the plaintext, so encrypt
             // and decrypt must share it.
             encryptionHelper.Encoding = Encoding.UTF8; 

@@ -187,6 +187,19 @@ namespace TorveNor.Design.DataStructure
                 Instance.UpdateDataStructure(new SystemUserContext(), data);
         }
 
+        /// <summary>
+        /// Deletes (not only marks deleted, so the name can be used again) the data type stored under the namespace and name, if there is one, and rebuilds
+        /// the data types' code.
+        /// </summary>
+        public void RemoveDataStructureByNamespaceAndName(AbstractUserContext user, string namespaceName, string name)
+        {
+            AbstractDataType dataType = GetDataStructureByNamespaceAndName(user, namespaceName, name);
+            if (dataType == null)
+                return;
+            new DynamicORM().Delete(dataType, true);
+            UpdateDataStructureCodeBuckets();
+        }
+
         #region Edit sessions
 
         /// <summary>

@@ -1699,7 +1699,7 @@ namespace TorveNor.Design.Flow
 			return Start(flow, data, false);
 		}
 
-		public static FlowExecutionStateInstruction Start(string flowId, DataPair[] data)
+		public static FlowExecutionStateInstruction Start(string flowId, params DataPair[] data)
 		{
 			// Duplicate data names are rejected before any data is added.
 			if (DataUtilities.GetDuplicateValues(data).Length > 0)
@@ -1716,7 +1716,7 @@ namespace TorveNor.Design.Flow
 			return ins;
 		}
 
-		public static FlowCompletedInstruction StartSyncFlow(string flowId, DataPair[] data)
+		public static FlowCompletedInstruction StartSyncFlow(string flowId, params DataPair[] data)
 		{
 			return StartSyncFlow(LoadFlowByID(flowId, false), new FlowStateData(data));
 		}

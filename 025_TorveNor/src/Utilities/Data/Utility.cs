@@ -390,7 +390,7 @@ namespace TorveNor.Utilities.Data
 		/// </summary>
 		/// <param name="properties"></param>
 		/// <returns></returns>
-		private static DecisionsDefinedType RegisterTempType(DataDescription[] properties)
+		public static DecisionsDefinedType RegisterTempType(DataDescription[] properties)
 		{
 			// The counter makes each temp type name unique within the process, for example
 			// TempType0, then TempType1. The increment is not atomic.

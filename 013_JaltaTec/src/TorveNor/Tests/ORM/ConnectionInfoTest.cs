@@ -76,7 +76,7 @@ namespace TorveNor.Tests.ORM
                     log.Debug("Creating external connection with STR = {0}", strConnectionStringMaster);
                     // Uses the tempdb connection string, so the select below only succeeds if
                     // TestTable was created there by the raw connection above.
-                    var external = new ExternalDatabaseServer(TorveNor.Data.ORMapper.DatabaseDrivers.DatabaseDriversInfo.GetDriver(TorveNor.ServiceLayer.DataBaseTypeEnum.SQLServer, strConnectionStringMaster, null), strConnectionStringMaster);
+                    var external = new ExternalDatabaseServer(TorveNor.Data.ORMapper.DatabaseDrivers.DatabaseDriversInfo.GetDriver(TorveNor.ServiceLayer.DataBaseTypeEnum.MSSQL, strConnectionStringMaster, null), strConnectionStringMaster);
                     external.StartTransaction(IsolationLevel.ReadCommitted, null);
                     external.RunQuery("select * from TestTable");
                     external.Commit(null);

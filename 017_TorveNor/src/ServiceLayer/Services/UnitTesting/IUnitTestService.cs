@@ -20,10 +20,10 @@ namespace TorveNor.ServiceLayer.Services.UnitTesting
         /// of throwing.
         /// </summary>
         [OperationContract]
-        UnitTestResult[] ExecuteUnitTestsForFlow(AbstractUserContext userContext, string flowId, bool throwExceptionOnNoUnitTests);
+        UnitTestResult[] ExecuteUnitTestsForFlow(AbstractUserContext userContext, string flowId, bool throwExceptionOnNoUnitTests = false);
 
         [OperationContract]
-        UnitTestResult[] ExecuteUnitTestsForRule(AbstractUserContext userContext, string ruleId, bool throwExceptionOnNoUnitTests);
+        UnitTestResult[] ExecuteUnitTestsForRule(AbstractUserContext userContext, string ruleId, bool throwExceptionOnNoUnitTests = false);
 
         [OperationContract]
         UnitTestResult[] ExecuteUnitTestsForDesignerFolder(AbstractUserContext userContext, string folderId);

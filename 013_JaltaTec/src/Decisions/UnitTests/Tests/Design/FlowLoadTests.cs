@@ -183,7 +183,7 @@ namespace Decisions.UnitTests.Tests.Design
 
                 // Reusing the parameters object means only UseCached differs between the two
                 // loads.
-                flowLoadParameters.UseCached = false;
+                flowLoadParameters = flowLoadParameters with { UseCached = false };
                 var flowLoadNotCached = FlowEngine.LoadFlowByID(flowLoadParameters);
 
                 FrameworkUnitTestAssertion.Assert(flowLoadNotCached != flowLoadCached, "Returned flow should NOT be from cache");

@@ -34,7 +34,7 @@ namespace JaltaTec.UnitTests.Tests.Design
             // flow, step and edit session.
             var mappingContext = new MappingContext
             {
-                Type = MappingContextType.FlowMapping,
+                Type = MappingContextType.Flow,
                 ElementId = FLOW_ID,
                 StepId = stepToEditId,
                 SessionId = flowEditSession.FlowSessionId
@@ -94,7 +94,7 @@ namespace JaltaTec.UnitTests.Tests.Design
 
             var mappingContext = new MappingContext
             {
-                Type = MappingContextType.FlowMapping,
+                Type = MappingContextType.Flow,
                 ElementId = FLOW_ID,
                 StepId = stepToEditId,
                 SessionId = flowEditSession.FlowSessionId

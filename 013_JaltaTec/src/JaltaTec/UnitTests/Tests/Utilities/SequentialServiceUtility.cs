@@ -43,7 +43,7 @@ namespace JaltaTec.UnitTests.Tests.Utilities
 
             // The mapping context points at the open flow session, so the sequential edit applies
             // to this flow copy.
-            SequentialEditSession session = SequentialService.Instance.StartEditSession(userContext, new MappingContext() { StepId = stepId, ElementId = flowId, SessionId = flow.FlowSessionId, Type = MappingContextType.FlowStep}, registerId, path);
+            SequentialEditSession session = SequentialService.Instance.StartEditSession(userContext, new MappingContext() { StepId = stepId, ElementId = flowId, SessionId = flow.FlowSessionId, Type = MappingContextType.Flow}, registerId, path);
             ContextProviderNode node = ContextProviderService.Instance.GetPartialSnapshot(userContext, registerId, path);
 
             // The action gets the flow, the sequential session and a snapshot of the node at the
@@ -111,7 +111,7 @@ namespace JaltaTec.UnitTests.Tests.Utilities
             ContextProviderService.Instance.SetValue(userContext, registerId, new string[2] { "DATA", "DATA__mapping" }, new TorveNor.ServiceLayer.Services.ContextData.DataPair("value", "Select From Flow"));
 
             // The path must match the "DATA" group used for the mapping selection set just above.
-            SequentialEditSession session = SequentialService.Instance.StartEditSession(userContext, new MappingContext() { SessionId = ruleSession.SessionId, Type = MappingContextType.MatrixRuleCell}, registerId, "DATA", "DATA__path");
+            SequentialEditSession session = SequentialService.Instance.StartEditSession(userContext, new MappingContext() { SessionId = ruleSession.SessionId, Type = MappingContextType.Matrix}, registerId, "DATA", "DATA__path");
             
             bool success = action(ruleSession, session);
 

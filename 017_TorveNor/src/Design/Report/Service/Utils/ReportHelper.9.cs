@@ -58,7 +58,7 @@ namespace TorveNor.Design.Report.Service.Utils
         /// The rows of the view for the page: the rows kept for the view when they hold the page,
         /// else the page loaded again.
         /// </summary>
-        internal static DataTable GetReportDataTable(ReportViewContext context, int pageIndex)
+        public static DataTable GetReportDataTable(ReportViewContext context, int pageIndex)
         {
             if (context == null)
                 return null;

@@ -45,6 +45,23 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
             return value;
         }
 
+        /// <summary>
+        /// Reads 1, T, Y, True, Yes and Ok (any case) as true and 0, F, N, False and No as false;
+        /// any other text gives null.
+        /// </summary>
+        public bool? ParseBool(string value)
+        {
+            switch ((value ?? string.Empty).Trim().ToLowerInvariant())
+            {
+                case "1": case "t": case "y": case "true": case "yes": case "ok":
+                    return true;
+                case "0": case "f": case "n": case "false": case "no":
+                    return false;
+                default:
+                    return null;
+            }
+        }
+
         [ExcludeMethodAsDefault]
         public bool RandomRule(int PercentTrue = 50)
         {

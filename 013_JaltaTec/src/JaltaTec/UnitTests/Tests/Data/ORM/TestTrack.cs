@@ -23,7 +23,7 @@ namespace JaltaTec.UnitTests.Tests.Data.ORM
         /// The false argument is passed to the relationship as given. "author" is the field name
         /// that the relationship is stored under.
         /// </summary>
-        ORMRelationship<TestPerson> author = new ORMRelationship<TestPerson>("author", ORMRelationshipType.ManyToOne, false);
+        ORMRelationship<TestPerson> author = new ORMRelationship<TestPerson>("author", ORMRelationshipType.KeyContained, false);
 
         public string Id
         {

@@ -56,7 +56,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Flow
                         };
                         // Diagrams go on the designer surface one at a time, in the order of the
                         // expected array.
-                        DataDesignerService.Instance.AddDiagram(userContext, session.SessionId, DataDesignerSurfaceType.OnDesignerSurface, ondesignerSurfaceData, false);
+                        DataDesignerService.Instance.AddDiagram(userContext, session.SessionId, DataDesignerSurfaceType.Input, ondesignerSurfaceData, false);
                     }
                     // Returning true saves the session, so the added inputs are persisted.
                     return true;

@@ -54,7 +54,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Reporting
             PrintExportService printingExportService = new PrintExportService();
             string contextId = printingExportService.BuildRuntimePrintContext(userContext, printContext);
 
-            FrameworkUnitTestAssertion.Assert(printContext.OutputType == ProcessOutputType.PDF, "PrintContextTest: Default output type expected is {0}. Actual {1}", ProcessOutputType.PDF, printContext.OutputType);
+            FrameworkUnitTestAssertion.Assert(printContext.OutputType == ProcessOutputType.Pdf, "PrintContextTest: Default output type expected is {0}. Actual {1}", ProcessOutputType.Pdf, printContext.OutputType);
             FrameworkUnitTestAssertion.AssertNotNull(printContext.AvailableProcessors, "PrintContextTest: Expected AvailbaleProcessors but got null");
             FrameworkUnitTestAssertion.Assert(printContext.AvailableProcessors.Length != 0, "PrintContextTest: Expected AvailbaleProcessors didn't get any.");
 

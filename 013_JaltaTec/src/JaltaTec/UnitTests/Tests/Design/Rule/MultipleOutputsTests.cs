@@ -26,7 +26,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule
             // session rather than loaded directly.
             var ruleLogicalSession = RuleEditService.Instance.OpenRuleForEditing(session, oldRuleLogicalId).RuleSessionId;
             var rule = RuleEditService.GetFlowFromSession(ruleLogicalSession, true);
-            RuleType expected = RuleType.Action;
+            RuleType expected = RuleType.ActionRule;
 
             FrameworkUnitTestAssertion.Assert(rule.RuleType == expected, String.Format("Invalid rule type. Expected '{0}', found '{1}'", expected, rule.RuleType));
         }
@@ -38,7 +38,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule
             var session = TorveNor.ServiceLayer.Utilities.UserContextHolder.GetRootUserContext();
             var ruleSimpleDataSession = RuleEditService.Instance.OpenRuleForEditing(session, ruleSimpleDataId).RuleSessionId;
             var rule = RuleEditService.GetFlowFromSession(ruleSimpleDataSession, true);
-            RuleType expected = RuleType.Action;
+            RuleType expected = RuleType.ActionRule;
 
             FrameworkUnitTestAssertion.Assert(rule.RuleType == expected, String.Format("Invalid rule type. Expected '{0}', found '{1}'", expected, rule.RuleType));
         }
@@ -50,7 +50,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule
             var session = TorveNor.ServiceLayer.Utilities.UserContextHolder.GetRootUserContext();
             var ruleActionSession = RuleEditService.Instance.OpenRuleForEditing(session, oldRuleActionId).RuleSessionId;
             var rule = RuleEditService.GetFlowFromSession(ruleActionSession, true);
-            RuleType expected = RuleType.Action;
+            RuleType expected = RuleType.ActionRule;
 
             FrameworkUnitTestAssertion.Assert(rule.RuleType == expected, String.Format("Invalid rule type. Expected '{0}', found '{1}'", expected, rule.RuleType));
         }

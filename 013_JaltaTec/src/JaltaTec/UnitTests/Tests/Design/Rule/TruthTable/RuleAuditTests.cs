@@ -1,6 +1,7 @@
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.Flow.CoreSteps;
 using TorveNor.Design.Flow.Service.Execution;
+using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities.FrameworkUnitTests;
 using System;
