@@ -1,11 +1,14 @@
 using System;
+using System.Drawing;
 using System.Globalization;
 using System.IO;
 using System.Linq;
 using OpenQA.Selenium;
 using OpenQA.Selenium.Interactions;
 using OpenQA.Selenium.Support.UI;
+using TorveNor.Design.Properties;
 using TorveNor.Utilities.FrameworkUnitTests;
+using JaltaTec.UnitTests.Web.Extenders;
 
 namespace JaltaTec.UnitTests
 {
@@ -64,7 +67,7 @@ namespace JaltaTec.UnitTests
         /// Runs the action again while the page replaces the elements it uses, until it runs through
         /// or the wait's time is up.
         /// </summary>
-        public static void DoSafeFromStaling(WebDriverWait wait, Action action)
+        public static void DoSafeFromStaling(this WebDriverWait wait, Action action)
         {
             wait.Until(driver =>
             {
@@ -130,6 +133,135 @@ namespace JaltaTec.UnitTests
             string browser = GetRunnerBrowser();
             if (FindBrowserDriver(browser) == null)
                 throw new InvalidOperationException("Selenium is not configured: no driver for " + browser + " is installed on the PATH.");
+        }
+        /// <summary>
+        /// Whether the element shows its edges (a visible border) within the time given.
+        /// </summary>
+        public static bool HasEdges(this object page, IWebElement element, int timeout = 2)
+        {
+            return WaitFor(() => element != null && element.GetCssValue("border-style") != "none"
+                && double.TryParse(element.GetCssValue("border-width").Replace("px", string.Empty), NumberStyles.Float, CultureInfo.InvariantCulture, out double width) && width > 0,
+                timeout);
+        }
+
+        /// <summary>
+        /// Whether the element sits at the given horizontal place within its container (the gaps
+        /// left and right of it within a few pixels of what the alignment gives).
+        /// </summary>
+        public static bool IsHorizontallyAligned(IWebElement container, IWebElement element, LabelAlignment alignment, int timeout = 5)
+        {
+            return WaitFor(() =>
+            {
+                double left = element.Location.X - container.Location.X;
+                double right = container.Location.X + container.Size.Width - (element.Location.X + element.Size.Width);
+                switch (alignment)
+                {
+                    case LabelAlignment.Center: return IsBetween(left - right, -2, 2);
+                    case LabelAlignment.Right: return left >= right;
+                    default: return left <= right;
+                }
+            }, timeout);
+        }
+
+        /// <summary>
+        /// Whether the element sits at the given vertical place within its container.
+        /// </summary>
+        public static bool IsVerticallyAligned(IWebElement container, IWebElement element, LabelVerticalAlignment alignment, int timeout = 5)
+        {
+            return WaitFor(() =>
+            {
+                double top = element.Location.Y - container.Location.Y;
+                double bottom = container.Location.Y + container.Size.Height - (element.Location.Y + element.Size.Height);
+                switch (alignment)
+                {
+                    case LabelVerticalAlignment.Middle: return IsBetween(top - bottom, -2, 2);
+                    case LabelVerticalAlignment.Bottom: return top >= bottom;
+                    default: return top <= bottom;
+                }
+            }, timeout);
+        }
+
+        /// <summary>
+        /// Fails when the image of the element is not in the middle of its container (within the
+        /// pixels given).
+        /// </summary>
+        public static void AssertImageAlignedToCenter(IWebElement container, IWebElement element, int negotiableValue = 2)
+        {
+            IWebElement image = element.FindElementSafe(By.TagName("img")) ?? element;
+            double containerMiddle = container.Location.X + container.Size.Width / 2.0;
+            double imageMiddle = image.Location.X + image.Size.Width / 2.0;
+            FrameworkUnitTestAssertion.Assert(IsBetween(imageMiddle - containerMiddle, -negotiableValue, negotiableValue),
+                $"Fail: Image is not aligned to the center. Its middle is {imageMiddle - containerMiddle} pixels away from the middle of its container.");
+        }
+
+        public static bool IsBetween(this double value, double minimum, double maximum)
+        {
+            return value >= minimum && value <= maximum;
+        }
+
+        /// <summary>
+        /// Whether two sizes or positions are the same within the pixels given.
+        /// </summary>
+        public static bool MatchDoubleValuesWithNegotiableValue(this double expected, double actual, double negotiableValue = 2)
+        {
+            return Math.Abs(expected - actual) <= negotiableValue;
+        }
+
+        public static bool MatchDoubleValuesWithNegotiableValue(this int expected, double actual, double negotiableValue = 2)
+        {
+            return MatchDoubleValuesWithNegotiableValue((double)expected, actual, negotiableValue);
+        }
+
+        /// <summary>
+        /// A colour written #RRGGBB as the browser gives it in CSS values: rgba(r, g, b, 1), or
+        /// rgb(r, g, b) when alpha is false.
+        /// </summary>
+        public static string HexToRGB(string hex, bool alpha = true)
+        {
+            Color color = ColorTranslator.FromHtml(hex.StartsWith("#") ? hex : "#" + hex);
+            return alpha ? $"rgba({color.R}, {color.G}, {color.B}, 1)" : $"rgb({color.R}, {color.G}, {color.B})";
+        }
+
+        /// <summary>
+        /// Waits until the portal's loading spinner is gone.
+        /// </summary>
+        public static void WaitForSpinner(this IWebDriver driver, int timeoutSeconds = TimeOut)
+        {
+            driver.GetWaitableDriver(timeoutSeconds).Until(d => d.FindElements(By.CssSelector("div#spinner")).All(spinner => !spinner.Displayed));
+        }
+
+        /// <summary>
+        /// Closes the notification pop-up when one is shown.
+        /// </summary>
+        public static void CloseNotificationPopUp(WebDriverWait waitableDriver)
+        {
+            waitableDriver.Until(driver =>
+            {
+                IWebElement close = driver.FindElements(By.ClassName("closeall")).FirstOrDefault(e => e.Displayed);
+                if (close == null)
+                    return true;
+                close.Click();
+                return false;
+            });
+        }
+
+        private static bool WaitFor(Func<bool> condition, int timeoutSeconds)
+        {
+            DateTime end = DateTime.Now.AddSeconds(timeoutSeconds);
+            while (true)
+            {
+                try
+                {
+                    if (condition())
+                        return true;
+                }
+                catch (WebDriverException)
+                {
+                }
+                if (DateTime.Now >= end)
+                    return false;
+                System.Threading.Thread.Sleep(200);
+            }
         }
     }
 }

@@ -243,7 +243,7 @@ namespace JaltaTec.UnitTests.Web
         /// <param name="script">JavaScript selector</param>
         /// <param name="name">Log element name can be used in assert text</param>
         /// <param name="visible">Whether element ahall be visible or not visible</param>
-        protected IWebElement EnsureElementIsVisibleByScript(string script, string name, bool visible)
+        protected IWebElement EnsureElementIsVisibleByScript(string script, string name, bool visible = true)
         {
             return ShouldBeVisibleOrNot(WaitableDriver, script, name, visible);
         }

@@ -348,7 +348,7 @@ namespace JaltaTec.UnitTests.Web
             return dialog;
         }
 
-        public static IWebElement GetDialogByTitle(WebDriverWait waitableDriver, string dialogTitle, bool assertNotNull = true)
+        public static IWebElement GetDialogByTitle(this WebDriverWait waitableDriver, string dialogTitle, bool assertNotNull = true)
         {
             string selector = $"return $('span.ui-dialog-title').filter(function(){{return $.trim($(this).text())==\"{dialogTitle}\"}}).closest('.ui-dialog:visible')[0]";
             IWebElement dialog = waitableDriver.UntilWithoutTimeout(d =>
@@ -1371,7 +1371,7 @@ namespace JaltaTec.UnitTests.Web
             contextMenu2.ClickOnSubAction("Revert To Version");
 
             // Check "Revert To Version" page displayed
-            MakeSelectionActionHandler makeSelectionActionHandler = new MakeSelectionActionHandler(homePage, MakeSelectionType.SingleSelect, "Revert To Version");
+            MakeSelectionActionHandler makeSelectionActionHandler = new MakeSelectionActionHandler(homePage, MakeSelectionType.ListBox, "Revert To Version");
             FrameworkUnitTestAssertion.Assert(makeSelectionActionHandler.Selector.HasSelectionOption(checkpointName), $"Fail: '{checkpointName}' created checkpoint is not present on the 'Revert To Version' dialog.");
 
             //select the created checkpoint from the select options on 'Revert To Version' dialog

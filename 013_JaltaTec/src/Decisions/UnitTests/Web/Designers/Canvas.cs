@@ -299,9 +299,8 @@ namespace Decisions.UnitTests.Web.Designers
             FrameworkUnitTestAssertion.Assert(shapeSettings.Image.ImageType == imageInfoType, $"Fail:{failMsg} Image Type not matched: Expected: {imageInfoType.ToString()}, Actual: {shapeSettings.Image.ImageType.ToString()}");
             switch (imageInfoType)
             {
-                case TorveNor.ServiceLayer.Services.Image.ImageInfoType.None: break;
-                case TorveNor.ServiceLayer.Services.Image.ImageInfoType.URL: break;
-                case TorveNor.ServiceLayer.Services.Image.ImageInfoType.ImageName: FrameworkUnitTestAssertion.Assert(shapeSettings.Image.ImageName.Equals(image), $"Fail:{failMsg}: Expected: { image}, Actual: {shapeSettings.Image.ImageName}"); break;
+                case TorveNor.ServiceLayer.Services.Image.ImageInfoType.Url: break;
+                case TorveNor.ServiceLayer.Services.Image.ImageInfoType.StoredImage: FrameworkUnitTestAssertion.Assert(shapeSettings.Image.ImageName.Equals(image), $"Fail:{failMsg}: Expected: { image}, Actual: {shapeSettings.Image.ImageName}"); break;
                 default: break;
             }
         }

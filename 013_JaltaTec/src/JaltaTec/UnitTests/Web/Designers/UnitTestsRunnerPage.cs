@@ -197,14 +197,14 @@ namespace JaltaTec.UnitTests.Web.Designers
             // ":contains" is not standard CSS, so this relies on the helper supporting that
             // selector. The text is inserted unquoted, so button text containing parentheses would
             // break the selector.
-            var button = WaitableDriver.GetElementByCssSelector(GetView(), ".dp-link:contains(" + buttonText + ")", throwError: true);
+            var button = WaitableDriver.GetElementByCssSelector(GetView(), ".dp-link:contains(" + buttonText + ")", assertNotNull: true);
             FrameworkUnitTestAssertion.AssertNotNull(button, "Fail: Unable to find '" + buttonText + "' link button");
             return button;
         }
 
         private IWebElement GetUnitTestActionButton(string buttonText)
         {
-            var button = WaitableDriver.GetElementByCssSelector(UnitTestsTreeHolder, ".dpc-link-button:contains(" + buttonText + ")", throwError: true);
+            var button = WaitableDriver.GetElementByCssSelector(UnitTestsTreeHolder, ".dpc-link-button:contains(" + buttonText + ")", assertNotNull: true);
             FrameworkUnitTestAssertion.AssertNotNull(button, "Fail: Unable to find '" + buttonText + "' link button");
             return button;
         }
@@ -315,7 +315,7 @@ namespace JaltaTec.UnitTests.Web.Designers
             // The fixed pauses give the editor time to render and to take in each line before the
             // next keys are sent.
             Thread.Sleep(TimeSpan.FromSeconds(2));
-            var textArea = WaitableDriver.GetElementByCssSelector("textarea.dpc-text-area", throwError: true);
+            var textArea = WaitableDriver.GetElementByCssSelector("textarea.dpc-text-area", assertNotNull: true);
 
             foreach (var input in inputs)
             {

@@ -141,6 +141,23 @@ namespace JaltaTec.UnitTests.Web.Extenders
         }
 
         /// <summary>
+        /// Runs a script without arguments that returns an element; with assertNotNull (or an error
+        /// message) a missing element fails with that message.
+        /// </summary>
+        public static IWebElement GetElementByJavaScript(this WebDriverWait driver, string javascript, bool assertNotNull = false, string msgOnRetryTimeout = null, string errorMessage = null)
+        {
+            return driver.GetElementByJavaScript(javascript, null, assertNotNull || errorMessage != null, msgOnRetryTimeout ?? errorMessage);
+        }
+
+        /// <summary>
+        /// Runs a script that returns an element, the element given being its arguments[0].
+        /// </summary>
+        public static IWebElement GetElementByJavaScript(this WebDriverWait driver, string javascript, IWebElement argument)
+        {
+            return driver.GetElementByJavaScript(javascript, new object[] { argument }, false, null);
+        }
+
+        /// <summary>
         /// WebDriverWait extender method that executes script that return an element by ID and assert result on null.
         /// </summary>
         /// <param name="driver">WebDriverWait instance</param>

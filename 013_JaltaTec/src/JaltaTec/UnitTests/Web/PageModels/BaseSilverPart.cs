@@ -4,6 +4,7 @@ using Welnotec.Components;
 using JaltaTec.UnitTests.Web.Extenders;
 using TorveNor.Utilities.FrameworkUnitTests;
 using JaltaTec.UnitTests.Web.PageModels.PageControls;
+using TorveNor.Design.Properties;
 
 
 namespace JaltaTec.UnitTests.Web.PageModels
@@ -73,7 +74,7 @@ namespace JaltaTec.UnitTests.Web.PageModels
 		/// </summary>
 		public void AssertImageAlignedToCenter()
 		{
-			bool isImageAlignedHorizontally = WebTestsHelper.IsHorizontallyAligned(MainContainer, ImageElement, LabelAlignment.Middle);
+			bool isImageAlignedHorizontally = WebTestsHelper.IsHorizontallyAligned(MainContainer, ImageElement, LabelAlignment.Center);
 			FrameworkUnitTestAssertion.Assert(isImageAlignedHorizontally, "Fail: Image is not horizontally aligned to center.");
 
 			bool isImageAlignedVertically = WebTestsHelper.IsVerticallyAligned(MainContainer, ImageElement, LabelVerticalAlignment.Middle);

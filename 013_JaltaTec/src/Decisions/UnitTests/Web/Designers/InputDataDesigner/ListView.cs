@@ -120,7 +120,7 @@ namespace Decisions.UnitTests.Web.Designers.InputDataDesigner
             {
                 comboBox_input.Clear();
                 comboBox_input.Value = inputType;
-                FrameworkUnitTestAssertion.Assert(comboBox_input.IsListDisplayed(seconds: 10), "After type " + inputType + " in the combobox, list does not get open");
+                FrameworkUnitTestAssertion.Assert(comboBox_input.IsListDisplayed(timeout: 10), "After type " + inputType + " in the combobox, list does not get open");
             }
 
             comboBox_input.PerformActionOnList(List =>

@@ -2,6 +2,7 @@ using JaltaTec.UnitTests.Web;
 using TorveNor.Utilities.FrameworkUnitTests;
 using OpenQA.Selenium;
 using Welnotec.Components;
+using TorveNor.Design.Properties;
 
 namespace Decisions.UnitTests.Web.PageModels.Controls
 {

@@ -8,8 +8,6 @@ using JaltaTec.UnitTests.Web.Extenders;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;
 
 namespace Decisions.UnitTests.Web.PageModels.Dialogs {
-  public enum DebugOptions { Default, SolutionDebugger, TimeMachine, DdpServer }
-
   public class DebugDialog : Dialog {
 
     private UnitTestsRunnerPage unitTestsRunner = null;

@@ -57,14 +57,14 @@ namespace Decisions.UnitTests.Web.PageModels.Dialogs
 			bool flow = false;
 			bool report = false;
 			bool page = false;
-			// CustomScript maps to the rule sample; every other flag stays false.
+			// Rule maps to the rule sample; every other flag stays false.
 			switch (entityType)
 			{
-				case ElementType.CustomScript: rule = true;
+				case ElementType.Rule: rule = true;
 					break;
 				case ElementType.Form: form = true;
 					break;
-				case ElementType.SubFlow: flow = true;
+				case ElementType.Flow: flow = true;
 					break;
 				case ElementType.Report: report = true;
 					break;

@@ -65,7 +65,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Common
 			return isVisible;
 		}
 
-		public void CheckAndCloseNotification(int secondsToWait)
+		public void CheckAndCloseNotification(int secondsToWait = 5)
 		{
 			WaitUntil(() =>
 			{

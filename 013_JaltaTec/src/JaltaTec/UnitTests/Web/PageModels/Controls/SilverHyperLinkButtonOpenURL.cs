@@ -2,6 +2,7 @@ using JaltaTec.UnitTests.Web.Extenders;
 using TorveNor.Utilities.FrameworkUnitTests;
 using OpenQA.Selenium;
 using Welnotec.Components;
+using TorveNor.Design.Properties;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Controls
 {

@@ -4,6 +4,7 @@ using TorveNor.Utilities.FrameworkUnitTests;
 using OpenQA.Selenium;
 using Welnotec.Components;
 using static JaltaTec.UnitTests.Web.Extenders.WebTestsHelper;
+using TorveNor.Design.Properties;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Controls
 {

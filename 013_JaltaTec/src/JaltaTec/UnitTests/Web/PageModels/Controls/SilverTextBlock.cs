@@ -1,6 +1,7 @@
 using JaltaTec.UnitTests.Web.Extenders;
 using OpenQA.Selenium;
 using Welnotec.Components;
+using TorveNor.Design.Properties;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Controls
 {

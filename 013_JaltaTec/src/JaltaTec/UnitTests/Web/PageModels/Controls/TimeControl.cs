@@ -17,7 +17,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls
         private TimeFormats timeFormat;
 
         //if not provided in constructor use 24hrs format by default
-        public TimeControl(RemoteWebDriver driver, IWebElement timepicker) : this(driver, timepicker, TimeFormats.H24)
+        public TimeControl(RemoteWebDriver driver, IWebElement timepicker) : this(driver, timepicker, TimeFormats.Use24HourFormat)
         {
         }
 
@@ -163,7 +163,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls
         {
             // The format has to match what the page shows; reading a 12-hour value with "H:mm"
             // fails to parse.
-            if (timeFormat == TimeFormats.H12_AMPM) return "h:mm tt";
+            if (timeFormat == TimeFormats.Use12HourFormat) return "h:mm tt";
             return "H:mm";
         }
 

@@ -147,7 +147,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Dialogs
             {
                 // A 1 second inner driver keeps each poll short while the outer WaitUntil governs
                 // the total time.
-                return WebTestsHelper.GetWaitableDriver(_driver, 1).GetElementByCssSelector(".flex-centering:contains('Loading...')", useFiltering: false) ==
+                return WebTestsHelper.GetWaitableDriver(_driver, 1).GetElementByCssSelector(".flex-centering:contains('Loading...')") ==
                        null;
             });
         }

@@ -99,7 +99,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Dialogs
         public DBQueryDialog AssertStatistic(int statisticIndex, string statisticText)
         {
             // nth-child is 1-based, so statisticIndex 1 reads the first statistic line.
-            var statisticElement = _waitableDriver.GetElementByCssSelector(ContainerElement, $"{QUERY_STATIC_SELECTOR} div:nth-child({statisticIndex})", useFiltering: false);
+            var statisticElement = _waitableDriver.GetElementByCssSelector(ContainerElement, $"{QUERY_STATIC_SELECTOR} div:nth-child({statisticIndex})");
 
             var text = statisticElement.Text;
             FrameworkUnitTestAssertion.AssertEqual(text, statisticText);

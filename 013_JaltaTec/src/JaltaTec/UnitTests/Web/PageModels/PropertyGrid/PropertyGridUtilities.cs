@@ -10,7 +10,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.PropertyGrid
         /// Culture and time format must be set before selecting, since they decide how the calendar
         /// and time values are read and entered.
         /// </summary>
-        public static BasePropertyGrid SetDateTime(this BasePropertyGrid propertyGrid, string dataLabel, DateTime value, string culture = "en-US", TimeFormats timeFormat = TimeFormats.Hour12)
+        public static BasePropertyGrid SetDateTime(this BasePropertyGrid propertyGrid, string dataLabel, DateTime value, string culture = "en-US", TimeFormats timeFormat = TimeFormats.Use12HourFormat)
         {
             var dateTimeEditor = propertyGrid.GetEditorByDataLabel<DateAndTimeEditor>(dataLabel);
             dateTimeEditor.DateControl.Culture = culture;

@@ -6,6 +6,7 @@ using JaltaTec.UnitTests.Web.Extenders;
 using TorveNor.Utilities.FrameworkUnitTests;
 using JaltaTec.UnitTests;
 using static TorveNor.Utilities.FrameworkUnitTests.FrameworkUnitTestAssertion;
+using TorveNor.Design.Properties;
 
 
 namespace Decisions.UnitTests.Web.PageModels.Controls.Composite_Form_Controls

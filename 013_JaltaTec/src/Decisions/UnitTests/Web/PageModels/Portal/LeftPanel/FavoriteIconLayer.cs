@@ -36,7 +36,7 @@ namespace Decisions.UnitTests.Web.PageModels.Portal.LeftPanel
          WaitUntil(() =>
          {
             return result = layer != null && !layer.IsStale() && layer.Displayed;
-         }, timeSpan: TimeSpan.FromSeconds(timeout));
+         }, timeout: TimeSpan.FromSeconds(timeout));
          return result;
          }
       private IWebElement[] AllFavoriteType => layer.FindElementsSafe(By.ClassName("dp-favorite-icon__link")).ToArray();
@@ -69,7 +69,7 @@ namespace Decisions.UnitTests.Web.PageModels.Portal.LeftPanel
          {
             // A missing type gives null here, which throws rather than just returning false.
             return result = GetFavoriteType(type).HasClass("dp-favorite-icon__link--active");
-         }, timeSpan: TimeSpan.FromSeconds(timeout));
+         }, timeout: TimeSpan.FromSeconds(timeout));
 
          FrameworkUnitTestAssertion.Assert(result, failMessage);
          }

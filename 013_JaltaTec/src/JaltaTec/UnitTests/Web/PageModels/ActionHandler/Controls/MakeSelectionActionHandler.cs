@@ -26,11 +26,11 @@ namespace JaltaTec.UnitTests.Web.PageModels.ActionHandler.Controls
             // Any type other than Dropdown or List falls through to a radio group.
             switch (selectionType)
             {
-                case MakeSelectionType.Dropdown:
+                case MakeSelectionType.DropDown:
                     // Only the dropdown needs the page, because it wraps a combo box control.
                     Selector = new DropDown(page, handlerHolder);
                     break;
-                case MakeSelectionType.List:
+                case MakeSelectionType.ListBox:
                     Selector = new ListBox(handlerHolder);
                     break;
                 default:

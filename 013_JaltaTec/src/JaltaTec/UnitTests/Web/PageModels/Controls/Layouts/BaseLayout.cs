@@ -6,6 +6,7 @@ using Welnotec.Components;
 using System;
 using System.Drawing;
 using JaltaTec.UnitTests.Web.Extenders;
+using TorveNor.Design.Properties;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Controls.Layouts
 {

@@ -92,7 +92,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Editors.Data_Structure_Editor
             WaitUntil(
                 () => {
                     saveButton = WebTestsHelper.GetWaitableDriver(_driver)
-                    .GetElementByCssSelector(dataStructureDialog, "span:contains('SAVE'):visible", ignoreNotFoundException: false);
+                    .GetElementByCssSelector(dataStructureDialog, "span:contains('SAVE'):visible", assertNotNull: true);
                     if (saveButton != null && !saveButton.IsStale() && saveButton.Displayed)
                         return true;
                     return false;

@@ -3,6 +3,7 @@ using TorveNor.Utilities.FrameworkUnitTests;
 using Welnotec.Components;
 using OpenQA.Selenium;
 using JaltaTec.UnitTests.Web.Extenders;
+using TorveNor.Design.Properties;
 namespace JaltaTec.UnitTests.Web.PageModels.PageControls.Data
 {
     /// <summary>

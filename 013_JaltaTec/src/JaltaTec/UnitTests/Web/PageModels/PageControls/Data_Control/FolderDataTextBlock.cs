@@ -2,6 +2,7 @@ using OpenQA.Selenium;
 using Welnotec.Components;
 using TorveNor.Utilities.FrameworkUnitTests;
 using JaltaTec.UnitTests.Web.Extenders;
+using TorveNor.Design.Properties;
 
 namespace JaltaTec.UnitTests.Web.PageModels.PageControls.Data_Control
 {

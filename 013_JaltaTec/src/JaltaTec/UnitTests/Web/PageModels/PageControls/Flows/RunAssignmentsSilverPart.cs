@@ -4,6 +4,7 @@ using OpenQA.Selenium;
 using System;
 
 using Welnotec.Components;
+using TorveNor.Design.Properties;
 
 namespace JaltaTec.UnitTests.Web.PageModels.PageControls.Flows
 {

@@ -3,6 +3,7 @@ using OpenQA.Selenium;
 using Welnotec.Components;
 using System;
 using JaltaTec.UnitTests.Web.Extenders;
+using TorveNor.Design.Properties;
 
 namespace JaltaTec.UnitTests.Web.PageModels.PageControls.Navigation
 {

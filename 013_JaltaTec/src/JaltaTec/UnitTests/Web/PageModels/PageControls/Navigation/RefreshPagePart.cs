@@ -3,6 +3,7 @@ using OpenQA.Selenium;
 using Welnotec.Components;
 using System;
 using TorveNor.Utilities.FrameworkUnitTests;
+using TorveNor.Design.Properties;
 
 namespace JaltaTec.UnitTests.Web.PageModels.PageControls.Navigation
 {

@@ -35,8 +35,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.PageControls.Tiles
         {
             // Separator and container are looked up once in the constructor, so a re-rendered part
             // leaves these references stale.
-            separator = WaitableDriver.GetElementByCssSelector(SilverPartLayoutElement, ".dp-simple-tiles__separator", silent: false);
-            tilesContainer = WaitableDriver.GetElementByCssSelector(SilverPartLayoutElement, ".dp-simple-tiles", silent: false);
+            separator = WaitableDriver.GetElementByCssSelector(SilverPartLayoutElement, ".dp-simple-tiles__separator", assertNotNull: true);
+            tilesContainer = WaitableDriver.GetElementByCssSelector(SilverPartLayoutElement, ".dp-simple-tiles", assertNotNull: true);
         }
 
 

@@ -259,7 +259,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Portal.LeftPanel
             var actions = ContextClickOnSelectedNode();
             actions.HoverOnAction("Manage").HoverOnSubAction("Page/Dashboard").ClickOnSubCategoryAction("Set Default Page");
 
-            var defaultPagePicker = new MakeSelectionActionHandler(this, MakeSelectionType.Dialog, "Set Default Page");
+            var defaultPagePicker = new MakeSelectionActionHandler(this, MakeSelectionType.RadioGroup, "Set Default Page");
             defaultPagePicker.Selector.SelectOption(pageName);
             defaultPagePicker.ClickOnOkButton();
 
@@ -290,7 +290,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Portal.LeftPanel
             var actions = ContextClickOnSelectedNode();
             actions.ClickOnAction("Create Design Pattern");
 
-            var stringActionHanlder = new StringActionHandler(this, GetTextType.InputType, "Create Design Pattern");
+            var stringActionHanlder = new StringActionHandler(this, GetTextType.ShortText, "Create Design Pattern");
             stringActionHanlder.Text = name;
             stringActionHanlder.ClickOnOkButton();
             WaitUntilSpinnerGone();

@@ -1,4 +1,5 @@
 using System.Linq;
+using System;
 
 namespace JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors;
 

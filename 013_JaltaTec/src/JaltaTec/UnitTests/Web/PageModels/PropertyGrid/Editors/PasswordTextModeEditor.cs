@@ -1,3 +1,4 @@
+using OpenQA.Selenium;
 namespace JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors
 {
     public class PasswordTextModeEditor : BaseEditor

@@ -1,5 +1,6 @@
 using TorveNor.Utilities.FrameworkUnitTests;
 using System.Linq;
+using OpenQA.Selenium;
 
 namespace JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors
 {

@@ -1,4 +1,5 @@
 using JaltaTec.UnitTests.Web.Extenders;
+using OpenQA.Selenium;
 
 namespace JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors
 {

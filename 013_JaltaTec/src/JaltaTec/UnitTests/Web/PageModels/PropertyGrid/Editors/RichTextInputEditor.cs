@@ -1,5 +1,6 @@
 using JaltaTec.UnitTests.Web.Extenders;
 using JaltaTec.UnitTests.Web.PageModels.Controls;
+using OpenQA.Selenium;
 
 namespace JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors;
 

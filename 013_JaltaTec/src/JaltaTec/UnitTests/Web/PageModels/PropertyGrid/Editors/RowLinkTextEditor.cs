@@ -1,4 +1,6 @@
 using System.Text.RegularExpressions;
+using OpenQA.Selenium;
+using System;
 
 namespace JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors;
 public class RowLinkTextEditor : BaseEditor {

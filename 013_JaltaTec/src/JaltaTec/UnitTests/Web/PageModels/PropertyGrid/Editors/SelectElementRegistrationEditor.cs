@@ -4,6 +4,8 @@ using TorveNor.Utilities.FrameworkUnitTests;
 using System.Text.RegularExpressions;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;
 using JaltaTec.UnitTests.Web.Extenders;
+using OpenQA.Selenium;
+using System;
 
 namespace JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors;
 

@@ -1,5 +1,7 @@
 using System.Threading;
 using JaltaTec.UnitTests.Web.Extenders;
+using OpenQA.Selenium;
+using System;
 
 namespace JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors;
 

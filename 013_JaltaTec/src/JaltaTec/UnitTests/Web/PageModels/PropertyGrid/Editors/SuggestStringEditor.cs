@@ -1,6 +1,8 @@
 using JaltaTec.UnitTests.Web.Extenders;
 using System.Linq;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;
+using OpenQA.Selenium;
+using System;
 
 namespace JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors;
 public class SuggestStringEditor : StringEditor {

@@ -1,6 +1,7 @@
 using JaltaTec.UnitTests.Web.Extenders;
 using JaltaTec.UnitTests.Web.PageModels.Common;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;
+using OpenQA.Selenium;
 
 namespace JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors
 {

@@ -1,6 +1,7 @@
 using OpenQA.Selenium;
 using JaltaTec.UnitTests.Web.Extenders;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;
+using System;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Report.Common
 {

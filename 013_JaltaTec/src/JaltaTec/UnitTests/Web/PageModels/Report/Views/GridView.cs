@@ -25,6 +25,7 @@ using TorveNor.Utilities.FrameworkUnitTests;
 using static TorveNor.Utilities.FrameworkUnitTests.FrameworkUnitTestAssertion;
 using TorveNor.Design.Flow.Service.Debugging;
 using TorveNor.Utilities.Data;
+using TorveNor.Design.Properties;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Report.Views
 {
@@ -1060,8 +1061,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Report.Views
                 case SortingOrder.Descending:
                     result = headerColumn.Displayed && headerColumn.HasClass(SORT_DESC_CLASS) && !headerColumn.HasClass(SORT_ASC_CLASS);
                     break;
-                case SortingOrder.NoSort:
-                // NoSort, and any unlisted value, passes only when the icon is hidden.
+                case SortingOrder.None:
+                // None, and any unlisted value, passes only when the icon is hidden.
                 default: result = !headerColumn.Displayed; break;
             }
 
@@ -2372,8 +2373,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Report.Views
                     relevantValue = dateTimeValue.ToString(format);
                     break;
 
-                case DateTimeFormat.DateTime:
-                    // DateTime joins the short date and short time patterns with one space. In
+                case DateTimeFormat.ShortDateTime:
+                    // ShortDateTime joins the short date and short time patterns with one space. In
                     // en-US that gives "M/d/yyyy h:mm tt".
                     format = $"{cultureInfo.DateTimeFormat.ShortDatePattern} {cultureInfo.DateTimeFormat.ShortTimePattern}";
                     relevantValue = dateTimeValue.ToString(format);
@@ -2389,7 +2390,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Report.Views
                     relevantValue = dateTimeValue.ToString(format);
                     break;
 
-                case DateTimeFormat.MonthYear:
+                case DateTimeFormat.YearMonth:
                     format = cultureInfo.DateTimeFormat.YearMonthPattern;
                     relevantValue = dateTimeValue.ToString(format);
                     break;

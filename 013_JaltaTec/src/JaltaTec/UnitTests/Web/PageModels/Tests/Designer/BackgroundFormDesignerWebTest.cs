@@ -30,6 +30,7 @@ using TorveNor.Design.Flow;
 using System.Collections.Generic;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Utilities;
+using TorveNor.Design.Properties;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
 {

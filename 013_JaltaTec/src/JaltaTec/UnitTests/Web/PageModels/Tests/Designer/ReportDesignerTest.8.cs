@@ -7,6 +7,7 @@ using OpenQA.Selenium.Remote;
 using Welnotec.Components;
 using System;
 using System.Collections.Generic;
+using TorveNor.Design.Properties;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
 {

@@ -7,6 +7,7 @@ using OpenQA.Selenium.Remote;
 using System;
 using Welnotec.Components;
 using JaltaTec.UnitTests.Web.PageModels.Report;
+using TorveNor.Design.Properties;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.End_Form_Controls
 {

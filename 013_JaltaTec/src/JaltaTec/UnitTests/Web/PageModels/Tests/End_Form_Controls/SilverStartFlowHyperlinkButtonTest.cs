@@ -7,6 +7,7 @@ using JaltaTec.UnitTests.Web.PageModels.Report;
 using NUnit.Framework;
 using OpenQA.Selenium.Remote;
 using Welnotec.Components;
+using TorveNor.Design.Properties;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.End_Form_Controls
 {

@@ -4,6 +4,7 @@ using TorveNor.Utilities.FrameworkUnitTests;
 using OpenQA.Selenium;
 using Welnotec.Components;
 using JaltaTec.UnitTests;
+using TorveNor.Design.Properties;
 
 namespace Decisions.UnitTests.Web.PageModels.Controls.Composite_Form_Controls.File_Controls
 {

@@ -8,6 +8,7 @@ using NUnit.Framework;
 using OpenQA.Selenium;
 using Welnotec.Components;
 using JaltaTec.UnitTests;
+using TorveNor.Design.Properties;
 
 namespace Decisions.UnitTests.Web.PageModels.Tests.Form_Controls.Action_Controls
 {

@@ -28,7 +28,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.ActionHandler.Controls.StringAction
         private void SetActionType(BasePage page, GetTextType type)
         {
             // Only rich text needs the editor control; every other type uses a plain input.
-            if (type != GetTextType.RichText)
+            if (type != GetTextType.HTMLText)
             {
                 actionType = new StringActionType(page, handlerHolder, type);
             }

@@ -60,16 +60,14 @@ namespace JaltaTec.UnitTests.Web.PageModels.ActionHandler.Controls.StringAction
         /// <returns></returns>
         private IWebElement GetStringTypeElement(GetTextType textType)
         {
-            // Email shares the plain text input; password and multi-line each have their own
-            // element.
+            // Password and multi-line text each have their own element.
             switch (textType)
             {
-                case GetTextType.PlainText:
-                case GetTextType.Email:
+                case GetTextType.ShortText:
                     return handlerHolder.FindElementSafe(By.XPath(".//*[contains(@class,'common-input') and contains(@type,'text')]"));
                 case GetTextType.Password:
                     return handlerHolder.FindElementSafe(By.XPath(".//input[@type='password']"));
-                case GetTextType.MultiLineText:
+                case GetTextType.LongText:
                     return handlerHolder.FindElementSafe(By.TagName("textarea"));
                 // Rich text is handled by RichStringActionType, which overrides Text and never
                 // calls this.

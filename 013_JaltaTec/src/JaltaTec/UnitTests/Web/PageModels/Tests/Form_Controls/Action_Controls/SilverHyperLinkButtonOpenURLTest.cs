@@ -8,6 +8,7 @@ using JaltaTec.UnitTests.Web.PageModels.Report;
 using Welnotec.Components;
 using OpenQA.Selenium;
 using JaltaTec.UnitTests.Web.PageModels;
+using TorveNor.Design.Properties;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Action_Controls
 {

@@ -10,6 +10,7 @@ using SeleniumExtras.WaitHelpers;
 using System.Linq;
 using OpenQA.Selenium.Support.Extensions;
 using TorveNor;
+using TorveNor.Design.Properties;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Action_Controls
 {

@@ -6,6 +6,7 @@ using System.Linq;
 using JaltaTec.UnitTests.Web.PageModels.Controls;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;
 using TorveNor.Utilities.FrameworkUnitTests;
+using TorveNor.Design.Properties;
 
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Action_Controls

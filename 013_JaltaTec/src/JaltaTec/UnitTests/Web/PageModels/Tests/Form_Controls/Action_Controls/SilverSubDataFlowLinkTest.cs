@@ -6,6 +6,7 @@ using TorveNor.Utilities.FrameworkUnitTests;
 using System.Linq;
 using Welnotec.Components;
 using NUnit.Framework;
+using TorveNor.Design.Properties;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Action_Controls
 {

@@ -12,6 +12,7 @@ using JaltaTec.UnitTests.Web.PageModels.Controls.Layouts;
 using Decisions.UnitTests.Web.PageModels.Controls.Layouts;
 using JaltaTec.UnitTests.Web.PageModels.Controls.UserControls;
 using Welnotec.Components;
+using TorveNor.Design.Properties;
 
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Layouts

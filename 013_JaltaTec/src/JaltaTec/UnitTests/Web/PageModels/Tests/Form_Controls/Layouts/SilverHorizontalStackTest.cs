@@ -6,6 +6,7 @@ using NUnit.Framework;
 using Welnotec.Components;
 using System;
 using OpenQA.Selenium.Remote;
+using TorveNor.Design.Properties;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Layouts
 {

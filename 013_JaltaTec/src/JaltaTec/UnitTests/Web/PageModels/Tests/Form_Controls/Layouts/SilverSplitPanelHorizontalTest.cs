@@ -6,6 +6,7 @@ using JaltaTec.UnitTests.Web.PageModels.Controls.Layouts;
 using TorveNor.Utilities.FrameworkUnitTests;
 using Welnotec.Components;
 using JaltaTec.UnitTests.Web.PageModels.Validation;
+using TorveNor.Design.Properties;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Layouts
 {

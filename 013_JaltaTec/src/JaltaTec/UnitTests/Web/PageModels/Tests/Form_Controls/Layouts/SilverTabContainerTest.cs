@@ -12,6 +12,7 @@ using JaltaTec.UnitTests.Web.PageModels.PageControls.FolderTimeLineSilverPart;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;
 using JaltaTec.UnitTests.Web.PageModels.Controls.UserControls;
 using JaltaTec.UnitTests.Web.PageModels.Validation;
+using TorveNor.Design.Properties;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Layouts
 {

@@ -8,6 +8,7 @@ using JaltaTec.UnitTests.Web.PageModels.Validation;
 using JaltaTec.UnitTests.Web.PageModels.Controls.UserControls;
 using JaltaTec.UnitTests.Web.PageModels.Controls.Layouts;
 using Welnotec.Components;
+using TorveNor.Design.Properties;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Layouts
 {

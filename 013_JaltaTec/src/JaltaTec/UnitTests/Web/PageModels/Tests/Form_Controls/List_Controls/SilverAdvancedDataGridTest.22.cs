@@ -8,6 +8,7 @@ using JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views;
 using System.Collections.Generic;
 using Welnotec.Components;
 using Welnotec.Components.Page.ReportViewer;
+using TorveNor.Design.Properties;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
 {

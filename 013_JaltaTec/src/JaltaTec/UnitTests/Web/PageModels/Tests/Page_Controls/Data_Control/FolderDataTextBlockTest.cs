@@ -11,6 +11,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Page_Controls.Data_Control
     using NUnit.Framework;
     using OpenQA.Selenium.Remote;
     using Welnotec.Components;
+using TorveNor.Design.Properties;
 
     /// <summary>
     /// The category groups this fixture with the other page control tests; the fixture drives a

@@ -11,6 +11,7 @@ using NUnit.Framework;
 using Welnotec.Components;
 using System;
 using System.Drawing;
+using TorveNor.Design.Properties;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Page_Controls.Flows
 {

@@ -7,6 +7,7 @@ using TorveNor.Utilities.FrameworkUnitTests;
 using NUnit.Framework;
 using Welnotec.Components;
 using System;
+using TorveNor.Design.Properties;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Page_Controls.Navigation
 {

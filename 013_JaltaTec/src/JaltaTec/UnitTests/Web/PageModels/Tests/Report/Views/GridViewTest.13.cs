@@ -8,6 +8,7 @@ using OpenQA.Selenium.Remote;
 using Welnotec.Components;
 using System;
 using System.Globalization;
+using TorveNor.Design.Properties;
 
 #endregion
 

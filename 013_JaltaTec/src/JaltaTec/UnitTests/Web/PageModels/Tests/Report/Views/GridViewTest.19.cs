@@ -13,6 +13,7 @@ using Welnotec.Components;
 using OpenQA.Selenium;
 using JaltaTec.UnitTests.Web.PageModels;
 using NUnit.Framework;
+using TorveNor.Design.Properties;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 {

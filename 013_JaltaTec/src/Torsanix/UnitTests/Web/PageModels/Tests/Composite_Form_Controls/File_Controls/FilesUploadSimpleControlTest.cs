@@ -8,6 +8,7 @@ using NUnit.Framework;
 using OpenQA.Selenium.Remote;
 using Welnotec.Components;
 using JaltaTec.UnitTests;
+using TorveNor.Design.Properties;
 
 namespace Torsanix.UnitTests.Web.PageModels.Tests.Composite_Form_Controls.File_Controls
 {
