@@ -372,7 +372,7 @@ namespace NorbeTix.UI.Core
 							if (secondsSinceLastWakeup > 60)
 							{
 								log.LogError(null, "More than 60s since last wakeup call and events are available. Turning server diagnostics on.");
-								SilverServices.ClientEventsService.TurnOnDiagnositicMode(SilverServices.Context);
+								TorveNor.ServiceLayer.Services.ClientEvents.ServerSocketManager.GetServer().TurnOnDiagnosticMode();
 							}
 						}
 					}

@@ -62,7 +62,7 @@ namespace NorbeTix.UI.Core
             this.contextId = contextId;
 
             // Hook notification bus
-            this.notificationListenerId = NotificationBusRepository.GetBus(this.localBusId = Guid.NewGuid().ToString()).AddListener<ContextProviderNodeChangedNotification>(this.ReceiveServerNotification, MessageThreadOption.Async);
+            this.notificationListenerId = NotificationBusRepository.GetBus(this.localBusId = Guid.NewGuid().ToString()).AddListener<ContextProviderNodeChangedNotification>(this.ReceiveServerNotification, MessageThreadOption.BackgroundThread);
 
             ClientEventsHandler.Register(this.contextId, this.localBusId);
 
@@ -211,7 +211,7 @@ namespace NorbeTix.UI.Core
             try
             {
                 // If we remove a list item, this is how the notification comes in.
-                if (notification.NotificationType == ContextProviderEventType.Removed)
+                if (notification.NotificationType == ContextProviderEventType.Delete)
                 {
                     // This handler assumes the snapshot is loaded. If a notice arrives before
                     // GetRootNodes has set root, the null dereference is caught below and logged,
@@ -226,7 +226,7 @@ namespace NorbeTix.UI.Core
                         children.Remove(node);
                         parent.Children = children.ToArray();
 
-                        this.OnNodeChanged(ContextProviderEventType.Removed, path, notification.Node);
+                        this.OnNodeChanged(ContextProviderEventType.Delete, path, notification.Node);
                     }
                 }
 
@@ -234,7 +234,7 @@ namespace NorbeTix.UI.Core
                 else
                 {
                     // An item is added.
-                    if (notification.NotificationType == ContextProviderEventType.Added)
+                    if (notification.NotificationType == ContextProviderEventType.Add)
                     {
                         ContextProviderNode node = this.root.Navigate(path);
                         if (node != null)
@@ -261,11 +261,11 @@ namespace NorbeTix.UI.Core
                         children.Add(newNode);
                         parent.Children = children.ToArray();
 
-                        this.OnNodeChanged(ContextProviderEventType.Added, path, newNode.Node);
+                        this.OnNodeChanged(ContextProviderEventType.Add, path, newNode.Node);
                     }
 
                     // Otherwise this is a value update, so handle it appriopriately.
-                    else if (notification.NotificationType == ContextProviderEventType.Changed)
+                    else if (notification.NotificationType == ContextProviderEventType.Update)
                     {
                         // This is a value update, but no new node. Easy.
                         if (notification.Node is ContextPropertyNode)
@@ -288,7 +288,7 @@ namespace NorbeTix.UI.Core
                                 if (notification.ProviderNode != null)
                                     node.EditorConfigurationValues = notification.ProviderNode.EditorConfigurationValues;
 
-                                this.OnNodeChanged(ContextProviderEventType.Changed, path, node.Node);
+                                this.OnNodeChanged(ContextProviderEventType.Update, path, node.Node);
                             }
                         }
 
@@ -313,8 +313,8 @@ namespace NorbeTix.UI.Core
 
                                 // Removed is raised before Added on the same path, so a listener
                                 // sees the old node dropped and then the new one appear.
-                                this.OnNodeChanged(ContextProviderEventType.Removed, path, node.Node);
-                                this.OnNodeChanged(ContextProviderEventType.Added, path, notification.ProviderNode.Node);
+                                this.OnNodeChanged(ContextProviderEventType.Delete, path, node.Node);
+                                this.OnNodeChanged(ContextProviderEventType.Add, path, notification.ProviderNode.Node);
                             }
                         }
 
@@ -338,7 +338,7 @@ namespace NorbeTix.UI.Core
                                 // Issues are grouped by property, so each property gets its own
                                 // group as a whole, replacing its earlier issues.
                                 node.ValidationIssues = issue.ToArray();
-                                this.OnNodeChanged(ContextProviderEventType.Changed, path2, node.Node);
+                                this.OnNodeChanged(ContextProviderEventType.Update, path2, node.Node);
                             }
                         }
                     }
@@ -359,7 +359,7 @@ namespace NorbeTix.UI.Core
         private void UpdateGlobalIssues()
         {
             // If we've loaded, force them to be displayed again.
-            if (this.root != null) this.OnNodeChanged(ContextProviderEventType.Changed, new String[0], this.root.Node);
+            if (this.root != null) this.OnNodeChanged(ContextProviderEventType.Update, new String[0], this.root.Node);
         }
 
         #endregion
@@ -766,6 +766,61 @@ namespace NorbeTix.UI.Core
             this.canCancelCache = service.CanCancel(SilverServices.Context, this.contextId);
 
             return this.canCancelCache.Value;
+        }
+
+        public EditCompleteType? CompletedType
+        {
+            get { return this.completeType; }
+        }
+
+        /// <summary>
+        /// Makes the provider editable again after an edit completed.
+        /// </summary>
+        public void Reset()
+        {
+            this.completeType = null;
+            this.canCancelCache = null;
+        }
+
+        public bool AutoReset { get; set; }
+
+        public IContextProvider Parent { get; set; }
+
+        private readonly List<IContextProvider> ownedContexts = new List<IContextProvider>();
+
+        public IContextProvider[] OwnedContexts
+        {
+            get { lock (this.ownedContexts) return this.ownedContexts.ToArray(); }
+        }
+
+        public void AddOwnedContext(IContextProvider context)
+        {
+            lock (this.ownedContexts)
+                if (!this.ownedContexts.Contains(context)) this.ownedContexts.Add(context);
+        }
+
+        public void RemoveOwnedContext(IContextProvider context)
+        {
+            lock (this.ownedContexts)
+                this.ownedContexts.Remove(context);
+        }
+
+        /// <summary>
+        /// Passes the change up to Parent, if one is set.
+        /// </summary>
+        public void OwnedContextValueChanged(IContextProvider contextProvider, TorveNor.Design.Properties.Internal.Commands.IContextProviderCommand command)
+        {
+            if (this.Parent != null)
+                this.Parent.OwnedContextValueChanged(contextProvider, command);
+        }
+
+        /// <summary>
+        /// Drops the last command of the server's context.
+        /// </summary>
+        public void RemoveCommand()
+        {
+            this.TestRootNode();
+            this.ExecuteAsync(c => c.RemoveCommand(SilverServices.Context, this.contextId), "REMOVE COMMAND");
         }
 
         #endregion

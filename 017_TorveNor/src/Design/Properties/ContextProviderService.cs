@@ -113,6 +113,87 @@ namespace TorveNor.Design.Properties
             GetProvider(contextProviderRegistrationId).SetValue(path, value?.OutputValue);
         }
 
+        public void SetListValue(AbstractUserContext userContext, string contextProviderRegistrationId, string[] path, int index, DataPair value)
+        {
+            GetProvider(contextProviderRegistrationId).SetValue(path, index, value?.OutputValue);
+        }
+
+        public object GetListValue(AbstractUserContext userContext, string contextProviderRegistrationId, string[] path, int index)
+        {
+            return GetProvider(contextProviderRegistrationId).GetValue(path, index);
+        }
+
+        public int AddValue(AbstractUserContext userContext, string contextProviderRegistrationId, string[] path, string itemType)
+        {
+            return GetProvider(contextProviderRegistrationId).AddValue(path, itemType);
+        }
+
+        public int InsertValue(AbstractUserContext userContext, string contextProviderRegistrationId, string[] path, int index, string itemType)
+        {
+            return GetProvider(contextProviderRegistrationId).InsertValue(path, index, itemType);
+        }
+
+        public void RemoveValue(AbstractUserContext userContext, string contextProviderRegistrationId, string[] path, int index)
+        {
+            GetProvider(contextProviderRegistrationId).RemoveValue(path, index);
+        }
+
+        public int MoveValueUp(AbstractUserContext userContext, string contextProviderRegistrationId, string[] path, int index)
+        {
+            return GetProvider(contextProviderRegistrationId).MoveValueUp(path, index);
+        }
+
+        public int MoveValueDown(AbstractUserContext userContext, string contextProviderRegistrationId, string[] path, int index)
+        {
+            return GetProvider(contextProviderRegistrationId).MoveValueDown(path, index);
+        }
+
+        public void RemoveCommand(AbstractUserContext userContext, string contextProviderRegistrationId)
+        {
+            GetProvider(contextProviderRegistrationId).RemoveCommand();
+        }
+
+        public void Submit(AbstractUserContext userContext, string contextProviderRegistrationId)
+        {
+            GetProvider(contextProviderRegistrationId).Submit();
+        }
+
+        public ObjectEditorInformation GetObjectEditors(AbstractUserContext userContext, string contextProviderRegistrationId)
+        {
+            return GetProvider(contextProviderRegistrationId).GetObjectEditors();
+        }
+
+        public void Cancel(AbstractUserContext userContext, string contextProviderRegistrationId)
+        {
+            GetProvider(contextProviderRegistrationId).Cancel();
+        }
+
+        public void CommitChanges(AbstractUserContext userContext, string contextProviderRegistrationId)
+        {
+            GetProvider(contextProviderRegistrationId).CommitChanges();
+        }
+
+        public bool CanCancel(AbstractUserContext userContext, string contextProviderRegistrationId)
+        {
+            return GetProvider(contextProviderRegistrationId).CanCancel();
+        }
+
+        /// <summary>
+        /// Marks the registration as used, so it is not dropped as idle.
+        /// </summary>
+        public void KeepContextAlive(AbstractUserContext userContext, string contextProviderRegistrationId)
+        {
+            ContextProviderRegistration.Get(contextProviderRegistrationId, false, true);
+        }
+
+        /// <summary>
+        /// The id of the context the registration edits.
+        /// </summary>
+        public string GetContextID(AbstractUserContext userContext, string contextProviderRegistrationId)
+        {
+            return GetProvider(contextProviderRegistrationId).ContextID;
+        }
+
         public ValidationIssue[] GetInvalidReasons(AbstractUserContext userContext, string contextProviderRegistrationId)
         {
             return GetProvider(contextProviderRegistrationId).GetInvalidReasons() ?? new ValidationIssue[0];

@@ -402,7 +402,7 @@ namespace NorbeTix.UI.Controls.PropertyGrid
                 {
                     // Toolbar-button editors are not placed in the content area; only Top, Middle
                     // and Bottom ones are.
-                    if (editorInformation == null || editorInformation.EditorType == ObjectEditorType.ToolbarButton)
+                    if (editorInformation == null || editorInformation.EditorType == ObjectEditorType.AsPrimaryAction)
                         continue;
                     if (editorInformation.EditorType == ObjectEditorType.BelowProperties)
                         bottom.Add(editorInformation);
@@ -427,19 +427,19 @@ namespace NorbeTix.UI.Controls.PropertyGrid
             {
                 IObjectEditor editor = null;
 
-                // Precedence is wizard, then tabs (flag or TabbedList), then TreeList, FlowList
+                // Precedence is wizard, then tabs (flag or TabForm), then PropertyGrid, FlowForm
                 // and Form. Any other EditorType adds no grid at all.
                 if (DisplayFirstLevelAsWizard)
                 {
                     ThemeManager.SetStyleKey(this.contentZoneScrollViewer, "ContextMenuViewScrollViewer");
                     editor = new WizardPropertyGridView();
                 }
-                else if (DisplayFirstLevelAsTabs || this.EditorType == PropertyEditorType.TabbedList)
+                else if (DisplayFirstLevelAsTabs || this.EditorType == PropertyEditorType.TabForm)
                 {
                     ThemeManager.SetStyleKey(this.contentZoneScrollViewer, "ContextMenuViewScrollViewer");
                     editor = new PropertyGridTabControl();
                 }
-                else if (this.EditorType == PropertyEditorType.TreeList)
+                else if (this.EditorType == PropertyEditorType.PropertyGrid)
                 {
                     ThemeManager.SetStyleKey(this.contentZoneScrollViewer, "ContextMenuViewScrollViewer");
                     var pgt = new PropertyGridTree("AlternatePropertyGrid");
@@ -447,7 +447,7 @@ namespace NorbeTix.UI.Controls.PropertyGrid
                     pgt.IsEmbedded = this.IsEmbedded;
                     editor = pgt;
                 }
-                else if (this.EditorType == PropertyEditorType.FlowList)
+                else if (this.EditorType == PropertyEditorType.FlowForm)
                 {
                     ThemeManager.SetStyleKey(this.contentZoneScrollViewer, "ContextMenuViewScrollViewer");
                     var pgt = new PropertyGridTree("FlowAlternatePropertyGrid");

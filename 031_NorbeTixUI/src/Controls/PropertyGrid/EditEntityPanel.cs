@@ -14,7 +14,7 @@ namespace NorbeTix.UI.Controls.PropertyGrid
     {
         public static readonly DependencyProperty EditorTypeProperty =
             DependencyProperty.Register(
-                "EditorType", typeof(PropertyEditorType), typeof(EditEntityPanel), new PropertyMetadata(PropertyEditorType.Full));
+                "EditorType", typeof(PropertyEditorType), typeof(EditEntityPanel), new PropertyMetadata(PropertyEditorType.Form));
 
         public PropertyEditorType EditorType
         {

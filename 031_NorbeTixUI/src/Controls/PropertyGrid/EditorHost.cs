@@ -195,14 +195,14 @@ namespace NorbeTix.UI.Controls.PropertyGrid
 
 		    PropertyEditorLabelPlacement placement = editor.LabelPlacement;
 			// A node position other than Default overrides the editor's own preference.
-			if( editorContext.PropertyNode.DisplayLabelPosition != ContextPropertyNodeLabelPosition.Default )
+			if( editorContext.PropertyNode.DisplayLabelPosition != ContextPropertyNodeLabelPosition.Unspecified )
 			{
 				switch (editorContext.PropertyNode.DisplayLabelPosition)
 				{
 					case ContextPropertyNodeLabelPosition.Left:
 						placement= PropertyEditorLabelPlacement.Left;
 						break;
-					case ContextPropertyNodeLabelPosition.Above:
+					case ContextPropertyNodeLabelPosition.Top:
 						placement = PropertyEditorLabelPlacement.Top;
 						break;
 					case ContextPropertyNodeLabelPosition.None:
@@ -257,7 +257,7 @@ namespace NorbeTix.UI.Controls.PropertyGrid
             {
                 popContext = new ContextEditor
                 {
-                    EditorType = TorveNor.ServiceLayer.Actions.Common.PropertyEditorType.Default,
+                    EditorType = TorveNor.ServiceLayer.Actions.Common.PropertyEditorType.Form,
                     ParentContextEditor = this.GetProvidedStuff<ContextEditor>(),
                     VerticalAlignment = System.Windows.VerticalAlignment.Stretch,
                     HorizontalAlignment = System.Windows.HorizontalAlignment.Stretch,
@@ -463,6 +463,13 @@ namespace NorbeTix.UI.Controls.PropertyGrid
         {
             Dispose(true);
             GC.SuppressFinalize(this);
+        }
+
+        private void Dispose(bool isDisposing)
+        {
+            // The finalizer path does nothing: the editor belongs to the UI thread.
+            if (!isDisposing) return;
+            SetEditor(null, null);
         }
 
         #endregion

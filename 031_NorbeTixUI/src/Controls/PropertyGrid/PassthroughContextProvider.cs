@@ -349,6 +349,58 @@ namespace NorbeTix.UI.Controls.PropertyGrid
         {
             return innerProvider != null && innerProvider.CanCancel();
         }
+
+        public EditCompleteType? CompletedType
+        {
+            get { return innerProvider == null ? null : innerProvider.CompletedType; }
+        }
+
+        public void Reset()
+        {
+            if (innerProvider != null)
+                innerProvider.Reset();
+        }
+
+        public bool AutoReset
+        {
+            get { return innerProvider != null && innerProvider.AutoReset; }
+            set { if (innerProvider != null) innerProvider.AutoReset = value; }
+        }
+
+        public IContextProvider Parent
+        {
+            get { return innerProvider == null ? null : innerProvider.Parent; }
+            set { if (innerProvider != null) innerProvider.Parent = value; }
+        }
+
+        public IContextProvider[] OwnedContexts
+        {
+            get { return innerProvider == null ? new IContextProvider[0] : innerProvider.OwnedContexts; }
+        }
+
+        public void AddOwnedContext(IContextProvider context)
+        {
+            if (innerProvider != null)
+                innerProvider.AddOwnedContext(context);
+        }
+
+        public void RemoveOwnedContext(IContextProvider context)
+        {
+            if (innerProvider != null)
+                innerProvider.RemoveOwnedContext(context);
+        }
+
+        public void OwnedContextValueChanged(IContextProvider contextProvider, TorveNor.Design.Properties.Internal.Commands.IContextProviderCommand command)
+        {
+            if (innerProvider != null)
+                innerProvider.OwnedContextValueChanged(contextProvider, command);
+        }
+
+        public void RemoveCommand()
+        {
+            if (innerProvider != null)
+                innerProvider.RemoveCommand();
+        }
     }
 
 }
