@@ -780,8 +780,8 @@ namespace TorveNor.Utilities.CodeGeneration.CodeBucket
             startInfo.CreateNoWindow = false;
             startInfo.UseShellExecute = false;
             // The compile runs in a separate process, so compiler failures and crashes cannot take
-            // down this process. The compiler is 037's ObbeLio, built beside the server.
-            startInfo.FileName = Path.Combine(TorveNor.ServiceLayer.BaseDirectoryConstant.BinariesRootDirectory, OperatingSystem.IsWindows() ? "ObbeLio.exe" : "ObbeLio");
+            // down this process.
+            startInfo.FileName = Path.Combine(TorveNor.ServiceLayer.BaseDirectoryConstant.BinariesRootDirectory, "SHMCBC.exe");
             startInfo.WindowStyle = ProcessWindowStyle.Hidden;
             startInfo.RedirectStandardOutput = startInfo.RedirectStandardError = true;
             startInfo.Arguments = "\"" + compileParameters.WriteInputArgumentsAndGetPath() + "\"";

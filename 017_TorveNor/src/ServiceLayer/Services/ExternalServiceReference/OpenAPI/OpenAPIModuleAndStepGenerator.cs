@@ -610,7 +610,7 @@ namespace TorveNor.ServiceLayer.Services.ExternalServiceReference.OpenAPI
         
 
         /// <summary>
-        /// Compilation runs out of process through the ObbeLio compiler (037). Its result is read from the
+        /// Compilation runs out of process through SHMCBC.exe. Its result is read from the
         /// CompileResult.json it writes next to the argument file, and any missing or failed result
         /// is thrown as a BusinessRuleException.
         /// </summary>
@@ -622,7 +622,7 @@ namespace TorveNor.ServiceLayer.Services.ExternalServiceReference.OpenAPI
             {
                 CreateNoWindow = false,
                 UseShellExecute = false,
-                FileName = Path.Combine(BaseDirectoryConstant.BinariesRootDirectory, OperatingSystem.IsWindows() ? "ObbeLio.exe" : "ObbeLio"),
+                FileName = Path.Combine(BaseDirectoryConstant.BinariesRootDirectory, "SHMCBC.exe"),
                 WindowStyle = ProcessWindowStyle.Hidden
             };
 
