@@ -7,6 +7,7 @@ using System.Text.Json;
 using System.Threading.Tasks;
 using TorveNor.Data.DataTypes;
 using TorveNor.Design.Flow.StepImplementations;
+using TorveNor;
 using TorveNor.ServiceLayer.Services.CodeBucket;
 using TorveNor.ServiceLayer.Services.ExternalServiceReference;
 using TorveNor.ServiceLayer.Services.Folder;
@@ -151,10 +152,7 @@ namespace RalroRel.Tests
 		public async Task AnODataServiceReferenceIsRead()
 		{
 			Assert.Null(server.Failure);
-			System.Net.Sockets.TcpListener free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-			free.Start();
-			string url = "http://localhost:" + ((System.Net.IPEndPoint)free.LocalEndpoint).Port + "/";
-			free.Stop();
+			string url = FreeUrl();
 			string suffix = Guid.NewGuid().ToString("N").Substring(0, 8);
 			await using (new ODataService.ODataServiceServer(url, new ODataService.Product { Id = 1, Name = "Lamp", Price = 12.5m }, new ODataService.Product { Id = 2, Name = "Desk", Price = 80m }))
 			using (UserContextHolder.Register(new SystemUserContext()))
@@ -168,6 +166,46 @@ namespace RalroRel.Tests
 
 				Assert.ThrowsAny<Exception>(() => new ExternalODataServiceReference { EntityName = "i27ODataNone" + suffix, Url = url + "none/$metadata", EntityFolderID = folderId }.ReGenerate());
 			}
+		}
+			/// <summary>
+		/// A web service reference generated from the WSDL of a SOAP service on loopback (the
+		/// svcutil stand-in writes the client, a code bucket compiles it) is called as the web
+		/// service method step; a WSDL address where nothing answers is refused.
+		/// </summary>
+		[Fact]
+		public async Task ASoapServiceReferenceIsGeneratedAndCalled()
+		{
+			Assert.Null(server.Failure);
+			string url = FreeUrl();
+			string suffix = Guid.NewGuid().ToString("N").Substring(0, 8);
+			await using (new SoapService.SoapServiceServer(url))
+			using (UserContextHolder.Register(new SystemUserContext()))
+			{
+				string folderId = FolderService.Instance.CreateRootFolder(new SystemUserContext(), null, "i27 soap " + suffix, null);
+				ExternalWebServiceReference reference = new ExternalWebServiceReference(folderId, "i27Soap" + suffix, url + "Calculator.asmx?wsdl", url + "Calculator.asmx", false, null);
+				try
+				{
+					reference.ReGenerate();
+					reference.Store();
+					ResultData sum = new InvokeExternalWebServiceMethodStep(reference.ClientClassName, "Add", "Add", url + "Calculator.asmx", false, null).Run(new StepStartData(new Dictionary<string, object> { { "a", 2 }, { "b", 40 } }, "flow", "step"));
+					Assert.Equal(42, sum["Output"]);
+
+					Assert.Throws<BusinessRuleException>(() => new ExternalWebServiceReference(folderId, "i27SoapNone" + suffix, url + "None.asmx?wsdl", url + "None.asmx", false, null).ReGenerate());
+				}
+				finally
+				{
+					CodeBucketService.Instance.AddOrUpdateCodeBucket(new SystemUserContext(), "ExternalReferences.WebService.i27Soap" + suffix, new FileData[0], new AbstractAssemblyReference[0], BucketUpdateType.Override, null, false, false, true);
+				}
+			}
+		}
+
+		private static string FreeUrl()
+		{
+			System.Net.Sockets.TcpListener free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+			free.Start();
+			int port = ((System.Net.IPEndPoint)free.LocalEndpoint).Port;
+			free.Stop();
+			return "http://localhost:" + port + "/";
 		}
 	}
 }

@@ -43,12 +43,12 @@ namespace TorveNor.ServiceLayer.Services.ExternalServiceReference
 		}
 
 		/// <summary>
-		/// Registers every newly loaded serializable type; the service name is not used.
+		/// Registers every newly loaded serializable type of the service's client namespace.
 		/// </summary>
 		internal static void RegisterWebServiceTypes(string webServiceName)
 		{
 			  foreach(Type t in TypeUtilities.GetNewTypes())
-                if(t.GetCustomAttributes(typeof(SerializableAttribute), false).Length > 0)
+                if(t.Namespace == DEFAULT_WEBSERVICE_CLIENT_NAMESPACE + "." + webServiceName && t.GetCustomAttributes(typeof(SerializableAttribute), false).Length > 0)
                     ServiceTypeRegistrator.RegisterDataType(t);
 		}
 
