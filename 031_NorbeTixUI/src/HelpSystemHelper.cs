@@ -57,7 +57,7 @@ namespace NorbeTix.UI
             {
                 listenerId = NotificationBusRepository.
                 GetBus(HELP_NOTIFICATION_BUS).
-                AddListener<HelpEvent>(ServerMessageListener, MessageThreadOption.UIMessageThread);    
+                AddListener<HelpEvent>(ServerMessageListener, MessageThreadOption.UIThread);    
                 if (SilverServices.Context != null)
                 {
                     ClientEventsHandler.Register(HELP_EVENT_ID, HELP_NOTIFICATION_BUS);
@@ -69,13 +69,13 @@ namespace NorbeTix.UI
         {
             switch (message.EventType)
             {
-                case HelpEventType.Add:
+                case HelpEventType.Added:
                     AddedHelpMessage(message.Key); // for in case this is a different UI layer from the one that added it.
                     break;
-                case HelpEventType.Change:
+                case HelpEventType.Changed:
                     ChangedHelpMessage(message.Key);
                     break;
-                case HelpEventType.Delete:
+                case HelpEventType.Removed:
                     RemovedHelpMessage(message.Key);
                     break;
             }
@@ -170,7 +170,7 @@ namespace NorbeTix.UI
             // Written from a background thread; the notification lets listeners pick up the new
             // text.
             helpMessages[key] = message;
-            new HelpSystemNotification(HelpEventType.Change, key, message).Send();             
+            new HelpSystemNotification(HelpEventType.Changed, key, message).Send();             
         }
 
         /// <summary>

@@ -34,5 +34,36 @@ namespace System.Windows.Controls.Primitives
                     yield return descendant;
             }
         }
+
+        /// <summary>
+        /// The element's bounds in the other element's coordinates; null when the two are not in one
+        /// visual tree.
+        /// </summary>
+        public static Rect? GetBoundsRelativeTo(this FrameworkElement element, UIElement otherElement)
+        {
+            try
+            {
+                Point origin = element.TransformToVisual(otherElement).Transform(new Point(0, 0));
+                return new Rect(origin, new Size(element.ActualWidth, element.ActualHeight));
+            }
+            catch (InvalidOperationException)
+            {
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// Runs the action once, after the element's next layout pass.
+        /// </summary>
+        public static void InvokeOnLayoutUpdated(this FrameworkElement element, Action action)
+        {
+            EventHandler handler = null;
+            handler = (sender, e) =>
+            {
+                element.LayoutUpdated -= handler;
+                action();
+            };
+            element.LayoutUpdated += handler;
+        }
     }
 }

@@ -67,12 +67,12 @@ namespace NorbeTix.UI.Actions
         {
             if (this.GroupActions)
             {
-                ActionHelper.ExecuteMultipleCommand(this.Action, SilverServices.Context, this.Entities);
+                ActionHelper.ExecuteMultipleCommand(this.Action, SilverServices.Context, this.Entities, null);
             }
             else
             {
                 // Only the first entity is used, so Entities needs at least one element.
-                ActionHelper.ExecuteCommand(this.Action, SilverServices.Context, this.Entities[0].EntityClassName, this.Entities[0].EntityID);
+                ActionHelper.ExecuteCommand(this.Action, SilverServices.Context, this.Entities[0].EntityClassName, this.Entities[0].EntityID, null);
             }
         }
     }

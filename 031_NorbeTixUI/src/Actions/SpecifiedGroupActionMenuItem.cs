@@ -30,11 +30,11 @@ namespace NorbeTix.UI.Actions
                     {
                         var folderClient = FolderService.Instance;
 
-                        // Only actions of the Multiple type are asked for, because a single action
-                        // is applied to every selected entity at once.
+                        // Only actions that run in this client are asked for; a single action is
+                        // applied to every selected entity at once.
                         var action = folderClient.GetActionBySpecifiedGroupAction(
                             SilverServices.Context,
-                            new[] { TorveNor.ServiceLayer.Actions.EntityActionType.Multiple },
+                            new[] { TorveNor.ServiceLayer.Actions.EntityActionType.Silverlight },
                             _entityTypeAndIds,
                             _specifiedGroupAction );
 

@@ -14,15 +14,15 @@ namespace NorbeTix.UI.Controls
     /// Tooltip for a tag, with edit and delete links taken from the template. The connector flags
     /// tell the template which side points at the tagged element.
     /// </summary>
-    [TemplatePart(Name = "hyperlinkEditAction", Type = typeof(HyperlinkButton))]
-    [TemplatePart(Name = "hyperlinkDeleteAction", Type = typeof(HyperlinkButton))]
+    [TemplatePart(Name = "hyperlinkEditAction", Type = typeof(Button))]
+    [TemplatePart(Name = "hyperlinkDeleteAction", Type = typeof(Button))]
     [TemplatePart(Name = "actionsPanel", Type = typeof(StackPanel))]
     [TemplatePart(Name = "panelTransform", Type = typeof(TranslateTransform))]
     public class TagToolTip : ContentControl, INotifyPropertyChanged
     {
         // Fields
-        HyperlinkButton editButton;
-        HyperlinkButton deleteButton;
+        Button editButton;
+        Button deleteButton;
         /// <summary>
         /// Set by the layer when the tooltip opens to the left of the element.
         /// </summary>
@@ -137,7 +137,7 @@ namespace NorbeTix.UI.Controls
         public override void OnApplyTemplate()
         {
             base.OnApplyTemplate();
-            HyperlinkButton editButtonElement = this.GetTemplateChild("hyperlinkEditAction") as HyperlinkButton;
+            Button editButtonElement = this.GetTemplateChild("hyperlinkEditAction") as Button;
             if (editButton != editButtonElement)
             {
                 if (editButton != null)
@@ -149,7 +149,7 @@ namespace NorbeTix.UI.Controls
                     editButton.Click += editButton_Click;
             }
 
-            HyperlinkButton elem = this.GetTemplateChild("hyperlinkDeleteAction") as HyperlinkButton;
+            Button elem = this.GetTemplateChild("hyperlinkDeleteAction") as Button;
             if (deleteButton != elem)
             {
                 if (deleteButton != null)

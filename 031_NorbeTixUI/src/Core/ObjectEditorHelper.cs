@@ -34,7 +34,7 @@ namespace NorbeTix.UI.Core
             IObjectEditor editor;
             try
             {
-                 editor= TypeUtilities.InstantiateFromString<IObjectEditor>(information.EditorClassName); 
+                 editor= Activator.CreateInstance(information.EditorClassName.FindTypeByFullName()) as IObjectEditor; 
                  if(editor == null)
                      throw new NullReferenceException(); 
             }

@@ -515,7 +515,7 @@ namespace NorbeTix.UI.Controls.Charting
 				}
 				else
 				{
-					HyperlinkButton hyperlink = new HyperlinkButton()
+					Button hyperlink = new Button()
 					{
 						Content = labelText,
 						Margin = new Thickness(0)

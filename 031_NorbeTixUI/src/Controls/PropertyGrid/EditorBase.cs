@@ -192,7 +192,7 @@ namespace NorbeTix.UI.Controls.PropertyGrid
             // The node is refreshed even on Removed so the editor keeps the latest node; reads and
             // revalidation are skipped for removals.
             this.context.EditorContext.PropertyNode = (ContextPropertyNode)args.Node;
-            if (args.EventType != ContextProviderEventType.Removed)
+            if (args.EventType != ContextProviderEventType.Delete)
             {
                 // Subclasses can override ShouldReadValue to skip reloading, for example while the
                 // user is still editing.
@@ -285,7 +285,7 @@ namespace NorbeTix.UI.Controls.PropertyGrid
             catch(Exception ex )
             {
                 log.LogError(this, ex, "Could not get value.");
-                this.InvalidReasons = new ValidationIssue[] { new ValidationIssue(null, "Could not get value.", ex.ToString(), BreakLevel.All) };
+                this.InvalidReasons = new ValidationIssue[] { new ValidationIssue(null, "Could not get value.", ex.ToString(), BreakLevel.Fatal) };
                 return null;
             }
         }
@@ -311,7 +311,7 @@ namespace NorbeTix.UI.Controls.PropertyGrid
             catch (Exception ex)
             {
                 log.LogError(this, ex, "Could not get value.");
-                this.InvalidReasons = new ValidationIssue[] { new ValidationIssue(null, "Could not get value.", ex.ToString(), BreakLevel.All) };
+                this.InvalidReasons = new ValidationIssue[] { new ValidationIssue(null, "Could not get value.", ex.ToString(), BreakLevel.Fatal) };
                 return default(T);
             }
         }
@@ -339,7 +339,7 @@ namespace NorbeTix.UI.Controls.PropertyGrid
             catch (Exception ex)
             {
                 log.LogError(this, ex, "Could not set value.");
-                this.InvalidReasons = new ValidationIssue[] { new ValidationIssue(null, "Could not set value.", ex.ToString(), BreakLevel.All) };
+                this.InvalidReasons = new ValidationIssue[] { new ValidationIssue(null, "Could not set value.", ex.ToString(), BreakLevel.Fatal) };
             }
             finally
             {

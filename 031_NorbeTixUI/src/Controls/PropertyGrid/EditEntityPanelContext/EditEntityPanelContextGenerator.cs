@@ -134,7 +134,7 @@ namespace NorbeTix.UI.Controls.PropertyGrid.EditEntityPanelContext
         {
             // Ignores events from any provider except the one this generator was built from.
             if (sender != this.context) return;
-            if (args.EventType == ContextProviderEventType.Changed)
+            if (args.EventType == ContextProviderEventType.Update)
             {
                 var path = args.Path;
                 // When the event path ends with the node's own name it is trimmed to the parent
@@ -155,18 +155,11 @@ namespace NorbeTix.UI.Controls.PropertyGrid.EditEntityPanelContext
                     parent.AddGenerator(new WrapperPropertyGenerator(this.context, args.Path, (ContextPropertyNode)args.Node, null));
                 }
             }
-            else if (args.EventType == ContextProviderEventType.Removed)
+            else if (args.EventType == ContextProviderEventType.Delete)
             {
                 var path = args.Path;
                 path = HackPath(path);
                 this.RemoveGenerator(path);
-            }
-            else if (args.EventType == ContextProviderEventType.Readded)
-            {
-                var path = args.Path;
-                path = HackPath(path);
-                var gen = this.Navigate(path);
-                this.OnStructureChanged(new CategoryGeneratorEventArgs(gen, ContextProviderEventType.Readded));
             }
         }
     }

@@ -117,7 +117,7 @@ namespace NorbeTix.UI.Controls.PropertyGrid.Model
             var rightSide = templateChildren.ContainsKey("RightSideContainer") ? templateChildren["RightSideContainer"] as Panel : null;
             if (rightSide != null && ContextNode.UsePopupEditor)
             {
-                var btn = new HyperlinkButton()
+                var btn = new Button()
                 {
                     Content = "[edit]",
                     Margin = new Thickness(5)

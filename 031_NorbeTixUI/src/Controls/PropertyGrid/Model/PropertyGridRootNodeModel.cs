@@ -131,11 +131,11 @@ namespace NorbeTix.UI.Controls.PropertyGrid.Model
 		{
 			// A path of length one is a root category; deeper paths go to the owning category's
 			// model below.
-			if (args.EventType == ContextProviderEventType.Added && args.Path.Length == 1)
+			if (args.EventType == ContextProviderEventType.Add && args.Path.Length == 1)
 				AddNode(args.Node);
-			else if (args.EventType == ContextProviderEventType.Removed && args.Path.Length == 1)
+			else if (args.EventType == ContextProviderEventType.Delete && args.Path.Length == 1)
 				RemoveNode(args.Node);
-			else if (args.EventType == ContextProviderEventType.Updated && args.Path.Length == 1)
+			else if (args.EventType == ContextProviderEventType.Update && args.Path.Length == 1)
 				UpdateNode(args.Node);
 
 			// The parent path drops the last segment. For a root event the parent path is empty,
@@ -144,11 +144,11 @@ namespace NorbeTix.UI.Controls.PropertyGrid.Model
 			if (node == null || node.Model == null) return;
 			CategoryModel model = node.Model;
 
-			if (args.EventType == ContextProviderEventType.Added)
+			if (args.EventType == ContextProviderEventType.Add)
 				model.AddNode(args.Node);
-			else if (args.EventType == ContextProviderEventType.Removed)
+			else if (args.EventType == ContextProviderEventType.Delete)
 				model.RemoveNode(args.Node);
-			else if (args.EventType == ContextProviderEventType.Updated)
+			else if (args.EventType == ContextProviderEventType.Update)
 				model.UpdateNode(args.Node);
 		}
 
