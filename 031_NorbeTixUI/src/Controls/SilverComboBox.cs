@@ -614,7 +614,7 @@ namespace NorbeTix.UI.Controls
                         // raised by hand. Because of that, SelectionChanged receives the old and
                         // new display texts here, whereas OnSelectedItemChanged passes the item
                         // objects.
-                        SetValueNoCallback(SelectedItemProperty, selectedSuggestion.Tag);
+                        this.SetValueNoCallback(SelectedItemProperty, selectedSuggestion.Tag);
                         UpdateDisplayedText();
 
                         RaiseSelectedItemsChanged(oldText, newText);
@@ -686,8 +686,8 @@ namespace NorbeTix.UI.Controls
 
             // Both values are written without callbacks, so no SelectionChanged is raised here and
             // the typed text is not overwritten with the item's text.
-            SetValueNoCallback(SelectedItemProperty, item);
-            SetValueNoCallback(SelectedIndexProperty, index);
+            this.SetValueNoCallback(SelectedItemProperty, item);
+            this.SetValueNoCallback(SelectedIndexProperty, index);
 
             if (item == null)
                 return true;
@@ -713,7 +713,7 @@ namespace NorbeTix.UI.Controls
                     searchSuggestion.DataItems.Add(new SuggestionEntity { EntityName = entityName, Tag = item });
             }
 
-            DependencyObject focusedDO = FocusManager.GetFocusedElement() as DependencyObject;
+            DependencyObject focusedDO = System.Windows.Input.Keyboard.FocusedElement as DependencyObject;
 
             // Suggestions are refreshed only while focus is nowhere or inside this control, so a
             // source update arriving in the background does not pop up a list. They are also
@@ -832,7 +832,7 @@ namespace NorbeTix.UI.Controls
                 List<object> removed = new List<object> { oldValue };
                 List<object> added = new List<object> { newValue };
 
-                SelectionChanged(this, new SelectionChangedEventArgs(removed, added));
+                SelectionChanged(this, new SelectionChangedEventArgs(System.Windows.Controls.Primitives.Selector.SelectionChangedEvent, removed, added));
             }
         }
 
@@ -912,7 +912,7 @@ namespace NorbeTix.UI.Controls
         /// </summary>
         protected override void OnLostFocus(RoutedEventArgs e)
         {
-            object focusedElement = FocusManager.GetFocusedElement();
+            object focusedElement = System.Windows.Input.Keyboard.FocusedElement;
 
             if (!(focusedElement is SuggestionListBoxItem))
             {
@@ -1045,7 +1045,7 @@ namespace NorbeTix.UI.Controls
         private bool HasFocus()
         {
             bool hasFocus = false;
-            FrameworkElement focusedElement = FocusManager.GetFocusedElement() as FrameworkElement;
+            FrameworkElement focusedElement = System.Windows.Input.Keyboard.FocusedElement as FrameworkElement;
 
             if (focusedElement != null)
             {

@@ -23,22 +23,22 @@ namespace NorbeTix.UI.Controls.Charting
 	{
 		private static readonly Dictionary<ChartType, string> knownCharts = new Dictionary<ChartType, string>
 		{
-			{ ChartType.Area, "Areas" },
+			{ ChartType.Areas, "Areas" },
 			{ ChartType.Bars, "Bars" },
 			{ ChartType.Bubbles, "Bubbles" },
-			{ ChartType.Bullets, "Bullet" },
+			{ ChartType.Bullet, "Bullet" },
 			{ ChartType.Columns, "Columns" },
 			{ ChartType.Counter, "Counter" },
 			{ ChartType.Counters, "Counters" },
 			{ ChartType.Dots, "Dots" },
-			{ ChartType.Gauge, "Gauge" },
+			{ ChartType.Gauges, "Gauge" },
 			{ ChartType.Lines, "Lines" },
 			{ ChartType.MixedBars, "Mixed Bars" },
-			{ ChartType.Pie, "Pie" },
+			{ ChartType.Pies, "Pie" },
 			{ ChartType.Ring, "Ring" },
-			{ ChartType.SimplBars, "Simple Bars" },
+			{ ChartType.SimpleBars, "Simple Bars" },
 			{ ChartType.StackedBars, "Stacked Bars" },
-			{ ChartType.WinLoseBar, "Win Loss Bars" },
+			{ ChartType.WinLossBars, "Win Loss Bars" },
 		};
 
 		/// <summary>
@@ -176,7 +176,7 @@ namespace NorbeTix.UI.Controls.Charting
 		/// </summary>
 		public ChartHost()
 		{
-			this.SetStyleKey("Charts.ChartHost");
+			ThemeManager.SetStyleKey(this, "Charts.ChartHost");
 		}
 
 		/// <summary>
@@ -539,21 +539,21 @@ namespace NorbeTix.UI.Controls.Charting
 
 		private IChart BuildChart()
 		{
-			if (this.ChartType == ChartType.Bullets)
+			if (this.ChartType == ChartType.Bullet)
 				return new BulletsChart() { Host = this };
-			else if (this.ChartType == ChartType.Gauge)
+			else if (this.ChartType == ChartType.Gauges)
 				return new GaugeChart() { Host = this };
-			else if (this.ChartType == ChartType.WinLoseBar)
+			else if (this.ChartType == ChartType.WinLossBars)
 				return new WinLooseBars() { Host = this };
 			else if (this.ChartType == ChartType.Counter)
 				return new CounterChart() { Host = this };
 			else if (this.ChartType == ChartType.Counters)
 				return new CountersChart() { Host = this };
-			else if (this.ChartType == ChartType.Pie)
+			else if (this.ChartType == ChartType.Pies)
 				return new PieChart(false) { Host = this };
 			else if (this.ChartType == ChartType.Ring)
 				return new PieChart(true) { Host = this };
-			else if (this.ChartType == ChartType.Bars || this.ChartType == ChartType.MixedBars || this.ChartType == ChartType.SimplBars)
+			else if (this.ChartType == ChartType.Bars || this.ChartType == ChartType.MixedBars || this.ChartType == ChartType.SimpleBars)
 				return new BarsChart(false) { Host = this };
 			else if (this.ChartType == ChartType.StackedBars)
 				return new BarsChart(true) { Host = this };
@@ -565,7 +565,7 @@ namespace NorbeTix.UI.Controls.Charting
 				return new PointsChart() { Host = this };
 			else if (this.ChartType == ChartType.Bubbles)
 				return new BubblesChart() { Host = this };
-			else if (this.ChartType == ChartType.Area)
+			else if (this.ChartType == ChartType.Areas)
 				return new AreasChart() { Host = this };
 			else
 				return new ToolkitChart() { Host = this, ChartType = this.ChartType };
@@ -616,7 +616,7 @@ namespace NorbeTix.UI.Controls.Charting
 
 		public static bool DoesChartSupportsMultipleSeries(ChartType chartType)
 		{
-			return chartType == ChartType.Area
+			return chartType == ChartType.Areas
 				|| chartType == ChartType.Columns
 				|| chartType == ChartType.Bubbles
 				|| chartType == ChartType.Bars

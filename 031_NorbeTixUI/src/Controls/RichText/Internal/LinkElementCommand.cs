@@ -50,7 +50,10 @@ namespace NorbeTix.UI.Controls.RichText.Internal
             // where the link finishes.
             Rect rc = element.ElementEnd.GetCharacterRect( LogicalDirection.Forward);
             
-            FrameworkElement owner = element.ContentStart.VisualParent as FrameworkElement;
+            // The control that shows the link: the first element up the link's logical parents.
+            DependencyObject parent = element;
+            while (parent != null && !(parent is FrameworkElement)) parent = LogicalTreeHelper.GetParent(parent);
+            FrameworkElement owner = parent as FrameworkElement;
 
             if ( owner != null )
             {
