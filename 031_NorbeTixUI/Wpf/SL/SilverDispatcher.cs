@@ -121,6 +121,11 @@ namespace TorveNor.SL
             StartThread(() => action(arg1, arg2, arg3));
         }
 
+        public static void StartThread<T1, T2, T3, T4>(Action<T1, T2, T3, T4> action, T1 arg1, T2 arg2, T3 arg3, T4 arg4)
+        {
+            StartThread(() => action(arg1, arg2, arg3, arg4));
+        }
+
         public static void StartSafeThread(Action action)
         {
             StartThread(() => RunSafe(action));

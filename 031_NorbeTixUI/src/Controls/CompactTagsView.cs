@@ -12,7 +12,6 @@ using System.Windows.Media.Animation;
 using TorveNor.ServiceLayer.Services.Tagging;
 using NorbeTix.UI.Controls.Timber;
 using NorbeTix.UI.Tree;
-using NorbeTix.UI.Extenders;
 using TorveNor.ServiceLayer;
 using TorveNor.SL;
 using NorbeTix.UI.Themes;
@@ -752,10 +751,10 @@ namespace NorbeTix.UI.Controls
                 // never used on either path.
                 if (showAllTags)
                 {
-                    return TaggingService.GetAllTagsForTree(SilverServices.Context);
+                    return SilverServices.TaggingService.GetAllTagsForTree(SilverServices.Context);
                 }
 
-                return TaggingService.GetCategoriesAndTagsForTree(SilverServices.Context, ownerEntityTypeName);                
+                return SilverServices.TaggingService.GetCategoriesAndTagsForTree(SilverServices.Context, ownerEntityTypeName);                
             }
             
 

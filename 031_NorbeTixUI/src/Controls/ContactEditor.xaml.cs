@@ -19,7 +19,6 @@ using TorveNor.Design.Properties;
 using TorveNor.SL;
 using NorbeTix.UI.Actions;
 using NorbeTix.UI.Core;
-using NorbeTix.UI.Events;
 using NorbeTix.UI.LocalServices;
 using TorveNor;
 using TorveNor.Utilities.Messaging;
@@ -949,7 +948,7 @@ namespace NorbeTix.UI.Controls
             }
             // The callback is marshalled to the Silverlight dispatcher thread, which is why the
             // On...ChangedEvent handlers can touch controls directly.
-            listenerID = NotificationBusRepository.GetBus(bus).AddListener<T>(callBack, MessageThreadOption.SilverlightDispatcherThread);
+            listenerID = NotificationBusRepository.GetBus(bus).AddListener<T>(callBack, MessageThreadOption.UIThread);
             return listenerID;
         }
 
@@ -1406,7 +1405,7 @@ namespace NorbeTix.UI.Controls
                 AcceptSMS = chkBoxSMSCapable.IsChecked.GetValueOrDefault(),
                 HasExtension = chkBoxHasExt.IsChecked.GetValueOrDefault(),
                 Extension = txtBoxExtension.Text,
-                TypeOfPhone = chkBoxHasExt.IsChecked.GetValueOrDefault() ? PhoneType.Extension : type
+                TypeOfPhone = type
             };
             return phone;
         }
@@ -1576,10 +1575,10 @@ namespace NorbeTix.UI.Controls
             }
             else
             {
-                // Only actions whose name ends with "Set Contact Order" match, and the first one
+                // Only actions named "Set Contact Order" match, and the first one
                 // returned is executed. When none match, the link does nothing.
                 var actions = SilverServices.FolderService.SearchForActionsForAnyEntity(SilverServices.Context, new EntityActionType[1]
-                    , typeof(ContactInfoOwner).FullName, referenceID, new string[] { "Set Contact Order" }, ActionSearchType.EndsWith);
+                    , typeof(ContactInfoOwner).FullName, referenceID, new string[] { "Set Contact Order" }, ActionSearchType.Name);
 
                 if (actions != null && actions.Length > 0)
                     SilverDispatcher.Send(ActionHelper.ExecuteCommand, actions[0], SilverServices.Context, typeof(ContactInfoOwner).FullName,referenceID,string.Empty);

@@ -86,6 +86,32 @@ namespace NorbeTix.UI.Controls.Timber
             get { return parentNode == null ? 0 : parentNode.Level + 1; }
         }
 
+        /// <summary>
+        /// The model holds child nodes now (an async model that has not loaded them holds none).
+        /// </summary>
+        public bool HasChildren
+        {
+            get { return model.Children != null && model.Children.Nodes != null && model.Children.Nodes.Length > 0; }
+        }
+
+        /// <summary>
+        /// Position among the parent's child nodes (the root is 0).
+        /// </summary>
+        public int SiblingIndex
+        {
+            get { return parentNode == null ? 0 : parentNode.childNodes.IndexOf(this); }
+        }
+
+        public bool IsFirstSibling
+        {
+            get { return SiblingIndex == 0; }
+        }
+
+        public bool IsLastSibling
+        {
+            get { return parentNode == null || SiblingIndex == parentNode.childNodes.Count - 1; }
+        }
+
         public bool IsSelectable
         {
             get { return model.IsSelectable; }
