@@ -5,6 +5,7 @@ using System.Net.Http;
 using System.Text.Json;
 using TorveNor;
 using TorveNor.Data.DataTypes;
+using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Report;
 using TorveNor.Design.Report.Service;
@@ -125,8 +126,9 @@ namespace RalroRel.Tests
 		}
 
 		/// <summary>
-		/// The flow designer opened in a layer shows the flow's name, read from its element registration;
-		/// an empty flow id is refused.
+		/// The flow designer opened in a layer shows the flow's name, read from its element registration
+		/// (an empty flow id is refused), and its side bar shows the property grid of the flow opened for
+		/// editing.
 		/// </summary>
 		[Fact]
 		public void TheFlowDesignerShowsTheFlowOpened()
@@ -136,7 +138,9 @@ namespace RalroRel.Tests
 			string id;
 			using (UserContextHolder.Register(system))
 			{
-				id = ConfigurationStorageService.Instance.CreateFlowWithId(system, SequentialGuid.NewGuid().ToString(), "COMPONENTS FOLDER", "Designer Test Flow " + Guid.NewGuid().ToString("N"));
+				Flow flow = new Flow("Designer Test Flow " + Guid.NewGuid().ToString("N"));
+				id = ConfigurationStorageService.Instance.CreateFlowWithId(system, SequentialGuid.NewGuid().ToString(), "COMPONENTS FOLDER", flow.Name);
+				ConfigurationStorageService.Instance.SaveWithHistory(system, ConfigurationStorageService.Instance.GetByID(system, id), ObjectGraphSerializer.Serialize(flow), null, null);
 			}
 			string name = ConfigurationStorageService.Instance.GetByID(system, id).Name;
 			string baseUrl = Settings.GetSettings().PortalBaseUrl;
@@ -147,6 +151,12 @@ namespace RalroRel.Tests
 				Assert.Contains("<h1>Flow: " + name + "</h1>", page);
 
 				Assert.NotEqual(HttpStatusCode.OK, client.GetAsync(baseUrl + "/FlowDesigner/FlowDesigner?flowId=&SessionID=" + session).Result.StatusCode);
+
+				// The designer's side bar: the property grid of the flow opened for editing.
+				string flowSessionId = TorveNor.Design.Flow.Service.FlowEditService.Instance.OpenFlowForEditing(system, id).FlowSessionId;
+				string grid = client.GetStringAsync(baseUrl + "/FlowDesigner/GetContextEditorForFlow?flowSessionId=" + flowSessionId + "&SessionID=" + session).Result;
+				Assert.Contains("data-editing-context-id=\"FLOW|", grid);
+				Assert.Contains(">Flow Input Data</dt>", grid);
 			}
 		}
 

@@ -126,7 +126,7 @@ namespace TorveNor.Design.Flow.Service
         /// </summary>
         public FlowEditSession OpenFlowForEditing(AbstractUserContext userContext, string flowId)
         {
-            Flow flow = FlowEngine.LoadFlowByID(flowId, true, false, false);
+            Flow flow = FlowEngine.LoadFlowByID(flowId, false, false, false);
             string sessionId = Guid.NewGuid().ToString();
             FlowEditService.flowSessionId = sessionId;
             RegisterFlow(userContext, sessionId, flow);
