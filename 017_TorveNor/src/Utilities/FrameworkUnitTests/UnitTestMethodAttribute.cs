@@ -19,6 +19,19 @@ namespace TorveNor.Utilities.FrameworkUnitTests
     }
 
     /// <summary>
+    /// A test method with the text of what it checks.
+    /// </summary>
+    public class TestMethodAttribute : UnitTestMethodAttribute
+    {
+        public TestMethodAttribute(string description)
+        {
+            Description = description;
+        }
+
+        public string Description { get; }
+    }
+
+    /// <summary>
     /// Marker attributes with no members; only their presence carries meaning.
     /// </summary>
     public class UnitTestSetupMethodAttribute : Attribute

@@ -157,7 +157,7 @@ namespace JaltaTec.UnitTests.Tests.Portal
             // must match the node names read below.
             string elementRigistrationId = "6e978a28-1f2b-11e5-aa9a-902b34bb40db";
             //Get xml format from ConfigurationStorageService
-            var accountInputXml = ConfigurationStorageService.Instance.GetElementInputTypeDescriptionString(UserContextHolder.GetCurrent(), elementRigistrationId, RestContentType.XML);
+            var accountInputXml = ConfigurationStorageService.Instance.GetElementInputTypeDescriptionString(UserContextHolder.GetCurrent(), elementRigistrationId, RestContentType.Xml);
             //Deserialize the returned xml
             Account account = Helpers.DeserializeXmlObject<Account>(accountInputXml, "account", "Parameters/account");
             //Validate the returned account object
@@ -169,7 +169,7 @@ namespace JaltaTec.UnitTests.Tests.Portal
             string elementRigistrationId = "4ee7b932-1fe6-11e5-806f-902b34bb40db";
             // The generated template for a list input is expected to hold exactly two sample
             // items, which the length check below relies on.
-            var accountInputXml = ConfigurationStorageService.Instance.GetElementInputTypeDescriptionString(UserContextHolder.GetCurrent(), elementRigistrationId, RestContentType.XML);
+            var accountInputXml = ConfigurationStorageService.Instance.GetElementInputTypeDescriptionString(UserContextHolder.GetCurrent(), elementRigistrationId, RestContentType.Xml);
             //Deserialize the returned xml
             Account[] account = Helpers.DeserializeXmlObject<Account[]>(accountInputXml, "account", "Parameters/account");
             //Validate the returned account array object
@@ -179,7 +179,7 @@ namespace JaltaTec.UnitTests.Tests.Portal
         {
             string elementRigistrationId = "5cda4ba6-1e6d-11e5-804d-902b34bb40db";
             //Get xml format from ConfigurationStorageService
-            var inputString = ConfigurationStorageService.Instance.GetElementInputTypeDescriptionString(UserContextHolder.GetCurrent(), elementRigistrationId, RestContentType.XML);
+            var inputString = ConfigurationStorageService.Instance.GetElementInputTypeDescriptionString(UserContextHolder.GetCurrent(), elementRigistrationId, RestContentType.Xml);
             //Deserialize the returned xml
             string outputString = Helpers.DeserializeXmlObject<string>(inputString, "InputString", "Parameters/InputString");
             //Validate the returned object
@@ -190,7 +190,7 @@ namespace JaltaTec.UnitTests.Tests.Portal
         {
             string elementRigistrationId = "399708a6-1f34-11e5-aa9a-902b34bb40db";
             //Get xml format from ConfigurationStorageService
-            var inputString = ConfigurationStorageService.Instance.GetElementInputTypeDescriptionString(UserContextHolder.GetCurrent(), elementRigistrationId, RestContentType.XML);
+            var inputString = ConfigurationStorageService.Instance.GetElementInputTypeDescriptionString(UserContextHolder.GetCurrent(), elementRigistrationId, RestContentType.Xml);
             //Deserialize the returned xml
             string[] outputString = Helpers.DeserializeXmlObject<string[]>(inputString, "StringList", "Parameters/StringList");
             //Validate the returned object
@@ -201,7 +201,7 @@ namespace JaltaTec.UnitTests.Tests.Portal
         {
             string elementRigistrationId = "96f0fc7c-1fe9-11e5-806f-902b34bb40db";
             //Get xml format from ConfigurationStorageService
-            var inputString = ConfigurationStorageService.Instance.GetElementInputTypeDescriptionString(UserContextHolder.GetCurrent(), elementRigistrationId, RestContentType.XML);
+            var inputString = ConfigurationStorageService.Instance.GetElementInputTypeDescriptionString(UserContextHolder.GetCurrent(), elementRigistrationId, RestContentType.Xml);
             //Deserialize the returned xml
             string customerId = Helpers.DeserializeXmlObject<string>(inputString, "FirstStringInput", "Parameters/FirstStringInput");
             //Validate the returned object
@@ -216,7 +216,7 @@ namespace JaltaTec.UnitTests.Tests.Portal
         {
             string elementRigistrationId = "ed8bc76f-1ff1-11e5-806f-902b34bb40db";
             //Get xml format from ConfigurationStorageService
-            var inputString = ConfigurationStorageService.Instance.GetElementInputTypeDescriptionString(UserContextHolder.GetCurrent(), elementRigistrationId, RestContentType.XML);
+            var inputString = ConfigurationStorageService.Instance.GetElementInputTypeDescriptionString(UserContextHolder.GetCurrent(), elementRigistrationId, RestContentType.Xml);
             //Deserialize the returned xml
             string outputString = Helpers.DeserializeXmlObject<string>(inputString, "InputString", "Parameters/InputString");
             //Validate the returned object
@@ -231,7 +231,7 @@ namespace JaltaTec.UnitTests.Tests.Portal
         {
             string elementRigistrationId = "b7f43910-1fe3-11e5-806f-902b34bb40db";
             //Get xml format from ConfigurationStorageService
-            var inputString = ConfigurationStorageService.Instance.GetElementInputTypeDescriptionString(UserContextHolder.GetCurrent(), elementRigistrationId, RestContentType.XML);
+            var inputString = ConfigurationStorageService.Instance.GetElementInputTypeDescriptionString(UserContextHolder.GetCurrent(), elementRigistrationId, RestContentType.Xml);
             //Deserialize the returned xml
             string[] outputString = Helpers.DeserializeXmlObject<string[]>(inputString, "StringList", "Parameters/StringList");
             //Validate the returned object
@@ -246,7 +246,7 @@ namespace JaltaTec.UnitTests.Tests.Portal
         {
             string elementRigistrationId = "a4313b0c-20b2-11e5-8463-902b34bb40db";
             //Get xml format from ConfigurationStorageService
-            var inputString = ConfigurationStorageService.Instance.GetElementInputTypeDescriptionString(UserContextHolder.GetCurrent(), elementRigistrationId, RestContentType.XML);
+            var inputString = ConfigurationStorageService.Instance.GetElementInputTypeDescriptionString(UserContextHolder.GetCurrent(), elementRigistrationId, RestContentType.Xml);
             //Deserialize the returned xml
             Account[] account1 = Helpers.DeserializeXmlObject<Account[]>(inputString, "accountList", "Parameters/accountList");
             //Validate the returned account array object

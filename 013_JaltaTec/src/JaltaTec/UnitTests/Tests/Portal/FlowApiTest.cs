@@ -18,7 +18,7 @@ namespace JaltaTec.UnitTests.Tests.Portal
         /// Only some URLs use this constant. Others repeat the same id as a literal in
         /// restapi/Flow/ paths, so changing the id here leaves those routes calling the old flow.
         /// </summary>
-        readonly string SIMPLE_INPUT_COMPLEX_OUTPUT_FLOWID = "6dcdb559-e77a-11e4-939c-902b34b816c8";
+        const string SIMPLE_INPUT_COMPLEX_OUTPUT_FLOWID = "6dcdb559-e77a-11e4-939c-902b34b816c8";
         SessionUserContext currentContext;
         string testContextID;
         string baseurl;

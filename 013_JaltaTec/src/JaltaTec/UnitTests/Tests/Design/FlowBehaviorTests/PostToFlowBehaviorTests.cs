@@ -163,7 +163,7 @@ namespace JaltaTec.UnitTests.Tests.Design.FlowBehaviorTests {
             // step's values are never produced.
             source_flow.AddStepConnection(start_step, "done", 0, end_step, 0, new StepConnectionWaypoint[] { } );
 
-            source_element.ElementAttribute = new ElementType[] { ElementType.GenericFlow };
+            source_element.ElementAttribute = new ElementType[] { ElementType.Flow };
             source_element.SetData(ObjectGraphSerializer.Serialize(source_flow));
             // ExtensionData is cast to PostToFlowExtensionData below, so the behavior type is set
             // on the element before that.

@@ -117,7 +117,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Flow.ExternalFormStep
             tmpdata[1].Value = "http://www.testing.com/";
 
 
-            CustomFormInstruction instruction = CFormStep.CreateInstruction(new StepStartData(tmpdata));
+            CustomFormInstruction instruction = CFormStep.CreateInstruction(new StepStartData(tmpdata, null, null));
 
 
             // Substring starts at the parameter name, so a missing name would give IndexOf -1 and
@@ -154,7 +154,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Flow.ExternalFormStep
             tmpdata[1].Value = "http://www.testing.com/";
 
 
-            CustomFormInstruction instruction = CFormStep.CreateInstruction(new StepStartData(tmpdata));
+            CustomFormInstruction instruction = CFormStep.CreateInstruction(new StepStartData(tmpdata, null, null));
 
 
             
@@ -181,7 +181,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Flow.ExternalFormStep
             tmpdata[1].Value = "http://www.testing.com/";
 
 
-            CustomFormInstruction instruction = CFormStep.CreateInstruction(new StepStartData(tmpdata));
+            CustomFormInstruction instruction = CFormStep.CreateInstruction(new StepStartData(tmpdata, null, null));
 
 
             // With URLEncodeCallbackURL left unset, "://" should survive in the handler URL, since
