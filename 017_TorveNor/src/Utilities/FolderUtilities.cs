@@ -122,7 +122,7 @@ namespace TorveNor.Utilities
         /// The checks run in order and the first failure hides the folder; the behavior type must
         /// resolve before GetFolderBehavior is used.
         /// </summary>
-        internal static bool IsVisibleInTreeView(Folder folder)
+        public static bool IsVisibleInTreeView(Folder folder)
         {
             // check that behavior is not blank.
             if (string.IsNullOrEmpty(folder.FolderBehaviorType)

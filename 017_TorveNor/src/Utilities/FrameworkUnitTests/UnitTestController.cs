@@ -932,6 +932,7 @@ namespace TorveNor.Utilities.FrameworkUnitTests
 				// A setup failure returns before ReportEnding, so the matching ReportStarting is
 				// never closed for this class.
 				output.Add(result);
+				lastTestResults[result.ClassName + "|" + result.MethodName] = result;
 				return output.ToArray();
 			}
 			try

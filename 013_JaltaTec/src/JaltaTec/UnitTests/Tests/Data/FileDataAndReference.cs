@@ -1,5 +1,6 @@
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer;
+using TorveNor.ServiceLayer.Utilities;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.Utilities.FrameworkUnitTests;
 using System;

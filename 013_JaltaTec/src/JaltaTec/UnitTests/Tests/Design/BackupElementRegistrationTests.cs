@@ -25,7 +25,7 @@ namespace JaltaTec.UnitTests.Tests.Design
             //Get flow registration
             var flowReg = new ORM<ElementRegistration>().Fetch(flowId);
             //Get flow object
-            var flow = flowReg.GetObject<Flow>();
+            var flow = flowReg.GetObject<TorveNor.Design.Flow.Flow>();
             //Save values for comparison
             var flowName = flow.Name;
             // The name and step count are captured before the checkpoint, so they are the values
@@ -52,7 +52,7 @@ namespace JaltaTec.UnitTests.Tests.Design
             flowReg = new ORM<ElementRegistration>().Fetch(flowId);
             // The registration is fetched again, so the check reads the restored stored data and
             // not the changed object still in memory.
-            flow = flowReg.GetObject<Flow>();
+            flow = flowReg.GetObject<TorveNor.Design.Flow.Flow>();
 
             FrameworkUnitTestAssertion.Assert(flowName == flow.Name, "Flow Name not restored");
             FrameworkUnitTestAssertion.Assert(flowStepsCount == flow.GetSteps().Length, "Flow Steps not restored");
@@ -63,20 +63,20 @@ namespace JaltaTec.UnitTests.Tests.Design
             //Grabing matrix rule to test backups on
             var matrixRuleReg = new ORM<ElementRegistration>().Fetch(matrixRuleId);
 
-            var matrixRule = matrixRuleReg.GetObject<MatrixRule>();
+            var matrixRule = matrixRuleReg.GetObject<TorveNor.Design.Flow.MatrixRule>();
             var matrixRuleName = matrixRule.Name;
 
             // This line and the one for flowReg fetch the same LeftFlowId, so leftFlow and flow
             // are two copies of one element.
             var leftFlowReg = new ORM<ElementRegistration>().Fetch(matrixRule.LeftFlowId);
 
-            var leftFlow = leftFlowReg.GetObject<Flow>();
+            var leftFlow = leftFlowReg.GetObject<TorveNor.Design.Flow.Flow>();
             var leftFlowName = leftFlow.Name;
 
             //Getting flow connected to matrix rule
             var flowReg = new ORM<ElementRegistration>().Fetch(matrixRule.LeftFlowId);
 
-            var flow = flowReg.GetObject<Flow>();
+            var flow = flowReg.GetObject<TorveNor.Design.Flow.Flow>();
             var flowName = flow.Name;
 
             var backupId = TestBackup(matrixRuleReg, "This is a matrix rule backup");
@@ -103,13 +103,13 @@ namespace JaltaTec.UnitTests.Tests.Design
 
             //Assert changes were undone
             matrixRuleReg = new ORM<ElementRegistration>().Fetch(matrixRuleId);
-            matrixRule = matrixRuleReg.GetObject<MatrixRule>();
+            matrixRule = matrixRuleReg.GetObject<TorveNor.Design.Flow.MatrixRule>();
 
             leftFlowReg = new ORM<ElementRegistration>().Fetch(matrixRule.LeftFlowId);
-            leftFlow = leftFlowReg.GetObject<Flow>();
+            leftFlow = leftFlowReg.GetObject<TorveNor.Design.Flow.Flow>();
 
             flowReg = new ORM<ElementRegistration>().Fetch(matrixRule.LeftFlowId);
-            flow = flowReg.GetObject<Flow>();
+            flow = flowReg.GetObject<TorveNor.Design.Flow.Flow>();
 
             FrameworkUnitTestAssertion.Assert(matrixRuleName == matrixRule.Name, "Matrix Rule not restored");
             FrameworkUnitTestAssertion.Assert(leftFlowName == leftFlow.Name, "Felt Flow not restored");

@@ -49,7 +49,7 @@ namespace JaltaTec.UnitTests.Tests.Design {
         
         public void CopyFlow() {
             ElementRegistrationAssertion.CopyAndAssert("77cb1a21-6e61-11ea-b11a-9078415702be", (copy) => {
-                Flow flow = copy.GetObject<Flow>(true);
+                TorveNor.Design.Flow.Flow flow = copy.GetObject<TorveNor.Design.Flow.Flow>(true);
                 // SingleOrDefault throws if the copy holds more than one CreateDataStep, so a
                 // duplicated step fails the test rather than passing.
                 FlowStep createData = flow.GetStepsOfType(typeof(CreateDataStep)).SingleOrDefault();
@@ -74,7 +74,7 @@ namespace JaltaTec.UnitTests.Tests.Design {
         
         public void CopyRule() {
             ElementRegistrationAssertion.CopyAndAssert("acc78611-71ec-11ea-b11a-9078415702be", (copy) => {
-                Rule rule = copy.GetObject<Rule>(true);
+                TorveNor.Design.Flow.Rule rule = copy.GetObject<TorveNor.Design.Flow.Rule>(true);
                 RuleStep equals = rule.GetStepsOfType(typeof(EqualsRuleStep)).SingleOrDefault();
 
                 FrameworkUnitTestAssertion.AssertNotNull(equals, "Copy has no expected equals step");

@@ -118,7 +118,7 @@ namespace JaltaTec.UnitTests.Tests.Services
             // Run returns an empty string on success; any other value is the failure text.
             FrameworkUnitTestAssertion.Assert(result == "", $"Step failed url:{action.Url}, userid: admin@company.example, message: ${result}");
 
-            folder.DeleteFolder(UserContextHolder.GetCurrent(), TestWebHookId);
+            FolderService.Instance.DeleteFolder(UserContextHolder.GetCurrent(), TestWebHookId, false);
 
             folder = FolderService.Instance.GetByID(UserContextHolder.GetCurrent(), TestWebHookId);
 

@@ -313,7 +313,7 @@ namespace JaltaTec.UnitTests.Tests.Data.ORM
             FrameworkUnitTestAssertion.AssertNotNull(resultEntity, "Leased Entity step not respecting fetch criteria");
             var expectedMachineName = Environment.MachineName;
             var expectedIp = IPVerifier.GetCurrentIps().FirstOrDefault() == null ? null : IPVerifier.GetCurrentIps().FirstOrDefault().ToString();
-            FrameworkUnitTestAssertion.Assert(resultEntity.GetValue<string>("Name") == "Jordan", "Name of leased entity is not correct");
+            FrameworkUnitTestAssertion.Assert((string)DataUtilities.GetValue(resultEntity, "Name") == "Jordan", "Name of leased entity is not correct");
             FrameworkUnitTestAssertion.Assert(resultEntity.LeasedByMachine == expectedMachineName, "LeasedByMachine is not correct");
             FrameworkUnitTestAssertion.Assert(resultEntity.LeasedByIp == expectedIp, "LeasedByIp is not correct");
             FrameworkUnitTestAssertion.Assert(resultEntity.LeasedByProcessName == "Leased Entity No leased entity outcome testing", "LeasedByProcessName is not correct");
@@ -453,7 +453,7 @@ namespace JaltaTec.UnitTests.Tests.Data.ORM
 
             // The lease is released by reference id and process name. NullLeasedUntil is expected
             // to clear LeasedUntil.
-            orm.ReleaseLease(leaseReferenceId, "process name", ReleaseLeaseBehavior.NullLeasedUntil);
+            orm.ReleaseLease(leaseReferenceId, "process name", ReleaseLeaseBehavior.UnLease);
             // Reads testLeasedEntity1, so the check relies on the lease having landed on the first
             // stored record.
             orm.Refetch(testLeasedEntity1);
