@@ -620,7 +620,7 @@ namespace TorveNor.Design.Flow
         internal static Log log = new Log("Rule Engine");
 
         public static RuleEngineOutput RunRuleWithOutcomeAndRuleEvaluation(Rule rule, DataPair[] inputData,
-            string ruleTrackingId)
+            string ruleTrackingId = null)
         {
             try
             {

@@ -108,7 +108,7 @@ namespace JaltaTec.UnitTests.Design.Flow
             var dataPair = new DataPair[]
             {
                 new DataPair("Date", scheduleDate),
-                new DataPair("BeforeOrAfterNow", RelativeDateEnum.After),
+                new DataPair("BeforeOrAfterNow", RelativeDateEnum.InFuture),
                 new DataPair("Bool", true),
                 new DataPair("Number", 45)
             };
@@ -135,7 +135,7 @@ namespace JaltaTec.UnitTests.Design.Flow
             dataPair = new DataPair[]
             {
                 new DataPair("Date", scheduleDate),
-                new DataPair("BeforeOrAfterNow", RelativeDateEnum.Before),
+                new DataPair("BeforeOrAfterNow", RelativeDateEnum.InPast),
                 new DataPair("Bool", true),
                 new DataPair("Number", 45)
             };
@@ -157,7 +157,7 @@ namespace JaltaTec.UnitTests.Design.Flow
             var dataPair = new DataPair[]
             {
                 new DataPair("Date", scheduleDate),
-                new DataPair("BeforeOrAfterNow", RelativeDateEnum.After),
+                new DataPair("BeforeOrAfterNow", RelativeDateEnum.InFuture),
                 new DataPair("Bool", true),
                 new DataPair("Number", 40)
             };
@@ -175,7 +175,7 @@ namespace JaltaTec.UnitTests.Design.Flow
             dataPair = new DataPair[]
             {
                 new DataPair("Date", scheduleDate),
-                new DataPair("BeforeOrAfterNow", RelativeDateEnum.Before),
+                new DataPair("BeforeOrAfterNow", RelativeDateEnum.InPast),
                 new DataPair("Bool", true),
                 new DataPair("Number", 40)
             };

@@ -18,7 +18,7 @@ namespace TorveNor.Design.Flow.Service.Execution
 		DataPair RunRule(AbstractUserContext userContext, string ruleId);
 
 		[OperationContract()]
-		DataPair RunRuleWithData(AbstractUserContext userContext, string ruleId, DataPair[] data);
+		DataPair RunRuleWithData(AbstractUserContext userContext, string ruleId, params DataPair[] data);
 
 		/// <summary>
 		/// The rule is found through the stored input data, so no rule id is passed.

@@ -128,7 +128,7 @@ namespace TorveNor.Design.Flow.Service.Execution
         /// <param name="ruleId">The id of the rule to run</param>
         /// <param name="data">The rule inputs to use as input to the rule.</param>
         /// <returns>The result of the rule as a single DataPair</returns>
-        public DataPair RunRuleWithData(AbstractUserContext context, string ruleId, DataPair[] data)
+        public DataPair RunRuleWithData(AbstractUserContext context, string ruleId, params DataPair[] data)
         {
             ElementRegistration reg = orm.Fetch(ruleId);
             // An id that names a stored input set, rather than a rule, is run with its saved

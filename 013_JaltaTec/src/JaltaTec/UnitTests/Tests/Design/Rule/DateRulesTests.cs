@@ -161,7 +161,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule
             var nowDate = DateTime.Now.AddDays(8);
             var input = new[] {
                 new ServiceLayer.Services.ContextData.DataPair("DateTime", nowDate),
-                new ServiceLayer.Services.ContextData.DataPair("BeforeOrAfterNow", RelativeDateEnum.After)
+                new ServiceLayer.Services.ContextData.DataPair("BeforeOrAfterNow", RelativeDateEnum.InFuture)
             };
             // RunRule returns an untyped result. The cast to bool throws if the result is null or
             // not a Boolean, and the cast inside the message string throws the same way, because
@@ -174,7 +174,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule
             nowDate = DateTime.Now.AddDays(12);
              input = new[] {
                 new ServiceLayer.Services.ContextData.DataPair("DateTime", nowDate),
-                new ServiceLayer.Services.ContextData.DataPair("BeforeOrAfterNow", RelativeDateEnum.After)
+                new ServiceLayer.Services.ContextData.DataPair("BeforeOrAfterNow", RelativeDateEnum.InFuture)
             };
 
              result = RuleEngine.RunRule(ruleId, input);
@@ -183,7 +183,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule
             nowDate = DateTime.Now.AddDays(-8);
              input = new[] {
                 new ServiceLayer.Services.ContextData.DataPair("DateTime", nowDate),
-                new ServiceLayer.Services.ContextData.DataPair("BeforeOrAfterNow", RelativeDateEnum.Before)
+                new ServiceLayer.Services.ContextData.DataPair("BeforeOrAfterNow", RelativeDateEnum.InPast)
             };
              result = RuleEngine.RunRule(ruleId, input);
             // Eight days back with Before should be true, while twelve days back should be false.
@@ -192,7 +192,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule
             nowDate = DateTime.Now.AddDays(-12);
              input = new[] {
                 new ServiceLayer.Services.ContextData.DataPair("DateTime", nowDate),
-                new ServiceLayer.Services.ContextData.DataPair("BeforeOrAfterNow", RelativeDateEnum.Before)
+                new ServiceLayer.Services.ContextData.DataPair("BeforeOrAfterNow", RelativeDateEnum.InPast)
             };
              result = RuleEngine.RunRule(ruleId, input);
             FrameworkUnitTestAssertion.Assert((bool)result == false, $"Execution returned wrong value. Expected: False and Getting: {(bool)result}");
@@ -207,7 +207,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule
             var nowDate = DateTime.Now.AddDays(8);
             var input = new[] {
                 new ServiceLayer.Services.ContextData.DataPair("DateTime", nowDate),
-                new ServiceLayer.Services.ContextData.DataPair("BeforeOrAfterNow", RelativeDateEnum.After)
+                new ServiceLayer.Services.ContextData.DataPair("BeforeOrAfterNow", RelativeDateEnum.InFuture)
             };
             var result = RuleEngine.RunRule(ruleId, input);
             // Eight days ahead with After should be true here.
@@ -216,7 +216,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule
             nowDate = DateTime.Now.AddDays(12);
              input = new[] {
                 new ServiceLayer.Services.ContextData.DataPair("DateTime", nowDate),
-                new ServiceLayer.Services.ContextData.DataPair("BeforeOrAfterNow", RelativeDateEnum.After)
+                new ServiceLayer.Services.ContextData.DataPair("BeforeOrAfterNow", RelativeDateEnum.InFuture)
             };
 
              result = RuleEngine.RunRule(ruleId, input);
@@ -226,7 +226,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule
             nowDate = DateTime.Now.AddDays(-8);
              input = new[] {
                 new ServiceLayer.Services.ContextData.DataPair("DateTime", nowDate),
-                new ServiceLayer.Services.ContextData.DataPair("BeforeOrAfterNow", RelativeDateEnum.Before)
+                new ServiceLayer.Services.ContextData.DataPair("BeforeOrAfterNow", RelativeDateEnum.InPast)
             };
              result = RuleEngine.RunRule(ruleId, input);
             // Eight days back with Before should be false here.
@@ -235,7 +235,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule
             nowDate = DateTime.Now.AddDays(-12);
              input = new[] {
                 new ServiceLayer.Services.ContextData.DataPair("DateTime", nowDate),
-                new ServiceLayer.Services.ContextData.DataPair("BeforeOrAfterNow", RelativeDateEnum.Before)
+                new ServiceLayer.Services.ContextData.DataPair("BeforeOrAfterNow", RelativeDateEnum.InPast)
             };
              result = RuleEngine.RunRule(ruleId, input);
             // Twelve days back with Before should be true here.

@@ -38,7 +38,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule
         /// Opens an edit session, hands the session and its rule to the action, then cancels the
         /// edit.
         /// </summary>
-        internal static void OpenRuleEditSession(AbstractUserContext userContext, string ruleId, Action<RuleEditSession, Flow.Rule> action)
+        internal static void OpenRuleEditSession(AbstractUserContext userContext, string ruleId, Action<RuleEditSession, TorveNor.Design.Flow.Rule> action)
         {
             var dataPairs = RuleEditService.Instance.OpenAndGetAllRuleEntities(userContext, ruleId);
             var session = dataPairs.First(dp => dp.Name == "session").OutputValue as RuleEditSession;
@@ -75,14 +75,14 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule
             FrameworkUnitTestAssertion.AssertIsEmpty(issues, $"{issues.Length} validation issues in rule: {ruleId}");
         }
 
-        public static void AssertBehavior(Flow.Rule rule, Type behaviorType)
+        public static void AssertBehavior(TorveNor.Design.Flow.Rule rule, Type behaviorType)
         {
             // The types must match exactly, so a subclass of the expected behavior type fails; the
             // message reports BehaviorType, not the runtime type compared.
             FrameworkUnitTestAssertion.Assert(behaviorType == rule.GetRuleBehavior().GetType(), $"Rule has an unexpected behavior type: {rule.BehaviorType}");
         }
 
-        public static void AssertInputData(Flow.Rule rule, DataDescription[] expectedInputs)
+        public static void AssertInputData(TorveNor.Design.Flow.Rule rule, DataDescription[] expectedInputs)
         {
             foreach (var dd in expectedInputs)
                 AssertInputData(rule, dd);
@@ -92,7 +92,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule
         /// Checks that a declared input with the same name exists and matches; extra declared
         /// inputs are not checked.
         /// </summary>
-        public static void AssertInputData(Flow.Rule rule, DataDescription expectedInput)
+        public static void AssertInputData(TorveNor.Design.Flow.Rule rule, DataDescription expectedInput)
         {
             var actualInput = rule.GetDeclaredInputData();
 
@@ -101,7 +101,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule
             DataDescriptionAssert.AssertEqualTo(input, expectedInput, $"Input Data {expectedInput.Name} is different than expected");
         }
 
-        public static void AssertOutputData(Flow.Rule rule, DataDescription[] expectedOutputData)
+        public static void AssertOutputData(TorveNor.Design.Flow.Rule rule, DataDescription[] expectedOutputData)
         {
             // Compares only the first outcome scenario's output data; a rule with no scenarios
             // throws here instead of failing the assertion.

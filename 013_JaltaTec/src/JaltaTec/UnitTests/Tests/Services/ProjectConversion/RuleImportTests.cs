@@ -420,8 +420,8 @@ namespace JaltaTec.UnitTests.Tests.Services.ProjectConversion
 				RuleStep afterDaysStep = rule.GetStepsOfType(typeof(AfterDaysRule)).SingleOrDefault();
 				FrameworkUnitTestAssertion.AssertNotNull(afterDaysStep, "Expected AfterDays Step is not added");
 				// The constant 1 must be converted to the enum input type, so it maps to
-				// RelativeDateEnum.After rather than staying an integer.
-				RuleImportTestUtils.AssertConstantMapping(afterDaysStep.InputMapping, "Before Or After Today", RelativeDateEnum.After);
+				// RelativeDateEnum.InFuture rather than staying an integer.
+				RuleImportTestUtils.AssertConstantMapping(afterDaysStep.InputMapping, "Before Or After Today", RelativeDateEnum.InFuture);
 				RuleImportTestUtils.AssertConstantMapping(afterDaysStep.InputMapping, "Days", 10);
 			}
 			finally
@@ -554,8 +554,8 @@ namespace JaltaTec.UnitTests.Tests.Services.ProjectConversion
 			FrameworkUnitTestAssertion.Assert(RuleImportUtils.ConvertFromString<int>("101") == 101, "Wrong int conversion");
 			// Enum values are given as their numeric text: "0" is Before and "1" is After,
 			// matching the Values entry used in the After Days test.
-			FrameworkUnitTestAssertion.Assert(RuleImportUtils.ConvertFromString<RelativeDateEnum>("0") == RelativeDateEnum.Before, "Wrong RelativeDateEnum conversion");
-			FrameworkUnitTestAssertion.Assert(RuleImportUtils.ConvertFromString<RelativeDateEnum>("1") == RelativeDateEnum.After, "Wrong RelativeDateEnum conversion");
+			FrameworkUnitTestAssertion.Assert(RuleImportUtils.ConvertFromString<RelativeDateEnum>("0") == RelativeDateEnum.InPast, "Wrong RelativeDateEnum conversion");
+			FrameworkUnitTestAssertion.Assert(RuleImportUtils.ConvertFromString<RelativeDateEnum>("1") == RelativeDateEnum.InFuture, "Wrong RelativeDateEnum conversion");
 		}
 
 		public void ConvertsStringToArray()
