@@ -1,13 +1,5 @@
 using JaltaTec.UnitTests.Web.
 PageModels.Report.Common;
-using JaltaTec.UnitTests.Web.
-PageModels.Report.Views.CalendarView.DayMode;
-using JaltaTec.UnitTests.Web.
-PageModels.Report.Views.CalendarView.ListMode;
-using JaltaTec.UnitTests.Web.
-PageModels.Report.Views.CalendarView.MonthMode;
-using JaltaTec.UnitTests.Web.
-PageModels.Report.Views.CalendarView.WeekMode;
 using JaltaTec.UnitTests.Web.Extenders;
 using OpenQA.Selenium;
 using System;

@@ -5,8 +5,11 @@ using System.IO;
 using System.Linq;
 using OpenQA.Selenium;
 using OpenQA.Selenium.Interactions;
+using OpenQA.Selenium.Remote;
 using OpenQA.Selenium.Support.UI;
 using TorveNor.Design.Properties;
+using TorveNor.ServiceLayer;
+using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities.FrameworkUnitTests;
 using JaltaTec.UnitTests.Web.Extenders;
 
@@ -134,6 +137,32 @@ namespace JaltaTec.UnitTests
             if (FindBrowserDriver(browser) == null)
                 throw new InvalidOperationException("Selenium is not configured: no driver for " + browser + " is installed on the PATH.");
         }
+        /// <summary>
+        /// Opens the portal at subUrl below its base address and, when the login page shows, logs the
+        /// installation's administrator in (remembered when rememberMe is set); then waits for the
+        /// element of rootCssSelector when one is given.
+        /// </summary>
+        public static void Login(RemoteWebDriver driver, string subUrl, bool rememberMe = false, string rootCssSelector = null)
+        {
+            driver.Navigate().GoToUrl(Settings.GetSettings().PortalBaseUrl.TrimEnd('/') + "/" + (subUrl ?? string.Empty).TrimStart('/'));
+            IWebElement userName = driver.FindElements(By.Id("txt_login_username")).FirstOrDefault();
+            if (userName != null && userName.Displayed)
+            {
+                PasswordCredentialsUserContext admin = WebTestConstants.CreatePasswordCredentialsUserContext();
+                userName.Clear();
+                userName.SendKeys(admin.UserID);
+                IWebElement password = driver.FindElement(By.Id("txt_login_password"));
+                password.Clear();
+                password.SendKeys(admin.Password);
+                IWebElement remember = driver.FindElements(By.CssSelector(".dp-login-panel__remember-me input")).FirstOrDefault();
+                if (remember != null && remember.Selected != rememberMe)
+                    remember.Click();
+                driver.FindElement(By.Id("btn_login_submit")).Click();
+            }
+            if (rootCssSelector != null)
+                driver.GetWaitableDriver().Until(d => d.FindElements(By.CssSelector(rootCssSelector)).Any(e => e.Displayed));
+        }
+
         /// <summary>
         /// Whether the element shows its edges (a visible border) within the time given.
         /// </summary>

@@ -27,7 +27,6 @@ using JaltaTec.UnitTests.Web.PageModels.Portal;
 using JaltaTec.UnitTests.Web.PageModels.Portal.TopBar;
 using JaltaTec.UnitTests.Web.PageModels.PropertyGrid;
 using JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors;
-using JaltaTec.UnitTests.Web.Smoke_Test;
 using Decisions.UnitTests.Web.PageModels.Common;
 using NUnit.Framework;
 using OpenQA.Selenium;
@@ -1115,7 +1114,7 @@ namespace JaltaTec.UnitTests.Web
             newAccount.EmailAddress = newAccount.AccountID + "@testmail.example";
             newAccount.EntityFolderID = "ACCOUNTS FOLDER";
             newAccount.CanUsePortal = canUsePortal;
-            newAccount.AuthenticationType = UserAuthenticationType.Decisions;
+            newAccount.AuthenticationType = UserAuthenticationType.Password;
             AccountService.Instance.AddNewAccount(new SystemUserContext(), newAccount, null, password);
             return newAccount;
         }
@@ -1127,7 +1126,10 @@ namespace JaltaTec.UnitTests.Web
             // must use the returned group's EntityName, not the name they passed in.
             newGroup.EntityName = string.Format($"{groupName}_{Guid.NewGuid()}");
             newGroup.DefaultFolderId = defaultFolderId;
-            newGroup.DefaultUrlParameters = defaultUrlParameters;
+            // This platform's groups have no default URL parameters (a group setting of another
+            // version), so a test that needs them cannot make its group here.
+            if (defaultUrlParameters != null)
+                throw new NotSupportedException("Groups have no default URL parameters on this platform.");
             newGroup.EntityDescription = groupDescription;
             GroupService.Instance.AddNewGroup(new SystemUserContext(), newGroup);
             return newGroup;

@@ -22,6 +22,7 @@ using JaltaTec.UnitTests.Web.Designers.Flow;
 using JaltaTec.UnitTests.Web.Designers.MatrixRule;
 using Decisions.UnitTests.Web.Designers.InputDataDesigner;
 using JaltaTec.UnitTests.Web.Designers;
+using Torsanix.UnitTests.Web.PageModels.Dialogs;
 
 namespace JaltaTec.UnitTests.Web.Designers
 {

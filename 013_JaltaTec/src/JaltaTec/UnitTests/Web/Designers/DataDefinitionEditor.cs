@@ -160,10 +160,9 @@ namespace JaltaTec.UnitTests.Web.Designers
 				productCombo.Text = inputType;
 			}
 			IWebElement comboboxPopup = GetElementByCss(".dp-popup-layer__combobox");
-			var treeView = new TreeView(_driver, comboboxPopup, dotNetServerSide:false, isSearchable: true);
-			// The match is case-sensitive and retried up to 15 times, so the type name must match
-			// its displayed text exactly.
-			FrameworkUnitTestAssertion.Assert(treeView.IsNodeVisible(inputType, isCaseSensitive: true, attempts: 15, collapseNodes: false), "Fail: '" + inputType + "' is not present on 'Data Definitions' dialog." );
+			var treeView = new TreeView(_driver, comboboxPopup);
+			// The node is waited for up to 15 seconds.
+			FrameworkUnitTestAssertion.Assert(treeView.IsNodeVisible(inputType, isVisibleExpected: true, timeout: 15), "Fail: '" + inputType + "' is not present on 'Data Definitions' dialog." );
 			treeView.Click(inputType);
 		}
 

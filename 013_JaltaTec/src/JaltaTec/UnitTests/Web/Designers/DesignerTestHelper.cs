@@ -13,7 +13,7 @@ namespace JaltaTec.UnitTests.Web.Designers
     /// </summary>
     internal static class DesignerTestHelper
     {
-        internal static void SkipDesignerLock(RemoteWebDriver driver, int designerLevel = 0)
+        internal static void SkipDesignerLock(this RemoteWebDriver driver, int designerLevel = 0)
         {
             // The short 3-second wait keeps the cost low when no lock dialog appears.
             var wait = new WebDriverWait(driver, TimeSpan.FromSeconds(3));
@@ -31,7 +31,7 @@ namespace JaltaTec.UnitTests.Web.Designers
             }
         }
 
-        internal static void WaitReloading(RemoteWebDriver webDriver)
+        internal static void WaitReloading(this RemoteWebDriver webDriver)
         {
             var fastDriver = WebTestsHelper.GetWaitableDriver(webDriver, 2); //to speed up the wait actions try to initiate a new wait with shorter timeout
             // Waits up to 300 seconds in total, polling with a 2-second probe so that each check

@@ -365,7 +365,7 @@ namespace JaltaTec.UnitTests.Web.Designers
         /// </summary>
         /// <param name="entityName">Pass the entity name to validate.</param>
         /// <param name="expectedValidations">Pass the validation are expected to find on given entity.</param>
-        public void AssertValidationOnEntity(string entityName, string[] expectedValidations)
+        public void AssertValidationOnEntity(string entityName, params string[] expectedValidations)
         {
             // Arrange
             string[] stepValidations = GetValidationsOnControl(entityName);

@@ -32,6 +32,8 @@ using OpenQA.Selenium.Support.UI;
 using static JaltaTec.UnitTests.Web.CapabilitiesHandling;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor;
+using Decisions.UnitTests.Web.PageModels.Dialogs;
+using Decisions.UnitTests.Web.PageModels.PropertyGrid.Editors;
 
 namespace JaltaTec.UnitTests.Web.Editors
 {

@@ -3,6 +3,7 @@ using NUnit.Framework;
 using OpenQA.Selenium;
 using OpenQA.Selenium.Support.UI;
 using System;
+using JaltaTec.UnitTests.Web.Extenders;
 
 namespace JaltaTec.UnitTests.Web.End_Form_Controls
 {

@@ -12,6 +12,7 @@ using System.Collections.Generic;
 using TorveNor.ServiceLayer.Services.Folder;
 using JaltaTec.UnitTests.Web;
 using Folder = TorveNor.ServiceLayer.Services.Folder.Folder;
+using JaltaTec.UnitTests.Web.Extenders;
 
 namespace JaltaTec.UnitTests.Web.Events
 {

@@ -28,6 +28,7 @@ using System.Linq;
 using System.Web;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Utilities;
+using Decisions.UnitTests.Web.Designers.Rule.Pages;
 
 namespace JaltaTec.UnitTests.Web.PageModels
 {

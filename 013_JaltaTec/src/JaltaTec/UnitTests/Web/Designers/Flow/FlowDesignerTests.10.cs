@@ -23,6 +23,7 @@ namespace JaltaTec.UnitTests.Web.Designers.Flow
     using System;
     using System.Drawing;
     using System.Linq;
+using Torsanix.UnitTests.Web.PageModels.Dialogs;
 
     [FrameworkUnitTestCategory(tags: new[] { "Designer", "Flow Designer" })]
     [TestFixture]

@@ -14,6 +14,8 @@ using JaltaTec.UnitTests.Web.PageModels.Report;
 using NUnit.Framework;
 using OpenQA.Selenium.Remote;
 using Torsanix.UnitTests.Web.PageModels.Dialogs;
+using Decisions.UnitTests.Web.Designers.InputDataDesigner;
+using Decisions.UnitTests.Web.PageModels.Dialogs;
 
 namespace JaltaTec.UnitTests.Web.Designers.Flow
 {

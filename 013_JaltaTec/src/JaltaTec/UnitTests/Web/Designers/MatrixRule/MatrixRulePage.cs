@@ -132,7 +132,7 @@ namespace JaltaTec.UnitTests.Web.Designers.MatrixRule
         {
             IWebElement IntersectionEditorDialog = OpenIntersectionEditorDialog(intersectionNumber);
 
-            DialogBase propertyGridDialog = new PropertyGridDialog(this, "Edit Intersection")
+            PropertyGridDialog propertyGridDialog = new PropertyGridDialog(this, "Edit Intersection")
             {
                 IsColumnPropertyEditorDialog = true
             };
@@ -422,7 +422,7 @@ namespace JaltaTec.UnitTests.Web.Designers.MatrixRule
             addEntityDialog.TreeView.Click(step);
             addEntityDialog.ClickOnAddButton();
 
-            DialogBase propertyGridDialog = new PropertyGridDialog(this, "Edit Rule")
+            PropertyGridDialog propertyGridDialog = new PropertyGridDialog(this, "Edit Rule")
             {
                 IsColumnPropertyEditorDialog = true
             };
@@ -445,7 +445,7 @@ namespace JaltaTec.UnitTests.Web.Designers.MatrixRule
 
             intersection.Hover().FindElementSafe(By.ClassName("mrd-edit-button")).Click();
 
-            DialogBase propertyGridDialog = new PropertyGridDialog(this, "Edit Intersection")
+            PropertyGridDialog propertyGridDialog = new PropertyGridDialog(this, "Edit Intersection")
             {
                 IsColumnPropertyEditorDialog = true
             };

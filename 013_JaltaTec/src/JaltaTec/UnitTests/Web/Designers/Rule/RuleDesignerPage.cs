@@ -535,26 +535,26 @@ namespace JaltaTec.UnitTests.Web.Designers.Rule
             // throws NotImplementedException.
             switch (ruleType)
             {
-                case RuleType.Decision:
+                case RuleType.LogicalRule:
                     EnsureDataReturnSettings(false);
                     EnsureOutputTypePicker(false);
                     break;
-                case RuleType.DataCalculation:
+                case RuleType.DataReturnRule:
                     EnsureDataReturnSettings(true);
                     EnsureOutputTypePicker(true);
                     break;
-                case RuleType.DataSplit:
+                case RuleType.MultipleDataRule:
                     EnsureDataReturnSettings(true);
                     EnsureMultipleOutputData(true);
                     EnsureOutputTypePicker(false);
                     break;
-                // Checked exactly like DataSplit, so these checks do not tell the two types apart.
-                case RuleType.DataNamespace:
+                // Checked exactly like MultipleDataRule, so these checks do not tell the two types apart.
+                case RuleType.MultipleDataRuleValueOutput:
                     EnsureDataReturnSettings(true);
                     EnsureMultipleOutputData(true);
                     EnsureOutputTypePicker(false);
                     break;
-                case RuleType.Action:
+                case RuleType.ActionRule:
                     EnsureActionRuleSettings(true);
                     EnsureOutputTypePicker(false);
                     break;

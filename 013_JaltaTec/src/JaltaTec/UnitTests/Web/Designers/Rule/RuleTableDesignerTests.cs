@@ -18,6 +18,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using Tuple = System.Tuple;
+using Decisions.UnitTests.Web.Designers.Rule.Pages;
 
 namespace JaltaTec.UnitTests.Web.Designers.Rule
 {

@@ -24,6 +24,7 @@ using TorveNor.ServiceLayer;
 using TorveNor.Utilities.FrameworkUnitTests;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Utilities;
+using Decisions.UnitTests.Web.Designers.Rule.Pages;
 
 namespace JaltaTec.UnitTests.Web.Designers.Rule
 {

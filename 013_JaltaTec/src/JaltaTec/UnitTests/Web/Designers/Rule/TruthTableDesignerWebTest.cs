@@ -31,6 +31,7 @@ using TorveNor.ServiceLayer.Utilities;
 using JaltaTec.UnitTests.Web.PageModels.Controls;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.Folder;
+using Decisions.UnitTests.Web.Designers.Rule.Pages;
 
 namespace JaltaTec.UnitTests.Web.Designers.Rule
 {

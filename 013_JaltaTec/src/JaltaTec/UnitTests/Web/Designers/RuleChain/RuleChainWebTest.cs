@@ -12,6 +12,7 @@ using TorveNor.Utilities.FrameworkUnitTests;
 using Decisions.UnitTests.Web.PageModels.Dialogs;
 using NUnit.Framework;
 using OpenQA.Selenium.Remote;
+using Decisions.UnitTests.Web.Designers.Rule.Pages;
 
 namespace JaltaTec.UnitTests.Web.Designers.RuleChain
 {

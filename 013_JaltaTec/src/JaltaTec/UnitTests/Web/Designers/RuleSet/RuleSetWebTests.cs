@@ -26,6 +26,8 @@ using System;
 using System.Linq;
 using TorveNor.Design.Flow;
 using TorveNor.Utilities.FrameworkUnitTests;
+using JaltaTec.UnitTests.Web.PageModels.PageControls;
+using Decisions.UnitTests.Web.Designers.Rule.Pages;
 
 
 namespace JaltaTec.UnitTests.Web.Designers.RuleSet

@@ -17,6 +17,11 @@ namespace JaltaTec.UnitTests.Web.PageModels.ActionHandler
         }
 
         /// <summary>
+        /// The element that holds the handler's inputs; handlers whose inputs sit elsewhere override it.
+        /// </summary>
+        protected virtual IWebElement ActionHandlerContainer => handlerHolder;
+
+        /// <summary>
         /// Validation messages are read from the handler container instead of the default location.
         /// </summary>
         protected override IWebElement ValidationContainer => this.ActionHandlerContainer;

@@ -58,6 +58,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls
     {
         Surround,
         Underline,
-        Off
+        Off,
+        None
     }
 }

@@ -1,7 +1,6 @@
 using JaltaTec.UnitTests.Web.Extenders;
 using OpenQA.Selenium;
 using OpenQA.Selenium.Support.UI;
-using WebDriverWait = JaltaTec.UnitTests.Web.CustomWaitConditions.WebDriverWait;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Dialogs
 {

@@ -7,7 +7,6 @@ using OpenQA.Selenium;
 using OpenQA.Selenium.Support.UI;
 using System;
 using System.Linq;
-using WebDriverWait = JaltaTec.UnitTests.Web.CustomWaitConditions.WebDriverWait;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Dialogs
 {

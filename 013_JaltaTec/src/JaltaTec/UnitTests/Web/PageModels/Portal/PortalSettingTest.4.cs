@@ -149,13 +149,13 @@ namespace JaltaTec.UnitTests.Web.PageModels.Portal
                     loginPage.NavigateBack();
                     // Going back must land on the login route under the base URL. The "/Login?"
                     // suffix matches the query string the login page carries.
-                    FrameworkUnitTestAssertion.Assert(loginPage.IsURLContains(Core.UnitTests.Tests.Utilities.Helpers.GetBaseUrl() + "/Login?"), "Fail: After navigating back from Help link page not navigated to login page, getting URL as '" + loginPage.GetCurrentURL() + "'.");
+                    FrameworkUnitTestAssertion.Assert(loginPage.IsURLContains(JaltaTec.UnitTests.Tests.Utilities.Helpers.GetBaseUrl() + "/Login?"), "Fail: After navigating back from Help link page not navigated to login page, getting URL as '" + loginPage.GetCurrentURL() + "'.");
                     FrameworkUnitTestAssertion.Assert(loginPage.IsPageDisplayed(), "Fail: Login page is not loaded after navigating back from Help link page.");
 
                     loginPage.ContactUs();
                     FrameworkUnitTestAssertion.Assert(loginPage.IsURLContains(contactURLToSet), "Fail: After clicking on Contact Us link on login page not navigated to expected URL when 'Contact Us URL' setting has new value, expected URl as '" + contactURLToSet + "' but getting '" + loginPage.GetCurrentURL() + "'.");
                     loginPage.NavigateBack();
-                    FrameworkUnitTestAssertion.Assert(loginPage.IsURLContains(Core.UnitTests.Tests.Utilities.Helpers.GetBaseUrl() + "/Login?"), "Fail: After navigating back from Contact Us link page not navigated to login page, getting URL as '" + loginPage.GetCurrentURL() + "'.");
+                    FrameworkUnitTestAssertion.Assert(loginPage.IsURLContains(JaltaTec.UnitTests.Tests.Utilities.Helpers.GetBaseUrl() + "/Login?"), "Fail: After navigating back from Contact Us link page not navigated to login page, getting URL as '" + loginPage.GetCurrentURL() + "'.");
                     FrameworkUnitTestAssertion.Assert(loginPage.IsPageDisplayed(), "Fail: Login page is not loaded after navigating back from Contact Us link page.");
 
                     // An empty help URL counts as unconfigured. The portal is expected to show the

@@ -53,7 +53,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.PropertyGrid
             editor.InitializeByDataLabel(dataLabel);
             return (T)editor;
         }
-        public T GetEditorByDataPath<T>(string[] nodes) where T : BaseEditor
+        public T GetEditorByDataPath<T>(params string[] nodes) where T : BaseEditor
         {
             BaseEditor editor = (BaseEditor)Activator.CreateInstance(typeof(T), new object[] { this });
             // Builds a bracketed path from the nodes, e.g. {"A","B"} gives "[A,B]"; nodes are not
@@ -258,6 +258,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.PropertyGrid
         /// Expands all categories with the given node names.
         /// </summary>
         /// <param name="nodes"></param>
+        public BasePropertyGrid Expand(params string[] nodes) => Expand(nodes, false);
+
         public BasePropertyGrid Expand(string[] nodes, bool exactMatch = false)
         {
             // processedNodes is filled but never read.

@@ -1,7 +1,7 @@
 namespace JaltaTec.UnitTests.Web.PageModels.Report
 {
     using JaltaTec.UnitTests.Web.Extenders;
-    using Core.UnitTests.Web.PageModels.Report.Views;
+    using JaltaTec.UnitTests.Web.PageModels.Report.Views;
     using OpenQA.Selenium;
     using System;
     using JaltaTec.UnitTests.Web.PageModels.Mobile;

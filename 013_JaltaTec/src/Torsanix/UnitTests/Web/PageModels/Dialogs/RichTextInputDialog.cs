@@ -3,6 +3,7 @@ using JaltaTec.UnitTests.Web.Extenders;
 using JaltaTec.UnitTests.Web.PageModels.Controls;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;
 using OpenQA.Selenium;
+using JaltaTec.UnitTests.Web.PageModels;
 
 namespace Torsanix.UnitTests.Web.PageModels.Dialogs
 {

@@ -1231,15 +1231,12 @@ namespace Decisions.UnitTests.Web.Designers.Rule.Pages
         private string GetValidationIconClass(BreakLevel breakLevel)
         {
             // Fatal has no icon class here and is rejected outright. Any level other than Warning
-            // or Critical throws ArgumentException.
+            // throws ArgumentException.
             if (breakLevel == BreakLevel.Fatal)
                 throw new NotSupportedException($"{BreakLevel.Fatal} is not supported");
 
             if (breakLevel == BreakLevel.Warning)
                 return "dp-warning-icon";
-
-            if (breakLevel == BreakLevel.Critical)
-                return "dp-validation-icon";
 
             throw new ArgumentException(nameof(breakLevel));
         }

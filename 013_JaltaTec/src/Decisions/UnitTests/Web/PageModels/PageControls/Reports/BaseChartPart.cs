@@ -7,7 +7,7 @@ using SeleniumExtras.PageObjects;
 
 namespace Decisions.UnitTests.Web.PageModels.PageControls.Reports
 {
-    public class BaseChartPart : Core.UnitTests.Web.PageModels.BaseSilverPart
+    public class BaseChartPart : JaltaTec.UnitTests.Web.PageModels.BaseSilverPart
     {
         public BaseChartPart(BasePage page, string componentId) : base(page, componentId)
         {

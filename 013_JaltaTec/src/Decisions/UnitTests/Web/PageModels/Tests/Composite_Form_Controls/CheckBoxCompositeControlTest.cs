@@ -9,7 +9,7 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
 {
     [FrameworkUnitTestCategory("Simple Form Controls")]
     [TestFixture]
-    public class CheckBoxCompositeControlTest : Core.UnitTests.Web.BaseUnitTest
+    public class CheckBoxCompositeControlTest : JaltaTec.UnitTests.Web.BaseUnitTest
     {
         [Test]
         public void BasicTest()
@@ -17,15 +17,15 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
             string testPageKey = null;
             testPageKey = "74065973-3df4-11eb-aa81-408d5c973c5c";
 
-            Core.UnitTests.Web.WebTestRunner.RunTest(driver =>
+            JaltaTec.UnitTests.Web.WebTestRunner.RunTest(driver =>
             {
-                var page = new Core.UnitTests.Web.PageModels.RunFlowPage(driver, testPageKey);
+                var page = new JaltaTec.UnitTests.Web.PageModels.RunFlowPage(driver, testPageKey);
                 page.WaitForPortalSpinner(null);
 
                 var formController = page.GetComponentByID<ButtonPanel>("9d6f5a65-aeaf-4311-bf64-4fa191be9fd3");
                 var checkBoxGetValueSet = page.GetComponentByID<CheckBoxCompositeControl>("32ae8e3c-d47a-463f-988d-927626b73f1f");
                 var checkBoxGetValueSetFormDataSource = page.GetComponentByID<CheckBoxCompositeControl>("5bc69a46-eb42-493d-ab54-8bb9e9cec2c0");
-                FrameworkUnitTestAssertion.Assert(checkBoxGetValueSet.HelpMessage == Core.UnitTests.Web.WebTestConstants.HelpMessage, $"Fail: Help message does not matched. Expected '{Core.UnitTests.Web.WebTestConstants.HelpMessage}' and actual is '{checkBoxGetValueSet.HelpMessage}'");
+                FrameworkUnitTestAssertion.Assert(checkBoxGetValueSet.HelpMessage == JaltaTec.UnitTests.Web.WebTestConstants.HelpMessage, $"Fail: Help message does not matched. Expected '{JaltaTec.UnitTests.Web.WebTestConstants.HelpMessage}' and actual is '{checkBoxGetValueSet.HelpMessage}'");
 
 
                 checkBoxGetValueSet.EnsureCheckBoxValue(true);
@@ -62,9 +62,9 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
             string testPageKey = null;
             testPageKey = "150d63b0-3df7-11eb-aa81-408d5c973c5c";
 
-            Core.UnitTests.Web.WebTestRunner.RunTest(driver =>
+            JaltaTec.UnitTests.Web.WebTestRunner.RunTest(driver =>
             {
-                var page = new Core.UnitTests.Web.PageModels.RunFlowPage(driver, testPageKey);
+                var page = new JaltaTec.UnitTests.Web.PageModels.RunFlowPage(driver, testPageKey);
                 page.WaitForPortalSpinner(null);
 
                 var formController = page.GetComponentByID<ButtonPanel>("fe48b09f-13a7-4d3f-9e2e-976535a2c49a");
@@ -94,9 +94,9 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
             string testPageKey = null;
             testPageKey = "7d7ece6d-3dfc-11eb-aa81-408d5c973c5c";
 
-            Core.UnitTests.Web.WebTestRunner.RunTest(driver =>
+            JaltaTec.UnitTests.Web.WebTestRunner.RunTest(driver =>
             {
-                var page = new Core.UnitTests.Web.PageModels.RunFlowPage(driver, testPageKey);
+                var page = new JaltaTec.UnitTests.Web.PageModels.RunFlowPage(driver, testPageKey);
                 page.WaitForPortalSpinner(null);
 
                 var formController = page.GetComponentByID<ButtonPanel>("fdb9c323-9334-4a9e-b410-09a54f778472");
@@ -136,9 +136,9 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
             string testPageKey = null;
             testPageKey = "a239f780-3e0c-11eb-aa81-408d5c973c5c";
 
-            Core.UnitTests.Web.WebTestRunner.RunTest(driver =>
+            JaltaTec.UnitTests.Web.WebTestRunner.RunTest(driver =>
             {
-                var page = new Core.UnitTests.Web.PageModels.RunFlowPage(driver, testPageKey);
+                var page = new JaltaTec.UnitTests.Web.PageModels.RunFlowPage(driver, testPageKey);
                 page.WaitForPortalSpinner(null);
 
                 var textValueHolder = page.GetComponentByID<TextBoxCompositeControl>("d5717a46-b83e-4660-92e3-328aedead729");
@@ -179,9 +179,9 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
             // control ids.
             testPageKey = "a239f780-3e0c-11eb-aa81-408d5c973c5c";
 
-            Core.UnitTests.Web.WebTestRunner.RunTest(driver =>
+            JaltaTec.UnitTests.Web.WebTestRunner.RunTest(driver =>
             {
-                var page = new Core.UnitTests.Web.PageModels.RunFlowPage(driver, testPageKey);
+                var page = new JaltaTec.UnitTests.Web.PageModels.RunFlowPage(driver, testPageKey);
                 page.WaitForPortalSpinner(null);
 
                 var textValueHolder = page.GetComponentByID<TextBoxCompositeControl>("d5717a46-b83e-4660-92e3-328aedead729");
@@ -216,9 +216,9 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
             string testPageKey = null;
             testPageKey = "42b5c638-3e00-11eb-aa81-408d5c973c5c";
 
-            Core.UnitTests.Web.WebTestRunner.RunTest(driver =>
+            JaltaTec.UnitTests.Web.WebTestRunner.RunTest(driver =>
             {
-                var page = new Core.UnitTests.Web.PageModels.RunFlowPage(driver, testPageKey);
+                var page = new JaltaTec.UnitTests.Web.PageModels.RunFlowPage(driver, testPageKey);
                 page.WaitForPortalSpinner(null);
 
                 var validationRequiredCheckbox = page.GetComponentByID<CheckBoxCompositeControl>("8c22468d-f883-469c-8c8e-6ab8c57c38b0");
@@ -256,9 +256,9 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
             string testPageKey = null;
             testPageKey = "d596e23d-3dfd-11eb-aa81-408d5c973c5c";
 
-            Core.UnitTests.Web.WebTestRunner.RunTest(driver =>
+            JaltaTec.UnitTests.Web.WebTestRunner.RunTest(driver =>
             {
-                var page = new Core.UnitTests.Web.PageModels.RunFlowPage(driver, testPageKey);
+                var page = new JaltaTec.UnitTests.Web.PageModels.RunFlowPage(driver, testPageKey);
                 page.WaitForPortalSpinner(null);
 
                 var readOnlyCheckbox = page.GetComponentByID<CheckBoxCompositeControl>("c3f62f66-d126-4c52-9dee-30c16937e7fa");
@@ -282,9 +282,9 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
         {
             string testPageKey = null;
             testPageKey = "7a5307ac-3e08-11eb-aa81-408d5c973c5c";
-            Core.UnitTests.Web.WebTestRunner.RunTest(driver =>
+            JaltaTec.UnitTests.Web.WebTestRunner.RunTest(driver =>
             {
-                var page = new Core.UnitTests.Web.PageModels.RunFlowPage(driver, testPageKey);
+                var page = new JaltaTec.UnitTests.Web.PageModels.RunFlowPage(driver, testPageKey);
                 page.WaitForPortalSpinner(null);
 
                 var triggerCheck = page.GetComponentByID<CheckBoxCompositeControl>("10282eb9-fafc-4f7f-b0a6-66d2be14ac6c");
@@ -314,11 +314,11 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
         [Test]
         public void TranslationTest()
         {
-            Core.UnitTests.Web.WebTestRunner.RunTest(driver =>
+            JaltaTec.UnitTests.Web.WebTestRunner.RunTest(driver =>
             {
                 // This opens the property test page as a user with another language, so only the
                 // label of one box is checked for its translated text.
-                var page = new Core.UnitTests.Web.PageModels.RunFlowPage(driver, "150d63b0-3df7-11eb-aa81-408d5c973c5c", "translation@portal.example", "PASSWORD_PLACEHOLDER");
+                var page = new JaltaTec.UnitTests.Web.PageModels.RunFlowPage(driver, "150d63b0-3df7-11eb-aa81-408d5c973c5c", "translation@portal.example", "PASSWORD_PLACEHOLDER");
                 page.WaitForPortalSpinner(null);
                 var checkboxTranslate = page.GetComponentByID<CheckBoxCompositeControl>("e89b54f7-258f-46a1-b285-e89170e77d4c");
 

@@ -4,6 +4,7 @@ using Decisions.UnitTests.Web.PageModels.Controls.Composite_Form_Controls;
 using TorveNor.Utilities.FrameworkUnitTests;
 using NUnit.Framework;
 using JaltaTec.UnitTests;
+using Torsanix.UnitTests.Web.PageModels.Tests.Composite_Form_Controls;
 
 namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
 {

@@ -13,14 +13,14 @@ using TextBoxCompositeControl = Decisions.UnitTests.Web.PageModels.Controls.Comp
 namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
 {
     [TestFixture]
-    public partial class MaskedTextBoxCompositeControlTest : Core.UnitTests.Web.BaseUnitTest
+    public partial class MaskedTextBoxCompositeControlTest : JaltaTec.UnitTests.Web.BaseUnitTest
     {
         [Test]
         public void VisibilityRuleForNumberValueType()
         {
-            Core.UnitTests.Web.WebTestRunner.RunTest((driver) =>
+            JaltaTec.UnitTests.Web.WebTestRunner.RunTest((driver) =>
             {
-                Core.UnitTests.Web.PageModels.RunFlowPage runFlowPage = new Core.UnitTests.Web.PageModels.RunFlowPage(driver, "69063202-6650-11eb-9d09-902b34b3f4ae");
+                JaltaTec.UnitTests.Web.PageModels.RunFlowPage runFlowPage = new JaltaTec.UnitTests.Web.PageModels.RunFlowPage(driver, "69063202-6650-11eb-9d09-902b34b3f4ae");
 
                 runFlowPage.WaitForPortalSpinner();
 
@@ -91,9 +91,9 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
         [Test]
         public void OtherPropertyTestForNumberValueType()
         {
-            Core.UnitTests.Web.WebTestRunner.RunTest((driver) =>
+            JaltaTec.UnitTests.Web.WebTestRunner.RunTest((driver) =>
             {
-                Core.UnitTests.Web.PageModels.RunFlowPage runFlowPage = new Core.UnitTests.Web.PageModels.RunFlowPage(driver, "690631b4-6650-11eb-9d09-902b34b3f4ae");
+                JaltaTec.UnitTests.Web.PageModels.RunFlowPage runFlowPage = new JaltaTec.UnitTests.Web.PageModels.RunFlowPage(driver, "690631b4-6650-11eb-9d09-902b34b3f4ae");
 
                 runFlowPage.WaitForPortalSpinner();
 
@@ -184,9 +184,9 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
         [Test]
         public void DataFlowTestForCurrencyValueType()
         {
-            Core.UnitTests.Web.WebTestRunner.RunTest((driver) =>
+            JaltaTec.UnitTests.Web.WebTestRunner.RunTest((driver) =>
             {
-                Core.UnitTests.Web.PageModels.RunFlowPage runFlowPage = new Core.UnitTests.Web.PageModels.RunFlowPage(driver, "6d2fcad9-66f9-11eb-9d0a-902b34b3f4ae");
+                JaltaTec.UnitTests.Web.PageModels.RunFlowPage runFlowPage = new JaltaTec.UnitTests.Web.PageModels.RunFlowPage(driver, "6d2fcad9-66f9-11eb-9d0a-902b34b3f4ae");
 
                 runFlowPage.WaitForPortalSpinner();
 
@@ -245,9 +245,9 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
         [Test]
         public void OutcomeRuleTestForCurrencyValueType()
         {
-            Core.UnitTests.Web.WebTestRunner.RunTest((driver) =>
+            JaltaTec.UnitTests.Web.WebTestRunner.RunTest((driver) =>
             {
-                var runFlowPage = new Core.UnitTests.Web.PageModels.RunFlowPage(driver, "6d2fcad6-66f9-11eb-9d0a-902b34b3f4ae");
+                var runFlowPage = new JaltaTec.UnitTests.Web.PageModels.RunFlowPage(driver, "6d2fcad6-66f9-11eb-9d0a-902b34b3f4ae");
 
                 runFlowPage.WaitForPortalSpinner();
                 MaskedTextBoxCompositeControl maskedTextBoxOutComeValueChange = runFlowPage.GetComponentByID<MaskedTextBoxCompositeControl>("978106a8-4ba9-43d1-bb6e-f3f891827c3b");
@@ -287,9 +287,9 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
         [Test]
         public void KeyTriggersTestForCurrencyValueType()
         {
-            Core.UnitTests.Web.WebTestRunner.RunTest((driver) =>
+            JaltaTec.UnitTests.Web.WebTestRunner.RunTest((driver) =>
             {
-                var runFlowPage = new Core.UnitTests.Web.PageModels.RunFlowPage(driver, "6d2fcb0e-66f9-11eb-9d0a-902b34b3f4ae");
+                var runFlowPage = new JaltaTec.UnitTests.Web.PageModels.RunFlowPage(driver, "6d2fcb0e-66f9-11eb-9d0a-902b34b3f4ae");
                 runFlowPage.WaitForPortalSpinner();
 
                 MaskedTextBoxCompositeControl maskedTextBox = runFlowPage.GetComponentByID<MaskedTextBoxCompositeControl>("f6952ae2-b517-4e22-918e-d12ae8603dae");

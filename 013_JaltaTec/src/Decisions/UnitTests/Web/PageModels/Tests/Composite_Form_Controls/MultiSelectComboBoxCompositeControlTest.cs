@@ -4,6 +4,7 @@ using Decisions.UnitTests.Web.PageModels.Controls.Composite_Form_Controls;
 using TorveNor.Utilities.FrameworkUnitTests;
 using NUnit.Framework;
 using JaltaTec.UnitTests;
+using JaltaTec.UnitTests.Web.Extenders;
 
 namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
 {

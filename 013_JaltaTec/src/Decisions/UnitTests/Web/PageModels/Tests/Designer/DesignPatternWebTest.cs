@@ -27,6 +27,7 @@ using JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors;
 using JaltaTec.UnitTests.Web.PageModels.Designer.Helper;
 using OpenQA.Selenium.Remote;
 using JaltaTec.UnitTests;
+using Torsanix.UnitTests.Web.PageModels.Dialogs;
 
 namespace Decisions.UnitTests.Web.PageModels.Tests.Designer
 {

@@ -21,6 +21,7 @@ using JaltaTec.UnitTests.Web.PageModels.PropertyGrid;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Services.Folder;
+using FavoriteType = Decisions.UnitTests.Web.PageModels.Portal.LeftPanel.FavoriteType;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Portal.LeftPanel
 {   

@@ -1,6 +1,7 @@
 using TorveNor.Utilities.FrameworkUnitTests;
 using System.Linq;
 using OpenQA.Selenium;
+using JaltaTec.UnitTests.Web.Extenders;
 
 namespace JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors
 {

@@ -15,7 +15,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors
         }
     }
 
-    public class EditTemplateDialog : Core.UnitTests.Web.PageModels.Dialogs.Dialog
+    public class EditTemplateDialog : JaltaTec.UnitTests.Web.PageModels.Dialogs.Dialog
     {
         IWebElement cellDataView;
         IWebElement okBtn;

@@ -5,7 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using static JaltaTec.UnitTests.Web.Extenders.WebElementExtender;
-using static JaltaTec.UnitTests.Web.WebTestsHelper;
+using static JaltaTec.UnitTests.WebTestsHelper;
 using JaltaTec.UnitTests.Web.PageModels.Report.Views;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Report.Common

@@ -2,7 +2,7 @@ using TorveNor.Utilities.FrameworkUnitTests;
 using OpenQA.Selenium;
 using System.Linq;
 using static JaltaTec.UnitTests.Web.Extenders.WebElementExtender;
-using static JaltaTec.UnitTests.Web.WebTestsHelper;
+using static JaltaTec.UnitTests.WebTestsHelper;
 using System;
 using System.Collections.Generic;
 using JaltaTec.UnitTests.Web.PageModels.Report.Views;
@@ -148,7 +148,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Report.Common
             IWebElement barTrackerOnly = GetBarTrackerViaLabelText(barLabelText, stackBarTrackerIndex);
             double barWidth = Convert.ToDouble(barTrackerOnly.GetAttribute("width"));
             double offSet = x_axisWith - barWidth;
-            return IsBetween(offSet, -4, 4);
+            return WebTestsHelper.IsBetween(offSet, -4, 4);
         }
 
         public bool BarIsBeteenCorrectRange(string barLabelText, string from_X_Axis, string end_X_Axis, int stackBarTrackerIndex = 0)
@@ -160,7 +160,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Report.Common
             // The bar's right edge, its screen x plus its width attribute, must fall between the
             // two labels' screen x positions.
             double coordinateOfBar = barTrackerOnly.Location.X + barWidth;
-            return IsBetween(coordinateOfBar, X_Axis_1, X_Axis_2);
+            return WebTestsHelper.IsBetween(coordinateOfBar, X_Axis_1, X_Axis_2);
         }
 
         public bool IsBarTrackerViaY_LabelDisplayedBetweenCorrectAxis(string Y_AxisLabel, string starting_X_Axis, string end_X_Axis)
@@ -202,7 +202,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Report.Common
 
             foreach (double barValue in barValues)
             {
-                FrameworkUnitTestAssertion.Assert(IsBetween(barValue, barFarestLimitationForAxis, barNearestLimitationForAxis), $"Fail: Bars location {barValue} not under label with Max: {barNearestLimitationForAxis}, Min: {barFarestLimitationForAxis}");
+                FrameworkUnitTestAssertion.Assert(WebTestsHelper.IsBetween(barValue, barFarestLimitationForAxis, barNearestLimitationForAxis), $"Fail: Bars location {barValue} not under label with Max: {barNearestLimitationForAxis}, Min: {barFarestLimitationForAxis}");
             }
         }
 

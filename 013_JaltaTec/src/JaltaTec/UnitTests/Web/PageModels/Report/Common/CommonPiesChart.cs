@@ -1,7 +1,7 @@
 namespace JaltaTec.UnitTests.Web.PageModels.Report.Common
 {
     using JaltaTec.UnitTests.Web.Extenders;
-    using Core.UnitTests.Web.PageModels.Report.Views;
+    using JaltaTec.UnitTests.Web.PageModels.Report.Views;
     using TorveNor.Utilities.FrameworkUnitTests;
     using OpenQA.Selenium;
     using OpenQA.Selenium.Interactions;

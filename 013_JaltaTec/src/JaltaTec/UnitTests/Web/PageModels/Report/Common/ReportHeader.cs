@@ -8,7 +8,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Report.Common
     using System.Linq;
     using JaltaTec.UnitTests.Web.Extenders;
     using JaltaTec.UnitTests.Web.PageModels.Controls;
-    using JaltaTec.UnitTests.Web.PageModels.Report.Views.CalendarView;
+    using JaltaTec.UnitTests.Web.PageModels.Report.Views;
 
     public class ReportHeader : BaseSubPage
     {

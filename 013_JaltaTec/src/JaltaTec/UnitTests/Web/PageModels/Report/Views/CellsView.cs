@@ -154,7 +154,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Report.Views
 
         public void AssertCssOfCellValuesByMatchingText(string cellText, string css, string value, string message, string rowId = "0")
         {
-            AssertCssValue(CellLabel(cellText, rowId), css, value, message, exactMatch:true);
+            AssertCssValue(CellLabel(cellText, rowId), css, value, message, matchEquals: true);
         }
         public bool HasFontFamilyToCellValuesByMatchingText(string cellText, string value, string rowId = "0")
         {

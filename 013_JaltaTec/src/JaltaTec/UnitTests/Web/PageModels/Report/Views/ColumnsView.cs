@@ -55,7 +55,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Report.Views
         /// </summary>
         public void AssertAllItemHeadingOfColumn(string columnTitle, string[] itemHeadings, string failMessage)
         {
-            CommonColumnsView.AssertAllItemHeadingOfColumn(columnTitle, itemHeadings, failMessage, hasNoDescription:false);
+            CommonColumnsView.AssertAllItemHeadingOfColumn(columnTitle, itemHeadings, failMessage);
         }
 
         public string GetSubHeading(string columnTitle, string itemHeading)

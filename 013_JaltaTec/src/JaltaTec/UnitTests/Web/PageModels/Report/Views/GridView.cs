@@ -15,11 +15,9 @@ using System.Drawing;
 using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
-using static JaltaTec.UnitTests.Web.PageModels.Common.NavigationSideTab;
 using static JaltaTec.UnitTests.Web.PageModels.Common.NotificationBox;
 using static JaltaTec.UnitTests.Web.Utils.CssHelper;
-using static JaltaTec.UnitTests.Web.Utils.EventHelper;
-using static JaltaTec.UnitTests.Web.Utils.WebElementHelper;
+using static JaltaTec.UnitTests.Web.WebElementHelper;
 using TorveNor.Utilities;
 using TorveNor.Utilities.FrameworkUnitTests;
 using static TorveNor.Utilities.FrameworkUnitTests.FrameworkUnitTestAssertion;
@@ -643,7 +641,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Report.Views
             if (row == null) { return; }
 
             // The click is fired through a script event rather than a native click.
-            ExecuteClickEvent(row, this._driver);
+            row.ExecuteClickEvent(this._driver);
         }
 
         public void ClickOnSpecificColumnOfRow(int rowId, int colIndex)
@@ -651,7 +649,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Report.Views
             var row = GetRowByID(rowId.ToString()).FindElementsSafe(By.ClassName("dp-report-grid-viewer__cell-holder")).ElementAtOrDefault(colIndex);
             if (row == null) { return; }
 
-            ExecuteClickEvent(row, this._driver);
+            row.ExecuteClickEvent(this._driver);
         }
 
         public void EditColumn(string rowId, string columnName, int index, bool isFirstLetterCapital = false)
@@ -1978,19 +1976,13 @@ namespace JaltaTec.UnitTests.Web.PageModels.Report.Views
         {
             switch (style)
             {
-                case SelectedRowsStyle.RowBackground:
+                // The platform's styles: the row painted in the primary colour, or an indicator
+                // (its right side indicator is a setting of its own, checked by HasRightIndicator).
+                case SelectedRowsStyle.PrimaryColor:
                     Assert(HasRowBackground(rowId), $"Fail: Selected row:{rowId} does not have RowBackground style");
                     break;
 
-                case SelectedRowsStyle.RowBackgroundAndRightIndicator:
-                    Assert(HasRowBackground(rowId) && HasRightIndicator(rowId), $"Fail: Selected row:{rowId} does not have RowBackGround And Right Side Indicator style");
-                    break;
-
-                case SelectedRowsStyle.LeftAndRightIndicator:
-                    Assert(HasLeftIndicator(rowId) && HasRightIndicator(rowId), $"Fail: Selected row:{rowId} does not have Left And Right Side Indicator style");
-                    break;
-
-                // LeftIndicator, and any unlisted style, expects only the left indicator.
+                // The indicator styles expect the left indicator.
                 default:
                     Assert(HasLeftIndicator(rowId), $"Fail: Selected row:{rowId} does not have Left Side Indicator style ");
                     break;
@@ -2278,7 +2270,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Report.Views
             WaitUntil(() =>
             {
                 // Waits at most one second. The assertion that follows reports a mismatch.
-                var actualCSSValue = GetCssValue(_driver, rowIcon, css);
+                var actualCSSValue = _driver.GetCssValue(rowIcon, css);
                 return colorRbga == actualCSSValue;
             }, TimeSpan.FromSeconds(1));
         }

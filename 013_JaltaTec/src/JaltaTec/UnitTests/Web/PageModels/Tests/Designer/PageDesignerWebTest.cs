@@ -14,6 +14,7 @@ using JaltaTec.UnitTests.Web.PageModels.PageControls.Data;
 using JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors;
 using Decisions.UnitTests.Web.PageModels.Dialogs;
 using OpenQA.Selenium.Remote;
+using Torsanix.UnitTests.Web.PageModels.Dialogs;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
 {

@@ -10,6 +10,8 @@ using JaltaTec.UnitTests.Web.PageModels.Designer.Helper;
 using JaltaTec.UnitTests.Web.Designers.Flow;
 using JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors;
 using JaltaTec.UnitTests.Web.PageModels.Sliders;
+using Decisions.UnitTests.Web.Designers.InputDataDesigner;
+using Decisions.UnitTests.Web.PageModels.PropertyGrid.Editors;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.FlowSteps
 {

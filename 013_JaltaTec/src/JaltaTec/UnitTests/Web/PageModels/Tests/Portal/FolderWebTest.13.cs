@@ -16,6 +16,7 @@ using OpenQA.Selenium;
 using OpenQA.Selenium.Interactions;
 using OpenQA.Selenium.Remote;
 using OpenQA.Selenium.Support.Extensions;
+using Decisions.UnitTests.Web.PageModels.Dialogs;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Portal
 {

@@ -27,6 +27,7 @@ using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Utilities;
+using JaltaTec.UnitTests.Web.Designers;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Unit_Test
 {

@@ -8,6 +8,7 @@ using OpenQA.Selenium.Remote;
 using OpenQA.Selenium.Support.UI;
 using System;
 using JaltaTec.UnitTests;
+using Decisions.UnitTests.Web.PageModels.Controls.Composite_Form_Controls;
 
 namespace Torsanix.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
 {

@@ -9,6 +9,7 @@ namespace Torsanix.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
     using OpenQA.Selenium.Remote;
     using SeleniumExtras.WaitHelpers;
     using System;
+using Decisions.UnitTests.Web.PageModels.Controls.Composite_Form_Controls;
 
     [FrameworkUnitTestCategory("Simple Form Controls")]
     [TestFixture]

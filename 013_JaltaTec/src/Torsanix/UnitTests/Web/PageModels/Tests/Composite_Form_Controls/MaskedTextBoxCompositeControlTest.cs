@@ -5,6 +5,7 @@ using NUnit.Framework;
 using JaltaTec.UnitTests.Web;
 using JaltaTec.UnitTests.Web.PageModels;
 using JaltaTec.UnitTests;
+using Decisions.UnitTests.Web.PageModels.Controls.Composite_Form_Controls;
 
 namespace Torsanix.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
 {

@@ -15,6 +15,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using JaltaTec.UnitTests;
+using Torsanix.UnitTests.Web.PageModels.Dialogs;
 
 namespace Decisions.UnitTests.Web.PageModels.Tests.Form_Controls.Miscellaneous
 {

@@ -7,6 +7,7 @@ using JaltaTec.UnitTests.Web.PageModels.Controls;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;
 using TorveNor.Utilities.FrameworkUnitTests;
 using TorveNor.Design.Properties;
+using JaltaTec.UnitTests.Web.Extenders;
 
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Action_Controls

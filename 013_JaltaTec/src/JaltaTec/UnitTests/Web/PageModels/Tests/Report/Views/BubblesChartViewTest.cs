@@ -162,7 +162,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                 // Because this report has several groupings, a tracker click opens an action menu
                 // rather than a drill-down dialog.
                 chartWithLabelAsName.ReportViewer.ChartView.Bubbles.ClickOnBubbleTracker("Adam", "2");
-                var actionMenu = new Core.UnitTests.Web.PageModels.Action.ContextMenu(driver);
+                var actionMenu = new JaltaTec.UnitTests.Web.PageModels.Action.ContextMenu(driver);
                 // The menu and the action are each given up to 5 to appear.
                 FrameworkUnitTestAssertion.Assert(actionMenu.IsVisibleWithWait(5), "Fail: Action menu is not displayed when clicked on bubble tracker on chartWithLabelAsName whose report has multiple grouping.");
                 FrameworkUnitTestAssertion.Assert(actionMenu.HasActionPresent("Go To Adam", 5), "Fail: 'Go To Adam' action is not present on action menu when clicked on bubble tracker on chartWithLabelAsName whose report has multiple grouping.");
@@ -204,7 +204,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                 chartWithLabelAsName.ReportViewer.ChartView.Bubbles.ClickOnBubbleTracker("Abel", "1");
                 // A fresh context-menu model is built after each tracker click, because every
                 // click opens a new menu.
-                actionMenu = new Core.UnitTests.Web.PageModels.Action.ContextMenu(driver);
+                actionMenu = new JaltaTec.UnitTests.Web.PageModels.Action.ContextMenu(driver);
                 FrameworkUnitTestAssertion.Assert(actionMenu.IsVisibleWithWait(5), "Fail: Action menu is not displayed when clicked on bubble tracker on chartWithLabelAsName whose report has multiple grouping.");
                 FrameworkUnitTestAssertion.Assert(actionMenu.HasActionPresent("Browse Abel", 5), "Fail: 'Browse Abel' action is not present on action menu when clicked on bubble tracker on chartWithLabelAsName whose report has multiple grouping.");
                 actionMenu.ClickOnAction("Browse Abel");

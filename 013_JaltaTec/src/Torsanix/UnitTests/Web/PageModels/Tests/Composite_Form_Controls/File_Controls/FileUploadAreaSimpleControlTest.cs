@@ -6,6 +6,8 @@ using NUnit.Framework;
 using OpenQA.Selenium.Remote;
 using Welnotec.Components;
 using JaltaTec.UnitTests;
+using Decisions.UnitTests.Web.PageModels.Controls.Composite_Form_Controls;
+using Decisions.UnitTests.Web.PageModels.Controls.Composite_Form_Controls.File_Controls;
 
 namespace Torsanix.UnitTests.Web.PageModels.Tests.Composite_Form_Controls.File_Controls
 {

@@ -3,6 +3,8 @@ using JaltaTec.UnitTests.Web.PageModels;
 using TorveNor.Utilities.FrameworkUnitTests;
 using NUnit.Framework;
 using JaltaTec.UnitTests;
+using Decisions.UnitTests.Web.PageModels.Controls.Composite_Form_Controls;
+using Decisions.UnitTests.Web.PageModels.Controls.Composite_Form_Controls.File_Controls;
 
 namespace Torsanix.UnitTests.Web.PageModels.Tests.Composite_Form_Controls.File_Controls
 {

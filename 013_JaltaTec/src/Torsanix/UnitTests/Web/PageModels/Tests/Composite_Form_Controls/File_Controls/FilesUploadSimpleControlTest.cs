@@ -9,6 +9,8 @@ using OpenQA.Selenium.Remote;
 using Welnotec.Components;
 using JaltaTec.UnitTests;
 using TorveNor.Design.Properties;
+using Decisions.UnitTests.Web.PageModels.Controls.Composite_Form_Controls;
+using Decisions.UnitTests.Web.PageModels.Controls.Composite_Form_Controls.File_Controls;
 
 namespace Torsanix.UnitTests.Web.PageModels.Tests.Composite_Form_Controls.File_Controls
 {
