@@ -29,6 +29,7 @@ using JaltaTec.UnitTests.Web.PageModels.Report.Views;
 using OpenQA.Selenium.Interactions;
 using TorveNor;
 using static JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors.DateAndTimeEditor;
+using EntityAction = JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors.EntityAction;
 
 namespace JaltaTec.UnitTests.Web
 {

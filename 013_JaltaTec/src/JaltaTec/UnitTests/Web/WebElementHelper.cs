@@ -564,7 +564,7 @@ namespace JaltaTec.UnitTests.Web
             return driver.ExecuteScript($"return $(\"{searchElement}\").css('display')") as string;
         }
 
-        public static bool WaitUntilElementExists(WebDriverWait waitableDriver, string searchElementSelector)
+        public static bool WaitUntilElementExists(this WebDriverWait waitableDriver, string searchElementSelector)
         {
             IWebElement element = null;
             // Despite the name, this waits until the selector matches nothing. It returns true

@@ -19,6 +19,7 @@ using NorbeTix.UI.Forms;
 using NUnit.Framework;
 using OpenQA.Selenium.Remote;
 using Welnotec.Components;
+using EntityAction = JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors.EntityAction;
 
 namespace JaltaTec.UnitTests.Web.Editors
 {

@@ -22,6 +22,7 @@ using JaltaTec.UnitTests.Web.PageModels.Designer.Helper;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Properties.Attributes;
 using OpenQA.Selenium.Support.UI;
+using SelectElementRegistrationEditor = JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors.SelectElementRegistrationEditor;
 
 
 namespace JaltaTec.UnitTests.Web.Designers.Rule

@@ -32,6 +32,7 @@ using JaltaTec.UnitTests.Web.PageModels.Controls;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.Folder;
 using Decisions.UnitTests.Web.Designers.Rule.Pages;
+using EntityAction = JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors.EntityAction;
 
 namespace JaltaTec.UnitTests.Web.Designers.Rule
 {

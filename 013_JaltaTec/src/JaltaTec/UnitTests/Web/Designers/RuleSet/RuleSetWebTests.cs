@@ -28,6 +28,7 @@ using TorveNor.Design.Flow;
 using TorveNor.Utilities.FrameworkUnitTests;
 using JaltaTec.UnitTests.Web.PageModels.PageControls;
 using Decisions.UnitTests.Web.Designers.Rule.Pages;
+using EntityAction = JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors.EntityAction;
 
 
 namespace JaltaTec.UnitTests.Web.Designers.RuleSet

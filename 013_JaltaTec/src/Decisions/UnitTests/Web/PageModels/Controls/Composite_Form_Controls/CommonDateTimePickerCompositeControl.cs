@@ -114,7 +114,7 @@ namespace Decisions.UnitTests.Web.PageModels.Controls.Composite_Form_Controls
 
 		public string GetTimeFormat()
 		{
-			return TimeFormat == TimeFormats.Hours12 ? "h:mm:ss tt" : "H:mm:ss";
+			return TimeFormat == TimeFormats.Use12HourFormat ? "h:mm:ss tt" : "H:mm:ss";
 		}
 
 		public bool IsTimeMatched(TimeSpan timeSpan, TimeSpan timeSpan1)

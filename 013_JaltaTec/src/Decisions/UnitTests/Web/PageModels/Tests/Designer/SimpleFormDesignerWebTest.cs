@@ -32,6 +32,7 @@ using SeleniumExtras.PageObjects;
 using Welnotec.Designers.Forms.Containers;
 using JaltaTec.UnitTests;
 using SilverVerticalStack = JaltaTec.UnitTests.Web.PageModels.Controls.Layouts.SilverVerticalStack;
+using GridLayout = JaltaTec.UnitTests.Web.PageModels.Controls.Layouts.GridLayout;
 
 namespace Decisions.UnitTests.Web.PageModels.Tests.Designer
 {

@@ -27,6 +27,7 @@ using NUnit.Framework;
 using OpenQA.Selenium.Remote;
 using System.Collections.Generic;
 using JaltaTec.UnitTests;
+using EntityAction = JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors.EntityAction;
 
 namespace Decisions.UnitTests.Web.PageModels.Tests.Portal
 {

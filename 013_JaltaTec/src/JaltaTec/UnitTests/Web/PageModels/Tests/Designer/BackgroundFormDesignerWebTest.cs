@@ -31,6 +31,7 @@ using System.Collections.Generic;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Design.Properties;
+using SilverTextBlock = JaltaTec.UnitTests.Web.PageModels.Controls.SilverTextBlock;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
 {

@@ -18,6 +18,7 @@ using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities.FrameworkUnitTests;
 using NUnit.Framework;
 using OpenQA.Selenium.Remote;
+using EntityAction = JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors.EntityAction;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
 {

@@ -8,6 +8,10 @@ using System;
 using Welnotec.Components;
 using JaltaTec.UnitTests.Web.PageModels.Report;
 using TorveNor.Design.Properties;
+using SilverButton = JaltaTec.UnitTests.Web.PageModels.Controls.SilverButton;
+using SilverCheckBox = JaltaTec.UnitTests.Web.PageModels.Controls.SilverCheckBox;
+using SilverLabel = JaltaTec.UnitTests.Web.PageModels.Controls.SilverLabel;
+using SilverTextBox = JaltaTec.UnitTests.Web.PageModels.Controls.SilverTextBox;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.End_Form_Controls
 {

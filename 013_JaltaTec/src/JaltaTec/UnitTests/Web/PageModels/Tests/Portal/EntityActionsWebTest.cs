@@ -20,6 +20,7 @@ using TorveNor.ServiceLayer.Services;
 using JaltaTec.UnitTests.Tests;
 using NUnit.Framework;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
+using FavoriteType = Decisions.UnitTests.Web.PageModels.Portal.LeftPanel.FavoriteType;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Portal
 {

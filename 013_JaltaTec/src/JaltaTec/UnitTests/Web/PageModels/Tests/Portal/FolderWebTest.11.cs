@@ -13,6 +13,7 @@ using TorveNor.Utilities.FrameworkUnitTests;
 using NUnit.Framework;
 using System;
 using Folder = TorveNor.ServiceLayer.Services.Folder.Folder;
+using EntityAction = JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors.EntityAction;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Portal
 {

@@ -12,6 +12,7 @@ using NUnit.Framework;
 using System;
 using TorveNor.Utilities.FrameworkUnitTests;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
+using EntityAction = JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors.EntityAction;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Portal
 {

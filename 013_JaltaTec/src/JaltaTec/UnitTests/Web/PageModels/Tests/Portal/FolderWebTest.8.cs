@@ -12,6 +12,7 @@ using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.Folder.FolderUserActions;
 using TorveNor.Data.ORMapper;
 using JaltaTec.UnitTests.Web.PageModels.Common.Action;
+using EntityAction = JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors.EntityAction;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Portal
 {

@@ -28,6 +28,8 @@ using JaltaTec.UnitTests.Web.PageModels.Report;
 using JaltaTec.UnitTests.Web.PageModels.Portal.LeftPanel;
 using Decisions.UnitTests.Web.PageModels.Dialogs;
 using Decisions.UnitTests.Web.PageModels.Portal.LeftPanel;
+using EntityAction = JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors.EntityAction;
+using FavoriteType = Decisions.UnitTests.Web.PageModels.Portal.LeftPanel.FavoriteType;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Portal
 {

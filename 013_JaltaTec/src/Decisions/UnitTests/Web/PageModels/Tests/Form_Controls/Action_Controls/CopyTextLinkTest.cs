@@ -9,6 +9,13 @@ using OpenQA.Selenium;
 using Welnotec.Components;
 using JaltaTec.UnitTests;
 using TorveNor.Design.Properties;
+using CopyTextLink = Decisions.UnitTests.Web.PageModels.Controls.CopyTextLink;
+using SilverButton = JaltaTec.UnitTests.Web.PageModels.Controls.SilverButton;
+using SilverCheckBox = JaltaTec.UnitTests.Web.PageModels.Controls.SilverCheckBox;
+using SilverEventButton = JaltaTec.UnitTests.Web.PageModels.Controls.SilverEventButton;
+using SilverPreviousButton = JaltaTec.UnitTests.Web.PageModels.Controls.SilverPreviousButton;
+using SilverTextArea = JaltaTec.UnitTests.Web.PageModels.Controls.SilverTextArea;
+using SilverTextBox = JaltaTec.UnitTests.Web.PageModels.Controls.SilverTextBox;
 
 namespace Decisions.UnitTests.Web.PageModels.Tests.Form_Controls.Action_Controls
 {

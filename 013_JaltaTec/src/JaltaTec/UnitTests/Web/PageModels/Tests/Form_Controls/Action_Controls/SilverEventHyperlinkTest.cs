@@ -8,6 +8,9 @@ using OpenQA.Selenium.Remote;
 using Welnotec.Components;
 using TorveNor.Design.Properties;
 using JaltaTec.UnitTests.Web.Extenders;
+using SilverButton = JaltaTec.UnitTests.Web.PageModels.Controls.SilverButton;
+using SilverEventButton = JaltaTec.UnitTests.Web.PageModels.Controls.SilverEventButton;
+using SilverTextBox = JaltaTec.UnitTests.Web.PageModels.Controls.SilverTextBox;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Action_Controls
 {

@@ -9,6 +9,9 @@ using Welnotec.Components;
 using OpenQA.Selenium;
 using JaltaTec.UnitTests.Web.PageModels;
 using TorveNor.Design.Properties;
+using SilverButton = JaltaTec.UnitTests.Web.PageModels.Controls.SilverButton;
+using SilverEventButton = JaltaTec.UnitTests.Web.PageModels.Controls.SilverEventButton;
+using SilverTextBox = JaltaTec.UnitTests.Web.PageModels.Controls.SilverTextBox;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Action_Controls
 {

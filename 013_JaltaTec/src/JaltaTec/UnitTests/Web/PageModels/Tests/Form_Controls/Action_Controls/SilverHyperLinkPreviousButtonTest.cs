@@ -11,6 +11,10 @@ using System.Linq;
 using OpenQA.Selenium.Support.Extensions;
 using TorveNor;
 using TorveNor.Design.Properties;
+using SilverButton = JaltaTec.UnitTests.Web.PageModels.Controls.SilverButton;
+using SilverEventButton = JaltaTec.UnitTests.Web.PageModels.Controls.SilverEventButton;
+using SilverHyperLinkPreviousButton = JaltaTec.UnitTests.Web.PageModels.Controls.SilverHyperLinkPreviousButton;
+using SilverTextBox = JaltaTec.UnitTests.Web.PageModels.Controls.SilverTextBox;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Action_Controls
 {

@@ -7,6 +7,12 @@ using System.Linq;
 using Welnotec.Components;
 using NUnit.Framework;
 using TorveNor.Design.Properties;
+using SilverButton = JaltaTec.UnitTests.Web.PageModels.Controls.SilverButton;
+using SilverCheckBoxList = JaltaTec.UnitTests.Web.PageModels.Controls.SilverCheckBoxList;
+using SilverDynamicDataGrid = JaltaTec.UnitTests.Web.PageModels.Controls.SilverDynamicDataGrid;
+using SilverEventButton = JaltaTec.UnitTests.Web.PageModels.Controls.SilverEventButton;
+using SilverRadioButtonList = JaltaTec.UnitTests.Web.PageModels.Controls.SilverRadioButtonList;
+using SilverTextBox = JaltaTec.UnitTests.Web.PageModels.Controls.SilverTextBox;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Action_Controls
 {

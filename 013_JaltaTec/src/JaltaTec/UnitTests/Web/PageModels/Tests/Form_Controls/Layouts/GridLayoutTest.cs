@@ -13,6 +13,15 @@ using Decisions.UnitTests.Web.PageModels.Controls.Layouts;
 using JaltaTec.UnitTests.Web.PageModels.Controls.UserControls;
 using Welnotec.Components;
 using TorveNor.Design.Properties;
+using DataRepeater = JaltaTec.UnitTests.Web.PageModels.Controls.UserControls.DataRepeater;
+using SilverButton = JaltaTec.UnitTests.Web.PageModels.Controls.SilverButton;
+using SilverCheckBox = JaltaTec.UnitTests.Web.PageModels.Controls.SilverCheckBox;
+using SilverCombo = JaltaTec.UnitTests.Web.PageModels.Controls.SilverCombo;
+using SilverEventButton = JaltaTec.UnitTests.Web.PageModels.Controls.SilverEventButton;
+using SilverImage = JaltaTec.UnitTests.Web.PageModels.Controls.SilverImage;
+using SilverLabel = JaltaTec.UnitTests.Web.PageModels.Controls.SilverLabel;
+using SilverPreviousButton = JaltaTec.UnitTests.Web.PageModels.Controls.SilverPreviousButton;
+using SilverTextBox = JaltaTec.UnitTests.Web.PageModels.Controls.SilverTextBox;
 
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Layouts

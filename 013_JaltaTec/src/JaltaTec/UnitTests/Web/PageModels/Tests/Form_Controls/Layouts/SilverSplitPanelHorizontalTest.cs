@@ -7,6 +7,13 @@ using TorveNor.Utilities.FrameworkUnitTests;
 using Welnotec.Components;
 using JaltaTec.UnitTests.Web.PageModels.Validation;
 using TorveNor.Design.Properties;
+using SilverButton = JaltaTec.UnitTests.Web.PageModels.Controls.SilverButton;
+using SilverCheckBox = JaltaTec.UnitTests.Web.PageModels.Controls.SilverCheckBox;
+using SilverEventButton = JaltaTec.UnitTests.Web.PageModels.Controls.SilverEventButton;
+using SilverLabel = JaltaTec.UnitTests.Web.PageModels.Controls.SilverLabel;
+using SilverPreviousButton = JaltaTec.UnitTests.Web.PageModels.Controls.SilverPreviousButton;
+using SilverRadioButtonList = JaltaTec.UnitTests.Web.PageModels.Controls.SilverRadioButtonList;
+using SilverTextBox = JaltaTec.UnitTests.Web.PageModels.Controls.SilverTextBox;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Layouts
 {

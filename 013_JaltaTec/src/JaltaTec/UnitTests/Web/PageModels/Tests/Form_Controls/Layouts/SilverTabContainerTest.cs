@@ -13,6 +13,19 @@ using JaltaTec.UnitTests.Web.PageModels.Dialogs;
 using JaltaTec.UnitTests.Web.PageModels.Controls.UserControls;
 using JaltaTec.UnitTests.Web.PageModels.Validation;
 using TorveNor.Design.Properties;
+using DataRepeater = JaltaTec.UnitTests.Web.PageModels.Controls.UserControls.DataRepeater;
+using DataRepeaterAddButton = JaltaTec.UnitTests.Web.PageModels.Controls.UserControls.DataRepeaterAddButton;
+using DataRepeaterRemoveButton = JaltaTec.UnitTests.Web.PageModels.Controls.UserControls.DataRepeaterRemoveButton;
+using MergeEditor = JaltaTec.UnitTests.Web.PageModels.Controls.MergeEditor;
+using SilverButton = JaltaTec.UnitTests.Web.PageModels.Controls.SilverButton;
+using SilverCheckBox = JaltaTec.UnitTests.Web.PageModels.Controls.SilverCheckBox;
+using SilverDynamicDataGrid = JaltaTec.UnitTests.Web.PageModels.Controls.SilverDynamicDataGrid;
+using SilverEventButton = JaltaTec.UnitTests.Web.PageModels.Controls.SilverEventButton;
+using SilverLabel = JaltaTec.UnitTests.Web.PageModels.Controls.SilverLabel;
+using SilverPreviousButton = JaltaTec.UnitTests.Web.PageModels.Controls.SilverPreviousButton;
+using SilverTextArea = JaltaTec.UnitTests.Web.PageModels.Controls.SilverTextArea;
+using SilverTextBox = JaltaTec.UnitTests.Web.PageModels.Controls.SilverTextBox;
+using SilverToggleButton = JaltaTec.UnitTests.Web.PageModels.Controls.SilverToggleButton;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Layouts
 {

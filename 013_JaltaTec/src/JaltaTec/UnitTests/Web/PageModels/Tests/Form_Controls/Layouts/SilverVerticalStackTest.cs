@@ -9,6 +9,13 @@ using JaltaTec.UnitTests.Web.PageModels.Controls.UserControls;
 using JaltaTec.UnitTests.Web.PageModels.Controls.Layouts;
 using Welnotec.Components;
 using TorveNor.Design.Properties;
+using SilverButton = JaltaTec.UnitTests.Web.PageModels.Controls.SilverButton;
+using SilverCheckBox = JaltaTec.UnitTests.Web.PageModels.Controls.SilverCheckBox;
+using SilverEventButton = JaltaTec.UnitTests.Web.PageModels.Controls.SilverEventButton;
+using SilverPreviousButton = JaltaTec.UnitTests.Web.PageModels.Controls.SilverPreviousButton;
+using SilverTextArea = JaltaTec.UnitTests.Web.PageModels.Controls.SilverTextArea;
+using SilverTextBox = JaltaTec.UnitTests.Web.PageModels.Controls.SilverTextBox;
+using UserDefined = JaltaTec.UnitTests.Web.PageModels.Controls.UserControls.UserDefined;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Layouts
 {

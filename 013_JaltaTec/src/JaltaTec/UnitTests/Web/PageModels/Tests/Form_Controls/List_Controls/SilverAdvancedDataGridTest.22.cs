@@ -9,6 +9,9 @@ using System.Collections.Generic;
 using Welnotec.Components;
 using Welnotec.Components.Page.ReportViewer;
 using TorveNor.Design.Properties;
+using AdvancedDataGridMode = JaltaTec.UnitTests.Web.PageModels.Controls.AdvancedDataGridMode;
+using SilverAdvancedDataGrid = JaltaTec.UnitTests.Web.PageModels.Controls.SilverAdvancedDataGrid;
+using SilverButton = JaltaTec.UnitTests.Web.PageModels.Controls.SilverButton;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
 {

@@ -8,6 +8,7 @@ using NUnit.Framework;
 using Welnotec.Components;
 using System;
 using TorveNor.Design.Properties;
+using SilverTextBox = JaltaTec.UnitTests.Web.PageModels.Controls.SilverTextBox;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Page_Controls.Navigation
 {

@@ -10,6 +10,8 @@ using JaltaTec.UnitTests.Web.PageModels.Sliders;
 using JaltaTec.UnitTests.Web.PageModels.Controls;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;
 using TorveNor.ServiceLayer.Services.ContextData;
+using ReportViewMode = JaltaTec.UnitTests.Web.PageModels.Report.ReportViewMode;
+using ReportViewerPart = JaltaTec.UnitTests.Web.PageModels.Report.ReportViewerPart;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 {

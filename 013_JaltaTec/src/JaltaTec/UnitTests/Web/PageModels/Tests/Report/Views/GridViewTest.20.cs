@@ -8,6 +8,8 @@ using TorveNor.Utilities.FrameworkUnitTests;
 using NUnit.Framework;
 using System;
 using Welnotec.Components.Page.ReportViewer;
+using ReportViewMode = JaltaTec.UnitTests.Web.PageModels.Report.ReportViewMode;
+using ReportViewerPart = JaltaTec.UnitTests.Web.PageModels.Report.ReportViewerPart;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 {

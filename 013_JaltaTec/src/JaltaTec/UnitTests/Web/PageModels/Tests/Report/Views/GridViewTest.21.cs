@@ -10,6 +10,8 @@ using TorveNor.Utilities.FrameworkUnitTests;
 using TorveNor.ServiceLayer.Services.Portal;
 using TorveNor.Design;
 using TorveNor.ServiceLayer;
+using ReportViewMode = JaltaTec.UnitTests.Web.PageModels.Report.ReportViewMode;
+using ReportViewerPart = JaltaTec.UnitTests.Web.PageModels.Report.ReportViewerPart;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 {

@@ -20,6 +20,8 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Linq;
+using ReportViewMode = JaltaTec.UnitTests.Web.PageModels.Report.ReportViewMode;
+using ReportViewerPart = JaltaTec.UnitTests.Web.PageModels.Report.ReportViewerPart;
 
 #endregion // Imports
 
