@@ -1716,7 +1716,7 @@ namespace TorveNor.Design.Flow
 			return ins;
 		}
 
-		public static FlowCompletedInstruction StartSyncFlow(string flowId, DataPair[] data)
+		public static FlowCompletedInstruction StartSyncFlow(string flowId, params DataPair[] data)
 		{
 			return StartSyncFlow(LoadFlowByID(flowId, false), new FlowStateData(data));
 		}

@@ -126,6 +126,11 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls
             });
         }
 
+        public void AssertUntilTextMatch(string expectedValue, int timeoutSeconds, string errorMessage)
+        {
+            AssertUntilTextMatch(expectedValue, errorMessage, TimeSpan.FromSeconds(timeoutSeconds));
+        }
+
         public void AssertTextInputStyle(string css, string cssValue, string message)
         {
             AssertCssValue(TxtBox, css, cssValue, message, 2, true);

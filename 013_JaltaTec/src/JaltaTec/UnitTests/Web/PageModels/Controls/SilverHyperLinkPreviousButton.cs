@@ -60,7 +60,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls
         /// Alignment is measured between the container and the inner hyperlink button, with a
         /// two-second wait before failing.
         /// </summary>
-        internal void AssertHorizontalAlignmet(Welnotec.Components.LabelAlignment alignment)
+        internal void AssertHorizontalAlignmet(TorveNor.Design.Properties.LabelAlignment alignment)
         {
             var result = WebTestsHelper.IsHorizontallyAligned(HyperLinkPreviousButtonContainer, HyperLinkPreviousButton, alignment, timeout: 2);
             if (!result)
@@ -69,7 +69,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls
             }
         }
 
-        internal void AssertVerticalAlignmet(Welnotec.Components.LabelVerticalAlignment alignment)
+        internal void AssertVerticalAlignmet(TorveNor.Design.Properties.LabelVerticalAlignment alignment)
         {
             var result = WebTestsHelper.IsVerticallyAligned(HyperLinkPreviousButtonContainer, HyperLinkPreviousButton, alignment, timeout: 2);
             if (!result)

@@ -30,7 +30,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls
             WaitUntil(() => result = Text.Equals(expectedValue), TimeSpan.FromSeconds(timeout));
             if (!result) throw new FrameworkAssertion(failMessage + " Expected: " + expectedValue + " and actual:" + Text);
         }
-        public void AssertHorizontalAlignment(Welnotec.Components.LabelAlignment alignment)
+        public void AssertHorizontalAlignment(TorveNor.Design.Properties.LabelAlignment alignment)
         {
             // Alignment is measured from the block's position within its container, so both
             // elements are passed.
@@ -40,7 +40,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls
                 throw new FrameworkAssertion("Horizontal alignment is not working on SilverTextBlock. Expected alignment '" + alignment.ToString() + "'");
 
         }
-        public void AssertVerticalAlignment(Welnotec.Components.LabelVerticalAlignment alignment)
+        public void AssertVerticalAlignment(TorveNor.Design.Properties.LabelVerticalAlignment alignment)
         {
 
             bool isMatch = WebTestsHelper.IsVerticallyAligned(textBlockContainer, textBlock, alignment);

@@ -18,14 +18,14 @@ namespace JaltaTec.UnitTests.Web.PageModels.End_Form_Controls
             ActionableElement = FindElementByCss(ControlLayoutElement, ".SilverHyperlinkCloseButton", true);           
         }
 
-        public void AssertHorizontalAlignmet(Welnotec.Components.LabelAlignment alignment)
+        public void AssertHorizontalAlignmet(TorveNor.Design.Properties.LabelAlignment alignment)
         {
             // Alignment is judged by the position of the link inside the control's layout element.
             bool isHorizontallyAligned = WebTestsHelper.IsHorizontallyAligned(ControlLayoutElement, ActionableElement, alignment);
             if (!isHorizontallyAligned)
                 throw new FrameworkAssertion(" HyperlinkCloseButton is not horizontally aligned in given alignment. Expected horizontal alignment as '" + alignment.ToString() + "'");
         }
-        public void AssertVerticalAlignmet(Welnotec.Components.LabelVerticalAlignment alignment)
+        public void AssertVerticalAlignmet(TorveNor.Design.Properties.LabelVerticalAlignment alignment)
         {
             bool isVerticallyAligned = WebTestsHelper.IsVerticallyAligned(ControlLayoutElement, ActionableElement, alignment);
             if (!isVerticallyAligned)

@@ -16,14 +16,14 @@ namespace JaltaTec.UnitTests.Web.PageModels.End_Form_Controls
             ActionableElement = FindElementByCss(ControlLayoutElement, ".startflowbutton.hyperlink-button", true);
         }
 
-        public void AssertHorizontalAlignmet(Welnotec.Components.LabelAlignment alignment)
+        public void AssertHorizontalAlignmet(TorveNor.Design.Properties.LabelAlignment alignment)
         {
             // Alignment is measured for the link relative to the control's layout element.
             bool isHorizontallyAligned = WebTestsHelper.IsHorizontallyAligned(ControlLayoutElement, ActionableElement, alignment);
             if (!isHorizontallyAligned)
                 throw new FrameworkAssertion(" StartFlowHyperLinkButton is not horizontally aligned in given alignment. Expected horizontal alignment as '" + alignment.ToString() + "'");
         }
-        public void AssertVerticalAlignmet(Welnotec.Components.LabelVerticalAlignment alignment)
+        public void AssertVerticalAlignmet(TorveNor.Design.Properties.LabelVerticalAlignment alignment)
         {
             // The vertical check uses the same pair of elements as the horizontal one.
             bool isVerticallyAligned = WebTestsHelper.IsVerticallyAligned(ControlLayoutElement, ActionableElement, alignment);

@@ -106,6 +106,11 @@ namespace Decisions.UnitTests.Web.PageModels.Controls.Composite_Form_Controls
             });
         }
 
+        public void AssertUntilTextMatch(string expectedValue, int timeoutSeconds, string errorMessage)
+        {
+            AssertUntilTextMatch(expectedValue, errorMessage, TimeSpan.FromSeconds(timeoutSeconds));
+        }
+
         public string GetTextInputAttribute(string attribute)
         {
             return TxtBox.GetAttribute(attribute);

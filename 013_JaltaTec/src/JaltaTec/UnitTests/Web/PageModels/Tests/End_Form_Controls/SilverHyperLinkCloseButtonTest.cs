@@ -260,7 +260,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.End_Form_Controls
                 alignRight.AssertHorizontalAlignmet(LabelAlignment.Right);
                 alignRight.AssertVerticalAlignmet(LabelVerticalAlignment.Bottom);
                 alignCenter.AssertHorizontalAlignmet(LabelAlignment.Center);
-                alignCenter.AssertVerticalAlignmet(LabelVerticalAlignment.Center);
+                alignCenter.AssertVerticalAlignmet(LabelVerticalAlignment.Middle);
 
                 // alignLeft also has Show Underline set to Always, so it covers that case too.
                 alignLeft.AssertButtonStyle("text-decoration", "underline", "Fail: Underline is not displayed on closeLink when 'Show UnderLine' property is set to 'Always'");

@@ -11,6 +11,7 @@ using JaltaTec.UnitTests.Web.Extenders;
 using SilverButton = JaltaTec.UnitTests.Web.PageModels.Controls.SilverButton;
 using SilverEventButton = JaltaTec.UnitTests.Web.PageModels.Controls.SilverEventButton;
 using SilverTextBox = JaltaTec.UnitTests.Web.PageModels.Controls.SilverTextBox;
+using SilverEventHyperlink = JaltaTec.UnitTests.Web.PageModels.Controls.SilverEventHyperlink;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Action_Controls
 {

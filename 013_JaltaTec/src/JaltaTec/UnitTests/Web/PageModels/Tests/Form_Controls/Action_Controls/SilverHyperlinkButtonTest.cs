@@ -10,6 +10,8 @@ using TorveNor.Design.Properties;
 using JaltaTec.UnitTests.Web.Extenders;
 using SilverButton = JaltaTec.UnitTests.Web.PageModels.Controls.SilverButton;
 using SilverTextBox = JaltaTec.UnitTests.Web.PageModels.Controls.SilverTextBox;
+using SilverEventHyperlink = JaltaTec.UnitTests.Web.PageModels.Controls.SilverEventHyperlink;
+using SilverHyperlinkButton = JaltaTec.UnitTests.Web.PageModels.Controls.SilverHyperlinkButton;
 
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Action_Controls
@@ -399,7 +401,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Action_Controls
                 customStyleUsingCssClassLink.AssertButtonStyle("border-top-color", "rgba(42, 164, 235, 1)", "Custom style using css class link border-color");
 
                 //Text-Vertical Alignment
-                customStyleLink.AssertVerticalAlignmet(LabelVerticalAlignment.Center);
+                customStyleLink.AssertVerticalAlignmet(LabelVerticalAlignment.Middle);
                 customStyleUsingFormFontLink.AssertVerticalAlignmet(LabelVerticalAlignment.Bottom);
                 customStyleUsingCssClassLink.AssertVerticalAlignmet(LabelVerticalAlignment.Top);
 

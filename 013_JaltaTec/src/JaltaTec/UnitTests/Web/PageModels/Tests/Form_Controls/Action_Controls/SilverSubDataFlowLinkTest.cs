@@ -402,7 +402,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Action_Controls
 
                 // ASSERTION STYLE VERTICALALIGNMENT PROPERTIES
                 customStyleSubDialogLink.AssertVerticalAlignmet(LabelVerticalAlignment.Top);
-                usingFormFontSubDialogLink.AssertVerticalAlignmet(LabelVerticalAlignment.Center);
+                usingFormFontSubDialogLink.AssertVerticalAlignmet(LabelVerticalAlignment.Middle);
                 usingCssClassSubDialogLink.AssertVerticalAlignmet(LabelVerticalAlignment.Bottom);
 
                 // ASSERTION STYLE HORIZONTALALIGNMENT PROPERTIES

@@ -110,8 +110,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Background_Form
                 // would break the match.
                 textBlockChangedFormStyle.AssertStyle("text-decoration", "underline",
                     "Fail: Expected text-decoration-line is not applied on SilverTextBlock, when styled using form font");
-                textBlockChangedFormStyle.AssertHorizontalAlignment(Welnotec.Components.LabelAlignment.Center);
-                textBlockChangedFormStyle.AssertVerticalAlignment(Welnotec.Components.LabelVerticalAlignment.Bottom);
+                textBlockChangedFormStyle.AssertHorizontalAlignment(TorveNor.Design.Properties.LabelAlignment.Center);
+                textBlockChangedFormStyle.AssertVerticalAlignment(TorveNor.Design.Properties.LabelVerticalAlignment.Bottom);
 
                 // Text Block css
                 FrameworkUnitTestAssertion.Assert(textBlockCustomeCss.HasFontFamily("serif"),
@@ -121,8 +121,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Background_Form
                 textBlockCustomeCss.AssertStyle("font-size", "12px", "Fail: Expected font-size is not applied on SilverTextBlock, when styled using CSS class");
                 textBlockCustomeCss.AssertStyle("color", "rgba(255, 0, 0, 1)", "Fail: Expected color is not applied on SilverTextBlock, when styled using CSS class");
                 textBlockCustomeCss.AssertStyle("font-style", "italic", "Fail: Expected font-style is not applied on SilverTextBlock, when styled using CSS class");
-                textBlockCustomeCss.AssertHorizontalAlignment(Welnotec.Components.LabelAlignment.Right);
-                textBlockCustomeCss.AssertVerticalAlignment(Welnotec.Components.LabelVerticalAlignment.Center);
+                textBlockCustomeCss.AssertHorizontalAlignment(TorveNor.Design.Properties.LabelAlignment.Right);
+                textBlockCustomeCss.AssertVerticalAlignment(TorveNor.Design.Properties.LabelVerticalAlignment.Middle);
 
                 // Text Block non-css style
                 FrameworkUnitTestAssertion.Assert(textBlockCustomStyle.HasFontFamily("Verdana"),
@@ -135,10 +135,10 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Background_Form
                 textBlockCustomStyle.AssertStyle("font-weight", "700", "Fail: Expected font-weight is not applied on SilverTextBlock, when giving custom style");
                 textBlockCustomStyle.AssertStyle("text-decoration", "underline",
                     "Fail: Expected text-decoration-line is not applied on SilverTextBlock, when giving custom style");
-                textBlockCustomStyle.AssertHorizontalAlignment(Welnotec.Components.LabelAlignment.Left);
+                textBlockCustomStyle.AssertHorizontalAlignment(TorveNor.Design.Properties.LabelAlignment.Left);
                 // Each of the three text blocks uses a different pair of horizontal and vertical
                 // alignments, so every enum value in use is covered once.
-                textBlockCustomStyle.AssertVerticalAlignment(Welnotec.Components.LabelVerticalAlignment.Stretch);
+                textBlockCustomStyle.AssertVerticalAlignment(TorveNor.Design.Properties.LabelVerticalAlignment.Stretch);
             });
         }
     }

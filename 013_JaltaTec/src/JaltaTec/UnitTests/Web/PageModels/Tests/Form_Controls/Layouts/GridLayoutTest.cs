@@ -810,7 +810,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Layouts
                 gridLayoutBackgroundImageMiddleCentered.AssertHorizontalAlignedBackgroundImage(LabelAlignment.Center, "Fail: Given background image is not horizontally aligned to given alignment.");
                 // Vertical alignment uses LabelVerticalAlignment, while horizontal uses
                 // LabelAlignment.
-                gridLayoutBackgroundImageMiddleCentered.AssertVerticalAlignedBackgroundImage(LabelVerticalAlignment.Center, "Fail: Given background image is not vertically aligned to given alignment.");
+                gridLayoutBackgroundImageMiddleCentered.AssertVerticalAlignedBackgroundImage(LabelVerticalAlignment.Middle, "Fail: Given background image is not vertically aligned to given alignment.");
 
                 gridLayoutBackgroundImageTopLeft.AssertHorizontalAlignedBackgroundImage(LabelAlignment.Left, "Fail: Given background image is not horizontally aligned to given alignment.");
                 // Top-left checks the vertical axis as Top.

@@ -276,7 +276,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Layouts
                 backgroundImageRightBottomAlignedCanvas.AssertVerticalAlignedBackgroundImage(LabelVerticalAlignment.Bottom, "Fail: Given background image is not vertically aligned to given alignment.");
 
                 backgroundImageLeftCenterAlignedCanvas.AssertHorizontalAlignedBackgroundImage(LabelAlignment.Left, "Fail: Given background image is not horizontally aligned to given alignment.");
-                backgroundImageLeftCenterAlignedCanvas.AssertVerticalAlignedBackgroundImage(LabelVerticalAlignment.Center, "Fail: Given background image is not vertically aligned to given alignment.");
+                backgroundImageLeftCenterAlignedCanvas.AssertVerticalAlignedBackgroundImage(LabelVerticalAlignment.Middle, "Fail: Given background image is not vertically aligned to given alignment.");
 
                 backgroundImageCenterTopAlignedCanvas.AssertHorizontalAlignedBackgroundImage(LabelAlignment.Center, "Fail: Given background image is not horizontally aligned to given alignment.");
                 backgroundImageCenterTopAlignedCanvas.AssertVerticalAlignedBackgroundImage(LabelVerticalAlignment.Top, "Fail: Given background image is not vertically aligned to given alignment.");

@@ -10,8 +10,8 @@ using JaltaTec.UnitTests.Web.PageModels.Designer.Helper;
 using JaltaTec.UnitTests.Web.PageModels.Action;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;
 using JaltaTec.UnitTests.Web.PageModels.Validation;
-using LabelAlignment = Welnotec.Components.LabelAlignment;
-using LabelVerticalAlignment = Welnotec.Components.LabelVerticalAlignment;
+using LabelAlignment = TorveNor.Design.Properties.LabelAlignment;
+using LabelVerticalAlignment = TorveNor.Design.Properties.LabelVerticalAlignment;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Layouts
 {

@@ -279,7 +279,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Layouts
                 backgroundImageMiddle.AssertVerticalAlignedBackgroundImage(LabelVerticalAlignment.Top, "Fail: Given background image is not vertically aligned to given alignment.");
 
                 backgroundImageTop.AssertHorizontalAlignedBackgroundImage(LabelAlignment.Top, "Fail: Given background image is not horizontally aligned to given alignment.");
-                backgroundImageTop.AssertVerticalAlignedBackgroundImage(LabelVerticalAlignment.Center, "Fail: Given background image is not vertically aligned to given alignment.");
+                backgroundImageTop.AssertVerticalAlignedBackgroundImage(LabelVerticalAlignment.Middle, "Fail: Given background image is not vertically aligned to given alignment.");
 
                 // Stretch has its own check instead of an alignment pair.
                 FrameworkUnitTestAssertion.Assert(backgroundImageStretch.IsBackgroundImageStretched(), "Fail: Given background image is not stretched.");

@@ -430,7 +430,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Layouts
                 imageBgCenterBottomLayout.AssertHorizontalAlignedBackgroundImage(LabelAlignment.Center, "Fail: Given background image is not horizontally aligned to given alignment.");
                 imageBgCenterBottomLayout.AssertVerticalAlignedBackgroundImage(LabelVerticalAlignment.Bottom, "Fail: Given background image is not vertically aligned to given alignment.");
                 imageBgLeftCenterLayout.AssertHorizontalAlignedBackgroundImage(LabelAlignment.Left, "Fail: Given background image is not horizontally aligned to given alignment.");
-                imageBgLeftCenterLayout.AssertVerticalAlignedBackgroundImage(LabelVerticalAlignment.Center, "Fail: Given background image is not vertically aligned to given alignment.");
+                imageBgLeftCenterLayout.AssertVerticalAlignedBackgroundImage(LabelVerticalAlignment.Middle, "Fail: Given background image is not vertically aligned to given alignment.");
                 imageBgRightTopLayout.AssertHorizontalAlignedBackgroundImage(LabelAlignment.Right, "Fail: Given background image is not horizontally aligned to given alignment.");
                 imageBgRightTopLayout.AssertVerticalAlignedBackgroundImage(LabelVerticalAlignment.Top, "Fail: Given background image is not vertically aligned to given alignment.");
                 // The stretched image is checked only for being stretched; no alignment is

@@ -296,14 +296,14 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Layouts
 
                 // Each aligned image is checked on both axes. The layout name gives the pair:
                 // horizontal first, then vertical.
-                verticalSplitpaneWithLeftTopAlignedBgImg.AssertHorizontalAlignedBackgroundImage(Welnotec.Components.LabelAlignment.Left, "Fail: Given background image is not vertically aligned to given alignment.");
-                verticalSplitpaneWithLeftTopAlignedBgImg.AssertVerticalAlignedBackgroundImage(Welnotec.Components.LabelVerticalAlignment.Top, "Fail: Given background image is not vertically aligned to given alignment.");
+                verticalSplitpaneWithLeftTopAlignedBgImg.AssertHorizontalAlignedBackgroundImage(TorveNor.Design.Properties.LabelAlignment.Left, "Fail: Given background image is not vertically aligned to given alignment.");
+                verticalSplitpaneWithLeftTopAlignedBgImg.AssertVerticalAlignedBackgroundImage(TorveNor.Design.Properties.LabelVerticalAlignment.Top, "Fail: Given background image is not vertically aligned to given alignment.");
 
-                verticalSplitpaneWithRightCenterAlignedBgImg.AssertHorizontalAlignedBackgroundImage(Welnotec.Components.LabelAlignment.Right, "Fail: Given background image is not vertically aligned to given alignment.");
-                verticalSplitpaneWithRightCenterAlignedBgImg.AssertVerticalAlignedBackgroundImage(Welnotec.Components.LabelVerticalAlignment.Center, "Fail: Given background image is not vertically aligned to given alignment.");
+                verticalSplitpaneWithRightCenterAlignedBgImg.AssertHorizontalAlignedBackgroundImage(TorveNor.Design.Properties.LabelAlignment.Right, "Fail: Given background image is not vertically aligned to given alignment.");
+                verticalSplitpaneWithRightCenterAlignedBgImg.AssertVerticalAlignedBackgroundImage(TorveNor.Design.Properties.LabelVerticalAlignment.Middle, "Fail: Given background image is not vertically aligned to given alignment.");
 
-                verticalSplitpaneWithCenterBottomAlignedBgImg.AssertHorizontalAlignedBackgroundImage(Welnotec.Components.LabelAlignment.Center, "Fail: Given background image is not vertically aligned to given alignment.");
-                verticalSplitpaneWithCenterBottomAlignedBgImg.AssertVerticalAlignedBackgroundImage(Welnotec.Components.LabelVerticalAlignment.Bottom, "Fail: Given background image is not vertically aligned to given alignment.");
+                verticalSplitpaneWithCenterBottomAlignedBgImg.AssertHorizontalAlignedBackgroundImage(TorveNor.Design.Properties.LabelAlignment.Center, "Fail: Given background image is not vertically aligned to given alignment.");
+                verticalSplitpaneWithCenterBottomAlignedBgImg.AssertVerticalAlignedBackgroundImage(TorveNor.Design.Properties.LabelVerticalAlignment.Bottom, "Fail: Given background image is not vertically aligned to given alignment.");
 
                 // Stretching is checked separately because a stretched image has no alignment to
                 // compare.

@@ -173,7 +173,7 @@ using TorveNor.Design.Properties;
                 folderDataLabelStyleUsingFormFont.AssertHorizontalAlignmet(LabelAlignment.Left);
                 folderDataLabelFromControlLevel.AssertHorizontalAlignmet(LabelAlignment.Right);
 
-                folderDataLabelStyleUsingCssClass.AssertVerticalAlignmet(LabelVerticalAlignment.Center);
+                folderDataLabelStyleUsingCssClass.AssertVerticalAlignmet(LabelVerticalAlignment.Middle);
                 folderDataLabelStyleUsingFormFont.AssertVerticalAlignmet(LabelVerticalAlignment.Bottom);
                 folderDataLabelFromControlLevel.AssertVerticalAlignmet(LabelVerticalAlignment.Top);
             });

@@ -426,7 +426,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Page_Controls.Flows
                     runAssignmentsSilverPartAssignedToOthers.AssertLayerTransparency(100, "Fail: Transparent layer is not displayed in given size i.e. 100.");
 
                     // 10. Checks that assignment details text is displayed correctly according to  'Assignment Details Text Alignment' property.
-                    runAssignmentsSilverPartAssignedToOthers.AssertAssignmentDetailsTextPosition(LabelVerticalAlignment.Center, "Fail: Assignment details text is not displayed at correct position.");
+                    runAssignmentsSilverPartAssignedToOthers.AssertAssignmentDetailsTextPosition(LabelVerticalAlignment.Middle, "Fail: Assignment details text is not displayed at correct position.");
 
                     // 11.  Assert that runAssignmentsSilverPart doesn't display assignment detail text, when 'Show Assignment Details'  property is set to false.                
                     runAssignmentsSilverPartAssignmentsDetailsTest.AssertAssignmentDetailsText("Assigned To:", "Fail: Not getting expected assignment detail text when 'Show Assignment Details' property is set to False.");

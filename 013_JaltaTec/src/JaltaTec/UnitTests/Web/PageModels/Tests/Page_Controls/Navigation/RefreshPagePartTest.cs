@@ -224,7 +224,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Page_Controls.Navigation
 
                 //Assert About VerticalAlignment            
                 refreshPageLeftAlignment.AssertVerticalAlignmet(LabelVerticalAlignment.Bottom);
-                refreshPageRightAlignment.AssertVerticalAlignmet(LabelVerticalAlignment.Center);
+                refreshPageRightAlignment.AssertVerticalAlignmet(LabelVerticalAlignment.Middle);
                 refreshPageCenterAlignment.AssertVerticalAlignmet(LabelVerticalAlignment.Top);
 
             });
