@@ -338,7 +338,7 @@ namespace Decisions.UnitTests.Web.Designers
         /// </summary>
         /// <param name="stepId">The step identifier.</param>
         /// <param name="previousSteps">The previous steps.</param>
-        public void AssertPreviousStepsOfStep(string stepId, string[] previousSteps)
+        public void AssertPreviousStepsOfStep(string stepId, params string[] previousSteps)
         {
             string[] actualPreviousSteps = new string[0];
             WaitUntil(() =>

@@ -321,7 +321,7 @@ namespace JaltaTec.UnitTests.Web.Designers
         /// </summary>
         /// <param name="titles">Pass validation titles</param>
         /// <returns>Return true if validation are found in list. Otherwise return false if any of them is not matched.</returns>
-        public bool HasValidations(string[] titles)
+        public bool HasValidations(params string[] titles)
         {
             // An empty titles array returns false, because the loop never sets the result.
             bool result = false;

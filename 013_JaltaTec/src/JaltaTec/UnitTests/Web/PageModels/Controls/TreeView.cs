@@ -518,7 +518,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls
            });
         }
 
-        public bool HasChildrenNodes(string parentNode, string[] childNodes)
+        public bool HasChildrenNodes(string parentNode, params string[] childNodes)
         {
             bool hasChildren = false;
             DoSafeFromStaling(() =>
