@@ -321,7 +321,7 @@ namespace JaltaTec.UnitTests.Web.Designers
         /// </summary>
         /// <param name="titles">Pass validation titles</param>
         /// <returns>Return true if validation are found in list. Otherwise return false if any of them is not matched.</returns>
-        public bool HasValidations(string[] titles)
+        public bool HasValidations(params string[] titles)
         {
             // An empty titles array returns false, because the loop never sets the result.
             bool result = false;
@@ -365,7 +365,7 @@ namespace JaltaTec.UnitTests.Web.Designers
         /// </summary>
         /// <param name="entityName">Pass the entity name to validate.</param>
         /// <param name="expectedValidations">Pass the validation are expected to find on given entity.</param>
-        public void AssertValidationOnEntity(string entityName, string[] expectedValidations)
+        public void AssertValidationOnEntity(string entityName, params string[] expectedValidations)
         {
             // Arrange
             string[] stepValidations = GetValidationsOnControl(entityName);

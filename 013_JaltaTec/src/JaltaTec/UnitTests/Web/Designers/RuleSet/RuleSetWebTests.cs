@@ -26,6 +26,9 @@ using System;
 using System.Linq;
 using TorveNor.Design.Flow;
 using TorveNor.Utilities.FrameworkUnitTests;
+using JaltaTec.UnitTests.Web.PageModels.PageControls;
+using Decisions.UnitTests.Web.Designers.Rule.Pages;
+using EntityAction = JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors.EntityAction;
 
 
 namespace JaltaTec.UnitTests.Web.Designers.RuleSet

@@ -8,6 +8,10 @@ using System;
 using Welnotec.Components;
 using JaltaTec.UnitTests.Web.PageModels.Report;
 using TorveNor.Design.Properties;
+using SilverButton = JaltaTec.UnitTests.Web.PageModels.Controls.SilverButton;
+using SilverCheckBox = JaltaTec.UnitTests.Web.PageModels.Controls.SilverCheckBox;
+using SilverLabel = JaltaTec.UnitTests.Web.PageModels.Controls.SilverLabel;
+using SilverTextBox = JaltaTec.UnitTests.Web.PageModels.Controls.SilverTextBox;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.End_Form_Controls
 {
@@ -256,7 +260,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.End_Form_Controls
                 alignRight.AssertHorizontalAlignmet(LabelAlignment.Right);
                 alignRight.AssertVerticalAlignmet(LabelVerticalAlignment.Bottom);
                 alignCenter.AssertHorizontalAlignmet(LabelAlignment.Center);
-                alignCenter.AssertVerticalAlignmet(LabelVerticalAlignment.Center);
+                alignCenter.AssertVerticalAlignmet(LabelVerticalAlignment.Middle);
 
                 // alignLeft also has Show Underline set to Always, so it covers that case too.
                 alignLeft.AssertButtonStyle("text-decoration", "underline", "Fail: Underline is not displayed on closeLink when 'Show UnderLine' property is set to 'Always'");
