@@ -1,8 +1,12 @@
 using System;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Text;
 using System.Text.Json;
+using System.Text.RegularExpressions;
 using NorbeTix.UI.Forms;
 using RalroRel.Models;
 using TorveNor.Data.ORMapper;
@@ -43,7 +47,7 @@ namespace RalroRel.Tests
 			Assert.Null(server.Failure);
 			WithAccountsReport(reportId =>
 			{
-				string html = SignedIn(client => client.PostAsync(Settings.GetSettings().PortalBaseUrl + "/HtmlPage/Page/RenderReportPartial", new StringContent(JsonSerializer.Serialize(new { ReportId = reportId, FolderId = "COMPONENTS FOLDER" }), Encoding.UTF8, "application/json")).Result);
+				string html = SignedIn(client => OpenReport(client, reportId));
 				Assert.Contains("<td>admin@vendor.example</td>", html);
 			});
 		}
@@ -72,7 +76,7 @@ namespace RalroRel.Tests
 					orm.Store(page);
 					EntityActionsFolderBehavior.EnsurePageData(folder.FolderID, page);
 
-					string html = SignedIn(client => client.GetAsync(Settings.GetSettings().PortalBaseUrl + "/HtmlPage/Page/Index?folderId=" + folder.FolderID).Result);
+					string html = SignedIn(client => Html(client.GetAsync(Settings.GetSettings().PortalBaseUrl + "/HtmlPage/Page/Index?folderId=" + folder.FolderID).Result));
 					Assert.Contains("<h1>Accounts Page</h1>", html);
 					Assert.Contains("data-part=\"ReportViewerPart\"", html);
 					Assert.Contains("<td>admin@vendor.example</td>", html);
@@ -84,6 +88,74 @@ namespace RalroRel.Tests
 					orm.Delete(folder);
 				}
 			});
+		}
+
+		/// <summary>
+		/// The viewer's Export link (GetPrintReportWindow: the print dialog, its output the default
+		/// Excel template), PrintButtonPreview (the export job) and PrintHandler (the file): the
+		/// spreadsheet holds the admin row.
+		/// </summary>
+		[Fact]
+		public void TheReportExportsToASpreadsheetHoldingTheAdminRow()
+		{
+			Assert.Null(server.Failure);
+			WithAccountsReport(reportId =>
+			{
+				string baseUrl = Settings.GetSettings().PortalBaseUrl;
+				string sheet = SignedIn(client =>
+				{
+					string export = WebUtility.HtmlDecode(Regex.Match(OpenReport(client, reportId), "href=\"([^\"]*GetPrintReportWindow[^\"]*)\"").Groups[1].Value);
+					string dialog = Html(client.GetAsync(baseUrl + export).Result);
+					Assert.Contains("Default Excel Template", dialog);
+					string printContextId = Regex.Match(dialog, "data-editing-context-id=\"([^\"]+)\"").Groups[1].Value;
+					string query = JsonSerializer.Deserialize<string>(Html(client.GetAsync(baseUrl + "/HtmlPage/Page/PrintButtonPreview?PrintContextId=" + printContextId).Result));
+					using (ZipArchive xlsx = new ZipArchive(new MemoryStream(client.GetByteArrayAsync(baseUrl + "/PrintHandler" + query).Result)))
+						return new StreamReader(xlsx.GetEntry("xl/sharedStrings.xml").Open()).ReadToEnd();
+				});
+				Assert.Contains("admin@vendor.example", sheet);
+			});
+		}
+
+		/// <summary>
+		/// Sorting through the viewer: the email column's header form posted as the viewer posts it
+		/// (to UpdateReport, with the columns JSON) sorts the rows one way; the same header in the
+		/// answer sorts them the other way.
+		/// </summary>
+		[Fact]
+		public void TheReportViewerSortsAscendingThenDescending()
+		{
+			Assert.Null(server.Failure);
+			WithAccountsReport(reportId =>
+			{
+				string[][] orders = SignedIn(client =>
+				{
+					string ascending = Html(client.PostAsync(Settings.GetSettings().PortalBaseUrl + "/HtmlPage/Page/UpdateReport", HeaderForm(OpenReport(client, reportId))).Result);
+					string descending = Html(client.PostAsync(Settings.GetSettings().PortalBaseUrl + "/HtmlPage/Page/UpdateReport", HeaderForm(ascending)).Result);
+					return new[] { ascending, descending }.Select(html => Regex.Matches(html, "<td>([^<]*)</td>").Select(m => m.Groups[1].Value).ToArray()).ToArray();
+				});
+				Assert.Contains("admin@vendor.example", orders[0]);
+				Assert.NotEqual(orders[0][0], orders[1][0]);
+				Assert.Equal(orders[0].Reverse(), orders[1]);
+			});
+		}
+
+		/// <summary>
+		/// The JSON the viewer posts for the first header form of the page: its hidden fields, those
+		/// marked data-json as JSON values.
+		/// </summary>
+		private static StringContent HeaderForm(string html)
+		{
+			string form = Regex.Match(html, "<th>\\s*<form.*?</form>", RegexOptions.Singleline).Value;
+			var fields = Regex.Matches(form, "<input type=\"hidden\" name=\"([^\"]+)\" value=\"([^\"]*)\"( data-json=\"true\")?").ToDictionary(m => m.Groups[1].Value, m => m.Groups[3].Success ? JsonDocument.Parse(WebUtility.HtmlDecode(m.Groups[2].Value)).RootElement : JsonSerializer.SerializeToElement(WebUtility.HtmlDecode(m.Groups[2].Value)));
+			return new StringContent(JsonSerializer.Serialize(fields), Encoding.UTF8, "application/json");
+		}
+
+		/// <summary>
+		/// The report viewer's page of the report (RenderReportPartial).
+		/// </summary>
+		private static string OpenReport(HttpClient client, string reportId)
+		{
+			return Html(client.PostAsync(Settings.GetSettings().PortalBaseUrl + "/HtmlPage/Page/RenderReportPartial", new StringContent(JsonSerializer.Serialize(new { ReportId = reportId, FolderId = "COMPONENTS FOLDER" }), Encoding.UTF8, "application/json")).Result);
 		}
 
 		/// <summary>
@@ -117,10 +189,10 @@ namespace RalroRel.Tests
 		}
 
 		/// <summary>
-		/// The answer's page to a request of the admin signed in to the portal (the REST login's session
-		/// handed to Account/Login, as the portal signs a session in); it must be 200 OK.
+		/// The work's result, done by the admin signed in to the portal (the REST login's session
+		/// handed to Account/Login, as the portal signs a session in).
 		/// </summary>
-		private static string SignedIn(Func<HttpClient, HttpResponseMessage> request)
+		private static T SignedIn<T>(Func<HttpClient, T> work)
 		{
 			string baseUrl = Settings.GetSettings().PortalBaseUrl;
 			using (HttpClient client = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer(), AllowAutoRedirect = false }))
@@ -128,11 +200,18 @@ namespace RalroRel.Tests
 				string login = client.GetStringAsync(baseUrl + "/REST/AccountService/LoginUser?userid=admin@vendor.example&password=admin&outputtype=JSON").Result;
 				string session = JsonDocument.Parse(login).RootElement.GetProperty("LoginUserResult").GetProperty("SessionValue").GetString();
 				client.GetAsync(baseUrl + "/Account/Login?sessionId=" + session).Result.Dispose();
-				HttpResponseMessage response = request(client);
-				string html = response.Content.ReadAsStringAsync().Result;
-				Assert.True(response.StatusCode == HttpStatusCode.OK, html);
-				return html;
+				return work(client);
 			}
+		}
+
+		/// <summary>
+		/// The answer's page; it must be 200 OK.
+		/// </summary>
+		private static string Html(HttpResponseMessage response)
+		{
+			string html = response.Content.ReadAsStringAsync().Result;
+			Assert.True(response.StatusCode == HttpStatusCode.OK, html);
+			return html;
 		}
 	}
 }

@@ -16,6 +16,7 @@ using TorveNor.Design.Page;
 using TorveNor.Design.Properties;
 using TorveNor.Design.Report;
 using TorveNor.Design.Report.Service;
+using TorveNor.Design.Report.OutputTemplate;
 using TorveNor.Design.ToolboxFilter;
 using TorveNor.Design.WebHooks;
 using TorveNor.ServiceLayer.Actions.Common;
@@ -387,6 +388,7 @@ namespace TorveNor.ServiceLayer.Utilities
                 // Comes after EnforceSystemFolders because the local connection folder is stored
                 // under the DATABASES FOLDER.
                 EnforceLocalConnection();
+                EnforceDefaultExcelOutputTemplate();
                 // The rename happens only once. It needs the name to still be "Task Queues" and
                 // ModifiedBy to still hold the placeholder value, so a folder that has already
                 // been renamed or edited is left alone.
@@ -1293,6 +1295,19 @@ namespace TorveNor.ServiceLayer.Utilities
                         CheckSizeOnPut = true, FreeUpPercenageOnPurge = 50, MaxCount = 1024, Policy = RemovePolicy.Oldest, TargetCacheConfigName="Default.MemoryCache"
                     }
                 };
+            }
+        }
+
+        /// <summary>
+        /// Creates the built-in Excel template, the default output of report exports, in the
+        /// report output templates folder when it is missing.
+        /// </summary>
+        private static void EnforceDefaultExcelOutputTemplate()
+        {
+            if (!orm.Exists(typeof(ExcelOutputTemplate), "df0cc03c-a561-11e4-8abf-9cb70d55118e", false, false))
+            {
+                log.Debug("Creating default Excel output template");
+                orm.Store(new ExcelOutputTemplate { TemplateID = "df0cc03c-a561-11e4-8abf-9cb70d55118e", EntityName = "Default Excel Template", EntityFolderID = "SYSTEM/DESIGNERS/REPORT_OUTPUT_TEMPLATE", IsDefault = true });
             }
         }
 

@@ -104,6 +104,7 @@ namespace ZalvoVia.Mvc.Host.Models
                     (column) => {
                         return new
                         {
+                            name = column.FieldName + "_SPLITTER_" + Array.IndexOf(model.ReportContextInfo.ReportViewContext.Configuration.Columns, column),
                             width = column.Width,
                             hidden = !column.IsVisible || (isNewGridstyle == false && column.FieldName == "__id_"),
                             locked = column.Locked,
@@ -235,7 +236,7 @@ namespace ZalvoVia.Mvc.Host.Models
                 // is read without a null check.
                 if (model.ReportViewerPart.AllowGrouping)
                 {
-                    string[] groups = model.ReportContextInfo.ReportViewContext.Configuration.Groups;
+                    string[] groups = model.ReportContextInfo.ReportViewContext.Configuration.Groups ?? new string[0];
                     for (int i = 0; i < groups.Length; i++)
                     {
                         string group = groups[i];
@@ -250,7 +251,7 @@ namespace ZalvoVia.Mvc.Host.Models
                     }
                 }
 
-                sorting.AddRange(model.ReportContextInfo.ReportViewContext.Configuration.Sorts);
+                sorting.AddRange(model.ReportContextInfo.ReportViewContext.Configuration.Sorts ?? new string[0]);
             }
 
             // Keeps only sort entries whose key contains a configured sort name, ordered by the

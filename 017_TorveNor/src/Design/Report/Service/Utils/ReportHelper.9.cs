@@ -168,22 +168,25 @@ namespace TorveNor.Design.Report.Service.Utils
             if (context?.Configuration == null)
                 return result;
 
+            // A column of a table is sorted by "table.field", the form the sort list of the query
+            // takes it in.
             ReportColumnInfo[] columns = context.Configuration.Columns ?? new ReportColumnInfo[0];
+            Func<ReportColumnInfo, string, string> name = (column, field) => string.IsNullOrEmpty(column?.TableName) ? field : column.TableName + "." + field;
             foreach (string field in context.Configuration.Sorts ?? new string[0])
             {
-                if (string.IsNullOrEmpty(field) || result.Any(t => t.Item1 == field))
-                    continue;
                 ReportColumnInfo column = columns.FirstOrDefault(c => c.FieldName == field);
+                if (string.IsNullOrEmpty(field) || result.Any(t => t.Item1 == name(column, field)))
+                    continue;
                 SortOrder order = column != null && column.SortingOrder != SortOrder.None ? column.SortingOrder : SortOrder.Ascending;
-                result.Add(new Tuple<string, SortOrder>(field, order));
+                result.Add(new Tuple<string, SortOrder>(name(column, field), order));
             }
 
             if (includeColumnSorting)
             {
                 foreach (ReportColumnInfo column in columns.Where(c => c.SortingOrder != SortOrder.None && c.InlineField == null && !string.IsNullOrEmpty(c.FieldName)))
                 {
-                    if (!result.Any(t => t.Item1 == column.FieldName))
-                        result.Add(new Tuple<string, SortOrder>(column.FieldName, column.SortingOrder));
+                    if (!result.Any(t => t.Item1 == name(column, column.FieldName)))
+                        result.Add(new Tuple<string, SortOrder>(name(column, column.FieldName), column.SortingOrder));
                 }
             }
             return result;

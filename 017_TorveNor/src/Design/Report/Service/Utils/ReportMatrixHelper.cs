@@ -73,8 +73,9 @@ namespace TorveNor.Design.Report.Service.Utils
         }
 
         /// <summary>
-        /// The aggregation of a grouped report: a row level per group field, with a grand total,
-        /// and a column per subtotal.
+        /// The aggregation of a report: a row level per group field (one row of all the rows
+        /// without grouping), with a grand total, and a column per subtotal (one column of all the
+        /// rows without subtotals).
         /// </summary>
         public static MatrixDefinition GetAggregationMatrixDefinition(ReportDefinition report)
         {
@@ -82,7 +83,7 @@ namespace TorveNor.Design.Report.Service.Utils
                 .Where(field => !string.IsNullOrEmpty(field))
                 .Select(field => (AbstractDimension)new ByValueDimension(field, GetGroupSortOrder(report, field)))
                 .ToArray();
-            AbstractDimension[] columns = new AbstractDimension[] { new SubCalcFieldsDimension(report.SubTotals) };
+            AbstractDimension[] columns = new AbstractDimension[] { report.SubTotals.Length > 0 ? new SubCalcFieldsDimension(report.SubTotals) : new AllDimension() };
 
             MatrixDefinition definition = new MatrixDefinition(rows, columns, true, true);
             definition.GrandTotalRows = true;
@@ -105,8 +106,6 @@ namespace TorveNor.Design.Report.Service.Utils
         public static Output GetAggregationOutput(ReportViewContext context, DataTable data)
         {
             if (context?.ReportDefinition == null || data == null)
-                return null;
-            if (!context.ReportDefinition.HasGrouping && context.ReportDefinition.SubTotals.Length == 0)
                 return null;
 
             return ComputeMatrix(GetAggregationMatrixDefinition(context.ReportDefinition), data);
