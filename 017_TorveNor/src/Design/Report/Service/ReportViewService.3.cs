@@ -329,13 +329,17 @@ namespace TorveNor.Design.Report.Service
             string[] calProvidersByReport = ReportHelper.GetCalendarProvidersByReport(reportDef);
             List<ICalendarProvider> thisReportCalProviders = new List<ICalendarProvider>();
 
-            foreach (ICalendarProvider calProv in reportDef.CalendarProviders)
+            foreach (ICalendarProvider calProv in reportDef.CalendarProviders ?? new ICalendarProvider[0])
             {
                 if (calProvidersByReport.Contains(calProv.FieldName))
                 {
                     thisReportCalProviders.Add(calProv);
                 }
             }
+            // A report without calendar providers has no calendar items (an empty provider filter
+            // is no valid condition).
+            if (thisReportCalProviders.Count == 0)
+                return calendarItems.ToArray();
             // A new GUID keeps this temporary filter distinct from any filter already on the
             // context, so the Remove below takes out exactly this one.
             string calendarFilterId = Guid.NewGuid().ToString();

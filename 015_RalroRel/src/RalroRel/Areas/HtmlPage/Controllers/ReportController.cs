@@ -900,7 +900,7 @@ namespace RalroRel.Areas.HtmlPage.Controllers
         [Route("Page/DisplayChartForReport")]
         public IActionResult DisplayChartForReport([FromBody] ReportChartModel model)
         {
-            return ViewComponent(typeof(DisplayChartForReport), model);
+            return ViewComponent(typeof(DisplayChartForReport), new { model });
         }
 
         [Route("Page/UpdateChartView")]

@@ -697,7 +697,7 @@ namespace TorveNor.Design.Report.Service.Utils
 
             // Tile providers whose field is not among the definition's available fields are
             // skipped.
-            foreach (ITileProvider tileProvider in definition.TileProviders)
+            foreach (ITileProvider tileProvider in definition.TileProviders ?? new ITileProvider[0])
             {
                 ReportFieldData tileProviderField = fields.FirstOrDefault(item => item.Name.Equals(tileProvider.FieldName));
                 
