@@ -241,7 +241,7 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Designer
 				// The "Time" editor should appear only while Static Input is on, so a freshly
 				// dropped Time Picker must not show it yet.
 				FrameworkUnitTestAssertion.Assert(
-					conditionResult: !propertyGrid.HasEditorByDataLabel("Time"),
+					expectedCondition: !propertyGrid.HasEditorByDataLabel("Time"),
 					messageOnFalse: "Default Value property is displayed even after Static Input set as false"
 				);
 
@@ -542,7 +542,7 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Designer
 				simpleFormDesigner.LeftSideBar.ToolBox.DragAndDrop(AllControls[10], silverVerticalStack, new Point(100, 150));
 				var dataNameEditor = simpleFormDesigner.RightSideBar.Properties.GetEditorByDataLabel<FormDataPickerEditor>("Data Name");
 				FrameworkUnitTestAssertion.Assert(
-					conditionResult: dataNameEditor.HasPickFromData,
+					expectedCondition: dataNameEditor.HasPickFromData,
 					messageOnFalse: "Fail: 'Pick From Data' is not displayed for the 'textbox' when form has input."
 				);
 
@@ -553,7 +553,7 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Designer
 				pickFromDataDialog.TreeView.Click("Flow: value");
 				pickFromDataDialog.Pick();
 				FrameworkUnitTestAssertion.Assert(
-					conditionResult: pickFromDataDialog.IsDialogClosed(),
+					expectedCondition: pickFromDataDialog.IsDialogClosed(),
 					messageOnFalse: "Fail: 'Pick Data' dialog does not get closed when clicked on its 'Pick' button."
 				);
 
@@ -561,7 +561,7 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Designer
 				simpleFormDesigner.RightSideBar.Properties.GetEditorByDataPath<BoolEditor>("Label Properties", "StaticLabel").Value = false;
 				var dataNameEditorOfLabel = simpleFormDesigner.RightSideBar.Properties.GetEditorByDataLabel<FormDataPickerEditor>("Label DataName");
 				FrameworkUnitTestAssertion.Assert(
-					conditionResult: dataNameEditorOfLabel.HasPickFromData,
+					expectedCondition: dataNameEditorOfLabel.HasPickFromData,
 					messageOnFalse: "Fail: 'Pick From Data' is not displayed for the 'Label' when form has input."
 				);
 
@@ -794,7 +794,7 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Designer
                     string rootContainerId = formSurface.RootContainer.ComponentId;
                     var rootContainer = formDesigner.GetContainerById<SilverVerticalStack>(rootContainerId);
                     FrameworkUnitTestAssertion.Assert(
-                        conditionResult: rootContainer.IsLoaded,
+                        expectedCondition: rootContainer.IsLoaded,
                         messageOnFalse: "Fail: Vertical stack root container is not loaded on newly created simple form"
                     );
 
@@ -813,7 +813,7 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Designer
 
                     // Run form
                     FrameworkUnitTestAssertion.Assert(
-                        conditionResult: homePage.ListPageGridView.IsRowPresent(formName),
+                        expectedCondition: homePage.ListPageGridView.IsRowPresent(formName),
                         messageOnFalse: "Fail: Created simple form is not present on the designer folder."
                     );
                     homePage.ListPageGridView.ExecuteActionForRow(formName, "Run Form");
@@ -823,7 +823,7 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Designer
                     button.Click();
                     // Clicking the button has to close the run dialog.
                     FrameworkUnitTestAssertion.Assert(
-                        conditionResult: formDialog.IsDialogClosed(),
+                        expectedCondition: formDialog.IsDialogClosed(),
                         messageOnFalse: "Fail: Form dialog does not get closed after clicking on button control."
                     );
 
@@ -851,7 +851,7 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Designer
                     button.AssertButtonText("Click ME!", "Fail: Not getting expected text on the button control");
                     button.Click();
                     FrameworkUnitTestAssertion.Assert(
-                        conditionResult: formDialog.IsDialogClosed(),
+                        expectedCondition: formDialog.IsDialogClosed(),
                         messageOnFalse: "Fail: Form dialog does not get closed after clicking on button control."
                     );
                 }
@@ -904,7 +904,7 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Designer
 
                     // Then: assert and verify whether the designer has the simple form named as "SimpleForm"
                     FrameworkUnitTestAssertion.Assert(
-                        conditionResult: homePage.ListPageGridView.IsRowPresent(templateName),
+                        expectedCondition: homePage.ListPageGridView.IsRowPresent(templateName),
                         messageOnFalse: $"Fail: '{templateName}' form is not present under the 'Simple Form Designer' folder."
                     );
 
@@ -920,7 +920,7 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Designer
                     // Assert confirmation dialog title
                     var confirmBoxDialog = new ConfirmBoxDialog(homePage);
                     FrameworkUnitTestAssertion.Assert(
-                        conditionResult: confirmBoxDialog.GetTitle() == "Make current item a template",
+                        expectedCondition: confirmBoxDialog.GetTitle() == "Make current item a template",
                         messageOnFalse: $"Fail: Correct confirmation dialog is not displayed after clicking on 'Make Template' action, expected dialog title as 'Make current item a template', but getting '{confirmBoxDialog.GetTitle()}'"
                     );
                     
@@ -960,7 +960,7 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Designer
                     var gridLayout = formDesigner.GetComponentByID<GridLayout>("ba507770-570d-42f1-a436-1d549bec5e05");
                     var button = formDesigner.GetComponentByID<ButtonCompositeControl>("ebe49ee5-2d88-4086-b936-f3426b4bf465");
                     FrameworkUnitTestAssertion.Assert(
-                        conditionResult: button.IsLoaded,
+                        expectedCondition: button.IsLoaded,
                         messageOnFalse: $"Fail: Button control is not loaded on the simple form which is created using template."
                     );
 
@@ -979,7 +979,7 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Designer
 
                     // Run form
                     FrameworkUnitTestAssertion.Assert(
-                        conditionResult: homePage.ListPageGridView.IsRowPresent(formName),
+                        expectedCondition: homePage.ListPageGridView.IsRowPresent(formName),
                         messageOnFalse: $"Fail: Created simple form is not present on the designer folder."
                     );
                     homePage.ListPageGridView.ExecuteActionForRow(formName, "Run Form");
@@ -989,18 +989,18 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Designer
                     gridLayout = formDialog.GetComponentByID<GridLayout>("1539d085-9b9e-4805-b2ad-c02dd6d87290");
                     button = formDialog.GetComponentByID<ButtonCompositeControl>("ebe49ee5-2d88-4086-b936-f3426b4bf465");
                     FrameworkUnitTestAssertion.Assert(
-                        conditionResult: button.IsLoaded,
+                        expectedCondition: button.IsLoaded,
                         messageOnFalse: $"Fail: Button control is not loaded on the simple form at run time."
                     );
                     LabelSimpleFormControl label = formDialog.GetComponentByID<LabelSimpleFormControl>(labelID);
                     FrameworkUnitTestAssertion.Assert(
-                        conditionResult: label.IsLoaded,
+                        expectedCondition: label.IsLoaded,
                         messageOnFalse: $"Fail: Added Label control is not loaded on the simple form at run time."
                     );
                     // Make sure form works at run-time
                     button.Click();
                     FrameworkUnitTestAssertion.Assert(
-                        conditionResult: formDialog.IsDialogClosed(),
+                        expectedCondition: formDialog.IsDialogClosed(),
                         messageOnFalse: $"Fail: Form dialog does not get closed after clicking on button control."
                     );
 
@@ -1009,7 +1009,7 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Designer
                     homePage.WaitUntilSpinnerGone();
                     // The template form has to still be present after a form is created from it.
                     FrameworkUnitTestAssertion.Assert(
-                        conditionResult: homePage.ListPageGridView.IsRowPresent(templateName),
+                        expectedCondition: homePage.ListPageGridView.IsRowPresent(templateName),
                         messageOnFalse: $"Fail: '{templateName}' form is not present under the 'Simple Form Designer' folder."
                     );
 
@@ -1019,7 +1019,7 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Designer
                     contextMenu.HoverOnAction("Edit");
                     contextMenu.HoverOnSubAction("Advanced");
                     FrameworkUnitTestAssertion.Assert(
-                        conditionResult: contextMenu.HasSubCategoryActionPresent("Remove Template Marker"),
+                        expectedCondition: contextMenu.HasSubCategoryActionPresent("Remove Template Marker"),
                         messageOnFalse: $"Fail: 'Remove Template Marker' Action is not displayed after hovering on 'Advanced' action of template form."
                     );
 
@@ -1030,7 +1030,7 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Designer
                     // Assert: Confirmation dialog title
                     confirmBoxDialog = new ConfirmBoxDialog(homePage);
                     FrameworkUnitTestAssertion.Assert(
-                        conditionResult: confirmBoxDialog.GetTitle() == "Remove template marker",
+                        expectedCondition: confirmBoxDialog.GetTitle() == "Remove template marker",
                         messageOnFalse: $"Fail: Correct confirmation dialog is not displayed after clicking on 'Remove template marker' action, expected 'Remove template marker', but getting '{confirmBoxDialog.GetTitle()}'"
                     );
                     
@@ -1050,13 +1050,13 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Designer
                     createEntityDialog.SelectCategory("Simple Form");
                     // Assert template not display under create entity dialog
                     FrameworkUnitTestAssertion.Assert(
-                        conditionResult: !createEntityDialog.HasTemplate(templateName, 5),
+                        expectedCondition: !createEntityDialog.HasTemplate(templateName, 5),
                         messageOnFalse: $"Fail: After removing '{templateName}' from template, '{templateName}' is still displayed under 'Create Entity' dialog."
                     );
                     createEntityDialog.Close();
                     // Assert create entity dialog is closed
                     FrameworkUnitTestAssertion.Assert(
-                        conditionResult: createEntityDialog.IsDialogClosed(),
+                        expectedCondition: createEntityDialog.IsDialogClosed(),
                         messageOnFalse: $"Fail: 'Create Entity' dialog doesn't get closed after clicking on its cross icon."
                     );
                     #endregion

@@ -64,7 +64,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                 // The drill-down dialog is switched to grid mode before any assertion runs,
                 // because the header and column checks below read the grid view only.
                 drillDownReport.ReportViewerPart.ReportViewMode = ReportViewMode.Grid;
-                FrameworkUnitTestAssertion.Assert(condition: drillDownReport.ReportViewerPart.GridView.IsViewLoaded(), message: "Fail: Grid view is not loaded on report drill down dialog which is opened after clicking on bubble tracker.");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: drillDownReport.ReportViewerPart.GridView.IsViewLoaded(), message: "Fail: Grid view is not loaded on report drill down dialog which is opened after clicking on bubble tracker.");
                 // The expected headers depend on the cell that was clicked. Amelia's group totals
                 // 57, which is the sum of the two rows for ages 27 and 30. A different data set or
                 // a different click target changes these strings.
@@ -105,7 +105,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                 // 2. The earlier instance was closed at the end of that case.
                 drillDownReport = new DrillReportDialog(page: page);
                 drillDownReport.ReportViewerPart.ReportViewMode = ReportViewMode.Grid;
-                FrameworkUnitTestAssertion.Assert(condition: drillDownReport.ReportViewerPart.GridView.IsViewLoaded(), message: "Fail: Grid view is not loaded on report drill down dialog which is opened after clicking on bubble tracker.");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: drillDownReport.ReportViewerPart.GridView.IsViewLoaded(), message: "Fail: Grid view is not loaded on report drill down dialog which is opened after clicking on bubble tracker.");
                 drillDownReport.ReportViewerPart.GridView.AssertGroupingRowHeader(expectedHeaders: new string[] { "Ashley [First Name] Sum(age): 30,Sum(height): 5", "30 [Age] Sum(age): 30,Sum(height): 5" }, message: "Fail: Not getting expected group header on report drill down dialog which is opened after clicking on bubble tracker of report sub totals mode.");
                 // The drill-down shows the raw stored height with nine decimals, while the group
                 // header above rounds the same sum to 5. Both formats are asserted, so the text
@@ -160,7 +160,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 
                 drillDownReport = new DrillReportDialog(page: page);
                 drillDownReport.ReportViewerPart.ReportViewMode = ReportViewMode.Grid;
-                FrameworkUnitTestAssertion.Assert(condition: drillDownReport.ReportViewerPart.GridView.IsViewLoaded(), message: "Fail: Grid view is not loaded on report drill down dialog which is opened after clicking on bubble tracker.");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: drillDownReport.ReportViewerPart.GridView.IsViewLoaded(), message: "Fail: Grid view is not loaded on report drill down dialog which is opened after clicking on bubble tracker.");
                 drillDownReport.ReportViewerPart.GridView.AssertGroupingRowHeader(expectedHeaders: new string[] { "Marta [First Name] Sum(age): 25,Sum(height): 6", "25 [Age] Sum(age): 25,Sum(height): 6" }, message: "Fail: Not getting expected group header on report drill down dialog which is opened after clicking on bubble tracker.");
                 drillDownReport.ReportViewerPart.GridView.AssertColumnValues(columnHeader: "First Name", columnIndex: 0, expectedValues: new string[] { "Marta" }, message: "Fail: Not getting expected values under 'First Name' column on report drill down dialog which is opened after clicking on bubble tracker.");
                 drillDownReport.Close();
@@ -208,37 +208,37 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                 #region Test Case 1 to test the Property IDs.
                 // Each part on the page is set to a different part type. The asserted names must
                 // match the type names the page model reports.
-                FrameworkUnitTestAssertion.Assert(condition: bubblesChartAsBaseContent.IsPartTypeMatching("BaseContent"), message: "Fail: Part type is not matched with Expected Part type for bubblesChartPartAsBaseContent");
-                FrameworkUnitTestAssertion.Assert(condition: bubblesChartAsContainer.IsPartTypeMatching("Container"), message: "Fail: Part type is not matched with Expected Part type for bubblesChartPartAsContainer");
-                FrameworkUnitTestAssertion.Assert(condition: bubblesChartInitiallyDisable.IsPartTypeMatching("Child"), message: "Fail: Part type is not matched with Expected Part type for bubblesChartPartInitiallyDisable");               
-                FrameworkUnitTestAssertion.Assert(condition: bubblesChartWithChromolessType.IsPartTypeMatching("Chromeless"), message: "Fail: Part type is not matched with Expected Part type for bubblesChartPartWithChromolessType");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: bubblesChartAsBaseContent.IsPartTypeMatching("BaseContent"), message: "Fail: Part type is not matched with Expected Part type for bubblesChartPartAsBaseContent");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: bubblesChartAsContainer.IsPartTypeMatching("Container"), message: "Fail: Part type is not matched with Expected Part type for bubblesChartPartAsContainer");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: bubblesChartInitiallyDisable.IsPartTypeMatching("Child"), message: "Fail: Part type is not matched with Expected Part type for bubblesChartPartInitiallyDisable");               
+                FrameworkUnitTestAssertion.Assert(expectedCondition: bubblesChartWithChromolessType.IsPartTypeMatching("Chromeless"), message: "Fail: Part type is not matched with Expected Part type for bubblesChartPartWithChromolessType");
                 #endregion
 
                 #region Test Case 2 to test the basic behavior
                 // The help message is compared with the shared test constant, so the designed page
                 // must use that same text.
-                FrameworkUnitTestAssertion.Assert(condition: bubblesChartAsBaseContent.HelpMessage == WebTestConstants.HelpMessage, message: $"Fail: Help message does not matched on bubblesChartPartAsBaseContent. Expected '{WebTestConstants.HelpMessage}' and actual is '{bubblesChartAsBaseContent.HelpMessage}'");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: bubblesChartAsBaseContent.HelpMessage == WebTestConstants.HelpMessage, message: $"Fail: Help message does not matched on bubblesChartPartAsBaseContent. Expected '{WebTestConstants.HelpMessage}' and actual is '{bubblesChartAsBaseContent.HelpMessage}'");
 
-                FrameworkUnitTestAssertion.Assert(condition: bubblesChartAsBaseContent.IsVisible, message: "Fail: bubblesChartPartAsBaseContent is not visible, even after making its 'Initially Visible' property as true.");
-                FrameworkUnitTestAssertion.Assert(condition: bubblesChartInitiallyHidden.IsVisible == false, message: $"Fail: bubblesChartPartInitiallyHidden is visible, even after making its 'Initially Visible' property as false.");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: bubblesChartAsBaseContent.IsVisible, message: "Fail: bubblesChartPartAsBaseContent is not visible, even after making its 'Initially Visible' property as true.");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: bubblesChartInitiallyHidden.IsVisible == false, message: $"Fail: bubblesChartPartInitiallyHidden is visible, even after making its 'Initially Visible' property as false.");
 
-                FrameworkUnitTestAssertion.Assert(condition: bubblesChartAsContainer.IsEnable, message: "Fail: bubblesChartPartAsContainer is not enable, even after making its 'Initially Enable' property as true.");
-                FrameworkUnitTestAssertion.Assert(condition: bubblesChartInitiallyDisable.IsEnable == false, message: $"Fail: bubblesChartPartInitiallyDisable is enable, even after making its 'Initially Enable' property as false.");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: bubblesChartAsContainer.IsEnable, message: "Fail: bubblesChartPartAsContainer is not enable, even after making its 'Initially Enable' property as true.");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: bubblesChartInitiallyDisable.IsEnable == false, message: $"Fail: bubblesChartPartInitiallyDisable is enable, even after making its 'Initially Enable' property as false.");
 
-                FrameworkUnitTestAssertion.Assert(condition: bubblesChartInitiallyDisable.Header.Title == "Bubbles Chart As Child Type and initially Disabled", message: $"Fail: Title of bubblesChartPartInitiallyDisable is not matching to expected title, expected 'Bubbles Chart As Child Type and initially Disabled' and actual is '{bubblesChartInitiallyDisable.Header.Title}'. ");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: bubblesChartInitiallyDisable.Header.Title == "Bubbles Chart As Child Type and initially Disabled", message: $"Fail: Title of bubblesChartPartInitiallyDisable is not matching to expected title, expected 'Bubbles Chart As Child Type and initially Disabled' and actual is '{bubblesChartInitiallyDisable.Header.Title}'. ");
                 #endregion
 
                 #region Test Case 3 to Test the display of Chart with different TithBar
-                FrameworkUnitTestAssertion.Assert(condition: bubblesChartAsBaseContent.Header.IsTitleBarSmall, message: "Fail: bubblesChartPartAsBaseContent does not obey 'Use Small TitleBar' property as true");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: bubblesChartAsBaseContent.Header.IsTitleBarSmall, message: "Fail: bubblesChartPartAsBaseContent does not obey 'Use Small TitleBar' property as true");
                 // The style check confirms the small title bar through its styling as well as the
                 // flag above.
                 bubblesChartAsBaseContent.Header.AssertTitleBarStyle(token: TitleBarStyle.Small);
 
-                FrameworkUnitTestAssertion.Assert(condition: bubblesChartAsContainer.Header.IsTitleBarSmall == false, message: "Fail: bubblesChartPartAsContainer does not obey 'Use Small TitleBar' property as false");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: bubblesChartAsContainer.Header.IsTitleBarSmall == false, message: "Fail: bubblesChartPartAsContainer does not obey 'Use Small TitleBar' property as false");
                 bubblesChartAsContainer.Header.AssertTitleBarStyle(token: TitleBarStyle.Large);
 
-                FrameworkUnitTestAssertion.Assert(condition: bubblesChartInitiallyDisable.Header.IsTitleBarHidden == false, message: "Fail: TitleBar on bubblesChartPartInitiallyDisable is not visible, even after passing No to its 'Hide TitleBar' property.");
-                FrameworkUnitTestAssertion.Assert(condition: bubblesChartWithHiddenTitleBar.Header.IsTitleBarHidden, message: "Fail: TitleBar on bubblesChartPartWithHiddenTitleBar is visible, even after passing Yes to its 'Hide TitleBar' property.");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: bubblesChartInitiallyDisable.Header.IsTitleBarHidden == false, message: "Fail: TitleBar on bubblesChartPartInitiallyDisable is not visible, even after passing No to its 'Hide TitleBar' property.");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: bubblesChartWithHiddenTitleBar.Header.IsTitleBarHidden, message: "Fail: TitleBar on bubblesChartPartWithHiddenTitleBar is visible, even after passing Yes to its 'Hide TitleBar' property.");
                 #endregion
 
                 #region Test Case 4 to verify the CSS Class on Chart and its position.
@@ -286,37 +286,37 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                 BubblesChartPart bubbleWithLabelAsNameAndValue = page.GetComponentByID<BubblesChartPart>("8eb7ce40-9cf2-4e55-bc34-9007abfa2928");
 
                 #region Test Case 1 to verify the label_mode
-                FrameworkUnitTestAssertion.Assert(condition: bubbleWithLabelAsName.BubblesChart.HasAxisLabel("Marta"), message: "Fail: 'Marta' axis label is not displayed on bubbleWithLabelAsName.");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: bubbleWithLabelAsName.BubblesChart.HasAxisLabel("Marta"), message: "Fail: 'Marta' axis label is not displayed on bubbleWithLabelAsName.");
 
                 // With the label mode set to none, only the value axis labels remain, which gives
                 // 11 labels in total.
                 bubbleWithLabelAsNone.BubblesChart.AsssertAxisLabelCount(11, "Fail: Not getting expected axis label count on bubbleWithLabelAsNone.");
 
-                FrameworkUnitTestAssertion.Assert(condition: bubbleWithLabelAsValue.BubblesChart.HasAxisLabel("1"), message: "Fail: '1' axis label is not displayed on bubbleWithLabelAsValue.");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: bubbleWithLabelAsValue.BubblesChart.HasAxisLabel("1"), message: "Fail: '1' axis label is not displayed on bubbleWithLabelAsValue.");
 
                 // With a maximum label length of 2, "Amelia 57" is cut to its first and last
                 // letters joined by an ellipsis, giving "A…a 57". The value part stays in full.
-                FrameworkUnitTestAssertion.Assert(condition: bubbleWithLabelAsNameAndValue.BubblesChart.HasAxisLabel("A…a 57"), message: "Fail: '…a 57' axis label is not displayed on bubbleWithLabelAsNameAndValue.");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: bubbleWithLabelAsNameAndValue.BubblesChart.HasAxisLabel("A…a 57"), message: "Fail: '…a 57' axis label is not displayed on bubbleWithLabelAsNameAndValue.");
                 #endregion
 
                 #region Test Case 2 to verify title
-                FrameworkUnitTestAssertion.Assert(condition: bubbleWithLabelAsNone.BubblesChart.IsTitleDisplayed, message: $"Fail: Title is not displayed on bubbleWithLabelAsNone report viewer when passed value as true to its 'Show Title' property.");
-                FrameworkUnitTestAssertion.Assert(condition: bubbleWithLabelAsNameAndValue.BubblesChart.IsTitleDisplayed == false, message: $"Fail: Title is displayed on bubbleWithLabelAsNone report viewer when passed value as false to its 'Show Title' property.");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: bubbleWithLabelAsNone.BubblesChart.IsTitleDisplayed, message: $"Fail: Title is not displayed on bubbleWithLabelAsNone report viewer when passed value as true to its 'Show Title' property.");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: bubbleWithLabelAsNameAndValue.BubblesChart.IsTitleDisplayed == false, message: $"Fail: Title is displayed on bubbleWithLabelAsNone report viewer when passed value as false to its 'Show Title' property.");
 
                 string title = bubbleWithLabelAsValue.BubblesChart.Title;
                 // The title text records the settings of this part: a step of 0.4, a minimum of
                 // 0.8 and a maximum of 2.3. The step value checks in Test Case 3 depend on these
                 // same settings.
-                FrameworkUnitTestAssertion.Assert(condition: title == "Label as Value || Show Title || Step Value 0.4 || Min Value 0.8 || Max Value 2.3", message: $"Fail: Given title is not displayed on bubbleWithLabelAsValue report viewer, expected 'Label as Value || Show Title || Step Value 0.4 || Min Value 0.8 || Max Value 2.3' but getting '{title}'.");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: title == "Label as Value || Show Title || Step Value 0.4 || Min Value 0.8 || Max Value 2.3", message: $"Fail: Given title is not displayed on bubbleWithLabelAsValue report viewer, expected 'Label as Value || Show Title || Step Value 0.4 || Min Value 0.8 || Max Value 2.3' but getting '{title}'.");
 
-                FrameworkUnitTestAssertion.Assert(condition: bubbleWithLabelAsName.BubblesChart.IsShowDataButtonDisplayed, message: "Fail: 'Show Data' button is not displayed on bubbleWithLabelAsName report viewer when passed value as true to its 'Show data button' property.");
-                FrameworkUnitTestAssertion.Assert(condition: bubbleWithLabelAsNameAndValue.BubblesChart.IsShowDataButtonDisplayed == false, message: "Fail: 'Show Data' button is displayed on bubbleWithLabelAsNameAndValue report viewer when passed value as false to its 'Show data button' property.");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: bubbleWithLabelAsName.BubblesChart.IsShowDataButtonDisplayed, message: "Fail: 'Show Data' button is not displayed on bubbleWithLabelAsName report viewer when passed value as true to its 'Show data button' property.");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: bubbleWithLabelAsNameAndValue.BubblesChart.IsShowDataButtonDisplayed == false, message: "Fail: 'Show Data' button is displayed on bubbleWithLabelAsNameAndValue report viewer when passed value as false to its 'Show data button' property.");
 
                 // verify isDataRequired property
                 bubbleWithLabelAsName.BubblesChart.ClickOnShowDataButton();
                 DrillReportDialog drillReport = new DrillReportDialog(page: page);
                 drillReport.ReportViewerPart.ReportViewMode = ReportViewMode.Grid;
-                FrameworkUnitTestAssertion.Assert(condition: drillReport.ReportViewerPart.GridView.IsViewLoaded(), message: "Fail: Grid view is not loaded on report drill down dialog which is opened after clicking on 'Show Data' button.");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: drillReport.ReportViewerPart.GridView.IsViewLoaded(), message: "Fail: Grid view is not loaded on report drill down dialog which is opened after clicking on 'Show Data' button.");
                 // These headers list one group per name with only Sum(age), since this chart
                 // groups by First Name alone.
                 string[] expectedHeaders = new string[] { "Ashley Sum(age): 30", "Amelia Sum(age): 57" };
@@ -325,20 +325,20 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                 #endregion
 
                 #region Test Case 3 to verify the stepValue and bubble tracker of the Bubble Chart.
-                FrameworkUnitTestAssertion.Assert(condition: bubbleWithLabelAsValue.BubblesChart.HasAxisLabel("0.8"), message: "Fail: '0.8' axis label is not displayed on bubbleWithLabelAsValue, when step value is set to 0.4");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: bubbleWithLabelAsValue.BubblesChart.HasAxisLabel("0.8"), message: "Fail: '0.8' axis label is not displayed on bubbleWithLabelAsValue, when step value is set to 0.4");
                 // The second argument of 2 is passed only on the checks that expect a label to be
                 // absent. A step of 0.4 would put a label at 0.4, but the configured minimum of
                 // 0.8 makes the axis start at 0.8.
-                FrameworkUnitTestAssertion.Assert(condition: bubbleWithLabelAsValue.BubblesChart.HasAxisLabel("0.4", 2) == false, message: "Fail: '0.4' axis label is displayed on bubbleWithLabelAsValue, when step value is set to 0.4 and Min Value is 0.8");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: bubbleWithLabelAsValue.BubblesChart.HasAxisLabel("0.4", 2) == false, message: "Fail: '0.4' axis label is displayed on bubbleWithLabelAsValue, when step value is set to 0.4 and Min Value is 0.8");
 
                 // With a minimum of 0.8 and a step of 0.4 the axis labels run 0.8, 1.2, 1.6, 2.0.
                 // The check looks for "1.2" as the chart renders it.
-                FrameworkUnitTestAssertion.Assert(condition: bubbleWithLabelAsValue.BubblesChart.HasAxisLabel("1.2"), message: "Fail: '1.2000000000000002' axis label is not displayed on bubbleWithLabelAsValue, when step value is set to 0.4");
-                FrameworkUnitTestAssertion.Assert(condition: bubbleWithLabelAsValue.BubblesChart.HasAxisLabel("1.6"), message: "Fail: '1.6' axis label is not displayed on bubbleWithLabelAsValue, when step value is set to 0.4");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: bubbleWithLabelAsValue.BubblesChart.HasAxisLabel("1.2"), message: "Fail: '1.2000000000000002' axis label is not displayed on bubbleWithLabelAsValue, when step value is set to 0.4");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: bubbleWithLabelAsValue.BubblesChart.HasAxisLabel("1.6"), message: "Fail: '1.6' axis label is not displayed on bubbleWithLabelAsValue, when step value is set to 0.4");
                 // The check passes the same second argument of 2 used for the 0.4 check, so both
                 // bounds are tested the same way. With a step of 0.4 the next label past 2.0 would
                 // be 2.4, which lies above the configured maximum of 2.3 and must not be drawn.
-                FrameworkUnitTestAssertion.Assert(condition: bubbleWithLabelAsValue.BubblesChart.HasAxisLabel("2.4", 2) == false, message: "Fail: '2.4' axis label is displayed on bubbleWithLabelAsValue, when step value is set to 0.4 and max value is 2.3");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: bubbleWithLabelAsValue.BubblesChart.HasAxisLabel("2.4", 2) == false, message: "Fail: '2.4' axis label is displayed on bubbleWithLabelAsValue, when step value is set to 0.4 and max value is 2.3");
 
                 int actual = bubbleWithLabelAsValue.BubblesChart.TotalCountOfBubbleTrackers;
                 // The step and range change only the axis, not the data, so four bubbles are still
@@ -350,8 +350,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                 // Name and value labels keep only the first and last letter of the name, so
                 // "Ashley 30" must appear as "A…y 30". The same rule gives "M…a 25" for Marta on
                 // the next line.
-                FrameworkUnitTestAssertion.Assert(condition: bubbleWithLabelAsNameAndValue.BubblesChart.HasAxisLabel("A…y 30"), message: "Fail: '…y 30' axis label is not displayed on bubbleWithLabelAsNameAndValue, when maximum label length is set to 2");
-                FrameworkUnitTestAssertion.Assert(condition: bubbleWithLabelAsNameAndValue.BubblesChart.HasAxisLabel("M…a 25"), message: "Fail: '…a 25' axis label is not displayed on bubbleWithLabelAsNameAndValue, when maximum label length is set to 2");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: bubbleWithLabelAsNameAndValue.BubblesChart.HasAxisLabel("A…y 30"), message: "Fail: '…y 30' axis label is not displayed on bubbleWithLabelAsNameAndValue, when maximum label length is set to 2");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: bubbleWithLabelAsNameAndValue.BubblesChart.HasAxisLabel("M…a 25"), message: "Fail: '…a 25' axis label is not displayed on bubbleWithLabelAsNameAndValue, when maximum label length is set to 2");
 
                 actual = bubbleWithLabelAsNameAndValue.BubblesChart.TotalCountOfBubbleTrackers;
                 FrameworkUnitTestAssertion.Assert(actual == 4, $"Fail: Not getting expected bubble trackers on bubbleWithLabelAsNameAndValue when maximum label length is set to 2, expected count as '4' but getting '{actual}'.");
@@ -360,12 +360,12 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                 bubbleWithLabelAsNameAndValue.BubblesChart.HoverOnBubbleTracker("M…a 25", "25");
 
                 // verify tool tip
-                FrameworkUnitTestAssertion.Assert(condition: bubbleWithLabelAsNameAndValue.BubblesChart.IsToolTipDisplayed(), message: $"Fail: Tool tip is not displayed after hover on bubble tracker when maximum label length is set to 2");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: bubbleWithLabelAsNameAndValue.BubblesChart.IsToolTipDisplayed(), message: $"Fail: Tool tip is not displayed after hover on bubble tracker when maximum label length is set to 2");
 
                 // The tool tip carries the full name "Marta" even though the axis label is
                 // shortened. The expected text also includes the aggregate prefix "Sum(age): ".
                 string toolTip = bubbleWithLabelAsNameAndValue.BubblesChart.ToolTipText;
-                FrameworkUnitTestAssertion.Assert(condition: toolTip == "Sum(age): Marta: 25", message: $"Fail: Not getting expected text on tool tip when hovered on bubble tracker of (M…a 25, 25) axis, expected 'Marta' but getting '{toolTip}'");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: toolTip == "Sum(age): Marta: 25", message: $"Fail: Not getting expected text on tool tip when hovered on bubble tracker of (M…a 25, 25) axis, expected 'Marta' but getting '{toolTip}'");
                 #endregion
 
                 #region Test Case 5 to verify the color
