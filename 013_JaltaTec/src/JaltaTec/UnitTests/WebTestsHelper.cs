@@ -9,8 +9,10 @@ using OpenQA.Selenium.Remote;
 using OpenQA.Selenium.Support.UI;
 using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer;
+using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities.FrameworkUnitTests;
+using JaltaTec.UnitTests.Tests;
 using JaltaTec.UnitTests.Web.Extenders;
 
 namespace JaltaTec.UnitTests
@@ -161,6 +163,16 @@ namespace JaltaTec.UnitTests
             }
             if (rootCssSelector != null)
                 driver.GetWaitableDriver().Until(d => d.FindElements(By.CssSelector(rootCssSelector)).Any(e => e.Displayed));
+        }
+
+        /// <summary>
+        /// A new account of the designer group whose culture is the one given; it logs in with the
+        /// password "decisions".
+        /// </summary>
+        public static Account AddNewAccountInDesignerGroupWithCulture(string culture)
+        {
+            string accountId = GetUniqueText("CultureAccount");
+            return AccountTestUtility.AddNewAccountInDesignerGroup(accountId, accountId + "@testmail.example", "decisions", culture);
         }
 
         /// <summary>

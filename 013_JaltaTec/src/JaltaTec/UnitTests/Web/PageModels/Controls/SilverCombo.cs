@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using DecisionsTests.Web.Selenium;
 using OpenQA.Selenium;
 using JaltaTec.UnitTests.Web.Extenders;
 using System.Resources;

@@ -1,4 +1,3 @@
-using DecisionsTests.Web.Selenium;
 using OpenQA.Selenium;
 using JaltaTec.UnitTests.Web.Extenders;
 using System;

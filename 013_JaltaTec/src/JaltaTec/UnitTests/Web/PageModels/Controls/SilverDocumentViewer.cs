@@ -1,4 +1,3 @@
-using DecisionsTests.Web.Selenium;
 using OpenQA.Selenium;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Controls {

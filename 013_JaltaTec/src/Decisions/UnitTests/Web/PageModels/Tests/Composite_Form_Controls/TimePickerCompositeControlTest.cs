@@ -286,7 +286,7 @@ using JaltaTec.UnitTests;
         /// Every inherited test copies this value onto its time pickers, so the whole base suite
         /// runs again with entry and reading in twelve-hour form.
         /// </summary>
-        public override TimeFormats TimeFormat { get { return TimeFormats.TwelveHour; } }
+        public override TimeFormats TimeFormat { get { return TimeFormats.Use12HourFormat; } }
 
         [OneTimeSetUp]
         public override void Init()
@@ -297,7 +297,7 @@ using JaltaTec.UnitTests;
             // The current format must be captured before it is overwritten. Otherwise TearDown
             // would write twelve-hour time back instead of the portal's previous setting.
             defaultTimeFormat = portalSettings.TimeFormat;
-            portalSettings.TimeFormat = TimeFormats.TwelveHour;
+            portalSettings.TimeFormat = TimeFormats.Use12HourFormat;
             ModuleSettingsAccessor<PortalSettings>.SaveSettings();
         }
 

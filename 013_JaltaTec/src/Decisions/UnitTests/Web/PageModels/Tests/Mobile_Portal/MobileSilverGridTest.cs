@@ -6,6 +6,7 @@ using NUnit.Framework;
 using OpenQA.Selenium.Remote;
 using System;
 using JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Layouts;
+using JaltaTec.UnitTests.Web.PageModels;
 
 namespace Decisions.UnitTests.Web.PageModels.Tests.Mobile_Portal
 {

@@ -7,6 +7,7 @@ using NUnit.Framework;
 using JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Layouts;
 using TorveNor.Utilities.FrameworkUnitTests;
 using OpenQA.Selenium.Remote;
+using JaltaTec.UnitTests.Web.PageModels;
 
 
 namespace Decisions.UnitTests.Web.PageModels.Tests.Mobile_Portal

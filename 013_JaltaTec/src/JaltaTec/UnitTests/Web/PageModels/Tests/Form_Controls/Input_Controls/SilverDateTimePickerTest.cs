@@ -32,7 +32,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Input_Controls
         /// The default is a 12-hour clock, which matches the AM/PM texts in the tooltip map.
         /// </summary>
         public virtual TimeFormats TimeFormat {
-            get { return TimeFormats.TwelveHour; }
+            get { return TimeFormats.Use12HourFormat; }
         }
         [Test]
         public void BasicTest()

@@ -22,7 +22,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Input_Controls
       /// <summary>
       /// The base test reads this override, so inherited tests also run in 12-hour mode.
       /// </summary>
-      public override TimeFormats TimeFormat => TimeFormats.TwelveHour;
+      public override TimeFormats TimeFormat => TimeFormats.Use12HourFormat;
       
       [OneTimeSetUp]
       public void SetUp()
@@ -30,7 +30,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Input_Controls
          // Keep the current portal time format so TearDown can put it back after the fixture.
          // Otherwise other fixtures would run with 12-hour time.
          defaultTimeFormat = this.portalSettings.TimeFormat;
-         this.portalSettings.TimeFormat = TimeFormats.TwelveHour;
+         this.portalSettings.TimeFormat = TimeFormats.Use12HourFormat;
          // The new format only reaches the browser once it is saved. It has to be saved before the
          // form page loads.
          ModuleSettingsAccessor<PortalSettings>.SaveSettings();
@@ -105,7 +105,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Input_Controls
 
                // Put the page model back to the fixture's format in case the driver instance is
                // reused.
-               dateControl.TimeFormat = TimeFormats.TwelveHour;
+               dateControl.TimeFormat = TimeFormats.Use12HourFormat;
             });
       }
    }

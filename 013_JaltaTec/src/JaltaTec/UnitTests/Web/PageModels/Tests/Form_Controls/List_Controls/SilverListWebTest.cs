@@ -1438,7 +1438,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
             var defaultTimeFormat = portalSettings.TimeFormat;
             // The setting is saved before the browser session starts, so the form renders with
             // AM/PM from its first load.
-            portalSettings.TimeFormat = TimeFormats.TwelveHour;
+            portalSettings.TimeFormat = TimeFormats.Use12HourFormat;
             ModuleSettingsAccessor<PortalSettings>.SaveSettings();
 
             WebTestRunner.RunTest(driver =>
