@@ -43,7 +43,7 @@ namespace RalroRel.Tests
 		/// A data structure defined through DataStructureService gets its class and data service,
 		/// generated from the templates and compiled in the data structures' code bucket; a flow takes
 		/// an instance as its input and stores it through the data service's step, and the instance
-		/// is read back by its id. A data structure of a kind that is none is refused.
+		/// is read back by its id. A member of a type that does not exist is refused by the compiler.
 		/// </summary>
 		[Fact]
 		public void ADataStructureInstanceIsTakenByAFlowStoredAndReadBack()
@@ -86,8 +86,13 @@ namespace RalroRel.Tests
 					new DynamicORM().Delete(registration);
 				}
 
-				BusinessRuleException wrong = Assert.Throws<BusinessRuleException>(() => DataStructureService.Instance.CreateDefinedDataStructure(system, "COMPONENTS FOLDER", typeof(string).FullName));
-				Assert.Contains("is not a kind of data structure", wrong.Message);
+				// A member of a type that does not exist: the compile is refused and the structure is
+				// marked invalid, so that it is left out of the next builds.
+				DefinedDataStructure broken = new DefinedDataStructure { DataTypeNameSpace = "PlatformJobs3", DataTypeName = name + "Broken", EntityFolderID = "COMPONENTS FOLDER" };
+				broken.Children = new[] { new DefinedDataTypeDataMember { RelationshipName = "Missing", RelatedToDataType = "PlatformJobs3.Nowhere" } };
+				BusinessRuleException refused = Assert.Throws<BusinessRuleException>(() => DataStructureService.Instance.AddDataStructure(system, broken));
+				Assert.Contains("Error compiling generated code", refused.Message);
+				Assert.False(((DefinedDataStructure)DataStructureService.GetDataStructureByName(broken.DataTypeFullName)).HasRealType);
 			}
 		}
 
