@@ -357,6 +357,7 @@ namespace TorveNor.Design.DataStructure
         /// </summary>
         public void AddEnumStructureObj(AbstractUserContext userContext, EnumDataType data)
         {
+            CheckEnumValues(data);
             if (GetDataStructureByName(data.DataTypeFullName) != null)
                 throw new BusinessRuleException(string.Format("Value list {0} already exists", data.DataTypeFullName));
             data.Store();
@@ -368,9 +369,16 @@ namespace TorveNor.Design.DataStructure
         /// </summary>
         public EnumDataType SaveAndGetEnumStructure(AbstractUserContext user, EnumDataType enumType)
         {
+            CheckEnumValues(enumType);
             enumType.Store();
             UpdateDataStructureCodeBuckets();
             return new ORM<EnumDataType>().Fetch(enumType.DataTypeFullName);
+        }
+
+        private static void CheckEnumValues(EnumDataType enumType)
+        {
+            if (enumType.EnumValues == null || enumType.EnumValues.Length == 0)
+                throw new BusinessRuleException(string.Format("Value list {0} must have at least one list value", enumType.DataTypeFullName));
         }
 
         /// <summary>
@@ -403,8 +411,8 @@ namespace TorveNor.Design.DataStructure
         public const string CODE_BUCKET_NAME = "DataStructures";
 
         /// <summary>
-        /// Regenerates the code of every defined data structure that has a class of its own into
-        /// its code bucket, and compiles all code buckets.
+        /// Regenerates the code of every value list and every defined data structure that has a class
+        /// of its own into its code bucket, and compiles all code buckets.
         /// </summary>
         public static void UpdateDataStructureCodeBuckets()
         {
@@ -412,6 +420,8 @@ namespace TorveNor.Design.DataStructure
             DataStructureCodeGenerator generator = new DataStructureCodeGenerator();
             List<FileData> files = new List<FileData>();
             List<AbstractAssemblyReference> references = new List<AbstractAssemblyReference>();
+            foreach (EnumDataType enumType in new ORM<EnumDataType>().Fetch())
+                files.Add(generator.GenerateCodeFromEnumDataType(enumType));
             foreach (DefinedDataStructure structure in new ORM<DefinedDataStructure>().Fetch().Where(s => s.HasRealType))
             {
                 files.AddRange(generator.GenerateCodeFromDefinedDataStructure(structure));
