@@ -7,6 +7,7 @@ using TorveNor;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.DataStructure;
 using TorveNor.Design.Flow;
+using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.Approvals;
@@ -31,7 +32,7 @@ namespace RalroRel.Tests
 		/// <summary>
 		/// A value list defined through DataStructureService is generated as an enum into the data
 		/// structures' code bucket and compiled; a structure with a member of that value list stores
-		/// an instance whose value reads back. A value list without values is refused.
+		/// an instance whose value reads back. A value list without values, or with a value twice, is refused.
 		/// </summary>
 		[Fact]
 		public void AValueListIsCompiledAndAStructureMemberOfItStoresAValue()
@@ -60,14 +61,16 @@ namespace RalroRel.Tests
 				EnumDataType empty = new EnumDataType { DataTypeNameSpace = "PlatformJobs4", DataTypeName = name + "None", EntityFolderID = "COMPONENTS FOLDER" };
 				BusinessRuleException refused = Assert.Throws<BusinessRuleException>(() => DataStructureService.Instance.AddEnumStructureObj(system, empty));
 				Assert.Contains("one list value", refused.Message);
+				empty.EnumValues = new[] { "Red", "Red" };
+				Assert.Contains("can not have duplicates", Assert.Throws<BusinessRuleException>(() => DataStructureService.Instance.AddEnumStructureObj(system, empty)).Message);
 			}
 		}
 
 		/// <summary>
 		/// /REST/ApprovalService/CreateApprovalDataRule makes a hidden rule with the inputs given; an
 		/// approval chain's level gets its rule through /REST/ApprovalChainEntityService/CreateLevelRule
-		/// (the chain edited in an editing context), named after the chain and read as text. A level
-		/// without an id is refused.
+		/// (the chain edited in an editing context), named after the chain and read as text; both rules
+		/// run (a level whose rule holds is valid). A level without an id is refused.
 		/// </summary>
 		[Fact]
 		public void AnApprovalDataRuleAndALevelRuleAreCreated()
@@ -92,7 +95,9 @@ namespace RalroRel.Tests
 				string levelRuleId = JsonDocument.Parse(answer).RootElement.GetProperty("CreateLevelRuleResult").GetString();
 				Assert.Equal(chain.ApprovalChainEntityID + ".L1", levelRuleId);
 				Assert.Equal(chain.EntityName + " 1", new ORM<ElementRegistration>().Fetch(levelRuleId).EntityName);
-				Call(client, session, "ApprovalChainEntityService/GetRuleAsText", new { ruleId = levelRuleId });
+				Assert.Contains("if", Call(client, session, "ApprovalChainEntityService/GetRuleAsText", new { ruleId = levelRuleId }));
+				Assert.True(new ApprovalData { RuleId = levelRuleId }.IsLevelValid());
+				Assert.Equal(true, RuleEngine.RunRule(ruleId, new[] { new DataPair("Amount", 5) }));
 
 				HttpResponseMessage refused = Post(client, session, "ApprovalChainEntityService/CreateLevelRule", new { dto = new { EditingContext = context, Path = new[] { "Levels" }, Level = 2 } });
 				Assert.Equal(HttpStatusCode.InternalServerError, refused.StatusCode);

@@ -379,6 +379,8 @@ namespace TorveNor.Design.DataStructure
         {
             if (enumType.EnumValues == null || enumType.EnumValues.Length == 0)
                 throw new BusinessRuleException(string.Format("Value list {0} must have at least one list value", enumType.DataTypeFullName));
+            if (enumType.EnumValues.Distinct().Count() < enumType.EnumValues.Length)
+                throw new BusinessRuleException(string.Format("Value List can not have duplicates: {0}", enumType.DataTypeFullName));
         }
 
         /// <summary>
