@@ -93,7 +93,7 @@ namespace TorveNor.Design.Report.Service.Utils
 
         /// <summary>
         /// Builds the result the view shows for the page from the rows: the grid rows, the text,
-        /// blurb, cell or hierarchical output the output type asks for, and the tiles. The rows of
+        /// blurb, cell, hierarchical or matrix output the output type asks for, and the tiles. The rows of
         /// the view's text filter are the only ones shown.
         /// </summary>
         internal static void BuildReportViewResult(ReportViewContext context, int pageIndex, ReportTextOutputType textOutputType, bool exposeActions, DataTable table, bool computeDeltas)
@@ -147,6 +147,9 @@ namespace TorveNor.Design.Report.Service.Utils
                     break;
                 case ReportTextOutputType.Hierarchical:
                     result.HierarchicalViewDataProvider = new HierarchicalViewDataProvider(context, view, exposeActions);
+                    break;
+                case ReportTextOutputType.Matrix:
+                    context.MatrixOutput = ReportMatrixHelper.ComputeMatrix(context);
                     break;
                 case ReportTextOutputType.None:
                     break;
