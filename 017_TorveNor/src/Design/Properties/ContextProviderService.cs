@@ -13,6 +13,7 @@ namespace TorveNor.Design.Properties
     /// Server side of the property editor: every call works on the context provider registered
     /// (or created by a registered factory) under the given id.
     /// </summary>
+    [AutoRegisterService("ContextProviderService", typeof(IContextProviderService))]
     [RegisterUser]
     public class ContextProviderService : AuthenticatedService
     {
