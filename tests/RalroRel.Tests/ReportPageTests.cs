@@ -14,6 +14,8 @@ using TorveNor.Design.EntityActions;
 using TorveNor.Design.Form;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.Report;
+using TorveNor.Design.Report.Matrix;
+using TorveNor.Design.Report.Matrix.Dimensions;
 using TorveNor.Design.Report.Service;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
@@ -117,6 +119,25 @@ namespace RalroRel.Tests
 		}
 
 		/// <summary>
+		/// The matrix part of the report's view (RenderMatrixPartView on the viewer's context): its cells,
+		/// a row per account by the email address dimension, the admin's among them.
+		/// </summary>
+		[Fact]
+		public void TheMatrixPartShowsItsCells()
+		{
+			Assert.Null(server.Failure);
+			WithAccountsReport(reportId =>
+			{
+				string html = SignedIn(client =>
+				{
+					string contextId = Regex.Match(OpenReport(client, reportId), "ReportContextId=([^&\"]+)").Groups[1].Value;
+					return Html(client.PostAsync(Settings.GetSettings().PortalBaseUrl + "/HtmlPage/Page/RenderMatrixPartView", new StringContent(JsonSerializer.Serialize(new { ReportContextId = contextId, FolderId = "COMPONENTS FOLDER" }), Encoding.UTF8, "application/json")).Result);
+				});
+				Assert.Matches("<th>admin@vendor.example</th>\\s*<td>1</td>", html);
+			});
+		}
+
+		/// <summary>
 		/// Sorting through the viewer: the email column's header form posted as the viewer posts it
 		/// (to UpdateReport, with the columns JSON) sorts the rows one way; the same header in the
 		/// answer sorts them the other way.
@@ -169,6 +190,7 @@ namespace RalroRel.Tests
 			dataSource.Report = report;
 			report.AddFilter(dataSource, false);
 			report.AddColumn("email_address");
+			report.MatrixDefinition = new MatrixDefinition(new AbstractDimension[] { new ByValueDimension("email_address", SortOrder.Ascending) }, new AbstractDimension[] { new AllDimension() });
 
 			DynamicORM orm = new DynamicORM();
 			using (UserContextHolder.Register(new SystemUserContext()))
