@@ -2,6 +2,7 @@
 namespace NorbeTix.UI.Utilities
 {
     using System;
+    using System.Globalization;
     using System.Linq;
     using System.Windows;
     using System.Windows.Media;
@@ -77,6 +78,33 @@ namespace NorbeTix.UI.Utilities
             else
                 color.Type = ThemeGradientType.RadialGradient;
             return color;
+        }
+
+        /// <summary>
+        /// The theme color (unnamed) of a solid designer color.
+        /// </summary>
+        public static ThemeColor ConvertToThemeColor(this DesignerColor color)
+        {
+            return new ThemeColor() { Color = color.ColorName };
+        }
+
+        /// <summary>
+        /// The theme gradient (unnamed) of a designer color: its type and color, the start and end points
+        /// of its direction ("x,y") and its stops as breaks.
+        /// </summary>
+        public static ThemeGradient ConvertToThemeGradient(this DesignerColor color)
+        {
+            Point start, end;
+            ToPoints(color.GradientDirection, out start, out end);
+            return new ThemeGradient()
+            {
+                GradientType = color.Type,
+                Color = color.ColorName,
+                StartPoint = string.Format(CultureInfo.InvariantCulture, "{0},{1}", start.X, start.Y),
+                EndPoint = string.Format(CultureInfo.InvariantCulture, "{0},{1}", end.X, end.Y),
+                Gradients = (color.GradientDefinition ?? new DesignerGradient[0])
+                    .Select(g => new ThemeGradientBreak() { Color = g.Color, Offset = g.Offset }).ToArray()
+            };
         }
 
         public static bool AreEquals(DesignerColor x, DesignerColor y)

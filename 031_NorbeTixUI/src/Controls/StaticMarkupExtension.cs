@@ -7,7 +7,7 @@ namespace NorbeTix.UI.Controls
 {
     /// <summary>Static Markup Extension.  The static extension is a rough inverse of the static
     ///          resource extension, but is limited to statics, enums, and constant values.</summary>
-    public class StaticMarkupExtension : IMarkupExtension<Object>
+    public class StaticMarkupExtension : MarkupExtension
     {
         #region Exceptions
         private const string MarkupExtensionStaticMember = "StaticExtension must have Member property set before ProvideValue can be called.";
@@ -50,7 +50,7 @@ namespace NorbeTix.UI.Controls
         /// resolution is not explicitly provided. Enums, Type Members, and Constants are
         /// resolved.</remarks>
         /// <returns>The resolved reference.</returns>
-        public Object ProvideValue(IServiceProvider serviceProvider)
+        public override Object ProvideValue(IServiceProvider serviceProvider)
         {
             string member = Member;
             Type memberType = MemberType as Type;

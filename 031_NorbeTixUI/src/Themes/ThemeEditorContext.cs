@@ -561,7 +561,7 @@ namespace NorbeTix.UI.Themes
 				}
 				result.GradientDefinition = gradients.ToArray();
 			}
-			else if (designerColor.Type == ThemeGradientType.ThemeBrush)
+			else if (designerColor.Type == ThemeGradientType.Key)
 			{
 				// For a brush reference the brush's own DesignerColor instance is returned as it
 				// stands, without resolving its references. If no brush matches the key, the
