@@ -240,7 +240,7 @@ namespace NorbeTix.UI.Controls
 
 			// Every item in the tab control must be a FrameworkElement, or this cast throws;
 			// collapsed tabs are not counted.
-			int visibleItemCount = tabControl.Items.Count(item => ((FrameworkElement)item).Visibility == Visibility.Visible);
+			int visibleItemCount = tabControl.Items.Cast<object>().Count(item => ((FrameworkElement)item).Visibility == Visibility.Visible);
 			// With a single visible tab the headers are hidden and the panel border is shown
 			// instead, so one-mode dialogs look like a plain panel.
 			tabControl.ShowTabHeader = visibleItemCount > 1;
@@ -399,14 +399,14 @@ namespace NorbeTix.UI.Controls
 					tabColors.IsSelected = color_selected = true;
 				}
 			}
-			else if ((designerColor.Type == ThemeGradientType.LinearGradient || designerColor.Type == ThemeGradientType.Radial) && ShowGradients)
+			else if ((designerColor.Type == ThemeGradientType.LinearGradient || designerColor.Type == ThemeGradientType.RadialGradient) && ShowGradients)
 			{
 				if (tabGradients != null)
 				{
 					tabGradients.IsSelected = color_selected = true;
 				}
 			}
-			else if (designerColor.Type == ThemeGradientType.ThemeGradient && ShowBrushes)
+			else if (designerColor.Type == ThemeGradientType.Key && ShowBrushes)
 			{
 				if (tabTheme != null)
 				{

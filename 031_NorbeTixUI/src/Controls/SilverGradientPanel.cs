@@ -40,7 +40,7 @@ namespace NorbeTix.UI.Controls
             initialdesignerColor = new DesignerColor()
             {
                 Type = ThemeGradientType.LinearGradient,
-                GradientDirection = DesignerGradientDirection.S,
+                GradientDirection = DesignerGradientDirection.South,
                 GradientDefinition = new DesignerGradient[]{
                     new DesignerGradient()
                     {
@@ -130,7 +130,7 @@ namespace NorbeTix.UI.Controls
             {
                 // The Tag carries the direction that OnDirectionChanged reads, so each button's
                 // Tag must match the button it is set on.
-                this.radioNWDirection.Tag = DesignerGradientDirection.NW;
+                this.radioNWDirection.Tag = DesignerGradientDirection.NorthWest;
                 this.radioNWDirection.Checked += new RoutedEventHandler(this.OnDirectionChanged);
             }
 
@@ -141,7 +141,7 @@ namespace NorbeTix.UI.Controls
             this.radioNDirection = this.GetTemplateChild("radioNDirection") as RadioButton;
             if (this.radioNDirection != null)
             {
-                this.radioNDirection.Tag = DesignerGradientDirection.N;
+                this.radioNDirection.Tag = DesignerGradientDirection.North;
                 this.radioNDirection.Checked += new RoutedEventHandler(this.OnDirectionChanged);
             }
 
@@ -152,7 +152,7 @@ namespace NorbeTix.UI.Controls
             this.radioNEDirection = this.GetTemplateChild("radioNEDirection") as RadioButton;
             if (this.radioNEDirection != null)
             {
-                this.radioNEDirection.Tag = DesignerGradientDirection.NE;
+                this.radioNEDirection.Tag = DesignerGradientDirection.NorthEast;
                 this.radioNEDirection.Checked += new RoutedEventHandler(this.OnDirectionChanged);
             }
 
@@ -163,7 +163,7 @@ namespace NorbeTix.UI.Controls
             this.radioWDirection = this.GetTemplateChild("radioWDirection") as RadioButton;
             if (this.radioWDirection != null)
             {
-                this.radioWDirection.Tag = DesignerGradientDirection.W;
+                this.radioWDirection.Tag = DesignerGradientDirection.West;
                 this.radioWDirection.Checked += new RoutedEventHandler(this.OnDirectionChanged);
             }
 
@@ -174,7 +174,7 @@ namespace NorbeTix.UI.Controls
             this.radioEDirection = this.GetTemplateChild("radioEDirection") as RadioButton;
             if (this.radioEDirection != null)
             {
-                this.radioEDirection.Tag = DesignerGradientDirection.E;
+                this.radioEDirection.Tag = DesignerGradientDirection.East;
                 this.radioEDirection.Checked += new RoutedEventHandler(this.OnDirectionChanged);
             }
 
@@ -185,7 +185,7 @@ namespace NorbeTix.UI.Controls
             this.radioSWDirection = this.GetTemplateChild("radioSWDirection") as RadioButton;
             if (this.radioSWDirection != null)
             {
-                this.radioSWDirection.Tag = DesignerGradientDirection.SW;
+                this.radioSWDirection.Tag = DesignerGradientDirection.SouthWest;
                 this.radioSWDirection.Checked += new RoutedEventHandler(this.OnDirectionChanged);
             }
 
@@ -196,7 +196,7 @@ namespace NorbeTix.UI.Controls
             this.radioSDirection = this.GetTemplateChild("radioSDirection") as RadioButton;
             if (this.radioSDirection != null)
             {
-                this.radioSDirection.Tag = DesignerGradientDirection.S;
+                this.radioSDirection.Tag = DesignerGradientDirection.South;
                 this.radioSDirection.Checked += new RoutedEventHandler(this.OnDirectionChanged);
             }
 
@@ -207,7 +207,7 @@ namespace NorbeTix.UI.Controls
             this.radioSEDirection = this.GetTemplateChild("radioSEDirection") as RadioButton;
             if (this.radioSEDirection != null)
             {
-                this.radioSEDirection.Tag = DesignerGradientDirection.SE;
+                this.radioSEDirection.Tag = DesignerGradientDirection.SouthEast;
                 this.radioSEDirection.Checked += new RoutedEventHandler(this.OnDirectionChanged);
             }
 
@@ -293,14 +293,14 @@ namespace NorbeTix.UI.Controls
         /// </summary>
         private void UpdateSelectedRadioButton()
         {
-            this.radioNWDirection.IsChecked = this.initialdesignerColor.GradientDirection == DesignerGradientDirection.NW;
-            this.radioNDirection.IsChecked = this.initialdesignerColor.GradientDirection == DesignerGradientDirection.N;
-            this.radioNEDirection.IsChecked = this.initialdesignerColor.GradientDirection == DesignerGradientDirection.NE;
-            this.radioWDirection.IsChecked = this.initialdesignerColor.GradientDirection == DesignerGradientDirection.W;
-            this.radioEDirection.IsChecked = this.initialdesignerColor.GradientDirection == DesignerGradientDirection.E;
-            this.radioSWDirection.IsChecked = this.initialdesignerColor.GradientDirection == DesignerGradientDirection.SW;
-            this.radioSDirection.IsChecked = this.initialdesignerColor.GradientDirection == DesignerGradientDirection.S;
-            this.radioSEDirection.IsChecked = this.initialdesignerColor.GradientDirection == DesignerGradientDirection.SE;
+            this.radioNWDirection.IsChecked = this.initialdesignerColor.GradientDirection == DesignerGradientDirection.NorthWest;
+            this.radioNDirection.IsChecked = this.initialdesignerColor.GradientDirection == DesignerGradientDirection.North;
+            this.radioNEDirection.IsChecked = this.initialdesignerColor.GradientDirection == DesignerGradientDirection.NorthEast;
+            this.radioWDirection.IsChecked = this.initialdesignerColor.GradientDirection == DesignerGradientDirection.West;
+            this.radioEDirection.IsChecked = this.initialdesignerColor.GradientDirection == DesignerGradientDirection.East;
+            this.radioSWDirection.IsChecked = this.initialdesignerColor.GradientDirection == DesignerGradientDirection.SouthWest;
+            this.radioSDirection.IsChecked = this.initialdesignerColor.GradientDirection == DesignerGradientDirection.South;
+            this.radioSEDirection.IsChecked = this.initialdesignerColor.GradientDirection == DesignerGradientDirection.SouthEast;
         }
     }
 }

@@ -47,7 +47,7 @@ namespace NorbeTix.UI.Controls
             // The preview's DataContext must be a DesignerGradient. The dialog is seeded with that
             // stop's current colour name.
             DesignerGradient gradientStop = brushPreview.DataContext as DesignerGradient;                        
-            var color = new DesignerColor() { Type = TorveNor.ServiceLayer.Services.Theme.ThemeGradientType.Color, ColorName = gradientStop.Color };                                                                                    
+            var color = new DesignerColor() { Type = TorveNor.ServiceLayer.Services.Theme.ThemeGradientType.SolidColor, ColorName = gradientStop.Color };                                                                                    
             var layer = new SilverDropDownLayer();
             var dlg = new SilverColorDialog();
             dlg.DesignerColor = color;                    

@@ -73,7 +73,7 @@ namespace NorbeTix.UI.Themes
                     var key = string.Format("{0}.{1}.{2}", propertiesEditor.ThemeBrush.Category, propertiesEditor.ThemeBrush.Control, propertiesEditor.ThemeBrush.Property);
                     designerColor = new DesignerColor
                                         {
-                                            Type = TorveNor.ServiceLayer.Services.Theme.ThemeGradientType.ThemeReference,
+                                            Type = TorveNor.ServiceLayer.Services.Theme.ThemeGradientType.Key,
                                             ThemeBrushKey = key
                                         };
                     this.lastDesignerColor = designerColor;
@@ -96,7 +96,7 @@ namespace NorbeTix.UI.Themes
 
                 if (value == null)
                     return;
-                if (value.Type != TorveNor.ServiceLayer.Services.Theme.ThemeGradientType.ThemeReference)
+                if (value.Type != TorveNor.ServiceLayer.Services.Theme.ThemeGradientType.Key)
                     return;
 
                 // Only the last two parts are used, so a category that holds dots itself, such as

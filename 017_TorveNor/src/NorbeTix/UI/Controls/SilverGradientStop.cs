@@ -85,6 +85,14 @@ namespace NorbeTix.UI.Controls
         }
 
         /// <summary>
+        /// Gives the stop a new colour (its Color change is raised for the views that show it).
+        /// </summary>
+        public void UpdateColor(string color)
+        {
+            Color = color;
+        }
+
+        /// <summary>
         /// Returns a new black stop at offset 1 on each call, so callers can change it without
         /// sharing state.
         /// </summary>
