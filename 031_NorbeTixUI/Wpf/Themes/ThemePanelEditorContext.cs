@@ -10,4 +10,22 @@ namespace NorbeTix.UI.Themes
             set { this.Resources["EditorContext"] = value; }
         }
     }
+
+    public partial class ConstantsPanel
+    {
+        private ThemeEditorContext EditorContext
+        {
+            get { return (ThemeEditorContext)this.Resources["EditorContext"]; }
+            set { this.Resources["EditorContext"] = value; }
+        }
+    }
+
+    public partial class FontsPanel
+    {
+        private ThemeEditorContext EditorContext
+        {
+            get { return (ThemeEditorContext)this.Resources["EditorContext"]; }
+            set { this.Resources["EditorContext"] = value; }
+        }
+    }
 }

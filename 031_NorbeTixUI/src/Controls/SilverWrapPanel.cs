@@ -79,7 +79,7 @@ namespace NorbeTix.UI.Controls
             var height = new Size(double.MaxValue, double.MaxValue);
             var lineCount = 1;
 
-            foreach (var child in Children)
+            foreach (UIElement child in Children)
             {
                 if (child == null || child.Visibility != Visibility.Visible)
                     continue;//skipping measure
@@ -140,7 +140,7 @@ namespace NorbeTix.UI.Controls
             double lineWidth = 0;
             var totalSize = new Size(0, 0);
 
-            foreach (var child in Children)
+            foreach (UIElement child in Children)
             {
                 if (child == null || child.Visibility != Visibility.Visible)
                     continue;//skip
