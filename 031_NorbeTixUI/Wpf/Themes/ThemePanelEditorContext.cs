@@ -28,4 +28,13 @@ namespace NorbeTix.UI.Themes
             set { this.Resources["EditorContext"] = value; }
         }
     }
+
+    public partial class ImagesPanel
+    {
+        private ThemeEditorContext EditorContext
+        {
+            get { return (ThemeEditorContext)this.Resources["EditorContext"]; }
+            set { this.Resources["EditorContext"] = value; }
+        }
+    }
 }

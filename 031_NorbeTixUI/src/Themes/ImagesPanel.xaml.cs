@@ -278,14 +278,14 @@ namespace NorbeTix.UI.Themes
         private void ButtonAdd_Click(object sender, RoutedEventArgs e)
         {
             // The file is read on the UI thread before the background work starts.
-            OpenFileDialog openFileDialog = new OpenFileDialog();
+            Microsoft.Win32.OpenFileDialog openFileDialog = new Microsoft.Win32.OpenFileDialog();
 
             bool? result = openFileDialog.ShowDialog();
 
             if (result.HasValue && result.Value == true)
             {
                 // Process input file
-                FileInfo fileInfo = openFileDialog.File;
+                FileInfo fileInfo = new FileInfo(openFileDialog.FileName);
 
                 if (fileInfo != null)
                 {
