@@ -359,15 +359,15 @@ namespace NorbeTix.UI.Controls
             {
                 switch (info.TimeFormat)
                 {
-                    case TimeFormats.GeneralDate:
+                    case TimeFormats.Default:
                         timeFormat = System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat.ShortTimePattern;
                         break;
-                    case TimeFormats.LongTime24Hour:
+                    case TimeFormats.Use24HourFormat:
                         // For example, 14:05 shows as "14:05:00" here and as "2:05:00 PM" with the
                         // 12-hour format.
                         timeFormat = "H:mm:ss";
                         break;
-                    case TimeFormats.LongTime12Hour:
+                    case TimeFormats.Use12HourFormat:
                         timeFormat = "h:mm:ss tt";
                         break;
                 }
