@@ -64,8 +64,8 @@ namespace Decisions.UnitTests.Tests.Services.ProjectConversion
                 RuleAssertion.AssertInputData(remoteRule, new DataDescription(typeof(int), "guestCount") { CanBeNull = false });
 
 
-                var startSteps = rule.GetSteps();
-                var startRemoteSteps = remoteRule.GetSteps();
+                var startSteps = rule.Steps;
+                var startRemoteSteps = remoteRule.Steps;
                 // Steps are compared by position below, so both rules must first have the same
                 // number of steps.
                 FrameworkUnitTestAssertion.Assert(startSteps.Length == startRemoteSteps.Length, "Rules have a different number of steps");
@@ -153,8 +153,8 @@ namespace Decisions.UnitTests.Tests.Services.ProjectConversion
                 RuleAssertion.AssertInputData(remoteRule, new DataDescription(typeof(string), "desiredDish") { CanBeNull = false });
                 RuleAssertion.AssertInputData(remoteRule, new DataDescription(typeof(bool), "guestsWithChildren") { CanBeNull = false });
 
-                var startSteps = rule.GetSteps();
-                var startRemoteSteps = remoteRule.GetSteps();
+                var startSteps = rule.Steps;
+                var startRemoteSteps = remoteRule.Steps;
                 FrameworkUnitTestAssertion.Assert(startSteps.Length == startRemoteSteps.Length, "Rules have a different number of steps");
 
                 // Step 2 is compared by its "Specified Beverages" mapping. This holds only while

@@ -158,7 +158,7 @@ namespace Decisions.UnitTests.Tests.Services.ProjectConversion
                 FrameworkUnitTestAssertion.AssertEqual(sexRow.Length, 1, null);
                 RuleAssertion.AssertRuleStepWithInputValues(sexRow[0], typeof(EqualsRuleStep), "season", new object[] { "Summer" });
 
-                RuleStep[] steps = rule.GetSteps();
+                RuleStep[] steps = rule.Steps;
                 // The rule's top step is an AllGroupStep, so every condition in a row must hold
                 // for that row to match.
                 RuleAssertion.AssertRuleStep(steps[0], typeof(AllGroupStep), null);
@@ -244,7 +244,7 @@ namespace Decisions.UnitTests.Tests.Services.ProjectConversion
                 RuleAssertion.AssertRuleStepWithInputValues(lastRow[1], typeof(InvokeExpressionRuleStep), "price", new object[] { });
                 RuleAssertion.AssertRuleStepWithInputValues(lastRow[2], typeof(InvokeExpressionRuleStep), "spciness", new object[] { });
 
-                RuleStep[] steps = rule.GetSteps();
+                RuleStep[] steps = rule.Steps;
                 RuleAssertion.AssertRuleStep(steps[0], typeof(AllGroupStep), null);
             });
         }
@@ -308,7 +308,7 @@ namespace Decisions.UnitTests.Tests.Services.ProjectConversion
                     new DataDescription(typeof(string), "desiredDish", false) { CanBeNull = false }
                 });
 
-                RuleStep[] steps = rule.GetSteps();
+                RuleStep[] steps = rule.Steps;
                 RuleAssertion.AssertRuleStep(steps[0], typeof(AllGroupStep), null);
             });
         }
@@ -335,7 +335,7 @@ namespace Decisions.UnitTests.Tests.Services.ProjectConversion
                     new DataDescription(typeof(string), "beverages", false) { CanBeNull = false }
                 });
 
-                RuleStep[] steps = rule.GetSteps();
+                RuleStep[] steps = rule.Steps;
                 RuleAssertion.AssertRuleStep(steps[0], typeof(AllGroupStep), null);
 
                 RuleStep[] firstRow = TruthTableHelper.GetRulesAtRow(rule, 0);

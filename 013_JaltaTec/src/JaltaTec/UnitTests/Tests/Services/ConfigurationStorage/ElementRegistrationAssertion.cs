@@ -268,7 +268,7 @@ namespace JaltaTec.UnitTests.Tests.Services.ConfigurationStorage
             FrameworkUnitTestAssertion.AssertNotNull(copy.GetObject<Rule>(), "Rule data is not there");
             Rule expectedRule = source.GetObject<Rule>(), actualRule = copy.GetObject<Rule>();
 
-            FrameworkUnitTestAssertion.Assert(expectedRule.GetSteps().Length == actualRule.GetSteps().Length, "Copy has a different number of steps");
+            FrameworkUnitTestAssertion.Assert(expectedRule.Steps.Length == actualRule.Steps.Length, "Copy has a different number of steps");
 
             var expectedRuleResults = UnitTestService.Instance.ExecuteUnitTestsForRule(UserContextHolder.GetCurrent(), source.ComponentRegistrationId);
             var actualRuleResults = UnitTestService.Instance.ExecuteUnitTestsForRule(UserContextHolder.GetCurrent(), copy.ComponentRegistrationId);

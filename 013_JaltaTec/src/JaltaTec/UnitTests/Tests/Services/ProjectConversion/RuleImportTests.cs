@@ -82,7 +82,7 @@ namespace JaltaTec.UnitTests.Tests.Services.ProjectConversion
 				RuleAssertion.AssertInputData(rule, new DataDescription(typeof(String), "input1") { CanBeNull = false });
 				RuleAssertion.AssertInputData(rule, new DataDescription(typeof(Int32), "input2") { CanBeNull = true });
 				RuleAssertion.AssertInputData(rule, new DataDescription(typeof(DateTime), "input3") { CanBeNull = true });
-				RuleStep[] steps = rule.GetSteps();
+				RuleStep[] steps = rule.Steps;
 				// Steps come back in definition order: the group step first, then one step per
 				// statement in GroupStatements order, so reordering the statements above shifts
 				// these indexes.
@@ -152,7 +152,7 @@ namespace JaltaTec.UnitTests.Tests.Services.ProjectConversion
 				ElementRegistration reg = RuleCreator.CreateElementRegistration(ruleData);
 				var rule = reg.GetObject<Rule>();
 				RuleAssertion.AssertInputData(rule, new DataDescription(typeof(String), "TestValueA") { CanBeNull = false });
-				RuleStep[] steps = rule.GetSteps();
+				RuleStep[] steps = rule.Steps;
 				RuleAssertion.AssertRuleStep(steps[0], typeof(AllGroupStep));
 				// Negation applies per statement: the first is negated and the second is not, both
 				// on the same anchor.
@@ -175,7 +175,7 @@ namespace JaltaTec.UnitTests.Tests.Services.ProjectConversion
 			{
 				ElementRegistration reg = RuleCreator.CreateElementRegistration(ruleData);
 				var rule = reg.GetObject<Rule>();
-				RuleStep[] steps = rule.GetSteps();
+				RuleStep[] steps = rule.Steps;
 				RuleAssertion.AssertRuleStep(steps[0], typeof(AllGroupStep));
 				RuleAssertion.AssertRuleStep(steps[1], typeof(StringEqualsRuleStep), "TestValueA", true);
 				RuleAssertion.AssertRuleStep(steps[2], typeof(StringStartsWithRuleStep), "TestValueA", false);

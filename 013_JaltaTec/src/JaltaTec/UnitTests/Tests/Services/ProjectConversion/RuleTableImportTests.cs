@@ -109,7 +109,7 @@ namespace JaltaTec.UnitTests.Tests.Services.ProjectConversion
                 RuleAssertion.AssertInputData(rule, new DataDescription(typeof(int), "input2") { CanBeNull = true });
                 RuleAssertion.AssertInputData(rule, new DataDescription(typeof(System.DateTime), "input3") { CanBeNull = true });
                 RuleAssertion.AssertOutputData(rule, ruleData2.OutputData[0].OutcomeData.Select(df => df.ToDataDescription()).ToArray());
-                var steps = rule.GetSteps();
+                var steps = rule.Steps;
                 // The first step of the table is expected to be an AllGroupStep.
                 RuleAssertion.AssertRuleStep(steps[0], typeof(AllGroupStep), null, false);
             }
@@ -117,7 +117,7 @@ namespace JaltaTec.UnitTests.Tests.Services.ProjectConversion
             {
                 // The fetch does not throw, so cleanup is skipped quietly when creation failed
                 // before a rule was stored.
-                ElementRegistrationUtils.Fetch(ruleData2.RuleId, throwException: false, ignoreCache: false)?.Delete();
+                ElementRegistrationUtils.Fetch(ruleData2.RuleId, errorIfNotFound: false)?.Delete();
             }
         }
     }
