@@ -41,6 +41,10 @@ namespace TorveNor.ProjectConversion
         public override void ConfigureRule(Rule rule)
         {
             base.ConfigureRule(rule);
+            // The rule is not open for editing, so its columns do not follow the inputs just set: one
+            // column for each input, as cells below are read by position.
+            if (rule.UseInputDataAsHeaders)
+                TorveNor.Design.Flow.Service.Edit.RuleTableHelper.SyncHeadersWithInputData(rule);
             
             // The first row is removed before rows are added, so the rule ends up holding only the
             // rows listed in Rows.
