@@ -95,7 +95,7 @@ namespace TorveNor.ProjectConversion
             return ElementType.Rule;
         }
 
-        // Copies identity, dates and inputs onto the target rule; inputs become an empty array
+        // Copies identity, dates, rule type and inputs onto the target rule; inputs become an empty array
         // when none are given. Subclasses call this before adding their own steps, as the
         // statement lookup relies on rule.InputData.
         public virtual void ConfigureRule(Rule rule)
@@ -104,6 +104,7 @@ namespace TorveNor.ProjectConversion
             rule.Name = this.RuleName;
             rule.BeginDate = this.BeginDate;
             rule.EndDate = this.EndDate;
+            rule.RuleType = this.RuleType;
             rule.InputData = ArrayUtilities.IsNotEmpty(this.InputData)
                 ? RuleCreator.CleanUpInputs(this.InputData)
                 : new DataDescription[0];
