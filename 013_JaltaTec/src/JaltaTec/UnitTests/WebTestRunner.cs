@@ -24,10 +24,18 @@ namespace JaltaTec.UnitTests
 
         /// <summary>
         /// Opens the portal (at subUrl below its base address when given) and runs the test; the test
-        /// logs in itself.
+        /// logs in itself. The runner records no video, keeps no pool, cache or reuse of drivers and
+        /// makes no page error or JavaScript checks: callers that name those options turn them off.
         /// </summary>
-        public static void RunTest(Action<RemoteWebDriver> test, string subUrl = null, bool closeBrowser = true, bool runInHeadless = true)
+        public static void RunTest(Action<RemoteWebDriver> test, string subUrl = null, bool closeBrowser = true, bool runInHeadless = true,
+            bool useAutoLogin = false, bool recordVideo = false, object driverPool = null, bool cacheLocalDriver = false,
+            bool isPerformLogin = false, bool reuseDriver = false, bool isPageErrorAssert = false, bool checkForErrorKeysOnHomePage = false, bool debugJS = false)
         {
+            if (useAutoLogin || isPerformLogin)
+            {
+                LoginUserAndRunTest(test, subUrl, closeBrowser);
+                return;
+            }
             Run(test, subUrl, null, closeBrowser, runInHeadless);
         }
 

@@ -286,6 +286,49 @@ namespace JaltaTec.UnitTests
             });
         }
 
+        /// <summary>
+        /// Opens the user portal (H) in the browser's session and returns its home page.
+        /// </summary>
+        public static Web.PageModels.HomePage SwitchToUserPortal(Web.PageModels.HomePage page, RemoteWebDriver driver) => SwitchPortal(driver, "H");
+
+        /// <summary>
+        /// Opens the studio (StudioH) in the browser's session and returns its home page.
+        /// </summary>
+        public static Web.PageModels.HomePage SwitchToStudioPortal(Web.PageModels.HomePage page, RemoteWebDriver driver) => SwitchPortal(driver, "StudioH");
+
+        private static Web.PageModels.HomePage SwitchPortal(RemoteWebDriver driver, string portal)
+        {
+            driver.Navigate().GoToUrl(Tests.Utilities.Helpers.GetBaseUrl() + "/" + portal + "/");
+            var home = new Web.PageModels.HomePage(driver);
+            home.WaitForPortalSpinner();
+            return home;
+        }
+
+        /// <summary>
+        /// Clicks an element that opens a new window or tab and moves the driver to that window.
+        /// </summary>
+        public static void ClickElementAndShiftFocusToNewWindow(RemoteWebDriver driver, IWebElement element)
+        {
+            var before = driver.WindowHandles.ToList();
+            element.Click();
+            driver.GetWaitableDriver().Until(d => d.WindowHandles.Count > before.Count);
+            driver.SwitchTo().Window(driver.WindowHandles.First(h => !before.Contains(h)));
+        }
+
+        /// <summary>
+        /// Closes the current (newly opened) window and moves the driver back to the parent window.
+        /// </summary>
+        public static void CloseNewOpenedWindowAndFocusToParentWindow(RemoteWebDriver driver, string parentWindowHandle)
+        {
+            driver.Close();
+            driver.SwitchTo().Window(parentWindowHandle);
+        }
+
+        /// <summary>
+        /// A number as a report shows it in Percent format ("P" of the current culture: 0.2 is 20.00 %).
+        /// </summary>
+        public static string ConverNumberToPercent(double number) => number.ToString("P", CultureInfo.CurrentCulture);
+
         private static bool WaitFor(Func<bool> condition, int timeoutSeconds)
         {
             DateTime end = DateTime.Now.AddSeconds(timeoutSeconds);

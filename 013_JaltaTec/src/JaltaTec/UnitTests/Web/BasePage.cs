@@ -406,20 +406,28 @@ namespace JaltaTec.UnitTests.Web
         /// <param name="message"></param>
         /// <param name="timeout"></param>
         /// <param name="matchEquals">Value matching conditions: Equals or Contains</param>
+        /// <param name="spans">The value may also be on one of the spans inside the element</param>
+        /// <param name="includeTolorableMargin">Values in px match within one pixel</param>
+        /// <param name="isRgb">Colours match as "rgb(r, g, b)" whatever form the browser gives</param>
         public virtual void AssertCssValue(IWebElement element, string css, string value, string message,
-            int timeout = 2, bool matchEquals = true)
+            int timeout = 2, bool matchEquals = true, bool spans = false, bool includeTolorableMargin = false, bool isRgb = false)
         {
             string cssValue = null;
             var result = false;
+            bool Matches(IWebElement e)
+            {
+                cssValue = CssHelper.GetCssValue(_driver, e, css);
+                if (isRgb) return cssValue != null && WebElementHelper.AssertColorOfElement(cssValue, value);
+                if (includeTolorableMargin && double.TryParse(cssValue?.Replace("px", ""), out var found)
+                    && double.TryParse(value.Replace("px", ""), out var expected)) return Math.Abs(found - expected) <= 1;
+                // In Contains mode a null CSS value throws inside the predicate.
+                return matchEquals ? string.Equals(cssValue, value) : cssValue.Contains(value);
+            }
 
             DoSafeFromStaling(() =>
             {
-                WaitUntil(() =>
-                {
-                    cssValue = CssHelper.GetCssValue(_driver, element, css);
-                    // In Contains mode a null CSS value throws inside the predicate.
-                    return result = matchEquals ? string.Equals(cssValue, value) : cssValue.Contains(value);
-                }, TimeSpan.FromSeconds(timeout));
+                WaitUntil(() => result = Matches(element) || spans && element.FindElements(By.TagName("span")).Any(Matches),
+                    TimeSpan.FromSeconds(timeout));
 
                 // The assertion runs inside the stale-safe wrapper so a stale element during the
                 // check is retried together with the wait.

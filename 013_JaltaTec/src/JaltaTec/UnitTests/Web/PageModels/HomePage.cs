@@ -133,6 +133,13 @@ namespace JaltaTec.UnitTests.Web.PageModels
         }
 
         /// <summary>
+        /// Opens the folder's page as the admin account.
+        /// </summary>
+        public HomePage(RemoteWebDriver driver, string folderId) : this(driver, folderId, pageName: null)
+        {
+        }
+
+        /// <summary>
         /// Represents the home page (i.e. the application) that opens a new page inside 
         /// the application
         /// </summary>

@@ -302,7 +302,7 @@ namespace JaltaTec.UnitTests.Web.Designers.RuleSet
             // The root is looked up afresh on every call instead of using rootElement, so the
             // lookup survives a page reload. The column title must match whole, ignoring case.
             // Returns null when no column has that title.
-            return (FindElementsSafe(GetRootElement(), By.ClassName("column-title")).FirstOrDefault(s => s.Text.Equals(type, StringComparison.OrdinalIgnoreCase)))?.FindParent(".column-container");
+            return (GetRootElement().FindElementsSafe(By.ClassName("column-title")).FirstOrDefault(s => s.Text.Equals(type, StringComparison.OrdinalIgnoreCase)))?.FindParent(".column-container");
         }
 
         IWebElement GetEntity(string type, string name)

@@ -16,7 +16,14 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls.Layouts
     /// </summary>
     public abstract class BaseLayout : BaseControl
     {
-        public abstract void PerformDrop(Actions action, Point coordinates);
+        /// <summary>
+        /// Releases a dragged control over the layout at the given offset; layouts that take
+        /// drops in an inner container override it.
+        /// </summary>
+        public virtual void PerformDrop(Actions action, Point coordinates)
+        {
+            action.MoveToElement(ControlLayoutElement, coordinates.X, coordinates.Y).Release().Build().Perform();
+        }
         protected BaseLayout(BasePage page, string componentId) : base(page, componentId) { }
 
 

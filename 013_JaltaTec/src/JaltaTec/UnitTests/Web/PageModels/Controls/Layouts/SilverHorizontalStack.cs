@@ -24,7 +24,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls.Layouts
         /// </summary>
         private IWebElement[] GetAllCell()
         {
-            return FindElementsSafe(horizontalStackContainer, By.ClassName("dp-stack-horizontal__cell")).ToArray();
+            return horizontalStackContainer.FindElementsSafe(By.ClassName("dp-stack-horizontal__cell")).ToArray();
         }
         private IWebElement GetCellByIndex(int index) => GetAllCell()[index];
 

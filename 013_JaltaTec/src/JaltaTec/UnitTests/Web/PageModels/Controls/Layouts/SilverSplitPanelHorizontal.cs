@@ -25,7 +25,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls.Layouts
 
         private IWebElement[] GetCells()
         {
-            return FindElementsSafe(horizontalSplitPanelContainer, By.ClassName("dp-split-horizontal__cell")).ToArray();
+            return horizontalSplitPanelContainer.FindElementsSafe(By.ClassName("dp-split-horizontal__cell")).ToArray();
         }
         /// <summary>
         /// Left maps to the first cell and any other value to the last cell.

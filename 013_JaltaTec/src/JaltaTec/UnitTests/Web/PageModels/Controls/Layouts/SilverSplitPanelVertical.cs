@@ -24,7 +24,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls.Layouts
 
         private IWebElement[] GetCells() 
         {
-            return FindElementsSafe(verticalSplitPanelContainer, By.ClassName("dp-split-vertical__cell")).ToArray();
+            return verticalSplitPanelContainer.FindElementsSafe(By.ClassName("dp-split-vertical__cell")).ToArray();
         }
         /// <summary>
         /// Top maps to the first cell and any other value to the last cell.

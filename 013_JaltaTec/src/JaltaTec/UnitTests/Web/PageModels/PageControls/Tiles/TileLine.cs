@@ -179,7 +179,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.PageControls.Tiles
                     tilePartPosition = tilePartX;
                     lineTextPosition = lineTextX;
                     break;
-                case HorizontalAlignment.Middle:
+                case HorizontalAlignment.Center:
                     // Size.Width is an int, so halving truncates before being stored as a double.
                     double tilePartCenter = tilePart.Size.Width / 2;
                     double lineTextWidth = lineText.Size.Width / 2;

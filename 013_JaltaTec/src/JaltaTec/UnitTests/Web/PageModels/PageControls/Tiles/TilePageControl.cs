@@ -234,7 +234,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.PageControls.Tiles
                     tilePartPosition = tilePartLocation.X;
                     linePosition = lineLocation.X;
                     break;
-                case HorizontalAlignment.Middle:
+                case HorizontalAlignment.Center:
                     // Centres use integer division; e.g. tile at X 100 width 201 gives centre 200.
                     var tilePartCenter = tilePart.Size.Width / 2;
                     var lineCenter = line.AlignmentInfo.Item2.Width / 2;

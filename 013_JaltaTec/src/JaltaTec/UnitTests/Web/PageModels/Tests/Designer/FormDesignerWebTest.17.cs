@@ -33,7 +33,6 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
     public partial class FormDesignerWebTest : BaseUnitTest
     {
         #region Test data
-        private const string FORM_ID = "ed704b26-82e5-11e9-9eac-902b34b80ee3";
         private const string GRID_ROOT_CONTAINER_ID = "5a6a7b68-33d8-423d-b9d5-88173b53492e";
         #endregion
 

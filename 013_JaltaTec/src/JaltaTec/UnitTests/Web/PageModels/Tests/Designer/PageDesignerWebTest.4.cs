@@ -280,7 +280,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
                 homePage.WaitForPortalSpinner();
 
                 // click on report viewer, set report viewer to grid mode.
-                ReportViewerPart reportViewer = homePage.GetComponentByID<ReportViewerPart>(id: "1f827b4a-a555-49e2-a601-98a1d346051e");
+                ReportViewerPart reportViewer = homePage.GetComponentByID<ReportViewerPart>(componentId: "1f827b4a-a555-49e2-a601-98a1d346051e");
                 // The page list is switched to grid mode so the row lookup and row actions below
                 // can find the page by its name.
                 reportViewer.ReportViewer.ReportViewMode = ReportViewMode.Grid;
@@ -420,28 +420,28 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
 
                     // On page form view, assert Image Part Controls are center aligned when button type is set to Image Button.
 
-                    RunActionImagePart runActionImagePart = homePage.GetComponentByID<RunActionImagePart>(id: runActionImagePartControlId);
+                    RunActionImagePart runActionImagePart = homePage.GetComponentByID<RunActionImagePart>(componentId: runActionImagePartControlId);
                     runActionImagePart.AssertImageAlignedToCenter();
 
-                    RunFolderActionButton runFolderActionButton = homePage.GetComponentByID<RunFolderActionButton>(id: runFolderActionButtonControlId);
+                    RunFolderActionButton runFolderActionButton = homePage.GetComponentByID<RunFolderActionButton>(componentId: runFolderActionButtonControlId);
                     // ButtonType is set on the page model so the alignment check reads the control
                     // as an image button, matching the type saved for these controls.
                     runFolderActionButton.ButtonType = ButtonType.Image;
                     runFolderActionButton.AssertImageAlignedToCenter();
 
-                    ImagePart imagePart = homePage.GetComponentByID<ImagePart>(id: imagePartControlId);
+                    ImagePart imagePart = homePage.GetComponentByID<ImagePart>(componentId: imagePartControlId);
                     imagePart.AssertImageAlignedToCenter();
 
-                    NavigateToParentFolder navigateToParentFolder = homePage.GetComponentByID<NavigateToParentFolder>(id: navigateToParentFolderControlId);
+                    NavigateToParentFolder navigateToParentFolder = homePage.GetComponentByID<NavigateToParentFolder>(componentId: navigateToParentFolderControlId);
 
                     navigateToParentFolder.ButtonType = ButtonType.Image;
                     navigateToParentFolder.AssertImageAlignedToCenter();
 
-                    RefreshPagePart refreshPagePart = homePage.GetComponentByID<RefreshPagePart>(id: refreshPagePartControlId);
+                    RefreshPagePart refreshPagePart = homePage.GetComponentByID<RefreshPagePart>(componentId: refreshPagePartControlId);
                     refreshPagePart.ButtonType = ButtonType.Image;
                     refreshPagePart.AssertImageAlignedToCenter();
 
-                    RunFlowButton runFlowButton = homePage.GetComponentByID<RunFlowButton>(id: runFlowButtonControlId);
+                    RunFlowButton runFlowButton = homePage.GetComponentByID<RunFlowButton>(componentId: runFlowButtonControlId);
                     runFlowButton.ButtonType = ButtonType.Image;
                     runFlowButton.AssertImageAlignedToCenter();
 
@@ -451,7 +451,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
 
                     homePage.WaitUntilSpinnerGone();
 
-                    reportViewer = homePage.GetComponentByID<ReportViewerPart>(id: "1f827b4a-a555-49e2-a601-98a1d346051e");
+                    reportViewer = homePage.GetComponentByID<ReportViewerPart>(componentId: "1f827b4a-a555-49e2-a601-98a1d346051e");
                     reportViewer.ReportViewer.ReportViewMode = ReportViewMode.Grid;
 
                     FrameworkUnitTestAssertion.Assert(reportViewer.ReportViewer.GridView.IsViewLoaded(),
@@ -479,28 +479,28 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
 
                     // On preview page dialog, assert Image Part Controls are center aligned when button type is set to Image Button.
 
-                    runActionImagePart = homePage.GetComponentByID<RunActionImagePart>(id: runActionImagePartControlId);
+                    runActionImagePart = homePage.GetComponentByID<RunActionImagePart>(componentId: runActionImagePartControlId);
                     FrameworkUnitTestAssertion.Assert(runActionImagePart.IsLoaded(), "Fail: Run Action Image Part is not loaded on the preview page dialog.");
                     runActionImagePart.AssertImageAlignedToCenter();
 
-                    runFolderActionButton = homePage.GetComponentByID<RunFolderActionButton>(id: runFolderActionButtonControlId);
+                    runFolderActionButton = homePage.GetComponentByID<RunFolderActionButton>(componentId: runFolderActionButtonControlId);
                     runFolderActionButton.ButtonType = ButtonType.Image;
                     FrameworkUnitTestAssertion.Assert(runActionImagePart.IsLoaded(), "Fail: Run Folder Action Button is not loaded on the preview page dialog.");
                     runFolderActionButton.AssertImageAlignedToCenter();
 
-                    imagePart = homePage.GetComponentByID<ImagePart>(id: imagePartControlId);
+                    imagePart = homePage.GetComponentByID<ImagePart>(componentId: imagePartControlId);
                     imagePart.AssertImageAlignedToCenter();
 
-                    navigateToParentFolder = homePage.GetComponentByID<NavigateToParentFolder>(id: navigateToParentFolderControlId);
+                    navigateToParentFolder = homePage.GetComponentByID<NavigateToParentFolder>(componentId: navigateToParentFolderControlId);
 
                     navigateToParentFolder.ButtonType = ButtonType.Image;
                     navigateToParentFolder.AssertImageAlignedToCenter();
 
-                    refreshPagePart = homePage.GetComponentByID<RefreshPagePart>(id: refreshPagePartControlId);
+                    refreshPagePart = homePage.GetComponentByID<RefreshPagePart>(componentId: refreshPagePartControlId);
                     refreshPagePart.ButtonType = ButtonType.Image;
                     refreshPagePart.AssertImageAlignedToCenter();
 
-                    runFlowButton = homePage.GetComponentByID<RunFlowButton>(id: runFlowButtonControlId);
+                    runFlowButton = homePage.GetComponentByID<RunFlowButton>(componentId: runFlowButtonControlId);
                     runFlowButton.ButtonType = ButtonType.Image;
                     runFlowButton.AssertImageAlignedToCenter();
                 }

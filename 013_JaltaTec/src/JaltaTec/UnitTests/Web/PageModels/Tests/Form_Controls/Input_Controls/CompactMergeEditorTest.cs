@@ -43,7 +43,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Input_Controls
                 // The merge field is appended after the existing text, so the expected value is
                 // the startup text with "MDT1.SUB1.VAR1" joined to it and no separator. The check
                 // retries until it matches because the editor updates after the dialog closes.
-                mergeEditor.AssertUntilTextMatch(expectedText, failMessage: "Fail: RichText value does not matched.");
+                mergeEditor.AssertUntilTextMatch(expectedText, errorMessage: "Fail: RichText value does not matched.");
 
                 Button.Click();
 
@@ -58,7 +58,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Input_Controls
                 // ACCOUNT___MDT1.SUB1.VAR1___". If the first form's text changes, this value has
                 // to change with it.
                 expectedText = "ADMINISTRATOR ACCOUNT___MDT1.SUB1.VAR1___";
-                mergeEditor.AssertUntilTextMatch(expectedText, failMessage: "Fail: RichText value does not matched on the mapping form.");
+                mergeEditor.AssertUntilTextMatch(expectedText, errorMessage: "Fail: RichText value does not matched on the mapping form.");
 
             });
         }

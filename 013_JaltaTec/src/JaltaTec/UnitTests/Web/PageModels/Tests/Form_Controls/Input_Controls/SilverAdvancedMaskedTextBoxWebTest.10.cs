@@ -16,9 +16,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Input_Controls
     /// re-creating a control in a flow breaks the lookup.
     /// </summary>
     [TestFixture]
-    [FrameworkUnitTestCategory(new[] { "Form Controls", "Form Input Controls" })]
-
-    public class SilverAdvancedMaskedTextBoxWebTest : BaseUnitTest
+    public partial class SilverAdvancedMaskedTextBoxWebTest : BaseUnitTest
     {
         [Test]
         public void VisibilityRuleTestForSSNValueType()

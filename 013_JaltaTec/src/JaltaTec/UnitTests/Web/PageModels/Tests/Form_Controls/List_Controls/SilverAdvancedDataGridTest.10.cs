@@ -14,12 +14,6 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
     public partial class SilverAdvancedDataGridTest : BaseUnitTest
     {
 
-        public virtual string Culture { get; } = "English (United States)";
-
-        public virtual string UserId { get; } = "User32";
-
-        public virtual string Password { get; } = "Password32";
-
         [Test]
         public void InLineEditSortingTest()
         {

@@ -22,10 +22,6 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
     {
         // the following properties are templated with their defaults
         // since tests are commonly run inside a parent master unit test; flipping these will override the parent test's settings during execution
-        public virtual string Culture => "en-CA";
-        public virtual string UserId => this.Configurations.GetUnitTestConfig().DefaultUserID;
-        public virtual string Password => this.Configurations.GetUnitTestConfig().DefaultUserPassword;
-
         [Test]
         public void OutputAllModeValidationTest()
         {

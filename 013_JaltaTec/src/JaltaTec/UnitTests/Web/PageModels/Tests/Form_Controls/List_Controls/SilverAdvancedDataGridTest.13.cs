@@ -19,25 +19,6 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
     {
 
         /// <summary>
-        /// These have no setter or initializer, so they return null unless a derived fixture
-        /// overrides them. Culture is copied onto every grid, and the credentials are passed to
-        /// each run of the flow.
-        /// </summary>
-        public virtual string Culture
-        {
-            get;
-        }
-
-        public virtual string UserId
-        {
-            get;
-        }
-        public virtual string Password
-        {
-            get;
-        }
-
-        /// <summary>
         /// Test to validate mapping across different modes of advanced grid: Outputall, multiselect, SingleSelect and Inlineedit.
         /// </summary>
         [Test]

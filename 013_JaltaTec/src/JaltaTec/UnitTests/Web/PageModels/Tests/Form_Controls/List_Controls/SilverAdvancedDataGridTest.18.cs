@@ -17,22 +17,6 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
     public partial class SilverAdvancedDataGridTest : BaseUnitTest
     {
 
-        /// <summary>
-        /// Culture is virtual so a derived fixture can rerun the same steps under another culture.
-        /// The grids and the date and number filter strings all follow it.
-        /// </summary>
-        public virtual string Culture { get => "en"; }
-
-        /// <summary>
-        /// The login is virtual so derived fixtures can run the flows as another account.
-        /// </summary>
-        public virtual string UserId { get => "admin@company.example"; }
-
-        /// <summary>
-        /// Like UserId, this is overridable per derived fixture and is passed to every RunFlowPage.
-        /// </summary>
-        public virtual string Password { get => "PASSWORD_PLACEHOLDER"; }
-
         [Test]
         public void BasicFilteringTest()
         {

@@ -16,14 +16,6 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
     public partial class SilverAdvancedDataGridTest : BaseUnitTest
     {
 
-        /// <summary>
-        /// These are virtual so a derived fixture can rerun both tests under another culture or
-        /// account. Culture is copied onto each grid before any grid value is read.
-        /// </summary>
-        public virtual string Culture { get; } = "en-US";
-        public virtual string UserId { get; } = "user";
-        public virtual string Password { get; } = "user";
-
 
         /// <summary>
         /// Runs one scenario per grid mode on the same form: load four rows, move the selection to

@@ -23,19 +23,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
 	public partial class SilverAdvancedDataGridTest : BaseUnitTest
 	{
 		#region Culture
-		/// <summary>
-		/// This has no setter or initializer, so it returns null here; a derived fixture must
-		/// override it to run the grids under a specific culture.
-		/// </summary>
-		public virtual string Culture { get; }
 		#endregion
-		/// <summary>
-		/// Like Culture, this and Password stay null unless a derived fixture overrides them. They
-		/// are passed straight to every RunFlowPage.
-		/// </summary>
-		public virtual string UserId { get; }
-		public virtual string Password { get; }
-
 		[Test]
 		public void AlternateRowAndSelectedRowStyleTest()
 		{

@@ -17,19 +17,6 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
     [TestFixture]
     public partial class SilverAdvancedDataGridTest : BaseUnitTest
     {
-        /// <summary>
-        /// Kept virtual so a derived fixture can rerun every test under another culture; each grid
-        /// copies this value before any text is asserted, so pagination text and values must be
-        /// given in the culture set here.
-        /// </summary>
-        public virtual String Culture => "en-US";
-        /// <summary>
-        /// Empty by default; a derived fixture can override these to run the same flows under other
-        /// credentials, and each page model is given them when it is built.
-        /// </summary>
-        public virtual String UserId => "";
-        public virtual String Password => "";
-
         [Test]
         public void PaginationTest()
         {

@@ -15,12 +15,6 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
 	[TestFixture]
 	public partial class SilverAdvancedDataGridTest : BaseUnitTest
 	{
-		// These virtual getter-only properties are meant to be overridden by derived fixtures that
-		// run the same tests with other users or cultures.
-		public virtual String Culture { get; }
-		public virtual String UserId { get; }
-		public virtual String Password { get; }
-
 		[Test]
 		public void SelectedRowStyleSettingOnDesignerStudio()
 		{

@@ -12,13 +12,6 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
     [TestFixture]
     public partial class SilverAdvancedDataGridTest : BaseUnitTest
     {
-        /// <summary>
-        /// Auto-properties with no setter, so here both return null. A derived fixture can override
-        /// them to supply real credentials to RunFlowPage.
-        /// </summary>
-        public virtual string UserId { get; }
-        public virtual string Password { get; }
-
         [Test]
         public void MultiSelectionOnPaginationTest()
         {

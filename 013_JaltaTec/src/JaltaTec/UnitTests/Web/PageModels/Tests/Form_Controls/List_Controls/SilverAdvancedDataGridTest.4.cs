@@ -15,14 +15,6 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
     {
         #region Public Properties
 
-        /// <summary>
-        /// Culture, UserId and Password return null here and are meant to be supplied by derived
-        /// fixtures; every grid is given the Culture so values are read in that culture.
-        /// </summary>
-        public virtual string Culture { get; }
-        public virtual string UserId { get; }
-        public virtual string Password { get; }
-
         #endregion
 
         #region Public Methods

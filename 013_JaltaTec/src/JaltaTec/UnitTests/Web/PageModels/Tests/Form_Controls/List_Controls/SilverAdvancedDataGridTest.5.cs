@@ -15,14 +15,6 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
     [TestFixture]
     public partial class SilverAdvancedDataGridTest : BaseUnitTest
     {
-        /// <summary>
-        /// These members are virtual so a derived fixture can rerun the same steps under another
-        /// culture or login. Every grid receives Culture before any message is compared.
-        /// </summary>
-        public virtual string Culture { get; } = "default";
-        public virtual string UserId { get; } = ConfigData.UserId;
-        public virtual string Password { get; } = ConfigData.Password;
-
         [Test]
         public void MultipleSelectModeValidationTest()
         {

@@ -14,14 +14,6 @@ using JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors;
 [TestFixture]
 public partial class SilverAdvancedDataGridTest : BaseUnitTest
 {
-    /// <summary>
-    /// These three properties have no body here, so they return null unless a derived fixture
-    /// overrides them. Culture, user and password are meant to come from those fixtures.
-    /// </summary>
-    public virtual string Culture { get; }
-    public virtual string UserId { get; }
-    public virtual string Password { get; }
-
 
     [Test]
     public void InLineEditModeValidationTest ()

@@ -14,12 +14,6 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
     [TestFixture]
     public partial class SilverAdvancedDataGridTest: BaseUnitTest
     {
-        public virtual string Culture => "it-IT";
-
-        public virtual string UserId => "qa.user361@mailbox.example";
-
-        public virtual string Password=> "<PASSWORD>";
-
         /// <summary>
         /// To verify data flow capability of Advanced Data Grid Control with select mode - "Inline Edit Mode".
         /// </summary>

@@ -21,15 +21,6 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
     [TestFixture]
     public partial class SilverAdvancedDataGridTest : BaseUnitTest
     {
-        /// <summary>
-        /// Culture, UserId and Password are virtual so a derived fixture can run the same steps
-        /// under another culture or account. Every grid gets Culture assigned right after it is
-        /// looked up.
-        /// </summary>
-        public virtual string Culture => "en-US";
-        public virtual string UserId => UserRepository.AdministratorUserId;
-        public virtual string Password => UserRepository.AdministratorUserPassword;
-
         [Test]
         public void InlineEditModeTabbingTest()
         {

@@ -13,31 +13,6 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
 	[TestFixture]
 	public partial class SilverDynamicDataGridTest : BaseUnitTest
 	{		
-		/// <summary>
-		/// Copied onto every grid before its rows are read, so value matching and row counts work
-		/// with en-US text.
-		/// </summary>
-		public virtual string Culture
-		{
-			get	{
-	        	return "en-US";	
-	        }
-        }
-
-		public virtual string UserId
-		{
-			get	{
-	        	return "Internal:Default Admin";	
-	        }
-        }
-
-		public virtual string Password
-		{
-			get	{
-	        	return "YOUR_PASSWORD";	
-	        }
-        }
-		
 		[Test]
         public void MapValuesFromAllModesToSingleSelectMode()
 		{

@@ -17,9 +17,9 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
     public partial class SilverDynamicDataGridTest : BaseUnitTest
     {
 
-        public virtual string Culture { get; }
-        public virtual string UserId { get; }
-        public virtual string Password { get; }
+        public virtual string Culture { get { return "en-US"; } }
+        public virtual string UserId { get { return "admin@portal.example"; } }
+        public virtual string Password { get { return "admin"; } }
 
         /// <summary>
         /// Walks the outcome-rule form through five grid modes in a fixed order, returning to Step

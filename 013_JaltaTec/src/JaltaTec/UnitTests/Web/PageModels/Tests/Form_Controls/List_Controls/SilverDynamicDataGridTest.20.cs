@@ -15,15 +15,6 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
     [TestFixture]
     public partial class SilverDynamicDataGridTest : BaseUnitTest
     {
-        /// <summary>
-        /// Getter-only auto-properties with no initializer, so this fixture returns null for
-        /// Culture, UserId and Password. A derived fixture can override them to rerun every test
-        /// here under another culture or account.
-        /// </summary>
-        public virtual string Culture { get; }
-        public virtual string UserId { get; }
-        public virtual string Password { get; }
-
         [Test]
         public void ColumnPropertiesTest()
         {

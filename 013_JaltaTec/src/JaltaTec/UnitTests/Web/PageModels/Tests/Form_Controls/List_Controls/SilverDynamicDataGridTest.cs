@@ -19,13 +19,6 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
     public partial class SilverDynamicDataGridTest : BaseUnitTest
     {
         private System.Globalization.CultureInfo cultureInfo;
-        /// <summary>
-        /// These members are virtual so a derived fixture can run the same tests with another
-        /// culture, account or time format.
-        /// </summary>
-        public virtual string Culture { get { return "en-US"; } }
-        public virtual string UserId { get { return "admin@portal.example"; } }
-        public virtual string Password { get { return "admin"; } }
         public virtual TimeFormats TimeFormat { get { return TimeFormats.Format24Hr; } }
 
         [OneTimeSetUp]

@@ -35,17 +35,17 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.UserControls
                 FrameworkUnitTestAssertion.Assert(mtrUCListContainer.IsLoaded, "Fail: MTR with date time type is not loaded on form load");
 
                 //data Check box
-                var booleanComboBox = mtrUCListContainer.GetComponentByID<SilverCheckBox>("05f7a5db-d515-46d4-b8c8-640c053b5081", index: 0);
-                var booleanTypeValueLabel = mtrUCListContainer.GetComponentByID<SilverLabel>("a3822961-e6e1-4da0-9b67-9d2ce593f887", index: 0);
+                var booleanComboBox = mtrUCListContainer.GetComponentByID<SilverCheckBox>("05f7a5db-d515-46d4-b8c8-640c053b5081", rowIndex: 0);
+                var booleanTypeValueLabel = mtrUCListContainer.GetComponentByID<SilverLabel>("a3822961-e6e1-4da0-9b67-9d2ce593f887", rowIndex: 0);
                 //data date time picker
-                var dateTimeTypeDateTimePicker = mtrUCListContainer.GetComponentByID<SilverDateTimePicker>("ec939d2f-0b4f-461a-b4bf-6467bb0170d2", index: 1);
-                var dateTimeTypeValueLabel = mtrUCListContainer.GetComponentByID<SilverLabel>("28073dee-41e1-4b5f-92ba-324c973bf65d", index: 1);
+                var dateTimeTypeDateTimePicker = mtrUCListContainer.GetComponentByID<SilverDateTimePicker>("ec939d2f-0b4f-461a-b4bf-6467bb0170d2", rowIndex: 1);
+                var dateTimeTypeValueLabel = mtrUCListContainer.GetComponentByID<SilverLabel>("28073dee-41e1-4b5f-92ba-324c973bf65d", rowIndex: 1);
                 // data number box
-                var ageTypeNumberBoxValue = mtrUCListContainer.GetComponentByID<SilverNumberBox>("6e20c1a3-e244-4841-a397-23793eb4969e", index: 2);
-                var ageTypeValueLabel = mtrUCListContainer.GetComponentByID<SilverLabel>("04a22675-1541-4fe9-9091-635f1bdb5bb6", index: 2);
+                var ageTypeNumberBoxValue = mtrUCListContainer.GetComponentByID<SilverNumberBox>("6e20c1a3-e244-4841-a397-23793eb4969e", rowIndex: 2);
+                var ageTypeValueLabel = mtrUCListContainer.GetComponentByID<SilverLabel>("04a22675-1541-4fe9-9091-635f1bdb5bb6", rowIndex: 2);
                 //data text input
-                var firstNameTypeTextBoxValue = mtrUCListContainer.GetComponentByID<SilverTextBox>("fe9ce06c-57e5-473b-82e5-64534f364067", index: 3);
-                var firstNameTypeValueLabel = mtrUCListContainer.GetComponentByID<SilverLabel>("6f6e09ed-c8e6-408e-bca8-d17bae20cff8", index: 3);
+                var firstNameTypeTextBoxValue = mtrUCListContainer.GetComponentByID<SilverTextBox>("fe9ce06c-57e5-473b-82e5-64534f364067", rowIndex: 3);
+                var firstNameTypeValueLabel = mtrUCListContainer.GetComponentByID<SilverLabel>("6f6e09ed-c8e6-408e-bca8-d17bae20cff8", rowIndex: 3);
 
                 //assert components are loaded
                 FrameworkUnitTestAssertion.Assert(booleanComboBox.IsLoaded, "Fail: Checkbox is not loaded on MTR first row");
@@ -108,7 +108,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.UserControls
                 06. clear button to clear selected value
                 07. get selected value and displaying value after clear */
 
-                var comboBoxRow1 = mtrControl.GetComponentByID<SilverCombo>("993f1d91-82c5-49d9-a0fa-bac2cae75143", index: 0);
+                var comboBoxRow1 = mtrControl.GetComponentByID<SilverCombo>("993f1d91-82c5-49d9-a0fa-bac2cae75143", rowIndex: 0);
                 FrameworkUnitTestAssertion.Assert(comboBoxRow1.IsLoaded, "Fail: SilverCombo as is not loaded on the 1st row");
                 // The first click opens the list and a second click closes it; the list-open
                 // assertions depend on this toggling.
@@ -166,7 +166,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.UserControls
                 * 04. getting selected value and displaying value
                 * 05. getting selected value and displaying value. clear button no effect here
                 */
-                var comboBoxRow2 = mtrControl.GetComponentByID<SilverCombo>("993f1d91-82c5-49d9-a0fa-bac2cae75143", index: 1);
+                var comboBoxRow2 = mtrControl.GetComponentByID<SilverCombo>("993f1d91-82c5-49d9-a0fa-bac2cae75143", rowIndex: 1);
 
                 //assert 2nd row combo
                 FrameworkUnitTestAssertion.Assert(comboBoxRow2.IsLoaded, "Fail: SilverCombo as is not loaded on the 2nd row");
@@ -228,10 +228,10 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.UserControls
                 // for up to 10 seconds; exactly one row is expected.
                 FrameworkUnitTestAssertion.Assert(mtrUCListContainer.MatchRowCountWithWait(1, TimeSpan.FromSeconds(10)), $"Fail: User control list container row count does not match on startup. Expected: '1' and Actual: '{mtrUCListContainer.GetUserControlItemsCount()}'.");
 
-                var firstNameControlWithinUC = mtrUCListContainer.GetComponentByID<JSBasedFormDataComponent>("cde283de-c651-4daf-8ddb-23867e0bbd7b", index: 0);
+                var firstNameControlWithinUC = mtrUCListContainer.GetComponentByID<JSBasedFormDataComponent>("cde283de-c651-4daf-8ddb-23867e0bbd7b", rowIndex: 0);
                 FrameworkUnitTestAssertion.Assert(firstNameControlWithinUC.IsLoaded, "JS data control displaying FirstName does not loaded within mixed type repeater");
 
-                var lastNameTextControlWithinUC = mtrUCListContainer.GetComponentByID<SilverTextBox>("2501c3c6-88e8-4e55-b246-ec753070a9ef", index: 0);
+                var lastNameTextControlWithinUC = mtrUCListContainer.GetComponentByID<SilverTextBox>("2501c3c6-88e8-4e55-b246-ec753070a9ef", rowIndex: 0);
                 FrameworkUnitTestAssertion.Assert(lastNameTextControlWithinUC.IsLoaded, "TextBox displaying LastName does not loaded within mixed type repeater");
 
                 firstNameControlWithinUC.AssertUntilTextMatch("Anika", "JS data control value does not matched when present inside mixed type repeater");

@@ -14,11 +14,6 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
     [TestFixture]
     public partial class GridViewTest : BaseUnitTest
     {       
-        /// <summary>
-        /// All three pages live in this one folder. Each test passes the folder ID together with
-        /// its own page name, so the page names only need to be unique within this folder.
-        /// </summary>
-        const string GRID_VIEW_FOLDER_ID = @"39305ddc-e3dc-11e7-b04a-902b34bb47a3";
 
         /// <summary>
         /// Steps build on each other. Each section expects the selection, sort, grouping or filter

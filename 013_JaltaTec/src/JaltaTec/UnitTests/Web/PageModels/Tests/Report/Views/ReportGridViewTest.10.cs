@@ -16,12 +16,6 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
     [TestFixture]
     internal partial class ReportGridViewTest : BaseUnitTest
     {
-        /// <summary>
-        /// Every test opens its page from this one folder, so all the page names below must exist
-        /// inside it.
-        /// </summary>
-        private const string GRID_VIEW_FOLDER_ID = "39305ddc-e3dc-11e7-b04a-902b34bb47a3";
-
         [Test]
         public void FlowInlineFieldTest()
         {
