@@ -203,12 +203,11 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls {
             // Dispatch on T is exact, so a boxed bool passed as object falls into the text branch
             // and is typed via ToString.
             Type type = typeof(T);
+            IWebElement editableCell = null;
+            IWebElement inputElement = null;
             if (dataGridMode == AdvancedDataGridMode.InlineEdit) {
 
                 dynamic _rowIndex = rowIndex;
-
-                IWebElement editableCell = null;
-                IWebElement inputElement = null;
 
                 WaitUntil(() => {
                     editableCell = GetEditableCell(_rowIndex, columnName, index);
@@ -359,7 +358,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls {
 
             var textMatched = false;
             // Uses the CultureInfo field, which is null unless Culture was assigned.
-            var expectedValueOnInput = AdvancedGridView.GetFormattedDateTimeValue(DateTimeFormat.LocalizedShortDateLocalizedShortTime, datetime, CultureInfo);
+            var expectedValueOnInput = AdvancedGridView.GetFormattedDateTimeValue(DateTimeFormat.ShortDateTime, datetime, CultureInfo);
             WaitUntil(() => {
                 return textMatched = inputElement.GetAttribute("value") == expectedValueOnInput;
             }, TimeSpan.FromSeconds(5));

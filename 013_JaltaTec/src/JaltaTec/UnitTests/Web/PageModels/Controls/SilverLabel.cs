@@ -3,7 +3,7 @@ using JaltaTec.UnitTests.Web.Extenders;
 using TorveNor.Utilities.FrameworkUnitTests;
 using OpenQA.Selenium;
 using Welnotec.Components;
-using static JaltaTec.UnitTests.Web.Extenders.WebTestsHelper;
+using static JaltaTec.UnitTests.WebTestsHelper;
 using TorveNor.Design.Properties;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Controls

@@ -32,7 +32,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
         public virtual String Culture { get { return "en-US"; } }
         public virtual String UserId { get { return "admin@company.example"; } }
         public virtual String Password { get { return "<admin-password>"; } }
-        public virtual TimeFormats TimeFormat { get { return TimeFormats.H12; } }        
+        public virtual TimeFormats TimeFormat { get { return TimeFormats.Use12HourFormat; } }        
 
         /// <summary>
         /// NUnit runs this once per fixture, before any test.

@@ -13,38 +13,6 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
     public partial class SilverAdvancedDataGridTest : BaseUnitTest
     {
 
-        /// <summary>
-        /// This returns the name of cultureInfo. It is virtual so a derived fixture can run the
-        /// same tests under another culture.
-        /// </summary>
-        public virtual string Culture
-        {
-            get
-            {
-                return cultureInfo.Name;
-            }
-        }
-
-        /// <summary>
-        /// The user name and password are virtual so that a derived fixture can sign in as a
-        /// different user.
-        /// </summary>
-        public virtual string UserId
-        {
-            get
-            {
-                return "admin";
-            }
-        }
-
-        public virtual string Password
-        {
-            get
-            {
-                return "admin";
-            }
-        }
-
         [Test]
         public void MapValuesFromAllModesToOutputAllMode()
         {
