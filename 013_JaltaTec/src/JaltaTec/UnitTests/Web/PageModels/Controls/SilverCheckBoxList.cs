@@ -277,7 +277,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls
                             // it.
                             WaitUntil(() =>
                             {
-                                checkox = cb.FindElementSafeWithWait(By.TagName("span"), throwIfNotFound: 10);
+                                checkox = cb.FindElementSafeWithWait(By.TagName("span"), timeout: 10);
                                 return checkox != null && checkox.Displayed;
                             }, TimeSpan.FromSeconds(10));
                             checkox.ActionClick();
@@ -429,7 +429,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls
             // Waits for the count to settle, then asserts, so a count that still differs fails
             // with errorMessage.
             WaitUntil(() => GetAllSelectedCheckBox().Count() == expectedValue, wait);
-            FrameworkAssert.AreEqual(expectedValue, GetAllSelectedCheckBox().Count(), errorMessage);
+            FrameworkUnitTestAssertion.AssertEqual(GetAllSelectedCheckBox().Count(), expectedValue, errorMessage);
         }
         #endregion
     }
