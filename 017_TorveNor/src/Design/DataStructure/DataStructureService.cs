@@ -419,6 +419,22 @@ namespace TorveNor.Design.DataStructure
         public static void UpdateDataStructureCodeBuckets()
         {
             log.Debug("rebuilding data structure code buckets");
+            StoreDataStructureCodeBucket();
+            try
+            {
+                CodeBucketHelper.BuildAndCompileAllCodeBuckets();
+            }
+            catch (BusinessRuleException)
+            {
+                // The failed compile marked the structures whose code did not compile invalid: their
+                // code leaves the bucket, so that the next compile of any bucket does not fail on it.
+                StoreDataStructureCodeBucket();
+                throw;
+            }
+        }
+
+        private static void StoreDataStructureCodeBucket()
+        {
             DataStructureCodeGenerator generator = new DataStructureCodeGenerator();
             List<FileData> files = new List<FileData>();
             List<AbstractAssemblyReference> references = new List<AbstractAssemblyReference>();
@@ -430,7 +446,6 @@ namespace TorveNor.Design.DataStructure
                 references.AddRange(generator.GetReferencedAssembliesFromDefinedDataStructure(structure).Where(r => !references.Contains(r)));
             }
             CodeBucketService.UpdateCodeBucketData(CODE_BUCKET_NAME, files.ToArray(), references.ToArray(), BucketUpdateType.Override, true);
-            CodeBucketHelper.BuildAndCompileAllCodeBuckets();
         }
     }
 }
