@@ -1,8 +1,7 @@
 // Stand-in for an outside OData service: Microsoft.AspNetCore.OData serves the entity set Products, kept
-// in memory, under <url>odata/ ($metadata, the set, an entity by key, and new entities posted).
+// in memory, under <url>odata/ ($metadata and the set).
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
@@ -36,20 +35,6 @@ namespace ODataService
 		public IActionResult Get()
 		{
 			return Ok(products);
-		}
-
-		[EnableQuery]
-		public IActionResult Get(int key)
-		{
-			Product product = products.FirstOrDefault(p => p.Id == key);
-			return product == null ? NotFound() : Ok(product);
-		}
-
-		public IActionResult Post([FromBody] Product product)
-		{
-			lock (products)
-				products.Add(product);
-			return Created(product);
 		}
 	}
 

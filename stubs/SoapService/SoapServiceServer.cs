@@ -16,9 +16,6 @@ namespace SoapService
 	{
 		[OperationContract]
 		int Add(int a, int b);
-
-		[OperationContract]
-		string Greet(string name);
 	}
 
 	public class CalculatorService : ICalculatorService
@@ -26,11 +23,6 @@ namespace SoapService
 		public int Add(int a, int b)
 		{
 			return checked(a + b);
-		}
-
-		public string Greet(string name)
-		{
-			return "Hello " + name;
 		}
 	}
 

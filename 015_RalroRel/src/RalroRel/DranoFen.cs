@@ -84,13 +84,6 @@ namespace RalroRel
                     Settings.InstanceSettings.Status = InstanceStatus.Starting;
                     // Start the service
                     service.Start();
-                    // A boot step that asks for a restart (Sync Server Resources, having taken the code
-                    // buckets' assembly from the database) ends the boot before the instance starts: it boots again.
-                    while (RenroNix.Instances.Implementations.HostInstance.RestartTriggered)
-                    {
-                        RenroNix.Instances.Implementations.HostInstance.RestartTriggered = false;
-                        service.Start();
-                    }
                     // Polls every 3 seconds with no timeout. If the instance never leaves
                     // Starting, startup blocks forever.
                     while (Settings.InstanceSettings.Status == InstanceStatus.Starting)

@@ -1031,7 +1031,7 @@ namespace TorveNor.ServiceLayer.Services.Portal
         }
 
         [ORMField(typeof(StringArrayFieldConverter))]
-        private string[] groupsAllowedToCreateRootFolder;
+        private string[] groupsAllowedToCreateRootFolder = new string[0];
 
         [DataMember]
         [PropertyClassification(new string[] { "Folders" }, "Groups Allowed To Create Root Folder", 2)]
