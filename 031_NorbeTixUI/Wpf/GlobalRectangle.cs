@@ -26,6 +26,11 @@ namespace NorbeTix.UI
 			this.size = size;
 		}
 
+		public GlobalRectangle(UIElement sourceElement, Rect rect)
+			: this(sourceElement, rect.Location, rect.Size)
+		{
+		}
+
 		/// <summary>
 		/// The rectangle in the target's coordinates (no target: the root visual's).
 		/// </summary>

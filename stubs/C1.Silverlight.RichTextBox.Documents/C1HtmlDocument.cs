@@ -55,6 +55,19 @@ namespace C1.Silverlight.RichTextBox.Documents
             node.Parent = this;
             this.children.Add(node);
         }
+
+        public void Add(C1HtmlNode node)
+        {
+            this.AddChild(node);
+        }
+
+        public bool Remove(C1HtmlNode node)
+        {
+            if (!this.children.Remove(node))
+                return false;
+            node.Parent = null;
+            return true;
+        }
     }
 
     public class C1HtmlText : C1HtmlNode

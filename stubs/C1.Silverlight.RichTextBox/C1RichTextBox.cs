@@ -1,149 +1,476 @@
-// Stand-in for ComponentOne's C1RichTextBox: a WPF RichTextBox whose document is read from and written to HTML
+// Stand-in for ComponentOne's C1RichTextBox: a WPF RichTextBox that shows and edits a C1Document, read from and written to HTML
 namespace C1.Silverlight.RichTextBox
 {
     using System;
+    using System.Collections.Generic;
     using System.Linq;
-    using System.Net;
-    using System.Text;
     using System.Windows;
+    using System.Windows.Controls;
     using System.Windows.Documents;
+    using System.Windows.Input;
+    using System.Windows.Navigation;
     using C1.Silverlight.RichTextBox.Documents;
+    using C1.Silverlight.SpellChecker;
 
+    /// <summary>
+    /// The document model (Document) is what the box's members read and edit; the box shows it in its
+    /// WPF FlowDocument, built anew after each change (once per history group), and text typed into
+    /// the FlowDocument is read back into the model.
+    /// </summary>
     public class C1RichTextBox : System.Windows.Controls.RichTextBox
     {
-        /// <summary>
-        /// The document's plain text, without the line break that ends its last paragraph.
-        /// </summary>
-        public string Text
+        private C1Document document;
+        private C1TextRange selection;
+        private TextWrapping textWrapping = TextWrapping.Wrap;
+        private bool rendering;
+        private bool pendingChange;
+        // The WPF element shown for each model element, from the last rendering.
+        private readonly Dictionary<C1TextElement, TextElement> views = new Dictionary<C1TextElement, TextElement>();
+
+        public C1RichTextBox()
         {
-            get { return new TextRange(this.Document.ContentStart, this.Document.ContentEnd).Text.TrimEnd('\r', '\n'); }
+            this.HtmlFilter = new HtmlFilter();
+            this.DocumentHistory = new DocumentHistory();
+            this.DocumentHistory.GroupClosed += (sender, e) => this.FlushChange();
+            this.ViewManager = new C1RichTextViewManager(this);
+            this.Document = new C1Document();
+            base.TextChanged += this.OnViewTextChanged;
+            base.SelectionChanged += this.OnViewSelectionChanged;
+            DataObject.AddPastingHandler(this, this.OnViewPasting);
+            this.AddHandler(Hyperlink.RequestNavigateEvent, new RequestNavigateEventHandler(this.OnViewRequestNavigate));
         }
 
         /// <summary>
-        /// The document as HTML. Setting it parses the HTML: block elements (p, div, h1-h6, li) become
-        /// paragraphs, b/strong, i/em and u bold, italic and underlined spans, a hyperlinks, br line breaks,
-        /// and text runs; reading it writes the paragraphs back in the same elements.
+        /// Raised after the document changed, by an edit in the box or through the model.
+        /// </summary>
+        public new event EventHandler<C1TextChangedEventArgs> TextChanged;
+
+        /// <summary>
+        /// Raised before a paste; a handler that sets Handled cancels it.
+        /// </summary>
+        public event EventHandler<ClipboardEventArgs> ClipboardPasting;
+
+        /// <summary>
+        /// Raised when a hyperlink of the document is followed.
+        /// </summary>
+        public event EventHandler<RequestNavigateEventArgs> RequestNavigate;
+
+        public HtmlFilter HtmlFilter { get; private set; }
+
+        public DocumentHistory DocumentHistory { get; private set; }
+
+        public C1RichTextViewManager ViewManager { get; private set; }
+
+        public C1SpellChecker SpellChecker { get; set; }
+
+        /// <summary>
+        /// The document; an element other than a document that is set here becomes the content of a new one.
+        /// </summary>
+        public new C1TextElement Document
+        {
+            get { return this.document; }
+            set
+            {
+                if (this.document != null)
+                    this.document.Changed -= this.OnDocumentChanged;
+                this.document = value as C1Document;
+                if (this.document == null)
+                {
+                    this.document = new C1Document();
+                    if (value != null)
+                        this.document.Children.Add(value);
+                }
+                this.document.Changed += this.OnDocumentChanged;
+                this.selection = new C1TextRange(this.document.ContentEnd, this.document.ContentEnd);
+                this.OnDocumentChanged(this.document, EventArgs.Empty);
+            }
+        }
+
+        /// <summary>
+        /// The document as HTML (see HtmlFilter.ConvertToDocument and ConvertFromDocument).
         /// </summary>
         public string Html
         {
-            get { return WriteHtml(this.Document); }
+            get { return this.GetHtml(HtmlEncoding.Minimum); }
+            set { this.Document = this.HtmlFilter.ConvertToDocument(value); }
+        }
+
+        public string GetHtml(HtmlEncoding encoding)
+        {
+            return HtmlFilter.Write(this.HtmlFilter.ConvertFromDocument(this.document), encoding);
+        }
+
+        /// <summary>
+        /// The document's plain text; setting it makes a paragraph of each line.
+        /// </summary>
+        public new string Text
+        {
+            get { return this.document.Text; }
             set
             {
-                this.Document.Blocks.Clear();
-                if (string.IsNullOrEmpty(value))
-                    return;
-                C1HtmlDocument html = new HtmlFilter().ConvertToHtmlDocument(value);
-                C1HtmlElement body = html.Root.Children.OfType<C1HtmlElement>().FirstOrDefault(e => e.Name == "body") ?? html.Root;
-                Paragraph paragraph = null;
-                foreach (C1HtmlNode node in body.Children)
+                C1Document text = new C1Document();
+                foreach (string line in (value ?? string.Empty).Replace("\r\n", "\n").Split('\n'))
                 {
-                    C1HtmlElement element = node as C1HtmlElement;
-                    if (element != null && IsBlock(element.Name))
+                    C1Paragraph paragraph = new C1Paragraph();
+                    paragraph.Inlines.Add(new C1Run() { Text = line });
+                    text.Children.Add(paragraph);
+                }
+                this.Document = text;
+            }
+        }
+
+        public TextWrapping TextWrapping
+        {
+            get { return this.textWrapping; }
+            set
+            {
+                this.textWrapping = value;
+                // A FlowDocument wraps at its page width: without wrapping, lines run as wide as they are.
+                base.Document.PageWidth = value == TextWrapping.NoWrap ? 100000 : double.NaN;
+            }
+        }
+
+        /// <summary>
+        /// The selected range of the document; setting it selects the range in the box too.
+        /// </summary>
+        public new C1TextRange Selection
+        {
+            get { return this.selection; }
+            set
+            {
+                this.selection = value;
+                this.ShowSelection();
+            }
+        }
+
+        /// <summary>
+        /// The document position nearest to the point (in the box's coordinates).
+        /// </summary>
+        public C1TextPointer GetPositionFromPoint(Point point)
+        {
+            return this.ToModel(base.GetPositionFromPoint(point, true)) ?? this.document.ContentEnd;
+        }
+
+        #region Model and view
+
+        private void OnDocumentChanged(object sender, EventArgs e)
+        {
+            if (this.rendering)
+                return;
+            this.pendingChange = true;
+            if (!this.DocumentHistory.IsGrouping)
+                this.FlushChange();
+        }
+
+        private void FlushChange()
+        {
+            if (!this.pendingChange)
+                return;
+            this.pendingChange = false;
+            this.Render();
+            if (this.TextChanged != null)
+                this.TextChanged(this, new C1TextChangedEventArgs());
+        }
+
+        private void Render()
+        {
+            this.rendering = true;
+            try
+            {
+                this.views.Clear();
+                base.Document.Blocks.Clear();
+                Paragraph loose = null;
+                foreach (C1TextElement child in this.document.Children)
+                {
+                    if (child is C1Block)
                     {
-                        paragraph = null;
-                        Paragraph block = new Paragraph();
-                        AddInlines(block.Inlines, element);
-                        this.Document.Blocks.Add(block);
-                        continue;
+                        loose = null;
+                        Paragraph paragraph = new Paragraph();
+                        this.Show(child, paragraph);
+                        base.Document.Blocks.Add(paragraph);
+                        foreach (C1TextElement inline in child.Children)
+                            paragraph.Inlines.Add(this.RenderInline(inline));
                     }
-                    if (element != null && element.Name == "head")
-                        continue;
-                    if (paragraph == null)
+                    else
                     {
-                        paragraph = new Paragraph();
-                        this.Document.Blocks.Add(paragraph);
+                        // Inlines at the root stand in a paragraph of their own.
+                        if (loose == null)
+                            base.Document.Blocks.Add(loose = new Paragraph());
+                        loose.Inlines.Add(this.RenderInline(child));
                     }
-                    AddInline(paragraph.Inlines, node);
                 }
             }
-        }
-
-        private static bool IsBlock(string name)
-        {
-            return name == "p" || name == "div" || name == "li" || (name.Length == 2 && name[0] == 'h' && char.IsDigit(name[1]));
-        }
-
-        private static void AddInlines(InlineCollection inlines, C1HtmlElement element)
-        {
-            foreach (C1HtmlNode child in element.Children)
-                AddInline(inlines, child);
-        }
-
-        private static void AddInline(InlineCollection inlines, C1HtmlNode node)
-        {
-            C1HtmlText text = node as C1HtmlText;
-            if (text != null)
+            finally
             {
-                inlines.Add(new Run(text.Text));
+                this.rendering = false;
+            }
+            this.ShowSelection();
+        }
+
+        private void ShowSelection()
+        {
+            // A selection whose elements left the document is not shown.
+            TextPointer start = this.ToView(this.selection.Start), end = this.ToView(this.selection.End);
+            if (start == null || end == null)
                 return;
-            }
-            C1HtmlElement element = (C1HtmlElement)node;
-            Span span;
-            switch (element.Name)
+            this.rendering = true;
+            try
             {
-                case "br":
-                    inlines.Add(new LineBreak());
-                    return;
-                case "b":
-                case "strong":
-                    span = new Bold();
-                    break;
-                case "i":
-                case "em":
-                    span = new Italic();
-                    break;
-                case "u":
-                    span = new Underline();
-                    break;
-                case "a":
-                    Hyperlink link = new Hyperlink();
-                    string href;
-                    Uri uri;
-                    if (element.Attributes.TryGetValue("href", out href) && Uri.TryCreate(href, UriKind.RelativeOrAbsolute, out uri))
-                        link.NavigateUri = uri;
-                    span = link;
-                    break;
-                default:
-                    span = new Span();
-                    break;
+                base.Selection.Select(start, end);
             }
-            AddInlines(span.Inlines, element);
-            inlines.Add(span);
+            finally
+            {
+                this.rendering = false;
+            }
         }
 
-        private static string WriteHtml(FlowDocument document)
+        private void OnViewSelectionChanged(object sender, RoutedEventArgs e)
         {
-            StringBuilder html = new StringBuilder("<html><body>");
-            foreach (Paragraph paragraph in document.Blocks.OfType<Paragraph>())
-            {
-                html.Append("<p>");
-                WriteInlines(html, paragraph.Inlines);
-                html.Append("</p>");
-            }
-            return html.Append("</body></html>").ToString();
+            if (this.rendering)
+                return;
+            C1TextPointer start = this.ToModel(base.Selection.Start), end = this.ToModel(base.Selection.End);
+            if (start != null && end != null)
+                this.selection = new C1TextRange(start, end);
         }
 
-        private static void WriteInlines(StringBuilder html, InlineCollection inlines)
+        private Inline RenderInline(C1TextElement element)
         {
+            Inline view;
+            C1Run run = element as C1Run;
+            C1InlineUIContainer container = element as C1InlineUIContainer;
+            if (run != null)
+                view = new Run(run.Text);
+            else if (container != null)
+            {
+                // A UI element has one parent: it leaves the container of the last rendering.
+                InlineUIContainer old = container.Content != null ? LogicalTreeHelper.GetParent(container.Content) as InlineUIContainer : null;
+                if (old != null)
+                    old.Child = null;
+                view = new InlineUIContainer(container.Content);
+            }
+            else
+            {
+                C1Hyperlink link = element as C1Hyperlink;
+                Span span = link != null ? new Hyperlink() { NavigateUri = link.NavigateUri, TargetName = link.TargetName } : new Span();
+                foreach (C1TextElement child in element.Children)
+                    span.Inlines.Add(this.RenderInline(child));
+                view = span;
+            }
+            this.Show(element, view);
+            return view;
+        }
+
+        /// <summary>
+        /// Links the view to its element and sets the element's own style on it.
+        /// </summary>
+        private void Show(C1TextElement element, TextElement view)
+        {
+            view.Tag = element;
+            this.views[element] = view;
+            if (element.Cursor != null)
+                view.Cursor = element.Cursor;
+            foreach (KeyValuePair<StyleProperty, object> style in element.Style)
+            {
+                if (style.Key == C1TextElement.FontSizeProperty)
+                    view.FontSize = (double)style.Value;
+                else if (style.Key == C1TextElement.FontWeightProperty)
+                    view.FontWeight = (FontWeight)style.Value;
+                else if (style.Key == C1TextElement.FontStyleProperty)
+                    view.FontStyle = (FontStyle)style.Value;
+                else if (style.Key == C1TextElement.FontFamilyProperty)
+                    view.FontFamily = (System.Windows.Media.FontFamily)style.Value;
+                else if (style.Key == C1TextElement.ForegroundProperty)
+                    view.Foreground = (System.Windows.Media.Brush)style.Value;
+                else if (style.Key == C1TextElement.BackgroundProperty)
+                    view.Background = (System.Windows.Media.Brush)style.Value;
+                else if (style.Key == C1TextElement.TextDecorationsProperty && view is Inline)
+                    ((Inline)view).TextDecorations = (TextDecorationCollection)style.Value;
+                else if (style.Key == C1TextElement.TextAlignmentProperty && view is Block)
+                    ((Block)view).TextAlignment = (TextAlignment)style.Value;
+                else if (style.Key == C1TextElement.LineHeightProperty && view is Block)
+                    ((Block)view).LineHeight = (double)style.Value * element.FontSize;
+            }
+        }
+
+        /// <summary>
+        /// Reads text typed into the box back into the model: runs take their view's text, and
+        /// views the box made (a new paragraph, run or span) become new elements.
+        /// </summary>
+        private void OnViewTextChanged(object sender, TextChangedEventArgs e)
+        {
+            if (this.rendering)
+                return;
+            this.rendering = true;
+            try
+            {
+                List<C1TextElement> blocks = new List<C1TextElement>();
+                foreach (Block block in base.Document.Blocks)
+                {
+                    Paragraph paragraph = block as Paragraph;
+                    if (paragraph == null)
+                        continue;
+                    C1TextElement element = paragraph.Tag as C1TextElement ?? new C1Paragraph();
+                    this.ReadInlines(element, paragraph.Inlines);
+                    blocks.Add(element);
+                }
+                this.document.Children.Clear();
+                foreach (C1TextElement block in blocks)
+                    this.document.Children.Add(block);
+            }
+            finally
+            {
+                this.rendering = false;
+            }
+            if (this.TextChanged != null)
+                this.TextChanged(this, new C1TextChangedEventArgs());
+        }
+
+        private void ReadInlines(C1TextElement element, InlineCollection inlines)
+        {
+            List<C1TextElement> children = new List<C1TextElement>();
             foreach (Inline inline in inlines)
             {
+                C1TextElement child = inline.Tag as C1TextElement;
                 Run run = inline as Run;
+                Span span = inline as Span;
                 if (run != null)
-                    html.Append(WebUtility.HtmlEncode(run.Text));
-                else if (inline is LineBreak)
-                    html.Append("<br/>");
-                else if (inline is Span)
                 {
-                    Hyperlink link = inline as Hyperlink;
-                    string tag = inline is Bold ? "b" : inline is Italic ? "i" : inline is Underline ? "u" : link != null ? "a" : "span";
-                    html.Append('<').Append(tag);
-                    if (link != null && link.NavigateUri != null)
-                        html.Append(" href=\"").Append(WebUtility.HtmlEncode(link.NavigateUri.ToString())).Append('"');
-                    html.Append('>');
-                    WriteInlines(html, ((Span)inline).Inlines);
-                    html.Append("</").Append(tag).Append('>');
+                    C1Run model = child as C1Run ?? new C1Run();
+                    model.Text = run.Text;
+                    child = model;
                 }
+                else if (inline is LineBreak)
+                    child = new C1Run() { Text = "\n" };
+                else if (span != null)
+                {
+                    child = child ?? new C1Span();
+                    this.ReadInlines(child, span.Inlines);
+                }
+                else if (child == null)
+                    continue;
+                children.Add(child);
             }
+            element.Children.Clear();
+            foreach (C1TextElement child in children)
+                element.Children.Add(child);
+        }
+
+        internal C1TextPointer ToModel(TextPointer position)
+        {
+            if (position == null)
+                return null;
+            TextElement parent = position.Parent as TextElement;
+            C1TextElement element = parent != null ? parent.Tag as C1TextElement : null;
+            if (element == null)
+                return parent == null && position.Parent is FlowDocument
+                    ? new C1TextPointer(this.document, base.Document.Blocks.Count(b => b.ElementEnd.CompareTo(position) <= 0), position.LogicalDirection)
+                    : null;
+            if (element is C1Run)
+                return new C1TextPointer(element, new TextRange(parent.ContentStart, position).Text.Length, position.LogicalDirection);
+            int index = element.Children.TakeWhile(c => this.views.ContainsKey(c) && this.views[c].ElementEnd.CompareTo(position) <= 0).Count();
+            return new C1TextPointer(element, index, position.LogicalDirection);
+        }
+
+        internal TextPointer ToView(C1TextPointer position)
+        {
+            TextElement view;
+            if (position.Element == this.document)
+            {
+                Block[] blocks = base.Document.Blocks.ToArray();
+                return position.Offset < blocks.Length ? blocks[position.Offset].ElementStart : base.Document.ContentEnd;
+            }
+            if (!this.views.TryGetValue(position.Element, out view))
+                return null;
+            if (position.Element is C1Run)
+                return view.ContentStart.GetPositionAtOffset(position.Offset, position.LogicalDirection);
+            TextElement child;
+            if (position.Offset < position.Element.Children.Count && this.views.TryGetValue(position.Element.Children[position.Offset], out child))
+                return child.ElementStart;
+            return view.ContentEnd;
+        }
+
+        internal C1TextElement ElementOf(TextPointer position)
+        {
+            for (DependencyObject parent = position != null ? position.Parent : null; parent is TextElement; parent = ((TextElement)parent).Parent)
+            {
+                C1TextElement element = ((TextElement)parent).Tag as C1TextElement;
+                if (element != null)
+                    return element;
+            }
+            return null;
+        }
+
+        private void OnViewPasting(object sender, DataObjectPastingEventArgs e)
+        {
+            if (this.ClipboardPasting == null)
+                return;
+            ClipboardEventArgs args = new ClipboardEventArgs();
+            this.ClipboardPasting(this, args);
+            if (args.Handled)
+                e.CancelCommand();
+        }
+
+        private void OnViewRequestNavigate(object sender, System.Windows.Navigation.RequestNavigateEventArgs e)
+        {
+            Hyperlink view = e.OriginalSource as Hyperlink;
+            C1Hyperlink link = view != null ? view.Tag as C1Hyperlink : null;
+            if (link != null && this.RequestNavigate != null)
+                this.RequestNavigate(this, new RequestNavigateEventArgs(link));
+        }
+
+        #endregion
+    }
+
+    public class C1TextChangedEventArgs : EventArgs
+    {
+    }
+
+    public class RequestNavigateEventArgs : EventArgs
+    {
+        public RequestNavigateEventArgs(C1Hyperlink hyperlink)
+        {
+            this.Hyperlink = hyperlink;
+        }
+
+        public C1Hyperlink Hyperlink { get; private set; }
+    }
+
+    /// <summary>
+    /// Maps between the box's coordinates and the document's elements and positions.
+    /// </summary>
+    public class C1RichTextViewManager
+    {
+        private readonly C1RichTextBox box;
+
+        internal C1RichTextViewManager(C1RichTextBox box)
+        {
+            this.box = box;
+        }
+
+        public Point GetPointFromMouseEvent(UIElement relativeTo, MouseEventArgs e)
+        {
+            return e.GetPosition(relativeTo);
+        }
+
+        /// <summary>
+        /// The innermost element shown at the point, or null.
+        /// </summary>
+        public C1TextElement GetElementFromPoint(Point point)
+        {
+            return this.box.ElementOf(((System.Windows.Controls.RichTextBox)this.box).GetPositionFromPoint(point, true));
+        }
+
+        /// <summary>
+        /// The caret rectangle at the position, in document coordinates (the box's, plus its scroll offsets).
+        /// </summary>
+        public Rect GetRectFromPosition(C1TextPointer position)
+        {
+            TextPointer view = this.box.ToView(position);
+            if (view == null)
+                return Rect.Empty;
+            Rect rect = view.GetCharacterRect(position.LogicalDirection);
+            rect.Offset(this.box.HorizontalOffset, this.box.VerticalOffset);
+            return rect;
         }
     }
 }

@@ -11,6 +11,7 @@ using NorbeTix.UI;
 using NorbeTix.UI.Controls.RichText.Internal;
 using DataDescription = TorveNor.Design.Flow.Mapping.DataDescription;
 using TorveNor.Design.Text;
+using MergeEditorNodeType = NorbeTix.UI.Controls.RichText.Internal.MergeEditorNodeType;
 using TorveNor.SL;
 using System.Text.RegularExpressions;
 

@@ -41,7 +41,7 @@ namespace NorbeTix.UI.Controls.RichText
         {
             ContextEditor editor = new ContextEditor()
             {
-                EditorType = TorveNor.ServiceLayer.Actions.Common.PropertyEditorType.NAMED_ITEM
+                EditorType = TorveNor.ServiceLayer.Actions.Common.PropertyEditorType.Form
             };
             UIElement element = RichUIElementFactory.CreateLink("google it!", "http://www.google.com");
             editor.Tag = element;
@@ -60,7 +60,7 @@ namespace NorbeTix.UI.Controls.RichText
         {
             ContextEditor editor = new ContextEditor()
             {
-                EditorType = TorveNor.ServiceLayer.Actions.Common.PropertyEditorType.NAMED_ITEM
+                EditorType = TorveNor.ServiceLayer.Actions.Common.PropertyEditorType.Form
             };
             UIElement element = RichUIElementFactory.CreateImage(ThemeManager.Instance.GetThemedImageByKey("LogoImage"), 85, 22);
             editor.Tag = element;

@@ -28,7 +28,7 @@ namespace NorbeTix.UI.Controls.RichText.Internal
                              VerticalAlignment = VerticalAlignment.Top,
                              Width = 300,
                              Height = 300,
-                             EditorType = TorveNor.ServiceLayer.Actions.Common.PropertyEditorType.ExtensionMethodParameters
+                             EditorType = TorveNor.ServiceLayer.Actions.Common.PropertyEditorType.Form
                          };
 
             noDataLabel = new Label
