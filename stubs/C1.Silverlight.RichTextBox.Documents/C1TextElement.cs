@@ -23,6 +23,13 @@ namespace C1.Silverlight.RichTextBox.Documents
         public static readonly StyleProperty BackgroundProperty = new StyleProperty("background-color", null);
         public static readonly StyleProperty TextDecorationsProperty = new StyleProperty("text-decoration", null);
         public static readonly StyleProperty TextAlignmentProperty = new StyleProperty("text-align", TextAlignment.Left);
+        public static readonly StyleProperty BorderBrushProperty = new StyleProperty("border-color", null);
+        // Properties without a CSS name are not written to HTML.
+        public static readonly StyleProperty IsEditableProperty = new StyleProperty(null, true);
+        public static readonly StyleProperty CursorProperty = new StyleProperty(null, null);
+        public static readonly StyleProperty CornerRadiusProperty = new StyleProperty(null, new CornerRadius());
+        public static readonly StyleProperty BorderThicknessProperty = new StyleProperty(null, new Thickness());
+        public static readonly StyleProperty VerticalAlignmentProperty = new StyleProperty(null, C1VerticalAlignment.Baseline);
 
         protected C1TextElement()
         {
@@ -48,7 +55,26 @@ namespace C1.Silverlight.RichTextBox.Documents
 
         public string Id { get; set; }
 
-        public Cursor Cursor { get; set; }
+        public Cursor Cursor
+        {
+            get { return (Cursor)this.GetStyleValue(CursorProperty); }
+            set { this.Style[CursorProperty] = value; }
+        }
+
+        /// <summary>
+        /// False when the element's content is edited as a whole: it is deleted or replaced, not typed into.
+        /// </summary>
+        public bool IsEditable
+        {
+            get { return (bool)this.GetStyleValue(IsEditableProperty); }
+            set { this.Style[IsEditableProperty] = value; }
+        }
+
+        public System.Windows.Media.Brush Foreground
+        {
+            get { return (System.Windows.Media.Brush)this.GetStyleValue(ForegroundProperty); }
+            set { this.Style[ForegroundProperty] = value; }
+        }
 
         public double FontSize
         {
@@ -143,6 +169,12 @@ namespace C1.Silverlight.RichTextBox.Documents
         }
     }
 
+    public enum C1VerticalAlignment
+    {
+        Baseline,
+        Center
+    }
+
     /// <summary>
     /// A style property (named as in CSS) with its default value.
     /// </summary>
@@ -171,9 +203,22 @@ namespace C1.Silverlight.RichTextBox.Documents
     {
         private readonly C1TextElement owner;
 
+        /// <summary>
+        /// A style of no element (as a range style applies it).
+        /// </summary>
+        public C1TextElementStyle()
+        {
+        }
+
         internal C1TextElementStyle(C1TextElement owner)
         {
             this.owner = owner;
+        }
+
+        private void OnChanged()
+        {
+            if (this.owner != null)
+                this.owner.OnChanged();
         }
 
         public new object this[StyleProperty property]
@@ -182,21 +227,21 @@ namespace C1.Silverlight.RichTextBox.Documents
             set
             {
                 base[property] = value;
-                this.owner.OnChanged();
+                this.OnChanged();
             }
         }
 
         public new void Add(StyleProperty property, object value)
         {
             base.Add(property, value);
-            this.owner.OnChanged();
+            this.OnChanged();
         }
 
         public new bool Remove(StyleProperty property)
         {
             bool removed = base.Remove(property);
             if (removed)
-                this.owner.OnChanged();
+                this.OnChanged();
             return removed;
         }
     }
@@ -363,15 +408,9 @@ namespace C1.Silverlight.RichTextBox.Documents
         public C1Span()
         {
             this.Inlines = new C1InlineCollection(this);
-            this.IsEditable = true;
         }
 
         public C1InlineCollection Inlines { get; private set; }
-
-        /// <summary>
-        /// False when the span's content is edited as a whole: it is deleted or replaced, not typed into.
-        /// </summary>
-        public bool IsEditable { get; set; }
     }
 
     public class C1Hyperlink : C1Span

@@ -60,11 +60,92 @@ namespace C1.Silverlight.RichTextBox.Documents
                 C1Run[] runs = this.Element.Root.Enumerate().OfType<C1Run>().ToArray();
                 int symbol = this.Symbol;
                 C1Run before = runs.LastOrDefault(r => r.ContentEnd.Symbol <= symbol);
-                if (before != null && !(before.Parent is C1Span && !((C1Span)before.Parent).IsEditable))
+                if (before != null && before.IsEditable)
                     return before.ContentEnd;
                 C1Run after = runs.FirstOrDefault(r => r.ContentStart.Symbol >= symbol);
                 return after != null ? after.ContentStart : this;
             }
+        }
+
+        /// <summary>
+        /// The position in the document's Text (paragraphs separated by a line break).
+        /// </summary>
+        public int TextOffset
+        {
+            get
+            {
+                int symbol = this.Symbol, last = 0;
+                foreach (KeyValuePair<C1Run, int> run in TextRuns(this.Element.Root))
+                {
+                    int start = run.Key.ContentStart.Symbol;
+                    if (symbol <= start + run.Key.Text.Length)
+                    {
+                        if (symbol >= start)
+                            return run.Value + symbol - start;
+                        // Between runs: at the next run's start when it is in the same paragraph.
+                        return TopOf(run.Key) == TopOf(this.Element) ? run.Value : last;
+                    }
+                    last = run.Value + run.Key.Text.Length;
+                }
+                return last;
+            }
+        }
+
+        private static C1TextElement TopOf(C1TextElement element)
+        {
+            while (element.Parent != null && element.Parent.Parent != null)
+                element = element.Parent;
+            return element.Parent != null ? element : null;
+        }
+
+        public bool IsWordStart
+        {
+            get
+            {
+                string text = ((C1Document)this.Element.Root).Text;
+                int offset = this.TextOffset;
+                return offset < text.Length && char.IsLetterOrDigit(text[offset]) && (offset == 0 || !char.IsLetterOrDigit(text[offset - 1]));
+            }
+        }
+
+        public bool IsWordEnd
+        {
+            get
+            {
+                string text = ((C1Document)this.Element.Root).Text;
+                int offset = this.TextOffset;
+                return offset > 0 && char.IsLetterOrDigit(text[offset - 1]) && (offset == text.Length || !char.IsLetterOrDigit(text[offset]));
+            }
+        }
+
+        /// <summary>
+        /// The runs of the document, in order, each with the offset in the document's Text where it starts.
+        /// </summary>
+        internal static IEnumerable<KeyValuePair<C1Run, int>> TextRuns(C1TextElement root)
+        {
+            int offset = 0;
+            for (int i = 0; i < root.Children.Count; i++)
+            {
+                if (i > 0)
+                    offset += 2;
+                foreach (C1Run run in root.Children[i].Enumerate().OfType<C1Run>())
+                {
+                    yield return new KeyValuePair<C1Run, int>(run, offset);
+                    offset += run.Text.Length;
+                }
+            }
+        }
+
+        /// <summary>
+        /// The position at the offset of the document's Text: in the run that the offset falls in
+        /// (at a run's end rather than the next one's start), else the document's end.
+        /// </summary>
+        internal static C1TextPointer FromTextOffset(C1TextElement root, int offset)
+        {
+            foreach (KeyValuePair<C1Run, int> run in TextRuns(root))
+                if (offset <= run.Value + run.Key.Text.Length)
+                    return new C1TextPointer(run.Key, Math.Max(0, offset - run.Value));
+            return root.ContentEnd;
         }
 
         public int CompareTo(C1TextPointer other)
@@ -106,6 +187,21 @@ namespace C1.Silverlight.RichTextBox.Documents
         {
         }
 
+        /// <summary>
+        /// The range of length characters from the offset of the document's Text.
+        /// </summary>
+        public C1TextRange(C1TextElement document, int offset, int length)
+            : this(C1TextPointer.FromTextOffset(document.Root, offset), C1TextPointer.FromTextOffset(document.Root, offset + length))
+        {
+            if (length > 0 && this.Start.Element is C1Run && this.Start.Offset == ((C1Run)this.Start.Element).Text.Length)
+            {
+                // A range of text starts in the run that holds its first character.
+                C1TextPointer next = C1TextPointer.FromTextOffset(document.Root, offset + 1);
+                if (next.Element != this.Start.Element && next.Element is C1Run)
+                    this.Start = new C1TextPointer(next.Element, next.Offset - 1);
+            }
+        }
+
         public C1TextRange(C1TextPointer start, C1TextPointer end)
         {
             if (end < start)
@@ -145,6 +241,27 @@ namespace C1.Silverlight.RichTextBox.Documents
                 }
                 return text.ToString();
             }
+        }
+
+        /// <summary>
+        /// The elements (below the document) whose content shares text with the range.
+        /// </summary>
+        public IEnumerable<C1TextElement> Elements
+        {
+            get
+            {
+                int start = this.Start.Symbol, end = this.End.Symbol;
+                return this.Start.Element.Root.Enumerate().Skip(1)
+                    .Where(e => Math.Max(e.ContentStart.Symbol, start) < Math.Min(e.ContentEnd.Symbol, end)).ToArray();
+            }
+        }
+
+        /// <summary>
+        /// True when the ranges meet (a range touching the other's end meets it).
+        /// </summary>
+        public bool Intersects(C1TextRange other)
+        {
+            return this.Start.Element.Root == other.Start.Element.Root && this.Start <= other.End && other.Start <= this.End;
         }
 
         /// <summary>

@@ -187,11 +187,16 @@ namespace C1.Silverlight.RichTextBox.Documents
             else if (element.Name == "i" || element.Name == "em")
                 span.Style[C1TextElement.FontStyleProperty] = FontStyles.Italic;
             else if (element.Name == "u")
-                span.Style[C1TextElement.TextDecorationsProperty] = TextDecorations.Underline;
+                span.Style[C1TextElement.TextDecorationsProperty] = Underline();
             ApplyHtmlStyle(span, element);
             parent.Children.Add(span);
             foreach (C1HtmlNode child in element.Children)
                 this.AddInline(span, child);
+        }
+
+        private static C1TextDecorationCollection Underline()
+        {
+            return new C1TextDecorationCollection(new C1TextDecoration() { Location = C1TextDecorationLocation.Underline });
         }
 
         private bool RaiseConverting(C1HtmlNode node, C1TextElement parent)
@@ -228,7 +233,7 @@ namespace C1.Silverlight.RichTextBox.Documents
                             target.Style[C1TextElement.FontStyleProperty] = value == "italic" ? FontStyles.Italic : FontStyles.Normal;
                             break;
                         case "text-decoration":
-                            target.Style[C1TextElement.TextDecorationsProperty] = value.Contains("underline") ? TextDecorations.Underline : null;
+                            target.Style[C1TextElement.TextDecorationsProperty] = value.Contains("underline") ? Underline() : new C1TextDecorationCollection();
                             break;
                         case "font-size":
                             target.Style[C1TextElement.FontSizeProperty] = ParseSize(value);
@@ -304,7 +309,7 @@ namespace C1.Silverlight.RichTextBox.Documents
             if (run != null)
             {
                 C1HtmlElement holder = parent;
-                if (run.Style.Count > 0)
+                if (WriteStyle(run).Length > 0)
                 {
                     holder = new C1HtmlElement("span");
                     holder.Attributes["style"] = WriteStyle(run);
@@ -338,7 +343,7 @@ namespace C1.Silverlight.RichTextBox.Documents
                     node.Attributes["href"] = link.NavigateUri.OriginalString;
                 if (link != null && link.TargetName != null)
                     node.Attributes["target"] = link.TargetName;
-                if (element.Style.Count > 0)
+                if (WriteStyle(element).Length > 0)
                     node.Attributes["style"] = WriteStyle(element);
                 parent.Add(node);
                 nodes.Add(node);
@@ -355,7 +360,7 @@ namespace C1.Silverlight.RichTextBox.Documents
             foreach (KeyValuePair<StyleProperty, object> style in element.Style)
             {
                 string value = WriteValue(style.Value);
-                if (value != null)
+                if (value != null && style.Key.Name != null)
                     css.Append(style.Key.Name).Append(':').Append(value).Append(style.Key == C1TextElement.FontSizeProperty ? "px" : "").Append(';');
             }
             return css.ToString();
@@ -369,8 +374,8 @@ namespace C1.Silverlight.RichTextBox.Documents
                 return (FontWeight)value == FontWeights.Bold ? "bold" : "normal";
             if (value is FontStyle)
                 return (FontStyle)value == FontStyles.Italic ? "italic" : "normal";
-            if (value is TextDecorationCollection)
-                return ((TextDecorationCollection)value).Count > 0 ? "underline" : "none";
+            if (value is C1TextDecorationCollection)
+                return ((C1TextDecorationCollection)value).Count > 0 ? "underline" : "none";
             if (value is SolidColorBrush)
             {
                 Color color = ((SolidColorBrush)value).Color;

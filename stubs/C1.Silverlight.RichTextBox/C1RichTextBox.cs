@@ -3,11 +3,15 @@ namespace C1.Silverlight.RichTextBox
 {
     using System;
     using System.Collections.Generic;
+    using System.Collections.ObjectModel;
+    using System.Collections.Specialized;
     using System.Linq;
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Documents;
     using System.Windows.Input;
+    using System.Windows.Media;
+    using System.Windows.Shapes;
     using System.Windows.Navigation;
     using C1.Silverlight.RichTextBox.Documents;
     using C1.Silverlight.SpellChecker;
@@ -26,6 +30,8 @@ namespace C1.Silverlight.RichTextBox
         private bool pendingChange;
         // The WPF element shown for each model element, from the last rendering.
         private readonly Dictionary<C1TextElement, TextElement> views = new Dictionary<C1TextElement, TextElement>();
+        // A run shown in parts (where range styles start or end): its parts and where each starts in its text.
+        private readonly Dictionary<C1Run, List<KeyValuePair<Run, int>>> parts = new Dictionary<C1Run, List<KeyValuePair<Run, int>>>();
 
         public C1RichTextBox()
         {
@@ -38,6 +44,29 @@ namespace C1.Silverlight.RichTextBox
             base.SelectionChanged += this.OnViewSelectionChanged;
             DataObject.AddPastingHandler(this, this.OnViewPasting);
             this.AddHandler(Hyperlink.RequestNavigateEvent, new RequestNavigateEventHandler(this.OnViewRequestNavigate));
+            this.AddHandler(UIElement.MouseLeftButtonUpEvent, new MouseButtonEventHandler(this.OnViewMouseLeftButtonUp), true);
+            this.StyleOverrides = new ObservableCollection<C1RangeStyleCollection>();
+            this.StyleOverrides.CollectionChanged += this.OnStyleOverridesChanged;
+        }
+
+        /// <summary>
+        /// Raised after a new document was set.
+        /// </summary>
+        public event EventHandler DocumentChanged;
+
+        /// <summary>
+        /// Raised when the left mouse button is released over an element of the document.
+        /// </summary>
+        public event MouseButtonEventHandler ElementMouseLeftButtonUp;
+
+        /// <summary>
+        /// Styles shown over ranges of the document, on top of its elements' own style.
+        /// </summary>
+        public ObservableCollection<C1RangeStyleCollection> StyleOverrides { get; private set; }
+
+        public string SelectedText
+        {
+            get { return this.selection.Text; }
         }
 
         /// <summary>
@@ -83,6 +112,8 @@ namespace C1.Silverlight.RichTextBox
                 this.document.Changed += this.OnDocumentChanged;
                 this.selection = new C1TextRange(this.document.ContentEnd, this.document.ContentEnd);
                 this.OnDocumentChanged(this.document, EventArgs.Empty);
+                if (this.DocumentChanged != null)
+                    this.DocumentChanged(this, EventArgs.Empty);
             }
         }
 
@@ -151,7 +182,36 @@ namespace C1.Silverlight.RichTextBox
             return this.ToModel(base.GetPositionFromPoint(point, true)) ?? this.document.ContentEnd;
         }
 
+        /// <summary>
+        /// The caret rectangle at the position, in the box's coordinates.
+        /// </summary>
+        public Rect GetRectFromPosition(C1TextPointer position)
+        {
+            TextPointer view = this.ToView(position);
+            return view != null ? view.GetCharacterRect(position.LogicalDirection) : Rect.Empty;
+        }
+
         #region Model and view
+
+        private void OnStyleOverridesChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            foreach (C1RangeStyleCollection styles in e.OldItems ?? new C1RangeStyleCollection[0])
+                styles.Changed -= this.OnRangeStylesChanged;
+            foreach (C1RangeStyleCollection styles in e.NewItems ?? new C1RangeStyleCollection[0])
+                styles.Changed += this.OnRangeStylesChanged;
+            this.OnRangeStylesChanged(sender, e);
+        }
+
+        private void OnRangeStylesChanged(object sender, EventArgs e)
+        {
+            // Range styles change the view only; inside a history group it is shown when the group closes.
+            if (this.rendering)
+                return;
+            if (this.DocumentHistory.IsGrouping)
+                this.pendingChange = true;
+            else
+                this.Render();
+        }
 
         private void OnDocumentChanged(object sender, EventArgs e)
         {
@@ -178,6 +238,7 @@ namespace C1.Silverlight.RichTextBox
             try
             {
                 this.views.Clear();
+                this.parts.Clear();
                 base.Document.Blocks.Clear();
                 Paragraph loose = null;
                 foreach (C1TextElement child in this.document.Children)
@@ -189,14 +250,14 @@ namespace C1.Silverlight.RichTextBox
                         this.Show(child, paragraph);
                         base.Document.Blocks.Add(paragraph);
                         foreach (C1TextElement inline in child.Children)
-                            paragraph.Inlines.Add(this.RenderInline(inline));
+                            paragraph.Inlines.AddRange(this.RenderInline(inline));
                     }
                     else
                     {
                         // Inlines at the root stand in a paragraph of their own.
                         if (loose == null)
                             base.Document.Blocks.Add(loose = new Paragraph());
-                        loose.Inlines.Add(this.RenderInline(child));
+                        loose.Inlines.AddRange(this.RenderInline(child));
                     }
                 }
             }
@@ -233,14 +294,14 @@ namespace C1.Silverlight.RichTextBox
                 this.selection = new C1TextRange(start, end);
         }
 
-        private Inline RenderInline(C1TextElement element)
+        private IEnumerable<Inline> RenderInline(C1TextElement element)
         {
-            Inline view;
             C1Run run = element as C1Run;
-            C1InlineUIContainer container = element as C1InlineUIContainer;
             if (run != null)
-                view = new Run(run.Text);
-            else if (container != null)
+                return this.RenderRun(run);
+            Inline view;
+            C1InlineUIContainer container = element as C1InlineUIContainer;
+            if (container != null)
             {
                 // A UI element has one parent: it leaves the container of the last rendering.
                 InlineUIContainer old = container.Content != null ? LogicalTreeHelper.GetParent(container.Content) as InlineUIContainer : null;
@@ -253,11 +314,48 @@ namespace C1.Silverlight.RichTextBox
                 C1Hyperlink link = element as C1Hyperlink;
                 Span span = link != null ? new Hyperlink() { NavigateUri = link.NavigateUri, TargetName = link.TargetName } : new Span();
                 foreach (C1TextElement child in element.Children)
-                    span.Inlines.Add(this.RenderInline(child));
+                    span.Inlines.AddRange(this.RenderInline(child));
                 view = span;
             }
             this.Show(element, view);
-            return view;
+            return new[] { view };
+        }
+
+        /// <summary>
+        /// The run's text in parts, cut where the range styles over it start and end; each part takes
+        /// the styles over it.
+        /// </summary>
+        private IEnumerable<Inline> RenderRun(C1Run run)
+        {
+            int start = run.ContentStart.Symbol, length = run.Text.Length;
+            List<C1RangeStyle> styles = new List<C1RangeStyle>();
+            SortedSet<int> cuts = new SortedSet<int>() { 0, length };
+            foreach (C1RangeStyle style in this.StyleOverrides.SelectMany(c => c))
+            {
+                if (style.Range.Start.Element.Root != this.document)
+                    continue;
+                int from = Math.Max(style.Range.Start.Symbol - start, 0), to = Math.Min(style.Range.End.Symbol - start, length);
+                if (to <= from)
+                    continue;
+                styles.Add(style);
+                cuts.Add(from);
+                cuts.Add(to);
+            }
+            List<KeyValuePair<Run, int>> runParts = new List<KeyValuePair<Run, int>>();
+            int[] points = cuts.ToArray();
+            for (int i = 0; i == 0 || i < points.Length - 1; i++)
+            {
+                int from = points[i], to = points.Length > 1 ? points[i + 1] : 0;
+                Run part = new Run(run.Text.Substring(from, to - from));
+                this.Show(run, part);
+                foreach (C1RangeStyle style in styles)
+                    if (style.Range.Start.Symbol - start <= from && to <= style.Range.End.Symbol - start)
+                        ApplyStyle(part, style.Style, run.FontSize);
+                runParts.Add(new KeyValuePair<Run, int>(part, from));
+            }
+            this.views[run] = runParts[0].Key;
+            this.parts[run] = runParts;
+            return runParts.Select(p => (Inline)p.Key).ToArray();
         }
 
         /// <summary>
@@ -267,9 +365,12 @@ namespace C1.Silverlight.RichTextBox
         {
             view.Tag = element;
             this.views[element] = view;
-            if (element.Cursor != null)
-                view.Cursor = element.Cursor;
-            foreach (KeyValuePair<StyleProperty, object> style in element.Style)
+            ApplyStyle(view, element.Style, element.FontSize);
+        }
+
+        private static void ApplyStyle(TextElement view, IEnumerable<KeyValuePair<StyleProperty, object>> styles, double fontSize)
+        {
+            foreach (KeyValuePair<StyleProperty, object> style in styles)
             {
                 if (style.Key == C1TextElement.FontSizeProperty)
                     view.FontSize = (double)style.Value;
@@ -278,18 +379,55 @@ namespace C1.Silverlight.RichTextBox
                 else if (style.Key == C1TextElement.FontStyleProperty)
                     view.FontStyle = (FontStyle)style.Value;
                 else if (style.Key == C1TextElement.FontFamilyProperty)
-                    view.FontFamily = (System.Windows.Media.FontFamily)style.Value;
+                    view.FontFamily = (FontFamily)style.Value;
                 else if (style.Key == C1TextElement.ForegroundProperty)
-                    view.Foreground = (System.Windows.Media.Brush)style.Value;
+                    view.Foreground = (Brush)style.Value;
                 else if (style.Key == C1TextElement.BackgroundProperty)
-                    view.Background = (System.Windows.Media.Brush)style.Value;
+                    view.Background = (Brush)style.Value;
+                else if (style.Key == C1TextElement.CursorProperty)
+                    view.Cursor = (Cursor)style.Value;
                 else if (style.Key == C1TextElement.TextDecorationsProperty && view is Inline)
-                    ((Inline)view).TextDecorations = (TextDecorationCollection)style.Value;
+                    ((Inline)view).TextDecorations = ToTextDecorations((C1TextDecorationCollection)style.Value);
+                else if (style.Key == C1TextElement.VerticalAlignmentProperty && view is Inline)
+                    ((Inline)view).BaselineAlignment = (C1VerticalAlignment)style.Value == C1VerticalAlignment.Center ? BaselineAlignment.Center : BaselineAlignment.Baseline;
                 else if (style.Key == C1TextElement.TextAlignmentProperty && view is Block)
                     ((Block)view).TextAlignment = (TextAlignment)style.Value;
                 else if (style.Key == C1TextElement.LineHeightProperty && view is Block)
-                    ((Block)view).LineHeight = (double)style.Value * element.FontSize;
+                    ((Block)view).LineHeight = (double)style.Value * fontSize;
             }
+        }
+
+        /// <summary>
+        /// WPF's decorations for the decorations: their pen takes the stroke and dashes of the line style.
+        /// </summary>
+        private static TextDecorationCollection ToTextDecorations(C1TextDecorationCollection decorations)
+        {
+            TextDecorationCollection result = new TextDecorationCollection();
+            foreach (C1TextDecoration decoration in decorations ?? new C1TextDecorationCollection())
+            {
+                TextDecoration line = new TextDecoration() { Location = TextDecorationLocation.Underline, PenOffset = decoration.LocationOffset,
+                    PenOffsetUnit = TextDecorationUnit.FontRecommended, PenThicknessUnit = TextDecorationUnit.FontRecommended };
+                if (decoration.Style != null)
+                {
+                    Pen pen = new Pen() { Thickness = decoration.Thickness };
+                    DoubleCollection dashes = null;
+                    double dashOffset = 0;
+                    foreach (Setter setter in decoration.Style.Setters.OfType<Setter>())
+                    {
+                        if (setter.Property == Shape.StrokeProperty)
+                            pen.Brush = (Brush)setter.Value;
+                        else if (setter.Property == Shape.StrokeDashArrayProperty)
+                            dashes = (DoubleCollection)setter.Value;
+                        else if (setter.Property == Shape.StrokeDashOffsetProperty)
+                            dashOffset = Convert.ToDouble(setter.Value);
+                    }
+                    if (dashes != null)
+                        pen.DashStyle = new DashStyle(dashes, dashOffset);
+                    line.Pen = pen;
+                }
+                result.Add(line);
+            }
+            return result;
         }
 
         /// <summary>
@@ -336,6 +474,12 @@ namespace C1.Silverlight.RichTextBox
                 if (run != null)
                 {
                     C1Run model = child as C1Run ?? new C1Run();
+                    // The parts of one run follow each other: they join again.
+                    if (children.Count > 0 && children[children.Count - 1] == model)
+                    {
+                        model.Text += run.Text;
+                        continue;
+                    }
                     model.Text = run.Text;
                     child = model;
                 }
@@ -366,7 +510,11 @@ namespace C1.Silverlight.RichTextBox
                     ? new C1TextPointer(this.document, base.Document.Blocks.Count(b => b.ElementEnd.CompareTo(position) <= 0), position.LogicalDirection)
                     : null;
             if (element is C1Run)
-                return new C1TextPointer(element, new TextRange(parent.ContentStart, position).Text.Length, position.LogicalDirection);
+            {
+                List<KeyValuePair<Run, int>> runParts;
+                int partStart = this.parts.TryGetValue((C1Run)element, out runParts) ? runParts.First(p => p.Key == parent).Value : 0;
+                return new C1TextPointer(element, partStart + new TextRange(parent.ContentStart, position).Text.Length, position.LogicalDirection);
+            }
             int index = element.Children.TakeWhile(c => this.views.ContainsKey(c) && this.views[c].ElementEnd.CompareTo(position) <= 0).Count();
             return new C1TextPointer(element, index, position.LogicalDirection);
         }
@@ -381,8 +529,12 @@ namespace C1.Silverlight.RichTextBox
             }
             if (!this.views.TryGetValue(position.Element, out view))
                 return null;
-            if (position.Element is C1Run)
-                return view.ContentStart.GetPositionAtOffset(position.Offset, position.LogicalDirection);
+            List<KeyValuePair<Run, int>> runParts;
+            if (position.Element is C1Run && this.parts.TryGetValue((C1Run)position.Element, out runParts))
+            {
+                KeyValuePair<Run, int> part = runParts.Last(p => p.Value <= position.Offset);
+                return part.Key.ContentStart.GetPositionAtOffset(position.Offset - part.Value, position.LogicalDirection);
+            }
             TextElement child;
             if (position.Offset < position.Element.Children.Count && this.views.TryGetValue(position.Element.Children[position.Offset], out child))
                 return child.ElementStart;
@@ -398,6 +550,12 @@ namespace C1.Silverlight.RichTextBox
                     return element;
             }
             return null;
+        }
+
+        private void OnViewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        {
+            if (this.ElementMouseLeftButtonUp != null && this.ViewManager.GetElementFromPoint(e.GetPosition(this)) != null)
+                this.ElementMouseLeftButtonUp(this, e);
         }
 
         private void OnViewPasting(object sender, DataObjectPastingEventArgs e)

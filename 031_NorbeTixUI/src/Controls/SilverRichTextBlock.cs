@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using C1.Silverlight.RichTextBox.Documents;
+using NorbeTix.UI.Controls.RichText;
 using NorbeTix.UI.Controls.RichText.Internal;
 using System.ComponentModel;
 using NorbeTix.UI.Themes;
@@ -266,7 +267,7 @@ namespace NorbeTix.UI.Controls
         /// </summary>
         private void RenderRichText(string text)
         {
-            if (rtb != null) rtb.Blocks.Clear();
+            if (rtb != null) rtb.Document.Blocks.Clear();
 
             SilverRichTextBlockRenderContext renderContext = this.DefaultRenderContext;
             renderContext.TextToRender = text ?? String.Empty;
@@ -288,8 +289,8 @@ namespace NorbeTix.UI.Controls
             {
                 HtmlFilter htmlFilter = new HtmlFilter();
                 C1HtmlDocument doc = htmlFilter.ConvertToHtmlDocument(renderContext.TextToRender);
-                renderContext.RichTextBlock.Blocks.Clear();
-                renderContext.RichTextBlock.Blocks.FillFromHtmlDocument(doc, true);
+                renderContext.RichTextBlock.Document.Blocks.Clear();
+                renderContext.RichTextBlock.Document.Blocks.FillFromHtmlDocument(doc, true);
             }
 
             return true;

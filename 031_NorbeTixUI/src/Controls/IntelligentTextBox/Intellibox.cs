@@ -11,8 +11,6 @@ using C1.Silverlight.RichTextBox.Documents;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
-using NorbeTix.UI.Controls.Present;
-using NorbeTix.UI.Controls.Design;
 
 namespace NorbeTix.UI.Controls.IntelligentTextBox
 {

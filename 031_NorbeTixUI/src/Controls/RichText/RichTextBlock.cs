@@ -55,6 +55,36 @@ namespace NorbeTix.UI.Controls.RichText
 
         #endregion
 
+        #region TextWrapping and TextTrimming Dependency Properties
+
+        public static readonly DependencyProperty TextWrappingProperty = DependencyProperty.Register("TextWrapping", typeof(TextWrapping), typeof(RichTextBlock), new PropertyMetadata(TextWrapping.Wrap, new PropertyChangedCallback(OnTextWrappingChanged)));
+        public static readonly DependencyProperty TextTrimmingProperty = DependencyProperty.Register("TextTrimming", typeof(TextTrimming), typeof(RichTextBlock), new PropertyMetadata(TextTrimming.None));
+
+        public TextWrapping TextWrapping
+        {
+            get { return (TextWrapping)GetValue(TextWrappingProperty); }
+            set { SetValue(TextWrappingProperty, value); }
+        }
+
+        /// <summary>
+        /// How text that does not fit is cut (SilverRichTextBlock cuts it by words or characters).
+        /// </summary>
+        public TextTrimming TextTrimming
+        {
+            get { return (TextTrimming)GetValue(TextTrimmingProperty); }
+            set { SetValue(TextTrimmingProperty, value); }
+        }
+
+        private static void OnTextWrappingChanged(DependencyObject dependecyObject, DependencyPropertyChangedEventArgs e)
+        {
+            RichTextBlock richTextBlock = dependecyObject as RichTextBlock;
+            // The document wraps at its page width: without wrapping, lines run as wide as they are.
+            if (richTextBlock != null)
+                richTextBlock.Document.PageWidth = (TextWrapping)e.NewValue == TextWrapping.NoWrap ? 100000 : double.NaN;
+        }
+
+        #endregion
+
         public RichTextBlock()
         {
             this.IsReadOnly = true;
