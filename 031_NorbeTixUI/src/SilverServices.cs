@@ -37,6 +37,7 @@ namespace NorbeTix.UI
         public static IOtherContactService OtherContactService { get { return TorveNor.ServiceLayer.Services.Organization.OtherContactService.Instance; } }
         public static IOtherContactTypeService OtherContactTypeService { get { return TorveNor.ServiceLayer.Services.Organization.OtherContactTypeService.Instance; } }
         public static IPhoneService PhoneService { get { return TorveNor.ServiceLayer.Services.Organization.PhoneService.Instance; } }
+        public static IReportService ReportingService { get { return TorveNor.Design.Report.Service.ReportService.Instance; } }
         public static IReportViewService ReportViewService { get { return TorveNor.Design.Report.Service.ReportViewService.Instance; } }
         public static ITaggingService TaggingService { get { return TorveNor.ServiceLayer.Services.Tagging.TaggingService.Instance; } }
         public static ITextMergeEditService TextMergeEditService { get { return TorveNor.Design.Text.TextMergeEditService.Instance; } }
