@@ -79,13 +79,11 @@ namespace C1.Silverlight.RichTextBox.Documents
         public double FontSize
         {
             get { return (double)this.GetStyleValue(FontSizeProperty); }
-            set { this.Style[FontSizeProperty] = value; }
         }
 
         public double LineHeight
         {
             get { return (double)this.GetStyleValue(LineHeightProperty); }
-            set { this.Style[LineHeightProperty] = value; }
         }
 
         /// <summary>
@@ -236,14 +234,6 @@ namespace C1.Silverlight.RichTextBox.Documents
             base.Add(property, value);
             this.OnChanged();
         }
-
-        public new bool Remove(StyleProperty property)
-        {
-            bool removed = base.Remove(property);
-            if (removed)
-                this.OnChanged();
-            return removed;
-        }
     }
 
     /// <summary>
@@ -322,11 +312,6 @@ namespace C1.Silverlight.RichTextBox.Documents
         public void Add(System.Windows.Documents.Run run)
         {
             this.owner.Children.Add(new C1Run() { Text = run.Text });
-        }
-
-        public bool Remove(C1Inline inline)
-        {
-            return this.owner.Children.Remove(inline);
         }
 
         public IEnumerator<C1Inline> GetEnumerator()
