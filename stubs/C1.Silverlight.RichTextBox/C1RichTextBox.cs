@@ -363,8 +363,7 @@ namespace C1.Silverlight.RichTextBox
         /// </summary>
         private void Show(C1TextElement element, TextElement view)
         {
-            view.Tag = element;
-            this.views[element] = view;
+            this.Link(view, element);
             ApplyStyle(view, element.Style, element.FontSize);
         }
 
@@ -448,6 +447,7 @@ namespace C1.Silverlight.RichTextBox
                     if (paragraph == null)
                         continue;
                     C1TextElement element = paragraph.Tag as C1TextElement ?? new C1Paragraph();
+                    this.Link(paragraph, element);
                     this.ReadInlines(element, paragraph.Inlines);
                     blocks.Add(element);
                 }
@@ -477,10 +477,14 @@ namespace C1.Silverlight.RichTextBox
                     // The parts of one run follow each other: they join again.
                     if (children.Count > 0 && children[children.Count - 1] == model)
                     {
+                        run.Tag = model;
+                        this.parts[model].Add(new KeyValuePair<Run, int>(run, model.Text.Length));
                         model.Text += run.Text;
                         continue;
                     }
                     model.Text = run.Text;
+                    this.Link(run, model);
+                    this.parts[model] = new List<KeyValuePair<Run, int>>() { new KeyValuePair<Run, int>(run, 0) };
                     child = model;
                 }
                 else if (inline is LineBreak)
@@ -488,6 +492,7 @@ namespace C1.Silverlight.RichTextBox
                 else if (span != null)
                 {
                     child = child ?? new C1Span();
+                    this.Link(span, child);
                     this.ReadInlines(child, span.Inlines);
                 }
                 else if (child == null)
@@ -497,6 +502,23 @@ namespace C1.Silverlight.RichTextBox
             element.Children.Clear();
             foreach (C1TextElement child in children)
                 element.Children.Add(child);
+        }
+
+        private void Link(TextElement view, C1TextElement element)
+        {
+            view.Tag = element;
+            this.views[element] = view;
+        }
+
+        /// <summary>
+        /// The end of the element's view (of its last part for a run shown in parts).
+        /// </summary>
+        private TextPointer ViewEnd(C1TextElement element)
+        {
+            List<KeyValuePair<Run, int>> runParts;
+            if (element is C1Run && this.parts.TryGetValue((C1Run)element, out runParts))
+                return runParts[runParts.Count - 1].Key.ElementEnd;
+            return this.views[element].ElementEnd;
         }
 
         internal C1TextPointer ToModel(TextPointer position)
@@ -512,10 +534,10 @@ namespace C1.Silverlight.RichTextBox
             if (element is C1Run)
             {
                 List<KeyValuePair<Run, int>> runParts;
-                int partStart = this.parts.TryGetValue((C1Run)element, out runParts) ? runParts.First(p => p.Key == parent).Value : 0;
+                int partStart = this.parts.TryGetValue((C1Run)element, out runParts) ? runParts.FirstOrDefault(p => p.Key == parent).Value : 0;
                 return new C1TextPointer(element, partStart + new TextRange(parent.ContentStart, position).Text.Length, position.LogicalDirection);
             }
-            int index = element.Children.TakeWhile(c => this.views.ContainsKey(c) && this.views[c].ElementEnd.CompareTo(position) <= 0).Count();
+            int index = element.Children.TakeWhile(c => this.views.ContainsKey(c) && this.ViewEnd(c).CompareTo(position) <= 0).Count();
             return new C1TextPointer(element, index, position.LogicalDirection);
         }
 
