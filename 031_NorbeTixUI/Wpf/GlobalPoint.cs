@@ -40,7 +40,7 @@ namespace NorbeTix.UI
 			this.SourcePoint = e.GetPosition(this.SourceElement);
 		}
 
-		public static explicit operator GlobalPoint(MouseEventArgs e)
+		public static implicit operator GlobalPoint(MouseEventArgs e)
 		{
 			return new GlobalPoint(e);
 		}

@@ -14,17 +14,17 @@ namespace NorbeTix.UI.Controls
 	public class AddressTypeToVisibilityConverter : IValueConverter
 	{
 		/// <summary>
-		/// Collapses elements only for AddressType.Address; null values, other kinds and other
-		/// target types stay Visible. A non-null value that is not an AddressType throws on the
+		/// Collapses elements only for ContactInfoType.Address; null values, other kinds and other
+		/// target types stay Visible. A non-null value that is not a ContactInfoType throws on the
 		/// cast.
 		/// </summary>
 		public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
 		{
 			if (value != null && targetType == typeof(Visibility))
 			{
-				AddressType typeValue = (AddressType)value;
+				ContactInfoType typeValue = (ContactInfoType)value;
 
-				if (typeValue == AddressType.Address)
+				if (typeValue == ContactInfoType.Address)
 				{
 					return Visibility.Collapsed;
 				}

@@ -3,7 +3,7 @@ using System.ComponentModel;
 namespace TorveNor.Design.Report
 {
     /// <summary>
-    /// Name, Value and None have no Description attribute, so they show under their member names.
+    /// Name, Value, None and Percent have no Description attribute, so they show under their member names.
     /// </summary>
     public enum ChartLabelType
     {
@@ -11,6 +11,7 @@ namespace TorveNor.Design.Report
         NameAndValue, 
         Name, 
         Value, 
-        None
+        None,
+        Percent
     }
 }

@@ -73,11 +73,11 @@ namespace NorbeTix.UI.Controls.Charting
 				var chartInfo = ChartInfo.BuildChartInfo(chartType);
 				// Copies each field into a new definition so the returned ChartInfo does not share
 				// the view model's objects.
-				chartInfo.FieldsDefinition = viewModel.Fields.Select(field => new SubCalcFieldDefinition
+				chartInfo.FieldsDefinition = viewModel.Fields.Select(@field => new SubCalcFieldDefinition
 				{
-					FieldName = field.FieldName,
-					OutputName = field.OutputName,
-					TypeOfCalc = field.TypeOfCalc
+					FieldName = @field.FieldName,
+					OutputName = @field.OutputName,
+					TypeOfCalc = @field.TypeOfCalc
 				}).ToArray();
 				chartInfo.Title = txtChartTitle.Text;
 				return chartInfo;

@@ -20,7 +20,7 @@ namespace NorbeTix.UI.Controls.Charting
 	public class AreasChart : C1BaseMultiSeriesChart
 	{
 		public AreasChart()
-			: base(ChartType.Area)
+			: base(ChartType.Areas)
 		{
 		}
 

@@ -11,7 +11,7 @@ namespace NorbeTix.UI.Controls.Charting
 		private bool stacked = false;
 		
 		public BarsChart(bool stacked)
-			: base(ChartType.Bar)
+			: base(ChartType.Bars)
 		{
 			this.stacked = stacked;
 		}
@@ -25,13 +25,13 @@ namespace NorbeTix.UI.Controls.Charting
 			if (ChartInfo.SetMinimum)
 			{
 				chart.View.AxisX.AutoMin = false;
-				chart.View.AxisX.Min = ChartInfo.MinimumBarsValue;
+				chart.View.AxisX.Min = (double)ChartInfo.MinimumBarsValue;
 			}
 			
 			if (ChartInfo.SetMaximum)
 			{
 				chart.View.AxisX.AutoMax = false;
-				chart.View.AxisX.Max = ChartInfo.MaximumBarsValue;
+				chart.View.AxisX.Max = (double)ChartInfo.MaximumBarsValue;
 			}
 			
 			if (ChartInfo.RotateLabels)

@@ -11,7 +11,7 @@ namespace NorbeTix.UI.Controls.Charting
 	public class BubblesChart : C1BaseMultiSeriesChart
 	{
 		public BubblesChart()
-			: base(ChartType.Bubble)
+			: base(ChartType.Bubbles)
 		{
 		}
 

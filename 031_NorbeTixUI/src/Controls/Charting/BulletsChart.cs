@@ -32,7 +32,7 @@ namespace NorbeTix.UI.Controls.Charting
 
         public BulletsChart()
         {
-            this.ChartInfo = ChartInfo.BuildChartInfo(ChartType.C1Bullets);
+            this.ChartInfo = ChartInfo.BuildChartInfo(ChartType.Bullet);
             ThemeManager.SetStyleKey(this, "Charts.BulletsChart");
             // Each instance gets its own collection. The metadata default is one shared instance,
             // and Bars.Clear() on it would empty every chart's bars.

@@ -109,7 +109,7 @@ namespace NorbeTix.UI.Controls.Charting
 
 				// With a legend the grid splits 75/25 stars, e.g. 300 px gives the chart 225 and
 				// the legend 75; the chart's row or column stays 0 unless set below.
-				if (chartInfo.ChartLegendPosition != ChartLegendPosition.None)
+				if (chartInfo.ChartLegendPosition != ChartLegendPosition.Off)
 				{
 					C1ChartLegend legend = new C1ChartLegend();
 					legend.Chart = chart;
@@ -121,14 +121,14 @@ namespace NorbeTix.UI.Controls.Charting
 					
 					switch (chartInfo.ChartLegendPosition)
 					{
-						case ChartLegendPosition.Top:
+						case ChartLegendPosition.North:
 							grid.RowDefinitions.Clear();
 							grid.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(75, System.Windows.GridUnitType.Star) });
 							grid.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(25, System.Windows.GridUnitType.Star) });
 							legendRow = 1;
 							break;
 
-						case ChartLegendPosition.Bottom:
+						case ChartLegendPosition.South:
 							grid.RowDefinitions.Clear();
 							grid.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(25, System.Windows.GridUnitType.Star) });
 							grid.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(75, System.Windows.GridUnitType.Star) });
@@ -136,7 +136,7 @@ namespace NorbeTix.UI.Controls.Charting
 							Grid.SetRow(chart, 1);
 							break;
 
-						case ChartLegendPosition.Left:
+						case ChartLegendPosition.West:
 							grid.ColumnDefinitions.Clear();
 							grid.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(75, System.Windows.GridUnitType.Star) });
 							grid.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(25, System.Windows.GridUnitType.Star) });
@@ -144,7 +144,7 @@ namespace NorbeTix.UI.Controls.Charting
 							legendColumn = 1;
 							break;
 
-						case ChartLegendPosition.Right:
+						case ChartLegendPosition.East:
 							grid.ColumnDefinitions.Clear();
 							grid.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(25, System.Windows.GridUnitType.Star) });
 							grid.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(75, System.Windows.GridUnitType.Star) });
@@ -215,7 +215,7 @@ namespace NorbeTix.UI.Controls.Charting
                                                   </TextBlock>
                                               </DataTemplate>";
 		
-						series.PointTooltipTemplate = XamlReader.Load(tooltipTemplate) as DataTemplate;
+						series.PointTooltipTemplate = XamlReader.Parse(tooltipTemplate) as DataTemplate;
 					}
 				}
 				
@@ -264,13 +264,13 @@ namespace NorbeTix.UI.Controls.Charting
 			if (ChartInfo.SetMinimum)
 			{
 				chart.View.AxisY.AutoMin = false;
-				chart.View.AxisY.Min = ChartInfo.MinimumBarsValue;
+				chart.View.AxisY.Min = (double)ChartInfo.MinimumBarsValue;
 			}
 			
 			if (ChartInfo.SetMaximum)
 			{
 				chart.View.AxisY.AutoMax = false;
-				chart.View.AxisY.Max = ChartInfo.MaximumBarsValue;
+				chart.View.AxisY.Max = (double)ChartInfo.MaximumBarsValue;
 			}
 			
 			if (ChartInfo.RotateLabels)
@@ -300,7 +300,7 @@ namespace NorbeTix.UI.Controls.Charting
 					el.Fill = ColorUtilities.GetBrush(item.Color ?? Host.GenerateColor());
 
 					// Pie and area elements keep their default border.
-					if (ChartInfo != null && ChartInfo.ChartType != ChartType.Pie && ChartInfo.ChartType != ChartType.Area)
+					if (ChartInfo != null && ChartInfo.ChartType != ChartType.Pies && ChartInfo.ChartType != ChartType.Areas)
 					{
 						if (!chartInfo.ElementsHaveBorder)
 							el.StrokeThickness = 0;

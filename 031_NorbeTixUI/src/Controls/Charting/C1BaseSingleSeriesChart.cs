@@ -10,6 +10,7 @@ using TorveNor.Design.Report;
 using NorbeTix.UI.Utilities;
 using System.Windows.Markup;
 using C1.Silverlight.Chart;
+using ChartType = TorveNor.Design.Report.ChartType;
 using NorbeTix.UI.Themes;
 using System.Windows.Data;
 using System.Windows.Input;
@@ -112,7 +113,7 @@ namespace NorbeTix.UI.Controls.Charting
 
                 this.containedGrid = grid;
 
-                if (this.chartInfo.ChartLegendPosition != ChartLegendPosition.Hide)
+                if (this.chartInfo.ChartLegendPosition != ChartLegendPosition.Off)
                 {
                     // create legend.
                     var legend = new C1ChartLegend();
@@ -121,7 +122,7 @@ namespace NorbeTix.UI.Controls.Charting
                     legend.VerticalAlignment = System.Windows.VerticalAlignment.Top;
 
                     int legendRow = 0, legendColumn = 0;
-                    if (this.chartInfo.ChartLegendPosition == ChartLegendPosition.Bottom)
+                    if (this.chartInfo.ChartLegendPosition == ChartLegendPosition.South)
                     {
                         grid.RowDefinitions.Clear();
                         // The split is 75/25 star sizing, so the chart gets three quarters of the
@@ -130,21 +131,21 @@ namespace NorbeTix.UI.Controls.Charting
                         grid.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(25, System.Windows.GridUnitType.Star) });
                         legendRow = 1;
                     }
-                    else if (this.chartInfo.ChartLegendPosition == ChartLegendPosition.Top)
+                    else if (this.chartInfo.ChartLegendPosition == ChartLegendPosition.North)
                     {                        
                         grid.RowDefinitions.Clear();
                         grid.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(25, System.Windows.GridUnitType.Star) });
                         grid.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(75, System.Windows.GridUnitType.Star) });
                         Grid.SetRow(this.chart, 1);
                     }
-                    else if (this.chartInfo.ChartLegendPosition == ChartLegendPosition.Right)
+                    else if (this.chartInfo.ChartLegendPosition == ChartLegendPosition.East)
                     {
                         grid.ColumnDefinitions.Clear();
                         grid.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(75, System.Windows.GridUnitType.Star) });
                         grid.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(25, System.Windows.GridUnitType.Star) });
                         legendColumn = 1;
                     }
-                    else if (this.chartInfo.ChartLegendPosition == ChartLegendPosition.Left)
+                    else if (this.chartInfo.ChartLegendPosition == ChartLegendPosition.West)
                     {
                         grid.ColumnDefinitions.Clear();
                         grid.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(25, System.Windows.GridUnitType.Star) });
@@ -212,7 +213,7 @@ namespace NorbeTix.UI.Controls.Charting
                                                   <Run Text=""{Binding Path=Name}"" />
                                               </TextBlock>
                                           </DataTemplate>";
-                    chartData.Children[0].PointTooltipTemplate = XamlReader.Load(pointTooltip) as DataTemplate;
+                    chartData.Children[0].PointTooltipTemplate = XamlReader.Parse(pointTooltip) as DataTemplate;
                 }
                 chartData.ItemNames = source.Select(i => i.Label);
 

@@ -109,12 +109,12 @@ namespace NorbeTix.UI.Controls.Charting
             get { return this; }
             set
             {
-                ChartFieldModel field = value as ChartFieldModel;
-                if (field != null)
+                ChartFieldModel @field = value as ChartFieldModel;
+                if (@field != null)
                 {
-                    this.FieldName = field.FieldName;
-                    this.OutputName = field.OutputName;
-                    this.TypeOfCalc = field.TypeOfCalc;
+                    this.FieldName = @field.FieldName;
+                    this.OutputName = @field.OutputName;
+                    this.TypeOfCalc = @field.TypeOfCalc;
                 }
                 this.RefreshModel(true);
             }

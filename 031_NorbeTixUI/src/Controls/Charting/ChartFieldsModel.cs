@@ -101,11 +101,11 @@ namespace NorbeTix.UI.Controls.Charting
         {
             get
             {
-                foreach (var field in this.availableFields.Select(f => new ChartFieldModel(this, f)))
+                foreach (var @field in this.availableFields.Select(f => new ChartFieldModel(this, f)))
                 {
-                    if (!items.Contains(field))
+                    if (!items.Contains(@field))
                     {
-                        yield return field;
+                        yield return @field;
                     }
                 }
             }

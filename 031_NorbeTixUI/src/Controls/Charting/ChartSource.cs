@@ -159,7 +159,7 @@ namespace NorbeTix.UI.Controls.Charting
         }
 
         public ChartSource(Output source)
-            : this(source != null ? source.IntersectionData : null)
+            : this(source != null ? source.IntersectionData?.ToArray() : null)
         {
         }
         /// <summary>
@@ -326,7 +326,7 @@ namespace NorbeTix.UI.Controls.Charting
                 // CountersChart uses for its Go to/Browse menu.
                 hasChildren = stub.Children != null ? stub.Children.Count > 0 : false;
                 // Cells with no computed value are charted as 0 rather than dropped.
-                var dataItem = new AggregatedDataItem(item, stub.Name, item.ComputedValue ?? 0.0d, item.Column.CellValueFormat, hasChildren);
+                var dataItem = new AggregatedDataItem(item, stub.Name, (double?)item.ComputedValue ?? 0.0d, item.Column.CellValueFormat, hasChildren);
 
                 if (!data.ContainsKey(path))
                     data.Add(path, new Dictionary<string, List<AggregatedDataItem>>());
@@ -391,7 +391,7 @@ namespace NorbeTix.UI.Controls.Charting
                 hasChildren = currentStub.Children != null ? currentStub.Children.Count > 0 : false;
                 // The value format comes from the dimension on the chosen axis, not always from
                 // the column as in SetupNavigation.
-                var dataItem = new AggregatedDataItem(item, currentStub.Name, item.ComputedValue ?? 0.0d, stub.CellValueFormat, hasChildren);
+                var dataItem = new AggregatedDataItem(item, currentStub.Name, (double?)item.ComputedValue ?? 0.0d, stub.CellValueFormat, hasChildren);
 
                 if (!data.ContainsKey(path))
                     data.Add(path, new Dictionary<string, List<AggregatedDataItem>>());

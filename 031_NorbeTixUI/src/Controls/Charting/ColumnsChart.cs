@@ -7,7 +7,7 @@ namespace NorbeTix.UI.Controls.Charting
     public class ColumnsChart : C1BaseMultiSeriesChart
     {
         public ColumnsChart()
-            : base(ChartType.ColumnsChart)
+            : base(ChartType.Columns)
         {            
         }
        

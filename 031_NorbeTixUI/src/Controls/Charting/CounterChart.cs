@@ -30,7 +30,7 @@ namespace NorbeTix.UI.Controls.Charting
         public CounterChart()
             : base()
         {
-            this.chartInfo = ChartInfo.BuildChartInfo(ChartType.CounterChart);
+            this.chartInfo = ChartInfo.BuildChartInfo(ChartType.Counter);
             this.counter = new Counter();
 
             ThemeManager.SetStyleKey(this, "Charts.CounterChart");
@@ -110,7 +110,7 @@ namespace NorbeTix.UI.Controls.Charting
             if (null == counterInfo)
                 return;
 
-            this.counter.ShowTrendIndicator = (counterInfo.HistoricalValueMode != HistoricalValueMode.NoHistory);
+            this.counter.ShowTrendIndicator = (counterInfo.HistoricalValueMode != HistoricalValueMode.NotUsed);
             this.counter.HistoricalValue = counterInfo.HistoricalValue;
 
             // Bounds are inclusive: value 10 with LowValue 10 is low; with LowValue 5 and
@@ -123,11 +123,11 @@ namespace NorbeTix.UI.Controls.Charting
             else
                 ThemeManager.SetStyleKey(this.counter, counterInfo.ReverseLowAndHighStyles ? CHART_COUNTER_STYLE_LOW : CHART_COUNTER_STYLE_HIGH);
 
-            this.counter.ShowLabel = (this.ChartInfo.ChartLabelType == ChartLabelType.LabelAndValue 
-                                  || this.ChartInfo.ChartLabelType == ChartLabelType.LabelOnly);
+            this.counter.ShowLabel = (this.ChartInfo.ChartLabelType == ChartLabelType.NameAndValue 
+                                  || this.ChartInfo.ChartLabelType == ChartLabelType.Name);
             
-            this.counter.ShowValue = (this.ChartInfo.ChartLabelType == ChartLabelType.LabelAndValue 
-                                  || this.ChartInfo.ChartLabelType == ChartLabelType.ValueOnly);
+            this.counter.ShowValue = (this.ChartInfo.ChartLabelType == ChartLabelType.NameAndValue 
+                                  || this.ChartInfo.ChartLabelType == ChartLabelType.Value);
         }
     }
 }

@@ -27,7 +27,7 @@ namespace NorbeTix.UI.Controls.Charting
 
         public CountersChart()
         {
-            this.chartInfo = ChartInfo.BuildChartInfo(ChartType.CountersChart);
+            this.chartInfo = ChartInfo.BuildChartInfo(ChartType.Counters);
             this.counters = new ObservableCollection<Counter>();
             // Counters added from anywhere are styled as soon as they enter the collection, before
             // RefreshCounters runs again.
@@ -193,14 +193,14 @@ namespace NorbeTix.UI.Controls.Charting
                 counter.Background = counter.DataItem.Color.ConvertToBrush();
             }
 
-            counter.ShowValue = (this.ChartInfo.ChartLabelType == ChartLabelType.LabelAndValue
-                || this.ChartInfo.ChartLabelType == ChartLabelType.ValueOnly);
+            counter.ShowValue = (this.ChartInfo.ChartLabelType == ChartLabelType.NameAndValue
+                || this.ChartInfo.ChartLabelType == ChartLabelType.Value);
 
-            counter.ShowLabel = (this.ChartInfo.ChartLabelType == ChartLabelType.LabelAndValue
-                || this.ChartInfo.ChartLabelType == ChartLabelType.LabelOnly);
+            counter.ShowLabel = (this.ChartInfo.ChartLabelType == ChartLabelType.NameAndValue
+                || this.ChartInfo.ChartLabelType == ChartLabelType.Name);
 
             // The Hide behaviour forces the label off even when the label type would show it.
-            if (counterInfo.LabelBehavior == CounterChartLabelBehavior.Hide || this.chartInfo.ChartLabelType == ChartLabelType.None)
+            if (counterInfo.LabelBehavior == CounterChartLabelBehavior.None || this.chartInfo.ChartLabelType == ChartLabelType.None)
             {
                 counter.ShowLabel = false;
             }

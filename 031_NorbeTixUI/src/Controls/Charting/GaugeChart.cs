@@ -44,7 +44,7 @@ namespace NorbeTix.UI.Controls.Charting
 
 		public GaugeChart()
 		{
-			chartInfo = ChartInfo.BuildChartInfo(ChartType.Gauge);
+			chartInfo = ChartInfo.BuildChartInfo(ChartType.Gauges);
 
 			ThemeManager.SetStyleKey(this, "Charts.GaugeChart");
 			DataContext = this;

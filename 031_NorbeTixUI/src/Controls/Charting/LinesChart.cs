@@ -1,4 +1,5 @@
 using C1.Silverlight.Chart;
+using ChartType = TorveNor.Design.Report.ChartType;
 using NorbeTix.UI.Utilities;
 using TorveNor.Design.Report;
 using System.Collections.Generic;

@@ -1,4 +1,6 @@
 using C1.Silverlight.Chart;
+using PieSlice = C1.Silverlight.Chart.PieSlice;
+using ChartType = TorveNor.Design.Report.ChartType;
 using NorbeTix.UI.Controls.Charting.Primitives;
 using TorveNor.Design.Report;
 using System.Collections.Generic;
@@ -22,7 +24,7 @@ namespace NorbeTix.UI.Controls.Charting
         /// Initializes a new instance of the <see cref="PieChart"/> class.
         /// </summary>
         public PieChart(bool forceDonut = false)
-            : base(ChartType.Pie)
+            : base(ChartType.Pies)
         {
             this.forceDonut = forceDonut;
         }
@@ -52,19 +54,19 @@ namespace NorbeTix.UI.Controls.Charting
                                     <Border c1:PlotElement.LabelAlignment=""MiddleCenter"" Padding=""2 0""
                                             Background=""LightGray"" BorderThickness=""1"" BorderBrush=""Black"">
                                         <TextBlock>";
-                if (chartInfo.ChartLabelType == ChartLabelType.Left || chartInfo.ChartLabelType == ChartLabelType.Both)
+                if (chartInfo.ChartLabelType == ChartLabelType.Name || chartInfo.ChartLabelType == ChartLabelType.NameAndValue)
                 {
                     template += @"<Run Text=""{Binding Path=Name}"" />";
 
-                    if (chartInfo.ChartLabelType == ChartLabelType.Both)
+                    if (chartInfo.ChartLabelType == ChartLabelType.NameAndValue)
                         template += @"<Run Text="" "" />";
                 }
-                if (chartInfo.ChartLabelType == ChartLabelType.Right || chartInfo.ChartLabelType == ChartLabelType.Both)
+                if (chartInfo.ChartLabelType == ChartLabelType.Value || chartInfo.ChartLabelType == ChartLabelType.NameAndValue)
                 {
                     template += @"<Run Text=""{Binding Path=Value,StringFormat=G}"" />";
                 }
                 template += @"</TextBlock></Border></DataTemplate>";
-                series.PointLabelTemplate = System.Windows.Markup.XamlReader.Load(template) as System.Windows.DataTemplate;
+                series.PointLabelTemplate = System.Windows.Markup.XamlReader.Parse(template) as System.Windows.DataTemplate;
             }
         }
 

@@ -1,4 +1,5 @@
 using C1.Silverlight.Chart;
+using ChartType = TorveNor.Design.Report.ChartType;
 using TorveNor.Design.Report;
 
 namespace NorbeTix.UI.Controls.Charting
@@ -9,7 +10,7 @@ namespace NorbeTix.UI.Controls.Charting
     public class PointsChart : C1BaseMultiSeriesChart
     {
         public PointsChart()
-            : base(ChartType.Points)
+            : base(ChartType.Dots)
         {
         }
 

@@ -34,7 +34,7 @@ namespace NorbeTix.UI.Controls.Charting
 		/// </summary>
 		public RingChart()
 		{
-			this.chartInfo = ChartInfo.BuildChartInfo(ChartType.Pie);
+			this.chartInfo = ChartInfo.BuildChartInfo(ChartType.Pies);
 
             this.sectors = new ObservableCollection<RingSector>();
             this.sectorValues = new List<PieSectorValue>();
@@ -173,7 +173,7 @@ namespace NorbeTix.UI.Controls.Charting
                     // Each label is hidden first and made visible again only for a known label
                     // type, so any other type leaves it hidden.
                     this.sectorValues[i].Visibility = Visibility.Collapsed;
-                    if (this.chartInfo.ChartLabelType == ChartLabelType.Key)
+                    if (this.chartInfo.ChartLabelType == ChartLabelType.Name)
                     {
                         this.sectorValues[i].Label = this.Sectors[i].Label;
                         this.sectorValues[i].Visibility = Visibility.Visible;
@@ -183,7 +183,7 @@ namespace NorbeTix.UI.Controls.Charting
                         this.sectorValues[i].Label = this.Sectors[i].FormattedValue;
                         this.sectorValues[i].Visibility = Visibility.Visible;
                     }
-                    else if (this.chartInfo.ChartLabelType == ChartLabelType.KeyAndValue)
+                    else if (this.chartInfo.ChartLabelType == ChartLabelType.NameAndValue)
                     {
                         this.sectorValues[i].Label = string.Format("{0} {1}", this.Sectors[i].Label, this.Sectors[i].FormattedValue);
                         this.sectorValues[i].Visibility = Visibility.Visible;
@@ -331,11 +331,11 @@ namespace NorbeTix.UI.Controls.Charting
                         this.sectorValues.Add(value);
                     }
 
-                    if (ChartInfo.ChartLabelType == ChartLabelType.Key)
+                    if (ChartInfo.ChartLabelType == ChartLabelType.Name)
                     {
                         this.sectorValues[i].Label = this.Sectors[i].Label;
                     }
-                    else if (ChartInfo.ChartLabelType == ChartLabelType.KeyAndValue)
+                    else if (ChartInfo.ChartLabelType == ChartLabelType.NameAndValue)
                     {
                         this.sectorValues[i].Label = string.Format("{0} {1}", this.Sectors[i].Label, this.Sectors[i].FormattedValue);
                     }

@@ -387,8 +387,8 @@ namespace NorbeTix.UI.Controls.Charting
         ShowContainer = ShowBarContainer,
         SelectionHandler = HandleBarSelection,
         BarColor = dataItem.Color,
-        ShowLabel = ChartInfo.ChartLabelType == TorveNor.Design.Report.ChartLabelType.Left || ChartInfo.ChartLabelType == TorveNor.Design.Report.ChartLabelType.Right,
-        ShowPercentage = ChartInfo.ChartLabelType == TorveNor.Design.Report.ChartLabelType.BellowLeft || ChartInfo.ChartLabelType == TorveNor.Design.Report.ChartLabelType.Right
+        ShowLabel = ChartInfo.ChartLabelType == TorveNor.Design.Report.ChartLabelType.Name || ChartInfo.ChartLabelType == TorveNor.Design.Report.ChartLabelType.NameAndValue,
+        ShowPercentage = ChartInfo.ChartLabelType == TorveNor.Design.Report.ChartLabelType.Value || ChartInfo.ChartLabelType == TorveNor.Design.Report.ChartLabelType.NameAndValue
       };
     }
 

@@ -186,8 +186,8 @@ namespace NorbeTix.UI.Controls.Charting
 				ShowContainer = this.ShowBarContainer,
 				SelectionHandler = this.HandleBarSelection,
 				Label = dataItem.Label,
-				ShowLabel = this.ChartInfo.ChartLabelType == ChartLabelType.Value || this.ChartInfo.ChartLabelType == ChartLabelType.Both,
-				ShowPercentage = this.ChartInfo.ChartLabelType == ChartLabelType.Percent || this.ChartInfo.ChartLabelType == ChartLabelType.Both,
+				ShowLabel = this.ChartInfo.ChartLabelType == ChartLabelType.Value || this.ChartInfo.ChartLabelType == ChartLabelType.NameAndValue,
+				ShowPercentage = this.ChartInfo.ChartLabelType == ChartLabelType.Percent || this.ChartInfo.ChartLabelType == ChartLabelType.NameAndValue,
 			};
 		}
 

@@ -162,17 +162,17 @@ namespace NorbeTix.UI.Controls.Charting
             // The bar series is the default for any chart type that none of the branches below
             // match.
             DataPointSeries series = new ToolkitBarSeries() { Owner = this };
-            if (chartType == TorveNor.Design.Report.ChartType.AreaBarChart)
+            if (chartType == TorveNor.Design.Report.ChartType.Areas)
                 series = new ToolkitAreaBarSeries() { Owner = this };
-            else if (chartType == TorveNor.Design.Report.ChartType.ScatterChart)
+            else if (chartType == TorveNor.Design.Report.ChartType.Dots)
                 series = new ToolkitScatterSeries() { Owner = this };
-            else if (chartType == TorveNor.Design.Report.ChartType.Bubble)
+            else if (chartType == TorveNor.Design.Report.ChartType.Bubbles)
                 series = new ToolkitBubbleSeries() { Owner = this };
-            else if (chartType == TorveNor.Design.Report.ChartType.PillarChart)
+            else if (chartType == TorveNor.Design.Report.ChartType.Columns)
                 series = new ToolkitColumnSeries() { Owner = this };
-            else if (chartType == TorveNor.Design.Report.ChartType.LineChart)
+            else if (chartType == TorveNor.Design.Report.ChartType.Lines)
                 series = new ToolkitLineSeries() { Owner = this };
-            else if (chartType == TorveNor.Design.Report.ChartType.Pie)
+            else if (chartType == TorveNor.Design.Report.ChartType.Pies)
                 series = new ToolkitPieSeries() { Owner = this };
 
             return series;

@@ -19,7 +19,7 @@ namespace NorbeTix.UI.Controls.Charting
 
         public WinLooseBars()
         {
-            this.chartInfo = ChartInfo.BuildChartInfo(ChartType.WinLooseBar);
+            this.chartInfo = ChartInfo.BuildChartInfo(ChartType.WinLossBars);
             bars = new ObservableCollection<WinLooseBar>();
             bars.CollectionChanged += OnCounterCollectionChanged;
             ThemeManager.SetStyleKey(this, "Charts.WinLooseBars");
@@ -110,7 +110,7 @@ namespace NorbeTix.UI.Controls.Charting
             // Grouping applies only when there are more data items than GroupsOverXCount.
             if (this.ChartInfo.PutAnyGroupOverXIntoOtherCategory && ChartInfo.GroupsOverXCount < this.DataSource.Count)
             {
-                dctData = this.ChartHost.FindNMaxElements(this.DataSource, ChartInfo.GroupsOverXCount);
+                dctData = ChartHost.FindNMaxElements(this.DataSource, ChartInfo.GroupsOverXCount);
             }
 
             double otherCategoryValue = 0;

@@ -79,7 +79,7 @@ namespace NorbeTix.UI.Controls.Matrix
             {
                 // Only fixed-size cells narrower than the header are widened; items share the
                 // width, e.g. 250 over 3 items gives 83 each.
-                if (cell.ItemSizeMode == MatrixCellSizeMode.Fixed && cell.Width < width)
+                if (cell.ItemSizeMode == MatrixCellSizeMode.Stretch && cell.Width < width)
                 {
                     if (cell.CellDisplayData.Count > 0)
                     {

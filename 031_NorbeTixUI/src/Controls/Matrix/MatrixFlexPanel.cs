@@ -131,9 +131,9 @@ namespace NorbeTix.UI.Controls.Matrix
                 {
                     // In Fixed mode children are forced to the item size; a size of 0 is never
                     // applied.
-                    if (!double.IsNaN(ItemWidth) && ItemWidth > 0 && this.ItemSizeMode == MatrixCellSizeMode.Fixed)
+                    if (!double.IsNaN(ItemWidth) && ItemWidth > 0 && this.ItemSizeMode == MatrixCellSizeMode.Stretch)
                         (child as FrameworkElement).Width = ItemWidth;
-                    if (!double.IsNaN(ItemHeight) && ItemHeight > 0 && this.ItemSizeMode == MatrixCellSizeMode.Fixed)
+                    if (!double.IsNaN(ItemHeight) && ItemHeight > 0 && this.ItemSizeMode == MatrixCellSizeMode.Stretch)
                         (child as FrameworkElement).Height = ItemHeight;
                 }
 
@@ -150,12 +150,12 @@ namespace NorbeTix.UI.Controls.Matrix
                 double childWidth = child.DesiredSize.Width;
                 // Minimum and Fixed use the smallest or largest size seen so far, so earlier
                 // children count with smaller extremes than later ones.
-                if (this.ItemSizeMode == MatrixCellSizeMode.Minimum) childWidth = minChildWidth;
-                else if (this.ItemSizeMode == MatrixCellSizeMode.Fixed) childWidth = maxChildWidth;
+                if (this.ItemSizeMode == MatrixCellSizeMode.UseMinimum) childWidth = minChildWidth;
+                else if (this.ItemSizeMode == MatrixCellSizeMode.Stretch) childWidth = maxChildWidth;
 
                 double childHeight = child.DesiredSize.Height;
-                if (this.ItemSizeMode == MatrixCellSizeMode.Minimum) childHeight = minChildHeight;
-                else if (this.ItemSizeMode == MatrixCellSizeMode.Fixed) childHeight = maxChildHeight;
+                if (this.ItemSizeMode == MatrixCellSizeMode.UseMinimum) childHeight = minChildHeight;
+                else if (this.ItemSizeMode == MatrixCellSizeMode.Stretch) childHeight = maxChildHeight;
 
                 counter++;
 

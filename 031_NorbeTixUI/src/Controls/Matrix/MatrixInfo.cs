@@ -348,7 +348,7 @@ namespace NorbeTix.UI.Controls.Matrix
             {
                 // Only cells of type Cell are collected, so other entries in header.Cells are left
                 // out of the totals and intersections.
-                if (item.DimensionType == DataDimensionType.Cell)
+                if (item.DimensionType == DataDimensionType.DataSelection)
                     cells.Add(item);
             }
 

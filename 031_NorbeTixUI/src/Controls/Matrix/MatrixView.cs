@@ -336,10 +336,10 @@ namespace NorbeTix.UI.Controls.Matrix
 
                     CellInfo cell = new CellInfo(intersection, format);
                     
-                    if (column.Dimension.DimensionType == DataDimensionType.Calculated || row.Dimension.DimensionType == DataDimensionType.Calculated)
-                        cell.DimensionType = DataDimensionType.Calculated;
+                    if (column.Dimension.DimensionType == DataDimensionType.Summary || row.Dimension.DimensionType == DataDimensionType.Summary)
+                        cell.DimensionType = DataDimensionType.Summary;
                     else
-                        cell.DimensionType = DataDimensionType.Normal;
+                        cell.DimensionType = DataDimensionType.DataSelection;
                     cell.OwningColumn = column;
                     cell.OwningRow = row;
                     matrix.AddCell(cell);
@@ -393,7 +393,7 @@ namespace NorbeTix.UI.Controls.Matrix
                 // dimension is Calculated; otherwise the first argument's format is used.
                 if (rowDept == colDept)
                 {
-                    if (rowDimension.DimensionType == DataDimensionType.Calculated)
+                    if (rowDimension.DimensionType == DataDimensionType.Summary)
                         formatString = colFormatString;
                     else
                         formatString = rowFormatString;
@@ -482,7 +482,7 @@ namespace NorbeTix.UI.Controls.Matrix
         /// </summary>
         private static void MarkDataDimension(DataDimension dimension, HeaderInfo header)
         {
-            if (dimension.DimensionType != DataDimensionType.Calculated)
+            if (dimension.DimensionType != DataDimensionType.Summary)
                 return;
 
             if (IsMarked(dimension, header))
@@ -501,7 +501,7 @@ namespace NorbeTix.UI.Controls.Matrix
 
         private static bool IsMarked(DataDimension dimension, HeaderInfo header)
         {
-            if (dimension.DimensionType != DataDimensionType.Calculated)
+            if (dimension.DimensionType != DataDimensionType.Summary)
                 return false;
 
             return dimension.Name.EndsWith(string.Format("{{0}}", header.Id));
@@ -550,7 +550,7 @@ namespace NorbeTix.UI.Controls.Matrix
                 foreach (CellInfo cell in matrix.Cells)
                 {
                     cell.ItemSizeMode = ItemSizeMode;
-                    if (cell.ItemSizeMode == MatrixCellSizeMode.DesiredSize)
+                    if (cell.ItemSizeMode == MatrixCellSizeMode.UseValue)
                     {
                         cell.ItemWidth = ItemWidth;
                         cell.ItemHeight = ItemHeight;
@@ -560,7 +560,7 @@ namespace NorbeTix.UI.Controls.Matrix
                     // In Default item size mode the cell width is capped at
                     // ItemsAcrossIntersection items. Example: item width 40 with 3 items allowed
                     // gives 80 for 2 items and 120 for 5.
-                    if (cell.CellDisplayData.Count > 0 && ItemSizeMode == MatrixCellSizeMode.Default)
+                    if (cell.CellDisplayData.Count > 0 && ItemSizeMode == MatrixCellSizeMode.Stretch)
                     {
                         if (cell.CellDisplayData.Count < ItemsAcrossIntersection)
                             cell.Width = cell.ItemWidth * cell.CellDisplayData.Count;
@@ -588,12 +588,12 @@ namespace NorbeTix.UI.Controls.Matrix
                 availableWidth -= origin.Width;
                 availableHeight -= origin.Height;
             }
-            if (ColumnSizeMode == MatrixCellSizeMode.DesiredSize && double.IsNaN(ColumnDesiredWidth))
+            if (ColumnSizeMode == MatrixCellSizeMode.UseValue && double.IsNaN(ColumnDesiredWidth))
                 ColumnDesiredWidth = Math.Round(availableWidth * 98/100);
-            if (RowSizeMode == MatrixCellSizeMode.DesiredSize && double.IsNaN(RowDesiredHeight))
+            if (RowSizeMode == MatrixCellSizeMode.UseValue && double.IsNaN(RowDesiredHeight))
                 RowDesiredHeight = Math.Round(availableHeight * 98/100);
 
-            if (ColumnSizeMode == MatrixCellSizeMode.Default && cWidth > 0)
+            if (ColumnSizeMode == MatrixCellSizeMode.Stretch && cWidth > 0)
             {
                 // When the rows will not fit vertically, a vertical scrollbar will appear. Its
                 // width plus 4 is taken off the space the columns can stretch into.
@@ -605,7 +605,7 @@ namespace NorbeTix.UI.Controls.Matrix
                     StretchHeaders(this.MatrixInfo.GetFinalColumns(), cWidth, true);
                 }
             }
-            if (RowSizeMode == MatrixCellSizeMode.Default && rHeight > 0)
+            if (RowSizeMode == MatrixCellSizeMode.Stretch && rHeight > 0)
             {
                 double space = rowsPanel.Height > 0 ? availableHeight : (cWidth < availableWidth ? availableHeight : availableHeight - (contentPanel.HorizontalScrollbar.Height + 4));
                 if (rHeight < space)
@@ -806,9 +806,9 @@ namespace NorbeTix.UI.Controls.Matrix
                         var aggregate = MatrixInfo.GetAllCells(cell.OwningRow, cell.OwningColumn).Sum(item => (long)item.DataRowCount);
                         cell.Caption = aggregate.ToString();
                     }
-                    if (cell.OwningRow.Dimension.DimensionType == DataDimensionType.Calculated || cell.OwningColumn.Dimension.DimensionType == DataDimensionType.Calculated)
+                    if (cell.OwningRow.Dimension.DimensionType == DataDimensionType.Summary || cell.OwningColumn.Dimension.DimensionType == DataDimensionType.Summary)
                     {
-                        cell.DimensionType = DataDimensionType.Calculated;
+                        cell.DimensionType = DataDimensionType.Summary;
                     }
                     contentPanel.AddChild(BuildCellVisual(cell));
                 }
@@ -835,7 +835,7 @@ namespace NorbeTix.UI.Controls.Matrix
         {
             FrameworkElement visual = cell.BuildVisual();
 
-            if (cell.DimensionType == DataDimensionType.Normal)
+            if (cell.DimensionType == DataDimensionType.DataSelection)
                 visual.Style = CellViewStyle;
             else
                 visual.Style = SummaryCellViewStyle;
@@ -847,7 +847,7 @@ namespace NorbeTix.UI.Controls.Matrix
         {
             HeaderInfoView view = header.BuildVisual(false);
 
-            if (header.Dimension.DimensionType == DataDimensionType.Calculated)
+            if (header.Dimension.DimensionType == DataDimensionType.Summary)
                 view.Style = SummaryColumnHeaderViewStyle;
             else
                 view.Style = ColumnHeaderViewStyle;
@@ -859,7 +859,7 @@ namespace NorbeTix.UI.Controls.Matrix
         {
             HeaderInfoView view = header.BuildVisual(false);
 
-            if (header.Dimension.DimensionType == DataDimensionType.Calculated)
+            if (header.Dimension.DimensionType == DataDimensionType.Summary)
                 view.Style = SummaryRowHeaderViewStyle;
             else
                 view.Style = RowHeaderViewStyle;
@@ -1181,7 +1181,7 @@ namespace NorbeTix.UI.Controls.Matrix
 
             headerInfo.X = offsetX;
             headerInfo.Y = offsetY;
-            if (ColumnSizeMode == MatrixCellSizeMode.DesiredSize)
+            if (ColumnSizeMode == MatrixCellSizeMode.UseValue)
             {
                 // In DesiredSize mode the header width ignores the caption. Only the desired width
                 // and the widest cell count.
@@ -1189,10 +1189,10 @@ namespace NorbeTix.UI.Controls.Matrix
             }
             else
             {
-                headerInfo.Width = Math.Max(ColumnSizeMode == MatrixCellSizeMode.Minimum? MinimumColumnWidth : MIN_COL_WIDTH, headerWidth);
+                headerInfo.Width = Math.Max(ColumnSizeMode == MatrixCellSizeMode.UseMinimum? MinimumColumnWidth : MIN_COL_WIDTH, headerWidth);
                 headerInfo.Width = Math.Max(headerInfo.Width, maxCellWidth ?? 0);
             }
-            headerInfo.Height = Math.Max(RowSizeMode == MatrixCellSizeMode.Minimum ? MinimumRowHeight : MIN_ROW_HEIGHT, headerHeight);
+            headerInfo.Height = Math.Max(RowSizeMode == MatrixCellSizeMode.UseMinimum ? MinimumRowHeight : MIN_ROW_HEIGHT, headerHeight);
 
             offsetY += headerInfo.Height;
 
@@ -1267,9 +1267,9 @@ namespace NorbeTix.UI.Controls.Matrix
             // Must first assign width, because width is needed to calculate the height
             // Width to be calculated next is: result.X offset of the children 
             headerInfo.Width = rowsWidth[headerInfo.Level];
-            headerInfo.Height = Math.Max(RowSizeMode==MatrixCellSizeMode.Minimum ? MinimumRowHeight : MIN_ROW_HEIGHT, headerHeight);
+            headerInfo.Height = Math.Max(RowSizeMode==MatrixCellSizeMode.UseMinimum ? MinimumRowHeight : MIN_ROW_HEIGHT, headerHeight);
             headerInfo.Height = Math.Max(headerInfo.Height, maxCellHeight ?? 0);
-            headerInfo.Height = Math.Max(headerInfo.Height, RowSizeMode == MatrixCellSizeMode.DesiredSize ? RowDesiredHeight : headerInfo.Height);
+            headerInfo.Height = Math.Max(headerInfo.Height, RowSizeMode == MatrixCellSizeMode.UseValue ? RowDesiredHeight : headerInfo.Height);
 
             offsetX += headerInfo.Width;
 
@@ -1591,7 +1591,7 @@ namespace NorbeTix.UI.Controls.Matrix
                     foreach (CellInfo cell in header.Cells)
                     {
                         cell.ItemSizeMode = ItemSizeMode;
-                        if (cell.ItemSizeMode == MatrixCellSizeMode.DesiredSize)
+                        if (cell.ItemSizeMode == MatrixCellSizeMode.UseValue)
                         {
                             cell.ItemWidth = ItemWidth;
                             cell.ItemHeight = ItemHeight;

@@ -126,7 +126,7 @@ namespace NorbeTix.UI.Tree.Models
                 if (this.InitializeError != null)
                     this.InitializeError(this, new SilverTreeAsyncModelErrorArgs(ex));
 
-                Extenders.LogWarning(ex);
+                Logging.Extenders.LogWarning(ex);
             }
         }
     }
@@ -214,7 +214,7 @@ namespace NorbeTix.UI.Tree.Models
                 if (string.IsNullOrEmpty(folderId))
                 {
                     // start from shared folder
-                    folderId = SilverServices.FolderService.GetSystemFolderID(SilverServices.Context, TorveNor.ServiceLayer.Services.Folder.SystemFolder.Shared);
+                    folderId = SilverServices.FolderService.GetSystemFolderID(SilverServices.Context, TorveNor.ServiceLayer.Services.Folder.SystemFolder.Components);
                 }
 
                 //parent folder
@@ -278,7 +278,7 @@ namespace NorbeTix.UI.Tree.Models
                 if (this.InitializeError != null)
                     this.InitializeError(this, new SilverTreeAsyncModelErrorArgs(ex));
 
-                Extenders.LogWarning(ex);
+                Logging.Extenders.LogWarning(ex);
             }
         }
     }

@@ -82,7 +82,7 @@ namespace NorbeTix.UI.Controls.Charting.Primitives
         }
 
         public static DependencyProperty BulletTypeProperty = DependencyProperty.Register("BulletType",
-              typeof(BulletType), typeof(Bullet), new PropertyMetadata(BulletType.ValueGoesUp, OnValueUpdate));
+              typeof(BulletType), typeof(Bullet), new PropertyMetadata(BulletType.PositiveMore, OnValueUpdate));
 
         public BulletType BulletType
         {
@@ -305,7 +305,7 @@ namespace NorbeTix.UI.Controls.Charting.Primitives
 
             // Both kinds where smaller is better, and GoodIfNegative, use the Negative layout
             // state. The threshold comparisons below pair the kinds differently.
-            if (BulletType == BulletType.ValueGoesDown || BulletType == BulletType.GoodIfNegative)
+            if (BulletType == BulletType.NegativeLess || BulletType == BulletType.NegativeMore)
             {
                 VisualStateManager.GoToState(this, "Negative", false);
             }
@@ -315,8 +315,8 @@ namespace NorbeTix.UI.Controls.Charting.Primitives
 
             switch (BulletType)
             {
-                case BulletType.ValueGoesUp:
-                case BulletType.GoodIfNegative:
+                case BulletType.PositiveMore:
+                case BulletType.NegativeMore:
 
                     // Compares by absolute value, so a negative value is judged by its size only.
                     // Below OKValue is bad, below GoodValue is acceptable, and anything else is
@@ -334,8 +334,8 @@ namespace NorbeTix.UI.Controls.Charting.Primitives
                         VisualStateManager.GoToState(this, "ValueGood", false);
                     }
                     break;
-                case BulletType.ValueGoesDown:
-                case BulletType.GoodIfPositive:
+                case BulletType.NegativeLess:
+                case BulletType.PositiveLess:
                     // This is the reverse scale: above OKValue is bad, above GoodValue is
                     // acceptable, and anything else is good. It only reads correctly when
                     // GoodValue <= OKValue.
@@ -431,8 +431,8 @@ namespace NorbeTix.UI.Controls.Charting.Primitives
             double oGoodRangeWidth = 0;
             switch (BulletType)
             {
-                case BulletType.ValueGoesUp:
-                case BulletType.GoodIfNegative:
+                case BulletType.PositiveMore:
+                case BulletType.NegativeMore:
                     // Bad is placed on the left and good on the right; the descending kinds below
                     // swap these columns.
                     badRange.SetValue(Grid.ColumnProperty, 0);
@@ -447,8 +447,8 @@ namespace NorbeTix.UI.Controls.Charting.Primitives
                     okRange.Width = container.Width >= oGoodRangeWidth ? oGoodRangeWidth - oBadRangeWidth > 0 ? oGoodRangeWidth - oBadRangeWidth : 0 : container.Width - badRange.Width;
                     goodRange.Width = container.Width - okRange.Width - badRange.Width;
                     break;
-                case BulletType.ValueGoesDown:
-                case BulletType.GoodIfPositive:
+                case BulletType.NegativeLess:
+                case BulletType.PositiveLess:
                     badRange.SetValue(Grid.ColumnProperty, 2);
                     goodRange.SetValue(Grid.ColumnProperty, 0);
                     oBadRangeWidth = Math.Abs(OKValue) * container.Width / oawValue;

@@ -259,7 +259,7 @@ namespace NorbeTix.UI.Controls.Charting.Primitives
             set { this.ChangeProperty( ref this.labelMaxWidth, value, "LabelMaxWidth" ); }
         }
 
-        private CounterChartLabelBehavior labelBehavior = CounterChartLabelBehavior.ShowFullLabel;
+        private CounterChartLabelBehavior labelBehavior = CounterChartLabelBehavior.Standard;
         public CounterChartLabelBehavior LabelBehavior {
             get { return this.labelBehavior; }
             set { this.ChangeProperty( ref this.labelBehavior, value, "LabelBehavior" ); }
@@ -415,12 +415,12 @@ namespace NorbeTix.UI.Controls.Charting.Primitives
                 
                 // Width is fixed only for the wrap behaviors and is never less than 50. Example: a
                 // LabelMaxWidth of 30 gives a width of 50.
-                if (LabelBehavior == CounterChartLabelBehavior.WrapLabel || LabelBehavior == CounterChartLabelBehavior.WrapAndTrim)
+                if (LabelBehavior == CounterChartLabelBehavior.Wrap || LabelBehavior == CounterChartLabelBehavior.Clip)
                 {
                     this.txtLabel.Width = Math.Max( 50, LabelMaxWidth );
                     // WrapAndTrim sets NoWrap on purpose; text past the fixed width is then cut
                     // off by the style rather than wrapped.
-                    this.txtLabel.TextWrapping = LabelBehavior == CounterChartLabelBehavior.WrapAndTrim ? TextWrapping.NoWrap : TextWrapping.Wrap;
+                    this.txtLabel.TextWrapping = LabelBehavior == CounterChartLabelBehavior.Clip ? System.Windows.TextWrapping.NoWrap : System.Windows.TextWrapping.Wrap;
                 }
             }
         }
