@@ -141,6 +141,11 @@ namespace TorveNor.SL
             StartSafeThread(() => action(arg1, arg2));
         }
 
+        public static void StartSafeThread<T1, T2, T3>(Action<T1, T2, T3> action, T1 arg1, T2 arg2, T3 arg3)
+        {
+            StartSafeThread(() => action(arg1, arg2, arg3));
+        }
+
         private static void RunSafe(Action action)
         {
             try

@@ -247,11 +247,9 @@ public partial class PrintExportDialog : SilverChildWindow
             {
                 new ElementTypeFilter()
                 {
-                    Attributes = new[]{ ElementType.PrintTemplate }
+                    Attributes = new[]{ ElementType.PrintPageTemplateElement }
                 },
-                new SubElementTypeFilter(){
-                    SubElementType = "PrintPageTemplate"
-                }
+                new SubElementTypeFilter("PrintPageTemplate")
             }
         } );
 

@@ -26,7 +26,7 @@ namespace NorbeTix.UI.Export
 		public PrintExportDialogEx( string folderId, string pageOrReportContextId, PrintExporterType defaultExportType = PrintExporterType.Html )
 		{
 			this.InitializeComponent();
-			this.editorPlaceholder.Content = editor = new ContextEditor { HideFirstLevel = true, ShowOkCancelButtons = false, EditorType = PropertyEditorType.Default };
+			this.editorPlaceholder.Content = editor = new ContextEditor { HideFirstLevel = true, ShowOkCancelButtons = false, EditorType = PropertyEditorType.Form };
 			editor.ContextCreated += this.OnEditorContextCreated;
 			this.folderId = folderId;
 			this.pageOrReportContextId = pageOrReportContextId;

@@ -19,7 +19,6 @@ namespace NorbeTix.UI.Export
 	using TorveNor.Data.ORMapper;
 	using TorveNor.ServiceLayer.Services.ContextData;
 	using TorveNor.SL;
-	using TorveNor.Data.Utility;
 	using TorveNor.ServiceLayer.Services.Folder;
 
 	using NorbeTix.UI;

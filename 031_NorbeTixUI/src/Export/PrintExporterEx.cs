@@ -238,7 +238,7 @@ namespace NorbeTix.UI.Export
                     {
                         // SaveFileDialog must be opened from a user-initiated event, which is why
                         // it sits inside the button's click handler.
-                        SaveFileDialog sfd = new SaveFileDialog();
+                        Microsoft.Win32.SaveFileDialog sfd = new Microsoft.Win32.SaveFileDialog();
                         sfd.Filter = "All Files (*.*)|*.*";
                         // With an extension such as "pdf" the filter becomes "pdf File|*.pdf";
                         // without one, all files are offered.
@@ -248,7 +248,7 @@ namespace NorbeTix.UI.Export
                             sfd.Filter = string.Format("{0} File|*.{1}", sfd.DefaultExt, sfd.DefaultExt);
                         }
 
-                        sfd.DefaultFileName = jobResult.FileName;
+                        sfd.FileName = jobResult.FileName;
                         bool? result = sfd.ShowDialog();
 
                         if (result.GetValueOrDefault() && result.HasValue)

@@ -41,7 +41,7 @@ namespace NorbeTix.UI.Controls.CalendarViews
                 if (this.calendarItem != null && this.calendarItem.EntityActions != null && this.calendarItem.EntityActions.Length > 0)
                     actions = SilverServices.CommonActionService.GetActionHeadersForAnyEntity(
                         SilverServices.Context,
-                        new TorveNor.ServiceLayer.Actions.EntityActionType[] { TorveNor.ServiceLayer.Actions.EntityActionType.View },
+                        new TorveNor.ServiceLayer.Actions.EntityActionType[] { TorveNor.ServiceLayer.Actions.EntityActionType.Silverlight },
                         this.calendarItem.EntityActions[0].EntityTypeName,
                         this.calendarItem.EntityActions[0].EntityID);
                 

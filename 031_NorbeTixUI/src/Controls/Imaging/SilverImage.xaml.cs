@@ -114,18 +114,19 @@ namespace NorbeTix.UI.Controls.Imaging
 				// The bitmap may still fail or open after being assigned. These handlers detach
 				// themselves on either outcome so the control does not stay attached to the
 				// bitmap.
-				source.ImageFailed += OnSourceImageFailed;
-				source.ImageOpened += OnSourceImageOpened;
+				source.DownloadFailed += OnSourceImageFailed;
+				source.DecodeFailed += OnSourceImageFailed;
+				source.DownloadCompleted += OnSourceImageOpened;
 			}
 			image.Source = (System.Windows.Media.ImageSource)source;
 		}
-		private void OnSourceImageFailed(object sender, System.Windows.ExceptionRoutedEventArgs e)
+		private void OnSourceImageFailed(object sender, System.Windows.Media.ExceptionEventArgs e)
 		{
 			ClearImageSource(sender);
 			DisplayFailImage();
 		}
 
-		private void OnSourceImageOpened(object sender, System.Windows.RoutedEventArgs e)
+		private void OnSourceImageOpened(object sender, EventArgs e)
 		{
 			ClearImageSource(sender);
 		}
@@ -138,8 +139,9 @@ namespace NorbeTix.UI.Controls.Imaging
 			if (source is System.Windows.Media.Imaging.BitmapImage)
 			{
 				System.Windows.Media.Imaging.BitmapImage image = (System.Windows.Media.Imaging.BitmapImage)source;
-				image.ImageFailed -= OnSourceImageFailed;
-				image.ImageOpened -= OnSourceImageOpened;
+				image.DownloadFailed -= OnSourceImageFailed;
+				image.DecodeFailed -= OnSourceImageFailed;
+				image.DownloadCompleted -= OnSourceImageOpened;
 			}
 		}
 

@@ -27,8 +27,8 @@ namespace NorbeTix.UI.Controls.Matrix
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // Values that are not an Orientation give Bottom.
-            CellOrientation orientation = CellOrientation.Bottom;
+            // Values that are not an Orientation give Vertical.
+            CellOrientation orientation = CellOrientation.Vertical;
             if (value is Orientation)
             {
                 orientation = FromOrientationAlignment((Orientation) value);
@@ -48,8 +48,8 @@ namespace NorbeTix.UI.Controls.Matrix
         {
             Orientation returnOrientation = Orientation.Vertical;
 
-            // Only Right maps to Horizontal; every other CellOrientation maps to Vertical.
-            if (orientation == CellOrientation.Right)
+            // Only Horizontal maps to Horizontal; every other CellOrientation maps to Vertical.
+            if (orientation == CellOrientation.Horizontal)
                 returnOrientation = Orientation.Horizontal;
 
             return returnOrientation;
@@ -62,12 +62,12 @@ namespace NorbeTix.UI.Controls.Matrix
         /// <returns>CellOrientation value</returns>
         public static CellOrientation FromOrientationAlignment(Orientation orientation)
         {
-            CellOrientation returnOrientation = CellOrientation.Bottom;
+            CellOrientation returnOrientation = CellOrientation.Vertical;
 
-            // Horizontal maps back to Right and Vertical to Bottom, so any other CellOrientation
+            // Horizontal maps back to Horizontal and Vertical to Vertical, so any other CellOrientation
             // does not come back unchanged.
             if (orientation == Orientation.Horizontal)
-                returnOrientation = CellOrientation.Right;
+                returnOrientation = CellOrientation.Horizontal;
             
             return returnOrientation;
         }

@@ -206,8 +206,8 @@ namespace NorbeTix.UI.Controls.Matrix
         /// These defaults mark a value as unset in MergeWidth and are what ResetToDefault restores.
         /// Changing one changes which values count as "not set".
         /// </summary>
-        private static TemplateVerticalAlignment DefaultVerticalAlignment { get { return TemplateVerticalAlignment.Inherit; } }
-        private static TemplateHorizontalAlignment DefaultHorizontalAlignment { get { return TemplateHorizontalAlignment.Inherit; } }
+        private static TemplateVerticalAlignment DefaultVerticalAlignment => default(TemplateVerticalAlignment);
+        private static TemplateHorizontalAlignment DefaultHorizontalAlignment => default(TemplateHorizontalAlignment);
         public static LengthType DefaultLengthType { get { return LengthType.Auto; } }
         private static TextWrapping DefaultTextWrapping { get { return TextWrapping.NoWrap; } }
         /// <summary>

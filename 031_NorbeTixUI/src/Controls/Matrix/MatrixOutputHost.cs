@@ -68,9 +68,9 @@ namespace NorbeTix.UI.Controls.Matrix
         {
             ThemeManager.SetStyleKey(this, "MatrixOutputHost");
 
-            showAdornerStoryboard = new Storyboard { Duration = new Duration(TimeSpan.FromMilliseconds(150)) };
+            showAdornerStoryboard = new Storyboard { Duration = new System.Windows.Duration(TimeSpan.FromMilliseconds(150)) };
             showAdornerStoryboard.Completed += OnShowAdornerStoryboardCompleted;
-            hideAdornerStoryboard = new Storyboard { Duration = new Duration(TimeSpan.FromSeconds(2)) };
+            hideAdornerStoryboard = new Storyboard { Duration = new System.Windows.Duration(TimeSpan.FromSeconds(2)) };
             hideAdornerStoryboard.Completed += HideAdornerStoryboardCompleted;
         }
 
@@ -462,7 +462,7 @@ namespace NorbeTix.UI.Controls.Matrix
             {
                 DataLimitExceed = MatrixSource.DataLimitExceed;
                 // Assumes IntersectionData is not null whenever MatrixSource is set.
-                HasData = MatrixSource.IntersectionData.Length > 0;
+                HasData = MatrixSource.IntersectionData.Count > 0;
             }
             if (matrix != null)
             {

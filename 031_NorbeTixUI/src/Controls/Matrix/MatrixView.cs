@@ -285,8 +285,8 @@ namespace NorbeTix.UI.Controls.Matrix
             if (output == null)
                 return;
 
-            DataDimension[] rowsDimensions = output.Rows ?? new DataDimension[0];
-            DataDimension[] colsDimensions = output.Columns ?? new DataDimension[0];
+            DataDimension[] rowsDimensions = output.Rows?.ToArray() ?? new DataDimension[0];
+            DataDimension[] colsDimensions = output.Columns?.ToArray() ?? new DataDimension[0];
 
             if (rowsDimensions.Length == 0 || colsDimensions.Length == 0)
                 return;
@@ -313,7 +313,7 @@ namespace NorbeTix.UI.Controls.Matrix
                 // When intersection data is shown, every leaf row gets a cell collapser.
                 // MeasureRow reserves space for that control, so this flag must be set before
                 // measuring.
-                if (output.ShowIntersectionData && output.IntersectionData.Length > 0)
+                if (output.ShowIntersectionData && output.IntersectionData.Count > 0)
                 {
                     row.IsCellCollapser = true;
                 }
