@@ -45,8 +45,8 @@ namespace NorbeTix.UI.Controls.Charting
         /// <param name="series">Dataseries to be set up.</param>
         protected override void SetupDataSeries(DataSeries series)
         {
-            // The label markup is assembled as XAML text and parsed at runtime; Left shows the
-            // name, Right the value, Both shows both separated by a space.
+            // The label markup is assembled as XAML text and parsed at runtime; Name shows the
+            // name, Value the value, NameAndValue both separated by a space.
             if (chartInfo.ChartLabelType != ChartLabelType.None)
             {
                 string template = @"<DataTemplate xmlns=""http://schemas.microsoft.com/winfx/2006/xaml/presentation""

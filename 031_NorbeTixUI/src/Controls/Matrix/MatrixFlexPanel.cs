@@ -129,7 +129,7 @@ namespace NorbeTix.UI.Controls.Matrix
 
                 if (child is FrameworkElement)
                 {
-                    // In Fixed mode children are forced to the item size; a size of 0 is never
+                    // In Stretch mode children are forced to the item size; a size of 0 is never
                     // applied.
                     if (!double.IsNaN(ItemWidth) && ItemWidth > 0 && this.ItemSizeMode == MatrixCellSizeMode.Stretch)
                         (child as FrameworkElement).Width = ItemWidth;
@@ -148,7 +148,7 @@ namespace NorbeTix.UI.Controls.Matrix
                 minChildHeight = Math.Min(minChildHeight, child.DesiredSize.Height);
 
                 double childWidth = child.DesiredSize.Width;
-                // Minimum and Fixed use the smallest or largest size seen so far, so earlier
+                // UseMinimum and Stretch use the smallest or largest size seen so far, so earlier
                 // children count with smaller extremes than later ones.
                 if (this.ItemSizeMode == MatrixCellSizeMode.UseMinimum) childWidth = minChildWidth;
                 else if (this.ItemSizeMode == MatrixCellSizeMode.Stretch) childWidth = maxChildWidth;

@@ -327,7 +327,7 @@ namespace NorbeTix.UI.Controls.Matrix
                         continue;
 
                     // The mark is removed once a cell uses the dimension, which restores the Name
-                    // before the cell is created. A Calculated dimension that no intersection
+                    // before the cell is created. A Summary dimension that no intersection
                     // refers to keeps its suffix.
                     UnmarkDataDimension(column.Dimension, column);
                     UnmarkDataDimension(row.Dimension, row);
@@ -390,7 +390,7 @@ namespace NorbeTix.UI.Controls.Matrix
             if (rowFormatString != null && colFormatString != null)
             {
                 // On a tie the second argument's format is used only when the second argument's
-                // dimension is Calculated; otherwise the first argument's format is used.
+                // dimension is Summary; otherwise the first argument's format is used.
                 if (rowDept == colDept)
                 {
                     if (rowDimension.DimensionType == DataDimensionType.Summary)
@@ -475,8 +475,8 @@ namespace NorbeTix.UI.Controls.Matrix
         }
 
         /// <summary>
-        /// Calculated dimensions have a suffix appended to their Name while headers are being
-        /// built. Only Calculated dimensions are changed, and IsMarked prevents appending the
+        /// Summary dimensions have a suffix appended to their Name while headers are being
+        /// built. Only Summary dimensions are changed, and IsMarked prevents appending the
         /// suffix twice. Mark, Unmark and IsMarked all build the suffix the same way, so all three
         /// must change together.
         /// </summary>
@@ -557,7 +557,7 @@ namespace NorbeTix.UI.Controls.Matrix
                     }
                     cell.ItemsPerRow = ItemsAcrossIntersection;
                     measureMell.SetCellData(cell);
-                    // In Default item size mode the cell width is capped at
+                    // In Stretch item size mode the cell width is capped at
                     // ItemsAcrossIntersection items. Example: item width 40 with 3 items allowed
                     // gives 80 for 2 items and 120 for 5.
                     if (cell.CellDisplayData.Count > 0 && ItemSizeMode == MatrixCellSizeMode.Stretch)
@@ -1183,7 +1183,7 @@ namespace NorbeTix.UI.Controls.Matrix
             headerInfo.Y = offsetY;
             if (ColumnSizeMode == MatrixCellSizeMode.UseValue)
             {
-                // In DesiredSize mode the header width ignores the caption. Only the desired width
+                // In UseValue mode the header width ignores the caption. Only the desired width
                 // and the widest cell count.
                 headerInfo.Width = Math.Max(ColumnDesiredWidth, maxCellWidth ?? 0);
             }
@@ -1575,7 +1575,7 @@ namespace NorbeTix.UI.Controls.Matrix
         }
         /// <summary>
         /// Flips the cell detail of one row and remeasures it. Items are re-sized from scratch,
-        /// with NaN meaning measure from content, unless DesiredSize mode fixes the item size.
+        /// with NaN meaning measure from content, unless UseValue mode fixes the item size.
         /// </summary>
         public void ToggleCells(HeaderInfo header)
         {

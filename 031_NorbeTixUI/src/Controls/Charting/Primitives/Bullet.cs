@@ -303,7 +303,7 @@ namespace NorbeTix.UI.Controls.Charting.Primitives
 
             target.SetValue(Canvas.LeftProperty, oMarginTarget);
 
-            // Both kinds where smaller is better, and GoodIfNegative, use the Negative layout
+            // Both Negative kinds (NegativeLess and NegativeMore) use the Negative layout
             // state. The threshold comparisons below pair the kinds differently.
             if (BulletType == BulletType.NegativeLess || BulletType == BulletType.NegativeMore)
             {

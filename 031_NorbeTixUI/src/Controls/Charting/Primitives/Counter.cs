@@ -418,7 +418,7 @@ namespace NorbeTix.UI.Controls.Charting.Primitives
                 if (LabelBehavior == CounterChartLabelBehavior.Wrap || LabelBehavior == CounterChartLabelBehavior.Clip)
                 {
                     this.txtLabel.Width = Math.Max( 50, LabelMaxWidth );
-                    // WrapAndTrim sets NoWrap on purpose; text past the fixed width is then cut
+                    // Clip sets NoWrap on purpose; text past the fixed width is then cut
                     // off by the style rather than wrapped.
                     this.txtLabel.TextWrapping = LabelBehavior == CounterChartLabelBehavior.Clip ? System.Windows.TextWrapping.NoWrap : System.Windows.TextWrapping.Wrap;
                 }
