@@ -22,19 +22,46 @@ namespace System.Windows.Controls.DataVisualization.Charting
 			SizeChanged += (s, e) => PlaceDataPoints(points, RenderSize);
 		}
 
-		public Binding IndependentValueBinding { get; set; }
-		public Binding DependentValueBinding { get; set; }
-		public object Title { get; set; }
+		private Binding independentValueBinding, dependentValueBinding;
+		private Style dataPointStyle;
+
+		/// <summary>
+		/// The points are made once the series is in a chart, and made again when a binding, the style or
+		/// the items change there.
+		/// </summary>
+		public Binding IndependentValueBinding
+		{
+			get { return independentValueBinding; }
+			set { independentValueBinding = value; UpdateIfInChart(); }
+		}
+
+		public Binding DependentValueBinding
+		{
+			get { return dependentValueBinding; }
+			set { dependentValueBinding = value; UpdateIfInChart(); }
+		}
+
+		public Style DataPointStyle
+		{
+			get { return dataPointStyle; }
+			set { dataPointStyle = value; UpdateIfInChart(); }
+		}
+
+		public object Title
+		{
+			get { return LegendItem.Content; }
+			set { LegendItem.Content = value; }
+		}
+
 		public bool IsSelectionEnabled { get; set; }
 		public TimeSpan TransitionDuration { get; set; }
-		public Style DataPointStyle { get; set; }
 
 		public event SelectionChangedEventHandler SelectionChanged;
 
 		public IEnumerable ItemsSource
 		{
 			get { return itemsSource; }
-			set { itemsSource = value; UpdateDataPoints(); }
+			set { itemsSource = value; UpdateIfInChart(); }
 		}
 
 		/// <summary>The data points of the items now shown.</summary>
@@ -59,12 +86,25 @@ namespace System.Windows.Controls.DataVisualization.Charting
 		protected abstract void PlaceDataPoints(IList<DataPoint> dataPoints, Size size);
 
 		/// <summary>A data point per item, its values read through the series' bindings from the item as its data context.</summary>
+		private void UpdateIfInChart()
+		{
+			if (VisualTreeHelper.GetParent(this) != null)
+				UpdateDataPoints();
+		}
+
+		protected override void OnVisualParentChanged(DependencyObject oldParent)
+		{
+			base.OnVisualParentChanged(oldParent);
+			UpdateIfInChart();
+		}
+
 		private void UpdateDataPoints()
 		{
 			Children.Clear();
 			points.Clear();
-			LegendItem.Content = Title;
-			foreach (var item in itemsSource?.Cast<object>() ?? Enumerable.Empty<object>())
+			if (itemsSource == null)
+				return;
+			foreach (var item in itemsSource.Cast<object>())
 			{
 				var point = CreateDataPoint();
 				point.DataContext = item;
