@@ -129,11 +129,11 @@ namespace NorbeTix.UI.Controls.Matrix
 
                 if (child is FrameworkElement)
                 {
-                    // In Fixed mode children are forced to the item size; a size of 0 is never
+                    // In Stretch mode children are forced to the item size; a size of 0 is never
                     // applied.
-                    if (!double.IsNaN(ItemWidth) && ItemWidth > 0 && this.ItemSizeMode == MatrixCellSizeMode.Fixed)
+                    if (!double.IsNaN(ItemWidth) && ItemWidth > 0 && this.ItemSizeMode == MatrixCellSizeMode.Stretch)
                         (child as FrameworkElement).Width = ItemWidth;
-                    if (!double.IsNaN(ItemHeight) && ItemHeight > 0 && this.ItemSizeMode == MatrixCellSizeMode.Fixed)
+                    if (!double.IsNaN(ItemHeight) && ItemHeight > 0 && this.ItemSizeMode == MatrixCellSizeMode.Stretch)
                         (child as FrameworkElement).Height = ItemHeight;
                 }
 
@@ -148,14 +148,14 @@ namespace NorbeTix.UI.Controls.Matrix
                 minChildHeight = Math.Min(minChildHeight, child.DesiredSize.Height);
 
                 double childWidth = child.DesiredSize.Width;
-                // Minimum and Fixed use the smallest or largest size seen so far, so earlier
+                // UseMinimum and Stretch use the smallest or largest size seen so far, so earlier
                 // children count with smaller extremes than later ones.
-                if (this.ItemSizeMode == MatrixCellSizeMode.Minimum) childWidth = minChildWidth;
-                else if (this.ItemSizeMode == MatrixCellSizeMode.Fixed) childWidth = maxChildWidth;
+                if (this.ItemSizeMode == MatrixCellSizeMode.UseMinimum) childWidth = minChildWidth;
+                else if (this.ItemSizeMode == MatrixCellSizeMode.Stretch) childWidth = maxChildWidth;
 
                 double childHeight = child.DesiredSize.Height;
-                if (this.ItemSizeMode == MatrixCellSizeMode.Minimum) childHeight = minChildHeight;
-                else if (this.ItemSizeMode == MatrixCellSizeMode.Fixed) childHeight = maxChildHeight;
+                if (this.ItemSizeMode == MatrixCellSizeMode.UseMinimum) childHeight = minChildHeight;
+                else if (this.ItemSizeMode == MatrixCellSizeMode.Stretch) childHeight = maxChildHeight;
 
                 counter++;
 

@@ -285,8 +285,8 @@ namespace NorbeTix.UI.Controls.Matrix
             if (output == null)
                 return;
 
-            DataDimension[] rowsDimensions = output.Rows ?? new DataDimension[0];
-            DataDimension[] colsDimensions = output.Columns ?? new DataDimension[0];
+            DataDimension[] rowsDimensions = output.Rows?.ToArray() ?? new DataDimension[0];
+            DataDimension[] colsDimensions = output.Columns?.ToArray() ?? new DataDimension[0];
 
             if (rowsDimensions.Length == 0 || colsDimensions.Length == 0)
                 return;
@@ -313,7 +313,7 @@ namespace NorbeTix.UI.Controls.Matrix
                 // When intersection data is shown, every leaf row gets a cell collapser.
                 // MeasureRow reserves space for that control, so this flag must be set before
                 // measuring.
-                if (output.ShowIntersectionData && output.IntersectionData.Length > 0)
+                if (output.ShowIntersectionData && output.IntersectionData.Count > 0)
                 {
                     row.IsCellCollapser = true;
                 }
@@ -327,7 +327,7 @@ namespace NorbeTix.UI.Controls.Matrix
                         continue;
 
                     // The mark is removed once a cell uses the dimension, which restores the Name
-                    // before the cell is created. A Calculated dimension that no intersection
+                    // before the cell is created. A Summary dimension that no intersection
                     // refers to keeps its suffix.
                     UnmarkDataDimension(column.Dimension, column);
                     UnmarkDataDimension(row.Dimension, row);
@@ -336,10 +336,10 @@ namespace NorbeTix.UI.Controls.Matrix
 
                     CellInfo cell = new CellInfo(intersection, format);
                     
-                    if (column.Dimension.DimensionType == DataDimensionType.Calculated || row.Dimension.DimensionType == DataDimensionType.Calculated)
-                        cell.DimensionType = DataDimensionType.Calculated;
+                    if (column.Dimension.DimensionType == DataDimensionType.Summary || row.Dimension.DimensionType == DataDimensionType.Summary)
+                        cell.DimensionType = DataDimensionType.Summary;
                     else
-                        cell.DimensionType = DataDimensionType.Normal;
+                        cell.DimensionType = DataDimensionType.DataSelection;
                     cell.OwningColumn = column;
                     cell.OwningRow = row;
                     matrix.AddCell(cell);
@@ -390,10 +390,10 @@ namespace NorbeTix.UI.Controls.Matrix
             if (rowFormatString != null && colFormatString != null)
             {
                 // On a tie the second argument's format is used only when the second argument's
-                // dimension is Calculated; otherwise the first argument's format is used.
+                // dimension is Summary; otherwise the first argument's format is used.
                 if (rowDept == colDept)
                 {
-                    if (rowDimension.DimensionType == DataDimensionType.Calculated)
+                    if (rowDimension.DimensionType == DataDimensionType.Summary)
                         formatString = colFormatString;
                     else
                         formatString = rowFormatString;
@@ -475,14 +475,14 @@ namespace NorbeTix.UI.Controls.Matrix
         }
 
         /// <summary>
-        /// Calculated dimensions have a suffix appended to their Name while headers are being
-        /// built. Only Calculated dimensions are changed, and IsMarked prevents appending the
+        /// Summary dimensions have a suffix appended to their Name while headers are being
+        /// built. Only Summary dimensions are changed, and IsMarked prevents appending the
         /// suffix twice. Mark, Unmark and IsMarked all build the suffix the same way, so all three
         /// must change together.
         /// </summary>
         private static void MarkDataDimension(DataDimension dimension, HeaderInfo header)
         {
-            if (dimension.DimensionType != DataDimensionType.Calculated)
+            if (dimension.DimensionType != DataDimensionType.Summary)
                 return;
 
             if (IsMarked(dimension, header))
@@ -501,7 +501,7 @@ namespace NorbeTix.UI.Controls.Matrix
 
         private static bool IsMarked(DataDimension dimension, HeaderInfo header)
         {
-            if (dimension.DimensionType != DataDimensionType.Calculated)
+            if (dimension.DimensionType != DataDimensionType.Summary)
                 return false;
 
             return dimension.Name.EndsWith(string.Format("{{0}}", header.Id));
@@ -550,17 +550,17 @@ namespace NorbeTix.UI.Controls.Matrix
                 foreach (CellInfo cell in matrix.Cells)
                 {
                     cell.ItemSizeMode = ItemSizeMode;
-                    if (cell.ItemSizeMode == MatrixCellSizeMode.DesiredSize)
+                    if (cell.ItemSizeMode == MatrixCellSizeMode.UseValue)
                     {
                         cell.ItemWidth = ItemWidth;
                         cell.ItemHeight = ItemHeight;
                     }
                     cell.ItemsPerRow = ItemsAcrossIntersection;
                     measureMell.SetCellData(cell);
-                    // In Default item size mode the cell width is capped at
+                    // In Stretch item size mode the cell width is capped at
                     // ItemsAcrossIntersection items. Example: item width 40 with 3 items allowed
                     // gives 80 for 2 items and 120 for 5.
-                    if (cell.CellDisplayData.Count > 0 && ItemSizeMode == MatrixCellSizeMode.Default)
+                    if (cell.CellDisplayData.Count > 0 && ItemSizeMode == MatrixCellSizeMode.Stretch)
                     {
                         if (cell.CellDisplayData.Count < ItemsAcrossIntersection)
                             cell.Width = cell.ItemWidth * cell.CellDisplayData.Count;
@@ -588,12 +588,12 @@ namespace NorbeTix.UI.Controls.Matrix
                 availableWidth -= origin.Width;
                 availableHeight -= origin.Height;
             }
-            if (ColumnSizeMode == MatrixCellSizeMode.DesiredSize && double.IsNaN(ColumnDesiredWidth))
+            if (ColumnSizeMode == MatrixCellSizeMode.UseValue && double.IsNaN(ColumnDesiredWidth))
                 ColumnDesiredWidth = Math.Round(availableWidth * 98/100);
-            if (RowSizeMode == MatrixCellSizeMode.DesiredSize && double.IsNaN(RowDesiredHeight))
+            if (RowSizeMode == MatrixCellSizeMode.UseValue && double.IsNaN(RowDesiredHeight))
                 RowDesiredHeight = Math.Round(availableHeight * 98/100);
 
-            if (ColumnSizeMode == MatrixCellSizeMode.Default && cWidth > 0)
+            if (ColumnSizeMode == MatrixCellSizeMode.Stretch && cWidth > 0)
             {
                 // When the rows will not fit vertically, a vertical scrollbar will appear. Its
                 // width plus 4 is taken off the space the columns can stretch into.
@@ -605,7 +605,7 @@ namespace NorbeTix.UI.Controls.Matrix
                     StretchHeaders(this.MatrixInfo.GetFinalColumns(), cWidth, true);
                 }
             }
-            if (RowSizeMode == MatrixCellSizeMode.Default && rHeight > 0)
+            if (RowSizeMode == MatrixCellSizeMode.Stretch && rHeight > 0)
             {
                 double space = rowsPanel.Height > 0 ? availableHeight : (cWidth < availableWidth ? availableHeight : availableHeight - (contentPanel.HorizontalScrollbar.Height + 4));
                 if (rHeight < space)
@@ -806,9 +806,9 @@ namespace NorbeTix.UI.Controls.Matrix
                         var aggregate = MatrixInfo.GetAllCells(cell.OwningRow, cell.OwningColumn).Sum(item => (long)item.DataRowCount);
                         cell.Caption = aggregate.ToString();
                     }
-                    if (cell.OwningRow.Dimension.DimensionType == DataDimensionType.Calculated || cell.OwningColumn.Dimension.DimensionType == DataDimensionType.Calculated)
+                    if (cell.OwningRow.Dimension.DimensionType == DataDimensionType.Summary || cell.OwningColumn.Dimension.DimensionType == DataDimensionType.Summary)
                     {
-                        cell.DimensionType = DataDimensionType.Calculated;
+                        cell.DimensionType = DataDimensionType.Summary;
                     }
                     contentPanel.AddChild(BuildCellVisual(cell));
                 }
@@ -835,7 +835,7 @@ namespace NorbeTix.UI.Controls.Matrix
         {
             FrameworkElement visual = cell.BuildVisual();
 
-            if (cell.DimensionType == DataDimensionType.Normal)
+            if (cell.DimensionType == DataDimensionType.DataSelection)
                 visual.Style = CellViewStyle;
             else
                 visual.Style = SummaryCellViewStyle;
@@ -847,7 +847,7 @@ namespace NorbeTix.UI.Controls.Matrix
         {
             HeaderInfoView view = header.BuildVisual(false);
 
-            if (header.Dimension.DimensionType == DataDimensionType.Calculated)
+            if (header.Dimension.DimensionType == DataDimensionType.Summary)
                 view.Style = SummaryColumnHeaderViewStyle;
             else
                 view.Style = ColumnHeaderViewStyle;
@@ -859,7 +859,7 @@ namespace NorbeTix.UI.Controls.Matrix
         {
             HeaderInfoView view = header.BuildVisual(false);
 
-            if (header.Dimension.DimensionType == DataDimensionType.Calculated)
+            if (header.Dimension.DimensionType == DataDimensionType.Summary)
                 view.Style = SummaryRowHeaderViewStyle;
             else
                 view.Style = RowHeaderViewStyle;
@@ -1181,18 +1181,18 @@ namespace NorbeTix.UI.Controls.Matrix
 
             headerInfo.X = offsetX;
             headerInfo.Y = offsetY;
-            if (ColumnSizeMode == MatrixCellSizeMode.DesiredSize)
+            if (ColumnSizeMode == MatrixCellSizeMode.UseValue)
             {
-                // In DesiredSize mode the header width ignores the caption. Only the desired width
+                // In UseValue mode the header width ignores the caption. Only the desired width
                 // and the widest cell count.
                 headerInfo.Width = Math.Max(ColumnDesiredWidth, maxCellWidth ?? 0);
             }
             else
             {
-                headerInfo.Width = Math.Max(ColumnSizeMode == MatrixCellSizeMode.Minimum? MinimumColumnWidth : MIN_COL_WIDTH, headerWidth);
+                headerInfo.Width = Math.Max(ColumnSizeMode == MatrixCellSizeMode.UseMinimum? MinimumColumnWidth : MIN_COL_WIDTH, headerWidth);
                 headerInfo.Width = Math.Max(headerInfo.Width, maxCellWidth ?? 0);
             }
-            headerInfo.Height = Math.Max(RowSizeMode == MatrixCellSizeMode.Minimum ? MinimumRowHeight : MIN_ROW_HEIGHT, headerHeight);
+            headerInfo.Height = Math.Max(RowSizeMode == MatrixCellSizeMode.UseMinimum ? MinimumRowHeight : MIN_ROW_HEIGHT, headerHeight);
 
             offsetY += headerInfo.Height;
 
@@ -1267,9 +1267,9 @@ namespace NorbeTix.UI.Controls.Matrix
             // Must first assign width, because width is needed to calculate the height
             // Width to be calculated next is: result.X offset of the children 
             headerInfo.Width = rowsWidth[headerInfo.Level];
-            headerInfo.Height = Math.Max(RowSizeMode==MatrixCellSizeMode.Minimum ? MinimumRowHeight : MIN_ROW_HEIGHT, headerHeight);
+            headerInfo.Height = Math.Max(RowSizeMode==MatrixCellSizeMode.UseMinimum ? MinimumRowHeight : MIN_ROW_HEIGHT, headerHeight);
             headerInfo.Height = Math.Max(headerInfo.Height, maxCellHeight ?? 0);
-            headerInfo.Height = Math.Max(headerInfo.Height, RowSizeMode == MatrixCellSizeMode.DesiredSize ? RowDesiredHeight : headerInfo.Height);
+            headerInfo.Height = Math.Max(headerInfo.Height, RowSizeMode == MatrixCellSizeMode.UseValue ? RowDesiredHeight : headerInfo.Height);
 
             offsetX += headerInfo.Width;
 
@@ -1575,7 +1575,7 @@ namespace NorbeTix.UI.Controls.Matrix
         }
         /// <summary>
         /// Flips the cell detail of one row and remeasures it. Items are re-sized from scratch,
-        /// with NaN meaning measure from content, unless DesiredSize mode fixes the item size.
+        /// with NaN meaning measure from content, unless UseValue mode fixes the item size.
         /// </summary>
         public void ToggleCells(HeaderInfo header)
         {
@@ -1591,7 +1591,7 @@ namespace NorbeTix.UI.Controls.Matrix
                     foreach (CellInfo cell in header.Cells)
                     {
                         cell.ItemSizeMode = ItemSizeMode;
-                        if (cell.ItemSizeMode == MatrixCellSizeMode.DesiredSize)
+                        if (cell.ItemSizeMode == MatrixCellSizeMode.UseValue)
                         {
                             cell.ItemWidth = ItemWidth;
                             cell.ItemHeight = ItemHeight;
