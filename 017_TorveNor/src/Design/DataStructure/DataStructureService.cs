@@ -69,6 +69,15 @@ namespace TorveNor.Design.DataStructure
             return GetDataStructureByName(string.IsNullOrEmpty(namespaceName) ? name : namespaceName + "." + name);
         }
 
+        /// <summary>
+        /// The values of the value list stored under the namespace and name; null when there is none.
+        /// </summary>
+        public string[] GetEnumValuesByNamespaceAndName(AbstractUserContext userContext, string namespaceName, string name)
+        {
+            EnumDataType enumType = GetDataStructureByNamespaceAndName(userContext, namespaceName, name) as EnumDataType;
+            return enumType == null ? null : enumType.EnumValues;
+        }
+
         public bool Exists(AbstractUserContext user, string fullName)
         {
             return GetDataStructureByName(fullName) != null;
@@ -373,6 +382,29 @@ namespace TorveNor.Design.DataStructure
             enumType.Store();
             UpdateDataStructureCodeBuckets();
             return new ORM<EnumDataType>().Fetch(enumType.DataTypeFullName);
+        }
+
+        public void SaveEnumStructure(AbstractUserContext user, EnumDataType enumType)
+        {
+            SaveAndGetEnumStructure(user, enumType);
+        }
+
+        /// <summary>
+        /// Registers the loaded .NET type namespaceName.name as a native data type kept in the folder.
+        /// </summary>
+        public void RegisterNativeType(AbstractUserContext user, string namespaceName, string name, string folderID)
+        {
+            Type type = TypeUtilities.FindTypeByFullName(namespaceName + "." + name, true);
+            if (type == null)
+                throw new BusinessRuleException(string.Format("Type {0}.{1} was not found", namespaceName, name));
+            TypeUtilities.RegisterNativeType(type);
+            ORM<NativeDataType> orm = new ORM<NativeDataType>();
+            NativeDataType nativeType = orm.Fetch(type.FullName);
+            if (nativeType != null && nativeType.EntityFolderID != folderID)
+            {
+                nativeType.EntityFolderID = folderID;
+                orm.Store(nativeType);
+            }
         }
 
         private static void CheckEnumValues(EnumDataType enumType)

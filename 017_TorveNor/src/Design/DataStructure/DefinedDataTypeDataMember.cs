@@ -1,6 +1,8 @@
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Properties;
+using System;
+using System.Linq;
 using System.Runtime.Serialization;
 
 namespace TorveNor.Design.DataStructure
@@ -64,6 +66,10 @@ namespace TorveNor.Design.DataStructure
         [WritableValue]
         [ORMField]
         private bool isLookupKeyField;
+
+        [WritableValue]
+        [ORMField]
+        private bool useBinarySerializerForNonORM;
 
         [WritableValue]
         [ORMField(typeof(StringArrayFieldConverter))]
@@ -171,6 +177,17 @@ namespace TorveNor.Design.DataStructure
         }
 
         /// <summary>
+        /// A list of simple values stored in one binary column of the structure's table.
+        /// </summary>
+        [DataMember]
+        [PropertyClassification(10, "Use Binary Serializer", "Storage")]
+        public bool UseBinarySerializerForNonORM
+        {
+            get { return useBinarySerializerForNonORM; }
+            set { useBinarySerializerForNonORM = value; }
+        }
+
+        /// <summary>
         /// The member whose value keys the entries of a lookup list.
         /// </summary>
         [DataMember]
@@ -214,6 +231,20 @@ namespace TorveNor.Design.DataStructure
         public DefinedDataStructure Parent
         {
             get { return string.IsNullOrEmpty(parentDataTypeFullName) ? null : DataStructureService.GetDataStructureByName(parentDataTypeFullName) as DefinedDataStructure; }
+        }
+
+        /// <summary>
+        /// A member whose name an earlier member of its stored structure already has is reported as a
+        /// duplicated field name.
+        /// </summary>
+        public ValidationIssue[] GetValidationIssues()
+        {
+            DefinedDataStructure parent = Parent;
+            DefinedDataTypeDataMember[] members = parent == null ? null : parent.Children;
+            int index = members == null ? -1 : Array.FindIndex(members, m => m.Id == id);
+            if (index > 0 && members.Take(index).Any(m => m.RelationshipName == relationshipName))
+                return new ValidationIssue[] { new ValidationIssue(this, "Member " + relationshipName + " has a duplicated field name") };
+            return new ValidationIssue[0];
         }
 
         internal void SetParent(DefinedDataStructure parent)

@@ -3,6 +3,7 @@ using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer.Utilities;
 using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.Serialization;
 
 namespace TorveNor.Design.DataStructure
@@ -26,6 +27,15 @@ namespace TorveNor.Design.DataStructure
         {
             get { return enumValues; }
             set { enumValues = value; }
+        }
+
+        /// <summary>
+        /// The values as EnumValue objects, read from and written to EnumValues.
+        /// </summary>
+        public EnumValue[] Values
+        {
+            get { return enumValues == null ? null : enumValues.Select(v => new EnumValue { ValueName = v }).ToArray(); }
+            set { enumValues = value == null ? null : value.Select(v => v.ValueName).ToArray(); }
         }
 
         /// <summary>

@@ -46,9 +46,9 @@ namespace TorveNor.Design.DataStructure
         /// <summary>
         /// Writes, compiles and registers the classes of the structure's JSON sample, then stores
         /// the structure with its types' folder and full names. The namespace is the structure's
-        /// own, else "Decisions.JsonStructures." and the structure's name.
+        /// own, else "Decisions.JsonStructures." and the structure's name. Gives the full name of the root class.
         /// </summary>
-        public static void GenerateJsonDataStructure(JsonDataStructure entity)
+        public static string GenerateJsonDataStructure(JsonDataStructure entity)
         {
             if (entity == null)
                 throw new ArgumentNullException("entity");
@@ -69,6 +69,7 @@ namespace TorveNor.Design.DataStructure
             entity.DefinedDataStructureIds = RegisterTypes(nameSpace, folderId);
 
             new ORM<JsonDataStructure>().Store(entity);
+            return nameSpace + "." + name;
         }
 
         /// <summary>

@@ -9,13 +9,22 @@ namespace TorveNor.Design.DataStructure
     /// and namespace, and the schema (typed in, or an uploaded file when UseJsonFile is on).
     /// </summary>
     [CategoryClassification(-1, "Data")]
-    public class JsonSchemaDataStructureEditObject
+    public class JsonSchemaDataStructureEditObject : IValidationSource
     {
         private string entityFolderId;
+
+        public JsonSchemaDataStructureEditObject()
+        {
+        }
 
         public JsonSchemaDataStructureEditObject(string entityFolderId)
         {
             this.entityFolderId = entityFolderId;
+        }
+
+        public ValidationIssue[] GetValidationIssues()
+        {
+            return JsonDataStructureEditObject.GetNameIssues(this, "Json Schema", StructureName, DataTypeNameSpace);
         }
 
         [PropertyHidden]

@@ -87,7 +87,7 @@ namespace JaltaTec.UnitTests.Design.Flow
                 // Reaching the next line means RunRule returned without throwing, which this test
                 // treats as failure. The "Name" pair supplies a value, so the null must come from
                 // a column the table itself reads.
-                RuleReturnStructure[] resultData = TruthTableService.Instance.RunRule(currentContext, truthTableId, dataPairs, DataRuleExecutionType.NoOutput);
+                RuleReturnStructure[] resultData = TruthTableService.Instance.RunRule(currentContext, truthTableId, dataPairs, DataRuleExecutionType.All);
                 FrameworkUnitTestAssertion.AssertAlways($"An exception should be thrown when running rule with null value");
             }
             catch (Exception ex)
@@ -112,7 +112,7 @@ namespace JaltaTec.UnitTests.Design.Flow
                 new DataPair("Bool", true),
                 new DataPair("Number", 45)
             };
-            var result = TruthTableService.Instance.RunRule(currentContext, truthTableId, dataPair, DataRuleExecutionType.NoOutput);
+            var result = TruthTableService.Instance.RunRule(currentContext, truthTableId, dataPair, DataRuleExecutionType.All);
             // The null check comes first so Length is never read on a null result, and the ?. in
             // the message keeps building the failure text from throwing.
             var isSuccess = result != null && result.Length == 2;
@@ -139,7 +139,7 @@ namespace JaltaTec.UnitTests.Design.Flow
                 new DataPair("Bool", true),
                 new DataPair("Number", 45)
             };
-            result = TruthTableService.Instance.RunRule(currentContext, truthTableId, dataPair, DataRuleExecutionType.NoOutput);
+            result = TruthTableService.Instance.RunRule(currentContext, truthTableId, dataPair, DataRuleExecutionType.All);
             isSuccess = result != null && result.Length == 2;
             FrameworkUnitTestAssertion.Assert(isSuccess, $"Fail: Rule output row count does not matched. Expected output count: 2 and Actual {result?.Length}");
             ruleData01 = result[0].RuleData;
@@ -161,7 +161,7 @@ namespace JaltaTec.UnitTests.Design.Flow
                 new DataPair("Bool", true),
                 new DataPair("Number", 40)
             };
-            var result = TruthTableService.Instance.RunRule(currentContext, truthTableId, dataPair, DataRuleExecutionType.NoOutput);
+            var result = TruthTableService.Instance.RunRule(currentContext, truthTableId, dataPair, DataRuleExecutionType.All);
             var isSuccess = result != null && result.Length == 2;
             FrameworkUnitTestAssertion.Assert(isSuccess, $"Fail: Rule output row count does not matched. Expected output count: 2 and Actual {result?.Length}");
             var ruleData01 = result[0].RuleData;
@@ -179,7 +179,7 @@ namespace JaltaTec.UnitTests.Design.Flow
                 new DataPair("Bool", true),
                 new DataPair("Number", 40)
             };
-            result = TruthTableService.Instance.RunRule(currentContext, truthTableId, dataPair, DataRuleExecutionType.NoOutput);
+            result = TruthTableService.Instance.RunRule(currentContext, truthTableId, dataPair, DataRuleExecutionType.All);
             isSuccess = result != null && result.Length == 2;
             FrameworkUnitTestAssertion.Assert(isSuccess, $"Fail: Rule output row count does not matched. Expected output count: 2 and Actual {result?.Length}");
             ruleData01 = result[0].RuleData;
@@ -200,7 +200,7 @@ namespace JaltaTec.UnitTests.Design.Flow
                 new DataPair("Date", date),
                 new DataPair("Number", 56)
             };
-            var result = TruthTableService.Instance.RunRule(currentContext, truthTableId, dataPair, DataRuleExecutionType.NoOutput);
+            var result = TruthTableService.Instance.RunRule(currentContext, truthTableId, dataPair, DataRuleExecutionType.All);
             var isSuccess = result != null && result.Length == 3;
             FrameworkUnitTestAssertion.Assert(isSuccess, $"Fail: Rule output row count does not matched. Expected output count: 3 and Actual {result?.Length}");
             var ruleData01 = result[0].RuleData;
@@ -220,7 +220,7 @@ namespace JaltaTec.UnitTests.Design.Flow
                 new DataPair("Date", date),
                 new DataPair("Number", 56)
             };
-            result = TruthTableService.Instance.RunRule(currentContext, truthTableId, dataPair, DataRuleExecutionType.NoOutput);
+            result = TruthTableService.Instance.RunRule(currentContext, truthTableId, dataPair, DataRuleExecutionType.All);
             isSuccess = result != null && result.Length == 1;
             FrameworkUnitTestAssertion.Assert(isSuccess, $"Fail: Rule output row count does not matched. Expected output count: 1 and Actual {result?.Length}");
             ruleData01 = result[0].RuleData;
@@ -238,7 +238,7 @@ namespace JaltaTec.UnitTests.Design.Flow
                 new DataPair("Date", date),
                 new DataPair("Number", 87)
             };
-            var result = TruthTableService.Instance.RunRule(currentContext, truthTableId, dataPair, DataRuleExecutionType.NoOutput);
+            var result = TruthTableService.Instance.RunRule(currentContext, truthTableId, dataPair, DataRuleExecutionType.All);
             var isSuccess = result != null && result.Length == 3;
             FrameworkUnitTestAssertion.Assert(isSuccess, $"Fail: Rule output row count does not matched. Expected output count: 3 and Actual {result?.Length}");
             var ruleData01 = result[0].RuleData;
@@ -262,7 +262,7 @@ namespace JaltaTec.UnitTests.Design.Flow
                 new DataPair("Date", date),
                 new DataPair("Number", 25)
             };
-            var result = TruthTableService.Instance.RunRule(currentContext, truthTableId, dataPair, DataRuleExecutionType.NoOutput);
+            var result = TruthTableService.Instance.RunRule(currentContext, truthTableId, dataPair, DataRuleExecutionType.All);
             var isSuccess = result != null && result.Length == 1;
             FrameworkUnitTestAssertion.Assert(isSuccess, $"Fail: Rule output row count does not matched. Expected output count: 1 and Actual {result?.Length}");
             var ruleData01 = result[0].RuleData;
@@ -278,7 +278,7 @@ namespace JaltaTec.UnitTests.Design.Flow
                 new DataPair("Date", date),
                 new DataPair("Number", 25)
             };
-            var result = TruthTableService.Instance.RunRule(currentContext, truthTableId, dataPair, DataRuleExecutionType.NoOutput);
+            var result = TruthTableService.Instance.RunRule(currentContext, truthTableId, dataPair, DataRuleExecutionType.All);
             var isSuccess = result != null && result.Length == 1;
             FrameworkUnitTestAssertion.Assert(isSuccess, $"Fail: Rule output row count does not matched. Expected output count: 1 and Actual {result?.Length}");
             var ruleData01 = result[0].RuleData;
@@ -296,7 +296,7 @@ namespace JaltaTec.UnitTests.Design.Flow
                 new DataPair("Date", date),
                 new DataPair("Number", 24)
             };
-            var result = TruthTableService.Instance.RunRule(currentContext, truthTableId, dataPair, DataRuleExecutionType.NoOutput);
+            var result = TruthTableService.Instance.RunRule(currentContext, truthTableId, dataPair, DataRuleExecutionType.All);
             var isSuccess = result != null && result.Length == 1;
             FrameworkUnitTestAssertion.Assert(isSuccess, $"Fail: Rule output row count does not matched. Expected output count: 1 and Actual {result?.Length}");
             var ruleData01 = result[0].RuleData;
@@ -314,7 +314,7 @@ namespace JaltaTec.UnitTests.Design.Flow
                 new DataPair("Date", date),
                 new DataPair("Number", 55)
             };
-            var result = TruthTableService.Instance.RunRule(currentContext, truthTableId, dataPair, DataRuleExecutionType.NoOutput);
+            var result = TruthTableService.Instance.RunRule(currentContext, truthTableId, dataPair, DataRuleExecutionType.All);
             var isSuccess = result != null && result.Length == 1;
             FrameworkUnitTestAssertion.Assert(isSuccess, $"Fail: Rule output row count does not matched. Expected output count: 1 and Actual {result?.Length}");
             var ruleData01 = result[0].RuleData;
@@ -330,7 +330,7 @@ namespace JaltaTec.UnitTests.Design.Flow
                 new DataPair("Date", date),
                 new DataPair("Number", 55)
             };
-            var result = TruthTableService.Instance.RunRule(currentContext, truthTableId, dataPair, DataRuleExecutionType.NoOutput);
+            var result = TruthTableService.Instance.RunRule(currentContext, truthTableId, dataPair, DataRuleExecutionType.All);
             var isSuccess = result != null && result.Length == 1;
             FrameworkUnitTestAssertion.Assert(isSuccess, $"Fail: Rule output row count does not matched. Expected output count: 1 and Actual {result?.Length}");
             var ruleData01 = result[0].RuleData;
@@ -346,7 +346,7 @@ namespace JaltaTec.UnitTests.Design.Flow
                 new DataPair("Date", date),
                 new DataPair("Number", 08)
             };
-            var result = TruthTableService.Instance.RunRule(currentContext, truthTableId, dataPair, DataRuleExecutionType.NoOutput);
+            var result = TruthTableService.Instance.RunRule(currentContext, truthTableId, dataPair, DataRuleExecutionType.All);
             var isSuccess = result != null && result.Length == 1;
             FrameworkUnitTestAssertion.Assert(isSuccess, $"Fail: Rule output row count does not matched. Expected output count: 1 and Actual {result?.Length}");
             var ruleData01 = result[0].RuleData;
@@ -364,7 +364,7 @@ namespace JaltaTec.UnitTests.Design.Flow
             };
             // The first output column holds a bool. Only the combination true/true is expected to
             // yield true.
-            var result = TruthTableService.Instance.RunRule(currentContext, truthTableId, dataPair, DataRuleExecutionType.NoOutput);
+            var result = TruthTableService.Instance.RunRule(currentContext, truthTableId, dataPair, DataRuleExecutionType.All);
             var isSuccess = result != null && result.Length == 1;
             FrameworkUnitTestAssertion.Assert(isSuccess, $"Fail: Rule output row count does not matched. Expected output count: 1 and Actual {result?.Length}");
             var ruleData01 = result[0].RuleData;
@@ -374,7 +374,7 @@ namespace JaltaTec.UnitTests.Design.Flow
                 new DataPair("IsAlive", false),
                 new DataPair("isMarried", true)
             };
-            result = TruthTableService.Instance.RunRule(currentContext, truthTableId, dataPair, DataRuleExecutionType.NoOutput);
+            result = TruthTableService.Instance.RunRule(currentContext, truthTableId, dataPair, DataRuleExecutionType.All);
             isSuccess = result != null && result.Length == 1;
             FrameworkUnitTestAssertion.Assert(isSuccess, $"Fail: Rule output row count does not matched. Expected output count: 1 and Actual {result?.Length}");
             ruleData01 = result[0].RuleData;
@@ -385,7 +385,7 @@ namespace JaltaTec.UnitTests.Design.Flow
                 new DataPair("IsAlive", true),
                 new DataPair("isMarried", false)
             };
-            result = TruthTableService.Instance.RunRule(currentContext, truthTableId, dataPair, DataRuleExecutionType.NoOutput);
+            result = TruthTableService.Instance.RunRule(currentContext, truthTableId, dataPair, DataRuleExecutionType.All);
             isSuccess = result != null && result.Length == 1;
             FrameworkUnitTestAssertion.Assert(isSuccess, $"Fail: Rule output row count does not matched. Expected output count: 1 and Actual {result?.Length}");
             ruleData01 = result[0].RuleData;

@@ -163,6 +163,29 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
         }
 
         /// <summary>
+        /// Parses a date written in the current user's culture (the account's, else the instance default).
+        /// Example: with the culture en-GB, the string "31/1/2012" returns a DateTime object of 01/31/2012.
+        /// </summary>
+        /// <param name="date">The string you'd like to parse.</param>
+        public DateTime ParseDateWithCurrentUserCulture(string date)
+        {
+            DateTime parseDateTime;
+            if (DateTime.TryParse(date, CultureHelper.GetCurrentUserCulture(), DateTimeStyles.None, out parseDateTime))
+                return parseDateTime;
+            throw new Exception("could not parse '" + date + "' into date time");
+        }
+
+        /// <summary>
+        /// Writes a date and time in the current user's date format and the portal's time format.
+        /// Example: with the culture en-GB and the default time format, 11/29/2012 00:00 returns "29/11/2012 0:00:00".
+        /// </summary>
+        /// <param name="date">The date to write.</param>
+        public string GetDateTimeStringWithCurrentUserCulture(DateTime date)
+        {
+            return date.ToString(CultureHelper.GetDateTimeFormat(), CultureHelper.GetCurrentUserCulture());
+        }
+
+        /// <summary>
         /// Takes two dates and returns the difference as a timespan.
         /// Example: Date A is 12/31/2013 Date B is 01/02/2014, this function will return a timespan of 2 days.
         /// </summary>

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Reflection;
 using TorveNor;
 using TorveNor.Data.ORMapper;
-using TorveNor.Data.ORMapper.DynamicORM;
+using static TorveNor.Data.ORMapper.DynamicORM;
 using TorveNor.Design.DataStructure;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Utilities;
@@ -48,7 +48,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
 
             // The defined-structure table name depends on the namespace as well as the name, so it
             // can differ from the table checked above.
-            string tableName = DefinedDataStructure.GetTableNameForDefinedDataStructure(TEST_NAMESPACE, dataStructureName);
+            string tableName = ORMEntityAttribute.GetTableNameFromTypeName(dataStructureName);
             if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), tableName))
             {
                 DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), tableName);
@@ -229,7 +229,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
             if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(dataStructureName)))
                 DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(dataStructureName));
 
-            string tableName = DefinedDataStructure.GetTableNameForDefinedDataStructure(TEST_NAMESPACE, dataStructureName);
+            string tableName = ORMEntityAttribute.GetTableNameFromTypeName(dataStructureName);
             if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), tableName))
             {
                 DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), tableName);
@@ -337,7 +337,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
 
             // The table name includes the dotted namespace, so it is different from the bare-name
             // table above.
-            string tableNameForDefinedDataStructure = DefinedDataStructure.GetTableNameForDefinedDataStructure(namespaceName, dataStructureName);
+            string tableNameForDefinedDataStructure = ORMEntityAttribute.GetTableNameFromTypeName(dataStructureName);
             if (DatabaseDriver.DoesTableExist(connectionString, tableNameForDefinedDataStructure))
             {
                 DatabaseDriver.DeleteTable(connectionString, tableNameForDefinedDataStructure);

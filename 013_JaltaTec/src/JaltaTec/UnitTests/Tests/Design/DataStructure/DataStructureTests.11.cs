@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using TorveNor;
 using TorveNor.Data.ORMapper;
-using TorveNor.Data.ORMapper.DynamicORM;
+using static TorveNor.Data.ORMapper.DynamicORM;
 using TorveNor.Design.DataStructure;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Report.Service;
@@ -159,7 +159,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
 
             // The group table name depends on both namespace and name; it is kept so the same
             // table can be dropped again at the end.
-            var groupTableName = DefinedDataStructure.GetTableNameForDefinedDataStructure(TEST_NAMESPACE, entityName);
+            var groupTableName = ORMEntityAttribute.GetTableNameFromTypeName(entityName);
             if (DatabaseDriver.DoesTableExist(TorveNor.ServiceLayer.Settings.GetSettings().GetDatabaseConnectionString(), groupTableName))
             {
                 DatabaseDriver.DeleteTable(TorveNor.ServiceLayer.Settings.GetSettings().GetDatabaseConnectionString(), groupTableName);
@@ -230,7 +230,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
                 ORMEntityAttribute.GetTableNameFromTypeName(templateEntityName)))
                 DatabaseDriver.DeleteTable(TorveNor.ServiceLayer.Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(templateEntityName));
 
-            var groupTableName = DefinedDataStructure.GetTableNameForDefinedDataStructure(TEST_NAMESPACE, templateEntityName);
+            var groupTableName = ORMEntityAttribute.GetTableNameFromTypeName(templateEntityName);
             if (DatabaseDriver.DoesTableExist(TorveNor.ServiceLayer.Settings.GetSettings().GetDatabaseConnectionString(), groupTableName))
             {
                 DatabaseDriver.DeleteTable(TorveNor.ServiceLayer.Settings.GetSettings().GetDatabaseConnectionString(), groupTableName);

@@ -1,5 +1,6 @@
+using TorveNor.Data.ORMapper;
 using TorveNor;
-using TorveNor.Data.ORMapper.DynamicORM;
+using static TorveNor.Data.ORMapper.DynamicORM;
 using TorveNor.Design.DataStructure;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Utilities;
@@ -43,7 +44,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
                 DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), TorveNor.Data.ORMapper.ORMEntityAttribute.GetTableNameFromTypeName(typeName));
             // tableName is computed once here and reused in the cleanup, so the setup and cleanup
             // always target the same table.
-            tableName = FolderEntityDataStructure.GetTableNameForDefinedDataStructure(TEST_NAMESPACE, typeName);
+            tableName = ORMEntityAttribute.GetTableNameFromTypeName(typeName);
             if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), tableName))
             {
                 DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), tableName);
@@ -116,7 +117,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
                 DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), TorveNor.Data.ORMapper.ORMEntityAttribute.GetTableNameFromTypeName(typeName));
             // The table name is derived here even though the type name is too long, so cleanup can
             // drop the table if one was ever created.
-            tableName = FolderEntityDataStructure.GetTableNameForDefinedDataStructure(TEST_NAMESPACE, typeName);
+            tableName = ORMEntityAttribute.GetTableNameFromTypeName(typeName);
             if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), tableName))
             {
                 DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), tableName);
@@ -173,7 +174,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
             string tableName;
             if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), TorveNor.Data.ORMapper.ORMEntityAttribute.GetTableNameFromTypeName(typeName)))
                 DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), TorveNor.Data.ORMapper.ORMEntityAttribute.GetTableNameFromTypeName(typeName));
-            tableName = FolderEntityDataStructure.GetTableNameForDefinedDataStructure(TEST_NAMESPACE, typeName);
+            tableName = ORMEntityAttribute.GetTableNameFromTypeName(typeName);
             if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), tableName))
             {
                 DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), tableName);
@@ -246,7 +247,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
             string tableName;
             if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), TorveNor.Data.ORMapper.ORMEntityAttribute.GetTableNameFromTypeName(typeName)))
                 DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), TorveNor.Data.ORMapper.ORMEntityAttribute.GetTableNameFromTypeName(typeName));
-            tableName = FolderEntityDataStructure.GetTableNameForDefinedDataStructure(TEST_NAMESPACE, typeName);
+            tableName = ORMEntityAttribute.GetTableNameFromTypeName(typeName);
             if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), tableName))
             {
                 DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), tableName);

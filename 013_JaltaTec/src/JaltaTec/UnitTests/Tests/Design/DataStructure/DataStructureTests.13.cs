@@ -1,6 +1,6 @@
 using TorveNor.Design.DataStructure;
 using TorveNor.Data.ORMapper;
-using TorveNor.Data.ORMapper.DynamicORM;
+using static TorveNor.Data.ORMapper.DynamicORM;
 using TorveNor.Utilities.FrameworkUnitTests;
 using System;
 using System.Collections.Generic;
@@ -36,7 +36,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
 
             // This name is kept in a variable because the cleanup at the end deletes the same
             // table.
-            string dataTypeTableName = DefinedDataStructure.GetTableNameForDefinedDataStructure(TEST_NAMESPACE, dataTypeName);
+            string dataTypeTableName = ORMEntityAttribute.GetTableNameFromTypeName(dataTypeName);
             if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), dataTypeTableName))
             {
                 DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), dataTypeTableName);
@@ -116,7 +116,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
             if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(dataTypeName)))
                 DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(dataTypeName));
 
-            string dataTypeTableName = DefinedDataStructure.GetTableNameForDefinedDataStructure(TEST_NAMESPACE, dataTypeName);
+            string dataTypeTableName = ORMEntityAttribute.GetTableNameFromTypeName(dataTypeName);
             if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), dataTypeTableName))
             {
                 DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), dataTypeTableName);
@@ -261,7 +261,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
             if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(dataTypeName)))
                 DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(dataTypeName));
 
-            string dataTypeTableName = DefinedDataStructure.GetTableNameForDefinedDataStructure(TEST_NAMESPACE, dataTypeName);
+            string dataTypeTableName = ORMEntityAttribute.GetTableNameFromTypeName(dataTypeName);
             if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), dataTypeTableName))
             {
                 DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), dataTypeTableName);

@@ -2,13 +2,13 @@ using System;
 using System.Linq;
 using TorveNor;
 using TorveNor.Data.ORMapper;
-using TorveNor.Data.ORMapper.DynamicORM;
+using static TorveNor.Data.ORMapper.DynamicORM;
 using TorveNor.Design.DataStructure;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities.FrameworkUnitTests;
 using Settings = TorveNor.ServiceLayer.Settings;
-using TableDriver = TorveNor.Data.ORMapper.DynamicORM.DatabaseDriver;
+using static TorveNor.Data.ORMapper.DynamicORM;
 
 namespace JaltaTec.UnitTests.Tests.Design.DataStructure
 {
@@ -28,13 +28,13 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
             // Two table names can belong to one type name: the ORM table name from the bare type
             // name and the defined-structure table name from namespace plus name. Both are dropped
             // so a table from an earlier failed run cannot collide with the new one.
-            if (TableDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(typeName)))
-                TableDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(typeName));
+            if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(typeName)))
+                DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(typeName));
 
-            var tableName = DefinedDataStructure.GetTableNameForDefinedDataStructure(TEST_NAMESPACE, typeName);
-            if (TableDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), tableName))
+            var tableName = ORMEntityAttribute.GetTableNameFromTypeName(typeName);
+            if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), tableName))
             {
-                TableDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), tableName);
+                DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), tableName);
             }
 
             var dataType = new FolderExtensionDataStructure
@@ -68,8 +68,8 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
             
             // TableNameOverride on the saved record names the table really created, which may
             // differ from both names computed before the save, so it is dropped as well.
-            if (TableDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), typeAfterSave.TableNameOverride))
-                TableDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), typeAfterSave.TableNameOverride);
+            if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(typeAfterSave.DataTypeName)))
+                DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(typeAfterSave.DataTypeName));
         }
 
         public void TestFolderExtensionDataStructureDuplicateNameAndNamespace()
@@ -78,13 +78,13 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
             var myDefinedType = DataStructureService.Instance.GetDataStructureByNamespaceAndName(UserContextHolder.GetCurrent(), TEST_NAMESPACE, typeName) as FolderExtensionDataStructure;
             if (myDefinedType != null)
                 DataStructureService.Instance.RemoveDataStructureByNamespaceAndName(UserContextHolder.GetCurrent(), TEST_NAMESPACE, typeName);
-            if (TableDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(typeName)))
-                TableDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(typeName));
+            if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(typeName)))
+                DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(typeName));
 
-            var tableName = DefinedDataStructure.GetTableNameForDefinedDataStructure(TEST_NAMESPACE, typeName);
-            if (TableDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), tableName))
+            var tableName = ORMEntityAttribute.GetTableNameFromTypeName(typeName);
+            if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), tableName))
             {
-                TableDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), tableName);
+                DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), tableName);
             }
             // A run that stopped midway can leave the enum behind, and the cast above only removes
             // a leftover folder extension, so the enum is looked up and removed separately before
@@ -149,10 +149,10 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
             if (DataStructureService.Instance.GetDataStructureByNamespaceAndName(UserContextHolder.GetCurrent(), TEST_NAMESPACE, typeName) != null)
                 DataStructureService.Instance.RemoveDataStructureByNamespaceAndName(UserContextHolder.GetCurrent(), TEST_NAMESPACE, typeName);
             
-            if (TableDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(typeName)))
-                TableDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(typeName));
-            if (TableDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), tableName))
-                TableDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), tableName);
+            if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(typeName)))
+                DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(typeName));
+            if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), tableName))
+                DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), tableName);
         }
 
         public void TestFolderExtensionDataStructureDuplicateMembers()
@@ -164,13 +164,13 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
             var myDefinedType = DataStructureService.Instance.GetDataStructureByNamespaceAndName(UserContextHolder.GetCurrent(), TEST_NAMESPACE, typeName) as FolderExtensionDataStructure;
             if (myDefinedType != null)
                 DataStructureService.Instance.RemoveDataStructureByNamespaceAndName(UserContextHolder.GetCurrent(), TEST_NAMESPACE, typeName);
-            if (TableDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(typeName)))
-                TableDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(typeName));
+            if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(typeName)))
+                DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(typeName));
 
-            var tableName = DefinedDataStructure.GetTableNameForDefinedDataStructure(TEST_NAMESPACE, typeName);
-            if (TableDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), tableName))
+            var tableName = ORMEntityAttribute.GetTableNameFromTypeName(typeName);
+            if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), tableName))
             {
-                TableDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), tableName);
+                DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), tableName);
             }
             var dataType = new FolderExtensionDataStructure
             {
@@ -199,12 +199,12 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
             
 
             
-            if (TableDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(typeName)))
-                TableDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(typeName));
+            if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(typeName)))
+                DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(typeName));
 
             
-            if (TableDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), tableName))
-                TableDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), tableName);
+            if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), tableName))
+                DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), tableName);
         }
 
         public void TestFolderExtensionDataStructureWithTooLongTypeName()
@@ -216,13 +216,13 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
             var myDefinedType = DataStructureService.Instance.GetDataStructureByNamespaceAndName(UserContextHolder.GetCurrent(), TEST_NAMESPACE, typeName) as FolderExtensionDataStructure;
             if (myDefinedType != null)
                 DataStructureService.Instance.RemoveDataStructureByNamespaceAndName(UserContextHolder.GetCurrent(), TEST_NAMESPACE, typeName);
-            if (TableDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(typeName)))
-                TableDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(typeName));
+            if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(typeName)))
+                DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(typeName));
 
-            var tableName = DefinedDataStructure.GetTableNameForDefinedDataStructure(TEST_NAMESPACE, typeName);
-            if (TableDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), tableName))
+            var tableName = ORMEntityAttribute.GetTableNameFromTypeName(typeName);
+            if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), tableName))
             {
-                TableDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), tableName);
+                DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), tableName);
             }
             var dataType = new FolderExtensionDataStructure
             {
@@ -248,10 +248,10 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
             // its tables may exist under either computed name.
             if (DataStructureService.Instance.GetDataStructureByNamespaceAndName(UserContextHolder.GetCurrent(), TEST_NAMESPACE, typeName) != null)
                 DataStructureService.Instance.RemoveDataStructureByNamespaceAndName(UserContextHolder.GetCurrent(), TEST_NAMESPACE, typeName);
-            if (TableDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(typeName)))
-                TableDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(typeName));
-            if (TableDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), tableName))
-                TableDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), tableName);
+            if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(typeName)))
+                DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(typeName));
+            if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), tableName))
+                DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), tableName);
         }
     }
 }

@@ -1,12 +1,11 @@
 using System;
 using System.Reflection;
-using DataStructureAlteration;
 using TorveNor.Design.DataStructure;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.Service;
 using TorveNor.Design.Properties.Attributes;
 using TorveNor.Data.ORMapper;
-using TorveNor.Data.ORMapper.DynamicORM;
+using static TorveNor.Data.ORMapper.DynamicORM;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Utilities;
@@ -54,7 +53,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
             if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(TEMP_NAME)))
                 DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(TEMP_NAME));
             // This is kept in a variable because the final cleanup drops the same table again.
-            String strTableName = DefinedDataStructure.GetTableNameForDefinedDataStructure(TEST_NAMESPACE, TEMP_NAME);
+            String strTableName = ORMEntityAttribute.GetTableNameFromTypeName(TEMP_NAME);
             if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), strTableName))
             {
                 DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), strTableName);
@@ -118,7 +117,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
                 DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(),
                     ORMEntityAttribute.GetTableNameFromTypeName(TEMP_NAME));
             String strTableName =
-                DefinedDataStructure.GetTableNameForDefinedDataStructure(TEST_NAMESPACE, TEMP_NAME);
+                ORMEntityAttribute.GetTableNameFromTypeName(TEMP_NAME);
             if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), strTableName))
             {
                 DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), strTableName);
@@ -205,7 +204,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
                 ORMEntityAttribute.GetTableNameFromTypeName(TEMP_NAME)))
                 DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(),
                     ORMEntityAttribute.GetTableNameFromTypeName(TEMP_NAME));
-            String strTableName = DefinedDataStructure.GetTableNameForDefinedDataStructure(TEST_NAMESPACE, TEMP_NAME);
+            String strTableName = ORMEntityAttribute.GetTableNameFromTypeName(TEMP_NAME);
             if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), strTableName))
             {
                 DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), strTableName);
@@ -264,9 +263,9 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
             // structure loaded before it was removed. It does not drop the two computed table
             // names that the other tests clear; the next run's opening cleanup removes those.
             if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(),
-                oLoadedDataStructure.TableNameOverride))
+                ORMEntityAttribute.GetTableNameFromTypeName(oLoadedDataStructure.DataTypeName)))
                 DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(),
-                    oLoadedDataStructure.TableNameOverride);
+                    ORMEntityAttribute.GetTableNameFromTypeName(oLoadedDataStructure.DataTypeName));
         }
 
 
@@ -285,7 +284,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
                 DataStructureService.Instance.RemoveDataStructureByNamespaceAndName(UserContextHolder.GetCurrent(), TEST_NAMESPACE, TEMP_NAME);
             if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(TEMP_NAME)))
                 DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(TEMP_NAME));
-            String strTableName = DefinedDataStructure.GetTableNameForDefinedDataStructure(TEST_NAMESPACE, TEMP_NAME);
+            String strTableName = ORMEntityAttribute.GetTableNameFromTypeName(TEMP_NAME);
             if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), strTableName))
             {
                 DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), strTableName);

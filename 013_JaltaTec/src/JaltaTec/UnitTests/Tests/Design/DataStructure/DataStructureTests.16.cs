@@ -3,7 +3,7 @@ using System.Linq;
 using System.Text;
 using TorveNor;
 using TorveNor.Data.ORMapper;
-using TorveNor.Data.ORMapper.DynamicORM;
+using static TorveNor.Data.ORMapper.DynamicORM;
 using TorveNor.Design.DataStructure;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.Folder;
@@ -39,9 +39,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
 			// A structure has two tables: the ORM table named from the type name, and the
 			// defined-structure table named from namespace plus name. Both are dropped so the add
 			// below starts without leftover columns from an earlier run.
-			var definedStructureTableName = DefinedDataStructure.GetTableNameForDefinedDataStructure(
-				TEST_NAMESPACE,
-				dataStructureName);
+			var definedStructureTableName = ORMEntityAttribute.GetTableNameFromTypeName(dataStructureName);
 			if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(),
 				definedStructureTableName))
 			{
@@ -199,9 +197,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
 				DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(),
 					ORMEntityAttribute.GetTableNameFromTypeName(dataStructureName));
 
-			var definedStructureTableName = DefinedDataStructure.GetTableNameForDefinedDataStructure(
-				TEST_NAMESPACE,
-				dataStructureName);
+			var definedStructureTableName = ORMEntityAttribute.GetTableNameFromTypeName(dataStructureName);
 			if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(),
 				definedStructureTableName))
 			{
@@ -287,7 +283,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
             }";
 			string dataStructureName = "TmpTest_JSon";
 
-			var dataStructure = JsonDataStructure.GetById(dataStructureId);
+			var dataStructure = new ORM<JsonDataStructure>().Fetch(dataStructureId);
 			if (dataStructure != null)
 				dataStructure.Delete();
 
@@ -325,7 +321,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
 			string jsonString = string.Empty;
 			string dataStructureName = "TmpTest_JSon";
 
-			var dataStructure = JsonDataStructure.GetById(dataStructureId);
+			var dataStructure = new ORM<JsonDataStructure>().Fetch(dataStructureId);
 			if (dataStructure != null)
 				dataStructure.Delete();
 
@@ -369,7 +365,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
 			</UnitTest_JSon>";
 			string dataStructureName = "TmpTest_JSon";
 
-			var dataStructure = JsonDataStructure.GetById(dataStructureId);
+			var dataStructure = new ORM<JsonDataStructure>().Fetch(dataStructureId);
 			if (dataStructure != null)
 				dataStructure.Delete();
 

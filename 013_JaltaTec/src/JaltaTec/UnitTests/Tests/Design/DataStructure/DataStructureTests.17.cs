@@ -34,7 +34,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
             string jsonName = "TmpTest_JSon";
             // Lookup and delete must come before constructing the new structure, otherwise the id
             // and name would collide with a leftover.
-            JsonDataStructure jsonDs = JsonDataStructure.GetById(jsonId);
+            JsonDataStructure jsonDs = new ORM<JsonDataStructure>().Fetch(jsonId);
             if (jsonDs != null)
             {
                 jsonDs.Delete();
@@ -76,7 +76,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
                 ""number"": 0
             }";
             string jsonName = "TmpTest_JSonNumber";
-            JsonDataStructure jsonDs = JsonDataStructure.GetById(jsonId);
+            JsonDataStructure jsonDs = new ORM<JsonDataStructure>().Fetch(jsonId);
             if (jsonDs != null)
             {
                 jsonDs.Delete();
@@ -128,7 +128,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
                 { "tags", typeof(string[]) }
             };
             string jsonName = "TmpTest_JSon";
-            JsonDataStructure jsonDs = JsonDataStructure.GetById(jsonId);
+            JsonDataStructure jsonDs = new ORM<JsonDataStructure>().Fetch(jsonId);
             if (jsonDs != null)
             {
                 jsonDs.Delete();
@@ -169,7 +169,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
                 ""tags"": [""home"", ""green""]
             }";
             string jsonName = "TmpTest_JSon";
-            JsonDataStructure jsonDs = JsonDataStructure.GetById(jsonId);
+            JsonDataStructure jsonDs = new ORM<JsonDataStructure>().Fetch(jsonId);
             if (jsonDs!= null)
             {
                 jsonDs.Delete();
@@ -216,7 +216,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
                 { "tags", typeof(string[]) }
             };
             string jsonName = "TmpTest_JSon";
-            JsonDataStructure jsonDs = JsonDataStructure.GetById(jsonId);
+            JsonDataStructure jsonDs = new ORM<JsonDataStructure>().Fetch(jsonId);
             if (jsonDs != null)
             {
                 jsonDs.Delete();
@@ -269,7 +269,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
                 { "tags", typeof(string[]) }
             };
             string jsonName = "TmpTest_JSon";
-            JsonDataStructure jsonDs = JsonDataStructure.GetById(jsonId);
+            JsonDataStructure jsonDs = new ORM<JsonDataStructure>().Fetch(jsonId);
             if (jsonDs != null)
             {
                 jsonDs.Delete();
@@ -405,7 +405,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
                 ""tags"": [""home"", ""green""]
             }";
             string jsonName = "TmpTest_JsonU1";
-            JsonDataStructure jsonDs = JsonDataStructure.GetById(jsonId);
+            JsonDataStructure jsonDs = new ORM<JsonDataStructure>().Fetch(jsonId);
             if (jsonDs != null)
             {
                 jsonDs.Delete();

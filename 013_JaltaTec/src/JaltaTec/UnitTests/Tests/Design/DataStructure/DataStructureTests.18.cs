@@ -4,7 +4,7 @@ using System.Linq;
 using System.Text;
 using TorveNor;
 using TorveNor.Data.ORMapper;
-using TorveNor.Data.ORMapper.DynamicORM;
+using static TorveNor.Data.ORMapper.DynamicORM;
 using TorveNor.Design.DataStructure;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.ServiceLayer;
@@ -38,7 +38,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
          }";
 
             string testName = "TmpTest_TestJSONWithNestedType";
-            JsonDataStructure dsdb = JsonDataStructure.GetById(guid);
+            JsonDataStructure dsdb = new ORM<JsonDataStructure>().Fetch(guid);
 
             if (dsdb != null)
             {
@@ -138,7 +138,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
             }";
 
             string testName = "TmpTest_TestJSONWithNestedStructureWithSimilarName";
-            JsonDataStructure dsdb = JsonDataStructure.GetById(guid);
+            JsonDataStructure dsdb = new ORM<JsonDataStructure>().Fetch(guid);
 
             if (dsdb != null)
             {
@@ -206,7 +206,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
             if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(name)))
                 DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(name));
 
-            string tableName = DefinedDataStructure.GetTableNameForDefinedDataStructure(TEST_NAMESPACE, name);
+            string tableName = ORMEntityAttribute.GetTableNameFromTypeName(name);
             if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), tableName))
             {
                 DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), tableName);
@@ -268,7 +268,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
             if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(name)))
                 DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(name));
 
-            string tableName = DefinedDataStructure.GetTableNameForDefinedDataStructure(TEST_NAMESPACE, name);
+            string tableName = ORMEntityAttribute.GetTableNameFromTypeName(name);
             if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), tableName))
             {
                 DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), tableName);
@@ -367,7 +367,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
             if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(name)))
                 DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(name));
 
-            string tableName = DefinedDataStructure.GetTableNameForDefinedDataStructure(TEST_NAMESPACE, name);
+            string tableName = ORMEntityAttribute.GetTableNameFromTypeName(name);
             if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), tableName))
             {
                 DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), tableName);

@@ -6,7 +6,7 @@ using OpenQA.Selenium;
 using OpenQA.Selenium.Chrome;
 using NUnit.Framework.Internal;
 using TorveNor.Data.ORMapper;
-using TorveNor.Data.ORMapper.DynamicORM;
+using static TorveNor.Data.ORMapper.DynamicORM;
 using TorveNor.Design.DataStructure;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
@@ -39,7 +39,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure {
 
             // the rule of recommended 30 characters for the command index name has been lifted on SQL Server
             // so even if the data structure name is too long, a database table is going to be created
-            string sqlConstraintName = DefinedDataStructure.GetTableNameForDefinedDataStructure(TEST_NAMESPACE, simpleDataStructureName);
+            string sqlConstraintName = ORMEntityAttribute.GetTableNameFromTypeName(simpleDataStructureName);
             if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), sqlConstraintName)) {
                 DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), sqlConstraintName);
             }
@@ -109,7 +109,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure {
 
             // The namespace-qualified table name is the second form a table for this type can
             // take; it is cleared as well.
-            string tableName = DefinedDataStructure.GetTableNameForDefinedDataStructure(TEST_NAMESPACE, simpleDataStructureName);
+            string tableName = ORMEntityAttribute.GetTableNameFromTypeName(simpleDataStructureName);
             if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), tableName)) {
                 DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), tableName);
             }
@@ -161,8 +161,8 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure {
             // Cleanup uses the table name recorded on the stored definition, not the one computed
             // before the add, so the table actually created is the one removed even if the two
             // names differ.
-            if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), testDataStructure.TableNameOverride)) {
-                DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), testDataStructure.TableNameOverride);
+            if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(testDataStructure.DataTypeName))) {
+                DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(testDataStructure.DataTypeName));
             }
         }
 
@@ -180,7 +180,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure {
                 DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(simpleDataStructureName));
             }
 
-            string tableName = DefinedDataStructure.GetTableNameForDefinedDataStructure(TEST_NAMESPACE, simpleDataStructureName);
+            string tableName = ORMEntityAttribute.GetTableNameFromTypeName(simpleDataStructureName);
             if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), tableName)) {
                 DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), tableName);
             }
@@ -235,8 +235,8 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure {
             }
             // The stored definition's table name is used here for the same reason as in the list
             // test: it names the table that the add really created.
-            if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), testDataStructure.TableNameOverride)) {
-                DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), testDataStructure.TableNameOverride);
+            if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(testDataStructure.DataTypeName))) {
+                DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(testDataStructure.DataTypeName));
             }
         }
 
@@ -254,7 +254,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure {
                 DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(simpleDataStructureName));
             }
 
-            string tableName = DefinedDataStructure.GetTableNameForDefinedDataStructure(TEST_NAMESPACE, simpleDataStructureName);
+            string tableName = ORMEntityAttribute.GetTableNameFromTypeName(simpleDataStructureName);
             if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), tableName)) {
                 DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), tableName);
             }
@@ -305,8 +305,8 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure {
             }
             // As in the keyword test, the table to drop is read from the saved definition rather
             // than recomputed.
-            if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), testDataStructure.TableNameOverride)) {
-                DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), testDataStructure.TableNameOverride);
+            if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(testDataStructure.DataTypeName))) {
+                DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(testDataStructure.DataTypeName));
             }
         }
     }

@@ -7,7 +7,7 @@ using TorveNor.Design.DataStructure;
 using TorveNor.Utilities;
 using TorveNor.Utilities.FrameworkUnitTests;
 using TorveNor.Data.ORMapper;
-using TorveNor.Data.ORMapper.DynamicORM;
+using static TorveNor.Data.ORMapper.DynamicORM;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Utilities;
 
@@ -36,7 +36,7 @@ public partial class DataStructureTests: AuthenticatedTest, IUnitTest
 
     // This name is kept for the final cleanup, so it must be computed before the structure is
     // stored and from the same namespace and type name.
-    string tableName = DefinedDataStructure.GetTableNameForDefinedDataStructure(TEST_NAMESPACE, typeName);
+    string tableName = ORMEntityAttribute.GetTableNameFromTypeName(typeName);
     if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), tableName))
     {
       DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), tableName);
@@ -96,7 +96,7 @@ public partial class DataStructureTests: AuthenticatedTest, IUnitTest
     if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(typeName)))
       DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(typeName));
 
-    string tableName = DefinedDataStructure.GetTableNameForDefinedDataStructure(TEST_NAMESPACE, typeName);
+    string tableName = ORMEntityAttribute.GetTableNameFromTypeName(typeName);
     if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), tableName))
     {
       DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), tableName);
@@ -108,7 +108,7 @@ public partial class DataStructureTests: AuthenticatedTest, IUnitTest
       IsAddMode = true,
       DataTypeName = typeName,
       DataTypeNameSpace = TEST_NAMESPACE,
-      StorageOption = StorageOption.Database,
+      StorageOption = StorageOption.DatabaseStored,
       Children = new DefinedDataTypeDataMember[]
       {
         new() { RelationshipName="text1", RelatedToDataType = typeof(string).FullName },
@@ -152,7 +152,7 @@ public partial class DataStructureTests: AuthenticatedTest, IUnitTest
     if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(typeName)))
       DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(typeName));
 
-    string tableName = DefinedDataStructure.GetTableNameForDefinedDataStructure(TEST_NAMESPACE, typeName);
+    string tableName = ORMEntityAttribute.GetTableNameFromTypeName(typeName);
     if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), tableName))
     {
       DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), tableName);
@@ -224,7 +224,7 @@ public partial class DataStructureTests: AuthenticatedTest, IUnitTest
     if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(typeName)))
       DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(typeName));
 
-    string tableName = DefinedDataStructure.GetTableNameForDefinedDataStructure(TEST_NAMESPACE, typeName);
+    string tableName = ORMEntityAttribute.GetTableNameFromTypeName(typeName);
     if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), tableName))
     {
       DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), tableName);

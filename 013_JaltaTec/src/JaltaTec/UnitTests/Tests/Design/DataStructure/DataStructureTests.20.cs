@@ -18,9 +18,8 @@ using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
 using TorveNor.Utilities.FrameworkUnitTests;
 using TorveNor.Data.ORMapper;
-using TorveNor.Data.ORMapper.DynamicORM;
+using static TorveNor.Data.ORMapper.DynamicORM;
 
-using Version = JaltaTec.UnitTests.Tests.TestsInfraSteps.VersioningRelatedSteps.Version;
 
 namespace JaltaTec.UnitTests.Tests.Design.DataStructure
 {
@@ -59,7 +58,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
                 );
 
             // Remove the data data structure table if already exists
-            string dsTable = DefinedDataStructure.GetTableNameForDefinedDataStructure(TEST_NAMESPACE, name);
+            string dsTable = ORMEntityAttribute.GetTableNameFromTypeName(name);
             // This table name is derived from both namespace and name. It differs from the type
             // table removed above, so both must be cleared for a fresh start.
             if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), dsTable))
@@ -139,12 +138,12 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
             }
 
             // Remove the data data structure table if already exists
-            if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), dataStructure.TableNameOverride))
+            if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(dataStructure.DataTypeName)))
             {
                 // Here the table name comes from the loaded structure's TableNameOverride, not
                 // from the dsTable name computed at the start.
                 DatabaseDriver.DeleteTable(
-                    Settings.GetSettings().GetDatabaseConnectionString(), dataStructure.TableNameOverride
+                    Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(dataStructure.DataTypeName)
                 );
             }
         }
@@ -177,7 +176,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
                 );
 
             // Remove the data data structure table if already exists
-            string dsTable = DefinedDataStructure.GetTableNameForDefinedDataStructure(TEST_NAMESPACE, name);
+            string dsTable = ORMEntityAttribute.GetTableNameFromTypeName(name);
             // The defined structure table is separate from the type table, so it is cleared on its
             // own.
             if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), dsTable))
@@ -299,12 +298,12 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
             }
 
             // Remove the data data structure table if already exists
-            if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), dataStructure.TableNameOverride))
+            if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(dataStructure.DataTypeName)))
             {
                 // Cleans up using the TableNameOverride of the instance that was updated, not the
                 // reloaded one.
                 DatabaseDriver.DeleteTable(
-                    Settings.GetSettings().GetDatabaseConnectionString(), dataStructure.TableNameOverride
+                    Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(dataStructure.DataTypeName)
                 );
             }
         }
@@ -382,7 +381,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
                 );
 
             // Remove the data data structure table if already exists
-            string dsTable = DefinedDataStructure.GetTableNameForDefinedDataStructure(TEST_NAMESPACE, name);
+            string dsTable = ORMEntityAttribute.GetTableNameFromTypeName(name);
             if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), dsTable))
             {
                 DatabaseDriver.DeleteTable(

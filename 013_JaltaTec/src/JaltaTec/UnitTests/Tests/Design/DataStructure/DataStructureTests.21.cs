@@ -6,7 +6,7 @@ using System.Reflection;
 
 
 using TorveNor.Data.ORMapper;
-using TorveNor.Data.ORMapper.DynamicORM;
+using static TorveNor.Data.ORMapper.DynamicORM;
 using TorveNor.Design.DataStructure;
 using TorveNor.Design.Flow.Service.Execution;
 using TorveNor.ServiceLayer;
@@ -45,7 +45,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
 			if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(TestName)))
 				DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(TestName));
 
-			string tableName = DefinedDataStructure.GetTableNameForDefinedDataStructure(TEST_NAMESPACE, TestName);
+			string tableName = ORMEntityAttribute.GetTableNameFromTypeName(TestName);
 			if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), tableName))
 			{
 				DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), tableName);
@@ -68,7 +68,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
 						RelatedToDataType = typeof(int).FullName,
 						CustomAttributes = new CustomAttributeDefinition[]
 						{
-							new CustomAttributeDefinition("badattribute"),
+							new CustomAttributeDefinition("badattribute", new string[0]),
 						}
 					},
 				}
@@ -141,7 +141,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
 			if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(TestName)))
 				DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(TestName));
 
-			string tableName = DefinedDataStructure.GetTableNameForDefinedDataStructure(TEST_NAMESPACE, TestName);
+			string tableName = ORMEntityAttribute.GetTableNameFromTypeName(TestName);
 			if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), tableName))
 			{
 				DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), tableName);

@@ -9,13 +9,13 @@ using TorveNor.Utilities.FrameworkUnitTests;
 using System.Collections.Generic;
 using System.Reflection;
 using TorveNor.Data.ORMapper;
-using TorveNor.Data.ORMapper.DynamicORM;
+using static TorveNor.Data.ORMapper.DynamicORM;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
 using Newtonsoft.Json;
 using Assert = TorveNor.Utilities.FrameworkUnitTests.FrameworkUnitTestAssertion;
-using AssertionException = TorveNor.Utilities.FrameworkUnitTests.FrameworkUnitTestAssertionException;
+using AssertionException = TorveNor.Utilities.FrameworkUnitTests.FrameworkAssertion;
 
 namespace JaltaTec.UnitTests.Tests.Design.DataStructure
 {
@@ -172,7 +172,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
                 DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(structureName));
             // This second table name is derived from both namespace and name, unlike the one
             // checked just above, and it is kept for the finally block.
-            String tableName = DefinedDataStructure.GetTableNameForDefinedDataStructure(TEST_NAMESPACE, structureName);
+            String tableName = ORMEntityAttribute.GetTableNameFromTypeName(structureName);
             if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), tableName))
             {
                 DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), tableName);

@@ -1,3 +1,4 @@
+using TorveNor.Data.ORMapper;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -42,7 +43,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
 
             // This table name depends on both TEST_NAMESPACE and DTName. Changing either one
             // changes which table is cleaned up.
-            string dsTableName = DefinedDataStructure.GetTableNameForDefinedDataStructure(TEST_NAMESPACE, DTName);
+            string dsTableName = ORMEntityAttribute.GetTableNameFromTypeName(DTName);
             if (TorveNor.Data.ORMapper.DynamicORM.DatabaseDriver.DoesTableExist(TorveNor.ServiceLayer.Settings.GetSettings().GetDatabaseConnectionString(), dsTableName))
             {
                 TorveNor.Data.ORMapper.DynamicORM.DatabaseDriver.DeleteTable(TorveNor.ServiceLayer.Settings.GetSettings().GetDatabaseConnectionString(), dsTableName);
@@ -124,7 +125,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
             if (TorveNor.Data.ORMapper.DynamicORM.DatabaseDriver.DoesTableExist(TorveNor.ServiceLayer.Settings.GetSettings().GetDatabaseConnectionString(), dtTableName))
                 TorveNor.Data.ORMapper.DynamicORM.DatabaseDriver.DeleteTable(TorveNor.ServiceLayer.Settings.GetSettings().GetDatabaseConnectionString(), dtTableName);
 
-            string dsTableName = DefinedDataStructure.GetTableNameForDefinedDataStructure(TEST_NAMESPACE, DTName);
+            string dsTableName = ORMEntityAttribute.GetTableNameFromTypeName(DTName);
             if (TorveNor.Data.ORMapper.DynamicORM.DatabaseDriver.DoesTableExist(TorveNor.ServiceLayer.Settings.GetSettings().GetDatabaseConnectionString(), dsTableName))
             {
                 TorveNor.Data.ORMapper.DynamicORM.DatabaseDriver.DeleteTable(TorveNor.ServiceLayer.Settings.GetSettings().GetDatabaseConnectionString(), dsTableName);
@@ -275,7 +276,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
             if (TorveNor.Data.ORMapper.DynamicORM.DatabaseDriver.DoesTableExist(TorveNor.ServiceLayer.Settings.GetSettings().GetDatabaseConnectionString(), dtTableName))
                 TorveNor.Data.ORMapper.DynamicORM.DatabaseDriver.DeleteTable(TorveNor.ServiceLayer.Settings.GetSettings().GetDatabaseConnectionString(), dtTableName);
 
-            string dsTableName = DefinedDataStructure.GetTableNameForDefinedDataStructure(TEST_NAMESPACE, DTName);
+            string dsTableName = ORMEntityAttribute.GetTableNameFromTypeName(DTName);
             if (TorveNor.Data.ORMapper.DynamicORM.DatabaseDriver.DoesTableExist(TorveNor.ServiceLayer.Settings.GetSettings().GetDatabaseConnectionString(), dsTableName))
             {
                 TorveNor.Data.ORMapper.DynamicORM.DatabaseDriver.DeleteTable(TorveNor.ServiceLayer.Settings.GetSettings().GetDatabaseConnectionString(), dsTableName);

@@ -1,6 +1,5 @@
 using TorveNor.Utilities.FrameworkUnitTests;
 using NUnit.Framework;
-using UnitTestsHelper;
 using TorveNor.Design.DataStructure;
 using TorveNor.Data.ORMapper;
 using System;
@@ -9,7 +8,7 @@ using TorveNor.Utilities.Data;
 using TorveNor.Utilities.CodeGeneration;
 using TorveNor.Utilities;
 using TorveNor.ServiceLayer;
-using TorveNor.Data.ORMapper.DynamicORM;
+using static TorveNor.Data.ORMapper.DynamicORM;
 using TorveNor.Data.DataTypes;
 using TorveNor.ServiceLayer.Utilities;
 
@@ -43,7 +42,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
                 DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(tmpDataTypeName));
             // The namespace-qualified table name differs from the bare name above, and only this
             // one is dropped again in finally.
-            string tableName = DefinedDataStructure.GetTableNameForDefinedDataStructure(TEST_NAMESPACE, tmpDataTypeName);
+            string tableName = ORMEntityAttribute.GetTableNameFromTypeName(tmpDataTypeName);
             if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), tableName))
             {
                 DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), tableName);
@@ -57,7 +56,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
             newDataStructure.IsAddMode = true;
             newDataStructure.DataTypeName = tmpDataTypeName;
             newDataStructure.DataTypeNameSpace = TEST_NAMESPACE;
-            newDataStructure.StorageOption = StorageOption.ORMOnly;
+            newDataStructure.StorageOption = StorageOption.DatabaseStored;
 
             DefinedDataTypeDataMember newDataTypeDataMember1 = new DefinedDataTypeDataMember();
             newDataTypeDataMember1.RelationshipName = "FilesList";
@@ -130,7 +129,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
                                                                    new DefinedDataTypeDataMember{ RelationshipName = "number1", RelatedToDataType = typeof(int).FullName } };
             // NoStorage creates no table, which is why only the ORM table for the bare name is
             // checked before, and no table is dropped in cleanup.
-            newDataBaseStructure.StorageOption = StorageOption.NoStorage;
+            newDataBaseStructure.StorageOption = StorageOption.NotDatabaseStored;
 
             try
             {
@@ -151,7 +150,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
                 // to AddDataStructure, so the base must be added first. The subclass uses the same
                 // namespace and folder.
                 newDataSubStructure.SuperClass = newDataBaseStructure.DataTypeFullName;
-                newDataSubStructure.StorageOption = StorageOption.NoStorage;
+                newDataSubStructure.StorageOption = StorageOption.NotDatabaseStored;
 
                 // Add SubClass dataType
                 DataStructureService.Instance.AddDataStructure(UserContextHolder.GetCurrent(), newDataSubStructure);
@@ -192,7 +191,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
             CustomAttributeDefinition attributeImported = dataTypeFetched.Children[0].CustomAttributes[0];
 
             FrameworkUnitTestAssertion.AssertNotNull(attributeImported,"Custom Attribute Has Not been Imported");
-            FrameworkUnitTestAssertion.Assert(attributeImported.Name == "TorveNor.Design.Report.ReportFieldInfoAttribute", "Incorrect Custom Attribute Name Imported");
+            FrameworkUnitTestAssertion.Assert(attributeImported.AttributeTypeName == "TorveNor.Design.Report.ReportFieldInfoAttribute", "Incorrect Custom Attribute Name Imported");
             // The argument is stored as source text, so a string literal keeps its surrounding
             // quotes.
             FrameworkUnitTestAssertion.Assert(attributeImported.Arguments[0] == "\"Name\"", "Incorrect Custom Attribute Argument");
@@ -233,7 +232,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
             }
 
             // GetTableName for namespace+name
-            string tableNameNamespaceFullName = DefinedDataStructure.GetTableNameForDefinedDataStructure(namespaceWithRedundantName, tmpDataTypeName);
+            string tableNameNamespaceFullName = ORMEntityAttribute.GetTableNameFromTypeName(tmpDataTypeName);
             if (DatabaseDriver.DoesTableExist(databaseURL, tableNameNamespaceFullName))
             {
                 DatabaseDriver.DeleteTable(databaseURL, tableNameNamespaceFullName);
@@ -247,7 +246,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
                 IsAddMode = true,
                 DataTypeName = tmpDataTypeName,
                 DataTypeNameSpace = namespaceWithRedundantName,
-                StorageOption = StorageOption.ORMOnly,
+                StorageOption = StorageOption.DatabaseStored,
                 Children = new DefinedDataTypeDataMember[2] {
                     new DefinedDataTypeDataMember{ RelationshipName = "Name", RelatedToDataType = typeof(string).FullName },
                     new DefinedDataTypeDataMember{ RelationshipName = "Age", RelatedToDataType = typeof(int).FullName }
@@ -302,7 +301,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
                 // full name. A missing record yields null instead of an exception, so the Age cast
                 // below fails rather than the Fetch call, and the fetch fires no before-save
                 // logic.
-                object fetchedTypeObject = dynamicORM.Fetch(newDataTypeType, id, exceptionIfDoesntExist: false, kickoffBeforeSave: false);
+                object fetchedTypeObject = dynamicORM.Fetch(newDataTypeType, id, false, false);
 
                 // confirm that the stored values match the object
                 int actualAge = (int)DataUtilities.GetValue(fetchedTypeObject, "Age");

@@ -47,7 +47,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure {
                 DynamicORM.DatabaseDriver.DeleteTable(connStr, tableName);
             }
 
-            string tableNameDef = DefinedDataStructure.GetTableNameForDefinedDataStructure(TEST_NAMESPACE, testDsName);
+            string tableNameDef = ORMEntityAttribute.GetTableNameFromTypeName(testDsName);
             if (DynamicORM.DatabaseDriver.DoesTableExist(connStr, tableNameDef))
             {
                 DynamicORM.DatabaseDriver.DeleteTable(connStr, tableNameDef);
@@ -62,7 +62,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure {
                 IsAddMode = true,
                 DataTypeName = testDsName,
                 DataTypeNameSpace = DataStructureTests.TEST_NAMESPACE,
-                StorageOption = StorageOption.SQL,
+                StorageOption = StorageOption.DatabaseStored,
                 Children = new DefinedDataTypeDataMember[] {
                 newProp,
                 new DefinedDataTypeDataMember() { RelationshipName = "Amount", RelatedToDataType = typeof(decimal).FullName }}            };
@@ -171,7 +171,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure {
                 DynamicORM.DatabaseDriver.DeleteTable(connStr, tableName);
             }
 
-            string tableNameDef = DefinedDataStructure.GetTableNameForDefinedDataStructure(TEST_NAMESPACE, testDsName);
+            string tableNameDef = ORMEntityAttribute.GetTableNameFromTypeName(testDsName);
             if (DynamicORM.DatabaseDriver.DoesTableExist(connStr, tableNameDef))
             {
                 DynamicORM.DatabaseDriver.DeleteTable(connStr, tableNameDef);
@@ -202,7 +202,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure {
                 IsAddMode = true,
                 DataTypeName = testDsName,
                 DataTypeNameSpace = DataStructureTests.TEST_NAMESPACE,
-                StorageOption = StorageOption.SQL,
+                StorageOption = StorageOption.DatabaseStored,
                 Children = new DefinedDataTypeDataMember[] { newProp }
             };
             try {

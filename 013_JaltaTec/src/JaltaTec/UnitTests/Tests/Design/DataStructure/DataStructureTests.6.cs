@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using TorveNor.Design.DataStructure;
-using TorveNor.Data.ORMapper.DynamicORM;
+using static TorveNor.Data.ORMapper.DynamicORM;
 using TorveNor.Utilities.FrameworkUnitTests;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Data.ORMapper;
@@ -34,7 +34,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
                 DatabaseDriver.DeleteTable(TorveNor.ServiceLayer.Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(testDSName));
 
             // The second possible table name includes the namespace as well as the type name.
-            string tableName = DefinedDataStructure.GetTableNameForDefinedDataStructure(TEST_NAMESPACE, testDSName);
+            string tableName = ORMEntityAttribute.GetTableNameFromTypeName(testDSName);
             if (DatabaseDriver.DoesTableExist(TorveNor.ServiceLayer.Settings.GetSettings().GetDatabaseConnectionString(),tableName))
             {
                 DatabaseDriver.DeleteTable(TorveNor.ServiceLayer.Settings.GetSettings().GetDatabaseConnectionString(),tableName);
@@ -89,8 +89,8 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
 
             // The table name is read from the reloaded structure's TableNameOverride, so the table
             // created by the add is dropped after the check.
-            if (DatabaseDriver.DoesTableExist(TorveNor.ServiceLayer.Settings.GetSettings().GetDatabaseConnectionString(),entityExt.TableNameOverride))
-                DatabaseDriver.DeleteTable(TorveNor.ServiceLayer.Settings.GetSettings().GetDatabaseConnectionString(),entityExt.TableNameOverride);
+            if (DatabaseDriver.DoesTableExist(TorveNor.ServiceLayer.Settings.GetSettings().GetDatabaseConnectionString(),ORMEntityAttribute.GetTableNameFromTypeName(entityExt.DataTypeName)))
+                DatabaseDriver.DeleteTable(TorveNor.ServiceLayer.Settings.GetSettings().GetDatabaseConnectionString(),ORMEntityAttribute.GetTableNameFromTypeName(entityExt.DataTypeName));
 
         }
 

@@ -1,5 +1,5 @@
 using JaltaTec.UnitTests.Tests.Design.Flow;
-using TorveNor.Data.ORMapper.DynamicORM;
+using static TorveNor.Data.ORMapper.DynamicORM;
 using TorveNor.Design.DataStructure;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.ServiceLayer;
@@ -199,7 +199,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
             // The table name is derived in two ways, by type name alone and by namespace plus
             // name. Both possible tables are dropped so neither leftover blocks creating the
             // structure.
-            string tableName = DefinedDataStructure.GetTableNameForDefinedDataStructure(TEST_NAMESPACE, name);
+            string tableName = ORMEntityAttribute.GetTableNameFromTypeName(name);
             if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), tableName))
             {
                 DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), tableName);

@@ -4,7 +4,7 @@ using TorveNor;
 using TorveNor.Design.DataStructure;
 using TorveNor.Utilities.FrameworkUnitTests;
 using TorveNor.Data.ORMapper;
-using TorveNor.Data.ORMapper.DynamicORM;
+using static TorveNor.Data.ORMapper.DynamicORM;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
@@ -36,7 +36,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
 			
 			// This name is computed once and reused in the cleanup at the end, so both ends of the
 			// test drop the same table.
-			string tableName = DefinedDataStructure.GetTableNameForDefinedDataStructure(TEST_NAMESPACE, dataStructureName);
+			string tableName = ORMEntityAttribute.GetTableNameFromTypeName(dataStructureName);
 			if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), tableName))
 			{
 				DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), tableName);
@@ -120,7 +120,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
 			if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(dataStructureName)))
 				DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(dataStructureName));
 			
-			string tableName = DefinedDataStructure.GetTableNameForDefinedDataStructure(TEST_NAMESPACE, dataStructureName);
+			string tableName = ORMEntityAttribute.GetTableNameFromTypeName(dataStructureName);
 			if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), tableName))
 			{
 				DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), tableName);
@@ -170,7 +170,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
 			if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(dataStructureName)))
 				DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(dataStructureName));
 			
-			string tableName = DefinedDataStructure.GetTableNameForDefinedDataStructure(TEST_NAMESPACE, dataStructureName);
+			string tableName = ORMEntityAttribute.GetTableNameFromTypeName(dataStructureName);
 			if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), tableName))
 			{
 				DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), tableName);
@@ -219,7 +219,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
 			if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(dataStructureName)))
 				DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(dataStructureName));
 			
-			string tableName = DefinedDataStructure.GetTableNameForDefinedDataStructure(TEST_NAMESPACE, dataStructureName);
+			string tableName = ORMEntityAttribute.GetTableNameFromTypeName(dataStructureName);
 			if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), tableName))
 			{
 				DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), tableName);

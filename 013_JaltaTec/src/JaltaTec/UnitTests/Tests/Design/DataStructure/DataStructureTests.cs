@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using TorveNor;
 using TorveNor.Data.ORMapper;
-using TorveNor.Data.ORMapper.DynamicORM;
+using static TorveNor.Data.ORMapper.DynamicORM;
 using TorveNor.Design.DataStructure;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.Accounts;
@@ -77,7 +77,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
             if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(dataTypeName)))
                 DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(dataTypeName));
 
-            String tableName = DefinedDataStructure.GetTableNameForDefinedDataStructure(TEST_NAMESPACE, dataTypeName);
+            String tableName = ORMEntityAttribute.GetTableNameFromTypeName(dataTypeName);
 
             // Ensure no similar table exists in DB
             if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), tableName))
@@ -92,7 +92,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
                 IsAddMode = true,
                 DataTypeName = dataTypeName,
                 DataTypeNameSpace = TEST_NAMESPACE,
-                StorageOption = StorageOption.Default,
+                StorageOption = StorageOption.DatabaseStored,
                 Children = new DefinedDataTypeDataMember[]{
                         new DefinedDataTypeDataMember
                         {
@@ -118,8 +118,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
             FrameworkUnitTestAssertion.Assert(currDDbyName.DataTypeNameSpace == TEST_NAMESPACE, "The data structure has a wrong namespace");
 
             // Fetch the data structure C# type
-            Type type2 = TypeUtilities.FindTypeByFullName(dataType.DataTypeFullName,
-                                                          throwExceptionIfNotFound: true);
+            Type type2 = TypeUtilities.FindTypeByFullName(dataType.DataTypeFullName, true);
             FrameworkUnitTestAssertion.AssertNotNull(type2, "The data structure Type is not found");
 
             // Create the new instance
@@ -168,8 +167,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
             DataStructureService.Instance.SaveDataStructure(UserContextHolder.GetCurrent(), lastDDbyName);
 
             // Refetch the instance as the new type is fetched
-            Type typeAfterSave = TypeUtilities.FindTypeByFullName(dataType.DataTypeFullName,
-                                                          throwExceptionIfNotFound: true);
+            Type typeAfterSave = TypeUtilities.FindTypeByFullName(dataType.DataTypeFullName, true);
 
             // The instance was stored while Amounts used the binary serializer. It is fetched
             // through the type resolved after the save, so the read goes through the non-binary
@@ -228,7 +226,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
             if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(dataTypeName)))
                 DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(dataTypeName));
 
-            String tableName = DefinedDataStructure.GetTableNameForDefinedDataStructure(TEST_NAMESPACE, dataTypeName);
+            String tableName = ORMEntityAttribute.GetTableNameFromTypeName(dataTypeName);
 
             // Ensure no similar table exists in DB
             if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), tableName))
@@ -296,7 +294,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
             if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(dataTypeName)))
                 DatabaseDriver.DeleteTable(Settings.GetSettings().GetDatabaseConnectionString(), ORMEntityAttribute.GetTableNameFromTypeName(dataTypeName));
 
-            String tableName = DefinedDataStructure.GetTableNameForDefinedDataStructure(TEST_NAMESPACE, dataTypeName);
+            String tableName = ORMEntityAttribute.GetTableNameFromTypeName(dataTypeName);
 
             // Ensure no similar table exists in DB
             if (DatabaseDriver.DoesTableExist(Settings.GetSettings().GetDatabaseConnectionString(), tableName))

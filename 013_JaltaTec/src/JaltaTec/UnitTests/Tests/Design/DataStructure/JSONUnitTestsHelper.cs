@@ -56,7 +56,7 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
             CodeBucketService.Instance.AddOrUpdateCodeBucket(UserContextHolder.GetCurrent(), bucketName,
                                                              new[] {customData},
                                                         referenceedAsemblies,
-                                                             TorveNor.ServiceLayer.Services.CodeBucket.BucketUpdateType.Overwrite);
+                                                             TorveNor.ServiceLayer.Services.CodeBucket.BucketUpdateType.Override);
             
             // Every code bucket is rebuilt, not only this one. This must finish before
             // registration, which scans the newly produced types.
