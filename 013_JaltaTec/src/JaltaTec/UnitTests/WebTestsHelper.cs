@@ -7,12 +7,14 @@ using OpenQA.Selenium;
 using OpenQA.Selenium.Interactions;
 using OpenQA.Selenium.Remote;
 using OpenQA.Selenium.Support.UI;
+using TorveNor.Data.ORMapper;
 using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities.FrameworkUnitTests;
 using JaltaTec.UnitTests.Tests;
+using JaltaTec.UnitTests.Tests.Utilities;
 using JaltaTec.UnitTests.Web.Extenders;
 
 namespace JaltaTec.UnitTests
@@ -328,6 +330,43 @@ namespace JaltaTec.UnitTests
         /// A number as a report shows it in Percent format ("P" of the current culture: 0.2 is 20.00 %).
         /// </summary>
         public static string ConverNumberToPercent(double number) => number.ToString("P", CultureInfo.CurrentCulture);
+
+        /// <summary>
+        /// The named session of the given name; one for the suite's administrator is stored in the
+        /// named sessions folder when there is none.
+        /// </summary>
+        public static NamedSession GetOrCreateTestNamedSession(string name)
+        {
+            ORM<NamedSession> orm = new ORM<NamedSession>();
+            NamedSession session = orm.Fetch(new FieldWhereCondition("entity_name", QueryMatchType.Equals, name)).FirstOrDefault();
+            if (session == null)
+            {
+                session = new NamedSession
+                {
+                    NamedSessionId = Guid.NewGuid().ToString(),
+                    EntityName = name,
+                    EntityFolderID = "NAMED_SESSION_FOLDER_ID",
+                    ForAccountId = Helpers.LoginAndGetSessionUserContext().GetAccount().AccountID
+                };
+                orm.Store(session);
+            }
+            return session;
+        }
+
+        public static void DeleteTestNamedSession(string name)
+        {
+            ORM<NamedSession> orm = new ORM<NamedSession>();
+            foreach (NamedSession session in orm.Fetch(new FieldWhereCondition("entity_name", QueryMatchType.Equals, name)))
+                orm.Delete(session);
+        }
+
+        /// <summary>
+        /// The session id under which a caller acts as the named session's account ("NS-" and its id).
+        /// </summary>
+        public static string GetSessionId(this NamedSession session)
+        {
+            return NamedSessionService.Instance.GetSessionIdByNamedSessionId(new SystemUserContext(), session.NamedSessionId);
+        }
 
         private static bool WaitFor(Func<bool> condition, int timeoutSeconds)
         {

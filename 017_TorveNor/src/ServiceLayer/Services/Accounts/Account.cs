@@ -39,6 +39,9 @@ namespace TorveNor.ServiceLayer.Services.Accounts
         [ORMField("password_hash", typeof(ORMBinaryFieldConverter))]
         private byte[] passwordHash;
 
+        // The clear text given to SetPassword on this instance; never stored.
+        private string clearTextPassword;
+
         [WritableValue, ORMField("email_address")]
         private string emailAddress;
 
@@ -474,6 +477,7 @@ namespace TorveNor.ServiceLayer.Services.Accounts
         public void SetPassword(string password, bool plainText = false)
         {
             passwordHash = HashPassword(password);
+            clearTextPassword = password;
             LastPasswordResetDate = DateTime.UtcNow;
             NumberOfAttempts = 0;
         }
@@ -484,6 +488,15 @@ namespace TorveNor.ServiceLayer.Services.Accounts
         public void SetPasswordHash(byte[] hash)
         {
             passwordHash = hash;
+        }
+
+        /// <summary>
+        /// The clear text last given to SetPassword on the account's instance. Only the hash is
+        /// stored, so an account read back from the database gives null.
+        /// </summary>
+        public string GetPassword(Account account)
+        {
+            return account?.clearTextPassword;
         }
 
         public bool CheckPassword(string password)

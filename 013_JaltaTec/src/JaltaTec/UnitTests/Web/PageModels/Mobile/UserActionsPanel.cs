@@ -2,7 +2,6 @@ using TorveNor.Utilities.FrameworkUnitTests;
 using JaltaTec.UnitTests.Web.Extenders;
 using OpenQA.Selenium;
 using OpenQA.Selenium.Support.PageObjects;
-using Silverdark.Controls;
 using SeleniumExtras.WaitHelpers;
 using System;
 

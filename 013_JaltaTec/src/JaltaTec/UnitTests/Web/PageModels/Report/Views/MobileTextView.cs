@@ -26,8 +26,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Report.Views
         /// These properties look the element up again on every access, so each call sees the
         /// current page; FindElementSafe is used so a missing element can be tested for null.
         /// </summary>
-        private IWebElement Search => FindElementSafe(ReportView, By.ClassName("search-box-container"));
-        private IWebElement SearchInput => FindElementSafe(Search, By.ClassName("search-box"));
+        private IWebElement Search => ReportView.FindElementSafe(By.ClassName("search-box-container"));
+        private IWebElement SearchInput => Search.FindElementSafe(By.ClassName("search-box"));
 
         /// <summary>
         /// Check that if searchbar is present in text report
@@ -48,7 +48,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Report.Views
         /// </summary>
         public void ClearSearch()
         {
-            var crossIcon = FindElementSafe(Search, By.ClassName("clear"));
+            var crossIcon = Search.FindElementSafe(By.ClassName("clear"));
             // crossIcon is found once, before the wait, so if it is null at that moment the wait
             // cannot make it appear and the click that follows gets a null element.
             WaitUntil(() => crossIcon != null && crossIcon.Displayed, TimeSpan.FromSeconds(10));
@@ -75,12 +75,12 @@ namespace JaltaTec.UnitTests.Web.PageModels.Report.Views
         /// Rows and groups are searched inside this container; hidden list items are filtered out,
         /// so the indices used below count only rows that are displayed.
         /// </summary>
-        private IWebElement RowContainer => FindElementSafe(ReportView, By.ClassName("report-row-container"));
+        private IWebElement RowContainer => ReportView.FindElementSafe(By.ClassName("report-row-container"));
 
         /// <summary>
         /// Return array of rows which are in current page
         /// </summary>
-        private IWebElement[] Rows => FindElementsSafe(RowContainer, By.CssSelector(".list-items li")).Where(i => i.Displayed).ToArray();
+        private IWebElement[] Rows => RowContainer.FindElementsSafe(By.CssSelector(".list-items li")).Where(i => i.Displayed).ToArray();
 
         /// <summary>
         /// Assert thet total number of rows
@@ -184,7 +184,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Report.Views
         /// <summary>
         /// Returns 'Load more' link below the rows
         /// </summary>
-        private IWebElement LoadMoreLink => FindElementSafe(RowContainer, By.ClassName("load-more-btn"));
+        private IWebElement LoadMoreLink => RowContainer.FindElementSafe(By.ClassName("load-more-btn"));
 
         /// <summary>
         /// Check the presence of 'Load more' link
@@ -208,7 +208,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Report.Views
         /// <summary>
         /// Returns array of group which are in current page
         /// </summary>
-        private IWebElement[] Groups => FindElementsSafe(ReportView, By.ClassName("collapsible")).ToArray();
+        private IWebElement[] Groups => ReportView.FindElementsSafe(By.ClassName("collapsible")).ToArray();
 
         /// <summary>
         /// Assert that total number of groups matches
@@ -334,7 +334,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Report.Views
         {
             // The banner is looked up once; if it is not in the page yet, the wait polls a null
             // element and returns false.
-            var noDataElement = FindElementSafe(ReportView, By.ClassName("no-data-available-container"));
+            var noDataElement = ReportView.FindElementSafe(By.ClassName("no-data-available-container"));
             bool result = false;
             WaitUntil(() => result = noDataElement != null && noDataElement.Displayed, TimeSpan.FromSeconds(timeout));
             return result;

@@ -129,7 +129,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Mobile_Portal
 				// right after by entity name among the current user's assignments.
 				FlowEngine.Start("19f59c56-8c43-11e9-b1bb-e0d55e9239a6");
 
-				Assignment assignment = AssignmentService.Instance.GetMyAssignments(sessionUserContext)?.FirstOrDefault(s => s.EntityName == "MobileAssignmentViaLink");
+				TorveNor.ServiceLayer.Services.Assignments.Assignment assignment = AssignmentService.Instance.GetMyAssignments(sessionUserContext)?.FirstOrDefault(s => s.EntityName == "MobileAssignmentViaLink");
 
 				// The Chrome and Location query values make the assignment open as a small
 				// centered dialog, the layout whose controls are checked below.
@@ -186,7 +186,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Mobile_Portal
 				}
 				finally
 				{
-					ORM<Assignment> ormAssignment = new ORM<Assignment>();
+					ORM<TorveNor.ServiceLayer.Services.Assignments.Assignment> ormAssignment = new ORM<TorveNor.ServiceLayer.Services.Assignments.Assignment>();
 					// The assignment record is deleted even when a step fails, so it does not
 					// remain in the user's assignments for later runs.
 					ormAssignment.Delete(assignment);
@@ -216,7 +216,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Mobile_Portal
 						"Fail: SilverTextBox control is not loaded on mobile portal's assignmentFormDialog, when opening assignment via link.");
 					// The text box must start empty, since that is the state in which every grid
 					// rule evaluates false on form load.
-					silverContentSource.AssertUntilTextMatch(string.Empty, "TextBox value does not match on form load", timeout: TimeSpan.FromSeconds(5));
+					silverContentSource.AssertUntilTextMatch(string.Empty, "TextBox value does not match on form load", wait: TimeSpan.FromSeconds(5));
 
 					// All waits here retry until the state appears, because rule results reach the
 					// grids on the client only after evaluation.

@@ -73,7 +73,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Mobile_Portal
                     );
                     // The bare /M address lets the portal choose its landing folder, which here is
                     // expected to be 'User Test Folder'.
-                    mobile.NavigateToURL($"{Tests.Utilities.Helpers.GetBaseUrl()}/M");
+                    mobile.NavigateToURL($"{JaltaTec.UnitTests.Tests.Utilities.Helpers.GetBaseUrl()}/M");
                     mobile.WaitUntilSpinnerGone();
                     // A fresh page model is built after each navigation, and the earlier one is
                     // not reused.
@@ -99,7 +99,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Mobile_Portal
                     FolderService.Instance.RemoveFolderFromFavorites(testUser, userTestFolder.FolderID);               
                     inboxFolder.ShowInUserPortal = true;
                     inboxFolder.Store();
-                    mobile.NavigateToURL($"{Tests.Utilities.Helpers.GetBaseUrl()}/M");
+                    mobile.NavigateToURL($"{JaltaTec.UnitTests.Tests.Utilities.Helpers.GetBaseUrl()}/M");
                     mobile.WaitUntilSpinnerGone();
                     mobile = new MobileHomePage(driver);
                     mobile.TopBar.AssertHeaderTitle("Inbox", "Fail: When navigating to portal after setting 'Inbox' root folder's " +
@@ -182,7 +182,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Mobile_Portal
                        studio.WaitForPortalSpinner(TimeSpan.FromSeconds(10));
                        studio = new HomePage(driver);
                        studio.LeftPanel.PinnedFolder.AssertFoldersNames(new string[] { "Inbox", "Unit Tests" }, $"Fail: After adding 'Unit Tests' {"Designer Project".ToLower()} to favorite, not getting expacted favorite folder on studio portal");
-                       studio.NavigateToURL(Tests.Utilities.Helpers.GetBaseUrl() + "/M");
+                       studio.NavigateToURL(JaltaTec.UnitTests.Tests.Utilities.Helpers.GetBaseUrl() + "/M");
                        MobileHomePage mobile = new MobileHomePage(driver);
                        mobile.WaitUntilSpinnerGone();
                        mobile.TopBar.ClickOnFolderDec();
@@ -214,11 +214,11 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Mobile_Portal
                        ORM.Store(fav2);
                        // Goes back to studio to confirm the favorite exists at all before checking
                        // that mobile hides it.
-                       mobile.NavigateToURL(Tests.Utilities.Helpers.GetBaseUrl() + "/StudioH");
+                       mobile.NavigateToURL(JaltaTec.UnitTests.Tests.Utilities.Helpers.GetBaseUrl() + "/StudioH");
                        studio = new HomePage(driver);
                        studio.WaitForPortalSpinner(TimeSpan.FromSeconds(10));
                        studio.LeftPanel.PinnedFolder.AssertFoldersNames(new string[] { "Inbox", "User Test Folder" }, $"Fail: After adding 'User Test Folder' folder to favorite, not getting expacted favorite folder on studio portal");
-                       studio.NavigateToURL(Tests.Utilities.Helpers.GetBaseUrl() + "/M");
+                       studio.NavigateToURL(JaltaTec.UnitTests.Tests.Utilities.Helpers.GetBaseUrl() + "/M");
                        mobile = new MobileHomePage(driver);
                        mobile.WaitUntilSpinnerGone();
                        mobile.TopBar.ClickOnFolderDec();

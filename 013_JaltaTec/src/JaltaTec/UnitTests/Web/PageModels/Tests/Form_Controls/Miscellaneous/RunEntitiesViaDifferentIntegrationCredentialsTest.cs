@@ -99,7 +99,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Miscellaneous
 			NamedSession namedSession = WebTestsHelper.GetOrCreateTestNamedSession("TEST_NAMED_SESSION");
 			// The session is passed by name with an "NS-" prefix. RunFlowUsingNamedSessionWithId
 			// passes the raw session id for the same flow.
-			string namedSessionWithName = "NS-" + namedSession.SessionName;
+			string namedSessionWithName = "NS-" + namedSession.EntityName;
 			try
 			{
 				WebTestRunner.RunTest((driver => {
@@ -119,7 +119,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Miscellaneous
 			// This is the same as RunFlowUsingNamedSessionName, but the session name contains
 			// spaces. The name is still only prefixed, not escaped.
 			NamedSession namedSession = WebTestsHelper.GetOrCreateTestNamedSession("TEST NAMED SESSION");
-			string namedSessionWithName = "NS-" + namedSession.SessionName;
+			string namedSessionWithName = "NS-" + namedSession.EntityName;
 			try
 			{
 				WebTestRunner.RunTest((driver => {
