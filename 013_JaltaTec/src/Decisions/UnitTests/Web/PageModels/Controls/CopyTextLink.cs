@@ -20,7 +20,7 @@ namespace Decisions.UnitTests.Web.PageModels.Controls
 		{
 			// Checks the link's position against the layout element for the given alignment; the
 			// third argument is passed as 2.
-			bool isStyleApplied = ControlLayoutElement.IsHorizontallyAligned(ActionableElement, alignment, 2);
+			bool isStyleApplied = JaltaTec.UnitTests.WebTestsHelper.IsHorizontallyAligned(ControlLayoutElement, ActionableElement, alignment, 2);
 			if (!isStyleApplied)
 				throw new FrameworkAssertion(string.Format("Horizontal alignment is not working on the CopyTextLink. Expected alignment '{0}'", alignment));
 		}
@@ -28,7 +28,7 @@ namespace Decisions.UnitTests.Web.PageModels.Controls
 		public void AssertVerticalAlignment(LabelVerticalAlignment alignment)
 		{
 			// Same check as above, but for vertical alignment.
-			bool isStyleApplied = ControlLayoutElement.IsVerticallyAligned(ActionableElement, alignment, 2);
+			bool isStyleApplied = JaltaTec.UnitTests.WebTestsHelper.IsVerticallyAligned(ControlLayoutElement, ActionableElement, alignment, 2);
 			if (!isStyleApplied)
 				throw new FrameworkAssertion(string.Format("Vertical alignment is not working on the CopyTextLink. Expected alignment '{0}'", alignment));
 		}

@@ -113,16 +113,16 @@ namespace JaltaTec.UnitTests.Web.PageModels.Sliders
         /// </summary>
         public IWebElement[] AllValidations => BodyContainer.FindElementsSafe(By.ClassName("dp-entitydetails-validation")).ToArray();
 
-        public void AssertValidationByType(Decisions.Silverdark.Components.ValidationIssueType validationType, string validationMsg)
+        public void AssertValidationByType(Welnotec.Components.ValidationIssueType validationType, string validationMsg)
         {
             // The message must match the trimmed element text exactly, with case counted.
             IWebElement validationElement = AllValidations.FirstOrDefault((x) => x.Text.Trim() == validationMsg);
             FrameworkUnitTestAssertion.AssertNotNull(validationElement, "Fail: No validation found having message: '" + validationMsg + "'");
             IWebElement icon = validationElement.FindElementSafe(By.ClassName("dp-entitydetails-validation__icon"));
             // Only Error and Warning are checked; any other type passes once the message is found.
-            if (validationType == Decisions.Silverdark.Components.ValidationIssueType.Error)
+            if (validationType == Welnotec.Components.ValidationIssueType.Error)
                 FrameworkUnitTestAssertion.Assert(icon.HasClass("dp-entitydetails-validation__icon--fatal"), "Fail:'" + validationMsg + "' is expected to be Fatal type");
-            else if (validationType == Decisions.Silverdark.Components.ValidationIssueType.Warning)
+            else if (validationType == Welnotec.Components.ValidationIssueType.Warning)
                 FrameworkUnitTestAssertion.Assert(icon.HasClass("dp-entitydetails-validation__icon--warning"), "Fail:'" + validationMsg + "' is expected to be Warning type");
         }
     }

@@ -1,5 +1,6 @@
 using JaltaTec.UnitTests.Web.Extenders;
 using OpenQA.Selenium;
+using System.Linq;
 
 namespace JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors
 {
