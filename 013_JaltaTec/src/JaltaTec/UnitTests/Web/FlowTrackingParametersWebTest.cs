@@ -76,7 +76,7 @@ namespace JaltaTec.UnitTests.Web
             // even when an assertion fails.
             NamedSession namedsession = WebTestsHelper.GetOrCreateTestNamedSession("ADMIN_NAMED_SESSION_FOR_TEST");
             // The run flow page takes the session name with an "NS-" prefix.
-            string namedSessionWithName = "NS-" + namedsession.SessionName;
+            string namedSessionWithName = "NS-" + namedsession.EntityName;
             try
             {
 

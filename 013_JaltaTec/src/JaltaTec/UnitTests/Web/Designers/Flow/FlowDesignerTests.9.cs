@@ -27,7 +27,7 @@ namespace JaltaTec.UnitTests.Web.Designers.Flow {
         [Test]
         //114129
         public void ExternalFormTest() {
-            this.WebTestRunner.RunTest(
+            WebTestRunner.RunTest(
                 (driver) => {
                     FlowDesignerPage flowPage = new FlowDesignerPage(driver,
                         "2794f133-fadd-11e4-8b15-88532e0aaabd",
@@ -118,7 +118,7 @@ namespace JaltaTec.UnitTests.Web.Designers.Flow {
         // Test that step designers recover from bad properties states - It uses FlowWithErrorsOnStep to test all 
         // simple option step designers without deep connectivity.
         public void PropertyGridRecoverFromBadStateTest() {
-            this.WebTestRunner.RunTest(
+            WebTestRunner.RunTest(
               (remoteDriver) => {
                   FlowDesignerPage flowDesigner = new FlowDesignerPage(remoteDriver, FLOW_DESIGNER_TEST_FOLDER_ID, "e7cbdd51-5b5d-11eb-9d09-902b34b3f4ae");
                   flowDesigner.WaitForPortalSpinner();
@@ -201,7 +201,7 @@ namespace JaltaTec.UnitTests.Web.Designers.Flow {
             // Declared outside the test body so the finally block can look the form up by name; it
             // stays null if the run fails before a name is generated.
             string endFormName = null;
-            this.WebTestRunner.RunTest(
+            WebTestRunner.RunTest(
               (driver) => {
                   // The try guards the cleanup: the created end form is deleted even when an
                   // assert in the flow fails.
@@ -282,7 +282,7 @@ namespace JaltaTec.UnitTests.Web.Designers.Flow {
         [Test]
         //Verify, can't add input data on enabled rules.
         public void TestEnabledRuleShouldNotAllowUserToAddInputs() {
-            this.WebTestRunner.RunTest(
+            WebTestRunner.RunTest(
              (driver) => {
                  FlowDesignerPage flowDesigner =
                    new FlowDesignerPage(driver,
@@ -312,7 +312,7 @@ namespace JaltaTec.UnitTests.Web.Designers.Flow {
 
         [Test]
         public void UndoRedoAndDebug() {
-            this.WebTestRunner.RunTest(
+            WebTestRunner.RunTest(
              (driver) => {
                  FlowDesignerPage flowDesigner = new FlowDesignerPage(driver, FLOW_DESIGNER_TEST_FOLDER_ID, "2d42b296-65f2-11eb-9f6d-902b34b3f0bb");
                  flowDesigner.Header.Undo();
@@ -328,7 +328,7 @@ namespace JaltaTec.UnitTests.Web.Designers.Flow {
 
         [Test]
         public void PassComplexDataAsFlowInput() {
-            this.WebTestRunner.RunTest(
+            WebTestRunner.RunTest(
              (driver) => {
                  FlowDesignerPage flowDesigner = new FlowDesignerPage(driver, FLOW_DESIGNER_TEST_FOLDER_ID, "0ae16110-7b92-11eb-9d0e-902b34b3f4ae");
 

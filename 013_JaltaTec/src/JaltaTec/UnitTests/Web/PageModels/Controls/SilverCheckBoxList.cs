@@ -82,7 +82,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls
             ToggleSelection(AllCheckBoxesName);
         }
 
-        public void Uncheck(string[] checkBoxesName)
+        public void Uncheck(params string[] checkBoxesName)
         {
             ToggleSelection(checkBoxesName, false);
         }

@@ -54,7 +54,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Report.Views
             return listOfRow.ToArray();
         }
 
-        public bool HasExpectedRowsValue(string[] rowValues)
+        public bool HasExpectedRowsValue(params string[] rowValues)
         {
             // Order-sensitive and whitespace-trimmed: the same values in a different order do not
             // match.

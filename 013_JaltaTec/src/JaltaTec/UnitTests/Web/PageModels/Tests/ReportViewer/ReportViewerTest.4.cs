@@ -24,7 +24,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.ReportViewer
             string pageName = "ReportChangingPage";
 
             // The lambda receives the WebDriver session that RunTest manages for this test.
-            this.WebTestRunner.RunTest(driver =>
+            WebTestRunner.RunTest(driver =>
             {
 
                 // Navigating to the home page
@@ -172,7 +172,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.ReportViewer
             string folderID = "a2f90638-e183-11e7-b04a-902b34bb47a3";
             string pageName = "ReportListenerTest";
 
-            this.WebTestRunner.RunTest(driver =>
+            WebTestRunner.RunTest(driver =>
             {
                 // Navigating to the home page
                 var basePage = new HomePage(driver, folderID, pageName);
@@ -354,7 +354,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.ReportViewer
             // the same IDs as in ReportListenerTest.
             string pageName = "ReportListenerTest";
 
-            this.WebTestRunner.RunTest(driver =>
+            WebTestRunner.RunTest(driver =>
             {
                 // Navigating to the home page
                 var basePage = new HomePage(driver, folderID, pageName);
@@ -404,7 +404,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.ReportViewer
             string folderID = "a2f90638-e183-11e7-b04a-902b34bb47a3";
             string pageName = "SearchBoxHideShow";
 
-            this.WebTestRunner.RunTest(driver =>
+            WebTestRunner.RunTest(driver =>
             {
                 // The portal spinner is awaited with its default timeout before any part is looked
                 // up.
