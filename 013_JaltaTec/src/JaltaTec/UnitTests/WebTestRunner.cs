@@ -24,12 +24,14 @@ namespace JaltaTec.UnitTests
 
         /// <summary>
         /// Opens the portal (at subUrl below its base address when given) and runs the test; the test
-        /// logs in itself. The runner records no video, keeps no pool, cache or reuse of drivers and
+        /// logs in itself. The runner records no video, keeps no pool, cache or reuse of drivers (each
+        /// test opens a new browser, so none needs a refresh, reset or focus), runs on no phone and
         /// makes no page error or JavaScript checks: callers that name those options turn them off.
         /// </summary>
         public static void RunTest(Action<RemoteWebDriver> test, string subUrl = null, bool closeBrowser = true, bool runInHeadless = true,
             bool useAutoLogin = false, bool recordVideo = false, object driverPool = null, bool cacheLocalDriver = false,
-            bool isPerformLogin = false, bool reuseDriver = false, bool isPageErrorAssert = false, bool checkForErrorKeysOnHomePage = false, bool debugJS = false)
+            bool isPerformLogin = false, bool reuseDriver = false, bool isPageErrorAssert = false, bool checkForErrorKeysOnHomePage = false, bool debugJS = false,
+            bool ignoreJsErrors = true, bool focusBrowserOnStart = false, bool refreshBrowser = false, bool forceReset = false, bool runOnPhone = false)
         {
             if (useAutoLogin || isPerformLogin)
             {
@@ -52,13 +54,15 @@ namespace JaltaTec.UnitTests
         }
 
         /// <summary>
-        /// Logs the installation's administrator in and opens the portal in that session, then runs
-        /// the test.
+        /// Logs the given user (the installation's administrator when none is given) in and opens the
+        /// portal in that session, then runs the test. The runner keeps no driver pool, logs no one out
+        /// and makes no JavaScript checks, so those options change nothing.
         /// </summary>
-        public static void LoginUserAndRunTest(Action<RemoteWebDriver> test, string subUrl = null, bool closeBrowser = true)
+        public static void LoginUserAndRunTest(Action<RemoteWebDriver> test, string subUrl = null, bool closeBrowser = true, object driverPool = null,
+            string userName = null, string password = null, bool ignoreLogOut = false, bool assertFailOnJsError = false)
         {
-            Account admin = new ORM<Account>().Fetch(ADMINISTRATOR_ACCOUNT_ID);
-            SessionUserContext session = AccountService.Instance.LoginUser(new PasswordCredentialsUserContext { UserID = admin.EmailAddress, Password = ADMINISTRATOR_PASSWORD });
+            string userId = userName ?? new ORM<Account>().Fetch(ADMINISTRATOR_ACCOUNT_ID).EmailAddress;
+            SessionUserContext session = AccountService.Instance.LoginUser(new PasswordCredentialsUserContext { UserID = userId, Password = password ?? ADMINISTRATOR_PASSWORD });
             Run(test, subUrl, session.SessionValue, closeBrowser, true);
         }
 

@@ -103,7 +103,7 @@ namespace JaltaTec.UnitTests.Web
                 Result = GetFrameworkResult(),
                 MethodName = Description,
                 ClassName = FullName.Replace(Description, ""),
-                UnitTestType = FrameworkUnitTestType.Job
+                UnitTestType = FrameworkUnitTestType.JS
             };
         }
 
@@ -115,14 +115,14 @@ namespace JaltaTec.UnitTests.Web
         {
             if (this.IsPassed)
             {
-                return TestResult.Passed;
+                return TestResult.Pass;
             }
             else if (this.IsFailed)
             {
                 return TestResult.Error;
             }
 
-            return TestResult.NotAppropriate;
+            return TestResult.None;
         }
     }
 }

@@ -38,8 +38,8 @@ namespace Decisions.UnitTests.Web.PageModels
 
         private IWebElement GetResetOption(ResetOptions option)
         {
-            // Any option other than Password maps to the security answer radio button.
-            var id = option == ResetOptions.Password ? "reset-password" : "answer-security";
+            // Any option other than ResetPassword maps to the security answer radio button.
+            var id = option == ResetOptions.ResetPassword ? "reset-password" : "answer-security";
             return LoginContainer.FindElementSafe(By.Id(id));
         }
 

@@ -107,7 +107,7 @@ namespace JaltaTec.UnitTests.Web.Editors
             account.EmailAddress = account.AccountID + "@testmail.example";
             account.EntityFolderID = "ACCOUNTS FOLDER";
             account.CanUsePortal = true;
-            account.AuthenticationType = UserAuthenticationType.Forms;
+            account.AuthenticationType = UserAuthenticationType.Password;
 
             AccountService.Instance.AddNewAccount(new SystemUserContext(), account, null, password);
             return account;

@@ -15,7 +15,7 @@ namespace JaltaTec.UnitTests.Web.PageModels
         /// </summary>
         [FrameworkUnitTestCategory("Form Controls", "Form List Controls")]
         [TestFixture]
-        public class SilverMultiSelectDropdownWebTest : BaseUnitTest
+        public partial class SilverMultiSelectDropdownWebTest : BaseUnitTest
         {
             [Test]
             public void CustomValidationSettingsTest()

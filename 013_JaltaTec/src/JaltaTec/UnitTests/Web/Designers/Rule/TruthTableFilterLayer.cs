@@ -35,11 +35,11 @@ namespace JaltaTec.UnitTests.Web.Designers.Rule
             basePage.WaitUntilSpinnerGone();
         }
 
-        public void SortBy(string ColumnName, Order order = Order.ASC, int line = 0)
+        public void SortBy(string ColumnName, Order order = Order.Ascending, int line = 0)
         {
             // ElementAt throws if fewer sort lines exist than line + 1.
             var sortLine = container.FindElementsSafe(By.ClassName("tt-filter__line--sort")).ElementAt(line);
-            var orderValue = order == Order.ASC ? "ASC" : "DESC";
+            var orderValue = order == Order.Ascending ? "ASC" : "DESC";
             
             var colCombobox = sortLine.FindElementSafe(By.ClassName("tt-filter__input"));
             SelectItemFromCombobox(colCombobox, ColumnName);

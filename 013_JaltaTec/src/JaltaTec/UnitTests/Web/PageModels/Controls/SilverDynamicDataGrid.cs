@@ -1173,7 +1173,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls
         }
 
         /// <summary>
-        /// Examples for 1234.5 in en-US: Currency gives "$1,234.50", Fixed gives "1234.50", Number
+        /// Examples for 1234.5 in en-US: Currency gives "$1,234.50", FixedPoint gives "1234.50", Number
         /// gives "1,234.50", and General gives "1234.5".
         /// </summary>
         public string GetFormattedNumber(NumberFormat numberFormat, double value)
@@ -1183,7 +1183,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls
 
                 case NumberFormat.Currency:
                     return value.ToString("c", CultureInfo);
-                case NumberFormat.Fixed:
+                case NumberFormat.FixedPoint:
                     return value.ToString("f", CultureInfo);
 
                 case NumberFormat.General:
@@ -1192,7 +1192,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls
                 case NumberFormat.Number:
                     return value.ToString("n", CultureInfo);
 
-                case NumberFormat.Percentage:
+                case NumberFormat.Percent:
                     // "p" multiplies by 100, so 0.25 gives "25.00%". Spaces are removed because
                     // some cultures put one before the sign, and the grid is compared without it.
                     return value.ToString("p", CultureInfo).Replace(" ", string.Empty);
@@ -1240,17 +1240,17 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls
                         expectedDateTimeFormat = CultureInfo.DateTimeFormat.LongDatePattern;
                         formattedValues.Add(keyValue.Value.ToString(expectedDateTimeFormat));
                         break;
-                    case DateTimeFormat.DataTime:
+                    case DateTimeFormat.ShortDateTime:
                         // Short date and short time joined by one space. For en-US this gives the
                         // pattern "M/d/yyyy h:mm tt".
                         expectedDateTimeFormat = string.Format("{0} {1}", CultureInfo.DateTimeFormat.ShortDatePattern, CultureInfo.DateTimeFormat.ShortTimePattern);
                         formattedValues.Add(keyValue.Value.ToString(expectedDateTimeFormat));
                         break;
-                    case DateTimeFormat.LongDataTime:
+                    case DateTimeFormat.LongDateTime:
                         expectedDateTimeFormat = string.Format("{0} {1}", CultureInfo.DateTimeFormat.LongDatePattern, CultureInfo.DateTimeFormat.LongTimePattern);
                         formattedValues.Add(keyValue.Value.ToString(expectedDateTimeFormat));
                         break;
-                    case DateTimeFormat.FullTime:
+                    case DateTimeFormat.FullDateTime:
                         expectedDateTimeFormat = CultureInfo.DateTimeFormat.FullDateTimePattern;
                         formattedValues.Add(keyValue.Value.ToString(expectedDateTimeFormat));
                         break;

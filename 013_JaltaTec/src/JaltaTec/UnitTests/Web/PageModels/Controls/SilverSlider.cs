@@ -45,7 +45,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls
                 // The text is compared exactly and case-sensitively with the tooltip's innerText.
                 result = (SliderAtPosition().Equals(sliderText));
                 return result;
-            }, wait: TimeSpan.FromSeconds(timeout));
+            }, timeout: TimeSpan.FromSeconds(timeout));
             // Returns false when the timeout ends instead of throwing, so callers must check the
             // result.
             return result;
@@ -105,7 +105,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls
                 // and fails.
                 result = differenceInLocation < 12 && differenceInLocation >= 0;
                 return result;
-            }, wait: TimeSpan.FromSeconds(timeout));
+            }, timeout: TimeSpan.FromSeconds(timeout));
             if (!result)
                 throw new FrameworkAssertion($"{failMessage}, slider's 'X' location is '{sliderLocation}' and TickMark's 'X' location is '{tickMarkLocation}'.");
         }

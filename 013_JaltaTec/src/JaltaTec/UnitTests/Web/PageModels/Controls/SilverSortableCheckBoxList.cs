@@ -88,7 +88,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls
                         return true;
                     else
                         return false;
-                }, wait: TimeSpan.FromSeconds(15));
+                }, timeout: TimeSpan.FromSeconds(15));
             });
             // If the 15-second wait runs out without a displayed arrow, the last lookup, possibly
             // null or hidden, is returned.

@@ -26,7 +26,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Dialogs
 			// ContextClick on last element of path.
 			unitTestFolderExpand.ContextClick(folderPath[folderPath.Count - 1]).Execute();
 
-			WebElementHelper.DetectLoadingOverlay(wdw);
+			WebElementHelper.DetectLoadingOverlay(wdw, "#loading-overlay");
 			WebElementHelper.ClickContextMenuItem(wdw, "Manage");
 			WebElementHelper.ClickContextSubMenuItem(wdw, "Set Look and Feel");
 			var dialog = WebElementHelper.GetDialogByTitle(wdw, "Set Look and Feel");

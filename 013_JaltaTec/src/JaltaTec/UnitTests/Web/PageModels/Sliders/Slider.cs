@@ -20,7 +20,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Sliders
 
         public Slider(BasePage page) : base(page)
         {
-            SliderContainer = WebDriverExtender.GetElementByCssSelector(WebTestsHelper.GetWaitableDriver(_driver, timeoutSecond: 10), ".dpc-portal-slider", false);
+            SliderContainer = WebDriverExtender.GetElementByCssSelector(WebTestsHelper.GetWaitableDriver(_driver, timeoutSeconds: 10), ".dpc-portal-slider", false);
         }
 
         public Slider AssertSliderDisplayed(bool condition = true, string failMessage = null)

@@ -160,8 +160,8 @@ namespace Decisions.UnitTests.Web.PageModels.PageControls.Reports
             ScopeSelectIcon.Click();
             var actionMenu = GetActionLayer();
             FrameworkUnitTestAssertion.Assert( actionMenu.IsVisibleWithWait( 5 ), "Fail: Action menu not displayed" );
-            // The All scope shows as "All Users"; every other scope shows its enum name.
-            if( scope == PersonalizationUserScope.All )
+            // The AllUsers scope shows as "All Users"; every other scope shows its enum name.
+            if( scope == PersonalizationUserScope.AllUsers )
                 actionMenu.ClickOnAction( "All Users" );
             else
                 actionMenu.ClickOnAction( scope.ToString() );

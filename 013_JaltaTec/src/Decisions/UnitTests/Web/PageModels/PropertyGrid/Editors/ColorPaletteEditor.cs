@@ -120,7 +120,7 @@ namespace Decisions.UnitTests.Web.PageModels.PropertyGrid.Editors
          {
             IWebElement element = GetAddedColor(rgbaColorValue);
             return result = element != null && element.Displayed;
-         }, timeSpan : TimeSpan.FromSeconds(timeout));
+         }, timeout: TimeSpan.FromSeconds(timeout));
 
          return result;
          }
@@ -140,7 +140,7 @@ namespace Decisions.UnitTests.Web.PageModels.PropertyGrid.Editors
                actualColors.AddRange(AllAddedColors.Select(i => i.GetCssValue("background-color")));
                // Must match in order and count, so a palette with extra colours fails.
                return result = actualColors.SequenceEqual(rgbaColorValues);
-            }, timeSpan: TimeSpan.FromSeconds(timeout));
+            }, timeout: TimeSpan.FromSeconds(timeout));
          });
          
          FrameworkUnitTestAssertion.Assert(result, $"{failMessage}, expected added colors are {string.Join(",", rgbaColorValues)}, but getting {string.Join(",", actualColors)}");
@@ -168,7 +168,7 @@ namespace Decisions.UnitTests.Web.PageModels.PropertyGrid.Editors
             // the colour.
             IWebElement element = GetAddedColor(rgbaColorValue).FindParent(".dp-color-swatch");
             return result = element.HasClass("dp-color-swatches__swatch--selected");
-         }, timeSpan: TimeSpan.FromSeconds(timeout));
+         }, timeout: TimeSpan.FromSeconds(timeout));
 
          FrameworkUnitTestAssertion.Assert(result, $"{rgbaColorValue} color is not selected,");
          }

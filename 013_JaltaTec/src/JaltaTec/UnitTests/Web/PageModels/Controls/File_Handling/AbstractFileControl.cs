@@ -39,9 +39,9 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls.File_Handling
         {
             get
             {
-                // Label buttons show their text in the value attribute; other types use the
+                // Buttons show their text in the value attribute; other types use the
                 // element text.
-                return buttonType == ButtonType.Label ? fileElement.GetAttribute("value") : fileElement.Text;
+                return buttonType == ButtonType.Button ? fileElement.GetAttribute("value") : fileElement.Text;
             }
         }
         public virtual bool IsButtonType()

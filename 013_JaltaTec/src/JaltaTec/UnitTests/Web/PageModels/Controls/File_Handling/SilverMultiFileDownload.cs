@@ -30,7 +30,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls.File_Handling
             IWebElement e = fileElement.FindElementSafe(By.ClassName("downloadFileAction"));
             // A download button holds its caption in the value attribute, while a link holds it in
             // its text.
-            return this.buttonType == DLButtonType.DOWNLOAD_BUTTON
+            return this.buttonType == ButtonType.Button
                 ? e.GetAttribute("value")
                 : e.Text;
         }

@@ -38,7 +38,13 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls.Mobile
             {
                 // An unknown text leaves the selection unchanged instead of throwing, so callers
                 // that need the value confirmed should assert it afterwards.
-                SelectElement.SelectByText(value, throwIfNotFound: false);
+                try
+                {
+                    SelectElement.SelectByText(value);
+                }
+                catch (NoSuchElementException)
+                {
+                }
             }
         }
 

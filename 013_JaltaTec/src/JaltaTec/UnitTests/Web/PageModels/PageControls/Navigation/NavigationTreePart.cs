@@ -21,7 +21,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.PageControls.Navigation
         {
             // The tree model is built before NavigationTree, which takes it as an argument, so
             // this order must stay.
-            FolderTree = new TreeView(_driver, MainContainer, applyJSFix: false, ignoreClicks: true);
+            FolderTree = new TreeView(_driver, MainContainer);
             NavigationTree = new NavigationTree(_driver, FolderTree, MainContainer);
         }
 

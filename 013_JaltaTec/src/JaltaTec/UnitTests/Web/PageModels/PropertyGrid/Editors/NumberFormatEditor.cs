@@ -1,3 +1,4 @@
+using System.Linq;
 using JaltaTec.UnitTests.Web.Extenders;
 using OpenQA.Selenium;
 

@@ -64,7 +64,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
                     "Validation is not displayed when flow/rule is not picked.");
                 dataFlowEditor.CreatePickOrEditEntity(
                     EntityAction.Pick,
-                    ElementType.DataFlow,
+                    ElementType.Flow,
                     "DataFlow-SendConstantStringAsHello");
                 FrameworkUnitTestAssertion.Assert(dataFlowEditor.MatchSelectedEntityWithWait("DataFlow-SendConstantStringAsHello"),
                     "Fail: Not getting expected data flow as selected, expected selected data flow as 'DataFlow-SendConstantStringAsHello' getting " +
@@ -102,7 +102,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
                     "Validation is not displayed when flow/rule is not picked.");
                 dataFlowEditor.CreatePickOrEditEntity(
                     EntityAction.Pick,
-                    ElementType.DataFlow,
+                    ElementType.Flow,
                     "StringToStringDataFlow");
                 FrameworkUnitTestAssertion.Assert(dataFlowEditor.MatchSelectedEntityWithWait("StringToStringDataFlow"),
                     "Fail: Not getting expected data flow as selected, expected selected data flow as 'StringToStringDataFlow' getting " +

@@ -254,7 +254,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
 
                 // The dialog closes before the grid repaints, so the count is polled for up to 5
                 // seconds instead of being read once.
-                FrameworkUnitTestAssertion.Assert(dataGridPgMode.TotalRowCountWithWait(1, seconds: TimeSpan.FromSeconds(5)),
+                FrameworkUnitTestAssertion.Assert(dataGridPgMode.TotalRowCountWithWait(1, TimeSpan.FromSeconds(5)),
                     string.Concat(moduleName + ": data grid ",
                     "expected rows count is 1 after adding data to it by 'Dynamic Data Grid Add Button'",
                     $" but getting '{dataGridPgMode.TotalRowCount()}'"));
@@ -281,7 +281,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
 
                 // The wait allows the row to disappear asynchronously; a plain TotalRowCount right
                 // after the click could still read 1.
-                FrameworkUnitTestAssertion.Assert(dataGridPgMode.TotalRowCountWithWait(0, seconds: TimeSpan.FromSeconds(5)),
+                FrameworkUnitTestAssertion.Assert(dataGridPgMode.TotalRowCountWithWait(0, TimeSpan.FromSeconds(5)),
                         string.Concat(moduleName + ": data grid ",
                         "expected to be empty after removing data from it by 'Dynamic Data Grid Remove Button'",
                         " but getting rows count" + $"'{dataGridPgMode.TotalRowCount()}'"));
@@ -289,7 +289,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
                 // Selecting three names should push three rows into the empty grid, in the order
                 // they were selected, as the next check expects.
                 dataFlowCheckbox.Selected = new[] { "James Bond", "Sam Carter", "Lee Morgan" };
-                FrameworkUnitTestAssertion.Assert(dataGridPgMode.TotalRowCountWithWait(3, seconds: TimeSpan.FromSeconds(5)),
+                FrameworkUnitTestAssertion.Assert(dataGridPgMode.TotalRowCountWithWait(3, TimeSpan.FromSeconds(5)),
                     string.Concat(moduleName + ": data grid ",
                     "expected rows count is 3 after selecting ",
                     $"employees from check box list control but getting '{dataGridPgMode.TotalRowCount()}'"));
@@ -328,7 +328,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
 
                 // The expected count is 4 because the added row joins the three rows from the
                 // checkbox selection instead of replacing them.
-                FrameworkUnitTestAssertion.Assert(dataGridPgMode.TotalRowCountWithWait(4, seconds: TimeSpan.FromSeconds(5)),
+                FrameworkUnitTestAssertion.Assert(dataGridPgMode.TotalRowCountWithWait(4, TimeSpan.FromSeconds(5)),
                     string.Concat(moduleName + ": data grid ",
                     "expected rows count is 4 after adding data to it by 'Dynamic Data Grid Add Button'",
                      $" but getting '{dataGridPgMode.TotalRowCount()}'"));
@@ -343,7 +343,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
                 dataGridPgMode.SelectRow(2);
                 dataGridRemoveButton.Click();
 
-                FrameworkUnitTestAssertion.Assert(dataGridPgMode.TotalRowCountWithWait(3, seconds: TimeSpan.FromSeconds(5)),
+                FrameworkUnitTestAssertion.Assert(dataGridPgMode.TotalRowCountWithWait(3, TimeSpan.FromSeconds(5)),
                     string.Concat(moduleName + ": data grid ",
                     "expected rows count is 3 after removing data from it",
                     $" by 'Dynamic Data Grid Remove Button' but getting '{dataGridPgMode.TotalRowCount()}'"));

@@ -19,7 +19,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
     public partial class SilverDynamicDataGridTest : BaseUnitTest
     {
         private System.Globalization.CultureInfo cultureInfo;
-        public virtual TimeFormats TimeFormat { get { return TimeFormats.Format24Hr; } }
+        public virtual TimeFormats TimeFormat { get { return TimeFormats.Use24HourFormat; } }
 
         [OneTimeSetUp]
         public override void Init()
@@ -196,7 +196,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
             // Rows arrive from a flow after the form is shown, so the count is polled for up to 10
             // seconds. A single TotalRowCount call could run before the data lands. The message
             // reads the count again, which may differ from the last polled value.
-            FrameworkUnitTestAssertion.Assert(dataGrid1.TotalRowCountWithWait(expectedRowCount: 3, maxWaitDuration: TimeSpan.FromSeconds(10)),
+            FrameworkUnitTestAssertion.Assert(dataGrid1.TotalRowCountWithWait(3, TimeSpan.FromSeconds(10)),
                 $"Data flow not working on data grid with multi select mode for 'Auto Run' scenario, expected row count is '3' and getting '{dataGrid1.TotalRowCount()}'");
 
 
@@ -215,7 +215,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
 
             // The grid is filled by the flow that the check box change above triggers, so its rows
             // are waited for and not read at once.
-            FrameworkUnitTestAssertion.Assert(dataGrid2.TotalRowCountWithWait(expectedRowCount: 3, maxWaitDuration: TimeSpan.FromSeconds(5)),
+            FrameworkUnitTestAssertion.Assert(dataGrid2.TotalRowCountWithWait(3, TimeSpan.FromSeconds(5)),
                 $"Data flow not working on data grid with multi select mode for 'Value changed' event , expected row count is '3' and getting '{dataGrid2.TotalRowCount()}'");
 
             // Every row is selected so the event button's flow runs with a multi-select grid that
@@ -233,7 +233,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
 
             // The event button's flow fills this grid after the click, so up to 10 seconds are
             // allowed for its three rows.
-            FrameworkUnitTestAssertion.Assert(dataGridDataFlowProducedToMultiSleected.TotalRowCountWithWait(expectedRowCount: 3, maxWaitDuration: TimeSpan.FromSeconds(10)),
+            FrameworkUnitTestAssertion.Assert(dataGridDataFlowProducedToMultiSleected.TotalRowCountWithWait(3, TimeSpan.FromSeconds(10)),
                 $"Data flow not working on data grid with multi select mode for 'triggerd' event by click on event button, expected row count is '3' and getting '{dataGridDataFlowProducedToMultiSleected.TotalRowCount()}'");
 
             // Rows are numbered from 1 in these grid helpers.
@@ -254,14 +254,14 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
 
             //Checking datagrid with no row selected at the run time and no row selected at it's data creation at data flow
 
-            FrameworkUnitTestAssertion.Assert(dataGrid2.MatchSelectedRowsCountWithWait(expectedSelectedRowsCount: 0, maxWaitDuration: TimeSpan.FromSeconds(5)),
+            FrameworkUnitTestAssertion.Assert(dataGrid2.MatchSelectedRowsCountWithWait(0, TimeSpan.FromSeconds(5)),
                 $"Unable to deselect all rows on data grid with multi select mode, expected selected row count is '0', but getting '{dataGrid2.GetSelectedRowsCount()}'");
 
             dataGrid2.SelectMultipleRows(new int[] { 2, 3 });
             // dataGrid2 holds the three names chosen in the check box list above, in that order.
             // Selecting its rows 2 and 3 should leave dataGrid3 with exactly those two people, so
             // its first row must be the second name and its second row the third.
-            FrameworkUnitTestAssertion.Assert(dataGrid3.TotalRowCountWithWait(expectedRowCount: 2, maxWaitDuration: TimeSpan.FromSeconds(10)),
+            FrameworkUnitTestAssertion.Assert(dataGrid3.TotalRowCountWithWait(2, TimeSpan.FromSeconds(10)),
                 $"Data flow not working on row selection of multi select mode data grid, expected row count is '2' and getting '{dataGrid3.TotalRowCount()}'");
             //check data updated to datagrid with selected values
             FrameworkUnitTestAssertion.Assert(dataGrid3.IsCellValueMatched(1, "FullName", new string[] { "Ravi Mehta" }),
@@ -273,7 +273,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
             dataGrid2.DeselectMultipleRows(new int[] { 3 });
             // Dropping row 3 from the two selected rows leaves one selected row (2 - 1 = 1), and
             // it is still the second name in the list.
-            FrameworkUnitTestAssertion.Assert(dataGrid3.TotalRowCountWithWait(expectedRowCount: 1, maxWaitDuration: TimeSpan.FromSeconds(10)),
+            FrameworkUnitTestAssertion.Assert(dataGrid3.TotalRowCountWithWait(1, TimeSpan.FromSeconds(10)),
                 $"Data flow not working on row selection of multi select mode data grid, expected row count is '1' and getting '{dataGrid3.TotalRowCount()}'");
             FrameworkUnitTestAssertion.Assert(dataGrid3.IsCellValueMatched(1, "FullName", new string[] { "Ravi Mehta" }),
                "Data flow not working on row selection of multi select data grid, expected value is 'Ravi Mehta' for 'FullName' column of first row");
@@ -318,7 +318,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
             // Tabbing out of the box raises the value change that runs the search flow. Setting
             // Text alone is not expected to refresh the grid.
             searchTextBox.Tabout();
-            FrameworkUnitTestAssertion.Assert(personInfoDataGrid.TotalRowCountWithWait(expectedRowCount: 2, maxWaitDuration: TimeSpan.FromSeconds(10)),
+            FrameworkUnitTestAssertion.Assert(personInfoDataGrid.TotalRowCountWithWait(2, TimeSpan.FromSeconds(10)),
                 $"Fail: Datagrid does not updated via dataflow which get triggered by searchTextBox after entering first name as 'Rohan', expected row count is 2 and getting {personInfoDataGrid.TotalRowCount()}");
             // Both rows should be matches for the search term, so the FirstName values repeat.
             FrameworkUnitTestAssertion.Assert(personInfoDataGrid.HasCellsValueMatchedByColumnNameWithWait("FirstName", new string[] { "Rohan", "Rohan" }, 10),
@@ -331,7 +331,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
 
             eventButton.Click();
             // Two rows are expected because two were selected at line 280.
-            FrameworkUnitTestAssertion.Assert(selectedPersonsDataGrid.TotalRowCountWithWait(expectedRowCount: 2, maxWaitDuration: TimeSpan.FromSeconds(10)),
+            FrameworkUnitTestAssertion.Assert(selectedPersonsDataGrid.TotalRowCountWithWait(2, TimeSpan.FromSeconds(10)),
                 $"Fail: Datagrid does not updated via dataflow which get triggered by 'eventButton', expected row count on 'selectedPersonsDataGrid' is 2 and getting {selectedPersonsDataGrid.TotalRowCount()}");
             FrameworkUnitTestAssertion.Assert(selectedPersonsDataGrid.HasCellsValueMatchedByColumnNameWithWait("FirstName", new string[] { "Rohan", "Rohan" }, 10),
                 "Fail: Datagrid does not updated via dataflow which get triggered by 'eventButton', FirstName column values of 'selectedPersonsDataGrid' does not matched");
@@ -340,7 +340,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
             searchTextBox.Text = "Meera";
             searchTextBox.Tabout();
             // The new search replaces the grid's rows, leaving one match.
-            FrameworkUnitTestAssertion.Assert(personInfoDataGrid.TotalRowCountWithWait(expectedRowCount: 1, maxWaitDuration: TimeSpan.FromSeconds(10)),
+            FrameworkUnitTestAssertion.Assert(personInfoDataGrid.TotalRowCountWithWait(1, TimeSpan.FromSeconds(10)),
                 $"Fail: Datagrid does not updated via dataflow which get triggered by TextBox after entering first name as 'Meera', expected row count is 1 and getting {personInfoDataGrid.TotalRowCount()}");
             FrameworkUnitTestAssertion.Assert(personInfoDataGrid.HasCellsValueMatchedByColumnNameWithWait("FirstName", new string[] { "Meera" }, 10),
                 "Fail: Datagrid does not updated via dataflow which get triggered by TextBox after entering first name as 'Meera', FirstName column values of 'personInfoDataGrid' does not match after serching person by 'FirstName'");
@@ -353,7 +353,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
             // selectedPersonsDataGrid keeps its earlier rows. The two people from the first search
             // plus the one from this search make 3, and the expected order shows the new row added
             // at the end.
-            FrameworkUnitTestAssertion.Assert(selectedPersonsDataGrid.TotalRowCountWithWait(expectedRowCount: 3, maxWaitDuration: TimeSpan.FromSeconds(10)),
+            FrameworkUnitTestAssertion.Assert(selectedPersonsDataGrid.TotalRowCountWithWait(3, TimeSpan.FromSeconds(10)),
                 $"Fail: Datagrid does not updated via dataflow which get triggered by 'eventButton', expected row count on 'selectedPersonsDataGrid' is 3 and getting {selectedPersonsDataGrid.TotalRowCount()}");
             // The expected values are in row order, and the new selection comes last.
             FrameworkUnitTestAssertion.Assert(selectedPersonsDataGrid.HasCellsValueMatchedByColumnNameWithWait("FirstName", new string[] { "Rohan", "Rohan", "Meera" }, 10),

@@ -54,10 +54,10 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views {
             actual = gridView.GetCellValue("0", "Age", 4, isFirstLetterCapital);
             FrameworkUnitTestAssertion.Assert(expected.Equals(actual), "Fail: Formatted Number value according to NumberFormat - '" + TorveNor.Utilities.Data.NumberFormat.Percent + "' does not matched. Expected is '" + expected + "' and actual is '" + actual + "'");
 
-            // Only the Decimal type gets an explicit pattern. "{0:0.00}" turns 23 into "23.00".
-            expected = gridView.GetFormattedNumber(TorveNor.Utilities.Data.NumberFormat.Decimal, testValue, cultureInfo, "{0:0.00}");
+            // Only the FixedPoint type gets an explicit pattern. "{0:0.00}" turns 23 into "23.00".
+            expected = gridView.GetFormattedNumber(TorveNor.Utilities.Data.NumberFormat.FixedPoint, testValue, cultureInfo, "{0:0.00}");
             actual = gridView.GetCellValue("0", "Age", 5, isFirstLetterCapital);
-            FrameworkUnitTestAssertion.Assert(expected.Equals(actual), "Fail: Formatted Number value according to NumberFormat - '" + TorveNor.Utilities.Data.NumberFormat.Decimal + "' does not matched. Expected is '" + expected + "' and actual is '" + actual + "'");
+            FrameworkUnitTestAssertion.Assert(expected.Equals(actual), "Fail: Formatted Number value according to NumberFormat - '" + TorveNor.Utilities.Data.NumberFormat.FixedPoint + "' does not matched. Expected is '" + expected + "' and actual is '" + actual + "'");
         }
 
         /// <summary>
