@@ -1380,7 +1380,7 @@ namespace JaltaTec.UnitTests.Web
                 SelectElementRegistrationEditor selectFlowEditor = addFlowDialog.PropertyGrid.GetEditorByDataLabel<SelectElementRegistrationEditor>("Scheduled Flow");
                 // Picking a flow adds its input category to the grid, which holds the input
                 // editors checked below.
-                selectFlowEditor.CreatePickOrEditEntity(EntityAction.Pick, ElementType.FLOW, "StringToStringDataFlow", null, true);
+                selectFlowEditor.CreatePickOrEditEntity(EntityAction.Pick, ElementType.Flow, "StringToStringDataFlow", null, true);
                 FrameworkUnitTestAssertion.Assert(addFlowDialog.PropertyGrid.HasCategory("Flow Input Data", 5), "'Flow Input Data' category is not displayed on property grid");
                 // Expands the nested node path so the input editor becomes present in the page.
                 addFlowDialog.PropertyGrid.Expand(new string[] { "Flow Input Data", "Input Data" }, false);

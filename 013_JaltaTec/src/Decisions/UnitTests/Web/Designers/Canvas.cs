@@ -80,7 +80,7 @@ namespace Decisions.UnitTests.Web.Designers
         /// Wrapper to ctrl + select the multiple steps.
         /// </summary>
         /// <param name="steps"> Steps which need to be selected.</param>
-        public Canvas SelectMultipleSteps(string[] steps)
+        public Canvas SelectMultipleSteps(params string[] steps)
         {
             CanvasHelper.SelectMultipleSteps(steps);
             return this;
@@ -121,7 +121,7 @@ namespace Decisions.UnitTests.Web.Designers
         /// Checks if multiple steps are under the same groupp
         /// </summary>
         /// <param name="stepsIds">Steps</param>
-        public bool IsStepsUnderSameGroup(string[] stepsIds)
+        public bool IsStepsUnderSameGroup(params string[] stepsIds)
         {
             // Read once without waiting, so it reflects the canvas at call time only.
             return CanvasHelper.IsStepsUnderSameGroup(stepsIds);
@@ -221,7 +221,7 @@ namespace Decisions.UnitTests.Web.Designers
         /// </summary>
         /// <param name="stepId">The step identifier.</param>
         /// <param name="nextSteps">The next steps.</param>
-        public void AssertNextStepsOfStep(string stepId, string[] nextSteps)
+        public void AssertNextStepsOfStep(string stepId, params string[] nextSteps)
         {
             string[] actualNextSteps = new string[0];
             WaitUntil(() =>

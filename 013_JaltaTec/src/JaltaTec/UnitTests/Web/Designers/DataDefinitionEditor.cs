@@ -503,7 +503,7 @@ namespace JaltaTec.UnitTests.Web.Designers
 		/// Checks that input field are present on Data Definition
 		/// </summary>
 		/// <param name="names"></param>
-		public void AssertHasRows(string[] names)
+		public void AssertHasRows(params string[] names)
 		{
 			bool hasRow = false;
 			string rowName = "";

@@ -228,7 +228,7 @@ namespace JaltaTec.UnitTests.Web.PageModels
         /// FindElementSafe and SafeClick tolerating a missing element, so the loop can poll while
         /// no notification exists.
         /// </summary>
-        public void CheckAndCloseNotification(int secondsToWait)
+        public void CheckAndCloseNotification(int secondsToWait = 10)
         {
             WaitUntil(() =>
             {

@@ -15,7 +15,7 @@ using TorveNor.ServiceLayer.Utilities;
 
 namespace JaltaTec.UnitTests.Web.RVSP
 {
-    [FrameworkUnitTestCategory(Category.PageControls,Category.ReportViewer)]
+    [FrameworkUnitTestCategory("Page Controls", "Report Viewer")]
     [TestFixture]
     public class AutoRefreshWebTestOnChartsAndReportViewer : BaseUnitTest
     {

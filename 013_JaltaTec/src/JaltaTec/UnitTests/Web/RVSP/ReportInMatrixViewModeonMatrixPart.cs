@@ -13,7 +13,7 @@ namespace JaltaTec.UnitTests.Web.RVSP
     /// The class is not marked public; it relies on the test runner still finding internal
     /// fixtures.
     /// </summary>
-    [FrameworkUnitTestCategory(Category.SmokeTest)]
+    [FrameworkUnitTestCategory("Smoke Test")]
     [TestFixture]
     class ReportInMatrixViewModeonMatrixPart : BaseUnitTest
     {

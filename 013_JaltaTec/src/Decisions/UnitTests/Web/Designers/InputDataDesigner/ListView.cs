@@ -472,7 +472,7 @@ namespace Decisions.UnitTests.Web.Designers.InputDataDesigner
             }
         }
 
-        public void AssertHasRows(string [] names)
+        public void AssertHasRows(params string [] names)
         {
             bool hasRow = false;
             string rowName = "";

@@ -40,7 +40,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.ActionHandler
                     "String Action Handler",
                     string.Empty,
                     this.stringValue,
-                    GetTextType.ShortTextType));
+                    GetTextType.ShortText));
 
             actionTypes.Add(new GetStringAction(
                     "Test String Action - LongTextType",
@@ -49,7 +49,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.ActionHandler
                     "String Action Handler",
                     string.Empty,
                     this.stringValue,
-                    GetTextType.LongTextType));
+                    GetTextType.LongText));
 
             actionTypes.Add(new GetStringAction(
                     "Test String Action - HTMLTextType",
@@ -58,7 +58,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.ActionHandler
                     "String Action Handler",
                     string.Empty,
                     this.stringValue,
-                    GetTextType.HTMLTextType));
+                    GetTextType.HTMLText));
 
             actionTypes.Add(new GetStringAction(
                     "Test String Action - PasswordTextType",
@@ -67,7 +67,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.ActionHandler
                     "String Action Handler",
                     string.Empty,
                     this.stringValue,
-                    GetTextType.PasswordTextType));
+                    GetTextType.Password));
 
             actionTypes.Add(new GetStringAction(
                     "Test String Action - RequiredTextType",
@@ -76,7 +76,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.ActionHandler
                     "String Action Handler",
                     string.Empty,
                     this.stringValue,
-                    GetTextType.RequiredTextType));
+                    GetTextType.RequiredText));
 
             actionTypes.Add(new GetIntAction(
                     "Get Int Action",
@@ -123,7 +123,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.ActionHandler
                     "For testing 'AddStringSelectionAction'",
                     "Make Selection",
                     ChangeSelection,
-                    MakeSelectionType.ModernRadioGroup,
+                    MakeSelectionType.RadioGroup,
                     "Make Selection",
                     "Select Vehicle",
                     this.selectedOption,
@@ -136,7 +136,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.ActionHandler
                     "For testing 'AddStringSelectionAction'",
                     "Make Selection",
                     ChangeSelection,
-                    MakeSelectionType.ModernListBox,
+                    MakeSelectionType.ListBox,
                     "Make Selection",
                     "Select Vehicle",
                     this.selectedOption,
@@ -149,7 +149,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.ActionHandler
                     "For testing 'AddStringSelectionAction'",
                     "Make Selection",
                     ChangeSelection,
-                    MakeSelectionType.ModernDropDown,
+                    MakeSelectionType.DropDown,
                     "Make Selection",
                     "Select Vehicle",
                     this.selectedOption,

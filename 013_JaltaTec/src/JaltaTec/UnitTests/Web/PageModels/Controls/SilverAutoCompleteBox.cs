@@ -108,7 +108,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls {
             return string.Equals(this.Text, item, System.StringComparison.OrdinalIgnoreCase);
         }
 
-        public bool HasItems(string[] items) {
+        public bool HasItems(params string[] items) {
             bool hasItems = false;
             foreach (string item in items) {
                 // Retypes until the box holds exactly the item, because autocomplete can alter

@@ -82,7 +82,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls
             ToggleSelection(AllCheckBoxesName);
         }
 
-        public void Uncheck(string[] checkBoxesName)
+        public void Uncheck(params string[] checkBoxesName)
         {
             ToggleSelection(checkBoxesName, false);
         }
@@ -131,7 +131,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls
             searchbox.SendKeys(Keys.Enter);
         }
 
-        public bool HasCheckBoxes(string[] checkBoxesName)
+        public bool HasCheckBoxes(params string[] checkBoxesName)
         {
             var result = false;
             var allCheckboxes = new List<string>();
@@ -148,7 +148,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls
             return result;
         }
 
-        public bool HasSelectedCheckBoxes(string[] checkBoxesName)
+        public bool HasSelectedCheckBoxes(params string[] checkBoxesName)
         {
             var result = false;
             string[] AllSelectedCbs = GetSelectedCheckBoxesName();

@@ -54,7 +54,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls
             return image;
         }
 
-        public void SelectImagesByLabelName(string[] labelNames)
+        public void SelectImagesByLabelName(params string[] labelNames)
         {
             foreach (var label in labelNames)
             {
@@ -63,7 +63,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls
             }
         }
 
-        public bool HasImagesSelected(string[] labelNames)
+        public bool HasImagesSelected(params string[] labelNames)
         {
             var selection = true;
             WaitUntil(() =>

@@ -151,7 +151,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls
             return result;
         }
 
-        public bool HasItems(string[] items)
+        public bool HasItems(params string[] items)
         {
             bool result = false;
             // Order-sensitive comparison. result keeps the last comparison made.

@@ -89,7 +89,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Dialogs
             return GetAllTemplates().Count();
         }
 
-        public void AssertTemplateNames(string[] expectedTemplateNames)
+        public void AssertTemplateNames(params string[] expectedTemplateNames)
         {
             foreach (string name in expectedTemplateNames)
             {

@@ -84,7 +84,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Portal
                     reportViewer3.ReportViewer.GridView.AssertColumnValues("Bike Price", 3, new string[] { "13~000.00000", "4~999.00000", "8~700.00000", "3~000.00000" }, "Fail: 'Number Separator as ~ with Five Decimal' column does not has correct values when 'Default Culture' and 'Number Format' setting is set to default", 5, false);
 
                     // Updating Settings
-                    settings.NumberFormatSource = NumberFormatSource.UserDefined;
+                    settings.NumberFormatSource = NumberFormatSource.Define;
                     settings.UseNumberGroupSeparator = true;
                     settings.NumberGroupSeparator = ";";
                     settings.DefaultNumberDecimalDigits = 6;

@@ -411,7 +411,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Portal
 
                         // Translation is turned off while 'Default Language' stays Russian. The
                         // checks below show the effect of this flag on its own.
-                        portal.Translation = TranslateStrings.NO;
+                        portal.Translation = TranslateStrings.No;
                         ModuleSettingsAccessor<PortalSettings>.SaveSettings();
                         dialog.Close();
 

@@ -95,7 +95,7 @@ namespace Decisions.UnitTests.Web.PageModels.Controls.Composite_Form_Controls
             return this;
         }
 
-        public void AssertUntilTextMatch(string expectedValue, string errorMessage, TimeSpan? wait = null)
+        public void AssertUntilTextMatch(string expectedValue, string errorMessage = null, TimeSpan? wait = null)
         {
             DoSafeFromStaling(() =>
             {
@@ -106,7 +106,7 @@ namespace Decisions.UnitTests.Web.PageModels.Controls.Composite_Form_Controls
             });
         }
 
-        public void AssertUntilTextMatch(string expectedValue, int timeoutSeconds, string errorMessage)
+        public void AssertUntilTextMatch(string expectedValue, int timeoutSeconds, string errorMessage = null)
         {
             AssertUntilTextMatch(expectedValue, errorMessage, TimeSpan.FromSeconds(timeoutSeconds));
         }

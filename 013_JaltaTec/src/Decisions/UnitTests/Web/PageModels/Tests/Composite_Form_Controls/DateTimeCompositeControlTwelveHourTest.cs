@@ -15,7 +15,7 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
     {
         private PortalSettings portalSettings = ModuleSettingsAccessor<PortalSettings>.GetSettings();
         private TimeFormats defaultTimeFormat;
-        public override TimeFormats TimeFormat => TimeFormats.Twelve;
+        public override TimeFormats TimeFormat => TimeFormats.Use12HourFormat;
 
         /// <summary>
         /// Typed digits end with an AM marker because the 12-hour field expects one; it must still
@@ -31,7 +31,7 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
             base.Init();
             // The current format is captured before it is overwritten so TearDown can put it back.
             defaultTimeFormat = portalSettings.TimeFormat;
-            portalSettings.TimeFormat = TimeFormats.Twelve;
+            portalSettings.TimeFormat = TimeFormats.Use12HourFormat;
             // Changing the settings object alone is not enough; it must be saved before the forms
             // are loaded.
             ModuleSettingsAccessor<PortalSettings>.SaveSettings();

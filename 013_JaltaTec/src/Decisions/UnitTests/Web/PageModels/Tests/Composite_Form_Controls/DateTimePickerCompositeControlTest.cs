@@ -23,7 +23,7 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
         public virtual string Culture => "en-US";
         public virtual string UserId => "admin@company.example";
         public virtual string Password => "<admin-password>";
-        public virtual TimeFormats TimeFormat => TimeFormats.TwentyFour;
+        public virtual TimeFormats TimeFormat => TimeFormats.Use24HourFormat;
         /// <summary>
         /// Digits typed into a picker in day, month, year, hour, minute, second order:
         /// 11112012102045 is 11 Nov 2012 10:20:45, as asserted in BasicTest.

@@ -77,7 +77,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.ActionHandler.Tests
 
                 ClickOnAction(driver, homePage, "Test String Action - ShortTextType");
 
-                var stringActionHandler = new StringActionHandler(homePage, GetTextType.ShortTextType, "String Action Handler");
+                var stringActionHandler = new StringActionHandler(homePage, GetTextType.ShortText, "String Action Handler");
                 stringActionHandler.Text = "Orbitra";
                 stringActionHandler.ClickOnOkButton();
                 FrameworkUnitTestAssertion.Assert(stringActionHandler.IsDialogClosed(),
@@ -86,7 +86,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.ActionHandler.Tests
                 homePage.WaitUntilSpinnerGone();
                 ClickOnAction(driver, homePage, "Test String Action - ShortTextType");
 
-                stringActionHandler = new StringActionHandler(homePage, GetTextType.ShortTextType, "String Action Handler");
+                stringActionHandler = new StringActionHandler(homePage, GetTextType.ShortText, "String Action Handler");
                 FrameworkUnitTestAssertion.Assert(stringActionHandler.Text == "Orbitra",
                     "Fail: String action handler value does not matched, Expected value: 'Orbitra', but actual value: '" +
                     stringActionHandler.Text + "'.");
@@ -101,7 +101,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.ActionHandler.Tests
                 homePage.WaitUntilSpinnerGone();
                 ClickOnAction(driver, homePage, "Test String Action - ShortTextType");
 
-                stringActionHandler = new StringActionHandler(homePage, GetTextType.ShortTextType, "String Action Handler");
+                stringActionHandler = new StringActionHandler(homePage, GetTextType.ShortText, "String Action Handler");
                 FrameworkUnitTestAssertion.Assert(stringActionHandler.Text == "Orbitra",
                     "Fail: String action handler value does not matched, Expected value: 'Orbitra', but actual value: '" +
                     stringActionHandler.Text + "'.");
@@ -116,7 +116,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.ActionHandler.Tests
                 homePage.WaitUntilSpinnerGone();
                 ClickOnAction(driver, homePage, "Test String Action - ShortTextType");
 
-                stringActionHandler = new StringActionHandler(homePage, GetTextType.ShortTextType, "String Action Handler");
+                stringActionHandler = new StringActionHandler(homePage, GetTextType.ShortText, "String Action Handler");
                 FrameworkUnitTestAssertion.Assert(stringActionHandler.Text == string.Empty,
                     "Fail: String action handler value does not matched, Expected value: empty, but actual value: '" +
                     stringActionHandler.Text + "'.");
@@ -132,7 +132,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.ActionHandler.Tests
 
                 ClickOnAction(driver, homePage, "Test String Action - LongTextType");
 
-                var stringActionHandler = new StringActionHandler(homePage, GetTextType.LongTextType, "String Action Handler");
+                var stringActionHandler = new StringActionHandler(homePage, GetTextType.LongText, "String Action Handler");
                 // A longer, multi-word value exercises the long-text input, which differs from the
                 // single-line box.
                 string value = "Orbitra - Integrated Workflow and Rule Platform";
@@ -144,7 +144,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.ActionHandler.Tests
                 homePage.WaitUntilSpinnerGone();
                 ClickOnAction(driver, homePage, "Test String Action - LongTextType");
 
-                stringActionHandler = new StringActionHandler(homePage, GetTextType.LongTextType, "String Action Handler");
+                stringActionHandler = new StringActionHandler(homePage, GetTextType.LongText, "String Action Handler");
                 FrameworkUnitTestAssertion.Assert(stringActionHandler.Text == value,
                     "Fail: String action handler value does not matched, Expected value: '" + value + "', but actual value: '" +
                     stringActionHandler.Text + "'.");
@@ -157,7 +157,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.ActionHandler.Tests
                 homePage.WaitUntilSpinnerGone();
                 ClickOnAction(driver, homePage, "Test String Action - LongTextType");
 
-                stringActionHandler = new StringActionHandler(homePage, GetTextType.LongTextType, "String Action Handler");
+                stringActionHandler = new StringActionHandler(homePage, GetTextType.LongText, "String Action Handler");
                 FrameworkUnitTestAssertion.Assert(stringActionHandler.Text == value,
                     "Fail: String action handler value does not matched, Expected value: '" + value + "', but actual value: '" +
                     stringActionHandler.Text + "'.");
@@ -170,7 +170,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.ActionHandler.Tests
                 homePage.WaitUntilSpinnerGone();
                 ClickOnAction(driver, homePage, "Test String Action - LongTextType");
 
-                stringActionHandler = new StringActionHandler(homePage, GetTextType.LongTextType, "String Action Handler");
+                stringActionHandler = new StringActionHandler(homePage, GetTextType.LongText, "String Action Handler");
                 FrameworkUnitTestAssertion.Assert(stringActionHandler.Text == string.Empty,
                     "Fail: String action handler value does not matched, Expected value: empty, but actual value: '" +
                     stringActionHandler.Text + "'.");
@@ -186,7 +186,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.ActionHandler.Tests
 
                 ClickOnAction(driver, homePage, "Test String Action - PasswordTextType");
 
-                var stringActionHandler = new StringActionHandler(homePage, GetTextType.PasswordTextType, "String Action Handler");
+                var stringActionHandler = new StringActionHandler(homePage, GetTextType.Password, "String Action Handler");
                 string value = "Orbitra";
                 stringActionHandler.Text = value;
                 stringActionHandler.ClickOnOkButton();
@@ -196,7 +196,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.ActionHandler.Tests
                 homePage.WaitUntilSpinnerGone();
                 ClickOnAction(driver, homePage, "Test String Action - PasswordTextType");
 
-                stringActionHandler = new StringActionHandler(homePage, GetTextType.PasswordTextType, "String Action Handler");
+                stringActionHandler = new StringActionHandler(homePage, GetTextType.Password, "String Action Handler");
                 FrameworkUnitTestAssertion.Assert(stringActionHandler.Text == value,
                     "Fail: String action handler value does not matched, Expected value: '" + value + "', but actual value: '" +
                     stringActionHandler.Text + "'.");
@@ -209,7 +209,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.ActionHandler.Tests
                 homePage.WaitUntilSpinnerGone();
                 ClickOnAction(driver, homePage, "Test String Action - PasswordTextType");
 
-                stringActionHandler = new StringActionHandler(homePage, GetTextType.PasswordTextType, "String Action Handler");
+                stringActionHandler = new StringActionHandler(homePage, GetTextType.Password, "String Action Handler");
                 FrameworkUnitTestAssertion.Assert(stringActionHandler.Text == value,
                     "Fail: String action handler value does not matched, Expected value: '" + value + "', but actual value: '" +
                     stringActionHandler.Text + "'.");
@@ -222,7 +222,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.ActionHandler.Tests
                 homePage.WaitUntilSpinnerGone();
                 ClickOnAction(driver, homePage, "Test String Action - PasswordTextType");
 
-                stringActionHandler = new StringActionHandler(homePage, GetTextType.PasswordTextType, "String Action Handler");
+                stringActionHandler = new StringActionHandler(homePage, GetTextType.Password, "String Action Handler");
                 FrameworkUnitTestAssertion.Assert(stringActionHandler.Text == string.Empty,
                     "Fail: String action handler value does not matched, Expected value: empty, but actual value: '" +
                     stringActionHandler.Text + "'.");
@@ -240,7 +240,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.ActionHandler.Tests
 
                 ClickOnAction(driver, homePage, "Test String Action - HTMLTextType");
 
-                var stringActionHandler = new StringActionHandler(homePage, GetTextType.HTMLType, "String Action Handler");
+                var stringActionHandler = new StringActionHandler(homePage, GetTextType.HTMLText, "String Action Handler");
                 // Markup is entered as text and must come back unchanged after saving.
                 string value = "<html><body>Orbitra</body></html>";
                 stringActionHandler.Text = value;
@@ -251,7 +251,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.ActionHandler.Tests
                 homePage.WaitUntilSpinnerGone();
                 ClickOnAction(driver, homePage, "Test String Action - HTMLTextType");
 
-                stringActionHandler = new StringActionHandler(homePage, GetTextType.HTMLType, "String Action Handler");
+                stringActionHandler = new StringActionHandler(homePage, GetTextType.HTMLText, "String Action Handler");
                 FrameworkUnitTestAssertion.Assert(stringActionHandler.Text == value,
                     "Fail: String action handler value does not matched, Expected value: '" + value + "', but actual value: '" +
                     stringActionHandler.Text + "'.");
@@ -264,7 +264,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.ActionHandler.Tests
                 homePage.WaitUntilSpinnerGone();
                 ClickOnAction(driver, homePage, "Test String Action - HTMLTextType");
 
-                stringActionHandler = new StringActionHandler(homePage, GetTextType.HTMLType, "String Action Handler");
+                stringActionHandler = new StringActionHandler(homePage, GetTextType.HTMLText, "String Action Handler");
                 FrameworkUnitTestAssertion.Assert(stringActionHandler.Text == value,
                     "Fail: String action handler value does not matched, Expected value: '" + value + "', but actual value: '" +
                     stringActionHandler.Text + "'.");
@@ -277,7 +277,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.ActionHandler.Tests
                 homePage.WaitUntilSpinnerGone();
                 ClickOnAction(driver, homePage, "Test String Action - HTMLTextType");
 
-                stringActionHandler = new StringActionHandler(homePage, GetTextType.HTMLType, "String Action Handler");
+                stringActionHandler = new StringActionHandler(homePage, GetTextType.HTMLText, "String Action Handler");
                 // An emptied HTML editor may still hand back line breaks, so these are stripped
                 // before the emptiness check. The failure message prints the raw text so any
                 // leftover markup stays visible.
@@ -297,7 +297,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.ActionHandler.Tests
 
                 ClickOnAction(driver, homePage, "Test String Action - RequiredTextType");
 
-                var stringActionHandler = new StringActionHandler(homePage, GetTextType.RequiredTextType, "String Action Handler");
+                var stringActionHandler = new StringActionHandler(homePage, GetTextType.RequiredText, "String Action Handler");
                 string value = "Orbitra";
                 stringActionHandler.Text = value;
                 stringActionHandler.ClickOnOkButton();
@@ -307,7 +307,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.ActionHandler.Tests
                 homePage.WaitUntilSpinnerGone();
                 ClickOnAction(driver, homePage, "Test String Action - RequiredTextType");
 
-                stringActionHandler = new StringActionHandler(homePage, GetTextType.RequiredTextType, "String Action Handler");
+                stringActionHandler = new StringActionHandler(homePage, GetTextType.RequiredText, "String Action Handler");
                 FrameworkUnitTestAssertion.Assert(stringActionHandler.Text == value,
                     "Fail: String action handler value does not matched, Expected value: '" + value + "', but actual value: '" +
                     stringActionHandler.Text + "'.");
@@ -320,7 +320,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.ActionHandler.Tests
                 homePage.WaitUntilSpinnerGone();
                 ClickOnAction(driver, homePage, "Test String Action - RequiredTextType");
 
-                stringActionHandler = new StringActionHandler(homePage, GetTextType.RequiredTextType, "String Action Handler");
+                stringActionHandler = new StringActionHandler(homePage, GetTextType.RequiredText, "String Action Handler");
                 FrameworkUnitTestAssertion.Assert(stringActionHandler.Text == value,
                     "Fail: String action handler value does not matched, Expected value: '" + value + "', but actual value: '" +
                     stringActionHandler.Text + "'.");
@@ -346,7 +346,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.ActionHandler.Tests
                 homePage.WaitUntilSpinnerGone();
                 ClickOnAction(driver, homePage, "Test String Action - RequiredTextType");
 
-                stringActionHandler = new StringActionHandler(homePage, GetTextType.RequiredTextType, "String Action Handler");
+                stringActionHandler = new StringActionHandler(homePage, GetTextType.RequiredText, "String Action Handler");
                 FrameworkUnitTestAssertion.Assert(stringActionHandler.Text == "Jarrow",
                     "Fail: String action handler value does not matched, Expected value: 'Jarrow', but actual value: '" +
                     stringActionHandler.Text + "'.");

@@ -105,7 +105,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors
         /// already toggled. Each click flips the current state, so clicking an item twice leaves it
         /// unchanged.
         /// </summary>
-        public void ToggleSelectionOfItem(string[] itemText)
+        public void ToggleSelectionOfItem(params string[] itemText)
         {
             if (itemText.Count() > 0)
             {

@@ -60,7 +60,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors
             FrameworkUnitTestAssertion.Assert(isMatched, $"{failMessage} expected count as '{expectedCount}' but getting '{actualCount}'");
         }
 
-        public void AssertAddedData(string[] itemsName)
+        public void AssertAddedData(params string[] itemsName)
         {
             IWebElement addedItem = null;
 
@@ -82,7 +82,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors
             }
         }
 
-        public void RemoveAddedData(string[] itemsName)
+        public void RemoveAddedData(params string[] itemsName)
         {
             foreach (string item in itemsName)
             {

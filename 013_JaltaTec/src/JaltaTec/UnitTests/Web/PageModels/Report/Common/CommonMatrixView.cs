@@ -325,7 +325,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Report.Common
         }
 
 
-        public bool HasHorizontalDimensionValuesMatched(string[] dimensionName, int level)
+        public bool HasHorizontalDimensionValuesMatched(string[] dimensionName, int level = 0)
 
         {
 
@@ -356,7 +356,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Report.Common
 
 
 
-        public bool HasVerticalDimensionValuesMatched(string[] dimensionName, int level)
+        public bool HasVerticalDimensionValuesMatched(string[] dimensionName, int level = 0)
 
         {
 

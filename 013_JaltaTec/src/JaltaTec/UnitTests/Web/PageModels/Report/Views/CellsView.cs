@@ -97,7 +97,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Report.Views
         /// Order matters: the comparison is element by element, so the same values in another order
         /// do not match.
         /// </summary>
-        public bool HasExpectedRowsValue(string[] rowValues)
+        public bool HasExpectedRowsValue(params string[] rowValues)
         {
 
            WaitUntil(() => rowValues.SequenceEqual(GetAllRowsValue()), TimeSpan.FromSeconds(2));

@@ -76,11 +76,11 @@ namespace JaltaTec.UnitTests.Web.PageModels.Report.Views
         }
 
 
-        public bool HasHorizontalDimensionValuesMatched(string[] dimensionName, int level)
+        public bool HasHorizontalDimensionValuesMatched(string[] dimensionName, int level = 0)
         {
             return CommonMatrixView.HasHorizontalDimensionValuesMatched(dimensionName, level);
         }
-        public bool HasVerticalDimensionValuesMatched(string[] dimensionName, int level)
+        public bool HasVerticalDimensionValuesMatched(string[] dimensionName, int level = 0)
         {
             return CommonMatrixView.HasVerticalDimensionValuesMatched(dimensionName, level);
         }

@@ -141,7 +141,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Report.Views
         /// Verify that the provided data matches with data shown on specified date
         /// </summary>
         /// <param name="date">date for which text is required</param>
-        public void AssertDataMatchedOnDate(DateTime date, string[] dataToMatch)
+        public void AssertDataMatchedOnDate(DateTime date, params string[] dataToMatch)
         {
             bool result = false;
             string[] eventData = null;

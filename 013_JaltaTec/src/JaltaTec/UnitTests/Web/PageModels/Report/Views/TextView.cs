@@ -54,7 +54,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Report.Views
             return listOfRow.ToArray();
         }
 
-        public bool HasExpectedRowsValue(string[] rowValues)
+        public bool HasExpectedRowsValue(params string[] rowValues)
         {
             // Order-sensitive and whitespace-trimmed: the same values in a different order do not
             // match.
@@ -186,7 +186,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Report.Views
         /// </summary>
         /// <param name="rowId"></param>
         /// <returns></returns>
-        public bool HasRowsCheckBoxSelected(string[] rowId)
+        public bool HasRowsCheckBoxSelected(params string[] rowId)
         {
             // Starts true, so an empty array counts as all selected; stops at the first row
             // without an active label.

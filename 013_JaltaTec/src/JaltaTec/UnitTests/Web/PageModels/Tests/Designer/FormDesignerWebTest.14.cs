@@ -227,7 +227,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
                     FrameworkUnitTestAssertion.Assert(actionMenu.HasSubActionPresent("Rename"), "Fail: 'Rename' sub action does not visible in the sub-action menu of 'ForTesting.css' document after clicking on 'Update' action.");
                     actionMenu.ClickOnSubAction("Rename");
 
-                    StringActionHandler renameHandler = new StringActionHandler(cssViewerHomePage, GetTextType.String, "Rename Document");
+                    StringActionHandler renameHandler = new StringActionHandler(cssViewerHomePage, GetTextType.ShortText, "Rename Document");
                     renameHandler.Text = cssDocumentNewName;
                     String style = renameHandler.Text;
                     FrameworkUnitTestAssertion.Assert(style == cssDocumentNewName, $"Fail: Name field does not has entered value, expected value as '{cssDocumentNewName}', but getting '{style}'.");

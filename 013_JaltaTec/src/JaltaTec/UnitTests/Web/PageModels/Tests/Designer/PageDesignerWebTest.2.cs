@@ -6,7 +6,7 @@ using System.Linq;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using NUnit.Framework;
 using TorveNor.Utilities.FrameworkUnitTests;
-using ORM = TorveNor.Data.ORMapper.ORM;
+using TorveNor.Data.ORMapper;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;
 using JaltaTec.UnitTests.Web.PageModels.Controls;
 using JaltaTec.UnitTests.Web.PageModels.Designer;

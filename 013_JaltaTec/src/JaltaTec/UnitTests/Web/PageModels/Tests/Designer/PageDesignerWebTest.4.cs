@@ -275,7 +275,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
 
             WebTestRunner.RunTest((driver) =>
             {
-                HomePage homePage = new HomePage(driver, pageDesignerFolderID: PAGE_DESIGNER_FOLDER_ID, listMode: "List");
+                HomePage homePage = new HomePage(driver, folderId: PAGE_DESIGNER_FOLDER_ID, pageName: "List");
 
                 homePage.WaitForPortalSpinner();
 

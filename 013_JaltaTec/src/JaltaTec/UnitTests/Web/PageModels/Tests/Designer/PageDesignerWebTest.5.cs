@@ -96,7 +96,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
 
                     rvp.ReportViewer.GridView.ExecuteActionForRow("PageHelpTesting", "Set Help Text");
                     StringActionHandler actionHandler =
-                        new StringActionHandler(homePage, GetTextType.Text, "Help Text");
+                        new StringActionHandler(homePage, GetTextType.ShortText, "Help Text");
                     // A key saved from the designer has no help text yet, so the dialog must open
                     // empty before the text is filled in.
                     FrameworkUnitTestAssertion.Assert(actionHandler.Text == string.Empty,

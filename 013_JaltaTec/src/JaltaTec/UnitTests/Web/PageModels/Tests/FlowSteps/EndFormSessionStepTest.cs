@@ -30,7 +30,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.FlowSteps
         {
             // Every test in this fixture starts from the same portal, on its 'List' page, which
             // lists the flows under test by name.
-            HomePage homePage = new HomePage(driver, portalID: "676d6ddb-ef20-11e9-97d0-902b34399dbf",
+            HomePage homePage = new HomePage(driver, folderId: "676d6ddb-ef20-11e9-97d0-902b34399dbf",
                 pageName: "List");
             // The portal spinner must clear before component lookup. Otherwise the report viewer
             // part may not exist yet.
@@ -77,7 +77,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.FlowSteps
         {
             WebTestRunner.RunTest(driver =>
             {
-                var homePage = new HomePage(driver, portalID: "676d6ddb-ef20-11e9-97d0-902b34399dbf",
+                var homePage = new HomePage(driver, folderId: "676d6ddb-ef20-11e9-97d0-902b34399dbf",
                     pageName: "List");
                 homePage.WaitForPortalSpinner();
                 // The row lookup waits up to 60 seconds, because the list grid can load slowly on
@@ -243,7 +243,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.FlowSteps
             {
                 // This page holds both the flow-run part and the two report viewers. Their
                 // component IDs are fixed in the page design.
-                var homePage = new HomePage(driver, portalID: "676d6ddb-ef20-11e9-97d0-902b34399dbf",
+                var homePage = new HomePage(driver, folderId: "676d6ddb-ef20-11e9-97d0-902b34399dbf",
                     pageName: "UpdateReportViaEndFormSession");
                 homePage.WaitForPortalSpinner(TimeSpan.FromSeconds(5));
                 FlowRunSilverPart flowRunSilverPart =
@@ -595,7 +595,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.FlowSteps
         {
             // Unlike SubmitForm, this helper waits only on the report viewer's spinner, not the
             // portal spinner, before running the flow.
-            HomePage homePage = new HomePage(driver, portalID: "676d6ddb-ef20-11e9-97d0-902b34399dbf",
+            HomePage homePage = new HomePage(driver, folderId: "676d6ddb-ef20-11e9-97d0-902b34399dbf",
                 pageName: "List");
             ReportViewerPart reportViewerPart = homePage.GetComponentByID<ReportViewerPart>("1f827b4a-a555-49e2-a601-98a1d346051e");
             reportViewerPart.ReportViewer.ReportViewMode = ReportViewMode.Grid;

@@ -26,7 +26,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Portal
         [Test]
         public void AddNavigateAsActionTest()
         {
-            this.WebTestRunner.RunTest(driver =>
+            WebTestRunner.RunTest(driver =>
             {
                 // This is not constant on purpose. It is reassigned during the edit step, and the
                 // finally block reads its latest value to find the record to delete.
@@ -258,7 +258,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Portal
         [Test]
         public void DesignerActionOnUserPortalTest()
         {
-            this.WebTestRunner.RunTest(driver =>
+            WebTestRunner.RunTest(driver =>
             {
                 string pageName = "TableRelationTestPage";
                 var account = JaltaTec.UnitTests.Tests.Utilities.Helpers.GetNewAccount();

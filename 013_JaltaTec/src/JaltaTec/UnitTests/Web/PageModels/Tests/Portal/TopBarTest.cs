@@ -1009,7 +1009,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Portal
             WebTestRunner.RunTest(driver =>
             {
                 // Go to 'Designer Page Filter Test' designer folder.
-                HomePage homePage = new HomePage(driver, folderID: DESIGNER_PAGE_FILTER_TEST_FOLDER_ID, pageName: "List");
+                HomePage homePage = new HomePage(driver, folderId: DESIGNER_PAGE_FILTER_TEST_FOLDER_ID, pageName: "List");
                 homePage.WaitForPortalSpinner();
 
                 var portalActionBar = new PortalActionsBar(homePage);

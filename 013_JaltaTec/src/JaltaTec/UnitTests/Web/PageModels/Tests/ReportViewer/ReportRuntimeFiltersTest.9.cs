@@ -283,7 +283,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.ReportViewer
             // The filter value is passed in the query string as "<filter label>.Value"; the space
             // in "First Name Equals" is percent-encoded as %20. The folder id matches
             // RUNTIME_FILTER_FOLDER_ID.
-            page.NavigateToURL(Tests.Utilities.Helpers.GetBaseUrl() + "/StudioH/?FolderId=d14e2793-3f1a-11e8-9bd3-902b34bb47a3&pageName=TextFieldFilterPage&ForceFormat=true&Chrome=Off&First%20Name%20Equals.Value=Lalita");
+            page.NavigateToURL(JaltaTec.UnitTests.Tests.Utilities.Helpers.GetBaseUrl() + "/StudioH/?FolderId=d14e2793-3f1a-11e8-9bd3-902b34bb47a3&pageName=TextFieldFilterPage&ForceFormat=true&Chrome=Off&First%20Name%20Equals.Value=Lalita");
             page.WaitUntilSpinnerGone();
             ReportViewerPart reportViewerPart = page.GetComponentByID<ReportViewerPart>("746c5c03-8c47-4904-9e51-0999b6d582d8");
             reportViewerPart.ReportViewer.ReportViewMode = ReportViewMode.Grid;

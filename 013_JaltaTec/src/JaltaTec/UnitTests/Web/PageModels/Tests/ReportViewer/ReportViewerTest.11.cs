@@ -193,7 +193,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.ReportViewer
             {
                 // No explicit portal spinner wait here; the grid load assertion below is what
                 // waits for the auto-selected first row to feed this viewer.
-                HomePage HomePage = new HomePage(driver, folderID: "a2f90638-e183-11e7-b04a-902b34bb47a3", pageName: "AutoSelectFirstRowTestPage");                
+                HomePage HomePage = new HomePage(driver, folderId: "a2f90638-e183-11e7-b04a-902b34bb47a3", pageName: "AutoSelectFirstRowTestPage");                
                 ReportViewerPart reportViewerPart = HomePage.GetComponentByID<ReportViewerPart>("42f5f662-34f0-44ae-a4b4-37010c0f3d09");
                 reportViewerPart.ReportViewer.ReportViewMode = ReportViewMode.Grid; // Changing the mode to Grid to bring it to the defined state.              
                 FrameworkUnitTestAssertion.Assert(reportViewerPart.ReportViewer.GridView.IsViewLoaded(), "Fail : Report data not loaded with 'Data Grid'" +
@@ -232,7 +232,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.ReportViewer
         {
             WebTestRunner.RunTest((driver) =>
             {
-                HomePage homePage = new HomePage(driver, folderID: "a2f90638-e183-11e7-b04a-902b34bb47a3", pageName: "SelectionBusReportWithPagination");
+                HomePage homePage = new HomePage(driver, folderId: "a2f90638-e183-11e7-b04a-902b34bb47a3", pageName: "SelectionBusReportWithPagination");
                 homePage.WaitForPortalSpinner(TimeSpan.FromSeconds(5));
 
                 ReportViewerPart hasPaginationReportViewerPart = homePage.GetComponentByID<ReportViewerPart>("d76f7f50-585c-4d27-b87c-f8d6b6f5431b");

@@ -28,7 +28,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.ReportViewer
             {
                 // Open the page with the report viewers
                 HomePage homePage = new HomePage(driver,
-                    portalId: "020af059-7654-11e9-9c78-902b34b3f4ae", pageName: "BasicTestOnAllViews");
+                    folderId: "020af059-7654-11e9-9c78-902b34b3f4ae", pageName: "BasicTestOnAllViews");
                 // Each report viewer below is looked up by its component ID on this page, so the
                 // portal spinner must finish before any of them are queried.
                 homePage.WaitForPortalSpinner();

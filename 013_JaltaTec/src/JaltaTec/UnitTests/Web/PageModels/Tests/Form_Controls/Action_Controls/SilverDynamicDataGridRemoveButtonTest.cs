@@ -8,8 +8,6 @@ using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Utilities;
 using JaltaTec.UnitTests.Web.PageModels.Controls;
-using FrameworkUnitTestCategory=TorveNor.Utilities.FrameworkUnitTests.FrameworkUnitTestCategoryAttribute;
-using TestCategories=JaltaTec.UnitTests.Web.PageModels.Tests.TestCategories;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Action_Controls
 {

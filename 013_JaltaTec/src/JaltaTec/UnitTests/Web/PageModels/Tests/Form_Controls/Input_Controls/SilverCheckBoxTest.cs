@@ -68,7 +68,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Input_Controls
         [Test]
         public void CheckBoxDataProduceAndDataConsumeTest()
         {
-            this.WebTestRunner.RunTest(driver =>
+            WebTestRunner.RunTest(driver =>
             {
                 var checkBoxForm = this.RunFlow(
                     driver,

@@ -98,7 +98,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Input_Controls
 
                // Only the page model switches to 24-hour parsing here; the portal setting stays
                // 12-hour. Time 5:15 must then read as 05:15, with no meridiem applied.
-               dateControl.TimeFormat = TimeFormats.TwentyFourHour;
+               dateControl.TimeFormat = TimeFormats.Use24HourFormat;
                dateControl.CalendarTimeSlider.Time = new TimeSpan(5, 15, 00);
                dateControl.DateControl.CloseCalendar();
                FrameworkUnitTestAssertion.Assert(dateControl.DateControl.HasDateTimeValue(new DateTime(2017, 9, 26, 5, 15, 00)), $"TimePicket slider does not handle formats correctly. Expected:'{new DateTime(2017, 9, 26, 5, 15, 00)}' Getting:'{dateControl.DateControl.Value}'");

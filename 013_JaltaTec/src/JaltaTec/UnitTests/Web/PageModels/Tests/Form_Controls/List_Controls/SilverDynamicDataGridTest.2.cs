@@ -1,7 +1,6 @@
 using TorveNor.Utilities.FrameworkUnitTests;
 using NUnit.Framework;
 using JaltaTec.UnitTests.Web.PageModels.Controls;
-using static JaltaTec.UnitTests.Web.UnitTestSupport.Constants;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
 {

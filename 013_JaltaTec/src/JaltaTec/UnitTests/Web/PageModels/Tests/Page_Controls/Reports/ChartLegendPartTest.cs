@@ -18,7 +18,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Page_Controls.Reports
         {
             // Runs inside the shared web test runner, which supplies the driver; every lookup and
             // assertion below depends on the page being open first.
-            this.WebTestRunner.RunTest((driver) =>
+            WebTestRunner.RunTest((driver) =>
             {
                 var homePage = new HomePage(driver, "91f71181-7fe7-11ea-ab4c-0c9d9266b5e4", "BasicTestPage");
                 // Waits for the portal spinner before looking up components. The legends may not
@@ -57,7 +57,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Page_Controls.Reports
         [Test]
         public void BasicPropertyTest()
         {
-            this.WebTestRunner.RunTest((driver) =>
+            WebTestRunner.RunTest((driver) =>
             {
                 var homePage = new HomePage(driver, "91f71181-7fe7-11ea-ab4c-0c9d9266b5e4", "BasicPropertyTestPage");
                 homePage.WaitForPortalSpinner(TimeSpan.FromSeconds(10));

@@ -592,8 +592,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Page_Controls.Reports
                     // after the data delete flow so the folder's contents are gone first.
                     new ORM<Folder>().Delete(
                             new FieldWhereCondition("entity_folder_id", QueryMatchType.Equals, "f8382a2d-7582-11e9-9c78-902b34b3f4ae" /*Temp_test_data folder*/),
-                            new FieldWhereCondition("entity_name", QueryMatchType.Exact, "Temp"),
-                            new FieldWhereCondition("created_by", QueryMatchType.Exact, "admin@company.example"));
+                            new FieldWhereCondition("entity_name", QueryMatchType.Equals, "Temp"),
+                            new FieldWhereCondition("created_by", QueryMatchType.Equals, "admin@company.example"));
                 }
             }, null, false);
         }

@@ -30,7 +30,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Page_Controls.Reports
             {
                 // The folder id and page name pick out a portal page built for this test. The
                 // component ids below must exist on that page.
-                HomePage homePage = new HomePage(driver: driver, folderPath: "7cf4df60-90fd-11ea-ab6f-0c9d9266b5e4", pageName: "BasicTestPage");
+                HomePage homePage = new HomePage(driver: driver, folderId: "7cf4df60-90fd-11ea-ab6f-0c9d9266b5e4", pageName: "BasicTestPage");
                 // All lookups and checks below assume the portal spinner has cleared within ten
                 // seconds, so the components are already drawn.
                 homePage.WaitForPortalSpinner(TimeSpan.FromSeconds(10));
@@ -143,7 +143,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Page_Controls.Reports
             {
                 // This page holds one part for each property value being checked, and each part is
                 // looked up by its id.
-                HomePage homePage = new HomePage(driver: driver, folderPath: "7cf4df60-90fd-11ea-ab6f-0c9d9266b5e4", pageName: "BasicPropertyTestPage");
+                HomePage homePage = new HomePage(driver: driver, folderId: "7cf4df60-90fd-11ea-ab6f-0c9d9266b5e4", pageName: "BasicPropertyTestPage");
                 homePage.WaitForPortalSpinner(TimeSpan.FromSeconds(10));
                 var ringsChartAsBaseContent = homePage.GetComponentByID<RingsChartPart>("6d270771-f743-4efa-b9f2-ebde6eb51519");
                 var ringsChartAsContainer = homePage.GetComponentByID<RingsChartPart>("6a501531-11a1-4d69-8fd3-f7d24347f67c");
@@ -215,7 +215,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Page_Controls.Reports
         {
             WebTestRunner.RunTest(delegate (RemoteWebDriver driver)
             {
-                HomePage homePage = new HomePage(driver: driver, folderPath: "7cf4df60-90fd-11ea-ab6f-0c9d9266b5e4", pageName: "ChartSettingsTestPage");
+                HomePage homePage = new HomePage(driver: driver, folderId: "7cf4df60-90fd-11ea-ab6f-0c9d9266b5e4", pageName: "ChartSettingsTestPage");
                 homePage.WaitForPortalSpinner(TimeSpan.FromSeconds(10));
                 var ringsChartWithLabelAsName = homePage.GetComponentByID<RingsChartPart>("0214cdbd-c2b2-4e07-8255-07f52c07d868");
                 var ringsChartWithLabelAsNone = homePage.GetComponentByID<RingsChartPart>("582a2284-56e4-4474-b2c1-0dd99f75f917");
@@ -285,7 +285,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Page_Controls.Reports
         {
             WebTestRunner.RunTest(delegate (RemoteWebDriver driver)
             {
-                HomePage homePage = new HomePage(driver: driver, folderPath: "7cf4df60-90fd-11ea-ab6f-0c9d9266b5e4", pageName: "PieSettingTestPage");
+                HomePage homePage = new HomePage(driver: driver, folderId: "7cf4df60-90fd-11ea-ab6f-0c9d9266b5e4", pageName: "PieSettingTestPage");
                 homePage.WaitForPortalSpinner(TimeSpan.FromSeconds(10));
                 var ringsChartWithLegendPosiitionAsEast = homePage.GetComponentByID<RingsChartPart>("5b1bd047-fe53-4c00-88c5-a24f60597ae6");
                 var ringsChartWithLegendPosiitionAsNorth = homePage.GetComponentByID<RingsChartPart>("5fb6b15c-67bf-47bf-84dc-f080bb660789");

@@ -1019,7 +1019,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                     chartFilterLayer.LabelFilter.PickLabelColor("Commuter", newColor);
                     // ThisUserOnly keeps the hidden Cruiser label and Commuter's color for the
                     // signed-in admin only.
-                    chartFilterLayer.LabelFilter.SelectPersonalizationScope(PersonalizationUserScope.ThisUserOnly);
+                    chartFilterLayer.LabelFilter.SelectPersonalizationScope(PersonalizationUserScope.User);
                     chartFilterLayer.Save();
 
                     // Validate filter applied for the logged in admin

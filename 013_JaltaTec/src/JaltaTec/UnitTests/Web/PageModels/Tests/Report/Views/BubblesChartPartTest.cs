@@ -194,7 +194,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
             #region Test to verify the basic property of BubblesChart.
             WebTestRunner.RunTest((driver) =>
 			{
-                HomePage page = new HomePage(driver: driver, path: "4cda6c68-8b92-11ea-ab5e-0c9d9266b5e4", fileName: "BasicPropertyTestPage");
+                HomePage page = new HomePage(driver: driver, folderId: "4cda6c68-8b92-11ea-ab5e-0c9d9266b5e4", pageName: "BasicPropertyTestPage");
                 page.WaitForPortalSpinner();
 
                 BubblesChartPart bubblesChartAsBaseContent = page.GetComponentByID<BubblesChartPart>("4083540a-930f-4645-bd26-3df231a139d9");
@@ -277,7 +277,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
             #region Test to vefify the chart setting step of the Chart
             WebTestRunner.RunTest((driver) =>
             {
-                HomePage page = new HomePage(driver: driver, path: "4cda6c68-8b92-11ea-ab5e-0c9d9266b5e4", fileName: "ChartSettingsTestPage");
+                HomePage page = new HomePage(driver: driver, folderId: "4cda6c68-8b92-11ea-ab5e-0c9d9266b5e4", pageName: "ChartSettingsTestPage");
                 page.WaitForPortalSpinner();
 
                 BubblesChartPart bubbleWithLabelAsName = page.GetComponentByID<BubblesChartPart>("0785fd26-ad47-4dd7-807d-5007c3bfc583");

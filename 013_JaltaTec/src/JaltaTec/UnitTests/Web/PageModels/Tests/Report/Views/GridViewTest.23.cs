@@ -371,7 +371,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                     // entity_folder_id removed. Its id differs from
                     // subTotalSummaryOnDifferentTypesFolderId, which is only used to open pages
                     // and is not deleted here.
-                    orm.Delete(new FieldWhereCondition("entity_folder_id", QueryMatchType.EqualTo, "515e464e-a9b1-11eb-9d15-902b34b3f4ae"));
+                    orm.Delete(new FieldWhereCondition("entity_folder_id", QueryMatchType.Equals, "515e464e-a9b1-11eb-9d15-902b34b3f4ae"));
                 }
             });
         }
