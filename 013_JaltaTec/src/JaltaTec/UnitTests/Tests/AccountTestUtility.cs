@@ -10,7 +10,7 @@ namespace JaltaTec.UnitTests.Tests
         /// Creates a native, portal-enabled account in the accounts folder and puts it in both the
         /// administrators and designers groups, despite the method name.
         /// </summary>
-        public static Account AddNewAccountInDesignerGroup(string accountId, string email, string password, string culture, string language = null)
+        public static Account AddNewAccountInDesignerGroup(string accountId, string email, string password, string culture = null, string language = null)
         {
             Account account = new Account();
             account.AccountID = accountId;

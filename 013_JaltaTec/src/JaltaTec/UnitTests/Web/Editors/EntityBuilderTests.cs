@@ -3,7 +3,7 @@ using TorveNor.ServiceLayer.Services.ContextData;
 using JaltaTec.UnitTests.Web.Designers.Rule;
 using NUnit.Framework;
 using TorveNor.Utilities.FrameworkUnitTests;
-using static JaltaTec.UnitTests.Web.CapabilitiesHandling;
+using static JaltaTec.UnitTests.CapabilitiesHandling;
 
 namespace JaltaTec.UnitTests.Web.Editors
 {

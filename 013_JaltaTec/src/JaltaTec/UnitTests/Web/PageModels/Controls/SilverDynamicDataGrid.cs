@@ -309,7 +309,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls
         /// Shift is pressed and released around each click, so each row is clicked as its own
         /// shift-click.
         /// </summary>
-        public void SelectRowsUsingShiftKey(int[] rowIds)
+        public void SelectRowsUsingShiftKey(params int[] rowIds)
         {
             var actions = new Actions(_driver);
 

@@ -24,7 +24,7 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
         {
             WebTestRunner.RunTest(driver =>
             {
-                var runFlowPage = new RunFlowPage(driver, "947d7898-3b14-11eb-9cfd-902b34b3f4ae", userID: UserId, password: Password);
+                var runFlowPage = new RunFlowPage(driver, "947d7898-3b14-11eb-9cfd-902b34b3f4ae", userId: UserId, password: Password);
                 runFlowPage.WaitForPortalSpinner();
 
                 var intNumberBox = runFlowPage.GetComponentByID<NumberBoxCompositeControl>("7d8989f7-d496-4668-8540-2f8be2a0a4c1");
@@ -368,7 +368,7 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
         {
             WebTestRunner.RunTest(driver =>
             {
-                var runFlowPage = new RunFlowPage(driver, "84d2eb88-3d3a-11eb-9cfd-902b34b3f4ae", userID: UserId, password: Password);
+                var runFlowPage = new RunFlowPage(driver, "84d2eb88-3d3a-11eb-9cfd-902b34b3f4ae", userId: UserId, password: Password);
                 runFlowPage.WaitForPortalSpinner();
                 var submitButton = runFlowPage.GetComponentByID<ButtonCompositeControl>("c0c87c2f-385c-4b29-853a-73f1d51a2231");
                 var minMaxDecimalNumberBox = runFlowPage.GetComponentByID<NumberBoxCompositeControl>("79d6d267-b7d8-4fff-9fb8-dc952d7dc31c");
@@ -632,7 +632,7 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
         {
             WebTestRunner.RunTest(driver =>
             {
-                var runFlowPage = new RunFlowPage(driver, "947d7898-3b14-11eb-9cfd-902b34b3f4ae", userID: UserId, password: Password);
+                var runFlowPage = new RunFlowPage(driver, "947d7898-3b14-11eb-9cfd-902b34b3f4ae", userId: UserId, password: Password);
                 runFlowPage.WaitForPortalSpinner();
 
                 var intNumberBox = runFlowPage.GetComponentByID<NumberBoxCompositeControl>("7d8989f7-d496-4668-8540-2f8be2a0a4c1");
@@ -687,7 +687,7 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
         {
             WebTestRunner.RunTest(driver =>
             {
-                var runFlowPage = new RunFlowPage(driver, "36159355-3e48-11eb-9cfd-902b34b3f4ae", userID: UserId, password: Password);
+                var runFlowPage = new RunFlowPage(driver, "36159355-3e48-11eb-9cfd-902b34b3f4ae", userId: UserId, password: Password);
                 runFlowPage.WaitForPortalSpinner();
 
                 var triggerOnValueChangeNumberBox = runFlowPage.GetComponentByID<NumberBoxCompositeControl>("ce0666c8-7655-4076-b7ba-dbc11fd89153");
@@ -822,7 +822,7 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
         {
             WebTestRunner.RunTest(driver =>
             {
-                var runFlowPage = new RunFlowPage(driver, "0cb90ae5-4f66-11eb-9d06-902b34b3f4ae", userID: UserId, password: Password);
+                var runFlowPage = new RunFlowPage(driver, "0cb90ae5-4f66-11eb-9d06-902b34b3f4ae", userId: UserId, password: Password);
                 runFlowPage.WaitForPortalSpinner();
 
                 var helpMessageAndAutoPopulateOff = runFlowPage.GetComponentByID<NumberBoxCompositeControl>("6def02a2-59b7-423c-b5e8-c6446015cd2f");

@@ -33,6 +33,10 @@ namespace JaltaTec.UnitTests.Web.PageModels.Report.Views
 
         public const string SELECT_ICON_CLASS = "dpc-checkbox__input";
         public const string GROUP_HEADER_CLASS = "dp-report-grid-viewer__groupheader";
+        // Column headers of the test reports' person data, and the row action that runs a report.
+        public const string COLUMN_AGE = "Age";
+        public const string COLUMN_IS_MARRIED = "Is Married";
+        public const string REPORT_VIEWER_NORMAL_ACTION_LIST_RUN_REPORT = "Run Report";
         private const string SINGLE_SELECTED_ROW_CLASS = "dp-report-grid-viewer__row-holder--selected";
 
         #endregion CONSTANTS
@@ -491,7 +495,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Report.Views
         /// <summary>
         /// Gets cell value
         /// </summary>
-        public string GetCellValue(string rowIndex, string columnName, int columnIndex, bool isFirstLetterCapital = false)
+        public string GetCellValue(string rowIndex, string columnName, int columnIndex = 0, bool isFirstLetterCapital = false)
         {
             // rowIndex is a string here and is converted to int, zero-based.
             return GetDataCell(GetRowByIndex(Convert.ToInt32(rowIndex)), columnName, columnIndex, isFirstLetterCapital).Text.Trim();
@@ -2248,7 +2252,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Report.Views
         /// <summary>
         /// Gets cell values by column name
         /// </summary>
-        public string[] GetCellValuesByColumnName(string columnName, int index, bool isFirstLetterCapital = false)
+        public string[] GetCellValuesByColumnName(string columnName, int index = 0, bool isFirstLetterCapital = false)
         {
             // Null or empty names throw before any conversion.
             if (string.IsNullOrEmpty(columnName))

@@ -208,8 +208,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
                     // Pick visibility rule data flow using pick dialog
                     const string visibilityRuleName = "Validation Rule for Text Box";
                     // The same rule is picked for the visibility, validation and outcome rules, so
-                    // it must exist on the server as a Decisions rule.
-                    selectElementRegistrationEditor1.CreatePickOrEditEntity(EntityAction.Pick, ElementType.DecisionsRule, visibilityRuleName);
+                    // it must exist on the server as a rule.
+                    selectElementRegistrationEditor1.CreatePickOrEditEntity(EntityAction.Pick, ElementType.Rule, visibilityRuleName);
 
                     FrameworkUnitTestAssertion.Assert(selectElementRegistrationEditor1.Validation.WaitUntilAllValidationsGone(5), "It keeps showing validation on the SelectElementRegistrationEditor even after picking up the valid visibility rule.");
 
@@ -268,7 +268,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
                     selectElementRegistrationEditor1 = gridDialog.PropertyGrid.GetEditorByDataPath<SelectElementRegistrationEditor>("Validation Setup", "RuleId");
                     selectElementRegistrationEditor1.HoverOnEditor();
                     // Pick validation rule flow using pick dialog
-                    selectElementRegistrationEditor1.CreatePickOrEditEntity(EntityAction.Pick, ElementType.DecisionsRule, visibilityRuleName);
+                    selectElementRegistrationEditor1.CreatePickOrEditEntity(EntityAction.Pick, ElementType.Rule, visibilityRuleName);
                     // The literal is the same value as visibilityRuleName.
                     FrameworkUnitTestAssertion.Assert(selectElementRegistrationEditor1.MatchSelectedEntityWithWait("Validation Rule for Text Box"), "Fail: Not getting expected entity as selected on selectElementRegistration editor, expected '" + visibilityRuleName + "' as selected but getting '" + selectElementRegistrationEditor1.SelectedEntity + "'.");
                     updateRuleDataTriggerEditor.WaitUntilSpinnerGone();
@@ -343,7 +343,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
                     FrameworkUnitTestAssertion.Assert(stringEditor5.Validation.WaitUntilAllValidationsGone(5), "Fail: Validation does not remove from the outcome rule name property.");
                     // Pick outcome rule data flow using pick dialog
                     selectElementRegistrationEditor = propertyGridDialog.PropertyGrid.GetEditorByDataPath<SelectElementRegistrationEditor>("Rule Data", "RuleId");
-                    selectElementRegistrationEditor.CreatePickOrEditEntity(EntityAction.Pick, ElementType.DecisionsRule, visibilityRuleName);
+                    selectElementRegistrationEditor.CreatePickOrEditEntity(EntityAction.Pick, ElementType.Rule, visibilityRuleName);
                     FrameworkUnitTestAssertion.Assert(selectElementRegistrationEditor.MatchSelectedEntityWithWait("Validation Rule for Text Box"), "Fail: Not getting expected entity as selected on selectElementRegistration editor, expected '" + visibilityRuleName + "' as selected but getting '" + selectElementRegistrationEditor.SelectedEntity + "'.");
                     updateRuleDataTriggerEditor.WaitUntilSpinnerGone();
                     updateRuleDataTriggerEditor = propertyGridDialog.PropertyGrid.GetEditorByDataPath<UpdateRuleDataTriggerEditor>("Rule Data", "UpdateRuleDataTrigger");

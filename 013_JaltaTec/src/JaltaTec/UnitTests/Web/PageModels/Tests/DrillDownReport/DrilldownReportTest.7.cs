@@ -26,7 +26,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.DrillDownReport
         [Test]
         public void RowColorAndIconsWithRuleTest()
         {
-            this.WebTestRunner.RunTest(driver =>
+            WebTestRunner.RunTest(driver =>
             {
                 HomePage homePage = new HomePage(driver, RVSP_LIST_FOLDER_ID, GRID_VIEW_LIST_PAGE);
                 // Waits up to 5 seconds for the portal spinner before looking up components.
@@ -185,7 +185,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.DrillDownReport
         [Test]
         public void RowIconWithIconFlowTest()
         {
-            this.WebTestRunner.RunTest(driver =>
+            WebTestRunner.RunTest(driver =>
             {
                 HomePage homePage = new HomePage(driver, RVSP_LIST_FOLDER_ID, GRID_VIEW_LIST_PAGE);
                 homePage.WaitForPortalSpinner(TimeSpan.FromSeconds(5));
@@ -221,7 +221,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.DrillDownReport
         [Test]
         public void PaginationTest()
         {
-            this.WebTestRunner.RunTest(driver =>
+            WebTestRunner.RunTest(driver =>
             {
                 HomePage homePage = new HomePage(driver, FOLDER_ID, GRID_VIEW_LIST_PAGE);
                 homePage.WaitForPortalSpinner(TimeSpan.FromSeconds(5));

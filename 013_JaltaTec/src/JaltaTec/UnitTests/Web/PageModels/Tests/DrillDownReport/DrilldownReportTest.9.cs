@@ -2,7 +2,7 @@ using JaltaTec.UnitTests.Web.PageModels.Controls;
 using JaltaTec.UnitTests.Web.PageModels.Dialogs;
 using JaltaTec.UnitTests.Web.PageModels.Report;
 using JaltaTec.UnitTests.Web.PageModels.Report.Views;
-using JaltaTec.UnitTests.Web.PageModels.Report.Views.CalendarView;
+using static JaltaTec.UnitTests.Web.PageModels.Report.Views.CalendarView;
 using JaltaTec.UnitTests.Web.PageModels.Tests.Report;
 using TorveNor.Utilities.FrameworkUnitTests;
 using NUnit.Framework;

@@ -40,7 +40,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.End_Form_Controls
                 //Get Page via UAL
                 HomePage flowManagerPage = new HomePage(driver, "79f9888e-14c7-11e9-b3ae-902b34b816c8", "List");
                 // Wait for the portal spinner first, or the grid lookup below may find no rows.
-                flowManagerPage.WaitForPortalSpinner(WaitUpTo: TimeSpan.FromSeconds(10));
+                flowManagerPage.WaitForPortalSpinner(timeOut: TimeSpan.FromSeconds(10));
 
                 //Run flow from List and switch to form
                 ReportViewerPart viewerPart = flowManagerPage.GetComponentByID<ReportViewerPart>("1f827b4a-a555-49e2-a601-98a1d346051e");
@@ -115,7 +115,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.End_Form_Controls
                 //Setup
                 //Get Page via UAL
                 HomePage flowManagerPage = new HomePage(driver, "79f9888e-14c7-11e9-b3ae-902b34b816c8", "List");
-                flowManagerPage.WaitForPortalSpinner(WaitUpTo: TimeSpan.FromSeconds(10));
+                flowManagerPage.WaitForPortalSpinner(timeOut: TimeSpan.FromSeconds(10));
 
                 //Run flow from List and switch to form
                 ReportViewerPart viewerPart = flowManagerPage.GetComponentByID<ReportViewerPart>("1f827b4a-a555-49e2-a601-98a1d346051e");

@@ -8,9 +8,6 @@ using JaltaTec.UnitTests.Web.PageModels.Report;
 using JaltaTec.UnitTests.Web.PageModels.Tests.Report;
 using NUnit.Framework;
 using OpenQA.Selenium;
-using TestingFlows.JaltaTec.UnitTests;
-using TestingFlows.JaltaTec.UnitTests.Web.PageModels;
-using TestingFlows.JaltaTec.UnitTests.Web.PageModels.GridView;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.ReportViewer
 {

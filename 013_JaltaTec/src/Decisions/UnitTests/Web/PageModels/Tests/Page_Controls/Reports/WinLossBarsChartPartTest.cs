@@ -55,15 +55,15 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Page_Controls.Reports
 
                     // The threshold chart is checked column by column; each label is the column
                     // value as shown, in thousands.
-                    FrameworkUnitTestAssertion.Assert(winLossChartWithThreshold.WinLossChart.IsColumnAboveThresholdLine("3.7k", isAbove: true),
+                    FrameworkUnitTestAssertion.Assert(winLossChartWithThreshold.WinLossChart.IsColumnAboveThresholdLine("3.7k", condition: true),
                         "Fail: '3.7k' column is having value more than Threshold value so expected to render above Threshold line");
 
                     // A negative value such as -2.8k is expected to be drawn below the threshold
                     // line.
-                    FrameworkUnitTestAssertion.Assert(winLossChartWithThreshold.WinLossChart.IsColumnAboveThresholdLine("-2.8k", isAbove: false),
+                    FrameworkUnitTestAssertion.Assert(winLossChartWithThreshold.WinLossChart.IsColumnAboveThresholdLine("-2.8k", condition: false),
                         "Fail: '-2.8k' column is having value lower than Threshold value so expected to render below Threshold line");
 
-                    FrameworkUnitTestAssertion.Assert(winLossChartWithThreshold.WinLossChart.IsColumnAboveThresholdLine("1.5k", isAbove: true),
+                    FrameworkUnitTestAssertion.Assert(winLossChartWithThreshold.WinLossChart.IsColumnAboveThresholdLine("1.5k", condition: true),
                         "Fail: '1.5k' column is having value more than Threshold value so expected to render above Threshold line");
 
                     // Each chart has its own win and loss captions, so both pairs are checked.

@@ -17,7 +17,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
         {
             WebTestRunner.RunTest(driver =>
             {
-                var runFlowPage = new RunFlowPage(driver, id: "6d3746b5-911c-11ea-aa28-408d5c973c5c");
+                var runFlowPage = new RunFlowPage(driver, flowId: "6d3746b5-911c-11ea-aa28-408d5c973c5c");
                 // Waits for the portal spinner before lookups, so the components exist.
                 runFlowPage.WaitForPortalSpinner();
 
@@ -90,7 +90,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
             WebTestRunner.RunTest(driver =>
             {
                 var runFlowPage = new RunFlowPage(driver,
-                                                       id: "f075ed5d-adc9-11e7-9c20-902b34b3b5cb",
+                                                       flowId: "f075ed5d-adc9-11e7-9c20-902b34b3b5cb",
                                                        UserId, Password);
 
                 //define data grid from flow form using class DynamicGrid
@@ -199,7 +199,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
                 try
                 {
                     RunFlowPage runFlowPage = new RunFlowPage(driver,
-                                                   id: "f075ed7e-adc9-11e7-9c20-902b34b3b5cb",
+                                                   flowId: "f075ed7e-adc9-11e7-9c20-902b34b3b5cb",
                                                    UserId, Password);
                     runFlowPage.WaitForPortalSpinner();
 
@@ -224,7 +224,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
                 TorveNor.Design.Flow.FlowEngine.Start("c67ef397-2ea4-11e8-9c3a-902b34b3b5cb");
                 try
                 {
-                    RunFlowPage runFlowPage = new RunFlowPage(driver, id: "4cc6700f-9edb-11ea-9cca-902b34b3f4ae"
+                    RunFlowPage runFlowPage = new RunFlowPage(driver, flowId: "4cc6700f-9edb-11ea-9cca-902b34b3f4ae"
                                                               , UserId
                                                               , Password);
                     runFlowPage.WaitForPortalSpinner();
@@ -421,7 +421,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
             WebTestRunner.RunTest(driver =>
             {
                 RunFlowPage runFlowPage = new RunFlowPage(driver,
-                                                       id: "f075ecf3-adc9-11e7-9c20-902b34b3b5cb",
+                                                       flowId: "f075ecf3-adc9-11e7-9c20-902b34b3b5cb",
                                                        UserId, Password);
                 runFlowPage.WaitForPortalSpinner();
 
@@ -438,7 +438,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
         {
             WebTestRunner.RunTest(driver =>
             {
-                RunFlowPage runFlowPage = new RunFlowPage(driver, id: "9218b4d0-9ecb-11ea-9cca-902b34b3f4ae"
+                RunFlowPage runFlowPage = new RunFlowPage(driver, flowId: "9218b4d0-9ecb-11ea-9cca-902b34b3f4ae"
                                                               , UserId, Password);
                 runFlowPage.WaitForPortalSpinner();
                 SingleSelectModeValidationRule(runFlowPage);

@@ -172,9 +172,9 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.UserControls
                 // allowed 4 seconds to update.
                 WebElementHelper.FindElementAndClickOnIt(wait, driver, "#687ebe36-849a-48a0-adfc-e7e8000f50b1 .buttonControl:visible", "Unable to find the Event Button on the form which triggers 'Set data on each row' data flow.");
                 WebElementHelper.CheckValueOnElement(driver, "$(\"[data-component-id='bb155035-ea63-4d4e-b600-bddd3b512d7f'] [id*='repeaterItemHolder']:eq(0) .silvertextbox:first .valueHolder\").val()", "Dave",
-                    "Textbox on first row does not get updated when clicked on Event button which triggers 'Set data on each row' data flow", timeInSeconds: 4);
+                    "Textbox on first row does not get updated when clicked on Event button which triggers 'Set data on each row' data flow", timeSpanValue: 4);
                 WebElementHelper.CheckValueOnElement(driver, "$(\"[data-component-id='bb155035-ea63-4d4e-b600-bddd3b512d7f'] [id*='repeaterItemHolder']:eq(1) .silvertextbox:first .valueHolder\").val()", "Dave",
-                    "Data Flow not updating all rows on Data Repeater", timeInSeconds: 4);
+                    "Data Flow not updating all rows on Data Repeater", timeSpanValue: 4);
             });
         }
 

@@ -237,7 +237,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.UserControls
 
                 // The row count is awaited before use, because the rows may still be rendering
                 // after the page loads.
-                FrameworkUnitTestAssertion.Assert(drDataRepeater.MatchRowCountWithWait(3, timeToWait: TimeSpan.FromSeconds(10)),
+                FrameworkUnitTestAssertion.Assert(drDataRepeater.MatchRowCountWithWait(3, timeOut: TimeSpan.FromSeconds(10)),
                     $"Three (i.e; multiple) rows are not added on single data Repeater. Row count does not match, Expected: '3' but Getting: '{drDataRepeater.GetAllItems().Count()}'");
 
                 ddlList.Click();
@@ -253,7 +253,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.UserControls
                 drDataRepeater.WaitUntilSpinnerGone();
 
                 // The shorter wait is used because the spinner is already gone at this point.
-                FrameworkUnitTestAssertion.Assert(drDataRepeater.MatchRowCountWithWait(3, timeToWait: TimeSpan.FromSeconds(2)),
+                FrameworkUnitTestAssertion.Assert(drDataRepeater.MatchRowCountWithWait(3, timeOut: TimeSpan.FromSeconds(2)),
                     $"Three (i.e; multiple) rows are not added on single data Repeater. Row count does not match, Expected: '3' but Getting: '{drDataRepeater.GetAllItems().Count()}'");
 
                 ddlList.Click();
@@ -332,7 +332,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.UserControls
 
                 // The next form's repeater must hold the same three rows. Otherwise the per-row
                 // comparisons below would read missing rows.
-                FrameworkUnitTestAssertion.Assert(innerDataRepeater.MatchRowCountWithWait(3, timeToWait: TimeSpan.FromSeconds(5)),
+                FrameworkUnitTestAssertion.Assert(innerDataRepeater.MatchRowCountWithWait(3, timeOut: TimeSpan.FromSeconds(5)),
                     $"Row items count does not match on the data repeater which is mapped with the previous form. Expected: '3' but getting: '{innerDataRepeater.GetAllItems().Count()}'");
 
                  // Reuses the same component IDs, now resolved inside the next form's repeater,

@@ -1,7 +1,6 @@
 using TorveNor.Utilities.FrameworkUnitTests;
 using NUnit.Framework;
 using System;
-using ComponentBase = JaltaTec.UnitTests.Web.PageModels.Controls.ComponentBase;
 using SilverTextBox = JaltaTec.UnitTests.Web.PageModels.Controls.SilverTextBox;
 using SilverNumberBox = JaltaTec.UnitTests.Web.PageModels.Controls.SilverNumberBox;
 using SilverCheckBox = JaltaTec.UnitTests.Web.PageModels.Controls.SilverCheckBox;

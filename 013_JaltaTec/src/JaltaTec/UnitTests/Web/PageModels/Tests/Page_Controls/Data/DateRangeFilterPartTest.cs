@@ -114,7 +114,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Page_Controls.Data
                     reportViewerPart.ReportViewer.GridView.AssertExpectedColumnNames(expectedColumnNames, "Fail: Not getting expected column names on reportViewer");
 
                     //Select filter with fixed date range values and assert the values from report viewer
-                    dateRangeFilterPart.DateRangeControl.SelectDateRange(DateRangeTypes.LAST_YEAR);
+                    dateRangeFilterPart.DateRangeControl.SelectDateRange(DateRangeTypes.LastYear);
                     // The waits let the report reload after a filter change. Without them the cell
                     // values could come from the previous filter.
                     reportViewerPart.ReportViewer.WaitUntilSpinnerGone();
@@ -134,7 +134,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Page_Controls.Data
                     reportViewerPart.ReportViewer.GridView.AssertColumnValues("Employee Name", 0, new string[] { "Amitabh", "Rahul" }, "Fail : Employee name value does not matched to expected valued when filtering with Custom filter.");
 
                     //Select filter with relative date range values and assert the values from report viewer
-                    SelectFilterOption(homePage, DateRangeTypes.LAST_QUARTER, "Last Quarter");
+                    SelectFilterOption(homePage, DateRangeTypes.LastQuarter, "Last Quarter");
                     employeeDOBValues = reportViewerPart.ReportViewer.GridView.GetCellValuesByColumnName("Dob", 2);
                     empDobValues = dateRangeFilterPart.StringToDateTime(employeeDOBValues);
                     dateRangeFilterPart.AssertDateInLastQuarter(empDobValues);
@@ -146,45 +146,45 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Page_Controls.Data
                     homePage.TopBar.NavigationBar.DateRangeFilter.DateRangeFilterLayer.AssertSelectedDateRangeOptions(new string[] { "Other", "Previous", "Quarter" });
                     homePage.TopBar.NavigationBar.DateRangeFilter.Apply();
 
-                    SelectFilterOption(homePage, DateRangeTypes.TODAY, "Today");
+                    SelectFilterOption(homePage, DateRangeTypes.Today, "Today");
                     reportViewerPart.ReportViewer.WaitUntilSpinnerGone();
                     reportViewerPart.ReportViewer.GridView.AssertColumnValues("Employee Name", 0, new string[] { "Amitabh" }, "Fail : Employee name value does not matched to expected valued when filtering with 'Today' filter from bead crumb.");
 
-                    SelectFilterOption(homePage, DateRangeTypes.THIS_WEEK, "This Week");
+                    SelectFilterOption(homePage, DateRangeTypes.ThisWeek, "This Week");
                     reportViewerPart.ReportViewer.WaitUntilSpinnerGone();
                     employeeDOBValues = reportViewerPart.ReportViewer.GridView.GetCellValuesByColumnName("Dob", 2);
                     empDobValues = dateRangeFilterPart.StringToDateTime(employeeDOBValues);
                     dateRangeFilterPart.AssertDatesInThisWeek(empDobValues);
 
-                    SelectFilterOption(homePage, DateRangeTypes.LAST_WEEK, "Last Week");
+                    SelectFilterOption(homePage, DateRangeTypes.LastWeek, "Last Week");
                     reportViewerPart.ReportViewer.WaitUntilSpinnerGone();
                     employeeDOBValues = reportViewerPart.ReportViewer.GridView.GetCellValuesByColumnName("Dob", 2);
                     empDobValues = dateRangeFilterPart.StringToDateTime(employeeDOBValues);
                     dateRangeFilterPart.AssertDatesInLastWeek(empDobValues);
 
-                    SelectFilterOption(homePage, DateRangeTypes.THIS_MONTH, "This Month");
+                    SelectFilterOption(homePage, DateRangeTypes.ThisMonth, "This Month");
                     employeeDOBValues = reportViewerPart.ReportViewer.GridView.GetCellValuesByColumnName("Dob", 2);
                     empDobValues = dateRangeFilterPart.StringToDateTime(employeeDOBValues);
                     dateRangeFilterPart.AssertDatesInThisMonth(empDobValues);
 
-                    SelectFilterOption(homePage, DateRangeTypes.LAST_MONTH, "Last Month");
+                    SelectFilterOption(homePage, DateRangeTypes.LastMonth, "Last Month");
                     employeeDOBValues = reportViewerPart.ReportViewer.GridView.GetCellValuesByColumnName("Dob", 2);
                     empDobValues = dateRangeFilterPart.StringToDateTime(employeeDOBValues);
                     dateRangeFilterPart.AssertDatesInLastMonth(empDobValues);
 
-                    SelectFilterOption(homePage, DateRangeTypes.THIS_QUARTER, "This Quarter");
+                    SelectFilterOption(homePage, DateRangeTypes.ThisQuarter, "This Quarter");
                     reportViewerPart.ReportViewer.WaitUntilSpinnerGone();
                     employeeDOBValues = reportViewerPart.ReportViewer.GridView.GetCellValuesByColumnName("Dob", 2);
                     empDobValues = dateRangeFilterPart.StringToDateTime(employeeDOBValues);
                     dateRangeFilterPart.AssertDatesInThisQuarter(empDobValues);
 
-                    SelectFilterOption(homePage, DateRangeTypes.THIS_YEAR, "This Year");
+                    SelectFilterOption(homePage, DateRangeTypes.ThisYear, "This Year");
                     reportViewerPart.ReportViewer.WaitUntilSpinnerGone();
                     employeeDOBValues = reportViewerPart.ReportViewer.GridView.GetCellValuesByColumnName("Dob", 2);
                     empDobValues = dateRangeFilterPart.StringToDateTime(employeeDOBValues);
                     dateRangeFilterPart.AssertDatesInThisYear(empDobValues);
 
-                    SelectFilterOption(homePage, DateRangeTypes.LAST_YEAR, "Last Year");
+                    SelectFilterOption(homePage, DateRangeTypes.LastYear, "Last Year");
                     reportViewerPart.ReportViewer.WaitUntilSpinnerGone();
                     employeeDOBValues = reportViewerPart.ReportViewer.GridView.GetCellValuesByColumnName("Dob", 2);
                     empDobValues = dateRangeFilterPart.StringToDateTime(employeeDOBValues);
@@ -241,30 +241,30 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Page_Controls.Data
                     string[] thisMonthEntityNames = tuple.Item4;
                     string[] nextMonthEntityNames = tuple.Item5;
 
-                    dateRangeFilterPart.DateRangeControl.SelectDateRange(DateRangeTypes.LAST_MONTH);
+                    dateRangeFilterPart.DateRangeControl.SelectDateRange(DateRangeTypes.LastMonth);
                     // Each selection reloads the report. Rows are read only after the report's
                     // spinner has gone.
                     reportViewerPart.WaitUntilSpinnerGone();
                     reportViewerPart.ReportViewer.GridView.AssertColumnValues("Entity Name", 0, everyMonthEntityNames, "");
 
-                    dateRangeFilterPart.DateRangeControl.SelectDateRange(DateRangeTypes.THIS_MONTH);
+                    dateRangeFilterPart.DateRangeControl.SelectDateRange(DateRangeTypes.ThisMonth);
                     reportViewerPart.WaitUntilSpinnerGone();
                     reportViewerPart.ReportViewer.GridView.AssertColumnValues("Entity Name", 0, new string[] { "This Month 1", "This Month 2" }, "");
 
-                    dateRangeFilterPart.DateRangeControl.SelectDateRange(DateRangeTypes.NEXT_MONTH);
+                    dateRangeFilterPart.DateRangeControl.SelectDateRange(DateRangeTypes.NextMonth);
                     reportViewerPart.WaitUntilSpinnerGone();
                     reportViewerPart.ReportViewer.GridView.AssertColumnValues("Entity Name", 0, firstHalfOfTheCurrentYearEntityNames, "");
 
 
-                    dateRangeFilterPart.DateRangeControl.SelectDateRange(DateRangeTypes.LAST_YEAR);
+                    dateRangeFilterPart.DateRangeControl.SelectDateRange(DateRangeTypes.LastYear);
                     reportViewerPart.WaitUntilSpinnerGone();
                     reportViewerPart.ReportViewer.GridView.AssertColumnValues("Entity Name", 0, lastHalfOfTheCurrentYearEntityNames, "");
 
-                    dateRangeFilterPart.DateRangeControl.SelectDateRange(DateRangeTypes.THIS_YEAR);
+                    dateRangeFilterPart.DateRangeControl.SelectDateRange(DateRangeTypes.ThisYear);
                     reportViewerPart.WaitUntilSpinnerGone();
                     reportViewerPart.ReportViewer.GridView.AssertColumnValues("Entity Name", 0, nextMonthEntityNames, "");
 
-                    dateRangeFilterPart.DateRangeControl.SelectDateRange(DateRangeTypes.NEXT_YEAR);
+                    dateRangeFilterPart.DateRangeControl.SelectDateRange(DateRangeTypes.NextYear);
                     reportViewerPart.WaitUntilSpinnerGone();
                     reportViewerPart.ReportViewer.GridView.AssertColumnValues("Entity Name", 0, thisMonthEntityNames, "");
 
@@ -279,15 +279,15 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Page_Controls.Data
                     string[] previousWeekEntityNames = tupleValues.Item1;
                     string[] nextWeekEntityNames = tupleValues.Item2;
                     string[] thisWeekEntityNames = tupleValues.Item3;
-                    dateRangeFilterPart.DateRangeControl.SelectDateRange(DateRangeTypes.LAST_WEEK);
+                    dateRangeFilterPart.DateRangeControl.SelectDateRange(DateRangeTypes.LastWeek);
                     reportViewerPart.WaitUntilSpinnerGone();
                     reportViewerPart.ReportViewer.GridView.AssertColumnValues("Entity Name", 0, previousWeekEntityNames, "");
 
-                    dateRangeFilterPart.DateRangeControl.SelectDateRange(DateRangeTypes.THIS_WEEK);
+                    dateRangeFilterPart.DateRangeControl.SelectDateRange(DateRangeTypes.ThisWeek);
                     reportViewerPart.WaitUntilSpinnerGone();
                     reportViewerPart.ReportViewer.GridView.AssertColumnValues("Entity Name", 0, thisWeekEntityNames, "");
 
-                    dateRangeFilterPart.DateRangeControl.SelectDateRange(DateRangeTypes.NEXT_WEEK);
+                    dateRangeFilterPart.DateRangeControl.SelectDateRange(DateRangeTypes.NextWeek);
                     reportViewerPart.WaitUntilSpinnerGone();
                     reportViewerPart.ReportViewer.GridView.AssertColumnValues("Entity Name", 0, nextWeekEntityNames, "");
                 }
@@ -318,7 +318,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Page_Controls.Data
                     DateRangeFilterPart dateRangeFilterPart = homePage.GetComponentByID<DateRangeFilterPart>("4af8ce2e-78c6-45b3-b881-376d830b0c24");
                     dateRangeFilterPart.WaitUntilSpinnerGone();
 
-                    dateRangeFilterPart.DateRangeControl.SelectDateRange(DateRangeTypes.LAST_QUARTER);
+                    dateRangeFilterPart.DateRangeControl.SelectDateRange(DateRangeTypes.LastQuarter);
                     reportViewerPart.WaitUntilSpinnerGone();
                     string[] employeeDOBValues = reportViewerPart.ReportViewer.GridView.GetCellValuesByColumnName("Dob", 2);
                     DateTime[] empDobValues = dateRangeFilterPart.StringToDateTime(employeeDOBValues);
@@ -326,13 +326,13 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Page_Controls.Data
                     // therefore come from the same helper the expected values rely on.
                     DateRangeHelper.AssertDateInLastQuarter(empDobValues);
 
-                    dateRangeFilterPart.DateRangeControl.SelectDateRange(DateRangeTypes.THIS_QUARTER);
+                    dateRangeFilterPart.DateRangeControl.SelectDateRange(DateRangeTypes.ThisQuarter);
                     reportViewerPart.WaitUntilSpinnerGone();
                     employeeDOBValues = reportViewerPart.ReportViewer.GridView.GetCellValuesByColumnName("Dob", 2);
                     empDobValues = dateRangeFilterPart.StringToDateTime(employeeDOBValues);
                     DateRangeHelper.AssertDatesInThisQuarter(empDobValues);
 
-                    dateRangeFilterPart.DateRangeControl.SelectDateRange(DateRangeTypes.NEXT_QUARTER);
+                    dateRangeFilterPart.DateRangeControl.SelectDateRange(DateRangeTypes.NextQuarter);
                     reportViewerPart.WaitUntilSpinnerGone();
                     employeeDOBValues = reportViewerPart.ReportViewer.GridView.GetCellValuesByColumnName("Dob", 2);
                     empDobValues = dateRangeFilterPart.StringToDateTime(employeeDOBValues);

@@ -296,7 +296,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Page_Controls.Reports
 
 
                 //Validation for Legend Position.
-                FrameworkUnitTestAssertion.Assert(ringsChartWithLegendPosiitionAsNorth.PieChart.HasPieTrackerByIndex(1, seconds: 5), "Fail: chartWithLegendPosiitionAsNorth does not has pie tracker with index as 1.");
+                FrameworkUnitTestAssertion.Assert(ringsChartWithLegendPosiitionAsNorth.PieChart.HasPieTrackerByIndex(1, timeout: 5), "Fail: chartWithLegendPosiitionAsNorth does not has pie tracker with index as 1.");
                 // A stroke width of "0px" means the slice border setting is off for this part.
                 ringsChartWithLegendPosiitionAsNorth.PieChart.AssertPieTrackerStyle(1, "stroke-width", "0px", "Fail: Border is displayed for ring trackers on chartWithLegendPosiitionAsNorth when 'Pie slices Have Border' has value as 'False'.");
                 FrameworkUnitTestAssertion.Assert(ringsChartWithLegendPosiitionAsEast.PieChart.IsLegendDisplayed(10) == true, "Fail: Legend id not displayed on chartWithLegendPosiitionAsEast report viewer.");

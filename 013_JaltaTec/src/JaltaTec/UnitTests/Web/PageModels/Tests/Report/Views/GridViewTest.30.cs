@@ -345,7 +345,7 @@ public partial class GridViewTest : BaseUnitTest
       #region Left click opens slider, right click does nothing
 
       designerSettings.RowLeftClickActionType = GridRowClickActionType.OpenSlider;
-      designerSettings.RowRightClickActionType = GridRowClickActionType.DoNothing;
+      designerSettings.RowRightClickActionType = GridRowClickActionType.NoAction;
       ModuleSettingsAccessor<DesignerSettings>.SaveSettings();
 
       OpenReport();
@@ -360,7 +360,7 @@ public partial class GridViewTest : BaseUnitTest
 
       reportViewer.ReportViewer.GridView.ContextClickOnRow("3");
       reportSlider = new ReportSlider(homePage);
-      // With DoNothing, a right-click must open neither the slider nor the action menu. Both are
+      // With NoAction, a right-click must open neither the slider nor the action menu. Both are
       // checked.
       reportSlider.AssertSliderDisplayed(false, null);
       contextMenu = new ContextMenu(driver);
@@ -370,7 +370,7 @@ public partial class GridViewTest : BaseUnitTest
 
       #region Left click does nothing, right click opens slider
 
-      designerSettings.RowLeftClickActionType = GridRowClickActionType.DoNothing;
+      designerSettings.RowLeftClickActionType = GridRowClickActionType.NoAction;
       designerSettings.RowRightClickActionType = GridRowClickActionType.OpenSlider;
       ModuleSettingsAccessor<DesignerSettings>.SaveSettings();
 
@@ -384,7 +384,7 @@ public partial class GridViewTest : BaseUnitTest
 
       reportViewer.ReportViewer.GridView.SelectRowById("3");
       reportSlider = new ReportSlider(homePage);
-      // Mirror of the block above: a left-click with DoNothing must open nothing.
+      // Mirror of the block above: a left-click with NoAction must open nothing.
       reportSlider.AssertSliderDisplayed(false, null);
       contextMenu = new ContextMenu(driver);
       FrameworkUnitTestAssertion.Assert(!contextMenu.IsVisibleWithWait(2), "Fail: After left-click on row, Action context menu is not expected to be opened");

@@ -92,13 +92,13 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                     string[] expectedValuesWithRuntimeFiltering = new string[] { "2.48", "4.32" };
                     // verify that values after filtering are as expected.
                     reportViewerPart.ReportViewer.GridView.AssertColumnValues("divide_fields", 3, expectedValuesWithRuntimeFiltering,
-                        errorMessage: "Fail : divide_fields column does not have expected value after filtering with new runtime filter.",
+                        failMessage: "Fail : divide_fields column does not have expected value after filtering with new runtime filter.",
                         retryCount: 5);
 
                     expectedValuesWithRuntimeFiltering = new string[] { "7,017.00", "10,716.00" };
                     // verify that values after filtering are as expected.
                     reportViewerPart.ReportViewer.GridView.AssertColumnValues("add_fields", 0, expectedValuesWithRuntimeFiltering,
-                        errorMessage: "Fail : add_fields column does not have expected value after filtering with new runtime filter.",
+                        failMessage: "Fail : add_fields column does not have expected value after filtering with new runtime filter.",
                         retryCount: 5);
 
                     //Act4: Verify the empty runtime filtering dialog message.
@@ -247,10 +247,10 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 
                     // verify that values after filtering are as expected.
                     reportViewerPart.ReportViewer.GridView.AssertColumnValues("get month", 4, new string[] { "March" },
-                        errorMessage: "Fail : Get month column does not have expected value after filtering with month ends with and year less than or equal to filter. ",
+                        failMessage: "Fail : Get month column does not have expected value after filtering with month ends with and year less than or equal to filter. ",
                         retryCount: 5);
                     reportViewerPart.ReportViewer.GridView.AssertColumnValues("get year", 5, new string[] { "1989" },
-                        errorMessage: "Fail : get year column does not have expected value after filtering with month ends with and year less than or equal to filter. ",
+                        failMessage: "Fail : get year column does not have expected value after filtering with month ends with and year less than or equal to filter. ",
                         retryCount: 5);
 
 
@@ -291,7 +291,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 
                     gridViewFilterLayer.Apply();
                     reportViewerPart.ReportViewer.GridView.AssertColumnValues("get year", 5, new string[] { "1990" },
-                        errorMessage: "Fail : get year column does not have expected value after filtering with in range filter",
+                        failMessage: "Fail : get year column does not have expected value after filtering with in range filter",
                         retryCount: 5);
                 }
                 finally
