@@ -186,7 +186,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Report.Views
         /// </summary>
         /// <param name="rowId"></param>
         /// <returns></returns>
-        public bool HasRowsCheckBoxSelected(string[] rowId)
+        public bool HasRowsCheckBoxSelected(params string[] rowId)
         {
             // Starts true, so an empty array counts as all selected; stops at the first row
             // without an active label.
