@@ -26,13 +26,13 @@ namespace NorbeTix.UI
             if (info == null)
                 return null;
 
-            if (info.ImageType == ImageInfoType.Buffer)
+            if (info.ImageType == ImageInfoType.RawData)
                 return info.RawData;
             if (info.ImageType == ImageInfoType.Document)
                 return SilverServices.ImageService.GetImageFromDocument(SilverServices.Context, info.DocumentId);
             if (info.ImageType == ImageInfoType.StoredImage)
                 return SilverServices.ImageService.GetStoredImageById(SilverServices.Context, info.ImageId);
-            if (info.ImageType == ImageInfoType.URL)
+            if (info.ImageType == ImageInfoType.Url)
                 return SilverServices.ImageService.GetImageFromUrl(SilverServices.Context, info.ImageUrl);
             return null;
         }
@@ -56,11 +56,11 @@ namespace NorbeTix.UI
 
             if (info.ImageType == ImageInfoType.Document)
                 image.SetSourceFromDocument(info.DocumentId);
-            else if (info.ImageType == ImageInfoType.Buffer)
+            else if (info.ImageType == ImageInfoType.RawData)
                 image.SetSourceFromBuffer(info.RawData);
             else if (info.ImageType == ImageInfoType.StoredImage)
                 image.SetSourceFromStoredImage(info.ImageId);
-            else if (info.ImageType == ImageInfoType.URL)
+            else if (info.ImageType == ImageInfoType.Url)
                 image.SetSourceFromUrl(info.ImageUrl);
         }
         /// <summary>
@@ -103,7 +103,7 @@ namespace NorbeTix.UI
             image.Stretch = System.Windows.Media.Stretch.Uniform;
             // Decoding failures are raised asynchronously, so the error placeholder can replace
             // the loaded state afterwards.
-            src.ImageFailed += (s, args) =>
+            src.DecodeFailed += (s, args) =>
             {
                 SetErrorPlaceholder(image);
             };

@@ -492,7 +492,7 @@ namespace NorbeTix.UI.Controls
 
             // Only the first view with a matching label is selected. Returns null before the
             // template is applied or when no label matches.
-            var itemView = presenter.Children.FirstOrDefault(element => element is MenuItemView && (element as MenuItemView).Item.Label == label) as FrameworkElement;
+            var itemView = presenter.Children.OfType<UIElement>().FirstOrDefault(element => element is MenuItemView && (element as MenuItemView).Item.Label == label) as FrameworkElement;
             if (itemView != null)
             {
                 (itemView as MenuItemView).IsSelected = true;

@@ -5,7 +5,6 @@ using TorveNor;
 using TorveNor.Utilities;
 using NorbeTix.UI.Contexts;
 using NorbeTix.UI.Themes;
-using CoreServicesClients.SL;
 
 namespace NorbeTix.UI.Controls
 {

@@ -13,6 +13,7 @@ using NorbeTix.UI.Core;
 using NorbeTix.UI.Core.FormDesignerModel;
 using NorbeTix.UI.Providers;
 using TorveNor.Design.Properties;
+using TorveNor.Utilities.Data;
 
 namespace NorbeTix.UI.Forms
 {
@@ -122,6 +123,25 @@ namespace NorbeTix.UI.Forms
 				this.combo.IsEnabled = true;
 				this.ReadValue();
 			}, filteredData);
+		}
+
+		/// <summary>
+		/// Keeps the data that the edited custom rule input can take: its declared type and list
+		/// form. Another edited object, or an input with no declared type, keeps every item.
+		/// </summary>
+		private IEnumerable<KeyValuePair<string, DataDescription>> FilterDataSource (KeyValuePair<string, DataDescription>[] data)
+		{
+			var outer = this.context.ContextProvider;
+			var inner = outer is PassthroughContextProvider ?
+				((PassthroughContextProvider) outer).WrappedContextProvider : outer;
+
+			var reflect = inner as ReflectionContextProvider;
+			var input = reflect == null ? null : reflect.Target as FormCustomRuleInput;
+			if (input == null || input.InputDescription == null || input.InputDescription.Type == null)
+				return data;
+
+			return data.Where(pair => pair.Value.IsList == input.InputDescription.IsList
+				&& input.InputDescription.Type.IsAssignableFrom(pair.Value.Type));
 		}
 
 		public override PropertyEditorLabelPlacement LabelPlacement

@@ -51,20 +51,20 @@ namespace NorbeTix.UI.Forms
 				new KeyValuePair<string, FormCustomRuleInputType>[]
 				{
 					new KeyValuePair<string, FormCustomRuleInputType>(
-						"Form Input Data", FormCustomRuleInputType.FormInputData),
+						"Form Input Data", FormCustomRuleInputType.InputData),
 					new KeyValuePair<string, FormCustomRuleInputType>(
-						"Form Component", FormCustomRuleInputType.FormComponent),
+						"Form Component", FormCustomRuleInputType.Form),
 					new KeyValuePair<string, FormCustomRuleInputType>(
-						"Last Postback Button", FormCustomRuleInputType.LastPostback),
+						"Last Postback Button", FormCustomRuleInputType.LastPostbackButton),
 					new KeyValuePair<string, FormCustomRuleInputType>(
 						"Postback Buttons List", FormCustomRuleInputType.PostbackButtonsList)
 				} :
 				new KeyValuePair<string, FormCustomRuleInputType>[]
 				{
 					new KeyValuePair<string, FormCustomRuleInputType>(
-						"Form Input Data", FormCustomRuleInputType.FormInputData),
+						"Form Input Data", FormCustomRuleInputType.InputData),
 					new KeyValuePair<string, FormCustomRuleInputType>(
-						"Form Component", FormCustomRuleInputType.FormComponent)
+						"Form Component", FormCustomRuleInputType.Form)
 				};
 
 			this.combo.DisplayMemberPath = "Key";

@@ -36,12 +36,12 @@ namespace NorbeTix.UI.Controls.CalendarViews
             try
             {
                 TorveNor.ServiceLayer.Actions.ActionHeader[] actions = null;
-                // Only View actions for the first EntityActions entry are requested. A null item
+                // Only Silverlight actions for the first EntityActions entry are requested. A null item
                 // or empty EntityActions leaves actions null.
                 if (this.calendarItem != null && this.calendarItem.EntityActions != null && this.calendarItem.EntityActions.Length > 0)
                     actions = SilverServices.CommonActionService.GetActionHeadersForAnyEntity(
                         SilverServices.Context,
-                        new TorveNor.ServiceLayer.Actions.EntityActionType[] { TorveNor.ServiceLayer.Actions.EntityActionType.View },
+                        new TorveNor.ServiceLayer.Actions.EntityActionType[] { TorveNor.ServiceLayer.Actions.EntityActionType.Silverlight },
                         this.calendarItem.EntityActions[0].EntityTypeName,
                         this.calendarItem.EntityActions[0].EntityID);
                 

@@ -26,7 +26,7 @@ namespace NorbeTix.UI.Controls.DataGrid
             if (col == null) 
                 return null;
 
-            return col.Binding.GetPathFromBinding();
+            return (col.Binding as Binding).GetPathFromBinding();
         }
 
         public static string GetPathFromBinding(this Binding binding)
@@ -45,7 +45,7 @@ namespace NorbeTix.UI.Controls.DataGrid
             DataGridBoundColumn col=column as DataGridBoundColumn;
             if (col == null) return null;
 
-            return col.Binding.GetFormattingFromBinding();
+            return (col.Binding as Binding).GetFormattingFromBinding();
         }
 
         public static string GetFormattingFromBinding(this Binding binding)
@@ -71,7 +71,7 @@ namespace NorbeTix.UI.Controls.DataGrid
             DataGridBoundColumn col=column as DataGridBoundColumn;
             if (col == null) return null;
 
-            return col.Binding.GetCultureFromBinding();
+            return (col.Binding as Binding).GetCultureFromBinding();
         }
 
         /// <summary>
@@ -100,12 +100,12 @@ namespace NorbeTix.UI.Controls.DataGrid
             string fieldName = null;
 
             // First option : the field name comes from the binding path
-            if(boundColumn.Binding.Path != null)
-                fieldName = boundColumn.Binding.Path.Path;
+            if(((Binding)boundColumn.Binding).Path != null)
+                fieldName = ((Binding)boundColumn.Binding).Path.Path;
 
             // Second option : the field name comes from the binding converter parameter
             if(string.IsNullOrWhiteSpace(fieldName))
-                fieldName = boundColumn.Binding.ConverterParameter as string;
+                fieldName = ((Binding)boundColumn.Binding).ConverterParameter as string;
 
             // Third option : use fallback value !?
             if(string.IsNullOrWhiteSpace(fieldName))
@@ -126,7 +126,7 @@ namespace NorbeTix.UI.Controls.DataGrid
 
             string contextId = null;
 
-            var columnInfo = boundColumn.Binding.ConverterParameter as ReportColumnInfo;
+            var columnInfo = ((Binding)boundColumn.Binding).ConverterParameter as ReportColumnInfo;
             if(columnInfo != null)
                 return columnInfo.ObjectContextID;
 
@@ -145,7 +145,7 @@ namespace NorbeTix.UI.Controls.DataGrid
 
             string columnId = null;
 
-            var columnInfo = boundColumn.Binding.ConverterParameter as ReportColumnInfo;
+            var columnInfo = ((Binding)boundColumn.Binding).ConverterParameter as ReportColumnInfo;
             if(columnInfo != null)
                 return columnInfo.Id;
 

@@ -92,7 +92,7 @@ namespace NorbeTix.UI.Controls.DataGrid
                 Grid = this.GetProvidedStuff<SilverGridView>();
 
                 // column
-                Column = DataGridColumn.GetColumnContainingElement(header);
+                Column = header.Column;
 
                 #region Dataform
 

@@ -114,18 +114,18 @@ namespace NorbeTix.UI.Controls.Imaging
 				// The bitmap may still fail or open after being assigned. These handlers detach
 				// themselves on either outcome so the control does not stay attached to the
 				// bitmap.
-				source.ImageFailed += OnSourceImageFailed;
-				source.ImageOpened += OnSourceImageOpened;
+				source.DownloadFailed += OnSourceImageFailed;
+				source.DownloadCompleted += OnSourceImageOpened;
 			}
 			image.Source = (System.Windows.Media.ImageSource)source;
 		}
-		private void OnSourceImageFailed(object sender, System.Windows.ExceptionRoutedEventArgs e)
+		private void OnSourceImageFailed(object sender, System.Windows.Media.ExceptionEventArgs e)
 		{
 			ClearImageSource(sender);
 			DisplayFailImage();
 		}
 
-		private void OnSourceImageOpened(object sender, System.Windows.RoutedEventArgs e)
+		private void OnSourceImageOpened(object sender, EventArgs e)
 		{
 			ClearImageSource(sender);
 		}
@@ -138,8 +138,8 @@ namespace NorbeTix.UI.Controls.Imaging
 			if (source is System.Windows.Media.Imaging.BitmapImage)
 			{
 				System.Windows.Media.Imaging.BitmapImage image = (System.Windows.Media.Imaging.BitmapImage)source;
-				image.ImageFailed -= OnSourceImageFailed;
-				image.ImageOpened -= OnSourceImageOpened;
+				image.DownloadFailed -= OnSourceImageFailed;
+				image.DownloadCompleted -= OnSourceImageOpened;
 			}
 		}
 
@@ -180,7 +180,7 @@ namespace NorbeTix.UI.Controls.Imaging
         /// </summary>
         protected override System.Windows.Media.Imaging.BitmapImage LoadSafe()
 		{
-            Uri currentSource = Application.Current.Host.Source;
+            Uri currentSource = System.Windows.Interop.BrowserInteropHelper.Source;
             string imageProxyPath = currentSource.ToString();
             if (imageProxyPath.Contains("SilverBin"))
                 imageProxyPath = imageProxyPath.Substring(0, imageProxyPath.LastIndexOf("SilverBin"));

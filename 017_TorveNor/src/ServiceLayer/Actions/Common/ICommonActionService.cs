@@ -473,7 +473,12 @@ namespace TorveNor.ServiceLayer.Actions.Common
         /// <summary>
         /// Shows the values without editing them.
         /// </summary>
-        ReadOnly
+        ReadOnly,
+        /// <summary>
+        /// Editors of code and of a web page, which take a whole row: their labels are not lined up.
+        /// </summary>
+        CodeBehind,
+        WebPage
     }
     
     /// <summary>
