@@ -60,7 +60,7 @@ namespace NorbeTix.UI.Controls.DataGrid
                         format = "{0:" + binding.StringFormat + "}";
                 }
 
-                return binding.StringFormat;
+                return format ?? binding.StringFormat;
             }
 
             return format;
