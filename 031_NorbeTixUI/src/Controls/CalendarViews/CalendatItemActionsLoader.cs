@@ -36,7 +36,7 @@ namespace NorbeTix.UI.Controls.CalendarViews
             try
             {
                 TorveNor.ServiceLayer.Actions.ActionHeader[] actions = null;
-                // Only View actions for the first EntityActions entry are requested. A null item
+                // Only Silverlight actions for the first EntityActions entry are requested. A null item
                 // or empty EntityActions leaves actions null.
                 if (this.calendarItem != null && this.calendarItem.EntityActions != null && this.calendarItem.EntityActions.Length > 0)
                     actions = SilverServices.CommonActionService.GetActionHeadersForAnyEntity(
