@@ -23,15 +23,17 @@ namespace JaltaTec.UnitTests
         private const string ADMINISTRATOR_PASSWORD = "admin";
 
         /// <summary>
-        /// Opens the portal (at subUrl below its base address when given) and runs the test; the test
-        /// logs in itself. The runner records no video, keeps no pool, cache or reuse of drivers (each
-        /// test opens a new browser, so none needs a refresh, reset or focus), runs on no phone and
-        /// makes no page error or JavaScript checks: callers that name those options turn them off.
+        /// Opens the portal (at subUrl below its base address when given) and runs the test, which logs
+        /// in and navigates itself, so whether it starts on the default page changes nothing. The
+        /// runner records no video, keeps no pool, cache or reuse of drivers (each test opens a new
+        /// browser, so none needs a refresh, reset or focus), runs on no phone and makes no page error
+        /// or JavaScript checks: callers that name those options turn them off.
         /// </summary>
         public static void RunTest(Action<RemoteWebDriver> test, string subUrl = null, bool closeBrowser = true, bool runInHeadless = true,
             bool useAutoLogin = false, bool recordVideo = false, object driverPool = null, bool cacheLocalDriver = false,
             bool isPerformLogin = false, bool reuseDriver = false, bool isPageErrorAssert = false, bool checkForErrorKeysOnHomePage = false, bool debugJS = false,
-            bool ignoreJsErrors = true, bool focusBrowserOnStart = false, bool refreshBrowser = false, bool forceReset = false, bool runOnPhone = false)
+            bool ignoreJsErrors = true, bool focusBrowserOnStart = false, bool refreshBrowser = false, bool forceReset = false, bool runOnPhone = false,
+            bool executeOnDefaultPage = true)
         {
             if (useAutoLogin || isPerformLogin)
             {

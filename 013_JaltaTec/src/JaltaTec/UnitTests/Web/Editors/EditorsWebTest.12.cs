@@ -185,7 +185,7 @@ namespace JaltaTec.UnitTests.Web.Editors
             DateAndTimeEditor dateTimeEditor = dateTimeLinkArrayEditorDialog.PropertyGrid.GetEditorByDataLabel<DateAndTimeEditor>("DateTime");
             // Picks the value through the calendar widget instead of typing it, so the picker
             // itself is exercised.
-            dateTimeEditor.SelectDateTimeFromCalendar(dateTime, selectDate: true);
+            dateTimeEditor.SelectDateTimeFromCalendar(dateTime);
 
             //Verifying dateTime value is added on dateTimeLinkArrayEditor after submitting dateTimeLinkArrayEditorDialog
             dateTimeLinkArrayEditorDialog.SubmitValueOnPropertyGrid();
@@ -324,7 +324,7 @@ namespace JaltaTec.UnitTests.Web.Editors
             dialog.WaitForPortalSpinner(TimeSpan.FromSeconds(10));
 
             //Opening pickEntityDialog for picking new groups
-            PickEntityDialog pickEntityDialog = new(homePage, title: "Pick Entity");
+            PickEntityDialog pickEntityDialog = new(homePage, dialogName: "Pick Entity");
 
             //Verifying group node on pickEntityDialog
             FrameworkUnitTestAssertion.Assert(pickEntityDialog.TreeView.IsNodeVisible("Groups"), "Fail: 'Groups' node is not displayed on pick entity dialog of group picker Editor.");

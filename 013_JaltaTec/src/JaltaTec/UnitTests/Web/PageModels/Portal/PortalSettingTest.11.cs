@@ -32,7 +32,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Portal
             PortalSettings portal = ModuleSettingsAccessor<PortalSettings>.GetSettings();
             // The original value is captured before the browser test runs, so the finally block
             // can restore it even if an assertion fails part way through.
-            int threshold = portal.ReportAutoPagingThreshold;
+            int? threshold = portal.ReportAutoPagingThreshold;
             WebTestRunner.RunTest(driver =>
             {
                 try

@@ -48,8 +48,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Validation
             string actualRightBorderColor =
                 CssHelper.GetCssValue(driver, validationIssuesNoIcon, "border-right-color");
             
-            // Surround and Off outlines expect all four borders in the given colour.
-            if (outline == ValidationOutline.Surround || outline == ValidationOutline.Off)
+            // None and Off outlines expect all four borders in the given colour.
+            if (outline == ValidationOutline.None || outline == ValidationOutline.Off)
             {
             page.AssertCssValue(validationIssuesNoIcon, "border-bottom-color", borderColor,
                 $"For the validation outline type '{outline}' border bottom color does not matched");

@@ -39,8 +39,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls.File_Handling
         {
             get
             {
-                // Buttons show their text in the value attribute; other types use the
-                // element text.
+                // Button types are input elements, which show their text in the value attribute;
+                // other types use the element text.
                 return buttonType == ButtonType.Button ? fileElement.GetAttribute("value") : fileElement.Text;
             }
         }

@@ -1,6 +1,6 @@
-using System.Linq;
 using JaltaTec.UnitTests.Web.Extenders;
 using OpenQA.Selenium;
+using System.Linq;
 
 namespace JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors
 {

@@ -34,7 +34,6 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
     /// <summary>
     /// Test Fixture class for Report designer stand alone tests.
     /// </summary>
-    [FrameworkUnitTestCategoryAttribute("Designer", "Report Designer")]
     [TestFixture]
     public partial class ReportDesignerTest : BaseUnitTest
     {

@@ -117,7 +117,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
 
                     EditTemplateDialog editTemplateDialog = new EditTemplateDialog(reportDesigner);
                     //Add text in the row0 and column0
-                    editTemplateDialog.CellsLayout.ClickOnCellAction(row: 0, column: 0);
+                    editTemplateDialog.CellsLayout.ClickOnCellAction(rowIndex: 0, colIndex: 0);
                     // The context menu is created fresh after each cell click, because a new menu
                     // opens each time.
                     new ContextMenu(driver).ClickOnAction("Add Text");
@@ -128,7 +128,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
                     propertyGridDialog.SubmitValueOnPropertyGrid();
                     
                     //Add data in the row0 and column1
-                    editTemplateDialog.CellsLayout.ClickOnCellAction(row: 0, column: 1);
+                    editTemplateDialog.CellsLayout.ClickOnCellAction(rowIndex: 0, colIndex: 1);
                     new ContextMenu(driver).ClickOnAction("Add Data");
                     editTemplateDialog.WaitUntilSpinnerGone();
                     // A new property grid dialog opens for the data item. The object made for the

@@ -360,7 +360,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.DrillDownReport
                     drillDownReportDialog.ReportViewerPart.ReportViewMode = ReportViewMode.Grid;
                     // The first assertion fixes the seeded starting state of the "2020" x "Sport"
                     // cell. Every later expected list is derived from these two names.
-                    drillDownReportDialog.ReportViewerPart.GridView.AssertColumnValues("Bike Name", 0, new[] { "Suzuki Gixxer SF", "Suzuki Gixxer XF" }, "Fail: Initial data not matching on drill down dialog.", waitTimeForGrid: 5);
+                    drillDownReportDialog.ReportViewerPart.GridView.AssertColumnValues("Bike Name", 0, new[] { "Suzuki Gixxer SF", "Suzuki Gixxer XF" }, "Fail: Initial data not matching on drill down dialog.", timeOut: 5);
 
                     // The right-click targets the row by its displayed text. After the edit below,
                     // this name no longer exists, so later steps must use the new name or the
@@ -391,7 +391,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.DrillDownReport
                     // This checks that the edit reached the drill-down dialog only after an
                     // explicit refresh. The second row must be unchanged, which proves the refresh
                     // changed one row and did not reload a different set.
-                    drillDownReportDialog.ReportViewerPart.GridView.AssertColumnValues("Bike Name", 0, new[] { "Suzuki Hayabusa", "Suzuki Gixxer XF" }, "Fail: Data not matching after updating an entity on drill down dialog.", waitTimeForGrid: 5);
+                    drillDownReportDialog.ReportViewerPart.GridView.AssertColumnValues("Bike Name", 0, new[] { "Suzuki Hayabusa", "Suzuki Gixxer XF" }, "Fail: Data not matching after updating an entity on drill down dialog.", timeOut: 5);
 
                     // The add flag is passed again together with "Only One". The assertion after
                     // the next refresh expects exactly one extra row, "Dominar 400", so changing
@@ -404,7 +404,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.DrillDownReport
                     drillDownReportDialog.WaitUntilSpinnerGone();
                     // Expected values are listed in grid order. The added row is expected after
                     // the two existing ones, and the edited row keeps its position.
-                    drillDownReportDialog.ReportViewerPart.GridView.AssertColumnValues("Bike Name", 0, new[] { "Suzuki Hayabusa", "Suzuki Gixxer XF", "Dominar 400" }, "Fail: Data not matching after adding new data.", waitTimeForGrid: 5);
+                    drillDownReportDialog.ReportViewerPart.GridView.AssertColumnValues("Bike Name", 0, new[] { "Suzuki Hayabusa", "Suzuki Gixxer XF", "Dominar 400" }, "Fail: Data not matching after adding new data.", timeOut: 5);
 
 
                     drillDownReportDialog.ReportViewerPart.GridView.ContextClickOnEntity("Suzuki Gixxer XF");
@@ -423,7 +423,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.DrillDownReport
                     drillDownReportDialog.WaitUntilSpinnerGone();
                     // Only the deleted row disappears. The edited and added rows must still be
                     // present, in the same order, after the refresh.
-                    drillDownReportDialog.ReportViewerPart.GridView.AssertColumnValues("Bike Name", 0, new[] { "Suzuki Hayabusa", "Dominar 400" }, "Fail: Data not matching after deleting an entity on drill down dialog.", waitTimeForGrid: 5);
+                    drillDownReportDialog.ReportViewerPart.GridView.AssertColumnValues("Bike Name", 0, new[] { "Suzuki Hayabusa", "Dominar 400" }, "Fail: Data not matching after deleting an entity on drill down dialog.", timeOut: 5);
 
                     // With the add flag false, the flow removes the entities. The refresh below
                     // must then show the "no data" state rather than any remaining row, including

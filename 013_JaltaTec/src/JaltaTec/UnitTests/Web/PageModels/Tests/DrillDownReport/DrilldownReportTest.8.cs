@@ -52,7 +52,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.DrillDownReport
                 FrameworkUnitTestAssertion.Assert(runReportDialog.ReportViewerPart.GridView.IsViewLoaded(), $"Fail: Report not loaded with Grid View");
 
                 // The column check allows up to 5 seconds for the grid headers to render.
-                runReportDialog.ReportViewerPart.GridView.AssertExpectedColumnNames(new string[] { "Account Id", "Email Address", "User Type" }, $"Fail: Column Names does not match.", timeoutInSeconds: 5);
+                runReportDialog.ReportViewerPart.GridView.AssertExpectedColumnNames(new string[] { "Account Id", "Email Address", "User Type" }, $"Fail: Column Names does not match.", timeout: 5);
                 // Each extra view has to be loaded through the configuration menu before
                 // ReportViewMode can switch to it. Setting ReportViewMode first would target a
                 // view that has not been set up yet.
@@ -153,7 +153,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.DrillDownReport
 
                 FrameworkUnitTestAssertion.Assert(reportViewerPart.ReportViewer.GridView.IsViewLoaded(), $"Report viewer not loaded with Grid View");
                 FrameworkUnitTestAssertion.Assert(reportViewerPart.ReportViewer.GridView.IsViewLoaded(), $"Fail: Report viewer not loaded with Grid View");
-                reportViewerPart.ReportViewer.GridView.AssertExpectedColumnNames(new string[] { "Account Id", "Email Address", "User Type" }, $"Fail: Column Names does not match.", timeoutInSeconds: 5);
+                reportViewerPart.ReportViewer.GridView.AssertExpectedColumnNames(new string[] { "Account Id", "Email Address", "User Type" }, $"Fail: Column Names does not match.", timeout: 5);
                 // CommonReportViewTest.SwitchViewMode performs the load-then-switch sequence that
                 // the dialog part above does by hand.
                 CommonReportViewTest.SwitchViewMode(ReportViewMode.Matrix, reportViewerPart); // This will switch to matrix view mode

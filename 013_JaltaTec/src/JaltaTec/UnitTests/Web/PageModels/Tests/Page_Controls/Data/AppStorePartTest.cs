@@ -224,10 +224,10 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Page_Controls.Data
 
                 // A new HomePage is needed after navigating so lookups run against the List page.
                 page = new HomePage(driver);
-                var reportview = page.GetComponentByID<JaltaTec.UnitTests.Web.PageModels.Report.ReportViewerPart>("1f827b4a-a555-49e2-a601-98a1d346051e");
+                var reportview = page.GetComponentByID<PageModels.Report.ReportViewerPart>("1f827b4a-a555-49e2-a601-98a1d346051e");
                 // The report is switched to grid view before reading rows, since the row check
                 // uses the grid view.
-                reportview.ReportViewer.ReportViewMode = JaltaTec.UnitTests.Web.PageModels.Report.ReportViewMode.Grid;
+                reportview.ReportViewer.ReportViewMode = PageModels.Report.ReportViewMode.Grid;
                 FrameworkUnitTestAssertion.Assert(reportview.ReportViewer.GridView.IsViewLoaded(), "Fail: Grid view is not loaded.");
                 FrameworkUnitTestAssertion.Assert(!reportview.ReportViewer.GridView.IsRowPresent("App Details"), "Fail: 'App Details' folder is displayed on list page of 'My Apps' folder.");
             });

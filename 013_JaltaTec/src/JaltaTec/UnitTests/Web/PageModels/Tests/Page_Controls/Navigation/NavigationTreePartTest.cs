@@ -135,7 +135,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Page_Controls.Navigation
                 ReportViewerPart reportPartOfSystemFolderNavigatedFolder = testPage.GetComponentByID<ReportViewerPart>("00614712-c614-4e46-91b8-61118e56033a");
                 // The report viewer is set to Grid view so that IsViewLoaded checks the grid. This
                 // proves the Administration folder page actually rendered.
-                reportPartOfSystemFolderNavigatedFolder.ReportViewer.ReportViewMode = JaltaTec.UnitTests.Web.PageModels.Report.ReportViewMode.Grid;
+                reportPartOfSystemFolderNavigatedFolder.ReportViewer.ReportViewMode = PageModels.Report.ReportViewMode.Grid;
                 // The id above belongs to a report part on the Administration folder page, not on
                 // the test page.
                 FrameworkUnitTestAssertion.Assert(reportPartOfSystemFolderNavigatedFolder.ReportViewer.GridView.IsViewLoaded(), $"Fail: Report viewer of 'Administration' folder is not loaded.");

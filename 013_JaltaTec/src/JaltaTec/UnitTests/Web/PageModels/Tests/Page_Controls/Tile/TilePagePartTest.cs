@@ -134,11 +134,11 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Page_Controls.Tile
 
                 //Asserting Bookware content alignment
                 tilePart1.TilePageControl.AssertTileContentAlignment(HorizontalAlignment.Right,
-                    VerticalAlignment.Center, 2);
+                    VerticalAlignment.Middle, 2);
                 tilePart2.TilePageControl.AssertTileContentAlignment(HorizontalAlignment.Left,
-                    VerticalAlignment.Center, 1);
+                    VerticalAlignment.Middle, 1);
                 tilePart3.TilePageControl.AssertTileContentAlignment(HorizontalAlignment.Center,
-                    VerticalAlignment.Center, 2);
+                    VerticalAlignment.Middle, 2);
                 tilePart4.TilePageControl.AssertTileContentAlignment(HorizontalAlignment.Right, VerticalAlignment.Top,
                     10);
                 tilePart5.TilePageControl.AssertTileContentAlignment(HorizontalAlignment.Right, VerticalAlignment.Bottom,

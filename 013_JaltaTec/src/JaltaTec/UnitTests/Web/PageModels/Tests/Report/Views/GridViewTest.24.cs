@@ -26,7 +26,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 
 			const string componentId = "2203ae20-d63f-4982-8fe2-a2baba8ddff9";
 
-			WebTestRunner.RunTest(action: driver =>
+			WebTestRunner.RunTest(test: driver =>
 			{
 				var preference = PortalSettingsService.Instance.GetDesignerSettings(UserContextHolder.GetCurrent());
 
@@ -191,7 +191,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 			const string ageColumnName = "Age (add_field_by_value)";
 			const string isMarriedColumnName = "Is Married (yes_no_inline_field)";
 
-			WebTestRunner.RunTest(action: driver =>
+			WebTestRunner.RunTest(test: driver =>
 			{
 				//RESET FROM VIA NAVIGTAION BAR WHEN THE LOADED REPORT VIEW STATE HAS BEEN CHANGED.
 				HomePage homePage = new HomePage(driver, folderId: "d14e2793-3f1a-11e8-9bd3-902b34bb47a3", name: "RunTimeFilterOnColumnsAndCalculatedColumns");
@@ -388,7 +388,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 		{
 			// Arrange
 
-			WebTestRunner.RunTest(action: driver =>
+			WebTestRunner.RunTest(test: driver =>
 			{
 				const string pageName = "BasicGridViewTestPage";
 				// Logs in as the translation account, whose language setting makes column titles

@@ -11,9 +11,6 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
     /// <summary>
     ///     Test Class for Report Viewer Grid View.
     /// </summary>
-    [FrameworkUnitTestCategory("Page Controls",
-                               "Page Reports",
-                               "Report Viewer")]
     [TestFixture]
     internal partial class ReportGridViewTest : BaseUnitTest
     {
