@@ -656,7 +656,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls
         /// Re-reads the count after the wait, so the return value reflects the state after success
         /// or timeout.
         /// </summary>
-        public bool MatchSelectedRowsCountWithWait(int expecetdRowCount, TimeSpan timeOut)
+        public bool MatchSelectedRowsCountWithWait(int expecetdRowCount, TimeSpan? timeOut = null)
         {
             WaitUntil(() => GetSelectedRowsCount() == expecetdRowCount, timeOut);
             return GetSelectedRowsCount() == expecetdRowCount;

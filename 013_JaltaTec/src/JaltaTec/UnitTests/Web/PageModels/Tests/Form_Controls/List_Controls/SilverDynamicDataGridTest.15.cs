@@ -318,10 +318,10 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
 
                 var dateOfBirthEditor = propertyGridDialog.PropertyGrid.GetEditorByDataLabel<DateAndTimeEditor>("DOB");
 
-                // The time part is included because the calendar is used with isTime set, and the
-                // full value, seconds at zero, is compared after submit.
+                // The editor's calendar sets the time part too, and the full value, seconds at
+                // zero, is compared after submit.
                 DateTime expectedSelectedDate = new DateTime(2008, 1, 1, 5, 20, 00);
-                dateOfBirthEditor.SelectDateTimeFromCalendar(expectedSelectedDate, isTime: true);
+                dateOfBirthEditor.SelectDateTimeFromCalendar(expectedSelectedDate);
 
                 propertyGridDialog.SubmitValueOnPropertyGrid();
                 propertyGridDialog.PropertyGrid.IsPropertyGridClosed();

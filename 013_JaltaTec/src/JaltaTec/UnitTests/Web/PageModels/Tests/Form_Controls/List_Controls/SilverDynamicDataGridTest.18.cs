@@ -50,17 +50,17 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls {
                 // expected value serves all click checks below.
                 string expectedURL = "https://vendor.example/";
                 // single Select Data Grid : checking the link is present for first column only                
-                FrameworkUnitTestAssertion.Assert(singleSelectDataGrid.IsRowLinkPresentInGivenColumn(rowNumber: 1, "AccountID", 0), "SingleSelect Data Grid: row link is not present for 'AccountID' (First) column");                                                          // this should be a link
-                FrameworkUnitTestAssertion.Assert(!singleSelectDataGrid.IsRowLinkPresentInGivenColumn(rowNumber: 1, "EmailAddress", 0), "SingleSelect Data Grid: row link is expected to be present only for first column only, but it is present for other columns also."); // this should not be a link
+                FrameworkUnitTestAssertion.Assert(singleSelectDataGrid.IsRowLinkPresentInGivenColumn(rowId: 1, "AccountID", 0), "SingleSelect Data Grid: row link is not present for 'AccountID' (First) column");                                                          // this should be a link
+                FrameworkUnitTestAssertion.Assert(!singleSelectDataGrid.IsRowLinkPresentInGivenColumn(rowId: 1, "EmailAddress", 0), "SingleSelect Data Grid: row link is expected to be present only for first column only, but it is present for other columns also."); // this should not be a link
                 // Clicking opens a new window; each grid runs the click after its presence checks
                 // so that a missing link is reported by the presence message rather than as a
                 // navigation failure.
                 FrameworkUnitTestAssertion.Assert(singleSelectDataGrid.ClickOnRowLinkAndCheckURLGetOpenedInNewWindowOrNot(1, "AccountID", 0, expectedURL), "SingleSelect Data Grid: Unable to open new window by click on row link for first column.");
 
                 // Multi-Select Data Grid : checking the link is present for last column only
-                FrameworkUnitTestAssertion.Assert(multiSelectDataGrid.IsRowLinkPresentInGivenColumn(rowNumber: 2, "EmailAddress", 0), "Multi-Select Data Grid: row link is not present for 'EmailAddress' (Last) column");
-                FrameworkUnitTestAssertion.Assert(!multiSelectDataGrid.IsRowLinkPresentInGivenColumn(rowNumber: 2, "AccountID", 0), "Multi-Select Data Grid: row link is expected to be present only for last column only, but it is present for other columns also.");                                                    // this should not be a link
-                FrameworkUnitTestAssertion.Assert(multiSelectDataGrid.ClickOnRowLinkAndCheckURLGetOpenedInNewWindowOrNot(rowNumber: 2, "EmailAddress", 0, expectedURL), "Multi-Select Data Grid: Unable to open new window by click on row link for last column.");
+                FrameworkUnitTestAssertion.Assert(multiSelectDataGrid.IsRowLinkPresentInGivenColumn(rowId: 2, "EmailAddress", 0), "Multi-Select Data Grid: row link is not present for 'EmailAddress' (Last) column");
+                FrameworkUnitTestAssertion.Assert(!multiSelectDataGrid.IsRowLinkPresentInGivenColumn(rowId: 2, "AccountID", 0), "Multi-Select Data Grid: row link is expected to be present only for last column only, but it is present for other columns also.");                                                    // this should not be a link
+                FrameworkUnitTestAssertion.Assert(multiSelectDataGrid.ClickOnRowLinkAndCheckURLGetOpenedInNewWindowOrNot(rowId: 2, "EmailAddress", 0, expectedURL), "Multi-Select Data Grid: Unable to open new window by click on row link for last column.");
 
                 // InLineEdit Data Grid: checking row link is present for both columns
                 FrameworkUnitTestAssertion.Assert(inLineEditDataGrid.IsRowLinkPresentInGivenColumn(1, "EmailAddress", 0), "InLineEdit Data Grid: row link is not present for 'EmailAddress' (each) column");    
@@ -74,11 +74,11 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls {
                 // The link cell shows configured text rather than the address, so its text is
                 // checked separately from where the click leads.
                 FrameworkUnitTestAssertion.Assert(infoOnlyDataGrid.IsCellValueMatched(1, "RowLink", "Open Decisions"), "InfoOnly Data Grid: Text provided to the Row Link Type as Add Column does not match.");
-                FrameworkUnitTestAssertion.Assert(infoOnlyDataGrid.ClickOnRowLinkAndCheckURLGetOpenedInNewWindowOrNot(rowNumber: 1,"RowLink",0,expectedURL), "InfoOnly InLineEdit Data Grid: Unable to open new window by click on row link for add column.");
+                FrameworkUnitTestAssertion.Assert(infoOnlyDataGrid.ClickOnRowLinkAndCheckURLGetOpenedInNewWindowOrNot(rowId: 1,"RowLink",0,expectedURL), "InfoOnly InLineEdit Data Grid: Unable to open new window by click on row link for add column.");
 
                 // PropertyGridData Grid: checking the link is present for first column only                
-                FrameworkUnitTestAssertion.Assert(propertyGridDataGrid.IsRowLinkPresentInGivenColumn(rowNumber: 1, "AccountID", 0), "PropertyGridEdit Data Grid: row link is not present for 'AccountID' (First) column");                                                          // this should be a link
-                FrameworkUnitTestAssertion.Assert(!propertyGridDataGrid.IsRowLinkPresentInGivenColumn(rowNumber: 1, "UserType", 0), "PropertyGridEdit Data Grid: row link is expected to be present only for first column only, but it is present for other columns also."); // this should not be a link
+                FrameworkUnitTestAssertion.Assert(propertyGridDataGrid.IsRowLinkPresentInGivenColumn(rowId: 1, "AccountID", 0), "PropertyGridEdit Data Grid: row link is not present for 'AccountID' (First) column");                                                          // this should be a link
+                FrameworkUnitTestAssertion.Assert(!propertyGridDataGrid.IsRowLinkPresentInGivenColumn(rowId: 1, "UserType", 0), "PropertyGridEdit Data Grid: row link is expected to be present only for first column only, but it is present for other columns also."); // this should not be a link
                 FrameworkUnitTestAssertion.Assert(propertyGridDataGrid.ClickOnRowLinkAndCheckURLGetOpenedInNewWindowOrNot(1, "AccountID", 0, expectedURL), "PropertyGridEdit Data Grid: Unable to open new window by click on row link for first column.");
 
                 // On switching the data grid mode to info only, checking Row links are still same for both the cell values displayed in each columns of Middle_Name & First Name columns.
@@ -87,27 +87,27 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls {
                 // The second header mixes quotes, angle brackets, braces, ampersand, percent and
                 // slash, which checks that these characters are shown literally rather than
                 // escaped or dropped.
-                infoOnlyDataGridMiddleNameDataGrid.AssertColumnNames(columnNames: new string[] { "Middle_Name", "<\"#*&?/F'irst}Name2%\">" }, message: "Fail: Not getting expected column names containing special characters on data grid.");
+                infoOnlyDataGridMiddleNameDataGrid.AssertColumnNames(expectedColumns: new string[] { "Middle_Name", "<\"#*&?/F'irst}Name2%\">" }, failMessage: "Fail: Not getting expected column names containing special characters on data grid.");
                 // Row 2 of Middle_Name is expected to read the literal text "undefined", so an
                 // empty middle name renders that way in the grid; expecting a blank value here
                 // would fail.
-                infoOnlyDataGridMiddleNameDataGrid.AssertColumnValues(columnName: "Middle_Name", columnValues: new string[] { "Akbar", "undefined" }, message: "Fail: NOt getting correct values under for Middle_Name' column.");
+                infoOnlyDataGridMiddleNameDataGrid.AssertColumnValues(columnName: "Middle_Name", expectedValues: new string[] { "Akbar", "undefined" }, failMessage: "Fail: NOt getting correct values under for Middle_Name' column.");
                 // The column is addressed as "FirstName" although its displayed header is the
                 // special-character name checked above, so value and link lookups use a different
                 // key than the header text.
-                infoOnlyDataGridMiddleNameDataGrid.AssertColumnValues(columnName: "FirstName", columnValues: new string[] { "Amar", "Sa" }, message: "Fail: Not getting correct values under '<\"#*&?/F'irst}Name2%\">' column.");
+                infoOnlyDataGridMiddleNameDataGrid.AssertColumnValues(columnName: "FirstName", expectedValues: new string[] { "Amar", "Sa" }, failMessage: "Fail: Not getting correct values under '<\"#*&?/F'irst}Name2%\">' column.");
 
                 // Both rows of both columns are checked because with each column as a link, every
                 // cell must carry its own link, not just the first row.
-                FrameworkUnitTestAssertion.Assert(infoOnlyDataGridMiddleNameDataGrid.IsRowLinkPresentInGivenColumn(rowNumber: 1, "Middle_Name", 0), "Fail: First Cell value of 'Middle_Name' column is not displayed as link when selected 'Row Link Type' as 'Each Column'.");
-                FrameworkUnitTestAssertion.Assert(infoOnlyDataGridMiddleNameDataGrid.IsRowLinkPresentInGivenColumn(rowNumber: 2, "Middle_Name", 0), "Fail: Second Cell value of 'Middle_Name' column is not displayed as link when selected 'Row Link Type' as 'Each Column'.");
-                FrameworkUnitTestAssertion.Assert(infoOnlyDataGridMiddleNameDataGrid.IsRowLinkPresentInGivenColumn(rowNumber: 1, "FirstName", 0), "Fail: First Cell value of '<\"#*&?/F'irst}Name2%\">' column is not displayed as link when selected 'Row Link Type' as 'Each Column'.");
-                FrameworkUnitTestAssertion.Assert(infoOnlyDataGridMiddleNameDataGrid.IsRowLinkPresentInGivenColumn(rowNumber: 2, "FirstName", 0), "Fail: Second Cell value of '<\"#*&?/F'irst}Name2%\">' column is not displayed as link when selected 'Row Link Type' as 'Each Column'.");
+                FrameworkUnitTestAssertion.Assert(infoOnlyDataGridMiddleNameDataGrid.IsRowLinkPresentInGivenColumn(rowId: 1, "Middle_Name", 0), "Fail: First Cell value of 'Middle_Name' column is not displayed as link when selected 'Row Link Type' as 'Each Column'.");
+                FrameworkUnitTestAssertion.Assert(infoOnlyDataGridMiddleNameDataGrid.IsRowLinkPresentInGivenColumn(rowId: 2, "Middle_Name", 0), "Fail: Second Cell value of 'Middle_Name' column is not displayed as link when selected 'Row Link Type' as 'Each Column'.");
+                FrameworkUnitTestAssertion.Assert(infoOnlyDataGridMiddleNameDataGrid.IsRowLinkPresentInGivenColumn(rowId: 1, "FirstName", 0), "Fail: First Cell value of '<\"#*&?/F'irst}Name2%\">' column is not displayed as link when selected 'Row Link Type' as 'Each Column'.");
+                FrameworkUnitTestAssertion.Assert(infoOnlyDataGridMiddleNameDataGrid.IsRowLinkPresentInGivenColumn(rowId: 2, "FirstName", 0), "Fail: Second Cell value of '<\"#*&?/F'irst}Name2%\">' column is not displayed as link when selected 'Row Link Type' as 'Each Column'.");
 
                 // checking URL links are navigating to correct/expected URL or not.
-                FrameworkUnitTestAssertion.Assert(infoOnlyDataGridMiddleNameDataGrid.ClickOnRowLinkAndCheckURLGetOpenedInNewWindowOrNot(rowNumber: 1, columnName: "Middle_Name", columnIndex: 0, expectedURL: expectedURL), "Fail: Not navigates to correct URL after clicking on First Cell value of 'Middle_Name' column.");
-                FrameworkUnitTestAssertion.Assert(infoOnlyDataGridMiddleNameDataGrid.ClickOnRowLinkAndCheckURLGetOpenedInNewWindowOrNot(rowNumber: 2, columnName: "Middle_Name", columnIndex: 0, expectedURL: expectedURL), "Fail: Not navigates to correct URL after clicking on Second Cell value of 'Middle_Name' column.");
-                FrameworkUnitTestAssertion.Assert(infoOnlyDataGridMiddleNameDataGrid.ClickOnRowLinkAndCheckURLGetOpenedInNewWindowOrNot(rowNumber: 2, columnName: "FirstName", columnIndex: 0, expectedURL: expectedURL), "Fail: Not navigates to correct URL after clicking on Second Cell value of '<\"#*&?/F'irst}Name2%\">' column.");
+                FrameworkUnitTestAssertion.Assert(infoOnlyDataGridMiddleNameDataGrid.ClickOnRowLinkAndCheckURLGetOpenedInNewWindowOrNot(rowId: 1, columnName: "Middle_Name", columnIndex: 0, expectedURL: expectedURL), "Fail: Not navigates to correct URL after clicking on First Cell value of 'Middle_Name' column.");
+                FrameworkUnitTestAssertion.Assert(infoOnlyDataGridMiddleNameDataGrid.ClickOnRowLinkAndCheckURLGetOpenedInNewWindowOrNot(rowId: 2, columnName: "Middle_Name", columnIndex: 0, expectedURL: expectedURL), "Fail: Not navigates to correct URL after clicking on Second Cell value of 'Middle_Name' column.");
+                FrameworkUnitTestAssertion.Assert(infoOnlyDataGridMiddleNameDataGrid.ClickOnRowLinkAndCheckURLGetOpenedInNewWindowOrNot(rowId: 2, columnName: "FirstName", columnIndex: 0, expectedURL: expectedURL), "Fail: Not navigates to correct URL after clicking on Second Cell value of '<\"#*&?/F'irst}Name2%\">' column.");
             }, null, false);
         }
     }

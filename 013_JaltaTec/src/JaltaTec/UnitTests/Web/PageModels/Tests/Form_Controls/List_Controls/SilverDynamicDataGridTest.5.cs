@@ -171,11 +171,11 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
                 SilverDynamicDataGrid dataGrid_dataConsumedbyDataGridFromUserDefinedEntity = page.GetComponentByID<SilverDynamicDataGrid>("856fd613-d19c-4173-b5ef-8cf6c9db3cee").SetDataGridMode(DataGridMode.InlineEdit);
                 dataGrid_dataConsumedbyDataGridFromUserDefinedEntity.Culture = Culture;
 
-                // Despite the variable name, this is the integer-formatted text of 200, matching
+                // Despite the variable name, this is the general (integer) text of 200, matching
                 // the value typed into row 1 below.
-                string formattedNumberFivehundred = dataGrid_dataConsumedbyDataGridFromUserDefinedEntity.GetFormattedNumber(NumberFormat.Integer, 200.0);
-                string formattedNumberOne = dataGrid_dataConsumedbyDataGridFromUserDefinedEntity.GetFormattedNumber(NumberFormat.Integer, 1.0);
-                string formattedNumberzero = dataGrid_dataConsumedbyDataGridFromUserDefinedEntity.GetFormattedNumber(NumberFormat.Integer, 0.0);
+                string formattedNumberFivehundred = dataGrid_dataConsumedbyDataGridFromUserDefinedEntity.GetFormattedNumber(NumberFormat.General, 200.0);
+                string formattedNumberOne = dataGrid_dataConsumedbyDataGridFromUserDefinedEntity.GetFormattedNumber(NumberFormat.General, 1.0);
+                string formattedNumberzero = dataGrid_dataConsumedbyDataGridFromUserDefinedEntity.GetFormattedNumber(NumberFormat.General, 0.0);
 
                 dataGrid_dataConsumedbyDataGridFromUserDefinedEntity.EditCellAndSetValueOnInlineEditGridMode(1, "BikePrice", typeof(Int32), "200");
                 FrameworkUnitTestAssertion.Assert(dataGrid_dataConsumedbyDataGridFromUserDefinedEntity.IsCellValueMatched(1, "BikePrice", new String[] { $"{formattedNumberFivehundred}" }), " Fail: data grid cell value of BikePrice column of 1st row of userDefinedEntity does not matched after changing its value. ");
