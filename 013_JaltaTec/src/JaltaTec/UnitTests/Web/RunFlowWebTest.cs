@@ -12,6 +12,7 @@ using IConvertible = System.IConvertible;
 using OpenQA.Selenium;
 using OpenQA.Selenium.Remote;
 using OpenQA.Selenium.Support.UI;
+using SeleniumExtras.WaitHelpers;
 using JaltaTec.UnitTests.Web.PageModels.Report;
 
 namespace JaltaTec.UnitTests.Web
@@ -217,7 +218,7 @@ namespace JaltaTec.UnitTests.Web
             // The HTML radio below is found with :visible, so the section must be confirmed
             // expanded first or that lookup can fail.
             WebElementHelper.AssertIfElementIsPresent(driver, ".dp-integration-options:contains(Display Settings) .dp-integration-options__header-opened:visible",
-                "Display Setting is not expanded when clicked on the text", 60, isVisible: true);
+                "Display Setting is not expanded when clicked on the text", 60, notNull: true);
 
             //Check display type as HTML
             WebElementHelper.CheckElementAndExecuteClickEvent(waitableDriver, driver, ".dp-integration-options__radio .dpc-checkbox__text:contains(HTML):visible", "Unable to find HTML option");
@@ -284,7 +285,7 @@ namespace JaltaTec.UnitTests.Web
                 FrameworkUnitTestAssertion.AssertNotNull(additionalOptionsTitle, "Unable to find Additional Options.");
                 additionalOptionsTitle.Click(); //Expand Additional options.
                 WebElementHelper.AssertIfElementIsPresent(driver, ".dp-integration-options:contains(Additional Options) .dp-integration-options__header-opened:visible",
-                    "Additional Options is not expanded when clicked on the text", 60, isVisible: true);
+                    "Additional Options is not expanded when clicked on the text", 60, notNull: true);
 
                 //Click Alias option under Additional options
                 WebElementHelper.CheckElementAndExecuteClickEvent(waitableDriver, driver, ".dp-integration-options:contains(Additional Options) .dpc-checkbox__text:contains(Alias)", "Alias option not found on view integration page.");

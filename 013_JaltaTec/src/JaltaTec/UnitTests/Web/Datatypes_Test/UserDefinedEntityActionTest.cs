@@ -17,7 +17,6 @@ using OpenQA.Selenium.Support.UI;
 using OpenQA.Selenium.Support.Extensions;
 using JaltaTec.UnitTests.Web.PageModels.Action;
 using TorveNor.Utilities.FrameworkUnitTests;
-using PhysicalModifiedDate = TorveNor.ServiceLayer.Services.Folder.PhysicalModifiedDate;
 using JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors;
 using JaltaTec.UnitTests.Web.PageModels.Common;
 using JaltaTec.UnitTests.Web.PageModels.PageControls;
@@ -1682,7 +1681,7 @@ namespace JaltaTec.UnitTests.Web.Datatypes_Test
         public void FlowWithProcessDataForm()
         {
             // Start flow.
-            FlowExecutionStateInstruction flowStatus = FlowEngine.Start(flowID:"73417a95-f959-11e8-9e92-902b34b80ee3");
+            FlowExecutionStateInstruction flowStatus = FlowEngine.Start(flowId:"73417a95-f959-11e8-9e92-902b34b80ee3");
             WebTestRunner.RunTest(driver =>
             {
                 try

@@ -292,7 +292,7 @@ namespace JaltaTec.UnitTests.Web.Editors
                         var dataDesignerPage = flowDesignerPage.OpenInputDataDesigner(true);
 
                         //Click on 'Add' button
-                        dataDesignerPage.ListView.AddRow(label: "DataDescriptionPathEditor");
+                        dataDesignerPage.ListView.AddRow(name: "DataDescriptionPathEditor");
 
                         //Select mapping type as 'Constant' and click on edit icon
                         dataDesignerPage.ListView.SetMapping(0, MappingType.Constant);

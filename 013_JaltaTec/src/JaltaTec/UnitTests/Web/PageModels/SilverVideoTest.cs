@@ -94,7 +94,7 @@ namespace JaltaTec.UnitTests.Web.PageModels
                         var nextFormVideoControl = formDialogPage.GetComponentByID<SilverVideo>("42a7e4f5-b359-4195-88a0-0b2a3f1ce4b2");
 
                         // Verify video is loaded
-                        FrameworkUnitTestAssertion.Assert(nextFormVideoControl.Video.IsVideoLoaded(timeInSeconds: 5), "Fail: Video does not loaded on next form");
+                        FrameworkUnitTestAssertion.Assert(nextFormVideoControl.Video.IsVideoLoaded(timeout: 5), "Fail: Video does not loaded on next form");
 
                         // Get current time of video
                         double initialDuration = nextFormVideoControl.Video.CurrentTime;

@@ -483,7 +483,7 @@ namespace JaltaTec.UnitTests.Web.Designers.MatrixRule
                 dataDesignerPage = matrixRulePage.OpenInputDataDesigner(true);
                 // The added input is removed at the end, and the required-field warning has to go
                 // with it, so the shared rule is left without the "test" input.
-                dataDesignerPage.ListView.RemoveRow(text: "test");
+                dataDesignerPage.ListView.RemoveRow(name: "test");
                 dataDesignerPage.SaveAndClose();
                 designerPage = matrixRulePage.EditDefaultSampleSet();
                 FrameworkUnitTestAssertion.Assert(!designerPage.IsRequiredFieldValidationMessageDisplayed(), "Required fields validation is not getting removed");
@@ -517,7 +517,7 @@ namespace JaltaTec.UnitTests.Web.Designers.MatrixRule
                 designerPage.CloseDesigner(false);
 
                 dataDesignerPage = matrixRulePage.OpenInputDataDesigner(true);
-                dataDesignerPage.ListView.RemoveRow(text: "test");
+                dataDesignerPage.ListView.RemoveRow(name: "test");
                 dataDesignerPage.SaveAndClose();
                 designerPage = matrixRulePage.EditDefaultSampleSet();
                 FrameworkUnitTestAssertion.Assert(!designerPage.IsRequiredFieldValidationMessageDisplayed(), "Required fields validation is not getting removed");
@@ -555,7 +555,7 @@ namespace JaltaTec.UnitTests.Web.Designers.MatrixRule
                 designerPage.CloseDesigner(false);
                 
                 dataDesignerPage = matrixRulePage.OpenInputDataDesigner(true);
-                dataDesignerPage.ListView.RemoveRow(text: "test");
+                dataDesignerPage.ListView.RemoveRow(name: "test");
                 dataDesignerPage.SaveAndClose();
                 designerPage = matrixRulePage.EditDefaultSampleSet();
                 FrameworkUnitTestAssertion.Assert(!designerPage.IsRequiredFieldValidationMessageDisplayed(), "Required fields validation is not getting removed");

@@ -241,7 +241,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Portal
 
                     // This is done through the portal UI as the admin account, so the folder tree
                     // page model's permission editor is tested as well as the service.
-                    homePage.LeftPanel.FolderTree.SetFolderPermissionForAccount("permissions@qa.example", folder.FolderName, FolderPermission.View);
+                    homePage.LeftPanel.FolderTree.SetFolderPermissionForAccount("permissions@qa.example", folder.FolderName, FolderPermission.CanView);
 
                     homePage = new HomePage(driver, usernamePasswordNoPermissions);
                     homePage.WaitForPortalSpinner();
@@ -252,10 +252,10 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Portal
                     var primaryActionBar = new PortalActionsBar(homePage);
                     FrameworkUnitTestAssertion.Assert(
                         !primaryActionBar.ActionBar.HasActionByCategory(ActionCategory.Primary, "Create Flow"),
-                        $"Fail: Add action should not be available for {folder.FolderName} folder as this account does not have '{FolderPermission.Add}' permission"
+                        $"Fail: Add action should not be available for {folder.FolderName} folder as this account does not have '{FolderPermission.CanAdd}' permission"
                     );
 
-                    var folderPermission = FolderPermission.Add;
+                    var folderPermission = FolderPermission.CanAdd;
                     // AddAccountPermission is used here because the account already holds View
                     // from the step above. Later steps use SetAccountPermission to replace the
                     // whole permission value.
@@ -269,7 +269,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Portal
                     primaryActionBar = new PortalActionsBar(homePage);
                     FrameworkUnitTestAssertion.Assert(
                         primaryActionBar.ActionBar.HasActionByCategory(ActionCategory.Primary, "Create Flow"),
-                        $"Fail: Add action should be available for {folder.FolderName} folder as this account now have '{FolderPermission.Add}' permission"
+                        $"Fail: Add action should be available for {folder.FolderName} folder as this account now have '{FolderPermission.CanAdd}' permission"
                     );
 
                     // This needs at least one entity in the folder, because the context click goes
@@ -278,13 +278,13 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Portal
                     var contextMenu = new ContextMenu(driver);
                     FrameworkUnitTestAssertion.Assert(
                         !contextMenu.HasActionPresent("Edit Flow"),
-                        $"Fail: Add action should not be available on any entity of {folder.FolderName} folder as this account now have '{FolderPermission.Edit}' permission"
+                        $"Fail: Add action should not be available on any entity of {folder.FolderName} folder as this account now have '{FolderPermission.CanEdit}' permission"
                     );
 
                     // The flags are combined so that Edit is added and Add is kept.
                     // SetAccountPermission replaces the account's permission, so passing Edit
                     // alone would drop Add.
-                    folderPermission = folderPermission | FolderPermission.Edit;
+                    folderPermission = folderPermission | FolderPermission.CanEdit;
                     FolderService.Instance.SetAccountPermission(UserContextHolder.GetCurrent(), folder.FolderID, username, folderPermission);
 
                     homePage = new HomePage(driver, usernamePasswordNoPermissions);
@@ -297,14 +297,14 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Portal
                     contextMenu = new ContextMenu(driver);
                     FrameworkUnitTestAssertion.Assert(
                         contextMenu.HasActionPresent("Edit Flow"),
-                        $"Fail: Add action should be available on any entity of {folder.FolderName} folder as this account now have '{FolderPermission.Edit}' permission"
+                        $"Fail: Add action should be available on any entity of {folder.FolderName} folder as this account now have '{FolderPermission.CanEdit}' permission"
                     );
 
                     var homePageWithPermissions = new HomePage(driver, usernamePasswordWithPermissions);
                     homePageWithPermissions.WaitForPortalSpinner();
                     // Passing false clears only the Edit flag through the UI. The last check then
                     // shows that the Edit Flow action goes away once Edit is removed.
-                    homePageWithPermissions.LeftPanel.FolderTree.SetFolderPermissionForAccount("permissions@qa.example", folder.FolderName, FolderPermission.Edit, false);
+                    homePageWithPermissions.LeftPanel.FolderTree.SetFolderPermissionForAccount("permissions@qa.example", folder.FolderName, FolderPermission.CanEdit, false);
 
                     homePage = new HomePage(driver, usernamePasswordNoPermissions);
                     homePage.WaitForPortalSpinner();
@@ -313,7 +313,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Portal
                     contextMenu = new ContextMenu(driver);
                     FrameworkUnitTestAssertion.Assert(
                         !contextMenu.HasActionPresent("Edit Flow"),
-                        $"Fail: Add action should not be available on any entity of {folder.FolderName} folder as '{FolderPermission.Edit}' permission of this account is revoked"
+                        $"Fail: Add action should not be available on any entity of {folder.FolderName} folder as '{FolderPermission.CanEdit}' permission of this account is revoked"
                     );
                 }
                 finally

@@ -50,7 +50,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report
                     runReportDialog.ReportViewerPart.ReportHeader.SearchAndEnter(value: "Peter");
 
                     //Report Header view(s)
-                    runReportDialog.ReportViewerPart.GridView.AssertColumnValues(columnHeader: firstNameColumnName,
+                    runReportDialog.ReportViewerPart.GridView.AssertColumnValues(columnName: firstNameColumnName,
                                                                        expectedColumnValues: firstNameExpectedValuesSearch, errorMessage: $"Fail : '{firstNameColumnName}' don't have expected row values after search operation performed");
                     
                     runReportDialog.ReportViewerPart.ReportHeader.ClickOnConfigurationIcon();
@@ -255,7 +255,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report
                     runReportDialog.ReportViewerPart.ReportHeader.LoadView(ReportViewMode.Grid);
                     runReportDialog.ReportViewerPart.ReportViewMode = ReportViewMode.Grid;
                     homePage.WaitUntilSpinnerGone();
-                    runReportDialog.ReportViewerPart.GridView.AssertColumnValues(columnHeader: firstNameColumnName,
+                    runReportDialog.ReportViewerPart.GridView.AssertColumnValues(columnName: firstNameColumnName,
                                                                        expectedColumnValues: expectedColumnValues, 
                                                                        errorMessage: $"Fail : Report : '{firstNameColumnName}' don't have expected row values after clear search operation performed",
                                                                        isExactMatch:false);

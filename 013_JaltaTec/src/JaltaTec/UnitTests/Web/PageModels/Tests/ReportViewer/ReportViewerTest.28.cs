@@ -189,8 +189,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.ReportViewer
                 reportViewerPart_AutoRefreshAndSearchBox.ReportViewer.GridView.SelectRowByText("GUEST");
 
                 string[] expectedColumnValue_GUEST = new string[] { "GUEST" };
-                reportViewerPart_AutoRefreshAndSearchBoxDisabled.ReportViewer.GridView.AssertColumnValues("Email Address", 0, expectedColumnValue_GUEST, failMessage: "Fail : RVSP : 'Email Address' column values are not matching with expected values after selecting Guest row in Parent report on the child report viewer which has auto-refresh and disabled search box as true.", timeOutInSecond: 10);
-                reportViewerPart_AutoRefreshFalseAndSearchBoxEnabled.ReportViewer.GridView.AssertColumnValues("Email Address", 0, expectedColumnValue_GUEST, failMessage: "Fail : RVSP : 'Email Address' column values are not matching with expected values after selecting Guest row in Parent report on the child report viewer which has auto-refresh as false and enable search box as true.", timeOutInSecond: 10);
+                reportViewerPart_AutoRefreshAndSearchBoxDisabled.ReportViewer.GridView.AssertColumnValues("Email Address", 0, expectedColumnValue_GUEST, failMessage: "Fail : RVSP : 'Email Address' column values are not matching with expected values after selecting Guest row in Parent report on the child report viewer which has auto-refresh and disabled search box as true.", timeOut: 10);
+                reportViewerPart_AutoRefreshFalseAndSearchBoxEnabled.ReportViewer.GridView.AssertColumnValues("Email Address", 0, expectedColumnValue_GUEST, failMessage: "Fail : RVSP : 'Email Address' column values are not matching with expected values after selecting Guest row in Parent report on the child report viewer which has auto-refresh as false and enable search box as true.", timeOut: 10);
 
                 // The row count is taken before the account is created, so the expected count is
                 // this value plus one. For example, 7 rows before the add means 8 are expected
@@ -207,9 +207,9 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.ReportViewer
 
                     // After the parent refreshes, each child must still show the GUEST selection,
                     // even though the parent's rows have changed.
-                    reportViewerPart_AutoRefreshAndSearchBoxDisabled.ReportViewer.GridView.AssertColumnValues("Email Address", 0, expectedColumnValue_GUEST, failMessage: "Fail : Child report does not show data when parent report refreshes via auto refresh property", timeOutInSecond: 10);
+                    reportViewerPart_AutoRefreshAndSearchBoxDisabled.ReportViewer.GridView.AssertColumnValues("Email Address", 0, expectedColumnValue_GUEST, failMessage: "Fail : Child report does not show data when parent report refreshes via auto refresh property", timeOut: 10);
 
-                    reportViewerPart_AutoRefreshFalseAndSearchBoxEnabled.ReportViewer.GridView.AssertColumnValues("Email Address", 0, expectedColumnValue_GUEST, failMessage: "Fail : Child report does not show data when parent report refreshes via auto refresh property", timeOutInSecond: 10);
+                    reportViewerPart_AutoRefreshFalseAndSearchBoxEnabled.ReportViewer.GridView.AssertColumnValues("Email Address", 0, expectedColumnValue_GUEST, failMessage: "Fail : Child report does not show data when parent report refreshes via auto refresh property", timeOut: 10);
                 }
                 finally
                 {
@@ -249,7 +249,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.ReportViewer
 
                     FrameworkUnitTestAssertion.Assert(dialog_SnacksTypeReport.ReportViewerPart.IsReportViewerPartLoaded(), $"'{reportName}' report not loaded");
                     FrameworkUnitTestAssertion.Assert(dialog_SnacksTypeReport.ReportViewerPart.GridView.IsViewLoaded(), "Report not loaded with Grid View");
-                    dialog_SnacksTypeReport.ReportViewerPart.GridView.AssertColumnValues("Item", 0, new string[] { "Burger" }, failMessage: "Column data value does not matcehde.", timeOutInSecond: 5);
+                    dialog_SnacksTypeReport.ReportViewerPart.GridView.AssertColumnValues("Item", 0, new string[] { "Burger" }, failMessage: "Column data value does not matcehde.", timeOut: 5);
 
                     // The row ID "0" is the first row, which is the "Burger" row checked just
                     // above.
@@ -262,7 +262,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.ReportViewer
                     dialog_SnacksTypeReport.ReportViewerPart.GridView.WaitUntilSpinnerGone();
                     // The new name must appear in the same dialog without reopening it. This shows
                     // that the row action updates the data that was kept.
-                    dialog_SnacksTypeReport.ReportViewerPart.GridView.AssertColumnValues("Item", 0, new string[] { "Vada Pav" }, failMessage: "Column data value does not matcehde.", timeOutInSecond: 5);
+                    dialog_SnacksTypeReport.ReportViewerPart.GridView.AssertColumnValues("Item", 0, new string[] { "Vada Pav" }, failMessage: "Column data value does not matcehde.", timeOut: 5);
                 }
                 finally
                 {

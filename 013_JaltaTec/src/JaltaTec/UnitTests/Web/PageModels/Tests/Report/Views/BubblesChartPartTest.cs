@@ -69,7 +69,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                 // 57, which is the sum of the two rows for ages 27 and 30. A different data set or
                 // a different click target changes these strings.
                 drillDownReport.ReportViewerPart.GridView.AssertGroupingRowHeader(expectedHeaders: new string[] { "Amelia [First Name] Sum(age): 57,Sum(height): 12", "27 [Age] Sum(age): 27,Sum(height): 6", "30 [Age] Sum(age): 30,Sum(height): 6" }, message: "Fail: Not getting expected group header on report drill down dialog which is opened after clicking on bubble tracker of matrix mode.");
-                drillDownReport.ReportViewerPart.GridView.AssertColumnValues(columnHeader: "Age", columnIndex: 2, expectedValues: new string[] { "27", "30" }, message: "Fail: Not getting expected values under 'Age' column on report drill down dialog which is opened after clicking on bubble tracker of matrix mode.");
+                drillDownReport.ReportViewerPart.GridView.AssertColumnValues(columnName: "Age", columnIndex: 2, expectedValues: new string[] { "27", "30" }, message: "Fail: Not getting expected values under 'Age' column on report drill down dialog which is opened after clicking on bubble tracker of matrix mode.");
                 drillDownReport.Close();
                 #endregion
 
@@ -110,7 +110,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                 // The drill-down shows the raw stored height with nine decimals, while the group
                 // header above rounds the same sum to 5. Both formats are asserted, so the text
                 // must match exactly.
-                drillDownReport.ReportViewerPart.GridView.AssertColumnValues(columnHeader: "Height", columnIndex: 1, expectedValues: new string[] { "5.100000000" }, message: "Fail: Not getting expected values under 'Height' column on report drill down dialog which is opened after clicking on bubble tracker of report sub totals mode.");
+                drillDownReport.ReportViewerPart.GridView.AssertColumnValues(columnName: "Height", columnIndex: 1, expectedValues: new string[] { "5.100000000" }, message: "Fail: Not getting expected values under 'Height' column on report drill down dialog which is opened after clicking on bubble tracker of report sub totals mode.");
                 drillDownReport.Close();
                 #endregion
 
@@ -162,7 +162,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                 drillDownReport.ReportViewerPart.ReportViewMode = ReportViewMode.Grid;
                 FrameworkUnitTestAssertion.Assert(expectedCondition: drillDownReport.ReportViewerPart.GridView.IsViewLoaded(), message: "Fail: Grid view is not loaded on report drill down dialog which is opened after clicking on bubble tracker.");
                 drillDownReport.ReportViewerPart.GridView.AssertGroupingRowHeader(expectedHeaders: new string[] { "Marta [First Name] Sum(age): 25,Sum(height): 6", "25 [Age] Sum(age): 25,Sum(height): 6" }, message: "Fail: Not getting expected group header on report drill down dialog which is opened after clicking on bubble tracker.");
-                drillDownReport.ReportViewerPart.GridView.AssertColumnValues(columnHeader: "First Name", columnIndex: 0, expectedValues: new string[] { "Marta" }, message: "Fail: Not getting expected values under 'First Name' column on report drill down dialog which is opened after clicking on bubble tracker.");
+                drillDownReport.ReportViewerPart.GridView.AssertColumnValues(columnName: "First Name", columnIndex: 0, expectedValues: new string[] { "Marta" }, message: "Fail: Not getting expected values under 'First Name' column on report drill down dialog which is opened after clicking on bubble tracker.");
                 drillDownReport.Close();
                 #endregion
 

@@ -356,7 +356,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 
                 // The view is switched through the UI helper first. The page model's mode is set
                 // only after the spinner is gone, so the model and the rendered view agree.
-                Common.CommonReportViewTest.SwitchViewMode(ReportViewMode.Grid, childreportViewerForAutoSelect);
+                CommonReportViewTest.SwitchViewMode(ReportViewMode.Grid, childreportViewerForAutoSelect);
                 childreportViewerForAutoSelect.WaitUntilSpinnerGone();
                 childreportViewerForAutoSelect.ReportViewer.ReportViewMode = ReportViewMode.Grid;
                 FrameworkUnitTestAssertion.Assert(childreportViewerForAutoSelect.ReportViewer.GridView.IsViewLoaded(), "Fail: ChildreportViewerForAutoSelect is not loaded with grid view after switching mode from charts view.");
@@ -371,7 +371,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 
                 // The child is switched back to charts and the chart type is set again after the
                 // reload, before any bubble assertions.
-                Common.CommonReportViewTest.SwitchViewMode(ReportViewMode.Charts, childreportViewerForAutoSelect);
+                CommonReportViewTest.SwitchViewMode(ReportViewMode.Charts, childreportViewerForAutoSelect);
                 childreportViewerForAutoSelect.WaitUntilSpinnerGone();
                 childreportViewerForAutoSelect.ReportViewer.ReportViewMode = ReportViewMode.Charts;
                 childreportViewerForAutoSelect.ReportViewer.ChartView.Type = ChartTypes.Bubbles;

@@ -105,7 +105,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                         // report's column order changes, these indexes must change with it.
                         // Passing waitForDataLoading lets the check poll up to 10 seconds while
                         // rows refresh after the change.
-                        reportViewer.ReportViewer.GridView.AssertColumnValues(sortedColumn1, 1, expectedValuesForSortingOnFirstPage, "Fail : After Applying sorting on Price column, values are not matching.", timeout: 10, waitForDataLoading: true);
+                        reportViewer.ReportViewer.GridView.AssertColumnValues(sortedColumn1, 1, expectedValuesForSortingOnFirstPage, "Fail : After Applying sorting on Price column, values are not matching.", timeOut: 10, waitForDataLoading: true);
 
                         //Verify Applied Sorting on screen as Asc direction
                         FrameworkUnitTestAssertion.Assert(
@@ -133,7 +133,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                         // two 1.0 prices and the second page is all 1.0. This only checks that
                         // paging continues the same sorted sequence and does not start over.
                         string[] expectedValuesForSortingOnSecondPage = { "1.000000000", "1.000000000", "1.000000000", "1.000000000", "1.000000000" };
-                        reportViewer.ReportViewer.GridView.AssertColumnValues(sortedColumn1, 1, expectedValuesForSortingOnSecondPage, "Fail : After Applying sorting on Price column, values are not matching.", timeout: 10, waitForDataLoading: true);
+                        reportViewer.ReportViewer.GridView.AssertColumnValues(sortedColumn1, 1, expectedValuesForSortingOnSecondPage, "Fail : After Applying sorting on Price column, values are not matching.", timeOut: 10, waitForDataLoading: true);
 
                         //Verify Second page active
                         FrameworkUnitTestAssertion.Assert(
@@ -181,7 +181,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                         //Verify values in column Price on all pages as per sorting
 
                         string[] expectedValuesForDescendingSortingOnFirstPage = { "8395.000000000", "7500.000000000", "7500.000000000", "7277.000000000", "7000.000000000" };
-                        reportViewer.ReportViewer.GridView.AssertColumnValues(sortedColumn1, 1, expectedValuesForDescendingSortingOnFirstPage, "Fail : After Applying sorting on Price column, values are not matching.", timeout: 10, waitForDataLoading: true);
+                        reportViewer.ReportViewer.GridView.AssertColumnValues(sortedColumn1, 1, expectedValuesForDescendingSortingOnFirstPage, "Fail : After Applying sorting on Price column, values are not matching.", timeOut: 10, waitForDataLoading: true);
 
                         //Verify Applied Sorting on screen as Desc direction
                         FrameworkUnitTestAssertion.Assert(
@@ -204,7 +204,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 
 
                         string[] expectedValuesForDescendingSortingOnSecondPage = { "6930.000000000", "6700.000000000", "6399.000000000", "6363.000000000", "6241.000000000" };
-                        reportViewer.ReportViewer.GridView.AssertColumnValues(sortedColumn1, 1, expectedValuesForDescendingSortingOnSecondPage, "Fail : After Applying sorting on Price column, values are not matching.", timeout: 10, waitForDataLoading: true);
+                        reportViewer.ReportViewer.GridView.AssertColumnValues(sortedColumn1, 1, expectedValuesForDescendingSortingOnSecondPage, "Fail : After Applying sorting on Price column, values are not matching.", timeOut: 10, waitForDataLoading: true);
 
                         //Verify Second page active
                         FrameworkUnitTestAssertion.Assert(
@@ -223,7 +223,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 
                         string[] expectedValuesForDescendingSortingOnLastPage =
                         { "0.000000000", "0.000000000", "0.000000000" };
-                        reportViewer.ReportViewer.GridView.AssertColumnValues(sortedColumn1, 1, expectedValuesForDescendingSortingOnLastPage, "Fail : After Applying sorting on Price column, values are not matching.", timeout: 10, waitForDataLoading: true);
+                        reportViewer.ReportViewer.GridView.AssertColumnValues(sortedColumn1, 1, expectedValuesForDescendingSortingOnLastPage, "Fail : After Applying sorting on Price column, values are not matching.", timeOut: 10, waitForDataLoading: true);
                         
                         //Verify Last page active
                         FrameworkUnitTestAssertion.Assert(
@@ -359,7 +359,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 
                         //Verify values in column DVD Title on all pages as per filtering
                         string[] expectedValuesOfDvdTitle = { "24: Season 6 / Premiere", "Country Dancing Advanced With Teresa Mason", "Brother Against Brother: The English Civil War", "Latin Dancing Advanced With Teresa Mason", "Terror Firmer (Special Edition/ R-Rated Version)" };
-                        reportViewer.ReportViewer.GridView.AssertColumnValues(TestConstants.GRID_HEADER_DVD_TITLE, 0, expectedValuesOfDvdTitle, "Fail : After filtering Status column with value as 'Out', DVD Title Column values are not matching ", timeout: 10, waitForDataLoading: true);
+                        reportViewer.ReportViewer.GridView.AssertColumnValues(TestConstants.GRID_HEADER_DVD_TITLE, 0, expectedValuesOfDvdTitle, "Fail : After filtering Status column with value as 'Out', DVD Title Column values are not matching ", timeOut: 10, waitForDataLoading: true);
 
                         //Verify that Last button disabled
                         FrameworkUnitTestAssertion.Assert(
@@ -379,7 +379,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                         // The second filtered page is checked by DVD Title only. It is reused
                         // below to confirm that the runtime filter produces the same paging.
                         string[] expectedValuesOfSecondpagedvdTitle = { "Bloody Mary", "Basketball Skills & Drills: Individual Defense", "Pitching Mechanics And Fundamentals", "Private Moments (2005)", "1-3-1 Half-Court Trap" };
-                        reportViewer.ReportViewer.GridView.AssertColumnValues(TestConstants.GRID_HEADER_DVD_TITLE, 0, expectedValuesOfSecondpagedvdTitle, "Fail : After filtering Status column with value as 'Out', DVD Title Column values are not matching ", timeout: 10, waitForDataLoading: true);
+                        reportViewer.ReportViewer.GridView.AssertColumnValues(TestConstants.GRID_HEADER_DVD_TITLE, 0, expectedValuesOfSecondpagedvdTitle, "Fail : After filtering Status column with value as 'Out', DVD Title Column values are not matching ", timeOut: 10, waitForDataLoading: true);
 
                         //Reset the Filter
                         reportViewer.ReportViewer.ReportHeader.ClickOnGridFilter().Reset();
@@ -412,7 +412,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                         homePage.WaitUntilSpinnerGone();
 
                         //Check if same result
-                        reportViewer.ReportViewer.GridView.AssertColumnValues(TestConstants.GRID_HEADER_DVD_TITLE, 0, expectedValuesOfDvdTitle, "Fail : After filtering Status column with value as 'Out', DVD Title Column values are not matching ", timeout: 10, waitForDataLoading: true);
+                        reportViewer.ReportViewer.GridView.AssertColumnValues(TestConstants.GRID_HEADER_DVD_TITLE, 0, expectedValuesOfDvdTitle, "Fail : After filtering Status column with value as 'Out', DVD Title Column values are not matching ", timeOut: 10, waitForDataLoading: true);
 
                         //Go to next page using page navigation
                         reportViewer.ReportViewer.NavigateGridPage(GridNavigation.Next);
@@ -420,7 +420,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 
 
                         //Check if same result
-                        reportViewer.ReportViewer.GridView.AssertColumnValues(TestConstants.GRID_HEADER_DVD_TITLE, 0, expectedValuesOfSecondpagedvdTitle, "Fail : After filtering Status column with value as 'Out', DVD Title Column values are not matching ", timeout: 10, waitForDataLoading: true);
+                        reportViewer.ReportViewer.GridView.AssertColumnValues(TestConstants.GRID_HEADER_DVD_TITLE, 0, expectedValuesOfSecondpagedvdTitle, "Fail : After filtering Status column with value as 'Out', DVD Title Column values are not matching ", timeOut: 10, waitForDataLoading: true);
 
                         //Reset the Filter
                         reportViewer.ReportViewer.ReportHeader.ClickOnGridFilter().Reset();
@@ -459,7 +459,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                         string[] expectedValuesOfStatus = { "Out", "Out", "Out", "Out", "Out" };
                         // Status values are read at column index 2 and must all be Out on both
                         // pages, both before and after the page reload.
-                        reportViewer.ReportViewer.GridView.AssertColumnValues(TestConstants.GRID_HEADER_STATUS_COLUMN, 2, expectedValuesOfStatus, $"Fail : After filtering {TestConstants.GRID_HEADER_STATUS_COLUMN} column with value as '{TestConstants.FILTER_OPERAND_OUT}', status Column values are not matching ", timeout: 10, waitForDataLoading: true);
+                        reportViewer.ReportViewer.GridView.AssertColumnValues(TestConstants.GRID_HEADER_STATUS_COLUMN, 2, expectedValuesOfStatus, $"Fail : After filtering {TestConstants.GRID_HEADER_STATUS_COLUMN} column with value as '{TestConstants.FILTER_OPERAND_OUT}', status Column values are not matching ", timeOut: 10, waitForDataLoading: true);
 
                         //Go to another Page and come back to test for filtered or not
                         homePage = new HomePage(driver, folderID, "List");
@@ -488,7 +488,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                             $"Fail: RVSP : Data row count does not match after column filtering on Status column. Expected row count: {TestConstants.SET_ROWS_PER_PAGE_TO_FIVE} but getting: {reportViewer.ReportViewer.GridView.GetDataRowsCount()}");
 
                         //Verify values in column Status on all pages as per filtering
-                        reportViewer.ReportViewer.GridView.AssertColumnValues(TestConstants.GRID_HEADER_STATUS_COLUMN, 2, expectedValuesOfStatus, $"Fail : After filtering {TestConstants.GRID_HEADER_STATUS_COLUMN} column with value as '{TestConstants.FILTER_OPERAND_OUT}', status Column values are not matching ", timeout: 10, waitForDataLoading: true);
+                        reportViewer.ReportViewer.GridView.AssertColumnValues(TestConstants.GRID_HEADER_STATUS_COLUMN, 2, expectedValuesOfStatus, $"Fail : After filtering {TestConstants.GRID_HEADER_STATUS_COLUMN} column with value as '{TestConstants.FILTER_OPERAND_OUT}', status Column values are not matching ", timeOut: 10, waitForDataLoading: true);
 
                         //Go to next page using page navigation
                         reportViewer.ReportViewer.NavigateGridPage(GridNavigation.Next);
@@ -501,7 +501,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 
 
                         //Verify values in column Status on all pages as per filtering
-                        reportViewer.ReportViewer.GridView.AssertColumnValues(TestConstants.GRID_HEADER_STATUS_COLUMN, 2, expectedValuesOfStatus, $"Fail : After filtering {TestConstants.GRID_HEADER_STATUS_COLUMN} column with value as '{TestConstants.FILTER_OPERAND_OUT}', {TestConstants.FILTER_OPERAND_OUT} Column values are not matching ", timeout: 10, waitForDataLoading: true);
+                        reportViewer.ReportViewer.GridView.AssertColumnValues(TestConstants.GRID_HEADER_STATUS_COLUMN, 2, expectedValuesOfStatus, $"Fail : After filtering {TestConstants.GRID_HEADER_STATUS_COLUMN} column with value as '{TestConstants.FILTER_OPERAND_OUT}', {TestConstants.FILTER_OPERAND_OUT} Column values are not matching ", timeOut: 10, waitForDataLoading: true);
 
                         //Reset the Filter
                         reportViewer.ReportViewer.ReportHeader.ClickOnGridFilter().Reset();
@@ -527,7 +527,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 
                         //Verify values in column Price on all pages as per Search
                         string[] expectedValuesOfPrice = { "14.000000000", "14.000000000", "14.000000000", "14.000000000", "14.000000000" };
-                        reportViewer.ReportViewer.GridView.AssertColumnValues(TestConstants.GRID_HEADER_PRICE_COLUMN, 1, expectedValuesOfPrice, $"Fail : Column '{TestConstants.GRID_HEADER_PRICE_COLUMN}' values not matching on first page after searching with the valid value", timeout: 10, waitForDataLoading: true);
+                        reportViewer.ReportViewer.GridView.AssertColumnValues(TestConstants.GRID_HEADER_PRICE_COLUMN, 1, expectedValuesOfPrice, $"Fail : Column '{TestConstants.GRID_HEADER_PRICE_COLUMN}' values not matching on first page after searching with the valid value", timeOut: 10, waitForDataLoading: true);
 
                         //Verify Pagination Controls appearing
                         FrameworkUnitTestAssertion.Assert(
@@ -544,7 +544,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                             $"Fail: RVSP : Data row count does not match on next page after searching as '14.000000000'. Expected row count: {TestConstants.SET_ROWS_PER_PAGE_TO_FIVE} but getting: {reportViewer.ReportViewer.GridView.GetDataRowsCount()}");
 
                         //Check Result
-                        reportViewer.ReportViewer.GridView.AssertColumnValues(TestConstants.GRID_HEADER_PRICE_COLUMN, 1, expectedValuesOfPrice, $"Fail : Column '{TestConstants.GRID_HEADER_PRICE_COLUMN}' values not matching on next page after searching with the valid value", timeout: 10, waitForDataLoading: true);
+                        reportViewer.ReportViewer.GridView.AssertColumnValues(TestConstants.GRID_HEADER_PRICE_COLUMN, 1, expectedValuesOfPrice, $"Fail : Column '{TestConstants.GRID_HEADER_PRICE_COLUMN}' values not matching on next page after searching with the valid value", timeOut: 10, waitForDataLoading: true);
                     }
                     finally
                     {

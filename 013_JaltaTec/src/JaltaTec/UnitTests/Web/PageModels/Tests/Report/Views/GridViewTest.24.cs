@@ -44,7 +44,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 				preference.GridIconType = GridIconType.Circle;
 				ModuleSettingsAccessor<PortalSettings>.SaveSettings();
 
-				HomePage homePage = new HomePage(driver, folderId: folderID, name: pageName);
+				HomePage homePage = new HomePage(driver, folderId: folderID, pageName: pageName);
 				// The first load waits up to 5 seconds for the portal spinner. The later reloads
 				// of the same page wait only 2.
 				homePage.WaitForPortalSpinner(TimeSpan.FromSeconds(5));
@@ -68,7 +68,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 					// Each style change is followed by a fresh HomePage and a fresh component
 					// lookup, so that the grid renders again under the newly saved setting. The
 					// earlier component reference belongs to the previous load.
-					homePage = new HomePage(driver, folderId: folderID, name: pageName);
+					homePage = new HomePage(driver, folderId: folderID, pageName: pageName);
 					homePage.WaitForPortalSpinner(TimeSpan.FromSeconds(2));
 					gridViewComponent = homePage.GetComponentByID<ReportViewerPart>(componentId);
 					gridViewComponent.ReportViewer.ReportViewMode = ReportViewMode.Grid;
@@ -83,7 +83,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 					preference.SelectedRowsStyle = SelectedRowsStyle.None;
 					ModuleSettingsAccessor<PortalSettings>.SaveSettings();
 
-					homePage = new HomePage(driver, folderId: folderID, name: pageName);
+					homePage = new HomePage(driver, folderId: folderID, pageName: pageName);
 					homePage.WaitForPortalSpinner(TimeSpan.FromSeconds(2));
 					gridViewComponent = homePage.GetComponentByID<ReportViewerPart>(componentId);
 					gridViewComponent.ReportViewer.ReportViewMode = ReportViewMode.Grid;
@@ -97,7 +97,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 					preference.SelectedRowsStyle = SelectedRowsStyle.Border;
 					ModuleSettingsAccessor<PortalSettings>.SaveSettings();
 
-					homePage = new HomePage(driver, folderId: folderID, name: pageName);
+					homePage = new HomePage(driver, folderId: folderID, pageName: pageName);
 					homePage.WaitForPortalSpinner(TimeSpan.FromSeconds(2));
 					gridViewComponent = homePage.GetComponentByID<ReportViewerPart>(componentId);
 					gridViewComponent.ReportViewer.ReportViewMode = ReportViewMode.Grid;
@@ -109,7 +109,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 					preference.SelectedRowsStyle = SelectedRowsStyle.Underline;
 					ModuleSettingsAccessor<PortalSettings>.SaveSettings();
 
-					homePage = new HomePage(driver, folderId: folderID, name: pageName);
+					homePage = new HomePage(driver, folderId: folderID, pageName: pageName);
 					homePage.WaitForPortalSpinner(TimeSpan.FromSeconds(2));
 					gridViewComponent = homePage.GetComponentByID<ReportViewerPart>(componentId);
 					gridViewComponent.ReportViewer.ReportViewMode = ReportViewMode.Grid;
@@ -127,7 +127,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 					//VALIDATING ROW ICONS GHOSTCIRCLE
 					preference.GridIconType = GridIconType.GhostCircle;
 					ModuleSettingsAccessor<PortalSettings>.SaveSettings();
-					homePage = new HomePage(driver, folderId: folderID, name: pageName);
+					homePage = new HomePage(driver, folderId: folderID, pageName: pageName);
 					homePage.WaitForPortalSpinner(TimeSpan.FromSeconds(2));
 					gridViewComponent = homePage.GetComponentByID<ReportViewerPart>(componentId);
 					gridViewComponent.ReportViewer.ReportViewMode = ReportViewMode.Grid;
@@ -139,7 +139,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 					//VALIDATING ROW ICONS NONE
 					preference.GridIconType = GridIconType.None;
 					ModuleSettingsAccessor<PortalSettings>.SaveSettings();
-					homePage = new HomePage(driver, folderId: folderID, name: pageName);
+					homePage = new HomePage(driver, folderId: folderID, pageName: pageName);
 					homePage.WaitForPortalSpinner(TimeSpan.FromSeconds(2));
 					gridViewComponent = homePage.GetComponentByID<ReportViewerPart>(componentId);
 					gridViewComponent.ReportViewer.ReportViewMode = ReportViewMode.Grid;
@@ -194,7 +194,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 			WebTestRunner.RunTest(test: driver =>
 			{
 				//RESET FROM VIA NAVIGTAION BAR WHEN THE LOADED REPORT VIEW STATE HAS BEEN CHANGED.
-				HomePage homePage = new HomePage(driver, folderId: "d14e2793-3f1a-11e8-9bd3-902b34bb47a3", name: "RunTimeFilterOnColumnsAndCalculatedColumns");
+				HomePage homePage = new HomePage(driver, folderId: "d14e2793-3f1a-11e8-9bd3-902b34bb47a3", pageName: "RunTimeFilterOnColumnsAndCalculatedColumns");
 				homePage.WaitForPortalSpinner(TimeSpan.FromSeconds(5));
 				// The two report parts on this page are exercised separately. This one is reset
 				// through the grid filter reset, the second one through its filter utility.
@@ -225,7 +225,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 						, $"Fail : RVSP : After Grouping, Group icon on '{firstNameColumnName}' column has to be visible, But it is invisible here");
 
 					//VALIDATING AFTER GROUPING HAS BEEN DONE, THE MAIN ROWS GETS COLLAPSED AND GROUP ROW IS SHOWN.
-					GroupRow[] nameGroupings = { new GroupRow(groupedValue: "Alden"), new GroupRow(groupedValue: "Bexley"), new GroupRow(groupedValue: "Corwin"), new GroupRow(groupedValue: "Dorian") };
+					GroupRow[] nameGroupings = { new GroupRow(group: "Alden"), new GroupRow(group: "Bexley"), new GroupRow(group: "Corwin"), new GroupRow(group: "Dorian") };
 
 					FrameworkUnitTestAssertion.Assert(runTimeFilteringOnColumns.ReportViewer.GridView.HasGroupingRowsPresentInHierarchical(nameGroupings)
 						, $"Fail : RVSP : After performing grouping on '{firstNameColumnName}' column, Grouping rows data not matching with expected values");
@@ -393,7 +393,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 				const string pageName = "BasicGridViewTestPage";
 				// Logs in as the translation account, whose language setting makes column titles
 				// appear translated.
-				HomePage homePage = new HomePage(driver, folderId: GRID_VIEW_FOLDER_ID, name: pageName, username: "TRANSLATION ACCOUNT", password: "PASSWORD_PLACEHOLDER");
+				HomePage homePage = new HomePage(driver, folderId: GRID_VIEW_FOLDER_ID, pageName: pageName, username: "TRANSLATION ACCOUNT", password: "PASSWORD_PLACEHOLDER");
 				homePage.WaitForPortalSpinner(TimeSpan.FromSeconds(5));
 				const string componentId = "f82b7275-9285-41a6-96e2-7877b6d98994";
 				var gridViewComponent = homePage.GetComponentByID<ReportViewerPart>(componentId);
