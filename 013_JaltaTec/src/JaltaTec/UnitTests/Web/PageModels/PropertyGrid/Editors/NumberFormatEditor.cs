@@ -1,4 +1,3 @@
-using System.Linq;
 using JaltaTec.UnitTests.Web.Extenders;
 using OpenQA.Selenium;
 using System.Linq;
