@@ -261,10 +261,10 @@ namespace TorveNor.Utilities
 				// entries are kept.
 				if (IntPtr.Size == 8){
 					//64 bit process: read the 32 bit registry location
-					sharedKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Wow6432Node\Decisions\Shared");
+					sharedKey = Microsoft.Win32.Registry.LocalMachine?.OpenSubKey(@"SOFTWARE\Wow6432Node\Decisions\Shared");
 				}
 				else {
-					sharedKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Decisions\Shared");
+					sharedKey = Microsoft.Win32.Registry.LocalMachine?.OpenSubKey(@"SOFTWARE\Decisions\Shared");
 				}
 
                 if (sharedKey != null)

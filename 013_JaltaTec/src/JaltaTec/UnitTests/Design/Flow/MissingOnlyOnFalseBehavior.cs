@@ -15,6 +15,6 @@ namespace JaltaTec.UnitTests.Design.Flow
 		/// <summary>
 		/// Missing values count as missing only when the rule evaluates false.
 		/// </summary>
-		public override EvaluateMissing EvaluteMissingPolicy => EvaluateMissing.OnlyOnFalse;
+		public override EvaluateMissing EvaluteMissingPolicy => EvaluateMissing.ChangesRuleOutcome;
 	}
 }
