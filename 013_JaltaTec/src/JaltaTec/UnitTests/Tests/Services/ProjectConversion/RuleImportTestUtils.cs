@@ -55,12 +55,12 @@ namespace JaltaTec.UnitTests.Tests.Services.ProjectConversion
                     }
                 },
                 Description = "test 2",
-                StatementsGroupsType = GroupType.AND,
+                StatementsGroupsType = GroupType.And,
                 Statements = new ConvertedRuleStatement[]
                 {
                     new ConvertedRuleStatement
                     {
-                        GroupType = GroupType.AND,
+                        GroupType = GroupType.And,
                         GroupStatements = new ConvertedStatementData[]
                         {
                             new ConvertedStatementData
@@ -92,7 +92,7 @@ namespace JaltaTec.UnitTests.Tests.Services.ProjectConversion
                     },
                     new ConvertedRuleStatement
                     {
-                        GroupType = GroupType.OR,
+                        GroupType = GroupType.Or,
                         GroupStatements = new ConvertedStatementData[]
                         {
                             new ConvertedStatementData
@@ -135,7 +135,7 @@ namespace JaltaTec.UnitTests.Tests.Services.ProjectConversion
         /// </summary>
         public static void DeleteRule(ConvertedRule ruleData)
         {
-            ElementRegistrationUtils.Fetch(ruleData.RuleId, throwException: false, ignoreCache: false)?.Delete();
+            ElementRegistrationUtils.Fetch(ruleData.RuleId, errorIfNotFound: false)?.Delete();
         }
 
         /// <summary>
