@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Decisions.JSONClassGenerator;
+using Newtonsoft.Json;
 using TorveNor.Data.DataTypes;
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer.Services.CodeBucket;
@@ -53,11 +54,19 @@ namespace TorveNor.Design.DataStructure
             if (entity == null)
                 throw new ArgumentNullException("entity");
             if (entity.JsonData == null || entity.JsonData.Length == 0)
-                throw new LoggedException("JSON data missing");
+                throw new BusinessRuleException("Json data is not specified");
 
             string name = StringUtils.StripInvalidCharactersFromLanguageName(entity.EntityName);
             string nameSpace = string.IsNullOrWhiteSpace(entity.DataTypeNamespace) ? "Decisions.JsonStructures." + name : entity.DataTypeNamespace;
-            string source = JSONGenerator.GenerateClasses(entity.JsonData, nameSpace, name, entity.AllowNullableValues);
+            string source;
+            try
+            {
+                source = JSONGenerator.GenerateClasses(entity.JsonData, nameSpace, name, entity.AllowNullableValues);
+            }
+            catch (JsonReaderException e)
+            {
+                throw new BusinessRuleException("Invalid Json: " + e.Message);
+            }
 
             FileData file = new FileData("JsonDataTypes.cs", Encoding.UTF8.GetBytes(source));
             AssemblyNameReference[] references = DotNetReferences.Select(r => new AssemblyNameReference(r)).ToArray();

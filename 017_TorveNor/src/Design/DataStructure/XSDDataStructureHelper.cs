@@ -34,19 +34,26 @@ namespace TorveNor.Design.DataStructure
             if (entity == null)
                 throw new ArgumentNullException("entity");
 
-            FileData[] files = (entity.XsdData ?? new FileData[0]).Where(f => f != null && f.Contents != null && f.Contents.Length > 0).ToArray();
+            FileData[] files = (entity.XsdData ?? new FileData[0]).Where(f => f != null).ToArray();
             if (files.Length == 0)
                 throw new BusinessRuleException("XSD data is not specified");
 
             XmlSchemaSet schemas = new XmlSchemaSet();
-            foreach (FileData file in files)
+            try
             {
-                using (XmlReader reader = XmlReader.Create(new MemoryStream(file.Contents)))
+                foreach (FileData file in files)
                 {
-                    schemas.Add(XmlSchema.Read(reader, null));
+                    using (XmlReader reader = XmlReader.Create(new MemoryStream(file.Contents ?? new byte[0])))
+                    {
+                        schemas.Add(XmlSchema.Read(reader, null));
+                    }
                 }
+                schemas.Compile();
             }
-            schemas.Compile();
+            catch (Exception e) when (e is XmlException || e is XmlSchemaException)
+            {
+                throw new BusinessRuleException("Invalid Xsd: " + e.Message);
+            }
 
             string name = StringUtils.StripInvalidCharactersFromLanguageName(entity.EntityName);
             return CompileAndRegister(schemas, "Decisions.XSDStructures." + name, CODE_BUCKET_PREFIX + name, XSD_STRUCTURES_FOLDER_PATH + name);

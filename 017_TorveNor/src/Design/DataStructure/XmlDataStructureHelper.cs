@@ -29,11 +29,18 @@ namespace TorveNor.Design.DataStructure
                 throw new BusinessRuleException("Xml data is not specified");
 
             XmlSchemaSet schemas;
-            using (XmlReader reader = XmlReader.Create(new MemoryStream(entity.XmlData)))
+            try
             {
-                schemas = new XmlSchemaInference().InferSchema(reader);
+                using (XmlReader reader = XmlReader.Create(new MemoryStream(entity.XmlData)))
+                {
+                    schemas = new XmlSchemaInference().InferSchema(reader);
+                }
+                schemas.Compile();
             }
-            schemas.Compile();
+            catch (Exception e) when (e is XmlException || e is XmlSchemaException || e is XmlSchemaInferenceException)
+            {
+                throw new BusinessRuleException("Invalid Xml: " + e.Message);
+            }
 
             string name = StringUtils.StripInvalidCharactersFromLanguageName(entity.EntityName);
             return XSDDataStructureHelper.CompileAndRegister(schemas, "Decisions.XmlStructures." + name, CODE_BUCKET_PREFIX + name, XML_STRUCTURES_FOLDER_PATH + name);
