@@ -36,8 +36,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls
             // The tree div is located once here; FolderTree and NavigationTree keep this same
             // element.
             navigationTreeDiv = FindElementByCss(ControlLayoutElement, navigationTreeDivSelector);
-            // The tree is created with element updating turned on.
-            FolderTree = new TreeView(_driver, navigationTreeDiv, enableElementUpdator: true);
+            // The tree looks its nodes up again when a re-render leaves them stale.
+            FolderTree = new TreeView(_driver, navigationTreeDiv);
             this.NavigationTree = new NavigationTree(this._driver, FolderTree, navigationTreeDiv);
         }
 
