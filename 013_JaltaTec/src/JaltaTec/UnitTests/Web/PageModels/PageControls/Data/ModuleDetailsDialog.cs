@@ -12,7 +12,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.PageControls.Data
         /// ".dp-module-details" container.
         /// </summary>
         public ModuleDetailsDialog(BasePage page, string moduleName) :
-            base(page, moduleName, ".dp-module-details", hasHeader:true, movable:true)
+            base(page, moduleName, ".dp-module-details")
         {
         }
 

@@ -211,13 +211,13 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Portal
                 // A folder added to Recent starts collapsed there, even when the same folder is
                 // open in the main tree.
                 FrameworkUnitTestAssertion.Assert(
-                    !homePage.LeftPanel.FolderTree.IsChildNodeExpanded("Recent", path,skipWait: true),
+                    !homePage.LeftPanel.FolderTree.IsChildNodeExpanded("Recent", path, wait: false),
                     "Fail: 'UI Testing' child node of 'Recent' parent node is not get collapsed.");
 
                 homePage.LeftPanel.FolderTree.ExpandChildNode("Recent", path);
                 homePage.LeftPanel.FolderTree.WaitForTreeLoading();
                 FrameworkUnitTestAssertion.Assert(
-                    homePage.LeftPanel.FolderTree.IsChildNodeExpanded("Recent", path, skipWait:true),
+                    homePage.LeftPanel.FolderTree.IsChildNodeExpanded("Recent", path, wait: false),
                     "Fail: 'UI Testing' child node of 'Recent' parent node is not get expanded.");
 
                 homePage.LeftPanel.FolderTree.Collapse("Recent");
