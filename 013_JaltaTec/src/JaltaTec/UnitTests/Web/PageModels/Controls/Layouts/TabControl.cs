@@ -198,7 +198,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls.Layouts
             return tabContainer.HasClass("dp-tabs--header-left");
         }
 
-        public void AssertTabs(string[] tab)
+        public void AssertTabs(params string[] tab)
         {
             string[] actualTabs = tabContainer.FindElementSafe(By.ClassName("ui-tabs-nav")).FindElementsSafe(By.ClassName("ui-tabs-anchor")).Select(s => s.Text).ToArray();
             // Order matters: the tab texts must match the expected list position by position.

@@ -209,7 +209,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Layouts
                 customErrorEventButton.Click();
                 // The rule is reported on the canvas only. The text box and the button that
                 // triggered it must stay free of validations.
-                FrameworkUnitTestAssertion.Assert(customErrorCanvas.HasValidationWithMessage("Fatal Validation Rule Broken: Textbox value should contain admin.", closePopUp: customErrorCanvas.Name), "Fail: Canvas layout does not has expected validation message.");
+                FrameworkUnitTestAssertion.Assert(customErrorCanvas.HasValidationWithMessage("Fatal Validation Rule Broken: Textbox value should contain admin.", controlName: customErrorCanvas.Name), "Fail: Canvas layout does not has expected validation message.");
                 FrameworkUnitTestAssertion.Assert(!customErrorTextBox.HasValidations(), "Fail: After clicking on event button, expected no validation on textbox, but validation is shown.");
                 FrameworkUnitTestAssertion.Assert(!customErrorEventButton.HasValidations(), "Fail: After clicking on event button, expected no validation on event button, but validation is shown.");
 
@@ -224,7 +224,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Layouts
                 FrameworkUnitTestAssertion.Assert(customWarningCanvas.HasNoValidations(), "Fail: On load, expected no validation on canvas layout.");
 
                 customWarningEventButton.Click();
-                FrameworkUnitTestAssertion.Assert(customWarningCanvas.HasValidationWithMessage("Warning Validation Rule Broken: Textbox value should contain admin.", closePopUp: customWarningCanvas.Name), "Fail: Canvas layout does not has expected validation message.");
+                FrameworkUnitTestAssertion.Assert(customWarningCanvas.HasValidationWithMessage("Warning Validation Rule Broken: Textbox value should contain admin.", controlName: customWarningCanvas.Name), "Fail: Canvas layout does not has expected validation message.");
                 FrameworkUnitTestAssertion.Assert(!customWarningTextBox.HasValidations(), "Fail: After clicking on event button, expected no validation on textbox, but validation is shown.");
                 FrameworkUnitTestAssertion.Assert(!customWarningEventButton.HasValidations(), "Fail: After clicking on event button, expected no validation on event button, but validation is shown.");
                 customWarningTextBox.Text = "admin";

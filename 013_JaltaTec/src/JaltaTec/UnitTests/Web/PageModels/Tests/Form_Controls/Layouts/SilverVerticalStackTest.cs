@@ -250,7 +250,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Layouts
 				eventButtonFatalRule.Click();
 				// The broken rule is reported on the stack only. The text box and the event button
 				// that set it off must show no validation of their own.
-				FrameworkUnitTestAssertion.Assert(verticalStackFatal.HasValidationWithMessage($"Fatal Validation Rule Broken: Textbox value should contain admin.", customValidationName: verticalStackFatal.Name), "Fail: verticalStack layout does not has expected validation message.");
+				FrameworkUnitTestAssertion.Assert(verticalStackFatal.HasValidationWithMessage($"Fatal Validation Rule Broken: Textbox value should contain admin.", controlName: verticalStackFatal.Name), "Fail: verticalStack layout does not has expected validation message.");
 				FrameworkUnitTestAssertion.Assert(!textboxFatalRule.HasValidations(), "Fail: After clicking on event button, expected no validation on textbox, but validation is shown.");
 				FrameworkUnitTestAssertion.Assert(!eventButtonFatalRule.HasValidations(), "Fail: After clicking on event button, expected no validation on event button, but validation is shown.");
 
@@ -265,7 +265,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Layouts
 				// message changes.
 				FrameworkUnitTestAssertion.Assert(verticalStackWarning.HasNoValidations(), "Fail: On load, expected no validation on verticalStack layout.");
 				eventButtonWarningRule.Click();
-				FrameworkUnitTestAssertion.Assert(verticalStackWarning.HasValidationWithMessage($"Warning Validation Rule Broken: Textbox value should contain admin.", customValidationName: verticalStackWarning.Name), "Fail: verticalStack layout does not has expected validation message.");
+				FrameworkUnitTestAssertion.Assert(verticalStackWarning.HasValidationWithMessage($"Warning Validation Rule Broken: Textbox value should contain admin.", controlName: verticalStackWarning.Name), "Fail: verticalStack layout does not has expected validation message.");
 				FrameworkUnitTestAssertion.Assert(!textboxWarningRule.HasValidations(), "Fail: After clicking on event button, expected no validation on textbox, but validation is shown.");
 				FrameworkUnitTestAssertion.Assert(!eventButtonWarningRule.HasValidations(), "Fail: After clicking on event button, expected no validation on event button, but validation is shown.");
 
