@@ -64,7 +64,7 @@ public class BlurbView : BaseReportView, IRowsValueProvider
     /// </summary>
     /// <param name="rowValues"></param>
     /// <returns></returns>
-    public bool HasExpectedRowsValue(String[] rowValues)
+    public bool HasExpectedRowsValue(params String[] rowValues)
     {
         // The comparison depends on order and on exact trimmed text, so rows in a different order
         // do not match.

@@ -131,7 +131,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls
             searchbox.SendKeys(Keys.Enter);
         }
 
-        public bool HasCheckBoxes(string[] checkBoxesName)
+        public bool HasCheckBoxes(params string[] checkBoxesName)
         {
             var result = false;
             var allCheckboxes = new List<string>();

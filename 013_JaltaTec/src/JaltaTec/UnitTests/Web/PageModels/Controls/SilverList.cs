@@ -138,7 +138,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls
 
         }
 
-        public void MultiSelectItemUsingControlKey(string[] itemToSelect)
+        public void MultiSelectItemUsingControlKey(params string[] itemToSelect)
         {
             WaitableDriver.DoSafeFromStaling(() =>
             {

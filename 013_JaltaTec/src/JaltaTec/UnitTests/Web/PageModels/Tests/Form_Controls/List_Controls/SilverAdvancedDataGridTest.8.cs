@@ -159,7 +159,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
                 // order of the source grids.
                 var expectedColumnDataSecond = new[] { "David", "Tom" };
 
-                FrameworkUnitTestAssertion.Assert(dataGridControl.HasCellsValueMatchedByColumnNameWithWait("FullName", expectedColumnDataSecond, timeoutInSeconds: 10), "Fail: On 2nd form data grid does not get updated value via data flow which gets triggered on advanced data grid selection change event, Expected: " + String.Join(",", expectedColumnDataSecond) + " and Actual: " + string.Join(",", dataGridControl.GetCellValuesFromAllrowsByColumnName("FullName")));
+                FrameworkUnitTestAssertion.Assert(dataGridControl.HasCellsValueMatchedByColumnNameWithWait("FullName", expectedColumnDataSecond, timeout: 10), "Fail: On 2nd form data grid does not get updated value via data flow which gets triggered on advanced data grid selection change event, Expected: " + String.Join(",", expectedColumnDataSecond) + " and Actual: " + string.Join(",", dataGridControl.GetCellValuesFromAllrowsByColumnName("FullName")));
 
                 advancedGridControlTwo.EditCellSetValue(0, "Full Name", "David", 0);
 
@@ -171,7 +171,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
                 // This grid was asserted empty before the edit, so a count of 2 here can only come
                 // from the flow started by the value change event of the second advanced grid.
                 FrameworkUnitTestAssertion.Assert(dataGridControlTwo.TotalRowCountWithWait(2, TimeSpan.FromSeconds(10)), $"Fail: On 2nd form data grid 2 does not get data via data flow which gets triggered via value change event of advanced data grid 2, expected row count is '2' and getting '{dataGridControlTwo.TotalRowCount()}'");
-                FrameworkUnitTestAssertion.Assert(dataGridControlTwo.HasCellsValueMatchedByColumnNameWithWait("FullName", expectedColumnDataSecond, timeoutInSeconds: 10), "Fail: On 2nd form data grid does not get updated value via data flow which gets triggered on advanced data grid value change event, Expected: " + String.Join(",", expectedColumnDataSecond) + " and Actual: " + string.Join(",", dataGridControlTwo.GetCellValuesFromAllrowsByColumnName("FullName")));
+                FrameworkUnitTestAssertion.Assert(dataGridControlTwo.HasCellsValueMatchedByColumnNameWithWait("FullName", expectedColumnDataSecond, timeout: 10), "Fail: On 2nd form data grid does not get updated value via data flow which gets triggered on advanced data grid value change event, Expected: " + String.Join(",", expectedColumnDataSecond) + " and Actual: " + string.Join(",", dataGridControlTwo.GetCellValuesFromAllrowsByColumnName("FullName")));
             });
         }
 
