@@ -86,7 +86,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.ReportViewer
                     reportViewerPartAsCalendar.ReportViewer.CalendarView.CalendarViewMode = CalendarView.CalendarType.Month;
                     // The calendar is checked with IsDataLoaded instead of only a spinner wait.
                     // This confirms the month grid has rendered before events are counted.
-                    FrameworkUnitTestAssertion.Assert(reportViewerPartAsCalendar.ReportViewer.IsDataLoaded(wait: 5), "Fail : Data is not loaded on Report viewer with Calendar View");
+                    FrameworkUnitTestAssertion.Assert(reportViewerPartAsCalendar.ReportViewer.IsDataLoaded(timeout: 5), "Fail : Data is not loaded on Report viewer with Calendar View");
 
                     ReportViewerPart reportViewerPartAsChart = homePage.GetComponentByID<ReportViewerPart>("2aeaa56d-3bc7-4368-855a-59e1f2d1f078");
                     reportViewerPartAsChart.ReportViewer.ReportViewMode = ReportViewMode.Charts;
@@ -147,7 +147,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.ReportViewer
                     FrameworkUnitTestAssertion.Assert(reportViewerPartAsChart.ReportViewer.ChartView.Pies.IsTypeViewLoaded(), "Fail: Pies Chart view is not loaded as default view on report viewer when no other charts type is present on report.");
                     // The pie label check waits up to 20 seconds, longer than any other wait,
                     // because the chart redraws only after the new data arrives.
-                    FrameworkUnitTestAssertion.Assert(reportViewerPartAsChart.ReportViewer.ChartView.Pies.PieChart.HasPieLabel("Martin 1", wait: 20), "Fail: 'Martin 1' pie label is not displayed on reportViewerPartAsChart, hence pie charts view does not get refresh after adding data and running a flow with key event as 'a' and Group as 'ADMINISTRATOR, while logged in as 'ADMINISTRATOR ACCOUNT' and Report Viewer has Report Key as 'a'.");
+                    FrameworkUnitTestAssertion.Assert(reportViewerPartAsChart.ReportViewer.ChartView.Pies.PieChart.HasPieLabel("Martin 1", timeout: 20), "Fail: 'Martin 1' pie label is not displayed on reportViewerPartAsChart, hence pie charts view does not get refresh after adding data and running a flow with key event as 'a' and Group as 'ADMINISTRATOR, while logged in as 'ADMINISTRATOR ACCOUNT' and Report Viewer has Report Key as 'a'.");
                 }
                 finally
                 {

@@ -15,7 +15,6 @@ using Newtonsoft.Json.Linq;
 using NUnit.Framework;
 using OpenQA.Selenium;
 using OpenQA.Selenium.Remote;
-using ReportView = JaltaTec.UnitTests.Web.PageModels.Views.Tests.ReportView;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.ReportViewer
 {
