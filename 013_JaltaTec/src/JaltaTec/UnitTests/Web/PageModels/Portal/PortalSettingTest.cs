@@ -13,7 +13,7 @@ using JaltaTec.UnitTests.Web.PageModels.Action;
 using JaltaTec.UnitTests.Web.PageModels.Portal;
 using NUnit.Framework;
 using OpenQA.Selenium.Remote;
-using Silverdark.Core;
+using Welnotec.Core;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Portal
 {

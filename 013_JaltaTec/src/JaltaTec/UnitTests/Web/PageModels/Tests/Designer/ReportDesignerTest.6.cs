@@ -311,7 +311,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
                     iconImageEditor.PickValue();
                     var imagePickerDialog = new ImagePickerDialog(addColorIconRuleDialog, "Pick Image");
                     // 'youtube-logo' is the image the 'Image' checks on row "3" below expect.
-                    imagePickerDialog.SearchAndselectIcon(value: "youtube-logo");
+                    imagePickerDialog.SearchAndselectIcon(iconName: "youtube-logo");
                     imagePickerDialog.ClickOnPickButton();
 
                     //Submit value on property grid

@@ -20,7 +20,7 @@ using NUnit.Framework;
 using OpenQA.Selenium;
 using OpenQA.Selenium.Remote;
 using OpenQA.Selenium.Support.PageObjects;
-using Silverdark.Core;
+using Welnotec.Core;
 using System;
 using System.Collections.Generic;
 

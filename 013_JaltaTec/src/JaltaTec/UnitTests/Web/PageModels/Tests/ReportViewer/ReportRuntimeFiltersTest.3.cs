@@ -48,7 +48,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.ReportViewer
                 homePage.WaitForPortalSpinner();
 
                 // The dialog is looked up by the same title that was used for the row action.
-                RunReportDialog runReportDialog = new RunReportDialog(homePage, title: reportName);
+                RunReportDialog runReportDialog = new RunReportDialog(homePage, dialogTitle: reportName);
 
                 // Step 2 : Verify max and min row values for numeric column(Price) when report is loaded with default filter values
                 homePage.WaitUntilSpinnerGone();
@@ -90,7 +90,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.ReportViewer
 
                     // Note : I need to create a new run report dialog here because kendo has some issue after applying filter
                     // So I need to create a new run report dialog 
-                    runReportDialog = new RunReportDialog(homePage, title: reportName);
+                    runReportDialog = new RunReportDialog(homePage, dialogTitle: reportName);
                     // This is a fresh dialog object, so grid mode is set again before its GridView
                     // is read.
                     runReportDialog.ReportViewerPart.ReportViewMode = ReportViewMode.Grid;

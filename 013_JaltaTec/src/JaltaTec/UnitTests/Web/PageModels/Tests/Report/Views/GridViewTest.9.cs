@@ -65,8 +65,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                     FrameworkUnitTestAssertion.Assert(reportViewerPart.ReportViewer.GridView.HasGroupingByColumn(columnName), $"Fail : RVSP : After Grouping, Group icon on '{columnName}' column has to be visible, But it is invisible here");
 
                     List<GroupRow> expectedGroupingRows = new List<GroupRow>();
-                    GroupRow groupRow = new GroupRow(groupValue: "False");
-                    GroupRow groupRow2 = new GroupRow(groupValue: "True");
+                    GroupRow groupRow = new GroupRow(group: "False");
+                    GroupRow groupRow2 = new GroupRow(group: "True");
                     expectedGroupingRows.Add(groupRow);
                     expectedGroupingRows.Add(groupRow2);
 
