@@ -472,7 +472,9 @@ namespace TorveNor.Design.DataStructure
             List<AbstractAssemblyReference> references = new List<AbstractAssemblyReference>();
             foreach (EnumDataType enumType in new ORM<EnumDataType>().Fetch())
                 files.Add(generator.GenerateCodeFromEnumDataType(enumType));
-            foreach (DefinedDataStructure structure in new ORM<DefinedDataStructure>().Fetch().Where(s => s.HasRealType))
+            DynamicORM orm = new DynamicORM();
+            foreach (DefinedDataStructure structure in GetDataTypeClasses().Where(t => typeof(DefinedDataStructure).IsAssignableFrom(t))
+                .SelectMany(t => orm.Fetch(t).OfType<DefinedDataStructure>()).Where(s => s.HasRealType))
             {
                 files.AddRange(generator.GenerateCodeFromDefinedDataStructure(structure));
                 references.AddRange(generator.GetReferencedAssembliesFromDefinedDataStructure(structure).Where(r => !references.Contains(r)));
