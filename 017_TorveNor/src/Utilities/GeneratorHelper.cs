@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using TorveNor.Design.Flow.Mapping;
 
 namespace TorveNor.Utilities
@@ -37,6 +38,16 @@ namespace TorveNor.Utilities
                 return GetFullTypeName(nativeType, dataDescription.IsList);
             }
             return dataDescription.FullTypeName + (dataDescription.IsList ? "[]" : string.Empty);
+        }
+
+        /// <summary>
+        /// True when the loaded type of this name holds an ORM primary key field, so that a class
+        /// generated on it declares none of its own.
+        /// </summary>
+        public bool HasPrimaryKey(string typeName)
+        {
+            Type type = string.IsNullOrEmpty(typeName) ? null : TypeUtilities.FindTypeByFullName(typeName, true);
+            return type != null && Data.DataUtilities.GetDataMemberAccessorsForClass(type, true, false).Any(m => TorveNor.Data.ORMapper.ORMFieldAttribute.Of(m) is TorveNor.Data.ORMapper.ORMPrimaryKeyFieldAttribute);
         }
     }
 }
