@@ -124,7 +124,7 @@ namespace TorveNor.Design.Flow {
         /// Assumes the flow has at least one outcome with non-null output data, as
         /// IsValidConverterAnchorFlow checks; otherwise this throws.
         /// </summary>
-        internal static DataDescription? GetConverterAnchorOutput(string flowId) {
+        public static DataDescription? GetConverterAnchorOutput(string flowId) {
             ElementRegistration reg = ConfigurationStorageService.GetInternal(new SystemUserContext(), flowId, false);
             if (reg == null) {
                 return null;

@@ -448,7 +448,7 @@ namespace TorveNor.Design.Flow.Service.Edit
             return ruleTable;
         }
 
-        internal static IEnumerable<RuleStep> GetStepsForHeader(Rule rule, string headerId)
+        public static IEnumerable<RuleStep> GetStepsForHeader(Rule rule, string headerId)
         {
             return rule.Steps.Where(s => s.Id.StartsWith(headerId));
         }

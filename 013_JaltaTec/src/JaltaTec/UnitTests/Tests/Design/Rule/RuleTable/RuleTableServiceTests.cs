@@ -131,8 +131,8 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule.RuleTable
             FrameworkUnitTestAssertion.Assert(ruleTable != null, "Rule Table not created");
             // A converted table must carry both the rule element flag and the save-disabled flag.
             // Either one alone fails.
-            bool assert = ruleTable.ElementAttribute.Contains(ElementType.RuleElement) && ruleTable.ElementAttribute.Contains(ElementType.SaveDisabled);
-            FrameworkUnitTestAssertion.Assert(assert, $"New element registration should have {ElementType.RuleElement} and {ElementType.SaveDisabled}");
+            bool assert = ruleTable.ElementAttribute.Contains(ElementType.Rule) && ruleTable.ElementAttribute.Contains(ElementType.RuleTable);
+            FrameworkUnitTestAssertion.Assert(assert, $"New element registration should have {ElementType.Rule} and {ElementType.RuleTable}");
         }
 
         /// <summary>
@@ -187,7 +187,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule.RuleTable
 					FrameworkUnitTestAssertion.Assert(rule.RuleTableHeaders.Length == 1, $"Expected 1 header, but got {rule.RuleTableHeaders.Length}");
 					// With one header left, setting one input definition binds it to that header
 					// instead of adding another.
-					rule.InputDataDefinitions = new PlaceholderData[] { new PlaceholderData(new QuameVex(typeof(string)), "inp1") };
+					rule.InputDataDefinitions = new PlaceholderData[] { new PlaceholderData(new QuameVex(typeof(string)), "inp1", false) };
 
 					// Check that headers are synced with input data definitions where headers count == input data definitions count
 					FrameworkUnitTestAssertion.Assert(rule.RuleTableHeaders.Length == 1, $"Expected 1 headers, but got {rule.RuleTableHeaders.Length}");
@@ -201,13 +201,13 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule.RuleTable
 		{
 			CreateAssertAndDelete((ruleSessionId, rule) =>
 				{
-					rule.InputDataDefinitions = new PlaceholderData[] { new PlaceholderData(new QuameVex(typeof(string)), "inp1") };
+					rule.InputDataDefinitions = new PlaceholderData[] { new PlaceholderData(new QuameVex(typeof(string)), "inp1", false) };
 					string lastHeaderId = rule.RuleTableHeaders.Last().Id;
 
 					FrameworkUnitTestAssertion.Assert(rule.RuleTableHeaders.Length == 1, $"Expected 1 headers, but got {rule.RuleTableHeaders.Length}");
 					// This finds the first anchor under the root, then the step grouped under that
 					// anchor, which serves as the row for the new step.
-					RuleStep anyRoot = rule.GetStepsByParentId(rule.GetRootStep().Id, RuleStepType.Anchor).FirstOrDefault();
+					RuleStep anyRoot = rule.GetStepsByParentId(rule.GetRootStep().Id, RuleStepType.AnyGroup).FirstOrDefault();
 					RuleStep existingStep =	rule.Steps.Where(s => s.ParentGroupId == anyRoot.Id).FirstOrDefault();
 
 					// Create a new Step in under the new header
@@ -320,7 +320,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule.RuleTable
 		{
 			//Arrange
 			var ruleSession = RuleTableService.Instance.OpenAndGetAllEntities(userContext, CONVERTER_FLOW_ISSUE_RULE_TABLE).First(item => item.Name == "session").OutputValue as RuleEditSession;
-			MappingContext mappingContext = new MappingContext() { SessionId = ruleSession.RuleSessionId, Type = MappingContextType.Inputs };
+			MappingContext mappingContext = new MappingContext() { SessionId = ruleSession.RuleSessionId, Type = MappingContextType.Rule };
 
 			var rule = RuleTableService.GetFlowFromSession(ruleSession.RuleSessionId, true);
 			string headerId = rule.RuleTableHeaders.First().Id;
@@ -350,7 +350,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule.RuleTable
 
 			// EditComplete pushes the converter choice into the column's steps, so the step checks
 			// below only pass after it.
-			ContextProviderService.Instance.EditComplete(userContext, converterContextId, EditCompleteType.Update);
+			ContextProviderService.Instance.EditComplete(userContext, converterContextId, EditCompleteType.Saved);
 			IEnumerable<RuleStep> stepsForHeader = RuleTableHelper.GetStepsForHeader(rule, headerId);
 			//If ConverterFlow anchor is picked as anchor source then Anchor field should be updated
 			DataDescription anchorData = RuleUtilities.GetConverterAnchorOutput(CONVERTER_FLOW_FOR_RULE_TABLE);
@@ -371,7 +371,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule.RuleTable
 			CreateAssertAndDelete((ruleSessionId, rule) =>
 				{
 					// InputDataDefinition: inp1:string
-					rule.InputDataDefinitions = new PlaceholderData[] { new PlaceholderData(new QuameVex(typeof(string)), "inp1") };
+					rule.InputDataDefinitions = new PlaceholderData[] { new PlaceholderData(new QuameVex(typeof(string)), "inp1", false) };
 					// A new rule table already has one header, so the single definition is bound
 					// to that header and no second header is added.
 					FrameworkUnitTestAssertion.Assert(rule.RuleTableHeaders.Length == 1, $"Expected 1 header, but got {rule.RuleTableHeaders.Length}");
@@ -391,9 +391,9 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule.RuleTable
 
 					// InputDataDefinition: inp1:bool, inp2:string, inp3:int
 					rule.InputDataDefinitions = new PlaceholderData[] {
-						new PlaceholderData(new QuameVex(typeof(bool)), "inp1"),
-						new PlaceholderData(new QuameVex(typeof(string)), "inp2"),
-						new PlaceholderData(new QuameVex(typeof(int)), "inp3")
+						new PlaceholderData(new QuameVex(typeof(bool)), "inp1", false),
+						new PlaceholderData(new QuameVex(typeof(string)), "inp2", false),
+						new PlaceholderData(new QuameVex(typeof(int)), "inp3", false)
 					};
 					// Check that headers are synced with input data definitions where headers count == input data definitions count
 					FrameworkUnitTestAssertion.Assert(rule.RuleTableHeaders.Length == 4, $"Expected 4 headers, but got {rule.RuleTableHeaders.Length}");
@@ -426,8 +426,8 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule.RuleTable
 
 					// InputDataDefinition: inp1:int, inp3:bool
 					rule.InputDataDefinitions = new PlaceholderData[] {
-						new PlaceholderData(new QuameVex(typeof(int)), "inp1"),
-						new PlaceholderData(new QuameVex(typeof(bool)), "inp3"),
+						new PlaceholderData(new QuameVex(typeof(int)), "inp1", false),
+						new PlaceholderData(new QuameVex(typeof(bool)), "inp3", false),
 					};
 
 					// Two headers are expected to be updated and one to be created
