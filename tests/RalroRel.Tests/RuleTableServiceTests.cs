@@ -22,7 +22,7 @@ namespace RalroRel.Tests
 		}
 
 		/// <summary>
-		/// A new rule table has one column, listed in its edit session and read from the stored table;
+		/// A new rule table has one column, listed in its edit session and, once saved, read from the stored table;
 		/// deleting a column that is not there is refused.
 		/// </summary>
 		[Fact]
@@ -57,7 +57,8 @@ namespace RalroRel.Tests
 					Assert.Equal(HttpStatusCode.InternalServerError, refused.StatusCode);
 					Assert.Contains("Header not found", refused.Content.ReadAsStringAsync().Result);
 
-					Assert.True(Call("CancelEdit", new { editSessionId }).IsSuccessStatusCode);
+					HttpResponseMessage saved = Call("SaveRule", new { editSessionId });
+					Assert.True(saved.IsSuccessStatusCode, saved.Content.ReadAsStringAsync().Result);
 					Assert.Equal(first, Assert.Single(Result("GetHeaders", new { dmnRuleId = ruleId }).EnumerateArray()).GetProperty("Id").GetString());
 				}
 				finally

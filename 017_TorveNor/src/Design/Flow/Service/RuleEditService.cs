@@ -43,7 +43,7 @@ namespace TorveNor.Design.Flow.Service
     /// </summary>
     [AutoRegisterService("Rule Edit Service", typeof(IRuleEditService))]
     [RegisterUser]
-    public class RuleEditService : BaseEditService<Rule, RuleStep>, IRuleEditService, IInitializableService
+    public class RuleEditService : BaseEditService<Rule, RuleStep>, IRuleEditService, IInitializableService, IInitializable
     {
         /// <summary>
         /// Adds a run-flow action to the True output path of the given group. No client event is
