@@ -168,6 +168,20 @@ namespace JaltaTec.UnitTests
         }
 
         /// <summary>
+        /// Deletes, with its content, the folder at the path (folder names joined by '>' as the
+        /// breadcrumb shows them, or by '/'); nothing when the path is empty or names no folder.
+        /// </summary>
+        public static void DeleteFolder(string folderPath)
+        {
+            if (string.IsNullOrEmpty(folderPath))
+                return;
+            string path = string.Join("/", folderPath.Split('>', '/').Select(name => name.Trim()));
+            TorveNor.ServiceLayer.Services.Folder.Folder folder = TorveNor.ServiceLayer.Services.Folder.FolderService.Instance.GetFolderByPath(new SystemUserContext(), path);
+            if (folder != null)
+                TorveNor.ServiceLayer.Services.Folder.FolderService.Instance.DeleteFolderWithContent(new SystemUserContext(), folder.FolderID);
+        }
+
+        /// <summary>
         /// A new account of the designer group whose culture is the one given; it logs in with the
         /// password "decisions".
         /// </summary>

@@ -49,8 +49,8 @@ namespace JaltaTec.UnitTests.Web
                     // The folder permissions must be in place before the browser login, so the
                     // user's folder tree is built with them. The same folder ID and group name are
                     // revoked in finally, and both must change together.
-                    FolderService.Instance.AddAccountPermission(userContext, "43a5b706-3f49-11e4-bee1-902b3460db21", account.AccountID, FolderPermission.FullControl);
-                    FolderService.Instance.AddGroupPermission(userContext, "43a5b706-3f49-11e4-bee1-902b3460db21", "ALL USERS GROUP", FolderPermission.FullControl);
+                    FolderService.Instance.AddAccountPermission(userContext, "43a5b706-3f49-11e4-bee1-902b3460db21", account.AccountID, FolderPermission.All);
+                    FolderService.Instance.AddGroupPermission(userContext, "43a5b706-3f49-11e4-bee1-902b3460db21", "ALL USERS GROUP", FolderPermission.All);
 
                     var loginPage = new LoginPage(driver);
                     var homePage = loginPage.DoLogin(account.EmailAddress, "decisions");
@@ -295,7 +295,7 @@ namespace JaltaTec.UnitTests.Web
                 finally
                 {
                     // Delete the group if it still exists after test
-                    new ORM<Group>().Fetch(new FieldWhereCondition("entity_name", QueryMatchType.Exact, groupName)).FirstOrDefault()?.Delete();
+                    new ORM<Group>().Fetch(new FieldWhereCondition("entity_name", QueryMatchType.Equals, groupName)).FirstOrDefault()?.Delete();
                 }
             });
         }

@@ -62,9 +62,9 @@ namespace JaltaTec.UnitTests.Web.PageModels
         }
         /// <summary>
         /// When null, no Chrome parameter is added to the URL at all; when set, its value is
-        /// written as "&amp;Chrome=" plus the setting's text.
+        /// written as "&amp;Chrome=" plus the setting's text (the portal reads it as the flow step's ChromeSetting).
         /// </summary>
-        public ChromeSetting? ChromeOption
+        public TorveNor.Design.Flow.CoreSteps.ChromeSetting? ChromeOption
         {
             get;
             set;

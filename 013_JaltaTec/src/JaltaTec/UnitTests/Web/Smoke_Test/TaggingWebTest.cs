@@ -18,6 +18,7 @@ using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services.Groups;
 using TorveNor.ServiceLayer.Services.Tagging;
+using TagList = TorveNor.ServiceLayer.Services.Tagging.TagList;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities.FrameworkUnitTests;
 using NUnit.Framework;

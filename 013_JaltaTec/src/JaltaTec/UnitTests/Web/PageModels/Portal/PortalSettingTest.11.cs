@@ -1,4 +1,3 @@
-using Decisions.UnitTests.Tests.Utilities;
 using Decisions.UnitTests.Web;
 using Decisions.UnitTests.Web.PageModels.Report;
 using System;

@@ -14,6 +14,7 @@ using JaltaTec.UnitTests.Web.PageModels.Portal;
 using NUnit.Framework;
 using OpenQA.Selenium.Remote;
 using Welnotec.Core;
+using ChromeSetting = TorveNor.Design.Flow.CoreSteps.ChromeSetting;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Portal
 {

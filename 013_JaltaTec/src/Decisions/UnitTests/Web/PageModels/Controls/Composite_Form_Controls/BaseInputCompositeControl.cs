@@ -111,6 +111,19 @@ namespace Decisions.UnitTests.Web.PageModels.Controls.Composite_Form_Controls
             AssertUntilTextMatch(expectedValue, errorMessage, TimeSpan.FromSeconds(timeoutSeconds));
         }
 
+        /// <summary>
+        /// A control whose Is Editable property is off renders its input read-only.
+        /// </summary>
+        public void AssertAsNonEditable(string errorMessage)
+        {
+            bool isReadOnly = false;
+            DoSafeFromStaling(() =>
+            {
+                WaitUntil(() => isReadOnly = TxtBox.GetAttribute("readonly") == "true", TimeSpan.FromSeconds(5));
+            });
+            FrameworkUnitTestAssertion.Assert(isReadOnly, errorMessage);
+        }
+
         public string GetTextInputAttribute(string attribute)
         {
             return TxtBox.GetAttribute(attribute);

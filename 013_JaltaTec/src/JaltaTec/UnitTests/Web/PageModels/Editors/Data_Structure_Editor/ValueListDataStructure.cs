@@ -173,7 +173,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Editors.Data_Structure_Editor
 			if (string.IsNullOrEmpty(FullName)) return;
 			var userContext = UserContextHolder.GetCurrent();
 			var dataSource = DataStructureService.Instance.GetDataStructureByName(userContext, FullName);
-			if (dataSource != null) DataStructureService.Instance.RemoveDataStructureByName(userContext, FullName);
+			if (dataSource != null) DataStructureService.Instance.RemoveDataStructureByNamespaceAndName(userContext, dataSource.DataTypeNameSpace, dataSource.DataTypeName);
 		}
 
 		/// <summary>

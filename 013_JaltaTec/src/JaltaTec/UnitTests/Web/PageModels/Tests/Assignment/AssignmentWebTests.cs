@@ -30,6 +30,7 @@ using TorveNor.Design.Flow.CoreSteps;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.Utilities.FrameworkUnitTests;
+using static TorveNor.Utilities.FrameworkUnitTests.FrameworkUnitTestAssertion;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Assignment
 {
@@ -519,7 +520,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Assignment
                         new[] { designersGroup.GroupId });
                     // Grants all permissions on the assignment folder to the new account, so its
                     // list page and process view are reachable.
-                    FolderService.Instance.AddAccountPermission(Helpers.LoginAndGetSessionUserContext(), ASSIGNMENT_FOLDER_ID, designerAccount.AccountID, FolderPermission.All_Permissions);
+                    FolderService.Instance.AddAccountPermission(Helpers.LoginAndGetSessionUserContext(), ASSIGNMENT_FOLDER_ID, designerAccount.AccountID, FolderPermission.All);
 
                     //Run designer flow to create a process view and assignment on it
                     DataPair[] inputData = {

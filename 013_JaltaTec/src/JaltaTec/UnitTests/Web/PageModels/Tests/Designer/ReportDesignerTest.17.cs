@@ -421,7 +421,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
                     // only the report created by editing this grid's Source Report is removed. The
                     // name match ignores case, and the cleanup runs even when an assertion above
                     // has already failed.
-                    orm.Delete(new WhereCondition[] { new FieldWhereCondition("entity_folder_id", QueryMatchType.Exact, "a86011e7-82e0-11e9-9eac-902b34b80ee3"),
+                    orm.Delete(new WhereCondition[] { new FieldWhereCondition("entity_folder_id", QueryMatchType.Equals, "a86011e7-82e0-11e9-9eac-902b34b80ee3"),
                          new FieldWhereCondition("entity_name", QueryMatchType.ExactIgnoreCase, "AdvancedDataGrid Report") });
                 }
             });

@@ -28,6 +28,8 @@ using System.Linq;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.FolderTimeline
 {
+    using Assignment = TorveNor.ServiceLayer.Services.Assignments.Assignment;
+
     /// <summary>
     /// unit-tests for 'FolderTimeline' feature included.
     /// </summary>

@@ -2,7 +2,6 @@ using JaltaTec.UnitTests.Tests.Utilities;
 using JaltaTec.UnitTests.Web.PageModels.Action;
 using JaltaTec.UnitTests.Web.PageModels.Common.Action;
 using JaltaTec.UnitTests.Web.PageModels.PageControls;
-using Decisions.UnitTests.Tests.Utilities;
 using Decisions.UnitTests.Web.PageModels.Dialogs;
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer;
@@ -184,7 +183,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Portal
                     FrameworkUnitTestAssertion.Assert(homePage.TopBar.Header.SearchBar.SuggestionList.IsNoResultFoundDisplayed(), "Fail: Suggestion list does not displayed with 'No Result Found' item, when searching for designer folder on user portal of which user does not has permission.");
 
                     //Adding designer folder permission to user
-                    FolderService.Instance.AddAccountPermission(userContext, "1fca010b-022c-11ea-9ca2-902b34b3f4ae", newAccount.AccountID, FolderPermission.FullControl);
+                    FolderService.Instance.AddAccountPermission(userContext, "1fca010b-022c-11ea-9ca2-902b34b3f4ae", newAccount.AccountID, FolderPermission.All);
 
                     //Refreshing the page
                     homePage.RefreshBrowser();
@@ -337,7 +336,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Portal
                     FrameworkUnitTestAssertion.Assert(homePage.TopBar.Header.SearchBar.SuggestionList.IsNoResultFoundDisplayed(), "Fail: Suggestion list does not displayed with 'No Result Found' item, when searching for designer folder on user portal of which user does not has permission.");
 
                     //Adding designer folder permission to user
-                    FolderService.Instance.AddAccountPermission(userContext, "1fca010b-022c-11ea-9ca2-902b34b3f4ae", newAccount.AccountID, FolderPermission.FullControl);
+                    FolderService.Instance.AddAccountPermission(userContext, "1fca010b-022c-11ea-9ca2-902b34b3f4ae", newAccount.AccountID, FolderPermission.All);
 
                     //Refreshing the page
                     homePage.RefreshBrowser();

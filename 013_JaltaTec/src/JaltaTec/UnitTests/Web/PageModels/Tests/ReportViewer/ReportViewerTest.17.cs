@@ -257,7 +257,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.ReportViewer
                     // "Temp" prefix, and created by the given account. Folders that fail any
                     // condition are left in place.
                     var fq = new ORM<Folder>().Delete(
-                      new FieldWhereCondition("entity_folder_id", QueryMatchType.Exact, "f8382a2d-7582-11e9-9c78-902b34b3f4ae"),
+                      new FieldWhereCondition("entity_folder_id", QueryMatchType.Equals, "f8382a2d-7582-11e9-9c78-902b34b3f4ae"),
                       new FieldWhereCondition("entity_name", QueryMatchType.StartsWith, "Temp"),
                       new FieldWhereCondition("created_by", QueryMatchType.StartsWith, "admin@vendor.example"));
                 }

@@ -24,6 +24,8 @@ using TorveNor.ServiceLayer.Actions.Common;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Page_Controls.Data
 {
+    using Assignment = TorveNor.ServiceLayer.Services.Assignments.Assignment;
+
     [FrameworkUnitTestCategory("Page Controls")]
     [TestFixture]
     internal class RuntimeCasePartTest : BaseUnitTest

@@ -17,6 +17,8 @@ using SilverTextBox = JaltaTec.UnitTests.Web.PageModels.Controls.SilverTextBox;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Page_Controls.Flows
 {
+    using Assignment = TorveNor.ServiceLayer.Services.Assignments.Assignment;
+
     [FrameworkUnitTestCategory("Page Controls")]
     [TestFixture]
     public class RunAssignmentsSilverPartTest : BaseUnitTest

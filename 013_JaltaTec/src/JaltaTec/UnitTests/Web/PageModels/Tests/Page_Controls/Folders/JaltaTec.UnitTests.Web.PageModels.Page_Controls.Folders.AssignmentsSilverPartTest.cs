@@ -16,6 +16,8 @@ using static Decisions.UnitTests.DebugUtils;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Page_Controls.Folders
 {
+    using Assignment = TorveNor.ServiceLayer.Services.Assignments.Assignment;
+
     [FrameworkUnitTestCategory("Page Controls")]
     [TestFixture]
     public class AssignmentsSilverPartTest : BaseUnitTest

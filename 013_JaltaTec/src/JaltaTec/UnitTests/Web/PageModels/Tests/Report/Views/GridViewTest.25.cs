@@ -20,6 +20,8 @@ using JaltaTec.UnitTests.Web.PageModels.Sliders;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 {
+    using Assignment = TorveNor.ServiceLayer.Services.Assignments.Assignment;
+
     [TestFixture]
     public partial class GridViewTest : BaseUnitTest
     {
