@@ -96,6 +96,11 @@ namespace JaltaTec.UnitTests.Web.PageModels
     /// </summary>
     public class HomePage : BasePage
     {
+        /// <summary>
+        /// Component id of the report viewer on a folder's List page.
+        /// </summary>
+        public const string REPORT_VIEWER_COMPONENT_ID = "1f827b4a-a555-49e2-a601-98a1d346051e";
+
         private Report.ReportViewerPart listPageReportViewer;
         private Report.ReportViewerPart folderViewPageReportViewer;
 
@@ -519,7 +524,7 @@ namespace JaltaTec.UnitTests.Web.PageModels
                 if (listPageReportViewer == null || listPageReportViewer.ReportViewerPartElement.IsStale())
                 {
                     //The report registration ID is safe to drive off of. It should never change through the lifecycle of the unit tests
-                    listPageReportViewer = GetComponentByID<ReportViewerPart>("1f827b4a-a555-49e2-a601-98a1d346051e").SetMode(ReportViewMode.Grid);
+                    listPageReportViewer = GetComponentByID<ReportViewerPart>(REPORT_VIEWER_COMPONENT_ID).SetMode(ReportViewMode.Grid);
                 }
                 return listPageReportViewer.ReportViewer.GridView;
             }

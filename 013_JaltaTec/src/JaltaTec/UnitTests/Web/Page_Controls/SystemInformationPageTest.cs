@@ -16,14 +16,14 @@ namespace JaltaTec.UnitTests.Web.Page_Controls
     [FrameworkUnitTestCategory("Page Controls")]
     public class SystemInformationPageTest : BaseUnitTest
     {
-        TorsanixSettingInfo torsanixSettingInfo;
+        DecisionsSettingInfo torsanixSettingInfo;
         [OneTimeSetUp]
         public override void Init()
         {
             base.Init();
             // Settings are read once per fixture, before any test, with the current user's
             // context; they must be the values the portal itself shows.
-            this.torsanixSettingInfo = PortalSettingsService.Instance.GetTorsanixSettingInfo(UserContextHolder.GetCurrent());
+            this.torsanixSettingInfo = PortalSettingsService.Instance.GetDecisionsSettingInfo(UserContextHolder.GetCurrent());
         }
 
         [Test]

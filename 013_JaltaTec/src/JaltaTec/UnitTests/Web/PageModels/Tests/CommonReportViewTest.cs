@@ -21,5 +21,18 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests
         {
             SwitchViewMode(viewMode, reportViewerPart.ReportViewer);
         }
+
+        /// <summary>
+        /// Clears the filters set on the report through the reset of its header's filter layer.
+        /// </summary>
+        public static void ResetReport(global::JaltaTec.UnitTests.Web.PageModels.Report.Common.ReportViewer reportViewer)
+        {
+            reportViewer.ReportHeader.ResetReport();
+        }
+
+        public static void ResetReport(ReportViewerPart reportViewerPart)
+        {
+            ResetReport(reportViewerPart.ReportViewer);
+        }
     }
 }

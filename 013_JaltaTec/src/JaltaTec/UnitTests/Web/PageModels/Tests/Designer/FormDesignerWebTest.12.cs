@@ -163,7 +163,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
                     // surface just saved.
                     byte[] configData = ConfigurationStorageService.Instance.GetConfigurationData(adminUserContext, "ab263526-1c04-11ea-97e3-902b34399dbf");
                     formSurface = FormSurfaceHelpers.ReadSurface(configData, "ab263526-1c04-11ea-97e3-902b34399dbf", false, false);
-                    string[] controlsInForm = formSurface.GetAllControls(false, true);
+                    string[] controlsInForm = FormSurfaceHelpers.GetAllControls(formSurface, false, true);
                     // The template keeps the data name given before saving, so its component name
                     // is looked up as "TextBox DataName [TextBox]". The id is null when no direct
                     // child of the root container carries that name.

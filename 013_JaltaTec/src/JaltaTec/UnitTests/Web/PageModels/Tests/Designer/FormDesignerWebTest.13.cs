@@ -239,7 +239,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
 
                     reportViewerPart.WaitUntilSpinnerGone();
 
-                    string[] allControlIds = surface.GetAllControls(false, true);
+                    string[] allControlIds = FormSurfaceHelpers.GetAllControls(surface, false, true);
                     // The runtime control is found by the component id of the root-container child
                     // whose name matches. The name comes from the template, so the match depends
                     // on the template keeping that name.
@@ -429,7 +429,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
                     // persisted, not from the designer page.
                     byte[] formBytes = ConfigurationStorageService.Instance.GetConfigurationData(userContext, "ab263526-1c04-11ea-97e3-902b34399dbf");
                     surface = FormSurfaceHelpers.ReadSurface(formBytes, "ab263526-1c04-11ea-97e3-902b34399dbf", false, false);
-                    string[] allControlIds = surface.GetAllControls(false, true);
+                    string[] allControlIds = FormSurfaceHelpers.GetAllControls(surface, false, true);
                     // The runtime control is found by the component id of the root-container child
                     // whose name matches. The name comes from the template, so the match depends
                     // on the template keeping that name.

@@ -258,7 +258,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
                     designerSettings.ShowWarningIfItemIsRelatedToMoreThanXOtherRulesandFlows = 0;
                     // The setting only takes effect once saved; without this the designer opened
                     // next would still use the earlier threshold.
-                    PortalSettings.SaveSettings();
+                    ModuleSettingsAccessor<DesignerSettings>.SaveSettings();
 
                     formDesigner = new FormDesigner(driver, DEPENDENCY_ENTITY_FOLDER_ID, FORM_ID_WHICH_USED_IN_SINGLE_ENTITIES, "formId", "admin@testsite.example", "admin");
                     formDesigner.WaitUntilSpinnerGone();
@@ -325,7 +325,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
                     // Restores the threshold read before the test started, whether the test passed
                     // or failed, so later tests see the portal's original warning setting.
                     designerSettings.ShowWarningIfItemIsRelatedToMoreThanXOtherRulesandFlows = initialValueOfDependentEntities;
-                    PortalSettings.SaveSettings();
+                    ModuleSettingsAccessor<DesignerSettings>.SaveSettings();
 
                     // Each component is null until its surface has been read back from storage, so
                     // cleanup only removes what the test actually added and saved.
