@@ -32,9 +32,6 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
     [TestFixture]
     public partial class FormDesignerWebTest : BaseUnitTest
     {
-        #region Test data
-        private const string GRID_ROOT_CONTAINER_ID = "5a6a7b68-33d8-423d-b9d5-88173b53492e";
-        #endregion
 
         #region Test Cases
 

@@ -26,6 +26,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
 		private const string VERTICAL_STACK_FORM_ID = "bc274645-ade0-11e9-a3ab-902b34bb47a3";
 		private const string DEPENDENCY_ENTITY_FOLDER_ID = "8ae1f162-af92-11e9-9eb4-902b34b80ee3";
 		private const string DEFAULT_OUTCOME_SCENARIO_TEST_FORM_ID = "4977c1b8-e68d-11e9-9ec8-902b34b80ee3";
+		private const string GRID_ROOT_CONTAINER_ID = "5a6a7b68-33d8-423d-b9d5-88173b53492e";
 
 		#region Test Custom Controls
 

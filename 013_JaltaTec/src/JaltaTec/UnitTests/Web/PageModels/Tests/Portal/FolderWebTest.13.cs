@@ -22,11 +22,6 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Portal
 {
     partial class FolderWebTest : BaseUnitTest
     {
-        public static readonly string FOLDER_ID = "MOVE_FOLDER_TEST";
-        public static readonly string FOLDER_NAME = "MoveToFolderTest";
-
-        ORM<Folder> orm = new ORM<Folder>();
-
         [OneTimeTearDown]
         public void TeardownMethod()
         {
@@ -61,7 +56,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Portal
             {
                 string addTitle = isAddingDesignerFolder ? "Add Designer Project" : "Add Folder";
 
-                PropertyGridDialog addFolderDialog = new PropertyGridDialog(homePage, addTitle, _DoWaitAfterLoad: true, _DoWaitBeforeDisposing: true);
+                PropertyGridDialog addFolderDialog = new PropertyGridDialog(homePage, addTitle);
                 addFolderDialog.IsColumnPropertyEditorDialog = true;
 
                 StringEditor folderNameEditor = addFolderDialog.PropertyGrid.GetEditorByDataLabel<StringEditor>("Folder Name");
@@ -90,7 +85,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Portal
         {
             homePage.WaitUntilSpinnerGone();
 
-            PropertyGridDialog deleteFolderDialog = new PropertyGridDialog(homePage, "Delete", _DoWaitAfterLoad: true, _DoWaitBeforeDisposing: true);
+            PropertyGridDialog deleteFolderDialog = new PropertyGridDialog(homePage, "Delete");
             deleteFolderDialog.IsColumnPropertyEditorDialog = true;
 
             FrameworkUnitTestAssertion.Assert(deleteFolderDialog.HasButtonWithText("DELETE FOLDER", 10), "Fail: On 'Delete' property grid dialog not getting button with text as 'DELETE FOLDER'.");
@@ -142,7 +137,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Portal
                     pickEntityDialog.Searchbox.Submit();
 
                     FrameworkUnitTestAssertion.Assert(
-                        pickEntityDialog.TreeView.IsNodeVisible(keepContentFolder, _DoWaitWhileTryingToGet: true, 5),
+                        pickEntityDialog.TreeView.IsNodeVisible(keepContentFolder, timeout: 5),
                         $"Fail: '{keepContentFolder}' is not visible after searching for '{keepContentFolder}' on pick entity dialog. ");
 
                     pickEntityDialog.TreeView.Click(keepContentFolder);
@@ -278,7 +273,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Portal
 
             // The dialog is returned through the out parameter; the caller fills it in and submits
             // it.
-            managePermissionsDialog = new PropertyGridDialog(homePage, "Manage Folder Permissions", _DoWaitAfterLoad: true, _DoWaitBeforeDisposing: true);
+            managePermissionsDialog = new PropertyGridDialog(homePage, "Manage Folder Permissions");
         }
 
         private static void ChangeFolderViewReportToHidden(ReportViewerPart reportViewer)
@@ -294,7 +289,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Portal
             reportViewer.ReportViewer.WaitUntilSpinnerGone();
 
             FrameworkUnitTestAssertion.Assert(
-                 reportViewer.ReportViewer.ReportHeader.ChangeReport().IsNodeVisible("Folder Entities", _DoWaitWhileTryingToGet: true, 5),
+                 reportViewer.ReportViewer.ReportHeader.ChangeReport().IsNodeVisible("Folder Entities", timeout: 5),
                  $"Fail: 'Folder Entities' node  is not displayed on 'Change Report' dialog of unit tests folder.");
 
             // The hidden-items report is a child of Folder Entities, so that node is expanded
@@ -302,7 +297,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Portal
             reportViewer.ReportViewer.ReportHeader.ChangeReport().Expand("Folder Entities");
 
             FrameworkUnitTestAssertion.Assert(
-                reportViewer.ReportViewer.ReportHeader.ChangeReport().IsNodeVisible("All Folder Items (with Hidden)", _DoWaitWhileTryingToGet: true, 5),
+                reportViewer.ReportViewer.ReportHeader.ChangeReport().IsNodeVisible("All Folder Items (with Hidden)", timeout: 5),
                 $"Fail: 'All Folder Items (with Hidden)' report is not displayed on 'Change Report' dialog of unit tests folder.");
 
             reportViewer.ReportViewer.ReportHeader.ChangeReport().Click("All Folder Items (with Hidden)");

@@ -6,6 +6,7 @@ using JaltaTec.UnitTests.Web.PageModels.Report;
 using JaltaTec.UnitTests.Tests.Utilities;
 using Decisions.UnitTests.Web.PageModels;
 using Decisions.UnitTests.Web.PageModels.Dialogs;
+using TorveNor.Data.ORMapper;
 using TorveNor.Design;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.Folder;
@@ -21,6 +22,11 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Portal
     [TestFixture]
     partial class FolderWebTest : BaseUnitTest
     {
+        public static readonly string FOLDER_ID = "MOVE_FOLDER_TEST";
+        public static readonly string FOLDER_NAME = "MoveToFolderTest";
+
+        ORM<Folder> orm = new ORM<Folder>();
+
         SessionUserContext adminUserContext;
 
         [OneTimeSetUp]
