@@ -15,15 +15,35 @@ namespace JaltaTec.UnitTests.Web.PageModels.Dialogs
 		public bool IsColumnPropertyEditorDialog = false;
 		private readonly IWebElement propertyGridParent;
 
-		public PropertyGridDialog(BasePage page, string dialogTitle, bool canMaximize = true, bool canMinimize = true) :
+		private readonly bool assertClosedOnSubmit;
+
+		/// <summary>
+		/// The dialog of the title. With waitUntillSpinnerGone it waits until the spinner over the
+		/// dialog's content is gone; with isAssertWindowOpen it asserts that the dialog shows, and with
+		/// isAssertWindowClose that it closes when its values are submitted.
+		/// </summary>
+		public PropertyGridDialog(BasePage page, string dialogTitle, bool canMaximize = true, bool canMinimize = true,
+			bool waitUntillSpinnerGone = false, bool isAssertWindowOpen = false, bool isAssertWindowClose = false) :
 			base(page, dialogTitle, ".propertyWindow", canMaximize, canMinimize)
 		{
 			propertyGridParent = ContainerElement;
+			if (waitUntillSpinnerGone)
+				WaitUntilSpinnerGone();
+			if (isAssertWindowOpen)
+				FrameworkUnitTestAssertion.Assert(IsDialogDisplayed(), $"Fail: '{dialogTitle}' dialog is not displayed.");
+			assertClosedOnSubmit = isAssertWindowClose;
 		}
 
 		public PropertyGridDialog(string selector, BasePage basePage) : base(basePage, selector, true, true)
 		{
 			propertyGridParent = ContainerElement;
+		}
+
+		/// <summary>
+		/// The property grid dialog opened last (the one on top), whatever its title.
+		/// </summary>
+		public PropertyGridDialog(BasePage page) : this(".ui-dialog:has(.propertyWindow):visible:last", page)
+		{
 		}
 		public BasePropertyGrid PropertyGrid { get => new BasePropertyGrid(this, propertyGridParent); }
 
@@ -64,6 +84,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Dialogs
 				FrameworkUnitTestAssertion.AssertNotNull(OkButton, "Ok button does not found on property grid");
 				OkButton.Click();
 			});
+			if (assertClosedOnSubmit)
+				FrameworkUnitTestAssertion.Assert(IsDialogClosed(), "Fail: Dialog does not close after its values are submitted.");
 		}
 
 		public SearchBox Search => PropertyGrid.Search;
