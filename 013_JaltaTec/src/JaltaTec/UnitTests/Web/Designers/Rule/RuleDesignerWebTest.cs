@@ -19,7 +19,6 @@ using OpenQA.Selenium.Remote;
 using OpenQA.Selenium.Support.UI;
 using System;
 using System.Linq;
-using UIDecisions.Logic;
 using Decisions.UnitTests.Web.PageModels.Dialogs;
 using Decisions.UnitTests.Web.Designers.InputDataDesigner;
 

@@ -17,7 +17,7 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
             string testPageKey = null;
             testPageKey = "74065973-3df4-11eb-aa81-408d5c973c5c";
 
-            JaltaTec.UnitTests.Web.WebTestRunner.RunTest(driver =>
+            JaltaTec.UnitTests.WebTestRunner.RunTest(driver =>
             {
                 var page = new JaltaTec.UnitTests.Web.PageModels.RunFlowPage(driver, testPageKey);
                 page.WaitForPortalSpinner(null);
@@ -62,7 +62,7 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
             string testPageKey = null;
             testPageKey = "150d63b0-3df7-11eb-aa81-408d5c973c5c";
 
-            JaltaTec.UnitTests.Web.WebTestRunner.RunTest(driver =>
+            JaltaTec.UnitTests.WebTestRunner.RunTest(driver =>
             {
                 var page = new JaltaTec.UnitTests.Web.PageModels.RunFlowPage(driver, testPageKey);
                 page.WaitForPortalSpinner(null);
@@ -94,7 +94,7 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
             string testPageKey = null;
             testPageKey = "7d7ece6d-3dfc-11eb-aa81-408d5c973c5c";
 
-            JaltaTec.UnitTests.Web.WebTestRunner.RunTest(driver =>
+            JaltaTec.UnitTests.WebTestRunner.RunTest(driver =>
             {
                 var page = new JaltaTec.UnitTests.Web.PageModels.RunFlowPage(driver, testPageKey);
                 page.WaitForPortalSpinner(null);
@@ -136,7 +136,7 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
             string testPageKey = null;
             testPageKey = "a239f780-3e0c-11eb-aa81-408d5c973c5c";
 
-            JaltaTec.UnitTests.Web.WebTestRunner.RunTest(driver =>
+            JaltaTec.UnitTests.WebTestRunner.RunTest(driver =>
             {
                 var page = new JaltaTec.UnitTests.Web.PageModels.RunFlowPage(driver, testPageKey);
                 page.WaitForPortalSpinner(null);
@@ -179,7 +179,7 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
             // control ids.
             testPageKey = "a239f780-3e0c-11eb-aa81-408d5c973c5c";
 
-            JaltaTec.UnitTests.Web.WebTestRunner.RunTest(driver =>
+            JaltaTec.UnitTests.WebTestRunner.RunTest(driver =>
             {
                 var page = new JaltaTec.UnitTests.Web.PageModels.RunFlowPage(driver, testPageKey);
                 page.WaitForPortalSpinner(null);
@@ -216,7 +216,7 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
             string testPageKey = null;
             testPageKey = "42b5c638-3e00-11eb-aa81-408d5c973c5c";
 
-            JaltaTec.UnitTests.Web.WebTestRunner.RunTest(driver =>
+            JaltaTec.UnitTests.WebTestRunner.RunTest(driver =>
             {
                 var page = new JaltaTec.UnitTests.Web.PageModels.RunFlowPage(driver, testPageKey);
                 page.WaitForPortalSpinner(null);
@@ -256,7 +256,7 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
             string testPageKey = null;
             testPageKey = "d596e23d-3dfd-11eb-aa81-408d5c973c5c";
 
-            JaltaTec.UnitTests.Web.WebTestRunner.RunTest(driver =>
+            JaltaTec.UnitTests.WebTestRunner.RunTest(driver =>
             {
                 var page = new JaltaTec.UnitTests.Web.PageModels.RunFlowPage(driver, testPageKey);
                 page.WaitForPortalSpinner(null);
@@ -282,7 +282,7 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
         {
             string testPageKey = null;
             testPageKey = "7a5307ac-3e08-11eb-aa81-408d5c973c5c";
-            JaltaTec.UnitTests.Web.WebTestRunner.RunTest(driver =>
+            JaltaTec.UnitTests.WebTestRunner.RunTest(driver =>
             {
                 var page = new JaltaTec.UnitTests.Web.PageModels.RunFlowPage(driver, testPageKey);
                 page.WaitForPortalSpinner(null);
@@ -314,7 +314,7 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
         [Test]
         public void TranslationTest()
         {
-            JaltaTec.UnitTests.Web.WebTestRunner.RunTest(driver =>
+            JaltaTec.UnitTests.WebTestRunner.RunTest(driver =>
             {
                 // This opens the property test page as a user with another language, so only the
                 // label of one box is checked for its translated text.

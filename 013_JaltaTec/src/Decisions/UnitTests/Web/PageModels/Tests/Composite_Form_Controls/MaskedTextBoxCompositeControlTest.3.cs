@@ -18,7 +18,7 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
         [Test]
         public void VisibilityRuleForNumberValueType()
         {
-            JaltaTec.UnitTests.Web.WebTestRunner.RunTest((driver) =>
+            JaltaTec.UnitTests.WebTestRunner.RunTest((driver) =>
             {
                 JaltaTec.UnitTests.Web.PageModels.RunFlowPage runFlowPage = new JaltaTec.UnitTests.Web.PageModels.RunFlowPage(driver, "69063202-6650-11eb-9d09-902b34b3f4ae");
 
@@ -91,7 +91,7 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
         [Test]
         public void OtherPropertyTestForNumberValueType()
         {
-            JaltaTec.UnitTests.Web.WebTestRunner.RunTest((driver) =>
+            JaltaTec.UnitTests.WebTestRunner.RunTest((driver) =>
             {
                 JaltaTec.UnitTests.Web.PageModels.RunFlowPage runFlowPage = new JaltaTec.UnitTests.Web.PageModels.RunFlowPage(driver, "690631b4-6650-11eb-9d09-902b34b3f4ae");
 
@@ -184,7 +184,7 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
         [Test]
         public void DataFlowTestForCurrencyValueType()
         {
-            JaltaTec.UnitTests.Web.WebTestRunner.RunTest((driver) =>
+            JaltaTec.UnitTests.WebTestRunner.RunTest((driver) =>
             {
                 JaltaTec.UnitTests.Web.PageModels.RunFlowPage runFlowPage = new JaltaTec.UnitTests.Web.PageModels.RunFlowPage(driver, "6d2fcad9-66f9-11eb-9d0a-902b34b3f4ae");
 
@@ -245,7 +245,7 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
         [Test]
         public void OutcomeRuleTestForCurrencyValueType()
         {
-            JaltaTec.UnitTests.Web.WebTestRunner.RunTest((driver) =>
+            JaltaTec.UnitTests.WebTestRunner.RunTest((driver) =>
             {
                 var runFlowPage = new JaltaTec.UnitTests.Web.PageModels.RunFlowPage(driver, "6d2fcad6-66f9-11eb-9d0a-902b34b3f4ae");
 
@@ -287,7 +287,7 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
         [Test]
         public void KeyTriggersTestForCurrencyValueType()
         {
-            JaltaTec.UnitTests.Web.WebTestRunner.RunTest((driver) =>
+            JaltaTec.UnitTests.WebTestRunner.RunTest((driver) =>
             {
                 var runFlowPage = new JaltaTec.UnitTests.Web.PageModels.RunFlowPage(driver, "6d2fcb0e-66f9-11eb-9d0a-902b34b3f4ae");
                 runFlowPage.WaitForPortalSpinner();

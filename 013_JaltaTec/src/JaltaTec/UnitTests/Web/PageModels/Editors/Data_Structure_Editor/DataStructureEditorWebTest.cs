@@ -2,7 +2,6 @@ using TorveNor.Design.DataStructure;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities.FrameworkUnitTests;
-using TorveNor.Data.ORMapper.DynamicORM;
 using NUnit.Framework;
 using System;
 using System.Collections.Generic;

@@ -1,8 +1,6 @@
 using Decisions.Logging;
 using System;
-using DecisionsTests.Tests.Run.PageModels;
 using TorveNor.Utilities.FrameworkUnitTests;
-using DecisionsTests.Importing.PageModels;
 using System.Collections.Generic;
 using TorveNor.Data.ORMapper;
 using System.Linq;
@@ -10,7 +8,6 @@ using OpenQA.Selenium.Remote;
 using JaltaTec.UnitTests.Web.PageModels.Controls;
 using JaltaTec.UnitTests.Web.PageModels;
 using OpenQA.Selenium;
-using DecisionsTests.Importing;
 using NUnit.Framework;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Form_Controls.List_Controls

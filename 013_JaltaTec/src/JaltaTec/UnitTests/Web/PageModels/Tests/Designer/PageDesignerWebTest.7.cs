@@ -16,7 +16,6 @@ using JaltaTec.UnitTests.Web.Editors;
 using Decisions.UnitTests.Web.PageModels.Dialogs;
 using OpenQA.Selenium;
 using OpenQA.Selenium.Remote;
-using Silverdark.JSInterop.OptionsSpecification;
 using Welnotec.Components;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer

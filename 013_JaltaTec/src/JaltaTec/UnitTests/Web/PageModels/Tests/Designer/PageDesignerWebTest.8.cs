@@ -5,8 +5,6 @@ using JaltaTec.UnitTests.Web.PageModels.PageControls.Flows;
 using JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors;
 using JaltaTec.UnitTests.Web.PageModels.Report;
 using TorveNor.Utilities.FrameworkUnitTests;
-using FormLayout = TorveNor.Utilities.Types.FormLayout;
-using GridMargin = TorveNor.Utilities.Types.GridMargin;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

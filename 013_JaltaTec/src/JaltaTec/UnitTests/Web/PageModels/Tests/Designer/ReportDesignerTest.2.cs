@@ -6,7 +6,6 @@ using JaltaTec.UnitTests.Web.PageModels.Editors.Data_Structure_Editor;
 using JaltaTec.UnitTests.Web.PageModels.PageControls;
 using JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors;
 using JaltaTec.UnitTests.Web.PageModels.Report;
-using TorveNor.Data.ORMapper.DynamicORM;
 using TorveNor.Design.DataStructure;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities.FrameworkUnitTests;

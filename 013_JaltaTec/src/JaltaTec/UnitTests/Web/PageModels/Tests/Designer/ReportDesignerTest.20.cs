@@ -1,5 +1,4 @@
 using JaltaTec.UnitTests.Tests.Utilities;
-using CollectionExtensions = JaltaTec.UnitTests.Tests.Utilities.CollectionExtensions;
 using JaltaTec.UnitTests.Web.Designers.Flow;
 using JaltaTec.UnitTests.Web.PageModels;
 using JaltaTec.UnitTests.Web.PageModels.Action;
@@ -17,7 +16,6 @@ using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.Logging;
 using TorveNor.Utilities;
 using TorveNor.Utilities.FrameworkUnitTests;
-using TorveNor.Utilities.Storage;
 using DocumentFormat.OpenXml.Spreadsheet;
 using NUnit.Framework;
 using OpenQA.Selenium;

@@ -2,7 +2,6 @@ using System;
 using JaltaTec.UnitTests.Web.PageModels.Controls;
 using TorveNor.Utilities.FrameworkUnitTests;
 using OpenQA.Selenium.Remote;
-using Silverdark.Tools;
 using NUnit.Framework;
 using JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views;
 using System.Collections.Generic;

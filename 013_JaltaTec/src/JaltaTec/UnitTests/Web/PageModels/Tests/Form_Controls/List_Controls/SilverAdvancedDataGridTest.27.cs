@@ -11,7 +11,6 @@ using NUnit.Framework;
 using NUnit.Framework.Internal;
 using OpenQA.Selenium.Remote;
 using Welnotec.Components.Page.ReportViewer;
-using WebDriver.Driver;
 using static JaltaTec.UnitTests.Web.PageModels.Controls.AdvancedDataGridView;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
