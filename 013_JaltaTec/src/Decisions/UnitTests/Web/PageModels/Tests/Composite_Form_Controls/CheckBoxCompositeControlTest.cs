@@ -25,7 +25,7 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
                 var formController = page.GetComponentByID<ButtonPanel>("9d6f5a65-aeaf-4311-bf64-4fa191be9fd3");
                 var checkBoxGetValueSet = page.GetComponentByID<CheckBoxCompositeControl>("32ae8e3c-d47a-463f-988d-927626b73f1f");
                 var checkBoxGetValueSetFormDataSource = page.GetComponentByID<CheckBoxCompositeControl>("5bc69a46-eb42-493d-ab54-8bb9e9cec2c0");
-                FrameworkUnitTestAssertion.Assert(checkBoxGetValueSet.HelpMessage == JaltaTec.UnitTests.Web.WebTestConstants.HelpMessage, $"Fail: Help message does not matched. Expected '{JaltaTec.UnitTests.Web.WebTestConstants.HelpMessage}' and actual is '{checkBoxGetValueSet.HelpMessage}'");
+                FrameworkUnitTestAssertion.Assert(checkBoxGetValueSet.HelpMessage == JaltaTec.UnitTests.WebTestConstants.HelpMessage, $"Fail: Help message does not matched. Expected '{JaltaTec.UnitTests.WebTestConstants.HelpMessage}' and actual is '{checkBoxGetValueSet.HelpMessage}'");
 
 
                 checkBoxGetValueSet.EnsureCheckBoxValue(true);

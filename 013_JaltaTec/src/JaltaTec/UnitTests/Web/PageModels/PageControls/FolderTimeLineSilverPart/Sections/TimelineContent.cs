@@ -945,9 +945,9 @@ namespace JaltaTec.UnitTests.Web.PageModels.PageControls.FolderTimeLineSilverPar
         /// </summary>
         /// <param name="text"></param>
         /// <param name="actionName"></param>
-        /// <param name="onlyFromCurrentSate"></param>
+        /// <param name="onlyFromCurrentSate">Only the current state's assignments (the default); false for a completed one.</param>
         /// <param name="isComment"></param>
-        public void OpenAction(string text, string actionName, bool onlyFromCurrentSate, bool isComment = false)
+        public void OpenAction(string text, string actionName, bool onlyFromCurrentSate = true, bool isComment = false)
         {
             IWebElement nodeContainer = null;
             if (isComment)
@@ -1018,7 +1018,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.PageControls.FolderTimeLineSilverPar
             return GetAssignment(assignmentName, onlyFromCurrentSate) != null;
         }
 
-        public bool HasAssignment(string stateName, string assignmentName, bool isCurrentAssignment)
+        public bool HasAssignment(string stateName, string assignmentName, bool isCurrentAssignment = true)
         {
             if (isCurrentAssignment)
             {

@@ -12,7 +12,6 @@ using OpenQA.Selenium.Remote;
 using OpenQA.Selenium.Support.PageObjects;
 using System;
 using System.Linq;
-using static Decisions.UnitTests.DebugUtils;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Page_Controls.Folders
 {
