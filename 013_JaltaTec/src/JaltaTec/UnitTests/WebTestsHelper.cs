@@ -182,10 +182,10 @@ namespace JaltaTec.UnitTests
         }
 
         /// <summary>
-        /// A new account of the designer group whose culture is the one given; it logs in with the
-        /// password "decisions".
+        /// A new account of the designer group whose culture is the one given (none: the
+        /// installation's); it logs in with the password "decisions".
         /// </summary>
-        public static Account AddNewAccountInDesignerGroupWithCulture(string culture)
+        public static Account AddNewAccountInDesignerGroupWithCulture(string culture = null)
         {
             string accountId = GetUniqueText("CultureAccount");
             return AccountTestUtility.AddNewAccountInDesignerGroup(accountId, accountId + "@testmail.example", "decisions", culture);

@@ -773,7 +773,7 @@ namespace JaltaTec.UnitTests.Web
                 {
                     // The admin account keeps the impersonation entry until it is removed here and
                     // stored. A leftover entry would give the deleted ID rights in later tests.
-                    adminAccount.RemoveImpersonationAccount(newAccount.AccountID);
+                    adminAccount.AllowedImpersonations = adminAccount.AllowedImpersonations.Where(i => i.AllowedImpresionatonFromAccountID != newAccount.AccountID).ToArray();
                     orm.Store(adminAccount);
 
                     // Cleanup created user
@@ -891,7 +891,7 @@ namespace JaltaTec.UnitTests.Web
                 var orm = new ORM<Account>();
                 // The impersonation entry is removed and the admin stored before the account is
                 // deleted, so no entry points to a deleted account.
-                adminAccount.RemoveImpersonationAccount(newAccount.AccountID);
+                adminAccount.AllowedImpersonations = adminAccount.AllowedImpersonations.Where(i => i.AllowedImpresionatonFromAccountID != newAccount.AccountID).ToArray();
                 orm.Store(adminAccount);
                 orm.Delete(newAccount);
             }
@@ -1741,7 +1741,7 @@ namespace JaltaTec.UnitTests.Web
             account.EmailAddress = accountID + "@decisions.com";
             account.EntityFolderID = "ACCOUNTS FOLDER";
             account.CanUsePortal = true;
-            account.AuthenticationType = UserAuthenticationType.DecisionsAuthentication;
+            account.AuthenticationType = UserAuthenticationType.Password;
             AccountService.Instance.AddNewAccount(new SystemUserContext(), account, null, password);
             return account;
         }

@@ -267,7 +267,7 @@ namespace JaltaTec.UnitTests.Web
             {
                 // "StudioH" selects the studio portal. The "Switch to Portal" action checked at
                 // line 259 is what sets the studio apart.
-                WebTestsHelper.ForcedLogin(driver, "StudioH");
+                WebTestsHelper.Login(driver, "StudioH");
                 var homePage = new HomePage(driver);
 
                 homePage.WaitForPortalSpinner(TimeSpan.FromSeconds(10));
@@ -296,7 +296,7 @@ namespace JaltaTec.UnitTests.Web
             {
                 // The "M" portal is reached through the URL, and line 283 asserts that the URL
                 // still contains "/M" after login.
-                WebTestsHelper.ForcedLogin(driver, "M");
+                WebTestsHelper.Login(driver, "M");
 
                 var wait = new WebDriverWait(driver, TimeSpan.FromSeconds(60));
                 IWebElement folderElement = WebDriverExtender.GetElementById(wait, "dec-folder-button");

@@ -799,7 +799,7 @@ namespace JaltaTec.UnitTests.Web
                     WebElementHelper.CheckLengthOfTheElement(waitableDriver, $".ui-dialog .ui-dialog-title:contains('{"validation break"}'):visible", 0, "Validation dialog is not closed after clicking on OK button");
                     // Finds the name input by walking from a dialog title up to its dialog. The
                     // first match is used.
-                    IWebElement element = waitableDriver.GetElementUsingJquery("$('span.ui-dialog-title').closest('div.ui-dialog').find('input.textbox')");
+                    IWebElement element = SmokeTestHelper.GetElementUsingJquery(waitableDriver, "$('span.ui-dialog-title').closest('div.ui-dialog').find('input.textbox')");
                     FrameworkUnitTestAssertion.AssertNotNull(element, "Unable to find 'Input box' for giving input on create report sub window");
                     element.Click();
                     // Click, clear, then type, so the unique name replaces any leftover text.

@@ -758,7 +758,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls
         }
 
 
-        public bool HasCellsValueMatchedByColumnName(string columnName, string[] expectedCellsValue)
+        public bool HasCellsValueMatchedByColumnName(string columnName, params string[] expectedCellsValue)
         {
 
             var cellValuesFromAllRows = GetCellValuesFromAllrowsByColumnName(columnName);

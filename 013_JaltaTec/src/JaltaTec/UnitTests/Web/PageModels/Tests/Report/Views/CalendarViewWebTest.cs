@@ -1422,7 +1422,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 
                     // Block for Data consistency test.
                     compWithDefaultViewAsCalendarMode.ReportViewer.GridView.AssertColumnValues("Employee Name", 0,
-                        new string[] { "Amitabh" }, "Employee Name Column values are not matching", withWait: false);
+                        new string[] { "Amitabh" }, "Employee Name Column values are not matching", timeOut: 0);
 
                     compWithDefaultViewAsCalendarMode.ReportViewer.ReportHeader.ClearSearch();
                 }
