@@ -5,6 +5,7 @@ using TorveNor.Design.Flow.Service;
 using TorveNor.Design.Flow.Service.TruthTable;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services;
+using ContextData = TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities.FrameworkUnitTests;
 
@@ -49,7 +50,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule
                 UserContextHolder.GetCurrent(), 
                 SLOGAN_TRUTH_ID, 
                 dataPairs, 
-                DataRuleExecutionType.Immediate);
+                DataRuleExecutionType.All);
             
             // then
             FrameworkUnitTestAssertion.Assert(result != null && result.Length != 0, "Invalid result");
@@ -120,7 +121,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule
                 UserContextHolder.GetCurrent(), 
                 "bd792a65-513d-11e9-ae71-9cb6d0e0433e", 
                 dataPairs, 
-                DataRuleExecutionType.Immediate);
+                DataRuleExecutionType.All);
             
             var resultPairs = result[0];
             FrameworkUnitTestAssertion.Assert(resultPairs.RuleData != null && resultPairs.RuleData.Length != 0, "First return structure has no data");

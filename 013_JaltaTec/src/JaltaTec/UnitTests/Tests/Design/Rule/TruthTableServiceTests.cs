@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using TorveNor;
 using TorveNor.ServiceLayer;
@@ -823,7 +824,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule
             {
                 new DataPair("testee", "gigi"),
             },
-                DataRuleExecutionType.AllCellMatches);
+                DataRuleExecutionType.All);
 
             this.AssertTestTruthTableDefaultResult(all);
 
@@ -831,7 +832,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule
             {
                 new DataPair("testee", "gigel"),
             },
-                DataRuleExecutionType.FirstCellMatch);
+                DataRuleExecutionType.First);
 
             this.AssertTestTruthTableDefaultResult(first);
 
@@ -841,7 +842,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule
             {
                 new DataPair("testee", "gigel"),
             },
-                DataRuleExecutionType.LastCellMatch);
+                DataRuleExecutionType.Last);
 
             this.AssertTestTruthTableDefaultResult(all2);
         }
@@ -883,23 +884,23 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule
             {
                 new DataPair("testee", "giguta"),
             },
-                DataRuleExecutionType.AllCellMatches);
+                DataRuleExecutionType.All);
 
             FrameworkUnitTestAssertion.Assert(all.Length == 3, "3 results were expected.");
 
             FrameworkUnitTestAssertion.Assert(Equals(rows[0].RuleDataId, all[0].RuleDataId), "Wrong value for 'RuleDataId'.");
             // The testee output echoes the input value, while length returns the row's constant
             // upper bound, not the input's real length.
-            FrameworkUnitTestAssertion.Assert(Equals("giguta", all[0].RuleData.ToDictionary().GetValue("testee")), "Wrong value for 'testee' result property.");
-            FrameworkUnitTestAssertion.Assert(Equals(10, all[0].RuleData.ToDictionary().GetValue("length")), "Wrong value for 'length' result property.");
+            FrameworkUnitTestAssertion.Assert(Equals("giguta", all[0].RuleData.ToDictionary().GetValueOrDefault("testee")), "Wrong value for 'testee' result property.");
+            FrameworkUnitTestAssertion.Assert(Equals(10, all[0].RuleData.ToDictionary().GetValueOrDefault("length")), "Wrong value for 'length' result property.");
 
             FrameworkUnitTestAssertion.Assert(Equals(rows[1].RuleDataId, all[1].RuleDataId), "Wrong value for 'RuleDataId'.");
-            FrameworkUnitTestAssertion.Assert(Equals("giguta", all[1].RuleData.ToDictionary().GetValue("testee")), "Wrong value for 'testee' result property.");
-            FrameworkUnitTestAssertion.Assert(Equals(15, all[1].RuleData.ToDictionary().GetValue("length")), "Wrong value for 'length' result property.");
+            FrameworkUnitTestAssertion.Assert(Equals("giguta", all[1].RuleData.ToDictionary().GetValueOrDefault("testee")), "Wrong value for 'testee' result property.");
+            FrameworkUnitTestAssertion.Assert(Equals(15, all[1].RuleData.ToDictionary().GetValueOrDefault("length")), "Wrong value for 'length' result property.");
 
             FrameworkUnitTestAssertion.Assert(Equals(rows[2].RuleDataId, all[2].RuleDataId), "Wrong value for 'RuleDataId'.");
-            FrameworkUnitTestAssertion.Assert(Equals("giguta", all[2].RuleData.ToDictionary().GetValue("testee")), "Wrong value for 'testee' result property.");
-            FrameworkUnitTestAssertion.Assert(Equals(20, all[2].RuleData.ToDictionary().GetValue("length")), "Wrong value for 'length' result property.");
+            FrameworkUnitTestAssertion.Assert(Equals("giguta", all[2].RuleData.ToDictionary().GetValueOrDefault("testee")), "Wrong value for 'testee' result property.");
+            FrameworkUnitTestAssertion.Assert(Equals(20, all[2].RuleData.ToDictionary().GetValueOrDefault("length")), "Wrong value for 'length' result property.");
 
             //---
 
@@ -907,13 +908,13 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule
             {
                 new DataPair("testee", "giguta"),
             },
-                DataRuleExecutionType.FirstCellMatch);
+                DataRuleExecutionType.First);
 
             FrameworkUnitTestAssertion.Assert(first.Length == 1, "Only 1 result wes expected.");
 
             FrameworkUnitTestAssertion.Assert(Equals(rows[0].RuleDataId, first[0].RuleDataId), "Wrong value for 'RuleDataId'.");
-            FrameworkUnitTestAssertion.Assert(Equals("giguta", first[0].RuleData.ToDictionary().GetValue("testee")), "Wrong value for 'testee' result property.");
-            FrameworkUnitTestAssertion.Assert(Equals(10, first[0].RuleData.ToDictionary().GetValue("length")), "Wrong value for 'length' result property.");
+            FrameworkUnitTestAssertion.Assert(Equals("giguta", first[0].RuleData.ToDictionary().GetValueOrDefault("testee")), "Wrong value for 'testee' result property.");
+            FrameworkUnitTestAssertion.Assert(Equals(10, first[0].RuleData.ToDictionary().GetValueOrDefault("length")), "Wrong value for 'length' result property.");
 
             //---
 
@@ -921,13 +922,13 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule
             {
                 new DataPair("testee", "giguta"),
             },
-                DataRuleExecutionType.LastCellMatch);
+                DataRuleExecutionType.Last);
 
             FrameworkUnitTestAssertion.Assert(last.Length == 1, "Only 1 result wes expected.");
 
             FrameworkUnitTestAssertion.Assert(Equals(rows[2].RuleDataId, last[0].RuleDataId), "Wrong value for 'RuleDataId'.");
-            FrameworkUnitTestAssertion.Assert(Equals("giguta", last[0].RuleData.ToDictionary().GetValue("testee")), "Wrong value for 'testee' result property.");
-            FrameworkUnitTestAssertion.Assert(Equals(20, last[0].RuleData.ToDictionary().GetValue("length")), "Wrong value for 'length' result property.");
+            FrameworkUnitTestAssertion.Assert(Equals("giguta", last[0].RuleData.ToDictionary().GetValueOrDefault("testee")), "Wrong value for 'testee' result property.");
+            FrameworkUnitTestAssertion.Assert(Equals(20, last[0].RuleData.ToDictionary().GetValueOrDefault("length")), "Wrong value for 'length' result property.");
         }
 
         /// <summary>
@@ -961,17 +962,17 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule
             {
                 new DataPair("testee", "_mihaitza__"),
             },
-                DataRuleExecutionType.AllCellMatches);
+                DataRuleExecutionType.All);
 
             FrameworkUnitTestAssertion.Assert(all.Length == 2, "2 results were expected.");
 
             FrameworkUnitTestAssertion.Assert(Equals(rows[1].RuleDataId, all[0].RuleDataId), "Wrong value for 'RuleDataId'.");
-            FrameworkUnitTestAssertion.Assert(Equals("_mihaitza__", all[0].RuleData.ToDictionary().GetValue("testee")), "Wrong value for 'testee' result property.");
-            FrameworkUnitTestAssertion.Assert(Equals(15, all[0].RuleData.ToDictionary().GetValue("length")), "Wrong value for 'length' result property.");
+            FrameworkUnitTestAssertion.Assert(Equals("_mihaitza__", all[0].RuleData.ToDictionary().GetValueOrDefault("testee")), "Wrong value for 'testee' result property.");
+            FrameworkUnitTestAssertion.Assert(Equals(15, all[0].RuleData.ToDictionary().GetValueOrDefault("length")), "Wrong value for 'length' result property.");
 
             FrameworkUnitTestAssertion.Assert(Equals(rows[2].RuleDataId, all[1].RuleDataId), "Wrong value for 'RuleDataId'.");
-            FrameworkUnitTestAssertion.Assert(Equals("_mihaitza__", all[1].RuleData.ToDictionary().GetValue("testee")), "Wrong value for 'testee' result property.");
-            FrameworkUnitTestAssertion.Assert(Equals(20, all[1].RuleData.ToDictionary().GetValue("length")), "Wrong value for 'length' result property.");
+            FrameworkUnitTestAssertion.Assert(Equals("_mihaitza__", all[1].RuleData.ToDictionary().GetValueOrDefault("testee")), "Wrong value for 'testee' result property.");
+            FrameworkUnitTestAssertion.Assert(Equals(20, all[1].RuleData.ToDictionary().GetValueOrDefault("length")), "Wrong value for 'length' result property.");
 
             //---
 
@@ -979,13 +980,13 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule
             {
                 new DataPair("testee", "_mihaitza__"),
             },
-                DataRuleExecutionType.FirstCellMatch);
+                DataRuleExecutionType.First);
 
             FrameworkUnitTestAssertion.Assert(first.Length == 1, "Only 1 result wes expected.");
 
             FrameworkUnitTestAssertion.Assert(Equals(rows[1].RuleDataId, first[0].RuleDataId), "Wrong value for 'RuleDataId'.");
-            FrameworkUnitTestAssertion.Assert(Equals("_mihaitza__", first[0].RuleData.ToDictionary().GetValue("testee")), "Wrong value for 'testee' result property.");
-            FrameworkUnitTestAssertion.Assert(Equals(15, first[0].RuleData.ToDictionary().GetValue("length")), "Wrong value for 'length' result property.");
+            FrameworkUnitTestAssertion.Assert(Equals("_mihaitza__", first[0].RuleData.ToDictionary().GetValueOrDefault("testee")), "Wrong value for 'testee' result property.");
+            FrameworkUnitTestAssertion.Assert(Equals(15, first[0].RuleData.ToDictionary().GetValueOrDefault("length")), "Wrong value for 'length' result property.");
 
             //---
 
@@ -993,13 +994,13 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule
             {
                 new DataPair("testee", "_mihaitza__"),
             },
-                DataRuleExecutionType.LastCellMatch);
+                DataRuleExecutionType.Last);
 
             FrameworkUnitTestAssertion.Assert(last.Length == 1, "Only 1 result wes expected.");
 
             FrameworkUnitTestAssertion.Assert(Equals(rows[2].RuleDataId, last[0].RuleDataId), "Wrong value for 'RuleDataId'.");
-            FrameworkUnitTestAssertion.Assert(Equals("_mihaitza__", last[0].RuleData.ToDictionary().GetValue("testee")), "Wrong value for 'testee' result property.");
-            FrameworkUnitTestAssertion.Assert(Equals(20, last[0].RuleData.ToDictionary().GetValue("length")), "Wrong value for 'length' result property.");
+            FrameworkUnitTestAssertion.Assert(Equals("_mihaitza__", last[0].RuleData.ToDictionary().GetValueOrDefault("testee")), "Wrong value for 'testee' result property.");
+            FrameworkUnitTestAssertion.Assert(Equals(20, last[0].RuleData.ToDictionary().GetValueOrDefault("length")), "Wrong value for 'length' result property.");
         }
 
         /// <summary>
@@ -1033,13 +1034,13 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule
             {
                 new DataPair("testee", "gigi ate mihaita"),
             },
-                DataRuleExecutionType.AllCellMatches);
+                DataRuleExecutionType.All);
 
             FrameworkUnitTestAssertion.Assert(all.Length == 1, "Only 1 result wes expected.");
 
             FrameworkUnitTestAssertion.Assert(Equals(rows[2].RuleDataId, all[0].RuleDataId), "Wrong value for 'RuleDataId'.");
-            FrameworkUnitTestAssertion.Assert(Equals("gigi ate mihaita", all[0].RuleData.ToDictionary().GetValue("testee")), "Wrong value for 'testee' result property.");
-            FrameworkUnitTestAssertion.Assert(Equals(20, all[0].RuleData.ToDictionary().GetValue("length")), "Wrong value for 'length' result property.");
+            FrameworkUnitTestAssertion.Assert(Equals("gigi ate mihaita", all[0].RuleData.ToDictionary().GetValueOrDefault("testee")), "Wrong value for 'testee' result property.");
+            FrameworkUnitTestAssertion.Assert(Equals(20, all[0].RuleData.ToDictionary().GetValueOrDefault("length")), "Wrong value for 'length' result property.");
 
             //---
 
@@ -1047,13 +1048,13 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule
             {
                 new DataPair("testee", "gigi ate mihaita"),
             },
-                DataRuleExecutionType.FirstCellMatch);
+                DataRuleExecutionType.First);
 
             FrameworkUnitTestAssertion.Assert(first.Length == 1, "Only 1 result wes expected.");
 
             FrameworkUnitTestAssertion.Assert(Equals(rows[2].RuleDataId, first[0].RuleDataId), "Wrong value for 'RuleDataId'.");
-            FrameworkUnitTestAssertion.Assert(Equals("gigi ate mihaita", first[0].RuleData.ToDictionary().GetValue("testee")), "Wrong value for 'testee' result property.");
-            FrameworkUnitTestAssertion.Assert(Equals(20, first[0].RuleData.ToDictionary().GetValue("length")), "Wrong value for 'length' result property.");
+            FrameworkUnitTestAssertion.Assert(Equals("gigi ate mihaita", first[0].RuleData.ToDictionary().GetValueOrDefault("testee")), "Wrong value for 'testee' result property.");
+            FrameworkUnitTestAssertion.Assert(Equals(20, first[0].RuleData.ToDictionary().GetValueOrDefault("length")), "Wrong value for 'length' result property.");
 
             //---
 
@@ -1061,13 +1062,13 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule
             {
                 new DataPair("testee", "gigi ate mihaita"),
             },
-                DataRuleExecutionType.LastCellMatch);
+                DataRuleExecutionType.Last);
 
             FrameworkUnitTestAssertion.Assert(last.Length == 1, "Only 1 result wes expected.");
 
             FrameworkUnitTestAssertion.Assert(Equals(rows[2].RuleDataId, last[0].RuleDataId), "Wrong value for 'RuleDataId'.");
-            FrameworkUnitTestAssertion.Assert(Equals("gigi ate mihaita", last[0].RuleData.ToDictionary().GetValue("testee")), "Wrong value for 'testee' result property.");
-            FrameworkUnitTestAssertion.Assert(Equals(20, last[0].RuleData.ToDictionary().GetValue("length")), "Wrong value for 'length' result property.");
+            FrameworkUnitTestAssertion.Assert(Equals("gigi ate mihaita", last[0].RuleData.ToDictionary().GetValueOrDefault("testee")), "Wrong value for 'testee' result property.");
+            FrameworkUnitTestAssertion.Assert(Equals(20, last[0].RuleData.ToDictionary().GetValueOrDefault("length")), "Wrong value for 'length' result property.");
         }
 
         /// <summary>
@@ -1082,7 +1083,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule
             {
                 new DataPair("testee", "gigi ate mihaita again"),
             },
-                DataRuleExecutionType.AllCellMatches);
+                DataRuleExecutionType.All);
 
             this.AssertTestTruthTableDefaultResult(all);
 
@@ -1092,7 +1093,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule
             {
                 new DataPair("testee", "gigi ate mihaita again"),
             },
-                DataRuleExecutionType.FirstCellMatch);
+                DataRuleExecutionType.First);
 
             this.AssertTestTruthTableDefaultResult(first);
 
@@ -1102,7 +1103,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule
             {
                 new DataPair("testee", "gigi ate mihaita again"),
             },
-                DataRuleExecutionType.LastCellMatch);
+                DataRuleExecutionType.Last);
 
             this.AssertTestTruthTableDefaultResult(last);
         }
@@ -1176,7 +1177,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule
 
                 // These changes are made directly on the Rule held by the session, before any rows
                 // are read, so the rows that come back reflect the single-data form.
-                flow.RuleType = RuleType.SingleData;
+                flow.RuleType = RuleType.DataReturnRule;
 
                 flow.OverrideOutputType = new QuameVex(typeof(string));
 

@@ -4,6 +4,7 @@ using TorveNor.Data.ORMapper;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.CoreSteps;
 using TorveNor.Design.Flow.Mapping;
+using TorveNor.Design.Flow.Service.Execution;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Utilities.FrameworkUnitTests;
 using JaltaTec.UnitTests;
@@ -60,11 +61,11 @@ namespace JaltaTec.UnitTests.Tests.Design.Flow.CoreSteps
             // Any position other than "Beginning" falls through to End.
             if (AddPosition == "Beginning")
             {
-                listStep.AddToListPosition = AddListPositioningType.Beginning;
+                listStep.AddToListPosition = AddListPositioningType.AddToBegining;
             }
             else
             {
-                listStep.AddToListPosition = AddListPositioningType.End;
+                listStep.AddToListPosition = AddListPositioningType.AddToEnd;
             }
             stepStartData.Data["Original List"] = ItemList;
             stepStartData.Data["New Item"] = NewItem;

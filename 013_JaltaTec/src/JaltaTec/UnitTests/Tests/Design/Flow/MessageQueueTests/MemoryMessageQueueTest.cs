@@ -21,30 +21,30 @@ namespace JaltaTec.UnitTests.Tests.Design.Flow.MessageQueueTests
             queue.PushMessage("1", Encoding.UTF8.GetBytes("test"));
             // The next Any fetch still gets the message, so the test expects a First fetch not to
             // lease it.
-            MessageQueueMessage result = queue.GetMessage("testme", MessageFetchType.First);
+            MessageQueueMessage result = queue.GetMessage("testme", MessageFetchType.PeekMessage, false);
             
             FrameworkUnitTestAssertion.Assert(result != null, "message should be there");
             FrameworkUnitTestAssertion.Assert(result.Id == "1", "message should have id of one");
 
-            result = queue.GetMessage("testme", MessageFetchType.Any);
+            result = queue.GetMessage("testme", MessageFetchType.LockMessage, false);
             FrameworkUnitTestAssertion.Assert(result != null, "message should be there");
             FrameworkUnitTestAssertion.Assert(result.Id == "1", "message should have id of one");
 
             // The previous Any fetch leased the message, so it is hidden until the lease is
             // released or expires.
-            result = queue.GetMessage("testme", MessageFetchType.Any);
+            result = queue.GetMessage("testme", MessageFetchType.LockMessage, false);
             FrameworkUnitTestAssertion.Assert(result == null, "message should not be served because it is locked");
 
             // Releasing the lease makes the message available again.
             queue.ReleaseMessageLease("testme", "1");
-            result = queue.GetMessage("testme", MessageFetchType.Any);
+            result = queue.GetMessage("testme", MessageFetchType.LockMessage, false);
             FrameworkUnitTestAssertion.Assert(result != null, "message should be there");
             FrameworkUnitTestAssertion.Assert(result.Id == "1", "message should have id of one");
             // Completing the lease means the message must never be served again, not even after
             // the lease would expire.
             queue.CompleteMessageLease("testme",  "1");
 
-            result = queue.GetMessage("testme", MessageFetchType.Any);
+            result = queue.GetMessage("testme", MessageFetchType.LockMessage, false);
             FrameworkUnitTestAssertion.Assert(result == null, "message should not be served because it is locked");
         }
 
@@ -71,7 +71,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Flow.MessageQueueTests
             MemoryMessageQueue queue = new MemoryMessageQueue("test", TimeSpan.FromMinutes(1));
             try
             {
-                queue.PushMessage("1", null);
+                queue.PushMessage("1", (byte[])null);
                 FrameworkUnitTestAssertion.AssertAlways("should have thrown exception");
             }
             catch (Exception e)
@@ -87,7 +87,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Flow.MessageQueueTests
         class TestMe : IMessagePickupHandler
         {
             public string Id { get { return "test"; } }
-            public MessageFetchType FetchType { get { return MessageFetchType.FirstOrNothing; } }
+            public MessageFetchType FetchType { get { return MessageFetchType.PeekMessage; } }
             public void HandleMessage(IMessageQueue messageQueue, MessageQueueMessage message)
             {
                 Result = message;
@@ -115,7 +115,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Flow.MessageQueueTests
             MemoryMessageQueue queue = new MemoryMessageQueue("test", TimeSpan.FromSeconds(1));
             queue.PushMessage("1", Encoding.UTF8.GetBytes("test"));
 
-            MessageQueueMessage result = queue.GetMessage("testme", MessageFetchType.Any);
+            MessageQueueMessage result = queue.GetMessage("testme", MessageFetchType.LockMessage, false);
             FrameworkUnitTestAssertion.Assert(queue.IsMessageLocked("1"), "Message should be locked - 1");
 
             Thread.Sleep(TimeSpan.FromSeconds(0.25));
@@ -140,7 +140,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Flow.MessageQueueTests
             queue.RenewMessageLease("testme", "1" );
             FrameworkUnitTestAssertion.Assert(queue.IsMessageLocked("1"), "Message should be locked - 5");
 
-            result = queue.GetMessage("testme", MessageFetchType.Any);
+            result = queue.GetMessage("testme", MessageFetchType.LockMessage, false);
             FrameworkUnitTestAssertion.Assert(result == null, "Message should be null");
             
             // With no further renewal, 1.25 s is longer than the one-second lease, so the lock
@@ -148,7 +148,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Flow.MessageQueueTests
             Thread.Sleep(TimeSpan.FromSeconds(1.25));
             FrameworkUnitTestAssertion.Assert(queue.IsMessageLocked("1") == false, "Message should not be locked - 6");
 
-            result = queue.GetMessage("testme", MessageFetchType.Any);
+            result = queue.GetMessage("testme", MessageFetchType.LockMessage, false);
             FrameworkUnitTestAssertion.Assert(result != null, "Message should not be null");
         }
 
@@ -158,12 +158,12 @@ namespace JaltaTec.UnitTests.Tests.Design.Flow.MessageQueueTests
             MemoryMessageQueue queue = new MemoryMessageQueue("test", TimeSpan.FromSeconds(.5));
             queue.PushMessage("1", Encoding.UTF8.GetBytes("test"));
 
-            MessageQueueMessage result = queue.GetMessage("testme", MessageFetchType.Any);
-            result = queue.GetMessage("testme", MessageFetchType.Any);
+            MessageQueueMessage result = queue.GetMessage("testme", MessageFetchType.LockMessage, false);
+            result = queue.GetMessage("testme", MessageFetchType.LockMessage, false);
             FrameworkUnitTestAssertion.Assert(result == null, "Message should be null");
             Thread.Sleep(TimeSpan.FromSeconds(1));
 
-            result = queue.GetMessage("testme", MessageFetchType.Any);
+            result = queue.GetMessage("testme", MessageFetchType.LockMessage, false);
             FrameworkUnitTestAssertion.Assert(result != null, "Message should be not null");
 
         }
