@@ -19,7 +19,7 @@ namespace TorveNor.ProjectConversion
     /// Moves rule tables between DMN decision tables and the internal rule model, in both
     /// directions.
     /// </summary>
-    internal class DmnConversion
+    public class DmnConversion
     {
         /// <summary>
         /// The cast assumes the upload arrived as a file on disk; any other FileData type throws,
@@ -167,7 +167,7 @@ namespace TorveNor.ProjectConversion
         /// outcome, a cell holding more than one rule, a non-constant cell input, a header not fed
         /// by a select value, or a step with no expression all return false.
         /// </summary>
-        internal static bool CanBeExported(Rule rule)
+        public static bool CanBeExported(Rule rule)
         {
             if (!rule.IsRuleTable())
             {

@@ -19,6 +19,39 @@ namespace TorveNor.ProjectConversion.DMN
         private const string DEFINITIONS_ELEMENT = "definitions";
 
         /// <summary>
+        /// Namespace of DMN 1.1 definitions documents.
+        /// </summary>
+        private const string DMN_1_1_NAMESPACE = "http://www.omg.org/spec/DMN/20151101/dmn.xsd";
+
+        /// <summary>
+        /// The DMN versions a document can be read as.
+        /// </summary>
+        public enum DmnVersionEnum
+        {
+            OMGVersion_1_1
+        }
+
+        /// <summary>
+        /// Reads the definitions document of a file as the given DMN version: elements of another
+        /// version's namespace are not read.
+        /// </summary>
+        public static DmnModel Parse(string filePath, DmnVersionEnum version)
+        {
+            string dmnXml = File.ReadAllText(filePath);
+            try
+            {
+                using (StringReader input = new StringReader(dmnXml))
+                {
+                    return (DmnModel)CreateSerializer(DMN_1_1_NAMESPACE).Deserialize(input);
+                }
+            }
+            catch (Exception ex)
+            {
+                throw new DmnParserException("DMN document could not be read as " + version, ex);
+            }
+        }
+
+        /// <summary>
         /// Reads a definitions document of any DMN version: the model is read in the namespace its
         /// root element declares.
         /// </summary>

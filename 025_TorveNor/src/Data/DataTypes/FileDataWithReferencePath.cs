@@ -6,7 +6,7 @@ namespace TorveNor.Data.DataTypes
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Runtime.Serialization", "4.0.0.0")]
     [System.Runtime.Serialization.DataContractAttribute(Name="FileDataWithReferencePath", Namespace="http://schemas.datacontract.org/2004/07/TorveNor.Data.DataTypes")]
-    public class FileDataWithReferencePath : FileData {
+    public class FileDataWithReferencePath : FileData, TorveNor.Design.ConfigurationStorage.IBeforeWrite {
         private int ContentLengthField;
         
         private string FilePathField;
@@ -41,6 +41,14 @@ namespace TorveNor.Data.DataTypes
                 this.Contents = System.IO.File.ReadAllBytes(this.FilePath);
             }
             return this;
+        }
+
+        /// <summary>
+        /// Before the value is written, its contents are taken from the stored file when it exists.
+        /// </summary>
+        public void BeforeWrite()
+        {
+            ConvertToServerValue();
         }
     }
 }

@@ -213,7 +213,7 @@ namespace JaltaTec.UnitTests.Tests.Portal
         }
         catch (Exception ex)
         {
-          FrameworkUnitTestAssertion.Assert(condition: false, "Fail : Error - {0}.", ex.Message);
+          FrameworkUnitTestAssertion.Assert(false, "Fail : Error - {0}.", ex.Message);
         }
         finally
         {
@@ -247,7 +247,7 @@ namespace JaltaTec.UnitTests.Tests.Portal
           leaseUsercurrentContext = AccountService.Instance.GetSessionUserContext(newAccount.EmailAddress, "decisions");
           // Making the new user an assignee means the check below reaches the leased message
           // instead of the not-assigned one.
-          AssignmentService.Instance.AddAssignmentForUser(leaseUsercurrentContext,assignmentId, newAccount.AccountID);
+          AssignmentService.Instance.AddAssignmentForUser(leaseUsercurrentContext,assignmentId, newAccount.AccountID, UserIdentifierType.AccountID);
           // Verify Hosted page assignmnet should not get leased
           string assignmentURL = string.Format("{0}/H?AssignmentId={1}&sessionId={2}", portalBaseURL, assignmentId, currentContext.SessionValue);
           AssertLeasedAssignment(assignmentURL, newAccount.EmailAddress, "H");
@@ -257,7 +257,7 @@ namespace JaltaTec.UnitTests.Tests.Portal
         }
         catch (Exception ex)
         {
-          FrameworkUnitTestAssertion.Assert(condition: false, "Fail : Error - {0}", ex.Message);
+          FrameworkUnitTestAssertion.Assert(false, "Fail : Error - {0}", ex.Message);
         }
         finally
         {
@@ -343,7 +343,7 @@ namespace JaltaTec.UnitTests.Tests.Portal
         }
         catch (Exception ex)
         {
-          FrameworkUnitTestAssertion.Assert(condition: false, "Fail : Error {0}", ex.Message);
+          FrameworkUnitTestAssertion.Assert(false, "Fail : Error {0}", ex.Message);
         }
         finally
         {

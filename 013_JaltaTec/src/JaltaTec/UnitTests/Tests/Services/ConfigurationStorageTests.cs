@@ -47,14 +47,14 @@ namespace JaltaTec.UnitTests.Tests.Services {
             // class changes what is found.
             var configurations = ConfigurationStorageService.Instance.FindConfigurationsByBehaviour(
                 UserContextHolder.GetCurrent(),
-                typeof(CustomUnitTestFlowBehavior).FullName
+                typeof(UnitTestFlowBehavior).FullName
             );
 
             // check
             foreach (var conf in configurations) {
                 // An empty result also passes, since only the items that were returned are
                 // checked.
-                FrameworkUnitTestAssertion.Assert(conf.GetBehaviorType().ToString() == typeof(CustomUnitTestFlowBehavior).FullName,
+                FrameworkUnitTestAssertion.Assert(conf.GetBehaviorType().ToString() == typeof(UnitTestFlowBehavior).FullName,
                     "Find Configurations by behaviour does't give correct element");
             }
         }
@@ -74,7 +74,7 @@ namespace JaltaTec.UnitTests.Tests.Services {
                 var controlsInsideOriginalForm =
                     GetControlsInsideOriginalForm(originalFormId);
 
-                ConfigurationStorageService.Instance.CreateFormCopy(adminUserContext, originalFormId, copiedFormName);
+                ConfigurationStorageService.Instance.CreateFormCopy(adminUserContext, originalFormId, copiedFormName, copiedFormFolderId);
 
                 // The copy is expected in a fixed folder under the given name; only the first
                 // match is used, so a leftover copy with the same name from an earlier run could
@@ -106,7 +106,7 @@ namespace JaltaTec.UnitTests.Tests.Services {
 
                 // End forms are copied through their own service call, while the lookup and checks
                 // below match the normal form test.
-                ConfigurationStorageService.Instance.CreateEndFormCopy(adminUserContext, originalFormId, copiedFormName);
+                ConfigurationStorageService.Instance.CreateEndFormCopy(adminUserContext, originalFormId, copiedFormName, copiedFormFolderId);
 
                 copiedForm = ConfigurationStorageService.Instance.FindConfigurationsInFolderByName(
                         adminUserContext, copiedFormFolderId, copiedFormName)
@@ -172,10 +172,10 @@ namespace JaltaTec.UnitTests.Tests.Services {
         /// </summary>
         public void TestTruthTablesBehavior() {
             var rootUserContext = UserContextHolder.GetRootUserContext();
-            var registrations = ConfigurationStorageService.Instance.FindConfigurations(rootUserContext, ElementType.DecisionTable);
+            var registrations = ConfigurationStorageService.Instance.FindConfigurations(rootUserContext, new[] { ElementType.TruthTable });
 
             if (registrations.IsNotEmpty()) {
-                Debug.WriteLine("Testing {0} entities of type {1}", registrations.Length, ElementType.DecisionTable);
+                Debug.WriteLine("Testing {0} entities of type {1}", registrations.Length, ElementType.TruthTable);
             }
 
             foreach (var element in registrations) {

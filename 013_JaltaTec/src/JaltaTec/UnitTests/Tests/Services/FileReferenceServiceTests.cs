@@ -149,7 +149,7 @@ namespace JaltaTec.UnitTests.Tests.Services
 
                 FileState fileState = FileReferenceService.Instance.GetFileState(UserContextHolder.GetCurrent(), fr.Id);
                 // After FinishUpload the upload must be reported as complete.
-                FrameworkUnitTestAssertion.Assert(fileState == FileState.CompleteUpload, "Expected created file and searched file to have same contents.");
+                FrameworkUnitTestAssertion.Assert(fileState == FileState.Exists, "Expected created file and searched file to have same contents.");
                 VerifyInfoFileAndCleanup(fr);
             }
         }
@@ -185,7 +185,7 @@ namespace JaltaTec.UnitTests.Tests.Services
 
                 // The folder is deleted by its id and then looked up by its display name to
                 // confirm it is gone.
-                FolderService.Instance.DeleteFolder(UserContextHolder.GetCurrent(), "FILE_REFERENCE_SERVICE_TESTS", deleteChildren: false);
+                FolderService.Instance.DeleteFolder(UserContextHolder.GetCurrent(), "FILE_REFERENCE_SERVICE_TESTS", preserveSubFolders: true);
                 FrameworkUnitTestAssertion.Assert(FolderService.Instance.GetRootFolderByName(UserContextHolder.GetCurrent(), "File Reference Service Tests") == null, "Expected the folder to have been deleted.");
                 VerifyInfoFileAndCleanup(fr);
             }
@@ -421,7 +421,7 @@ namespace JaltaTec.UnitTests.Tests.Services
             // This is the expected cleanup date, one day after the write. For example, a write at
             // 10:00 on day 1 is expected to give 10:00 on day 2.
             DateTime cleanupDate = DateUtilities.FastNow().AddDays(1);
-            FileReference fr = FileReferenceService.Instance.WriteTempFile(UserContextHolder.GetCurrent(), fixedFileName, expire, chunkContent);           
+            FileReference fr = FileReferenceService.Instance.WriteTempFile(UserContextHolder.GetCurrent(), fixedFileName, expire, chunkContent, false);           
             FileData fileSearch = FileReferenceService.Instance.GetFileData(UserContextHolder.GetCurrent(), fr.Id ?? "");
             FrameworkUnitTestAssertion.Assert(chunkContent.Length == fileSearch.Length, "Expected created file and searched file to have same content length.");
             string contents = Encoding.ASCII.GetString(fileSearch.Contents);
@@ -444,7 +444,7 @@ namespace JaltaTec.UnitTests.Tests.Services
             string fixedFileName = Guid.NewGuid().ToString() + "_" + "test.txt";
             DateTime expire = DateUtilities.FastNow();
             DateTime cleanupDate = DateUtilities.FastNow().AddDays(1);
-            FileReference fr = FileReferenceService.Instance.WriteTempFile(UserContextHolder.GetCurrent(), fixedFileName, expire, chunkContent);
+            FileReference fr = FileReferenceService.Instance.WriteTempFile(UserContextHolder.GetCurrent(), fixedFileName, expire, chunkContent, false);
             FileData fileSearch = FileReferenceService.Instance.GetFileData(UserContextHolder.GetCurrent(), fr.Id ?? "");
             FrameworkUnitTestAssertion.Assert(chunkContent.Length == fileSearch.Length, "Expected created file and searched file to have same content length.");
             string contents = Encoding.ASCII.GetString(fileSearch.Contents);

@@ -134,7 +134,7 @@ namespace JaltaTec.UnitTests.Tests.Services
                 AccountTestUtility.AddNewAccountInDesignerGroup("GERMAN ACCOUNT", "german@company.example", "<password>", "de-DE");
 
             if (!accountORM.Exists("TRANSLATION ACCOUNT"))
-                AccountTestUtility.AddNewAccountInDesignerGroup("TRANSLATION ACCOUNT", "translation@company.example", "<password>", "en-US", locale: "Russian");
+                AccountTestUtility.AddNewAccountInDesignerGroup("TRANSLATION ACCOUNT", "translation@company.example", "<password>", "en-US", language: "Russian");
         }
 
         /// <summary>
@@ -148,7 +148,7 @@ namespace JaltaTec.UnitTests.Tests.Services
             account.EmailAddress = emailAddress;
             account.EntityFolderID = "ACCOUNTS FOLDER";
             account.EntityDescription = "Designer account";
-            account.UserType = AccountType.Designer;
+            account.UserType = AccountType.Person;
             account.CanUsePortal = true;
             account.AuthenticationType = UserAuthenticationType.Password;
             AccountService.Instance.AddNewAccount

@@ -154,7 +154,7 @@ namespace JaltaTec.UnitTests.Tests.Utilities
             // date.
             bool res;
             bool isExact;
-            DateTime? dt = DateUtilities.ParseTextDate(current, text, out res, out isExact);
+            DateTime? dt = DateUtilities.ParseTextDate(current, text, out res, out isExact, System.Globalization.CultureInfo.CurrentCulture);
 
             // Validity and exactness are separate flags. The "1/1 5 pm" case, for instance, is
             // valid but not exact.
@@ -559,31 +559,31 @@ namespace JaltaTec.UnitTests.Tests.Utilities
             DateTime currentTime = DateTime.Now;
             // For the year ranges only the year matters. Its leap status sets 365 or 366 days.
             DateTime billableYear = new DateTime(currentTime.Year - 1, 1, 1);
-            AssertNumberOfDaysForDateRange(DateRangeTypes.BillableLastYear, billableYear);
+            AssertNumberOfDaysForDateRange(DateRangeTypes.LastYear, billableYear);
 
             DateTime quarterDate = new DateTime(currentTime.Year, 5, 7);
-            AssertNumberOfDaysForDateRange(DateRangeTypes.BillableThisYear, quarterDate);
+            AssertNumberOfDaysForDateRange(DateRangeTypes.ThisYear, quarterDate);
 
             // Only the year is used here, not the month or day.
             DateTime thisYear = new DateTime(currentTime.Year + 1, 12, 31);
-            AssertNumberOfDaysForDateRange(DateRangeTypes.BillableNextYear, thisYear);
+            AssertNumberOfDaysForDateRange(DateRangeTypes.NextYear, thisYear);
 
             // The length of this month is taken from the month and year of today's date.
-            AssertNumberOfDaysForDateRange(DateRangeTypes.BillableThisMonth, currentTime);
+            AssertNumberOfDaysForDateRange(DateRangeTypes.ThisMonth, currentTime);
 
             // In December, next month is January of the following year. The year is moved forward
             // so that a leap check would use the right year.
             if (currentTime.Month == 12)
-                AssertNumberOfDaysForDateRange(DateRangeTypes.BillableNextMonth, new DateTime(currentTime.Year + 1, 1, 25));
+                AssertNumberOfDaysForDateRange(DateRangeTypes.NextMonth, new DateTime(currentTime.Year + 1, 1, 25));
             else
-                AssertNumberOfDaysForDateRange(DateRangeTypes.BillableNextMonth, new DateTime(currentTime.Year, currentTime.Month + 1, 1));
+                AssertNumberOfDaysForDateRange(DateRangeTypes.NextMonth, new DateTime(currentTime.Year, currentTime.Month + 1, 1));
 
             // In January, last month is December of the previous year. Only the month and year of
             // these dates are used.
             if (currentTime.Month == 1)
-                AssertNumberOfDaysForDateRange(DateRangeTypes.BillableLastMonth, new DateTime(currentTime.Year - 1, 12, 25));
+                AssertNumberOfDaysForDateRange(DateRangeTypes.LastMonth, new DateTime(currentTime.Year - 1, 12, 25));
             else
-                AssertNumberOfDaysForDateRange(DateRangeTypes.BillableLastMonth, new DateTime(currentTime.Year, currentTime.Month - 1, 1));
+                AssertNumberOfDaysForDateRange(DateRangeTypes.LastMonth, new DateTime(currentTime.Year, currentTime.Month - 1, 1));
         }
 
         /// <summary>
@@ -653,9 +653,9 @@ namespace JaltaTec.UnitTests.Tests.Utilities
 
             switch (type)
             {
-                case DateRangeTypes.BillableThisMonth:
-                case DateRangeTypes.BillableLastMonth:
-                case DateRangeTypes.BillableNextMonth:
+                case DateRangeTypes.ThisMonth:
+                case DateRangeTypes.LastMonth:
+                case DateRangeTypes.NextMonth:
                     // Calendar month lengths: February has 28 days, or 29 in a leap year; April,
                     // June, September and November have 30; every other month has 31.
                     if (date.Month == 2)
@@ -678,9 +678,9 @@ namespace JaltaTec.UnitTests.Tests.Utilities
                         expectedNumberOfDays = 31;
                     }
                     break;
-                case DateRangeTypes.BillableLastYear:
-                case DateRangeTypes.BillableNextYear:
-                case DateRangeTypes.BillableThisYear:
+                case DateRangeTypes.LastYear:
+                case DateRangeTypes.NextYear:
+                case DateRangeTypes.ThisYear:
                     if (isYearLeap)
                     {
                         expectedNumberOfDays = 366;
@@ -691,7 +691,7 @@ namespace JaltaTec.UnitTests.Tests.Utilities
                     }
 
                     break;
-                case DateRangeTypes.BillableLastQuarter:
+                case DateRangeTypes.LastQuarter:
                     // This turns a month into its quarter number, 1 to 4. For example, May gives
                     // (5 + 2) / 3 = 2.33, truncated to 2.
                     decimal month = Math.Truncate((decimal)(date.Month + 2) / 3);
@@ -719,15 +719,14 @@ namespace JaltaTec.UnitTests.Tests.Utilities
                     }
 
                     break;
-                case DateRangeTypes.BillableLastWeekMonday:
-                case DateRangeTypes.BillableLastWeekSunday:
-                case DateRangeTypes.BillableNextWeek:
+                case DateRangeTypes.LastWeek:
+                case DateRangeTypes.NextWeek:
                     // Week ranges span 7 days, whether they are counted from Monday or from
                     // Sunday.
                     expectedNumberOfDays = 7;
                     break;
-                case DateRangeTypes.BillableToday:
-                case DateRangeTypes.BillableYesterday:
+                case DateRangeTypes.Today:
+                case DateRangeTypes.Yesterday:
                     // Single-day ranges count as one day.
                     expectedNumberOfDays = 1;
                     break;

@@ -111,7 +111,7 @@ namespace JaltaTec.UnitTests.Tests.Utilities
             ContextProviderService.Instance.SetValue(userContext, registerId, new string[2] { "DATA", "DATA__mapping" }, new TorveNor.ServiceLayer.Services.ContextData.DataPair("value", "Select From Flow"));
 
             // The path must match the "DATA" group used for the mapping selection set just above.
-            SequentialEditSession session = SequentialService.Instance.StartEditSession(userContext, new MappingContext() { SessionId = ruleSession.SessionId, Type = MappingContextType.Matrix}, registerId, "DATA", "DATA__path");
+            SequentialEditSession session = SequentialService.Instance.StartEditSession(userContext, new MappingContext() { SessionId = ruleSession.SessionId, Type = MappingContextType.Matrix}, registerId, new[] { "DATA", "DATA__path" });
             
             bool success = action(ruleSession, session);
 

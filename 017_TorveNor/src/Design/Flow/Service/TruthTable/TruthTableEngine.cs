@@ -58,7 +58,7 @@ namespace TorveNor.Design.Flow.Service.TruthTable
 		/// or the no-match outcome when no row matches. Exceptions are rethrown unchanged, after
 		/// being reported to debugging clients if the rule is loaded.
 		/// </summary>
-		public static TruthTableResult[] RunTruthTable(Rule rule, DataPair[] inputData, string ruleTrackingId)
+		public static TruthTableResult[] RunTruthTable(Rule rule, DataPair[] inputData, string ruleTrackingId = null)
 		{
 			try
 			{

@@ -31,7 +31,7 @@ namespace JaltaTec.UnitTests.Tests.Data.ExternalDatabase
             try
             {
                 log.Debug("Creating external connection with STR = {0}", conStr);
-                var server = new ExternalDatabaseServer(DatabaseDriversInfo.GetDriver(DataBaseTypeEnum.Mssql, conStr, null), conStr);
+                var server = new ExternalDatabaseServer(DatabaseDriversInfo.GetDriver(DataBaseTypeEnum.MSSQL, conStr, null), conStr);
                 try
                 {
                     // Dropping first means every run starts from an empty table, so the counts
@@ -62,7 +62,7 @@ namespace JaltaTec.UnitTests.Tests.Data.ExternalDatabase
 
                 // The PostgreSQL transaction is opened while the SQL Server one is still open, so
                 // two drivers hold transactions at the same time.
-                var PostgreSqlServer = new ExternalDatabaseServer(DatabaseDriversInfo.GetDriver(DataBaseTypeEnum.PostgreSQL, postgreSqlConnectionString, null), postgreSqlConnectionString);
+                var PostgreSqlServer = new ExternalDatabaseServer(DatabaseDriversInfo.GetDriver(DataBaseTypeEnum.POSTGRES, postgreSqlConnectionString, null), postgreSqlConnectionString);
                 try
                 {
                     try
@@ -108,7 +108,7 @@ namespace JaltaTec.UnitTests.Tests.Data.ExternalDatabase
             try
             {
                 log.Debug("Creating external connection with STR = {0}", conStr);
-                var server = new ExternalDatabaseServer(DatabaseDriversInfo.GetDriver(DataBaseTypeEnum.Mssql, conStr, null), conStr);
+                var server = new ExternalDatabaseServer(DatabaseDriversInfo.GetDriver(DataBaseTypeEnum.MSSQL, conStr, null), conStr);
                 try
                 {
                     try
@@ -179,7 +179,7 @@ namespace JaltaTec.UnitTests.Tests.Data.ExternalDatabase
             try
             {
                 log.Debug("Creating external connection with STR = {0}", conStr);
-                var server = new ExternalDatabaseServer(DatabaseDriversInfo.GetDriver(DataBaseTypeEnum.Mssql, conStr, null), conStr);
+                var server = new ExternalDatabaseServer(DatabaseDriversInfo.GetDriver(DataBaseTypeEnum.MSSQL, conStr, null), conStr);
                 try
                 {
                     try
@@ -213,7 +213,7 @@ namespace JaltaTec.UnitTests.Tests.Data.ExternalDatabase
 
                 // server2 is a second, separate ExternalDatabaseServer on the same connection
                 // string, so it plays the part of another session.
-                var server2 = new ExternalDatabaseServer(DatabaseDriversInfo.GetDriver(DataBaseTypeEnum.Mssql, conStr, null), conStr);
+                var server2 = new ExternalDatabaseServer(DatabaseDriversInfo.GetDriver(DataBaseTypeEnum.MSSQL, conStr, null), conStr);
 
                 long count1 = 0;
                 long count2 = 0;

@@ -159,10 +159,8 @@ namespace JaltaTec.UnitTests.Tests.Services.ConfigurationStorage
 
                 foreach (var item in expectedAttrs)
                 {
-                    // AllowRecursion is allowed to be missing from the copy. Every other source
-                    // element type must be present, while extra types on the copy are accepted.
-                    if (item == ElementType.AllowRecursion) continue;  // don't know why, but it may not be copied
-
+                    // Every source element type must be present, while extra types on the copy
+                    // are accepted.
                     FrameworkUnitTestAssertion.Assert(actualAttrs.Any(el => el == item), "Copy ElementAttribute has a different ElementTypes. Expected: " + string.Join(", ", expectedAttrs.Select(el => el.ToString())) + " and Actual: " + string.Join(", ", actualAttrs.Select(el => el.ToString())));
                 }
             }
@@ -282,20 +280,20 @@ namespace JaltaTec.UnitTests.Tests.Services.ConfigurationStorage
             FrameworkUnitTestAssertion.AssertNotNull(copy.GetObject<MatrixRule>(), "MatrixRule data is not there");
 
             // Matrix rules keep their left and top flows as separate registrations whose ids have
-            // "_left" and "_top" appended. They are read past the cache, and each must be copied
+            // "_left" and "_top" appended. Each must be copied
             // whenever the source has one.
-            ElementRegistration sourceLeft = Orm.Fetch(source.ComponentRegistrationId + "_left", withTable: false, fromCache: false);
+            ElementRegistration sourceLeft = Orm.Fetch(source.ComponentRegistrationId + "_left");
             if (sourceLeft != null)
             {
-                ElementRegistration copyLeft = Orm.Fetch(copy.ComponentRegistrationId + "_left", withTable: false, fromCache: false);
+                ElementRegistration copyLeft = Orm.Fetch(copy.ComponentRegistrationId + "_left");
                 FrameworkUnitTestAssertion.AssertNotNull(copyLeft, "Left flow is not copied");
                 AssertCopy(sourceLeft, copyLeft);
             }
 
-            ElementRegistration sourceTop = Orm.Fetch(source.ComponentRegistrationId + "_top", withTable: false, fromCache: false);
+            ElementRegistration sourceTop = Orm.Fetch(source.ComponentRegistrationId + "_top");
             if (sourceTop != null)
             {
-                ElementRegistration copyTop = Orm.Fetch(copy.ComponentRegistrationId + "_top", withTable: false, fromCache: false);
+                ElementRegistration copyTop = Orm.Fetch(copy.ComponentRegistrationId + "_top");
                 FrameworkUnitTestAssertion.AssertNotNull(copyTop, "Top flow is not copied");
                 AssertCopy(sourceTop, copyTop);
             }
@@ -314,7 +312,7 @@ namespace JaltaTec.UnitTests.Tests.Services.ConfigurationStorage
             {
                 // Only the first element type is used to create the element; the others are only
                 // checked by Assert.
-                created = ElementRegistrationUtils.CreateWithConfigurationData(createInfo.FolderId, createInfo.Name, assemblyName: null, createInfo.ElementTypes[0], createInfo.BehaviorTypeName, fullName);
+                created = ElementRegistrationUtils.CreateWithConfigurationData(createInfo.FolderId, createInfo.Name, templateId: null, createInfo.ElementTypes[0], createInfo.BehaviorTypeName, fullName);
                 Assert(created, createInfo);
 
                 // check copying from that one:
@@ -333,7 +331,7 @@ namespace JaltaTec.UnitTests.Tests.Services.ConfigurationStorage
                     IInputDataProvider incons = created.GetObject<IInputDataProvider>();
                     incons.SetDeclaredInputData(createInfo.InputData);
 
-                    ConfigurationStorageService.Instance.SaveWithConfigurationData(UserContextHolder.GetCurrent(), created, incons.Write());
+                    ConfigurationStorageService.Instance.SaveWithConfigurationData(UserContextHolder.GetCurrent(), created, WritableHelper.Write(incons));
                 }
 
                 onCreated?.Invoke(created);
@@ -370,7 +368,7 @@ namespace JaltaTec.UnitTests.Tests.Services.ConfigurationStorage
             ElementRegistration copy = null;
             try
             {
-                copy = ElementRegistrationUtils.Copy(source.ComponentRegistrationId, name: null, folderId: null, fullName: destFullName);
+                copy = ElementRegistrationUtils.Copy(source.ComponentRegistrationId, newFolderId: null, newName: null, newRegId: destFullName);
                 beforeAssert?.Invoke(copy);
                 AssertCopy(source, copy);
             }
@@ -450,11 +448,11 @@ namespace JaltaTec.UnitTests.Tests.Services.ConfigurationStorage
         public static void AssertOpenSession(ElementRegistration registration)
         {
             AbstractUserContext ctx = UserContextHolder.GetCurrent();
-            if (registration.ElementAttribute.ContainsAny(ElementType.Flow, ElementType.CustomRow, ElementType.UserActionFlow))
+            if (registration.ElementAttribute.Contains(ElementType.Flow))
             {
                 FlowEditSession flowSession = FlowEditService.Instance.OpenFlowForEditing(ctx, registration.ComponentRegistrationId);
             }
-            else if (registration.ElementAttribute.ContainsAny(ElementType.Rule, ElementType.HigherRule, ElementType.RuleSet))
+            else if (registration.ElementAttribute.Contains(ElementType.Rule))
             {
                 RuleEditSession ruleSession = RuleEditService.Instance.OpenRuleForEditing(ctx, registration.ComponentRegistrationId);
             }
@@ -462,15 +460,9 @@ namespace JaltaTec.UnitTests.Tests.Services.ConfigurationStorage
             {
                 MatrixRuleEditSessionCreated session = MatrixRuleEditService.Instance.StartEditSession(ctx, registration.ComponentRegistrationId);
             }
-            else if (registration.ElementAttribute.ContainsAny(ElementType.RecordType, ElementType.ElementWizardRecord, ElementType.Cache, ElementType.Queue, ElementType.UserClass, ElementType.GroupClass))
-            {
-                // If that's a data registration, we'll just open Configuration for them
-                FormDesignInfo designInfo = FormDesignerService.Instance.Load(ctx, registration.ComponentRegistrationId, registration.EntityFolderID);
-                // It's not the greatest open, but now it's hard to understand how to work with data editor, so...
-            }
             else if (registration.ElementAttribute.Contains(ElementType.Report))
             {
-                DesignReportContext reportContext = new ReportService().GetReportContext(ctx, registration.EntityFolderID, registration.ComponentRegistrationId);
+                DesignReportContext reportContext = new ReportService().GetReportContext(ctx, registration.EntityFolderID, registration.ComponentRegistrationId, null);
             }
             else if (registration.ElementAttribute.Contains(ElementType.TextMerge))
             {
@@ -511,7 +503,7 @@ namespace JaltaTec.UnitTests.Tests.Services.ConfigurationStorage
             Folder copyHolder = FolderService.Instance.GetByID(UserContextHolder.GetCurrent(), folderId);
             // Deletes every element registration directly in the folder; subfolders are not
             // touched.
-            copyHolder.GetFolderEntities<ElementRegistration>().ToList().ForEach(e => e.Delete());
+            FolderService.GetFolderEntities<ElementRegistration>(copyHolder.FolderID).ToList().ForEach(e => e.Delete());
         }
 
     }

@@ -13,6 +13,7 @@ using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities.FrameworkUnitTests;
+using GroupType = TorveNor.ProjectConversion.RuleImport.GroupType;
 
 namespace JaltaTec.UnitTests.Tests.Services.ProjectConversion
 {
@@ -39,7 +40,7 @@ namespace JaltaTec.UnitTests.Tests.Services.ProjectConversion
 				{
 					// GroupType.All becomes an AllGroupStep at steps[0]; the JSON tests below send
 					// the same group as the number 0.
-					GroupType = GroupType.All,
+					GroupType = GroupType.And,
 					GroupStatements = new ConvertedStatementData[]
 					{
 						new ConvertedStatementData()
@@ -51,7 +52,7 @@ namespace JaltaTec.UnitTests.Tests.Services.ProjectConversion
 							Value = new ConvertedStatementDataValue()
 							{
 								ValueData = "input1",
-								ValueType = DataValueType.Unknown
+								ValueType = DataValueType.InputData
 							},
 							Verb = "Equals",
 							RuleVerbNot = false
@@ -86,7 +87,7 @@ namespace JaltaTec.UnitTests.Tests.Services.ProjectConversion
 				// Steps come back in definition order: the group step first, then one step per
 				// statement in GroupStatements order, so reordering the statements above shifts
 				// these indexes.
-				RuleAssertion.AssertRuleStep(steps[0], typeof(AllGroupStep));
+				RuleAssertion.AssertRuleStep(steps[0], typeof(AllGroupStep), null);
 				// "Equals" against an input reference on a string anchor yields a
 				// StringEqualsRuleStep; the final argument is the RuleVerbNot flag, so this step
 				// must not be negated.
@@ -117,7 +118,7 @@ namespace JaltaTec.UnitTests.Tests.Services.ProjectConversion
 			{
 				new ConvertedRuleStatement()
 				{
-					GroupType = GroupType.All,
+					GroupType = GroupType.And,
 					GroupStatements = new ConvertedStatementData[]
 					{
 						new ConvertedStatementData()
@@ -153,7 +154,7 @@ namespace JaltaTec.UnitTests.Tests.Services.ProjectConversion
 				var rule = reg.GetObject<Rule>();
 				RuleAssertion.AssertInputData(rule, new DataDescription(typeof(String), "TestValueA") { CanBeNull = false });
 				RuleStep[] steps = rule.Steps;
-				RuleAssertion.AssertRuleStep(steps[0], typeof(AllGroupStep));
+				RuleAssertion.AssertRuleStep(steps[0], typeof(AllGroupStep), null);
 				// Negation applies per statement: the first is negated and the second is not, both
 				// on the same anchor.
 				RuleAssertion.AssertRuleStep(steps[1], typeof(StringEqualsRuleStep), "TestValueA", true);
@@ -169,14 +170,14 @@ namespace JaltaTec.UnitTests.Tests.Services.ProjectConversion
 
 		public void TestRuleWithThreeStatements()
 		{
-			var ruleData = RuleImportTestUtils.CreateRuleWithThreeStatements();
+			var ruleData = RuleImportTestUtils.CreateRuleWithThreeStatements(false);
 
 			try
 			{
 				ElementRegistration reg = RuleCreator.CreateElementRegistration(ruleData);
 				var rule = reg.GetObject<Rule>();
 				RuleStep[] steps = rule.Steps;
-				RuleAssertion.AssertRuleStep(steps[0], typeof(AllGroupStep));
+				RuleAssertion.AssertRuleStep(steps[0], typeof(AllGroupStep), null);
 				RuleAssertion.AssertRuleStep(steps[1], typeof(StringEqualsRuleStep), "TestValueA", true);
 				RuleAssertion.AssertRuleStep(steps[2], typeof(StringStartsWithRuleStep), "TestValueA", false);
 			}

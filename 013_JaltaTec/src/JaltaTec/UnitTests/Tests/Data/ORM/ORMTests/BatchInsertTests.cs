@@ -35,8 +35,8 @@ namespace JaltaTec.UnitTests.Tests.Data.ORM.ORMTests
         public void BatchInsertStaging()
         {
             DynamicORM dOrm = new DynamicORM();
-            dOrm.RunCommand(new SqlStatementQuery("truncate table test_loading"));
-            dOrm.RunCommand(new SqlStatementQuery("truncate table Test_Loading_Staging"));
+            dOrm.RunCommand(new SqlStatementQuery("truncate table test_loading", false));
+            dOrm.RunCommand(new SqlStatementQuery("truncate table Test_Loading_Staging", false));
             int recordsCount = 10;
             List<TestLoading> list = new List<TestLoading>();
             for (int i = 0; i < recordsCount; i++)
@@ -71,8 +71,8 @@ namespace JaltaTec.UnitTests.Tests.Data.ORM.ORMTests
         public void BatchStagingDuplicate()
         {
             DynamicORM dOrm = new DynamicORM();
-            dOrm.RunCommand(new SqlStatementQuery("truncate table test_loading"));
-            dOrm.RunCommand(new SqlStatementQuery("truncate table Test_Loading_Staging"));
+            dOrm.RunCommand(new SqlStatementQuery("truncate table test_loading", false));
+            dOrm.RunCommand(new SqlStatementQuery("truncate table Test_Loading_Staging", false));
             int recordsCount = 10;
             List<TestLoading> list = new List<TestLoading>();
             for (int i = 0; i < recordsCount; i++)
@@ -114,8 +114,8 @@ namespace JaltaTec.UnitTests.Tests.Data.ORM.ORMTests
         public void BatchInsertStaging1M()
         {
             DynamicORM dOrm = new DynamicORM();
-            dOrm.RunCommand(new SqlStatementQuery("truncate table test_loading"));
-            dOrm.RunCommand(new SqlStatementQuery("truncate table Test_Loading_Staging"));
+            dOrm.RunCommand(new SqlStatementQuery("truncate table test_loading", false));
+            dOrm.RunCommand(new SqlStatementQuery("truncate table Test_Loading_Staging", false));
             // The method name says 1M, but the load is 10,000 rows. The log text and the assertion
             // must be kept in step with this number.
             int recordsCount = 10_000;
@@ -147,8 +147,8 @@ namespace JaltaTec.UnitTests.Tests.Data.ORM.ORMTests
         public void BatchInsertStaging100M()
         {
             DynamicORM dOrm = new DynamicORM();
-            dOrm.RunCommand(new SqlStatementQuery("truncate table test_loading"));
-            dOrm.RunCommand(new SqlStatementQuery("truncate table Test_Loading_Staging"));
+            dOrm.RunCommand(new SqlStatementQuery("truncate table test_loading", false));
+            dOrm.RunCommand(new SqlStatementQuery("truncate table Test_Loading_Staging", false));
             // The method name says 100M, but this loads 100,000 rows. Together with the raised 120
             // s timeout, this is the largest staging load.
             int recordsCount = 100_000;
@@ -174,7 +174,7 @@ namespace JaltaTec.UnitTests.Tests.Data.ORM.ORMTests
         public void BatchInsert1MM()
         {
             DynamicORM dOrm = new DynamicORM();
-            dOrm.RunCommand(new SqlStatementQuery("truncate table Test_Bulk_Insert"));
+            dOrm.RunCommand(new SqlStatementQuery("truncate table Test_Bulk_Insert", false));
             // One million rows go through the non-merge path. Most of this test's runtime is here,
             // and the list holds every object in memory at once.
             int recordsCount = 1_000_000;
@@ -200,7 +200,7 @@ namespace JaltaTec.UnitTests.Tests.Data.ORM.ORMTests
         public void BatchInsert1M()
         {
             DynamicORM dOrm = new DynamicORM();
-            dOrm.RunCommand(new SqlStatementQuery("truncate table Test_Bulk_Insert"));
+            dOrm.RunCommand(new SqlStatementQuery("truncate table Test_Bulk_Insert", false));
             // The method name says 1M, but the load is 1,000 rows.
             int recordsCount = 1_000;
             List<TestBulkInsert> list = new List<TestBulkInsert>();
@@ -223,7 +223,7 @@ namespace JaltaTec.UnitTests.Tests.Data.ORM.ORMTests
         public void BatchInsert100M()
         {
             DynamicORM dOrm = new DynamicORM();
-            dOrm.RunCommand(new SqlStatementQuery("truncate table Test_Bulk_Insert"));
+            dOrm.RunCommand(new SqlStatementQuery("truncate table Test_Bulk_Insert", false));
             int recordsCount = 100_000;
             List<TestBulkInsert> list = new List<TestBulkInsert>();
             for (int i = 0; i < recordsCount; i++)
@@ -245,7 +245,7 @@ namespace JaltaTec.UnitTests.Tests.Data.ORM.ORMTests
         public void BatchInsertDuplicate()
         {
             DynamicORM dOrm = new DynamicORM();
-            dOrm.RunCommand(new SqlStatementQuery("truncate table Test_Bulk_Insert"));
+            dOrm.RunCommand(new SqlStatementQuery("truncate table Test_Bulk_Insert", false));
             int recordsCount = 10;
             List<TestBulkInsert> list = new List<TestBulkInsert>();
             for (int i = 0; i < recordsCount; i++)
