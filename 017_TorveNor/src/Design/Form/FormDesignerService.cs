@@ -40,7 +40,7 @@ namespace TorveNor.Design.Form
 {
 	[AutoRegisterService("FormDesignerService", typeof(IFormDesignerService))]
 	[RegisterUser]
-	public class FormDesignerService : IFormDesignerService, IDesignerEditService<FormSurface>, IInitializableService
+	public class FormDesignerService : IFormDesignerService, IDesignerEditService<FormSurface>, IInitializableService, IInitializable
 	{
 		#region Shared
 

@@ -45,7 +45,7 @@ namespace TorveNor.Design.Page
     [HoldEvents]
     [LogCallStart]
     [LogCallEnd]
-    public sealed class PrintExportService : AuthenticatedService, IPrintExportService, IInitializableService
+    public sealed class PrintExportService : AuthenticatedService, IPrintExportService, IInitializableService, IInitializable
     {
 
         private static Log log = new Log("PrintExportService");

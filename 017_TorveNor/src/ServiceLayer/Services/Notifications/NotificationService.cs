@@ -31,7 +31,7 @@ namespace TorveNor.ServiceLayer.Services.Notifications
     [RegisterUser]
     [RecordReplay]
     [HoldEvents]
-    public class NotificationService : AuthenticatedService, INotificationService
+    public class NotificationService : AuthenticatedService, INotificationService, IInitializable
     {
         #region Fields
 

@@ -13,7 +13,7 @@ namespace TorveNor.ServiceLayer.Services.Organization
 
     [AutoRegisterService("ContactInfoService", typeof(IContactInfoService))]
     [RegisterUser]
-    public class ContactInfoService : AuthenticatedService, IContactInfoService
+    public class ContactInfoService : AuthenticatedService, IContactInfoService, IInitializable
     {
         private static Log log = new Log("Account");
 

@@ -7,7 +7,7 @@ namespace TorveNor.ServiceLayer.Services.Organization
 {
     [RegisterUser]
     [AutoRegisterService("ContactPriorityService", typeof(IContactPriorityService))]
-    public class ContactPriorityService : BaseEntityService<ContactPriority>, IContactPriorityService
+    public class ContactPriorityService : BaseEntityService<ContactPriority>, IContactPriorityService, IInitializable
     {
 
         public ContactPriority GetContactPriorityByName(AbstractUserContext userContext, string entityName)

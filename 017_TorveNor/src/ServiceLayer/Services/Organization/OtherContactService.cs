@@ -13,7 +13,7 @@ using Group = TorveNor.ServiceLayer.Services.Accounts.Group;
 namespace TorveNor.ServiceLayer.Services.Organization
 {
     [AutoRegisterService("OtherContactService", typeof(IOtherContactService))]
-    public class OtherContactService : AuthenticatedService, IOtherContactService
+    public class OtherContactService : AuthenticatedService, IOtherContactService, IInitializable
     {
         public static IOtherContactService Instance => ServicesHolder.GetService<IOtherContactService>(() => { return new OtherContactService(); });
         private static Log log = new Log("Account");

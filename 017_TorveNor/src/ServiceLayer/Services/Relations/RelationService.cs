@@ -13,7 +13,7 @@ namespace TorveNor.ServiceLayer.Services.Relations
     /// </summary>
     [AutoRegisterService("RelationService", typeof(IRelationService))]
     [RegisterUser]
-    public class RelationService : BaseEntityService<RelationInfo>, IRelationService
+    public class RelationService : BaseEntityService<RelationInfo>, IRelationService, IInitializable
     {
         /// <summary>
         /// The "Manager" relation that RelationsSteps reads and sets.

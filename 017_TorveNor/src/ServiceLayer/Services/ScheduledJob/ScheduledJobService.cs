@@ -27,7 +27,7 @@ namespace TorveNor.ServiceLayer.Services.ScheduledJob
     /// </summary>
     [AutoRegisterService("ScheduledJobService", typeof(IScheduledJobService))]
     [RegisterUser]
-    public class ScheduledJobService : BaseEntityService<JobSchedule>, IScheduledJobService, IInitializableService, IAuthenticatedService
+    public class ScheduledJobService : BaseEntityService<JobSchedule>, IScheduledJobService, IInitializableService, IAuthenticatedService, IInitializable
     {
         /// <summary>
         /// Queue name used by RunEvent, so on-demand runs are kept apart from the "Scheduled

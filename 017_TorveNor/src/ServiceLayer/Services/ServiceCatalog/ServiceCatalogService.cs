@@ -16,7 +16,7 @@ using TorveNor.Utilities;
 namespace TorveNor.ServiceLayer.Services.ServiceCatalog
 {
     [AutoRegisterService("ServiceCatalogService", typeof (IServiceCatalogService)), RegisterUser()]
-    public class ServiceCatalogService : BaseEntityService<ServiceCatalogItem>, IServiceCatalogService
+    public class ServiceCatalogService : BaseEntityService<ServiceCatalogItem>, IServiceCatalogService, IInitializable
     {
         public const string DEFAULT_ROOT_SERVICE_CATALOG_PAGE_NAME = "RootServiceCatalogPage";
         public const string DEFAULT_SUB_SERVICE_CATALOG_PAGE_NAME = "SubServiceCatalogPage";

@@ -27,7 +27,7 @@ namespace TorveNor.ServiceLayer.Services.Tagging
 
     [HoldEvents]
     [AutoRegisterService("TaggingService", typeof(ITaggingService))]
-    public class TaggingService : AuthenticatedService, ITaggingService
+    public class TaggingService : AuthenticatedService, ITaggingService, IInitializable
     {
         public TaggingService()
         {
