@@ -6,7 +6,7 @@ namespace JaltaTec.UnitTests
     /// <summary>
     /// Values the back-end tests share.
     /// </summary>
-    public static class UnitTestConstants
+    public static partial class UnitTestConstants
     {
         /// <summary>
         /// The Resources folder deployed with the test module, where the tests' sample files are read from.
