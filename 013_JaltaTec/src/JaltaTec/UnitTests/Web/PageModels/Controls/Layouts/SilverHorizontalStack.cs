@@ -89,6 +89,14 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls.Layouts
                 throw new System.Exception($"Given Inner margin to horizontal stack layout is not matching, expected '{expectedInnerMargin}' actual '{actualInnerMargin}'.");
         }
 
+        /// <summary>
+        /// The inner margin between the cell at the index and the cell to its right.
+        /// </summary>
+        public void AssertInnerMargin(int expectedInnerMargin, int cellIndex)
+        {
+            AssertInnerMargin(expectedInnerMargin, cellIndex, cellIndex + 1);
+        }
+
         public void AssertOuterMargin(int expectedOuterMargin)
         {
             //outer margin is equal to padding of stack cell
