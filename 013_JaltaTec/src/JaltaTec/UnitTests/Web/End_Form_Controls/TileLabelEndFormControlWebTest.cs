@@ -26,13 +26,13 @@ namespace JaltaTec.UnitTests.Web.End_Form_Controls
                 PageModels.RunFlowPage page = new PageModels.RunFlowPage(driver, "678ee14d-0ab7-11e6-99e2-005056c00008");
                 page.WaitForPortalSpinner();
 
-                IWebElement formElement = waitableDriver.GetElementByCssSelector("div.form-surface-view:visible", assertExists: false);
+                IWebElement formElement = waitableDriver.GetElementByCssSelector("div.form-surface-view:visible", assertNotNull: false);
                 FrameworkUnitTestAssertion.AssertNotNull(formElement, "Fail : Form is not loaded.");
 
-                IWebElement tileLabelElement = waitableDriver.GetElementByCssSelector("section.SilverTileLabel-1", assertExists: false);
+                IWebElement tileLabelElement = waitableDriver.GetElementByCssSelector("section.SilverTileLabel-1", assertNotNull: false);
                 FrameworkUnitTestAssertion.AssertNotNull(tileLabelElement, "Fail : 'Tilelabel' not found on the form");
 
-                IWebElement textOnTextLabel = waitableDriver.GetElementByCssSelector("section.SilverTileLabel-1 .labelSpan", assertExists: false);
+                IWebElement textOnTextLabel = waitableDriver.GetElementByCssSelector("section.SilverTileLabel-1 .labelSpan", assertNotNull: false);
                 // Read unguarded; a null element throws here instead of giving an assertion
                 // message.
                 string getValue = textOnTextLabel.Text;
@@ -58,13 +58,13 @@ namespace JaltaTec.UnitTests.Web.End_Form_Controls
 
         private IWebElement CheckTileLabel(WebDriverWait waitableDriver, string tileLabelSelector, string assertionMessage)
         {
-            IWebElement elem = waitableDriver.GetElementByCssSelector(tileLabelSelector, assertExists: false);
+            IWebElement elem = waitableDriver.GetElementByCssSelector(tileLabelSelector, assertNotNull: false);
             FrameworkUnitTestAssertion.AssertNotNull(elem, $"Fail : {assertionMessage}");
             return elem;
         }
         private void CheckFormatOfText(WebDriverWait waitableDriver, string cssValueOfControl, string expectedFormat, string assertionMessage, ExceptionHolder exceptions)
         {
-            IWebElement elem = waitableDriver.GetElementByCssSelector("section.SilverTileLabel-1 .labelSpan:contains('Test Tile Label')", assertExists: false);
+            IWebElement elem = waitableDriver.GetElementByCssSelector("section.SilverTileLabel-1 .labelSpan:contains('Test Tile Label')", assertNotNull: false);
             FrameworkUnitTestAssertion.AssertNotNull(elem, $"Fail : Value given as Text on the Tile Source Return Flow does not match with the value displayed on the Tile Label.");
             string actualFormat = elem.GetCssValue(cssValueOfControl);
             // Substring matching allows values like a quoted font-family or a font fallback list.

@@ -71,9 +71,9 @@ namespace JaltaTec.UnitTests.Web.Events
 
                 // Matches grid cells by trimmed text, so the cell must read exactly the entity
                 // name; the doubled braces give single braces in the interpolated script.
-                driver.GetElementByJavaScript(WebTestsHelper.GetWaitableDriver(driver, 60),
+                WebTestsHelper.GetWaitableDriver(driver, 60).GetElementByJavaScript(
                     $"return $('.reportViewerData .gridView .dp-report-grid-viewer__row .dp-report-grid-viewer__cell').filter(function(){{return $.trim($(this).text())=='{DUMMY_ENTITY_NAME}'}})[0]",
-                    assertExists: true, message: "Folder is not refreshed after folder change event");
+                    assertNotNull: true, errorMessage: "Folder is not refreshed after folder change event");
             });
         }
 
@@ -89,7 +89,7 @@ namespace JaltaTec.UnitTests.Web.Events
 
                 // The folder must still be in the tree after a manual grid refresh, not just after
                 // the event-driven refresh.
-                IWebElement refreshElement = treeCommand.WaitableDriver.GetElementByCssSelector("div[data-component-name='ReportViewerPart'] a.gridrefresh", assertExists: false);
+                IWebElement refreshElement = treeCommand.WaitableDriver.GetElementByCssSelector("div[data-component-name='ReportViewerPart'] a.gridrefresh", assertNotNull: false);
                 FrameworkUnitTestAssertion.AssertNotNull(refreshElement, "Refresh button not found on report viewer.");
                 refreshElement.Click();
 
@@ -109,7 +109,7 @@ namespace JaltaTec.UnitTests.Web.Events
                 // Waits out the dialog overlay so the refresh click is not blocked by it.
                 WebElementHelper.DetectLoadingOverlay(treeCommand.WaitableDriver, ".ui-dialog-content-overlay");
 
-                IWebElement refreshElement = treeCommand.WaitableDriver.GetElementByCssSelector("div[data-component-name='ReportViewerPart'] a.gridrefresh", assertExists: false);
+                IWebElement refreshElement = treeCommand.WaitableDriver.GetElementByCssSelector("div[data-component-name='ReportViewerPart'] a.gridrefresh", assertNotNull: false);
                 FrameworkUnitTestAssertion.AssertNotNull(refreshElement, "Refresh button not found on report viewer.");
                 refreshElement.Click();
 
@@ -166,21 +166,21 @@ namespace JaltaTec.UnitTests.Web.Events
             // The Delete Folder item only exists in the submenu that opens on hovering Manage.
             manageActionHolder.Hover();
 
-            IWebElement subActions = treeCommand.WaitableDriver.GetElementByCssSelector("ul.ActiveSubmenu:visible", assertExists: false);
+            IWebElement subActions = treeCommand.WaitableDriver.GetElementByCssSelector("ul.ActiveSubmenu:visible", assertNotNull: false);
             FrameworkUnitTestAssertion.AssertNotNull(subActions, "Unable to find Sub Actions after hover on Manage action.");
 
             IWebElement deleteActionElement = treeCommand.WaitableDriver.UntilWithoutTimeout(d => ((IJavaScriptExecutor)d).ExecuteScript(@"return $('span:visible').filter(function(){return $.trim($(this).html())=='Delete Folder'})[0]", FOLDER_EXTENTION_NAME)) as IWebElement;
             FrameworkUnitTestAssertion.AssertNotNull(deleteActionElement, "Unable to find 'Delete Folder' action.");
             deleteActionElement.Click();
 
-            IWebElement deleteButton = treeCommand.WaitableDriver.GetElementByCssSelector(".dp-button:contains('DELETE FOLDER')", assertExists: false);
+            IWebElement deleteButton = treeCommand.WaitableDriver.GetElementByCssSelector(".dp-button:contains('DELETE FOLDER')", assertNotNull: false);
             FrameworkUnitTestAssertion.AssertNotNull(deleteButton, "Unable to find Ok button after click on 'Delete Folder' action.");
             deleteButton.Click();
 
             // The page refresh waits for the delete spinner, else the refresh may show the folder
             // still present.
             WebTestsHelper.WaitForSpinner(treeCommand.Driver);
-            IWebElement refreshElement = treeCommand.WaitableDriver.GetElementByCssSelector(".dp-portal-topbar__refresh-page", assertExists: false);
+            IWebElement refreshElement = treeCommand.WaitableDriver.GetElementByCssSelector(".dp-portal-topbar__refresh-page", assertNotNull: false);
             FrameworkUnitTestAssertion.AssertNotNull(refreshElement, "Refresh button not found for page.");
             // The refresh button may be re-rendered, so the click is retried against stale-element
             // errors.
@@ -283,7 +283,7 @@ namespace JaltaTec.UnitTests.Web.Events
             Folder[] folder = FolderService.Instance.GetFoldersByBehaviorType(UserContextHolder.GetCurrent(), FOLDER_ID, "UnitTests.UITesting.Events.FolderChangeEvent.DummyFolderExtentionFolderBehavior");
             foreach (Folder f in folder)
             {
-                FolderService.Instance.DeleteFolder(UserContextHolder.GetCurrent(), f.FolderID);
+                FolderService.Instance.DeleteFolder(UserContextHolder.GetCurrent(), f.FolderID, false);
             }
 
         }

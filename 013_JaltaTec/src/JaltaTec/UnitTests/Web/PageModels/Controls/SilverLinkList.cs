@@ -23,7 +23,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls
 
         protected override bool CanOverflow => true;
 
-        public SilverLinkList ShowLinks(bool value)
+        public SilverLinkList ShowLinks(bool value = true)
         {
             this.showLinks = value;
             return this;

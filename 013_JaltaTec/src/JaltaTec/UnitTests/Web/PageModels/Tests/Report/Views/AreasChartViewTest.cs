@@ -29,7 +29,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                 // All four tests use the same page id and differ only in page name, so each test
                 // gets its own set of report viewers.
                 HomePage testPage = new HomePage(driver,
-                    testPageId: "201a7c17-7580-11ea-ab43-0c9d9266b5e4",
+                    folderId: "201a7c17-7580-11ea-ab43-0c9d9266b5e4",
                     pageName: "BasicPropertyTestPage");
 
                 // Components are looked up only after the portal spinner is gone, waiting at most
@@ -245,7 +245,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
             WebTestRunner.RunTest((driver) =>
             {
                 HomePage testPage = new HomePage(driver,
-                    testPageId: "201a7c17-7580-11ea-ab43-0c9d9266b5e4",
+                    folderId: "201a7c17-7580-11ea-ab43-0c9d9266b5e4",
                     pageName: "BasicPropertyTestPage");
 
                 testPage.WaitForPortalSpinner(TimeSpan.FromSeconds(10));
@@ -415,7 +415,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
             WebTestRunner.RunTest((driver) =>
             {
                 HomePage testPage = new HomePage(driver,
-                    testPageId: "201a7c17-7580-11ea-ab43-0c9d9266b5e4",
+                    folderId: "201a7c17-7580-11ea-ab43-0c9d9266b5e4",
                     pageName: "MultiSeriesTestPage");
 
                 testPage.WaitForPortalSpinner(TimeSpan.FromSeconds(10));
@@ -551,7 +551,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
             WebTestRunner.RunTest((driver) =>
             {
                 HomePage testPage = new HomePage(driver,
-                    testPageId: "201a7c17-7580-11ea-ab43-0c9d9266b5e4",
+                    folderId: "201a7c17-7580-11ea-ab43-0c9d9266b5e4",
                     pageName: "SelectionBusTestPage");
 
                 testPage.WaitForPortalSpinner(TimeSpan.FromSeconds(10));
