@@ -186,14 +186,14 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
                 // Clicking the button here also moves focus, so the tab order checks must run
                 // first.
                 button.Click();
-                staticInputMaskedBox.AssertUntilTextMatch("8", customAssertMessage: "Control does not show the static input provided at the form designer level on the Static Input box");
+                staticInputMaskedBox.AssertUntilTextMatch("8", errorMessage: "Control does not show the static input provided at the form designer level on the Static Input box");
                 // The watermark is read from the input's placeholder attribute. It is not the
                 // box's text, so it never shows up in Text.
                 FrameworkUnitTestAssertion.Assert(waterMarkMaskedBox.GetTextInputAttribute("placeholder") == "WaterMark", "Invalid watermark on control, Expected value: 'WaterMark', but Getting: '" + waterMarkMaskedBox.GetTextInputAttribute("placeholder") + "'.");
                 maxLengthMaskedBox.Text = "123456789";
                 // The box keeps only the first five of the nine digits typed, since the max length
                 // set in the designer is 5: "123456789" becomes "12345".
-                maxLengthMaskedBox.AssertUntilTextMatch("12345", customAssertMessage: "Control max length property not working. Max length provided as 5.");
+                maxLengthMaskedBox.AssertUntilTextMatch("12345", errorMessage: "Control max length property not working. Max length provided as 5.");
                 disabledFromFlowDataMaskedBox.EnsureControlIsDisabled("DisabledFromFlowData property not working.");
                 enabledFromFlowDataMaskedBox.EnsureControlIsEnabled("EnabledFromFlowData property not working.");
                 hiddenFromFlowDataMaskedBox.EnsureControlIsHidden("HiddenFromFlowData property not working.");
@@ -208,12 +208,12 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
                 raiseValueChangeEventMaskedBox.Text = "8";
                 // Setting the text alone must leave the text box empty; if the box's value were
                 // pushed on each keystroke, the data flow would already have copied "8" here.
-                textBoxCompositeControl.AssertUntilTextMatch(string.Empty, customAssertMessage: "Raise Value Change Event On Exit property is not working correctly. Text box gets value via DF even when masked text box does not focus");
+                textBoxCompositeControl.AssertUntilTextMatch(string.Empty, errorMessage: "Raise Value Change Event On Exit property is not working correctly. Text box gets value via DF even when masked text box does not focus");
                 // Tabbing out ends the edit, which is the only point at which a box set to raise
                 // value change on exit passes its value on to the data flow.
                 raiseValueChangeEventMaskedBox.Tabout();
                 FrameworkUnitTestAssertion.Assert(textBoxCompositeControl.IsActiveWithWait(), "Fail: TextBox does not get focus when tabbing out from the masked text box.");
-                textBoxCompositeControl.AssertUntilTextMatch("8", customAssertMessage: "Raise Value Change Event On Exit property is not working correctly. Text box does not value via DF even when focus is not from the masked text box");
+                textBoxCompositeControl.AssertUntilTextMatch("8", errorMessage: "Raise Value Change Event On Exit property is not working correctly. Text box does not value via DF even when focus is not from the masked text box");
 
             }, null, false);
 
@@ -244,7 +244,7 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
                 // The startup data flow writes "84.85" into this box on load, and the assert waits
                 // up to 5 for it to show.
                 maskedBoxWhichGetValueViaStartupDF.AssertUntilTextMatch("84.85", 5, "Run At Startup data flow not working on Masked Text Box.");
-                controlWithAutoRunDataFlow.AssertUntilTextMatch("84.85", customAssertMessage: "AutoRun data flow not working on Masked Text Box.");
+                controlWithAutoRunDataFlow.AssertUntilTextMatch("84.85", errorMessage: "AutoRun data flow not working on Masked Text Box.");
                 // The value is overwritten and then tabbed out of, to prove the startup flow runs
                 // once at load and not again on exit.
                 maskedBoxWhichGetValueViaStartupDF.Text = "12.34";
@@ -262,7 +262,7 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
                 staticInputMaskedBox.SetFocus();
                 FrameworkUnitTestAssertion.Assert(staticInputMaskedBox.IsActiveWithWait(), "Fail: MaskedTextBox which triggers data flow does get active after setting focus on it.");
                 staticInputMaskedBox.Tabout();
-                maskedBoxWhichGetValueViaExitDF.AssertUntilTextMatch("84.85", customAssertMessage: "Data flow not working when Trigger is Exit only.");
+                maskedBoxWhichGetValueViaExitDF.AssertUntilTextMatch("84.85", errorMessage: "Data flow not working when Trigger is Exit only.");
                 // The value-change box must still be empty after a plain focus and exit with no
                 // edit, so it fires only on a real change of value.
                 FrameworkUnitTestAssertion.Assert(maskedBoxWhichGetValueViaValueChnageDF.Text == string.Empty, "Fail: MaskedTextBox value does not match on form load. Form rules get executed on control focus out when rule trigger is set as control value change. Expected empty value but getting '" + maskedBoxWhichGetValueViaValueChnageDF.Text + "'");
@@ -270,7 +270,7 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
                 // A real edit to "12.3" fires the value-change flow, which copies that exact value
                 // to the target box.
                 staticInputMaskedBox.Text = "12.3";
-                maskedBoxWhichGetValueViaValueChnageDF.AssertUntilTextMatch("12.3", customAssertMessage: "Data Flow - Trigger At Value Change not working on Masked Text Box.");
+                maskedBoxWhichGetValueViaValueChnageDF.AssertUntilTextMatch("12.3", errorMessage: "Data Flow - Trigger At Value Change not working on Masked Text Box.");
 
             }, null, false);
 

@@ -47,7 +47,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
                     SilverGrid rootGridControl = formDesigner.GetComponentByID<SilverGrid>("1539d085-9b9e-4805-b2ad-c02dd6d87290");
                     // Cell coordinates are relative to the root grid; r and c pick the drop target
                     // cell.
-                    Point coordinates = rootGridControl.GetCellCoordinates(r: 3, c: 1);
+                    Point coordinates = rootGridControl.GetCellCoordinates(rowIndex: 3, columnIndex: 1);
                     formDesigner.LeftSideBar.ToolBox.DragAndDrop("Text Box", rootGridControl, coordinates);
 
                     StringEditor dataNameEditor = formDesigner.RightSideBar.Properties.GetEditorByDataPath<StringEditor>("Common Properties", "DataName");
@@ -139,7 +139,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
                     formDesigner = new FormDesigner(driver);
                     // The same cell as the discarded text box is used, which is free again because
                     // that control was never saved.
-                    coordinates = rootGridControl.GetCellCoordinates(r: 3, c: 1);
+                    coordinates = rootGridControl.GetCellCoordinates(rowIndex: 3, columnIndex: 1);
                     // isTreeNode is set because template items sit in the Templates tree node
                     // rather than in the flat control list.
                     formDesigner.LeftSideBar.ToolBox.DragAndDrop("TextBox As Template", rootGridControl, coordinates, isTreeNode: true);
@@ -217,7 +217,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
                     FrameworkUnitTestAssertion.Assert(formDesigner.LeftSideBar.ToolBox.NodeTree.IsNodeVisible(@"TextBoxTemplate", true, 5, false), "Fail: 'TextBoxTemplate' control is not present under 'Template' category on tool box, after changing its name.");
 
                     // Drag the "TextBoxTemplate" on root container in the form designer and verify that the control is successfully dropped in it.
-                    coordinates = rootGridControl.GetCellCoordinates(r: 5, c: 1);
+                    coordinates = rootGridControl.GetCellCoordinates(rowIndex: 5, columnIndex: 1);
                     formDesigner.LeftSideBar.ToolBox.DragAndDrop(@"TextBoxTemplate", rootGridControl, coordinates, isTreeNode: true);
                     // The renamed template is checked by position, since its data name still comes
                     // from the template and does not match the new element name.

@@ -94,7 +94,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
                         var designer = new FormDesigner(
                         driver: driver,
                         folderId: folderId,
-                        formId: formId,
+                        id: formId,
                         formName: "formId",
                         userEmail: "admin@company.example",
                         password: "admin");
@@ -164,7 +164,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
                         designer = new FormDesigner(
                         driver: driver,
                         folderId: folderId,
-                        formId: formId,
+                        id: formId,
                         formName: "formId",
                         userEmail: "admin@company.example",
                         password: "admin");
@@ -232,7 +232,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
                         designer = new FormDesigner(
                         driver: driver,
                         folderId: folderId,
-                        formId: formId,
+                        id: formId,
                         formName: "formId",
                         userEmail: "admin@company.example",
                         password: "admin");
@@ -305,7 +305,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
                         designer = new FormDesigner(
                         driver: driver,
                         folderId: folderId,
-                        formId: formId,
+                        id: formId,
                         formName: "formId",
                         userEmail: "admin@company.example",
                         password: "admin");
@@ -421,7 +421,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
                         designer = new FormDesigner(
                         driver: driver,
                         folderId: folderId,
-                        formId: formId,
+                        id: formId,
                         formName: "formId",
                         userEmail: "admin@company.example",
                         password: "admin");
@@ -483,7 +483,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
                         designer = new FormDesigner(
                         driver: driver,
                         folderId: folderId,
-                        formId: formId,
+                        id: formId,
                         formName: "formId",
                         userEmail: "admin@company.example",
                         password: "admin");
@@ -552,7 +552,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
                         designer = new FormDesigner(
                         driver: driver,
                         folderId: FORM_DESIGNER_FOLDER_ID,
-                        formId: FORM_ID,
+                        id: FORM_ID,
                         formName: "formId",
                         userEmail: "admin@company.example",
                         password: "admin");

@@ -117,7 +117,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
 
                     // Row and column pick a cell in the root grid; the returned point is passed as
                     // the drop offset, so each control lands in a known cell.
-                    Point coordinates = rootContainer.GetCellCoordinates(row: 3, column: 1);
+                    Point coordinates = rootContainer.GetCellCoordinates(rowIndex: 3, columnIndex: 1);
 
                     // Dropping selects the new control, which is why the property grid is
                     // refreshed and edited right after the next drop.
@@ -310,7 +310,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
                 {
                     // Add Run Current Folder Action Image Part.
 
-                    Point coordinates = rootContainer.GetCellCoordinates(row: 9, column: 1);
+                    Point coordinates = rootContainer.GetCellCoordinates(rowIndex: 9, columnIndex: 1);
                     pageDesigner.LeftSideBar.ToolBox.DragAndDrop("'Run Current Folder Action' as image", rootContainer, coordinates, true);
                     // Each drop is checked against the target cell at once, so a misplaced control
                     // fails at the step that placed it.
@@ -326,7 +326,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
                     FrameworkUnitTestAssertion.Assert(pageDesigner.LeftSideBar.ToolBox.NodeTree.IsNodeVisible("'Run Action' as image"),
                         "Fail: 'Run Action' as image control is not visible after expending 'Action: Create Flow'.");
 
-                    coordinates = rootContainer.GetCellCoordinates(row: 2, column: 1);
+                    coordinates = rootContainer.GetCellCoordinates(rowIndex: 2, columnIndex: 1);
                     pageDesigner.LeftSideBar.ToolBox.DragAndDrop("'Run Action' as image", rootContainer, coordinates, false);
                     rootContainer.AssertControlPosition("'Run Action' as image", coordinates);
 
@@ -339,13 +339,13 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
 
                     // Add Image Part as Image.
 
-                    coordinates = rootContainer.GetCellCoordinates(row: 9, column: 2);
+                    coordinates = rootContainer.GetCellCoordinates(rowIndex: 9, columnIndex: 2);
                     pageDesigner.LeftSideBar.ToolBox.DragAndDrop("Image", rootContainer, coordinates, false);
                     rootContainer.AssertControlPosition("Image", coordinates);
 
                     // Add Navigate to Parent folder as Image.
 
-                    coordinates = rootContainer.GetCellCoordinates(row: 3, column: 1);
+                    coordinates = rootContainer.GetCellCoordinates(rowIndex: 3, columnIndex: 1);
                     pageDesigner.LeftSideBar.ToolBox.DragAndDrop("Navigate To Parent Folder", rootContainer, coordinates, true);
                     rootContainer.AssertControlPosition("Navigate To Parent Folder", coordinates);
 
@@ -368,7 +368,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
                     FrameworkUnitTestAssertion.Assert(pageDesigner.LeftSideBar.ToolBox.NodeTree.IsNodeVisible("'Run Flow' as image"),
                         "Fail: 'Run Flow' as image control is not visible after expending 'Action: Create Flow'.");
 
-                    coordinates = rootContainer.GetCellCoordinates(row: 5, column: 1);
+                    coordinates = rootContainer.GetCellCoordinates(rowIndex: 5, columnIndex: 1);
                     pageDesigner.LeftSideBar.ToolBox.DragAndDrop("'Run Flow' as image", rootContainer, coordinates, false);
                     rootContainer.AssertControlPosition("'Run Flow' as image", coordinates);
 
@@ -379,7 +379,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
 
                     // Add Refresh page part as image.
 
-                    coordinates = rootContainer.GetCellCoordinates(row: 7, column: 1);
+                    coordinates = rootContainer.GetCellCoordinates(rowIndex: 7, columnIndex: 1);
                     // Refresh Page also needs its button type changed; the properties shown next
                     // belong to it because the drop selects it.
                     pageDesigner.LeftSideBar.ToolBox.DragAndDrop("Refresh Page", rootContainer, coordinates, true);

@@ -48,7 +48,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.DrillDownReport
                 home.WaitUntilSpinnerGone();
 
                 DrillReportDialog dialog =
-                    new DrillReportDialog(home, headerText: "All Dimension x All Dimension data");
+                    new DrillReportDialog(home, dialogTitle: "All Dimension x All Dimension data");
                 // The drilled-down report is forced into Grid view, since grouping and row
                 // collapse are only checked in the grid.
                 dialog.ReportViewerPart.ReportViewMode = ReportViewMode.Grid;
@@ -244,7 +244,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.DrillDownReport
                     .ClickOnTileByIndex(0);
 
                 DrillReportDialog dialog =
-                    new DrillReportDialog(home, headerText: "Data");
+                    new DrillReportDialog(home, dialogTitle: "Data");
                 dialog.ReportViewerPart
                     .ReportViewMode = ReportViewMode.Grid;
                 // eddressColIndex is the zero-based position of "Email Address" in colmns_Loaded.
@@ -339,7 +339,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.DrillDownReport
                 reportViewerPart.ReportViewer.TilesView
                     .ClickOnTileByIndex(0);
                 DrillReportDialog dialog =
-                    new DrillReportDialog(home, headerText: "Data");
+                    new DrillReportDialog(home, dialogTitle: "Data");
                 dialog.ReportViewerPart
                     .ReportViewMode = ReportViewMode.Grid;
 
@@ -399,7 +399,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.DrillDownReport
                     dialogReportViewer.ReportViewerPart.MatrixView.ClickCellByRowAndColumnName("All Dimension", "All Dimension");
                     home.WaitUntilSpinnerGone();
 
-                    DrillReportDialog dialog = new DrillReportDialog(home, headerText: "All Dimension x All Dimension data");
+                    DrillReportDialog dialog = new DrillReportDialog(home, dialogTitle: "All Dimension x All Dimension data");
                     dialog.ReportViewerPart.ReportViewMode = ReportViewMode.Grid;
                     // Before any row is selected, row 0 is checked for the right-only indicator
                     // style that this report is set up with.
@@ -428,7 +428,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.DrillDownReport
                     dialogReportViewer.ReportViewerPart.MatrixView.ClickCellByRowAndColumnName("All Dimension", "All Dimension");
                     home.WaitUntilSpinnerGone();
 
-                    dialog = new DrillReportDialog(home, headerText: "All Dimension x All Dimension data");
+                    dialog = new DrillReportDialog(home, dialogTitle: "All Dimension x All Dimension data");
                     dialog.ReportViewerPart.ReportViewMode = ReportViewMode.Grid;
                     dialog.ReportViewerPart.GridView.HasSelectedRowIndicatorType(0, Welnotec.Components.Page.ReportViewer.SelectedRowsStyle.BothSides);
 
@@ -452,7 +452,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.DrillDownReport
                     // Unlike the other three cases, this one has no spinner wait before the drill
                     // dialog is built, so it depends on the dialog's own lookup to wait for the
                     // content.
-                    dialog = new DrillReportDialog(home, headerText: "All Dimension x All Dimension data");
+                    dialog = new DrillReportDialog(home, dialogTitle: "All Dimension x All Dimension data");
                     dialog.ReportViewerPart.ReportViewMode = ReportViewMode.Grid;
                     dialog.ReportViewerPart.GridView.HasSelectedRowIndicatorType(0, Welnotec.Components.Page.ReportViewer.SelectedRowsStyle.BackGround);
 
@@ -475,7 +475,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.DrillDownReport
                     dialogReportViewer.ReportViewerPart.MatrixView.ClickCellByRowAndColumnName("All Dimension", "All Dimension");
                     home.WaitUntilSpinnerGone();
 
-                    dialog = new DrillReportDialog(home, headerText: "All Dimension x All Dimension data");
+                    dialog = new DrillReportDialog(home, dialogTitle: "All Dimension x All Dimension data");
                     dialog.ReportViewerPart.ReportViewMode = ReportViewMode.Grid;
                     dialog.ReportViewerPart.GridView.HasSelectedRowIndicatorType(0, Welnotec.Components.Page.ReportViewer.SelectedRowsStyle.LeftOnly);
 

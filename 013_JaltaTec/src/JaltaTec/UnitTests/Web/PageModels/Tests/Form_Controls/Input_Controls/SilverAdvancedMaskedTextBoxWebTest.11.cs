@@ -28,7 +28,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Input_Controls
         {
             WebTestRunner.RunTest((RemoteWebDriver driver) =>
             {
-                RunFlowPage _form = new RunFlowPage(driver: driver, key: "494dc218-b7d6-11e7-9c09-902b34b3f4ae");
+                RunFlowPage _form = new RunFlowPage(driver: driver, flowId: "494dc218-b7d6-11e7-9c09-902b34b3f4ae");
 
                 SilverAdvancedMaskedTextBox triggersMaskedTextBox1 = _form.GetComponentByID<SilverAdvancedMaskedTextBox>("3aefcce0-8923-451f-b188-85903d492ce5");
                 // Set before the box is used, so later calls on this wrapper run against this data
@@ -42,13 +42,13 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Input_Controls
 
 
                 // Asserts
-                FrameworkUnitTestAssertion.Assert(expectedCondition: triggersMaskedTextBox1.IsLoaded, failMessage: "Fail: MaskedTextBox with key triggers is not loaded on form.");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: triggersMaskedTextBox1.IsLoaded, message: "Fail: MaskedTextBox with key triggers is not loaded on form.");
                 // All five controls are checked as loaded first, so a missing control fails here
                 // with a clear message instead of failing later inside a trigger step.
-                FrameworkUnitTestAssertion.Assert(expectedCondition: maskedTextBoxSecondForTriggerRunDataFlow.IsLoaded, failMessage: "Fail: MaskedTextBox as 'maskedTextBoxSecondForTriggerRunDataFlow' is not loaded on form.");
-                FrameworkUnitTestAssertion.Assert(expectedCondition: maskedTextBoxThirdForTriggerActionAndRunValidation.IsLoaded, failMessage: "Fail: MaskedTextBox as 'maskedTextBoxThirdForTriggerActionAndRunValidation' is not loaded on form.");
-                FrameworkUnitTestAssertion.Assert(expectedCondition: eventButton.IsLoaded, failMessage: "Fail: SilverEventButton is not loaded on the form");
-                FrameworkUnitTestAssertion.Assert(expectedCondition: button.IsLoaded, failMessage: "Fail: SilverButton as 'Done' is not loaded on the form");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: maskedTextBoxSecondForTriggerRunDataFlow.IsLoaded, message: "Fail: MaskedTextBox as 'maskedTextBoxSecondForTriggerRunDataFlow' is not loaded on form.");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: maskedTextBoxThirdForTriggerActionAndRunValidation.IsLoaded, message: "Fail: MaskedTextBox as 'maskedTextBoxThirdForTriggerActionAndRunValidation' is not loaded on form.");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: eventButton.IsLoaded, message: "Fail: SilverEventButton is not loaded on the form");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: button.IsLoaded, message: "Fail: SilverButton as 'Done' is not loaded on the form");
 
                 // Focus must be in the first box before typing, because the later steps rely on
                 // focus-out to run its triggers.
@@ -61,7 +61,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Input_Controls
                 // box 1.
                 FrameworkUnitTestAssertion.Assert(
                     expectedCondition: maskedTextBoxThirdForTriggerActionAndRunValidation.HasValidationWithMessage("Validation Rule Broken"),
-                    failMessage: "Trigger Type - RunValidation not working. Fatal validation was expected on Masked Text Box Box 3 but no validation found.");
+                    message: "Trigger Type - RunValidation not working. Fatal validation was expected on Masked Text Box Box 3 but no validation found.");
 
                 // test GoTothe control event, as validation has been triggered and input is not valid typing 10 digit number is not triggering this control event
                 triggersMaskedTextBox1.SetFocus();
@@ -70,7 +70,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Input_Controls
                 triggersMaskedTextBox1.AppendText("L");
                 // IsActive checks that the Done button is the focused element, which is how the
                 // GoToControl trigger shows its effect.
-                FrameworkUnitTestAssertion.Assert(expectedCondition: button.IsActive(), failMessage: "Trigger Type - GoToControl not working. Done button is expected to get focus.");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: button.IsActive(), message: "Trigger Type - GoToControl not working. Done button is expected to get focus.");
                 // Focus is moved back into box 1 so the next value change and focus-out belong to
                 // it.
                 triggersMaskedTextBox1.SetFocus();
@@ -83,7 +83,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Input_Controls
                 // the phone mask: "9039218485" becomes "(903) 921-8485" (a 3-digit area code, then
                 // 3 digits, then 4). The check retries for up to 5 seconds because the data flow
                 // runs asynchronously.
-                maskedTextBoxSecondForTriggerRunDataFlow.AssertUntilTextMatch(expectedvalue: "(903) 921-8485", failMessage: "Trigger Type - RunDataFlow not working on Masked Text Box", TimeSpan.FromSeconds(5));
+                maskedTextBoxSecondForTriggerRunDataFlow.AssertUntilTextMatch(expectedValue: "(903) 921-8485", errorMessage: "Trigger Type - RunDataFlow not working on Masked Text Box", TimeSpan.FromSeconds(5));
 
                 // Focus is returned to box 1 so the next keystroke fires its triggers again.
                 triggersMaskedTextBox1.SetFocus();
@@ -91,7 +91,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Input_Controls
                 triggersMaskedTextBox1.AppendText("H");
                 // "H" is not a digit, so the mask keeps the same ten digits. Box 3 must end up
                 // with the same formatted value through the TriggerAction trigger.
-                maskedTextBoxThirdForTriggerActionAndRunValidation.AssertUntilTextMatch(expectedvalue: "(903) 921-8485", failMessage: "Trigger Type - TriggerAction not working", TimeSpan.FromSeconds(5));
+                maskedTextBoxThirdForTriggerActionAndRunValidation.AssertUntilTextMatch(expectedValue: "(903) 921-8485", errorMessage: "Trigger Type - TriggerAction not working", TimeSpan.FromSeconds(5));
                 
             });
         }
@@ -106,12 +106,12 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Input_Controls
             WebTestRunner.RunTest((RemoteWebDriver driver) =>
             {
                 // Each test uses its own form key, so each test starts from fresh form state.
-                RunFlowPage _form = new RunFlowPage(driver: driver, key: "494dc1d4-b7d6-11e7-9c09-902b34b3f4ae");
+                RunFlowPage _form = new RunFlowPage(driver: driver, flowId: "494dc1d4-b7d6-11e7-9c09-902b34b3f4ae");
 
                 SilverAdvancedMaskedTextBox maskedTextBox1 = _form.GetComponentByID<SilverAdvancedMaskedTextBox>("57065d32-1301-4e03-b936-8efc742feeaa");
                 // Only the driving box is checked as loaded. The target boxes are checked through
                 // their hidden, visible, disabled and enabled waits.
-                FrameworkUnitTestAssertion.Assert(expectedCondition: maskedTextBox1.IsLoaded, failMessage: "Fail: MaskedTextBox which triggers different rules is not loaded on form.");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: maskedTextBox1.IsLoaded, message: "Fail: MaskedTextBox which triggers different rules is not loaded on form.");
 
                 SilverAdvancedMaskedTextBox maskedTextBox2 = _form.GetComponentByID<SilverAdvancedMaskedTextBox>("48a5cc34-de53-42f0-bd71-977f586c6b83");
                 SilverAdvancedMaskedTextBox maskedTextBox3 = _form.GetComponentByID<SilverAdvancedMaskedTextBox>("230d749d-1733-4589-bba0-c1d4e4ba5b21");
@@ -123,43 +123,43 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Input_Controls
                 SilverAdvancedMaskedTextBox maskedTextBox11 = _form.GetComponentByID<SilverAdvancedMaskedTextBox>("719acea7-60f2-4a83-a51a-9b2f379728f8");
 
                 // Asserts at start up
-                FrameworkUnitTestAssertion.Assert(expectedCondition: maskedTextBox9.IsHiddenWithWait(), failMessage: "Masked Text Box is expected to hidden when Run rule at start up is true");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: maskedTextBox9.IsHiddenWithWait(), message: "Masked Text Box is expected to hidden when Run rule at start up is true");
                 // These startup states must be asserted before any typing, because the
                 // value-change rules below change the same boxes.
-                FrameworkUnitTestAssertion.Assert(expectedCondition: maskedTextBox2.IsDisabledWithWait(), failMessage: "Masked Text Box is expected to be disabled when Run rule at start up is true");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: maskedTextBox2.IsDisabledWithWait(), message: "Masked Text Box is expected to be disabled when Run rule at start up is true");
 
                 // Enter 10-digit number in first masked textbox which triggers value on change event
                 maskedTextBox1.Text = "9039218485";
                 // A full 10-digit number makes the rules true. The timeouts (5 to 10 seconds)
                 // allow for rules that run on the server.
-                FrameworkUnitTestAssertion.Assert(expectedCondition: maskedTextBox6.IsVisibleWithWait(TimeSpan.FromSeconds(5)), failMessage: "Masked Text Box is expected to get visible when rule gets trigger on value change, but it is hidden.");
-                FrameworkUnitTestAssertion.Assert(expectedCondition: maskedTextBox2.IsEnabledWithWait(TimeSpan.FromSeconds(5)), failMessage: "Masked Text Box is expected to get enable when rule gets trigger on value change, but it is disabled");
-                FrameworkUnitTestAssertion.Assert(expectedCondition: maskedTextBox10.IsVisibleWithWait(TimeSpan.FromSeconds(10)), failMessage: "Masked Text Box is expected to get visible when rule run on value change, but it is hidden.");
-                FrameworkUnitTestAssertion.Assert(expectedCondition: maskedTextBox4.IsEnabledWithWait(TimeSpan.FromSeconds(10)), failMessage: "Masked Text Box is expected to get enable when rule run on value change, but it is disabled");
-                FrameworkUnitTestAssertion.Assert(expectedCondition: maskedTextBox11.IsVisibleWithWait(TimeSpan.FromSeconds(10)), failMessage: "Initially  hidden Masked Text Box is expected to get visible when rule gets trigger on value change, but it is hidden.");
-                FrameworkUnitTestAssertion.Assert(expectedCondition: maskedTextBox5.IsEnabledWithWait(TimeSpan.FromSeconds(10)), failMessage: "Initially disabled Masked Text Box is expected to get enable when rule gets trigger on value change, but it is disabled");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: maskedTextBox6.IsVisibleWithWait(TimeSpan.FromSeconds(5)), message: "Masked Text Box is expected to get visible when rule gets trigger on value change, but it is hidden.");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: maskedTextBox2.IsEnabledWithWait(TimeSpan.FromSeconds(5)), message: "Masked Text Box is expected to get enable when rule gets trigger on value change, but it is disabled");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: maskedTextBox10.IsVisibleWithWait(TimeSpan.FromSeconds(10)), message: "Masked Text Box is expected to get visible when rule run on value change, but it is hidden.");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: maskedTextBox4.IsEnabledWithWait(TimeSpan.FromSeconds(10)), message: "Masked Text Box is expected to get enable when rule run on value change, but it is disabled");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: maskedTextBox11.IsVisibleWithWait(TimeSpan.FromSeconds(10)), message: "Initially  hidden Masked Text Box is expected to get visible when rule gets trigger on value change, but it is hidden.");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: maskedTextBox5.IsEnabledWithWait(TimeSpan.FromSeconds(10)), message: "Initially disabled Masked Text Box is expected to get enable when rule gets trigger on value change, but it is disabled");
                 // Focus-out is done only after the value-change checks, so the exit-triggered
                 // rules on boxes 9 and 3 are shown to need the exit event, not only the value
                 // change.
                 maskedTextBox1.Tabout();
-                FrameworkUnitTestAssertion.Assert(expectedCondition: maskedTextBox9.IsVisibleWithWait(TimeSpan.FromSeconds(5)), failMessage: "Masked Text Box is expected to get visible when rule gets trigger on exit/focus-out, but it is hidden.");
-                FrameworkUnitTestAssertion.Assert(expectedCondition: maskedTextBox3.IsEnabledWithWait(TimeSpan.FromSeconds(5)), failMessage: "Masked Text Box is expected to get enable when rule gets trigger on exit/focus-out, but it is disabled");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: maskedTextBox9.IsVisibleWithWait(TimeSpan.FromSeconds(5)), message: "Masked Text Box is expected to get visible when rule gets trigger on exit/focus-out, but it is hidden.");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: maskedTextBox3.IsEnabledWithWait(TimeSpan.FromSeconds(5)), message: "Masked Text Box is expected to get enable when rule gets trigger on exit/focus-out, but it is disabled");
 
                 // Enter 9-digit number in first masked textbox which triggers value on change event
                 maskedTextBox1.Text = "909218484";
                 // "909218484" has only 9 digits, which fills the mask only partly, so every rule
                 // must now be false and each target box must return to hidden or disabled.
-                FrameworkUnitTestAssertion.Assert(expectedCondition: maskedTextBox6.IsHiddenWithWait(TimeSpan.FromSeconds(10)), failMessage: "Masked Text Box is expected to get hidden when rule gets trigger on value change and evaluates as false, but it is visible.");
-                FrameworkUnitTestAssertion.Assert(expectedCondition: maskedTextBox2.IsDisabledWithWait(TimeSpan.FromSeconds(10)), failMessage: "Masked Text Box is expected to get disabled when rule gets trigger on value change and evaluates as false, but it is enable");
-                FrameworkUnitTestAssertion.Assert(expectedCondition: maskedTextBox10.IsHiddenWithWait(TimeSpan.FromSeconds(10)), failMessage: "Masked Text Box is expected to get hidden when rule run on value change and evaluates as false, but it is visible.");
-                FrameworkUnitTestAssertion.Assert(expectedCondition: maskedTextBox4.IsDisabledWithWait(TimeSpan.FromSeconds(10)), failMessage: "Masked Text Box is expected to get disabled when rule run on value change and evaluates as false, but it is enable");
-                FrameworkUnitTestAssertion.Assert(expectedCondition: maskedTextBox11.IsHiddenWithWait(TimeSpan.FromSeconds(10)), failMessage: "Initially hidden Masked Text Box is expected to get hidden when rule gets trigger on value change and evaluates as false, but it is visible.");
-                FrameworkUnitTestAssertion.Assert(expectedCondition: maskedTextBox5.IsDisabledWithWait(TimeSpan.FromSeconds(10)), failMessage: "Initially disabled Masked Text Box is expected to get disabled when rule gets trigger on value change and evaluates as false, but it is enable");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: maskedTextBox6.IsHiddenWithWait(TimeSpan.FromSeconds(10)), message: "Masked Text Box is expected to get hidden when rule gets trigger on value change and evaluates as false, but it is visible.");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: maskedTextBox2.IsDisabledWithWait(TimeSpan.FromSeconds(10)), message: "Masked Text Box is expected to get disabled when rule gets trigger on value change and evaluates as false, but it is enable");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: maskedTextBox10.IsHiddenWithWait(TimeSpan.FromSeconds(10)), message: "Masked Text Box is expected to get hidden when rule run on value change and evaluates as false, but it is visible.");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: maskedTextBox4.IsDisabledWithWait(TimeSpan.FromSeconds(10)), message: "Masked Text Box is expected to get disabled when rule run on value change and evaluates as false, but it is enable");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: maskedTextBox11.IsHiddenWithWait(TimeSpan.FromSeconds(10)), message: "Initially hidden Masked Text Box is expected to get hidden when rule gets trigger on value change and evaluates as false, but it is visible.");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: maskedTextBox5.IsDisabledWithWait(TimeSpan.FromSeconds(10)), message: "Initially disabled Masked Text Box is expected to get disabled when rule gets trigger on value change and evaluates as false, but it is enable");
                 // The exit rules are checked again after focus-out, so they show that they also
                 // switch back when the value is false.
                 maskedTextBox1.Tabout();
-                FrameworkUnitTestAssertion.Assert(expectedCondition: maskedTextBox9.IsHiddenWithWait(TimeSpan.FromSeconds(10)), failMessage: "Masked Text Box is expected to get hidden when rule gets trigger on exit/focus-out and evaluates as false, but it is visible.");
-                FrameworkUnitTestAssertion.Assert(expectedCondition: maskedTextBox3.IsDisabledWithWait(TimeSpan.FromSeconds(10)), failMessage: "Masked Text Box is expected to get disabled when rule gets trigger on exit/focus-out and evaluates as false, but it is enable");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: maskedTextBox9.IsHiddenWithWait(TimeSpan.FromSeconds(10)), message: "Masked Text Box is expected to get hidden when rule gets trigger on exit/focus-out and evaluates as false, but it is visible.");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: maskedTextBox3.IsDisabledWithWait(TimeSpan.FromSeconds(10)), message: "Masked Text Box is expected to get disabled when rule gets trigger on exit/focus-out and evaluates as false, but it is enable");
 
             });
         }
@@ -173,7 +173,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Input_Controls
         {
             WebTestRunner.RunTest((RemoteWebDriver driver) =>
             {
-                RunFlowPage _form = new RunFlowPage(driver: driver, key: "494dc1ec-b7d6-11e7-9c09-902b34b3f4ae");
+                RunFlowPage _form = new RunFlowPage(driver: driver, flowId: "494dc1ec-b7d6-11e7-9c09-902b34b3f4ae");
 
                 SilverButton buttonControl = _form.GetComponentByID<SilverButton>("fa914bf3-caaf-4c84-9505-7169980113fa");
 
@@ -185,51 +185,51 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Input_Controls
                 SilverAdvancedMaskedTextBox maskedTextBoxRunAtStartUp = _form.GetComponentByID<SilverAdvancedMaskedTextBox>("4cc2c8ca-c533-4c8e-9920-074bc5b99603");
                 // The startup box is checked as loaded first because its warning must already
                 // exist on form load, before any input.
-                FrameworkUnitTestAssertion.Assert(expectedCondition: maskedTextBoxRunAtStartUp.IsLoaded, failMessage: "Fail: MaskedTextBox which triggers rule on startup is not loaded on form.");
-                FrameworkUnitTestAssertion.Assert(expectedCondition: maskedTextBoxOnValueChange.IsLoaded, failMessage: "Fail: MaskedTextBox which triggers rule on value change not loaded on form");
-                FrameworkUnitTestAssertion.Assert(expectedCondition: maskedTextBoxOnValueChanged.IsLoaded, failMessage: "Fail: MaskedTextBox which triggers rule run rule on value change event is not loaded on form");
-                FrameworkUnitTestAssertion.Assert(expectedCondition: maskedTextBoxOnExit.IsLoaded, failMessage: "Fail: MaskedTextBox which triggers rule on exit event is not loaded on form");
-                FrameworkUnitTestAssertion.Assert(expectedCondition: buttonControl.IsLoaded, failMessage: "Fail: Button control is not loaded on form.");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: maskedTextBoxRunAtStartUp.IsLoaded, message: "Fail: MaskedTextBox which triggers rule on startup is not loaded on form.");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: maskedTextBoxOnValueChange.IsLoaded, message: "Fail: MaskedTextBox which triggers rule on value change not loaded on form");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: maskedTextBoxOnValueChanged.IsLoaded, message: "Fail: MaskedTextBox which triggers rule run rule on value change event is not loaded on form");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: maskedTextBoxOnExit.IsLoaded, message: "Fail: MaskedTextBox which triggers rule on exit event is not loaded on form");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: buttonControl.IsLoaded, message: "Fail: Button control is not loaded on form.");
 
                 // ################# Check Validation Applied On Value Change ######################
                 //type value which does not satisfy rule
                 maskedTextBoxOnValueChange.Text = "9039218484";
                 // check validation is applied
-                FrameworkUnitTestAssertion.Assert(expectedCondition: maskedTextBoxOnValueChange.HasValidationWithMessage("Validation Rule Broken"), failMessage: "Validation is not shown though rule evaluates false when rule trigger is set to Run On Value Change");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: maskedTextBoxOnValueChange.HasValidationWithMessage("Validation Rule Broken"), message: "Validation is not shown though rule evaluates false when rule trigger is set to Run On Value Change");
                 // The border colour is asserted on all four sides because the "Surrounded Border"
                 // style is expected to colour every side the same.
-                maskedTextBoxOnValueChange.AssertValidationStyle(propertyName: "border-left-color", expected: "rgba(0, 67, 200, 1)", failMessage: "Custom Validation Style - Surrounded Border - Border Left Color applied on masked text box does not match for break level as fatal");
-                maskedTextBoxOnValueChange.AssertValidationStyle(propertyName: "border-top-color", expected: "rgba(0, 67, 200, 1)", failMessage: "Custom Validation Style - Surrounded Border - Border Top Color applied on masked text box does not match for break level as fatal");
-                maskedTextBoxOnValueChange.AssertValidationStyle(propertyName: "border-right-color", expected: "rgba(0, 67, 200, 1)", failMessage: "Custom Validation Style - Surrounded Border - Border Right Color applied on masked text box does not match for break level as fatal");
-                maskedTextBoxOnValueChange.AssertValidationStyle(propertyName: "border-bottom-color", expected: "rgba(0, 67, 200, 1)", failMessage: "Custom Validation Style - Surrounded Border - Border Bottom Color applied on masked text box does not match for break level as fatal");
+                maskedTextBoxOnValueChange.AssertValidationStyle(css: "border-left-color", value: "rgba(0, 67, 200, 1)", message: "Custom Validation Style - Surrounded Border - Border Left Color applied on masked text box does not match for break level as fatal");
+                maskedTextBoxOnValueChange.AssertValidationStyle(css: "border-top-color", value: "rgba(0, 67, 200, 1)", message: "Custom Validation Style - Surrounded Border - Border Top Color applied on masked text box does not match for break level as fatal");
+                maskedTextBoxOnValueChange.AssertValidationStyle(css: "border-right-color", value: "rgba(0, 67, 200, 1)", message: "Custom Validation Style - Surrounded Border - Border Right Color applied on masked text box does not match for break level as fatal");
+                maskedTextBoxOnValueChange.AssertValidationStyle(css: "border-bottom-color", value: "rgba(0, 67, 200, 1)", message: "Custom Validation Style - Surrounded Border - Border Bottom Color applied on masked text box does not match for break level as fatal");
                 // The fatal style also sets the background colour, and it is checked along with
                 // the border.
-                maskedTextBoxOnValueChange.AssertValidationStyle(propertyName: "background-color", expected: "rgba(227, 209, 241, 1)", failMessage: "Custom Validation Style - For break level as fatal background color does not match");
+                maskedTextBoxOnValueChange.AssertValidationStyle(css: "background-color", value: "rgba(227, 209, 241, 1)", message: "Custom Validation Style - For break level as fatal background color does not match");
 
                 // Update in masked text box which satisfies rule and check no validation is thrown 
                 maskedTextBoxOnValueChange.Text = "9039218485";
 
                 // This call waits until the validation is removed, because clearing it happens
                 // asynchronously after the value changes.
-                FrameworkUnitTestAssertion.Assert(expectedCondition: maskedTextBoxOnValueChange.WaitUntilAllValidationsGone(), failMessage: "Validation is displayed though rule evaluates true when rule trigger is set to Run On Value Change");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: maskedTextBoxOnValueChange.WaitUntilAllValidationsGone(), message: "Validation is displayed though rule evaluates true when rule trigger is set to Run On Value Change");
 
                 // ################# Check Validation Applied On Value Changed Event ######################
                 //type value which does not satisfy rule
                 maskedTextBoxOnValueChanged.Text = "9039218484";
                 // check validation is applied
-                FrameworkUnitTestAssertion.Assert(expectedCondition: maskedTextBoxOnValueChanged.HasValidationWithMessage("Validation Rule Broken"), failMessage: "Validation is not shown though rule evaluates false when rule trigger is set to Value Changed");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: maskedTextBoxOnValueChanged.HasValidationWithMessage("Validation Rule Broken"), message: "Validation is not shown though rule evaluates false when rule trigger is set to Value Changed");
                 // The failure message says Top Color although this line checks the left border.
-                maskedTextBoxOnValueChanged.AssertValidationStyle(propertyName: "border-left-color", expected: "rgba(255, 172, 76, 1)", failMessage: "Custom Validation Style - Border As Underline - Border Top Color does not match for break level as fatal when focus is on masked text box");
-                maskedTextBoxOnValueChanged.AssertValidationStyle(propertyName: "border-top-color", expected: "rgba(255, 172, 76, 1)", failMessage: "Custom Validation Style - Border As Underline - Border Top Color does not match for break level as fatal when focus is on masked text box");
-                maskedTextBoxOnValueChanged.AssertValidationStyle(propertyName: "border-right-color", expected: "rgba(255, 172, 76, 1)", failMessage: "Custom Validation Style - Border As Underline - Border Right Color does not match for break level as fatal when focus is on masked text box");
+                maskedTextBoxOnValueChanged.AssertValidationStyle(css: "border-left-color", value: "rgba(255, 172, 76, 1)", message: "Custom Validation Style - Border As Underline - Border Top Color does not match for break level as fatal when focus is on masked text box");
+                maskedTextBoxOnValueChanged.AssertValidationStyle(css: "border-top-color", value: "rgba(255, 172, 76, 1)", message: "Custom Validation Style - Border As Underline - Border Top Color does not match for break level as fatal when focus is on masked text box");
+                maskedTextBoxOnValueChanged.AssertValidationStyle(css: "border-right-color", value: "rgba(255, 172, 76, 1)", message: "Custom Validation Style - Border As Underline - Border Right Color does not match for break level as fatal when focus is on masked text box");
                 // In the "Border As Underline" style, only the bottom border has a different
                 // colour, so the other three sides are asserted separately from it.
-                maskedTextBoxOnValueChanged.AssertValidationStyle(propertyName: "border-bottom-color", expected: "rgba(230, 0, 0, 1)", failMessage: "Custom Validation Style - Border As Underline - Border Bottom Color does not match for break level as fatal when focus is on masked text box");
+                maskedTextBoxOnValueChanged.AssertValidationStyle(css: "border-bottom-color", value: "rgba(230, 0, 0, 1)", message: "Custom Validation Style - Border As Underline - Border Bottom Color does not match for break level as fatal when focus is on masked text box");
 
                 // Update in masked text box which satisfies rule and check no validation is thrown 
                 maskedTextBoxOnValueChanged.Text = "9039218485";
                 
-                FrameworkUnitTestAssertion.Assert(expectedCondition: maskedTextBoxOnValueChanged.WaitUntilAllValidationsGone(), failMessage: "Validation is displayed though rule evaluates true when rule trigger is set to Value Changed");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: maskedTextBoxOnValueChanged.WaitUntilAllValidationsGone(), message: "Validation is displayed though rule evaluates true when rule trigger is set to Value Changed");
 
                 // ################# Check Validation Applied On On Exit ######################
                 //type value which does not satisfy rule and tab out
@@ -239,7 +239,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Input_Controls
                 maskedTextBoxOnExit.Tabout();
 
                 // check validation is applied
-                FrameworkUnitTestAssertion.Assert(expectedCondition: maskedTextBoxOnExit.HasValidationWithMessage("Validation Rule Broken"), failMessage: "Validation is not shown though rule evaluates false when rule trigger is set to is Exit");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: maskedTextBoxOnExit.HasValidationWithMessage("Validation Rule Broken"), message: "Validation is not shown though rule evaluates false when rule trigger is set to is Exit");
 
                 // Update in masked text box which satisfies rule and check no validation is thrown 
                 maskedTextBoxOnExit.Text = "9039218485";
@@ -247,26 +247,26 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Input_Controls
                 // removes the validation.
                 maskedTextBoxOnExit.Tabout();
                 // check validation is gone
-                FrameworkUnitTestAssertion.Assert(expectedCondition: maskedTextBoxOnExit.WaitUntilAllValidationsGone(), failMessage: "Validation is displayed though rule evaluates true when rule trigger is set to Exit");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: maskedTextBoxOnExit.WaitUntilAllValidationsGone(), message: "Validation is displayed though rule evaluates true when rule trigger is set to Exit");
 
                 // ################# Check Validation on Run at Start up ######################
                 // check validation is applied
-                FrameworkUnitTestAssertion.Assert(expectedCondition: maskedTextBoxRunAtStartUp.GetAllWarningValidations().Any(a=>a == "Validation Rule Broken"), failMessage: "Warning Validation is not shown on form load, when run rule at startup is true.");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: maskedTextBoxRunAtStartUp.GetAllWarningValidations().Any(a=>a == "Validation Rule Broken"), message: "Warning Validation is not shown on form load, when run rule at startup is true.");
 
                 // The warning level is expected to use the same colours as the fatal surrounded
                 // border: blue borders and the same background.
-                maskedTextBoxRunAtStartUp.AssertValidationStyle(propertyName: "border-left-color", expected: "rgba(0, 67, 200, 1)", failMessage: "Custom Validation Style - Surrounded Border - Border Left Color applied on masked text box does not match for break level as warning");
-                maskedTextBoxRunAtStartUp.AssertValidationStyle(propertyName: "border-top-color", expected: "rgba(0, 67, 200, 1)", failMessage: "Custom Validation Style - Surrounded Border - Border Top Color applied on masked text box does not match for break level as warning");
-                maskedTextBoxRunAtStartUp.AssertValidationStyle(propertyName: "border-right-color", expected: "rgba(0, 67, 200, 1)", failMessage: "Custom Validation Style - Surrounded Border - Border Right Color applied on masked text box does not match for break level as warning");
-                maskedTextBoxRunAtStartUp.AssertValidationStyle(propertyName: "border-bottom-color", expected: "rgba(0, 67, 200, 1)", failMessage: "Custom Validation Style - Surrounded Border - Border Bottom Color applied on masked text box does not match for break level as warning");
-                maskedTextBoxRunAtStartUp.AssertValidationStyle(propertyName: "background-color", expected: "rgba(227, 209, 241, 1)", failMessage: "Custom Validation Style - For break level as warning background color does not match");
+                maskedTextBoxRunAtStartUp.AssertValidationStyle(css: "border-left-color", value: "rgba(0, 67, 200, 1)", message: "Custom Validation Style - Surrounded Border - Border Left Color applied on masked text box does not match for break level as warning");
+                maskedTextBoxRunAtStartUp.AssertValidationStyle(css: "border-top-color", value: "rgba(0, 67, 200, 1)", message: "Custom Validation Style - Surrounded Border - Border Top Color applied on masked text box does not match for break level as warning");
+                maskedTextBoxRunAtStartUp.AssertValidationStyle(css: "border-right-color", value: "rgba(0, 67, 200, 1)", message: "Custom Validation Style - Surrounded Border - Border Right Color applied on masked text box does not match for break level as warning");
+                maskedTextBoxRunAtStartUp.AssertValidationStyle(css: "border-bottom-color", value: "rgba(0, 67, 200, 1)", message: "Custom Validation Style - Surrounded Border - Border Bottom Color applied on masked text box does not match for break level as warning");
+                maskedTextBoxRunAtStartUp.AssertValidationStyle(css: "background-color", value: "rgba(227, 209, 241, 1)", message: "Custom Validation Style - For break level as warning background color does not match");
 
                 // Update in masked text box which satisfies rule and 
                 // check no validation is thrown 
                 maskedTextBoxRunAtStartUp.Text = "9039218485";
                 // Entering a valid number must also clear a validation that was raised at startup,
                 // not only validations raised by typing.
-                FrameworkUnitTestAssertion.Assert(expectedCondition: maskedTextBoxRunAtStartUp.WaitUntilAllValidationsGone(), failMessage: "Warning Validation is displayed though rule evaluates true, when rule run at startup");
+                FrameworkUnitTestAssertion.Assert(expectedCondition: maskedTextBoxRunAtStartUp.WaitUntilAllValidationsGone(), message: "Warning Validation is displayed though rule evaluates true, when rule run at startup");
 
             });
         }

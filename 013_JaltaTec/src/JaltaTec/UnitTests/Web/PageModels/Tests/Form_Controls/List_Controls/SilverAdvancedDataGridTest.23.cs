@@ -31,12 +31,12 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
                 advanceDataGrid.Culture = this.Culture;
 
                 FrameworkUnitTestAssertion.Assert(advanceDataGrid.AdvancedGridView.IsViewLoaded(), "Advanced Data Grid as SingleSelect mode with page bar set on report not loaded with grid view");
-                FrameworkUnitTestAssertion.Assert(advanceDataGrid.Pagination.IsPaginationBarDisaplyed(expected: true), "Fail : Pagination ber is not displayed on the advanced data grid");
+                FrameworkUnitTestAssertion.Assert(advanceDataGrid.Pagination.IsPaginationBarDisaplyed(condition: true), "Fail : Pagination ber is not displayed on the advanced data grid");
 
                 // The paging bar is expected on page 1 before rows per page is set in the test;
                 // IsPageActive is always called with a total of 5 in this fixture, even where the
                 // data holds only 3 pages.
-                FrameworkUnitTestAssertion.Assert(advanceDataGrid.Pagination.IsPageActive(pageNo: 1, totalPages: 5), "Fail : First page is not active by default");
+                FrameworkUnitTestAssertion.Assert(advanceDataGrid.Pagination.IsPageActive(pageNumber: 1, totalPages: 5), "Fail : First page is not active by default");
                 // With 2 rows per page and 5 rows, the pages are 1-2, 3-4 and 5-5, which gives the
                 // three pages and the "Showing" texts asserted below.
                 advanceDataGrid.ReportViewer.RowsPerPage = 2;
@@ -45,27 +45,27 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
                 advanceDataGrid.Pagination.AssertPaginationTextWithWait("Showing 1-2 of 5", "Fail : Pagination text is not matching with expected text on first page", 5);
 
                 advanceDataGrid.Pagination.ClickOnNavigationButton(NavigationButton.Next);
-                FrameworkUnitTestAssertion.Assert(advanceDataGrid.Pagination.IsPageActive(pageNo: 2, totalPages: 5), "Fail : Second page is not active when navigated to it by using Next button");
+                FrameworkUnitTestAssertion.Assert(advanceDataGrid.Pagination.IsPageActive(pageNumber: 2, totalPages: 5), "Fail : Second page is not active when navigated to it by using Next button");
 
                 String[] expValuesOFirstNameOfPage2 = { "Aditya", "Aashay" };
                 advanceDataGrid.AdvancedGridView.AssertColumnValues("First Name", rowIndex: 0, expValuesOFirstNameOfPage2, "Fail : First Name column values not matching for second page", 5, true);
                 advanceDataGrid.Pagination.AssertPaginationTextWithWait("Showing 3-4 of 5", "Fail : Pagination text is not matching with expected text on second page", 5);
 
                 advanceDataGrid.Pagination.ClickOnNavigationButton(NavigationButton.Previous);
-                FrameworkUnitTestAssertion.Assert(advanceDataGrid.Pagination.IsPageActive(pageNo: 1, totalPages: 5), "Fail : First page is not active when navigated to it by using Previous button");
+                FrameworkUnitTestAssertion.Assert(advanceDataGrid.Pagination.IsPageActive(pageNumber: 1, totalPages: 5), "Fail : First page is not active when navigated to it by using Previous button");
 
                 advanceDataGrid.Pagination.ClickOnPageNumber(3);
-                FrameworkUnitTestAssertion.Assert(advanceDataGrid.Pagination.IsPageActive(pageNo: 3, totalPages: 5), "Fail :Third page is not active when navigated to it by clicking on its link");
+                FrameworkUnitTestAssertion.Assert(advanceDataGrid.Pagination.IsPageActive(pageNumber: 3, totalPages: 5), "Fail :Third page is not active when navigated to it by clicking on its link");
                 // Page 3 holds only the fifth row, so a single value is expected here.
                 String[] expValuesOFirstNameOfPage3 = { "Aditya" };
                 advanceDataGrid.AdvancedGridView.AssertColumnValues("First Name", rowIndex: 0, expValuesOFirstNameOfPage3, "Fail : First Name column values not matching for third page", 5, true);
 
                 advanceDataGrid.Pagination.ClickOnNavigationButton(NavigationButton.First);
-                FrameworkUnitTestAssertion.Assert(advanceDataGrid.Pagination.IsPageActive(pageNo: 1, totalPages: 5), "Fail : First page is not active when navigated to it by clicking on its link");
+                FrameworkUnitTestAssertion.Assert(advanceDataGrid.Pagination.IsPageActive(pageNumber: 1, totalPages: 5), "Fail : First page is not active when navigated to it by clicking on its link");
 
                 advanceDataGrid.Pagination.ClickOnNavigationButton(NavigationButton.Last);
                 // Last lands on page 3 because 5 rows at 2 per page make ceil(5/2) = 3 pages.
-                FrameworkUnitTestAssertion.Assert(advanceDataGrid.Pagination.IsPageActive(pageNo: 3, totalPages: 5), "Fail : Third page is not active when navigated to it by clicking on its link");
+                FrameworkUnitTestAssertion.Assert(advanceDataGrid.Pagination.IsPageActive(pageNumber: 3, totalPages: 5), "Fail : Third page is not active when navigated to it by clicking on its link");
                 advanceDataGrid.Pagination.AssertPaginationTextWithWait("Showing 5-5 of 5", "Fail : Pagination text is not matching with expected text on third page", 5);
 
                 /*****************************************************************
@@ -82,13 +82,13 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
                 // This grid shows one row per page over 4 rows, so each page holds one name and
                 // the text reads "Showing 1-1 of 4".
                 advanceDataGrid2.AdvancedGridView.AssertColumnValues("First Name", rowIndex: 0, new String[]{ "David" }, "Fail : First Name column values not matching for first page", 5, true);
-                FrameworkUnitTestAssertion.Assert(advanceDataGrid2.Pagination.IsPaginationBarDisaplyed(expected: true), "Fail : Pagination bar is not displayed on the advanced data grid when there is three data row present with report set to rows per page as one");
+                FrameworkUnitTestAssertion.Assert(advanceDataGrid2.Pagination.IsPaginationBarDisaplyed(condition: true), "Fail : Pagination bar is not displayed on the advanced data grid when there is three data row present with report set to rows per page as one");
                 advanceDataGrid2.Pagination.AssertPaginationTextWithWait("Showing 1-1 of 4", "Fail : Pagination text is not matching with expected text on first page", 5);
 
                 // The remove button deletes the row on the current page, so the first page then
                 // shows the next row and the total drops from 4 to 3.
                 removeButton.Click();
-                FrameworkUnitTestAssertion.Assert(advanceDataGrid2.Pagination.IsPaginationBarDisaplyed(expected: true), "Fail : Pagination bar is not displayed on the advanced data grid after deleting one row and currently there is only single data row is present");
+                FrameworkUnitTestAssertion.Assert(advanceDataGrid2.Pagination.IsPaginationBarDisaplyed(condition: true), "Fail : Pagination bar is not displayed on the advanced data grid after deleting one row and currently there is only single data row is present");
                 advanceDataGrid2.AdvancedGridView.AssertColumnValues("First Name", rowIndex: 0, new String[]{ "Martin" }, "Fail : First Name column values not matching for first page after deleting one row", 5, true);
                 advanceDataGrid2.Pagination.AssertPaginationTextWithWait("Showing 1-1 of 3", "Fail : Pagination text is not matching with expected text on first page", 5);
 
@@ -97,7 +97,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
                 // the click and an early read can see the old page.
                 advanceDataGrid2.ReportViewer.WaitUntilSpinnerGone();
                 advanceDataGrid2.AdvancedGridView.AssertColumnValues("First Name", rowIndex: 0, new String[]{ "Bob" }, "Fail : First Name column values not matching for the last page after deleting one row and navigating to the last page", 5, true);
-                FrameworkUnitTestAssertion.Assert(advanceDataGrid2.Pagination.IsPageActive(pageNo: 3, totalPages: 5), "Fail : Third page is not active when navigated to it by clicking on it");
+                FrameworkUnitTestAssertion.Assert(advanceDataGrid2.Pagination.IsPageActive(pageNumber: 3, totalPages: 5), "Fail : Third page is not active when navigated to it by clicking on it");
                 advanceDataGrid2.Pagination.AssertPaginationTextWithWait("Showing 3-3 of 3", "Fail : Pagination text is not matching with expected text on third page", 5);
                 
                 // Removing the only row on the last page leaves that page empty, so the grid is
@@ -106,14 +106,14 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
                 advanceDataGrid2.ReportViewer.WaitUntilSpinnerGone();
                 advanceDataGrid2.AdvancedGridView.AssertColumnValues("First Name", rowIndex: 0, new String[]{ "Like" }, "Fail : First Name column values not matching for second page after deleting all data from the last page", 5, true);
                 
-                FrameworkUnitTestAssertion.Assert(advanceDataGrid2.Pagination.IsPaginationBarDisaplyed(expected: true), "Fail : Pagination bar is not displayed on the advanced data grid after deleting all data from the last page, even when multiple pages are present.");
-                FrameworkUnitTestAssertion.Assert(advanceDataGrid2.Pagination.IsPageActive(pageNo: 2, totalPages: 5), "Fail: Second page is not active after deleting all data from the third page");
+                FrameworkUnitTestAssertion.Assert(advanceDataGrid2.Pagination.IsPaginationBarDisaplyed(condition: true), "Fail : Pagination bar is not displayed on the advanced data grid after deleting all data from the last page, even when multiple pages are present.");
+                FrameworkUnitTestAssertion.Assert(advanceDataGrid2.Pagination.IsPageActive(pageNumber: 2, totalPages: 5), "Fail: Second page is not active after deleting all data from the third page");
                 advanceDataGrid2.Pagination.AssertPaginationTextWithWait("Showing 2-2 of 2", "Fail : Pagination text is not matching with expected text after deleting all data from the last page", 5);
                 
                 // With one row left the paging bar is expected to hide; the bar shows only when
                 // rows exceed the rows per page.
                 removeButton.Click();
-                FrameworkUnitTestAssertion.Assert(advanceDataGrid2.Pagination.IsPaginationBarDisaplyed(expected: false), "Fail : Pagination bar is displayed on the control when only single row is present");
+                FrameworkUnitTestAssertion.Assert(advanceDataGrid2.Pagination.IsPaginationBarDisaplyed(condition: false), "Fail : Pagination bar is displayed on the control when only single row is present");
                 advanceDataGrid2.AdvancedGridView.AssertColumnValues("First Name", rowIndex: 0, new String[]{ "Martin" }, "Fail : First Name column values not matching on the first page after deleting all data of other pages", 5, true);
                 
                 removeButton.Click();
@@ -136,7 +136,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
                 // The row count is polled for up to 5 seconds because the new row appears after a
                 // reload.
                 FrameworkUnitTestAssertion.Assert(advanceDataGrid2.AdvancedGridView.MatchDataRowsCountWithWait(1, TimeSpan.FromSeconds(5)), $"Fail: Data row count does not match after adding a new row, Expected: '1' and Getting: '{advanceDataGrid2.AdvancedGridView.GetDataRowsCount()}'");
-                FrameworkUnitTestAssertion.Assert(advanceDataGrid2.Pagination.IsPaginationBarDisaplyed(expected: false), "Fail : Pagination bar is displayed on the advanced data grid after adding a single row when rows per page is set to 1 on the report");
+                FrameworkUnitTestAssertion.Assert(advanceDataGrid2.Pagination.IsPaginationBarDisaplyed(condition: false), "Fail : Pagination bar is displayed on the advanced data grid after adding a single row when rows per page is set to 1 on the report");
                 advanceDataGrid2.AdvancedGridView.AssertColumnValues("First Name", rowIndex: 0, new String[]{ "Dave" }, "Fail : First Name column values not matching for first page after adding new row", 5, true);
                 
                 // A second row at one row per page makes two pages, so the paging bar comes back,
@@ -152,7 +152,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
                 propertyGridDialog.SubmitValueOnPropertyGrid();
                 propertyGridDialog.PropertyGrid.IsPropertyGridClosed();
 
-                FrameworkUnitTestAssertion.Assert(advanceDataGrid2.Pagination.IsPaginationBarDisaplyed(expected: true), "Fail : Pagination bar is not displayed on the advanced data grid when two rows are added and row per page is set to 1 on the report");
+                FrameworkUnitTestAssertion.Assert(advanceDataGrid2.Pagination.IsPaginationBarDisaplyed(condition: true), "Fail : Pagination bar is not displayed on the advanced data grid when two rows are added and row per page is set to 1 on the report");
                 advanceDataGrid2.Pagination.AssertPaginationTextWithWait("Showing 1-1 of 2", "Fail : Pagination text is not matching with expected text after adding data total 2 data row are present one on each row", 5);
             });
         }
