@@ -39,7 +39,12 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls.UserControls
             return isRowSelected.Equals(expected);
         }
 
-        public bool IsAnyRowSelected(string selectedBgColor)
+        /// <summary>
+        /// The line indicator's colour of a selected row when the repeater sets no other.
+        /// </summary>
+        public const string DEFAULT_SELECTED_ROW_COLOR = "rgba(219, 241, 255, 1)";
+
+        public bool IsAnyRowSelected(string selectedBgColor = DEFAULT_SELECTED_ROW_COLOR)
         {
             var items = GetAllItems();
             for (int i = 0; i < items.Length; i++)
