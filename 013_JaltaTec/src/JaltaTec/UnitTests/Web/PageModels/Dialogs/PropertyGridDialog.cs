@@ -20,11 +20,14 @@ namespace JaltaTec.UnitTests.Web.PageModels.Dialogs
 		/// <summary>
 		/// The dialog of the title. With waitUntillSpinnerGone it waits until the spinner over the
 		/// dialog's content is gone; with isAssertWindowOpen it asserts that the dialog shows, and with
-		/// isAssertWindowClose that it closes when its values are submitted.
+		/// isAssertWindowClose that it closes when its values are submitted. isDialog finds a plain
+		/// dialog's content (no property grid, e.g. a confirmation); isOkDialog, CancelButton and
+		/// DeleteButton assert that the dialog offers those buttons.
 		/// </summary>
 		public PropertyGridDialog(BasePage page, string dialogTitle, bool canMaximize = true, bool canMinimize = true,
-			bool waitUntillSpinnerGone = false, bool isAssertWindowOpen = false, bool isAssertWindowClose = false) :
-			base(page, dialogTitle, ".propertyWindow", canMaximize, canMinimize)
+			bool waitUntillSpinnerGone = false, bool isAssertWindowOpen = false, bool isAssertWindowClose = false,
+			bool isDialog = false, bool isOkDialog = false, bool CancelButton = false, bool DeleteButton = false) :
+			base(page, dialogTitle, isDialog ? DIALOG_BODY_SELECTOR : ".propertyWindow", canMaximize, canMinimize)
 		{
 			propertyGridParent = ContainerElement;
 			if (waitUntillSpinnerGone)
@@ -32,6 +35,11 @@ namespace JaltaTec.UnitTests.Web.PageModels.Dialogs
 			if (isAssertWindowOpen)
 				FrameworkUnitTestAssertion.Assert(IsDialogDisplayed(), $"Fail: '{dialogTitle}' dialog is not displayed.");
 			assertClosedOnSubmit = isAssertWindowClose;
+			foreach (var button in new[] { (isOkDialog, "OK"), (CancelButton, "CANCEL"), (DeleteButton, "DELETE") })
+			{
+				if (button.Item1)
+					FrameworkUnitTestAssertion.Assert(HasButtonWithText(button.Item2), $"Fail: '{dialogTitle}' dialog has no '{button.Item2}' button.");
+			}
 		}
 
 		public PropertyGridDialog(string selector, BasePage basePage) : base(basePage, selector, true, true)
