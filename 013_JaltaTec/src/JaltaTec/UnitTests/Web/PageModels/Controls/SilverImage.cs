@@ -145,7 +145,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls
 			return imageWidth;
 		}
 
-		public void AssertImageSize(SizeF expectedImageSize, string assertMessage, int timeOut = 5)
+		public void AssertImageSize(SizeF expectedImageSize, string assertMessage, int timeOut = 5, float delta = 1)
 		{
 			SizeF sizeToCheck = new SizeF();
 			
@@ -157,10 +157,10 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls
 				// and the rendered img size is used as is; otherwise the expected fit inside the
 				// layout is computed instead.
 				sizeToCheck = (actualImageSize.IsEmpty) ? imgElement.Size : GetCalculatedSize();
-				// Each side may differ by up to 1px. The sizes and flags from the last poll are
+				// Each side may differ by up to delta px. The sizes and flags from the last poll are
 				// kept for the failure messages below.
-				isHeightMatched = Math.Abs(sizeToCheck.Height - expectedImageSize.Height) <= 1;
-				isWidthMatched = Math.Abs(sizeToCheck.Width - expectedImageSize.Width) <= 1;
+				isHeightMatched = Math.Abs(sizeToCheck.Height - expectedImageSize.Height) <= delta;
+				isWidthMatched = Math.Abs(sizeToCheck.Width - expectedImageSize.Width) <= delta;
 				return isHeightMatched && isWidthMatched;
 			}, TimeSpan.FromSeconds(timeOut));
 			

@@ -130,22 +130,32 @@ namespace JaltaTec.UnitTests.Web.PageModels.Report.Views
         }
 
         /// <summary>
-        /// Polls for up to 10 seconds. With matchInSequence the cell texts must equal
+        /// Polls for up to 10 seconds. With matchInSequence (or exactOrder) the cell texts must equal
         /// expectedValues in order. Without it, the check passes when every displayed value appears
-        /// somewhere in expectedValues, whatever the order or count.
+        /// somewhere in expectedValues, whatever the order or count. ignoreCase compares the texts
+        /// without regard to case, isNumeric compares them as numbers, removeEmptyValues leaves empty
+        /// cells out, and trim false compares the cells' texts as shown, untrimmed.
         /// </summary>
-        public bool ColumnHasExpectedValuesWithWait(string columnName, int index, string[] expectedValues, bool isFirstLetterCapital = false, bool matchInSequence = true)
+        public bool ColumnHasExpectedValuesWithWait(string columnName, int index, string[] expectedValues, bool isFirstLetterCapital = false, bool matchInSequence = true,
+            bool ignoreCase = false, bool isNumeric = false, bool removeEmptyValues = false, bool trim = true, bool? exactOrder = null)
         {
             bool result = false;
+            bool inSequence = exactOrder ?? matchInSequence;
             string columnSelector = "[col-name*='" + ConvertDisplayNameToColumnName(columnName, index, isFirstLetterCapital) + "']";
+            Func<string, string, bool> equal = (actual, expected) => isNumeric
+                ? decimal.TryParse(actual, NumberStyles.Any, CultureInfo.InvariantCulture, out decimal a) && decimal.TryParse(expected, NumberStyles.Any, CultureInfo.InvariantCulture, out decimal e) && a == e
+                : string.Equals(actual, expected, ignoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal);
             WaitUntil(() =>
             {
-                var actualValues = GridViewControl.GetCellValuesByColumnName(columnSelector);
+                var actualValues = trim ? GridViewControl.GetCellValuesByColumnName(columnSelector)
+                    : GridViewControl.GetAllColumnCells(columnSelector).Select(cell => cell.Text).ToArray();
+                if (removeEmptyValues)
+                    actualValues = actualValues.Where(value => !string.IsNullOrWhiteSpace(value)).ToArray();
                 // Sequence does not matter - If expected values are not displayed as per selection in column's sorting
-                if (!matchInSequence)
-                    return result = System.Linq.Enumerable.Except(actualValues, expectedValues).Count() == 0;
+                if (!inSequence)
+                    return result = actualValues.All(actual => expectedValues.Any(expected => equal(actual, expected)));
                 else
-                    return result = System.Linq.Enumerable.SequenceEqual(actualValues, expectedValues);
+                    return result = actualValues.Length == expectedValues.Length && actualValues.Zip(expectedValues, equal).All(matched => matched);
             }, TimeSpan.FromSeconds(10));
             // Holds the outcome of the last poll. It stays false if the wait ran out before a
             // match.

@@ -5,6 +5,7 @@ using JaltaTec.UnitTests.Web.PageModels.PageControls.Flows;
 using JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors;
 using JaltaTec.UnitTests.Web.PageModels.Report;
 using TorveNor.Utilities.FrameworkUnitTests;
+using static TorveNor.Utilities.FrameworkUnitTests.FrameworkUnitTestAssertion;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
