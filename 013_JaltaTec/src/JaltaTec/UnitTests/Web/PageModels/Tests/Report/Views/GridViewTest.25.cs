@@ -179,7 +179,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                     groupAction.ClickOnAction("Approved 2/2");
                     
                     //Dialog appears for this action, where response is to be provided
-                    var responseDialog = new StringActionHandler(homePage, GetTextType.LargeText, "Approved Response Dialog")
+                    var responseDialog = new StringActionHandler(homePage, GetTextType.LongText, "Approved Response Dialog")
                     {
                         Text = "Approve"
                     };
