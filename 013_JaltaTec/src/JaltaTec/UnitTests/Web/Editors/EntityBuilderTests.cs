@@ -39,7 +39,7 @@ namespace JaltaTec.UnitTests.Web.Editors
                 // A picked entity must appear as the label of the group property editor.
                 unitTestsRunner.EnsurePropertyEditorLabel("group", "Administrators");
             },
-            caps => GetBrowserName(caps) != "firefox" && GetBrowserName(caps) != "internet explorer");
+            caps => caps.GetBrowserName() != "firefox" && caps.GetBrowserName() != "internet explorer");
         }
 
         [Test]
@@ -57,7 +57,7 @@ namespace JaltaTec.UnitTests.Web.Editors
 
                 unitTestsRunner.EnsurePropertyEditorLabel("group", "myGroup");
             },
-            caps => GetBrowserName(caps) != "firefox" && GetBrowserName(caps) != "internet explorer");
+            caps => caps.GetBrowserName() != "firefox" && caps.GetBrowserName() != "internet explorer");
         }
         
         [Test]
@@ -78,7 +78,7 @@ namespace JaltaTec.UnitTests.Web.Editors
                     .ClickDefineButton()
                     .EnsureValidationMessage();
             },
-            caps => GetBrowserName(caps) != "firefox" && GetBrowserName(caps) != "internet explorer");
+            caps => caps.GetBrowserName() != "firefox" && caps.GetBrowserName() != "internet explorer");
         }      
     }
 }

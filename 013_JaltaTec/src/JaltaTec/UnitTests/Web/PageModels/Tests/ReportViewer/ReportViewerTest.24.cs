@@ -29,7 +29,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.ReportViewer
                 // then the report panels may not be in the page yet.
                 homePage.WaitForPortalSpinner();
 
-                Report.ReportViewerPart reportViewerPartAsDataGridView = homePage.GetComponentByID<Report.ReportViewerPart>("ed2e3840-1476-4b8c-9f17-9594b492823b");
+                ReportViewerPart reportViewerPartAsDataGridView = homePage.GetComponentByID<ReportViewerPart>("ed2e3840-1476-4b8c-9f17-9594b492823b");
                 // Each panel is forced into one view mode and then waited on before its view is
                 // inspected. If the wait were skipped, IsViewLoaded could see the previous mode's
                 // markup.
@@ -37,27 +37,27 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.ReportViewer
                 reportViewerPartAsDataGridView.ReportViewer.WaitUntilSpinnerGone();
                 FrameworkUnitTestAssertion.Assert(reportViewerPartAsDataGridView.ReportViewer.GridView.IsViewLoaded(), "Fail : Report viewer not loaded with GridView");
 
-                Report.ReportViewerPart reportViewerPartAsLayoutBasedView = homePage.GetComponentByID<Report.ReportViewerPart>("3ed60d46-5e3f-4ea5-881d-5b56bc1f3c34");
+                ReportViewerPart reportViewerPartAsLayoutBasedView = homePage.GetComponentByID<ReportViewerPart>("3ed60d46-5e3f-4ea5-881d-5b56bc1f3c34");
                 reportViewerPartAsLayoutBasedView.ReportViewer.ReportViewMode = ReportViewMode.Cells;
                 reportViewerPartAsLayoutBasedView.ReportViewer.WaitUntilSpinnerGone();
                 FrameworkUnitTestAssertion.Assert(reportViewerPartAsLayoutBasedView.ReportViewer.CellView.IsViewLoaded(), "Fail : Report viewer not loaded with Layout Based View");
 
-                Report.ReportViewerPart reportViewerPartAsBlurb = homePage.GetComponentByID<Report.ReportViewerPart>("8944e490-616c-4708-b677-0b0d22f0c49e");
+                ReportViewerPart reportViewerPartAsBlurb = homePage.GetComponentByID<ReportViewerPart>("8944e490-616c-4708-b677-0b0d22f0c49e");
                 reportViewerPartAsBlurb.ReportViewer.ReportViewMode = ReportViewMode.Blurb;
                 reportViewerPartAsBlurb.ReportViewer.WaitUntilSpinnerGone();
                 FrameworkUnitTestAssertion.Assert(reportViewerPartAsBlurb.ReportViewer.BlurbView.IsViewLoaded(), "Fail : Report viewer not loaded with Rich Text View");
 
-                Report.ReportViewerPart reportViewerPartAsTextList = homePage.GetComponentByID<Report.ReportViewerPart>("44a1bdf9-7e83-4574-878d-c17f0995b2d0");
+                ReportViewerPart reportViewerPartAsTextList = homePage.GetComponentByID<ReportViewerPart>("44a1bdf9-7e83-4574-878d-c17f0995b2d0");
                 reportViewerPartAsTextList.ReportViewer.ReportViewMode = ReportViewMode.Text;
                 reportViewerPartAsTextList.ReportViewer.WaitUntilSpinnerGone();
                 FrameworkUnitTestAssertion.Assert(reportViewerPartAsTextList.ReportViewer.TextView.IsViewLoaded(), "Fail : Report viewer not loaded with Text List View");
 
-                Report.ReportViewerPart reportViewerPartAsMatrix = homePage.GetComponentByID<Report.ReportViewerPart>("6341215f-22ee-43a4-8d6b-6f87c31d7403");
+                ReportViewerPart reportViewerPartAsMatrix = homePage.GetComponentByID<ReportViewerPart>("6341215f-22ee-43a4-8d6b-6f87c31d7403");
                 reportViewerPartAsMatrix.ReportViewer.ReportViewMode = ReportViewMode.Matrix;
                 reportViewerPartAsMatrix.ReportViewer.WaitUntilSpinnerGone();
                 FrameworkUnitTestAssertion.Assert(reportViewerPartAsMatrix.ReportViewer.MatrixView.IsViewLoaded(), "Fail : Report viewer not loaded with Matrix View");
 
-                Report.ReportViewerPart reportViewerPartAsCalendar = homePage.GetComponentByID<Report.ReportViewerPart>("fc4131f1-6345-4c12-bf6e-cd7e0fe75429");
+                ReportViewerPart reportViewerPartAsCalendar = homePage.GetComponentByID<ReportViewerPart>("fc4131f1-6345-4c12-bf6e-cd7e0fe75429");
                 reportViewerPartAsCalendar.ReportViewer.ReportViewMode = ReportViewMode.Calendar;
                 reportViewerPartAsCalendar.ReportViewer.WaitUntilSpinnerGone();
                 FrameworkUnitTestAssertion.Assert(reportViewerPartAsCalendar.ReportViewer.CalendarView.IsViewLoaded(), "Fail : Report viewer not loaded with Calendar View");
@@ -68,7 +68,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.ReportViewer
                 // are only checked for their view container until the "no data" assertions below.
                 FrameworkUnitTestAssertion.Assert(reportViewerPartAsCalendar.ReportViewer.IsDataLoaded(5), "Fail : Data is not loaded on Report viewer with Calendar View");
 
-                Report.ReportViewerPart reportViewerPartAsChart = homePage.GetComponentByID<Report.ReportViewerPart>("aaffe2bf-3baf-46ab-a243-59f8cdfa3b61");
+                ReportViewerPart reportViewerPartAsChart = homePage.GetComponentByID<ReportViewerPart>("aaffe2bf-3baf-46ab-a243-59f8cdfa3b61");
                 reportViewerPartAsChart.ReportViewer.ReportViewMode = ReportViewMode.Charts;
                 reportViewerPartAsChart.ReportViewer.WaitUntilSpinnerGone();
                 FrameworkUnitTestAssertion.Assert(reportViewerPartAsChart.ReportViewer.ChartView.IsViewLoaded(), "Fail : Report viewer not loaded with Charts View");

@@ -9,6 +9,11 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
     public partial class SilverComboWebTest : BaseUnitTest
     {
         /// <summary>
+        /// Prefix of this piece's failure messages, as the others write "Fail: ".
+        /// </summary>
+        private const string Fail = "Fail: ";
+
+        /// <summary>
         ///  This test will verify data flow on Value and Complex type form controls using FormInputData.
         /// </summary>
         [Test]
