@@ -120,7 +120,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.FolderTimeline
                     #region ShowBy-Sequential
 
                     // toggle show by sequential switch
-                    _folderTimelineSilverPart.Switches.ToggleShowBy(Sections.ShowBy.Sequential);
+                    _folderTimelineSilverPart.Switches.ToggleShowBy(ShowBy.Sequential);
 
                     // re-load the part as Toggle on button results into re-laoding of the part
                     _folderTimelineSilverPart = _homePage.GetComponentByID<FolderTimelineSilverPart>(FOLDERTIMELINE_ID_DEFAULT);
@@ -203,7 +203,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.FolderTimeline
                     #region ShowBy-Sequential
 
                     // toggle show by state switch
-                    _folderTimelineSilverPart.Switches.ToggleShowBy(Sections.ShowBy.State);
+                    _folderTimelineSilverPart.Switches.ToggleShowBy(ShowBy.State);
 
                     // re-load the part as Toggle on button results into re-laoding of the part
                     _folderTimelineSilverPart = _homePage.GetComponentByID<FolderTimelineSilverPart>("d31563ba-8a32-4504-9d09-ee6264d95b49");
@@ -274,7 +274,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.FolderTimeline
                     #region ShowBy-Sequential
 
                     // toggle show by sequential switch
-                    _folderTimelineSilverPart.Switches.ToggleShowBy(Sections.ShowBy.Sequential);
+                    _folderTimelineSilverPart.Switches.ToggleShowBy(ShowBy.Sequential);
 
                     // re-assign the folder timeline part
                     _folderTimelineSilverPart = _homePage.GetComponentByID<FolderTimelineSilverPart>("e4372255-1bcd-4ca3-bb4d-672ddea6de4e");
@@ -346,7 +346,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.FolderTimeline
                     #region ShowBy-State
 
                     // toggle show by state switch
-                    _folderTimelineSilverPart.Switches.ToggleShowBy(Sections.ShowBy.State);
+                    _folderTimelineSilverPart.Switches.ToggleShowBy(ShowBy.State);
 
                     // re-load the part as Toggle on button results into re-laoding of the part
                     _folderTimelineSilverPart = _homePage.GetComponentByID<FolderTimelineSilverPart>("d31563ba-8a32-4504-9d09-ee6264d95b49");
@@ -498,10 +498,10 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.FolderTimeline
                     FrameworkUnitTestAssertion.Assert(_folderTimelineSilverPart.Switches.IsLoaded(), "Fail : ");
 
                     // by default always ShowBy state
-                    FrameworkUnitTestAssertion.Assert(_folderTimelineSilverPart.Switches.IsActiveShowBy(Sections.ShowBy.State, true), "Fail : :");
+                    FrameworkUnitTestAssertion.Assert(_folderTimelineSilverPart.Switches.IsActiveShowBy(ShowBy.State, true), "Fail : :");
                     // Both switches are checked, so the default is exclusive: for the "Default
                     // Setting" row, State is on and Sequential is off.
-                    FrameworkUnitTestAssertion.Assert(_folderTimelineSilverPart.Switches.IsActiveShowBy(Sections.ShowBy.Sequential, false), "Fail : :");
+                    FrameworkUnitTestAssertion.Assert(_folderTimelineSilverPart.Switches.IsActiveShowBy(ShowBy.Sequential, false), "Fail : :");
 
 
                     // select 'Non-Default ProcessData' from folder
@@ -529,10 +529,10 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.FolderTimeline
                     FrameworkUnitTestAssertion.Assert(_folderTimelineSilverPart.Switches.IsLoaded(), "Fail : ");
 
                     // by default ShowBy sequential
-                    FrameworkUnitTestAssertion.Assert(_folderTimelineSilverPart.Switches.IsActiveShowBy(Sections.ShowBy.Sequential, true), "Fail : :");
+                    FrameworkUnitTestAssertion.Assert(_folderTimelineSilverPart.Switches.IsActiveShowBy(ShowBy.Sequential, true), "Fail : :");
                     // The reverse holds for the "Non-Default ProcessData" row on the other part:
                     // Sequential is on and State is off.
-                    FrameworkUnitTestAssertion.Assert(_folderTimelineSilverPart.Switches.IsActiveShowBy(Sections.ShowBy.State, false), "Fail : :");
+                    FrameworkUnitTestAssertion.Assert(_folderTimelineSilverPart.Switches.IsActiveShowBy(ShowBy.State, false), "Fail : :");
                 }
                 finally
                 {
@@ -604,7 +604,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.FolderTimeline
                     _folderTimelineSilverPart.WaitUntilSpinnerGone();
 
                     // assert Info part is not displayed after 'Hide Info' filter is applied
-                    FrameworkUnitTestAssertion.Assert(_folderTimelineSilverPart.Content.IsFilterApplied(Sections.Filters.Info), "Fail : Hide Info filter is applied, still Info content is visible");
+                    FrameworkUnitTestAssertion.Assert(_folderTimelineSilverPart.Content.IsFilterApplied(Filters.Info), "Fail : Hide Info filter is applied, still Info content is visible");
 
                     // The timeline reloaded after the hide action, so notifications are closed
                     // again before the menu is reopened for the matching Show action.
@@ -623,7 +623,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.FolderTimeline
                     _folderTimelineSilverPart.WaitUntilSpinnerGone();
 
                     // assert Info part gets displayed after clicking on 'Show Info' action from context-menu
-                    FrameworkUnitTestAssertion.Assert(!_folderTimelineSilverPart.Content.IsFilterApplied(Sections.Filters.Info),
+                    FrameworkUnitTestAssertion.Assert(!_folderTimelineSilverPart.Content.IsFilterApplied(Filters.Info),
                         "Show Info filter is re-applied still Info content is not visible");
                     #endregion
 
@@ -645,7 +645,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.FolderTimeline
                     _folderTimelineSilverPart.WaitUntilSpinnerGone();
 
                     // assert assignment part is not displayed after 'Hide Assignment' filter is applied'
-                    FrameworkUnitTestAssertion.Assert(_folderTimelineSilverPart.Content.IsFilterApplied(Sections.Filters.Assignment), "Fail :Hide Assignments Filter is applied but still Assignments content is visible");
+                    FrameworkUnitTestAssertion.Assert(_folderTimelineSilverPart.Content.IsFilterApplied(Filters.Assignment), "Fail :Hide Assignments Filter is applied but still Assignments content is visible");
 
                     _homePage.CheckAndCloseNotification(10);
 
@@ -662,7 +662,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.FolderTimeline
                     _folderTimelineSilverPart.WaitUntilSpinnerGone();
 
                     // assert assignments get displayed after clicking on 'Show Assignments' action from context-menu
-                    FrameworkUnitTestAssertion.Assert(!_folderTimelineSilverPart.Content.IsFilterApplied(Sections.Filters.Assignment),
+                    FrameworkUnitTestAssertion.Assert(!_folderTimelineSilverPart.Content.IsFilterApplied(Filters.Assignment),
                         "Fail :Hide Assignments Filter is applied even after clicking on 'Show Assignments' action");
                     #endregion
 
@@ -683,7 +683,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.FolderTimeline
                     _folderTimelineSilverPart.WaitUntilSpinnerGone();
 
                     // assert comment part is not displayed after 'Hide Comment' filter is applied'
-                    FrameworkUnitTestAssertion.Assert(_folderTimelineSilverPart.Content.IsFilterApplied(Sections.Filters.Comment), "Fail : Hide Comment filter is applied, still comments are visible");
+                    FrameworkUnitTestAssertion.Assert(_folderTimelineSilverPart.Content.IsFilterApplied(Filters.Comment), "Fail : Hide Comment filter is applied, still comments are visible");
 
                     _homePage.CheckAndCloseNotification(10);
 
@@ -700,7 +700,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.FolderTimeline
                     _folderTimelineSilverPart.WaitUntilSpinnerGone();
 
                     // assert comments get displayed after clicking on 'Show Comment' action from context-menu
-                    FrameworkUnitTestAssertion.Assert(!_folderTimelineSilverPart.Content.IsFilterApplied(Sections.Filters.Comment),
+                    FrameworkUnitTestAssertion.Assert(!_folderTimelineSilverPart.Content.IsFilterApplied(Filters.Comment),
                         "Fail : Show Comment filter is re-applied, still comments are not visible");
 
                     #endregion
@@ -723,7 +723,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.FolderTimeline
                     _folderTimelineSilverPart.WaitUntilSpinnerGone();
 
                     // assert attach part is not displayed after 'Hide Files' filter is applied'
-                    FrameworkUnitTestAssertion.Assert(_folderTimelineSilverPart.Content.IsFilterApplied(Sections.Filters.Files), "Fail : Hide Files filter is applied, still files are visible");
+                    FrameworkUnitTestAssertion.Assert(_folderTimelineSilverPart.Content.IsFilterApplied(Filters.Files), "Fail : Hide Files filter is applied, still files are visible");
 
                     // re-open the context menu, it should display 'Show Files' now
                     _folderTimelineSilverPart.Header.OpenContextMenu();
@@ -738,7 +738,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.FolderTimeline
                     _folderTimelineSilverPart.WaitUntilSpinnerGone();
 
                     // assert files get displayed after clicking on 'Show Files' action from context-menu
-                    FrameworkUnitTestAssertion.Assert(!_folderTimelineSilverPart.Content.IsFilterApplied(Sections.Filters.Files), "Fail : Hide Files filter is removed, still files are not visible");
+                    FrameworkUnitTestAssertion.Assert(!_folderTimelineSilverPart.Content.IsFilterApplied(Filters.Files), "Fail : Hide Files filter is removed, still files are not visible");
 
                     #endregion
 
@@ -1066,7 +1066,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.FolderTimeline
 
                     // The search is typed before the toggle, and nothing new is typed after it.
                     // The filtered result must therefore survive the layout change.
-                    _folderTimelineSilverPart.Switches.ToggleShowBy(Sections.ShowBy.Sequential);
+                    _folderTimelineSilverPart.Switches.ToggleShowBy(ShowBy.Sequential);
                     _folderTimelineSilverPart.WaitUntilSpinnerGone();
 
                     // assert expected search comment in timeline
@@ -1243,16 +1243,16 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.FolderTimeline
                     #region ShowBy-State [Default-Sticky Mode]
 
                     // assert if state headers are stacked at top in default mode
-                    FrameworkUnitTestAssertion.Assert(_folderTimelineSilverPart.Content.NumberOfStateStucked(Sections.TimelineContent.StickPosition.Top) > 0, "Fail :ShowBy-State: States has to be in default mode (sticky mode) by default");
+                    FrameworkUnitTestAssertion.Assert(_folderTimelineSilverPart.Content.NumberOfStateStucked(TimelineContent.StickPosition.Top) > 0, "Fail :ShowBy-State: States has to be in default mode (sticky mode) by default");
 
                     //Turn ON 'Sticky' Collapse mode over full folder timeline
-                    _folderTimelineSilverPart.Switches.ToggleViewBy(Sections.ViewBy.Collapsed);
+                    _folderTimelineSilverPart.Switches.ToggleViewBy(ViewBy.Collapsed);
 
                     // assert state headers are collapsed
                     FrameworkUnitTestAssertion.Assert(_folderTimelineSilverPart.Content.IsAllStateCollapsed(), "Fail :ShowBy-State: State has to be in collapsed after clicking on collapse button");
 
                     // assert that state headers are not stacked at top after they are collapsed
-                    FrameworkUnitTestAssertion.Assert(_folderTimelineSilverPart.Content.NumberOfStateStucked(Sections.TimelineContent.StickPosition.Top) == 0, "Fail :ShowBy-State: No state should be attached at top as sticky mode is OFF");
+                    FrameworkUnitTestAssertion.Assert(_folderTimelineSilverPart.Content.NumberOfStateStucked(TimelineContent.StickPosition.Top) == 0, "Fail :ShowBy-State: No state should be attached at top as sticky mode is OFF");
 
                     //assert content count on state header
                     _folderTimelineSilverPart.Content.AssertContentCountForState("Step One", 6);
@@ -1262,20 +1262,20 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.FolderTimeline
                     _folderTimelineSilverPart.Content.AssertContentCountForState("Step Four", 4);
 
                     //Turn ON Default mode (sticky mode)
-                    _folderTimelineSilverPart.Switches.ToggleViewBy(Sections.ViewBy.Default);
+                    _folderTimelineSilverPart.Switches.ToggleViewBy(ViewBy.Default);
 
                     // assert that state header are sticked at bottom as expand mode is set to default
-                    FrameworkUnitTestAssertion.Assert(_folderTimelineSilverPart.Content.NumberOfStateStucked(Sections.TimelineContent.StickPosition.Bottom) > 0,
+                    FrameworkUnitTestAssertion.Assert(_folderTimelineSilverPart.Content.NumberOfStateStucked(TimelineContent.StickPosition.Bottom) > 0,
                           "Fail :ShowBy-State: States has to be in default mode (sticky mode) and sticked at top when clicking on default(sticky) mode icon");
 
                     //Turn ON 'Expand' mode over full folder timeline
-                    _folderTimelineSilverPart.Switches.ToggleViewBy(Sections.ViewBy.Expanded);
+                    _folderTimelineSilverPart.Switches.ToggleViewBy(ViewBy.Expanded);
                     // Expanded mode also turns sticking off. Nothing may stick at the top, and the
                     // per-state counts checked below must be hidden.
                     _folderTimelineSilverPart.WaitUntilSpinnerGone();
 
                     // assert that state headers are not stacked at top after they are expanded
-                    FrameworkUnitTestAssertion.Assert(_folderTimelineSilverPart.Content.NumberOfStateStucked(Sections.TimelineContent.StickPosition.Top) == 0, "Fail :ShowBy-State: No state should be attached at top as sticky mode is OFF");
+                    FrameworkUnitTestAssertion.Assert(_folderTimelineSilverPart.Content.NumberOfStateStucked(TimelineContent.StickPosition.Top) == 0, "Fail :ShowBy-State: No state should be attached at top as sticky mode is OFF");
 
                     // assert state header are expanded
                     FrameworkUnitTestAssertion.Assert(_folderTimelineSilverPart.Content.IsStatesExpanded(), "Fail :ShowBy-State: State has to be in expanded after clicking on expand button");
@@ -1291,7 +1291,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.FolderTimeline
 
                     #region ShowBy-Sequential [Default-Sticky Mode]
                     // Toggle to ShowBy-Sequential
-                    _folderTimelineSilverPart.Switches.ToggleShowBy(Sections.ShowBy.Sequential);
+                    _folderTimelineSilverPart.Switches.ToggleShowBy(ShowBy.Sequential);
                     _folderTimelineSilverPart.WaitUntilSpinnerGone();
 
                     // The part is fetched again after switching to sequential, because the toggle
@@ -1299,7 +1299,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.FolderTimeline
                     _folderTimelineSilverPart = _homePage.GetComponentByID<FolderTimelineSilverPart>("e4372255-1bcd-4ca3-bb4d-672ddea6de4e");
 
                     //Turn ON 'Sticky' Collapse mode over full folder timeline
-                    _folderTimelineSilverPart.Switches.ToggleViewBy(Sections.ViewBy.Collapsed);
+                    _folderTimelineSilverPart.Switches.ToggleViewBy(ViewBy.Collapsed);
 
                     // assert state headers are collapsed
                     FrameworkUnitTestAssertion.Assert(_folderTimelineSilverPart.Content.IsAllStateCollapsed(), "Fail : ShowBy-Sequential: State has to be in collapsed after clicking on collapse button");
@@ -1311,13 +1311,13 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.FolderTimeline
                     _folderTimelineSilverPart.Content.AssertContentCountForState("Step Three", 1);
 
                     // assert that state headers are not stacked at top after they are collapsed
-                    FrameworkUnitTestAssertion.Assert(_folderTimelineSilverPart.Content.NumberOfStateStucked(Sections.TimelineContent.StickPosition.Top) == 0, "Fail :ShowBy-State: No state should be attached at top as sticky mode is OFF");
+                    FrameworkUnitTestAssertion.Assert(_folderTimelineSilverPart.Content.NumberOfStateStucked(TimelineContent.StickPosition.Top) == 0, "Fail :ShowBy-State: No state should be attached at top as sticky mode is OFF");
 
                     //Turn ON Default mode (sticky mode
-                    _folderTimelineSilverPart.Switches.ToggleViewBy(Sections.ViewBy.Default);
+                    _folderTimelineSilverPart.Switches.ToggleViewBy(ViewBy.Default);
 
                     // assert that state header are sticked at bottom as expand mode is set to default
-                    FrameworkUnitTestAssertion.Assert(_folderTimelineSilverPart.Content.NumberOfStateStucked(Sections.TimelineContent.StickPosition.Bottom) > 0, "Fail :ShowBy-Sequential: States has to be in default mode (sticky mode) and sticked at top when clicking on default(sticky) mode icon");
+                    FrameworkUnitTestAssertion.Assert(_folderTimelineSilverPart.Content.NumberOfStateStucked(TimelineContent.StickPosition.Bottom) > 0, "Fail :ShowBy-Sequential: States has to be in default mode (sticky mode) and sticked at top when clicking on default(sticky) mode icon");
 
                     // Back in Default mode, headers that are not stuck are expanded again, so they
                     // must not show a content count.
@@ -1325,22 +1325,22 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.FolderTimeline
                     FrameworkUnitTestAssertion.Assert(!_folderTimelineSilverPart.Content.IsContentCountDisplayedForState("Step Three"), "In default(sticky) mode non-sticked statehaders should not show content count");
 
                     //Turn ON 'Expand' mode over full folder timeline
-                    _folderTimelineSilverPart.Switches.ToggleViewBy(Sections.ViewBy.Expanded);
+                    _folderTimelineSilverPart.Switches.ToggleViewBy(ViewBy.Expanded);
                     _folderTimelineSilverPart.WaitUntilSpinnerGone();
 
                     // assert that state headers are expanded after clicking on expand button
                     FrameworkUnitTestAssertion.Assert(_folderTimelineSilverPart.Content.IsStatesExpanded(), "Fail :ShowBy-Sequential: State has to be in expanded after clicking on expand button");
 
                     // assert that state headers are not stacked at top after they are expanded
-                    FrameworkUnitTestAssertion.Assert(_folderTimelineSilverPart.Content.NumberOfStateStucked(Sections.TimelineContent.StickPosition.Top) == 0, "Fail :ShowBy-State: No state should be attached at top as sticky mode is OFF");
+                    FrameworkUnitTestAssertion.Assert(_folderTimelineSilverPart.Content.NumberOfStateStucked(TimelineContent.StickPosition.Top) == 0, "Fail :ShowBy-State: No state should be attached at top as sticky mode is OFF");
 
                     // The test switches back to Default mode and by-state layout before scrolling.
                     // Headers only stick in Default mode: the Collapsed and Expanded checks above
                     // both expect zero headers stuck at the top.
-                    _folderTimelineSilverPart.Switches.ToggleViewBy(Sections.ViewBy.Default);
+                    _folderTimelineSilverPart.Switches.ToggleViewBy(ViewBy.Default);
                     _folderTimelineSilverPart.WaitUntilSpinnerGone();
 
-                    _folderTimelineSilverPart.Switches.ToggleShowBy(Sections.ShowBy.State);
+                    _folderTimelineSilverPart.Switches.ToggleShowBy(ShowBy.State);
                     _folderTimelineSilverPart.WaitUntilSpinnerGone();
 
                     // The scroll ends on the first comment, near the top. This leaves the headers
@@ -1352,15 +1352,15 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.FolderTimeline
                     // Index 0 takes the first header stuck at the bottom. While it is stuck, its
                     // state header must not be inside the scrollable area, which the next
                     // assertion checks before the click.
-                    string _linkedState_1 = _folderTimelineSilverPart.Content.GetStuckStateNameByIndex(0, Sections.TimelineContent.StickPosition.Bottom);
+                    string _linkedState_1 = _folderTimelineSilverPart.Content.GetStuckStateNameByIndex(0, TimelineContent.StickPosition.Bottom);
                     FrameworkUnitTestAssertion.Assert(!_folderTimelineSilverPart.Content.IsStateInView(_linkedState_1), "Fail : As state header '" + _linkedState_1 + "' is at stick state then it should not be visible in folder timeline's scrollable area");
                     // Clicking a header stuck at the bottom is expected to bring its state into
                     // the scroll area. That removes the header from the sticky container and makes
                     // the real header visible, as the next two checks require.
-                    _folderTimelineSilverPart.Content.ClickOnStickedStateHeader(_linkedState_1, Sections.TimelineContent.StickPosition.Bottom);
+                    _folderTimelineSilverPart.Content.ClickOnStickedStateHeader(_linkedState_1, TimelineContent.StickPosition.Bottom);
                     _folderTimelineSilverPart.WaitUntilSpinnerGone();
 
-                    FrameworkUnitTestAssertion.Assert(!_folderTimelineSilverPart.Content.IsStateSticked(_linkedState_1, Sections.TimelineContent.StickPosition.Bottom), "Fail: After clicking on sticked state header it should get removed from sticking container, '" + _linkedState_1 + " is not getting removed'");
+                    FrameworkUnitTestAssertion.Assert(!_folderTimelineSilverPart.Content.IsStateSticked(_linkedState_1, TimelineContent.StickPosition.Bottom), "Fail: After clicking on sticked state header it should get removed from sticking container, '" + _linkedState_1 + " is not getting removed'");
 
                     _folderTimelineSilverPart.WaitUntilSpinnerGone();
                     FrameworkUnitTestAssertion.Assert(_folderTimelineSilverPart.Content.IsStateInView(_linkedState_1, true), "Fail : As state header '" + _linkedState_1 + "' is not sticked then it should be visible in folder timeline's scrollable area");
@@ -1437,7 +1437,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.FolderTimeline
                     // wrong layout.
                     _folderTimelineSilverPart.Content.AssertStateSequence(_expectedStatesOrderShowByStateSequential, "Fail : Data order is not matching when shown by sequential mode");
 
-                    _folderTimelineSilverPart.Switches.ToggleShowBy(Sections.ShowBy.State);
+                    _folderTimelineSilverPart.Switches.ToggleShowBy(ShowBy.State);
                     _folderTimelineSilverPart.WaitUntilSpinnerGone();
 
                     _folderTimelineSilverPart.Content.AssertStateSequence(_expectedStatesOrderShowByState, "Fail : Data order is not matching when shown by state mode");
@@ -1495,7 +1495,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.FolderTimeline
                     FrameworkUnitTestAssertion.Assert(_folderTimelineSilverPart.Content.StateHasSubstate("Work", "Finishing....."), "Fail : 'Work' state does not have 'Finishing.....' sub-state");
 
                     // Toggle to ShowBy-Sequential
-                    _folderTimelineSilverPart.Switches.ToggleShowBy(Sections.ShowBy.Sequential);
+                    _folderTimelineSilverPart.Switches.ToggleShowBy(ShowBy.Sequential);
                     // Sub-states must be reported under the same parent states in both layouts.
                     _folderTimelineSilverPart.WaitUntilSpinnerGone();
 
@@ -1571,7 +1571,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.FolderTimeline
 
                     #region ShowBy-Sequential
                     // Toggle to ShowBy-Sequential
-                    _folderTimelineSilverPart.Switches.ToggleShowBy(Sections.ShowBy.Sequential);
+                    _folderTimelineSilverPart.Switches.ToggleShowBy(ShowBy.Sequential);
                     _folderTimelineSilverPart.WaitUntilSpinnerGone();
 
                     // close notification to avoid obstruction while collapsing state
@@ -1640,7 +1640,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.FolderTimeline
                     FrameworkUnitTestAssertion.Assert(_folderTimelineSilverPart.IsLoaded(), "Fail : Folder time-line part not loaded");
 
                     // toggle show by state switch
-                    _folderTimelineSilverPart.Switches.ToggleShowBy(Sections.ShowBy.State);
+                    _folderTimelineSilverPart.Switches.ToggleShowBy(ShowBy.State);
                     // The toggle reloads the part, and the wait lets that finish before the
                     // comment box is used.
                     _folderTimelineSilverPart.WaitUntilSpinnerGone();
@@ -1703,8 +1703,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.FolderTimeline
                     // Each call names a state header, an index, the state on the other side of a
                     // non-sequential change, and From or To for the direction. The pairs follow
                     // the path the Next button sent the folder along.
-                    _folderTimelineSilverPart.Content.AssertNonSequentialState("state four", 0, "state one", Sections.TimelineContent.ChangeState.From, _message);
-                    _folderTimelineSilverPart.Content.AssertNonSequentialState("state two", 0, "state one", Sections.TimelineContent.ChangeState.To, _message);
+                    _folderTimelineSilverPart.Content.AssertNonSequentialState("state four", 0, "state one", TimelineContent.ChangeState.From, _message);
+                    _folderTimelineSilverPart.Content.AssertNonSequentialState("state two", 0, "state one", TimelineContent.ChangeState.To, _message);
 
                     #region Test with different combination of entries
                     //Insert Style tag containing body tag with display: none which may block things/ folder-timeline
@@ -1995,7 +1995,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.FolderTimeline
 
                     #region ShowBySequential
                     // toggle show by sequential switch
-                    _folderTimelineSilverPart.Switches.ToggleShowBy(Sections.ShowBy.Sequential);
+                    _folderTimelineSilverPart.Switches.ToggleShowBy(ShowBy.Sequential);
                     // After the toggle, the same colours are expected for each state name, so
                     // colour must not depend on layout. The variables above are reused unchanged.
                     _folderTimelineSilverPart.WaitUntilSpinnerGone();
@@ -2112,9 +2112,9 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.FolderTimeline
                     #region Entities Icon Assert
 
                     // assert that icons are matching with its entities respectively
-                    FrameworkUnitTestAssertion.Assert(_folderTimelineSilverPart.Content.AssertIconForEntitesInsideState(Sections.Filters.Assignment), "Fail : Icon for assignment is not matching");
-                    FrameworkUnitTestAssertion.Assert(_folderTimelineSilverPart.Content.AssertIconForEntitesInsideState(Sections.Filters.Comment), "Fail : Icon for comment is not matching");
-                    FrameworkUnitTestAssertion.Assert(_folderTimelineSilverPart.Content.AssertIconForEntitesInsideState(Sections.Filters.Info), "Fail : Icon for Infos is not matching");
+                    FrameworkUnitTestAssertion.Assert(_folderTimelineSilverPart.Content.AssertIconForEntitesInsideState(Filters.Assignment), "Fail : Icon for assignment is not matching");
+                    FrameworkUnitTestAssertion.Assert(_folderTimelineSilverPart.Content.AssertIconForEntitesInsideState(Filters.Comment), "Fail : Icon for comment is not matching");
+                    FrameworkUnitTestAssertion.Assert(_folderTimelineSilverPart.Content.AssertIconForEntitesInsideState(Filters.Info), "Fail : Icon for Infos is not matching");
                     #endregion
                 }
                 finally
@@ -2320,16 +2320,16 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.FolderTimeline
                     #region Default ShowState mode
                     // Without max states, Default mode sticks headers at the top. The check is
                     // repeated after the toggle, so both layouts are covered.
-                    FrameworkUnitTestAssertion.Assert(_folderTimelineSilverPart.Content.NumberOfStateStucked(Sections.TimelineContent.StickPosition.Top) > 0, "Fail : ByState : Max states mode set to OFF, still states are not stacking at top even in default headers mode");
+                    FrameworkUnitTestAssertion.Assert(_folderTimelineSilverPart.Content.NumberOfStateStucked(TimelineContent.StickPosition.Top) > 0, "Fail : ByState : Max states mode set to OFF, still states are not stacking at top even in default headers mode");
 
 
                     // toggle state mode switch
-                    _folderTimelineSilverPart.Switches.ToggleShowBy(Sections.ShowBy.State);
+                    _folderTimelineSilverPart.Switches.ToggleShowBy(ShowBy.State);
                     // The part's spinner is waited out before the sticky check is repeated.
                     _folderTimelineSilverPart.WaitUntilSpinnerGone();
 
 
-                    FrameworkUnitTestAssertion.Assert(_folderTimelineSilverPart.Content.NumberOfStateStucked(Sections.TimelineContent.StickPosition.Top) > 0,
+                    FrameworkUnitTestAssertion.Assert(_folderTimelineSilverPart.Content.NumberOfStateStucked(TimelineContent.StickPosition.Top) > 0,
                         "Fail : ByState : Max states mode set to OFF, still states are not stacking at top even in default headers mode");
 
                     #endregion
@@ -2365,13 +2365,13 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.FolderTimeline
                         "Fail : ByState : Max states mode set to ON, states are no getting forcefully expanded");
 
                     // toggle state mode switch
-                    _folderTimelineSilverPart.Switches.ToggleShowBy(Sections.ShowBy.State);
+                    _folderTimelineSilverPart.Switches.ToggleShowBy(ShowBy.State);
                     // The part's spinner is waited out before the sticky and expanded checks.
                     _folderTimelineSilverPart.WaitUntilSpinnerGone();
 
                     // With max states on, no header may stick at the top, and all states must stay
                     // expanded in either layout.
-                    FrameworkUnitTestAssertion.Assert(_folderTimelineSilverPart.Content.NumberOfStateStucked(Sections.TimelineContent.StickPosition.Top) == 0,
+                    FrameworkUnitTestAssertion.Assert(_folderTimelineSilverPart.Content.NumberOfStateStucked(TimelineContent.StickPosition.Top) == 0,
                         "Fail : ByState : Max states mode set to ON, states are no getting forcefully expanded");
 
 
@@ -2662,11 +2662,11 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.FolderTimeline
                     string _message = "Fail : Non sequential state change is not matching after rejecting '" + _assignmentName + " assignment'";
 
                     // assert if first state is sticked and 1, 2 to that states are going to first state
-                    _folderTimelineSilverPart.Content.AssertNonSequentialState("Step Two", 0, "Step One", Sections.TimelineContent.ChangeState.From, _message);
-                    _folderTimelineSilverPart.Content.AssertNonSequentialState("Step Two", 1, "Step One", Sections.TimelineContent.ChangeState.To, _message);
+                    _folderTimelineSilverPart.Content.AssertNonSequentialState("Step Two", 0, "Step One", TimelineContent.ChangeState.From, _message);
+                    _folderTimelineSilverPart.Content.AssertNonSequentialState("Step Two", 1, "Step One", TimelineContent.ChangeState.To, _message);
 
                     // assert if second-state is sticked and first state points to its state
-                    _folderTimelineSilverPart.Content.AssertNonSequentialState("Step One", 0, "Step Two", Sections.TimelineContent.ChangeState.To, _message);
+                    _folderTimelineSilverPart.Content.AssertNonSequentialState("Step One", 0, "Step Two", TimelineContent.ChangeState.To, _message);
 
                     #region Change state 2nd time
                     // wait till timeline is loaded
@@ -2690,14 +2690,14 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.FolderTimeline
                     _message = "Fail : Non sequential state change is not matching after approving '" + _assignmentName + "' assignment";
 
                     // assert if first state is sticked and 1, 2 to that states are going to first state
-                    _folderTimelineSilverPart.Content.AssertNonSequentialState("Step Three", 0, "Step Two", Sections.TimelineContent.ChangeState.From, _message);
+                    _folderTimelineSilverPart.Content.AssertNonSequentialState("Step Three", 0, "Step Two", TimelineContent.ChangeState.From, _message);
 
                     // assert if first state is sticked and 1, 2 to that states are going to first state
-                    _folderTimelineSilverPart.Content.AssertNonSequentialState("Step Two", 0, "Step One", Sections.TimelineContent.ChangeState.From, _message);
-                    _folderTimelineSilverPart.Content.AssertNonSequentialState("Step Two", 1, "Step One", Sections.TimelineContent.ChangeState.To, _message);
+                    _folderTimelineSilverPart.Content.AssertNonSequentialState("Step Two", 0, "Step One", TimelineContent.ChangeState.From, _message);
+                    _folderTimelineSilverPart.Content.AssertNonSequentialState("Step Two", 1, "Step One", TimelineContent.ChangeState.To, _message);
 
                     // assert if second-state is sticked and first state points to its state
-                    _folderTimelineSilverPart.Content.AssertNonSequentialState("Step One", 0, "Step Two", Sections.TimelineContent.ChangeState.To, _message);
+                    _folderTimelineSilverPart.Content.AssertNonSequentialState("Step One", 0, "Step Two", TimelineContent.ChangeState.To, _message);
                     #endregion
 
                     // assert complete order of state after first assignment is approved and second entered on forwarding flow
@@ -2790,7 +2790,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.FolderTimeline
 
                     // The same search-and-clear pair is repeated after switching to sequential, so
                     // both layouts are checked with the same expected arrays.
-                    _folderTimelineSilverPart.Switches.ToggleShowBy(Sections.ShowBy.Sequential);
+                    _folderTimelineSilverPart.Switches.ToggleShowBy(ShowBy.Sequential);
 
                     _folderTimelineSilverPart.WaitUntilSpinnerGone();
                     _folderTimelineSilverPart.Header.ClickOnSearchIcon();

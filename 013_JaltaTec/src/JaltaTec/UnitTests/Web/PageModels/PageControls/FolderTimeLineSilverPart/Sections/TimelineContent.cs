@@ -377,7 +377,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.PageControls.FolderTimeLineSilverPar
         /// </summary>
         /// <param name="stateName"></param>
         /// <returns>True,False</returns>
-        public bool IsStateInView(string stateName, bool isStailSafe)
+        public bool IsStateInView(string stateName, bool isStailSafe = false)
         {
             // The header is looked up outside the stale guard, so a missing header throws instead
             // of returning false. Only the click failure counts as not in view.
@@ -1013,7 +1013,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.PageControls.FolderTimeLineSilverPar
             return false;
         }
 
-        public bool HasAssignment(string assignmentName, bool onlyFromCurrentSate)
+        public bool HasAssignment(string assignmentName, bool onlyFromCurrentSate = true)
         {
             return GetAssignment(assignmentName, onlyFromCurrentSate) != null;
         }
@@ -1037,7 +1037,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.PageControls.FolderTimeLineSilverPar
             WaitUntil(() => result = HasAssignment(stateName, assignmentName, isCurrentAssignment), TimeSpan.FromSeconds(timeOut));
             return result;
         }
-        public bool HasAssignmentAssignTo(string assignmentName, string assignTo, bool onlyFromCurrentSate)
+        public bool HasAssignmentAssignTo(string assignmentName, string assignTo, bool onlyFromCurrentSate = true)
         {
             var assignmentPanel = GetAssignment(assignmentName, onlyFromCurrentSate);
             if (assignmentPanel != null)
