@@ -815,7 +815,7 @@ namespace TorveNor.Utilities.Data
 		/// <param name="ignoreFirstRow">If true, the first row will be removed..</param>
 		/// <param name="worksheetNumber">The Worksheet to get the value from (0-based index)</param>
 		/// <returns>The value at the specified spot within the excel file.</returns>
-		public static T GetValue<T>(FileData input, CsvFileType fileType, int row, int column, bool ignoreFirstRow, int? worksheetNumber)
+		public static T GetValue<T>(FileData input, CsvFileType fileType, int row, int column, bool ignoreFirstRow = false, int? worksheetNumber = null)
 		{
 			try
 			{

@@ -48,11 +48,11 @@ namespace JaltaTec.UnitTests.Tests.Design.Flow.CoreSteps.StandardSteps
             var csvData = Encoding.ASCII.GetBytes("Column 1, Column2\r\nTest Value 1,32\r\nTest Value 2,45");
             var csvFile = new FileData("Test.csv", csvData);
 
-            var excelFile = ExcelAndCSVSteps.ConvertCsvToExcel(csvFile, CsvFileType.Excel);
+            var excelFile = ExcelAndCSVSteps.ConvertCsvToExcel(csvFile, CsvFileType.Excel_xlsx);
 
             FrameworkUnitTestAssertion.AssertNotNull(excelFile, "file result was null.");
-            int lineCount = ExcelAndCSVSteps.GetLineCount(excelFile, CsvFileType.Excel);
-            string outValue = ExcelAndCSVSteps.GetValue(excelFile, CsvFileType.Excel, 1, 2, false, 0);
+            int lineCount = ExcelAndCSVSteps.GetLineCount(excelFile, CsvFileType.Excel_xlsx);
+            string outValue = ExcelAndCSVSteps.GetValue(excelFile, CsvFileType.Excel_xlsx, 1, 2, false, 0);
             FrameworkUnitTestAssertion.Assert(lineCount == 3, $"Expected 3, but got {lineCount}");
             FrameworkUnitTestAssertion.Assert(outValue == "32", "Expected 32, but got " + outValue);
         }
@@ -103,13 +103,13 @@ namespace JaltaTec.UnitTests.Tests.Design.Flow.CoreSteps.StandardSteps
 
                         FrameworkUnitTestAssertion.Assert(excelFile.FileName == fileName+".xlsx", "Fail: File name was incorrectly set");
 
-                        FrameworkUnitTestAssertion.Assert(ExcelAndCSVSteps.GetWorksheetCount(excelFile, CsvFileType.Excel) == worksheetNames.Length, "Fail: Not all worksheets were added.");
+                        FrameworkUnitTestAssertion.Assert(ExcelAndCSVSteps.GetWorksheetCount(excelFile, CsvFileType.Excel_xlsx) == worksheetNames.Length, "Fail: Not all worksheets were added.");
 
                         for (int index = 0; index < worksheetNames.Length; index++)
                         {
                             // GetWorksheetIndexFromName returns -1 for a missing name, so any
                             // other value means the sheet exists.
-                            FrameworkUnitTestAssertion.Assert(ExcelAndCSVSteps.GetWorksheetIndexFromName(excelFile, CsvFileType.Excel, worksheetNames[index]) != -1, "Fail: Worksheet name is missing or corrupt");
+                            FrameworkUnitTestAssertion.Assert(ExcelAndCSVSteps.GetWorksheetIndexFromName(excelFile, CsvFileType.Excel_xlsx, worksheetNames[index]) != -1, "Fail: Worksheet name is missing or corrupt");
                         }
 
                         break;
@@ -127,11 +127,11 @@ namespace JaltaTec.UnitTests.Tests.Design.Flow.CoreSteps.StandardSteps
 
                         FrameworkUnitTestAssertion.Assert(excelFile.FileName == fileName+ ".xlsx", "Fail: File name was incorrectly set");
 
-                        FrameworkUnitTestAssertion.Assert(ExcelAndCSVSteps.GetWorksheetCount(excelFile, CsvFileType.Excel) == worksheetNames.Length, "Fail: Not all worksheets were added.");
+                        FrameworkUnitTestAssertion.Assert(ExcelAndCSVSteps.GetWorksheetCount(excelFile, CsvFileType.Excel_xlsx) == worksheetNames.Length, "Fail: Not all worksheets were added.");
 
                         for (int index = 0; index < worksheetNames.Length; index++)
                         {
-                            FrameworkUnitTestAssertion.Assert(ExcelAndCSVSteps.GetWorksheetIndexFromName(excelFile, CsvFileType.Excel, worksheetNames[index]) != -1, "Fail: Worksheet name is missing or corrupt");
+                            FrameworkUnitTestAssertion.Assert(ExcelAndCSVSteps.GetWorksheetIndexFromName(excelFile, CsvFileType.Excel_xlsx, worksheetNames[index]) != -1, "Fail: Worksheet name is missing or corrupt");
                         }
 
                         break;
@@ -149,11 +149,11 @@ namespace JaltaTec.UnitTests.Tests.Design.Flow.CoreSteps.StandardSteps
 
                         FrameworkUnitTestAssertion.Assert(excelFile.FileName == ".xlsx", "Fail: File name was incorrectly set. Should be '.xlsx'");
 
-                        FrameworkUnitTestAssertion.Assert(ExcelAndCSVSteps.GetWorksheetCount(excelFile, CsvFileType.Excel) == worksheetNames.Length, "Fail: Not all worksheets were added.");
+                        FrameworkUnitTestAssertion.Assert(ExcelAndCSVSteps.GetWorksheetCount(excelFile, CsvFileType.Excel_xlsx) == worksheetNames.Length, "Fail: Not all worksheets were added.");
 
                         for (int index = 0; index < worksheetNames.Length; index++)
                         {
-                            FrameworkUnitTestAssertion.Assert(ExcelAndCSVSteps.GetWorksheetIndexFromName(excelFile, CsvFileType.Excel, worksheetNames[index]) != -1, "Fail: Worksheet name is missing or corrupt");
+                            FrameworkUnitTestAssertion.Assert(ExcelAndCSVSteps.GetWorksheetIndexFromName(excelFile, CsvFileType.Excel_xlsx, worksheetNames[index]) != -1, "Fail: Worksheet name is missing or corrupt");
                         }
 
                         break;
@@ -171,11 +171,11 @@ namespace JaltaTec.UnitTests.Tests.Design.Flow.CoreSteps.StandardSteps
 
                         FrameworkUnitTestAssertion.Assert(excelFile.FileName == fileName + ".xlsx", "Fail: File name was incorrectly set. Should be 'test.xlsx'");
 
-                        FrameworkUnitTestAssertion.Assert(ExcelAndCSVSteps.GetWorksheetCount(excelFile, CsvFileType.Excel) == worksheetNames.Length, "Fail: Not all worksheets were added.");
+                        FrameworkUnitTestAssertion.Assert(ExcelAndCSVSteps.GetWorksheetCount(excelFile, CsvFileType.Excel_xlsx) == worksheetNames.Length, "Fail: Not all worksheets were added.");
 
                         for (int index = 0; index < worksheetNames.Length; index++)
                         {
-                            FrameworkUnitTestAssertion.Assert(ExcelAndCSVSteps.GetWorksheetIndexFromName(excelFile, CsvFileType.Excel, "Sheet" + (index + 1)) != -1, "Fail: Worksheet name is missing or corrupt");
+                            FrameworkUnitTestAssertion.Assert(ExcelAndCSVSteps.GetWorksheetIndexFromName(excelFile, CsvFileType.Excel_xlsx, "Sheet" + (index + 1)) != -1, "Fail: Worksheet name is missing or corrupt");
                         }
 
 
@@ -194,9 +194,9 @@ namespace JaltaTec.UnitTests.Tests.Design.Flow.CoreSteps.StandardSteps
 
                         FrameworkUnitTestAssertion.Assert(excelFile.FileName == fileName + ".xlsx", " Fail: File name was incorrectly set. Should be 'test.xlsx'");
 
-                        FrameworkUnitTestAssertion.Assert(ExcelAndCSVSteps.GetWorksheetCount(excelFile, CsvFileType.Excel) == 1, "Fail: There should be 1 worksheet.");
+                        FrameworkUnitTestAssertion.Assert(ExcelAndCSVSteps.GetWorksheetCount(excelFile, CsvFileType.Excel_xlsx) == 1, "Fail: There should be 1 worksheet.");
 
-                        FrameworkUnitTestAssertion.Assert(ExcelAndCSVSteps.GetWorksheetIndexFromName(excelFile, CsvFileType.Excel, "Sheet"+ 1) != -1, "Fail: Worksheet name should have been Sheet1");
+                        FrameworkUnitTestAssertion.Assert(ExcelAndCSVSteps.GetWorksheetIndexFromName(excelFile, CsvFileType.Excel_xlsx, "Sheet"+ 1) != -1, "Fail: Worksheet name should have been Sheet1");
 
                         break;
                     case 5: // when worksheetNames is an empty array
@@ -212,9 +212,9 @@ namespace JaltaTec.UnitTests.Tests.Design.Flow.CoreSteps.StandardSteps
 
                         FrameworkUnitTestAssertion.Assert(excelFile.FileName == fileName + ".xlsx", " Fail: File name was incorrectly set. Should be 'test.xlsx'");
 
-                        FrameworkUnitTestAssertion.Assert(ExcelAndCSVSteps.GetWorksheetCount(excelFile, CsvFileType.Excel) == 1, "Fail: There should be 1 worksheet.");
+                        FrameworkUnitTestAssertion.Assert(ExcelAndCSVSteps.GetWorksheetCount(excelFile, CsvFileType.Excel_xlsx) == 1, "Fail: There should be 1 worksheet.");
 
-                        FrameworkUnitTestAssertion.Assert(ExcelAndCSVSteps.GetWorksheetIndexFromName(excelFile, CsvFileType.Excel, "Sheet" + 1) != -1, "Fail: Worksheet name should have been Sheet1");
+                        FrameworkUnitTestAssertion.Assert(ExcelAndCSVSteps.GetWorksheetIndexFromName(excelFile, CsvFileType.Excel_xlsx, "Sheet" + 1) != -1, "Fail: Worksheet name should have been Sheet1");
 
                         break;
                     case 6: // when fileName is null and worksheetNames is null
@@ -229,9 +229,9 @@ namespace JaltaTec.UnitTests.Tests.Design.Flow.CoreSteps.StandardSteps
 
                         FrameworkUnitTestAssertion.Assert(excelFile.FileName == ".xlsx", " Fail: File name was incorrectly set. Should be '.xlsx'");
 
-                        FrameworkUnitTestAssertion.Assert(ExcelAndCSVSteps.GetWorksheetCount(excelFile, CsvFileType.Excel) == 1, "Fail: There should be 1 worksheet.");
+                        FrameworkUnitTestAssertion.Assert(ExcelAndCSVSteps.GetWorksheetCount(excelFile, CsvFileType.Excel_xlsx) == 1, "Fail: There should be 1 worksheet.");
 
-                        FrameworkUnitTestAssertion.Assert(ExcelAndCSVSteps.GetWorksheetIndexFromName(excelFile, CsvFileType.Excel, "Sheet" + 1) != -1, "Fail: Worksheet name should have been Sheet1");
+                        FrameworkUnitTestAssertion.Assert(ExcelAndCSVSteps.GetWorksheetIndexFromName(excelFile, CsvFileType.Excel_xlsx, "Sheet" + 1) != -1, "Fail: Worksheet name should have been Sheet1");
 
                         break;
                 }
@@ -252,7 +252,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Flow.CoreSteps.StandardSteps
             // UTF-8 bytes are needed here because Encoding.ASCII would turn "ë" and "ß" into '?'
             // and the comparison below could never pass. With considerHeaderRow false, rowNumber 1
             // is the second physical line, so Field02 is "tëst".
-            var row = new DynamicDataRow(csvFile, CsvFileType.CSV, rowNumber: 1, csvSeparator: CSVSeparator.COMMA, considerHeaderRow: false);
+            var row = new DynamicDataRow(csvFile, CsvFileType.Csv, lineIndex: 1, separator: CSVSeparator.Comma, firstRowIsFieldNames: false, worksheetIndex: null);
 
             var catValue = row.Field02.TextValue;
             FrameworkUnitTestAssertion.Assert(catValue.Equals("tëst"), "Values do not match");
@@ -270,14 +270,14 @@ namespace JaltaTec.UnitTests.Tests.Design.Flow.CoreSteps.StandardSteps
 
             // The final true turns on number formatting, so the cell holds a number and
             // GetNumericValue can read 32 as a decimal instead of text.
-            var excelFile = ExcelAndCSVSteps.ConvertCsvToExcel(csvFile, CsvFileType.Excel, true, default(bool), true);
+            var excelFile = ExcelAndCSVSteps.ConvertCsvToExcel(csvFile, CsvFileType.Excel_xlsx, true, default(bool), true);
 
 
             FrameworkUnitTestAssertion.AssertNotNull(excelFile, "File is null, should not be");
-            int lineCount = ExcelAndCSVSteps.GetLineCount(excelFile, CsvFileType.Excel);
+            int lineCount = ExcelAndCSVSteps.GetLineCount(excelFile, CsvFileType.Excel_xlsx);
 
             //testing reading number as decimal 
-            decimal outValue = ExcelAndCSVSteps.GetNumericValue(excelFile, CsvFileType.Excel, 1, 2, false, 0);
+            decimal outValue = ExcelAndCSVSteps.GetNumericValue(excelFile, CsvFileType.Excel_xlsx, 1, 2, false, 0);
             FrameworkUnitTestAssertion.Assert(lineCount == 3, $"Expected 3, but got {lineCount}");
             FrameworkUnitTestAssertion.Assert(outValue == 32, $"Expected 32, but got {outValue}");
         }
@@ -297,15 +297,15 @@ namespace JaltaTec.UnitTests.Tests.Design.Flow.CoreSteps.StandardSteps
 
             // This uses the same number-format options as the inline test. Row 1, column 2 of this
             // resource must hold 2, and the file must hold three lines including its header.
-            var excelFile = ExcelAndCSVSteps.ConvertCsvToExcel(csvFile, CsvFileType.Excel, true, default(bool), true);
+            var excelFile = ExcelAndCSVSteps.ConvertCsvToExcel(csvFile, CsvFileType.Excel_xlsx, true, default(bool), true);
 
 
             FrameworkUnitTestAssertion.AssertNotNull(excelFile, "File is null but should not be.");
 
-            int lineCount = ExcelAndCSVSteps.GetLineCount(excelFile, CsvFileType.Excel);
+            int lineCount = ExcelAndCSVSteps.GetLineCount(excelFile, CsvFileType.Excel_xlsx);
 
             //testing reading number as decimal 
-            decimal outValue = ExcelAndCSVSteps.GetNumericValue(excelFile, CsvFileType.Excel, 1, 2, false, 0);
+            decimal outValue = ExcelAndCSVSteps.GetNumericValue(excelFile, CsvFileType.Excel_xlsx, 1, 2, false, 0);
             FrameworkUnitTestAssertion.Assert(lineCount == 3, $"Expected 3, but got {lineCount}");
             FrameworkUnitTestAssertion.Assert(outValue == 2, $"Expected 2, but got {outValue}");
         }
@@ -318,7 +318,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Flow.CoreSteps.StandardSteps
             var csvData = Encoding.ASCII.GetBytes("Column 1, Column2\r\nTest Value 1,32\r\nTest Value 2,45");
             var csvFile = new FileData("Test.csv", csvData);
 
-            var outValue = ExcelAndCSVSteps.GetValue(csvFile, CsvFileType.CSV, 1, 1, false, null);
+            var outValue = ExcelAndCSVSteps.GetValue(csvFile, CsvFileType.Csv, 1, 1, false, null);
             FrameworkUnitTestAssertion.AssertNotNull(outValue, "GetValue result was null.");
 
             try
@@ -326,7 +326,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Flow.CoreSteps.StandardSteps
                 // Passing only a null worksheet number to a CSV file is allowed by the call above.
                 // Passing a worksheet number must raise BusinessRuleException; catching it and
                 // returning is the passing path.
-                outValue = ExcelAndCSVSteps.GetValue(csvFile, CsvFileType.CSV, 1, 1, worksheetNumber: 1);
+                outValue = ExcelAndCSVSteps.GetValue(csvFile, CsvFileType.Csv, 1, 1, worksheetNumber: 1);
                 
             }
             catch (BusinessRuleException)
@@ -348,10 +348,10 @@ namespace JaltaTec.UnitTests.Tests.Design.Flow.CoreSteps.StandardSteps
 
             // The fourth argument skips the header row, so the file has 2 lines and data row 1
             // becomes "Test Value 2,45", giving "45".
-            var excelFile = ExcelAndCSVSteps.ConvertCsvToExcel(csvFile, CsvFileType.Excel, true, true);
+            var excelFile = ExcelAndCSVSteps.ConvertCsvToExcel(csvFile, CsvFileType.Excel_xlsx, true, true);
             FrameworkUnitTestAssertion.AssertNotNull(excelFile, "Expected the file to not be null");
-            int lineCount = ExcelAndCSVSteps.GetLineCount(excelFile, CsvFileType.Excel);
-            string outValue = ExcelAndCSVSteps.GetValue(excelFile, CsvFileType.Excel, 1, 2, false, 0);
+            int lineCount = ExcelAndCSVSteps.GetLineCount(excelFile, CsvFileType.Excel_xlsx);
+            string outValue = ExcelAndCSVSteps.GetValue(excelFile, CsvFileType.Excel_xlsx, 1, 2, false, 0);
             FrameworkUnitTestAssertion.Assert(lineCount == 2, $"Expected 2, but got {lineCount}");
             FrameworkUnitTestAssertion.Assert(outValue == "45", "Expected 45, but got " + outValue);
         }
@@ -365,7 +365,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Flow.CoreSteps.StandardSteps
             var excelData = File.ReadAllBytes(fullName);
             // The FileData name does not decide the format; the CsvFileType argument does.
             var exelFile = new FileData("Test.xslx",excelData);
-            var csvFile = ExcelAndCSVSteps.ConvertExcelToCsv(exelFile, CsvFileType.Excel);
+            var csvFile = ExcelAndCSVSteps.ConvertExcelToCsv(exelFile, CsvFileType.Excel_xlsx);
             FrameworkUnitTestAssertion.AssertNotNull(csvFile, "File is null but should not be.");
             // ASCII decoding keeps one char per byte, so data.Length equals the byte count only
             // while the sheet has no non-ASCII text.
@@ -386,7 +386,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Flow.CoreSteps.StandardSteps
                                            "Resources", "TestSheet.xlsx");
             var excelData = File.ReadAllBytes(fullName);
             var exelFile = new FileData("Test.xslx", excelData);
-            var csvFile = ExcelAndCSVSteps.ConvertExcelToCsv(exelFile, CsvFileType.Excel, true, true);
+            var csvFile = ExcelAndCSVSteps.ConvertExcelToCsv(exelFile, CsvFileType.Excel_xlsx, true, true);
             FrameworkUnitTestAssertion.AssertNotNull(csvFile, "File is null.  Should not be.");
             string data = Encoding.ASCII.GetString(csvFile.Contents);
             // With the header row skipped the output shrinks from 147 to 101 characters, and the
@@ -406,14 +406,14 @@ namespace JaltaTec.UnitTests.Tests.Design.Flow.CoreSteps.StandardSteps
             // This splits column 1 on "," into up to 3 parts, in worksheet 0. The check of column
             // 4 on row 1 and the unsplit " Value 3, Value 4" on row 2 show that the last part
             // keeps any remaining separators.
-            ExcelAndCSVSteps.SplitExcelColumn(excelFile, CsvFileType.Excel, 1, ",", 3, 0);
+            ExcelAndCSVSteps.SplitExcelColumn(excelFile, CsvFileType.Excel_xlsx, 1, ",", 3, 0);
             // The split changes only the in-memory workbook. This writes it back into Contents
             // before the line count and values are read.
-            ExcelAndCSVSteps.UpdateFileWithData(excelFile, CsvFileType.Excel);
+            ExcelAndCSVSteps.UpdateFileWithData(excelFile, CsvFileType.Excel_xlsx);
             FrameworkUnitTestAssertion.AssertNotNull(excelFile.Contents, "file is null, should not be.");
-            int lineCount = ExcelAndCSVSteps.GetLineCount(excelFile, CsvFileType.Excel);
-            string value1= ExcelAndCSVSteps.GetValue(excelFile, CsvFileType.Excel, 1, 4, false, 0);
-            string value2 = ExcelAndCSVSteps.GetValue(excelFile, CsvFileType.Excel, 2, 3, false, 0);
+            int lineCount = ExcelAndCSVSteps.GetLineCount(excelFile, CsvFileType.Excel_xlsx);
+            string value1= ExcelAndCSVSteps.GetValue(excelFile, CsvFileType.Excel_xlsx, 1, 4, false, 0);
+            string value2 = ExcelAndCSVSteps.GetValue(excelFile, CsvFileType.Excel_xlsx, 2, 3, false, 0);
             FrameworkUnitTestAssertion.Assert(lineCount == 3, $"Expected 3, but got {lineCount}");
             FrameworkUnitTestAssertion.Assert(value1 == "Value 4", "Expected Value 4, but got " + value1);
             FrameworkUnitTestAssertion.Assert(value2 == " Value 3, Value 4", "Expected ' Value 3, Value 4', but got " + value2);
@@ -425,7 +425,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Flow.CoreSteps.StandardSteps
             FileData excelFile = new FileData("TestExcel.xlsx", File.ReadAllBytes(fullName));
             // Row 6, column 4 of TestExcel.xlsx must hold the formula "=A2*B1". GetFormulaValue
             // returns the formula text, not the computed result.
-            string result = ExcelAndCSVSteps.GetFormulaValue(excelFile, CsvFileType.Excel, 6, 4);
+            string result = ExcelAndCSVSteps.GetFormulaValue(excelFile, CsvFileType.Excel_xlsx, 6, 4);
 
             FrameworkUnitTestAssertion.Assert(result == "=A2*B1", "Expected formula: {0}", "=A2*B1");
         }
@@ -442,11 +442,11 @@ namespace JaltaTec.UnitTests.Tests.Design.Flow.CoreSteps.StandardSteps
             // Row 6, column 4 is the same cell read back below. All four side flags are true, so
             // each side must come back red.
             ExcelAndCSVStylingSteps.SetBorders(excelFile, 6, 4, color, true, true, true, true,
-                                TorveNor.Utilities.Data.LineWeight.LIGHT, CsvFileType.Excel);
-            Color topBorderColor = ExcelUtility.GetTopBorderColor(excelFile, 6, 4, CsvFileType.Excel);
-            Color bottomBorderColor = ExcelUtility.GetBottomBorderColor(excelFile, 6, 4, CsvFileType.Excel);
-            Color leftBorderColor = ExcelUtility.GetLeftBorderColor(excelFile, 6, 4, CsvFileType.Excel);
-            Color rightBorderColor = ExcelUtility.GetRightBorderColor(excelFile, 6, 4, CsvFileType.Excel);
+                                TorveNor.Utilities.Data.LineWeight.Light, CsvFileType.Excel_xlsx);
+            Color topBorderColor = ExcelUtility.GetTopBorderColor(excelFile, 6, 4, CsvFileType.Excel_xlsx);
+            Color bottomBorderColor = ExcelUtility.GetBottomBorderColor(excelFile, 6, 4, CsvFileType.Excel_xlsx);
+            Color leftBorderColor = ExcelUtility.GetLeftBorderColor(excelFile, 6, 4, CsvFileType.Excel_xlsx);
+            Color rightBorderColor = ExcelUtility.GetRightBorderColor(excelFile, 6, 4, CsvFileType.Excel_xlsx);
             // The colors are compared by ToArgb because a named Color and a color read from the
             // file can differ in Color equality even when the ARGB value is the same.
             FrameworkUnitTestAssertion.Assert(topBorderColor.ToArgb() == Color.Red.ToArgb(), "Expected {0}, but got {1}", Color.Red.ToArgb(), topBorderColor.ToArgb());
@@ -464,11 +464,11 @@ namespace JaltaTec.UnitTests.Tests.Design.Flow.CoreSteps.StandardSteps
                 ColorName = "Red"
             };
             ExcelAndCSVStylingSteps.SetExcelBorders(excelFile, 6, 4, color, true, true, true, true,
-                                TorveNor.Utilities.Data.LineWeight.LIGHT, CsvFileType.Excel);
-            Color topBorderColor = ExcelUtility.GetTopBorderColor(excelFile, 6, 4, CsvFileType.Excel);
-            Color bottomBorderColor = ExcelUtility.GetBottomBorderColor(excelFile, 6, 4, CsvFileType.Excel);
-            Color leftBorderColor = ExcelUtility.GetLeftBorderColor(excelFile, 6, 4, CsvFileType.Excel);
-            Color rightBorderColor = ExcelUtility.GetRightBorderColor(excelFile, 6, 4, CsvFileType.Excel);
+                                TorveNor.Utilities.Data.LineWeight.Light, CsvFileType.Excel_xlsx);
+            Color topBorderColor = ExcelUtility.GetTopBorderColor(excelFile, 6, 4, CsvFileType.Excel_xlsx);
+            Color bottomBorderColor = ExcelUtility.GetBottomBorderColor(excelFile, 6, 4, CsvFileType.Excel_xlsx);
+            Color leftBorderColor = ExcelUtility.GetLeftBorderColor(excelFile, 6, 4, CsvFileType.Excel_xlsx);
+            Color rightBorderColor = ExcelUtility.GetRightBorderColor(excelFile, 6, 4, CsvFileType.Excel_xlsx);
             FrameworkUnitTestAssertion.Assert(topBorderColor.ToArgb() == Color.Red.ToArgb(), "Expected {0}, but got {1}", Color.Red.ToArgb(), topBorderColor.ToArgb());
             FrameworkUnitTestAssertion.Assert(bottomBorderColor.ToArgb() == Color.Red.ToArgb(), "Expected {0}, but got {1}", Color.Red.ToArgb(), bottomBorderColor.ToArgb());
             FrameworkUnitTestAssertion.Assert(leftBorderColor.ToArgb() == Color.Red.ToArgb(), "Expected {0}, but got {1}", Color.Red.ToArgb(), leftBorderColor.ToArgb());
@@ -481,8 +481,8 @@ namespace JaltaTec.UnitTests.Tests.Design.Flow.CoreSteps.StandardSteps
             FileData excelFile = new FileData("TestSheet.xlsx", File.ReadAllBytes(fullName));
             // Row 1, column 1 is set to font size 20 and then read back from the same in-memory
             // file without saving.
-            ExcelAndCSVStylingSteps.SetFontSize(excelFile, 1, 1, 20, CsvFileType.Excel);
-            int actual = ExcelUtility.GetFontSize(excelFile, 1, 1, CsvFileType.Excel);
+            ExcelAndCSVStylingSteps.SetFontSize(excelFile, 1, 1, 20, CsvFileType.Excel_xlsx);
+            int actual = ExcelUtility.GetFontSize(excelFile, 1, 1, CsvFileType.Excel_xlsx);
             FrameworkUnitTestAssertion.Assert(actual == 20, "Expected 20, but got {0}", actual);
         }
         /// <summary>
@@ -498,15 +498,15 @@ namespace JaltaTec.UnitTests.Tests.Design.Flow.CoreSteps.StandardSteps
                 FileData excelFile = new FileData("TestExcel.xlsx", File.ReadAllBytes(fullName));
                 // Column numbers here are 1-based. A value of 0 is rejected, as
                 // TestInvalidColumnNumber shows.
-                ExcelAndCSVSteps.ReplaceValueInColumn(excelFile, CsvFileType.Excel, 1, "old value", "new value");
-                ExcelAndCSVSteps.UpdateFileWithData(excelFile, CsvFileType.Excel);
+                ExcelAndCSVSteps.ReplaceValueInColumn(excelFile, CsvFileType.Excel_xlsx, 1, "old value", "new value");
+                ExcelAndCSVSteps.UpdateFileWithData(excelFile, CsvFileType.Excel_xlsx);
                 // The result is written to a temp file and read back, so the check covers the
                 // saved bytes rather than only the in-memory workbook.
                 copiedTestFile = new FileInfo(Path.GetTempFileName());
                 FileUtilities.WriteFile(copiedTestFile, excelFile.Contents);
                 // The row index is 0-based and the column index is 1-based, so this reads the
                 // first cell of column 1.
-                string result = ExcelUtility.GetValue<string>(FileData.ReadFileData(copiedTestFile.FullName), CsvFileType.Excel, 0, 1);
+                string result = ExcelUtility.GetValue<string>(FileData.ReadFileData(copiedTestFile.FullName), CsvFileType.Excel_xlsx, 0, 1);
                 FrameworkUnitTestAssertion.Assert(result == "new value", "Expected new value in column");
             }
             finally
@@ -526,8 +526,8 @@ namespace JaltaTec.UnitTests.Tests.Design.Flow.CoreSteps.StandardSteps
                                           "Resources", "TestExcel.xlsx");
             FileData excelFile = new FileData("TestExcel.xlsx", File.ReadAllBytes(fullName));
             // Row 0 is replaced entirely, so its first cell must read "new value" afterwards.
-            ExcelAndCSVSteps.ReplaceRow(excelFile, CsvFileType.Excel, 0, "new value");
-            string result = ExcelUtility.GetValue<string>(excelFile, CsvFileType.Excel, 0, 1);
+            ExcelAndCSVSteps.ReplaceRow(excelFile, CsvFileType.Excel_xlsx, 0, "new value");
+            string result = ExcelUtility.GetValue<string>(excelFile, CsvFileType.Excel_xlsx, 0, 1);
             FrameworkUnitTestAssertion.Assert(result == "new value", "Expected 'new value' in row");
         }
         /// <summary>
@@ -540,7 +540,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Flow.CoreSteps.StandardSteps
             FileData excelFile = new FileData("TestExcel.xlsx", File.ReadAllBytes(fullName));
             // TestExcel.xlsx must keep exactly 3 sheets, named Sheet1 to Sheet3 in that order. The
             // worksheet tests below rely on this.
-            int result = ExcelAndCSVSteps.GetWorksheetCount(excelFile, CsvFileType.Excel);
+            int result = ExcelAndCSVSteps.GetWorksheetCount(excelFile, CsvFileType.Excel_xlsx);
             FrameworkUnitTestAssertion.Assert(result == 3, 
                                               "Expected " + 3 + " worksheet number");
         }
@@ -553,7 +553,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Flow.CoreSteps.StandardSteps
                                           "Resources", "TestExcel.xlsx");
             FileData excelFile = new FileData("TestExcel.xlsx", File.ReadAllBytes(fullName));
             // Worksheet indexes are 0-based, so index 1 is the second sheet, "Sheet2".
-            string result = ExcelAndCSVSteps.GetWorksheetNameFromIndex(excelFile, CsvFileType.Excel, 1);
+            string result = ExcelAndCSVSteps.GetWorksheetNameFromIndex(excelFile, CsvFileType.Excel_xlsx, 1);
             FrameworkUnitTestAssertion.Assert(result == "Sheet2", 
                                               "Expected Sheet2 worksheet number");
         }
@@ -565,7 +565,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Flow.CoreSteps.StandardSteps
             string fullName = Path.Combine(ModulePath.GetDeployPath("Decisions.UnitTests"),
                                           "Resources", "TestExcel.xlsx");
             FileData excelFile = new FileData("TestExcel.xlsx", File.ReadAllBytes(fullName));
-            int result = ExcelAndCSVSteps.GetWorksheetIndexFromName(excelFile, CsvFileType.Excel, "Sheet2");
+            int result = ExcelAndCSVSteps.GetWorksheetIndexFromName(excelFile, CsvFileType.Excel_xlsx, "Sheet2");
             FrameworkUnitTestAssertion.Assert(result == 1, 
                                               "Expected " + 1 + " worksheet number");
         }
@@ -576,10 +576,10 @@ namespace JaltaTec.UnitTests.Tests.Design.Flow.CoreSteps.StandardSteps
             FileData excelFile = new FileData("TestExcel.xlsx", File.ReadAllBytes(fullName));
             // Before the delete, row 1, column 2 holds "second". After row 0 is deleted that value
             // must move up to row 0.
-            string result = ExcelUtility.GetValue<string>(excelFile, CsvFileType.Excel, 1, 2);
+            string result = ExcelUtility.GetValue<string>(excelFile, CsvFileType.Excel_xlsx, 1, 2);
             FrameworkUnitTestAssertion.Assert(result == "second", "Expected 'second' in row");
-            ExcelAndCSVSteps.DeleteRow(excelFile, CsvFileType.Excel, 0);
-            result = ExcelUtility.GetValue<string>(excelFile, CsvFileType.Excel, 0, 2);
+            ExcelAndCSVSteps.DeleteRow(excelFile, CsvFileType.Excel_xlsx, 0);
+            result = ExcelUtility.GetValue<string>(excelFile, CsvFileType.Excel_xlsx, 0, 2);
             FrameworkUnitTestAssertion.Assert(result == "second", "Expected 'second' in row");
         }
         public void TestInvalidColumnNumber()
@@ -591,7 +591,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Flow.CoreSteps.StandardSteps
             {
                 // Column 0 must throw with exactly this message, because the step treats columns
                 // as 1-based.
-                ExcelAndCSVSteps.ReplaceValueInColumn(excelFile, CsvFileType.Excel, 0, "old value", "new value");
+                ExcelAndCSVSteps.ReplaceValueInColumn(excelFile, CsvFileType.Excel_xlsx, 0, "old value", "new value");
             }
             catch (Exception e)
             {
@@ -623,14 +623,14 @@ namespace JaltaTec.UnitTests.Tests.Design.Flow.CoreSteps.StandardSteps
                                           "Resources", "TestExcel.xlsx");
             FileData excelFile = new FileData("TestExcel.xlsx", File.ReadAllBytes(fullName));
             // Row 10 holds 12.4 and row 11 holds 14 Jan 2015, both in column 2 of the fixture.
-            decimal result = ExcelAndCSVSteps.GetNumericValue(excelFile, CsvFileType.ExcelXlsx, 10, 2, false, null);
+            decimal result = ExcelAndCSVSteps.GetNumericValue(excelFile, CsvFileType.Excel_xlsx, 10, 2, false, null);
             FrameworkUnitTestAssertion.Assert(result == firstDecimal, "Got a wrong number value");
-            DateTime result2 = ExcelAndCSVSteps.GetDateTimeValue(excelFile, CsvFileType.ExcelXlsx, 11, 2);
+            DateTime result2 = ExcelAndCSVSteps.GetDateTimeValue(excelFile, CsvFileType.Excel_xlsx, 11, 2);
             FrameworkUnitTestAssertion.Assert(result2 == firstDate, "Got a wrong date time value");
-            ExcelAndCSVSteps.SetNumericValue(excelFile, CsvFileType.ExcelXlsx, 10, 2, setDecimal);
-            ExcelAndCSVSteps.SetDateTimeValue(excelFile, CsvFileType.ExcelXlsx, 11, 2, setDate);
+            ExcelAndCSVSteps.SetNumericValue(excelFile, CsvFileType.Excel_xlsx, 10, 2, setDecimal);
+            ExcelAndCSVSteps.SetDateTimeValue(excelFile, CsvFileType.Excel_xlsx, 11, 2, setDate);
             // 'save' file
-            ExcelUtility.UpdateFileWithData(excelFile, CsvFileType.ExcelXlsx);
+            ExcelUtility.UpdateFileWithData(excelFile, CsvFileType.Excel_xlsx);
             // Write the byte array to a file
             string fileLocation = Path.GetTempFileName();
             File.WriteAllBytes(fileLocation, excelFile.Contents);
@@ -638,9 +638,9 @@ namespace JaltaTec.UnitTests.Tests.Design.Flow.CoreSteps.StandardSteps
             {
                 // 'Reread' file and values.
                 excelFile = new FileData("TestExcel.xlsx", File.ReadAllBytes(fileLocation));
-                result = ExcelAndCSVSteps.GetNumericValue(excelFile, CsvFileType.ExcelXlsx, 10, 2, false, null);
+                result = ExcelAndCSVSteps.GetNumericValue(excelFile, CsvFileType.Excel_xlsx, 10, 2, false, null);
                 FrameworkUnitTestAssertion.Assert(result == setDecimal, "Got a wrong number value after setting");
-                result2 = ExcelAndCSVSteps.GetDateTimeValue(excelFile, CsvFileType.ExcelXlsx, 11, 2);
+                result2 = ExcelAndCSVSteps.GetDateTimeValue(excelFile, CsvFileType.Excel_xlsx, 11, 2);
                 FrameworkUnitTestAssertion.Assert(result2 == setDate, "Got a wrong date time value after setting");
             }
             finally
@@ -659,8 +659,8 @@ namespace JaltaTec.UnitTests.Tests.Design.Flow.CoreSteps.StandardSteps
             {
                 // This writes four values across row 21 starting at column 1. The loop below reads
                 // columns 1 to 4 and joins them, giving "olya".
-                ExcelAndCSVSteps.SetValuesInRow(excelFile, CsvFileType.Excel, 21, 1, new string[] { "o", "l", "y", "a" }, false);
-                ExcelAndCSVSteps.UpdateFileWithData(excelFile, CsvFileType.Excel);
+                ExcelAndCSVSteps.SetValuesInRow(excelFile, CsvFileType.Excel_xlsx, 21, 1, new string[] { "o", "l", "y", "a" }, false);
+                ExcelAndCSVSteps.UpdateFileWithData(excelFile, CsvFileType.Excel_xlsx);
                 copiedTestFilePath = Path.GetTempFileName();
                 File.WriteAllBytes(copiedTestFilePath, excelFile.Contents);
                 excelFile = new FileData("TestExcel.xlsx", File.ReadAllBytes(copiedTestFilePath));
@@ -669,7 +669,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Flow.CoreSteps.StandardSteps
                 // numbering.
                 for (int i = 1; i < 5; i++)
                 {
-                    result = result + ExcelUtility.GetValue<string>(excelFile, CsvFileType.Excel, 21, i);
+                    result = result + ExcelUtility.GetValue<string>(excelFile, CsvFileType.Excel_xlsx, 21, i);
                 }
                 FrameworkUnitTestAssertion.Assert(result == "olya", "Expected 'olya' in row");
             }
@@ -695,15 +695,15 @@ namespace JaltaTec.UnitTests.Tests.Design.Flow.CoreSteps.StandardSteps
             {
                 // This writes down column 1 starting at row 21. Rows 21 to 24 are joined back into
                 // "olya".
-                ExcelAndCSVSteps.SetValuesInColumn(excelFile, CsvFileType.Excel, 21, 1, new string[] { "o", "l", "y", "a" }, false);
-                ExcelAndCSVSteps.UpdateFileWithData(excelFile, CsvFileType.Excel);
+                ExcelAndCSVSteps.SetValuesInColumn(excelFile, CsvFileType.Excel_xlsx, 21, 1, new string[] { "o", "l", "y", "a" }, false);
+                ExcelAndCSVSteps.UpdateFileWithData(excelFile, CsvFileType.Excel_xlsx);
                 copiedTestFilePath = Path.GetTempFileName();
                 File.WriteAllBytes(copiedTestFilePath, excelFile.Contents);
                 excelFile = new FileData("TestExcel.xlsx", File.ReadAllBytes(copiedTestFilePath));
                 string result = string.Empty;
                 for (int i = 0; i < 4; i++)
                 {
-                    result = result + ExcelUtility.GetValue<string>(excelFile, CsvFileType.Excel, 21 + i, 1);
+                    result = result + ExcelUtility.GetValue<string>(excelFile, CsvFileType.Excel_xlsx, 21 + i, 1);
                 }
                 FrameworkUnitTestAssertion.Assert(result == "olya", "Expected 'olya' in row");
             }
@@ -946,10 +946,10 @@ namespace JaltaTec.UnitTests.Tests.Design.Flow.CoreSteps.StandardSteps
             FileData excelFile = new FileData("TestExcel.xlsx", File.ReadAllBytes(fullName));
             // With no index given, the sheet is appended. TestExcel.xlsx has 3 sheets, so the new
             // one is at index 3 and the count becomes 4.
-            ExcelAndCSVSteps.AddWorkSheet(excelFile, CsvFileType.Excel, "NewSheet");
-            FrameworkUnitTestAssertion.Assert(ExcelAndCSVSteps.GetWorksheetCount(excelFile, CsvFileType.Excel) == 4, 
+            ExcelAndCSVSteps.AddWorkSheet(excelFile, CsvFileType.Excel_xlsx, "NewSheet");
+            FrameworkUnitTestAssertion.Assert(ExcelAndCSVSteps.GetWorksheetCount(excelFile, CsvFileType.Excel_xlsx) == 4, 
                                               "Count was expected to be 4 after add");
-            FrameworkUnitTestAssertion.Assert(ExcelAndCSVSteps.GetWorksheetIndexFromName(excelFile, CsvFileType.Excel, "NewSheet") == 3, 
+            FrameworkUnitTestAssertion.Assert(ExcelAndCSVSteps.GetWorksheetIndexFromName(excelFile, CsvFileType.Excel_xlsx, "NewSheet") == 3, 
                                               "Index was expected to be 3");
         }
         /// <summary>
@@ -961,12 +961,12 @@ namespace JaltaTec.UnitTests.Tests.Design.Flow.CoreSteps.StandardSteps
                                           "Resources", "TestExcel.xlsx");
             FileData excelFile = new FileData("TestExcel.xlsx", File.ReadAllBytes(fullName));
             // Inserting at index 1 pushes the old "Sheet2" to index 2. The count is still 4.
-            ExcelAndCSVSteps.AddWorkSheet(excelFile, CsvFileType.Excel, "NewSheet", 1);
-            FrameworkUnitTestAssertion.Assert(ExcelAndCSVSteps.GetWorksheetCount(excelFile, CsvFileType.Excel) == 4, 
+            ExcelAndCSVSteps.AddWorkSheet(excelFile, CsvFileType.Excel_xlsx, "NewSheet", 1);
+            FrameworkUnitTestAssertion.Assert(ExcelAndCSVSteps.GetWorksheetCount(excelFile, CsvFileType.Excel_xlsx) == 4, 
                                               "Count was expected to be 4 after add");
-            FrameworkUnitTestAssertion.Assert(ExcelAndCSVSteps.GetWorksheetIndexFromName(excelFile, CsvFileType.Excel, "NewSheet") == 1, 
+            FrameworkUnitTestAssertion.Assert(ExcelAndCSVSteps.GetWorksheetIndexFromName(excelFile, CsvFileType.Excel_xlsx, "NewSheet") == 1, 
                                               "Index was expected to be 1");
-            FrameworkUnitTestAssertion.Assert(ExcelAndCSVSteps.GetWorksheetNameFromIndex(excelFile, CsvFileType.Excel, 1) == "NewSheet", 
+            FrameworkUnitTestAssertion.Assert(ExcelAndCSVSteps.GetWorksheetNameFromIndex(excelFile, CsvFileType.Excel_xlsx, 1) == "NewSheet", 
                                               "Index 1 expected to be NewSheet");
         }
         /// <summary>
@@ -978,12 +978,12 @@ namespace JaltaTec.UnitTests.Tests.Design.Flow.CoreSteps.StandardSteps
                                           "Resources", "TestExcel.xlsx");
             FileData excelFile = new FileData("TestExcel.xlsx", File.ReadAllBytes(fullName));
             // Removing "Sheet2" shifts "Sheet3" down from index 2 to 1. A missing name gives -1.
-            ExcelAndCSVSteps.RemoveWorksheetByName(excelFile, CsvFileType.Excel, "Sheet2");
-            FrameworkUnitTestAssertion.Assert(ExcelAndCSVSteps.GetWorksheetCount(excelFile, CsvFileType.Excel) == 2, 
+            ExcelAndCSVSteps.RemoveWorksheetByName(excelFile, CsvFileType.Excel_xlsx, "Sheet2");
+            FrameworkUnitTestAssertion.Assert(ExcelAndCSVSteps.GetWorksheetCount(excelFile, CsvFileType.Excel_xlsx) == 2, 
                                               "Count was expected to be 2 after remove");
-            FrameworkUnitTestAssertion.Assert(ExcelAndCSVSteps.GetWorksheetIndexFromName(excelFile, CsvFileType.Excel, "Sheet3") == 1, 
+            FrameworkUnitTestAssertion.Assert(ExcelAndCSVSteps.GetWorksheetIndexFromName(excelFile, CsvFileType.Excel_xlsx, "Sheet3") == 1, 
                                               "Index was expected to be 1");
-            FrameworkUnitTestAssertion.Assert(ExcelAndCSVSteps.GetWorksheetIndexFromName(excelFile, CsvFileType.Excel, "Sheet2") == -1,
+            FrameworkUnitTestAssertion.Assert(ExcelAndCSVSteps.GetWorksheetIndexFromName(excelFile, CsvFileType.Excel_xlsx, "Sheet2") == -1,
                                               "Index was expected to be -1");
         }
         /// <summary>
@@ -995,12 +995,12 @@ namespace JaltaTec.UnitTests.Tests.Design.Flow.CoreSteps.StandardSteps
                                           "Resources", "TestExcel.xlsx");
             FileData excelFile = new FileData("TestExcel.xlsx", File.ReadAllBytes(fullName));
             // Removing index 0 drops "Sheet1", and "Sheet2" becomes index 0.
-            ExcelAndCSVSteps.RemoveWorksheetByIndex(excelFile, CsvFileType.Excel, 0);
-            FrameworkUnitTestAssertion.Assert(ExcelAndCSVSteps.GetWorksheetCount(excelFile, CsvFileType.Excel) == 2, 
+            ExcelAndCSVSteps.RemoveWorksheetByIndex(excelFile, CsvFileType.Excel_xlsx, 0);
+            FrameworkUnitTestAssertion.Assert(ExcelAndCSVSteps.GetWorksheetCount(excelFile, CsvFileType.Excel_xlsx) == 2, 
                                               "Count was expected to be 2 after remove");
-            FrameworkUnitTestAssertion.Assert(ExcelAndCSVSteps.GetWorksheetIndexFromName(excelFile, CsvFileType.Excel, "Sheet2") == 0, 
+            FrameworkUnitTestAssertion.Assert(ExcelAndCSVSteps.GetWorksheetIndexFromName(excelFile, CsvFileType.Excel_xlsx, "Sheet2") == 0, 
                                               "Index was expected to be 0");
-            FrameworkUnitTestAssertion.Assert(ExcelAndCSVSteps.GetWorksheetIndexFromName(excelFile, CsvFileType.Excel, "Sheet1") == -1,
+            FrameworkUnitTestAssertion.Assert(ExcelAndCSVSteps.GetWorksheetIndexFromName(excelFile, CsvFileType.Excel_xlsx, "Sheet1") == -1,
                                               "Index was expected to be -1");
         }
 
