@@ -26,14 +26,14 @@ namespace JaltaTec.UnitTests.Tests
             AccountService.Instance.AddNewAccount(new SystemUserContext(), account, null, password);
 
             // Add Account to Administrators Group
-            Group adminGroup = GroupService.Instance.GetByGroupName(UserContextHolder.GetCurrent(), "ADMINISTRATORS");
+            Group adminGroup = GroupService.Instance.GetByGroupName(UserContextHolder.GetCurrent(), "Administrators");
             // Throws if the ADMINISTRATORS group is absent, because adminGroup is used without a
             // null check.
             AccountService.Instance.AddAccountToGroups(UserContextHolder.GetCurrent(), account.AccountID,
                 new string[] { adminGroup.GroupId });
 
             // Add Account to Designers Group
-            Group designerGroup = GroupService.Instance.GetByGroupName(UserContextHolder.GetCurrent(), "DESIGNERS");
+            Group designerGroup = GroupService.Instance.GetByGroupName(UserContextHolder.GetCurrent(), "Designers");
             AccountService.Instance.AddAccountToGroups(UserContextHolder.GetCurrent(), account.AccountID,
                 new string[] { designerGroup.GroupId });
 
