@@ -54,10 +54,12 @@ namespace Aspose.Cells
 		}
 
 		/// <summary>
-		/// Adds a worksheet at the end.
+		/// Adds a worksheet at the end; a blank name gets the next free "SheetN".
 		/// </summary>
 		public Worksheet Add(string sheetName)
 		{
+			if (string.IsNullOrEmpty(sheetName))
+				return this[Add()];
 			return new Worksheet(workbook, workbook.Book.CreateSheet(sheetName));
 		}
 

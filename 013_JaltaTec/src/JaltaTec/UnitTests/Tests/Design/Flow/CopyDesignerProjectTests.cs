@@ -50,7 +50,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Flow
             typeMap["UnitTests.DeepCopyTest.MyType"] = "UnitTests.DeepCopyTest." + newFolderName;
             typeMap["UnitTests.DeepCopyTest.MySubType_Data"] = "UnitTests.DeepCopyTest." + newFolderName + "SubType";
             typeMap["UnitTests.DeepCopyTest.MyTest"] = "UnitTests.DeepCopyTest." + newFolderName + "MyTestType";
-            string result = FlowUtilitiesCore.DeepCopyDesignerProject(CopyDesignerProjectTests.ROOT, newFolderName, CopyDesignerProjectTests.WORKING, typeMap,  CopyDesignerProjectTests.WORKING );
+            string result = FlowUtilitiesCore.DeepCopyDesignerProject(CopyDesignerProjectTests.ROOT, newFolderName, CopyDesignerProjectTests.WORKING, typeMap, new[] { CopyDesignerProjectTests.WORKING });
             // The source type must still exist after the copy, so copying must not rename or move
             // it.
             FrameworkUnitTestAssertion.AssertNotNull(EntityCache<SimpleFlowStructure>.GetCache().GetById("UnitTests.DeepCopyTest.MyType"), "Type missing");
@@ -76,7 +76,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Flow
             {
                 // The GUID suffix keeps the copy name unique. An empty map means no types are
                 // renamed.
-                copyProjectId = FlowUtilitiesCore.DeepCopyDesignerProject(sourceProjectId, "SimpleDeepCopy-" + Guid.NewGuid().ToString(), sourceFolderId, new Dictionary<string, string>(), sourceFolderId);
+                copyProjectId = FlowUtilitiesCore.DeepCopyDesignerProject(sourceProjectId, "SimpleDeepCopy-" + Guid.NewGuid().ToString(), sourceFolderId, new Dictionary<string, string>(), new[] { sourceFolderId });
                 ElementRegistrationAssertion.AssertProjectCopy(sourceProjectId, copyProjectId, sourceFolderId);
             }
             finally
@@ -106,7 +106,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Flow
                     copyProjectId = FlowUtilitiesCore.DeepCopyDesignerProject(folderId, "DeepCopyCaseEntityTest-" + Guid.NewGuid().ToString(), parentForCopyId, typeMap);
                 });
                 ElementRegistrationAssertion.AssertProjectCopy(folderId, copyProjectId);
-                GdFolder caseEntityTypeCopyFolder = FolderService.GetFolderByParentIDAndName(copyProjectId, "TestCase Configuration");
+                GdFolder caseEntityTypeCopyFolder = FolderService.Instance.GetFolderByParentIDAndName(UserContextHolder.GetCurrent(), copyProjectId, "TestCase Configuration");
                 // States are looked up through the configuration folder created inside the copy.
                 ExpectedFolderStateDto[] states = CaseEditorService.Instance.GetStatesByExtentionFolderId(UserContextHolder.GetCurrent(), caseEntityTypeCopyFolder.FolderID);
                 FrameworkUnitTestAssertion.Assert(states != null && states.Length == 4, "Expected 4 states.");
