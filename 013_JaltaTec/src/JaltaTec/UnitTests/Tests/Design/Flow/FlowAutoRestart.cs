@@ -51,7 +51,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Flow
 
             // The token is added only after the first start, so that pass leaves the step waiting.
             // On restart the step sees the token and completes.
-            UnitTestController.AddToken("RestartStep");
+            UnitTestController.AddToken("RestartStep", null);
 
             // reset last active too
             ORM<FlowStateStorageData> orm = new ORM<FlowStateStorageData>();

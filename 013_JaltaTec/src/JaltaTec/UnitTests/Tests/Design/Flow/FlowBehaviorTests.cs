@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.ConfigurationStorage;
-using TorveNor.Design.ConfigurationStorage.DataGraph;
+using static TorveNor.Design.ConfigurationStorage.DataGraph;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.CoreRuleSteps;
 using TorveNor.Design.Flow.Service;

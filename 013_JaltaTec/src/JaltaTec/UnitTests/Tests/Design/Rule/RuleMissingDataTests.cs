@@ -46,13 +46,13 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule {
             var flowFullname = "65604ccd-0625-11ea-b116-9078415702be";
 
             FlowAssertion.AssertFlowResult(flowFullname, new[] { new DataPair("d", "a") },
-                new[] { new DataPair(RULE_SINGLE_OUTPUT, true), new DataPair("OutcomePathName", RuleOutputPath.TRUE.ToString()), });
+                new[] { new DataPair(RULE_SINGLE_OUTPUT, true), new DataPair("OutcomePathName", RuleOutputPath.True.ToString()), });
             FlowAssertion.AssertFlowResult(flowFullname, new[] { new DataPair("d", "_") },
-                new[] { new DataPair(RULE_SINGLE_OUTPUT, false), new DataPair("OutcomePathName", RuleOutputPath.FALSE.ToString()), });
+                new[] { new DataPair(RULE_SINGLE_OUTPUT, false), new DataPair("OutcomePathName", RuleOutputPath.False.ToString()), });
             // Passing null supplies no "d" at all, so the rule step must leave by the MISSING path
             // while its Result still reads false.
             FlowAssertion.AssertFlowResult(flowFullname, null,
-                new[] { new DataPair(RULE_SINGLE_OUTPUT, false), new DataPair("OutcomePathName", RuleOutputPath.MISSING.ToString()), });
+                new[] { new DataPair(RULE_SINGLE_OUTPUT, false), new DataPair("OutcomePathName", RuleOutputPath.MissingData.ToString()), });
         }
         public void RuleFlowStep_Done_Outcome() {
             var flowFullname = "4eacbcd2-fbd9-11e9-b116-9078415702be";
@@ -93,16 +93,16 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule {
             // Runs every designer test case stored on that flow; any result other than PASS fails
             // the whole check.
             var testCases = UnitTestService.Instance.ExecuteUnitTestsForFlow(UserContextHolder.GetCurrent(), "d01eeaea-fb62-11ea-a8e4-9cb6d0c4b8d3", false);
-            FrameworkUnitTestAssertion.Assert(testCases.Where(r => r.ResultType != TestResult.PASS).Count() == 0, "All the unit tests expected to be Passed, but there are some of them that were not");
+            FrameworkUnitTestAssertion.Assert(testCases.Where(r => r.ResultType != TestResult.Pass).Count() == 0, "All the unit tests expected to be Passed, but there are some of them that were not");
         }
 
         public void ListChildInputShouldNotBeCheckedForMissingData() {
             // An explicitly null list and an absent list must both end on MISSING; list children
             // are not checked one by one for missing data.
             RuleAssertion.AssertOutputPath("da6abe06-fcde-11ea-9418-2cf05d3ce712",
-                new[] { new DataPair("L", null) }, RuleOutputPath.MISSING);   
+                new[] { new DataPair("L", null) }, RuleOutputPath.MissingData);   
             RuleAssertion.AssertOutputPath("da6abe06-fcde-11ea-9418-2cf05d3ce712",
-                new DataPair[0], RuleOutputPath.MISSING);     
+                new DataPair[0], RuleOutputPath.MissingData);     
         }
     }
 }
