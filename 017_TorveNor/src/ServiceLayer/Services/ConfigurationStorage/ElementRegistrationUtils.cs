@@ -481,6 +481,15 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
                 
                 // store the reg
                 ConfigurationStorageService.Instance.Save(userContext, newRegistration);
+                // A flow made without a template holds a start step and an end step, so it can be
+                // opened, edited and run.
+                if (template == null && elementType == ElementType.Flow)
+                {
+                    Flow flow = new Flow(newRegistration.EntityName) { Id = newRegistration.ComponentRegistrationId };
+                    flow.AddStep(new FlowStep(new StepImplementations.StartStep()) { X = 100, Y = 100 });
+                    flow.AddStep(new FlowStep(new StepImplementations.EndStep()) { X = 300, Y = 300 });
+                    newRegistration.SetData(ObjectGraphSerializer.Serialize(flow));
+                }
 
                 return newRegistration;
             }
