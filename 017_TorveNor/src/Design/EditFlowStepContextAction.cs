@@ -1,3 +1,4 @@
+using System.Runtime.Serialization;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.ServiceLayer;
@@ -11,6 +12,7 @@ namespace TorveNor.Design
 	/// Context action that opens the flow step editor through an MVC handler; it triggers no
 	/// refresh on its own.
 	/// </summary>
+	[DataContract]
 	public sealed  class EditFlowStepContextAction : BaseActionType
 	{
 		public EditFlowStepContextAction() : base("Edit Flow Step", "Edits the flow step", "", ActionRefreshScope.None)

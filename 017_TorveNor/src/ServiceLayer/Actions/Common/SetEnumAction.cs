@@ -1,3 +1,4 @@
+using System.Runtime.Serialization;
 using TorveNor.ServiceLayer.Services;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Design.Flow.Mapping;
@@ -11,6 +12,7 @@ namespace TorveNor.ServiceLayer.Actions.Common
     /// The type parameter is not used by any shown member; the short constructor passes a null
     /// category.
     /// </summary>
+    [DataContract]
     public class SetEnumAction<T> : BaseActionType
     {
         public SetEnumAction(string name, string description)
