@@ -706,7 +706,8 @@ namespace TorveNor
                 string name = child.Name.ToLowerInvariant();
                 if (child.NodeType == HtmlNodeType.Text)
                 {
-                    string value = HtmlEntity.DeEntitize(((HtmlTextNode) child).Text).Replace("\r\n", "\n").Replace('\r', '\n');
+                    // Zero-width spaces (the editor's caret marks beside merged fields) are not text.
+                    string value = HtmlEntity.DeEntitize(((HtmlTextNode) child).Text).Replace("\u200B", string.Empty).Replace("\r\n", "\n").Replace('\r', '\n');
                     value = isMultiLine ? Regex.Replace(value, "[ \t\f]+", " ") : Regex.Replace(value, @"[ \t\f\n]+", " ");
                     if (value.StartsWith(" ") && (text.Length == 0 || char.IsWhiteSpace(text[text.Length - 1])))
                         value = value.TrimStart(' ');
