@@ -41,6 +41,16 @@ namespace TorveNor.Utilities
         }
 
         /// <summary>
+        /// A member's custom attribute as C# source: the attribute type with its arguments, each
+        /// written as given ("[Required]", "[StringLength(20)]").
+        /// </summary>
+        public string GetAttributeCode(TorveNor.Design.DataStructure.CustomAttributeDefinition attribute)
+        {
+            string arguments = attribute.Arguments == null || attribute.Arguments.Length == 0 ? string.Empty : "(" + string.Join(", ", attribute.Arguments) + ")";
+            return "[" + attribute.AttributeTypeName + arguments + "]";
+        }
+
+        /// <summary>
         /// True when the loaded type of this name holds an ORM primary key field, so that a class
         /// generated on it declares none of its own.
         /// </summary>

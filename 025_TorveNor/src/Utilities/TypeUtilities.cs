@@ -1296,6 +1296,10 @@ namespace TorveNor.Utilities
                 return;
             if (nativeType == null)
             {
+                // The class generated for a data structure or value list is that type's own: it is
+                // not registered again as a native type under the same name.
+                if (TorveNor.Design.DataStructure.DataStructureService.GetDataStructureByName(typeFullName) != null)
+                    return;
                 nativeType = new TorveNor.Design.DataStructure.NativeDataType();
                 nativeType.EntityFolderID = "DATA STRUCTURES FOLDER";
             }

@@ -146,6 +146,19 @@ namespace TorveNor.Design.DataStructure
         /// </summary>
         public override void BeforeSave()
         {
+            // A full name belongs to one kind of data type: a type stored under the name that a
+            // type of another kind holds is refused (native types, registered for loaded classes,
+            // give way to the kinds that define them).
+            if (!(this is NativeDataType) && !string.IsNullOrEmpty(dataTypeFullName))
+            {
+                DynamicORM orm = new DynamicORM();
+                foreach (Type kind in TypeUtilities.FindAllPublicTypes(typeof(AbstractDataType)).Where(t => !t.IsAbstract && t != GetType() && t != typeof(NativeDataType)))
+                {
+                    object found = orm.Fetch(kind, dataTypeFullName, false);
+                    if (found != null && found.GetType() != GetType())
+                        throw new BusinessRuleException(string.Format("The data type with the name {0} exists already", dataTypeFullName));
+                }
+            }
             if (string.IsNullOrEmpty(EntityName))
                 EntityName = dataTypeName;
             base.BeforeSave();

@@ -1,3 +1,4 @@
+using Microsoft.CodeAnalysis.CSharp;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Properties;
@@ -351,10 +352,13 @@ namespace TorveNor.Design.DataStructure
                 if (string.IsNullOrEmpty(member.RelationshipName))
                     issues.Add(new ValidationIssue(this, "A member has no name"));
                 else if (!names.Add(member.RelationshipName))
-                    issues.Add(new ValidationIssue(this, "Member " + member.RelationshipName + " is defined more than once"));
+                    issues.Add(new ValidationIssue(this, "Member " + member.RelationshipName + " has a duplicated field name"));
                 if (string.IsNullOrEmpty(member.RelatedToDataType))
                     issues.Add(new ValidationIssue(this, "Member " + member.RelationshipName + " has no type"));
             }
+            int maxLength = DynamicORM.DatabaseDriver.MaxLengthIndetifier;
+            if (DataTypeFullName != null && DataTypeFullName.Length > maxLength)
+                issues.Add(new ValidationIssue(this, string.Format("The combined Data Type name and Namespace name should not exceed {0} characters.", maxLength)));
             return issues.ToArray();
         }
 
@@ -413,7 +417,20 @@ namespace TorveNor.Design.DataStructure
         {
             base.BeforeSave();
             foreach (DefinedDataTypeDataMember member in Children ?? new DefinedDataTypeDataMember[0])
+            {
+                // A member named as a C# keyword ("class", "int") gets a capital first letter, so its
+                // property in the generated class has a name C# takes.
+                if (!string.IsNullOrEmpty(member.RelationshipName) && SyntaxFacts.GetKeywordKind(member.RelationshipName) != SyntaxKind.None)
+                    member.RelationshipName = char.ToUpperInvariant(member.RelationshipName[0]) + member.RelationshipName.Substring(1);
                 member.SetParent(this);
+            }
+            // A structure stored with a fatal issue is marked invalid, so no class is generated for
+            // it and it does not break the compile of the other structures' code; stored again
+            // without one, its code is built again.
+            if (GetValidationIssues().Any(v => v.Level == BreakLevel.Fatal))
+                State = INVALID;
+            else if (State == INVALID)
+                State = null;
         }
 
         public override void BeforeDelete()

@@ -1,6 +1,8 @@
+using Microsoft.CodeAnalysis.CSharp;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Properties;
+using TorveNor.Utilities;
 using System;
 using System.Linq;
 using System.Runtime.Serialization;
@@ -103,7 +105,12 @@ namespace TorveNor.Design.DataStructure
         public string RelatedToDataType
         {
             get { return relatedToDataType; }
-            set { relatedToDataType = value; }
+            set
+            {
+                // A C# type keyword ("string", "int") is kept as the type's full name.
+                Type aliased = !string.IsNullOrEmpty(value) && SyntaxFacts.GetKeywordKind(value) != SyntaxKind.None ? TypeUtilities.FindTypeByFullName(value, false) : null;
+                relatedToDataType = aliased != null ? aliased.FullName : value;
+            }
         }
 
         [DataMember]
