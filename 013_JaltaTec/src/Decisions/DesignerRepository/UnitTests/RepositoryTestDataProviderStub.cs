@@ -38,7 +38,7 @@ namespace Decisions.DesignerRepository.UnitTests
             var moduleFolder = CreateModule("module1", "R-1");
             var trunkFolder = CreateBranch("Trunk", moduleFolder, "R-1");
             var checkin = repositoryObjectsCreator.CreateCheckin(GetTestSessionInfo(), 
-                "checkin R-1", "", trunkFolder, "R-1", false, "Completed");
+                "checkin R-1", "", trunkFolder, "R-1", false, "Completed", RepositoryState.Unknown);
             checkins.Add(checkin);
             var resource = CreateResource(userContext, resourceName, trunkFolder, "ResourceId2", 
                 "Report", "R-2", lastRevisonId);
@@ -51,7 +51,7 @@ namespace Decisions.DesignerRepository.UnitTests
                     RevisionId = revisionId,
                     EntityFolderID = trunkFolder,
                     State = "Completed",
-                    RepositoryState = RepositoryState.Completed
+                    RepositoryState = RepositoryState.Unknown
                 };
                 repositoryCheckin.Store();
                 checkins.Add(repositoryCheckin);

@@ -18,7 +18,7 @@ namespace Decisions.DesignerRepository.UnitTests {
 		public void InitEmptyTrunk() {
             var moduleFolder = CreateModule("module1", "R-1");			
             var trunkFolder = CreateBranch("Trunk", moduleFolder, "R-1");
-			var checkin = repositoryObjectsCreator.CreateCheckin(GetTestSessionInfo(), "checkin R-1", "", trunkFolder, "R-1", false, "Completed");
+			var checkin = repositoryObjectsCreator.CreateCheckin(GetTestSessionInfo(), "checkin R-1", "", trunkFolder, "R-1", false, "Completed", RepositoryState.Unknown);
 	        checkins.Add(checkin);
         }
 		
@@ -57,7 +57,7 @@ namespace Decisions.DesignerRepository.UnitTests {
                     CreatedOnDate = DateTime.Now.AddDays(i - 6),
                     EntityFolderID = trunkFolder,
 					State="Completed",
-                    RepositoryState = RepositoryState.Completed
+                    RepositoryState = RepositoryState.Unknown
                 };
                 checkin.Store();
                 // The date is set again after the first store and stored again so the chosen past
@@ -79,7 +79,7 @@ namespace Decisions.DesignerRepository.UnitTests {
                 RevisionId = $"R-{6}",
                 CreatedOnDate = DateTime.Now,
                 EntityFolderID = topLevelFolder,
-                RepositoryState = RepositoryState.Completed
+                RepositoryState = RepositoryState.Unknown
             };
 			checkin6.State="Completed";
             checkin6.Store();
@@ -101,9 +101,9 @@ namespace Decisions.DesignerRepository.UnitTests {
             CreateResourceFile(userContext, "ResourceFile2", resource2.EntityId, "R-2");
             CreateResourceFile(userContext, "ResourceFile2", resource2.EntityId, "R-3");
 
-            var checkin = repositoryObjectsCreator.CreateCheckin(GetTestSessionInfo(), "checkin R-2", "", trunkFolder, "R-2", false, "Completed");
+            var checkin = repositoryObjectsCreator.CreateCheckin(GetTestSessionInfo(), "checkin R-2", "", trunkFolder, "R-2", false, "Completed", RepositoryState.Unknown);
 			checkins.Add(checkin);
-            checkin = repositoryObjectsCreator.CreateCheckin(GetTestSessionInfo(), "checkin R-3", "", trunkFolder, "R-3", false, "Completed");            
+            checkin = repositoryObjectsCreator.CreateCheckin(GetTestSessionInfo(), "checkin R-3", "", trunkFolder, "R-3", false, "Completed", RepositoryState.Unknown);            
 	        checkins.Add(checkin);
 
             return resource2;
@@ -129,7 +129,7 @@ namespace Decisions.DesignerRepository.UnitTests {
                     EntityName = $"checkin R-{i}",
                     RevisionId = $"R-{i}",
                     EntityFolderID = trunkFolder,
-                    RepositoryState = RepositoryState.NotCompleted,
+                    RepositoryState = RepositoryState.Unknown,
 					State="Completed"
                 };
                 checkin.Store();
@@ -161,7 +161,7 @@ namespace Decisions.DesignerRepository.UnitTests {
                     EntityName = $"checkin R-{i}",
                     RevisionId = $"R-{i}",
                     EntityFolderID = trunkFolder,
-                    RepositoryState = RepositoryState.NotCompleted,
+                    RepositoryState = RepositoryState.Unknown,
 					State="Completed"
                 };
                 checkinI.Store();
@@ -171,7 +171,7 @@ namespace Decisions.DesignerRepository.UnitTests {
                 EntityName = "checkin R-7",
                 RevisionId = "R-7",
                 EntityFolderID = trunkFolder,
-                RepositoryState = RepositoryState.NotCompleted,
+                RepositoryState = RepositoryState.Unknown,
 				State="Completed"
             };
             checkin7.Store();
@@ -180,7 +180,7 @@ namespace Decisions.DesignerRepository.UnitTests {
                 EntityName = "checkin R-9",
                 RevisionId = "R-9",
                 EntityFolderID = trunkFolder,
-                RepositoryState = RepositoryState.NotCompleted,
+                RepositoryState = RepositoryState.Unknown,
 				State="Completed"
             };
             checkin9.Store();
@@ -217,9 +217,9 @@ namespace Decisions.DesignerRepository.UnitTests {
                     RevisionId = $"R-{i}",
                     CreatedOnDate = DateTime.Now.AddDays(i - 6),
                     EntityFolderID = trunkFolder,
-                    RepositoryState = RepositoryState.Completed
+                    RepositoryState = RepositoryState.Unknown
                 };
-				// Only R-4 is Started; the repository state stays Completed for all four.
+				// Only R-4 is Started; the repository state stays Unknown for all four.
 				checkin.State=checkin.RevisionId=="R-4"? "Started":"Completed"; 
                 checkin.Store();
                 // The stored date differs from the initial one: after the second store, dates run
