@@ -171,7 +171,7 @@ namespace TorveNor.Design.Flow.Service
                 switch (Type)
                 {
                     case MappingContextType.Flow:
-                        data = FlowEngine.LoadFlowByID(ElementId, true /* webProcessed */, true /* useSampleData */, true /* registerUsage */);
+                        data = FlowEngine.LoadFlowByID(ElementId, false /* returnNewOnEmptyConfiguration */, true /* useCached */, true /* returnIamEditing */);
                         break;
                     case MappingContextType.Rule:
                         data = RuleEngine.LoadRuleByID(ElementId, false, true, true);
