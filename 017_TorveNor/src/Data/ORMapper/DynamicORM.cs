@@ -1071,7 +1071,9 @@ namespace TorveNor.Data.ORMapper
 
                 foreach (var value in values)
                 {
-
+                    // A new entity gets its key here, so the staging row carries it and the
+                    // caller's entity holds the key its row is merged under.
+                    value.GetPrimaryKeyValue(true);
                     value.BeforeSave();
                 }
 

@@ -101,16 +101,20 @@ namespace TorveNor.Data.ORMapper
             string mergeSql = MergeSearchCondition.GetWhereString(driver, sequence);
             string mergeMatchedSql = MergeMatchedClause == null ? "" : MatchedSearchCondition == null ?
                 string.Format(" WHEN MATCHED THEN {0}", MergeMatchedClause.GetSql(driver, sequence)) : string.Format(" WHEN MATCHED and {0} THEN {1} ", MatchedSearchCondition.GetWhereString(driver, sequence), MergeMatchedClause.GetSql(driver, sequence));
+            // Postgres has no table hints or join options, and its NOT MATCHED means not matched by
+            // the target.
+            bool postgres = driver is PostgreSqlDatabase;
+            string notMatchedByTarget = postgres ? " WHEN NOT MATCHED " : " WHEN NOT MATCHED BY TARGET ";
             string mergeNotMatchedByTargetSql = MergeNotMatchedByTarger == null ? "" : NotMatchedByTargetSearchCondition == null ? 
-                string.Format(" WHEN NOT MATCHED BY TARGET  THEN {0}", MergeNotMatchedByTarger.GetSql(driver, sequence)) : string.Format(" WHEN NOT MATCHED BY TARGET  AND {0} THEN {1} ", NotMatchedByTargetSearchCondition.GetWhereString(driver, sequence), MergeNotMatchedByTarger.GetSql(driver, sequence));
+                string.Format(notMatchedByTarget + " THEN {0}", MergeNotMatchedByTarger.GetSql(driver, sequence)) : string.Format(notMatchedByTarget + " AND {0} THEN {1} ", NotMatchedByTargetSearchCondition.GetWhereString(driver, sequence), MergeNotMatchedByTarger.GetSql(driver, sequence));
             string mergeNotMatchedBySourceSql = MergeNotMatchedBySource == null ? "" : NotMatchedBySourceSearchCondition == null ?
                 string.Format(" WHEN NOT MATCHED BY SOURCE  THEN {0}", MergeNotMatchedBySource.GetSql(driver, sequence)) : string.Format(" WHEN NOT MATCHED BY SOURCE  AND {0} THEN {1} ", NotMatchedBySourceSearchCondition.GetWhereString(driver, sequence), MergeNotMatchedBySource.GetSql(driver, sequence));
             // The enum name becomes the join hint, e.g. OptionJoin.Hash gives "OPTION (Hash
             // JOIN)"; None emits nothing.
-            string mergeOption = MergeOption == SQLBaseMergeStatemenet.OptionJoin.None ? "": string.Format("OPTION ({0} JOIN)", Enum.GetName(typeof(SQLBaseMergeStatemenet.OptionJoin), MergeOption));
+            string mergeOption = MergeOption == SQLBaseMergeStatemenet.OptionJoin.None || postgres ? "": string.Format("OPTION ({0} JOIN)", Enum.GetName(typeof(SQLBaseMergeStatemenet.OptionJoin), MergeOption));
 
-            // UPDLOCK is always placed on the target table, and the statement ends with ";".
-            return string.Format(" MERGE" + "  " +" INTO " +" {0} WITH (UPDLOCK) " +" USING {1}  "+" ON {2}  "+" {3} "+
+            // UPDLOCK is placed on the target table (but on Postgres), and the statement ends with ";".
+            return string.Format(" MERGE" + "  " +" INTO " +" {0}" + (postgres ? " " : " WITH (UPDLOCK) ") +" USING {1}  "+" ON {2}  "+" {3} "+
                " {4} " +" {5} {6} ;", TargetTable,SourceTable.GetSQL(driver, sequence),mergeSql,mergeMatchedSql,mergeNotMatchedByTargetSql,mergeNotMatchedBySourceSql,mergeOption); 
         }
 

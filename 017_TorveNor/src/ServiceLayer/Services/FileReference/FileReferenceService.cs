@@ -564,7 +564,7 @@ namespace TorveNor.ServiceLayer.Services.FileReference
 				return null;
 
 			LogConstants.FILE_MAINTENANCE.Debug("Getting file id from path: " + filePath);
-			string filename = filePath.Substring(filePath.LastIndexOf("\\") + 1);
+			string filename = Path.GetFileName(filePath);
 			if (!filename.Contains("_"))
 				return filename;
 
@@ -859,7 +859,7 @@ namespace TorveNor.ServiceLayer.Services.FileReference
 		/// <returns>the new file path</returns>
 		public string MoveFileAndAssociateToEntity(string filePath, string[] relativeDirectory, Type type, string typeId, string id)
 		{
-			string fileName = filePath.Substring(filePath.LastIndexOf("\\") + 1);
+			string fileName = Path.GetFileName(filePath);
 			string fileId = id ?? GetFileIdFromPath(filePath);
 			string targetFileName = Path.Combine(FileUtilities.BuildDirectoryPath(relativeDirectory), fileName);
 			string currentFilePath = string.Empty;
@@ -1026,7 +1026,7 @@ namespace TorveNor.ServiceLayer.Services.FileReference
 
 		public string ReWriteTempFile(string filePath, byte[] contents)
 		{
-			string filename = filePath.Substring(filePath.LastIndexOf("\\", StringComparison.Ordinal) + 1);
+			string filename = Path.GetFileName(filePath);
 
 			string[] relativeDirectory = GetRelativeDirForFile(filename);
 
@@ -1299,7 +1299,7 @@ namespace TorveNor.ServiceLayer.Services.FileReference
 			{
 				if (
 					FileReferenceService.GetFilePathFromIdOrName(
-						fileNameWithPath.Substring(fileNameWithPath.LastIndexOf("\\", StringComparison.Ordinal) + 1), searchAllDirectories: false) != null)
+						Path.GetFileName(fileNameWithPath), searchAllDirectories: false) != null)
 				{
 					fileNameWithPath += INFO_FILE_EXTENSION;
 				}

@@ -10,21 +10,9 @@ namespace JaltaTec.UnitTests.Tests.Data.ORM.ORMTests
     public class TestBulkInsert : BaseORMEntity
     {
         [ORMPrimaryKeyField]
-        private string id;
+        public string Id { get; set; }
 
         [ORMField]
-        private string name;
-
-        public string Id
-        {
-            get { return id; }
-            set { id = value; }
-        }
-
-        public string Name
-        {
-            get { return name; }
-            set { name = value; }
-        }
+        public string Name { get; set; }
     }
 }

@@ -10,12 +10,6 @@ namespace JaltaTec.UnitTests.Tests.Data.ORM.ORMTests
     public class TestLoadingStaging : TestLoading, IStagingORMEntity
     {
         [ORMField]
-        private string stagingBatchUniqueId;
-
-        public string StagingBatchUniqueId
-        {
-            get { return stagingBatchUniqueId; }
-            set { stagingBatchUniqueId = value; }
-        }
+        public string StagingBatchUniqueId { get; set; }
     }
 }
