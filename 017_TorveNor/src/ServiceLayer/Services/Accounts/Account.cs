@@ -551,6 +551,30 @@ namespace TorveNor.ServiceLayer.Services.Accounts
                         && (!i.ImpersonationEndDate.HasValue || i.ImpersonationEndDate.Value >= now))));
         }
 
+        /// <summary>
+        /// Lets the given account (id or email) impersonate this one, from startDate to endDate when
+        /// given; the change is kept when the account is stored.
+        /// </summary>
+        public void AddImpersontationAccount(string accountId, DateTime? startDate = null, DateTime? endDate = null)
+        {
+            AllowedAccountImpersonations allowed = new AllowedAccountImpersonations
+            {
+                AllowedImpresionatonFromAccountEmail = accountId,
+                ImpersonationStartDate = startDate,
+                ImpersonationEndDate = endDate
+            };
+            AllowedImpersonations = (AllowedImpersonations ?? new AllowedAccountImpersonations[0]).Concat(new[] { allowed }).ToArray();
+        }
+
+        /// <summary>
+        /// Takes back every impersonation of this account allowed to the given account.
+        /// </summary>
+        public void RemoveImpersonationAccount(string accountId)
+        {
+            AllowedImpersonations = (AllowedImpersonations ?? new AllowedAccountImpersonations[0])
+                .Where(i => i != null && i.AllowedImpresionatonFromAccountID != accountId).ToArray();
+        }
+
         #region Groups and rights
 
         public Group[] GetGroupsForCurrentAccount()

@@ -133,11 +133,11 @@ namespace JaltaTec.UnitTests.Tests.Utilities
                 folder = workFolder.AllFolderEntities.FirstOrDefault(s => s.EntityName.StartsWith("[WF"));
 
                 #region Ensure that the assignment can NOT be seen without impersonating
-                    var approveAction = folder.GetActions(impersonatedAccountInfo, EntityActionType.View).FirstOrDefault(s => s.Name == "Approve");
+                    var approveAction = folder.GetActions(impersonatedAccountInfo, new[] { EntityActionType.Silverlight }).FirstOrDefault(s => s.Name == "Approve");
                     FrameworkUnitTestAssertion.AssertIsNull(approveAction,
                         "User is allowed to impersonate another user, they can see/ work all of their assignments, even if they are not actively / currently impersonating them");
 
-                    var viewAction = folder.GetActions(impersonatedAccountInfo, EntityActionType.View).FirstOrDefault(s => s.Name == "View");
+                    var viewAction = folder.GetActions(impersonatedAccountInfo, new[] { EntityActionType.Silverlight }).FirstOrDefault(s => s.Name == "View");
                     FrameworkUnitTestAssertion.AssertIsNull(viewAction,
                         "User is allowed to impersonate another user, they can see/ work all of their assignments, even if they are not actively / currently impersonating them");
                 #endregion
@@ -148,11 +148,11 @@ namespace JaltaTec.UnitTests.Tests.Utilities
                 UserContextHolder.RegisterAsRoot(impersonateOriginalUserAccountInfo);
 
                 #region Ensure that the assignment CAN be seen while impersonating
-                approveAction = folder.GetActions(impersonateOriginalUserAccountInfo, EntityActionType.View).FirstOrDefault(s => s.Name == "Approve");
+                approveAction = folder.GetActions(impersonateOriginalUserAccountInfo, new[] { EntityActionType.Silverlight }).FirstOrDefault(s => s.Name == "Approve");
                 FrameworkUnitTestAssertion.AssertNotNull(approveAction,
                     "User is allowed to impersonate another user, they can not see/ work all of their assignments, even if they are actively / currently impersonating them");
 
-                viewAction = folder.GetActions(impersonateOriginalUserAccountInfo, EntityActionType.View).FirstOrDefault(s => s.Name == "View");
+                viewAction = folder.GetActions(impersonateOriginalUserAccountInfo, new[] { EntityActionType.Silverlight }).FirstOrDefault(s => s.Name == "View");
                 FrameworkUnitTestAssertion.AssertNotNull(viewAction,
                     "User is allowed to impersonate another user, they can not see/ work all of their assignments, even if they are actively / currently impersonating them");
                 #endregion

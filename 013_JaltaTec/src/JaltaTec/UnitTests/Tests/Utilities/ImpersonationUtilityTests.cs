@@ -16,11 +16,7 @@ namespace JaltaTec.UnitTests.Tests.Utilities
     public class ImpersonationUtilityTests : IUnitTest
     {
 
-        private readonly PasswordCredentialsUserContext adminUserContext = 
-                    new PasswordCredentialsUserContext { 
-                        UserID = TestSettings.GetSettings().UserID,
-                        Password = TestSettings.GetSettings().Password
-                    };
+        private readonly PasswordCredentialsUserContext adminUserContext = WebTestConstants.CreatePasswordCredentialsUserContext();
 
         private TorveNor.Data.ORMapper.ORM<TorveNor.ServiceLayer.Services.Accounts.Account> orm = new TorveNor.Data.ORMapper.ORM<Account>();
         private TorveNor.ServiceLayer.Services.Accounts.Account testAccount;
@@ -110,7 +106,7 @@ namespace JaltaTec.UnitTests.Tests.Utilities
         public void AdminImpersontateAnyUserByEmail()
         {
             ImpersonateUserContext impersonateUserContext =
-                new ImpersonateUserContext(UserIdentifierType.AccountEmail, testAccount.EmailAddress, adminUserContext);
+                new ImpersonateUserContext(UserIdentifierType.EmailAddress, testAccount.EmailAddress, adminUserContext);
 
             var impersonatedAccount = impersonateUserContext.GetAccount();
 
@@ -133,7 +129,7 @@ namespace JaltaTec.UnitTests.Tests.Utilities
             try
             {
                 ImpersonateUserContext impersonateUserContext =
-                    new ImpersonateUserContext(UserIdentifierType.AccountEmail, adminUserContext.UserID,
+                    new ImpersonateUserContext(UserIdentifierType.EmailAddress, adminUserContext.UserID,
                         new PasswordCredentialsUserContext() { UserID = testAccount.EmailAddress, Password = "test" });
 
                 impersonateUserContext.GetAccount();
