@@ -62,55 +62,26 @@ namespace TorveNor.Utilities
         private static Type CompileClass(string outputAssembly, string resultingTypeName, string[] assembliesReferences, string source)
         {
 
-            using (CodeDomProvider compiler = new CSharpCodeProvider())
+            // CodeDom's C# compiler does not run on .NET: the platform's compiler (Roslyn) builds the
+            // class, into the output file when one is given.
             {
-                CompilerParameters cp = new CompilerParameters();
-                cp.IncludeDebugInformation = false;
-                cp.GenerateExecutable = false;
-                // Temp files go to the shared compiler temp folder, which CleanTempDir empties on
-                // a timer.
-                cp.TempFiles = new TempFileCollection(CodeCompiler.GetTempDirectory());
-                if (outputAssembly != null)
+                Assembly compiled;
+                try
                 {
-                    cp.GenerateInMemory = false;
-                    cp.OutputAssembly = outputAssembly;
+                    compiled = CodeCompiler.CompileCode(source, assembliesReferences, outputAssembly);
                 }
-                else
+                catch (LoggedException e)
                 {
-                    cp.GenerateInMemory = true;
-                }
-                foreach (string assemblyReference in assembliesReferences)
-                {
-                    cp.ReferencedAssemblies.Add(assemblyReference);
-                }
-
-                // Warnings never stop compilation; only entries that make HasErrors true do.
-                cp.TreatWarningsAsErrors = false;
-                CompilerResults cr = compiler.CompileAssemblyFromSource(cp, source);
-
-                if (cr.Errors.HasErrors)
-                {
-
-                    StringBuilder error = new StringBuilder();
-                    error.AppendLine("Error compiling wrapper class source code");
-                    foreach (CompilerError err in cr.Errors)
-                    {
-                        error.AppendFormat("{0}, Line {1} Column {2}\r\n", err.ErrorText,
-                            err.Line, err.Column);
-                    }
-
-                    // The full error list goes to the log before the throw, so the log keeps the
-                    // message even if a caller swallows the exception.
-                    log.Warn(error.ToString());
-
-                    throw new LoggedException(error.ToString());
+                    string error = "Error compiling wrapper class source code" + Environment.NewLine + e.Message;
+                    log.Warn(error);
+                    throw new LoggedException(error);
                 }
 
                 try
                 {
-                    // The file is read into bytes and loaded from them instead of by path, so the
-                    // runtime does not hold the output file open.
-                    var compiledAssembly = string.IsNullOrEmpty(outputAssembly) ? cr.CompiledAssembly : Assembly.Load(FileUtilities.LoadFile(outputAssembly));
+                    // The assembly is loaded from memory, so the runtime does not hold the output
+                    // file open.
+                    var compiledAssembly = compiled;
                     if (compiledAssembly == null)
                     {
                         throw new LoggedException(string.Format("cannot load compiled assembly '{0}'", outputAssembly));

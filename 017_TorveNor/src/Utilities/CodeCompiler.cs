@@ -122,9 +122,18 @@ namespace TorveNor.Utilities
         /// </summary>
         public static Assembly CompileCode(string code)
         {
-            CSharpCompilation compilation = CSharpCompilation.Create("Compiled" + Guid.NewGuid().ToString("N"))
+            return CompileCode(code, null, null);
+        }
+
+        /// <summary>
+        /// As CompileCode, against the given assembly files too, and writes the assembly to the
+        /// output file when one is given.
+        /// </summary>
+        public static Assembly CompileCode(string code, string[] references, string outputAssemblyPath)
+        {
+            CSharpCompilation compilation = CSharpCompilation.Create(outputAssemblyPath != null ? Path.GetFileNameWithoutExtension(outputAssemblyPath) : "Compiled" + Guid.NewGuid().ToString("N"))
                 .WithOptions(new CSharpCompilationOptions(OutputKind.DynamicallyLinkedLibrary))
-                .AddReferences(GetReferences(null))
+                .AddReferences(GetReferences(references))
                 .AddSyntaxTrees(CSharpSyntaxTree.ParseText(code));
 
             using (MemoryStream stream = new MemoryStream())
@@ -134,6 +143,8 @@ namespace TorveNor.Utilities
                 {
                     throw new LoggedException(GetCodeCompilationErrors(result.Diagnostics));
                 }
+                if (outputAssemblyPath != null)
+                    File.WriteAllBytes(outputAssemblyPath, stream.ToArray());
                 stream.Seek(0, SeekOrigin.Begin);
                 return AssemblyLoadContext.Default.LoadFromStream(stream);
             }
