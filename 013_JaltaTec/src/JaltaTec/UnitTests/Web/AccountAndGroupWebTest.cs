@@ -773,7 +773,7 @@ namespace JaltaTec.UnitTests.Web
                 {
                     // The admin account keeps the impersonation entry until it is removed here and
                     // stored. A leftover entry would give the deleted ID rights in later tests.
-                    adminAccount.AllowedImpersonations = adminAccount.AllowedImpersonations.Where(i => i.AllowedImpresionatonFromAccountID != newAccount.AccountID).ToArray();
+                    adminAccount.RemoveImpersonationAccount(newAccount.AccountID);
                     orm.Store(adminAccount);
 
                     // Cleanup created user
@@ -891,7 +891,7 @@ namespace JaltaTec.UnitTests.Web
                 var orm = new ORM<Account>();
                 // The impersonation entry is removed and the admin stored before the account is
                 // deleted, so no entry points to a deleted account.
-                adminAccount.AllowedImpersonations = adminAccount.AllowedImpersonations.Where(i => i.AllowedImpresionatonFromAccountID != newAccount.AccountID).ToArray();
+                adminAccount.RemoveImpersonationAccount(newAccount.AccountID);
                 orm.Store(adminAccount);
                 orm.Delete(newAccount);
             }
