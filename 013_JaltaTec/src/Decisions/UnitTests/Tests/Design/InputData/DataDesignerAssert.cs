@@ -137,7 +137,7 @@ namespace Decisions.UnitTests.Tests.Design.InputData
         {
             var userContext = UserContextHolder.GetCurrent();
 
-            DataDesignSession session = DataDesignerService.Instance.StartSessionForDesignPattern(userContext, designPatternId);
+            DataDesignSession session = DataDesignerService.Instance.StartSessionForDesignPattern(userContext, designPatternId, null);
             // The design pattern is fetched from storage by its id, whereas flows and rules are
             // read from an edit session.
             var declaredInterface = new TorveNor.Data.ORMapper.ORM<DeclaredInterface>().Fetch(designPatternId);

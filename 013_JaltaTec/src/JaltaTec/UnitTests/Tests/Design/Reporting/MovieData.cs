@@ -81,7 +81,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Reporting
             // The prompt is prefilled with the current title. Setting CancelActionName to null
             // leaves the dialog with only the named OK action.
             actions.Add(new GetStringAction("Change Title", "",
-                new InvokeServiceParamMethod<String>(this.ChangeTitle), "Movie Title", "New Title", DVD_Title) { OkActionName = "CHANGE TITLE", CancelActionName = null });
+                new InvokeServiceParamMethod<String>(this.ChangeTitle), "Movie Title", "New Title", DVD_Title, GetTextType.ShortText) { OkActionName = "CHANGE TITLE", CancelActionName = null });
 
             return actions.ToArray();
         }

@@ -1,4 +1,5 @@
-using TorveNor.Design.ConfigurationStorage.DataGraph;
+using System.Linq;
+using static TorveNor.Design.ConfigurationStorage.DataGraph;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.Report;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
@@ -20,7 +21,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Reporting
             reportDefinition.AddFilter((IReportFilter)movieDataSource, false);
 
             foreach (ReportFieldData reportField in movieDataSource.ReportFields)
-                reportDefinition.AddColumn(new ReportColumn(reportField));
+                reportDefinition.Columns = reportDefinition.Columns.Concat(new[] { new ReportColumn(reportField) }).ToArray();
 
             return reportDefinition;
         }
@@ -34,7 +35,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Reporting
             ElementRegistration info = ConfigurationStorageService.GetInternal(user, reportId, false);
             byte[] data = ConfigurationStorageService.Instance.GetConfigurationData(user, reportId);
             ReportDefinition reportDefinition = new ReportDefinition();
-            ObjectGraphSerializer.Deserialize<ReportDefinition>(data, reportDefinition, ReferenceUpdatePolicy.AllWays);
+            ObjectGraphSerializer.Deserialize<ReportDefinition>(data, reportDefinition, ReferenceUpdatePolicy.ForceUpdate);
             
             return reportDefinition;
         }

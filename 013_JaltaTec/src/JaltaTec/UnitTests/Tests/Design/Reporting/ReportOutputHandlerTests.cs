@@ -51,7 +51,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Reporting
                 EntityFolderID = "865d90f6-59e3-11e4-8d5b-002713cdf0f6",
                 DataTypeName = structName,
                 DataTypeNameSpace = "UnitTests.DataStructuresTesting",
-                IncludeDatabaseMarkups = false,
+                StorageOption = StorageOption.NotDatabaseStored,
                 Children = new DefinedDataTypeDataMember[]
                 {
                     new DefinedDataTypeDataMember()
