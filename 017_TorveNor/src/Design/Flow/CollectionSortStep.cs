@@ -101,15 +101,19 @@ namespace TorveNor.Design.Flow
 			AssociatedFlowId = Flow.Id + "." + FlowStep.Id;
 			var registration = ElementRegistrationUtils.Create(UserContextHolder.GetCurrent(), FlowStep.Flow.FolderId, Flow.Name + "_" + FlowStep.Name, null, ElementType.Flow, null, AssociatedFlowId, true);
 
-			var newFlow = registration.CreateObject<Flow>();
+			var newFlow = new Flow(registration.EntityName);
 			newFlow.SetFlowBehaviorType(typeof(CollectionSortFlowBehavior));
-			// The new flow's end step becomes the first outcome; one end step is added for each of
-			// the two others.
-			var endStep = newFlow.Steps.FirstOrDefault(f => f.Step is EndStep);
+			// The new flow's end step, or a new one, becomes the first outcome; one end step is
+			// added for each of the two others.
+			var endStep = newFlow.Steps?.FirstOrDefault(f => f.Step is EndStep);
 			if (endStep != null)
 			{
 				((EndStep)endStep.Step).OutcomeName = FIRST_FIRST;
 				endStep.Name = FIRST_FIRST;
+			}
+			else
+			{
+				newFlow.AddStep(new FlowStep(new EndStep(FIRST_FIRST)) { Name = FIRST_FIRST, X = 0, Y = 430, Width = 200, Height = 50 });
 			}
 			newFlow.AddStep(new FlowStep(new EndStep(SECOND_FIRST)) { Name = SECOND_FIRST, X = 200, Y = 430, Width = 200, Height = 50 });
 			newFlow.AddStep(new FlowStep(new EndStep(SAME)) { Name = SAME, X = 420, Y = 430, Width = 200, Height = 50 });

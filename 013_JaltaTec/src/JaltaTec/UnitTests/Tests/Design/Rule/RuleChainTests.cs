@@ -16,6 +16,9 @@ using TorveNor.Utilities.FrameworkUnitTests;
 
 namespace JaltaTec.UnitTests.Tests.Design.Rule
 {
+    using Flow = TorveNor.Design.Flow.Flow;
+    using MatrixRule = TorveNor.Design.Flow.MatrixRule;
+
     [FrameworkUnitTestCategory("Rule Core")]
     class RuleChainTests : AuthenticatedTest
     {
