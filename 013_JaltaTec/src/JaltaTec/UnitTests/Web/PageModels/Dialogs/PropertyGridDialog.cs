@@ -15,15 +15,43 @@ namespace JaltaTec.UnitTests.Web.PageModels.Dialogs
 		public bool IsColumnPropertyEditorDialog = false;
 		private readonly IWebElement propertyGridParent;
 
-		public PropertyGridDialog(BasePage page, string dialogTitle, bool canMaximize = true, bool canMinimize = true) :
-			base(page, dialogTitle, ".propertyWindow", canMaximize, canMinimize)
+		private readonly bool assertClosedOnSubmit;
+
+		/// <summary>
+		/// The dialog of the title. With waitUntillSpinnerGone it waits until the spinner over the
+		/// dialog's content is gone; with isAssertWindowOpen it asserts that the dialog shows, and with
+		/// isAssertWindowClose that it closes when its values are submitted. isDialog finds a plain
+		/// dialog's content (no property grid, e.g. a confirmation); isOkDialog, CancelButton and
+		/// DeleteButton assert that the dialog offers those buttons.
+		/// </summary>
+		public PropertyGridDialog(BasePage page, string dialogTitle, bool canMaximize = true, bool canMinimize = true,
+			bool waitUntillSpinnerGone = false, bool isAssertWindowOpen = false, bool isAssertWindowClose = false,
+			bool isDialog = false, bool isOkDialog = false, bool CancelButton = false, bool DeleteButton = false) :
+			base(page, dialogTitle, isDialog ? DIALOG_BODY_SELECTOR : ".propertyWindow", canMaximize, canMinimize)
 		{
 			propertyGridParent = ContainerElement;
+			if (waitUntillSpinnerGone)
+				WaitUntilSpinnerGone();
+			if (isAssertWindowOpen)
+				FrameworkUnitTestAssertion.Assert(IsDialogDisplayed(), $"Fail: '{dialogTitle}' dialog is not displayed.");
+			assertClosedOnSubmit = isAssertWindowClose;
+			foreach (var button in new[] { (isOkDialog, "OK"), (CancelButton, "CANCEL"), (DeleteButton, "DELETE") })
+			{
+				if (button.Item1)
+					FrameworkUnitTestAssertion.Assert(HasButtonWithText(button.Item2), $"Fail: '{dialogTitle}' dialog has no '{button.Item2}' button.");
+			}
 		}
 
 		public PropertyGridDialog(string selector, BasePage basePage) : base(basePage, selector, true, true)
 		{
 			propertyGridParent = ContainerElement;
+		}
+
+		/// <summary>
+		/// The property grid dialog opened last (the one on top), whatever its title.
+		/// </summary>
+		public PropertyGridDialog(BasePage page) : this(".ui-dialog:has(.propertyWindow):visible:last", page)
+		{
 		}
 		public BasePropertyGrid PropertyGrid { get => new BasePropertyGrid(this, propertyGridParent); }
 
@@ -64,6 +92,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Dialogs
 				FrameworkUnitTestAssertion.AssertNotNull(OkButton, "Ok button does not found on property grid");
 				OkButton.Click();
 			});
+			if (assertClosedOnSubmit)
+				FrameworkUnitTestAssertion.Assert(IsDialogClosed(), "Fail: Dialog does not close after its values are submitted.");
 		}
 
 		public SearchBox Search => PropertyGrid.Search;

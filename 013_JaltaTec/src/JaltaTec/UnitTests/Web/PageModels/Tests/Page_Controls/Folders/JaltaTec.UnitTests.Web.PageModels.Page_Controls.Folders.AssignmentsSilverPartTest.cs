@@ -12,10 +12,11 @@ using OpenQA.Selenium.Remote;
 using OpenQA.Selenium.Support.PageObjects;
 using System;
 using System.Linq;
-using static Decisions.UnitTests.DebugUtils;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Page_Controls.Folders
 {
+    using Assignment = TorveNor.ServiceLayer.Services.Assignments.Assignment;
+
     [FrameworkUnitTestCategory("Page Controls")]
     [TestFixture]
     public class AssignmentsSilverPartTest : BaseUnitTest
