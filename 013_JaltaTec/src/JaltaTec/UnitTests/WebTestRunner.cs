@@ -70,10 +70,36 @@ namespace JaltaTec.UnitTests
 
         private static void Run(Action<RemoteWebDriver> test, string subUrl, string sessionId, bool closeBrowser, bool runInHeadless)
         {
+            RemoteWebDriver driver = StartDriver(runInHeadless, out DriverService service);
+            try
+            {
+                string url = PortalUrl(subUrl);
+                if (sessionId != null)
+                    url += (url.Contains("?") ? "&" : "?") + "sessionId=" + Uri.EscapeDataString(sessionId);
+                driver.Navigate().GoToUrl(url);
+                test(driver);
+            }
+            finally
+            {
+                if (closeBrowser)
+                {
+                    driver.Quit();
+                    service.Dispose();
+                }
+            }
+        }
+
+        internal static string PortalUrl(string subUrl) => Settings.GetSettings().PortalBaseUrl.TrimEnd('/') + "/" + (subUrl ?? string.Empty).TrimStart('/');
+
+        /// <summary>
+        /// Opens the browser the test runner chose through its installed driver, which runs as a
+        /// local service that the remote driver speaks to; the caller disposes the service.
+        /// </summary>
+        internal static RemoteWebDriver StartDriver(bool runInHeadless, out DriverService service)
+        {
             WebTestsHelper.CheckIfSelenimumIsConfigured();
             string browser = WebTestsHelper.GetRunnerBrowser();
             string driverPath = WebTestsHelper.FindBrowserDriver(browser);
-            DriverService service;
             DriverOptions options;
             switch (browser)
             {
@@ -96,25 +122,8 @@ namespace JaltaTec.UnitTests
                     options = chrome;
                     break;
             }
-            // The browser's own driver runs as a local service that the remote driver speaks to.
             service.StartAsync(default).GetAwaiter().GetResult();
-            RemoteWebDriver driver = new RemoteWebDriver(service.ServiceUrl, options);
-            try
-            {
-                string url = Settings.GetSettings().PortalBaseUrl.TrimEnd('/') + "/" + (subUrl ?? string.Empty).TrimStart('/');
-                if (sessionId != null)
-                    url += (url.Contains("?") ? "&" : "?") + "sessionId=" + Uri.EscapeDataString(sessionId);
-                driver.Navigate().GoToUrl(url);
-                test(driver);
-            }
-            finally
-            {
-                if (closeBrowser)
-                {
-                    driver.Quit();
-                    service.Dispose();
-                }
-            }
+            return new RemoteWebDriver(service.ServiceUrl, options);
         }
     }
 }

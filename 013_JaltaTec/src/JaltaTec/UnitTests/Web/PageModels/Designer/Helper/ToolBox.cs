@@ -51,7 +51,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Designer.Helper
         /// <param name="controlName">Step name</param>
         /// <param name="layout">Layout of the new step / Flow Node Position</param>
         /// <param name="coordinates">What position on the Rectangle do you want to drop the element to.</param>
-        public void DragAndDrop(string controlName, BaseLayout layout, Point coordinates = default, bool findBySearch = true)
+        /// <param name="useOffset">False drops at the coordinates as a point of the page rather than through the layout.</param>
+        public void DragAndDrop(string controlName, BaseLayout layout, Point coordinates = default, bool findBySearch = true, bool useOffset = true)
         {
             // Clears any previous search so the tree filter shows only matches for controlName.
             if (findBySearch)
@@ -65,7 +66,10 @@ namespace JaltaTec.UnitTests.Web.PageModels.Designer.Helper
             // Only presses on the node here; the layout decides where the drop lands.
             NodeTree.PerformActionOnNode(controlName, e => move.ClickAndHold(e));
 
-            layout.PerformDrop(move, coordinates);
+            if (useOffset)
+                layout.PerformDrop(move, coordinates);
+            else
+                move.MoveToLocation(coordinates.X, coordinates.Y).Release().Build().Perform();
             // A drop that fails opens an error dialog; its details go into the failure message.
             FrameworkUnitTestAssertion.Assert(GetErrorDialog() == null, $"Getting error while dragging the control '{controlName}' Error: '{GetErrorDialog()?.GetErrorDetails()}'");
         }

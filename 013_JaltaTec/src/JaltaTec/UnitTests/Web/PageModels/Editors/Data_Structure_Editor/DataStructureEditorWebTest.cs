@@ -1,4 +1,5 @@
 using TorveNor.Design.DataStructure;
+using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities.FrameworkUnitTests;
@@ -395,7 +396,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Editors.Data_Structure_Editor
 							var reportViewer = homePage.GetComponentByID<ReportViewerPart>("1f827b4a-a555-49e2-a601-98a1d346051e");
 							reportViewer.ReportViewer.ReportViewMode = ReportViewMode.Grid;
 							//Added because the popup comes after reentracnet lock gets release events from Saving happen multiple times.
-							new NotificationBox(homePage).CheckAndCloseNotification(maxSecondToWaitForNotification: 5);
+							new NotificationBox(homePage).CheckAndCloseNotification(secondsToWait: 5);
 							reportViewer.WaitUntilSpinnerGone();
 							reportViewer.ReportViewer.GridView.ContextClickOnEntity(dataStructureName + " Configuration");
 							ContextMenu contextMenu = new ContextMenu(driver);
@@ -428,7 +429,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Editors.Data_Structure_Editor
 							// was rebuilt.
 							reportViewer = homePage.GetComponentByID<ReportViewerPart>("1f827b4a-a555-49e2-a601-98a1d346051e");
 							reportViewer.ReportViewer.ReportViewMode = ReportViewMode.Grid;
-							new NotificationBox(homePage).CheckAndCloseNotification(maxSecondToWaitForNotification: 5);
+							new NotificationBox(homePage).CheckAndCloseNotification(secondsToWait: 5);
 							reportViewer.WaitUntilSpinnerGone();
 							reportViewer.ReportViewer.GridView.ContextClickOnEntity(dataStructureName + " Configuration");
 							contextMenu = new ContextMenu(driver);
@@ -593,10 +594,10 @@ namespace JaltaTec.UnitTests.Web.PageModels.Editors.Data_Structure_Editor
 					// run. The backing table is therefore dropped directly through the connection
 					// string, and then the definition is removed, so a rerun starts from an empty
 					// table.
-					string tableName = DefinedDataStructure.GetTableNameForDefinedDataStructure("UnitTests.UITesting.DataStructure", next);
+					string tableName = ORMEntityAttribute.GetTableNameFromTypeName(next);
 					string connectionString = Settings.GetSettings().GetDatabaseConnectionString();
-					if (DatabaseDriver.DoesTableExist(connectionString, tableName))
-						DatabaseDriver.DeleteTable(connectionString, tableName);
+					if (DynamicORM.DatabaseDriver.DoesTableExist(connectionString, tableName))
+						DynamicORM.DatabaseDriver.DeleteTable(connectionString, tableName);
 					AbstractUserContext currentUserContext = UserContextHolder.GetCurrent();
 					// The definition is removed only when a lookup finds it, so cleanup still gets
 					// through when the test stopped before saving.

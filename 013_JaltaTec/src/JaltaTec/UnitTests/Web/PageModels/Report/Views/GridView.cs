@@ -113,9 +113,11 @@ namespace JaltaTec.UnitTests.Web.PageModels.Report.Views
         }
 
         /// <summary>
-        /// Asserts column row value order
+        /// Asserts column row value order. The wait is retried retryCount times; with expectedRowCount
+        /// it also asserts that the grid shows that many data rows.
         /// </summary>
-        public void AssertColumnValues(string columnName, int index, string[] expectedValues, string failMessage = "", int timeOut = 5, bool isFirstLetterCapital = false)
+        public void AssertColumnValues(string columnName, int index, string[] expectedValues, string failMessage = "", int timeOut = 5, bool isFirstLetterCapital = false,
+            int retryCount = 1, int? expectedRowCount = null)
         {
             // Only an empty string is swapped for the default message; a null failMessage is
             // passed through unchanged.
@@ -126,7 +128,9 @@ namespace JaltaTec.UnitTests.Web.PageModels.Report.Views
             // The selector uses *= (substring), so the token must be specific enough.
             // "name_SPLITTER_1" is also contained in "name_SPLITTER_10" and in
             // "first_name_SPLITTER_1".
-            GridViewControl.AssertColumnValues("[col-name*='" + columnName + "']", expectedValues, failMessage, timeOut);
+            GridViewControl.AssertColumnValues("[col-name*='" + columnName + "']", expectedValues, failMessage, timeOut * retryCount);
+            if (expectedRowCount.HasValue)
+                FrameworkUnitTestAssertion.Assert(GetDataRowsCount() == expectedRowCount.Value, failMessage + ", Expected rows : " + expectedRowCount + ", Actual : " + GetDataRowsCount());
         }
 
         /// <summary>
@@ -134,13 +138,16 @@ namespace JaltaTec.UnitTests.Web.PageModels.Report.Views
         /// expectedValues in order. Without it, the check passes when every displayed value appears
         /// somewhere in expectedValues, whatever the order or count. ignoreCase compares the texts
         /// without regard to case, isNumeric compares them as numbers, removeEmptyValues leaves empty
-        /// cells out, and trim false compares the cells' texts as shown, untrimmed.
+        /// cells out, and trim false compares the cells' texts as shown, untrimmed. isVerifyExpectedValuesEqual
+        /// false is matchInSequence false; isVerifyExpectedValuesEqualAsSet passes when the displayed values
+        /// and expectedValues hold the same values, whatever the order or repeats.
         /// </summary>
         public bool ColumnHasExpectedValuesWithWait(string columnName, int index, string[] expectedValues, bool isFirstLetterCapital = false, bool matchInSequence = true,
-            bool ignoreCase = false, bool isNumeric = false, bool removeEmptyValues = false, bool trim = true, bool? exactOrder = null)
+            bool ignoreCase = false, bool isNumeric = false, bool removeEmptyValues = false, bool trim = true, bool? exactOrder = null,
+            bool isVerifyExpectedValuesEqual = true, bool isVerifyExpectedValuesEqualAsSet = false)
         {
             bool result = false;
-            bool inSequence = exactOrder ?? matchInSequence;
+            bool inSequence = (exactOrder ?? matchInSequence) && isVerifyExpectedValuesEqual;
             string columnSelector = "[col-name*='" + ConvertDisplayNameToColumnName(columnName, index, isFirstLetterCapital) + "']";
             Func<string, string, bool> equal = (actual, expected) => isNumeric
                 ? decimal.TryParse(actual, NumberStyles.Any, CultureInfo.InvariantCulture, out decimal a) && decimal.TryParse(expected, NumberStyles.Any, CultureInfo.InvariantCulture, out decimal e) && a == e
@@ -151,6 +158,9 @@ namespace JaltaTec.UnitTests.Web.PageModels.Report.Views
                     : GridViewControl.GetAllColumnCells(columnSelector).Select(cell => cell.Text).ToArray();
                 if (removeEmptyValues)
                     actualValues = actualValues.Where(value => !string.IsNullOrWhiteSpace(value)).ToArray();
+                if (isVerifyExpectedValuesEqualAsSet)
+                    return result = actualValues.All(actual => expectedValues.Any(expected => equal(actual, expected)))
+                        && expectedValues.All(expected => actualValues.Any(actual => equal(actual, expected)));
                 // Sequence does not matter - If expected values are not displayed as per selection in column's sorting
                 if (!inSequence)
                     return result = actualValues.All(actual => expectedValues.Any(expected => equal(actual, expected)));

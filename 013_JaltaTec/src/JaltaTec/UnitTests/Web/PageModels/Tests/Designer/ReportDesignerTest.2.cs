@@ -6,6 +6,7 @@ using JaltaTec.UnitTests.Web.PageModels.Editors.Data_Structure_Editor;
 using JaltaTec.UnitTests.Web.PageModels.PageControls;
 using JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors;
 using JaltaTec.UnitTests.Web.PageModels.Report;
+using TorveNor.Data.ORMapper;
 using TorveNor.Design.DataStructure;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities.FrameworkUnitTests;
@@ -13,7 +14,6 @@ using NUnit.Framework;
 using OpenQA.Selenium.Remote;
 using System;
 using System.Collections.Generic;
-using static JaltaTec.UnitTests.Web.PageModels.Controls.TableControlBase;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
 {
@@ -445,17 +445,17 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
                     // Checked first so cleanup still succeeds when the test already deleted the
                     // structure at its last step, or never created it.
                     if (DataStructureService.Instance.GetDataStructureByName(userContext, typeDataStructureName) != null)
-                        DataStructureService.Instance.RemoveDataStructureByName(userContext, typeDataStructureName);
+                        DataStructureService.Instance.RemoveDataStructureByNamespaceAndName(userContext, "UnitTests.UITesting.DesignerTesting.ReportDesigner", entityName);
 
                     // The backing table is removed separately from the structure. Otherwise rows
                     // from an earlier run would remain and shift the expected column values, which
                     // assume exactly three records.
-                    typeDataStructureName = DefinedDataStructure.GetTableNameForDefinedDataStructure("UnitTests.UITesting.DesignerTesting.ReportDesigner", entityName);
+                    typeDataStructureName = ORMEntityAttribute.GetTableNameFromTypeName(entityName);
                     string connStr = TorveNor.ServiceLayer.Settings.GetSettings().GetDatabaseConnectionString();
                     // Skipped when no table exists, for example after an early failure, so the
                     // finally block itself does not throw.
-                    if (DatabaseDriver.DoesTableExist(connStr, typeDataStructureName))
-                        DatabaseDriver.DeleteTable(connStr, typeDataStructureName);
+                    if (DynamicORM.DatabaseDriver.DoesTableExist(connStr, typeDataStructureName))
+                        DynamicORM.DatabaseDriver.DeleteTable(connStr, typeDataStructureName);
                 }
             });
         }
