@@ -168,10 +168,24 @@ namespace JaltaTec.UnitTests
         }
 
         /// <summary>
-        /// A new account of the designer group whose culture is the one given; it logs in with the
-        /// password "decisions".
+        /// Deletes, with its content, the folder at the path (folder names joined by '>' as the
+        /// breadcrumb shows them, or by '/'); nothing when the path is empty or names no folder.
         /// </summary>
-        public static Account AddNewAccountInDesignerGroupWithCulture(string culture)
+        public static void DeleteFolder(string folderPath)
+        {
+            if (string.IsNullOrEmpty(folderPath))
+                return;
+            string path = string.Join("/", folderPath.Split('>', '/').Select(name => name.Trim()));
+            TorveNor.ServiceLayer.Services.Folder.Folder folder = TorveNor.ServiceLayer.Services.Folder.FolderService.Instance.GetFolderByPath(new SystemUserContext(), path);
+            if (folder != null)
+                TorveNor.ServiceLayer.Services.Folder.FolderService.Instance.DeleteFolderWithContent(new SystemUserContext(), folder.FolderID);
+        }
+
+        /// <summary>
+        /// A new account of the designer group whose culture is the one given (none: the
+        /// installation's); it logs in with the password "decisions".
+        /// </summary>
+        public static Account AddNewAccountInDesignerGroupWithCulture(string culture = null)
         {
             string accountId = GetUniqueText("CultureAccount");
             return AccountTestUtility.AddNewAccountInDesignerGroup(accountId, accountId + "@testmail.example", "decisions", culture);

@@ -20,6 +20,8 @@ using JaltaTec.UnitTests.Web.PageModels.Sliders;
 
 namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 {
+    using Assignment = TorveNor.ServiceLayer.Services.Assignments.Assignment;
+
     [TestFixture]
     public partial class GridViewTest : BaseUnitTest
     {
@@ -177,7 +179,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                     groupAction.ClickOnAction("Approved 2/2");
                     
                     //Dialog appears for this action, where response is to be provided
-                    var responseDialog = new StringActionHandler(homePage, GetTextType.LargeText, "Approved Response Dialog")
+                    var responseDialog = new StringActionHandler(homePage, GetTextType.LongText, "Approved Response Dialog")
                     {
                         Text = "Approve"
                     };
