@@ -891,16 +891,16 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule
             FrameworkUnitTestAssertion.Assert(Equals(rows[0].RuleDataId, all[0].RuleDataId), "Wrong value for 'RuleDataId'.");
             // The testee output echoes the input value, while length returns the row's constant
             // upper bound, not the input's real length.
-            FrameworkUnitTestAssertion.Assert(Equals("giguta", all[0].RuleData.ToDictionary().GetValueOrDefault("testee")), "Wrong value for 'testee' result property.");
-            FrameworkUnitTestAssertion.Assert(Equals(10, all[0].RuleData.ToDictionary().GetValueOrDefault("length")), "Wrong value for 'length' result property.");
+            FrameworkUnitTestAssertion.Assert(Equals("giguta", all[0].RuleData.ToDictionary()["testee"]), "Wrong value for 'testee' result property.");
+            FrameworkUnitTestAssertion.Assert(Equals(10, all[0].RuleData.ToDictionary()["length"]), "Wrong value for 'length' result property.");
 
             FrameworkUnitTestAssertion.Assert(Equals(rows[1].RuleDataId, all[1].RuleDataId), "Wrong value for 'RuleDataId'.");
-            FrameworkUnitTestAssertion.Assert(Equals("giguta", all[1].RuleData.ToDictionary().GetValueOrDefault("testee")), "Wrong value for 'testee' result property.");
-            FrameworkUnitTestAssertion.Assert(Equals(15, all[1].RuleData.ToDictionary().GetValueOrDefault("length")), "Wrong value for 'length' result property.");
+            FrameworkUnitTestAssertion.Assert(Equals("giguta", all[1].RuleData.ToDictionary()["testee"]), "Wrong value for 'testee' result property.");
+            FrameworkUnitTestAssertion.Assert(Equals(15, all[1].RuleData.ToDictionary()["length"]), "Wrong value for 'length' result property.");
 
             FrameworkUnitTestAssertion.Assert(Equals(rows[2].RuleDataId, all[2].RuleDataId), "Wrong value for 'RuleDataId'.");
-            FrameworkUnitTestAssertion.Assert(Equals("giguta", all[2].RuleData.ToDictionary().GetValueOrDefault("testee")), "Wrong value for 'testee' result property.");
-            FrameworkUnitTestAssertion.Assert(Equals(20, all[2].RuleData.ToDictionary().GetValueOrDefault("length")), "Wrong value for 'length' result property.");
+            FrameworkUnitTestAssertion.Assert(Equals("giguta", all[2].RuleData.ToDictionary()["testee"]), "Wrong value for 'testee' result property.");
+            FrameworkUnitTestAssertion.Assert(Equals(20, all[2].RuleData.ToDictionary()["length"]), "Wrong value for 'length' result property.");
 
             //---
 
@@ -913,8 +913,8 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule
             FrameworkUnitTestAssertion.Assert(first.Length == 1, "Only 1 result wes expected.");
 
             FrameworkUnitTestAssertion.Assert(Equals(rows[0].RuleDataId, first[0].RuleDataId), "Wrong value for 'RuleDataId'.");
-            FrameworkUnitTestAssertion.Assert(Equals("giguta", first[0].RuleData.ToDictionary().GetValueOrDefault("testee")), "Wrong value for 'testee' result property.");
-            FrameworkUnitTestAssertion.Assert(Equals(10, first[0].RuleData.ToDictionary().GetValueOrDefault("length")), "Wrong value for 'length' result property.");
+            FrameworkUnitTestAssertion.Assert(Equals("giguta", first[0].RuleData.ToDictionary()["testee"]), "Wrong value for 'testee' result property.");
+            FrameworkUnitTestAssertion.Assert(Equals(10, first[0].RuleData.ToDictionary()["length"]), "Wrong value for 'length' result property.");
 
             //---
 
@@ -927,8 +927,8 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule
             FrameworkUnitTestAssertion.Assert(last.Length == 1, "Only 1 result wes expected.");
 
             FrameworkUnitTestAssertion.Assert(Equals(rows[2].RuleDataId, last[0].RuleDataId), "Wrong value for 'RuleDataId'.");
-            FrameworkUnitTestAssertion.Assert(Equals("giguta", last[0].RuleData.ToDictionary().GetValueOrDefault("testee")), "Wrong value for 'testee' result property.");
-            FrameworkUnitTestAssertion.Assert(Equals(20, last[0].RuleData.ToDictionary().GetValueOrDefault("length")), "Wrong value for 'length' result property.");
+            FrameworkUnitTestAssertion.Assert(Equals("giguta", last[0].RuleData.ToDictionary()["testee"]), "Wrong value for 'testee' result property.");
+            FrameworkUnitTestAssertion.Assert(Equals(20, last[0].RuleData.ToDictionary()["length"]), "Wrong value for 'length' result property.");
         }
 
         /// <summary>
@@ -967,12 +967,12 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule
             FrameworkUnitTestAssertion.Assert(all.Length == 2, "2 results were expected.");
 
             FrameworkUnitTestAssertion.Assert(Equals(rows[1].RuleDataId, all[0].RuleDataId), "Wrong value for 'RuleDataId'.");
-            FrameworkUnitTestAssertion.Assert(Equals("_mihaitza__", all[0].RuleData.ToDictionary().GetValueOrDefault("testee")), "Wrong value for 'testee' result property.");
-            FrameworkUnitTestAssertion.Assert(Equals(15, all[0].RuleData.ToDictionary().GetValueOrDefault("length")), "Wrong value for 'length' result property.");
+            FrameworkUnitTestAssertion.Assert(Equals("_mihaitza__", all[0].RuleData.ToDictionary()["testee"]), "Wrong value for 'testee' result property.");
+            FrameworkUnitTestAssertion.Assert(Equals(15, all[0].RuleData.ToDictionary()["length"]), "Wrong value for 'length' result property.");
 
             FrameworkUnitTestAssertion.Assert(Equals(rows[2].RuleDataId, all[1].RuleDataId), "Wrong value for 'RuleDataId'.");
-            FrameworkUnitTestAssertion.Assert(Equals("_mihaitza__", all[1].RuleData.ToDictionary().GetValueOrDefault("testee")), "Wrong value for 'testee' result property.");
-            FrameworkUnitTestAssertion.Assert(Equals(20, all[1].RuleData.ToDictionary().GetValueOrDefault("length")), "Wrong value for 'length' result property.");
+            FrameworkUnitTestAssertion.Assert(Equals("_mihaitza__", all[1].RuleData.ToDictionary()["testee"]), "Wrong value for 'testee' result property.");
+            FrameworkUnitTestAssertion.Assert(Equals(20, all[1].RuleData.ToDictionary()["length"]), "Wrong value for 'length' result property.");
 
             //---
 
@@ -985,8 +985,8 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule
             FrameworkUnitTestAssertion.Assert(first.Length == 1, "Only 1 result wes expected.");
 
             FrameworkUnitTestAssertion.Assert(Equals(rows[1].RuleDataId, first[0].RuleDataId), "Wrong value for 'RuleDataId'.");
-            FrameworkUnitTestAssertion.Assert(Equals("_mihaitza__", first[0].RuleData.ToDictionary().GetValueOrDefault("testee")), "Wrong value for 'testee' result property.");
-            FrameworkUnitTestAssertion.Assert(Equals(15, first[0].RuleData.ToDictionary().GetValueOrDefault("length")), "Wrong value for 'length' result property.");
+            FrameworkUnitTestAssertion.Assert(Equals("_mihaitza__", first[0].RuleData.ToDictionary()["testee"]), "Wrong value for 'testee' result property.");
+            FrameworkUnitTestAssertion.Assert(Equals(15, first[0].RuleData.ToDictionary()["length"]), "Wrong value for 'length' result property.");
 
             //---
 
@@ -999,8 +999,8 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule
             FrameworkUnitTestAssertion.Assert(last.Length == 1, "Only 1 result wes expected.");
 
             FrameworkUnitTestAssertion.Assert(Equals(rows[2].RuleDataId, last[0].RuleDataId), "Wrong value for 'RuleDataId'.");
-            FrameworkUnitTestAssertion.Assert(Equals("_mihaitza__", last[0].RuleData.ToDictionary().GetValueOrDefault("testee")), "Wrong value for 'testee' result property.");
-            FrameworkUnitTestAssertion.Assert(Equals(20, last[0].RuleData.ToDictionary().GetValueOrDefault("length")), "Wrong value for 'length' result property.");
+            FrameworkUnitTestAssertion.Assert(Equals("_mihaitza__", last[0].RuleData.ToDictionary()["testee"]), "Wrong value for 'testee' result property.");
+            FrameworkUnitTestAssertion.Assert(Equals(20, last[0].RuleData.ToDictionary()["length"]), "Wrong value for 'length' result property.");
         }
 
         /// <summary>
@@ -1039,8 +1039,8 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule
             FrameworkUnitTestAssertion.Assert(all.Length == 1, "Only 1 result wes expected.");
 
             FrameworkUnitTestAssertion.Assert(Equals(rows[2].RuleDataId, all[0].RuleDataId), "Wrong value for 'RuleDataId'.");
-            FrameworkUnitTestAssertion.Assert(Equals("gigi ate mihaita", all[0].RuleData.ToDictionary().GetValueOrDefault("testee")), "Wrong value for 'testee' result property.");
-            FrameworkUnitTestAssertion.Assert(Equals(20, all[0].RuleData.ToDictionary().GetValueOrDefault("length")), "Wrong value for 'length' result property.");
+            FrameworkUnitTestAssertion.Assert(Equals("gigi ate mihaita", all[0].RuleData.ToDictionary()["testee"]), "Wrong value for 'testee' result property.");
+            FrameworkUnitTestAssertion.Assert(Equals(20, all[0].RuleData.ToDictionary()["length"]), "Wrong value for 'length' result property.");
 
             //---
 
@@ -1053,8 +1053,8 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule
             FrameworkUnitTestAssertion.Assert(first.Length == 1, "Only 1 result wes expected.");
 
             FrameworkUnitTestAssertion.Assert(Equals(rows[2].RuleDataId, first[0].RuleDataId), "Wrong value for 'RuleDataId'.");
-            FrameworkUnitTestAssertion.Assert(Equals("gigi ate mihaita", first[0].RuleData.ToDictionary().GetValueOrDefault("testee")), "Wrong value for 'testee' result property.");
-            FrameworkUnitTestAssertion.Assert(Equals(20, first[0].RuleData.ToDictionary().GetValueOrDefault("length")), "Wrong value for 'length' result property.");
+            FrameworkUnitTestAssertion.Assert(Equals("gigi ate mihaita", first[0].RuleData.ToDictionary()["testee"]), "Wrong value for 'testee' result property.");
+            FrameworkUnitTestAssertion.Assert(Equals(20, first[0].RuleData.ToDictionary()["length"]), "Wrong value for 'length' result property.");
 
             //---
 
@@ -1067,8 +1067,8 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule
             FrameworkUnitTestAssertion.Assert(last.Length == 1, "Only 1 result wes expected.");
 
             FrameworkUnitTestAssertion.Assert(Equals(rows[2].RuleDataId, last[0].RuleDataId), "Wrong value for 'RuleDataId'.");
-            FrameworkUnitTestAssertion.Assert(Equals("gigi ate mihaita", last[0].RuleData.ToDictionary().GetValueOrDefault("testee")), "Wrong value for 'testee' result property.");
-            FrameworkUnitTestAssertion.Assert(Equals(20, last[0].RuleData.ToDictionary().GetValueOrDefault("length")), "Wrong value for 'length' result property.");
+            FrameworkUnitTestAssertion.Assert(Equals("gigi ate mihaita", last[0].RuleData.ToDictionary()["testee"]), "Wrong value for 'testee' result property.");
+            FrameworkUnitTestAssertion.Assert(Equals(20, last[0].RuleData.ToDictionary()["length"]), "Wrong value for 'length' result property.");
         }
 
         /// <summary>
