@@ -103,20 +103,19 @@ namespace TorveNor.Design.Flow
 
 			var newFlow = new Flow(registration.EntityName);
 			newFlow.SetFlowBehaviorType(typeof(CollectionSortFlowBehavior));
-			// The new flow's end step, or a new one, becomes the first outcome; one end step is
-			// added for each of the two others.
+			// The new flow's end step, or a new one, becomes the first outcome, and one end step is
+			// added for each of the two others. The first is named last, as the first end step of a
+			// flow takes the outcome "Done" when it is added.
 			var endStep = newFlow.Steps?.FirstOrDefault(f => f.Step is EndStep);
-			if (endStep != null)
+			if (endStep == null)
 			{
-				((EndStep)endStep.Step).OutcomeName = FIRST_FIRST;
-				endStep.Name = FIRST_FIRST;
-			}
-			else
-			{
-				newFlow.AddStep(new FlowStep(new EndStep(FIRST_FIRST)) { Name = FIRST_FIRST, X = 0, Y = 430, Width = 200, Height = 50 });
+				endStep = new FlowStep(new EndStep(FIRST_FIRST)) { X = 0, Y = 430, Width = 200, Height = 50 };
+				newFlow.AddStep(endStep);
 			}
 			newFlow.AddStep(new FlowStep(new EndStep(SECOND_FIRST)) { Name = SECOND_FIRST, X = 200, Y = 430, Width = 200, Height = 50 });
 			newFlow.AddStep(new FlowStep(new EndStep(SAME)) { Name = SAME, X = 420, Y = 430, Width = 200, Height = 50 });
+			((EndStep)endStep.Step).OutcomeName = FIRST_FIRST;
+			endStep.Name = FIRST_FIRST;
 
 			ConfigurationStorageService.Instance.SaveWithConfigurationData(UserContextHolder.GetCurrent(), registration, ObjectGraphSerializer.Serialize(newFlow));
 		}
