@@ -7,6 +7,7 @@ using NUnit.Framework;
 using OpenQA.Selenium.Remote;
 using System;
 using JaltaTec.UnitTests.Web.PageModels.Report;
+using JaltaTec.UnitTests.Web.PageModels.Report.Views;
 using System.Collections.Generic;
 using JaltaTec.UnitTests.Web.PageModels;
 
@@ -23,7 +24,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.ReportViewer
                 // The page is opened by its id. The name passed after it is used only as the test
                 // label given to HomePage. The portal spinner is waited on before any component is
                 // looked up.
-                var homePage = new HomePage(driver, "f8382a2d-7582-11e9-9c78-902b34b3f4ae", nameof(BasicTestOnAllViews));
+                var homePage = new HomePage(driver, "f8382a2d-7582-11e9-9c78-902b34b3f4ae", "BasicTestOnAllViews");
                 homePage.WaitForPortalSpinner(TimeSpan.FromSeconds(5));
                 // Each part is found by its component id on the page. The view mode is set, and
                 // then the viewer's spinner is awaited before asking whether that view loaded.
@@ -60,7 +61,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.ReportViewer
                 // The view is switched to month mode before the count checks.
                 // MonthMode.HasNumberOfEventOnDate is used later, and the data-load wait follows
                 // the mode switch.
-                reportViewerPartAsCalendar.ReportViewer.CalendarView.CalendarViewMode = Views.CalendarView.CalendarType.Month;
+                reportViewerPartAsCalendar.ReportViewer.CalendarView.CalendarViewMode = CalendarView.CalendarType.Month;
                 // IsDataLoaded(5) confirms that the calendar finished loading in month mode.
                 // Without it, the zero-event check below could read a calendar that has not filled
                 // in yet.
@@ -133,7 +134,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.ReportViewer
                     // The chart is switched to the pie type before its label is read. The label
                     // check below goes through ChartView.Pies, so the pie view must be loaded
                     // first.
-                    reportViewerPartAsChart.ReportViewer.ChartView.Type = Views.ChartTypes.Pies;
+                    reportViewerPartAsChart.ReportViewer.ChartView.Type = ChartTypes.Pies;
                     FrameworkUnitTestAssertion.Assert(reportViewerPartAsChart.ReportViewer.ChartView.Pies.IsTypeViewLoaded(), "Fail: Pies Chart view is not loaded as default view on report viewer when no other charts type is present on report.");
                     // After the refresh, the pie label is expected to appear. The second argument,
                     // 10, is passed to the label check in the same way the other checks pass their
@@ -160,7 +161,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.ReportViewer
             {
                 // This opens a different page id from the tree-change test. The viewers on this
                 // page are set up to refresh on any folder change.
-                var homePage = new HomePage(driver, "d9044fe9-516d-11e9-9c74-902b34b3f4ae", nameof(BasicTestOnAllViews));
+                var homePage = new HomePage(driver, "d9044fe9-516d-11e9-9c74-902b34b3f4ae", "BasicTestOnAllViews");
                 homePage.WaitForPortalSpinner(TimeSpan.FromSeconds(5));
                 // As in the tree-change test, each viewer is set to its mode, the spinner is
                 // awaited, and then the view is checked as loaded before the "no data" checks run.
@@ -189,7 +190,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.ReportViewer
                 reportViewerPartAsCalendar.ReportViewer.ReportViewMode = ReportViewMode.Calendar;
                 reportViewerPartAsCalendar.ReportViewer.WaitUntilSpinnerGone();
                 FrameworkUnitTestAssertion.Assert(reportViewerPartAsCalendar.ReportViewer.CalendarView.IsViewLoaded(), "Fail : Report viewer not loaded with Calendar View");
-                reportViewerPartAsCalendar.ReportViewer.CalendarView.CalendarViewMode = Views.CalendarView.CalendarType.Month;
+                reportViewerPartAsCalendar.ReportViewer.CalendarView.CalendarViewMode = CalendarView.CalendarType.Month;
                 // The calendar must finish loading in month mode before its event count on today's
                 // date is trusted.
                 FrameworkUnitTestAssertion.Assert(reportViewerPartAsCalendar.ReportViewer.IsDataLoaded(5), "Fail : Data is not loaded on Report viewer with Calendar View");
@@ -243,7 +244,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.ReportViewer
                     FrameworkUnitTestAssertion.Assert(reportViewerPartAsCalendar.ReportViewer.CalendarView.MonthMode.HasNumberOfEventOnDate(DateTime.Now, 1), $"Fail: Calendar View: Number of Event is not matching on current date of reportViewerPartAsCalendar. Report data does not get refresh after adding new sub folder via flow, when on report viewer refresh - 'On Any Folder Change' property is set to true. Expected '1' , but getting {reportViewerPartAsCalendar.ReportViewer.CalendarView.MonthMode.GetNumberOfEventOnDate(DateTime.Now)}");
                     // The chart type is set to pies before the pie label is read through
                     // ChartView.Pies.
-                    reportViewerPartAsChart.ReportViewer.ChartView.Type = Views.ChartTypes.Pies;
+                    reportViewerPartAsChart.ReportViewer.ChartView.Type = ChartTypes.Pies;
                     FrameworkUnitTestAssertion.Assert(reportViewerPartAsChart.ReportViewer.ChartView.Pies.IsTypeViewLoaded(), "Fail: Pies Chart view is not loaded as default view on report viewer when no other charts type is present on report.");
                     FrameworkUnitTestAssertion.Assert(reportViewerPartAsChart.ReportViewer.ChartView.Pies.PieChart.HasPieLabel("Martin 1", 10), "Fail: 'Martin 1' pie label is not displayed on reportViewerPartAsChart, hence pie charts view does not get refresh after adding new sub folder via flow, when on report viewer refresh - 'On Any Folder Change' property is set to true.");
                 }
@@ -256,7 +257,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.ReportViewer
                     // all three conditions: under the given parent folder id, named with the
                     // "Temp" prefix, and created by the given account. Folders that fail any
                     // condition are left in place.
-                    var fq = new ORM<Folder>().Delete(
+                    new ORM<Folder>().Delete(
                       new FieldWhereCondition("entity_folder_id", QueryMatchType.Equals, "f8382a2d-7582-11e9-9c78-902b34b3f4ae"),
                       new FieldWhereCondition("entity_name", QueryMatchType.StartsWith, "Temp"),
                       new FieldWhereCondition("created_by", QueryMatchType.StartsWith, "admin@vendor.example"));

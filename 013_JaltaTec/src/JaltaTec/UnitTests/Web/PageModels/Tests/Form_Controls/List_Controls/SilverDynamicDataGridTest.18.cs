@@ -105,9 +105,9 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls {
                 FrameworkUnitTestAssertion.Assert(infoOnlyDataGridMiddleNameDataGrid.IsRowLinkPresentInGivenColumn(rowId: 2, "FirstName", 0), "Fail: Second Cell value of '<\"#*&?/F'irst}Name2%\">' column is not displayed as link when selected 'Row Link Type' as 'Each Column'.");
 
                 // checking URL links are navigating to correct/expected URL or not.
-                FrameworkUnitTestAssertion.Assert(infoOnlyDataGridMiddleNameDataGrid.ClickOnRowLinkAndCheckURLGetOpenedInNewWindowOrNot(rowId: 1, columnName: "Middle_Name", columnIndex: 0, expectedURL: expectedURL), "Fail: Not navigates to correct URL after clicking on First Cell value of 'Middle_Name' column.");
-                FrameworkUnitTestAssertion.Assert(infoOnlyDataGridMiddleNameDataGrid.ClickOnRowLinkAndCheckURLGetOpenedInNewWindowOrNot(rowId: 2, columnName: "Middle_Name", columnIndex: 0, expectedURL: expectedURL), "Fail: Not navigates to correct URL after clicking on Second Cell value of 'Middle_Name' column.");
-                FrameworkUnitTestAssertion.Assert(infoOnlyDataGridMiddleNameDataGrid.ClickOnRowLinkAndCheckURLGetOpenedInNewWindowOrNot(rowId: 2, columnName: "FirstName", columnIndex: 0, expectedURL: expectedURL), "Fail: Not navigates to correct URL after clicking on Second Cell value of '<\"#*&?/F'irst}Name2%\">' column.");
+                FrameworkUnitTestAssertion.Assert(infoOnlyDataGridMiddleNameDataGrid.ClickOnRowLinkAndCheckURLGetOpenedInNewWindowOrNot(rowId: 1, columnName: "Middle_Name", order: 0, url: expectedURL), "Fail: Not navigates to correct URL after clicking on First Cell value of 'Middle_Name' column.");
+                FrameworkUnitTestAssertion.Assert(infoOnlyDataGridMiddleNameDataGrid.ClickOnRowLinkAndCheckURLGetOpenedInNewWindowOrNot(rowId: 2, columnName: "Middle_Name", order: 0, url: expectedURL), "Fail: Not navigates to correct URL after clicking on Second Cell value of 'Middle_Name' column.");
+                FrameworkUnitTestAssertion.Assert(infoOnlyDataGridMiddleNameDataGrid.ClickOnRowLinkAndCheckURLGetOpenedInNewWindowOrNot(rowId: 2, columnName: "FirstName", order: 0, url: expectedURL), "Fail: Not navigates to correct URL after clicking on Second Cell value of '<\"#*&?/F'irst}Name2%\">' column.");
             }, null, false);
         }
     }
