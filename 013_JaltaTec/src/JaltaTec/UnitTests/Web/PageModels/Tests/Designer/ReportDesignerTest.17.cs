@@ -4,6 +4,7 @@ using System.Drawing;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.Flow;
 using TorveNor.ServiceLayer.Services;
+using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.Utilities.FrameworkUnitTests;
 using NUnit.Framework;
 using OpenQA.Selenium.Remote;
@@ -49,7 +50,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
 
                     //Run report and check values under data grid.
                     //BUG52098: Characters "space", "(" and ")" are not display properly after running a report.
-                    RunReportDialog runReportDialog = this.RunReportAndAssertGridViewLoaded(reportDesigner, "BlankReport");
+                    RunReportDialog runReportDialog = RunReportAndAssertGridViewLoaded(reportDesigner, "BlankReport");
                     // In the run dialog, column index 1 is used and "Sp ace" is the text expected
                     // for the space character.
                     runReportDialog.ReportViewerPart.GridView.AssertColumnValues("Character", 1, new string[] { ")", "*", "Sp ace", "+" }, "Fail: Not getting correct values under 'Character' column on run report dialog.");
@@ -133,7 +134,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
                     reportDesigner.GridView.AssertRowValues(1, rowsValues, "Fail: Not getting expected values under the second row after setting 'Allow Line Breaks' to true.");
 
                     // Run report, check the values and then close the run report dialog.
-                    RunReportDialog runReportDialog = this.RunReportAndAssertGridViewLoaded(reportDesigner, "LiveUpdateColumnsReport");
+                    RunReportDialog runReportDialog = RunReportAndAssertGridViewLoaded(reportDesigner, "LiveUpdateColumnsReport");
                     // This recomputes the values after the run dialog has opened, so time spent
                     // running the report does not shift the expected durations.
                     CalculateLiveUpdateColumnValues(reportDesigner, out firstRecordDiff, out secondRecordDiff, out firstRecordHour, out secondRecordHour, out firstRecordMins, out secondRecordMins,
@@ -148,7 +149,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
                         "2", "xyz", secondRecordDOB, $"{0}{secondRecordDiff} days", $"{0}{secondRecordDiff} days", $"{secondRecordHour} hrs", $"{secondRecordMins} mins", $"{0}{secondRecordDiff} days"
                     };
                     runReportDialog.ReportViewerPart.GridView.AssertRowValues(1, rowsValues, "Fail: Not getting expected values under the second row after setting 'Allow Line Breaks' to true at run time.");
-                    this.CloseRunReportDialog(runReportDialog);
+                    CloseRunReportDialog(runReportDialog);
 
                     // Set 'Allow Line Breaks' to false.
                     allowLineBreaksEditor = reportDesigner.RightSideBar.Properties.GetEditorByDataLabel<BoolEditor>("Allow Line Breaks");
@@ -177,7 +178,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
                     reportDesigner.GridView.AssertRowValues(1, rowsValues, "Fail: Not getting expected values under the second row after setting 'Allow Line Breaks' to false.");
 
                     // Run report and check the values.
-                    runReportDialog = this.RunReportAndAssertGridViewLoaded(reportDesigner, "LiveUpdateColumnsReport");
+                    runReportDialog = RunReportAndAssertGridViewLoaded(reportDesigner, "LiveUpdateColumnsReport");
                     CalculateLiveUpdateColumnValues(reportDesigner, out firstRecordDiff, out secondRecordDiff, out firstRecordHour, out secondRecordHour, out firstRecordMins, out secondRecordMins,
                         out firstRecordDOB, out secondRecordDOB);
                     rowsValues = new string[]
@@ -273,7 +274,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
                     // The chart type is selected in the run dialog's list and then also set
                     // through the page model property. Both steps come before the Pies view is
                     // checked.
-                    this.SelectChartType(runReportDialog, "Pies");
+                    SelectChartType(runReportDialog, "Pies");
                     runReportDialog.ReportViewerPart.ChartView.Type = ChartTypes.Pies;
                     FrameworkUnitTestAssertion.Assert(runReportDialog.ReportViewerPart.ChartView.Pies.IsTypeViewLoaded(), "Fail: Pies Chart is not loaded after selecting 'Pies' from chart type list.");
                     FrameworkUnitTestAssertion.Assert(runReportDialog.ReportViewerPart.ChartView.Pies.HasPieLabel("Blake 2"), "Fail: 'Blake 2' pie label is not displayed on the pie chart.");
@@ -284,12 +285,12 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
 
                     // The dialog is closed before returning to the designer's side bar to edit the
                     // legend properties.
-                    this.CloseRunReportDialog(runReportDialog);
+                    CloseRunReportDialog(runReportDialog);
 
                     // BUG54871: Sum of all the legend under 'Legend Type' for ring, pie, column and area charts is not displayed properly.
                     // Check 'Legend Type' property and its preview for pie chart.
                     ComboEditor legendTypeEditor;
-                    this.CheckLegendTypeProprty(reportDesigner, "Pies", LegendPosition.West, out legendTypeEditor, true);
+                    CheckLegendTypeProprty(reportDesigner, "Pies", LegendPosition.West, out legendTypeEditor, true);
                     // The editor is read again after the helper has run, so the assertions below
                     // work on the side bar as it is now.
                     legendTypeEditor = reportDesigner.RightSideBar.Properties.GetEditorByDataLabel<ComboEditor>("Legend Type");
@@ -315,17 +316,17 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
                     reportDesigner.PieChart.AssertLegendText(new string[] { "1", "2", "1", "1" }, "Fail: Not getting expected legend text under the preview for Pie chart, when selected legend type as 'Value'.");
 
                     // Check 'Legend Type' property and its preview for Ring chart.
-                    this.CheckLegendTypeProprty(reportDesigner, "Ring", LegendPosition.West, out legendTypeEditor, true);
+                    CheckLegendTypeProprty(reportDesigner, "Ring", LegendPosition.West, out legendTypeEditor, true);
                     // The editor is fetched again after switching to Ring. Ring is expected to
                     // default to "Name" even though Pie was just changed to "Value".
                     legendTypeEditor = reportDesigner.RightSideBar.Properties.GetEditorByDataLabel<ComboEditor>("Legend Type");
                     FrameworkUnitTestAssertion.Assert(legendTypeEditor.GetCurrentValue() == "Name", $"Fail: Not getting expected 'Legend Position' by default. Expected is 'Name' and actual is '{legendTypeEditor.GetCurrentValue()}'");
 
                     // Check 'Legend Type' property and its preview for Areas chart.
-                    this.CheckLegendTypeProprty(reportDesigner, "Areas", LegendPosition.South, out legendTypeEditor, false);
+                    CheckLegendTypeProprty(reportDesigner, "Areas", LegendPosition.South, out legendTypeEditor, false);
 
                     // Check 'Legend Type' property and its preview for Columns chart.
-                    this.CheckLegendTypeProprty(reportDesigner, "Columns", LegendPosition.East, out legendTypeEditor, false);
+                    CheckLegendTypeProprty(reportDesigner, "Columns", LegendPosition.East, out legendTypeEditor, false);
                 }
                 finally
                 {
@@ -416,13 +417,13 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
                 finally
                 {
                     // Remove AdvancedDateDataGridReport.
-                    ORM<ConfigurationStorage.ElementRegistration> orm = new ORM<ConfigurationStorage.ElementRegistration>();
+                    ORM<ElementRegistration> orm = new ORM<ElementRegistration>();
                     // The delete is filtered by both the form's folder and the report name, so
                     // only the report created by editing this grid's Source Report is removed. The
                     // name match ignores case, and the cleanup runs even when an assertion above
                     // has already failed.
                     orm.Delete(new WhereCondition[] { new FieldWhereCondition("entity_folder_id", QueryMatchType.Equals, "a86011e7-82e0-11e9-9eac-902b34b80ee3"),
-                         new FieldWhereCondition("entity_name", QueryMatchType.ExactIgnoreCase, "AdvancedDataGrid Report") });
+                         new FieldWhereCondition("entity_name", QueryMatchType.EqualsWithoutCase, "AdvancedDataGrid Report") });
                 }
             });
         }
