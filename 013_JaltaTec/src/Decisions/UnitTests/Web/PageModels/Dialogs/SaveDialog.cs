@@ -10,7 +10,10 @@ namespace Decisions.UnitTests.Web.PageModels.Dialogs
 		private readonly IWebElement saveButton;
 		private readonly IWebElement dontSave = null;
 
-		public SaveDialog(BasePage page, string dialogTitle) : base(page, dialogTitle, ".ui-dialog-content", true, true)
+		/// <summary>
+		/// The save dialog of the title; with no title, the dialog that shows.
+		/// </summary>
+		public SaveDialog(BasePage page, string dialogTitle = null) : base(page, dialogTitle, ".ui-dialog-content", true, true)
 		{
 			// Both buttons are looked up once here, so a dialog whose buttons render after
 			// construction keeps a null field.

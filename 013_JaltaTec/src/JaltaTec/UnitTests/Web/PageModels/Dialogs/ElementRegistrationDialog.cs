@@ -10,7 +10,10 @@ namespace JaltaTec.UnitTests.Web.PageModels.Dialogs
         private readonly IWebElement textArea;
         private IWebElement saveButton;
         private IWebElement dontSave = null;
-        public ElementRegistrationDialog(BasePage page, string dialogTitle) : base(page, dialogTitle, ".dp-save-dialog .ui-dialog-content", true, true)
+        /// <summary>
+        /// The save dialog of the title; with no title, the save dialog that shows.
+        /// </summary>
+        public ElementRegistrationDialog(BasePage page, string dialogTitle = null) : base(page, dialogTitle, ".dp-save-dialog .ui-dialog-content", true, true)
         {
             textbox = DialogBodyElement.FindElementSafe(By.TagName("input"));
             textArea = DialogBodyElement.FindElementSafe(By.CssSelector("[id^='save-dialog-textarea']"));

@@ -198,7 +198,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
         /// Checks that both parts show control edges exactly when controlEdgesDisplayed is true;
         /// the argument 2 is passed through to HasEdges for each part.
         /// </summary>
-        private static void AssertControlEdges(FlowRunSilverPart flowRunSilverPart, ReportViewerPart reportViewerPart, bool controlEdgesDisplayed)
+        private static void AssertControlEdges(FlowRunSilverPart flowRunSilverPart, ReportViewerPart reportViewerPart, bool controlEdgesDisplayed = false)
         {
             // Used only in failure messages: when edges are expected, the text reads "is Not
             // displayed", matching the failing case.
