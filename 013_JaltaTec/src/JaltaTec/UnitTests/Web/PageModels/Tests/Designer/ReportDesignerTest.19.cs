@@ -193,7 +193,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
                     homePage.ListPageGridView.ContextClickOnEntity("BlankReport");
                     contextMenu = new Action.ContextMenu(driver);
                     contextMenu.HoverOnAction("Manage").ClickOnSubAction("Revert To Version");
-                    var makeSelectionActionHandler = new MakeSelectionActionHandler(homePage, MakeSelectionType.MultiSelect, "Revert To Version");
+                    var makeSelectionActionHandler = new MakeSelectionActionHandler(homePage, MakeSelectionType.ListBox, "Revert To Version");
                     // Once the checkpoint is deleted, it must no longer appear as a revert option.
                     // Only its absence is asserted, and the dialog is then closed.
                     FrameworkUnitTestAssertion.Assert(!makeSelectionActionHandler.Selector.HasSelectionOption(checkpointName),

@@ -274,7 +274,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Portal
             FrameworkUnitTestAssertion.Assert(contextMenu.HasSubCategoryActionPresent("Set Default Page"), "Fail: 'Set Default Page' sub category action is not displayed after hover on 'Manage' action of " + "Designer Project".ToLower() + ".");
 
             contextMenu.ClickOnSubCategoryAction("Set Default Page");
-            MakeSelectionActionHandler makeSelection = new MakeSelectionActionHandler(homePage, MakeSelectionType.SingleSelection, "Set Default Page");
+            MakeSelectionActionHandler makeSelection = new MakeSelectionActionHandler(homePage, MakeSelectionType.RadioGroup, "Set Default Page");
             int optionsCount = makeSelection.Selector.SelectionOptionsCount;
             // The selector must list exactly five pages. Adding or removing a page in the target
             // folder changes this count and fails the check even when pageName is present.
