@@ -505,33 +505,33 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Page_Controls.Tile
                 daysTile.AssertLineText(0, "7");
                 DateRangeFilterPart dateRangeFilterPart = homePage.GetComponentByID<DateRangeFilterPart>("baa11d22-2316-4d16-ada5-f31abda7106f");
                 string today = DateTime.Today.ToShortDateString();
-                dateRangeFilterPart.DateRangeControl.SelectDateRange(DateRangeTypes.today);
+                dateRangeFilterPart.DateRangeControl.SelectDateRange(DateRangeTypes.Today);
                 verticalTilesPart.WaitUntilSpinnerGone();
                 startDateTile.AssertLineText(1, today);
                 startDateTile.AssertLineText(3, today);
                 daysTile.AssertLineText(0, "1");
-                dateRangeFilterPart.DateRangeControl.SelectDateRange(DateRangeTypes.thisWeek);
+                dateRangeFilterPart.DateRangeControl.SelectDateRange(DateRangeTypes.ThisWeek);
                 verticalTilesPart.WaitUntilSpinnerGone();
                 startDateTile.AssertLineText(1, DateRangeHelper.ThisWeek.Item1.ToShortDateString());
                 startDateTile.AssertLineText(3, DateRangeHelper.ThisWeek.Item2.ToShortDateString());
                 daysTile.AssertLineText(0, "7");
-                dateRangeFilterPart.DateRangeControl.SelectDateRange(DateRangeTypes.thisMonth);
+                dateRangeFilterPart.DateRangeControl.SelectDateRange(DateRangeTypes.ThisMonth);
                 verticalTilesPart.WaitUntilSpinnerGone();
                 startDateTile.AssertLineText(1, DateRangeHelper.ThisMonth.Item1.ToShortDateString());
                 startDateTile.AssertLineText(3, DateRangeHelper.ThisMonth.Item2.ToShortDateString());
                 // The days tile counts whole days in the range, so this month gives the length of
                 // the current month.
                 daysTile.AssertLineText(0, DateTime.DaysInMonth(DateTime.Today.Year, DateTime.Today.Month).ToString());
-                dateRangeFilterPart.DateRangeControl.SelectDateRange(DateRangeTypes.lastMonth);
+                dateRangeFilterPart.DateRangeControl.SelectDateRange(DateRangeTypes.LastMonth);
                 verticalTilesPart.WaitUntilSpinnerGone();
                 startDateTile.AssertLineText(1, DateRangeHelper.LastMonth.Item1.ToShortDateString());
                 startDateTile.AssertLineText(3, DateRangeHelper.LastMonth.Item2.ToShortDateString());
-                dateRangeFilterPart.DateRangeControl.SelectDateRange(DateRangeTypes.thisQuarter);
+                dateRangeFilterPart.DateRangeControl.SelectDateRange(DateRangeTypes.ThisQuarter);
                 verticalTilesPart.WaitUntilSpinnerGone();
                 // Quarter bounds are checked by range, not by exact text. The tile text is parsed
                 // as en-US dates, so the tile must render in that format.
                 DateRangeHelper.AssertDatesInThisQuarter(DateRangeHelper.StringToDateTime(new string[] { startDateTile.GetLineText(1), startDateTile.GetLineText(3) }, "en-US"));
-                dateRangeFilterPart.DateRangeControl.SelectDateRange(DateRangeTypes.lastQuarter);
+                dateRangeFilterPart.DateRangeControl.SelectDateRange(DateRangeTypes.LastQuarter);
                 verticalTilesPart.WaitUntilSpinnerGone();
                 DateRangeHelper.AssertDateInLastQuarter(DateRangeHelper.StringToDateTime(new string[] { startDateTile.GetLineText(1), startDateTile.GetLineText(3) }, "en-US"));
                 dateRangeFilterPart.DateRangeControl.SelectCustomDateRange(DateRangeHelper.Tomorrow, DateRangeHelper.Tomorrow.AddDays(15));

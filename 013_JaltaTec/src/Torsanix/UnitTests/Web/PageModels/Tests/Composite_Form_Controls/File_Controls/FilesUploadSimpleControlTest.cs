@@ -62,16 +62,16 @@ namespace Torsanix.UnitTests.Web.PageModels.Tests.Composite_Form_Controls.File_C
                 );
 
                 //Assert Horizontal Alignment of component.
-                filesUploadSimpleButtonControl.AssertHorizontalAlignment(LabelAlignment.LEFT);
+                filesUploadSimpleButtonControl.AssertHorizontalAlignment(LabelAlignment.Left);
                 // Each control on the form is set up with its own alignment, so button and link
                 // are expected to differ.
-                filesUploadSimpleLinkControl.AssertHorizontalAlignment(LabelAlignment.CENTER);
+                filesUploadSimpleLinkControl.AssertHorizontalAlignment(LabelAlignment.Center);
 
                 //Assert the Vertical Alignment of component.
-                filesUploadSimpleButtonControl.AssertVerticalAlignment(LabelVerticalAlignment.BOTTOM);
+                filesUploadSimpleButtonControl.AssertVerticalAlignment(LabelVerticalAlignment.Bottom);
                 // The link control expects top alignment while the button expects bottom; both
                 // cases are covered on one form.
-                filesUploadSimpleLinkControl.AssertVerticalAlignment(LabelVerticalAlignment.TOP);
+                filesUploadSimpleLinkControl.AssertVerticalAlignment(LabelVerticalAlignment.Top);
 
                 //Assert validations on the filesUpload control 
                 submitButton.Click();
@@ -88,7 +88,7 @@ namespace Torsanix.UnitTests.Web.PageModels.Tests.Composite_Form_Controls.File_C
                 );
 
                 //Assert Upload files and its respective functionalities ('Upload File(s)' and 'Remove File(s)')
-                filesUploadSimpleClipControl.UploadFiles.AssertUploadFileCount(1, "Fail: Not getting expected upload files count when given files as input.",waitTimeInSeconds:5);
+                filesUploadSimpleClipControl.UploadFiles.AssertUploadFileCount(1, "Fail: Not getting expected upload files count when given files as input.",timeout:5);
                 // The clip control comes preloaded with this file, which is why it passed
                 // validation above.
                 FrameworkUnitTestAssertion.Assert(
@@ -100,7 +100,7 @@ namespace Torsanix.UnitTests.Web.PageModels.Tests.Composite_Form_Controls.File_C
                 filesUploadSimpleClipControl.UploadFiles.RemoveFile("Navigation_Error.png");
                 // The count is polled for up to five seconds because removal updates the list
                 // asynchronously.
-                filesUploadSimpleClipControl.UploadFiles.AssertUploadFileCount(0, "Fail: Not getting expected upload files count after removing the upload file.",waitTimeInSeconds:5);
+                filesUploadSimpleClipControl.UploadFiles.AssertUploadFileCount(0, "Fail: Not getting expected upload files count after removing the upload file.",timeout:5);
             });
         }
 
@@ -245,7 +245,7 @@ namespace Torsanix.UnitTests.Web.PageModels.Tests.Composite_Form_Controls.File_C
                 filesUploadSimpleinKeyTrigger.SendKey("v");
                 // Validation of the empty provider textbox shows that the 'v' action ran.
                 FrameworkUnitTestAssertion.Assert(
-                    dataProviderTextBox.HasValidationWithMessage(message: "TextBox can not be empty."),
+                    dataProviderTextBox.HasValidationWithMessage(validationMessage: "TextBox can not be empty."),
                     "Fail: KeyTrigger - Run Validation, dataProviderTextBox control does not have validation after pressing key 'v'."
                 );
                 // The provider must hold a value before 'd' so that the data flow has text to
