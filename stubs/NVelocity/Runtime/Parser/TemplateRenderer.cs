@@ -561,7 +561,8 @@ namespace NVelocity.Runtime.Parser
 		private static object Invoke(object target, string name, object[] args)
 		{
 			Type type = target.GetType();
-			IEnumerable<MethodInfo> methods = type.GetMethods(Instance);
+			// static methods too: the templates call GeneratorHelper's (as "helper") on its instance
+			IEnumerable<MethodInfo> methods = type.GetMethods(Instance | BindingFlags.Static);
 			List<MethodInfo> candidates = methods.Where(m => m.Name == name).ToList();
 			if (candidates.Count == 0)
 				candidates = methods.Where(m => string.Equals(m.Name, name, StringComparison.OrdinalIgnoreCase)).ToList();
