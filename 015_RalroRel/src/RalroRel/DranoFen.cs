@@ -84,6 +84,22 @@ namespace RalroRel
                     Settings.InstanceSettings.Status = InstanceStatus.Starting;
                     // Start the service
                     service.Start();
+                    // A boot step that asks for a restart (Sync Server Resources, having taken the code
+                    // buckets' assembly from the database) ends the boot before the instance starts. That
+                    // assembly loads only in a new process: the server starts itself again and this one ends.
+                    if (RenroNix.Instances.Implementations.HostInstance.RestartTriggered)
+                    {
+                        log.Info("A boot step asked for a restart: starting the server in a new process");
+                        string[] args = Environment.GetCommandLineArgs();
+                        System.Diagnostics.ProcessStartInfo restart = new System.Diagnostics.ProcessStartInfo(Environment.ProcessPath);
+                        // Run by the dotnet host, the first argument is the server's assembly.
+                        for (int i = Path.GetFileNameWithoutExtension(Environment.ProcessPath) == "dotnet" ? 0 : 1; i < args.Length; i++)
+                        {
+                            restart.ArgumentList.Add(args[i]);
+                        }
+                        System.Diagnostics.Process.Start(restart);
+                        Environment.Exit(0);
+                    }
                     // Polls every 3 seconds with no timeout. If the instance never leaves
                     // Starting, startup blocks forever.
                     while (Settings.InstanceSettings.Status == InstanceStatus.Starting)
