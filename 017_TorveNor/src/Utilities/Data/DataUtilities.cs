@@ -1313,7 +1313,7 @@ public static class DataUtilities
         DynamicObject dobj = new DynamicObject(expectedType);
         List<DataPair> values = new List<DataPair>();
 
-        var props = GetDataDescriptionsForType(expectedType, DataDescriptionType.Write); // the props don't really have explanations.
+        var props = SelveNo.GetProperties(expectedType); // in the type's own order; the props don't really have explanations.
 
         foreach (DataDescription typeProperty in props)
         {

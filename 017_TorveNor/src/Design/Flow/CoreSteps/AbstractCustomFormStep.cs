@@ -27,7 +27,13 @@ namespace TorveNor.Design.Flow.CoreSteps
         /// <summary>
         /// The input that holds the URL of the form.
         /// </summary>
-        public const string HANDLER_URL_NAME = "Handler Url";
+        public const string HANDLER_URL_NAME = "Url";
+
+        /// <summary>
+        /// The input that names the parameter under which the form gets the callback URL, when
+        /// the step sets a custom callback parameter name.
+        /// </summary>
+        public const string CALLBACK_PARAM_NAME_INPUT = "Callback URL Parameter Name";
 
         /// <summary>
         /// The page of the server that completes the step from the form's post.
@@ -42,9 +48,6 @@ namespace TorveNor.Design.Flow.CoreSteps
 
         [WritableValue]
         private bool setCustomCallbackParamName;
-
-        [WritableValue]
-        private string callbackParamName = "CallbackUrl";
 
         [WritableValue]
         private bool urlEncodeCallbackURL;
@@ -96,21 +99,7 @@ namespace TorveNor.Design.Flow.CoreSteps
             {
                 setCustomCallbackParamName = value;
                 OnPropertyChanged(nameof(SetCustomCallbackParamName));
-            }
-        }
-
-        /// <summary>
-        /// The name under which the form gets the callback URL; "CallbackUrl" unless set.
-        /// </summary>
-        [PropertyClassification(31, "Callback Parameter Name", "Inputs")]
-        [BooleanPropertyHidden(nameof(SetCustomCallbackParamName), false)]
-        public virtual string CallbackParamName
-        {
-            get { return SetCustomCallbackParamName && !string.IsNullOrEmpty(callbackParamName) ? callbackParamName : "CallbackUrl"; }
-            set
-            {
-                callbackParamName = value;
-                OnPropertyChanged(nameof(CallbackParamName));
+                OnPropertyChanged(nameof(InputData));
             }
         }
 
@@ -191,6 +180,10 @@ namespace TorveNor.Design.Flow.CoreSteps
                 {
                     inputs.Add(new DataDescription(new QuameVex(typeof(string)), HANDLER_URL_NAME));
                 }
+                if (SetCustomCallbackParamName)
+                {
+                    inputs.Add(new DataDescription(new QuameVex(typeof(string)), CALLBACK_PARAM_NAME_INPUT));
+                }
                 foreach (PlaceholderData definition in DataDefinitions)
                 {
                     if (inputs.All(i => i.Name != definition.DataName))
@@ -250,10 +243,20 @@ namespace TorveNor.Design.Flow.CoreSteps
 
         protected CustomFormInstruction CreateDefaultCustomFormInstruction(StepStartData data, DataPair[] formData)
         {
+            // The form gets the callback URL under "CallbackUrl" or the name the step's input gives,
+            // both in the form data and in the handler URL's query (a redirect carries no data).
+            string paramName = SetCustomCallbackParamName ? data[CALLBACK_PARAM_NAME_INPUT] as string : null;
+            paramName = string.IsNullOrEmpty(paramName) ? "CallbackUrl" : paramName;
+            string callbackUrl = GetCallbackUrl(data);
             List<DataPair> pairs = new List<DataPair>(formData ?? new DataPair[0]);
-            pairs.Add(new DataPair(CallbackParamName, GetCallbackUrl(data)));
+            pairs.Add(new DataPair(paramName, callbackUrl));
 
-            CustomFormInstruction instruction = new CustomFormInstruction(data.FlowTrackingID, data.StepTrackingID, data[HANDLER_URL_NAME] as string, pairs.ToArray());
+            string handlerUrl = data[HANDLER_URL_NAME] as string;
+            if (!string.IsNullOrEmpty(handlerUrl))
+            {
+                handlerUrl += (handlerUrl.Contains("?") ? "&" : "?") + paramName + "=" + callbackUrl;
+            }
+            CustomFormInstruction instruction = new CustomFormInstruction(data.FlowTrackingID, data.StepTrackingID, handlerUrl, pairs.ToArray());
             instruction.OpenUrlInNewWindow = OpenInNewWindow;
             return instruction;
         }

@@ -297,12 +297,12 @@ namespace TorveNor.ServiceLayer.Services.Folder
         }
 
         /// <summary>
-        /// Null when the folder does not exist.
+        /// Empty when the folder does not exist.
         /// </summary>
         public static T[] GetEntitiesInFolder<T>(string folderId) where T : AbstractEntity
         {
             Folder f = GetFolderById(folderId);
-            return f == null ? null : f.GetEntitiesOfType<T>();
+            return f == null ? new T[0] : f.GetEntitiesOfType<T>();
         }
 
         public static T[] GetEntitiesInFolderWithExtension<T, ExtensionType>(string folderId) where T : AbstractEntity
