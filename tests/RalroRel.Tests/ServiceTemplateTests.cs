@@ -8,9 +8,12 @@ using TorveNor.Design.Flow.CoreRuleSteps;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.Mapping.InputImpl;
 using TorveNor.Design.Flow.Service;
+using TorveNor.Design.Flow.Service.Edit;
+using TorveNor.Design.Flow.CoreSteps;
 using TorveNor.Design.Flow.CoreSteps.StandardSteps;
 using TorveNor.Design.Report;
 using TorveNor.ServiceLayer;
+using TorveNor.ServiceLayer.Services.ClientEvents;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
@@ -79,6 +82,56 @@ namespace RalroRel.Tests
 					CodeBucketHelper.RemoveCodeBucketWithId(RuleServiceGenerator.CODE_BUCKET_NAME, rule.Id);
 					CodeBucketHelper.RemoveSharedService(serviceName);
 					orm.Delete((ElementRegistration)orm.Fetch(typeof(ElementRegistration), elementId));
+				}
+			}
+		}
+
+		/// <summary>
+		/// A matrix rule (input "Number") saved in the matrix rule designer with "Create Service" on: the
+		/// generated service holds its method.
+		/// </summary>
+		[Fact]
+		public void AMatrixRuleSavedAsAServiceGetsItsGeneratedMethod()
+		{
+			Assert.Null(server.Failure);
+			string id = SequentialGuid.NewGuid().ToString();
+			MatrixRule matrixRule = new MatrixRule(id) { Name = "Service Template Test Matrix Rule" };
+			matrixRule.InputDataDefinitions = new[] { new PlaceholderData(new DataDescription(typeof(decimal), "Number", false).Type, "Number", false) };
+			string serviceName = "MatrixRuleTemplateTest" + id.Replace("-", "");
+			matrixRule.GenerateService = true;
+			matrixRule.GeneratedServiceName = serviceName;
+			matrixRule.GeneratedServiceMethodName = "Decide";
+
+			DynamicORM orm = new DynamicORM();
+			// The designer's client event session, which the edit session registers with.
+			SystemUserContext system = new SystemUserContext { ClientEventSessionId = Guid.NewGuid().ToString() };
+			using (UserContextHolder.Register(system))
+			{
+				ClientEventsService.Instance.RegisterSession(system, system.ClientEventSessionId);
+				ConfigurationStorageService.Instance.SaveWithConfigurationData(system, new ElementRegistration
+				{
+					EntityFolderID = "COMPONENTS FOLDER",
+					ComponentRegistrationId = id,
+					ElementAttribute = new[] { ElementType.MatrixRule },
+					EntityName = matrixRule.Name
+				}, ObjectGraphSerializer.Serialize(matrixRule));
+				try
+				{
+					string sessionId = MatrixRuleEditService.Instance.StartEditSession(system, id).SessionId;
+					// The service is compiled and loaded at once, not by the job a designer's session queues.
+					CodeBucketHelper.ForceCompileAndLoadAssemblyInSync = true;
+					MatrixRuleEditService.Instance.SaveMatrixRule(system, sessionId);
+
+					Type service = TypeUtilities.FindTypeByFullName("Decisions.API." + serviceName);
+					Assert.NotNull(service);
+					Assert.Equal(new[] { typeof(AbstractUserContext), typeof(decimal) }, service.GetMethod("Decide").GetParameters().Select(p => p.ParameterType));
+				}
+				finally
+				{
+					CodeBucketHelper.ForceCompileAndLoadAssemblyInSync = false;
+					CodeBucketHelper.RemoveCodeBucketWithId(RuleServiceGenerator.CODE_BUCKET_NAME, id);
+					CodeBucketHelper.RemoveSharedService(serviceName);
+					orm.Delete((ElementRegistration)orm.Fetch(typeof(ElementRegistration), id));
 				}
 			}
 		}

@@ -953,7 +953,8 @@ namespace TorveNor.Design.Flow
             {
                 issues.Add(new ValidationIssue(this, "End Date should be higher than Begin Date", "", BreakLevel.Fatal, nameof(EndDate)));
             }
-            issues.AddRange(RunBehaviorValidation());
+            // The behavior's validation is not added here: it runs the validation engine on this
+            // rule, which calls back into this method (RunBehaviorValidation holds both).
             foreach (var intersection in Intersections)
             {
                 issues.AddRange(intersection.GetValidationIssues(this) ?? new ValidationIssue[0]);

@@ -46,11 +46,7 @@ namespace TorveNor.Design.Flow
 			}
 		}
 
-		/// <summary>
-		/// For a matrix rule the service name is taken from its method name, so the service and its
-		/// method share one name.
-		/// </summary>
-		private string GeneratedServiceName => this.rule?.GeneratedServiceName ?? this.matrixRule?.GeneratedServiceMethodName;
+		private string GeneratedServiceName => this.rule?.GeneratedServiceName ?? this.matrixRule?.GeneratedServiceName;
 		private string GeneratedServiceMethodName => this.rule?.GeneratedServiceMethodName ?? this.matrixRule?.GeneratedServiceMethodName;
 		private string Id => this.rule?.Id ?? this.matrixRule?.MatrixRuleId;
 		/// <summary>

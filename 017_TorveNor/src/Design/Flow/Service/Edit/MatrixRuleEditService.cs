@@ -312,7 +312,7 @@ namespace TorveNor.Design.Flow.Service.Edit
                 // save.
                 if (session.matrixRule.GenerateService && session.matrixRule.ServiceNeedsGenerating())
                 {
-                    new RuleServiceGenerator(session.matrixRule.MatrixRuleId, false).GenerateService();
+                    new RuleServiceGenerator(session.matrixRule.MatrixRuleId, true).GenerateService();
                     session.matrixRule.AfterServiceGeneration();
                 }
 
