@@ -20,5 +20,10 @@ namespace TorveNor.Design.DataStructure
         }
 
         public AbstractDefinedEntityExtensionDataGeneric() : base() { }
+
+        /// <summary>
+        /// A designer-defined extension is set by users (its structure names the action's category).
+        /// </summary>
+        public override bool IsUserSettable => true;
     }
 }
