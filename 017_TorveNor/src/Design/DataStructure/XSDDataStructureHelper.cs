@@ -212,6 +212,18 @@ namespace TorveNor.Design.DataStructure
                     return;
 
                 string typeName;
+                XmlSchemaElement arrayItem = repeats ? null : GetArrayItem(element.ElementSchemaType as XmlSchemaComplexType);
+                if (arrayItem != null)
+                {
+                    // A wrapper of one repeated element and nothing else is an array of that element.
+                    string itemType = arrayItem.ElementSchemaType is XmlSchemaComplexType itemComplexType
+                        ? GetClassName(itemComplexType, arrayItem.QualifiedName.Name)
+                        : GetSimpleTypeName(arrayItem.ElementSchemaType);
+                    source.AppendLine("        [XmlArray(\"" + element.QualifiedName.Name + "\", Namespace = \"" + element.QualifiedName.Namespace + "\")]");
+                    source.AppendLine("        [XmlArrayItem(\"" + arrayItem.QualifiedName.Name + "\", Namespace = \"" + arrayItem.QualifiedName.Namespace + "\")]");
+                    source.AppendLine("        public " + itemType + "[] " + GetMemberName(element.QualifiedName.Name, memberNames) + " { get; set; }");
+                    return;
+                }
                 if (element.ElementSchemaType is XmlSchemaComplexType complexType)
                     typeName = GetClassName(complexType, element.QualifiedName.Name);
                 else
@@ -226,6 +238,14 @@ namespace TorveNor.Design.DataStructure
                 string nullable = typeName.EndsWith("?") ? ", IsNullable = true" : string.Empty;
                 source.AppendLine("        [XmlElement(\"" + element.QualifiedName.Name + "\", Namespace = \"" + element.QualifiedName.Namespace + "\"" + nullable + ")]");
                 source.AppendLine("        public " + typeName + (repeats ? "[]" : string.Empty) + " " + memberName + " { get; set; }");
+            }
+
+            private static XmlSchemaElement GetArrayItem(XmlSchemaComplexType complexType)
+            {
+                if (complexType == null || complexType.AttributeUses.Count > 0 || complexType.ContentType != XmlSchemaContentType.ElementOnly
+                    || !(complexType.ContentTypeParticle is XmlSchemaSequence sequence) || sequence.MaxOccurs > 1 || sequence.Items.Count != 1)
+                    return null;
+                return sequence.Items[0] is XmlSchemaElement item && item.MaxOccurs > 1 ? item : null;
             }
 
             private string GetMemberName(string name, HashSet<string> memberNames)
@@ -279,6 +299,7 @@ namespace TorveNor.Design.DataStructure
                 case XmlTypeCode.UnsignedByte:
                     return "byte";
                 case XmlTypeCode.DateTime:
+                case XmlTypeCode.Date:
                     return "DateTime";
                 case XmlTypeCode.Base64Binary:
                 case XmlTypeCode.HexBinary:

@@ -33,7 +33,7 @@ namespace TorveNor.Design.DataStructure
             {
                 using (XmlReader reader = XmlReader.Create(new MemoryStream(entity.XmlData)))
                 {
-                    schemas = new XmlSchemaInference().InferSchema(reader);
+                    schemas = new XmlSchemaInference { TypeInference = XmlSchemaInference.InferenceOption.Relaxed }.InferSchema(reader);
                 }
                 schemas.Compile();
             }
