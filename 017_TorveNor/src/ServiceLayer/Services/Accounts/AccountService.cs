@@ -297,6 +297,11 @@ namespace TorveNor.ServiceLayer.Services.Accounts
         /// </summary>
         public SessionUserContext LoginUser(AbstractUserContext context)
         {
+            return LoginUser(context, null);
+        }
+
+        private SessionUserContext LoginUser(AbstractUserContext context, string userIPAddress)
+        {
             if (context == null)
             {
                 throw new NullContextException();
@@ -306,7 +311,46 @@ namespace TorveNor.ServiceLayer.Services.Accounts
             {
                 throw new InvalidUserAndPasswordException("The user could not be logged in.");
             }
-            return new SessionUserContext { SessionValue = sessionId };
+            SessionUserContext session = new SessionUserContext { SessionValue = sessionId };
+            if (!(context is SessionUserContext))
+            {
+                RunLoginUserFlow(session, userIPAddress);
+            }
+            return session;
+        }
+
+        /// <summary>
+        /// Runs the portal's login user flow (PortalSettings.LoginUserFlowId), when one is set, as
+        /// the account just logged in, with the login as its input; an error of the flow is logged
+        /// and does not stop the login.
+        /// </summary>
+        private static void RunLoginUserFlow(SessionUserContext session, string userIPAddress)
+        {
+            string flowId = ModuleSettingsAccessor<PortalSettings>.GetSettings().LoginUserFlowId;
+            if (string.IsNullOrEmpty(flowId))
+            {
+                return;
+            }
+            Account account = session.GetAccount();
+            LoginUserInfo info = new LoginUserInfo
+            {
+                AccountId = account.AccountID,
+                LoginDate = DateUtilities.Now(),
+                AccountEmailAddress = account.EmailAddress,
+                AccountUserIdentifier = account.UserIdentifier,
+                IPAddress = userIPAddress
+            };
+            try
+            {
+                using (UserContextHolder.Register(session))
+                {
+                    TorveNor.Design.Flow.FlowEngine.StartSyncFlow(flowId, new ContextData.DataPair(LoginFlowBehavior.LOGIN_USER_INFO, info));
+                }
+            }
+            catch (Exception e)
+            {
+                log.Error(e, "The login user flow " + flowId + " failed.");
+            }
         }
 
         /// <summary>
@@ -324,7 +368,7 @@ namespace TorveNor.ServiceLayer.Services.Accounts
             {
                 throw new UserNotAuthorizedException(string.Format("Logins from address '{0}' are not allowed for this account.", userIPAddress));
             }
-            SessionUserContext session = LoginUser(context);
+            SessionUserContext session = LoginUser(context, userIPAddress);
             SessionDataStorage sessionData = SessionService.Instance.GetSessionData(session.SessionValue);
             if (sessionData != null && !string.IsNullOrEmpty(userIPAddress))
             {

@@ -1957,6 +1957,20 @@ namespace TorveNor.ServiceLayer.Services.Portal
             set { defaultGroupIds = value; }
         }
 
+        [ORMField]
+        private string loginUserFlowId;
+
+        /// <summary>
+        /// Id of the flow (Login User Flow behavior) that runs each time a user logs in.
+        /// </summary>
+        [DataMember]
+        [PropertyClassification(new string[] { "Login" }, "Login User Flow", 7)]
+        public string LoginUserFlowId
+        {
+            get { return loginUserFlowId; }
+            set { loginUserFlowId = value; }
+        }
+
         /// <summary>
         /// The groups of DefaultGroupIds that exist.
         /// </summary>
