@@ -211,6 +211,14 @@ namespace TorveNor.Design.DataStructure
             UpdateDataStructureCodeBuckets();
         }
 
+        /// <summary>
+        /// As RemoveDataStructureByNamespaceAndName, for the type's full name (namespace and name).
+        /// </summary>
+        public void RemoveDataStructureByName(AbstractUserContext user, string fullname)
+        {
+            RemoveDataStructureByNamespaceAndName(user, null, fullname);
+        }
+
         #region Edit sessions
 
         /// <summary>

@@ -181,7 +181,7 @@ namespace Decisions.UnitTests.Tests.Design.InputData
 				string textInputId = session.InputDiagrams.First(item => item.DataDescription.Name == "text").Id;
 
 				//assert
-				DataDesignerService.Instance.GetPropertiesSnapshot(user, session.SessionId, DataDesignerSurfaceType.Input, textInputId);
+				DataDesignerService.Instance.GetPropertiesSnapshot(user, session.SessionId, DataDesignerSurfaceType.Input, textInputId, false);
 				return false;
 			});
 		}
@@ -195,7 +195,7 @@ namespace Decisions.UnitTests.Tests.Design.InputData
 				string outputTextId = session.OutputDiagrams.First(item => item.DataDescription.Name == "output_text").Id;
 
 				//assert
-				DataDesignerService.Instance.GetPropertiesSnapshot(user, session.SessionId, DataDesignerSurfaceType.Output, outputTextId);
+				DataDesignerService.Instance.GetPropertiesSnapshot(user, session.SessionId, DataDesignerSurfaceType.Output, outputTextId, false);
 				return false;
 			});
 		}
@@ -227,7 +227,7 @@ namespace Decisions.UnitTests.Tests.Design.InputData
 			DataDescription dateTimeList = new DataDescription(typeof(DateTime), "datetime_list_added_rom_test", true);
 
 			// FlowAssertion.AddInputDataViaDesigner saves the session by default, as the call in
-			// AddInputAndCancel shows by passing doSaveSession: false.
+			// AddInputAndCancel shows by passing saveDataDesignerSession: false.
 			FlowAssertion.AddInputDataViaDesigner(sessionId, new[] { stringData, stringListData, dateTimeList });
 
 			// assert
@@ -281,7 +281,7 @@ namespace Decisions.UnitTests.Tests.Design.InputData
 			DataDescription stringListData = new DataDescription(typeof(string), "string_list_added_rom_test", true);
 
 			FlowAssertion.AddInputDataViaDesigner(sessionId, new[] { stringData, stringListData },
-				doSaveSession: false);
+				saveDataDesignerSession: false);
 
 			// assert
 			Flow flow = BaseEditService<Flow, FlowStep>.GetFlowFromSession(sessionId);
@@ -452,7 +452,7 @@ namespace Decisions.UnitTests.Tests.Design.InputData
 			string sessionId = FlowAssertion.OpenFlowEditSession(user, TestFlowId);
 			// Applying the design pattern to the flow's start step ties the flow to that pattern
 			// before the pattern's outputs are edited.
-			MappingContext context = new MappingContext { Type = MappingContextType.FlowStep, SessionId = sessionId };
+			MappingContext context = new MappingContext { Type = MappingContextType.Flow, SessionId = sessionId };
 			CommonDesignerService.Instance.ApplyDesignPattern(user, context, DesignPatternId);
 
 			// act
@@ -527,7 +527,7 @@ namespace Decisions.UnitTests.Tests.Design.InputData
 				FrameworkUnitTestAssertion.AssertEqual(session.InputDiagrams[0].DataDescription.Name, "changed name: API");
 
 				// trigger recreation
-				ContextProviderService.Instance.EditComplete(user, node.EditingContextId);
+				ContextProviderService.Instance.EditComplete(user, node.EditingContextId, EditCompleteType.Saved);
 
 				session = DataDesignerService.GetSession(originalSessionId); // refresh the session
 				FrameworkUnitTestAssertion.AssertEqual(session.InputDiagrams[0].DataDescription.Name, "changed name: API");
@@ -575,7 +575,7 @@ namespace Decisions.UnitTests.Tests.Design.InputData
 			// assert
 			DataDesignerAssert.EditFlowInputData(sessionId, (session, flow) =>
 			{
-				// impactIsChangedSession: true is passed to both the add and the delete. The
+				// ignoreChanges: true is passed to both the add and the delete. The
 				// change flag is read between the two calls and must still be clear.
 				DiagramDisplayData diagram = DataDesignerService.Instance.AddDiagram(user, session.SessionId, DataDesignerSurfaceType.Input, new AddDiagramDisplayData
 				{
@@ -583,9 +583,9 @@ namespace Decisions.UnitTests.Tests.Design.InputData
 					FullTypeName = "System.String",
 					IsList = false,
 					View = new DiagramView(),
-				}, impactIsChangedSession: true);
+				}, ignoreChanges: true);
 				bool hasChanges = DataDesignerService.Instance.HasChanges(user, session.SessionId);
-				DataDesignerService.Instance.DeleteDiagrams(user, session.SessionId, DataDesignerSurfaceType.Input, new[] { diagram.Id }, impactIsChangedSession: true);
+				DataDesignerService.Instance.DeleteDiagrams(user, session.SessionId, DataDesignerSurfaceType.Input, new[] { diagram.Id }, ignoreChanges: true);
 
 				FrameworkUnitTestAssertion.Assert(!hasChanges, "Session should not have changes after adding diagram if impactIsChangedSession parameter is false");
 
@@ -948,7 +948,7 @@ namespace Decisions.UnitTests.Tests.Design.InputData
 					// Save not empty diagram
 					DataDesignerService.Instance.SaveSession(user, session.SessionId);
 
-					SurfaceObject flowSurfaceObject = BaseEditService<Flow, FlowStep>.GetFlowFromSession(flowSessionId).InputDataSurface;
+					DataDesignerSurface flowSurfaceObject = BaseEditService<Flow, FlowStep>.GetFlowFromSession(flowSessionId).InputDataSurface;
 					// Saving drops the diagram with the empty name from the flow, leaving one. The
 					// session keeps its own surface with two diagrams, which shows the flow and
 					// the session do not share one object.
@@ -1143,7 +1143,7 @@ namespace Decisions.UnitTests.Tests.Design.InputData
 			FlowAssertion.CreateAssertAndDelete((flowSessionId, flow) =>
 			{
 				// have to do actual guarded designer edit, so calling the actual API
-				MappingContext context = new MappingContext { Type = MappingContextType.FlowStep, SessionId = flowSessionId };
+				MappingContext context = new MappingContext { Type = MappingContextType.Flow, SessionId = flowSessionId };
 				CommonDesignerService.Instance.ApplyDesignPattern(user, context, DesignPatternId);
 
 				FlowStep endStep = flow.GetStepsOfType(typeof(EndStep)).First();

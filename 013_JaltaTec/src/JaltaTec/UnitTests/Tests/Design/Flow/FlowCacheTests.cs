@@ -249,21 +249,20 @@ namespace JaltaTec.UnitTests.Tests.Design.Flow
                     {
                         //change a value in the flow
                         var reg = new ORM<ElementRegistration>().Fetch(flowId, false, false);
-                        // Read with CreateReadWrite so the flow graph can be changed and written
-                        // back through flow.Write().
-                        var flow = reg.GetData(false).Read<Flow>(ReferenceUpdatePolicy.CreateReadWrite);
+                        // Read a copy of the flow graph that can be changed and written back.
+                        var flow = WritableHelper.Read<Flow>(reg.GetData(false));
 
                         var steps = flow.GetStepsOfType(typeof(InvokeMethodStep));
                         // Assumes the stored flow has at least one InvokeMethodStep and that the
                         // first one has a constant mapping named "value". If either is missing,
                         // this throws inside the job, secondToken stays null and the wait loop
                         // times out.
-                        var inputMapping = (((InvokeMethodStep)steps[0]).InputMapping).FirstOrDefault(m => m.InputDataName == "value") as ConstantInputMapping; ;
+                        var inputMapping = steps[0].InputMapping.FirstOrDefault(m => m.InputDataName == "value") as ConstantInputMapping; ;
                         // A fresh Guid makes the constant differ from the value used in the first
                         // run. The final assertion compares the two tokens, so it depends on this
                         // value changing.
                         inputMapping.Value = Guid.NewGuid().ToString();
-                        TorveNor.ServiceLayer.Services.ConfigurationStorage.ConfigurationStorageService.Instance.SaveWithConfigurationData(new SystemUserContext(), reg, flow.Write());
+                        TorveNor.ServiceLayer.Services.ConfigurationStorage.ConfigurationStorageService.Instance.SaveWithConfigurationData(new SystemUserContext(), reg, WritableHelper.Write(flow));
 
                         TorveNor.ThreadJobService.AddToQueue(DateTime.Now, new TorveNor.DefaultThreadJob(() =>
                         {

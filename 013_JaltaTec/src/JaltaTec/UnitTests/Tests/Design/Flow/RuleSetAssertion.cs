@@ -40,7 +40,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Flow
             {
                 // Deletes the rule set even when the callback's assertions fail, so repeated runs
                 // start from a parent with no leftover rule set.
-                FolderService.Instance.DeleteFolder(acToUse, ruleSetId);
+                FolderService.Instance.DeleteFolder(acToUse, ruleSetId, false);
             }
         }
 
