@@ -164,7 +164,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Reporting
     /// </summary>
     [AutoRegisterReportElement("Movie Data with Server-Side Paging", "Custom")]
     [Writable]
-    public class ServerSidePagingDataSource : AbstractCustomDataSource
+    public class ServerSidePagingDataSource : AbstractCustomDataSource, ICustomReportDataSourceWithPaging
     {
         public override ReportFieldData[] ReportFields
         {
@@ -194,7 +194,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Reporting
         /// Counts every row of the table. The filters argument is not used, so the total is
         /// unfiltered.
         /// </summary>
-        public override int? GetTotalNumberOfRows(IReportFilter[] filters)
+        public int? GetTotalNumberOfRows(IReportFilter[] filters)
         {
             CompositeSelectStatement selectStatement = new CompositeSelectStatement(new CompositeSelectStatement.TableDefinition("tests_dvd_titles"));
             
@@ -205,7 +205,16 @@ namespace JaltaTec.UnitTests.Tests.Design.Reporting
             }
         }
 
-        public override DataTable GetDataForPage(DataTable table, IReportFilter[] filters, int? limitCount, int pageIndex, DataPair[] sortingInfo, Func<DataRow, bool> rowHandler)
+        /// <summary>
+        /// The report reads a paging source through GetDataForPage; this is the interface's older
+        /// entry, one page without sorting.
+        /// </summary>
+        public override DataTable GetData(DataTable currentTable, IReportFilter[] filters, int? limitCount, int pageIndex)
+        {
+            return GetDataForPage(currentTable, filters, limitCount, pageIndex, new DataPair[0], null);
+        }
+
+        public DataTable GetDataForPage(DataTable table, IReportFilter[] filters, int? limitCount, int pageIndex, DataPair[] sortingInfo, Func<DataRow, bool> rowHandler)
         {
             if (null == table)
             {
