@@ -366,7 +366,7 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Designer
                     FrameworkUnitTestAssertion.Assert(contextMenu.HasSubCategoryActionPresent(makeDesignPatternAction), $"Fail: Flow does not have action '{makeDesignPatternAction}'");
                     contextMenu.ClickOnSubCategoryAction(makeDesignPatternAction);
 
-                    StringActionHandler handler = new StringActionHandler(homePage, GetTextType.String, makeDesignPatternAction);
+                    StringActionHandler handler = new StringActionHandler(homePage, GetTextType.ShortText, makeDesignPatternAction);
                     handler.Text = newDesignPatternName;
                     handler.ClickOnOkButton();
                     homePage.WaitUntilSpinnerGone();

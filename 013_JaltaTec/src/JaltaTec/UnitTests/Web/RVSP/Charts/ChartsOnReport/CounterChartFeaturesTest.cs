@@ -77,10 +77,10 @@ namespace JaltaTec.UnitTests.Web.RVSP.Charts.ChartsOnReport
         {
             WebTestRunner.RunTest(driver =>
             {
-                // The expected counter is the number of accounts of System type, read from the
+                // The expected counter is the number of machine accounts, read from the
                 // account service before the browser work, so it matches the grid only if the
                 // search for "Machine" lists the same accounts.
-                Account[] allMachine = ((IBaseEntityService<Account>)AccountService.Instance).GetAll(UserContextHolder.GetCurrent()).Where(s => s.UserType == AccountType.System).ToArray();
+                Account[] allMachine = ((IBaseEntityService<Account>)AccountService.Instance).GetAll(UserContextHolder.GetCurrent()).Where(s => s.UserType == AccountType.Machine).ToArray();
                 int expectedCounterValue = allMachine.Length;
                 WebDriverWait waitableDriver = new WebDriverWait(driver, TimeSpan.FromSeconds(60));
                 HomePage homePage = new HomePage(driver);

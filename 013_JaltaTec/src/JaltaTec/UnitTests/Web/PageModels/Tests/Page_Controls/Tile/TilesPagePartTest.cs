@@ -540,17 +540,17 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Page_Controls.Tile
                 startDateTile.AssertLineText(3, DateRangeHelper.Tomorrow.AddDays(15).ToShortDateString());
                 // Year options are chosen through the shared filter helper with their menu label.
                 // The day count must match the year's length, 365 or 366.
-                DateRangeFilterPartTest.SelectFilterOption(homePage, DateRangeTypes.thisYear, "This Year");
+                DateRangeFilterPartTest.SelectFilterOption(homePage, DateRangeTypes.ThisYear, "This Year");
                 homePage.WaitUntilSpinnerGone();
                 DateRangeHelper.AssertDatesInThisYear(DateRangeHelper.StringToDateTime(new string[] { startDateTile.GetLineText(1), startDateTile.GetLineText(3) }, "en-US"));
                 int noOfDays = DateRangeHelper.GetNumberOfDaysInYear(DateTime.Now.Year);
                 daysTile.AssertLineText(0, noOfDays.ToString());
-                DateRangeFilterPartTest.SelectFilterOption(homePage, DateRangeTypes.lastYear, "Last Year");
+                DateRangeFilterPartTest.SelectFilterOption(homePage, DateRangeTypes.LastYear, "Last Year");
                 homePage.WaitUntilSpinnerGone();
                 DateRangeHelper.AssertDatesInLastYear(DateRangeHelper.StringToDateTime(new string[] { startDateTile.GetLineText(1), startDateTile.GetLineText(3) }, "en-US"));
                 noOfDays = DateRangeHelper.GetNumberOfDaysInYear(DateTime.Now.Year - 1);
                 daysTile.AssertLineText(0, noOfDays.ToString());
-                DateRangeFilterPartTest.SelectFilterOption(homePage, DateRangeTypes.nextYear, "Next Year");
+                DateRangeFilterPartTest.SelectFilterOption(homePage, DateRangeTypes.NextYear, "Next Year");
                 homePage.WaitUntilSpinnerGone();
                 noOfDays = DateRangeHelper.GetNumberOfDaysInYear(DateTime.Now.Year + 1);
                 daysTile.AssertLineText(0, noOfDays.ToString());
