@@ -57,43 +57,43 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
                 DateTime dobToBeVerified = new DateTime(1992, 11, 14, 11, 15, 30);
 
                 // Verify date time values as per the formatting using GetFormattedDateTimeValue and GetCellValue
-                string expectedValue = firstDataGridWithDateTimeColumn.AdvancedGridView.GetFormattedDateTimeValue(DateTimeFormat.ShortDateAndTime, dobToBeVerified, cultureInfo, null);
+                string expectedValue = firstDataGridWithDateTimeColumn.AdvancedGridView.GetFormattedDateTimeValue(DateTimeFormat.ShortDateTime, dobToBeVerified, cultureInfo, null);
                 string actualValue = firstDataGridWithDateTimeColumn.AdvancedGridView.GetCellValue("0", "DOB", 0, true);
                 // Compared as exact strings, so any change in separators or spacing between the
                 // culture and the grid counts as a failure.
-                FrameworkUnitTestAssertion.Assert(expectedValue.Equals(actualValue),  "Fail: Formatted datetime value according to DateTimeFormat - '" + DateTimeFormat.ShortDateAndTime.ToString() + "' does not matched. Expected is '" + expectedValue + "' and actual is '" + actualValue + "'");
+                FrameworkUnitTestAssertion.Assert(expectedValue.Equals(actualValue),  "Fail: Formatted datetime value according to DateTimeFormat - '" + DateTimeFormat.ShortDateTime.ToString() + "' does not matched. Expected is '" + expectedValue + "' and actual is '" + actualValue + "'");
 
                 expectedValue = firstDataGridWithDateTimeColumn.AdvancedGridView.GetFormattedDateTimeValue(DateTimeFormat.ShortDate, dobToBeVerified, cultureInfo, null);
                 actualValue = firstDataGridWithDateTimeColumn.AdvancedGridView.GetCellValue("0", "DOB", 1, true);
                 FrameworkUnitTestAssertion.Assert(expectedValue.Equals(actualValue), "Fail: Formatted datetime value according to DateTimeFormat - '" + DateTimeFormat.ShortDate.ToString() + "' does not matched. Expected is '" + expectedValue + "' and actual is '" + actualValue + "'");
 
-                expectedValue = firstDataGridWithDateTimeColumn.AdvancedGridView.GetFormattedDateTimeValue(DateTimeFormat.FullDate, dobToBeVerified, cultureInfo, null);
+                expectedValue = firstDataGridWithDateTimeColumn.AdvancedGridView.GetFormattedDateTimeValue(DateTimeFormat.LongDate, dobToBeVerified, cultureInfo, null);
                 actualValue = firstDataGridWithDateTimeColumn.AdvancedGridView.GetCellValue("0", "DOB", 2, true);
-                FrameworkUnitTestAssertion.Assert(expectedValue.Equals(actualValue), "Fail: Formatted datetime value according to DateTimeFormat - '" + DateTimeFormat.FullDate.ToString() + "' does not matched. Expected is '" + expectedValue + "' and actual is '" + actualValue + "'");
+                FrameworkUnitTestAssertion.Assert(expectedValue.Equals(actualValue), "Fail: Formatted datetime value according to DateTimeFormat - '" + DateTimeFormat.LongDate.ToString() + "' does not matched. Expected is '" + expectedValue + "' and actual is '" + actualValue + "'");
 
                 expectedValue = secondDataGridWithDateTimeColumn.AdvancedGridView.GetFormattedDateTimeValue(DateTimeFormat.ShortTime, dobToBeVerified, cultureInfo, null);
                 actualValue = secondDataGridWithDateTimeColumn.AdvancedGridView.GetCellValue("0", "DOB", 0, true);
                 FrameworkUnitTestAssertion.Assert(expectedValue.Equals(actualValue), "Fail: Formatted datetime value according to DateTimeFormat - '" + DateTimeFormat.ShortTime.ToString() + "' does not matched. Expected is '" + expectedValue + "' and actual is '" + actualValue + "'");
 
-                expectedValue = secondDataGridWithDateTimeColumn.AdvancedGridView.GetFormattedDateTimeValue(DateTimeFormat.FullTime, dobToBeVerified, cultureInfo, null);
+                expectedValue = secondDataGridWithDateTimeColumn.AdvancedGridView.GetFormattedDateTimeValue(DateTimeFormat.LongTime, dobToBeVerified, cultureInfo, null);
                 actualValue = secondDataGridWithDateTimeColumn.AdvancedGridView.GetCellValue("0", "DOB", 1, true);
-                FrameworkUnitTestAssertion.Assert(expectedValue.Equals(actualValue), "Fail: Formatted datetime value according to DateTimeFormat - '" + DateTimeFormat.FullTime.ToString() + "' does not matched. Expected is '" + expectedValue + "' and actual is '" + actualValue + "'");
+                FrameworkUnitTestAssertion.Assert(expectedValue.Equals(actualValue), "Fail: Formatted datetime value according to DateTimeFormat - '" + DateTimeFormat.LongTime.ToString() + "' does not matched. Expected is '" + expectedValue + "' and actual is '" + actualValue + "'");
 
-                expectedValue = secondDataGridWithDateTimeColumn.AdvancedGridView.GetFormattedDateTimeValue(DateTimeFormat.LongDateAndTime, dobToBeVerified, cultureInfo, null);
+                expectedValue = secondDataGridWithDateTimeColumn.AdvancedGridView.GetFormattedDateTimeValue(DateTimeFormat.LongDateTime, dobToBeVerified, cultureInfo, null);
                 actualValue = secondDataGridWithDateTimeColumn.AdvancedGridView.GetCellValue("0", "DOB", 2, true);
-                FrameworkUnitTestAssertion.Assert(expectedValue.Equals(actualValue), "Fail: Formatted datetime value according to DateTimeFormat - '" + DateTimeFormat.LongDateAndTime.ToString() + "' does not matched. Expected is '" + expectedValue + "' and actual is '" + actualValue + "'");
+                FrameworkUnitTestAssertion.Assert(expectedValue.Equals(actualValue), "Fail: Formatted datetime value according to DateTimeFormat - '" + DateTimeFormat.LongDateTime.ToString() + "' does not matched. Expected is '" + expectedValue + "' and actual is '" + actualValue + "'");
 
-                expectedValue = thirdDataGridWithDateTimeColumn.AdvancedGridView.GetFormattedDateTimeValue(DateTimeFormat.FullDateAndTime, dobToBeVerified, cultureInfo, null);
+                expectedValue = thirdDataGridWithDateTimeColumn.AdvancedGridView.GetFormattedDateTimeValue(DateTimeFormat.FullDateTime, dobToBeVerified, cultureInfo, null);
                 actualValue = thirdDataGridWithDateTimeColumn.AdvancedGridView.GetCellValue("0", "DOB", 0, true);
-                FrameworkUnitTestAssertion.Assert(expectedValue.Equals(actualValue), "Fail: Formatted datetime value according to DateTimeFormat - '" + DateTimeFormat.FullDateAndTime.ToString() + "' does not matched. Expected is '" + expectedValue + "' and actual is '" + actualValue + "'");
+                FrameworkUnitTestAssertion.Assert(expectedValue.Equals(actualValue), "Fail: Formatted datetime value according to DateTimeFormat - '" + DateTimeFormat.FullDateTime.ToString() + "' does not matched. Expected is '" + expectedValue + "' and actual is '" + actualValue + "'");
 
-                expectedValue = thirdDataGridWithDateTimeColumn.AdvancedGridView.GetFormattedDateTimeValue(DateTimeFormat.YearAndMonth, dobToBeVerified, cultureInfo, null);
+                expectedValue = thirdDataGridWithDateTimeColumn.AdvancedGridView.GetFormattedDateTimeValue(DateTimeFormat.YearMonth, dobToBeVerified, cultureInfo, null);
                 actualValue = thirdDataGridWithDateTimeColumn.AdvancedGridView.GetCellValue("0", "DOB", 1, true);
-                FrameworkUnitTestAssertion.Assert(expectedValue.Equals(actualValue), "Fail: Formatted datetime value according to DateTimeFormat - '" + DateTimeFormat.YearAndMonth.ToString() + "' does not matched. Expected is '" + expectedValue + "' and actual is '" + actualValue + "'");
+                FrameworkUnitTestAssertion.Assert(expectedValue.Equals(actualValue), "Fail: Formatted datetime value according to DateTimeFormat - '" + DateTimeFormat.YearMonth.ToString() + "' does not matched. Expected is '" + expectedValue + "' and actual is '" + actualValue + "'");
 
-                expectedValue = thirdDataGridWithDateTimeColumn.AdvancedGridView.GetFormattedDateTimeValue(DateTimeFormat.MonthAndDay, dobToBeVerified, cultureInfo, null);
+                expectedValue = thirdDataGridWithDateTimeColumn.AdvancedGridView.GetFormattedDateTimeValue(DateTimeFormat.MonthDay, dobToBeVerified, cultureInfo, null);
                 actualValue = thirdDataGridWithDateTimeColumn.AdvancedGridView.GetCellValue("0", "DOB", 2, true);
-                FrameworkUnitTestAssertion.Assert(expectedValue.Equals(actualValue), "Fail: Formatted datetime value according to DateTimeFormat - '" + DateTimeFormat.MonthAndDay.ToString() + "' does not matched. Expected is '" + expectedValue + "' and actual is '" + actualValue + "'");
+                FrameworkUnitTestAssertion.Assert(expectedValue.Equals(actualValue), "Fail: Formatted datetime value according to DateTimeFormat - '" + DateTimeFormat.MonthDay.ToString() + "' does not matched. Expected is '" + expectedValue + "' and actual is '" + actualValue + "'");
 
                 expectedValue = fourthDataGridWithDateTimeColumn.AdvancedGridView.GetFormattedDateTimeValue(DateTimeFormat.Year, dobToBeVerified, cultureInfo, null);
                 actualValue = fourthDataGridWithDateTimeColumn.AdvancedGridView.GetCellValue("0", "DOB", 0, true);
