@@ -85,6 +85,22 @@ namespace TorveNor.Design.Properties.Attributes
             this.StringElementType = elementType;
         }
 
+        /// <summary>
+        /// The editor chosen by name at runtime (RuntimeSelectablePropertyEditorHelper.CreateEditor)
+        /// picks any of the element types whose references it edits.
+        /// </summary>
+        public ElementRegistrationPickerEditorWithReference()
+            : base(new[]
+            {
+                TorveNor.ServiceLayer.Services.ConfigurationStorage.ElementType.Flow,
+                TorveNor.ServiceLayer.Services.ConfigurationStorage.ElementType.Report,
+                TorveNor.ServiceLayer.Services.ConfigurationStorage.ElementType.Rule,
+                TorveNor.ServiceLayer.Services.ConfigurationStorage.ElementType.TruthTable,
+                TorveNor.ServiceLayer.Services.ConfigurationStorage.ElementType.Form,
+            })
+        {
+        }
+
         public override System.Type TypeOverride
         {
             get
