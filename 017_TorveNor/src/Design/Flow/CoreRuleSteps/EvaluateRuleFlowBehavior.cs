@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using TorveNor.Design.Flow.Mapping;
+using TorveNor.Design.Flow.StepImplementations;
 
 namespace TorveNor.Design.Flow.CoreRuleSteps
 {
@@ -24,6 +25,18 @@ namespace TorveNor.Design.Flow.CoreRuleSteps
             {
                 return "SyncFlow";
             }
+        }
+
+        /// <summary>
+        /// Each end step of the flow outputs the one true/false value, named as a rule's result.
+        /// </summary>
+        public override void OnBehaviorAssigned(Flow f)
+        {
+            foreach (AbstractFlowStep end in f.GetStepsOfType(typeof(EndStep)))
+            {
+                end.GetStep<EndStep>().SetInputData(new DataDescription[] { new DataDescription(typeof(bool), "Result") });
+            }
+            base.OnBehaviorAssigned(f);
         }
 
         public override string GetUserMessage(Flow f)
