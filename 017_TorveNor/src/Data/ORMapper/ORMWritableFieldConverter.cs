@@ -22,6 +22,10 @@ namespace TorveNor.Data.ORMapper
 				return;
 			}
 			object rawValue = ObjectGraphSerializer.Deserialize((byte[])value, DataGraph.ReferenceUpdatePolicy.ForceUpdate);
+			if (rawValue is WritableHolder holder)
+			{
+				rawValue = holder.Value;
+			}
 			accessor.SetValue(owner, rawValue);
 
 		}
@@ -32,6 +36,14 @@ namespace TorveNor.Data.ORMapper
 			if (value == null)
 			{
 				return null;
+			}
+			// An array of an interface or abstract type (items of several kinds, e.g. an assignment's
+			// escalation handlers) goes in a holder, whose items are written as writables; an array
+			// at the top is data-contract serialized, which knows none of the kinds.
+			Type elementType = value.GetType().GetElementType();
+			if (elementType != null && (elementType.IsInterface || elementType.IsAbstract))
+			{
+				value = new WritableHolder() { Value = value };
 			}
 			return ObjectGraphSerializer.Serialize(value);
 		}

@@ -124,6 +124,9 @@ namespace TorveNor.ServiceLayer.Services.Assignments
         [ORMField]
         private DateTime? interactionStartedDate;
 
+        [WritableValue, ORMField]
+        private DateTime? nextCheckTime;
+
         [DataMember]
         public string AssignmentId
         {
@@ -203,6 +206,17 @@ namespace TorveNor.ServiceLayer.Services.Assignments
         {
             get { return isCurrent; }
             set { isCurrent = value; }
+        }
+
+        /// <summary>
+        /// The earliest of the escalation handlers' check times, worked out on save; null when
+        /// completed or when nothing is to be checked. AssignmentEscalationJob runs the checks due.
+        /// </summary>
+        [DataMember]
+        public DateTime? NextCheckTime
+        {
+            get { return nextCheckTime; }
+            set { nextCheckTime = value; }
         }
 
         [DataMember]
@@ -469,6 +483,18 @@ namespace TorveNor.ServiceLayer.Services.Assignments
                 assignmentType = handler.GetEntityShortName(this);
             }
             isCurrent = !completed && (!startDate.HasValue || startDate.Value <= DateUtilities.Now());
+            if (!completed)
+            {
+                // A new assignment starts its escalation as current or waiting for its start date;
+                // later states are set by AssignmentEscalationJob as their dates pass.
+                if (string.IsNullOrEmpty(State))
+                    State = isCurrent ? "Current" : "Pending Date";
+                if (!isCurrent && (escalationHandlers == null || escalationHandlers.Length == 0))
+                    escalationHandlers = new IAssignmentEscalationHandler[] { new StartDateAssignmentEscalationHandler() };
+            }
+            nextCheckTime = completed ? null : (escalationHandlers ?? new IAssignmentEscalationHandler[0])
+                .SelectMany(h => h.NextCheckDateTimes(new SystemUserContext(), this) ?? new AssignmentEscalationCheckData[0])
+                .Select(c => (DateTime?)c.When).Min();
             base.BeforeSave();
         }
 

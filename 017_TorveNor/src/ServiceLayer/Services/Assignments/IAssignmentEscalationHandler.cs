@@ -1,4 +1,5 @@
 using System;
+using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Utilities;
 
@@ -6,8 +7,9 @@ namespace TorveNor.ServiceLayer.Services.Assignments
 {
     /// <summary>
     /// Pluggable handler for assignment lifecycle events. Each method matches a state from
-    /// AssignmentHandlerEscalationType.
+    /// AssignmentHandlerEscalationType. Writable, as the assignment stores its handlers.
     /// </summary>
+    [Writable]
     public interface IAssignmentEscalationHandler
     {
         String ID { get; set; }
