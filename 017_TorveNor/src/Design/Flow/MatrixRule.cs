@@ -28,7 +28,7 @@ namespace TorveNor.Design.Flow
     /// element registration.
     /// </summary>
     [Writable]
-    public class MatrixRule : IRule, ISampleSetConsumer, IDesignPatternEntity, IDesignerTrackChange, IIntegrationConfigProvider, IEntityPathProvider, INotifyPropertyChanged, IValidationSource
+    public class MatrixRule : IRule, ISampleSetConsumer, IDesignPatternEntity, IDesignerTrackChange, IIntegrationConfigProvider, IEntityPathProvider, INotifyPropertyChanged, IValidationSource, IElementLinkProvider
     {
         /// <summary>
         /// The name of the single output of a matrix rule.
@@ -200,6 +200,15 @@ namespace TorveNor.Design.Flow
         public string[] GetEntityPath()
         {
             return GetElementRegistration()?.FolderFullPath?.Split('/') ?? new string[0];
+        }
+
+        /// <summary>
+        /// What the rule uses (its left and top flows, its cells' mappings, its data types): stored as
+        /// its dependencies when its registration is saved, and exported with it.
+        /// </summary>
+        public ElementUsageData[] GetElementUsages()
+        {
+            return ElementUsageDataHelper.GetUsageDataForMatrixRule(this);
         }
 
         #endregion
