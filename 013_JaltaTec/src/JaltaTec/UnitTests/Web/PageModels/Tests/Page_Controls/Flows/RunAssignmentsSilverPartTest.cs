@@ -419,7 +419,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Page_Controls.Flows
                     runAssignmentsSilverPartAssignedToDesigner.AssertLayerTransparency(50, "Fail: Transparent layer is not displayed in given size i.e. 50.");
 
                     // 7. Checks that assignment details text is displayed correctly according to  'Assignment Details Text Alignment' property.
-                    runAssignmentsSilverPartAssignedToDesigner.AssertAssignmentDetailsTextPosition(LabelVerticalAlignment.Up, "Fail: Assignment details text is not displayed at correct position.");
+                    runAssignmentsSilverPartAssignedToDesigner.AssertAssignmentDetailsTextPosition(LabelVerticalAlignment.Top, "Fail: Assignment details text is not displayed at correct position.");
 
                     // 8. Checks that assignment is getting loaded on page load, when run assignment silver part, has 'assigned to user through selection bus' property is set to designer user.
                     runAssignmentsSilverPartAssignedToOthers.AssertAssignmentDetailsText("Assingment For :- designer@sample.example", "Fail: Not getting expected assignment detail text.");
@@ -437,7 +437,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Page_Controls.Flows
                     runAssignmentsSilverPartAssignmentsDetailsTest.AssertLayerTransparency(10, "Fail: Transparent layer is not displayed in given size i.e. 10.");
                     
                     // 13. Checks that assignment details text is displayed correctly according to  'Assignment Details Text Alignment' property.
-                    runAssignmentsSilverPartAssignmentsDetailsTest.AssertAssignmentDetailsTextPosition(LabelVerticalAlignment.Down, "Fail: Assignment details text is not displayed at correct position.");
+                    runAssignmentsSilverPartAssignmentsDetailsTest.AssertAssignmentDetailsTextPosition(LabelVerticalAlignment.Bottom, "Fail: Assignment details text is not displayed at correct position.");
                     // 14. Checks that font-family is applied on assignment detail's text.
                     FrameworkUnitTestAssertion.Assert(runAssignmentsSilverPartAssignmentsDetailsTest.AsserttAssignmentDetailsFontFamily("TimesNewRoman"), "Fail: Given custom font-family is not applied on assignment detail's text.");
                     

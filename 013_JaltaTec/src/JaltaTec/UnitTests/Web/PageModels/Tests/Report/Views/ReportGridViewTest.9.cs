@@ -256,7 +256,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                     // The setting is changed and saved before the home page is created, so the
                     // report viewer opened below is loaded with this numbering option already in
                     // place.
-                    designerSettings.ReportRowNumbering = ReportRowNumberingOptions.OnReport;
+                    designerSettings.ReportRowNumbering = ReportRowNumberingOptions.Increment;
                     ModuleSettingsAccessor<PortalSettings>.SaveSettings();
                     HomePage homePage = new HomePage(driver, GRID_VIEW_FOLDER_ID, "List");
                     homePage.WaitForPortalSpinner();
@@ -314,7 +314,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                     // The second half repeats the same steps under the per-page option. The page
                     // and the report dialog are rebuilt after saving so the viewer picks up the
                     // new setting.
-                    designerSettings.ReportRowNumbering = ReportRowNumberingOptions.OnEveryPage; 
+                    designerSettings.ReportRowNumbering = ReportRowNumberingOptions.Reset; 
                     ModuleSettingsAccessor<PortalSettings>.SaveSettings();
                     homePage = new HomePage(driver, GRID_VIEW_FOLDER_ID, "List");
                     homePage.WaitForPortalSpinner();
