@@ -25,7 +25,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.PropertyGrid
                 // up is null if the edited object is not an UpdateProperty, and Store then throws.
                 up.Store();
             })
-            { DisplayType = ActionDisplayType.REGULAR });
+            { DisplayType = ActionDisplayType.Primary });
             return actions.ToArray();
         }
     }

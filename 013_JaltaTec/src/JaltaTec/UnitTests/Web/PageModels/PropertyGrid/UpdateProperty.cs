@@ -36,7 +36,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.PropertyGrid
 
         [DataMember]
         [PropertyClassificationAttribute(new string[] { "Data" }, "Name", -100)]
-        [EmptyStringRuleAttribute("Name is Required")]
+        [EmptyStringRule("Name is Required")]
         public override string EntityName { get { return base.EntityName; } set { base.EntityName = value; OnPropertyChanged(nameof(EntityName)); } }
 
         /// <summary>
@@ -148,7 +148,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.PropertyGrid
 
         [DataMember]
         [PropertyClassificationAttribute(3,"Memory",new string[] { "[Settings]" })]
-        [SelectStringEditorAttribute("MemoryValues", TorveNor.Design.Properties.SelectStringEditorType.ComboBox,true)]
+        [SelectStringEditorAttribute("MemoryValues", TorveNor.Design.Properties.SelectStringEditorType.DropdownList,true)]
         public String Memory { get; set; }
 
         /// <summary>
@@ -210,7 +210,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.PropertyGrid
         /// For an unrecognised phone, SetOS returns null, which leaves this required value empty.
         /// </summary>
         [DataMember]
-        [EmptyStringRuleAttribute("Value can not be empty", TorveNor.BreakLevel.Data)]
+        [EmptyStringRule("Value can not be empty", TorveNor.BreakLevel.Fatal)]
         [PropertyClassificationAttribute(5,"OeratingSystem",new string[] { "[Settings]" })]
         public String OperatingSystem { get { return operatingSystem; } set { operatingSystem = value; OnPropertyChanged(nameof(OperatingSystem)); } }
         private String SetOS(String mobile)
@@ -254,7 +254,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.PropertyGrid
         
         [DataMember]
         [PropertyClassificationAttribute(7, "Avalilable Colors", new string[] { "[Settings]" })]
-        [SelectStringEditorAttribute("ColorValues", TorveNor.Design.Properties.SelectStringEditorType.ComboBox, true)]
+        [SelectStringEditorAttribute("ColorValues", TorveNor.Design.Properties.SelectStringEditorType.DropdownList, true)]
         public String Colors { get; set; }
 
         private String[] ColorValues { get; set; }
@@ -645,7 +645,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.PropertyGrid
 
         [DataMember]
         [PropertyClassificationAttribute(new string[] { "Gaming Phones" }, "Video Quality", 8)]
-        [SelectStringEditorAttribute("VideoQualityValues", TorveNor.Design.Properties.SelectStringEditorType.ComboBox, true)]
+        [SelectStringEditorAttribute("VideoQualityValues", TorveNor.Design.Properties.SelectStringEditorType.DropdownList, true)]
         public String VideoQuality { get; set; }
 
         private String[] VideoQualityValues { get; set; }
@@ -728,7 +728,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.PropertyGrid
 
         [DataMember]
         [PropertyClassificationAttribute(new string[] { "Gaming Phones" }, "Wireless LAN", 11)]
-        [SelectStringEditorAttribute("WLAN_Values", TorveNor.Design.Properties.SelectStringEditorType.ComboBox, true)]
+        [SelectStringEditorAttribute("WLAN_Values", TorveNor.Design.Properties.SelectStringEditorType.DropdownList, true)]
         public String WLAN { get; set; }
         
         /// <summary>
@@ -803,7 +803,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.PropertyGrid
 
         [DataMember]
         [PropertyClassificationAttribute(new string[] { "Gaming Phones" }, "Network Speed", 14)]
-        [SelectStringEditorAttribute("SpeedValues", TorveNor.Design.Properties.SelectStringEditorType.ComboBox, true)]
+        [SelectStringEditorAttribute("SpeedValues", TorveNor.Design.Properties.SelectStringEditorType.DropdownList, true)]
         public string Speed { get; set; }
 
         /// <summary>
