@@ -3,6 +3,7 @@ using System.Threading;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.Flow;
+using TorveNor.Design.Flow.RuleAction;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Utilities;
@@ -22,11 +23,12 @@ namespace RalroRel.Tests
 		}
 
 		/// <summary>
-		/// A saved matrix rule's left flow is stored as its dependency (by the job the save queues) and
-		/// is exported with it, as the suite's MatrixRuleTests.ExportWithDependencies expects.
+		/// A saved matrix rule's left flow and the flow a cell's action runs are stored as its dependencies
+		/// (by the job the save queues) and are exported with it, as the suite's
+		/// MatrixRuleTests.ExportWithDependencies expects.
 		/// </summary>
 		[Fact]
-		public void AMatrixRulesFlowIsItsDependencyAndExportedWithIt()
+		public void AMatrixRulesFlowsAreItsDependenciesAndExportedWithIt()
 		{
 			Assert.Null(server.Failure);
 			SystemUserContext system = new SystemUserContext();
@@ -34,8 +36,10 @@ namespace RalroRel.Tests
 			{
 				string folder = FolderService.Instance.CreateSubFolder(system, SequentialGuid.NewGuid().ToString(), "Matrix Dependency Test " + Guid.NewGuid(), null, "COMPONENTS FOLDER");
 				string leftFlowId = ConfigurationStorageService.Instance.CreateFlowWithId(system, SequentialGuid.NewGuid().ToString(), folder, "Left");
+				string actionFlowId = ConfigurationStorageService.Instance.CreateFlowWithId(system, SequentialGuid.NewGuid().ToString(), folder, "Action");
 				string id = SequentialGuid.NewGuid().ToString();
-				MatrixRule matrixRule = new MatrixRule(id) { Name = "Dependency Test Matrix Rule", LeftFlowId = leftFlowId };
+				MatrixRule matrixRule = new MatrixRule(id) { Name = "Dependency Test Matrix Rule", LeftFlowId = leftFlowId, AllowActions = true };
+				matrixRule.AddAction(new RunFlowRuleAction(actionFlowId), "row", "column");
 				ConfigurationStorageService.Instance.SaveWithConfigurationData(system, new ElementRegistration
 				{
 					EntityFolderID = folder,
@@ -47,8 +51,12 @@ namespace RalroRel.Tests
 				for (DateTime until = DateTime.Now.AddSeconds(30); DateTime.Now < until && (ConfigurationStorageService.Instance.GetElementUsages(system, id) ?? new ElementRegistrationUsage[0]).Length == 0; Thread.Sleep(250))
 				{
 				}
-				Assert.Contains(ConfigurationStorageService.Instance.GetElementUsages(system, id) ?? new ElementRegistrationUsage[0], u => u.UsesId == leftFlowId);
-				Assert.Contains(ConfigurationStorageService.GetInternal(system, id).GetExportEntities(new IORMEntity[0]), e => e.GetPrimaryKeyValue() == leftFlowId);
+				IORMEntity[] exported = ConfigurationStorageService.GetInternal(system, id).GetExportEntities(new IORMEntity[0]);
+				foreach (string flowId in new[] { leftFlowId, actionFlowId })
+				{
+					Assert.Contains(ConfigurationStorageService.Instance.GetElementUsages(system, id) ?? new ElementRegistrationUsage[0], u => u.UsesId == flowId);
+					Assert.Contains(exported, e => e.GetPrimaryKeyValue() == flowId);
+				}
 			}
 		}
 	}

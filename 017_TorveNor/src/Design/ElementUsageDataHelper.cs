@@ -2,6 +2,7 @@ using TorveNor.ComponentData;
 using TorveNor.Design.DataStructure;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.Mapping;
+using TorveNor.Design.Flow.RuleAction;
 using TorveNor.Utilities;
 using TorveNor.Utilities.Data;
 using System.Collections.Generic;
@@ -161,6 +162,15 @@ namespace TorveNor.Design
                     // Unlike the flow and rule paths, a null result here is not replaced with an
                     // empty array.
                     results.AddRange(Flow.Mapping.Extenders.GetElementUsageData(cell.Mapping));
+                }
+            }
+
+            // A cell's actions link to the flows they run, as a rule's actions do.
+            if (matrixRule.AllowActions)
+            {
+                foreach (var provider in matrixRule.Intersections.SelectMany(cell => cell.Actions ?? new IRuleAction[0]).OfType<IElementLinkProvider>())
+                {
+                    results.AddRange(provider.GetElementUsages() ?? new ElementUsageData[0]);
                 }
             }
 
