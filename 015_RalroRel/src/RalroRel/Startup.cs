@@ -264,6 +264,10 @@ namespace RalroRel
 			{
 				t.UseMiddleware<PostCustomFormDataToFlowMiddleware>();
 			});
+			app.MapWhen( JalroTia.Middlewares.FlowRuleApiMiddleware.IsApiRequest, t =>
+			{
+				t.UseMiddleware<JalroTia.Middlewares.FlowRuleApiMiddleware>();
+			});
 		}
 		public void RegisterModulesHandlers( IApplicationBuilder app )
 		{
@@ -347,7 +351,7 @@ namespace RalroRel
 			services.AddSingleton<TorveNor.ServiceLayer.Services.ServiceInformation.ServiceInformationService>();     // Needed by the ServiceInformationController
 			services.AddSingleton<TorveNor.Utilities.FrameworkUnitTests.FrameworkUnitTestService>();                   // Needed by the FrameworkUnitTestController
 			services.AddSingleton<TorveNor.ServiceLayer.Services.Groups.GroupService>();                              // Needed by the GroupsController
-			services.AddSingleton<TorveNor.ServiceLayer.Services.APIService.FlowRuleExecutionAPIService>();            // Needed by the APIController
+			services.AddSingleton<TorveNor.ServiceLayer.Services.APIService.FlowRuleExecutionAPIService>();            // Needed by the FlowRuleApiMiddleware
 			services.AddSingleton<TorveNor.ServiceLayer.Services.Document.DocumentService>();                          // Needed by the GetDocumentController
 			services.AddSingleton<TorveNor.Design.Flow.CoreSteps.CustomFormBaseService>();                             // Needed by the GetDocumentController
 			services.AddSingleton<TorveNor.ServiceLayer.Services.Image.ImageService>();                                // Needed by the ImageController

@@ -1,0 +1,88 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Xml.Linq;
+using RalroRel.Helpers;
+using RalroRel.Utilities;
+using TorveNor.ServiceLayer.Services.APIService;
+using TorveNor.ServiceLayer.Utilities;
+using Microsoft.AspNetCore.Http;
+using Newtonsoft.Json.Linq;
+
+namespace JalroTia.Middlewares
+{
+    /// <summary>
+    /// Serves the portal's integration URLs "?FlowId={id}&amp;Action=api" (or RuleId, TruthTableId;
+    /// Action=webhook): runs the flow or rule through the FlowRuleExecutionAPIService and writes its
+    /// result in the output type asked for (outputtype=, JSON by default). The output type and the
+    /// credentials (SessionId, userid and password, AuthID, guest) come from the query string or the
+    /// posted JSON or XML; without them the caller is the signed-in user.
+    /// </summary>
+    public class FlowRuleApiMiddleware
+    {
+        private static readonly string[] idParameters = { "FlowId", "RuleId", "TruthTableId" };
+        private static readonly TorveNor.Log log = new TorveNor.Log("FlowRuleApiMiddleware");
+
+        RequestDelegate next;
+        public FlowRuleApiMiddleware(RequestDelegate next)
+        {
+            this.next = next;
+        }
+
+        /// <summary>
+        /// A request to the portal's root with an element id and Action=api or webhook.
+        /// </summary>
+        public static bool IsApiRequest(HttpContext context)
+        {
+            string action = context.Request.Query["Action"];
+            return string.IsNullOrEmpty(context.Request.Path.Value?.Trim('/'))
+                && (string.Equals(action, "api", StringComparison.OrdinalIgnoreCase) || string.Equals(action, "webhook", StringComparison.OrdinalIgnoreCase))
+                && idParameters.Any(p => context.Request.Query.ContainsKey(p));
+        }
+
+        public async Task Invoke(HttpContext context, FlowRuleExecutionAPIService flowRuleExecutionAPIService, UserContextUtilities userContextUtilities)
+        {
+            string body = null;
+            if (!HttpMethods.IsGet(context.Request.Method))
+            {
+                using (StreamReader reader = new StreamReader(context.Request.Body))
+                {
+                    body = await reader.ReadToEndAsync();
+                }
+            }
+            JObject json = FlowRuleExecutionAPIService.IsJson(body) ? JToken.Parse(body) as JObject : null;
+            XElement xml = FlowRuleExecutionAPIService.IsXML(body) ? XElement.Parse(body) : null;
+            Func<string, string> parameter = name => (string)context.Request.Query[name]
+                ?? json?.GetValue(name, StringComparison.OrdinalIgnoreCase)?.ToString()
+                ?? xml?.Elements().FirstOrDefault(e => string.Equals(e.Name.LocalName, name, StringComparison.OrdinalIgnoreCase))?.Value;
+
+            OutputType outputType;
+            if (!Enum.TryParse(parameter("outputtype"), true, out outputType))
+            {
+                outputType = OutputType.Json;
+            }
+            try
+            {
+                AbstractUserContext userContext = userContextUtilities.GetUserContext(new AuthParams
+                {
+                    AuthId = parameter("authid"),
+                    GuestAccount = parameter("guest"),
+                    SessionID = parameter("SessionId"),
+                    UserId = parameter("userid"),
+                    Password = parameter("password")
+                });
+                string id = idParameters.Select(p => (string)context.Request.Query[p]).FirstOrDefault(v => !string.IsNullOrEmpty(v));
+                RunApiResult result = flowRuleExecutionAPIService.GetRunApiResultWithMethod(userContext, id, body, Helpers.ConvertToDataPair(context.Request.Query).ToArray(), outputType,
+                    HttpMethods.IsGet(context.Request.Method) ? RequestType.Get : RequestType.Post, context.Request.QueryString.Value, context.Request.Method);
+                context.Response.ContentType = outputType == OutputType.Json || outputType == OutputType.RawJson ? "application/json" : outputType == OutputType.Raw ? "text/plain" : "text/xml";
+                await context.WriteCustomResponse(result.OutputDataString ?? string.Empty, 200);
+            }
+            catch (Exception ex)
+            {
+                log.Error(ex);
+                await context.WriteCustomResponse(ex.Message, 500);
+            }
+        }
+    }
+}
