@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Xml.Linq;
 using RalroRel.Helpers;
+using RalroRel.Security;
 using RalroRel.Utilities;
 using TorveNor.ServiceLayer.Services.APIService;
 using TorveNor.ServiceLayer.Utilities;
@@ -17,7 +18,7 @@ namespace JalroTia.Middlewares
     /// Action=webhook): runs the flow or rule through the FlowRuleExecutionAPIService and writes its
     /// result in the output type asked for (outputtype=, JSON by default). The output type and the
     /// credentials (SessionId, userid and password, AuthID, guest) come from the query string or the
-    /// posted JSON or XML; without them the caller is the signed-in user.
+    /// posted JSON or XML; without them the caller is the signed-in user (none: refused).
     /// </summary>
     public class FlowRuleApiMiddleware
     {
@@ -64,14 +65,19 @@ namespace JalroTia.Middlewares
             }
             try
             {
-                AbstractUserContext userContext = userContextUtilities.GetUserContext(new AuthParams
+                AuthParams authParams = new AuthParams
                 {
                     AuthId = parameter("authid"),
                     GuestAccount = parameter("guest"),
                     SessionID = parameter("SessionId"),
                     UserId = parameter("userid"),
                     Password = parameter("password")
-                });
+                };
+                // Without credentials only the signed-in user runs it, never the context the thread
+                // happens to hold.
+                bool hasCredentials = !string.IsNullOrEmpty(authParams.AuthId) || !string.IsNullOrEmpty(authParams.GuestAccount) || !string.IsNullOrEmpty(authParams.SessionID)
+                    || (!string.IsNullOrEmpty(authParams.UserId) && !string.IsNullOrEmpty(authParams.Password));
+                AbstractUserContext userContext = hasCredentials ? userContextUtilities.GetUserContext(authParams) : (context.User?.Identity as DecisionsIdentity)?.UserContext;
                 string id = idParameters.Select(p => (string)context.Request.Query[p]).FirstOrDefault(v => !string.IsNullOrEmpty(v));
                 RunApiResult result = flowRuleExecutionAPIService.GetRunApiResultWithMethod(userContext, id, body, Helpers.ConvertToDataPair(context.Request.Query).ToArray(), outputType,
                     HttpMethods.IsGet(context.Request.Method) ? RequestType.Get : RequestType.Post, context.Request.QueryString.Value, context.Request.Method);

@@ -186,7 +186,7 @@ namespace TorveNor.ServiceLayer.Services.APIService
                 }
                 foreach (DataPair pair in pairs)
                 {
-                    XmlRootAttribute root = new XmlRootAttribute(XmlConvert.EncodeName(pair.Name)) { IsNullable = true };
+                    XmlRootAttribute root = new XmlRootAttribute(XmlConvert.EncodeName(pair.Name));
                     if (pair.OutputValue == null)
                     {
                         writer.WriteElementString(root.ElementName, null);
