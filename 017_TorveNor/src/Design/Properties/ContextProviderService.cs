@@ -89,7 +89,9 @@ namespace TorveNor.Design.Properties
         public ContextProviderNode RegisterEditorAndGetSnapshot(AbstractUserContext userContext, string contextProviderRegistrationId)
         {
             string editorId = RegisterEditor(userContext, contextProviderRegistrationId);
-            return GetSnapshot(userContext, editorId);
+            ContextProviderNode node = GetSnapshot(userContext, editorId);
+            node.EditingContextId = editorId;
+            return node;
         }
 
         public ContextProviderNode GetPartialSnapshot(AbstractUserContext userContext, string contextProviderRegistrationId, string[] path)

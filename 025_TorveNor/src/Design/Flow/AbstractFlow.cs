@@ -26,7 +26,7 @@ namespace TorveNor.Design.Flow
     /// been set to null.
     /// </summary>
     [Writable]
-    public abstract class AbstractFlow<StepType> : IWritable, INotifyPropertyChanged, IReadComplete, IValidationSource, IValidationSourceInfoProvider, IDesignerExtraData, IInputDataProvider, IDesignerTrackChange where StepType : AbstractFlowStep
+    public abstract class AbstractFlow<StepType> : IWritable, INotifyPropertyChanged, IReadComplete, IValidationSource, IValidationSourceInfoProvider, IDesignerExtraData, IInputDataProvider, IDesignerTrackChange, TorveNor.Design.Flow.Service.Edit.InputData.IInputDataDesigner where StepType : AbstractFlowStep
     {
         #region Designer change tracking
 
@@ -629,6 +629,24 @@ namespace TorveNor.Design.Flow
             this.inputDataDesign = design;
             this.SetDeclaredInputData(design?.GetDataDescriptions() ?? new DataDescription[0]);
             this.InvokeInputChanged();
+        }
+
+        /// <summary>
+        /// The title of the input data designer opened on this element: its name.
+        /// </summary>
+        public virtual string GetInputDataDesignerTitle()
+        {
+            return this.Name;
+        }
+
+        /// <summary>
+        /// The folders the element is in, from the top (through its registration).
+        /// </summary>
+        public virtual string[] GetEntityPath()
+        {
+            TorveNor.ServiceLayer.Services.ConfigurationStorage.ElementRegistration registration = this.Source ?? (string.IsNullOrEmpty(this.Id) ? null
+                : TorveNor.ServiceLayer.Services.ConfigurationStorage.ConfigurationStorageService.GetInternal(new SystemUserContext(), this.Id, false));
+            return registration?.FolderFullPath?.Split('/') ?? new string[0];
         }
 
         /// <summary>

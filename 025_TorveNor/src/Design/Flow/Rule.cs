@@ -2344,7 +2344,7 @@ namespace TorveNor.Design.Flow
         /// <summary>
         /// The folders the rule is in, from the top.
         /// </summary>
-        public string[] GetEntityPath()
+        public override string[] GetEntityPath()
         {
             return this.GetElementRegistration()?.FolderFullPath?.Split('/') ?? new string[0];
         }
