@@ -617,6 +617,7 @@ namespace TorveNor.Utilities.FrameworkUnitTests
 				result.Result = TestResult.Error;
 				result.Notes = e.ToString();
 				output.Add(result);
+				lastTestResults[result.ClassName + "|" + result.MethodName] = result;
 				return output.ToArray();
 			}
 
@@ -673,6 +674,7 @@ namespace TorveNor.Utilities.FrameworkUnitTests
                                         settingsError.Result = TestResult.Error;
                                         settingsError.Notes = e.ToString();
                                         output.Add(settingsError);
+                                        lastTestResults[settingsError.ClassName + "|" + settingsError.MethodName] = settingsError;
                                         return output.ToArray();
                                     }
                                     var before = DateTime.UtcNow;
