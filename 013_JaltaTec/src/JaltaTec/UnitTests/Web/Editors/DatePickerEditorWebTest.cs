@@ -168,8 +168,8 @@ namespace JaltaTec.UnitTests.Web.Editors
             editDialog = new PropertyGridDialog(page, "Edit Date Editor");
             editDialog.IsColumnPropertyEditorDialog = true;
 
-            endDateEditor = editDialog.PropertyGrid.GetEditorByDataLabel<DateEditor>(nameof(FormEditors.EndDate));
-            startDateEditor = editDialog.PropertyGrid.GetEditorByDataLabel<DateEditor>(nameof(FormEditors.StartDate));
+            endDateEditor = editDialog.PropertyGrid.GetEditorByDataLabel<DateEditor>("EndDate");
+            startDateEditor = editDialog.PropertyGrid.GetEditorByDataLabel<DateEditor>("StartDate");
 
             // Set every time, because the editor objects are new on each call.
             endDateEditor.DateControl.Culture = Culture;
@@ -198,7 +198,7 @@ namespace JaltaTec.UnitTests.Web.Editors
         /// Base fixture uses 24-hour times; the 12-hour subclasses override this and change the
         /// portal setting to match.
         /// </summary>
-        public virtual TorveNor.ServiceLayer.Services.Portal.TimeFormats TimeFormat => TimeFormats.Standard_24Hour;
+        public virtual TorveNor.ServiceLayer.Services.Portal.TimeFormats TimeFormat => TimeFormats.Use24HourFormat;
 
         [Test]
         public void BasicTest()
@@ -337,8 +337,8 @@ namespace JaltaTec.UnitTests.Web.Editors
             editDialog = new PropertyGridDialog(page, "Edit Date Time Editors Test");
             editDialog.IsColumnPropertyEditorDialog = true;
 
-            endDateTimeEditor = editDialog.PropertyGrid.GetEditorByDataLabel<DateAndTimeEditor>(nameof(FormEditors.EndDate));
-            startDateTimeEditor = editDialog.PropertyGrid.GetEditorByDataLabel<DateAndTimeEditor>(nameof(FormEditors.StartDate));
+            endDateTimeEditor = editDialog.PropertyGrid.GetEditorByDataLabel<DateAndTimeEditor>("EndDate");
+            startDateTimeEditor = editDialog.PropertyGrid.GetEditorByDataLabel<DateAndTimeEditor>("StartDate");
 
             endDateTimeEditor.DateControl.Culture = Culture;
             startDateTimeEditor.DateControl.Culture = Culture;
@@ -393,7 +393,7 @@ namespace JaltaTec.UnitTests.Web.Editors
 
         private TimeFormats defaultTimeFormat;
 
-        public override TimeFormats TimeFormat => TimeFormats.Standard12Hour;
+        public override TimeFormats TimeFormat => TimeFormats.Use12HourFormat;
 
         [OneTimeSetUp]
         public void SetUp()
@@ -403,7 +403,7 @@ namespace JaltaTec.UnitTests.Web.Editors
             defaultTimeFormat = portalSettings.TimeFormat;
             // The portal format is switched to 12-hour here, and TimeFormat below tells the editor
             // page models to read and write times the same way.
-            portalSettings.TimeFormat = TimeFormats.Standard12Hour;
+            portalSettings.TimeFormat = TimeFormats.Use12HourFormat;
             ModuleSettingsAccessor<PortalSettings>.SaveSettings();
         }
 
@@ -470,7 +470,7 @@ namespace JaltaTec.UnitTests.Web.Editors
                     FormEditors entity = o as FormEditors;
                     entity.Store();
                 })
-            { DisplayType = ActionDisplayType.ActionMenuComponent });
+            { DisplayType = ActionDisplayType.None });
         
             return actions.ToArray();
         }
