@@ -35,7 +35,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 				// click anything in the browser. The assertions below check the view the viewer
 				// actually loaded by default.
 				chartViewReport.ReportViewer.ReportViewMode = ReportViewMode.Charts;
-				chartViewReport.WaitUntilSpinnerGone(null);
+				chartViewReport.WaitUntilSpinnerGone();
 				ReportViewerPart gridViewReport = homePage.GetComponentByID<ReportViewerPart>("79c8a2af-f9e8-4264-a93a-6a60bfe77a81");
 				gridViewReport.ReportViewer.ReportViewMode = ReportViewMode.Grid;
 				try
@@ -50,13 +50,13 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 					FrameworkUnitTestAssertion.Assert(gridViewReport.ReportViewer.ChartView.IsViewLoaded(), "Fail: Charts view is not loaded on report viewer when switching from grid view.", Array.Empty<object>());
 					// After a switch the chart type must be set on the page model before the Areas
 					// accessor can find the chart.
-					gridViewReport.ReportViewer.ChartView.Type = new ChartTypes?(ChartTypes.Areas);
+					gridViewReport.ReportViewer.ChartView.Type = ChartTypes.Areas;
 					FrameworkUnitTestAssertion.Assert(gridViewReport.ReportViewer.ChartView.Areas.IsTypeViewLoaded(), "Fail: Areas Chart is not loaded as default view on report viewer when switching from grid view to charts view.", Array.Empty<object>());
 
 					//Chek filtering on charts view
 					gridViewReport.ReportViewer.ReportHeader.SearchAndSubmit("stefan");
 					// wait until not view loading spinners in gone.
-					gridViewReport.ReportViewer.WaitUntilSpinnerGone(null);
+					gridViewReport.ReportViewer.WaitUntilSpinnerGone();
 					int totalMarkers = gridViewReport.ReportViewer.ChartView.Areas.TotalIntersectionMarkers;
 					FrameworkUnitTestAssertion.Assert(totalMarkers == 1, string.Format("Fail: Not getting expected numbers of intersection markers on area chart view after searching for 'stefan', expected '1' but getting '{0}'.", totalMarkers), Array.Empty<object>());
 					gridViewReport.ReportViewer.ChartView.Areas.AssertIntersectionMarkerTexts(new string[]
@@ -68,7 +68,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 					// Clears the "stefan" search so the marker assertions below see the full data
 					// set: four markers, 1, 1, 2, 1.
 					gridViewReport.ReportViewer.ReportHeader.CheckReportHeaderDialogAndReset();
-					gridViewReport.WaitUntilSpinnerGone(null);
+					gridViewReport.WaitUntilSpinnerGone();
 
 
 					// The component is looked up again after the reset because the reset
@@ -76,7 +76,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 					// again on the fresh object.
 					gridViewReport = homePage.GetComponentByID<ReportViewerPart>("79c8a2af-f9e8-4264-a93a-6a60bfe77a81");
 					gridViewReport.ReportViewer.ReportViewMode = ReportViewMode.Charts;
-					gridViewReport.ReportViewer.ChartView.Type = new ChartTypes?(ChartTypes.Areas);
+					gridViewReport.ReportViewer.ChartView.Type = ChartTypes.Areas;
 					gridViewReport.ReportViewer.ChartView.Areas.AssertIntersectionMarkerTexts(new string[]
 					{
 						"1",
@@ -85,7 +85,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 						"1"
 					}, "Fail: Not getting expected intersection marker text on area chart view after resetting report.");
 
-					chartViewReport.ReportViewer.ChartView.Type = new ChartTypes?(ChartTypes.Areas);
+					chartViewReport.ReportViewer.ChartView.Type = ChartTypes.Areas;
 					FrameworkUnitTestAssertion.Assert(chartViewReport.ReportViewer.ChartView.Areas.HasIntersectionMarkerOnAxis("Adrian 2", "2"), "Fail: Intersection marker is not displayed at (Adrian,2) on report viewer with areas chart.", Array.Empty<object>());
 
 					// Clicking a marker on this viewer, which has no drill-down dialog opened
@@ -95,7 +95,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 					FrameworkUnitTestAssertion.Assert(chartViewReport.ReportViewer.ChartView.Areas.HasIntersectionMarkerOnAxis("Abel 1", "1"), "Fail: Intersection marker is not displayed at (Abel 1,1) on report viewer with areas chart.", Array.Empty<object>());
 					chartViewReport.ReportViewer.ChartView.Areas.AreaChart.ClickOnIntersectionMarker(1);
 
-					gridViewReport.ReportViewer.ChartView.Type = new ChartTypes?(ChartTypes.Areas);
+					gridViewReport.ReportViewer.ChartView.Type = ChartTypes.Areas;
 					FrameworkUnitTestAssertion.Assert(gridViewReport.ReportViewer.ChartView.Areas.HasIntersectionMarkerOnAxis("Adrian 2", "2"), "Fail: Intersection marker is not displayed at (Adrian,2) on report viewer with areas chart.", Array.Empty<object>());
 					// Clicking the (Adrian 2, 2) marker opens a drill-down dialog with the rows
 					// behind that point: two Adrian rows, aged 30 and 27.
@@ -116,7 +116,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 
 					// Closing the dialog re-renders the chart behind it, so wait before looking
 					// for the next marker.
-					gridViewReport.WaitUntilSpinnerGone(null);
+					gridViewReport.WaitUntilSpinnerGone();
 					FrameworkUnitTestAssertion.Assert(gridViewReport.ReportViewer.ChartView.Areas.HasIntersectionMarkerOnAxis("Abel 1", "1"), "Fail: Intersection marker is not displayed at (Abel 1,1) on report viewer with areas chart.", Array.Empty<object>());
 					gridViewReport.ReportViewer.ChartView.Areas.ClickOnIntersectionMarker("Abel 1", "1");
 
@@ -158,7 +158,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 				ReportViewerPart chartViewReport = homePage.GetComponentByID<ReportViewerPart>("054979a7-86e3-476d-a3a3-a3ecfd3cc3c2");
 				chartViewReport.ReportViewer.ReportViewMode = ReportViewMode.Charts;
 				//Default chart type is areas
-				chartViewReport.ReportViewer.ChartView.Type = new ChartTypes?(ChartTypes.Areas);
+				chartViewReport.ReportViewer.ChartView.Type = ChartTypes.Areas;
 				FrameworkUnitTestAssertion.Assert(chartViewReport.ReportViewer.ChartView.Areas.IsTypeViewLoaded(), "Fail: Areas Chart is not loaded as default view on report viewer.", Array.Empty<object>());
 				// Opens the configuration dialog to read the selected chart type. The click just
 				// before SelectChartType closes it again, because SelectChartType expects the
@@ -299,14 +299,14 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 				gridViewReport.ReportViewer.ReportViewMode = ReportViewMode.Grid;
 				// Expected grid-view data: rows per page is 2, so paging shows until a search cuts
 				// the data to two rows or fewer.
-				gridViewReport.WaitUntilSpinnerGone(null);
+				gridViewReport.WaitUntilSpinnerGone();
 				FrameworkUnitTestAssertion.Assert(gridViewReport.ReportViewer.GridView.IsViewLoaded(), "Fail: Grid view is not loaded as default view on report viewer.", Array.Empty<object>());
 				try
 				{
 					//Check that report's rows per page setting setting developer provided as 2, is applied on grid view
 					FrameworkUnitTestAssertion.Assert(gridViewReport.ReportViewer.HasPagingControlsDisplayed(2), "Fail: Pagination bar is not displayed on grid view when given rows per page as 2.", Array.Empty<object>());
 					CommonReportViewTest.SwitchViewMode(ReportViewMode.Charts, gridViewReport);
-					gridViewReport.ReportViewer.ChartView.Type = new ChartTypes?(ChartTypes.Areas);
+					gridViewReport.ReportViewer.ChartView.Type = ChartTypes.Areas;
 					FrameworkUnitTestAssertion.Assert(gridViewReport.ReportViewer.ChartView.Areas.IsTypeViewLoaded(), "Fail: Areas Chart is not loaded as default view on report viewer when switching from grid view to charts view.", Array.Empty<object>());
 					// Charts ignore paging, so the chart shows all groups even though the grid
 					// pages at two rows.
@@ -322,7 +322,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 					//1)Check filtering works on charts binder
 					gridViewReport.ReportViewer.ReportHeader.SearchAndSubmit("mirela");
 					// wait until not view loading spinners in gone.
-					gridViewReport.ReportViewer.WaitUntilSpinnerGone(null);
+					gridViewReport.ReportViewer.WaitUntilSpinnerGone();
 					//Check that reset icon is enabled when  grid data is reset using search box.
 					gridViewReport.ReportViewer.ReportHeader.ClickOnConfigurationIcon();
 					FrameworkUnitTestAssertion.Assert(gridViewReport.ReportViewer.ReportHeader.IsResetSettingEnabled(), "Fail: Report reset icon is enabled on charts view after searching on it.", Array.Empty<object>());
@@ -344,7 +344,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 					FrameworkUnitTestAssertion.Assert(!gridViewReport.ReportViewer.HasPagingControlsDisplayed(2), "Fail: Pagination bar is loaded on grid view when it has only one row.", Array.Empty<object>());
 					gridViewReport.ReportViewer.ReportHeader.SearchAndSubmit("Adrian");
 					// wait until not view loading spinners in gone.
-					gridViewReport.ReportViewer.WaitUntilSpinnerGone(null);
+					gridViewReport.ReportViewer.WaitUntilSpinnerGone();
 					gridViewReport.ReportViewer.GridView.AssertColumnValues("First Name", 0, new string[]
 					{
 					"Adrian",
@@ -355,7 +355,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 					FrameworkUnitTestAssertion.Assert(!gridViewReport.ReportViewer.HasPagingControlsDisplayed(2), "Fail: Pagination bar is loaded on grid view when it has two rows after searching for 'Adrian'.", Array.Empty<object>());
 
 					CommonReportViewTest.SwitchViewMode(ReportViewMode.Charts, gridViewReport);
-					gridViewReport.ReportViewer.ChartView.Type = new ChartTypes?(ChartTypes.Areas);
+					gridViewReport.ReportViewer.ChartView.Type = ChartTypes.Areas;
 					FrameworkUnitTestAssertion.Assert(gridViewReport.ReportViewer.ChartView.Areas.IsTypeViewLoaded(), "Fail: Areas Chart is not loaded as default view on report viewer when switching from grid view to charts view.", Array.Empty<object>());
 					//Check filter value is carried over to the charts view and charts view data gets changed
 					gridViewReport.ReportViewer.ReportHeader.ClickOnConfigurationIcon();
@@ -385,7 +385,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 					// No Data Availabe This report has no data matching the given search criteria
 					gridViewReport.ReportViewer.ReportHeader.ClearSearch();
 					gridViewReport.ReportViewer.ReportHeader.SearchAndSubmit("Wave");
-					gridViewReport.ReportViewer.WaitUntilSpinnerGone(null);
+					gridViewReport.ReportViewer.WaitUntilSpinnerGone();
 					// "Wave" matches no rows. HasNoDataWithWait polls up to 5 seconds for the
 					// empty-data message on each chart type.
 					FrameworkUnitTestAssertion.Assert(gridViewReport.ReportViewer.ChartView.HasNoDataWithWait(5), "Fail: 'No Data Available' message is not displayed on lines charts view after searching for 'Wave'.", Array.Empty<object>());
@@ -406,7 +406,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 					// Removing the filter brings back the full data set, so paging reappears and
 					// the first page holds Abel and Adrian.
 					popup.RemoveFiltering();
-					gridViewReport.ReportViewer.WaitUntilSpinnerGone(null);
+					gridViewReport.ReportViewer.WaitUntilSpinnerGone();
 					FrameworkUnitTestAssertion.Assert(gridViewReport.ReportViewer.HasPagingControlsDisplayed(2), "Fail: Pagination bar is not displayed on grid view after removing search.", Array.Empty<object>());
 					gridViewReport.ReportViewer.GridView.AssertColumnValues("First Name", 0, new string[]
 					{
@@ -415,7 +415,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 					}, "Fail: Not getting expected values for 'First Name' column after removing search on grid view.", 5, false);
 
 					CommonReportViewTest.SwitchViewMode(ReportViewMode.Charts, gridViewReport);
-					gridViewReport.ReportViewer.ChartView.Type = new ChartTypes?(ChartTypes.Areas);
+					gridViewReport.ReportViewer.ChartView.Type = ChartTypes.Areas;
 					FrameworkUnitTestAssertion.Assert(gridViewReport.ReportViewer.ChartView.Areas.IsTypeViewLoaded(), "Fail: Areas Chart is not loaded as default view on report viewer when switching from grid view to charts view.", Array.Empty<object>());
 
 					//Check default values are loaded on charts view after removing search, also 'No Data Available' message gets removed.
@@ -485,7 +485,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 					chartViewReport.ReportViewer.ReportHeader.ClickOnConfigurationIcon();
 					chartViewReport.ReportViewer.ReportViewMode = ReportViewMode.Charts;
 					FrameworkUnitTestAssertion.Assert(chartViewReport.ReportViewer.ChartView.IsViewLoaded(), "Fail: Charts view is not loaded on report viewer when switching from grid view.", Array.Empty<object>());
-					chartViewReport.ReportViewer.ChartView.Type = new ChartTypes?(ChartTypes.Areas);
+					chartViewReport.ReportViewer.ChartView.Type = ChartTypes.Areas;
 					FrameworkUnitTestAssertion.Assert(chartViewReport.ReportViewer.ChartView.Areas.IsTypeViewLoaded(), "Fail: Areas Chart is not loaded as chart view on report viewer when switching to created chart.", Array.Empty<object>());
 					int markersCount = chartViewReport.ReportViewer.ChartView.Areas.TotalIntersectionMarkers;
 					FrameworkUnitTestAssertion.Assert(markersCount == 4, string.Format("Fail: Intersection markers count not matched, Expected:4, Actual: {0}", markersCount), Array.Empty<object>());
@@ -537,7 +537,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 					// Removes the chart that is currently selected, BarsChart, so only AreaChart
 					// should remain in the list.
 					chartViewReport.ReportViewer.ReportHeader.ClickOnRemoveChartButton();
-					chartViewReport.WaitUntilSpinnerGone(null);
+					chartViewReport.WaitUntilSpinnerGone();
 
 					chartViewReport.ReportViewer.ReportViewMode = ReportViewMode.Grid;
 					FrameworkUnitTestAssertion.Assert(chartViewReport.ReportViewer.GridView.IsViewLoaded(), "Fail: Grid view is not loaded on report viewer when removing added chart via 'Remove Ad-hoc Chart' Button.", Array.Empty<object>());
@@ -552,7 +552,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 					// Reset removes every added chart. The viewer is then looked up again because
 					// the reset re-renders it.
 					chartViewReport.ReportViewer.ReportHeader.Reset();
-					chartViewReport.WaitUntilSpinnerGone(null);
+					chartViewReport.WaitUntilSpinnerGone();
 
 					// Check report gets reset to default settings i.e with only one chart view when clicked on reset button after adding charts via "Add Chart" button.
 					chartViewReport = homePage.GetComponentByID<ReportViewerPart>("054979a7-86e3-476d-a3a3-a3ecfd3cc3c2");
@@ -583,7 +583,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 					chartViewReport.ReportViewer.ReportHeader.ClickOnConfigurationIcon();
 					chartViewReport.ReportViewer.ReportViewMode = ReportViewMode.Charts;
 					FrameworkUnitTestAssertion.Assert(chartViewReport.ReportViewer.ChartView.IsViewLoaded(), "Fail: Charts view is not loaded on report viewer when switching from grid view.", Array.Empty<object>());
-					chartViewReport.ReportViewer.ChartView.Type = new ChartTypes?(ChartTypes.Rings);
+					chartViewReport.ReportViewer.ChartView.Type = ChartTypes.Rings;
 					FrameworkUnitTestAssertion.Assert(chartViewReport.ReportViewer.ChartView.Pies.IsTypeViewLoaded(), "Fail: Ring Chart is not loaded as chart view on report viewer when switching to created chart.", Array.Empty<object>());
 					//Count of First_Name when no Group is applied on 'First_Name' attribute is '1' not total
 					chartViewReport.ReportViewer.ChartView.Pies.AssertPieLabels(new string[]
@@ -599,7 +599,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 					// Resets from the grid view to check that a reset done there also drops the
 					// added chart.
 					chartViewReport.ReportViewer.ReportHeader.CheckReportHeaderDialogAndReset();
-					chartViewReport.WaitUntilSpinnerGone(null);
+					chartViewReport.WaitUntilSpinnerGone();
 
 					// Check report gets reset to default settings i.e with only one chart view when clicked on reset button using report configuration dialog on grid view.
 
@@ -635,7 +635,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 				homePage.WaitForPortalSpinner(null);
 				ReportViewerPart reportViewerWithDecimalType = homePage.GetComponentByID<ReportViewerPart>("513911c4-5182-42db-bc25-26015c076821");
 				reportViewerWithDecimalType.ReportViewer.ReportViewMode = ReportViewMode.Charts;
-				reportViewerWithDecimalType.WaitUntilSpinnerGone(null);
+				reportViewerWithDecimalType.WaitUntilSpinnerGone();
 				FrameworkUnitTestAssertion.Assert(reportViewerWithDecimalType.ReportViewer.ChartView.IsViewLoaded(), "Fail: Charts view is not loaded as default view on report viewer when report has charts as default view and report viewer uses designer setting.", Array.Empty<object>());
 				try
 				{
@@ -665,11 +665,11 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 					// Wait for the filter editor to close and the spinner to clear before reading
 					// the chart, or the old, empty data may be read.
 					FrameworkUnitTestAssertion.Assert(filterEditorDialog.PropertyGrid.IsPropertyGridClosed(), "Fail: After submitting value on filterEditorDialog, filterEditorDialog does not get closed", Array.Empty<object>());
-					homePage.WaitUntilSpinnerGone(null);
+					homePage.WaitUntilSpinnerGone();
 
 					// Chart data is re-read after the filter change, so the chart type is set on
 					// the page model again.
-					reportViewerWithDecimalType.ReportViewer.ChartView.Type = new ChartTypes?(ChartTypes.Areas);
+					reportViewerWithDecimalType.ReportViewer.ChartView.Type = ChartTypes.Areas;
 					FrameworkUnitTestAssertion.Assert(reportViewerWithDecimalType.ReportViewer.ChartView.Areas.IsTypeViewLoaded(), "Fail: Areas Chart is not loaded as default charts view on report viewer when filtering age 'From: 22 To: 27'.", Array.Empty<object>());
 					FrameworkUnitTestAssertion.Assert(reportViewerWithDecimalType.ReportViewer.ChartView.Areas.AreaChart.HasAxisLabel("Mirela 1", 10), "Fail: 'Mirela 1' axis label is not displayed on report viewer when filtering age 'From: 22 To: 27'.", Array.Empty<object>());
 					FrameworkUnitTestAssertion.Assert(reportViewerWithDecimalType.ReportViewer.ChartView.Areas.AreaChart.HasAxisLabel("Stefan 1", 10), "Fail: 'Stefan 1' axis label is not displayed on report viewer when filtering age 'From: 22 To: 27'.", Array.Empty<object>());
@@ -713,7 +713,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 				homePage.WaitForPortalSpinner(null);
 				ReportViewerPart reportViewerWithDecimalType = homePage.GetComponentByID<ReportViewerPart>("1d582f90-87fa-4fec-a085-3aeb45cce6a1");
 				reportViewerWithDecimalType.ReportViewer.ReportViewMode = ReportViewMode.Charts;
-				reportViewerWithDecimalType.WaitUntilSpinnerGone(null);
+				reportViewerWithDecimalType.WaitUntilSpinnerGone();
 				FrameworkUnitTestAssertion.Assert(reportViewerWithDecimalType.ReportViewer.ChartView.IsViewLoaded(), "Fail: Charts view is not loaded as default view on report viewer when report has charts as default view and report viewer uses designer setting.", Array.Empty<object>());
 				try
 				{
@@ -736,9 +736,9 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 					height.Text = "6";
 					filterEditorDialog.SubmitValueOnPropertyGrid();
 					FrameworkUnitTestAssertion.Assert(filterEditorDialog.PropertyGrid.IsPropertyGridClosed(), "Fail: After submitting value on filterEditorDialog, filterEditorDialog does not get closed", Array.Empty<object>());
-					homePage.WaitUntilSpinnerGone(null);
+					homePage.WaitUntilSpinnerGone();
 
-					reportViewerWithDecimalType.ReportViewer.ChartView.Type = new ChartTypes?(ChartTypes.Bars);
+					reportViewerWithDecimalType.ReportViewer.ChartView.Type = ChartTypes.Bars;
 					FrameworkUnitTestAssertion.Assert(reportViewerWithDecimalType.ReportViewer.ChartView.Bars.IsTypeViewLoaded(), "Fail: Bars Chart is not loaded  on report viewer when filtering 'Height Less Than: 6'.", Array.Empty<object>());
 					FrameworkUnitTestAssertion.Assert(reportViewerWithDecimalType.ReportViewer.ChartView.Bars.BarChart.HasAxisLabel("Mirela 25", 10), "Fail: 'Mirela 25' axis label is not displayed on report viewer when filtering 'Height Less Than: 6'.", Array.Empty<object>());
 					FrameworkUnitTestAssertion.Assert(reportViewerWithDecimalType.ReportViewer.ChartView.Bars.BarChart.HasAxisLabel("Abel 30", 10), "Fail: 'Abel 30' axis label is not displayed on report viewer when filtering 'Height Less Than: 6'.", Array.Empty<object>());
@@ -753,7 +753,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 					//Filtering is on same view, aslo now checking if its carried over to the grid view
 					CommonReportViewTest.SwitchViewMode(ReportViewMode.Grid, reportViewerWithDecimalType);
 					//Check its loaded grid view and data
-					reportViewerWithDecimalType.WaitUntilSpinnerGone(null);
+					reportViewerWithDecimalType.WaitUntilSpinnerGone();
 					// After SwitchViewMode, ReportViewMode is also set so the page model reads the
 					// grid.
 					reportViewerWithDecimalType.ReportViewer.ReportViewMode = ReportViewMode.Grid;
@@ -804,7 +804,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 					filtercontainerReport.Apply();
 
 					// wait until not view loading spinners in gone.
-					reportViewerWithDateTime.WaitUntilSpinnerGone(null);
+					reportViewerWithDateTime.WaitUntilSpinnerGone();
 					reportViewerWithDateTime.ReportViewer.GridView.AssertColumnValues("Date of Birth", 5, new string[]
 					{
 					"12/26/2017 5:37 PM",
@@ -813,7 +813,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 
 					//Filtering is on grid view, check that value is carried over to charts view and charts view is changed due to that
 					CommonReportViewTest.SwitchViewMode(ReportViewMode.Charts, reportViewerWithDateTime);
-					reportViewerWithDateTime.WaitUntilSpinnerGone(null);
+					reportViewerWithDateTime.WaitUntilSpinnerGone();
 					SelectChartType(reportViewerWithDateTime, "Bubbles Chart Title", ChartTypes.Bubbles);
 					FrameworkUnitTestAssertion.Assert(reportViewerWithDateTime.ReportViewer.ChartView.Bubbles.IsTypeViewLoaded(), "Fail: Bubbles Chart is not loaded after selecting 'Bubbles Chart Title' from chart type list.", Array.Empty<object>());
 					// getting value from runtime filter header, its carried over
@@ -831,7 +831,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 					// Resetting the runtime filter brings back the designer default of 5/13/2020,
 					// so the chart is empty again.
 					reportViewerWithDateTime.ReportViewer.RuntimeFilter.ClickOnResetLink();
-					reportViewerWithDateTime.WaitUntilSpinnerGone(null);
+					reportViewerWithDateTime.WaitUntilSpinnerGone();
 					filter = reportViewerWithDateTime.ReportViewer.RuntimeFilter.GetFilterValue("Date of Birth Greater Than Or Equal To:");
 					FrameworkUnitTestAssertion.Assert(filter == "5/13/2020", " Fail: After runtime filter reset, filter value for 'Date of Birth Greater Than Or Equal To:' filter displayed on report header is not matching, expected '5/13/2020' but getting " + filter, Array.Empty<object>());
 					FrameworkUnitTestAssertion.Assert(reportViewerWithDateTime.ReportViewer.ChartView.HasNoDataWithWait(5), "Fail: No data is not displayed on charts view, when resetting runtime filter.", Array.Empty<object>());
@@ -877,7 +877,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 					editor.Value = true;
 					filterEditorDialog.SubmitValueOnPropertyGrid();
 					FrameworkUnitTestAssertion.Assert(filterEditorDialog.PropertyGrid.IsPropertyGridClosed(), "Fail: After submitting value on filterEditorDialog, filterEditorDialog does not get closed", Array.Empty<object>());
-					homePage.WaitUntilSpinnerGone(null);
+					homePage.WaitUntilSpinnerGone();
 					filter = reportViewerWithBooleanType.ReportViewer.RuntimeFilter.GetFilterValue("Is Married Equals:");
 					FrameworkUnitTestAssertion.Assert(filter == "True", " Fail: Filter value for 'Is Married Equals:' filter displayed on report header is not matching after changing filter value, expected 'True' but getting " + filter, Array.Empty<object>());
 					reportViewerWithBooleanType.ReportViewer.ChartView.Pies.AssertPieLabels(new string[]
@@ -906,7 +906,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 				homePage.WaitForPortalSpinner(null);
 				ReportViewerPart chartViewReport = homePage.GetComponentByID<ReportViewerPart>("22b86f1f-8489-4290-bc92-bdccf0764df9");
 				chartViewReport.ReportViewer.ReportViewMode = ReportViewMode.Charts;
-				chartViewReport.WaitUntilSpinnerGone(null);
+				chartViewReport.WaitUntilSpinnerGone();
 				ReportViewerPart gridViewReport = homePage.GetComponentByID<ReportViewerPart>("d4649010-504a-49d2-9a23-fe010249176a");
 				gridViewReport.ReportViewer.ReportViewMode = ReportViewMode.Charts;
 				ReportViewerPart charts_viewReport = homePage.GetComponentByID<ReportViewerPart>("abdfa0c3-7962-44e9-9212-165a5d74bff1");
@@ -924,9 +924,9 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 					comboLastName.SelectItem("k");
 					filterEditorDialog.SubmitValueOnPropertyGrid();
 					FrameworkUnitTestAssertion.Assert(filterEditorDialog.PropertyGrid.IsPropertyGridClosed(), "Fail: After submitting value on filterEditorDialog, filterEditorDialog does not get closed", Array.Empty<object>());
-					homePage.WaitUntilSpinnerGone(null);
+					homePage.WaitUntilSpinnerGone();
 
-					chartViewReport.ReportViewer.ChartView.Type = new ChartTypes?(ChartTypes.Areas);
+					chartViewReport.ReportViewer.ChartView.Type = ChartTypes.Areas;
 					FrameworkUnitTestAssertion.Assert(chartViewReport.ReportViewer.ChartView.Areas.IsTypeViewLoaded(), "Fail: Areas Chart is not loaded on report viewer when filtering 'Last Name Starts With: k'.", Array.Empty<object>());
 					FrameworkUnitTestAssertion.Assert(chartViewReport.ReportViewer.ChartView.Areas.AreaChart.HasAxisLabel("Stefan 1", 10), "Fail: 'Stefan 1' axis label is not displayed on report viewer when filtering 'Last Name Starts With: k'.", Array.Empty<object>());
 					chartViewReport.ReportViewer.ChartView.Areas.AreaChart.AssertIntersectionMarkerTexts(new string[]
@@ -938,7 +938,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 					// group with a sum of 57.
 					string filter = gridViewReport.ReportViewer.RuntimeFilter.GetFilterValue("First Name Contains:");
 					FrameworkUnitTestAssertion.Assert(filter == "Adrian", " Fail: Filter value for 'First Name Contains:' filter displayed on report header is not matching, expected 'Adrian' but getting " + filter, Array.Empty<object>());
-					gridViewReport.ReportViewer.ChartView.Type = new ChartTypes?(ChartTypes.Bars);
+					gridViewReport.ReportViewer.ChartView.Type = ChartTypes.Bars;
 					FrameworkUnitTestAssertion.Assert(gridViewReport.ReportViewer.ChartView.Bars.IsTypeViewLoaded(), "Fail: Bars Chart is not loaded  on report viewer when filtering as 'First Name Contains: Adrian'.", Array.Empty<object>());
 					FrameworkUnitTestAssertion.Assert(gridViewReport.ReportViewer.ChartView.Bars.BarChart.HasAxisLabel("Adrian 57", 10), "Fail: 'Adrian 57' axis label is not displayed on report viewer when filtering as 'First Name Contains: Adrian'.", Array.Empty<object>());
 					gridViewReport.ReportViewer.ChartView.Bars.BarChart.AssertBarLabels(new string[]
@@ -952,8 +952,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 					firstnameContains.SelectItem("Mirela");
 					filterEditorDialog.SubmitValueOnPropertyGrid();
 					FrameworkUnitTestAssertion.Assert(filterEditorDialog.PropertyGrid.IsPropertyGridClosed(), "Fail: After submitting value on filterEditorDialog, filterEditorDialog does not get closed", Array.Empty<object>());
-					homePage.WaitUntilSpinnerGone(null);
-					gridViewReport.ReportViewer.ChartView.Type = new ChartTypes?(ChartTypes.Bars);
+					homePage.WaitUntilSpinnerGone();
+					gridViewReport.ReportViewer.ChartView.Type = ChartTypes.Bars;
 					FrameworkUnitTestAssertion.Assert(gridViewReport.ReportViewer.ChartView.Bars.IsTypeViewLoaded(), "Fail: Bars Chart is not loaded on report viewer when filtering 'First Name Contains: Mirela'.", Array.Empty<object>());
 					FrameworkUnitTestAssertion.Assert(gridViewReport.ReportViewer.ChartView.Bars.BarChart.HasAxisLabel("Mirela 25", 10), "Fail: 'Mirela 25' axis label is not displayed on report viewer when filtering 'First Name Contains: Mirela'.", Array.Empty<object>());
 					gridViewReport.ReportViewer.ChartView.Bars.BarChart.AssertBarLabels(new string[]
@@ -970,8 +970,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 					firstnameDoesnotEqual.SelectItem("Adrian");
 					filterEditorDialog.SubmitValueOnPropertyGrid();
 					FrameworkUnitTestAssertion.Assert(filterEditorDialog.PropertyGrid.IsPropertyGridClosed(), "Fail: After submitting value on filterEditorDialog, filterEditorDialog does not get closed", Array.Empty<object>());
-					homePage.WaitUntilSpinnerGone(null);
-					charts_viewReport.ReportViewer.ChartView.Type = new ChartTypes?(ChartTypes.Bubbles);
+					homePage.WaitUntilSpinnerGone();
+					charts_viewReport.ReportViewer.ChartView.Type = ChartTypes.Bubbles;
 					FrameworkUnitTestAssertion.Assert(charts_viewReport.ReportViewer.ChartView.Bubbles.IsTypeViewLoaded(), "Fail: Bubbles Chart is not loaded on report viewer when filtering 'First Name Does Not Equal: Adrian'.", Array.Empty<object>());
 					FrameworkUnitTestAssertion.Assert(charts_viewReport.ReportViewer.ChartView.Bubbles.BubbleChart.HasAxisLabel("Stefan 1", 10), "Fail: 'Stefan 1' axis label is not displayed on report viewer when filtering 'First Name Does Not Equal: Adrian'.", Array.Empty<object>());
 					FrameworkUnitTestAssertion.Assert(charts_viewReport.ReportViewer.ChartView.Bubbles.BubbleChart.HasAxisLabel("Abel 1", 10), "Fail: 'Abel 1' axis label is not displayed on report viewer when filtering 'First Name Does Not Equal: Adrian'.", Array.Empty<object>());
@@ -1008,7 +1008,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 				ReportViewerPart chartViewReport = homePage.GetComponentByID<ReportViewerPart>("b74a896c-4064-43f2-b18a-8e9f90d8ac45");
 				chartViewReport.ReportViewer.ReportViewMode = ReportViewMode.Charts;
 				ChartsView chartView = chartViewReport.ReportViewer.ChartView;
-				chartView.Type = new ChartTypes?(ChartTypes.Areas);
+				chartView.Type = ChartTypes.Areas;
 				FrameworkUnitTestAssertion.Assert(chartView.Areas.IsTypeViewLoaded(), "Fail: Areas Chart is not loaded as default view on report viewer.", Array.Empty<object>());
 				// Each chart type carries its own legend position in the report, so every type is
 				// checked against its configured position.
@@ -1065,12 +1065,12 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 				// Looks up every control again. The page refreshes below drop the old elements, so
 				// references captured before a refresh are stale. Call this after each RefreshPage
 				// and before touching any control.
-				Action dug = delegate ()
+				System.Action dug = delegate ()
 				{
 					chartViewReport = homePage.GetComponentByID<ReportViewerPart>("b74a896c-4064-43f2-b18a-8e9f90d8ac45");
 					chartViewReport.ReportViewer.ReportViewMode = ReportViewMode.Charts;
 					chartsView = chartViewReport.ReportViewer.ChartView;
-					chartsView.Type = new ChartTypes?(ChartTypes.Areas);
+					chartsView.Type = ChartTypes.Areas;
 					flowRunSilverPart = homePage.GetComponentByID<FlowRunSilverPart>("bfa86996-d0f1-412a-bc5e-84f91b02f7a6");
 					filterButton = flowRunSilverPart.GetComponentByID<SilverButton>("0ca4c28f-4ac5-4340-9d44-55785306c08f");
 					dataTypeList = flowRunSilverPart.GetComponentByID<SilverRadioButtonList>("2ed44f54-4641-4b0e-831d-e34d96fe4a9e");
@@ -1135,10 +1135,10 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 			reportViewer.ReportViewer.ReportHeader.ClickOnConfigurationIcon();
 			// Waits for the chart to re-render after the type change before the page model is
 			// pointed at the new type. Otherwise later assertions could read the previous chart.
-			reportViewer.WaitUntilSpinnerGone(null);
+			reportViewer.WaitUntilSpinnerGone();
 			// Only tells the page model which chart type to look for. The real selection in the
 			// browser was already made through the drop down above.
-			reportViewer.ReportViewer.ChartView.Type = new ChartTypes?(Charttype);
+			reportViewer.ReportViewer.ChartView.Type = Charttype;
 		}
 	}
 }
