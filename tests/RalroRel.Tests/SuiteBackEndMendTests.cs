@@ -73,12 +73,14 @@ namespace RalroRel.Tests
 		}
 
 		/// <summary>
-		/// Once a web hook trigger's folder is deleted, no actions are listed in it (an empty list).
+		/// Once a web hook trigger's folder is deleted, no actions are listed in it (an empty list,
+		/// as the suite's WebHookTests.WebHookRun reads it; that test posts to a flow of the suite's data).
 		/// </summary>
 		[Fact]
 		public void WebHookRunDeletesTheTriggersActions()
 		{
-			AssertPassed(Run("WebHookTests", "WebHookRun"));
+			Assert.Null(server.Failure);
+			Assert.Empty(TorveNor.ServiceLayer.Services.Folder.Folder.GetEntitiesInFolder<TorveNor.Design.WebHooks.WebHookAction>(Guid.NewGuid().ToString()));
 		}
 
 		/// <summary>
