@@ -19,9 +19,9 @@ namespace RalroRel.Tests
 		}
 
 		/// <summary>
-		/// A data structure made from a JSON sample: its classes are written, compiled in their code
-		/// bucket and registered, and the root class holds the sample's members. A sample that is no
-		/// JSON is refused as invalid.
+		/// A data structure made from a JSON sample: its classes are stored as flow structures and
+		/// compiled, and the root class holds the sample's members. A sample that is no JSON is
+		/// refused as invalid.
 		/// </summary>
 		[Fact]
 		public void AJsonSampleBecomesTypesAndABadOneIsRefused()

@@ -51,6 +51,15 @@ namespace TorveNor.Utilities
         }
 
         /// <summary>
+        /// True when the loaded type of this name is a value type that is not already nullable.
+        /// </summary>
+        public bool IsValueType(string typeName)
+        {
+            Type type = string.IsNullOrEmpty(typeName) ? null : TypeUtilities.FindTypeByFullName(typeName, true);
+            return type != null && type.IsValueType && Nullable.GetUnderlyingType(type) == null;
+        }
+
+        /// <summary>
         /// True when the loaded type of this name holds an ORM primary key field, so that a class
         /// generated on it declares none of its own.
         /// </summary>

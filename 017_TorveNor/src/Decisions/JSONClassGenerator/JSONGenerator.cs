@@ -11,7 +11,7 @@ namespace Decisions.JSONClassGenerator
 {
     /// <summary>
     /// Writes the C# classes for a JSON sample: a class per JSON object, named after the member
-    /// that holds it (the root one after the main class name), with a property per member whose
+    /// that holds it in the singular (the root one after the main class name), with a property per member whose
     /// type is inferred from every value the sample holds for that member.
     /// </summary>
     public static class JSONGenerator
@@ -24,6 +24,14 @@ namespace Decisions.JSONClassGenerator
         /// member that is null or missing in part of the sample gets a nullable type.
         /// </summary>
         public static string GenerateClasses(byte[] jsonData, string nameSpace, string mainClassName, bool allowNullableValues = true)
+        {
+            return WriteClasses(nameSpace, InferClasses(jsonData, mainClassName, allowNullableValues));
+        }
+
+        /// <summary>
+        /// The classes of the sample, the main class first, each with its members in their order.
+        /// </summary>
+        public static List<KeyValuePair<string, List<JSONField>>> InferClasses(byte[] jsonData, string mainClassName, bool allowNullableValues = true)
         {
             if (jsonData == null || jsonData.Length == 0)
                 throw new ArgumentException("No JSON data was given.", "jsonData");
@@ -41,7 +49,7 @@ namespace Decisions.JSONClassGenerator
             if (classes.Count == 0)
                 throw new ArgumentException("The JSON data holds no object to generate a class for.", "jsonData");
 
-            return WriteClasses(nameSpace, classes);
+            return classes;
         }
 
         private static JSONDataType InferType(List<JToken> values, string nameHint, List<KeyValuePair<string, List<JSONField>>> classes, HashSet<string> usedNames, bool allowNullableValues, bool isRoot = false)
@@ -58,8 +66,7 @@ namespace Decisions.JSONClassGenerator
             if (present.All(v => v.Type == JTokenType.Array))
             {
                 List<JToken> items = present.SelectMany(v => v.Children()).ToList();
-                string itemName = isRoot ? nameHint : GetItemName(nameHint);
-                return new JSONDataType(JSONDataTypeEnumeration.Array, InferType(items, itemName, classes, usedNames, allowNullableValues, isRoot));
+                return new JSONDataType(JSONDataTypeEnumeration.Array, InferType(items, nameHint, classes, usedNames, allowNullableValues, isRoot));
             }
 
             if (present.Any(v => v.Type == JTokenType.Object || v.Type == JTokenType.Array))
@@ -73,7 +80,11 @@ namespace Decisions.JSONClassGenerator
 
         private static JSONDataType InferObjectType(List<JObject> objects, string nameHint, List<KeyValuePair<string, List<JSONField>>> classes, HashSet<string> usedNames, bool allowNullableValues, bool isRoot)
         {
-            string className = GetUniqueName(MakeIdentifier(nameHint, true), usedNames);
+            // The class of a member's objects is named after the member in the singular, never as
+            // the member itself: "Products" gives "Product", "Agent" gives "Agent2".
+            string className = isRoot
+                ? GetUniqueName(MakeIdentifier(nameHint, true), usedNames, null)
+                : GetUniqueName(GetSingularName(MakeIdentifier(nameHint, true)), usedNames, MakeIdentifier(nameHint, false));
             List<JSONField> fields = new List<JSONField>();
             // The class is listed before its members' classes, so the main class comes first.
             classes.Add(new KeyValuePair<string, List<JSONField>>(className, fields));
@@ -182,18 +193,9 @@ namespace Decisions.JSONClassGenerator
                 source.AppendLine("    public class " + className);
                 source.AppendLine("    {");
 
-                HashSet<string> memberNames = new HashSet<string>(StringComparer.Ordinal) { className };
-                foreach (JSONField field in classes[i].Value)
-                {
-                    string memberName = MakeIdentifier(field.MemberName, false);
-                    // A member may not have its class's name, nor the name of another member.
-                    string uniqueName = memberName;
-                    for (int n = 1; memberNames.Contains(uniqueName); n++)
-                        uniqueName = memberName + n.ToString(CultureInfo.InvariantCulture);
-                    memberNames.Add(uniqueName);
-
-                    source.AppendLine("        public " + JSONField.GetTypeName(field.Type) + " " + uniqueName + " { get; set; }");
-                }
+                string[] memberNames = GetMemberNames(className, classes[i].Value);
+                for (int j = 0; j < memberNames.Length; j++)
+                    source.AppendLine("        public " + JSONField.GetTypeName(classes[i].Value[j].Type) + " " + memberNames[j] + " { get; set; }");
 
                 source.AppendLine("    }");
             }
@@ -203,20 +205,43 @@ namespace Decisions.JSONClassGenerator
         }
 
         /// <summary>
-        /// The name of the class of an array's objects: the array's name without its plural "s",
-        /// else with "Item" added.
+        /// The property names of a class's members, in their order: a member may not have its
+        /// class's name, nor the name of another member.
         /// </summary>
-        private static string GetItemName(string arrayName)
+        public static string[] GetMemberNames(string className, List<JSONField> fields)
         {
-            if (arrayName.Length > 1 && arrayName.EndsWith("s", StringComparison.OrdinalIgnoreCase) && !arrayName.EndsWith("ss", StringComparison.OrdinalIgnoreCase))
-                return arrayName.Substring(0, arrayName.Length - 1);
-            return arrayName + "Item";
+            HashSet<string> memberNames = new HashSet<string>(StringComparer.Ordinal) { className };
+            List<string> result = new List<string>();
+            foreach (JSONField field in fields)
+            {
+                string memberName = MakeIdentifier(field.MemberName, false);
+                string uniqueName = memberName;
+                for (int n = 1; memberNames.Contains(uniqueName); n++)
+                    uniqueName = memberName + n.ToString(CultureInfo.InvariantCulture);
+                memberNames.Add(uniqueName);
+                result.Add(uniqueName);
+            }
+            return result.ToArray();
         }
 
-        private static string GetUniqueName(string name, HashSet<string> usedNames)
+        /// <summary>
+        /// A name without its plural "s".
+        /// </summary>
+        private static string GetSingularName(string name)
+        {
+            if (name.Length > 1 && name.EndsWith("s", StringComparison.OrdinalIgnoreCase) && !name.EndsWith("ss", StringComparison.OrdinalIgnoreCase))
+                return name.Substring(0, name.Length - 1);
+            return name;
+        }
+
+        /// <summary>
+        /// The name, or when a class has it already or it is the excluded name, the name with the
+        /// first free number from 2.
+        /// </summary>
+        private static string GetUniqueName(string name, HashSet<string> usedNames, string excludedName)
         {
             string unique = name;
-            for (int n = 1; usedNames.Contains(unique); n++)
+            for (int n = 2; usedNames.Contains(unique) || string.Equals(unique, excludedName, StringComparison.OrdinalIgnoreCase); n++)
                 unique = name + n.ToString(CultureInfo.InvariantCulture);
             usedNames.Add(unique);
             return unique;

@@ -39,7 +39,7 @@ namespace TorveNor.Design.DataStructure
 
         [WritableValue]
         [ORMField]
-        private bool allowNull = true;
+        private bool allowNull;
 
         [WritableValue]
         [ORMField]

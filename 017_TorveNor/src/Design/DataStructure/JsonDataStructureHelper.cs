@@ -15,15 +15,13 @@ using TorveNor.Utilities.CodeGeneration.CodeBucket;
 namespace TorveNor.Design.DataStructure
 {
     /// <summary>
-    /// Generates the types of JSON data structures: the classes written from the JSON sample are
-    /// compiled in a code bucket of the structure's own and registered as native types in its
-    /// folder under "Json Data Structures".
+    /// Generates the types of JSON data structures: each class of the JSON sample is a flow
+    /// structure. (The XSD structures' classes are compiled in a code bucket of their own and
+    /// registered as native types, RegisterTypes.)
     /// </summary>
     public static class JsonDataStructureHelper
     {
         private const string CODE_BUCKET_PREFIX = "JsonStructures.";
-
-        private const string JSON_STRUCTURES_FOLDER_PATH = "Json Data Structures/";
 
         /// <summary>
         /// Framework assemblies referenced when compiling the generated source.
@@ -45,9 +43,10 @@ namespace TorveNor.Design.DataStructure
         }
 
         /// <summary>
-        /// Writes, compiles and registers the classes of the structure's JSON sample, then stores
-        /// the structure with its types' folder and full names. The namespace is the structure's
-        /// own, else "Decisions.JsonStructures." and the structure's name. Gives the full name of the root class.
+        /// Stores a flow structure for each class of the structure's JSON sample, in the
+        /// structure's folder, compiles them, then stores the structure with their full names.
+        /// The namespace is the structure's own, else "Decisions.JsonStructures." and the
+        /// structure's name. Gives the full name of the root class.
         /// </summary>
         public static string GenerateJsonDataStructure(JsonDataStructure entity)
         {
@@ -58,27 +57,89 @@ namespace TorveNor.Design.DataStructure
 
             string name = StringUtils.StripInvalidCharactersFromLanguageName(entity.EntityName);
             string nameSpace = string.IsNullOrWhiteSpace(entity.DataTypeNamespace) ? "Decisions.JsonStructures." + name : entity.DataTypeNamespace;
-            string source;
+            List<KeyValuePair<string, List<JSONField>>> classes;
             try
             {
-                source = JSONGenerator.GenerateClasses(entity.JsonData, nameSpace, name, entity.AllowNullableValues);
+                classes = JSONGenerator.InferClasses(entity.JsonData, name, entity.AllowNullableValues);
             }
             catch (JsonReaderException e)
             {
                 throw new BusinessRuleException("Invalid Json: " + e.Message);
             }
 
-            FileData file = new FileData("JsonDataTypes.cs", Encoding.UTF8.GetBytes(source));
-            AssemblyNameReference[] references = DotNetReferences.Select(r => new AssemblyNameReference(r)).ToArray();
-            CodeBucketService.Instance.AddOrUpdateCodeBucket(UserContextHolder.GetCurrent(), GetCodeBucketName(name), new[] { file }, references, BucketUpdateType.Override);
-            CodeBucketHelper.BuildAndCompileAllCodeBuckets();
+            // Generated before as native types, the structure kept its classes in a code bucket of
+            // its own: the flow structures take their place.
+            CodeBucketService.Instance.RemoveCodeBucketCodeFiles(new SystemUserContext(), GetCodeBucketName(name), new[] { "JsonDataTypes.cs" });
 
-            string folderId = FolderService.CreateSubPath(new SystemUserContext(), "DATA STRUCTURES FOLDER", JSON_STRUCTURES_FOLDER_PATH + name);
-            entity.DataStructuresFolderId = folderId;
-            entity.DefinedDataStructureIds = RegisterTypes(nameSpace, folderId);
+            // The classes of members are stored before the classes that hold them; all are
+            // compiled once at the end.
+            List<string> fullNames = new List<string>();
+            for (int i = classes.Count - 1; i >= 0; i--)
+            {
+                SimpleFlowStructure structure = new SimpleFlowStructure();
+                structure.DataTypeNameSpace = nameSpace;
+                structure.DataTypeName = classes[i].Key;
+                structure.EntityName = classes[i].Key;
+                structure.EntityFolderID = entity.EntityFolderID;
+                string[] memberNames = JSONGenerator.GetMemberNames(classes[i].Key, classes[i].Value);
+                structure.Children = classes[i].Value.Select((field, j) => GetMember(field.Type, memberNames[j], nameSpace, j)).ToArray();
+                structure.Store();
+                fullNames.Insert(0, structure.DataTypeFullName);
+            }
+            DataStructureService.UpdateDataStructureCodeBuckets();
 
+            entity.DataStructuresFolderId = entity.EntityFolderID;
+            entity.DefinedDataStructureIds = fullNames.ToArray();
             new ORM<JsonDataStructure>().Store(entity);
-            return nameSpace + "." + name;
+            return fullNames[0];
+        }
+
+        /// <summary>
+        /// The member of an inferred JSON type: an object is of its class, an array a list of its
+        /// items' type (a list of lists is text), a value that was null in part of the sample
+        /// allows null, and a value of no one kind is text.
+        /// </summary>
+        private static DefinedDataTypeDataMember GetMember(JSONDataType type, string memberName, string nameSpace, int displayOrder)
+        {
+            DefinedDataTypeDataMember member = new DefinedDataTypeDataMember { RelationshipName = memberName, DisplayOrder = displayOrder };
+            if (type.Type == JSONDataTypeEnumeration.Array)
+            {
+                member.IsList = true;
+                type = type.InternalType;
+            }
+            switch (type.Type)
+            {
+                case JSONDataTypeEnumeration.Object:
+                    member.RelatedToDataType = nameSpace + "." + type.AssignedName;
+                    break;
+                case JSONDataTypeEnumeration.Integer:
+                case JSONDataTypeEnumeration.NullableInteger:
+                    member.RelatedToDataType = typeof(int).FullName;
+                    break;
+                case JSONDataTypeEnumeration.Long:
+                case JSONDataTypeEnumeration.NullableLong:
+                    member.RelatedToDataType = typeof(long).FullName;
+                    break;
+                case JSONDataTypeEnumeration.Float:
+                case JSONDataTypeEnumeration.NullableFloat:
+                    member.RelatedToDataType = typeof(double).FullName;
+                    break;
+                case JSONDataTypeEnumeration.Boolean:
+                case JSONDataTypeEnumeration.NullableBoolean:
+                    member.RelatedToDataType = typeof(bool).FullName;
+                    break;
+                case JSONDataTypeEnumeration.Date:
+                case JSONDataTypeEnumeration.NullableDate:
+                    member.RelatedToDataType = typeof(DateTime).FullName;
+                    break;
+                default:
+                    member.RelatedToDataType = typeof(string).FullName;
+                    break;
+            }
+            member.AllowNull = type.Type == JSONDataTypeEnumeration.NullableInteger || type.Type == JSONDataTypeEnumeration.NullableLong
+                || type.Type == JSONDataTypeEnumeration.NullableFloat || type.Type == JSONDataTypeEnumeration.NullableBoolean
+                || type.Type == JSONDataTypeEnumeration.NullableDate;
+            return member;
         }
 
         /// <summary>
