@@ -41,6 +41,12 @@ namespace TorveNor.Design.Flow.RuleSet
             // folders.
             string newFolderId = FolderService.Instance.CreateSubFolder(userContext, System.Guid.NewGuid().ToString(), name, typeof(FlowSetTemplateFolderBehavior).FullName, entityid);
 
+            // The rule set's settings and inputs live in its folder's extension data, which the
+            // designer and the rule set code read; a new rule set starts with the defaults.
+            Folder folder = FolderService.Instance.GetByID(userContext, newFolderId);
+            folder.ExtensionData = new FlowSetTemplateFolderData();
+            FolderService.Instance.Save(userContext, folder);
+
             // Clients hear of the new folder only after it exists, so the tree refresh can load
             // it.
             ClientEventsService.SendEvent(userContext.GetAccount().AccountID, FolderMessage.FolderChangeEventId, new FolderAddedMessage()
