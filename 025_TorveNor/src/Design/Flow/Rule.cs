@@ -45,7 +45,7 @@ namespace TorveNor.Design.Flow
     [CategoryInDialog(new[] { "Settings" }, Collapsed = true, InDialog = false)]
     [CategoryInDialog(new[] { "Default Inputs" }, Collapsed = true, InDialog = false)]
     [DoNotRegisterNativeType]
-    public sealed class Rule : AbstractFlow<RuleStep>, ISerializationFaultPolicyBehavior, IBeforeRead, IRule, ISampleSetConsumer, IDesignPatternEntity, IIgnorableValidationSource
+    public sealed class Rule : AbstractFlow<RuleStep>, ISerializationFaultPolicyBehavior, IBeforeRead, IRule, ISampleSetConsumer, IDesignPatternEntity, IIgnorableValidationSource, IElementLinkProvider
     {
         [WritableValue]
         private DataDescription[] multipleOutputs = default;
@@ -2347,6 +2347,15 @@ namespace TorveNor.Design.Flow
         public override string[] GetEntityPath()
         {
             return this.GetElementRegistration()?.FolderFullPath?.Split('/') ?? new string[0];
+        }
+
+        /// <summary>
+        /// What the rule uses (its steps' mappings, the flows its actions run, its data types): stored
+        /// as its dependencies when its registration is saved, and exported with it.
+        /// </summary>
+        public ElementUsageData[] GetElementUsages()
+        {
+            return ElementUsageDataHelper.GetUsageDataForRule(this);
         }
 
         public byte[] Write()
