@@ -7,6 +7,7 @@ using RalroRel.Helpers;
 using RalroRel.Security;
 using RalroRel.Utilities;
 using TorveNor.ServiceLayer.Services.APIService;
+using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Utilities;
 using Microsoft.AspNetCore.Http;
 using Newtonsoft.Json.Linq;
@@ -15,7 +16,8 @@ namespace JalroTia.Middlewares
 {
     /// <summary>
     /// Serves the portal's integration URLs "?FlowId={id}&amp;Action=api" (or RuleId, TruthTableId;
-    /// Action=webhook): runs the flow or rule through the FlowRuleExecutionAPIService and writes its
+    /// Action=webhook) and their path forms "restapi/{element type}/{id}" and "restapi/{service url}":
+    /// runs the flow or rule through the FlowRuleExecutionAPIService and writes its
     /// result in the output type asked for (outputtype=, JSON by default). The output type and the
     /// credentials (SessionId, userid and password, AuthID, guest) come from the query string or the
     /// posted JSON or XML; without them the caller is the signed-in user (none: refused).
@@ -23,6 +25,7 @@ namespace JalroTia.Middlewares
     public class FlowRuleApiMiddleware
     {
         private static readonly string[] idParameters = { "FlowId", "RuleId", "TruthTableId" };
+        private static readonly PathString restApiPath = "/" + ElementRegistration.REST_API_PREFIX.TrimEnd('/');
         private static readonly TorveNor.Log log = new TorveNor.Log("FlowRuleApiMiddleware");
 
         RequestDelegate next;
@@ -32,17 +35,18 @@ namespace JalroTia.Middlewares
         }
 
         /// <summary>
-        /// A request to the portal's root with an element id and Action=api or webhook.
+        /// A request to the portal's root with an element id and Action=api or webhook, or to a path
+        /// under "restapi/".
         /// </summary>
         public static bool IsApiRequest(HttpContext context)
         {
             string action = context.Request.Query["Action"];
-            return string.IsNullOrEmpty(context.Request.Path.Value?.Trim('/'))
+            return context.Request.Path.StartsWithSegments(restApiPath) || string.IsNullOrEmpty(context.Request.Path.Value?.Trim('/'))
                 && (string.Equals(action, "api", StringComparison.OrdinalIgnoreCase) || string.Equals(action, "webhook", StringComparison.OrdinalIgnoreCase))
                 && idParameters.Any(p => context.Request.Query.ContainsKey(p));
         }
 
-        public async Task Invoke(HttpContext context, FlowRuleExecutionAPIService flowRuleExecutionAPIService, UserContextUtilities userContextUtilities)
+        public async Task Invoke(HttpContext context, FlowRuleExecutionAPIService flowRuleExecutionAPIService, UserContextUtilities userContextUtilities, ConfigurationStorageService configurationStorageService)
         {
             string body = null;
             if (!HttpMethods.IsGet(context.Request.Method))
@@ -78,7 +82,9 @@ namespace JalroTia.Middlewares
                 bool hasCredentials = !string.IsNullOrEmpty(authParams.AuthId) || !string.IsNullOrEmpty(authParams.GuestAccount) || !string.IsNullOrEmpty(authParams.SessionID)
                     || (!string.IsNullOrEmpty(authParams.UserId) && !string.IsNullOrEmpty(authParams.Password));
                 AbstractUserContext userContext = hasCredentials ? userContextUtilities.GetUserContext(authParams) : (context.User?.Identity as DecisionsIdentity)?.UserContext;
-                string id = idParameters.Select(p => (string)context.Request.Query[p]).FirstOrDefault(v => !string.IsNullOrEmpty(v));
+                PathString reference;
+                string id = context.Request.Path.StartsWithSegments(restApiPath, out reference) ? GetRestApiElementId(reference.Value.Trim('/'), configurationStorageService, userContext)
+                    : idParameters.Select(p => (string)context.Request.Query[p]).FirstOrDefault(v => !string.IsNullOrEmpty(v));
                 RunApiResult result = flowRuleExecutionAPIService.GetRunApiResultWithMethod(userContext, id, body, Helpers.ConvertToDataPair(context.Request.Query).ToArray(), outputType,
                     HttpMethods.IsGet(context.Request.Method) ? RequestType.Get : RequestType.Post, context.Request.QueryString.Value, context.Request.Method);
                 context.Response.ContentType = outputType == OutputType.Json || outputType == OutputType.RawJson ? "application/json" : outputType == OutputType.Raw ? "text/plain" : "text/xml";
@@ -89,6 +95,17 @@ namespace JalroTia.Middlewares
                 log.Error(ex);
                 await context.WriteCustomResponse(ex.Message, 500);
             }
+        }
+
+        /// <summary>
+        /// The element the path after "restapi/" names: the one exposed under that service URL, else,
+        /// for "{Flow|Rule|TruthTable}/{id}", the one of that id.
+        /// </summary>
+        private static string GetRestApiElementId(string reference, ConfigurationStorageService configurationStorageService, AbstractUserContext userContext)
+        {
+            string[] parts = reference.Split('/');
+            return configurationStorageService.FindIdByUrl(userContext, reference)
+                ?? (parts.Length == 2 && idParameters.Contains(parts[0] + "Id", StringComparer.OrdinalIgnoreCase) ? parts[1] : null);
         }
     }
 }
