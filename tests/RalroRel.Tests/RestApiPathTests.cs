@@ -27,7 +27,8 @@ namespace RalroRel.Tests
 		/// <summary>
 		/// A saved flow whose end step "Done" hands on its input "Text", with a service URL, run
 		/// through the path forms of its integration URL that the portal shows: "restapi/Flow/{id}"
-		/// and "restapi/{service url}" both answer {"Done":{"Result":...}}.
+		/// and "restapi/{service url}" (its input in the query, or as the path's last segment) all answer
+		/// {"Done":{"Result":...}}.
 		/// </summary>
 		[Fact]
 		public void TheRestApiPathsRunTheFlowByIdAndByServiceUrl()
@@ -64,6 +65,8 @@ namespace RalroRel.Tests
 					Assert.Equal("by id", JsonDocument.Parse(byId).RootElement.GetProperty("Done").GetProperty("Result").GetString());
 					string byUrl = client.GetStringAsync(baseUrl + "/restapi/" + serviceUrl + "?sessionid=" + session + "&Text=by%20url").Result;
 					Assert.Equal("by url", JsonDocument.Parse(byUrl).RootElement.GetProperty("Done").GetProperty("Result").GetString());
+					string inPath = client.GetStringAsync(baseUrl + "/restapi/" + serviceUrl + "/in%20path?sessionid=" + session).Result;
+					Assert.Equal("in path", JsonDocument.Parse(inPath).RootElement.GetProperty("Done").GetProperty("Result").GetString());
 				}
 			}
 			finally

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -8,6 +9,7 @@ using RalroRel.Security;
 using RalroRel.Utilities;
 using TorveNor.ServiceLayer.Services.APIService;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
+using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Utilities;
 using Microsoft.AspNetCore.Http;
 using Newtonsoft.Json.Linq;
@@ -16,7 +18,8 @@ namespace JalroTia.Middlewares
 {
     /// <summary>
     /// Serves the portal's integration URLs "?FlowId={id}&amp;Action=api" (or RuleId, TruthTableId;
-    /// Action=webhook) and their path forms "restapi/{element type}/{id}" and "restapi/{service url}":
+    /// Action=webhook) and their path forms "restapi/{element type}/{id}" and "restapi/{service url}"
+    /// (or "restapi/{service url}/{value of its one input}"):
     /// runs the flow or rule through the FlowRuleExecutionAPIService and writes its
     /// result in the output type asked for (outputtype=, JSON by default). The output type and the
     /// credentials (SessionId, userid and password, AuthID, guest) come from the query string or the
@@ -82,10 +85,11 @@ namespace JalroTia.Middlewares
                 bool hasCredentials = !string.IsNullOrEmpty(authParams.AuthId) || !string.IsNullOrEmpty(authParams.GuestAccount) || !string.IsNullOrEmpty(authParams.SessionID)
                     || (!string.IsNullOrEmpty(authParams.UserId) && !string.IsNullOrEmpty(authParams.Password));
                 AbstractUserContext userContext = hasCredentials ? userContextUtilities.GetUserContext(authParams) : (context.User?.Identity as DecisionsIdentity)?.UserContext;
+                List<DataPair> inputs = Helpers.ConvertToDataPair(context.Request.Query);
                 PathString reference;
-                string id = context.Request.Path.StartsWithSegments(restApiPath, out reference) ? GetRestApiElementId(reference.Value.Trim('/'), configurationStorageService, userContext)
+                string id = context.Request.Path.StartsWithSegments(restApiPath, out reference) ? GetRestApiElementId(reference.Value.Trim('/'), configurationStorageService, userContext, inputs)
                     : idParameters.Select(p => (string)context.Request.Query[p]).FirstOrDefault(v => !string.IsNullOrEmpty(v));
-                RunApiResult result = flowRuleExecutionAPIService.GetRunApiResultWithMethod(userContext, id, body, Helpers.ConvertToDataPair(context.Request.Query).ToArray(), outputType,
+                RunApiResult result = flowRuleExecutionAPIService.GetRunApiResultWithMethod(userContext, id, body, inputs.ToArray(), outputType,
                     HttpMethods.IsGet(context.Request.Method) ? RequestType.Get : RequestType.Post, context.Request.QueryString.Value, context.Request.Method);
                 context.Response.ContentType = outputType == OutputType.Json || outputType == OutputType.RawJson ? "application/json" : outputType == OutputType.Raw ? "text/plain" : "text/xml";
                 await context.WriteCustomResponse(result.OutputDataString ?? string.Empty, 200);
@@ -99,13 +103,19 @@ namespace JalroTia.Middlewares
 
         /// <summary>
         /// The element the path after "restapi/" names: the one exposed under that service URL, else,
+        /// for "{service url}/{value}", the one under the service URL with the value as its one input, else,
         /// for "{Flow|Rule|TruthTable}/{id}", the one of that id.
         /// </summary>
-        private static string GetRestApiElementId(string reference, ConfigurationStorageService configurationStorageService, AbstractUserContext userContext)
+        private static string GetRestApiElementId(string reference, ConfigurationStorageService configurationStorageService, AbstractUserContext userContext, List<DataPair> inputs)
         {
             string[] parts = reference.Split('/');
-            return configurationStorageService.FindIdByUrl(userContext, reference)
-                ?? (parts.Length == 2 && idParameters.Contains(parts[0] + "Id", StringComparer.OrdinalIgnoreCase) ? parts[1] : null);
+            int last = reference.LastIndexOf('/');
+            string id = configurationStorageService.FindIdByUrl(userContext, reference);
+            if (id == null && last > 0 && (id = configurationStorageService.FindIdByUrl(userContext, reference.Substring(0, last))) != null)
+            {
+                inputs.Insert(0, new DataPair(ElementRegistrationUtils.Fetch(id, false, true).InputData.Single().Name, reference.Substring(last + 1)));
+            }
+            return id ?? (parts.Length == 2 && idParameters.Contains(parts[0] + "Id", StringComparer.OrdinalIgnoreCase) ? parts[1] : null);
         }
     }
 }
