@@ -14,6 +14,7 @@ using TorveNor.Design.Form;
 using TorveNor.Design.Flow.Interface;
 using TorveNor.Utilities;
 using TorveNor.Utilities.Data;
+using TorveNor.Utilities.FrameworkUnitTests;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -1834,6 +1835,12 @@ namespace TorveNor.Design.Flow.CoreSteps
             if (this.FolderType == AssignmentFolderType.FromFlow && data[INPUT_FOLDER_ID] is string folderId && !string.IsNullOrEmpty(folderId))
                 assignment.EntityFolderID = folderId;
             assignment.IsCurrent = true;
+            // The form handler runs the step's start flow and auto-complete checks, and resumes
+            // the flow by its timeout path once the assignment expires.
+            assignment.EscalationHandlers = new IAssignmentEscalationHandler[]
+            {
+                new FormAssignmentEscalationHandler(data.FlowTrackingID, data.StepTrackingID, this.AutoCompleteTimeFromData ? data[AUTO_COMPLETE_TIMESPAN] as int? : null) { unitTestId = UnitTestController.Context?.Id }
+            };
 
             AbstractUserContext context = UserContextHolder.GetCurrent();
             AssignmentService.Instance.Save(context, assignment);

@@ -802,9 +802,19 @@ namespace TorveNor.ServiceLayer.Services.Assignments
 		/// <param name="entity">The assignment to save. This object only needs to have the values filled in that are being modified or created. For example, when create an assignment only the name property would need to be filled in.</param>
 		public override void Save(AbstractUserContext userContext, Assignment entity)
 		{
+			// An assignment current when first saved enters that state here, not through
+			// AssignmentEscalationJob, so its escalation handlers are told once it is stored.
+			bool entersState = string.IsNullOrEmpty(entity.State);
 			// The entity is saved before the notification, so the notification works from the
 			// stored assignment.
 			base.Save(userContext, entity);
+			if (entersState && entity.State == "Current")
+			{
+				foreach (IAssignmentEscalationHandler handler in entity.EscalationHandlers ?? new IAssignmentEscalationHandler[0])
+				{
+					handler.AssignmentCurrent(userContext, entity);
+				}
+			}
 
 			log.Debug("sending notification for assignment add");
 			SendAssignmentAddNotification(userContext, entity);
