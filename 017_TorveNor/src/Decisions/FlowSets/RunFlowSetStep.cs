@@ -828,6 +828,9 @@ namespace Decisions.FlowSets
                     // at the end makes the designer refresh after the inputs are set.
                     this.TemplateId = name;
                     Folder f = FolderService.Instance.GetByID(new SystemUserContext(), name);
+                    // The rule set's settings and inputs live in its folder's extension data; a
+                    // new rule set starts with the defaults, stored with the inputs set below.
+                    f.ExtensionData = new FlowSetTemplateFolderData();
                     if (ArrayUtilities.IsNotEmpty(newRuleSetObject.SelectedData))
                     {
                         FlowSetTemplateFolderData data = f.GetExtensionData<FlowSetTemplateFolderData>();
@@ -840,6 +843,7 @@ namespace Decisions.FlowSets
                         });
                         data.FlowInputs = setInputs.ToArray();
                     }
+                    FolderService.Instance.Save(new SystemUserContext(), f);
 
                     OnPropertyChanged("__editors");
                 }

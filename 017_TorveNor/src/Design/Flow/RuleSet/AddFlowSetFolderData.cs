@@ -42,6 +42,12 @@ namespace TorveNor.Design.Flow.RuleSet
             AbstractUserContext userContext = UserContextHolder.GetCurrent();
             string newFolderId = FolderService.Instance.CreateSubFolder(userContext, Guid.NewGuid().ToString(), Name, typeof(FlowSetFolderBehavior).FullName, inFolderId);
 
+            // The set's element parameters live in its folder's extension data, which the set's
+            // behavior reads; a new set starts with none.
+            Folder folder = FolderService.Instance.GetByID(userContext, newFolderId);
+            folder.ExtensionData = new FlowSetFolderData();
+            FolderService.Instance.Save(userContext, folder);
+
             // The action does not refresh the view, so clients hear of the new folder here.
             ClientEventsService.SendEvent(userContext.GetAccount().AccountID, FolderMessage.FolderChangeEventId, new FolderAddedMessage()
             {
