@@ -10,6 +10,7 @@ using RalroRel.Utilities;
 using TorveNor.ServiceLayer.Services.APIService;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.ContextData;
+using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Utilities;
 using Microsoft.AspNetCore.Http;
 using Newtonsoft.Json.Linq;
@@ -18,7 +19,8 @@ namespace JalroTia.Middlewares
 {
     /// <summary>
     /// Serves the portal's integration URLs "?FlowId={id}&amp;Action=api" (or RuleId, TruthTableId;
-    /// Action=webhook) and their path forms "restapi/{element type}/{id}" and "restapi/{service url}"
+    /// Action=webhook; or "?FlowAlias={alias}", "?{Flow|Rule|TruthTable}Path={folder full path}/{name}")
+    /// and their path forms "restapi/{element type}/{id}" and "restapi/{service url}"
     /// (or "restapi/{service url}/{value of its one input}"):
     /// runs the flow or rule through the FlowRuleExecutionAPIService and writes its
     /// result in the output type asked for (outputtype=, JSON by default). The output type and the
@@ -28,6 +30,7 @@ namespace JalroTia.Middlewares
     public class FlowRuleApiMiddleware
     {
         private static readonly string[] idParameters = { "FlowId", "RuleId", "TruthTableId" };
+        private static readonly string[] pathParameters = { "FlowPath", "RulePath", "TruthTablePath" };
         private static readonly PathString restApiPath = "/" + ElementRegistration.REST_API_PREFIX.TrimEnd('/');
         private static readonly TorveNor.Log log = new TorveNor.Log("FlowRuleApiMiddleware");
 
@@ -46,10 +49,10 @@ namespace JalroTia.Middlewares
             string action = context.Request.Query["Action"];
             return context.Request.Path.StartsWithSegments(restApiPath) || string.IsNullOrEmpty(context.Request.Path.Value?.Trim('/'))
                 && (string.Equals(action, "api", StringComparison.OrdinalIgnoreCase) || string.Equals(action, "webhook", StringComparison.OrdinalIgnoreCase))
-                && idParameters.Any(p => context.Request.Query.ContainsKey(p));
+                && idParameters.Concat(pathParameters).Append("FlowAlias").Any(p => context.Request.Query.ContainsKey(p));
         }
 
-        public async Task Invoke(HttpContext context, FlowRuleExecutionAPIService flowRuleExecutionAPIService, UserContextUtilities userContextUtilities, ConfigurationStorageService configurationStorageService)
+        public async Task Invoke(HttpContext context, FlowRuleExecutionAPIService flowRuleExecutionAPIService, UserContextUtilities userContextUtilities, ConfigurationStorageService configurationStorageService, FolderService folderService)
         {
             string body = null;
             if (!HttpMethods.IsGet(context.Request.Method))
@@ -88,7 +91,7 @@ namespace JalroTia.Middlewares
                 List<DataPair> inputs = Helpers.ConvertToDataPair(context.Request.Query);
                 PathString reference;
                 string id = context.Request.Path.StartsWithSegments(restApiPath, out reference) ? GetRestApiElementId(reference.Value.Trim('/'), configurationStorageService, userContext, inputs)
-                    : idParameters.Select(p => (string)context.Request.Query[p]).FirstOrDefault(v => !string.IsNullOrEmpty(v));
+                    : idParameters.Select(p => (string)context.Request.Query[p]).FirstOrDefault(v => !string.IsNullOrEmpty(v)) ?? GetReferredElementId(context.Request.Query, configurationStorageService, folderService, userContext);
                 RunApiResult result = flowRuleExecutionAPIService.GetRunApiResultWithMethod(userContext, id, body, inputs.ToArray(), outputType,
                     HttpMethods.IsGet(context.Request.Method) ? RequestType.Get : RequestType.Post, context.Request.QueryString.Value, context.Request.Method);
                 context.Response.ContentType = outputType == OutputType.Json || outputType == OutputType.RawJson ? "application/json" : outputType == OutputType.Raw ? "text/plain" : "text/xml";
@@ -99,6 +102,30 @@ namespace JalroTia.Middlewares
                 log.Error(ex);
                 await context.WriteCustomResponse(ex.Message, 500);
             }
+        }
+
+        /// <summary>
+        /// The flow "?FlowAlias={alias}" names (resolved as the system user, as PostDataToFlow does), else the
+        /// element of that type and name in the folder "?{Flow|Rule|TruthTable}Path={folder full path}/{name}" names.
+        /// </summary>
+        private static string GetReferredElementId(IQueryCollection query, ConfigurationStorageService configurationStorageService, FolderService folderService, AbstractUserContext userContext)
+        {
+            string alias = query["FlowAlias"];
+            if (!string.IsNullOrEmpty(alias))
+            {
+                return configurationStorageService.GetFlowIdByAlias(new SystemUserContext(), alias);
+            }
+            string parameter = pathParameters.FirstOrDefault(p => !string.IsNullOrEmpty(query[p]));
+            string path = parameter == null ? null : (string)query[parameter];
+            int last = path?.LastIndexOf('/') ?? -1;
+            Folder folder = last > 0 ? folderService.GetFolderByPath(userContext, path.Substring(0, last)) : null;
+            if (folder == null)
+            {
+                return null;
+            }
+            ElementType type = (ElementType)Enum.Parse(typeof(ElementType), parameter.Replace("Path", string.Empty));
+            return configurationStorageService.FindConfigurationsInFolderByName(userContext, folder.FolderID, path.Substring(last + 1))
+                .FirstOrDefault(e => e.ElementAttribute != null && e.ElementAttribute.Contains(type))?.ComponentRegistrationId;
         }
 
         /// <summary>
