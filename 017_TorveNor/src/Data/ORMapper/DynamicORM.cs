@@ -4004,7 +4004,7 @@ namespace TorveNor.Data.ORMapper
                                 childData.SetValue(newObject, value);
                             }
                         }
-                        else if (!childDataType.IsValueType || (childDataType.IsGenericType && childDataType.GetGenericTypeDefinition() == typeof(Nullable<>)))
+                        else if (isArray || !childDataType.IsValueType || (childDataType.IsGenericType && childDataType.GetGenericTypeDefinition() == typeof(Nullable<>)))
                         {
                             childData.SetValue(newObject, null);
                         }
