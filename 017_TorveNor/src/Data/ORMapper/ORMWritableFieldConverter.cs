@@ -24,7 +24,12 @@ namespace TorveNor.Data.ORMapper
 			object rawValue = ObjectGraphSerializer.Deserialize((byte[])value, DataGraph.ReferenceUpdatePolicy.ForceUpdate);
 			if (rawValue is WritableHolder holder)
 			{
-				rawValue = holder.Value;
+				// The holder gives back one item alone and several as an object array: they are
+				// set as an array of the field's item type.
+				object[] items = holder.Value as object[] ?? (holder.Value == null ? new object[0] : new[] { holder.Value });
+				Array array = Array.CreateInstance(childPropertyType, items.Length);
+				Array.Copy(items, array, items.Length);
+				rawValue = array;
 			}
 			accessor.SetValue(owner, rawValue);
 
