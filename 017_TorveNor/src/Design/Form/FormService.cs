@@ -1888,7 +1888,7 @@ namespace TorveNor.Design.Form
 				
 		public StandAloneFormInstruction ExecuteForm(AbstractUserContext userContext, FormExecutionData executionData)
 		{
-			StandAloneFormInstruction instruction = new StandAloneFormInstruction() { ExecutionData = executionData };
+			StandAloneFormInstruction instruction = new StandAloneFormInstruction() { FormID = executionData.FormId, ExecutionData = executionData };
 			BaseFormStep.InitalizeFormSessionInfo(instruction);
 			return instruction;
 		}
