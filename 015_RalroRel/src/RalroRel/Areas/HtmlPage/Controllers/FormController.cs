@@ -573,7 +573,7 @@ namespace RalroRel.Areas.HtmlPage.Controllers
         [Route("/Form/ExecuteRunFolderFlowAction")]
         public ActionResult ExecuteRunFolderFlowAction([FromBody] ExecuteRunFolderFlowActionModel executeRunFolderFlowActionModel)
         {
-            return ViewComponent(typeof(ExecuteRunFolderFlowAction), new { flowId = executeRunFolderFlowActionModel.FlowId, instanceID = executeRunFolderFlowActionModel.InstanceID, parameters = executeRunFolderFlowActionModel.dataPair});
+            return ViewComponent(typeof(ExecuteRunFolderFlowAction), new { flowId = executeRunFolderFlowActionModel.FlowId, instanceID = executeRunFolderFlowActionModel.InstanceID, dataPair = executeRunFolderFlowActionModel.dataPair});
         }
 
         [Route("Form/RunAssignmentForm")]
