@@ -260,6 +260,8 @@ namespace RalroRel.Controllers
                 throw new ArgumentNullException("fileId");
 
             var fileData = fileReferenceService.GetFileDataWithPath(userContext, fileId);
+            // the action gets the file's contents, as ProcessTitleDescriptionAndFileAction reads them
+            fileData.ConvertToServerValue();
 
             commonActionService.ProcessFileAction(userContext, actionUniqueName, entityId, fileData);
         }
