@@ -128,7 +128,8 @@ namespace TorveNor.ServiceLayer.Services.Folder
             string aliasFolderId = string.Empty;
             BaseActionType aliasDeleteAction = null;
 
-            if (folder.GetFolderBehavior() is AliasFolderBehavior alias)
+            // The system alias folder holds the entity aliases itself (no AliasFolderData): it is shown as it is.
+            if (folder.GetFolderBehavior() is AliasFolderBehavior alias && folder.GetExtensionData<AliasFolderData>() != null)
             {
                 aliasFolderId = folder.FolderID;
                 aliasDeleteAction = alias.GetDeleteAction(folder);
