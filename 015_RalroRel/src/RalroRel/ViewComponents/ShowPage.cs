@@ -82,10 +82,12 @@ namespace RalroRel.ViewComponents
 
             PageModel model = new PageModel { FolderId = folderId, PageName = pageName, Page = page };
             SilverlightPortalPage portalPage = page as SilverlightPortalPage;
-            if (portalPage != null)
+            // A page not designed yet (or the portal's default page when none is set) has no stored surface to show.
+            byte[] data = string.IsNullOrEmpty(portalPage?.ConfigurationStorageID) ? null : ConfigurationStorageService.Instance.GetAnyConfigurationData(userContext, portalPage.ConfigurationStorageID);
+            if (data != null)
             {
                 SilverlightPageViewModel pageViewModel = new SilverlightPageViewModel();
-                ObjectGraphSerializer.Deserialize<SilverlightPageViewModel>(ConfigurationStorageService.Instance.GetAnyConfigurationData(userContext, portalPage.ConfigurationStorageID), pageViewModel);
+                ObjectGraphSerializer.Deserialize<SilverlightPageViewModel>(data, pageViewModel);
                 model.PageViewModel = PageController.FillSilverlightPageViewModel(pageViewModel, folderViewData, portalPage.ConfigurationStorageID, false, pageName, "Default");
             }
 
