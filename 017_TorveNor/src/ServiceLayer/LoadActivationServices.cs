@@ -21,6 +21,10 @@ namespace TorveNor.ServiceLayer
                     // are skipped.
                     if (t.IsAbstract || t.ContainsGenericParameters)
                         continue;
+                    // A REST client of a service calls the service of a server; it is not one of this
+                    // server's activation services.
+                    if (typeof(TorveNor.Utilities.RESTServices.BaseAuthenticatedRestServiceClient).IsAssignableFrom(t))
+                        continue;
                     IBaseEntityActivationService service = Activator.CreateInstance(t) as IBaseEntityActivationService;
                     if (service != null)
                         FolderService.AddActivationService(service);

@@ -8,6 +8,7 @@ using TorveNor.Data.ORMapper;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design;
 using TorveNor.Design.Flow;
+using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
 
@@ -269,6 +270,26 @@ namespace TorveNor.ServiceLayer.Services.Folder
                 }
                 return (IFolderBehavior)Activator.CreateInstance(t);
             });
+        }
+
+        /// <summary>
+        /// The folder's own actions, those of the action factories registered for folders (each marked
+        /// with the factory that added it) and the create actions of the activation services are
+        /// proposed to the folder behavior, which gives the actions the folder offers.
+        /// </summary>
+        public override BaseActionType[] GetActions(AbstractUserContext userContext, EntityActionType[] types)
+        {
+            List<BaseActionType> proposed = new List<BaseActionType>(base.GetActions(userContext, types));
+            foreach (IEntityActionFactory factory in EntityActionFactoriesHolder.GetInstance().GetAll(typeof(Folder)) ?? new IEntityActionFactory[0])
+            {
+                foreach (BaseActionType action in factory.GetActions(userContext, types, this, FolderID) ?? new BaseActionType[0])
+                {
+                    action.AddedBy = factory.GetType();
+                    proposed.Add(action);
+                }
+            }
+            proposed.AddRange(FolderService.GetCreateActions(this, userContext));
+            return GetFolderBehavior().GetFolderActions(this, proposed.ToArray(), types);
         }
 
         public T[] GetEntitiesOfType<T>() where T : AbstractEntity
