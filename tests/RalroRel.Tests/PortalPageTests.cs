@@ -1,7 +1,11 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
+using System.Text.Json;
 using System.Text.RegularExpressions;
+using NorbeTix.UI.Forms;
+using RalroRel.Models;
 using TorveNor;
 using TorveNor.Data.ORMapper;
 using TorveNor.Design.ConfigurationStorage;
@@ -9,11 +13,18 @@ using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.CoreSteps;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.StepImplementations;
+using TorveNor.Design.Form;
 using TorveNor.Design.Form.SimpleDataForms;
 using TorveNor.ServiceLayer;
+using TorveNor.ServiceLayer.Actions.Common;
+using TorveNor.ServiceLayer.Services.Accounts;
+using TorveNor.ServiceLayer.Services.Comment;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
+using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
+using Welnotec.Components.Page;
+using Welnotec.Designers.Forms.Containers;
 using Xunit;
 
 namespace RalroRel.Tests
@@ -103,6 +114,114 @@ namespace RalroRel.Tests
 					orm.Delete(registration);
 				}
 			}
+		}
+
+		/// <summary>
+		/// The portal's actions run as their views run them, in the studio portal: a component folder's
+		/// "Add New SubFolder" refuses an empty name with its message and adds the named subfolder, the
+		/// administrator account's "Add Comment About [Account]" adds the comment to its history, and the
+		/// comment's "Delete Comment" (the delete with its warning) deletes it.
+		/// </summary>
+		[Fact]
+		public void AFolderAndAnEntitysActionsRunThroughTheirViews()
+		{
+			Assert.Null(server.Failure);
+			string baseUrl = Settings.GetSettings().PortalBaseUrl;
+			string title = "Portal note " + SequentialGuid.NewGuid();
+			using (HttpClient client = new HttpClient())
+			{
+				LogIn(client, "admin");
+				string addSubFolder = OpenAction(client, baseUrl + "/Folder?id=COMPONENTS%20FOLDER&ForceStudio=true", "Add New SubFolder", "ProcessTextAction");
+				HttpResponseMessage refused = RunAction(client, "ProcessTextAction", addSubFolder, "COMPONENTS FOLDER", "text", "");
+				Assert.Equal(HttpStatusCode.InternalServerError, refused.StatusCode);
+				Assert.Contains("folder name cannot be empty", refused.Content.ReadAsStringAsync().Result);
+				Assert.Equal(HttpStatusCode.OK, RunAction(client, "ProcessTextAction", addSubFolder, "COMPONENTS FOLDER", "text", title).StatusCode);
+				using (UserContextHolder.Register(new SystemUserContext()))
+				{
+					Folder subFolder = FolderService.Instance.GetSubFolders(new SystemUserContext(), "COMPONENTS FOLDER").Single(f => f.EntityName == title);
+					FolderService.Instance.Delete(new SystemUserContext(), subFolder.FolderID);
+				}
+
+				string accountPage = baseUrl + "/EntityDetails?id=ADMINISTRATOR%20ACCOUNT&typeName=" + typeof(Account).FullName + "&ForceStudio=true";
+				string addComment = OpenAction(client, accountPage, "Add Comment About [Account]", "ProcessTitleAndDescriptionAction");
+				Assert.Equal(HttpStatusCode.OK, RunAction(client, "ProcessTitleAndDescriptionAction", addComment, "ADMINISTRATOR ACCOUNT", "value", new TitleAndDescription { Title = title, Description = "added in the portal" }).StatusCode);
+				string historyFolderId = new ORM<Account>().Fetch("ADMINISTRATOR ACCOUNT").HistoryFolderID;
+				Comment comment = Folder.GetEntitiesInFolder<Comment>(historyFolderId).Single(c => c.EntityName == title);
+
+				string commentPage = baseUrl + "/EntityDetails?id=" + comment.CommentId + "&typeName=" + typeof(Comment).FullName + "&currentFolderId=" + historyFolderId + "&ForceStudio=true";
+				string deleteComment = OpenAction(client, commentPage, "Delete Comment", "ProcessConfirmAction");
+				Assert.Equal(HttpStatusCode.OK, RunAction(client, "ProcessConfirmAction", deleteComment, comment.CommentId, null, null).StatusCode);
+				Assert.DoesNotContain(Folder.GetEntitiesInFolder<Comment>(historyFolderId), c => c.EntityName == title);
+			}
+		}
+
+		/// <summary>
+		/// The REST service help shows a method's parameters and the form that calls it, and a page
+		/// element opens through ShowPage with its part.
+		/// </summary>
+		[Fact]
+		public void TheServiceHelpAndAPageThroughShowPageOpen()
+		{
+			Assert.Null(server.Failure);
+			string baseUrl = Settings.GetSettings().PortalBaseUrl;
+			DynamicORM orm = new DynamicORM();
+			using (UserContextHolder.Register(new SystemUserContext()))
+			{
+				string pageId = ConfigurationStorageService.Instance.CreatePage(new SystemUserContext(), "COMPONENTS FOLDER", "Portal Show Page");
+				try
+				{
+					SilverCanvas canvas = new SilverCanvas();
+					((IFormContainerEx)canvas).AddChild(new SystemInformationPart(), new FormComponentInfo());
+					ElementRegistration page = (ElementRegistration)orm.Fetch(typeof(ElementRegistration), pageId);
+					page.SetData(ObjectGraphSerializer.Serialize(new SilverlightPageViewModel { RootContainer = canvas }));
+					orm.Store(page);
+					using (HttpClient client = new HttpClient())
+					{
+						LogIn(client, "admin");
+						string help = client.GetStringAsync(baseUrl + "/ServiceHelp/MethodInfo?serviceName=FolderService&methodName=GetSubFolders").Result;
+						Assert.Contains("<td>id</td><td>System.String</td>", help);
+						Assert.Contains("action=\"/REST/FolderService/GetSubFolders\"", help);
+
+						string shown = client.GetStringAsync(baseUrl + "/Home/ShowPage?pageId=" + pageId).Result;
+						Assert.Contains("data-part=\"SystemInformationPart\"", shown);
+						Assert.Contains("<h2>System Information</h2>", shown);
+					}
+				}
+				finally
+				{
+					orm.Delete(orm.Fetch(typeof(ElementRegistration), pageId));
+				}
+			}
+		}
+
+		/// <summary>
+		/// Opens the page and the action of that name it offers (its view calls the method named), and
+		/// gives back the action's unique name.
+		/// </summary>
+		private static string OpenAction(HttpClient client, string pageUrl, string actionName, string method)
+		{
+			string page = client.GetStringAsync(pageUrl).Result;
+			string link = WebUtility.HtmlDecode(Regex.Matches(page, "href=\"(/Action/RunAction[^\"]*)\"").Select(m => m.Groups[1].Value)
+				.First(l => WebUtility.UrlDecode(Regex.Match(l, "actionUniqueId=([^&]*)").Groups[1].Value).Contains("|!~|" + actionName + "|!~|")));
+			Assert.Contains(method, client.GetStringAsync(Settings.GetSettings().PortalBaseUrl + WebUtility.HtmlDecode(link)).Result);
+			return WebUtility.UrlDecode(Regex.Match(link, "actionUniqueId=([^&]*)").Groups[1].Value);
+		}
+
+		/// <summary>
+		/// Posts an action's answer to CommonActionService through the JSON API, in the studio portal, as
+		/// the action views do.
+		/// </summary>
+		private static HttpResponseMessage RunAction(HttpClient client, string method, string actionUniqueName, string entityId, string name, object value)
+		{
+			Dictionary<string, object> body = new Dictionary<string, object> { { "actionUniqueName", actionUniqueName }, { "entityID", entityId } };
+			if (name != null)
+				body[name] = value;
+			HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, Settings.GetSettings().PortalBaseUrl + "/API/CommonActionService/JS/" + method)
+			{
+				Content = new StringContent(JsonSerializer.Serialize(body), System.Text.Encoding.UTF8, "application/json")
+			};
+			request.Headers.Add("Force-Studio", "true");
+			return client.SendAsync(request).Result;
 		}
 
 		/// <summary>
