@@ -17,7 +17,6 @@ using TorveNor.Design.Form;
 using TorveNor.Design.Form.SimpleDataForms;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Actions.Common;
-using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services.Comment;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.Folder;
@@ -118,9 +117,9 @@ namespace RalroRel.Tests
 
 		/// <summary>
 		/// The portal's actions run as their views run them, in the studio portal: a component folder's
-		/// "Add New SubFolder" refuses an empty name with its message and adds the named subfolder, the
-		/// administrator account's "Add Comment About [Account]" adds the comment to its history, and the
-		/// comment's "Delete Comment" (the delete with its warning) deletes it.
+		/// "Add New SubFolder" refuses an empty name with its message and adds the named subfolder; a
+		/// note stored there gets a comment through its "Add Comment About [Comment]", in its history,
+		/// and its "Delete Comment" (the delete with its warning) deletes it.
 		/// </summary>
 		[Fact]
 		public void AFolderAndAnEntitysActionsRunThroughTheirViews()
@@ -129,6 +128,7 @@ namespace RalroRel.Tests
 			string baseUrl = Settings.GetSettings().PortalBaseUrl;
 			string title = "Portal note " + SequentialGuid.NewGuid();
 			using (HttpClient client = new HttpClient())
+			using (UserContextHolder.Register(new SystemUserContext()))
 			{
 				LogIn(client, "admin");
 				string addSubFolder = OpenAction(client, baseUrl + "/Folder?id=COMPONENTS%20FOLDER&ForceStudio=true", "Add New SubFolder", "ProcessTextAction");
@@ -136,22 +136,24 @@ namespace RalroRel.Tests
 				Assert.Equal(HttpStatusCode.InternalServerError, refused.StatusCode);
 				Assert.Contains("folder name cannot be empty", refused.Content.ReadAsStringAsync().Result);
 				Assert.Equal(HttpStatusCode.OK, RunAction(client, "ProcessTextAction", addSubFolder, "COMPONENTS FOLDER", "text", title).StatusCode);
-				using (UserContextHolder.Register(new SystemUserContext()))
+				Folder subFolder = FolderService.Instance.GetSubFolders(new SystemUserContext(), "COMPONENTS FOLDER").Single(f => f.EntityName == title);
+				try
 				{
-					Folder subFolder = FolderService.Instance.GetSubFolders(new SystemUserContext(), "COMPONENTS FOLDER").Single(f => f.EntityName == title);
+					Comment note = new Comment { EntityName = title, EntityFolderID = subFolder.FolderID };
+					new ORM<Comment>().Store(note);
+					string notePage = baseUrl + "/EntityDetails?id=" + note.CommentId + "&typeName=" + typeof(Comment).FullName + "&currentFolderId=" + subFolder.FolderID + "&ForceStudio=true";
+					string addComment = OpenAction(client, notePage, "Add Comment About [Comment]", "ProcessTitleAndDescriptionAction");
+					Assert.Equal(HttpStatusCode.OK, RunAction(client, "ProcessTitleAndDescriptionAction", addComment, note.CommentId, "value", new TitleAndDescription { Title = "Seen", Description = "added in the portal" }).StatusCode);
+					Assert.Contains(Folder.GetEntitiesInFolder<Comment>(new ORM<Comment>().Fetch(note.CommentId).HistoryFolderID), c => c.EntityName == "Seen");
+
+					string deleteNote = OpenAction(client, notePage, "Delete Comment", "ProcessConfirmAction");
+					Assert.Equal(HttpStatusCode.OK, RunAction(client, "ProcessConfirmAction", deleteNote, note.CommentId, null, null).StatusCode);
+					Assert.DoesNotContain(Folder.GetEntitiesInFolder<Comment>(subFolder.FolderID), c => c.EntityName == title);
+				}
+				finally
+				{
 					FolderService.Instance.Delete(new SystemUserContext(), subFolder.FolderID);
 				}
-
-				string accountPage = baseUrl + "/EntityDetails?id=ADMINISTRATOR%20ACCOUNT&typeName=" + typeof(Account).FullName + "&ForceStudio=true";
-				string addComment = OpenAction(client, accountPage, "Add Comment About [Account]", "ProcessTitleAndDescriptionAction");
-				Assert.Equal(HttpStatusCode.OK, RunAction(client, "ProcessTitleAndDescriptionAction", addComment, "ADMINISTRATOR ACCOUNT", "value", new TitleAndDescription { Title = title, Description = "added in the portal" }).StatusCode);
-				string historyFolderId = new ORM<Account>().Fetch("ADMINISTRATOR ACCOUNT").HistoryFolderID;
-				Comment comment = Folder.GetEntitiesInFolder<Comment>(historyFolderId).Single(c => c.EntityName == title);
-
-				string commentPage = baseUrl + "/EntityDetails?id=" + comment.CommentId + "&typeName=" + typeof(Comment).FullName + "&currentFolderId=" + historyFolderId + "&ForceStudio=true";
-				string deleteComment = OpenAction(client, commentPage, "Delete Comment", "ProcessConfirmAction");
-				Assert.Equal(HttpStatusCode.OK, RunAction(client, "ProcessConfirmAction", deleteComment, comment.CommentId, null, null).StatusCode);
-				Assert.DoesNotContain(Folder.GetEntitiesInFolder<Comment>(historyFolderId), c => c.EntityName == title);
 			}
 		}
 

@@ -18,6 +18,7 @@ using System.Linq;
 
 namespace TorveNor.ServiceLayer.Services.ConfigurationStorage {
 
+    [AutoRegisterService("ConfigurationStorageService", typeof(IConfigurationStorageService))]
     public partial class ConfigurationStorageService : BaseEntityService<ElementRegistration>, IConfigurationStorageService {
 
         /// <summary>
