@@ -197,6 +197,30 @@ namespace RalroRel.Tests
 		}
 
 		/// <summary>
+		/// A dynamic (mobile) screen's posted action details show their title over the screen they name,
+		/// framed with their parameters; details without parameters go to the home page.
+		/// </summary>
+		[Fact]
+		public void TheMobileActionScreenFramesTheScreenItNames()
+		{
+			Assert.Null(server.Failure);
+			string url = Settings.GetSettings().PortalBaseUrl + "/Action/RunActionMobile";
+			using (HttpClient client = new HttpClient())
+			{
+				LogIn(client, "admin");
+				ActionDetailsModel details = new ActionDetailsModel { Title = "Home", ControllerName = "Home", ActionName = "Index", ParamsPair = new Dictionary<string, object> { { "id", "SYSTEM FOLDER" } } };
+				HttpResponseMessage screen = client.PostAsync(url, new StringContent(JsonSerializer.Serialize(details), System.Text.Encoding.UTF8, "application/json")).Result;
+				string page = screen.Content.ReadAsStringAsync().Result;
+				Assert.Equal(HttpStatusCode.OK, screen.StatusCode);
+				Assert.Contains("<h3>Home</h3>", page);
+				Assert.Contains("<iframe src=\"/Home/Index/SYSTEM%20FOLDER\"", page);
+
+				string home = client.PostAsync(url, new StringContent(JsonSerializer.Serialize(new { Title = "Home" }), System.Text.Encoding.UTF8, "application/json")).Result.Content.ReadAsStringAsync().Result;
+				Assert.Contains("<ul class=\"folders\">", home);
+			}
+		}
+
+		/// <summary>
 		/// Opens the page and the action of that name it offers (its view calls the method named), and
 		/// gives back the action's unique name.
 		/// </summary>

@@ -1056,7 +1056,7 @@ namespace RalroRel.Controllers
             if (model == null || model.ParamsPair == null)
                 return this.RedirectToAction("Index", "Home");
 
-            return this.ViewComponent(typeof(RalroRel.ViewComponents.RunMobileActionViewComponent), new { model });
+            return this.ViewComponent(typeof(RalroRel.ViewComponents.RunMobileActionViewComponent), new { actionDetailsModel = model });
         }
 
         public enum DataMemberFieldType

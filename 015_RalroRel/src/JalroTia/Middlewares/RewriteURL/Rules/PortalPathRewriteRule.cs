@@ -4,6 +4,7 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Http.Extensions;
 using Microsoft.AspNetCore.Rewrite;
 using Microsoft.AspNetCore.WebUtilities;
+using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 
 namespace JalroTia.Middlewares.RewriteURL.Rules
 {
@@ -11,7 +12,9 @@ namespace JalroTia.Middlewares.RewriteURL.Rules
     /// The portal's own addresses: "/studio/..." (where the login sends designers) is the portal in the
     /// studio mode, and "/{instance}/..." and "/{instance}/{H|StudioH|M|T}/..." (the portal base URL of
     /// each display) are the portal itself. Both are rewritten to the path after the prefix; the studio ones carry
-    /// ForceStudio=true, which AuthenticateRequestMiddleware turns into the Force-Studio header.
+    /// ForceStudio=true, which AuthenticateRequestMiddleware turns into the Force-Studio header. The View Integration
+    /// Details URLs "?folderId={id}&amp;action=viewapi" and "?{element type}Id={id}&amp;action=viewapi" go on to
+    /// ViewIntegration/ViewIntegrationDetails, the element's id as its componentRegistrationId.
     /// </summary>
     public class PortalPathRewriteRule : ITorsanixRewriteRule
     {
@@ -46,6 +49,11 @@ namespace JalroTia.Middlewares.RewriteURL.Rules
             }
 
             request.Path = "/" + string.Join("/", segments.Skip(prefixLength + 1));
+            if (request.Path == "/" && string.Equals(request.Query["action"], "viewapi", StringComparison.OrdinalIgnoreCase))
+            {
+                request.Path = "/ViewIntegration/ViewIntegrationDetails";
+                request.QueryString = request.QueryString.Add("componentRegistrationId", Enum.GetNames(typeof(ElementType)).Select(t => (string)request.Query[t + "Id"]).FirstOrDefault(v => !string.IsNullOrEmpty(v)) ?? string.Empty);
+            }
             if (studio)
             {
                 var query = QueryHelpers.ParseQuery(request.QueryString.Value);
