@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
@@ -153,6 +154,49 @@ namespace RalroRel.Tests
 				finally
 				{
 					FolderService.Instance.Delete(new SystemUserContext(), subFolder.FolderID);
+				}
+			}
+		}
+
+		/// <summary>
+		/// A folder's page after its actions, in the studio portal: a folder made with "Create Folder"
+		/// is listed on its parent's page viewed before; its "Set Look and Feel" gives the empty Color an
+		/// input, saves the colour typed into it and shows it when reopened; and its "To Do" shows the
+		/// empty required Name's message.
+		/// </summary>
+		[Fact]
+		public void AFoldersPageAfterItsActions()
+		{
+			Assert.Null(server.Failure);
+			string baseUrl = Settings.GetSettings().PortalBaseUrl;
+			string name = "Portal folder " + SequentialGuid.NewGuid();
+			using (HttpClient client = new HttpClient())
+			using (UserContextHolder.Register(new SystemUserContext()))
+			{
+				LogIn(client, "admin");
+				string parentPage = baseUrl + "/Folder?id=COMPONENTS%20FOLDER&ForceStudio=true";
+				string createFolder = OpenAction(client, parentPage, "Create Folder", "ProcessCreateFolderAction");
+				Assert.Equal(HttpStatusCode.OK, RunAction(client, "ProcessCreateFolderAction", createFolder, "COMPONENTS FOLDER", "folderName", name).StatusCode);
+				Folder folder = FolderService.Instance.GetSubFolders(new SystemUserContext(), "COMPONENTS FOLDER").Single(f => f.EntityName == name);
+				try
+				{
+					Assert.Contains(">" + name + "</a>", client.GetStringAsync(parentPage).Result);
+					string folderPage = baseUrl + "/Folder?id=" + folder.FolderID + "&ForceStudio=true";
+					Func<string, string> actionPage = action => client.GetStringAsync(baseUrl + "/Action/RunAction?actionUniqueId=" + Uri.EscapeDataString(action)
+						+ "&entityId=" + folder.FolderID + "&className=" + typeof(Folder).FullName + "&ForceStudio=true").Result;
+					string lookAndFeel = OpenAction(client, folderPage, "Set Look and Feel", "EditComplete");
+					string grid = actionPage(lookAndFeel);
+					Assert.Contains("<input name=\"Look and Feel,Color\" />", grid);
+					string contextId = Regex.Match(grid, "data-editing-context-id=\"([^\"]*)\"").Groups[1].Value;
+					Assert.Equal(HttpStatusCode.OK, client.PostAsync(baseUrl + "/API/ContextProviderService/JS/SetValue", new StringContent(JsonSerializer.Serialize(new { contextProviderRegistrationId = contextId,
+						path = new[] { "Look and Feel", "Color" }, value = new { Name = "value", OutputValue = "#FF0000" } }))).Result.StatusCode);
+					Assert.Equal(HttpStatusCode.OK, client.PostAsync(baseUrl + "/API/ContextProviderService/JS/EditComplete", new StringContent(JsonSerializer.Serialize(new { contextProviderRegistrationId = contextId, completeType = "Saved" }))).Result.StatusCode);
+					Assert.Contains("<input name=\"Look and Feel,Color\" value=\"#FF0000\" />", actionPage(lookAndFeel));
+					Assert.Matches("name=\"To Do,Name\" />\\s*<span class=\"error\">Property Name must be supplied", actionPage(OpenAction(client, folderPage, "To Do", "EditComplete")));
+				}
+				finally
+				{
+					FolderService.Instance.Delete(new SystemUserContext(), folder.FolderID);
 				}
 			}
 		}
