@@ -21,6 +21,7 @@ using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Services.Comment;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.Folder;
+using TorveNor.ServiceLayer.Services.Portal;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
 using Welnotec.Components.Page;
@@ -160,7 +161,8 @@ namespace RalroRel.Tests
 
 		/// <summary>
 		/// A folder's page after its actions, in the studio portal: a folder made with "Create Folder"
-		/// is listed on its parent's page viewed before; its "Set Look and Feel" gives the empty Color an
+		/// is listed on its parent's page viewed before; its and a flow's "View Integration Details" URLs
+		/// open their integration pages; its "Set Look and Feel" gives the empty Color an
 		/// input, saves the colour typed into it and shows it when reopened; and its "To Do" shows the
 		/// empty required Name's message.
 		/// </summary>
@@ -181,6 +183,9 @@ namespace RalroRel.Tests
 				try
 				{
 					Assert.Contains(">" + name + "</a>", client.GetStringAsync(parentPage).Result);
+					Assert.Contains("<h1>Integration: " + name + "</h1>", client.GetStringAsync(baseUrl + PortalHelper.GetAbsolutePath("?folderId=" + folder.FolderID + "&action=viewapi")).Result);
+					string flowId = ConfigurationStorageService.Instance.CreateFlow(new SystemUserContext(), folder.FolderID, "Integration Flow");
+					Assert.Contains("<h1>Integration: Integration Flow</h1>", client.GetStringAsync(baseUrl + PortalHelper.GetAbsolutePath("?FlowId=" + flowId + "&action=viewapi")).Result);
 					string folderPage = baseUrl + "/Folder?id=" + folder.FolderID + "&ForceStudio=true";
 					Func<string, string> actionPage = action => client.GetStringAsync(baseUrl + "/Action/RunAction?actionUniqueId=" + Uri.EscapeDataString(action)
 						+ "&entityId=" + folder.FolderID + "&className=" + typeof(Folder).FullName + "&ForceStudio=true").Result;
