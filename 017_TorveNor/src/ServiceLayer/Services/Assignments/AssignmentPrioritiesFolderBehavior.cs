@@ -15,7 +15,8 @@ namespace TorveNor.ServiceLayer.Services.Assignments
         {
             return new List<BaseActionType>(base.GetFolderActions(folder, proposedActions, types) ?? new BaseActionType[0])
             {
-                new AddEntityAction(typeof(AssignmentPriority), "Create Assignment Priority", "Creates Assignment Priority", "Assignment Priority")
+                // a priority is no folder entity: its name is asked, and it is added after the others
+                new GetStringAction("Create Assignment Priority", "Creates Assignment Priority", (context, id, name) => AssignmentService.Instance.AddPriority(context, name, AssignmentService.Instance.GetAllPriorities(context).Length), "Assignment Priority", "Name")
                 { DisplayType = ActionDisplayType.Primary }
             }.ToArray();
         }
