@@ -17,11 +17,15 @@ using TorveNor.Design.Flow.Mapping.InputImpl;
 using TorveNor.Design.Flow.Service.Execution;
 using TorveNor.Design.Flow.StepImplementations;
 using TorveNor.Design.Form.SimpleDataForms;
+using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer;
+using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services.Approvals;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.ContextData;
+using TorveNor.ServiceLayer.Services.Folder;
+using TorveNor.ServiceLayer.Services.Notifications;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
 using Xunit;
@@ -165,6 +169,28 @@ namespace RalroRel.Tests
 				HttpResponseMessage refused = Post(client, session, "NotificationService/SendPopupNotificationToAccount", new { accountID = unknown, identifierType = "AccountID", message = new { Subject = subject, Text = "none" } });
 				Assert.Equal(HttpStatusCode.InternalServerError, refused.StatusCode);
 				Assert.Contains("could not find account with AccountID " + unknown, refused.Content.ReadAsStringAsync().Result);
+			}
+		}
+
+		/// <summary>
+		/// A folder's "Notification To Me" saved with the type "Comment Created" in its editor is a rule
+		/// of that type's id, found among the folder's notifications of that type.
+		/// </summary>
+		[Fact]
+		public void ANotificationToMeIsFoundForItsType()
+		{
+			Assert.Null(server.Failure);
+			SystemUserContext system = new SystemUserContext();
+			using (UserContextHolder.Register(system))
+			{
+				string folder = FolderService.Instance.CreateSubFolder(system, SequentialGuid.NewGuid().ToString(), "Notify Me " + Guid.NewGuid(), null, "COMPONENTS FOLDER");
+				EditObjectAction toMe = (EditObjectAction)FolderService.GetCreateActions(FolderService.Instance.GetByID(system, folder), system).Single(a => a.Name == "Notification To Me");
+				string context = toMe.GetContextID(system);
+				ContextProviderService.Instance.SetValue(system, context, new[] { "[Settings]", "NotificationTypeName" }, new DataPair("value", "Comment Created"));
+				ContextProviderService.Instance.EditComplete(system, context, EditCompleteType.Saved);
+
+				Notification rule = NotificationService.Instance.GetNotificationsInFolderByTypes(system, folder, new[] { "Comment Created" }).Single(n => n.EntityFolderID == folder);
+				Assert.Equal(NotificationService.Instance.GetNotificationTypeByName(system, "Comment Created").NotificationTypeID, rule.NotificationTypeID);
 			}
 		}
 

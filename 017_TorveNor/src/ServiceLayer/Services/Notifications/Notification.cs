@@ -163,6 +163,17 @@ namespace TorveNor.ServiceLayer.Services.Notifications
             set { notifyToList.Items = value; }
         }
 
+        /// <summary>
+        /// A rule is matched by its type's id, so a rule given its type by name (as the Notification
+        /// To Me editor gives it) is stored with that type's id.
+        /// </summary>
+        public override void BeforeSave()
+        {
+            if (notificationTypeName != null)
+                notificationTypeID = NotificationService.Instance.GetNotificationTypeByName(new SystemUserContext(), notificationTypeName)?.NotificationTypeID ?? notificationTypeID;
+            base.BeforeSave();
+        }
+
         public override BaseActionType[] GetActions(AbstractUserContext userContext, EntityActionType[] types)
         {
             List<BaseActionType> actions = new List<BaseActionType>()
