@@ -151,6 +151,49 @@ namespace RalroRel.Tests
 		}
 
 		/// <summary>
+		/// A folder with a subfolder is renamed (FolderService.SetNameAndDescription) and both give
+		/// the new name through /REST (FolderService.GetByID and GetFolderPath); the subfolder,
+		/// exported and imported into another folder, gets that folder's path and the next level.
+		/// </summary>
+		[Fact]
+		public void FolderPathsFollowARenameAndAnImport()
+		{
+			Assert.Null(server.Failure);
+			SystemUserContext system = new SystemUserContext();
+			string name = "Path Test " + Guid.NewGuid();
+			string parent, child;
+			using (UserContextHolder.Register(system))
+			{
+				parent = FolderService.Instance.CreateSubFolder(system, SequentialGuid.NewGuid().ToString(), "Path Test " + Guid.NewGuid(), null, "COMPONENTS FOLDER");
+				child = FolderService.Instance.CreateSubFolder(system, SequentialGuid.NewGuid().ToString(), "Sub", null, parent);
+				FolderService.Instance.SetNameAndDescription(system, parent, name, null);
+			}
+
+			string baseUrl = Settings.GetSettings().PortalBaseUrl;
+			using (HttpClient client = new HttpClient())
+			{
+				string rest = baseUrl + "/REST/FolderService/{0}?SessionId=" + Login(client, baseUrl) + "&outputtype=JSON&{1}=";
+				foreach (var (id, path) in new[] { (parent, "/" + name), (child, "/" + name + "/Sub") })
+				{
+					string byId = client.GetStringAsync(string.Format(rest, "GetByID", "id") + id).Result;
+					Assert.EndsWith(path, JsonDocument.Parse(byId).RootElement.GetProperty("GetByIDResult").GetProperty("FullPath").GetString());
+					string folderPath = client.GetStringAsync(string.Format(rest, "GetFolderPath", "folderId") + id).Result;
+					Assert.EndsWith(path, JsonDocument.Parse(folderPath).RootElement.GetProperty("GetFolderPathResult").GetString());
+				}
+			}
+
+			using (UserContextHolder.Register(system))
+			{
+				Folder target = FolderService.Instance.GetByID(system, FolderService.Instance.CreateSubFolder(system, SequentialGuid.NewGuid().ToString(), "Import Path Test " + Guid.NewGuid(), null, "COMPONENTS FOLDER"));
+				FileData export = ImportExportService.Instance.ExportEntities(system, new[] { child }, true, null, false, false);
+				Assert.Empty(ImportExportService.Instance.Import(system, new[] { new FileData("export.zip", export.Contents) }, target.FolderID, ImportOptions.ImportAllInCurrentFolder).Errors ?? new string[0]);
+				Folder imported = FolderService.Instance.GetFolderByParentIDAndName(system, target.FolderID, "Sub");
+				Assert.Equal(target.FullPath + "/Sub", imported.FullPath);
+				Assert.Equal(target.NestingLevel + 1, imported.NestingLevel);
+			}
+		}
+
+		/// <summary>
 		/// A warning written to a log is read back through the "Current Logs" data source that the
 		/// portal's log view lists, and its row's entity is fetched as the platform fetches a log entry;
 		/// an unknown id fetches only the "Unknown" placeholder.

@@ -437,6 +437,17 @@ namespace TorveNor.ServiceLayer.Services.Folder
         }
 
         /// <summary>
+        /// A folder is stored with the path and level of its current name and parent, so a created,
+        /// renamed, moved or imported folder keeps no stale ones.
+        /// </summary>
+        public override void BeforeSave()
+        {
+            base.BeforeSave();
+            UpdateNestingLevel();
+            UpdateFullPath();
+        }
+
+        /// <summary>
         /// Counts the folder's entities per type.
         /// </summary>
         public FolderSummary[] GetSummary(bool includeHidden)

@@ -250,10 +250,6 @@ namespace TorveNor.ServiceLayer.Services.Folder
         private void SetupSubFolder(AbstractUserContext userContext, Folder folder)
         {
             log.Debug("storing new subfolder '{0}'", folder.EntityName);
-            // A new folder's path and level follow its parent's; the database rebuilds them only
-            // for the folders below a moved one.
-            folder.UpdateNestingLevel();
-            folder.UpdateFullPath();
             try
             {
                 folderOrm.Store(folder);
