@@ -325,8 +325,9 @@ namespace TorveNor.ServiceLayer
 
             if (!string.IsNullOrEmpty(this.entityFolderID))
             {
-                // a folder's parent lists its subfolders anew (a created, renamed or moved folder)
-                if (this is Services.Folder.Folder)
+                // a folder's parent lists its subfolders anew (a created, renamed or moved folder) for the
+                // current user, where there is one
+                if (this is Services.Folder.Folder && UserContextHolder.GetCurrent() != null)
                     FolderService.ClearSubFoldersCache(this.entityFolderID);
                 ORM<Services.Folder.Folder> orm = new ORM<Services.Folder.Folder>();
                 Services.Folder.Folder folder = orm.Fetch(this.entityFolderID);
@@ -438,7 +439,7 @@ namespace TorveNor.ServiceLayer
             // least important, but make sure it is the proper folder type
             if (!string.IsNullOrEmpty(this.entityFolderID))
             {
-                if (this is Services.Folder.Folder)
+                if (this is Services.Folder.Folder && UserContextHolder.GetCurrent() != null)
                     FolderService.ClearSubFoldersCache(this.entityFolderID);
                 ORM<Services.Folder.Folder> orm = new ORM<Services.Folder.Folder>();
                 Services.Folder.Folder folder = orm.Fetch(this.entityFolderID);

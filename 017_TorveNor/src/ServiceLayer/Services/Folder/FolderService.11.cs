@@ -87,8 +87,9 @@ namespace TorveNor.ServiceLayer.Services.Folder
 
             //Record prev folder id and new folder id 
             string prevParentFolderId = folder.EntityFolderID;
-            // the parent it leaves lists its subfolders anew
-            ClearSubFoldersCache(prevParentFolderId);
+            // the parent it leaves lists its subfolders anew (for the current user, where there is one)
+            if (UserContextHolder.GetCurrent() != null)
+                ClearSubFoldersCache(prevParentFolderId);
 
             folder.EntityFolderID = folderId;
 
@@ -193,7 +194,8 @@ namespace TorveNor.ServiceLayer.Services.Folder
                 throw new BusinessRuleException(String.Format("Folder with name '{0}' already exists in the Root", folder.EntityName));
             }
 
-            ClearSubFoldersCache(folder.EntityFolderID);
+            if (UserContextHolder.GetCurrent() != null)
+                ClearSubFoldersCache(folder.EntityFolderID);
             folder.EntityFolderID = null;
             // The old security root is captured before being replaced, so children that pointed at
             // it can be redirected.
