@@ -33,9 +33,9 @@ namespace ActiveDirectory
                 }
                 if (userName.Contains(serverRegistration.DefaultEmailDomain))
                 {
-                    // Keeps the text after "@", which is the domain part, and replaces any earlier
+                    // Keeps the text before "@", which is the account name, and replaces any earlier
                     // stripping.
-                    userNameWithoutPrefix = userName.Substring(userName.IndexOf('@') + 1);
+                    userNameWithoutPrefix = userName.Split('@')[0];
                 }
                 log.Debug("Resetting password for user: {0}", userNameWithoutPrefix);
                 return serverRegistration.SetUserPassword(userNameWithoutPrefix, pwd);
