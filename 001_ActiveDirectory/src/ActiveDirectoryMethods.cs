@@ -68,11 +68,13 @@ namespace ActiveDirectory
         {
             ds.Filter = ("(&(objectClass=group))");
             ds.SearchScope = System.DirectoryServices.SearchScope.Subtree;
-            SearchResultCollection results = ds.FindAll();
             List<ADGroup> groups = new List<ADGroup>();
-            foreach (SearchResult result in results)
+            using (SearchResultCollection results = ds.FindAll())
             {
-                groups.Add(new ADGroup(result));
+                foreach (SearchResult result in results)
+                {
+                    groups.Add(new ADGroup(result));
+                }
             }
             return groups.ToArray();
         }
@@ -83,11 +85,13 @@ namespace ActiveDirectory
             // finds "EU Sales Team".
             ds.Filter = ("(&(objectClass=group)(name=*" + EscapeLdapFilterValue(groupName) + "*))");
             ds.SearchScope = System.DirectoryServices.SearchScope.Subtree;
-            SearchResultCollection results = ds.FindAll();
             List<ADGroup> groups = new List<ADGroup>();
-            foreach (SearchResult result in results)
+            using (SearchResultCollection results = ds.FindAll())
             {
-                groups.Add(new ADGroup(result));
+                foreach (SearchResult result in results)
+                {
+                    groups.Add(new ADGroup(result));
+                }
             }
             return groups.ToArray();
         }
@@ -97,10 +101,13 @@ namespace ActiveDirectory
             List<ADOrgUnit> results = new List<ADOrgUnit>();
             ds.Filter = ("(&(objectClass=organizationalUnit))");
             ds.SearchScope = System.DirectoryServices.SearchScope.Subtree;
-            foreach(var o in ds.FindAll())
+            using (SearchResultCollection found = ds.FindAll())
             {
-                ADOrgUnit temp = new ADOrgUnit((SearchResult)o);
-                results.Add(temp);
+                foreach(var o in found)
+                {
+                    ADOrgUnit temp = new ADOrgUnit((SearchResult)o);
+                    results.Add(temp);
+                }
             }
             return results.ToArray();
         }
@@ -111,10 +118,13 @@ namespace ActiveDirectory
             // An exact name match, not a contains match like FindGroupByName.
             ds.Filter = ("(&(objectClass=organizationalUnit)(name=" + EscapeLdapFilterValue(OUName) + "))");
             ds.SearchScope = System.DirectoryServices.SearchScope.Subtree;
-            foreach(var o in ds.FindAll())
+            using (SearchResultCollection found = ds.FindAll())
             {
-                ADOrgUnit ou = new ADOrgUnit((SearchResult)o);
-                results.Add(ou);
+                foreach(var o in found)
+                {
+                    ADOrgUnit ou = new ADOrgUnit((SearchResult)o);
+                    results.Add(ou);
+                }
             }
             return results.ToArray();
         }
