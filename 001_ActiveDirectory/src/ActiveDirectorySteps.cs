@@ -84,6 +84,7 @@ namespace ActiveDirectory
             }
             ADStepSettings userSettings = ConnectionSettings;
             using (var searcherOU = ActiveDirectoryMethods.GetSearcher(userSettings, new ADOrgUnit() { Path = OU }))
+            using (var searchRoot = searcherOU.SearchRoot)
             {
                 searcherOU.PageSize = Limit;
                 searcherOU.Filter = "(&(objectCategory=person))";
@@ -91,9 +92,12 @@ namespace ActiveDirectory
                 searcherOU.PropertiesToLoad.Add("distinguishedname");
 
                 List<ADUser> resultList = new List<ADUser>();
-                foreach (SearchResult r in searcherOU.FindAll())
+                using (SearchResultCollection results = searcherOU.FindAll())
                 {
-                    resultList.Add(new ADUser(r));
+                    foreach (SearchResult r in results)
+                    {
+                        resultList.Add(new ADUser(r));
+                    }
                 }
                 return resultList.ToArray();
             }
