@@ -20,8 +20,7 @@ namespace ActiveDirectory
         /// <param name="userDn"> Distinguished name of the user to enable </param>
         public void Enable(string userDn)
         {
-            // Directory COM errors are swallowed, so a failed enable looks like success to the
-            // caller.
+            // Directory COM errors are passed on to the caller.
             try
             {
                 DirectoryEntry uEntry = new DirectoryEntry(userDn);
@@ -33,6 +32,7 @@ namespace ActiveDirectory
             }
             catch (DirectoryServicesCOMException e)
             {
+                throw;
             }
         }
 
@@ -53,6 +53,7 @@ namespace ActiveDirectory
             }
             catch (DirectoryServicesCOMException e)
             {
+                throw;
             }
         }
 
@@ -72,6 +73,7 @@ namespace ActiveDirectory
             }
             catch (DirectoryServicesCOMException e)
             {
+                throw;
             }
         }
 
@@ -82,7 +84,7 @@ namespace ActiveDirectory
         /// <param name="password">New password for the user</param>
         public void ResetPassword(string userDn, string password)
         {
-            // Unlike the other methods, this one lets exceptions propagate. The unlock is
+            // This method lets exceptions propagate. The unlock is
             // committed after SetPassword has already been applied.
             DirectoryEntry uEntry = new DirectoryEntry(userDn);
             uEntry.Invoke("SetPassword", new object[] { password });
@@ -98,7 +100,8 @@ namespace ActiveDirectory
             // many users.
             searcher.Filter = string.Format("(&(objectCategory=person)(anr={0}))", EscapeFilterValue(userName));
             SetupSearcherPropertiesForUser(searcher);
-            foreach (SearchResult r in searcher.FindAll())
+            using (SearchResultCollection results = searcher.FindAll())
+            foreach (SearchResult r in results)
             {
                 resultList.Add(new ADUser(r));
             }
@@ -114,7 +117,8 @@ namespace ActiveDirectory
             List<ADUser> resultList = new List<ADUser>();
             searcher.Filter = string.Format("(&(objectCategory=person)({0}={1}))", propertyName, EscapeFilterValue(propertyValue));
             SetupSearcherPropertiesForUser(searcher);
-            foreach (SearchResult r in searcher.FindAll())
+            using (SearchResultCollection results = searcher.FindAll())
+            foreach (SearchResult r in results)
             {
                 resultList.Add(new ADUser(r));
             }
@@ -126,7 +130,8 @@ namespace ActiveDirectory
             List<ADUser> resultList = new List<ADUser>();
             searcher.Filter = string.Format("(&(objectCategory=person)(objectClass=user))");
             SetupSearcherPropertiesForUser(searcher);
-            foreach (SearchResult r in searcher.FindAll())
+            using (SearchResultCollection results = searcher.FindAll())
+            foreach (SearchResult r in results)
             {
                 resultList.Add(new ADUser(r));
             }
@@ -219,7 +224,8 @@ namespace ActiveDirectory
             // "member;range=1500-*" on the last page.
             searcher.PropertiesToLoad.Add($"{MEMBER_RANGE_PREFIX}{start}-{end}");
                 
-            foreach (SearchResult r in searcher.FindAll())
+            using (SearchResultCollection results = searcher.FindAll())
+            foreach (SearchResult r in results)
             {
                 foreach (string propKey in r.Properties.PropertyNames)
                 {
