@@ -46,7 +46,7 @@ namespace ActiveDirectory
             // Gotta do this manually to get extended properties to serialize.
             searcher.Filter = string.Format("(&(objectCategory=person)({0}={1}))", "SAMAccountName", ActiveDirectoryUserMethods.EscapeFilterValue(SAMAccountName));
 
-            SearchResultCollection theResult = searcher.FindAll();
+            using SearchResultCollection theResult = searcher.FindAll();
 
             return JsonSerializer.Serialize<SearchResultCollection>(theResult);
         }
