@@ -70,10 +70,10 @@ namespace MiviTor
             ouEntryForUser.Properties["samAccountName"].Value = loginName;
             // The UPN is set to the bare login with no @suffix.
             ouEntryForUser.Properties["userPrincipalName"].Value = loginName;
-            // 544 is 0x220, NORMAL_ACCOUNT (0x200) plus PASSWD_NOTREQD (0x20), so the account can
-            // be committed before any password exists. ACCOUNTDISABLE (0x2) is not set, so the
-            // account is enabled from creation.
-            ouEntryForUser.Properties["userAccountControl"].Value = 544;
+            // 546 is 0x222, NORMAL_ACCOUNT (0x200) plus PASSWD_NOTREQD (0x20) plus ACCOUNTDISABLE
+            // (0x2), so the account can be committed before any password exists and stays
+            // disabled until the password has been set.
+            ouEntryForUser.Properties["userAccountControl"].Value = 546;
             // This commit has to come first because SetPassword only works on an object that
             // already exists in the directory.
             ouEntryForUser.CommitChanges();
@@ -86,6 +86,7 @@ namespace MiviTor
             // wait for the CommitChanges below. A password the domain policy rejects throws here,
             // after the first commit has already made the account.
             ouEntryForUser.Invoke("SetPassword", new object[] { userPassword });
+            ouEntryForUser.Properties["userAccountControl"].Value = 512;
             ouEntryForUser.CommitChanges();
             // ldapRootEntry is not closed here, and neither are the entries in the failure paths.
             ouEntry.Close();
@@ -320,7 +321,7 @@ namespace MiviTor
                 Filter = "(&(objectCategory=group))",
                 PageSize = 20000
             };
-            var groups = groupsSearcher.FindAll();
+            using (var groups = groupsSearcher.FindAll())
             if (groups != null)
                 for (int i = 0; i < groups.Count; i++)
                 {
@@ -349,7 +350,7 @@ namespace MiviTor
             {
                 ouEntryToSearch = ldapRootEntry.Children.Find(ouPath);
             }
-            var groupPath = ouEntryToSearch.Path.Replace(string.Format("{0}/", ldapCompleteServerAddress), string.Format("{0}/CN={1},", ldapCompleteServerAddress, name));
+            var groupPath = GetChildLdapPath(ouEntryToSearch, "CN=" + name);
             // The existence check and the add that follows are separate round trips, so a group
             // created between them makes the add fail in the directory.
             var groupExists = LdapPathExists(groupPath,systemUserName,systemPassword);
@@ -382,7 +383,7 @@ namespace MiviTor
             {
                 ouEntryToSearch = ldapRootEntry.Children.Find(ouPath);
             }
-            var groupPath = ouEntryToSearch.Path.Replace(string.Format("{0}/", ldapCompleteServerAddress), string.Format("{0}/CN={1},", ldapCompleteServerAddress, name));
+            var groupPath = GetChildLdapPath(ouEntryToSearch, "CN=" + name);
             if (LdapPathExists(groupPath,systemUserName,systemPassword))
             {
                 var groupEntry = new DirectoryEntry(groupPath, systemUserName, systemPassword);
@@ -483,6 +484,16 @@ namespace MiviTor
                 }
             }
             return builder.ToString();
+        }
+
+        // Builds the path of a child object from the parent's server part and distinguished name.
+        private static string GetChildLdapPath(DirectoryEntry parent, string rdn)
+        {
+            var path = parent.Path;
+            var start = path.IndexOf("://", StringComparison.Ordinal) + 3;
+            var slash = path.IndexOf('/', start);
+            var hostPart = slash >= 0 ? path.Substring(0, slash + 1) : (path.IndexOf('=', start) >= 0 ? path.Substring(0, start) : path + "/");
+            return hostPart + rdn + "," + parent.Properties["distinguishedName"].Value;
         }
 
         private static bool LdapPathExists(string ldapPath, string systemUserName,string systemPassword)
