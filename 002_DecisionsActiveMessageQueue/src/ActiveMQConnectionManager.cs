@@ -17,11 +17,44 @@ namespace Decisions.ActiveMessageQueue
         /// The last session is stored per queue definition. The dictionary is not synchronized, so
         /// concurrent callers can race on it.
         /// </summary>
-        private static Dictionary<ActiveMessageQueue, ISession> CACHE = new Dictionary<ActiveMessageQueue, ISession>();
+        private static Dictionary<string, ISession> CACHE = new Dictionary<string, ISession>();
+
+        private static readonly Dictionary<string, IConnection> CONNECTIONS = new Dictionary<string, IConnection>();
+
+        private static IConnection GetConnection(ActiveMessageQueue queueDef)
+        {
+            IConnection connection;
+            lock (CONNECTIONS)
+            {
+                if (!CONNECTIONS.TryGetValue(queueDef.Id, out connection))
+                {
+                    connection = ActiveMQUtils.GetConnectionFromFactory(ActiveMQUtils.GetConnectionFactoryForQueueDef(queueDef), queueDef);
+                    CONNECTIONS[queueDef.Id] = connection;
+                }
+            }
+            return connection;
+        }
 
         /// <summary>
-        /// Opens a new connection and session on every call, replacing any earlier cache entry. It
-        /// returns null when the queue name does not resolve.
+        /// Closes the shared connections when the queues stop, so the next call connects with the
+        /// current settings.
+        /// </summary>
+        public static void CloseConnections()
+        {
+            lock (CONNECTIONS)
+            {
+                foreach (IConnection connection in CONNECTIONS.Values)
+                {
+                    connection.Close();
+                }
+                CONNECTIONS.Clear();
+                CACHE.Clear();
+            }
+        }
+
+        /// <summary>
+        /// Returns the cached session for the queue, creating one on a shared connection when none
+        /// is cached. It returns null when the queue name does not resolve.
         /// </summary>
         public static Tuple<ActiveMessageQueue, ISession> GetQueueAndChannel(string queueName)
         {
@@ -31,10 +64,14 @@ namespace Decisions.ActiveMessageQueue
             {
                 if (CACHE == null)
                 {
-                    CACHE = new Dictionary<ActiveMessageQueue, ISession>();
+                    CACHE = new Dictionary<string, ISession>();
                 }
-                var session = ActiveMQUtils.GetConnectionFromFactory(ActiveMQUtils.GetConnectionFactoryForQueueDef(queueDef), queueDef).CreateSession();
-                CACHE[queueDef] = session;
+                ISession session;
+                if (!CACHE.TryGetValue(queueDef.Id, out session))
+                {
+                    session = GetConnection(queueDef).CreateSession();
+                    CACHE[queueDef.Id] = session;
+                }
                 return new Tuple<ActiveMessageQueue, ISession> (queueDef, session);
             }
             else
@@ -54,7 +91,7 @@ namespace Decisions.ActiveMessageQueue
         /// </summary>
         public static ISession GetSession(ActiveMessageQueue messageQueue, bool noAck = false)
         {
-            return  ActiveMQUtils.GetConnectionFromFactory(ActiveMQUtils.GetConnectionFactoryForQueueDef(messageQueue), messageQueue).CreateSession(noAck ? AcknowledgementMode.ClientAcknowledge : AcknowledgementMode.AutoAcknowledge);
+            return  GetConnection(messageQueue).CreateSession(noAck ? AcknowledgementMode.ClientAcknowledge : AcknowledgementMode.AutoAcknowledge);
         }
     }
 }

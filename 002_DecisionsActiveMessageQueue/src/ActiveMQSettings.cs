@@ -185,6 +185,7 @@ namespace Decisions.ActiveMessageQueue
 			{
 				queue.StopQueue();
 			}
+			ActiveMQConnectionManager.CloseConnections();
 		}
 
 		public void Initialize()
