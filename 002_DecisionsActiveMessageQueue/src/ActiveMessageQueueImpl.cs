@@ -87,11 +87,11 @@ namespace Decisions.ActiveMessageQueue
                     msgQueueMessage = new MessageQueueMessage();
 
 
-                    // Id and payload are read from the message properties "DeliveryTag" and
-                    // "Body", not from the message body. A missing or differently typed property
-                    // gives null.
-                    msgQueueMessage.Id = msg.Properties["DeliveryTag"] as string;
-                    msgQueueMessage.Payload = msg.Properties["Body"] as byte[];
+                    // Id and payload are read from the NMS message id and the bytes body, as
+                    // written by PushMessage. A message that is not a bytes message gives a null
+                    // payload.
+                    msgQueueMessage.Id = msg.NMSMessageId;
+                    msgQueueMessage.Payload = msg is IBytesMessage ? ((IBytesMessage)msg).Content : null;
 
                     if (messageFetchType != MessageFetchType.LockMessage)
                     {
