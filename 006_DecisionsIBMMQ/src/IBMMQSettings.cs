@@ -331,10 +331,18 @@ public class IBMMQSettings : AbstractModuleSettings, IInitializable, INotifyProp
             }
             else
             {
-                var queue = MessagingService.GetQueueByName(queueToAdd.GetFullQueueName());
-                if (queue != null)
+                try
                 {
-                    ((queue as IBMMessageQueueImpl)!).Restart();
+                    var queue = MessagingService.GetQueueByName(queueToAdd.GetFullQueueName());
+                    if (queue != null)
+                    {
+                        ((queue as IBMMessageQueueImpl)!).Restart();
+                    }
+                }
+                catch (Exception e)
+                {
+                    log.Error(e, "Failure restarting queue.");
+                    wasFailure = true;
                 }
             }
         }
