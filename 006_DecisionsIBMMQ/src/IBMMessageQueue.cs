@@ -265,9 +265,13 @@ namespace Decisions.IBMMQ
             }
             return validationIssues.ToArray();
         }
+        private string previousQueueName;
+
         public override void BeforeSave()
         {
             base.BeforeSave();
+            // Remembers the name the queue was last saved under, so a renamed queue can be unregistered.
+            this.previousQueueName = this.EntityName;
             // Keeps the folder entity name equal to the display name.
             this.EntityName = this.DisplayName;
         }
@@ -280,6 +284,23 @@ namespace Decisions.IBMMQ
 
         public override void AfterSave()
         {
+            if (!string.IsNullOrEmpty(previousQueueName) && previousQueueName != GetFullQueueName())
+            {
+                var oldQueue = MessagingService.GetQueueByName(previousQueueName);
+                if (oldQueue != null)
+                {
+                    try
+                    {
+                        (oldQueue as IBMMessageQueueImpl)?.Dispose();
+                        MessagingService.RemoveQueue(previousQueueName);
+                    }
+                    catch (Exception ex)
+                    {
+                        log.Error(ex, "Failure removing or stopping queue '" + previousQueueName + "'");
+                    }
+                }
+            }
+            previousQueueName = null;
             SyncQueue(true);
             base.AfterSave();
         }
