@@ -209,7 +209,9 @@ namespace Decisions.OpenId
             // the query string.
             if (request.Method == "POST")
             {
+                request.EnableBuffering();
                 value = (string)request.Form[key];
+                request.Body.Position = 0;
             }
             if (string.IsNullOrEmpty(value))
             {
