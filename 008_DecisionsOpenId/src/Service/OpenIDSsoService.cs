@@ -133,9 +133,9 @@ namespace Decisions.OpenId.Service
             }
 
             Dictionary<string, string> customParams = new();
-            // The prompt parameter is always set, and is an empty string when no prompt behaviour
-            // is configured.
-            customParams["prompt"] = string.Join(" ", prompts);
+            // The prompt parameter is set only when at least one prompt value is chosen.
+            if (prompts.Count > 0)
+                customParams["prompt"] = string.Join(" ", prompts);
             IdentityModel.OidcClient.AuthorizeState state = client.PrepareLoginAsync(new Parameters(customParams)).GetAwaiter().GetResult();
 
             if (settings.LogOpenID)
