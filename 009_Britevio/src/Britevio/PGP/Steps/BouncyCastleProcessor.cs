@@ -17,7 +17,7 @@ namespace Britevio.PGP.Steps
         internal static void EncryptStream(Stream dataStream, Stream publicKeyStream, Stream outputStream, bool asciiArmor)
         {
             PgpPublicKey pgpPublicKey = GetPgpPublicKey(publicKeyStream);
-            EncryptStream(dataStream, INTERNAL_FILE_NAME, pgpPublicKey, outputStream, asciiArmor, false, false);
+            EncryptStream(dataStream, INTERNAL_FILE_NAME, pgpPublicKey, outputStream, asciiArmor, true, false);
         }
 
         /// <summary>
@@ -210,6 +210,8 @@ namespace Britevio.PGP.Steps
 
 			outputFileName = Decrypt((PgpLiteralData)pgpObject, siganture, outputStream);
 			object nextPgpObject = factory.NextPgpObject();
+			if (nextPgpObject == null && publicKeyStream != null)
+				throw new VerifyStepsException();
 			if (nextPgpObject != null && publicKeyStream != null)
 			{
 				PgpSignatureList pgpSignatureList = (PgpSignatureList)nextPgpObject;
@@ -295,6 +297,9 @@ namespace Britevio.PGP.Steps
 			}
 			else if(message is PgpLiteralData)
 			{
+				if(isVerify)
+					throw new StepsException("No sign");
+
 				outputFileName = Decrypt((PgpLiteralData)message, outputStream);
 			}
 			else
@@ -352,6 +357,9 @@ namespace Britevio.PGP.Steps
                 }
                 else if (message is PgpLiteralData)
                 {
+                    if (publicKeyStream != null)
+                        throw new StepsException("No sign");
+
                     return Decrypt((PgpLiteralData)message, resultStream);
                 }
                 throw new Britevio.PGP.Steps.Exceptions.StepsException("Can't decode");
@@ -501,10 +509,14 @@ namespace Britevio.PGP.Steps
             }
             factory = new PgpObjectFactory(inputStream);
             object pfact = factory.NextPgpObject();
-            if (pfact is PgpCompressedData)
+            if (pfact is PgpCompressedData || pfact is PgpOnePassSignatureList)
             {
-                factory = new PgpObjectFactory(((PgpCompressedData)pfact).GetDataStream());
-                PgpOnePassSignature p1 = ((PgpOnePassSignatureList)factory.NextPgpObject())[0];
+                if (pfact is PgpCompressedData)
+                {
+                    factory = new PgpObjectFactory(((PgpCompressedData)pfact).GetDataStream());
+                    pfact = factory.NextPgpObject();
+                }
+                PgpOnePassSignature p1 = ((PgpOnePassSignatureList)pfact)[0];
                 Stream dIn = ((PgpLiteralData)factory.NextPgpObject()).GetInputStream();
 
                 PgpPublicKeyRingBundle key = new PgpPublicKeyRingBundle(PgpUtilities.GetDecoderStream(keyIn));
