@@ -140,6 +140,12 @@ namespace Britevio.PGP.Steps
             return b == '\r' || b == '\n' || b == '\t' || b == ' ';
         }
 
+        private static bool EndsWithLineEnding(MemoryStream bOut)
+        {
+            byte[] line = bOut.ToArray();
+            return line.Length > 0 && (line[line.Length - 1] == '\r' || line[line.Length - 1] == '\n');
+        }
+
         private static int GetLengthWithoutSeparatorOrTrailingWhitespace(byte[] line)
         {
             int end = line.Length - 1;
@@ -308,14 +314,18 @@ namespace Britevio.PGP.Steps
                 }
                 while (lookAhead != -1);
             }
-            else
+            else if (!EndsWithLineEnding(lineOut))
             {
                 // With a single line the output gets an extra CR, and the LF below then completes
                 // a CR LF ending.
                 aOut.Write(new byte[] { (byte)'\r' });
             }
-            // Ends the text section on a fresh line before the armor writes the signature header.
-            aOut.Write(new byte[] { (byte)'\n' });
+            // Ends the text section on a fresh line before the armor writes the signature header,
+            // unless the last line already ends with a line ending.
+            if (!EndsWithLineEnding(lineOut))
+            {
+                aOut.Write(new byte[] { (byte)'\n' });
+            }
 
             aOut.EndClearText();
 
