@@ -118,12 +118,12 @@ namespace Britevio.PGP.Steps
         }
 
         /// <summary>
-        /// Each preference list is scanned to its end, so the last defined value in it wins. Later
+        /// The first defined value in a preference list wins. Later
         /// signatures are read only if none held a defined value.
         /// </summary>
         protected HashAlgorithmTag GetHashAlgorithm(PgpPublicKey key)
         {
-            const HashAlgorithmTag defaultValue = HashAlgorithmTag.MD2;
+            const HashAlgorithmTag defaultValue = HashAlgorithmTag.Sha256;
             int curValue = -1;
             IEnumerator signatures = key.GetSignatures().GetEnumerator();
             while ((curValue == -1) && signatures.MoveNext())
@@ -136,6 +136,7 @@ namespace Britevio.PGP.Steps
                         if (Enum.IsDefined(typeof(HashAlgorithmTag), value))
                         {
                             curValue = value;
+                            break;
                         }
                     }
                 }
@@ -224,6 +225,7 @@ namespace Britevio.PGP.Steps
                         if (Enum.IsDefined(typeof(SymmetricKeyAlgorithmTag), value))
                         {
                             curValue = (SymmetricKeyAlgorithmTag)value;
+                            break;
                         }
                         defaultKeys.Equals(curValue);
                     }
