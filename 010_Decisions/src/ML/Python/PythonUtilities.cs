@@ -29,13 +29,14 @@ namespace Decisions.ML.Python
                 start.Arguments = $"\"{filePath}\" {String.Join(" ", parameters?? new String[]{})}";
 
                 using (Process process = Process.Start(start)) {
+                    var errorTask = process.StandardError.ReadToEndAsync();
                     using (StreamReader reader = process.StandardOutput) {
                         output = reader.ReadToEnd();
                         output = output.Replace(filePath, "").Trim();
                     }
                     using (StreamReader reader = process.StandardError)
                     {
-                        error = reader.ReadToEnd();
+                        error = errorTask.Result;
                         error = error.Replace(filePath, "").Trim();
                     }
                 }
