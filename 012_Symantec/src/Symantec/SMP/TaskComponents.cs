@@ -73,8 +73,10 @@ namespace Symantec.SMP {
 
     [DataContract]
     public class InputParameter {
+        [DataMember]
         public string Name { get; set; }
 
+        [DataMember]
         public string Value { get; set; }
     }
 }
