@@ -246,6 +246,7 @@ namespace Decisions.UnitTests.Tests.Design
                 Name = "TestFlow"
             };
             elementRegistration.Store();
+            bool loaded = false;
             try
             {
                 var flowLoadParameters = new FlowLoadParameters(TestFlowId)
@@ -255,12 +256,16 @@ namespace Decisions.UnitTests.Tests.Design
                 };
 
                 var flow = FlowEngine.LoadFlowByID(flowLoadParameters);
-                // The test fails only if the load returns without throwing; the empty catch
-                // swallows everything else.
-                FrameworkUnitTestAssertion.AssertAlways("ConfigurationData should NOT be created");
+                loaded = true;
 
             }
             catch { }
+            // The test fails only if the load returns without throwing; the empty catch
+            // swallows everything else.
+            if (loaded)
+            {
+                FrameworkUnitTestAssertion.AssertAlways("ConfigurationData should NOT be created");
+            }
 
         }
 
