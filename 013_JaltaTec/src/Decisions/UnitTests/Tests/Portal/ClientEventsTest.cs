@@ -27,7 +27,7 @@ namespace Decisions.UnitTests.Tests.Portal {
             return connection;
         }
 
-        public async void SendEventTest () {
+        public void SendEventTest () {
             HubConnection firstConnection = null, secondConnection = null;
             try {
                 // Both contexts use the same user but distinct ClientEventSessionId values, so
@@ -44,8 +44,8 @@ namespace Decisions.UnitTests.Tests.Portal {
                 };
 
                 // make two connections to test cross-session event communication
-                firstConnection = await BuildAndStartConnection(firstUserContext.ClientEventSessionId);
-                secondConnection = await BuildAndStartConnection(secondUserContext.ClientEventSessionId);
+                firstConnection = BuildAndStartConnection(firstUserContext.ClientEventSessionId).GetAwaiter().GetResult();
+                secondConnection = BuildAndStartConnection(secondUserContext.ClientEventSessionId).GetAwaiter().GetResult();
 
                 // regsiter first connection for test event
                 ClientEventsService.Instance.RegisterForEvent(firstUserContext, firstUserContext.ClientEventSessionId, "TestEvent");
@@ -78,9 +78,9 @@ namespace Decisions.UnitTests.Tests.Portal {
                 // Either connection may still be null if starting it threw, so each is disposed
                 // only when it was created.
                 if (firstConnection != null)
-                    await firstConnection.DisposeAsync();
+                    firstConnection.DisposeAsync().GetAwaiter().GetResult();
                 if (secondConnection != null)
-                    await secondConnection.DisposeAsync();
+                    secondConnection.DisposeAsync().GetAwaiter().GetResult();
             }
         }
     }
