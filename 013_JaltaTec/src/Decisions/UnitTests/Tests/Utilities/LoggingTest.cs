@@ -90,7 +90,7 @@ namespace Decisions.UnitTests.Tests.Utilities
 
                 directoryInfo = new DirectoryInfo(loggingOutputDirectory);
 
-                FrameworkUnitTestAssertion.Assert(directoryInfo.GetFiles().Length > 10, "should be at least 10 files");
+                FrameworkUnitTestAssertion.Assert(directoryInfo.GetFiles().Length >= 10, "should be at least 10 files");
                 // Takes the first file the directory lists and expects it to be close to the cap.
                 // This relies on that file having been filled before it rolled over.
                 FrameworkUnitTestAssertion.Assert(directoryInfo.GetFiles()[0].Length > maximumFileSizeInBytes - 1000, "files should be big");
@@ -119,9 +119,9 @@ namespace Decisions.UnitTests.Tests.Utilities
                 string loggingOutputDirectory = Path.Combine(Directory.GetCurrentDirectory(), "Logs");
                 DirectoryInfo directoryInfo = new DirectoryInfo(loggingOutputDirectory);
 
-                // Only Fatal is turned off here. The Info checks below expect Info to be off as
-                // well, so they hold only if Info is already off in the saved settings.
+                // Fatal and Info are turned off here, as the Info and Fatal checks below expect.
                 settings.LogFatal = false;
+                settings.LogInfo = false;
                 // Saves and then reloads so the running logger picks up the changed flags before
                 // the workflow writes anything.
                 Settings.SaveSettings();
