@@ -384,7 +384,7 @@ namespace Decisions.UnitTests.Web.Designers.InputDataDesigner
         public void CheckDefaultInputSpecifyDisabled()
         {
             var lastRow = GetLastRow();
-            var cells = lastRow.FindElements(By.Name("td")).ToList();
+            var cells = lastRow.FindElements(By.TagName("td")).ToList();
             // Fewer than 5 cells in the last row means the default input cell is not rendered.
             FrameworkUnitTestAssertion.Assert((cells.Count < 5), "Wrong cells count");
         }
