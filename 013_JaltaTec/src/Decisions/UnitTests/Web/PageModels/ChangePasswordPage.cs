@@ -51,10 +51,9 @@ namespace Decisions.UnitTests.Web.PageModels
         public bool IsLoaded(int timeout = 10)
         {
             bool result = false;
-            // The title text is read once before waiting, so the wait compares the same string
-            // each time and cannot see a heading that changes later.
-            var title = LoginContainer.FindElementSafe(By.TagName("h2")).Text;
-            WaitUntil(() => result = title == HeaderTitle, TimeSpan.FromSeconds(timeout));
+            // The title text is read on each check, so the wait sees a heading that renders or
+            // changes later.
+            WaitUntil(() => result = LoginContainer.FindElementSafe(By.TagName("h2"))?.Text == HeaderTitle, TimeSpan.FromSeconds(timeout));
             return result;
         }
 
@@ -144,12 +143,13 @@ namespace Decisions.UnitTests.Web.PageModels
             WaitUntil(() =>
             {
                 actualValidation = LoginContainer.FindElementSafe(By.ClassName("dp-login-panel__summary-error")).Text;
+                result = validations.Length > 0;
 
                 foreach (var i in validations)
                 {
-                    // Each pass overwrites the result, so only the last expected message decides
-                    // it; an empty array leaves it false and the assertion fails.
-                    result = actualValidation.Contains(i);
+                    // Every expected message must be shown for the result to hold; an empty
+                    // array leaves it false and the assertion fails.
+                    result &= actualValidation.Contains(i);
                 }
 
                 return result;
