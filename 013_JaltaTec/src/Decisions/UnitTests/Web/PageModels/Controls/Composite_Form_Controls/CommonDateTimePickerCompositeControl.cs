@@ -71,13 +71,13 @@ namespace Decisions.UnitTests.Web.PageModels.Controls.Composite_Form_Controls
 		}
 
 		/// <summary>
-		/// 56 to 59 round up to 60, which has no clock mark, so FirstOrDefault returns null there.
+		/// 56 to 59 would round up to 60, which has no clock mark, so they are held at 55.
 		/// </summary>
 		private int GetClosest(int minute)
 		{
 			while(minute % 5 != 0)
 				minute++;
-			return minute;
+			return Math.Min(minute, 55);
 		}
 
 		/// <summary>
