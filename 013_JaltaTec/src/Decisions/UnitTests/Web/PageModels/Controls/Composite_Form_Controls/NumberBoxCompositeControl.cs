@@ -10,16 +10,16 @@ namespace Decisions.UnitTests.Web.PageModels.Controls.Composite_Form_Controls
     public class NumberBoxCompositeControl : BaseInputCompositeControl
     {
         /// <summary>
-        /// Stays null until Culture is set, so every parse and format member below fails before
-        /// that.
+        /// Built from the default culture in the constructor and rebuilt whenever Culture is set.
         /// </summary>
         protected CultureInfo cultureInfo { get; set; }
         /// <summary>
-        /// Only the string has a default; assigning it here does not build cultureInfo.
+        /// The default culture; the constructor builds cultureInfo from it.
         /// </summary>
         private string culture = "en-US"; // default culture
         public NumberBoxCompositeControl(BasePage page, string id) : base(page, id)
         {
+            cultureInfo = new CultureInfo(culture);
         }
         public string GroupSeparator
         {
@@ -133,9 +133,10 @@ namespace Decisions.UnitTests.Web.PageModels.Controls.Composite_Form_Controls
         {
             get
             {
-                // With no decimal separator IndexOf gives -1, so the whole text length is
-                // returned, e.g. "123" gives 3.
-                return Text.Substring(Text.IndexOf(cultureInfo.NumberFormat.NumberDecimalSeparator) + 1).Length;
+                // With no decimal separator there are no digits after it, e.g. "123" gives 0.
+                string text = Text;
+                int index = text.IndexOf(cultureInfo.NumberFormat.NumberDecimalSeparator);
+                return index < 0 ? 0 : text.Substring(index + 1).Length;
             }
         }
     }
