@@ -269,12 +269,14 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
                 dateTimePickerControl2.Culture = Culture;
                 dateTimePickerControl3.Culture = Culture;
                 dateTimePickerControl4.Culture = Culture;
-                // Control 5 keeps default Culture and TimeFormat here, unlike the other pickers.
+                // Control 5 gets the same Culture and TimeFormat as the other pickers.
+                dateTimePickerControl5.Culture = Culture;
                 dateTimePickerControl6.Culture = Culture;
                 dateTimePickerControl1.TimeFormat = TimeFormat;
                 dateTimePickerControl2.TimeFormat = TimeFormat;
                 dateTimePickerControl3.TimeFormat = TimeFormat;
                 dateTimePickerControl4.TimeFormat = TimeFormat;
+                dateTimePickerControl5.TimeFormat = TimeFormat;
                 dateTimePickerControl6.TimeFormat = TimeFormat;
 
                 // Act and Assert
