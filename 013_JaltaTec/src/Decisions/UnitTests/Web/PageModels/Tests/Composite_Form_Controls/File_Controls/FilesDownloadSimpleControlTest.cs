@@ -26,7 +26,7 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls.File_
 
                 FilesDownloadSimpleControl downloadSimpleControl = runFlowPage.GetComponentByID<FilesDownloadSimpleControl>("102251dc-eaaa-419b-8bb3-cc76d4b29597");
                 // The button type is set only on controls whose button or link text is checked;
-                // the help-message control is used only for label and file checks.
+                // the help-message control is used only for label, help-message and file checks.
                 downloadSimpleControl.SetButtonType(ButtonType.Button);
 
                 FilesDownloadSimpleControl downloadSimpleControlWithHelpMessage = runFlowPage.GetComponentByID<FilesDownloadSimpleControl>("0e9e8072-bfbe-4371-b7b1-d07940c57a1e");
@@ -41,7 +41,7 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls.File_
                 downloadSimpleControlWithHelpMessage.AssertLabelText("Files Download With No Input", "given from data name");
 
                 //FilesDownloadSimpleControl - GetHelpMessage
-                FrameworkUnitTestAssertion.Assert(downloadSimpleControl.HelpMessage == WebTestConstants.HelpMessage, $"Fail: Help message does not matched. Expected '{WebTestConstants.HelpMessage}' and actual is '{downloadSimpleControl.HelpMessage}'");
+                FrameworkUnitTestAssertion.Assert(downloadSimpleControlWithHelpMessage.HelpMessage == WebTestConstants.HelpMessage, $"Fail: Help message does not matched. Expected '{WebTestConstants.HelpMessage}' and actual is '{downloadSimpleControlWithHelpMessage.HelpMessage}'");
                 // The control with no input must show no attached file at all.
                 downloadSimpleControlWithHelpMessage.AssertNoFile();
 
