@@ -49,6 +49,7 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls.File_
         /// <summary>
         /// Visibility rule for signature pad simple control.
         /// </summary>
+        [Test]
         public void VisibilityRuleTest()
         {
             WebTestRunner.RunTest((driver) =>
