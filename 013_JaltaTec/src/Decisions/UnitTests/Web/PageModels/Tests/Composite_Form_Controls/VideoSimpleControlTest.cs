@@ -217,9 +217,9 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
 
                 homePage.WaitForPortalSpinner();
 
-                FrameworkUnitTestAssertion.Assert(homePage.ListPageGridView.IsRowPresent("BasicPropertyTestFlow"), "Fail: 'BasicPropertyTestFlow' is not present on the 'Video' designer folder.");
+                FrameworkUnitTestAssertion.Assert(homePage.ListPageGridView.IsRowPresent("TranslationTestFlow"), "Fail: 'TranslationTestFlow' is not present on the 'Video' designer folder.");
 
-                homePage.ListPageGridView.ExecuteActionForRow("BasicPropertyTestFlow", "Run Flow");
+                homePage.ListPageGridView.ExecuteActionForRow("TranslationTestFlow", "Run Flow");
 
                 var slider = new Slider(homePage);
                 slider.AssertSliderDisplayed(true, "Fail: Form slider is not displayed after executing 'Run Flow' action.");
