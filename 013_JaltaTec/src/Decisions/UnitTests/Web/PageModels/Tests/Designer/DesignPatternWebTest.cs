@@ -95,7 +95,7 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Designer
                     // The actions bar is rebuilt after the designer closes, because the old
                     // instance points at page elements from before.
                     portalActionsBar = new PortalActionsBar(homePage);
-                    portalActionsBar.ActionBar.ClickOnActionByCategory(ActionCategory.Primary, "Create Flow");
+                    portalActionsBar.ActionBar.ClickOnAction(ActionCategory.Primary, "Create Other", "Flow");
 
                     createFlowDialog = new EitherOrDialog(homePage, "Create Flow");
                     IsDesignPatternPresent = createFlowDialog.IsChoicePresent("Use Default Design Pattern Design Pattern");
