@@ -64,10 +64,10 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Form_Controls.Action_Controls
                 enableTextBox.Text = "New Value";
                 enableTextArea.Clear();
                 enableTextArea.AppendTextWithNewLine("Sample").AppendText("Content");
-                // Environment.NewLine is used because the text area's value is compared with the
-                // line break the test platform writes. For "Sample" and "Content" that gives
-                // "Sample\r\nContent" on Windows and "Sample\nContent" elsewhere.
-                string message2 = $"Sample{Environment.NewLine}Content";
+                // A single line feed is used because a text area's value always holds "\n" as its
+                // line break, whatever the test platform. For "Sample" and "Content" that gives
+                // "Sample\nContent" on every platform.
+                string message2 = "Sample\nContent";
                 enableTextArea.AssertUntilTextMatch(message2, "Fail: Enable textArea does not has entered value.");
                 enableTextBox.AssertUntilTextMatch("New Value", "Fail: Enable textBox does not has entered value.");
                 // Clicking on the copy button which contains copyTextFlowData with the value associated with enableTextBox, after pasting clicking text into pasteTextArea assert for the validity of the copied value
