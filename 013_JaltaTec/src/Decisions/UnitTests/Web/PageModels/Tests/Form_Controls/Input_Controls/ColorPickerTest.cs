@@ -143,11 +143,11 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Form_Controls.Input_Controls
                 FrameworkUnitTestAssertion.Assert(colorPicker.HasFatalValidations(), "Fail: Fatal validation is not displayed on color picker control marked as required.");
                 FrameworkUnitTestAssertion.Assert(!colorPickerHideTextAndPickIcon.HasValidations(), "Fail: Validation is not displayed on color picker control marked as optional.");
                 FrameworkUnitTestAssertion.Assert(colorPicker.HasValidationWithMessage("Select Color For Testing"), "Fail: Not getting overridden required validation on color picker control.");
-                FrameworkUnitTestAssertion.Assert(colorPickerHideTextAndPickIcon.IsTextBoxDisplayed, "Fail: Text box is not displayed for color picker when its 'Show Textbox' property is set to true.");
+                FrameworkUnitTestAssertion.Assert(colorPickerHideRightButtons.IsTextBoxDisplayed, "Fail: Text box is not displayed for color picker when its 'Show Textbox' property is set to true.");
                 FrameworkUnitTestAssertion.Assert(colorPickerHideRightButtons.IsEditButtonDisplayed, "Fail: Edit button is not displayed for color picker when its 'Show Pick Icon' property is set to true.");
                 FrameworkUnitTestAssertion.Assert(colorPickerHideTextAndPickIcon.IsPickButtonDisplayed, "Fail: Pick right button is not displayed for color picker when its 'Show Right Buttons' property is set to true.");
                 FrameworkUnitTestAssertion.Assert(colorPickerHideTextAndPickIcon.IsClearButtonDisplayed, "Fail: Clear right button is not displayed for color picker when its 'Show Right Buttons' property is set to true.");
-                FrameworkUnitTestAssertion.Assert(!colorPickerHideRightButtons.IsTextBoxDisplayed, "Fail: Text box is still displayed for color picker when its 'Show Textbox' property is set to false.");
+                FrameworkUnitTestAssertion.Assert(!colorPickerHideTextAndPickIcon.IsTextBoxDisplayed, "Fail: Text box is still displayed for color picker when its 'Show Textbox' property is set to false.");
                 FrameworkUnitTestAssertion.Assert(!colorPickerHideTextAndPickIcon.IsEditButtonDisplayed, "Fail: Edit button is still displayed for color picker when its 'Show Pick Icon' property is set to false.");
                 FrameworkUnitTestAssertion.Assert(!colorPickerHideRightButtons.IsPickButtonDisplayed, "Fail: Pick right button is still displayed for color picker when its 'Show Right Buttons' property is set to false.");
                 FrameworkUnitTestAssertion.Assert(!colorPickerHideRightButtons.IsClearButtonDisplayed, "Fail: Clear right button is still displayed for color picker when its 'Show Right Buttons' property is set to false.");
