@@ -147,13 +147,13 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Form_Controls.Miscellaneous
                 FrameworkUnitTestAssertion.Assert(lblLeverageSimpleValue.IsHiddenWithWait(), "Silver label as 'Leverage Total (Simple)' showing value which is present within silver vertical stack named as 'Vertical Stack Leverage Simple' is expected to be hidden when vertical stack is hidden via visibility rule triggered at startup.");
 
                 SilverVerticalStack verticalStackLeverageDiscrete = activeFormFlowOi.GetComponentByID<SilverVerticalStack>("17ad3d38-0cea-4ac1-9d99-51bcbfd98d22");
-                FrameworkUnitTestAssertion.Assert(verticalStackLeverageSimple.IsHiddenWithWait(), "Silver vertical stack named as 'Vertical Stack Leverage Discrete' is expected to be hidden on form load when visibility rule triggered at startup and evaluates result as false.");
+                FrameworkUnitTestAssertion.Assert(verticalStackLeverageDiscrete.IsHiddenWithWait(), "Silver vertical stack named as 'Vertical Stack Leverage Discrete' is expected to be hidden on form load when visibility rule triggered at startup and evaluates result as false.");
 
                 SilverLabel lblLeverageDiscrete = activeFormFlowOi.GetComponentByID<SilverLabel>("8a9b0a4a-3bad-4743-b608-4997d8d19513");
-                FrameworkUnitTestAssertion.Assert(lblLeverageSimple.IsHiddenWithWait(), "Silver label with text as 'Leverage' present within silver vertical stack named as 'Vertical Stack Leverage Discrete' is expected to be hidden when vertical stack is hidden via visibility rule triggered at startup.");
+                FrameworkUnitTestAssertion.Assert(lblLeverageDiscrete.IsHiddenWithWait(), "Silver label with text as 'Leverage' present within silver vertical stack named as 'Vertical Stack Leverage Discrete' is expected to be hidden when vertical stack is hidden via visibility rule triggered at startup.");
 
                 SilverLabel lblLeverageDiscreteValue = activeFormFlowOi.GetComponentByID<SilverLabel>("ed75b658-8b65-415a-b9fa-ebb5db3b04f7");
-                FrameworkUnitTestAssertion.Assert(lblLeverageSimpleValue.IsHiddenWithWait(), "Silver label as 'Leverage Total (Discrete)' showing value which is present within silver vertical stack named as 'Vertical Stack Leverage Discrete' is expected to be hidden when vertical stack is hidden via visibility rule triggered at startup.");
+                FrameworkUnitTestAssertion.Assert(lblLeverageDiscreteValue.IsHiddenWithWait(), "Silver label as 'Leverage Total (Discrete)' showing value which is present within silver vertical stack named as 'Vertical Stack Leverage Discrete' is expected to be hidden when vertical stack is hidden via visibility rule triggered at startup.");
 
                 verticalStackActualCapex = activeFormFlowOi.GetComponentByID<SilverVerticalStack>("58b681ae-2e49-4dda-94b8-5cb6bfd1248c");
 
@@ -170,7 +170,7 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Form_Controls.Miscellaneous
                 FrameworkUnitTestAssertion.Assert(lblArtifacts.IsVisibleWithWait(), "Silver label with text as 'Required Supporting Documentation' present within silver vertical stack named as 'RequiredArtifactsVerticalStack' is expected to be visible when vertical stack is visible via visibility rule triggered at startup but it is hidden.");
 
                 DataRepeater dataRepeaterArtifacts = activeFormFlowOi.GetComponentByID<DataRepeater>("204434fb-dc4e-45fc-a843-d4288576bccd");
-                FrameworkUnitTestAssertion.Assert(lblArtifacts.IsVisibleWithWait(), "'RequiredArtifactsDataRepeater' present within silver vertical stack named as 'RequiredArtifactsVerticalStack' is expected to be visible when vertical stack is visible via visibility rule triggered at startup but it is hidden.");
+                FrameworkUnitTestAssertion.Assert(dataRepeaterArtifacts.IsVisibleWithWait(), "'RequiredArtifactsDataRepeater' present within silver vertical stack named as 'RequiredArtifactsVerticalStack' is expected to be visible when vertical stack is visible via visibility rule triggered at startup but it is hidden.");
 
                 // Fetched again and re-checked, so that the visible state is confirmed once
                 // startup processing has continued.
@@ -181,7 +181,7 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Form_Controls.Miscellaneous
                 FrameworkUnitTestAssertion.Assert(lblArtifacts.IsVisibleWithWait(), "Silver label with text as 'Required Supporting Documentation' present within silver vertical stack named as 'RequiredArtifactsVerticalStack' is expected to be visible when vertical stack is visible via visibility rule triggered at startup but it is hidden.");
 
                 dataRepeaterArtifacts = activeFormFlowOi.GetComponentByID<DataRepeater>("204434fb-dc4e-45fc-a843-d4288576bccd");
-                FrameworkUnitTestAssertion.Assert(lblArtifacts.IsVisibleWithWait(), "'RequiredArtifactsDataRepeater' present within silver vertical stack named as 'RequiredArtifactsVerticalStack' is expected to be visible when vertical stack is visible via visibility rule triggered at startup but it is hidden.");
+                FrameworkUnitTestAssertion.Assert(dataRepeaterArtifacts.IsVisibleWithWait(), "'RequiredArtifactsDataRepeater' present within silver vertical stack named as 'RequiredArtifactsVerticalStack' is expected to be visible when vertical stack is visible via visibility rule triggered at startup but it is hidden.");
 
                 SilverVerticalStack verticalStackExpenditureDirect = activeFormFlowOi.GetComponentByID<SilverVerticalStack>("0f86017e-78d0-4863-9514-e57bf558b22c");
                 FrameworkUnitTestAssertion.Assert(verticalStackExpenditureDirect.IsVisibleWithWait(), "Silver vertical stack named as 'VerticalStackDirectExpenditureStandardSectionInstructions' is expected to be visible on form load when visibility rule triggered at startup and evaluates result as false but it is hidden.");
@@ -332,7 +332,7 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Form_Controls.Miscellaneous
                 activeFormFlowOi.WaitUntilSpinnerGone();
                 FrameworkUnitTestAssertion.Assert(lblArtifactTypeArtifactsDRow.IsVisibleWithWait(), "Label showing 'Artifact Type' value within RequiredArtifactsDataRepeater is expected to be visible on form load but it is hidden.");
                 lblArtifactTypeArtifactsDRow.AssertUntilTextMatch("Financial Statements", "Artifact Type label value does not match on form load.");
-                FrameworkUnitTestAssertion.Assert(tbArtifactCommentArtifactsDRow.IsEnabledWithWait(), "TextBox as 'ArtifactComments' value within RequiredArtifactsDataRepeater is expected to be visible on form load but it is hidden.");
+                FrameworkUnitTestAssertion.Assert(tbArtifactCommentArtifactsDRow.IsVisibleWithWait(), "TextBox as 'ArtifactComments' value within RequiredArtifactsDataRepeater is expected to be visible on form load but it is hidden.");
 
                 SilverCheckBox cbFlowShowKPICapex = activeFormFlowOi.GetComponentByID<SilverCheckBox>("e58bdf2e-a7ff-4723-a1dd-d52f9fcbb04f");
                 // These hidden checkboxes hold flags set by the startup data flow. The expected
