@@ -60,9 +60,9 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Portal
                 homePage.WaitUntilSpinnerGone();
                 FrameworkUnitTestAssertion.Assert(reportViewerPart.ReportViewer.GridView.IsViewLoaded(), "Fail: Report viewer is not loaded.");
                 FrameworkUnitTestAssertion.Assert(reportViewerPart.ReportViewer.GridView.IsRowPresent("EditedBDLForm"), "Fail: 'EditedBDLForm' entity is not present on the 'Designer Page Filter Test' after renaming a form.");
-                // The row is still selected by its old name "BDLForm" after the rename. The slider
+                // The row is selected by its new name "EditedBDLForm" after the rename. The slider
                 // title check below is what confirms the new name, "EditedBDLForm".
-                reportViewerPart.ReportViewer.GridView.SelectEntity("BDLForm");
+                reportViewerPart.ReportViewer.GridView.SelectEntity("EditedBDLForm");
                 // A new slider object is made each time an entity is selected, because the earlier
                 // one was closed by the dialog.
                 reportSlider = new ReportSlider(homePage);
