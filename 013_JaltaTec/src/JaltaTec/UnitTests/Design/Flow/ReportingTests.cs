@@ -253,6 +253,7 @@ namespace JaltaTec.UnitTests.Design.Flow
             runtimeContext = (ReportViewContext)runtimeService.UpdateReportViewInfo(userContext, runtimeContext.ContextId, config, 0, ReportTextOutputType.Rich);
             expectedRows = (int)total;
             actualRows = runtimeContext.InMemoryRowCount;
+            FrameworkUnitTestAssertion.Assert(expectedRows == actualRows, "Expected {0} rows in memory. Actual {1}.", expectedRows, actualRows);
 
             // Disabled overrides the global flag, now true, so memory drops back to a single
             // 50-row page.
