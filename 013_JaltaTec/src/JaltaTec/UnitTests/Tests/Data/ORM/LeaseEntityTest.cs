@@ -206,12 +206,18 @@ namespace JaltaTec.UnitTests.Tests.Data.ORM
                                 {
                                     // With 60000 records and at most 200 leases, a null result
                                     // means leasing failed, not that the table ran dry.
-                                    failedTestMessages.Add("Leased entity null in multi threaded leased entity test.");
+                                    lock (failedTestMessages)
+                                    {
+                                        failedTestMessages.Add("Leased entity null in multi threaded leased entity test.");
+                                    }
                                 }
                             }
                             catch (Exception ex)
                             {
-                                failedTestMessages.Add(ex.ToString());
+                                lock (failedTestMessages)
+                                {
+                                    failedTestMessages.Add(ex.ToString());
+                                }
                             }
 
                         }
