@@ -215,7 +215,7 @@ namespace JaltaTec.UnitTests.Tests.Data.ORM
             var relatedEntityA = new RelatedLogicalDeleteEntity(false);
             relatedEntityA.Store();
             var relatedEntityB = new RelatedLogicalDeleteEntity(true);
-            relatedEntityA.Store();
+            relatedEntityB.Store();
 
             // This parent gets a new GUID instead of PARENT_ID, so the children's BeforeDelete
             // check cannot pass.
@@ -247,7 +247,7 @@ namespace JaltaTec.UnitTests.Tests.Data.ORM
             var relatedEntityA = new RelatedLogicalDeleteEntity();
             relatedEntityA.Store();
             var relatedEntityB = new RelatedLogicalDeleteEntity();
-            relatedEntityA.Store();
+            relatedEntityB.Store();
 
             LogicalCascadeDeleteEntity parentEntity = new LogicalCascadeDeleteEntity()
             {
