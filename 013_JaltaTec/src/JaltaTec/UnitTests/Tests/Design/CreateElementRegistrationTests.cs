@@ -231,7 +231,7 @@ namespace JaltaTec.UnitTests.Tests.Design
 					Name = "form_" + type.Name,
 					FolderId = folder,
 					BehaviorTypeName = type.FullName,
-					ElementTypes = new ElementType[1],
+					ElementTypes = new ElementType[] { ((IFormBehavior)Activator.CreateInstance(type)).BasicElementType },
 				};
 				ElementRegistrationAssertion.CreateAssertAndDelete(assertInfo, null);
 			}
