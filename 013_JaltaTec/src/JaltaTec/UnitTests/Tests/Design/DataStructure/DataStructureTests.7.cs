@@ -126,17 +126,17 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
             FrameworkUnitTestAssertion.AssertNotNull(newReGeneratedDataStructure, "The changed Enum type data structure is not found");
             string[] reDsValues = DataStructureService.Instance.GetEnumValuesByNamespaceAndName(UserContextHolder.GetCurrent(), TEST_NAMESPACE, name);
             FrameworkUnitTestAssertion.AssertNotNull(reDsValues, "The changed Enum type data structure values can not be null");
-            // The expected count and names come from the reloaded structure, so these checks
-            // compare the stored definition with the values call.
-            FrameworkUnitTestAssertion.Assert(reDsValues.Length == newReGeneratedDataStructure.Values.Length, "The changed Enum type data structure has a wrong number of values");
-            FrameworkUnitTestAssertion.Assert(reDsValues.ToList().SequenceEqual(newReGeneratedDataStructure.Values.Select(v => v.ValueName)), "The changed Enum type data structure has a wrong set of values");
+            // The expected count and names come from the changed values, so these checks
+            // confirm the values call returns what was saved.
+            FrameworkUnitTestAssertion.Assert(reDsValues.Length == changedValues.Length, "The changed Enum type data structure has a wrong number of values");
+            FrameworkUnitTestAssertion.Assert(reDsValues.ToList().SequenceEqual(changedValues), "The changed Enum type data structure has a wrong set of values");
             // The type is looked up again by its full name, so the lookup must return the
             // regenerated type, not the one found earlier.
             Type realRegeneratedType = TypeUtilities.FindTypeByFullName(newReGeneratedDataStructure.DataTypeFullName, true); ;
             FrameworkUnitTestAssertion.Assert(realRegeneratedType != null, "The changed Enum type is not available");
             Array enRegeneratedValues = Enum.GetValues(realRegeneratedType);
             FrameworkUnitTestAssertion.Assert(!enRegeneratedValues.IsEmpty(), "The changed Enum type values can not be null");
-            FrameworkUnitTestAssertion.Assert(enRegeneratedValues.Length == newReGeneratedDataStructure.Values.Length, "The changed Enum type has a wrong number of values");
+            FrameworkUnitTestAssertion.Assert(enRegeneratedValues.Length == changedValues.Length, "The changed Enum type has a wrong number of values");
             List<string> enRegeneratedValuesList = new List<string>();
             foreach (var ev in enRegeneratedValues)
             {
@@ -144,8 +144,8 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
             }
 
             // "changed1" and "changed2" are already sorted, so sorting the enum names makes this
-            // match the stored order.
-            FrameworkUnitTestAssertion.Assert(enRegeneratedValuesList.OrderBy(ev => ev).SequenceEqual(newReGeneratedDataStructure.Values.Select(ev => ev.ValueName)), "The changed Enum type has a wrong set of values");
+            // match the declared order of the changed values.
+            FrameworkUnitTestAssertion.Assert(enRegeneratedValuesList.OrderBy(ev => ev).SequenceEqual(changedValues), "The changed Enum type has a wrong set of values");
 
             if (DataStructureService.Instance.GetDataStructureByNamespaceAndName(UserContextHolder.GetCurrent(), TEST_NAMESPACE, name) != null)
                 DataStructureService.Instance.RemoveDataStructureByNamespaceAndName(UserContextHolder.GetCurrent(), TEST_NAMESPACE, name);
