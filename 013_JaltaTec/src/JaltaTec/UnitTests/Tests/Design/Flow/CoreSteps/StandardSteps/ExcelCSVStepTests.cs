@@ -596,7 +596,9 @@ namespace JaltaTec.UnitTests.Tests.Design.Flow.CoreSteps.StandardSteps
             catch (Exception e)
             {
                 FrameworkUnitTestAssertion.Assert(e.Message == "In excel files, the first column is 1.  0 is not an acceptable value.", "Expected an exception invalid column number");
+                return;
             }
+            FrameworkUnitTestAssertion.AssertAlways("Expected an exception invalid column number");
         }
         public void TestGetAndSetInCsvRow()
         {
