@@ -26,7 +26,8 @@ namespace JaltaTec.UnitTests.Tests.Design.Flow.InvokeMethodTests
             catch (Exception e)
             {
 
-                FrameworkUnitTestAssertion.AssertNotNull(e is BusinessRuleException, "Wrong Flow error");
+                if (!(e is BusinessRuleException))
+                    FrameworkUnitTestAssertion.AssertAlways("Wrong Flow error");
 
                 // Returning here skips the final failure, which is reached only when the catch did
                 // not run.
@@ -44,11 +45,13 @@ namespace JaltaTec.UnitTests.Tests.Design.Flow.InvokeMethodTests
                 // Here the error expected, if any, must not be a BusinessRuleException.
                 FlowCompletedInstruction triggerResult = FlowExecutionService.Instance.RunSyncFlow(UserContextHolder.GetCurrent(), flowId);
                 var result = triggerResult.ResultData;
+                return;
             }
             catch (Exception e)
             {
 
-                FrameworkUnitTestAssertion.AssertNotNull(!(e is BusinessRuleException), "Wrong Flow error");
+                if (e is BusinessRuleException)
+                    FrameworkUnitTestAssertion.AssertAlways("Wrong Flow error");
                 return;
             }
             FrameworkUnitTestAssertion.AssertAlways("Error not thrown");
@@ -62,7 +65,8 @@ namespace JaltaTec.UnitTests.Tests.Design.Flow.InvokeMethodTests
             // result.
             FlowCompletedInstruction triggerResult = FlowExecutionService.Instance.RunSyncFlow(UserContextHolder.GetCurrent(), flowId);
             var result = triggerResult.ResultData;
-            FrameworkUnitTestAssertion.AssertNotNull(result != null, "Wrong Flow Result");
+            if (result == null)
+                FrameworkUnitTestAssertion.AssertAlways("Wrong Flow Result");
         }
 
         public void CreateAccountInternalMethodStepError()
@@ -75,7 +79,8 @@ namespace JaltaTec.UnitTests.Tests.Design.Flow.InvokeMethodTests
             }
             catch (Exception e)
             {
-                FrameworkUnitTestAssertion.AssertNotNull(!(e is LoggedException), "Wrong Flow error");
+                if (e is LoggedException)
+                    FrameworkUnitTestAssertion.AssertAlways("Wrong Flow error");
                 return;
             }
             FrameworkUnitTestAssertion.AssertAlways("Error not thrown");
@@ -91,7 +96,8 @@ namespace JaltaTec.UnitTests.Tests.Design.Flow.InvokeMethodTests
             }
             catch (Exception e)
             {
-                FrameworkUnitTestAssertion.AssertNotNull(!(e is ArgumentNullException), "Wrong Flow error");
+                if (e is ArgumentNullException)
+                    FrameworkUnitTestAssertion.AssertAlways("Wrong Flow error");
                 return;
             }
             FrameworkUnitTestAssertion.AssertAlways("Error not thrown");
