@@ -120,7 +120,7 @@ namespace JaltaTec.UnitTests.Tests.Design
             {
                 EditorPath = editorPath,
                 NewInputName = "addedInput",
-                StepInputName = "input",
+                StepInputName = "account",
                 EditingContext = stepEditingContext,
                 MappingContext = mappingContext
             });
