@@ -43,18 +43,18 @@ namespace JaltaTec.UnitTests.Tests.Infrastructure
              }";
             cs = new FileData("TestMe2", Encoding.UTF8.GetBytes(serviceMemberContent));
 
+            bool thrown = false;
             try
             {
                 CodeBucketService.Instance.AddOrUpdateCodeBucket(new SystemUserContext(), "TestCodeBuckets", new FileData[] { cs }, null);
-                // Reached only if no exception is thrown; this assertion's own exception is
-                // swallowed by the empty catch below.
-                FrameworkUnitTestAssertion.AssertAlways("expected exception");
             }
             catch (Exception)
             {
+                thrown = true;
                 
             }
 
+            FrameworkUnitTestAssertion.Assert(thrown, "expected exception");
             FileData[] resultFileData = CodeBucketService.Instance.GetCodeBucketCodeFiles(new SystemUserContext(), "TestCodeBuckets");
             // One stored file proves the rejected upload did not add TestMe2.
             FrameworkUnitTestAssertion.Assert(resultFileData.Length == 1, "Should be one file in code buckets in stored code bucket");
@@ -77,23 +77,25 @@ namespace JaltaTec.UnitTests.Tests.Infrastructure
             
             FileData cs = new FileData("TestMe", Encoding.UTF8.GetBytes(serviceMemberContent));
 
+            bool thrown = false;
             try
             {
                 // "using Syste m" and a namespace starting with a digit cannot compile.
                 CodeBucketService.Instance.AddOrUpdateCodeBucket(new SystemUserContext(), "TestBadCodeBuckets", new[] { cs }, null);
-                FrameworkUnitTestAssertion.AssertAlways("expected exception");
             }
             catch (Exception)
             {
+                thrown = true;
                 
             }
 
+            FrameworkUnitTestAssertion.Assert(thrown, "expected exception");
             CodeBucketHeader header = CodeBucketService.Instance.GetCodeBucket(new SystemUserContext(), "TestBadCodeBuckets");
             FrameworkUnitTestAssertion.Assert(header == null, "code bucket should be null");
 
-            // Builds the path from the base directory rather than
-            // Settings.InstanceSettings.CodeBucketsDirectory as the other tests do.
-            DirectoryInfo codeBucketsFolder = new DirectoryInfo(Path.Combine(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Instances", "Control", "CodeBuckets"), "TestBadCodeBuckets"));
+            // Builds the path from Settings.InstanceSettings.CodeBucketsDirectory
+            // and the flavoured name, as the other tests do.
+            DirectoryInfo codeBucketsFolder = new DirectoryInfo(Path.Combine(Settings.InstanceSettings.CodeBucketsDirectory, CodeBucketService.GetFlavouredName("TestBadCodeBuckets")));
             if (codeBucketsFolder.Exists)
             {
                 FrameworkUnitTestAssertion.AssertAlways("Bad Files should not be written down to the file system");
@@ -137,14 +139,16 @@ namespace JaltaTec.UnitTests.Tests.Infrastructure
 
             FileData cs = new CodeFileData("TestMe", Encoding.UTF8.GetBytes(serviceMemberContent), typeof(Folder).FullName, "SYSTEM FOLDER");
 
+            bool thrown = false;
             try
             {
                 CodeBucketService.Instance.AddOrUpdateCodeBucket(new SystemUserContext(), "TestGoodIdWithBadCode", new FileData[] { cs }, null);
-                FrameworkUnitTestAssertion.AssertAlways("should have thrown exception");
             }
             catch (Exception)
             {
+                thrown = true;
             }
+            FrameworkUnitTestAssertion.Assert(thrown, "should have thrown exception");
             CodeBucketHeader header = CodeBucketService.Instance.GetCodeBucket(new SystemUserContext(), "TestGoodIdWithBadCode");
             FrameworkUnitTestAssertion.Assert(header == null, "code bucket should be null");
             var codeBucketsFolder = new DirectoryInfo(Path.Combine(Settings.InstanceSettings.CodeBucketsDirectory, CodeBucketService.GetFlavouredName("TestGoodIdWithBadCode")));
