@@ -38,9 +38,9 @@ namespace JaltaTec.UnitTests.Tests.Services
             Account account = Helpers.GetNewAccount();
             try
             {
-                // IsActive is only changed in memory here; the test relies on login reading this
-                // state.
+                // IsActive is stored here so that login reads the deactivated state.
                 account.IsActive = false;
+                account.Store();
                 SessionUserContext userContext = AccountService.Instance.LoginUser(
                 new PasswordCredentialsUserContext()
                 {
