@@ -108,6 +108,7 @@ namespace JaltaTec.UnitTests.Tests.Services
                 FlowEngine.Start(flowId, (DataPair[])null);
                 var currentAssignment = AssignmentService.Instance.GetMyCurrentAssignments(currentContext).FirstOrDefault(s => s.EntityName == "TestingAssignmentStartFlow");
                 FrameworkUnitTestAssertion.AssertNotNull(currentAssignment, $"Assignment should be assign to {currentContext.GetAccount().EmailAddress}");
+                folderID = currentAssignment.AssignmentId;
                 var result = UnitTestController.HasToken("compName");
                 FrameworkUnitTestAssertion.Assert(result, "Assignment start flow do not run when an assignment is created.");
                 string token = UnitTestController.GetTokenValue("compName");
