@@ -70,22 +70,22 @@ namespace JaltaTec.UnitTests.Tests.Services
                     }
 
                     orm.RunQuery(@"CREATE TABLE dbquery_test_table (
-                            id INT IDENTITY,
+                            id SERIAL,
                             first_name VARCHAR (50) NOT NULL,
                             last_name VARCHAR (50) NOT NULL,
-                            country TEXT,
+                            country TEXT
                         );");
 
-                    // No column list is given, so each tuple fills first_name, last_name and
-                    // country in that order and id is generated.
-                    orm.RunQuery(@"INSERT INTO dbquery_test_table VALUES ('Peter' ,'Novak', 'Russia'), ('Mark', 'Stone', 'Russian'), ('Ivan', 'Ivanovich', 'USA');");
+                    // The column list names first_name, last_name and country, so each tuple
+                    // fills them in that order and id is generated.
+                    orm.RunQuery(@"INSERT INTO dbquery_test_table (first_name, last_name, country) VALUES ('Peter' ,'Novak', 'Russia'), ('Mark', 'Stone', 'Russian'), ('Ivan', 'Ivanovich', 'USA');");
 
                     // The view keeps only rows whose country is exactly 'Russia'. With the rows
                     // above that is one row, because 'Russian' does not match.
                     orm.RunQuery(@"CREATE VIEW dbquery_test_view AS 
                         (
                             SELECT * FROM dbquery_test_table
-                            WHERE CONVERT(VARCHAR, dbquery_test_table.country) = 'Russia'
+                            WHERE CAST(dbquery_test_table.country AS VARCHAR) = 'Russia'
                         ); ");
                 }
                 else //MSSQL is the default
