@@ -82,7 +82,7 @@ namespace JaltaTec.UnitTests.Tests.Utilities
             ParseDateAndAssert(currentDate, "today", true, false, new DateTime(currentDate.Year, currentDate.Month, currentDate.Day, currentDate.Hour, currentDate.Minute, currentDate.Second), true);
             ParseDateAndAssert(currentDate, "tomorrow", true, false, new DateTime(tommorrow.Year, tommorrow.Month, tommorrow.Day, currentDate.Hour, currentDate.Minute, currentDate.Second), true);
             ParseDateAndAssert(currentDate, "now", true, false, new DateTime(currentDate.Year, currentDate.Month, currentDate.Day, currentDate.Hour, currentDate.Minute, currentDate.Second), true);
-            ParseDateAndAssert(currentDate, "lastweek", true, false, DateTime.Today.Subtract(new TimeSpan(7, currentDate.Hour, currentDate.Minute, currentDate.Second)), true);
+            ParseDateAndAssert(currentDate, "lastweek", true, false, DateTime.Today.Subtract(new TimeSpan(7, 0, 0, 0)).Add(new TimeSpan(0, currentDate.Hour, currentDate.Minute, currentDate.Second)), true);
             ParseDateAndAssert(currentDate, "nextweek", true, false, DateTime.Today.Add(new TimeSpan(7, currentDate.Hour, currentDate.Minute, currentDate.Second)), true);
             ParseDateAndAssert(currentDate, "firstofnextmonth", true, false, new DateTime(nextMonth.Year, nextMonth.Month, 1, currentDate.Hour, currentDate.Minute, currentDate.Second), true);
             ParseDateAndAssert(currentDate, "nextmonth", true, false, new DateTime(nextMonth.Year, nextMonth.Month, nextMonth.Day, currentDate.Hour, currentDate.Minute, currentDate.Second), true);
@@ -171,7 +171,7 @@ namespace JaltaTec.UnitTests.Tests.Utilities
                 // The tolerance is applied only to cases that opt in, which are the phrases
                 // computed from the clock.
                 if (expectedWithTimeGap)
-                    success = success || dt.Value.Subtract(expected.Value).Minutes <= 2;
+                    success = success || Math.Abs(dt.Value.Subtract(expected.Value).TotalMinutes) <= 2;
 
                 // we do not check milliseconds
                 FrameworkUnitTestAssertion.Assert(success, String.Format("Parsed DateTime was not the expected one for text '{0}' Expected: '{1}' Actual: '{2}'.", 
