@@ -68,6 +68,7 @@ namespace JaltaTec.UnitTests.Tests.Utilities
             // The window runs from now for 7 days, so the admin can impersonate the new account
             // throughout the test.
             newAccount.AddImpersontationAccount(admin.AccountID, DateTime.Now, DateTime.Now.AddDays(7));
+            newAccount.Store();
 
             string sessionID = AccountService.Instance.GetImpersonationSession(new PasswordCredentialsUserContext() { UserID = "admin@testmail.example", Password = "admin" }, newAccount.EmailAddress);
             return sessionID;
