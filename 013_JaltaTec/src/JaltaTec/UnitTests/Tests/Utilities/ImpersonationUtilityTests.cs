@@ -166,11 +166,11 @@ namespace JaltaTec.UnitTests.Tests.Utilities
                         FrameworkUnitTestAssertion.Assert(String.Equals(reguserAccount.AccountID, impersonatedAccount.AccountID), "Fail. Expected AcountId is: {0} Received {1} ",
                             reguserAccount.AccountID, impersonatedAccount.AccountID);
                     else
-                        FrameworkUnitTestAssertion.AssertNotNull(false, "Fail. Account is null");
+                        FrameworkUnitTestAssertion.Assert(false, "Fail. Account is null");
                 }
                 catch (Exception ex)
                 {
-                    FrameworkUnitTestAssertion.AssertNotNull(false, "Fail. Following exception occured: {0}",
+                    FrameworkUnitTestAssertion.Assert(false, "Fail. Following exception occured: {0}",
                         ex.Message);
                 }
 
@@ -181,7 +181,7 @@ namespace JaltaTec.UnitTests.Tests.Utilities
             }
             else
             {
-                FrameworkUnitTestAssertion.AssertNotNull(false, "admin account '{0}' was not found", "ADMINISTRATOR ACCOUNT");
+                FrameworkUnitTestAssertion.Assert(false, "admin account '{0}' was not found", "ADMINISTRATOR ACCOUNT");
             }
         }
     }
