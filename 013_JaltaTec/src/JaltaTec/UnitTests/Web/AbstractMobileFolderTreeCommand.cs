@@ -29,9 +29,9 @@ namespace JaltaTec.UnitTests.Web
         }
         public override void Run(IWebElement element)
         {
-            // The selector is fixed to 'Unit Test', so FolderName does not affect which expand
+            // The selector matches FolderName, so it decides which expand
             // link is clicked.
-            var expandElement = element.FindElement(By.CssSelector("a[data-folder-name='Unit Test']"));
+            var expandElement = element.FindElement(By.CssSelector(string.Format("a[data-folder-name='{0}']", FolderName)));
             expandElement.Click();
         }
     }
