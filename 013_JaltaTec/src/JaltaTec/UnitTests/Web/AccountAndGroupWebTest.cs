@@ -578,9 +578,10 @@ namespace JaltaTec.UnitTests.Web
                     var userEmailEditor = editPropertyGridDialog.PropertyGrid.GetEditorByDataLabel<StringEditor>("Email");
                     userEmailEditor.Clear();
                     // The new address is the old one with an "updated_" prefix. The assertions
-                    // that follow still use createdAccount.EmailAddress, which is the address read
-                    // from the object before the edit.
-                    userEmailEditor.Text = "updated_" + createdAccount.EmailAddress;
+                    // that follow use createdAccount.EmailAddress, which now holds the updated
+                    // address.
+                    createdAccount.EmailAddress = "updated_" + createdAccount.EmailAddress;
+                    userEmailEditor.Text = createdAccount.EmailAddress;
                     editPropertyGridDialog.SubmitValueOnPropertyGrid();
                     editPropertyGridDialog.IsDialogClosed();
 
