@@ -65,7 +65,7 @@ namespace JaltaTec.UnitTests.Web.Designers
 		{
 			IWebElement containerElem = WaitableDriver.GetElementByCssSelector(".dp-datadefinitions .dd-row", true);
 
-			List<IWebElement> labels = containerElem.FindElements(By.Name("td")).ToList();
+			List<IWebElement> labels = containerElem.FindElements(By.TagName("td")).ToList();
 
 			// Fewer than five cells in the first row is taken as the specify editor being absent.
 			FrameworkUnitTestAssertion.Assert(labels.Count < 5, "Wrong cells count");
