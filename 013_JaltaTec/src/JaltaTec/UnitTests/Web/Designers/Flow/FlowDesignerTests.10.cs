@@ -57,7 +57,7 @@ using Torsanix.UnitTests.Web.PageModels.Dialogs;
                     string recycleBinNode = "[Recycle Bin]";
                     // Checked before any delete so the later count of 1 can only come from the
                     // step this test deletes.
-                    FrameworkUnitTestAssertion.Assert(designer.LeftSideBar.ToolBox.NodeTree.IsNodeVisible(recycleBinNode, matchExact: false),
+                    FrameworkUnitTestAssertion.Assert(!designer.LeftSideBar.ToolBox.NodeTree.IsNodeVisible(recycleBinNode, matchExact: false),
                         $"Fail: '{recycleBinNode}' node is displayed under the tool box, even when no step is deleted on the flow designer.");
 
                     /// Drag the 'Show Popup' step from the toolbox onto the canvas and fill the value in constant mode. Save the flow.
