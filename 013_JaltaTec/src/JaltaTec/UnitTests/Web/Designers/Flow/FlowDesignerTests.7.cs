@@ -162,7 +162,7 @@ namespace JaltaTec.UnitTests.Web.Designers.Flow
                     FrameworkUnitTestAssertion.Assert(overrideServARBool.Value, "Fail: 'Override Service URL' property is not set to true after setting it on integration setting layer.");
                     referenceTypeEditor = flowDesigner.RightSideBar.Properties.GetEditorByDataLabel<ComboEditor>("Reference Type");
                     currentText = referenceTypeEditor.Text;
-                    FrameworkUnitTestAssertion.Assert(currentText == "Url", "Fail: 'Url' reference type is not selected when selected it on integration setting layer.");
+                    FrameworkUnitTestAssertion.Assert(currentText == "Id", "Fail: 'Id' reference type is not selected when selected it on integration setting layer.");
                     serviceURLEditor = flowDesigner.RightSideBar.Properties.GetEditorByDataLabel<StringEditor>("Service URL");
                     // The text is matched with a wait of up to 10 because the panel may still show
                     // an older value while it catches up.
