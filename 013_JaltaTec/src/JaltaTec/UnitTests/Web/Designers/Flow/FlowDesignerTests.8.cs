@@ -195,7 +195,7 @@ namespace JaltaTec.UnitTests.Web.Designers.Flow
                     formDesigner.LeftSideBar.WaitUntilSpinnerGone();
                     // IsNodeVisible is called with throwException set to false, so it returns a
                     // result instead of throwing when the node is not found.
-                    FrameworkUnitTestAssertion.Assert(formDesigner.LeftSideBar.ToolBox.NodeTree.IsNodeVisible("RichTextDisplay [SilverRichTextDisplay]", printPageSource:false, maximumWaitTimeInSec:5, throwException:false), "Fail: 'RichTextDisplay' control is still displayed under explorer, after deleting it.");
+                    FrameworkUnitTestAssertion.Assert(!formDesigner.LeftSideBar.Explorer.NodeTree.IsNodeVisible("RichTextDisplay [SilverRichTextDisplay]", printPageSource:false, maximumWaitTimeInSec:5, throwException:false), "Fail: 'RichTextDisplay' control is still displayed under explorer, after deleting it.");
 
                     formDesigner.Header.Close();
                     SaveDialog saveDialog = new SaveDialog(formDesigner, "Save Form");
