@@ -252,7 +252,7 @@ namespace JaltaTec.UnitTests.Web.Designers.MatrixRule
             // ends in a timeout, never an empty list.
             WaitableDriver.Until(d =>
             {
-                webElements = d.FindElements(By.ClassName("mrd-intersection")).ToList();
+                webElements = rootElement.FindElements(By.ClassName("mrd-intersection")).ToList();
                 if (webElements == null || webElements.Count == 0) return false;
                 return true;
             });
