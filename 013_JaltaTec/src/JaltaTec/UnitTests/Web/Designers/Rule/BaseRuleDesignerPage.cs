@@ -255,7 +255,10 @@ namespace JaltaTec.UnitTests.Web.Designers.Rule
             // Data" dialog appears. This covers clicks that do not open it.
             WaitableDriver.Until((d) =>
             {
-                GetAddOutputActionButton(outcomeRuleResult).Click();
+                var addButton = GetAddOutputActionButton(outcomeRuleResult);
+                if (addButton == null)
+                    return null;
+                addButton.Click();
 
                 //open the 'New Output dataSource' popup
                 dialog = WebElementHelper.GetDialogByTitle(WaitableDriver, "Add Output Data", true);
@@ -272,7 +275,10 @@ namespace JaltaTec.UnitTests.Web.Designers.Rule
 
             WaitableDriver.Until((d) =>
             {
-                GetAddOutputActionButton(OutcomeRuleResult.Result).Click();
+                var addButton = GetAddOutputActionButton(OutcomeRuleResult.Result);
+                if (addButton == null)
+                    return null;
+                addButton.Click();
 
                 //open the 'New Output dataSource' popup
                 dialog = WebElementHelper.GetDialogByTitle(WaitableDriver, "Add Output Data", true);
