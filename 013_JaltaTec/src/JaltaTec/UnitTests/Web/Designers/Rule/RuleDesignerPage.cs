@@ -567,8 +567,8 @@ namespace JaltaTec.UnitTests.Web.Designers.Rule
 
         private void EnsureOutputTypePicker(bool visible, string hasValue = "Boolean")
         {
-            EnsureElementIsVisibleByScript("return $(\"#" + GetSideBarPanelId() + "div.field-container[data-path*='OverrideOutputType']\")[0]", "Output Type", visible);
-            EnsureElementIsVisibleByScript("return $(\"#" + GetSideBarPanelId() + "input[id*='input_Output_OverrideOutputType_'][value*='" + hasValue + "']\")[0]", "Output Type", visible);
+            EnsureElementIsVisibleByScript("return $(\"#" + GetSideBarPanelId() + " div.field-container[data-path*='OverrideOutputType']\")[0]", "Output Type", visible);
+            EnsureElementIsVisibleByScript("return $(\"#" + GetSideBarPanelId() + " input[id*='input_Output_OverrideOutputType_'][value*='" + hasValue + "']\")[0]", "Output Type", visible);
         }
 
         private void EnsureMultipleOutputData(bool visible)
