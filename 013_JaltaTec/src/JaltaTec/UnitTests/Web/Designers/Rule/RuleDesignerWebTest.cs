@@ -134,7 +134,7 @@ namespace JaltaTec.UnitTests.Web.Designers.Rule
                     WebElementHelper.AssertIfElementIsPresent(driver, ".rule-builder-text-item span:contains('is'):visible", "Pick Verb on rule designer does not get updated after selecting 'Is' on rule builder edit layer for Or condition");
                     WebElementHelper.CheckLengthOfTheElement(waitableDriver, ".rule-builder-text-item span:contains('Pick Verb'):visible", 0, "Rule builder text item on rule designer does not get updated as selected Text rules condition 'is' for Or condition. It still shows 'Pick Verb'.");
                     WebElementHelper.FindElementAndClickOnIt(waitableDriver, driver, ".rule-layer__data button:contains('Next')", "Unable to find next button after selecting condition for file data input.");
-                    WebElementHelper.FindElementAndProvideInput(waitableDriver, ".rule-layer__data input[type=text]:visible", "Unable to find input box for providing value for mapping type", "robin");
+                    WebElementHelper.FindElementAndProvideInput(waitableDriver, ".rule-layer__data input[type=text]:visible", "Unable to find input box for providing value for mapping type", "robina");
                     WebElementHelper.CheckLengthOfTheElement(waitableDriver, ".rule-layer__data .dpc-validation-error:visible", 0, "Validation is shown on input box even after providing value for mapping type");
                     WebElementHelper.FindElementAndClickOnIt(waitableDriver, driver, ".rule-layer__data button:contains('Done')", "Unable to find Done button after providing mapping value.");
                     WebElementHelper.FindElementAndClickOnIt(waitableDriver, driver, ".rule-layer__data button:contains('Close'):visible", "Unable to find close button after setting rule condition.");
@@ -143,7 +143,7 @@ namespace JaltaTec.UnitTests.Web.Designers.Rule
                     WebElementHelper.CheckLengthOfTheElement(waitableDriver, ".rule-layer__data:visible", 0, "Rule builder dialog is still present even after clicking on Close button.");
                     WebElementHelper.AssertIfElementIsPresent(driver, ".any-row-or .rule-info-no-debug span:contains('Name'):visible", "Input value 'Name' is not displayed on rule info after creating and adding all condition for OR condition.");
                     WebElementHelper.AssertIfElementIsPresent(driver, ".any-row-or .rule-info-no-debug span:contains('is')", "Condition - IS is not added for OR condition");
-                    WebElementHelper.AssertIfElementIsPresent(driver, ".any-row-or .rule-info-no-debug span:contains('robin'):last", "Given Value on mapping 'robin' is not added for OR condition.");
+                    WebElementHelper.AssertIfElementIsPresent(driver, ".any-row-or .rule-info-no-debug span:contains('robina'):last", "Given Value on mapping 'robina' is not added for OR condition.");
 
                     //Start the debugger
                     DebugDialog debugDialog = designer.Header.Debug();
@@ -195,12 +195,12 @@ namespace JaltaTec.UnitTests.Web.Designers.Rule
 
                     //Provide debug input on unit test input tab
                     //Check for If,Either, Or condition validation when If and OR condition should be true
-                    ProvideValueOnInputBoxAndClickOnRun(debugDialog, "robin");
+                    ProvideValueOnInputBoxAndClickOnRun(debugDialog, "robina");
                     CheckRuleTabIsActiveIfNotClickOnIt(waitableDriver, driver);
 
                     WebElementHelper.AssertIfElementIsPresent(driver, ".debugger-window .rule-debugger:visible .all-rule-content-row .rule-info-success-text .dpc-rule-step-evaluation__verb:contains(Contains):visible", "If condition is expected to be true for valid input but getting false.");
-                    WebElementHelper.AssertIfElementIsPresent(driver, ".debugger-window .rule-debugger:visible .all-rule-content-row .any-row-either .rule-info-failure-text .dpc-rule-step-evaluation:visible", "Either condition is expected to be false when OR and If condition is true for input value 'robin'.");
-                    WebElementHelper.AssertIfElementIsPresent(driver, ".debugger-window .rule-debugger:visible .all-rule-content-row .any-row-or .rule-info-success-text .dpc-rule-step-evaluation:visible", "Or condition is expected to be true when for input value 'robin'.");
+                    WebElementHelper.AssertIfElementIsPresent(driver, ".debugger-window .rule-debugger:visible .all-rule-content-row .any-row-either .rule-info-failure-text .dpc-rule-step-evaluation:visible", "Either condition is expected to be false when OR and If condition is true for input value 'robina'.");
+                    WebElementHelper.AssertIfElementIsPresent(driver, ".debugger-window .rule-debugger:visible .all-rule-content-row .any-row-or .rule-info-success-text .dpc-rule-step-evaluation:visible", "Or condition is expected to be true when for input value 'robina'.");
                     CheckFinalResult(waitableDriver, "True", "Final result does not match.");
                 }
                 finally
