@@ -17,7 +17,7 @@ namespace JaltaTec.UnitTests.Web.Designers.Rule
 
         IWebElement[] GetAllRows => Table?.FindElementsSafe(By.ClassName("tt-table__row")).ToArray();
 
-        protected IWebElement[] GetAllPhraseCell(int rowIndex) => GetAllRows.ElementAtOrDefault(rowIndex)
+        protected IWebElement[] GetAllPhraseCell(int rowIndex) => GetAllRows?.ElementAtOrDefault(rowIndex)
                 ?.FindElementsSafe(By.ClassName("tt-table__col-phrase")).ToArray();
 
         /// <summary>
@@ -26,7 +26,7 @@ namespace JaltaTec.UnitTests.Web.Designers.Rule
         /// </summary>
         string GetSampleTextForCell(int rowNumber, int colIndex, int phraseIndex)
         {
-            var rowCell = GetAllPhraseCell(rowNumber).ElementAtOrDefault(colIndex);
+            var rowCell = GetAllPhraseCell(rowNumber)?.ElementAtOrDefault(colIndex);
             var sample = rowCell?.FindElementsSafe(By.ClassName("dpc-rule-step-evaluation"))
                 .ElementAtOrDefault(phraseIndex);
             return sample?.GetAttribute("title").Trim();
