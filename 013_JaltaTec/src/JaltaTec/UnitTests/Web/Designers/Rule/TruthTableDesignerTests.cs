@@ -976,7 +976,7 @@ namespace JaltaTec.UnitTests.Web.Designers.Rule
                 page.EnsureRowCount(5);
                 // Reset removes the sort as well as the search, so the stored order with "Dwayne"
                 // first comes back.
-                page.AssertCellValue(0, 0, "Dwayne");
+                page.AssertCellValue(0, 1, "Dwayne");
             }, null, false);
         }
 
