@@ -240,7 +240,7 @@ namespace JaltaTec.UnitTests.Web.Designers.RuleSet
         /// <summary>
         /// Checks once with no waiting.
         /// </summary>
-        public bool IsAddInstanceButtonDisplayed => rootElement.FindElementSafe(By.CssSelector(".ruleset-tree .ruleset-tree_node .dp-link:contains('Add')")) != null;
+        public bool IsAddInstanceButtonDisplayed => rootElement.FindElementsSafe(By.CssSelector(".ruleset-tree .ruleset-tree_node .dp-link"))?.Any(s => s.Text.Contains("Add")) == true;
         private IWebElement GetInstance(string instanceName)
         {
             return WaitableDriver.GetElementByCssSelector(".ruleset-tree_node span:contains('" + instanceName + "')");
