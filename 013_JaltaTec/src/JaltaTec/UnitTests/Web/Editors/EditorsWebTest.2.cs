@@ -203,7 +203,7 @@ namespace JaltaTec.UnitTests.Web.Editors
                     // Expected rows are sorted by parsed date, so the editor must list items in
                     // ascending date order, not in insertion order. With the 1995 and 2018 entries
                     // the 1995 one comes first even though both are built newest-first here.
-                    string[] oldItems = new[] { added2V, added1V }.OrderBy(i => DateTime.Parse(i)).ToArray();
+                    string[] oldItems = new[] { added2V, added1V }.OrderBy(i => DateTime.Parse(i, new CultureInfo("en-US"))).ToArray();
 
                     arrayEditor.AssertItems(oldItems, "Fail: Not getting expected dateTime value on dateTimeLinkArrayEditor.");
                     //edit an item     
@@ -224,7 +224,7 @@ namespace JaltaTec.UnitTests.Web.Editors
                     string editedValue = WebTestsHelper.ConvertDateTimeToDifferentFormat(editedDate, "g", new CultureInfo("en-US"));
                     // The edited value replaces added1V. Both remaining items fall in February
                     // 2018, and the edited one is earlier by a day.
-                    oldItems = new[] { editedValue, added2V }.OrderBy(i => DateTime.Parse(i)).ToArray();
+                    oldItems = new[] { editedValue, added2V }.OrderBy(i => DateTime.Parse(i, new CultureInfo("en-US"))).ToArray();
                     arrayEditor.AssertItems(oldItems, "Fail: Not getting expected dateTime value on dateTimeLinkArrayEditor after editing a dateTime value.");
                     //delete an item
                     arrayEditor.Remove(1);
@@ -248,7 +248,7 @@ namespace JaltaTec.UnitTests.Web.Editors
                     //the expected value to be added in list (expected in US format)
                     string added3V = WebTestsHelper.ConvertDateTimeToDifferentFormat(expectedDateTime1, "g", new CultureInfo("en-US"));
 
-                    oldItems = new[] { added3V, editedValue }.OrderBy(i => DateTime.Parse(i)).ToArray();
+                    oldItems = new[] { added3V, editedValue }.OrderBy(i => DateTime.Parse(i, new CultureInfo("en-US"))).ToArray();
                     arrayEditor.AssertItems(oldItems, "Fail: Not getting expected dateTime value on dateTimeLinkArrayEditor after adding current dateTime value.");
 
                     //save
@@ -265,7 +265,7 @@ namespace JaltaTec.UnitTests.Web.Editors
                     // The 2001 value sorts before the 2018 edit and the current time, so it lands
                     // at index 0. The editor is expected to keep date order after a reload as
                     // well.
-                    oldItems = new[] { added4V, added3V, editedValue }.OrderBy(i => DateTime.Parse(i)).ToArray();
+                    oldItems = new[] { added4V, added3V, editedValue }.OrderBy(i => DateTime.Parse(i, new CultureInfo("en-US"))).ToArray();
                     arrayEditor.AssertItems(oldItems, "Fail: Not getting expected dateTime value on dateTimeLinkArrayEditor when adding a dateTime value after editing created entity.");
                 }
                 finally
