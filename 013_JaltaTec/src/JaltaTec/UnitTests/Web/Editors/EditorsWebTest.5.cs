@@ -102,7 +102,7 @@ namespace JaltaTec.UnitTests.Web.Editors
                     // given these same three values.
                     var expectedValues = new double[] { 12.34, 56.78, 09.02 };
                     decimalNumericArrayEditor.Text = expectedValues;
-                    int32NumericArrayEditor.Tabout();
+                    decimalNumericArrayEditor.Tabout();
                     // After tabbing out, focus is expected to land on the double editor, and the
                     // wait allows for the focus change to happen with a delay.
                     FrameworkUnitTestAssertion.Assert(doubleNumericArrayEditor.IsActiveWithWait(5), "Fail: DoubleNumericArrayEditor does not get focus after tabbing out from DecimalNumericArrayEditor.");
