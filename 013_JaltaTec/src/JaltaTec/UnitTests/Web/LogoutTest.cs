@@ -35,9 +35,9 @@ namespace JaltaTec.UnitTests.Web
 				LoginPage loginPage = new LoginPage(driver);
 				FrameworkUnitTestAssertion.Assert(loginPage.IsPageDisplayed(5),"Fail : Login page is not displayed,when clicked on 'logout' portal action.");
 				string url = WebTestsHelper.GetUrlParameterValue(driver.Url, "ReturnUrl");
-				// A missing ReturnUrl passes, and so does one that points back at the logout
-				// route; any other return target fails the test.
-				FrameworkUnitTestAssertion.Assert(url == null || url.Contains("hui/account/logout"), "Fail: Url cannot contain logout");
+				// A missing ReturnUrl passes, and so does any return target other than the
+				// logout route; one that points back at the logout route fails the test.
+				FrameworkUnitTestAssertion.Assert(url == null || !url.Contains("hui/account/logout"), "Fail: Url cannot contain logout");
 			});
 		}
 	}
