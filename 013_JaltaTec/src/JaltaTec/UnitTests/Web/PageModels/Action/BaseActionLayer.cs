@@ -38,14 +38,14 @@ namespace JaltaTec.UnitTests.Web.PageModels.Action
         private IWebElement dialog = null;
 
         /// <summary>
-        /// Cached root element, looked up again when it is missing or stale so that a menu
+        /// Cached root element, looked up again when it is missing, stale or hidden so that a menu
         /// re-rendered after a reopen is picked up without rebuilding the page model.
         /// </summary>
         protected IWebElement Dialog
         {
             get
             {
-                if (this.dialog == null || this.dialog.IsStale())
+                if (this.dialog == null || this.dialog.IsStale() || !this.dialog.Displayed)
                     this.dialog = this.WaitableDriver.GetElementByCssSelector(this.Selectors);
 
                 return this.dialog;
