@@ -44,7 +44,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Common
 			{
                 // Matches on exact, case-sensitive text; the first displayed item with that text
                 // wins when labels repeat.
-                itemValue = GetAllListItems().FirstOrDefault(i => i.Text == item);
+                itemValue = GetAllListItems()?.FirstOrDefault(i => i.Text == item);
             });
             return itemValue;
         }
