@@ -65,9 +65,9 @@ namespace JaltaTec.UnitTests.Web.PageModels.Common
 					{
 
 						mergeTreeElement = parentElement.FindElementSafe(By.Id("MergeTree"));
-						mergeTree = new MergeTree(basePage, mergeTreeElement);
-						// Always true once constructed, so the wait ends after the first attempt
-						// even if the element lookup returned null.
+						mergeTree = mergeTreeElement == null ? null : new MergeTree(basePage, mergeTreeElement);
+						// Only built once the element lookup has found the element, so the wait
+						// keeps retrying until it is rendered.
 						return mergeTree != null;
 					}, TimeSpan.FromSeconds(2));
 				}
