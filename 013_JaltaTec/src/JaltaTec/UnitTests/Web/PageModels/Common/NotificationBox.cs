@@ -73,9 +73,9 @@ namespace JaltaTec.UnitTests.Web.PageModels.Common
 				{
 					CloseNotification();
 				}
-				// Ends when the close button is hidden; this throws if the button is missing from
-				// the DOM altogether.
-				return !CloseNotificationButton.Displayed;
+				// Ends when the close button is hidden or missing from the DOM altogether.
+				IWebElement closeButton = CloseNotificationButton;
+				return closeButton == null || !closeButton.Displayed;
 			}, TimeSpan.FromSeconds(secondsToWait));
 		}
 
