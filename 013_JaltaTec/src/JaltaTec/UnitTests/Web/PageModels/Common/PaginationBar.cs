@@ -169,7 +169,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Common
         {
             IWebElement page = null;
             // Pages are matched by their data-index attribute, not by their visible label.
-            WebTestsHelper.DoSafeFromStaling(WaitableDriver, () => { page = GetPageNumberContainer().FindElement(By.CssSelector($"a[data-index='{pageNumber}']")); });
+            WebTestsHelper.DoSafeFromStaling(WaitableDriver, () => { page = GetPageNumberContainer().FindElementSafe(By.CssSelector($"a[data-index='{pageNumber}']")); });
             return page;
         }
 
