@@ -192,14 +192,14 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls
         private By GetGroupLocator(string groupText)
         {
             // The name is put straight into the XPath inside single quotes, so a name containing
-            // an apostrophe makes the expression invalid. The leading // searches the whole page,
-            // not just the holder, so another assignee list on the page can also match.
-            return By.XPath($"//*[contains(@class,'dp-assignee-list')]//*[contains(@class,'assignee-item--group') and contains(., '{groupText}')]");
+            // an apostrophe makes the expression invalid. The leading .// keeps the search within
+            // the holder, so another assignee list on the page does not match.
+            return By.XPath($".//*[contains(@class,'dp-assignee-list')]//*[contains(@class,'assignee-item--group') and contains(., '{groupText}')]");
         }
 
         private By GetAccountLocator(string accountText)
         {
-            return By.XPath($"//*[contains(@class,'dp-assignee-list')]//*[contains(@class,'assignee-item--account') and contains(., '{accountText}')]");
+            return By.XPath($".//*[contains(@class,'dp-assignee-list')]//*[contains(@class,'assignee-item--account') and contains(., '{accountText}')]");
         }
 
     }
