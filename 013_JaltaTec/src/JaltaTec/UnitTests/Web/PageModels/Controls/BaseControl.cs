@@ -261,7 +261,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls {
 
         public virtual bool HasWarningValidations(TimeSpan? timeout = null)
         {
-            return Validation.HasWarningValidations();
+            return Validation.HasWarningValidations(timeout);
         }
 
         public bool HasValidationWithMessage(string validationMessage, TimeSpan? timeout = null, string controlName = null)
