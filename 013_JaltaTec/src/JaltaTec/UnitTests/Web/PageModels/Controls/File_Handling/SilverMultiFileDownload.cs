@@ -16,13 +16,14 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls.File_Handling
         {
             // The name is matched with contains, so part of a longer file name also counts as
             // found.
-            return fileElement.FindElementSafe(By.XPath($"//span[contains(.,'{FileName}')]")) != null;
+            return fileElement.FindElementSafe(By.XPath($".//span[contains(.,'{FileName}')]")) != null;
         }
 
         private IWebElement ZipLink => fileElement.FindElementSafe(By.ClassName("downloadAsZipLink"));
         public bool IsZipLinkShown()
         {
-            return ZipLink.Displayed;
+            IWebElement zipLink = ZipLink;
+            return zipLink != null && zipLink.Displayed;
         }
 
         public string GetDownloadButtonText()
