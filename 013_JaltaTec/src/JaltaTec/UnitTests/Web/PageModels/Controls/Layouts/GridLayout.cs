@@ -166,8 +166,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls.Layouts
             for (int i = startColumnIndex; i < endColumnIndex; i++)
                 cellWidth += GridColumns()[i];
 
-            // Passes when either the summed height or the summed width matches within tolerance.
-            var result = WebTestsHelper.MatchDoubleValuesWithNegotiableValue(cellHeight, controlSize.Height) || WebTestsHelper.MatchDoubleValuesWithNegotiableValue(cellWidth, controlSize.Width);
+            // Passes when both the summed height and the summed width match within tolerance.
+            var result = WebTestsHelper.MatchDoubleValuesWithNegotiableValue(cellHeight, controlSize.Height) && WebTestsHelper.MatchDoubleValuesWithNegotiableValue(cellWidth, controlSize.Width);
 
             FrameworkUnitTestAssertion.Assert(result, $"Control is not loaded in correct size, Cell's Size = 'Height - {cellHeight} and width - {cellWidth}, Control's Size = 'Height - {controlSize.Height} and width {controlSize.Width}");
         }
