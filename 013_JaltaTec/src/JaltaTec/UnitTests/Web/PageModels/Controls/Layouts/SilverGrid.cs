@@ -73,8 +73,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls.Layouts
             var actualHeight = GetCell(rowIndex, CellIndex).Size.Height;
             var actualWidth = GetCell(rowIndex, CellIndex).Size.Width;
 
-            // Passes when either the height or the width matches exactly.
-            var actualCellSize = actualHeight == cellSize.Height || actualWidth == cellSize.Width;
+            // Passes only when both the height and the width match exactly.
+            var actualCellSize = actualHeight == cellSize.Height && actualWidth == cellSize.Width;
 
             FrameworkUnitTestAssertion.Assert(actualCellSize, $"Grid cell is not loaded in correct size, expected Height - {cellSize.Height} and width {cellSize.Width}, but getting Height - {actualHeight} and width - {actualWidth}");
         }
