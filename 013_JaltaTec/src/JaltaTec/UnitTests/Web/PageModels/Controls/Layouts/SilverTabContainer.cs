@@ -21,14 +21,14 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls.Layouts
         private IWebElement TabContainer => FindElementByCss(ControlLayoutElement, ".dp-tabs", true);
 
         /// <summary>
-        /// The TabControl is created on first use and then kept, holding the container element
+        /// The TabControl is created on each access, holding the container element
         /// found at that moment.
         /// </summary>
         public TabControl TabControl
         {
             get
             {
-                tabControl ??= new TabControl(_driver, TabContainer);
+                tabControl = new TabControl(_driver, TabContainer);
                 return tabControl;
             }
         }
