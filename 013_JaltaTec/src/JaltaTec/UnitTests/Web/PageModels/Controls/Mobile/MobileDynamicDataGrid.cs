@@ -35,7 +35,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls.Mobile
             // Line breaks become spaces so a row compares against one line, e.g. "Ann\r\nSmith"
             // becomes "Ann Smith".
             string rowValue = FindRowById(index).Text.Replace("\r\n", " ");
-            WaitUntil(() => result = rowValue.Equals(expectedValues), TimeSpan.FromSeconds(timeout));
+            WaitUntil(() => result = (rowValue = FindRowById(index).Text.Replace("\r\n", " ")).Equals(expectedValues), TimeSpan.FromSeconds(timeout));
             if (!result) throw new FrameworkAssertion(failMessage + ", Expected: '" + expectedValues + "', Actual : '" + rowValue + "'.");
         }
         private string[] GetAllColumnNames()
