@@ -94,7 +94,9 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls.Mobile
             string[] actualSelectedLabels = GetAllTogglers().Where(i =>
                          i.FindElementSafe(By.ClassName("ui-flipswitch-active")) != null)
                          .Select(i => i.FindElementSafe(By.TagName("label")).Text).ToArray();
-            WaitUntil(() => result = actualSelectedLabels.SequenceEqual(selectedLabels), TimeSpan.FromSeconds(timeOut));
+            WaitUntil(() => result = (actualSelectedLabels = GetAllTogglers().Where(i =>
+                         i.FindElementSafe(By.ClassName("ui-flipswitch-active")) != null)
+                         .Select(i => i.FindElementSafe(By.TagName("label")).Text).ToArray()).SequenceEqual(selectedLabels), TimeSpan.FromSeconds(timeOut));
             if (!result) throw new FrameworkAssertion(failMessage + ", Expected : " + string.Join(", ", selectedLabels)
                                                     + ", Actual : " + string.Join(", ", actualSelectedLabels));
         }
