@@ -418,9 +418,9 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls {
             if (dataGridMode == AdvancedDataGridMode.InlineEdit) {
                 IWebElement editableCell = GetEditableCell(rowId, columnName, index);
                 IWebElement dataElement = GetEditableForInlineEditDataGrid(editableCell, type);
-                // Only bool reads the checkbox state. bool? falls through to reading the "value"
-                // attribute, so the indeterminate state is not reported.
-                if (type == typeof(bool)) {
+                // bool and bool? read the checkbox state; bool? reports the indeterminate state
+                // as null.
+                if (type == typeof(bool) || type == typeof(bool?)) {
                     returnValue = GetCheckBoxValue(dataElement);
                 }
                 else {
