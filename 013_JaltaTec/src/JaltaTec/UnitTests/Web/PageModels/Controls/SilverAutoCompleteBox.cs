@@ -112,11 +112,11 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls {
             bool hasItems = false;
             foreach (string item in items) {
                 // Retypes until the box holds exactly the item, because autocomplete can alter
-                // typed text. Text that never matches makes this loop endless.
-                do
-                {
+                // typed text. Retyping stops once the wait times out.
+                WaitUntil(() => {
                     Text = item;
-                } while (Text != item);
+                    return Text == item;
+                }, System.TimeSpan.FromSeconds(5));
 
                 // Stops at the first missing item. An empty array returns false.
                 hasItems = AutoCompleteList.HasItem(item);
