@@ -173,7 +173,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls {
             bool isItemExists = false;
             foreach (var item in items) {
                 var itemText = GetListItem(item);
-                isItemExists = (itemText != null) ? true : false;
+                if (itemText == null) return false;
+                isItemExists = true;
             }
             return isItemExists;
         }
