@@ -438,7 +438,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls
             IWebElement inputElement = EditCellAndGetEditableForInlineEditorDataGrid(rowId, columnName, type, index);
 
             // A nullable checkbox has three states: null (indeterminate), false and true. One
-            // click is always made. A second click is added beforehand when moving from null to
+            // click is made unless the value already matches. A second click is added beforehand when moving from null to
             // false, from true to null, or from false to true. The rule assumes those targets need
             // two clicks and the other transitions need one.
             if (type.IsNullable() && Nullable.GetUnderlyingType(type) == typeof(bool))
@@ -459,7 +459,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls
                 {
                     inputElement.Click();
                 }
-                inputElement.Click();
+                if (actualValue != expectedValue)
+                    inputElement.Click();
 
             }
             else if (type == typeof(bool))
