@@ -90,7 +90,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls
         public void AssertRelativeUrl(string urlPath, string assertMessage, TimeSpan? timespan = null)
         {
             // The wait matches case-sensitively, while the assertion below ignores case.
-            WaitUntil(() => htmlDisplayElement.GetAttribute("src").Contains(urlPath));
+            WaitUntil(() => htmlDisplayElement.GetAttribute("src").Contains(urlPath), timespan);
             var srcvalue = htmlDisplayElement.GetAttribute("src");
             FrameworkUnitTestAssertion.Assert(srcvalue.IndexOf(urlPath, StringComparison.OrdinalIgnoreCase) > -1,
                 "Fail: " + assertMessage + ". Expected url - '" + urlPath + "' and actual - '" + srcvalue + "'");
