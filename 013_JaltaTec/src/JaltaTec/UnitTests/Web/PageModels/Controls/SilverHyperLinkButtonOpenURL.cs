@@ -44,7 +44,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls
             {
                 // The cached element is looked up again when it is missing, hidden or stale, so
                 // the property survives the page redrawing the control.
-                if (hyperLinkButtonOpenURLContainer == null || !hyperLinkButtonOpenURLContainer.Displayed || hyperLinkButtonOpenURLContainer.IsStale())
+                if (hyperLinkButtonOpenURLContainer == null || hyperLinkButtonOpenURLContainer.IsStale() || !hyperLinkButtonOpenURLContainer.Displayed)
                     hyperLinkButtonOpenURLContainer = ControlLayoutElement.FindElement(By.ClassName("silver-hyperlink-button-open-url-container"));
 
                 return hyperLinkButtonOpenURLContainer;
@@ -55,7 +55,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls
         {
             get
             {
-                if (hyperLinkButtonOpenURL == null || !hyperLinkButtonOpenURL.Displayed || hyperLinkButtonOpenURL.IsStale())
+                if (hyperLinkButtonOpenURL == null || hyperLinkButtonOpenURL.IsStale() || !hyperLinkButtonOpenURL.Displayed)
                     hyperLinkButtonOpenURL = ControlLayoutElement.FindElement(By.ClassName("silver-hyperlinkbuttonopenurl"));
 
                 return hyperLinkButtonOpenURL;
