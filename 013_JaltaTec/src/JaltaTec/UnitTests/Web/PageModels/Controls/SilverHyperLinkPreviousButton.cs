@@ -21,9 +21,9 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls
         public SilverHyperLinkPreviousButton(BasePage page, string componentId) : base(page, componentId)
         {
             ActionableElement = ControlLayoutElement.FindElement(By.TagName("button"));
-            // The eager lookup uses a different class than the property's refresh lookup, so the
-            // container can change to the holder element after the first refresh.
-            hyperLinkPreviousButtonContainer = ControlLayoutElement.FindElement(By.ClassName("silver-previoushyperlinkbutton"));
+            // The eager lookup uses the same class as the property's refresh lookup, so the
+            // container is the holder element before and after any refresh.
+            hyperLinkPreviousButtonContainer = ControlLayoutElement.FindElement(By.ClassName("hyperlink-button-holder"));
             hyperLinkPreviousButton = ControlLayoutElement.FindElement(By.ClassName("hyperlink-button"));
         }
 
@@ -33,7 +33,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls
             {
                 // A refresh only happens when the cached element is null, hidden or stale; while
                 // the first one stays valid, alignment checks measure against it.
-                if (hyperLinkPreviousButtonContainer == null || !hyperLinkPreviousButtonContainer.Displayed || hyperLinkPreviousButtonContainer.IsStale())
+                if (hyperLinkPreviousButtonContainer == null || hyperLinkPreviousButtonContainer.IsStale() || !hyperLinkPreviousButtonContainer.Displayed)
                     hyperLinkPreviousButtonContainer = ControlLayoutElement.FindElement(By.ClassName("hyperlink-button-holder"));
 
                 return hyperLinkPreviousButtonContainer;
@@ -44,7 +44,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls
         {
             get
             {
-                if (hyperLinkPreviousButton == null || !hyperLinkPreviousButton.Displayed || hyperLinkPreviousButton.IsStale())
+                if (hyperLinkPreviousButton == null || hyperLinkPreviousButton.IsStale() || !hyperLinkPreviousButton.Displayed)
                     hyperLinkPreviousButton = ControlLayoutElement.FindElement(By.ClassName("hyperlink-button"));
 
                 return hyperLinkPreviousButton;
