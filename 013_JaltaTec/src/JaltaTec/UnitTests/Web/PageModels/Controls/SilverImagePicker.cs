@@ -33,7 +33,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls
                 {
                     // Container is read more than once, so the holder must exist each time or the
                     // check throws. Stale reads are retried by DoSafeFromStaling.
-                    WaitUntil(() => isLoaded = (!base.IsLoaded || Container != null) && Container.Displayed);
+                    WaitUntil(() => isLoaded = base.IsLoaded && Container != null && Container.Displayed);
                 });
                 return isLoaded;
             }
@@ -44,9 +44,9 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls
             IWebElement image = null;
             WaitUntil(() =>
             {
-                // An image without a label container makes the FindElementSafe result null, and
-                // reading its Text would throw.
-                image = Images.FirstOrDefault(s => s.FindElementSafe(By.ClassName("label-container")).Text == labelName);
+                // An image without a label container makes the FindElementSafe result null, so
+                // its Text is read through ?.
+                image = Images?.FirstOrDefault(s => s.FindElementSafe(By.ClassName("label-container"))?.Text == labelName);
                 return image != null;
             });
             // Returns null when no label matches within the default wait, so callers using ?. skip
@@ -68,15 +68,16 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls
             var selection = true;
             WaitUntil(() =>
             {
+                selection = true;
                 foreach (var label in labelNames)
                 {
                     var image = GetImageByLabel(label);
-                    // Compared with false so that a missing image, which gives null, does not
-                    // clear the selection flag.
-                    if (image?.HasClass("selected") == false)
+                    // Compared with true so that a missing image, which gives null, also clears
+                    // the selection flag.
+                    if (image?.HasClass("selected") != true)
                     {
-                        // Once false, the flag is never set back, so later polls keep returning
-                        // false and the wait runs out.
+                        // The flag is set back to true at the start of each poll, so a later
+                        // selection is still seen before the wait runs out.
                         selection = false;
                         break;
                     }
