@@ -150,10 +150,11 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls
                 {
                     // Matching is by substring, so "Item 1" also matches "Item 10"; the first
                     // match in list order wins.
-                    listElement = GetMultiSelectItemList()?.FirstOrDefault(s => s.Text.Contains(item));
+                    var found = GetMultiSelectItemList()?.FirstOrDefault(s => s.Text.Contains(item));
                     // An item that exists but is not yet displayed counts as not found, so the
                     // wait keeps polling.
-                    return listElement != null && listElement.Displayed;
+                    listElement = found != null && found.Displayed ? found : null;
+                    return listElement != null;
                 }, TimeSpan.FromSeconds(5));
             });
 
