@@ -9,7 +9,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls
 {
     /// <summary>
     /// Page model for the number box. Parsing and formatting use cultureInfo, which is created only
-    /// when Culture is set.
+    /// when Culture or GroupSeparator is set.
     /// </summary>
     public class SilverNumberBox : BaseTextInputControl
     {
@@ -29,10 +29,10 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls
         }
         public string GroupSeparator
         {
-            get => cultureInfo.NumberFormat.NumberGroupSeparator;
+            get => (cultureInfo ?? new CultureInfo(culture)).NumberFormat.NumberGroupSeparator;
             // This changes the NumberFormat of the current cultureInfo, so set Culture first;
             // setting Culture again discards the changed separator.
-            set => cultureInfo.NumberFormat.NumberGroupSeparator = value;
+            set => (cultureInfo ?? (cultureInfo = new CultureInfo(culture))).NumberFormat.NumberGroupSeparator = value;
         }
 
         public string Culture
