@@ -35,7 +35,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls
             {
                 // The cached element is looked up again when hidden or stale, so a hidden
                 // container always causes a fresh lookup on each access.
-                if (subDataFlowLinkContainer == null || !subDataFlowLinkContainer.Displayed || subDataFlowLinkContainer.IsStale())
+                if (subDataFlowLinkContainer == null || subDataFlowLinkContainer.IsStale() || !subDataFlowLinkContainer.Displayed)
                     subDataFlowLinkContainer = ControlLayoutElement.FindElement(By.ClassName("SubDataFlowLinkContainer"));
                 return subDataFlowLinkContainer;
             }
@@ -44,7 +44,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls
         {
             get
             {
-                if (subDataFlowLink == null || !subDataFlowLink.Displayed || subDataFlowLink.IsStale())
+                if (subDataFlowLink == null || subDataFlowLink.IsStale() || !subDataFlowLink.Displayed)
                     subDataFlowLink = ControlLayoutElement.FindElement(By.ClassName("SubDataFlowLink"));
                 return subDataFlowLink;
             }
