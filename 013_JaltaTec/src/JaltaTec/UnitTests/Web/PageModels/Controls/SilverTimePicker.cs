@@ -68,10 +68,10 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls
 
         public void SelectTime(TimeSpan time)
         {
-            // Opens the list before TimePickerLayer is read; TimePickerLayer clicks the clock
-            // again itself.
+            // Opens the list, then reads the visible list directly so the clock is not clicked
+            // a second time.
             Clock.Click();
-            var timePickerList = TimePickerLayer;
+            var timePickerList = _driver.FindElementsByClassName("ui-timepicker-list").FirstOrDefault(i => i.Displayed);
             // The XPath uses contains, so a formatted time that is a prefix of another item can
             // match the first such item.
             timePickerList?.FindElementSafe(By.XPath("li[contains(text(), '" + GetFormattedTime(time) + "')]"))?.Click();
@@ -209,12 +209,11 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls
             string[] suggestions = SuggestionTooltip.GetSuggestion();
             if (suggestions.Length > 0)
             {
-                // Cuts the text at the first space to drop the AM/PM suffix; text with no space
-                // makes IndexOf return -1 and Remove throw.
-                string removedAmPmSuggestionString = suggestions[0].Remove(suggestions[0].IndexOf(" "));
+                // Parses the whole text, AM/PM included, so afternoon times keep their 24-hour hour.
                 // A failed parse leaves TimeSpan.Zero, which is then compared as if it were the
                 // suggestion.
-                TimeSpan.TryParse(removedAmPmSuggestionString, out TimeSpan suggestedTimeSpan);
+                DateTime.TryParse(suggestions[0], out DateTime suggestedDateTime);
+                TimeSpan suggestedTimeSpan = suggestedDateTime.TimeOfDay;
                 return IsTimeEqual(expectedtimeSpan, suggestedTimeSpan);
             }
             return false;
@@ -229,8 +228,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls
         }
         public bool HasTimeSpanValue(TimeSpan expectedTime)
         {
-            string removedAmPmString = Text.Remove(Text.IndexOf(" "));
-            TimeSpan.TryParse(removedAmPmString, out TimeSpan actualTimeSpan);
+            DateTime.TryParse(Text, out DateTime actualDateTime);
+            TimeSpan actualTimeSpan = actualDateTime.TimeOfDay;
             return IsTimeEqual(expectedTime, actualTimeSpan);
         }
 
@@ -238,7 +237,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls
         {
             // Parses the raw suggestion text, AM/PM included; an unparsable value yields
             // TimeSpan.Zero.
-            TimeSpan.TryParse(SuggestionTooltip.GetSuggestion()[0], out TimeSpan actualTimeSpan);
+            DateTime.TryParse(SuggestionTooltip.GetSuggestion()[0], out DateTime suggestedDateTime);
+            TimeSpan actualTimeSpan = suggestedDateTime.TimeOfDay;
             return actualTimeSpan;
         }
     }
