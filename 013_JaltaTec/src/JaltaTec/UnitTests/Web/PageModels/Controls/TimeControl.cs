@@ -33,7 +33,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls
 
         public IWebElement TimeInputBox {
             get {
-                if (timeInput == null  || !timeInput.Displayed || timeInput.IsStale())
+                if (timeInput == null  || timeInput.IsStale() || !timeInput.Displayed)
                     timeInput = timeSlider.FindElementSafe(By.ClassName("slider_head_textbox"));
                 return timeInput;
             }
@@ -265,16 +265,16 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls
             {
                 //due to css issues with how pip positioning is calculated, move mouse up until it fits x-axis bounds
                 var size = hoursSlider.Size;
-                // Once pos passes the slider width it is set to width + 1, so every later pass
-                // clicks the same spot at the right edge.
+                // Once pos passes the slider width it is set to width + 1, so the last pass
+                // clicks the right edge.
                 if (size.Width < pos)
                     pos = pos - (pos - (size.Width + 1));
 
                 act.MoveToElement(hoursSlider, pos, 0).Click().Build().Perform();
                 // The click point moves 5 pixels per pass, so only hours that a click lands on can
-                // be reached; there is no exit other than an exact match.
+                // be reached; the loop also ends once the right edge has been clicked.
                 pos = pos + 5;
-            } while (hoursSlider.GetAttribute("value") != time.Hours.ToString());
+            } while (hoursSlider.GetAttribute("value") != time.Hours.ToString() && pos <= hoursSlider.Size.Width + 5);
 
             //MINUTES reset position to the beginning
             pos = 0;
@@ -288,10 +288,10 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls
                     pos = pos - (pos - (size.Width + 1));
 
                 act.MoveToElement(minutesSlider, pos, 0).Click().Build().Perform();
-                // Same stepping as for hours; a minute value that no 5 pixel step lands on keeps
-                // the loop running.
+                // Same stepping as for hours; for a minute value that no 5 pixel step lands on,
+                // the loop ends once the right edge has been clicked.
                 pos = pos + 5;
-            } while (minutesSlider.GetAttribute("value") != time.Minutes.ToString());
+            } while (minutesSlider.GetAttribute("value") != time.Minutes.ToString() && pos <= minutesSlider.Size.Width + 5);
         }
 
         #endregion
