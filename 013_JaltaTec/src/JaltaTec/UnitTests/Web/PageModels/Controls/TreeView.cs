@@ -342,8 +342,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls
                     foreach ( var treeNode in rootNodes )
                     {
                         newNodeString = treeNode.Text;
-                        if ( newNodeString.Contains(Environment.NewLine) )
-                            newNodeString = newNodeString.Substring(0, treeNode.Text.IndexOf('\r'));
+                        if ( newNodeString.Contains("\n") )
+                            newNodeString = newNodeString.Substring(0, newNodeString.IndexOf('\n')).TrimEnd('\r');
 
                         nodesValue.Add(newNodeString);
                     }
