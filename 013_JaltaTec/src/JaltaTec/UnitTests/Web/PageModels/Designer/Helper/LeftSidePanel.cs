@@ -429,7 +429,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Designer.Helper
 
         public TitleAndDescriptionHandler AddFile()
         {
-            var addFile = filesContainer.FindElementSafe(By.CssSelector(".dp-info-list-footer:eq(1) .dp-link"));
+            var addFile = WaitableDriver.GetElementByCssSelector(filesContainer, ".dp-info-list-footer:eq(1) .dp-link");
             if (addFile == null) throw new Exception("Add file does not found on file tab.");
             addFile.Click();
             return new TitleAndDescriptionHandler(this, "Add Comment");
@@ -437,7 +437,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Designer.Helper
 
         public ConfirmActionHandler DeleteFile()
         {
-            var deleteIcon = filesContainer.FindElementSafe(By.CssSelector(".dp-info-listitem:eq(1) .dp-delete-icon"));
+            var deleteIcon = WaitableDriver.GetElementByCssSelector(filesContainer, ".dp-info-listitem:eq(1) .dp-delete-icon");
             if (deleteIcon == null) throw new Exception("Delete comment does not found on file tab.");
             deleteIcon.Click();
             return new ConfirmActionHandler(this, "Confirm Delete");
