@@ -48,7 +48,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Dialogs
         public bool IsCategoryDisplayed(string categoryName)
         {
             // Uses a 10 second wait instead of the default 60 so a negative check fails fast.
-            return GetCategory(categoryName, 10) != null;
+            return GetCategory(categoryName, 10)?.Displayed == true;
         }
 
         public string GetActiveCategory()
