@@ -285,7 +285,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Editors.Data_Structure_Editor
             {
                 // The span text must be the name, exactly three spaces, then the bracketed
                 // namespace, for example "EntityAB12CD34EF   [UnitTests.UITesting.DataStructure]".
-                dataStructure = _driver.FindElement(By.XPath("//span[contains(text(), '" + name + "   " + dataStructureNamespace + "')]"));
+                dataStructure = _driver.FindElementSafe(By.XPath("//span[contains(text(), '" + name + "   " + dataStructureNamespace + "')]"));
                 if (!(dataStructure != null && !dataStructure.IsStale()) || !dataStructure.Displayed)
                 {
                     // A miss reloads the whole page before the next attempt, so each poll can cost
