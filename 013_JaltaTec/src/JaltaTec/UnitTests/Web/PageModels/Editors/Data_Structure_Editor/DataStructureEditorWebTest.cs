@@ -601,7 +601,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Editors.Data_Structure_Editor
 					AbstractUserContext currentUserContext = UserContextHolder.GetCurrent();
 					// The definition is removed only when a lookup finds it, so cleanup still gets
 					// through when the test stopped before saving.
-					if (DataStructureService.Instance.GetDataStructureByName(currentUserContext, tableName) != null)
+					if (DataStructureService.Instance.GetDataStructureByNamespaceAndName(currentUserContext, "UnitTests.UITesting.DataStructure", next) != null)
 						DataStructureService.Instance.RemoveDataStructureByNamespaceAndName(currentUserContext, "UnitTests.UITesting.DataStructure", next);
 				}
 			});
