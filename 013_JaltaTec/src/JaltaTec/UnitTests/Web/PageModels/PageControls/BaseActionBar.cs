@@ -61,7 +61,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.PageControls
         protected virtual IWebElement[] GetAllActionsByCategory(ActionCategory actionCategory)
         {
             // Returns null when the category container is missing; GetActionCountByCategory and
-            // AssertActionsByCategory do not guard against that null.
+            // AssertActionsByCategory treat that null as no actions.
             return GeActionsContainerByCategory(actionCategory)?.FindElementsSafe(By.ClassName("dpc-action-bar-item")).ToArray();
         }
 
@@ -72,7 +72,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.PageControls
         /// <returns>Interger/count</returns>
         public int GetActionCountByCategory(ActionCategory actionCategory)
         {
-            return GetAllActionsByCategory(actionCategory).Count();
+            return GetAllActionsByCategory(actionCategory)?.Count() ?? 0;
         }
 
         /// <summary>
@@ -85,16 +85,15 @@ namespace JaltaTec.UnitTests.Web.PageModels.PageControls
         public void AssertActionsByCategory(ActionCategory actionCategory, string[] expectedActions, string failMessage, int timeOut = 2)
         {
             List<string> primaryActionsName = new List<string>();
-            // Action names are read once, before the wait, so the wait below compares the same
-            // snapshot each time and does not pick up actions that load later.
-            var actions = GetAllActionsByCategory(actionCategory);
-            if (actions.Any())
-            {
-                primaryActionsName = actions.Select(t => t.Text.Trim()).ToList();
-            }
-
+            // Action names are read again on each poll of the wait below, so actions that load
+            // later are picked up.
             WaitUntil(() =>
             {
+                var actions = GetAllActionsByCategory(actionCategory);
+                primaryActionsName = actions != null && actions.Any()
+                    ? actions.Select(t => t.Text.Trim()).ToList()
+                    : new List<string>();
+
                 // The comparison is ordered and case sensitive: the expected names must match the
                 // displayed order exactly, after trimming.
                 return primaryActionsName.SequenceEqual(expectedActions);
