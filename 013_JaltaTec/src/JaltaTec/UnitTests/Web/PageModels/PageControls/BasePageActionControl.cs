@@ -54,9 +54,11 @@ namespace JaltaTec.UnitTests.Web.PageModels.PageControls
         {
             get
             {
-                // Only the Button type reads element text; every other type reads the value
-                // attribute, so a Link or Image control may return null here.
-                return ButtonType == Web.PageModels.PageControls.ButtonType.Button? ActionControl().Text.Trim(): ActionControl().GetAttribute("value");
+                // Reads the element text, falling back to the value attribute when the element
+                // has no inner text (an input button), so an Image control may return null here.
+                var control = ActionControl();
+                var text = control.Text.Trim();
+                return string.IsNullOrEmpty(text) ? control.GetAttribute("value") : text;
             }
         }
 
