@@ -13,7 +13,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.PageControls.Data
 
         private IWebElement CommentBox()
         {
-            return MainContainer.FindElement(By.ClassName("runtime-case-part__comment-box"));
+            return MainContainer.FindElementSafe(By.ClassName("runtime-case-part__comment-box"));
         }
 
         private IWebElement[] GetRuntimeStateList()
