@@ -742,9 +742,9 @@ namespace JaltaTec.UnitTests.Web.PageModels.PageControls.FolderTimeLineSilverPar
         /// <returns></returns>
         public string GetCommentTitle(string comment)
         {
-            // GetCommentSection is matched on the ftl-comment text, and this returns that same
-            // element's text.
-            return GetCommentSection(comment).FindElementSafe(By.ClassName("ftl-comment")).Text;
+            // GetCommentSection is matched on the ftl-comment text, and this returns the ah_text
+            // title of that section.
+            return GetCommentSection(comment).FindElementSafe(By.ClassName("ah_text")).Text;
         }
 
         /// <summary>
@@ -771,16 +771,22 @@ namespace JaltaTec.UnitTests.Web.PageModels.PageControls.FolderTimeLineSilverPar
 
         public bool IsCommentInState(string stateName, string commentName, int timeout = 10)
         {
-            // The panels are read once before the wait. Later re-renders are not picked up and can
-            // go stale inside the loop.
-            var commentPanels = GetCommentPanel(GetStateDataByName(stateName));
+            // The panels are read again on each poll, so later re-renders are picked up.
             var result = false;
             WaitUntil(() =>
             {
-                foreach (var commnetPnal in commentPanels)
+                try
                 {
-                    if (commnetPnal.Text.Contains(commentName))
-                        result = true;
+                    var commentPanels = GetCommentPanel(GetStateDataByName(stateName));
+                    foreach (var commnetPnal in commentPanels)
+                    {
+                        if (commnetPnal.Text.Contains(commentName))
+                            result = true;
+                    }
+                }
+                catch (StaleElementReferenceException)
+                {
+                    return false;
                 }
 
                 return result;
@@ -875,7 +881,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.PageControls.FolderTimeLineSilverPar
                 else
                 {
                     // Without the current-state filter the status argument is ignored, so
-                    // IsAssignmentCompleted with false finds current assignments too.
+                    // IsAssignmentCompleted checks the status of the found panel itself.
                     IWebElement[] assignmentPanels = GetAllAssignmentPanel();
                     if (assignmentPanels.Count() > 0)
                     {
@@ -890,7 +896,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.PageControls.FolderTimeLineSilverPar
                     }
                 }
 
-                return assignmentPanel != null && assignmentPanel.Displayed && !assignmentPanel.IsStale();
+                return assignmentPanel != null && !assignmentPanel.IsStale() && assignmentPanel.Displayed;
             }, TimeSpan.FromSeconds(8));
             return assignmentPanel;
         }
@@ -1008,7 +1014,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.PageControls.FolderTimeLineSilverPar
         public bool IsAssignmentCompleted(string assignmentName, bool onlyFromCurrentSate)
         {
             var element = GetAssignment(assignmentName, onlyFromCurrentSate, "Completed");
-            if (element != null)
+            if (element?.FindElementSafe(By.ClassName("ah_text_highlight"))?.Text.Trim().Contains("(Completed)") == true)
                 return true;
             return false;
         }
@@ -1104,9 +1110,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.PageControls.FolderTimeLineSilverPar
         #region sub state
         IWebElement[] SubStatesFromState(string stateName)
         {
-            // Unlike GetStateByName, the state name is put into the class selector with its spaces
-            // kept, so names with spaces produce a descendant selector and match nothing.
-            return PageHolder.FindElementsSafe(By.CssSelector(".ah_for-state-name-" + stateName + " [data-type-name='TorveNor.ServiceLayer.Services.Folder.FolderState']")).ToArray();
+            // Like GetStateByName, spaces are removed from the state name to form the class name.
+            return PageHolder.FindElementsSafe(By.CssSelector(".ah_for-state-name-" + GetConvertedStateDataName(stateName) + " [data-type-name='TorveNor.ServiceLayer.Services.Folder.FolderState']")).ToArray();
         }
 
         /// <summary>
@@ -1429,7 +1434,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.PageControls.FolderTimeLineSilverPar
             // The return value of TryParse is ignored on purpose. Failure leaves value at its
             // default, and the comparison below decides the result.
             DateTime.TryParse(time.Text.Trim(), out value);
-            return value.ToShortDateString() != timeText;
+            return timeText.Length > 0 && value.ToShortDateString() != timeText;
         }
 
         /// <summary>
