@@ -34,7 +34,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.PageControls.Navigation
                 // Finds the element again when none is cached, when it is hidden, or when it has
                 // gone stale after a re-render, so alignment checks always measure the current
                 // element.
-                if (refreshControl == null || !refreshControl.Displayed || refreshControl.IsStale())
+                if (refreshControl == null || refreshControl.IsStale() || !refreshControl.Displayed)
                     refreshControl = this.SilverPartLayoutElement.FindElement(By.CssSelector("[id*='RefreshPagePart_']"));
                 return refreshControl;
             }
