@@ -32,27 +32,26 @@ namespace JaltaTec.UnitTests.Web.PageModels.PageControls.Tiles
 
         /// <summary>
         /// Matches either an element with this text inside a bold span, or a bold span holding the
-        /// text itself. The second branch starts with //, so it searches the whole document, not
-        /// only this tile.
+        /// text itself. Both branches search only within this tile.
         /// </summary>
         public bool HasBold(string textValue)
         {
             // The text is placed directly inside single quotes, so text containing an apostrophe
             // produces an invalid XPath.
             return HtmlElement.FindElementSafe(By.XPath(".//*[text()='" + textValue + "']/ancestor::span[contains(@style,'font-weight:bold')]" +
-                "| //span[contains(@style,'font-weight:bold')][text()='" + textValue + "']")) != null;
+                "| .//span[contains(@style,'font-weight:bold')][text()='" + textValue + "']")) != null;
         }
 
         public bool HasUnderline(string textValue)
         {
             return HtmlElement.FindElementSafe(By.XPath(".//*[text()='" + textValue + "']/ancestor::span[contains(@style,'text-decoration:underline')]" +
-               "| //span[contains(@style,'text-decoration:underline')][text()='" + textValue + "']")) != null;
+               "| .//span[contains(@style,'text-decoration:underline')][text()='" + textValue + "']")) != null;
         }
 
         public bool HasItalic(string textValue)
         {
             return HtmlElement.FindElementSafe(By.XPath(".//*[text()='" + textValue + "']/ancestor::span[contains(@style,'font-style:italic')]" +
-                "| //span[contains(@style,'font-style:italic')][text()='" + textValue + "']")) != null;
+                "| .//span[contains(@style,'font-style:italic')][text()='" + textValue + "']")) != null;
         }
 
         /// <summary>
@@ -62,7 +61,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.PageControls.Tiles
         public bool HasColor(string textValue, string colorValue)
         {
             return HtmlElement.FindElementSafe(By.XPath(".//*[text()='" + textValue + "']/ancestor::span[contains(@style,'color:" + colorValue + "')]" +
-                "| //span[contains(@style,'color:" + colorValue + "')][text()='" + textValue + "']")) != null;
+                "| .//span[contains(@style,'color:" + colorValue + "')][text()='" + textValue + "']")) != null;
         }
 
     }
