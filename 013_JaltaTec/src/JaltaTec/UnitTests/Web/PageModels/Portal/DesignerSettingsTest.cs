@@ -355,7 +355,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Portal
 					LoginPage loginPage = new LoginPage(driver);
 					loginPage.DoLogin(account.EmailAddress, account.GetPassword(account));
 					loginPage.WaitForPortalSpinner();
-					designer = new FormDesigner(driver, "a86011e7-82e0-11e9-9eac-902b34b80ee3", "ab263526-1c04-11ea-97e3-902b34399dbf", "formId", "admin@portal.example", "admin");
+					designer = new FormDesigner(driver, "a86011e7-82e0-11e9-9eac-902b34b80ee3", "ab263526-1c04-11ea-97e3-902b34399dbf", "formId", account.EmailAddress, account.GetPassword(account));
 					FrameworkUnitTestAssertion.Assert(designer.Header.DesignerEntityName == "FormForControlTemplateTesting", string.Format("Fail: Correct form name is not displayed on designer header, expected 'FormForControlTemplateTesting' but getting '{0}'", designer.Header.DesignerEntityName));
 					FrameworkUnitTestAssertion.Assert(designer.LeftSideBar.ToolBox.NodeTree.IsNodeVisible("Button", false, 5), "Fail: 'Button' is displayed on the form designer toolbox when logging with new designer account and tool box rule is enable and 'Disable Filtering For Administrators' setting has value as true");		
 				}
@@ -1541,6 +1541,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Portal
 					// image file on disk.
 					Byte[] imageData = FileUtilities.GetFileDataContents(document.Data.GetFileData()); //getting data from image document.
 					settings.StudioLogo =imageData;
+					ModuleSettingsAccessor<DesignerSettings>.SaveSettings();
 					homepage.RefreshBrowser();
 					homepage = new HomePage(driver);
 					homepage.WaitForPortalSpinner();
@@ -1563,7 +1564,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Portal
 					settings.StudioSlogan = oldSlogan;
 					settings.StudioWebPageTitle = oldWebTitle;
 					settings.StudioLogo = oldLogoData;
-					ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+					ModuleSettingsAccessor<DesignerSettings>.SaveSettings();
 					portalSettings.ShowLogoInHeader = oldShowLogo;
 					ModuleSettingsAccessor<PortalSettings>.SaveSettings();
 				}
