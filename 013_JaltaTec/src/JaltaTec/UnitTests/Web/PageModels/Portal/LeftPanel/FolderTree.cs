@@ -103,7 +103,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Portal.LeftPanel
         public void ClickOnSelectedNodeArrow()
         {
             if (SelectedNodeElement == null) FrameworkUnitTestAssertion.AssertAlways("Fail: No folder is selected in the folder tree.");
-            IWebElement arrow = SelectedNodeElement.FindParent(".dp-folder-tree__node-content").FindElement(By.ClassName("dp-folder-tree__actions"));
+            IWebElement arrow = SelectedNodeElement.FindParent(".dp-folder-tree__node-content").FindElementSafe(By.ClassName("dp-folder-tree__actions"));
             // A missing actions arrow is not an error; the method just does nothing.
             if (arrow == null) return;
             
@@ -113,14 +113,15 @@ namespace JaltaTec.UnitTests.Web.PageModels.Portal.LeftPanel
         public void AsserChildFoldersOrder(string parentNode, string[] childNodes)
         {
             var hasChildren = false;
-            // Children are fetched once here and compared as an ordered sequence, so the same
-            // names in another order fail.
+            // Children are fetched here and on each retry, and compared as an ordered sequence, so
+            // the same names in another order fail.
             var actualChilds = GetChildrenNodes(parentNode);
 
             WaitUntil(() =>
             {
-                // The children list is read once before the wait, so each retry compares against
-                // that same snapshot; a tree that changes during the wait is not re-read.
+                // The children list is re-read on each retry, so a tree that changes during the
+                // wait is seen.
+                actualChilds = GetChildrenNodes(parentNode);
                 hasChildren = childNodes.SequenceEqual(actualChilds);
                 return hasChildren;
             }, TimeSpan.FromSeconds(10));
