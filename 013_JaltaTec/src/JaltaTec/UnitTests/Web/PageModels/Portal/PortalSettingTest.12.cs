@@ -115,7 +115,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Portal
                     supportSetting.DisableSupportChat = true;
                     // The flag is saved before any page is reopened. Each page read after this
                     // point must reflect the disabled state.
-                    ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+                    ModuleSettingsAccessor<SupportChatSettings>.SaveSettings();
 
                     // The rule designer is closed, and the test waits for it to finish closing,
                     // before navigating away. The next home page then loads without the designer
@@ -183,7 +183,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Portal
                     // Puts back the value captured before the test, rather than false, so the
                     // setting ends where it started.
                     supportSetting.DisableSupportChat = disable;
-                    ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+                    ModuleSettingsAccessor<SupportChatSettings>.SaveSettings();
                 }
 
             });
