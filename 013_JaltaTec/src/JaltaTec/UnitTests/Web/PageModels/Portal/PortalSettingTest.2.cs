@@ -269,6 +269,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Portal
         /// This assumes the seeded folder has seven states, with State_0 to State_6 all collapsed
         /// at the stored threshold.
         /// </summary>
+        [Test]
         public void MaxStatesBeforeForcedExpand()
         {
             PortalSettings portal = ModuleSettingsAccessor<PortalSettings>.GetSettings();
