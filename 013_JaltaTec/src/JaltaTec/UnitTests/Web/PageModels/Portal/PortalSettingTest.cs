@@ -50,11 +50,11 @@ namespace JaltaTec.UnitTests.Web.PageModels.Portal
 						try
 						{
 								// The home page is opened directly for the new account with the
-								// folder tree collapsed and the top bar hidden. It opens on the
+								// folder tree collapsed and the top bar shown. It opens on the
 								// MyTaskList page in the inbox folder.
 								var options = new HomePageOptions()
 								{
-									ChromeOption = ChromeSetting.NoTopBarFolderTreeCollapsed,
+									ChromeOption = ChromeSetting.TopBarFolderTreeCollapsed,
 									FolderId = "INBOX_FOLDER_ID",
 									PageName = "MyTaskList",
 									UserId = account.EmailAddress,
@@ -63,8 +63,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Portal
 							  HomePage homePage = new HomePage(driver, options);
 								homePage.WaitForPortalSpinner();
                 // The assertion expects the Chrome parameter in the URL to read
-                // TopBarFolderTreeCollapsed, although the options request
-                // NoTopBarFolderTreeCollapsed.
+                // TopBarFolderTreeCollapsed, as the options request.
                 string currenUrl = WebTestsHelper.GetUrlParameterValue(homePage.GetCurrentURL(), "Chrome");
 								FrameworkUnitTestAssertion.Assert(currenUrl.Equals("TopBarFolderTreeCollapsed"), $"Fail: URL does not contains given chrome option, URL = {driver.Url}, chrome=TopBarFolderTreeCollapsed");
 								FrameworkUnitTestAssertion.Assert(!homePage.LeftPanel.IsDisplayed(), "Fail: Expected left panel to be collapsed, but its not collapsed.");
@@ -87,7 +86,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Portal
 								homePage = new HomePage(driver);
 								FrameworkUnitTestAssertion.Assert(homePage.TopBar.Header.UserName == account.EmailAddress, $"Fail: User name on portal header is not matching when logged in. after execution of portal auto lock, Expected '{account.EmailAddress}'but Getting '{homePage.TopBar.Header.UserName}'.");
 								currenUrl = WebTestsHelper.GetUrlParameterValue(homePage.GetCurrentURL(), "Chrome");
-								FrameworkUnitTestAssertion.Assert(currenUrl.Equals("TopBarFolderTreeCollapsed"), $"Fail: URL does not contains given chrome option, URL = {driver.Url}, chrome=NoTopBarFolderTreeCollapsed");
+								FrameworkUnitTestAssertion.Assert(currenUrl.Equals("TopBarFolderTreeCollapsed"), $"Fail: URL does not contains given chrome option, URL = {driver.Url}, chrome=TopBarFolderTreeCollapsed");
 								FrameworkUnitTestAssertion.Assert(!homePage.LeftPanel.IsDisplayed(), "Fail: Expected left panel to be collapsed, but its not collapsed.");
 								// This waits through a second idle period after unlocking. It
 								// shows the timer starts again after a re-login and does not fire
