@@ -64,7 +64,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors
         public List<string> AddedAccount()
         {
             var addedAccount = new List<string>();
-            this.DoSafeFromStaling(() => { addedAccount.AddRange(FieldContainer.FindElementsSafe(By.ClassName("dpc-list-item")).Select(i => i.Text)); });
+            this.DoSafeFromStaling(() => { addedAccount.Clear(); addedAccount.AddRange(FieldContainer.FindElementsSafe(By.ClassName("dpc-list-item")).Select(i => i.Text)); });
             return addedAccount;
         }
 
