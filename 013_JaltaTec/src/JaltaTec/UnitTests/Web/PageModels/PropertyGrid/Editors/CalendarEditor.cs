@@ -61,7 +61,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors
             bool isLoaded = false;
             WaitUntil(() =>
             {
-                var element = calendarElemnet.FindElementSafe(By.ClassName("ui-datepicker-title"));
+                var element = calendarElemnet.FindElementSafe(By.ClassName("dpc-calendar__title-month"));
                 return isLoaded = element != null && element.Displayed;
             }, TimeSpan.FromSeconds(5));
             return isLoaded;
