@@ -49,14 +49,11 @@ namespace JaltaTec.UnitTests.Web.PageModels.Report.Common
         {
             bool result = false;
             List<string> actualMarkerTexts = new List<string>();
-            // If no texts are displayed at entry, the wait is skipped and the assert fails at
-            // once, even when an empty list is expected.
-            if (AllIntersectionMarkerTexts.Length > 0)
-            {
-                // The texts are re-read on every poll, so the message reports the last list seen
-                // rather than the one from before the wait.
-                WaitUntil(() => result = (actualMarkerTexts = AllIntersectionMarkerTexts.Select(t => t.Text).ToList()).SequenceEqual(expecetedMarkerTexts), TimeSpan.FromSeconds(5));
-            }
+            // The wait runs even when no texts are displayed at entry, so late texts or an
+            // expected empty list can still match.
+            // The texts are re-read on every poll, so the message reports the last list seen
+            // rather than the one from before the wait.
+            WaitUntil(() => result = (actualMarkerTexts = AllIntersectionMarkerTexts.Select(t => t.Text).ToList()).SequenceEqual(expecetedMarkerTexts), TimeSpan.FromSeconds(5));
             FrameworkUnitTestAssertion.Assert(result, $"Fail: {failMessage}, expected: {string.Join(",", expecetedMarkerTexts)}, but getting: {string.Join(",", actualMarkerTexts)}");
         }
 
@@ -151,9 +148,9 @@ namespace JaltaTec.UnitTests.Web.PageModels.Report.Common
         {
             Actions builder = new Actions(this._driver);
             IWebElement ele = GetIntersectionMarkerViaText(markerText);
-            // Offsets are from the element's reference point, so true moves the pointer by the
-            // full width or height rather than to the left or top.
-            builder.MoveToElement(ele, isLeftEdge? ele.Size.Width : 0, isTopEdge ? ele.Size.Height: 0 ).Click().Build().Perform();
+            // Offsets are from the element's reference point, so true keeps the pointer at the
+            // reference point and false moves it by the full width or height.
+            builder.MoveToElement(ele, isLeftEdge? 0 : ele.Size.Width, isTopEdge ? 0 : ele.Size.Height ).Click().Build().Perform();
         }
 
         public void AssertAppliedColorOnAreaChartByIndex(string colorRGBAValue, string failMessage, int areaChartIndex = 0)
