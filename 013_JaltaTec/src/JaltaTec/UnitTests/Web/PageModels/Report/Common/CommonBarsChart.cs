@@ -123,8 +123,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Report.Common
 
         protected IWebElement GetBarTrackerViaLabelText(string barLabelText, int stackBarTrackerIndex = 0)
         {
-            // Only the first label with this text is used; the stack index is not applied.
-            return GetBarLabel(barLabelText).FindSibling("rect");
+            // The stack index picks among labels with this text.
+            return AllBarLabels.Where(i => i.Text == barLabelText).ElementAtOrDefault(stackBarTrackerIndex).FindSibling("rect");
         }
 
         public bool HasBarTrackerWithLabelText(string barLabelText, int stackBarTrackerIndex = 0)
@@ -214,8 +214,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Report.Common
                 colorValue = HexToRGB(colorValue);
             }
 
-            // Unlike the tracker lookups, this one honours the stack index among labels with the
-            // same text.
+            // Like the label-text tracker lookup, this one honours the stack index among labels
+            // with the same text.
             IWebElement barTracker = GetBarLabel(barLabelText, stackBarTrackerIndex).FindSibling("rect");
             AssertCssValue(barTracker, "fill", colorValue, failMessage);
         }
