@@ -594,7 +594,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Report
             bool hasFiltering = false;
             WaitUntil(() =>
             {
-                if (filterToCheck.SearchTextBox.Text == searchedTerm &&
+                if (filterToCheck != null && filterToCheck.SearchTextBox.Text == searchedTerm &&
                 filterToCheck.ColumnFilterCombo.Value == column)
                 {
                     hasFiltering = true;
