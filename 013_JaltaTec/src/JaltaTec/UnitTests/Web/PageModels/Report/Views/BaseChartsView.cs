@@ -487,6 +487,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Report.Views
                         xAxisValue = xAxisLocation.X;
                         legend_BoxValue = legend_BoxLoaction.X;
                         break;
+                    case LegendPosition.Off:
+                        return false;
 
                 }
                 // The legend counts as placed when its matching edge lies within 2 pixels of the
