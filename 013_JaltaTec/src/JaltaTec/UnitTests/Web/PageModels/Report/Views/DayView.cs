@@ -64,15 +64,14 @@ namespace JaltaTec.UnitTests.Web.PageModels.Report.Views
         }
 
         /// <summary>
-        /// Titles are read once before waiting, so the wait compares the same snapshot each time
-        /// and later changes on the page are not seen.
+        /// Titles are read again on each check of the wait, so later changes on the page are seen.
         /// </summary>
         public void AssertEventsTitle(string[] eventTitles, string failMessage)
         {
             var result = false;
-            var actualeventTitles = AllEventsOnDate.Select(t => t.FindElementSafe(By.ClassName("wijmo-wijev-agenda-event-title")))
-            .Select(t => t.Text).ToArray();
-            WaitUntil(() => result = actualeventTitles.SequenceEqual(eventTitles), TimeSpan.FromSeconds(10));
+            var actualeventTitles = new string[0];
+            WaitUntil(() => result = (actualeventTitles = AllEventsOnDate.Select(t => t.FindElementSafe(By.ClassName("wijmo-wijev-agenda-event-title")))
+            .Select(t => t.Text).ToArray()).SequenceEqual(eventTitles), TimeSpan.FromSeconds(10));
             if (!result) throw new Exception($"{failMessage} expected '{string.Join(", ", eventTitles)}' getting '{string.Join(", ", actualeventTitles)}'");
         }
     }
