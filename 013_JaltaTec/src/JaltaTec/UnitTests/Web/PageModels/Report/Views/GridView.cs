@@ -1360,6 +1360,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Report.Views
                     // Root groups are searched anywhere in the data container.
                     IWebElement groupedRow = GetGroupingRow(root, row.Group);
                     result = groupedRow != null;
+                    if (!result) return false;
                     continue;
                 }
 
@@ -1371,11 +1372,12 @@ namespace JaltaTec.UnitTests.Web.PageModels.Report.Views
                     IWebElement parent = parentRow.FindParent(".dp-report-grid-viewer__group");
                     IWebElement childRow = GetGroupingRow(parent, row.Group);
                     result = childRow != null;
+                    if (!result) return false;
                     continue;
                 }
                 else
                 {
-                    result = false;
+                    return false;
                 }
             }
 
@@ -2212,7 +2214,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Report.Views
 
         public void AssertAllUnitTestsState(string state)
         {
-            IWebElement[] unitTests = gridViewControl.GetAllRows();
+            IWebElement[] unitTests = GridViewControl.GetAllRows();
             foreach (var unitTest in unitTests)
             {
                 // Each row is scrolled into view before its cells are read.
@@ -2367,74 +2369,73 @@ namespace JaltaTec.UnitTests.Web.PageModels.Report.Views
             {
                 case DateTimeFormat.ShortTime:
                     format = cultureInfo.DateTimeFormat.ShortTimePattern;
-                    // The pattern comes from cultureInfo, but DateTime.ToString(format) formats
-                    // names and separators with the thread's current culture.
-                    relevantValue = dateTimeValue.ToString(format);
+                    // The pattern, names and separators all come from cultureInfo.
+                    relevantValue = dateTimeValue.ToString(format, cultureInfo);
                     break;
 
                 case DateTimeFormat.LongTime:
                     format = cultureInfo.DateTimeFormat.LongTimePattern;
-                    relevantValue = dateTimeValue.ToString(format);
+                    relevantValue = dateTimeValue.ToString(format, cultureInfo);
                     break;
 
                 case DateTimeFormat.ShortDate:
                 // Date is formatted the same way as ShortDate.
                 case DateTimeFormat.Date:
                     format = cultureInfo.DateTimeFormat.ShortDatePattern;
-                    relevantValue = dateTimeValue.ToString(format);
+                    relevantValue = dateTimeValue.ToString(format, cultureInfo);
                     break;
 
                 case DateTimeFormat.LongDate:
                     format = cultureInfo.DateTimeFormat.LongDatePattern;
-                    relevantValue = dateTimeValue.ToString(format);
+                    relevantValue = dateTimeValue.ToString(format, cultureInfo);
                     break;
 
                 case DateTimeFormat.ShortDateTime:
                     // ShortDateTime joins the short date and short time patterns with one space. In
                     // en-US that gives "M/d/yyyy h:mm tt".
                     format = $"{cultureInfo.DateTimeFormat.ShortDatePattern} {cultureInfo.DateTimeFormat.ShortTimePattern}";
-                    relevantValue = dateTimeValue.ToString(format);
+                    relevantValue = dateTimeValue.ToString(format, cultureInfo);
                     break;
 
                 case DateTimeFormat.LongDateTime:
                     format = $"{cultureInfo.DateTimeFormat.LongDatePattern} {cultureInfo.DateTimeFormat.LongTimePattern}";
-                    relevantValue = dateTimeValue.ToString(format);
+                    relevantValue = dateTimeValue.ToString(format, cultureInfo);
                     break;
 
                 case DateTimeFormat.FullDateTime:
                     format = cultureInfo.DateTimeFormat.FullDateTimePattern;
-                    relevantValue = dateTimeValue.ToString(format);
+                    relevantValue = dateTimeValue.ToString(format, cultureInfo);
                     break;
 
                 case DateTimeFormat.YearMonth:
                     format = cultureInfo.DateTimeFormat.YearMonthPattern;
-                    relevantValue = dateTimeValue.ToString(format);
+                    relevantValue = dateTimeValue.ToString(format, cultureInfo);
                     break;
 
                 case DateTimeFormat.MonthDay:
                     format = cultureInfo.DateTimeFormat.MonthDayPattern;
-                    relevantValue = dateTimeValue.ToString(format);
+                    relevantValue = dateTimeValue.ToString(format, cultureInfo);
                     break;
 
                 case DateTimeFormat.Year:
                     format = "yyyy";
-                    relevantValue = dateTimeValue.ToString(format);
+                    relevantValue = dateTimeValue.ToString(format, cultureInfo);
                     break;
 
                 case DateTimeFormat.Month:
                     format = "MM";
-                    relevantValue = dateTimeValue.ToString(format);
+                    relevantValue = dateTimeValue.ToString(format, cultureInfo);
                     break;
 
                 case DateTimeFormat.Day:
                     format = "dd";
-                    relevantValue = dateTimeValue.ToString(format);
+                    relevantValue = dateTimeValue.ToString(format, cultureInfo);
                     break;
 
                 default:
                     // Other formats use the caller's format string; a null format yields the
                     // general date/time form.
-                    relevantValue = dateTimeValue.ToString(format);
+                    relevantValue = dateTimeValue.ToString(format, cultureInfo);
                     break;
             }
             return relevantValue;
