@@ -282,10 +282,10 @@ namespace JaltaTec.UnitTests.Web.PageModels.Report.Views
             // Throws NullReferenceException when no header's text equals headerName exactly.
             var header = GroupHeaders.FirstOrDefault(s => s.Text.Equals(headerName)).FindParent(".textView-row");
 
-            // Uses jQuery on the page to find a sibling row holding a group header, selected or
+            // Uses jQuery on the page to find the next following sibling row holding a group header, selected or
             // not, to serve as the end marker for nextUntil.
             var secondHeader = WaitableDriver.GetElementByJavaScript(
-                @"return $(arguments[0]).siblings('.textView-row').find('.TextOutputReportGroupHeader,  .TextOutputReportGroupHeaderSelected').parent()[0]",
+                @"return $(arguments[0]).nextAll('.textView-row').find('.TextOutputReportGroupHeader,  .TextOutputReportGroupHeaderSelected').parent()[0]",
                 header);
 
             var recordIds = new List<string>();
