@@ -229,6 +229,7 @@ namespace JaltaTec.UnitTests.Web.PageModels
                         initialDuration3 = initialHideVideoWithFileDataAsVariable.Video.CurrentTime;
 
                         // Wait and verify video control has started after some time
+                        Thread.Sleep(TimeSpan.FromSeconds(2));
                         updatedDuration1 = initialHideVideoWithFileDataAsVariable.Video.CurrentTime;
                         FrameworkUnitTestAssertion.Assert(updatedDuration1 != initialDuration3, $"Video whose U file data given from data flow run at event button click has not started yet. Initial time is '{initialDuration3}' and current time is '{updatedDuration1}'");
 
