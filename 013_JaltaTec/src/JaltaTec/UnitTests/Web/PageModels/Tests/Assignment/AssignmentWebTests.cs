@@ -238,9 +238,10 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Assignment
                     // The first match is deleted in cleanup; it is null if there is no match.
                     processFolder = assignmentFolder.AllFolderEntities?.FirstOrDefault(s => s.EntityName.Contains("PF_DataGridInsideAssignedForm"));
 
-                    // Reads the Completed flag of the object fetched before the form was
-                    // submitted.
-                    Assert(assignment.Completed, "Fail: After Completing assignment, Assignment should be in completed state");
+                    // Reads the Completed flag from a copy of the assignment fetched again after
+                    // the form was submitted.
+                    Assignment reloadedAssignment = AssignmentService.Instance.GetByID(adminUserContext, assignment.AssignmentId);
+                    Assert(reloadedAssignment != null && reloadedAssignment.Completed, "Fail: After Completing assignment, Assignment should be in completed state");
                 }
                 finally
                 {
