@@ -143,9 +143,9 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
 
                 // Culture is fixed so the displayed date is read back the same way as the DateTime
                 // it is compared with.
-                dateEditor.DateControl.Culture = "en-US";
-                FrameworkUnitTestAssertion.Assert(dateEditor.DateControl.HasDateTimeValueMatchWithWait(date),
-                                                                $"Fail: Given static value to the DatePicker control is not updated at design time, expected '{date}' but getting '{dateEditor.DateControl.Value}'");
+                datePicker.DateControl.Culture = "en-US";
+                FrameworkUnitTestAssertion.Assert(datePicker.DateControl.HasDateTimeValueMatchWithWait(date),
+                                                                $"Fail: Given static value to the DatePicker control is not updated at design time, expected '{date}' but getting '{datePicker.DateControl.Value}'");
                 #endregion
 
                 #region DateTimePicker static value input test
