@@ -150,7 +150,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
                 // list below, so both lists must be kept the same length and in the same order.
                 var placementCells = new List<(int row, int column)>()
                 {
-                    (1,1), (2,1), (3,1), (4,1), (5,1), (6,1), (7,1), (8,1), (6,1)
+                    (1,1), (2,1), (3,1), (4,1), (5,1), (6,1), (7,1), (8,1), (1,2)
                 };
                 var layoutControl = new List<string>()
                 {
