@@ -210,6 +210,9 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
                 };
                 FrameworkUnitTestAssertion.Assert(dropDownValidations.SequenceEqual(expectedValidation),
                     $"Fail: Dropdown list validations does not matched. Expected are '{string.Join(",", expectedValidation)}' and actual are '{string.Join(",", dropDownValidations)}' ");
+
+                //to close the validation dialog
+                validationComponent.ClickOnFatalValidationIcon();
                 #endregion Add Action Control
 
                 #region Add Warning Control
@@ -232,10 +235,12 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
 
                 //to assert the count
                 validationComponent.ClickOnFatalValidationIcon();
-                // This opens the dialog and leaves it open. The drops in the next region happen
-                // with the dialog still open.
+                // This opens the dialog. It is closed again before the drops in the next region.
                 FrameworkUnitTestAssertion.Assert(validationComponent.IsValidationCountMatched(3),
                     "Fail: Validations count value does not matched. Expected is 3");
+
+                //to close the validation dialog
+                validationComponent.ClickOnFatalValidationIcon();
                 #endregion Add Warning Control
 
                 #region Add Remaining Control
