@@ -103,10 +103,10 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
 
                     quickAddPanel.Text = "File Upload Data";
                     formDesigner.QuickAddPanel.DoShiftEnter();
-                    // This waits on the textbox editor, not dataNameOfFileUploadControl. The file
+                    // This waits on dataNameOfFileUploadControl. The file
                     // upload message also differs: "DataName is required" rather than "Data Name
                     // cannot be empty".
-                    FrameworkUnitTestAssertion.Assert(dataNameOfTextboxControl.Validation.WaitUntilAllValidationsGone(5), "Fail: Validation from file upload data name property does not remove even we set the data name.");
+                    FrameworkUnitTestAssertion.Assert(dataNameOfFileUploadControl.Validation.WaitUntilAllValidationsGone(5), "Fail: Validation from file upload data name property does not remove even we set the data name.");
 
                     formDesigner.Header.Save();
                     ElementRegistrationDialog elementRegistrationDialog = new ElementRegistrationDialog(formDesigner, "Save Form");
@@ -292,10 +292,10 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
 
                     warningMessageDialog.ClickYes();
 
-                    // This form stays open after the warning is confirmed, unlike the multi-use
-                    // form above. The test therefore waits for the save to finish rather than for
-                    // the designer to close.
-                    formDesigner.Header.WaitForSaving();
+                    // As with the multi-use form above, the designer closes after the warning is
+                    // confirmed. The test therefore waits for the designer to close so that
+                    // AssertListPage finds the report viewer on the portal list.
+                    formDesigner.WaitUntilDesignerClosed();
 
                     formDesigner.WaitUntilSpinnerGone();
 
