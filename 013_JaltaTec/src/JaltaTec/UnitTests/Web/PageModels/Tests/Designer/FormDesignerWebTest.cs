@@ -45,7 +45,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
 				// over controlNames.Length, so this list needs at least that many entries.
 				var coordinatesToPlaceControl = new List<(int, int)>
 				{
-					(1 , 1), (2, 1), (3, 1), (4, 1), (5, 1), (6, 1), (7, 1), (8, 1), (2, 1), (2, 2), (3, 2), (4, 2), (5, 2), (6, 2), (7,2)
+					(1 , 1), (2, 1), (3, 1), (4, 1), (5, 1), (6, 1), (7, 1), (8, 1), (1, 2), (2, 2), (3, 2), (4, 2), (5, 2), (6, 2), (7,2)
 				};
 				var controlNames = new List<string>
 				{
