@@ -379,7 +379,9 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
                         // body, because their IDs are only assigned by the create dialogs during
                         // the run; the lookup is scoped to the page designer folder the dialogs
                         // saved them into.
-                        entityIDs.Add(ConfigurationStorageService.Instance.FindConfigurationsInFolderByName(UserContextHolder.GetCurrent(), PAGE_DESIGNER_FOLDER_ID, entityName).FirstOrDefault().GetEntityId());
+                        string foundId = ConfigurationStorageService.Instance.FindConfigurationsInFolderByName(UserContextHolder.GetCurrent(), PAGE_DESIGNER_FOLDER_ID, entityName).FirstOrDefault()?.GetEntityId();
+                        if (foundId != null)
+                            entityIDs.Add(foundId);
                     }
 
                     //Deleting entities(Flows and Form) created from the FlowRunPart, FormTile and DiagramTile controls.
