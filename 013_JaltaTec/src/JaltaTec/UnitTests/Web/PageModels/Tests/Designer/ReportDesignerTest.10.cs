@@ -114,8 +114,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
                     runTimeBehaviourEditor.ClickOnDropDownButton();
                     runTimeBehaviourEditor.AssertListItemsCount(3, "Fail: Not getting expected count of items under 'Run Time Behaviour' list");
 
-                    FrameworkUnitTestAssertion.Assert(showPickerEditor.HasItem("Runtime Editable"), "Fail: 'Runtime Editable' is not present under 'Run Time Behaviour' list");
-                    showPickerEditor.SelectItem("Runtime Editable");
+                    FrameworkUnitTestAssertion.Assert(runTimeBehaviourEditor.HasItem("Runtime Editable"), "Fail: 'Runtime Editable' is not present under 'Run Time Behaviour' list");
+                    runTimeBehaviourEditor.SelectItem("Runtime Editable");
 
                     #endregion
 
