@@ -280,7 +280,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
                 // A Good value of 30 is greater than Ok's 10, which should satisfy the remaining
                 // warning rule.
                 goodValue.ValueAsInt = 30;
-                FrameworkUnitTestAssertion.Assert(targetValue.Validation.WaitUntilAllValidationsGone(), "Fail: Validation is still displayed on the 'Ok value' field when 'Good value' is 30 and 'Ok value' is 10.");
+                FrameworkUnitTestAssertion.Assert(okValue.Validation.WaitUntilAllValidationsGone(), "Fail: Validation is still displayed on the 'Ok value' field when 'Good value' is 30 and 'Ok value' is 10.");
                 #endregion
             });
         }
