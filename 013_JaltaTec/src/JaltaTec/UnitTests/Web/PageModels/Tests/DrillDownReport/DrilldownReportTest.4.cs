@@ -178,9 +178,11 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.DrillDownReport {
                         $"Fail : RVSP : {lastNameColumnName} Column data values not matching with expected 'Descending' values when after Descending sort is applied");
 
                 } finally {
-                    // The reset goes through the dialog's header because the dialog was opened
-                    // before the try block and is the part whose sorting changed.
+                    // The dialog's header is reset because the dialog was opened before the try
+                    // block and is the part whose sorting changed; the page's report part is reset
+                    // because Matrix view was loaded on it.
                     dialog.ReportViewerPart.ReportHeader.CheckReportHeaderDialogAndReset();
+                    rvspComponent.ReportViewer.ReportHeader.CheckReportHeaderDialogAndReset();
                 }
             });
         }
