@@ -327,6 +327,9 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.DrillDownReport
                 reportViewerPart
                     .ReportViewer.ReportHeader
                     .ClickOnConfigurationIcon().LoadView(ReportViewMode.Tiles);
+                reportViewerPart = home.GetComponentByID<ReportViewerPart>(componentId);
+                try
+                {
                 reportViewerPart.ReportViewer.ReportViewMode = ReportViewMode.Tiles;
                 reportViewerPart.WaitUntilSpinnerGone();
 
@@ -348,6 +351,11 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.DrillDownReport
                 FrameworkUnitTestAssertion.Assert(!dialog.ReportViewerPart.ReportHeader
                     .ClickOnGridFilter().HasAddColumnLink(columnIndex: 2),
                     @"Fail : Add column icon is visible on the drill report dialog grid view.");
+                }
+                finally
+                {
+                    reportViewerPart.ReportViewer.ReportHeader.CheckReportHeaderDialogAndReset();
+                }
 
             },
             driverPool: null,
@@ -376,7 +384,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.DrillDownReport
                     // Saving persists the changed designer settings so the portal picks them up
                     // when it renders the page; the finally block saves again after restoring
                     // them, so the settings left behind match what was there before the test.
-                    TorveNor.ServiceLayer.ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+                    TorveNor.ServiceLayer.ModuleSettingsAccessor<DesignerSettings>.SaveSettings();
                     HomePage home = new HomePage(driver, folderId: RVSP_LIST_FOLDER_ID, pageName: GRID_VIEW_LIST_PAGE);
                     home.WaitForPortalSpinner(TimeSpan.FromSeconds(5));
                     ReportViewerPart reportViewerPart =
@@ -494,7 +502,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.DrillDownReport
                     designerSettings.ShowSelectedRowIndicator = bShowSelectedRowIndicator;
                     designerSettings.RowLeftClickActionType = oldType;
 
-                    TorveNor.ServiceLayer.ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+                    TorveNor.ServiceLayer.ModuleSettingsAccessor<DesignerSettings>.SaveSettings();
                 }
 
             },
