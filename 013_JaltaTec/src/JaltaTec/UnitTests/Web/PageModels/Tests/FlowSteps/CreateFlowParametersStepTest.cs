@@ -150,7 +150,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.FlowSteps
                     // restored and the next run starts from the default parameter values checked
                     // above. If a failure happens before the designer is first opened, designer1
                     // is still null here.
-                    designer1.RevertToCheckPoint("CreateFlowParametersStepFlow_Checkpoint");
+                    if (designer1 != null)
+                        designer1.RevertToCheckPoint("CreateFlowParametersStepFlow_Checkpoint");
                 }
             });
         }
