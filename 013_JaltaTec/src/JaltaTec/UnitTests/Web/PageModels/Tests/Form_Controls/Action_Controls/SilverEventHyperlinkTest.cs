@@ -349,6 +349,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Action_Controls
 
                 //Fire the event.
                 raiseEvent.Click();
+                //Wait for form submit.
+                runFlowPage.WaitForFormSubmit();
 
                 //Second form for styles.
                 SilverEventHyperlink eventUnderlineShowAsAlways = runFlowPage.GetComponentByID<SilverEventHyperlink>("e90c2321-eca0-4454-924f-9bdd013b88c3");
