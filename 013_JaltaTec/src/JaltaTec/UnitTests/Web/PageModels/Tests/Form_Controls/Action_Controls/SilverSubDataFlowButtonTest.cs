@@ -774,7 +774,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Action_Controls
                 #region Using Form Font Custom Style
 
                 // on the click of using font style data flow button apply styles to form.
-                subDataFlowButtonWithCSSStyle.Click();
+                subDataFlowButtonWithFormFontStyle.Click();
                 // The dialog opened here is closed with Cancel. The form font button's styles are
                 // then checked again below.
                 page.WaitForPortalSpinner();
