@@ -392,7 +392,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Action_Controls
                 toggleBtnWhichTriggersRuleOnValueChange.Click();
 
                 // Assert - validation gone when rule triggered as expected on value change
-                exceptionHolder.Execute(() => TorveNor.Utilities.FrameworkUnitTests.FrameworkUnitTestAssertion.Assert(toggleBtnExecutesRuleOnValueChange.WaitUntilAllValidationsGone(), "Validation is displayed though rule evaluates true when rule trigger is set to Value Changed"));
+                exceptionHolder.Execute(() => TorveNor.Utilities.FrameworkUnitTests.FrameworkUnitTestAssertion.Assert(toggleBtnWhichTriggersRuleOnValueChange.WaitUntilAllValidationsGone(), "Validation is displayed though rule evaluates true when rule trigger is set to Value Changed"));
 
                 // Act
                 toggleBtnWhichTriggersRuleOnFocusOut.Click();
@@ -410,7 +410,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Action_Controls
                 toggleBtnWhichTriggersRuleOnFocusOut.Tabout();
 
                 // Assert - validation gone when rule triggered as expected on exit
-                exceptionHolder.Execute(() => TorveNor.Utilities.FrameworkUnitTests.FrameworkUnitTestAssertion.Assert(toggleBtnExecutesRuleOnValueChange.WaitUntilAllValidationsGone(), "Validation is displayed though rule evaluates true when rule trigger is set to Exit event."));
+                exceptionHolder.Execute(() => TorveNor.Utilities.FrameworkUnitTests.FrameworkUnitTestAssertion.Assert(toggleBtnWhichTriggersRuleOnFocusOut.WaitUntilAllValidationsGone(), "Validation is displayed though rule evaluates true when rule trigger is set to Exit event."));
 
                 // Assert - validation exist before any action with flag rule run on startup true
                 exceptionHolder.Execute(() => TorveNor.Utilities.FrameworkUnitTests.FrameworkUnitTestAssertion.Assert(toggleBtnWithWarningValidationAndRuleRunOnStartup.GetAllWarningValidations().Any(a => a == "Validation Rule Broken"), "Warning Validation is not shown on form load, when run rule at startup is true."));
