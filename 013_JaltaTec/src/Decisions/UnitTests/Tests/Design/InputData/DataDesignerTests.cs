@@ -1156,9 +1156,10 @@ namespace Decisions.UnitTests.Tests.Design.InputData
 					DataDesignerAssert.EditEndStepInputData(flowSessionId, endStep.Id, (session, _, _, _) => false);
 					FrameworkUnitTestAssertion.AssertAlways("Session should not be opened for readonly data designer editor.");
 				}
-				catch
+				catch (Exception e)
 				{
-					// this is the expected exception to be thrown
+					// this is the expected exception to be thrown; the assertion's own failure is passed on
+					if (e is FrameworkAssertion) throw;
 				}
 			});
 		}
