@@ -78,9 +78,9 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls.Layouts
         public bool IsBackgroundImageStretched()
         {
             bool result = false;
-            var size = _driver.ExecuteScript("return arguments[0].style.backgroundSize", ControlLayoutElement).ToString();
             WaitUntil(() =>
             {
+                var size = _driver.ExecuteScript("return arguments[0].style.backgroundSize", ControlLayoutElement).ToString();
                 // "100% 100%" means the image is stretched to both the element's width and its
                 // height.
                 return result = size.Equals("100% 100%");

@@ -33,14 +33,12 @@ namespace JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors
 
         public void AssertSelectedImageTitle(string imageTitle, string failMessage, int timeout = 10)
         {
-            // The label is looked up once, before waiting, so the wait only polls its text.
-            var imageLabel = FieldContainer.FindElementSafe(By.ClassName("dpc-image-info-editor__label"));
+            // The label is looked up again on each poll, and the message shows the last text read.
+            string labelText = null;
 
             bool result = false;
-            WaitUntil(() => result = imageLabel.Text == imageTitle, TimeSpan.FromSeconds(timeout));
-            // The label text is read again for the message and may have changed since the last
-            // poll.
-            FrameworkUnitTestAssertion.Assert(result, failMessage + ", expected image title as '" + imageTitle + "' but getting " + imageLabel.Text);
+            WaitUntil(() => result = (labelText = FieldContainer.FindElementSafe(By.ClassName("dpc-image-info-editor__label"))?.Text) == imageTitle, TimeSpan.FromSeconds(timeout));
+            FrameworkUnitTestAssertion.Assert(result, failMessage + ", expected image title as '" + imageTitle + "' but getting " + labelText);
         }
     }
 }

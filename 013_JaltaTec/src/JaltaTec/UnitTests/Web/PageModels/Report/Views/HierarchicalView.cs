@@ -56,12 +56,10 @@ namespace JaltaTec.UnitTests.Web.PageModels.Report.Views
         public bool IsRowExpanded(int rowIndex)
         {
             bool result = false;
-            var expandElement = GetExpandCollapseIconOfRow(rowIndex)
-                .FindElementSafe(By.ClassName("dp-report-grid-viewer__groupheader-expandicon"));
-
-            // The expand icon is looked up once before waiting, so only its visibility is re-read
-            // while waiting.
-            WaitUntil(() => result = expandElement != null && expandElement.Displayed, TimeSpan.FromSeconds(5));
+            // The expand icon is looked up again on each poll, so an icon that is redrawn or
+            // appears later is seen.
+            WaitUntil(() => result = GetExpandCollapseIconOfRow(rowIndex)
+                .FindElementSafe(By.ClassName("dp-report-grid-viewer__groupheader-expandicon"))?.Displayed == true, TimeSpan.FromSeconds(5));
             return result;
         }
 

@@ -48,10 +48,9 @@ namespace JaltaTec.UnitTests.Web.PageModels.Report.Views
         /// </summary>
         public void ClearSearch()
         {
-            var crossIcon = Search.FindElementSafe(By.ClassName("clear"));
-            // crossIcon is found once, before the wait, so if it is null at that moment the wait
-            // cannot make it appear and the click that follows gets a null element.
-            WaitUntil(() => crossIcon != null && crossIcon.Displayed, TimeSpan.FromSeconds(10));
+            IWebElement crossIcon = null;
+            // crossIcon is looked up again on each poll, so an icon that appears later is found.
+            WaitUntil(() => (crossIcon = Search.FindElementSafe(By.ClassName("clear"))) != null && crossIcon.Displayed, TimeSpan.FromSeconds(10));
             crossIcon.SafeClick();
         }
 
@@ -91,11 +90,10 @@ namespace JaltaTec.UnitTests.Web.PageModels.Report.Views
         public void AssertRowsCount(int expectedRowCount, string failMessage, int timeout = 5)
         {
             bool result = false;
-            // The count is read once, before the wait, so the wait compares the same fixed number
-            // on every poll; a later change in the row count is not seen, and the exception
-            // reports this first reading.
-            var rowsCount = Rows.Count();
-            WaitUntil(() => result = rowsCount.Equals(expectedRowCount), TimeSpan.FromSeconds(timeout));
+            // The count is read again on each poll, so a later change in the row count is seen,
+            // and the exception reports the last reading.
+            var rowsCount = 0;
+            WaitUntil(() => result = (rowsCount = Rows.Count()).Equals(expectedRowCount), TimeSpan.FromSeconds(timeout));
             if (!result)
                 throw new Exception($"{failMessage} Expected rows count - {expectedRowCount}, Actual rows count - {rowsCount}");
         }
@@ -219,10 +217,10 @@ namespace JaltaTec.UnitTests.Web.PageModels.Report.Views
         public void AssertGroupsCount(int expectedGroupsCount, string failMessage, int timeout = 5)
         {
             bool result = false;
-            // Same pattern as the row count: the group count is taken once before waiting, so the
-            // wait does not pick up later changes.
-            var groupsCount = Groups.Count();
-            WaitUntil(() => result = groupsCount.Equals(expectedGroupsCount), TimeSpan.FromSeconds(timeout));
+            // Same pattern as the row count: the group count is taken again on each poll, so the
+            // wait picks up later changes.
+            var groupsCount = 0;
+            WaitUntil(() => result = (groupsCount = Groups.Count()).Equals(expectedGroupsCount), TimeSpan.FromSeconds(timeout));
             if (!result)
                 throw new Exception($"{failMessage} Expected groups count - {expectedGroupsCount}, Actual groups count - {groupsCount}");
         }
@@ -317,10 +315,10 @@ namespace JaltaTec.UnitTests.Web.PageModels.Report.Views
         public void AssertRowCountOfGroup(string groupText, int expectedRowCount, string failMessage, int timeout = 5)
         {
             bool result = false;
-            // The row count of the group is taken once before waiting, as in the other count
+            // The row count of the group is taken again on each poll, as in the other count
             // assertions.
-            var groupsRowCount = GetRowsOfGroup(groupText).Count();
-            WaitUntil(() => result = groupsRowCount.Equals(expectedRowCount), TimeSpan.FromSeconds(timeout));
+            var groupsRowCount = 0;
+            WaitUntil(() => result = (groupsRowCount = GetRowsOfGroup(groupText).Count()).Equals(expectedRowCount), TimeSpan.FromSeconds(timeout));
             if (!result)
                 throw new Exception($"{failMessage} Expected groups Rows count - {expectedRowCount}, Actual groups Rows count - {groupsRowCount}");
         }
@@ -332,11 +330,9 @@ namespace JaltaTec.UnitTests.Web.PageModels.Report.Views
         /// <returns>true if banner is displayed else false </returns>
         public bool HasNoDataToDisplay(int timeout = 5)
         {
-            // The banner is looked up once; if it is not in the page yet, the wait polls a null
-            // element and returns false.
-            var noDataElement = ReportView.FindElementSafe(By.ClassName("no-data-available-container"));
+            // The banner is looked up again on each poll, so a banner that appears later is seen.
             bool result = false;
-            WaitUntil(() => result = noDataElement != null && noDataElement.Displayed, TimeSpan.FromSeconds(timeout));
+            WaitUntil(() => result = ReportView.FindElementSafe(By.ClassName("no-data-available-container"))?.Displayed == true, TimeSpan.FromSeconds(timeout));
             return result;
         }
 
