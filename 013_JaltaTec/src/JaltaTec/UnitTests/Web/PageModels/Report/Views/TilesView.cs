@@ -41,8 +41,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Report.Views
         {
             IWebElement tile = null;
             bool result = false;
-            // Uses the default wait timeout; the timeout parameter is not passed on.
-            WaitUntil(() => result = (tile = GetTileByIndex(index)) != null && tile.Displayed);
+            // The timeout parameter is passed on to the wait.
+            WaitUntil(() => result = (tile = GetTileByIndex(index)) != null && tile.Displayed, TimeSpan.FromSeconds(timeout));
             FrameworkUnitTestAssertion.Assert(result, string.Format("Fail: Unable to find tile by index '{0}'.", index));
         }
 

@@ -34,8 +34,8 @@ namespace Decisions.UnitTests.Web.PageModels.Controls.Composite_Form_Controls.Fi
         {
             bool result = false;
             int actualCount = 0;
-            // The timeout parameter is not passed on, so WaitUntil uses its own default wait.
-            WaitUntil(() => result = (actualCount = UploadedFiles.Length) == expectedCount);
+            // The timeout parameter is passed on to the wait.
+            WaitUntil(() => result = (actualCount = UploadedFiles.Length) == expectedCount, System.TimeSpan.FromSeconds(timeout));
             FrameworkUnitTestAssertion.Assert(result, $"{failMessage}, expected count as '{expectedCount}' but getting '{actualCount}'.");
         }
         IWebElement GetFile(string fileName)
