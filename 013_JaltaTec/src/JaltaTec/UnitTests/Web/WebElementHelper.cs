@@ -772,7 +772,7 @@ namespace JaltaTec.UnitTests.Web
                     object searchValue = driver.ExecuteScript("return $('#NotificationBox a.closeall:visible').length");
                     if (Convert.ToInt32(searchValue) > 0)
                     {
-                        IWebElement closeNotification = d.FindElementSafe(By.CssSelector("#NotificationBox a.closeall:visible"));
+                        IWebElement closeNotification = waitableDriver.GetElementByCssSelector("#NotificationBox a.closeall:visible");
                         // SafeClick is used because the close link can turn stale while the box
                         // animates away.
                         closeNotification.SafeClick();

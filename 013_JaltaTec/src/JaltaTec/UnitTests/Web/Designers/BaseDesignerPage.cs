@@ -505,7 +505,7 @@ namespace JaltaTec.UnitTests.Web.Designers
             // Polls until the edit button disappears; the assertion then reports whether it did.
             WaitUntil(() =>
             {
-                editButton = rulePrompt.FindElementSafe(By.CssSelector(".dp-input-data-prompt__button:contains(edit)"));
+                editButton = rulePrompt.FindElementsSafe(By.CssSelector(".dp-input-data-prompt__button"))?.FirstOrDefault(i => i.Text.Contains("edit"));
                 return editButton == null;
             });
 

@@ -69,7 +69,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Common
                 // requested text; input that is hidden or stale is skipped for that poll.
                 WaitUntil(() => {
                     IWebElement el = InputTextBox();
-                    if (el.Displayed && !el.IsStale())
+                    if (!el.IsStale() && el.Displayed)
                     {
                         el.Clear();
                         el.SendKeys(value);

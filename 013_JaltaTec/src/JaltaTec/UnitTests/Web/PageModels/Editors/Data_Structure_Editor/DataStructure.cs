@@ -652,7 +652,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Editors.Data_Structure_Editor
                     ?.ToArray();
                 // The snapshot is retaken until every row is attached and shown, for up to 10
                 // seconds.
-                if (allMembers.Any(s => (!s.Displayed || s.IsStale())))
+                if (allMembers.Any(s => (s.IsStale() || !s.Displayed)))
                     return false;
                 return true;
             }, TimeSpan.FromSeconds(10));
