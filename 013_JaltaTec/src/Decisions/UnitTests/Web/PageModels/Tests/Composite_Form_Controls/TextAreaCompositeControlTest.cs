@@ -120,7 +120,7 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Composite_Form_Controls
                 // Each mapping check runs through exceptionHolder so that one wrong value does not
                 // hide the others. The collected failures are raised together by
                 // exceptionHolder.Assert at the end.
-                exceptionHolder.Execute(() => FrameworkUnitTestAssertion.Assert(alphabetTextAreaAfterSubmit.Text == "Lorem" + Environment.NewLine + "Ipsum", $"Incorrect mapping when passing alphabets on text area, Expected:'Lorem\r\nIpsum', Getting:{alphabetTextAreaAfterSubmit.Text}."));
+                exceptionHolder.Execute(() => FrameworkUnitTestAssertion.Assert(alphabetTextAreaAfterSubmit.Text == "Lorem\nIpsum", $"Incorrect mapping when passing alphabets on text area, Expected:'Lorem\nIpsum', Getting:{alphabetTextAreaAfterSubmit.Text}."));
                 exceptionHolder.Execute(() => FrameworkUnitTestAssertion.Assert(numericValueTextAreaAfterSubmit.Text == "5550123456", $"Incorrect mapping when passing numeric values on textArea, Expected:'5550123456', Getting:{numericValueTextAreaAfterSubmit.Text}."));
                 exceptionHolder.Execute(() => FrameworkUnitTestAssertion.Assert(specialCharacterTextAreaAfterSubmit.Text == specialCharacters, $"Incorrect mapping when passing alphabets on text area, Expected:'{specialCharacters}', Getting:'{specialCharacterTextAreaAfterSubmit.Text}'."));
                 exceptionHolder.Execute(() => FrameworkUnitTestAssertion.Assert(alphanumericTextAreaAfterSubmit.Text == "H1EL23OO", $"Incorrect mapping when passing alphanumeric value on text area, Expected:'H1EL23OO', Getting:{alphanumericTextAreaAfterSubmit.Text}."));

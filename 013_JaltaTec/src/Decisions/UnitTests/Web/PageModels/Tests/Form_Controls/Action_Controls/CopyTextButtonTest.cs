@@ -88,9 +88,9 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Form_Controls.Action_Controls
 
                 perCopiedEnableTextArea.AppendTextWithNewLine("Lorem").AppendText("Ipsum");
 
-                // Environment.NewLine gives the line break of the machine running the test, so
-                // this check depends on the text area reporting its break the same way.
-                string expectedValue = "Lorem" + System.Environment.NewLine + "Ipsum";
+                // A single line feed is used because a text area's value always holds "\n" as its
+                // line break, whatever the test platform.
+                string expectedValue = "Lorem\nIpsum";
 
                 perCopiedEnableTextArea.AssertUntilTextMatch(expectedValue, "Fail: Enable textArea does not has entered value.");
 

@@ -72,9 +72,9 @@ namespace Decisions.UnitTests.Web.PageModels.Tests.Form_Controls.Action_Controls
                 enableTextBox.Text = "New Value";
                 enableTextArea.Clear();
                 enableTextArea.AppendTextWithNewLine("Blue").AppendText("Harbor");
-                // The two appends put a line break between the words. The expected value therefore
-                // uses Environment.NewLine, giving "Blue", a newline, then "Harbor".
-                String expected = "Blue" + Environment.NewLine + "Harbor";
+                // The two appends put a line break between the words. A text area's value always
+                // holds "\n" as its line break, so the expected value is "Blue\nHarbor".
+                String expected = "Blue\nHarbor";
 
                 enableTextArea.AssertUntilTextMatch(expected, "Fail: Enable textArea does not has entered value.");
                 enableTextBox.AssertUntilTextMatch("New Value", "Fail: Enable textBox does not has entered value.");

@@ -136,12 +136,11 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Input_Controls
                 FrameworkUnitTestAssertion.Assert(maxCharacterTextAreaAfterSubmit.IsLoaded,
                     "Fail: TextArea as 'maxCharacterTextAreaAfterSubmit' is not loaded on form");
 
-                // The expected value is built with Environment.NewLine because
-                // AppendTextWithNewLine inserted a line break between "Orbit" and "Works"; the
-                // literal in the failure message shows the two-character break this comparison
-                // expects.
-                exceptionHolder.Execute(() => FrameworkUnitTestAssertion.Assert(alphabetTextAreaAfterSubmit.Text == "Orbit" + System.Environment.NewLine + "Works",
-                    "Incorrect mapping when passing alphabets on text area, Expected:'Orbit\r\nWorks', Getting:" + alphabetTextAreaAfterSubmit.Text + "."));
+                // The expected value holds a single "\n" because AppendTextWithNewLine inserted a
+                // line break between "Orbit" and "Works", and a text area's value always holds
+                // "\n" as its line break, whatever the test platform.
+                exceptionHolder.Execute(() => FrameworkUnitTestAssertion.Assert(alphabetTextAreaAfterSubmit.Text == "Orbit\nWorks",
+                    "Incorrect mapping when passing alphabets on text area, Expected:'Orbit\nWorks', Getting:" + alphabetTextAreaAfterSubmit.Text + "."));
                 exceptionHolder.Execute(() => FrameworkUnitTestAssertion.Assert(numericValueTextAreaAfterSubmit.Text == "5550142398", "Incorrect mapping when passing numeric values on textArea, Expected:'5550142398', Getting:" + numericValueTextAreaAfterSubmit.Text + "."));
                 // This literal must stay identical to the one typed before submit; any difference
                 // in escaping makes the mapping check fail even when the mapping works.
