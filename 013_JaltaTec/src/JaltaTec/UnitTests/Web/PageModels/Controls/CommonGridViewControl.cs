@@ -142,6 +142,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls
             List<string> cellsValue = new List<string>();
             DoSafeFromStaling(() =>
             {
+                cellsValue.Clear();
                 var columnCells = GetAllColumnCells(columnSelector);
                 foreach (var columnCell in columnCells)
                 {

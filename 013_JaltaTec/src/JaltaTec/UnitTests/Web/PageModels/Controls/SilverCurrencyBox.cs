@@ -36,9 +36,10 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls {
         public int DigitsAfterDecimal {
             get {
                 // For "1,234.50", the decimal separator sits at index 5, leaving "50", so the
-                // result is 2. With no separator, IndexOf gives -1 and the whole text is counted,
-                // so "1234" gives 4.
-                return Text.Substring(Text.IndexOf(cultureInfo.NumberFormat.NumberDecimalSeparator) + 1).Length;
+                // result is 2. With no separator there are no digits after it, so "1234" gives 0.
+                string text = Text;
+                int index = text.IndexOf(cultureInfo.NumberFormat.NumberDecimalSeparator);
+                return index < 0 ? 0 : text.Substring(index + 1).Length;
             }
         }
         /// <summary>

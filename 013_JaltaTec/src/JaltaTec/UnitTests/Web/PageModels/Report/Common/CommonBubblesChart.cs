@@ -141,9 +141,9 @@ namespace JaltaTec.UnitTests.Web.PageModels.Report.Common
         {
             Actions action = new Actions(_driver);
             var tracker = GetBubbleTrackerViaText(bubbleTrackerText);
-            // With both flags true the pointer moves by the full width and height from
-            // MoveToElement's reference point; false for a flag leaves that axis at 0.
-            action.MoveToElement(tracker,isLeftEdge ? tracker.Size.Width : 0, isTopEdge ? tracker.Size.Height : 0).Click().Build().Perform();
+            // Offsets are from MoveToElement's reference point, so true keeps the pointer at the
+            // reference point and false moves it by the full width or height.
+            action.MoveToElement(tracker,isLeftEdge ? 0 : tracker.Size.Width, isTopEdge ? 0 : tracker.Size.Height).Click().Build().Perform();
         }
 
         public void AssertAppliedColor(string bubbleTrackerText, string colorRGBAValue, string failMessage)

@@ -84,6 +84,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Report.Views
             var rowValues = new List<string>();
             WebTestsHelper.DoSafeFromStaling(WaitableDriver, () =>
             {
+                rowValues.Clear();
                 WaitUntil(() => CellsViewContainer().FindElementSafe(By.CssSelector("td.cellViewColumnItem")) != null, TimeSpan.FromSeconds(5));
                 foreach (var rows in Rows)
                 {
