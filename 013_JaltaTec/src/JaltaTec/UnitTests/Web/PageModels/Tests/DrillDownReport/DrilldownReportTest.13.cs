@@ -41,7 +41,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.DrillDownReport
                     // The change only takes effect once it is saved. If this step is skipped, the
                     // portal keeps its previous row-click behaviour and the dialog lookups below
                     // fail.
-                    ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+                    ModuleSettingsAccessor<TorveNor.Design.DesignerSettings>.SaveSettings();
 
                     HomePage homePage = new HomePage(driver, RVSP_LIST_FOLDER_ID, pageName);
                     // Waits up to 2 seconds for the portal spinner before the report parts are
@@ -304,7 +304,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.DrillDownReport
                     designerSettings.RowLeftClickActionType = originalSetting;
                     // Saves the restored value. Without this save, the OpenDialog setting would
                     // stay in effect for later tests and for users of the same portal.
-                    ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+                    ModuleSettingsAccessor<TorveNor.Design.DesignerSettings>.SaveSettings();
                 }
             });
 

@@ -50,7 +50,7 @@ namespace  JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
                     // The setting has to be saved before the flow page is opened, because the grid
                     // reads the designer settings when it is rendered; saving afterwards would not
                     // affect the grid already on screen.
-                    ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+                    ModuleSettingsAccessor<DesignerSettings>.SaveSettings();
                     RunFlowPage page = new RunFlowPage(driver, "b2c8f459-198b-11e9-9c6c-902b34b3f4ae", this.UserId, this.Password);
                     SilverLabel stringOutput = page.GetComponentByID<SilverLabel>("5bb1c6e8-d7c4-4015-a7e3-8bb25692c8af");
                     // Both grids are switched to single select and waited on before any assertion;
@@ -77,7 +77,7 @@ namespace  JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
                     // Saved before clicking the button, so the form shown after submit is rendered
                     // with numbering switched on; the grid objects captured earlier still reflect
                     // the old setting and are fetched again below.
-                    ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+                    ModuleSettingsAccessor<DesignerSettings>.SaveSettings();
                     //2. Go to Run flow page and get grid view of Advanced Data grid on same page
                     button.Click();
                     // Components from the first form are stale after submit, so every grid, label
@@ -111,7 +111,7 @@ namespace  JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
                     // The restore must be saved as well as assigned; the settings object is only
                     // an in-memory view until SaveSettings persists it, so skipping this would
                     // leave the server with the test's value.
-                    ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+                    ModuleSettingsAccessor<DesignerSettings>.SaveSettings();
                 }
             });
         }
@@ -148,7 +148,7 @@ namespace  JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
                 {
                     settings.IsGroupingEnable = false;
                     settings.IsSortingEnable = false;
-                    ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+                    ModuleSettingsAccessor<DesignerSettings>.SaveSettings();
                     //2. Go to Run flow page and get grid view of Advanced Data grid on same page
                     RunFlowPage page = new RunFlowPage(driver, "b2c8f459-198b-11e9-9c6c-902b34b3f4ae", this.UserId, this.Password);
                     SilverLabel stringOutput = page.GetComponentByID<SilverLabel>("5bb1c6e8-d7c4-4015-a7e3-8bb25692c8af");
@@ -172,7 +172,7 @@ namespace  JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
                     settings.IsSortingEnable = true;
                     // Both settings are saved in one call, so the next form sees them switched on
                     // together.
-                    ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+                    ModuleSettingsAccessor<DesignerSettings>.SaveSettings();
                     //5.Go to run flow page and set grid view of Advanced Data grid on same page
                     button.Click();
                     page.WaitForFormSubmit();
@@ -201,7 +201,7 @@ namespace  JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
                     //Restore the properties value
                     settings.IsGroupingEnable = currentGroupingValue;
                     settings.IsSortingEnable = currentSortingValue;
-                    ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+                    ModuleSettingsAccessor<DesignerSettings>.SaveSettings();
                 }
             });
         }
@@ -233,7 +233,7 @@ namespace  JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
                     // The order here is reversed from the row numbering test: the first form is
                     // opened with alternate row colours on and the second with them off.
                     settings.IsAlternateRowsBackground = true;
-                    ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+                    ModuleSettingsAccessor<DesignerSettings>.SaveSettings();
                     RunFlowPage page = new RunFlowPage(driver, "b2c8f459-198b-11e9-9c6c-902b34b3f4ae", this.UserId, this.Password);
                     SilverLabel stringOutput = page.GetComponentByID<SilverLabel>("5bb1c6e8-d7c4-4015-a7e3-8bb25692c8af");
                     SilverAdvancedDataGrid dataGrid1 = page.GetComponentByID<SilverAdvancedDataGrid>("b1d01d6a-0827-4d7b-88fb-e1e18c8aa021").SetDataGridMode(AdvancedDataGridMode.SingleSelect);
@@ -250,7 +250,7 @@ namespace  JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
                     settings.IsAlternateRowsBackground = false;
                     // Only the row data is asserted after this change; nothing here checks row
                     // colours, so this step confirms the grid still loads with the setting off.
-                    ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+                    ModuleSettingsAccessor<DesignerSettings>.SaveSettings();
                     //2. Go to Run flow page and get grid view of Advanced Data grid on same page
                     button.Click();
                     page.WaitForFormSubmit();
@@ -271,7 +271,7 @@ namespace  JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
                     // Restores whatever the setting was before the test, not a fixed default, so a
                     // server configured either way ends up as it started.
                     settings.IsAlternateRowsBackground = currentValue;
-                    ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+                    ModuleSettingsAccessor<DesignerSettings>.SaveSettings();
                 }
             });
         }

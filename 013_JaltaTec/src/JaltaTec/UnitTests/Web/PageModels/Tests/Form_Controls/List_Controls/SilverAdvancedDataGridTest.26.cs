@@ -33,7 +33,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
 					// Designer settings are global, so each new value is persisted before the form
 					// is opened or resubmitted, and the grid is expected to render with the style
 					// that was saved.
-					ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+					ModuleSettingsAccessor<DesignerSettings>.SaveSettings();
 
 					// Opens the same flow in both tests and signs in with the UserId and Password
 					// from the fixture.
@@ -77,7 +77,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
 					advancedDataGrid.AdvancedGridView.HasSelectedRowIndicatorType(0, SelectedRowsStyle.INDICATORS);
 
 					designerSettings.SelectedRowsStyle = SelectedRowsStyle.ROF;
-					ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+					ModuleSettingsAccessor<DesignerSettings>.SaveSettings();
 					// The setting is changed and saved before the click, so the next form step
 					// loaded after the submit is rendered under ROF rather than INDICATORS.
 					button.Click();
@@ -116,7 +116,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
 					advancedDataGrid.AdvancedGridView.HasSelectedRowIndicatorType(1, SelectedRowsStyle.ROF);
 
 					designerSettings.SelectedRowsStyle = SelectedRowsStyle.ROF_AND_INDICATORS;
-					ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+					ModuleSettingsAccessor<DesignerSettings>.SaveSettings();
 					button.Click();
 					runFlowPage.WaitForFormSubmit();
 					SilverLabel providerLabel = runFlowPage.GetComponentByID<SilverLabel>("a6e84782-7e85-43e2-b2b2-2069adf63bed");
@@ -150,7 +150,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
 					advancedDataGrid.AdvancedGridView.HasSelectedRowIndicatorType(1, SelectedRowsStyle.ROF_AND_INDICATORS);
 
 					designerSettings.SelectedRowsStyle = SelectedRowsStyle.NONE;
-					ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+					ModuleSettingsAccessor<DesignerSettings>.SaveSettings();
 					button.Click();
 					runFlowPage.WaitForFormSubmit();
 					SilverLabel labelLabel = runFlowPage.GetComponentByID<SilverLabel>("b8c084e4-e638-4669-b3af-06d2924e2c04");
@@ -189,7 +189,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
 					// when an assertion fails part way, so later tests and other users see the
 					// setting they had before.
 					designerSettings.SelectedRowsStyle = originalStyle;
-					ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+					ModuleSettingsAccessor<DesignerSettings>.SaveSettings();
 				}
 			});
 		}
@@ -209,7 +209,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
 					// The first step is loaded under INDICATORS; this test only checks that each
 					// step loads and the first column is right, not how a new row opens.
 					designerSettings.NewGridActionType = NewGridActionType.INDICATORS;
-					ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+					ModuleSettingsAccessor<DesignerSettings>.SaveSettings();
 
 					RunFlowPage runFlowPage = new RunFlowPage(driver,"b2c8f459-198b-11e9-9c6c-902b34b3f4ae",UserId, Password);
 					SilverLabel designerLabel = runFlowPage.GetComponentByID<SilverLabel>("5bb1c6e8-d7c4-4015-a7e3-8bb25692c8af");
@@ -238,7 +238,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
 					// Saved before the click so the form step that follows the submit picks up
 					// MODAL.
 					designerSettings.NewGridActionType = NewGridActionType.MODAL;
-					ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+					ModuleSettingsAccessor<DesignerSettings>.SaveSettings();
 					button.Click();
 					runFlowPage.WaitForFormSubmit();
 					SilverLabel userIdLabel = runFlowPage.GetComponentByID<SilverLabel>("08269207-e606-4bd0-a571-bc9205ffc667");
@@ -270,7 +270,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
 					// Same pattern with MODAL_RESIZEABLE: save, submit, then look up grids and
 					// button again on the new step.
 					designerSettings.NewGridActionType = NewGridActionType.MODAL_RESIZEABLE;
-					ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+					ModuleSettingsAccessor<DesignerSettings>.SaveSettings();
 					button.Click();
 					runFlowPage.WaitForFormSubmit();
 					SilverLabel providerLabel = runFlowPage.GetComponentByID<SilverLabel>("a6e84782-7e85-43e2-b2b2-2069adf63bed");
@@ -300,7 +300,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
 					// The last option is NONE; the step after this submit is checked only for load
 					// and column values before the finally block restores the setting.
 					designerSettings.NewGridActionType = NewGridActionType.NONE;
-					ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+					ModuleSettingsAccessor<DesignerSettings>.SaveSettings();
 					button.Click();
 					runFlowPage.WaitForFormSubmit();
 					SilverLabel labelLabel = runFlowPage.GetComponentByID<SilverLabel>("b8c084e4-e638-4669-b3af-06d2924e2c04");
@@ -333,7 +333,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
 					// above threw, so the global designer setting is not left on NONE or any
 					// intermediate value.
 					designerSettings.NewGridActionType = originalStyle;
-					ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+					ModuleSettingsAccessor<DesignerSettings>.SaveSettings();
 				}
 			});
 		}

@@ -33,7 +33,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
             {
                 designerSettings.GridIconType = GridIconType.Number;
                 // Saved before the flow page opens, so the first grid is drawn with Number icons.
-                ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+                ModuleSettingsAccessor<DesignerSettings>.SaveSettings();
                 var runFlowPage = new RunFlowPage(driver: driver, templateResourceId: "b2c8f459-198b-11e9-9c6c-902b34b3f4ae", userID: UserId, password: Password);
                 var radioButtonHeading = runFlowPage.GetComponentByID<SilverLabel>("5bb1c6e8-d7c4-4015-a7e3-8bb25692c8af");
                 var dataGridNumberView = runFlowPage.GetComponentByID<SilverAdvancedDataGrid>("e2748b1a-fb02-4155-843a-985eb06c7789").SetDataGridMode(AdvancedDataGridMode.SingleSelect);
@@ -59,7 +59,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
                 dataGridNumberView.AdvancedGridView.CheckIconByIconType("3", RowIconType.Circle, "Fail : Fourth row does not have Circle icon even when it is set in studio setting.", "rgba(0, 176, 80, 1)", AssertRowColorType.BackGroundColor);
 
                 designerSettings.GridIconType = GridIconType.Dot;
-                ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+                ModuleSettingsAccessor<DesignerSettings>.SaveSettings();
                 // The Dot setting is saved before this click, so the form step shown after the
                 // submit renders its grid with the new icon type. Swapping the save and the click
                 // would check the next grid against the old setting.
@@ -83,7 +83,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
                 dataGridNumberView1.AdvancedGridView.CheckIconByIconType("3", RowIconType.GhostCircle, "Fail : Fourth row does not have Ghost Circle icon even when it is set in studio setting.", "rgba(0, 176, 80, 255)", AssertRowColorType.BackGroundColor);
 
                 designerSettings.GridIconType = GridIconType.Image;
-                ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+                ModuleSettingsAccessor<DesignerSettings>.SaveSettings();
                 // Image was saved above; this submit moves to the step whose grid is checked for
                 // Image icons.
                 buttonSetGhostCircle.Click();
@@ -104,7 +104,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
                 dataGridNumberView2.AdvancedGridView.CheckIconByIconType("3", RowIconType.Image, "Fail : RVSP : Fourth row does not have Image icon even when it is set in studio setting.", "", AssertRowColorType.BackGroundColor);
 
                 designerSettings.GridIconType = GridIconType.None;
-                ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+                ModuleSettingsAccessor<DesignerSettings>.SaveSettings();
                 // None was saved above; this submit moves to the step whose grid is checked for no
                 // icon.
                 buttonSetImage.Click();
@@ -130,7 +130,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
                 // Restores the icon type captured before the try block, so a failed assertion
                 // cannot leave later tests running with Number, Dot, Image or None.
                 designerSettings.GridIconType = gridIcon;
-                ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+                ModuleSettingsAccessor<DesignerSettings>.SaveSettings();
             }
 
         });
@@ -149,7 +149,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
             try
             {
                 designerSettings.ReportRowNumbering = ReportRowNumberingOptions.Continue;
-                ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+                ModuleSettingsAccessor<DesignerSettings>.SaveSettings();
                 var runFlowPage = new RunFlowPage(driver: driver, templateResourceId: "66fb0a0e-15b0-11e9-9c69-902b34b3f4ae", userID: UserId, password: Password);
                 var radioButtonHeading = runFlowPage.GetComponentByID<SilverLabel>("09030604-e04f-472e-908d-4dc75f746756");
                 var dataGridView = runFlowPage.GetComponentByID<SilverAdvancedDataGrid>("b5141259-cc02-4fbb-afd5-6d430b9f6d4f").SetDataGridMode(AdvancedDataGridMode.SingleSelect);
@@ -179,7 +179,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
                 dataGridView.AdvancedGridView.AssertRowNumbers(numberList, "Fail : Report Row Numbering as 'Continue Numbers on Report' not working, Number column values does not match with expected values.");
 
                 designerSettings.ReportRowNumbering = ReportRowNumberingOptions.BasedOnDesigner;
-                ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+                ModuleSettingsAccessor<DesignerSettings>.SaveSettings();
                 // BasedOnDesigner is saved before this submit, so the next step's grid reads the
                 // new numbering option.
                 submitButton.Click();
@@ -211,7 +211,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
                 // Restores the numbering option captured before the try block, so Continue or
                 // BasedOnDesigner does not leak into other tests when an assertion throws.
                 designerSettings.ReportRowNumbering = rownumbering;
-                ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+                ModuleSettingsAccessor<DesignerSettings>.SaveSettings();
             }
 
         });

@@ -299,7 +299,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                     settings.IsRowNumerationEnable = false;
                     // The save has to happen before the page is created. The home page is built
                     // from scratch after each save so the grid renders with the new setting.
-                    ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+                    ModuleSettingsAccessor<DesignerSettings>.SaveSettings();
                     HomePage page = new HomePage(driver, GRID_VIEW_FOLDER_ID, pageName);
                     page.WaitForPortalSpinner(TimeSpan.FromSeconds(2));
                     var reportPart = page.GetComponentByID<ReportViewerPart>(componentId);
@@ -307,7 +307,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                     FrameworkUnitTestAssertion.Assert(reportPart.ReportViewer.IsReportViewerPartLoaded(), "Report with row numeration disable not loaded");
                     FrameworkUnitTestAssertion.Assert(!reportPart.ReportViewer.GridView.HasNumberingColumn(), "Fail: Column with row numbers should not be present as row numeration setting is set to false on Designer Studio Settings");
                     settings.IsRowNumerationEnable = true;
-                    ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+                    ModuleSettingsAccessor<DesignerSettings>.SaveSettings();
                     page = new HomePage(driver, GRID_VIEW_FOLDER_ID, pageName);
                     page.WaitForPortalSpinner(TimeSpan.FromSeconds(2));
                     reportPart = page.GetComponentByID<ReportViewerPart>(componentId);
@@ -322,7 +322,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                 finally
                 {
                     settings.IsRowNumerationEnable = defaultSettings;
-                    ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+                    ModuleSettingsAccessor<DesignerSettings>.SaveSettings();
                 }
             });
         }
@@ -345,7 +345,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 				{
 					settings.IsGroupingEnable = false;
 					settings.IsSortingEnable = false;
-					ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+					ModuleSettingsAccessor<DesignerSettings>.SaveSettings();
 					HomePage page = new HomePage(driver, GRID_VIEW_FOLDER_ID, pageName);
 
 					page.WaitForPortalSpinner(TimeSpan.FromSeconds(2));
@@ -356,7 +356,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 					FrameworkUnitTestAssertion.Assert(!reportPart.ReportViewer.GridView.HasGroupingEnabled(), "Fail : RVSP : Grouping should not be available when grouping is disabled from Designer Studio");
 					settings.IsGroupingEnable = true;
 					settings.IsSortingEnable = true;
-					ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+					ModuleSettingsAccessor<DesignerSettings>.SaveSettings();
 					page = new HomePage(driver, GRID_VIEW_FOLDER_ID, pageName);
                     page.WaitForPortalSpinner(TimeSpan.FromSeconds(2));
                     reportPart = page.GetComponentByID<ReportViewerPart>(componentId);
@@ -372,7 +372,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 				{
 					settings.IsGroupingEnable = defaultGroupingSettings;
 					settings.IsSortingEnable = defaultSortingSettings;
-					ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+					ModuleSettingsAccessor<DesignerSettings>.SaveSettings();
 				}
 			});
 		}

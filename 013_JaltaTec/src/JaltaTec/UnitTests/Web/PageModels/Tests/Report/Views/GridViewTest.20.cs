@@ -46,7 +46,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                     designerSettings.SelectedRowsStyle = Welnotec.Components.Page.ReportViewer.SelectedRowsStyle.Cell;
                     // The new value only takes effect after saving, and the page is built after
                     // that, so it renders with the saved setting.
-                    ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+                    ModuleSettingsAccessor<TorveNor.Design.DesignerSettings>.SaveSettings();
                     // Each step follows the same order: save the setting, open the page, wait for
                     // the portal spinner, find the component, switch it to grid mode, wait for the
                     // viewer spinner, then check. Checking before the spinners are gone can read a
@@ -65,7 +65,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                     reportViewerPart.ReportViewer.GridView.HasSelectedRowIndicatorType(1, SelectedRowsStyle.Cell);
 
                     designerSettings.SelectedRowsStyle = Welnotec.Components.Page.ReportViewer.SelectedRowsStyle.NoHighlight;
-                    ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+                    ModuleSettingsAccessor<TorveNor.Design.DesignerSettings>.SaveSettings();
                     // A new HomePage is opened after each save because the page already shown was
                     // rendered under the old setting. Reusing the earlier page object would test
                     // the previous style.
@@ -82,7 +82,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                     reportViewerPart.ReportViewer.GridView.HasSelectedRowIndicatorType(1, SelectedRowsStyle.NoHighlight);
 
                      designerSettings.SelectedRowsStyle = Welnotec.Components.Page.ReportViewer.SelectedRowsStyle.Row;
-                    ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+                    ModuleSettingsAccessor<TorveNor.Design.DesignerSettings>.SaveSettings();
                     homePage = new HomePage(driver, GRID_VIEW_FOLDER_ID, pageName);
                     homePage.WaitForPortalSpinner();
                     reportViewerPart = homePage.GetComponentByID<ReportViewerPart>(componentId);
@@ -96,7 +96,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                     reportViewerPart.ReportViewer.GridView.HasSelectedRowIndicatorType(1, SelectedRowsStyle.Row);
 
                     designerSettings.SelectedRowsStyle = Welnotec.Components.Page.ReportViewer.SelectedRowsStyle.None;
-                    ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+                    ModuleSettingsAccessor<TorveNor.Design.DesignerSettings>.SaveSettings();
                     homePage = new HomePage(driver, GRID_VIEW_FOLDER_ID, pageName);
                     homePage.WaitForPortalSpinner();
                     reportViewerPart = homePage.GetComponentByID<ReportViewerPart>(componentId);
@@ -115,7 +115,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                     // Both saved values are restored, because the try block changes both of them.
                     designerSettings.ShowSelectedRowIndicator = currentShowSelectedRowIndicator;
                     designerSettings.SelectedRowsStyle = currentSelectedRowsStyle;
-                    ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+                    ModuleSettingsAccessor<TorveNor.Design.DesignerSettings>.SaveSettings();
                 }
             });
         }
@@ -135,7 +135,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                 try
                 {
                     designerSettings.GridIconType = Welnotec.Components.Page.ReportViewer.GridIconType.Circle;
-                    ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+                    ModuleSettingsAccessor<TorveNor.Design.DesignerSettings>.SaveSettings();
                     HomePage homePage = new HomePage(driver, GRID_VIEW_FOLDER_ID, pageName);
                     // Here the portal spinner wait is capped at two seconds, while the header and
                     // add-column tests wait five.
@@ -148,7 +148,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                     reportViewerPart.ReportViewer.GridView.CheckIconByIconType("3", RowIconType.Circle, "Fail : RVSP : Fourth row does not have Circle icon even when it is set in studio setting.", "rgba(0, 176, 80, 1)");
 
                     designerSettings.GridIconType = Welnotec.Components.Page.ReportViewer.GridIconType.GhostCircle;
-                    ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+                    ModuleSettingsAccessor<TorveNor.Design.DesignerSettings>.SaveSettings();
                     homePage = new HomePage(driver, GRID_VIEW_FOLDER_ID, pageName);
                     homePage.WaitForPortalSpinner(TimeSpan.FromSeconds(2));
                     reportViewerPart = homePage.GetComponentByID<ReportViewerPart>(componentId);
@@ -156,7 +156,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                     reportViewerPart.ReportViewer.GridView.CheckIconByIconType("3", RowIconType.GhostCircle, "Fail : RVSP : Fourth row does not have Ghost Circle icon even when it is set in studio setting.", "rgba(0, 176, 80, 255)");
 
                     designerSettings.GridIconType = Welnotec.Components.Page.ReportViewer.GridIconType.CloseFilled;
-                    ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+                    ModuleSettingsAccessor<TorveNor.Design.DesignerSettings>.SaveSettings();
                     homePage = new HomePage(driver, GRID_VIEW_FOLDER_ID, pageName);
                     homePage.WaitForPortalSpinner(TimeSpan.FromSeconds(2));
                     reportViewerPart = homePage.GetComponentByID<ReportViewerPart>(componentId);
@@ -166,7 +166,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                     reportViewerPart.ReportViewer.GridView.CheckIconByIconType("3", RowIconType.Image, "Fail : RVSP : Fourth row does not have Image icon even when it is set in studio setting.");
 
                     designerSettings.GridIconType = Welnotec.Components.Page.ReportViewer.GridIconType.None;
-                    ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+                    ModuleSettingsAccessor<TorveNor.Design.DesignerSettings>.SaveSettings();
                     homePage = new HomePage(driver, GRID_VIEW_FOLDER_ID, pageName);
                     homePage.WaitForPortalSpinner(TimeSpan.FromSeconds(2));
                     reportViewerPart = homePage.GetComponentByID<ReportViewerPart>(componentId);
@@ -177,7 +177,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                 {
                     // The original icon type is restored after all four variants have been tried.
                     designerSettings.GridIconType = currentGridIconType;
-                    ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+                    ModuleSettingsAccessor<TorveNor.Design.DesignerSettings>.SaveSettings();
                 }
             });
         }
@@ -202,7 +202,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                 try
                 {
                     designerSettings.ReportRowNumbering = Welnotec.Components.Page.ReportViewer.ReportRowNumberingOptions.Increment;
-                    ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+                    ModuleSettingsAccessor<TorveNor.Design.DesignerSettings>.SaveSettings();
                     HomePage homePage = new HomePage(driver, GRID_VIEW_FOLDER_ID, pageName);
                     homePage.WaitForPortalSpinner(TimeSpan.FromSeconds(2));
                     var reportViewerPart = homePage.GetComponentByID<ReportViewerPart>(componentId);
@@ -260,7 +260,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                     // The Reset run repeats the Increment steps on a freshly opened page, so only
                     // the numbering setting differs between the two runs.
                     designerSettings.ReportRowNumbering = Welnotec.Components.Page.ReportViewer.ReportRowNumberingOptions.Reset;
-                    ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+                    ModuleSettingsAccessor<TorveNor.Design.DesignerSettings>.SaveSettings();
                     homePage = new HomePage(driver, GRID_VIEW_FOLDER_ID, pageName);
                     homePage.WaitForPortalSpinner(TimeSpan.FromSeconds(2));
                     reportViewerPart = homePage.GetComponentByID<ReportViewerPart>(componentId);
@@ -311,7 +311,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                 {
                     // Only the numbering option was changed, so only that value is restored.
                     designerSettings.ReportRowNumbering = currentRowNumberingOption;
-                    ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+                    ModuleSettingsAccessor<TorveNor.Design.DesignerSettings>.SaveSettings();
                 }
             });
         }
@@ -331,7 +331,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                     // The setting is forced on first so that the check does not depend on whatever
                     // value the studio already had.
                     designerSettings.ShowReportHeaderConfigurationButton = true;
-                    ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+                    ModuleSettingsAccessor<TorveNor.Design.DesignerSettings>.SaveSettings();
                     HomePage homePage = new HomePage(driver, GRID_VIEW_FOLDER_ID, pageName);
                     homePage.WaitForPortalSpinner(TimeSpan.FromSeconds(5));
                     var reportViewerPart = homePage.GetComponentByID<ReportViewerPart>("ea2e6860-5011-4a8a-987a-a5996658af19");
@@ -352,7 +352,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 
                     // Validate the on the report header when 'Allow Edit Report Button In Header' is not checked on the designer studio settings
                     designerSettings.ShowReportHeaderConfigurationButton = false;
-                    ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+                    ModuleSettingsAccessor<TorveNor.Design.DesignerSettings>.SaveSettings();
                     homePage = new HomePage(driver, GRID_VIEW_FOLDER_ID, pageName);
                     homePage.WaitForPortalSpinner(TimeSpan.FromSeconds(5));
                     reportViewerPart = homePage.GetComponentByID<ReportViewerPart>("8072dfe4-5f54-4f6c-a17a-e4296ee23334");
@@ -370,7 +370,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                     // The original value of the header setting is restored whether the checks
                     // passed or failed.
                     designerSettings.ShowReportHeaderConfigurationButton = currentShowReportHeaderConfigurationButton;
-                    ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+                    ModuleSettingsAccessor<TorveNor.Design.DesignerSettings>.SaveSettings();
                 }
             });
         }
@@ -387,7 +387,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                 {
                     // Validate page when Can Add Column is true on Studio settings
                     designerSettings.CanAddColumns = true;
-                    ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+                    ModuleSettingsAccessor<TorveNor.Design.DesignerSettings>.SaveSettings();
                     HomePage homePage = new HomePage(driver, GRID_VIEW_FOLDER_ID, pageName);
                     homePage.WaitForPortalSpinner(TimeSpan.FromSeconds(5));
                     var reportViewerPart = homePage.GetComponentByID<ReportViewerPart>("ea2e6860-5011-4a8a-987a-a5996658af19");
@@ -402,7 +402,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 
                     // Validate page when Can Add Column is false on Studio settings
                     designerSettings.CanAddColumns = false;
-                    ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+                    ModuleSettingsAccessor<TorveNor.Design.DesignerSettings>.SaveSettings();
                     homePage = new HomePage(driver, GRID_VIEW_FOLDER_ID, pageName);
                     homePage.WaitForPortalSpinner(TimeSpan.FromSeconds(5));
                     reportViewerPart = homePage.GetComponentByID<ReportViewerPart>("8072dfe4-5f54-4f6c-a17a-e4296ee23334");
@@ -417,7 +417,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                 {
                     // Only CanAddColumns was changed, so only that value is put back.
                     designerSettings.CanAddColumns = currentCanAddColumns;
-                    ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+                    ModuleSettingsAccessor<TorveNor.Design.DesignerSettings>.SaveSettings();
                 }
             });
         }

@@ -38,7 +38,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                     designerSettings.ShowGroupTitle = ShowGroupTitleDefaultOptions.Always;
                     // The setting is read by the page when it loads, so it is saved before the
                     // page is opened.
-                    ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+                    ModuleSettingsAccessor<DesignerSettings>.SaveSettings();
                     HomePage homePage = new HomePage(driver, GRID_VIEW_FOLDER_ID, pageName);
                     // Five seconds is the wait for the portal spinner before the component lookup.
                     // The tests in the middle regions call it without an explicit time.
@@ -62,7 +62,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 
                     //Set Show Group Title to  'When There Are Multiple Groups'
                     designerSettings.ShowGroupTitle = ShowGroupTitleDefaultOptions.NotInSingle;
-                    ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+                    ModuleSettingsAccessor<DesignerSettings>.SaveSettings();
                     // After each setting change the page is opened again, so the grid renders with
                     // the newly saved value. Assertions against the page that was already open
                     // could still show headers rendered under the previous setting.
@@ -94,7 +94,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 
                     //Set Show Group Title to  'Only in single'
                     designerSettings.ShowGroupTitle = ShowGroupTitleDefaultOptions.SingleOnly;
-                    ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+                    ModuleSettingsAccessor<DesignerSettings>.SaveSettings();
                     homePage = new HomePage(driver, GRID_VIEW_FOLDER_ID, pageName);
                     homePage.WaitForPortalSpinner(TimeSpan.FromSeconds(5));
                     reportViewer = homePage.GetComponentByID<ReportViewerPart>("3d49096e-7e72-4bf4-8c0b-86fbd0fed9a8");
@@ -128,7 +128,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                     // Restoring the property alone changes only the object in memory. Saving is
                     // what undoes the stored change, the same way each earlier change took effect
                     // only after SaveSettings.
-                    ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+                    ModuleSettingsAccessor<DesignerSettings>.SaveSettings();
                 }
             });
         }

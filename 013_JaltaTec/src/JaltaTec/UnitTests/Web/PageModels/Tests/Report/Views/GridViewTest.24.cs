@@ -42,7 +42,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 				// not show up until the next load.
 				preference.ShowSelectedRowIndicator = true;
 				preference.GridIconType = GridIconType.Circle;
-				ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+				ModuleSettingsAccessor<TorveNor.Design.DesignerSettings>.SaveSettings();
 
 				HomePage homePage = new HomePage(driver, folderId: folderID, pageName: pageName);
 				// The first load waits up to 5 seconds for the portal spinner. The later reloads
@@ -63,7 +63,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 
 					//VALIDATING BACKGROUND SHADE ON SELECTED ROW.
 					preference.SelectedRowsStyle = SelectedRowsStyle.Background;
-					ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+					ModuleSettingsAccessor<TorveNor.Design.DesignerSettings>.SaveSettings();
 
 					// Each style change is followed by a fresh HomePage and a fresh component
 					// lookup, so that the grid renders again under the newly saved setting. The
@@ -81,7 +81,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 
 					//VALIDATING NONE ON SELECTED ROW.
 					preference.SelectedRowsStyle = SelectedRowsStyle.None;
-					ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+					ModuleSettingsAccessor<TorveNor.Design.DesignerSettings>.SaveSettings();
 
 					homePage = new HomePage(driver, folderId: folderID, pageName: pageName);
 					homePage.WaitForPortalSpinner(TimeSpan.FromSeconds(2));
@@ -95,7 +95,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 
 					//VALIDATING BORDER ON SELECTED ROW.
 					preference.SelectedRowsStyle = SelectedRowsStyle.Border;
-					ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+					ModuleSettingsAccessor<TorveNor.Design.DesignerSettings>.SaveSettings();
 
 					homePage = new HomePage(driver, folderId: folderID, pageName: pageName);
 					homePage.WaitForPortalSpinner(TimeSpan.FromSeconds(2));
@@ -107,7 +107,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 
 					//VALIDATING UNDERLINE ON SELECTED ROW.
 					preference.SelectedRowsStyle = SelectedRowsStyle.Underline;
-					ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+					ModuleSettingsAccessor<TorveNor.Design.DesignerSettings>.SaveSettings();
 
 					homePage = new HomePage(driver, folderId: folderID, pageName: pageName);
 					homePage.WaitForPortalSpinner(TimeSpan.FromSeconds(2));
@@ -126,7 +126,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 
 					//VALIDATING ROW ICONS GHOSTCIRCLE
 					preference.GridIconType = GridIconType.GhostCircle;
-					ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+					ModuleSettingsAccessor<TorveNor.Design.DesignerSettings>.SaveSettings();
 					homePage = new HomePage(driver, folderId: folderID, pageName: pageName);
 					homePage.WaitForPortalSpinner(TimeSpan.FromSeconds(2));
 					gridViewComponent = homePage.GetComponentByID<ReportViewerPart>(componentId);
@@ -138,7 +138,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 
 					//VALIDATING ROW ICONS NONE
 					preference.GridIconType = GridIconType.None;
-					ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+					ModuleSettingsAccessor<TorveNor.Design.DesignerSettings>.SaveSettings();
 					homePage = new HomePage(driver, folderId: folderID, pageName: pageName);
 					homePage.WaitForPortalSpinner(TimeSpan.FromSeconds(2));
 					gridViewComponent = homePage.GetComponentByID<ReportViewerPart>(componentId);
@@ -174,7 +174,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 					preference.ShowSelectedRowIndicator = previousShowSelectedRowIndicatorPreference;
 					preference.GridIconType = previousGridIconPreference;
 					preference.SelectedRowsStyle = previousSelectedRowsStylePreference;
-					ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+					ModuleSettingsAccessor<TorveNor.Design.DesignerSettings>.SaveSettings();
 
 					// Clears grouping or other view changes left on this report, so the next run
 					// starts from the default view. It uses the last fetched component.

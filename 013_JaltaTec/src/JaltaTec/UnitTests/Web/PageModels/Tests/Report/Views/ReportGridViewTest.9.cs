@@ -257,7 +257,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                     // report viewer opened below is loaded with this numbering option already in
                     // place.
                     designerSettings.ReportRowNumbering = ReportRowNumberingOptions.Increment;
-                    ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+                    ModuleSettingsAccessor<DesignerSettings>.SaveSettings();
                     HomePage homePage = new HomePage(driver, GRID_VIEW_FOLDER_ID, "List");
                     homePage.WaitForPortalSpinner();
 
@@ -315,7 +315,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                     // and the report dialog are rebuilt after saving so the viewer picks up the
                     // new setting.
                     designerSettings.ReportRowNumbering = ReportRowNumberingOptions.Reset; 
-                    ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+                    ModuleSettingsAccessor<DesignerSettings>.SaveSettings();
                     homePage = new HomePage(driver, GRID_VIEW_FOLDER_ID, "List");
                     homePage.WaitForPortalSpinner();
 
@@ -367,7 +367,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                     // when an assertion fails. Otherwise later tests would run under whichever
                     // option this test last set.
                     designerSettings.ReportRowNumbering = oldOption;
-                    ModuleSettingsAccessor<PortalSettings>.SaveSettings();
+                    ModuleSettingsAccessor<DesignerSettings>.SaveSettings();
                 }
             });
         }
