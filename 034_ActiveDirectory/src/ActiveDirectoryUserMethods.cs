@@ -83,7 +83,7 @@ namespace ActiveDirectory
             // users than one.
             searcher.Filter = string.Format("(&(objectCategory=person)(anr={0}))", EscapeFilterValue(userName));
             SetupSearcherPropertiesForUser(searcher);
-            var result = searcher.FindAll();
+            using var result = searcher.FindAll();
 
             foreach (SearchResult r in result)
             {
@@ -101,7 +101,7 @@ namespace ActiveDirectory
             searcher.Filter = string.Format("(&(objectCategory=person)({0}={1}))", propertyName, EscapeFilterValue(propertyValue));
             SetupSearcherPropertiesForUser(searcher);
 
-            var result = searcher.FindAll();
+            using var result = searcher.FindAll();
 
             foreach (SearchResult r in result)
             {
@@ -171,7 +171,7 @@ namespace ActiveDirectory
             SetupSearcherPropertiesForUser(searcher);
             // For start 0 and end 1500 this asks for "member;range=0-1500".
             searcher.PropertiesToLoad.Add(string.Format("{0}{1}-{2}", MEMBER_RANGE_PREFIX, start, end));
-            var result = searcher.FindAll();
+            using var result = searcher.FindAll();
             foreach (SearchResult r in result)
             {
                 foreach (string propertyName in r.Properties.PropertyNames)

@@ -38,7 +38,7 @@ namespace ActiveDirectory
                 // appears.
                 if (userName.Contains(server.DefaultEmailDomain))
                 {
-                    afterDomainPrefix = userName.Substring(userName.IndexOf('@') + 1);
+                    afterDomainPrefix = userName.Split('@')[0];
                 }
 
                 log.Debug("Resetting password for user: {0}", afterDomainPrefix);

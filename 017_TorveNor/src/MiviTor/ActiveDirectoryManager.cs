@@ -44,9 +44,9 @@ namespace MiviTor
             DirectoryEntry newUser = dirEntry.Children.Add("CN=" + loginName, "user");
             newUser.Properties["samAccountName"].Value = loginName;
             newUser.Properties["userPrincipalName"].Value = loginName;
-            // Sets flags 0x0200 and 0x0020 together (0x0200 | 0x0020 = 0x0220), and leaves 0x2
-            // clear; that is the bit DisableUser sets.
-            newUser.Properties["userAccountControl"].Value = 0x0220;
+            // Sets flags 0x0200, 0x0020 and 0x2 together (0x0200 | 0x0020 | 0x2 = 0x0222), so the
+            // account stays disabled until its password has been set.
+            newUser.Properties["userAccountControl"].Value = 0x0222;
             // The first commit makes the object exist on the server; the later SetPassword call
             // acts on that stored object.
             newUser.CommitChanges();
@@ -62,6 +62,7 @@ namespace MiviTor
             // SetPassword is invoked through the native directory object and takes effect before
             // the second commit.
             newUser.Invoke("SetPassword", new object[] { userPassword });
+            newUser.Properties["userAccountControl"].Value = 0x0200;
             newUser.CommitChanges();
 
             dirEntry.Close();
@@ -300,7 +301,7 @@ namespace MiviTor
             dirSearcher.Filter = "(&(objectCategory=group))";
             dirSearcher.PageSize = 20000;
 
-            SearchResultCollection dirSearchResults = dirSearcher.FindAll();
+            using SearchResultCollection dirSearchResults = dirSearcher.FindAll();
             if (dirSearchResults != null)
             {
                 for (int i = 0; i < dirSearchResults.Count; i++)
@@ -331,7 +332,7 @@ namespace MiviTor
 
             DirectoryEntry baseDirectoryEntry = new DirectoryEntry(ldapPath, systemUserName, systemPassword);
             DirectoryEntry dirEntry = string.IsNullOrEmpty(ouPath) ? baseDirectoryEntry : baseDirectoryEntry.Children.Find(ouPath);
-            string currentLdapPath = dirEntry.Path.Replace(string.Format("{0}/", ldapPath), string.Format("{0}/CN={1},", ldapPath, name));
+            string currentLdapPath = GetChildLdapPath(dirEntry, "CN=" + name);
             // The existence check only looks in this one container, so a group with the same name
             // elsewhere is not detected.
             if (!LdapPathExists(currentLdapPath, systemUserName, systemPassword))
@@ -363,7 +364,7 @@ namespace MiviTor
             DirectoryEntry dirEntry = string.IsNullOrEmpty(ouPath) ? baseDirectoryEntry : baseDirectoryEntry.Children.Find(ouPath);
             // Builds the group's full path the same way AddGroup does, so both methods look at the
             // same location.
-            string currentLdapPath = dirEntry.Path.Replace(string.Format("{0}/", ldapPath), string.Format("{0}/CN={1},", ldapPath, name));
+            string currentLdapPath = GetChildLdapPath(dirEntry, "CN=" + name);
             if (LdapPathExists(currentLdapPath, systemUserName, systemPassword))
             {
                 DirectoryEntry groupDirEntry = new DirectoryEntry(currentLdapPath, systemUserName, systemPassword);
@@ -482,6 +483,17 @@ namespace MiviTor
             }
             else
                 return ldapServerAddress;
+        }
+        /// <summary>
+        /// Builds the path of a child object from the parent's server part and distinguished name.
+        /// </summary>
+        private static string GetChildLdapPath(DirectoryEntry parent, string rdn)
+        {
+            string path = parent.Path;
+            int start = path.IndexOf("://", StringComparison.Ordinal) + 3;
+            int slash = path.IndexOf('/', start);
+            string hostPart = slash >= 0 ? path.Substring(0, slash + 1) : (path.IndexOf('=', start) >= 0 ? path.Substring(0, start) : path + "/");
+            return hostPart + rdn + "," + parent.Properties["distinguishedName"].Value;
         }
         /// <summary>
         /// Binding through NativeObject is what actually contacts the server. A COM error with the
