@@ -111,13 +111,14 @@ namespace Decisions.R
 				string error = null;
 				using (Process p = Process.Start(startinfo))
 				{
+					var errorTask = p.StandardError.ReadToEndAsync();
 					using (StreamReader reader = p.StandardOutput)
 					{
 						output = reader.ReadToEnd();
 					}
 					using (StreamReader reader = p.StandardError)
 					{
-						error = reader.ReadToEnd();
+						error = errorTask.Result;
 					}
 				}
 				// Any text on standard error selects the Error outcome, even if the script also

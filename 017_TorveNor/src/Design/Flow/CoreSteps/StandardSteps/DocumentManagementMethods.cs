@@ -134,8 +134,9 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
                 startInfo.ArgumentList.Add("stdout");
                 using (Process process = Process.Start(startInfo))
                 {
+                    var errorTask = process.StandardError.ReadToEndAsync();
                     string output = process.StandardOutput.ReadToEnd();
-                    string error = process.StandardError.ReadToEnd();
+                    string error = errorTask.Result;
                     process.WaitForExit();
                     if (process.ExitCode != 0)
                         throw new LoggedException("Text recognition failed: " + error);

@@ -135,8 +135,9 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
       try
       {
         process.Start();
+        var errorTask = process.StandardError.ReadToEndAsync();
         string output = process.StandardOutput.ReadToEnd();
-        string errorOutput = process.StandardError.ReadToEnd();
+        string errorOutput = errorTask.Result;
         process.WaitForExit();
 
         if (process.ExitCode == 0)
