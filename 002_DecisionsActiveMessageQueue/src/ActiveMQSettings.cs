@@ -333,9 +333,17 @@ namespace Decisions.ActiveMessageQueue
 					else
 					{
 						// restart the connection 
-						var curQueue = MessagingService.GetQueueByName(amq.GetFullQueueName());
-						if (curQueue != null)
-							(curQueue as ActiveMessageQueueImpl).Restart();
+						try
+						{
+							var curQueue = MessagingService.GetQueueByName(amq.GetFullQueueName());
+							if (curQueue != null)
+								(curQueue as ActiveMessageQueueImpl)?.Restart();
+						}
+						catch (Exception e)
+						{
+							log.Error(e, "Failure restarting queue.");
+							errors = true;
+						}
 					}
 				}
 				// This runs after the queues are registered and before any error is raised. When

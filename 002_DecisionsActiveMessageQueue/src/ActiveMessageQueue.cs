@@ -322,9 +322,13 @@ namespace Decisions.ActiveMessageQueue
 
         static Log log = new Log("Active MQ");
 
+        private string previousQueueName;
+
         public override void BeforeSave()
         {
             base.BeforeSave();
+            // Remembers the name the queue was last saved under, so a renamed queue can be unregistered.
+            this.previousQueueName = this.EntityName;
             // EntityName follows the display name, which falls back to the queue name when empty.
             this.EntityName = this.DisplayName;
         }
@@ -338,6 +342,23 @@ namespace Decisions.ActiveMessageQueue
 
         public override void AfterSave()
         {
+            if (!string.IsNullOrEmpty(previousQueueName) && previousQueueName != GetFullQueueName())
+            {
+                TorveNor.Data.Messaging.IMessageQueue oldQueue = TorveNor.Data.Messaging.MessagingService.GetQueueByName(previousQueueName);
+                if (oldQueue != null)
+                {
+                    try
+                    {
+                        (oldQueue as ActiveMessageQueueImpl)?.Dispose();
+                        TorveNor.Data.Messaging.MessagingService.RemoveQueue(previousQueueName);
+                    }
+                    catch (Exception ex)
+                    {
+                        log.Error(ex, "Failure removing or stopping queue '" + previousQueueName + "'");
+                    }
+                }
+            }
+            previousQueueName = null;
             // SyncQueue runs before base.AfterSave, and a failed connection throws a
             // BusinessRuleException out of the save.
             SyncQueue();

@@ -241,6 +241,7 @@ namespace Decisions.Kafka
         }
 
         private string topicAfterRead;
+        private string previousQueueName;
 
         public override void AfterRead()
         {
@@ -267,6 +268,8 @@ namespace Decisions.Kafka
             // was just saved.
             topicAfterRead = topic;
 
+            // Remembers the name the queue was last saved under, so a renamed queue can be unregistered.
+            previousQueueName = base.EntityName;
             // The entity name always mirrors the display name, which is also the name the
             // messaging service registers the queue under.
             base.EntityName = DisplayName;
@@ -325,6 +328,23 @@ namespace Decisions.Kafka
 
         public override void AfterSave()
         {
+            if (!string.IsNullOrEmpty(previousQueueName) && previousQueueName != GetFullQueueName())
+            {
+                var oldQueue = MessagingService.GetQueueByName(previousQueueName);
+                if (oldQueue != null)
+                {
+                    try
+                    {
+                        (oldQueue as KafkaMessageQueueImpl)?.Dispose();
+                        MessagingService.RemoveQueue(previousQueueName);
+                    }
+                    catch (Exception ex2)
+                    {
+                        log.Error(ex2, "Failure removing or stopping queue '" + previousQueueName + "'");
+                    }
+                }
+            }
+            previousQueueName = null;
             // Every save does a full restart, so any changed setting takes effect immediately. A
             // connection failure surfaces as a BusinessRuleException after the entity is already
             // stored.

@@ -214,9 +214,13 @@ namespace Decisions.AzureServiceBus
                 return new BaseActionType[0];
         }
 
+        private string previousQueueName;
+
         public override void BeforeSave()
         {
             base.BeforeSave();
+            // Remembers the name the queue was last saved under, so a renamed queue can be unregistered.
+            this.previousQueueName = this.EntityName;
             // Keeps the folder entity name equal to the display name on every save.
             this.EntityName = DisplayName;
         }
@@ -229,6 +233,23 @@ namespace Decisions.AzureServiceBus
 
         public override void AfterSave()
         {
+            if (!String.IsNullOrEmpty(previousQueueName) && previousQueueName != GetFullQueueName())
+            {
+                IMessageQueue oldQueue = MessagingService.GetQueueByName(previousQueueName);
+                if (oldQueue != null)
+                {
+                    try
+                    {
+                        (oldQueue as AzureQueueImplementation)?.Dispose();
+                        MessagingService.RemoveQueue(previousQueueName);
+                    }
+                    catch (Exception e)
+                    {
+                        log.Error(e, "Failure removing or stopping queue '" + previousQueueName + "'");
+                    }
+                }
+            }
+            previousQueueName = null;
             // Every save does a full restart. A failed connect throws a BusinessRuleException out
             // of the save.
             SyncQueue(true);
