@@ -13,7 +13,8 @@ namespace Modules2.Tests
 	/// <summary>
 	/// The PGP module's steps on a key pair that gnupg (Debian's gnupg) makes: a file signed and
 	/// encrypted by the step is decrypted and its signature checked by gpg, and decrypted back by the
-	/// step; a wrong passphrase gets nothing back.
+	/// step; a wrong passphrase gets nothing back; a clear-signed text is verified by gpg, and a file
+	/// encrypted by the step is decrypted by gpg.
 	/// </summary>
 	public class PgpTests : IDisposable
 	{
@@ -62,6 +63,14 @@ namespace Modules2.Tests
 			Exception refused = Assert.ThrowsAny<Exception>(() => ModuleStep.Run(ModuleStep.Method(typeof(PGPSteps), nameof(PGPSteps.DecryptFile)),
 				("privateKey", privateKey), ("privateKeyPassword", "wrong"), ("file", sealedFile)));
 			Assert.Contains("Wrong Password", refused.InnerException.Message);
+
+			FileData clearSigned = (FileData)ModuleStep.Run(ModuleStep.Method(typeof(PGPSteps), nameof(PGPSteps.ClearSignFile)),
+				("privateKey", privateKey), ("privateKeyPassword", "secret"), ("data", Encoding.UTF8.GetBytes("invoice 42\npaid\n")), ("algorithm", HashAlgorithmTag.Sha256), ("outputFileName", "invoice.txt.asc"));
+			Assert.Contains("Good signature from \"Flow Signer <signer@example.org>\"", Gpg("--verify", clearSigned.Contents));
+
+			FileData encrypted = (FileData)ModuleStep.Run(ModuleStep.Method(typeof(PGPSteps), nameof(PGPSteps.EncryptFile)),
+				("publicKey", publicKey), ("data", text), ("binary", false), ("outputFileName", "invoice.txt.asc"));
+			Assert.StartsWith("invoice 42: paid", Gpg("--decrypt", encrypted.Contents));
 		}
 
 		public void Dispose()

@@ -98,7 +98,8 @@ namespace RalroRel.Tests
 		/// ActiveMQ (Debian's activemq, STOMP connector on 127.0.0.1:61613): a message pushed to the
 		/// inbound queue through the platform's messaging is received by the module's consumer job,
 		/// which starts the registered flow; its "Put Message in Active Queue" step sends the body to
-		/// the reply queue, where "Get String from Active Queue" reads it.
+		/// the reply queue, where "Get String from Active Queue" reads it. Messages sent to a queue,
+		/// by the step and pushed through the platform's messaging, are fetched back with their body.
 		/// </summary>
 		[Fact]
 		public void AnActiveMQMessageStartsTheRegisteredFlow()
@@ -135,6 +136,11 @@ namespace RalroRel.Tests
 							received = (string[])result["Messages"];
 					}
 					Assert.Equal(new[] { "order 42 shipped" }, received);
+
+					IMessageQueue replyQueue = MessagingService.GetQueueByName(reply.DisplayName);
+					Assert.Equal(Encoding.UTF8.GetBytes("order 42 shipped"), replyQueue.GetMessage(null, MessageFetchType.PopMessage, false).Payload);
+					replyQueue.PushMessage(Guid.NewGuid().ToString(), "order 43 shipped");
+					Assert.Equal(Encoding.UTF8.GetBytes("order 43 shipped"), replyQueue.GetMessage(null, MessageFetchType.PopMessage, false).Payload);
 				}
 				finally
 				{
@@ -151,7 +157,8 @@ namespace RalroRel.Tests
 		/// IBM MQ (its queue manager's AMQP channel, here the AMQP 1.0 broker stand-in of
 		/// stubs/AmqpBroker on 127.0.0.1:5672): a message pushed to the queue definition through the
 		/// platform's messaging is taken by the module's handler job, which starts the registered
-		/// flow; the flow writes the message's body to a file.
+		/// flow; the flow writes the message's body to a file. A renamed queue is registered under its
+		/// new name only.
 		/// </summary>
 		[Fact]
 		public void AnIBMMQMessageStartsTheRegisteredFlow()
@@ -173,6 +180,11 @@ namespace RalroRel.Tests
 					// An MQ message id is 24 bytes, given as Base64.
 					MessagingService.GetQueueByName(queue.DisplayName).PushMessage(Convert.ToBase64String(Guid.NewGuid().ToByteArray().Concat(new byte[8]).ToArray()), "invoice 7 paid");
 					Assert.Equal("invoice 7 paid", WaitForFile(file));
+
+					queue.DisplayName = "IBM renamed " + suffix;
+					orm.Store(queue);
+					Assert.Null(MessagingService.GetQueueByName("IBM " + suffix));
+					Assert.NotNull(MessagingService.GetQueueByName(queue.DisplayName));
 				}
 				finally
 				{

@@ -151,7 +151,8 @@ namespace RalroRel.Tests
 		/// tests/RalroRel.Tests/ldap): without a licence the module's initializer refuses it; behind
 		/// that, with the directory registered as the platform's Active Directory server, the "Set
 		/// New Password" step sets the account's password (its unicodePwd, as the directory reads
-		/// it back) and ends on Failed for a user of a domain no server is registered for.
+		/// it back), also for the user named by e-mail address, and ends on Failed for a user of a
+		/// domain no server is registered for.
 		/// </summary>
 		[Fact]
 		public void ActiveDirectorySetPasswordStepSetsTheDirectoryPassword()
@@ -174,6 +175,11 @@ namespace RalroRel.Tests
 						directory.Bind(new NetworkCredential("cn=admin,dc=example,dc=test", "admin"));
 						SearchResponse found = (SearchResponse)directory.SendRequest(new SearchRequest("dc=example,dc=test", "(sAMAccountName=ann)", SearchScope.Subtree, "unicodePwd"));
 						Assert.Equal(Encoding.Unicode.GetBytes("\"" + password + "\""), (byte[])found.Entries[0].Attributes["unicodePwd"].GetValues(typeof(byte[]))[0]);
+
+						string emailPassword = "Pw-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+						Assert.Equal("Done", Run(new SetPasswordStep(), ("User Name", "ann@example.test"), ("New Password", emailPassword)).ResultPath);
+						found = (SearchResponse)directory.SendRequest(new SearchRequest("dc=example,dc=test", "(sAMAccountName=ann)", SearchScope.Subtree, "unicodePwd"));
+						Assert.Equal(Encoding.Unicode.GetBytes("\"" + emailPassword + "\""), (byte[])found.Entries[0].Attributes["unicodePwd"].GetValues(typeof(byte[]))[0]);
 					}
 
 					ResultData refused = Run(new SetPasswordStep(), ("User Name", "OTHER\\ann"), ("New Password", password));

@@ -4,6 +4,7 @@ using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading.Tasks;
 using Decisions.DesignerRepository;
 using Decisions.Docker.Steps;
 using Decisions.DesignerRepository.Client.Service;
@@ -92,7 +93,8 @@ namespace RalroRel.Tests
 
 		/// <summary>
 		/// Python module: a script step reads its two inputs as arguments and prints their product,
-		/// run by python3 (the module setting's path); a script that fails takes the Error path.
+		/// run by python3 (the module setting's path); a script that fails takes the Error path, and
+		/// one that writes much to standard error still ends.
 		/// </summary>
 		[Fact]
 		public void APythonScriptStepRunsWithItsInputs()
@@ -119,6 +121,14 @@ namespace RalroRel.Tests
 				}, ("a", "luck"));
 				Assert.Equal("Error", failed.ResultPath);
 				Assert.Contains("ValueError: no luck", (string)failed["ScriptError"]);
+
+				Task<ResultData> noisy = Task.Run(() => RunScriptStep(PythonProjectsFolder.PYTHON_FOLDER_ID, typeof(PythonProjectFolder).FullName, "Python", new PythonScript
+				{
+					PythonScriptId = Guid.NewGuid().ToString(), EntityName = "Noisy", Inputs = new[] { "a" },
+					ScriptFile = Encoding.UTF8.GetBytes("import sys\nsys.stderr.write('w' * 200000)\nprint(sys.argv[1])\n")
+				}, ("a", "done")));
+				Assert.True(noisy.Wait(TimeSpan.FromSeconds(60)));
+				Assert.Equal(200000, ((string)noisy.Result["ScriptError"]).Length);
 			}
 		}
 
