@@ -392,10 +392,10 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Input_Controls
                     actionBar.ActionBar.ClickOnAction(ActionCategory.Secondary, "All",
                         "Create Approval Chain");
                     var dialog = new PropertyGridDialog(homePage, "Add Approval Chain");
-                    // Levels are expected to be absent by default. Getting the "Levels" editor
-                    // right after this only works if it appears by the time it is looked up.
-                    FrameworkUnitTestAssertion.Assert(!dialog.PropertyGrid.HasEditorByDataLabelWithWait("Levels", 5),
-                        "Fail: 'Levels' editor is displayed by default on the 'Add Approval Chain' dialog.");
+                    // Levels are expected to be present by default, since the "Levels" editor is
+                    // looked up and used right after this.
+                    FrameworkUnitTestAssertion.Assert(dialog.PropertyGrid.HasEditorByDataLabelWithWait("Levels", 5),
+                        "Fail: 'Levels' editor is not displayed by default on the 'Add Approval Chain' dialog.");
 
                     // Fill some values like name and levels
                     var nameEditor = dialog.PropertyGrid.GetEditorByDataLabel<StringEditor>("Name");
