@@ -610,10 +610,10 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Input_Controls
 
                 // Each flag comes from flow data at load time, so no user action precedes these
                 // checks.
-                FrameworkUnitTestAssertion.Assert(!datePickerDisableFromFlowData.IsDisabled(), "Fail : Given true to its FlowInput then also datePickerEnableFromFlowData is disabled on form ");
+                FrameworkUnitTestAssertion.Assert(!datePickerEnableFromFlowData.IsDisabled(), "Fail : Given true to its FlowInput then also datePickerEnableFromFlowData is disabled on form ");
                 FrameworkUnitTestAssertion.Assert(!datePickerHiddenFromFlowData.IsVisible(), "Fail : Given false to its FlowInput then also datePickerHiddenFromFlowData is displayed on form ");
-                FrameworkUnitTestAssertion.Assert(datePickerVisibleFromFlowData.IsDisabled(), "Fail : Given false to its FlowInput then also datePickerDisableFromFlowData is enabled on form ");
-                FrameworkUnitTestAssertion.Assert(datePickerEnableFromFlowData.IsVisible(), "Fail : Given true to its FlowInput then also datePickerVisibleFromFlowData is not visible on form ");
+                FrameworkUnitTestAssertion.Assert(datePickerDisableFromFlowData.IsDisabled(), "Fail : Given false to its FlowInput then also datePickerDisableFromFlowData is enabled on form ");
+                FrameworkUnitTestAssertion.Assert(datePickerVisibleFromFlowData.IsVisible(), "Fail : Given true to its FlowInput then also datePickerVisibleFromFlowData is not visible on form ");
                 #endregion
             });
         }
@@ -1246,7 +1246,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Input_Controls
                 // This picker must keep the untranslated English labels while the default picker
                 // shows translated ones.
                 FrameworkUnitTestAssertion.Assert(TextBoxWithCustomAttributes.DateControl.CurrentMonth == "December", "Fail: SilverDatePicker not expected to have translated month name, Expected: 'December', Actual: '" + TextBoxWithCustomAttributes.DateControl.CurrentMonth + "'");
-                FrameworkUnitTestAssertion.Assert(DefaultDatePicker.DateControl.TodayText == "Today", "Fail: SilverDatePicker expected to have translated 'Today' button name, Expected: 'Today', Actual: '" + DefaultDatePicker.DateControl.TodayText + "'");
+                FrameworkUnitTestAssertion.Assert(TextBoxWithCustomAttributes.DateControl.TodayText == "Today", "Fail: SilverDatePicker not expected to have translated 'Today' button name, Expected: 'Today', Actual: '" + TextBoxWithCustomAttributes.DateControl.TodayText + "'");
                 FrameworkUnitTestAssertion.Assert(TextBoxWithCustomAttributes.DateControl.GetShortDayName(0) == "Su", "Fail: SilverDatePicker not expected to have translated short day name, Expected: 'Su', Actual: '" + TextBoxWithCustomAttributes.DateControl.GetShortDayName(0) + "'");
                 FrameworkUnitTestAssertion.Assert(TextBoxWithCustomAttributes.DateControl.GetDayTitle(0) == "Sunday", "Fail: SilverDatePicker not expected to have translated day title, Expected: 'Sunday', Actual: '" + TextBoxWithCustomAttributes.DateControl.GetDayTitle(0) + "'");
                 shortMonth = TextBoxWithCustomAttributes.DateControl.GetShortMonthName(12);
