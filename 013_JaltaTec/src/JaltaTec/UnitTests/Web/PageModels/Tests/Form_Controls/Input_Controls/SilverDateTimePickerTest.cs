@@ -478,6 +478,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Input_Controls
             // Every rule picker is moved to a passing date so that the submit button loses all of
             // its validations.
             requiredDateTimePicker6Sdtp.SelectDateTimeFromCalendar(new DateTime(2008, 8, 8), true);
+            requiredDateTimePicker5Sdtp.SelectDateTimeFromCalendar(new DateTime(2008, 8, 8, 5, 5, 5), true);
             requiredDateTimePicker3Sdtp.SelectDateTimeFromCalendar(new DateTime(2008, 8, 8, 5, 5, 5), true);
             FrameworkUnitTestAssertion.Assert(requiredDateTimePicker3Sdtp.WaitUntilAllValidationsGone(), "Fatal validation rule via FLow is not working on DateTimePicker, the validation is stays on dateTime even after rule returns true.");
             // The button gathers validations from the pickers, so this can pass only after each of
@@ -846,7 +847,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Input_Controls
                     {"lastweek",() =>
                         {
                             var timeNow= DateTime.Now;
-                             return DateTime.Today.Subtract(new TimeSpan(7, timeNow.Hour, timeNow.Minute, timeNow.Second));
+                             return DateTime.Today.AddDays(-7).Add(new TimeSpan(timeNow.Hour, timeNow.Minute, timeNow.Second));
                         }
                     },
                     {"nextweek", () =>
