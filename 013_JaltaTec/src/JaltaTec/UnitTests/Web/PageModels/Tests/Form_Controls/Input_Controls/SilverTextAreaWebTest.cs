@@ -445,8 +445,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Input_Controls
                 textAreaGetEnableDisableWhenTriggerIsValueChange.AssertUntilTextMatch(
                     "Decisions",
                     "textAreaGetEnableDisableWhenTriggerIsValueChange does not have expected value when it is disabled, after passing from dataProducerTextArea . Expected value as: 'Decisions' Getting:'" + textAreaGetEnableDisableWhenTriggerIsValueChange.Text + "'");
-                // The exit-triggered text area is enabled at this point, so its text color is
-                // expected to be opaque black.
+                // The exit-triggered text area is disabled at this point, but its text color is
+                // still expected to be opaque black.
                 textAreaGetEnableDisableWhenTriggerWhenExit.AssertTextInputStyle("color", 
                     "rgba(0, 0, 0, 1)", 
                     "Fail: Expected css property - color of textAreaGetEnableDisableWhenTriggerWhenExit as rgba(0, 0, 0, 1))");
