@@ -985,7 +985,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Layouts
 
                 FrameworkUnitTestAssertion.Assert(tabContainerTab.IsLoaded, "Fail: Label inside the Tab A is not loaded on form load when TabContainer is inside HorizontalStack");
 
-                var labelWithStack = splitPanel.GetComponentByID<SilverLabel>("2a016d8e-6c00-41e8-9076-5678e6445abe");
+                var labelWithStack = horizontalStack.GetComponentByID<SilverLabel>("2a016d8e-6c00-41e8-9076-5678e6445abe");
 
                 FrameworkUnitTestAssertion.Assert(labelWithStack.IsLoaded, "Fail: Label within HorizontalStack is not loaded on form.");
 
@@ -1088,7 +1088,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Layouts
                 var tabContainerVerticalTextBox = tabContainerWithinVerticalSplitPanel.GetControlInTab<SilverTextBox>("Tab A", "e4cb54ad-4a94-4ccd-8495-523857b41095");
 
                 FrameworkUnitTestAssertion.Assert(tabContainerVerticalTextBox.IsLoaded, "Fail: TextBox inside the Tab A is not loaded on form load when TabContainer is inside VerticalSplitPanel");
-                var textBoxWithinVerticalSplitPanelTabContainer = splitPanel.GetComponentByID<SilverTextBox>("a598d927-1e34-4b7d-97ea-0d9f4d117285");
+                var textBoxWithinVerticalSplitPanelTabContainer = spitPanelVertical.GetComponentByID<SilverTextBox>("a598d927-1e34-4b7d-97ea-0d9f4d117285");
 
                 FrameworkUnitTestAssertion.Assert(textBoxWithinVerticalSplitPanelTabContainer.IsLoaded, "Fail: TextBox within VerticalSplitPanel is not loaded on form.");
 
@@ -1104,7 +1104,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Layouts
 
                 FrameworkUnitTestAssertion.Assert(tabContainerWithinVerticalSplitPanel.TabControl.IsTabSelectedWithWait("Tab B", 10), "Fail: 'Tab B' is not selected, after clicking on it when TabContainer is inside VerticalSplitPanel.");
 
-                var tabContainerVerticalTextBoxTabB = srTabContainerWithinSplitPanel.GetControlInTab<SilverTextBox>("Tab B", "226c15da-8d60-4c1b-bac3-1aa0e9bdd05c");
+                var tabContainerVerticalTextBoxTabB = tabContainerWithinVerticalSplitPanel.GetControlInTab<SilverTextBox>("Tab B", "226c15da-8d60-4c1b-bac3-1aa0e9bdd05c");
 
                 FrameworkUnitTestAssertion.Assert(tabContainerVerticalTextBoxTabB.IsLoaded, "Fail: TextBox inside the Tab B is not loaded when Tab B is selected where TabContainer is inside VerticalSplitPanel");
 
@@ -1128,7 +1128,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Layouts
 
                 FrameworkUnitTestAssertion.Assert(tabContainerWithinVerticalStack.IsLoaded, "Fail: TabContainer within VerticalStack is not loaded on the form.");
 
-                var tabContainerVerticalStackTextBox = tabContainerWithinVerticalSplitPanel.GetControlInTab<SilverTextBox>("Tab A", "9e426783-46b6-4151-a5de-b11aa7c319fc");
+                var tabContainerVerticalStackTextBox = tabContainerWithinVerticalStack.GetControlInTab<SilverTextBox>("Tab A", "9e426783-46b6-4151-a5de-b11aa7c319fc");
 
                 // Validation is attached before the check box change, so the messages the rule
                 // produces can be read afterwards.
@@ -1136,7 +1136,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Layouts
 
                 FrameworkUnitTestAssertion.Assert(tabContainerVerticalStackTextBox.IsLoaded, "Fail: TextBox inside the Tab A is not loaded on form load when TabContainer is inside VerticalStack");
 
-                var tabContainerVerticalStackTextBoxId = splitPanel.GetComponentByID<SilverTextBox>("9c98fd97-d3c3-4578-b23a-d99592660712");
+                var tabContainerVerticalStackTextBoxId = verticalStackPanel.GetComponentByID<SilverTextBox>("9c98fd97-d3c3-4578-b23a-d99592660712");
 
                 tabContainerVerticalStackTextBoxId.Validation = ValidationProvider(tabContainerVerticalStackTextBoxId.InitializeValidationParam());
 
@@ -1152,7 +1152,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Layouts
 
                 FrameworkUnitTestAssertion.Assert(tabContainerWithinVerticalStack.TabControl.IsTabSelectedWithWait("Tab B", 10), "Fail: 'Tab B' is not selected, after clicking on it when TabContainer is inside Within VerticalStack.");
 
-                var tabVerticalStackCheckBox = srTabContainerWithinSplitPanel.GetControlInTab<SilverCheckBox>("Tab B", "f81da161-5154-458c-936b-f493f0b65d4b");
+                var tabVerticalStackCheckBox = tabContainerWithinVerticalStack.GetControlInTab<SilverCheckBox>("Tab B", "f81da161-5154-458c-936b-f493f0b65d4b");
 
                 FrameworkUnitTestAssertion.Assert(tabVerticalStackCheckBox.IsLoaded, "Fail: CheckBox inside the Tab B is not loaded when Tab B is selected where TabContainer is inside VerticalStack");
                 // Setting the Tab B check box to false runs a validation rule that marks both the
