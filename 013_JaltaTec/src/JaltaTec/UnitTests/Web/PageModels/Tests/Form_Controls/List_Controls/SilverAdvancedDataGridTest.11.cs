@@ -216,25 +216,25 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
 
                 //Check data flow between radio List and checkbox list and advanced data grid
                 CheckList.Selected = new string[] { "Kawasaki" };
-                DataGrid2.AdvancedGridView.HasRowSelectedbyText("Kawasaki", 5);
+                FrameworkUnitTestAssertion.Assert(DataGrid2.AdvancedGridView.HasRowSelectedbyText("Kawasaki", 5), "Fail : 'Kawasaki' row is not selected after checking 'Kawasaki' in the checkbox list");
                 CheckList.Selected = new string[] { "Yamaha" };
-                DataGrid2.AdvancedGridView.HasRowSelectedbyText("Kawasaki", 5);
+                FrameworkUnitTestAssertion.Assert(DataGrid2.AdvancedGridView.HasRowSelectedbyText("Kawasaki", 5), "Fail : 'Kawasaki' row is not selected after checking 'Yamaha' in the checkbox list");
                 // Yamaha is selected in the grid so that the later checks confirm the selection
                 // survives rows being added and removed.
                 DataGrid2.AdvancedGridView.SelectRowByText("Yamaha");
-                DataGrid2.AdvancedGridView.HasRowSelectedbyText("Yamaha", 5);
+                FrameworkUnitTestAssertion.Assert(DataGrid2.AdvancedGridView.HasRowSelectedbyText("Yamaha", 5), "Fail : 'Yamaha' row does not get selected after clicking on the row");
                 CheckList.Selected = new string[] { "Ducati" };
-                DataGrid2.AdvancedGridView.HasRowSelectedbyText("Yamaha", 5);
+                FrameworkUnitTestAssertion.Assert(DataGrid2.AdvancedGridView.HasRowSelectedbyText("Yamaha", 5), "Fail : 'Yamaha' row is not selected after checking 'Ducati' in the checkbox list");
                 // After Ducati is checked, the grid holds three rows, with Ducati first.
                 DataGrid2.AdvancedGridView.AssertColumnValues("Bike Name", 0, new string[] { "Ducati", "Yamaha", "Kawasaki" }, "", 5, true);
                 CheckList.Selected = new string[] { "Honda" };
-                DataGrid2.AdvancedGridView.HasRowSelectedbyText("Yamaha", 5);
+                FrameworkUnitTestAssertion.Assert(DataGrid2.AdvancedGridView.HasRowSelectedbyText("Yamaha", 5), "Fail : 'Yamaha' row is not selected after checking 'Honda' in the checkbox list");
                 // Honda is added between Ducati and Yamaha, giving four rows.
                 DataGrid2.AdvancedGridView.AssertColumnValues("Bike Name", 0, new string[] { "Ducati", "Honda", "Yamaha", "Kawasaki" }, "", 5, true);
                 // Unchecking Honda and Ducati removes only their rows. Kawasaki was never
                 // unchecked, so it stays.
                 CheckList.Uncheck(new string[] { "Honda" , "Ducati" });
-                DataGrid2.AdvancedGridView.HasRowSelectedbyText("Yamaha", 5);
+                FrameworkUnitTestAssertion.Assert(DataGrid2.AdvancedGridView.HasRowSelectedbyText("Yamaha", 5), "Fail : 'Yamaha' row is not selected after unchecking 'Honda' and 'Ducati' in the checkbox list");
                 DataGrid2.AdvancedGridView.AssertColumnValues("Bike Name", 0, new string[] { "Yamaha", "Kawasaki" }, "", 5, true);
             };
 
