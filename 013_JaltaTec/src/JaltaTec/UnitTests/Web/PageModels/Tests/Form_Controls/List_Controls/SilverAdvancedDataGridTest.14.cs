@@ -121,15 +121,14 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
 
                 adgInfoOnly.AdvancedGridView.DoSortingByColumn("Height", SortingOrder.Ascending);
                 FrameworkUnitTestAssertion.Assert(adgInfoOnly.AdvancedGridView.CheckSortingOrder("Height", 1, SortingOrder.Ascending), "Fail - InfoOnly Grid: Sorting order expected to be ascending on 'Height' column after click on sorting icon, but it is not.");
-                // This is a string sort of the formatted heights. It matches numeric order only
-                // while every value has the same number of digits before the separator. "80.5…"
-                // sorts after "190.5…" as text, so the 80.5032704 value ends up last in the
-                // ascending list.
-                adgInfoOnly.AdvancedGridView.AssertColumnValues("Height", 1, heightValues.OrderBy(x => x).ToArray(), "Fail : 'Height' column data values not matching with expected values after doing sorting as Ascending ");
+                // The heights are ordered as numbers and then formatted, so values with a
+                // different number of digits before the separator still follow numeric order.
+                // The 80.5032704 value comes first in the ascending list.
+                adgInfoOnly.AdvancedGridView.AssertColumnValues("Height", 1, numericValues.OrderBy(d => d).Select(d => d.ToString(cultureInfo)).ToArray(), "Fail : 'Height' column data values not matching with expected values after doing sorting as Ascending ");
 
                 adgInfoOnly.AdvancedGridView.DoSortingByColumn("Height", SortingOrder.Descending, true);
                 FrameworkUnitTestAssertion.Assert(adgInfoOnly.AdvancedGridView.CheckSortingOrder("Height", 1, SortingOrder.Descending), "Fail - InfoOnly Grid: Sorting order expected to be Descending on 'Height' column after click on sorting icon, but it is not.");
-                adgInfoOnly.AdvancedGridView.AssertColumnValues("Height", 1, heightValues.OrderByDescending(x => x).ToArray(), "Fail : 'Height' column data values not matching with expected values after doing sorting as Descending");
+                adgInfoOnly.AdvancedGridView.AssertColumnValues("Height", 1, numericValues.OrderByDescending(d => d).Select(d => d.ToString(cultureInfo)).ToArray(), "Fail : 'Height' column data values not matching with expected values after doing sorting as Descending");
 
                 // DateTime for sorting 
                 DateTime dt1 = new DateTime(1992, 1, 1, 17, 34, 08);
