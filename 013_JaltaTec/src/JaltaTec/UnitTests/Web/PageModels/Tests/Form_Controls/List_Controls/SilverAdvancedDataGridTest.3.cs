@@ -197,10 +197,10 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
 
                 // Testing select all main check-box clicked by mouse
                 FrameworkUnitTestAssertion.Assert(producerDataGridOne.AdvancedGridView.SelectAllChecked, "Fail: Select all check-box should be checked by default");
-                producerDataGridOne.AdvancedGridView.MatchSelectedRowCountWithWait(3);
+                FrameworkUnitTestAssertion.Assert(producerDataGridOne.AdvancedGridView.MatchSelectedRowCountWithWait(3), "Fail: All rows must be selected from current page");
 
                 producerDataGridOne.AdvancedGridView.SelectRowByText("Discover X1");
-                producerDataGridOne.AdvancedGridView.MatchSelectedRowCountWithWait(2);
+                FrameworkUnitTestAssertion.Assert(producerDataGridOne.AdvancedGridView.MatchSelectedRowCountWithWait(2), "Fail: Selected row count is not matching after de-selecting one row from current page");
                 FrameworkUnitTestAssertion.Assert(!producerDataGridOne.AdvancedGridView.SelectAllChecked, "Fail: Select all check-box should not be checked now as one of the row is de-selected");
                 // On producer grid one the reset goes back to the default state: select-all is
                 // checked again and all three rows on the page are selected. This differs from the
@@ -208,31 +208,31 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
                 producerDataGridOne.AdvancedGridView.OpenFilter().Reset();
 
                 FrameworkUnitTestAssertion.Assert(producerDataGridOne.AdvancedGridView.SelectAllChecked, "Fail: Select all check-box should be checked by default");
-                producerDataGridOne.AdvancedGridView.MatchSelectedRowCountWithWait(3);
+                FrameworkUnitTestAssertion.Assert(producerDataGridOne.AdvancedGridView.MatchSelectedRowCountWithWait(3), "Fail: All rows must be selected from current page after reset");
 
                 // All three rows on the page start selected, so these clicks de-select each of
                 // them and leave 0.
                 producerDataGridOne.AdvancedGridView.SelectRowByText("Discover 135");
                 producerDataGridOne.AdvancedGridView.SelectRowByText("Discover X1");
                 producerDataGridOne.AdvancedGridView.SelectRowByText("Diversion F");
-                producerDataGridOne.AdvancedGridView.MatchSelectedRowCountWithWait(0);
+                FrameworkUnitTestAssertion.Assert(producerDataGridOne.AdvancedGridView.MatchSelectedRowCountWithWait(0), "Fail: No row should be selected after de-selecting all rows from current page");
 
                 //to clear list
                 producerDataGridOne.AdvancedGridView.SelectRowByText("Discover X1");
-                producerDataGridOne.AdvancedGridView.MatchSelectedRowCountWithWait(1);
+                FrameworkUnitTestAssertion.Assert(producerDataGridOne.AdvancedGridView.MatchSelectedRowCountWithWait(1), "Fail: Selected row count is not matching after selecting one row from current page");
 
                 producerDataGridOne.AdvancedGridView.OpenFilter().Reset();
                 FrameworkUnitTestAssertion.Assert(producerDataGridOne.AdvancedGridView.SelectAllChecked, "Fail: Select all check-box should be checked by default");
-                producerDataGridOne.AdvancedGridView.MatchSelectedRowCountWithWait(3);
+                FrameworkUnitTestAssertion.Assert(producerDataGridOne.AdvancedGridView.MatchSelectedRowCountWithWait(3), "Fail: All rows must be selected from current page after reset");
 
                 // Select-all is checked at this point, so SelectAllRows toggles it off and clears
                 // every row.
                 producerDataGridOne.AdvancedGridView.SelectAllRows();
                 FrameworkUnitTestAssertion.Assert(!producerDataGridOne.AdvancedGridView.SelectAllChecked, "Fail: Select all check-box should be Un-checked");
-                producerDataGridOne.AdvancedGridView.MatchSelectedRowCountWithWait(0);
+                FrameworkUnitTestAssertion.Assert(producerDataGridOne.AdvancedGridView.MatchSelectedRowCountWithWait(0), "Fail: No row should be selected after un-checking select all check-box");
 
                 producerDataGridOne.AdvancedGridView.OpenFilter().Reset();
-                producerDataGridOne.AdvancedGridView.MatchSelectedRowCountWithWait(3);
+                FrameworkUnitTestAssertion.Assert(producerDataGridOne.AdvancedGridView.MatchSelectedRowCountWithWait(3), "Fail: All rows must be selected from current page after reset");
                 FrameworkUnitTestAssertion.Assert(producerDataGridOne.AdvancedGridView.SelectAllChecked, "Fail: Select all check-box should be checked");
             });
         }
