@@ -242,13 +242,13 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
                 dateTime2 = new DateTime(2016, 11, 15);
                 // The value is reassigned here, so expectedDate2 no longer matches the OutputAll
                 // row asserted earlier; only extDate1 is used for that row from here on.
-                expectedDate2 = dateTime2.ToShortDateString();
+                expectedDate2 = dateTime2.ToString("d", new CultureInfo(Culture));
                 var dateSeparator = (new CultureInfo(Culture)).DateTimeFormat.DateSeparator;
                 // The short date is typed with its separators removed, e.g. "11/15/2016" becomes
                 // "11152016" under an en-US culture, so this checks that the cell parses
-                // separator-free input. The separator comes from Culture while expectedDate2 comes
-                // from ToShortDateString under the thread culture, so both must agree or the
-                // Replace strips nothing.
+                // separator-free input. The separator and expectedDate2 both come from Culture,
+                // so the Replace strips the separator actually present and the day/month order
+                // matches the grid's culture.
                 motorcycleSilverDataGridAdvanced.EditCellSetValue<string>(3, "Date Of Birth", expectedDate2.Replace(dateSeparator, ""), 1, true);
                 string extDate1 = motorcycleSilverDataGridAdvanced.AdvancedGridView.GetFormattedDateTimeValue(DateTimeFormat.MonthDayYear, dateTime2, cultureInfo);
                 motorcycleSilverDataGridAdvanced.AdvancedGridView.AssertColumnValues("Date Of Birth", 1, new string[] { subExpDate, expectedDate3, extDate5, extDate1 }, "Fail : 'Date Of Birth' column data values not matching with expected values, when editing values and adding new row");
