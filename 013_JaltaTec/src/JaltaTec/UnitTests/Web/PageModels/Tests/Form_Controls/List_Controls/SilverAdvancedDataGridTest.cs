@@ -171,11 +171,13 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls {
                 FrameworkUnitTestAssertion.Assert(validationOnValueChange.WaitUntilAllValidationsGone(), $"{modeText}: Fatal validation does not get hidden on data grid after satisfying the rule, when validation rule gets trigger by selection change event");
 
                 // Validation Test Assertion for validationOnSelectionChange
+                validationOnSelectionChange.AdvancedGridView.SelectRowById("1");
+                submitEventBtn.Click();
                 FrameworkUnitTestAssertion.Assert(validationOnSelectionChange.HasValidationWithMessage("Validation Rule Broken by triggered on event button click"), $"{modeText}: Fatal validation not working on data grid which has first row as default selected, expected is validation when rule evaluates as false.");
                 // after selecting row 3 row, validation must be gone from grid
                 validationOnSelectionChange.AdvancedGridView.SelectRowById("3");
-                // This grid shows its message before the test touches any of its rows, and
-                // selecting row 3 is expected to clear it.
+                // The event button click raises this grid's message, and selecting row 3 is
+                // expected to clear it.
                 FrameworkUnitTestAssertion.Assert(validationOnSelectionChange.WaitUntilAllValidationsGone(), $"{modeText}: Fatal validation is still visible on data grid with even after satisfying the rule, when validation rule gets triggers on selection change event");
 
                 // Validation Test Assertion for flowSourceValidationTest
