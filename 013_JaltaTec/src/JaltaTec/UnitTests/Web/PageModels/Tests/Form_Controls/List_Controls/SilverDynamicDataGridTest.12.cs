@@ -124,7 +124,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
 
                 // This selection on the parent grid is made before the radio list drives the child
                 // grid, so the two grids are selected independently.
-                DataGridwithRemoveButton.SelectRow(RowNumber.FourthRow);
+                DataGridwithRemoveButton.SelectRow(3);
 
                 RadioList.SelectedItem = TestData.employeeNames.ElementAt(1);
                 // The radio list drives a data flow that selects the matching row in the child
