@@ -62,6 +62,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
             //  --- fatal validation should be gone from data grid after selecting rows ---
             multiSelectModeValidationEventBtnDataGrid.DeselectMultipleRows(1, 2);
             multiSelectModeValidationEventBtnDataGrid.SelectMultipleRows(1, 4);
+            eventButton.Click();
             FrameworkUnitTestAssertion.Assert(multiSelectModeValidationEventBtnDataGrid.WaitUntilAllValidationsGone(), $"{multiSelectMode}: Fatal validation still present on data grid after satisfying the rule, expected is validation have gone from data grid on triggered event");
 
 
@@ -135,7 +136,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
             FrameworkUnitTestAssertion.Assert(warningValidationEventBtnDataGrid.HasValidationWithMessage("Warning Validation Rule Broken by triggered on event button click"), $"{multiSelectMode}: Warning validation not working, expected is validation is applied on triggered event.");
             warningValidationEventBtnDataGrid.DeselectMultipleRows(1, 2);
             warningValidationEventBtnDataGrid.SelectMultipleRows(1, 4);
-            // Unlike the fatal step, the event button is clicked again here before waiting, so the
+            // As in the fatal step, the event button is clicked again here before waiting, so the
             // warning rule is judged again on the new selection.
             warningEventButton.Click();
             FrameworkUnitTestAssertion.Assert(warningValidationEventBtnDataGrid.WaitUntilAllValidationsGone(), $"{multiSelectMode}: Warning validation still present on data grid after satisfying the rule, expected is validation have gone from data grid on triggered event");
