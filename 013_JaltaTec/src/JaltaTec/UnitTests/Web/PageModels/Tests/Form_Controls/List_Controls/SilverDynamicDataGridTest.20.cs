@@ -76,6 +76,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
                 // Spaces are removed from the cell text so that any spacing the grid puts into a
                 // formatted number does not affect later comparisons.
                 string[] experienceColValues = secondDataGrid.GetCellValuesFromAllrowsByColumnName("Experience").ToList().Select(x => Regex.Replace(x, " ", String.Empty)).ToArray();
+                FrameworkUnitTestAssertion.Assert(formattedIntegerNumbers.SequenceEqual(experienceColValues),
+                    $"Experience column values are not in correct format. Expected values are '{String.Join(",", formattedIntegerNumbers)}' and actual are '{String.Join(",", experienceColValues)}'");
 
                 // A new map is built for the third grid. Its value 11222444.5434 has both
                 // thousands and a fractional part, so grouping and rounding show up in every
@@ -92,6 +94,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
                 // Spaces are stripped from the BikePrice cells in the same way as from the
                 // Experience cells.
                 string[] bikePriceColValues = thirdDataGrid.GetCellValuesFromAllrowsByColumnName("BikePrice").ToList().Select(x => Regex.Replace(x, " ", String.Empty)).ToArray();
+                FrameworkUnitTestAssertion.Assert(formattedDecimalNumbers.SequenceEqual(bikePriceColValues),
+                    $"BikePrice column values are not in correct format. Expected values are '{String.Join(",", formattedDecimalNumbers)}' and actual are '{String.Join(",", bikePriceColValues)}'");
 
                 //Toggle the address cell content
                 dataGridWithAddButtonInlineEdit.AssertCellValue("Toggle", 1, "Address", 0);
