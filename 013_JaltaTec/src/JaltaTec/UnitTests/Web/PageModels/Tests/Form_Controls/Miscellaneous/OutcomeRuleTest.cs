@@ -67,9 +67,9 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Miscellaneous
 
                 silverCombo.SelectItem("user@company.example");
 
-                // A one-time check with no retry, so it depends on the data flow having already
-                // filled the text box when SelectItem returns.
-                FrameworkUnitTestAssertion.Assert(silverTextSilveTextBox1.Text == "user@company.example", "Fail: Textbox value does not matched. Expected 'user@company.example' and actual is '" + silverTextSilveTextBox1.Text + "'");
+                // The data flow fills the text box after the selection, so the check keeps
+                // retrying until the text matches.
+                silverTextSilveTextBox1.AssertUntilTextMatch("user@company.example", "Fail: Textbox value does not matched. Expected 'user@company.example' and actual is '" + silverTextSilveTextBox1.Text + "'");
 
                 silverCombo.SelectItem("admin@company.example");
                
