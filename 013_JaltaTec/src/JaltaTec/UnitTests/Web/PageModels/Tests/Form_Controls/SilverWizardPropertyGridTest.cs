@@ -181,9 +181,9 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls
                 runFlowPage.WaitUntilSpinnerGone();
 
                 wizardPropertyGrid = runFlowPage.GetComponentByID<SilverWizardPropertyGrid>("09d5c03f-646d-4692-bb29-510c13f70cb4");
-                // The next and previous buttons on the second form share IDs with the first form
-                // but are looked up again after the reload.
-                nextButton = runFlowPage.GetComponentByID<SilverWizardNextButton>("4b88148f-09c1-4b28-8e62-bc5f35574a73");
+                // The next and previous buttons on the second form are looked up again after the
+                // reload; the next button there has its own ID.
+                nextButton = runFlowPage.GetComponentByID<SilverWizardNextButton>("7652d183-59bf-4330-823a-454deef894e9");
                 previousButton = runFlowPage.GetComponentByID<SilverWizardPreviousButton>("11eeb9ce-e0b2-48fc-a1ab-87cd59146ecc");
 
                 FrameworkUnitTestAssertion.Assert(nextButton.IsLoaded,
