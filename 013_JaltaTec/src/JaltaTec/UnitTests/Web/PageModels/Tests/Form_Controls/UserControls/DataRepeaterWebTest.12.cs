@@ -301,7 +301,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.UserControls
                 // to a different rule type.
                 FrameworkUnitTestAssertion.Assert(dr2.IsEnabledWithWait(), "Data Repeater is expected to get enabled after providing valid input on the text box but it is still disabled");
 
-                dr2.SendKey(Keys.Backspace);
+                silverTextBox.SendKey(Keys.Backspace);
 
                 // After the key press, both rule outcomes are expected to reverse: dr1 goes hidden
                 // and dr2 goes disabled.
