@@ -165,6 +165,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.UserControls
         /// The structured input fills two item holders. The first holder's members are checked by
         /// type: string, integer, boolean and decimal.
         /// </summary>
+        [Test]
         public void DataRepeaterUsingDataStructureAsInputType()
         {
             WebTestRunner.RunTest(driver =>
