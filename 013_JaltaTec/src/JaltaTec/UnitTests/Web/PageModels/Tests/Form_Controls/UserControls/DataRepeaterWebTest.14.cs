@@ -86,6 +86,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.UserControls
         /// Checks that an event button inside the repeater form runs its data flow and validation
         /// rule, and that typing a valid value clears the error.
         /// </summary>
+        [Test]
         public void EventButtonOnDataRepeaterFormTest()
         {
             WebTestRunner.RunTest((driver) =>
