@@ -634,7 +634,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.UserControls
 
             dataFlowTest_dataRepeater_triggerValueChange = flowPage.GetComponentByID<DataRepeater>("ec45e3c5-c728-40db-93fa-94fae5cef7ba");
             dataFlowTest_totalNumberOfValueChangedEvent = flowPage.GetComponentByID<SilverNumberBox>("a23e2363-997e-447c-ad3c-2a9ffd4b3f06");
-            SilverButton dataFlowTest_eightForm_dataFlowRunButton = dataFlowTest_dataRepeater_triggerValueChange.GetComponentByID<SilverButton>("2a85a5ce-3847-4150-8124-4e838b0834b5");
+            SilverButton dataFlowTest_eightForm_dataFlowRunButton = flowPage.GetComponentByID<SilverButton>("2a85a5ce-3847-4150-8124-4e838b0834b5");
             FrameworkUnitTestAssertion.Assert(dataFlowTest_dataRepeater_triggerValueChange.IsLoaded, "Data Repeater is not re-loaded on the form after closing sub-dialog form");
             FrameworkUnitTestAssertion.Assert(dataFlowTest_dataRepeater_triggerValueChange.MatchRowCountWithWait(1, TimeSpan.FromSeconds(10)), $"Data repeater row count does not match on form load where data repeater gets constant value, Expected: '1' but Getting: '{dataFlowTest_dataRepeater_triggerValueChange.GetAllItems().Count()}'");
 
