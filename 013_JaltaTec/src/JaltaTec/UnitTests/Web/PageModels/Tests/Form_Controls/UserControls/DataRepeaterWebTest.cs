@@ -478,11 +478,11 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.UserControls
                 // Verify that data repeater has three rows with values in each textbox
                 FrameworkUnitTestAssertion.Assert(firstDataRepeater.MatchRowCountWithWait(3, TimeSpan.FromSeconds(10)), 
                     "Data Repeater should have three items after changing value of third row text box from the sub dialog form");
-                // Rows 0 and 1 both read "product0". Row 1 took that value from the earlier form
-                // data mapping, not from typing.
+                // Row 0 reads "product0" and row 1 reads "product1", the values typed into them
+                // before the third row was added.
                 firstTextBoxOnFirstRow.AssertUntilTextMatch("product0", "Fail: First row text box value does not match.");
-                // Row 1 also reads "product0", for the same reason.
-                secondTextBoxOnSecondRow.AssertUntilTextMatch("product0", "Fail: Second row text box value does not match.");
+                // Row 1 keeps the "product1" typed into it.
+                secondTextBoxOnSecondRow.AssertUntilTextMatch("product1", "Fail: Second row text box value does not match.");
                 // Only the row the sub-dialog was opened from changes.
                 TextBoxOnThirdRow.AssertUntilTextMatch("Third", "Fail: Third row text box value does not match.");
 
