@@ -53,6 +53,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Mobile_Portal
                 try
                 {
                     inboxFolder.ShowInUserPortal = false;
+                    inboxFolder.Store();
                     // Reopens the same Inbox page through the options form of the constructor
                     // after Inbox is set not to show in the user portal.
                     mobile = new MobileHomePage(driver, new HomePageOptions {FolderId = "INBOX_FOLDER_ID", PageName = "MyTaskList"});
@@ -279,6 +280,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Mobile_Portal
                        // Mobile is added to the platforms, then the page is reloaded and the page
                        // is expected in the tree.
                        pageData.DisplayPlatforms = new string[] { "Computer","Tablet","Mobile"};
+                       ORM2.Store(pageData);
                        mobile.RefreshBrowser();
                        mobile = new MobileHomePage(driver);
                        mobile.WaitUntilSpinnerGone();
