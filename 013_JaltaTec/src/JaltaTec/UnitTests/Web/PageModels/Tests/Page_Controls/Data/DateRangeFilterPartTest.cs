@@ -295,8 +295,9 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Page_Controls.Data
                 {
                     // Removal with false is repeated here so the month and year rows are also
                     // cleared when an assertion above fails. When the earlier removal already ran,
-                    // this call runs a second time.
+                    // this call runs a second time. The week rows are removed the same way.
                     FlowEngine.StartSyncFlow("299963b3-bb9e-11ea-950b-1c1b0d5450bd", new DataPair("Add Or Remove", false));
+                    FlowEngine.StartSyncFlow("bccc179e-c7fd-11ea-950b-1c1b0d5450bd", new DataPair("Add Or Remove", false), new DataPair("First Day of Week", DateRangeHelper.ThisWeek.Item1));
                 }
             });
         }
