@@ -400,7 +400,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Page_Controls.Flows
                 SilverButton selectButtonOnReopen = formDialog.GetComponentByID<SilverButton>("e4742105-bbd3-43fd-b7bf-be5d3c9f2140");
                 SilverButton otherButtonOnReopen = formDialog.GetComponentByID<SilverButton>("ff7aaf1e-a9b4-47e3-a980-c4fca9bb7625");
                 string secondAccount = "SYSTEM ACCOUNT";
-                accountRadioList.SelectedItem = secondAccount;
+                accountRadioListOnReopen.SelectedItem = secondAccount;
                 selectButtonOnReopen.Click();
                 accountIdTextBox.AssertUntilTextMatch(secondAccount, "Textbox on basic form: account id does not matched with selected account id", TimeSpan.FromSeconds(2));
             });
@@ -577,7 +577,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Page_Controls.Flows
                 page.WaitForPortalSpinner();
 
                 // Grid mode is set again on the reloaded page before the part is read.
-                page.GetComponentByID<ReportViewerPart>("c8b5bc75-906b-4983-8553-a875e5c1b700").SetMode(ReportViewMode.Grid);
+                reportViewerPart = page.GetComponentByID<ReportViewerPart>("c8b5bc75-906b-4983-8553-a875e5c1b700").SetMode(ReportViewMode.Grid);
                 reportViewerPart.ReportViewer.WaitUntilSpinnerGone();
                 // References taken before RefreshBrowser point at the old page, so the part, its
                 // grid and the editor are looked up again.
