@@ -46,10 +46,10 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Page_Controls.Reports
                 FrameworkUnitTestAssertion.Assert(totalPieTrackerCount == 4, "Fail: Not getting expected count of ring trackers on ringsChartWithMatrixMode. expected '4' but getting '" + totalPieTrackerCount + "'.");
                 // This waits up to ten seconds for one label before the full label list is
                 // compared, so the chart has time to render.
-                FrameworkUnitTestAssertion.Assert(ringsChartWithMatrixMode.PieChart.HasPieLabel("Quill 2", 10), "Fail: 'Quill 2' ring label is not displayed on ringsChartWithMatrixMode.");
+                FrameworkUnitTestAssertion.Assert(ringsChartWithMatrixMode.PieChart.HasPieLabel("Amelie 2", 10), "Fail: 'Amelie 2' ring label is not displayed on ringsChartWithMatrixMode.");
                 // The label order follows the tracker order. Matrix-mode labels show record
-                // counts, so here "Quill" appears twice.
-                ringsChartWithMatrixMode.PieChart.AssertPieLabels(new string[] { "Quill 2", "Thorne 1", "Vance 1", "Wren 1", }, "Fail: Not getting correct ring labels on ringsChartWithMatrixMode");
+                // counts, so here "Amelie" appears twice.
+                ringsChartWithMatrixMode.PieChart.AssertPieLabels(new string[] { "Aldric 1", "Amelie 2", "Marlena 1", "Sherwin 1", }, "Fail: Not getting correct ring labels on ringsChartWithMatrixMode");
 
                 //Validation of ringsChartWithMatrixMode when clicked on pie tracker.
                 ringsChartWithMatrixMode.PieChart.ClickOnPieTrackerByIndex(1);
