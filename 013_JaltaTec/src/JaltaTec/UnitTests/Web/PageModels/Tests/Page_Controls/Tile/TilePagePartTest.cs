@@ -209,11 +209,11 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Page_Controls.Tile
                     IconSrc = "Handlers/SvgImage.ashx?svgFile=SHARED%20IMAGES%20FOLDER.perspectiv%7Cconstruction_barrier_100_100_red.png&width=48&height=48",
                     IconSize = new Size{Height = 50, Width = 50}
                 });
-                // Expected alignments are not in line order: line 1 is expected right and line 2
-                // centre, even though their texts read "Center Text" and "Right Side Test".
+                // Expected alignments follow the line texts: line 1 is expected centre and line 2
+                // right, matching "Center Text" and "Right Side Test".
                 tilePart6.TilePageControl.AssertLineTextAlignment(0, HorizontalAlignment.Left);
-                tilePart6.TilePageControl.AssertLineTextAlignment(1, HorizontalAlignment.Right);
-                tilePart6.TilePageControl.AssertLineTextAlignment(2, HorizontalAlignment.Center);
+                tilePart6.TilePageControl.AssertLineTextAlignment(1, HorizontalAlignment.Center);
+                tilePart6.TilePageControl.AssertLineTextAlignment(2, HorizontalAlignment.Right);
 
                 //Step-3: Asserting Line Text Formatting e.g. Text Folding, Tooltip, Ellipsis, MaxLineCount etc..
                 FrameworkUnitTestAssertion.Assert(tilePart6.TilePageControl.HasTextWraping(3),
