@@ -93,9 +93,9 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Portal
                     setOrderActionHandler.WaitUntilSpinnerGone();
 
                     // Setting the first folder's order to 0 through the dialog, while the second
-                    // folder still has order 1, should put the second folder first again. The
-                    // expected order is the same reversed one checked after the first change.
-                    homePage.LeftPanel.FolderTree.AsserChildFoldersOrder(parentFolderName, expectedOrder);
+                    // folder still has order 1, should keep the first folder first. The
+                    // expected order is the original one.
+                    homePage.LeftPanel.FolderTree.AsserChildFoldersOrder(parentFolderName, childFolders);
                 }
                 finally
                 {
