@@ -297,8 +297,9 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Portal
                     // Cleanup goes through the service layer instead of the browser. The folder is
                     // looked up by its parent ID and the fixed name used below.
                     AbstractUserContext userContext = UserContextHolder.GetCurrent();
-                    string folderId = FolderService.Instance.GetFolderByParentIDAndName(userContext, "MY__DESIGNS__FOLDER__ID", dialogTitle).FolderID;
-                    ((IBaseEntityService<Folder>)FolderService.Instance).Delete(userContext, folderId);
+                    var createdFolder = dialogTitle == null ? null : FolderService.Instance.GetFolderByParentIDAndName(userContext, "MY__DESIGNS__FOLDER__ID", dialogTitle);
+                    if (createdFolder != null)
+                        ((IBaseEntityService<Folder>)FolderService.Instance).Delete(userContext, createdFolder.FolderID);
                     // The language is restored after the folder is deleted, in the same finally,
                     // so it is reset whether or not the assertions pass.
                     portal.DefaultLanguage = language;
