@@ -98,9 +98,9 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Portal
                     reportPart.ReportViewer.ReportViewMode = ReportViewMode.Grid;
                     FrameworkUnitTestAssertion.Assert(reportPart.ReportViewer.IsReportViewerPartLoaded(), " report not loaded for report viewer of 'UI Testing' folder.");
                     expectedPath = "Unit Tests>UI Testing>Form Controls";
-                    // The id is read from newAccount again just before it is compared with the
+                    // The id is the default folder set on the server above, compared with the
                     // FolderId that the home icon puts in the URL.
-                    designerFolderId = newAccount.DefaultFolderId;
+                    designerFolderId = "b1b932e6-9c5b-11e7-b72d-9cb6d0e06c46";
                     homePage.TopBar.NavigationBar.ClickOnHomeIcon();
                     homePage.WaitForPortalSpinner(TimeSpan.FromSeconds(5));
                     homePage.TopBar.NavigationBar.AssertBreadCrumbPath(expectedPath, "After clicking on home icon Correct Path is not displayed on BreadCrumb");
