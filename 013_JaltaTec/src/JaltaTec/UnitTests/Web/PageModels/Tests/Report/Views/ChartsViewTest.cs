@@ -157,6 +157,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 				homePage.WaitForPortalSpinner(new TimeSpan?(TimeSpan.FromSeconds(10.0)));
 				ReportViewerPart chartViewReport = homePage.GetComponentByID<ReportViewerPart>("054979a7-86e3-476d-a3a3-a3ecfd3cc3c2");
 				chartViewReport.ReportViewer.ReportViewMode = ReportViewMode.Charts;
+				try
+				{
 				//Default chart type is areas
 				chartViewReport.ReportViewer.ChartView.Type = ChartTypes.Areas;
 				FrameworkUnitTestAssertion.Assert(chartViewReport.ReportViewer.ChartView.Areas.IsTypeViewLoaded(), "Fail: Areas Chart is not loaded as default view on report viewer.", Array.Empty<object>());
@@ -284,6 +286,11 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 				"2",
 				"1"
 				}, "Not getting expected bar tracker label text on Stacked bars chart.");
+				}
+				finally
+				{
+					chartViewReport.ReportViewer.ReportHeader.CheckReportHeaderDialogAndReset();
+				}
 			}
 , null, false);
 		}
