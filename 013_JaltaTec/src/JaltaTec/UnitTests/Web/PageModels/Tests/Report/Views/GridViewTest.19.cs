@@ -71,6 +71,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 					dialog.IsColumnPropertyEditorDialog = true;
 					advanceProperties = dialog.PropertyGrid.GetEditorByDataLabel<BoolEditor>("Show Advanced Properties");
 					advanceProperties.Value = true;
+					dialog.WaitUntilSpinnerGone();
 					alignEditor = dialog.PropertyGrid.GetEditorByDataLabel<ComboEditor>("Alignment");
 					alignEditor.ClickOnDropDownButton();
 					alignEditor.SelectItem("Left");
@@ -86,6 +87,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 					dialog.IsColumnPropertyEditorDialog = true;
 					advanceProperties = dialog.PropertyGrid.GetEditorByDataLabel<BoolEditor>("Show Advanced Properties");
 					advanceProperties.Value = true;
+					dialog.WaitUntilSpinnerGone();
 					alignEditor = dialog.PropertyGrid.GetEditorByDataLabel<ComboEditor>("Alignment");
 					alignEditor.ClickOnDropDownButton();
 					alignEditor.SelectItem("Right");
