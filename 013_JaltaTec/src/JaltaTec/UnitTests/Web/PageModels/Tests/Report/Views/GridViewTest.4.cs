@@ -109,6 +109,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                 // Before anything changes, Reset must be disabled. This also shows that earlier
                 // runs left the report in its original state.
                 FrameworkUnitTestAssertion.Assert(!rvp.ReportViewer.ReportHeader.IsResetSettingEnabled(), $"Fail : Reset setting option is enable");
+                rvp.ReportViewer.ReportHeader.ClickOnConfigurationIcon();
                 // Try-Finally block will override any exception just in case if there is some problem with tests or having any failed tests
                 // it will ensure that the reset button will get triggered anyways and report viewer will be set back to original state before
                 // testing.
