@@ -106,7 +106,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                     // The same rounding is applied to the accounts whose e-mail matches the
                     // search. For example, 3 matches give 2 pages.
                     FrameworkUnitTestAssertion.Assert(reportDialog.ReportViewerPart.HasExpectedNumbersOfPages((int)Math.Ceiling(emailFoundRows / 2.0d)), $"Fail : RVSP : Actual number of pages not equal to expected {(int)Math.Ceiling(emailFoundRows / 2.0d)} number.");
-                    reportDialog.ReportViewerPart.GridView.AssertColumnValues(transfFieldIds[0], 0, values, "Fail: RVSP : column '" + transfFieldIds[0] + "' values not matching for first page");
+                    reportDialog.ReportViewerPart.GridView.AssertColumnValues(transfFieldIds[0], 0, reportDialog.ReportViewerPart.GetValuesByRange(accounts.Where(s => s.EmailAddress.Contains("vendor-mail.example")).Select(t => t.AccountID).OrderBy(t => t).ToArray(), 0, 1), "Fail: RVSP : column '" + transfFieldIds[0] + "' values not matching for first page");
                     FrameworkUnitTestAssertion.Assert(reportDialog.ReportViewerPart.HasPageActive(1, 5), "Fail : RVSP : First page is not active by default");
 
 
@@ -195,6 +195,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                     dialog.IsColumnPropertyEditorDialog = true;
                     boolEditor = dialog.PropertyGrid.GetEditorByDataLabel<BoolEditor>("Show Advanced Properties");
                     boolEditor.Value = true;
+                    dialog.WaitUntilSpinnerGone();
 
                     comboEditor = dialog.PropertyGrid.GetEditorByDataLabel<ComboEditor>("Sorting");
                     comboEditor.ClickOnDropDownButton();
@@ -217,6 +218,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                     dialog.IsColumnPropertyEditorDialog = true;
                     boolEditor = dialog.PropertyGrid.GetEditorByDataLabel<BoolEditor>("Show Advanced Properties");
                     boolEditor.Value = true;
+                    dialog.WaitUntilSpinnerGone();
 
                     comboEditor = dialog.PropertyGrid.GetEditorByDataLabel<ComboEditor>("Sorting");
                     comboEditor.ClickOnDropDownButton();
