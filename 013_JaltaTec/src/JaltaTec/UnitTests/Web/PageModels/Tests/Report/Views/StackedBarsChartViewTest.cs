@@ -467,7 +467,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 
                 reportViewerPart2.WaitUntilSpinnerGone();                
 
-                reportViewerPart1.ReportViewer.ChartView.StackedBars.ClickOnBarTrackerViaLabelText("5.1", 2);
+                reportViewerPart1.ReportViewer.ChartView.StackedBars.ClickOnBarTrackerViaLabelText("5.1", 1);
 
                 drillReportDialog = new DrillReportDialog(homePage);
                 drillReportDialog.ReportViewerPart.ReportViewMode = ReportViewMode.Grid;
