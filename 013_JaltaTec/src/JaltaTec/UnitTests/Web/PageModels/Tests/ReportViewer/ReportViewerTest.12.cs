@@ -303,9 +303,9 @@ public partial class ReportViewerTest : BaseUnitTest
 			dashboardParamRadioButtonList.SelectedItem = "Date";
 			filterButton.Click();
 			dashboardParamaterTestReportViewer.ReportViewer.WaitUntilSpinnerGone();
-			// This assertion reads the second viewer, not the one whose spinner was awaited above,
-			// so both viewers must show the date-filtered rows at this point.
-			dashboardParameterResetReportViewer.ReportViewer.GridView.AssertColumnValues("First Name", 0, new[] { "Clara", "Julian" },
+			// This assertion reads the same viewer whose spinner was awaited above, so it must
+			// show the date-filtered rows at this point.
+			dashboardParamaterTestReportViewer.ReportViewer.GridView.AssertColumnValues("First Name", 0, new[] { "Clara", "Julian" },
 				"Fail: Not getting expected values inside 'Last Name' column of report viewer, when filtered by setting dashboard parameter [Date of Birth Equals] to 1/1/1992");
 			// The filter is reset at the end, so the viewer is left unfiltered for any later run
 			// on the same page.
