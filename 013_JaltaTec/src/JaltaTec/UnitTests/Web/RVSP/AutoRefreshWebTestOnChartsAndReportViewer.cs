@@ -88,9 +88,9 @@ namespace JaltaTec.UnitTests.Web.RVSP
                         if (jsDriver == null) return default;
                         textValueAfterAdding = Convert.ToString(jsDriver.ExecuteScript(string.Format("return $(\"[data-component-id=fd0d9ba0-1e6d-4a9e-9f53-fe31f3fba6cf] .ChartContainer .gaugeValue:visible\").text()")));
                         var valueAfterGaugeAdd = GetIntValue(textValueAfterAdding);
-                        // A gauge value equal to the baseline also ends this wait, so this check
-                        // passes even if the gauge did not move.
-                        if (valueAfterGaugeAdd < valueOfGaugeBefore)
+                        // A gauge value equal to the baseline keeps this wait polling, so only a
+                        // larger value counts as a refresh.
+                        if (valueAfterGaugeAdd <= valueOfGaugeBefore)
                         {
                             return default;
                         }
