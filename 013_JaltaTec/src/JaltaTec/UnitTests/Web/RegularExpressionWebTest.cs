@@ -284,6 +284,7 @@ namespace JaltaTec.UnitTests.Web
 					{
 						//check whether element goes to stale or not
 						textboxElement = waitableDriver.GetElementByCssSelector("section#14e220b3-9fbe-4154-bd6e-bb241262cc70 input[type='text']");
+						textboxElement.Clear();
 						textboxElement.SendKeys(textToPass);
 						// A null result tells the wait to poll again; any non-null string ends it.
 						return null;
