@@ -176,9 +176,8 @@ namespace JaltaTec.UnitTests.Web
             
             //Set original implicit wait time
             waitableDriver.Timeout = TimeSpan.FromSeconds(previousTimeOut);
-            // Both branches assert something that is already true at this point, so neither one
-            // can fail.
-            if (subFolderCrumbs != null)
+            // The subfolder must appear in the top bar only when the setting is on.
+            if (PortalSettingsService.GetInternalPortalSettings().ShowFoldersInSubMenu)
             {
                 FrameworkUnitTestAssertion.AssertNotNull(subFolderCrumbs,
                  $"Unable to find {folderName} folder inside top bar menu.");
