@@ -6,9 +6,9 @@ namespace JaltaTec.UnitTests.Web.Utilities
     {
         public static void ClickOutside(this Actions action)
         {
-            // Moves far up and left from the current pointer position so the click lands away from
+            // Moves to the top-left corner of the viewport so the click lands away from
             // the element under test.
-            action.MoveByOffset(-10000, -10000).Click().Build().Perform();
+            action.MoveToLocation(0, 0).Click().Build().Perform();
         }
     }
 }
