@@ -143,9 +143,9 @@ namespace JaltaTec.UnitTests.Web
 
         internal static IWebElement GetPropertyEditorTextInput(WebDriverWait waitableDriver, IWebElement parent, string dataPathPart)
         {
-            // Returns the first text input anywhere under the parent. dataPathPart plays no part
-            // in the lookup.
-            return waitableDriver.GetElementByCssSelector(parent, $"input[type='text']", assertNotNull: true);
+            // Returns the first text input inside the editor whose data-path contains
+            // dataPathPart.
+            return waitableDriver.GetElementByCssSelector(parent, $"div[data-path*='{dataPathPart}'] input[type='text']", assertNotNull: true);
         }
 
         internal static IWebElement GetPropertyEditorLabel(WebDriverWait waitableDriver, IWebElement parent, string dataPathPart)
@@ -484,8 +484,9 @@ namespace JaltaTec.UnitTests.Web
             waitableDriver.Timeout = TimeSpan.FromSeconds(5);
             waitableDriver.UntilWithoutTimeout(s =>
             {
-                // Each poll appends the text again rather than replacing it. The loop stops only
+                // Each poll clears the field and types the text again. The loop stops only
                 // when the field's value equals the search text exactly.
+                searchBox.Clear();
                 searchBox.SendKeys(searchItemText);
                 return searchBox.GetAttribute("value") == searchItemText;
             });
@@ -1091,7 +1092,7 @@ namespace JaltaTec.UnitTests.Web
                     // The filter needs the name at an index greater than 0. A script key that
                     // starts with scriptName does not count as a match.
                     object returnedValue = (d as IJavaScriptExecutor).ExecuteScript($"return $.grep(Object.keys($DP.ScriptLoader.scriptDefs), function(n) {{ return n.indexOf('{scriptName}')>0}})");
-                    if (returnedValue != null)
+                    if ((returnedValue as IEnumerable<object>)?.Any() == true)
                     {
                         return "Script loaded successfully.";
                     }
