@@ -59,7 +59,7 @@ namespace JalroTia.Middlewares
             }
             catch (Exception ex)
             {
-                LogErrorAndEndResponse(ex, context, documentId);
+                await LogErrorAndEndResponse(ex, context, documentId);
                 return;
             }
             string docCachePath = null;
@@ -83,7 +83,7 @@ namespace JalroTia.Middlewares
             }
             catch (Exception ex)
             {
-                LogErrorAndEndResponse(ex, context, documentId, fileData.FileName);
+                await LogErrorAndEndResponse(ex, context, documentId, fileData.FileName);
                 return;
             }
 
@@ -292,7 +292,9 @@ namespace JalroTia.Middlewares
         private void SetupResponse(SessionUserContext userContext, HttpContext context, DocumentService documentService, string fileName, string documentId)
         {
             string mimetype = "application/octet-stream";
-            string disposition = "attachment;filename=" + fileName;
+            var contentDisposition = new Microsoft.Net.Http.Headers.ContentDispositionHeaderValue("attachment");
+            contentDisposition.SetHttpFileName(fileName);
+            string disposition = contentDisposition.ToString();
 
             if ((string)context.Request.Query[ACTION_TYPE] == "View")
             {
@@ -330,7 +332,7 @@ namespace JalroTia.Middlewares
             return false;
         }
 
-        private async void LogErrorAndEndResponse(Exception ex, HttpContext context, string documentId, string fileName = null)
+        private async Task LogErrorAndEndResponse(Exception ex, HttpContext context, string documentId, string fileName = null)
         {
             string forFileName = fileName != null ? "filename = '" + fileName + "'" : "";
             log.Error(ex, "error getting data for document '" + documentId + "' " + forFileName);
