@@ -47,7 +47,7 @@ namespace JalroTia.Middlewares
             // and name "MyFlow".
             if (!string.IsNullOrEmpty(nameSpace))
             {
-                folderPath = nameSpace.Substring(0, nameSpace.LastIndexOf("/", StringComparison.Ordinal));
+                folderPath = nameSpace.LastIndexOf("/", StringComparison.Ordinal) >= 0 ? nameSpace.Substring(0, nameSpace.LastIndexOf("/", StringComparison.Ordinal)) : string.Empty;
                 flowName = nameSpace.Substring(nameSpace.LastIndexOf("/", StringComparison.Ordinal)+1);
             }
 
@@ -102,7 +102,7 @@ namespace JalroTia.Middlewares
                     }
                     else
                     {
-                        await context.Response.WriteAsync((resultConverted.ResultData[0].OutputValue)?.ToString());
+                        await context.Response.WriteAsync((resultConverted.ResultData[0].OutputValue)?.ToString() ?? string.Empty);
                     }
                 }
             }
