@@ -29,8 +29,6 @@ namespace JalroTia.Middlewares
 
         private RestAPIExecutionService restAPIExecutionService;
         private ServiceInformationService serviceInformationService;
-        private object deserializedObject;
-        private System.Xml.Serialization.XmlRootAttribute xRoot;
         private ContextHolder contextHolder;
         private static readonly TorveNor.Log log = new TorveNor.Log("RestHandlerMiddleware");
         private readonly UserContextUtilities userContextUtilities;
@@ -72,6 +70,7 @@ namespace JalroTia.Middlewares
             string methodName = Helpers.GetServiceValueFromUrl(urlPath, serviceName);
 
             string body = null;
+            object deserializedObject = null;
 
             string sessionID = (string)httpContext.Request.Query["SessionId"];
             string userId = (string)httpContext.Request.Query["userid"];
@@ -99,12 +98,12 @@ namespace JalroTia.Middlewares
             if (!string.IsNullOrEmpty(body) && !IsJson(body))
             {
                 //body is xml format
-                xRoot = new System.Xml.Serialization.XmlRootAttribute();
+                var xRoot = new System.Xml.Serialization.XmlRootAttribute();
                 xRoot.ElementName = "Parameters";
                 xRoot.IsNullable = true;
 
                 //We need to deserialize the input params.
-                System.Xml.Serialization.XmlSerializer deserializer = new System.Xml.Serialization.XmlSerializer(typeof(object), xRoot);
+                System.Xml.Serialization.XmlSerializer deserializer = TorveNor.XmlSerializerFactory.GetSerializerForTypeWithRoot(typeof(object), xRoot);
 
 
                 using (System.IO.TextReader textReader = new System.IO.StringReader(body.Replace(Environment.NewLine, "")))
@@ -219,7 +218,7 @@ namespace JalroTia.Middlewares
                         validAbstractUserContextNames.Add(context.FullName);
                     }
                     var firstMethodParameter = ServiceMethodInfo.MethodParameters.FirstOrDefault();
-                    if (!validAbstractUserContextNames.Contains(firstMethodParameter.TypeInfo.NodeInfo.FullTypeName))
+                    if (firstMethodParameter == null || !validAbstractUserContextNames.Contains(firstMethodParameter.TypeInfo.NodeInfo.FullTypeName))
                     {
                         userContext = new SystemUserContext();
                     }
