@@ -36,9 +36,11 @@ namespace RalroRel.Areas.HtmlPage.Controllers
         /// </summary>
         public string GetImageViewerSilverPartImageSRC(string folderId, string fileId)
         {
-            // The file can come back null, for example when it is empty; FileName is read next, so
-            // a null result throws.
+            // The file can come back null, for example when it is empty; a null result returns
+            // null.
             FileData fileData = DownloadContentInChunk(fileId);
+            if (fileData == null)
+                return null;
 
             Document doc = new Document()
             {
