@@ -675,8 +675,8 @@ namespace RalroRel.Areas.HtmlPage.Controllers
 
                 // Throws InvalidCastException if the parameter value is not a string. A required
                 // input with no key never reaches this line; an input that can be null and has no
-                // key throws KeyNotFoundException here.
-                string value = (string)parameters[input.Name];
+                // key gets null here.
+                string value = parameters.TryGetValue(input.Name, out object rawValue) ? (string)rawValue : null;
                 // Turns the string into the input's native type; for example, "42" becomes the int
                 // 42 when the input is an Int32. A string that cannot be converted makes
                 // ChangeType throw, and that fails the whole call.
@@ -723,9 +723,8 @@ namespace RalroRel.Areas.HtmlPage.Controllers
                         value = this.HttpContext.Request.GetValue(input.Name.Replace(" ", ""));
                     }
 
-                    // A blank value for an input that can be null is still converted. Whitespace
-                    // is passed to ChangeType, so a numeric input that can be null and receives ""
-                    // throws there instead of becoming null.
+                    // A blank value for an input that can be null becomes null, except for string
+                    // inputs, which keep the value as it was received.
                     if (string.IsNullOrWhiteSpace(value) && !input.CanBeNull)
                     {
                         // Missing required inputs are collected rather than thrown here, so the
@@ -741,7 +740,7 @@ namespace RalroRel.Areas.HtmlPage.Controllers
                         }
                         Type nativeType = type.ToNativeType();
 
-                        object convertedValue = value == null ? null : Convert.ChangeType(value, nativeType);
+                        object convertedValue = value == null || (string.IsNullOrWhiteSpace(value) && nativeType != typeof(string)) ? null : Convert.ChangeType(value, nativeType);
                         dataPairs.Add(new DataPair(input.Name, convertedValue));
                     }
                 }
@@ -768,8 +767,8 @@ namespace RalroRel.Areas.HtmlPage.Controllers
             if (!treeItem.IsElement)
             {
                 // Each folder level reuses the same request path, not one derived from the folder.
-                // Path must be non-null here, unlike in the caller, or Split throws.
-                string[] newPathArray = path.Split(',');
+                // As in the caller, a null path becomes an empty path array.
+                string[] newPathArray = path?.Split(',') ?? new string[0];
                 ContextProviderNode childPartialSnapshot = contextProviderService.GetPartialSnapshot(userContext, editingContextId, newPathArray);
                 ContextProviderNodeModel childModel = new ContextProviderNodeModel
                 {
