@@ -378,7 +378,7 @@ namespace RalroRel.Areas.HtmlPage.Controllers
             if (stateInstruction is FlowCompletedInstruction)
             {
                 var completedInstruction = (FlowCompletedInstruction)stateInstruction;
-                tileReturn = (completedInstruction.ResultData ?? new DataPair[0])[0].OutputValue as TileReturn;
+                tileReturn = (completedInstruction.ResultData ?? new DataPair[0]).FirstOrDefault()?.OutputValue as TileReturn;
             }
             return PartialView("~/Views/Shared/DisplayTemplates/TileReturn.cshtml", tileReturn ?? new TileReturn());
         }
@@ -390,7 +390,7 @@ namespace RalroRel.Areas.HtmlPage.Controllers
             if (stateInstruction is FlowCompletedInstruction)
             {
                 var completedInstruction = (FlowCompletedInstruction)stateInstruction;
-                tileReturns = (completedInstruction.ResultData ?? new DataPair[0])[0].OutputValue as TileReturn[];
+                tileReturns = (completedInstruction.ResultData ?? new DataPair[0]).FirstOrDefault()?.OutputValue as TileReturn[];
             }
             return PartialView("_TilesReturn", tileReturns ?? new TileReturn[0]);
         }
