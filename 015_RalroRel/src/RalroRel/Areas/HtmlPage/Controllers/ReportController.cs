@@ -282,6 +282,8 @@ namespace RalroRel.Areas.HtmlPage.Controllers
         public IActionResult UpdateReport([FromBody] ReportCompactModel rcm)
         {
             var commonModel = GetReportviewCommonModel(rcm);
+            if (commonModel == null)
+                return new EmptyResult();
             return View("_ReportViewerCommonView", commonModel);
         }
 
@@ -294,6 +296,8 @@ namespace RalroRel.Areas.HtmlPage.Controllers
         public IActionResult UpdateReportGridView([FromBody] ReportCompactModel rcm)
         {
             var commonModel = GetReportviewCommonModel(rcm);
+            if (commonModel == null)
+                return new EmptyResult();
             commonModel.ReportViewConfigurationModel = new ReportViewConfigurationModel(commonModel);
             return View("_ReportGridView", commonModel);
         }
@@ -306,6 +310,8 @@ namespace RalroRel.Areas.HtmlPage.Controllers
         public IActionResult RenderHierarchicalView([FromBody] ReportCompactModel rcm)
         {
             var commonModel = GetReportviewCommonModel(rcm);
+            if (commonModel == null)
+                return new EmptyResult();
             commonModel.ReportViewConfigurationModel = new ReportViewConfigurationModel(commonModel);
             return View("_ReportHierarchicalView", commonModel);
         }
@@ -440,6 +446,9 @@ namespace RalroRel.Areas.HtmlPage.Controllers
             var unGroupedSeries = chartArrayModel.IsInDesignMode && (string.IsNullOrEmpty(chartArrayModel.ReportContextId))
                 ? GetDesigntimeChartSeries()
                 : GetChartSeries(chartArrayModel);
+
+            if (unGroupedSeries == null)
+                return Json(string.Empty);
 
             var intersectionDataHolder = new List<IntersectionDataHolder>();
 
@@ -942,6 +951,10 @@ namespace RalroRel.Areas.HtmlPage.Controllers
                 reportViewResult = reportViewContext.ReportViewResult;
                 textModel.reportViewContext = reportViewContext.ContextId;
             }
+            else
+            {
+                return Content("");
+            }
 
             ViewData["outputMode"] = textModel.outputMode;
             ViewData["reportId"] = textModel.reportId;
@@ -1258,10 +1271,10 @@ namespace RalroRel.Areas.HtmlPage.Controllers
                     if (groups != null)
                     {
                         var sortsNotInGrouping = groups
-                           .SelectMany(x => sorts, (x, y) => new { x1 = x, y1 = y })
+                           .SelectMany(x => sorts ?? new string[0], (x, y) => new { x1 = x, y1 = y })
                            .Where(x => x.y1.Contains(x.x1)).Select(x => x.y1);
                         
-                        commonModel.ReportContextInfo.Configuration.Sorts = groups.Length == 0 ? sorts : sortsNotInGrouping.ToArray().Union(sorts).ToArray(); ;
+                        commonModel.ReportContextInfo.Configuration.Sorts = groups.Length == 0 ? sorts : sortsNotInGrouping.ToArray().Union(sorts ?? new string[0]).ToArray(); ;
                         commonModel.ReportContextInfo.Configuration.Groups = groups.ToArray();
                     }
                     else if (sorts != null)
