@@ -38,7 +38,11 @@ namespace RalroRel.Areas.Profile.Controllers
             var profileSession = profileSessionService.GetProfileSessionData(this.userContext, profileSessionID);
                                 
             // Max and Min throw on an empty sequence, so a session with no processor samples
-            // cannot be shown by this page.
+            // is reported as not found by this page.
+            if (profileSession.Processor == null || !profileSession.Processor.Any())
+            {
+                return NotFound();
+            }
             DateTime end = profileSession.Processor.Max((a) => a.When);
             DateTime start = profileSession.Processor.Min((a) => a.When);
             // Round-tripping through ToString and Parse yields an offset from the server's local
