@@ -57,7 +57,7 @@ namespace RalroRel.Areas.Profile.Models
                     // on the current culture.
                     str.Append(item.When);
                     str.Append("',");
-                    str.Append(cpuValue);
+                    str.Append(cpuValue.ToString(System.Globalization.CultureInfo.InvariantCulture));
                     str.Append("]");
                 }
             }  
@@ -99,7 +99,7 @@ namespace RalroRel.Areas.Profile.Models
                     if (flag)
                     {
                         string id = entry.Id;
-                        string name = entry.ProfileName;
+                        string name = entry.ProfileName?.Replace("\\", "\\\\").Replace("\"", "\\\"");
                         ProfilerType type = entry.Type;
                         if (!first)
                         {
@@ -115,7 +115,8 @@ namespace RalroRel.Areas.Profile.Models
                         str.Append("'");
                         str.Append(id);
                         str.Append("',\"");
-                        // The name is placed inside double quotes without escaping.
+                        // The name is placed inside double quotes, with its quotes and backslashes
+                        // escaped.
                         str.Append(name);
                         str.Append("\",'");
                         str.Append(type);
@@ -170,7 +171,7 @@ namespace RalroRel.Areas.Profile.Models
                 if (flag)
                 {
                     string id = entry.Id;
-                    var name = System.Net.WebUtility.UrlDecode( entry.ProfileName);
+                    var name = System.Net.WebUtility.UrlDecode( entry.ProfileName)?.Replace("\\", "\\\\").Replace("\"", "\\\"");
                     var type = entry.Type;
 
                     CalculateChildTimes(id, ProfileSession.Results, entry, ref childTime, ref hasChild, ref callCount, startDateTime, endDateTime);
