@@ -443,10 +443,9 @@ namespace RalroRel.Controllers
 
 
         }
-        [AllowAnonymous]
         public async Task<IActionResult> DisplayImageFile([FromQuery] string fname)
         {
-            FileData fData = fileReferenceService.GetFileDataWithPath(userContext ?? new SystemUserContext(), fname);
+            FileData fData = fileReferenceService.GetFileDataWithPath(userContext, fname);
             FileDataHelper.ConvertToClient(fData);
             string contentType = "application/octet-stream";
             if (MimeTypesHolder.MimeTypes.ContainsKey(fData.FileType))
@@ -618,7 +617,7 @@ namespace RalroRel.Controllers
                     return PartialView("~/Views/Action/propertygrid/propertygridview.cshtml", model);
                 }
             }
-            return null;
+            return new EmptyResult();
         }
 
         public async Task<IActionResult> ShowfiltersRTE(string reportContextId, string instanceId, string ShowRTEFilter, string callbackOfAdvancedDialog)
@@ -643,7 +642,7 @@ namespace RalroRel.Controllers
                 ViewData["OkActionName"] = "Filter";
                 return PartialView("~/Views/Action/propertygrid/propertygridview.cshtml", model);
             }
-            return null;
+            return new EmptyResult();
         }
 
         /// <summary>
