@@ -107,6 +107,10 @@ public class FolderDataController : Controller
         if (settings.ShowHomeFolder && !string.IsNullOrEmpty(account.HomeFolderID))
         {
             FolderForTree f = folderService.GetFolderForTreeById(userContext, account.HomeFolderID);
+            if (f == null)
+            {
+                return null;
+            }
             // The home folder is relabelled with the configured tasks node name and given OrderNum
             // -2 to sort ahead of folders with higher numbers.
             f.FolderName = settings.MyTasksNodeName;
@@ -148,9 +152,8 @@ public class FolderDataController : Controller
             return new JsonResult(folder);
         }
 
-        // A missing folder returns a null ActionResult, which MVC sends as an empty success
-        // response.
-        return null;
+        // A missing folder returns a JSON null, as GetMyHomeFolder does.
+        return new JsonResult(null);
     }
 
     private void SetIconUrl(IEnumerable<FolderForTree> folders)
