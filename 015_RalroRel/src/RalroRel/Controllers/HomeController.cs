@@ -200,6 +200,10 @@ namespace RalroRel.Controllers
             if (portalSettings?.ShowHomeFolder == true && currentAccount != null && !string.IsNullOrEmpty(currentAccount.HomeFolderID))
             {
                 FolderForTree homeFolderForTree = this.folderService.GetFolderForTreeById(this.userContext, currentAccount.HomeFolderID);
+                if (homeFolderForTree == null)
+                {
+                    return null;
+                }
                 homeFolderForTree.FolderName = portalSettings.MyTasksNodeName;
                 homeFolderForTree.HasSubFolders = this.folderService.HasSubFoldersInTree(this.userContext, currentAccount.HomeFolderID);
                 return homeFolderForTree;
