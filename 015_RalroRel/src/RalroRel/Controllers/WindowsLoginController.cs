@@ -27,14 +27,14 @@ namespace RalroRel.Controllers
             var userName = this.HttpContext.User.Identity.Name;
 
             this.HttpContext.Response.ContentType = "text/xml";
-            HttpContext.Response.WriteAsync("<?xml version=\"1.0\" encoding=\"ISO-8859-1\"?><decisions>");
+            HttpContext.Response.WriteAsync("<?xml version=\"1.0\" encoding=\"ISO-8859-1\"?><decisions>").GetAwaiter().GetResult();
             if (!string.IsNullOrEmpty(userName))
             {
                 var sessionid = this.DoLogin(userName);
                 // If DoLogin returns an empty string, this writes an empty sessionid element.
-                HttpContext.Response.WriteAsync("<sessionid>" + sessionid + "</sessionid>");
+                HttpContext.Response.WriteAsync("<sessionid>" + sessionid + "</sessionid>").GetAwaiter().GetResult();
             }
-            HttpContext.Response.WriteAsync("</decisions>");
+            HttpContext.Response.WriteAsync("</decisions>").GetAwaiter().GetResult();
         }
 
         /// <summary>
