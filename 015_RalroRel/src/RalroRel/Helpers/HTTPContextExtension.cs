@@ -86,7 +86,7 @@ namespace RalroRel.Helpers
             {
             string value = httpRequest.Query[key];
 
-            if (String.IsNullOrEmpty(value) && httpRequest.Method == "POST")
+            if (String.IsNullOrEmpty(value) && httpRequest.Method == "POST" && httpRequest.HasFormContentType)
                 {
                 value = httpRequest.Form[key];
                 }
