@@ -19,12 +19,13 @@ namespace RalroRel.Helpers
             }
 
         /// <summary>
-        /// Searches by name with no action context. isMainPage is passed to the engine as is, and
+        /// Searches by name with an empty action context. isMainPage is passed to the engine as is, and
         /// only the success flag is returned.
         /// </summary>
         public bool IsViewAvailable(string viewName, bool isMainPage)
             {
-            return compositeViewEngine.FindView(null, viewName, isMainPage).Success;
+            var actionContext = new ActionContext(new DefaultHttpContext(), new RouteData(), new ControllerActionDescriptor());
+            return compositeViewEngine.FindView(actionContext, viewName, isMainPage).Success;
             }
         }
     }
