@@ -89,10 +89,11 @@ namespace RalroRel.Middlewares
             {
                 PortalSettings portalSettings = portalSettingsModel.PortalSettings;
                 // Matches the type name anywhere in the text except at index 0. Processing then
-                // goes on to render the error page after setting the redirect.
+                // stops after setting the redirect.
                 if ((exception.ToString().IndexOf("InvalidUserSessionException", StringComparison.OrdinalIgnoreCase) > 0))
                 {
                     context.Response.Redirect(context.Request.GetVirtualPath() + "/Account/Logout");
+                    return;
                 }
                 ZalvoVia.Mvc.Host.Areas.HtmlPage.Models.ErrorModel errorModel = new ZalvoVia.Mvc.Host.Areas.HtmlPage.Models.ErrorModel();
                 if (typeof(System.TimeoutException).IsAssignableFrom(exception.GetType()))
