@@ -43,7 +43,6 @@ namespace RalroRel.Middlewares
                     string rangeHeader = request.Headers["Range"].ToString();
                     if (!string.IsNullOrEmpty(rangeHeader))
                     {
-                        response.StatusCode = StatusCodes.Status206PartialContent;
                         startingPosition = Convert.ToInt32(rangeHeader.Split('=', '-')[1]);
                     }
                     response.Clear();
@@ -57,18 +56,20 @@ namespace RalroRel.Middlewares
 
                     ((IDictionary<string, Microsoft.Extensions.Primitives.StringValues>)response.Headers).Add("Accept-Ranges", "bytes");
                     ((IDictionary<string, Microsoft.Extensions.Primitives.StringValues>)response.Headers).Add("ETag", string.Format("\"{0}\"", etag));
-                    ((IDictionary<string, Microsoft.Extensions.Primitives.StringValues>)response.Headers).Add("Content-Disposition", string.Format("attachment; filename=\"{0}\"",
-                        file.FileName));
+                    var contentDisposition = new Microsoft.Net.Http.Headers.ContentDispositionHeaderValue("attachment");
+                    contentDisposition.SetHttpFileName(file.FileName);
+                    ((IDictionary<string, Microsoft.Extensions.Primitives.StringValues>)response.Headers).Add("Content-Disposition", contentDisposition.ToString());
                     ((IDictionary<string, Microsoft.Extensions.Primitives.StringValues>)response.Headers).Add("Content-Length", (file.Size - startingPosition).ToString());
                     ((IDictionary<string, Microsoft.Extensions.Primitives.StringValues>)response.Headers).Add("Connection", "Keep-Alive");
                     if (startingPosition != 0)
                     {
+                        response.StatusCode = StatusCodes.Status206PartialContent;
                         ((IDictionary<string, Microsoft.Extensions.Primitives.StringValues>)response.Headers).Add("Content-Range", string.Format("bytes {0}-{1}/{2}", startingPosition,
                             file.Size - 1,
                             file.Size));
                     }
                     string extension = Path.GetExtension(file.FileName);
-                    if (extension != null)
+                    if (!string.IsNullOrEmpty(extension))
                     {
                         string resourceExtension = extension.Substring(1);
                         if (MimeTypesHolder.MimeTypes.ContainsKey(resourceExtension))
@@ -83,8 +84,12 @@ namespace RalroRel.Middlewares
             catch (Exception e)
             {
 
-                await context.Response.WriteAsync(e.Message);
-                await context.Response.WriteAsync(e.StackTrace);
+                if (!context.Response.HasStarted)
+                {
+                    context.Response.Clear();
+                    context.Response.StatusCode = StatusCodes.Status500InternalServerError;
+                    await context.Response.WriteAsync(e.Message);
+                }
             }
 
         }
