@@ -64,10 +64,10 @@ namespace RalroRel.Models.Report
 							// Union removes duplicate pairs, so group pairs equal to a cell pair
 							// appear once.
 							reportRow.Data = groupDataAsList.Union(currentRowDataPairs).ToArray();
-							// The closed row takes its id and selection from the entry that starts
-							// the next group, not from its own last entry.
-							reportRow.RowId = reportText[i].RowId;
-							reportRow.SelectionParameters = reportText[i].SelectionParameters;
+							// The closed row takes its id and selection from its own last entry,
+							// not from the entry that starts the next group.
+							reportRow.RowId = reportText[i - 1].RowId;
+							reportRow.SelectionParameters = reportText[i - 1].SelectionParameters;
 							reportRows.Add(reportRow);
 							currentRowDataPairs = new List<DataPair>();
 						}
@@ -177,6 +177,8 @@ namespace RalroRel.Models.Report
 				reportRow.Data = groupDataAsList.Union(currentRowDataPairs).ToArray();
 				reportRow.Data = groupDataAsList.Union(currentRowDataPairs).ToArray();
 
+				reportRow.RowId = reportText[reportText.Length - 1].RowId;
+				reportRow.SelectionParameters = reportText[reportText.Length - 1].SelectionParameters;
 				reportRows.Add(reportRow);
 				currentRowDataPairs = new List<DataPair>();
 			}
