@@ -120,6 +120,7 @@ namespace RalroRel
 					                            JsonSerializerSettings serializerSettings = options.PayloadSerializerSettings;
 					                            serializerSettings.ContractResolver = new DefaultContractResolver();
 					                            serializerSettings.TypeNameHandling = TypeNameHandling.Objects;
+					                            serializerSettings.SerializationBinder = new PayloadSerializationBinder();
 					                            serializerSettings.DateFormatHandling = DateFormatHandling.IsoDateFormat;
 					                            serializerSettings.ReferenceLoopHandling = ReferenceLoopHandling.Ignore;
 					                            serializerSettings.Formatting = Formatting.Indented;
@@ -155,6 +156,35 @@ namespace RalroRel
 		private static string GetLoginUri(RedirectContext<CookieAuthenticationOptions> options)
 		{
 			return options.Request.GetVirtualPath() + "/Account/Login" + new Uri( options.RedirectUri ).Query;
+		}
+
+		private sealed class PayloadSerializationBinder : DefaultSerializationBinder
+		{
+			private static readonly string[] AllowedNamespacePrefixes = { "TorveNor", "Torsanix", "RalroRel", "JalroTia", "ZalvoVia", "System.Collections.Generic" };
+
+			public override Type BindToType( string assemblyName, string typeName )
+			{
+				Type type = base.BindToType( assemblyName, typeName );
+				if ( !IsAllowedType( type ) )
+				{
+					throw new JsonSerializationException( "Type is not allowed in payload: " + typeName );
+				}
+				return type;
+			}
+
+			private static bool IsAllowedType( Type type )
+			{
+				if ( type == null )
+					return false;
+				if ( type.IsArray )
+					return IsAllowedType( type.GetElementType() );
+				if ( type.IsGenericType && !type.IsGenericTypeDefinition )
+					return IsAllowedType( type.GetGenericTypeDefinition() ) && type.GetGenericArguments().All( IsAllowedType );
+				if ( type == typeof(string) || type == typeof(object) || ( type.IsValueType && type.Namespace == "System" ) )
+					return true;
+				string ns = type.Namespace ?? string.Empty;
+				return AllowedNamespacePrefixes.Any( p => ns.StartsWith( p, StringComparison.Ordinal ) );
+			}
 		}
 		public void Configure( IApplicationBuilder app )
 		{
