@@ -76,11 +76,12 @@ namespace RalroRel.Utilities
             var displosableLayoutProperties = html.GetDisplosableLayoutProperties();
             if (displosableLayoutProperties != null)
             {
-                // ToDictionary throws ArgumentException when both sources hold the same key. The
-                // scoped properties do not override ViewData entries with the same key.
+                // When both sources hold the same key, the scoped property overrides the
+                // ViewData entry with the same key.
                 layoutProperties = layoutProperties
                     .Concat(displosableLayoutProperties)
-                    .ToDictionary(k => k.Key, v => v.Value);
+                    .GroupBy(k => k.Key)
+                    .ToDictionary(g => g.Key, g => g.Last().Value);
             }
 
             return layoutProperties;
