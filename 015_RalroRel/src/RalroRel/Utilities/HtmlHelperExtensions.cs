@@ -247,11 +247,11 @@ namespace RalroRel.Utilities
                     var redPart = Convert.ToInt32(colorName.Substring(3, 2), 16);
                     var greenPart = Convert.ToInt32(colorName.Substring(5, 2), 16);
                     var bluePart = Convert.ToInt32(colorName.Substring(7, 2), 16);
-                    svg += String.Format("<stop offset=\"100%\" style=\"stop-color:{0};stop-opacity:{1}\"/>", String.Format("rgba({0},{1},{2},{3})", redPart, greenPart, bluePart, percent.ToString("0.00")), percent.ToString("0.00"));
+                    svg += String.Format("<stop offset=\"100%\" style=\"stop-color:{0};stop-opacity:{1}\"/>", String.Format("rgb({0},{1},{2})", redPart, greenPart, bluePart), percent.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture));
                 }
                 else
                 {
-                    svg += String.Format("<stop offset=\"100%\" style=\"stop-color:{0};stop-opacity:{1}\"/>", colorName, percent.ToString("0.00"));
+                    svg += String.Format("<stop offset=\"100%\" style=\"stop-color:{0};stop-opacity:{1}\"/>", colorName, percent.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture));
                 }
                 svg += "</linearGradient>";
                 return svg;
@@ -274,7 +274,7 @@ namespace RalroRel.Utilities
             {
                     var color = ColorTranslator.FromHtml(colorName);
                     double percent = 0.00392156862745098 * color.A;
-                    colorName = String.Format("rgba({0},{1},{2},{3})", color.R, color.G, color.B, percent);
+                    colorName = String.Format(System.Globalization.CultureInfo.InvariantCulture, "rgba({0},{1},{2},{3})", color.R, color.G, color.B, percent);
             }
             else
             {
@@ -303,7 +303,7 @@ namespace RalroRel.Utilities
                 foreach (var gradient in designerGradients)
                 {
                     gradientWithColors += String.Format(",{0} {1}%", GetRGBAColorForGradient(gradient.Color), Math.Round((gradient.Offset * 100), 0));
-                    gradientWithColorsForWebkitGradient += String.Format(",color-stop({1},{0})", GetRGBAColorForGradient(gradient.Color),
+                    gradientWithColorsForWebkitGradient += String.Format(System.Globalization.CultureInfo.InvariantCulture, ",color-stop({1},{0})", GetRGBAColorForGradient(gradient.Color),
                                                                    Math.Round(gradient.Offset, 2));
                     count++;
                 }
