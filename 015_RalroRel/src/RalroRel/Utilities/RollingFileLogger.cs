@@ -69,7 +69,9 @@ namespace RalroRel.Utilities
 			
 			sb.Append (Environment.NewLine);
 
-			writer.Write(sb);
+			lock (writer) {
+				writer.Write(sb);
+			}
 		}
 
 		public bool IsEnabled (LogLevel logLevel)
