@@ -162,7 +162,7 @@ namespace RalroRel.Utils
             {
                 command.AppendFormat("{0} {1} ", "Create", serviceName);
             }
-            string binPathWithInstance = binPath + " --service --instance " + instanceName;
+            string binPathWithInstance = "\\\"" + binPath + "\\\" --service --instance " + instanceName;
             command.AppendFormat("binPath= \"{0}\" ", binPathWithInstance);
             command.AppendFormat("displayName= \"{0}\"  ", serviceName);
             command.Append("start= \"auto\"  ");
@@ -201,6 +201,7 @@ namespace RalroRel.Utils
             catch (Exception ex)
             {
                 log.Error(ex, ex.Message);
+                throw;
             }
         }
 
