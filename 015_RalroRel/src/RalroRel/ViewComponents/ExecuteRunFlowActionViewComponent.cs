@@ -68,13 +68,13 @@ namespace RalroRel.ViewComponents
             {
                 string flowId = (string)parameters["flowId"];
                 var requiredInputs = this.flowExecutionService.GetFlowInputsOnly(context, flowId);
-                // With flowId present, flowTrackingId starts the flow under that id, but the
-                // instruction is not rendered here. Control falls through the else-if chain to the
-                // no-input start at the end.
+                // With flowId present, flowTrackingId starts the flow under that id and the
+                // instruction is rendered here.
                 if (parameters.ContainsKey("flowTrackingId"))
                 {
                     string trackingId = (string)parameters["flowTrackingId"];
                     instruction = this.flowExecutionService.StartFlowWithTrackingId(context, flowId, trackingId);
+                    return OnReceiveResult(instruction, instanceID);
                 }
                 else if (parameters.ContainsKey("InputsFromParameters") && ((bool)parameters["InputsFromParameters"] == false || ((flowData = RalroRel.Areas.HtmlPage.Controllers.FormController.GetInputsFromParameters(requiredInputs, parameters)).Length == requiredInputs.Length)))
                 {
@@ -179,7 +179,7 @@ namespace RalroRel.ViewComponents
                     }
                 }
 
-                // Reached when the flow has no inputs, or after a tracking-id start. All
+                // Reached when the flow has no inputs. All
                 // parameters are sent as named data.
                 return await this.StartFlowWithData(context, flowId, instanceID, parameters.ToDataPairArray());
             }
@@ -202,7 +202,7 @@ namespace RalroRel.ViewComponents
                     string stepTrackingId = parameters.ContainsKey("stepTrackingId") ? (string)parameters["stepTrackingId"] : string.Empty;
                     var restartInstruction = flowExecutionService.RestartAtStep(context, flowTrackingId, stepTrackingId);
                     // A null instruction renders nothing instead of a form.
-                    if (restartInstruction == null) return null;
+                    if (restartInstruction == null) return Content(string.Empty);
                     return OnReceiveResult(restartInstruction, instanceID);
                 }
             }
@@ -212,7 +212,7 @@ namespace RalroRel.ViewComponents
                 instruction = this.formService.GetCurrentInstructions(context, flowTrackingId);
                 if (instruction == null)
                 {
-                    return null;
+                    return Content(string.Empty);
                 }
                 return OnReceiveResult(instruction, instanceID);
             }
