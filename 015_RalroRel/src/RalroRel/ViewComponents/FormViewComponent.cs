@@ -95,6 +95,7 @@ namespace RalroRel.ViewComponents
                 {
                     string trackingId = (string)parameters["flowTrackingId"];
                     result = service.StartFlowWithTrackingId(userContext, flowId, trackingId);
+                    return OnReceiveResult(result, instanceID);
                 }
                 else
                 {
@@ -108,8 +109,8 @@ namespace RalroRel.ViewComponents
                         dataDescriptions.Length))
                     {
                         // Inside this else-branch "flowTrackingId" was already ruled out, so the
-                        // tracking-id path here is never reached. StartFlowWithData always
-                        // receives the whole parameter dictionary, not the converted pairs.
+                        // tracking-id path here is never reached. StartFlowWithData receives the
+                        // converted pairs when the flag is true, else the whole parameter dictionary.
                         if (parameters.ContainsKey("flowTrackingId"))
                         {
                             string trackingId = (string) parameters["flowTrackingId"];
@@ -117,7 +118,7 @@ namespace RalroRel.ViewComponents
                         }
                         else
                         {
-                            result = service.StartFlowWithData(userContext, flowId, parameters.ToDataPairArray() ?? new DataPair[0]);
+                            result = service.StartFlowWithData(userContext, flowId, dataPairs ?? parameters.ToDataPairArray() ?? new DataPair[0]);
                         }
 
                         return OnReceiveResult(result, instanceID);
@@ -205,25 +206,18 @@ namespace RalroRel.ViewComponents
 
                         // The && operators bind tighter than ||. This matches exactly one of
                         // FolderId or PageName with one input, or both with two inputs. In the
-                        // one-input case, the indexers for the absent key still run.
+                        // one-input case, only the present key is passed.
                         if (hasFolderIdInputs ^ hasPageNameInputs
                             && dataDescriptions.Length == 1
                             || hasFolderIdInputs && hasPageNameInputs
                             && dataDescriptions.Length == 2)
                         {
-                            DataPair[] flowData = new DataPair[]
-                            {
-                                new DataPair()
-                                {
-                                    Name = Parameter_FolderId,
-                                    OutputValue = parameters[Parameter_FolderId],
-                                },
-                                new DataPair()
-                                {
-                                    Name = Parameter_PageName,
-                                    OutputValue = parameters[Parameter_PageName],
-                                },
-                            };
+                            var flowDataList = new List<DataPair>();
+                            if (hasFolderIdInputs)
+                                flowDataList.Add(new DataPair() { Name = Parameter_FolderId, OutputValue = parameters[Parameter_FolderId] });
+                            if (hasPageNameInputs)
+                                flowDataList.Add(new DataPair() { Name = Parameter_PageName, OutputValue = parameters[Parameter_PageName] });
+                            DataPair[] flowData = flowDataList.ToArray();
                             result = service.StartFlowWithData(userContext, flowId, flowData);
 
                             return OnReceiveResult(result, instanceID);
@@ -283,7 +277,7 @@ namespace RalroRel.ViewComponents
                     var instructions = service.RestartAtStep(userContext, flowId, stepTrackingId);
                     // A null instruction renders nothing instead of throwing.
                     if (instructions == null)
-                        return null;
+                        return Content(string.Empty);
                     return OnReceiveResult(instructions, instanceID);
                 }
             }
@@ -295,7 +289,7 @@ namespace RalroRel.ViewComponents
                 var trackingId = (string)parameters["flowTrackingId"];
                 var instruction = this._formService.GetCurrentInstructions(userContext, trackingId);
                 if (instruction == null)
-                    return null;
+                    return Content(string.Empty);
 
                 return OnReceiveResult(instruction, instanceID);
             }
@@ -305,7 +299,7 @@ namespace RalroRel.ViewComponents
 		/// <summary>
 		/// Converts string request parameters to each input's native type using Convert.ChangeType.
 		/// Conversion stops at the first required input that has no parameter, so the result can be
-		/// shorter than the inputs array. A missing optional key throws at the indexer.
+		/// shorter than the inputs array. A missing optional key yields null.
 		/// </summary>
 		private DataPair[] GetInputsFromParameters(DataDescription[] flowInputs, Dictionary<string, object> parameters)
 		{
@@ -325,7 +319,7 @@ namespace RalroRel.ViewComponents
 					throw new Exception($"input from parameters must be a simple type input. Input Type = '{flowInput.Type.Name}'");
 				}
 				Type nativeType = dnt.ToNativeType();
-                string parameterString = (string) parameters[flowInput.Name];
+                string parameterString = parameters.ContainsKey(flowInput.Name) ? (string) parameters[flowInput.Name] : null;
 				object parameter = parameterString == null ? null : Convert.ChangeType(parameterString, nativeType);
 
 				pairs.Add(new DataPair() { Name = flowInput.Name, OutputValue = parameter });
