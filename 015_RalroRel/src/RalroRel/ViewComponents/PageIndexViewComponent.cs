@@ -48,11 +48,12 @@ namespace RalroRel.ViewComponents
 		    pageDataArray = System.Linq.Enumerable.ToArray<TorveNor.ServiceLayer.Services.Folder.ViewPageData>(System.Linq.Enumerable.OrderBy<TorveNor.ServiceLayer.Services.Folder.ViewPageData, int>(System.Linq.Enumerable.Where<TorveNor.ServiceLayer.Services.Folder.ViewPageData>(pageDataArray, s => System.Linq.Enumerable.Contains<TorveNor.ServiceLayer.Services.Folder.DisplayType>(s.DisplayType, userContext.DisplayType)), p => p.Order));
 		    ViewPageData viewPageData;
 
-		    // With no page name resolved, the first page is used. This throws when the filtered
-		    // list is empty.
+		    // With no page name resolved, the first page is used. When the filtered list is
+		    // empty, viewPageData and pageName stay null.
 		    if (pageName == null)
 		    {
-			    viewPageData = System.Linq.Enumerable.First<TorveNor.ServiceLayer.Services.Folder.ViewPageData>(pageDataArray);
+			    viewPageData = System.Linq.Enumerable.FirstOrDefault<TorveNor.ServiceLayer.Services.Folder.ViewPageData>(pageDataArray);
+			    if (viewPageData != null)
 				    pageName = Helpers.Helpers.GetDecodedPageName(Helpers.Helpers.DecodeStyleAndScriptTag(viewPageData.ViewPageName));
 		    }
 		    else
