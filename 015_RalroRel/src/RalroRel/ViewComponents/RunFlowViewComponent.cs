@@ -144,7 +144,7 @@ namespace RalroRel.ViewComponents
                     rawValue = HttpContext.Request.Query[flowInput.Name.Replace(" ", "")];
                 }
 
-                // A blank value for a nullable input still passes through and is converted below;
+                // A blank value for a nullable input still passes through and is handled below;
                 // only non-nullable inputs are reported as missing.
                 if (string.IsNullOrWhiteSpace(rawValue) && !flowInput.CanBeNull)
                 {
@@ -162,8 +162,8 @@ namespace RalroRel.ViewComponents
                 }
 
                 // Convert.ChangeType throws on text that doesn't parse, for example "abc" for an
-                // integer input; whitespace-only text also reaches this conversion.
-                dataPairsFromRequestParameters.Add(new DataPair(flowInput.Name, rawValue == null ? null : Convert.ChangeType(rawValue, nativeType.ToNativeType())));
+                // integer input; blank text for a non-text input is passed as null.
+                dataPairsFromRequestParameters.Add(new DataPair(flowInput.Name, (rawValue == null || (string.IsNullOrWhiteSpace(rawValue) && nativeType.ToNativeType() != typeof(string))) ? null : Convert.ChangeType(rawValue, nativeType.ToNativeType())));
             }
 
             missingInputs = missingRequiredInputs.ToArray();
