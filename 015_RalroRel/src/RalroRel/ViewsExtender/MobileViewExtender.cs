@@ -49,9 +49,9 @@ namespace RalroRel.ViewsExtender
 
 		public void PopulateValues(ViewLocationExpanderContext context)
 		{
-			// Copying the route value into the expander values makes view lookups cache separately
+			// Copying the device kind into the expander values makes view lookups cache separately
 			// for each value.
-			context.Values[ValueKey] = context.ActionContext.RouteData.Values[ValueKey]?.ToString();
+			context.Values[ValueKey] = deviceUtilities.IsMobileOrMobileTablet().ToString();
 		}
 	}
 }
