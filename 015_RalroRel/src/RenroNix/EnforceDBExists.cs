@@ -110,6 +110,7 @@ namespace RenroNix
 
             using (var conn = new NpgsqlConnection(builder.ConnectionString))
             {
+                bool creating = false;
                 try
                 {
                     LogConstants.BOOT_INIT.Error("Opening connection and testing to see if "+dbName+ " exists.");
@@ -122,6 +123,7 @@ namespace RenroNix
                         LogConstants.BOOT_INIT.Error("Database does not exist and needs to be created using the credentials on the connection string.");
                         try
                         {
+                            creating = true;
                             CreateDatabase(dbDriver, conn, dbName);
                             return true;
                         }
@@ -132,7 +134,7 @@ namespace RenroNix
                         }
                     }
                 }
-                catch (Exception ex)
+                catch (Exception ex) when (!creating)
                 {
                     // A failure to open the server-level connection is logged and not rethrown,
                     // and the method returns false.
