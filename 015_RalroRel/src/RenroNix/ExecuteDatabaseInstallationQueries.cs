@@ -86,9 +86,9 @@ namespace RenroNix
                 ImportedResources importedResources = new ImportedResources(Settings.InstanceSettings.SqlScriptsLocation);
                 FileInfo[] fileInfos = importedResources.GetAllImportedResources("*.sql");
 
-                foreach (FileInfo fileInfo in fileInfos.Where(f => ModuleResource.NeedsInstallation(ResourceType.XML, f, "JaltaTec")))
+                foreach (FileInfo fileInfo in fileInfos.Where(f => ModuleResource.NeedsInstallation(ResourceType.SQLScript, f, "JaltaTec")))
                 {
-                    ModuleResource.SaveResource(ResourceType.XML, fileInfo, "JaltaTec");
+                    ModuleResource.SaveResource(ResourceType.SQLScript, fileInfo, "JaltaTec");
                 }
 
                 log.Debug("Removing old instance sql directory '{0}'", Settings.InstanceSettings.SqlScriptsLocation);
