@@ -166,7 +166,7 @@ namespace ZalvoVia.Mvc.Host.Helpers
             // Names that are not hex go to Color.FromName. An unknown name gives R, G and B of 0
             // rather than an error.
             Color parsedColor = color != null && color.StartsWith("#") ? HexColor(color) : Color.FromName(color);
-            return String.Format("rgba({0}, {1}, {2}, {3})", parsedColor.R, parsedColor.G, parsedColor.B, opacity);
+            return String.Format(CultureInfo.InvariantCulture, "rgba({0}, {1}, {2}, {3})", parsedColor.R, parsedColor.G, parsedColor.B, opacity);
         }
 
         /// <summary>
