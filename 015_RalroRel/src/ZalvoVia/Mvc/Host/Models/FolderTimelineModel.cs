@@ -286,7 +286,7 @@ namespace ZalvoVia.Mvc.Host.Models
 						}
 					}
 				}
-				else
+				else if (!processedActionIds.Contains(action.Id))
 				{
 					processedActionIds.Add(action.Id);
 					buttonToAdd = new TimlineLinkActionButton(EntityId, FullTypeName, action);
