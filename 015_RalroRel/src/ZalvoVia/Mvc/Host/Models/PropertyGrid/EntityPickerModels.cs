@@ -184,6 +184,7 @@ namespace ZalvoVia.Mvc.Host.Models.PropertyGrid
 
         public DecisionsTypePickerModel(EntityTypeInfo[] types, string[] filterNames, EntityPickerSettings settings, Dictionary<string, string> userDefinedTypeFoldersInfo) : base(types, filterNames, settings)
         {
+            ShortTypeName = GetType().Name;
             UserDefinedTypeFolders = userDefinedTypeFoldersInfo;
         }
     }
