@@ -42,12 +42,12 @@ namespace ZalvoVia.Mvc.Host.Models
         }
 
         /// <summary>
-        /// Unlike the other constructors, this one reads rvsp's fields without a null check, so a
-        /// null part gets past the first line and then throws when the configuration is built.
+        /// A null part is replaced by a default viewer part on the first line, and that part's
+        /// fields are then read when the configuration is built.
         /// </summary>
         public ReportContextInfo(ReportViewerPart rvsp)
         {
-            ReportViewerSilverPart = (rvsp == null ? new ReportViewerPart() : rvsp);
+            ReportViewerSilverPart = rvsp = (rvsp == null ? new ReportViewerPart() : rvsp);
             ReportViewContext = new ReportViewContext
             {
                 Configuration = new ReportViewConfiguration()
