@@ -232,9 +232,9 @@ namespace ZalvoVia.Mvc.Host.Models
             List<string> sorting = new List<string>();
             if (model.ReportContextInfo.ReportViewContext.Configuration != null)
             {
-                // Throws if the model was built without a ReportViewerPart, since ReportViewerPart
-                // is read without a null check.
-                if (model.ReportViewerPart.AllowGrouping)
+                // Grouping applies only when the model was built with a ReportViewerPart that
+                // allows it.
+                if (model.ReportViewerPart != null && model.ReportViewerPart.AllowGrouping)
                 {
                     string[] groups = model.ReportContextInfo.ReportViewContext.Configuration.Groups ?? new string[0];
                     for (int i = 0; i < groups.Length; i++)
