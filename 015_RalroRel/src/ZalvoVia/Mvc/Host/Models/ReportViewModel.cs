@@ -140,7 +140,7 @@ namespace ZalvoVia.Mvc.Host.Models
             var reportViewContext = ReportViewContext ?? (IsGridViewEnabled
                 ? ((!String.IsNullOrWhiteSpace(contextID) && !IsDrillForChart)
                     ? _service.UpdateReportViewInfo(userContext, contextID, config, 0,
-                        ReportTextOutputType.MediaEntity)
+                        ReportTextOutputType.ExcelEntity)
                     : (ReportID != null
                         ? _service.BuildReportViewInfo(userContext, ReportID, FolderId, null, null, config, 0,
                             ReportTextOutputType.ExcelEntity)
