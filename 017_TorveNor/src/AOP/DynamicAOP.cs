@@ -110,6 +110,9 @@ namespace TorveNor.AOP
 
             IMessage result = this.next.SyncProcessMessage(msg);
 
+            IConstructionReturnMessage constructionResult = result as IConstructionReturnMessage;
+            if (constructionResult != null) this.target = constructionResult.ReturnValue as BaseDynamicAspectObject;
+
             AspectProxyFactory.CallStack--;
 
             if (method != null)
