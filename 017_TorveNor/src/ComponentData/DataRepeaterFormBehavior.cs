@@ -115,13 +115,12 @@ namespace TorveNor.ComponentData
             }
           }
         }
-        // The selected-item name of a list is checked the same way; it is not tested for null
-        // before StartsWith.
+        // The selected-item name of a list is checked the same way once it has been set.
         if (component is ListBase<object> listBase)
         {
           string selectedDataName = listBase.SelectedItemDataName;
           string str2 = "SelectedItemDataName";
-          if (!stringList.Contains(selectedDataName) && !selectedDataName.StartsWith("Form Data"))
+          if (selectedDataName != null && !stringList.Contains(selectedDataName) && !selectedDataName.StartsWith("Form Data"))
           {
             source.Add(new ValidationIssue((object) component, selectedDataName + " is not valid, you must set data on input type for repeater", "", BreakLevel.Fatal, str2));
             stringList.Add(selectedDataName);
