@@ -263,9 +263,9 @@ namespace TorveNor.ComponentData
 					FormInfoValidationIssue[] issues = surface.CustomValidationsByRuleorFlowName[FormRuleId];
 					if (issues == null)
 						return null;
-					// Only the first stored entry for this control is returned, though SetValue
+					// Only the latest stored entry for this control is returned, since SetValue
 					// may have appended several.
-					FormInfoValidationIssue issue = issues.FirstOrDefault(s => s.ComponentID == ComponentId);
+					FormInfoValidationIssue issue = issues.LastOrDefault(s => s.ComponentID == ComponentId);
 					return issue?.ValidationIssues?.Select(s => new FormControlValidationIssue(s));
 				}
 				case CONTROL_INITIALVALUE_KEY:
@@ -394,9 +394,9 @@ namespace TorveNor.ComponentData
 					}
 					// Issues are cleared for this control under every rule key, not only
 					// FormRuleId, with one clear event per removed entry.
-					foreach (var r in surface.CustomValidationsByRuleorFlowName)
+					foreach (var r in surface.CustomValidationsByRuleorFlowName.ToList())
 					{
-						var fis = r.Value.Where(s => s.ComponentID == componentId);
+						var fis = r.Value.Where(s => s.ComponentID == componentId).ToArray();
 						if (fis != null && fis.Any())
 						{
 							foreach (var fi in fis)
@@ -408,8 +408,8 @@ namespace TorveNor.ComponentData
 									                 SurfaceId = surfaceId,
 									                 ParentComponentId = parentComponentId
 								                 });
-								r.Value.Remove(fi);
 							}
+							surface.CustomValidationsByRuleorFlowName[r.Key] = r.Value.Where(s => s.ComponentID != componentId).ToArray();
 						}
 					}
 						
