@@ -40,12 +40,12 @@ public class CssAttribute
         string value = tokens[ 1 ].Trim();
 
         bool major = false;
-        // Detection ignores case. The lowercase marker is removed from the value and reported
+        // Detection ignores case. The marker, in any case, is removed from the value and reported
         // through Important instead.
         if ( value.IndexOf( "!important", System.StringComparison.CurrentCultureIgnoreCase ) != -1 )
         {
             major = true;
-            value = value.Replace( "!important", "" ).Trim();
+            value = value.Replace( "!important", "", System.StringComparison.CurrentCultureIgnoreCase ).Trim();
         }
 
         return new CssAttribute
