@@ -25,14 +25,16 @@ namespace CyroTec.Data.DataStore
                 #region Singleton
         
         /// <summary>
-        /// One DataStore per name for the whole process. This dictionary is unsynchronised, so two
-        /// threads opening the same name at once may each create a store.
+        /// One DataStore per name for the whole process. Access to this dictionary is locked, so
+        /// two threads opening the same name at once share one store.
         /// </summary>
         private static Dictionary<string, object> sharedDataStores = new Dictionary<string, object>();
 
         public static DataStore<T> GetShared(string name, TimeSpan garbageCollectTimespan, TimeSpan objectRetentionTimespan, IDataStoreIndexDefinition[] indexDef = null, IDataStoreSeralizer<T> seralizer = null)
         {
             object ds;
+            lock (sharedDataStores)
+            {
             if (sharedDataStores.TryGetValue(name, out ds))
                 return (DataStore<T>)ds;
 
@@ -46,7 +48,7 @@ namespace CyroTec.Data.DataStore
                 // Each server has its own file, named by its server id, inside the shared store's
                 // folder.
                 DataStore<T> store = new DataStore<T>(Path.Combine(path, PlatformServer.GetMe().PlatformServerId + ".data"), garbageCollectTimespan,
-                    objectRetentionTimespan, indexDef, null);
+                    objectRetentionTimespan, indexDef, seralizer);
                 store.shareName = name;
                 sharedDataStores[name] = store;
                 return store;
@@ -57,6 +59,7 @@ namespace CyroTec.Data.DataStore
                 // check for null.
                 new Log("Data Store").WarnFilteredForDuplicates("Could not open data store " + name);
                 return null;
+            }
             }
         }
 
@@ -176,7 +179,7 @@ namespace CyroTec.Data.DataStore
                             try
                             {
                                 // this will try to deserialize the object - if it fails, something is wrong
-                                if (FetchInternal(lastItem.Key) == null)
+                                if (FetchInternal(lastItem.Key, true) == null)
                                     needsDelete = true;
                             }
                             catch
@@ -326,17 +329,17 @@ namespace CyroTec.Data.DataStore
         public void Lock(string key, DateTime nextStateTime, StorageState nextState, bool wait = false)
         {
             if (wait)
-                RequestOperation(new DeleteItem<T>(key));
+                RequestOperation(new SetStorageState<T>(key, StorageState.Locked, nextState, nextStateTime));
             else
-                RequestOperationAsync(new DeleteItem<T>(key));
+                RequestOperationAsync(new SetStorageState<T>(key, StorageState.Locked, nextState, nextStateTime));
         }
 
         public void UnLock(string key, bool wait = false)
         {
             if (wait)
-                RequestOperation(new DeleteItem<T>(key));
+                RequestOperation(new SetStorageState<T>(key, StorageState.Current));
             else
-                RequestOperationAsync(new DeleteItem<T>(key));
+                RequestOperationAsync(new SetStorageState<T>(key, StorageState.Current));
         }
 
         public T Fetch(string key)
@@ -736,6 +739,8 @@ namespace CyroTec.Data.DataStore
                 catch (IOException e)
                 {
                     log.Warn("Issues Moving/Packing the the Data Store", e);
+                    if (!File.Exists(fileName) && File.Exists(fileName + ".packed"))
+                        File.Copy(fileName + ".packed", fileName);
                 }
                 // The file is reopened even if the moves failed, so later writes find an open
                 // stream.
