@@ -101,6 +101,9 @@ namespace CyroTec.Data.DataStore
 			List<DataPair> foundIndexes = new List<DataPair>();
 			foreach (var indDef in definitions)
 			{
+				// Stop when the stored data holds no further full value
+				if (pos + indDef.Size > data.Length)
+					break;
 				foundIndexes.Add(new DataPair(indDef.Name, indDef.FromByteArray(GetBytes(data, pos, indDef.Size))));
 				pos += indDef.Size;
 				// Bail if we're at the end
