@@ -53,21 +53,21 @@ namespace CyroTec.Data.DataStore
         }
 
 		/// <summary>
-		/// Returns a double, not a decimal, so callers get a different boxed type than the
+		/// Returns a decimal, so callers get the same boxed type as the
 		/// dictionary key type.
 		/// </summary>
 		public override object FromByteArray(byte[] bytes)
 		{
-			return BitConverter.ToDouble(bytes, 0);
+			return (decimal)BitConverter.ToDouble(bytes, 0);
 		}
 
 		/// <summary>
-		/// The value must be a boxed double here, because unboxing a boxed decimal to double
-		/// throws.
+		/// The value may be a boxed decimal or double; it is converted to double
+		/// for storage.
 		/// </summary>
 		public override byte[] ToByteArray(object value)
 		{
-			return BitConverter.GetBytes((double)value);
+			return BitConverter.GetBytes(Convert.ToDouble(value));
 		}
         public override void SetValidityChecker(IIndexDictionaryItemValidity checker)
         {
