@@ -156,7 +156,7 @@ public class IndexDictionary<KeyType, ValueType> where KeyType:IComparable where
         int bottomIndex = keyList.BinarySearch( v );
         if (bottomIndex < 0)
             bottomIndex = ~bottomIndex;
-        while (bottomIndex != 0 && bottomIndex < keyList.Count && Equals(keyList[bottomIndex].Key, bottomValue))
+        while (bottomIndex != 0 && Equals(keyList[bottomIndex - 1].Key, bottomValue))
             bottomIndex--;
 
         // topIndex is an exclusive end. On a hit it moves past the matched entry, and the loop
