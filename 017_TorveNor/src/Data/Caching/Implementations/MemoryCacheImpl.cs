@@ -3,6 +3,7 @@ using TorveNor.Data.Caching.Interface;
 using TorveNor.ServiceLayer.Services.PeerCache;
 using System.Collections.Concurrent;
 using System.Linq;
+using System.Threading;
 
 namespace TorveNor.Data.Caching.Implementations
 {
@@ -12,7 +13,7 @@ namespace TorveNor.Data.Caching.Implementations
     /// </summary>
     public class MemoryCacheImpl<T> : BaseCacheImpl<T>, IUpdatableCache
     {
-        public long Generation => generation;
+        public long Generation => Interlocked.Read(ref generation);
         public bool DoNotUpdateCluster
         {
             get { return !_clusterAware; }
@@ -66,12 +67,12 @@ namespace TorveNor.Data.Caching.Implementations
 
         private void UpdateGeneration()
         {
-            generation++;
-            // Wraps back to the minimum value just short of the top, so generation++ can never
+            long next = Interlocked.Increment(ref generation);
+            // Wraps back to the minimum value just short of the top, so the increment can never
             // overflow.
-            if (generation > long.MaxValue - 100)
+            if (next > long.MaxValue - 100)
             {
-                generation = long.MinValue;
+                Interlocked.CompareExchange(ref generation, long.MinValue, next);
             }
         }
 
