@@ -44,6 +44,12 @@ namespace TorveNor.Data.Caching.Interface
 
             foreach (var x in everything)
             {
+                // this unregisters the subscription to the bus. 
+                if (x.Item2 is IUpdatableCache)
+                {
+                    (x.Item2 as IUpdatableCache).Unregister();
+                }
+
                 // if we own ther ones that we own. 
                 if (x.Item2 is ICacheOwner)
                 {
