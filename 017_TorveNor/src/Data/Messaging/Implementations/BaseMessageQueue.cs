@@ -100,20 +100,12 @@ namespace TorveNor.Data.Messaging.Implementations
         /// <param name="handler">The handler.</param>
         public void AddMessageListener(IMessagePickupHandler handler)
         {
-            IMessagePickupHandler[] currentListener = null;
-            if (listeners.TryGetValue(this.Name, out currentListener))
-            {
-                // The array is copied and replaced rather than changed in place, so readers
-                // holding the old array never see it change. The read and write are separate
-                // steps, so two concurrent adds on one name can lose one handler.
-                List<IMessagePickupHandler> handlerList = currentListener.ToList();
-                handlerList.Add(handler);
-                listeners[this.Name] = handlerList.ToArray();
-            }
-            else
-            {
-                listeners[this.Name] = new IMessagePickupHandler[] { handler };
-            }
+            // The array is copied and replaced rather than changed in place, so readers
+            // holding the old array never see it change. The replacement is atomic, so
+            // concurrent adds on one name keep every handler.
+            listeners.AddOrUpdate(this.Name,
+                new IMessagePickupHandler[] { handler },
+                (key, currentListener) => currentListener.Concat(new[] { handler }).ToArray());
 
             // Registering as a listener also offers the handler a message or a place in the
             // waiting stack.
@@ -133,6 +125,14 @@ namespace TorveNor.Data.Messaging.Implementations
                 // Removes only the first matching entry; a handler added twice stays listed once.
                 handlerList.Remove(handler);
                 listeners[this.Name] = handlerList.ToArray();
+            }
+
+            // A handler parked while waiting for a message leaves the waiting stack too.
+            IMessagePickupHandler[] stillWaiting = this.HandlersInWaiting.Where(h => !object.Equals(h, handler)).Reverse().ToArray();
+            this.HandlersInWaiting.Clear();
+            foreach (IMessagePickupHandler waiting in stillWaiting)
+            {
+                this.HandlersInWaiting.Push(waiting);
             }
         }
 
