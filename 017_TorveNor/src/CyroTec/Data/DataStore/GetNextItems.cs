@@ -22,13 +22,17 @@ public class GetNextItems<T> : AbstractDataStoreTransaction<T>
 
     public override void Apply( DataStore<T> store )
     {
-        var nextItems = _byAddDate ? store.GetNextByAddOrderInternal( after, maxNumber ) : store.GetNextByModifyOrderInternal( after, maxNumber );
+        // maxNumber counts the items fetched, not index entries, so entries of deleted or expired
+        // items do not use it up.
+        var nextItems = _byAddDate ? store.GetNextByAddOrderInternal( after, -1 ) : store.GetNextByModifyOrderInternal( after, -1 );
         List<T> r = new();
         List<string> keys = new();
         // Keys that fetch as null are dropped from both lists, so Keys[i] always belongs to
         // Results[i].
         foreach ( string nk in nextItems )
         {
+            if (maxNumber != -1 && r.Count >= maxNumber)
+                break;
             var item = store.FetchInternal( nk, false );
             if (item != null)
             {

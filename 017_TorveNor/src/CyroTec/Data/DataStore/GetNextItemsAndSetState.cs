@@ -21,7 +21,7 @@ public class GetNextItemsAndSetState<T> : GetNextItems<T>
         base.Apply( store );
         foreach(string key in this.Keys)
         {
-            store.SetCurrentAndFutureStorageState( key, this.state, this.nextState, this.nextStateTime, false );
+            store.SetCurrentAndFutureStorageStateInternal( key, this.state, this.nextState, this.nextStateTime, false );
         }
     }
 }

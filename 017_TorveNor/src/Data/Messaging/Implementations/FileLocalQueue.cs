@@ -337,8 +337,9 @@ namespace TorveNor.Data.Messaging.Implementations
 
 
         /// <summary>
-        /// Takes the first eligible item starting from add order 0, with no upper bound (-1), and
-        /// uses only the first one. Every call gets a new LeaseId, even when it only peeks.
+        /// Takes the first eligible item starting from add order 0. Lock and pop ask for one item;
+        /// peek has no upper bound (-1) and uses only the first one. Every call gets a new LeaseId,
+        /// even when it only peeks.
         /// </summary>
         private MessageQueueMessage TryToGetMessage(string handlerId, MessageFetchType messageFetchType)
         {
@@ -352,7 +353,7 @@ namespace TorveNor.Data.Messaging.Implementations
             {
                 messageQueueMessage = this.storage
                     .GetNextByAddOrderAndSetState(0,
-                        StorageState.Locked, StorageState.Current, DateTime.Now.Add(TimeSpan.FromSeconds(this.q.Config.LeaseTimeInSeconds)), -1)?.FirstOrDefault();
+                        StorageState.Locked, StorageState.Current, DateTime.Now.Add(TimeSpan.FromSeconds(this.q.Config.LeaseTimeInSeconds)), 1)?.FirstOrDefault();
 
                 if (messageQueueMessage != null)
                 {
@@ -364,7 +365,7 @@ namespace TorveNor.Data.Messaging.Implementations
             {
                 messageQueueMessage =
                     this.storage.GetNextByAddOrderAndSetState(0,
-                        StorageState.Deleted, StorageState.Undefined, DateTime.Now, -1)?.FirstOrDefault();
+                        StorageState.Deleted, StorageState.Undefined, DateTime.Now, 1)?.FirstOrDefault();
 
                 if (messageQueueMessage != null)
                 {
