@@ -84,6 +84,11 @@ namespace TorveNor.Data.Messaging.Implementations
                     {
                         break;
                     }
+
+                    if (message == null)
+                    {
+                        RequeueExpiredLeases();
+                    }
                 }
 
                 return message;
@@ -93,6 +98,19 @@ namespace TorveNor.Data.Messaging.Implementations
         public override bool GetMessageWhenHandlerAdded()
         {
             return true;
+        }
+
+        private void RequeueExpiredLeases()
+        {
+            DateTime dateNow = DateUtilities.Now();
+            foreach (KeyValuePair<String, MessageInfo> keypair in messagesLeased.ToArray())
+            {
+                MessageInfo outBack;
+                if (keypair.Value.ExpireDate < dateNow && messagesLeased.TryRemove(keypair.Key, out outBack))
+                {
+                    notDeliveredMessages.Enqueue(keypair.Value.Message);
+                }
+            }
         }
 
         private MessageQueueMessage TryToGetMessage(ConcurrentQueue<MessageQueueMessage> messagesToCheck,
