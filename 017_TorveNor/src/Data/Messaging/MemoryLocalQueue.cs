@@ -60,12 +60,12 @@ namespace TorveNor.Data.Messaging
                         }
                     }
                 }
-                // When blocking this loops while holding the lock, so another thread that must
-                // take the same lock to add a message cannot get in while it waits.
+                // When blocking this loops, releasing the lock while it waits so another thread
+                // can take the same lock to add a message.
                 while (res == null)
                 {
                     res = TryToGetMessage(notDeliveredMessages, handlerId, messageFetchType);
-                    Thread.Sleep(50);
+                    Monitor.Wait(notDeliveredMessages, 50);
                     // A non-blocking call still makes one more attempt and sleeps 50 ms before
                     // giving up.
                     if (!blockForMessage) break;
@@ -91,11 +91,12 @@ namespace TorveNor.Data.Messaging
             }
             else if (messageFetchType == MessageFetchType.PopMessage)
             {
-                // Pop only picks the message here; it is never removed from the waiting list on
-                // this path.
+                // Pop picks the message and removes it from the waiting list.
                 res = messagesToCheck
                                 .Where(m => !messagesLeased.ContainsKey(m.Id))
                                 .Take(1).FirstOrDefault();
+                if (res != null)
+                    messagesToCheck.Remove(res);
             }
             else
             {
@@ -162,7 +163,10 @@ namespace TorveNor.Data.Messaging
             // if this thread actually removed the lease.
             if (messagesLeased.TryRemove(mess.Message.Id, out mess))
             {
-                notDeliveredMessages.Add(mess.Message);
+                lock (notDeliveredMessages)
+                {
+                    notDeliveredMessages.Add(mess.Message);
+                }
             }
         }
 
@@ -400,11 +404,11 @@ namespace TorveNor.Data.Messaging
             Expression<Func<MessageQueueMessage, bool>> pred = PredicateBuilder.True<MessageQueueMessage>();
 
             // update the predicate accordingly.
-            UpdateSearchConditions(pred, "Attribute1", attribute1QueryValue);
-            UpdateSearchConditions(pred, "Attribute2", attribute2QueryValue);
-            UpdateSearchConditions(pred, "Attribute3", attribute3QueryValue);
-            UpdateSearchConditions(pred, "Attribute4", attribute4QueryValue);
-            UpdateSearchConditions(pred, "Attribute5", attribute5QueryValue);
+            pred = UpdateSearchConditions(pred, "Attribute1", attribute1QueryValue);
+            pred = UpdateSearchConditions(pred, "Attribute2", attribute2QueryValue);
+            pred = UpdateSearchConditions(pred, "Attribute3", attribute3QueryValue);
+            pred = UpdateSearchConditions(pred, "Attribute4", attribute4QueryValue);
+            pred = UpdateSearchConditions(pred, "Attribute5", attribute5QueryValue);
 
 
             List<MessageQueueMessage> results = new List<MessageQueueMessage>();
@@ -422,6 +426,10 @@ namespace TorveNor.Data.Messaging
                         if (messageFetchType == MessageFetchType.LockMessage || messageFetchType == MessageFetchType.LockMessageWithAutoUnlock)
                         {
                             LeaseMessage(message, messageFetchType == MessageFetchType.LockMessageWithAutoUnlock, handlerId);
+                        }
+                        else if (messageFetchType == MessageFetchType.PopMessage)
+                        {
+                            notDeliveredMessages.Remove(message);
                         }
                     }
                     // The maxNumber check runs after each message, including ones that did not
@@ -447,15 +455,15 @@ namespace TorveNor.Data.Messaging
             }
         }
 
-        private void UpdateSearchConditions(Expression<Func<MessageQueueMessage, bool>> predicate, String fieldName, string attributeValue)
+        private Expression<Func<MessageQueueMessage, bool>> UpdateSearchConditions(Expression<Func<MessageQueueMessage, bool>> predicate, String fieldName, string attributeValue)
         {
             // Null or empty attribute values add no condition, so they match every message.
             if (attributeValue == null || attributeValue == "")
-                return ;
+                return predicate;
 
-            // Looks the field up by name with reflection, so a field named AttributeN must exist
-            // on MessageQueueMessage.
-            PredicateBuilder.And(predicate, M => (typeof(MessageQueueMessage).GetField(fieldName).GetValue(M) as string) == attributeValue);
+            // Looks the property up by name with reflection, so a property named AttributeN must
+            // exist on MessageQueueMessage.
+            return PredicateBuilder.And(predicate, M => (typeof(MessageQueueMessage).GetProperty(fieldName).GetValue(M) as string) == attributeValue);
         }
 
     }
