@@ -32,30 +32,35 @@ namespace TorveNor.Data.Messaging
         }
 
 
+        [DataMember]
         public string Attribute1
         {
             get => this.attribute1;
             set => this.attribute1 = value;
         }
 
+        [DataMember]
         public string Attribute2
         {
             get => this.attribute2;
             set => this.attribute2 = value;
         }
 
+        [DataMember]
         public string Attribute3
         {
             get => this.attribute3;
             set => this.attribute3 = value;
         }
 
+        [DataMember]
         public string Attribute4
         {
             get => this.attribute4;
             set => this.attribute4 = value;
         }
 
+        [DataMember]
         public string Attribute5
         {
             get => this.attribute5;
