@@ -29,20 +29,28 @@ namespace TorveNor.Data.Messaging
             ThreadJobService.AddToQueue(DateTime.Now.AddMinutes(10), new CleanExpiredItems());
         }
 
-        public static IMessageQueue[] AllQueues { get { return allQueues.ToArray(); } }
+        public static IMessageQueue[] AllQueues { get { lock (allQueues) { return allQueues.ToArray(); } } }
 
         public static void AddQueue(IMessageQueue queue)
         {
-            allQueues.Add(queue);
+            lock (allQueues)
+            {
+                allQueues.Add(queue);
+            }
         }
 
         public static void RemoveQueue(string queueName)
         {
-            allQueues.RemoveAll(q => q.Name == queueName);
+            lock (allQueues)
+            {
+                allQueues.RemoveAll(q => q.Name == queueName);
+            }
         }
 
         public static IMessageQueue GetQueueByName(string queueName)
         {
+            lock (allQueues)
+            {
             IMessageQueue result = allQueues.FirstOrDefault(q => q.Name == queueName);
 
             // For queue names with a dash: check for database queues
@@ -64,6 +72,7 @@ namespace TorveNor.Data.Messaging
             }
 
             return result;
+            }
         }
 
         public void Initialize()
@@ -77,7 +86,7 @@ namespace TorveNor.Data.Messaging
             var queueConfigs = EntityCache<LocalMessageQueueConfiguration>.GetCache().AllEntities; //Gets new queues
             foreach (var queueConfig in queueConfigs)
             {
-                LocalMessageQueue queue = allQueues.OfType<LocalMessageQueue>().FirstOrDefault((q) => q.Config.Id == queueConfig.Id);
+                LocalMessageQueue queue = AllQueues.OfType<LocalMessageQueue>().FirstOrDefault((q) => q.Config.Id == queueConfig.Id);
 
                 if (queue == null)
                 {
