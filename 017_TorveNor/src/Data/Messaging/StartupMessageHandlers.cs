@@ -17,7 +17,8 @@ namespace TorveNor.Data.Messaging
                 // prior to the messaging system actually starting
                 MessageServerEndpoint.SyncQueues();
             }
-            // Iterates without a null check even though the check above allows for null.
+            // Iterates only when the cache returned a registration list.
+            if (messageQueueFlowRegistrations != null)
             foreach (MessageQueueFlowRegistration entity in messageQueueFlowRegistrations)
             {
                 MessagingService.SyncQueueFlowRegistration(entity);
