@@ -348,10 +348,12 @@ namespace TorveNor.Data.ORMapper
         {
             using (IDbCommand command = conn.CreateCommand())
             {
-                // The reader is not disposed here, so it stays open on the connection after the
-                // schema table is returned.
-                IDataReader reader = GetReader(command, conn, driver);
-                return reader.GetSchemaTable();
+                // The reader is disposed once the schema table is read, so it does not stay open
+                // on the connection.
+                using (IDataReader reader = GetReader(command, conn, driver))
+                {
+                    return reader.GetSchemaTable();
+                }
             }
         }
 
@@ -1252,13 +1254,12 @@ namespace TorveNor.Data.ORMapper
             var tName = this.primaryTable.TableName;
             if(!primaryTable.IsSubQuery)
             {
-                // With a schema name set, the table name is used exactly as given and not passed
-                // through GetSafeTableName; a join table with a schema, by contrast, gets both
-                // parts cleaned.
+                // With a schema name set, the schema and the table name are both cleaned, as for a
+                // join table with a schema.
                 tName = string.IsNullOrEmpty(
                 this.primaryTable.SchemaName)
                 ? driver.GetSafeTableName(this.primaryTable.TableName,primaryTable.IsQuoted )
-                : tName;
+                : string.Format("{0}.{1}", driver.GetSafeTableName(this.primaryTable.SchemaName, false), driver.GetSafeTableName(this.primaryTable.TableName, primaryTable.IsQuoted));
             }
             else
             {
