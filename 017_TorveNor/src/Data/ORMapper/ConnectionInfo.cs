@@ -196,6 +196,7 @@ namespace TorveNor.Data.ORMapper
             
 
             TransactionLevelHolder current = holder.Pop();
+            TransactionLevelHolder result = current;
 
             // A mismatched name is only logged. The rollback still unwinds regardless of which
             // level the caller meant.
@@ -228,7 +229,7 @@ namespace TorveNor.Data.ORMapper
             }
 
             // return the holder for information
-            return current;
+            return result;
         }
        /// <summary>
        /// method to peek at the stack to see if there is a transation present.
