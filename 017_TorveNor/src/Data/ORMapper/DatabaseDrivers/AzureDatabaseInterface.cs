@@ -54,7 +54,7 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
             try
             {
                 SqlConnectionStringBuilder sqlConnectionStringBuilder = new SqlConnectionStringBuilder(connectionString);
-                if (!sqlConnectionStringBuilder.ContainsKey("Initial Catalog"))
+                if (String.IsNullOrEmpty(sqlConnectionStringBuilder.InitialCatalog))
                 {
                     throw new LoggedException("Invalid Connection String. Initial Catalog is not specified.");
                 }
@@ -90,7 +90,7 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
             try
             {
                 SqlConnectionStringBuilder sqlConnectionStringBuilder = new SqlConnectionStringBuilder(connectionString);
-                if (!sqlConnectionStringBuilder.ContainsKey("Initial Catalog"))
+                if (String.IsNullOrEmpty(sqlConnectionStringBuilder.InitialCatalog))
                 {
                     throw new LoggedException("Invalid Connection String. Initial Catalog is not specified.");
                 }
