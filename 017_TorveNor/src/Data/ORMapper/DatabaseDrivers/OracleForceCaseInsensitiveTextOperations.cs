@@ -23,7 +23,7 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
 
 		public override string GetEndsWithCondition(string fieldName, string paramName, ref object value)
 		{
-			return String.Format("DBMS_LOB.instr(NLS_UPPER({0}), NLS_UPPER({1}) ,DBMS_LOB.getlength({0}) - DBMS_LOB.getlength({1})) != 0", fieldName, paramName);
+			return String.Format("DBMS_LOB.instr(NLS_UPPER({0}), NLS_UPPER({1}) ,DBMS_LOB.getlength({0}) - DBMS_LOB.getlength({1}) + 1) != 0", fieldName, paramName);
 		}
 
 		/// <summary>
