@@ -554,8 +554,8 @@ and cons.TABLE_NAME not like 'BIN$%'
         }
 
         /// <summary>
-        /// With a schema, the constraints come from all_constraints, but the column list still
-        /// comes from user_cons_columns.
+        /// With a schema, the constraints come from all_constraints and the column list from
+        /// all_cons_columns, joined by owner.
         /// </summary>
         public string GetPrimaryKeys(string tableName, string schemaName)
         {
@@ -570,9 +570,9 @@ AND cons.constraint_name = cols.constraint_name and cons.constraint_type = 'P'
 
             return
                 string.Format(@"SELECT  cols.column_name
-FROM all_constraints cons, user_cons_columns cols
+FROM all_constraints cons, all_cons_columns cols
 WHERE lower(cols.table_name) = '{0}' 
-AND cons.constraint_name = cols.constraint_name 
+AND cons.constraint_name = cols.constraint_name AND cons.owner = cols.owner
 AND cons.constraint_type = 'P' and lower(cons.owner) = '{1}'
 ", tableName.ToLower(), schemaName.ToLower());
         }
@@ -848,7 +848,7 @@ AND cons.constraint_type = 'P' and lower(cons.owner) = '{1}'
             @"    ON {1}" + System.Environment.NewLine +
             @"    FOR EACH ROW " + System.Environment.NewLine +
             @"BEGIN " + System.Environment.NewLine +
-            "DELETE entity_header_data FROM  entity_header_data" + System.Environment.NewLine +
+            "DELETE FROM entity_header_data" + System.Environment.NewLine +
             "  WHERE entity_header_data.id = :new.{2} and " + System.Environment.NewLine +
             "  (:new.do_not_index_content = 1  and (:old.do_not_index_content IS NULL or :old.do_not_index_content =0));" + System.Environment.NewLine +
             "IF :new.do_not_index_content is null or :new.do_not_index_content = 0 THEN" + System.Environment.NewLine +
@@ -930,15 +930,14 @@ AND cons.constraint_type = 'P' and lower(cons.owner) = '{1}'
                     "        :new.modified_by, :new.created_on_date, :new.modified_date, {2}, {3}, :new.hidden, :new.state, '{0}', :new.extension_id_type, :new.all_tags_data, :new.deleted, :new.deleted_by, :new.deleted_on ); " + System.Environment.NewLine;
 
         /// <summary>
-        /// The body keys on {1} like the merge, but the DELETE uses {2}, which
-        /// GetFolderEntityInsertTrigger fills with the entity type name, not the key column. The
-        /// text ends with "END IF" and a newline, and the caller appends the closing "END;". The
+        /// The body keys on {1} like the merge, and the DELETE uses {1} as well, the key column. The
+        /// text ends with "END IF;" and a newline, and the caller appends the closing "END;". The
         /// header row is removed only when do_not_index_content turns to 1 from null or 0. Later,
         /// the merge runs only while the flag is null or 0.
         /// </summary>
-        private static string UPDATE_INSERT_ENTITY_FOLDER_TRIGGER_BODY_TEMPLATE_NOT_INDEX_CONTEXT = "DELETE entity_header_data FROM  entity_header_data"
+        private static string UPDATE_INSERT_ENTITY_FOLDER_TRIGGER_BODY_TEMPLATE_NOT_INDEX_CONTEXT = "DELETE FROM entity_header_data"
                 + System.Environment.NewLine +
-                "  WHERE entity_header_data.id = :new.{2} and " + System.Environment.NewLine +
+                "  WHERE entity_header_data.id = :new.{1} and " + System.Environment.NewLine +
                 "  (:new.do_not_index_content = 1  and (:old.do_not_index_content IS NULL or :old.do_not_index_content =0));" + System.Environment.NewLine +
                 "IF :new.do_not_index_content is null or :new.do_not_index_content = 0 THEN" + System.Environment.NewLine +
                 @"merge into entity_header_data " + System.Environment.NewLine +
@@ -971,7 +970,7 @@ AND cons.constraint_type = 'P' and lower(cons.owner) = '{1}'
                     "        modified_by, created_on_date, modified_date, entity_type_name, entity_type_short_name, hidden, state, table_name, extension_type_name, all_tags_data,deleted,deleted_by,deleted_on) " + System.Environment.NewLine +
                     @"    VALUES( :new.{1}, :new.entity_name,:new.entity_description,:new.entity_folder_id,:new.created_by,:new.archived,:new.archived_date, :new.archived_by,:new.administrator_view_only, " + System.Environment.NewLine +
                     "        :new.modified_by, :new.created_on_date, :new.modified_date, {2}, {3}, :new.hidden, :new.state, '{0}', :new.extension_id_type, :new.all_tags_data, :new.deleted, :new.deleted_by, :new.deleted_on ); " + System.Environment.NewLine +
-                "END IF" + System.Environment.NewLine;
+                "END IF;" + System.Environment.NewLine;
     }
 
    
