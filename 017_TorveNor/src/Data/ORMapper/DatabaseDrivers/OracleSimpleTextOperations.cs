@@ -25,10 +25,10 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
 
 		public override string GetEndsWithCondition(string fieldName, string paramName, ref object value)
 		{
-			// The search starts at the field length minus the value length. For a 10-character
-			// field and a 3-character value it starts at 7, so a match there is found from the 7th
+			// The search starts at the field length minus the value length plus one. For a 10-character
+			// field and a 3-character value it starts at 8, so a match there is found from the 8th
 			// position on.
-			return String.Format("DBMS_LOB.instr({0},{1} ,DBMS_LOB.getlength({0})- DBMS_LOB.getlength({1})) != 0", fieldName, paramName);
+			return String.Format("DBMS_LOB.instr({0},{1} ,DBMS_LOB.getlength({0})- DBMS_LOB.getlength({1}) + 1) != 0", fieldName, paramName);
 		}
 
 		public override string GetDoesNotEqualCondition(string fieldName, string paramName)
