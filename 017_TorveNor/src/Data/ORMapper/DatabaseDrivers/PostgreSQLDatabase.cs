@@ -482,12 +482,16 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
         }
 
         /// <summary>
-        /// Only the part before "(" is matched, in lower case. For example, "numeric(10,2)" is
+        /// Apart from bit(8), only the part before "(" is matched, in lower case. For example, "numeric(10,2)" is
         /// matched as numeric and gives decimal. Unknown names give object. This throws on a null
         /// name.
         /// </summary>
         public override Type ConvertDBTypeToNetType(string dbTypeName)
         {
+            if (dbTypeName.ToLower() == "bit(8)")
+            {
+                return typeof(byte);
+            }
             switch (dbTypeName.Split(new char[]
             {
                 '('
@@ -591,7 +595,7 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
             this.typeMap.Add(DataBaseFieldType.t_Date, new TypeMatching<NpgsqlDbType>("date", typeof(DataTypes.Date), NpgsqlDbType.Date));
             this.typeMap.Add(DataBaseFieldType.t_PK_Field, new TypeMatching<NpgsqlDbType>("character varying", typeof(string), NpgsqlDbType.Varchar));
             this.typeMap.Add(DataBaseFieldType.t_Nullable_bool, new TypeMatching<NpgsqlDbType>("boolean", typeof(bool?), NpgsqlDbType.Boolean));
-            this.typeMap.Add(DataBaseFieldType.t_Nullable_byte, new TypeMatching<NpgsqlDbType>("bit(8)", typeof(byte?), NpgsqlDbType.Bytea));
+            this.typeMap.Add(DataBaseFieldType.t_Nullable_byte, new TypeMatching<NpgsqlDbType>("bit(8)", typeof(byte?), NpgsqlDbType.Bit));
             this.typeMap.Add(DataBaseFieldType.t_Nullable_char, new TypeMatching<NpgsqlDbType>("char", typeof(char?), NpgsqlDbType.Char));
             this.typeMap.Add(DataBaseFieldType.t_Nullable_DateTime, new TypeMatching<NpgsqlDbType>("timestamp", typeof(DateTime?), NpgsqlDbType.Timestamp));
             this.typeMap.Add(DataBaseFieldType.t_Nullable_TimeSpan, new TypeMatching<NpgsqlDbType>("bigint", typeof(TimeSpan?), NpgsqlDbType.Bigint));
@@ -775,7 +779,7 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
                                 DBType = (string)row["DATA_TYPE"] + this.GetSize(row),
                                 IsNullable = ((string)row["is_nullable"] == "YES"),
                                 DefaultValue = this.ProcessDefaultValue((row["column_default"] != null && row["column_default"] != DBNull.Value) ? row["column_default"] : null),
-                                Type = this.ConvertDBTypeToNetType((string)row["DATA_TYPE"]).FullName
+                                Type = this.ConvertDBTypeToNetType((string)row["DATA_TYPE"] + this.GetSize(row)).FullName
                             }).ToArray<DBColumnInfo>();
                 log.Debug(string.Format("Completed Driver GetColumnInfos tableName = {0}, schemaName = {1}. It  took: {2}", tableName, schemaName, DateUtilities.Now().Subtract(oldTime)));
             }
@@ -838,8 +842,8 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
                 {
                     text = string.Format("${0}", num);
                 }
-                // The size suffix is removed again inside ConvertDBTypeToNetType, which only looks
-                // at the text before "(".
+                // The size suffix is removed again inside ConvertDBTypeToNetType, which, apart from
+                // bit(8), only looks at the text before "(".
                 string netDataType = this.ConvertDBTypeToNetType(text2 + size).FullName;
                 list.Add(new DBParameterInfo(text, text2 + size, netDataType, direction));
             }
@@ -911,7 +915,7 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
                     DBType = (string)dataRow["data_type"] + this.GetSize(dataRow),
                     IsNullable = ((string)dataRow["is_nullable"] == "YES"),
                     DefaultValue = ((dataRow["column_default"] != null && dataRow["column_default"] != DBNull.Value) ? dataRow["column_default"] : null),
-                    Type = this.ConvertDBTypeToNetType((string)dataRow["data_type"]).FullName
+                    Type = this.ConvertDBTypeToNetType((string)dataRow["data_type"] + this.GetSize(dataRow)).FullName
                 };
                 string tableName = (string)dataRow["TABLE_NAME"];
                 string sName = (string)dataRow["TABLE_SCHEMA"];
