@@ -72,7 +72,7 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
                         INSERT INTO entity_header_data (id,entity_name, entity_description, entity_folder_id, created_by, archived, archived_date, archived_by, administrator_view_only,
                             modified_by, created_on_date, modified_date, entity_type_name, entity_type_short_name, hidden, state, table_name, extension_type_name, all_tags_data,deleted,deleted_by,deleted_on)
                         VALUES (NEW.folder_id, NEW.entity_name, NEW.entity_description, NEW.entity_folder_id, NEW.created_by, NEW.archived, NEW.archived_date, NEW.archived_by, NEW.administrator_view_only,
-                            modified_by, NEW.created_on_date, NEW.modified_date, 'TorveNor.ServiceLayer.Services.Folder.Folder', NEW.folder_type_name, NEW.hidden, NEW.state, 'entity_folder', NEW.extension_id_type, NEW.all_tags_data, NEW.deleted, NEW.deleted_by, NEW.deleted_on)
+                            NEW.modified_by, NEW.created_on_date, NEW.modified_date, 'TorveNor.ServiceLayer.Services.Folder.Folder', NEW.folder_type_name, NEW.hidden, NEW.state, 'entity_folder', NEW.extension_id_type, NEW.all_tags_data, NEW.deleted, NEW.deleted_by, NEW.deleted_on)
                         ON CONFLICT (id) DO UPDATE set 
                             entity_name = NEW.entity_name,
                             entity_description = NEW.entity_description,
@@ -93,7 +93,7 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
                             table_name = 'entity_folder',
                             extension_type_name = NEW.extension_id_type,
                             all_tags_data = NEW.all_tags_data;
-	                SELECT ""ReviseFolderParentForNewFolder""(folder_id) FROM NEW;
+	                PERFORM ""ReviseFolderParentForNewFolder""(NEW.folder_id);
 	                RETURN NULL;
                     END;
 	                $ins_folder$ LANGUAGE plpgsql;";
@@ -132,7 +132,6 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
                                 entity_description = NEW.entity_description,
                                 entity_folder_id =NEW.entity_folder_id,
                                 created_by = NEW.created_by,
-                                created_by = NEW.created_by,
                                 archived = NEW.archived,
                                 archived_date = NEW.archived_date,
                                 archived_by = NEW.archived_by,
@@ -149,7 +148,7 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
                                 extension_type_name = NEW.extension_id_type,
                                 all_tags_data = NEW.all_tags_data
                            WHERE entity_header_data.id = NEW.folder_id;
-                      IF NEW.entity_folder_id <> OLD.entity_folder_id THEN SELECT ""ReviseFolderParentByMoveFolder""(folder_id) FROM NEW;END IF;IF NEW.inherit_permissions <> OLD.inherit_permissions THEN SELECT ""RebuildUseInSecurity""(folder_id) FROM NEW;SELECT ""RebuildACRForSecurityChildren""(folder_id) FROM NEW;END IF; RETURN NULL; END; $upd_folder$ LANGUAGE plpgsql;";
+                      IF NEW.entity_folder_id <> OLD.entity_folder_id THEN PERFORM ""ReviseFolderParentByMoveFolder""(NEW.folder_id, NEW.entity_folder_id);END IF;IF NEW.inherit_permissions <> OLD.inherit_permissions THEN PERFORM ""RebuildUseInSecurity""(NEW.folder_id);PERFORM ""RebuildACRForSecurityChildren""(NEW.folder_id);END IF; RETURN NULL; END; $upd_folder$ LANGUAGE plpgsql;";
         #endregion
 
         #region Stored Procedures Names
