@@ -208,11 +208,20 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
                 return "";
             }
 
-            // max_length is counted in bytes, so nvarchar(50) shows up as 100 here. A value of -1
-            // means max and gives "(max)". Anything over 8000 gets no suffix at all.
-            if (row["CHARACTER_MAXIMUM_LENGTH"] != null && row["CHARACTER_MAXIMUM_LENGTH"] != DBNull.Value)
+            string dataType = (string)row["DATA_TYPE"];
+            bool isUnicode = dataType == "nchar" || dataType == "nvarchar";
+            bool hasLength = isUnicode || dataType == "char" || dataType == "varchar" || dataType == "binary" || dataType == "varbinary";
+
+            // max_length is counted in bytes, so for nchar and nvarchar it is halved to give the
+            // character count. A value of -1 means max and gives "(max)". Anything over 8000 gets
+            // no suffix at all.
+            if (hasLength && row["CHARACTER_MAXIMUM_LENGTH"] != null && row["CHARACTER_MAXIMUM_LENGTH"] != DBNull.Value)
             {
                 short len = (short)row["CHARACTER_MAXIMUM_LENGTH"];
+                if (isUnicode && len != -1)
+                {
+                    len = (short)(len / 2);
+                }
                 if (len > 8000)
                 {
                     size = string.Empty;
@@ -226,10 +235,9 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
                     size = "(max)";
                 }
             }
-            else if (row["NUMERIC_PRECISION"] != null && row["NUMERIC_PRECISION"] != DBNull.Value)
+            else if ((dataType == "decimal" || dataType == "numeric") && row["NUMERIC_PRECISION"] != null && row["NUMERIC_PRECISION"] != DBNull.Value)
             {
-                // Because CHARACTER_MAXIMUM_LENGTH is always filled from max_length, this branch
-                // runs only when that value is DBNull.
+                // Only decimal and numeric take a precision suffix; other fixed types get none.
                 byte precision = (byte)row["NUMERIC_PRECISION"];
                 if (row["NUMERIC_SCALE"] != null && row["NUMERIC_SCALE"] != DBNull.Value)
                 {
