@@ -1006,7 +1006,11 @@ namespace TorveNor.Data.ORMapper
             {
                 list = new List<IORMEntity>();
                 list.Add(value);
-                itemsToStore.TryAdd(value.GetType(), list);
+                if (!itemsToStore.TryAdd(value.GetType(), list))
+                {
+                    AutoBatchInsert(value, batchTime);
+                    return;
+                }
                 ThreadJobService.AddToQueue(DateUtilities.Now().Add(batchTime), new AutoBatchInsertJob(value.GetType().FullName + "AutoBatchInsert", value.GetType()), JobQueueName);
             }
         }
@@ -1084,7 +1088,7 @@ namespace TorveNor.Data.ORMapper
 
                 var stagingItems = new List<IORMEntity>();
 
-                var typeProps = DataUtilities.GetDataMemberAccessorsForClass(targetType, true);
+                var typeProps = DataUtilities.GetDataMemberAccessorsForClass(stagingType, true);
 
                 var uniqueId = Guid.NewGuid().ToString();
                 foreach (var value in values)
@@ -2393,6 +2397,12 @@ namespace TorveNor.Data.ORMapper
             foreach (QueryAttributes qa in attributes)
             {
                 whereConds.Add(new FieldWhereCondition(qa.Name, qa.QueryMatchType, qa.Value));
+            }
+
+            if (queryType == QueryType.Any)
+            {
+                set.WhereConditions.AddRange(whereConds.ToArray());
+                return Fetch(T, new WhereCondition[] { set }, includeDeleted, false, false);
             }
 
             return Fetch(T, whereConds.ToArray(), includeDeleted, false, false);
@@ -3924,7 +3934,7 @@ namespace TorveNor.Data.ORMapper
                 // Intentionally skip saving for the header, it doesn't make sense to check it and set it to be resaved as this could cause issues.
                 (newObject as BaseORMEntity).runChecksumOnRead = false;
             }
-            else if(newObject.GetType().IsAssignableFrom(typeof(IChangedEntity))
+            else if(typeof(IChangedEntity).IsAssignableFrom(newObject.GetType())
                     || DefaultAuditSettings.ShouldAudit(newObject.GetType()))
             {
                 (newObject as BaseORMEntity).runChecksumOnRead = true;
