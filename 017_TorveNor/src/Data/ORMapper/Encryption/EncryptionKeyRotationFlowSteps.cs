@@ -314,6 +314,7 @@ namespace TorveNor.Data.ORMapper.Encryption
 
 
                 new ORM<EncryptionKeyChangeHistory>().Store(newHistoryRecord);
+                ACTIVE_ROTATION_ACTION = newHistoryRecord;
 
                 // The work is queued to run in the background. This method returns the session id
                 // at once, before any validation or re-encryption has run.
@@ -350,6 +351,8 @@ namespace TorveNor.Data.ORMapper.Encryption
             // validate first
             try
             {
+                newHistoryRecord.Status = STATUS_RUNNING;
+                new ORM<EncryptionKeyChangeHistory>().Store(newHistoryRecord);
                 foreach (Type eachType in ormTypesWithEncryptedData)
                 {
                     LogConstants.SYSTEM.Info("Running field encryption for: {0}", eachType.FullName);
@@ -361,12 +364,12 @@ namespace TorveNor.Data.ORMapper.Encryption
                 }
 
                 // A test run only validates. It never creates keys and never rewrites data.
-                if (!newHistoryRecord.IsTestRun)
+                if (!newHistoryRecord.IsTestRun && newHistoryRecord.Status != "Failed")
                 {
                     // if validated all the fields, then execute
                     ExecuteEncryptionUpdatesInThreadJob(newHistoryRecord);
                 }
-                else
+                else if (newHistoryRecord.IsTestRun)
                 {
                     newHistoryRecord.Status = "Completed";
                 }
@@ -567,6 +570,7 @@ namespace TorveNor.Data.ORMapper.Encryption
                 if (rotationHistoryRecord.Status != "Failed")
                 {
                     rotationHistoryRecord.Status = "Completed";
+                    new ORM<EncryptionKeyChangeHistory>().Store(rotationHistoryRecord);
 
                     CompleteKeyRotation(rotationHistoryRecord.HistoryRecordId);
                 }
