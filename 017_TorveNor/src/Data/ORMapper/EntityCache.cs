@@ -67,9 +67,10 @@ namespace TorveNor.Data.ORMapper
             {
                 if (this.entitiesCached != null && this.generation == allEntities.generation)
                     return this.entitiesCached;
+                long currentGeneration = allEntities.generation;
                 T[] entitiesCached = allEntities.Values.ToArray();
                 this.entitiesCached = entitiesCached;
-                this.generation = allEntities.generation;
+                this.generation = currentGeneration;
                 return entitiesCached;
             }
         }
@@ -88,6 +89,7 @@ namespace TorveNor.Data.ORMapper
                 // so resetting this.generation is what forces the snapshot rebuild. Any
                 // ChangedHandler set on the old cache is not carried over.
                 this.allEntities = this.allEntities.Predicate == null ? new UpdatableMemoryCache<T>() : new UpdatableMemoryCache<T>(this.allEntities.Predicate, this.allEntities.WhereConditions);
+                this.cachedSearches = null;
             }
 
             return this.AllEntities;
@@ -133,7 +135,8 @@ namespace TorveNor.Data.ORMapper
                     if (TestDeleted(entity) == null)
                         return default(T);
 
-                    allEntities[id] = entity;
+                    if (allEntities.Predicate == null || allEntities.Predicate(entity))
+                        allEntities[id] = entity;
                 }
             }
 
@@ -371,9 +374,6 @@ namespace TorveNor.Data.ORMapper
             try
             {
                 fillingCache = true;
-                // Bumped before fetching so snapshots taken from the old contents are treated as
-                // stale.
-                generation++;
                 T[] entities;
                 if (this._whereConditions != null)
                     entities = this.orm.Fetch(this._whereConditions, false, false);
@@ -388,6 +388,9 @@ namespace TorveNor.Data.ORMapper
                 {
                     this[entity.GetPrimaryKeyValue()] = entity;
                 }
+                // Bumped after reloading so snapshots taken from the old or partial contents are
+                // treated as stale.
+                generation++;
                 this.fillDateTime = DateTime.UtcNow;
             }
             finally
