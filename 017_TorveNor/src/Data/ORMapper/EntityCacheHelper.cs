@@ -23,17 +23,15 @@ namespace TorveNor.Data.ORMapper
         {
             List<IEntityCache> listOfCaches = null;
 
-            // The check and add are not atomic; when two threads race, one list may be replaced
-            // and a cache added to it lost.
-            if (!cachesByType.TryGetValue(cache.GetCacheType(), out listOfCaches))
-            {
-                listOfCaches = new List<IEntityCache>();
-                cachesByType.TryAdd(cache.GetCacheType(), listOfCaches);
-            }
+            // All registrations for a type share one list, and additions to it are serialised.
+            listOfCaches = cachesByType.GetOrAdd(cache.GetCacheType(), _ => new List<IEntityCache>());
 
-            if (!listOfCaches.Contains(cache))
+            lock (listOfCaches)
             {
-                listOfCaches.Add(cache);
+                if (!listOfCaches.Contains(cache))
+                {
+                    listOfCaches.Add(cache);
+                }
             }
         }
         
