@@ -204,7 +204,7 @@ namespace TorveNor.Data.ORMapper
         /// </remarks>
         public virtual IDataReader GetQueryResult(IDbConnection conn, IORMDatabaseInterface driver)
         {
-            using (IDbCommand command = this.CreateExecuteCommand(conn, null, driver))
+            IDbCommand command = this.CreateExecuteCommand(conn, null, driver);
             {
                 command.CommandTimeout = ConnectionUtilities.GetConnectionTimeout();
 
@@ -234,9 +234,10 @@ namespace TorveNor.Data.ORMapper
                     // disposed while the caller still reads it. The reader returned in the other
                     // branch still depends on the live command.
                     result = ds.Tables[0].CreateDataReader();
+                    this.DisposeParameters(command);
+                    command.Dispose();
                 }
 
-                this.DisposeParameters(command);
                 return result;
             }
         }
