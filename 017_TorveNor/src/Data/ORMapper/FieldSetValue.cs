@@ -200,7 +200,7 @@ namespace TorveNor.Data.ORMapper
             if (paramExists) return;
 
             // Add the parameter
-            IDataParameter cp = ORMHelper.BuildParameter(command, GetFieldParameterName(driver, sequence), ORMHelper.GetDbParamValue(this.Value), overrideConverter, driver);
+            IDataParameter cp = ORMHelper.BuildParameter(command, GetFieldParameterName(driver, sequence), ORMHelper.GetDbParamValue(this.Value), OverrideConverter, driver);
             command.Parameters.Add(cp);
         }
     }
