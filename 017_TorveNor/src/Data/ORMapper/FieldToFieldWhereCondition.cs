@@ -19,6 +19,7 @@ namespace TorveNor.Data.ORMapper
         /// </summary>
         private string firstFieldName;
         private string secondFieldName;
+        [DataMember(Name = "ConditionMatchType")]
         private QueryMatchType conditionMatchType;
         private IORMFieldConverter fieldConverter;
         private string overrideConverterTypeName;
