@@ -205,8 +205,8 @@ namespace TorveNor.Data.ORMapper
             // which decides the operator syntax.
             IFieldConditionOperations fieldOperations = GetFieldOperations(driver);
 
-            // This overwrites FieldName with its quoted form, so rendering the same instance twice
-            // quotes the already quoted name again.
+            // FieldName holds its quoted form only while the text is built, and is restored after.
+            string rawFieldName = FieldName;
             FieldName = driver.GetSafeFieldName(FieldName, true);
             switch (ConditionMatchType)
             {
@@ -276,6 +276,7 @@ namespace TorveNor.Data.ORMapper
                     break;
             }
 
+            FieldName = rawFieldName;
             return returnString;
         }
         /// <summary>
