@@ -118,15 +118,16 @@ namespace JalroTia.Middlewares
 
         private async Task SetupDownloadResponse(HttpContext context, string fileName, string contentType, byte[] data)
         {
-            // An empty file sends nothing. The file name is quoted for the content-disposition
+            // An empty file sends nothing. The file name is encoded for the content-disposition
             // header.
             if (data != null && data.Length != 0)
             {
-                fileName = "\"" + fileName + "\"";
+                var contentDisposition = new Microsoft.Net.Http.Headers.ContentDispositionHeaderValue("attachment");
+                contentDisposition.SetHttpFileName(fileName);
                 context.Response.Clear();
                 context.Response.ContentType = contentType;
                 context.Response.Headers["Content-Type"] = contentType;
-                context.Response.Headers["content-disposition"] = "attachment;filename=" + fileName;
+                context.Response.Headers["content-disposition"] = contentDisposition.ToString();
                 await context.Response.Body.WriteAsync(data, 0, data.Length);
             }
         }

@@ -384,7 +384,9 @@ namespace RalroRel.Controllers
             var fileReference = commonActionService.ProcessDownloadFileActionForFileReference(ContextHolder.GetCurrentUserContext(), actionUniqueId, entityId);
             if (fileReference != null)
             {
-                httpContextAccessor.HttpContext.Response.Headers.Add("Content-Disposition", new StringValues("attachment; filename=\"" + fileReference.FileName + "\""));
+                var contentDisposition = new Microsoft.Net.Http.Headers.ContentDispositionHeaderValue("attachment");
+                contentDisposition.SetHttpFileName(fileReference.FileName);
+                httpContextAccessor.HttpContext.Response.Headers.Add("Content-Disposition", new StringValues(contentDisposition.ToString()));
                 Helpers.Helpers.DownloadFileInChunks(httpContextAccessor.HttpContext, fileReference, fileReference.Size);
             }
             else
@@ -393,7 +395,9 @@ namespace RalroRel.Controllers
                 FileDataHelper.ConvertToClient(fileData);
                 if(fileData != null)
                 {
-                    httpContextAccessor.HttpContext.Response.Headers.Add("Content-Disposition", new StringValues("attachment; filename=\"" + fileData.FileName + "\""));
+                    var contentDisposition = new Microsoft.Net.Http.Headers.ContentDispositionHeaderValue("attachment");
+                    contentDisposition.SetHttpFileName(fileData.FileName);
+                    httpContextAccessor.HttpContext.Response.Headers.Add("Content-Disposition", new StringValues(contentDisposition.ToString()));
                     Helpers.Helpers.DownloadFileInChunks(httpContextAccessor.HttpContext, fileData.Contents);
                 }
             }
@@ -409,7 +413,9 @@ namespace RalroRel.Controllers
             FileDataHelper.ConvertToClient(fileData);
             if (fileData != null)
             {
-                httpContextAccessor.HttpContext.Response.Headers.Add("Content-Disposition", new StringValues("attachment; filename=\"" + fileData.FileName + "\""));
+                var contentDisposition = new Microsoft.Net.Http.Headers.ContentDispositionHeaderValue("attachment");
+                contentDisposition.SetHttpFileName(fileData.FileName);
+                httpContextAccessor.HttpContext.Response.Headers.Add("Content-Disposition", new StringValues(contentDisposition.ToString()));
                 Helpers.Helpers.DownloadFileInChunks(httpContextAccessor.HttpContext, fileData.Contents);
             }
         }

@@ -1792,8 +1792,9 @@ namespace TorveNor.Design.Form
 				if (HttpContextProxy.Context != null)
 				{
 					HttpContextProxy.Context.Response.ContentType = "application/octet-stream";
-					HttpContextProxy.Context.Response.Headers.Add("Content-Disposition",
-						"attachment; filename=\"" + fileName + "\"");
+					var contentDisposition = new Microsoft.Net.Http.Headers.ContentDispositionHeaderValue("attachment");
+					contentDisposition.SetHttpFileName(fileName);
+					HttpContextProxy.Context.Response.Headers.Add("Content-Disposition", contentDisposition.ToString());
 				}
 
 				return new MemoryStream(zipFiles.Contents);

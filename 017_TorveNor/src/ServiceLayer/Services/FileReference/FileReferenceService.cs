@@ -229,7 +229,9 @@ namespace TorveNor.ServiceLayer.Services.FileReference
 			if (HttpContextProxy.Context != null)
 			{
 				HttpContextProxy.Context.Response.ContentType = "application/octet-stream";
-				HttpContextProxy.Context.Response.Headers.Add("Content-Disposition", "attachment; filename=\"" + fileName + "\"");
+				var contentDisposition = new Microsoft.Net.Http.Headers.ContentDispositionHeaderValue("attachment");
+				contentDisposition.SetHttpFileName(fileName);
+				HttpContextProxy.Context.Response.Headers.Add("Content-Disposition", contentDisposition.ToString());
 			}
 
 			string path = GetFilePathFromIdOrName(id, searchAllDirectories:true);
