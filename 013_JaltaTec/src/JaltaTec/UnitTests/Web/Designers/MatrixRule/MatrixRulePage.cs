@@ -166,10 +166,10 @@ namespace JaltaTec.UnitTests.Web.Designers.MatrixRule
             actions.SendKeys(value).Build().Perform();
             Thread.Sleep(TimeSpan.FromSeconds(1));
 
-            // Clicking far off to the top-left moves focus out of the inline editor, which commits
-            // the typed value.
+            // Clicking the top-left corner of the viewport moves focus out of the inline editor,
+            // which commits the typed value.
             actions
-            .MoveByOffset(-10000, -10000)
+            .MoveToLocation(0, 0)
             .Click()
             .Build().Perform();
             Thread.Sleep(TimeSpan.FromSeconds(1));

@@ -228,6 +228,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                     propertyEditorDialog = new PropertyGridDialog(homePage, $"Edit {columnName}", true, true) { IsColumnPropertyEditorDialog = true };
                     showAdvancedproperies = propertyEditorDialog.PropertyGrid.GetEditorByDataLabel<BoolEditor>("Show Advanced Properties");
                     showAdvancedproperies.Value = true;
+                    propertyEditorDialog.WaitUntilSpinnerGone();
 
                     sortingOptions = propertyEditorDialog.PropertyGrid.GetEditorByDataLabel<ComboEditor>("Sorting");
                     sortingOptions.ClickOnDropDownButton();
@@ -253,6 +254,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                     propertyEditorDialog = new PropertyGridDialog(homePage, $"Edit {columnName}", true, true) { IsColumnPropertyEditorDialog = true };
                     showAdvancedproperies = propertyEditorDialog.PropertyGrid.GetEditorByDataLabel<BoolEditor>("Show Advanced Properties");
                     showAdvancedproperies.Value = true;
+                    propertyEditorDialog.WaitUntilSpinnerGone();
 
                     sortingOptions = propertyEditorDialog.PropertyGrid.GetEditorByDataLabel<ComboEditor>("Sorting");
                     sortingOptions.ClickOnDropDownButton();
@@ -334,6 +336,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                     propertyEditorDialog = new PropertyGridDialog(homePage, $"Edit {columnName}", true, true) { IsColumnPropertyEditorDialog = true };
                     showAdvancedproperies = propertyEditorDialog.PropertyGrid.GetEditorByDataLabel<BoolEditor>("Show Advanced Properties");
                     showAdvancedproperies.Value = true;
+                    propertyEditorDialog.WaitUntilSpinnerGone();
 
                     var canGroup = propertyEditorDialog.PropertyGrid.GetEditorByDataLabel<BoolEditor>("Can Group");
                     canGroup.Value = false;
@@ -355,6 +358,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                     propertyEditorDialog = new PropertyGridDialog(homePage, $"Edit {columnName}", true, true) { IsColumnPropertyEditorDialog = true };
                     showAdvancedproperies = propertyEditorDialog.PropertyGrid.GetEditorByDataLabel<BoolEditor>("Show Advanced Properties");
                     showAdvancedproperies.Value = true;
+                    propertyEditorDialog.WaitUntilSpinnerGone();
 
                     canGroup = propertyEditorDialog.PropertyGrid.GetEditorByDataLabel<BoolEditor>("Can Group");
                     // Both flags are restored in one dialog submission before visibility is
@@ -387,6 +391,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                     propertyEditorDialog = new PropertyGridDialog(homePage, $"Edit {columnName}", true, true) { IsColumnPropertyEditorDialog = true };
                     showAdvancedproperies = propertyEditorDialog.PropertyGrid.GetEditorByDataLabel<BoolEditor>("Show Advanced Properties");
                     showAdvancedproperies.Value = true;
+                    propertyEditorDialog.WaitUntilSpinnerGone();
 
                     var visible = propertyEditorDialog.PropertyGrid.GetEditorByDataLabel<BoolEditor>("Visible");
                     // Visible is left false when the test ends. The reset in the finally block is
