@@ -120,7 +120,8 @@ namespace RalroRel.Tests
 
 		/// <summary>
 		/// /REST/FileReferenceService/DownloadFile answers a stored file's bytes as a stream; an id
-		/// that names no file answers no file.
+		/// that names no file answers no file. A file named in other than plain ASCII downloads under
+		/// its name, and the large file handler answers a range of it.
 		/// </summary>
 		[Fact]
 		public void AFileIsDownloadedAsAStream()
@@ -141,6 +142,20 @@ namespace RalroRel.Tests
 				Assert.Equal(Encoding.UTF8.GetString(contents), answer.Content.ReadAsStringAsync().Result);
 				Assert.Contains("i27.bin", answer.Content.Headers.ContentDisposition.ToString());
 				Assert.Equal("{\"DownloadFileResult\":null}", client.GetStringAsync(baseUrl + "/REST/FileReferenceService/DownloadFile?SessionId=" + session + "&id=" + Guid.NewGuid() + "&filename=none.bin").Result);
+
+				// A name that is not plain ASCII: its own header, and a range from the large file handler.
+				string name = "résumé i44.bin";
+				id = call("StartUpload", new { fileName = name, size = contents.Length, fileDateTime = DateTime.Now }).GetProperty("StartUploadResult").GetProperty("Id").GetString();
+				call("UploadChunk", new { id, chunk = contents });
+				call("FinishUpload", new { id });
+				answer = client.GetAsync(baseUrl + "/REST/FileReferenceService/DownloadFile?SessionId=" + session + "&id=" + id + "&filename=" + Uri.EscapeDataString(name)).Result;
+				Assert.Equal(Encoding.UTF8.GetString(contents), answer.Content.ReadAsStringAsync().Result);
+				Assert.Equal(name, answer.Content.Headers.ContentDisposition.FileNameStar);
+				HttpRequestMessage range = new HttpRequestMessage(HttpMethod.Get, baseUrl + "/Handlers/largefilehandler.ashx?fileReferenceId=" + id);
+				range.Headers.Range = new System.Net.Http.Headers.RangeHeaderValue(3, null);
+				answer = client.SendAsync(range).Result;
+				Assert.Equal(System.Net.HttpStatusCode.PartialContent, answer.StatusCode);
+				Assert.Equal(Encoding.UTF8.GetString(contents).Substring(3), answer.Content.ReadAsStringAsync().Result);
 			}
 		}
 			/// <summary>

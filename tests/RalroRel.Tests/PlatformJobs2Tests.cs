@@ -214,6 +214,32 @@ namespace RalroRel.Tests
 			}
 		}
 
+		/// <summary>
+		/// Messages popped from an in-memory and from a file-stored local queue come once each, in
+		/// the order they were added; a lock takes one message, so the next handler gets the next.
+		/// </summary>
+		[Theory]
+		[InlineData(TorveNor.Data.Messaging.StorageType.InMemory)]
+		[InlineData(TorveNor.Data.Messaging.StorageType.Local)]
+		public void MessagesArePoppedOnceEachInOrder(TorveNor.Data.Messaging.StorageType storage)
+		{
+			Assert.Null(server.Failure);
+			string name = "i44queue" + Guid.NewGuid().ToString("N");
+			using (UserContextHolder.Register(new SystemUserContext()))
+			{
+				new ORM<LocalMessageQueueConfiguration>().Store(new LocalMessageQueueConfiguration { EntityName = name, StorageType = storage });
+				MessageServerEndpoint.SyncQueues();
+				MessagingService messaging = new MessagingService();
+				foreach (string id in new[] { "m1", "m2", "m3" })
+					messaging.AddMessage(new SystemUserContext(), name, id, Encoding.UTF8.GetBytes(id));
+				Func<string, MessageFetchType, string> fetch = (handler, type) => messaging.GetMessage(new SystemUserContext(), name, handler, type, false) is MessageQueueMessage m ? Encoding.UTF8.GetString(m.Payload) : null;
+				Assert.Equal("m1", fetch("h1", MessageFetchType.LockMessage));
+				Assert.Equal("m2", fetch("h2", MessageFetchType.PopMessage));
+				Assert.Equal("m3", fetch("h2", MessageFetchType.PopMessage));
+				Assert.Null(fetch("h2", MessageFetchType.PopMessage));
+			}
+		}
+
 		private class RecordingHandler : IMessagePickupHandler
 		{
 			public MessageQueueMessage Received;
