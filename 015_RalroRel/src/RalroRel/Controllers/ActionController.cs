@@ -384,7 +384,9 @@ namespace RalroRel.Controllers
             var fileReference = commonActionService.ProcessDownloadFileActionForFileReference(ContextHolder.GetCurrentUserContext(), actionUniqueId, entityId);
             if (fileReference != null)
             {
-                httpContextAccessor.HttpContext.Response.Headers.Add("Content-Disposition", new StringValues("attachment; filename=\"" + fileReference.FileName + "\""));
+                var contentDisposition = new Microsoft.Net.Http.Headers.ContentDispositionHeaderValue("attachment");
+                contentDisposition.SetHttpFileName(fileReference.FileName);
+                httpContextAccessor.HttpContext.Response.Headers.Add("Content-Disposition", new StringValues(contentDisposition.ToString()));
                 Helpers.Helpers.DownloadFileInChunks(httpContextAccessor.HttpContext, fileReference, fileReference.Size);
             }
             else
@@ -393,7 +395,9 @@ namespace RalroRel.Controllers
                 FileDataHelper.ConvertToClient(fileData);
                 if(fileData != null)
                 {
-                    httpContextAccessor.HttpContext.Response.Headers.Add("Content-Disposition", new StringValues("attachment; filename=\"" + fileData.FileName + "\""));
+                    var contentDisposition = new Microsoft.Net.Http.Headers.ContentDispositionHeaderValue("attachment");
+                    contentDisposition.SetHttpFileName(fileData.FileName);
+                    httpContextAccessor.HttpContext.Response.Headers.Add("Content-Disposition", new StringValues(contentDisposition.ToString()));
                     Helpers.Helpers.DownloadFileInChunks(httpContextAccessor.HttpContext, fileData.Contents);
                 }
             }
@@ -409,7 +413,9 @@ namespace RalroRel.Controllers
             FileDataHelper.ConvertToClient(fileData);
             if (fileData != null)
             {
-                httpContextAccessor.HttpContext.Response.Headers.Add("Content-Disposition", new StringValues("attachment; filename=\"" + fileData.FileName + "\""));
+                var contentDisposition = new Microsoft.Net.Http.Headers.ContentDispositionHeaderValue("attachment");
+                contentDisposition.SetHttpFileName(fileData.FileName);
+                httpContextAccessor.HttpContext.Response.Headers.Add("Content-Disposition", new StringValues(contentDisposition.ToString()));
                 Helpers.Helpers.DownloadFileInChunks(httpContextAccessor.HttpContext, fileData.Contents);
             }
         }
@@ -443,10 +449,9 @@ namespace RalroRel.Controllers
 
 
         }
-        [AllowAnonymous]
         public async Task<IActionResult> DisplayImageFile([FromQuery] string fname)
         {
-            FileData fData = fileReferenceService.GetFileDataWithPath(userContext ?? new SystemUserContext(), fname);
+            FileData fData = fileReferenceService.GetFileDataWithPath(userContext, fname);
             FileDataHelper.ConvertToClient(fData);
             string contentType = "application/octet-stream";
             if (MimeTypesHolder.MimeTypes.ContainsKey(fData.FileType))
@@ -618,7 +623,7 @@ namespace RalroRel.Controllers
                     return PartialView("~/Views/Action/propertygrid/propertygridview.cshtml", model);
                 }
             }
-            return null;
+            return new EmptyResult();
         }
 
         public async Task<IActionResult> ShowfiltersRTE(string reportContextId, string instanceId, string ShowRTEFilter, string callbackOfAdvancedDialog)
@@ -643,7 +648,7 @@ namespace RalroRel.Controllers
                 ViewData["OkActionName"] = "Filter";
                 return PartialView("~/Views/Action/propertygrid/propertygridview.cshtml", model);
             }
-            return null;
+            return new EmptyResult();
         }
 
         /// <summary>
