@@ -7,6 +7,7 @@ namespace TorveNor.Data.ORMapper
     using System.Linq;
     using System.Data;
     using System.Runtime.Serialization;
+    using System.Threading;
 
     /// <summary>
     /// Condition to search the full text of a table.
@@ -26,10 +27,22 @@ namespace TorveNor.Data.ORMapper
         protected string fieldName = "*";
         private string searchTextValue;
         /// <summary>
-        /// A fixed parameter name means only one such condition can bind to a command; a second
-        /// would add a duplicate name.
+        /// Prefix of the parameter name; each condition appends its own number so several
+        /// conditions can bind to one command.
         /// </summary>
         private const string TEXT_CONTAINS_PARAM_NAME = "@TEXT_CONTAINS_PARAM";
+        private static int paramCounter;
+        [NonSerialized]
+        private string paramName;
+
+        private string GetParamName()
+        {
+            if (paramName == null)
+            {
+                paramName = TEXT_CONTAINS_PARAM_NAME + Interlocked.Increment(ref paramCounter);
+            }
+            return paramName;
+        }
 
         private string[] words;
         private bool any = false;
@@ -171,7 +184,7 @@ namespace TorveNor.Data.ORMapper
             if (hasConnectors)
             {
                 // Join the words including their connectors with spaces.
-                string allString = String.Join(" ", words ?? new String[]{});
+                string allString = String.Join(" ", words ?? new String[]{}).Replace("'", "''").Replace("\"", "").Replace("(", "").Replace(")", "").Replace("!", "").Replace("|", "");
                 if (allString.StartsWith("&"))
                 {
                     // Drops one leading "&" and all trailing ones so the phrase does not start or
@@ -196,7 +209,7 @@ namespace TorveNor.Data.ORMapper
             }
             // The search text is only known after this call, so ApplyValuesToCommand must run
             // afterwards.
-            return "Contains(" + fieldName + "," + TEXT_CONTAINS_PARAM_NAME + ")";
+            return "Contains(" + fieldName + "," + GetParamName() + ")";
         }
 
         /// <summary>
@@ -207,7 +220,7 @@ namespace TorveNor.Data.ORMapper
         public override void ApplyValuesToCommand(IDbCommand command, IORMDatabaseInterface driver, ORMCommandSequence sequence)
         {
             // Binds the text made by the last GetWhereString call; before that call it is null.
-            IDataParameter sp = ORMHelper.BuildParameter(command, TEXT_CONTAINS_PARAM_NAME, "" + string.Format("{0}", ORMHelper.GetDbParamValue(searchTextValue)) + "", driver);
+            IDataParameter sp = ORMHelper.BuildParameter(command, GetParamName(), "" + string.Format("{0}", ORMHelper.GetDbParamValue(searchTextValue)) + "", driver);
             command.Parameters.Add(sp);
         }
         #endregion
@@ -316,12 +329,19 @@ namespace TorveNor.Data.ORMapper
                             {
                                 searchFields.Add(currentQuotes);
                                 currentQuotes = null;
-                                continue;
                             }
+                            continue;
                         }
                         if (word.StartsWith("\""))
                         {
-                            currentQuotes = word;
+                            if (word.Length > 1 && word.EndsWith("\""))
+                            {
+                                searchFields.Add(word);
+                            }
+                            else
+                            {
+                                currentQuotes = word;
+                            }
                         }
                         else
                         {
