@@ -135,9 +135,9 @@ namespace TorveNor.Data.ORMapper
 
             foreach (FieldSetValue primaryKeyValue in this.PrimaryKeyValues)
             {
-                // Value equality here is reference equality on object, so a boxed key value equal
-                // in content to an existing value is still added again.
-                if (!string.Equals(primaryKeyValue.FieldName, this.IdentityColumn) && !istmt.Values.Contains(istmt.Values.Where(v => v.FieldName == primaryKeyValue.FieldName && v.Value == primaryKeyValue.Value).FirstOrDefault()))
+                // Values are compared by content, so a boxed key value equal to an existing value
+                // is not added again.
+                if (!string.Equals(primaryKeyValue.FieldName, this.IdentityColumn) && !istmt.Values.Contains(istmt.Values.Where(v => v.FieldName == primaryKeyValue.FieldName && object.Equals(v.Value, primaryKeyValue.Value)).FirstOrDefault()))
                 {
                     istmt.Values.Add(primaryKeyValue);
                 }
