@@ -614,9 +614,9 @@ namespace TorveNor.Data.ORMapper
                 {
                     foreach (Type type in TypeUtilities.FindAllPublicTypes(typeof(BaseORMEntity), true, false).ToList())
                     {
-                        // The name is worked out by this attribute instance's GetTableName, and
+                        // The name is worked out by the type's own attribute's GetTableName, and
                         // that call also stores the type's name in the shared cache.
-                        if (GetTableName(type).Equals(objectTableName))
+                        if ((ORMEntityAttribute.Of(type) ?? new ORMEntityAttribute()).GetTableName(type).Equals(objectTableName))
                         {
                             // Add this to our cache of type to table name
                             tableNameByType[type] = objectTableName;
