@@ -176,7 +176,8 @@ namespace TorveNor.Data.ORMapper
             foreach (T dbObj in fetchedData)
             {
 				// call CalculateInitialCheckSum to make the objects compatible with the ORM. 
-				dbObj.CalculateInitialCheckSum();
+				if (dbObj != null)
+					dbObj.CalculateInitialCheckSum();
 				// Items loaded under an edit-copy owner are swapped for edit copies, so edits
 				// never reach the shared instances.
 				if (dbObj != null && this.OwnerIsEditCopy && !dbObj.IsEditCopy())
@@ -401,12 +402,12 @@ namespace TorveNor.Data.ORMapper
 						ownerSchemaGeneration = DynamicORM.GetCurrentGeneration(d.GetType());
 					}
 
-					// The item is removed here, but EnsureFresh still runs on it. If it is also
-					// replaced, the IndexOf lookup below finds -1 and throws.
+					// A logically deleted item is removed here and skips the freshness check.
 					if (d is ILogicalDeleteEntity && (d as ILogicalDeleteEntity).Deleted)
 					{
 						hasRefChanged = true;
 						cleanContainer.Remove(d);
+						continue;
 					}
 
 					object dataObj = EnsureFresh(d, forceFreshCheck);
