@@ -94,8 +94,8 @@ namespace TorveNor.Data.ORMapper
 				// Runs one query per allowed type, filtered on the owner key, and merges the
 				// results into a single list.
 				var allowedTypes = this.AllowedTypesProvider.GetAllowedTypes();
-				// If the provider returns null, fetchedData stays null and the foreach below
-				// throws.
+				// If the provider returns null, fetchedData stays null and the list is left
+				// empty.
 				if (allowedTypes != null)
 				{
 					ArrayList retObjects = new ArrayList();
@@ -119,7 +119,7 @@ namespace TorveNor.Data.ORMapper
 			}
 
 			List<T> newList = new List<T>();
-			foreach (T dbObj in fetchedData)
+			foreach (T dbObj in fetchedData ?? new T[0])
 			{
 				// call CalculateInitialCheckSum to make the objects compatible with the ORM. 
 				dbObj.CalculateInitialCheckSum();
@@ -250,12 +250,12 @@ namespace TorveNor.Data.ORMapper
 						ownerSchemaGeneration = DynamicORM.GetCurrentGeneration(d.GetType());
 					}
 
-					// A logically deleted item is removed, but EnsureFresh still runs on it, and
-					// if it is replaced, the missing index causes a throw.
+					// A logically deleted item is removed and not checked for freshness.
 					if (d is ILogicalDeleteEntity && (d as ILogicalDeleteEntity).Deleted)
 					{
 						cleanContainer.Remove(d);
 						hasRefChanged = true;
+						continue;
 					}
 
 					object dataObj = EnsureFresh(d, forceFreshCheck);
