@@ -55,31 +55,31 @@ namespace TorveNor.Data.ORMapper
                 if (tr != null)
                     command.Transaction = tr;
 
-                // Parameters are bound in the same order GetSql emits the clauses: source rows, ON
-                // condition, then the WHEN conditions and actions. Keep the two methods in step
-                // when adding a clause.
-                this.SourceTable.ApplyValuesToCommand(command, driver, sequence);
-
+                // Parameters are bound in the same order GetSql names them: ON condition, then
+                // each WHEN condition followed by its action, and the source rows last. Keep the
+                // two methods in step when adding a clause.
                 if (MergeSearchCondition != null)
                     MergeSearchCondition.ApplyValuesToCommand(command, driver, sequence);
 
                 if (MatchedSearchCondition != null)
                     MatchedSearchCondition.ApplyValuesToCommand(command, driver, sequence);
 
-                if (NotMatchedByTargetSearchCondition != null)
-                    NotMatchedByTargetSearchCondition.ApplyValuesToCommand(command, driver, sequence);
-
-                if (NotMatchedBySourceSearchCondition != null)
-                    NotMatchedBySourceSearchCondition.ApplyValuesToCommand(command, driver, sequence);
-
                 if (MergeMatchedClause != null)
                     MergeMatchedClause.ApplyValuesToCommand(command, driver, sequence);
+
+                if (NotMatchedByTargetSearchCondition != null)
+                    NotMatchedByTargetSearchCondition.ApplyValuesToCommand(command, driver, sequence);
 
                 if (MergeNotMatchedByTarger != null)
                     MergeNotMatchedByTarger.ApplyValuesToCommand(command, driver, sequence);
 
+                if (NotMatchedBySourceSearchCondition != null)
+                    NotMatchedBySourceSearchCondition.ApplyValuesToCommand(command, driver, sequence);
+
                 if (MergeNotMatchedBySource != null)
                     MergeNotMatchedBySource.ApplyValuesToCommand(command, driver, sequence);
+
+                this.SourceTable.ApplyValuesToCommand(command, driver, sequence);
 
                 // A per-statement timeout overrides the connection default set above, so it has to
                 // be applied after the default.
@@ -268,12 +268,13 @@ namespace TorveNor.Data.ORMapper
                 if (Values.IsEmpty())
                     return;
 
-                // Binding walks each row in its own stored order, while GetSql names placeholders
-                // in FieldNames order; both go through the same sequence.
+                // Binding walks each row in FieldNames order, as GetSql names placeholders; both
+                // go through the same sequence.
                 foreach (FieldSetValue[] currClauses in Values)
                 {
-                    foreach (FieldSetValue val in currClauses)
+                    foreach (string field in FieldNames)
                     {
+                        FieldSetValue val = currClauses.FirstOrDefault(c => c.FieldName == field);
                         val.ApplyValuesToCommand(command, driver, sequence);
                     }
                 }
