@@ -353,6 +353,7 @@ namespace TorveNor.Data.ORMapper
 		    using (var cmd = conn.CreateCommand())
 		    {
 		        cmd.CommandTimeout = CommandTimeout ?? ConnectionUtilities.GetConnectionTimeout();
+		        cmd.Transaction = tr;
 				string countSql = this.GetSqlForCount(driver);
 
 				CheckTypesLogger.LogCheckFieldsTypes(driver, conn.ConnectionString, this);
