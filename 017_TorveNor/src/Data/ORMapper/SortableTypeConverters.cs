@@ -181,6 +181,15 @@ namespace TorveNor.Data.ORMapper
 				return null;
 		}
 		
+		public override object ConvertParameterValue(object currentValue)
+		{
+			// Query parameters holding a TimeSpan are turned into ticks so that they compare
+			// correctly with the stored long values.
+			if(currentValue!=null && currentValue is TimeSpan ts)
+				return ts.Ticks;
+			return currentValue;
+		}
+		
 		public NullableTimeSpanRelationalMappingFieldConverter(IORMDatabaseInterface driver) : base(driver, DataBaseFieldType.t_Nullable_TimeSpan, true)
 		{
 		}
