@@ -87,7 +87,8 @@ namespace TorveNor.Data.ORMapper
         /// The parameterless constructor leaves the enum at its default value; any value other than
         /// And joins with "or".
         /// </summary>
-        private readonly QueryConditionType conditionOperator;
+        [DataMember]
+        private QueryConditionType conditionOperator;
 
         public OperatiorWhereSet()
         {
