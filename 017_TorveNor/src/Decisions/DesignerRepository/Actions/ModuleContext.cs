@@ -546,7 +546,7 @@ namespace Decisions.DesignerRepository.Actions
                 FolderService.Instance.DeleteFolderContent(ctx, module.PreviewImagesFolderID);
                 List<string> imagesURLs = new List<string>();
                 
-                foreach(FileData img in this.previewImages)
+                foreach(FileData img in this.previewImages ?? new FileData[0])
                 {
                     string previewImageDocID = DocumentService.Instance.AddDocument(ctx,
                         module.PreviewImagesFolderID,
