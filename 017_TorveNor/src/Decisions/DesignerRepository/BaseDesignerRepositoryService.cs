@@ -406,6 +406,7 @@ namespace Decisions.DesignerRepository
             {
                 log.Warn(exception, "Error in creating the Module");
                 dynamic.Rollback("Create Module");
+                throw;
             }
         }
 
@@ -530,12 +531,15 @@ namespace Decisions.DesignerRepository
                 {
                     Cancel(context, revisonId);
                 }
+                FolderService.Instance.DeleteFolderWithContent(context, branchFolder.FolderID);
+                throw;
             }
         }
 
         public TorveNor.Data.DataTypes.FileData GetPreview(AbstractUserContext context, string moduleName, string branchName, string type, string id)
         {
             if (string.IsNullOrEmpty(branchName)) branchName = RepositoryHelper.DefaultBranchName;
+            VerifyPermissions(context, moduleName, branchName);
             RepositoryResource resource = RepositoryHelper.GetResource(repositoryFolderId, moduleName, branchName, id, type);
             if (resource != null)
             {
@@ -547,6 +551,7 @@ namespace Decisions.DesignerRepository
         public TorveNor.Data.DataTypes.FileData GetPreviewAsOfRevision(AbstractUserContext context, string moduleName, string branchName, string type, string id, string asOfRevisionId)
         {
             if (string.IsNullOrEmpty(branchName)) branchName = RepositoryHelper.DefaultBranchName;
+            VerifyPermissions(context, moduleName, branchName);
             RepositoryResource resource = RepositoryHelper.GetResource(repositoryFolderId, moduleName, branchName, id, type);
             if (resource != null)
             {
@@ -558,6 +563,7 @@ namespace Decisions.DesignerRepository
         public TorveNor.Data.DataTypes.FileData GetPreviewAsOfDate(AbstractUserContext context, string moduleName, string branchName, string type, string id, DateTime asOfDate)
         {
             if (string.IsNullOrEmpty(branchName)) branchName = RepositoryHelper.DefaultBranchName;
+            VerifyPermissions(context, moduleName, branchName);
             RepositoryResource resource = RepositoryHelper.GetResource(repositoryFolderId, moduleName, branchName, id, type);
             if (resource == null)
                 return null;
@@ -570,6 +576,7 @@ namespace Decisions.DesignerRepository
         public TorveNor.Data.DataTypes.FileData GetModuleFile(AbstractUserContext context, string moduleName, string branchName, string type, string id)
         {
             if (string.IsNullOrEmpty(branchName)) branchName = RepositoryHelper.DefaultBranchName;
+            VerifyPermissions(context, moduleName, branchName);
             RepositoryResource resource = RepositoryHelper.GetResource(repositoryFolderId, moduleName, branchName, id, type);
             if (resource != null)
             {
@@ -581,6 +588,7 @@ namespace Decisions.DesignerRepository
         public TorveNor.Data.DataTypes.FileData GetModuleFileAsOfRevision(AbstractUserContext context, string moduleName, string branchName, string type, string id, string asOfRevisionId)
         {
             if (string.IsNullOrEmpty(branchName)) branchName = RepositoryHelper.DefaultBranchName;
+            VerifyPermissions(context, moduleName, branchName);
             RepositoryResource resource = RepositoryHelper.GetResource(repositoryFolderId, moduleName, branchName, id, type);
             if (resource != null)
             {
@@ -592,6 +600,7 @@ namespace Decisions.DesignerRepository
         public FileData GetModuleFileAsOfDate(AbstractUserContext context, string moduleName, string branchName, string type, string id, DateTime asOfDate)
         {
             if (string.IsNullOrEmpty(branchName)) branchName = RepositoryHelper.DefaultBranchName;
+            VerifyPermissions(context, moduleName, branchName);
             RepositoryResource resource = RepositoryHelper.GetResource(repositoryFolderId, moduleName, branchName, id, type);
             if (resource == null)
                 return null;
@@ -1100,7 +1109,7 @@ namespace Decisions.DesignerRepository
             {
                 log.Warn(e.Message);
                 Cancel(userContext, revisionId);
-                return;
+                throw;
             }
         }
 
@@ -1148,7 +1157,7 @@ namespace Decisions.DesignerRepository
             {
                 log.Warn(e.Message);
                 Cancel(context, revisionId);
-                return;
+                throw;
             }
         }
 
@@ -1264,7 +1273,7 @@ namespace Decisions.DesignerRepository
             {
                 log.Warn(e.Message);
                 Cancel(context, revisionId);
-                return;
+                throw;
             }
 
         }
@@ -1897,10 +1906,10 @@ namespace Decisions.DesignerRepository
             if (resource.TypeName == typeof(Folder).FullName && oldFullPath != newFullName)
             {
                 var res = branch.GetEntity<Folder>().GetEntitiesOfTypeWithExtension<Folder, RepositoryResource>().Select(r => r.GetExtensionData<RepositoryResource>())
-                          .Where(r => r.ResourceFolderPath != null && r.ResourceFolderPath.Contains(oldFullPath)).ToArray();
+                          .Where(r => r.ResourceFolderPath != null && (r.ResourceFolderPath == oldFullPath || r.ResourceFolderPath.StartsWith(oldFullPath + "/", StringComparison.Ordinal))).ToArray();
                 foreach (var r in res)
                 {
-                    r.ResourceFolderPath = r.ResourceFolderPath.Replace(oldFullPath, newFullName);
+                    r.ResourceFolderPath = newFullName + r.ResourceFolderPath.Substring(oldFullPath.Length);
                     r.Store();
                 }
             }
