@@ -9,7 +9,9 @@ namespace Decisions.DesignerRepository.Client.Service
     [DataContract]
     public class AppClientProxyAccessInfo : AbstractRepositoryProxyAccessInfo
     {
+        [DataMember]
         private string repositoryURL;
+        [DataMember]
         private string sessionKey;
 
         public AppClientProxyAccessInfo(string repositoryURL, string sessionKey)
