@@ -306,7 +306,12 @@ namespace Decisions.DesignerRepository.Client.Service
             var session = appStorageSessions[sessionId];
             string moduleName = session.GetModuleName(selectedNode);
             string storageName = session.GetStorageName(selectedNode);
-            string rootFolderId = GetModuleWithDescription(userContext, sessionId, storageName, moduleName).RootFolderId;
+            var module = GetModuleWithDescription(userContext, sessionId, storageName, moduleName);
+            if (module == null)
+            {
+                return null;
+            }
+            string rootFolderId = module.RootFolderId;
             ORM<Folder> projectFolderOrm = new ORM<Folder>();
             Folder projectFolder = projectFolderOrm.Fetch(rootFolderId);
             if (projectFolder == null)
