@@ -86,9 +86,8 @@ namespace Decisions.DesignerRepository.Client.Service
                     String name = fileData[2];
                     String description = fileData[4];
 
-                    // If the entity or the exported file is null, nothing is written and the
-                    // marker stays .checkingin, so IsCheckinCompleted keeps returning false for
-                    // the session.
+                    // If the entity or the exported file is null, the marker is renamed to
+                    // .error with a .details entry, so the session can still complete.
                     IORMEntity entity = orm.Fetch(TypeUtilities.FindTypeByFullName(entityTypeName, true),
                         entityId, false, false);
 
@@ -126,6 +125,7 @@ namespace Decisions.DesignerRepository.Client.Service
                                     String errorFileName = Path.Combine(currentExportDirectory,
                                         Path.GetFileNameWithoutExtension(decObjFile.FullName) + ERROR_EXTENSION);
                                     File.Move(decObjFile.FullName, errorFileName);
+                                    File.WriteAllText(errorFileName, String.Join("|", fileData));
                                     File.WriteAllText(errorFileName + ERROR_DETAILS_EXTENSION, string.Format("{0}|{1}", fileData[3], e.Message));
                                 }
                             }
@@ -139,6 +139,17 @@ namespace Decisions.DesignerRepository.Client.Service
                                     Path.GetFileNameWithoutExtension(currentFileUnderSync) + CHECKEDIN_EXTENSION), name);
                             }
 
+                        }
+                    }
+
+                    if (File.Exists(currentFileUnderSync))
+                    {
+                        lock (directoryLockObject)
+                        {
+                            String errorFileName = Path.Combine(currentExportDirectory,
+                                Path.GetFileNameWithoutExtension(currentFileUnderSync) + ERROR_EXTENSION);
+                            File.Move(currentFileUnderSync, errorFileName);
+                            File.WriteAllText(errorFileName + ERROR_DETAILS_EXTENSION, string.Format("{0}|{1}", typeName, "Entity could not be exported"));
                         }
                     }
 
