@@ -220,7 +220,7 @@ namespace Decisions.DesignerRepository.Client.Service
                     }
 
                     // The marker is already deleted here, so if adding to the session throws, the
-                    // item is neither queued nor flagged as an error.
+                    // item is written back as .error unless the session no longer exists.
                     if (resource != null) {
                         try
                         {
@@ -242,6 +242,13 @@ namespace Decisions.DesignerRepository.Client.Service
                             if (brex.Message.Equals("Import Session Id not found"))
                             {
                                 break;
+                            }
+                            lock (directoryLockObject)
+                            {
+                                String errorFileName = Path.Combine(currentImportSessionDirectory,
+                                    Path.GetFileNameWithoutExtension(currentFileUnderExport) + ERROR_EXTENSION);
+                                File.WriteAllText(errorFileName, String.Join("|", fileData));
+                                File.WriteAllText(errorFileName + ERROR_DETAILS_EXTENSION, string.Format("{0}|{1}", fileData[3], brex.Message));
                             }
                         }
                     }
