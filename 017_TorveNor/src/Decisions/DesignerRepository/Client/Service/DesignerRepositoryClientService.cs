@@ -1258,6 +1258,11 @@ namespace Decisions.DesignerRepository.Client.Service
                     }
                 }
                 res = FinishImportResources(userContext, importSessionId, moduleName, branchName, destinationFolderId, cr);
+                if (res.Result != ImportResults.Imported)
+                {
+                    CancelCheckout(userContext, checkoutId, String.Join("; ", res.Errors ?? new string[0]), null);
+                    return res;
+                }
                 CommitCheckout(userContext, checkoutId, null);
                 res.Result = ImportResults.Imported;
             }
@@ -2195,8 +2200,8 @@ namespace Decisions.DesignerRepository.Client.Service
         {
             try
             {
-                // The previous result is cleared first. On any failure, or on the early returns
-                // below, no new differences are stored.
+                // The previous result is cleared first. On any failure, no new differences are
+                // stored.
                 ModuleDifferencesHandler.Clear();
                 AbstractUserContext remoteContext = GetRepositoryUserContext(userContext);
                 string branchName = GetBranchForModule(userContext, moduleName);
@@ -2206,12 +2211,16 @@ namespace Decisions.DesignerRepository.Client.Service
 
                 List<DiffResourceClientInfo> clientInfos = new List<DiffResourceClientInfo>();
 
-                // This early return drops clientInfos without storing them. It also dereferences
-                // moduleInfo before the null check that comes next.
+                // The early returns below store clientInfos before leaving. A null moduleInfo
+                // adds no server files.
                 if (ArrayUtilities.IsEmpty(clientResources))
                 {
                     // Client doesn't know about these at all
-                    clientInfos.AddRange(moduleInfo.Files.Select(f => new DiffResourceClientInfo(f) { OnlyOnServer = true, OnlyOnClient = false }).ToArray());
+                    if (moduleInfo != null && !ArrayUtilities.IsEmpty(moduleInfo.Files))
+                    {
+                        clientInfos.AddRange(moduleInfo.Files.Select(f => new DiffResourceClientInfo(f) { OnlyOnServer = true, OnlyOnClient = false }).ToArray());
+                    }
+                    StoreModuleDifferences(moduleName, branchName, moduleInfo, clientInfos);
                     return;
                 }
                 if (moduleInfo == null || ArrayUtilities.IsEmpty(moduleInfo.Files))
@@ -2224,6 +2233,7 @@ namespace Decisions.DesignerRepository.Client.Service
                         OnlyOnClient = true,
                         OnlyOnServer = false,
                     }));
+                    StoreModuleDifferences(moduleName, branchName, moduleInfo, clientInfos);
                     return;
                 }
 
@@ -2242,9 +2252,9 @@ namespace Decisions.DesignerRepository.Client.Service
                     string entityName = res.EntityName ??
                                         string.Format("{0}_{1}", shortTypeName, res.EntityId);
 
-                    // This starts as "exists". It is recomputed only for logical-delete entities,
-                    // so any other present entity is reported as deleted.
-                    bool deleted = entity != null;
+                    // This starts as true only when the entity is missing. It is recomputed for
+                    // logical-delete entities.
+                    bool deleted = entity == null;
                     System.Nullable<DateTime> modifyOnClient;
                     modifyOnClient = null;
                     string modifyBy = "";
@@ -2338,21 +2348,32 @@ namespace Decisions.DesignerRepository.Client.Service
                 {
                     clientInfos.Add(new DiffResourceClientInfo(file) { OnlyOnServer = true });
                 }
-                DiffModuleClientInfo diffInfo = new DiffModuleClientInfo { CalculatedDate = DateUtilities.Now(), ModuleName = moduleName, BranchName = branchName, RevisionIdOnServer = moduleInfo.LastRevisionId, ResourcesDifferences = clientInfos.ToArray(), LastCheckinByOnServer = moduleInfo.LastRevisionBy, LastCheckinDateOnServer = moduleInfo.LastRevisionDate };
-                ORM<ModuleClientInfo> clientOrm = new ORM<ModuleClientInfo>();
-                ModuleClientInfo clientInfo = clientOrm.Fetch(new FieldWhereCondition("module_name", QueryMatchType.Equals, moduleName), new FieldWhereCondition("branch_name", QueryMatchType.Equals, branchName)).FirstOrDefault();
-                if (clientInfo != null)
-                {
-                    diffInfo.RevisionIdOnClient = clientInfo.RevisionId;
-                    diffInfo.LastCheckinDate = clientInfo.LastCheckinDate;
-                    diffInfo.LastCheckoutDate = clientInfo.LastCheckoutDate;
-                }
-                ModuleDifferencesHandler.SetModuleDifferences(diffInfo);
+                StoreModuleDifferences(moduleName, branchName, moduleInfo, clientInfos);
             }
             catch (Exception ex)
             {
                 log.Info(ex);
             }
+        }
+
+        private void StoreModuleDifferences(string moduleName, string branchName, ModuleInfo moduleInfo, List<DiffResourceClientInfo> clientInfos)
+        {
+            DiffModuleClientInfo diffInfo = new DiffModuleClientInfo { CalculatedDate = DateUtilities.Now(), ModuleName = moduleName, BranchName = branchName, ResourcesDifferences = clientInfos.ToArray() };
+            if (moduleInfo != null)
+            {
+                diffInfo.RevisionIdOnServer = moduleInfo.LastRevisionId;
+                diffInfo.LastCheckinByOnServer = moduleInfo.LastRevisionBy;
+                diffInfo.LastCheckinDateOnServer = moduleInfo.LastRevisionDate;
+            }
+            ORM<ModuleClientInfo> clientOrm = new ORM<ModuleClientInfo>();
+            ModuleClientInfo clientInfo = clientOrm.Fetch(new FieldWhereCondition("module_name", QueryMatchType.Equals, moduleName), new FieldWhereCondition("branch_name", QueryMatchType.Equals, branchName)).FirstOrDefault();
+            if (clientInfo != null)
+            {
+                diffInfo.RevisionIdOnClient = clientInfo.RevisionId;
+                diffInfo.LastCheckinDate = clientInfo.LastCheckinDate;
+                diffInfo.LastCheckoutDate = clientInfo.LastCheckoutDate;
+            }
+            ModuleDifferencesHandler.SetModuleDifferences(diffInfo);
         }
 
         public void NotifyOnNewerRevision(AbstractUserContext userContext, string resourceId)
