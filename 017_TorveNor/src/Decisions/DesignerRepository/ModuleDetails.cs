@@ -157,9 +157,15 @@ namespace Decisions.DesignerRepository
         }
         public override int GetHashCode()
         {
-            // The hash comes from the object reference, not from the fields compared in Equals, so
-            // two equal summaries can produce different hashes in hashed collections.
-            return base.GetHashCode();
+            // The hash comes from the name, store id and root folder, which Equals also compares, so
+            // two equal summaries produce the same hash in hashed collections.
+            unchecked
+            {
+                int hash = ModuleName?.GetHashCode() ?? 0;
+                hash = hash * 31 + (StoreId?.GetHashCode() ?? 0);
+                hash = hash * 31 + (RootFolderId?.GetHashCode() ?? 0);
+                return hash;
+            }
         }
 
         public bool Equals(ModuleDetails other)
