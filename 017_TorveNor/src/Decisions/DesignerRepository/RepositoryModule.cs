@@ -365,9 +365,9 @@ namespace Decisions.DesignerRepository
             {
                 if (IsServerStateModule) return false;
                 if (!ModuleName.Contains(".")) return true;
-                // Throws if the folder sits directly under the root, because ParentModule is then
-                // null.
-                return ParentModule.IsInAppStore;
+                // Not eligible if the folder sits directly under the root or its parent has no
+                // module, because ParentModule is then null.
+                return ParentModule?.IsInAppStore ?? false;
             }
         }
         
