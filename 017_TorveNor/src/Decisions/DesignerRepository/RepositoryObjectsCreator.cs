@@ -50,9 +50,9 @@ namespace Decisions.DesignerRepository
             public Folder CreateModule(AbstractUserContext context, string moduleName, string folderName, string parentFolderId, string revisionId = null)
             {
                 Folder moduleFolder = new Folder(folderName, parentFolderId);
-                // ModuleName is only set when a revision id is given; without one the module's
-                // extension data carries neither a name nor a revision.
-                moduleFolder.ExtensionData = string.IsNullOrEmpty(revisionId) ? new RepositoryModule() : new RepositoryModule() {InitialRevisionId = revisionId, ModuleName = moduleName};
+                // ModuleName is always set; without a revision id the module's extension data
+                // carries no revision.
+                moduleFolder.ExtensionData = string.IsNullOrEmpty(revisionId) ? new RepositoryModule() {ModuleName = moduleName} : new RepositoryModule() {InitialRevisionId = revisionId, ModuleName = moduleName};
                 moduleFolder.FolderBehaviorType = typeof(ModuleFolderBehavior).FullName;
                 // Security is taken from the root folder rather than from parentFolderId, whatever
                 // folder the module is placed under.
