@@ -239,9 +239,9 @@ namespace Decisions.DesignerRepository
             Array.ForEach(deletes, delegate(RepositoryResourceDelete f) { repositoryItems.Add(new Tuple<string, object>(f.RevisionId, f)); });
 
             Tuple<string, object>[] entities = repositoryItems.ToArray();
-            // Same string ordering as above, so the first and last matches depend on revision ids
-            // sorting correctly as text.
-            Array.Sort(entities, (one, two) => one.Item1.CompareTo(two.Item1));
+            // Ordered with RevisionComparer, so the first and last matches follow revision order.
+            RevisionComparer revisionComparer = new RevisionComparer();
+            Array.Sort(entities, (one, two) => revisionComparer.Compare(one.Item1, two.Item1));
             string initialRevision = null;
 
             foreach (Tuple<string, object> entity in entities)
@@ -363,6 +363,10 @@ namespace Decisions.DesignerRepository
 
             RepositoryResourceFile resourceFile = resource.GetEntity<Folder>().GetEntitiesOfTypeWithExtension<Document, RepositoryResourceFile>()
                 .Select(doc => doc.GetExtensionData<RepositoryResourceFile>()).OrderByDescending(r => r.RevisionId, new RevisionComparer()).FirstOrDefault();
+            if (resourceFile == null)
+            {
+                return;
+            }
 
             FileData data = resourceFile.GetEntity<Document>().Data.GetFileData();
             FileData previewData = null;
