@@ -111,8 +111,8 @@ namespace Decisions.FlowSets
             StringBuilder builder = new StringBuilder();
             builder.AppendLine("<b>Rule/Flow Set</b><br/>");
             builder.AppendLine("<br/>");
-            builder.AppendLine("<b>Template Name : </b> " + TorveNor.Design.Flow.RuleSet.RuleSetUtility.GetFlowSetFolder(f).EntityName + "<br/>");
-            builder.AppendLine("<b>Name : </b> " + f.EntityName + "<br/>");
+            builder.AppendLine("<b>Template Name : </b> " + System.Net.WebUtility.HtmlEncode(TorveNor.Design.Flow.RuleSet.RuleSetUtility.GetFlowSetFolder(f).EntityName) + "<br/>");
+            builder.AppendLine("<b>Name : </b> " + System.Net.WebUtility.HtmlEncode(f.EntityName) + "<br/>");
 
               
             builder.AppendLine("<br/>");
