@@ -174,9 +174,9 @@ namespace Decisions.FlowSets
                 {
                     return false;
                 }
-                // The pickers are shown whenever the folder defines no outcome paths.
-                // AllOutcomePaths is then empty, so the dropdowns list nothing.
-                return ArrayUtilities.IsEmpty(data.DefinedOutcomePaths);
+                // The pickers are shown whenever the folder defines outcome paths.
+                // AllOutcomePaths then lists those paths for the dropdowns.
+                return !ArrayUtilities.IsEmpty(data.DefinedOutcomePaths);
             }
         }
 
