@@ -192,7 +192,7 @@ namespace Decisions.FlowSets
                 sb.AppendLine("<b>Hierarchy Rule/Flow Set</b><br/>");
             }
             sb.AppendLine("<br/>");
-            sb.AppendLine("<b>Name : </b> " + f.EntityName + "<br/>");
+            sb.AppendLine("<b>Name : </b> " + System.Net.WebUtility.HtmlEncode(f.EntityName) + "<br/>");
 
             sb.AppendLine("<br/>");
             return GetTemplateDescription(sb, data);
