@@ -53,7 +53,7 @@ namespace Decisions.FlowSets {
 			//Force rule type
 			if (rule.RuleType != RuleType.LogicalRule)
 			{
-				rule.RuleType = RuleType.ActionRule;
+				rule.RuleType = RuleType.LogicalRule;
 			}
     }
 
