@@ -36,9 +36,9 @@ namespace Decisions.FlowSets
                 }
 
                 Type type = TypeUtilities.FindTypeByFullName(r.SingleOutputDataDescription.Type?.GetTypeName());
-                // The path pickers are shown only when the folder defines no outcome paths and the
+                // The path pickers are shown only when the folder defines outcome paths and the
                 // matrix's single output resolves to bool.
-                return ArrayUtilities.IsEmpty(data.DefinedOutcomePaths) && type == typeof(bool);
+                return !ArrayUtilities.IsEmpty(data.DefinedOutcomePaths) && type == typeof(bool);
             }
         }
         
