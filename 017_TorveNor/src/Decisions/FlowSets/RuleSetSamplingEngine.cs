@@ -142,7 +142,7 @@ namespace Decisions.FlowSets
                                     tableResult.Add(result.Id, newEntry);
                                 }
                                 //create a variable to compose the result value
-                                string resultValue = result.EndedInException ? EXCEPTION_KEY_NAME : result.Value.ToString();
+                                string resultValue = result.EndedInException ? EXCEPTION_KEY_NAME : (result.Value == null ? string.Empty : result.Value.ToString());
                                 // Repeats of a rule in one sample add their execution times and
                                 // append values, so outcomes "A" and "B" become the key "A, B".
                                 if(!aggregatedResults.ContainsKey(result.Id))
