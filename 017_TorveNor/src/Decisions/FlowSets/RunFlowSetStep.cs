@@ -213,6 +213,7 @@ namespace Decisions.FlowSets
             set
             {
                 this.templateId = value;
+                this.runtimeData = null;
                 OnPropertyChanged("TemplateId");
                 this.OnPropertyChanged("InputData");
             }
@@ -301,14 +302,14 @@ namespace Decisions.FlowSets
                     {
                         try
                         {
-                            StartRunningRule(flowToRun, "",  data);
+                            StartRunningRule(otherFlowToRun, "",  data);
                             string other;
                             RuleSetEngine.RunRuleSet(otherFlowToRun, isRulesEngineFlowSet, data, out challengerOutputs,
                                 out other, null, false);
                         }
                         finally
                         {
-                            EndRunningRule(flowToRun, "Rule Set Complete", DateTime.UtcNow.Subtract(startTime), data);
+                            EndRunningRule(otherFlowToRun, "Rule Set Complete", DateTime.UtcNow.Subtract(startTime), data);
                         }
                         
                     }
@@ -582,8 +583,8 @@ namespace Decisions.FlowSets
 
         /// <summary>
         /// The configuration is cached after the first load that succeeds. Changing TemplateId
-        /// later does not clear the cache, so a step that already loaded data keeps that set's
-        /// configuration for the life of this instance. A null result is not cached.
+        /// clears the cache, so the next read loads the newly chosen set's configuration. A null
+        /// result is not cached.
         /// </summary>
         private RuleSetConfigurationData GetData()
         {
