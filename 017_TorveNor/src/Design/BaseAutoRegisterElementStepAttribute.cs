@@ -116,12 +116,14 @@ namespace TorveNor.Design
                 elementAttributes.Add(this.TypeOfElement);
             }
 
-            // Unlike the checks above, these two adds don't test for an existing entry first.
-            if (typeToRegister.GetCustomAttribute<EmbeddedElementAttribute>() != null && this is AutoRegisterStepAttribute)
+            // Like the checks above, these two adds test for an existing entry first.
+            if (typeToRegister.GetCustomAttribute<EmbeddedElementAttribute>() != null && this is AutoRegisterStepAttribute
+                && !elementAttributes.Contains(ElementType.AgentFlowElement))
             {
                 elementAttributes.Add(ElementType.AgentFlowElement);
             }
-            if (typeToRegister.GetCustomAttribute<MatrixRuleStepAttribute>() != null && this is AutoRegisterStepAttribute)
+            if (typeToRegister.GetCustomAttribute<MatrixRuleStepAttribute>() != null && this is AutoRegisterStepAttribute
+                && !elementAttributes.Contains(ElementType.MatrixRuleStep))
             {
                 elementAttributes.Add(ElementType.MatrixRuleStep);
             }
