@@ -683,7 +683,7 @@ namespace TorveNor.Design.Charts
             // Label text is shown unless the compared value equals ChartLabelType.None; rotation
             // becomes a transform string such as "r45" for an angle of 45, and stays empty when
             // RotateLabels is off so the renderer gets no rotation.
-            this.textVisible = !chartPart.ChartInfo.ChartType.Equals(ChartLabelType.None);
+            this.textVisible = !chartPart.ChartInfo.ChartLabelType.Equals(ChartLabelType.None);
             this.textStyle = new ChartTextStyle()
             {
                 transForm = chartPart.ChartInfo.RotateLabels
