@@ -224,9 +224,10 @@ namespace TorveNor.Design.Charts {
                 // 3.
                 groupEntry.SortIndex = this.Data.Length;
                 groupEntry.BackingDataTypeName = template.BackingDataTypeName;
+                Data = Data.Add(groupEntry);
             }
             var movedItem = Data[keyIndex];
-            Data.Remove(movedItem);
+            Data = Data.Remove(movedItem);
             groupEntry.Grouped = groupEntry.Grouped != null ? groupEntry.Grouped.Add(movedItem) : new ChartEntryMetadata[] { movedItem };
         }
     }
