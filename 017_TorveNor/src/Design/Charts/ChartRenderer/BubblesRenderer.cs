@@ -54,8 +54,8 @@ namespace TorveNor.Design.Charts.ChartRenderer
                 chart.NSeries[nSerieIndex].Name = kv.Key;
 
                 chart.NSeries[nSerieIndex].Area.Formatting = FormattingType.Custom;
-                // The palette has 16 entries, so a 17th series would index past its end.
-                chart.NSeries[nSerieIndex].Area.ForegroundColor = chartColors[seriesIndex - 1];
+                // The palette has 16 entries, so colours repeat from the 17th series on.
+                chart.NSeries[nSerieIndex].Area.ForegroundColor = chartColors[(seriesIndex - 1) % chartColors.Count];
 
                 chart.NSeries[nSerieIndex].BubbleSizes = dataWorksheet.Name + "!B1" + ": B" + realnumberRows;
                 chart.NSeries[nSerieIndex].DataLabels.LinkedSource = dataWorksheet.Name + "!B1" + ": B" + realnumberRows;
