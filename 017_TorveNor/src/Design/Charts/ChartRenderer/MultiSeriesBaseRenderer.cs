@@ -86,9 +86,9 @@ namespace TorveNor.Design.Charts.ChartRenderer
                 int nSerieIndex = chart.NSeries.Add(dataWorksheet.Name + "!A" + length + ": A" + length, true);
                 chart.NSeries.IsColorVaried = true;
                 chart.NSeries[nSerieIndex].Area.Formatting = FormattingType.Custom;
-                // Series are coloured from the 16-entry palette in order, so a 17th series would
-                // index past its end.
-                chart.NSeries[nSerieIndex].Area.ForegroundColor = chartColors[seriesIndex - 1];
+                // Series are coloured from the 16-entry palette in order, so a 17th series wraps
+                // back to the first colour.
+                chart.NSeries[nSerieIndex].Area.ForegroundColor = chartColors[(seriesIndex - 1) % chartColors.Count];
 
                 // The range runs from length to Count, both one-based and inclusive. For rows 4
                 // through 6 it gives A4:A6 and B4:B6.
