@@ -47,12 +47,12 @@ namespace TorveNor.Design.Charts.ChartRenderer
 
             chart.NSeries[nSerieIndex].XValues = dataWorksheet.Name + "!A1" + ": A" + realnumberRows;
 
-            // Each point is coloured from the 16-entry palette, so more than 16 points would index
-            // past its end.
+            // Each point is coloured from the 16-entry palette, so more than 16 points reuse its
+            // colours in order.
             for (int n = 0; n < chart.NSeries[nSerieIndex].Points.Count; ++n)
             {
                 // Specify the required color to the point area
-                chart.NSeries[nSerieIndex].Points[n].Area.ForegroundColor = lstColors[n];
+                chart.NSeries[nSerieIndex].Points[n].Area.ForegroundColor = lstColors[n % lstColors.Count];
             }
 
             // Specify legend position of the chart.
