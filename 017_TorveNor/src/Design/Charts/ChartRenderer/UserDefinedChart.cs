@@ -27,7 +27,14 @@ namespace TorveNor.Design.Charts.ChartRenderer
         public void RenderChart(ChartOutputData data, Worksheet chartWorksheet, Worksheet dataWorksheet)
         {
             // Put the Data into OTHER Worksheet
-            dataWorksheet.Name = chartWorksheet.Name.Replace(" ", "_") + ChartRenderDataAppendText;
+            // Sheet names are limited to 31 characters, so the base name is shortened to leave room for the suffix.
+            String baseName = chartWorksheet.Name.Replace(" ", "_");
+            int maxBaseLength = 31 - ChartRenderDataAppendText.Length;
+            if (baseName.Length > maxBaseLength)
+            {
+                baseName = baseName.Substring(0, maxBaseLength);
+            }
+            dataWorksheet.Name = baseName + ChartRenderDataAppendText;
             
             // An output type with no case here leaves the chart sheet without a chart, so the
             // data-table step below finds nothing.
