@@ -147,6 +147,9 @@ namespace TorveNor.Design.Charts
                 OnPropertyChanged("CanNotSetAxisMinMax");
                 OnPropertyChanged("CanToggleElementLabels");
                 OnPropertyChanged("CanDisplayStacked");
+                OnPropertyChanged("CanRotateElementLabels");
+                OnPropertyChanged("CanChangePointSize");
+                OnPropertyChanged("IsBullet");
             }
         }
 
