@@ -202,6 +202,7 @@ namespace TorveNor.Design.ConfigurationStorage.Attributes
                 if (!ArrayUtilities.IsEmpty(t.GetCustomAttributes(typeof(NotWritableAttribute), true)))
                 {
                     isNotWritableSet.Add(t);
+                    return false;
                 }
             }
 
@@ -274,7 +275,10 @@ namespace TorveNor.Design.ConfigurationStorage.Attributes
 
                         if (!exc)
                         {
-                            isWritableSet.Add(t);
+                            lock (isWritableSetSyncRoot)
+                            {
+                                isWritableSet.Add(t);
+                            }
                             return true;
                         }
                     }
