@@ -716,7 +716,7 @@ namespace TorveNor.Design.ConfigurationStorage
                     }
                 }
             }
-            this.objectsToIDs[obj] = this.counter++;
+            this.objectsToIDs[obj] = ++this.counter;
             this.idsToObjects[this.counter] = obj;
             this.storage.Put(this.counter.ToString(), obj);
             return this.counter;
