@@ -201,8 +201,8 @@ namespace TorveNor.Design.DataStructure
 
         public override Type GetFolderExtensionDataType()
         {
-            // GetStructure() is not checked for null here, unlike the other overrides.
-            return string.IsNullOrEmpty(GetStructure().DataTypeFullName) ? null : TypeUtilities.FindTypeByFullName(GetStructure().DataTypeFullName);
+            // With no stored definition there is no extension data type.
+            return GetStructure() == null || string.IsNullOrEmpty(GetStructure().DataTypeFullName) ? null : TypeUtilities.FindTypeByFullName(GetStructure().DataTypeFullName);
         }
 
         private IContextProvider GetProvider(string folderID, bool showDescrition)
