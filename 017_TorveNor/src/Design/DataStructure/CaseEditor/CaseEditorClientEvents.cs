@@ -314,9 +314,9 @@ namespace TorveNor.Design.DataStructure.CaseEditor
 			AbstractFolderEntity step = orm.Fetch(Type.GetType(this.OrmTypeName), this.Id, false, false) as AbstractFolderEntity;
 			step.EntityName = this.Name;
 			step.EntityFolderID = this.EntityFolderID;
-			if (step is ElementRegistration elem)
+			if (step is ElementRegistration elem && elem.BehaviorType == typeof(EntityActionFlowBehavior).FullName)
 			{
-				// For an element registration the order lives inside the flow definition, which is
+				// For an action-flow element registration the order lives inside the flow definition, which is
 				// loaded, edited and saved back with the registration as configuration data.
 				Flow.Flow flow = FlowEngine.LoadFlowByID(elem.ComponentRegistrationId, false, true, false);
 				(flow.Source.ExtensionData as ActionClassificationExtension).Order = this.Order;
