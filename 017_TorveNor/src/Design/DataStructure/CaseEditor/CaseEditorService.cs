@@ -92,6 +92,7 @@ namespace TorveNor.Design.DataStructure.CaseEditor
             
             // Only the first state's folder is notified, so a batch is expected to come from a
             // single folder.
+            if (states.Length > 0)
             ClientEventsService.SendEvent(states[0]?.EntityFolderID,
                 new FolderEntitiesChangedNotification
                 {
