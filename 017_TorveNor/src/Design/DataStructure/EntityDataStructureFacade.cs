@@ -313,11 +313,11 @@ namespace TorveNor.Design.DataStructure
         {
             get
             {
-                return folderExtensionDataStructure.ShowInTree;
+                return folderExtensionDataStructure.LockScreenOnTimeout;
             }
             set
             {
-                folderExtensionDataStructure.ShowInTree = value;
+                folderExtensionDataStructure.LockScreenOnTimeout = value;
             }
         }
 
