@@ -43,6 +43,7 @@ namespace TorveNor.Design.DataStructure
             set
             {
                 this.extensionForType = value;
+                this.entityExtensionDataStructure.ExtensionForType = value;
                 // Raises the notification so dependent displays, such as the wrapper names, can
                 // refresh.
                 OnPropertyChanged("ExtensionForType");
