@@ -21,18 +21,19 @@ namespace TorveNor.Design
     internal class DesignerActionsExtensions
     {
         /// <summary>
-        /// Cached per session id for five minutes, so registrations added in that time are not seen
+        /// Cached per session id and behavior type for five minutes, so registrations added in that time are not seen
         /// until the entry expires or ClearCache runs.
         /// </summary>
         private static TimeBoundCache<string, BaseActionType[]> actionsCache = new TimeBoundCache<string, BaseActionType[]>(TimeSpan.FromMinutes(5), TimeSpan.FromMinutes(5), "designerActions");
 
         /// <summary>
-        /// The cache key is only the session id, not T, so two behavior types queried with one
-        /// session id share one cached array.
+        /// The cache key is the session id together with T, so two behavior types queried with one
+        /// session id each get their own cached array.
         /// </summary>
         internal static BaseActionType[] CreateRunFlowActions<T>(string sessionId) where T:BaseDesignerActionFlowBehavior
         {
-            var result = actionsCache[sessionId];
+            var cacheKey = sessionId + "|" + typeof(T).FullName;
+            var result = actionsCache[cacheKey];
             // An empty array is cached as well, so a session that is not allowed any actions is
             // not checked again until the entry expires.
             if (result == null)
@@ -56,7 +57,7 @@ namespace TorveNor.Design
                     }
                 }
                 result = actions.ToArray();
-                actionsCache[sessionId] = result;
+                actionsCache[cacheKey] = result;
             }
             return result;
         }
