@@ -38,7 +38,7 @@ namespace TorveNor.Design.EntityActions
             //add the default input data if it isn't there
             if (!inputData.Any(i => i.Name == "Entity" && i.Type.Equals(SelveNo.GetDecisionsTypeByName(entityType))))
             {
-                ExtensionHelper.ProcessInputsForEntity(entityType, inputData);
+                inputDataDesc = new List<DataDescription>(ExtensionHelper.ProcessInputsForEntity(entityType, inputData));
             }
             // Returns the copy of the declared inputs, keeping their order.
             return inputDataDesc.ToArray();
