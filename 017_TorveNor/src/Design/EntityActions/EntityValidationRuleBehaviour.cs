@@ -39,13 +39,13 @@ namespace TorveNor.Design.EntityActions
             EntityActionsFolderExtention folderExtension = folder.GetExtensionData<EntityActionsFolderExtention>();
             Type entityType = TypeUtilities.FindTypeByFullName(folderExtension.TypeName, true);
 
-            // The returned array is this copy of the declared inputs, so the rule's own
+            // The returned array starts as this copy of the declared inputs, so the rule's own
             // declaration order is kept.
             List<DataDescription> inputDataDesc = new List<DataDescription>(inputData);
             //add the default input data if it isn't there
             if (!inputData.Any(f => f.Name == "Entity" && f.Type.Equals(SelveNo.GetDecisionsTypeByName(entityType)))) 
             {
-                ExtensionHelper.ProcessInputsForEntity(entityType, inputData);
+                inputDataDesc = new List<DataDescription>(ExtensionHelper.ProcessInputsForEntity(entityType, inputData));
             }
 
             return inputDataDesc.ToArray();
