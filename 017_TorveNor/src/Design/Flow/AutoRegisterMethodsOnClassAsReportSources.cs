@@ -132,8 +132,8 @@ namespace TorveNor.Design.Flow
                     processedNames.Add(temp);
                     name = temp;
 
-                    // Registrations found here are not added to the kept list; they stay only if
-                    // their method name matched the snapshot above.
+                    // A registration found here is pointed at the current method and added to the
+                    // kept list.
                     ElementRegistration existing_info = ConfigurationStorageService.Instance.FindConfigurationInFolderByNameAndClassName(userContext, category, name, typeToRegister.FullName, ElementType.ReportElement);
                     if (existing_info == null)
                     {
@@ -149,6 +149,12 @@ namespace TorveNor.Design.Flow
                         };
 
                         ConfigurationStorageService.Instance.SaveWithConfigurationData(userContext, existing_info, CreateInvokeDataSource(methodInfo));
+                    }
+                    else
+                    {
+                        existing_info.MethodName = methodInfo.Name;
+                        ConfigurationStorageService.Instance.SaveWithConfigurationData(userContext, existing_info, CreateInvokeDataSource(methodInfo));
+                        exists.AddRange(existing.Where(e => e.ComponentRegistrationId == existing_info.ComponentRegistrationId));
                     }
 
                     TypeUtilities.RegisterTypesForMethod(methodInfo);
@@ -240,6 +246,12 @@ namespace TorveNor.Design.Flow
                         };
 
                         ConfigurationStorageService.Instance.SaveWithConfigurationData(userContext, existing_info, CreateInvokeDataSource(methodInfo));
+                    }
+                    else
+                    {
+                        existing_info.MethodName = methodInfo.Name;
+                        ConfigurationStorageService.Instance.SaveWithConfigurationData(userContext, existing_info, CreateInvokeDataSource(methodInfo));
+                        exists.AddRange(existing.Where(e => e.ComponentRegistrationId == existing_info.ComponentRegistrationId));
                     }
 
                     TypeUtilities.RegisterTypesForMethod(methodInfo);
