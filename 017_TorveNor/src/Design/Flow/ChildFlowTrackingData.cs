@@ -102,9 +102,9 @@ namespace TorveNor.Design.Flow
             {
                 this.parentTrackingData = stream.GetValue<AbstractFlowTrackingData>("parentTrackingData");
 
-                // Stores the parent's own FlowTrackingID here, whereas the constructor stores the
-                // FullFlowTrackingID. The two forms are not the same value.
-                this.parentTrackingDataID = this.parentTrackingData.FlowTrackingID;
+                // Stores the parent's FullFlowTrackingID here, the same form the constructor
+                // stores.
+                this.parentTrackingDataID = this.parentTrackingData.FullFlowTrackingID;
             }
         }
 
