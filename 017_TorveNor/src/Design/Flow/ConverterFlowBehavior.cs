@@ -154,7 +154,7 @@ namespace TorveNor.Design.Flow
             List<ValidationIssue> flowIssues = new List<ValidationIssue>();
             var endSteps = flow.GetStepsOfType(typeof(StepImplementations.EndStep));
             
-            if (flow.OutcomeScenarios == null || flow.OutcomeScenarios.Length == 0)
+            if (flow.OutcomeScenarios == null || flow.OutcomeScenarios.Length != 1)
             {
                 foreach (var endStep in endSteps)
                 {
@@ -170,7 +170,7 @@ namespace TorveNor.Design.Flow
                     flowIssues.Add(new ValidationIssue(endStep, "Converter flows must have outcome data"));
                 }
             }
-            else if(flow.OutcomeScenarios.Length != 1)
+            else if(flow.OutcomeScenarios.Length == 1)
             {
                 string outcomeName = flow.OutcomeScenarios[0].ExitPointName;
                 var requiredType = flow.OutcomeScenarios[0].OutputData[0];
