@@ -61,7 +61,7 @@ namespace TorveNor.Design.Flow.CoreRuleSteps
 
             // Reached with a null InputData only if the check above let it through; with zero
             // inputs no mapping name is set and no per-row value is injected.
-            if (dataNames.Length == 1)
+            if (dataNames != null && dataNames.Length == 1)
             {
                 inputMappingName = dataNames[0].Name;
             }
