@@ -347,8 +347,8 @@ namespace TorveNor.Design.Flow.CoreRuleSteps
         }
 
         /// <summary>
-        /// Compares exact ticks, not calendar days: two values on the same day with different times
-        /// are not equal here.
+        /// Compares calendar days, not exact ticks: two values on the same day with different times
+        /// are equal here.
         /// </summary>
         public override bool Run(RuleStepExecutionData data)
         {
@@ -358,7 +358,7 @@ namespace TorveNor.Design.Flow.CoreRuleSteps
             DateTime ValueDateDT = new DateTime(ValueDate.DateTicks);
             DateTime EndDateDT = new DateTime(EndDate.DateTicks);
 
-            return ValueDateDT == EndDateDT;
+            return ValueDateDT.Date == EndDateDT.Date;
         }
     }
 
@@ -387,9 +387,8 @@ namespace TorveNor.Design.Flow.CoreRuleSteps
     {
         public override string GetVerbInfo(IInputMapping[] mappings)
         {
-            // Returns the same verb text as Less Than, so the two steps show alike in the designer
-            // and in the external data column name.
-            return "Less Than";
+            // This verb text is shown in the designer and in the external data column name.
+            return "Less Than Or Equal To";
         }
 
         public override bool Run(RuleStepExecutionData data)
