@@ -120,6 +120,8 @@ namespace TorveNor.Design.Flow.CoreRuleSteps
             // Flows with more than one input are refused, since only the anchor can be supplied.
             if (datas.Length > 1)
                 throw new LoggedException("Flow " + flowId + " has more than one input");
+            if (datas.Length == 0)
+                throw new LoggedException("Flow " + flowId + " has no input");
 
             FlowEngine parent = FlowEngine.GetCurrentEngine(false);
             FlowCompletedInstruction completed;
