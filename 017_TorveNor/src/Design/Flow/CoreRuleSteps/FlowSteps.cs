@@ -80,6 +80,8 @@ namespace TorveNor.Design.Flow.CoreRuleSteps
             if (mi == null) throw new ArgumentNullException("mi");
 
             this.className = t.FullName;
+            this.assemblyName = t.Assembly.GetName().FullName;
+            this.methodInfo = mi;
             this.methodName = mi.Name;
             this.verbName = verbName;
 
@@ -242,7 +244,7 @@ namespace TorveNor.Design.Flow.CoreRuleSteps
             try
             {
                 if (!string.IsNullOrEmpty(MethodName) &&
-                    string.IsNullOrEmpty(ClassName) && GetMethodInfo() == null)
+                    !string.IsNullOrEmpty(ClassName) && GetMethodInfo() == null)
                 {
                     return new ValidationIssue[]
                     {
