@@ -184,10 +184,10 @@ namespace TorveNor.Design.Flow.CoreSteps
                     }
                 }
 
-                // The header and footer are read with ToString(), so a null mapping throws and the
-                // step goes to "Failed".
-                var customFooterText = data.Data[INPUT_CUSTOM_PAGE_FOOTER].ToString();
-                var customHeaderText = data.Data[INPUT_CUSTOM_PAGE_HEADER].ToString();
+                // The header and footer are read with ToString(), and a null mapping reads as empty
+                // text.
+                var customFooterText = data.Data[INPUT_CUSTOM_PAGE_FOOTER]?.ToString() ?? string.Empty;
+                var customHeaderText = data.Data[INPUT_CUSTOM_PAGE_HEADER]?.ToString() ?? string.Empty;
 
                 var horizontalAlignment = data.Data[INPUT_PAGE_NUMBER_ALIGNMENT] as HorizontalPlacement?;
                 if (!horizontalAlignment.HasValue)
