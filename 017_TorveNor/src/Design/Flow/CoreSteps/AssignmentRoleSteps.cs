@@ -51,24 +51,27 @@ namespace TorveNor.Design.Flow.CoreSteps
         
         public Account[] GetAccountsForAssignmentRole(string folderId, string roleNameOrId)
         {
-            // Unlike the list above, the role is not checked for null here, so a role missing from
-            // the folder throws NullReferenceException.
-            return GetRoleByNameOrIdAndFolderId(folderId, roleNameOrId).AssignedAccounts;
+            // A role missing from the folder gives null here.
+            return GetRoleByNameOrIdAndFolderId(folderId, roleNameOrId)?.AssignedAccounts;
         }
 
         public Group[] GetGroupsForAssignmentRole(string folderId, string roleNameOrId)
         {
-            return GetRoleByNameOrIdAndFolderId(folderId, roleNameOrId).AssignedGroups;
+            return GetRoleByNameOrIdAndFolderId(folderId, roleNameOrId)?.AssignedGroups;
         }
         
         private static AssignmentRole GetRoleByNameOrIdAndFolderId(string folderId, string roleNameOrId)
         {
             // The name or id is first turned into a role type for the current user. The folder
-            // lookup then uses that type's id, and the type is used without a null check.
+            // lookup then uses that type's id; an unknown type gives null, like a missing role.
             var roleType=AssignmentService.Instance.GetAssignmentRoleTypeByNameOrId(
                 UserContextHolder.GetCurrent(),
                 roleNameOrId
             );
+            if (roleType == null)
+            {
+                return null;
+            }
             
             var role=AssignmentService.Instance.GetAssignmentRoleInFolder(folderId,roleType.AssignmentRoleTypeId);
 
