@@ -52,9 +52,13 @@ public abstract partial class BaseAssignmentStep : BaseFlowAwareStep, IKeepStart
                 // exact form.
                 string id = this.Flow.Id + "." + this.FlowStep.Id + ".emailprocess";
 
-                // When a registration with this id already exists, the field is not filled here
-                // and stays empty.
-                if (!orm.Exists(id))
+                // When a registration with this id already exists, the field is set to that id
+                // and no new flow is created.
+                if (orm.Exists(id))
+                {
+                    processEmailResponseFlow = id;
+                }
+                else
                 {
                     string newFlowName = GetFlowName(this.Flow.FolderId, this.FlowStep.Name + " Email Process Flow");
                     var newFlow = new Flow(newFlowName);
