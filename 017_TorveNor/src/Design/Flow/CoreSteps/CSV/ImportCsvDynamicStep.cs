@@ -515,42 +515,42 @@ namespace TorveNor.Design.Flow.CoreSteps.CSV
 				int lineNumber = i + 1;
 				// Under Ignore, a column-count mismatch skips the row: it is reported in the
 				// errors list and no record is created for it.
-				if (mapping.Length > expectedFieldCount)
+				if (row.Cells.Length > expectedFieldCount)
 				{
 					if (extraColumnsError == ErrorHandling.AddOutcome)
 					{
 						returnData.Add(LINE_NUMBER_PARAM, lineNumber);
-						returnData.Add(ACTUAL_COLUMNS_NUMBER, mapping.Length);
+						returnData.Add(ACTUAL_COLUMNS_NUMBER, row.Cells.Length);
 						returnData.Add(INPUT_LINE_PARAM, ConvertRowToString(row));
 						return new ResultData(PATH_EXTRA_COLUMNS, returnData);
 					}
 					else if(extraColumnsError == ErrorHandling.ThrowException)
 					{
-						throw new LoggedException(string.Format("Line: {0}. Invalid number of columns. Expected: {1}. Actual: {2}", lineNumber, expectedFieldCount, mapping.Length));
+						throw new LoggedException(string.Format("Line: {0}. Invalid number of columns. Expected: {1}. Actual: {2}", lineNumber, expectedFieldCount, row.Cells.Length));
 					}
 					else if(extraColumnsError == ErrorHandling.Ignore)
 					{
-						string errString = string.Format("[Extra Columns] Line: {0}. Invalid number of columns. Expected: {1}. Actual: {2}", lineNumber, expectedFieldCount, mapping.Length);
+						string errString = string.Format("[Extra Columns] Line: {0}. Invalid number of columns. Expected: {1}. Actual: {2}", lineNumber, expectedFieldCount, row.Cells.Length);
 						errorsList.Add(errString);
 					}
 					else { throw new LoggedException("Unknown ErrorHandling option"); }
 				}
-				else if (mapping.Length < expectedFieldCount)
+				else if (row.Cells.Length < expectedFieldCount)
 				{
 					if (lessColumnsError == ErrorHandling.AddOutcome)
 					{
 						returnData.Add(LINE_NUMBER_PARAM, lineNumber);
-						returnData.Add(ACTUAL_COLUMNS_NUMBER, mapping.Length);
+						returnData.Add(ACTUAL_COLUMNS_NUMBER, row.Cells.Length);
 						returnData.Add(INPUT_LINE_PARAM, ConvertRowToString(row));
 						return new ResultData(PATH_LESS_COLUMNS, returnData);
 					}
 					else if (lessColumnsError == ErrorHandling.ThrowException)
 					{
-						throw new LoggedException(string.Format("Line: {0}. Invalid number of columns. Expected: {1}. Actual: {2}", lineNumber, expectedFieldCount, mapping.Length));
+						throw new LoggedException(string.Format("Line: {0}. Invalid number of columns. Expected: {1}. Actual: {2}", lineNumber, expectedFieldCount, row.Cells.Length));
 					}
 					else if (lessColumnsError == ErrorHandling.Ignore)
 					{
-						string errString = string.Format("[Less Columns] Line: {0}. Invalid number of columns. Expected: {1}. Actual: {2}", lineNumber, expectedFieldCount, mapping.Length);
+						string errString = string.Format("[Less Columns] Line: {0}. Invalid number of columns. Expected: {1}. Actual: {2}", lineNumber, expectedFieldCount, row.Cells.Length);
 						errorsList.Add(errString);
 					}
 					else { throw new LoggedException("Unknown ErrorHandling option"); }
