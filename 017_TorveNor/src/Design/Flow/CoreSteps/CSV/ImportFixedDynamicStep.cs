@@ -437,7 +437,7 @@ namespace TorveNor.Design.Flow.CoreSteps.CSV
             if (encoding == EncodingType.ASCII)
                 lines = Encoding.ASCII.GetString(fileData.Contents).Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
             else
-                lines = Encoding.UTF8.GetString(fileData.Contents).Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+                lines = Encoding.UTF8.GetString(fileData.Contents).TrimStart('\uFEFF').Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
 
             // The mappings come from step input at run time, not from configuration, so each run
             // may use different columns.
@@ -459,10 +459,31 @@ namespace TorveNor.Design.Flow.CoreSteps.CSV
 
                 foreach (DynamicFixedPositionMapping mapping in mappings)
                 {
-                    // Substring throws ArgumentOutOfRangeException when the line is shorter than
-                    // StartPosition + NumberOfCharacters. That exception is raised outside the try
-                    // block, so no ErrorHandling setting applies to it. Padding spaces are trimmed
-                    // afterwards.
+                    // A line shorter than StartPosition + NumberOfCharacters is handled by the
+                    // LessColumnsError setting. Padding spaces are trimmed afterwards.
+                    if (inputLine.Length < mapping.StartPosition + mapping.NumberOfCharacters)
+                    {
+                        if (lessColumnsError == ErrorHandling.AddOutcome)
+                        {
+                            resultData.Add(LINE_NUMBER_PARAM, lineNumber);
+                            resultData.Add(ACTUAL_COLUMNS_NUMBER, inputLine.Length);
+                            resultData.Add(INPUT_LINE_PARAM, System.Web.HttpUtility.HtmlEncode(inputLine));
+                            return new ResultData(PATH_LESS_COLUMNS, resultData);
+                        }
+                        else if (lessColumnsError == ErrorHandling.ThrowException)
+                        {
+                            throw new LoggedException(string.Format("Line: {0}. Line is too short for property. Property: {1}. Line length: {2}", lineNumber, mapping.FieldName, inputLine.Length));
+                        }
+                        else if (lessColumnsError == ErrorHandling.Ignore)
+                        {
+                            errorsList.Add(string.Format("[Less Columns] Line: {0}. Line is too short for property. Property: {1}. Line length: {2}", lineNumber, mapping.FieldName, inputLine.Length));
+                            continue;
+                        }
+                        else
+                        {
+                            throw new LoggedException("Unknown ErrorHandling option");
+                        }
+                    }
                     string stringValue = inputLine.Substring(mapping.StartPosition, mapping.NumberOfCharacters).Trim();
 
                     bool isNull = false;
