@@ -155,9 +155,8 @@ namespace TorveNor.Design.Flow.CoreSteps
                     {
                         foreach (DataDescription catchDesc in this.dataToCatch)
                         {
-                            // Assumes every caught description has a type. Entries without a type
-                            // are filtered out only in OutcomeScenarios.
-                            if (catchDesc.Type.Equals(dataDesc.Type))
+                            // Caught entries that are empty or have no type never match.
+                            if (catchDesc != null && catchDesc.Type != null && catchDesc.Type.Equals(dataDesc.Type))
                             {
                                 if (catchDesc.IsList.Equals(dataDesc.IsList))
                                 {
