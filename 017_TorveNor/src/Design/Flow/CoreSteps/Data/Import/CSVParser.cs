@@ -24,7 +24,7 @@ namespace TorveNor.Design.Flow.CoreSteps.Data.Import
         /// in the value group, either quoted or running up to the next separator, and the
         /// lookbehind anchors each field to line start or a separator.
         /// </summary>
-        private const string REGEX_TEMPLATE = @"(?<={0}|^)((?:{1}{1}(?<value>){1}{1})|(?:{1})(?<value>([^{1}]*(({1}{1})|({1}{1}.*{1}{1})?))*)(?:{1})|(?<value>[^{0}]*))";
+        private const string REGEX_TEMPLATE = @"(?<={0}|^)((?:{1}{1}(?<value>){1}{1})|(?:{1})(?<value>(?:[^{1}]|{1}{1})*)(?:{1})|(?<value>[^{0}]*))";
 
         /// <summary>
         /// Splits on CR, LF or CRLF while keeping line breaks inside quotes. Quote characters,
@@ -121,7 +121,7 @@ namespace TorveNor.Design.Flow.CoreSteps.Data.Import
         public static Workbook GetExcelFile(byte[] fileContents, CSVSeparator separator, int startRow, bool tryToParseNumbers = false, bool ignoreQuotes = false)
         {
             // The bytes are always read as UTF-8.
-            string[] text = SplitLines(System.Text.Encoding.UTF8.GetString(fileContents), QUOTE, ignoreQuotes);
+            string[] text = SplitLines(System.Text.Encoding.UTF8.GetString(fileContents).TrimStart('\uFEFF'), QUOTE, ignoreQuotes);
 
             string separatorString = ",";
 
