@@ -70,10 +70,9 @@ namespace TorveNor.Design.Flow.CoreSteps.DataForm
 
             foreach (var dd in defintions)
             {
-                // Matching uses the stripped name, while a new member takes the GetFieldName
-                // result. A name that gains a "Data" suffix or gets shortened will not match here
-                // on the next call, so another member is added each time.
-                var field = structure.Children.FirstOrDefault(c => c.RelationshipName == StringUtils.StripInvalidCharactersFromVariableName(dd.Name));
+                // Matching uses the GetFieldName result, the same name a new member takes, so a
+                // name that gains a "Data" suffix or gets shortened still matches on later calls.
+                var field = structure.Children.FirstOrDefault(c => c.RelationshipName == DataFormUtility.GetFieldName(dd.Name));
                 if (field == null)
                 {
                     needToSave = true;
@@ -87,7 +86,7 @@ namespace TorveNor.Design.Flow.CoreSteps.DataForm
                     structure.Children = (structure.Children ?? new TorveNor.Design.DataStructure.DefinedDataTypeDataMember[0]).Concat(new[] { field }).ToArray();
                 }
                 else if (
-                    field.RelationshipName != StringUtils.StripInvalidCharactersFromVariableName(dd.Name)
+                    field.RelationshipName != DataFormUtility.GetFieldName(dd.Name)
                     || field.RelatedToDataType != dd.Type.GetTypeName()
                     || field.IsList != dd.IsList
                 )
