@@ -254,7 +254,7 @@ namespace TorveNor.Design.Flow.CoreSteps.DataForm
             {
                 folderId = this.FolderId;
             }
-            if (typeName == null)
+            if (folderId == null)
             {
                 throw new LoggedException("folder id is required");
             }
