@@ -22,7 +22,7 @@ namespace TorveNor.Design.Flow.CoreSteps.EMail.Pop3
     {
         private const string OUTCOME_PATH = "deleted";
         /// <summary>
-        /// Declared as an input, but the run below never reads it: a missing message always throws.
+        /// When false, a missing message ends the step without deleting anything; when unset, it throws.
         /// </summary>
         private const string THROW_IF_ERROR_INPUT_NAME = "Throw error if email is not found";
         private const string MESSAGE_ID = "Unique Id";
@@ -41,8 +41,8 @@ namespace TorveNor.Design.Flow.CoreSteps.EMail.Pop3
                 .With( new DataDescription(FrameworkType.Text, MESSAGE_ID) )
                 .ToArray();
         /// <summary>
-        /// The id defaults to an empty string, which matches no message and so throws unless a flow
-        /// maps a real id.
+        /// The id defaults to an empty string, which matches no message unless a flow maps a real
+        /// id.
         /// </summary>
         public override IInputMapping[] DefaultInputs =>
             (base.DefaultInputs ?? new IInputMapping[0])
@@ -59,6 +59,10 @@ namespace TorveNor.Design.Flow.CoreSteps.EMail.Pop3
             // A null sequence number means no message on the server carries this id.
             if (sequenceNumber == null)
             {
+                if (data[THROW_IF_ERROR_INPUT_NAME] != null && !(bool)data[THROW_IF_ERROR_INPUT_NAME])
+                {
+                    return new ResultData(OUTCOME_PATH);
+                }
                 throw new LoggedException($"email with id '{uniqueId}' was not found");
             }
 
