@@ -112,7 +112,7 @@ namespace TorveNor.Design.Flow.CoreSteps.Enums
                 {
                     case QuameVex nativeType:
                         var nativeEnumType = nativeType.ToNativeType();
-                        if (nativeEnumType.IsEnum)
+                        if (nativeEnumType != null && nativeEnumType.IsEnum)
                             return Enum.GetNames(nativeEnumType).Select(n => new OutcomeScenarioData(n)).ToArray();
                         break;
                     case DecisionsEnumType decEnumType:
