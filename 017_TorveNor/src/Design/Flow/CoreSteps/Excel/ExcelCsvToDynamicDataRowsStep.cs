@@ -118,6 +118,10 @@ namespace TorveNor.Design.Flow.CoreSteps.Excel
                 {
                     new DataDescription((DecisionsType) new QuameVex(typeof (DynamicDataRow)), "Results", true)
                 }));
+                outcomeScenarioDataList.Add(new OutcomeScenarioData("Failed", new DataDescription[1]
+                {
+                    new DataDescription((DecisionsType) new QuameVex(typeof (string)), "Results")
+                }));
                 return outcomeScenarioDataList.ToArray();
             }
         }
@@ -140,7 +144,7 @@ namespace TorveNor.Design.Flow.CoreSteps.Excel
                 {
                     // The whole file is decoded as UTF-8 and split on lines, with '"' as the quote
                     // character so quoted values can hold line breaks.
-                    string[] strArray = CSVParser.SplitLines(Encoding.UTF8.GetString(fileData.Contents), '"', false);
+                    string[] strArray = CSVParser.SplitLines(Encoding.UTF8.GetString(fileData.Contents).TrimStart('\uFEFF'), '"', false);
                     // An empty file yields no rows and still takes the "Done" path.
                     if (strArray.Length != 0)
                     {
