@@ -94,8 +94,8 @@ namespace TorveNor.Design.Flow.CoreSteps.Excel
             }
         }
 
-        // The "Done With Errors" path exists only when specific sheets are chosen and handling is
-        // IgnoreNoMessage, so flows never see an outcome that setting cannot produce.
+        // The "Done With Errors" path exists only when specific sheets are chosen and handling
+        // records messages, so flows never see an outcome that setting cannot produce.
         public override OutcomeScenarioData[] OutcomeScenarios
         {
             get
@@ -103,7 +103,7 @@ namespace TorveNor.Design.Flow.CoreSteps.Excel
                 List<OutcomeScenarioData> ret = new List<OutcomeScenarioData>();
                 ret.Add(new OutcomeScenarioData("Done", new DataDescription(new QuameVex(typeof(FileData)), ExcelRemoveHeaderFooterStep.OUTPUT_DOC_FILE)));
                 ret.Add(new OutcomeScenarioData("Failed", new DataDescription(new QuameVex(typeof(string)), "Error")));
-                if (!EntireWorkbook && ExtraWorksheetsAdded == ErrorHandling.IgnoreNoMessage)
+                if (!EntireWorkbook && ExtraWorksheetsAdded != ErrorHandling.IgnoreNoMessage && ExtraWorksheetsAdded != ErrorHandling.ThrowException)
                 {
                     ret.Add(new OutcomeScenarioData(PATH_DONE_WITH_ERRORS, new DataDescription(new QuameVex(typeof(FileData)), ExcelRemoveHeaderFooterStep.OUTPUT_DOC_FILE),
                         new DataDescription(new QuameVex(typeof(string)), ERROR_LIST, true)));
@@ -143,7 +143,7 @@ namespace TorveNor.Design.Flow.CoreSteps.Excel
 
                 // A missing or unparseable file type leaves AutoSelect in place instead of
                 // failing.
-                if (Enum.TryParse(data[INPUT_FILE_TYPE] as string, out CsvFileType enumResult))
+                if (Enum.TryParse(data[INPUT_FILE_TYPE]?.ToString(), out CsvFileType enumResult))
                 {
                     fileType = enumResult;
                 }
