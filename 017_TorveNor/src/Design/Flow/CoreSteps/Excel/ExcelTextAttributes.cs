@@ -49,9 +49,9 @@ namespace TorveNor.Design.Flow.CoreSteps.Excel
         public ExcelTextJustification Justification { get; set; }
 
         /// <summary>
-        /// Builds header/footer formatting codes: size and font first, then bold, italic,
-        /// underline, colour and alignment. A size 12 bold red left-aligned label gives
-        /// "&amp;12&amp;\"font\"&amp;B&amp;K" plus the colour hex and "&amp;L".
+        /// Builds header/footer formatting codes: alignment first, then size, font, bold, italic,
+        /// underline and colour. A size 12 bold red left-aligned label gives
+        /// "&amp;L&amp;12&amp;\"font\"&amp;B&amp;K" plus the colour hex.
         /// </summary>
         public override string ToString()
         {
@@ -68,13 +68,13 @@ namespace TorveNor.Design.Flow.CoreSteps.Excel
             switch (Justification)
             {
                 case ExcelTextJustification.Left:
-                    ret += "&L";
+                    ret = "&L" + ret;
                     break;
                 case ExcelTextJustification.Center:
-                    ret += "&C";
+                    ret = "&C" + ret;
                     break;
                 case ExcelTextJustification.Right:
-                    ret += "&R";
+                    ret = "&R" + ret;
                     break;
             }
 
