@@ -25,6 +25,7 @@ namespace TorveNor.Design.Flow.CoreSteps.Excel
 
         [PropertyClassification(new []{"Header"}, "Header", 0 )]
         [EmbeddedEditor]
+        [DataMember]
         public ExcelHeaderData Header
         {
             get { return header; }
@@ -38,6 +39,7 @@ namespace TorveNor.Design.Flow.CoreSteps.Excel
 
         [PropertyClassification(new []{"Footer"}, "Footer", 1 )]
         [EmbeddedEditor]
+        [DataMember]
         public ExcelFooterData Footer
         {
             get { return footer; }
