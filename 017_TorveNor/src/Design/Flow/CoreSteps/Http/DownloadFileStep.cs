@@ -86,8 +86,8 @@ namespace TorveNor.Design.Flow.CoreSteps.Http
                 // bytes that were actually written.
                 FileInfo info = new FileInfo(data.Data[PATH_INPUT] as string);
 
-                // FileInfo.Length is a long, although the Success output is declared as int.
-                return new ResultData(PATH_SUCCESS, new KeyValuePair<string, object>(FILE_SIZE_OUTPUT, info.Length));
+                // FileInfo.Length is a long and is converted to the declared int output type.
+                return new ResultData(PATH_SUCCESS, new KeyValuePair<string, object>(FILE_SIZE_OUTPUT, Convert.ToInt32(info.Length)));
             }
             catch (Exception e)
             {
