@@ -95,6 +95,11 @@ namespace TorveNor.Design.Flow.CoreSteps
         string userID;
         [WritableValue]
         string password;
+        // Thread-static credentials for the run on the current thread, read by GetUserContext.
+        [ThreadStatic]
+        static string runUserID;
+        [ThreadStatic]
+        static string runPassword;
 
         [PropertyClassification(new string[] { "Security Context" }, "Context Type", 0)]
         [PropertyHiddenByValue("RequireAuth", false, true)]
@@ -168,7 +173,7 @@ namespace TorveNor.Design.Flow.CoreSteps
             while (typesToExam.Count > 0 && methodInfo == null)
             {
                 Type type = typesToExam.Dequeue();
-                methodInfo = type.GetMethod(methodName);
+                methodInfo = type.GetMethods().FirstOrDefault(method => method.Name == methodName);
 
                 if (methodInfo == null)
                 {
@@ -317,8 +322,8 @@ namespace TorveNor.Design.Flow.CoreSteps
             {
                 // Credentials are read before the auth parameter is built, because GetUserContext
                 // takes them from these fields.
-                this.userID = data.Data["UserID"]?.ToString();
-                this.password = data.Data["Password"]?.ToString();
+                runUserID = data.Data["UserID"]?.ToString();
+                runPassword = data.Data["Password"]?.ToString();
             }
 
             if (this.Context == UserContextType.SessionID)
@@ -444,17 +449,17 @@ namespace TorveNor.Design.Flow.CoreSteps
                     }
                     return new SessionUserContext() { SessionValue = sessionID };
                 case UserContextType.UserIDAndPassword:
-                    if (string.IsNullOrEmpty(userID))
+                    if (string.IsNullOrEmpty(runUserID))
                     {
                         throw new LoggedException("UserID must be filled in");
                     }
 
-                    if (string.IsNullOrEmpty(password))
+                    if (string.IsNullOrEmpty(runPassword))
                     {
                         throw new LoggedException("Password must be filled in");
                     }
 
-                    return new PasswordCredentialsUserContext() { UserID = userID, Password = password };
+                    return new PasswordCredentialsUserContext() { UserID = runUserID, Password = runPassword };
                 default:
                     throw new NotSupportedException(string.Format("Context '{0}' is not supported", this.Context));
             }
