@@ -288,7 +288,7 @@ namespace TorveNor.Design.Flow.CoreSteps.Metro
 							Line = new TextWithIconLine();
 							break;
 						case TileLineType.ProgressBar:
-							line = new ProgressBarTileLine();
+							Line = new ProgressBarTileLine();
 							break;
 						default:
 							// Any type other than these two throws before the field changes, so
