@@ -131,7 +131,7 @@ namespace TorveNor.Design.Flow.CoreSteps
             // For each row, values follow the column order; a column missing from the row yields
             // null, which is written as an empty field, and a null value becomes an empty string.
             lines.AddRange(
-                preview.Rows.Select(row => 
+                (preview.Rows ?? new RowInfo[0]).Select(row => 
                     preview.Columns.Where(c => c.FullTypeName != typeof(byte[]).FullName)
                             .Select(c => c.ColumnName)
                             .Select(fieldName => row.Data.Where(d => d.Name == fieldName)
@@ -161,7 +161,7 @@ namespace TorveNor.Design.Flow.CoreSteps
                 new RowData() { Cells = columns.ToArray() }
             };
 
-            foreach (var row in preview.Rows.Select(row => row.Data.ToDictionary()))
+            foreach (var row in (preview.Rows ?? new RowInfo[0]).Select(row => row.Data.ToDictionary()))
             {
                 // A column absent from the row becomes an empty string, while a present null value
                 // stays null.
