@@ -222,12 +222,30 @@ namespace TorveNor.Design.Flow.CoreSteps
             }
             else
             {
-                // The array element type comes from the first result, so every later result must
-                // be assignable to that type or ToArray throws.
+                // The array element type is the nearest type that every non-null result is
+                // assignable to.
                 return new ResultData("Done", new Dictionary<string, object>() {
-                    { "ResultList", ret.ToArray(ret[0].GetType()) }
+                    { "ResultList", ret.ToArray(GetCommonElementType(ret)) }
                 });
             }
+        }
+
+        internal static Type GetCommonElementType(ArrayList items)
+        {
+            Type common = null;
+            foreach (object item in items)
+            {
+                if (item == null)
+                    continue;
+                if (common == null)
+                {
+                    common = item.GetType();
+                    continue;
+                }
+                while (!common.IsInstanceOfType(item))
+                    common = common.BaseType;
+            }
+            return common ?? typeof(object);
         }
 
         public DataDescription[] InputData
@@ -358,10 +376,12 @@ namespace TorveNor.Design.Flow.CoreSteps
 
             ElementRegistration associatedFlow = ConfigurationStorageService.GetInternal(
     UserContextHolder.GetCurrent(), associatedFlowId, errorIfNotFound: false);
-            // Assumes the linked flow registration exists; unlike GetEditors there is no null
-            // check here.
-            Flow associatedFlowObj = associatedFlow.CreateObject<Flow>();
-            var steps = associatedFlowObj.Steps;
+            Flow associatedFlowObj = associatedFlow?.CreateObject<Flow>();
+            if (associatedFlowObj == null)
+            {
+                issues.Add(new ValidationIssue(this, "Associated flow was not found", "Associated flow was not found", BreakLevel.Fatal, "AssociatedFlowId"));
+            }
+            var steps = associatedFlowObj?.Steps;
             bool endStepHasOutcomes = true;
             if(steps != null && steps.Any())
             {
