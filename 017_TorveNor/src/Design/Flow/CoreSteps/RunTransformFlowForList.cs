@@ -284,7 +284,7 @@ namespace TorveNor.Design.Flow.CoreSteps
             get
             {
                 DataDescription[] dataDescriptions;
-                if (RunBehavior == TransformFlowRunBehavior.ThreadJobAsync || outputType == null)
+                if (RunBehavior == TransformFlowRunBehavior.ThreadJobAsync || OutputType == null)
                 {
                     dataDescriptions = new DataDescription[0];
                 }
@@ -571,16 +571,11 @@ namespace TorveNor.Design.Flow.CoreSteps
         }
 
         /// <summary>
-        /// The element type of the returned array comes from the first non-null result. If every
-        /// result is null it falls back to object. Results of a different type from that first one
-        /// would make the typed ToArray throw.
+        /// The element type of the returned array is the nearest type that every non-null result is
+        /// assignable to. If every result is null it falls back to object.
         /// </summary>
         private static ResultData GetResultsToReturn(object[] possibleResults, bool? filterOutNulls)
         {
-            object firstResultToSample = possibleResults.FirstOrDefault(x => x != null);
-
-            Type dataType = firstResultToSample == null ? typeof(object) : firstResultToSample.GetType();
-
             Dictionary<string, object> outputs = new Dictionary<string, object>();
             var newResultArray = new ArrayList();
 
@@ -594,7 +589,7 @@ namespace TorveNor.Design.Flow.CoreSteps
             }
             
 
-            outputs["ResultList"] = newResultArray.ToArray(dataType);
+            outputs["ResultList"] = newResultArray.ToArray(RunTransformFlowForCSV.GetCommonElementType(newResultArray));
 
             return new ResultData("Done", outputs);
         }
@@ -712,8 +707,12 @@ namespace TorveNor.Design.Flow.CoreSteps
 
             //Validate the Flow
 
-            var flowRegistration = ConfigurationStorageService.GetInternal(UserContextHolder.GetCurrent(), this.AssociatedFlowId, false).CreateObject<Flow>();
-            var flowSteps = flowRegistration.Steps;
+            var flowRegistration = ConfigurationStorageService.GetInternal(UserContextHolder.GetCurrent(), this.AssociatedFlowId, false)?.CreateObject<Flow>();
+            if (flowRegistration == null)
+            {
+                retVal.Add(new ValidationIssue(this, "Item Workflow is required", "Associated flow was not found", BreakLevel.Fatal, "AssociatedFlowId"));
+            }
+            var flowSteps = flowRegistration?.Steps;
             
             var flowValid = true;
             // The child flow counts as invalid as soon as any of its steps has an outcome that is
