@@ -426,6 +426,11 @@ namespace TorveNor.Design.Flow.CoreSteps {
 
         private ResultData SendEmail(MailMessage msg)
         {
+            return SendEmail(msg, RetryCount);
+        }
+
+        private ResultData SendEmail(MailMessage msg, int retriesLeft)
+        {
             log.Debug("sending email");
 
             try
@@ -441,20 +446,19 @@ namespace TorveNor.Design.Flow.CoreSteps {
             }
             catch (Exception e)
             {
-                // Each failed attempt decrements RetryCount on this instance and calls SendEmail
-                // again, so recursion ends when it reaches zero. With RetryCount 3 the message is
+                // Each failed attempt calls SendEmail again with one retry fewer, so recursion
+                // ends when it reaches zero. With RetryCount 3 the message is
                 // tried at most four times.
-                if (RetryOnFail && RetryCount > 0)
+                if (RetryOnFail && retriesLeft > 0)
                 {
                     log.Debug("retrying to send the email");
-                    RetryCount--;
                     if (RetryDelayInSeconds > 0)
                     {
                         // The delay blocks the running thread; a value of 5 sleeps 5000 ms before
                         // the next attempt.
                         System.Threading.Thread.Sleep(RetryDelayInSeconds * 1000);                      
                     }
-                    return SendEmail(msg);
+                    return SendEmail(msg, retriesLeft - 1);
                 }
 
                 // Once retries run out, the fail path returns the full exception text as "Error
