@@ -54,6 +54,7 @@ namespace TorveNor.Design.Flow.CoreSteps
                     new DataDescription(new QuameVex(typeof(bool)), "High Priority", false, true),
                     new DataDescription(new QuameVex(typeof(string)), "Subject", false, true),
                     new DataDescription(new QuameVex(typeof(string)), "Body", false, true),
+                    new DataDescription(new QuameVex(typeof(bool)), "Send as Html", false, true),
                     new DataDescription(new QuameVex(typeof(FileData)), "Attachments", true, true),
                     new DataDescription(typeof(SmtpServerSettings), "SMTP Server")
                 };
