@@ -39,10 +39,13 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
 
             var diffPairs = new List<DataPair>();
 
-            // Only the public properties of Item 1's runtime type are listed, and each one is read
+            // Only the public non-indexed properties of Item 1's runtime type are listed, and each one is read
             // from Item 2 through the same PropertyInfo.
             foreach (var property in item1.GetType().GetProperties())
             {
+                if (property.GetIndexParameters().Length > 0)
+                    continue;
+
                 var val1 = property.GetValue(item1);
                 var val2 = property.GetValue(item2);
 
