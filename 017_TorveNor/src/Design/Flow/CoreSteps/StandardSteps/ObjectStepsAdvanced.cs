@@ -39,6 +39,9 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
 		[ShapeImageAndColorProvider(null, "flow step images|get_to_string_value.svg")]
 		public string GetToStringValue(object value)
 		{
+			if (value == null)
+				return "null";
+
 			return value.ToString();
 		}
 
