@@ -135,9 +135,9 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
                 {
                     Match match = regex.Match(input);
                     resultData[_firstMatchResultName] = new RegexMatch(match);
-                    // With ExplicitCapture unnamed groups do not capture, so no group outputs are
-                    // produced here, matching what OutcomeScenarios declares.
-                    if(!options.HasFlag(RegexOptions.ExplicitCapture))
+                    // With ExplicitCapture unnamed groups do not capture and are not listed, so only
+                    // named group outputs are produced here, matching what OutcomeScenarios declares.
+                    if(regex.GetGroupNames().Length > 1)
                     {
                         var groupNames = regex.GetGroupNames();
                         // Index 0 is the whole-match group and is already returned as the match
@@ -158,7 +158,7 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
                     List<RegexMatch> matches = new List<RegexMatch>();
                     Dictionary<string, List<RegexGroup>> groups = new Dictionary<string, List<RegexGroup>>();
 
-                    bool shouldCaptureGroups = !options.HasFlag(RegexOptions.ExplicitCapture);
+                    bool shouldCaptureGroups = regex.GetGroupNames().Length > 1;
 
                     var groupNames = regex.GetGroupNames();
 
@@ -229,7 +229,7 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
                             {
                                 SortIndex = 0
                             });
-                            if(!options.HasFlag(RegexOptions.ExplicitCapture))
+                            if(regex.GetGroupNames().Length > 1)
                             {
                                 var groupNames = regex.GetGroupNames();
                                 for(int i = 1; i < groupNames.Length; i++)
@@ -252,7 +252,7 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
                         if(regex != null)
                         {
                             scenarios[0].AddOutputData(new DataDescription(typeof(RegexMatch), _allMatchResultName, true));
-                            if(!options.HasFlag(RegexOptions.ExplicitCapture))
+                            if(regex.GetGroupNames().Length > 1)
                             {
                                 var groupNames = regex.GetGroupNames();
                                 for(int i = 1; i < groupNames.Length; i++)
