@@ -462,6 +462,10 @@ namespace TorveNor.Design.Flow.CoreSteps.Tile
                     {
                         dataMemberAccessor.SetValue(tileData, AdvancedStyling);
                     }
+                    else if (dataMemberAccessor.Name == "ActionType")
+                    {
+                        dataMemberAccessor.SetValue(tileData, TileActionType);
+                    }
                 }
             }
 
