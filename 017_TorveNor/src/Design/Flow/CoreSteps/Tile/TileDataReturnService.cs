@@ -61,9 +61,8 @@ namespace TorveNor.Design.Flow.CoreSteps.Tile
                 if (result is FlowCompletedInstruction completedInstruction)
                 {
                     var outputData = completedInstruction.ResultData ?? new ServiceLayer.Services.ContextData.DataPair[0];
-                    // Assumes at least one result entry; an empty ResultData array throws here,
-                    // because the empty fallback array has no index 0.
-                    return outputData[0].OutputValue;
+                    // An empty ResultData array yields null, so callers fall back to their empty defaults.
+                    return outputData.Length > 0 ? outputData[0].OutputValue : null;
                 }
             }
 
