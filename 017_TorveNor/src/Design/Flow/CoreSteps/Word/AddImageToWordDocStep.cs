@@ -530,7 +530,10 @@ public class AddImageToWordDocStep : ISyncStep, System.ComponentModel.INotifyPro
             {
                 throw new LoggedException("Bookmark not specified");
             }
-            builder.MoveToBookmark(bookmark);
+            if (!builder.MoveToBookmark(bookmark))
+            {
+                throw new LoggedException("Bookmark not found");
+            }
         }
 
         Shape shape;
