@@ -275,10 +275,19 @@ namespace TorveNor.Design.Flow.CoreSteps.Word
                                 if (cbName != null && checkboxes.FirstOrDefault(x => x.Equals(cbName.Val)) != null)
                                 {
                                     DefaultCheckBoxFormFieldState default_checbox_state = cb.GetFirstChild<DefaultCheckBoxFormFieldState>();
+                                    Wordprocessing.Checked checked_state = cb.GetFirstChild<Wordprocessing.Checked>();
 
                                     if (default_checbox_state == null)
                                     {
                                         default_checbox_state = new DefaultCheckBoxFormFieldState();
+                                        if (checked_state != null)
+                                        {
+                                            cb.InsertBefore(default_checbox_state, checked_state);
+                                        }
+                                        else
+                                        {
+                                            cb.AppendChild(default_checbox_state);
+                                        }
                                     }
 
                                     // A missing or non-bool input counts as unticked.
@@ -291,6 +300,11 @@ namespace TorveNor.Design.Flow.CoreSteps.Word
                                     else
                                     {
                                         default_checbox_state.Val = new OnOffValue(v);
+                                    }
+
+                                    if (checked_state != null)
+                                    {
+                                        checked_state.Val = new OnOffValue(v);
                                     }
                                 }
                             } else
