@@ -46,13 +46,18 @@ namespace TorveNor.Design.Flow.CoreSteps.Word
                                 && name.Val.Value.Equals(checkBoxName, StringComparison.OrdinalIgnoreCase))
                             {
 
-                                // A missing default-state element is created but never attached to
-                                // the checkbox, so in that case the value goes nowhere.
+                                // A missing default-state element is created and attached to the
+                                // checkbox ahead of any checked-state element.
                                 DefaultCheckBoxFormFieldState default_checbox_state = cb.GetFirstChild<DefaultCheckBoxFormFieldState>();
+                                var checkedState = cb.GetFirstChild<DocumentFormat.OpenXml.Wordprocessing.Checked>();
 
                                 if (default_checbox_state == null)
                                 {
                                     default_checbox_state = new DefaultCheckBoxFormFieldState();
+                                    if (checkedState != null)
+                                        cb.InsertBefore(default_checbox_state, checkedState);
+                                    else
+                                        cb.Append(default_checbox_state);
                                 }
                                 if (default_checbox_state.Val != null)
                                 {
@@ -62,6 +67,8 @@ namespace TorveNor.Design.Flow.CoreSteps.Word
                                 {
                                     default_checbox_state.Val = new OnOffValue(valueToSet);
                                 }
+                                if (checkedState != null)
+                                    checkedState.Val = new OnOffValue(valueToSet);
                             }
                         }
 
