@@ -60,9 +60,9 @@ namespace TorveNor.Design.Flow.CoreSteps.XML
                 if (structureData != null && ! string.IsNullOrEmpty(structureData.SchemaStructureString))
                 {
                     Dictionary<string, object> result = new Dictionary<string, object>();
-                    // The value is stored under "Output", while the "Done" path declares its
-                    // output as "XML Schema".
-                    result.Add("Output", structureData?.SchemaStructureString );
+                    // The value is stored under "XML Schema", the output the "Done" path
+                    // declares.
+                    result.Add("XML Schema", structureData?.SchemaStructureString );
                     return new ResultData(OUTPUT_PATH_NAME, result);
                 }
             }
