@@ -1666,8 +1666,10 @@ namespace TorveNor.Design.Flow
                     conn.HWaypoints = conn.HWaypoints;
                 }
 
-                // Only the maximums are shifted; minX and minY keep their old values, and the lane
-                // sizes below are worked out from max minus min.
+                // The bounds are shifted along with the diagram, and the lane sizes below are
+                // worked out from max minus min.
+                minX += deltaX;
+                minY += deltaY;
                 maxX += deltaX;
                 maxY += deltaY;
             }
