@@ -171,9 +171,10 @@ namespace TorveNor.Design.Flow
         {
             get
             {
-                // This reads the current account's groups, not the initiating account's, so it
-                // matches CurrentUserGroups.
-                TorveNor.ServiceLayer.Services.Accounts.Group[] groups = GetCurrentAccount().GetGroupsForCurrentAccount();
+                // This reads the initiating account's groups, and gives an empty array when no
+                // initiating account can be resolved.
+                var account = this.GetInitiatingAccount();
+                TorveNor.ServiceLayer.Services.Accounts.Group[] groups = account == null ? null : account.GetGroupsForCurrentAccount();
                 // Null means that we couldn't load the users groups..
                 if (groups == null)
                 {
