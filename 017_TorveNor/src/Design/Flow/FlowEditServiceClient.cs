@@ -383,8 +383,8 @@ namespace TorveNor.Design.Flow
         /// </summary>
         public DataPair[] GetSubDataDescriptionsForStepPaths(AbstractUserContext userContext, String flowSessionId, String flowStepId, String[] paths, DataDescriptionType descriptionType)
         {
-            // The endpoint string here is the one also used by GetSubDataDescriptionsForStep.
-            String _url = this.ServiceBaseUrl + "/API/FlowEditService/JS/GetSubDataDescriptionsForStep";
+            // The endpoint string here is the multi-path operation, distinct from GetSubDataDescriptionsForStep.
+            String _url = this.ServiceBaseUrl + "/API/FlowEditService/JS/GetSubDataDescriptionsForStepPaths";
 
             var _params = new List<RestParameter>();
 			_params.Add(new RestParameter("userContext", userContext));
