@@ -1628,12 +1628,12 @@ namespace TorveNor.Design.Flow
       // Gathers every declared flow input and every step output, this step's own included. Each
       // output name of this step is then checked once against them for a different type or list
       // flag.
-      foreach (var fdd in this.Flow.Input ?? new FlowInputDataDescription[0])
+      foreach (var fdd in this.Flow?.Input ?? new FlowInputDataDescription[0])
       {
         var x = fdd.ToDataDescription() ?? new DataDescription();
         flowInputDumpings.Add(x);
       }
-      foreach (FlowStep otherStep in this.Flow.Steps)
+      foreach (FlowStep otherStep in (IEnumerable<FlowStep>)this.Flow?.Steps ?? new FlowStep[0])
       {
         foreach (IOutputMapping m in otherStep.OutputMapping ?? new IOutputMapping[0])
         {
@@ -2349,12 +2349,12 @@ namespace TorveNor.Design.Flow
 
         try
         {
-          List<KeyValuePairDataStructure> inputdata = EMPTYDATA;
+          List<KeyValuePairDataStructure> inputdata = new List<KeyValuePairDataStructure>(EMPTYDATA);
 
           IInputMapping[] mappings = this.InputMapping;
           if (this.WrappedStep is IDataConsumer)
           {
-            // Only data consumers get mapped input values. Other steps get the shared empty list.
+            // Only data consumers get mapped input values. Other steps get a new empty list.
             inputdata = this.BuildMappingData(data);
           }
 
@@ -3169,10 +3169,10 @@ namespace TorveNor.Design.Flow
             // This try and get exact match variant if it exists (ie. this would happen if we have reset off the flow to it's original state and the user updates a step again).
             IOutputMapping inMapping = dataList.GetMapping(scenario.ExitPointName, data.Name);
 
-            if (inMapping != null)
+            if (inMapping != null && inMapping.OutputDataTypeName == (data.Type?.Name ?? string.Empty) && inMapping.OutputDataIsList == data.IsList)
             {
               mapping = inMapping;
-              break;
+              continue;
             }
 
             // no existing mapping found... create new one
