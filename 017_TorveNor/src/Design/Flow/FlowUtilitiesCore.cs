@@ -275,6 +275,7 @@ namespace TorveNor.Design.Flow
                     EnumDataType clone = eoum.CreateCopy(nid, newFolderId, newTypeNames);
                     clone.Store();
                     TaggingService.CloneTags(eoum, clone);
+                    clonedEntities.Add(clone);
                 }
             }
             var mapDdsOldToDdsNew = new Dictionary<DefinedDataStructure, DefinedDataStructure>();
