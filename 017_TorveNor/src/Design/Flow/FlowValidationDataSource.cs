@@ -111,9 +111,7 @@ namespace TorveNor.Design.Flow
 
                             if (issue != null && issue.Length > 0)
                             {
-                                // The same object was already added above, so a flow with its own
-                                // issues appears twice in the output.
-                                results.Add(result);
+                                // The row was already added above, so it is not added again.
                                 result.IsValid = false;
                                 result.ValidationIssue = string.Join(", ", issue.Select(vb => vb.Reason + " " + vb.Source?.ToString()).ToArray());
                             }
