@@ -364,7 +364,10 @@ namespace TorveNor.Design.Flow.Mapping
                   hasReadableSubElements = this.hasReadableSubElements,
                   hasWritableSubElements = this.hasWritableSubElements,
                   displayName = this.displayName,
-                  tagValue = this.tagValue
+                  tagValue = this.tagValue,
+                  isHiddenForMapping = this.isHiddenForMapping,
+                  isHiddenForMerge = this.isHiddenForMerge,
+                  designerNotSelectable = this.designerNotSelectable
             };
         }
 
@@ -614,14 +617,14 @@ namespace TorveNor.Design.Flow.Mapping
 
         public bool CompareToType(Type type)
         {
-            // Unwraps nullable and array types to their element type; the checks that follow then
-            // run on that unwrapped type.
-            if (type.IsNullable() || type.IsArray)
-                type = type.GetInnerType();
+            // Rejects nullable or array types this description cannot hold, then unwraps them to
+            // their element type for the comparison.
             if (type.IsNullable() && !this.CanBeNull)
                 return false;
             if (type.IsArray && !this.IsList)
                 return false;
+            if (type.IsNullable() || type.IsArray)
+                type = type.GetInnerType();
 
             return object.Equals(this.Type.GetNativeType(), type); ;
         }
