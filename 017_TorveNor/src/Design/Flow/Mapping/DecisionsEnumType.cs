@@ -15,12 +15,11 @@ namespace TorveNor.Design.Flow.Mapping
         }
 
         /// <summary>
-        /// Mixes the base hash with DefinitionId, so equal instances get equal hashes as long as
-        /// the base hash depends only on shared state.
+        /// Derives the hash from DefinitionId alone, so equal instances get equal hashes.
         /// </summary>
         public override int GetHashCode()
         {
-            return base.GetHashCode() ^ (this.DefinitionId == null ? 0 : this.DefinitionId.GetHashCode());
+            return this.DefinitionId == null ? 0 : this.DefinitionId.GetHashCode();
         }
 
         #region IEquatable<DecisionsEnumType> Members
