@@ -81,7 +81,7 @@ namespace TorveNor.Design.Flow.Mapping.InputImpl
             {
                 foreach (IInputMapping sub in SubMappings)
                 {
-                    if (sub.UsesData(name))
+                    if (sub != null && sub.UsesData(name))
                     {
                         return true;
                     }
@@ -96,7 +96,7 @@ namespace TorveNor.Design.Flow.Mapping.InputImpl
             {
                 Array.ForEach(SubMappings, s =>
                                                                      {
-                                                                         s.ChangeDataName(fromName, toName);
+                                                                         s?.ChangeDataName(fromName, toName);
                                                                      });
             }
         }
@@ -153,6 +153,7 @@ namespace TorveNor.Design.Flow.Mapping.InputImpl
                 elementData.IsList = false;
 
                 return (from m in (SubMappings ?? new IInputMapping[0])
+                        where m != null
                         select m.GetMappingInvalidIssues(step, elementData)).ExpandLists<ValidationIssue>().ToArray();
             }
             // With no target description there is nothing to check against, and the result is null
