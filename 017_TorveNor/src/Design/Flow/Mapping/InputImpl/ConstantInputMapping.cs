@@ -126,6 +126,8 @@ namespace TorveNor.Design.Flow.Mapping.InputImpl
                 // The cached clone source always follows the current value and is rebuilt on
                 // demand.
                 cloneData = null;
+                freshedValue = null;
+                freshedDateTime = null;
             }
         }
 
