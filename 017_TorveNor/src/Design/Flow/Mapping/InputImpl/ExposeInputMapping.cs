@@ -19,9 +19,9 @@ namespace TorveNor.Design.Flow.Mapping.InputImpl
 
         public override bool UsesData(string name)
         {
-            // Prefix match: the name "Order" also matches "Order.Total" and "OrderId". A null
-            // InputDataName matches nothing.
-            return this.InputDataName != null && this.InputDataName.StartsWith(name);
+            // Matches the name itself or a member path under it: "Order" also matches "Order.Total"
+            // but not "OrderId". A null InputDataName matches nothing.
+            return this.InputDataName != null && (this.InputDataName == name || this.InputDataName.StartsWith(name + "."));
         }
 
         public override void ChangeDataName(string fromName, string toName)
