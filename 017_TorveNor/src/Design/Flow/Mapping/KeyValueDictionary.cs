@@ -47,7 +47,7 @@ namespace TorveNor.Design.Flow.Mapping
                 var kvd = values as KeyValueDictionary;
                 if (kvd != null)
                 {
-                    this.data = new DataList(kvd.GetDataValues());
+                    this.data = new DataList(kvd.GetDataValues().Select(d => new KeyValuePairDataStructure(d.Key, d.GetValueWithoutPreprocessing())).ToArray());
                 }
                 else
                 {
