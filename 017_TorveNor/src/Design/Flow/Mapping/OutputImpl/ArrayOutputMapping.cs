@@ -97,7 +97,7 @@ namespace TorveNor.Design.Flow.Mapping.OutputImpl
             {
                 foreach (IOutputMapping mapping in subMappings)
                 {
-                    if (mapping.UsesData(name))
+                    if (mapping != null && mapping.UsesData(name))
                     {
                         return true;
                     }
@@ -119,7 +119,7 @@ namespace TorveNor.Design.Flow.Mapping.OutputImpl
         {
             if (subMappings.IsNotEmpty())
             {
-                Array.ForEach(subMappings, s => s.ChangeDataName(fromName, toName));
+                Array.ForEach(subMappings, s => s?.ChangeDataName(fromName, toName));
             }
         }
         /// <summary>
@@ -184,7 +184,8 @@ namespace TorveNor.Design.Flow.Mapping.OutputImpl
             {
                 foreach (IOutputMapping mapping in mappings)
                 {
-                    parameters.AddRange(mapping.GetDataDescriptionForOutput());
+                    if (mapping != null)
+                        parameters.AddRange(mapping.GetDataDescriptionForOutput());
                 }
             }
 
