@@ -27,7 +27,7 @@ namespace TorveNor.Design.Flow.Mapping.SelectValue
 
         public SequenceBuilder BeforeEdit()
         {
-            Root.AsEnumerable().ToList().ForEach(p => p.BeginEdit());
+            Root?.AsEnumerable().ToList().ForEach(p => p.BeginEdit());
             return this;
         }
 
@@ -84,7 +84,7 @@ namespace TorveNor.Design.Flow.Mapping.SelectValue
             }
             // First throws when no piece has this id, so the id must belong to the current chain.
             var selectValuePiece = Root.AsEnumerable().First(p=>p.Id == pieceId);
-            var valueForSelectedPiece = selectValuePiece.GetValueForPiece(pieceId, inputData, false);
+            var valueForSelectedPiece = Root.GetValueForPiece(pieceId, inputData, false);
             var subProperties = SelectValueHelper.GetChildProperties(selectValuePiece, expectedDataDescription, valueForSelectedPiece);
             SelectValueHelper.HideSecretValuesForSubProperties(Root, subProperties);
             return subProperties;
