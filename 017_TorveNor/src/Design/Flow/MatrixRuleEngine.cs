@@ -355,9 +355,9 @@ namespace TorveNor.Design.Flow
             if (instruction as FlowCompletedInstruction != null)
             {
                 Dictionary<string, object> dictionary = ((instruction as FlowCompletedInstruction).ResultData ?? new DataPair[0]).ToDictionary();
-                // The indexer throws when the completion data lacks either key.
-                string loosePathStepId = dictionary["loosePathStepId"] as string;
-                string loosePathName = dictionary["loosePathName"] as string;
+                // A key missing from the completion data leaves its value null.
+                string loosePathStepId = dictionary.TryGetValue("loosePathStepId", out object loosePathStepIdValue) ? loosePathStepIdValue as string : null;
+                string loosePathName = dictionary.TryGetValue("loosePathName", out object loosePathNameValue) ? loosePathNameValue as string : null;
 
                 if (!string.IsNullOrWhiteSpace(loosePathStepId) && !string.IsNullOrWhiteSpace(loosePathName))
                 {
