@@ -90,9 +90,10 @@ namespace TorveNor.Design.Flow
 
             PostToFlowExtensionData extensionData = new PostToFlowExtensionData();
             extensionData.EntityId = flow.Id;
-			if(elementRegistration.ExtensionData != null)
+			if(elementRegistration.ExtensionData is PostToFlowExtensionData)
 			{
-		        extensionData = elementRegistration.ExtensionData as PostToFlowExtensionData;
+		        extensionData = (PostToFlowExtensionData)elementRegistration.ExtensionData;
+		        extensionData.EntityId = flow.Id;
 			}
                 
             string fullUriPath = string.Format("{0}/{1}", PortalHelper.MakePortalUrl("PostDataToFlow"), Uri.EscapeUriString(elementRegistration.GetFullElementPath() ?? string.Empty));
