@@ -397,12 +397,12 @@ namespace TorveNor.Design.Flow.QuickAdd
                     // Type text shown beside the label, with "[]" for lists.
                     string label = (data.Type == null ? "" : data.Type.Name) + (data.IsList ? "[]" : "");
 
-                    // New entries are parented to root even when node is a step entry, so GetPath
-                    // on them gives only the root prefix.
-                    nodeList.Add(new DataNode(root, new QuickAddTreeNode
+                    // New entries are parented to node, so GetPath on them includes any step
+                    // entry above.
+                    nodeList.Add(new DataNode(node, new QuickAddTreeNode
                     {
                         NodeId = string.Empty,
-                        NodePath = data.Name,
+                        NodePath = node.GetPath() + "##" + data.Name,
                         Label = (string.IsNullOrWhiteSpace(data.DisplayName) ? data.Name : data.DisplayName),
                         Information = label,
                         CanCreate = false,
@@ -560,7 +560,7 @@ namespace TorveNor.Design.Flow.QuickAdd
 
                     if (step_info.StepNode == null || step_info.StepNode.Length == 0)
                     {
-                        nodeList.Add(new DataNode(node, new QuickAddTreeNode
+                        node.Children = node.Children.Concat(new[] { new DataNode(node, new QuickAddTreeNode
                         {
                             NodeId = step_info.StepId,
                             NodePath = "",
@@ -571,7 +571,7 @@ namespace TorveNor.Design.Flow.QuickAdd
                         })
                         {
                             IsCreateNode = true
-                        });
+                        } }).ToArray();
                     }
                     else
                     {
