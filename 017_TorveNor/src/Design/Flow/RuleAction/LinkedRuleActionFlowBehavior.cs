@@ -49,6 +49,10 @@ namespace TorveNor.Design.Flow.RuleAction
                     throw new LoggedException("RuleId is not provided");
                 }
                 var rule = new ORM<ElementRegistration>().Fetch(ruleId);
+                if (rule == null)
+                {
+                    return inputs.ToArray();
+                }
 
                 var allNames = inputs.Select(i => i.Name).ToArray();
                 // A rule input is added only when no declared input has the same name, so declared
