@@ -40,7 +40,7 @@ namespace TorveNor.Design.Flow.RuleChaining
         }
         
         [PropertyClassification(0, "Rule", new string[] { "Settings" })]
-        [ElementRegistrationPickerEditor(new ElementType[] { ElementType.TruthTable }, typeof(RuleChainRuleTable), PickerActions.Edit)]
+        [ElementRegistrationPickerEditor(new ElementType[] { ElementType.RuleTable }, typeof(RuleChainRuleTable), PickerActions.Edit)]
         public override string RuleId
         {
             get
