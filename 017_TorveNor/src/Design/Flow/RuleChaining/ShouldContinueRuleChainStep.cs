@@ -39,7 +39,7 @@ namespace TorveNor.Design.Flow.RuleChaining
                 // step's start data.
                 var trackingData = FlowEngine.GetFlowTrackingData(data.FlowTrackingID);
                 var dataPair = trackingData.LastFlowStateData.ToDataPairs();
-                object runRuleResult = RuleEngine.RunRule(ruleId, dataPair);
+                object runRuleResult = RuleEngine.RunRule(RuleId, dataPair);
                 // Only a boxed true completes the step. False, null or any non-bool leaves it
                 // waiting with no outcome taken.
                 if (runRuleResult is bool && (bool)runRuleResult)
