@@ -713,7 +713,7 @@ namespace TorveNor.Design.Flow
                         IDelegatedExecutionRuleBehavior debr = (IDelegatedExecutionRuleBehavior) irb;
                         RuleEngineOutput res = debr.Execute(rule, ruleTrackingId, startData);
                         SendRuleCompletedEvent(rule.Id, rule, inputData, startTime, DateTime.UtcNow, ruleTrackingId, string.Empty,
-                            res.OutputPath, res);
+                            res.OutputPath, res.OutputData);
                         return res;
                     }
 
@@ -1377,7 +1377,8 @@ namespace TorveNor.Design.Flow
             }
 
             // The rule behavior has the final say over the declared inputs.
-            return rule.GetRuleBehavior().ProcessTreeInputDeclaration(rule, path, dd);
+            IRuleBehavior behavior = rule.GetRuleBehavior();
+            return behavior == null ? dd : behavior.ProcessTreeInputDeclaration(rule, path, dd);
         }
 
         public static DataDescription[] GetRuleStepInputs(this RuleStep step, string path = null)
