@@ -277,17 +277,18 @@ namespace TorveNor.Design.Flow.RuleExternalData
         internal static Log Logger = new Log("ExternalTruthTable");
 
         /// <summary>
-        /// This rewrites Name and DisplayName on the step's own input descriptions instead of
-        /// copies, and it runs each time the lazy sequence is enumerated.
+        /// This sets Name and DisplayName on copies of the step's input descriptions, and it runs
+        /// each time the lazy sequence is enumerated.
         /// </summary>
         private static IEnumerable<DataDescription> GetStepRequiredFields(RuleStep ruleStep)
         {
             return ruleStep.InputData.Select(input =>
             {
                 var name = GetDataName(ruleStep, input);
-                input.Name = name;
-                input.DisplayName = name;
-                return input;
+                var cloneData = input.CloneData();
+                cloneData.Name = name;
+                cloneData.DisplayName = name;
+                return cloneData;
             });
         }
 
