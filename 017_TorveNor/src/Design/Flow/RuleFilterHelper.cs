@@ -75,7 +75,7 @@ namespace TorveNor.Design.Flow
             {
                 // The column is looked up by display name on the first row, and its index is then
                 // used for every row, so all rows need the same column layout.
-                RuleOutputDisplayData columnData = rows.First().StepResults.Where(x => x.DisplayName == search.ColumnName).FirstOrDefault();
+                RuleOutputDisplayData columnData = rows.FirstOrDefault()?.StepResults.Where(x => x.DisplayName == search.ColumnName).FirstOrDefault();
                 if (columnData != null)
                 {
                     int columnIndex = rows.First().StepResults.ToList().IndexOf(columnData);
