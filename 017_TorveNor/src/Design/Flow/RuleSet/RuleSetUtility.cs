@@ -191,7 +191,7 @@ namespace TorveNor.Design.Flow.RuleSet
         {
             if (reg == null) return null;
             if (reg.EntityFolderID == null && folderId == null) return null;
-            Folder folder = folderORM.Fetch(reg == null ? folderId : reg.EntityFolderID);
+            Folder folder = folderORM.Fetch(reg.EntityFolderID ?? folderId);
             if (folder == null)
                 return null;
 
