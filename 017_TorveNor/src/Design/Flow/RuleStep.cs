@@ -233,7 +233,7 @@ namespace TorveNor.Design.Flow
             {
                 return flowAwareValidationStep.GetValidationIssues(issues.ToArray());
             }
-            var ruleProcessedIssues = Rule?.GetRuleBehavior()?.ProcessStepValidation(this, issues.ToArray());
+            var ruleProcessedIssues = Rule?.GetRuleBehavior()?.ProcessStepValidation(this, issues.ToArray()) ?? issues.ToArray();
             foreach (var issue in ruleProcessedIssues)
             {
                 // Every issue is reattributed to this step, including issues produced by the
@@ -883,7 +883,7 @@ namespace TorveNor.Design.Flow
             {
                 // The base declarations pass through the rule behaviour first. Output-override
                 // inputs are added afterwards, so the behaviour never sees or filters them.
-                List<DataDescription> result = new List<DataDescription>(Rule.GetRuleBehavior().ProcessStepInputDeclaration(this, base.InputData ?? new DataDescription[0]));
+                List<DataDescription> result = new List<DataDescription>(Rule != null ? Rule.GetRuleBehavior().ProcessStepInputDeclaration(this, base.InputData ?? new DataDescription[0]) : (base.InputData ?? new DataDescription[0]));
                 if (Rule != null
                     && ((!Rule.IsTruthTable && Rule.SetOutputValueForEndSteps && IsLast && OverrideOutputValue)
                         || (TruthTableHelper.IsRow(this) && Rule.SetOutputValueForEndSteps)))
@@ -931,7 +931,7 @@ namespace TorveNor.Design.Flow
 
                 // EvaluatesTrue is offered only when the step declares no other inputs and the
                 // rule allows it.
-                if (result.Count == 0 && rule.AllowEvaluatesTrueMapping())
+                if (result.Count == 0 && rule != null && rule.AllowEvaluatesTrueMapping())
                 {
                     result.Add(new DataDescription(typeof(bool), EVALUATES_TRUE));
                 }
@@ -962,7 +962,7 @@ namespace TorveNor.Design.Flow
                     var input = CreateInputForMultipleOutput(actionOutput, index += 10);
                     // Outputs supplied by actions are added only when no input with that name
                     // exists already, so the list gets no duplicates.
-                    if (!inputData.Any(d => d.Name == actionOutput.Name))
+                    if (!inputData.Any(d => d.Name == input.Name))
                     {
                         inputData.Add(input);
                     }
