@@ -79,6 +79,7 @@ namespace TorveNor.Design.Flow
         /// <summary>
         /// This is a serialized user ID of the user who started this path of execution.
         /// </summary>
+        [WritableValue]
         private string stepInitatedByUserID;
 
         /// <summary>
