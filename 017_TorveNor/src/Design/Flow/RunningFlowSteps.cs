@@ -142,6 +142,7 @@ namespace TorveNor.Design.Flow
 			this.FlowTrackingId = data.FlowTrackingId;
 			this.typeOfStep = RunningStepType.Pending;
 			this.stepTrackingId = data.StepTrackingId;
+			this.stepId = data.StepId;
 			this.StepName = data.Step.Name;
 			if (data.Step.WrappedStep != null)
 			{
@@ -427,6 +428,8 @@ namespace TorveNor.Design.Flow
 		public object GetStepInfo()
 		{
 			PrimaryFlowTrackingData trackingData = FlowEngine.GetTopFlowTrackingData(this.flowTrackingId);
+			if (trackingData == null)
+				return null;
 			if (this.TypeOfStep == RunningStepType.Pending)
 			{
 				return trackingData.GetAllQueuedSteps().FirstOrDefault(s => s.StepTrackingId == this.stepTrackingId && s.StepId == this.stepId);
@@ -642,7 +645,7 @@ namespace TorveNor.Design.Flow
 					}
 				}
 			}
-			else
+			else if (stepInfo is PendingStepData)
 			{
 				PendingStepData pendingInfo = stepInfo as PendingStepData;
 				AbstractFlowTrackingData data2 = FlowEngine.GetFlowTrackingData(pendingInfo.FlowTrackingId);
