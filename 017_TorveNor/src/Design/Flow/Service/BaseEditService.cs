@@ -447,8 +447,8 @@ namespace TorveNor.Design.Flow.Service {
             IInputDataProvider flow = GetFlowFromSession(sessionId);
             if (flow != null)
             {
-                FlowInfo session = GetFlowInfoFromSession(sessionId);
-                return SamplingDataHelper.GetSamplingData(session.SampleId, flow, false);
+                FlowInfo session = GetFlowInfoCache(sessionId);
+                return SamplingDataHelper.GetSamplingData(session?.SampleId, flow, false);
             }
             else
                 return new DataPair[0];
