@@ -17,7 +17,7 @@ namespace TorveNor.Design.Flow.Service.Contexts.InputMappingWrappers
         private PropertyEditorAttribute attribute;
         private bool includeTime = false;
 
-        internal InputDateProperty(InputMappingCategory parent, bool includeTime) : base(parent, 200, includeTime ? "_date" : "_datetime", "Value", includeTime ? "Constant Date and Time" : "Constant Date")
+        internal InputDateProperty(InputMappingCategory parent, bool includeTime) : base(parent, 200, includeTime ? "_datetime" : "_date", "Value", includeTime ? "Constant Date and Time" : "Constant Date")
         {
             Type nativeType = DataUtilities.GetNativeType(this.parent.Data);
             // The constructor throws unless the parent's data resolves to DateTime, so Value can
