@@ -600,6 +600,7 @@ namespace TorveNor.Design.Flow.Service.Contexts.InputMappingWrappers
             var typeMismatchIssue = (mapping.GetValidationIssues(this.GetFlowStep(), this.Data) ?? new ValidationIssue[0]).FirstOrDefault(i => i != null && i.ValidationCode == 42);
             if (typeMismatchIssue != null)
             {
+                ClearSelectValueConverters();
                 DataDescription lastType = null;
                 try
                 {
