@@ -238,8 +238,8 @@ namespace TorveNor.Design.Flow.Service.Contexts.OutputMappingWrappers
                         if (AreTypesEqual(converter.OutcomeData[0].OutputData[0], desc))
                         {
                             string key = $"Suggested Converters|~|Change Value+{converter.EntityName}";
-                            // Suggestions that already exist are kept as they are, so repeated
-                            // path edits do not duplicate them or replace their helpers.
+                            // Suggestions that already exist are kept as they are, so they are
+                            // not duplicated.
                             if (!this.generatorFactories.ContainsKey(key))
                             {
                                 this.generatorFactories.Add(key, RunConverterBuilder.CreateGenerators<IOutputMapping>);
@@ -450,6 +450,7 @@ namespace TorveNor.Design.Flow.Service.Contexts.OutputMappingWrappers
                 convMapping.DataPath = value;
                 // Every path change recomputes the suggestions, because the target type may differ
                 // from before.
+                this.ClearChangeValueConverters();
                 if (this.UpdateChangeValueConverters() == false)
                 {
                     this.ClearChangeValueConverters();
