@@ -60,7 +60,7 @@ namespace TorveNor.Design.Flow.Service.Contexts.OutputMappingWrappers
 
         protected override object GetMappingObject()
         {
-            return this.parent.TestCurrentMapping<RenameOutputMapping>("Rename", false, false);
+            return this.parent.TestCurrentMapping<ReferenceOutputMapping>("Reference", false, false);
         }
 
         internal static void CreateGenerator(OutputMappingCategory parent)
