@@ -352,7 +352,7 @@ namespace TorveNor.Design.Flow.Service.Contexts
             // unregistered and cleared, and the next request creates a new one.
             if (sender.Parent != null)
             {
-                sender.RemoveOwnedContext(sender.Parent);
+                sender.Parent.RemoveOwnedContext(sender);
                 sender.Parent = null;
             }
             completedContext.AfterEditComplete -= OnSubContextEditCompleted;
