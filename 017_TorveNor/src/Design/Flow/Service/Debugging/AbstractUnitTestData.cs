@@ -196,7 +196,7 @@ namespace TorveNor.Design.Flow.Service.Debugging
         {
             // Names get the "INPUT_" prefix, so an input "Age" becomes "INPUT_Age". GetInputs
             // strips this prefix again.
-            return Inputs.Select(dp => new DataPair($"INPUT_{dp.Name}", dp.OutputValue));
+            return (Inputs ?? new DataPair[0]).Select(dp => new DataPair($"INPUT_{dp.Name}", dp.OutputValue));
         }
 
         /// <summary>
