@@ -70,8 +70,9 @@ namespace TorveNor.Design.Flow.Service.Debugging.DebugData
                 return;
             }
 
-            // No matching form: flow debugging is switched off for the scope, and nothing is
+            // No matching form: flow debugging is switched off for the scope, and an empty id is
             // pushed.
+            DebugDataStorage.PushDebuggingId(string.Empty);
             initialFlowDebugFlag = FlowDebugService.DebuggingOnThread;
             initialFlowDebugParams = FlowDebugService.DebuggingParameters;
             FlowDebugService.DebuggingOnThread = false;
