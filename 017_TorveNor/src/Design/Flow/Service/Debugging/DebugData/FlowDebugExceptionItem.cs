@@ -49,14 +49,14 @@ namespace TorveNor.Design.Flow.Service.Debugging.DebugData
             var result = new List<BaseActionType>(base.GetEntityActions(userContext, types));
 
             // Missing input values are shown as an empty list rather than failing. Message and
-            // stack trace are put into the HTML without escaping.
+            // stack trace are HTML-encoded before being put into the HTML.
             string displayString =
-            $@"Name: <B>{this.Name}</B><BR/>
-                Exception Message: <B>{this.Message}<B><BR/><BR/>                
+            $@"Name: <B>{System.Net.WebUtility.HtmlEncode(this.Name)}</B><BR/>
+                Exception Message: <B>{System.Net.WebUtility.HtmlEncode(this.Message)}<B><BR/><BR/>                
 
                 Input Values: <BR/>{AbstractFlowTrackingData.BuildDataDescription(this.InputValues ?? new DataPair[0])}<BR/><BR/>
                 
-                Exception Stack Trace: <B>{this.StackTrace}<B>                
+                Exception Stack Trace: <B>{System.Net.WebUtility.HtmlEncode(this.StackTrace)}<B>                
                 ";
 
             // The leading asterisks set this action apart in the action list.
