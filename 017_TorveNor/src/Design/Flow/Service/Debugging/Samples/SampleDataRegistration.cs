@@ -128,9 +128,9 @@ namespace TorveNor.Design.Flow.Service.Debugging.Samples
         {
             SampleCategory[] categories = new SampleCategory[0];
 
-            // Samples without a category add null here, and the grouping below then fails on a
-            // null entry.
-            categories = GetSamples(host, null, false, null, 0).Select(s => s.Category).ToArray();
+            // Samples without a category are left out here, so the grouping below sees no null
+            // entry.
+            categories = GetSamples(host, null, false, null, 0).Where(s => s.Category != null).Select(s => s.Category).ToArray();
 
             var sampleSetHost = host as ISampleSetConsumer;
             if (sampleSetHost != null)
