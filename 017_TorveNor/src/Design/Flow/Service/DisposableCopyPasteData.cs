@@ -25,10 +25,10 @@ namespace TorveNor.Design.Flow.Service
                 throw new ArgumentNullException(nameof(data));
             }
 
-            // The expireAction argument is not stored or subscribed; callers must attach to
-            // Expired themselves.
+            // The expireAction argument is subscribed to Expired.
             this.ClientId = clientId;
             this.Data = data;
+            this.Expired += expireAction;
         }
 
         public event Action<DisposableCopyPasteData> Expired; 
