@@ -258,7 +258,7 @@ namespace TorveNor.Design.Flow.Service.Edit.DataDefinitions
         {
             // The loop works on a copy so that removals and renames can be compared against the
             // editing context without touching it mid-loop.
-            var list = new List<PlaceholderData>(context.EditingContext.GetList<PlaceholderData>());
+            var list = new List<PlaceholderData>(context.EditingContext.GetList<PlaceholderData>() ?? new PlaceholderData[0]);
             var changed = false;
             var nameUsedList = new List<String>();
 
@@ -364,7 +364,7 @@ namespace TorveNor.Design.Flow.Service.Edit.DataDefinitions
             }
 
             // Check for duplication
-            if (dataDefs.Count(dd => dd.DataName == issueSource.DataName) > 1)
+            if (dataDefs.Count(dd => dd != null && dd.DataName == issueSource.DataName) > 1)
                 register.Add(new ValidationIssue(issueSource.DataName, $"Duplicated name '{issueSource.DataName}'", "", BreakLevel.Fatal));
 
             return register;
