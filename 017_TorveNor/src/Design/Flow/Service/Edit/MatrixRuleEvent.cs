@@ -11,9 +11,13 @@ namespace TorveNor.Design.Flow.Service.Edit
 	{
 		[IgnoreDataMember]
 		None,
+		[EnumMember]
 		Update,
+		[EnumMember]
 		Refresh,
+		[EnumMember]
 		Add,
+		[EnumMember]
 		Delete
 	}
 
@@ -22,8 +26,11 @@ namespace TorveNor.Design.Flow.Service.Edit
 	{
 		[IgnoreDataMember]
 		None,
+		[EnumMember]
 		Cell,
+		[EnumMember]
 		Row,
+		[EnumMember]
 		Column
 	}
 
