@@ -626,13 +626,17 @@ namespace TorveNor.Design.Flow.Service.Edit
         }
 
         /// <summary>
-        /// The finalizer runs this too, with the same flow lookups and unregister calls, because
-        /// isDisposing is not checked. Listeners are detached and the flow edit is cancelled before
+        /// The finalizer calls this with isDisposing false, which returns at once, so flow lookups
+        /// and unregister calls only run from Dispose(). Listeners are detached and the flow edit is cancelled before
         /// the id is cleared. Clearing it through the setter attaches nothing, since the value is
         /// null.
         /// </summary>
         private void Dispose(bool isDisposing)
         {
+            if (!isDisposing)
+            {
+                return;
+            }
             if (string.IsNullOrWhiteSpace(LeftFlowSessionId) == false)
             {
                 var flow = BaseEditService<Flow, FlowStep>.GetFlowFromSession(leftSessionId, true);
