@@ -511,7 +511,7 @@ namespace TorveNor.Design.Flow.Service.Execution
                 {
                     throw new LoggedException(String.Format("You cannot run this flow from {0}", postData.UserHostAddress));
                 }
-                if (!isLocalNetwork && !data.AllowLocalUsage && data.RestrictByIPAddress && !data.IpsAllowed.Contains(postData.UserHostAddress))
+                if (!isLocalNetwork && data.RestrictByIPAddress && !data.IpsAllowed.Contains(postData.UserHostAddress))
                 {
                     throw new LoggedException(String.Format("You cannot run this flow from {0}", postData.UserHostAddress));
                 }
