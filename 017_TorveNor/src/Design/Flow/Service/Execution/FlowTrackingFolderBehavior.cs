@@ -215,21 +215,6 @@ namespace TorveNor.Design.Flow.Service.Execution
             }
             //######## End Predefined Flows on the Outside of the Folder #########
 
-            foreach (ElementRegistration er in ConfigurationExtensionCache.GetElementRegistrationsForType(this.GetType(), typeof(FlowExecutionExtensionActionsFlowBehavior), false))
-            {
-                Flow erFlow = FlowEngine.LoadFlowByID(er.ComponentRegistrationId, false, true, false);
-                FlowStateData sdata = new FlowStateData();
-                ExtensionHelper.ProcessDataForEntity(typeof(TorveNor.ServiceLayer.Services.Folder.Folder), sdata, folder.FolderID, folder);
-                if (erFlow.IsEnabledAllRules(sdata))
-                {
-                    BaseActionType ba = new TorveNor.Design.EntityActions.RunUserFolderFlowAction(er.Name, null, null, er.ComponentRegistrationId);
-                    if (!ConfigurationExtensionCache.ProcessExtensionsAndExcludeAction(ServiceLayer.Utilities.UserContextHolder.GetCurrent(), folder, er, ba, null))
-                    {
-                        actions.Add(ba);
-                    }
-                }
-            }
-
             // Flows can be registered at three levels: for this behavior, for the folder's
             // extension type, and for the type of the process data nested inside
             // FlowTrackingFolderData. Each level is evaluated separately, and the actions
