@@ -113,6 +113,10 @@ namespace TorveNor.Design.Flow.Service.Execution
             var inputData = DebugParametersUtil.GetCloneInputDataFromEditingContext(editingContextId, excludedParameters);
             
             var contextProvider = CreateContextProviderForInputs(matrixRule, inputData, excludedParameters);
+            if (contextProvider == null)
+            {
+                return string.Empty;
+            }
             var returnProvider = ContextProviderRegistration.RegisterContext(contextProvider);
             return returnProvider;
 		}
