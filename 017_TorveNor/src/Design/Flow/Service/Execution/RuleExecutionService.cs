@@ -356,10 +356,11 @@ namespace TorveNor.Design.Flow.Service.Execution
                 };
             }
 
-            // Only plain rules are accepted here. A matrix rule that is linked to stored data is
-            // rejected, even though RunRuleWithData would route it here.
+            // Plain rules and matrix rules are accepted here, matching what RunRuleWithData routes
+            // here.
             if (ruleRegistration.ElementAttribute == null ||
-                !ruleRegistration.ElementAttribute.Contains(ElementType.Rule))
+                (!ruleRegistration.ElementAttribute.Contains(ElementType.Rule) &&
+                 !ruleRegistration.ElementAttribute.Contains(ElementType.MatrixRule)))
             {
                 throw new LoggedException("ElementRegistration related with input is not a Rule");
             }
