@@ -79,6 +79,7 @@ namespace TorveNor.Design.Flow.Service.Execution
                                             BEGIN
                                                 DELETE FROM flow_data_delta_storage
                                                     WHERE flow_data_delta_storage.primary_flow_tracking_id = OLD." + primaryKeyName + @";
+                                                RETURN OLD;
 					                        END
                   	                        $$ LANGUAGE plpgsql; 
                                 DROP TRIGGER IF EXISTS DELETE_" + tableName + " ON " + tableName + @";
