@@ -39,13 +39,12 @@ namespace TorveNor.Design.Flow.Service
 
             if (!string.IsNullOrEmpty(step.StepGroupId))
             {
-                // The group offset is old minus new, so the other members move opposite to the
-                // dragged step: with the step at (100, 50) dropped at (130, 40), the delta is
-                // (-30, 10) and each sibling shifts by that amount. The dragged step itself keeps
-                // its old X and Y in this branch.
-                int deltaX = step.X - x;
-                int deltaY = step.Y - y;
-                foreach (FlowStep s in from s in flow.Steps where s.StepGroupId == step.StepGroupId && s.Id != step.Id select s)
+                // The group offset is new minus old, so every member moves with the dragged
+                // step: with the step at (100, 50) dropped at (130, 40), the delta is
+                // (30, -10) and each member, the dragged step included, shifts by that amount.
+                int deltaX = x - step.X;
+                int deltaY = y - step.Y;
+                foreach (FlowStep s in (from s in flow.Steps where s.StepGroupId == step.StepGroupId select s).ToList())
                 {
                     s.X += deltaX;
                     s.Y += deltaY;
