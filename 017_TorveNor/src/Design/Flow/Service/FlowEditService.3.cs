@@ -211,7 +211,7 @@ namespace TorveNor.Design.Flow.Service
                     }
                     else
                     {
-                        historyFlow = new Flow();
+                        return null;
                     }
                 }
                 else
