@@ -17,6 +17,7 @@ namespace TorveNor.Design.Flow.Service
     [KnownType(typeof(FlowServiceToolboxNotification))]
     [KnownType(typeof(FlowServiceRunFlowValidationNotification))]
     [KnownType(typeof(FlowServiceReloadDesignerNotification))]
+    [KnownType(typeof(FlowServiceSettingsNotification))]
     public class FlowServiceNotification : IPlatformEvent, ILocalPlatformEvent
     {
         protected static Log log = new Log("Flow Engine");
