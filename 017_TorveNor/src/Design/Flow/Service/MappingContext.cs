@@ -125,7 +125,7 @@ namespace TorveNor.Design.Flow.Service
             if (!string.IsNullOrEmpty(HandlerName))
             {
                 Type type = TypeUtilities.FindTypeByFullName(HandlerName, true);
-                if (type != null)
+                if (type != null && typeof(IMappingContextHandler).IsAssignableFrom(type))
                 {
                     IMappingContextHandler handler = Activator.CreateInstance(type) as IMappingContextHandler;
                     if (handler != null)
