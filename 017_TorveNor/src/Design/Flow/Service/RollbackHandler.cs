@@ -210,6 +210,10 @@ namespace TorveNor.Design.Flow.Service
                         service.HookAllEvents(deserialized);
                         result = deserialized;
                     }
+                    else if (!hasMoreLoop)
+                    {
+                        break;
+                    }
                 }
 
                 // Source is not restored from the snapshot; the current object's Source is carried
