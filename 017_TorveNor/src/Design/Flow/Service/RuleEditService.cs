@@ -2202,7 +2202,7 @@ namespace TorveNor.Design.Flow.Service
                 }
 
                 var newOutputData = ((sender as RuleContextProvider).GetProviders()[0] as ReflectionContextProvider)?.Target as FlowInputDataDescription;
-                var sameType = newOutputData.IsList == oldDataDescription.IsList && newOutputData.Type.Equals(oldDataDescription.Type);
+                var sameType = newOutputData != null && oldDataDescription != null && newOutputData.IsList == oldDataDescription.IsList && newOutputData.Type.Equals(oldDataDescription.Type);
 
                 if (oldMappingFalse != null && rule.IsMultiOutcomes)
                 {
