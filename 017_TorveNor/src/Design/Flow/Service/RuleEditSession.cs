@@ -101,7 +101,7 @@ namespace TorveNor.Design.Flow.Service
             }
             else
             {
-                ruleDesignerSurface = isTable ? RuleDesignerSurface.RuleTable : RuleDesignerSurface.Classic;
+                ruleDesignerSurface = isTable ? RuleDesignerSurface.TruthTable : RuleDesignerSurface.Classic;
             }
 
             return ruleDesignerSurface;
