@@ -32,6 +32,16 @@ namespace TorveNor.Design.Flow.Service.StepFactories
         /// </summary>
         private static List<string> validRegistrations = new List<string>();
 
+        private static bool ContainsLocked(List<string> list, string id)
+        {
+            lock (list) { return list.Contains(id); }
+        }
+
+        private static void AddLocked(List<string> list, string id)
+        {
+            lock (list) { if (!list.Contains(id)) list.Add(id); }
+        }
+
         protected readonly ElementType[] elementTypes;
 
         protected abstract IStep CreateStep(ElementRegistration registration, string stepId);
@@ -80,11 +90,11 @@ namespace TorveNor.Design.Flow.Service.StepFactories
                 {
                     // A registration that failed before is dropped without another load attempt or
                     // warning.
-                    if (invalidRegistrations.Contains(registration.ComponentRegistrationId))
+                    if (ContainsLocked(invalidRegistrations, registration.ComponentRegistrationId))
                     {
                         continue;
                     }
-                    if (!validRegistrations.Contains(registration.ComponentRegistrationId))
+                    if (!ContainsLocked(validRegistrations, registration.ComponentRegistrationId))
                     {
                         // check if the class can be found by .NET
                         if (!string.IsNullOrEmpty(registration.ClassName))
@@ -95,7 +105,7 @@ namespace TorveNor.Design.Flow.Service.StepFactories
                             {
                                 Log flowLog = new Log("Flow Engine");
                                 flowLog.Warn("could not find type: " + registration.EntityName + " [" + registration.ClassName + "]");
-                                invalidRegistrations.Add(registration.ComponentRegistrationId);
+                                AddLocked(invalidRegistrations, registration.ComponentRegistrationId);
                                 continue;
                             }
                         }
@@ -116,7 +126,7 @@ namespace TorveNor.Design.Flow.Service.StepFactories
                                 {
                                     Log flowLog = new Log("Flow Engine");
                                     flowLog.Warn("class or method: " + invokeMethodStep.ClassName + " [" + invokeMethodStep.MethodName + "] not found");
-                                    invalidRegistrations.Add(registration.ComponentRegistrationId);
+                                    AddLocked(invalidRegistrations, registration.ComponentRegistrationId);
                                     continue;
                                 }
                             }
@@ -125,14 +135,14 @@ namespace TorveNor.Design.Flow.Service.StepFactories
                         {
                             Log flowLog = new Log("Flow Engine");
                             flowLog.Warn("could not create step: " + registration.ClassName);
-                            invalidRegistrations.Add(registration.ComponentRegistrationId);
+                            AddLocked(invalidRegistrations, registration.ComponentRegistrationId);
                             continue;
                         }
 
                         // Guard keeps the shared list free of duplicates.
-                        if (!validRegistrations.Contains(registration.ComponentRegistrationId))
+                        if (!ContainsLocked(validRegistrations, registration.ComponentRegistrationId))
                         {
-                            validRegistrations.Add(registration.ComponentRegistrationId);
+                            AddLocked(validRegistrations, registration.ComponentRegistrationId);
                         }
                     }
                 }
