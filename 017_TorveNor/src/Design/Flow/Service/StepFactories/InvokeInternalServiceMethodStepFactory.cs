@@ -87,7 +87,7 @@ namespace TorveNor.Design.Flow.Service.StepFactories
             List<string> alreadyAddedMethodNames = new List<string>();
             foreach (ServiceMethodDefinition methodDefinition in clientDef.Methods)
             {
-                var interfaceMethod = serviceInterface.GetMethod(methodDefinition.MethodName);
+                var interfaceMethod = serviceInterface.GetMethods().FirstOrDefault(method => method.Name == methodDefinition.MethodName);
 
                 // Methods whose parameters after the first include an abstract type are skipped.
                 if (interfaceMethod != null && interfaceMethod.GetParameters()
