@@ -215,7 +215,7 @@ namespace TorveNor.Design.Flow.Service.TruthTable
                 throw new ArgumentException("Rule cannot be Null.");
             }
             
-            int headerColumnsCount = GetTruthTableHeaderSteps(rule).Length;
+            int headerColumnsCount = GetTruthTableHeaderSteps(rule).Count(step => step.StepType == RuleStepType.Step);
             int columnIndex = GetColumnIndexByHeaderId(rule, headerStepId);
 
             
@@ -361,7 +361,7 @@ namespace TorveNor.Design.Flow.Service.TruthTable
             RuleStep[] headerColumnRuleSteps = GetTruthTableHeaderSteps(rule);
             // Only plain steps count as columns when finding a header, so a group placed under the
             // first row is never matched.
-            return headerColumnRuleSteps.ToList().FindIndex(step => step.Id == headerStepId && step.StepType == RuleStepType.Step);
+            return headerColumnRuleSteps.Where(step => step.StepType == RuleStepType.Step).ToList().FindIndex(step => step.Id == headerStepId);
         }
         
         /// <summary>
@@ -611,7 +611,7 @@ namespace TorveNor.Design.Flow.Service.TruthTable
         /// <param name="mapping"></param>
         internal static void UpdateColumnMapping(Rule rule, string headerStepId, DataDescription anchorData, IInputMapping mapping)
         {
-            int columnIndex = GetTruthTableHeaderSteps(rule).ToList().FindIndex(a => a.Id == headerStepId);
+            int columnIndex = GetTruthTableHeaderSteps(rule).Where(a => a.StepType == RuleStepType.Step).ToList().FindIndex(a => a.Id == headerStepId);
 
             if (columnIndex < 0)
                 throw new InvalidOperationException("Header Step not found.");
