@@ -204,7 +204,7 @@ namespace TorveNor.Design.DataStructure
             List<string[]> rows = new List<string[]>();
             if (fileType == CsvFileType.Csv || fileType == CsvFileType.Empty)
             {
-                foreach (string line in CSVParser.SplitLines(Encoding.UTF8.GetString(file.Contents), '"', false))
+                foreach (string line in CSVParser.SplitLines(Encoding.UTF8.GetString(file.Contents).TrimStart('\uFEFF'), '"', false))
                     rows.Add(ExcelUtility.SplitCsvRow(line, separator));
                 return rows;
             }

@@ -159,9 +159,9 @@ namespace TorveNor.Design.Flow
             {
                 foreach (Mapping.DataDescription input in f.GetFlowInputs())
                 {
-                    // The old name only has to be a prefix of the input name. Replace then swaps
-                    // every occurrence, so "a" to "b" turns "aa" into "bb".
-                    if (input.Name != null && input.Name.StartsWith(oldName))
+                    // The input itself or a member path under it: "a" matches "a.b" but not "aa".
+                    // Replace then swaps every occurrence, so "a" to "b" turns "a.a" into "b.b".
+                    if (input.Name != null && (input.Name == oldName || input.Name.StartsWith(oldName + ".")))
                     {
                         input.Name = input.Name.Replace(oldName, newName);
                     }

@@ -212,13 +212,16 @@ namespace TorveNor.Design.Report
 
                 this.chartType = value;
 
-                // HasPie, HasPieOrRing and CanDisplayStacked depend on the chart type and drive
-                // property visibility. They are announced here so the editor re-evaluates which
-                // options to show.
+                // HasPie, HasPieOrRing, CanDisplayStacked, CanChangePointSize, CanHaveLegend and
+                // CanSort depend on the chart type and drive property visibility. They are announced
+                // here so the editor re-evaluates which options to show.
                 OnPropertyChanged("ChartType");
                 OnPropertyChanged("HasPie");
                 OnPropertyChanged("HasPieOrRing");
                 OnPropertyChanged("CanDisplayStacked");
+                OnPropertyChanged("CanChangePointSize");
+                OnPropertyChanged("CanHaveLegend");
+                OnPropertyChanged("CanSort");
             }
         }
         [WritableValue]

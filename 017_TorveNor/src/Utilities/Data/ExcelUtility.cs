@@ -2247,7 +2247,7 @@ namespace TorveNor.Utilities.Data
 			{
 				case CsvFileType.Csv:
 					// CSV bytes are decoded as UTF-8 here, whatever encoding the file had.
-					return CSVParser.SplitLines(Encoding.UTF8.GetString(fileData.Contents), '"')
+					return CSVParser.SplitLines(Encoding.UTF8.GetString(fileData.Contents).TrimStart('\uFEFF'), '"')
 						.Select(line => new RowData() { Cells = StringUtils.ParseCSVRow(line, ExcelUtility.SeparatorToString(separator)) }).ToArray();
 
 				case CsvFileType.Excel_xls:

@@ -607,7 +607,7 @@ namespace TorveNor.Design.ConfigurationStorage
 
 		public int AddBytes(byte[] obj)
 		{
-            objectsToIDs[obj] = counter++;
+            objectsToIDs[obj] = ++counter;
             idsToObjects[counter] = obj;
             this.storage.Put(counter + "", obj);
 

@@ -107,7 +107,8 @@ namespace TorveNor.Data.ORMapper
     [DataContract]
     public class OperatiorWhereSet : AbstractWhereSet
     {
-        private readonly QueryConditionType conditionOperator;
+        [DataMember]
+        private QueryConditionType conditionOperator;
 
         public OperatiorWhereSet()
         {}
@@ -564,6 +565,9 @@ namespace TorveNor.Data.ORMapper
     public class FullTextContainsWhereCondition : WhereCondition
     {
         private const string TEXT_CONTAINS_PARAM_NAME = "@TEXT_CONTAINS_PARAM";
+        private static int paramCounter;
+        [NonSerialized]
+        private string paramName;
         protected string aliasName;
         protected string fieldName = "*";
         private string searchTextValue;
@@ -653,7 +657,7 @@ namespace TorveNor.Data.ORMapper
             
             if (hasAnd)
             {
-                string syntax = string.Join(" ", Words ?? new string[]{});
+                string syntax = string.Join(" ", Words ?? new string[]{}).Replace("'", "''").Replace("\"", "").Replace("(", "").Replace(")", "").Replace("!", "").Replace("|", "");
                 if (syntax.StartsWith("&"))
                     syntax = syntax.Substring(1);
                 if (syntax.EndsWith("&"))
@@ -670,12 +674,21 @@ namespace TorveNor.Data.ORMapper
                 searchTextValue = string.Join(" and ", searchTextList.ToArray());                
             }
             
-            return string.Format("Contains({0},{1})", fieldName, TEXT_CONTAINS_PARAM_NAME);
+            return string.Format("Contains({0},{1})", fieldName, GetParamName());
+        }
+
+        private string GetParamName()
+        {
+            if (paramName == null)
+            {
+                paramName = TEXT_CONTAINS_PARAM_NAME + System.Threading.Interlocked.Increment(ref paramCounter);
+            }
+            return paramName;
         }
 
         public override void ApplyValuesToCommand(IDbCommand command, IORMDatabaseInterface driver, ORMCommandSequence sequence)
         {
-            IDataParameter parameter = ORMHelper.BuildParameter(command, TEXT_CONTAINS_PARAM_NAME, string.Format("{0}", ORMHelper.GetDbParamValue(searchTextValue)), driver);
+            IDataParameter parameter = ORMHelper.BuildParameter(command, GetParamName(), string.Format("{0}", ORMHelper.GetDbParamValue(searchTextValue)), driver);
             command.Parameters.Add(parameter);
         }
 
@@ -751,13 +764,20 @@ namespace TorveNor.Data.ORMapper
                         {
                             textParts.Add(temporaryPartBuild);
                             temporaryPartBuild = null;
-                            continue;
                         }
+                        continue;
                     }
 
                     if (word.StartsWith("\""))
                     {
-                        temporaryPartBuild = word;
+                        if (word.Length > 1 && word.EndsWith("\""))
+                        {
+                            textParts.Add(word);
+                        }
+                        else
+                        {
+                            temporaryPartBuild = word;
+                        }
                     }
                     else
                     {

@@ -236,6 +236,7 @@ namespace TorveNor.Data.ORMapper
                 command.CommandTimeout = CommandTimeout.HasValue
                     ? CommandTimeout.Value
                     : ConnectionUtilities.GetConnectionTimeout();
+                command.Transaction = tr;
 
                 var sql = GetSqlForCount(driver);
 

@@ -206,9 +206,9 @@ namespace TorveNor.Data.ORMapper
                     continue;
 
                 // Contains(null) is false, so a key is added only when no value has the same field
-                // name and the same value by reference (==). A same-named column with a different
+                // name and an equal value (compared by content). A same-named column with a different
                 // value is still added, giving a duplicate column.
-                if (!workingStatement.Values.Contains(workingStatement.Values.Where(v => v.FieldName == value.FieldName && v.Value == value.Value).FirstOrDefault()))
+                if (!workingStatement.Values.Contains(workingStatement.Values.Where(v => v.FieldName == value.FieldName && object.Equals(v.Value, value.Value)).FirstOrDefault()))
                     workingStatement.Values.Add(value);
             }
             return workingStatement;

@@ -598,7 +598,7 @@ namespace TorveNor.Design.ConfigurationStorage
 					}
 				}
 			}
-			this.objectsToIDs[obj] = this.counter++;
+			this.objectsToIDs[obj] = ++this.counter;
 			this.idsToObjects[counter] = obj;
 			this.storage.Put(counter.ToString() ?? "", obj);
 

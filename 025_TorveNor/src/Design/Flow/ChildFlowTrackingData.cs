@@ -22,11 +22,11 @@ namespace TorveNor.Design.Flow
         {
             base.Read(stream);
             // The parent is optional in stored data; when present its id is refreshed from the
-            // loaded parent's FlowTrackingID.
+            // loaded parent's FullFlowTrackingID.
             if (stream.ContainsValue("parentTrackingData")) 
             {
                 parentTrackingData = stream.GetValue<AbstractFlowTrackingData>("parentTrackingData");
-                parentTrackingDataID = parentTrackingData.FlowTrackingID;
+                parentTrackingDataID = parentTrackingData.FullFlowTrackingID;
             }
         }
 

@@ -36,8 +36,8 @@ namespace TorveNor.Design.Flow
         {
             List<ValidationIssue> toReturn = new List<ValidationIssue>();
             FlowStep[] endSteps = flow.GetStepsOfType(typeof(EndStep));
-            // With no outcome scenario every end step is flagged and no further checks run.
-            if (flow.OutcomeScenarios == null || flow.OutcomeScenarios.Length == 0) 
+            // Without exactly one outcome scenario every end step is flagged and no further checks run.
+            if (flow.OutcomeScenarios == null || flow.OutcomeScenarios.Length != 1) 
             {
                 foreach (FlowStep step in endSteps) 
                 {
@@ -53,7 +53,7 @@ namespace TorveNor.Design.Flow
                     toReturn.Add(new ValidationIssue(step, "Converter flows must have outcome data"));
                 }
             }
-            else if(flow.OutcomeScenarios.Length != 1)
+            else if(flow.OutcomeScenarios.Length == 1)
             {
                 string expectedName = flow.OutcomeScenarios[0].ExitPointName;
                 DataDescription expectedData = flow.OutcomeScenarios[0].OutputData[0];

@@ -2022,13 +2022,10 @@ namespace TorveNor.Design.Flow
                     if (currentMapping == null)
                     {
                         TorveNor.Design.Flow.Mapping.IOutputMapping mapping = allMappingData.GetMapping(scenario.ExitPointName, data.Name);
-                        if (mapping != null)
+                        if (mapping != null && mapping.OutputDataTypeName == (data.Type == null ? string.Empty : data.Type.Name) && mapping.OutputDataIsList == data.IsList)
                         {
                             currentMapping = mapping;
-                            // The same lookup that produced currentMapping is repeated, so a stale
-                            // mapping is found again here. The break then leaves the remaining
-                            // outputs of this scenario unprocessed.
-                            break;
+                            continue;
                         }
                         else if (currentMapping != null && (currentMapping is TorveNor.Design.Flow.Mapping.OutputImpl.RenameOutputMapping || currentMapping is TorveNor.Design.Flow.Mapping.OutputImpl.PassThroughOutputMapping || currentMapping is TorveNor.Design.Flow.Mapping.OutputImpl.ChangeValueOutputMapping))
                         {

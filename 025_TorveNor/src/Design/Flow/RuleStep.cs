@@ -526,8 +526,8 @@ namespace TorveNor.Design.Flow
     {
       get
       {
-        // This reads this.Rule before the null checks below, so it throws when no Rule is set.
-        DataDescription[] dataDescriptionArray = this.Rule.GetRuleBehavior().ProcessStepInputDeclaration(this, base.InputData ?? new DataDescription[0]);
+        // Without a Rule the base declarations are used as they are.
+        DataDescription[] dataDescriptionArray = this.Rule != null ? this.Rule.GetRuleBehavior().ProcessStepInputDeclaration(this, base.InputData ?? new DataDescription[0]) : (base.InputData ?? new DataDescription[0]);
         List<DataDescription> dataDescriptionList = new List<DataDescription>((IEnumerable<DataDescription>) dataDescriptionArray);
         // Outcome inputs are added in two cases. In a normal rule, the last step in its group must
         // have the override enabled. In a truth table, an AllGroup gets them whenever the rule
@@ -569,7 +569,7 @@ namespace TorveNor.Design.Flow
         }
         // A truth-table cell with no other input gets the bool EvaluatesTrue input, so it can
         // still be edited.
-        if (dataDescriptionList.Count == 0 && this.rule.IsTruthTable)
+        if (dataDescriptionList.Count == 0 && this.rule != null && this.rule.IsTruthTable)
           dataDescriptionList.Add(new DataDescription(typeof (bool), RuleStep.EVALUATES_TRUE));
         return dataDescriptionList.ToArray();
       }

@@ -33,8 +33,8 @@ namespace TorveNor.Design.Charts.ChartRenderer
                 .GroupBy(r => GetRowSeriesName(r))
                 .ToDictionary(g => g.Key, g => g.ToArray());
 
-            // One-based group counter used to pick the series colour; the palette must hold at
-            // least as many colours as there are groups.
+            // One-based group counter used to pick the series colour; colours repeat once the
+            // groups outnumber the palette.
             int i = 1;
             // Zero-based worksheet row shared by all groups, so each group's rows follow the
             // previous group's block.
@@ -88,7 +88,7 @@ namespace TorveNor.Design.Charts.ChartRenderer
                 int index = chart.NSeries.Add(dataWorksheet.Name + "!A" + firstRow + ": A" + firstRow, true);
                 chart.NSeries.IsColorVaried = true;
                 chart.NSeries[index].Area.Formatting = FormattingType.Custom;
-                chart.NSeries[index].Area.ForegroundColor = chartColors[i-1];
+                chart.NSeries[index].Area.ForegroundColor = chartColors[(i - 1) % chartColors.Count];
                 // Ranges run from firstRow to j because j has already been advanced past the
                 // group's last row; rows 0 to 2 give A1 to A3.
                 chart.NSeries[index].XValues = dataWorksheet.Name + "!A" + firstRow + ": A" + j;

@@ -276,7 +276,7 @@ namespace TorveNor.Design.Properties.Internal
             sender.AfterEditComplete -= this.OnChildProviderEditCompleted;
             if (sender.Parent != null)
             {
-                sender.RemoveOwnedContext(sender.Parent);
+                sender.Parent.RemoveOwnedContext(sender);
                 sender.Parent = null;
             }
             if (sender == childValueContext)

@@ -751,9 +751,9 @@ namespace TorveNor.Design.Properties.Internal
                     OnAccessorTargetObjectPropertyChanged();
                 }
 
-                // specifically 'cancelled' child blending contexts will remove their blending parents here
+                // specifically 'cancelled' child blending contexts are removed from their blending parents here
                 if (childValueContext.Parent != null)
-                    childValueContext.RemoveOwnedContext(childValueContext);
+                    childValueContext.Parent.RemoveOwnedContext(childValueContext);
 
                 this.childValueContext = null;
             }
@@ -775,9 +775,9 @@ namespace TorveNor.Design.Properties.Internal
                         if (editCancelEvent == EditCancelEvent.RemoveValue)
                             this.RemoveListValue(kvp.Key);
                     }
-                    // remove blending parent
+                    // remove from blending parent
                     if(childListContexts[kvp.Key] != null && childListContexts[kvp.Key].Parent != null)
-                        childListContexts[kvp.Key].RemoveOwnedContext(childListContexts[kvp.Key]);
+                        childListContexts[kvp.Key].Parent.RemoveOwnedContext(childListContexts[kvp.Key]);
 
                     childListContexts.Remove(kvp.Key);
                     this.editCancelEvent = EditCancelEvent.KeepValue;

@@ -141,7 +141,7 @@ namespace TorveNor.ServiceLayer.Services.Assignments{
 			AssignmentRole assignmentRole = GetAssignmentRoleByAssignmentRoleNameOrId(folderId,
 				assignmentRoleNameOrId);
 
-			return assignmentRole.AssignedGroups ?? new Services.Accounts.Group[]{};
+			return assignmentRole?.AssignedGroups ?? new Services.Accounts.Group[]{};
 #pragma warning disable CS1591
 		}
 
@@ -159,7 +159,7 @@ namespace TorveNor.ServiceLayer.Services.Assignments{
 
 			AssignmentRole assignmentRole = GetAssignmentRoleByAssignmentRoleNameOrId(folderId,
 				assignmentRoleNameOrId);
-			return assignmentRole.AssignedAccounts ?? new Services.Accounts.Account[]{};
+			return assignmentRole?.AssignedAccounts ?? new Services.Accounts.Account[]{};
 #pragma warning disable CS1591
 		}
 

@@ -167,12 +167,13 @@ namespace TorveNor.Design.ConfigurationStorage.Attributes
             {
                 if (isNotWritableSet.Contains(t))
                     return false;
-                // A NotWritable type is added to the negative cache here but does not return yet.
-                // If it also implements IWritable or has a writable attribute, the code below
-                // still adds it to the positive cache and returns true. Later calls then return
-                // true from the first check.
+                // A NotWritable type is added to the negative cache and reported not writable,
+                // even if it also implements IWritable or has a writable attribute.
                 if (!TorveNor.Utilities.ArrayUtilities.IsEmpty(t.GetCustomAttributes(typeof(NotWritableAttribute), true)))
+                {
                     isNotWritableSet.Add(t);
+                    return false;
+                }
             }
 
             // Order of precedence: the IWritable interface, then the Writable attribute, then

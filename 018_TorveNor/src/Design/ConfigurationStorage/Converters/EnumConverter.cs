@@ -17,8 +17,12 @@ namespace TorveNor.Design.ConfigurationStorage.Converters
 
         public object GetValue(byte[] data, DataGraph graph, Type targetType)
         {
-            // Case-insensitive parse of the stored name into targetType, which must be an enum
-            // type.
+            // Case-insensitive parse of the stored name into targetType; a nullable enum is
+            // reduced to its enum type first.
+            if (targetType != null && targetType.IsGenericType && targetType.IsNullable())
+            {
+                targetType = Nullable.GetUnderlyingType(targetType);
+            }
             return Enum.Parse(targetType,(string)sc.GetValue(data,graph,typeof(String)),true);
         }
 

@@ -16,7 +16,7 @@ namespace TorveNor.Design.Flow.Mapping
 
         public override int GetHashCode()
         {
-            return base.GetHashCode() ^ (DefinitionId == null ? 0 : DefinitionId.GetHashCode());
+            return DefinitionId == null ? 0 : DefinitionId.GetHashCode();
         }
 
         /// <summary>

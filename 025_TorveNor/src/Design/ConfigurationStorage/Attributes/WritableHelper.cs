@@ -104,10 +104,12 @@ namespace TorveNor.Design.ConfigurationStorage.Attributes
 				if (isNotWritableSet.Contains(t))
 					return false;
 
-				// A type marked NotWritable is recorded as not writable here, but the checks below
-				// still run for this call. Only later calls are answered false from the cache.
+				// A type marked NotWritable is recorded as not writable and reported so at once.
 				if (!ArrayUtilities.IsEmpty(t.GetCustomAttributes(typeof(NotWritableAttribute), true)))
+				{
 					isNotWritableSet.Add(t);
+					return false;
+				}
 			}
 
 			if (typeof(IWritable).IsAssignableFrom(t))

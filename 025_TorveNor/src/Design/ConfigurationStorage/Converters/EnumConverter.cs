@@ -13,6 +13,11 @@ namespace TorveNor.Design.ConfigurationStorage.Converters
 
         public object GetValue(byte[] data, DataGraph graph, Type targetType)
         {
+            if (targetType != null && targetType.IsGenericType && TypeExtensions.IsNullable(targetType))
+            {
+                targetType = Nullable.GetUnderlyingType(targetType);
+            }
+
             return Enum.Parse(targetType, (string)sc.GetValue(data, graph, typeof(string)), true);
         }
 

@@ -118,9 +118,8 @@ namespace TorveNor.Design.Flow.CoreSteps
                     {
                         foreach (DataDescription catchData in dataToCatch)
                         {
-                            // Assumes every catch entry has a Type, unlike HandlesOutcome, which
-                            // checks Type for null first.
-                            if (catchData.Type.Equals(d.Type) && catchData.IsList.Equals(d.IsList))
+                            // Catch entries that are empty or have no Type never match.
+                            if (catchData != null && catchData.Type != null && catchData.Type.Equals(d.Type) && catchData.IsList.Equals(d.IsList))
                             {
                                 if (data.ContainsKey(catchData.Name))
                                 {

@@ -164,7 +164,7 @@ namespace TorveNor.Design.Flow.Mapping
         }
         public override int GetHashCode()
         {
-            return base.GetHashCode() ^ (DefinitionId == null ? 0 : DefinitionId.GetHashCode());
+            return DefinitionId == null ? 0 : DefinitionId.GetHashCode();
         }
 
         public override string GetTypeName()
@@ -204,7 +204,7 @@ namespace TorveNor.Design.Flow.Mapping
         }
         public override int GetHashCode()
         {
-            return base.GetHashCode() ^ (DefinitionId == null ? 0 : DefinitionId.GetHashCode());
+            return DefinitionId == null ? 0 : DefinitionId.GetHashCode();
         }
 
         public bool Equals(DecisionsEnumType other)

@@ -187,7 +187,7 @@ namespace TorveNor.Design.Flow.CoreSteps.Excel
                 CsvFileType csvFileType = CsvFileType.AutoSelect;
                 CsvFileType csvFileTypeTemp;
                 // A missing or unparsable file type leaves AutoSelect in place.
-                if (Enum.TryParse<CsvFileType>(data[INPUT_FILE_TYPE] as string, out csvFileTypeTemp))
+                if (Enum.TryParse<CsvFileType>(data[INPUT_FILE_TYPE]?.ToString(), out csvFileTypeTemp))
                     csvFileType = csvFileTypeTemp;
 
                 if (documentFile == null)

@@ -20,6 +20,7 @@ namespace TorveNor.Design.Flow.CoreSteps.Excel
         ExcelHeaderFooterSection rightSection = null;
 
         [PropertyClassification("Left Section", 1)]
+        [DataMember]
         public ExcelHeaderFooterSection LeftSection
         {
             get{ return this.leftSection; }
@@ -27,6 +28,7 @@ namespace TorveNor.Design.Flow.CoreSteps.Excel
         }
 
         [PropertyClassification("Center Section", 2)]
+        [DataMember]
         public ExcelHeaderFooterSection CenterSection
         {
             get { return this.centerSection; }
@@ -38,6 +40,7 @@ namespace TorveNor.Design.Flow.CoreSteps.Excel
         /// this value.
         /// </summary>
         [PropertyClassification("Right Section", 2)]
+        [DataMember]
         public ExcelHeaderFooterSection RightSection
         {
             get { return this.rightSection; }

@@ -70,7 +70,7 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
             {
                 // Read like the CSV steps: the file as UTF-8, lines split with '"' as the quote
                 // character.
-                string[] lines = CSVParser.SplitLines(Encoding.UTF8.GetString(data.Contents), '"', false);
+                string[] lines = CSVParser.SplitLines(Encoding.UTF8.GetString(data.Contents).TrimStart('\uFEFF'), '"', false);
                 if (lineIndex < 0 || lineIndex >= lines.Length)
                     return new string[0];
                 return ExcelUtility.SplitCsvRow(lines[lineIndex], separator);

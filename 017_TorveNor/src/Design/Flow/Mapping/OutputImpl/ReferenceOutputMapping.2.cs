@@ -58,8 +58,8 @@ namespace TorveNor.Design.Flow.Mapping.OutputImpl
 
         public override bool UsesData(string name)
         {
-            // A prefix match: a mapping to "order.total" counts as using "order".
-            return this.DataName != null && this.DataName.StartsWith(name);
+            // A mapping to "order.total" counts as using "order"; "orderId" does not.
+            return this.DataName != null && (this.DataName == name || this.DataName.StartsWith(name + "."));
         }
 
         public override void ChangeDataName(string fromName, string toName)

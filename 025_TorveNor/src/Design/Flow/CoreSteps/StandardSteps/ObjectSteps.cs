@@ -60,7 +60,8 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
 
         public string GetToStringValue(object value)
         {
-            // A null value throws here, unlike the type-name methods above.
+            if (value == null)
+                return "null";
             return value.ToString();
         }
 

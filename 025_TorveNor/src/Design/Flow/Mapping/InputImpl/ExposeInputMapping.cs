@@ -25,9 +25,9 @@ namespace TorveNor.Design.Flow.Mapping.InputImpl
 
     public override bool UsesData(string name)
     {
-      // The prefix match also counts names that only begin with the given name. For example,
-      // "Order" matches "OrderItems".
-      return this.InputDataName != null && this.InputDataName.StartsWith(name);
+      // Matches the name itself or a member path under it: "Order" also matches "Order.Total"
+      // but not "OrderItems".
+      return this.InputDataName != null && (this.InputDataName == name || this.InputDataName.StartsWith(name + "."));
     }
 
     public override void ChangeDataName(string fromName, string toName)

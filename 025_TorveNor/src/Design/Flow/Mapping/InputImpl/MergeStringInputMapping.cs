@@ -104,8 +104,8 @@ namespace TorveNor.Design.Flow.Mapping.InputImpl
 
     public override bool UsesData(string name)
     {
-      // Prefix match, so renaming "A" also counts fields such as "AB".
-      return MergeDataUtility.GetDataFields(this.MergeString ?? "", false).FirstOrDefault<string>((Func<string, bool>) (s => s.StartsWith(name))) != null;
+      // Matches the name itself or a member path under it, so "A" does not count fields such as "AB".
+      return MergeDataUtility.GetDataFields(this.MergeString ?? "", false).FirstOrDefault<string>((Func<string, bool>) (s => s == name || s.StartsWith(name + "."))) != null;
     }
 
     public override void ChangeDataName(string fromName, string toName)

@@ -171,8 +171,8 @@ namespace TorveNor.Design.Flow.Mapping.InputImpl
 
     public override bool UsesData(string name)
     {
-      // Prefix match, so the path "Order" also matches the name "Or".
-      return this.DataPath != null && this.DataPath.StartsWith(name);
+      // The path "Order.Total" also matches the name "Order"; "Order" does not match "Or".
+      return this.DataPath != null && (this.DataPath == name || this.DataPath.StartsWith(name + "."));
     }
 
     public override void ChangeDataName(string fromName, string toName)

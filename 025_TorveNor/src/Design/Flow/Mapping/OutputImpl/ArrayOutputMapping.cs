@@ -37,7 +37,7 @@ namespace TorveNor.Design.Flow.Mapping.OutputImpl
             {
                 foreach (IOutputMapping m in SubMappings)
                 {
-                    if (m.UsesData(name))
+                    if (m != null && m.UsesData(name))
                         return true;
                 }
             }
@@ -47,7 +47,7 @@ namespace TorveNor.Design.Flow.Mapping.OutputImpl
         {
             if (SubMappings.IsNotEmpty())
             {
-                Array.ForEach(SubMappings, s => s.ChangeDataName(fromName, toName));
+                Array.ForEach(SubMappings, s => s?.ChangeDataName(fromName, toName));
             }
         }
         #endregion
@@ -136,7 +136,8 @@ namespace TorveNor.Design.Flow.Mapping.OutputImpl
             {
                 foreach (IOutputMapping subMapping in SubMappings)
                 {
-                    dataDescriptions.AddRange(subMapping.GetDataDescriptionForOutput());
+                    if (subMapping != null)
+                        dataDescriptions.AddRange(subMapping.GetDataDescriptionForOutput());
                 }
             }
             return dataDescriptions.ToArray();

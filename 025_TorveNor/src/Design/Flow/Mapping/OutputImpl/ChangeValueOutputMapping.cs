@@ -100,9 +100,8 @@ namespace TorveNor.Design.Flow.Mapping.OutputImpl
         }
         public override bool UsesData(string name)
         {
-            // This is a prefix match, so a name of "test" also matches "tester" and
-            // "test.firstname".
-            return this.DataPath != null && this.DataPath.StartsWith(name);
+            // A name of "test" also matches "test.firstname", but not "tester".
+            return this.DataPath != null && (this.DataPath == name || this.DataPath.StartsWith(name + "."));
         }
         public override void ChangeDataName(string fromName, string toName)
         {

@@ -74,8 +74,8 @@ namespace TorveNor.Design.Flow.Mapping.OutputImpl
         #region Methods
         public override bool UsesData(string name)
         {
-            // This is a prefix match, so "test" also matches "tester".
-            return this.DataName != null && this.DataName.StartsWith(name);
+            // "test" also matches "test.name", but not "tester".
+            return this.DataName != null && (this.DataName == name || this.DataName.StartsWith(name + "."));
         }
 
         public override void ChangeDataName(string fromName, string toName)
