@@ -1,4 +1,7 @@
+using System;
+using System.Linq;
 using System.Text;
+using System.Threading.Tasks;
 using TorveNor;
 using TorveNor.Data.DataTypes;
 using TorveNor.Design.Flow.CoreSteps.StandardSteps;
@@ -19,7 +22,7 @@ namespace RalroRel.Tests
 		/// <summary>
 		/// The Excel and CSV steps turn a CSV file into a workbook whose cells they read, add a
 		/// worksheet at a position (a blank name becomes "SheetN"), and refuse CSV as the target of
-		/// a conversion to Excel.
+		/// a conversion to Excel; a byte order mark or a quote left open does not spoil the conversion.
 		/// </summary>
 		[Fact]
 		public void TheStepsConvertReadAndAddWorksheets()
@@ -37,6 +40,13 @@ namespace RalroRel.Tests
 			Assert.Equal("Sheet2", ExcelAndCSVSteps.GetWorksheetNameFromIndex(book, CsvFileType.Excel_xlsx, 2));
 
 			Assert.Throws<BusinessRuleException>(() => ExcelAndCSVSteps.ConvertCsvToExcel(csv, CsvFileType.Csv));
+
+			// A file saved with a byte order mark keeps the text of its first cell, and a quote left
+			// open is read at once rather than holding the conversion.
+			FileData marked = new FileData("marked.csv", Encoding.UTF8.GetPreamble().Concat(csv.Contents).ToArray());
+			Assert.Equal("Item", ExcelAndCSVSteps.GetValue(ExcelAndCSVSteps.ConvertCsvToExcel(marked, CsvFileType.Excel_xlsx), CsvFileType.Excel_xlsx, 0, 1));
+			FileData open = new FileData("open.csv", Encoding.ASCII.GetBytes("Item,Price\r\n\"Pen with a cap and a clip and a spare,3"));
+			Assert.True(Task.Run(() => ExcelAndCSVSteps.ConvertCsvToExcel(open, CsvFileType.Excel_xlsx)).Wait(TimeSpan.FromSeconds(30)));
 		}
 	}
 }
