@@ -823,11 +823,10 @@ namespace TorveNor.Design.Flow.Service.TruthTable
                     {
                         TruthTableHelper.UpdateRow(flow, parentGroup, stepsArray[0].Id,
                             firstRowData.ColumnData);
-                    }
 
-                    // The first entry is consumed by the kept row, so it is not added again below.
-                    // If the data was empty, removing null does nothing.
-                    orderedList.Remove(firstRowData);
+                        // The first entry is consumed by the kept row, so it is not added again below.
+                        orderedList.Remove(firstRowData);
+                    }
                 }
             }
 
