@@ -227,7 +227,7 @@ namespace TorveNor.Design.Flow
                 throw new BusinessRuleException("Cannot delete start and end steps directly from a simple flow.");
             }
 
-            if (fs.WrappedStep is SimpleBranchStep || fs.WrappedStep is SimpleMergeStep)
+            if (IsFlowLayoutConstrained(f) && (fs.WrappedStep is SimpleBranchStep || fs.WrappedStep is SimpleMergeStep))
             {
                 var allSteps = new List<FlowStep>();
                 if (fs.WrappedStep is SimpleBranchStep)
@@ -728,7 +728,7 @@ namespace TorveNor.Design.Flow
             /// Deepest node in the subtree by Level; the merge of a branch is hung below it so it
             /// sits under the longest path.
             /// </summary>
-            public FlowStepTreeNode MaxLevel => Children.FindMax((a, b) => a.MaxLevel.Level - b.MaxLevel.Level) ?? this;
+            public FlowStepTreeNode MaxLevel => Children.FindMax((a, b) => a.MaxLevel.Level - b.MaxLevel.Level)?.MaxLevel ?? this;
         }
 
         private static void UpdateConstrainedLayout(Flow flow)
