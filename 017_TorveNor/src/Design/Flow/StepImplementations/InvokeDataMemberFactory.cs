@@ -180,8 +180,10 @@ namespace TorveNor.Design.Flow.StepImplementations
                         results.AddRange(this.GetStepsInformationForDataDescription(dataDescription, flowId, folderId) ?? new FlowStepToolboxInformation[0]);
                     }
                     // Every returned step is given the clicked path, so it appears directly under
-                    // [Methods] for this data item.
-                    Array.ForEach(results.ToArray(), o => o.StepNode = nodes);
+                    // [Methods] for this data item. Copies are returned so the cached infos keep
+                    // their own paths; the AnchorDataPath is reset to the clicked data item.
+                    results = results.Select(o => new FlowStepToolboxInformation(o.Label, nodes, o.StepId) { AdditionalData = o.AdditionalData, Image = o.Image }).ToList();
+                    results.ForEach(o => { if (o.AdditionalData != null) o.AdditionalData.AnchorDataPath = nodes[1]; });
                     
                 }
                 
