@@ -348,8 +348,12 @@ namespace TorveNor.Design.Flow
                 {
                     // Swaps the list out first, so triggers added during this run go into the new
                     // list and are handled on the next pass.
-                    List<Tuple<StepResultStorage, string>> results = toProcess;
-                    toProcess = new List<Tuple<StepResultStorage, string>>();
+                    List<Tuple<StepResultStorage, string>> results;
+                    lock (triggerLock)
+                    {
+                        results = toProcess;
+                        toProcess = new List<Tuple<StepResultStorage, string>>();
+                    }
                     foreach (Tuple<StepResultStorage, string> pair in results)
                     {
                         if (string.IsNullOrEmpty(pair.Item2))
@@ -386,13 +390,16 @@ namespace TorveNor.Design.Flow
                 {
                     // Requeues only while work is pending; otherwise it clears runningJob, so the
                     // next AddTrigger starts a new job.
-                    if (toProcess.Count > 0)
+                    lock (triggerLock)
                     {
-                        ThreadJobService.AddToQueue(DateTime.Now.AddSeconds(10), this);
-                    }
-                    else
-                    {
-                        runningJob = null;
+                        if (toProcess.Count > 0)
+                        {
+                            ThreadJobService.AddToQueue(DateTime.Now.AddSeconds(10), this);
+                        }
+                        else
+                        {
+                            runningJob = null;
+                        }
                     }
                 }
             }
@@ -400,16 +407,20 @@ namespace TorveNor.Design.Flow
 
         private static List<Tuple<StepResultStorage, string>> toProcess = new List<Tuple<StepResultStorage, string>>();
         private static ProcessTriggers runningJob = null;
+        private static readonly object triggerLock = new object();
         /// <summary>
         /// Queues a step result; a null or empty flowId means the result is only stored, and any
         /// other value names the trigger flow to run with it.
         /// </summary>
         public static void AddTrigger(StepResultStorage storage, string flowId)
         {
-            toProcess.Add(new Tuple<StepResultStorage, string>(storage, flowId));
-            if(runningJob == null)
+            lock (triggerLock)
             {
-                runningJob = new ProcessTriggers();
+                toProcess.Add(new Tuple<StepResultStorage, string>(storage, flowId));
+                if(runningJob == null)
+                {
+                    runningJob = new ProcessTriggers();
+                }
             }
         }
     }
