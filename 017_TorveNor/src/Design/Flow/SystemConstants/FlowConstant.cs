@@ -401,9 +401,9 @@ namespace TorveNor.Design.Flow.SystemConstants
             {
                 checkedDuplicates = true;
                 // The duplicate purge runs once per process, until ForceDuplicatesCheck clears the
-                // flag. The key joins name, category and list name. The first constant in each
+                // flag. The key is name, category and list name together. The first constant in each
                 // group is kept and the rest are deleted.
-                var nestdGroup = constants.GroupBy(x => x.EntityName + x.ConstantListCategoryName + x.ConstantListName).Where(g => g.Count() > 1).ToList();
+                var nestdGroup = constants.GroupBy(x => new { x.EntityName, x.ConstantListCategoryName, x.ConstantListName }).Where(g => g.Count() > 1).ToList();
 
                 foreach (var group in nestdGroup)
                 {
