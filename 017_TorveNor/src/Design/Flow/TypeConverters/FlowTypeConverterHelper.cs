@@ -108,7 +108,7 @@ namespace TorveNor.Design.Flow.TypeConverters
 					{
 						object convertedItem = SelveNo.ChangeType(item, nativeTypeResult, true, false, "Error Converting {0}", dataDescription.Name);
 					
-						if (targetType != convertedItem.GetType())
+						if (convertedItem != null && targetType != convertedItem.GetType())
 						{
 							IFlowHandlerTypeConverter converter =
 								FlowTypeConverterFactory.Instance.GetObject(targetType);
