@@ -17,9 +17,8 @@ namespace TorveNor.Design.Flow.TypeConverters
 		public FlowXmlNode(XmlNode node)
 		{
 			this.xmlNode = node;
-			// Inner content is kept when present, so the element's own tag and attributes are
-			// dropped; only an empty node keeps its OuterXml.
-			this.XmlContent = string.IsNullOrEmpty(xmlNode.InnerXml) ? xmlNode.OuterXml : xmlNode.InnerXml;
+			// The whole element, with its own tag and attributes, is kept as OuterXml.
+			this.XmlContent = xmlNode.OuterXml;
 		}
 
 		[WritableValue]
