@@ -163,10 +163,16 @@ namespace TorveNor.Design.Form.ComponentData.Composite.ActionControls
         {
             get
             {
-                // Created lazily without the outcome handler attached, so path changes from this
-                // default are not forwarded until a provider is assigned through the setter.
+                // Created lazily with the outcome handler attached, so path changes from this
+                // default are forwarded like those of a provider assigned through the setter.
                 if (selectedBehavior == null)
+                {
                     selectedBehavior = new OutcomeBehaviorProvider(Surface);
+                    if (selectedBehavior is IOutcomeBasedBehaviorProvider defaultOutcomeBehavior)
+                    {
+                        defaultOutcomeBehavior.OutcomePathChanged += OnOutComePathChanged;
+                    }
+                }
                 return selectedBehavior;
             }
             set
