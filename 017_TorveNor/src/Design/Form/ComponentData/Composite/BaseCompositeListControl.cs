@@ -288,7 +288,7 @@ namespace TorveNor.Design.Form.ComponentData.Composite
         }
 
         [PropertyHidden]
-        public override DataPair[] ClientData { get => base.ClientData?.Concat(new DataPair[] { new DataPair(this.labelDataName, this.labelFromData) }).ToArray(); set => base.ClientData = value; }
+        public override DataPair[] ClientData { get => (!this.StaticLabel && !string.IsNullOrEmpty(this.LabelDataName)) ? base.ClientData?.Concat(new DataPair[] { new DataPair(this.labelDataName, this.labelFromData) }).ToArray() : base.ClientData; set => base.ClientData = value; }
 
         [PropertyHidden]
         public override IDictionary<string, object> ServerData { get => base.ServerData; set
