@@ -149,7 +149,7 @@ namespace TorveNor.Design.Form.ComponentData.Composite
             {
                 // The value is applied only when the flow data holds this control's key, but the
                 // label is refreshed from the flow data either way.
-                if (value.ContainsKey(DataName))
+                if (!string.IsNullOrEmpty(DataName) && value.ContainsKey(DataName))
                 {
                     SetControlValue(new FormDataDictionary(value));
                 }
@@ -207,7 +207,7 @@ namespace TorveNor.Design.Form.ComponentData.Composite
                 // such as "3/7/2024 14:05:00"; with it, the DateTime itself is sent for the client
                 // side to convert.
                 if (!ServiceLayer.Settings.GetSettings().UseTimeZoneTranslation)
-                    return dateValue.Value.ToString("M/d/yyyy H:mm:ss");
+                    return dateValue.Value.ToString("M/d/yyyy H:mm:ss", CultureInfo.InvariantCulture);
                 else
                     return dateValue.Value;
             }
@@ -227,7 +227,7 @@ namespace TorveNor.Design.Form.ComponentData.Composite
             // en-US parse below reads it back the same way on any server culture; the time keeps
             // hours and minutes only.
             if (dataDictionary[DataName] != null && dataDictionary[DataName] is DateTime)
-                value = ((DateTime)dataDictionary[DataName]).ToString($"{this.defaultCulture.DateTimeFormat.ShortDatePattern} {this.defaultCulture.DateTimeFormat.ShortTimePattern}");
+                value = ((DateTime)dataDictionary[DataName]).ToString($"{this.defaultCulture.DateTimeFormat.ShortDatePattern} {this.defaultCulture.DateTimeFormat.ShortTimePattern}", this.defaultCulture);
             else
                 value = dataDictionary[DataName]?.ToString();
 
