@@ -246,11 +246,11 @@ namespace TorveNor.Design.Form.ComponentData.Composite
                     {
                         valid = true;
                     }
-                    else if (Regex.IsMatch(this.GetValue(), "\\w+([-+.']\\w+)*@\\w+([-.]\\w+)*\\.\\w+([-.]\\w+)*") && TextType == TextType.EmailAddress)
+                    else if (Regex.IsMatch(this.GetValue(), "^\\w+([-+.']\\w+)*@\\w+([-.]\\w+)*\\.\\w+([-.]\\w+)*$") && TextType == TextType.EmailAddress)
                     {
                         valid = true;
                     }
-                    else if (Regex.IsMatch(this.GetValue(), "^\\d*[0-9](|.\\d*[0-9]|,\\d*[0-9])?$") && TextType == TextType.Decimal)
+                    else if (Regex.IsMatch(this.GetValue(), "^\\d*[0-9](|\\.\\d*[0-9]|,\\d*[0-9])?$") && TextType == TextType.Decimal)
                     {
                         valid = true;
                     }
