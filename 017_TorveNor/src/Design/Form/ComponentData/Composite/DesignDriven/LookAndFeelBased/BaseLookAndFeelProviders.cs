@@ -386,7 +386,7 @@ namespace TorveNor.Design.Form.ComponentData.Composite.DesignDriven.LookAndFeelB
             // For a reference T, a null value leaves DataName out of the output entirely. For
             // Nullable<> T, a null is still emitted under the name. A non-nullable value type is
             // never null here, so it is always emitted.
-            if (value != null || typeof(T).IsNullable())
+            if (this.DataName != null && (value != null || typeof(T).IsNullable()))
             {
                 data.Add(this.DataName, value);
             }
@@ -474,6 +474,8 @@ namespace TorveNor.Design.Form.ComponentData.Composite.DesignDriven.LookAndFeelB
 
         public virtual IDictionary<string, object> GetServerData()
         {
+            if (DataName == null)
+                return new Dictionary<string, object>();
             return new Dictionary<string, object>()
             {
                 {DataName, GetValue()}
