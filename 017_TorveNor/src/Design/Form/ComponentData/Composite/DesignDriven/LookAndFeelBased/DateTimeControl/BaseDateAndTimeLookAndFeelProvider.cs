@@ -153,7 +153,7 @@ namespace TorveNor.Design.Form.ComponentData.Composite.DesignDriven.LookAndFeelB
             {
                 // A DateTime is first written as text in the en-US short date and long time
                 // pattern, so the parse below reads the same pattern back.
-                value = ((DateTime)dataDictionary[this.DataName]).ToString(defaultCulture.DateTimeFormat.ShortDatePattern + " " + defaultCulture.DateTimeFormat.LongTimePattern);
+                value = ((DateTime)dataDictionary[this.DataName]).ToString(defaultCulture.DateTimeFormat.ShortDatePattern + " " + defaultCulture.DateTimeFormat.LongTimePattern, defaultCulture);
             }
             else
             {
