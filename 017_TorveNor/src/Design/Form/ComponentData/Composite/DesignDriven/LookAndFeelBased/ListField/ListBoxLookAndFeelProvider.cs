@@ -16,9 +16,9 @@ namespace TorveNor.Design.Form.ComponentData.Composite.DesignDriven.LookAndFeelB
         }
 
         /// <summary>
-        /// The owning component id is not passed to the base constructor.
+        /// The owning component id is passed to the base constructor.
         /// </summary>
-        public ListBoxLookAndFeelProvider(string owningComponentId)
+        public ListBoxLookAndFeelProvider(string owningComponentId) : base(owningComponentId)
         {
         }
 
