@@ -192,9 +192,9 @@ namespace TorveNor.Design.Form.ComponentData.Composite.DesignDriven.LookAndFeelB
             {
                 selectedItem = GetDefaultSelectedItem();
             }
-            else if (!string.IsNullOrEmpty(selectedItemDataName) && data != null && data.ContainsKey(selectedItemDataName))
+            else if (!string.IsNullOrEmpty(SelectedItemDataName) && data != null && data.ContainsKey(SelectedItemDataName))
             {
-                selectedItem = data[selectedItemDataName] as string;
+                selectedItem = data[SelectedItemDataName] as string;
             }
         }
 
@@ -478,9 +478,9 @@ namespace TorveNor.Design.Form.ComponentData.Composite.DesignDriven.LookAndFeelB
             Dictionary<string, object> data = new Dictionary<string, object>();
             if (!string.IsNullOrEmpty(selectedItem) && !string.IsNullOrEmpty(SelectedItemDataName))
             {
-                // The key is the raw field, so with no explicit name set it is null while the
-                // check above passed on the fallback; Dictionary.Add throws on a null key.
-                data.Add(selectedItemDataName, selectedItem);
+                // The key is the property, so with no explicit name set the fallback name
+                // checked above is used.
+                data.Add(SelectedItemDataName, selectedItem);
             }
 
             return data;
