@@ -188,9 +188,23 @@ namespace TorveNor.Design.Form.ComponentData.Composite.DesignDriven.LookAndFeelB
                 {
                     result.Add(new ValidationIssue(this, TranslationServiceHelper.GetMyTranslatedText("Please Provide the valid custom mask"), null, BreakLevel.Fatal, "CustomRegex"));
                 }
-                else if (!Regex.IsMatch(GetValue(), CustomRegex))
+                else
                 {
-                    result.Add(new ValidationIssue(this, TranslationServiceHelper.GetMyTranslatedText(string.Format("Please enter valid text")), null, BreakLevel.Fatal, nameof(Text)));
+                    try
+                    {
+                        if (!Regex.IsMatch(GetValue(), CustomRegex, RegexOptions.None, TimeSpan.FromSeconds(1)))
+                        {
+                            result.Add(new ValidationIssue(this, TranslationServiceHelper.GetMyTranslatedText(string.Format("Please enter valid text")), null, BreakLevel.Fatal, nameof(Text)));
+                        }
+                    }
+                    catch (RegexMatchTimeoutException)
+                    {
+                        result.Add(new ValidationIssue(this, TranslationServiceHelper.GetMyTranslatedText(string.Format("Please enter valid text")), null, BreakLevel.Fatal, nameof(Text)));
+                    }
+                    catch (ArgumentException)
+                    {
+                        result.Add(new ValidationIssue(this, TranslationServiceHelper.GetMyTranslatedText("Please Provide the valid custom mask"), null, BreakLevel.Fatal, "CustomRegex"));
+                    }
                 }
 
                 return result.ToArray();
