@@ -534,7 +534,10 @@ namespace TorveNor.Design.Form.ComponentData.Composite.DesignDriven.LookAndFeelB
                     // with a fractional part is rounded by Convert.ToInt32 only for this
                     // comparison, and ValueObject keeps the original value when it lies inside the
                     // range.
-                    var intPortedvalue = Convert.ToInt32(value);
+                    var doublePortedValue = Convert.ToDouble(value);
+                    long intPortedvalue = doublePortedValue < int.MinValue ? (long)int.MinValue - 1
+                        : doublePortedValue > int.MaxValue ? (long)int.MaxValue + 1
+                        : Convert.ToInt32(value);
                     if (intPortedvalue < Minimum)
                     {
                         // Out-of-range input is replaced by the boundary itself, so the stored
