@@ -291,7 +291,8 @@ namespace TorveNor.Design.Form.ComponentData.Composite.DisplayControls
 		{
 			// The label is refreshed before the empty check, so an empty dictionary still goes
 			// through the label lookup.
-			SetLabelValueFromFlow(dataDictionary);
+			if (dataDictionary != null)
+				SetLabelValueFromFlow(dataDictionary);
 			if (dataDictionary == null || dataDictionary.Count == 0)
 				return;
 			// Reached only with a non-empty dictionary; the indexer is used directly, so DataName
