@@ -52,7 +52,8 @@ namespace TorveNor.Design.Form.ComponentData.CompositeControls
             this.SurfaceData = formData;
             this.Provider = parent;
 
-            this.AddChildDataUpdateEvents();
+            if (this.FormSurface != null)
+                this.AddChildDataUpdateEvents();
         }
 
         [DataMember]
