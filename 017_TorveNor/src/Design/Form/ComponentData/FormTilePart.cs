@@ -77,14 +77,8 @@ namespace TorveNor.Design.Form.ComponentData
                 {
                     // An existing flow id is kept, so changing the form reuses the same flows
                     // rather than making new ones.
-                    if (string.IsNullOrEmpty(this.InputFlowId))
-                    {
-                        this.EnsureInputFlowId();
-                    }
-                    if (string.IsNullOrEmpty(this.OutputFlowId))
-                    {
-                        this.EnsureOutputFlowId();
-                    }
+                    this.EnsureInputFlowId();
+                    this.EnsureOutputFlowId();
                 }
                 base.OnPropertyChanged("FormId");
                 // Both Needs flags depend on the form, and they drive whether the flow properties
@@ -298,14 +292,14 @@ namespace TorveNor.Design.Form.ComponentData
             }
             // An existing id is reused; otherwise one is built from prefix, page id padded left
             // and component id padded right to 10 characters, e.g. "Input-      page1-tile1     ".
-            string flowId = flowid ?? prefix + "-" + this.PageRegistration.ComponentRegistrationId.PadLeft(10) + "-" + this.ComponentId.PadRight(10);
-            // Null-conditionals let the name build even when the page or form registration is
-            // missing; missing parts become empty.
-            string name = prefix + " Flow for " + this.PageRegistration?.Name + " " + this.FormRegistration?.EntityName + " " + this.ComponentId;
             if (this.Surface == null)
             {
                 return null;
             }
+            string flowId = flowid ?? prefix + "-" + (this.PageRegistration?.ComponentRegistrationId ?? string.Empty).PadLeft(10) + "-" + this.ComponentId.PadRight(10);
+            // Null-conditionals let the name build even when the page or form registration is
+            // missing; missing parts become empty.
+            string name = prefix + " Flow for " + this.PageRegistration?.Name + " " + this.FormRegistration?.EntityName + " " + this.ComponentId;
             // At run time, if extension data already links this flow id to a form, it is returned
             // without loading or saving the registration.
             if (!this.Surface.IsDesignTime)
