@@ -400,9 +400,9 @@ namespace TorveNor.Design.Form
                         DateTime when = assignment.IsNew() ? DateUtilities.Now().Add(tspan) : assignment.CreatedOnDate.Add(tspan);
                         // Step forward by whole spans until the time is not in the past, so with
                         // creation 10 minutes ago and a 3 minute span the check lands at creation
-                        // plus 12 minutes, 2 minutes from now. A zero or negative span never
-                        // advances and this loop never ends.
-                        while (when < DateUtilities.Now())
+                        // plus 12 minutes, 2 minutes from now. A zero or negative span cannot
+                        // advance, so the time is kept as it is.
+                        while (tspan > TimeSpan.Zero && when < DateUtilities.Now())
                         {
                             when = when.Add(tspan);
                         }
