@@ -299,7 +299,7 @@ namespace TorveNor.Design.Form
             if (!data.IsList)
             {
                 yield return new ControlReplacement { DataDescription = data, Control = new SilverTextBox { DataName = data.Name } };
-                yield return new ControlReplacement { DataDescription = data, Control = new SilverNumberBox { DataName = data.Name } };
+                yield return new ControlReplacement { DataDescription = data, Control = new SilverNumberBox { DataName = data.Name, OutputType = SilverNumberBox.GetOutputTypeFromTypeName(data.Type.Name) } };
             }
         }
         private static IEnumerable<ControlReplacement> GetGenericReplacements(DataDescription data)
