@@ -1410,6 +1410,7 @@ namespace TorveNor.Design.Form
 								designerInfo.SetTabOrder( elementInfo.Id, TabOrderOperation.Reset );
 								( parent.Component as IFormContainerEx ).RemoveChild( elementInfo.Component );
 							}
+							refreshDesigner = true;
 							// get parent
 							parent = designerInfo.GetFormElementById( componentInfo.NewParentId );
 							if( parent != null )
