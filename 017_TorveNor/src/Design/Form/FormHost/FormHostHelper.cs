@@ -43,10 +43,10 @@ namespace TorveNor.Design.Form.FormHost
         private static FormHostType GetDefaultForElementRegistration(ElementRegistration registration)
         {
 
-            // new Version(null) throws, so a null registration or one without CreatedInVersion
-            // fails here before the null-conditional date check can apply. Any version below
+            // A null registration or one without CreatedInVersion skips this check and goes on
+            // to the null-conditional date check. Any version below
             // 7.0.0.65207 opens as a dialog.
-            if (new Version(registration?.CreatedInVersion) < new Version(7, 0, 0, 65207))
+            if (!string.IsNullOrEmpty(registration?.CreatedInVersion) && new Version(registration.CreatedInVersion) < new Version(7, 0, 0, 65207))
             {
                 return FormHostType.Dialog;
             }
