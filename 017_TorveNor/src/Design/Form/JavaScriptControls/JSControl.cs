@@ -353,15 +353,15 @@ namespace TorveNor.Design.Form.JavaScriptControls
 
             }
 
-            // Stored data is rebuilt from the form alone, so artifacts data held in the old record
-            // is not carried over and is lost on save.
+            // Stored data is rebuilt from the form, with artifacts data carried over from the old record.
             var storedData = new JSControlStoredData
             {
                 DefaultWidth = controlObject.DefaultWidth,
                 DefaultHeight = controlObject.DefaultHeight,
                 DesignTimeData = controlObject.DesignTimeData?.Select(d => d.GetDataDescription()).ToArray(),
                 FileName = controlObject.JSFile?.FileName,
-                JSFileData = controlObject.JSFile == null ? null : FileUtilities.GetFileDataContents(controlObject.JSFile)
+                JSFileData = controlObject.JSFile == null ? null : FileUtilities.GetFileDataContents(controlObject.JSFile),
+                ArtifactsFileData = JSControlUtils.GetStoredDataObject(existingRegistration.GetData(false))?.ArtifactsFileData
                 
             };
             existingRegistration.SetData(JSControlUtils.GetDataToStore(storedData));
