@@ -52,6 +52,7 @@ namespace TorveNor.Design
             // The designer info supplies the form's element id, which is used for the dependency
             // lookup.
             var info = FormDesignerService.GetFormDesignerInfo(sessionId);
+            if (info != null)
             result.Add(new BrowseDependenciesAction(typeof(ElementRegistration).FullName, info.ElementId)
             {
                 Name = "Dependencies",
