@@ -112,15 +112,15 @@ namespace TorveNor.Design.Page.HTML
             var w = canvas.Width.GetPixels(42);
             var h = canvas.Height.GetPixels(42);
 
-            container.AddHtmlContentLine("<div style=\"width:{0}px; height:{1}px; border:0px\">", w, h);
+            container.AddHtmlContentLine("<div style=\"position:relative; width:{0}px; height:{1}px; border:0px\">", w, h);
 
             var children = canvas.Children ?? new ExportLayoutCanvasChild[] { };
             foreach (ExportLayoutCanvasChild child in children)
             {
-                // Each child is positioned relative to where it would flow, so left and top are
-                // offsets from the previous child, not from the canvas corner.
+                // Each child is positioned absolutely within the canvas, so left and top are
+                // offsets from the canvas corner.
                 container.AddHtmlContentLine(
-                    "  <div style=\"position:relative; left:{0}px; top:{1}px; width:{2}px; height:{3}px; border:1px solid silver; overflow:auto\">",
+                    "  <div style=\"position:absolute; left:{0}px; top:{1}px; width:{2}px; height:{3}px; border:1px solid silver; overflow:auto\">",
                     child.Left,
                     child.Top,
                     child.Content?.Width.GetPixels(w) ?? 42,
