@@ -18,7 +18,7 @@ namespace TorveNor.Design.Page.HTML
 
         public void Render(ExportElement element, HtmlExportContainer container)
         {
-            container.AddHtmlContentLine("<div style=\"page-break-after:always;\" />");
+            container.AddHtmlContentLine("<div style=\"page-break-after:always;\"></div>");
         }
     }
 }
