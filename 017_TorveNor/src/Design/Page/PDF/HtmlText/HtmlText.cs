@@ -339,6 +339,11 @@ namespace TorveNor.Design.Page.PDF.HtmlText
                         while (brIndex > -1)
                         {
                             int brCloseIndex = inner.IndexOf(">", brIndex, StringComparison.OrdinalIgnoreCase);
+                            if (brCloseIndex == -1)
+                            {
+                                break;
+                            }
+
                             // A <br> at the very start of the remaining text adds no empty line.
                             if (brIndex > 0)
                             {
@@ -485,8 +490,8 @@ namespace TorveNor.Design.Page.PDF.HtmlText
         }
 
         /// <summary>
-        /// Yields up to three pieces: the text before the first span, that span with its inner text
-        /// passed through StringUtils.HtmlToAscii, and all the text after it unsplit.
+        /// Yields the text before the first span, that span with its inner text passed through
+        /// StringUtils.HtmlToAscii, and then the text after it split in the same way.
         /// </summary>
         internal static IEnumerable<string> GetRowTokens(string rawParagraph)
         {
@@ -536,7 +541,10 @@ namespace TorveNor.Design.Page.PDF.HtmlText
 
                     if (inner.Length < tempParagraph.Length)
                     {
-                        yield return (tempParagraph.Substring(inner.Length));
+                        foreach (var rest in GetRowTokens(tempParagraph.Substring(inner.Length)))
+                        {
+                            yield return rest;
+                        }
                     }
                 }
             }
