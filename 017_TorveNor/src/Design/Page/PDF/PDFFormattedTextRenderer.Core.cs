@@ -3,6 +3,7 @@ using PdfSharp.Drawing;
 using PdfSharp.Drawing.Layout;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml;
@@ -33,8 +34,8 @@ namespace TorveNor.Design.Page.PDF
         private static Paragraph[] GetTokens(ExportFont defaultFont, ExportColor defaultColor, string html)
         {
             // The input is parsed as XML, where an HTML entity would break the parse, so each
-            // "&nbsp" becomes a span holding one space; the trailing ";" is left in the text.
-            html = html.Replace("&nbsp", @"<span> </span>");
+            // "&nbsp;" or "&nbsp" becomes a plain space, so it stays in the text of its span.
+            html = html.Replace("&nbsp;", " ").Replace("&nbsp", " ");
 
             using (TextReader reader = new StringReader(html))
             using (XmlReader xmlReader = XmlReader.Create(reader, new XmlReaderSettings { DtdProcessing = DtdProcessing.Ignore, XmlResolver = null }))
@@ -46,10 +47,12 @@ namespace TorveNor.Design.Page.PDF
 
                 foreach (XElement p in root.Descendants(XName.Get("p")))
                 {
-                    // Only text inside span elements is kept, and a nested span yields both the
-                    // outer and the inner text.
-                    List<TextPart> textParts = new List<TextPart>(from span in p.Descendants(XName.Get("span"))
-                                                                  select new TextPart(defaultFont, defaultColor, span));
+                    // Only text inside span elements is kept; each text node is styled by its
+                    // nearest enclosing span, so nested text appears once.
+                    List<TextPart> textParts = new List<TextPart>(from textNode in p.DescendantNodes().OfType<XText>()
+                                                                  let span = textNode.Ancestors(XName.Get("span")).FirstOrDefault()
+                                                                  where span != null
+                                                                  select new TextPart(defaultFont, defaultColor, span) { Text = textNode.Value });
                     paragraphs.Add(new Paragraph { Parts = textParts.ToArray() });
                 }
 
@@ -100,10 +103,10 @@ namespace TorveNor.Design.Page.PDF
             Layouts.ExportColor color = rawText.FontColor;
             if (color == null)
             {
-                // The fallback colour has an alpha of zero.
+                // The fallback colour is opaque black.
                 color = new Layouts.ExportColor
                 {
-                    A = 0,
+                    A = 255,
                     R = 0,
                     G = 0,
                     B = 0
@@ -412,19 +415,22 @@ namespace TorveNor.Design.Page.PDF
             {
                 string[] tokenArray = style.Value.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
                 // Splits the style attribute into property and value pairs, with names matched
-                // case-insensitively. A property that appears twice makes ToDictionary throw.
+                // case-insensitively. A property that appears twice keeps its last value.
                 Dictionary<String, String> tokens =
-                    new Dictionary<String, String>(tokenArray.ToDictionary(s => s.IndexOf(':') == -1 ? s : s.Substring(0, s.IndexOf(':')).Trim(),
-                                                                           s => s.IndexOf(':') == -1 ? String.Empty : s.Substring(s.IndexOf(':') + 1).Trim()),
-                                                                           StringComparer.OrdinalIgnoreCase);
+                    new Dictionary<String, String>(StringComparer.OrdinalIgnoreCase);
+                foreach (string s in tokenArray)
+                    tokens[s.IndexOf(':') == -1 ? s : s.Substring(0, s.IndexOf(':')).Trim()] = s.IndexOf(':') == -1 ? String.Empty : s.Substring(s.IndexOf(':') + 1).Trim();
                 if (tokens.ContainsKey("font-family"))
                     fontFamily = RemoveQuotes(tokens["font-family"]);
                 if (tokens.ContainsKey("font-size"))
                 {
                     double fontSizeHolder;
-                    // Parsing uses the current culture, and a value such as "12px" fails, so the
-                    // default size is kept.
-                    if (double.TryParse(tokens["font-size"], out fontSizeHolder))
+                    // Parsing uses the invariant culture and accepts a "pt" suffix; a value such
+                    // as "12px" fails, so the default size is kept.
+                    string fontSizeText = tokens["font-size"];
+                    if (fontSizeText.EndsWith("pt", StringComparison.OrdinalIgnoreCase))
+                        fontSizeText = fontSizeText.Substring(0, fontSizeText.Length - 2).Trim();
+                    if (double.TryParse(fontSizeText, NumberStyles.Float, CultureInfo.InvariantCulture, out fontSizeHolder))
                         fontSize = fontSizeHolder;
                 }
 
