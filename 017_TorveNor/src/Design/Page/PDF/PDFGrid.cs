@@ -103,13 +103,14 @@ namespace TorveNor.Design.Page.PDF
             PDFGridExportState state = this.GetExportState(area.Width, area.Height, canvas, context);
 
             double currentRowTop = area.Top;
+            double areaTop = area.Top;
             bool hasMoreSpace = false;
             int firstRow = state.RenderedRows;
             bool templateHasMoreSpace = false;
 
-            // Header rows are repeated only on continuation pages, once some body rows have
+            // Header rows are repeated only on continuation pages, once all header rows have
             // already been rendered on an earlier page.
-            if (state.FixedRows > 0 && state.RenderedRows > 0)
+            if (state.FixedRows > 0 && state.RenderedRows >= state.FixedRows)
             {
                 double fixedHeight = state.RowHeights.Take(state.FixedRows).Sum();
                 double currentRowHeight = state.RowHeights[state.RenderedRows];
@@ -161,6 +162,7 @@ namespace TorveNor.Design.Page.PDF
                     area.Y += fixedHeight;
                     area.Height -= fixedHeight;
                     firstRow = state.RenderedRows;
+                    currentRowTop = area.Top;
                 }
             }
 
@@ -301,7 +303,7 @@ namespace TorveNor.Design.Page.PDF
 
             return new PDFRendererResult()
             {
-                DesiredHeight = currentRowTop - area.Top,
+                DesiredHeight = currentRowTop - areaTop,
                 NeedMoreSpace = this.grid.IsPageTemplate ? templateHasMoreSpace : state.RenderedRows < state.TotalRows
             };
         }
