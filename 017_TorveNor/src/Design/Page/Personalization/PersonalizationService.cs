@@ -185,10 +185,9 @@ namespace TorveNor.Design.Page.Personalization
             );
             conditions = conditions.Add(pageScopeOrPartScopeCond);
 
-            // With User scope, results are limited to this account's User rows plus all AllUsers
-            // rows. Any other user scope adds no user filter, so every account's rows are
-            // returned.
-            if (userScope == PersonalizationUserScope.User)
+            // With User or AllUsers scope, results are limited to this account's User rows plus
+            // all AllUsers rows. Any other user scope adds no user filter.
+            if (userScope == PersonalizationUserScope.User || userScope == PersonalizationUserScope.AllUsers)
             {
                 OrWhereSet secondaryQueryForPagesAndParts = new OrWhereSet(
                     new AndWhereSet(
@@ -267,8 +266,8 @@ namespace TorveNor.Design.Page.Personalization
         {
             // Get the filters from all of the page parts
             FormSurface surface = FormSurfaceHelpers.ReadSurface(ConfigurationStorageService.Instance.GetConfigurationData(userContext, pageId), pageId, false, false);
-            // Filters from the page's chart sources come first. Personalized filters then fill in
-            // only the names these sources do not already define.
+            // Personalized filters come first. Filters from the page's chart sources then fill in
+            // only the names the personalized filters do not already define.
             AbstractDataFilter[] filterFromPageParts = GetFiltersFromPageParts(userContext, surface);
 
             // No partId is passed here, so the Part branch of the query matches only rows with a
@@ -505,6 +504,8 @@ namespace TorveNor.Design.Page.Personalization
             );
 
             conditions = conditions.Add(secondaryQueryForPagesAndParts);
+            conditions = conditions.Add(new FieldWhereCondition(dbDriver.GetSafeFieldName("scope", false), QueryMatchType.Equals, scope));
+            conditions = conditions.Add(new FieldWhereCondition(dbDriver.GetSafeFieldName("user_scope", false), QueryMatchType.Equals, userScope));
 
             // only the first match is used.
             try
@@ -601,12 +602,12 @@ namespace TorveNor.Design.Page.Personalization
                 return startingSet;
             }
 
-            // Names in startingSet win. Entries from prioritizedSet are kept only when their name
-            // is absent, and they are placed before the starting entries. Example: starting {A, B}
-            // and prioritized {B, C} give {C, A, B}.
-            IEnumerable<string> prioritizedNames = startingSet.Select(tweak => tweak.Name);
-            List<AbstractDataFilter> finalSet = prioritizedSet.Where(tweak => !prioritizedNames.Contains(tweak.Name)).ToList();
-            finalSet.AddRange(startingSet);
+            // Names in prioritizedSet win. Entries from startingSet are kept only when their name
+            // is absent, and they are placed after the prioritized entries. Example: starting {A, B}
+            // and prioritized {B, C} give {B, C, A}.
+            IEnumerable<string> prioritizedNames = prioritizedSet.Select(tweak => tweak.Name);
+            List<AbstractDataFilter> finalSet = prioritizedSet.ToList();
+            finalSet.AddRange(startingSet.Where(tweak => !prioritizedNames.Contains(tweak.Name)));
             return finalSet.ToArray();
         }
 
@@ -623,10 +624,8 @@ namespace TorveNor.Design.Page.Personalization
                 return startingSet;
             }
 
-            // Each prioritized item is merged into the original startingSet separately, and the
-            // results are concatenated. With two prioritized items, the starting pairs therefore
-            // appear in the result once per item.
-            return prioritizedSet.SelectMany(item => ReplaceOrAddValue(startingSet, item)).ToArray();
+            // All prioritized items are merged into the startingSet in a single pass.
+            return ReplaceOrAddValue(startingSet, prioritizedSet);
         }
 
         private static DataPair[] DedupeAndGetValues(Personalization[] personalizations, bool forPart = false)
