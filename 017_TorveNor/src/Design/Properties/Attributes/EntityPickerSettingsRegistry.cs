@@ -85,7 +85,17 @@ namespace TorveNor.Design.Properties.Attributes
         /// settings.
         /// </summary>
         public static EntityPickerSettings MergeWithDefault(EntityTypeInfo[] types, EntityPickerSettings customSettings) {
-            EntityPickerSettings result = GetDefault(types);
+            EntityPickerSettings defaults = GetDefault(types);
+            EntityPickerSettings result = new EntityPickerSettings() {
+                Title = defaults.Title,
+                CurrentFolderId = defaults.CurrentFolderId,
+                RootFolderId = defaults.RootFolderId,
+                ShowFolders = defaults.ShowFolders,
+                ExpandFolders = defaults.ExpandFolders,
+                Actions = defaults.Actions,
+                EntityVisibility = defaults.EntityVisibility,
+                FolderVisibility = defaults.FolderVisibility
+            };
 
             if(customSettings == null)
                 return result;
