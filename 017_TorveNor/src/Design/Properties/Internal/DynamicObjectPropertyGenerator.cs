@@ -143,6 +143,8 @@ namespace TorveNor.Design.Properties.Internal
                 if (this.data.Type is QuameVex && propertyEditorAttribute != null)
                 {
                     Type arrayType = ((QuameVex)this.data.Type).ToNativeType();
+                    if (arrayType != null && this.data.IsList)
+                        arrayType = arrayType.MakeArrayType();
                     if (arrayType != null)
                     {
                         value = propertyEditorAttribute.Convert(arrayType, value);
@@ -453,7 +455,7 @@ namespace TorveNor.Design.Properties.Internal
             sender.AfterEditComplete -= this.OnChildProviderEditCompleted;
 
             if (sender.Parent != null)
-                sender.Parent.RemoveOwnedContext(this.childValueContext);
+                sender.Parent.RemoveOwnedContext(sender);
 
             // Clearing the cached context makes the next CreateValueContext build a new one.
             if (sender == this.childValueContext)
