@@ -32,6 +32,11 @@ namespace TorveNor.Design.Properties.Internal
 
 		protected override void Dispose(bool disposing)
 		{
+			if (disposing && this.provider != null)
+			{
+				this.provider.NodeChanged -= new ContextProviderEventHandler(OnProviderNodeChanged);
+			}
+			base.Dispose(disposing);
 		}
 
 		internal void SetupProvider(IContextProvider provider)
