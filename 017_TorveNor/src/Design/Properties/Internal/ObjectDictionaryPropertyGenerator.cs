@@ -121,7 +121,7 @@ namespace TorveNor.Design.Properties.Internal
 			var list = CheckListProperty();
 			Type elementType = ArrayUtilities.GetListElementType(list.GetType());
 
-			object newValue = Activator.CreateInstance(this.type);
+			object newValue = Activator.CreateInstance(elementType);
 			if (list.GetType().IsArray)
 			{
 				// Arrays are fixed-size, so the item goes into a new, longer copy that replaces
