@@ -186,6 +186,7 @@ namespace TorveNor.Design.Properties.Internal
                 {
                     dma.SetValue(target, value);
                 }
+                SetDirty();
                 // Raised after both the member write and the enum swap.
                 OnAccessorTargetObjectPropertyChanged();
             }
@@ -806,7 +807,7 @@ namespace TorveNor.Design.Properties.Internal
                     ToList();
 
                 // Editor-level issues are only collected for visible properties.
-                if(this.IsVisible)
+                if(this.IsVisible && this.PropertyEditorAttribute != null)
                 {
                     // get the validation issues from the property editor attribute
                     ValidationIssue[] editorIssues = this.PropertyEditorAttribute.GetValidationIssues(
