@@ -71,8 +71,8 @@ namespace TorveNor.Design.Properties.Internal
                 && this.dependantAccessors.ContainsKey(property.Label))
             {
                 List<AccessorKey> list = this.dependantAccessors[property.Label];
-                if (list == null || list.Count == 0)
-                    return;
+                if (list == null)
+                    list = new List<AccessorKey>();
                 // Dependant visibility is refreshed before the base change handling runs.
                 foreach (AccessorKey accessor in list)
                 {
