@@ -81,7 +81,7 @@ namespace TorveNor.Design.Properties.Internal
                         }
                         else if (subnode is ContextPropertyNode)
                         {
-                            string[] propertyPath = subpath.Take(path.Length - 1).Skip(rootPath.Length).ToArray();
+                            string[] propertyPath = subpath.Take(subpath.Length - 1).Skip(rootPath.Length).ToArray();
                             AddProperty(provider, propertyPath, subpath, (ContextPropertyNode)subnode);
                         }
                     }
@@ -160,7 +160,7 @@ namespace TorveNor.Design.Properties.Internal
 
             if (args.Node is ContextPropertyNode)
             {
-                this.AddProperty(provider, myPath, args.Path, (ContextPropertyNode)args.Node);
+                this.AddProperty(provider, myPath.Take(myPath.Length - 1).ToArray(), args.Path, (ContextPropertyNode)args.Node);
             }
             else if(args.Node is ContextCategoryNode)
             {
