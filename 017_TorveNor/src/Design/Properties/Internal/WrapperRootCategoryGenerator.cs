@@ -242,6 +242,14 @@ namespace TorveNor.Design.Properties.Internal
                     if (p > 0)
                     {
                         // do not remove category because another provider has this node.
+                        foreach (var own in ((GenericCategoryGenerator)gen).Descendants<WrapperPropertyGenerator>().Where(w => w.Provider == sender).ToArray())
+                        {
+                            var owner = own.Parent as GenericCategoryGenerator;
+                            if (owner != null)
+                            {
+                                owner.RemoveGenerator(own);
+                            }
+                        }
                         return;
                     }
                 }
