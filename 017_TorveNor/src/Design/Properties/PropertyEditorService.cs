@@ -226,14 +226,14 @@ namespace TorveNor.Design.Properties
             var matrixMode = foundMode != null ? (ChartDataSourceMode)foundMode == ChartDataSourceMode.Matrix : false;
 
             // The first non-null source built from the report is used. An empty result makes
-            // response null, and the property reads below then throw.
+            // response null, and the report id and series are then left null.
             var response = (ReportViewService.Instance.BuildChartsSourcesFromReport(userContext, elementId, matrixMode) ?? new ChartSourceForTree[] { }).FirstOrDefault(er => er != null);
 
             var chartDataSource = new ChartDataSource()
             {
                 Mode = (ChartDataSourceMode)Enum.Parse(typeof(ChartDataSourceMode), sourceMode),
-                ReportId = response.Id,
-                Series = response.Series,
+                ReportId = response?.Id,
+                Series = response?.Series,
                 DefaultSeries = defaultSeries,
             };
 
