@@ -190,10 +190,11 @@ namespace TorveNor.Design.Report
             get { return separator; }
             set
             {
-                // Separator, worksheet and file type changes re-parse fields but do not re-sync
+                // Separator, worksheet and file type changes re-parse fields and re-sync
                 // report columns.
                 separator = value;
                 ParseFieldNames();
+                OnFieldsChanged();
             }
         }
 
@@ -207,6 +208,7 @@ namespace TorveNor.Design.Report
             {
                 worksheetIndex = value;
                 ParseFieldNames();
+                OnFieldsChanged();
             }
         }
 
@@ -220,6 +222,7 @@ namespace TorveNor.Design.Report
             {
                 dataFormat = value;
                 ParseFieldNames();
+                OnFieldsChanged();
             }
         }
 
