@@ -472,9 +472,15 @@ namespace TorveNor.Design.Report
             var filter = Report.Filters.FirstOrDefault(f => f.Name == value);
             if (filter != null)
             {
-                // Inserts without replacing, so the member already at this position and the ones
-                // after it move up by one.
-                groupElements.Insert(index, filter.ID);
+                // Replaces the member already at this position, or adds one when the slot is empty.
+                if (groupElements.Count > index)
+                {
+                    groupElements[index] = filter.ID;
+                }
+                else
+                {
+                    groupElements.Insert(index, filter.ID);
+                }
             }
             // Every slot is raised, because an insert or removal shifts later slots and changes
             // which slots are visible.
