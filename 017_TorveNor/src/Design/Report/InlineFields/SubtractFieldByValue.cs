@@ -17,7 +17,7 @@ namespace TorveNor.Design.Report.InlineFields
             object value = null;
             if (row != null && column != null && row.Table.Columns.Contains(column))
             {
-                value = row[column];
+                value = row.IsNull(column) ? null : row[column];
             }
             return Convert.ToDecimal(value) - Constant;
         }
