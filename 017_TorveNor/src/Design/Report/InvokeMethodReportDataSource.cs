@@ -222,6 +222,7 @@ namespace TorveNor.Design.Report
             methodName = method.Name;
             assemblyName = method.DeclaringType.Assembly.FullName;
             className = method.DeclaringType.FullName;
+            parmSignature = GetParmString(method);
         }
 
         public override ReportFieldData[] ReportFields
@@ -280,10 +281,10 @@ namespace TorveNor.Design.Report
             }
 
             // The type and id columns are added before the property columns, so each row's
-            // ItemArray fills only the leading columns by position.
+            // ItemArray leaves those leading columns empty before the property values.
             DataTable table = new DataTable("data");
             TorveNor.ServiceLayer.BaseExternalPlatformEntityFetcher fetcher = null;
-            Type type = methodInfo.ReturnType;
+            Type type = methodInfo.ReturnType.GetElementType();
             bool idAccessAvalaible = false;
             if(type != null)
             {
@@ -358,6 +359,10 @@ namespace TorveNor.Design.Report
                     {
                         var row = table.NewRow();
                         List<object> rowObjects = new List<object>();
+                        for(int i = propertyInfos.Length; i < table.Columns.Count; i++)
+                        {
+                            rowObjects.Add(null);
+                        }
                         foreach(PropertyInfo info in propertyInfos)
                         {
                             object propertyValue = info.GetValue(item, new object[] { });
