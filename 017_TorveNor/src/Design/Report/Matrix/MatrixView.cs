@@ -66,6 +66,8 @@ namespace TorveNor.Design.Report.Matrix
 
         public void Render(out double rowAreaWidth, out double colAreaHeight)
         {
+            colsHeight.Clear();
+            rowsWidth.Clear();
             double rowAreaWidthRender = 0;
             double colAreaHeightRender = 0;
 
@@ -118,6 +120,8 @@ namespace TorveNor.Design.Report.Matrix
 
         public void PreRender(out double rowAreaWidth, out double colAreaHeight)
         {
+            colsHeight.Clear();
+            rowsWidth.Clear();
             double rowAreaWidthRender = 0;
             double colAreaHeightRender = 0;
 
@@ -261,9 +265,9 @@ namespace TorveNor.Design.Report.Matrix
                 StretchHeaders(this.MatrixInfo.GetFinalColumns(), availableWidth, true);
             }
 
-            // The row overflow test compares against the full height, while the stretch uses only
-            // the height left below the column area.
-            if (RowSizeMode == MatrixCellSizeMode.Stretch && outHeight < fullHeight)
+            // The row overflow test and the stretch both use the height left below the column
+            // area.
+            if (RowSizeMode == MatrixCellSizeMode.Stretch && outHeight < availableHeight)
             {
                 StretchHeaders(this.MatrixInfo.GetFinalRows(), availableHeight, false);
             }
@@ -643,10 +647,10 @@ namespace TorveNor.Design.Report.Matrix
                 }
                 row = row.Parent;
                 ++dist2;
-                // The row search stops once it has walked further than the column search did. A
-                // row format farther up the tree than the column's format could never win below
-                // anyway.
-                if (dist2 > dist)
+                // When the column search found a format, the row search stops once it has walked
+                // further than the column search did. A row format farther up the tree than the
+                // column's format could never win below anyway.
+                if (colFormatString != null && dist2 > dist)
                     break;
             }
             // The format found nearer to the cell wins. On a tie, a summary dimension on the
