@@ -178,13 +178,13 @@ namespace TorveNor.Design.Report
 
             // The current or external connection settings are reloaded on every run and overwrite
             // the stored type and connection string.
-            if (UseCurrentConnection) // if should use database that platform is running on then get appropriate connection information
-            {
-                SetCurrentConnectionProperties();
-            }
-            else if(UseExternalDatabase) // if should use chosen external database
+            if(UseExternalDatabase) // if should use chosen external database
             {
                 SetExternalProperies();
+            }
+            else if (UseCurrentConnection) // if should use database that platform is running on then get appropriate connection information
+            {
+                SetCurrentConnectionProperties();
             }
 
             // An empty connection string returns the empty configured table instead of failing.
