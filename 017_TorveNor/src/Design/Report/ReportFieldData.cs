@@ -148,9 +148,12 @@ namespace TorveNor.Design.Report
 
         public override int GetHashCode()
         {
-            // Uses reference identity, so two instances that are Equals can hash differently;
-            // hash-based collections will not treat them as the same key.
-            return base.GetHashCode();
+            // Hashes Name and TableName ignoring case, so instances that are Equals hash alike.
+            unchecked
+            {
+                int hash = Name == null ? 0 : StringComparer.OrdinalIgnoreCase.GetHashCode(Name);
+                return hash * 31 + (TableName == null ? 0 : StringComparer.OrdinalIgnoreCase.GetHashCode(TableName));
+            }
         }
     }
 }
