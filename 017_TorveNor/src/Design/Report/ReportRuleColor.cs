@@ -116,8 +116,8 @@ namespace TorveNor.Design.Report
         }
 
         /// <summary>
-        /// Uses the same caching as RuleExists but checks only one flow: ColorFlowId when set,
-        /// otherwise IconFlowId, whatever Source is.
+        /// Uses the same caching as RuleExists but checks only one flow: ColorFlowId when set and
+        /// Source is not IconFlow, otherwise IconFlowId.
         /// </summary>
         [PropertyHidden]
         internal bool FlowExists
@@ -131,7 +131,7 @@ namespace TorveNor.Design.Report
                     try
                     {
                         string id = String.Empty;
-                        if (ColorFlowId != null)
+                        if (ColorFlowId != null && Source != ReportRuleSource.IconFlow)
                         {
                             id = ColorFlowId;
                         }
@@ -514,7 +514,7 @@ namespace TorveNor.Design.Report
                     string id = null;
                     // Uses the same precedence as FlowExists, so the exported flow is the one
                     // whose existence was checked.
-                    if (this.ColorFlowId != null)
+                    if (this.ColorFlowId != null && this.Source != ReportRuleSource.IconFlow)
                     {
                         id = this.ColorFlowId;
                     }
