@@ -209,8 +209,11 @@ namespace TorveNor.Design.Report
             {
                 flowInput.Add(new DataDescription(typeof(string), InvokeFlowDataSource.PAGE_CONTEXT_ID_PARAM_NAME));
             }
-            // PageIndex is always appended, even when it is already declared.
-            flowInput.Add(new DataDescription(typeof(string), InvokeFlowDataSource.PAGE_INDEX_PARAM_NAME));
+            // PageIndex is added only when a string input with that name is missing.
+            if (!flowInput.Any(s => s.Name == InvokeFlowDataSource.PAGE_INDEX_PARAM_NAME && s.Type.Name == typeof(string).Name))
+            {
+                flowInput.Add(new DataDescription(typeof(string), InvokeFlowDataSource.PAGE_INDEX_PARAM_NAME));
+            }
             return flowInput.ToArray();
         }
 
