@@ -179,13 +179,12 @@ namespace TorveNor.Design.Report.Service.Comunication
                     return null;
                 }
 
-                // The configuration data is read even when the type is created directly and the
-                // data ends up unused.
+                // The configuration data is read first and is used whenever it exists.
                 byte[] configurationData = ConfigurationStorageService.Instance.GetConfigurationData(UserContextHolder.GetCurrent(), this.ElementRegistrationID);
 
-                // A concrete filter type is created with its parameterless constructor; stored
-                // configuration is only read for abstract or unknown types.
-                if (this.DataType != null && typeof(IReportFilter).IsAssignableFrom(this.DataType) && !this.DataType.IsAbstract)
+                // Without stored configuration, a concrete filter type is created with its
+                // parameterless constructor; otherwise the stored configuration is read.
+                if (configurationData == null && this.DataType != null && typeof(IReportFilter).IsAssignableFrom(this.DataType) && !this.DataType.IsAbstract)
                 {
                     this.instance = Activator.CreateInstance(this.DataType) as IReportFilter;
                 }
