@@ -31,7 +31,7 @@ namespace TorveNor.Design.Report.Service.Comunication
         {
             get
             {
-                return FiltersAreValid | HasValidName | HasColumns | HasValidGeneratedDataType | HasValidSnapshotTypeName;
+                return FiltersAreValid && HasValidName && HasColumns && HasValidGeneratedDataType && HasValidSnapshotTypeName;
             }
         }
     }
