@@ -232,16 +232,16 @@ namespace TorveNor.Design.Report.Service.Comunication
         /// </summary>
         public void MergeWith(ReportViewConfiguration configuration)
         {
-            // The audit runs before the new filters are copied in, so it records the filter values
-            // this instance already held.
+            // The audit records the filter values that will be in force once the merge completes.
             if (this.useAudit)
             {
                 var auditString = new StringBuilder();
                 auditString.Append("Report Executed");
-                if (!ArrayUtilities.IsEmpty(FilterValues))
+                var auditedFilters = configuration != null ? configuration.FilterValues : FilterValues;
+                if (!ArrayUtilities.IsEmpty(auditedFilters))
                 {
                     auditString.Append("Filters:");
-                    foreach (var pair in FilterValues)
+                    foreach (var pair in auditedFilters)
                     {
                         auditString.AppendFormat(" {0} = {1};", pair.Name, pair.OutputValue == null ? "null" : pair.OutputValue);
                     }
@@ -524,9 +524,8 @@ namespace TorveNor.Design.Report.Service.Comunication
 
             foreach (var reportColumn in reportDefinition.Columns ?? new ReportColumn[0])
             {
-                // This second pass matches by Title, not Id, so a definition column sharing a
-                // title with a merged column is dropped.
-                if (mergedColumns.FirstOrDefault(item => item.Title.Equals(reportColumn.Title)) != null)
+                // This second pass matches by Id, so only definition columns already merged are skipped.
+                if (mergedColumns.FirstOrDefault(item => Equals(item.Id, reportColumn.Id)) != null)
                 {
                     // Column already in the definition via the configuration
                     continue;
