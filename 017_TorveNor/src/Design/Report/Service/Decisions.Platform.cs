@@ -68,7 +68,7 @@ namespace TorveNor.Design.Report.Service{
     public class ForwardCallToRepoViewContextCacheOwnerAttribute : BaseCheckCacheOwnerAttribute
     {
         private const string REPORT_VIEW_CONTEXT_ID = "reportViewContextId";
-        ReportDesignerContextCacheOwnerProvider provider;
+        ReportViewContextCacheOwnerProvider provider;
 
         public ForwardCallToRepoViewContextCacheOwnerAttribute(bool throwErrorWhenOwnerNotFound = true)
         {
@@ -98,7 +98,7 @@ namespace TorveNor.Design.Report.Service{
             {
                 if (provider == null)
                 {
-                    provider = new ReportDesignerContextCacheOwnerProvider();
+                    provider = new ReportViewContextCacheOwnerProvider();
                 }
 
                 return provider;
