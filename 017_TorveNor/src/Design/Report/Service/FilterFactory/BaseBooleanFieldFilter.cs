@@ -114,7 +114,8 @@ namespace TorveNor.Design.Report.Service.FilterFactory
 
         /// <summary>
         /// This is the in-memory version of Apply. Null counts only for IsEmpty, and Equals needs
-        /// both the row value and the filter value to be set.
+        /// both the row value and the filter value to be set, unless "show all data" is on and no
+        /// value is set.
         /// </summary>
         public bool IncludeRow(DataRow row)
         {
@@ -134,7 +135,7 @@ namespace TorveNor.Design.Report.Service.FilterFactory
                     return value != null;
 
                 case BooleanMatchType.Equals:
-                    return value != null && Value != null && (bool)value == Convert.ToBoolean(Value);
+                    return (this.NoFilterValueAllowsAllData == true && Value == null) || (value != null && Value != null && (bool)value == Convert.ToBoolean(Value));
 
                 default:
                     return true;
@@ -156,18 +157,19 @@ namespace TorveNor.Design.Report.Service.FilterFactory
         {
             System.Collections.Specialized.NameValueCollection param = HttpUtility.ParseQueryString(queryString);
 
-            if (param.AllKeys.Contains(Name))
+            string key = param.AllKeys.Contains(Name + ".Value") ? Name + ".Value" : Name;
+            if (param.AllKeys.Contains(key))
             {
-                string v = param[Name];
+                string v = param[key];
                 if (!string.IsNullOrEmpty(v))
                 {
                     if (v.ToLower().Equals(Boolean.TrueString.ToLower()))
                     {
-                        this.Value = (T)Convert.ChangeType(true, typeof(T));
+                        this.Value = (T)Convert.ChangeType(true, Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T));
                     }
                     else if (v.ToLower().Equals(Boolean.FalseString.ToLower()))
                     {
-                        this.Value = (T)Convert.ChangeType(false, typeof(T));
+                        this.Value = (T)Convert.ChangeType(false, Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T));
                     }
                 }
             }
