@@ -428,17 +428,17 @@ namespace TorveNor.Design.Report.Service.FilterFactory
             switch (Operator)
             {
                 case DateTimeMatchType.GreaterThan:
-                    return filtervalue < fieldMax;
+                    return filtervalue.Date < fieldMin;
                 case DateTimeMatchType.GreaterThanOrEqualTo:
-                    return filtervalue <= fieldMin;
+                    return filtervalue.Date <= fieldMin;
                 case DateTimeMatchType.LessThan:
-                    return filtervalue > fieldMin;
+                    return filtervalue.Date > fieldMin;
                 case DateTimeMatchType.LessThanOrEqualTo:
                     return filtervalue >= fieldMin;
                 case DateTimeMatchType.Equals:
                     return filtervalue < fieldMax && filtervalue >= fieldMin;
                 case DateTimeMatchType.DoesNotEqual:
-                    return filtervalue > fieldMin || filtervalue < fieldMin;
+                    return filtervalue.Date > fieldMin || filtervalue.Date < fieldMin;
             }
             return false;
         }
