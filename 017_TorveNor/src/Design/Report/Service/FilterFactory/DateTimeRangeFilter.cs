@@ -336,9 +336,9 @@ namespace TorveNor.Design.Report.Service.FilterFactory {
             var now = DateUtilities.Now();
 
             if(Operator == DateTimeRangeMatchType.BetweenDay) {
-                // Without selected days, BetweenDay here keeps rows before today's midnight minus
-                // Value. Apply instead keeps rows from midnight to midnight plus Value.
-                now = new DateTime(now.Year, now.Month, now.Day) - Value;
+                // Without selected days, BetweenDay keeps rows from today's midnight to midnight
+                // plus Value, as Apply does.
+                now = new DateTime(now.Year, now.Month, now.Day);
             } else if (Operator == DateTimeRangeMatchType.BeforeDays || Operator == DateTimeRangeMatchType.AfterDays) {
                 now = (DateUtilities.Now() - Value);
             } else { 
@@ -349,13 +349,13 @@ namespace TorveNor.Design.Report.Service.FilterFactory {
                 case DateTimeRangeMatchType.BetweenDay:
                     var lower = (DisplayType == DateDisplayType.DateTimePicker ? LowerBoundary : LowerBoundary.Date);
                     var upper = (DisplayType == DateDisplayType.DateTimePicker ? UpperBoundary : UpperBoundary.AddDays(1).AddSeconds(-1));
-                    return IncludeSelectedDays ? cell >= lower && cell <= upper : cell < now;
+                    return IncludeSelectedDays ? cell >= lower && (UpperBoundary == DateTime.MinValue || cell <= upper) : cell >= now && cell <= now + Value;
                 case DateTimeRangeMatchType.OlderThanTimespan:
                     return cell <= now;
                 case DateTimeRangeMatchType.WithinTimespan:
-                    // In memory, Within is a one-sided cutoff, not the two-sided window that Apply
-                    // builds.
-                    return cell < now;
+                    // Within is the two-sided window around now that Apply builds; now already
+                    // holds the lower end here.
+                    return cell >= now && cell <= now + Value + Value;
                 case DateTimeRangeMatchType.BeforeDays:
                     return cell < now;
                 case DateTimeRangeMatchType.YoungerThanTimespan:
