@@ -202,7 +202,9 @@ namespace TorveNor.Design.Report.Service.FilterFactory
                         var filterData = stmt.FillResult(trans.ReadConnection, this.Report.DatabaseDriver.Driver);
                         Guid[] filterTypes = filterData.Tables[0]
                             .AsEnumerable()
-                            .Select(row => row.Field<Guid>(realDBFieldName))
+                            .Select(row => row.Field<Guid?>(realDBFieldName))
+                            .Where(g => g.HasValue)
+                            .Select(g => g.Value)
                             .ToArray();
                         if (filterTypes != null && filterTypes.Count() > 0)
                         {
