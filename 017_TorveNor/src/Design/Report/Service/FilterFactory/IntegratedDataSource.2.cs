@@ -136,12 +136,12 @@ namespace TorveNor.Design.Report.Service.FilterFactory
 
         /// <summary>
         /// Equality compares entity name and folder, not table id. Both sides' Table must resolve,
-        /// or this dereferences null.
+        /// or this returns false.
         /// </summary>
         public override bool Equals(object b)
         {
             IntegratedDataSource rF = b as IntegratedDataSource;
-            return rF != null && object.Equals(Table.EntityName, rF.Table.EntityName) && object.Equals(Table.EntityFolderID, rF.Table.EntityFolderID);
+            return rF != null && Table != null && rF.Table != null && object.Equals(Table.EntityName, rF.Table.EntityName) && object.Equals(Table.EntityFolderID, rF.Table.EntityFolderID);
         }
     }
 }
