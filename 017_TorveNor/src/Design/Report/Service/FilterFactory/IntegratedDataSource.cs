@@ -157,7 +157,7 @@ namespace TorveNor.Design.Report.Service.FilterFactory
 
             // Two sources are treated as equal when their tables share an entity name and folder.
             // The database id and table id are not compared.
-            return (Table != null) && (Equals(Table.EntityName, other.Table.EntityName) &&
+            return (Table != null) && (other.Table != null) && (Equals(Table.EntityName, other.Table.EntityName) &&
                 Equals(Table.EntityFolderID, other.Table.EntityFolderID));
         }
 
