@@ -306,9 +306,10 @@ namespace TorveNor.Design.Report.Service.FilterFactory
         {
             var nvc= HttpUtility.ParseQueryString(queryString);
             
-            if(nvc.AllKeys.Contains(this.Name))
+            string key = nvc.AllKeys.Contains(this.Name + ".Value") ? this.Name + ".Value" : this.Name;
+            if(nvc.AllKeys.Contains(key))
             {
-                string val = nvc[Name];
+                string val = nvc[key];
                 short shortInt;
                 if (typeof(T) == typeof(short) && short.TryParse(val, out shortInt))
                 {
