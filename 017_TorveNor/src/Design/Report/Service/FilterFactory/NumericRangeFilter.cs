@@ -94,11 +94,11 @@ namespace TorveNor.Design.Report.Service.FilterFactory
             if (!FormatUtilities.IsNumber(value.GetType()))
                 return false;
 
-            if (!(value.GetType() is T))
+            if (!(value is T))
             {
                 try
                 {
-                    value = (T)System.Convert.ChangeType(value, typeof(T));
+                    value = (T)System.Convert.ChangeType(value, System.Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T));
                 }
                 catch (System.InvalidCastException)
                 {
@@ -111,6 +111,10 @@ namespace TorveNor.Design.Report.Service.FilterFactory
             var compValue = (System.IComparable)this.Value;
             var rowValue = (System.IComparable) value;
             var toValue = (System.IComparable) this.ToValue;
+
+            // A missing bound keeps every row when the option is on, and no row otherwise, as in Apply.
+            if (compValue == null || toValue == null)
+                return this.NoFilterValueAllowsAllData;
 
             // Inclusive test: Value is less than or equal to the cell, and the cell is less than
             // or equal to ToValue.
