@@ -90,7 +90,7 @@ namespace TorveNor.Design.Report.Service.FilterFactory
                 //create a where set
                 AndWhereSet set = new AndWhereSet(
                     new FieldWhereCondition(name, QueryMatchType.GreaterThanOrEqualTo, min),
-                    new FieldWhereCondition(name, QueryMatchType.LessThanOrEqualTo, max)
+                    new FieldWhereCondition(name, QueryMatchType.LessThan, max)
                 );
 
                 //add the set
@@ -244,15 +244,15 @@ namespace TorveNor.Design.Report.Service.FilterFactory
             switch (op)
             {
                 case SpecifiedDateType.Today:
-                    // Today, Yesterday and Tomorrow give the same midnight here as in MinDateTime,
-                    // so the range is that one instant and not a whole day.
-                    time = time.Date;
+                    // Today, Yesterday and Tomorrow end at the midnight after their day, so the
+                    // range is the whole day.
+                    time = time.Date.AddDays(1);
                     break;
                 case SpecifiedDateType.Yesterday:
-                    time = time.Date.AddDays(-1);
+                    time = time.Date;
                     break;
                 case SpecifiedDateType.Tomorrow:
-                    time = time.Date.AddDays(1);
+                    time = time.Date.AddDays(2);
                     break;
                 case SpecifiedDateType.LastWeek:
                     time = FindFirstDayOfWeek(time);
@@ -318,9 +318,8 @@ namespace TorveNor.Design.Report.Service.FilterFactory
             }else if (value is Date)
             {
                 Date d = (Date)value;
-                // Both bounds are exclusive here, while Apply uses inclusive bounds, so a value on
-                // a bound matches in SQL but not here.
-                return d.Value > MinDateTime(this.Operator) && d.Value < MaxDateTime(this.Operator);
+                // The lower bound is inclusive and the upper bound exclusive, as in Apply.
+                return d.Value >= MinDateTime(this.Operator) && d.Value < MaxDateTime(this.Operator);
             }
             return false;
         }
