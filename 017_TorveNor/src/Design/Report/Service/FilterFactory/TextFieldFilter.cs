@@ -533,9 +533,10 @@ namespace TorveNor.Design.Report.Service.FilterFactory
             // A missing key sets Value to null, so a URL that omits this filter clears any value
             // set before.
             NameValueCollection values = HttpUtility.ParseQueryString(queryString);
-            if (values.AllKeys.Contains(this.Name))
+            string key = values.AllKeys.Contains(this.Name + ".Value") ? this.Name + ".Value" : this.Name;
+            if (values.AllKeys.Contains(key))
             {
-                this.Value = values[this.Name];
+                this.Value = values[key];
             }
             else
             {
