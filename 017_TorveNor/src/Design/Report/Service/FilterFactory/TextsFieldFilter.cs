@@ -260,7 +260,7 @@ namespace TorveNor.Design.Report.Service.FilterFactory
         }
 
         /// <summary>
-        /// In-memory check; a null list keeps every row, and null cells never pass either operator.
+        /// In-memory check; a null list keeps every row, and null cells pass only the "not in list" operator.
         /// </summary>
         public bool IncludeRow(DataRow row)
         {
@@ -276,7 +276,7 @@ namespace TorveNor.Design.Report.Service.FilterFactory
                     return rowValue != null && values.Contains(rowValue, StringComparer.OrdinalIgnoreCase);
 
                 case StringMatchType.DoesNotEqual:
-                    return rowValue != null && !values.Contains(rowValue, StringComparer.OrdinalIgnoreCase);
+                    return rowValue == null || !values.Contains(rowValue, StringComparer.OrdinalIgnoreCase);
             }
 
             return false;
@@ -300,9 +300,10 @@ namespace TorveNor.Design.Report.Service.FilterFactory
         {
             var nvc= HttpUtility.ParseQueryString(queryString);
             
-            if(nvc.AllKeys.Contains(this.Name))
+            string key = nvc.AllKeys.Contains(this.Name + ".Value") ? this.Name + ".Value" : this.Name;
+            if(nvc.AllKeys.Contains(key))
             {
-                Value = ParseQueryString(nvc[this.Name]);
+                Value = ParseQueryString(nvc[key]);
             }
             else
             {
