@@ -67,7 +67,7 @@ namespace TorveNor.Design.Report.Service.Filters.CLCustomReportFilter
                 while (oraDr.Read())
                 {
                     var row = table1.NewRow();
-                    foreach (var field in FieldsToReturn)
+                    foreach (var field in FieldsToReturn ?? new PlaceholderData[0])
                     {
                         if (oraDr[field.DataName] == DBNull.Value)
                         {
