@@ -179,12 +179,17 @@ namespace TorveNor.Design.Report.Service.Filters
             // order decides which table is tagged.
             string keyField = GetKeyFields(statement)[0];
 
+            if (new string[] { activeTag1, activeTag2, activeTag3 }.All(t => string.IsNullOrWhiteSpace(t)))
+            {
+                return;
+            }
+
             CompositeSelectStatement.TableDefinition innerTable = new CompositeSelectStatement.TableDefinition(ORMEntityAttribute.Of(typeof(TagData)).GetTableName(typeof(TagData)), "tags") { AllFields = false };
             statement.JoinList.Add(new CompositeSelectStatement.JoinDefinition(CompositeSelectStatement.JoinType.LeftJoin, innerTable, new AndWhereSet(new FieldWhereCondition(keyField, QueryMatchType.EqualsToOtherField, "tags.object_id") { FieldConverter = new KeyFieldConverter() })));
 
 
-            // Blank slots are dropped. With no tag chosen, only the join is added and no tag
-            // condition applies.
+            // Blank slots are dropped. With no tag chosen, the method has already returned and
+            // neither the join nor a tag condition is added.
             var listOfTags = new string[] { activeTag1, activeTag2, activeTag3 }.Where(t => !string.IsNullOrWhiteSpace(t)).ToArray();
             if (listOfTags.Any())
             {
