@@ -165,6 +165,7 @@ namespace TorveNor.Design.Report.Service
 					if (columnsToRemove.Contains(column.FieldName))
 					{
 						report.RemoveColumn(column);
+						ReportMatrixHelper.InvalidateCachedReportOutput(report);
 					}
 					else
 					{
@@ -249,8 +250,8 @@ namespace TorveNor.Design.Report.Service
 
 				// Returns the merge text only for merge-text fields; any other field type, or a
 				// report that cannot be found, gives an empty string.
-				InlineField inlineField = column.InlineField;
-				if (typeof(MergeTextInlineField).IsAssignableFrom(inlineField.GetType()))
+				InlineField inlineField = column?.InlineField;
+				if (inlineField != null && typeof(MergeTextInlineField).IsAssignableFrom(inlineField.GetType()))
 				{
 					return ((MergeTextInlineField)inlineField).MergeText;
 				}
@@ -316,7 +317,10 @@ namespace TorveNor.Design.Report.Service
 				{
 					column = report.GetColumnById(columnId);
 				}
-				columns.Add(column);
+				if (column != null)
+				{
+					columns.Add(column);
+				}
 			}
 			report.Columns = columns.ToArray();
 			
