@@ -345,7 +345,7 @@ namespace TorveNor.Design.Report.Service
             
             public override int GetHashCode()
             {
-                return base.GetHashCode();
+                return FolderID == null ? 0 : StringComparer.OrdinalIgnoreCase.GetHashCode(FolderID);
             }
         }
 		#endregion
