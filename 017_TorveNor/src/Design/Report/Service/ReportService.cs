@@ -246,8 +246,10 @@ namespace TorveNor.Design.Report.Service
         public void UpdateFilterName(AbstractUserContext userContext, string reportContextId, string filterContextId, string newTitle)
         {
             ReportDefinition report = ReportHelper.GetReport(reportContextId);
-            // This does not check report for null, unlike the other methods, so an unknown report
-            // context id throws here. The tree is cleared even when no filter matches.
+            if (report == null)
+                return;
+            // Like the other methods, an unknown report context id does nothing here. The tree is
+            // cleared even when no filter matches.
             report.ClearTree();           
             IReportFilter filter = null;
             string filterId = ReportHelper.GetFilterIdByContextId(filterContextId);
