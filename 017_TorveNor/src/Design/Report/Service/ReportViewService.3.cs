@@ -596,7 +596,8 @@ namespace TorveNor.Design.Report.Service
                 return null;
 
             ReportViewContext reportViewContext = ReportViewContextStorage.GetById(reportViewContextId);
-            // The context is not checked for null here, unlike the other lookups in this class.
+            if (reportViewContext == null)
+                return null;
             DataTable reportData = ReportHelper.SetupReportViewContextData(reportViewContext, 0);
 
             return ReportHelper.GetTiles(reportViewContext, reportData);
