@@ -231,7 +231,7 @@ namespace TorveNor.Design.Report.Service
 			{
 				// Row values are matched by the column's field name. Definition columns that have
 				// no value in the posted row are skipped.
-				DataPair pair = row.Data.FirstOrDefault(item => item.Name == column.FieldData.Name);
+				DataPair pair = row.Data.FirstOrDefault(item => column.FieldData != null && item.Name == column.FieldData.Name);
 				if (pair != null)
 				{
 					dataPairs.Add(new DataPair
