@@ -89,7 +89,7 @@ namespace TorveNor.Design.Report.Service
                                 // A duplicate name gets "_N" appended. The title is cut so the
                                 // suffix fits, and the comparison ignores case, as the sheet
                                 // lookups do.
-                                workSheetName = string.Format("{0}_{1}",StringUtils.Truncate(workSheetName,maxSheetLengthAllowed - chartNumber.ToString().Length + 1), chartNumber);
+                                workSheetName = string.Format("{0}_{1}",StringUtils.Truncate(workSheetName,maxSheetLengthAllowed - chartNumber.ToString().Length - 1), chartNumber);
                             }
                             workSheetNames.Add(workSheetName);
                             chartSheets.Add(workSheetName, chart);
@@ -445,9 +445,9 @@ namespace TorveNor.Design.Report.Service
                 Aspose.Cells.Range range = BuildTableLayout(startRowIndex, startColumnIndex, cell.CellData, tableTemplate, worksheet);
                 if (tableCellStyle != null && cell.CellData.Length > 0)
                 {
-                    // This range starts at the sheet origin, not at the cell's own start row and
-                    // column.
-                    SetCellRangeBorder(worksheet.Cells.CreateRange(0, 0, range.RowCount - 1, range.ColumnCount - 1), tableTemplate.Style);
+                    // This range starts at the cell's own start row and column and covers its
+                    // whole block.
+                    SetCellRangeBorder(worksheet.Cells.CreateRange(startRowIndex, startColumnIndex, range.RowCount - 1, range.ColumnCount - 1), tableTemplate.Style);
                 }
 
                 cellsOutputInRow += 1;
