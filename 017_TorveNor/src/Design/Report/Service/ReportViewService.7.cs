@@ -84,8 +84,8 @@ namespace TorveNor.Design.Report.Service
             for (int calDayDexOfWeek = 0; calDayDexOfWeek < 7; calDayDexOfWeek++)
             {
                 int calColumnIndex = columnIndex + calDayDexOfWeek * 3;
-                // The header names are rotated by the culture's first day of the week.
-                string dayOfWeekName = dateTimeFormatInfo.DayNames[(calDayDexOfWeek + (int)dateTimeFormatInfo.FirstDayOfWeek) % 7].ToUpper();
+                // The header names start on Sunday to match the grid.
+                string dayOfWeekName = dateTimeFormatInfo.DayNames[calDayDexOfWeek].ToUpper();
                 ExcelUtility.SetValue(worksheet.Cells[rowIndex, calColumnIndex], dayOfWeekName);
 
                 Range dayOfWeekRange = ExcelUtility.CreateRangeFromIndices(worksheet.Cells, rowIndex, calColumnIndex, rowIndex, calColumnIndex + 2);
