@@ -63,6 +63,10 @@ namespace TorveNor.Design.Report.Service.Utils
                         actionContextIdField = field.Name;
                     }
                 }
+                if (actionContextIdField == null)
+                {
+                    return new EntityReportAction[] { };
+                }
                 return new EntityReportAction[] { new EntityReportAction() { EntityID = data[actionContextIdField]?.ToString(), EntityTypeName = Report.ActionContextType } };
             }
             // Without an enabled override naming both type and ID column, rows contribute no
