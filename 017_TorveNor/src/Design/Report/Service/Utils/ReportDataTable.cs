@@ -53,7 +53,7 @@ namespace TorveNor.Design.Report.Service.Utils
                 
                 // For a plain DataRow source, row as ReportDataRow is null, so
                 // PopulateRowProperties would hit a null reference inside.
-                if (newRow is ReportDataRow)
+                if (newRow is ReportDataRow && row is ReportDataRow)
                 {
                     ((ReportDataRow)newRow).PopulateRowProperties(row as ReportDataRow);
                 }
