@@ -139,14 +139,17 @@ namespace TorveNor.Design.Report.Service.Utils
                 return null;
             }
 
+            // The design preview context carries no context id, so keep the model's one then.
+            var contextId = viewContext.ContextId ?? chartArrayModel.ReportContextId;
+
             // Get output (intersection data)
             var output = chartArrayModel.UseMatrixAssource ?
-                            ReportViewService.Instance.ComputeReportViewInfoMatrix(TorveNor.ServiceLayer.Utilities.UserContextHolder.GetCurrent(), viewContext.ContextId) :
+                            ReportViewService.Instance.ComputeReportViewInfoMatrix(TorveNor.ServiceLayer.Utilities.UserContextHolder.GetCurrent(), contextId) :
                             viewContext.ReportAggregationData;
 
             // Writes the resolved context id back into the model, so later calls reuse this
             // context.
-            chartArrayModel.ReportContextId = viewContext.ContextId;
+            chartArrayModel.ReportContextId = contextId;
 
             ChartSource source = null;
 
