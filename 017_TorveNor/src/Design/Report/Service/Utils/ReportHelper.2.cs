@@ -1052,9 +1052,8 @@ namespace TorveNor.Design.Report.Service.Utils
 			foreach (var f in def.Filters)
 			{
 				var handler = f as IReportDataSourceDateHandler;
-				// The first filter that is not a date handler ends the check with true, and that
-				// result is not cached.
-				if (handler == null) return true;
+				// Filters that are not date handlers are skipped.
+				if (handler == null) continue;
 
 				x = !handler.ExcludeFromDateTranslation(fieldName);
 				if (!x)
