@@ -120,7 +120,7 @@ namespace TorveNor.Design.Report.Service.Utils
                                 // The suffix must equal the number of columns already added under
                                 // this field name, so the second use of a field maps to suffix 1,
                                 // the third to 2.
-                                if (reportColumnInfo.Count(item => item.FieldName == rci.FieldName) == index)
+                                if (reportColumnInfo.Count(item => item.ReportColumn?.FieldName == reportColumn.FieldName) == index)
                                 {
                                     rci.FieldName = dataTable.Columns[i].ColumnName;
                                     break;
