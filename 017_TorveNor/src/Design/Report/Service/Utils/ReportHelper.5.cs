@@ -235,9 +235,8 @@ namespace TorveNor.Design.Report.Service.Utils
                 throw new LoggedException("elementregistration is not a report");
             }
 
-            // A failure while loading the configuration data is only logged. The result then
-            // carries a null Buffer, and the loaders return a definition that has names but no
-            // deserialized content.
+            // A failure while loading the configuration data is logged and rethrown, so no
+            // definition without deserialized content is returned or cached.
             byte[] buffer = null;
             try
             {
@@ -246,7 +245,7 @@ namespace TorveNor.Design.Report.Service.Utils
             catch (Exception exc)
             {
                 log.Warn(exc, "Error loading report configuration data");
-                buffer = null;
+                throw;
             }
 
             return new ReportDefinitionInfo()
