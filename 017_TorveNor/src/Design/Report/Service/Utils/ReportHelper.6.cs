@@ -385,9 +385,8 @@ namespace TorveNor.Design.Report.Service.Utils
                 foreach (var item in source.Take<AggregatedValueStorage>(max))
                 {
                     var key = item.Label;
-                    // Duplicate labels among the first max items throw, because Add does not
-                    // replace.
-                    maxResults.Add(key, item);
+                    // Duplicate labels among the first max items replace the earlier entry.
+                    maxResults[key] = item;
 
                     var itemValue = item.Value;
                     if (itemValue < min)
@@ -411,7 +410,7 @@ namespace TorveNor.Design.Report.Service.Utils
                         maxResults.Remove(maxKey);
 
                         // insert this item
-                        maxResults.Add(itemKey, item);
+                        maxResults[itemKey] = item;
 
                         // now recalculate min.  
                         var nextMinItem = maxResults.Values.Aggregate((currentMin, next) => (currentMin == null || next.Value < currentMin.Value ? next : currentMin));
@@ -802,12 +801,11 @@ namespace TorveNor.Design.Report.Service.Utils
                         if (targetKeyIdx < labelKeyIdx)
                         {
                             // When the target precedes the text key, this keeps everything from
-                            // the target key up to the end of the query, less the last labelKeyIdx
-                            // - 1 characters. It does not stop just before the text key. With
+                            // the target key up to the separator just before the text key. With
                             // "target=a&text=b", the target key sits at 0 and the text key at 9.
                             // The call takes 8 characters, "target=a", and the key prefix is then
                             // removed.
-                            targetKeyValue = query.Substring(targetKeyIdx, labelKeyIdx - 1);
+                            targetKeyValue = query.Substring(targetKeyIdx, labelKeyIdx - targetKeyIdx - 1);
                         }
                         else
                         {
@@ -821,10 +819,9 @@ namespace TorveNor.Design.Report.Service.Utils
                         string labelKeyValue = null;
                         if (labelKeyIdx < targetKeyIdx)
                         {
-                            // The length argument here counts from the start of the query and not
-                            // from the label key. It therefore ends before the target key only
-                            // when the label key starts at index 0.
-                            labelKeyValue = query.Substring(labelKeyIdx, targetKeyIdx - 1);
+                            // The length argument here counts from the label key, so the value
+                            // ends at the separator just before the target key.
+                            labelKeyValue = query.Substring(labelKeyIdx, targetKeyIdx - labelKeyIdx - 1);
                         }
                         else
                         {
