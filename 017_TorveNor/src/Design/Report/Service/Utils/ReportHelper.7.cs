@@ -133,7 +133,8 @@ namespace TorveNor.Design.Report.Service.Utils
         internal static Dictionary<string, object> ConvertReportRowToDictionary(HierarchicalViewRow row, ReportViewContext context, bool isInDesignMode)
         {
             Dictionary<string, object> dictionary = ConvertReportRowToDictionary((ReportRow)row, context, isInDesignMode);
-            dictionary["__isLeaf__"] = row.IsLeaf;
+            if (dictionary != null)
+                dictionary["__isLeaf__"] = row.IsLeaf;
 
             return dictionary;
         }
@@ -336,10 +337,10 @@ namespace TorveNor.Design.Report.Service.Utils
 
                             // Parameters match by name and by string form of the value. If several
                             // rows match, the last one wins.
-                            if (selectionParams != null && selectionParams.Any(s => s.OutputValue != null && s.Name == selectionParameter.Name && s.OutputValue.ToString() == selectionParameter.OutputValue.ToString()))
+                            if (selectionParams != null && selectionParams.Any(s => s.OutputValue != null && s.Name == selectionParameter.Name && s.OutputValue.ToString() == selectionParameter.OutputValue?.ToString()))
                             {
-                                // A selection parameter with a null OutputValue throws here once
-                                // the caller passes selectionParams.
+                                // A selection parameter with a null OutputValue does not match
+                                // any of the caller's selectionParams.
                                 returnValue.SelectedRowIndex = count - 1;
                             }
                         }
