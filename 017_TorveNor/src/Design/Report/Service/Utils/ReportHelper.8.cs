@@ -399,6 +399,10 @@ namespace TorveNor.Design.Report.Service.Utils {
 
                     // Zero means no limit. GetRange then never reaches its count and reads to the
                     // end.
+                    if (limitRows == 0)
+                    {
+                        limitRows = null;
+                    }
                     int numRows = limitRows.HasValue ? limitRows.Value : 0;
                     int startModifier = 1;
 
