@@ -518,7 +518,7 @@ namespace TorveNor.Design.Report.Service.Utils
                         DataPair pair = (row.Data ?? new DataPair[0]).FirstOrDefault(dp => dp.Name.Equals(column.FieldName, StringComparison.OrdinalIgnoreCase));
                         if (pair != null)
                         {
-                            buildingText.AppendFormat("<span style=\"font-weight:bold\">{0}: </span>", column.Title);
+                            buildingText.AppendFormat("<span style=\"font-weight:bold\">{0}: </span>", System.Net.WebUtility.HtmlEncode(column.Title));
                             object value = pair.OutputValue;
                             if (value != null)
                             {
@@ -532,7 +532,7 @@ namespace TorveNor.Design.Report.Service.Utils
                                 }
                             }
 
-                            buildingText.AppendFormat("<span>{0}</span>", value);
+                            buildingText.AppendFormat("<span>{0}</span>", System.Net.WebUtility.HtmlEncode(Convert.ToString(value)));
 
                             buildingText.Append("<br />");
                         }
