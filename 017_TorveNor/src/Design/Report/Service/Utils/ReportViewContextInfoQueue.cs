@@ -109,10 +109,10 @@ namespace TorveNor.Design.Report.Service.Utils
                 }
 
 
-                if (this.queue.Count == this.queueLimit)
+                while (this.queue.Count >= this.queueLimit)
                 {
                     QueueStorage removed;
-                    this.queue.TryDequeue(out removed);
+                    if (!this.queue.TryDequeue(out removed)) break;
                 }
                 this.queue.Enqueue(new QueueStorage() { Id = entry.ContextId, Data = entry });
                 operation = ReportViewContextInfoQueueOperation.Update;
