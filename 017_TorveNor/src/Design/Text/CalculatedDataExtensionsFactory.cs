@@ -8,16 +8,24 @@ namespace TorveNor.Design.Text
 {
     public static class CalculatedDataExtensionsFactory
     {
-        private static Dictionary<string, Type> calcDataFieldExtensionTypes;
+        private static volatile Dictionary<string, Type> calcDataFieldExtensionTypes;
+
+        private static readonly object loadLock = new object();
 
         public static Dictionary<string, Type> CalculatedDataExtensionTypes
         {
             get
             {
-                // Lazy load without locking; concurrent first calls may each build the dictionary.
+                // Lazy load under a lock; the dictionary is published only once fully built.
                 if (calcDataFieldExtensionTypes == null)
                 {
-                    LoadFieldExtensionTypes();
+                    lock (loadLock)
+                    {
+                        if (calcDataFieldExtensionTypes == null)
+                        {
+                            LoadFieldExtensionTypes();
+                        }
+                    }
                 }
                 return calcDataFieldExtensionTypes;
             }
@@ -25,7 +33,7 @@ namespace TorveNor.Design.Text
 
         private static void LoadFieldExtensionTypes()
         {
-            calcDataFieldExtensionTypes = new Dictionary<string, Type>();
+            var types = new Dictionary<string, Type>();
 
             foreach (var itemType in TypeUtilities.FindAllPublicTypes(typeof(AbstractMergeFieldExtension), true, false))
             {
@@ -42,8 +50,10 @@ namespace TorveNor.Design.Text
                     throw new LoggedException(string.Format("Field extension of type '{0}' could not be instantiated", itemType.FullName));
                 }
                 // Keyed by display name; two extensions with the same Name make Add throw.
-                calcDataFieldExtensionTypes.Add(newField.Name, itemType);
+                types.Add(newField.Name, itemType);
             }
+
+            calcDataFieldExtensionTypes = types;
         }
 
         /// <summary>
