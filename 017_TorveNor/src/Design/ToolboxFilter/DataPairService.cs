@@ -198,9 +198,9 @@ namespace TorveNor.Design.ToolboxFilter
             {
                 if (lookupSubName != null)
                 {
-                    // Prefix match on "list.sub", so sub name "a" also matches entries under "ab";
+                    // Prefix match on "list.sub.", so only entries under this exact sub name match;
                     // the item name is the last dot segment.
-                    foreach (var pair in value.Where(v => v.Name.StartsWith(lookupName + "." + lookupSubName)))
+                    foreach (var pair in value.Where(v => v.Name.StartsWith(lookupName + "." + lookupSubName + ".")))
                     {
                         if(pair.OutputValue != null) list.Add(new DataDescription(pair.OutputValue.GetType()?.GetInnerType(), pair.Name.Split('.').Last(), pair.OutputValue is Array));
                     }
