@@ -139,9 +139,9 @@ namespace TorveNor.Design.ToolboxFilter
 
         internal override object GetValue(object source, string member, bool throwError = true)
         {
-            // Members the wrapped factory can write are read directly; anything else is treated as
+            // Members the wrapped factory can read are read directly; anything else is treated as
             // an extension output.
-            if ((original.GetDescriptions(DataDescriptionType.Write) ?? new DataDescription[0]).FirstOrDefault(dd => dd.Name == member) != null)
+            if ((original.GetDescriptions(DataDescriptionType.Read) ?? new DataDescription[0]).FirstOrDefault(dd => dd.Name == member) != null)
             {
                 return original.GetValue(source, member, throwError);
             }
