@@ -80,8 +80,9 @@ namespace TorveNor.Design.ToolboxFilter
         }
 
         /// <summary>
-        /// Unlike the base ids, this property has no DataMember attribute.
+        /// Like the base ids, this property has a DataMember attribute.
         /// </summary>
+        [DataMember]
         public string FlowStepId
         {
             get { return flowStepId; }
