@@ -89,8 +89,8 @@ namespace TorveNor.Design.ToolboxFilter
                     new DataPair("FlowEditSessionId", actualSessionId),
                     new DataPair("FlowId", flowConfig.Id),
                     new DataPair("FlowStepId", flowStepId),
-                    new DataPair(NAME, new FlowDataHolder(flowConfig.Id, sessionId)),
-                    new DataPair("FlowStep", new FlowStepDataHolder(flowConfig.Id, sessionId, flowStepId))
+                    new DataPair(NAME, new FlowDataHolder(flowConfig.Id, actualSessionId)),
+                    new DataPair("FlowStep", new FlowStepDataHolder(flowConfig.Id, actualSessionId, flowStepId))
                 };
                 return dataPairs;
             }
@@ -163,9 +163,8 @@ namespace TorveNor.Design.ToolboxFilter
                 new DataDescription(typeof(FlowStepDataHolder), "ToStep"),
                 new DataDescription(typeof(string), "FromStepPath")
             }).ToArray();
-            // FirstOrDefault returns null when no input is named "FlowStepData", and setting Name
-            // then throws; the base declaration names its step input "FlowStep".
-            dataDescriptions.FirstOrDefault(d => d.Name == "FlowStepData").Name = "FromStep";
+            // Renames the step input that the base declaration names "FlowStep" to "FromStep".
+            dataDescriptions.FirstOrDefault(d => d.Name == "FlowStep").Name = "FromStep";
 
             return dataDescriptions;
         }
