@@ -246,7 +246,8 @@ namespace TorveNor.Design.WebHooks
             StringBuilder builder = new StringBuilder();
             builder.Append("<pre>");
 
-            using (JsonWriter writer = new JsonTextWriter(new StringWriter(builder)))
+            StringBuilder json = new StringBuilder();
+            using (JsonWriter writer = new JsonTextWriter(new StringWriter(json)))
             {
                 writer.Formatting = Formatting.Indented;
 
@@ -264,6 +265,7 @@ namespace TorveNor.Design.WebHooks
 
                 writer.WriteEndObject();
             }
+            builder.Append(System.Net.WebUtility.HtmlEncode(json.ToString()));
             builder.Append("</pre>");
             return builder.ToString();
         }
