@@ -214,6 +214,7 @@ namespace TorveNor.Design.WebHooks
             using (JsonWriter writer = new JsonTextWriter(new StringWriter(stringBuilder)))
             {
                 writer.Formatting = Formatting.Indented;
+                writer.StringEscapeHandling = StringEscapeHandling.EscapeHtml;
                 writer.WriteStartObject();
                 this.WriteDataFormat(writer);
                 writer.WriteEndObject();
