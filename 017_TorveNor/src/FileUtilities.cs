@@ -442,6 +442,8 @@ namespace TorveNor {
                     stream = new FileStream(fileName, FileMode.CreateNew, FileAccess.ReadWrite, FileShare.None);
 
                 } catch (IOException) { // occurs if you gen files faster than ms, off chance but occoured once, making self resolving
+                    if (!File.Exists(fileName))
+                        throw;
                     continue;
                 }
                 break;
