@@ -155,12 +155,12 @@ namespace TorveNor.Hubs
                         // Calls for this session that arrive during the 100 ms wait are skipped.
                         // What GetAllEvents returns after the wait is what gets sent.
                         await Task.Delay(100);
-                        // Only the first matching connection gets the events. With no match, the
-                        // default pair has a null Key, which the check below rejects.
-                        var pair = sessionIdsDict.FirstOrDefault(item => item.Value == clientEventSession.ClientEventsSessionId);
-                        if (clientEventSession.HasEvents() && !string.IsNullOrEmpty(pair.Key))
+                        // Every matching connection gets the events. With no match, the check
+                        // below skips the send.
+                        var connectionIds = sessionIdsDict.Where(item => item.Value == clientEventSession.ClientEventsSessionId).Select(item => item.Key).ToArray();
+                        if (clientEventSession.HasEvents() && connectionIds.Length > 0)
                         {
-                            ClientsInternal?.Client(pair.Key).SendAsync("publishEvents", clientEventSession.GetAllEvents());
+                            ClientsInternal?.Clients(connectionIds).SendAsync("publishEvents", clientEventSession.GetAllEvents());
                         }
                     }
                     finally
