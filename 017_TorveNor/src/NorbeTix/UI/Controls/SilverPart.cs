@@ -382,9 +382,8 @@ namespace NorbeTix.UI.Controls
             set
             {
                 this.designerRequestedHeight = value;
-                // Comparing with NaN using != is always true, so every value, NaN included, is
-                // passed on to the base height.
-                if (this.designerRequestedHeight != double.NaN)
+                // NaN means not set, so only a real value is passed on to the base height.
+                if (!double.IsNaN(this.designerRequestedHeight))
                 {
                     base.RequestedHeight = this.designerRequestedHeight;
                 }
@@ -406,9 +405,8 @@ namespace NorbeTix.UI.Controls
             {
                 this.designerRequestedMaxHeight = value;
 
-                // Tests the height field, not the maximum, and NaN != is always true, so the
-                // maximum is always passed on.
-                if (this.designerRequestedHeight != double.NaN)
+                // NaN means not set, so only a real maximum is passed on.
+                if (!double.IsNaN(this.designerRequestedMaxHeight))
                 {
                     this.RequestedMaxHeight = this.designerRequestedMaxHeight;
                 }
@@ -430,7 +428,7 @@ namespace NorbeTix.UI.Controls
             {
                 this.designerRequestedMinHeight = value;
 
-                if (this.designerRequestedMinHeight != double.NaN)
+                if (!double.IsNaN(this.designerRequestedMinHeight))
                 {
                     this.RequestedMinHeight = this.designerRequestedMinHeight;
                 }
