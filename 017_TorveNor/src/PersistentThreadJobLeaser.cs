@@ -28,15 +28,15 @@ namespace TorveNor
                 Array.ForEach(ThreadJobService.AllJobs.OfType<IPersistentThreadJob>().ToArray(),
                     (j) =>
                     {
-                        // Renews for 2 minutes, the same as the rerun interval, so each lease is
-                        // extended just as it would run out.
+                        // Renews for 2 minutes, twice the rerun interval, so each lease is
+                        // extended well before it runs out.
                         orm.RenewLease(j.LeaseId, "PersistentJob", TimeSpan.FromMinutes(2));
                     }
                 );
             }
             finally
             {
-                ThreadJobService.AddToPriorityQueue(DateUtilities.Now().AddMinutes(2), this);
+                ThreadJobService.AddToPriorityQueue(DateUtilities.Now().AddMinutes(1), this);
             }
         }
 
