@@ -195,9 +195,9 @@ namespace TorveNor.ProjectConversion
                             }
                         }
                     }
-                    else
+                    else if (additionalInputData != null)
                     {
-                        // Throws when the step has no single extra input, since
+                        // Skipped when the step has no single extra input, since
                         // additionalInputData is then null.
                         ruleVerbStep.AddInputMapping(new NullInputMapping()
                         {
