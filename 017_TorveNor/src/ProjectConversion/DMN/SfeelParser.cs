@@ -155,7 +155,7 @@ namespace TorveNor.ProjectConversion.DMN
                         
                         // The order is high bound, low bound, then the boundary flag name:
                         // "[1..10)" gives {"10", "1", "Low"}.
-                        return CreateRuleInCell(inputTypeName, "Between", null, null, new []{ boundaries[1], boundaries[0], includeBoundary.ToString()});
+                        return CreateRuleInCell(inputTypeName, "Between", null, null, new []{ boundaries[1], boundaries[0], includeBoundary.ToString()}, isNegated);
                     }
 
                     throw new DmnParserException("Wrong S-FEEL range " + part);
