@@ -26,7 +26,7 @@ namespace TorveNor
                 char c = Convert.ToChar(RandomNumberGenerator.GetInt32(33, 90));
                 if (ExcludeSpecialCharecters)
                 {
-                    while (Char.IsSymbol(c))
+                    while (Char.IsSymbol(c) || Char.IsPunctuation(c))
                     {
                        // generate again, in off case of special charector gets generated again
                         c = Convert.ToChar(RandomNumberGenerator.GetInt32(33, 90));
