@@ -411,12 +411,12 @@ namespace RenroNix
                 @"maximum scripts execution timeout in minutes = {0}",
                 Settings.GetSettings().InstallScriptsMaxTimeOutInMinutes);
             string output = null;
+            System.Threading.Tasks.Task<string> outputReader = null;
             try
             {
-                // Read fully before WaitForExit: if the child fills the pipe buffer while we wait,
-                // both sides block. This read returns only when the process closes stdout, so the
-                // timeout below only starts counting after that.
-                output = process.StandardOutput.ReadToEnd();
+                // Read in the background during WaitForExit: if the child fills the pipe buffer while
+                // we wait, both sides block. The timeout below is not held up by this read.
+                outputReader = process.StandardOutput.ReadToEndAsync();
             }
             catch (Exception exception)
             {
@@ -442,6 +442,16 @@ namespace RenroNix
                 throw new LoggedException(
                     @"error running cli host with arguments " + arguments,
                     exception);
+            }
+            try
+            {
+                output = outputReader?.Result;
+            }
+            catch (Exception exception)
+            {
+                log.Error(
+                    exception,
+                    @"CLI Host: error reading 'Standard Output Stream'");
             }
             // Reached only after a successful wait, so ExitCode is available.
             if (process.ExitCode != 0)
