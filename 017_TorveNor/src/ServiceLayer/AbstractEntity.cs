@@ -827,7 +827,7 @@ namespace TorveNor.ServiceLayer
                 Array.ForEach(listeners, l => l.Process(this));
             }
 
-            if (UserContextHolder.GetRootUserContext().ClientEventSessionId != null && ArrayUtilities.IsNotEmpty(ModuleResourceDependency.GetDependenciesToObject(this.GetType().FullName, this.GetPrimaryKeyValue(false))))
+            if (UserContextHolder.GetRootUserContext()?.ClientEventSessionId != null && ArrayUtilities.IsNotEmpty(ModuleResourceDependency.GetDependenciesToObject(this.GetType().FullName, this.GetPrimaryKeyValue(false))))
             {
                 NotificationService.Instance.SendPopupNotificationToAccount(
                     UserContextHolder.GetRootUserContext(),
