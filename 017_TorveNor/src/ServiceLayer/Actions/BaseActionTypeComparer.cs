@@ -37,12 +37,11 @@ namespace TorveNor.ServiceLayer.Actions
 		}
 
 		/// <summary>
-		/// Uses the object's own hash, so two actions this comparer calls equal can hash
-		/// differently and fail to merge in hashed collections.
+		/// Hashes on name and category, which any two actions this comparer calls equal share.
 		/// </summary>
 		public int GetHashCode(BaseActionType obj)
 		{
-			return obj.GetHashCode();
+			return Tuple.Create(obj.Name, obj.Category).GetHashCode();
 		}
 	}
 }
