@@ -19,6 +19,7 @@ namespace TorveNor.ServiceLayer.Actions.Common
             ActionFavorite af = new ActionFavorite();
             af.ActionCategory = category;
             af.ActionName = name;
+            af.OverrideName = newName;
             // The full runtime type name is the key that ProcessActionForFavorite matches on, so a
             // favorite made on a subclass never applies to its base type, and the reverse holds as
             // well.
@@ -102,7 +103,7 @@ namespace TorveNor.ServiceLayer.Actions.Common
             {
                 foreach (ActionFavorite ac in afAll)
                 {
-                    if (string.IsNullOrEmpty(ac.SubType))
+                    if (!string.IsNullOrEmpty(ac.SubType))
                     {
                         if (entity is Folder)
                         {
@@ -118,7 +119,7 @@ namespace TorveNor.ServiceLayer.Actions.Common
                         else if (entity is ElementRegistration)
                         {
                             ElementRegistration r = (entity as ElementRegistration);
-                            if (string.IsNullOrEmpty(r.BehaviorType))
+                            if (!string.IsNullOrEmpty(r.BehaviorType))
                             {
                                 if (ac.SubType == r.BehaviorType)
                                 {
@@ -228,7 +229,7 @@ namespace TorveNor.ServiceLayer.Actions.Common
                         else if (entity is ElementRegistration)
                         {
                             ElementRegistration r = (entity as ElementRegistration);
-                            if (string.IsNullOrEmpty(r.BehaviorType))
+                            if (!string.IsNullOrEmpty(r.BehaviorType))
                             {
                                 if (ac.SubType == r.BehaviorType)
                                 {
@@ -295,7 +296,6 @@ namespace TorveNor.ServiceLayer.Actions.Common
             if (!string.IsNullOrEmpty(ac.OverrideName))
             {
                 action.Name = ac.OverrideName;
-                ac.ActionCategory = null;
             }
         }
     }
