@@ -41,7 +41,7 @@ namespace TorveNor.ServiceLayer.Actions.Common
             this.MvcActionHandler = new MvcActionHandler("EditEntityActionHandler", true);
             // Keyed on the full type name, so editors for different entity types keep separate
             // sizes.
-            this.PersistWindowSizeKey = "edit" + forType.FullName;
+            this.PersistWindowSizeKey = "edit" + (forType != null ? forType.FullName : null);
         }
 
         #endregion Constructors
