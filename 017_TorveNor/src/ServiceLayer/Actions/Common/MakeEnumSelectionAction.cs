@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Runtime.Serialization;
 
 namespace TorveNor.ServiceLayer.Actions.Common
@@ -16,11 +17,11 @@ namespace TorveNor.ServiceLayer.Actions.Common
 
 
 		/// <summary>
-		/// Enum.GetValues throws when enumType is not an enum type, and the cast to Enum[] relies
-		/// on it returning boxed values of that type.
+		/// Enum.GetValues throws when enumType is not an enum type, and each returned value is
+		/// taken as a boxed Enum of that type.
 		/// </summary>
 		public MakeEnumSelectionAction(string name, string description, string category, Type enumType, InvokeServiceParamMethod<Enum> serviceParamMethod, MakeSelectionType selectionType, string title, string label, string processButtonText, Enum currentSelection)
-			: base(name, description, category, serviceParamMethod, selectionType, title, label, processButtonText, currentSelection, (Enum[])Enum.GetValues(enumType))
+			: base(name, description, category, serviceParamMethod, selectionType, title, label, processButtonText, currentSelection, Enum.GetValues(enumType).Cast<Enum>().ToArray())
 		{
 			this.SilverLightActionHandler = Handlers.SilverLightActionHandler.GetDefaultTypeAssemblyQualifiedName("MakeEnumSelectionActionHandler");
 		}
