@@ -61,14 +61,13 @@ namespace TorveNor.ServiceLayer.Actions.Common
 		}
 
 		/// <summary>
-		/// An id found in the items map is a known choice and goes through the base processing; any
-		/// other id is passed raw to the service method as a typed-in value.
+		/// An id found in the items map is a known choice and goes through the base processing; when
+		/// AllowOther is true, any other id is passed raw to the service method as a typed-in value.
 		/// </summary>
 		public override void Process(AbstractUserContext context, string entityID, string idOfSelection)
 		{
-			// This branch does not check AllowOther, so unknown ids reach the service method even
-			// when AllowOther is false.
-			if (this.items.ContainsKey(idOfSelection))
+			// Unknown ids reach the service method directly only when AllowOther is true.
+			if (this.items.ContainsKey(idOfSelection) || !this.allowOther)
 			{
 				base.Process(context, entityID, idOfSelection);
 			}
