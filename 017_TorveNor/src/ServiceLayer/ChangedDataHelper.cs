@@ -27,7 +27,9 @@ namespace TorveNor.ServiceLayer
         public static bool IsChanged(this IChangedEntity entity, string fieldName)
         {
             var changes = entity.GetChanges();
-            // Unlike the other overloads, this one does not check GetChanges for null.
+            // Like the other overloads, this one checks GetChanges for null.
+            if (changes == null)
+                return false;
             foreach (var change in changes)
             {
                 if (change.FieldName == fieldName)
