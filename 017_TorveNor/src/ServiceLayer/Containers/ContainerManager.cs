@@ -113,11 +113,9 @@ namespace TorveNor.ServiceLayer.Containers
                 {
                     using (var reader = new StreamReader(remoteStream))
                     {
-                        var response = JsonConvert.DeserializeAnonymousType(reader.ReadToEnd(), prototype);
-                        // An anonymous prototype type never implements IDictionary, so this check
-                        // only matches when T is a dictionary type; with the prototypes used here
-                        // an "Error" member is dropped and not raised.
-                        if (response is IDictionary<string, object> dict && dict.ContainsKey("Error"))
+                        var body = reader.ReadToEnd();
+                        var response = JsonConvert.DeserializeAnonymousType(body, prototype);
+                        if (JsonConvert.DeserializeObject<Dictionary<string, object>>(body) is IDictionary<string, object> dict && dict.ContainsKey("Error"))
                             throw new InvalidOperationException($"{dict["Error"]}");
                         return response;
                     }
@@ -150,8 +148,9 @@ namespace TorveNor.ServiceLayer.Containers
                 {
                     using (var reader = new StreamReader(remoteStream))
                     {
-                        var response = JsonConvert.DeserializeAnonymousType(reader.ReadToEnd(), prototype);
-                        if (response is IDictionary<string, object> dict && dict.ContainsKey("Error"))
+                        var body = reader.ReadToEnd();
+                        var response = JsonConvert.DeserializeAnonymousType(body, prototype);
+                        if (JsonConvert.DeserializeObject<Dictionary<string, object>>(body) is IDictionary<string, object> dict && dict.ContainsKey("Error"))
                             throw new InvalidOperationException($"{dict["Error"]}");
                         return response;
                     }
