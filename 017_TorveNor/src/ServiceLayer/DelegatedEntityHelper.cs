@@ -115,7 +115,7 @@ namespace TorveNor.ServiceLayer
                     $"{currentPath.FullName}{Path.DirectorySeparatorChar}System.Runtime.dll",
                 }.Select(t => MetadataReference.CreateFromFile(t)).ToArray();
 
-                var compilation = CSharpCompilation.Create($"{name}.dll").WithOptions(coreOptions).AddReferences(references).AddSyntaxTrees(new[] { tree });
+                var compilation = CSharpCompilation.Create($"{name}_{Guid.NewGuid():N}.dll").WithOptions(coreOptions).AddReferences(references).AddSyntaxTrees(new[] { tree });
                 using (Stream stream = new MemoryStream())
                 {
                     var compileResult = compilation.Emit(stream);
