@@ -758,36 +758,54 @@ namespace TorveNor.ServiceLayer
         }
 
         ManualResetEvent waitHandle;
+        private readonly object waitLock = new object();
 
         internal void Wait(TimeSpan time)
         {
             // Each Wait makes a new handle that starts unset, so a StopWait before Wait is lost
             // and Wait then runs for the full time.
-            waitHandle = new ManualResetEvent(false);
+            ManualResetEvent handle = new ManualResetEvent(false);
+            lock (waitLock)
+            {
+                waitHandle = handle;
+            }
             // Returns either when StopWait sets the handle or when the time runs out; it does not
             // say which.
-            waitHandle.WaitOne(time);
+            handle.WaitOne(time);
+            lock (waitLock)
+            {
+                if (waitHandle == handle)
+                {
+                    waitHandle = null;
+                }
+            }
+            handle.Close();
         }
 
         internal void StopWait()
         {
-            // StopWait sets, closes and clears the handle, so calling it twice, or after Dispose,
+            // StopWait sets and clears the handle, so calling it twice, or after Dispose,
             // does nothing.
-            if (waitHandle != null)
+            lock (waitLock)
             {
-                waitHandle.Set();
-                waitHandle.Close();
-                waitHandle = null;
+                if (waitHandle != null)
+                {
+                    waitHandle.Set();
+                    waitHandle = null;
+                }
             }
         }
 
         public void Dispose()
         {
             // Dispose closes the handle without setting it.
-            if (waitHandle != null)
+            lock (waitLock)
             {
-                waitHandle.Close();
-                waitHandle = null;
+                if (waitHandle != null)
+                {
+                    waitHandle.Close();
+                    waitHandle = null;
+                }
             }
         }
     }
