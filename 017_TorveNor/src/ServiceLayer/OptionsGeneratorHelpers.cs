@@ -79,7 +79,7 @@ namespace TorveNor.ServiceLayer
                 // declaration is generated too.
                 if (type.BaseType != null && type.BaseType != typeof(object) && type.BaseType != typeof(System.Enum) && !type.BaseType.Namespace.StartsWith("System", StringComparison.OrdinalIgnoreCase))
                 {
-                    currentString.Append(" extends " + GetNameSpace(type.BaseType.Namespace) + "." + GetTypeName(type.BaseType) + (appendOption ? "Options" : string.Empty));
+                    currentString.Append(" extends " + GetPropertyFullTypeName(type.BaseType));
                     CheckAndAddTypeInMissingList(type.BaseType);
                 }
 
