@@ -11,11 +11,15 @@ namespace TorveNor.ServiceLayer.Services.APIService
         private static Log LOG = new Log("View Integration");
         public static object GetDefaultValue(Type t, bool populateWithSampleData = true)
         {
+            return GetDefaultValue(t, populateWithSampleData, null);
+        }
+        private static object GetDefaultValue(Type t, bool populateWithSampleData, Dictionary<Type, object> sampleObjectsDicts)
+        {
             if (t.IsArray)
             {
                 Array array = Array.CreateInstance(t.GetElementType(), 2);
-                array.SetValue(GetDefaultValue(t.GetElementType(), true), 0);
-                array.SetValue(GetDefaultValue(t.GetElementType(), true), 1);
+                array.SetValue(GetDefaultValue(t.GetElementType(), true, sampleObjectsDicts), 0);
+                array.SetValue(GetDefaultValue(t.GetElementType(), true, sampleObjectsDicts), 1);
                 return array;
             }
             else
@@ -48,10 +52,19 @@ namespace TorveNor.ServiceLayer.Services.APIService
                 }
                 if (!t.IsAbstract && !t.IsInterface && !t.ContainsGenericParameters)
                 {
+                    if (sampleObjectsDicts != null && sampleObjectsDicts.ContainsKey(t))
+                    {
+                        return sampleObjectsDicts[t];
+                    }
                     object result = Activator.CreateInstance(t);
                     if (populateWithSampleData)
                     {
-                        PopulateSampleObject(result, null);
+                        if (sampleObjectsDicts == null)
+                        {
+                            sampleObjectsDicts = new Dictionary<Type, object>();
+                        }
+                        sampleObjectsDicts[t] = result;
+                        PopulateSampleObject(result, sampleObjectsDicts);
                     }
                     return result;
                 }
@@ -92,7 +105,7 @@ namespace TorveNor.ServiceLayer.Services.APIService
                         }
                         else
                         {
-                            object defaultValue = GetDefaultValue(propertyInfo.PropertyType, true);
+                            object defaultValue = GetDefaultValue(propertyInfo.PropertyType, true, sampleObjectsDicts);
                             propertyInfo.SetValue(sampleObject, defaultValue);
                         }
                     }
