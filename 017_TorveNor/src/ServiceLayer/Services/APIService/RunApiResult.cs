@@ -290,7 +290,10 @@ namespace TorveNor.ServiceLayer.Services.APIService
                             }
                             else
                             {
-                                value = Convert.ChangeType(queryParamPair.OutputValue, type);
+                                Type targetType = Nullable.GetUnderlyingType(type) ?? type;
+                                value = targetType.IsEnum
+                                    ? Enum.Parse(targetType, Convert.ToString(queryParamPair.OutputValue, CultureInfo.InvariantCulture))
+                                    : Convert.ChangeType(queryParamPair.OutputValue, targetType);
                             }
                             methodParameters.Add(new Tuple<String, Object>(parameterName, value));
                         }
