@@ -175,22 +175,19 @@ namespace TorveNor.ServiceLayer.Services.Accounts.ActiveDirectory
             }
             string raw = dst.ToString();
 
-            // A single searcher is created on first use and reused across calls until
-            // CleanCachedSearcher disposes it. It is built from whichever server made the first
-            // call.
-            if (GROUP_SEARCHER == null)
+            // A searcher is created for each call from the calling server and disposed afterwards.
+            using (DirectorySearcher searcher = server.GetSearcher(null, true))
             {
-                GROUP_SEARCHER = server.GetSearcher(null, true);
-                GROUP_SEARCHER.Filter = "(&(objectClass=group))";
-            }
+                searcher.Filter = "(&(objectClass=group))";
 
-            // raw is never null here, so the objectGuid filter always replaces the default filter.
-            if(raw != null)
-            {
-                GROUP_SEARCHER.Filter = "(&(objectClass=group)(objectGuid=" + raw + "))";
-            }
+                // raw is never null here, so the objectGuid filter always replaces the default filter.
+                if(raw != null)
+                {
+                    searcher.Filter = "(&(objectClass=group)(objectGuid=" + raw + "))";
+                }
 
-            SearchGroupAndReturnInternal(result, GROUP_SEARCHER, false);
+                SearchGroupAndReturnInternal(result, searcher, false);
+            }
 
             return result;
         }
@@ -324,9 +321,9 @@ namespace TorveNor.ServiceLayer.Services.Accounts.ActiveDirectory
             {
                 searcher.SearchScope = SearchScope.Subtree;
                 searcher.Filter = string.Format("(&(objectClass=user)(objectSID={0}))", sid);
-                // FindOne returns null when nothing matches, so a user that does not exist makes
-                // this line throw.
-                return new ActiveDirectoryMember(searcher.FindOne().Properties, server);
+                // FindOne returns null when nothing matches, and null is then returned.
+                SearchResult found = searcher.FindOne();
+                return found == null ? null : new ActiveDirectoryMember(found.Properties, server);
             }
         }
 
@@ -409,6 +406,7 @@ namespace TorveNor.ServiceLayer.Services.Accounts.ActiveDirectory
                 {
                     LogConstants.LDAP.Warn("AD/LDAP failure looking up users that belong to group {0}, enable debug logging for details.", group.Name);
                     LogConstants.LDAP.Debug(ex);
+                    throw;
                 }
             }
             return result;
@@ -467,9 +465,9 @@ namespace TorveNor.ServiceLayer.Services.Accounts.ActiveDirectory
             }
             catch (Exception e)
             {
-                // On failure the caller gets whatever was collected before the exception, which
-                // may be an empty array.
+                // On failure the error is logged and passed on to the caller.
                 LogConstants.LDAP.Error(e, "Exception getting SAM account name");
+                throw;
             }
             return results.ToArray();
         }
