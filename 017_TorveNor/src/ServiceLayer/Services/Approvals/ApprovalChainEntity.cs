@@ -176,10 +176,12 @@ namespace TorveNor.ServiceLayer.Services.Approvals
             }
             set
             {
-                // Creates a chain with no levels, unlike the DataDescriptions setter, which starts
-                // from the one-level default.
+                // With nothing stored, creates a chain with no levels, unlike the DataDescriptions
+                // setter, which starts from the one-level default.
                 if (this.approvalChain == null)
-                    this.approvalChain = new ApprovalChain();
+                    this.approvalChain = this.rawApprovalChain != null
+                        ? (ApprovalChain)TorveNor.Design.ConfigurationStorage.ObjectGraphSerializer.Deserialize(this.rawApprovalChain, TorveNor.Design.ConfigurationStorage.DataGraph.ReferenceUpdatePolicy.ForceUpdate)
+                        : new ApprovalChain();
                 this.approvalChain.Levels = value;
                 this.rawApprovalChain = TorveNor.Design.ConfigurationStorage.ObjectGraphSerializer.Serialize(this.approvalChain);
                 OnPropertyChanged("Levels");
@@ -264,7 +266,9 @@ namespace TorveNor.ServiceLayer.Services.Approvals
                 if (this.approvalChain == null)
                 {
                     // Setting descriptions on an empty entity also gives it one default level.
-                    this.approvalChain = CreateDefaultApprovalChain();
+                    this.approvalChain = this.rawApprovalChain != null
+                        ? (ApprovalChain)TorveNor.Design.ConfigurationStorage.ObjectGraphSerializer.Deserialize(this.rawApprovalChain, TorveNor.Design.ConfigurationStorage.DataGraph.ReferenceUpdatePolicy.ForceUpdate)
+                        : CreateDefaultApprovalChain();
                 }
                 this.approvalChain.ApprovalData = value;
                 this.rawApprovalChain = TorveNor.Design.ConfigurationStorage.ObjectGraphSerializer.Serialize(this.approvalChain);
