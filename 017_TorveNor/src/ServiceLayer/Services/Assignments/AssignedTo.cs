@@ -176,8 +176,11 @@ namespace TorveNor.ServiceLayer.Services.Assignments
             {
                 // The group is looked up with a system context, so the name resolves whatever the
                 // caller's rights are.
-                string groupName = GroupService.Instance.GetByID(new SystemUserContext(), this.GroupID).EntityName;
-                return "Group" + $": {groupName}";
+                var group = GroupService.Instance.GetByID(new SystemUserContext(), this.GroupID);
+                if (group != null)
+                {
+                    return "Group" + $": {group.EntityName}";
+                }
             }
             // With no group ID the base string is returned, and BuildAllAssignTo includes it only
             // if it contains a colon.
