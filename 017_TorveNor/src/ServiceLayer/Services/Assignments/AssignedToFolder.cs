@@ -459,7 +459,7 @@ namespace TorveNor.ServiceLayer.Services.Assignments
             if (AssignToUsersWithDeletePermissions)
                 rightsList.Add(AssignmentFolderRights.Delete);
             if (AssignToUsersWithEditPermissions)
-                rightsList.Add(AssignmentFolderRights.View);
+                rightsList.Add(AssignmentFolderRights.Edit);
             if (AssignToUsersWithOpenPermissions)
                 rightsList.Add(AssignmentFolderRights.Open);
             if (AssignToUsersWithUsePermissions)
