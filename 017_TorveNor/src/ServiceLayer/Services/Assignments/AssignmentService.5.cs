@@ -290,8 +290,8 @@ namespace TorveNor.ServiceLayer.Services.Assignments
 
 
         /// <summary>
-        /// Returns without doing anything when the assignment has no folder. This overload only
-        /// sends notifications; the rights are not stored here.
+        /// Returns without doing anything when the assignment has no folder. Otherwise stores the
+        /// rights and then sends notifications.
         /// </summary>
         public void SetAssignmentForFolderRights(AbstractUserContext context, string assignmentID, AssignmentFolderRights[] rights)
         {
@@ -299,6 +299,8 @@ namespace TorveNor.ServiceLayer.Services.Assignments
             if (assignment.EntityFolderID == null)
                 return;
             
+            SetAssignmentForFolderRights(assignmentID, rights);
+
             log.Debug("Sending Notifications to Users with Permission");
             AssignmentNotificationHelper.SendNotificationToUsersWithPermission(context, assignment, rights);
         }
