@@ -275,12 +275,12 @@ namespace TorveNor.ServiceLayer.Services.Assignments
             var assignmentGroups = assignmentOrm.Fetch(compositeSelectStatement2);
 
             // prevent adding duplicates of assignemnts
-            List<string> assignmentIDsList = assignmentList.Select(a => a.AssignmentId).ToList();
+            HashSet<string> assignmentIDsList = new HashSet<string>(assignmentList.Select(a => a.AssignmentId));
             if (assignmentGroups != null)
             {
                 // the question here is whether this entire method is faster than just doing this check after retrieving all the 
                 // assignments to this user
-                var filteredAssignments = assignmentGroups.Where(a => !assignmentIDsList.Contains(a.AssignmentId));
+                var filteredAssignments = assignmentGroups.Where(a => assignmentIDsList.Add(a.AssignmentId));
                 // Direct assignments come first in the returned array and group-derived ones
                 // follow. Callers that take the first match therefore get the direct link.
                 assignmentList.AddRange(filteredAssignments);
