@@ -296,9 +296,8 @@ namespace TorveNor.ServiceLayer.Services.Assignments
         }
 
         /// <summary>
-        /// Each kind is fetched with at most desiredResultCount rows and only then concatenated and
-        /// paged. For example, with skip 10 and take 10 at most 40 items are gathered, so deep
-        /// pages can come back short or empty even when more matches exist.
+        /// Each kind is fetched with at most skipCount + desiredResultCount rows and only then
+        /// concatenated and paged, which is enough to fill the requested page.
         /// </summary>
         public AssigneeDto[] SearchAssignees(AbstractUserContext userContext, AssigneeType assigneeType, string textToSearch, int skipCount, int desiredResultCount)
         {
@@ -307,16 +306,16 @@ namespace TorveNor.ServiceLayer.Services.Assignments
 
             if ((assigneeType & AssigneeType.Account) == AssigneeType.Account)
             {
-                searchRes.AddRange(new ORM<Account>().Fetch(new WhereCondition[] { fieldWhere }, desiredResultCount).ToAssigneeDtos());
+                searchRes.AddRange(new ORM<Account>().Fetch(new WhereCondition[] { fieldWhere }, skipCount + desiredResultCount).ToAssigneeDtos());
             }
             if ((assigneeType & AssigneeType.Group) == AssigneeType.Group)
             {
-                var fetchGroups = new ORM<Group>().Fetch(new WhereCondition[] { fieldWhere }, desiredResultCount);
+                var fetchGroups = new ORM<Group>().Fetch(new WhereCondition[] { fieldWhere }, skipCount + desiredResultCount);
                 searchRes.AddRange(fetchGroups.ToArray().ToAssigneeDtos());
             }
             if ((assigneeType & AssigneeType.Role) == AssigneeType.Role)
             {
-                searchRes.AddRange(new ORM<AssignmentRoleType>().Fetch(new WhereCondition[] { fieldWhere }, desiredResultCount).ToArray().ToAssigneeDtos());
+                searchRes.AddRange(new ORM<AssignmentRoleType>().Fetch(new WhereCondition[] { fieldWhere }, skipCount + desiredResultCount).ToArray().ToAssigneeDtos());
             }
             if ((assigneeType & AssigneeType.AssignmentFolderRights) == AssigneeType.AssignmentFolderRights)
             {
@@ -403,9 +402,9 @@ namespace TorveNor.ServiceLayer.Services.Assignments
                 };
             }
 
-            // Matches on the role type id. A link whose AssignedRole is null would throw here.
+            // Matches on the role type id. Links whose AssignedRole is null are skipped.
             AssignedToRole link = (from role in assToRoleORM.Fetch(new FieldWhereCondition("assignment_id", QueryMatchType.Equals, assignmentID) { FieldConverter = new KeyFieldConverter() })
-                                            where string.Equals(role.AssignedRole.AssignmentRoleTypeId, roleId)
+                                            where role.AssignedRole != null && string.Equals(role.AssignedRole.AssignmentRoleTypeId, roleId)
                                             select role).FirstOrDefault();
 
             if (link == null)
