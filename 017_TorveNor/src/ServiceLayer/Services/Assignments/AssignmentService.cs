@@ -148,6 +148,15 @@ namespace TorveNor.ServiceLayer.Services.Assignments
 			// decides whether the new account is notified.
 			Assignment assignment = this.orm.Fetch(assignmentID);
 
+			if (assignment == null)
+			{
+				throw new EntityNotFoundException(string.Format("assignment '{0}' was not found", assignmentID))
+				{
+					EntityID = assignmentID,
+					EntityTypeName = typeof(Assignment).FullName
+				};
+			}
+
 			// The duplicate check looks only at rows with is_calculated false, so a row produced
 			// by a role rebuild never blocks a direct assignment of the same account. When a
 			// direct row already exists, the method returns quietly, storing nothing and sending
@@ -484,6 +493,15 @@ namespace TorveNor.ServiceLayer.Services.Assignments
 
 			Assignment assignment = this.orm.Fetch(assignmentID);
 
+			if (assignment == null)
+			{
+				throw new EntityNotFoundException(string.Format("assignment '{0}' was not found", assignmentID))
+				{
+					EntityID = assignmentID,
+					EntityTypeName = typeof(Assignment).FullName
+				};
+			}
+
 			AssignedToGroup[] currentAssignmentForUser = this.groupAssORM.Fetch(new WhereCondition[] { new FieldWhereCondition("assignment_id", QueryMatchType.Equals, assignmentID) { FieldConverter = new KeyFieldConverter() }, new FieldWhereCondition("group_id", QueryMatchType.Equals, assignedTo.GroupId) { FieldConverter = new KeyFieldConverter() },
 				new FieldWhereCondition("is_calculated", QueryMatchType.Equals, false)});
 
@@ -616,6 +634,10 @@ namespace TorveNor.ServiceLayer.Services.Assignments
 			if ((AssignmentFolderRights.Administrate == (AssignmentFolderRights.Administrate & right)))
 			{
 				assignmentFolderRights.Add(AssignmentFolderRights.Administrate);
+			}
+			if ((AssignmentFolderRights.Add == (AssignmentFolderRights.Add & right)))
+			{
+				assignmentFolderRights.Add(AssignmentFolderRights.Add);
 			}
 			if ((AssignmentFolderRights.Delete == (AssignmentFolderRights.Delete & right)))
 			{
