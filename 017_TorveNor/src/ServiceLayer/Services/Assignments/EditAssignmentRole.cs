@@ -75,6 +75,10 @@ namespace TorveNor.ServiceLayer.Services.Assignments
                     {
                         this.Role = AssignmentService.Instance.GetAssignmentRoleInFolder(this.EntityFolderId, this.roleTypeId);
                     }
+                    else
+                    {
+                        this.Role = null;
+                    }
 
                     // If the existing role has a null list, the field keeps whatever value it held
                     // before instead of being cleared.
