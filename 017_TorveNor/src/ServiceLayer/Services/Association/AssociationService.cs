@@ -113,19 +113,23 @@ namespace TorveNor.ServiceLayer.Services.Association
 		}
 
 		/// <summary>
-		/// Key layout is from[|fromExt]|to[|toExt]; empty extensions are left out. For example
-		/// "Order", "", "Customer", "Vip" gives "Order|Customer|Vip", and "Order", "Ext",
-		/// "Customer", "" gives "Order|Ext|Customer" as well, so these two configurations share one
-		/// cache slot.
+		/// Key layout is from|fromExt|to|toExt; an empty extension keeps its slot as an empty
+		/// field. For example "Order", "", "Customer", "Vip" gives "Order||Customer|Vip", and
+		/// "Order", "Ext", "Customer", "" gives "Order|Ext|Customer|", so these two
+		/// configurations get separate cache slots.
 		/// </summary>
 		private static string MakeUniqueKeyForType(string fromTypeName, string fromExtensionTypeName, string toTypeName, string toExtensionTypeName)
 		{
 			string result = fromTypeName;
 			if (!String.IsNullOrEmpty(fromExtensionTypeName))
 				result += String.Format("|{0}", fromExtensionTypeName);
+			else
+				result += "|";
 			result += String.Format("|{0}", toTypeName);
 			if (!String.IsNullOrEmpty(toExtensionTypeName))
 				result += String.Format("|{0}", toExtensionTypeName);
+			else
+				result += "|";
 			return result;
 		}
 		
