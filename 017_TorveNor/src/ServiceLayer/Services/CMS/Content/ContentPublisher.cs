@@ -117,9 +117,9 @@ namespace TorveNor.ServiceLayer.Services.CMS.Content
       if (directory != null)
       {
         ContentPublisher.log.Debug(string.Format("deleting published directory for page '{0}'", (object) pageSitePath));
-        // Non-recursive delete, so a directory that still holds files or subdirectories makes the
-        // underlying delete throw.
-        directory.Delete(false);
+        // Recursive delete, so the files and subdirectories the directory still holds are removed
+        // with it.
+        directory.Delete(true);
       }
       else
         ContentPublisher.log.Debug(string.Format("no published directory exists for page '{0}'", (object) pageSitePath));
