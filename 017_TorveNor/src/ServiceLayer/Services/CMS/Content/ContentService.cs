@@ -161,6 +161,8 @@ namespace TorveNor.ServiceLayer.Services.CMS.Content
             if (data == null)
                 throw new EntityNotFoundException(String.Format("snippet '{0}' does not exist", snippetId)) { EntityTypeName = typeof(SnippetData).FullName, EntityID = snippetId };
 
+            FolderService.EnsureUserContextPermissions(userContext, data.EntityFolderID ?? SNIPPETS_FOLDER_ID, FolderPermission.CanEdit);
+
             data.Content = Encoding.UTF8.GetBytes(content);
 
             log.LogDebug(null, "updating snippet content '{0}'", snippetId);
@@ -176,6 +178,8 @@ namespace TorveNor.ServiceLayer.Services.CMS.Content
             PageTemplate template = (PageTemplate)orm.Fetch(typeof(PageTemplate), templateId);
             if (template == null)
                 throw new EntityNotFoundException(String.Format("page template '{0}' does not exist", templateId)) { EntityTypeName = typeof(PageTemplate).FullName, EntityID = templateId };
+
+            FolderService.EnsureUserContextPermissions(userContext, template.EntityFolderID ?? TEMPLATES_FOLDER_ID, FolderPermission.CanEdit);
 
             if (template.PageData == null)
                 throw new Exception(String.Format("PageTemplate '{0}' has no PageData associated with it", templateId));
@@ -566,6 +570,8 @@ namespace TorveNor.ServiceLayer.Services.CMS.Content
             if (cssData == null)
                 throw new EntityNotFoundException(String.Format("CssData '{0}' was not found", cssDataId)) { EntityID = cssDataId, EntityTypeName = typeof(CssData).FullName };
 
+            FolderService.EnsureUserContextPermissions(userContext, cssData.EntityFolderID ?? CSS_FOLDER_ID, FolderPermission.CanEdit);
+
             cssData.Source = CssSource.Data;
             cssData.Data = file.Contents ?? new byte[0];
 
@@ -639,6 +645,8 @@ namespace TorveNor.ServiceLayer.Services.CMS.Content
 
             if (String.IsNullOrEmpty(snippetData.SnippetId))
                 throw new ArgumentException("snippetDataId cannot be null nor empty", "SnippetId");
+
+            FolderService.EnsureUserContextPermissions(userContext, snippetData.EntityFolderID ?? SNIPPETS_FOLDER_ID, FolderPermission.CanEdit);
 
             new Log("CMS").LogDebug(null, "updating SnippetData '{0}'", snippetData.SnippetId);
 
@@ -1016,6 +1024,8 @@ namespace TorveNor.ServiceLayer.Services.CMS.Content
 
             if (page.FolderBehaviorType != typeof(ContentFolderBehavior).FullName)
                 throw new Exception(String.Format("folder '{0}' is not a page", pageId));
+
+            FolderService.EnsureUserContextPermissions(userContext, pageId, FolderPermission.CanEdit);
 
             if (page.EntityName == newPageName)
                 return;
