@@ -273,6 +273,7 @@ namespace TorveNor.ServiceLayer.Services.CMS.Content
             newSitePath = newSitePath.TrimStart('/').TrimEnd('/');
 
 
+            var replacements = new Dictionary<string, string>();
             string[] links = ParseHtmlForLinks(html);
             foreach (var link in links)
             {
@@ -314,11 +315,11 @@ namespace TorveNor.ServiceLayer.Services.CMS.Content
 
                 log.LogDebug(null, String.Format("replacing url '{0}' by '{1}'", link, newRelativePath.OriginalString));
 
-                // Plain string replace changes every occurrence of the text in the HTML, not only
-                // the matched attribute.
-                html = html.Replace(relativeLink, newRelativeLink);
+                // Replacements are applied once, only to whole src and href attribute values.
+                replacements[relativeLink] = newRelativeLink;
             }
 
+            html = ReplaceLinks(html, replacements);
             return html;
         }
 
@@ -340,6 +341,7 @@ namespace TorveNor.ServiceLayer.Services.CMS.Content
             oldSitePath = oldSitePath.TrimStart('/').TrimEnd('/');
             newSitePath = newSitePath.TrimStart('/').TrimEnd('/');
 
+            var replacements = new Dictionary<string, string>();
             string[] links = ParseHtmlForLinks(html);
             foreach (var link in links)
             {
@@ -384,12 +386,25 @@ namespace TorveNor.ServiceLayer.Services.CMS.Content
 
                 log.LogDebug(null, String.Format("replacing url '{0}' by '{1}'", link, newRelativePath.OriginalString));
 
-                html = html.Replace(relativeLink, newRelativeLink);
+                replacements[relativeLink] = newRelativeLink;
 
             }
 
+            html = ReplaceLinks(html, replacements);
 
             return html;
+        }
+
+        private static string ReplaceLinks(string html, Dictionary<string, string> replacements)
+        {
+            if (replacements.Count == 0)
+                return html;
+
+            return Regex.Replace(html, @"(?<=(?:src|href)="")[^>""]*(?="")", m =>
+            {
+                string value;
+                return replacements.TryGetValue(m.Value, out value) ? value : m.Value;
+            });
         }
 
 
