@@ -414,7 +414,9 @@ namespace TorveNor.ServiceLayer.Services.CMS.Templates
 
             // Merge physical template with tools and data
             String tempFileName = Path.GetTempFileName();
-            // Each call writes a new temp file that nothing here removes.
+            // Each call writes a new temp file, removed once the second pass has rendered.
+            try
+            {
             File.WriteAllText(tempFileName, TemplateGenerator.GetCodeFromTemplateTempFile(context, templateTempFile));
 
             VelocityContext c = new VelocityContext();
@@ -425,6 +427,11 @@ namespace TorveNor.ServiceLayer.Services.CMS.Templates
             // The generator is given only the file name, so it presumably resolves it against the
             // temp folder where both files were written.
             return TemplateGenerator.GetCodeFromTemplateTempFile(c, Path.GetFileName(tempFileName));
+            }
+            finally
+            {
+                File.Delete(tempFileName);
+            }
 
         }
 
