@@ -365,6 +365,11 @@ namespace TorveNor.ServiceLayer.Services.Chat
             }
 
             var chatData = FetchData(userContext, chatId);
+            var effective = GetAccountEffectivePermission(userContext, chatId, userContext.GetAccount().AccountID);
+            if ((effective & FolderPermission.CanAdministrate) != FolderPermission.CanAdministrate)
+            {
+                throw new LoggedException("User does not have permissions to close the chat!");
+            }
 
             chatData.Closed = true;
             this.chatOrm.Store(chatData);
@@ -432,7 +437,13 @@ namespace TorveNor.ServiceLayer.Services.Chat
         {
             var orm = new ORM< TorveNor.ServiceLayer.Services.Comment.Comment>();
 
-            var oldestMessageDate = orm.Fetch(1, "created_on_date", ORMResultOrder.Ascending, false, false);
+            var oldestMessageDate = orm.Fetch(
+                new FieldWhereCondition("entity_folder_id", QueryMatchType.Equals, chatID) { FieldConverter = new KeyFieldConverter() },
+                1, "created_on_date", ORMResultOrder.Ascending, false, false);
+            if (oldestMessageDate == null || oldestMessageDate.Length == 0)
+            {
+                return DateUtilities.Now();
+            }
             return oldestMessageDate.First().CreatedOnDate;
         }
 
@@ -583,7 +594,7 @@ namespace TorveNor.ServiceLayer.Services.Chat
                     log.Debug($"Setting folder permission to account {account.AccountID}");
                 }
 
-                this.SetAccountPermission(new SystemUserContext(), folderId, account.AccountID, (folderPermission | FolderPermission.None));
+                this.SetAccountPermission(new SystemUserContext(), folderId, account.AccountID, (folderPermission | FolderPermission.CanAdd));
             }
             else if (IsDebugLog)
             {
@@ -617,7 +628,7 @@ namespace TorveNor.ServiceLayer.Services.Chat
                     log.Debug($"Setting folder permission to account {group.GroupId}");
                 }
                 
-                this.SetGroupPermission(new SystemUserContext(), folderId, group.GroupId, (folderPermission | FolderPermission.None));
+                this.SetGroupPermission(new SystemUserContext(), folderId, group.GroupId, (folderPermission | FolderPermission.CanAdd));
             }
             else if (IsDebugLog)
             {
@@ -681,10 +692,11 @@ namespace TorveNor.ServiceLayer.Services.Chat
 
             string fileName = ToFileName("ChatSummary for " + Instance.FetchData(userContext, chatId).ChatTitle + ".html");
 
-            var data = new ASCIIEncoding().GetBytes(contents);
-            FileUtilities.WriteFile(new FileInfo(fileName), data);
+            var workDir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString()));
+            var data = new UTF8Encoding().GetBytes(contents);
+            FileUtilities.WriteFile(new FileInfo(Path.Combine(workDir.FullName, fileName)), data);
 
-            var zipPath = new FileInfo("ZipChatData.zip");
+            var zipPath = new FileInfo(Path.Combine(workDir.FullName, "ZipChatData.zip"));
             var map = new ZipArchiveMap(zipPath);
             map.Put(fileName, data);
 
@@ -696,6 +708,7 @@ namespace TorveNor.ServiceLayer.Services.Chat
             map.Save();
 
             var filedata = new FileData("ZipChatData.zip", File.ReadAllBytes(zipPath.FullName));
+            workDir.Delete(true);
             var titleDescriptionFile = new TitleDescriptionAndFile
             {
                 File = filedata,
