@@ -9,13 +9,14 @@ namespace TorveNor.ServiceLayer.Services.Chat
     /// <summary>
     /// Base type for chat events sent to clients. Every concrete event must be listed as a known
     /// type, or the serializer rejects it when sent through the base type. UserOfflineNotification
-    /// is not in this list.
+    /// is in this list as well.
     /// </summary>
     [DataContract]
     [KnownType(typeof(ChatMessage))]
     [KnownType(typeof(PostedDocument))]
     [KnownType(typeof(UserJoinedNotification))]
     [KnownType(typeof(UserLeftNotification))]
+    [KnownType(typeof(UserOfflineNotification))]
     public abstract class ChatServiceNotification : IPlatformEvent, ILocalPlatformEvent
     {
         [DataMember]
