@@ -39,6 +39,8 @@ namespace TorveNor.ServiceLayer.Services.Chat
                 new FieldWhereCondition("chat_type", QueryMatchType.Equals, ChatType.Closed),
                 new FieldWhereCondition("closed", QueryMatchType.Equals, false)));
             int startIndex = 0;
+            try
+            {
             foreach (var chat in chats)
             {
                 // InactivityPeriod is taken as minutes, so 30 gives a 30-minute span.
@@ -67,9 +69,12 @@ namespace TorveNor.ServiceLayer.Services.Chat
                 }
 
             }
-
-            // Re-queues the job only after the loop has finished.
-            UpdateNextTime();
+            }
+            finally
+            {
+                // Re-queues the job after the loop, even when a chat fails.
+                UpdateNextTime();
+            }
         }
 
         void UpdateNextTime()
