@@ -51,8 +51,8 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
             {
                 throw new InvalidOperationException();
             }
-            // When the write fits after the last written byte, no lock is taken and nothing is
-            // moved.
+            // When the write fits after the last written byte, the buffer is not compacted or
+            // grown and nothing is moved.
             if ((this._write + length) > this._buffer.Length)
             {
                 lock (this.SyncRoot)
@@ -75,9 +75,12 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
                     }
                 }
             }
-            Buffer.BlockCopy(buf, start, this._buffer, this._write, length);
-            this._write += length;
-            this._available += length;
+            lock (this.SyncRoot)
+            {
+                Buffer.BlockCopy(buf, start, this._buffer, this._write, length);
+                this._write += length;
+                this._available += length;
+            }
         }
 
         /// <summary>
