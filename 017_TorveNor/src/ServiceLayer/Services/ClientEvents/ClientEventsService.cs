@@ -573,7 +573,7 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
         {
             var currentCEventSession = GetClientSession(userContext, clientEventsSessionId);
 
-            return !currentCEventSession.GetContextValueNames().IsEmpty();
+            return currentCEventSession != null && !currentCEventSession.GetContextValueNames().IsEmpty();
         }
 
         public void SetSessionParameters(AbstractUserContext userContext, String clientEventsSessionId, SessionParameters[] parms)
@@ -589,7 +589,7 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
             }
 
             var currentCEventSession = GetClientSession(userContext, clientEventsSessionId);
-            if (parms != null)
+            if (parms != null && currentCEventSession != null)
             {
                 Array.ForEach(array: parms, action: p => currentCEventSession.SetContextValue(name: p.Name, value: p.Value));
             }
