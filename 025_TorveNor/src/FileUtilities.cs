@@ -432,6 +432,8 @@ namespace TorveNor
                 }
                 catch (IOException) // Try again if there happen to be a collision with an existing file name
                 {
+                    if (!File.Exists(path))
+                        throw;
                     continue;
                 }
 

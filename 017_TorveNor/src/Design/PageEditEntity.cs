@@ -42,11 +42,11 @@ namespace TorveNor.Design
             // AddRange throws on null.
             actions.AddRange(DesignerActionsExtensions.CreateRunFlowActions<PageDesignerActionBehavior>(sessionId) ?? new BaseActionType[0]);
 
-            // No null check is made here, so a session id with no designer info throws when the
-            // dependency action reads ElementId.
+            // A session id with no designer info gets no dependency action.
             FormDesignerInfo formDesignerInfo = FormDesignerService.GetFormDesignerInfo(sessionId);
             // Dependencies are browsed by the page's element registration id, not by the session
             // id.
+            if (formDesignerInfo != null)
             actions.Add(new BrowseDependenciesAction(typeof(ElementRegistration).FullName, formDesignerInfo.ElementId) { Name = "Dependencies", Category = null });
 
             return actions.ToArray();

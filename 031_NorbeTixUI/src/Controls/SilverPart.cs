@@ -1194,7 +1194,7 @@ namespace NorbeTix.UI.Controls
             set
             { 
                 designerRequestedHeight = value;
-                if (designerRequestedHeight != Double.NaN) 
+                if (!Double.IsNaN(designerRequestedHeight)) 
                     RequestedHeight = designerRequestedHeight;
             }
         }
@@ -1219,7 +1219,7 @@ namespace NorbeTix.UI.Controls
             set
             { 
                 designerRequestedMaxHeight = value;
-                if (designerRequestedHeight != Double.NaN) 
+                if (!Double.IsNaN(designerRequestedMaxHeight)) 
                     RequestedMaxHeight = designerRequestedMaxHeight;
             }
         }
@@ -1244,7 +1244,7 @@ namespace NorbeTix.UI.Controls
             set
             { 
                 designerRequestedMinHeight = value;
-                if (designerRequestedMinHeight != Double.NaN) 
+                if (!Double.IsNaN(designerRequestedMinHeight)) 
                     RequestedMinHeight = designerRequestedMinHeight;
             }
         }

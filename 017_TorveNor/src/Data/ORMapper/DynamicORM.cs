@@ -3537,7 +3537,7 @@ namespace TorveNor.Data.ORMapper
                 logicalDelete.WhereConditions.Add(new FieldWhereCondition("leased_by_process_name", QueryMatchType.Equals, processName));
                 logicalDelete.WhereConditions.Add(new OrWhereSet(new FieldWhereCondition("deleted", QueryMatchType.Equals, false), new FieldWhereCondition("deleted", QueryMatchType.IsNull, true)));
                 logicalDelete.Values.Add(new FieldSetValue("deleted", true));
-                logicalDelete.Values.Add(new FieldSetValue("deleted_by", UserContextHolder.GetRootUserContext().GetAccount().EmailAddress));
+                logicalDelete.Values.Add(new FieldSetValue("deleted_by", UserContextHolder.GetRootUserContext()?.GetAccount().EmailAddress));
                 logicalDelete.Values.Add(new FieldSetValue("deleted_on", DateUtilities.Now()));
                 RunUpdateQuery(logicalDelete);
                 return;

@@ -56,9 +56,10 @@ namespace TorveNor.Design.Flow {
             }
             
             ElementRegistration reg = rule.Source ?? rule.GetElementRegistration();
-            // Name checks apply to unregistered rules and to those created in version 6.9 or
-            // later, so rules created earlier keep names that were accepted then.
-            bool shouldValidateNames = reg == null || new Version(reg.CreatedInVersion) >= new Version("6.9");
+            // Name checks apply to unregistered rules, to those with no recorded version and to
+            // those created in version 6.9 or later, so rules created earlier keep names that
+            // were accepted then.
+            bool shouldValidateNames = reg == null || string.IsNullOrEmpty(reg.CreatedInVersion) || new Version(reg.CreatedInVersion) >= new Version("6.9");
             if (rule.CompileCompositeType && shouldValidateNames) {
                 // Create output data descriptions may have been expressive to the UI designer but do not have backing
                 // fields and will break the composite type. These properties are not present in compiled flows where the

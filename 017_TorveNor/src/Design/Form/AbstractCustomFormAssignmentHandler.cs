@@ -123,7 +123,7 @@ namespace TorveNor.Design.Form
             {
                 throw new LoggedException("FormStep can not be loaded");
             }
-            foreach (NonFormResponsePath path in step.ExtraResponsePaths)
+            foreach (NonFormResponsePath path in step.ExtraResponsePaths ?? new NonFormResponsePath[0])
             {
                 if (path.CanRespondViaEmail)
                 {

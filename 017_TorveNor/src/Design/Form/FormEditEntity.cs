@@ -47,6 +47,8 @@ namespace TorveNor.Design.Form
             {
                 List<BaseActionType> actionsList = new List<BaseActionType>(); 
                 FormDesignerInfo designer = FormDesignerService.GetFormDesignerInfo(sessionId);
+                if (designer == null)
+                    return new BaseActionType[0];
                 ORM<ElementRegistration> mapper = new ORM<ElementRegistration>();
                 // One fetch serves every action, so all actions share the same form registration
                 // instance.

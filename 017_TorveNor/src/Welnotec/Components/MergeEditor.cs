@@ -218,7 +218,7 @@ namespace Welnotec.Components
 
                 // Only a dictionary carrying this editor's DataName is applied; other data sets
                 // leave the value unchanged.
-                if (value.ContainsKey(DataName))
+                if (!string.IsNullOrEmpty(DataName) && value.ContainsKey(DataName))
                     SetControlValue(new FormDataDictionary(value));
             }
         }

@@ -241,7 +241,7 @@ namespace Welnotec.Components
                 if (value == null)
                     return;
 
-                if (value.ContainsKey(DataName))
+                if (!string.IsNullOrEmpty(DataName) && value.ContainsKey(DataName))
                     this.SetControlValue(new FormDataDictionary(value));
             }
         }

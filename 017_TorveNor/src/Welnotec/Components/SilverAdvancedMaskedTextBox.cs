@@ -326,9 +326,23 @@ namespace Welnotec.Components
                 {
                     issues.Add(new ValidationIssue(this, TranslationServiceHelper.GetMyTranslatedText("Please Provide the valid custom mask", false), null, BreakLevel.Fatal, nameof(CustomRegex)));
                 }
-                else if (!Regex.IsMatch(GetValue(), this.CustomRegex))
+                else
                 {
-                    issues.Add(new ValidationIssue(this, TranslationServiceHelper.GetMyTranslatedText(string.Format("Please enter valid text"), false), null, BreakLevel.Fatal, "Text"));
+                    try
+                    {
+                        if (!Regex.IsMatch(GetValue(), this.CustomRegex, RegexOptions.None, TimeSpan.FromSeconds(1)))
+                        {
+                            issues.Add(new ValidationIssue(this, TranslationServiceHelper.GetMyTranslatedText(string.Format("Please enter valid text"), false), null, BreakLevel.Fatal, "Text"));
+                        }
+                    }
+                    catch (RegexMatchTimeoutException)
+                    {
+                        issues.Add(new ValidationIssue(this, TranslationServiceHelper.GetMyTranslatedText(string.Format("Please enter valid text"), false), null, BreakLevel.Fatal, "Text"));
+                    }
+                    catch (ArgumentException)
+                    {
+                        issues.Add(new ValidationIssue(this, TranslationServiceHelper.GetMyTranslatedText("Please Provide the valid custom mask", false), null, BreakLevel.Fatal, nameof(CustomRegex)));
+                    }
                 }
 
                 if (this.OverrideDisplayMask)
@@ -352,12 +366,12 @@ namespace Welnotec.Components
 
                 //Validate Email Address
                 else
-                if (TextType == TextType.EmailAddress && Regex.IsMatch(GetValue(), @"\w+([-+.']\w+)*@\w+([-.]\w+)*\.\w+([-.]\w+)*"))
+                if (TextType == TextType.EmailAddress && Regex.IsMatch(GetValue(), @"^\w+([-+.']\w+)*@\w+([-.]\w+)*\.\w+([-.]\w+)*$"))
                     Flag = true;
 
                 //Validate Decimal
                 else
-                if (TextType == TextType.Decimal && Regex.IsMatch(GetValue(), @"^\d*[0-9](|.\d*[0-9]|,\d*[0-9])?$"))
+                if (TextType == TextType.Decimal && Regex.IsMatch(GetValue(), @"^\d*[0-9](|\.\d*[0-9]|,\d*[0-9])?$"))
                     Flag = true;
 
                 //Validate Currency

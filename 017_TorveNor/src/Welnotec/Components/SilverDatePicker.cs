@@ -411,7 +411,7 @@ namespace Welnotec.Components
                 // convert it. An empty value is sent as "".
                 if (!Settings.GetSettings().UseTimeZoneTranslation)
                 {
-                    return GetValue().Value.ToString("M/d/yyyy H:mm:ss");
+                    return GetValue().Value.ToString("M/d/yyyy H:mm:ss", CultureInfo.InvariantCulture);
                 }
                 return GetValue().Value;
             }
@@ -433,7 +433,7 @@ namespace Welnotec.Components
                 // A DateTime is turned into a string and parsed back, so strings and DateTimes
                 // follow the same path; the en-US short patterns drop the seconds, so "3/5/2024
                 // 2:07 PM" keeps minutes only.
-                dataValue = ((DateTime)dataDictionary[this.DataName]).ToString(defaultCulture.DateTimeFormat.ShortDatePattern + " " + defaultCulture.DateTimeFormat.ShortTimePattern);
+                dataValue = ((DateTime)dataDictionary[this.DataName]).ToString(defaultCulture.DateTimeFormat.ShortDatePattern + " " + defaultCulture.DateTimeFormat.ShortTimePattern, defaultCulture);
             }
             else
             {

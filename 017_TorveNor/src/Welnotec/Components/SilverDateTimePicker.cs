@@ -459,7 +459,7 @@ namespace Welnotec.Components
                 if(TorveNor.ServiceLayer.Settings.GetSettings().UseTimeZoneTranslation)
                     return GetValue().Value;
                 else
-                    return GetValue().Value.ToString("M/d/yyyy H:mm:ss");
+                    return GetValue().Value.ToString("M/d/yyyy H:mm:ss", CultureInfo.InvariantCulture);
             }
             // An empty string, not null, is sent to the client when there is no value.
             return value;
@@ -505,7 +505,7 @@ namespace Welnotec.Components
                 // TryParse below, using the same culture, reads it back. The short time pattern
                 // has no seconds, so a value such as 3/4/2021 2:05:59 PM comes back as 3/4/2021
                 // 2:05 PM.
-                value = ((DateTime)dataDictionary[this.DataName]).ToString(this.defaultCulture.DateTimeFormat.ShortDatePattern + " " + this.defaultCulture.DateTimeFormat.ShortTimePattern);
+                value = ((DateTime)dataDictionary[this.DataName]).ToString(this.defaultCulture.DateTimeFormat.ShortDatePattern + " " + this.defaultCulture.DateTimeFormat.ShortTimePattern, this.defaultCulture);
             }
             else
             {

@@ -378,10 +378,10 @@ namespace NorbeTix.UI.Controls.Matrix
                     break;
                 }
                 colDept++;
-                // The second search gives up once it is deeper than the first result, because a
-                // deeper match could never win. When the first chain had no format, rowDept equals
-                // the full length of that chain, so the search is bounded by that length.
-                if (colDept > rowDept) // already failed to find something better than the parent, abort search
+                // When the first search found a format, the second search gives up once it is
+                // deeper than the first result, because a deeper match could never win. When the
+                // first chain had no format, the search runs to the top of its chain.
+                if (rowFormatString != null && colDept > rowDept) // already failed to find something better than the parent, abort search
                     break;
             }
 

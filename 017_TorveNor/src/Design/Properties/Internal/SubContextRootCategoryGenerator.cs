@@ -29,12 +29,17 @@ namespace TorveNor.Design.Properties.Internal
 
         protected override void Dispose(bool disposing)
         {
+            if (disposing && provider != null)
+            {
+                provider.NodeChanged -= this.OnProviderNodeChanged;
+            }
             // The merged provider is disposed only on explicit disposal.
             if (disposing && provider != null && provider is IDisposable)
             {
                 ((IDisposable)provider).Dispose();
                 this.provider = null;
             }
+            base.Dispose(disposing);
         }
 
         /// <summary>

@@ -62,6 +62,8 @@ namespace TorveNor.Design.Properties.Internal
                 // Only providers that implement IDisposable are disposed.
                 foreach (var provider in this.Providers ?? new IContextProvider[0])
                 {
+                    provider.AfterEditComplete -= OnProviderAfterEditComplete;
+                    provider.NodeChanged -= OnProviderNodeChanged;
                     var disposable = provider as IDisposable;
                     if (disposable != null)
                     {
@@ -69,6 +71,7 @@ namespace TorveNor.Design.Properties.Internal
                     }
                 }
             }
+            base.Dispose(disposing);
         }
 
         // explicitly called by EditorContextProvider because

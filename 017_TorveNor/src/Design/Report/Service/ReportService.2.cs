@@ -218,7 +218,7 @@ namespace TorveNor.Design.Report.Service
 				InlineField inlineField = column.InlineField;
 				// Merge text is set only for merge-text fields; other inline fields are left as
 				// they are, but clients are still notified of a preview change.
-				if (typeof(MergeTextInlineField).IsAssignableFrom(inlineField.GetType()))
+				if (inlineField != null && typeof(MergeTextInlineField).IsAssignableFrom(inlineField.GetType()))
 				{
 					((MergeTextInlineField)inlineField).MergeText = text;
 				}

@@ -164,7 +164,10 @@ namespace TorveNor.ServiceLayer.Services.APIService
                 DataPair getPair = getData.FirstOrDefault(dp => dp.Name.Equals(description.Name, StringComparison.InvariantCultureIgnoreCase));
                 if (!wasSet && getPair != null)
                 {
-                    value = type == typeof(DateTime) ? DateTime.Parse(getPair.OutputValue as string, CultureInfo.InvariantCulture) : Convert.ChangeType(getPair.OutputValue, type);
+                    Type targetType = Nullable.GetUnderlyingType(type) ?? type;
+                    value = targetType == typeof(DateTime) ? DateTime.Parse(getPair.OutputValue as string, CultureInfo.InvariantCulture)
+                        : targetType.IsEnum ? Enum.Parse(targetType, Convert.ToString(getPair.OutputValue, CultureInfo.InvariantCulture))
+                        : Convert.ChangeType(getPair.OutputValue, targetType);
                 }
                 inputs.Add(new DataPair(description.Name, value));
             }

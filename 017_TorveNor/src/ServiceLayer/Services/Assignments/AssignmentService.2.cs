@@ -249,7 +249,7 @@ namespace TorveNor.ServiceLayer.Services.Assignments
                         FieldConverter = new KeyFieldConverter()
                     }
                 )
-                .Where(role => string.Equals(role.AssignedRole.EntityName, roleName))
+                .Where(role => role.AssignedRole != null && string.Equals(role.AssignedRole.EntityName, roleName))
                 .FirstOrDefault();
 
             if (assignedRole == null)

@@ -41,8 +41,8 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
         private static void Process(IEnumerable<ElementRegistration> elements)
         {
             // Only groups of two or more are kept. ToList fixes the groups before any Delete runs.
-            foreach (IGrouping<string, ElementRegistration> dupElements in elements
-                .GroupBy(x => x.EntityFolderID + x.Name + x.ClassName)
+            foreach (var dupElements in elements
+                .GroupBy(x => new { x.EntityFolderID, x.Name, x.ClassName })
                 .Where(g => g.Count() > 1).ToList())
             {
                 List<ElementRegistration> entitiesToRemove = new List<ElementRegistration>();

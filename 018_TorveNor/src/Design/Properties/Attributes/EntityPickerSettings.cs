@@ -191,9 +191,20 @@ namespace TorveNor.Design.Properties.Attributes
         /// </summary>
         public static EntityPickerSettings MergeWithDefault(EntityTypeInfo[] types, EntityPickerSettings customSettings)
         {
-            // Merging writes into the object from GetDefault; for a registered type this changes
-            // the registry entry itself.
-            EntityPickerSettings defaultSettings = GetDefault(types);
+            // Merging writes into a copy of the object from GetDefault, so the registry entry
+            // itself is left unchanged.
+            EntityPickerSettings defaults = GetDefault(types);
+            EntityPickerSettings defaultSettings = new EntityPickerSettings()
+            {
+                Title = defaults.Title,
+                CurrentFolderId = defaults.CurrentFolderId,
+                RootFolderId = defaults.RootFolderId,
+                ShowFolders = defaults.ShowFolders,
+                ExpandFolders = defaults.ExpandFolders,
+                Actions = defaults.Actions,
+                EntityVisibility = defaults.EntityVisibility,
+                FolderVisibility = defaults.FolderVisibility
+            };
 
             if (customSettings == null)
                 return defaultSettings;

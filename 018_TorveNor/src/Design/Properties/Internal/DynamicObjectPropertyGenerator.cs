@@ -356,6 +356,8 @@ namespace TorveNor.Design.Properties.Internal
                 if ( data.Type is QuameVex && this.propertyEditorAttribute != null )
                 {
                     var type = ( (QuameVex)data.Type ).ToNativeType();
+                    if ( type != null && data.IsList )
+                        type = type.MakeArrayType();
                     value = this.propertyEditorAttribute.Convert( type, value );
                 }
 

@@ -40,10 +40,15 @@ namespace TorveNor.Design.Properties.Internal
         }
 
         /// <summary>
-        /// Left empty, so the provider's NodeChanged handler is never detached here.
+        /// Detaches the provider's NodeChanged handler and runs the base class cleanup.
         /// </summary>
         protected override void Dispose(bool disposing)
         {
+            if (disposing && this.provider != null)
+            {
+                this.provider.NodeChanged -= new ContextProviderEventHandler(OnProviderNodeChanged);
+            }
+            base.Dispose(disposing);
         }
 
         internal void SetupProvider(IContextProvider provider)

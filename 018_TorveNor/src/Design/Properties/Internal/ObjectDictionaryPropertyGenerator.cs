@@ -138,9 +138,8 @@ namespace TorveNor.Design.Properties.Internal
 			IList list = this.CheckListProperty();
 			Type elementType = ArrayUtilities.GetListElementType(list.GetType());
             
-			// The new item is created from the property's own type, not from elementType or
-			// itemType, which are not used here.
-			object value = Activator.CreateInstance(this.type);
+			// The new item is created from the list's element type; itemType is not used here.
+			object value = Activator.CreateInstance(elementType);
 
 			if (list.GetType().IsArray)
 			{

@@ -53,8 +53,8 @@ namespace TorveNor.Design.Properties.Internal
             if (property != null && this.dependantAccessors != null && this.dependantAccessors.ContainsKey(property.Label))
             {
                 List<AccessorKey> accessors = this.dependantAccessors[property.Label];
-                if (accessors == null || accessors.Count == 0)
-                    return;
+                if (accessors == null)
+                    accessors = new List<AccessorKey>();
 
                 foreach (AccessorKey accessor in accessors)
                 {

@@ -73,10 +73,9 @@ namespace TorveNor.Design.Properties.Internal
                         }
                         else if (node is ContextPropertyNode)
                         {
-                            // Trims the node name and the last segment of the parent path before
-                            // removing the rootPath prefix; for path {"A","B"} the result is {} in
-                            // every case, so the property goes into the root category.
-                            string[] generatedNodePath = fullPath.Take(path.Length - 1).Skip(this.rootPath.Length).ToArray();
+                            // Trims the node name before removing the rootPath prefix; for rootPath
+                            // {"A"} and full path {"A","B","C"}, the property goes into category {"B"}.
+                            string[] generatedNodePath = fullPath.Take(fullPath.Length - 1).Skip(this.rootPath.Length).ToArray();
                             this.AddProperty(provider, generatedNodePath, fullPath, (ContextPropertyNode)node);
                         }
                     }
@@ -169,7 +168,7 @@ namespace TorveNor.Design.Properties.Internal
 
             if (args.Node is ContextPropertyNode)
             {
-                this.AddProperty(provider, relativePath, args.Path, (ContextPropertyNode)args.Node);
+                this.AddProperty(provider, relativePath.Take(relativePath.Length - 1).ToArray(), args.Path, (ContextPropertyNode)args.Node);
             }
             else if (args.Node is ContextCategoryNode)
             {

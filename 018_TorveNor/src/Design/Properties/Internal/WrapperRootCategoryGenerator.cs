@@ -181,7 +181,8 @@ namespace TorveNor.Design.Properties.Internal
       }
       else if (args.EventType == ContextProviderEventType.Delete)
       {
-        // A delete of a category is skipped while other providers still have properties under it.
+        // A category is kept while other providers still have properties under it; only the
+        // sender's own properties are removed from it.
         var gen = this.Navigate(args.Path, false);
         if (gen is GenericCategoryGenerator)
         {
@@ -191,7 +192,15 @@ namespace TorveNor.Design.Properties.Internal
           //can be swithced to override existing properties
           int otherProvidersCount = ((GenericCategoryGenerator)gen).Descendants<WrapperPropertyGenerator>().Where(p => p.Provider != sender).Count();
           if (otherProvidersCount > 0)
+          {
+            foreach (var own in ((GenericCategoryGenerator)gen).Descendants<WrapperPropertyGenerator>().Where(p => p.Provider == sender).ToArray())
+            {
+              var owner = own.Parent as GenericCategoryGenerator;
+              if (owner != null)
+                owner.RemoveGenerator(own);
+            }
             return;
+          }
         }
 
         // A path with no generator is ignored. Any generator found must sit inside a generic

@@ -94,8 +94,8 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
                 throw new InvalidOperationException();
             }
 
-            // The first check runs outside the lock, so a buffer with room is written without
-            // locking.
+            // When the buffer has room after the last written byte, it is not compacted or grown
+            // and nothing is moved.
             if ((_write + length) > _buffer.Length)
             {
                 lock (SyncRoot)
@@ -121,10 +121,13 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
 
             }
 
-            System.Buffer.BlockCopy(buf, start, _buffer, _write, length);
+            lock (SyncRoot)
+            {
+                System.Buffer.BlockCopy(buf, start, _buffer, _write, length);
 
-            _write += length;
-            _available += length;
+                _write += length;
+                _available += length;
+            }
 
         }
 

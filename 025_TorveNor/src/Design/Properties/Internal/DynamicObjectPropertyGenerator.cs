@@ -163,6 +163,8 @@ namespace TorveNor.Design.Properties.Internal
                 if (this.data.Type is QuameVex && this.propertyEditorAttribute != null)
                 {
                     Type type = ((QuameVex)this.data.Type).ToNativeType();
+                    if (type != null && this.data.IsList)
+                        type = type.MakeArrayType();
                     if (type != null)
                     {
                         value = this.propertyEditorAttribute.Convert(type, value);

@@ -62,11 +62,15 @@ namespace TorveNor.Design.Properties.Internal
         #region Methods
         
         /// <summary>
-        /// Left empty so that disposing does not run the base class cleanup; the provider's event
-        /// subscription is not removed here.
+        /// Removes the provider's event subscription and runs the base class cleanup.
         /// </summary>
         protected override void Dispose(bool disposing)
         {
+            if (disposing && this.provider != null)
+            {
+                this.provider.NodeChanged -= this.OnProviderNodeChanged;
+            }
+            base.Dispose(disposing);
         }
 
         /// <summary>

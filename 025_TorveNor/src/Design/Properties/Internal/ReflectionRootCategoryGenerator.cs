@@ -79,7 +79,7 @@ namespace TorveNor.Design.Properties.Internal
             if (prop != null && this.dependantAccessors != null && this.dependantAccessors.ContainsKey(prop.Label))
             {
                 List<AccessorKey> keys = this.dependantAccessors[prop.Label];
-                if (keys == null || keys.Count == 0) return;
+                if (keys == null) keys = new List<AccessorKey>();
 
                 foreach (AccessorKey key in keys)
                 {

@@ -97,7 +97,7 @@ namespace TorveNor.Design.Properties.Internal
                         else if (node is ContextPropertyNode)
                         {
                             // Determine the path of the parent for this value
-                            string[] genPath = newPath.Take(curPath.Length - 1).Skip(this.rootPath.Length).ToArray();
+                            string[] genPath = newPath.Take(newPath.Length - 1).Skip(this.rootPath.Length).ToArray();
 
                             // Add a generator for the property
                             this.AddProperty(provider, genPath, newPath, (ContextPropertyNode)node);
@@ -190,9 +190,9 @@ namespace TorveNor.Design.Properties.Internal
 
             if (args.Node is ContextPropertyNode)
             {
-                // An added property node is placed under path itself, unlike the build in
-                // SetupProvider, which uses the parent's path.
-                this.AddProperty(provider, path, args.Path, (ContextPropertyNode)args.Node);
+                // An added property node is placed under its parent's path, as in the build in
+                // SetupProvider.
+                this.AddProperty(provider, path.Take(path.Length - 1).ToArray(), args.Path, (ContextPropertyNode)args.Node);
             }
             else if (args.Node is ContextCategoryNode)
             {

@@ -121,9 +121,9 @@ namespace NorbeTix.UI.Utilities
                 return this.ColorName;
             }
 
-            // Strips the letters r, g, b, the parentheses and spaces, leaving "10,20,30" to split.
+            // Strips the letters r, g, b, a, the parentheses and spaces, leaving "10,20,30" to split.
             // Fewer than three parts throws.
-            string[] rgb = Regex.Replace(this.ColorName, "[rgb\\( )]", "").Split(',');
+            string[] rgb = Regex.Replace(this.ColorName, "[rgba\\( )]", "").Split(',');
 
             return $"rgba({rgb[0]}, {rgb[1]}, {rgb[2]}, {this.Opacity})";
         }

@@ -233,9 +233,20 @@ namespace TorveNor.Design.Form.ComponentData.Composite
                     {
                         // The custom pattern is used exactly as written, with no anchors added, so
                         // it can match any part of the value unless the pattern anchors itself.
-                        if (!Regex.IsMatch(this.GetValue(), CustomRegex))
+                        try
+                        {
+                            if (!Regex.IsMatch(this.GetValue(), CustomRegex, RegexOptions.None, TimeSpan.FromSeconds(1)))
+                            {
+                                list.Add(new ValidationIssue(this, TranslationServiceHelper.GetMyTranslatedText(string.Format("Please enter valid text")), null, BreakLevel.Fatal, nameof(Text)));
+                            }
+                        }
+                        catch (RegexMatchTimeoutException)
                         {
                             list.Add(new ValidationIssue(this, TranslationServiceHelper.GetMyTranslatedText(string.Format("Please enter valid text")), null, BreakLevel.Fatal, nameof(Text)));
+                        }
+                        catch (ArgumentException)
+                        {
+                            list.Add(new ValidationIssue(this, TranslationServiceHelper.GetMyTranslatedText("Please Provide the valid custom mask"), null, BreakLevel.Fatal, nameof(CustomRegex)));
                         }
                     }
                     break;

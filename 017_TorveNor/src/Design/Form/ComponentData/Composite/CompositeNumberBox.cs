@@ -895,7 +895,7 @@ namespace TorveNor.Design.Form.ComponentData.Composite
             {
                 if (value == null)
                     return;
-                if (value.ContainsKey(DataName))
+                if (!string.IsNullOrEmpty(DataName) && value.ContainsKey(DataName))
                     this.SetControlValue(new FormDataDictionary(value));
                 SetLabelValueFromFlow(value);
             }

@@ -408,6 +408,10 @@ namespace TorveNor.Design.Report.Service.FilterFactory
             if (Operator == DateTimeMatchType.IsNotEmpty)
                 return fieldData != null && fieldData != DBNull.Value && fieldData.ToString() != string.Empty;
 
+            // With "show all data" on and no value, Apply adds no condition, so every row is kept.
+            if (NoFilterValueAllowsAllData && Value == null)
+                return true;
+
             // A null cell matches no comparison operator.
             if (fieldData == null)
                 return false;
@@ -420,8 +424,7 @@ namespace TorveNor.Design.Report.Service.FilterFactory
             if (!IsNullable || Value != null)
                 filtervalue = Convert.ToDateTime(Value.ToString());
 
-            // A nullable filter with no value excludes every row here, while Apply adds no
-            // condition in the same case.
+            // A nullable filter with no value, and "show all data" off, excludes every row here.
             if (DateTime.MinValue == filtervalue)
                 return false;
 

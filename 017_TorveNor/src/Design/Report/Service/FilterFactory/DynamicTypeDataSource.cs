@@ -213,14 +213,14 @@ namespace TorveNor.Design.Report.Service.FilterFactory
             {
                 return false;
             }
-            // Sources are equal when they wrap the same type; GetHashCode does not follow this
-            // rule, so these objects do not work as hash keys.
+            // Sources are equal when they wrap the same type; GetHashCode hashes that type, so
+            // equal sources hash alike.
             return DynamicType == ds.DynamicType;
         }
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return DynamicType == null ? 0 : DynamicType.GetHashCode();
         }
 
         public override void Read(ReadStream stream)

@@ -163,7 +163,14 @@ namespace TorveNor.Design.Report.Service.FilterFactory
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            // Hashes the table's entity name and folder, the fields Equals compares.
+            if (Table == null)
+                return 0;
+            unchecked
+            {
+                int hash = Table.EntityName == null ? 0 : Table.EntityName.GetHashCode();
+                return hash * 31 + (Table.EntityFolderID == null ? 0 : Table.EntityFolderID.GetHashCode());
+            }
         }
 
         public EntityReportAction[] GetEntities(DataRow data)

@@ -446,9 +446,9 @@ namespace TorveNor.Design.Report.Service.Utils
 						output.Append("<html><body><p>");
 						foreach (ReportColumn col in context.ReportDefinition.Columns.Where(t => t.Visible))
 						{
-							output.AppendFormat("<span style=\"font-weight:bold\">{0}: </span>", col.Title);
+							output.AppendFormat("<span style=\"font-weight:bold\">{0}: </span>", System.Net.WebUtility.HtmlEncode(col.Title));
 							object cellValue = row[col.FieldData.Name];
-							output.AppendFormat("<span>{0}</span>", report.GetDisplayValue(cellValue));
+							output.AppendFormat("<span>{0}</span>", System.Net.WebUtility.HtmlEncode(report.GetDisplayValue(cellValue)));
 							output.Append("<br />");
 						}
 

@@ -942,6 +942,8 @@ namespace TorveNor.ServiceLayer.Services.CMS.Content
             if (page.FolderBehaviorType != typeof(ContentFolderBehavior).FullName)
                 throw new Exception(String.Format("folder '{0}' is not a page", pageId));
 
+            FolderService.EnsureUserContextPermissions(userContext, pageId, FolderPermission.CanEdit);
+
             if (page.EntityFolderID == newParentId)
                 return;
 

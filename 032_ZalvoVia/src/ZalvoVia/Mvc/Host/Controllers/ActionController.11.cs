@@ -197,14 +197,14 @@ namespace ZalvoVia.Mvc.Host.Controllers
             var reportService = new ReportViewServiceClient();
             ChartSourceForTree[] stepLinkedSources = reportService.BuildChartsSourcesFromReport(userContext, elementId, sourceMode == ChartDataSourceMode.Report.ToString());
             // Only the first non-null source is used. If the report yields no sources or only null
-            // entries, activeSource is null and building the value below throws.
+            // entries, activeSource is null and the report id and series are then left null.
             activeSource = (stepLinkedSources ?? new ChartSourceForTree[] {}).FirstOrDefault(er => er != null);
 
             ChartDataSource value = new ChartDataSource()
             {
                 Mode = (ChartDataSourceMode)Enum.Parse(typeof(ChartDataSourceMode), sourceMode),
-                ReportId = activeSource.Id,
-                Series = activeSource.Series,
+                ReportId = activeSource?.Id,
+                Series = activeSource?.Series,
                 DefaultSeries = defaultSeries
             };
 

@@ -248,14 +248,12 @@ namespace TorveNor.Design.Form.ComponentData.Composite.DisplayControls
 			get
 			{
 				DataPair[] clientData = base.ClientData;
-				// When the base returns no client data, null is returned and the label pair is not
-				// added either.
-				if (clientData == null)
+				// When the base returns no client data, or the label is static or has no data name,
+				// the base client data is returned without the label pair, as in ControlValues.
+				if (clientData == null || StaticLabel || string.IsNullOrEmpty(LabelDataName))
 				{
-					return null;
+					return clientData;
 				}
-				// Unlike ControlValues, the label pair is added here without checking StaticLabel
-				// or LabelDataName, so its name or value can be null.
 				return clientData.Concat(new DataPair[] {
 									 new DataPair(this.labelDataName, this.labelFromData),
 						})

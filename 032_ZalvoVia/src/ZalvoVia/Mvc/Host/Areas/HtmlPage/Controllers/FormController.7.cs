@@ -234,14 +234,14 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Controllers
                     pattern = @"^\d*[0-9]?$";
                     break;
                 case TextType.Decimal:
-                    pattern = @"^\d*[0-9](|.\d*[0-9]|,\d*[0-9])?$";
+                    pattern = @"^\d*[0-9](|\.\d*[0-9]|,\d*[0-9])?$";
                     break;
                 case TextType.Currency:
                     pattern = @"^\$?\d+(\.(\d{2}))?$";
                     break;
                 case TextType.Email:
-                    // This pattern has no anchors, so a match anywhere inside the value is enough.
-                    pattern = @"\w+([-+.']\w+)*@\w+([-.]\w+)*\.\w+([-.]\w+)*";
+                    // This pattern is anchored, so the whole value must match.
+                    pattern = @"^\w+([-+.']\w+)*@\w+([-.]\w+)*\.\w+([-.]\w+)*$";
                     break;
                 case TextType.SocialSecurity:
                     pattern = @"^\d{3}-\d{2}-\d{4}$";

@@ -60,6 +60,8 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
         private List<double> colsHeight = new List<double>();
         public void Render(out double rowAreaWidth, out double colAreaHeight)
         {
+            colsHeight.Clear();
+            rowsWidth.Clear();
             double width = 0; // columns widths
             double height = 0; // rows heights
             int maxCount = 0;
@@ -107,6 +109,8 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
 
         public void PreRender(out double rowAreaWidth, out double colAreaHeight)
         {
+            colsHeight.Clear();
+            rowsWidth.Clear();
             double width = 0; // columns widths
             double height = 0; // rows heights
             int maxCount = 0;
@@ -222,7 +226,7 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
             {
                 StretchHeaders(MatrixInfo.GetFinalColumns(), reqColumnsWidth, true);
             }
-            if (RowSizeMode == MatrixCellSizeMode.StretchToContent && bodyHeight < this.fullHeight)
+            if (RowSizeMode == MatrixCellSizeMode.StretchToContent && bodyHeight < reqRowsHeight)
             {
                 StretchHeaders(MatrixInfo.GetFinalRows(), reqRowsHeight, false);
             }
@@ -545,10 +549,10 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
                     rowFormat = d.CellValueFormat;
                     break;
                 }
-                // The row walk gives up once it has climbed past colLevel. A row format farther up
-                // than the column's format is never picked up.
+                // When a column format was found, the row walk gives up once it has climbed past
+                // colLevel. A row format farther up than the column's format is never picked up.
                 rowLevel++;
-                if (rowLevel > colLevel)
+                if (colFormat != null && rowLevel > colLevel)
                     break;
             }
             if (colFormat != null && rowFormat != null)

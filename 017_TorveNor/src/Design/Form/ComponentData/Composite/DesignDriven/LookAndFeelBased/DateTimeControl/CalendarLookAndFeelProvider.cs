@@ -114,7 +114,7 @@ namespace TorveNor.Design.Form.ComponentData.Composite.DesignDriven.LookAndFeelB
         public override IDictionary<string, object> GetServerData()
         {
             var ctxVars = new Dictionary<string, object>();
-            if (Value != null)
+            if (DataName != null && Value != null)
             {
                 ctxVars.Add(DataName, Value.Value.Date);
             }
@@ -124,7 +124,7 @@ namespace TorveNor.Design.Form.ComponentData.Composite.DesignDriven.LookAndFeelB
         public override Dictionary<string, object> ProduceData()
         {
             var ctxVars = new Dictionary<string, object>();
-            if (Value != null)
+            if (DataName != null && Value != null)
             {
                 ctxVars.Add(DataName, Value.Value.Date);
             }

@@ -95,7 +95,7 @@ namespace TorveNor.Design.Form.ComponentData.Composite.DesignDriven.LookAndFeelB
         public override IDictionary<string, object> GetServerData()
         {
             var ctxVars = new Dictionary<string, object>();
-            if (Value != null)
+            if (DataName != null && Value != null)
             {
                 ctxVars.Add(DataName, Value.Value.Date);
             }
@@ -105,7 +105,7 @@ namespace TorveNor.Design.Form.ComponentData.Composite.DesignDriven.LookAndFeelB
         public override Dictionary<string, object> ProduceData()
         {
             var ctxVars = new Dictionary<string, object>();
-            if (Value != null)
+            if (DataName != null && Value != null)
             {
                 ctxVars.Add(DataName, Value.Value.Date);
             }

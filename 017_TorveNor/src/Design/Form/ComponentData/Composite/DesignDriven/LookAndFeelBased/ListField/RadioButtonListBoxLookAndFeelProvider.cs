@@ -20,10 +20,10 @@ namespace TorveNor.Design.Form.ComponentData.Composite.DesignDriven.LookAndFeelB
         { }
 
         /// <summary>
-        /// The owning component id is not passed to the base here.
+        /// The owning component id is passed to the base here.
         /// </summary>
         public RadioButtonListBoxLookAndFeelProvider(string owningComponentId)
-            : base()
+            : base(owningComponentId)
         { }
 
         [ClientOption]

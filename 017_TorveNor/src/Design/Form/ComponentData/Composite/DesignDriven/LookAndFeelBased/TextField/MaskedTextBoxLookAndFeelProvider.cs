@@ -215,7 +215,7 @@ namespace TorveNor.Design.Form.ComponentData.Composite.DesignDriven.LookAndFeelB
             {
                 isValid = true;
             }
-            else if (textType == TextType.EmailAddress && Regex.IsMatch(GetValue(), @"\w+([-+.']\w+)*@\w+([-.]\w+)*\.\w+([-.]\w+)*"))
+            else if (textType == TextType.EmailAddress && Regex.IsMatch(GetValue(), @"^\w+([-+.']\w+)*@\w+([-.]\w+)*\.\w+([-.]\w+)*$"))
             {
                 isValid = true;
             }

@@ -769,8 +769,10 @@ namespace TorveNor.Design.Form.ComponentData.Composite.DesignDriven.LookAndFeelB
 
         public override Dictionary<string, object> ProduceData()
         {
-            // Always produces a single entry under DataName, even if DataName is empty; the value
-            // is converted to the output type.
+            // Produces a single entry under DataName, or an empty dictionary when DataName is null;
+            // the value is converted to the output type.
+            if (DataName == null)
+                return new Dictionary<string, object>();
             return new Dictionary<string, object>() { { DataName, GetNumberBoxValue() } };
         }
 
@@ -827,6 +829,8 @@ namespace TorveNor.Design.Form.ComponentData.Composite.DesignDriven.LookAndFeelB
 
         public override IDictionary<string, object> GetServerData()
         {
+            if (DataName == null)
+                return new Dictionary<string, object>();
             return new Dictionary<string, object>()
             {
                 {DataName, GetNumberBoxValue()}

@@ -239,6 +239,8 @@ namespace TorveNor.Design.Form.ComponentData.Composite.DesignDriven.LookAndFeelB
 
         public override Dictionary<string, object> ProduceData()
         {
+            if (this.DataName == null)
+                return new Dictionary<string, object>();
             return new Dictionary<string, object> { { this.DataName, this.numberSpinnerValue } };
         }
 
@@ -250,6 +252,8 @@ namespace TorveNor.Design.Form.ComponentData.Composite.DesignDriven.LookAndFeelB
 
         public override IDictionary<string, object> GetServerData()
         {
+            if (this.DataName == null)
+                return new Dictionary<string, object>();
             return new Dictionary<string, object> { { this.DataName, this.numberSpinnerValue } };
         }
 
