@@ -17,6 +17,7 @@ using TorveNor.Design.Report;
 using TorveNor.Design.Report.Matrix;
 using TorveNor.Design.Report.Matrix.Dimensions;
 using TorveNor.Design.Report.Service;
+using TorveNor.Design.Report.Service.FilterFactory;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.Folder;
@@ -90,6 +91,23 @@ namespace RalroRel.Tests
 					orm.Delete(folder);
 				}
 			});
+		}
+
+		/// <summary>
+		/// A filter that the report's URL sets (ReportViewContext hands it the page's query) takes its
+		/// value from the query its example shows, "Name.Value=...", and from the bare name as before.
+		/// </summary>
+		[Fact]
+		public void AFilterTakesItsValueFromTheQueryItsExampleShows()
+		{
+			TextFieldFilter text = new TextFieldFilter { Name = "First Name Equals" };
+			text.ProcessQueryString(text.GetExampleQueryParameters().Replace(" ", "%20") + "Lalita");
+			Assert.Equal("Lalita", text.Value);
+			NumericFieldFilter<int> number = new NumericFieldFilter<int> { Name = "Total" };
+			number.ProcessQueryString(number.GetExampleQueryParameters().Replace("=0", "=5"));
+			Assert.Equal(5, number.Value);
+			number.ProcessQueryString("Total=7");
+			Assert.Equal(7, number.Value);
 		}
 
 		/// <summary>
