@@ -29,12 +29,17 @@ namespace TorveNor.Design.Properties.Internal
 
         protected override void Dispose(bool disposing)
         {
+            if (disposing && provider != null)
+            {
+                provider.NodeChanged -= this.OnProviderNodeChanged;
+            }
             // The merged provider is disposed only on explicit disposal.
             if (disposing && provider != null && provider is IDisposable)
             {
                 ((IDisposable)provider).Dispose();
                 this.provider = null;
             }
+            base.Dispose(disposing);
         }
 
         /// <summary>
@@ -81,7 +86,7 @@ namespace TorveNor.Design.Properties.Internal
                         }
                         else if (subnode is ContextPropertyNode)
                         {
-                            string[] propertyPath = subpath.Take(path.Length - 1).Skip(rootPath.Length).ToArray();
+                            string[] propertyPath = subpath.Take(subpath.Length - 1).Skip(rootPath.Length).ToArray();
                             AddProperty(provider, propertyPath, subpath, (ContextPropertyNode)subnode);
                         }
                     }
@@ -160,7 +165,7 @@ namespace TorveNor.Design.Properties.Internal
 
             if (args.Node is ContextPropertyNode)
             {
-                this.AddProperty(provider, myPath, args.Path, (ContextPropertyNode)args.Node);
+                this.AddProperty(provider, myPath.Take(myPath.Length - 1).ToArray(), args.Path, (ContextPropertyNode)args.Node);
             }
             else if(args.Node is ContextCategoryNode)
             {

@@ -62,6 +62,8 @@ namespace TorveNor.Design.Properties.Internal
                 // Only providers that implement IDisposable are disposed.
                 foreach (var provider in this.Providers ?? new IContextProvider[0])
                 {
+                    provider.AfterEditComplete -= OnProviderAfterEditComplete;
+                    provider.NodeChanged -= OnProviderNodeChanged;
                     var disposable = provider as IDisposable;
                     if (disposable != null)
                     {
@@ -69,6 +71,7 @@ namespace TorveNor.Design.Properties.Internal
                     }
                 }
             }
+            base.Dispose(disposing);
         }
 
         // explicitly called by EditorContextProvider because
@@ -242,6 +245,14 @@ namespace TorveNor.Design.Properties.Internal
                     if (p > 0)
                     {
                         // do not remove category because another provider has this node.
+                        foreach (var own in ((GenericCategoryGenerator)gen).Descendants<WrapperPropertyGenerator>().Where(w => w.Provider == sender).ToArray())
+                        {
+                            var owner = own.Parent as GenericCategoryGenerator;
+                            if (owner != null)
+                            {
+                                owner.RemoveGenerator(own);
+                            }
+                        }
                         return;
                     }
                 }

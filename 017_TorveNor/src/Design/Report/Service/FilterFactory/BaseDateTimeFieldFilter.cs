@@ -408,6 +408,10 @@ namespace TorveNor.Design.Report.Service.FilterFactory
             if (Operator == DateTimeMatchType.IsNotEmpty)
                 return fieldData != null && fieldData != DBNull.Value && fieldData.ToString() != string.Empty;
 
+            // With "show all data" on and no value, Apply adds no condition, so every row is kept.
+            if (NoFilterValueAllowsAllData && Value == null)
+                return true;
+
             // A null cell matches no comparison operator.
             if (fieldData == null)
                 return false;
@@ -420,25 +424,24 @@ namespace TorveNor.Design.Report.Service.FilterFactory
             if (!IsNullable || Value != null)
                 filtervalue = Convert.ToDateTime(Value.ToString());
 
-            // A nullable filter with no value excludes every row here, while Apply adds no
-            // condition in the same case.
+            // A nullable filter with no value, and "show all data" off, excludes every row here.
             if (DateTime.MinValue == filtervalue)
                 return false;
 
             switch (Operator)
             {
                 case DateTimeMatchType.GreaterThan:
-                    return filtervalue < fieldMax;
+                    return filtervalue.Date < fieldMin;
                 case DateTimeMatchType.GreaterThanOrEqualTo:
-                    return filtervalue <= fieldMin;
+                    return filtervalue.Date <= fieldMin;
                 case DateTimeMatchType.LessThan:
-                    return filtervalue > fieldMin;
+                    return filtervalue.Date > fieldMin;
                 case DateTimeMatchType.LessThanOrEqualTo:
                     return filtervalue >= fieldMin;
                 case DateTimeMatchType.Equals:
                     return filtervalue < fieldMax && filtervalue >= fieldMin;
                 case DateTimeMatchType.DoesNotEqual:
-                    return filtervalue > fieldMin || filtervalue < fieldMin;
+                    return filtervalue.Date > fieldMin || filtervalue.Date < fieldMin;
             }
             return false;
         }

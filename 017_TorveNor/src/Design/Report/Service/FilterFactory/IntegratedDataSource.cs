@@ -157,13 +157,20 @@ namespace TorveNor.Design.Report.Service.FilterFactory
 
             // Two sources are treated as equal when their tables share an entity name and folder.
             // The database id and table id are not compared.
-            return (Table != null) && (Equals(Table.EntityName, other.Table.EntityName) &&
+            return (Table != null) && (other.Table != null) && (Equals(Table.EntityName, other.Table.EntityName) &&
                 Equals(Table.EntityFolderID, other.Table.EntityFolderID));
         }
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            // Hashes the table's entity name and folder, the fields Equals compares.
+            if (Table == null)
+                return 0;
+            unchecked
+            {
+                int hash = Table.EntityName == null ? 0 : Table.EntityName.GetHashCode();
+                return hash * 31 + (Table.EntityFolderID == null ? 0 : Table.EntityFolderID.GetHashCode());
+            }
         }
 
         public EntityReportAction[] GetEntities(DataRow data)

@@ -446,9 +446,9 @@ namespace TorveNor.Design.Report.Service.Utils
 						output.Append("<html><body><p>");
 						foreach (ReportColumn col in context.ReportDefinition.Columns.Where(t => t.Visible))
 						{
-							output.AppendFormat("<span style=\"font-weight:bold\">{0}: </span>", col.Title);
+							output.AppendFormat("<span style=\"font-weight:bold\">{0}: </span>", System.Net.WebUtility.HtmlEncode(col.Title));
 							object cellValue = row[col.FieldData.Name];
-							output.AppendFormat("<span>{0}</span>", report.GetDisplayValue(cellValue));
+							output.AppendFormat("<span>{0}</span>", System.Net.WebUtility.HtmlEncode(report.GetDisplayValue(cellValue)));
 							output.Append("<br />");
 						}
 
@@ -1052,9 +1052,8 @@ namespace TorveNor.Design.Report.Service.Utils
 			foreach (var f in def.Filters)
 			{
 				var handler = f as IReportDataSourceDateHandler;
-				// The first filter that is not a date handler ends the check with true, and that
-				// result is not cached.
-				if (handler == null) return true;
+				// Filters that are not date handlers are skipped.
+				if (handler == null) continue;
 
 				x = !handler.ExcludeFromDateTranslation(fieldName);
 				if (!x)

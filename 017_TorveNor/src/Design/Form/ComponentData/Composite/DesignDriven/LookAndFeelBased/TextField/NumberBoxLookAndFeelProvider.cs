@@ -534,7 +534,10 @@ namespace TorveNor.Design.Form.ComponentData.Composite.DesignDriven.LookAndFeelB
                     // with a fractional part is rounded by Convert.ToInt32 only for this
                     // comparison, and ValueObject keeps the original value when it lies inside the
                     // range.
-                    var intPortedvalue = Convert.ToInt32(value);
+                    var doublePortedValue = Convert.ToDouble(value);
+                    long intPortedvalue = doublePortedValue < int.MinValue ? (long)int.MinValue - 1
+                        : doublePortedValue > int.MaxValue ? (long)int.MaxValue + 1
+                        : Convert.ToInt32(value);
                     if (intPortedvalue < Minimum)
                     {
                         // Out-of-range input is replaced by the boundary itself, so the stored
@@ -766,8 +769,10 @@ namespace TorveNor.Design.Form.ComponentData.Composite.DesignDriven.LookAndFeelB
 
         public override Dictionary<string, object> ProduceData()
         {
-            // Always produces a single entry under DataName, even if DataName is empty; the value
-            // is converted to the output type.
+            // Produces a single entry under DataName, or an empty dictionary when DataName is null;
+            // the value is converted to the output type.
+            if (DataName == null)
+                return new Dictionary<string, object>();
             return new Dictionary<string, object>() { { DataName, GetNumberBoxValue() } };
         }
 
@@ -824,6 +829,8 @@ namespace TorveNor.Design.Form.ComponentData.Composite.DesignDriven.LookAndFeelB
 
         public override IDictionary<string, object> GetServerData()
         {
+            if (DataName == null)
+                return new Dictionary<string, object>();
             return new Dictionary<string, object>()
             {
                 {DataName, GetNumberBoxValue()}
