@@ -692,7 +692,7 @@ namespace TorveNor.ServiceLayer.Services.Chat
 
             string fileName = ToFileName("ChatSummary for " + Instance.FetchData(userContext, chatId).ChatTitle + ".html");
 
-            var workDir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString()));
+            var workDir = FileUtilities.CreateTempDirectory();
             var data = new UTF8Encoding().GetBytes(contents);
             FileUtilities.WriteFile(new FileInfo(Path.Combine(workDir.FullName, fileName)), data);
 

@@ -193,18 +193,7 @@ namespace TorveNor.Design.Properties.Attributes
         {
             // Merging writes into a copy of the object from GetDefault, so the registry entry
             // itself is left unchanged.
-            EntityPickerSettings defaults = GetDefault(types);
-            EntityPickerSettings defaultSettings = new EntityPickerSettings()
-            {
-                Title = defaults.Title,
-                CurrentFolderId = defaults.CurrentFolderId,
-                RootFolderId = defaults.RootFolderId,
-                ShowFolders = defaults.ShowFolders,
-                ExpandFolders = defaults.ExpandFolders,
-                Actions = defaults.Actions,
-                EntityVisibility = defaults.EntityVisibility,
-                FolderVisibility = defaults.FolderVisibility
-            };
+            EntityPickerSettings defaultSettings = EntityPickerSettings.ReadFromString(GetDefault(types).ToString());
 
             if (customSettings == null)
                 return defaultSettings;
