@@ -61,7 +61,7 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
 
         [OperationContract()]
         [ForwardCallToClientEventsOwner( false )]
-        void RemoveFolderRegistration( AbstractUserContext userContext, string clientEventSessionId, string folderID );
+        void RemoveFolderRegistration( AbstractUserContext userContext, [MessageParameter( Name = "clientEventSessionId" )] string clientEventsSessionId, string folderID );
 
         [OperationContract()]
         [ForwardCallToClientEventsOwner( false )]
