@@ -103,7 +103,17 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
             {
                 // Cleared so the next QueueWakeup schedules a run at once, regardless of the 0.75
                 // s window.
-                lastSendTime = null;
+                lock (lockObj)
+                {
+                    if (toSend.Count > 0)
+                    {
+                        ThreadJobService.AddToQueue(DateUtilities.Now().AddMilliseconds(100), wakeupJob, "WakeupQueue");
+                    }
+                    else
+                    {
+                        lastSendTime = null;
+                    }
+                }
                 log.Debug("nothing to send, shutting job down");
             }
 
