@@ -73,12 +73,13 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
                 return;
             }
             // Only one send runs at a time; queued packets wait for the next flush.
-            if (sendAsyncInProgress == 1)
+            if (Interlocked.CompareExchange(ref sendAsyncInProgress, 1, 0) == 1)
             {
                 return;
             }
             if (sendQueue.Count == 0)
             {
+                Interlocked.Exchange(ref sendAsyncInProgress, 0);
                 return;
             }
 
@@ -121,9 +122,10 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
                 }
             }
 
-            // An empty buffer returns here with the in-progress flag still set.
+            // An empty buffer clears the in-progress flag and returns here.
             if (sendBuffer.Length == 0)
             {
+                Interlocked.Exchange(ref sendAsyncInProgress, 0);
                 //No need to continue
                 return;
             }
@@ -209,9 +211,10 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
                 // Zero bytes means the peer closed the connection.
                 if (e.BytesTransferred > 0)
                 {
-                    // Passes the whole buffer, not just the bytes received, so the handler must
-                    // rely on packet framing.
-                    ProcessReceivedBytes(e.Buffer);
+                    // Passes only the bytes received in this read.
+                    byte[] received = new byte[e.BytesTransferred];
+                    Buffer.BlockCopy(e.Buffer, e.Offset, received, 0, e.BytesTransferred);
+                    ProcessReceivedBytes(received);
 
                     // A synchronous completion is handled inline, which recurses under a steady
                     // stream.
@@ -225,6 +228,7 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
             catch (Exception ex)
             {
                 log.Error(ex);
+                Disconnect();
             }
         }
 
