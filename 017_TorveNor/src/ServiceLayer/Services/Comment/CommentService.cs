@@ -405,8 +405,8 @@ namespace TorveNor.ServiceLayer.Services.Comment
 
 			Comment original = GetByID(usercontext, entityId);
 
-			string originalName = comment.EntityName;
-	        string originalDescription = comment.EntityDescription;
+			string originalName = original.EntityName;
+	        string originalDescription = original.EntityDescription;
 
 	        original.EntityName = "** AUDIT ** " + originalName;
 			original.DoNotIndexContent = true;
