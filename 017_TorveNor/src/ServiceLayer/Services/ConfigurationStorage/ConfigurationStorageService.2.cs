@@ -50,9 +50,11 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
 			if (invokeClass == null)
 				return null;
 
-			// GetMethod by name alone throws AmbiguousMatchException when the class has more than
-			// one public overload with that name. It returns null when no public method matches.
-			MethodInfo invokeMethod = invokeClass.GetMethod(invokeMethodName);
+			// The first accepted overload with that name is taken, as the designer lists it. An
+			// unknown method name also returns null.
+			MethodInfo invokeMethod = GetAvailableMethods(invokeClass).FirstOrDefault(m => m.Name == invokeMethodName) ?? invokeClass.GetMethods().FirstOrDefault(m => m.Name == invokeMethodName);
+			if (invokeMethod == null)
+				return null;
 
 			return CreateInvokeMethodStep(name, invokeClass, invokeMethod, registerForAgentFlows, parentFolderID, matrixStep);
 
@@ -135,7 +137,9 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
 			if (invokeClass == null)
 				return null;
 
-			MethodInfo invokeMethod = invokeClass.GetMethod(invokeMethodName);
+			MethodInfo invokeMethod = GetAvailableMethods(invokeClass).FirstOrDefault(m => m.Name == invokeMethodName) ?? invokeClass.GetMethods().FirstOrDefault(m => m.Name == invokeMethodName);
+			if (invokeMethod == null)
+				return null;
 
 			return UpdateInvokeMethodStep(stepElementId, invokeClass, invokeMethod, registerForAgentFlows, matrixStep);
 		}
