@@ -252,6 +252,10 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
                 {
                     this.editorAttributeData = ObjectGraphSerializer.Serialize(this.editorAttribute);
                 }
+                else
+                {
+                    this.editorAttributeData = null;
+                }
             }
             else
             {
