@@ -47,7 +47,7 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
                 table.Columns.Add(new DataColumn("CreateDate", typeof(DateTime)));
                 table.Columns.Add(new DataColumn("ModifiedDate", typeof(DateTime)));
                 table.Columns.Add(new DataColumn("ModifiedBy", typeof(string)));
-                table.Columns.Add(new DataColumn("entity_folder_id", typeof(string)));
+                table.Columns.Add(new DataColumn("EntityFolderId", typeof(string)));
                 table.Columns.Add(new DataColumn("ElementOrder", typeof(int)));
                 table.Columns.Add(new DataColumn("Enabled", typeof(bool)));
                 table.Columns.Add(new DataColumn("BeginDate", typeof(DateTime)));
@@ -81,7 +81,7 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
             row["CreateDate"] = item.CreatedOn;
             row["ModifiedDate"] = item.ModifiedOn;
             row["ModifiedBy"] = item.ModifiedBy;
-            row["entity_folder_id"] = item.EntityFolderId;
+            row["EntityFolderId"] = item.EntityFolderId;
             row["ElementOrder"] = item.ElementOrder;
             row["Enabled"] = item.Enabled;
             // Missing dates are left unset so the cell stays DBNull instead of receiving a null
