@@ -227,9 +227,9 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
             DeclaredModuleResourceDependency[] forwardDesign = ModuleResourceDependency.GetDeclaredDependenciesFromObject(typeof(ElementRegistration).FullName, elementId);
             ModuleResourceDependency[] backward = ModuleResourceDependency.GetDependenciesToObject(typeof(ElementRegistration).FullName, elementId);
             DeclaredModuleResourceDependency[] backwardDesign = ModuleResourceDependency.GetDeclaredDependenciesToObject(typeof(ElementRegistration).FullName, elementId);
-            // A null array makes the whole sum null because lifted addition propagates null. The
-            // result is then 0, even if the other arrays have items.
-            return (forward?.Length + forwardDesign?.Length + backward?.Length + backwardDesign?.Length) ?? 0;
+            // A null array counts as zero, so the other arrays still add their items to the
+            // result.
+            return (forward?.Length ?? 0) + (forwardDesign?.Length ?? 0) + (backward?.Length ?? 0) + (backwardDesign?.Length ?? 0);
         }
     }
 }
