@@ -372,11 +372,10 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
                     list.Add(ElementType.RuleChain);
                 if (this.isRuleStep)
                     list.Add(ElementType.RuleStep);
-                // isAgentRuleStep is reported as RuleStep, while the setter reads AgentRuleStep
-                // into isAgentRuleStep. Round-tripping an agent rule step through this property
-                // therefore sets isRuleStep and clears isAgentRuleStep.
+                // isAgentRuleStep is reported as AgentRuleStep, and the setter reads AgentRuleStep
+                // back into isAgentRuleStep.
                 if (this.isAgentRuleStep)
-                    list.Add(ElementType.RuleStep); 
+                    list.Add(ElementType.AgentRuleStep); 
                 if (this.isInputData)
                     list.Add(ElementType.InputData);
                 if (this.isArchive)
