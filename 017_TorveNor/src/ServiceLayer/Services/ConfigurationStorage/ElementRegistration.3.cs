@@ -306,10 +306,9 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
                             catch (Exception e) // this can occur if the type isn't there, which is really common
                             {
                                 log.Warn(e, "could not find data type: " + dataDecl.DataType);
-                                // This clears the type on the stored declaration itself, not just
-                                // in this result. After that, the declaration is skipped silently
-                                // on later reads, and a later save keeps it without a type.
-                                dataDecl.DataType = null;
+                                // The stored declaration keeps its type name, so it is left out of
+                                // this result only and is tried again on later reads.
+                                t = null;
                             }
                             if (t != null)
                             {
