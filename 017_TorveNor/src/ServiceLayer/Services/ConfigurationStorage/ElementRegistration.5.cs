@@ -427,6 +427,11 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
             catch (Exception e)
             {
                 log.Warn(e, "error fetching configuration data. config id : " + ComponentRegistrationId);
+                if (throwExceptionOnMissing)
+                {
+                    throw new LoggedException("Error fetching configuration data.", e);
+                }
+                return null;
             }
             if (configurationData == null || configurationData.Data == null)
             {
