@@ -50,6 +50,7 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
     [KnownType(typeof(HasMatrixFilter))]
     [KnownType(typeof(HasSubtotalsOrGroupingsFilter))]
     [KnownType(typeof(ExportableAttribute))]
+    [KnownType(typeof(ExportedAsServiceFilter))]
     public abstract class BaseIterationFilter : BaseElementRegistrationFilter
     {
         private static readonly Log log = new Log("Configuration Storage");
@@ -318,7 +319,7 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
                 var where = new FieldWhereCondition[] { new FieldWhereCondition(DynamicORM.DatabaseDriver.GetSafeFieldName("element_registration", "component_registration_id", true, true), QueryMatchType.EqualsToOtherField, "entity_header_data.id")};
                 joins.Add(new CompositeSelectStatement.JoinDefinition(type, table1, new AndWhereSet(where)));
                 
-                set.WhereConditions.Add(new FieldWhereCondition(DynamicORM.DatabaseDriver.GetSafeFieldName("entity_header_data", "extension_type_name", true, true), QueryMatchType.EqualsToOtherField, ExtensionDataType));
+                set.WhereConditions.Add(new FieldWhereCondition(DynamicORM.DatabaseDriver.GetSafeFieldName("entity_header_data", "extension_type_name", true, true), QueryMatchType.Equals, ExtensionDataType));
             }
 
             return new WhereCondition[] { set };
