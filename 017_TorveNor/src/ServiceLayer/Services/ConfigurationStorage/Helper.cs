@@ -85,9 +85,9 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
                 return new ElementRegistration[0];
             }
             ElementRegistration[] elements = null;
-            // A single folder without subfolders is read through the folder's own entity list, so
-            // the permission joins below are not applied on this path.
-            if (folderId != null && !withSubFolders)
+            // A single folder without subfolders is read through the folder's own entity list when
+            // no permission check is needed; otherwise the joins below apply with a folder condition.
+            if (folderId != null && !withSubFolders && !(respectPermissions && !UserContextHolder.GetCurrent().GetAccount().IsAdministrator()))
             {
                 var folderOrm = new ORM<Folder.Folder>();
                 // A missing folder yields an empty result instead of an error.
@@ -125,6 +125,9 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
                               new FieldWhereCondition(DatabaseDriver.GetSafeFieldName("ef", "security_folder_id", true, true), QueryMatchType.EqualsToOtherField, "perms.folder_id") { FieldConverter = new KeyFieldConverter() },
                               new FieldWhereCondition(DatabaseDriver.GetSafeFieldName("element_registration", "entity_folder_id", true, true), QueryMatchType.EqualsToOtherField, "ef.folder_id") { FieldConverter = new KeyFieldConverter() },
                         })));
+
+                    if (folderId != null && !withSubFolders)
+                        select.WhereConditions.WhereConditions.Add(new FieldWhereCondition(DatabaseDriver.GetSafeFieldName("element_registration", "entity_folder_id", true, true), QueryMatchType.Equals, folderId) { FieldConverter = new KeyFieldConverter() });
 
                 }
 
