@@ -46,6 +46,7 @@ namespace TorveNor.ServiceLayer.Services.DBQuery
             var orm = new ORM<ElementRegistration>();
             //Add interval flow action
             string runId = this.Id + ".runintervalflow";
+            string intervalRunId = runId;
             if (orm.Exists(runId, false, false))
             {
                 actions.Add(new EditFlowAction(runId){ Name = "Edit Interval Flow", Category = "Auto Run"});
@@ -54,12 +55,12 @@ namespace TorveNor.ServiceLayer.Services.DBQuery
             {
                 actions.Add(new SimpleAction("Create Interval Flow", "Auto Run", () => 
                 {
-                    this.CreateRunQueryFlow("Run " + this.EntityName + " Interval Flow", "SCHEDULED JOBS", runId);
+                    this.CreateRunQueryFlow("Run " + this.EntityName + " Interval Flow", "SCHEDULED JOBS", intervalRunId);
                     new IntervalScheduleJob()
                     {
                         Interval = TimeSpan.FromHours(1),
                         EntityFolderID = "SCHEDULED JOBS",
-                        RunFlowId = runId,
+                        RunFlowId = intervalRunId,
                         EntityName = "Run " + this.EntityName + " Interval Flow Job"
                     }.Store();
                 }));
@@ -67,6 +68,7 @@ namespace TorveNor.ServiceLayer.Services.DBQuery
 
             // Add startup flow action
             runId = this.Id + ".runstartflow";
+            string startRunId = runId;
             if (orm.Exists(runId, false, false))
             {
                 actions.Add(new EditFlowAction(runId){ Name = "Edit Startup Flow", Category = "Auto Run"});
@@ -75,11 +77,11 @@ namespace TorveNor.ServiceLayer.Services.DBQuery
             {
                 actions.Add(new SimpleAction("Create Startup Flow", "Auto Run", () =>
                 {
-                    this.CreateRunQueryFlow("Run " + this.EntityName + " Startup Flow", "SCHEDULED JOBS", runId);
+                    this.CreateRunQueryFlow("Run " + this.EntityName + " Startup Flow", "SCHEDULED JOBS", startRunId);
                     new StartupScheduledJob()
                     {
                         EntityFolderID = "SCHEDULED JOBS",
-                        RunFlowId = runId,
+                        RunFlowId = startRunId,
                         EntityName = "Run " + this.EntityName + " Startup Flow Job"
                     }.Store();
                 }));
