@@ -150,9 +150,14 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration.ConnectionContext
         {
             get
             {
-                // An explicitly set id wins. Otherwise the id is looked up on every read by an
-                // exact, case-sensitive match on the agent name, and is null when the name is
-                // empty or matches no agent.
+                // With no agent in use the id is null. An explicitly set id wins. Otherwise the id
+                // is looked up on every read by an exact, case-sensitive match on the agent name,
+                // and is null when the name is empty or matches no agent.
+                if (!this.useAgent)
+                {
+                    return null;
+                }
+
                 if (this.agentId != null)
                 {
                     return this.agentId;
