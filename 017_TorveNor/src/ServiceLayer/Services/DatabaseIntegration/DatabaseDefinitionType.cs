@@ -130,11 +130,11 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration
                     // runs only once.
                     var thisType = GetType().FullName;
                     var key = GetPrimaryKeyValue(false);
-                    // An unsaved entity has no key; a fresh Guid matches no dependency, so the
-                    // loop finds nothing and the fallback date below is used.
+                    // An unsaved entity has no key and no dependencies, so the fallback date is
+                    // returned without storing anything.
                     if (key == null)
                     {
-                        key = Guid.NewGuid().ToString();
+                        return new DateTime(2016, 1, 1);
                     }
 
                     foreach (ModuleResourceDependency toEntity in ModuleResourceDependency.GetDependenciesToObject(thisType, key))
