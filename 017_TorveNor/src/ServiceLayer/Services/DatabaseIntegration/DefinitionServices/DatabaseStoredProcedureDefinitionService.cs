@@ -101,7 +101,7 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration.DefinitionServices
 
 			if (!procedure.ReturnsData)
 			{
-				this.Save(context, procedure);
+				this.Save(context, record);
 				return;
 			}
 
