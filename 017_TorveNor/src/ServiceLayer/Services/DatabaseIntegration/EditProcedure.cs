@@ -96,10 +96,11 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration
                 this.procedure.StoredProcName = this.procedureList[this.ProcedureName].StoredProcName;
                 this.procedure.SchemaName = this.procedureList[this.ProcedureName].SchemaName;
                 this.procedure.ReturnsData = this.ReturnsData;
-                // Saving replaces the whole key set with the edited Parameters, so keys that were
-                // filtered out when loading are not carried over; a null Parameters saves an empty
-                // array rather than null.
-                this.procedure.Keys = this.Parameters != null ? this.Parameters : new ProcedureParameterDefinition[0];
+                // Saving combines the edited Parameters with the Output and ReturnValue keys of
+                // AllParameters (those of the newly chosen procedure if ProcedureName changed); a
+                // null Parameters contributes no input keys.
+                ProcedureParameterDefinition[] editedKeys = this.Parameters != null ? this.Parameters : new ProcedureParameterDefinition[0];
+                this.procedure.Keys = editedKeys.Concat(from k in (this.AllParameters ?? new ProcedureParameterDefinition[0]) where (k.Direction != System.Data.ParameterDirection.Input && k.Direction != System.Data.ParameterDirection.InputOutput) select k).ToArray();
                 return this.procedure;
             }
 
