@@ -43,7 +43,7 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration.FlowSteps
                     (GetAgentIdAtRuntime ? GetAgentId(data) : AgentID), this.CurrentDatabaseData.EntityId);
 
                 Dictionary<string, object> resultObject = new Dictionary<string, object>();
-                resultObject.Add(MESSAGES_COUNT_VAR_NAME, queryResult);
+                resultObject.Add(MESSAGES_COUNT_VAR_NAME, Convert.ToInt32(queryResult));
 
                 return new ResultData(OUTCOME_PATH, resultObject);
 
