@@ -257,9 +257,9 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration.FlowSteps
         {
             // If the name is unchanged, or nothing was captured, it is returned as is.
             if (pNames == null || pNames.Count == 0 || pNames.Contains(argName)) return argName;
-            // The first captured name that argName ends with wins. For example "@Total" maps to
-            // "Total". With candidates "Id" and "UserId", list order decides.
-            string foundName = pNames.FirstOrDefault(x => argName.EndsWith(x));
+            // The longest captured name that argName ends with wins. For example "@Total" maps to
+            // "Total". With candidates "Id" and "UserId", "@UserId" maps to "UserId".
+            string foundName = pNames.Where(x => argName.EndsWith(x)).OrderByDescending(x => x.Length).FirstOrDefault();
             if (!string.IsNullOrEmpty(foundName))
                 return foundName;
             return argName;
