@@ -82,8 +82,8 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration.FlowSteps.ODBCSteps
                     // column.
                     item.Type = ODBCDatabase.GetDataTypeName(connectionString, (string)column["TYPE_NAME"]);
                     string tableName = (string)column["TABLE_NAME"];
-                    // Unlike the table list, a DBNull TABLE_SCHEM here makes the cast throw.
-                    string schemaName = (string)column["TABLE_SCHEM"];
+                    // As in the table list, a DBNull TABLE_SCHEM becomes an empty string.
+                    string schemaName = column["TABLE_SCHEM"] != null && column["TABLE_SCHEM"] != DBNull.Value ? (string)column["TABLE_SCHEM"] : string.Empty;
                     string catalogName = column["TABLE_CAT"] != null && column["TABLE_CAT"] != DBNull.Value ? (string)column["TABLE_CAT"] : string.Empty;
                     // Tables are keyed by name and schema, not catalog, so same-named tables in
                     // two catalogs merge into one entry.
@@ -137,7 +137,7 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration.FlowSteps.ODBCSteps
                         item.IsNullable = (short)column["NULLABLE"] == 1;
                         item.Type = ODBCDatabase.GetDataTypeName(connectionString, (string)column["TYPE_NAME"]);
                         string tableName = (string)column["TABLE_NAME"];
-                        string schemaName = (string)column["TABLE_SCHEM"];
+                        string schemaName = column["TABLE_SCHEM"] != null && column["TABLE_SCHEM"] != DBNull.Value ? (string)column["TABLE_SCHEM"] : string.Empty;
                         string catalogName = column["TABLE_CAT"] != null && column["TABLE_CAT"] != DBNull.Value ? (string)column["TABLE_CAT"] : string.Empty;
                         if (tables.Exists(t => t.TableName == tableName && t.SchemaName == schemaName))
                         {
