@@ -552,11 +552,9 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration.FlowSteps
             // Converter flow error
             if (this.Flow != null && !String.IsNullOrEmpty(this.Flow.BehaviorType) && this.Flow.GetFlowBehavior() is ConverterFlowBehavior)
             {
-                return new ValidationIssue[]
-                {
+                issues.Add(
                     new ValidationIssue("Database connections are not recommended for use in converter flows", "Converter flows are meant to run extremely quickly.  Using connections to external systems is not recommended in converter flows.",
-                        BreakLevel.Warning)
-                };
+                        BreakLevel.Warning));
             }
 
             // A list result needs an output type. Without one, OutcomeScenarios declares no output
