@@ -105,15 +105,15 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration.FlowSteps
                 IDatabaseServer server = transactionData.GetDatabaseServer();
                 if (server.InTransaction())
                 {
-                    // On error the transaction is rolled back first, and the commit or rollback
-                    // below is still attempted afterwards on the same server.
+                    // On error the transaction is rolled back, and the commit or rollback
+                    // below is not attempted.
                     if (endedInError)
                     {
                         log.Warn("Transaction Left Open.  Flow ended in error, rolling back");
                         server.Rollback(null);
                     }
 
-                    if (transactionData.CommitUnresolvedTransactions)
+                    else if (transactionData.CommitUnresolvedTransactions)
                     {
                         log.Warn("Transaction Left Open.  Committing.");
                         server.Commit(null);
