@@ -306,14 +306,14 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration.IntegrationDefiniti
                 {
                     BaseDatabaseTableDefinition currentTable;
                     // When the table name is not in TableList, tableFromFields is still null here
-                    // and the OrderBy below throws.
+                    // and an empty list is returned below.
                     if (TableList.TryGetValue(fromTable, out currentTable))
                     {
                         tableFromFields = currentTable.Fields.Select(f => f.Name).OrderBy(f => f).ToArray();
                     }
 
                     // Sorts a second time; the list was already ordered by the Select above.
-                    tableFromFields = tableFromFields.OrderBy(a => a).ToArray();
+                    tableFromFields = (tableFromFields ?? new string[] { }).OrderBy(a => a).ToArray();
                     return tableFromFields;
                 }
             }
@@ -342,7 +342,7 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration.IntegrationDefiniti
                         tableToFields = currentTable.Fields.Select(f => f.Name).OrderBy(f => f).ToArray();
                     }
 
-                    tableToFields = tableToFields.OrderBy(a => a).ToArray();
+                    tableToFields = (tableToFields ?? new string[] { }).OrderBy(a => a).ToArray();
                     return tableToFields;
                 }
             }
