@@ -58,7 +58,7 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration.IntegrationDefiniti
                     // null, fromFields becomes null and nothing is cached, so the next call
                     // queries again.
                     fromFields =
-                        DatabaseDriversHelper.GetAllTableColumns(type, connectionString, fromTableName, null, null, null)
+                        DatabaseDriversHelper.GetAllTableColumns(type, connectionString, FromTableName, null, null, null)
                             ?.Select(c => new RelationshipColumnInfo {DbType = c.DBType, Name = c.Name}).ToArray();
                     fromInfo.Value = fromFields;
                 }
@@ -83,7 +83,7 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration.IntegrationDefiniti
                 try
                 {
                     toFields =
-                        DatabaseDriversHelper.GetAllTableColumns(type, connectionString, toTableName, null, null, null)
+                        DatabaseDriversHelper.GetAllTableColumns(type, connectionString, ToTableName, null, null, null)
                             ?.Select(c => new RelationshipColumnInfo { DbType = c.DBType, Name = c.Name }).ToArray();
                     // Caching toFields here means callers within the three-minute window all
                     // receive this same array instance.
