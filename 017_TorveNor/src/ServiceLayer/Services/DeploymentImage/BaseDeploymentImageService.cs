@@ -224,6 +224,8 @@ namespace TorveNor.ServiceLayer.Services.DeploymentImage
             FileData zipData = FileData.ReadFileData(zipFileNameWithPath);
 
             // Delete the temp work directory
+            (processedLog as IDisposable)?.Dispose();
+            (errorLog as IDisposable)?.Dispose();
             Directory.Delete(tempWorkDir, true);
 
             return zipData;
@@ -281,7 +283,7 @@ namespace TorveNor.ServiceLayer.Services.DeploymentImage
                     }
                     catch (Exception exc)
                     {
-                        resourcesWithErrors.Add(item.EntityId, exc);
+                        resourcesWithErrors[item.EntityId] = exc;
                         errorLog.Write(LogEventLevel.Information, $"[{item.TypeName} {item.EntityId}] {item.EntityName}: {exc.Message}");
                         continue;
                     }
@@ -327,7 +329,7 @@ namespace TorveNor.ServiceLayer.Services.DeploymentImage
                     }
                     catch (Exception exc)
                     {
-                        resourcesWithErrors.Add(item.ComponentRegistrationId, exc);
+                        resourcesWithErrors[item.ComponentRegistrationId] = exc;
                         errorLog.Write(LogEventLevel.Information, $"[{item.ClassName} {item.ComponentRegistrationId}] {item.EntityName}: {exc.Message}");
                         continue;
                     }
@@ -452,7 +454,7 @@ namespace TorveNor.ServiceLayer.Services.DeploymentImage
                     }
                     catch (Exception exc)
                     {
-                        resourcesWithErrors.Add(item.EntityId, exc);
+                        resourcesWithErrors[item.EntityId] = exc;
                         errorLog.Write(LogEventLevel.Information, $"[{item.EntityTypeName} {item.EntityId}] {item.Name}: {exc.Message}");
                         continue;
                     }
@@ -790,7 +792,12 @@ namespace TorveNor.ServiceLayer.Services.DeploymentImage
                         Dlls.Add(Path.GetFileNameWithoutExtension(file));
                     }
                 }
-                results = results.Union(this.ExamineDependencies(Path.Combine(tempWorkDir, "Instances", "Control", "ImportedObjects"), allTypes, Dlls, exports)).ToList();
+                foreach (var instanceDir in Directory.EnumerateDirectories(Path.Combine(tempWorkDir, "Instances")))
+                {
+                    var importedObjectsDir = Path.Combine(instanceDir, "ImportedObjects");
+                    if (Directory.Exists(importedObjectsDir))
+                        results = results.Union(this.ExamineDependencies(importedObjectsDir, allTypes, Dlls, exports)).ToList();
+                }
 
                 var exportIds = exports.Select(ed => ed.Id).ToList();
 
