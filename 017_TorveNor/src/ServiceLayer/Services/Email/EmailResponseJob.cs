@@ -319,6 +319,7 @@ namespace TorveNor.ServiceLayer.Services.Email
                     if (pop3Client != null)
                     {
                         var count = 0;
+                        var fetchedSequenceNumbers = new List<int>();
                         foreach (Pop3MessageInfo messageInfo in pop3Client.GetMessageList(Pop3ListFields.UniqueId))
                         {
                             log.Debug("getting info of email with sequence number '{0}'", messageInfo.SequenceNumber);
@@ -334,13 +335,12 @@ namespace TorveNor.ServiceLayer.Services.Email
                                 { continue; }
 
                             // For a message without a From address, GetAddresses returns an empty
-                            // array and the [0] index throws. That ends the whole fetch, not only
-                            // this message.
+                            // array and From is left null.
                             var email = new EmailData()
                             {
                                 Bcc = GetAddresses(mailMessage.Bcc),
                                 Cc = GetAddresses(mailMessage.CC),
-                                From = GetAddresses(mailMessage.From)[0],
+                                From = GetAddresses(mailMessage.From).FirstOrDefault(),
                                 HtmlText = mailMessage.BodyHtml,
                                 Subject = mailMessage.Subject,
                                 Text = mailMessage.BodyText,
@@ -368,12 +368,21 @@ namespace TorveNor.ServiceLayer.Services.Email
                             email.Attachments = fileDatas.ToArray();
 
                             emails.Add(email);
+                            fetchedSequenceNumbers.Add(messageInfo.SequenceNumber);
                             count++;
                             // Checked after adding, so only kept messages count. A limit of 0 or
                             // less still keeps one message before the loop ends.
                             if (count >= maxEmailsNumber)
                             {
                                 break;
+                            }
+                        }
+
+                        if (DeleteFromServerAfterFetching)
+                        {
+                            foreach (var sequenceNumber in fetchedSequenceNumbers)
+                            {
+                                pop3Client.Delete(sequenceNumber);
                             }
                         }
                     }
@@ -443,7 +452,7 @@ namespace TorveNor.ServiceLayer.Services.Email
                                 {
                                     Bcc = GetAddresses(mailMessage.Bcc),
                                     Cc = GetAddresses(mailMessage.CC),
-                                    From = GetAddresses(mailMessage.From)[0],
+                                    From = GetAddresses(mailMessage.From).FirstOrDefault(),
                                     HtmlText = mailMessage.BodyHtml,
                                     Subject = mailMessage.Subject,
                                     Text = mailMessage.BodyText,
