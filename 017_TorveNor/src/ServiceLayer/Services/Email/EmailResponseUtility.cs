@@ -336,7 +336,7 @@ namespace TorveNor.ServiceLayer.Services.Email
                                     TO_PATTERN,SENT_PATTERN, 
                                     SUBJECT_PATTERN, 
                                     SINGLE_BAD_SYMBOLE_PATTERN))
-                                strippedEmailText.Append(line);
+                                strippedEmailText.Append(strippedEmailText.Length > 0 ? "\n" : string.Empty).Append(line);
                         }
                     }
 
