@@ -116,6 +116,10 @@ namespace TorveNor.ServiceLayer.Services.Email.EmailTemplates
         public string GetTemplatedBodyByTagData(AbstractUserContext userContext, string templateId, DataPair[] data)
         {
             string template = GetTemplateString(userContext, templateId, true);
+            if (template == null)
+            {
+                return null;
+            }
             string[] templateTags = GetTemplateTags(template);
             foreach (DataPair dataPair in data)
             {
