@@ -77,7 +77,7 @@ namespace TorveNor.ServiceLayer.Services.Email
                             }
 
                             //update data as per Suggestion Email Data
-                            Array.ForEach(assignmentStep.GetDataToMergeSuggestionEmail(assignment, flowTrackingData.LastFlowStateData, assignmentStep.ProcessEmailResponseFlow).ToArray(),
+                            Array.ForEach(assignmentStep.GetDataToMergeSuggestionEmail(assignment, flowTrackingData?.LastFlowStateData, assignmentStep.ProcessEmailResponseFlow).ToArray(),
                                 d => emailResponseData[d.Key] = d.Value);
 
                             emailResponseData[CustomEmailParsingFlowBehavior.EMAIL_BODY] = emailData.Text;
