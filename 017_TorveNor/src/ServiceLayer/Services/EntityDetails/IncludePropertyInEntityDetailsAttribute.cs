@@ -42,8 +42,9 @@ namespace TorveNor.ServiceLayer.Services.EntityDetails
             }
             
             var accessor = new DataMemberAccessor(attributeMembers[0], true);
-            // Throws if the named member holds null.
-            return accessor.GetValue(target).ToString();
+            // Returns empty text if the named member holds null.
+            var value = accessor.GetValue(target);
+            return value == null ? "" : value.ToString();
         }
         
         public IncludePropertyInEntityDetailsAttribute(string customName)
