@@ -399,9 +399,9 @@ namespace TorveNor.ServiceLayer.Services.Events
 					if (!IsEnabled)
 					{
 						// Enabling is refused when the calendar yields no next run time.
-						// GetInitialRunTime throws when ScheduledItem is null, so building the
-						// action list fails for a disabled event without an item.
-						if (!this.GetInitialRunTime(RunWhen).HasValue)
+						// GetInitialRunTime throws when ScheduledItem is null, so an event
+						// without an item is treated as having no next run time.
+						if (ScheduledItem == null || !this.GetInitialRunTime(RunWhen).HasValue)
 						{
 							actions.Add(new DisplayStringAction("Enable Event", "Enables this event",
 								"Event doesn't have next run time. Edit event calendar", false, false));
@@ -491,10 +491,10 @@ namespace TorveNor.ServiceLayer.Services.Events
 					// The heartbeat counter is only incremented when the run does not throw.
 					asEventScheduledItem.RunScheduledItem();
 					CaptureHeartbeat.CurrentCaptureData.NumberOfJobStarts++;
-				}
 
-				// Store it back into the serialized property.
-				ScheduledItem = asEventScheduledItem;
+					// Store it back into the serialized property.
+					ScheduledItem = asEventScheduledItem;
+				}
 
 				SetState(STATE_SUCCESS);
 
