@@ -224,7 +224,7 @@ namespace TorveNor.ServiceLayer.Services.ExternalServiceReference
                     fs.Write(this.WsdlFile);
                 }
 
-                wsdlFileUrl = "file://" + UrlEncoder.Default.Encode(wsdlPath);
+                wsdlFileUrl = new Uri(wsdlPath).AbsoluteUri;
             }
             else
             {
