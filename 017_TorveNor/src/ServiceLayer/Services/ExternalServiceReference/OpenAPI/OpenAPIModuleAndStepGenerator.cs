@@ -456,8 +456,8 @@ namespace TorveNor.ServiceLayer.Services.ExternalServiceReference.OpenAPI
 
                 List<string> items = new List<string>();
                 // Splitting on braces alternates literal and expression pieces, starting with a
-                // literal. A placeholder is appended after every literal piece, including the
-                // last.
+                // literal. A placeholder is appended after every literal piece except the closing
+                // one.
                 var splits = replaceWhole.Split(new char[] {'{', '}'}, StringSplitOptions.RemoveEmptyEntries);
                 splits[0] = splits[0].Trim('$');
                 StringBuilder stringFormatCommand = new StringBuilder("string.Format(");
@@ -471,10 +471,14 @@ namespace TorveNor.ServiceLayer.Services.ExternalServiceReference.OpenAPI
                     if (!isObject)
                     {
                         stringFormatCommand.Append(split.TrimEnd('"'));
-                        stringFormatCommand.Append("{").Append(counter++).Append("}");
+                        if (!split.EndsWith("\""))
+                        {
+                            stringFormatCommand.Append("{").Append(counter++).Append("}");
+                        }
                     }
                     else
                     {
+                        if (objectArgs.Length > 0) objectArgs.Append(", ");
                         objectArgs.Append(split);
                     }
 
