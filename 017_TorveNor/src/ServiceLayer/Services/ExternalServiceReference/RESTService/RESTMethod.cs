@@ -1909,6 +1909,11 @@ namespace TorveNor.ServiceLayer.Services.ExternalServiceReference.RESTService
                 ResultDeserializationFormat = this.ResultDeserializationFormat,
                 ResultIsArray = this.ResultIsArray,
                 SerializationFormat = this.SerializationFormat,
+                SerializeToQueryString = this.SerializeToQueryString,
+                QueryStringSerializeType = this.QueryStringSerializeType,
+                SslMutualAuthentication = this.SslMutualAuthentication,
+                PfxCertificate = this.PfxCertificate,
+                MutualAuthPfxPassword = this.MutualAuthPfxPassword,
                 ShowAdvanced = this.ShowAdvanced, 
                 StaticBaseUrl = this.StaticBaseUrl, 
                 TokenEncodingType = this.TokenEncodingType,
@@ -1975,7 +1980,7 @@ namespace TorveNor.ServiceLayer.Services.ExternalServiceReference.RESTService
                 stepData.Add("Multipart Form Data", methodTestData.MultiPartFormData);
             }
 
-            if (method.RequestBodyFormat == RestRequestBodyFormat.FromDataType)
+            if (method.Method != RestInputMethod2.Get && method.RequestBodyFormat == RestRequestBodyFormat.FromDataType)
             {
                 // Uses the same visibility rule as validation, so the list form applies only while
                 // InputIsArray is shown.
@@ -2177,7 +2182,7 @@ namespace TorveNor.ServiceLayer.Services.ExternalServiceReference.RESTService
             blender.AddProvider(new ReflectionContextProvider(restTestData));
             blender.AddProvider(new DictionaryContextProvider(valuesDict));
 
-            if (this.RequestBodyFormat == RestRequestBodyFormat.FromDataType)
+            if (this.Method != RestInputMethod2.Get && this.RequestBodyFormat == RestRequestBodyFormat.FromDataType)
             {
                 Type dataType = GetInputDataType();
                 // These labels must agree with the "Request Body - ..." names used in the
