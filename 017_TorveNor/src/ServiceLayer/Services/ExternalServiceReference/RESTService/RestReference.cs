@@ -639,7 +639,7 @@ namespace TorveNor.ServiceLayer.Services.ExternalServiceReference.RESTService
 
             if (stream.ContainsValue("useWindowsAuthentication"))
             {
-                useBasicAuthentication = stream.GetValue<bool>("useWindowsAuthentication");
+                useWindowsAuth = stream.GetValue<bool>("useWindowsAuthentication");
             }
 
             // Maps an older true/false flag onto TokenEncodingType: true becomes URLEscaped and
