@@ -26,9 +26,9 @@ namespace TorveNor.ServiceLayer.Services.ExternalServiceReference
 		}
 
 		/// <summary>
-		/// Walks the contract interface and every interface it inherits, breadth first, and keeps
-		/// only methods marked as operation contracts. An inherited interface reached by two paths
-		/// is parsed twice, so its methods can appear twice.
+		/// Walks the contract interface and then every interface it inherits, and keeps
+		/// only methods marked as operation contracts. Each inherited interface is parsed once,
+		/// even when it is reached by more than one path.
 		/// </summary>
 		public static ServiceClientDefinition ParseClientType(Type contractType, string className)
 		{
@@ -48,10 +48,12 @@ namespace TorveNor.ServiceLayer.Services.ExternalServiceReference
 			{
 				Type type = interfaces.Dequeue();
 				log.Debug("parsing methods of interface '{0}'", type);
-				Array.ForEach(type.GetInterfaces(), delegate(Type x)
-				{
-					interfaces.Enqueue(x);
-				});
+				// GetInterfaces on the contract already returns every ancestor exactly once.
+				if (type == contractType)
+					Array.ForEach(type.GetInterfaces(), delegate(Type x)
+					{
+						interfaces.Enqueue(x);
+					});
 				foreach (MethodInfo method in type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.InvokeMethod))
 				{
 					if (IsMethodSupported(method))
