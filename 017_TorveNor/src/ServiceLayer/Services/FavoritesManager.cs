@@ -758,7 +758,7 @@ namespace TorveNor.ServiceLayer.Services
             aa(typeof(ShowFormStep), String.Empty, "ShowFormStep.id-action", actionFlowRefType);
             aa2(typeof(InfrastructureStepMethods), "SetPercentComplete", "Set Percentage Complete", "PercentageComplete.id-action", actionFlowRefType);
             aa2(typeof(InfrastructureStepMethods), "SetState", "Set State", "SetState.id-action", actionFlowRefType);
-            aa2(typeof(InfrastructureStepMethods), "SetStateAndPercentComplete", "Set State And Percent Complete", "SetState.id-action", actionFlowRefType);
+            aa2(typeof(InfrastructureStepMethods), "SetStateAndPercentComplete", "Set State And Percent Complete", "SetStateAndPercentComplete.id-action", actionFlowRefType);
             aa2(typeof(InfrastructureStepMethods), "AddComment", "Add Comment", "AddComment.id-action", actionFlowRefType);
 
             aa(typeof(CreateDataStep), "Create Data", "CreateDataStep.id-1", logicFlowRefType);
