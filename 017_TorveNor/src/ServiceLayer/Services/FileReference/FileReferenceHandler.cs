@@ -136,7 +136,7 @@ namespace TorveNor.ServiceLayer.Services.FileReference
                 int timesTriedToWrite = 0;
                 var written = false;
                 // An IOException is retried, up to 10 failed attempts in a row, with no delay
-                // between them. After the tenth failure the loop exits silently and the chunk is
+                // between them. After the tenth failure an exception is thrown and the chunk is
                 // not written. Any other exception aborts at once.
                 do
                 {
@@ -157,6 +157,8 @@ namespace TorveNor.ServiceLayer.Services.FileReference
                         // Probably an anti virus issue.
                         Log.Warn(ioe, "Error uploading chunk due to file exception, possibly open handle from ANTI VIRUS.");
                         timesTriedToWrite++;
+                        if (timesTriedToWrite >= 10)
+                            throw new LoggedException("Error uploading chunk", ioe);
                     }
                     catch (Exception e)
                     {
@@ -255,13 +257,17 @@ namespace TorveNor.ServiceLayer.Services.FileReference
                 FileStream fs = new FileStream(filePath, FileMode.Open, FileAccess.Read);
                 try
                 {
-                    // The buffer is always chunkSize long, and the return value of a single Read
-                    // is ignored. If the file holds fewer bytes past offset, the tail stays
-                    // zero-filled.
+                    // Reads up to chunkSize bytes. If the file holds fewer bytes past offset, the
+                    // buffer is shortened to the bytes actually read.
                     byte[] data = new byte[chunkSize];
                     fs.Position = offset;
 
-                    fs.Read(data, 0, chunkSize);
+                    int total = 0;
+                    int read;
+                    while (total < chunkSize && (read = fs.Read(data, total, chunkSize - total)) > 0)
+                        total += read;
+                    if (total < chunkSize)
+                        Array.Resize(ref data, total);
                     
                     return new FileData(fileReference.FileName, data) { Id = fileReference.Id };
                 }
