@@ -496,7 +496,7 @@ namespace TorveNor.ServiceLayer.Services.FileReference
 				result = SearchTargetedDirectory(partialDir, FilesToCheckPath, idOrFullNameWithId);
 
 			// Only search Primary if we're not a control instance.
-			if (Settings.InstanceSettings.TypeOfInstance != InstanceType.Control)
+			if (Settings.InstanceSettings?.TypeOfInstance != InstanceType.Control)
 			{
 				// Search Primary Archive Directory
 				if (string.IsNullOrEmpty(result))
