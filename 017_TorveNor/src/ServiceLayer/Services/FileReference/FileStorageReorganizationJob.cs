@@ -918,10 +918,10 @@ namespace TorveNor.ServiceLayer.Services.FileReference
                         }
                     }
 
-                    // An archive folder whose only child is files-to-check is deleted recursively,
-                    // along with any files it holds directly. The child has already been pushed,
-                    // so its later Exists check skips it.
-                    if (directory.FullName.Contains(FileReferenceService.ArchiveDir) && directory.GetDirectories().Length == 1 && directory.GetDirectories()[0].Name == FileReferenceService.FilesToCheckDir)
+                    // An archive folder whose only child is an empty files-to-check is deleted
+                    // recursively, along with any files it holds directly. The child has already
+                    // been pushed, so its later Exists check skips it.
+                    if (directory.FullName.Contains(FileReferenceService.ArchiveDir) && directory.GetDirectories().Length == 1 && directory.GetDirectories()[0].Name == FileReferenceService.FilesToCheckDir && directory.GetDirectories()[0].GetFileSystemInfos().Length == 0)
                     {
                         //Delete all date directories within the archive directory eventually
                         directory.Delete(true);
