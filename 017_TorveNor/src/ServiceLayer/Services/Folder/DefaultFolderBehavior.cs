@@ -71,9 +71,12 @@ namespace TorveNor.ServiceLayer.Services.Folder
 
             foreach (ElementRegistration reg in ConfigurationExtensionCache.GetElementRegistrationsForType(this.GetType(), typeof(FolderBehaviorActionFlowBehavior)))
             {
-                // The result of this load is not checked for null, unlike the loads in the loops
-                // below.
+                // A registration whose flow cannot be loaded is skipped, as in the loops below.
                 Flow actionFlow = FlowEngine.LoadFlowByID(reg.ComponentRegistrationId);
+                if (actionFlow == null)
+                {
+                    continue;
+                }
                 FlowStateData input = new FlowStateData();
                 ExtensionHelper.ProcessDataForEntity(typeof(Folder), input, folder.FolderID, folder);
 
@@ -628,8 +631,9 @@ namespace TorveNor.ServiceLayer.Services.Folder
 
         /// <summary>
         /// Pages from folders attached to this behavior type, or to its extension data type, are
-        /// shared by every folder of the type. They are cached per type name for 24 hours. An empty
-        /// result is not served from the cache, so it is rebuilt on every call.
+        /// shared by every folder of the type. They are cached per type name for 24 hours, unless a
+        /// web page passes user or session data. An empty result is not served from the cache, so
+        /// it is rebuilt on every call.
         /// </summary>
         protected virtual ViewPageData[] GetViewPagesForTypeFolder()
         {
@@ -640,6 +644,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
                 return dynamicViewPages;
             }
             List<ViewPageData> rv = new List<ViewPageData>();
+            bool userSpecific = false;
             //behaviors add views when their extension data is set that are based on the extension data, so process those first
             if (GetFolderExtensionDataType() != null)
             {
@@ -649,7 +654,11 @@ namespace TorveNor.ServiceLayer.Services.Folder
                     foreach (EntityActionsFolderExtention extension in extensionDataTypeFolders)
                     {
                         Folder f = extension.GetEntity<Folder>();
-                        SetupViewsForFolder(f, rv, true);
+                        if (f != null)
+                        {
+                            SetupViewsForFolder(f, rv, true);
+                            userSpecific |= Folder.GetEntitiesInFolder<WebPageData>(f.FolderID).Any(w => w.PassSessionID || w.PassUserEmailAddress || w.PassUserID);
+                        }
                     }
                 }
             }
@@ -663,6 +672,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
                     if (f != null)
                     {
                         SetupViewsForFolder(f, rv, true);
+                        userSpecific |= Folder.GetEntitiesInFolder<WebPageData>(f.FolderID).Any(w => w.PassSessionID || w.PassUserEmailAddress || w.PassUserID);
                     }
                     else
                     {
@@ -670,7 +680,10 @@ namespace TorveNor.ServiceLayer.Services.Folder
                     }
                 }
             }
-            DefaultDynamicViewPages[typeName] = rv.ToArray();
+            if (!userSpecific)
+            {
+                DefaultDynamicViewPages[typeName] = rv.ToArray();
+            }
             return rv.ToArray();
         }
 
@@ -1273,7 +1286,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
                     return;
                 }
 
-                // Both TryReplaceValue calls return on the first null slot or matching key, so a
+                // Both TryReplaceValue calls return on a matching key or a free null slot, so a
                 // second check under the lock catches a slot filled or freed by another thread
                 // between the unlocked check and here. Growing the array is done under the lock so
                 // two adders for the same folder do not each build and store their own copy.
@@ -1299,16 +1312,29 @@ namespace TorveNor.ServiceLayer.Services.Folder
 
         private static bool TryReplaceValue(AbstractFolderEntity value, AbstractEntity[] cache, string key)
         {
+            int free = -1;
             for (int i = 0; i < cache.Length; i++)
             {
                 var o = cache[i];
-                // A null slot counts as a match, so a value fills the first free slot even if an
-                // entry with its key sits further on, and that later entry is then left in place.
-                if (o == null || o.GetPrimaryKeyValue(true) == key)
+                // An entry with the same key is replaced. Otherwise the value fills the first
+                // free slot.
+                if (o == null)
+                {
+                    if (free < 0)
+                    {
+                        free = i;
+                    }
+                }
+                else if (o.GetPrimaryKeyValue(true) == key)
                 {
                     cache[i] = value;
                     return true;
                 }
+            }
+            if (free >= 0)
+            {
+                cache[free] = value;
+                return true;
             }
             return false;
         }
