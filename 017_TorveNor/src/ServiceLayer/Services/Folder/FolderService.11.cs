@@ -196,6 +196,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
 
             if (UserContextHolder.GetCurrent() != null)
                 ClearSubFoldersCache(folder.EntityFolderID);
+            string prevParentFolderId = folder.EntityFolderID;
             folder.EntityFolderID = null;
             // The old security root is captured before being replaced, so children that pointed at
             // it can be redirected.
@@ -219,8 +220,8 @@ namespace TorveNor.ServiceLayer.Services.Folder
             AssignmentService.RebuildCrossReferencesForFolder(folder.FolderID);
 
             log.Debug("send notification for moving entity '{0}'", folderId);
-            // The moved folder's own ID is passed as both the previous and the destination folder.
-            SendMovedToFolderNotification(userContext, folder, folderId, folderId);
+            // The previous parent is passed with no destination, which stands for the root.
+            SendMovedToFolderNotification(userContext, folder, prevParentFolderId, null);
         }
 
         public void SetFolderState(AbstractUserContext userContext, string folderId, string state)
@@ -314,13 +315,14 @@ namespace TorveNor.ServiceLayer.Services.Folder
                 builder.Append("</body></html>");
                 message.Text = builder.ToString();
 
-                message.FolderId = folderId;
-                message.FolderPath = GetByID(new SystemUserContext(), folderId).FullPath;
-                message.ResponseUrl = GetFolderUrl(new SystemUserContext(), folderId);
+                string targetFolderId = folderId ?? (entity as Folder)?.FolderID;
+                message.FolderId = targetFolderId;
+                message.FolderPath = GetByID(new SystemUserContext(), targetFolderId).FullPath;
+                message.ResponseUrl = GetFolderUrl(new SystemUserContext(), targetFolderId);
 
-                // The destination folder ID is passed both as the entity and as the folder the
-                // notification belongs to.
-                NotificationService.Instance.QueueNotification(userContext, notificationType.NotificationTypeID, folderId, folderId, message);
+                // The destination folder ID (or the moved folder's ID for a move to the root) is
+                // passed both as the entity and as the folder the notification belongs to.
+                NotificationService.Instance.QueueNotification(userContext, notificationType.NotificationTypeID, targetFolderId, targetFolderId, message);
             }
         }
 
