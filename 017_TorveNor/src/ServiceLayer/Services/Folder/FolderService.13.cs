@@ -275,7 +275,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
                     // Comments already listed as folder entities are skipped, so a comment never
                     // shows up twice. The match compares EntityData.Name with the comment id and
                     // is case-sensitive.
-                    if( entitiesFolderEntitySummaryData.Where( l => l.EntityData.Name.Equals( comm.CommentId ) ).Count() <= 0 )
+                    if( entitiesFolderEntitySummaryData.Where( l => l.EntityData != null && l.EntityData.Name.Equals( comm.CommentId ) ).Count() <= 0 )
                     {
                         FolderEntitySummaryData commentResults = new FolderEntitySummaryData();
                         commentResults.EntityFullTypeName = typeof( Comment.Comment ).FullName;
