@@ -134,6 +134,11 @@ namespace TorveNor.ServiceLayer.Services.Folder
                 aliasFolderId = folder.FolderID;
                 aliasDeleteAction = alias.GetDeleteAction(folder);
                 folder = GetByID(userContext, folder.GetExtensionData<AliasFolderData>().TargetFolderId);
+                if (folder == null)
+                {
+                    // Target not found.
+                    return null;
+                }
                 folderID = folder.FolderID;
             }
 
@@ -389,7 +394,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
             }
             
             // Fill in the action headers (icons, actionNames, etc.
-            folderViewData.ActionHeaders = folderViewData.GetActionHeaders(folderViewData.FolderActions.Where(ac => userContext.StudioPortal || !ac.HideInUserPortal).ToArray());
+            folderViewData.ActionHeaders = folderViewData.GetActionHeaders((folderViewData.FolderActions ?? Array.Empty<BaseActionType>()).Where(ac => userContext.StudioPortal || !ac.HideInUserPortal).ToArray());
             
             folderViewData.FolderActions = null;
 
