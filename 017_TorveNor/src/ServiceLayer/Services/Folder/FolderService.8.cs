@@ -84,7 +84,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
                     {
                         Type t = TypeUtilities.FindTypeByFullName(entity.TypeName, false);
 
-                        if (t.IsAssignableFrom(typeof(AbstractDataType)))
+                        if (t != null && typeof(AbstractDataType).IsAssignableFrom(t))
                         {
                             if (entity.EntityHeaderData.FolderID == id || sortedEntityInfo.FolderIds.Contains(entity.EntityHeaderData.FolderID))
                             {
@@ -182,6 +182,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
         /// <param name="folderID">The ID of the folder being deleted.</param>
         public void DeleteFolderWithContent(AbstractUserContext userContext, string folderID)
         {
+            EnsureUserContextPermissions(userContext, folderID, FolderPermission.CanDelete);
             Folder folder = folderOrm.Fetch(folderID, false);
             DeleteFolderWithContents(folder);
         }
@@ -193,6 +194,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
         /// <param name="folderID">The ID of the folder being cleared.</param>
         public void DeleteFolderContent(AbstractUserContext userContext, string folderID)
         {
+            EnsureUserContextPermissions(userContext, folderID, FolderPermission.CanDelete);
             Folder folder = folderOrm.Fetch(folderID, false);
             DeleteFolderWithContents(folder, false);
         }
@@ -289,6 +291,10 @@ namespace TorveNor.ServiceLayer.Services.Folder
                     if (!FolderParentXref.IsParent(folderID, newParentFolderID)) // check for circular dependency
                     {
                         MoveFolderToFolder(userContext, childFolder.FolderID, newParentFolderID);
+                    }
+                    else // Circular dependency identified
+                    {
+                        throw new LoggedException("Cannot move Child Folder to parent folder which is to be deleted");
                     }
                 }
             }
@@ -849,7 +855,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
             if (accountId == null)
                 throw new ArgumentNullException("accountId");
 
-            Account account = userContext.GetAccount();
+            Account account = folderOrm.Fetch(typeof(Account), accountId, false) as Account;
 
             if (account == null)
                 throw new LoggedException("account cannot be null");
