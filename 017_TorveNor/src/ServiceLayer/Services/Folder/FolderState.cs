@@ -140,10 +140,11 @@ namespace TorveNor.ServiceLayer.Services.Folder
             get { return completed; }
             set 
             { 
-                completed = value;
-                // Any set, even to false or the same value, stamps the completion time, which
+                // Only a change from not completed to completed stamps the completion time, which
                 // BeforeSave then uses for TimeSpentInSeconds.
-                this.completedDateTime = DateUtilities.FastNow();
+                if (value && !completed)
+                    this.completedDateTime = DateUtilities.FastNow();
+                completed = value;
             }
         }
 
