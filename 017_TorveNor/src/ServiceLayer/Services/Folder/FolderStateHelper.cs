@@ -89,7 +89,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
 
         /// <summary>
         /// Finds steps whose every listed state is missing from the folder; a step with no state
-        /// list is excluded, but an empty list matches because All is true on empty.
+        /// list or an empty state list is excluded.
         /// </summary>
         public static IEnumerable<AbstractFolderEntity> GetStepWithNotExistedStates(string folderId)
         {
@@ -158,7 +158,8 @@ namespace TorveNor.ServiceLayer.Services.Folder
 
         private static bool AllStatesIsNotExists(IValidInStates entity, string folderId)
         {
-            return entity.ValidInStates != null && entity.ValidInStates.All(stateName => !IsExistsState(folderId, stateName));
+            return entity.ValidInStates != null && entity.ValidInStates.Any()
+                && entity.ValidInStates.All(stateName => !IsExistsState(folderId, stateName));
         }
     }
 }
