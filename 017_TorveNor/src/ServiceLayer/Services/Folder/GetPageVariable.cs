@@ -48,7 +48,8 @@ namespace TorveNor.ServiceLayer.Services.Folder
             {
                 this.ChangeProperty<PageVariableTypeGet>(ref dataType, value, new string[]
                 {
-                    "DataType"
+                    "DataType",
+                    "OutcomeScenarios"
                 });
             }
         }
