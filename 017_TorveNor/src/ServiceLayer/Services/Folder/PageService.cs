@@ -720,6 +720,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
 			{
 				context = new PageSession();
 				ces.RegisterEntity(pageContextId, context);
+				pageSessionCache.Add(pageContextId, context);
 			}
 			
 			if (filterKeys.Length == 0)
@@ -770,7 +771,9 @@ namespace TorveNor.ServiceLayer.Services.Folder
 
         public Dictionary<string, object> GetPartData(AbstractUserContext userContext, string pageId, string[] partIds, DataPair[] personalization, string designerSessionId = "")
         {
-            var surface =  FormSurfaceHelpers.ReadSurface(ConfigurationStorageService.Instance.GetConfigurationData(userContext, pageId), pageId, false);
+            var surface = String.IsNullOrEmpty(designerSessionId)
+                ? FormSurfaceHelpers.ReadSurface(ConfigurationStorageService.Instance.GetConfigurationData(userContext, pageId), pageId, false)
+                : FormDesignerService.GetFormDesignerInfo(designerSessionId).Surface;
             var foundCharts = surface.FilterChildren(child =>
                 partIds.Contains(child.ComponentId));
             var data = new Dictionary<string, object>();
@@ -780,7 +783,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
                 DataPair personalizationPair = null;
                 personalizationDictionary.TryGetValue(chart.ComponentId, out personalizationPair);
                 data[chart.ComponentId] = ChartService.Instance.GetFullModelInternal(userContext, pageId, chart,
-                    surface.FolderId, personalizationPair?.OutputValue as DataPair[]);
+                    surface.FolderId, personalizationPair?.OutputValue as DataPair[], designerSessionId);
             }
             return data;
         }
