@@ -97,13 +97,13 @@ namespace TorveNor.ServiceLayer.Services.Folder
             {
                 return false;
             }
-            // Items created before the given time are rejected, so createdBefore acts as a lower
-            // bound despite its name; createdAfter below likewise acts as an upper bound.
-            if (createdBefore != null && createdBefore.Value > item.CreatedOnDate)
+            // Items created after the given time are rejected, so createdBefore acts as an upper
+            // bound; createdAfter below likewise acts as a lower bound.
+            if (createdBefore != null && createdBefore.Value < item.CreatedOnDate)
             {
                 return false;
             }
-            if (createdAfter != null && createdAfter.Value < item.CreatedOnDate)
+            if (createdAfter != null && createdAfter.Value > item.CreatedOnDate)
             {
                 return false;
             }
@@ -117,13 +117,13 @@ namespace TorveNor.ServiceLayer.Services.Folder
             {
                 return false;
             }
-            // Likewise updatedAfter keeps items modified at or before the time and notUpdatedAfter
-            // keeps those modified at or after it.
-            if (updatedAfter != null && updatedAfter.Value < item.ModifiedDate)
+            // Likewise updatedAfter keeps items modified at or after the time and notUpdatedAfter
+            // keeps those modified at or before it.
+            if (updatedAfter != null && updatedAfter.Value > item.ModifiedDate)
             {
                 return false;
             }
-            if (notUpdatedAfter != null && notUpdatedAfter.Value > item.ModifiedDate)
+            if (notUpdatedAfter != null && notUpdatedAfter.Value < item.ModifiedDate)
             {
                 return false;
             }
