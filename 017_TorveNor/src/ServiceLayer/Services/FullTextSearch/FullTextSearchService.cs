@@ -172,8 +172,8 @@ namespace TorveNor.ServiceLayer.Services.FullTextSearch
         }
 
         /// <summary>
-        /// When the index is missing, it is only created and the document is not added, so the
-        /// first add to a new index is dropped. Unlike the search methods, a null indexName is not
+        /// When the index is missing, it is created first and the document is then added to it.
+        /// Unlike the search methods, a null indexName is not
         /// rejected here.
         /// </summary>
         public void AddDocumentWithIndexName(AbstractUserContext userContext, string indexName, string Id, string text, DateTime dateTime)
@@ -184,6 +184,7 @@ namespace TorveNor.ServiceLayer.Services.FullTextSearch
             if (!LuceneHelper.IsIndexExist(indexName))
             {
                 LuceneHelper.CreateIndex(indexName);
+                LuceneHelper.AddDocument(indexName, Id, text, dateTime);
             }
             else
             {
@@ -197,7 +198,7 @@ namespace TorveNor.ServiceLayer.Services.FullTextSearch
         }
 
         /// <summary>
-        /// When the index is missing, it is only created and the document is not updated.
+        /// When the index is missing, it is created first and the document is then updated in it.
         /// </summary>
         public void UpdateDocumentWithIndexName(AbstractUserContext userContext, string indexName, string Id, string text, DateTime dateTime)
         {
@@ -207,6 +208,7 @@ namespace TorveNor.ServiceLayer.Services.FullTextSearch
             if (!LuceneHelper.IsIndexExist(indexName))
             {
                 LuceneHelper.CreateIndex(indexName);
+                LuceneHelper.UpdateDocument(indexName, Id, text, dateTime);
             }
             else
             {
