@@ -683,16 +683,16 @@ namespace TorveNor.ServiceLayer.Services.Groups
                 html.AppendLine("<html><body>");
 
                 html.Append("<p><span style=\"font-weight:bold\">Group Created by: </span><span>");
-                // Values are appended to the HTML as they are, without encoding.
-                html.Append(userContext.GetAccount().EmailAddress);
+                // Values are HTML-encoded before they are appended to the HTML.
+                html.Append(System.Net.WebUtility.HtmlEncode(userContext.GetAccount().EmailAddress));
                 html.Append("</span></p>");
 
                 html.Append("<p><span style=\"font-weight:bold\">Description : </span><span>");
-                html.Append(group.EntityDescription);
+                html.Append(System.Net.WebUtility.HtmlEncode(group.EntityDescription));
                 html.Append("</span></p>");
 
                 html.Append("<p><span style=\"font-weight:bold\">Folder path: </span><span>");
-                html.Append(FolderService.Instance.GetByID(userContext, group.EntityFolderID).FullPath);
+                html.Append(System.Net.WebUtility.HtmlEncode(FolderService.Instance.GetByID(userContext, group.EntityFolderID).FullPath));
                 html.Append("</span></p>");
                 
                 html.Append("</body></html>");
