@@ -31,7 +31,7 @@ namespace TorveNor.ServiceLayer.Services.Image
 		{
 			if (!String.IsNullOrEmpty(ImageName) && RawData != null && RawData.Length > 0 && ImageType == ImageInfoType.RawData && !String.IsNullOrEmpty(ImageFileReferenceId))
 			{
-				if (ImageName == ImageFileReferenceId)
+				if (ImageName == ImageFileReferenceId && ImageName.IndexOf("_") >= 0)
 				{
 					// When the name doubles as the id, the id is the text before the first
 					// underscore, for example "abc_logo.png" gives "abc". This instance is changed
