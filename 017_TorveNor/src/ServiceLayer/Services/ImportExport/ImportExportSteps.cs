@@ -165,7 +165,8 @@ namespace TorveNor.ServiceLayer.Services.ImportExport
         public static string ExportModuleForEntity(string entityid,bool onlyChanged)
         {
             string module = GetExportModuleForEntity(entityid);
-            ExportModule(module, onlyChanged);
+            if (!string.IsNullOrEmpty(module))
+                ExportModule(module, onlyChanged);
             return module;
         }
         [ShapeImageAndColorProvider(null, "flow step images|get_export_module_for_entity.svg")]
