@@ -259,7 +259,7 @@ namespace TorveNor.ServiceLayer.Services.IntegrationActvities
                     })
                     {
                         // Reuses the job id so the queued retry matches this activity's id.
-                        Id = job.Id
+                        Id = job != null ? job.Id : this.Id
                     }, "IntegrationActivity");
                 }
                 this.Store();
