@@ -16,13 +16,12 @@ namespace TorveNor.ServiceLayer.Services.IntegrationActvities
 
         public void Run()
         {
-            // Selects rows with a retry time set and later than ten minutes from now. Each one is
+            // Selects rows with a retry time set. Each one is
             // queued for its own time.
             IntegrationActivity[] act = orm.Fetch(
                 new WhereCondition[] 
                 {
-                    new FieldWhereCondition("next_retry_time", QueryMatchType.IsNotNull, true),
-                    new FieldWhereCondition("next_retry_time", QueryMatchType.GreaterThan, DateUtilities.FastNow().AddMinutes(10))
+                    new FieldWhereCondition("next_retry_time", QueryMatchType.IsNotNull, true)
                 }, false, false);
             for(int i = 0; i < act.Length; i++)
             {
@@ -33,7 +32,7 @@ namespace TorveNor.ServiceLayer.Services.IntegrationActvities
                     {
                         ia.RunJob();
                     })
-                    { Id = ia.GetJob().Id }, "IntegrationActivity");
+                    { Id = ia.GetJob()?.Id ?? ia.Id }, "IntegrationActivity");
                 }
             }
         }
