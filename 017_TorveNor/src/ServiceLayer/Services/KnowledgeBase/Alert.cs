@@ -270,7 +270,7 @@ namespace TorveNor.ServiceLayer.Services.KnowledgeBase
             // When an alert already owns a schedule, that schedule is reused and only its calendar
             // date is changed and it is re-activated, so repeated Set Dates calls never create a
             // second job for the same alert.
-            if (!string.IsNullOrEmpty(alert.JobscheduleId))
+            if (!string.IsNullOrEmpty(alert.JobscheduleId) && alert.HideFrom != null)
             {
                 SpecifiedJobSchedule spec = new SpecifiedJobSchedule();
                 spec.SpecifiedDate = alert.HideFrom.Value;
@@ -326,6 +326,8 @@ namespace TorveNor.ServiceLayer.Services.KnowledgeBase
             // JobscheduleId valid for the next Set Dates call to re-activate it.
             JobSchedule schedule = ScheduledJobService.Instance.GetByID(userContext, alert.jobscheduleID);
 
+			if (schedule == null)
+				return;
 			schedule.Active = false;
             ScheduledJobService.Instance.Save(userContext, schedule);
 		}
