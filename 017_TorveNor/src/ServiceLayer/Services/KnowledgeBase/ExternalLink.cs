@@ -125,9 +125,9 @@ namespace TorveNor.ServiceLayer.Services.KnowledgeBase
         {
             var issues = new List<ValidationIssue>();
             // An empty or null URL is left to the required-property check; only a non-empty value
-            // must start with http, https or ftp followed by a dotted host. The pattern is not
-            // anchored, so a matching URL may appear anywhere in the text.
-            if (!string.IsNullOrEmpty(this.Url) && !Regex.IsMatch(this.Url, @"(http|ftp|https):\/\/[\w\-_]+(\.[\w\-_]+)+([\w\-\.,@?^=%&amp;:/~\+#]*[\w\-\@?^=%&amp;/~\+#])?"))
+            // must start with http, https or ftp followed by a dotted host. The pattern is
+            // anchored at the start, so the text must begin with the URL scheme.
+            if (!string.IsNullOrEmpty(this.Url) && !Regex.IsMatch(this.Url, @"^(http|ftp|https):\/\/[\w\-_]+(\.[\w\-_]+)+([\w\-\.,@?^=%&amp;:/~\+#]*[\w\-\@?^=%&amp;/~\+#])?"))
             {
                 // Fatal level blocks saving while the URL is invalid.
                 issues.Add(new ValidationIssue(this, "Url is not valid!", "Url is not valid!", BreakLevel.Fatal, "Url"));
