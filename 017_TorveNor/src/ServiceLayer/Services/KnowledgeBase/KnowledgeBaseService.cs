@@ -739,7 +739,7 @@ namespace TorveNor.ServiceLayer.Services.KnowledgeBase
             if (ds.Tables != null && ds.Tables.Count > 0)
             {
                 // Only the first result table is read. Nullable columns become null rather than
-                // throwing on DBNull.
+                // throwing on DBNull; a missing date becomes DateTime.MinValue in the header.
                 foreach (DataRow row in ds.Tables[0].Rows)
                 {
                     string EntityName = (row.IsNull("Name") ? null : (string)row["Name"]);
@@ -760,8 +760,8 @@ namespace TorveNor.ServiceLayer.Services.KnowledgeBase
                             Id = id,
                             ShortTypeName = ShortTypeName,
                             CreatedBy = createdBy,
-                            CreatedOnDate = (DateTime)createdOnDate,
-                            ModifiedDate = (DateTime)modifiedDate,
+                            CreatedOnDate = createdOnDate.GetValueOrDefault(),
+                            ModifiedDate = modifiedDate.GetValueOrDefault(),
                             ModifiedBy = modifiedBy,
                         }
                         );
