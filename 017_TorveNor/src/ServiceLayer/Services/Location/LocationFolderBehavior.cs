@@ -66,7 +66,7 @@ namespace TorveNor.ServiceLayer.Services.Location
             {
                 // Only proposed actions in the "Import/Export" category are passed through. Null
                 // entries are dropped.
-                foreach (var action in proposedActions.Where(p => p.Category == "Import/Export"))
+                foreach (var action in proposedActions.Where(p => p != null && p.Category == "Import/Export"))
                 {
                     if (action != null)
                         possibleActions.Add(action);
