@@ -274,9 +274,9 @@ namespace TorveNor.ServiceLayer.Services.MergeEditor
                                             }
                                             else
                                             {
-                                                // A null element in the array throws
-                                                // NullReferenceException here.
-                                                listDataNode.DisplayValueString = ((Array)value).GetValue(index).ToString();
+                                                // A null element in the array shows as an empty
+                                                // string here.
+                                                listDataNode.DisplayValueString = ((Array)value).GetValue(index)?.ToString() ?? String.Empty;
                                             }
 
                                             listDataNode.NameValue = new DataPair()
