@@ -180,10 +180,8 @@ namespace TorveNor.ServiceLayer.Services.Modules
             if (moduleInstallation == null)
                 throw new LoggedException(string.Format("folder '{0}' has no ModuleInstallation data", (object)folderid));
             ModuleInstallation[] moduleInstallationArray = this.moduleORM.Fetch(false, false);
-            // When no installations are stored yet, the method returns here and creates nothing.
-            if (moduleInstallationArray.Length == 0)
-                return;
-            if (((IEnumerable<ModuleInstallation>)moduleInstallationArray).Contains<ModuleInstallation>(moduleInstallation))
+            // When no installations are stored yet, there is nothing to compare against.
+            if (moduleInstallationArray.Length != 0 && ((IEnumerable<ModuleInstallation>)moduleInstallationArray).Contains<ModuleInstallation>(moduleInstallation))
             {
                 log.Debug("Module  already exists ");
                 throw new LoggedException("Module already exists ");
