@@ -757,9 +757,9 @@ namespace TorveNor.ServiceLayer.Services.Notifications
                     }
                 }
 
-                // Names are taken from the array fetched at the start, so the checks below go by
-                // what was loaded, not by what is left after the deletes above.
-                Array.ForEach(notifyTypes, t => typeNames.Add(t.EntityName));
+                // Names are read again after the deletes above, so the checks below go by what is
+                // left in the store, not by what was loaded at the start.
+                Array.ForEach(notificationTypeORM.Fetch(false) ?? new NotificationType[0], t => typeNames.Add(t.EntityName));
 
                 if (!typeNames.Contains("Task Created"))
                 {
