@@ -143,12 +143,13 @@ namespace TorveNor.ServiceLayer.Services.Notifications
 								else
 								{
 									// An account reached through several matching assignments is
-									// stored once here for the flow handlers, but its per-mode
-									// handlers below are added again for each such assignment.
-									if (!accountsList.ContainsKey(account.AccountID))
+									// stored once here for the flow handlers, and its per-mode
+									// handlers below are added only the first time it is reached.
+									if (accountsList.ContainsKey(account.AccountID))
 									{
-										accountsList.Add(account.AccountID, account);
+										continue;
 									}
+									accountsList.Add(account.AccountID, account);
 
 									foreach (NotificationMode mode in notificationModes)
 									{
