@@ -196,7 +196,7 @@ namespace TorveNor.ServiceLayer.Services.Notifications
 
 		private void DeleteNotifyToGroup(AbstractUserContext userContext, string entityID, Notification notification)
 		{
-			ORM<NotifyToGroup> orm = new ORM<NotifyToGroup>();
+			ORM<NotifyToAssignmentRole> orm = new ORM<NotifyToAssignmentRole>();
 
 			List<NotifyTo>  newNotifyToList = new List<NotifyTo>(notification.NotifyToList);
 			foreach (NotifyTo notifyTo in newNotifyToList)
