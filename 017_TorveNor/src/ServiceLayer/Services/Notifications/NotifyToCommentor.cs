@@ -25,7 +25,7 @@ namespace TorveNor.ServiceLayer.Services.Notifications
     {
         /// <summary>
         /// Comments that match no account, or whose account is in DoNotNotify, are skipped. No
-        /// comments gives an empty array. Only Email and PopUp add handlers for each comment. Flow
+        /// comments gives an empty array. Only Email and PopUp add handlers for each commenter. Flow
         /// adds handlers once for all commenters below, and other modes add nothing.
         /// </summary>
         public override INotificationHandler[] GetNotificationHandlers(AbstractUserContext userContext, string entityID, string entityFolderID, NotificationMode[] notificationModes, Notification notification)
@@ -50,10 +50,11 @@ namespace TorveNor.ServiceLayer.Services.Notifications
                     // qualifies.
                     if (string.IsNullOrEmpty(entityFolderID) || FolderPermissionHelper.VerifyAccountPermission(entityFolderID, acc, FolderPermission.CanUse))
                     {
-                        if (!userAccounts.ContainsKey(acc.AccountID))
+                        if (userAccounts.ContainsKey(acc.AccountID))
                         {
-                            userAccounts.Add(acc.AccountID, acc);
+                            continue;
                         }
+                        userAccounts.Add(acc.AccountID, acc);
                         foreach (NotificationMode notificationMode in notificationModes)
                         {
                             if (notificationMode == NotificationMode.Email)
