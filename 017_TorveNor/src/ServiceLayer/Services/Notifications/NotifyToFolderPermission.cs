@@ -146,7 +146,7 @@ namespace TorveNor.ServiceLayer.Services.Notifications
             }
 
             // Remove duplicates from the list
-            users = users.Distinct().ToList();
+            users = users.GroupBy(u => u.AccountID).Select(g => g.First()).ToList();
 
             // One handler is built per user and per Sms, Email or PopUp mode. Flow is handled once
             // below for the whole set, and any other mode adds nothing. Example: 3 users with
@@ -176,8 +176,7 @@ namespace TorveNor.ServiceLayer.Services.Notifications
             // empty recipient list.
             if (notificationModes.Contains(NotificationMode.Flow) && users.Count > 0)
             {
-                // Keyed by AccountID, so each account reaches the flow once even if the Distinct
-                // step kept two Account objects for it.
+                // Keyed by AccountID, so each account reaches the flow once.
                 Dictionary<string, Account> flowUsers = new Dictionary<string, Account>();
 
                 foreach (Account user in users)
