@@ -77,13 +77,12 @@ namespace TorveNor.ServiceLayer.Services.Notifications
         public override BaseActionType[] GetCreateActions(AbstractUserContext userContext, Notification notification)
         {
             var createActions = new List<BaseActionType>();
-            var notifyToCommentors = new List<NotifyToProcessViewPermissionAssigned>();
+            var notifyToCommentors = new List<NotifyToOwner>();
 
             if (notification.NotifyToList != null)
-                notifyToCommentors.AddRange(notification.NotifyToList.OfType<NotifyToProcessViewPermissionAssigned>());
+                notifyToCommentors.AddRange(notification.NotifyToList.OfType<NotifyToOwner>());
 
-            // The add action is hidden once a view-permission target exists, not once an owner
-            // target exists, so the two targets share one slot in this menu.
+            // The add action is hidden once an owner target exists.
             if (FolderPermissionHelper.VerifyAccountPermission(notification.EntityFolderID!, userContext.GetAccount(), FolderPermission.CanAdd) && notifyToCommentors.Count == 0)
                 createActions.Add(new YesNoAction("Add Notify To Owner", "Adds a notification to a Flow or Rule Owner", AddNotifyToComment, "Add Notify To Owner", "Add Notify To Owner"));
 
