@@ -158,23 +158,23 @@ namespace TorveNor.ServiceLayer.Services.OAuth.OAuth2
         }
         /// <summary>
         /// Exchanges the authorization code held in TokenSecretData for tokens. code_verifier is
-        /// sent only when VerifierText is set. These values are appended as they are, not
-        /// URL-encoded.
+        /// sent only when VerifierText is set. These values are URL-encoded before they are
+        /// appended.
         /// </summary>
         internal static OAuthToken GetAccessToken(OAuthProvider prv, OAuthToken oAuthToken)
         {
 
             string requestURL = GetTokenRequestUrl(prv, oAuthToken);
             StringBuilder builder = new StringBuilder();
-            builder.Append("code=" + oAuthToken.TokenSecretData + "&");
+            builder.Append("code=" + System.Web.HttpUtility.UrlEncode(oAuthToken.TokenSecretData) + "&");
             builder.Append("grant_type=authorization_code&");
             if (!string.IsNullOrEmpty(oAuthToken.VerifierText))
             {
-                builder.Append("code_verifier=" + oAuthToken.VerifierText + "&");
+                builder.Append("code_verifier=" + System.Web.HttpUtility.UrlEncode(oAuthToken.VerifierText) + "&");
             }
-            builder.Append("client_id=").Append(prv.DefaultConsumerKey).Append("&");
-            builder.Append("client_secret=").Append(prv.DefaultConsumerSecretKey).Append("&");
-            builder.Append("redirect_uri=").Append(prv.OAuth2CallbackURL);
+            builder.Append("client_id=").Append(System.Web.HttpUtility.UrlEncode(prv.DefaultConsumerKey)).Append("&");
+            builder.Append("client_secret=").Append(System.Web.HttpUtility.UrlEncode(prv.DefaultConsumerSecretKey)).Append("&");
+            builder.Append("redirect_uri=").Append(System.Web.HttpUtility.UrlEncode(prv.OAuth2CallbackURL));
 
             string response = TorveNor.OAuth.OAuth1Utility.GetStringFromWebResponse(OAuth2Utility.HttpPost(requestURL, builder.ToString(), null, null, null));
 
@@ -341,10 +341,10 @@ namespace TorveNor.ServiceLayer.Services.OAuth.OAuth2
         {
             string requestURL = GetTokenRefreshUrl(prv, oAuthToken);
             StringBuilder builder = new StringBuilder();
-            builder.Append("code=" + oAuthToken.TokenSecretData + "&");
+            builder.Append("code=" + System.Web.HttpUtility.UrlEncode(oAuthToken.TokenSecretData) + "&");
             builder.Append("grant_type=refresh_token&");
-            builder.Append("client_id=").Append(prv.DefaultConsumerKey).Append("&");
-            builder.Append("client_secret=").Append(prv.DefaultConsumerSecretKey).Append("&");
+            builder.Append("client_id=").Append(System.Web.HttpUtility.UrlEncode(prv.DefaultConsumerKey)).Append("&");
+            builder.Append("client_secret=").Append(System.Web.HttpUtility.UrlEncode(prv.DefaultConsumerSecretKey)).Append("&");
 
             // UrlEncodeRefreshData decides whether the refresh token is URL-encoded before
             // sending.
@@ -358,13 +358,13 @@ namespace TorveNor.ServiceLayer.Services.OAuth.OAuth2
             OAuth2TokenResponse tokenResponse = JsonConvert.DeserializeObject<OAuth2TokenResponse>(response);
                         
             // Name, code and authorization response carry over from the old token. RefreshData
-            // comes only from the new response, so it is empty when the provider returns no
+            // comes from the new response, or stays the old one when the provider returns no
             // refresh token.
             return new OAuthToken()
             {
                 EntityName = oAuthToken.EntityName,
                 TokenData = tokenResponse.access_token,
-                RefreshData = tokenResponse.refresh_token,
+                RefreshData = string.IsNullOrEmpty(tokenResponse.refresh_token) ? oAuthToken.RefreshData : tokenResponse.refresh_token,
                 Signature = tokenResponse.signature,
                 OAuthVersion = OAuthVersion.OAuth2,
                 InstanceUrl = tokenResponse.instance_url,
