@@ -215,7 +215,7 @@ namespace TorveNor.ServiceLayer.Services.Organization
             {
                 throw new LoggedException("emailAddress cannot be null");
             }
-            if (string.IsNullOrEmpty("ownerId"))
+            if (string.IsNullOrEmpty(ownerId))
             {
                 throw new LoggedException("ownerId cannot be null");
             }
