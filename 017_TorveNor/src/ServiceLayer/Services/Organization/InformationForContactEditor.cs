@@ -1,5 +1,5 @@
 using System;
-
+using System.Linq;
 using System.Runtime.Serialization;
 using TorveNor.Design.Properties;
 
@@ -57,13 +57,13 @@ namespace TorveNor.ServiceLayer.Services.Organization
         public ContactInfoPriorityType Priority { get; set; }
 
         /// <summary>
-        /// Joins the three address lines with ", " even when some are null or empty, e.g. "12 High
-        /// St, , ". Tags and Priority are not set and keep their defaults.
+        /// Joins the address lines that are not null or empty with ", ", e.g. "12 High St".
+        /// Tags and Priority are not set and keep their defaults.
         /// </summary>
         public static AddressForContactEditor ParseAddress(Address address)
         {
             AddressForContactEditor AddressForContactEditor = new AddressForContactEditor();
-            AddressForContactEditor.Address = address.AddressLine1 + ", " + address.AddressLine2 + ", " + address.AddressLine3;
+            AddressForContactEditor.Address = String.Join(", ", new[] { address.AddressLine1, address.AddressLine2, address.AddressLine3 }.Where(line => !String.IsNullOrEmpty(line)));
             AddressForContactEditor.AddressId = address.AddressId;
             AddressForContactEditor.AddressLabel = address.TypeOfAddress;
             AddressForContactEditor.City = address.City;
@@ -77,15 +77,18 @@ namespace TorveNor.ServiceLayer.Services.Organization
         }
 
         /// <summary>
-        /// The joined Address text goes whole into AddressLine1 and is not split again.
-        /// AddressLine2 and AddressLine3 stay unset, so a round trip through ParseAddress moves
-        /// every line into AddressLine1. Tags and Priority are not copied to the domain record.
+        /// The joined Address text is split on ", " into at most three parts, which go into
+        /// AddressLine1, AddressLine2 and AddressLine3; missing parts stay unset.
+        /// Tags and Priority are not copied to the domain record.
         /// </summary>
         public static Address ParseAddressForContactEditor(AddressForContactEditor addressForContactEditor)
         {
             Address address = new Address();
             address.AddressId = addressForContactEditor.AddressId;
-            address.AddressLine1 = addressForContactEditor.Address;
+            string[] lines = addressForContactEditor.Address == null ? new string[0] : addressForContactEditor.Address.Split(new[] { ", " }, 3, StringSplitOptions.None);
+            address.AddressLine1 = lines.Length > 0 ? lines[0] : null;
+            address.AddressLine2 = lines.Length > 1 ? lines[1] : null;
+            address.AddressLine3 = lines.Length > 2 ? lines[2] : null;
             address.City = addressForContactEditor.City;
             address.Country = addressForContactEditor.Country;
             address.County = addressForContactEditor.County;
