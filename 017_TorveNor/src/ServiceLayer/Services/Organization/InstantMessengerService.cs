@@ -154,7 +154,7 @@ namespace TorveNor.ServiceLayer.Services.Organization
             {
                 throw new LoggedException("instantMessengerAddress cannot be null");
             }
-            if (string.IsNullOrEmpty("ownerId"))
+            if (string.IsNullOrEmpty(ownerId))
             {
                 throw new LoggedException("ownerId cannot be null");
             }
