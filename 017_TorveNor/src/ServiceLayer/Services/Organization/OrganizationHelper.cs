@@ -85,7 +85,7 @@ namespace TorveNor.ServiceLayer.Services.Organization
         {
             // KeyFieldConverter is attached to the owner-id condition only, because that value is
             // a key and needs converting.
-            var addresses = GetEmailORM().Fetch(                    new FieldWhereCondition("entity_folder_id", QueryMatchType.Equals, id) { FieldConverter = new KeyFieldConverter() },
+            var addresses = GetEmailORM().Fetch(                    new FieldWhereCondition("owner_id", QueryMatchType.Equals, id) { FieldConverter = new KeyFieldConverter() },
                                                                      new FieldWhereCondition("is_primary", QueryMatchType.Equals, true));
 
             if (addresses.Length > 0)
@@ -96,7 +96,7 @@ namespace TorveNor.ServiceLayer.Services.Organization
 
         public EmailAddress[] GetAllEmailAddresses(AbstractUserContext context, string id)
         {
-            return GetEmailORM().Fetch(new FieldWhereCondition("entity_folder_id", QueryMatchType.Equals, id) { FieldConverter = new KeyFieldConverter() });
+            return GetEmailORM().Fetch(new FieldWhereCondition("owner_id", QueryMatchType.Equals, id) { FieldConverter = new KeyFieldConverter() });
         }
 
         public void AddAddress(AbstractUserContext context, string id, Address address)
@@ -122,7 +122,7 @@ namespace TorveNor.ServiceLayer.Services.Organization
 
         public Address GetPrimaryAddress(AbstractUserContext context, string id)
         {
-            var addresses = GetAddressORM().Fetch(new FieldWhereCondition ( "entity_folder_id", QueryMatchType.Equals, id) { FieldConverter = new KeyFieldConverter() },
+            var addresses = GetAddressORM().Fetch(new FieldWhereCondition ( "owner_id", QueryMatchType.Equals, id) { FieldConverter = new KeyFieldConverter() },
                                                   new FieldWhereCondition("is_primary", QueryMatchType.Equals, true));
 
             if (addresses.Length > 0)
@@ -133,7 +133,7 @@ namespace TorveNor.ServiceLayer.Services.Organization
 
         public Address[] GetAddresses(AbstractUserContext context, string id)
         {
-            return GetAddressORM().Fetch(new FieldWhereCondition("entity_folder_id", QueryMatchType.Equals, id) { FieldConverter = new KeyFieldConverter() });
+            return GetAddressORM().Fetch(new FieldWhereCondition("owner_id", QueryMatchType.Equals, id) { FieldConverter = new KeyFieldConverter() });
         }
 
         public void RemoveAddress(AbstractUserContext context, string id, string addressID)
@@ -170,7 +170,7 @@ namespace TorveNor.ServiceLayer.Services.Organization
 
         public Phone GetPrimaryPhoneNumber(AbstractUserContext context, string id)
         {
-            var phones = GetPhoneORM().Fetch(new FieldWhereCondition("entity_folder_id", QueryMatchType.Equals, id) { FieldConverter = new KeyFieldConverter() },
+            var phones = GetPhoneORM().Fetch(new FieldWhereCondition("owner_id", QueryMatchType.Equals, id) { FieldConverter = new KeyFieldConverter() },
                                              new FieldWhereCondition("is_primary", QueryMatchType.Equals, true));
 
             if (phones.Length > 0)
@@ -182,7 +182,7 @@ namespace TorveNor.ServiceLayer.Services.Organization
 
         public Phone[] GetAllPhoneNumbers(AbstractUserContext context, string id)
         {
-            return GetPhoneORM().Fetch(new FieldWhereCondition("entity_folder_id", QueryMatchType.Equals, id) { FieldConverter = new KeyFieldConverter() });
+            return GetPhoneORM().Fetch(new FieldWhereCondition("owner_id", QueryMatchType.Equals, id) { FieldConverter = new KeyFieldConverter() });
         }
 
         public void AddInstantMessengerAddress(AbstractUserContext context, string id, InstantMessengerAddress imAddress)
@@ -198,7 +198,7 @@ namespace TorveNor.ServiceLayer.Services.Organization
 
         public InstantMessengerAddress[] GetInstantMessengerAddresses(AbstractUserContext context, string id)
         {
-            return GetIMAddressORM().Fetch(new FieldWhereCondition("entity_folder_id", QueryMatchType.Equals, id) { FieldConverter = new KeyFieldConverter() });
+            return GetIMAddressORM().Fetch(new FieldWhereCondition("owner_id", QueryMatchType.Equals, id) { FieldConverter = new KeyFieldConverter() });
         }
         
         public void AddOtherContact(AbstractUserContext context, string id, OtherContact otherContact)
@@ -214,7 +214,7 @@ namespace TorveNor.ServiceLayer.Services.Organization
 
         public OtherContact[] GetOtherContacts(AbstractUserContext context, string id)
         {
-            return GetOtherContactORM().Fetch(new FieldWhereCondition("entity_folder_id", QueryMatchType.Equals, id) { FieldConverter = new KeyFieldConverter() });
+            return GetOtherContactORM().Fetch(new FieldWhereCondition("owner_id", QueryMatchType.Equals, id) { FieldConverter = new KeyFieldConverter() });
         }
 
         /// <summary>
@@ -222,12 +222,12 @@ namespace TorveNor.ServiceLayer.Services.Organization
         /// </summary>
         public EmailAddress GetEmailByEmailAddress(AbstractUserContext context, string id, string emailAddress)
         {
-            return GetEmailORM().Fetch(new FieldWhereCondition("entity_folder_id", QueryMatchType.Equals, id) { FieldConverter = new KeyFieldConverter() },
+            return GetEmailORM().Fetch(new FieldWhereCondition("owner_id", QueryMatchType.Equals, id) { FieldConverter = new KeyFieldConverter() },
                                                                      new FieldWhereCondition("email_address", QueryMatchType.Equals, emailAddress)).FirstOrDefault();
         }
 
         /// <summary>
-        /// Filters on owner_id, while the other lookups filter on entity_folder_id.
+        /// Filters on owner_id, like the other lookups.
         /// </summary>
         public Phone GetPhoneByPhoneNumber(AbstractUserContext context, string ownerId, string phoneNumber)
         {
