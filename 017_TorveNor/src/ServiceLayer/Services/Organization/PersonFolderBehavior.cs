@@ -246,7 +246,7 @@ namespace TorveNor.ServiceLayer.Services.Organization
             foreach (var defaultNotification in allDefaultNotifications.Where(defaultnotifications => !manageNotifications.CurrentNotifications.Contains(defaultnotifications.EntityName)))
             {
                 var doNotNotifyList = new List<string>(defaultNotification.DoNotNotify);
-                if (defaultNotification.DoNotNotify.Length == 0 || defaultNotification.DoNotNotify.Any(notifyId => notifyId != accountId))
+                if (!defaultNotification.DoNotNotify.Contains(accountId))
                 {
                     doNotNotifyList.Add(accountId);
                     defaultNotification.DoNotNotify = doNotNotifyList.ToArray();
@@ -350,28 +350,28 @@ namespace TorveNor.ServiceLayer.Services.Organization
                         updatedTwitterValue = true;
                         break;
                 }
+            }
 
-                //save out the Account and Primary Address information
-                FolderService.Instance.Save(UserContextHolder.GetCurrent(), folder);
-                account.Store();
-                AddressService.Instance.UpdateAddress(UserContextHolder.GetCurrent(),primaryAddress, account.AccountID);
+            //save out the Account and Primary Address information
+            FolderService.Instance.Save(UserContextHolder.GetCurrent(), folder);
+            account.Store();
+            AddressService.Instance.UpdateAddress(UserContextHolder.GetCurrent(),primaryAddress, account.AccountID);
 
-                if (updatedTwitterValue)
+            if (updatedTwitterValue)
+            {
+                //save out the Twitter Account information, if we need to
+                ORM<OtherContactType> orm = new ORM<OtherContactType>();
+                string twitterTypeId = orm.Fetch(new FieldWhereCondition("entity_name",QueryMatchType.Equals,"Twitter")).First().OtherContactTypeId;
+                OtherContact twitterOtherContact = OtherContactService.Instance.GetTwitterOtherContactForOwner(UserContextHolder.GetCurrent(),account.AccountID);
+                if (twitterOtherContact == null)
                 {
-                    //save out the Twitter Account information, if we need to
-                    ORM<OtherContactType> orm = new ORM<OtherContactType>();
-                    string twitterTypeId = orm.Fetch(new FieldWhereCondition("entity_name",QueryMatchType.Equals,"Twitter")).First().OtherContactTypeId;
-                    OtherContact twitterOtherContact = OtherContactService.Instance.GetTwitterOtherContactForOwner(UserContextHolder.GetCurrent(),account.AccountID);
-                    if (twitterOtherContact == null)
-                    {
-                        twitterOtherContact = new OtherContact();
-                    }
-
-                    twitterOtherContact.Account = newTwitterValue;
-                    twitterOtherContact.OtherContactTypeId = twitterTypeId;
-
-                    OtherContactService.Instance.UpdateOtherContact(UserContextHolder.GetCurrent(), twitterOtherContact, account.AccountID);
+                    twitterOtherContact = new OtherContact();
                 }
+
+                twitterOtherContact.Account = newTwitterValue;
+                twitterOtherContact.OtherContactTypeId = twitterTypeId;
+
+                OtherContactService.Instance.UpdateOtherContact(UserContextHolder.GetCurrent(), twitterOtherContact, account.AccountID);
             }
         }
         protected override string GetCacheConfigurationNameForType(Type t)
