@@ -260,7 +260,7 @@ namespace TorveNor.ServiceLayer.Services.Organization
 			{
 				throw new LoggedException("phone cannot be null");
 			}
-			if (String.IsNullOrEmpty("ownerId"))
+			if (String.IsNullOrEmpty(ownerId))
 			{
 				throw new LoggedException("ownerId cannot be null");
 			}
