@@ -208,6 +208,7 @@ namespace TorveNor.ServiceLayer.Services.PeerCache
                 cacheChangesList = new ConcurrentDictionary<string, PeerCacheData>();
                 eventsToSend = new ConcurrentBag<NotifyEvent>();
                 serverEventList = new ConcurrentBag<NotifyServerEvent>();
+                running = false;
             }
             else
             {
@@ -257,7 +258,7 @@ namespace TorveNor.ServiceLayer.Services.PeerCache
                 {
                     // Reschedules only if new work arrived during this run; otherwise the job goes
                     // idle until the next Add call queues it.
-                    if (eventsToSend.Count != 0 || cacheChangesList.Count != 0 || cacheClearingList.Count != 0)
+                    if (eventsToSend.Count != 0 || cacheChangesList.Count != 0 || cacheClearingList.Count != 0 || serverEventList.Count != 0)
                     {
                         UpdateNextRun();
                     }
@@ -529,14 +530,18 @@ namespace TorveNor.ServiceLayer.Services.PeerCache
 
         /// <summary>
         /// The proxy is cached on first creation; later calls return it even if the HTTPS setting
-        /// has since changed.
+        /// has since changed, and only a faulted channel is rebuilt on the same cached entry.
         /// </summary>
         public static ServerProxy GetPeerCacheService(string serverIP, string instanceName, string machineName)
         {
             string key = serverIP + instanceName; 
             ServerProxy proxyTalkToPeerCache = null;
             if (proxies.TryGetValue(key, out proxyTalkToPeerCache))
-                return proxyTalkToPeerCache;
+            {
+                if (((ICommunicationObject)proxyTalkToPeerCache.Proxy).State != CommunicationState.Faulted)
+                    return proxyTalkToPeerCache;
+                ((ICommunicationObject)proxyTalkToPeerCache.Proxy).Abort();
+            }
 
             var settings = ModuleSettingsAccessor<ClusteringSettings>.GetSettings(); 
 
@@ -567,6 +572,12 @@ namespace TorveNor.ServiceLayer.Services.PeerCache
             ChannelFactory<IPeerCacheService> factory = new ChannelFactory<IPeerCacheService>(binding, address);
 
             IPeerCacheService proxy = factory.CreateChannel();
+
+            if (proxyTalkToPeerCache != null)
+            {
+                proxyTalkToPeerCache.Proxy = proxy;
+                return proxyTalkToPeerCache;
+            }
 
             proxyTalkToPeerCache = new ServerProxy { InstanceName = instanceName, IpAddress = serverIP, ServerName = machineName, Proxy = proxy };
             proxies[key] = proxyTalkToPeerCache;
