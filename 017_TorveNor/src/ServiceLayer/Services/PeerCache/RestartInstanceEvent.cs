@@ -8,7 +8,11 @@ namespace TorveNor.ServiceLayer.Services.PeerCache
     [DataContract]
     public class RestartInstanceEvent : NotifyServerEvent
     {
+        [DataMember]
+        [WritableValue]
         private Utilities.InstanceType instanceType;
+        [DataMember]
+        [WritableValue]
         private string instanceId;
 
         public RestartInstanceEvent()
