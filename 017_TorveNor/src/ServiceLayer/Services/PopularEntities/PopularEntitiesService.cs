@@ -126,7 +126,7 @@ namespace TorveNor.ServiceLayer.Services.PopularEntities
                     ids.Add(id);
                 }
             }
-            // The second fetch loads full headers for the top ids; its result order is not tied to
+            // The second fetch loads full headers for the top ids; they are then put back into
             // the popularity order.
             if (!ArrayUtilities.IsEmpty(ids.ToArray()))
             {
@@ -146,6 +146,7 @@ namespace TorveNor.ServiceLayer.Services.PopularEntities
                         ShortTypeName = entityHeaderData.ShortTypeName
                     });
                 }
+                entities.Sort((a, b) => ids.IndexOf(a.Id).CompareTo(ids.IndexOf(b.Id)));
             }
             return (entities.ToArray());
         }
