@@ -120,7 +120,8 @@ namespace TorveNor.ServiceLayer.Services.Portal
         {
             base.BeforeSave();
             //DO NOT call "PagePartSettings.Write(...)" here. Removes the value key unnecessarily.
-            this.settingsData = WritableHelper.Write(this.pagePartSettings);
+            if (this.pagePartSettings != null)
+                this.settingsData = WritableHelper.Write(this.pagePartSettings);
         }
     }
 
