@@ -32,7 +32,7 @@ namespace TorveNor.ServiceLayer.Services.Portal
     public class PlatformServer : AbstractEntity, IValidationSource, INotifyPropertyChanged, IComparable, IManualArchiveEntity, IArchivedEntity, ILogicalDeleteEntity, TorveNor.Data.ORMapper.IORMEntity
     {
         internal const string VALID_IP_ADDRESS_WITH_VALID_PORT_REGEX = @"^(([0-9]|[1-9][0-9]|1[0-9]{2}|2[0-4][0-9]|25[0-5])\.){3}([0-9]|[1-9][0-9]|1[0-9]{2}|2[0-4][0-9]|25[0-5]):[0-9]+$";
-        internal const string VALID_IP_ADDRESS_REGEX = @"^(([0-9]|[1-9][0-9]|1[0-9]{2}|2[0-4][0-9]|25[0-5])\.){3}([0-9]|[1-9][0-9]|1[0-9]{2}|2[0-4][0-9]|25[0-5])";
+        internal const string VALID_IP_ADDRESS_REGEX = @"^(([0-9]|[1-9][0-9]|1[0-9]{2}|2[0-4][0-9]|25[0-5])\.){3}([0-9]|[1-9][0-9]|1[0-9]{2}|2[0-4][0-9]|25[0-5])$";
 		
         [ORMPrimaryKeyField()]
         private string platformServerId;
