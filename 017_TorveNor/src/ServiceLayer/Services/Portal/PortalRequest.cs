@@ -20,6 +20,8 @@ namespace TorveNor.ServiceLayer.Services.Portal
                 throw new System.ArgumentException("'{0}' is not a valid absolute url", "portalUrl");
 
             var index = portalUrl.LastIndexOf('/');
+            if (index <= portalUrl.IndexOf("//", StringComparison.Ordinal) + 1)
+                index = portalUrl.Length;
 
             baseUrl = portalUrl.Substring(0, index);
         }
