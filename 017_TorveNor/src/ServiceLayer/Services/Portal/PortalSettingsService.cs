@@ -110,7 +110,11 @@ namespace TorveNor.ServiceLayer.Services.Portal
                 if (account != null)
                 {
                     //then we have to pick the most liberal behavior in their group
-                    return (GroupBrowserSilverlightBehavior) account.GetGroupsForCurrentAccount().Max(group => group.BrowserBehavior);
+                    var groups = account.GetGroupsForCurrentAccount();
+                    if (groups != null && groups.Any())
+                    {
+                        return (GroupBrowserSilverlightBehavior) groups.Max(group => group.BrowserBehavior);
+                    }
                 }
             }
             return GroupBrowserSilverlightBehavior.Default;
@@ -344,7 +348,7 @@ namespace TorveNor.ServiceLayer.Services.Portal
         public BasicPortalSetupInfo GetBasicSetupInfo(AbstractUserContext userContext)
         {
             BasicPortalSetupInfo basicSetupInfo = new BasicPortalSetupInfo();
-            PortalSettings portalSettings = GetPortalSettings(userContext);
+            PortalSettings portalSettings = GetInternalPortalSettings();
             Account account = userContext.GetAccount();
             basicSetupInfo.AccountTimeStamp = account.ModifiedDate.Ticks.ToString();
             basicSetupInfo.PortalSettingsTimeStamp = portalSettings.ModifiedDate.Ticks.ToString();
