@@ -81,7 +81,7 @@ namespace TorveNor.ServiceLayer.Services
     }
 
     [ORMEntity(CachePolicy = ORMCachePolicy.DoNotCache)]
-    [ORMTableIndex("recent_picked_entity_index", new [] { "entity_id", "account_id" }, true)]
+    [ORMTableIndex("recent_picked_entity_index", new [] { "entity_id", "account_id", "list_name" }, true)]
     public class RecentPickedEntity : BaseORMEntity
     {
         [ORMPrimaryKeyField]
