@@ -78,7 +78,8 @@ namespace TorveNor.ServiceLayer.Services.Relations
                     {
                         if (managerAccount.AccountID == r.ToAccountId)
                         {
-                            continue;
+                            doAdd = false;
+                            break;
                         }
                         // A manager relation pointing to a different account is deleted before the
                         // new one is stored. Only the first such relation is removed, because the
@@ -88,8 +89,7 @@ namespace TorveNor.ServiceLayer.Services.Relations
                     }
                     else
                     {
-                        doAdd = false;
-                        break;
+                        continue;
                     }
                 }
 
