@@ -563,6 +563,7 @@ namespace TorveNor.ServiceLayer.Services.Replay
 						if (previousStepTime != 0)
 						{
 							Thread.Sleep((int)(stepInfo.TimeIntoSessionWhenCalled - previousStepTime));
+							previousStepTime = stepInfo.TimeIntoSessionWhenCalled;
 						}
 						else
 						{
@@ -646,6 +647,7 @@ namespace TorveNor.ServiceLayer.Services.Replay
 								Random r = new Random();
 								Thread.Sleep(r.Next(min, max) * 1000);
 							}
+							previousStepTime = stepInfo.TimeIntoSessionWhenCalled;
 						
 						}
 						try {
