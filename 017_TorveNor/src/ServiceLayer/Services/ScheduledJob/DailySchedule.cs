@@ -204,12 +204,17 @@ namespace TorveNor.ServiceLayer.Services.ScheduledJob
             }
 
             // Steps forward a day at a time until the date is neither a holiday nor a weekend for
-            // the default location.
+            // the default location, nor an unselected weekday. If only weekend days are selected
+            // no date qualifies, so the search gives up after a year.
             if (RunOnBusinessDays)
             {
+                int daysTried = 0;
                 while ((ComputeBusinessTime.IsHolidayForDefaultLocation(dt) || 
-                    ComputeBusinessTime.IsWeekendForDefaultLocation(dt)))
+                    ComputeBusinessTime.IsWeekendForDefaultLocation(dt) ||
+                    skipDaysList.Contains(dt.DayOfWeek)))
                 {
+                    if (++daysTried > 366)
+                        return null;
                     dt = dt.AddDays(1);
                 }
             }
