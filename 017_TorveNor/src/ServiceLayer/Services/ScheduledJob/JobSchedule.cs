@@ -692,6 +692,7 @@ namespace TorveNor.ServiceLayer.Services.ScheduledJob
 			catch (Exception ex)
 			{
 				this.log.Warn("Error running scheduled job {0} [{1}] {2}", this.EntityName, this.JobScheduleID, ex.ToString());
+				this.State = JobSchedule.STATE_FAILED;
 				jobLog.EndedInError = true;
 				jobLog.ErrorMessage = ex.ToString();
 			}
