@@ -47,9 +47,11 @@ namespace TorveNor.ServiceLayer.Services.ScheduledJob.Jobs
 
             // The flag is a plain static bool that is read and then set, so it only skips a run
             // when an earlier one in this process has not finished; if a run throws, the flag
-            // stays set and the next run is never queued.
+            // is still cleared and the next run is still queued.
             if (isJobRunning) return;
             isJobRunning = true;
+            try
+            {
 
             if (Settings.GetSettings().UseLuceneFullTextSearch)
             {
@@ -129,9 +131,13 @@ namespace TorveNor.ServiceLayer.Services.ScheduledJob.Jobs
 
             // The next run is queued even when search is off or a rebuild is running, so the job
             // keeps polling.
+            }
+            finally
+            {
             UpdateNextRun();
 
             isJobRunning = false;
+            }
         }
 
         private void UpdateNextRun()
