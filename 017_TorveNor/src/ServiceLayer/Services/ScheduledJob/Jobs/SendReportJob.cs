@@ -165,8 +165,13 @@ namespace TorveNor.ServiceLayer.Services.ScheduledJob.Jobs
                 List<TorveNor.ServiceLayer.Services.Accounts.Group> groupList = Groups.Select(group => GroupService.Instance.GetByGroupName(new TorveNor.ServiceLayer.Utilities.SystemUserContext(), group)).ToList();
                 foreach (var group in groupList)
                 {
-                    // This uses each group returned by the name lookup directly, so a name with no
-                    // match would fail here.
+                    // This uses each group returned by the name lookup, and a name with no match is
+                    // skipped.
+                    if (group == null)
+                    {
+                        log.Warn("SendReport group not found; skipping it");
+                        continue;
+                    }
                     var accounts = GroupService.Instance.GetAccountsForGroup(new TorveNor.ServiceLayer.Utilities.SystemUserContext(), group.GroupId);
                     email.AddRange(accounts.Select(account => account.EmailAddress));
                 }
