@@ -236,7 +236,8 @@ namespace TorveNor.ServiceLayer.Services.ScheduledJob
             "\t\t\t                END IF;\r\n" +
             "\r\n" +
             "\t\t                -- when job WAS inactive and NOW it is suddenly active\r\n" +
-            "\t\t\t                IF (NEW.active = true AND OLD.active = false)\r\n" +
+            "\t\t\t                IF (NEW.active = true AND OLD.active = false AND NEW.run_when IS NOT NULL\r\n" +
+            "\t\t\t                    AND NOT EXISTS (SELECT 1 FROM job_pending WHERE job_pending.job_id = NEW.job_schedule_id))\r\n" +
             "\t\t\t                THEN\r\n" +
             "\t\t\t\t                INSERT INTO job_pending\r\n" +
             "\t\t\t\t\t                (id, job_id, scheduled_start, queue_name, failure)\r\n" +
