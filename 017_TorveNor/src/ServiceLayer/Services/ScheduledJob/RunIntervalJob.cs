@@ -54,10 +54,11 @@ namespace TorveNor.ServiceLayer.Services.ScheduledJob
             try
             {
                 // Job server and enabled checks happen on every run, so toggling them pauses the
-                // chain without removing it.
+                // chain without removing it. A RunOnce startup job is disabled when queued, so it
+                // skips the enabled check.
                 if (job2.OnlyRunOnJobServer && !PlatformServer.GetMe(true).IsJobServer)
                     return;
-                if (!job2.Enabled)
+                if (!job2.Enabled && !(job2 is StartupScheduledJob && ((StartupScheduledJob)job2).RunOnce))
                     return;
                 if (!string.IsNullOrEmpty(job2.RunFlowId))
                     FlowEngine.Start(FlowEngine.LoadFlowByID(job.RunFlowId), new FlowStateData());
@@ -104,15 +105,15 @@ namespace TorveNor.ServiceLayer.Services.ScheduledJob
             {
                 if (!job.Enabled)
                     continue;
-                // Stamping a new modified date keeps the queued entry's date in line with the job,
-                // including the store below for RunOnce.
+                // The job is stored once, with RunOnce jobs already disabled, before the entry is
+                // queued, so the entry takes the stored modified date (the store stamps it).
                 job.ModifiedDate = DateTime.Now;
-                new RunIntervalJob(job, null);
                 if (job.RunOnce)
                 {
                     job.Enabled = false;
-                    job.Store();
                 }
+                job.Store();
+                new RunIntervalJob(job, null);
             }
         }
 
