@@ -52,13 +52,20 @@ namespace TorveNor.ServiceLayer.Services.ScheduledJob
                 ret = ret.AddDays(1);                
             }
 
-            // A shifted weekly run can fall on or before the previous run, since the shift is
-            // applied after the search.
+            // A weekly run shifted back into the past moves on to the following week's run day,
+            // since the shift is applied after the search.
             if (this.ComputeStrategy == ComputeScheduleOptions.FirstBusinessDayBefore)
             {
+                DateTime unshifted = ret;
                 while (ComputeBusinessTime.IsHolidayForDefaultLocation(ret) || ComputeBusinessTime.IsWeekendForDefaultLocation(ret))
                 {
                     ret = ret.AddDays(-1);
+                }
+                if (ret <= now && unshifted > now)
+                {
+                    ret = unshifted.AddDays(7);
+                    while (ComputeBusinessTime.IsHolidayForDefaultLocation(ret) || ComputeBusinessTime.IsWeekendForDefaultLocation(ret))
+                        ret = ret.AddDays(-1);
                 }
             }
             else if (this.ComputeStrategy == ComputeScheduleOptions.FirstBusinessDayAfter)
