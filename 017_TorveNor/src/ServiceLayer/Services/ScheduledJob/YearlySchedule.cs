@@ -41,9 +41,15 @@ namespace TorveNor.ServiceLayer.Services.ScheduledJob
 
             //find the right day
             DateTime proposedRunDate = new DateTime(lrd.Year, Month, Math.Min(DayOfMonth, DateTime.DaysInMonth(lrd.Year, Month)), Hour, Minute, 0);
-            // Strictly later is required, so a proposed time equal to the last run moves to the
-            // next year.
-            if ( proposedRunDate > lrd)
+            // With FirstBusinessDayBefore the proposed time is compared after its move back from a
+            // weekend. Strictly later is required, so a proposed time equal to the last run moves
+            // to the next year.
+            DateTime shiftedRunDate = proposedRunDate;
+            if (this.ComputeStrategy == ComputeScheduleOptions.FirstBusinessDayBefore && proposedRunDate.DayOfWeek == DayOfWeek.Saturday)
+                shiftedRunDate = proposedRunDate.AddDays(-1);
+            else if (this.ComputeStrategy == ComputeScheduleOptions.FirstBusinessDayBefore && proposedRunDate.DayOfWeek == DayOfWeek.Sunday)
+                shiftedRunDate = proposedRunDate.AddDays(-2);
+            if ( shiftedRunDate > lrd)
                 lrd = proposedRunDate;
             else
             {                
