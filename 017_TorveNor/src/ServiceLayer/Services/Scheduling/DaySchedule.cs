@@ -42,7 +42,7 @@ namespace TorveNor.ServiceLayer.Services.Scheduling
 					if(computedTo.Value > toDate){
 						return results.ToArray();
 					}else{
-						current = computedTo.Value;
+						current = computedTo.Value.AddDays(1);
 					}
 				}
 				
