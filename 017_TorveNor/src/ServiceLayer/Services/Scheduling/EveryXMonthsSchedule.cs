@@ -24,6 +24,12 @@ namespace TorveNor.ServiceLayer.Services.Scheduling
 
         public override CalculationResult[] CalculateSchedule(DateTime fromDate, DateTime toDate)
         {
+            // The search below never ends unless DayOfMonth is between 1 and 31.
+            if (DayOfMonth > 31 || DayOfMonth < 1)
+            {
+                throw new TorveNor.LoggedException("Day of month must be between 1 and 31");
+            }
+
             lock (this)
             {
                 if (EndType == ScheduleEndType.ByDate && EndDateTime != null && toDate > EndDateTime.Value)
@@ -35,8 +41,7 @@ namespace TorveNor.ServiceLayer.Services.Scheduling
                 int numOccuranceScheduled = 0;
 
                 DateTime dateStart = this.StartDateTime;
-                // Needs DayOfMonth between 1 and 31. No other value ever matches. This override
-                // has no upper-bound check of its own.
+                // DayOfMonth is between 1 and 31 here, checked above.
                 while (dateStart.Day != this.DayOfMonth)//find the first day of the month after the start date that is our day of month
                 {
                     dateStart = dateStart.AddDays(1);
@@ -53,6 +58,11 @@ namespace TorveNor.ServiceLayer.Services.Scheduling
                     numOccuranceScheduled++;
 
                     DateTime current = initiated;
+                    if (EndCalc(current, toDate, numOccuranceScheduled))
+                    {
+                        return results.ToArray();
+                    }
+
                     // Moves back or forward one day at a time until the weekday ticks accept it,
                     // checking EndCalc on each step.
                     while (this.IncludeDate(current) == false)//ok handle the prior and next and all that
