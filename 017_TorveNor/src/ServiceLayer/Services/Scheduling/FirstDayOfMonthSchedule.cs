@@ -19,18 +19,19 @@ namespace TorveNor.ServiceLayer.Services.Scheduling
         {
             lock (this)
             {
-                // A query reaching past the end date returns nothing at all.
+                // A query reaching past the end date is cut off at the end date.
                 if (EndType == ScheduleEndType.ByDate && EndDateTime != null && toDate > EndDateTime.Value)
                 {
-                    return AbstractSchedule.EMPTY;
+                    toDate = EndDateTime.Value;
                 }
 
                 List<CalculationResult> results = new List<CalculationResult>();
                 int numOccuranceScheduled = 0;
-                // The 1st of the month after StartDateTime, at its time of day. For example, 20
-                // Mar 09:30 gives 1 Apr 09:30, so the start month itself is never scheduled. This
+                // The 1st of the month after StartDateTime, at its time of day, unless StartDateTime
+                // is itself a 1st. For example, 20 Mar 09:30 gives 1 Apr 09:30, so a start month
+                // begun after its 1st is never scheduled. This
                 // constructor sets no Kind, so the result is Unspecified.
-                DateTime dateEnd = new DateTime(this.StartDateTime.Year, this.StartDateTime.Month, 1, this.StartDateTime.Hour, this.StartDateTime.Minute, this.StartDateTime.Second, this.StartDateTime.Millisecond).AddMonths(1);
+                DateTime dateEnd = new DateTime(this.StartDateTime.Year, this.StartDateTime.Month, 1, this.StartDateTime.Hour, this.StartDateTime.Minute, this.StartDateTime.Second, this.StartDateTime.Millisecond).AddMonths(this.StartDateTime.Day == 1 ? 0 : 1);
 
                 if (EndCalc(dateEnd, toDate, numOccuranceScheduled))
                 {
