@@ -35,11 +35,11 @@ namespace TorveNor.ServiceLayer.Services.Scheduling
 	    
         public override CalculationResult[] CalculateSchedule(DateTime fromDate, DateTime toDate)
         {
-            // Only values above 31 are rejected here. The search below also needs DayOfMonth to be
+            // Values above 31 or below 1 are rejected here. The search below needs DayOfMonth to be
             // at least 1.
-            if (DayOfMonth > 31)
+            if (DayOfMonth > 31 || DayOfMonth < 1)
             {
-                throw new TorveNor.LoggedException("No months have more than 31 days");
+                throw new TorveNor.LoggedException("Day of month must be between 1 and 31");
             }
 
             lock (this)
