@@ -44,7 +44,7 @@ namespace TorveNor.ServiceLayer.Services.SearchFilters
 
         /// <summary>
         /// The database condition has to agree with IsAvailableInResults; the empty case here adds
-        /// only IS NULL, so an empty string in the column matches in memory but not in the query.
+        /// IS NULL and equality with an empty string, matching the in-memory check.
         /// </summary>
         public void Apply(CompositeSelectStatement statement)
         {
@@ -55,7 +55,8 @@ namespace TorveNor.ServiceLayer.Services.SearchFilters
                 // Equality alone would drop rows whose column is NULL, so the null test is joined
                 // to it with OR.
                 WhereCondition isNull = new FieldWhereCondition(field, QueryMatchType.IsNull, null);                
-                statement.WhereConditions.WhereConditions.Add(new OrWhereSet(eqCondition,isNull));
+                WhereCondition isEmpty = new FieldWhereCondition(field, QueryMatchType.Equals, string.Empty);
+                statement.WhereConditions.WhereConditions.Add(new OrWhereSet(eqCondition, new OrWhereSet(isNull, isEmpty)));
             }
             else
             {
