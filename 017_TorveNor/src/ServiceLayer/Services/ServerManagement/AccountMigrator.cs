@@ -63,11 +63,15 @@ namespace TorveNor.ServiceLayer.Services.ServerManagement
                 {
                     var bulkCopyOptions = BulkCopyOptions.Default;
                     bulkCopyOptions.SkipMissingColumns = true;
-                    // When this check returns false nothing is copied and no exception is raised
+                    // When this check returns false nothing is copied and an exception is raised
                     // here.
                     if (dbInterface.CanApplyBulkCopy(connectionString, "entity_account", bulkCopyOptions))
                     {
                         dbInterface.BulkCopy(connectionString, "entity_account", this.CreateDataTable(), bulkCopyOptions);
+                    }
+                    else
+                    {
+                        throw new InvalidOperationException($"Bulk copy into entity_account is not possible for account '{this.AccountId}'");
                     }
                 }
             }
