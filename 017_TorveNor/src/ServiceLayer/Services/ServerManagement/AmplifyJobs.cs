@@ -247,8 +247,8 @@ namespace TorveNor.ServiceLayer.Services.ServerManagement
 
             RefreshFolder(userContext, serverInstance);
 
-            // Runs after the notification and the folder refresh, whatever the final status was.
-            if (deleteAfter)
+            // Runs after the notification and the folder refresh, only when the instance stopped.
+            if (deleteAfter && status == InstanceStatus.Stopped)
                 serverInstance.Delete();
         }
     }
