@@ -22,7 +22,7 @@ namespace TorveNor.ServiceLayer.Services.ServerManagement
 
         override public BaseActionType[] GetFolderActions(Folder.Folder folder, BaseActionType[] proposedActions, EntityActionType[] types)
         {
-            // The permission read here does not gate any action below.
+            // The permission read here gates the Add Database action below.
             FolderPermission permission = FolderService.GetAccountEffectivePermissionInternal(new SystemUserContext(), folder.FolderID,
                 UserContextHolder.GetCurrent().GetAccount().AccountID);
 
@@ -41,9 +41,10 @@ namespace TorveNor.ServiceLayer.Services.ServerManagement
                     typeof(NavigateToFolderAction).IsAssignableFrom(a.GetType()) || a.Category == "Open"
             ));
 
-            // Add Database is always appended, with no Write check, unlike the Add Flow entries in
+            // Add Database is appended only with Write permission, like the Add Flow entries in
             // the events folder.
-            actions.Add(new AddEntityAction(typeof(HostingDatabase), "Add Database", "Add Database", "Database Connection Information"));
+            if ((permission & FolderPermission.CanEdit) == FolderPermission.CanEdit)
+                actions.Add(new AddEntityAction(typeof(HostingDatabase), "Add Database", "Add Database", "Database Connection Information"));
             return actions.ToArray();
         }
 
