@@ -89,7 +89,7 @@ namespace TorveNor.ServiceLayer.Services.ServerManagement
                         notificationMessage = CreateNotificationMessage(serverInstance, "Failed",typeof(InstanceFailedNotification));
                         break;
                     case HostingNotificationType.Disabling:
-                        notificationType = NotificationService.Instance.GetNotificationTypeByName(new SystemUserContext(), "Instance disabling");
+                        notificationType = NotificationService.Instance.GetNotificationTypeByName(new SystemUserContext(), "Instance Disabling");
                         notificationMessage = CreateNotificationMessage(serverInstance, "Disabling");
                         break;
                     case HostingNotificationType.Disabled:
