@@ -86,6 +86,10 @@ namespace TorveNor.ServiceLayer.Services.ServerManagement
             account.LastName = this.Account.LastName;
             account.LastLoginDate = this.Account.LastLoginDate;
             account.FirstLoginDate = this.Account.FirstLoginDate;
+            account.EmployeeID = this.Account.EmployeeID;
+            account.Department = this.Account.Department;
+            account.JobTitle = this.Account.JobTitle;
+            account.Company = this.Account.Company;
 
             account.SetPasswordHash(this.PasswordHash);
         }
