@@ -34,16 +34,22 @@ namespace TorveNor.ServiceLayer.Services.ServerManagement
         public static void AddToStartQueue(ServerInstance serverInstance)
         {
             serverInstance.SetStatus(InstanceStatus.Starting, true, null);
-            // The enqueue happens outside lockObject, so it can run at the same time as
+            // The enqueue happens under lockObject, so it cannot run at the same time as
             // GiveThreadsSomeWork dequeuing under the lock.
-            instancesWaitingToStart.Enqueue(serverInstance);
+            lock (lockObject)
+            {
+                instancesWaitingToStart.Enqueue(serverInstance);
+            }
             GiveThreadsSomeWork();
         }
 
         public static void AddToReStartQueue(ServerInstance serverInstance)
         {
             serverInstance.SetStatus(InstanceStatus.Starting, true, String.Format("Instance is going to be restarted at '{0}'", serverInstance.Server));
-            instancesWaitingToReStart.Enqueue(serverInstance);
+            lock (lockObject)
+            {
+                instancesWaitingToReStart.Enqueue(serverInstance);
+            }
             GiveThreadsSomeWork();
         }
 
