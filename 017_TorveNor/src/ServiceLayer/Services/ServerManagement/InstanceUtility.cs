@@ -341,7 +341,7 @@ namespace TorveNor.ServiceLayer.Services.ServerManagement
             // Only started, auto-start, non-prototype instances on this server are refreshed, in
             // instance-name order. The array is built before the loop, so status changes made in
             // the loop do not change which items are visited.
-            foreach (var serverInstance in ServerInstanceService.Instance.GetByServer(userContext, Settings.GetSettings().ServerName).Where(si => !si.InstanceData.IsPrototype() && si.InstanceData.AutoStart && si.Status == InstanceStatus.Started).OrderBy(si => si.Instance.EntityName).ToArray())
+            foreach (var serverInstance in ServerInstanceService.Instance.GetByServer(userContext, Settings.GetSettings().ServerName).Where(si => !si.InstanceData.IsPrototype() && si.InstanceData.AutoStart && si.Status == InstanceStatus.Started).OrderBy(si => si.Instance?.EntityName).ToArray())
             {
                 if (serverInstance.Instance == null)
                 {
