@@ -21,14 +21,19 @@ namespace TorveNor.ServiceLayer.Services.ServerManagement
 
         public void Run()
         {
-            InstanceUtility.RefreshAutoStartInstancesStatus(UserContextHolder.GetCurrent());
+            try
+            {
+                InstanceUtility.RefreshAutoStartInstancesStatus(UserContextHolder.GetCurrent());
 
-            //system will try to start all instances, that are supposed to run, but they are not
-            InstanceService.Instance.StartAllInstances(UserContextHolder.GetCurrent());
-
-            // Rescheduling comes last, so an exception thrown earlier in Run skips it and the
-            // watcher is not queued again.
-            ThreadJobService.AddToQueue(DateUtilities.Now() + TimeSpan.FromMinutes(1), this, QUEUE_NAME);
+                //system will try to start all instances, that are supposed to run, but they are not
+                InstanceService.Instance.StartAllInstances(UserContextHolder.GetCurrent());
+            }
+            finally
+            {
+                // Rescheduling is in a finally block, so the watcher is queued again even when
+                // an exception is thrown earlier in Run.
+                ThreadJobService.AddToQueue(DateUtilities.Now() + TimeSpan.FromMinutes(1), this, QUEUE_NAME);
+            }
         }
 
         /// <summary>
