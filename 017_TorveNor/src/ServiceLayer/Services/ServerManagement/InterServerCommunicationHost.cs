@@ -205,14 +205,14 @@ namespace TorveNor.ServiceLayer.Services.ServerManagement
             {
                 throw new ArgumentNullException(nameof(server));
             }
-            return GetInterserverCommunicationProxy(server.DefaultAddress);
+            return GetInterserverCommunicationProxy(server.IsCurrent() ? Settings.GetSettings().PortalBaseUrl : server.DefaultAddress);
 
         }
 
         private static IInterServerCommunicationService GetInterserverCommunicationProxy(string serverAddress)
         {
             return new InterServerCommunicationServiceClient(
-                Settings.GetSettings().PortalBaseUrl + "/" + Settings.GetSettings().DefaultInstanceName);
+                serverAddress + "/" + Settings.GetSettings().DefaultInstanceName);
         }
     }
 }
