@@ -22,8 +22,15 @@ namespace TorveNor.ServiceLayer.Services.ServerManagement {
                 string serviceAddress = InterserverCommunicationProxies.GetInterserverCommunicationUrl("localhost");
                 log.LogDebug(typeof(InterserverCommunicationServices), "InterserveCommunication service starting: {0}", serviceAddress);
                 serviceHost = new ServiceHost(typeof(InterServerCommunication));
-                serviceHost.AddServiceEndpoint(typeof(IInterserverCommunication), new BasicHttpBinding(), serviceAddress);
-                serviceHost.Open();
+                try {
+                    serviceHost.AddServiceEndpoint(typeof(IInterserverCommunication), new BasicHttpBinding(), serviceAddress);
+                    serviceHost.Open();
+                }
+                catch {
+                    serviceHost.Abort();
+                    serviceHost = null;
+                    throw;
+                }
                 log.LogDebug(typeof(InterserverCommunicationServices), "InterserverCommunication service started successfully at {0}", serviceAddress);
                 // Set only after Open succeeds, so Initialized stays false when startup fails.
                 initialized = true;
