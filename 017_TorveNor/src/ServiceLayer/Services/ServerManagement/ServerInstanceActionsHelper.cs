@@ -244,17 +244,18 @@ namespace TorveNor.ServiceLayer.Services.ServerManagement
                 string serverInstanceId = serverInstance.ServerInstanceId;
                 // The entity is reloaded from the cache after the refresh so the notification
                 // reports the new status. The local variable then points to the cached object.
-                serverInstance = EntityCache<ServerInstance>.GetCache().GetById(serverInstanceId);
-                if (serverInstance == null)
+                ServerInstance cachedInstance = EntityCache<ServerInstance>.GetCache().GetById(serverInstanceId);
+                if (cachedInstance == null)
                     throw new LoggedException("ServerInstance is not found by Id: " + serverInstanceId);
+                serverInstance = cachedInstance;
 
                 SendNotification(userContext, "Status Refreshed", String.Format("Status refreshed for instance '{0}' on server '{1}' - {2}",
                     serverInstance.Instance.EntityName, serverInstance.Server, serverInstance.Status), NotificationMessageType.Information);
             }
             catch
             {
-                // In the warning branch serverInstance may be the original argument or null if the
-                // cache lookup returned nothing.
+                // In the warning branch serverInstance may be the original argument or the cached
+                // object.
                 SendNotification(userContext, "Not able to refresh instance status", string.Format("Instance '{0}' is not accessible at server '{1}'",
                     serverInstance.InstanceName, serverInstance.ServerName), NotificationMessageType.Warning);
             }
