@@ -39,7 +39,7 @@ namespace TorveNor.ServiceLayer.Services.ServiceCatalog.ServiceCatalogItemHandle
             {
                 var runFlowAction =  new RunFlowAction(this.flowId)
                  {
-                     Name= String.Format(item.EntityName), 
+                     Name= item.EntityName, 
                      Description = "Runs the " + item.EntityName + " flow",
                      Category="", 
                      IsDefaultGridAction = true,
