@@ -125,6 +125,7 @@ namespace TorveNor.ServiceLayer.Services.ServiceCatalog.ServiceCatalogItemHandle
             item.ExpectedDaysToComplete = editReportFromFolderCatalogItemData.ExpectedDaysToComplete;
             item.IsCostAproximate = editReportFromFolderCatalogItemData.IsCostAproximate;
             item.CatalogItemOrder = editReportFromFolderCatalogItemData.CatalogItemOrder;
+            item.Color = editReportFromFolderCatalogItemData.Color;
             item.ReportFolderId = editReportFromFolderCatalogItemData.ReportFolderID;
             item.ShowOnMobile = editReportFromFolderCatalogItemData.ShowOnMobile;
             item.ImageInfo = editReportFromFolderCatalogItemData.Image;
