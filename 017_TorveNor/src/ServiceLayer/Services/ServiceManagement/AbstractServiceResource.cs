@@ -104,6 +104,10 @@ namespace TorveNor.ServiceLayer.Services.ServiceManagement
                 {
                     didIDChange = true;
                 }
+                if (this.Id == null && this.GetPrimaryKeyValue(false) == null)
+                {
+                    this.Id = id;
+                }
             }
 
             // The old key is removed from every cache before the new id is set, so no entry is
