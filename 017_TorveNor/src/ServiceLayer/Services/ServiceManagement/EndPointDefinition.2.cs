@@ -49,7 +49,7 @@ namespace TorveNor.ServiceLayer.Services.ServiceManagement
             get
             {
                 // Only Transport counts as HTTPS. TransportWithMessageCredential still reports
-                // BasicHTTP, which matches GetUrl choosing https only for Transport.
+                // BasicHTTP, although GetUrl uses https for it as well.
                 if (this.SecurityMode == BasicHttpSecurityType.Transport)
                 {
                     return BindingType.BasicHTTPS;
@@ -77,9 +77,9 @@ namespace TorveNor.ServiceLayer.Services.ServiceManagement
             result.ReceiveTimeout = this.ReceiveTimeout;
             result.SendTimeout = this.SendTimeout;
             result.ReaderQuotas.MaxStringContentLength = this.MaxStringContentLength;
-            // Streamed transfer means messages are not buffered whole. MaxReceivedMessageSize
-            // still caps the total size.
-            result.TransferMode = TransferMode.Streamed;
+            // Streamed transfer means messages are not buffered whole. Message security needs
+            // buffered transfer. MaxReceivedMessageSize still caps the total size.
+            result.TransferMode = this.SecurityMode == BasicHttpSecurityType.Message ? TransferMode.Buffered : TransferMode.Streamed;
             switch (this.SecurityMode)
             {
                 case BasicHttpSecurityType.None:
@@ -173,7 +173,7 @@ namespace TorveNor.ServiceLayer.Services.ServiceManagement
             }
 
             String protocol = "http";
-            if (this.SecurityMode == BasicHttpSecurityType.Transport)
+            if (this.SecurityMode == BasicHttpSecurityType.Transport || this.SecurityMode == BasicHttpSecurityType.TransportWithMessageCredential)
             {
                 protocol = "https";
             }
@@ -318,7 +318,7 @@ namespace TorveNor.ServiceLayer.Services.ServiceManagement
             }
 
             String protocol = "http";
-            if (this.SecurityMode == SecurityType.Transport)
+            if (this.SecurityMode == SecurityType.Transport || this.SecurityMode == SecurityType.TransportWithMessageCredential)
             {
                 protocol = "https";
             }
