@@ -17,6 +17,7 @@ namespace TorveNor.ServiceLayer.Services.ServiceManagement
     {
         private SecurityType _securityMode;
 
+        [DataMember]
         public SecurityType SecurityMode
         {
             get { return _securityMode; }
