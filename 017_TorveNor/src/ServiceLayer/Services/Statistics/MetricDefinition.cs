@@ -610,6 +610,9 @@ namespace TorveNor.ServiceLayer.Services.Statistics
                         }
                     }
 
+                    if (metric == null)
+                        return null;
+
                     // The folder and date range come from BusinessMetricService static state,
                     // which must be set before values are read. The statistics are fetched once
                     // per call and passed to whichever getter the name selects.
