@@ -43,7 +43,7 @@ namespace TorveNor.ServiceLayer.Services.Statistics
 		/// </summary>
 		private void CreateMetrics(AbstractUserContext usercontext, string entityid, string answer)
 		{
-			string[] lines = answer.Split(new char[] { '\n', '\r' });
+			string[] lines = answer.Split(new char[] { '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries);
 			foreach (string line in lines)
 			{
 				string[] parts = line.Split(new char[] { '/' });
