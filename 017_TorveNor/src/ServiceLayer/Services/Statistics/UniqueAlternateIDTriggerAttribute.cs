@@ -57,18 +57,18 @@ END
                             BEGIN
 		                        CREATE OR REPLACE FUNCTION INSERT_" + tableName + @"() returns trigger AS $$ 
                                             BEGIN
-                                                IF EXISTS(SELECT 1 FROM NEW WHERE alternate_id IS NOT NULL) THEN
-                        	                        DELETE FROM " + tableName + @" WHERE alternate_id IN(SELECT alternate_id FROM NEW WHERE alternate_id IS NOT NULL);  
+                                                IF NEW.alternate_id IS NOT NULL THEN
+                        	                        DELETE FROM " + tableName + @" WHERE alternate_id = NEW.alternate_id;  
 						                        END IF;
-                                                    INSERT INTO " + tableName + @" SELECT * FROM NEW;  
                                                     DELETE FROM " + tableName + @" 
-                                                    WHERE end_date_time = NULL 
-                                                    AND alternate_id IN(SELECT alternate_id FROM NEW WHERE alternate_id IS NOT NULL AND end_date_time != NULL);
+                                                    WHERE end_date_time IS NULL 
+                                                    AND NEW.alternate_id IS NOT NULL AND NEW.end_date_time IS NOT NULL AND alternate_id = NEW.alternate_id;
+                                                    RETURN NEW;
 					                        END
                   	                        $$ LANGUAGE plpgsql;
                                 DROP TRIGGER IF EXISTS INSERT_" + tableName + @" ON client_statistic;
 		                        CREATE TRIGGER INSERT_" + tableName + @" BEFORE INSERT ON " + tableName + @"
-			                        EXECUTE function INSERT_" + tableName + @"();
+			                        FOR EACH ROW EXECUTE function INSERT_" + tableName + @"();
                                 ALTER TABLE " + tableName + @" DISABLE TRIGGER INSERT_" + tableName + @";
                                 ALTER TABLE " + tableName + @" ENABLE REPLICA TRIGGER INSERT_" + tableName + @";
                             END;
