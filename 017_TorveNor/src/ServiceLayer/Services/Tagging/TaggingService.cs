@@ -55,11 +55,16 @@ namespace TorveNor.ServiceLayer.Services.Tagging
 
             lock (lockObject)
             {
-                tagsDict = new Dictionary<string, TagList>();
+                if (tagsDict != null)
+                {
+                    return;
+                }
+                Dictionary<string, TagList> dict = new Dictionary<string, TagList>();
                 foreach (TagList item in tagListORM.Fetch(false, false))
                 {
-                    tagsDict[item.EntityName] = item;
+                    dict[item.EntityName] = item;
                 }
+                tagsDict = dict;
             }
         }
 
@@ -409,9 +414,8 @@ namespace TorveNor.ServiceLayer.Services.Tagging
             lock (lockObject)
             {
                 tagListORM.Store(tagList);
+                tagsDict[tag] = tagList;
             }
-
-            tagsDict[tag] = tagList;
 
             SendTagEvent(new TagEvent(tag, TagEventType.Added));
 
@@ -432,9 +436,8 @@ namespace TorveNor.ServiceLayer.Services.Tagging
             lock (lockObject)
             {
                 tagListORM.Store(tagList);
+                tagsDict[tagList.EntityName] = tagList;
             }
-
-            tagsDict[tagList.EntityName] = tagList;
 
             SendTagEvent(new TagEvent(tagList.EntityName, TagEventType.Added));
 
@@ -468,7 +471,15 @@ namespace TorveNor.ServiceLayer.Services.Tagging
                 }
             }
 
-            tagsDict[tag.EntityName] = tag;
+            EnsureTagsDictionary();
+            lock (lockObject)
+            {
+                if (objForName != null)
+                {
+                    tagsDict.Remove(objForName.EntityName);
+                }
+                tagsDict[tag.EntityName] = tag;
+            }
 
             SendTagEvent(new TagEvent(tag.EntityName, TagEventType.Updated));
         }
@@ -686,6 +697,16 @@ namespace TorveNor.ServiceLayer.Services.Tagging
             tagDataORM.RunUpdateQuery(updateTagDatatStatement);
 
 
+            lock (lockObject)
+            {
+                if (tagsDict != null && tagsDict.TryGetValue(oldName, out TagList renamed))
+                {
+                    tagsDict.Remove(oldName);
+                    renamed.EntityName = newName;
+                    tagsDict[newName] = renamed;
+                }
+            }
+
             //clear caches
             tagsCache.ClearCacheItem();
             tagsCache.Clean();
@@ -891,7 +912,7 @@ namespace TorveNor.ServiceLayer.Services.Tagging
             {
                 FolderService.Instance.CreateSubFolder(userContext, "4F1EBEEE-8FEB-4544-8671-61C0CFFED0C4", "Tags", typeof(TagsFolderBehavior).FullName, "COMMON DATA ELEMENTS FOLDER");
             }
-            else if (tagsFolder.EntityFolderID != "ADMINISTRATION FOLDER")
+            else if (tagsFolder.EntityFolderID == "ADMINISTRATION FOLDER")
             {
                 //if the folder exists, update the default category (if it wasn't changed to something else)
                 tagsFolder.EntityFolderID = "COMMON DATA ELEMENTS FOLDER";
