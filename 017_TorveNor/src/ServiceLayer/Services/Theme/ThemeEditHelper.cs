@@ -239,7 +239,8 @@ namespace TorveNor.ServiceLayer.Services.Theme
         {
             // Keeps lines of more than three characters that start with '@', or with '@' after a
             // two-character "//" prefix; for example "//@a: 1;" passes.
-            List<string> filteredList = lessFileLines.Where(c => c != "").Where(c => c.Length > 3 && (c[0] == '@' || c[2] == '@')).ToList();
+            List<string> filteredList = lessFileLines.Where(c => c != "").Where(c => c.Length > 3 && (c[0] == '@' || c[2] == '@'))
+                .Where(c => c.IndexOf(':') != -1 || c.IndexOf("@import") == 0).ToList();
             
             List<ThemeVariable> themeEditVariables = new List<ThemeVariable>();
             for (int i = 0; i < filteredList.Count; i++)
@@ -269,6 +270,10 @@ namespace TorveNor.ServiceLayer.Services.Theme
 
                     importer.GetThemeEditImporterList(true).ForEach(import =>
                     {
+                        if (import.ImportedLine == null || import.ImportedLine.IndexOf(':') == -1)
+                        {
+                            return;
+                        }
                         ThemeVariable themeVariable = CreateThemeVariable(import.ImportedLine);
                         themeVariable.IsSystem = import.IsSystem;
                         themeVariable.IsImported = isImported;
