@@ -95,8 +95,10 @@ namespace TorveNor.ServiceLayer.Services.Theme
         public ThemeEditValuesSearcher(List<ThemeVariable> themeVariableList)
         {
             // This must run before FindValues, because GetThemeUrl looks up imageLinks.
-            imageLinks = ParseIconsDirectory(themeVariableList
-                .Where(v => v.Type == ThemeVariableType.Text && v.IsPicked).Select(v => (ThemeVariable) v.Clone()), "");
+            var linkList = themeVariableList
+                .Where(v => v.Type == ThemeVariableType.Text && v.IsPicked).Select(v => (ThemeVariable) v.Clone()).ToList();
+            imageLinks = linkList;
+            imageLinks = ParseIconsDirectory(linkList, "");
             this.themeVariableList = themeVariableList;
             if (this.themeVariableList.Count > 0)
             {
