@@ -17,8 +17,14 @@ namespace TorveNor.ServiceLayer.Services.Twitter
         public object annotations { get; set; }
         [DataMember]
         public TweetContributor[] contributors { get; set; }
-        [DataMember]
+        [IgnoreDataMember]
         public TweetCoordinates[] coordinates { get; set; }
+        [DataMember(Name = "coordinates")]
+        private TweetCoordinates coordinatesItem
+        {
+            get { return coordinates == null || coordinates.Length == 0 ? null : coordinates[0]; }
+            set { coordinates = value == null ? null : new[] { value }; }
+        }
         [DataMember]
         public string created_at { get; set; }
         [DataMember]
@@ -49,8 +55,14 @@ namespace TorveNor.ServiceLayer.Services.Twitter
         public string in_reply_to_user_id_str { get; set; }
         [DataMember]
         public string lang { get; set; }
-        [DataMember]
+        [IgnoreDataMember]
         public TweetPlace[] place { get; set; }
+        [DataMember(Name = "place")]
+        private TweetPlace placeItem
+        {
+            get { return place == null || place.Length == 0 ? null : place[0]; }
+            set { place = value == null ? null : new[] { value }; }
+        }
         [DataMember]
         public bool possibly_sensitive { get; set; }
         [DataMember]
