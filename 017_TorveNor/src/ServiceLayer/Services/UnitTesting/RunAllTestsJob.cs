@@ -28,6 +28,8 @@ namespace TorveNor.ServiceLayer.Services.UnitTesting
         {
             // Enable Unit Testing settings
             FlowEngine.StartUnitTesting();
+            try
+            {
 
             UnitTest[] tests = new ORM<UnitTest>().Fetch(false, false);
             if (tests == null || tests.Length == 0)
@@ -62,11 +64,15 @@ namespace TorveNor.ServiceLayer.Services.UnitTesting
             catch(Exception e) {
                 log.Error(e, "Error Running After Unit Test Execution flow");
             }
+            }
+            finally
+            {
             // Disable Unit Testing settings
             FlowEngine.EndUnitTesting();
 
 
             QueueJob();
+            }
         }
 
         private void QueueJob()
