@@ -116,7 +116,7 @@ namespace TorveNor.ServiceLayer.Services.UnitTesting
                     {
                         UnitTestResult result = new UnitTestResult()
                         {
-                            IsFlow = false,
+                            IsFlow = !elementRegistration.ElementAttribute.Contains(ElementType.Rule) && elementRegistration.ElementAttribute.Contains(ElementType.Flow),
                             TargetId = elementRegistration.ComponentRegistrationId,
                             TargetName = elementRegistration.Name,
                             UnitTestId = unitTest.Id,
