@@ -150,7 +150,12 @@ namespace TorveNor.ServiceLayer.Services.UserMessage
 
         public UserMessage GetById(AbstractUserContext userContext, string messageId)
         {
-            return orm.Fetch(messageId, false, false);
+            UserMessage message = orm.Fetch(messageId, false, false);
+            if (message == null || message.EntityFolderID != userContext.GetAccount().HomeFolderID)
+            {
+                return null;
+            }
+            return message;
         }
 
         public UserMessage[] GetMessages(AbstractUserContext userContext, bool includeArchived)
@@ -166,7 +171,7 @@ namespace TorveNor.ServiceLayer.Services.UserMessage
                 {
                     FieldConverter = new KeyFieldConverter()
                 }
-            }, false, false);
+            }, false, false).Where(m => includeArchived || !m.Archived).ToArray();
         }
 
         public UserMessage[] GetMessagesThreadByMessageId(AbstractUserContext userContext, string messageId)
@@ -216,7 +221,7 @@ namespace TorveNor.ServiceLayer.Services.UserMessage
         public void UpdateMessageStatus(AbstractUserContext userContext, string messageId, UserMessageStatus status)
         {
             UserMessage message = orm.Fetch(messageId, false, false);
-            if (message == null)
+            if (message == null || message.EntityFolderID != userContext.GetAccount().HomeFolderID)
             {
                 throw new LoggedException("Message not found");
             }
@@ -227,7 +232,7 @@ namespace TorveNor.ServiceLayer.Services.UserMessage
         public void ArchiveMessage(AbstractUserContext userContext, string messageId)
         {
             UserMessage message = orm.Fetch(messageId, false, false);
-            if (message == null)
+            if (message == null || message.EntityFolderID != userContext.GetAccount().HomeFolderID)
             {
                 throw new LoggedException("Message not found");
             }
