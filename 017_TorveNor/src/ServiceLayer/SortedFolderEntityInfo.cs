@@ -192,13 +192,12 @@ namespace TorveNor.ServiceLayer
                         List<EntitySortInfo> list = itemsInGroup.Where(t => dependencies.Select(d => d.FromEntityId).Contains(t.Id))
                             .ToList();
                         
-                        // The recursion runs only when every dependency points to an item in this
-                        // same group. With a partial match, the in-group users are not recursed
-                        // into at all.
-                        if (list != null && list.Count() > 0 && list.Count() == dependencies.Length) {
+                        // The recursion runs whenever any dependency points to an item in this
+                        // same group, so those in-group users are sorted first.
+                        if (list != null && list.Count() > 0) {
                             SortDependiencies(folderEntityInfo, sortedEntities, allEntities, dependentEntities, list.ToArray());
                         }
-                        else {
+                        {
                             // Users that are outside the whole collected tree would block the
                             // delete, so they are reported by name.
                             var allDependenciesToDelete = dependencies.Where(p => allEntities.All(p2 => p2.Id != p.FromEntityId));
