@@ -38,6 +38,8 @@ namespace TorveNor.ServiceLayer
         [ORMField]
         public string Version;
 
+		bool storingReason;
+
 		/// <summary>
 		/// Leaves a two-line file (user id, then reason) that the next boot record reads and
 		/// deletes.
@@ -75,11 +77,14 @@ namespace TorveNor.ServiceLayer
 				RestartedBy = UserContextHolder.GetRootUserContext().GetAccount().EmailAddress;
 			}
 			ORM<SystemBootRecord> orm = new ORM<SystemBootRecord> ();
-			orm.Store (this);
+			storingReason = true;
+			try { orm.Store (this); } finally { storingReason = false; }
 		}
 		public override void BeforeSave ()
 		{
 			base.BeforeSave ();
+			if (storingReason)
+				return;
 			try
 			{
 				string path = System.IO.Path.Combine(Settings.InstanceSettings.LogToDirectory, "RestartReason");
