@@ -65,6 +65,7 @@ namespace TorveNor.ServiceLayer.Utilities
             // shows as "1234.5".
             if(ModuleSettingsAccessor<PortalSettings>.GetSettings().NumberFormatSource == NumberFormatSource.Define)
             {
+                userCulture = (System.Globalization.CultureInfo)userCulture.Clone();
                 userCulture.NumberFormat.NumberDecimalDigits = userCulture.NumberFormat.PercentDecimalDigits = userCulture.NumberFormat.CurrencyDecimalDigits = ModuleSettingsAccessor<PortalSettings>.GetSettings().DefaultNumberDecimalDigits;
                 string groupSep = ModuleSettingsAccessor<PortalSettings>.GetSettings().UseNumberGroupSeparator ? ModuleSettingsAccessor<PortalSettings>.GetSettings().NumberGroupSeparator : String.Empty;
                 userCulture.NumberFormat.NumberGroupSeparator = userCulture.NumberFormat.PercentGroupSeparator = userCulture.NumberFormat.CurrencyGroupSeparator = groupSep;
