@@ -61,11 +61,11 @@ namespace TorveNor.ServiceLayer.Utilities
                 else
                 {
                     if (oldDependencies.FirstOrDefault(
-                        i => (i.ToEntityId == exportDependency.Id && exportDependency.GetType().FullName == i.ToEntityType)) == null)
+                        i => (i.ToEntityId == exportDependency.Id && exportDependency.TypeName == i.ToEntityType)) == null)
                     {
                         // An entity never records a dependency on itself.
                         if ((exportDependency.Id == entity.GetPrimaryKeyValue())
-                            && (exportDependency.GetType().FullName == entity.GetType().FullName))
+                            && (exportDependency.TypeName == entity.GetType().FullName))
                         {
                             continue;
                         }
@@ -96,7 +96,7 @@ namespace TorveNor.ServiceLayer.Utilities
             // Any row whose target is no longer in the input list is deleted.
             foreach (var old in oldDependencies)
             {
-                if (dependencies.FirstOrDefault(d => (d.Id == old.ToEntityId) && (d.TypeName == old.ToEntityType)) == null)
+                if (dependencies.FirstOrDefault(d => (d != null) && (d.Id == old.ToEntityId) && (d.TypeName == old.ToEntityType)) == null)
                 {
                     old.Delete();
                 }
@@ -164,7 +164,7 @@ namespace TorveNor.ServiceLayer.Utilities
             foreach (var old in oldDependencies)
             {
                 // Stale rows are deleted from both the store and the caches.
-                if (dependOnEntities.FirstOrDefault(d => (d.GetPrimaryKeyValue() == old.ToEntityId) && (d.GetType().FullName == old.ToEntityType)) == null)
+                if (dependOnEntities.FirstOrDefault(d => (d != null) && (d.GetPrimaryKeyValue() == old.ToEntityId) && (d.GetType().FullName == old.ToEntityType)) == null)
                 {
                     old.Delete();
                     EntityCacheHelper.UpdateAllCaches(typeof(ModuleResourceDependency), old.Id, UpdateType.Delete, old, null);
