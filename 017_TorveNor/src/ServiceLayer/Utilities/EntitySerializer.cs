@@ -31,6 +31,7 @@ using RenroNix;
 using RenroNix.Modules;
 using System.Collections;
 using System.Diagnostics.Contracts;
+using System.Runtime.CompilerServices;
 
 namespace TorveNor.ServiceLayer.Utilities
 {
@@ -39,6 +40,16 @@ namespace TorveNor.ServiceLayer.Utilities
         private static DynamicORM orm = new DynamicORM();
         private static Log log = new Log("Service Layer");
         private static TimeBoundCache<string, ExportDescription> descriptionCache = new TimeBoundCache<string, ExportDescription>(TimeSpan.FromSeconds(60), TimeSpan.FromSeconds(60));
+        private static readonly ConditionalWeakTable<HashSet<IORMEntity>, HashSet<IORMEntity>> visitedSets = new ConditionalWeakTable<HashSet<IORMEntity>, HashSet<IORMEntity>>();
+
+        private static bool MarkVisited(HashSet<IORMEntity> objSet, IORMEntity obj)
+        {
+            HashSet<IORMEntity> visited = visitedSets.GetValue(objSet, s => new HashSet<IORMEntity>(s.Comparer));
+            lock (visited)
+            {
+                return visited.Add(obj);
+            }
+        }
 		#region Import
 
 		private static ImportExportSettings settings;
@@ -335,7 +346,7 @@ namespace TorveNor.ServiceLayer.Utilities
 					}
 					var objId = ORMPrimaryKeyFieldAttribute.GetKeyOnObject(obj);
 
-					if (!objSet.Contains(obj))
+					if (!objSet.Contains(obj) && MarkVisited(objSet, obj))
 					{
 						bool changed = RenroNix.ModuleResource.IsChangedAfterLastExport(obj);
 
@@ -454,7 +465,7 @@ namespace TorveNor.ServiceLayer.Utilities
 				throw new LoggedException(string.Format("invalid topObj. Type '{0}' is not writable", obj.GetType()));
 			}
 
-			if (objSet.Contains(obj))
+			if (objSet.Contains(obj) || !MarkVisited(objSet, obj))
 				return;
 
 			bool changed = RenroNix.ModuleResource.IsChangedAfterLastExport(obj);
@@ -639,7 +650,7 @@ namespace TorveNor.ServiceLayer.Utilities
                         ExportDescription.GetLocalExportDirectoryBase().FullName,
                         resource.ModuleName,
                         false,
-						false,
+						requiresApproval,
 						resource.OverrideFileName != null ? resource.OverrideFileName : resource.FileName,
                         exportDirectory == null ? null : new string[] { exportDirectory });
         }
