@@ -105,7 +105,7 @@ namespace TorveNor.ServiceLayer.Utilities
         }
 
         /// <summary>
-        /// Shared cache of id or folder+id to FileInfo, with a 60 second time bound. Entries are
+        /// Shared cache of scope+id or folder+id to FileInfo, with a 60 second time bound. Entries are
         /// filled for every scanned file, not only the one sought.
         /// </summary>
         internal static TimeBoundCache<string, object> fileMap = new TimeBoundCache<string, object>(TimeSpan.FromSeconds(60), TimeSpan.FromSeconds(60));
@@ -131,7 +131,8 @@ namespace TorveNor.ServiceLayer.Utilities
             {
                 // A cache hit returns straight away without touching the disk. A non-FileInfo
                 // entry returns null.
-                object result = fileMap[id];
+                string scopePrefix = includeLocal ? "|local|" : "|";
+                object result = fileMap[scopePrefix + id];
                 if (result == null)
                 {
                     DirectoryInfo[] di = GetAllImportDirectories(includeLocal);
@@ -150,7 +151,7 @@ namespace TorveNor.ServiceLayer.Utilities
                                 if (split.Length >= 3)
                                 {
                                     string fileId = "[" + split[1] + "]";
-                                    fileMap[fileId] = fi;
+                                    fileMap[scopePrefix + fileId] = fi;
                                     // Returns on the first match, so files after it in the scan
                                     // are not cached yet.
                                     if (fileId == id) return fi;
