@@ -21,7 +21,7 @@ namespace TorveNor.ServiceLayer.Utilities
         public override Account GetAccount()
 		{
 
-            if (guestAccount != null)
+            if (guestAccount != null && ModuleSettingsAccessor<PortalSettings>.GetSettings().EnableGuestAccount)
             {
                 return guestAccount;
             }
