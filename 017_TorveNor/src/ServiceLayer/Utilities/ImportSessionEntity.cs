@@ -7,6 +7,7 @@ using TorveNor.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
 using System.Runtime.Serialization;
 using System.Text;
 
@@ -277,7 +278,7 @@ namespace TorveNor.ServiceLayer.Utilities
 
         /// <summary>
         /// Builds an HTML summary that lists unresolved issues and then resolved issues with their
-        /// resolutions. Reason text is inserted without escaping.
+        /// resolutions. Reason and resolution text is HTML-encoded.
         /// </summary>
         public string GetEntityDescription()
         {
@@ -301,7 +302,7 @@ namespace TorveNor.ServiceLayer.Utilities
                     foreach (var issue in Issues.Where(i=>i.ErrorResolution == null))
                     {
                         sb.Append($"<span style=\"font-weight:bold\">Description: </span>");
-                        sb.Append($"<span>{issue.Reason}</span>");
+                        sb.Append($"<span>{WebUtility.HtmlEncode(issue.Reason)}</span>");
                         sb.Append("</br>");
                     }
                     sb.Append("</p>");
@@ -314,10 +315,10 @@ namespace TorveNor.ServiceLayer.Utilities
                     foreach (var issue in Issues.Where(i=>i.ErrorResolution != null))
                     {
                         sb.Append($"<span style=\"font-weight:bold\">Description: </span>");
-                        sb.Append($"<span>{issue.Reason}</span>");
+                        sb.Append($"<span>{WebUtility.HtmlEncode(issue.Reason)}</span>");
                         sb.Append("</br>");
                         sb.Append($"<span style=\"font-weight:bold\">Resolution: </span>");
-                        sb.Append($"<span>{issue.ResolutionDescription}</span>");
+                        sb.Append($"<span>{WebUtility.HtmlEncode(issue.ResolutionDescription)}</span>");
                         sb.Append("</br>");
                     }
                     sb.Append("</p>");
