@@ -145,11 +145,14 @@ namespace TorveNor.ServiceLayer.Utilities
         }
 
         /// <summary>
-        /// This still uses reference hashing while Equals compares Id and MissingItemId.
+        /// Hashes Id and MissingItemId, the same values that Equals compares.
         /// </summary>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            unchecked
+            {
+                return ((Id != null ? Id.GetHashCode() : 0) * 397) ^ (MissingItemId != null ? MissingItemId.GetHashCode() : 0);
+            }
         }
 
         /// <summary>
