@@ -121,6 +121,10 @@ namespace TorveNor.ServiceLayer.Utilities.SystemValidation
             {
                 DynamicORM orm = new DynamicORM();
                 IPlatformEntity entity = orm.Fetch(EntityType, id) as IPlatformEntity;
+                if (entity == null)
+                {
+                    return new BaseActionType[0];
+                }
 
                 BaseActionType[] actions = entity.GetEntityActions(userContext,types);
 
