@@ -41,9 +41,9 @@ namespace TorveNor.ServiceLayer.Utilities.SystemValidation
         {
             PlatformEntityFetcher.Instance.RegisterObjectForType(
                 typeof(SystemValidationIssueNotification), this);
-            // The job is queued only when this setting is true; otherwise no email is ever
+            // The job is queued only when this setting is false; otherwise no email is ever
             // scheduled from here.
-            if (Settings.GetSettings().HideSystemValidationWarning)
+            if (!Settings.GetSettings().HideSystemValidationWarning)
             {
                 ThreadJobService.AddToQueue(DateTime.Now.AddSeconds(30), this);
             }
