@@ -82,9 +82,9 @@ namespace TorveNor.Services.Core.ReportService.AssignmentFilters
 
             CompositeSelectStatement.TableDefinition table = new CompositeSelectStatement.TableDefinition(AssignmentSQLHelper.GetSQLForAssignmentXref(), XREF_TABLE){IsSubQuery = true};
             table.AllFields = false;
-            // Right join keeps all xref rows, which can repeat the same assignment; Distinct below
+            // Left join keeps every assignment, once per matching xref row, which can repeat the same assignment; Distinct below
             // removes exact duplicate rows.
-            statement.JoinList.Add(new CompositeSelectStatement.JoinDefinition(CompositeSelectStatement.JoinType.RightJoin, table, new AndWhereSet(new FieldToFieldWhereCondition(tableField, xrefField, QueryMatchType.Equals))));
+            statement.JoinList.Add(new CompositeSelectStatement.JoinDefinition(CompositeSelectStatement.JoinType.LeftJoin, table, new AndWhereSet(new FieldToFieldWhereCondition(tableField, xrefField, QueryMatchType.Equals))));
 
             // When accounts are already the primary table, a second account join would clash, so
             // it is skipped.
