@@ -30,7 +30,7 @@ namespace TorveNor.ServiceLayer.Services.Approvals
                 {
                     string groupName = assignee.Item1;
                     // Group lookup runs under a system context, not the caller's.
-                    var groupsAccounts = GroupService.Instance.GetByGroupName(new SystemUserContext(), groupName).GetAccountsForCurrentGroup();
+                    var groupsAccounts = GroupService.Instance.GetByGroupName(new SystemUserContext(), groupName)?.GetAccountsForCurrentGroup();
                     if (groupsAccounts != null)
                     {
                         foreach (var acc in groupsAccounts)

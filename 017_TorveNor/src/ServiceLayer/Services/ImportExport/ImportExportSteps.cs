@@ -188,6 +188,8 @@ namespace TorveNor.ServiceLayer.Services.ImportExport
         [ShapeImageAndColorProvider(null, "flow step images|export_module.svg")]
         public static void ExportModule(string moduleName, bool onlyChanged)
         {
+            if (string.IsNullOrEmpty(moduleName))
+                return;
             ModuleResource[] resources = ModuleResource.GetAllModuleResources(moduleName);
             string path = Path.Combine(ExportDescription.GetLocalExportDirectoryBase().FullName, ModulesHelper.RemoveReservedFileChars(moduleName));
 

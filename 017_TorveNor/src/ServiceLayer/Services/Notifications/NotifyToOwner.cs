@@ -96,7 +96,7 @@ namespace TorveNor.ServiceLayer.Services.Notifications
         /// <param name="entityid"></param>
         private void DeleteNotifyToCommentor(AbstractUserContext usercontext, string entityid, Notification notification)
         {
-            var orm = new ORM<NotifyToProcessViewPermissionAssigned>();
+            var orm = new ORM<NotifyToOwner>();
             var notifyToListNew = new List<NotifyTo>(notification.NotifyToList);
 
             foreach (var notifyTo in notifyToListNew)
@@ -108,8 +108,7 @@ namespace TorveNor.ServiceLayer.Services.Notifications
                 }
             }
 
-            // This removes through the ORM of NotifyToProcessViewPermissionAssigned using this
-            // owner entry's ID.
+            // This removes the stored owner entry through the ORM of NotifyToOwner using its ID.
             orm.Delete(NotifyToID);
             notification.NotifyToList = notifyToListNew.ToArray();
 

@@ -24,7 +24,7 @@ namespace TorveNor.ServiceLayer.Services.Organization
                 throw new EntityNotFoundException($"County Info for '{countyName}' could not be found");
             }
 
-            return orm.Fetch(new FieldWhereCondition("county_id", QueryMatchType.Equals, requestedCounty.CountyID));
+            return orm.Fetch(new FieldWhereCondition("county_info", QueryMatchType.Equals, requestedCounty.CountyID));
         }
 
         public CityInfo GetCityByName(AbstractUserContext userContext, String cityName)

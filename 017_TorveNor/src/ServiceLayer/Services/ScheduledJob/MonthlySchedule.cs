@@ -118,12 +118,23 @@ namespace TorveNor.ServiceLayer.Services.ScheduledJob
             }
 
             // The business-day shift runs after the skipped-month check, so stepping back or
-            // forward can land the run in a skipped month or across a month boundary.
+            // forward can land the run in a skipped month or across a month boundary. A run moved
+            // back onto or before the last run moves on to the next run month.
             if(this.ComputeStrategy == ComputeScheduleOptions.FirstBusinessDayBefore)
             {
+                DateTime unshifted = lrd;
                 while(ComputeBusinessTime.IsHolidayForDefaultLocation(lrd) || ComputeBusinessTime.IsWeekendForDefaultLocation(lrd))
                 {
                     lrd = lrd.AddDays(-1);
+                }
+                if (lrd <= lastRunDate.Value && unshifted > lastRunDate.Value)
+                {
+                    lrd = unshifted.AddMonths(1);
+                    while (skipMonthsList.Contains(DateTimeFormatInfo.InvariantInfo.GetMonthName(lrd.Month)))
+                        lrd = lrd.AddMonths(1);
+                    lrd = new DateTime(lrd.Year, lrd.Month, Math.Min(DayOfMonth, DateTime.DaysInMonth(lrd.Year, lrd.Month)), Hour, Minute, 0);
+                    while (ComputeBusinessTime.IsHolidayForDefaultLocation(lrd) || ComputeBusinessTime.IsWeekendForDefaultLocation(lrd))
+                        lrd = lrd.AddDays(-1);
                 }
             }
             else if (this.ComputeStrategy == ComputeScheduleOptions.FirstBusinessDayAfter)

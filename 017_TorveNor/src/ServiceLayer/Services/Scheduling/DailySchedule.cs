@@ -23,11 +23,10 @@ namespace TorveNor.ServiceLayer.Services.Scheduling
             // each other.
             lock (this)
             {
-                // A request reaching past a by-date end returns nothing at all, even for days
-                // before the end.
+                // A request reaching past a by-date end is cut off at the end date.
                 if (EndType == ScheduleEndType.ByDate && EndDateTime.HasValue && toDate > EndDateTime.Value)
                 {
-                    return AbstractSchedule.EMPTY;
+                    toDate = EndDateTime.Value;
                 }
                 var results = new List<CalculationResult>();
                 int counter = 0;

@@ -24,10 +24,9 @@ namespace TorveNor.ServiceLayer.Services.Scheduling
 		/// </summary>
 		public override CalculationResult[] CalculateSchedule(DateTime fromDate, DateTime toDate){
 			lock(this){
-				// A query reaching past the end date returns nothing at all, not even the windows
-				// before it.
+				// A query reaching past the end date is cut off at the end date.
 				if(EndType == ScheduleEndType.ByDate && EndDateTime != null && toDate > EndDateTime.Value){
-					return AbstractSchedule.EMPTY;
+					toDate = EndDateTime.Value;
 				}
 				
 				List<CalculationResult> results = new List<CalculationResult>();

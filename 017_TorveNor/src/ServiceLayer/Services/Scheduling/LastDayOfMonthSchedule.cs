@@ -19,10 +19,10 @@ namespace TorveNor.ServiceLayer.Services.Scheduling
         {
             lock (this)
             {
-                // A query reaching past the end date returns nothing at all.
+                // A query reaching past the end date is cut off at the end date.
                 if (EndType == ScheduleEndType.ByDate && EndDateTime != null && toDate > EndDateTime.Value)
                 {
-                    return AbstractSchedule.EMPTY;
+                    toDate = EndDateTime.Value;
                 }
 
                 List<CalculationResult> results = new List<CalculationResult>();

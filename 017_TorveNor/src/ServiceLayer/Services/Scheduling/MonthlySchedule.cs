@@ -46,7 +46,7 @@ namespace TorveNor.ServiceLayer.Services.Scheduling
             {
                 if (EndType == ScheduleEndType.ByDate && EndDateTime != null && toDate > EndDateTime.Value)
                 {
-                    return AbstractSchedule.EMPTY;
+                    toDate = EndDateTime.Value;
                 }
 
                 List<CalculationResult> results = new List<CalculationResult>();

@@ -38,7 +38,7 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration.FlowSteps
                 var count = RunQueryForCount(data, from);
 
                 Dictionary<string, object> outcomeData = new Dictionary<string, object>();
-                outcomeData.Add(MESSAGES_COUNT_VAR_NAME, count);
+                outcomeData.Add(MESSAGES_COUNT_VAR_NAME, Convert.ToInt32(count));
 
                 return new ResultData(OUTCOME_PATH, outcomeData);
             }

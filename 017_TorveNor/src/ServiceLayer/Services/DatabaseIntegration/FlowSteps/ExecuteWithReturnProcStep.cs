@@ -375,15 +375,15 @@ namespace TorveNor.ServiceLayer.Services.DatabaseIntegration.FlowSteps
 
         /// <summary>
         /// Maps a parameter name back to its flow name. An exact match, or an empty name list,
-        /// returns the name as is; otherwise the first flow name the argument ends with wins. For
+        /// returns the name as is; otherwise the longest flow name the argument ends with wins. For
         /// example, with flow names ["id"], a driver name "p_id" maps to "id".
         /// </summary>
         string MapPName(List<string> pNames, string argName)
         {
             if(pNames==null || pNames.Count == 0 || pNames.Contains(argName)) return argName;
-            // The first suffix match wins, so when one flow name is a suffix of another, list
-            // order decides the result.
-            var rv = pNames.FirstOrDefault(x => argName.EndsWith(x));
+            // The longest suffix match wins, so when one flow name is a suffix of another, the
+            // longer name is chosen whatever the list order.
+            var rv = pNames.Where(x => argName.EndsWith(x)).OrderByDescending(x => x.Length).FirstOrDefault();
             if(!string.IsNullOrEmpty(rv)) return rv;
             return argName;
         }

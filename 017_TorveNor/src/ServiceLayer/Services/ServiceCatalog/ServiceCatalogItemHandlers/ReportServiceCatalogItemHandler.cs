@@ -32,7 +32,7 @@ public class ReportServiceCatalogItemHandler : IServiceCatalogItemHandler
         List<BaseActionType> actions = new List<BaseActionType>();
 
         var runReportAction =  new PreviewReportAction(this.reportId);
-        runReportAction.Name= string.Format(item.EntityName);
+        runReportAction.Name= item.EntityName;
         runReportAction.Description = string.Format("Runs the {0} report",item.EntityName);
         runReportAction.Category="";
         runReportAction.IsDefaultGridAction = true;
