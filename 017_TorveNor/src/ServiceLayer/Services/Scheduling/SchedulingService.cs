@@ -46,7 +46,10 @@ namespace  TorveNor.ServiceLayer.Services.Scheduling
 			if (lastResults.TryGetValue(key, out cached))
 				return cached;
 
-			AbstractSchedule[] schedules = Folder.Folder.GetEntitiesInFolder<AbstractSchedule>(folderId) ?? new AbstractSchedule[0];
+			// Each concrete schedule type is stored in its own table, so the folder is read once a
+			// type (the types SchedulingSteps' report reads).
+			AbstractSchedule[] schedules = new[] { typeof(DaySchedule), typeof(EveryXDaysSchedule), typeof(EveryXMonthsSchedule), typeof(FirstDayOfMonthSchedule), typeof(LastDayOfMonthSchedule), typeof(MonthlySchedule), typeof(SingleOccuranceSchedule) }
+				.SelectMany(t => Folder.Folder.GetEntitiesInFolderOfType(folderId, t) ?? new AbstractFolderEntity[0]).OfType<AbstractSchedule>().ToArray();
 
 			List<CalculationResult> included = new List<CalculationResult>();
 			foreach (AbstractSchedule schedule in schedules.Where(s => s.TypeOfSchedule == ScheduleType.Included))
