@@ -31,7 +31,7 @@ namespace RalroRel.Tests
 		/// A job that runs a flow every few seconds, scheduled in the scheduled jobs folder, gets its
 		/// first run time; run through /REST (ScheduledJobService.RunJobNow, the job's "Run Now"), its run
 		/// is recorded as a success and its next run time computed from that run. A job that names no
-		/// flow has its run logged as ended in error, and an unknown job is refused.
+		/// flow has its run logged as ended in error and its state failed, and an unknown job is refused.
 		/// </summary>
 		[Fact]
 		public void AScheduledFlowJobRunsAndComputesItsNextRun()
@@ -74,6 +74,7 @@ namespace RalroRel.Tests
 					Assert.True(job.GetNextRunTime() > job.LastRunDate);
 					JobScheduleLog[] failedRuns = new ORM<JobScheduleLog>().Fetch(new WhereCondition[] { new FieldWhereCondition("job_schedule_id", QueryMatchType.Equals, failing.JobScheduleID) });
 					Assert.True(Assert.Single(failedRuns).EndedInError);
+					Assert.Equal(JobSchedule.STATE_FAILED, jobs.Fetch(failing.JobScheduleID).State);
 				}
 				finally
 				{

@@ -1,0 +1,104 @@
+using System;
+using TorveNor;
+using TorveNor.Data.ORMapper;
+using TorveNor.ServiceLayer;
+using TorveNor.ServiceLayer.Services.Accounts;
+using TorveNor.ServiceLayer.Services.Comment;
+using TorveNor.ServiceLayer.Services.Folder;
+using TorveNor.ServiceLayer.Services.Portal;
+using TorveNor.ServiceLayer.Services.Scheduling;
+using TorveNor.ServiceLayer.Utilities;
+using TorveNor.Utilities;
+using Xunit;
+
+namespace RalroRel.Tests
+{
+	[Collection("Server")]
+	public class PlatformJobs5Tests
+	{
+		private readonly ServerFixture server;
+
+		public PlatformJobs5Tests(ServerFixture server)
+		{
+			this.server = server;
+		}
+
+		/// <summary>
+		/// A comment edited through CommentService.AddAuditComment (the comment's "Edit Comment") keeps,
+		/// in its audit entry, the title and text it had before, not the new ones.
+		/// </summary>
+		[Fact]
+		public void AnEditedCommentKeepsItsOriginalTextInTheAudit()
+		{
+			Assert.Null(server.Failure);
+			SystemUserContext system = new SystemUserContext();
+			using (UserContextHolder.Register(system))
+			{
+				Comment comment = new Comment { CommentName = "First Title", CommentDescription = "First text" };
+				CommentService.Instance.AddComment(system, "COMPONENTS FOLDER", comment);
+				CommentService.Instance.AddAuditComment(system, comment.CommentId, new Comment { CommentName = "Second Title", CommentDescription = "Second text" });
+
+				Comment audit = new ORM<Comment>().Fetch(comment.CommentId);
+				Assert.Equal("** AUDIT ** First Title", audit.EntityName);
+				Assert.Contains("First text", audit.CommentDescription);
+				Assert.DoesNotContain("Second", audit.CommentDescription);
+			}
+		}
+
+		/// <summary>
+		/// A folder's calendar through SchedulingService.ComputeSchedule: a daily schedule that ends on
+		/// a date gives its windows up to that date for a range that reaches past it.
+		/// </summary>
+		[Fact]
+		public void ACalendarRangePastAScheduleEndShowsTheWindowsBeforeIt()
+		{
+			Assert.Null(server.Failure);
+			SystemUserContext system = new SystemUserContext();
+			using (UserContextHolder.Register(system))
+			{
+				Folder folder = new Folder(SequentialGuid.NewGuid().ToString(), "Calendar Folder", "COMPONENTS FOLDER");
+				DynamicORM orm = new DynamicORM();
+				orm.Store(folder);
+				DaySchedule schedule = new DaySchedule
+				{
+					EntityName = "Mornings", EntityFolderID = folder.FolderID, TypeOfSchedule = ScheduleType.Included,
+					StartDateTime = new DateTime(2026, 1, 1, 9, 0, 0), Length = TimeSpan.FromHours(1),
+					EndType = ScheduleEndType.ByDate, EndDateTime = new DateTime(2026, 1, 10, 12, 0, 0),
+					Monday = true, Tuesday = true, Wedneday = true, Thursday = true, Friday = true, Saturday = true, Sunday = true
+				};
+				orm.Store(schedule);
+
+				CalculationResult[] windows = SchedulingService.Instance.ComputeSchedule(system, folder.FolderID, new DateTime(2026, 1, 1), new DateTime(2026, 2, 1));
+				Assert.Equal(10, windows.Length);
+				Assert.Equal(new DateTime(2026, 1, 10, 9, 0, 0), windows[9].StartDate);
+			}
+		}
+
+		/// <summary>
+		/// The portal's basic setup (part of the setup HomeController asks for first) is given to an
+		/// account that is not an administrator.
+		/// </summary>
+		[Fact]
+		public void APortalUserWhoIsNotAnAdministratorGetsThePortalSetup()
+		{
+			Assert.Null(server.Failure);
+			SystemUserContext system = new SystemUserContext();
+			Account account = new Account();
+			account.AccountID = Guid.NewGuid().ToString();
+			account.EmailAddress = account.AccountID + "@testmail.example";
+			account.EntityName = "Portal User";
+			account.EntityFolderID = "ACCOUNTS FOLDER";
+			account.CanUsePortal = true;
+			account.AuthenticationType = UserAuthenticationType.Password;
+			using (UserContextHolder.Register(system))
+			{
+				AccountService.Instance.AddNewAccount(system, account, null, "portal-user");
+			}
+			SessionUserContext user = AccountService.Instance.LoginUser(new PasswordCredentialsUserContext { UserID = account.EmailAddress, Password = "portal-user" });
+			using (UserContextHolder.Register(user))
+			{
+				Assert.NotNull(PortalSettingsService.Instance.GetBasicSetupInfo(user).PortalSettingsTimeStamp);
+			}
+		}
+	}
+}
