@@ -165,7 +165,8 @@ namespace TorveNor.ServiceLayer.Services.ImportExport
         public static string ExportModuleForEntity(string entityid,bool onlyChanged)
         {
             string module = GetExportModuleForEntity(entityid);
-            ExportModule(module, onlyChanged);
+            if (!string.IsNullOrEmpty(module))
+                ExportModule(module, onlyChanged);
             return module;
         }
         [ShapeImageAndColorProvider(null, "flow step images|get_export_module_for_entity.svg")]
@@ -187,6 +188,8 @@ namespace TorveNor.ServiceLayer.Services.ImportExport
         [ShapeImageAndColorProvider(null, "flow step images|export_module.svg")]
         public static void ExportModule(string moduleName, bool onlyChanged)
         {
+            if (string.IsNullOrEmpty(moduleName))
+                return;
             ModuleResource[] resources = ModuleResource.GetAllModuleResources(moduleName);
             string path = Path.Combine(ExportDescription.GetLocalExportDirectoryBase().FullName, ModulesHelper.RemoveReservedFileChars(moduleName));
 
