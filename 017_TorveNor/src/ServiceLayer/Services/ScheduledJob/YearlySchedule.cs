@@ -64,10 +64,15 @@ namespace TorveNor.ServiceLayer.Services.ScheduledJob
             // weekly ones.
             if (this.ComputeStrategy == ComputeScheduleOptions.FirstBusinessDayBefore)
             {
+                DateTime unshifted = lrd;
                 if (lrd.DayOfWeek == DayOfWeek.Saturday)
                     lrd = lrd.AddDays(-1);
                 if (lrd.DayOfWeek == DayOfWeek.Sunday)
                     lrd = lrd.AddDays(-2);
+                // A date moved back across the year onto the last run (1 January on a Sunday) gives
+                // the following year's run.
+                if (lrd <= lastRunDate.Value)
+                    return ComputeNextRunTime(schedule, unshifted);
             }
             else if (this.ComputeStrategy == ComputeScheduleOptions.FirstBusinessDayAfter)
             {                
