@@ -128,14 +128,7 @@ namespace TorveNor.ServiceLayer.Services.ScheduledJob
                     lrd = lrd.AddDays(-1);
                 }
                 if (lrd <= lastRunDate.Value && unshifted > lastRunDate.Value)
-                {
-                    lrd = unshifted.AddMonths(1);
-                    while (skipMonthsList.Contains(DateTimeFormatInfo.InvariantInfo.GetMonthName(lrd.Month)))
-                        lrd = lrd.AddMonths(1);
-                    lrd = new DateTime(lrd.Year, lrd.Month, Math.Min(DayOfMonth, DateTime.DaysInMonth(lrd.Year, lrd.Month)), Hour, Minute, 0);
-                    while (ComputeBusinessTime.IsHolidayForDefaultLocation(lrd) || ComputeBusinessTime.IsWeekendForDefaultLocation(lrd))
-                        lrd = lrd.AddDays(-1);
-                }
+                    return ComputeNextRunTime(schedule, unshifted);
             }
             else if (this.ComputeStrategy == ComputeScheduleOptions.FirstBusinessDayAfter)
             {
