@@ -13,9 +13,9 @@ namespace TorveNor.Services.Core.ReportService.EntityDataFilters
 
         protected override string OnField
         {
-            // This field name differs from created_on_date used by the recent and top-count
+            // This field name matches created_on_date used by the recent and top-count
             // filters.
-            get { return "create_on_date"; }
+            get { return "created_on_date"; }
         }
 
         public override void Apply(CompositeSelectStatement statement)
