@@ -228,16 +228,17 @@ namespace TorveNor.Services.Core.ReportService.FolderFilters {
                 return;
             }            
 
+            // A safe alias keeps this join distinct if entity_folder is already in the statement
+            // under its plain name.
+            string aliasName = statement.GetSafeTableAlias("entity_folder");
+
             WhereCondition condition = new FieldToFieldWhereCondition(
                 string.Format("{0}.{1}", statement.PrimaryTable.AliasName, "entity_folder_id"),
-                string.Format("{0}.{1}", "entity_folder", "folder_id"),
+                string.Format("{0}.{1}", aliasName, "folder_id"),
                 QueryMatchType.Equals) {
                     FieldConverter = new KeyFieldConverter()
             };
 
-            // A safe alias keeps this join distinct if entity_folder is already in the statement
-            // under its plain name.
-            string aliasName = statement.GetSafeTableAlias("entity_folder");
             statement.JoinList.Add(
                 new CompositeSelectStatement.JoinDefinition(
                     CompositeSelectStatement.JoinType.InnerJoin, 
