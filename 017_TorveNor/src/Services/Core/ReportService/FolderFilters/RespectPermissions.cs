@@ -40,8 +40,7 @@ namespace TorveNor.Services.Core.ReportService.FolderFilters
         };
 
         /// <summary>
-        /// The default requires View, while ResetToDefault sets an empty list instead, which turns
-        /// the filter off.
+        /// The default requires View, and ResetToDefault restores that same default.
         /// </summary>
         private string[] perChosen = new string[] { "Must Have View" };
 
@@ -68,7 +67,7 @@ namespace TorveNor.Services.Core.ReportService.FolderFilters
 
         public override void ResetToDefault()
         {
-            this.PermissionsChosen = new string[] { };
+            this.PermissionsChosen = new string[] { "Must Have View" };
         }
 
         public override void Apply(CompositeSelectStatement statement)
