@@ -68,14 +68,15 @@ namespace Decisions.DesignerRepository
                 // same child under one parent, while different parents proceed in parallel.
                 lock (facadeLocks[parentFolderId])
                 {
-                    Folder selectedFolder = facadeFolderCache[folderId + piece];
+                    string cacheKey = parentFolderId + "/" + piece;
+                    Folder selectedFolder = facadeFolderCache[cacheKey];
 
                     if (selectedFolder == null)
                     {
                         // Facade folders are recognised by the "[Source Folder]" suffix; the name
                         // without it is compared to the piece with trailing spaces ignored.
                         selectedFolder = Folder.GetEntitiesInFolder<Folder>(parentFolderId).FirstOrDefault(f => f.EntityName != null && f.EntityName.Contains(FACADE_SUFIX) && f.EntityName.Replace(FACADE_SUFIX, "").TrimEnd() == piece.TrimEnd());
-                        facadeFolderCache[folderId + piece] = selectedFolder;
+                        facadeFolderCache[cacheKey] = selectedFolder;
                     }
 
                     if (selectedFolder == null)
@@ -96,13 +97,13 @@ namespace Decisions.DesignerRepository
                             {
                                 parentFolderId = existingDB.FolderID;
                             }
-                            facadeFolderCache[folderId + piece] = FolderService.Instance.GetByID(user, parentFolderId);
+                            facadeFolderCache[cacheKey] = FolderService.Instance.GetByID(user, parentFolderId);
                             // The existing folder becomes the parent for the next piece, so the
                             // creation step below is skipped.
                             continue; //already exists
                         }
                         parentFolderId = FolderService.Instance.CreateSubFolder(user, SequentialGuid.NewGuid().ToString(), folderName, typeof(RepositoryFolderFacadeBehavior).FullName, parentFolderId);
-                        facadeFolderCache[folderId + piece] = FolderService.Instance.GetByID(user, parentFolderId);
+                        facadeFolderCache[cacheKey] = FolderService.Instance.GetByID(user, parentFolderId);
                     }
                     else
                     {
