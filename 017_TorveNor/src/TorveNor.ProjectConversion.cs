@@ -191,10 +191,9 @@ namespace TorveNor
                     // Tags are found by matching the final id against the source flows. A flow
                     // whose id was just generated matches nothing and gets no tags.
                     ConvertedFlow flow = project.Flows.FirstOrDefault((x) => x.FlowId == flowId);
-                    if (flow != null)
+                    if (flow != null && flow.Tags != null)
                     {
-                        // Here Tags is enumerated without a null check, unlike form tags, so a
-                        // flow with a null Tags array throws.
+                        // As with form tags, a flow with a null Tags array gets no tags.
                         foreach (string tag in flow.Tags)
                         {
                             if (!String.IsNullOrEmpty(tag))
@@ -515,6 +514,10 @@ namespace TorveNor
                             {
                                 AddDataInputsAndOutputs(flow, flowRegistration, dataInputs, dataOutputs);
                                 AddStepConnections(flow, flowRegistration, idsToFlowSteps, sequenceFlows);
+                                dataInputs.Clear();
+                                dataOutputs.Clear();
+                                idsToFlowSteps.Clear();
+                                sequenceFlows.Clear();
                                 previousFlowStep = null;
                             }
                             continue;
@@ -1275,8 +1278,7 @@ namespace TorveNor
         private void AddDataInputsAndOutputs(Flow flow, ElementRegistration flowRegistration, List<FlowStep> dataInputs, List<FlowStep> dataOutputs)
         {
             var x = 150;
-            // The lists are not cleared here, so the steps gathered so far are added again to the
-            // flow of any later process.
+            // The lists are not cleared here; the caller clears them once the process has ended.
             foreach (var dataInput in dataInputs)
             {
                 dataInput.X = x;
@@ -1485,12 +1487,12 @@ namespace TorveNor
                            x.EntityLogicalTypeName.StartsWith("FolderEntityDataStructure")||
                            x.EntityLogicalTypeName.StartsWith("FlowExecutionExtensionDataStructure") ||
                            x.EntityLogicalTypeName.StartsWith("SimpleDataStructure"))
-                    .Select((datatype) => GetConversionDataForType(user, datatype.Id, datatype.EntityLogicalTypeName))
+                    .Select((datatype) => GetConversionDataForType(user, datatype.EntityId, datatype.EntityLogicalTypeName))
                     .ToArray();
 
             projectToSpitOut.Enums =
                 allProjectChildren.Where((x) => x.EntityLogicalTypeName.StartsWith("EnumDataType"))
-                    .Select((datatype) => GetConversionDataForEnum(user, datatype.Id))
+                    .Select((datatype) => GetConversionDataForEnum(user, datatype.EntityId))
                     .ToArray();
 
             return GenerateReportForElements(projectToSpitOut);
