@@ -314,12 +314,19 @@ namespace TorveNor.Utilities.AOP
             List<string> paramList = new List<string>();
             foreach (ParameterInfo param in parameters)
             {
+                // An out parameter has no value yet: it is listed as null, and set to its default
+                // so that the cancel branch can return without the call.
+                if (param.IsOut)
+                {
+                    paramList.Add(string.Format("{0} = default({1});", param.Name, param.ParameterType.GetCSharpTypeName()));
+                }
                 paramList.Add(string.Format(
-                    "paramList.Add(new TorveNor.AOP.AspectParameter(\"{0}\",{0},typeof({3}),{1},{2}));",
+                    "paramList.Add(new TorveNor.AOP.AspectParameter(\"{0}\",{4},typeof({3}),{1},{2}));",
                     param.Name,
                     param.ParameterType.IsByRef.ToString().ToLower(),
                     param.IsOut.ToString().ToLower(),
-                    param.ParameterType.GetCSharpTypeName()));
+                    param.ParameterType.GetCSharpTypeName(),
+                    param.IsOut ? "null" : param.Name));
             }
 
             return String.Join("\r\n", paramList.ToArray());
