@@ -71,8 +71,8 @@ namespace TorveNor.Utilities.AOP.AspectInterceptor
         /// <summary>
         /// Resolves the method from the flow's registration, its folder's service type and the
         /// stored method name. It returns null and logs a warning when the registration or folder
-        /// is missing or the folder behavior does not match. GetMethod by name alone throws on
-        /// overloaded names.
+        /// is missing or the folder behavior does not match. For overloaded names the first public
+        /// method with that name is used.
         /// </summary>
         private MethodInfo GetMethodInfo(Flow f)
         {
@@ -96,7 +96,8 @@ namespace TorveNor.Utilities.AOP.AspectInterceptor
                 return null;
             }
             var serviceType = (folder.GetFolderBehavior() as AbstractServiceMethodFolderBehavior).GetServiceType();
-            var methodInfo = serviceType.GetMethod(elementRegistration.GetExtensionData<AspectFlowInterceptorData>().MethodName);
+            var methodName = elementRegistration.GetExtensionData<AspectFlowInterceptorData>().MethodName;
+            var methodInfo = serviceType.GetMethods().FirstOrDefault(m => m.Name == methodName);
             return methodInfo;
             
         }
