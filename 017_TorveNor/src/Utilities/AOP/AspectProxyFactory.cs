@@ -78,7 +78,7 @@ namespace TorveNor.Utilities.AOP
 		/// </summary>
 		public static TorveNor.AOP.AspectMethodAttribute[] GetAttributesForMethod(object methodTarget, System.Reflection.MemberInfo method)
 		{
-			string key = methodTarget.GetType().FullName + ".." + method.Name;
+			string key = methodTarget.GetType().FullName + ".." + method.ToString();
 			if (classAOPMethodAttributes.ContainsKey(key))
 			{
 				return classAOPMethodAttributes[key].ToArray();
@@ -356,6 +356,8 @@ namespace TorveNor.Utilities.AOP
 				&& IsSerializingInAfterInvokeHook.Value == null)
 			{
 				IsSerializingInAfterInvokeHook.Value = true;
+				try
+				{
 				//if this is a business call and the first parameter is the userContext
 				AspectParameter parameter = parms.FirstOrDefault();
 				if (parameter != null && parameter.Value is AbstractUserContext)
@@ -383,6 +385,11 @@ namespace TorveNor.Utilities.AOP
 							data.ResultValue = CloneObjectAndTranslateTimeViaCopy(data.ResultValue, copyFields: true, copyProperties: true, onlyDataMembers: true,timeZone: parmAccount.GetAccount().GetUserTimeZone());
 						}
 					}
+				}
+				}
+				finally
+				{
+					IsSerializingInAfterInvokeHook.Value = null;
 				}
 			}
 
