@@ -229,9 +229,9 @@ namespace TorveNor.Utilities.AOP
 				if (!wrappedType.Assembly.IsDynamic && !string.IsNullOrEmpty(wrappedType.Assembly.Location))
 				{
 
-					// A wrapper file written before the wrapped assembly's file was created is
-					// stale and gets rebuilt.
-					if (wrapperDateTime < File.GetCreationTime(wrappedType.Assembly.Location))
+					// A wrapper file written before the wrapped assembly's file was created or last
+					// written is stale and gets rebuilt.
+					if (wrapperDateTime < File.GetCreationTime(wrappedType.Assembly.Location) || wrapperDateTime < File.GetLastWriteTime(wrappedType.Assembly.Location))
 					{
 						return false;
 					}
@@ -313,7 +313,7 @@ namespace TorveNor.Utilities.AOP
 				if (!wrappedType.Assembly.IsDynamic && !string.IsNullOrEmpty(wrappedType.Assembly.Location))
 				{
 
-					if (wrapperDateTime < File.GetCreationTime(wrappedType.Assembly.Location))
+					if (wrapperDateTime < File.GetCreationTime(wrappedType.Assembly.Location) || wrapperDateTime < File.GetLastWriteTime(wrappedType.Assembly.Location))
 					{
 						return false;
 					}
@@ -335,6 +335,7 @@ namespace TorveNor.Utilities.AOP
 	/// </summary>
 	abstract class AbstractCachedWrapperGenerator {
 		private readonly string resultingTypeName;
+		private readonly string cacheDirectory;
 
 		private readonly Log log = new Log("Service Layer");
 
@@ -352,6 +353,7 @@ namespace TorveNor.Utilities.AOP
 			}
 
 			this.resultingTypeName = resultingTypeName;
+			this.cacheDirectory = cacheDirectory;
 		}
 
 		/// <summary>
@@ -366,7 +368,7 @@ namespace TorveNor.Utilities.AOP
 			{
 				// The subclass's class name is the cache area, keeping subclass and instance
 				// wrappers in separate folders.
-				WrapperCacheManager.WrapperCacheReturn returnVal = WrapperCacheManager.GetWrapperType(this.GetType().Name, GetWrapperKey(), GetWrapperResultClassName());
+				WrapperCacheManager.WrapperCacheReturn returnVal = WrapperCacheManager.GetWrapperType(this.GetType().Name, GetWrapperKey(), GetWrapperResultClassName(), this.cacheDirectory);
 				if (returnVal != null)
 				{
 					// Validation is passed the implementation type, whose assembly timestamp
@@ -393,7 +395,7 @@ namespace TorveNor.Utilities.AOP
 						string fileLocation = CodeCompiler.GetTempFileName();
 						wrapperType = generator.GenerateType(fileLocation);
 
-						WrapperCacheManager.StoreWrapperType(this.GetType().Name, GetWrapperKey(), GetWrapperResultClassName(), FileUtilities.LoadFile(fileLocation));
+						WrapperCacheManager.StoreWrapperType(this.GetType().Name, GetWrapperKey(), GetWrapperResultClassName(), FileUtilities.LoadFile(fileLocation), this.cacheDirectory);
 					}
 					else
 					{
@@ -432,7 +434,12 @@ namespace TorveNor.Utilities.AOP
 
 		public static WrapperCacheReturn GetWrapperType(string area, string key, string outputTypeName)
 		{
-			string fileName = GetFileName(area, outputTypeName);
+			return GetWrapperType(area, key, outputTypeName, null);
+		}
+
+		public static WrapperCacheReturn GetWrapperType(string area, string key, string outputTypeName, string cacheDirectory)
+		{
+			string fileName = GetFileName(area, outputTypeName, cacheDirectory);
 			if (File.Exists(fileName))
 			{
 				try
@@ -461,12 +468,18 @@ namespace TorveNor.Utilities.AOP
 
 		private static string GetFileName(string area, string key)
 		{
-			if (!Directory.Exists(ServiceLayer.Settings.InstanceSettings.WrapperCacheDirectory))
+			return GetFileName(area, key, null);
+		}
+
+		private static string GetFileName(string area, string key, string cacheDirectory)
+		{
+			string rootDirectory = string.IsNullOrEmpty(cacheDirectory) ? ServiceLayer.Settings.InstanceSettings.WrapperCacheDirectory : cacheDirectory;
+			if (!Directory.Exists(rootDirectory))
 			{
-				Directory.CreateDirectory(ServiceLayer.Settings.InstanceSettings.WrapperCacheDirectory);
+				Directory.CreateDirectory(rootDirectory);
 			}
 
-			string folderAreaPath = Path.Combine(ServiceLayer.Settings.InstanceSettings.WrapperCacheDirectory, StringUtils.StripInvalidCharactersFromLanguageName(area));
+			string folderAreaPath = Path.Combine(rootDirectory, StringUtils.StripInvalidCharactersFromLanguageName(area));
 			if (!Directory.Exists(folderAreaPath))
 			{
 				Directory.CreateDirectory(folderAreaPath);
@@ -477,7 +490,12 @@ namespace TorveNor.Utilities.AOP
 
 		public static void StoreWrapperType(string area, string key, string outputTypeName, byte[] assembly)
 		{
-			String fileName = GetFileName(area, outputTypeName);
+			StoreWrapperType(area, key, outputTypeName, assembly, null);
+		}
+
+		public static void StoreWrapperType(string area, string key, string outputTypeName, byte[] assembly, string cacheDirectory)
+		{
+			String fileName = GetFileName(area, outputTypeName, cacheDirectory);
 			if (File.Exists(fileName))
 			{
 				// The old file is deleted first so the new bytes fully replace it.
