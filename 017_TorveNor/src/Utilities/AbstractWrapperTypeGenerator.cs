@@ -125,7 +125,7 @@ namespace TorveNor.Utilities
                 string str = "";
 
                 // Order matters: a by-ref "in" parameter comes out as "in ref T", and an out
-                // parameter as "out ref T", since both flags and IsByRef can hold.
+                // parameter as "out T", since IsOut and IsByRef both hold for it.
                 if (param.IsIn)
                 {
                     str += "in ";
@@ -136,12 +136,13 @@ namespace TorveNor.Utilities
                     str += "out ";
                 }
 
-                if (param.ParameterType.IsByRef)
+                if (param.ParameterType.IsByRef && !param.IsOut)
                 {
                     str += "ref ";
                 }
 
-                str += TypeToString(param.ParameterType);
+                // The modifier above stands for the by-ref part, so the element type is written.
+                str += TypeToString(param.ParameterType.IsByRef ? param.ParameterType.GetElementType() : param.ParameterType);
 
                 str += " ";
 
@@ -168,7 +169,7 @@ namespace TorveNor.Utilities
                     str += "out ";
                 }
 
-                if (param.ParameterType.IsByRef)
+                if (param.ParameterType.IsByRef && !param.IsOut)
                 {
                     str += "ref ";
                 }
