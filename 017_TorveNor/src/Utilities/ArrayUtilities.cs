@@ -489,7 +489,7 @@ namespace TorveNor.Utilities
                 // Only a generic IList<T> interface counts, so a type implementing only
                 // IEnumerable<T> throws. With several IList<> interfaces, the first one returned
                 // is used.
-                foreach (var i in type.GetInterfaces())
+                foreach (var i in new[] { type }.Concat(type.GetInterfaces()))
                 {
                     if (i.IsGenericType) // Gets list of T
                     {
