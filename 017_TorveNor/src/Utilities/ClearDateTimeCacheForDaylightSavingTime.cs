@@ -173,7 +173,7 @@ namespace TorveNor.Utilities
                     //	* not always morning, just the current local dates turn of the month
                     if (transition.Month < transitionTimes.TransitionStartTime.Month && !transitionTimes.IsCurrentlyInDaylightSavingTime)
                     {
-                        transition = GetApplicableAdjustment(adjustments, year + 1).DaylightTransitionEnd;
+                        transition = (GetApplicableAdjustment(adjustments, year + 1) ?? ruleForYear).DaylightTransitionEnd;
                         realYear++;
                     }
                     if (transition.IsFixedDateRule)
