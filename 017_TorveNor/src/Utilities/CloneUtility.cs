@@ -15,6 +15,7 @@ namespace TorveNor.Utilities
 			// Serializes the object and reads it back as a new graph; o and every object it
 			// reaches must be serializable.
 			BinaryFormatter formatter = new BinaryFormatter();
+			formatter.Binder = binder;
 			using (MemoryStream stream = new MemoryStream())
 			{
 				formatter.Serialize(stream,o);
