@@ -119,9 +119,9 @@ namespace TorveNor.Utilities.CodeGeneration.CodeBucket
                     {
                         foreach (FileData file in currentFiles)
                         {
-                            // Names on disk are compared with their length-fixed form, because
-                            // files with long paths were saved under a shortened name.
-                            FileData newFileData = codeFiles.FirstOrDefault(cf => cf.FileName == FixFileNameForLength(codeDir.FullName, file.FileName));
+                            // Names on disk are compared with the length-fixed form of the new
+                            // names, because files with long paths were saved under a shortened name.
+                            FileData newFileData = codeFiles.FirstOrDefault(cf => FixFileNameForLength(codeDir.FullName, cf.FileName) == file.FileName);
                             if (newFileData == null)
                             {
                                 codeChanged = true;
@@ -299,13 +299,12 @@ namespace TorveNor.Utilities.CodeGeneration.CodeBucket
                         File.WriteAllBytes(destFile.FullName, file.Contents);
                     }
                 }
-                // Any file on disk with no entry in codeFiles is deleted. Names are compared as
-                // given, without FixFileNameForLength, so a shortened file does not match its long
-                // name here.
+                // Any file on disk with no entry in codeFiles is deleted. Names are compared in
+                // their FixFileNameForLength form, so a shortened file matches its long name here.
                 string[] filesInDirectory = Directory.GetFiles(codeDir.FullName);
                 foreach (string file in filesInDirectory)
                 {
-                    if ((codeFiles ?? new FileData[0]).FirstOrDefault(p => p.FileName == Path.GetFileName(file)) == null)
+                    if ((codeFiles ?? new FileData[0]).FirstOrDefault(p => FixFileNameForLength(codeDir.FullName, p.FileName) == Path.GetFileName(file)) == null)
                         File.Delete(file);
                 }
                 return true;
@@ -742,7 +741,9 @@ namespace TorveNor.Utilities.CodeGeneration.CodeBucket
             }
             catch (Exception ex)
             {
-                NotifyOnError(UserContextHolder.GetRootUserContext(), ex);
+                var rootUserContext = UserContextHolder.GetRootUserContext();
+                if (rootUserContext != null)
+                    NotifyOnError(rootUserContext, ex);
                 onComplete?.Invoke(ex);
                 // BusinessRuleExceptions reach the caller unchanged; any other exception is
                 // wrapped with the assembly path.
@@ -795,6 +796,8 @@ namespace TorveNor.Utilities.CodeGeneration.CodeBucket
                 using (var process = Process.Start(startInfo))
                 {
                     int timeOut = 1000 * 60 * 5;
+                    var errorTask = process.StandardError.ReadToEndAsync();
+                    var outputTask = process.StandardOutput.ReadToEndAsync();
                     // WaitForExit returns after at most five minutes (1000 * 60 * 5 ms); a
                     // compiler still running then is killed, and the result file is checked
                     // afterwards either way.
@@ -807,7 +810,7 @@ namespace TorveNor.Utilities.CodeGeneration.CodeBucket
 
                     // Anything written to standard error counts as a failure below, even when a
                     // result file was also produced.
-                    string errors = process.StandardError.ReadToEnd();
+                    string errors = errorTask.Result;
                     string resultPath = compileParameters.GetResultPath();
 
                     // The compiler process reports back only through a JSON result file beside its
