@@ -56,7 +56,7 @@ namespace TorveNor.Utilities.CodeGeneration.CodeBucket
 				{
 					// The file is read when the action runs, not when the action list is built.
 					return new FileData(backupFileName, FileUtilities.LoadFile(BackupFileName));
-				}), new FileInfoData(new FileInfo(backupFileName))));
+				}), new FileInfoData(new FileInfo(BackupFileName))));
 			}
 			return toReturn.ToArray();
 		}
