@@ -106,7 +106,7 @@ namespace TorveNor.Utilities.CodeGeneration.FlowSteps
 
 			// The duplicate-name check is skipped when the runtime type of the extension data
 			// passes this IsAssignableFrom test against AbstractDefinedCase.
-			if (!extensionData.GetType().IsAssignableFrom(typeof(AbstractDefinedCase))) {
+			if (!typeof(AbstractDefinedCase).IsAssignableFrom(extensionData.GetType())) {
                 // An empty parent ID is looked up as a root-level folder, and the error message
                 // then names the root instead of a parent.
                 if (FolderService.Instance.EnsureFolderName(UserContextHolder.GetCurrent(), parentFolderID, folderName, string.IsNullOrEmpty(parentFolderID))) {
