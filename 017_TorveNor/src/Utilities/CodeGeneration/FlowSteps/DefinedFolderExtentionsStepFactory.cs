@@ -66,7 +66,7 @@ namespace TorveNor.Utilities.CodeGeneration.FlowSteps
                 FolderExtensionDataStructure[] currentStructures = orm.Fetch(false, false);
 
                 //we need to check for duplictes!
-                IEnumerable<string> dupKeys = currentStructures
+                IEnumerable<string> dupKeys = (currentStructures ?? new FolderExtensionDataStructure[0])
                   .GroupBy(x => x.DataTypeName)
                   .Where(g => g.Count() > 1)
                   .Select(g => g.Key);
