@@ -107,6 +107,10 @@ namespace TorveNor.Utilities.CodeGeneration.FlowSteps
             // The entity is fetched by the type the extension extends, not by the wrapper type;
             // the wrapper is built separately below.
             AbstractEntity entityToSave = orm.Fetch(wrapperType, id, false, !fastFetch) as AbstractEntity;
+            if (entityToSave == null)
+            {
+                throw new LoggedException("Cannot find entity with Id " + id + " for Extension Entity DataStructure " + this._definitionID);
+            }
 
             //create a wrapper instance and give it to it
             IEntityExtensionWrapper extensionInstance = Activator.CreateInstance(TypeUtilities.FindTypeByFullName(this.DataStructure.WrapperTypeFullName, true)) as IEntityExtensionWrapper;
