@@ -103,8 +103,9 @@ namespace TorveNor.Utilities.CodeGeneration.FlowSteps
 		{
 			get
 			{
-				// Unlike the sibling steps, this reads DataStructure without a null check.
-				var type = TypeUtilities.FindTypeByFullName(this.DataStructure.DataTypeFullName, false);
+				// Like the sibling steps, this checks DataStructure for null before reading it.
+				var dataStructure = this.DataStructure;
+				var type = dataStructure == null ? null : TypeUtilities.FindTypeByFullName(dataStructure.DataTypeFullName, false);
 
 				if (type == null)
 				{
