@@ -161,10 +161,10 @@ namespace TorveNor.Utilities.CodeGeneration.FlowSteps
                                        }, false, false) ?? new NativeDataType[0])
                     .FirstOrDefault();
 
-                // The full name joins the structure's namespace with the first generated class
-                // ending in the requested name; when none matches, the part after the dot is
-                // empty.
-                string typeFullName = dataType.DataTypeNamespace + "." + dataType.ClassesToGenerateFactories.FirstOrDefault(c => c.EndsWith(className));
+                // The full name joins the structure's namespace with the generated class equal to
+                // the requested name, or else the first one ending in it; when none matches, the
+                // part after the dot is empty.
+                string typeFullName = dataType.DataTypeNamespace + "." + (dataType.ClassesToGenerateFactories.FirstOrDefault(c => c == className) ?? dataType.ClassesToGenerateFactories.FirstOrDefault(c => c.EndsWith(className)));
                 if (definedForFolder == null) {
                     ORM<SimpleDataStructure> simpleDataTypeMapper = new ORM<SimpleDataStructure>();
                     definedForFolder = simpleDataTypeMapper.Fetch(typeFullName, false, false);
