@@ -54,7 +54,7 @@ namespace RalroRel.Tests
 				Assert.Contains("body { background: #667380 url(css/images/bg.gif) repeat-x; }", css.Content.ReadAsStringAsync().Result);
 
 				string mobile = client.GetStringAsync(baseUrl + "/Theme/MobileCss?SessionID=" + session).Result;
-				Assert.Contains(".ui-page, .ui-content { Background:#FFF2F2F2; }", mobile);
+				Assert.Contains(".ui-page, .ui-content { Background:rgba(242, 242, 242, 1); }", mobile);
 			}
 		}
 

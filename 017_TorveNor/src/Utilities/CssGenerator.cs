@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using TorveNor.ServiceLayer.Services.Theme;
@@ -15,9 +16,10 @@ namespace TorveNor.Utilities
     class CssGenerator
     {
         /// <summary>
-        /// Shared static state set by GetCss and read by GetThemeImageId, so concurrent calls with
-        /// different themes can read each other's images.
+        /// Per-thread state set by GetCss and GetMobileCss and read by GetThemeImageId, so
+        /// concurrent calls on different threads do not read each other's images.
         /// </summary>
+        [ThreadStatic]
         private static ThemeImage[] themeImages;
 
         public static ThemeCss GetCss(string themeName)
@@ -73,10 +75,9 @@ namespace TorveNor.Utilities
             context.Put("topmiddleinsideboximage", string.Format(imageTemplate, "box2-tb.png"));
             context.Put("toprightinsideboximage", string.Format(imageTemplate, "box2-trc.png"));
             context.Put("middleleftinsideboximage", string.Format(imageTemplate, "box2-lb.png"));
-            // When the theme has images but no "Middle Inside Box Color" entry, this puts null
-            // rather than the default, because the default applies only when the theme or its
-            // images are missing.
-            context.Put("middleinsideboxcolor", (themeData != null && themeData.Images != null) ? GetThemeImageId("Middle Inside Box Color") : "#C9CDD1");
+            // When the theme has images but no "Middle Inside Box Color" entry, the default is
+            // used as well.
+            context.Put("middleinsideboxcolor", (themeData != null && themeData.Images != null) ? (GetThemeImageId("Middle Inside Box Color") ?? "#C9CDD1") : "#C9CDD1");
             context.Put("middlerightinsideboximage", string.Format(imageTemplate, "box2-rb.png"));
             context.Put("bottomleftinsideboximage", string.Format(imageTemplate, "box2-blc.png"));
             context.Put("bottommiddleinsideboximage", string.Format(imageTemplate, "box2-bb.png"));
@@ -87,7 +88,7 @@ namespace TorveNor.Utilities
             context.Put("collapsedimage", string.Format(imageTemplate, "plus-sign.gif"));
             context.Put("expandedimage", string.Format(imageTemplate, "minus-sign.gif"));
 
-            context.Put("middleboxcolor", (themeData != null && themeData.Images != null) ? GetThemeImageId("Middle Box Color") : "#535D66");
+            context.Put("middleboxcolor", (themeData != null && themeData.Images != null) ? (GetThemeImageId("Middle Box Color") ?? "#535D66") : "#535D66");
 
             // StartColor and StopColor are returned beside the CSS rather than rendered into the
             // template.
@@ -100,8 +101,8 @@ namespace TorveNor.Utilities
         }
 
         /// <summary>
-        /// Unlike GetCss, this reads brushes from themeData directly, so a theme name that resolves
-        /// to null fails in the brush helpers before reaching the null check below.
+        /// Unlike GetCss, this reads brushes from themeData directly; a theme name that resolves
+        /// to null gets the brush helpers' default values.
         /// </summary>
         public static ThemeCss GetMobileCss(string themeName)
         {
@@ -119,10 +120,11 @@ namespace TorveNor.Utilities
             string StartColor = startCol;
             string StopColor = stopCol;
 
-            // GetThemeImageId reads themeImages left by the last GetCss call, not this theme's
-            // images; when it is null the lookups return empty and the defaults apply.
+            // GetThemeImageId reads this theme's images; when there are none the lookups return
+            // empty and the defaults apply.
             if (themeData != null)
             {
+                themeImages = themeData.Images;
                 StartColor = GetThemeImageId("Background Start Color");
                 StopColor = GetThemeImageId("Background Stop Color");
 
@@ -153,12 +155,12 @@ namespace TorveNor.Utilities
 
         /// <summary>
         /// Returns a single color for the brush matched by category, control and property: the
-        /// named color itself, or the first stop of a gradient as rgba.
+        /// named color, or the first stop of a gradient, as rgba.
         /// </summary>
         private static string GetColorOrFirstGradient(string category, string control, string property, ThemeData themedata)
         {
             //try finding a color or gradient with our preffers property and back ground
-            ThemeBrush brush = themedata.Brushes.FirstOrDefault((ThemeBrush x) => x.Category == category && x.Property == property && x.Control == control);
+            ThemeBrush brush = themedata == null ? null : themedata.Brushes.FirstOrDefault((ThemeBrush x) => x.Category == category && x.Property == property && x.Control == control);
 
             if (brush != null)
             {
@@ -169,7 +171,7 @@ namespace TorveNor.Utilities
                     // brush is a color
                     string color = themedata.Colors.First((ThemeColor c) => string.Equals(c.Name, brush.Color)).Color;
 
-                    return color;
+                    return HtmlColorToRgba(color);
                 }
                 else
                 {
@@ -198,7 +200,7 @@ namespace TorveNor.Utilities
         /// </summary>
         private static string GetBackGroundColorFromTheme(string category, string control, string property, ThemeData themedata)
         {
-            ThemeBrush brush = themedata.Brushes.FirstOrDefault((ThemeBrush x) => x.Category == category && x.Property == property && x.Control == control);
+            ThemeBrush brush = themedata == null ? null : themedata.Brushes.FirstOrDefault((ThemeBrush x) => x.Category == category && x.Property == property && x.Control == control);
 
             if (brush != null)
             {
@@ -207,8 +209,8 @@ namespace TorveNor.Utilities
                     // brush is a color
                     string color = themedata.Colors.First((ThemeColor c) => string.Equals(c.Name, brush.Color)).Color;
                   
-                    // The named color is inserted as stored, not converted to rgba.
-                    return string.Format("Background:{0}", color);
+                    // The named color is converted to rgba.
+                    return string.Format("Background:{0}", HtmlColorToRgba(color));
                 }
                 else
                 {
@@ -290,7 +292,7 @@ namespace TorveNor.Utilities
             System.Drawing.Color cginaColor = System.Drawing.ColorTranslator.FromHtml(color);
             // Alpha is scaled from 0–255 to 0–1 as a decimal, for example 255 gives 1 and 128
             // gives about 0.502.
-            return string.Format("rgba({0}, {1}, {2}, {3})", new object[]
+            return string.Format(CultureInfo.InvariantCulture, "rgba({0}, {1}, {2}, {3})", new object[]
 			{
 				cginaColor.R,
 				cginaColor.G,
