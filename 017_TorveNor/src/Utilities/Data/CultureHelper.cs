@@ -362,9 +362,9 @@ namespace TorveNor.Utilities.Data
             if (cultureInfo == null)
                 cultureInfo = CultureInfo.CurrentCulture;
 
-            // Format is applied without cultureInfo, so the patterns come from the given culture
-            // but names and separators come from the current culture.
-            return dateTime.ToString(GetDateTimeFormat(format, cultureInfo));
+            // Format is applied with cultureInfo, so the patterns, names and separators all come
+            // from the given culture.
+            return dateTime.ToString(GetDateTimeFormat(format, cultureInfo), cultureInfo);
         }
 
         /// <summary>
