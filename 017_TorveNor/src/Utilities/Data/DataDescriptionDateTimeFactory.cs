@@ -126,11 +126,14 @@ namespace TorveNor.Utilities.Data
         }
 
         /// <summary>
-        /// The two start-of-period members are missing here, so with throwError they throw even
-        /// though GetValue serves them.
+        /// Returns the type of each member that GetValue serves; with throwError an unknown member throws.
         /// </summary>
         internal override Type GetMemberType(string member, bool throwError = true)
         {
+            if (member == FIRST_OF_MONTH_NAME)
+                return typeof(DateTime);
+            if (member == FIRST_OF_YEAR_NAME)
+                return typeof(DateTime);
             if (member == Property_Date)
                 return typeof(DateTime);
             if (member == Property_TimeOfDay)
