@@ -190,9 +190,12 @@ public class DataDescriptionNativeFactory : DataDescriptionTypeBasedFactory, IDe
     {
         if (dataType == null) return false;
         
-        if (writableMembersCache.ContainsKey(dataType))
+        lock (writableMembersCache)
         {
-            return writableMembersCache[dataType];
+            if (writableMembersCache.ContainsKey(dataType))
+            {
+                return writableMembersCache[dataType];
+            }
         }
 
         List<Type> visitedTypes = new List<Type>();
@@ -228,7 +231,10 @@ public class DataDescriptionNativeFactory : DataDescriptionTypeBasedFactory, IDe
             }
         }
 
-        writableMembersCache[dataType] = result;
+        lock (writableMembersCache)
+        {
+            writableMembersCache[dataType] = result;
+        }
         return result;
     }
 
