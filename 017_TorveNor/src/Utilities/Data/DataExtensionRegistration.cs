@@ -158,30 +158,26 @@ namespace TorveNor.Utilities.Data
                     }
                 }
                 // When rules exist, the result holds only the accessors that every rule lets
-                // through. Filter returning true drops an item. Each rule provider is applied on
-                // its own and its results are appended, so with two providers a kept accessor
-                // appears twice.
+                // through. Filter returning true drops an item. Each accessor is checked against
+                // every rule provider and kept once only if none of them drops it.
                 if (forDesigners && container.RuleProviders.IsNotEmpty())
                 {
                     List<IDataMemberAccessor> filtered = new List<IDataMemberAccessor>();
-                    foreach (IDataFilterProvider prov in container.RuleProviders)
+                    foreach (IDataMemberAccessor accesor in all)
                     {
-                        foreach (IDataMemberAccessor accesor in all)
+                        // The last argument tells the rule whether the member is an extension
+                        // (true) or a plain property (false).
+                        if (container.RuleProviders.All(prov => !prov.Filter(accesor.Name, accesor.DeclaringType.FullName, isList, true)))
                         {
-                            // The last argument tells the rule whether the member is an extension
-                            // (true) or a plain property (false).
-                            if (!prov.Filter(accesor.Name, accesor.DeclaringType.FullName, isList, true))
-                            {
-                                filtered.Add(accesor);
-                            }
+                            filtered.Add(accesor);
                         }
-                        // filter plane properties
-                        foreach (IDataMemberAccessor accesor in initialAccessors)
+                    }
+                    // filter plane properties
+                    foreach (IDataMemberAccessor accesor in initialAccessors ?? new IDataMemberAccessor[0])
+                    {
+                        if (container.RuleProviders.All(prov => !prov.Filter(accesor.Name, accesor.DeclaringType.FullName, isList, false)))
                         {
-                            if (!prov.Filter(accesor.Name, accesor.DeclaringType.FullName, isList, false))
-                            {
-                                filtered.Add(accesor);
-                            }
+                            filtered.Add(accesor);
                         }
                     }
                     return filtered.ToArray();
