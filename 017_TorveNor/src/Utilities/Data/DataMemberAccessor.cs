@@ -23,13 +23,13 @@ namespace TorveNor.Utilities.Data
         
         /// <summary>
         /// Picks the cached class accessor for runtime type t, or null to make the caller fall back
-        /// to plain reflection. Once useAccessor is set, the cached accessor is returned with no
-        /// type check.
+        /// to plain reflection. Once useAccessor is set, the cached accessor is returned only for
+        /// its own target type.
         /// </summary>
         private IDataClassAccessorBase GetAccessor(Type t)
         {
             if (useAccessor)
-                return accessor;
+                return accessor.TargetType == t ? accessor : null;
             if (triedToGetAccessor)
             {
                 if (accessor == null)
