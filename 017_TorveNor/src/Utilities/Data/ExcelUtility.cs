@@ -260,9 +260,9 @@ namespace TorveNor.Utilities.Data
 
 			Worksheet sheet = efInput.Worksheets[worksheetNumber];
 
-			// Rows.Count covers only allocated rows, so trailing rows outside that count are not
-			// scanned.
-			for (int i = 0; i < sheet.Cells.Rows.Count; i++)
+			// MaxRow is the last used row, so every row up to it is scanned, including rows after
+			// blank ones.
+			for (int i = 0; i <= sheet.Cells.MaxRow; i++)
 			{
 				// CheckCell returns null for cells that were never created, which the
 				// null-conditional skips. Comparison is against the value's ToString, so numbers
@@ -1117,9 +1117,8 @@ namespace TorveNor.Utilities.Data
 			// in-memory workbook. Edits made through any method are seen by later calls on the
 			// same FileData until the contents are rewritten.
 			ExcelFileHolder holder = input.Tag as ExcelFileHolder;
-			// The holder keeps only a weak reference, so the workbook may already have been
-			// collected. In that case this falls through and the file is parsed again from its
-			// stored bytes, and any unsaved edits are lost.
+			// The holder keeps the workbook alive, so unsaved edits are kept. A holder without a
+			// workbook falls through and the file is parsed again from its stored bytes.
 			if (holder?.ExcelFile is {} excelFile)
 			{
 				return excelFile;
@@ -2055,7 +2054,7 @@ namespace TorveNor.Utilities.Data
 		/// <summary>
 		/// Builds a digit mask from group sizes, least-significant group first. For sizes {3} and 2
 		/// decimals the groups are "##0" then "#", reversed to "#,##0", giving "#,##0.00". With 0
-		/// decimals the result ends in a bare ".", as in "0.".
+		/// decimals there is no decimal part, as in "#,##0".
 		/// </summary>
 		private static string BuildExcelNumberFormat(int[] groupSizes, string groupSeparator, int decimalDigits, string decimalSeparator, bool isRightToLeft)
 		{
@@ -2085,8 +2084,8 @@ namespace TorveNor.Utilities.Data
 			return string.Format(
 				isRightToLeft ? "{2}{1}{0}" : "{0}{1}{2}",
 				string.Join(groupSeparator, groups),
-				decimalSeparator,
-				"0".PadRight(decimalDigits, '0'));
+				decimalDigits > 0 ? decimalSeparator : string.Empty,
+				new string('0', decimalDigits));
 		}
 
 		internal static Worksheet GetWorksheetByCaseInsensitiveName(this WorksheetCollection worksheets, string name)
@@ -2167,23 +2166,21 @@ namespace TorveNor.Utilities.Data
 		private class ExcelFileHolder : IFileDataProcessTag
 		{
 			/// <summary>
-			/// A weak reference, so holding a FileData does not keep a large workbook alive. Every
-			/// reader must handle ExcelFile being null.
+			/// A strong reference, so the workbook and its unsaved edits stay alive while the
+			/// FileData holds this holder.
 			/// </summary>
-			private readonly WeakReference<Workbook> excelFile;
+			private readonly Workbook excelFile;
 			private readonly CsvFileType fileType;
 			private CSVSeparator separator;
 
 			public ExcelFileHolder(Workbook excelFile, CsvFileType fileType, CSVSeparator separator)
 			{
-				this.excelFile = new WeakReference<Workbook>(excelFile);
+				this.excelFile = excelFile;
 				this.fileType = fileType;
 				this.separator = separator;
 			}
 
-			public Workbook ExcelFile => excelFile.TryGetTarget(out Workbook bookFile)
-				? bookFile
-				: null;
+			public Workbook ExcelFile => excelFile;
 
 			public byte[] Process(FileData data)
 			{
@@ -2255,7 +2252,7 @@ namespace TorveNor.Utilities.Data
 					Workbook efFile = ExcelUtility.GetFile(fileData, fileType);
 					Worksheet sheet = efFile.Worksheets[worksheetIndex ?? 0];
 					List <RowData> returnValue = new List<RowData>();
-					int rowCount = sheet.Cells.Rows.Count;
+					int rowCount = sheet.Cells.MaxRow + 1;
 					for (int i = 0; i < rowCount; i++)
 					{
 						// A row with no cells reports LastCell as null, which gives colCount 0 so
