@@ -90,6 +90,15 @@ namespace TorveNor.Utilities.Data
             }
             if (key.Contains('.'))
             {
+                if (this.data.Remove(key))
+                {
+                    return true;
+                }
+                var parent = key.Substring(0, key.IndexOf('.'));
+                if (!this.data.Keys.Contains(parent))
+                {
+                    return false;
+                }
                 // nested values cannot be removed, only set to null
                 this[key] = null;
                 return true;
