@@ -96,8 +96,7 @@ namespace TorveNor.Utilities.Data
         
 		/// <summary>
 		/// Now is set only on the thread that runs the static constructor. On other threads it
-		/// holds default(DateTime), so entries built through the constructor or CreateSortedEntry
-		/// get that default as their dates.
+		/// holds default(DateTime).
 		/// </summary>
 		[ThreadStatic]
 		private static DateTime Now;
@@ -149,8 +148,9 @@ namespace TorveNor.Utilities.Data
 
 			this._indexType = ObjectStorageIndexType.NotUsed;
 			this._fileVersion = version;
-			this._dateCreated = Now;
-			this._dateUpdated = Now;
+			DateTime dateNow = DateUtilities.Now();
+			this._dateCreated = dateNow;
+			this._dateUpdated = dateNow;
 		}
 		#region File operations
 		/// <summary>
@@ -188,7 +188,7 @@ namespace TorveNor.Utilities.Data
 			// Bypass dates.
 			if (version == '2')
 			{
-				// The sorted entry's dates are skipped, so it keeps the creation-time Now in place
+				// The sorted entry's dates are skipped, so it keeps its construction time in place
 				// of the stored dates.
 				reader.ReadInt64();
 				reader.ReadInt64();
@@ -277,6 +277,8 @@ namespace TorveNor.Utilities.Data
 		/// <param name="writer">The BinaryWriter</param>
 		internal void UpdateRecordInformation(BinaryWriter writer)
 		{
+			if (this.Name != null && Encoding.UTF8.GetByteCount(this.Name) > 255)
+				throw new InvalidOperationException("Name exceeds 255 UTF-8 bytes.");
 			// Seek to the right index position only if we are given one.
 			if (this.IndexOffset.GetValueOrDefault() != 0)
 			{
@@ -381,8 +383,6 @@ namespace TorveNor.Utilities.Data
 				_name = name,
 				_recordOffset = recordOffset,
 				_recordLength = recordLength,
-				DateCreated = Now,
-				DateUpdated = Now,
 			};
 			return entry;
 		}
