@@ -293,9 +293,8 @@ namespace TorveNor.Utilities.Data
 
 				if (entry != null)
 				{
-					// ReadData throws InvalidOperationException when RecordOffset is 0. That
-					// happens for a sorted entry whose record was deleted but which is still held
-					// in the cache.
+					// ReadData throws InvalidOperationException when RecordOffset is 0. Deleted
+					// sorted entries are not kept in the cache, so FindEntry does not return them.
 					return entry.ReadData(this.reader);
 				}
 			}			
@@ -354,16 +353,19 @@ namespace TorveNor.Utilities.Data
 		/// <returns>An array containing the Ids.</returns>
 		public string[] List()
 		{
-			Dictionary<string, ObjectStorageIndexEntry> dict;
-			if (this.indexLocationType == IndexLocationTypes.InMemory)
-				dict = index;
-			else
-				dict = ProcessEntireIndex(true);
+			lock(syncRoot)
+			{
+				Dictionary<string, ObjectStorageIndexEntry> dict;
+				if (this.indexLocationType == IndexLocationTypes.InMemory)
+					dict = index;
+				else
+					dict = ProcessEntireIndex(true);
 
-			string[] entries = new String[dict.Count];
+				string[] entries = new String[dict.Count];
 
-			dict.Keys.CopyTo(entries, 0);
-			return entries;
+				dict.Keys.CopyTo(entries, 0);
+				return entries;
+			}
 		}
 
 		#endregion
@@ -796,7 +798,7 @@ namespace TorveNor.Utilities.Data
 					return null;
 
 				// For on-demand index locations keep the entries in-memory.
-				if (this.indexLocationType == IndexLocationTypes.OnDemand && !this.index.ContainsKey(indexEntry.Name))
+				if (this.indexLocationType == IndexLocationTypes.OnDemand && indexEntry.IsUsed && !this.index.ContainsKey(indexEntry.Name))
 				{
 					this.index[indexEntry.Name] = indexEntry;
 				}
