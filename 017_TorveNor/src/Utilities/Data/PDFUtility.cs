@@ -228,7 +228,7 @@ namespace TorveNor.Utilities.Data
         }
 
         /// <summary>
-        /// Conversion order matters: bool, then checkbox state, date, decimal, int, double, and
+        /// Conversion order matters: bool, then checkbox state, decimal, date, int, double, and
         /// finally the raw string. Decimal is tried before int, so whole numbers such as "42" come
         /// back as decimal and the int branch is never reached for them.
         /// </summary>
@@ -245,16 +245,16 @@ namespace TorveNor.Utilities.Data
                 {
                     return (field as Aspose.Pdf.Forms.CheckboxField).Checked;
                 }
-                DateTime isDate;
-                if (DateTime.TryParse(field.Value, out isDate))
-                {
-                    return isDate;
-                }
-
                 Decimal isDecimal = 0m;
                 if (Decimal.TryParse(field.Value, out isDecimal))
                 {
                     return isDecimal;
+                }
+
+                DateTime isDate;
+                if (DateTime.TryParse(field.Value, out isDate))
+                {
+                    return isDate;
                 }
 
                 int isInt = 0;
@@ -284,12 +284,9 @@ namespace TorveNor.Utilities.Data
         {
             try
             {
-                using (System.IO.MemoryStream stream = new System.IO.MemoryStream(doc.Contents))
-                {
-                    Aspose.Pdf.Document pdf = GetPdfDocument(stream);
+                Aspose.Pdf.Document pdf = GetPdfDocument(new System.IO.MemoryStream(doc.Contents));
 
-                    return pdf.Form.Fields;
-                }
+                return pdf.Form.Fields;
             }
             catch (Exception ex)
             {
@@ -336,16 +333,16 @@ namespace TorveNor.Utilities.Data
 
             if (!string.IsNullOrWhiteSpace(pdfField.Value))
             {
-                DateTime result;
-                if (DateTime.TryParse(pdfField.Value, out result))
-                {
-                    return new DataDescription(typeof(DateTime), pdfField.FullName);
-                }
-
                 decimal db;
                 if (decimal.TryParse(pdfField.Value, out db))
                 {
                     return new DataDescription(typeof(decimal), pdfField.FullName);
+                }
+
+                DateTime result;
+                if (DateTime.TryParse(pdfField.Value, out result))
+                {
+                    return new DataDescription(typeof(DateTime), pdfField.FullName);
                 }
 
                 int dbl;
@@ -419,13 +416,9 @@ namespace TorveNor.Utilities.Data
             Aspose.Pdf.Forms.RadioButtonField rbField = pdfField as Aspose.Pdf.Forms.RadioButtonField;
             if (rbField != null)
             {
-                // Throws when the radio group has no current selection; only string values are
-                // assigned to it.
-                if (!rbField.SelectedItems.Any())
-                {
-                    throw new LoggedException("There is no checkbox option with name: " + value?.ToString());
-                }
-                rbField.Value = value as string;
+                // The value is assigned as a string, whether or not an option is selected yet;
+                // a value that names no option of the radio group throws.
+                rbField.Value = value.ToString();
                 return;
             }
 
