@@ -1,4 +1,5 @@
 using System;
+using System.Security;
 using System.Xml.Linq;
 using TorveNor.ServiceLayer;
 #pragma warning disable IDE1006
@@ -41,15 +42,15 @@ namespace TorveNor.Utilities.Data
             {
                 // Id and type are wrapped in literal double quotes inside the query string.
                 builder.Query = String.Format(@"id=""{0}""&type=""{1}""", platformEntity.Id, platformEntity.Type);
-                hrefPart = string.Format(" href=\"{0}\" target=\"_blank\"", builder.ToString());
+                hrefPart = string.Format(" href=\"{0}\" target=\"_blank\"", SecurityElement.Escape(builder.ToString()));
             }
 
             return String.Format(@"<{0}{1} {2}=""{3}"" {4}=""{5}"">{6}</{0}>", 
                 AnchorTagString, 
                 hrefPart != null ? hrefPart : string.Empty, 
-                PeIdTagString, platformEntity.Id, 
-                PeTypeTagString, platformEntity.Type, 
-                platformEntity.Name);
+                PeIdTagString, SecurityElement.Escape(platformEntity.Id), 
+                PeTypeTagString, SecurityElement.Escape(platformEntity.Type), 
+                SecurityElement.Escape(platformEntity.Name));
         }
 
         /// <summary>
