@@ -130,9 +130,9 @@ namespace TorveNor.Utilities.Data
             {
                 if (this.CacheType == SharedCacheType.Active || (this.CacheType == SharedCacheType.Redundant && ContainsKey(id)))
                 {
-                    // A null payload means there is nothing to pull, so the item is not fetched
-                    // from the source and no value is stored.
-                    if (contents != null)
+                    // A null payload means the contents must be pulled from the source before a
+                    // value can be stored.
+                    if (contents == null)
                     {
                         var sourceProxy = NotifyClusterHelper.GetPeerCacheService(source, InstanceSettings.AppDomainName, "Source");
                         if (!sourceProxy.Failed())
@@ -153,7 +153,9 @@ namespace TorveNor.Utilities.Data
                     }
                     if (contents != null)
                     {
-                        T value = WritableHelper.Read<T>(contents, ReferenceUpdatePolicy.NoUpdate);
+                        if (seralizer == null)
+                            seralizer = DataStoreSerializerUtility.GetSerializer<T>();
+                        T value = seralizer.GetObject(contents);
                         if (value != null)
                         {
                             // Writes through base, so the item is stored without running the peer
