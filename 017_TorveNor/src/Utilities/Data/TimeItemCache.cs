@@ -24,9 +24,9 @@ namespace TorveNor.Utilities.Data
 
         public T GetItem(string key, DateTime date)
         {
-            // Key and date are joined without a separator, so different key and date pairs can
-            // produce the same string. The date format follows the current culture.
-            string cacheKey = key + date.ToShortDateString();
+            // The key length is prefixed so that different key and date pairs cannot produce the
+            // same string. The date format follows the current culture.
+            string cacheKey = key.Length + ":" + key + date.ToShortDateString();
             // A remembered miss returns default instead of throwing again and does not ask the
             // source a second time.
             if (this.misses.Contains(cacheKey)) return default(T);
