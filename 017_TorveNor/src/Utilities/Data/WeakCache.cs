@@ -75,12 +75,14 @@ namespace TorveNor.Utilities.Data
 		public void Add(T key, T1 value)
 		{
 			// Overwrites any entry with the same key instead of throwing as Dictionary.Add would.
-			storage[key] = new WeakReference(value);
+			lock (lockObject)
+				storage[key] = new WeakReference(value);
 		}
 
 		public bool Remove(T key)
 		{
-			return storage.Remove(key);
+			lock (lockObject)
+				return storage.Remove(key);
 		}
 
 		public bool TryGetValue(T key, out T1 value)
@@ -88,8 +90,11 @@ namespace TorveNor.Utilities.Data
 			WeakReference wr = null;
 			value = default(T1);
 
-			if (!storage.TryGetValue(key, out wr))
-				return false;
+			lock (lockObject)
+			{
+				if (!storage.TryGetValue(key, out wr))
+					return false;
+			}
 
 			if (!wr.IsAlive || wr.Target == null)
 				return false;
@@ -103,8 +108,11 @@ namespace TorveNor.Utilities.Data
 			get
 			{
 				WeakReference wr = null;
-				if (!storage.TryGetValue(key, out wr))
-					return default(T1);
+				lock (lockObject)
+				{
+					if (!storage.TryGetValue(key, out wr))
+						return default(T1);
+				}
 
 				if (!wr.IsAlive || wr.Target == null)
 					return default(T1);
@@ -113,7 +121,8 @@ namespace TorveNor.Utilities.Data
 			}
 			set
 			{
-				storage[key] = new WeakReference(value);
+				lock (lockObject)
+					storage[key] = new WeakReference(value);
 			}
 		}
 
