@@ -181,7 +181,7 @@ namespace TorveNor.Utilities
                 }
             }
 
-            foreach (DefinedDataTypeDataMember dtm in datatype.Children)
+            foreach (DefinedDataTypeDataMember dtm in datatype.Children ?? new DefinedDataTypeDataMember[] { })
             {
                 // Only member types known to the native type mapper are considered; other related
                 // types add no reference.
