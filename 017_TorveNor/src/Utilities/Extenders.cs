@@ -132,16 +132,20 @@ namespace TorveNor.Utilities
         public static T FindMax<T>(this IEnumerable<T> thing, Func<T, T, Int32> comparator)
         {
             // Starts from default(T), so for reference types null items are skipped and an empty
-            // or all-null sequence returns null; for value types max is never null, so default(T)
-            // takes part in comparisons and can be returned as the maximum.
+            // or all-null sequence returns null; for value types max is never null, so it instead
+            // is seeded from the first item, so default(T) is returned only for an empty sequence.
             T max = default(T);
+            bool hasMax = false;
             foreach (T item in thing)
             {
                 // The comparator only ever receives non-null arguments here when T is a reference
                 // type; ties keep the earlier item because only a strictly greater result replaces
                 // max.
-                if (max == null || (item != null && comparator(max, item) < 0))
+                if (!hasMax || max == null || (item != null && comparator(max, item) < 0))
+                {
                     max = item;
+                    hasMax = true;
+                }
             }
             return max;
         }
@@ -156,12 +160,16 @@ namespace TorveNor.Utilities
         public static T FindMin<T>(this IEnumerable<T> thing, Func<T, T, Int32> comparator)
         {
             T min = default(T);
+            bool hasMin = false;
             foreach (T item in thing)
             {
                 // Mirror of FindMax: an item replaces min only when strictly smaller, so the first
                 // of equal minima wins.
-                if (min == null || (item != null && comparator(min, item) > 0))
+                if (!hasMin || min == null || (item != null && comparator(min, item) > 0))
+                {
                     min = item;
+                    hasMin = true;
+                }
             }
             return min;
         }
