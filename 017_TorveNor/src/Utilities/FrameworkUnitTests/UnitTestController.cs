@@ -381,9 +381,9 @@ namespace TorveNor.Utilities.FrameworkUnitTests
 		/// </summary>
 		internal static void EndRunningTest()
 		{
-			if (UnitTestController.Context != null)
+			if (!string.IsNullOrEmpty(contextId))
 			{
-				var id = Context.Id;
+				var id = contextId;
 				UnitTestController.Context = null;
 				allContexts.Remove(id);
 				FlowEngine.EndUnitTesting();
