@@ -21,7 +21,7 @@ namespace TorveNor.Utilities
         { 
             // Needs the plain 8-4-4-4-12 hex form with no braces; a null argument makes
             // Regex.IsMatch throw.
-            return Regex.IsMatch(data, @"^?[\da-f]{8}-([\da-f]{4}-){3}[\da-f]{12}?$", RegexOptions.IgnoreCase);
+            return Regex.IsMatch(data, @"^[\da-f]{8}-([\da-f]{4}-){3}[\da-f]{12}$", RegexOptions.IgnoreCase);
         }
     }
 }
