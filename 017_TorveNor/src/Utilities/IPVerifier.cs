@@ -89,14 +89,12 @@ namespace TorveNor.Utilities
             // Built on first use when Initialize has not already done so.
             if (allowedIP == null && !String.IsNullOrEmpty(ServiceLayer.Settings.GetSettings().AllowedIPAddresses))
             {
-                allowedIP = new IPList();
-                ProcessIPList(ServiceLayer.Settings.GetSettings().AllowedIPAddresses, allowedIP);
+                allowedIP = ProcessIPList(ServiceLayer.Settings.GetSettings().AllowedIPAddresses, new IPList());
             }
 
             if (deniedIP == null && !String.IsNullOrEmpty(ServiceLayer.Settings.GetSettings().DeniedIPAddresses))
             {
-                deniedIP = new IPList();
-                ProcessIPList(ServiceLayer.Settings.GetSettings().DeniedIPAddresses, deniedIP);
+                deniedIP = ProcessIPList(ServiceLayer.Settings.GetSettings().DeniedIPAddresses, new IPList());
             }
 
             // With no allow list the result stays true; the deny list can only turn true into
@@ -145,16 +143,15 @@ namespace TorveNor.Utilities
         /// </summary>
         public void Initialize()
         {
-            // An empty setting sets the list to null so checks skip it; otherwise the existing
-            // instance is cleared and refilled.
+            // An empty setting sets the list to null so checks skip it; otherwise a new list is
+            // built and then swapped in.
             if (String.IsNullOrEmpty(ServiceLayer.Settings.GetSettings().AllowedIPAddresses))
             {
                 allowedIP = null;
             }
             else
             {
-                if (allowedIP == null) allowedIP = new IPList();
-                ProcessIPList(ServiceLayer.Settings.GetSettings().AllowedIPAddresses, allowedIP);
+                allowedIP = ProcessIPList(ServiceLayer.Settings.GetSettings().AllowedIPAddresses, new IPList());
             }
 
             if (String.IsNullOrEmpty(ServiceLayer.Settings.GetSettings().DeniedIPAddresses))
@@ -163,9 +160,10 @@ namespace TorveNor.Utilities
             }
             else
             {
-                if (deniedIP == null) deniedIP = new IPList();
-                ProcessIPList(ServiceLayer.Settings.GetSettings().DeniedIPAddresses, deniedIP);
+                deniedIP = ProcessIPList(ServiceLayer.Settings.GetSettings().DeniedIPAddresses, new IPList());
             }
+
+            ClearCache();
         }
 
         /// <summary>
@@ -210,6 +208,7 @@ namespace TorveNor.Utilities
         }
 
         static List<string> addresses = new List<string>();
+        static volatile bool addressesBuilt;
         static IPList settingsBasedIPs = new IPList();
         static ConcurrentDictionary<string, bool> LOCALIPCACHE = new ConcurrentDictionary<string, bool>();
 
@@ -260,11 +259,11 @@ namespace TorveNor.Utilities
 
             // Double-checked lock so the list is built once. Later settings changes rebuild
             // neither it nor settingsBasedIPs.
-            if (addresses.Count == 0)
+            if (!addressesBuilt)
             {
                 lock (addresses)
                 {
-                    if (addresses.Count == 0)
+                    if (!addressesBuilt)
                     {
                         addresses.Add("::1");
                         addresses.Add("localhost");
@@ -292,6 +291,7 @@ namespace TorveNor.Utilities
                             settingsBasedIPs = IPVerifier.ProcessIPList(ServiceLayer.Settings.GetSettings().LoginPageAllowedIPs, settingsBasedIPs);
                             LOG.Debug("Testing now yields: {0}", addresses.Contains(ip)  || settingsBasedIPs.CheckNumber(ip));
                         }                        
+                        addressesBuilt = true;
                     }
                 }
             }
