@@ -528,6 +528,13 @@ namespace TorveNor.Utilities
                 {
                     ImportedResources.StoreImportedDataResource(path, importedResourceData);
                 }
+
+                // With no rows left, Read falls back to the older XML list, so that list is emptied too
+                if (list.Count == 0 && File.Exists(path))
+                {
+                    using (Stream stream = File.Create(path))
+                        XmlSerializerFactory.GetSerializerForType(typeof(List<ImportedResourceData>)).Serialize(stream, list);
+                }
             }
             catch (Exception ex)
             {
