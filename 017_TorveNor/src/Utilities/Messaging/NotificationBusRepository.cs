@@ -89,25 +89,23 @@ namespace TorveNor.Utilities.Messaging
                 interceptorCollection.AddRange(interceptors.Where(item => { return ArrayUtilities.IsEmpty(item.BusIds) || item.BusIds.Contains(busId); }));
             }
 
+            // Frame 1 is the direct caller of Send; its declaring type is used to tell when an
+            // interceptor is re-sending from inside its own code. Skipping the interceptor whose
+            // type made this call keeps a re-send from looping back into that same interceptor.
+            Type currentType = new System.Diagnostics.StackTrace().GetFrame(1).GetMethod().DeclaringType;
+            interceptorCollection.RemoveAll(item => currentType != null && currentType.Equals(item.GetType()));
+
             if (interceptorCollection.Count > 0)
             {
-                // Frame 1 is the direct caller of Send; its declaring type is used to tell when an
-                // interceptor is re-sending from inside its own code.
-                Type currentType = new System.Diagnostics.StackTrace().GetFrame(1).GetMethod().DeclaringType;
                 foreach (INotificationInterceptor interceptor in interceptorCollection)
                 {
-                    // Skipping the interceptor whose type made this call keeps a re-send from
-                    // looping back into that same interceptor.
-                    if (!currentType.Equals(interceptor.GetType()))
-                    {
-                        interceptor.SendEvent(busId, message);
-                    }
+                    interceptor.SendEvent(busId, message);
                 }
             }
             else
             {
-                // When any interceptor matches, the bus itself never receives the message; it only
-                // gets it when none match.
+                // When any other interceptor matches, the bus itself never receives the message; it
+                // only gets it when none match.
                 INotificationBus result = GetBus(busId);
                 if (result == null) result = Create(busId);
                 result.Send(message);
