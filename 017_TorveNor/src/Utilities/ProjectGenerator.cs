@@ -52,6 +52,7 @@ namespace TorveNor.Utilities
             VelocityContext projContext = new VelocityContext();
             String projectguid = Guid.NewGuid().ToString();
             projContext.Put("projectGUID", projectguid);
+            projContext.Put("projectName", projectName);
             projContext.Put("codeFiles", fileNames);
             String projCode = TemplateGenerator.GetCodeFromTemplate(projContext, "TorveNor.Utilities.CodeGeneration.Templates.DotNetClassLibraryProject.vm");
             WriteCodeToFile(projFilepath, projCode);
