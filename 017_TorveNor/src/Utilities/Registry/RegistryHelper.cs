@@ -16,8 +16,8 @@ namespace TorveNor.Utilities.Registry
             if (string.IsNullOrEmpty(key))
                 throw new ArgumentNullException(nameof(key));
 
-            // The key is opened writable, which can require more rights than reading alone.
-            var registryKey = GetRegistryKeyByName(DECISIONS_REGISTRY_KEY, true);
+            // The key is opened read-only, since only a read is needed here.
+            var registryKey = GetRegistryKeyByName(DECISIONS_REGISTRY_KEY, false);
             if (registryKey != null)
             {
                 using (registryKey)
