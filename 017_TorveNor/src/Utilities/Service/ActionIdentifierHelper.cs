@@ -24,7 +24,7 @@ namespace TorveNor.Utilities.Service
         {
             // A subcategory is folded into the category as "Category[Sub]", matching how the
             // lookup rebuilds an action's category, so "Edit" with "Bulk" gives "Edit[Bulk]".
-            if (actionSubCategory != null)
+            if (!string.IsNullOrEmpty(actionSubCategory))
                 actionCategory = actionCategory + "[" + actionSubCategory + "]";
 
             if (string.IsNullOrEmpty(entityId))
@@ -55,7 +55,7 @@ namespace TorveNor.Utilities.Service
             }
 
             // Joined after validating the name; a null category with a subcategory gives "[Sub]".
-            if (actionSubCategory != null)
+            if (!string.IsNullOrEmpty(actionSubCategory))
                 actionCategory = actionCategory + "[" + actionSubCategory + "]";
 
             return string.Format(GLOBAL_ACTION_UNIQUE_NAME_FORMAT, actionName, actionCategory ?? "");
