@@ -11,10 +11,10 @@ namespace TorveNor.Utilities.Service
     public static class ServiceModuleInstallation
     {
         /// <summary>
-        /// A relative path, so the marker file is resolved against the process working directory
-        /// rather than the base directory.
+        /// A path under the base directory, so the marker file does not depend on the process
+        /// working directory.
         /// </summary>
-        private const string INSTALL_STARTED_FILE = "InstallStarted";
+        private static readonly string INSTALL_STARTED_FILE = Path.Combine(BaseDirectoryConstant.BaseDirectory, "InstallStarted");
         private const string MODULE_STARTUP_FILE = "ModulesToInstallOnStartup.txt";
 
         private static List<string> ChangedModuleList = new List<string>();
