@@ -95,7 +95,7 @@ namespace TorveNor.Utilities
                 {
                     if (!instanceByInterface.ContainsKey(serviceInterface.FullName))
                     {
-                        if (serviceInstance == null || !useCache)
+                        if (serviceInstance == null)
                         {
                             var realService =
                                 TypeUtilities.FindAllPublicTypes(serviceInterface, true, false).FirstOrDefault();
