@@ -194,7 +194,7 @@ namespace TorveNor.Utilities
             //see if it's cached
             if (codeFileMapping.ContainsKey(metadataName))
             {
-                return codeFileMapping[metadataName] as String;
+                return File.ReadAllText(Path.Combine(Path.GetTempPath(), codeFileMapping[metadataName] as String));
             }
 
             
