@@ -148,14 +148,13 @@ namespace TorveNor.Utilities.Threading
             /// </summary>
             /// <param name="context">The context.</param>
             /// <returns>A task representing the eecution.</returns>
-            public Task Invoke(HttpContext context)
+            public async Task Invoke(HttpContext context)
             {
-                // The section is disposed as soon as the next delegate returns its task, which may
-                // be before the request has finished; the Clear then runs in the execution context
-                // of this call.
+                // The section is disposed once the task of the next delegate has completed; the
+                // Clear then runs in the execution context of this call.
                 using (EnterManagedSection())
                 {
-                    return this.next(context);
+                    await this.next(context);
                 }
             }
         }
