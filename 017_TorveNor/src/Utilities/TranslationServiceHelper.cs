@@ -36,7 +36,7 @@ namespace TorveNor.Utilities
 
             var translationDataDict = GetLanguageTranslationData(userLanguage);
             
-            if (translationDataDict != null) {
+            if (translationDataDict != null) lock (translationDataDict) {
                 if (!translationDataDict.ContainsKey(text))
                 {
                     AddTranslationEntityJob.Instance.Add(text);
