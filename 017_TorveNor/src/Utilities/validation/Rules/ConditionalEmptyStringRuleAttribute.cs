@@ -83,19 +83,23 @@ namespace TorveNor.Utilities.validation.Rules
         /// </summary>
         public override ValidationIssue[] RunRule(string name, object owningObject, object value)
         {
-            PropertyInfo pInfo = owningObject.GetType().GetProperty(fieldName);
-            
-            if (pInfo == null)
+            Boolean hideValue = false;
+            if (fieldName != null)
             {
-                throw new LoggedException(Translation.Translate("the method that gets the hide value is not valid") + " : " + this.fieldName);
+                PropertyInfo pInfo = owningObject.GetType().GetProperty(fieldName);
+                
+                if (pInfo == null)
+                {
+                    throw new LoggedException(Translation.Translate("the method that gets the hide value is not valid") + " : " + this.fieldName);
+                }
+                if (pInfo.GetValue(owningObject, null) == null || !(pInfo.GetValue(owningObject, null) is Boolean))
+                {
+                    throw new LoggedException(Translation.Translate("the property named") + " \"" + fieldName + "\" " + Translation.Translate("on component must return a bool"));
+                }
+                hideValue = (Boolean)pInfo.GetValue(owningObject, null);
             }
-            if (pInfo.GetValue(owningObject, null) == null || !(pInfo.GetValue(owningObject, null) is Boolean))
-            {
-                throw new LoggedException(Translation.Translate("the property named") + " \"" + fieldName + "\" " + Translation.Translate("on component must return a bool"));
-            }
-            Boolean hideValue = (Boolean)pInfo.GetValue(owningObject, null);
 
-            if ((typeOfRule == BoolConditionalRuleType.CheckIfTrue && hideValue) || ((typeOfRule == BoolConditionalRuleType.CheckIfFalse && !hideValue)))
+            if (fieldName == null || (typeOfRule == BoolConditionalRuleType.CheckIfTrue && hideValue) || ((typeOfRule == BoolConditionalRuleType.CheckIfFalse && !hideValue)))
             {
                 if (value == null || value.ToString().Length == 0)
                 {
