@@ -63,7 +63,7 @@ namespace TorveNor.Utilities.validation.Rules
                 if (reason == null)
                 {
                     // "Value cannot be"
-                    string message = Translation.Translate("Value cannot be") + " " + minimumLevel;
+                    reason = Translation.Translate("Value cannot be") + " " + minimumLevel;
                 }
                 // When no custom message was given, the issue is built without a level argument,
                 // so its level is whatever that ValidationIssue constructor uses by default.
