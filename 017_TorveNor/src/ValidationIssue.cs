@@ -89,7 +89,7 @@ namespace TorveNor
         }
 
         public ValidationIssue(string reason, string[] reasonParms, string details)
-            : this(null, reason, reasonParms, null)
+            : this(null, reason, reasonParms, details)
         { 
         }
 
