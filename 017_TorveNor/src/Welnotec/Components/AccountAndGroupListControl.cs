@@ -23,9 +23,10 @@ namespace Welnotec.Components
 
         protected override bool SetValue(AccountAndGroupList value)
         {
+            var changed = !Equals(ValueObject, value);
             ValueObject = value;
-            // Stores the value but always returns false to the caller.
-            return false;
+            // Stores the value and tells the caller whether it changed.
+            return changed;
         }
         
         [ClientOption]
