@@ -104,8 +104,8 @@ namespace Welnotec.Components
         {
             List<ValidationIssue> ret = new List<ValidationIssue>();
             ret.AddRange(base.GetValidationIssues());
-            // Only null is rejected, so an empty string passes this check.
-            if (this.SourceControl == null)
+            // Null, empty and whitespace-only selections are all rejected.
+            if (string.IsNullOrWhiteSpace(this.SourceControl))
             {
                 ret.Add(new ValidationIssue(this.SourceControl, "Source Control must be selected", null, BreakLevel.Fatal, "SourceControl"));
             }
