@@ -108,7 +108,7 @@ namespace Welnotec.Components
                     {
                         this.Text = this.outcomePathName;
                     }
-                    this.OnOutComePathChanged(currentOutcomePathName, string.IsNullOrWhiteSpace(value) ? this.outcomePathName : value);
+                    this.OnOutComePathChanged(currentOutcomePathName, string.IsNullOrWhiteSpace(value) ? this.OutcomePathName : value);
                 }
             }
         }
