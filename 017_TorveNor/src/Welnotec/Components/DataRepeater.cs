@@ -702,10 +702,10 @@ namespace Welnotec.Components
             set
             {
                 // Runs even when the value is empty. If no source form is set, this surface is
-                // null and this call throws.
-                var designerForm = this.GetDataRepeaterFormSurface().EnumerateChildren<SilverFormComponentBase>();
+                // null and the control is cleared.
+                var designerForm = this.GetDataRepeaterFormSurface()?.EnumerateChildren<SilverFormComponentBase>();
 
-                if (!String.IsNullOrEmpty(value) && this.AllControls.IsNotEmpty())
+                if (!String.IsNullOrEmpty(value) && designerForm != null && this.AllControls.IsNotEmpty())
                 {
                     this.insertRowOnTabout = designerForm.Where(n => n.ComponentName == value).FirstOrDefault();
                 }
@@ -1070,9 +1070,10 @@ namespace Welnotec.Components
             base.OnPropertyChanged(propertyName);
             if (propertyName == "FormId")
             {
-                // Changing the source form drops the cached row type so it is looked up again. The
-                // cached registration and the surfaces are not cleared here.
+                // Changing the source form drops the cached row type and registration so they are
+                // looked up again. The cached surfaces are not cleared here.
                 this.formSourceInputType = null;
+                this.formSourceRegistration = null;
             }
         }
 
