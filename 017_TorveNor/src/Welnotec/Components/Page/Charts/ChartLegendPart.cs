@@ -42,7 +42,7 @@ namespace Welnotec.Components.Page.Charts
             if (stream.ContainsValue(ChartPartStreamName))
             {
                 this.ChartID = stream.GetValue<Guid>(ChartPartStreamName);
-                // Export reads ChartID, which only Read sets; the PartId and ChartPartId setters
+                // ChartID is set only by Read; the PartId and ChartPartId setters
                 // change chartPartId alone.
                 this.chartPartId = ChartID;
             }
@@ -62,7 +62,7 @@ namespace Welnotec.Components.Page.Charts
         public ExportElement Export(PrintExportContext context)
         {
             ExportChartLegend exportChartLegend = new ExportChartLegend();
-            exportChartLegend.ChartPartId = ChartID.ToString();
+            exportChartLegend.ChartPartId = this.chartPartId.ToString();
             return exportChartLegend;
         }
 
