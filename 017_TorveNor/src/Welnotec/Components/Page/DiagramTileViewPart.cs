@@ -55,6 +55,10 @@ namespace Welnotec.Components.Page
             {
                 // Raising NeedsInputFlow makes the editor re-evaluate whether the Input Data Flow
                 // property is shown.
+                if(flowId != value)
+                {
+                    diagramTile = null;
+                }
                 this.ChangeProperty(ref flowId, value, "FlowId");
                 OnPropertyChanged("NeedsInputFlow");
             }
@@ -234,8 +238,8 @@ namespace Welnotec.Components.Page
         {
             get
             {
-                // The registration is cached on first access and is not cleared when FlowId
-                // changes, so inputs may still come from the earlier flow.
+                // The registration is cached on first access and is cleared when FlowId
+                // changes, so it is fetched again for the new flow.
                 if(!String.IsNullOrEmpty(flowId) && diagramTile == null)
                 {
                     diagramTile = ConfigurationStorageService.GetInternal(
