@@ -521,7 +521,7 @@ namespace Welnotec.Components
                     this.ValueObject = (string)dataValue;
                     return;
                 }
-            } else {
+            } else if (this.StaticInput) {
                 this.ValueObject = this.XmlText;
             }
         }
