@@ -1150,8 +1150,8 @@ namespace Welnotec.Components
                 {
                     Tuple<string, ValidationIssue[], object> addedRow;
                     // The cast assumes the wrapped provider is a reflection provider. For
-                    // DynamicObject rows it is not, so this yields null.
-                    var entity = ((sender as FilteredContextProvider).WrappedContext as ReflectionContextProvider).Target;
+                    // DynamicObject rows it is not, so the edited row object is used directly.
+                    var entity = ((sender as FilteredContextProvider).WrappedContext as ReflectionContextProvider)?.Target ?? row;
 
                     if (isAddMode)
                     {
