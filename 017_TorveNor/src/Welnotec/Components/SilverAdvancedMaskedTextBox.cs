@@ -351,7 +351,7 @@ namespace Welnotec.Components
                     {
                         issues.Add(new ValidationIssue(this, TranslationServiceHelper.GetMyTranslatedText("Please Provide the valid custom display mask", false), null, BreakLevel.Fatal, nameof(CustomDisplayMask)));
                     }
-                    else if (!Regex.IsMatch(this.CustomDisplayMask, "^[^a-zA-Z0-8*]*$") && !Regex.IsMatch(this.CustomDisplayMask, "^[^b-zA-Z0-9*]*$") && !Regex.IsMatch(this.CustomDisplayMask, "^[^a-zA-Z0-9]*$"))
+                    else if (!Regex.IsMatch(this.CustomDisplayMask, "^[^b-zA-Z0-8]*$"))
                     {
                         issues.Add(new ValidationIssue(this, TranslationServiceHelper.GetMyTranslatedText("Only 'a * 9' and special characters allowed in Display Mask", false), null, BreakLevel.Fatal, nameof(CustomDisplayMask)));
                     }
