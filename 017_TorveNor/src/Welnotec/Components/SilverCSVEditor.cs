@@ -182,6 +182,7 @@ namespace Welnotec.Components
 
             lines.Clear();
             headers.Clear();
+            stringData = string.Empty;
             if (CSVFile != null)
                 SetLinesAndHeader();
             return false;
@@ -191,6 +192,9 @@ namespace Welnotec.Components
             if (dataNames.Contains(DataName))
             {
                 CSVFile = null;
+                lines.Clear();
+                headers.Clear();
+                stringData = string.Empty;
             }
         }
 
@@ -324,9 +328,33 @@ namespace Welnotec.Components
 
         private ICollection<string> GetLinesFromCsvFile()
         {
-            // Splits on every line-break form and drops empty lines. Blank rows are therefore
-            // lost, and a quoted value containing a newline is cut into two rows.
-            return CSVFileAsString.Split(new[] { Environment.NewLine, "\n", "\r" }, StringSplitOptions.RemoveEmptyEntries);
+            // Splits on line breaks outside quoted values and keeps blank rows.
+            return SplitCsvRecords(CSVFileAsString);
+        }
+
+        private static List<string> SplitCsvRecords(string text)
+        {
+            var records = new List<string>();
+            var current = new StringBuilder();
+            bool inQuotes = false;
+            for (int i = 0; i < text.Length; i++)
+            {
+                char ch = text[i];
+                if (ch == '"' && (inQuotes || current.Length == 0 || text[i - 1] == ',' || text[i - 1] == '"'))
+                    inQuotes = !inQuotes;
+                if (!inQuotes && (ch == '\r' || ch == '\n'))
+                {
+                    if (ch == '\r' && i + 1 < text.Length && text[i + 1] == '\n')
+                        i++;
+                    records.Add(current.ToString());
+                    current.Clear();
+                    continue;
+                }
+                current.Append(ch);
+            }
+            if (current.Length > 0)
+                records.Add(current.ToString());
+            return records;
         }
 
         /// <summary>
@@ -533,8 +561,8 @@ namespace Welnotec.Components
         }
 
         /// <summary>
-        /// Replaces the lines for one page with the client's edited rows. Only comma-containing
-        /// values are quoted here. Quotes inside values are not doubled.
+        /// Replaces the lines for one page with the client's edited rows. Values containing a
+        /// comma or a quote are quoted here, with inner quotes doubled.
         /// </summary>
         public void UpdateData(CSVEditorRow[] rows, int pageIndex)
         {
@@ -549,9 +577,9 @@ namespace Welnotec.Components
                 pair =>
                 {
                     string val = pair.OutputValue?.ToString();
-                    if (val?.Contains(",") == true)
+                    if (val != null && (val.Contains(",") || val.Contains("\"")))
                     {
-                        val = "\"" + val + "\"";
+                        val = "\"" + val.Replace("\"", "\"\"") + "\"";
                     }
                     return val;
                 }
@@ -574,7 +602,7 @@ namespace Welnotec.Components
             CSVFile = FileReferenceService.Instance.GetFileDataWithPath(UserContextHolder.GetCurrent(), fileId);
             (CSVFile as FileDataWithReferencePath)?.ConvertToServerValue();
             stringData = string.Empty;
-            pageIndex = 0;
+            pageIndex = 1;
             SetLinesAndHeader();
             return GetSerializedRows(GetRows(1));
         }
@@ -584,7 +612,7 @@ namespace Welnotec.Components
             List<ValidationIssue> issues = new List<ValidationIssue>(base.GetRuntimeValidationIssues() ?? new ValidationIssue[] { });
 
             // Reports an issue when the file is missing or empty.
-            if (this.CSVFile == null || CSVFile.Contents.Length == 0)
+            if (this.CSVFile == null || CSVFile.Contents == null || CSVFile.Contents.Length == 0)
             {
                 string[] properties;
                 issues.Add(new ValidationIssue(this, GetRuntimeErrorMessage(out properties), properties));
