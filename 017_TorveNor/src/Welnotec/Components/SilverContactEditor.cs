@@ -33,7 +33,7 @@ namespace Welnotec.Components
                 {
                     return new DataDescription[]
                     {
-                        new DataDescription((QuameVex)typeof(string), dataName, false, false, true)
+                        new DataDescription((QuameVex)typeof(string), DataName, false, false, true)
                     };
                 }
                 return null;
