@@ -2347,7 +2347,8 @@ namespace Welnotec.Components
 				else if (type == typeof(DateTime) || type == typeof(DateTime?))
 				{
 					DateTimeFormat dateTimeFormat = col.IsDateTime ? col.DateTimeFormat : DateTimeFormat.ShortDateTime;
-					obj = DateTime.ParseExact(text, CultureHelper.GetDateTimeFormat(dateTimeFormat, this.CurrentCulture), null);
+					string format = (dateTimeFormat == DateTimeFormat.Other) ? col.CustomDateFormat : CultureHelper.GetDateTimeFormat(dateTimeFormat, this.CurrentCulture);
+					obj = DateTime.ParseExact(text, format, null);
 				}
 				else
 				{
