@@ -124,14 +124,13 @@ namespace Welnotec.Components
                     if (FileOutputType != OutputType.FileReference) //FileData comparisons
                     {
                         // DataName is compared with the pair names the client sends. In FileData
-                        // mode a missing pair causes newData to be dereferenced right after the
-                        // removal.
+                        // mode a missing pair removes this component's entry and adds nothing.
                         var newData = value.FirstOrDefault(t => t.Name == DataName);
                         if(newData == null)
                         {
-                            _serverFileDatas.RemoveAll(t => t.Item1 == ComponentId);
+                            _serverFileDatas?.RemoveAll(t => t.Item1 == ComponentId);
                         }
-                        var clientFileData = newData.OutputValue as FileData;
+                        var clientFileData = newData?.OutputValue as FileData;
                         // The first file from the client seeds the list. It also creates the list,
                         // which the setter above may never have done.
                         if ((_serverFileDatas == null || _serverFileDatas.Count == 0) && clientFileData != null)//if we don't have any server data and client provided data, set it
@@ -198,9 +197,9 @@ namespace Welnotec.Components
                 var f = FileReferenceService.Instance.GetFile(new SystemUserContext(), fileId).Data;
                 return f;
             }
-            // FirstOrDefault returns null when this component has no entry, and reading Item2 then
-            // throws. The fileId argument is ignored in FileData mode.
-            return _serverFileDatas.FirstOrDefault(t => t.Item1 == ComponentId).Item2;
+            // When this component has no entry, null is returned. The fileId argument is ignored
+            // in FileData mode.
+            return _serverFileDatas?.FirstOrDefault(t => t.Item1 == ComponentId)?.Item2;
         }
 
         public DataPair[] GetServerStateData()
