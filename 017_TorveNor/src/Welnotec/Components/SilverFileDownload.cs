@@ -228,9 +228,9 @@ namespace Welnotec.Components
             }
             set
             {
-                // ContainsKey is called with DataName, so a null DataName on a non-null dictionary
-                // throws here rather than being skipped.
-                if (value != null && value.ContainsKey(DataName))
+                // ContainsKey is called with DataName, so a null DataName is skipped before the
+                // lookup.
+                if (value != null && DataName != null && value.ContainsKey(DataName))
                 {
                     
                     object serverFileValue = value[this.DataName];
