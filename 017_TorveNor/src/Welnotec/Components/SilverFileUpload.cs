@@ -906,8 +906,9 @@ namespace Welnotec.Components
             List<ValidationIssue> output = new List<ValidationIssue>();
             var selectedFile = SelectedFile;
             // Size is in bytes and divided by 1024 with integer division, so a 10,751-byte file
-            // counts as 10 KB and passes a 10 KB limit. File references skip the size check.
-            if (this.OutputType != FileOutputType.FileReference
+            // counts as 10 KB and passes a 10 KB limit. File references are checked only when a
+            // max size is specified.
+            if (this.AllowSpecifyingMaxFileSize
                 && selectedFile != null
                 && selectedFile.Size / 1024 > this.MaxFileSize)
                 output.Add(new ValidationIssue(this, TranslationServiceHelper.GetMyTranslatedText("File size is greater than MaxFileSize", false),
