@@ -609,7 +609,7 @@ namespace Welnotec.Components
 							issues.Add(new ValidationIssue(this, "URL must be supplied", null, BreakLevel.Fatal, "URL"));
 						else
 						{
-							if (!isRelativeToBaseURL && !url.StartsWith("http://", StringComparison.Ordinal))
+							if (!isRelativeToBaseURL && !url.StartsWith("http://", StringComparison.Ordinal) && !url.StartsWith("https://", StringComparison.Ordinal))
 								issues.Add(new ValidationIssue(this, "Protocol must be included in absolute URLs (http://)", null, BreakLevel.Fatal, "URL"));
 							// URL is known to be non-empty here, so taking its first character
 							// cannot throw.
