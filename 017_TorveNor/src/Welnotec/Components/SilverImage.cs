@@ -260,8 +260,8 @@ namespace Welnotec.Components
 		public virtual void ConsumeData(IDictionary<string, object> data)
         {
             // Values of the wrong type for the current UseImageInfo mode are ignored and the
-            // previous image stays. A static image is republished from the designer-chosen
-            // imageInfo field, not from the temporary bytes loaded by Read.
+            // previous image stays. A static image is republished from the ImageInfo property,
+            // which falls back to the bytes loaded by Read when no image has been assigned.
             if (!StaticImage && !String.IsNullOrWhiteSpace(DataName) && data.ContainsKey(DataName))
             {
                 object v = data[DataName];
@@ -280,7 +280,7 @@ namespace Welnotec.Components
             }
             else if (StaticImage)
             {
-                this.SaveImageInfo(imageInfo);
+                this.SaveImageInfo(ImageInfo);
             }
         }
 
