@@ -438,9 +438,9 @@ namespace Welnotec.Components
             {
                 var oldValue = outcomePathName;
                 // The rename event fires only when ChangeProperty reports a change; for a blank
-                // value it passes the field as it stands after the change, not the blank value.
+                // value it passes the name the getter reports, not the blank value.
                 if (this.ChangeProperty(ref outcomePathName, value, "OutcomePathName"))
-                    this.OnOutComePathChanged(oldValue, string.IsNullOrWhiteSpace(value) ? outcomePathName : value);
+                    this.OnOutComePathChanged(oldValue, string.IsNullOrWhiteSpace(value) ? OutcomePathName : value);
             }
         }
 
