@@ -259,10 +259,11 @@ namespace Welnotec.Components
 
             if (items != null && items.Length != 0)
             {
-                // The element type is taken from the first item only. For example, if the first
-                // item is a string, a string[] is built, and Array.Copy throws if a later item is
-                // of another type. A null third element in first place throws here.
-                Array typed = Array.CreateInstance(items[0].GetType(), items.Length);
+                // The element type is the type shared by all non-null items. If the items differ
+                // in type, or nulls sit among value-type items, an object[] is built instead.
+                System.Type[] types = items.Where(i => i != null).Select(i => i.GetType()).Distinct().ToArray();
+                System.Type elementType = types.Length == 1 && (!types[0].IsValueType || items.All(i => i != null)) ? types[0] : typeof(object);
+                Array typed = Array.CreateInstance(elementType, items.Length);
                 Array.Copy(items, typed, items.Length);
                 return typed;
             }
