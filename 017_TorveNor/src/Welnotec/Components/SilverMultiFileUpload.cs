@@ -1028,12 +1028,16 @@ namespace Welnotec.Components
             Tuple<string, string, object> fileInfo = FilesInfo.FirstOrDefault(t => t.Item1 == fileId);
             if (fileInfo != null)
             {
-                // In FileData mode a FileDataWithReferencePath entry is still FileData, but its
-                // Contents may be null, and then null is returned. In FileReference mode the file
-                // is opened from disk by id, and the caller owns the stream.
-                if (this.MultiOutputType == MultiFileOutputType.FileData)
+                // In FileData mode a FileDataWithReferencePath entry first loads its contents
+                // through ConvertToServerValue. A FileReference entry, in either mode, is opened
+                // from disk by id, and the caller owns the stream.
+                if (this.MultiOutputType == MultiFileOutputType.FileData && !(fileInfo.Item3 is FileReference))
                 {
                     FileData fileData = fileInfo.Item3 as FileData;
+                    if (fileInfo.Item3 is FileDataWithReferencePath)
+                    {
+                        fileData = (fileInfo.Item3 as FileDataWithReferencePath).ConvertToServerValue() as FileData;
+                    }
                     if (fileData?.Contents != null)
                     {
                         return new System.IO.MemoryStream(fileData.Contents);
