@@ -365,10 +365,9 @@ namespace Welnotec.Components
                 object value = 0;
                 string stringValue = Convert.ToString(this.ValueObject);
 
-                // Only the stored field is read here, not ScaleType, so a stored Custom type
-                // yields the raw string even while ShowScale is off and the ScaleType property
-                // reports Default.
-                if (this.scaleType == SliderScaleType.Custom)
+                // The ScaleType property is read here, so a stored Custom type yields a number
+                // while ShowScale is off and the ScaleType property reports Default.
+                if (this.ScaleType == SliderScaleType.Custom)
                 {
                     value = stringValue;
                 }
@@ -483,9 +482,9 @@ namespace Welnotec.Components
 
             if (serverStateData.ContainsKey(ScaleTextKey))
             {
-                // Restored labels go into the designer-side ScaleTexts, not into the runtime list
-                // used by GetServerStateData.
-                this.ScaleTexts = serverStateData[ScaleTextKey] as string[];
+                // Restored labels go into the runtime list used by GetServerStateData, not into
+                // the designer-side ScaleTexts.
+                this.sliderScaleTexts = (serverStateData[ScaleTextKey] as string[] ?? new string[0]).ToList();
             }
         }
 
@@ -555,7 +554,7 @@ namespace Welnotec.Components
                     // A null labels entry keeps the current list.
                     if (texts != null)
                     {
-                        string[] converted = texts as string[];
+                        string[] converted = (texts as IEnumerable<string>)?.ToArray() ?? new string[0];
                         this.sliderScaleTexts = converted.ToList();
                     }
                 }
