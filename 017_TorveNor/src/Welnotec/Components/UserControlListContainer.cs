@@ -102,7 +102,7 @@ namespace Welnotec.Components
         {
             get
             {
-                return Array.ConvertAll((this.Children).ToArray() ?? new RuntimeChildrenProviderChildInfo[0],
+                return Array.ConvertAll((this.Children)?.ToArray() ?? new RuntimeChildrenProviderChildInfo[0],
                     item => (UserControlListContainerChildInfo)item);
             }
             set
