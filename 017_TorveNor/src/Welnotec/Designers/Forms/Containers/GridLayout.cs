@@ -693,10 +693,10 @@ namespace Welnotec.Designers.Forms.Containers
 				}
 			}
 
-			// new Guid() yields the empty Guid, so every converted column gets the same Id.
+			// Each converted column gets its own new Id.
 			layout.Columns = silverGrid.Columns.Select(col => new GridLayoutColumn
 			{
-				Id = new Guid(),
+				Id = Guid.NewGuid(),
 				LayoutType = col.LayoutType,
 				MaxSize = col.MaxSize,
 				MinSize = col.MinSize,
@@ -720,7 +720,7 @@ namespace Welnotec.Designers.Forms.Containers
 
 			layout.Rows = silverGrid.Rows.Select(row => new GridLayoutRow
 			{
-				Id = new Guid(),
+				Id = Guid.NewGuid(),
 				LayoutType = row.LayoutType,
 				MaxSize = row.MaxSize,
 				MinSize = row.MinSize,
