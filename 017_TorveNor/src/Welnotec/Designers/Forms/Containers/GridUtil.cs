@@ -120,8 +120,8 @@ namespace Welnotec.Designers.Forms.Containers
         }
 
         /// <summary>
-        /// Marks a cell with 1 when it is occupied and leaves it 0 when free. Only the child's
-        /// first row and first column are marked, not the inner cells of a multi-cell span.
+        /// Marks a cell with 1 when it is occupied and leaves it 0 when free. Every cell of the
+        /// child's span is marked, including the inner cells of a multi-cell span.
         /// Children must already lie inside the grid, which the Ensure methods guarantee; otherwise
         /// the indexing throws.
         /// </summary>
@@ -136,7 +136,10 @@ namespace Welnotec.Designers.Forms.Containers
                 cellsMap[child.Row, child.Column] = 1;
                 for (int j = 1; j < child.RowSpan; j++)
                 {
-                    cellsMap[child.Row + j, child.Column] = 1;
+                    for (int k = 0; k < child.ColumnSpan; k++)
+                    {
+                        cellsMap[child.Row + j, child.Column + k] = 1;
+                    }
                 }
                 for (int j = 1; j < child.ColumnSpan; j++)
                 {
