@@ -104,9 +104,8 @@ namespace ZenreLia.ServicesClients.Generators
         private void ExcludeTypes(CodeCompileUnit codeUnit)
         {
             System.Collections.Generic.HashSet<string> knownTypes = new System.Collections.Generic.HashSet<string>(this.KnownTypes ?? new string[0]);
-            // With no known types nothing is removed here and BeforeGenerate is never raised
-            // either.
-            if (knownTypes.Count == 0)
+            // With no known types and no BeforeGenerate handler nothing is removed here.
+            if (knownTypes.Count == 0 && this.BeforeGenerate == null)
                 return;
 
             for (int i = 0; i < codeUnit.Namespaces.Count;)
