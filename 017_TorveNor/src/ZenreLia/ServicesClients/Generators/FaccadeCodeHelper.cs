@@ -220,7 +220,7 @@ namespace ZenreLia.ServicesClients.Generators {
 				// Array rank of any size becomes a single "[]", so multi-dimensional arrays come
 				// out as one-dimensional.
 				baseType = codeTypeReference.TypeArguments[0].BaseType+ "?";
-				if(codeTypeReference.TypeArguments[0].ArrayRank >= 1) {
+				if(codeTypeReference.ArrayRank >= 1) {
 					baseType += "[]";
 				}
 			}
@@ -233,6 +233,9 @@ namespace ZenreLia.ServicesClients.Generators {
 					typeArgsStrings.Add(GetTypeName(typeArg));
 				}
 				baseType += "<" + string.Join(",", typeArgsStrings.ToArray()) + ">";
+				if(codeTypeReference.ArrayRank >= 1) {
+					baseType += "[]";
+				}
 			}
 			else {
 				baseType = codeTypeReference.BaseType;
