@@ -80,7 +80,7 @@ namespace ZenreLia.ServicesClients.Utilities
                 if (knownTypes.Length == 1 && !String.IsNullOrEmpty(knownTypes[0].MethodName))
                 {
                     //take knwon types from methodname
-                    MethodInfo mi = type.GetMethod(knownTypes[0].MethodName);
+                    MethodInfo mi = type.GetMethod(knownTypes[0].MethodName, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
                     if (mi != null && mi.IsStatic)
                     {
                         // The method is invoked with no arguments; a method needing parameters
