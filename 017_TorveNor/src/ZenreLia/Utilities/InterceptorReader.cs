@@ -317,7 +317,7 @@ namespace ZenreLia.Utilities
 
         public override void ReadStartElement(System.Xml.XmlDictionaryString localName, System.Xml.XmlDictionaryString namespaceUri)
         {
-            realReader.ReadFullStartElement(localName, namespaceUri);
+            realReader.ReadStartElement(localName, namespaceUri);
         }
 
         public override bool IsStartElement(System.Xml.XmlDictionaryString localName, System.Xml.XmlDictionaryString namespaceUri)
@@ -700,7 +700,12 @@ namespace ZenreLia.Utilities
 
         public override int ReadArray(XmlDictionaryString localName, XmlDictionaryString namespaceUri, DateTime[] array, int offset, int count)
         {
-            return realReader.ReadArray(localName, namespaceUri, array, offset, count);
+            int read = realReader.ReadArray(localName, namespaceUri, array, offset, count);
+            for (int i = offset; i < offset + read; i++)
+            {
+                array[i] = TranslateDate(array[i]);
+            }
+            return read;
         }
 
         public override Guid[] ReadGuidArray(string localName, string namespaceUri)
