@@ -57,13 +57,13 @@ namespace TorveNor{
 
          #region Entity Actions
         /// <summary>
-        /// Offers the resolve action only while an upgrade issue is recorded; once the issue text
-        /// is empty or null there are no actions and null is returned.
+        /// Offers the resolve action only while an upgrade issue is recorded and not yet resolved;
+        /// otherwise there are no actions and null is returned.
         /// </summary>
         public ServiceLayer.Actions.BaseActionType[] GetEntityActions(AbstractUserContext userContext,
             EntityActionType[] types)
         {
-            if (!String.IsNullOrEmpty(UpgradeIssue))
+            if (!String.IsNullOrEmpty(UpgradeIssue) && String.IsNullOrEmpty(ResolvedBy))
             {
                 return new BaseActionType[]{
                     new GetStringAction("Resolve Issue", "Resolve database migration issue", ResolveUpgradeIssue, "Clear System Issue", "Explain Migration and Confirm Scheduled Jobs Configured", null, GetTextType.LongText)
@@ -80,9 +80,9 @@ namespace TorveNor{
             ORM<ZenriViaStorage> orm = new ORM<ZenriViaStorage>();
             var storedVersionInfo = orm.Fetch(entityID);
 
-            // Keeps the original issue text after the answer and marker, so the issue stays
-            // non-empty and the resolve action stays available. Example: answer "done" on issue
-            // "X" gives "done RESOLVED: X".
+            // Keeps the original issue text after the answer and marker; ResolvedBy, set below,
+            // marks the issue resolved. Example: answer "done" on issue "X" gives
+            // "done RESOLVED: X".
             storedVersionInfo.UpgradeIssue = $"{answer} RESOLVED: {storedVersionInfo.UpgradeIssue}";
             storedVersionInfo.ResolvedBy = TorveNor.ServiceLayer.Utilities.UserContextHolder.GetCurrent().GetCurrentUserString();
             storedVersionInfo.ResolvedOn = DateTime.Now;
