@@ -42,9 +42,9 @@ namespace TorveNor
             FileInfo zipFile = zipFileInfo;
 
             ZipOutputStream s = null;
-            // Temp folder name combines a temp file name with the current tick count; tick suffix
+            // Temp folder name combines a random name with the current tick count; tick suffix
             // keeps two calls in the same process apart.
-            string tempDirectory = Path.Combine(Path.GetTempPath(), string.Format("{0}{1}", Path.GetTempFileName(), DateTime.Now.Ticks));
+            string tempDirectory = Path.Combine(Path.GetTempPath(), string.Format("{0}{1}", Path.GetRandomFileName(), DateTime.Now.Ticks));
             if (Directory.Exists(tempDirectory))
             {
                 // Non-recursive delete; this only succeeds if the stale folder is empty.
@@ -309,10 +309,9 @@ namespace TorveNor
 
                     foreach (FileData fileData in filesToAdd)
                     {
-                        // Appended entries get no AESKeySize, so with a password they use classic
-                        // encryption even when aesKeySize is set. A name already present yields a
-                        // duplicate entry.
-                        zipOutputStream.PutNextEntry(new ZipEntry(fileData.FileName));
+                        // Appended entries use the same AES setting as copied entries. A name
+                        // already present yields a duplicate entry.
+                        zipOutputStream.PutNextEntry(new ZipEntry(fileData.FileName) { AESKeySize = aesKeySize });
                         zipOutputStream.Write(fileData.Contents, 0, fileData.Contents.Length);
                     }
                 }
