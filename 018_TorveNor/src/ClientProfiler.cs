@@ -48,13 +48,13 @@ namespace TorveNor
             if (!ClientsProfiler.Enabled)
                 return;
 
-            // The lookups here and in CallingApi and Done read calls outside syncObj while other
+            // The lookups here and in CallingApi and Done read calls under syncObj while other
             // threads may add or remove entries.
-            if (!calls.ContainsKey(callId))
+            CallInfo call = FindCall(callId);
+            if (call == null)
                 log.LogError(null, "call id '" + callId + "' doesn't exists");
             else
             {
-                CallInfo call = calls[callId];
                 call.OpeningChannel();
                 lock (syncObj)
                 {
@@ -69,21 +69,22 @@ namespace TorveNor
             if (!ClientsProfiler.Enabled)
                 return;
 
-            if (!calls.ContainsKey(callId))
+            CallInfo call = FindCall(callId);
+            if (call == null)
                 log.LogError(null, "call id '" + callId + "' doesn't exists");
             else
-                calls[callId].CallingApi();
+                call.CallingApi();
         }
         public static void Done(string callId)
         {
             if (!ClientsProfiler.Enabled)
                 return;
 
-            if (!calls.ContainsKey(callId))
+            CallInfo call = FindCall(callId);
+            if (call == null)
                 log.LogError(null, "call id '" + callId + "' doesn't exists");
             else
             {
-                CallInfo call = calls[callId];
                 call.Done();
                 lock (syncObj)
                 {
@@ -93,6 +94,16 @@ namespace TorveNor
                     pendings.Remove(call);
                 }
             }
+        }
+
+        private static CallInfo FindCall(string callId)
+        {
+            CallInfo call;
+            lock (syncObj)
+            {
+                calls.TryGetValue(callId, out call);
+            }
+            return call;
         }
 
         /// <summary>
