@@ -49,6 +49,9 @@ namespace TorveNor.Design.ConfigurationStorage.Converters
             if (realConverter == null)
                 realConverter = WritableTypeConverterFactory.Instance.GetConverter(typeof(T));
 
+            if (data == null)
+                return null;
+
             return realConverter.GetJsonString(data, graph);
         }
 
@@ -56,6 +59,9 @@ namespace TorveNor.Design.ConfigurationStorage.Converters
         {
             if (realConverter == null)
                 realConverter = WritableTypeConverterFactory.Instance.GetConverter(typeof(T));
+
+            if (data == null)
+                return null;
 
             return realConverter.GetValueFromJson(data, graph, targetType);
         }
