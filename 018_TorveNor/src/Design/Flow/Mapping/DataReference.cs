@@ -27,7 +27,7 @@ namespace TorveNor.Design.Flow.Mapping
 
         public override object GetValue()
         {
-            return value;
+            return value == NULL_OBJ ? null : value;
         }
 
         /// <summary>
@@ -47,8 +47,8 @@ namespace TorveNor.Design.Flow.Mapping
             this.dataTypeInfo = dataTypeInfo;
             this.stepInputData = stepInputData;
             this.dataName = dataName;
-            // A null mapping value is replaced by a shared sentinel, so GetValue returns null only
-            // for an instance built by the default constructor.
+            // A null mapping value is replaced by a shared sentinel, which GetValue maps back
+            // to null.
             if (mappingValue == null)
                 this.value = NULL_OBJ;
             else
