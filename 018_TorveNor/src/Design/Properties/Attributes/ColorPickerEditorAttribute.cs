@@ -32,8 +32,8 @@ namespace TorveNor.Design.Properties.Attributes
         {
             Dictionary<string, object> result = new Dictionary<string, object>();
             result[UseHexStringKey] = useHexString;
-            // Always sends true here, whatever pickOnlySolidColor holds.
-            result[PickOnlySolidColorKey] = true;
+            // Sends the value held in pickOnlySolidColor.
+            result[PickOnlySolidColorKey] = pickOnlySolidColor;
             return result;
         }
     }
