@@ -42,8 +42,8 @@ namespace TorveNor.Design.Properties
 		/// <exception cref="System.ArgumentNullException">name</exception>
 		internal ContextNode(string name, int index)
 		{
-			// Every node must have a name, so an empty name throws just like null.
-			if (string.IsNullOrEmpty(name)) throw new ArgumentNullException("name");
+			// Every node must have a name; an empty name is allowed for default nodes.
+			if (name == null) throw new ArgumentNullException("name");
 
 			Name = name;
 			Index = index;
