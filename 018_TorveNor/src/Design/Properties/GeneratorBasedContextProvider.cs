@@ -956,9 +956,9 @@ namespace TorveNor.Design.Properties
         public IContextProvider AddValueAndCreateContext(string[] path, string itemType)
         {
             IPropertyGenerator gen = FindProperty(path);
-            // The add here is not pushed as a command, unlike AddValue, so Cancel does not remove
-            // this item.
+            // As with AddValue, the add is pushed as a command, so Cancel removes this item.
             int index = gen.AddListValue(itemType);
+            PushCommand(new AddValueCommand(this, path, index));
             return gen.CreateListItemContext(this, index);
         }
 
@@ -1076,6 +1076,19 @@ namespace TorveNor.Design.Properties
         private string urlToExternalHelp;
         private string linkName;
         private bool isEmpty;
+        private bool deserializing;
+
+        [OnDeserializing]
+        private void OnDeserializing(StreamingContext context)
+        {
+            deserializing = true;
+        }
+
+        [OnDeserialized]
+        private void OnDeserialized(StreamingContext context)
+        {
+            deserializing = false;
+        }
 
         /// <summary>
         /// Checks if the object has been changed since instantiated
@@ -1099,7 +1112,7 @@ namespace TorveNor.Design.Properties
                 shortHelp = value;
                 // Setting any text property, even to null, clears IsEmpty, because it tracks
                 // assignment rather than content.
-                IsEmpty = false;
+                if(!deserializing) IsEmpty = false;
             }
         }
 
@@ -1113,7 +1126,7 @@ namespace TorveNor.Design.Properties
             set
             {
                 longHelp = value;
-                IsEmpty = false;
+                if(!deserializing) IsEmpty = false;
             }
         }
 
@@ -1127,7 +1140,7 @@ namespace TorveNor.Design.Properties
             set
             {
                 urlToExternalHelp = value;
-                IsEmpty = false;
+                if(!deserializing) IsEmpty = false;
             }
         }
 
@@ -1141,7 +1154,7 @@ namespace TorveNor.Design.Properties
             set
             {
                 linkName = value;
-                IsEmpty = false;
+                if(!deserializing) IsEmpty = false;
             }
         }
     }
