@@ -140,6 +140,7 @@ namespace TorveNor.Design.Properties.Internal
 			var listType = ArrayUtilities.GetListElementType(list.GetType());
 			// The new item is created from the element type, not as a list.
 			var instance = DataUtilities.CreateInstance(new QuameVex(data.Type),false);
+			ShiftListContexts(index, 1);
 			
 			// Arrays have a fixed size, so a new array with the item inserted replaces the value.
 			if (list.GetType().IsArray)
@@ -162,6 +163,14 @@ namespace TorveNor.Design.Properties.Internal
         {
             IList list = CheckListProperty();
             Type listType = ArrayUtilities.GetListElementType(list.GetType());
+
+            IContextProvider removed;
+            if (childListContexts.TryGetValue(index, out removed))
+            {
+                removed.AfterEditComplete -= OnChildProviderEditCompleted;
+                childListContexts.Remove(index);
+            }
+            ShiftListContexts(index + 1, -1);
 
             // Arrays are rebuilt one element shorter: removing index 1 from [a,b,c] copies a, then
             // c, giving [a,c].
@@ -195,6 +204,7 @@ namespace TorveNor.Design.Properties.Internal
             object tmp = list[index];
             list[index] = list[index - 1];
             list[index - 1] = tmp;
+            SwapListContexts(index, index - 1);
             Value = list;
 
             return index - 1;
@@ -211,6 +221,7 @@ namespace TorveNor.Design.Properties.Internal
             object tmp = list[index];
             list[index] = list[index + 1];
             list[index + 1] = tmp;
+            SwapListContexts(index, index + 1);
             Value = list;
 
             return index + 1;
@@ -268,6 +279,27 @@ namespace TorveNor.Design.Properties.Internal
                 throw new InvalidOperationException("Property is not a list.");
 
             return list;
+        }
+
+        private void ShiftListContexts(int from, int delta)
+        {
+            var shifted = new Dictionary<int, IContextProvider>();
+            foreach (KeyValuePair<int, IContextProvider> kvp in childListContexts)
+                shifted[kvp.Key >= from ? kvp.Key + delta : kvp.Key] = kvp.Value;
+            childListContexts = shifted;
+        }
+
+        private void SwapListContexts(int a, int b)
+        {
+            IContextProvider ca, cb;
+            bool hasA = childListContexts.TryGetValue(a, out ca);
+            bool hasB = childListContexts.TryGetValue(b, out cb);
+            childListContexts.Remove(a);
+            childListContexts.Remove(b);
+            if (hasA)
+                childListContexts[b] = ca;
+            if (hasB)
+                childListContexts[a] = cb;
         }
 
         #region IPropertyGenerator Members
