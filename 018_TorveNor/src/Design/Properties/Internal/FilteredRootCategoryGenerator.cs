@@ -159,7 +159,7 @@ namespace TorveNor.Design.Properties.Internal
 
                 // Reaching here means the node was not in the tree; that is only consistent when
                 // the filter would have rejected it.
-                if (filter(provider, args.Path))
+                if (filterOnlyPropertyNodes ? filter(provider, args.Path) : Enumerable.Range(1, args.Path.Length).All(i => filter(provider, args.Path.Take(i).ToArray())))
                     throw new InvalidOperationException("Error in filtered context provider's internal structure.");
 
                 return;
@@ -185,8 +185,8 @@ namespace TorveNor.Design.Properties.Internal
             if (args == null || args.EventType != ContextProviderEventType.Add || args.Node == null)
                 return;
 
-            // The filter is applied to every added node regardless of filterOnlyPropertyNodes.
-            if (!filter(this.provider, args.Path))
+            // With filterOnlyPropertyNodes the filter is applied to added properties only.
+            if ((!filterOnlyPropertyNodes || args.Node is ContextPropertyNode) && !filter(this.provider, args.Path))
                 return;
 
             if (args.Node is ContextPropertyNode)
