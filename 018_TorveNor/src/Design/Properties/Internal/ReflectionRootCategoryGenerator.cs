@@ -36,7 +36,7 @@ namespace TorveNor.Design.Properties.Internal
         private void OnTargetObjectPropertyChanged(object sender, PropertyChangedEventArgs args)
         {
             if (sender != null && this.provider != null && object.ReferenceEquals(sender, this.provider.Target) && this.accessorsByName != null &&
-                this.accessorsByName.ContainsKey(args.PropertyName))
+                args.PropertyName != null && this.accessorsByName.ContainsKey(args.PropertyName))
             {
                 AccessorKey key = this.accessorsByName[args.PropertyName];
                 IPropertyGenerator property = this.Navigate(key.Path, false) as IPropertyGenerator;
