@@ -37,7 +37,7 @@ namespace TorveNor.Design.Properties
             if (target == null || DependsOn == null || DependsOn.Length != 1)
                 return true;
 
-            MemberInfo[] members = target.GetType().FindMembers(MemberTypes.Property,
+            MemberInfo[] members = target.GetType().FindMembers(MemberTypes.Property | MemberTypes.Field,
                                                                 BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance,
                                                                 delegate(MemberInfo m, Object c) { 
                                                                     return (m.Name == (string)c) && ((m is PropertyInfo) || (m is FieldInfo)); }, 
