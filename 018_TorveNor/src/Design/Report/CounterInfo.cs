@@ -96,10 +96,11 @@ namespace TorveNor.Design.Report
     public bool HasLabelWidth => this.labelBehavior == CounterChartLabelBehavior.Wrap || this.labelBehavior == CounterChartLabelBehavior.Clip;
 
     /// <summary>
-    /// Unlike the other properties here, it has no DataMember, so DataContract serialization does
-    /// not carry it.
+    /// Like the other properties here, it has a DataMember, so DataContract serialization carries
+    /// it.
     /// </summary>
     [PropertyClassification(20, "Label Max Width", new string[] {"Behavior"})]
+    [DataMember]
     [WritableValue]
     [PropertyHiddenByValue("HasLabelWidth", true, false)]
     public double LabelWidth
