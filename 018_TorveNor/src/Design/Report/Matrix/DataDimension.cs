@@ -19,8 +19,8 @@ namespace TorveNor.Design.Report.Matrix
 		private string name = null;
 		private DataDimension dataParent = null;
         /// <summary>
-        /// fullPath and level are cached on first use and are never reset. Changing Name or Parent
-        /// afterwards leaves stale values, which also changes Equals and hashing.
+        /// fullPath and level are cached on first use and are reset when Name or Parent changes.
+        /// Changing Name or Parent afterwards also changes Equals and hashing.
         /// </summary>
         private string fullPath = null;
         private List<DataDimension> children = null;
@@ -93,6 +93,7 @@ namespace TorveNor.Design.Report.Matrix
 			    if (name != value)
 			    {
 			        name = value;
+			        ResetCachedPath();
 			        OnPropertyChanged("Name");
 			    }
 			}
@@ -107,6 +108,7 @@ namespace TorveNor.Design.Report.Matrix
 			    if (dataParent == value) return;
 
 			    dataParent = value;
+			    ResetCachedPath();
 			    OnPropertyChanged("Parent");
 			}
 		}
@@ -261,6 +263,17 @@ namespace TorveNor.Design.Report.Matrix
 			}
 			return l;
 		}
+
+        private void ResetCachedPath()
+        {
+            fullPath = null;
+            level = null;
+            if (children != null)
+            {
+                foreach (var child in children)
+                    child.ResetCachedPath();
+            }
+        }
 
         public event PropertyChangedEventHandler PropertyChanged;
 
