@@ -113,8 +113,8 @@ namespace TorveNor.Design.Report.SubcalcFields
                 OnPropertyChanged("TypeOfCalc");
                 OnPropertyChanged("AvailableFields");
                 // Only Count can use a non-numeric field. For any other aggregation FieldName is
-                // cleared, which also changes the default OutputName.
-                if (typeOfCalc != CalculationType.Count && IsNumeric(dataType) == false)
+                // cleared when its type is known to be non-numeric, which also changes the default OutputName.
+                if (typeOfCalc != CalculationType.Count && dataType != null && IsNumeric(dataType) == false)
                     FieldName = null;
                 // Raised after FieldName may change, so the derived name shows the cleared field.
                 OnPropertyChanged("OutputName");
