@@ -35,10 +35,10 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
                     // while Buffer.Length equals Length.
                     writer.Write(dataPacket.Buffer);
 	                    
-                    // GetBuffer returns the stream's internal array, which can be longer than the
-                    // bytes written. Zero-filled tail bytes are read back as a zero type and
-                    // treated as the end of the stream.
-                    return ms.GetBuffer();
+                    // ToArray copies only the bytes written, so no zero-filled tail follows the
+                    // frame. Such tail bytes would be read back as a zero type and treated as the
+                    // end of the stream.
+                    return ms.ToArray();
                 }
             }
         }
