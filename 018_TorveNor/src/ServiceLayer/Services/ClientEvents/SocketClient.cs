@@ -34,6 +34,11 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
         protected readonly Queue<DataPacket> receiveQueue = new Queue<DataPacket>();
 
         /// <summary>
+        /// Bytes of a frame that was cut short by the previous received buffer.
+        /// </summary>
+        byte[] pendingBytes;
+
+        /// <summary>
         /// The timer starts disarmed. Send arms it with a one-shot due time.
         /// </summary>
         public SocketClient() =>
@@ -115,6 +120,14 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
             
             lock (receiveQueue)
             {
+                if (pendingBytes != null)
+                {
+                    byte[] combined = new byte[pendingBytes.Length + buffer.Length];
+                    System.Buffer.BlockCopy(pendingBytes, 0, combined, 0, pendingBytes.Length);
+                    System.Buffer.BlockCopy(buffer, 0, combined, pendingBytes.Length, buffer.Length);
+                    buffer = combined;
+                    pendingBytes = null;
+                }
                 DataPacket packet = null;
                 using (MemoryStream streamBytes = new MemoryStream(buffer))
                 {
@@ -125,6 +138,7 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
                         {
                             try
                             {
+                                long frameStart = streamBytes.Position;
                                 Int16 messageType = streamReader.ReadInt16();
                                 // A zero type marks padding, such as the zero tail left by
                                 // GetBuffer, so parsing stops.
@@ -136,11 +150,14 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
                                 }
                                 MessageTypes pt = (MessageTypes) messageType;
                                 int length = streamReader.ReadInt32();
-                                // A frame truncated by this buffer is dropped here, not kept for
-                                // the next call.
+                                // A frame truncated by this buffer is kept here for the next
+                                // call.
                                 if (length > streamBytes.Length - streamBytes.Position)
                                 {
                                     // The declared length runs past the received data.
+                                    pendingBytes = new byte[(int)(streamBytes.Length - frameStart)];
+                                    Array.Copy(buffer, (int)frameStart, pendingBytes, 0, pendingBytes.Length);
+                                    packet = null;
                                     break;
                                 }
                                 packet = new DataPacket(pt, length);
