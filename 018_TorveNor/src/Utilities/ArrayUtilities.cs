@@ -129,14 +129,12 @@ namespace TorveNor.Utilities
         }
 
         /// <summary>
-        /// Caches the array type made for each element type. The unlocked check is a fast path; the
-        /// second check under the lock stops two threads from adding the same key, which
-        /// Dictionary.Add would reject with an exception.
+        /// Caches the array type made for each element type. The check and the add both run under
+        /// the lock, since Dictionary is not safe for a read during a concurrent write, and so the
+        /// same key is never added twice, which Dictionary.Add would reject.
         /// </summary>
         public static Type GetArrayTypeFromType(Type type)
         {
-            if (types.ContainsKey(type))
-                return types[type];
             lock (types)
             {
                 if (types.ContainsKey(type))
@@ -173,6 +171,8 @@ namespace TorveNor.Utilities
         {
             if (array1 == null && array2 == null) // Obviously need to check this condition.
                 return true;
+            else if (array1 == null || array2 == null)
+                return false;
             else if (array1.Length != array2.Length)
                 return false;
 
@@ -340,7 +340,7 @@ namespace TorveNor.Utilities
         /// </summary>
         public static Boolean AreArraysEqualWithSorting(Array a, Array b, Boolean sort, Boolean checkArrayContent = false)
         {
-            if ((a == null && b != null) || (a != null && b == null))
+            if ((a == null && b != null && b.Length != 0) || (a != null && b == null && a.Length != 0))
                 return false;
             else if (a == null && (b == null || b.Length == 0))
                 return true;
