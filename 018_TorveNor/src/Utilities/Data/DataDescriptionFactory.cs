@@ -71,7 +71,7 @@ namespace TorveNor.Utilities.Data
             if( factory == null) throw new ArgumentNullException("factory");
 
             // Not strictly needed... but not unreasonable to have a default behavior of adding the factory.
-            if (CreateFactory(type, isArray).GetType() == factory.GetType()) return;
+            if (CreateFactory(type, isArray)?.GetType() == factory.GetType()) return;
 
             // Add the type override.
             factoryOverrides[GetTypeOverrideKey(type, isArray)] = factory;
@@ -155,7 +155,7 @@ namespace TorveNor.Utilities.Data
             else
             {
                 // Since we've determined whether it's an array and whether or not it's nullable, we can check the factory dictionaries to get the factory
-                if (makeNullable)
+                if (makeNullable && type.IsValueType)
                 {
                     // The Nullable wrapper is built before the name lookup so the resolved type
                     // reflects nullability. The nullable cache is therefore keyed by the wrapped
@@ -170,7 +170,7 @@ namespace TorveNor.Utilities.Data
             factory = CreateFactory(definedType, isArray, target is DynamicObject, type);
 
             // We don't want to cache the factories for dynamic types, as they are all unique
-            if (!(target is DynamicObject))
+            if (!(target is DynamicObject) && type != typeof(DynamicObject))
             {
                 if (makeNullable)
                 {
