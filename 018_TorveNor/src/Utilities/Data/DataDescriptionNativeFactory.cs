@@ -103,7 +103,7 @@ namespace TorveNor.Utilities.Data
         }
 
         /// <summary>
-        /// Shared by all instances and filled without locking, unlike the synchronized cachedTypes.
+        /// Shared by all instances; reads and writes lock on the dictionary itself.
         /// </summary>
         private static Dictionary<Type, bool> writableMembersCache = new Dictionary<Type, bool>();
 
@@ -112,8 +112,11 @@ namespace TorveNor.Utilities.Data
             if (dataType == null)
                 return false;
 
-            if (writableMembersCache.ContainsKey(dataType))
-                return writableMembersCache[dataType];
+            lock (writableMembersCache)
+            {
+                if (writableMembersCache.ContainsKey(dataType))
+                    return writableMembersCache[dataType];
+            }
 
             // Breadth-first search over member types; the visited list stops cycles where a type
             // refers back to itself.
@@ -151,7 +154,8 @@ namespace TorveNor.Utilities.Data
             }
 
             // Both true and false results are cached, so each root type is searched only once.
-            writableMembersCache[dataType] = found;
+            lock (writableMembersCache)
+                writableMembersCache[dataType] = found;
 
             return found;
         }
@@ -164,7 +168,7 @@ namespace TorveNor.Utilities.Data
             if (accessor == null && source != null && source.GetType().IsNullable() && DataUtilities.GetDataMemberAccessor(type, "Value") != null)
             {
                 source = DataUtilities.GetValue(source, "Value", throwError: false);
-                accessor = DataUtilities.GetDataMemberAccessor(type, member);
+                accessor = DataUtilities.GetDataMemberAccessor(type.GetInnerType(), member);
             }
 
             if (accessor == null)
