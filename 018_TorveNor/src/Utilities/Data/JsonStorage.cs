@@ -180,7 +180,7 @@ namespace TorveNor.Utilities.Data
                 }
                 else return null;
             }
-            else if(this.TopJsonObject.V.ContainsKey(name)) return this.TopJsonObject.V[name];
+            else if(this.TopJsonObject != null && this.TopJsonObject.V.ContainsKey(name)) return this.TopJsonObject.V[name];
             else return null;            
         }
 
@@ -202,7 +202,7 @@ namespace TorveNor.Utilities.Data
                 }
                 return (jsonObject != null && jsonObject.V.ContainsKey(name));                
             }
-            else return this.TopJsonObject.V.ContainsKey(name);
+            else return this.TopJsonObject != null && this.TopJsonObject.V.ContainsKey(name);
         }
 
         /// <summary>
