@@ -228,7 +228,7 @@ namespace TorveNor.Utilities.Data
         }
 
         /// <summary>
-        /// Used only to prepare text for field listing and renaming, so dropping these entities
+        /// Used only to prepare text for field listing, so dropping these entities
         /// loses text that is never written back as content.
         /// </summary>
         private static string CleanupStringForDataFields(string input)
@@ -284,23 +284,22 @@ namespace TorveNor.Utilities.Data
             if (String.IsNullOrEmpty(rawInputString))
                 return rawInputString;
 
-            using (TextReader tr = new StringReader(StringUtils.ReplaceHtmlEntities(CleanupStringForDataFields(rawInputString))))
+            using (TextReader tr = new StringReader(StringUtils.ReplaceHtmlEntities(rawInputString.SetupXElementText())))
             {
                 XElement root = null;
                 try { root = XElement.Load(tr); }
                 catch { root = XElement.Parse("<body/>"); }
 
-                // Matches every field whose name starts with oldName, so renaming "a" also changes
-                // "ab".
-                IEnumerable<XElement> xElements = from xe in root.Descendants("input")
-                                                  where xe.Attribute("name") != null && xe.Attribute("name").Value != null && xe.Attribute("name").Value.StartsWith(oldName)
-                                                  select xe;
+                // Matches the field named oldName and fields whose path starts with oldName
+                // followed by ".", so renaming "a" changes "a.b" but not "ab".
+                IEnumerable<XElement> xElements = (from xe in root.Descendants("input")
+                                                  where xe.Attribute("name") != null && xe.Attribute("name").Value != null && (xe.Attribute("name").Value == oldName || xe.Attribute("name").Value.StartsWith(oldName + "."))
+                                                  select xe).ToList();
 
                 foreach (XElement xe in xElements)
                 {
-                    // Replace changes every occurrence of oldName inside the name, not only the
-                    // prefix; "a.a" renamed from "a" to "b" becomes "b.b".
-                    xe.Attribute("name").Value = xe.Attribute("name").Value.Replace(oldName, newName);
+                    // Only the leading oldName is replaced; "a.a" renamed from "a" to "b" becomes "b.a".
+                    xe.Attribute("name").Value = newName + xe.Attribute("name").Value.Substring(oldName.Length);
                 }
                 return root.ToString(SaveOptions.DisableFormatting).FinalizeXElementText();
             }
