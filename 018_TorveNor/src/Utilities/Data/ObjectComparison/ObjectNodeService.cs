@@ -49,8 +49,7 @@ namespace TorveNor.Utilities.Data.ObjectComparison
             }
             else
             {
-                // This is a reference comparison on object, so boxed values or distinct instances
-                // with equal content count as different.
+                // GetValue returns display strings, so this compares their text, not references.
                 if (n1.GetValue() != n2.GetValue())
                 {
                     n1.Difference = ValueDifferences.ValueDifferent;
@@ -213,7 +212,10 @@ namespace TorveNor.Utilities.Data.ObjectComparison
                                 childValue = acc.GetValue(v);
                                 if (childValue != null && childValue.GetType().Assembly == typeof(String).Assembly)
                                 {
-                                    childValue = childValue.ToString();
+                                    if (childValue is System.Collections.IEnumerable && !(childValue is String))
+                                        childValue = ((System.Collections.IEnumerable)childValue).Cast<object>().ToArray();
+                                    else
+                                        childValue = childValue.ToString();
                                 }
                             }
                             catch (Exception)
