@@ -163,6 +163,8 @@ namespace TorveNor.Utilities.Data
 
 		internal void UpdateRecordInformation(BinaryWriter writer)
 		{
+			if (Encoding.UTF8.GetByteCount(Name ?? string.Empty) > 255)
+				throw new InvalidOperationException("Entry name exceeds 255 UTF-8 bytes.");
 			// A known offset rewrites the entry in place; otherwise the entry is appended at the
 			// current position and that position is remembered.
 			if (IndexOffset.GetValueOrDefault() != 0)
@@ -177,8 +179,8 @@ namespace TorveNor.Utilities.Data
 			writer.Write(RecordLength);
 			string name = Name ?? string.Empty;
 			byte[] nameBuffer = Encoding.UTF8.GetBytes((name));
-			// The length is cast to a byte; a UTF-8 name over 255 bytes has its length truncated
-			// and makes the padding count negative.
+			// The length is cast to a byte; a UTF-8 name over 255 bytes is rejected before any
+			// write.
 			writer.Write((byte)nameBuffer.Length);
 			if (FileVersion == '2')
 			{
