@@ -208,16 +208,19 @@ namespace TorveNor.Utilities.Data
 
 		public string[] List()
 		{
-			string[] returnList;
-			Dictionary<string, ObjectStorageIndexEntry> searchIndex;
-			if (this.indexLocationType == IndexLocationTypes.InMemory)
-				searchIndex = this.index;
-			else
-				searchIndex = this.ProcessEntireIndex(true);
+			lock (syncRoot)
+			{
+				string[] returnList;
+				Dictionary<string, ObjectStorageIndexEntry> searchIndex;
+				if (this.indexLocationType == IndexLocationTypes.InMemory)
+					searchIndex = this.index;
+				else
+					searchIndex = this.ProcessEntireIndex(true);
 
-			returnList = new string[searchIndex.Count];
-			searchIndex.Keys.CopyTo(returnList, 0);
-			return returnList;
+				returnList = new string[searchIndex.Count];
+				searchIndex.Keys.CopyTo(returnList, 0);
+				return returnList;
+			}
 		}
 
 		private void PutData(string id, byte[] data, ObjectPutType checkExistence)
