@@ -131,12 +131,11 @@ namespace TorveNor.Utilities.Data
                     (from attr in accessor.GetCustomAttributes(typeof(PropertyEditorAttribute), true) ?? new object[0]
                      select attr as PropertyEditorAttribute).FirstOrDefault();
 
-                // If the property has an attribute, prefer the one on the object type itself when present
-                if (info.EditorAttribute != null)
+                // If the property has no attribute, fall back to the one on the object type itself when present
+                if (info.EditorAttribute == null)
                 {
-                    // This lookup runs only when the member itself carries an editor attribute. A
-                    // type-level attribute then replaces it, but a type-level attribute alone is
-                    // never picked up.
+                    // This lookup runs only when the member itself carries no editor attribute, so
+                    // a member's own attribute always wins over the type-level one.
                     object[] customAttributes = accessor.DataType.GetCustomAttributes(typeof(PropertyEditorAttribute), true);
                     object ea = (customAttributes ?? new object[0]).FirstOrDefault();
 
