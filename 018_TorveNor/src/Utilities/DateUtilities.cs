@@ -72,7 +72,7 @@ namespace TorveNor.Utilities
         /// Keeps the low 62 bits, the tick count, and drops the two high bits that hold the
         /// DateTimeKind.
         /// </summary>
-        private const long MASK_TICKS = 2305843009213693951L;
+        private const long MASK_TICKS = 4611686018427387903L;
         /// <summary>
         /// Converts a date to ticks, counting 100 ns units since 0001-01-01. Year 2, Jan 1 gives
         /// 365 days, which is 365 × 864000000000 = 315360000000000 ticks. Throws for a year outside
@@ -583,9 +583,8 @@ namespace TorveNor.Utilities
                     int num = GetNumberFromInput(numberRegex, xamYesterdayMatch.Value);
                     if (num != -1)
                     {
-                        // The typed hour is used as is here, so 12amyesterday gives 12:00, not
-                        // 00:00.
-                        var parsedDate = new DateTime(Now().Year, Now().Month, Now().Day, num, 0, 0);
+                        // 12am maps to hour 0, so 12amyesterday gives 00:00.
+                        var parsedDate = new DateTime(Now().Year, Now().Month, Now().Day, num == 12 ? 0 : num, 0, 0);
                         return parsedDate.Subtract(new TimeSpan(1, 0, 0, 0));
                     }
                 }
@@ -608,7 +607,7 @@ namespace TorveNor.Utilities
                     int num = GetNumberFromInput(numberRegex, xamTomorrowMatch.Value);
                     if (num != -1)
                     {
-                        var parsedDate = new DateTime(DateTime.Today.Year, DateTime.Today.Month, DateTime.Today.Day, num, 0, 0);
+                        var parsedDate = new DateTime(DateTime.Today.Year, DateTime.Today.Month, DateTime.Today.Day, num == 12 ? 0 : num, 0, 0);
                         return parsedDate.AddDays(1);
                     }
                 }
