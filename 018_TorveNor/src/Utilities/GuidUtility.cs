@@ -21,7 +21,7 @@ namespace TorveNor.Utilities
         public static bool IsValidGuid(string data)
         {
             // Expects the hyphenated 8-4-4-4-12 hex form without braces, in any letter case.
-            Regex guidRegEx = new Regex(@"^?[\da-f]{8}-([\da-f]{4}-){3}[\da-f]{12}?$",RegexOptions.IgnoreCase);
+            Regex guidRegEx = new Regex(@"^[\da-f]{8}-([\da-f]{4}-){3}[\da-f]{12}?$",RegexOptions.IgnoreCase);
             return guidRegEx.IsMatch(data);
         }
     }
