@@ -52,20 +52,17 @@ namespace TorveNor.Utilities.Messaging
                     ArrayUtilities.IsEmpty(item.BusIds) ||
                     item.BusIds.Contains(busId)));
             }
-            // When any interceptor matches, the message is handed only to the interceptors and not
-            // delivered to the local bus.
+            System.Diagnostics.StackTrace t = new System.Diagnostics.StackTrace();
+            // Frame 1 is the caller of Send; the interceptor whose type made this call is skipped.
+            System.Diagnostics.StackFrame f = t.GetFrame(1);
+            Type currentT = f.GetMethod().DeclaringType;
+            currentInterceptors.RemoveAll(item => item.GetType().Equals(currentT));
+            // When any other interceptor matches, the message is handed only to the interceptors
+            // and not delivered to the local bus.
             if (currentInterceptors.Count > 0)
             {
-                System.Diagnostics.StackTrace t = new System.Diagnostics.StackTrace();
-                // Frame 1 is the caller of Send.
-                System.Diagnostics.StackFrame f = t.GetFrame(1);
-                Type currentT = f.GetMethod().DeclaringType;
                 foreach (INotificationInterceptor interceptor in currentInterceptors)
-                {
-                    // Compares a Type with an interceptor instance.
-                    if (!currentT.Equals(interceptor))
-                        interceptor.SendEvent(busId, message);
-                }
+                    interceptor.SendEvent(busId, message);
             }
             else
             {
