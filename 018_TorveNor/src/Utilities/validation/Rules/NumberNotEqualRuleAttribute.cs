@@ -59,12 +59,12 @@ namespace TorveNor.Utilities.validation.Rules
                 // An explicit reason replaces the generated summary text.
                 string msg = this.reason ?? (Translation.Translate("Value cannot be") + " " + this.minimumLevel);
 
-                // Without a custom message the level argument is omitted, so the ValidationIssue
-                // constructor decides it, not Level.
+                // Without a custom message a generated description is used, with the configured Level.
                 if (this.ErrorMessage == null)
                     return new ValidationIssue[]{ new ValidationIssue(
                             msg,
-                           Translation.Translate("Property") + " " + name + " " + Translation.Translate("must be different than") + " " + this.minimumLevel)
+                           Translation.Translate("Property") + " " + name + " " + Translation.Translate("must be different than") + " " + this.minimumLevel,
+                           this.Level)
                     };
                 else
                     return new ValidationIssue[] { new ValidationIssue(
