@@ -227,9 +227,10 @@ namespace TorveNor
         /// <param name="referenceProperty">The name of the property that the error is correlated to</param>
         public ValidationIssue(object source, string reason, string[] reasonParms, string details, BreakLevel level, string referenceProperty)
         {
-            // reasonParms is accepted but not stored, so the reason string is kept exactly as
-            // given.
-            this.reason = reason;
+            // reasonParms, when given, are substituted into the reason string.
+            this.reason = (reason != null && reasonParms != null && reasonParms.Length > 0)
+                ? String.Format(reason, reasonParms)
+                : reason;
             this.source = source;
             this.details = details;
             this.level = level;
