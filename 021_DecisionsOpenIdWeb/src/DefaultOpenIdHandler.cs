@@ -103,7 +103,7 @@ namespace Decisions.OpenId.Web
                 else
                 {
                     log.Debug("Code found, checking for matching OpenID request.");
-                    string responseQuery = GetPostBody(request);
+                    string responseQuery = request.Form["code"] != null ? GetPostBody(request) : request.Url.Query.TrimStart('?');
                     string instanceName = null;
                     if (ServicesHolder.IsMultiInstances())
                     {
