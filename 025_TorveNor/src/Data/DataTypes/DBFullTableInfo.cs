@@ -16,13 +16,14 @@ namespace TorveNor.Data.DataTypes
         private string identityColumn;
 
         /// <summary>
-        /// Columns are checked one way only: each column here must appear in other's columns. Keys
-        /// go through ArraysMatch. columnInfo must be non-null.
+        /// Columns are checked both ways: each column on either side must appear in the other's columns. Keys
+        /// go through ArraysMatch. A null columnInfo matches only another null columnInfo.
         /// </summary>
         protected bool Equals(DBFullTableInfo other)
         {
-            var columnsEqual = true;
-            foreach (var t in columnInfo)
+            var columnsEqual = (columnInfo == null) == (other.columnInfo == null) &&
+                               (columnInfo == null || other.columnInfo.All(c => columnInfo.Contains(c)));
+            foreach (var t in columnsEqual && columnInfo != null ? columnInfo : Enumerable.Empty<DBColumnInfo>())
                 if (!other.columnInfo.Contains(t))
                 {
                     columnsEqual = false;
@@ -37,13 +38,22 @@ namespace TorveNor.Data.DataTypes
         {
             unchecked {
                 var hashCode = base.GetHashCode();
-                // Array hashes are reference-based, so equal contents in separate arrays can hash
-                // differently.
-                hashCode = (hashCode*397) ^ (keys != null ? keys.GetHashCode() : 0);
-                hashCode = (hashCode*397) ^ (columnInfo != null ? columnInfo.GetHashCode() : 0);
+                // Array hashes combine the hashes of their distinct elements, so order and
+                // duplicates do not affect them.
+                hashCode = (hashCode*397) ^ SetHash(keys);
+                hashCode = (hashCode*397) ^ SetHash(columnInfo);
                 hashCode = (hashCode*397) ^ (identityColumn != null ? identityColumn.GetHashCode() : 0);
                 return hashCode;
             }
+        }
+
+        private static int SetHash<T>(T[] items)
+        {
+            if (items == null) return 0;
+            var hash = 0;
+            foreach (var item in items.Distinct())
+                hash ^= item != null ? item.GetHashCode() : 0;
+            return hash;
         }
 
         [DataMember]
