@@ -64,11 +64,19 @@ namespace TorveNor.Data.DataTypes
         }
 
         /// <summary>
-        /// The hash comes from object identity, not from the names compared in Equals.
+        /// The hash comes from the names compared in Equals.
         /// </summary>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            unchecked
+            {
+                int hash = 17;
+                hash = hash * 31 + (ProcedureName == null ? 0 : ProcedureName.GetHashCode());
+                hash = hash * 31 + (SchemaName == null ? 0 : SchemaName.GetHashCode());
+                hash = hash * 31 + (DatabaseName == null ? 0 : DatabaseName.GetHashCode());
+                hash = hash * 31 + (SpecificName == null ? 0 : SpecificName.GetHashCode());
+                return hash;
+            }
         }
 
         /// <summary>
