@@ -55,7 +55,14 @@ namespace TorveNor.Data.DataTypes
 
         public override int GetHashCode()
         {
-            return base.GetHashCode(); ;
+            unchecked
+            {
+                int hash = 17;
+                hash = hash * 31 + (TableName == null ? 0 : TableName.GetHashCode());
+                hash = hash * 31 + (SchemaName == null ? 0 : SchemaName.GetHashCode());
+                hash = hash * 31 + (DatabaseName == null ? 0 : DatabaseName.GetHashCode());
+                return hash;
+            }
         }
 
         /// <summary>
