@@ -445,10 +445,12 @@ namespace TorveNor.Data.ORMapper
         {
             using (IDbCommand command = conn.CreateCommand())
             {
-                IDataReader reader = this.GetReader(command, conn, driver);
-                DataTable table = reader.GetSchemaTable();
+                using (IDataReader reader = this.GetReader(command, conn, driver))
+                {
+                    DataTable table = reader.GetSchemaTable();
 
-                return table;
+                    return table;
+                }
             }
         }
 
