@@ -76,7 +76,15 @@ namespace TorveNor.Data.ORMapper
                         // A transaction becomes doomed and the connection is broken if we wait too long to commit a transaction with 
                         // nested connections.
                         if (currentHolder.Transaction.Connection != null) {
-                            currentHolder.Transaction.Commit();
+                            try
+                            {
+                                currentHolder.Transaction.Commit();
+                            }
+                            catch
+                            {
+                                currentHolder.Connection.Close();
+                                throw;
+                            }
                         }
                         else {
                             
