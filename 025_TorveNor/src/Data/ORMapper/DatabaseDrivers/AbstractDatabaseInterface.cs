@@ -1252,6 +1252,10 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
                 log.Error(ex, "Connection is not established");
                 return false;
             }
+            finally
+            {
+                connection.Dispose();
+            }
         }
 
         public virtual bool CheckDatabaseExists(string serverConnectionString, string databaseName)
