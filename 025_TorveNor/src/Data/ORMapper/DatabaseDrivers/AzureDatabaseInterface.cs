@@ -58,7 +58,7 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
                 if (!cb.ContainsKey("Initial Catalog"))
                     throw new Exception("Invalid Connection String. Initial Catalog is not specified.");
 
-                if (!cb.ContainsKey("Connection Timeout"))
+                if (!cb.ShouldSerialize("Connection Timeout"))
                     cb.ConnectTimeout = 120;
 
                 dbName = cb.InitialCatalog;
@@ -97,7 +97,7 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
                 if (!cb.ContainsKey("Initial Catalog"))
                     throw new Exception("Invalid Connection String. Initial Catalog is not specified.");
 
-                if (!cb.ContainsKey("Connection Timeout"))
+                if (!cb.ShouldSerialize("Connection Timeout"))
                     cb.ConnectTimeout = 120;
 
                 dbName = cb.InitialCatalog;
