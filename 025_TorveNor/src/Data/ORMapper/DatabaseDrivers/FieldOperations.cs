@@ -47,9 +47,9 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
 
         public override string GetEndsWithCondition(string fieldName, string paramName, ref object value)
         {
-            // Starts the search near the end of the field, at field length minus parameter length;
-            // any match found from there counts.
-            return string.Format("DBMS_LOB.instr({0},{1} ,DBMS_LOB.getlength({0})- DBMS_LOB.getlength({1})) != 0",
+            // Starts the search at the last position where the parameter can fit; only a match
+            // found exactly there counts.
+            return string.Format("DBMS_LOB.instr({0},{1} ,DBMS_LOB.getlength({0})- DBMS_LOB.getlength({1}) + 1) = DBMS_LOB.getlength({0})- DBMS_LOB.getlength({1}) + 1",
                 fieldName, paramName);
         }
 
@@ -119,7 +119,7 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
         {
             return
                 string.Format(
-                    "DBMS_LOB.instr(NLS_UPPER({0}), NLS_UPPER({1}) ,DBMS_LOB.getlength({0}) - DBMS_LOB.getlength({1})) != 0",
+                    "DBMS_LOB.instr(NLS_UPPER({0}), NLS_UPPER({1}) ,DBMS_LOB.getlength(NLS_UPPER({0})) - DBMS_LOB.getlength(NLS_UPPER({1})) + 1) = DBMS_LOB.getlength(NLS_UPPER({0})) - DBMS_LOB.getlength(NLS_UPPER({1})) + 1",
                     fieldName, paramName);
         }
 
