@@ -46,8 +46,8 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
         }
         private static ServerInfo GetDatabase(string connectionString)
         {
-            // The connection is opened here and stored in the result, and this class never closes
-            // it.
+            // The connection is opened here and stored in the result. The callers in this class
+            // close it after use.
             IDbConnection connectionTemp = new DBConnectionLoggin(new SqlConnection(connectionString));
             connectionTemp.Open();
 
@@ -65,13 +65,29 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
             // Skips the round trip once replication is known to be off. Both null and true fall
             // through to a fresh check.
             if (_isTransactionPublication != null && !_isTransactionPublication.Value) return;
-            CheckPublication(GetDatabase(connectionString), publicationName);
+            ServerInfo server = GetDatabase(connectionString);
+            try
+            {
+                CheckPublication(server, publicationName);
+            }
+            finally
+            {
+                server.ServerConnection.Dispose();
+            }
         }
         public static void CheckTextReplSize(string connectionString)
         {
             if (_isTransactionPublication != null && !_isTransactionPublication.Value) return;
             ServerInfo server = GetDatabase(connectionString);
-            DataSet ds = server.ExecuteWithResults("EXEC sp_configure 'max text repl size' ");
+            DataSet ds;
+            try
+            {
+                ds = server.ExecuteWithResults("EXEC sp_configure 'max text repl size' ");
+            }
+            finally
+            {
+                server.ServerConnection.Dispose();
+            }
 
             // run_value -1 and Int32.MaxValue both mean no limit here. Any smaller value is
             // rejected.
