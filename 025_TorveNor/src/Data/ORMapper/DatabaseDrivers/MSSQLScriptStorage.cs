@@ -921,10 +921,9 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
             {
                 sql += String.Format("[{0}] {1} ", field.Name, field.FieldDBType);
                 sql += (field.Nullable) ? "NULL " : "NOT NULL ";
-                // A non-empty string default is wrapped in quotes. Any other non-null value,
-                // including an empty string, is written as is, so an empty string produces a bare
-                // DEFAULT.
-                if (field.DefaultValue != null && field.DefaultValue is String && (field.DefaultValue as String) != "")
+                // A string default, including an empty one, is wrapped in quotes. Any other
+                // non-null value is written as is.
+                if (field.DefaultValue != null && field.DefaultValue is String)
                     sql += String.Format("DEFAULT '{0}'", field.DefaultValue);
                 else if (field.DefaultValue != null)
                     sql += "DEFAULT " + field.DefaultValue.ToString();
