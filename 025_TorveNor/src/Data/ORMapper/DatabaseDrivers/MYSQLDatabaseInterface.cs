@@ -957,7 +957,7 @@ private SyncDictionary<DataBaseFieldType, TypeMatching<MySqlDbType>> typeMap = n
 					DBType = (string)dr["COLUMN_TYPE"],
 					IsNullable = (string)dr["IS_NULLABLE"] == "YES",
 					DefaultValue = dr["COLUMN_DEFAULT"] != null && dr["COLUMN_DEFAULT"] != DBNull.Value ? dr["COLUMN_DEFAULT"] : null,
-					Type = ConvertDBTypeToNetType((string)dr["DATA_TYPE"]).FullName,
+					Type = ConvertDBTypeToNetType((string)dr["COLUMN_TYPE"]).FullName,
 					IsIdentity = dr["EXTRA"] != DBNull.Value && ((string)dr["EXTRA"]) == "auto_increment"
 				};
 				string tableName = (string)dr["TABLE_NAME"];
