@@ -50,6 +50,8 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
         public ODBCDatabase(IConnectionStringHolder connectionStringHolder)
             : base(connectionStringHolder)
         {
+            InitTypeMapping();
+            ODBCTypeFactory = new ODBCConverterFactory(this);
         }
 
         #endregion
