@@ -201,9 +201,9 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
             }
             else
                 return String.Format("SELECT  cols.column_name" + System.Environment.NewLine + 
-                                    "FROM all_constraints cons, user_cons_columns cols" + System.Environment.NewLine +
+                                    "FROM all_constraints cons, all_cons_columns cols" + System.Environment.NewLine +
                                     "WHERE lower(cols.table_name) = '{0}' " + System.Environment.NewLine +
-                                    "AND cons.constraint_name = cols.constraint_name " + System.Environment.NewLine +
+                                    "AND cons.constraint_name = cols.constraint_name AND cons.owner = cols.owner " + System.Environment.NewLine +
                                     "AND cons.constraint_type = 'P' and lower(cons.owner) = '{1}'" + System.Environment.NewLine,
                                     tableName.ToLower(), schemaName.ToLower());
         }
