@@ -412,10 +412,10 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
         /// <returns></returns>
         public override Type ConvertDBTypeToNetType(string dbTypeName)
         {
-            // Any size suffix is cut off before matching, so "numeric(10,2)" and "character
-            // varying(50)" are looked up as "numeric" and "character varying". Callers may pass
-            // the type with or without its size.
-            string name = dbTypeName.Split('(')[0];
+            // Any size suffix other than that of "bit(8)" is cut off before matching, so
+            // "numeric(10,2)" and "character varying(50)" are looked up as "numeric" and
+            // "character varying". Callers may pass the type with or without its size.
+            string name = dbTypeName.ToLower() == "bit(8)" ? dbTypeName : dbTypeName.Split('(')[0];
             // Matching ignores case. A name that is not listed maps to object rather than
             // throwing.
             switch (name.ToLower())
@@ -520,7 +520,7 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
 
             // nullable
             typeMap.Add(DataBaseFieldType.t_Nullable_bool, new TypeMatching<NpgsqlDbType>("boolean", typeof(bool?), NpgsqlDbType.Boolean));
-            typeMap.Add(DataBaseFieldType.t_Nullable_byte, new TypeMatching<NpgsqlDbType>("bit(8)", typeof(byte?), NpgsqlDbType.Bytea));
+            typeMap.Add(DataBaseFieldType.t_Nullable_byte, new TypeMatching<NpgsqlDbType>("bit(8)", typeof(byte?), NpgsqlDbType.Bit));
             typeMap.Add(DataBaseFieldType.t_Nullable_char, new TypeMatching<NpgsqlDbType>("char", typeof(char?), NpgsqlDbType.Char));
             typeMap.Add(DataBaseFieldType.t_Nullable_DateTime, new TypeMatching<NpgsqlDbType>("timestamp", typeof(DateTime?), NpgsqlDbType.Timestamp));
             typeMap.Add(DataBaseFieldType.t_Nullable_TimeSpan, new TypeMatching<NpgsqlDbType>("bigint", typeof(TimeSpan?), NpgsqlDbType.Bigint));
