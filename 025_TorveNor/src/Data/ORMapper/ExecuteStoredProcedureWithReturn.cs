@@ -88,7 +88,7 @@ namespace TorveNor.Data.ORMapper
         {
             using (IDbCommand command = CreateExecuteCommand(conn, tr, driver))
             {
-                command.CommandTimeout = ConnectionUtilities.GetConnectionTimeout();
+                command.CommandTimeout = CommandTimeout ?? ConnectionUtilities.GetConnectionTimeout();
                 var countObject = command.ExecuteScalar();
                 // The first column of the first row is the count; a null or DBNull result makes
                 // this conversion throw.
@@ -124,7 +124,7 @@ namespace TorveNor.Data.ORMapper
         {
             using (IDbCommand command = CreateExecuteCommand(conn, null, driver))
             {
-                command.CommandTimeout = ConnectionUtilities.GetConnectionTimeout();
+                command.CommandTimeout = CommandTimeout ?? ConnectionUtilities.GetConnectionTimeout();
                 IDataReader dataReader = command.ExecuteReader();
                 // Output parameters are often only populated after the reader is fully consumed,
                 // so the result is buffered into a DataSet before they are read.
