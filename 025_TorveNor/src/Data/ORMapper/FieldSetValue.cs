@@ -147,7 +147,7 @@ public class FieldSetValue
         if (replacedparam) 
             return;
 
-        IDataParameter param = ORMHelper.BuildParameter(command, GetFieldParameterName(driver, sequence), ORMHelper.GetDbParamValue(Value), overrideConverter, driver);
+        IDataParameter param = ORMHelper.BuildParameter(command, GetFieldParameterName(driver, sequence), ORMHelper.GetDbParamValue(Value), OverrideConverter, driver);
         command.Parameters.Add(param);
     }
 }
