@@ -88,6 +88,7 @@ namespace TorveNor.Data.ORMapper
                 if (MaxResultSetSize >= 0)
                 {
                     DataSet ds = new DataSet();
+                    ds.EnforceConstraints = false;
                     using (reader)
                     {
                         // A one-element string array gives the single loaded table a null name, so
