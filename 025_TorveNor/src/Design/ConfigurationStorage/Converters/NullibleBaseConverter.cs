@@ -38,8 +38,11 @@ namespace TorveNor.Design.ConfigurationStorage.Converters
         public string GetJsonString(object data, DataGraph graph)
         {
             EnsureConverter();
-            // Null is passed through to the inner converter. Only the binary paths handle null
-            // here.
+            // Null is not passed to the inner converter; it is written as a null string.
+            if (data == null)
+            {
+                return null;
+            }
             return realConverter.GetJsonString(data, graph);
         }
 
