@@ -58,7 +58,8 @@ namespace TorveNor
             if (!Enabled)
                 return;
 
-            if (!calls.ContainsKey(callId))
+            CallInfo call = FindCall(callId);
+            if (call == null)
             {
                 log.LogError(null, "call id '" + callId + "' doesn't exists");
                 return;
@@ -66,7 +67,6 @@ namespace TorveNor
 
             // A call is only listed as pending once its channel is opening, so calls that were
             // created but never opened do not show in the log.
-            CallInfo call = calls[callId];
             // Throws if this call already left the None state, so OpeningChannel may run once per
             // call id.
             call.OpeningChannel();
@@ -82,13 +82,13 @@ namespace TorveNor
             if (!Enabled)
                 return;
 
-            if (!calls.ContainsKey(callId))
+            CallInfo call = FindCall(callId);
+            if (call == null)
             {
                 log.LogError(null, "call id '" + callId + "' doesn't exists");
                 return;
             }
 
-            CallInfo call = calls[callId];
             call.CallingApi();
         }
 
@@ -97,13 +97,13 @@ namespace TorveNor
             if (!Enabled)
                 return;
 
-            if (!calls.ContainsKey(callId))
+            CallInfo call = FindCall(callId);
+            if (call == null)
             {
                 log.LogError(null, "call id '" + callId + "' doesn't exists");
                 return;
             }
 
-            CallInfo call = calls[callId];
             call.Done();
 
             // Removing from both collections under one lock keeps LogPendings from seeing a call
@@ -113,6 +113,16 @@ namespace TorveNor
                 calls.Remove(callId);
                 pendings.Remove(call);
             }
+        }
+
+        private static CallInfo FindCall(string callId)
+        {
+            CallInfo call;
+            lock (syncObj)
+            {
+                calls.TryGetValue(callId, out call);
+            }
+            return call;
         }
 
         /// <summary>

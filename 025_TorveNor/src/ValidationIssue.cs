@@ -176,8 +176,8 @@ namespace TorveNor
 		/// <param name="referenceProperty">The location where the issue occurred (ie: the name of the property or param the issue occurred on)</param>
 		public ValidationIssue(object source, string reason, string[] reasonParms, string details, BreakLevel level, string referenceProperty)
 		{
-			// The reason parameters are not applied; the reason text is stored as given.
-			this.reason = reason;
+			// The reason parameters, when given, are substituted into the reason text.
+			this.reason = (reason != null && reasonParms != null && reasonParms.Length > 0) ? string.Format(reason, reasonParms) : reason;
 			this.Source = source;
 			this.details = details;
 			this.level = level;

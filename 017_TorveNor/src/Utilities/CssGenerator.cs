@@ -191,7 +191,7 @@ namespace TorveNor.Utilities
             }
 
             // unable to find a backgroup brush, just default to back color
-            return "#FF000000";
+            return "rgba(0, 0, 0, 1)";
         }
 
         /// <summary>
@@ -234,8 +234,8 @@ namespace TorveNor.Utilities
                             // with the raw fractional offset, for example color-stop(0.5,
                             // rgba(...)).
                             string legacy_gradient = string.Format("{0},{1}",
-                                string.Format("color-stop({0}, {1})", startCol.Offset, GetRgbaFromColor(startCol.Color, themedata)),
-                                string.Format("color-stop({0}, {1})", stopCol.Offset, GetRgbaFromColor(stopCol.Color, themedata)));
+                                string.Format(CultureInfo.InvariantCulture, "color-stop({0}, {1})", startCol.Offset, GetRgbaFromColor(startCol.Color, themedata)),
+                                string.Format(CultureInfo.InvariantCulture, "color-stop({0}, {1})", stopCol.Offset, GetRgbaFromColor(stopCol.Color, themedata)));
 
                             StringBuilder backgroundBuilder = new StringBuilder();
                             // The leading space separates this block from whatever the template

@@ -772,7 +772,7 @@ namespace TorveNor.Utilities
 			return ticks;
 		}
 
-		private const long MASK_TICKS = 2305843009213693951L; 
+		private const long MASK_TICKS = 4611686018427387903L; 
 
 		public static DateTime FromBinary(long dateData)
 		{

@@ -439,7 +439,7 @@ namespace TorveNor.Utilities
             if (type.IsArray)
                 return type.GetElementType();
 
-            foreach (var internalType in type.GetInterfaces())
+            foreach (var internalType in new[] { type }.Concat(type.GetInterfaces()))
             {
                 if (!internalType.IsGenericType)
                 {

@@ -151,12 +151,9 @@ namespace TorveNor.Utilities
 		/// <returns></returns>
 		public static Type GetArrayTypeFromType(Type type)
 		{
-			// This read happens outside the lock, so it can run while another thread is adding to
-			// the dictionary.
-			if(types.ContainsKey(type)) return types[type];
 			lock(types)
 			{
-				// Checked again inside the lock so two threads asking for the same type do not
+				// Checked inside the lock so two threads asking for the same type do not
 				// both call Add, which would throw on the duplicate key.
 				if(types.ContainsKey(type)) return types[type];
 				else
@@ -206,6 +203,8 @@ namespace TorveNor.Utilities
             // If both arrays are null we will consider them as matching
             if (array1 == null && array2 == null)
                 return true;
+            if (array1 == null || array2 == null)
+                return false;
             // If the lengths don't match, then there is no match
             if (array1.Length != array2.Length)
                 return false;
@@ -376,10 +375,10 @@ namespace TorveNor.Utilities
 
         public static bool AreArraysEqualWithSorting(Array? a, Array? b, bool sort, bool checkArrayContent = false)
         {
-            if (a != null && b == null) {
+            if (a != null && b == null && a.Length != 0) {
                 return false;
             }
-            else if (a == null && b != null) {
+            else if (a == null && b != null && b.Length != 0) {
                 return false;
             }
             else if (a == null && b == null) {
@@ -476,7 +475,7 @@ namespace TorveNor.Utilities
             else
             {
                 Type[] types  = type.GetInterfaces();
-                foreach (Type interfaceType in types)
+                foreach (Type interfaceType in new[] { type }.Concat(types))
                 {
                     if (!interfaceType.IsGenericType)
                     {

@@ -174,11 +174,10 @@ namespace TorveNor.Utilities
         }
 
         /// <summary>
-        /// This is 2^61 - 1, so only the lower 61 bits are kept as ticks. Bit 62 (the Kind flag)
-        /// and the sign bit are removed. Valid tick values stay below 2^62, and this mask also
-        /// clears bit 61.
+        /// This is 2^62 - 1, so the lower 62 bits are kept as ticks. Bit 62 (the Kind flag)
+        /// and the sign bit are removed. Valid tick values stay below 2^62.
         /// </summary>
-        private const long MASK_TICKS = 2305843009213693951L;
+        private const long MASK_TICKS = 4611686018427387903L;
         public static DateTime FromBinary(long dateData)
         {
             // The cast to ulong makes this a logical shift. A Local kind (value 2) sets the sign

@@ -48,11 +48,13 @@ namespace TorveNor.Utilities {
         /// </summary>
         public static T FindMax<T>(this IEnumerable<T> thing, Func<T, T, int> comparator) {
             T result = default;
+            bool hasResult = false;
             foreach(T t in thing) {
                 // Null items are skipped unless the result is still null; a sequence with no
                 // non-null item returns default.
-                if(result == null || (t != null && comparator(result, t) < 0)) {
+                if(!hasResult || result == null || (t != null && comparator(result, t) < 0)) {
                     result = t;
+                    hasResult = true;
                 }
             }
             return result;
@@ -63,9 +65,11 @@ namespace TorveNor.Utilities {
         /// </summary>
         public static T FindMin<T>(this IEnumerable<T> thing, Func<T, T, int> comparator) {
             T result = default;
+            bool hasResult = false;
             foreach (T t in thing) {
-                if (result == null || (t != null && comparator(result, t) > 0)) {
+                if (!hasResult || result == null || (t != null && comparator(result, t) > 0)) {
                     result = t;
+                    hasResult = true;
                 }
             }
             return result;

@@ -27,7 +27,7 @@ namespace TorveNor.Services.Core.ReportService.EntityDataFilters
 
         protected override string OnField
         {
-            get => "create_on_date";
+            get => "created_on_date";
         }
 
         /// <summary>

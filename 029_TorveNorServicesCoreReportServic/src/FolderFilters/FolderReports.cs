@@ -57,18 +57,15 @@ namespace TorveNor.Services.Core.ReportService.FolderFilters
         public override void Apply(CompositeSelectStatement statement)
         {
             if (statement.PrimaryTable == null) return;
-            // This condition names entity_folder directly, while the join below registers the
-            // table under the alias returned by GetSafeTableAlias. The two only line up when that
-            // alias comes back as entity_folder.
+            // The alias is taken before the join is added so that the condition and
+            // GetTableDefinition refer to the joined table by that same alias.
+            string alias = statement.GetSafeTableAlias("entity_folder");
             WhereCondition matchFolderOfFolder = new FieldToFieldWhereCondition(
                 string.Format("{0}.{1}", statement.PrimaryTable.AliasName, "entity_folder_id"),
-                string.Format("{0}.{1}", "entity_folder", "folder_id"), QueryMatchType.Equals)
+                string.Format("{0}.{1}", alias, "folder_id"), QueryMatchType.Equals)
             {
                 FieldConverter = new KeyFieldConverter()
             };
-            // The alias is taken before the join is added so that GetTableDefinition can find the
-            // joined table by that same alias.
-            string alias = statement.GetSafeTableAlias("entity_folder");
             statement.JoinList.Add(new CompositeSelectStatement.JoinDefinition(CompositeSelectStatement.JoinType.InnerJoin, new CompositeSelectStatement.TableDefinition("entity_folder", alias), new AndWhereSet(new WhereCondition[] {matchFolderOfFolder})));
             var folderFields = statement.GetTableDefinition(alias).Fields;
 

@@ -138,7 +138,15 @@ namespace TorveNor.Data.ORMapper
                     if (oldHolder.Transaction.Connection != null)
                     {
                         // commit the transaction and dispose of it
-                        oldHolder.Transaction.Commit();
+                        try
+                        {
+                            oldHolder.Transaction.Commit();
+                        }
+                        catch
+                        {
+                            oldHolder.Connection.Close();
+                            throw;
+                        }
                         
                     }
                     else

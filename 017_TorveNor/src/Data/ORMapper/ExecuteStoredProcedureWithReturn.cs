@@ -155,7 +155,7 @@ namespace TorveNor.Data.ORMapper
         {
             using (IDbCommand command = CreateExecuteCommand(conn, tr, driver))
             {
-                command.CommandTimeout = ConnectionUtilities.GetConnectionTimeout();
+                command.CommandTimeout = CommandTimeout ?? ConnectionUtilities.GetConnectionTimeout();
 
                 long result = (long)Convert.ChangeType(command.ExecuteScalar(), typeof(long));
 
@@ -206,7 +206,7 @@ namespace TorveNor.Data.ORMapper
         {
             IDbCommand command = this.CreateExecuteCommand(conn, null, driver);
             {
-                command.CommandTimeout = ConnectionUtilities.GetConnectionTimeout();
+                command.CommandTimeout = CommandTimeout ?? ConnectionUtilities.GetConnectionTimeout();
 
                 var result = command.ExecuteReader();
 

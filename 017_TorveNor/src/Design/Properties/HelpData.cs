@@ -18,6 +18,19 @@ namespace TorveNor.Design.Properties
         string urlToExternalHelp;
         string linkName;
         bool isEmpty;
+        bool deserializing;
+
+        [System.Runtime.Serialization.OnDeserializing]
+        void OnDeserializing(System.Runtime.Serialization.StreamingContext context)
+        {
+            deserializing = true;
+        }
+
+        [System.Runtime.Serialization.OnDeserialized]
+        void OnDeserialized(System.Runtime.Serialization.StreamingContext context)
+        {
+            deserializing = false;
+        }
 
         /// <summary>
         /// The parameterless constructor starts out empty.
@@ -61,7 +74,7 @@ namespace TorveNor.Design.Properties
             {
                 // Assigning any value, including null, marks the help as non-empty.
                 shortHelp = value;
-                this.IsEmpty = false;
+                if (!deserializing) this.IsEmpty = false;
             }
         }
 
@@ -72,7 +85,7 @@ namespace TorveNor.Design.Properties
             set
             {
                 longHelp = value;
-                this.IsEmpty = false;
+                if (!deserializing) this.IsEmpty = false;
             }
         }
 
@@ -83,7 +96,7 @@ namespace TorveNor.Design.Properties
             set
             {
                 urlToExternalHelp = value;
-                this.IsEmpty = false;
+                if (!deserializing) this.IsEmpty = false;
             }
         }
 
@@ -94,7 +107,7 @@ namespace TorveNor.Design.Properties
             set
             {
                 linkName = value;
-                this.IsEmpty = false;
+                if (!deserializing) this.IsEmpty = false;
             }
         }
     }

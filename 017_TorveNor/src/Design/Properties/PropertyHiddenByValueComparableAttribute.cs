@@ -35,7 +35,7 @@ namespace TorveNor.Design.Properties
                 return true;
 
 
-            MemberInfo[] members = target.GetType().FindMembers(MemberTypes.Property,
+            MemberInfo[] members = target.GetType().FindMembers(MemberTypes.Property | MemberTypes.Field,
                 BindingFlags.Public |
                 BindingFlags.Instance |
                 BindingFlags.NonPublic,
@@ -43,8 +43,8 @@ namespace TorveNor.Design.Properties
 
 
 
-            // Only properties are searched, by exact name; if no member or several are found, the
-            // member is hidden.
+            // Properties and fields are searched, by exact name; if no member or several are found,
+            // the member is hidden.
             if (members == null || members.Length != 1)
                 return true;
 

@@ -111,11 +111,8 @@ namespace TorveNor.Design.Report
             get { return labelBehavior == CounterChartLabelBehavior.Wrap || labelBehavior == CounterChartLabelBehavior.Clip; }
         }
 
-        /// <summary>
-        /// Carries no DataMember, unlike the other settings, so DataContract serialization does not
-        /// store this value. It falls back to 106 after a round trip.
-        /// </summary>
         [WritableValue]
+        [DataMember]
         [PropertyClassification(20, "Label Max Width", new string[] { "Behavior" })]
         [PropertyHiddenByValue("HasLabelWidth", true, false)]
         public double LabelWidth

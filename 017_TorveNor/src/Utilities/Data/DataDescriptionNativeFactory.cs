@@ -269,7 +269,7 @@ public class DataDescriptionNativeFactory : DataDescriptionTypeBasedFactory, IDe
             {
                 source = DataUtilities.GetValue(source, "Value", false);
 
-                mi = DataUtilities.GetDataMemberAccessor(type, member);
+                mi = DataUtilities.GetDataMemberAccessor(type.GetInnerType(), member);
             }
         }
 

@@ -197,7 +197,7 @@ namespace TorveNor.Utilities.Data
         }
 
         /// <summary>
-        /// Ids of 0 or below read the top object, which must exist, or this throws.
+        /// Ids of 0 or below read the top object, and get null when there is none.
         /// </summary>
         public object Get(string name, int id)
         {
@@ -214,7 +214,7 @@ namespace TorveNor.Utilities.Data
                 }
                 return null;
             }
-            if (TopJsonObject.V.ContainsKey(name))
+            if (TopJsonObject != null && TopJsonObject.V.ContainsKey(name))
             {
                 return TopJsonObject.V[name];
             }
@@ -232,7 +232,7 @@ namespace TorveNor.Utilities.Data
                 }
                 return js != null && js.V.ContainsKey(name);
             }
-            return TopJsonObject.V.ContainsKey(name);
+            return TopJsonObject != null && TopJsonObject.V.ContainsKey(name);
         }
 
         public JsonStorageObject GetJsonStorageObject(int id)

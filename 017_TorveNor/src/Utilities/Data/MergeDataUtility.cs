@@ -501,7 +501,7 @@ namespace TorveNor.Utilities.Data
             {
                 return rawInputString;
             }
-            string replacedHTML = CleanupStringForDataFields(rawInputString);
+            string replacedHTML = rawInputString.SetupXElementText();
             replacedHTML = StringUtils.ReplaceHtmlEntities(replacedHTML);
             using (TextReader reader = new StringReader(replacedHTML))
             {
@@ -514,15 +514,15 @@ namespace TorveNor.Utilities.Data
                 {
                     doc = XElement.Parse("<body/>");
                 }
-                // This is a prefix match, and Replace swaps every occurrence of oldName inside the
-                // name, not only the prefix. With oldName "A.B", the name "A.B.A.B" becomes "X.X".
-                foreach (XElement xe in doc.Descendants("input").Where(xe => xe.Attribute("name") != null && xe.Attribute("name").Value != null && xe.Attribute("name").Value.StartsWith(oldName)))
+                // Matches the field named oldName and fields whose path starts with oldName followed
+                // by ".", and replaces only the leading oldName. With oldName "A.B", "A.B.A.B" becomes "X.A.B".
+                foreach (XElement xe in doc.Descendants("input").Where(xe => xe.Attribute("name") != null && xe.Attribute("name").Value != null && (xe.Attribute("name").Value == oldName || xe.Attribute("name").Value.StartsWith(oldName + "."))))
                 {
-                    xe.Attribute("name").Value = xe.Attribute("name").Value.Replace(oldName, newName);
+                    xe.Attribute("name").Value = newName + xe.Attribute("name").Value.Substring(oldName.Length);
                 }
                 // Unlike GetDataFields, an unparsable template comes back as an empty body, not as
                 // the input.
-                return ReverseCleanupStringForDataFields(doc.ToString(SaveOptions.DisableFormatting).FinalizeXElementText());
+                return doc.ToString(SaveOptions.DisableFormatting).FinalizeXElementText();
             }
         }
 

@@ -2115,7 +2115,7 @@ namespace Welnotec.Components
 			{
 				if (args.Result == EditCompleteType.Saved)
 				{
-					object target = ((sender as FilteredContextProvider).WrappedContext as ReflectionContextProvider).Target;
+					object target = ((sender as FilteredContextProvider).WrappedContext as ReflectionContextProvider)?.Target ?? obj2;
 					if (isAddMode)
 					{
 						ReportRow row = new ReportRow();

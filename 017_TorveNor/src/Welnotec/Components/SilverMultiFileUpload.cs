@@ -1069,7 +1069,7 @@ namespace Welnotec.Components
                         GetRuntimeErrorMessage(out reasonParams), reasonParams));
                 }
             }
-            if (MultiOutputType == MultiFileOutputType.FileData)
+            if (this.AllowSpecifyingMaxFileSize)
             {
                 // FilesInfo is used here without a null guard, unlike the required check above it.
                 foreach (var file in FilesInfo)
@@ -1083,13 +1083,18 @@ namespace Welnotec.Components
                         }
                         // Integer division truncates, so with MaxFileSize 1024 a file of 1,049,599
                         // bytes gives 1024 and passes; only from 1,049,600 bytes (1025 KB) does it
-                        // fail. The check runs whatever SpecifyMaxFileSize says, and only in
-                        // FileData mode.
+                        // fail. In FileReference mode the check runs only when SpecifyMaxFileSize
+                        // is on.
                         if (fileData.Length / 1024 > this.MaxFileSize)
                         {
                             issues.Add(new ValidationIssue(this, TranslationServiceHelper.GetMyTranslatedText( $"{fileData.FileName}, File size is greater than MaxFileSize"), 
                                 null, BreakLevel.Fatal));
                         }
+                    }
+                    else if (file.Item3 is FileReference && ((FileReference)file.Item3).Size / 1024 > this.MaxFileSize)
+                    {
+                        issues.Add(new ValidationIssue(this, TranslationServiceHelper.GetMyTranslatedText( $"{file.Item2}, File size is greater than MaxFileSize"), 
+                            null, BreakLevel.Fatal));
                     }
                 }
             }

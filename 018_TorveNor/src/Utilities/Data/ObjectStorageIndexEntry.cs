@@ -80,8 +80,9 @@ namespace TorveNor.Utilities.Data
 				throw new ArgumentException("Invalid version number");
 			_indexType = ObjectStorageIndexType.NotUsed;
 			this._fileVersion = version;
-			this._dateCreated = Now;
-			this._dateUpdated = Now;
+			var now = DateUtilities.Now();
+			this._dateCreated = now;
+			this._dateUpdated = now;
 		}
 
 		#region read from file
@@ -226,8 +227,6 @@ namespace TorveNor.Utilities.Data
 				_name = name,
 				_recordOffset = recordOffset,
 				_recordLength = recordLength,
-				DateCreated = Now,
-				DateUpdated = Now
 			};
 		}
 		#endregion

@@ -506,7 +506,7 @@ namespace TorveNor.Utilities.Data
 				var entry = this.GetSortedIndexEntryByPos(middle);
 				if (entry == null)
 					return null;
-				if (this.indexLocationType == IndexLocationTypes.OnDemand && !this.index.ContainsKey(entry.Name))
+				if (this.indexLocationType == IndexLocationTypes.OnDemand && entry.IsUsed && !this.index.ContainsKey(entry.Name))
 					this.index[entry.Name] = entry;
 
 				int comp = id.CompareTo(entry.Name);

@@ -461,7 +461,7 @@ namespace TorveNor.Design.Properties
         {
             var prop = FindProperty(path);
             var idx = prop.AddListValue(itemType);
-            // Unlike AddValue, this addition is not recorded for undo.
+            PushCommand(new AddValueCommand(this, path, idx));
             return prop.CreateListItemContext(this, idx);
         }
 

@@ -17,6 +17,20 @@ namespace TorveNor.Design.Properties
         /// Starts true only for instances built through the parameterless or bool ctor.
         /// </summary>
         private bool isEmpty;
+        private bool deserializing;
+
+        [OnDeserializing]
+        private void OnDeserializing(StreamingContext context)
+        {
+            deserializing = true;
+        }
+
+        [OnDeserialized]
+        private void OnDeserialized(StreamingContext context)
+        {
+            deserializing = false;
+        }
+
         public HelpData()
             : this(true)
         {
@@ -64,7 +78,7 @@ namespace TorveNor.Design.Properties
             { 
                 shortHelp = value;
                 // Any assignment, even null, marks the help as not empty.
-                IsEmpty = false;
+                if (!deserializing) IsEmpty = false;
             }
 
         }
@@ -79,7 +93,7 @@ namespace TorveNor.Design.Properties
             set 
             { 
                 longHelp = value;
-                IsEmpty = false;
+                if (!deserializing) IsEmpty = false;
             }
 
         }
@@ -94,7 +108,7 @@ namespace TorveNor.Design.Properties
             set 
             { 
                 urlToExternalHelp = value;
-                IsEmpty = false;
+                if (!deserializing) IsEmpty = false;
             }
 
         }
@@ -109,7 +123,7 @@ namespace TorveNor.Design.Properties
             set 
             { 
                 linkName = value;
-                IsEmpty = false;
+                if (!deserializing) IsEmpty = false;
             }
 
         }

@@ -62,9 +62,7 @@ namespace TorveNor.Design.Properties
             //As long as these arguments exist, we have a shot to check for "isHidden"
             if (target != null && DependsOn != null && DependsOn.Length == 1)
             {
-                // MemberTypes.Property limits the search to properties, so the FieldInfo branch in
-                // the filter never matches here.
-                MemberInfo[] matches = target.GetType().FindMembers(MemberTypes.Property, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance, new MemberFilter((m, c) => m.Name == (string)c && (m is PropertyInfo || m is FieldInfo)), DependsOn[0]);
+                MemberInfo[] matches = target.GetType().FindMembers(MemberTypes.Property | MemberTypes.Field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance, new MemberFilter((m, c) => m.Name == (string)c && (m is PropertyInfo || m is FieldInfo)), DependsOn[0]);
                 //Only run this if we get a match, otherwise the property stays hidden
                 if (matches != null && matches.Length == 1)
                 {
@@ -171,8 +169,7 @@ namespace TorveNor.Design.Properties
             //As long as these arguments exist, we have a shot to check for "isHidden"
             if (target != null && DependsOn != null && DependsOn.Length == 1)
             {
-                // Only properties are searched, even though the filter also mentions fields.
-                MemberInfo[] matches = target.GetType().FindMembers(MemberTypes.Property, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance, new MemberFilter((m, c) => m.Name == (string)c && (m is PropertyInfo || m is FieldInfo)), DependsOn[0]);
+                MemberInfo[] matches = target.GetType().FindMembers(MemberTypes.Property | MemberTypes.Field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance, new MemberFilter((m, c) => m.Name == (string)c && (m is PropertyInfo || m is FieldInfo)), DependsOn[0]);
                 //Only run this if we get a match, otherwise the property stays hidden
                 if (matches != null && matches.Length == 1)
                 {

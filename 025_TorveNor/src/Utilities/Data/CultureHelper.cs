@@ -276,9 +276,9 @@ namespace TorveNor.Utilities.Data
             if (cultureInfo == null)
                 cultureInfo = CultureInfo.CurrentCulture;          
 
-            // If GetDateTimeFormat returns null, DateTime.ToString(null) uses the general "G"
-            // format of the current thread culture, not the culture passed in.
-            return dateTime.ToString(GetDateTimeFormat(format, cultureInfo));
+            // Format is applied with cultureInfo, so names and separators come from the culture
+            // passed in; if GetDateTimeFormat returns null, its general "G" format is used.
+            return dateTime.ToString(GetDateTimeFormat(format, cultureInfo), cultureInfo);
         }
     }
 }

@@ -68,7 +68,7 @@ namespace TorveNor.Utilities.Data
 			if (factory == null) throw new ArgumentNullException("factory");
             // Registering a factory of the same class that the normal lookup already yields is
             // skipped, so no override entry is added.
-            if (DataDescriptionFactory.CreateFactory(data.Type, data.IsList).GetType() == factory.GetType())
+            if (DataDescriptionFactory.CreateFactory(data.Type, data.IsList)?.GetType() == factory.GetType())
             {
                 return;
             }
@@ -205,7 +205,7 @@ namespace TorveNor.Utilities.Data
             }
             else
             {
-                if (makeNullable)
+                if (makeNullable && nType.IsValueType)
                 {
                     // The nullable wrap happens after the cache lookup, so the cache key stays the
                     // underlying element type.
@@ -218,7 +218,7 @@ namespace TorveNor.Utilities.Data
             factory = DataDescriptionFactory.CreateFactory(dd: desc, forceDynamic: target is DynamicObject, nativeType: nType, isNullable:false);
             // cache the factory so we don't have to do this pattern thing a zillion times
             // dynamic doesn't really have this behavior so don't.
-            if (!(target is DynamicObject))
+            if (!(target is DynamicObject) && nType != typeof(DynamicObject))
             {
                 // Nullable is checked first, so a nullable request for an array element would go
                 // into the nullable cache.
@@ -418,7 +418,7 @@ namespace TorveNor.Utilities.Data
             if( factory == null) throw new ArgumentNullException("factory");
 
             // Not strictly needed... but not unreasonable to have a default behavior of adding the factory.
-            if (CreateFactory(type, isArray).GetType() == factory.GetType()) return;
+            if (CreateFactory(type, isArray)?.GetType() == factory.GetType()) return;
 
             // Add the type override.
             factoryOverrides[GetTypeOverrideKey(type, isArray)] = factory;

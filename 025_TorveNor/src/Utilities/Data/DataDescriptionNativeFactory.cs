@@ -136,8 +136,11 @@ namespace TorveNor.Utilities.Data
             if (dataType == null)
                 return false;
 
-            if (writableMembersCache.ContainsKey(dataType))
-                return writableMembersCache[dataType];
+            lock (writableMembersCache)
+            {
+                if (writableMembersCache.ContainsKey(dataType))
+                    return writableMembersCache[dataType];
+            }
 
             // Breadth-first search. The visited list stops loops on types that refer back to
             // themselves.
@@ -174,7 +177,8 @@ namespace TorveNor.Utilities.Data
                     break;
             }
             // Only the starting type is cached, not the types visited along the way.
-            writableMembersCache[dataType] = found;
+            lock (writableMembersCache)
+                writableMembersCache[dataType] = found;
             return found;
         }
 
@@ -193,7 +197,7 @@ namespace TorveNor.Utilities.Data
             if (memberAccessor == null && source != null && source.GetType().IsNullable() && DataUtilities.GetDataMemberAccessor(type, "Value") != null)
             {
                 source = DataUtilities.GetValue(source, "Value", throwError: false, useReflectionOnly: true);
-                memberAccessor = DataUtilities.GetDataMemberAccessor(type, member);
+                memberAccessor = DataUtilities.GetDataMemberAccessor(type.GetInnerType(), member);
             }
             if (memberAccessor == null)
             {

@@ -127,9 +127,7 @@ namespace TorveNor.Utilities.Data
             }
             else
             {
-                // For id 0 or below this assumes the top object exists; on an empty store
-                // TopJsonObject is null and this line throws.
-                if (TopJsonObject.V.ContainsKey(name))
+                if (TopJsonObject != null && TopJsonObject.V.ContainsKey(name))
                     return TopJsonObject.V[name];
                 return null;
             }
@@ -155,7 +153,7 @@ namespace TorveNor.Utilities.Data
             }
             else
             {
-                return TopJsonObject.V.ContainsKey(name);
+                return TopJsonObject != null && TopJsonObject.V.ContainsKey(name);
             }
         }
 

@@ -292,7 +292,7 @@ namespace TorveNor.Utilities.Data
                 return rawInputString;
 
             // Grab all the original input values
-            using (TextReader streamReader = new StringReader(StringUtils.ReplaceHtmlEntities(CleanupStringForDataFields(rawInputString))))
+            using (TextReader streamReader = new StringReader(StringUtils.ReplaceHtmlEntities(SetupXElementText(rawInputString))))
             {
                 XElement data = null;
                 try
@@ -304,20 +304,20 @@ namespace TorveNor.Utilities.Data
                     data = XElement.Parse("<body/>");
                 }
 
-                // This is a prefix match and String.Replace swaps every occurrence. With oldName
-                // "A" and newName "B", the names "A.X" and "AA" become "B.X" and "BB".
+                // Matches the field named oldName and fields whose path starts with oldName followed by
+                // ".", and replaces only the leading oldName. With oldName "A" and newName "B", the
+                // names "A.X" and "AA" become "B.X" and "AA".
                 IEnumerable<XElement> resultSet = data.Descendants("input")
-                    .Where(xe => xe.Attribute("name") != null && xe.Attribute("name").Value != null && xe.Attribute("name").Value.StartsWith(oldName));
+                    .Where(xe => xe.Attribute("name") != null && xe.Attribute("name").Value != null && (xe.Attribute("name").Value == oldName || xe.Attribute("name").Value.StartsWith(oldName + ".")));
 
                 foreach (XElement element in resultSet)
                 {
-                    element.Attribute("name").Value = element.Attribute("name").Value.Replace(oldName, newName);
+                    element.Attribute("name").Value = newName + element.Attribute("name").Value.Substring(oldName.Length);
                 }
 
                 // When parsing failed, the result is the "<body/>" fallback and the original
                 // template is lost.
-                return ReverseCleanupStringForDataFields(
-                    FinalizeXElementText(data.ToString(SaveOptions.DisableFormatting)));
+                return FinalizeXElementText(data.ToString(SaveOptions.DisableFormatting));
             }
         }
 

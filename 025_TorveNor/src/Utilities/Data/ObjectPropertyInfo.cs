@@ -169,7 +169,7 @@ namespace TorveNor.Utilities.Data
                 }
 
                 pro.EditorAttribute = (p.GetCustomAttributes(typeof(PropertyEditorAttribute), true) ?? new object[0]).OfType<PropertyEditorAttribute>().FirstOrDefault();
-                if (pro.EditorAttribute != null)
+                if (pro.EditorAttribute == null)
                 {
                     // check base class
                     var attributes = p.DataType.GetCustomAttributes(typeof(PropertyEditorAttribute), true);

@@ -125,8 +125,9 @@ namespace TorveNor.Utilities.Data
             }
 			_indexType = ObjectStorageIndexType.NotUsed; 
             _fileVersion = version;
-            _dateCreated = Now;
-            _dateUpdated = Now;
+            DateTime now = DateUtilities.Now();
+            _dateCreated = now;
+            _dateUpdated = now;
 		}
 
 		internal static ObjectStorageIndexEntry ReadSortedEntry(BinaryReader reader, uint? indexOffset, char version)
@@ -194,6 +195,8 @@ namespace TorveNor.Utilities.Data
 
 		internal void UpdateRecordInformation(BinaryWriter writer)
 		{
+            if (Name != null && Encoding.UTF8.GetByteCount(Name) > 255)
+                throw new InvalidOperationException("Name exceeds 255 UTF-8 bytes.");
             // An entry with no offset is written at the current position, and that position
             // becomes its offset from then on.
             if (IndexOffset.GetValueOrDefault() != 0)
@@ -247,8 +250,6 @@ namespace TorveNor.Utilities.Data
 				_name			= name,
 				_recordOffset	= recordOffset,
 				_recordLength	= recordLength,
-                DateCreated     = Now,
-                DateUpdated     = Now
 			};
 		}
 

@@ -302,12 +302,15 @@ namespace TorveNor.Utilities.Data
 		/// <returns>An array of all the ids stored in the storage</returns>
 		public string[] List()
 		{
-			Dictionary<string, ObjectStorageIndexEntry> ht;
-			if(indexLocationType == IndexLocationTypes.InMemory) ht = index;
-			else ht = ProcessEntireIndex(true);
-			string[] result = new string[ht.Count];
-			ht.Keys.CopyTo(result, 0);
-			return result;
+			lock (syncRoot)
+			{
+				Dictionary<string, ObjectStorageIndexEntry> ht;
+				if(indexLocationType == IndexLocationTypes.InMemory) ht = index;
+				else ht = ProcessEntireIndex(true);
+				string[] result = new string[ht.Count];
+				ht.Keys.CopyTo(result, 0);
+				return result;
+			}
 		}
 
 		#endregion
@@ -603,7 +606,7 @@ namespace TorveNor.Utilities.Data
                 int pos = (start + end) / 2;
                 ObjectStorageIndexEntry entry = GetSortedIndexEntryByPos(pos);
                 if (entry == null) return null;
-                if (indexLocationType == IndexLocationTypes.OnDemand && !this.index.ContainsKey(entry.Name))
+                if (indexLocationType == IndexLocationTypes.OnDemand && entry.IsUsed && !this.index.ContainsKey(entry.Name))
                 {
                     this.index[entry.Name] = entry;
                 }

@@ -1,4 +1,5 @@
 using System;
+using System.Security;
 using TorveNor.ServiceLayer;
 using System.Xml.Linq;
 
@@ -43,20 +44,20 @@ namespace TorveNor.Utilities.Data
                 string queryString = string.Format("id=\"{0}\"&type=\"{1}\"", platformEntity.Id, platformEntity.Type);
                 uri.Query = queryString;
 
-                uriLink = string.Format(" href=\"{0}\" target=\"_blank\"", uri.ToString());
+                uriLink = string.Format(" href=\"{0}\" target=\"_blank\"", SecurityElement.Escape(uri.ToString()));
             }
 
 
-            // Id, Type and Name go in unescaped, so a value holding a quote or angle bracket gives
-            // markup that MapAttributesFromLink cannot parse back.
+            // Id, Type and Name are escaped, so a value holding a quote or angle bracket still gives
+            // markup that MapAttributesFromLink can parse back.
             return string.Format("<{0}{1} {2}=\"{3}\" {4}=\"{5}\">{6}</{0}>"
                                   , AnchorTagString
                                   , uriLink??string.Empty
                                   , PeIdTagString
-                                  , platformEntity.Id
+                                  , SecurityElement.Escape(platformEntity.Id)
                                   , PeTypeTagString
-                                  , platformEntity.Type
-                                  , platformEntity.Name);
+                                  , SecurityElement.Escape(platformEntity.Type)
+                                  , SecurityElement.Escape(platformEntity.Name));
 
         }
 

@@ -87,8 +87,8 @@ namespace NorbeTix.UI.Core.FormDesignerModel
         }
 
         /// <summary>
-        /// Dotted keys are cleared by setting null rather than removed, and report true even if the
-        /// path held nothing.
+        /// A dotted key stored flat is removed; otherwise it is cleared by setting null inside its
+        /// base, and false is returned when the base is absent.
         /// </summary>
         public bool Remove(string key)
         {
@@ -97,6 +97,10 @@ namespace NorbeTix.UI.Core.FormDesignerModel
 
             else if( key.Contains( "." ) )
             {
+                if( data.Remove( key ) )
+                    return true;
+                if( !data.ContainsKey( key.Substring( 0, key.IndexOf( '.' ) ) ) )
+                    return false;
                 this[key] = null;
                 return true;
             }

@@ -86,6 +86,9 @@ namespace Welnotec.Components
             set
             {
                 this.formId = value;
+                // A new source form drops the cached row type and registration.
+                this.formSourceInputType = null;
+                this.formSourceRegistration = null;
                 OnPropertyChanged("FormId");
             }
         }
@@ -1146,8 +1149,7 @@ namespace Welnotec.Components
             return this.formSourceInputType;
         }
         /// <summary>
-        /// The registration is looked up by FormId once and then cached. A FormId change later does
-        /// not refresh it.
+        /// The registration is looked up by FormId once and then cached until FormId changes.
         /// </summary>
         TorveNor.ServiceLayer.Services.ConfigurationStorage.ElementRegistration GetFormElementRegistration()
         {

@@ -120,11 +120,8 @@ namespace Welnotec.Components
         {
             get
             {
-                // The check uses the DataName getter (which can return the default), but the
-                // description is built from the raw field, so the declared name may be null while
-                // the check passed.
                 if (this.DataNameRequired && !string.IsNullOrEmpty(this.DataName) )
-                    return new [] {new DataDescription(new QuameVex(typeof(string)), this.dataName, false, false, true)};
+                    return new [] {new DataDescription(new QuameVex(typeof(string)), this.DataName, false, false, true)};
                 return null;
             }
         }

@@ -58,7 +58,7 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
                 {
                     throw new LoggedException("Invalid Connection String. Initial Catalog is not specified.");
                 }
-                if (!sqlConnectionStringBuilder.ContainsKey("Connection Timeout"))
+                if (!sqlConnectionStringBuilder.ShouldSerialize("Connection Timeout"))
                 {
                     sqlConnectionStringBuilder.ConnectTimeout = 120;
                 }
@@ -94,7 +94,7 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
                 {
                     throw new LoggedException("Invalid Connection String. Initial Catalog is not specified.");
                 }
-                if (!sqlConnectionStringBuilder.ContainsKey("Connection Timeout"))
+                if (!sqlConnectionStringBuilder.ShouldSerialize("Connection Timeout"))
                 {
                     sqlConnectionStringBuilder.ConnectTimeout = 120;
                 }

@@ -29,9 +29,7 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
     public class ODBCDatabase : AbstractDatabaseInterface, IDatabaseMetadataFromFlow
     {
         /// <summary>
-        /// Built from this instance in the first constructor; the constructor that takes a
-        /// connection string holder leaves it null, so GetMappingConverter(Type) then throws a
-        /// NullReferenceException.
+        /// Built from this instance in both constructors.
         /// </summary>
         private ODBCConverterFactory ODBCTypeFactory;
         
@@ -112,13 +110,13 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
         }
 
         /// <summary>
-        /// This path does no driver probing and builds no type map or converter factory. Until
-        /// initialised elsewhere, GetTypeMatching and SetupParameterType throw "not supported" for
-        /// every type.
+        /// This path does no driver probing; the type map and converter factory are still built.
         /// </summary>
         public ODBCDatabase(IConnectionStringHolder connectionStringHolder)
             : base(connectionStringHolder)
         {
+            InitTypeMapping();
+            ODBCTypeFactory = new ODBCConverterFactory(this);
         }
 
         #endregion

@@ -51,6 +51,9 @@ namespace TorveNor.Design.ConfigurationStorage.Converters
                 realConverter = WritableTypeConverterFactory.Instance.GetConverter(typeof(T));
             }
 
+            if (data == null)
+                return null;
+
             return realConverter.GetJsonString(data, graph);
         }
 
@@ -60,6 +63,9 @@ namespace TorveNor.Design.ConfigurationStorage.Converters
             {
                 realConverter = WritableTypeConverterFactory.Instance.GetConverter(typeof(T));
             }
+
+            if (data == null)
+                return null;
 
             return realConverter.GetValueFromJson(data, graph, targetType);
         }

@@ -140,6 +140,7 @@ namespace TorveNor.Design.Properties.Internal
             var elementType = ArrayUtilities.GetListElementType(list.GetType());
             // The new element is an instance of the data's own type, and itemType is not used.
             var toAdd = DataUtilities.CreateInstance(new QuameVex(this.data.Type), false);
+            this.ShiftListContexts(index, 1);
             if (list.GetType().IsArray)
             {
                 var a = System.Array.CreateInstance(list.GetType().GetElementType(), list.Count);
@@ -156,6 +157,13 @@ namespace TorveNor.Design.Properties.Internal
         {
             var list = CheckListProperty();
             var elementType = ArrayUtilities.GetListElementType(list.GetType());
+            IContextProvider removed;
+            if (childListContexts.TryGetValue(index, out removed))
+            {
+                removed.AfterEditComplete -= this.OnChildProviderEditCompleted;
+                childListContexts.Remove(index);
+            }
+            this.ShiftListContexts(index + 1, -1);
             if (list.GetType().IsArray)
             {
                 // Builds an array one shorter that skips the removed index: removing index 1 from
@@ -183,6 +191,7 @@ namespace TorveNor.Design.Properties.Internal
             var temp = list[index];
             list[index] = list[index - 1];
             list[index - 1] = temp;
+            this.SwapListContexts(index, index - 1);
             this.Value = list;
             return index - 1;
         }
@@ -194,6 +203,7 @@ namespace TorveNor.Design.Properties.Internal
             var temp = list[index];
             list[index] = list[index + 1];
             list[index + 1] = temp;
+            this.SwapListContexts(index, index + 1);
             this.Value = list;
             return index + 1;
         }
@@ -246,6 +256,25 @@ namespace TorveNor.Design.Properties.Internal
             if (list == null)
                 throw new System.InvalidOperationException("Property is not a list.");
             return list;
+        }
+        private void ShiftListContexts(int from, int delta)
+        {
+            var shifted = new Dictionary<int, IContextProvider>();
+            foreach (var kvp in childListContexts)
+                shifted[kvp.Key >= from ? kvp.Key + delta : kvp.Key] = kvp.Value;
+            childListContexts = shifted;
+        }
+        private void SwapListContexts(int a, int b)
+        {
+            IContextProvider ca, cb;
+            var hasA = childListContexts.TryGetValue(a, out ca);
+            var hasB = childListContexts.TryGetValue(b, out cb);
+            childListContexts.Remove(a);
+            childListContexts.Remove(b);
+            if (hasA)
+                childListContexts[b] = ca;
+            if (hasB)
+                childListContexts[a] = cb;
         }
         public IContextProvider CreateValueContext(IContextProvider parent)
         {

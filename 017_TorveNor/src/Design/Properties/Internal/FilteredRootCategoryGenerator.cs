@@ -114,9 +114,9 @@ namespace TorveNor.Design.Properties.Internal
 				// A category that still holds wrappers from another provider is kept.
 				if ((generator is GenericCategoryGenerator) && (((GenericCategoryGenerator)generator).Descendants<WrapperPropertyGenerator>().Where(p => !object.ReferenceEquals(p.Provider, sender)).Count() > 0)) { return; }
 				if (generator != null && generator.Parent != null && generator.Parent is GenericCategoryGenerator) { ((GenericCategoryGenerator)generator.Parent).RemoveGenerator(generator); return; }
-				// A node that passes the filter but has no generator means the mirrored tree is
-				// out of step with the provider.
-				if (this.filter(this.provider, args.Path)) { throw new InvalidOperationException("Error in filtered context provider's internal structure."); }
+				// A node that passes the filter (at every level, unless filterOnlyPropertyNodes) but
+				// has no generator means the mirrored tree is out of step with the provider.
+				if (this.filterOnlyPropertyNodes ? this.filter(this.provider, args.Path) : Enumerable.Range(1, args.Path.Length).All(i => this.filter(this.provider, args.Path.Take(i).ToArray()))) { throw new InvalidOperationException("Error in filtered context provider's internal structure."); }
 			}
 			else if (args.EventType == ContextProviderEventType.Update)
 			{
@@ -131,9 +131,8 @@ namespace TorveNor.Design.Properties.Internal
 			if (args == null) { return; }
 			if (args.EventType != ContextProviderEventType.Add) { return; }
 			if (args.Node == null) { return; }
-			// Unlike the initial walk, the filter is applied at every level here, whatever
-			// filterOnlyPropertyNodes says.
-			if (this.filter(this.provider, args.Path) == false) { return; }
+			// With filterOnlyPropertyNodes the filter is applied to added properties only.
+			if ((!this.filterOnlyPropertyNodes || args.Node is ContextPropertyNode) && this.filter(this.provider, args.Path) == false) { return; }
 
 			if (args.Node is ContextPropertyNode)
 			{

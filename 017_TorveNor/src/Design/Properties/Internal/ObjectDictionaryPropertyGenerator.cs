@@ -147,7 +147,7 @@ namespace TorveNor.Design.Properties.Internal
 				IList list = CheckListProperty();
 				Type elementType = ArrayUtilities.GetListElementType(list.GetType());
 
-				return Array.CreateInstance(elementType, list.Count - 1);
+				return Array.CreateInstance(elementType, list.Count);
 			}
 
 			return Activator.CreateInstance(this.type);

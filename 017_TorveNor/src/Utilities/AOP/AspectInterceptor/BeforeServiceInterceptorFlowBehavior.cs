@@ -89,7 +89,8 @@ namespace TorveNor.Utilities.AOP.AspectInterceptor
                 return null;
             }
             var serviceType = (folder.GetFolderBehavior() as AbstractServiceMethodFolderBehavior).GetServiceType();
-            var methodInfo = serviceType.GetMethod(elementRegistration.GetExtensionData<AspectFlowInterceptorData>().MethodName);
+            var methodName = elementRegistration.GetExtensionData<AspectFlowInterceptorData>().MethodName;
+            var methodInfo = serviceType.GetMethods().FirstOrDefault(m => m.Name == methodName);
             return methodInfo;
             
         }

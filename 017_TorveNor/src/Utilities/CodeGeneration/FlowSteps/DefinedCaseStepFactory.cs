@@ -77,7 +77,7 @@ namespace TorveNor.Utilities.CodeGeneration.FlowSteps
                 // Names shared by two or more types get their namespace appended, so each toolbox
                 // entry and cache key stays distinct. For example, two "Order" types become "Order
                 // [A]" and "Order [B]".
-                var allDuplicateNames = rawDataStructures.GroupBy(x => x.DataTypeName).Where(g => g.Count() > 1).Select(g => g.Key);
+                var allDuplicateNames = (rawDataStructures ?? new CaseDataStructure[0]).GroupBy(x => x.DataTypeName).Where(g => g.Count() > 1).Select(g => g.Key);
 
                 if (rawDataStructures != null && rawDataStructures.Length > 0)
                 {

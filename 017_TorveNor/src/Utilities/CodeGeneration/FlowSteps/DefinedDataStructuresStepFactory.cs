@@ -70,7 +70,7 @@ namespace TorveNor.Utilities.CodeGeneration.FlowSteps
                 var rawDataStructures = ORM.Fetch(new WhereCondition[] { new FieldWhereCondition("storage_option", QueryMatchType.Equals, StorageOption.DatabaseStored) });
                 // Duplicates are judged among database-stored structures only, so a name can be
                 // shown plainly here even if another storage option uses it.
-                var allDuplicateNames = rawDataStructures.GroupBy(x => x.DataTypeName).Where(g => g.Count() > 1).Select(g => g.Key);
+                var allDuplicateNames = (rawDataStructures ?? new DefinedDataStructure[0]).GroupBy(x => x.DataTypeName).Where(g => g.Count() > 1).Select(g => g.Key);
 
                 if (rawDataStructures != null && rawDataStructures.Length > 0)
                 {

@@ -61,7 +61,7 @@ namespace TorveNor.Utilities.CodeGeneration.FlowSteps
                 var nonUniqueNames = defined.Fetch(false, false);
                 // Names shared by more than one extension are collected so those entries can be
                 // told apart by namespace below.
-                var repeatingShortTypeNames = nonUniqueNames.GroupBy(x => x.DataTypeName + "_" + x.ExtensionForTypeShortName).Where(g => g.Count() > 1).Select(g => g.Key);
+                var repeatingShortTypeNames = (nonUniqueNames ?? new Design.DataStructure.EntityExtensionDataStructure[0]).GroupBy(x => x.DataTypeName + "_" + x.ExtensionForTypeShortName).Where(g => g.Count() > 1).Select(g => g.Key);
 
                 if (nonUniqueNames != null && nonUniqueNames.Length > 0)
                 {

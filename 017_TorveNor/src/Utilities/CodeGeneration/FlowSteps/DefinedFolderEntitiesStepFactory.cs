@@ -71,7 +71,7 @@ namespace TorveNor.Utilities.CodeGeneration.FlowSteps
                 FolderEntityDataStructure[] currentStructures = orm.Fetch(false, false);
 
                 //we need to check for duplictes!
-                IEnumerable<string> dupKeys = currentStructures
+                IEnumerable<string> dupKeys = (currentStructures ?? new FolderEntityDataStructure[0])
                         .GroupBy(x => x.DataTypeName)
                         .Where(g => g.Count() > 1)
                         .Select(g => g.Key);

@@ -100,9 +100,8 @@ namespace TorveNor.Utilities.CodeGeneration.FlowSteps
 
 		public override string StepName
 		{
-			// This name reads DataStructure directly, unlike the sibling steps that fall back to
-			// "not found" plus the definition id.
-			get { return string.Format("Get {0} By Name and Folder Id", this.DataStructure.DataTypeName); }
+			// Like the sibling steps, this falls back to "not found" plus the definition id.
+			get { return string.Format("Get {0} By Name and Folder Id", this.DataStructure == null ? "not found " + this._definitionID : this.DataStructure.DataTypeName); }
 		}
 
 		public override OutcomeScenarioData[] OutcomeScenarios

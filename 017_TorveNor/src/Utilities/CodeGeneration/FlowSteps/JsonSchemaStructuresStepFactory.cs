@@ -62,7 +62,7 @@ namespace TorveNor.Utilities.CodeGeneration.FlowSteps
                 ORM<JsonSchemaDataStructure> uDs = new ORM<JsonSchemaDataStructure>();
                 List<string> categoryRes = new List<string>();
 
-                JsonSchemaDataStructure[] dataStructures = uDs.Fetch(false, false);
+                JsonSchemaDataStructure[] dataStructures = uDs.Fetch(false, false) ?? new JsonSchemaDataStructure[0];
                 // Names shared by more than one structure, e.g. two "Order" types, get the
                 // namespace appended so each category label stays unique.
                 IEnumerable<string> names = dataStructures.GroupBy(x => x.EntityName).Where(g => g.Count() > 1).Select(g => g.Key); //Determine which entity names have more than one entry

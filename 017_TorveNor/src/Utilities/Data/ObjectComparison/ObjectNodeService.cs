@@ -227,7 +227,12 @@ namespace TorveNor.Utilities.Data.ObjectComparison
                             {
                                 v2 = a.GetValue(v);
                                 if (v2 != null && v2.GetType().Assembly == typeof(string).Assembly)
-                                    v2 = v2.ToString();
+                                {
+                                    if (v2 is System.Collections.IEnumerable && !(v2 is string))
+                                        v2 = ((System.Collections.IEnumerable)v2).Cast<object>().ToArray();
+                                    else
+                                        v2 = v2.ToString();
+                                }
                             }
                             catch (Exception)
                             {

@@ -65,12 +65,10 @@ namespace TorveNor.Utilities.validation.Rules
                     // "Value cannot be"
                     reason = Translation.Translate("Value cannot be") + " " + minimumLevel;
                 }
-                // When no custom message was given, the issue is built without a level argument,
-                // so its level is whatever that ValidationIssue constructor uses by default.
                 if (ErrorMessage == null)
                 {
                     // "Property", "must be different than"
-                    return new ValidationIssue[1] { new ValidationIssue(reason, Translation.Translate("Property") + " " + name + " " + Translation.Translate("must be different than") + " " + minimumLevel) };
+                    return new ValidationIssue[1] { new ValidationIssue(reason, Translation.Translate("Property") + " " + name + " " + Translation.Translate("must be different than") + " " + minimumLevel, Level) };
                 }
                 else
                 {

@@ -167,9 +167,9 @@ namespace TorveNor.Design.Properties.Internal
 				var list = this.CheckListProperty();
 				Type elementType = ArrayUtilities.GetListElementType(list.GetType());
 
-				// For a list property the new value is an array one element shorter than the
-				// current list; with an empty list the length is -1.
-				return Array.CreateInstance(elementType, list.Count - 1);
+				// For a list property the new value is an array of the same length as the
+				// current list.
+				return Array.CreateInstance(elementType, list.Count);
 			}
 			else
 			{

@@ -26,6 +26,9 @@ namespace TorveNor.Design.Properties.Internal
         {
             if (disposing)
             {
+                if (this.provider != null)
+                    this.provider.NodeChanged -= new ContextProviderEventHandler(this.OnProviderNodeChanged);
+
                 // The provider is disposed and cleared only when it implements IDisposable;
                 // otherwise the reference is kept.
                 if (this.provider != null && this.provider is IDisposable)
@@ -34,6 +37,7 @@ namespace TorveNor.Design.Properties.Internal
                     this.provider = null;
                 }
             }
+            base.Dispose(disposing);
         }
 
         internal void SetupProvider(IContextProvider provider, string[] rootPath)

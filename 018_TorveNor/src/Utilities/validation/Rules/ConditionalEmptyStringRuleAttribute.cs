@@ -15,7 +15,7 @@ namespace TorveNor.Utilities.validation.Rules
         BreakLevel level = BreakLevel.Fatal;
 
         /// <summary>
-        /// With no fieldName set, GetProperty below receives null and throws.
+        /// With no fieldName set, the rule is a plain empty-string check.
         /// </summary>
         public ConditionalEmptyStringRuleAttribute() { }
 
@@ -51,17 +51,17 @@ namespace TorveNor.Utilities.validation.Rules
         public override ValidationIssue[] RunRule(string name, object owningObject, object value)
         {
             //this is to get reflection on the specified field to test
-            PropertyInfo methodValInfo = owningObject.GetType().GetProperty(this.fieldName);
+            PropertyInfo methodValInfo = this.fieldName == null ? null : owningObject.GetType().GetProperty(this.fieldName);
             
-            if (methodValInfo == null) throw new Exception(Translation.Translate("the method that gets the hide value is not valid") + " : " + this.fieldName);
+            if (methodValInfo == null && this.fieldName != null) throw new Exception(Translation.Translate("the method that gets the hide value is not valid") + " : " + this.fieldName);
             // The property must return a non-null bool; anything else is a setup error and throws.
-            if (methodValInfo.GetValue(owningObject, null) == null || !(methodValInfo.GetValue(owningObject, null) is bool)) 
+            if (this.fieldName != null && (methodValInfo.GetValue(owningObject, null) == null || !(methodValInfo.GetValue(owningObject, null) is bool))) 
                 throw new Exception(Translation.Translate("the property named") + " \"" + this.fieldName + "\" " + Translation.Translate("on component must return a bool"));
 
-            bool methodVal = (bool)methodValInfo.GetValue(owningObject, null);
+            bool methodVal = this.fieldName != null && (bool)methodValInfo.GetValue(owningObject, null);
 
             // With neither CheckIfTrue nor CheckIfFalse set, the rule never reports an issue.
-            if ((this.typeOfRule == BoolConditionalRuleType.CheckIfTrue && methodVal) || (this.typeOfRule == BoolConditionalRuleType.CheckIfFalse && !methodVal))
+            if (this.fieldName == null || (this.typeOfRule == BoolConditionalRuleType.CheckIfTrue && methodVal) || (this.typeOfRule == BoolConditionalRuleType.CheckIfFalse && !methodVal))
             {
                 // Unlike EmptyStringRule, whitespace-only text counts as supplied here.
                 if (value == null || value.ToString().Length == 0)

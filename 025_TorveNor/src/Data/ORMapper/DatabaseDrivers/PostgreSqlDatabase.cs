@@ -668,7 +668,7 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
 			{
 				DataSet ds = server.ExecuteWithResults(query);
 
-				// DBType keeps the size suffix, while Type is resolved from the bare DATA_TYPE.
+				// DBType keeps the size suffix, and Type is resolved from DATA_TYPE with it too.
 				DBColumnInfo[] result = ds.Tables[0].Rows.Cast<DataRow>().Select(row =>
 					new DBColumnInfo
 					{
@@ -676,7 +676,7 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
 						DBType = ((string)row["DATA_TYPE"]) + GetSize(row),
 						IsNullable = (string)row["is_nullable"] == "YES",
 						DefaultValue = row["column_default"] != null && row["column_default"] != DBNull.Value ? row["column_default"] : null,
-						Type = ConvertDBTypeToNetType((string)row["DATA_TYPE"]).FullName
+						Type = ConvertDBTypeToNetType((string)row["DATA_TYPE"] + GetSize(row)).FullName
 					}).ToArray();
 				if(log.IsDebugEnabled)
 					log.Debug(String.Format("Completed Driver GetColumnInfos tableName = {0}, schemaName = {1}. It  took: {2}" ,tableName ,schemaName,DateUtilities.Now().Subtract(start)));
@@ -815,7 +815,7 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
                     DBType = ((string)row["data_type"]) + GetSize(row),
                     IsNullable = (string)row["is_nullable"] == "YES",
                     DefaultValue = row["column_default"] != null && row["column_default"] != DBNull.Value ? row["column_default"] : null,
-                    Type = ConvertDBTypeToNetType((string)row["data_type"]).FullName
+                    Type = ConvertDBTypeToNetType((string)row["data_type"] + GetSize(row)).FullName
                 };
 
                 string tableName = (string)row["TABLE_NAME"];

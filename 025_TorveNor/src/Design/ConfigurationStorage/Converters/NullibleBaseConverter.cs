@@ -49,6 +49,10 @@ namespace TorveNor.Design.ConfigurationStorage.Converters
         public object GetValueFromJson(string data, DataGraph graph, Type targetType)
         {
             EnsureConverter();
+            if (data == null)
+            {
+                return null;
+            }
             return realConverter.GetValueFromJson(data, graph, targetType);
         }
 

@@ -276,9 +276,8 @@ namespace TorveNor.Design.Properties.Internal
 				System.Collections.IList list = this.CheckListProperty();
 				System.Type itemType = TorveNor.Utilities.ArrayUtilities.GetListElementType(list.GetType());
 
-				// The new array is one element shorter than the current list. For an empty list,
-				// Count - 1 is -1 and Array.CreateInstance throws.
-				return System.Array.CreateInstance(itemType, list.Count - 1);
+				// The new array has the same length as the current list.
+				return System.Array.CreateInstance(itemType, list.Count);
 			}
 			else
 			{

@@ -59,7 +59,7 @@ namespace TorveNor.Design.Properties.Internal
         {
             // Only names the factory mapped are handled. Events from other senders, or after
             // disposal when provider is null, are ignored.
-            if (sender != null && this.provider != null && sender == this.provider.Target && this.accessorsByName != null && this.accessorsByName.ContainsKey(args.PropertyName))
+            if (sender != null && this.provider != null && sender == this.provider.Target && this.accessorsByName != null && args.PropertyName != null && this.accessorsByName.ContainsKey(args.PropertyName))
             {
                 AccessorKey accessor = this.accessorsByName[args.PropertyName];
                 IPropertyGenerator prop = this.Navigate(accessor.Path, false) as IPropertyGenerator;

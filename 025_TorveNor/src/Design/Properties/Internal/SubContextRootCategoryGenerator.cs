@@ -40,14 +40,17 @@ namespace TorveNor.Design.Properties.Internal
         {
             if (disposing)
             {
+                if (this.provider != null)
+                    this.provider.NodeChanged -= new ContextProviderEventHandler(OnProviderNodeChanged);
+
                 // The provider is disposed here because this generator owns it once it is set up.
-                // base.Dispose is not called.
                 if (this.provider != null && this.provider is IDisposable)
                 {
                     ((IDisposable)this.provider).Dispose();
                     this.provider = null;
                 }
             }
+            base.Dispose(disposing);
         }
 
         private static Log log = new Log("Designers");

@@ -42,9 +42,9 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
                     writer.Write((Int16)dataPacket.MessageType);
                     writer.Write(dataPacket.Length);
                     writer.Write(dataPacket.Buffer);
-                    // GetBuffer returns the stream's whole internal array, which may be longer
-                    // than the bytes written.
-                    return stream.GetBuffer();
+                    // ToArray copies only the bytes written, so no zero-filled tail follows the
+                    // frame.
+                    return stream.ToArray();
                 }
             }
         }

@@ -17,6 +17,11 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
         protected readonly Queue<DataPacket> sendQueue = new Queue<DataPacket>();
         protected readonly Queue<DataPacket> receiveQueue = new Queue<DataPacket>();
 
+        /// <summary>
+        /// Bytes of a frame that was cut short by the previous received buffer.
+        /// </summary>
+        private byte[] pendingBytes;
+
         public event EventHandler Disconnected;
         public event EventHandler Connected;
 
@@ -92,6 +97,14 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
             
             lock (receiveQueue)
             {
+                if (pendingBytes != null)
+                {
+                    byte[] combined = new byte[pendingBytes.Length + buffer.Length];
+                    System.Buffer.BlockCopy(pendingBytes, 0, combined, 0, pendingBytes.Length);
+                    System.Buffer.BlockCopy(buffer, 0, combined, pendingBytes.Length, buffer.Length);
+                    buffer = combined;
+                    pendingBytes = null;
+                }
                 DataPacket receivedMessage = null;
                 using (MemoryStream stream = new MemoryStream(buffer))
                 {
@@ -101,6 +114,7 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
                         {
                             try
                             {
+                                long frameStart = stream.Position;
                                 Int16 id = reader.ReadInt16();
                                 // A zero type id ends parsing and drops the rest of the buffer,
                                 // which covers zero padding after the last packet.
@@ -111,10 +125,15 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
 
                                 MessageTypes messageType = (MessageTypes)id;
                                 int length = reader.ReadInt32();
-                                // A length beyond the remaining bytes marks a truncated or corrupt
-                                // frame; parsing stops and that packet is dropped.
+                                // A length beyond the remaining bytes marks a truncated frame, kept
+                                // for the next call; a negative length is corrupt and dropped.
                                 if (length < 0 || length > stream.Length - stream.Position)
                                 {
+                                    if (length >= 0)
+                                    {
+                                        pendingBytes = new byte[(int)(stream.Length - frameStart)];
+                                        Array.Copy(buffer, (int)frameStart, pendingBytes, 0, pendingBytes.Length);
+                                    }
                                     receivedMessage = null;
                                     break;
                                 }

@@ -637,7 +637,10 @@ namespace TorveNor.Utilities.Data.ObjectComparison
                             p = dataMemberAccessor.GetValue(value);
                             if (p != null && p.GetType().Assembly == typeof(string).Assembly)
                             {
-                                p = p.ToString();
+                                if (p is System.Collections.IEnumerable && !(p is string))
+                                    p = ((System.Collections.IEnumerable)p).Cast<object>().ToArray();
+                                else
+                                    p = p.ToString();
                             }
                         }
                         catch (Exception ex)

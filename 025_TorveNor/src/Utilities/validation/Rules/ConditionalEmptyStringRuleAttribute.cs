@@ -81,9 +81,9 @@ namespace TorveNor.Utilities.validation.Rules
         public override ValidationIssue[] RunRule(string name, object owningObject, object value)
         {
             // fieldName is set only by the two-argument constructor. With the other constructors
-            // it stays null, and GetProperty then throws ArgumentNullException.
-            PropertyInfo pi = owningObject.GetType().GetProperty(this.fieldName);
-            if (pi == null)
+            // it stays null, and the rule is a plain empty-string check.
+            PropertyInfo pi = this.fieldName == null ? null : owningObject.GetType().GetProperty(this.fieldName);
+            if (pi == null && this.fieldName != null)
                 throw new System.Exception(Translation.Translate("the method that gets the hide value is not valid")
                                                                  + 
                                                                  " : " + this.fieldName);
@@ -91,14 +91,14 @@ namespace TorveNor.Utilities.validation.Rules
             {
                 // The property must return a non-null bool; a null or a non-bool value throws
                 // rather than being treated as false.
-                if (pi.GetValue(owningObject,null) == null || !(pi.GetValue(owningObject,null) is bool))
+                if (this.fieldName != null && (pi.GetValue(owningObject,null) == null || !(pi.GetValue(owningObject,null) is bool)))
                     throw new System.Exception(Translation.Translate("the property named") + " \"" + this.fieldName
                                                + "\" " + Translation.Translate("on component must return a bool"));
                 else
                 {
                     // The property getter runs up to three times here, so it should return the
                     // same value on each read.
-                    if ((( typeOfRule == BoolConditionalRuleType.CheckIfTrue) & 
+                    if (this.fieldName == null || (( typeOfRule == BoolConditionalRuleType.CheckIfTrue) & 
                         ((bool)pi.GetValue(owningObject, null))) 
                         || 
                         (typeOfRule == BoolConditionalRuleType.CheckIfFalse && 

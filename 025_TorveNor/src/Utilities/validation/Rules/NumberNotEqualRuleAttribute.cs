@@ -47,12 +47,11 @@ namespace TorveNor.Utilities.validation.Rules
 
                 if (ErrorMessage == null)
                 {
-                    // This overload call passes no level, so the configured Level is not applied
-                    // on this path.
                     return new[]
                     {
                         new ValidationIssue(computedReason,
-                            $"{Translation.Translate("Property")} {name} {Translation.Translate("must be different than")} {minimumLevel}")
+                            $"{Translation.Translate("Property")} {name} {Translation.Translate("must be different than")} {minimumLevel}",
+                            this.Level)
                     };
                 }
                 else

@@ -513,6 +513,8 @@ namespace TorveNor.ServiceLayer.Services.ExternalServiceReference.OpenAPI
                 WorkingDirectory = tempCompilePath
             };
             Process process = Process.Start(startInfo);
+            var outputTask = process.StandardOutput.ReadToEndAsync();
+            var errorTask = process.StandardError.ReadToEndAsync();
             // The generator gets 10 seconds. After that it is killed and only whatever output
             // already exists is used.
             process.WaitForExit(10000);
@@ -521,8 +523,8 @@ namespace TorveNor.ServiceLayer.Services.ExternalServiceReference.OpenAPI
                 process.Kill();
             }
 
-            var results = process.StandardOutput.ReadToEnd();
-            var error = process.StandardError.ReadToEnd();
+            var results = outputTask.Result;
+            var error = errorTask.Result;
 
             // Anything written to stderr is only logged. A missing output file shows up later,
             // when it fails to compile.
@@ -641,6 +643,8 @@ namespace TorveNor.ServiceLayer.Services.ExternalServiceReference.OpenAPI
 
             using (Process process = Process.Start(psi))
             {
+                var errorTask = process.StandardError.ReadToEndAsync();
+                var outputTask = process.StandardOutput.ReadToEndAsync();
                 // The compiler gets at most 5 minutes before it is killed.
                 process.WaitForExit(300000);
                 if(!process.HasExited)
@@ -649,7 +653,7 @@ namespace TorveNor.ServiceLayer.Services.ExternalServiceReference.OpenAPI
                 }
                 // Any text at all on stderr is treated as a failure, even when a result file
                 // exists.
-                string errors = process.StandardError.ReadToEnd();
+                string errors = errorTask.Result;
                 string workingDir = Path.GetDirectoryName(path);
                 string resultfile = Path.Combine(workingDir, "CompileResult.json");
                 if (!File.Exists(resultfile))

@@ -74,8 +74,10 @@ namespace ZalvoVia.Mvc.Host.Helpers
             // This isn't great, but we don't want the dictionary entry to be a delete flag
             if (key.Contains("."))
             {
-                // A dotted key is cleared by setting it to null and always reports success, since
-                // the parent object holds it.
+                // A dotted key stored flat is removed; otherwise it is cleared by setting it to null
+                // inside the parent object, and false is returned when there is no parent.
+                if (data.Remove(key)) return true;
+                if (!data.ContainsKey(key.Substring(0, key.IndexOf('.')))) return false;
                 this[key] = null;
                 return true;
             }

@@ -51,7 +51,7 @@ namespace ZalvoVia.Mvc.Host.Helpers
                     return "**" + text;
 
                 Dictionary<string, TranslationData> translations = GetLanguageTranslationData(portalLanguage);
-                if (translations != null)
+                if (translations != null) lock (translations)
                 {
                     // Lookups ignore case, so "Save" and "save" share one entry.
                     if (!translations.ContainsKey(text))

@@ -78,7 +78,7 @@ namespace ZalvoVia.Mvc.Host.Models.Theme
         internal static string HtmlColorToRgba(string color)
         {
             var sysColor = System.Drawing.ColorTranslator.FromHtml(color);
-            return string.Format("rgba({0}, {1}, {2}, {3})"
+            return string.Format(System.Globalization.CultureInfo.InvariantCulture, "rgba({0}, {1}, {2}, {3})"
                             , sysColor.R, sysColor.G, sysColor.B, (decimal)sysColor.A / 255.0m);
         }
 
