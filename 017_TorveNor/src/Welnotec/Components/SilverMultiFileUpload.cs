@@ -1028,12 +1028,16 @@ namespace Welnotec.Components
             Tuple<string, string, object> fileInfo = FilesInfo.FirstOrDefault(t => t.Item1 == fileId);
             if (fileInfo != null)
             {
-                // In FileData mode a FileDataWithReferencePath entry is still FileData, but its
-                // Contents may be null, and then null is returned. In FileReference mode the file
-                // is opened from disk by id, and the caller owns the stream.
-                if (this.MultiOutputType == MultiFileOutputType.FileData)
+                // In FileData mode a FileDataWithReferencePath entry first loads its contents
+                // through ConvertToServerValue. A FileReference entry, in either mode, is opened
+                // from disk by id, and the caller owns the stream.
+                if (this.MultiOutputType == MultiFileOutputType.FileData && !(fileInfo.Item3 is FileReference))
                 {
                     FileData fileData = fileInfo.Item3 as FileData;
+                    if (fileInfo.Item3 is FileDataWithReferencePath)
+                    {
+                        fileData = (fileInfo.Item3 as FileDataWithReferencePath).ConvertToServerValue() as FileData;
+                    }
                     if (fileData?.Contents != null)
                     {
                         return new System.IO.MemoryStream(fileData.Contents);
@@ -1065,7 +1069,7 @@ namespace Welnotec.Components
                         GetRuntimeErrorMessage(out reasonParams), reasonParams));
                 }
             }
-            if (MultiOutputType == MultiFileOutputType.FileData)
+            if (this.AllowSpecifyingMaxFileSize)
             {
                 // FilesInfo is used here without a null guard, unlike the required check above it.
                 foreach (var file in FilesInfo)
@@ -1079,13 +1083,18 @@ namespace Welnotec.Components
                         }
                         // Integer division truncates, so with MaxFileSize 1024 a file of 1,049,599
                         // bytes gives 1024 and passes; only from 1,049,600 bytes (1025 KB) does it
-                        // fail. The check runs whatever SpecifyMaxFileSize says, and only in
-                        // FileData mode.
+                        // fail. In FileReference mode the check runs only when SpecifyMaxFileSize
+                        // is on.
                         if (fileData.Length / 1024 > this.MaxFileSize)
                         {
                             issues.Add(new ValidationIssue(this, TranslationServiceHelper.GetMyTranslatedText( $"{fileData.FileName}, File size is greater than MaxFileSize"), 
                                 null, BreakLevel.Fatal));
                         }
+                    }
+                    else if (file.Item3 is FileReference && ((FileReference)file.Item3).Size / 1024 > this.MaxFileSize)
+                    {
+                        issues.Add(new ValidationIssue(this, TranslationServiceHelper.GetMyTranslatedText( $"{file.Item2}, File size is greater than MaxFileSize"), 
+                            null, BreakLevel.Fatal));
                     }
                 }
             }
