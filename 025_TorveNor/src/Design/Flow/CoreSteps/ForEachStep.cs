@@ -95,7 +95,7 @@ namespace TorveNor.Design.Flow.CoreSteps
             // The key includes the flow tracking id, so the same step in different flow runs keeps
             // separate positions.
             string stepSuffix = FlowStep.Id + data.FlowTrackingID;
-            var dataAtStart = runData.FlowDataAtStepStart.ContainsValue(stepSuffix) ? runData.FlowDataAtStepStart[stepSuffix] : null;
+            var dataAtStart = runData.FlowDataAtStepStart.ContainsKey(stepSuffix) ? runData.FlowDataAtStepStart[stepSuffix] : null;
             if (dataAtStart == null)
             {
                 // Falls back to the top tracking data when this step run has no stored position.
