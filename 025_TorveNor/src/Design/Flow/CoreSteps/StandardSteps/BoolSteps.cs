@@ -98,8 +98,10 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
             Random rand = new Random(seed + incrementSeed);
             int randomNumber = rand.Next(100);
 
-            // The check and the insert are two separate calls, and the counter updates below are
-            // not atomic, so concurrent calls on the same key can interleave.
+            // The check, the insert and the counter updates below run under one lock, so
+            // concurrent calls on the same key do not interleave.
+            lock (_list)
+            {
             if (!_list.ContainsKey(sampleKey)) _list[sampleKey] = new TrueFalseCount();
 
             if (randomNumber < percentTrue)
@@ -139,6 +141,7 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
             {
                 _list[sampleKey].TrueCount = 0;
                 _list[sampleKey].FalseCount = 0;
+            }
             }
 
             return returnValue;
