@@ -103,14 +103,16 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
     }
 
     /// <summary>
-    /// The writer is removed from the registry first, so the next open creates a new writer. The
-    /// close runs after any writes queued before it.
+    /// The writer is removed from the registry once the file is closed, so the next open creates a
+    /// new writer. The close runs after any writes queued before it.
     /// </summary>
     public void Close()
     {
+      IFastFileWriterOperation op = new CloseOperation();
+      RequestOperationAsync(op);
+      SpinWait.SpinUntil(() => op.IsComplete || file == null);
       FastFileWriter tmp = null;
       FastFileWriterSteps.writers.TryRemove(fileName, out tmp);
-      RequestOperationAsync(new CloseOperation());
     }
 
     internal void WriteLineInternal(string s)
@@ -118,8 +120,8 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
       // The stream is used by the processing thread only. Callers go through the queue.
       if (!processingThread)
         throw new Exception("Must be called from processing thread");
-      // Each line is written as ASCII followed by Environment.NewLine.
-      var bytes = Encoding.ASCII.GetBytes(s + Environment.NewLine);
+      // Each line is written as UTF-8 followed by Environment.NewLine.
+      var bytes = Encoding.UTF8.GetBytes(s + Environment.NewLine);
       file.Write(bytes, 0, bytes.Length);
     }
 
