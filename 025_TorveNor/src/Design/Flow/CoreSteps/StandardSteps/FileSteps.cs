@@ -149,13 +149,15 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
       if ( !DirectoryExists( directoryName ) ) throw new BusinessRuleException( "Directory Does Not Exist! Please Select An Existing Directory." );
       if ( directoryName == moveTo ) throw new BusinessRuleException( "Source and Destination For The Directory Must Be Different!." );
       if ( !overwriteIfExists && DirectoryExists( moveTo ) ) throw new BusinessRuleException( "Directory Already Exists! Please Select New Location." );
-      // Directory.Move cannot cross volumes, so a move to another root copies the top-level files
-      // and then deletes the source directory.
+      // Directory.Move cannot cross volumes, so a move to another root copies the files and
+      // subdirectories and then deletes the source directory.
       if ( Directory.GetDirectoryRoot( directoryName ) != Directory.GetDirectoryRoot( moveTo ) )
       {
         DirectoryCreate( moveTo );
         string[] filesToCopy = Directory.GetFiles( directoryName );
         CopyFilesToDestinationDirectory( filesToCopy, moveTo, overwriteIfExists );
+        foreach ( var subDirectory in Directory.GetDirectories( directoryName ) )
+          MoveDirectory( subDirectory, Path.Combine( moveTo, Path.GetFileName( subDirectory ) ), overwriteIfExists );
         DeleteDirectory( directoryName, false );
       }
       else
