@@ -38,9 +38,9 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
 
         public override void OutputHTMLString(StringBuilder sb)
         {
-            // The alternate text is appended as given, so a double quote inside it ends the
-            // attribute early.
-            sb.Append("<IMG ALT=\"").Append(altName).Append("\" SRC=\"data:image/");
+            // The alternate text is HTML-encoded so that it stays inside the
+            // attribute.
+            sb.Append("<IMG ALT=\"").Append(System.Net.WebUtility.HtmlEncode(altName)).Append("\" SRC=\"data:image/");
             // The file type becomes the subtype of the data URI, so "png" gives
             // "data:image/png;base64,".
             sb.Append(image.FileType);
