@@ -830,7 +830,7 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
             for (int i = 0; i < s.Length; i++)
             {
                 // Dots are kept along with digits, so "v1.2.3" gives "1.2.3" and Decimal.Parse
-                // fails. Parsing uses the current culture's decimal separator.
+                // fails. Parsing always treats the dot as the decimal separator.
                 if (Char.IsDigit(s[i]) || s[i] == '.')
                     number += s[i];
             }
@@ -838,7 +838,7 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
             {
                 throw new Exception("No numbers found in " + s);
             }
-            return Decimal.Parse(number);
+            return Decimal.Parse(number, CultureInfo.InvariantCulture);
         }
 
         public string ExtractTextFromText(string sourceText, string startText, string endText)
@@ -1095,7 +1095,7 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
             string stringToReturn = SubstringStringByStringNTimes(input, stringToFind, nthInstance, caseInsensitive, false);
             if (alsoRemoveLastFindElement)
             {
-                if (stringToReturn.EndsWith(stringToFind))
+                if (stringToReturn.EndsWith(stringToFind, (caseInsensitive ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal)))
                 {
                     stringToReturn = stringToReturn.Substring(0, stringToReturn.Length - stringToFind.Length);
                 }
@@ -1165,8 +1165,7 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
             {
                 if (alsoRemoveFirstFindElement == false)
                 {
-                    if (stringToReturn.StartsWith(stringToFind) == false 
-                        && input.IndexOf(stringToFind) != -1)
+                    if (input.IndexOf(stringToFind) != -1)
                     {
                         stringToReturn = string.Format("{0}{1}", stringToFind, stringToReturn);
                     }
