@@ -180,9 +180,11 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
 					List<object> listToMedianEval = this.GetListValues(args);
 					double[] sortedMedianList = listToMedianEval.Select(mc => Convert.ToDouble(mc)).ToArray();
 					Array.Sort(sortedMedianList);
-					// Takes the upper middle for even counts: {1, 2, 3, 4} gives index 2, value 3.
+					// Averages the two middle values for even counts: {1, 2, 3, 4} gives (2 + 3) / 2 = 2.5.
 					int medianIndex = Math.Abs(listToMedianEval.Count / 2);
-					args.Result = sortedMedianList.ElementAt(medianIndex);
+					args.Result = listToMedianEval.Count % 2 == 0
+						? (sortedMedianList.ElementAt(medianIndex - 1) + sortedMedianList.ElementAt(medianIndex)) / 2
+						: sortedMedianList.ElementAt(medianIndex);
 					break;
 				case "stddev":
 
