@@ -11,10 +11,15 @@ namespace TorveNor.Design.Flow
     [ObjectEditor("Silverdark.Designers.Flows.Editors.EndStepDataPickerEditor, silverdark.designer, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null", ObjectEditorType.BelowProperties, "Pick from flow data.")]
     public class EndStepDataDescription : INotifyPropertyChanged
     {
+        [DataMember]
         private string          name;                   // name of the field, e.g. Result
+        [DataMember]
         private DecisionsType   type;                   // data type of the field, e.g. System.String
+        [DataMember]
         private string          flowDataName;           // path to flow data, e.g. loanApplication.address.city
+        [DataMember]
         private bool            canBeNull;
+        [DataMember]
         private bool            isArray;
 
         internal IFlowAwareStep Step { get; set; }
