@@ -367,6 +367,7 @@ namespace TorveNor.Design.Flow
 			// This is a double-checked start. The unlocked check avoids taking the lock on every
 			// queued step, and the locked check stops two callers from both starting the loop.
 			// When the engine is already running, the step stays queued for the running loop.
+			Thread.MemoryBarrier();
 			if (!IsRunning())
 			{
 				lock (this)
@@ -502,7 +503,12 @@ namespace TorveNor.Design.Flow
 							}
 							if (queuedSteps.Length == 0)
 							{
-								break;  //stop running since there is nothing left to run.
+								isRunning = false;
+								Thread.MemoryBarrier();
+								if (GetTopFlowTrackingData().GetAllQueuedSteps().Length == 0)
+									break;  //stop running since there is nothing left to run.
+								isRunning = true;
+								continue;
 							}
 
 
@@ -1683,8 +1689,8 @@ namespace TorveNor.Design.Flow
 				// queue it if the step specifies that it can run multiple times - or if it isn't already running in the current flow tracking id
 				// and when it is already queued, we skip it
 				if (!(fs.WrappedStep as IVolunteerToRunStep).CanRunMultipleTimes(data) &&
-				    ((!data.GetTopTrackingData().GetHistoricalDataForFlow(data.FullFlowTrackingID).Values.Any(v => v.GetFlowStep(false).Id == fs.Id) &&
-				      !data.GetTopTrackingData().GetCurrentSteps().Any(v => v.GetFlowStep(false).Id == fs.Id)) ||
+				    ((data.GetTopTrackingData().GetHistoricalDataForFlow(data.FullFlowTrackingID).Values.Any(v => v.GetFlowStep(false).Id == fs.Id) ||
+				      data.GetTopTrackingData().GetCurrentSteps().Any(v => v.GetFlowStep(false).Id == fs.Id)) ||
 				     data.GetTopTrackingData().GetAllQueuedSteps().Any(v => v.StepId == fs.Id)))
 				{
 					continue;
