@@ -43,10 +43,9 @@ namespace TorveNor.Design.Flow
 					results = ((RuleStep)step).Rule.GetFlowInputs();
 			}
 
-			// The loop only runs when at least one description can be null, so a read-only
-			// non-constant description in a set with no nullable entries keeps IsReadOnly as it
-			// is.
-			if (results != null && results.Any(dd => dd.CanBeNull))
+			// The loop only runs when at least one description can be null or is read-only
+			// data that is not a constant.
+			if (results != null && results.Any(dd => dd.CanBeNull || (dd.IsReadOnly && !Flow.IsConstantName(dd.Name))))
 			{
 				List<DataDescription> filteredResults = new List<DataDescription>();
 
@@ -173,13 +172,13 @@ namespace TorveNor.Design.Flow
 			{
 				foreach( DataDescription ddx in f.GetFlowInputs() )
 				{
-					// This is a prefix match followed by a replace of every occurrence. For
-					// example, renaming "Order" to "Sale" turns "Order.OrderId" into
-					// "Sale.SaleId", and "Orders" becomes "Sales".
+					// The name itself or a path below it is renamed, and only the leading part
+					// is replaced. For example, renaming "Order" to "Sale" turns
+					// "Order.OrderId" into "Sale.OrderId", and "Orders" is left as it is.
 					if( ddx.Name != null
-						&& ddx.Name.StartsWith(oldName) )
+						&& (ddx.Name == oldName || ddx.Name.StartsWith(oldName + ".")) )
 					{
-						ddx.Name = ddx.Name.Replace(oldName, newName);
+						ddx.Name = newName + ddx.Name.Substring(oldName.Length);
 					}
 				}
 			}
