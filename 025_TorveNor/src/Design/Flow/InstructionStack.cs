@@ -127,6 +127,8 @@ namespace TorveNor.Design.Flow
 
 		private static InstructionStackCommunication comm = new InstructionStackCommunication();
 
+		private static readonly object popLock = new object();
+
 		public static bool IsBackground
 		{
 			get { return isBackground; }
@@ -181,8 +183,10 @@ namespace TorveNor.Design.Flow
 		static public FlowExecutionStateInstruction Pop(string userId, string flowTrackingId, bool onlyPeek = false)
 		{
 			flowTrackingId = FlowEngine.GetTopFlowTrackingId(flowTrackingId);
-			FlowExecutionStateInstruction[] pending = InstructionStorage.GetInstructionsForUserAndFlow(userId, flowTrackingId, false);
 			FlowExecutionStateInstruction result = null;
+			lock (popLock)
+			{
+			FlowExecutionStateInstruction[] pending = InstructionStorage.GetInstructionsForUserAndFlow(userId, flowTrackingId, false);
 
 			if (pending.Length == 0)
 			{
@@ -203,6 +207,7 @@ namespace TorveNor.Design.Flow
 			// Popping marks the instruction as processed instead of removing it; it then expires
 			// after a minute. Peeking leaves it pending.
 			if (result != null && !onlyPeek) result.BeingProcessed = true;
+			}
 
 			if (result is SuggestNextFormInSessionInstruction)
 			{
