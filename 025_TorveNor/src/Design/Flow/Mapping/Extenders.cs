@@ -80,7 +80,7 @@ namespace TorveNor.Design.Flow.Mapping
         /// </summary>
         internal static T GetValueOrDefault<TKey, T>(this IDictionary<TKey, T> dictionary, TKey key)
         {
-            if(dictionary == null || !dictionary.ContainsKey(key))
+            if(dictionary == null || key == null || !dictionary.ContainsKey(key))
                 return default(T);
             return dictionary[key];
         }
