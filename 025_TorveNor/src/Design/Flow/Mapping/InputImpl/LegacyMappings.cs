@@ -251,6 +251,8 @@ namespace TorveNor.Design.Flow.Mapping.InputImpl
 					else
 						this.data = TorveNor.Design.ConfigurationStorage.Attributes.WritableHelper.Write(new ConstantWritableHolder { Value = this.Value });
 				}
+				else
+					this.data = null;
 				cloneData = null;
 			}
 		}
