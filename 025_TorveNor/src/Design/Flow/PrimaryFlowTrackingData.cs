@@ -818,7 +818,7 @@ namespace TorveNor.Design.Flow
         /// Rolls back history to the given step and returns the earliest removed step, or the step
         /// just after the target when rollbackToAfter is true. Steps are walked newest first, so
         /// everything started after the target is removed. If the target is the newest step and
-        /// rollbackToAfter is true, ret stays null and the cursor lookup below dereferences it.
+        /// rollbackToAfter is true, ret stays null and the callback walk below is skipped.
         /// </summary>
         internal RunningStepData RollbackToStep(string flowTrackingId, string stepTrackingId, bool rollbackToAfter = false)
         {
@@ -871,7 +871,7 @@ namespace TorveNor.Design.Flow
 
             // make a set of callback ids incase the step wasn't removed in this rollback (find it in the global set)
             // this is really only necessarry if we're rolling back to the before of the step
-            AbstractFlowTrackingData cursor = GetFlowTrackingData(ret.FlowTrackingId);
+            AbstractFlowTrackingData cursor = ret == null ? null : GetFlowTrackingData(ret.FlowTrackingId);
             while (cursor is ChildFlowTrackingData)
             {
                 if (cursor.Result != null)
