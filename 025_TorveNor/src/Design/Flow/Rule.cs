@@ -647,15 +647,15 @@ namespace TorveNor.Design.Flow
             }
 
             // In multiple outcome mode the item is looked up by name and may be missing; the name
-            // and type are read from it before the null check below.
+            // and type are then null and nothing is set below.
             DataDescription item = IsMultiOutcomes ?
                 multipleOutputs.FirstOrDefault(i => i.Name == name) :
                 this.SingleOutput;
 
-            string mappingName = IsMultiOutcomes ? String.Format(mask, item.Name) : name;
+            string mappingName = IsMultiOutcomes ? String.Format(mask, item?.Name) : name;
 
-            string typeName = IsMultiOutcomes ? item.Type.Name : this.OverrideOutputType.Name;
-            bool isList = IsMultiOutcomes ? item.IsList : IsList;
+            string typeName = IsMultiOutcomes ? item?.Type.Name : this.OverrideOutputType.Name;
+            bool isList = IsMultiOutcomes ? (item?.IsList ?? false) : IsList;
 
             if (item != null)
             {
