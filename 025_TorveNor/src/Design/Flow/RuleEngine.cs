@@ -211,7 +211,7 @@ namespace TorveNor.Design.Flow
                     // Run any to see if any step returns true.
                     bool result = RuleEngine.RunAllStep(rule, rowGroup, ruleId, ruleTrackingId, data, out endStep);
 
-                    if (result)
+                    if (result && endStep != null)
                         truePaths.Add(endStep);
                 }
 
