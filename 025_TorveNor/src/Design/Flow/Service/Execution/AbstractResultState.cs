@@ -12,12 +12,13 @@ namespace TorveNor.Design.Flow.Service.Execution
 
     /// <summary>
     /// Both the data contract and the Writable store need the subclasses listed as known types.
-    /// StoppedResult is not in the KnownType list here.
+    /// StoppedResult is in the KnownType list here as well.
     /// </summary>
     [Writable()]
     [ReflectionSize()]
     [KnownType(typeof(ExceptionResult))]
     [KnownType(typeof(CompletedResult))]
+    [KnownType(typeof(StoppedResult))]
     [DataContract]
     public abstract class AbstractResultState
     {
