@@ -109,18 +109,21 @@ namespace TorveNor.Design.Flow.Service.Execution
         /// The executed server event State Data, to be provided to the client.
         /// </summary>
         [WritableValue]
+        [DataMember]
         public DataPair[] ServerStateData { get; set; }
 
         /// <summary>
         /// List of sub-control IDs that should be hidden.
         /// </summary>
         [WritableValue]
+        [DataMember]
         public string[] HiddenControlIds { get; set; }
 
         /// <summary>
         /// List of disabled sub-control IDs that should be disabled.
         /// </summary>
         [WritableValue]
+        [DataMember]
         public string[] DisableControlIds { get; set; }
     }
 }
