@@ -14,6 +14,7 @@ using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Design.Properties.Attributes;
 using ExceptionUtilities = TorveNor.ExceptionUtilities;
 using System.ServiceModel;
+using System.Runtime.ExceptionServices;
 
 namespace TorveNor.Design.Flow.StepImplementations
 {
@@ -287,8 +288,8 @@ namespace TorveNor.Design.Flow.StepImplementations
                 e = ExceptionUtilities.GetFirstNonReflectionException(e);
                 if (e is BusinessRuleException || e is APIException || i.GetCustomAttribute<ThrowsExceptionAttribute>() != null)
                 {
-                    // A bare rethrow raises the original caught exception, not the unwrapped one
-                    // tested above.
+                    // Rethrows the unwrapped exception tested above, keeping its stack trace.
+                    ExceptionDispatchInfo.Capture(e).Throw();
                     throw;
                 }
                 else
