@@ -141,8 +141,8 @@ namespace TorveNor.Design.Properties.Attributes
         }
 
         /// <summary>
-        /// A known key returns the shared registry instance itself, so changes made by
-        /// MergeWithDefault persist for every later caller of that type. An unknown key gets a new
+        /// A known key returns the shared registry instance itself, so changes made to it
+        /// persist for every later caller of that type. An unknown key gets a new
         /// instance.
         /// </summary>
         public static EntityPickerSettings GetDefault(string typeName)
@@ -191,7 +191,7 @@ namespace TorveNor.Design.Properties.Attributes
         /// </summary>
         public static EntityPickerSettings MergeWithDefault(EntityTypeInfo[] types, EntityPickerSettings customSettings)
         {
-            EntityPickerSettings defaultSettings = GetDefault(types);
+            EntityPickerSettings defaultSettings = CopySettings(GetDefault(types));
 
             if(customSettings == null)
                 return defaultSettings;
@@ -220,6 +220,26 @@ namespace TorveNor.Design.Properties.Attributes
 
                 return defaultSettings;
             }
+        }
+
+        private static EntityPickerSettings CopySettings(EntityPickerSettings source)
+        {
+            return new EntityPickerSettings {
+                Types = source.Types,
+                FilterNames = source.FilterNames,
+                HasSearch = source.HasSearch,
+                ShowFolders = source.ShowFolders,
+                ExpandFolders = source.ExpandFolders,
+                Actions = source.Actions,
+                CurrentFolderId = source.CurrentFolderId,
+                RootFolderId = source.RootFolderId,
+                UseSystemFolderAsRoot = source.UseSystemFolderAsRoot,
+                RootSystemFolder = source.RootSystemFolder,
+                Title = source.Title,
+                CreateEntityFolderId = source.CreateEntityFolderId,
+                PickedEntityId = source.PickedEntityId,
+                EntityVisibility = source.EntityVisibility,
+                FolderVisibility = source.FolderVisibility };
         }
     }
 }
