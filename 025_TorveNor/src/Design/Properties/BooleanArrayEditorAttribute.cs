@@ -72,7 +72,7 @@ namespace TorveNor.Design.Properties
 		}
 		public Type[] GetForTypes()
 		{
-			return new Type[] { typeof(DateTime[]) };
+			return new Type[] { typeof(bool[]) };
 		}
 	}
 
