@@ -113,12 +113,14 @@ namespace TorveNor.Design.Properties.Internal
 
                 var arr = ArrayUtilities.InsertItem(temp, index, val);
 
+                this.ShiftListContexts(index, 1);
                 this.Value = arr;
                 return index;
             }
             else
             {
                 list.Insert(index, val);
+                this.ShiftListContexts(index, 1);
                 this.Value = list;
                 // The returned index is the position of the inserted item.
                 return index;
@@ -137,11 +139,13 @@ namespace TorveNor.Design.Properties.Internal
                     temp.SetValue(list[i], i);
                 for (int i = index; i < temp.Length; i++)
                     temp.SetValue(list[i + 1], i);
+                this.ShiftListContexts(index, -1);
                 this.Value = temp;
             }
             else
             {
                 list.RemoveAt(index);
+                this.ShiftListContexts(index, -1);
                 this.Value = list;
             }
         }
@@ -174,7 +178,7 @@ namespace TorveNor.Design.Properties.Internal
         public IContextProvider CreateListItemContext(IContextProvider parent, int index)
         {
             // There is one context per index, and a repeated request returns the cached one. The
-            // cache is keyed by position, so inserts and removes do not shift it.
+            // cache is keyed by position, so inserts and removes shift it.
             if (this.childListContexts.ContainsKey(index))
                 return this.childListContexts[index];
 
@@ -275,6 +279,24 @@ namespace TorveNor.Design.Properties.Internal
             if (provider is ReflectionContextProvider)
                 return ((ReflectionContextProvider)provider).Target;
             throw new InvalidOperationException("Unknown context provider type.");
+        }
+
+        private void ShiftListContexts(int index, int delta)
+        {
+            var shifted = new Dictionary<int, IContextProvider>();
+            foreach (var kvp in this.childListContexts)
+            {
+                if (kvp.Key < index)
+                    shifted[kvp.Key] = kvp.Value;
+                else if (delta < 0 && kvp.Key == index)
+                {
+                    if (kvp.Value != null)
+                        kvp.Value.AfterEditComplete -= this.OnChildProviderEditCompleted;
+                }
+                else
+                    shifted[kvp.Key + delta] = kvp.Value;
+            }
+            this.childListContexts = shifted;
         }
 
         public void CompleteValueContext(EditCompleteType completeType)
