@@ -156,6 +156,9 @@ namespace TorveNor
                         if (!closeTag)
                             return "<br />";
                         break;
+
+                    default:
+                        return string.Empty;
                 }
             }
             return match.Value;
@@ -196,7 +199,7 @@ namespace TorveNor
                                 // only allow certain fonts.
                                 foreach (var font in _acceptableFontFamilies)
                                 {
-                                    if (font.Equals(keyAndValue[1]))
+                                    if (font.Equals(keyAndValue[1], StringComparison.OrdinalIgnoreCase))
                                     {
                                         AddToStyleStringBuilder(sb, keyAndValue[0], keyAndValue[1]);
                                         break;
@@ -269,7 +272,7 @@ namespace TorveNor
                         foreach (string font in _acceptableFontFamilies)
                         {
                             // only allow certain fonts.
-                            if (font.Equals(value))
+                            if (font.Equals(value, StringComparison.OrdinalIgnoreCase))
                             {
                                 AddToStyleStringBuilder(sb, "font-family", value);
                                 break;
