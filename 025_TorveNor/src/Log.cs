@@ -75,10 +75,17 @@ namespace TorveNor
                     Array.Reverse(tuples);
                     foreach (Tuple<string, string[], long> tuple in tuples)
                     {
+                        string text = tuple.Item1;
                         if (ArrayUtilities.IsNotEmpty(tuple.Item2))
-                            builder.AppendLine(tuple.Item3 + " - " + String.Format(tuple.Item1, tuple.Item2));
-                        else
-                            builder.AppendLine(tuple.Item3 + " - " + tuple.Item1);
+                        {
+                            // A bad format string keeps the raw activity text.
+                            try
+                            {
+                                text = String.Format(tuple.Item1, tuple.Item2);
+                            }
+                            catch (FormatException) { }
+                        }
+                        builder.AppendLine(tuple.Item3 + " - " + text);
                     }
                     this.Activity = builder.ToString();
                     // The trail is consumed once: the next error on this thread starts from an
