@@ -136,7 +136,11 @@ namespace TorveNor.Net
                 //create callback to asynchronously get the request stream (satisfies requirement that all WCF calls should be callable asynchronously)
                 IAsyncResult r = (IAsyncResult)request.BeginGetRequestStream(new AsyncCallback(GetRequestStream_Complete), wrapper);
 
-                threadBlocker.WaitOne();
+                if (!threadBlocker.WaitOne(request.Timeout))
+                {
+                    request.Abort();
+                    throw new CommunicationException("Unable to connect to Service Host Manager", new WebException("The operation has timed out", WebExceptionStatus.Timeout));
+                }
 
                 //See what came back from the async calls and take appropriate actions to either throw an exception or return a value based on whether there was a return type.
                 if (wrapper.IsError)
