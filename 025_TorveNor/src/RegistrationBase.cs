@@ -95,7 +95,7 @@ namespace TorveNor
             {
                 if (type == null) throw new Exception("you must send in a type to this method");
                 T[] toReturn = null;
-                if (this.allhits.TryGetValue(type, out toReturn)) return toReturn;
+                if (this.allhits.TryGetValue(type, out toReturn)) return (T[])toReturn.Clone();
                 if (this.allMisses.Contains(type)) return EMPTY;
                 Type t = type;
                 List<T> typeList = new List<T>();
