@@ -431,7 +431,7 @@ namespace TorveNor.ServiceLayer.Services.Accounts.ActiveDirectory
                     // user list. A DN that matches nothing is simply absent from the result.
                     searcher.Filter = "(&(objectClass=person)(|" + filterString.ToString() + "))";
                     
-                    SearchResultCollection values = searcher.FindAll();
+                    using (SearchResultCollection values = searcher.FindAll())
                     if (values != null)
                     {
                         foreach (SearchResult singleValue in values)
@@ -630,7 +630,7 @@ namespace TorveNor.ServiceLayer.Services.Accounts.ActiveDirectory
 
                 using (DirectorySearcher searcher = new DirectorySearcher(entry))
                 {
-                    SearchResultCollection results = searcher.FindAll();
+                    using (SearchResultCollection results = searcher.FindAll())
                     foreach (SearchResult result in results)
                     {
                         if (result.Properties.Contains("sAMAccountName")){
