@@ -410,7 +410,7 @@ namespace TorveNor.ServiceLayer.Services.Accounts.ActiveDirectory
         private static Regex RegexToFindCnNoComma = new Regex(@"CN=.*");
 
         /// <summary>
-        /// Builds a backslash path from root to leaf by splitting on commas and keeping the text
+        /// Builds a backslash path from root to leaf by splitting on unescaped commas and keeping the text
         /// after the first '=' of each RDN. For example, "CN=Jo,OU=Staff,DC=example,DC=com" gives
         /// "com\example\Staff\Jo". An empty or null DistinguishedName gives an empty string.
         /// </summary>
@@ -420,7 +420,7 @@ namespace TorveNor.ServiceLayer.Services.Accounts.ActiveDirectory
             List<string> strings = new List<string>();
             if (!string.IsNullOrEmpty(DistinguishedName))
             {
-                strings.AddRange(DistinguishedName.Split(','));
+                strings.AddRange(Regex.Split(DistinguishedName, @"(?<!\\),"));
 
 
                 strings.Reverse();
