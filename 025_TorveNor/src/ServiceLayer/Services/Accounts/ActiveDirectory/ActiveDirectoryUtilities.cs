@@ -42,7 +42,7 @@ namespace TorveNor.ServiceLayer.Services.Accounts.ActiveDirectory
                 if (!string.IsNullOrEmpty(item))
                 {
                     // Using sam account name incase the login is not including the 'domain\'
-                    ActiveDirectoryMember member = ActiveDirectoryQueryUtility.GetUserDetail(serverReg, item.Length > offset ? item.Substring(offset) : item);
+                    ActiveDirectoryMember member = ActiveDirectoryQueryUtility.GetUserDetail(serverReg, item.Length > offset && item.StartsWith(serverReg.DomainLoginPrefix + "\\", System.StringComparison.OrdinalIgnoreCase) ? item.Substring(offset) : item);
                     if (member != null)
                     {
                         existingAccountNames.Add(item);
