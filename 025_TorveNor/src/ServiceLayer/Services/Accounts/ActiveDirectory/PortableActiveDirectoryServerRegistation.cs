@@ -31,7 +31,7 @@ namespace TorveNor.ServiceLayer.Services.Accounts.ActiveDirectory
                 if (specifiedSchema == LDAPSchema.OpenLDAP)
                 {
                     var user = ActiveDirectoryQueryUtility.GetADUserByUID(this, domainAndUsername);
-                    if (user != null)
+                    if (user != null && !string.IsNullOrEmpty(password))
                     {
                         var userDistinguishedName = user.DistinguishedName;
 
