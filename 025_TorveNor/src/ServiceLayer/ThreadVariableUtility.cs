@@ -34,8 +34,8 @@ namespace TorveNor.ServiceLayer
         }
         
         /// <summary>
-        /// Lookup is by name alone, not type. Two variables of different T but the same name share
-        /// a slot, and the cast may then fail.
+        /// Lookup is by name and type, so variables of different T with the same name use separate
+        /// slots.
         /// </summary>
         public T Value
         {
@@ -44,7 +44,7 @@ namespace TorveNor.ServiceLayer
                 if (ThreadVariableUtility.ThreadVariableValues == null) return default(T);
                 foreach (KeyValueData<object> variableValue in ThreadVariableUtility.ThreadVariableValues)
                 {
-                    if (variableValue.Name == _name)
+                    if (variableValue.Name == _name + typeof(T).FullName)
                     {
                         return (T)variableValue.Value;
                     }
@@ -57,20 +57,20 @@ namespace TorveNor.ServiceLayer
                 // new names copy it with one slot appended.
                 if (ThreadVariableUtility.ThreadVariableValues == null)
                 {
-                    ThreadVariableUtility.ThreadVariableValues = new KeyValueData<object>[] {new KeyValueData<object>(_name, value) };
+                    ThreadVariableUtility.ThreadVariableValues = new KeyValueData<object>[] {new KeyValueData<object>(_name + typeof(T).FullName, value) };
                 }
                 else
                 {
                     foreach (KeyValueData<object> variableValue in ThreadVariableUtility.ThreadVariableValues)
                     {
-                        if (variableValue.Name == _name)
+                        if (variableValue.Name == _name + typeof(T).FullName)
                         {
                             variableValue.Value = value;
                             return;
                         }
 
                     }
-                    ThreadVariableUtility.ThreadVariableValues = ThreadVariableUtility.ThreadVariableValues.Concat(new KeyValueData<object>[] { new KeyValueData<object>(_name, value) }).ToArray();
+                    ThreadVariableUtility.ThreadVariableValues = ThreadVariableUtility.ThreadVariableValues.Concat(new KeyValueData<object>[] { new KeyValueData<object>(_name + typeof(T).FullName, value) }).ToArray();
                 }
             }
         }
