@@ -41,7 +41,7 @@ namespace TorveNor.Utilities.Data {
                 }
             }
 
-            if(member == DISPLAY_NAME && source.GetType().IsEnum){
+            if(member == DISPLAY_NAME && source != null && source.GetType().IsEnum){
 
 				// Display Name applies only to real enum values; any other source falls through to
 				// its string form.
