@@ -215,7 +215,7 @@ namespace TorveNor.Utilities.Data
 						object o = null;
 
 						if (((IDataAccessorSetFast)target).GetValueFast(DeclaringType, (long) fieldUniqueKey, out o))
-							return o;
+							return (listType != null && o != null) ? TypeUtilities.ConvertGenericToArray(o) : o;
 					}
 				}
 
