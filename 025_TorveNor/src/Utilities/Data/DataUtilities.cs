@@ -635,6 +635,7 @@ namespace TorveNor.Utilities.Data
                     bool found = false;
                     foreach ( string key in data.Keys ) {
                         if ( key.Equals( pathParts[ 0 ], StringComparison.InvariantCultureIgnoreCase ) ) {
+                            pathParts = (string[])pathParts.Clone();
                             pathParts[ 0 ] = key;
                             found = true;
                             break;
@@ -959,10 +960,10 @@ namespace TorveNor.Utilities.Data
                 return false;
             }
 
-            // Objects whose own Equals is false are never equal here. Arrays that pass are then
+            // Non-array objects whose own Equals is false are never equal here. Arrays are
             // compared element by element in order and recursively.
             bool retVal = o1.Equals( o2 );
-            if ( retVal == false )
+            if ( retVal == false && !o1.GetType().IsArray )
                 return false;
 
             if ( o1.GetType().IsArray )
@@ -1288,8 +1289,8 @@ namespace TorveNor.Utilities.Data
                 // ones.
                 foreach ( DataMemberAccessor accessor in GetDataMemberAccessorsForClass( sizeThis.GetType(), true, false, false ).Where( a => a.Target is FieldInfo ) )
                 {
-                    if ( accessor.Name == "allQueuedSteps" )
-                        System.Diagnostics.Debugger.Launch();
+                    if ( accessor.Name == "allQueuedSteps" && System.Diagnostics.Debugger.IsAttached )
+                        System.Diagnostics.Debugger.Break();
 
                     if ( accessor.GetCustomAttribute<ExcludeFromSizingAttribute>( true ) != null )
                         continue;
