@@ -229,6 +229,8 @@ namespace TorveNor.Utilities.Data
             {
                 ObjectSizeData subSizeData = null;
                 // Calling GetType on a null element throws.
+                if (o == null)
+                    continue;
                 if (!d.SubElements.TryGetValue(o.GetType(), out subSizeData))
                 {
                     subSizeData = new ObjectSizeData(o.GetType());
