@@ -4,6 +4,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
+using System.Globalization;
 using System.Runtime.Serialization;
 using System.Text;
 using TorveNor.ServiceLayer;
@@ -190,7 +191,7 @@ namespace TorveNor.Utilities.Profiler.Heartbeat
         }
 
         /// <summary>
-        /// This property has no setter; DataContract still serializes it but cannot restore it.
+        /// The setter is a no-op; DataContract serializes the value but does not restore it.
         /// </summary>
         [DataMember]
         public float CPUPercent
@@ -198,6 +199,10 @@ namespace TorveNor.Utilities.Profiler.Heartbeat
             get
             {
                 return cpuPercent;
+            }
+            set
+            {
+                //noop, needed for serialization to fill.
             }
         }
 
@@ -282,10 +287,10 @@ namespace TorveNor.Utilities.Profiler.Heartbeat
             
             StringBuilder sb = new StringBuilder();
 
-            // DateTime and float are formatted with the current culture. In cultures that use a
-            // comma as the decimal mark, this breaks the CSV columns.
+            // DateTime is formatted with the current culture. The CPU value uses the invariant
+            // culture, so a comma decimal mark cannot break the CSV columns.
             sb.Append(this.EventDate).Append(",");
-            sb.Append(CPUPercent).Append(",");
+            sb.Append(CPUPercent.ToString(CultureInfo.InvariantCulture)).Append(",");
             sb.Append(NumberOfFlowStarts).Append(",");
             sb.Append(NumberOfFlowStepExecutions).Append(",");
             sb.Append(NumberOfAPICalls).Append(",");
