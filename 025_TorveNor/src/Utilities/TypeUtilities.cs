@@ -395,7 +395,7 @@ namespace TorveNor.Utilities
             Type[] retValue = null;
             // This is the fast path before assemblies are enumerated. It relies on the
             // AssemblyLoad handler clearing caches when assemblies change.
-            if (DataCaches.BaseTypes.TryGetValue(baseType, out retValue))
+            if (excludeAbstract && DataCaches.BaseTypes.TryGetValue(baseType, out retValue))
                 return retValue;
 
             Assembly[] assemblies = GetAssemblies();
@@ -403,7 +403,7 @@ namespace TorveNor.Utilities
             // the whole cache is dropped, not just this key.
             if (assemblies.Length == DataCaches.BaseTypeAssemblyCount)
             {
-                if (DataCaches.BaseTypes.TryGetValue(baseType, out retValue))
+                if (excludeAbstract && DataCaches.BaseTypes.TryGetValue(baseType, out retValue))
                     return retValue;
             }
             else
@@ -418,8 +418,8 @@ namespace TorveNor.Utilities
                 {
                     foreach (Type t in GetAllTypes(ass, false))
                     {
-                        // The cache key is baseType alone, not excludeAbstract. Whichever flag was
-                        // used first determines the cached result for later calls.
+                        // The cache key is baseType alone, so only results with excludeAbstract
+                        // set are cached and read back.
                         if ((!t.IsAbstract || !excludeAbstract) && !t.IsArray && baseType.IsAssignableFrom(t) )
                         {
                             types.Add(t);
@@ -432,7 +432,8 @@ namespace TorveNor.Utilities
                 }
             }
             retValue = types.ToArray();
-            DataCaches.BaseTypes[baseType] = retValue;
+            if (excludeAbstract)
+                DataCaches.BaseTypes[baseType] = retValue;
             return retValue;
         }
 
