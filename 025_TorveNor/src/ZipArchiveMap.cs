@@ -75,7 +75,7 @@ namespace TorveNor
                     {
 
                         // Entries with no compressed data are stored as empty arrays.
-                        if (current.CompressedSize > 0L)
+                        if (current.CompressedSize != 0L)
                         {
                             while (true)
                             {
