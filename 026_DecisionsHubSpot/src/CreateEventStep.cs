@@ -190,27 +190,30 @@ namespace Decisions.HubSpot
             // Exactly one of email or objectId is sent, matching the single input declared by
             // InputData.
             if(useEmail)
-                eventBuilder.Append("\"email\":\"").Append(data[INPUT_EMAIL]).Append("\",");
+                eventBuilder.Append("\"email\":\"").Append(EscapeJson(data[INPUT_EMAIL])).Append("\",");
             else
-                eventBuilder.Append("\"objectId\":\"").Append(data[INPUT_OBJECT_ID]).Append("\",");
+                eventBuilder.Append("\"objectId\":\"").Append(EscapeJson(data[INPUT_OBJECT_ID])).Append("\",");
 
             // Builds "extraData":{"a":"1","b":"2"}. The closing quote of each value comes from the
             // separator or from the final "\"}", so with a single name it is just "\"}". Values
-            // are appended raw, without escaping.
+            // are escaped as JSON string content.
             if (extraDataNames != null && extraDataNames.Length > 0)
             {
                 eventBuilder.Append("\"extraData\":{");
                 for (int i = 0; i < extraDataNames.Length; i++)
                 {
-                    eventBuilder.Append("\"").Append(extraDataNames[i]).Append("\":\"").Append(data[extraDataNames[i]]);
+                    eventBuilder.Append("\"").Append(extraDataNames[i]).Append("\":\"").Append(EscapeJson(data[extraDataNames[i]]));
                     if (i + 1 < extraDataNames.Length)
                         eventBuilder.Append("\",");
                 }
                 eventBuilder.Append("\"}");
             }
+            else
+            {
+                // Without extra data the email or objectId entry is last, so its "," is dropped.
+                eventBuilder.Length--;
+            }
 
-            // The body always ends with a trailing comma before this brace, because the email or
-            // objectId entry always ends in ",".
             eventBuilder.Append("}");
 
             string jsonBuild = eventBuilder.ToString();
@@ -223,6 +226,13 @@ namespace Decisions.HubSpot
 
 
             return new ResultData(PATH_DONE);
+        }
+
+        private static string EscapeJson(object value)
+        {
+            string s = value == null ? string.Empty : value.ToString();
+            string json = new JavaScriptSerializer().Serialize(s);
+            return json.Substring(1, json.Length - 2);
         }
 
         #endregion
