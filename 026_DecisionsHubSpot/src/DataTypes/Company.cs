@@ -132,20 +132,20 @@ namespace Decisions.HubSpot.DataTypes
             switch (propertyName)
             {
                 case "name":
-                    // A null value throws here, after the base store has already been changed.
-                    this._name = value.ToString();
+                    // A null value clears the typed field, matching the base store.
+                    this._name = value?.ToString();
                     break;
                 case "address":
-                    this._address = value.ToString();
+                    this._address = value?.ToString();
                     break;
                 case "city":
-                    this._city = value.ToString();
+                    this._city = value?.ToString();
                     break;
                 case "state":
-                    this._state = value.ToString();
+                    this._state = value?.ToString();
                     break;
                 case "zip":
-                    this._zip = value.ToString();
+                    this._zip = value?.ToString();
                     break;
                 default:
                     break;
