@@ -116,18 +116,17 @@ namespace Decisions.HubSpot.DataTypes
             switch (propertyName)
             {
                 case "email":
-                    // A null value throws NullReferenceException after the base store has already
-                    // been updated.
-                    this._email = value.ToString();
+                    // A null value leaves the typed field null, matching the base store.
+                    this._email = value?.ToString();
                     break;
                 case "firstname":
-                    this._firstname = value.ToString();
+                    this._firstname = value?.ToString();
                     break;
                 case "lastname":
-                    this._lastname = value.ToString();
+                    this._lastname = value?.ToString();
                     break;
                 case "company":
-                    this._company = value.ToString();
+                    this._company = value?.ToString();
                     break;
                 default:
                     break;
