@@ -54,8 +54,7 @@ namespace Decisions.HubSpot.DataTypes
             }
             set
             {
-                // Only the base store is updated here; the switch below has no "eventTypeId" case,
-                // so this getter keeps returning its unset field.
+                // The switch below mirrors "eventTypeId" into its field as well as the base store.
                 SetProperty("eventTypeId", value);
             }
         }
@@ -71,9 +70,12 @@ namespace Decisions.HubSpot.DataTypes
             switch (propertyName)
             {
                 case "email":
-                    // Only "email" is mirrored into a field; other names change the base store
+                    // Only "email" and "eventTypeId" are mirrored into fields; other names change the base store
                     // alone.
-                    this._email = value.ToString();
+                    this._email = value == null ? null : value.ToString();
+                    break;
+                case "eventTypeId":
+                    this._eventTypeId = value == null ? null : value.ToString();
                     break;
                 default:
                     break;
