@@ -5,6 +5,7 @@ using TorveNor.Utilities.Data;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Globalization;
 using System.Linq;
 using System.Runtime.Serialization;
 using System.Text;
@@ -78,16 +79,19 @@ namespace Decisions.HubSpot.DataTypes
         }
 
         /// <summary>
-        /// Strings are quoted and escaped; any other value is written through its ToString. For
-        /// example name "age", value 42 gives {"property": "age", "value": 42}, and a null value
-        /// leaves nothing after "value":.
+        /// Strings are quoted and escaped; booleans are written as true/false and any other value
+        /// is written with invariant-culture formatting. For example name "age", value 42 gives
+        /// {"property": "age", "value": 42}, and a null value is written as null.
         /// </summary>
         internal string FormatPropertyForJSON(string name, object value)
         {
             if(value is string)
                 return "{\"" + PropertyIndicator() + "\": \"" + EscapeJsonString(name) + "\", \"value\": \"" + EscapeJsonString((string)value) + "\"}";
             else
-                return "{\"" + PropertyIndicator() +"\": \"" + EscapeJsonString(name) + "\", \"value\": " + value + "}";
+            {
+                string jsonValue = value == null ? "null" : value is bool ? ((bool)value ? "true" : "false") : Convert.ToString(value, CultureInfo.InvariantCulture);
+                return "{\"" + PropertyIndicator() +"\": \"" + EscapeJsonString(name) + "\", \"value\": " + jsonValue + "}";
+            }
         }
 
         /// <summary>
