@@ -164,9 +164,8 @@ namespace Decisions.HubSpot
         // This function extracts the stream reader response from the webresponse into a string
         private static string GetStringFromResponse(WebResponse response)
         {
-            // The body is decoded as code page 1252, not from the response charset, so non-Latin
-            // UTF-8 text will come out garbled.
-            Encoding encoding = Encoding.GetEncoding(1252);
+            // The body is decoded as UTF-8, which is what the API returns.
+            Encoding encoding = Encoding.UTF8;
             if (response != null)
             {
                 StreamReader streamReader = new StreamReader(response.GetResponseStream(), encoding);
