@@ -52,10 +52,9 @@ namespace TorveNor.Services.Core.ReportService.AssignmentFilters
                 // FolderId is set by the host as a folder-aware filter; it is hidden from the
                 // property editor.
                 GroupFolderAccessRight[] allowedGroups = TorveNor.Utilities.FolderPermissionHelper.FetchGroupFolderAccessRights(FolderId);
-                if (allowedGroups != null)
+                if (allowedGroups != null && allowedGroups.Length > 0)
                 {
-                    // Takes only the first access right; an empty array makes FirstOrDefault null
-                    // and throws here.
+                    // Takes only the first access right; an empty array adds no group condition.
                     string defaultGroupId = allowedGroups.FirstOrDefault().GroupValue.GroupId;
                     // Bare column name, so it resolves against whichever joined table has
                     // group_id.
