@@ -156,7 +156,7 @@ namespace TorveNor.Services.Core.ReportService.CustomReportFilters
             if (RuleId != null)
             {
                 var rule = ConfigurationStorageService.Instance.GetByID(new SystemUserContext(), RuleId);
-                return string.Format("{0}", rule.Name);
+                return string.Format("{0}", rule == null ? RuleId : rule.Name);
             }
             else
                 return string.Format("Rule Not selected");
