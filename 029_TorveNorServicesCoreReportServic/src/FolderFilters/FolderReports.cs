@@ -528,7 +528,7 @@ namespace TorveNor.Services.Core.ReportService.FolderFilters
                     new AndWhereSet(
                         new WhereCondition[] {
                             new FieldToFieldWhereCondition("entity_folder.folder_id", $"{contactTable}.entity_folder_id", QueryMatchType.Equals){ FieldConverter = new KeyFieldConverter()},
-                            new FieldWhereCondition($"{contactTable}.account_id", QueryMatchType.Equals, UserContextHolder.GetCurrent().GetAccount().EmailAddress)
+                            new FieldWhereCondition($"{contactTable}.account_id", QueryMatchType.Equals, UserContextHolder.GetCurrent().GetAccount().AccountID){ FieldConverter = new KeyFieldConverter()}
                         }
                     )
                 )
