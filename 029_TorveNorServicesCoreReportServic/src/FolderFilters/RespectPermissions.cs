@@ -95,9 +95,15 @@ namespace TorveNor.Services.Core.ReportService.FolderFilters
                     whereOnsForPermissionXRef.WhereConditions.Add(orSetOfPermissions);
             }
 
-            // Inner join, so rows with no matching permission row for this user are dropped
-            // entirely.
-            statement.JoinList.Add(new CompositeSelectStatement.JoinDefinition(CompositeSelectStatement.JoinType.Inner, xRefTableDef, new AndWhereSet(whereOnsForPermissionXRef)));
+            OrWhereSet folderMatchForXRef = new OrWhereSet();
+            folderMatchForXRef.WhereConditions.Add(new FieldToFieldWhereCondition(String.Format("{0}.{1}", xRefTableDef.AliasName, "folder_id"), String.Format("{0}.{1}", parentTxr.AliasName, "security_folder_id"), QueryMatchType.Equals) { FieldConverter = new KeyFieldConverter() });
+            if (GetCurrentTableName(statement) == "entity_folder")
+                folderMatchForXRef.WhereConditions.Add(new FieldToFieldWhereCondition(String.Format("{0}.{1}", xRefTableDef.AliasName, "folder_id"), getFullFieldName(statement, "folder_id"), QueryMatchType.Equals) { FieldConverter = new KeyFieldConverter() });
+            whereOnsForPermissionXRef.WhereConditions.Add(folderMatchForXRef);
+
+            // Left join on the entity's folder, so rows with no matching permission row for this
+            // user are kept with empty permission columns and judged by the conditions below.
+            statement.JoinList.Add(new CompositeSelectStatement.JoinDefinition(CompositeSelectStatement.JoinType.Left, xRefTableDef, new AndWhereSet(whereOnsForPermissionXRef)));
 
             // A row passes when it has no folder, when its folder's security folder matches a
             // granted row, or, for folder listings, when the folder itself matches.
