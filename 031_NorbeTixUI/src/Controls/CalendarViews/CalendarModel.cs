@@ -146,7 +146,7 @@ namespace NorbeTix.UI.Controls.CalendarViews
 		/// </summary>
         public int PreviousMonthDays()
         {
-			return this.PreviousMonthDays(this.currentDay);
+			return this.PreviousMonthDays(new DateTime(this.currentDay.Year, this.currentDay.Month, 1));
         }
 
 		/// <summary>
