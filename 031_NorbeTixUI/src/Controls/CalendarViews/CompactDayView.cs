@@ -442,8 +442,8 @@ namespace NorbeTix.UI.Controls.CalendarViews
         {
             base.OnApplyTemplate();
 
-            this.dayElement = base.GetTemplateChild("PART_Month") as TextBlock;
-            this.monthElement = base.GetTemplateChild("PART_Day") as TextBlock;
+            this.dayElement = base.GetTemplateChild("PART_Day") as TextBlock;
+            this.monthElement = base.GetTemplateChild("PART_Month") as TextBlock;
 
             #region Selector
 
@@ -579,9 +579,9 @@ namespace NorbeTix.UI.Controls.CalendarViews
             if (element == null)
                 return;
 
-            // A null DataContext passes both casts and returns below. A DataContext that is not a
-            // CalendarItem throws InvalidCastException here.
-            CalendarItem calendarItem = (CalendarItem)(CalendarItemModel)element.DataContext;
+            // A null DataContext, or one that is not a CalendarItemModel, gives null and returns below.
+            CalendarItemModel itemModel = element.DataContext as CalendarItemModel;
+            CalendarItem calendarItem = itemModel != null ? itemModel.Data : null;
             if (calendarItem == null)
                 return;
 
