@@ -65,11 +65,11 @@ namespace NorbeTix.UI.Controls.CalendarViews
 		}
 
 		/// <summary>
-		/// The default controller instance sits in the property metadata, so every MonthView that
-		/// never sets CalendarController shares that one object.
+		/// The metadata default is null; each MonthView creates its own controller in its
+		/// constructor, so views that never set CalendarController do not share one object.
 		/// </summary>
 		public static readonly DependencyProperty CalendarControllerProperty = DependencyProperty.Register(
-			"CalendarController", typeof(CalendarController), typeof(MonthView), new PropertyMetadata(new CalendarController(), OnCalendarControllerPropertyChanged));
+			"CalendarController", typeof(CalendarController), typeof(MonthView), new PropertyMetadata(null, OnCalendarControllerPropertyChanged));
 
 		public CalendarController CalendarController
 		{
@@ -116,6 +116,7 @@ namespace NorbeTix.UI.Controls.CalendarViews
 		public MonthView()
 		{
 			source = new ObservableCollection<CalendarItemModel>();
+			this.CalendarController = new CalendarController();
 			ThemeManager.SetStyleKey(this, "MonthViewStyle");
 		}
 		/// <summary>
@@ -265,8 +266,10 @@ namespace NorbeTix.UI.Controls.CalendarViews
 			{
 				foreach (var dayView in this.DayViews)
 				{
-					dayView.Width = (availableSize.Width - 10) / 7;
-					dayView.Height = (availableSize.Height - 35) / 6;
+					if (!double.IsInfinity(availableSize.Width))
+						dayView.Width = Math.Max(0, (availableSize.Width - 10) / 7);
+					if (!double.IsInfinity(availableSize.Height))
+						dayView.Height = Math.Max(0, (availableSize.Height - 35) / 6);
 				}
 			}
 			return result;
@@ -288,13 +291,18 @@ namespace NorbeTix.UI.Controls.CalendarViews
 				// Detaching from the old model's PropertyChanged stops a replaced controller from
 				// still driving month changes here.
 				oldController.CalendarModel.PropertyChanged -= OnCalendarModelPropertyChanged;
+				oldController.CalendarModel.SelectedDayChanged -= CalendarModel_SelectedDayChanged;
 				oldController.DataDrillDownLoader = null;
 			}
 			if (newController != null)
 			{
 				newController.CalendarModel.PropertyChanged += OnCalendarModelPropertyChanged;
+				if (layoutRoot != null)
+					newController.CalendarModel.SelectedDayChanged += CalendarModel_SelectedDayChanged;
 				newController.DataDrillDownLoader = DataDrillDownLoader;
 			}
+			foreach (var dayView in this.DayViews)
+				dayView.Controller = newController;
 		}
 		private void OnCalendarModelPropertyChanged(object sender, PropertyChangedEventArgs e)
 		{
