@@ -35,8 +35,8 @@ namespace NorbeTix.UI.Controls.Charting
         }
 
 		/// <summary>
-		/// The combo lists knownCharts, but the initial selection is looked up in
-		/// ChartHost.KnownCharts; First throws if chartType has no entry there.
+		/// The combo lists knownCharts, and the initial selection is looked up in
+		/// knownCharts; First throws if chartType has no entry there.
 		/// </summary>
 		public AddChartDialogContent(ChartType chartType, TorveNor.Design.Report.SubcalcFields.SubCalcFieldDefinition[] fieldDefinitions, IEnumerable<KeyValuePair<ChartType, string>> knownCharts, bool canChangeChartType = false)
 			: this()
@@ -49,7 +49,7 @@ namespace NorbeTix.UI.Controls.Charting
 			comboChartType.DisplayMemberPath = "Value";
 			// Setting SelectedItem raises OnChartTypeChanged, so viewModel and fieldDefinitions
 			// must already be assigned above.
-			comboChartType.SelectedItem = ChartHost.KnownCharts.First(kvp => kvp.Key == chartType);
+			comboChartType.SelectedItem = knownCharts.First(kvp => kvp.Key == chartType);
 			// Only one of the combo and the read-only text block is shown; both sit in the same
 			// grid cell.
 			if (canChangeChartType)
