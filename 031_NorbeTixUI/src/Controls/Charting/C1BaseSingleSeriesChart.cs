@@ -327,9 +327,11 @@ namespace NorbeTix.UI.Controls.Charting
         {
             // Chart items are copies made in BuildInternalDataSource without Intersection, so the
             // matching original is looked up by label. An "Other" label with no match would leave
-            // item null.
+            // item null, and then the click is ignored.
             if (item.Intersection == null)
                 item = this.DataSource.FirstOrDefault(i => i.Label == item.Label);
+            if (item == null)
+                return;
 
             if (item.Navigable)
             {
