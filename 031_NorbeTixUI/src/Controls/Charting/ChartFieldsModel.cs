@@ -153,6 +153,7 @@ namespace NorbeTix.UI.Controls.Charting
             // switch index with the one above it
             this.items[firstIndex] = this.items[secondIndex];
             this.items[secondIndex] = temp;
+            this.UpdateFieldsProperties();
 
             this.items[firstIndex].RefreshModel();
             this.items[secondIndex].RefreshModel();
