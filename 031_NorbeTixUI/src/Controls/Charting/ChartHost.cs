@@ -61,6 +61,9 @@ namespace NorbeTix.UI.Controls.Charting
 				if (this.chartType != value)
 				{
 					this.chartType = value;
+					// The rebuild in UpdateChartArea takes the type from ChartInfo, so it carries the new one.
+					if (this.chart != null)
+						this.chart.ChartInfo.ChartType = value;
 					this.UpdateChartArea();
 				}
 			}
@@ -319,7 +322,8 @@ namespace NorbeTix.UI.Controls.Charting
 		{
 			this.itemsSource = null;
 			// path exists only after Setup(ChartSource) has been called.
-			this.path.Clear();
+			if (this.path != null)
+				this.path.Clear();
 			this.UpdateChartArea();
 		}
 
@@ -376,7 +380,7 @@ namespace NorbeTix.UI.Controls.Charting
 				}
 				else
 				{
-					if (item.Intersection == null) continue;
+					if (item.Intersection == null || this.chartSource == null) continue;
 
 					SubCalcFieldDefinition field = null;
 
@@ -411,8 +415,8 @@ namespace NorbeTix.UI.Controls.Charting
 			this.chartArea.Children.Clear();
 
 			// The existing chart is dropped and rebuilt through the ChartInfo setter, which
-			// creates a chart for the current chartType. This is how a ChartType change takes
-			// effect, because BuildChart only runs when chart is null.
+			// creates a chart for the ChartInfo's chart type, which the ChartType setter has updated.
+			// This is how a ChartType change takes effect, because BuildChart only runs when chart is null.
 			if (this.chart != null)
 			{
 				// Reset the chart so it will be re-built. Setting this here so that many of the single series
