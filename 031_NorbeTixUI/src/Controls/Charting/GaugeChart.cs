@@ -49,9 +49,8 @@ namespace NorbeTix.UI.Controls.Charting
 			ThemeManager.SetStyleKey(this, "Charts.GaugeChart");
 			DataContext = this;
 
-			// The handler takes (height, width) but is passed (width, height), so inside
-			// SetAvailableRadius "height" holds the width and "width" holds the height.
-			SizeChanged += (s, e) => SetAvailableRadius(e.NewSize.Width, e.NewSize.Height);
+			// The handler takes (height, width), so the new size is passed in that order.
+			SizeChanged += (s, e) => SetAvailableRadius(e.NewSize.Height, e.NewSize.Width);
 		}
 
 		/// <summary>
