@@ -259,6 +259,11 @@ namespace NorbeTix.UI.Controls.Charting.Primitives
                 overlay.MouseLeftButtonUp += this.OnMouseLeftButtonUp;
             }
 
+            if (target != null)
+            {
+                target.Visibility = IsShowTarget ? Visibility.Visible : Visibility.Collapsed;
+            }
+
             templateApplied = true;
         }
 
@@ -294,12 +299,12 @@ namespace NorbeTix.UI.Controls.Charting.Primitives
             // Leaves room for the legend label plus a 15-pixel gap; with a width of 300 and a
             // legend of 80 the container is 205 wide.
             container.Width = ActualWidth - labelLegend.ActualWidth - 15;
-            // The width scales by the span Maximum - Minimum but uses the absolute value, not the
-            // offset from Minimum. With a span of 100, Value 40 and a container 200 wide, the bar
+            // The width scales by the span Maximum - Minimum and, for a Minimum of 0 or more, uses
+            // the offset from Minimum. With a span of 100, Value 40 and a container 200 wide, the bar
             // is 80 wide. A span of zero gives a width of 0 instead of dividing by zero.
-            indicator.Width = oawValue == 0 ? 0 : Math.Abs(Value) * container.Width / oawValue;
+            indicator.Width = oawValue == 0 ? 0 : Math.Abs(Value - Math.Max(0, Minimum)) * container.Width / oawValue;
 
-            double oMarginTarget = oawValue == 0 ? 0 : Math.Abs(TargetValue) * container.Width / oawValue;
+            double oMarginTarget = oawValue == 0 ? 0 : Math.Abs(TargetValue - Math.Max(0, Minimum)) * container.Width / oawValue;
 
             target.SetValue(Canvas.LeftProperty, oMarginTarget);
 
@@ -404,7 +409,7 @@ namespace NorbeTix.UI.Controls.Charting.Primitives
                     // mirroring the axis.
                     if (!(Minimum < 0))
                     {
-                        oMargin = Math.Abs(oRulerLabel.Value) * container.Width / oawValue - oTextOffset;
+                        oMargin = (oRulerLabel.Value - Minimum) * container.Width / oawValue - oTextOffset;
                     }
                     else
                     {
@@ -437,8 +442,8 @@ namespace NorbeTix.UI.Controls.Charting.Primitives
                     // swap these columns.
                     badRange.SetValue(Grid.ColumnProperty, 0);
                     goodRange.SetValue(Grid.ColumnProperty, 2);
-                    oBadRangeWidth = Math.Abs(OKValue) * container.Width / oawValue;
-                    oGoodRangeWidth = Math.Abs(GoodValue) * container.Width / oawValue;
+                    oBadRangeWidth = Math.Abs(OKValue - Math.Max(0, Minimum)) * container.Width / oawValue;
+                    oGoodRangeWidth = Math.Abs(GoodValue - Math.Max(0, Minimum)) * container.Width / oawValue;
 
                     badRange.Width = container.Width >= oBadRangeWidth ? oBadRangeWidth : container.Width;
                     // If GoodValue is below OKValue the acceptable band is clamped to 0. If the
@@ -451,13 +456,12 @@ namespace NorbeTix.UI.Controls.Charting.Primitives
                 case BulletType.PositiveLess:
                     badRange.SetValue(Grid.ColumnProperty, 2);
                     goodRange.SetValue(Grid.ColumnProperty, 0);
-                    oBadRangeWidth = Math.Abs(OKValue) * container.Width / oawValue;
-                    oGoodRangeWidth = Math.Abs(GoodValue) * container.Width / oawValue;
+                    oBadRangeWidth = Math.Abs(OKValue - Math.Max(0, Minimum)) * container.Width / oawValue;
+                    oGoodRangeWidth = Math.Abs(GoodValue - Math.Max(0, Minimum)) * container.Width / oawValue;
 
                     goodRange.Width = container.Width >= oGoodRangeWidth ? oGoodRangeWidth : container.Width;
-                    // Here the acceptable band is not clamped, so OKValue below GoodValue gives a
-                    // negative width.
-                    okRange.Width = container.Width >= oBadRangeWidth ? oBadRangeWidth - oGoodRangeWidth : container.Width - goodRange.Width;
+                    // If OKValue is below GoodValue the acceptable band is clamped to 0.
+                    okRange.Width = container.Width >= oBadRangeWidth ? oBadRangeWidth - oGoodRangeWidth > 0 ? oBadRangeWidth - oGoodRangeWidth : 0 : container.Width - goodRange.Width;
                     badRange.Width = container.Width - okRange.Width - goodRange.Width;
                     break;
             }
