@@ -23,8 +23,7 @@ namespace NorbeTix.UI.Controls.Charting.Primitives
         }
 
         /// <summary>
-        /// Text applied before the template is loaded is not shown until Text changes again,
-        /// because the part may still be null.
+        /// Text applied before the template is loaded is shown once the template is applied.
         /// </summary>
         private static readonly DependencyProperty TextProperty =
             DependencyProperty.Register("Text", typeof(string), typeof(CommentBlock),
@@ -49,6 +48,7 @@ namespace NorbeTix.UI.Controls.Charting.Primitives
             base.OnApplyTemplate();
 
             textBlock = (TextBlock)GetTemplateChild(TextBlockElementName);
+            UpdateCommentText();
         }
 
         /// <summary>
