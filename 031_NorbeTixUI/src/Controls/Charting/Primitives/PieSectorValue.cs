@@ -56,7 +56,7 @@ namespace NorbeTix.UI.Controls.Charting.Primitives
         /// <summary>
         /// Pie sector value root element.
         /// </summary>
-        private Panel root;
+        private FrameworkElement root;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="PieSectorValue"/> class.
@@ -72,9 +72,12 @@ namespace NorbeTix.UI.Controls.Charting.Primitives
         public override void OnApplyTemplate()
         {
             base.OnApplyTemplate();
-            // The direct cast throws if PART_Root is not a Panel, even though the TemplatePart
-            // attribute declares a Border.
-            this.root = (Panel)GetTemplateChild(RootElementName);
+            // PART_Root may be any FrameworkElement, such as the Border the TemplatePart
+            // attribute declares.
+            this.root = GetTemplateChild(RootElementName) as FrameworkElement;
+
+            // Applies the visual state that may have been set before the template existed.
+            VisualStateManager.GoToState(this, IsOutsideTheSector ? StateIsOutsideTheSector : StateIsInsideTheSector, false);
 
             // Replays any position that arrived before the template existed.
             Render(this.point);
