@@ -134,7 +134,7 @@ namespace NorbeTix.UI.Controls.Charting.Primitives
                 if (sector.IsExploded)
                 {
                     // Moves the center outward by 20% of the radius. The angle comes from the
-                    // arc's first point, with a small turn added based on half the ratio.
+                    // arc's first point, turned clockwise by half the sector.
                     Point newCenterPoint = TranslateCenterByPointRatioAndRadius(this.center, this.arcFirstPoint, sector.Ratio / 2, this.sliceRadius * 0.2);
                     double actualOffsetWidth = newCenterPoint.X - this.center.X;
                     double actualOffsetHeight = newCenterPoint.Y - this.center.Y;
@@ -224,9 +224,9 @@ namespace NorbeTix.UI.Controls.Charting.Primitives
             // Y is flipped because screen Y points downward, so the angle follows the usual math
             // convention.
             double angle = Math.Atan2(center.Y - point.Y, point.X - center.X);
-            // The rotation is ratio × 0.02π. Example: a sector of 0.5 passes 0.25, which turns
-            // about 0.0157 radians.
-            double rad = ratio * Math.PI * 0.02;
+            // The rotation is ratio × 2π, clockwise. Example: a sector of 0.5 passes 0.25, which turns
+            // π/2 radians.
+            double rad = -ratio * Math.PI * 2;
             result.X = Math.Round(radius * Math.Cos(angle + rad), 2) + center.X;
             // Negates again to go back to screen Y, which points downward. Rounding to 2 places
             // keeps the result stable at a low resolution.
