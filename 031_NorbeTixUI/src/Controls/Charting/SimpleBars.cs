@@ -299,7 +299,7 @@ namespace NorbeTix.UI.Controls.Charting
         {
           other1 += Convert.ToDouble(aggrItem.Value);
         }
-        else if(minTen != null && !minTen.ContainsKey(aggrItem.Label))
+        else if(minTen != null && minTen.ContainsKey(aggrItem.Label))
         {
           other2 += Convert.ToDouble(aggrItem.Value);
         }
@@ -371,7 +371,7 @@ namespace NorbeTix.UI.Controls.Charting
           LegendItems.Add(new ChartLegendItem()
           {
             Label = item.DataItem.Label,
-            Color = item.DataItem.Color
+            Color = item.BarColor
           });
         }
       }
@@ -452,6 +452,7 @@ namespace NorbeTix.UI.Controls.Charting
       {
         // Runs after every threshold, colour or data change, so bars already built pick up the new
         // colouring without being rebuilt.
+        item.BarColor = item.DataItem.Color;
         item.BarColor = mixedBars ? GetMixedBarColor(item) : GetBarColor(item);
       }
     }
@@ -486,9 +487,9 @@ namespace NorbeTix.UI.Controls.Charting
     {
       if (!UseThresholdValues)
         return bar.BarColor ?? BarColor;
-      else if (bar.Value <= BadValue)
+      else if (((SimpleBar)bar).ActualValue <= BadValue)
         return BadColor;
-      else if (bar.Value <= WarningValue)
+      else if (((SimpleBar)bar).ActualValue <= WarningValue)
         return WarningColor;
       else
         return OKColor;
