@@ -161,6 +161,9 @@ namespace NorbeTix.UI.Controls.Charting
 
 			foreach (var pair in this.DataSource)
 			{
+				if (pair.Value == null)
+					continue;
+
 				foreach (var item in pair.Value.Where(i => i.UseCustomColor))
 				{
 					this.LegendItems.Add(new ChartLegendItem() { Label = item.Label, Color = item.Color });
