@@ -118,10 +118,10 @@ namespace NorbeTix.UI.Controls.Charting
                         // convertible to decimal. A value that is not convertible makes the
                         // conversion throw.
                         otherValue += Convert.ToDecimal(item.Value);
-                        // The type of the first folded value is kept so the summed "Other" value
+                        // The type of the first non-null folded value is kept so the summed "Other" value
                         // can be converted back to that same type. This keeps the dependent axis
                         // seeing one value type.
-                        if(t == null)
+                        if(t == null && item.Value != null)
                         {
                             t = item.Value.GetType();
                         }
