@@ -212,8 +212,8 @@ namespace NorbeTix.UI.Controls.Charting
         }
 
         /// <summary>
-        /// Swaps through the indexer, which raises Replace and so does no renumbering. Both indices
-        /// must be in range.
+        /// Swaps through the indexer, which raises Replace, so the items are renumbered afterwards.
+        /// Both indices must be in range.
         /// </summary>
         public void SwitchItems(int firstIndex, int secondIndex)
         {
@@ -222,7 +222,7 @@ namespace NorbeTix.UI.Controls.Charting
             this.items[secondIndex] = firstItem;
             this.items[firstIndex].RefreshModel();
             this.items[secondIndex].RefreshModel();
-            this.InvalidateModel();
+            this.UpdateItemsProperties();
         }
 
         /// <summary>
