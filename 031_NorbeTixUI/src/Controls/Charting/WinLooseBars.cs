@@ -28,12 +28,12 @@ namespace NorbeTix.UI.Controls.Charting
         /// <summary>
         /// The color of the area corresponding to a loss.
         /// </summary>
-        public static DependencyProperty NegativeBarColorProperty = DependencyProperty.Register("NegativeBarColor", typeof(DesignerColor), typeof(WinLooseBar), new PropertyMetadata(Utilities.DesignerColorUtilities.ConvertToDesignerColor(Colors.Red)));
+        public static DependencyProperty NegativeBarColorProperty = DependencyProperty.Register("NegativeBarColor", typeof(DesignerColor), typeof(WinLooseBars), new PropertyMetadata(Utilities.DesignerColorUtilities.ConvertToDesignerColor(Colors.Red)));
 
         /// <summary>
         /// The color of the area corresponding to a win.
         /// </summary>
-        public static DependencyProperty PositiveBarColorProperty = DependencyProperty.Register("PositiveBarColor", typeof(DesignerColor), typeof(WinLooseBar), new PropertyMetadata(Utilities.DesignerColorUtilities.ConvertToDesignerColor(Colors.Green)));
+        public static DependencyProperty PositiveBarColorProperty = DependencyProperty.Register("PositiveBarColor", typeof(DesignerColor), typeof(WinLooseBars), new PropertyMetadata(Utilities.DesignerColorUtilities.ConvertToDesignerColor(Colors.Green)));
 
         /// <summary>
         /// The color of the area corresponding to a loss.
