@@ -305,7 +305,7 @@ namespace NorbeTix.UI.Controls
                         else  //if the node doesn't have children but it's not  the last node in the tree
                         {
                             SilverNode parent = selectedNode.ParentNode;
-                            if (parent != null && !parent.IsLastSibling)
+                            if (parent != null)
                             {
                                 // A leaf that ends its sibling chain has no next sibling, so Down
                                 // continues at the next branch one level up.
@@ -313,7 +313,7 @@ namespace NorbeTix.UI.Controls
                                 {
                                     int parentIndex = parent.SiblingIndex;
                                     SilverNode grandparent = parent.ParentNode;
-                                    if (grandparent != null)
+                                    if (grandparent != null && !parent.IsLastSibling)
                                     {
                                         // Moves to the first node of the parent's next sibling;
                                         // the parent is known not to be the last sibling, so
@@ -536,10 +536,13 @@ namespace NorbeTix.UI.Controls
             {
                 this.IsBusy = false;
 
-                // If an error occurs and nobody subscribes to InitializeError, the else branch
-                // still runs FillTree, which then iterates a null treeData.
-                if (e.Error != null && this.InitializeError != null)
-                    this.InitializeError(this, new SilverTreeAsyncModelErrorArgs(e.Error));
+                // If an error occurs, InitializeError is raised when subscribed and FillTree does
+                // not run.
+                if (e.Error != null)
+                {
+                    if (this.InitializeError != null)
+                        this.InitializeError(this, new SilverTreeAsyncModelErrorArgs(e.Error));
+                }
                 else
                     SilverDispatcher.Send(this.FillTree);
             }
