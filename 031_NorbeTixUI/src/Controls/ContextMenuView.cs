@@ -82,6 +82,7 @@ namespace NorbeTix.UI.Controls
         private ContextMenuItem rootItem;
         private ContextMenuView parent;
         private ContextMenuView child;
+        private PropertyChangedEventHandler parentPropertyChanged;
         private TextBlock titleElement;
         private ContextMenuViewTitle menuTitle;
         private string lastVisualState;
@@ -151,7 +152,7 @@ namespace NorbeTix.UI.Controls
             this.stick = GlobalRelativePoint.Create(parentItem, double.NaN, -2, -2, double.NaN);
             this.Highlighted = parent.Highlighted;
 
-            parent.PropertyChanged += (s, e) =>
+            parentPropertyChanged = (s, e) =>
             {
                 if (e.PropertyName == "Highlighted")
                 {
@@ -162,6 +163,7 @@ namespace NorbeTix.UI.Controls
                     this.Highlighted = parent.Highlighted;
                 }
             };
+            parent.PropertyChanged += parentPropertyChanged;
             this.MenuStyleKey = parent.ChildMenuStyleKey;
             this.MenuStyleKey_Highlighted = string.Empty;
             this.RefreshStyleKey();
@@ -1667,6 +1669,12 @@ namespace NorbeTix.UI.Controls
             if (secondaryPresenter != null)
                 foreach (ContextMenuItemView itemView in secondaryPresenter.Children.OfType<ContextMenuItemView>())
                     itemView.Dispose();
+
+            if (parent != null && parentPropertyChanged != null)
+            {
+                parent.PropertyChanged -= parentPropertyChanged;
+                parentPropertyChanged = null;
+            }
 
             disposed = true;
             stick = null;
