@@ -78,7 +78,7 @@ namespace NorbeTix.UI.Controls.DataGrid
                     valueString = format != null ? string.Format( format, value ) : value.ToString();
 
 
-                if ( !string.IsNullOrWhiteSpace( valueString ) && valueString.IndexOf( PropertyValue, StringComparison.OrdinalIgnoreCase ) >= 0 )
+                if ( !string.IsNullOrWhiteSpace( valueString ) && PropertyValue != null && valueString.IndexOf( PropertyValue, StringComparison.OrdinalIgnoreCase ) >= 0 )
                     return true;
 
             }
