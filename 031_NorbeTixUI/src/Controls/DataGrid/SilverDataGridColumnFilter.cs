@@ -136,6 +136,7 @@ namespace NorbeTix.UI.Controls.DataGrid
 			else if (e.Key == Key.Escape)
 			{
 				e.Handled = true;
+				DialogResult = false;
 				Close();
 			}
 		}
