@@ -22,7 +22,7 @@ namespace NorbeTix.UI.Controls.IntelligentTextBox
         /// </summary>
         public static DependencyProperty CustomVerticalOffsetProperty = DependencyProperty.Register("CustomVerticalOffset", typeof(double), typeof(Intellibox), new PropertyMetadata(default(double), OnVerticalOffsetChanged));
 
-        public static readonly DependencyProperty UnderlineBrushProperty = DependencyProperty.Register("UnderlineBrush", typeof(Brush), typeof(Intellibox), new PropertyMetadata(new SolidColorBrush{Color = Colors.Orange}));
+        public static readonly DependencyProperty UnderlineBrushProperty = DependencyProperty.Register("UnderlineBrush", typeof(Brush), typeof(Intellibox), new PropertyMetadata(new SolidColorBrush{Color = Colors.Orange}, OnUnderlineBrushChanged));
         public static DependencyProperty ContextMenuStyleProperty = DependencyProperty.Register("ContextMenuStyle", typeof(Style), typeof(Intellibox), null);
         
         public static readonly DependencyProperty TextElementStyleProperty = DependencyProperty.Register("TextElementStyle", typeof(Style), typeof(Intellibox), null);
@@ -35,6 +35,22 @@ namespace NorbeTix.UI.Controls.IntelligentTextBox
         bool disableElementInteraction;
         IntelliboxContextMenu contextMenu;
         private List<TextAction> selectedTextActions;
+
+        private static void OnUnderlineBrushChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            Intellibox i = d as Intellibox;
+            if (i != null && i.rangeStyles != null)
+            {
+                Brush brush = e.NewValue as Brush;
+                C1TextElementStyle style = new C1TextElementStyle();
+                style.Add(C1TextElement.TextDecorationsProperty, new C1TextDecorationCollection(
+                  TokenDecoration(brush, 1, 0, new DoubleCollection { 1, 3 }),
+                  TokenDecoration(brush, 2, 1, new DoubleCollection { 1 }),
+                  TokenDecoration(brush, 3, 2, new DoubleCollection { 1, 3 })));
+                i.underlineStyle = style;
+                i.ProcessText();
+            }
+        }
 
         private static void OnVerticalOffsetChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -238,7 +254,8 @@ namespace NorbeTix.UI.Controls.IntelligentTextBox
                                        Label = action.Name,
                                        Tag = new Tuple<TextRule, TextAction>(null, action)
                                    });
-                    ShowMenu(new C1TextRange(Selection.Start, Selection.End), items);
+                    if (items.Count > 0)
+                        ShowMenu(new C1TextRange(Selection.Start, Selection.End), items);
                 }
             }
         }
@@ -307,6 +324,7 @@ namespace NorbeTix.UI.Controls.IntelligentTextBox
 
         private void ShowMenu(C1TextRange range, IEnumerable<ContextMenuItem> menuItems)
         {
+            CloseMenu();
             Point position = GetMenuCoordinates(range);
 
             contextMenu = new IntelliboxContextMenu(menuItems);
