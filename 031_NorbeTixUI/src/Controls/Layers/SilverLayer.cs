@@ -119,7 +119,7 @@ namespace NorbeTix.UI.Controls.Layers
 		}
 
 
-		private ISilverLayerLayoutStrategy layoutStrategy = null;
+		private ISilverLayerLayoutStrategy layoutStrategy = new CenterLayoutStrategy();
 		public ISilverLayerLayoutStrategy LayoutStrategy
 		{
 			get
@@ -128,8 +128,7 @@ namespace NorbeTix.UI.Controls.Layers
 			}
 			set
 			{
-				// Null falls back to centering, but the field itself starts null, so content is
-				// not arranged until a strategy is set.
+				// Null falls back to centering, which is also the strategy the field starts with.
 				layoutStrategy = value ?? new CenterLayoutStrategy();
 				InvalidateArrange();
 			}
