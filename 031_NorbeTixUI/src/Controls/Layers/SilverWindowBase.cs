@@ -84,8 +84,8 @@ namespace NorbeTix.UI.Controls.Layers
 
         public static bool AreWindowsActive
         {
-            // True only when no SilverWindowBase is in the root visual tree.
-            get { return !Application.Current.RootVisual.GetVisualDescendants().OfType<SilverWindowBase>().Any(); }
+            // True when any SilverWindowBase is in the root visual tree.
+            get { return Application.Current.RootVisual.GetVisualDescendants().OfType<SilverWindowBase>().Any(); }
         }
 
         public bool? DialogResult
