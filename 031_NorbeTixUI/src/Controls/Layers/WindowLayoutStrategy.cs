@@ -19,9 +19,9 @@ namespace NorbeTix.UI.Controls.Layers
             }
             else
             {
-                // Null content yields an empty size, so no Arrange call happens below but a
+                // Null content yields a zero size, so no Arrange call happens below but a
                 // rectangle is still returned.
-                var desiredSize = content != null ? content.DesiredSize : Size.Empty;
+                var desiredSize = content != null ? content.DesiredSize : new Size(0d, 0d);
                 // Example: finalSize 800x600, desired 200x100 gives a rectangle at (300, 250)
                 // sized 200x100. Content larger than finalSize gets negative offsets.
                 arrangeRect = new Rect((finalSize.Width - desiredSize.Width) / 2d, (finalSize.Height - desiredSize.Height) / 2d, desiredSize.Width, desiredSize.Height);
