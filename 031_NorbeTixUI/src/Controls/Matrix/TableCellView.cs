@@ -26,6 +26,8 @@ namespace NorbeTix.UI.Controls.Matrix
         {
             base.OnApplyTemplate();
 
+            if (hostElement != null)
+                hostElement.Children.Clear();
             hostElement = GetTemplateChild(ChildrenHostElement) as Panel;
             Render();
         }
@@ -87,6 +89,7 @@ namespace NorbeTix.UI.Controls.Matrix
 
 				// Cleared so that a second template application does not add entries twice and
 				// shift the indexes MeasureOverride matches against children.
+				List<GridLength> previous = new List<GridLength>(widths);
 				widths.Clear();
 				foreach (FrameworkElement child in children)
 				{
@@ -94,7 +97,9 @@ namespace NorbeTix.UI.Controls.Matrix
 					// A child with no explicit width keeps the default length, which is not Star,
 					// so MeasureOverride never resizes it.
 					GridLength width = new GridLength();
-					if (!double.IsNaN(element.Width))
+					if (counter < previous.Count && previous[counter].IsStar)
+						width = previous[counter];
+					else if (!double.IsNaN(element.Width))
 					{
 						if (TableView.GetIsWidthPercent(element))
 						{
