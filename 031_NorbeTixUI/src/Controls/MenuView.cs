@@ -234,6 +234,12 @@ namespace NorbeTix.UI.Controls
             else
             {
                 var view = CreateChildrenContextMenu();
+                if (view == null)
+                {
+                    suspendMouseEvents = false;
+                    UpdateVisualState();
+                    return;
+                }
                 // This releases the frozen mouse state when the pop-up closes by itself rather
                 // than through the toggle.
                 view.MenuHidden += (o, e) =>
@@ -449,7 +455,8 @@ namespace NorbeTix.UI.Controls
             }
             set
             {
-                this.items.Clear();
+                if (!ReferenceEquals(this.items, value))
+                    this.items.Clear();
                 this.items = value;
                 BuildMenuItemViews();
             }
