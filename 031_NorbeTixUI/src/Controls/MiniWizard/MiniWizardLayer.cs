@@ -164,10 +164,12 @@ namespace NorbeTix.UI.Controls.MiniWizard
                 mwp.ShowBottomArrow = !attachToTop;
                 mwp.ShowTopArrow = attachToTop;
             }
-            // The panel's explicit size is forced to the clamped area so its content is laid out
-            // within the visible region.
-            content.Width = area.Width;
-            content.Height = area.Height;
+            // The panel's maximum size is held to the largest room the host offers, so its content is laid out
+            // within the visible region while still following later steps and host size changes.
+            double roomBelow = host.Bottom - ComputeFinalArea(pt, 0, 0, HorizontalAlignment.Center, VerticalAlignment.Top).Top;
+            double roomAbove = ComputeFinalArea(new GlobalRelativePoint(target, double.NaN, 0.0, double.NaN, double.NaN).GetPoint(null), 0, 0, HorizontalAlignment.Center, VerticalAlignment.Bottom).Bottom - host.Top;
+            content.MaxWidth = host.Width;
+            content.MaxHeight = Math.Max(roomBelow, roomAbove);
             content.Arrange(area);
             return area;
         }
