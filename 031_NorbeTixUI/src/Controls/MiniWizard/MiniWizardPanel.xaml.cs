@@ -187,7 +187,7 @@ namespace NorbeTix.UI.Controls.MiniWizard
 
         private void OnCancelButtonClick(object sender, RoutedEventArgs args)
         {
-            currentStep.Cancel();
+            if (currentStep != null) currentStep.Cancel();
             layer.Close();
         }
 
