@@ -128,6 +128,7 @@ namespace NorbeTix.UI.Controls
 
         private void OnButtonCloseClick(object sender, RoutedEventArgs e)
         {
+            closeTimer.Stop();
             if (closed != null) closed(this, e);
         }
 
