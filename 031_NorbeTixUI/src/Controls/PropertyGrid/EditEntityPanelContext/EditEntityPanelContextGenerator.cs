@@ -77,8 +77,9 @@ namespace NorbeTix.UI.Controls.PropertyGrid.EditEntityPanelContext
 
                     var newPath = path.Concat(new[] { children[0].Name }).ToArray();
                     // Records the fold so that HackPath rewrites every later path under newPath to
-                    // sit under path instead.
-                    pathOverrides.Add(new Tuple<string[], string[]>(newPath, path));
+                    // sit under the displayed path of path instead. Deeper folds go first so that
+                    // they are matched before their ancestors.
+                    pathOverrides.Insert(0, new Tuple<string[], string[]>(newPath, HackPath(path)));
                     queue.Enqueue(newPath);
                 }
                 else
