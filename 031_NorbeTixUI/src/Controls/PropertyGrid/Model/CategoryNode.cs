@@ -43,6 +43,8 @@ namespace NorbeTix.UI.Controls.PropertyGrid.Model
             if (path == null || path.Length == 0)
                 return this;
             string name = path[0];
+            if (Model.Nodes == null)
+                return null;
             foreach (ISilverNodeModel node in Model.Nodes)
             {
                 CategoryNode category = (node as CategoryNode);
