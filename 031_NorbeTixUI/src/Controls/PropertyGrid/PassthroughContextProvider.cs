@@ -63,12 +63,14 @@ namespace NorbeTix.UI.Controls.PropertyGrid
         /// </summary>
         private void OnChildProviderCompleted(IContextProvider sender, ContextProviderEditCompleteEventArgs args)
         {
-            if (sender != null && childProviders.ContainsKey(sender))
+            PassthroughContextProvider wrapper = sender as PassthroughContextProvider;
+            IContextProvider key = wrapper != null ? wrapper.WrappedContextProvider : sender;
+            if (key != null && childProviders.ContainsKey(key))
             {
-                PassthroughContextProvider provider = childProviders[sender];
+                PassthroughContextProvider provider = childProviders[key];
                 provider.AfterEditComplete -= OnChildProviderCompleted;
                 provider.SomethingChanged -= OnSomethingChangedInChildProvider;
-                childProviders.Remove(sender);
+                childProviders.Remove(key);
             }
         }
 
