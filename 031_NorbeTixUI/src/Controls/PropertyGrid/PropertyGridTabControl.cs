@@ -125,9 +125,9 @@ namespace NorbeTix.UI.Controls.PropertyGrid
 
         private void OnModelInitializeError(object sender, SilverTreeAsyncModelErrorArgs e)
         {
-            // This returns when the model is not initialized, so an error raised during
-            // initialization shows a popup only if the model still reports itself as initialized.
-            if (sender != model.Model || !model.Model.IsInitialized)
+            // This returns only for events from an earlier model, so an error raised during
+            // initialization always shows a popup.
+            if (sender != model.Model)
                 return;
 
             SilverErrorPopup.ShowExeption("Error creating context provider model.", e.Error);
