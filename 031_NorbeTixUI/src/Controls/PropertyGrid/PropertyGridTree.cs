@@ -137,6 +137,7 @@ namespace NorbeTix.UI.Controls.PropertyGrid
         /// </summary>
         public void Initialize( ISilverNodeModel model )
         {
+            this.nodeModel = model;
             if ( this.HideTopLevelGroup )
             {
                 if ( model.Children is ISilverTreeAsyncModel && ( !((ISilverTreeAsyncModel)model.Children).IsInitialized) )
