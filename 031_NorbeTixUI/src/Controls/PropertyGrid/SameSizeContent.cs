@@ -55,8 +55,10 @@ namespace NorbeTix.UI.Controls.PropertyGrid
         {
             this.IsTabStop = false;
             this.Loaded += new RoutedEventHandler( OnSameSizeContentLoaded );
+            this.Unloaded += new RoutedEventHandler( OnSameSizeContentUnloaded );
         }
         private bool bound = false;
+        private ContextEditor sizeSource = null;
         private int maxLabelSize = 200;
         private bool isRightAlign = false;
 
@@ -144,6 +146,17 @@ namespace NorbeTix.UI.Controls.PropertyGrid
                     this.SetBinding( SuggestedWidthProperty, binding );
                 }
             }
+            else if ( sizeSource != null )
+            {
+                sizeSource.SizeChanged -= new SizeChangedEventHandler( OnContextEditorSizeChanged );
+                sizeSource.SizeChanged += new SizeChangedEventHandler( OnContextEditorSizeChanged );
+            }
+        }
+
+        private void OnSameSizeContentUnloaded( object sender, RoutedEventArgs e )
+        {
+            if ( sizeSource != null )
+                sizeSource.SizeChanged -= new SizeChangedEventHandler( OnContextEditorSizeChanged );
         }
 
         private SilverNodeContainer GetNodeContainer()
@@ -191,6 +204,7 @@ namespace NorbeTix.UI.Controls.PropertyGrid
                 container.SetValue( LabelWidthProperty, container.ActualWidth * percent / 100 );
             }
 
+            sizeSource = container;
             container.SizeChanged += new SizeChangedEventHandler( OnContextEditorSizeChanged );
             return container;
         }
