@@ -104,6 +104,7 @@ namespace NorbeTix.UI.Controls.PropertyGrid
 
                 // Width is capped at the panel so each row reports its natural width for the
                 // column count.
+                item.MaxWidth = double.PositiveInfinity;
                 item.Measure( new Size( availableSize.Width, double.PositiveInfinity ) );
                 // Each tree level indents by 10, so a level 2 row of width 180 needs 200.
                 maxLevelWidth = item.Level * 10 + item.DesiredSize.Width;
@@ -233,7 +234,7 @@ namespace NorbeTix.UI.Controls.PropertyGrid
             {
                 // row 
 
-                if ( (totalHeight2 + item.DesiredSize.Height) > finalSize.Height && currentColumn < Columns )
+                if ( (totalHeight2 + item.DesiredSize.Height) > finalSize.Height && currentColumn < Columns - 1 )
                 {
                     totalHeight2 = 0;
                     currentColumn++;
