@@ -79,13 +79,15 @@ namespace NorbeTix.UI.Controls.PropertyGrid {
             if (!SilverDispatcher.IsOnUIThread) {
                 SilverDispatcher.Send(OnModelNodeAdded, sender, args);
             } else {
-                // Added pages get no Tag, so OnModelNodeRemoved cannot find them later, and they
-                // are left visible, unlike initial pages.
+                // Added pages are tagged with their node so OnModelNodeRemoved can find them later,
+                // and start collapsed like initial pages unless they are the only page.
                 PropertyGridTree tree = new PropertyGridTree("AlternatePropertyGrid");
                 tree.Initialize(args.Node);
                 tree.Margin = new Thickness(8);
                 StackPanel panel = new StackPanel();
                 panel.Children.Add(tree);
+                panel.Visibility = Children.Count == 0 ? Visibility.Visible : Visibility.Collapsed;
+                panel.Tag = args.Node;
                 Children.Add(panel);
             }
         }
@@ -103,7 +105,14 @@ namespace NorbeTix.UI.Controls.PropertyGrid {
                 if (container != null) {
                     var tree = container.Children[0] as PropertyGridTree;
                     if (tree != null) tree.Dispose();
+                    int removed = Children.IndexOf(container);
                     Children.Remove(container);
+                    if (removed < index) {
+                        index--;
+                    } else if (removed == index) {
+                        if (index >= Children.Count) index = Math.Max(0, Children.Count - 1);
+                        if (Children.Count > 0) ((FrameworkElement)Children[index]).Visibility = Visibility.Visible;
+                    }
                 }
             }
         }
