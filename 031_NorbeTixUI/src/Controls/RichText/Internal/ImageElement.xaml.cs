@@ -53,6 +53,9 @@ namespace NorbeTix.UI.Controls.RichText.Internal
         
         public void RunAction()
         {
+            if ( LinkUri == null )
+                return;
+
             System.Windows.Browser.HtmlPage.Window.Navigate( new Uri( LinkUri ), "_blank" );
         }
 
@@ -146,9 +149,10 @@ namespace NorbeTix.UI.Controls.RichText.Internal
                     return;
 
                 Uri uri;
-                // Only absolute URIs are kept. A relative path, an empty string or null all store
-                // null.
-                if ( !Uri.TryCreate( value, UriKind.Absolute, out uri ))
+                // Only absolute URIs without a script scheme are kept. A relative path, a script
+                // scheme, an empty string or null all store null.
+                if ( !Uri.TryCreate( value, UriKind.Absolute, out uri )
+                     || uri.Scheme == "javascript" || uri.Scheme == "vbscript" || uri.Scheme == "data" )
                 {
                     linkUri = null;
                 }
