@@ -141,9 +141,9 @@ namespace NorbeTix.UI.Controls.RichText.Internal
                     return;
 
                 Uri uri;
-                // Only absolute URIs are accepted. Anything else, including a relative path,
-                // clears both the button's target and the stored value.
-                if ( !Uri.TryCreate( value, UriKind.Absolute, out uri ))
+                // Only absolute URIs without a script scheme are accepted. Anything else, including a
+                // relative path, clears both the button's target and the stored value.
+                if ( !Uri.TryCreate( value, UriKind.Absolute, out uri ) || IsScriptScheme( uri ))
                 {
                     link.NavigateUri = null;
                     navigateUri = null;
@@ -263,7 +263,7 @@ namespace NorbeTix.UI.Controls.RichText.Internal
                 element.SetAttributeValue( "target", targetName );
             if ( !String.IsNullOrWhiteSpace( navigateUri ) )
                 element.SetAttributeValue( "href", navigateUri );
-            element.Value = label;
+            element.Value = label ?? String.Empty;
 
             return element;
         }
@@ -316,6 +316,12 @@ namespace NorbeTix.UI.Controls.RichText.Internal
         private Boolean IsPlatformEntityLink( C1HtmlElement element )
         {
             return element.Attributes.ContainsKey( "peId" ) || element.Attributes.ContainsKey( "peType" );
+        }
+
+        private static Boolean IsScriptScheme( Uri uri )
+        {
+            String scheme = uri.Scheme.ToLowerInvariant();
+            return scheme == "javascript" || scheme == "vbscript" || scheme == "data";
         }
         #endregion
     }
