@@ -106,7 +106,7 @@ namespace NorbeTix.UI.Controls.RichText.Internal
                             // I bet this will break someday and we'll have to come up with a better solution, but there is no property "CanDataFieldHaveSubFields"
                             IMergeWithDynamicDataLoader dynamicLoader = DataLoader as IMergeWithDynamicDataLoader;
                             if (dynamicLoader != null)
-                                removeNode = !dynamicLoader.LoadDynamicData(DataField).Any();
+                                removeNode = !(dynamicLoader.LoadDynamicData(DataField) ?? new string[] {}).Any();
                             break;
                     }
 
