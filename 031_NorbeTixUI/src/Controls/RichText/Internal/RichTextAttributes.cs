@@ -68,9 +68,9 @@ namespace NorbeTix.UI.Controls.RichText.Internal
 
             var font = getter(Inline.FontFamilyProperty);
 
-            if (font == DependencyProperty.UnsetValue || !(font is string))
+            if (font == DependencyProperty.UnsetValue || !(font is System.Windows.Media.FontFamily))
                 attr.FontFamily = null;
-            else attr.FontFamily = (string)font;
+            else attr.FontFamily = ((System.Windows.Media.FontFamily)font).Source;
 
             var size = getter(Inline.FontSizeProperty);
 
