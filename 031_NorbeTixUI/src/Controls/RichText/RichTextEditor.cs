@@ -169,7 +169,7 @@ namespace NorbeTix.UI.Controls.RichText
                 try
                 {
                     IsParsing = true;
-                    SetHtml(XmlText);
+                    SetHtml(rte.Text);
                 }
                 finally { IsParsing = false; }
             }
