@@ -140,7 +140,7 @@ namespace NorbeTix.UI.Controls.RichText
         public static readonly DependencyProperty ElementIsItalicProperty =
             DependencyProperty.Register("ElementIsItalic", typeof(bool), typeof(RichToolbar), new PropertyMetadata(false, OnIsItalicChanged));
         public static readonly DependencyProperty ElementIsUnderlinedProperty =
-            DependencyProperty.Register("ElementIsUndelined", typeof(bool), typeof(RichToolbar), new PropertyMetadata(false, OnIsUndelinedChanged));
+            DependencyProperty.Register("ElementIsUnderlined", typeof(bool), typeof(RichToolbar), new PropertyMetadata(false, OnIsUndelinedChanged));
         public static readonly DependencyProperty ElementForegroundProperty =
             DependencyProperty.Register("ElementForeground", typeof(DesignerColor), typeof(RichToolbar), new PropertyMetadata(null, OnForegroundChanged));
         public static readonly DependencyProperty ElementBackgroundProperty =
