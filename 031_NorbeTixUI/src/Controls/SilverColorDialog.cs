@@ -245,10 +245,10 @@ namespace NorbeTix.UI.Controls
 			// instead, so one-mode dialogs look like a plain panel.
 			tabControl.ShowTabHeader = visibleItemCount > 1;
 			ShowPanelBorder = visibleItemCount == 1;
-			// SelectedIndex is set to the count of visible tabs, not to a tab position, so with
+			// SelectedIndex is set to the count of visible tabs (at most the last tab), not to a tab position, so with
 			// three tabs in the template and one visible it selects index 1; the tab actually
 			// shown is then settled by UpdateColorSelection at the end of this method.
-			tabControl.SelectedIndex = visibleItemCount;
+			tabControl.SelectedIndex = Math.Min(visibleItemCount, tabControl.Items.Count - 1);
 			
 			colorPanel = GetTemplateChild("ColorPanel") as SilverColorPanel;
 			if (colorPanel != null)
@@ -329,7 +329,7 @@ namespace NorbeTix.UI.Controls
 		#endregion
 
 		#region DesignerColor
-		DesignerColor designerColor;
+		DesignerColor designerColor = new DesignerColor();
 		public DesignerColor DesignerColor
 		{
 			get { return designerColor; }
