@@ -16,7 +16,7 @@ namespace NorbeTix.UI.Controls
 	{
 		private const string ElementRoot = "PickerRoot";
 		private const string ElementButton = "Button";
-		private const string ElementBrushPreview = "BrushPreview";
+		private const string ElementBrushPreview = "brushPreview";
 
 		private FrameworkElement rootElement;
 		private ButtonBase dropDownButton;
