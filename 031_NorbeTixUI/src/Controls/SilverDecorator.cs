@@ -202,6 +202,11 @@ namespace NorbeTix.UI.Controls
 
             // Content Row
             contentRow = this.GetTemplateChild(TemplateContentRow) as RowDefinition;
+
+            // Apply the current state to the new template parts.
+            lastState = null;
+            ChangeVisualState();
+            UpdateDecoratorLayout();
         }
 
         #region event - Closed
