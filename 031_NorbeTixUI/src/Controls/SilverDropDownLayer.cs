@@ -42,6 +42,7 @@ namespace NorbeTix.UI.Controls
 		    {
                 // would be clipped. flip orientation
                 offsetTop = (contentRect.Top - Content.DesiredSize.Height) > 0 ? -Content.DesiredSize.Height : double.NaN; // should be the height of the content
+                offsetBottom = double.NaN;
                 this.LayoutStrategy = new AttachedLayoutStrategy(new GlobalRectangle(this.target), offsetLeft, offsetTop, offsetRight, double.NaN, makeSameWidth, makeSameHeight);
                 Content.VerticalAlignment = VerticalAlignment.Bottom;
 		    }
