@@ -55,6 +55,9 @@ namespace NorbeTix.UI.Controls {
                 // the button is released.
                 selectorElement.MouseLeftButtonUp += OnMouseLeftButtonDown;
             }
+
+            lastVisualState = String.Empty;
+            RefreshVisualState();
         }
 
         /// <summary>
