@@ -64,8 +64,9 @@ namespace NorbeTix.UI.Controls
 
         private void OnOkButtonClick(object sender, RoutedEventArgs e)
         {            
-            // An item must be selected. The brush is taken from the pair's second element.
-            SelectedBrush = ((Tuple<string, Brush>)gradients.SelectedItem).Item2;            
+            // The brush is taken from the selected pair's second element, or is null when nothing is selected.
+            var pair = gradients != null ? gradients.SelectedItem as Tuple<string, Brush> : null;
+            SelectedBrush = pair != null ? pair.Item2 : null;
             // DialogResult is set only when DialogClosed has a subscriber. Without one it stays
             // null.
             if (DialogClosed != null)
