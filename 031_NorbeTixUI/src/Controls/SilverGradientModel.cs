@@ -287,8 +287,8 @@ namespace NorbeTix.UI.Controls
             // Only colours are exchanged; offsets stay with their positions, so the offset order
             // is kept.
             var old = GradientStops[firstIndex].Color;
-            GradientStops[firstIndex].Color = GradientStops[secondIndex].Color;
-            GradientStops[secondIndex].Color = old;
+            GradientStops[firstIndex].UpdateColor(GradientStops[secondIndex].Color);
+            GradientStops[secondIndex].UpdateColor(old);
         }
 
         /// <summary>
