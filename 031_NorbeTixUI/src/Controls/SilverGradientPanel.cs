@@ -229,7 +229,7 @@ namespace NorbeTix.UI.Controls
             SilverDropDownLayer layer = new SilverDropDownLayer();
             SilverGradientDialog dlg = new SilverGradientDialog();
 
-            dlg.SelectedBrush = this.gradientViewModel.Model.DesignerColor.GetBrush();
+            dlg.SelectedBrush = (this.gradientViewModel != null && this.gradientViewModel.Model != null ? this.gradientViewModel.Model.DesignerColor : this.initialdesignerColor).GetBrush();
             layer.Content = dlg;
             dlg.DialogClosed += delegate { 
                                             layer.Close();
@@ -259,6 +259,11 @@ namespace NorbeTix.UI.Controls
 
             // The colour is assigned back to the model so its DesignerColor setter runs, instead
             // of only changing the returned object in place.
+            if (this.gradientViewModel == null || this.gradientViewModel.Model == null)
+            {
+                this.initialdesignerColor.GradientDirection = direction;
+                return;
+            }
             DesignerColor dc = this.gradientViewModel.Model.DesignerColor;
             dc.GradientDirection = direction;
             this.gradientViewModel.Model.DesignerColor = dc;
