@@ -146,12 +146,13 @@ namespace NorbeTix.UI.Controls
             {
                 if (!value)
                 {
-                    ShowActionsOnHeader = false;
+                    SetValue(ShowActionsOnHeaderProperty, false);
                 }
                 else
                 {
-                    ShowActionsOnHeader = desiredShowActionsOnHeader;
+                    SetValue(ShowActionsOnHeaderProperty, desiredShowActionsOnHeader);
                 }
+                OnPropertyChanged("ShowActionsOnHeader");
                 // ShowActionsOnHeader is adjusted before IsHeaderVisible is stored, so the change
                 // callback's layout pass already sees the final action placement.
                 SetValue(IsHeaderVisibleProperty, value); 
@@ -1650,8 +1651,8 @@ namespace NorbeTix.UI.Controls
                 return;
 
             // The hover state and the layer tray are used only when menus are enabled and actions
-            // are placed on the header.
-            if (this.ShowMenus && this.ShowActionsOnHeader)
+            // are not placed on the header.
+            if (this.ShowMenus && !this.ShowActionsOnHeader)
             {
                 currentVisualState = "MouseOver";
                 VisualStateManager.GoToState(this, currentVisualState, true);
