@@ -177,13 +177,15 @@ namespace NorbeTix.UI.Controls
             string text = Text ?? String.Empty;
             // Example: TextMaxChars 10 on a 25-char text takes the first 11 chars, trims one char
             // (or back to the last space) and adds the padding, giving 10 chars plus "...".
+            isTrimmed = false;
             if (TextMaxChars > 0 && text.Length > TextMaxChars)
             {
                 // Trimming uses the part's TextTrimming, not this control's TrimmingType property.
-                text = TrimText(text.Substring(0, TextMaxChars + 1), rtb.TextTrimming) + this.PaddingString;
+                text = TrimText(text.Substring(0, TextMaxChars + 1), rtb.TextTrimming);
+                isTrimmed = true;
             }
 
-            RenderRichText(text);
+            RenderRichText(isTrimmed ? text + this.PaddingString : text);
             
             rtb.Measure(infiniteSize);
             Size desired = rtb.DesiredSize;
@@ -195,8 +197,7 @@ namespace NorbeTix.UI.Controls
                 int count = text.Length;
                 text = TrimText(text, rtb.TextTrimming);
                 if (text.Length == count) break;
-                // isTrimmed is never reset to false here, so once set it stays true across later
-                // measures.
+                // isTrimmed is reset at the start of each measure and set again when text is cut.
                 isTrimmed = true;
                 RenderRichText(text + this.PaddingString);
                 rtb.Measure(infiniteSize);
