@@ -104,7 +104,7 @@ namespace NorbeTix.UI.Controls
         /// </summary>
         protected virtual void OnTextChanged(object dataContext)
         {
-            // Each OnClear adds one to the counter, so the TextChanged it causes by setting the
+            // Each OnClear that empties a non-empty box adds one to the counter, so the TextChanged it causes by setting the
             // box text is swallowed without raising events or restarting the timer.
             if (this.ignoreTextChanged > 0)
             {
@@ -151,7 +151,7 @@ namespace NorbeTix.UI.Controls
         protected virtual void OnClear()
         {
             // We turn off text changed
-            this.ignoreTextChanged++;
+            if (!string.IsNullOrEmpty(this.textBox.Text)) this.ignoreTextChanged++;
 
             // The text must be cleared first, so the client can do the do. 
             this.textBox.Text = this.SearchText = string.Empty;
