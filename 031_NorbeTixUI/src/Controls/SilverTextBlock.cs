@@ -278,10 +278,13 @@ namespace NorbeTix.UI.Controls
             if (TextMaxChars > 0 && text.Length > TextMaxChars)
             {
                 // Slice of everything but TextMaxChars.  Grab 1 more char so we can trim a whole word if possible.
-                text = TrimText(text.Substring(0, TextMaxChars + 1)) + PaddingString;
+                text = TrimText(text.Substring(0, TextMaxChars + 1));
+                textBlock.Text = text + PaddingString;
             }
-
-            textBlock.Text = text;
+            else
+            {
+                textBlock.Text = text;
+            }
 
             var measureSize = base.MeasureOverride(size);
 
@@ -340,23 +343,28 @@ namespace NorbeTix.UI.Controls
 
             var showTooltip = false;
 
-            // A tooltip is only made when none is set yet, so an existing one is kept and its
-            // content is not refreshed.
+            // A tooltip is only made when none is set yet; an existing one is kept and its
+            // content is refreshed.
             var toolTip = ToolTipService.GetToolTip(textBlock) as ToolTip;
 
-            if (toolTip == null)
+            if (tooltipMode == TooltipMode.Auto && IsTrimmed)
             {
-                if (tooltipMode == TooltipMode.Auto && IsTrimmed)
-                {
-                    showTooltip = true;
-                }
-                else if (tooltipMode == TooltipMode.Always)
-                {
-                    showTooltip = true;
-                }
+                showTooltip = true;
+            }
+            else if (tooltipMode == TooltipMode.Always)
+            {
+                showTooltip = true;
             }
 
-            if (showTooltip)
+            if (!showTooltip)
+            {
+                ToolTipService.SetToolTip(textBlock, null);
+            }
+            else if (toolTip != null)
+            {
+                toolTip.Content = Text;
+            }
+            else
             {
                 toolTip = new ToolTip();
                 ThemeManager.SetStyleKey(toolTip, "ToolTip");
