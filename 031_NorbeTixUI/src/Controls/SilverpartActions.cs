@@ -258,11 +258,11 @@ namespace NorbeTix.UI.Controls
 				// Shown after a visible actions item when close is visible, or when help, collapse
 				// and expand are all hidden. For example, with actions and help visible and close
 				// hidden, it stays collapsed.
-				bool isActionItemSeparatorVisible = actionsItem.Visibility == Visibility.Visible &&
-						((helpItem.Visibility != Visibility.Visible &&
-						collapseItem.Visibility != Visibility.Visible &&
-						expandItem.Visibility != Visibility.Visible) ||
-						closeItem.Visibility == Visibility.Visible);
+				bool isActionItemSeparatorVisible = IsPartVisible(actionsItem) &&
+						((!IsPartVisible(helpItem) &&
+						!IsPartVisible(collapseItem) &&
+						!IsPartVisible(expandItem)) ||
+						IsPartVisible(closeItem));
 				actionItemSeparator.Visibility = isActionItemSeparatorVisible
 					? Visibility.Visible
 					: Visibility.Collapsed;
@@ -272,10 +272,10 @@ namespace NorbeTix.UI.Controls
 			{
 				// Same rule for help: shown when close is visible, or when neither collapse nor
 				// expand is.
-				bool isHelpItemSeparatorVisible = helpItem.Visibility == Visibility.Visible &&
-						((collapseItem.Visibility != Visibility.Visible &&
-						expandItem.Visibility != Visibility.Visible) ||
-						closeItem.Visibility == Visibility.Visible);
+				bool isHelpItemSeparatorVisible = IsPartVisible(helpItem) &&
+						((!IsPartVisible(collapseItem) &&
+						!IsPartVisible(expandItem)) ||
+						IsPartVisible(closeItem));
 				helpItemSeparator.Visibility = isHelpItemSeparatorVisible
 					? Visibility.Visible
 					: Visibility.Collapsed;
@@ -284,12 +284,17 @@ namespace NorbeTix.UI.Controls
 			if (collapseExpandItemSeparator != null)
 			{
 				// Shown only between a visible collapse or expand item and a visible close item.
-				bool isCollapseExpandItemSeparatorVisible = (collapseItem.Visibility == Visibility.Visible ||
-						expandItem.Visibility == Visibility.Visible) && closeItem.Visibility == Visibility.Visible;
+				bool isCollapseExpandItemSeparatorVisible = (IsPartVisible(collapseItem) ||
+						IsPartVisible(expandItem)) && IsPartVisible(closeItem);
 				collapseExpandItemSeparator.Visibility = isCollapseExpandItemSeparatorVisible
 					? Visibility.Visible
 					: Visibility.Collapsed;
 			}
+		}
+
+		private static bool IsPartVisible(Control part)
+		{
+			return part != null && part.Visibility == Visibility.Visible;
 		}
 
 		private void OnActionsItemMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
