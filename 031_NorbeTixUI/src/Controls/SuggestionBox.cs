@@ -50,6 +50,7 @@ namespace NorbeTix.UI.Controls
             ThemeManager.SetStyleKey(this, "SilverSuggestionBox");
             MinWidth = 200;
             dataItems = new ObservableCollection<SuggestionEntity>();
+            InternalDataItems = new ObservableCollection<SuggestionEntity>();
         }
 
         #endregion
