@@ -23,6 +23,7 @@ namespace NorbeTix.UI.Controls
         private static bool? canUserCreateTags = null;
         private static string hintText = null;
         private static object lockObject = new object();
+        private static readonly object browseableTagsCacheLock = new object();
         private static List<string> recentlyAddedTagsInCache = new List<string>();
 
         /// <summary>
@@ -34,24 +35,21 @@ namespace NorbeTix.UI.Controls
             if (entityTypeName != null && browseableTagsForEntityTypeCache.ContainsKey(entityTypeName))
                 return browseableTagsForEntityTypeCache[entityTypeName];
 
-            lock (browseableTagsForEntityTypeCache)
+            lock (browseableTagsCacheLock)
             {
                 String[] result = SilverServices.TaggingService.GetBrowseableTagsForEntity(SilverServices.Context, entityTypeName);
 
-                // Only non-null keys can be stored, so a null type returns the fresh result
-                // directly.
+                // Only non-null keys can be stored; the fresh result is returned from inside
+                // the lock, so a concurrent clear cannot make the lookup fail.
                 if (entityTypeName != null)
                     browseableTagsForEntityTypeCache[entityTypeName] = result;
-                else
-                    return result;
+                return result;
             }
-
-            return browseableTagsForEntityTypeCache[entityTypeName];
         }
 
         public static void ClearTagCaches()
         {
-            lock (browseableTagsForEntityTypeCache)
+            lock (browseableTagsCacheLock)
             {
                 browseableTagsForEntityTypeCache.Clear();
             }
@@ -66,7 +64,7 @@ namespace NorbeTix.UI.Controls
             if (browseableTagsForEntityTypeCache != null &&
                 (!recentlyAddedTagsInCache.Contains(tagName)))
             {
-                lock (browseableTagsForEntityTypeCache)
+                lock (browseableTagsCacheLock)
                 {
                     Dictionary<string, string[]> tempCache = new Dictionary<string, string[]>();
 
