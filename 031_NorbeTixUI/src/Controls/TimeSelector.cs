@@ -32,6 +32,10 @@ namespace NorbeTix.UI.Controls
         /// GetSelectedTime treats it as midnight.
         /// </summary>
         private bool? isAM = null;
+        /// <summary>
+        /// A time set before the template parts exist, applied once the template is applied.
+        /// </summary>
+        private DateTime? pendingTime = null;
 
         public event EventHandler<EventArgs> SelectedTimeChanged;
         public event EventHandler<EventArgs> NowButtonClicked;
@@ -145,6 +149,12 @@ namespace NorbeTix.UI.Controls
             txtPM = GetTemplateChild("txtPM") as TextBlock;
             // AM is the starting period until a time is set.
             SelectAM();
+            if (pendingTime.HasValue)
+            {
+                DateTime time = pendingTime.Value;
+                pendingTime = null;
+                SetTime(time);
+            }
         }
 
         #endregion Overriden Methods
@@ -299,6 +309,11 @@ namespace NorbeTix.UI.Controls
         /// </summary>
         private void SetTime(DateTime time)
         {
+            if (sliderHours == null || sliderMinutes == null || txtBoxTime == null)
+            {
+                pendingTime = time;
+                return;
+            }
             SetTimeOnSliders(time);
             SetTimeOnTextBox(time);
         }
