@@ -152,9 +152,9 @@ namespace NorbeTix.UI.Controls.Wizard
 			// radiusY 60, so the arc covers the full height of 120 from -10 to 110.
 			radiusX = (int)Position % 2 == 0
 						  ? size.Width * Radius
-						  : (size.Height / 2 + Extent);
+						  : (size.Width / 2 + Extent);
 			// For Top/Bottom the roles swap: radiusY is a fraction of the height, and radiusX is
-			// still half the height plus Extent.
+			// half the width plus Extent.
 			radiusY = (int)Position % 2 == 0
 						  ? (size.Height / 2 + Extent)
 						  : size.Height * Radius;
