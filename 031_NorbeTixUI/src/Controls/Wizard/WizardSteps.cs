@@ -90,11 +90,9 @@ namespace NorbeTix.UI.Controls.Wizard
 
 			if (string.IsNullOrWhiteSpace(this.step))
 			{
-				// A blank Step selects the first step. This goes through the setter, so it
-				// re-enters this method with a label.
-				this.Step = this.steps[0].Label;
+				// A blank Step selects the first step, which is then marked below.
+				this.step = this.steps[0].Label;
 			}
-			else
 			{
 				int i = -1;
 
