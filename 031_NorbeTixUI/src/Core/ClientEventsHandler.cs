@@ -543,12 +543,18 @@ namespace NorbeTix.UI.Core
 
 			foreach (DataPair dataPair in events)
 			{
-				// Reads eventRegister without registerLock; an event with no registered bus is
+				// Reads eventRegister under registerLock; an event with no registered bus is
 				// logged and dropped.
-				if (eventRegister.ContainsKey(dataPair.Name))
+				string busName = null;
+				lock (registerLock)
+				{
+					if (eventRegister.ContainsKey(dataPair.Name))
+						busName = eventRegister[dataPair.Name];
+				}
+				if (busName != null)
 				{
 					log.LogDebug(null, "Sending notification {0} on bus id {1}", dataPair.OutputValue, dataPair.Name);
-					NotificationBusRepository.Send(eventRegister[dataPair.Name], dataPair.OutputValue);
+					NotificationBusRepository.Send(busName, dataPair.OutputValue);
 				}
 				else
 				{
