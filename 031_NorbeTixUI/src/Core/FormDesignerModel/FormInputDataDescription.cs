@@ -45,9 +45,9 @@ namespace NorbeTix.UI.Core.FormDesignerModel
             this.name = name;
             this.isList = isList;
             this.canBeNull = canBeNull;
-            // Stores only the type's Name; GetDataDescription later looks the type up by full name
+            // Stores the type's full name; GetDataDescription later looks the type up by full name
             // from this value.
-            this.typeId = type == null ? null : type.Name;
+            this.typeId = type == null ? null : type.GetTypeName();
         }
 
         public static FormInputDataDescription Create(TorveNor.Design.Flow.Mapping.DataDescription data)
