@@ -84,7 +84,7 @@ namespace NorbeTix.UI.Core
             foreach (var record in monitorData.ToArray())
             {
                 data = record as PerformanceData;
-                sb.AppendFormat("{0},{1},{2}", new DateTime(data.Start).ToString("HH:mm:ss.fff"), data.ActivityName, data.ToString());
+                sb.AppendFormat("{0},{1},{2}", new DateTime(data.Start < 0 ? data.Start + ((long)uint.MaxValue + 1) * TimeSpan.TicksPerMillisecond : data.Start).ToString("HH:mm:ss.fff"), data.ActivityName, data.ToString());
                 sb.AppendLine();
             }
             return sb.ToString();
