@@ -169,10 +169,14 @@ namespace TorveNor
                         }
                         // A closing "</br>" is returned as written.
                         break;
+
+                    // Any other tag has no replacement and is removed.
+                    default:
+                        return string.Empty;
                 }
             }
 
-            // If tag was not the ones that had special treatment, just return the original tag expression (don't do anything with it).
+            // Nested P tags, a closing br and markup without a tag name (such as comments) are returned as written.
             return match.Value;
         }       
         
@@ -207,10 +211,10 @@ namespace TorveNor
                             case "font-family":
                                 for (int ix = 0; ix < _acceptableFontFamilies.Length; ix++) 
                                 {
-                                    // Exact, case-sensitive match against the allowed list.
-                                    // "arial" passes, but "Arial", "'arial'" and "arial,
+                                    // Case-insensitive match against the allowed list.
+                                    // "arial" and "Arial" pass, but "'arial'" and "arial,
                                     // sans-serif" do not.
-                                    if (_acceptableFontFamilies[ix].Equals(attr[1]))
+                                    if (_acceptableFontFamilies[ix].Equals(attr[1], StringComparison.OrdinalIgnoreCase))
                                     {
                                         AddToStyleStringBuilder(sb, attr[0], attr[1]);
                                         break;
@@ -317,7 +321,7 @@ namespace TorveNor
                     case "face":
                         for (int ix = 0; ix < _acceptableFontFamilies.Length; ix++)
                         {
-                            if (_acceptableFontFamilies[ix].Equals(attrValue))
+                            if (_acceptableFontFamilies[ix].Equals(attrValue, StringComparison.OrdinalIgnoreCase))
                             {
                                 AddToStyleStringBuilder(sb, "font-family", attrValue);
                                 break;

@@ -120,7 +120,7 @@ namespace TorveNor
                 T[] hit = null;
                 if (this.allhits.TryGetValue(type, out hit))
                 {
-                    return hit;
+                    return (T[])hit.Clone();
                 }
                 else if (this.allMisses.Contains(type))
                 {
@@ -206,7 +206,7 @@ namespace TorveNor
                 }
 
                 // An empty result is cached as a miss and answered with the shared EMPTY array. A
-                // hit caches the array, and later callers get the same instance.
+                // hit caches the array, and later callers get a copy of it.
                 if (ret.Count == 0)
                 {
                     this.allMisses.Add(type);

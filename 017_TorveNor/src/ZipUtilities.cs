@@ -630,7 +630,7 @@ namespace TorveNor
 
                         // Entries with no compressed data, such as empty files or directories, get
                         // a header but no body.
-                        if (current.CompressedSize > 0L)
+                        if (current.CompressedSize != 0L)
                         {
                             while (true)
                             {
@@ -734,7 +734,7 @@ namespace TorveNor
                         // Entry names are relative to the root directory; the extra 1 skips the
                         // separator after the root path, so "C:\data\sub\a.txt" under "C:\data"
                         // becomes "sub\a.txt".
-                        ZipEntry ent = new ZipEntry(singleFile.FullName.Substring(directory.FullName.Length + 1));
+                        ZipEntry ent = new ZipEntry(singleFile.FullName.Substring(directory.FullName.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar).Length + 1));
                         ent.Size = singleFile.Length;
                         ent.IsUnicodeText = true; // make filename unicode
 
@@ -765,7 +765,7 @@ namespace TorveNor
             }
             catch (Exception e)
             {
-                new Exception(Translation.Translate("Unable to archive Zip Directory"), e);
+                throw new Exception(Translation.Translate("Unable to archive Zip Directory"), e);
             }
             finally
             {

@@ -1967,11 +1967,11 @@ namespace TorveNor.Utilities
 
 			if (ts.TotalDays < 1)
 			{
-				// The comparisons are strict, so exactly 1 hour falls through to the minutes test
-				// and becomes "0m". Exactly 1 minute falls through to seconds and becomes "0s".
-				if (ts.TotalHours > 1)
+				// The comparisons are inclusive, so exactly 1 hour gives "1h 0m" and exactly 1
+				// minute gives "1m".
+				if (ts.TotalHours >= 1)
 					return (((int)ts.TotalHours) + "h " + ts.Minutes + "m");
-				else if (ts.Minutes > 1)
+				else if (ts.Minutes >= 1)
 					return ts.Minutes + "m";
 				else
 					return ts.Seconds + "s";

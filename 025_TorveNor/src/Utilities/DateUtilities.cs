@@ -80,11 +80,11 @@ namespace TorveNor.Utilities
 
             if (ts.TotalDays < 1)
             {
-                // The comparisons are strict, so exactly 1 hour falls through to the minutes test
-                // and becomes "0m". Exactly 1 minute falls through to seconds and becomes "0s".
-                if (ts.TotalHours > 1)
+                // The comparisons are inclusive, so exactly 1 hour gives "1h 0m" and exactly 1
+                // minute gives "1m".
+                if (ts.TotalHours >= 1)
                     return (((int)ts.TotalHours) + "h " + ts.Minutes + "m");
-                else if (ts.Minutes > 1)
+                else if (ts.Minutes >= 1)
                     return ts.Minutes + "m";
                 else
                     return ts.Seconds + "s";
@@ -568,9 +568,8 @@ namespace TorveNor.Utilities
                     if (currentSelection != null)
                     {
                         DateTime selection = (DateTime)currentSelection;
-                        // The selection's time is subtracted, not added, so with a selection of
-                        // 09:00 this gives 15:00 eight days back.
-                        lastWeek = DateTime.Today.Subtract(new TimeSpan(7, selection.Hour, selection.Minute, selection.Second));
+                        // The selection's time of day is placed on the date one week back.
+                        lastWeek = DateTime.Today.Subtract(new TimeSpan(7, 0, 0, 0)).Add(new TimeSpan(0, selection.Hour, selection.Minute, selection.Second));
                     }
                     else
                     {

@@ -20,11 +20,16 @@ namespace TorveNor.Design.Flow
 		bool initialSelectionSet = false;
 		bool selectEditor = false;
 
+		[DataMember]
 		string name;
+		[DataMember]
 		DecisionsType type;
+		[DataMember]
 		string flowDataName;
 
+		[DataMember]
 		bool canBeNull;
+		[DataMember]
 		bool isArray;
 
 		#region Editor and Preview

@@ -52,9 +52,9 @@ namespace TorveNor.Design.Flow
 
             if (descriptions != null)
             {
-                // The copying below only runs when at least one description can be null. Otherwise
-                // the array is returned unchanged.
-                if (descriptions.Any(dd => dd.CanBeNull))
+                // The copying below only runs when at least one description can be null or is
+                // read-only data that is not a constant. Otherwise the array is returned unchanged.
+                if (descriptions.Any(dd => dd.CanBeNull || (dd.IsReadOnly && !Flow.IsConstantName(dd.Name))))
                 {
                     List<Mapping.DataDescription> newList = new List<Mapping.DataDescription>();
                     foreach (Mapping.DataDescription d in descriptions)
@@ -73,7 +73,7 @@ namespace TorveNor.Design.Flow
                             retVal.IsReadOnly = false;
                         }
 
-                        newList.Add(d);
+                        newList.Add(retVal);
                     }
                     descriptions = newList.ToArray();
                 }
@@ -160,10 +160,10 @@ namespace TorveNor.Design.Flow
                 foreach (Mapping.DataDescription input in f.GetFlowInputs())
                 {
                     // The input itself or a member path under it: "a" matches "a.b" but not "aa".
-                    // Replace then swaps every occurrence, so "a" to "b" turns "a.a" into "b.b".
+                    // Only the leading name is swapped, so "a" to "b" turns "a.a" into "b.a".
                     if (input.Name != null && (input.Name == oldName || input.Name.StartsWith(oldName + ".")))
                     {
-                        input.Name = input.Name.Replace(oldName, newName);
+                        input.Name = newName + input.Name.Substring(oldName.Length);
                     }
                 }
             }

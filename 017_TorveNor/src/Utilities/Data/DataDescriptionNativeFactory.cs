@@ -356,7 +356,11 @@ public class DataDescriptionNativeFactory : DataDescriptionTypeBasedFactory, IDe
         {
             value = TypeUtilities.ConvertArrayToGenericType((Array)value, valueType);
         }
-        if (value != null && value is IConvertible && typeof(IConvertible).IsAssignableFrom(valueType) && value.GetType() != valueType)
+        if (value != null && valueType.IsEnum && value.GetType() != valueType)
+        {
+            value = value is string ? Enum.Parse(valueType, (string)value) : Enum.ToObject(valueType, value);
+        }
+        else if (value != null && value is IConvertible && typeof(IConvertible).IsAssignableFrom(valueType) && value.GetType() != valueType)
         {
             value = Convert.ChangeType(value, valueType, null);
         }

@@ -182,7 +182,7 @@ namespace TorveNor.Utilities.Data
                 {
                     object val = null;
                     if ((target as IDataAccessorSetFast).GetValueFast(Name, out val))
-                        return val;
+                        return (listType != null && val != null) ? TypeUtilities.ConvertGenericToArray(val) : val;
 
                 }
 

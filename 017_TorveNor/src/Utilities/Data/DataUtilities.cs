@@ -1371,7 +1371,7 @@ public static class DataUtilities
         {
             return false;
         }
-        else if (!o1.Equals(o2))
+        else if (!o1.Equals(o2) && !o1.GetType().IsArray)
         {
             return false; // these arn't the same equals
         }

@@ -106,6 +106,8 @@ namespace TorveNor.Utilities.Data
         public int GetBinaryObjectId(string name)
         {
             object o = this.V[name];
+            if (o is JsonBinaryStorageObject)
+                return ((JsonBinaryStorageObject)o).BinaryStoredObjectId;
 
             try
             {

@@ -185,13 +185,11 @@ namespace TorveNor.Utilities.Data
 			// it is 4 + 4 + 1 + 16 + nameLength bytes.
 			byte nameLength = reader.ReadByte();
 
-			// Bypass dates.
+			// Read the dates.
 			if (version == '2')
 			{
-				// The sorted entry's dates are skipped, so it keeps its construction time in place
-				// of the stored dates.
-				reader.ReadInt64();
-				reader.ReadInt64();
+				entry.DateCreated = DateUtilities.FromBinary(reader.ReadInt64());
+				entry.DateUpdated = DateUtilities.FromBinary(reader.ReadInt64());
 			}
 
 			// Set the Name property.

@@ -233,7 +233,9 @@ namespace TorveNor.Utilities.Data
 
             // IConvertible values of another type are changed to the member's type, with the inner
             // type used for nullable members, and ChangeType throws if that cannot be done.
-            if (value != null && value is IConvertible && typeof(IConvertible).IsAssignableFrom(targetType) && value.GetType() != targetType)
+            if (value != null && targetType.IsEnum && value.GetType() != targetType)
+                value = value is string ? Enum.Parse(targetType, (string)value) : Enum.ToObject(targetType, value);
+            else if (value != null && value is IConvertible && typeof(IConvertible).IsAssignableFrom(targetType) && value.GetType() != targetType)
                 value = Convert.ChangeType(value, targetType, null);
 
             accessor.SetValue(target, value);

@@ -77,6 +77,8 @@ namespace TorveNor.Utilities.Data
         {
             // Throws if the name is absent; only parse failures are caught below.
             Object o = V[name];
+            if (o is JsonBinaryStorageObject)
+                return ((JsonBinaryStorageObject)o).BinaryStoredObjectId;
             try
             {
                 // The value may be a JSON token or an already typed object, so it goes through its

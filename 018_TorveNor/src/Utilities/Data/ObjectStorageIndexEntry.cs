@@ -103,12 +103,11 @@ namespace TorveNor.Utilities.Data
 				RecordLength = reader.ReadUInt32()
 			};
 			byte nameLength = reader.ReadByte();
-			// Sorted entries carry the date fields in version 2 but they are skipped, leaving the
-			// dates at the constructor values.
+			// Sorted entries carry the date fields in version 2.
 			if (version == '2')
 			{
-				reader.ReadInt64();
-				reader.ReadInt64();
+				result.DateCreated = DateUtilities.FromBinary(reader.ReadInt64());
+				result.DateUpdated = DateUtilities.FromBinary(reader.ReadInt64());
 			}
 			//read the name
 			result.Name = Encoding.UTF8.GetString(reader.ReadBytes(nameLength), 0, nameLength);

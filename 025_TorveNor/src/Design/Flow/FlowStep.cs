@@ -1273,11 +1273,8 @@ namespace TorveNor.Design.Flow
                     }
                 }
 
-                // The cache is stored before the StepDataChanges output is appended below. At run
-                // time the first call therefore returns scenarios with that extra output, but
-                // later cached calls return the array without it.
-                if (FlowEngine.GetCurrentEngine(false) != null) outcomeScenariosCache = scenarios.ToArray();
-
+                // The cache is stored after the StepDataChanges output is appended below, so
+                // cached calls at run time return the same scenarios as the first call.
                 if (outputDataChanges)
                 {
                     List<Mapping.OutcomeScenarioData> scenarios2 = new List<Mapping.OutcomeScenarioData>();
@@ -1292,6 +1289,7 @@ namespace TorveNor.Design.Flow
                     }
                     scenarios = scenarios2;
                 }
+                if (FlowEngine.GetCurrentEngine(false) != null) outcomeScenariosCache = scenarios.ToArray();
                 return scenarios.ToArray();
             }
         }

@@ -95,9 +95,13 @@ namespace TorveNor.Utilities.Data
         public static void RemoveFactoryOverride(DecisionsType type, bool isArray)
         {
             DataDescriptionFactory _tempFactory = null;
-            // Removing a key that is absent has no effect; the typeFactory entry cleared by
-            // AddFactoryOverride is not restored here.
+            // Removing a key that is absent has no effect; the cached per-type factory is dropped
+            // so that later object lookups rebuild it without the override.
             factoryOverrides.TryRemove(GetTypeOverrideKey(type,isArray), out _tempFactory);
+            if (typeFactory.ContainsKey(type.GetNativeType()))
+            {
+                typeFactory.Remove(type.GetNativeType());
+            }
         }
 
         /// <summary>

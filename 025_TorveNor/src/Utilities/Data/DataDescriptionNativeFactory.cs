@@ -283,7 +283,9 @@ namespace TorveNor.Utilities.Data
             }
             // Convert.ChangeType can throw FormatException, InvalidCastException or
             // OverflowException. For example, 300 cannot convert to byte.
-            if (value != null
+            if (value != null && targetType.IsEnum && value.GetType() != targetType)
+                value = value is string ? Enum.Parse(targetType, (string)value) : Enum.ToObject(targetType, value);
+            else if (value != null
                 && value is IConvertible
                 && typeof(IConvertible).IsAssignableFrom(targetType)
                 && value.GetType() != targetType)

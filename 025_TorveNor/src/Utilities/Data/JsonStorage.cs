@@ -323,6 +323,8 @@ namespace TorveNor.Utilities.Data
         public int GetBinaryObjectId(string name)
         {
             object o = this.V[name];
+            if (o is JsonBinaryStorageObject)
+                return ((JsonBinaryStorageObject)o).BinaryStoredObjectId;
             try
             {
                 // After a JSON round trip a binary reference comes back as a JObject, so its text

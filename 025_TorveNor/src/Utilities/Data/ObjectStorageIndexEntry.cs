@@ -144,8 +144,8 @@ namespace TorveNor.Utilities.Data
 			byte size = reader.ReadByte(); // 1byte -> Name Size
             if (version == '2')
             {
-                reader.ReadInt64(); // 8 bytes -> DateCreated
-                reader.ReadInt64(); // 8 bytes -> DateUpdated
+                result.DateCreated = DateUtilities.FromBinary(reader.ReadInt64()); // 8 bytes -> DateCreated
+                result.DateUpdated = DateUtilities.FromBinary(reader.ReadInt64()); // 8 bytes -> DateUpdated
             }
 			// Sorted entries store only the name's bytes, with no padding up to 255.
 			result.Name = Encoding.UTF8.GetString(reader.ReadBytes(size), 0, size);

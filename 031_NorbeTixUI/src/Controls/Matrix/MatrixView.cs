@@ -1292,7 +1292,7 @@ namespace NorbeTix.UI.Controls.Matrix
                     if (div < headerInfo.Height)
                         headerInfo.Height = div * cnt;
                     
-                    MakeSameHeight(headerInfo.Y, headerInfo.Height, children);
+                    MakeSameHeight(headerInfo.Y, div, children);
                 }
             }
             // Extend the width of current header to match the sizes of all the child headers and cells & Update MinWidth
@@ -1320,6 +1320,7 @@ namespace NorbeTix.UI.Controls.Matrix
         {
             double result = 0;
             var sameSize = Math.Ceiling(width / headers.Count);
+            double totalWidth = width;
             width -= headers.Sum(item => item.Width > sameSize ? item.Width : 0);
             sameSize = Math.Ceiling(width / headers.Count(item => item.Width <= sameSize));
             for (int i = 0; i < headers.Count; i++)
@@ -1329,7 +1330,7 @@ namespace NorbeTix.UI.Controls.Matrix
                 if (header.Width < sameSize)
                 {
                     if (i == headers.Count -1)
-                        header.Width = width - result;
+                        header.Width = totalWidth - result;
                     else
                         header.Width = sameSize;
                 }
@@ -1544,7 +1545,7 @@ namespace NorbeTix.UI.Controls.Matrix
 
             if (contentPanel.ScrollOwner == null)
             {
-                columnsPanel.Height = columnsPanel.ExtentHeight;
+                columnsPanel.Width = columnsPanel.ExtentWidth;
                 contentPanel.Width = contentPanel.ExtentWidth;
             }
             dirtyVisible = Rect.Empty;

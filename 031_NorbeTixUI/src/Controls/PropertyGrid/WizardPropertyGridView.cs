@@ -118,9 +118,9 @@ namespace NorbeTix.UI.Controls.PropertyGrid {
         }
 
         private void OnModelInitializeError(object sender, SilverTreeAsyncModelErrorArgs e) {
-            // The error is shown only when the model reports itself initialized; otherwise it is
-            // dropped silently.
-            if (sender != model.Model || !model.Model.IsInitialized) {
+            // Only events from an earlier model are ignored, so an error raised during
+            // initialization always shows a popup.
+            if (sender != model.Model) {
                 return;
             }
             SilverErrorPopup.ShowExeption("Error creating context provider model.", e.Error);

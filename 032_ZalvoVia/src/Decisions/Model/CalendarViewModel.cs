@@ -38,7 +38,7 @@ namespace Decisions.Model
 
     public int PreviousMonthDays()
     {
-      return PreviousMonthDays(CurrentDay);
+      return PreviousMonthDays(FirstDateOfMonth());
     }
 
 		/// <summary>

@@ -69,9 +69,9 @@ namespace TorveNor.Design.Flow.Mapping
 
         internal static T GetValueOrDefault<TKey, T>(this IDictionary<TKey, T> dictionary, TKey key)
         {
-            // A missing key gives default(T), which is null for the reference types used here; a
-            // null key still throws from ContainsKey.
-            if (dictionary == null || !dictionary.ContainsKey(key))
+            // A missing or null key gives default(T), which is null for the reference types used
+            // here.
+            if (dictionary == null || key == null || !dictionary.ContainsKey(key))
                 return default(T);
             return dictionary[key];
         }

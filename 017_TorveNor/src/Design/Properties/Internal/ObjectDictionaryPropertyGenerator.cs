@@ -150,7 +150,19 @@ namespace TorveNor.Design.Properties.Internal
 				return Array.CreateInstance(elementType, list.Count);
 			}
 
-			return Activator.CreateInstance(this.type);
+			return this.type == typeof(string) ? string.Empty : Activator.CreateInstance(this.type);
+		}
+
+		private void RemapListContexts(Func<int, int> map)
+		{
+			var remapped = new Dictionary<int, IContextProvider>();
+			foreach (var kvp in this.childListContexts)
+			{
+				int newIndex = map(kvp.Key);
+				if (newIndex >= 0)
+					remapped[newIndex] = kvp.Value;
+			}
+			this.childListContexts = remapped;
 		}
 
 		public void RemoveListValue(int index)
@@ -167,11 +179,13 @@ namespace TorveNor.Design.Properties.Internal
 
 				for (int j = index; j < arr.Length; j++) { arr.SetValue(list[j + 1], j); }
 
+				this.RemapListContexts(k => k < index ? k : (k == index ? -1 : k - 1));
 				this.Value = arr;
 			}
 			else
 			{
 				list.RemoveAt(index);
+				this.RemapListContexts(k => k < index ? k : (k == index ? -1 : k - 1));
 				this.Value = list;
 			}
 		}
@@ -185,6 +199,7 @@ namespace TorveNor.Design.Properties.Internal
 			var temp = list[index];
 			list[index] = list[index - 1];
 			list[index - 1] = temp;
+			this.RemapListContexts(k => k == index ? index - 1 : (k == index - 1 ? index : k));
 			this.Value = list;
 
 			return index - 1;
@@ -199,6 +214,7 @@ namespace TorveNor.Design.Properties.Internal
 			var temp = list[index];
 			list[index] = list[index + 1];
 			list[index + 1] = temp;
+			this.RemapListContexts(k => k == index ? index + 1 : (k == index + 1 ? index : k));
 			this.Value = list;
 
 			return index + 1;

@@ -53,7 +53,7 @@ namespace TorveNor.Design.Properties.Internal
                 throw new ArgumentNullException("provider");
 
             this.provider = provider;
-            this.rootPath = rootPath;
+            this.rootPath = rootPath ?? new string[0];
 
             // Breadth-first walk from rootPath. Categories are mirrored under paths relative to
             // rootPath, and properties are wrapped, not copied.

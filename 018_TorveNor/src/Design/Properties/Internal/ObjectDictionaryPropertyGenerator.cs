@@ -173,8 +173,20 @@ namespace TorveNor.Design.Properties.Internal
 			}
 			else
 			{
-				return Activator.CreateInstance(this.type);
+				return this.type == typeof(string) ? string.Empty : Activator.CreateInstance(this.type);
 			}
+		}
+
+		private void RemapListContexts(Func<int, int> map)
+		{
+			var remapped = new Dictionary<int, IContextProvider>();
+			foreach (var kvp in this.childListContexts)
+			{
+				int newIndex = map(kvp.Key);
+				if (newIndex >= 0)
+					remapped[newIndex] = kvp.Value;
+			}
+			this.childListContexts = remapped;
 		}
 
 		public void RemoveListValue(int index)
@@ -194,11 +206,13 @@ namespace TorveNor.Design.Properties.Internal
 				for (int i = index; i < newArray.Length; i++)
 					newArray.SetValue(list[i + 1], i);
 
+				this.RemapListContexts(k => k < index ? k : (k == index ? -1 : k - 1));
 				this.Value = newArray;
 			}
 			else
 			{
 				list.RemoveAt(index);
+				this.RemapListContexts(k => k < index ? k : (k == index ? -1 : k - 1));
 				this.Value = list;
 			}
 		}
@@ -215,6 +229,7 @@ namespace TorveNor.Design.Properties.Internal
 			list[index] = list[index - 1];
 			list[index - 1] = value;
 
+			this.RemapListContexts(k => k == index ? index - 1 : (k == index - 1 ? index : k));
 			this.Value = list; //save the list
 			return index - 1; //it's moved up so the index needs to be the new index
 		}
@@ -231,6 +246,7 @@ namespace TorveNor.Design.Properties.Internal
 			list[index] = list[index + 1];
 			list[index + 1] = value;
 
+			this.RemapListContexts(k => k == index ? index + 1 : (k == index + 1 ? index : k));
 			this.Value = list; //save the list
 			return index + 1; //it's moved down so the index needs to be the new index
 		}

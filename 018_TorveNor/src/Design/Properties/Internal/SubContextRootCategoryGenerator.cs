@@ -46,7 +46,7 @@ namespace TorveNor.Design.Properties.Internal
                 throw new ArgumentNullException("provider");
 
             this.provider = provider;
-            this.rootPath = rootPath;
+            this.rootPath = rootPath ?? new string[0];
             // Breadth-first walk: each category's full path is queued and its children fetched
             // later, so parent categories are created before their children.
             Queue<string[]> queue = new Queue<string[]>();

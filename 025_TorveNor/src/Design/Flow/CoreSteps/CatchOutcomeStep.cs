@@ -46,12 +46,10 @@ namespace TorveNor.Design.Flow.CoreSteps
             else if (outcomeType == CatchOutcomeType.ContainingData ||
                      outcomeType == CatchOutcomeType.SpecifiedPathAndData)
             {
-                // Never true inside this branch, since outcomeType is ContainingData or
-                // SpecifiedPathAndData here, so SpecifiedPathAndData does not check the path name
-                // at this point.
-                if (outcomeType == CatchOutcomeType.SpecifiedPaths)
+                // SpecifiedPathAndData also requires the path name to be listed.
+                if (outcomeType == CatchOutcomeType.SpecifiedPathAndData)
                 {
-                    if (!OnlyPathsNamed.Contains(name))
+                    if (OnlyPathsNamed == null || !OnlyPathsNamed.Contains(name))
                         return false;
                 }
                 // this step was intended to not handle any incoming outcomes if no data to catch was specified

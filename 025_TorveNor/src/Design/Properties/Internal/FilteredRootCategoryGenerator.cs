@@ -198,8 +198,9 @@ namespace TorveNor.Design.Properties.Internal
                 else
                 {
                     // A missing generator is only an error when the filter would have accepted
-                    // that path; filtered-out paths are expected to be missing.
-                    if (this.filter(this.provider, args.Path))
+                    // that path (at every level, unless filterOnlyPropertyNodes); filtered-out
+                    // paths are expected to be missing.
+                    if (this.filterOnlyPropertyNodes ? this.filter(this.provider, args.Path) : Enumerable.Range(1, args.Path.Length).All(i => this.filter(this.provider, args.Path.Take(i).ToArray())))
                         throw new InvalidOperationException("Error in filtered context provider's internal structure.");
                 }
             }
@@ -223,8 +224,8 @@ namespace TorveNor.Design.Properties.Internal
             if (args == null || args.EventType != ContextProviderEventType.Add || args.Node == null)
                 return;
 
-            // Always filters by the full path, even when filterOnlyPropertyNodes is set.
-            if (!this.filter(this.provider, args.Path))
+            // Filters by the full path; when filterOnlyPropertyNodes is set, only properties are tested.
+            if (!(this.filterOnlyPropertyNodes && args.Node is ContextCategoryNode) && !this.filter(this.provider, args.Path))
                 return;
 
             if (args.Node is ContextPropertyNode)

@@ -281,8 +281,20 @@ namespace TorveNor.Design.Properties.Internal
 			}
 			else
 			{
-				return System.Activator.CreateInstance(this.type);
+				return this.type == typeof(string) ? string.Empty : System.Activator.CreateInstance(this.type);
 			}
+		}
+
+		private void RemapListContexts(System.Func<int, int> map)
+		{
+			var remapped = new System.Collections.Generic.Dictionary<int, TorveNor.Utilities.IContextProvider>();
+			foreach (var kvp in this.childListContexts)
+			{
+				int newIndex = map(kvp.Key);
+				if (newIndex >= 0)
+					remapped[newIndex] = kvp.Value;
+			}
+			this.childListContexts = remapped;
 		}
 
 		#region Method IPropertyGenerator.RemoveListValue
@@ -306,11 +318,13 @@ namespace TorveNor.Design.Properties.Internal
 				for (int i = index; i < newArray.Length; i++)
 					newArray.SetValue(list[i + 1], i);
 
+				this.RemapListContexts(k => k < index ? k : (k == index ? -1 : k - 1));
 				this.Value = newArray;
 			}
 			else
 			{
 				list.RemoveAt(index);
+				this.RemapListContexts(k => k < index ? k : (k == index ? -1 : k - 1));
 				this.Value = list;
 			}
 		}
@@ -335,6 +349,7 @@ namespace TorveNor.Design.Properties.Internal
 			object temp = list[index];
 			list[index] = list[index - 1];
 			list[index - 1] = temp;
+			this.RemapListContexts(k => k == index ? index - 1 : (k == index - 1 ? index : k));
 			this.Value = list;
 
 			return index - 1;
@@ -360,6 +375,7 @@ namespace TorveNor.Design.Properties.Internal
 			object temp = list[index];
 			list[index] = list[index + 1];
 			list[index + 1] = temp;
+			this.RemapListContexts(k => k == index ? index + 1 : (k == index + 1 ? index : k));
 			this.Value = list;
 
 			return index + 1;

@@ -61,7 +61,7 @@ namespace TorveNor.Design.Properties.Internal
         {
             if (provider == null) throw new ArgumentNullException("provider");
             this.provider = provider;
-            this.rootPath = rootPath;
+            this.rootPath = rootPath ?? new string[] { };
 
             // Setup queue and add roots
             Queue<string[]> paths = new Queue<string[]>();

@@ -413,7 +413,7 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
         {
             // FileType is placed straight into the data URI media type, as image/<FileType>,
             // before the base64 body.
-            sb.Append("<IMG ALT=\"").Append(altName).Append("\" SRC=\"data:image/");
+            sb.Append("<IMG ALT=\"").Append(System.Net.WebUtility.HtmlEncode(altName)).Append("\" SRC=\"data:image/");
             sb.Append(image.FileType);
             sb.Append(";base64,");
             sb.Append(Convert.ToBase64String(image.Contents));

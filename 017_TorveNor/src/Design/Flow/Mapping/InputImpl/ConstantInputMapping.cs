@@ -123,6 +123,10 @@ namespace TorveNor.Design.Flow.Mapping.InputImpl
                         data = WritableHelper.Write(new ConstantWritableHolder() { Value = Value });
                     }
                 }
+                else
+                {
+                    data = null;
+                }
                 // The cached clone source always follows the current value and is rebuilt on
                 // demand.
                 cloneData = null;

@@ -19,18 +19,17 @@ namespace TorveNor.Design.Flow.Mapping.InputImpl
 
         public override bool UsesData(string name)
         {
-            // Matches the name itself or a member path under it: "Order" also matches "Order.Total"
-            // but not "OrderId". A null InputDataName matches nothing.
-            return this.InputDataName != null && (this.InputDataName == name || this.InputDataName.StartsWith(name + "."));
+            // Only a name equal to the exposed name counts: "Order" does not match "OrderId". A
+            // null ExposeAsName matches nothing.
+            return this.ExposeAsName != null && this.ExposeAsName == name;
         }
 
         public override void ChangeDataName(string fromName, string toName)
         {
             if (this.UsesData(fromName))
             {
-                // Replace swaps every occurrence of fromName in the string, not just the leading
-                // prefix that UsesData checked.
-                this.InputDataName = this.InputDataName.Replace(fromName, toName);
+                // The exposed name is replaced as a whole, never in part.
+                this.ExposeAsName = toName;
             }
         }
 

@@ -66,9 +66,9 @@ namespace TorveNor.Design.Flow.Mapping.OutputImpl
         {
             if (this.UsesData(fromName))
             {
-                // Replace swaps every occurrence, not just the prefix; "ab.ab" renamed from "ab"
-                // to "cd" becomes "cd.cd".
-                this.DataName = this.DataName.Replace(fromName, toName);
+                // Only the leading name is swapped; "ab.ab" renamed from "ab" to "cd" becomes
+                // "cd.ab".
+                this.DataName = toName + this.DataName.Substring(fromName.Length);
             }
         }
 

@@ -561,7 +561,7 @@ namespace TorveNor.ServiceLayer.Services.Accounts.ActiveDirectory
         }
 
         /// <summary>
-        /// This splits on every comma, including escaped ones, and reverses the pieces so the root
+        /// This splits on every unescaped comma and reverses the pieces so the root
         /// comes first. Each piece keeps only the text after its first '='. Example:
         /// "CN=Web,OU=Apps,DC=corp,DC=local" gives "local\corp\Apps\Web". An empty DN gives an
         /// empty string.
@@ -574,7 +574,7 @@ namespace TorveNor.ServiceLayer.Services.Accounts.ActiveDirectory
 
             if (!string.IsNullOrEmpty(DistinguishedName))
             {
-                parts.AddRange(DistinguishedName.Split(','));
+                parts.AddRange(Regex.Split(DistinguishedName, @"(?<!\\),"));
 
                 // Reverse the order of the DN values.
                 parts.Reverse();

@@ -452,8 +452,7 @@ namespace TorveNor.ServiceLayer.Services.Accounts.ActiveDirectory
                     string filterString = "(&(objectClass=person)(|" + builder.ToString() + "))";
                     searcher.Filter = filterString;
 
-                    SearchResultCollection searchResultCollection = searcher.FindAll();
-
+                    using (SearchResultCollection searchResultCollection = searcher.FindAll())
                     if (searchResultCollection != null)
                     {
                         foreach (SearchResult searchResult in searchResultCollection)
@@ -634,7 +633,8 @@ namespace TorveNor.ServiceLayer.Services.Accounts.ActiveDirectory
                     new DirectoryEntry(
                         string.Format("LDAP://{0}/{1}", server.Domain, userCN), server.ElevatedUser, server.ElevatedPassword)))
                 {
-                    foreach (SearchResult searchResult in searcher.FindAll()) {
+                    using (SearchResultCollection searchResults = searcher.FindAll())
+                    foreach (SearchResult searchResult in searchResults) {
                         if (searchResult.Properties.Contains("sAMAccountName"))
                         {
                             results = searchResult.Properties["sAMAccountName"][0] as string;

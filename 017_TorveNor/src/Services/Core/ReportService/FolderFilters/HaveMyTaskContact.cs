@@ -16,15 +16,17 @@ namespace TorveNor.Services.Core.ReportService.FolderFilters
     {
         public override void Apply(CompositeSelectStatement statement)
         {
-            // The contact's account_id column is compared with the user's email address, not the
-            // account id, so rows for this user must store the email there.
+            // The contact's account_id column is compared with the user's account id.
             string taskContactTableName = "task_contact";
             statement.JoinList.Add(new JoinDefinition(JoinType.InnerJoin, new TableDefinition(taskContactTableName), new AndWhereSet(
                 new FieldToFieldWhereCondition("entity_folder.folder_id", String.Format("{0}.{1}", taskContactTableName, "entity_folder_id"), QueryMatchType.Equals)
                 {
                     FieldConverter = new KeyFieldConverter()
                 },
-                new FieldWhereCondition(String.Format("{0}.{1}", taskContactTableName, "account_id"), QueryMatchType.Equals, UserContextHolder.GetCurrent().GetAccount().EmailAddress)
+                new FieldWhereCondition(String.Format("{0}.{1}", taskContactTableName, "account_id"), QueryMatchType.Equals, UserContextHolder.GetCurrent().GetAccount().AccountID)
+                {
+                    FieldConverter = new KeyFieldConverter()
+                }
             )));
         }
     }

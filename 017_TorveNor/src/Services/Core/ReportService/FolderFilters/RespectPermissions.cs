@@ -120,10 +120,16 @@ namespace TorveNor.Services.Core.ReportService.FolderFilters
                     whereSet.WhereConditions.Add(anyPermissionsSet);
             }
 
-            // Joining vwGetFolderPerms this way, without linking it to the folder, yields one row
-            // per permitted folder of the account. The WHERE clause below does the matching, and
-            // Distinct removes the duplicate rows.
-            statement.JoinList.Add(new JoinDefinition(JoinType.InnerJoin, extraTable, new AndWhereSet(whereSet)));
+            OrWhereSet folderMatchSet = new OrWhereSet();
+            folderMatchSet.WhereConditions.Add(new FieldToFieldWhereCondition(string.Format("{0}.{1}", extraTable.AliasName, "folder_id"), string.Format("{0}.{1}", entityFolderTable.AliasName, "security_folder_id"), QueryMatchType.Equals) { FieldConverter = new KeyFieldConverter() });
+            if (this.GetCurrentTableName(statement) == "entity_folder")
+                folderMatchSet.WhereConditions.Add(new FieldToFieldWhereCondition(string.Format("{0}.{1}", extraTable.AliasName, "folder_id"), this.getFullFieldName(statement, "folder_id"), QueryMatchType.Equals) { FieldConverter = new KeyFieldConverter() });
+            whereSet.WhereConditions.Add(folderMatchSet);
+
+            // vwGetFolderPerms is left joined on the row's folder, so rows with no matching
+            // permission row for this account are kept and judged by the WHERE clause below;
+            // Distinct removes any duplicate rows.
+            statement.JoinList.Add(new JoinDefinition(JoinType.LeftJoin, extraTable, new AndWhereSet(whereSet)));
             // A row passes if it has no folder, or if its folder's security folder is one of the
             // permitted folders, or, when the table is entity_folder itself, if the folder id is
             // directly a permitted folder.

@@ -25,18 +25,17 @@ namespace TorveNor.Design.Flow.Mapping.InputImpl
 
     public override bool UsesData(string name)
     {
-      // Matches the name itself or a member path under it: "Order" also matches "Order.Total"
-      // but not "OrderItems".
-      return this.InputDataName != null && (this.InputDataName == name || this.InputDataName.StartsWith(name + "."));
+      // Only a name equal to the exposed name counts. For example,
+      // "Order" does not match "OrderItems".
+      return this.ExposeAsName != null && this.ExposeAsName == name;
     }
 
     public override void ChangeDataName(string fromName, string toName)
     {
       if (!this.UsesData(fromName))
         return;
-      // Replace changes every occurrence, including any in the middle of the name, not just the
-      // prefix.
-      this.InputDataName = this.InputDataName.Replace(fromName, toName);
+      // The exposed name is replaced as a whole, never in part.
+      this.ExposeAsName = toName;
     }
 
     public override object GetInputValue(

@@ -162,8 +162,8 @@ namespace TorveNor.Design.Flow.Mapping.InputImpl
           type = typeof (DynamicObject);
         Array array = Array.CreateInstance(type, objectList.Count);
         Array.Copy((Array) objectList.ToArray(), array, objectList.Count);
-        // The caller receives an object[]. The typed array built above is not returned.
-        return (object) objectList.ToArray();
+        // The caller receives the typed array built above.
+        return (object) array;
       }
       // A single value, or an array when one is not expected, goes through general conversion.
       return SelveNo.ChangeType(value, expectedType, true, false, "Error Converting {0} [Parent {1}]", new object[] { valueName, parentObject == null ? "None" : parentObject.GetType().Name });
@@ -179,7 +179,7 @@ namespace TorveNor.Design.Flow.Mapping.InputImpl
     {
       if (!this.UsesData(fromName))
         return;
-      this.DataPath = this.DataPath.Replace(fromName, toName);
+      this.DataPath = toName + this.DataPath.Substring(fromName.Length);
     }
 
     public ValidationIssue[] GetValidationIssues(

@@ -107,9 +107,9 @@ namespace TorveNor.Design.Flow.Mapping.OutputImpl
         {
             if (UsesData(fromName))
             {
-                // Replace changes every occurrence of fromName, not only the leading one; e.g.
-                // renaming "a" to "b" turns "data.a" into "dbtb.b".
-                this.DataPath = DataPath.Replace(fromName, toName);
+                // Only the leading variable name is changed; e.g. renaming "a" to "b" turns
+                // "a.data" into "b.data".
+                this.DataPath = toName + DataPath.Substring(fromName.Length);
             }
         }
         public ValidationIssue[] GetValidationIssues(IFlowStepWrapper step, DataDescription mappedData)

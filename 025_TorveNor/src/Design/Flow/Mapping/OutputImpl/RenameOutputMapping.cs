@@ -80,8 +80,8 @@ namespace TorveNor.Design.Flow.Mapping.OutputImpl
         {
             if (UsesData(fromName))
             {
-                // Replace changes every occurrence of fromName in the name, not only the prefix.
-                this.DataName = this.DataName.Replace(fromName, toName);
+                // Only the leading fromName is changed; the rest of the name is kept.
+                this.DataName = toName + this.DataName.Substring(fromName.Length);
             }
         }
 
