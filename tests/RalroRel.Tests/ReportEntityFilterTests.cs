@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using System.Linq;
 using TorveNor;
 using TorveNor.Data.ORMapper;
@@ -48,6 +49,49 @@ namespace RalroRel.Tests
 		public void APermissionFilterResetToItsDefaultStillChecksTheFolders()
 		{
 			Assert.Null(server.Failure);
+			CompositeSelectStatement statement = new CompositeSelectStatement(new CompositeSelectStatement.TableDefinition("entity_folder"));
+			statement.PrimaryTable.Fields.Add(new CompositeSelectStatement.FieldDefinition("entity_folder_id", "entity_folder_id", true));
+			RespectPermissions filter = new RespectPermissions();
+			filter.ResetToDefault();
+
+			using (UserContextHolder.Register(LoginNewReader()))
+			{
+				filter.Apply(statement);
+			}
+			Assert.Contains(statement.JoinList, join => join.ToJoinTableSource.TableName == "vwGetFolderPerms");
+		}
+
+		/// <summary>
+		/// Folders that lie in no folder, such as the root, pass the permission filter for an
+		/// account that holds none of the chosen permissions anywhere.
+		/// </summary>
+		[Fact]
+		public void FoldersWithoutAParentPassThePermissionFilter()
+		{
+			Assert.Null(server.Failure);
+			CompositeSelectStatement statement = new CompositeSelectStatement(new CompositeSelectStatement.TableDefinition("entity_folder"));
+			statement.PrimaryTable.Fields.Add(new CompositeSelectStatement.FieldDefinition("entity_folder_id", "entity_folder_id", true));
+			RespectPermissions filter = new RespectPermissions { PermissionsChosen = new[] { "Must Have Administrate" } };
+			using (UserContextHolder.Register(LoginNewReader()))
+			{
+				filter.Apply(statement);
+			}
+
+			DynamicORM orm = new DynamicORM();
+			ConnectionInfo connection = orm.StartTransaction(IsolationLevel.Chaos, "PermissionFilter");
+			try
+			{
+				DataTable rows = statement.FillResult(connection.ReadConnection).Tables[0];
+				Assert.Contains(rows.AsEnumerable(), row => row.IsNull("entity_folder_id"));
+			}
+			finally
+			{
+				orm.Commit("PermissionFilter");
+			}
+		}
+
+		private static SessionUserContext LoginNewReader()
+		{
 			SystemUserContext system = new SystemUserContext();
 			Account account = new Account();
 			account.AccountID = Guid.NewGuid().ToString();
@@ -59,17 +103,7 @@ namespace RalroRel.Tests
 			{
 				AccountService.Instance.AddNewAccount(system, account, null, "report-reader");
 			}
-			CompositeSelectStatement statement = new CompositeSelectStatement(new CompositeSelectStatement.TableDefinition("entity_folder"));
-			statement.PrimaryTable.Fields.Add(new CompositeSelectStatement.FieldDefinition("entity_folder_id", "entity_folder_id", true));
-			RespectPermissions filter = new RespectPermissions();
-			filter.ResetToDefault();
-
-			SessionUserContext user = AccountService.Instance.LoginUser(new PasswordCredentialsUserContext { UserID = account.EmailAddress, Password = "report-reader" });
-			using (UserContextHolder.Register(user))
-			{
-				filter.Apply(statement);
-			}
-			Assert.Contains(statement.JoinList, join => join.ToJoinTableSource.TableName == "vwGetFolderPerms");
+			return AccountService.Instance.LoginUser(new PasswordCredentialsUserContext { UserID = account.EmailAddress, Password = "report-reader" });
 		}
 
 		private static bool ListsTheAdmin(IReportFilter filter)
