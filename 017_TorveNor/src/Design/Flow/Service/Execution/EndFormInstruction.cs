@@ -215,19 +215,16 @@ namespace TorveNor.Design.Flow.Service.Execution
         public string AssignmentID { get; set; }
 
         /// <summary>
-        /// ServerStateData, HiddenControlIds and DisableControlIds are kept in storage and sent in
-        /// the contract.
+        /// ServerStateData, HiddenControlIds and DisableControlIds have no DataMember, so they are
+        /// kept in storage but not sent in the contract.
         /// </summary>
         [WritableValue]
-        [System.Runtime.Serialization.DataMember]
         public TorveNor.ServiceLayer.Services.ContextData.DataPair[] ServerStateData { get; set; }
 
         [WritableValue]
-        [System.Runtime.Serialization.DataMember]
         public string[] HiddenControlIds { get; set; }
 
         [WritableValue]
-        [System.Runtime.Serialization.DataMember]
         public string[] DisableControlIds { get; set; }
     }
 
