@@ -158,7 +158,8 @@ namespace RalroRel.Tests
 		/// <summary>
 		/// Sorting through the viewer: the email column's header form posted as the viewer posts it
 		/// (to UpdateReport, with the columns JSON) sorts the rows one way; the same header in the
-		/// answer sorts them the other way.
+		/// answer sorts them the other way. A page holds 50 rows, so only the rows on both pages are
+		/// compared.
 		/// </summary>
 		[Fact]
 		public void TheReportViewerSortsAscendingThenDescending()
@@ -174,7 +175,7 @@ namespace RalroRel.Tests
 				});
 				Assert.Contains("admin@vendor.example", orders[0]);
 				Assert.NotEqual(orders[0][0], orders[1][0]);
-				Assert.Equal(orders[0].Reverse(), orders[1]);
+				Assert.Equal(orders[0].Where(orders[1].Contains).Reverse(), orders[1].Where(orders[0].Contains));
 			});
 		}
 
