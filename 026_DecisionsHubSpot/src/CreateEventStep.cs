@@ -190,9 +190,9 @@ namespace Decisions.HubSpot
             // Exactly one of email or objectId is sent, matching the single input declared by
             // InputData.
             if(useEmail)
-                eventBuilder.Append("\"email\":\"").Append(EscapeJson(data[INPUT_EMAIL])).Append("\",");
+                eventBuilder.Append("\"email\":\"").Append(DataTypes.HubSpotDataType.EscapeJsonString(Convert.ToString(data[INPUT_EMAIL]))).Append("\",");
             else
-                eventBuilder.Append("\"objectId\":\"").Append(EscapeJson(data[INPUT_OBJECT_ID])).Append("\",");
+                eventBuilder.Append("\"objectId\":\"").Append(DataTypes.HubSpotDataType.EscapeJsonString(Convert.ToString(data[INPUT_OBJECT_ID]))).Append("\",");
 
             // Builds "extraData":{"a":"1","b":"2"}. The closing quote of each value comes from the
             // separator or from the final "\"}", so with a single name it is just "\"}". Values
@@ -202,7 +202,7 @@ namespace Decisions.HubSpot
                 eventBuilder.Append("\"extraData\":{");
                 for (int i = 0; i < extraDataNames.Length; i++)
                 {
-                    eventBuilder.Append("\"").Append(extraDataNames[i]).Append("\":\"").Append(EscapeJson(data[extraDataNames[i]]));
+                    eventBuilder.Append("\"").Append(extraDataNames[i]).Append("\":\"").Append(DataTypes.HubSpotDataType.EscapeJsonString(Convert.ToString(data[extraDataNames[i]])));
                     if (i + 1 < extraDataNames.Length)
                         eventBuilder.Append("\",");
                 }
@@ -226,13 +226,6 @@ namespace Decisions.HubSpot
 
 
             return new ResultData(PATH_DONE);
-        }
-
-        private static string EscapeJson(object value)
-        {
-            string s = value == null ? string.Empty : value.ToString();
-            string json = new JavaScriptSerializer().Serialize(s);
-            return json.Substring(1, json.Length - 2);
         }
 
         #endregion

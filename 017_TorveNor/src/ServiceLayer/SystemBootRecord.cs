@@ -38,8 +38,6 @@ namespace TorveNor.ServiceLayer
         [ORMField]
         public string Version;
 
-		bool storingReason;
-
 		/// <summary>
 		/// Leaves a two-line file (user id, then reason) that the next boot record reads and
 		/// deletes.
@@ -77,13 +75,12 @@ namespace TorveNor.ServiceLayer
 				RestartedBy = UserContextHolder.GetRootUserContext().GetAccount().EmailAddress;
 			}
 			ORM<SystemBootRecord> orm = new ORM<SystemBootRecord> ();
-			storingReason = true;
-			try { orm.Store (this); } finally { storingReason = false; }
+			orm.Store (this);
 		}
 		public override void BeforeSave ()
 		{
 			base.BeforeSave ();
-			if (storingReason)
+			if (!IsNew())
 				return;
 			try
 			{

@@ -98,7 +98,7 @@ namespace Decisions.HubSpot.DataTypes
         /// Escapes quotes, backslashes and control characters so the text can sit inside a JSON
         /// string; null becomes an empty string.
         /// </summary>
-        private static string EscapeJsonString(string text)
+        internal static string EscapeJsonString(string text)
         {
             if (text == null) return string.Empty;
             StringBuilder sb = new StringBuilder(text.Length);

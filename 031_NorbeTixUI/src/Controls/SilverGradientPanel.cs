@@ -229,7 +229,7 @@ namespace NorbeTix.UI.Controls
             SilverDropDownLayer layer = new SilverDropDownLayer();
             SilverGradientDialog dlg = new SilverGradientDialog();
 
-            dlg.SelectedBrush = (this.gradientViewModel != null && this.gradientViewModel.Model != null ? this.gradientViewModel.Model.DesignerColor : this.initialdesignerColor).GetBrush();
+            dlg.SelectedBrush = this.DesignerColor.GetBrush();
             layer.Content = dlg;
             dlg.DialogClosed += delegate { 
                                             layer.Close();

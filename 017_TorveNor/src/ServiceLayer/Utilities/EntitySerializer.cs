@@ -967,7 +967,6 @@ namespace TorveNor.ServiceLayer.Utilities
 			{
 				string id = "[" + description.Id + "]";
 				ExportDescription.fileMap[directory + id] = fileInfo;
-				ExportDescription.fileMap[id] = fileInfo;
 			}
 			return fileInfo;
 		}

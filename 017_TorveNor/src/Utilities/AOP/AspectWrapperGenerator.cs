@@ -432,11 +432,6 @@ namespace TorveNor.Utilities.AOP
 			public DateTime WrappedDateTime { get; set; }
 		}
 
-		public static WrapperCacheReturn GetWrapperType(string area, string key, string outputTypeName)
-		{
-			return GetWrapperType(area, key, outputTypeName, null);
-		}
-
 		public static WrapperCacheReturn GetWrapperType(string area, string key, string outputTypeName, string cacheDirectory)
 		{
 			string fileName = GetFileName(area, outputTypeName, cacheDirectory);
@@ -466,11 +461,6 @@ namespace TorveNor.Utilities.AOP
 			return null;
 		}
 
-		private static string GetFileName(string area, string key)
-		{
-			return GetFileName(area, key, null);
-		}
-
 		private static string GetFileName(string area, string key, string cacheDirectory)
 		{
 			string rootDirectory = string.IsNullOrEmpty(cacheDirectory) ? ServiceLayer.Settings.InstanceSettings.WrapperCacheDirectory : cacheDirectory;
@@ -486,11 +476,6 @@ namespace TorveNor.Utilities.AOP
 			}
 			// Dots are removed from the type name, so "A.B" and "AB" map to the same file.
 			return Path.Combine(folderAreaPath, key.Replace(".", "") + ".dll");
-		}
-
-		public static void StoreWrapperType(string area, string key, string outputTypeName, byte[] assembly)
-		{
-			StoreWrapperType(area, key, outputTypeName, assembly, null);
 		}
 
 		public static void StoreWrapperType(string area, string key, string outputTypeName, byte[] assembly, string cacheDirectory)

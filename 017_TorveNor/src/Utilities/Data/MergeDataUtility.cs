@@ -424,8 +424,7 @@ namespace TorveNor.Utilities.Data
         }
 
         /// <summary>
-        /// Splits the common named entities with "||" so ReplaceHtmlEntities leaves them alone. The
-        /// reverse method puts them back. Both lists must stay in sync.
+        /// Splits the common named entities with "||" so ReplaceHtmlEntities leaves them alone.
         /// </summary>
         private static string CleanupStringForDataFields(string input)
         {
@@ -439,21 +438,6 @@ namespace TorveNor.Utilities.Data
                         .Replace("&quot;", "&qu||ot;")
                         .Replace("&lt;", "&l||t;")
                         .Replace("&gt;", "&g||t;");
-        }
-
-        private static string ReverseCleanupStringForDataFields(string input)
-        {
-            if (string.IsNullOrWhiteSpace(input))
-            {
-                return input;
-            }
-
-            return input.Replace("&nb||sp;", "&nbsp;")
-                        .Replace("&a||mp;", "&amp;")
-                        .Replace("&ap||os;", "&apos;")
-                        .Replace("&qu||ot;", "&quot;")
-                        .Replace("&l||t;", "&lt;")
-                        .Replace("&g||t;", "&gt;");
         }
 
         /// <summary>

@@ -94,12 +94,6 @@ namespace TorveNor.Utilities.Data
         private const int UnsortedIndexEntrySizeV1 = 265;
         private const int UnsortedIndexEntrySizeV2 = 281;
         
-		/// <summary>
-		/// Now is set only on the thread that runs the static constructor. On other threads it
-		/// holds default(DateTime).
-		/// </summary>
-		[ThreadStatic]
-		private static DateTime Now;
 		private static Dictionary<long, DateTime> dateCache;
 
         /// <summary>
@@ -122,8 +116,6 @@ namespace TorveNor.Utilities.Data
 
         static ObjectStorageIndexEntry()
 		{
-			Now = DateUtilities.Now();
-
 			dateCache = new Dictionary<long, DateTime>();
 
             // Create a blank entry template that consists of 0x00 for each field.

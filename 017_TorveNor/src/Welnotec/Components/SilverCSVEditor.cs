@@ -329,32 +329,7 @@ namespace Welnotec.Components
         private ICollection<string> GetLinesFromCsvFile()
         {
             // Splits on line breaks outside quoted values and keeps blank rows.
-            return SplitCsvRecords(CSVFileAsString);
-        }
-
-        private static List<string> SplitCsvRecords(string text)
-        {
-            var records = new List<string>();
-            var current = new StringBuilder();
-            bool inQuotes = false;
-            for (int i = 0; i < text.Length; i++)
-            {
-                char ch = text[i];
-                if (ch == '"' && (inQuotes || current.Length == 0 || text[i - 1] == ',' || text[i - 1] == '"'))
-                    inQuotes = !inQuotes;
-                if (!inQuotes && (ch == '\r' || ch == '\n'))
-                {
-                    if (ch == '\r' && i + 1 < text.Length && text[i + 1] == '\n')
-                        i++;
-                    records.Add(current.ToString());
-                    current.Clear();
-                    continue;
-                }
-                current.Append(ch);
-            }
-            if (current.Length > 0)
-                records.Add(current.ToString());
-            return records;
+            return TorveNor.Design.Flow.CoreSteps.Data.Import.CSVParser.SplitLines(CSVFileAsString, '"');
         }
 
         /// <summary>
@@ -562,7 +537,7 @@ namespace Welnotec.Components
 
         /// <summary>
         /// Replaces the lines for one page with the client's edited rows. Values containing a
-        /// comma or a quote are quoted here, with inner quotes doubled.
+        /// comma, a quote or a line break are quoted here, with inner quotes doubled.
         /// </summary>
         public void UpdateData(CSVEditorRow[] rows, int pageIndex)
         {
@@ -576,12 +551,7 @@ namespace Welnotec.Components
             var datarows = rows.Select(t => string.Join(",", t.Data.Select(
                 pair =>
                 {
-                    string val = pair.OutputValue?.ToString();
-                    if (val != null && (val.Contains(",") || val.Contains("\"")))
-                    {
-                        val = "\"" + val.Replace("\"", "\"\"") + "\"";
-                    }
-                    return val;
+                    return StringUtils.EscapeCsvQuotesAndSeparators(pair.OutputValue?.ToString(), ",");
                 }
                 ))).ToList();
             // Moves the start back to the end of the list, so that the RemoveRange call stays in

@@ -15,7 +15,7 @@ namespace TorveNor.Data.DataTypes
         public int GetHashCode(DBTableInfo obj)
         {
             if (obj == null) return 0;
-            return obj.TableName.GetHashCode() ^ (obj.SchemaName == null ? 0 : obj.SchemaName.GetHashCode()) ^ (obj.DatabaseName == null ? 0 : obj.DatabaseName.GetHashCode());
+            return (obj.TableName == null ? 0 : obj.TableName.GetHashCode()) ^ (obj.SchemaName == null ? 0 : obj.SchemaName.GetHashCode()) ^ (obj.DatabaseName == null ? 0 : obj.DatabaseName.GetHashCode());
         }
     }
 }

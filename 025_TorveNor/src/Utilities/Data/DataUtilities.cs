@@ -1289,9 +1289,6 @@ namespace TorveNor.Utilities.Data
                 // ones.
                 foreach ( DataMemberAccessor accessor in GetDataMemberAccessorsForClass( sizeThis.GetType(), true, false, false ).Where( a => a.Target is FieldInfo ) )
                 {
-                    if ( accessor.Name == "allQueuedSteps" && System.Diagnostics.Debugger.IsAttached )
-                        System.Diagnostics.Debugger.Break();
-
                     if ( accessor.GetCustomAttribute<ExcludeFromSizingAttribute>( true ) != null )
                         continue;
                     // Fields declared in the core library's types are not followed.

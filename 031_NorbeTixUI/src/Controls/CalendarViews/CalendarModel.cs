@@ -146,7 +146,7 @@ namespace NorbeTix.UI.Controls.CalendarViews
 		/// </summary>
         public int PreviousMonthDays()
         {
-			return this.PreviousMonthDays(new DateTime(this.currentDay.Year, this.currentDay.Month, 1));
+			return this.PreviousMonthDays(this.FirstDateOfMonth());
         }
 
 		/// <summary>

@@ -129,12 +129,14 @@ namespace TorveNor.Design.Properties.Internal
 				Array arr = Array.CreateInstance(list.GetType().GetElementType(), list.Count);
 				list.CopyTo(arr, 0);
 				Array newArray = arr.InsertItem(index, newValue);
+				this.RemapListContexts(k => k < index ? k : k + 1);
 				this.Value = newArray;
 
 				return index;
 			}
 
 			list.Insert(index, newValue);
+			this.RemapListContexts(k => k < index ? k : k + 1);
 			this.Value = list;
 
 			return index;

@@ -83,9 +83,6 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
                 return;
             }
 
-            // Indicate Async send in progress so we don't send a new message until we're done with the current one
-            Interlocked.Exchange(ref sendAsyncInProgress, 1);
-
             // We could have a high load where the rate of messages going from us are faster than the rate which they are transferred
             // so we can pack a bunch of them up in one blob since they are already queued
             StopSendTimer();

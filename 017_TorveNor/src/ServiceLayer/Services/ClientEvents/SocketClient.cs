@@ -33,6 +33,11 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
         protected readonly Queue<DataPacket> sendQueue = new Queue<DataPacket>();
         protected readonly Queue<DataPacket> receiveQueue = new Queue<DataPacket>();
 
+        /// <summary>
+        /// Bytes of a frame that was cut short by the previous received buffer.
+        /// </summary>
+        private byte[] pendingBytes;
+
         public event EventHandler Disconnected;
 
         public event EventHandler Connected;
@@ -102,6 +107,14 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
 
             lock (receiveQueue)
             {
+                if (pendingBytes != null)
+                {
+                    byte[] combined = new byte[pendingBytes.Length + buffer.Length];
+                    System.Buffer.BlockCopy(pendingBytes, 0, combined, 0, pendingBytes.Length);
+                    System.Buffer.BlockCopy(buffer, 0, combined, pendingBytes.Length, buffer.Length);
+                    buffer = combined;
+                    pendingBytes = null;
+                }
                 DataPacket packet = null;
                 using (var readStream = new MemoryStream(buffer))
                 {
@@ -113,6 +126,7 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
                         {
                             try
                             {
+                                long frameStart = readStream.Position;
                                 short messageType = reader.ReadInt16();
                                 // A type of zero ends parsing and drops any bytes left in the
                                 // buffer.
@@ -121,6 +135,14 @@ namespace TorveNor.ServiceLayer.Services.ClientEvents
 
                                 var type = (MessageTypes)messageType;
                                 var length = reader.ReadInt32();
+                                // A frame truncated by this buffer is kept for the next call.
+                                if (length > readStream.Length - readStream.Position)
+                                {
+                                    pendingBytes = new byte[(int)(readStream.Length - frameStart)];
+                                    Array.Copy(buffer, (int)frameStart, pendingBytes, 0, pendingBytes.Length);
+                                    packet = null;
+                                    break;
+                                }
                                 packet = new DataPacket(type, length);
                                 // A zero or negative length gives a packet with no payload bytes
                                 // read.

@@ -306,9 +306,6 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
                             catch (Exception e) // this can occur if the type isn't there, which is really common
                             {
                                 log.Warn(e, "could not find data type: " + dataDecl.DataType);
-                                // The stored declaration keeps its type name, so it is left out of
-                                // this result only and is tried again on later reads.
-                                t = null;
                             }
                             if (t != null)
                             {

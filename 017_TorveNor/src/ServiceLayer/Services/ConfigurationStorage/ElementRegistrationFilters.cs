@@ -49,7 +49,6 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
     [KnownType(typeof(InputsFilter))]
     [KnownType(typeof(HasMatrixFilter))]
     [KnownType(typeof(HasSubtotalsOrGroupingsFilter))]
-    [KnownType(typeof(ExportableAttribute))]
     [KnownType(typeof(ExportedAsServiceFilter))]
     public abstract class BaseIterationFilter : BaseElementRegistrationFilter
     {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Runtime.Serialization;
 using System.Text;
-using System.Text.Encodings.Web;
 using System.Xml.Serialization;
 using TorveNor;
 using TorveNor.Data;

@@ -164,9 +164,6 @@ namespace TorveNor.ServiceLayer.Services.FileReference
                     {
                         throw new LoggedException("Error uploading chunk", e);
                     }
-
-                    if (timesTriedToWrite >= 10)
-                        break;
                     
                 } while (!written);
             }

@@ -165,8 +165,7 @@ namespace TorveNor.ServiceLayer.Services.ImportExport
         public static string ExportModuleForEntity(string entityid,bool onlyChanged)
         {
             string module = GetExportModuleForEntity(entityid);
-            if (!string.IsNullOrEmpty(module))
-                ExportModule(module, onlyChanged);
+            ExportModule(module, onlyChanged);
             return module;
         }
         [ShapeImageAndColorProvider(null, "flow step images|get_export_module_for_entity.svg")]

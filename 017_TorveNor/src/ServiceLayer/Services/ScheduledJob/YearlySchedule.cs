@@ -41,15 +41,9 @@ namespace TorveNor.ServiceLayer.Services.ScheduledJob
 
             //find the right day
             DateTime proposedRunDate = new DateTime(lrd.Year, Month, Math.Min(DayOfMonth, DateTime.DaysInMonth(lrd.Year, Month)), Hour, Minute, 0);
-            // With FirstBusinessDayBefore the proposed time is compared after its move back from a
-            // weekend. Strictly later is required, so a proposed time equal to the last run moves
-            // to the next year.
-            DateTime shiftedRunDate = proposedRunDate;
-            if (this.ComputeStrategy == ComputeScheduleOptions.FirstBusinessDayBefore && proposedRunDate.DayOfWeek == DayOfWeek.Saturday)
-                shiftedRunDate = proposedRunDate.AddDays(-1);
-            else if (this.ComputeStrategy == ComputeScheduleOptions.FirstBusinessDayBefore && proposedRunDate.DayOfWeek == DayOfWeek.Sunday)
-                shiftedRunDate = proposedRunDate.AddDays(-2);
-            if ( shiftedRunDate > lrd)
+            // Strictly later is required, so a proposed time equal to the last run moves to the
+            // next year.
+            if ( proposedRunDate > lrd)
                 lrd = proposedRunDate;
             else
             {                

@@ -60,19 +60,16 @@ namespace TorveNor.Utilities.validation.Rules
             // Decimal equality ignores trailing zeros, so 5 and 5.0 both match a configured 5.
             if (num == minimumLevel)
             {
-                if (reason == null)
-                {
-                    // "Value cannot be"
-                    reason = Translation.Translate("Value cannot be") + " " + minimumLevel;
-                }
+                // "Value cannot be"
+                string issueReason = reason ?? Translation.Translate("Value cannot be") + " " + minimumLevel;
                 if (ErrorMessage == null)
                 {
                     // "Property", "must be different than"
-                    return new ValidationIssue[1] { new ValidationIssue(reason, Translation.Translate("Property") + " " + name + " " + Translation.Translate("must be different than") + " " + minimumLevel, Level) };
+                    return new ValidationIssue[1] { new ValidationIssue(issueReason, Translation.Translate("Property") + " " + name + " " + Translation.Translate("must be different than") + " " + minimumLevel, Level) };
                 }
                 else
                 {
-                    return new ValidationIssue[1] { new ValidationIssue(reason, ErrorMessage, Level) };
+                    return new ValidationIssue[1] { new ValidationIssue(issueReason, ErrorMessage, Level) };
                 }
             }
             return null;

@@ -148,6 +148,7 @@ namespace TorveNor.Design.Properties.Internal
 				Array arrayList = Array.CreateInstance(list.GetType().GetElementType(), list.Count);
 				list.CopyTo(arrayList,0);
 				Array newArray = ArrayUtilities.InsertItem(arrayList, index, value);
+				this.RemapListContexts(k => k < index ? k : k + 1);
 				this.Value = newArray;
 				// Both branches return the requested index, since the new item sits exactly there.
 				return index;	//the index of the new item in the collection.
@@ -155,6 +156,7 @@ namespace TorveNor.Design.Properties.Internal
 			else
 			{
 				list.Insert(index, value);
+				this.RemapListContexts(k => k < index ? k : k + 1);
 				this.Value = list;
 				return index;	//the index of the new item in the collection.
 			}

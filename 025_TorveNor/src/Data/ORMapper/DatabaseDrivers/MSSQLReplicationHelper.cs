@@ -72,7 +72,7 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
             }
             finally
             {
-                server.ServerConnection.Dispose();
+                server.Dispose();
             }
         }
         public static void CheckTextReplSize(string connectionString)
@@ -86,7 +86,7 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
             }
             finally
             {
-                server.ServerConnection.Dispose();
+                server.Dispose();
             }
 
             // run_value -1 and Int32.MaxValue both mean no limit here. Any smaller value is

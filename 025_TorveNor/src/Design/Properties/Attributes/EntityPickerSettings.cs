@@ -191,7 +191,7 @@ namespace TorveNor.Design.Properties.Attributes
         /// </summary>
         public static EntityPickerSettings MergeWithDefault(EntityTypeInfo[] types, EntityPickerSettings customSettings)
         {
-            EntityPickerSettings defaultSettings = CopySettings(GetDefault(types));
+            EntityPickerSettings defaultSettings = EntityPickerSettings.ReadFromString(GetDefault(types).ToString());
 
             if(customSettings == null)
                 return defaultSettings;
@@ -220,26 +220,6 @@ namespace TorveNor.Design.Properties.Attributes
 
                 return defaultSettings;
             }
-        }
-
-        private static EntityPickerSettings CopySettings(EntityPickerSettings source)
-        {
-            return new EntityPickerSettings {
-                Types = source.Types,
-                FilterNames = source.FilterNames,
-                HasSearch = source.HasSearch,
-                ShowFolders = source.ShowFolders,
-                ExpandFolders = source.ExpandFolders,
-                Actions = source.Actions,
-                CurrentFolderId = source.CurrentFolderId,
-                RootFolderId = source.RootFolderId,
-                UseSystemFolderAsRoot = source.UseSystemFolderAsRoot,
-                RootSystemFolder = source.RootSystemFolder,
-                Title = source.Title,
-                CreateEntityFolderId = source.CreateEntityFolderId,
-                PickedEntityId = source.PickedEntityId,
-                EntityVisibility = source.EntityVisibility,
-                FolderVisibility = source.FolderVisibility };
         }
     }
 }

@@ -159,6 +159,7 @@ namespace TorveNor.Design.Properties.Internal
             var val = list[index];
             list[index] = list[index - 1];
             list[index - 1] = val;
+            this.SwapListContexts(index, index - 1);
             this.Value = list;
             return index - 1;
         }
@@ -172,6 +173,7 @@ namespace TorveNor.Design.Properties.Internal
             var val = list[index];
             list[index] = list[index + 1];
             list[index + 1] = val;
+            this.SwapListContexts(index, index + 1);
             this.Value = list;
             return index + 1;
         }
@@ -297,6 +299,19 @@ namespace TorveNor.Design.Properties.Internal
                     shifted[kvp.Key + delta] = kvp.Value;
             }
             this.childListContexts = shifted;
+        }
+
+        private void SwapListContexts(int a, int b)
+        {
+            IContextProvider ca, cb;
+            var hasA = this.childListContexts.TryGetValue(a, out ca);
+            var hasB = this.childListContexts.TryGetValue(b, out cb);
+            this.childListContexts.Remove(a);
+            this.childListContexts.Remove(b);
+            if (hasA)
+                this.childListContexts[b] = ca;
+            if (hasB)
+                this.childListContexts[a] = cb;
         }
 
         public void CompleteValueContext(EditCompleteType completeType)

@@ -256,12 +256,14 @@ namespace TorveNor.Design.Properties.Internal
 				System.Array tempArray = System.Array.CreateInstance(list.GetType().GetElementType(), list.Count);
 				list.CopyTo(tempArray, 0);
 				System.Array newArray = TorveNor.Utilities.ArrayUtilities.InsertItem(tempArray, index, newItem);
+				this.RemapListContexts(k => k < index ? k : k + 1);
 				this.Value = newArray;
 				return index;
 			}
 			else
 			{
 				list.Insert(index, newItem);
+				this.RemapListContexts(k => k < index ? k : k + 1);
 				this.Value = list;
 				return index;
 			}
