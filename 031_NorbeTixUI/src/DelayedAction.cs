@@ -7,6 +7,7 @@ namespace NorbeTix.UI
     {
         private DispatcherTimer delayedActionTrigger;
         private TimeSpan delay;
+        private Action pendingAction;
 
         public DelayedAction() : this(TimeSpan.Zero)
         {
@@ -29,6 +30,7 @@ namespace NorbeTix.UI
         {
             if (delay > TimeSpan.Zero)
             {
+                pendingAction = action;
                 if (delayedActionTrigger == null)
                 {
                     delayedActionTrigger = new DispatcherTimer();
@@ -39,7 +41,7 @@ namespace NorbeTix.UI
                                                          // run rather than one run per interval.
                                                          if (delayedActionTrigger.IsEnabled) delayedActionTrigger.Stop();
 
-                                                         action();
+                                                         pendingAction();
                                                      };
                 }
 
