@@ -62,11 +62,11 @@ namespace NorbeTix.UI.Export
 			dlg.SendEmailHandler = this.OnDialogSendEmail;
 			dlg.PrintHandler = this.OnDialogPrint;
             dlg.Show();
-            // The dialog is shown before the print context exists; the handlers read printContext,
-            // so one used before this thread assigns it gets null.
+            // The dialog is shown before the print context exists; the handlers do nothing
+            // until this thread has assigned the completed printContext.
             SilverDispatcher.StartThread(() =>
 		                                 {
-				printContext = new PrintContextEx();
+				PrintContextEx printContext = new PrintContextEx();
 				printContext.FolderId = this.folderId;
 				if (isPage)
 				{
@@ -83,6 +83,7 @@ namespace NorbeTix.UI.Export
 				}
 				IPrintExportService client = new PrintExportService();
 				printContext.ContextId = client.BuildRuntimePrintContext(SilverServices.Context, printContext);
+				this.printContext = printContext;
 				// ContextId is passed to the dialog only when the service returned one.
 				if (!String.IsNullOrEmpty(printContext.ContextId))
 				{
@@ -93,16 +94,19 @@ namespace NorbeTix.UI.Export
 
 		private void OnDialogDownload()
 		{
+			if (printContext == null) return;
 			new PrintExporterEx<T>(printContext) { ForDownload = true }.Start(exporterParam);
 		}
 
 		private void OnDialogSendEmail()
 		{
+			if (printContext == null) return;
 			new PrintExporterEx<T>(printContext) { ForEmail = true }.Start(exporterParam);
 		}
 
 		private void OnDialogPrint()
 		{
+			if (printContext == null) return;
 			new PrintExporterEx<T>(printContext) { ForPrint = true }.Start(exporterParam);
 		}
     }
