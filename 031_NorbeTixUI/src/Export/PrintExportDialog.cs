@@ -157,8 +157,8 @@ public partial class PrintExportDialog : SilverChildWindow
             if ( selectedView != null )
                 viewId = selectedView.Item2;
 
-            // This call sends no page size or orientation.
-            if ( this.ShouldSendEmail( new PrintExportSettings( this.folderId, this.isPage, this.pageOrReportContextId, exportType, viewId, this.GetPrintTemplateID() ) ) )
+            // This call sends the page size and orientation, as print and download do.
+            if ( this.ShouldSendEmail( new PrintExportSettings( this.folderId, this.isPage, this.pageOrReportContextId, exportType, viewId, this.GetPrintTemplateID(), this.cmbPageSize.SelectedIndex != 0 ? (PDFPageSize?)Enum.Parse( typeof( PDFPageSize ), (string)this.cmbPageSize.SelectedItem, false ) : null, this.cmbPageOrientation.SelectedIndex != 0 ? (PDFPageOrientation?)Enum.Parse( typeof( PDFPageOrientation ), (string)this.cmbPageOrientation.SelectedItem, false ) : null ) ) )
                 this.Close();
         }
     }
