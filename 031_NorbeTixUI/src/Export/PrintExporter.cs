@@ -316,6 +316,7 @@ namespace NorbeTix.UI.Export
 			string type = string.Empty;
 			if (settings.ExportType == PrintExporterType.Html) type = "html";
 			else if (settings.ExportType == PrintExporterType.PDF) type = "pdf";
+			else if (settings.ExportType == PrintExporterType.CSV) type = "csv";
 			else type = "xlsx";
 
 			string reportURL = Path.Combine(sitepath.Replace("ZalvoVia", "Decisions"), "../");
