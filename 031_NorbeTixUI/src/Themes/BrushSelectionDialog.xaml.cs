@@ -85,6 +85,7 @@ namespace NorbeTix.UI.Themes
             if (colorsTabItem.IsSelected)
             {
                 ThemeColor color = (ThemeColor)colorsPanel.ColorList.SelectedItem;
+                if (color == null) return;
 
                 themeBrush.Color = color.Name;
                 themeBrush.Gradient = null;
@@ -92,6 +93,7 @@ namespace NorbeTix.UI.Themes
             else if (gradientsTabItem.IsSelected) 
             {
                 ThemeGradient gradient = (ThemeGradient)gradientsPanel.GradientList.SelectedItem;
+                if (gradient == null) return;
 
                 themeBrush.Color = null;
                 themeBrush.Gradient = gradient.Name;
