@@ -290,6 +290,7 @@ namespace NorbeTix.UI.Themes
                 if (fileInfo != null)
                 {
                     FileData fileData = GetFileData(fileInfo);
+                    string node = selectedNode;
 
                     SilverDispatcher.StartThread(() =>
                     {
@@ -299,7 +300,7 @@ namespace NorbeTix.UI.Themes
                         // An existing document is updated in place, so the image keeps its id; a
                         // new document is added only when there is no id, or when the id no longer
                         // resolves to a document.
-                        ThemeImage image = EditorContext.GetThemeImage(selectedNode);
+                        ThemeImage image = EditorContext.GetThemeImage(node);
                         if (image != null && !string.IsNullOrEmpty(image.Id))
                         {
                             // If the selected image already has a document, update it
@@ -312,23 +313,24 @@ namespace NorbeTix.UI.Themes
                             else
                             {
                                 // If image as id available in theme data but not in documents create a new one and overwrite the id
-                                documentId = AddDocument(fileData, fileInfo.Extension);
+                                documentId = AddDocument(fileData, fileInfo.Extension, node);
                             }
                         }
                         else
                         {
                             // Otherwise create a new one
-                            documentId = AddDocument(fileData, fileInfo.Extension);
+                            documentId = AddDocument(fileData, fileInfo.Extension, node);
                         }
 
                         // Theme data and the text box are touched only on the UI thread.
                         SilverDispatcher.Send(() =>
                         {
                             // Update in theme image
-                            EditorContext.UpdateThemeImage(selectedNode, documentId);
+                            EditorContext.UpdateThemeImage(node, documentId);
                             // Matches the name AddDocument gives, e.g. theme "Blue" and node
                             // "Background Image" give "Blue Background Image".
-                            tbDocumentName.Text = string.Format("{0} {1}", ThemeName, selectedNode);
+                            if (selectedNode == node)
+                                tbDocumentName.Text = string.Format("{0} {1}", ThemeName, node);
                         });
                     });
                 }
@@ -339,13 +341,13 @@ namespace NorbeTix.UI.Themes
         /// Uploaded images are stored as hidden documents in the themes system folder, with the
         /// file extension as the document type.
         /// </summary>
-        private string AddDocument(FileData fileData, string documentType)
+        private string AddDocument(FileData fileData, string documentType, string node)
         {
             string documentId;
             Document document = new Document()
             {
                 EntityFolderID = THEMES_SYSTEM_FOLDER,
-                DocumentName = string.Format("{0} {1}", ThemeName, selectedNode),
+                DocumentName = string.Format("{0} {1}", ThemeName, node),
                 Hidden = true,
                 DocumentType = documentType
             };
