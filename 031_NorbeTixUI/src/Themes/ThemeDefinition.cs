@@ -101,9 +101,9 @@ namespace NorbeTix.UI.Themes
             if (!themeFound)
             {
                 ThemeNameAndId defaultThemeName = availableThemes.FirstOrDefault(s => s.Name == "Default");
-                // The first listed theme is preferred. "Default" is reached only when the list is
-                // empty, and then it is also absent, so the exception follows.
-                ThemeNameAndId themeNameToLoad = availableThemes.Count > 0 ? availableThemes.First() : defaultThemeName;
+                // "Default" is preferred; without it the first listed theme is used, and an empty
+                // list leads to the exception.
+                ThemeNameAndId themeNameToLoad = defaultThemeName ?? availableThemes.FirstOrDefault();
                 if (themeNameToLoad == null)
                     throw new Exception("No Theme found to load.");
                 ResourceDictionary res = ThemesHelper.LoadTheme(themeNameToLoad.Name, themeNameToLoad.LastModifiedOn.ToString());
@@ -137,11 +137,14 @@ namespace NorbeTix.UI.Themes
             }
             ResourceDictionary res = ThemesHelper.LoadTheme(themeName, null);
             // Reloading an already loaded theme replaces its dictionary instead of throwing on a
-            // duplicate key.
-            if (respository.ContainsKey(themeName))
-                respository[themeName] = res;
-            else
-                respository.Add(themeName, res);
+            // duplicate key. The repository is updated on the UI thread, where it is read.
+            SilverDispatcher.Send(() =>
+            {
+                if (respository.ContainsKey(themeName))
+                    respository[themeName] = res;
+                else
+                    respository.Add(themeName, res);
+            });
             // Listeners are raised through the dispatcher, so they run on the UI thread even
             // though the load happened on a worker.
             if (null != ThemeLoaded)
