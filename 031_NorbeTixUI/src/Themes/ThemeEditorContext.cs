@@ -115,9 +115,9 @@ namespace NorbeTix.UI.Themes
             _desktopDefaults = _desktopDefaultsViewModel.GetThemeDeviceProfile();
             _mobileDefaults = _mobileDefaultsViewModel.GetThemeDeviceProfile();
             _slateDefaults = _slateDefaultsViewModel.GetThemeDeviceProfile();
-			// The handler detaches itself from the sender, so only the first completed edit copies
-			// the three profiles back from their view models.
-			if(_themeDeviceEditorContextCompleteHandler != null) sender.AfterEditComplete -= _themeDeviceEditorContextCompleteHandler;
+			// The handler detaches itself only from a sender that is no longer the current
+			// DevicesEditorContext, so every completed edit copies the three profiles back from their view models.
+			if(_themeDeviceEditorContextCompleteHandler != null && sender != DevicesEditorContext) sender.AfterEditComplete -= _themeDeviceEditorContextCompleteHandler;
         }
 
         public bool IsReadOnly { get; private set; }
@@ -592,10 +592,9 @@ namespace NorbeTix.UI.Themes
 
 		private string GetColorByKey ( string key )
 		{
-			// Lookup goes against the colors of the original theme data, not the editable Colors
-			// collection. A color added or changed in the editor after construction is not seen
-			// here. An unknown key resolves to an empty string.
-			ThemeColor themeColor = themeData.Colors.Where( tc => tc.Name == key ).FirstOrDefault();
+			// Lookup goes against the editable Colors collection, so a color added or changed in
+			// the editor after construction is seen here. An unknown key resolves to an empty string.
+			ThemeColor themeColor = colors.Select( stc => stc.ThemeColor ).Where( tc => tc.Name == key ).FirstOrDefault();
             if ( themeColor != null ) return themeColor.Color;
 			return string.Empty;
 		}
