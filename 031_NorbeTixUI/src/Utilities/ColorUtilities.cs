@@ -177,11 +177,10 @@ namespace NorbeTix.UI.Utilities
 
         public static Color GetContrastColor(this Color color)
         {
-            // The fresh Color has alpha 0, so the packed value is just 0xRRGGBB and red sits in
-            // the top byte. The test therefore turns on red alone: R=0x80,G=0,B=0 gives 0x800000
-            // and Black, while R=0x7F,G=B=0xFF gives 0x7FFFFF and White.
-            uint totalComponent = (uint)(ToUInt32(new Color() {R = color.R, G = color.G, B = color.B}));
-            return totalComponent > 0x7fffff ? Colors.Black : Colors.White;
+            // Perceived brightness is the weighted sum (299R + 587G + 114B) / 1000, so all three
+            // channels count. A brightness above 127 gives Black, otherwise White.
+            uint totalComponent = (uint)(color.R * 299 + color.G * 587 + color.B * 114) / 1000;
+            return totalComponent > 127 ? Colors.Black : Colors.White;
         }
 
         public static Color GetColorFromString(string color)
