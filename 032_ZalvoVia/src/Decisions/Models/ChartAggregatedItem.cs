@@ -50,12 +50,12 @@ namespace Decisions.Models
         /// </summary>
         public static string GenerateKey(AggregatedDataItem item)
         {
-            // Row is not checked here, so a present column with a null row still reads Row.Name.
+            // A missing row gives an empty row part in the key.
             if (item is null || item.Intersection is null || item.Intersection.Column is null)
                 return string.Empty;
             
             var column = item.Intersection.Column.Name;
-            var row = item.Intersection.Row.Name;
+            var row = item.Intersection.Row?.Name ?? string.Empty;
             var keyBuilder = new StringBuilder("chart_unique_path");
             keyBuilder.AppendFormat("/{0}/{1}", column, row);
             //add in the path 
@@ -81,16 +81,16 @@ namespace Decisions.Models
             // build two sections:    
             // front bit = [dim]+  eg "FY2019" or "Mining > FY2020"                    
             // end bit = [dim] eg "Internal" or "Internal > Revenue"
-            var frontCat = intersection.Column.Name;
-            DataDimension frontParent = intersection.Column.Parent;
+            var frontCat = intersection.Column?.Name;
+            DataDimension frontParent = intersection.Column?.Parent;
             while (frontParent != null)
             {
                 frontCat = frontParent.Name + " > " + frontCat;
                 frontParent = frontParent.Parent;
             }
 
-            var endCat = intersection.Row.Name;
-            DataDimension endParent = intersection.Row.Parent;
+            var endCat = intersection.Row?.Name;
+            DataDimension endParent = intersection.Row?.Parent;
             while (endParent != null)
             {
                 endCat = endParent.Name + " > " + endCat;
