@@ -29,12 +29,21 @@ namespace NorbeTix.UI.Controls
             set
             {
                 if ( gradientStops != null )
+                {
                     gradientStops.CollectionChanged -= OnGradientStopsCollectionChanged;
+                    foreach ( var gradient in gradientStops )
+                        gradient.PropertyChanged -= OnSilverGradientModelPropertyChanged;
+                }
 
                 gradientStops = value;
 
                 if ( gradientStops != null )
+                {
                     gradientStops.CollectionChanged += OnGradientStopsCollectionChanged;
+                    foreach ( var gradient in gradientStops )
+                        gradient.PropertyChanged += OnSilverGradientModelPropertyChanged;
+                    UpdateDesignerGradientsProperties();
+                }
 
                 OnPropertyChanged( "GradientStops" );
                 OnPropertyChanged( "CanRemoveGradient" );
@@ -43,7 +52,7 @@ namespace NorbeTix.UI.Controls
 
         private void OnGradientStopsCollectionChanged( object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e )
         {
-            // Only stops added after the collection is assigned get a property handler; stops
+            // Here only stops added after the collection is assigned get a property handler; stops
             // already in an assigned collection are not subscribed here. Reset is not handled.
             if ( e.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Add )
             {
