@@ -136,7 +136,7 @@ namespace NorbeTix.UI.Forms
             {
                 this.ComponentId = GetComponentidFromStream(stream);
             }
-            if (string.IsNullOrEmpty(this.ComponentId))
+            if (string.IsNullOrEmpty(_componentId))
             {
                 // A stored empty Guid reads back as a non-empty string of zeros, so it is kept and
                 // does not trigger this replacement.
