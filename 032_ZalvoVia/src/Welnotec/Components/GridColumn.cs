@@ -154,9 +154,10 @@ namespace Welnotec.Components
                 }
 
                 OnPropertyChanged("EditedField");
-                // The date and numeric format fields hide by IsDateTime, so it is raised after
-                // FullTypeName may have changed.
+                // The date and numeric format fields hide by IsDateTime and IsNumeric, so both are
+                // raised after FullTypeName may have changed.
                 OnPropertyChanged("IsDateTime");
+                OnPropertyChanged("IsNumeric");
             }
         }
 
