@@ -47,9 +47,9 @@ namespace Welnotec.Components.Page.Charts
         void IWritable.Save(WriteStream stream)
         {
             base.Save(stream);
-            // The backing field is saved, not ChartID. It only follows ChartID after a Read, so a
-            // ChartID set in code is not persisted.
-            stream.Add(ChartPartStreamName, chartPartId);
+            // ChartID is saved, not the backing field. The field only follows ChartID after a Read,
+            // so saving ChartID also persists a ChartID set in code.
+            stream.Add(ChartPartStreamName, ChartID);
         }
 
         #endregion
