@@ -66,7 +66,7 @@ namespace Welnotec.Components.Page
             get
             {
                 // Returns null whenever NeedsInputFlow is false. NeedsInputFlow is itself computed
-                // from the stored input flow id.
+                // from the stored flow id.
                 if (!NeedsInputFlow)
                     return null;
                 else
@@ -166,7 +166,7 @@ namespace Welnotec.Components.Page
         {
             get
             {
-                return !string.IsNullOrWhiteSpace(inputFlowId);
+                return !string.IsNullOrWhiteSpace(flowId);
             }
         }
     }
