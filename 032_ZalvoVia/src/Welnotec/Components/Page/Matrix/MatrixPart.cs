@@ -812,7 +812,7 @@ namespace Welnotec.Components.Page.Matrix
             string id = this.ComponentId;
             string reportContextId = string.Empty;
             // Both context and its RuntimeData may be null, and either skips the runtime lookup.
-            // Note that context.FolderId further down is read without a null check.
+            // Note that context.FolderId further down is read only when context is set.
             if (context != null && context.RuntimeData != null)
             {
                 if (context.RuntimeData.ContainsKey(id))
@@ -835,7 +835,8 @@ namespace Welnotec.Components.Page.Matrix
 
             ExportMatrixView element = new ExportMatrixView();
             element.ComponentId = id;
-            element.FolderId = context.FolderId;
+            if (context != null)
+                element.FolderId = context.FolderId;
             element.ReportId = this.reportId;
             element.ReportContextId = reportContextId;
             return element;
