@@ -2936,11 +2936,11 @@ namespace Welnotec.Components.Page.ReportViewer
                     exportView.UseSettingsForAnyFolder = useSettingsForAnyFolder;
                     defaultViewElement = exportView;
                 }
-                else if (selectedView != null && viewToPrint.Contains("|CHART|"))
+                else if (selectedView != null && selectedView.Contains("|CHART|"))
                 {
-                    // The chart key is everything after the first "|CHART|" marker in viewToPrint.
+                    // The chart key is everything after the first "|CHART|" marker in selectedView.
                     // For example, "x|CHART|Sales" gives "Sales".
-                    string chartKey = viewToPrint.Substring(viewToPrint.IndexOf("|CHART|") + "|CHART|".Length);
+                    string chartKey = selectedView.Substring(selectedView.IndexOf("|CHART|") + "|CHART|".Length);
                     ExportChart chart = new ExportChart();
                     chart.ComponentId = componentId;
                     chart.ReportId = reportId;
