@@ -136,7 +136,7 @@ namespace Welnotec.Components
 					// Example: "Button: Save" becomes "Button: Submit" when the outcome changes
 					// from Save to Submit.
 					if (ComponentName == outcomePathOld || ComponentName == "Button: " + outcomePathOld) 
-						ComponentName = "Button: " + OutcomePathName;
+						ComponentName = "Button: " + outcomePathName;
 				}
 			}
 		}
