@@ -174,15 +174,15 @@ namespace Welnotec.Components
 				if (this.StateSource == TimlineStateSource.System)
 				{
 
-					if (data.ContainsKey(FolderIdDataName))
+					if (FolderIdDataName != null && data.ContainsKey(FolderIdDataName))
 						this.FolderId = data[this.FolderIdDataName] as string;
 				}
 				else
 				{
-					if (data.ContainsKey(StatesDataName))
+					if (StatesDataName != null && data.ContainsKey(StatesDataName))
 						this.States = data[StatesDataName] as string[];
 
-					if (data.ContainsKey(CurrentStatesDataName))
+					if (CurrentStatesDataName != null && data.ContainsKey(CurrentStatesDataName))
 						this.CurrentState = data[CurrentStatesDataName] as string;
 				}
 			}
