@@ -377,6 +377,9 @@ namespace Welnotec.Components
         /// </summary>
         public override void Read(TorveNor.Design.ConfigurationStorage.ReadStream stream)
         {
+            // Syncing stays off while the base values load, so the stored text and outcome name
+            // do not overwrite each other.
+            syncTextAndPath = false;
             base.Read(stream);
             // Forms saved without this key load with syncing off, so their separately set text and
             // outcome name stay apart.
