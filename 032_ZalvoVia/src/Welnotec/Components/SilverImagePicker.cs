@@ -185,7 +185,9 @@ namespace Welnotec.Components
             }
             set
             {
-                // Do nothing here!
+                outcomePaths = value;
+                base.OnPropertyChanged("OutcomePaths");
+                OnPropertyChanged("NotUsedOnOutputs");
             }
         }
         [WritableValue]
