@@ -83,7 +83,7 @@ namespace Welnotec.Components
         [PropertyClassification(8, "Value", "Slider Data")]
         [PropertyHiddenByValue("StaticInput", true, false)]
         [PropertyHiddenByValue("ScaleType", SliderScaleType.numeric, false)]
-        public double DefaultValue
+        public override double DefaultValue
         {
             get { return defaultValue; }
             set { defaultValue = value; OnPropertyChanged("DefaultValue"); OnPropertyChanged("Min"); OnPropertyChanged("Max"); }
