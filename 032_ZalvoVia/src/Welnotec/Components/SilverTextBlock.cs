@@ -158,7 +158,7 @@ namespace Welnotec.Components
 
         public ExportElement Export(PrintExportContext context)
         {
-            string displayText = Text;
+            string displayText = DisplayText ?? Text;
             
             ExportText returnval = new ExportText() { Text = displayText };
             
