@@ -178,9 +178,9 @@ namespace Welnotec.Components {
             }
             catch (Exception e) { error = e; }
 
-            // Only the first result value is displayed. An empty ResultData array throws here,
-            // outside the try block.
-            if (output != null && output.ResultData != null)
+            // Only the first result value is displayed. An empty ResultData array is treated
+            // as no result.
+            if (output != null && output.ResultData != null && output.ResultData.Any())
                 this.DisplayFlowResult(output.ResultData[0].OutputValue);
             else
                 this.DisplayFlowResult(null);
