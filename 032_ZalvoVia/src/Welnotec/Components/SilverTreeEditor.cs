@@ -203,9 +203,9 @@ namespace Welnotec.Components
             if (TypedContent == null)
                 throw new NotSupportedException();
 
-            // ValueObject.ToString() throws if ValueObject is null, so a value must be present
-            // before this call.
-            TypedContent.SelectedItem = new Tuple<string, object>(ValueObject.ToString(), ValueObject);
+            // ValueObject.ToString() throws if ValueObject is null, so no value clears the
+            // selection and an empty result is returned.
+            TypedContent.SelectedItem = ValueObject == null ? null : new Tuple<string, object>(ValueObject.ToString(), ValueObject);
             var tupe = TypedContent.SelectedItem;
             if (tupe == null)
                 return new Tuple<string, object>[0];
