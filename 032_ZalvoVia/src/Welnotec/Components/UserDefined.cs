@@ -113,7 +113,7 @@ namespace Welnotec.Components
         /// </summary>
         private void UpdateOldData()
         {
-            DataDescription[] inputs = GetForm().InputData;
+            DataDescription[] inputs = GetForm()?.InputData;
             if (propertyMappings == null && !string.IsNullOrEmpty(oldDatanameValue) && inputs?.Length > 0)
             {
                 List<DataPair> newPropertyMappings = new List<DataPair>();
@@ -256,7 +256,7 @@ namespace Welnotec.Components
                     Guid guid = Guid.NewGuid();
                     component.OriginalComponentId = id.ToString();
                     Type type = component.GetType();
-                    controlIdProperty.SetValue(component, guid);
+                    controlIdProperty.SetValue(component, controlIdProperty.PropertyType == typeof(string) ? (object)guid.ToString() : guid);
                     // GeneratedIds maps the new Guid string back to the original id; ConvertEvents
                     // uses it to rewrite event names. Add throws if the key already exists, which
                     // a fresh Guid avoids.
