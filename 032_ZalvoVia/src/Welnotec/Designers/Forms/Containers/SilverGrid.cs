@@ -364,7 +364,7 @@ namespace Welnotec.Designers.Forms.Containers
             IComparer<SilverGridChildInfo> comparer = new ChildComparer();
             // Row-major order is required: the loop below only moves forward through rows and
             // columns.
-            IEnumerable<SilverGridChildInfo> sorted = Children.OrderBy(c => c, comparer).ToArray();
+            IEnumerable<SilverGridChildInfo> sorted = SanitizedChildren().Cast<SilverGridChildInfo>().OrderBy(c => c, comparer).ToArray();
 
             // Non-fixed sizes become percentages of their sum; columns 1*, 3* and a fixed 100
             // export as 25%, 75% and exact 100. If all non-fixed sizes sum to zero the division
@@ -489,8 +489,8 @@ namespace Welnotec.Designers.Forms.Containers
                     }
                 }
 
-                // lastColumn is never advanced after a child is placed, so padding before a later
-                // child in the same row restarts from the row start or last row change.
+                // lastColumn is advanced after a child is placed, so padding before a later
+                // child in the same row starts after the previous child.
                 ExportLayoutGridCell cell = new ExportLayoutGridCell();
                 cell.ColumnSpan = child.ColumnSpan;
                 cell.RowSpan = child.RowSpan;
@@ -515,6 +515,7 @@ namespace Welnotec.Designers.Forms.Containers
                     };
                 }
                 exportCells.Add(cell);
+                lastColumn = child.Column + 1;
             }
 
             //Letzte Reihe auffüllen
