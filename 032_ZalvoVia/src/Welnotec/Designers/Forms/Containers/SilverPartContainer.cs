@@ -87,7 +87,7 @@ namespace Welnotec.Designers.Forms.Containers
             base.Save(stream);
 
             // check to see if we have any children
-            if (this.child == null || this.child.Child == null)
+            if (this.Child == null || this.Child.Child == null)
             {
                 // no child: just write an empty type
                 stream.Add("child_type", string.Empty);
@@ -95,10 +95,10 @@ namespace Welnotec.Designers.Forms.Containers
             else
             {
                 // type with child
-                stream.Add("child_type", this.child.ChildType.AssemblyQualifiedName);
+                stream.Add("child_type", this.Child.ChildType.AssemblyQualifiedName);
                 // The body is written together with the assembly-qualified type name, because Read
                 // needs that type to deserialize it.
-                stream.Add("child_body", this.child.Child);
+                stream.Add("child_body", this.Child.Child);
             } // end if-else
         } // end of method Save
 
