@@ -65,10 +65,10 @@ namespace Welnotec.Designers.Forms.Containers
             base.Save(stream);
 
             // save each panel's content
-            this.SavePanelContent(stream, this.child1, 1);
+            this.SavePanelContent(stream, this.Children.FirstOrDefault(c => c.PanelIndex == 1), 1);
             // Panels are saved in order 1 then 2, under keys such as "child_2_type" and
             // "child_2_body".
-            this.SavePanelContent(stream, this.child2, 2);
+            this.SavePanelContent(stream, this.Children.FirstOrDefault(c => c.PanelIndex == 2), 2);
         } // end of method Save
 
         /// <summary>
