@@ -46,7 +46,7 @@ namespace Welnotec.Designers.Forms.Containers
                 // Otherwise the first such header is used, or null when there are none. For
                 // example, with headers "A" and "B" and a stored value of "C", the getter returns
                 // "A".
-                var panels = Pages.Select(p => p.Header).Where(h => !string.IsNullOrWhiteSpace(h)).ToArray();
+                var panels = (Pages ?? Enumerable.Empty<TabPageInformation>()).Select(p => p.Header).Where(h => !string.IsNullOrWhiteSpace(h)).ToArray();
 
                 if (panels.Contains(defaultTab))
                     return defaultTab; 
@@ -252,7 +252,7 @@ namespace Welnotec.Designers.Forms.Containers
 
             if (DefaultTabFromDataName)
             {
-                var panels = Pages.Select(p => p.Header).Where(h => !string.IsNullOrWhiteSpace(h)).ToArray();
+                var panels = (Pages ?? Enumerable.Empty<TabPageInformation>()).Select(p => p.Header).Where(h => !string.IsNullOrWhiteSpace(h)).ToArray();
 
                 if (!string.IsNullOrEmpty(DefaultTabDataName) && data.ContainsKey(DefaultTabDataName))
                 {
@@ -430,7 +430,7 @@ namespace Welnotec.Designers.Forms.Containers
                 return new string[0];
 
             // Offers the same non-blank headers that the DefaultTab getter accepts.
-            return silverTabs.Pages.Select(p => p.Header).Where(h => !string.IsNullOrWhiteSpace(h)).ToArray();
+            return (silverTabs.Pages ?? Enumerable.Empty<TabPageInformation>()).Select(p => p.Header).Where(h => !string.IsNullOrWhiteSpace(h)).ToArray();
         }
     }
 
