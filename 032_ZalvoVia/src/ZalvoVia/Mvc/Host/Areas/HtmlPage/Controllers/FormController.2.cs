@@ -83,7 +83,8 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Controllers
                 if (currentInstanceFormSurface != null)
                     formIssues = jss.Serialize(currentInstanceFormSurface.FormIssues);
 
-                string errorMessage = ex.ToString().Replace(Environment.NewLine, string.Empty);
+                new Log("FormController").Debug(ex.ToString());
+                string errorMessage = ex.Message.Replace(Environment.NewLine, string.Empty);
 
                 //Display custom message to user if its Generic Business Rule Exception
                 if (ex is BusinessRuleException)
