@@ -218,7 +218,7 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Controllers
             }
             else
             {
-                fileToDownload = System.Text.Encoding.ASCII.GetBytes(csvData);
+                fileToDownload = System.Text.Encoding.UTF8.GetBytes(csvData);
             }
 
             if (fileToDownload != null)
