@@ -78,21 +78,21 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Controllers
 
 
                                 // This compares length in characters of the submitted value's
-                                // string form. If no pair matches, FirstOrDefault yields null
-                                // before Count is called.
+                                // string form. If no pair matches, or its value is null, the
+                                // length checks are skipped.
                                 case "SilverPasswordBox":
 
 
                                     int minlength = ContentControl.MinimumLength;
                                     int maxlength = ContentControl.MaximumLength;
                                     dataname = ContentControl.DataName;
-                                    var value = formdata.Where(s => s.Name == ContentControl.DataName).Select(s => (s.OutputValue).ToString());
-                                    if (minlength > value.FirstOrDefault().Count())
+                                    var value = formdata.Where(s => s.Name == ContentControl.DataName).Select(s => (s.OutputValue)?.ToString());
+                                    if (value.FirstOrDefault() != null && minlength > value.FirstOrDefault().Count())
                                     {
                                         return new ValidationIssue[]{new ValidationIssue(contentControl, string.Format(Helpers.TranslationHelper.GetTranslation("Password length cannot be less than {0}"), minlength))
                                         };
                                     }
-                                    else if (maxlength < value.FirstOrDefault().Count())
+                                    else if (value.FirstOrDefault() != null && maxlength < value.FirstOrDefault().Count())
                                     {
                                         return new ValidationIssue[]{new ValidationIssue(contentControl, string.Format(Helpers.TranslationHelper.GetTranslation("Password length cannot be greater than {0}"), maxlength))
                                         };
