@@ -437,6 +437,8 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Controllers
             // The rule objects arrive as a JSON array string that may carry a trailing quote.
             var runRuleObjects = (RunRuleObject[])JsonConvert.DeserializeObject(allRunRuleObjectsToBeEvaluated, typeof(RunRuleObject[]));
             BaseFormRunSurface baseFormRunSurface = this.GetFormRunSurfaceFromFormCollection(formCollectionData);
+            if (baseFormRunSurface == null)
+                return null;
 
             var ruleProcessingEventID = formCollectionData["__rule_processing_event_id__"];
             baseFormRunSurface.ProcessingInBackgroundEventId = ruleProcessingEventID;
