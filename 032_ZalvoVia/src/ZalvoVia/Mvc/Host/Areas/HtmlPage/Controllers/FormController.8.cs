@@ -166,9 +166,9 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Controllers
 
                         Type nativeType = dnt.ToNativeType();
                         // Conversion uses the current culture, so "1,5" becomes 1.5 as a decimal
-                        // under a comma-decimal culture; a blank value for a nullable input is
-                        // passed through as whitespace or null, not converted.
-                        retVal.Add(new DataPair(flowInput.Name, parameterValue == null ? null : Convert.ChangeType(parameterValue, nativeType, CultureInfo.CurrentCulture)));
+                        // under a comma-decimal culture; a blank value for a nullable non-string
+                        // input is passed through as null, not converted.
+                        retVal.Add(new DataPair(flowInput.Name, parameterValue == null || (nativeType != typeof(string) && String.IsNullOrWhiteSpace(parameterValue)) ? null : Convert.ChangeType(parameterValue, nativeType, CultureInfo.CurrentCulture)));
                     }
                 }
             }
