@@ -207,23 +207,24 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Controllers
                     FlowExecutionStateInstruction result4;
                     // && binds tighter than ||. This holds when exactly one of FolderId and
                     // PageName matches a lone input, or when both match and the flow has exactly
-                    // two inputs. In every case both keys are read from parameters, and both pairs
-                    // are sent.
+                    // two inputs. Only the keys that matched an input are read from parameters,
+                    // and only their pairs are sent.
                     if (flag2 != flag3 && flowInputs.Length == 1 || ((flag2 ? 1 : 0) & (flag3 ? 1 : 0)) != 0 && flowInputs.Length == 2)
                     {
-                        DataPair[] inputsData1 = new DataPair[2]
-                        {
-              new DataPair()
-              {
-                Name = FormController.Parameter_FolderId,
-                OutputValue = parameters[FormController.Parameter_FolderId]
-              },
-              new DataPair()
-              {
-                Name = FormController.Parameter_PageName,
-                OutputValue = parameters[FormController.Parameter_PageName]
-              }
-                        };
+                        List<DataPair> inputsList1 = new List<DataPair>();
+                        if (flag2)
+                            inputsList1.Add(new DataPair()
+                            {
+                                Name = FormController.Parameter_FolderId,
+                                OutputValue = parameters[FormController.Parameter_FolderId]
+                            });
+                        if (flag3)
+                            inputsList1.Add(new DataPair()
+                            {
+                                Name = FormController.Parameter_PageName,
+                                OutputValue = parameters[FormController.Parameter_PageName]
+                            });
+                        DataPair[] inputsData1 = inputsList1.ToArray();
                         result4 = flowExecutionService.StartFlowWithData(currentUserContext, flowID, inputsData1);
                         return OnReceiveResult(result4, instanceID);
                     }
