@@ -33,8 +33,9 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Controllers
             if (obj == null)
                 return 0;
 
-            // A null FormDataName hashes the same as an empty one.
-            return (obj.FormDataName ?? string.Empty).GetHashCode();
+            // Hash the same name that Equals compares; a null name hashes the same as an empty one.
+            string name = obj.InputType == FormCustomRuleInputType.Constant ? obj.FormDataName : obj.FormInputName;
+            return (name ?? string.Empty).GetHashCode();
         }
     }
 }
