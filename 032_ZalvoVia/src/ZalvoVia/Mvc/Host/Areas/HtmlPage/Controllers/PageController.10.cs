@@ -248,7 +248,7 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Controllers
         public ActionResult UpdateReportGridView(ReportCompactModel rcm)
         {
             ReportViewCommonModel model = GetReportviewCommonModel(rcm);
-            model.ReportViewConfigurationModel = new ReportViewConfigurationModel(model);
+            if (model is not null) model.ReportViewConfigurationModel = new ReportViewConfigurationModel(model);
 
             return View("_ReportGridView", model);
         }
@@ -307,7 +307,7 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Controllers
                     {
                         //there was no configuration so we need to set the group by. but we also want to set the sorting direction of the groups.
                         var sortResults = groups.SelectMany(a2 => sorts, (a2, a1) => new { a1, a2 }).Where(a => a.a1.Contains(a.a2)).Select(a => a.a1);
-                        model.ReportContextInfo.Configuration.Sorts = groups.Length == 0 ? sorts : sortResults!.Union(sorts!).ToArray();
+                        model.ReportContextInfo.Configuration.Sorts = groups.Length == 0 || sorts is null ? sorts : sortResults!.Union(sorts!).ToArray();
                         model.ReportContextInfo.Configuration.Groups = groups.ToArray();
                     }
                     else
