@@ -144,11 +144,12 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Controllers
                     break;
             }
             // Only a save-as yields a new report; its id replaces the current one so the reload
-            // shows the copy. The folder id is not replaced even when the copy lands in another
+            // shows the copy. The folder id is replaced too, since the copy may land in another
             // folder.
             if (updateViewInfo != null && updateViewInfo.ReportId != null && updateViewInfo.FolderId != null)
             {
                 reportId = updateViewInfo.ReportId;
+                folderId = updateViewInfo.FolderId;
             }
 
             // The view info is rebuilt from the saved configuration only when one exists, so a
