@@ -62,7 +62,7 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Controllers
 
                 // When the cache has no entry, or the entry holds some other model type, a fresh
                 // context is built from the posted viewer settings. In that case ReportViewContext
-                // may be unset, and the else branch below reads its MatrixOutput.
+                // may be unset, and the else branch below then leaves matrixOutput null.
                 reportContext = (cachedData != null && cachedData.Model is ReportContextInfo)
                     ? cachedData.Model as ReportContextInfo
                     : new ReportContextInfo(reportViewerPart);
@@ -85,7 +85,7 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Controllers
                 }
                 else
                     matrixOutput
-                        = reportContext.ReportViewContext.MatrixOutput;
+                        = reportContext.ReportViewContext != null ? reportContext.ReportViewContext.MatrixOutput : null;
             }
             else
             {
@@ -107,7 +107,8 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Controllers
             {
                 matrixOutput =
                     reportViewService.ComputeReportViewInfoMatrix(currentUser, model.ReportContextId);
-                reportContext.ReportViewContext.MatrixOutput = matrixOutput;
+                if (reportContext.ReportViewContext != null)
+                    reportContext.ReportViewContext.MatrixOutput = matrixOutput;
 
                 // The cache entry is removed and stored again, so later requests for this context
                 // id read the context that now holds the new matrix.
