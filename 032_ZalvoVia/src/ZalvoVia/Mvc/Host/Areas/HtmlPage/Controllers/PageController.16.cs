@@ -327,7 +327,7 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Controllers
 		{
 			string[] notificationTypes = ServiceHolder.NotificationService.GetNotificationTypes(ContextHolder.GetCurrentUserContext()).Select(type => type.EntityName).ToArray();
 			// Only types not listed in excludeNotificationTypes are offered for selection.
-			string[] validNotificationTypes = notificationTypes.Except(excludeNotificationTypes)?.ToArray() ?? new string[] { };
+			string[] validNotificationTypes = notificationTypes.Except(excludeNotificationTypes ?? new string[] { }).ToArray();
 			NotifyToMeData notifyModel = new NotifyToMeData(folderID)
 			{
 				AvailableTypes = validNotificationTypes,
@@ -486,14 +486,14 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Controllers
 				returnVal.AddRange(file.Contents);	
 			}
 
-			return File(returnVal.ToArray(), "application/octet-stream", file.FileName);
+			return file != null ? File(returnVal.ToArray(), "application/octet-stream", file.FileName) : null;
 		}
 
 		public TorveNor.Data.DataTypes.FileData GetFileData(string fileName)
 		{
 			FileReferenceServiceClient fileRefClient = ServiceHolder.FileReferenceService;
 			FileReference fileref = (FileReference)FileHolder.GetFromSession(fileName);
-			TorveNor.Data.DataTypes.FileData file = FileDataHelper.GetFileDataFromFileReference(fileref);
+			TorveNor.Data.DataTypes.FileData file = fileref != null ? FileDataHelper.GetFileDataFromFileReference(fileref) : null;
 			return file;
 		}
 		/// <summary>
