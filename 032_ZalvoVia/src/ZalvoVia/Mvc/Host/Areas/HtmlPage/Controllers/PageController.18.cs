@@ -283,9 +283,9 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Controllers {
                 catch (Exception e)
                 {
                     model.ShowDetails = false;
-                    // Rethrowing skips the rest of the model setup, so the page renders with
-                    // ShowDetails false and no message.
-                    throw;
+                    // When the settings cannot be read, details stay hidden and the original
+                    // error is still handled below.
+                    new Log("Portal Load_Error").LogException(null, e);
                 }
                 var l = new Log("Portal Load_Error");
                 l.LogException(null, exception);
