@@ -405,9 +405,8 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Controllers
 
         private static List<DataPair> ParseReportConfigurationData(string stringData)
         {
-            // Decoding happens before splitting. Encoded commas or "||" in the data therefore act
-            // as separators.
-            stringData = HttpUtility.UrlDecode(stringData);
+            // Decoding happens after splitting, per name and value. Encoded commas or "||" in the
+            // data therefore stay inside their part.
             var pairs = new List<DataPair>();
 
             if(!string.IsNullOrWhiteSpace(stringData))
@@ -416,15 +415,15 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Controllers
             foreach (var pair in splitPairs)
             {
                     // Each comma-separated item must look like "name||value". An item without "||"
-                    // has no second part, so values[1] throws. The value is URL-decoded as a whole
-                    // first, so a comma inside a value splits the pair.
+                    // has no second part, so values[1] throws. Name and value are URL-decoded after
+                    // splitting, so an encoded comma inside a value stays in the pair.
                     var values = pair.Split(new[] { "||" }, StringSplitOptions.None);
-                    var fieldName = values[0];
+                    var fieldName = HttpUtility.UrlDecode(values[0]);
                     fieldName = GetActualFieldname(fieldName);
 
                     var dataPair = new DataPair();
                 dataPair.Name = fieldName;
-                    dataPair.OutputValue = values[1];
+                    dataPair.OutputValue = HttpUtility.UrlDecode(values[1]);
                 pairs.Add(dataPair);
             }
             }
