@@ -381,10 +381,9 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Controllers
         {
             RuntimeChildrenProviderChildInfoWrapper childInfoWrapper = ServiceHolder.UserDefinedControlService.GetDataRepeaterRowInfo(UserContextHolder.GetCurrentUserContext(), formSessionId, datarepeaterControlId, rowId);
 
-            // The null-conditional makes a null ChildInfos compare as null != 0, which is true, so
-            // this branch is entered both for a non-empty array and for a null one; only an empty
-            // array reaches EmptyResult.
-            if (childInfoWrapper.ChildInfos?.Length != 0)
+            // A null or empty ChildInfos makes the comparison false, so only a non-empty array
+            // enters this branch; otherwise EmptyResult is returned.
+            if (childInfoWrapper.ChildInfos?.Length > 0)
             {
                 var userDefinedControl = ObjectGraphSerializer.Deserialize<Welnotec.Components.UserDefinedControlBase>(childInfoWrapper.Parent);
 
