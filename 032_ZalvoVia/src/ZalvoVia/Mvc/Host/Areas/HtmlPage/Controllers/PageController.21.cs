@@ -112,8 +112,8 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Controllers
             result.ReportViewerModel.PostData = new { reportContextId, folderId, limitRows };
             // Settings and configuration models are built from the populated result, so
             // DesignerSettings, ReportViewerPart and IsDesignTime must be set before them.
-            result.ReportGridSettings = new ReportGridSettings(result);
             result.IsDesignTime = true;
+            result.ReportGridSettings = new ReportGridSettings(result);
             result.ReportViewConfigurationModel = new ReportViewConfigurationModel(result);
 
             return View("~/Areas/HtmlPage/Views/Page/_ReportGridView.cshtml", result);
@@ -340,12 +340,12 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Controllers
 
             string contextId = null;
 
-            // Only the ReportTemplate branch assigns contextId. For the other template type the
-            // service call's return value is discarded, so RegisterEditor receives null.
+            // Both branches assign contextId. Intersection templates also need isSummaryTemplate
+            // to choose between the summary and regular template.
             if (templateType == TableTemplateType.ReportTemplate)
                 contextId = reportService.EditTableTemplateCell(userContext, reportContextId, row, column);
             else
-                reportService.EditIntersectionTableTemplateCell(userContext, reportContextId, row, column, isSummaryTemplate);
+                contextId = reportService.EditIntersectionTableTemplateCell(userContext, reportContextId, row, column, isSummaryTemplate);
 
 
             var registeredReportContext = ServiceHolder.ContextProviderService.RegisterEditor(userContext, contextId);
