@@ -146,6 +146,8 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Controllers
                 {
                     if (field.EndsWith("@asc"))
                         fieldsCollection[field.Replace("@asc", "")] = "asc";
+                    else if (!field.EndsWith("@desc") && direction != null && direction.StartsWith("asc", StringComparison.OrdinalIgnoreCase))
+                        fieldsCollection[field.Replace("@desc", "")] = "asc";
                     else
                     {
                         // Replace strips every "@desc" in the name, not just the trailing one. A
