@@ -66,8 +66,8 @@ public partial class PageController : DecisionsController
         List<DataPair> filterDataList = new List<DataPair>();
 
         
-        // filterByData is URL-decoded and read as "field||value" entries joined by commas. Every
-        // entry must contain "||", because the value is read from index 1.
+        // filterByData is URL-decoded and read as "field||value" entries joined by commas. A piece
+        // without "||" belongs to the previous value, which contained a comma.
         if(!string.IsNullOrWhiteSpace(filterByData))
         {
             string filterData = HttpUtility.UrlDecode(filterByData);
@@ -75,6 +75,12 @@ public partial class PageController : DecisionsController
             foreach (var filtData in filterDatas)
             {
                 string[] filterDataValues = filtData.Split(new string[] { "||" }, StringSplitOptions.None);
+                if (filterDataValues.Length < 2)
+                {
+                    if (filterDataList.Count > 0)
+                        filterDataList[filterDataList.Count - 1].OutputValue = filterDataList[filterDataList.Count - 1].OutputValue + "," + filtData;
+                    continue;
+                }
                 DataPair dataPair = new DataPair();
                 dataPair.Name = GetActualFieldname(filterDataValues[0]);
                 dataPair.OutputValue = filterDataValues[1];
@@ -321,7 +327,7 @@ public partial class PageController : DecisionsController
                             // A row is marked selected when any of its selection parameters
                             // matches a requested one by name and by string value. If several rows
                             // match, the last one wins. The index is zero-based, so it is i - 1.
-                            if (rowSelectionParms != null && rowSelectionParms.Any(p => p.OutputValue != null && p.Name == selectionParameter.Name && p.OutputValue.ToString()== selectionParameter.OutputValue.ToString()))
+                            if (rowSelectionParms != null && rowSelectionParms.Any(p => p.OutputValue != null && p.Name == selectionParameter.Name && p.OutputValue.ToString()== selectionParameter.OutputValue?.ToString()))
                             {
                                 selectedRowNo = i - 1;
                             }
