@@ -134,10 +134,10 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Controllers
             }
             catch (Exception exception)
             {
-                // Only the inner exception's text is passed back, as the response status
+                // The inner exception's text is passed back, as the response status
                 // description. An exception raised directly in this block, such as a missing
-                // folder ID or title, has no inner exception.
-                Response.StatusDescription = exception.InnerException.ToString();
+                // folder ID or title, has no inner exception, so its own message is used.
+                Response.StatusDescription = exception.InnerException != null ? exception.InnerException.ToString() : exception.Message;
             }
 
             // Success and failure both return null. The caller can only tell them apart through
