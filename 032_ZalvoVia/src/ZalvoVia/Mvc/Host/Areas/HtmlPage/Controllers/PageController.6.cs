@@ -102,7 +102,7 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Controllers
                     }
                     else
                     {
-                        contextInfo = reportViewerService.BuildReportViewInfo(userContext, textModel.reportId, textModel.folderId, null, null, config, Math.Max(0, textModel.pageIndex - 1), outputType);
+                        contextInfo = reportViewerService.BuildReportViewInfo(userContext, textModel.reportId, textModel.folderId, null, null, config, textModel.pageIndex, outputType);
                     }
                 }
                 else
@@ -138,8 +138,8 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Controllers
             ViewData["folderId"] = textModel.folderId;
             ViewData["groupNo"] = textModel.groupNo;
             ViewData["NoDataMessage"] = textModel.NoDataMessage;
-            ViewData["hasBlurbSummary"] = textOutputType == ReportTextOutputType.Blurb || contextInfo.HasBlurbSummary;
-            ViewData["hasTextSummary"] = textOutputType == ReportTextOutputType.Text || contextInfo.HasTextSummary;
+            ViewData["hasBlurbSummary"] = textOutputType == ReportTextOutputType.Blurb || (contextInfo != null && contextInfo.HasBlurbSummary);
+            ViewData["hasTextSummary"] = textOutputType == ReportTextOutputType.Text || (contextInfo != null && contextInfo.HasTextSummary);
             return View(Helpers.Helpers.GetView("~/Areas/HtmlPage/Views/Page/_TextReportItemsView.cshtml"), HtmlHelpers.ToExpando(new
             {
                 instanceID = textModel.instanceID,
@@ -152,9 +152,9 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Controllers
                 columnToDisplay = textModel.columnToDisplay,
                 defaultTextViewGroupName = reportViewInfo.DefaultTextViewGroupName,
                 reportViewContext = textModel.reportViewContext,
-                currentPageIndex = contextInfo.PageIndex + 1,
-                numberOfpage = contextInfo.PageCount,
-                rowsPerPage = result.RowCount,
+                currentPageIndex = contextInfo != null ? contextInfo.PageIndex + 1 : textModel.pageIndex + 1,
+                numberOfpage = contextInfo != null ? contextInfo.PageCount : 0,
+                rowsPerPage = result != null ? result.RowCount : 0,
             }));
         }
 
@@ -237,7 +237,7 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Controllers
                 else
                 {
                     ReportViewConfiguration config = null;
-                    if (textOutputMobile.ReportViewerPart != null && textOutputMobile.ReportViewerPart.UsePaging.HasValue)
+                    if (textOutputMobile.ReportViewerPart != null && textOutputMobile.ReportViewerPart.UsePaging.HasValue && textOutputMobile.ReportViewerPart.UsePaging.Value)
                     {
                         config = new ReportViewConfiguration() { UsePaging = true, RowsPerPage = 50 };
                     }
