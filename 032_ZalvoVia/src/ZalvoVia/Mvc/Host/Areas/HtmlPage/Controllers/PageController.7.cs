@@ -562,6 +562,7 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Controllers
             // empty parts are dropped.
             var seriesNames = !string.IsNullOrWhiteSpace(chartArrayModel.SeriesName) ? chartArrayModel.SeriesName.Split(new[] { "|~|" }, StringSplitOptions.RemoveEmptyEntries) : null;
             // Null series or field lists are replaced with empty arrays before GetItems is called.
+            if (src == null) return new Dictionary<string, List<AggregatedDataItem>>();
             return src.GetItems(seriesNames ?? new string[] { }, fields ?? new string[] { });
         }
 
