@@ -172,7 +172,7 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Controllers
                                 drillModel.FolderId,
                                 null,
                                 null,
-                                context.ReportViewContext.Configuration,
+                                context != null && context.ReportViewContext != null ? context.ReportViewContext.Configuration : model.ReportContextInfo.Configuration,
                                 0,
                                 outputType);
                         }
@@ -228,6 +228,11 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Controllers
             else if (context != null)
             {
                 reportViewContext = context.ReportViewContext;
+            }
+
+            if (model.ReportContextInfo.ReportViewContext == null)
+            {
+                throw new BusinessRuleException("Page was idle for long time, we re-created the data, please click the chart again.");
             }
 
             model.ReportViewerModel.FolderId = model.ReportContextInfo.ReportViewContext.FolderId;
