@@ -344,7 +344,7 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Controllers
                 ViewData = folderViewData
             };
            
-            folderViewData.Pages = folderViewData.Pages;
+            folderViewData.Pages = GetFilteredPagesForMobile(silverlightPageViewModel);
 
             folderViewData.ActionHeaders = FilterActionsMobile(folderViewData.ActionHeaders);
 
@@ -395,13 +395,13 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Controllers
                     s => s.DisplayType.Contains(userContext.DisplayType));
                 foreach (SilverlightPortalPage page in filteredPages)
                 {
-                    // Reassigns the parameter to each page's own configuration. After the first
-                    // page, ViewData.Pages is read from that page's model, not from the folder
-                    // model passed in.
-                    silverlightPageViewModel = UserSpecificCache.GetPageConfigurationData(page.ConfigurationStorageID);
-                    if (silverlightPageViewModel.Root != null)
+                    // Each page's own configuration supplies the components; ViewData.Pages is
+                    // read from the folder model passed in, since a stored page configuration
+                    // carries no ViewData.
+                    SilverlightPageViewModel pageModel = UserSpecificCache.GetPageConfigurationData(page.ConfigurationStorageID);
+                    if (pageModel.Root != null)
                     {
-                        foreach (var child in silverlightPageViewModel.Root.GetChildrenOneLevel<IFormComponent>())
+                        foreach (var child in pageModel.Root.GetChildrenOneLevel<IFormComponent>())
                         {
                             if (this.HasViewForMobile(child, silverlightPageViewModel.ViewData.Pages.FirstOrDefault(s => s == page), mobilePages,
                                 silverlightPageViewModel.ViewData.Pages))
