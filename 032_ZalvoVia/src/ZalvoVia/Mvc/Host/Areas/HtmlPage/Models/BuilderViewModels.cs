@@ -424,6 +424,7 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
                 {
                     maxRowHeight = maxTemp;
                 }
+                row.MinSize = minRowHeight;
 
                 // The desired height is never left below the minimum. For example, desired 20 with
                 // a child minimum of 35 becomes 35.

@@ -36,7 +36,7 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
 
         public double MaxSize { get; }
 
-        public double MinSize { get; }
+        public double MinSize { get; set; }
 
         public double FinalSize { get; set; }
 
