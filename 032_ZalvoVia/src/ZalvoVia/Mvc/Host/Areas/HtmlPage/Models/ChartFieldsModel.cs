@@ -101,9 +101,10 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
 
         public void AddNewChartField()
         {
-            // FirstOrDefault yields null when every field is in use, so check CanAddItems first.
+            // FirstOrDefault yields null when every field is in use; nothing is added then.
             var newField = this.AvailableFields.FirstOrDefault();
-            this.items.Add(newField);
+            if (newField != null)
+                this.items.Add(newField);
         }
 
         public int IndexOf(SubCalcFieldDefinition field)
