@@ -103,8 +103,9 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
                 {
                     // each time we want to recalculate IntersectionDataHolder generate a new list by calling the function RecomputeIntersectionDataForMatrix
                     case IntersectionDataParentType.Matrix:
-                        Store(intersectionDataHolderGetter.ReportContextId,
-                              RecomputeIntersectionDataForMatrix(intersectionDataHolderGetter.ReportContextId));
+                        var matrixHolders = RecomputeIntersectionDataForMatrix(intersectionDataHolderGetter.ReportContextId);
+                        if (matrixHolders != null)
+                            Store(intersectionDataHolderGetter.ReportContextId, matrixHolders);
                         break;
 
                     case IntersectionDataParentType.Chart:
