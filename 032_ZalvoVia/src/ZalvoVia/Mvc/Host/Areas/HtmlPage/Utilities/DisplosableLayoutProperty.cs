@@ -44,9 +44,8 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Utilities
             Dictionary<string, object> disposeLayoutProperties = html.GetDisplosableLayoutProperties();
             if (disposeLayoutProperties != null)
             {
-                // Concat followed by ToDictionary throws ArgumentException if ViewData and the
-                // scope share a key, so the two sets must use distinct keys.
-                currentLayoutProperty = currentLayoutProperty.Concat(disposeLayoutProperties).ToDictionary(k => k.Key, v => v.Value);
+                // When ViewData and the scope share a key, the scoped value is used.
+                currentLayoutProperty = currentLayoutProperty.Where(k => !disposeLayoutProperties.ContainsKey(k.Key)).Concat(disposeLayoutProperties).ToDictionary(k => k.Key, v => v.Value);
             }
             return currentLayoutProperty;
         }
