@@ -791,9 +791,13 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Utilities
             {
                 using (var ms = new System.IO.MemoryStream(rawImage))
                 {
-                    var image = Image.FromStream(ms);
-                    int actualWidth = image.Width;
-                    int actualHeight = image.Height;
+                    int actualWidth;
+                    int actualHeight;
+                    using (var image = Image.FromStream(ms))
+                    {
+                        actualWidth = image.Width;
+                        actualHeight = image.Height;
+                    }
                     var imgScale1 = ((double)requestedWidth) / ((double)actualWidth);
                     var imgScale2 = ((double)requestedHeight) / ((double)actualHeight);
                     double imgScale = imgScale1 < imgScale2 ? imgScale1 : imgScale2;
