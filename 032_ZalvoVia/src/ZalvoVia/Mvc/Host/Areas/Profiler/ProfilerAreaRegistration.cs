@@ -17,7 +17,7 @@ namespace ZalvoVia.Mvc.Host.Areas.Profiler
             context.MapRoute(
                 "Profiler_default",
                 "Profiler/{controller}/{action}/{id}",
-                new { controller = "ProfileController", action = "Index", id = UrlParameter.Optional }
+                new { controller = "Profile", action = "Index", id = UrlParameter.Optional }
             );
         }
     }
