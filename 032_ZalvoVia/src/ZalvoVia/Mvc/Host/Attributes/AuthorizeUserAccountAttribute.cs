@@ -12,10 +12,11 @@ namespace ZalvoVia.Mvc.Host.Attributes
     {
         private Log log = new Log("AuthorizeUserAccountAttribute");
         protected bool AllowAnonymous = false;
+        private const string AllowAnonymousItemKey = "AuthorizeUserAccountAttribute.AllowAnonymous";
 
         protected override bool AuthorizeCore(HttpContextBase httpContext)
         {
-            if (AllowAnonymous)
+            if (httpContext != null && true.Equals(httpContext.Items[AllowAnonymousItemKey]))
             {
                 log.LogDebug(this, "Method is allowed to Anonnymous user");
                 return base.AuthorizeCore(httpContext);
@@ -55,10 +56,12 @@ namespace ZalvoVia.Mvc.Host.Attributes
             if (actionDescriptor.IsDefined(allowsAnonymousType, true))
             {
                 AllowAnonymous = true;
+                filterContext.HttpContext.Items[AllowAnonymousItemKey] = true;
             }
             else
             {
                 AllowAnonymous = false;
+                filterContext.HttpContext.Items[AllowAnonymousItemKey] = false;
             }
 
             base.OnAuthorization(filterContext);
