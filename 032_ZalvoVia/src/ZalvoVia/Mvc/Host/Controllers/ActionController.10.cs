@@ -254,18 +254,15 @@ namespace ZalvoVia.Mvc.Host.Controllers
                      {
                          level++;
 
-                         // An existing node is found by folder name alone, searching the whole
-                         // flat list. When the name appears more than once, the first match is
-                         // used.
+                         // An existing node is found by folder name, searching the whole
+                         // flat list. Among matches, the one under the current parent is used.
                          if (nodes.Any(m => m.Name.Equals(folder, StringComparison.CurrentCultureIgnoreCase)))
                          {
-                             var item = nodes.Where(m => m.Name.Equals(folder, StringComparison.CurrentCultureIgnoreCase)).Select(o => o).ToArray()[0];
-                             // The existing node is reused only when the path has no parent yet (a
-                             // root segment), or when its parent name matches the one the code
-                             // expects. Otherwise a new node with the same name is created below.
-                             if (pre == null ||
-                                 (pre.Parent == null && item != null && item.Parent != null && item.Parent.Name.Equals(pre.Name, StringComparison.CurrentCultureIgnoreCase)) ||
-                                 (pre.Parent != null && item.Parent != null && item.Parent.Name.Equals(pre.Parent.Name, StringComparison.CurrentCultureIgnoreCase)))
+                             var item = nodes.Where(m => m.Name.Equals(folder, StringComparison.CurrentCultureIgnoreCase) && m.Parent == pre).Select(o => o).FirstOrDefault();
+                             // The existing node is reused only when its parent is the node
+                             // reached so far on this path (none for a root segment).
+                             // Otherwise a new node with the same name is created below.
+                             if (item != null && item.Parent == pre)
                              {
                                  pre = item;
 
