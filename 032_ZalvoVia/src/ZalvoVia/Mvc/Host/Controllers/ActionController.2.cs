@@ -55,9 +55,8 @@ namespace ZalvoVia.Mvc.Host.Controllers {
         entDescriptionActions.ActionHeaders = (entDescriptionActions.ActionHeaders ?? new ActionHeader[] { }).Where(action => names.Contains(action.Name)).ToArray();
       }
 
-      // If ActionHeaders is null and neither filter ran, FirstOrDefault throws; the filters
-      // replace null with an empty array first.
-      var defaultAction = entDescriptionActions.ActionHeaders.FirstOrDefault(t => t.IsDefaultGridAction);
+      // A null ActionHeaders is treated as an empty array here, as the filters also do.
+      var defaultAction = (entDescriptionActions.ActionHeaders ?? new ActionHeader[] { }).FirstOrDefault(t => t.IsDefaultGridAction);
       // No default grid action yields a null result rather than empty JSON.
       if (defaultAction == null) {
         return null;
