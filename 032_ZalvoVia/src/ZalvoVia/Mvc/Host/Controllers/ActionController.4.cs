@@ -53,7 +53,7 @@ namespace ZalvoVia.Mvc.Host.Controllers
 		//  - the selected elments the user has checked for this editor. We are assuming its an array of strings here.
 
 		[HttpPost, WebMethodParameterType(typeof(string), "editingContextId", SerializeAs.String), WebMethodParameterType(typeof(string), "path", SerializeAs.Primitive, true), WebMethodParameterType(typeof(string), "selectedElements", SerializeAs.Primitive, true)]
-		public ActionResult SubmitCheckListEditorValue(string editingContext, string[] path, string[] selectedElements)
+		public ActionResult SubmitCheckListEditorValue([Bind(Prefix = "editingContextId")] string editingContext, string[] path, string[] selectedElements)
 		{
 			DataPair dp = new DataPair();
 			dp.Name = "value";
