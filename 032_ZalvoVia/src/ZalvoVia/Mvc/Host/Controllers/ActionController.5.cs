@@ -74,7 +74,7 @@ namespace ZalvoVia.Mvc.Host.Controllers
         public ActionResult SetTextArrayValue(string editingContextId, string path, string stringArrayText)
         {
             path = HttpUtility.HtmlDecode(path);
-            string[] value = stringArrayText.Split('\n');
+            string[] value = stringArrayText == null ? null : stringArrayText.Split('\n');
             string[] path1 = path.Split(',');
             if (string.IsNullOrWhiteSpace(stringArrayText))
                 value = null;
