@@ -99,9 +99,9 @@ namespace ZalvoVia.Mvc.Host.Controllers
             // An empty value maps to DateTime.MinValue rather than being parsed. Any other text is
             // parsed with the server's current culture and throws if it isn't a date.
             DateTime dt = string.IsNullOrEmpty(value) ? DateTime.MinValue : DateTime.Parse(value);
-            // lastValue is always parsed, so it must hold a date string even though the result is
-            // not used afterwards.
-            DateTime ldt = DateTime.Parse(lastValue);
+            // A non-empty lastValue is parsed, so it must hold a date string even though the result
+            // is not used afterwards.
+            DateTime ldt = string.IsNullOrEmpty(lastValue) ? DateTime.MinValue : DateTime.Parse(lastValue);
             // Both flags compare lower-cased text with "true", so "True" and "TRUE" are accepted.
             // A null flag throws.
             var date = isDate.ToLower() == "true";
