@@ -218,7 +218,7 @@ namespace ZalvoVia.Mvc.Host.Controllers
             WebClient w = new WebClient();
 
             if(!imageUrl.StartsWith("http:") && !imageUrl.StartsWith("https:"))
-                imageUrl = string.Format("{0}://{1}{2}", Request.Url.Scheme, Request.Url.Host, imageUrl);
+                imageUrl = string.Format("{0}://{1}{2}", Request.Url.Scheme, Request.Url.Authority, imageUrl);
 
             var bytes = w.DownloadData(imageUrl);
 
