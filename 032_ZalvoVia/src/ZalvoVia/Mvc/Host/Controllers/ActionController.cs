@@ -274,14 +274,16 @@ namespace ZalvoVia.Mvc.Host.Controllers
         /// <param name="controllerContext"></param>
         public static bool IsViewAvailable(string viewName, ControllerContext controllerContext)
         {
+            lock (isViewAvailable)
+            {
             // Results are cached per view name for the life of the process, so a view added after
             // the first lookup for that name stays reported as missing until restart.
             if (isViewAvailable.ContainsKey(viewName))
                 return isViewAvailable[viewName];
 
             // The entry is added as false before the file system is searched, so a failed search
-            // leaves false cached. Add throws if another request added the same name between the
-            // check above and this line.
+            // leaves false cached. The lookup and the add run under one lock, so requests for the
+            // same name cannot both add it.
             isViewAvailable.Add(viewName, false);
             
             var searchDir = controllerContext.HttpContext.Server.MapPath($"~/Views/Action/");
@@ -307,6 +309,7 @@ namespace ZalvoVia.Mvc.Host.Controllers
             }
 
             return isViewAvailable[viewName];
+            }
         }
 
         #region Controller Actions for PropertyGrid
