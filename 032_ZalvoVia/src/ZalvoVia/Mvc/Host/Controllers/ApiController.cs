@@ -42,6 +42,7 @@ namespace ZalvoVia.Mvc.Host.Controllers
 
         private string GetScriptFile(string serviceName, string instanceName)
         {
+            serviceName = Path.GetFileName(serviceName);
             var result = Path.Combine(JsApiSerivceScriptFolder, instanceName, string.Format("{0}.js", serviceName));
             if (!Directory.Exists(JsApiSerivceScriptFolder))
             {
