@@ -166,8 +166,8 @@ namespace ZalvoVia.Mvc.Host.Controllers
         }
 
         /// <summary>
-        /// Returns null when the user lacks write permission or when any step throws, so the client
-        /// gets no data in either case.
+        /// Returns null when the user lacks write permission; when any step throws, the error is logged
+        /// and a server error status is returned instead.
         /// </summary>
         public ActionResult SaveFolderData(string folderId)
         {
@@ -194,8 +194,11 @@ namespace ZalvoVia.Mvc.Host.Controllers
                 data.Icon = null;
                 return new DecisionsJsonResult(data);
             }
-            catch (Exception) { }
-            return null;
+            catch (Exception ex)
+            {
+                log.Error(ex, "Failed to save folder data for folder " + folderId);
+                return new HttpStatusCodeResult(500);
+            }
         }
 
         /// <summary>
