@@ -47,18 +47,19 @@ namespace ZalvoVia.MVC.Host.Controllers {
         }
 
         /// <summary>
-        /// Clears the cached results only when the theme name changes; FontsInTheme and _theme are
+        /// Clears the cached results only when the theme name changes; _theme is
         /// kept across the change.
         /// </summary>
         public void Initlize(ThemeData themeData, string themeName) {
-            // This lock differs from ThemeLocker, so a reset here can run at the same time as a
+            // This lock is ThemeLocker, so a reset here cannot run at the same time as a
             // fragment load.
-            lock (IntLocker) {
+            lock (ThemeLocker) {
                 if (_themeName != themeName) {
                     _themeName = themeName;
                     LoadedFragments = null;
                     BrushesNotInTheme = null;
                     ColorsNotInTheme = null;
+                    FontsInTheme = null;
                 }
             }
         }
