@@ -445,10 +445,10 @@ namespace ZalvoVia.MVC.Host.Controllers
                         string resourceKey = alias.Value;
                         // Alias values naming a colour key ("C-...") are redirected to the brush
                         // key built for that colour ("S-..."), because a colour is not a brush.
-                        // Replace swaps every "C" in the key, not only the first one, so a key
-                        // such as "C-Cyan" becomes "S-Syan".
+                        // Only the leading "C" is swapped, so a key such as "C-Cyan" becomes
+                        // "S-Cyan".
                         if (resourceKey.StartsWith("C"))
-                            resourceKey = resourceKey.Replace("C", "S");
+                            resourceKey = "S" + resourceKey.Substring(1);
 
                         Pair existingResource = gradientResources.FirstOrDefault(p => ((XAttribute)p.First).Value.Equals(resourceKey));
                         if (existingResource != null)
@@ -488,9 +488,9 @@ namespace ZalvoVia.MVC.Host.Controllers
                     {
                         string key = brush.Color;
                         // Same "C" to "S" mapping as for fragment aliases: a colour key becomes
-                        // the brush key built from it, and every "C" in the string is replaced.
+                        // the brush key built from it, and only the leading "C" is replaced.
                         if (key.StartsWith("C"))
-                            key = key.Replace("C", "S");
+                            key = "S" + key.Substring(1);
 
                         existingResource = gradientResources.FirstOrDefault(p => ((XAttribute)p.First).Value.Equals(key));
                     }
@@ -810,7 +810,7 @@ namespace ZalvoVia.MVC.Host.Controllers
                             First = GetAttributeForKey(def.Name),
                             Second = GetElementForThemeDefault(def)
                         };
-                        imageResources.Add(resource);
+                        shapeResources.Add(resource);
                     }
                     else
                     {
@@ -870,9 +870,9 @@ namespace ZalvoVia.MVC.Host.Controllers
                 var brushElement = new XElement(RootNamespace + FragmentType.Brushes.ToString());
                 foreach (Pair resour in brushResources)
                 {
-                    // Definition copies of service defaults are appended to the images list, so
-                    // they are written under the Images element rather than under Defaults, and a
-                    // default only overrides when its key already came from a shapes fragment.
+                    // Definition copies of service defaults are appended to the shapes list, so
+                    // they are written under the Defaults element, and a default only overrides
+                    // when its key already came from a shapes fragment.
                     brushElement.Add(resour.Second);
                 }
                 root.Add(brushElement);
