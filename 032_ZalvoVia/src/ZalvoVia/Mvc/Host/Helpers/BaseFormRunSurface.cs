@@ -552,8 +552,8 @@ namespace ZalvoVia.Mvc.Host.Helpers
                         if (h is ValidationRuleHandler)
                         {
                             validationRuleHandlers.Add(ruleId, h as ValidationRuleHandler);
-                            handler = h;
                         }
+                        handler = h;
                     }
                     else
                         handler = validationRuleHandlers[ruleId];
@@ -622,7 +622,7 @@ namespace ZalvoVia.Mvc.Host.Helpers
                 {
                     issues.AddRange(componentIssues);
                 }
-                if (!issues.Any())
+                // Shown whether issues exist or not, so issues that are gone are cleared too.
                 {
                     List<ValidationIssue> fieldIssues = new List<ValidationIssue>();
 
@@ -651,7 +651,7 @@ namespace ZalvoVia.Mvc.Host.Helpers
             foreach (var provider in providers)
             {
                 var componentCustomValidations = GetComponentCutomValidations(provider as SilverFormComponentBase);
-                foreach (var path in provider.PossibleOutcomeNames)
+                foreach (var path in provider.PossibleOutcomeNames ?? new string[0])
                 {
                     ShowPathValidationIssues(path, componentCustomValidations);
                 }
@@ -1612,7 +1612,7 @@ namespace ZalvoVia.Mvc.Host.Helpers
                 {
                     foreach (var childValidation in baseFormRunSurface.FormIssues.CustomValidations)
                     {
-                        if (!newCustomValidations.Contains(childValidation))
+                        if (!newCustomValidations.ContainsKey(childValidation.Key))
                         {
                             newCustomValidations.Add(childValidation);
                         }
