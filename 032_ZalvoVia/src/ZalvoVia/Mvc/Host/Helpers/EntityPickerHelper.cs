@@ -38,6 +38,8 @@ namespace ZalvoVia.Mvc.Host.Helpers
 
         static FolderServiceClient folderService = ServiceHolder.FolderService;
 
+        static readonly object loaderLock = new object();
+
         public static EntityHeaderData[] FavoriteItems
         {
             get
@@ -107,13 +109,19 @@ namespace ZalvoVia.Mvc.Host.Helpers
 
         public static void Initialize(string currentfolderid, EntityTypeInfo[] types, string[] searchFilter, EntityPickerSettings settings)
         {
-            currentDisplayType = settings.FolderVisibility;
-            settings.CurrentFolderId = currentfolderid;
-            dataLoader = new EntityPickerDataLoader(types, searchFilter, settings);
+            lock (loaderLock)
+            {
+                currentDisplayType = settings.FolderVisibility;
+                settings.CurrentFolderId = currentfolderid;
+                dataLoader = new EntityPickerDataLoader(types, searchFilter, settings);
+            }
         }
         public static void SetFolderVisibility(PickerFolderVisibility folderVisibility)
         {
-            currentDisplayType = folderVisibility;
+            lock (loaderLock)
+            {
+                currentDisplayType = folderVisibility;
+            }
         }
         public static PickerFolder[] GetFolders(string folderId, string currentfolderid, EntityTypeInfo[] types, string[] searchFilter, EntityPickerSettings settings)
         {
@@ -121,6 +129,8 @@ namespace ZalvoVia.Mvc.Host.Helpers
             // and settings are overwritten with the toggle state kept by SetFolderVisibility, so
             // the visibility from the last Initialize or toggle wins over what the caller passed
             // in.
+            lock (loaderLock)
+            {
             NavigationHelper.CurrentFolderId = currentfolderid;
             bool isRoot = String.IsNullOrEmpty(folderId);
             settings.FolderVisibility = currentDisplayType;  //setup folder visibility based upon the toggle status in the EntityPicker
@@ -130,6 +140,7 @@ namespace ZalvoVia.Mvc.Host.Helpers
             // all requests.
             dataLoader = new EntityPickerDataLoader(types, searchFilter, settings);
             return LoadRootNodes(folderId, types, searchFilter, settings, isRoot).ToArray();
+            }
         }
 
         public static List<PickerFolder> LoadRootNodes(string folderId, EntityTypeInfo[] types, string[] searchFilter, EntityPickerSettings settings, bool isRoot)
