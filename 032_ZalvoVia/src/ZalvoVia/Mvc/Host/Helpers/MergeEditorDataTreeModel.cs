@@ -140,10 +140,10 @@ namespace ZalvoVia.Mvc.Host.Helpers
         {
             get
             {
-                // This reads the current path, which is normally empty at the root. Unlike the
-                // other calls, a null from LoadData here is not replaced with an empty array
+                // This reads the current path, which is normally empty at the root. As with the
+                // other calls, a null from LoadData here is replaced with an empty array
                 // before it reaches the List constructor.
-                var list = new List<string>(loader.LoadData(currentPath));
+                var list = new List<string>(loader.LoadData(currentPath) ?? new string[0]);
                 var dynamic = loader as IMergeDynamicDataLoader;
                 if (dynamic != null)
                 {
