@@ -220,6 +220,7 @@ namespace ZalvoVia.Mvc.Host.Helpers
                         renderedText = String.Format("<a class='ReportInlineUrlField'>{0}</a>", HttpUtility.HtmlEncode(text));
                     }
 
+                    return renderedText;
                 }
                 else
                 {
@@ -246,9 +247,8 @@ namespace ZalvoVia.Mvc.Host.Helpers
                 }
             }
 
-            // Reached for Unkown values, such as null, empty, or strings that Uri cannot parse,
-            // and for Default values that contain the separator. Either way the value is emitted
-            // as encoded text.
+            // Reached for Unkown values, such as null, empty, or strings that Uri cannot parse.
+            // The value is emitted as encoded text.
             return HttpUtility.HtmlEncode(platformURL);
         }
 
@@ -343,11 +343,11 @@ namespace ZalvoVia.Mvc.Host.Helpers
                     //DefaultURL
                     if(urlType == PlatformActionType.Unkown)
                     {
-                        // A "url|^|text" value is classed as OpenUrl even without the reportaction
-                        // scheme.
+                        // A "url|^|text" value without the reportaction scheme is classed as
+                        // Default, which handles the separator.
                         if (platformUrl.Contains(ReportViewerHelper.URL_TEXT_SEPARATOR))
                         {
-                            urlType = PlatformActionType.OpenUrl;
+                            urlType = PlatformActionType.Default;
                         }
                         else if (urlWrapper != null)
                         {
