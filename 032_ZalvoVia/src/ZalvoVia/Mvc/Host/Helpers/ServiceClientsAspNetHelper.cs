@@ -73,7 +73,7 @@ namespace ZalvoVia.Mvc.Host.Helpers
                 string clientSecurityProtocols = ServerConfigurationClient.GetServerConfiguration().WebClientSecurityOption;
                 if (clientSecurityProtocols == "Secure")
                 {
-                    System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Ssl3 | System.Net.SecurityProtocolType.Tls11 | System.Net.SecurityProtocolType.Tls12 | System.Net.SecurityProtocolType.Tls13;
+                    System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls11 | System.Net.SecurityProtocolType.Tls12 | System.Net.SecurityProtocolType.Tls13;
                 }
                 string fetcherServiceURLFormat;
                 BindingType bindingType;
