@@ -46,6 +46,8 @@ namespace ZalvoVia.Mvc.Host.Helpers
         {
             AbstractUserContext userContext = UserContextHolder.GetCurrent();
             // this could come back null for users on sessions that were started without a DecisionsIdentity
+            if (userContext == null)
+                return null;
             Dictionary<string, object> container = GetInstanceCache()[userContext.ClientEventSessionId];
             if (container == null)
             {
@@ -111,6 +113,8 @@ namespace ZalvoVia.Mvc.Host.Helpers
         // Clear the view data for every user currently logged into this instance
         public static void ClearFolderViewDataForAll(string folderId, string instanceName = null)
         {
+            if (string.IsNullOrEmpty(instanceName))
+                instanceName = ServiceClientsAspNetHelper.GetCurrentInstanceName();
             string[] instanceNames = Enum.GetNames(typeof(DisplayType));
             foreach (string displayType in instanceNames)
             {
