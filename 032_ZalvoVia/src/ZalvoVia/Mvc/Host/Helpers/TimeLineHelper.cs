@@ -7,7 +7,7 @@ namespace ZalvoVia.Mvc.Host.Helpers
 	{
         /// <summary>
         /// Reads the number after "Percent Complete Changed to ". It tries three characters, then
-        /// two, so "45%" gives 45. Returns 0 if the marker is missing or the parse fails.
+        /// two, then one, so "45%" gives 45. Returns 0 if the marker is missing or the parse fails.
         /// </summary>
         public static int GetPercentageValueFormString(string description)
         {
@@ -15,11 +15,12 @@ namespace ZalvoVia.Mvc.Host.Helpers
             if (description.Contains("Percent Complete Changed to "))
             {
                 var percentIndex = description.IndexOf("Percent Complete Changed to ", StringComparison.Ordinal);
-                // Substring throws when fewer than three characters follow the marker.
-                var substring = description.Substring(percentIndex + "Percent Complete Changed to ".Length, 3);
-                if (!int.TryParse(substring, out percentValue))
+                // Takes at most three characters after the marker.
+                var start = percentIndex + "Percent Complete Changed to ".Length;
+                var substring = description.Substring(start, Math.Min(3, description.Length - start));
+                if (!int.TryParse(substring, out percentValue) && !int.TryParse(substring.Substring(0, Math.Min(2, substring.Length)), out percentValue))
                 {
-                    int.TryParse(substring.Substring(0, 2), out percentValue);
+                    int.TryParse(substring.Substring(0, Math.Min(1, substring.Length)), out percentValue);
                 }
             }
 
