@@ -336,11 +336,11 @@ namespace ZalvoVia.Mvc.Host.Helpers
                 foreach (var accountId in cache.AllKeys)
                 {
                    
-                        // Passes a null instance name, so the instance key goes through
-                        // GetUserCache's current-context path instead of instanceKey. The loop
+                        // Passes instanceKey, so the removal works on the display-type cache
+                        // being looped. The loop
                         // variable is an account id and is used here as the account key.
-                        Remove(accountId, key,null);
-                        Remove(accountId, configurationID, null);
+                        Remove(accountId, key, instanceKey);
+                        Remove(accountId, configurationID, instanceKey);
                                 
                 }
             }
