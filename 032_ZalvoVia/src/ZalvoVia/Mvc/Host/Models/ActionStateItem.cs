@@ -157,9 +157,9 @@ namespace ZalvoVia.Mvc.Host.Models
                 }
                 else
                 {
-                    if (action.Ca != null && !processedActionIds.Any(s => s == action.Id))
+                    if (action.Ca != null)
                     {
-                        if (!actionButtons.Any(s => s.Name == action.Ca))
+                        if (!processedActionIds.Any(s => s == action.Id) && !actionButtons.Any(s => s.Name == action.Ca))
                         {
                             // Clones are taken so clearing Ca does not change the original
                             // actions. The group's ids are recorded so these actions stay out of
