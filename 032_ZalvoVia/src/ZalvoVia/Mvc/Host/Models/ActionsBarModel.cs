@@ -84,7 +84,7 @@ namespace ZalvoVia.Mvc.Host.Models {
                     // normal behaviour showing actions for this folder
                     var descriptionAndActions = ServiceHolder.FolderService.GetDescriptionAndActionsForAnyEntity(
                         ContextHolder.GetCurrentUserContext(),
-                        new[] { EntityActionType.Read, EntityActionType.Execute }, model.EntityTypeName,
+                        new[] { EntityActionType.Read, EntityActionType.Execute }, EntityTypeName,
                         ActionsForEntityId);
                     actionHeaders = descriptionAndActions.ActionHeaders;
                 }
