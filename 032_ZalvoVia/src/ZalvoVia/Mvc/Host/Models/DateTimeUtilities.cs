@@ -44,14 +44,14 @@ namespace ZalvoVia.Mvc.Host.Models
                     // Setting the Calendar throws InvalidOperationException when the
                     // DateTimeFormatInfo is read-only, as it is for cultures from
                     // CultureInfo.GetCultureInfo.
-                    DateTimeFormatInfo dateTimeFormat = cultureInfo.DateTimeFormat;
+                    DateTimeFormatInfo dateTimeFormat = (DateTimeFormatInfo)cultureInfo.DateTimeFormat.Clone();
                     dateTimeFormat.Calendar = calendar;
                     return dateTimeFormat;
                 }
             }
 
             // The fallback is the default Gregorian calendar, used when the culture offers none.
-            DateTimeFormatInfo newDateTimeFormat =  cultureInfo.DateTimeFormat;
+            DateTimeFormatInfo newDateTimeFormat = (DateTimeFormatInfo)cultureInfo.DateTimeFormat.Clone();
             newDateTimeFormat.Calendar = new GregorianCalendar();
             return newDateTimeFormat;
         }
