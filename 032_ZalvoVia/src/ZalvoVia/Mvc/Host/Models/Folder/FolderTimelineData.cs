@@ -330,9 +330,9 @@ namespace ZalvoVia.Mvc.Host.Models.Folder
                         if (entityHeader != null) {
                             model.CreatedBy = entityHeader.CreatedBy;
                             model.CreatedOnDate = entityHeader.CreatedOnDate;
-                            // Unknown types fall back to a plain description that is neither
-                            // cleaned nor encoded. The name is used when no description exists.
-                            model.Description = entityHeader.EntityDescription ?? entityHeader.EntityName;
+                            // Unknown types fall back to the cleaned description body. The
+                            // encoded name is used when no description exists.
+                            model.Description = entityHeader.EntityDescription != null ? TorveNor.StringUtils.GetBodyInnerHtml(TorveNor.StringUtils.CleanupHtml(entityHeader.EntityDescription)) : HttpUtility.HtmlEncode(entityHeader.EntityName);
                             model.EntityId = entityHeader.Id;
                             model.Title = entityHeader.EntityName;
                         }
