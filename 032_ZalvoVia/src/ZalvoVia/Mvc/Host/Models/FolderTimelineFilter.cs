@@ -113,7 +113,7 @@ namespace ZalvoVia.Mvc.Host.Models
             public bool Found(object data, string text)
             {
                 FileReferenceEntity fileEntity = data as FileReferenceEntity;
-                return fileEntity != null && (fileEntity.FileReference != null ? fileEntity.FileReference.FileName : fileEntity.EntityName).IndexOf(text, StringComparison.InvariantCultureIgnoreCase) >= 0;
+                return fileEntity != null && (fileEntity.FileReference != null ? fileEntity.FileReference.FileName : fileEntity.EntityName)?.IndexOf(text, StringComparison.InvariantCultureIgnoreCase) >= 0;
             }
         }
         class CommentSearchProvider : ISearchProvider
