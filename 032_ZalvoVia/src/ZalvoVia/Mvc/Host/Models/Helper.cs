@@ -69,7 +69,7 @@ namespace ZalvoVia.Mvc.Host.Models
         /// <param name="input">input to be validated.</param>
 		public static bool ValidateEmailAddress(string input)
 		{
-			Regex r = new Regex(@"^[\w-\.]+@([\w-]+\.)+[\w-]{2,4}$");
+			Regex r = new Regex(@"^[\w-\.]+@([\w-]+\.)+[\w-]{2,}$");
 			// Passing null to IsMatch throws ArgumentNullException, so callers must pass a string.
 			return r.IsMatch(input);
 		}
@@ -110,7 +110,7 @@ namespace ZalvoVia.Mvc.Host.Models
 			// The decrypted text is expected to be "user|password". A text with no '|' makes
 			// split[1] throw IndexOutOfRangeException.
 			string decrypted = helper.DefaultDecryptString(data, SymetricalCryptographyTypes.Aes256);
-			string[] split = decrypted.Split('|');
+			string[] split = decrypted.Split(new[] { '|' }, 2);
 			// Surrounding whitespace is trimmed from both parts, so any leading or trailing spaces
 			// in a password are lost.
 			string username = split[0].Trim();
