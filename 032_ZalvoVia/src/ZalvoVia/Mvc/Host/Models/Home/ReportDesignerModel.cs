@@ -111,8 +111,8 @@ namespace ZalvoVia.Mvc.Host.Models.Home
                 }
             }
             ViewsInfo = viewsInfo.ToArray();
-            // Unlike the lines above, this throws when DesignerData is null.
-            ErrorMessage = DesignerData.ErrorMessage;
+            // Like the lines above, this tolerates null DesignerData.
+            ErrorMessage = DesignerData?.ErrorMessage;
         }
 
         /// <summary>
