@@ -158,6 +158,7 @@ namespace ZalvoVia.Mvc.Host.Models.PropertyGrid
             
         {
             this.UserDefinedTypeFolders = userDefinedTypeFoldersInfo; 
+            ShortTypeName = GetType().Name;
         }
 
         public Dictionary<string,string> UserDefinedTypeFolders { get; set; } 
