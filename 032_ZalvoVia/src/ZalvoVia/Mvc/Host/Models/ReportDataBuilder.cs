@@ -70,10 +70,10 @@ namespace ZalvoVia.Mvc.Host.Models
                             row.Data = currentGroup
                                 .Union(currentRowData)
                                 .ToArray();
-                            // The closed row takes the RowId and SelectionParameters of the item
-                            // that starts the next group, not of the items it holds.
-                            row.RowId = reportText[i].RowId;
-                            row.SelectionParameters = reportText[i].SelectionParameters;
+                            // The closed row takes the RowId and SelectionParameters of its last
+                            // item, the one just before the item that starts the next group.
+                            row.RowId = reportText[i - 1].RowId;
+                            row.SelectionParameters = reportText[i - 1].SelectionParameters;
                             rows.Add(row);
                             currentRowData = new List<DataPair>();
                         }
