@@ -223,7 +223,7 @@ namespace ZalvoVia.Mvc.Host.Models
 
             // With no ModelType value the declared type is built as normal; for the base class
             // that means its no-op update.
-            if (typeValue.RawValue == null)
+            if (typeValue == null || typeValue.RawValue == null)
                 return base.CreateModel(controllerContext, bindingContext, modelType);
 
             // The candidate must be a concrete type in this assembly that derives from the base
