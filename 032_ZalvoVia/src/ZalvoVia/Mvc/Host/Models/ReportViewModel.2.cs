@@ -175,11 +175,10 @@ namespace ZalvoVia.Mvc.Host.Models
                 {
                     foreach (string group in model.ReportContextInfo.ReportViewContext.Configuration.Groups)
                     {
-                        // Group names are matched by prefix against column ids, so the first
-                        // column whose id starts with the group name wins. A group "Name" can
-                        // therefore pick "NameFull_SPLITTER_0" if that column comes first, and a
-                        // group with no match is skipped silently.
-                        dynamic columnToGroup = columns.FirstOrDefault(s => ((s.columnId.StartsWith(group))));
+                        // Group names are matched against column ids either whole or as the field
+                        // part before "_SPLITTER_", so the first column for that exact field wins.
+                        // A group with no match is skipped silently.
+                        dynamic columnToGroup = columns.FirstOrDefault(s => ((s.columnId == group) || (s.columnId.StartsWith(group + "_SPLITTER_"))));
 
                         if(columnToGroup != null) {
                             grouping.Add(columnToGroup.columnId);
