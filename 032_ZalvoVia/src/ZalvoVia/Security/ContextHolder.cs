@@ -113,7 +113,7 @@ namespace ZalvoVia.Security
 
 
 				// pick up the client event session id sent by the client
-				string headerVal = HttpContext.Current.Request.Headers["JS-Client-Event-Session-Id"];
+				string headerVal = HttpContext.Current != null ? HttpContext.Current.Request.Headers["JS-Client-Event-Session-Id"] : null;
 				if (!string.IsNullOrWhiteSpace(headerVal))
 				{
 					context.ClientEventSessionId = headerVal;
@@ -164,14 +164,14 @@ namespace ZalvoVia.Security
 				}
 
 				// first check if we have forcestudio as a request header
-				string forceStudioHeader = HttpContext.Current.Request.Headers["Force-Studio"];
+				string forceStudioHeader = HttpContext.Current != null ? HttpContext.Current.Request.Headers["Force-Studio"] : null;
 				// A Force-Studio header takes precedence over query string and session, and is not
 				// stored. Convert.ToBoolean throws on a value other than true or false.
 				if (!string.IsNullOrWhiteSpace(forceStudioHeader))
 				{
 					context.StudioPortal = Convert.ToBoolean(forceStudioHeader);
 				}
-				else {
+				else if (HttpContext.Current != null) {
 					if (HttpContext.Current.Session != null)
 					{
 						// lets figure out if we want to force the studio portal or not.
