@@ -73,9 +73,9 @@ namespace Decisions.Okta
             // treat a nonexistent role as "not default".
             if (type == null)
                 throw new EntityNotFoundException("No role exists with name '" + RoleName + "'");
-            // AssignedAccounts is not null-checked here, unlike in
+            // A null AssignedAccounts list is treated as empty, as in
             // AddAccountAsDefaultAccountForRole.
-            return type.AssignedAccounts.Contains(Account);
+            return type.AssignedAccounts != null && type.AssignedAccounts.Contains(Account);
         }
 
         public static void AddAccountAsDefaultAccountForRole(String RoleName, Account Account)
