@@ -783,13 +783,15 @@ namespace Decisions.Okta
             }
             else
             {
-                // Put back the SAML state captured when Okta was enabled. If Okta has never been
-                // the primary provider, these fields still hold their defaults (false, null,
-                // false), and those are the values written.
-                SamlSettings.Enabled = samlSettingsPrevEnabled;
-                SamlSettings.PrimaryIdentityProviderName = samlSettingsPrevPrimary;
-                SamlSettings.LogSAML = samlSettingsPrevLog;
-                ModuleSettingsAccessor<SAMLSettings>.SaveSettings();
+                // Put back the SAML state captured when Okta was enabled. If Okta is not the
+                // primary provider, the SAML settings are left untouched.
+                if (SamlSettings.PrimaryIdentityProviderName == OKTA_PROVIDER_NAME)
+                {
+                    SamlSettings.Enabled = samlSettingsPrevEnabled;
+                    SamlSettings.PrimaryIdentityProviderName = samlSettingsPrevPrimary;
+                    SamlSettings.LogSAML = samlSettingsPrevLog;
+                    ModuleSettingsAccessor<SAMLSettings>.SaveSettings();
+                }
             }
         }
 
