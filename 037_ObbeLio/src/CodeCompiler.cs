@@ -56,7 +56,7 @@ namespace ObbeLio
 
         /// <summary>
         /// The previous output is deleted first, so a failed build never leaves an old library in
-        /// place. Any exception deletes the partial file and returns a result with no CompileError.
+        /// place. Any exception deletes the partial file and returns a result whose CompileError holds it.
         /// </summary>
         public static CompileResult CompileFromDirectory(CompileParameters compileParameters)
         {
@@ -116,12 +116,19 @@ namespace ObbeLio
                       }
                   }
             }
-            catch
+            catch (Exception ex)
             {
                     if (dllFile.Exists)
                     {
                         dllFile.Delete();
                     }
+                    Logger.Instance.Error(ex.Message);
+                    compileResult.CompileError = new CompileError
+                    {
+                        HasErrors = true,
+                        Errors = ex.ToString(),
+                        ErrorsWithoutWarnings = ex.Message
+                    };
             }
 
             return compileResult;
