@@ -42,11 +42,11 @@ namespace Decisions.AzureServiceBus
 
 
         /// <summary>
-        /// A new messaging factory is created on every send, so each call opens its own connection.
+        /// One messaging factory is shared across calls, so they reuse its connection.
         /// </summary>
         internal MessageSender GetClientForSending()
         {
-            MessagingFactory messageFactory = MessagingFactory.CreateFromConnectionString(GetConnectionString());
+            MessagingFactory messageFactory = GetMessagingFactory();
             if (messageFactory == null)
                 throw new Exception("Azure queue couldn't create factory");
             return messageFactory.CreateMessageSender(QueueDefinition.QueueName);
@@ -58,7 +58,7 @@ namespace Decisions.AzureServiceBus
         /// </summary>
         internal MessageReceiver GetClientForReceiving(ReceiveMode mode = ReceiveMode.PeekLock)
         {
-            MessagingFactory messageFactory = MessagingFactory.CreateFromConnectionString(GetConnectionString());
+            MessagingFactory messageFactory = GetMessagingFactory();
             if (messageFactory == null)
                 throw new Exception("Azure queue couldn't create factory");
             string path;
@@ -90,15 +90,22 @@ namespace Decisions.AzureServiceBus
             LOG.Info("Message Received from handler {0}", handlerId);
             ReceiveMode receiveMode = messageFetchType == MessageFetchType.PopMessage ? ReceiveMode.ReceiveAndDelete : ReceiveMode.PeekLock;
             MessageReceiver messageReceiver = GetClientForReceiving(receiveMode);
-            BrokeredMessage receivedMessage = messageReceiver.Receive(TimeSpan.FromSeconds(10));
-
-            if (receivedMessage != null)
+            try
             {
-                returnMessage = new MessageQueueMessage();
-                returnMessage.Id = receivedMessage.MessageId;
+                BrokeredMessage receivedMessage = messageReceiver.Receive(TimeSpan.FromSeconds(10));
 
-                returnMessage.Payload = receivedMessage.GetBody<byte[]>();
+                if (receivedMessage != null)
+                {
+                    returnMessage = new MessageQueueMessage();
+                    returnMessage.Id = receivedMessage.MessageId;
 
+                    returnMessage.Payload = receivedMessage.GetBody<byte[]>();
+
+                }
+            }
+            finally
+            {
+                messageReceiver.Close();
             }
             return returnMessage;
         }
@@ -149,7 +156,14 @@ namespace Decisions.AzureServiceBus
             MessageSender sender = GetClientForSending();
             BrokeredMessage brokeredMessage = new BrokeredMessage(message);
             brokeredMessage.MessageId = id;
-            sender.Send(brokeredMessage);
+            try
+            {
+                sender.Send(brokeredMessage);
+            }
+            finally
+            {
+                sender.Close();
+            }
         }
 
         /// <summary>
@@ -195,14 +209,18 @@ namespace Decisions.AzureServiceBus
             }
             // if registration doesn't exist do not start
 
-            isRunning = true;
+            lock (monitorLock)
+            {
+                isRunning = true;
+                monitorAlive = true;
+            }
 
             string monitorName = string.Format("__ASB-{0}", QueueDefinition.QueueName);
             string handlerQueueName = string.Format("__ASB-{0}-Handler", QueueDefinition.QueueName);
 
             DefaultThreadJob thread = new DefaultThreadJob(() =>
             {
-                while (isRunning)
+                while (KeepMonitoring())
                 {
                     LOG.Debug("Azure consumer looping and checking for available handlers for queue: {0}", QueueDefinition.QueueName);
                     
@@ -273,6 +291,37 @@ namespace Decisions.AzureServiceBus
 
         private bool isRunning = false;
 
+        private readonly object monitorLock = new object();
+        private bool monitorAlive = false;
+
+        private MessagingFactory messagingFactory;
+        private string factoryConnectionString;
+        private readonly object factoryLock = new object();
+
+        private MessagingFactory GetMessagingFactory()
+        {
+            lock (factoryLock)
+            {
+                string connectionString = GetConnectionString();
+                if (messagingFactory == null || connectionString != factoryConnectionString)
+                {
+                    messagingFactory = MessagingFactory.CreateFromConnectionString(connectionString);
+                    factoryConnectionString = connectionString;
+                }
+                return messagingFactory;
+            }
+        }
+
+        private bool KeepMonitoring()
+        {
+            lock (monitorLock)
+            {
+                if (!isRunning)
+                    monitorAlive = false;
+                return isRunning;
+            }
+        }
+
         /// <summary>
         /// Clears the flag so the monitor loop exits after its current wait, then asks each running
         /// job to stop.
@@ -320,7 +369,12 @@ namespace Decisions.AzureServiceBus
         /// </summary>
         internal void Restart()
         {
-            isRunning = true;
+            bool startMonitor;
+            lock (monitorLock)
+            {
+                isRunning = true;
+                startMonitor = !monitorAlive;
+            }
             ConcurrentBag<AzureSBThreadJob> cancelJobs = new ConcurrentBag<AzureSBThreadJob>();
 
             int counter = 0;
@@ -351,6 +405,9 @@ namespace Decisions.AzureServiceBus
                 if (cancelThread != null)
                     cancelThread.Shutdown();
             }
+
+            if (startMonitor)
+                Start();
         }
 
 
