@@ -73,12 +73,12 @@ namespace Decisions.AzureServiceBus
             isRunning = true;
             isProcessing = true;
 
-            // The client is always opened in PeekLock. In the batch branch the locks are completed
-            // straight after receiving, before any processing.
-            client = queueImpl.GetClientForReceiving(ReceiveMode.PeekLock);
-
             try
             {
+                // The client is always opened in PeekLock. In the batch branch the locks are completed
+                // straight after receiving, before any processing.
+                client = queueImpl.GetClientForReceiving(ReceiveMode.PeekLock);
+
                 // Loop, waiting for client.Receive();
                 LOG.Debug("Azure consumer looping and checking for available handlers for queue: {0}", 
                     queueImpl.QueueDefinition.QueueName);
@@ -227,7 +227,7 @@ namespace Decisions.AzureServiceBus
             {
                 try
                 {
-                    messageResult.Payload = message.GetBody<byte[]>();
+                    messageResult.Payload = message.Clone().GetBody<byte[]>();
                     if (messageResult.Payload != null)
                         messageResult.StringPayload = new UTF8Encoding().GetString(messageResult.Payload);
                 }
