@@ -20,7 +20,7 @@ namespace Decisions.AzureServiceBus
 
         internal MessageSender GetClientForSending(AzureMessageQueue queueDefinition)
         {
-            // A new sender is created for each run and is never closed here.
+            // A new sender is created for each run; Run closes it after sending.
             MessageSender senderClient =
                 new MessageSender(GetConnectionString(queueDefinition), queueDefinition.QueueName);
 
@@ -161,6 +161,8 @@ namespace Decisions.AzureServiceBus
             }
 
             MessageSender sender = GetClientForSending(queueDef);
+            try
+            {
             // The input is declared as a list, so it arrives as string[]; if it is missing, msgs
             // is null and the loop throws.
             string[] msgs = data.Data[INPUT_MSG_TEXTS] as string[];
@@ -179,6 +181,11 @@ namespace Decisions.AzureServiceBus
                 // Messages go out one at a time in input order; a failure stops the loop and
                 // leaves the earlier messages already sent.
                 sender.SendAsync(message).Wait();
+            }
+            }
+            finally
+            {
+                sender.CloseAsync().Wait();
             }
 
             return new ResultData("Done");
