@@ -14,7 +14,7 @@ namespace Decisions.AzureServiceBus
     /// </summary>
     [Writable()]
     [AutoRegisterStep("Create Azure Blob Container", "Integration", "Azure Storage")]
-    public class CreateAzureBlobContainerStep : IDataProducer, ISyncStep
+    public class CreateAzureBlobContainerStep : IDataConsumer, IDataProducer, ISyncStep
     {
         //paths
         private const string PATH_SUCCESS = "Success";
