@@ -53,7 +53,7 @@ namespace Decisions.AzureServices
             try
             {
                 Task<AuthenticationResult> authResult = authContext.AcquireTokenAsync(resource, clientCredential);
-                authResult.Wait();
+                authResult.GetAwaiter().GetResult();
 
                 return authResult.GetAwaiter().GetResult().AccessToken;
 
