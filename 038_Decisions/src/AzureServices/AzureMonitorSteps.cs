@@ -54,27 +54,34 @@ namespace Decisions.AzureServices
         internal static string PostData(string customerId, string LogName, string signature, string date, string json, string TimeStampField)
         {
             string url = "https://" + customerId + ".ods.opinsights.azure.com/api/logs?api-version=2016-04-01";
-            HttpClient client = new System.Net.Http.HttpClient();
-            client.DefaultRequestHeaders.Add("Accept", "application/json");
-            // Log-Type names the custom log table the records are written to.
-            client.DefaultRequestHeaders.Add("Log-Type", LogName); 
-            client.DefaultRequestHeaders.Add("Authorization", signature);
-            client.DefaultRequestHeaders.Add("x-ms-date", date);
-            // The header is sent even when TimeStampField is empty.
-            client.DefaultRequestHeaders.Add("time-generated-field", TimeStampField);
+            using (HttpClient client = new System.Net.Http.HttpClient())
+            {
+                client.DefaultRequestHeaders.Add("Accept", "application/json");
+                // Log-Type names the custom log table the records are written to.
+                client.DefaultRequestHeaders.Add("Log-Type", LogName); 
+                client.DefaultRequestHeaders.Add("Authorization", signature);
+                client.DefaultRequestHeaders.Add("x-ms-date", date);
+                // The header is sent even when TimeStampField is empty.
+                client.DefaultRequestHeaders.Add("time-generated-field", TimeStampField);
 
-            HttpContent httpContent = new StringContent(json, Encoding.UTF8);
-            httpContent.Headers.ContentType = new MediaTypeHeaderValue("application/json");
+                using (HttpContent httpContent = new StringContent(json, Encoding.UTF8))
+                {
+                    httpContent.Headers.ContentType = new MediaTypeHeaderValue("application/json");
 
-            Uri tmp = new Uri(url);
-            Task<HttpResponseMessage> response = client.PostAsync(tmp, httpContent);
-            // Blocking on Result waits for the response; the body is returned as text whatever the
-            // HTTP status.
-            HttpContent responseContent = response.Result.Content;
+                    Uri tmp = new Uri(url);
+                    Task<HttpResponseMessage> response = client.PostAsync(tmp, httpContent);
+                    // Blocking on Result waits for the response; the body is returned as text whatever the
+                    // HTTP status.
+                    using (HttpResponseMessage responseMessage = response.Result)
+                    {
+                        HttpContent responseContent = responseMessage.Content;
 
-            string result = responseContent.ReadAsStringAsync().Result;
+                        string result = responseContent.ReadAsStringAsync().Result;
 
-            return result;
+                        return result;
+                    }
+                }
+            }
         }
 
     }
