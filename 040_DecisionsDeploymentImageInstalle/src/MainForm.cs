@@ -66,7 +66,7 @@ namespace Decisions.DeploymentImageInstaller
 				backgroundWorker.ReportProgress(0, "Opening Deployment Image\r\n");
 
 				int currentCount = 0;
-				var instancePaths = Directory.GetDirectories(Path.Combine(workFolderPath)).ToList<string>();
+				var instancePaths = Directory.GetDirectories(Path.Combine(workFolderPath, "Instances")).ToList<string>();
 				
 				int totalCount = GetDirectoryCount(Path.Combine(workFolderPath, "Modules"));
 				backgroundWorker.ReportProgress(0, $"Total Count After Modules: {totalCount}\r\n");
@@ -78,7 +78,7 @@ namespace Decisions.DeploymentImageInstaller
 				foreach (var instancePath in instancePaths)
 				{
 					backgroundWorker.ReportProgress(0, $"Processing Instance Path: {instancePath}\r\n");
-					instances.Add(instancePath.Split(Path.PathSeparator).Last<string>());
+					instances.Add(instancePath.Split(Path.DirectorySeparatorChar).Last<string>());
 
 					totalCount += GetDirectoryCount(Path.Combine(instancePath, "CoreServicesDlls"));
 					backgroundWorker.ReportProgress(0, $"Total Count After CoreServicesDlls: {totalCount}\r\n");
@@ -100,14 +100,14 @@ namespace Decisions.DeploymentImageInstaller
 				}
 
 				backgroundWorker.ReportProgress(0, $"Shutting down DranoFen...");
+				// This is set before the services are stopped. From here on, a failure still
+				// brings the server back up through the finally block.
+				shouldStartZALVOVEXIfExceptionOccurs = true;
 				// Returns only the instances this call actually brought to Stopped. The normal
 				// path restarts just those, while the finally block restarts every instance found
 				// in the image.
 				List<string> instancesToStart = ShutdownZALVOVEXServices(instances);
 
-				// This is set only after the services are down. From here on, a failure still
-				// brings the server back up through the finally block.
-				shouldStartZALVOVEXIfExceptionOccurs = true;
 				backgroundWorker.ReportProgress(0, " done\r\n");
 
 				// get list of modules and update modulesToInstallOnStartup
@@ -183,6 +183,7 @@ namespace Decisions.DeploymentImageInstaller
 			else
 			{
 				Directory.Delete(dmiDir, true);
+				Directory.CreateDirectory(dmiDir);
 			}
 
 			currentCount += CopyFiles(currentInstance, "ImportedObjects", dmiDir, currentCount, totalCount);
