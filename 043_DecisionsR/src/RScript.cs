@@ -94,6 +94,7 @@ namespace Decisions.R
 				OnPropertyChanged("CustomRPath");
 			}
 		}
+		[WritableValue]
 		[ORMField(typeof(ORMXmlSerializedFieldConverter))]
 		string[] inputs;
 		[WritableValue]
