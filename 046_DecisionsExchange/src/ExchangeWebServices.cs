@@ -56,11 +56,11 @@ namespace Decisions.Exchange
             if (obj == null || !(obj is ExchangeServerDefinition))
                 return false;
             ExchangeServerDefinition serverDef2 = obj as ExchangeServerDefinition;
-            return ExchangeServerVersion.Equals(serverDef2.ExchangeServerVersion) &&
-                        ((UserName == null && serverDef2.UserName == null) || UserName.Equals(serverDef2.UserName)) &&
-                        ((Password == null && serverDef2.Password == null) || Password.Equals(serverDef2.Password)) &&
-                        ((OAuthTokenId == null && serverDef2.OAuthTokenId == null) || OAuthTokenId.Equals(serverDef2.OAuthTokenId)) &&
-                        ((ExchangeServerURL == null && serverDef2.ExchangeServerURL == null) || ExchangeServerURL.Equals(serverDef2.ExchangeServerURL));
+            return string.Equals(ExchangeServerVersion, serverDef2.ExchangeServerVersion) &&
+                        ((UserName == null && serverDef2.UserName == null) || string.Equals(UserName, serverDef2.UserName)) &&
+                        ((Password == null && serverDef2.Password == null) || string.Equals(Password, serverDef2.Password)) &&
+                        ((OAuthTokenId == null && serverDef2.OAuthTokenId == null) || string.Equals(OAuthTokenId, serverDef2.OAuthTokenId)) &&
+                        ((ExchangeServerURL == null && serverDef2.ExchangeServerURL == null) || string.Equals(ExchangeServerURL, serverDef2.ExchangeServerURL));
 
         }
 
