@@ -26,8 +26,12 @@ namespace Decisions.Exchange
             }
 
             // If there are errors in the certificate chain, look at each error to determthe cause.
-            if ((sslPolicyErrors & SslPolicyErrors.RemoteCertificateChainErrors) != 0)
+            if (sslPolicyErrors == SslPolicyErrors.RemoteCertificateChainErrors)
             {
+                if (chain == null || chain.ChainStatus == null)
+                {
+                    return false;
+                }
                 if (chain != null && chain.ChainStatus != null)
                 {
                     foreach (X509ChainStatus status in chain.ChainStatus)
