@@ -184,8 +184,8 @@ namespace Decisions.OpenId
                 }
             }
 
-			// With exactly one provider and no primary yet, that provider becomes primary.
-			if(primaryIdpId == null && IdentityProviders.Length == 1)
+			// With exactly one provider and no primary among the current providers, that provider becomes primary.
+			if(GetPrimaryIdentityProvider() == null && IdentityProviders.Length == 1)
 				primaryIdpId = IdentityProviders[0].Id;
 
 			// Passes false because the running save already stores these settings.
