@@ -81,9 +81,10 @@ namespace ZalvoVia.Security.Security
             if (String.IsNullOrWhiteSpace(username))
                 throw new ArgumentException("username");
             var uc = UserContext;
-            // The username is looked up as an email address; a null account makes the next line
-            // throw NullReferenceException.
+            // The username is looked up as an email address; a null account yields no roles.
             Account acc = _accountService.Value.GetByEmail(uc, username);
+            if (acc == null)
+                return new string[0];
             Group[] groups = _groupService.Value.GetGroupsForAccount(uc, acc.AccountID);
             if (groups != null && groups.Length > 0)
                 return groups.Select(g => g.EntityName).ToArray();
