@@ -18,8 +18,10 @@ namespace ObbeLio
             string pathDll = null;
             if (AssemblyPath.TryGetValue(file, out pathDll))
                 return Assembly.LoadFile(pathDll);
-            else
+            else if (string.Equals(typeof(RealTimeCompile.Test).Assembly.GetName().Name, file, StringComparison.OrdinalIgnoreCase))
                 return typeof(RealTimeCompile.Test).Assembly;
+            else
+                return null;
         }
     }
 }
