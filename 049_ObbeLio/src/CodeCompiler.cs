@@ -121,7 +121,7 @@ namespace ObbeLio
                     {
                         // The split looks for the lowercase word "warning" anywhere in the
                         // diagnostic text, so an error whose message contains that word lands in
-                        // ErrorsWithoutWarnings.
+                        // Errors only, not in ErrorsWithoutWarnings.
                         foreach (Diagnostic err in r.Diagnostics)
                         {
                             if (err.ToString().IndexOf("warning") == -1)
@@ -136,9 +136,10 @@ namespace ObbeLio
                         // CompileError is set only when emit fails. On success it stays null.
                         compileResult.CompileError = new CompileError
                         {
-                            Errors = result,
-                            ErrorsWithoutWarnings = error,
-                            Files = filelist
+                            Errors = result + error,
+                            ErrorsWithoutWarnings = result,
+                            Files = filelist,
+                            HasErrors = true
                         };
                     }
                 }
@@ -148,8 +149,15 @@ namespace ObbeLio
             catch (Exception e)
             {
                 // The exception is logged and not rethrown. The caller gets the result with
-                // whatever fields were set before the throw.
+                // whatever fields were set before the throw, and CompileError holds the exception.
                 logger.Error(e, "");
+                compileResult.CompileError = new CompileError
+                {
+                    Errors = e.ToString(),
+                    ErrorsWithoutWarnings = e.ToString(),
+                    Files = Array.Empty<string>(),
+                    HasErrors = true
+                };
             }
             timer.Stop();
             logger.Debug($"compiling time {timer.Elapsed}");
