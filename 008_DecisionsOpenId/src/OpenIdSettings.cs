@@ -233,10 +233,10 @@ namespace Decisions.OpenId
                 }
             }
 
-            // When exactly one provider exists and no primary is resolved, that provider becomes
-            // the primary. This is why validation only asks for a primary when there are two or
-            // more.
-            if (primaryIdpId == null && IdentityProviders.Length == 1)
+            // When exactly one provider exists and it is not the primary (none set, or the primary
+            // was removed), that provider becomes the primary. This is why validation only asks for
+            // a primary when there are two or more.
+            if (GetPrimaryIdentityProvider() == null && IdentityProviders.Length == 1)
                 primaryIdpId = IdentityProviders[0].Id;
 
             // This runs after the primary Id is resolved, because CheckForOldAccounts throws when

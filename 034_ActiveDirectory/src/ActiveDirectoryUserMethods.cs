@@ -28,7 +28,7 @@ namespace ActiveDirectory
                 de.CommitChanges();
                 de.Close();
             }
-            catch (DirectoryServicesCOMException) { } //dont freak out if users doesn't exist
+            catch (DirectoryServicesCOMException ex) when (ex.ErrorCode == unchecked((int)0x80072030)) { } //dont freak out if users doesn't exist
         }
 
         public void Disable(string userDn)
@@ -43,7 +43,7 @@ namespace ActiveDirectory
                 de.CommitChanges();
                 de.Close();
             }
-            catch (DirectoryServicesCOMException) { } //dont freak out if users doesn't exist
+            catch (DirectoryServicesCOMException ex) when (ex.ErrorCode == unchecked((int)0x80072030)) { } //dont freak out if users doesn't exist
 
         }
 

@@ -117,6 +117,7 @@ namespace Decisions.Python
             }
         }
 
+        [WritableValue]
         [ORMField(typeof(ORMXmlSerializedFieldConverter))]
         private string[] inputs;
         [PropertyClassification(new string[] { "Python" }, "Inputs", 5)]

@@ -205,10 +205,19 @@ namespace NorbeTix.UI.Controls
                 // Unhook the previous collection first so a replaced collection no longer drives
                 // this model.
                 if (gradientStops != null)
+                {
                     gradientStops.CollectionChanged -= OnGradientStopsCollectionChanged;
+                    foreach (var item in gradientStops)
+                        item.PropertyChanged -= OnSilverGradientModelPropertyChanged;
+                }
                 gradientStops = value;
                 if (gradientStops != null)
+                {
                     gradientStops.CollectionChanged += OnGradientStopsCollectionChanged;
+                    foreach (var item in gradientStops)
+                        item.PropertyChanged += OnSilverGradientModelPropertyChanged;
+                    UpdateDesignerGradientsProperties();
+                }
                 // Replacing the whole collection is what the control observes; edits inside the
                 // collection do not raise GradientStops.
                 OnPropertyChanged("GradientStops");

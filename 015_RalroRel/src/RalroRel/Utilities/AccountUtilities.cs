@@ -94,7 +94,7 @@ namespace RalroRel.Utilities
                 throw new Exception("AuthId is invalid");
             }
             // The auth key is made by ElementRegistration.GetAuthKey: "user|password", DES, probabilistic.
-            string[] split = new EncryptionHelper(EncryptionScheme.Probabilistic).DefaultDecryptString(data, SymetricalCryptographyTypes.DES).Split('|');
+            string[] split = new EncryptionHelper(EncryptionScheme.Probabilistic).DefaultDecryptString(data, SymetricalCryptographyTypes.DES).Split(new[] { '|' }, 2);
 
             username = split[0].Trim();
             password = split[1].Trim();

@@ -8,9 +8,8 @@ namespace RalroRel.Utilities
     {
         /// <summary>
         /// Returns the culture's format info with a Gregorian calendar, preferring the culture's
-        /// own Gregorian variant from OptionalCalendars. Assigning Calendar changes the
-        /// DateTimeFormat of the passed culture itself, and a read-only culture throws
-        /// InvalidOperationException there.
+        /// own Gregorian variant from OptionalCalendars. The Calendar is set on a copy, so the
+        /// passed culture is left as it is, also when it is read-only.
         /// </summary>
         public static DateTimeFormatInfo GetCurrentDateFormat(CultureInfo cultureInfo)
         {
@@ -20,12 +19,12 @@ namespace RalroRel.Utilities
             {
                 if (cal is GregorianCalendar)
                 {
-                    DateTimeFormatInfo info = cultureInfo.DateTimeFormat;
+                    DateTimeFormatInfo info = (DateTimeFormatInfo)cultureInfo.DateTimeFormat.Clone();
                     info.Calendar = cal;
                     return info;
                 }
             }
-            DateTimeFormatInfo info2 = cultureInfo.DateTimeFormat;
+            DateTimeFormatInfo info2 = (DateTimeFormatInfo)cultureInfo.DateTimeFormat.Clone();
             info2.Calendar = new GregorianCalendar();
             return info2;
         }

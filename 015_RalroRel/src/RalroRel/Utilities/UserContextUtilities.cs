@@ -130,7 +130,7 @@ namespace RalroRel.Utilities
             // The decrypted text must contain at least one '|'. Otherwise userData[1] throws
             // IndexOutOfRangeException.
             // The auth key is made by ElementRegistration.GetAuthKey with DES.
-            var userData = encryptionHelper.DefaultDecryptString(userDataBytes, SymetricalCryptographyTypes.DES).Split('|');
+            var userData = encryptionHelper.DefaultDecryptString(userDataBytes, SymetricalCryptographyTypes.DES).Split(new[] { '|' }, 2);
 
             string user = userData[0].Trim();
             string pass = userData[1].Trim();

@@ -66,8 +66,7 @@ namespace RalroRel.ViewComponents
                     // supplied falls through to the dialog.
                     if ((hasFolderId ^ hasPageName && requiredInputs.Length == 1) || (hasFolderId && hasPageName && requiredInputs.Length == 2))
                     {
-                        // Both names are always sent, and GetValueOrDefault yields null for the
-                        // one that was not supplied.
+                        // Only the names whose key matched an input are sent.
                         TorveNor.ServiceLayer.Services.ContextData.DataPair[] inputs =
                         [
                             new()
@@ -82,7 +81,7 @@ namespace RalroRel.ViewComponents
                                 OutputValue = parameters.GetValueOrDefault("PageName"),
                             },
                         ];
-                        profileTrackingId = this.flowProfileService.ProfileFlowWithDataAndTrackingId(context, new FlowProfileParameters() { FlowId = flowId, InputData = inputs });
+                        profileTrackingId = this.flowProfileService.ProfileFlowWithDataAndTrackingId(context, new FlowProfileParameters() { FlowId = flowId, InputData = inputs.Where(p => p.Name == "FolderId" ? hasFolderId : hasPageName).ToArray() });
                         return this.View("~/Areas/HtmlPage/Views/Form/ShowProfilerResultView.cshtml", new FlowProfileRanModel() { FlowId = flowId, FlowTrackingId = profileTrackingId, InstanceId = instanceID});
                     }
                     else

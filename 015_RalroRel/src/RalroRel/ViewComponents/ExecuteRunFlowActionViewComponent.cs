@@ -154,7 +154,8 @@ namespace RalroRel.ViewComponents
 
                         ];
 
-                        return await this.StartFlowWithData(context, flowId, instanceID, inputs);
+                        // Only the pairs whose key matched an input are sent.
+                        return await this.StartFlowWithData(context, flowId, instanceID, inputs.Where(p => p.Name == PARAMETER_FOLDERID ? hasFolderId : hasPageName).ToArray());
                     }
                     else
                     {

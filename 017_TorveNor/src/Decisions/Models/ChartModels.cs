@@ -131,7 +131,7 @@ namespace Decisions.Models
                 return string.Empty;
 
             var baseColumnName = item.Intersection.Column.Name;
-            var itemRowName = item.Intersection.Row.Name;
+            var itemRowName = item.Intersection.Row?.Name ?? string.Empty;
 
             var sb = new StringBuilder("chart_unique_path");
             sb.AppendFormat("/{0}/{1}", baseColumnName, itemRowName);
@@ -149,22 +149,22 @@ namespace Decisions.Models
         /// <param name="intersection">The data intersection for the chart segment.</param>
         private void SetTitle(IntersectionData intersection)
         {
-            // Without an intersection the title is empty; with one, both Column and Row must be
-            // set or this throws.
+            // Without an intersection the title is empty; a missing column or row gives an empty
+            // part.
             if (intersection == null)
             {
                 this.Title = string.Empty;
                 return;
             }
 
-            var columnName = intersection.Column.Name;
+            var columnName = intersection.Column?.Name;
             // Prepends each ancestor name, so a column under "Year" under "All" reads "All > Year
             // > Q1".
-            for (var parent = intersection.Column.Parent; parent != null; parent = parent.Parent)
+            for (var parent = intersection.Column?.Parent; parent != null; parent = parent.Parent)
                 columnName = parent.Name + " > " + columnName;
 
-            var rowName = intersection.Row.Name;
-            for (var parent = intersection.Row.Parent; parent != null; parent = parent.Parent)
+            var rowName = intersection.Row?.Name;
+            for (var parent = intersection.Row?.Parent; parent != null; parent = parent.Parent)
                 rowName = parent.Name + " > " + rowName;
 
             // A blank column name drops the " x " part; for columns "Q1" and rows "East" the title

@@ -1371,7 +1371,7 @@ namespace Welnotec.Components
                 TorveNor.ServiceLayer.Services.ConfigurationStorage.ElementRegistration formRegistration = this.GetFormElementRegistration();
                 // "Form Data" is left out because the repeater itself supplies each row's item
                 // under that name.
-                IEnumerable<DataDescription> data = formRegistration.InputData?.Where(d => d.Name != "Form Data");
+                IEnumerable<DataDescription> data = formRegistration?.InputData?.Where(d => d.Name != "Form Data");
                 inputData.AddRange(data ?? new DataDescription[0]);
                 return inputData.ToArray();
             }

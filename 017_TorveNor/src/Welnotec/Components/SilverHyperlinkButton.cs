@@ -512,6 +512,9 @@ public class SilverHyperlinkButton : ContentButtonBase<object>, IActionableFormC
 
 	public override void Read(ReadStream stream)
 	{
+		// Syncing stays off while the base values load, so the stored text and outcome name
+		// do not overwrite each other.
+		base.syncTextAndPath = false;
 		base.Read(stream);
 		// Older saved data without "syncText" loads with syncing off, so text edits will not
 		// rename the outcome path.
@@ -533,9 +536,8 @@ public class SilverHyperlinkButton : ContentButtonBase<object>, IActionableFormC
 	public override void Save(WriteStream stream)
 	{
 		base.Save(stream);
-		// The field is written directly, while Read sets it through the base property. Both ends
-		// use the key "syncText".
-		stream.Add("syncText", syncTextAndPath);
+		// The base flag that Read sets is written back under the same key "syncText".
+		stream.Add("syncText", base.SyncTextAndPath);
 		stream.Add("Translate", Translate);
 	}
 

@@ -113,9 +113,10 @@ namespace NorbeTix.UI.Controls.Charting
         
         public void AddNewChartField()
         {
-            // grab the first one?
+            // grab the first one; nothing is added when every field is in use
             var firstAvailable = this.AvailableFields.FirstOrDefault();
-            this.items.Add(firstAvailable);
+            if (firstAvailable != null)
+                this.items.Add(firstAvailable);
         }
 
         /// <summary>

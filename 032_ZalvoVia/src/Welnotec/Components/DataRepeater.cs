@@ -505,7 +505,7 @@ namespace Welnotec.Components
                 TorveNor.ServiceLayer.Services.ConfigurationStorage.ElementRegistration formRegistration = this.GetFormElementRegistration();
                 // "Form Data" is left out because the repeater itself supplies each row's item
                 // under that name.
-                IEnumerable<DataDescription> data = formRegistration.InputData?.Where(d => d.Name != "Form Data");
+                IEnumerable<DataDescription> data = formRegistration?.InputData?.Where(d => d.Name != "Form Data");
                 inputData.AddRange(data ?? new DataDescription[0]);
                 return inputData.ToArray();
             }
@@ -707,7 +707,7 @@ namespace Welnotec.Components
                             object originalId = propertyInfo.GetValue(component);
                             Guid newId = Guid.NewGuid();
                             component.OriginalComponentId = originalId.ToString();
-                            propertyInfo.SetValue(component, newId);
+                            propertyInfo.SetValue(component, newId.ToString());
                             component.Surface = PageViewModel;
 
                             component.ControlValidationModel = new FormControlValidationModel(component);
@@ -869,10 +869,13 @@ namespace Welnotec.Components
                         if (data.ContainsKey(dataName))
                         {
                             // Each array grows by one element for each row, so building the
-                            // outputs is quadratic in the row count. The element type is taken
-                            // from the row item's runtime type, not from the value being stored.
+                            // outputs is quadratic in the row count. The element type is kept
+                            // from the existing array, or widened to object when the value does not fit.
                             Array groupedData = (Array)data[dataName];
-                            Array newData = Array.CreateInstance(kvp.Value.GetType(), groupedData.Length + 1);
+                            Type elementType = groupedData.GetType().GetElementType();
+                            if (kvpData.Value != null && !elementType.IsInstanceOfType(kvpData.Value))
+                                elementType = typeof(object);
+                            Array newData = Array.CreateInstance(elementType, groupedData.Length + 1);
                             groupedData.CopyTo(newData, 0);
                             newData.SetValue(kvpData.Value, newData.Length - 1);
 
@@ -880,7 +883,8 @@ namespace Welnotec.Components
                         }
                         else
                         {
-                            Array newData = Array.CreateInstance(kvp.Value.GetType(), 1);
+                            Type elementType = kvpData.Value == null || kvp.Value.GetType().IsInstanceOfType(kvpData.Value) ? kvp.Value.GetType() : typeof(object);
+                            Array newData = Array.CreateInstance(elementType, 1);
                             newData.SetValue(kvpData.Value, 0);
                             data.Add(dataName, newData);
                         }
@@ -916,9 +920,9 @@ namespace Welnotec.Components
             }
             if (rootComponents.Count > 0)
             {
-                // The array's element type comes from the first row's item, so every item has to
+                // The array's element type comes from the first non-null row item, so every item has to
                 // be assignable to that type.
-                var type = rootComponents.Values.ToArray()[0].GetType();
+                var type = rootComponents.Values.FirstOrDefault(v => v != null)?.GetType() ?? typeof(object);
                 var currList = Array.CreateInstance(type, rootComponents.Count);
                 Array.Copy(rootComponents.Values.ToArray(), currList, rootComponents.Count);
                 data.Add("ALL ITEMS LIST", currList);
@@ -969,6 +973,8 @@ namespace Welnotec.Components
                 }
                 if (this.rootComponents == null)
                     this.rootComponents = new Dictionary<IFormComponent, object>();
+                else
+                    this.rootComponents = new Dictionary<IFormComponent, object>(this.rootComponents);
                 this.rootComponents.Add(form, data);
                 this.AddChildFormSurface(form.ComponentId);
                 return new KeyValuePair<IFormComponent, object>(form, data);
@@ -1024,7 +1030,7 @@ namespace Welnotec.Components
                 object originalId = propertyInfo.GetValue(component);
                 Guid newId = Guid.NewGuid();
                 component.OriginalComponentId = originalId.ToString();
-                propertyInfo.SetValue(component, newId);
+                propertyInfo.SetValue(component, newId.ToString());
 
                 // save off an association between original id and new ids.
                 if (!this.GeneratedIds.ContainsKey(form.ComponentId))

@@ -683,10 +683,11 @@ namespace RalroRel.Areas.HtmlPage.Controllers
             }
 
             // A Save As that returns a context with both ids set switches the reload to the new
-            // report id; the folder id is not changed.
+            // report and to the folder the copy was saved in.
             if (viewContext != null && viewContext.ReportId != null && viewContext.FolderId != null)
             {
                 reportId = viewContext.ReportId;
+                folderId = viewContext.FolderId;
             }
 
             if (originalContext.Configuration != null)
@@ -1115,15 +1116,15 @@ namespace RalroRel.Areas.HtmlPage.Controllers
                 if (reportContextInfo != null)
                 viewContext = reportContextInfo.ReportViewContext;
 
-            commonModel.ReportViewerModel.FolderId = commonModel.ReportContextInfo.ReportViewContext.FolderId;
-            commonModel.ReportViewerModel.ReportId = commonModel.ReportContextInfo.ReportViewContext.ReportId;
-            commonModel.ReportViewerModel.ReportContextId = commonModel.ReportContextInfo.ReportViewContext.ContextId;
             // A null context here means none of the branches produced one. The message asks the
             // user to repeat the click.
             if (viewContext == null)
             {
                 throw new BusinessRuleException("Page was idle for long time, we re-created the data, please click the chart again.");
             }
+            commonModel.ReportViewerModel.FolderId = commonModel.ReportContextInfo.ReportViewContext.FolderId;
+            commonModel.ReportViewerModel.ReportId = commonModel.ReportContextInfo.ReportViewContext.ReportId;
+            commonModel.ReportViewerModel.ReportContextId = commonModel.ReportContextInfo.ReportViewContext.ContextId;
 
             // The whole drill model goes back as post data so the client can repeat the same drill
             // when paging.
@@ -1454,6 +1455,7 @@ namespace RalroRel.Areas.HtmlPage.Controllers
                 // Series names are joined with "|~|". Empty segments are dropped.
                 availableSeries = chartArrayModel.SeriesName.Split(new[] { "|~|" }, StringSplitOptions.RemoveEmptyEntries);
             }
+            if (chartSource == null) return new Dictionary<string, List<AggregatedDataItem>>();
             return chartSource.GetItems(availableSeries ?? new string[0], seriesName ?? new string[0]);
         }
 

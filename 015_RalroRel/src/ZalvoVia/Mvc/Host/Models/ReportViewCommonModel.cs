@@ -240,10 +240,9 @@ namespace ZalvoVia.Mvc.Host.Models
                     for (int i = 0; i < groups.Length; i++)
                     {
                         string group = groups[i];
-                        // Each entry is matched by prefix on a dynamic "name" member; the first
-                        // match wins, so a group name that is the prefix of several columns picks
-                        // the earliest.
-                        var col = columns.FirstOrDefault(s => s.name.StartsWith(group));
+                        // Each entry is matched on the field part before "_SPLITTER_" of a dynamic
+                        // "name" member, so the first column of that exact field wins.
+                        var col = columns.FirstOrDefault(s => s.name.StartsWith(group + "_SPLITTER_"));
                         if (col != null)
                         {
                             grouping.Add(col.name);

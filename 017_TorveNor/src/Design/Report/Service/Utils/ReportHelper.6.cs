@@ -690,7 +690,7 @@ namespace TorveNor.Design.Report.Service.Utils
                 {
                     if (platformUrl.Contains(URL_TEXT_SEPARATOR))
                     {
-                        actionType = PlatformUrlActionType.OpenUrl;
+                        actionType = PlatformUrlActionType.Default;
                     }
                     else if (testUri != null)
                     {
@@ -882,9 +882,8 @@ namespace TorveNor.Design.Report.Service.Utils
             if (actionType == PlatformUrlActionType.Default)
             {
                 string fullyFormedPlatformURl = string.Empty;
-                // This is reached only for Default addresses that contain the separator. The
-                // open-URL branch above already captured every address that holds the separator,
-                // so in practice this inner branch is not hit from GetPlatformActionType.
+                // Reached for addresses that contain the separator with an empty or unusable url
+                // part, which GetPlatformActionType classes as Default.
                 if (platformURL.IndexOf(URL_TEXT_SEPARATOR) > -1)
                 {
                     string separator = URL_TEXT_SEPARATOR;
@@ -901,6 +900,7 @@ namespace TorveNor.Design.Report.Service.Utils
                     {
                         fullyFormedPlatformURl = string.Format("<a class='ReportInlineUrlField'>{0}</a>", WebUtility.HtmlEncode(displayText));
                     }
+                    return fullyFormedPlatformURl;
                 }
                 else
                 {

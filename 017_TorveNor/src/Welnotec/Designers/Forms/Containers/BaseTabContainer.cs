@@ -106,7 +106,7 @@ namespace Welnotec.Designers.Forms.Containers
             get
             {
                 // Make sure there's a tab with this name, otherwise return the first one
-                string[] names = Pages.Select(p => p.Header).Where(h => !string.IsNullOrWhiteSpace(h)).ToArray();
+                string[] names = (Pages ?? Enumerable.Empty<T>()).Select(p => p.Header).Where(h => !string.IsNullOrWhiteSpace(h)).ToArray();
                 if (names.Contains(defaultTab))
                     return defaultTab;
 
@@ -252,7 +252,7 @@ namespace Welnotec.Designers.Forms.Containers
 
                 if (DefaultTabFromDataName)
                 {
-                    string[] names = Pages.Select(p => p.Header).Where(h => !string.IsNullOrWhiteSpace(h)).ToArray();
+                    string[] names = (Pages ?? Enumerable.Empty<T>()).Select(p => p.Header).Where(h => !string.IsNullOrWhiteSpace(h)).ToArray();
                     // If the input names a real tab, it becomes the default. If it names an
                     // unknown tab, the current default is kept. If the input is missing, empty or
                     // not a string, the default falls back to the first named tab.

@@ -48,7 +48,7 @@ namespace TorveNor.Design.Form.ComponentData
         TorveNor.Design.Properties.Attributes.ElementRegistrationPickerEditor(new[] { ElementType.Flow }, BehaviorTypeName = "TorveNor.Design.Flow.FormInputsFlowBehavior", Actions = PickerActions.EditElement)]
         public String InputFlowId
         {
-            // Reads null whenever no id is stored, matching NeedsInputFlow, which hides the
+            // Reads null whenever no form id is stored, matching NeedsInputFlow, which hides the
             // picker.
             get { return this.NeedsInputFlow ? this.inputFlowId : null; }
             set { this.ChangeProperty<String>(ref this.inputFlowId, value); }
@@ -97,15 +97,15 @@ namespace TorveNor.Design.Form.ComponentData
         [PropertyHidden()]
         public Boolean NeedsInputFlow
         {
-            // Based on the stored field, not the getter, so the getter's own null check does not
-            // feed back into this flag.
-            get { return !String.IsNullOrWhiteSpace(this.inputFlowId); }
+            // Based on the stored form id, which FormId's setter announces, so the picker shows
+            // once a form is chosen.
+            get { return !String.IsNullOrWhiteSpace(this.formid); }
         }
 
         [PropertyHidden()]
         public Boolean NeedsOutputFlow
         {
-            get { return !String.IsNullOrWhiteSpace(this.outputFlowId); }
+            get { return !String.IsNullOrWhiteSpace(this.formid); }
         }
         
        

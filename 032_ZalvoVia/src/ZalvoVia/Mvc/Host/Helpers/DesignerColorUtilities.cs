@@ -116,7 +116,7 @@ namespace ZalvoVia.Mvc.Host.Helpers
             if (color != null && color.StartsWith("rgb", StringComparison.OrdinalIgnoreCase))
                 return color;
             var rgbColor = System.Drawing.ColorTranslator.FromHtml(color);
-            return String.Format("rgba({0}, {1}, {2}, {3})", rgbColor.R, rgbColor.G, rgbColor.B, opacity);
+            return String.Format(System.Globalization.CultureInfo.InvariantCulture, "rgba({0}, {1}, {2}, {3})", rgbColor.R, rgbColor.G, rgbColor.B, opacity);
         }
 
         /// <summary>

@@ -311,7 +311,7 @@ namespace ZalvoVia.Mvc.Host.Models.Home
             }
             // The error text comes from the preview result, not from the context.
             ViewsInfo = tabs.ToArray();
-            ErrorMessage = DesignerData.ErrorMessage;
+            ErrorMessage = DesignerData?.ErrorMessage;
         }
 
         /// <summary>

@@ -43,6 +43,7 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
         {
             MinimumColumnWidth = MIN_COL_WIDTH;
             MinimumRowHeight = MIN_ROW_HEIGHT;
+            ColumnDesiredWidth = double.NaN;
             matrix = new MatrixInfo() { MatrixView = this };
         }
 
@@ -163,7 +164,7 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
             double itemWidth = 0;
             double itemHeight = 0;
             // These start at MaxValue so the first real item width sets the minimum. If every item
-            // size is NaN, StretchToFit assigns MaxValue to every cell.
+            // size is NaN, StretchToFit falls back to the largest item width found (0).
             double itemWidthCalculated = double.MaxValue;
             double itemHeightCalculated = double.MaxValue;
 
@@ -194,6 +195,8 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
                 }
                 cellInfo.Height = getSizeOfCell(cellInfo).Height;
             }
+            if (itemWidthCalculated == double.MaxValue)
+                itemWidthCalculated = itemWidth;
             // The second pass needs the min and max from all cells, so it cannot be merged into
             // the first loop.
             foreach (CellInfo cellInfo in matrix.Cells)
