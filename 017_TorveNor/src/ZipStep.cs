@@ -18,7 +18,7 @@ namespace TorveNor
     [ShapeImageAndColorProvider(null, "flow step images|file.svg")]
     [Writable]
     [AutoRegisterStep("Zip (Advanced)", new string[]{"File Management", "Compression"})]
-    public class ZipStep : ISyncStep, IDefaultInputMappingStep
+    public class ZipStep : ISyncStep, IDataConsumer, IDefaultInputMappingStep
     {
         // Input names are keys into StepStartData.Data and must match what mappings supply.
         public const string FILES_TO_ZIP_INPUT = "Files to Zip";
@@ -144,7 +144,7 @@ namespace TorveNor
     [ShapeImageAndColorProvider(null, "flow step images|file.svg")]
     [Writable]
     [AutoRegisterStep("Unzip (Advanced)", new string[] {"File Management", "Compression"})]
-    public class UnzipStep : ISyncStep, IDefaultInputMappingStep
+    public class UnzipStep : ISyncStep, IDataConsumer, IDefaultInputMappingStep
     {
         public const string ZIP_FILE_INPUT = "File to Unzip";
         public const string PASSWORD_INPUT = "Password";

@@ -10,7 +10,7 @@ namespace ActiveDirectory
 {
     [EmbeddedElement]
     [AutoRegisterStep("Set New Password", "Integration/Active Directory/Users")]
-    public class SetPasswordStep : ISyncStep
+    public class SetPasswordStep : ISyncStep, IDataConsumer
     {
         private static TorveNor.Log log = new TorveNor.Log("Active Directory");
 

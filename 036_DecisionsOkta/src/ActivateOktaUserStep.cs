@@ -15,7 +15,7 @@ namespace Decisions.Okta
     /// </summary>
     [Writable]
     [AutoRegisterStep("Activate User", "Integration", "Okta")]
-    public class ActivateOktaUserStep : ISyncStep, INotifyPropertyChanged
+    public class ActivateOktaUserStep : ISyncStep, IDataConsumer, INotifyPropertyChanged
     {
         private const string PATH_DONE = "Done";
         private const string USER_INPUT = "User";

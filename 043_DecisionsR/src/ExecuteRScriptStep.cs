@@ -21,7 +21,7 @@ namespace Decisions.R
 	/// copied from the RScript entity named by ScriptId.
 	/// </summary>
 	[Writable]
-	public class ExecuteRScriptStep : ISyncStep
+	public class ExecuteRScriptStep : ISyncStep, IDataConsumer
 	{
 		const string SCRIPT_ERROR_OUTPUT_NAME = "ScriptError";
 		const string SCRIPT_SUCCESS_OUTPUT_NAME = "ScriptOutput";

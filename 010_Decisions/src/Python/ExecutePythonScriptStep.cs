@@ -17,7 +17,7 @@ namespace Decisions.Python
   /// the script object is reloaded when ScriptId is set.
   /// </summary>
   [Writable]
-  public class ExecutePythonScriptStep : ISyncStep
+  public class ExecutePythonScriptStep : ISyncStep, IDataConsumer
   {
 
     private const string SCRIPT_ERROR_OUTPUT_NAME = "ScriptError";

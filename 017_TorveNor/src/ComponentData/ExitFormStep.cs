@@ -11,7 +11,7 @@ namespace TorveNor.ComponentData
     /// Ends the current form session along the outcome path given as input.
     /// </summary>
     [Writable]
-    public class ExitFormStep : BaseFlowAwareStep, ISyncStep
+    public class ExitFormStep : BaseFlowAwareStep, ISyncStep, IDataConsumer
     {
         public const string STEP_LABEL = "Exit Form";
         public const string STEP_ID = "exit_form";

@@ -20,7 +20,7 @@ namespace TorveNor.ComponentData
     /// mapping.
     /// </summary>
     [Writable]
-    public class GetFormControlValue : BaseFlowAwareStep, ISyncStep, IDefaultInputMappingStep
+    public class GetFormControlValue : BaseFlowAwareStep, ISyncStep, IDataConsumer, IDefaultInputMappingStep
     {
         private const string FORM_CONTROL_DATA = "Form Control";
         public const string STEP_LABEL = "Get Control Value";

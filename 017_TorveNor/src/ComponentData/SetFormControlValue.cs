@@ -18,7 +18,7 @@ namespace TorveNor.ComponentData
     /// each settable property of that control becomes an extra input.
     /// </summary>
     [Writable]
-    public class SetFormControlValue : BaseFlowAwareStep, ISyncStep, IDefaultInputMappingStep, IFlowAwareInputMappingChanged
+    public class SetFormControlValue : BaseFlowAwareStep, ISyncStep, IDataConsumer, IDefaultInputMappingStep, IFlowAwareInputMappingChanged
     {
         private const string FORM_CONTROL_DATA = "Form Control";
         public const string STEP_LABEL = "Set Control Value";

@@ -64,7 +64,7 @@ namespace Decisions.AzureServiceBus
     [AutoRegisterStep("Put String in Azure Queue", "Integration/Azure Service Bus")]
     [Writable]
     [ValidationRules]
-    public class PutStringInAzureQueue : BaseAzureCustomSteps, ISyncStep, IDefaultInputMappingStep
+    public class PutStringInAzureQueue : BaseAzureCustomSteps, ISyncStep, IDataConsumer, IDefaultInputMappingStep
     {
 
         [WritableValue]

@@ -33,7 +33,7 @@ namespace Decisions.FlowSets
     [Writable]
     [AutoRegisterStep("Run Flow/Rule Set", "Designer Entities", "Flows")]
 
-    public class RunFlowSetStep : BaseFlowAwareStep, IAsyncStep, IDefaultInputMappingStep, IValidationSource, IAsyncStepComplete, IStepWithDefaultShapeSettings
+    public class RunFlowSetStep : BaseFlowAwareStep, IAsyncStep, IDataConsumer, IDefaultInputMappingStep, IValidationSource, IAsyncStepComplete, IStepWithDefaultShapeSettings
     {
         #region property
         [WritableValue]

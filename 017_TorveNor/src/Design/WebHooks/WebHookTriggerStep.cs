@@ -18,7 +18,7 @@ namespace TorveNor.Design.WebHooks
     /// </summary>
     [Writable()]
     [ShapeImageAndColorProvider(null, "flow step images|asignment_created.svg")]
-    public class WebHookTriggerStep : ISyncStep
+    public class WebHookTriggerStep : ISyncStep, IDataConsumer
     {
         /// <summary>
         /// The only persisted state. It is the trigger folder id received as stepId in CreateStep.

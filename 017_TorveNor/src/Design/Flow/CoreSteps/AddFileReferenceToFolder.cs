@@ -19,7 +19,7 @@ namespace TorveNor.Design.Flow.CoreSteps
 	[ValidationRules]
 	[ShapeImageAndColorProvider(null, "flow step images|file.svg")]
 	[AutoRegisterStep("Add FileReferences To Folder", new string[] { "Process" })]
-	public class AddFileReferenceToFolder : ISyncStep 
+	public class AddFileReferenceToFolder : ISyncStep, IDataConsumer 
 	{
 		const string INPUT_COLLECTION = "FileReferences";
 		const string INPUT_ID = "FolderId";

@@ -19,7 +19,7 @@ namespace TorveNor.Design.Flow.CoreSteps
 	[ValidationRules]
 	[ShapeImageAndColorProvider(null, "flow step images|file.svg")]
 	[AutoRegisterStep("Add FileReferences To Process", new string[] { "Process" })]
-	public class AddFileReferenceToPersistentFolder : ISyncStep
+	public class AddFileReferenceToPersistentFolder : ISyncStep, IDataConsumer
 	{
 		const string INPUT_COLLECTION = "FileReferences";
 		const string OUTCOME_DONE = "Done";

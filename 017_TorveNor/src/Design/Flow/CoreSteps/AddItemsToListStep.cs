@@ -25,7 +25,7 @@ namespace TorveNor.Design.Flow.CoreSteps
     [CategoryClassification(101, "Data")]
     [Writable]
     [ValidationRules]
-    public class AddItemsToListStep : BaseFlowAwareStep, ISyncStep, IDataProducer, IFlowAwareInputMappingChanged
+    public class AddItemsToListStep : BaseFlowAwareStep, ISyncStep, IDataConsumer, IDataProducer, IFlowAwareInputMappingChanged
     {
         [PropertyClassification(100, "ListType", "Step Information")]
         [ReadonlyEditor]

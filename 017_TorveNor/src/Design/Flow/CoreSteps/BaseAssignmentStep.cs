@@ -21,7 +21,7 @@ using System.Linq;
 
 namespace TorveNor.Design.Flow.CoreSteps
 {
-    public abstract partial class BaseAssignmentStep : BaseFlowAwareStep, IAsyncStep, INotRuleStep
+    public abstract partial class BaseAssignmentStep : BaseFlowAwareStep, IAsyncStep, IDataConsumer, INotRuleStep
     {
         #region Assignment Folder Rights Fields
 

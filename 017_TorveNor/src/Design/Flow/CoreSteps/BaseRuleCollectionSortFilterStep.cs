@@ -28,7 +28,7 @@ namespace TorveNor.Design.Flow.CoreSteps
     /// </summary>
     [TorveNor.Design.Flow.StepImplementations.ShapeImageAndColorProvider(null, "flow step images|filter.svg")]
     [Writable]
-    public abstract class BaseRuleCollectionSortFilterStep : BaseFlowAwareStep, ISyncStep, IDataProducer, IAddedToFlow, IObjectEditorSource, IValidationSource, IFlowAwareInputMappingChanged, IPlatformEntity, ICascadeDeleteEntity, IExportable, ICloneEntitiesOnCopy
+    public abstract class BaseRuleCollectionSortFilterStep : BaseFlowAwareStep, ISyncStep, IDataConsumer, IDataProducer, IAddedToFlow, IObjectEditorSource, IValidationSource, IFlowAwareInputMappingChanged, IPlatformEntity, ICascadeDeleteEntity, IExportable, ICloneEntitiesOnCopy
     {
         protected const string OUTPUT_PATH = "Done";
         public const string INPUT_NAME = "Input Collection";

@@ -19,7 +19,7 @@ namespace TorveNor.Design.Flow.CoreSteps
     [AutoRegisterStep("Show Popup", "Message", typeof(string), false, new string[] { "Communication", "Notification" })]
     [Writable()]
     public sealed class DoPopupStep
-        : BaseFlowAwareStep, ISyncStep, IStepWithDefaultEditor, IStepWithDefaultHtmlEditor, IDefaultInputMappingStep, IDataConsumerMetadataProvider
+        : BaseFlowAwareStep, ISyncStep, IDataConsumer, IStepWithDefaultEditor, IStepWithDefaultHtmlEditor, IDefaultInputMappingStep, IDataConsumerMetadataProvider
     {
         [WritableValue]
         PopupLocation popupLocation;

@@ -16,7 +16,7 @@ namespace TorveNor.Design.Flow.CoreSteps
 {
 	[Writable]
 	[ValidationRules]
-	public sealed class ExportPageStep : BaseFlowAwareStep, ISyncStep, IDataProducer
+	public sealed class ExportPageStep : BaseFlowAwareStep, ISyncStep, IDataConsumer, IDataProducer
 	{
 		/// <summary>
 		/// Builds a new array on every read. "Done" is the only outcome, and its single "File"

@@ -24,7 +24,7 @@ namespace TorveNor.Design.Flow.CoreSteps
     /// </summary>
     [Writable]
     [ValidationRules]
-    public abstract class BaseFlowListStep : ISyncStep, INotifyPropertyChanged
+    public abstract class BaseFlowListStep : ISyncStep, IDataConsumer, INotifyPropertyChanged
     {
         protected BaseFlowListStep()
         {

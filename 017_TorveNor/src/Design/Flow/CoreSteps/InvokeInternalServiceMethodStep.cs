@@ -16,7 +16,7 @@ using TorveNor.Design.Flow.Service;
 namespace TorveNor.Design.Flow.CoreSteps
 {
     [Writable]
-	public class InvokeInternalServiceMethodStep : BaseFlowAwareStep, ISyncStep, IValidationSource, IAddedToFlow
+	public class InvokeInternalServiceMethodStep : BaseFlowAwareStep, ISyncStep, IDataConsumer, IValidationSource, IAddedToFlow
 	{
         [WritableValue]
         bool throwErrorIfNullIsNotExpected;

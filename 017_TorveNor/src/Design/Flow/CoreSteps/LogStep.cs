@@ -8,7 +8,7 @@ namespace TorveNor.Design.Flow.CoreSteps
     /// Step that writes its Message input to the flow step log.
     /// </summary>
     [AutoRegisterStep("Log Step", "Flow Management", "Debugging")]
-    public class LogStep : ISyncStep
+    public class LogStep : ISyncStep, IDataConsumer
     {
         public OutcomeScenarioData[] OutcomeScenarios
         {

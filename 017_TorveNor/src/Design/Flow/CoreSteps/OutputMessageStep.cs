@@ -10,7 +10,7 @@ namespace TorveNor.Design.Flow.CoreSteps
     /// </summary>
     [ShapeImageAndColorProvider(null, "flow step images|output_flow_message_2.svg")]
     [AutoRegisterStep("Output Flow Message", "Flow Management", "Debugging")]
-    public class OutputMessageStep : ISyncStep
+    public class OutputMessageStep : ISyncStep, IDataConsumer
     {
         public OutcomeScenarioData[] OutcomeScenarios
         {

@@ -15,7 +15,7 @@ namespace TorveNor.Design.Flow.CoreSteps
     [ShapeImageAndColorProvider(null, "flow step images|output_string.svg")]
     [AutoRegisterStep("Output String", "Flow Management", "Debugging")]
     [ValidationRules]
-    public class OutputStringStep : ISyncStep, IDefaultInputMappingStep
+    public class OutputStringStep : ISyncStep, IDataConsumer, IDefaultInputMappingStep
     {
         #region IDataConsumer Members
 

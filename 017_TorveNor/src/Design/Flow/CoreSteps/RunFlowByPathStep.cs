@@ -20,7 +20,7 @@ namespace TorveNor.Design.Flow.CoreSteps
     /// </summary>
     [Writable]
     [AutoRegisterStep("Run Flow By Path", "Designer Entities", "Flows", "Advanced")]
-    public sealed class RunFlowByPathStep : BaseFlowAwareStep, ISyncStep, IStepWithDefaultShapeSettings
+    public sealed class RunFlowByPathStep : BaseFlowAwareStep, ISyncStep, IDataConsumer, IStepWithDefaultShapeSettings
     {
         [WritableValue]
         private DataDescription[] customData;

@@ -27,7 +27,7 @@ namespace TorveNor.Design.Flow.CoreSteps {
     [CategoryInDialog("Email - Addressing", Collapsed = true, InDialog = false)]
     [CategoryInDialog("Settings - Contents", Collapsed = true, InDialog = false)]
     [CategoryInDialog("SMTP Settings", Collapsed = true, InDialog = false)]
-    public class SendEmailStep : BaseFlowAwareStep, ISyncStep, IDefaultInputMappingStep, IHandlesCreationInfo
+    public class SendEmailStep : BaseFlowAwareStep, ISyncStep, IDataConsumer, IDefaultInputMappingStep, IHandlesCreationInfo
     {
         private bool pickEmailTemplate = true;
 

@@ -30,7 +30,7 @@ namespace TorveNor.Design.Flow.RuleChaining
     [ValidationRules]
     [AutoRegisterStep("Run Rule Chain", new string[] { "Designer Entities", "Rules" })]
     [Writable]
-    public class RunRuleChain : ISyncStep, IExportable, IKeepStartData, IStepWithDefaultShapeSettings, System.ComponentModel.INotifyPropertyChanged, IValidationSource
+    public class RunRuleChain : ISyncStep, IDataConsumer, IExportable, IKeepStartData, IStepWithDefaultShapeSettings, System.ComponentModel.INotifyPropertyChanged, IValidationSource
     {
         // These three names are step inputs only while audit capture is on. StartRunningRule reads
         // the start data by these same keys.

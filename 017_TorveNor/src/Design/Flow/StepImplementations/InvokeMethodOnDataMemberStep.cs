@@ -12,7 +12,7 @@ using System.Reflection;
 namespace TorveNor.Design.Flow.StepImplementations {
 
     [Writable]
-    public class InvokeMethodOnDataMemberStep : BaseFlowAwareStep, ISyncStep {
+    public class InvokeMethodOnDataMemberStep : BaseFlowAwareStep, ISyncStep, IDataConsumer {
         [WritableValue]
         private string typeName;
         [WritableValue]

@@ -15,7 +15,7 @@ namespace TorveNor.ServiceLayer.Services.ExternalServiceReference
     /// target entity is chosen by key values supplied in the step input.
     /// </summary>
     [Writable]
-    public class CallODataBoundFunctionStep : BaseODataStep, ISyncStep, IValidationSource
+    public class CallODataBoundFunctionStep : BaseODataStep, ISyncStep, IDataConsumer, IValidationSource
     {
         [WritableValue]
         private bool isSingleton;

@@ -16,7 +16,7 @@ namespace TorveNor.ServiceLayer.Services.ExternalServiceReference
     /// involved, so the base is given a null set name.
     /// </summary>
     [Writable]
-    public class CallODataGlobalFunctionStep : BaseODataStep, ISyncStep, IValidationSource
+    public class CallODataGlobalFunctionStep : BaseODataStep, ISyncStep, IDataConsumer, IValidationSource
     {
         [WritableValue]
         private string functionName;

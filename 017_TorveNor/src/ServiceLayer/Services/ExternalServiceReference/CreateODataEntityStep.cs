@@ -17,7 +17,7 @@ namespace TorveNor.ServiceLayer.Services.ExternalServiceReference
     /// properties.
     /// </summary>
     [Writable]
-    public class CreateODataEntityStep : BaseODataStep, ISyncStep, IValidationSource
+    public class CreateODataEntityStep : BaseODataStep, ISyncStep, IDataConsumer, IValidationSource
     {
         [WritableValue]
         private bool selectiveCreate;

@@ -22,7 +22,7 @@ namespace TorveNor.ServiceLayer.Services.ExternalServiceReference
     /// property of its entity type.
     /// </summary>
     [Writable]
-    public class DeleteODataEntityStep : BaseODataStep, ISyncStep
+    public class DeleteODataEntityStep : BaseODataStep, ISyncStep, IDataConsumer
     {
         public DeleteODataEntityStep() { }
         public DeleteODataEntityStep(string serviceRefId, string entitySetName) : base(serviceRefId, entitySetName) { }

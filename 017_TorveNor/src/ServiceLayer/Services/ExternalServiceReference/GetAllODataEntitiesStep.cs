@@ -25,7 +25,7 @@ namespace TorveNor.ServiceLayer.Services.ExternalServiceReference
     /// either all at once or one page per run.
     /// </summary>
     [Writable]
-    public class GetAllODataEntitiesStep : BaseODataStep, ISyncStep
+    public class GetAllODataEntitiesStep : BaseODataStep, ISyncStep, IDataConsumer
     {
         private static Log log = new Log("OData Get All Step");
 

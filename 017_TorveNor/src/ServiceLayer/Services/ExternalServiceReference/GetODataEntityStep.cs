@@ -17,7 +17,7 @@ namespace TorveNor.ServiceLayer.Services.ExternalServiceReference {
     /// all switch on isSingleton.
     /// </summary>
     [Writable]
-    public class GetODataEntityStep : BaseODataStep, ISyncStep, IValidationSource {
+    public class GetODataEntityStep : BaseODataStep, ISyncStep, IDataConsumer, IValidationSource {
         [WritableValue]
         private bool includeRelatedEntities = false;
         [WritableValue]

@@ -16,7 +16,7 @@ using Microsoft.OData.ConnectedService;
 namespace TorveNor.ServiceLayer.Services.ExternalServiceReference
 {
 	[Writable]
-	public class UpdateODataEntityStep : BaseODataStep, ISyncStep, IValidationSource
+	public class UpdateODataEntityStep : BaseODataStep, ISyncStep, IDataConsumer, IValidationSource
 	{
 		[WritableValue]
 		private bool isSingleton;

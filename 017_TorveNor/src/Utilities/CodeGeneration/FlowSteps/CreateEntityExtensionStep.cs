@@ -11,7 +11,7 @@ using System.Linq;
 namespace TorveNor.Utilities.CodeGeneration.FlowSteps
 {
     [Writable]
-    public class CreateEntityExtensionStep: BaseDefinedDataStructureStep<EntityExtensionDataStructure>, ISyncStep
+    public class CreateEntityExtensionStep: BaseDefinedDataStructureStep<EntityExtensionDataStructure>, ISyncStep, IDataConsumer
     {
         public CreateEntityExtensionStep(string definitionId) : base( definitionId) { }
 

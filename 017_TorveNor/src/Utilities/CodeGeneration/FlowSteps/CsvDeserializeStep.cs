@@ -21,7 +21,7 @@ namespace TorveNor.Utilities.CodeGeneration.FlowSteps
     /// own values but can then be changed per step.
     /// </summary>
     [Writable]
-    public class CsvDeserializeStep : CsvStructureBaseStep, ISyncStep, IDataProducer
+    public class CsvDeserializeStep : CsvStructureBaseStep, ISyncStep, IDataConsumer, IDataProducer
     {
 
         #region Fields

@@ -15,7 +15,7 @@ using TorveNor.Design.Properties.Attributes;
 namespace TorveNor.Utilities.CodeGeneration.FlowSteps
 {
     [Writable]
-    public class DefinedDataAccessPatternStep<T> : BaseDefinedDataStructureStep<T>, ISyncStep
+    public class DefinedDataAccessPatternStep<T> : BaseDefinedDataStructureStep<T>, ISyncStep, IDataConsumer
         where T : DefinedDataStructure
     {
         [WritableValue]

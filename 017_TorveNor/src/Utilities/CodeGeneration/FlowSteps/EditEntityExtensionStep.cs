@@ -12,7 +12,7 @@ using System.Collections.Generic;
 namespace TorveNor.Utilities.CodeGeneration.FlowSteps
 {
     [Writable]
-    public class EditEntityExtensionStep: BaseDefinedDataStructureStep<EntityExtensionDataStructure>, ISyncStep
+    public class EditEntityExtensionStep: BaseDefinedDataStructureStep<EntityExtensionDataStructure>, ISyncStep, IDataConsumer
     {
         public EditEntityExtensionStep(string definitionId) : base( definitionId) { }
 

@@ -20,7 +20,7 @@ namespace TorveNor.Utilities.CodeGeneration.FlowSteps
     /// This is a step that takes in a data structure and id, and retrieves the current entity for it
     /// </summary>
     [Writable]
-    public class GetByIdEntityExtensionStep : BaseDefinedDataStructureStep<EntityExtensionDataStructure>, ISyncStep
+    public class GetByIdEntityExtensionStep : BaseDefinedDataStructureStep<EntityExtensionDataStructure>, ISyncStep, IDataConsumer
     {
         /// <summary>
         /// Output key under which the wrapped extension instance is returned; it must match the

@@ -24,7 +24,7 @@ namespace TorveNor.Design.Flow.CoreSteps
     [Writable]
     [ValidationRules]
     [AutoRegisterStep("ForEach Step", "Collection", typeof(object), true, "Flow Management")]
-    public class ForEachStep : BaseFlowAwareStep, ISyncStep, IDefaultInputMappingStep, IStepWithDefaultEditor, IStepWithDefaultHtmlEditor, IStepWithAnchorData, ICloneDataStep
+    public class ForEachStep : BaseFlowAwareStep, ISyncStep, IDataConsumer, IDefaultInputMappingStep, IStepWithDefaultEditor, IStepWithDefaultHtmlEditor, IStepWithAnchorData, ICloneDataStep
     {
         private const string OUTCOME_DONE = "Done";
         private const string OUTCOME_NEXT = "Next";

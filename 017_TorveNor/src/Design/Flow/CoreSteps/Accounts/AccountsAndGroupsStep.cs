@@ -14,7 +14,7 @@ namespace TorveNor.Design.Flow.CoreSteps.Accounts
 
     [Writable]
     [AutoRegisterStep("Get Accounts and Groups", "Integration", "Internal Services", "AccountService")]
-    internal class AccountsAndGroupsStep : Design.Flow.ISyncStep
+    internal class AccountsAndGroupsStep : Design.Flow.ISyncStep, IDataConsumer
     {
         /// <summary>
         /// This is the hidden property's value. Run decides bad id handling only from the

@@ -24,7 +24,7 @@ namespace TorveNor.Design.Flow.CoreSteps.CSV
     [ShapeImageAndColorProvider(null, "flow step images|type_xls.svg")]
     [ValidationRules]
     [Writable]
-	public class ImportFixedDynamicStep : BaseFlowAwareStep, ISyncStep
+	public class ImportFixedDynamicStep : BaseFlowAwareStep, ISyncStep, IDataConsumer
     {
         const string BAD_FORMAT_PATH = "Bad Format";
         const string PATH_EXTRA_COLUMNS = "Extra Columns Error";

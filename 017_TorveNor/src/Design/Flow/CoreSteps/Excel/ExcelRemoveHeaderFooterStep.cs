@@ -22,7 +22,7 @@ namespace TorveNor.Design.Flow.CoreSteps.Excel
     [ValidationRules]
     [ShapeImageAndColorProvider( null, "flow step images|type_xls.svg")]
     [AutoRegisterStep("Remove Headers/Footers From Excel Document", new string[] {"Data", "Excel & CSV"})]
-    public class ExcelRemoveHeaderFooterStep : BaseFlowAwareStep, ISyncStep
+    public class ExcelRemoveHeaderFooterStep : BaseFlowAwareStep, ISyncStep, IDataConsumer
     {
         private const string INPUT_DOC_FILE = "Input File";
         private const string INPUT_FILE_TYPE = "Input File Type";

@@ -11,7 +11,7 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
 	/// </summary>
 	[ShapeImageAndColorProvider(null, "flow step images|system.svg")]
 	[Writable]
-	public abstract class BaseWaitStep : BaseFlowAwareStep, IAsyncStep
+	public abstract class BaseWaitStep : BaseFlowAwareStep, IAsyncStep, IDataConsumer
 	{
 		[WritableValue]
 		TimeSpan timeBetweenChecks = new TimeSpan(0, 0, 5);

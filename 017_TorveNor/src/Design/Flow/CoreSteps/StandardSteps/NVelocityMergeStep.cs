@@ -18,7 +18,7 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
 	[AutoRegisterStep("Custom Merge [NVelocity]", "Data", "Text")]
 	[Writable]
 	[ShapeImageAndColorProvider(null, "flow step images|string.svg")]
-	public class NVelocityMergeStep : ISyncStep
+	public class NVelocityMergeStep : ISyncStep, IDataConsumer
 	{
 		/// <summary>
 		/// The folder, under the instance's base directory, that holds the template files of the

@@ -16,7 +16,7 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
 	[AutoRegisterStep("Custom Merge Raw [NVelocity]", "Data", "Text")]
 	[Writable]
 	[ShapeImageAndColorProvider(null, "flow step images|string.svg")]
-	public class NVelocityRawMergeStep : ISyncStep
+	public class NVelocityRawMergeStep : ISyncStep, IDataConsumer
 	{
 		private const string INPUT_TEMPLATE = "Template";
 		private const string INPUT_PARAMETERS = "Parameters";

@@ -14,7 +14,7 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
     [AutoRegisterStep("Regular Expression", "Data", "Text")]
     [ShapeImageAndColorProvider(null, "flow step images|string.svg")]
     [ValidationRules]
-    public class RegexStep : BaseFlowAwareStep, ISyncStep
+    public class RegexStep : BaseFlowAwareStep, ISyncStep, IDataConsumer
     {
         private const string _outcomeName = "Done";
         private const string _firstMatchResultName = "Regex Match Result";

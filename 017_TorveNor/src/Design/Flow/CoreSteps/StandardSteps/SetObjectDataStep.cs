@@ -14,7 +14,7 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
     [ValidationRules]
 	[CategoryClassification(-1000, "Advanced")]
     [CategoryInDialog(new string[] { "Advanced" }, Collapsed = true, InDialog = false)]
-    public class SetObjectDataStep : BaseFlowAwareStep, ISyncStep, IDefaultOutputMappingStep
+    public class SetObjectDataStep : BaseFlowAwareStep, ISyncStep, IDataConsumer, IDefaultOutputMappingStep
     {
         [PropertyClassification(new string[] { "Advanced" }, 0)]
         public bool AnyType

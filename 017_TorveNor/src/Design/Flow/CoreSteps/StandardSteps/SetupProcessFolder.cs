@@ -19,7 +19,7 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
     /// flow run and gets a unique run id made from the prefix.
     /// </summary>
     [Writable]
-    public class SetupProcessFolder : BaseFlowAwareStep, ISyncStep, IValidationSource
+    public class SetupProcessFolder : BaseFlowAwareStep, ISyncStep, IDataConsumer, IValidationSource
     {
         public const string INPUT_FOLDER_NAME = "Folder Name";
         public const string INPUT_FOLDER_DESCRIPTION = "Folder Description";

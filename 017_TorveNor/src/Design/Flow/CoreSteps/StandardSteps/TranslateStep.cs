@@ -20,7 +20,7 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
 	[AutoRegisterStep("Translate Text", "Data", "Text")]
 	[Writable]
 	[ShapeImageAndColorProvider(null,"flow step images|string.svg")]
-	public class TranslateStep : ISyncStep
+	public class TranslateStep : ISyncStep, IDataConsumer
 	{
 		[PropertyClassification(new string[] { "Settings" }, "Use Current Language", 0)]
 		public bool UseCurrentLanguage

@@ -47,7 +47,7 @@ public enum ImageSizePreference
 [AutoRegisterStep("Add Image To Word Doc", "Data", "MS Word")]
 [Writable]
 [ShapeImageAndColorProvider(null, "flow step images|type_doc.svg")]
-public class AddImageToWordDocStep : ISyncStep, System.ComponentModel.INotifyPropertyChanged, IDefaultInputMappingStep
+public class AddImageToWordDocStep : ISyncStep, IDataConsumer, System.ComponentModel.INotifyPropertyChanged, IDefaultInputMappingStep
 {
     private const string PATH_DONE = "Done";
         

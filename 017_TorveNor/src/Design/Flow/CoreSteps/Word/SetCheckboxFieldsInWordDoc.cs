@@ -25,7 +25,7 @@ namespace TorveNor.Design.Flow.CoreSteps.Word
     [ValidationRules]
     [ShapeImageAndColorProvider(null, "flow step images|type_doc.svg")]
     [AutoRegisterStep("Set Checkbox Fields in Word Document", "Data", "MS Word")]
-    public class SetCheckboxFieldsInWordDoc : BaseFlowAwareStep, ISyncStep
+    public class SetCheckboxFieldsInWordDoc : BaseFlowAwareStep, ISyncStep, IDataConsumer
     {
         private const string INPUT_DOC_FILE = "InputDocumentFile";
         private const string OUTPUT_DOC_FILE = "OutputDocumentFile";

@@ -22,7 +22,7 @@ namespace TorveNor.Design.Flow.CoreSteps.XML
 	[Writable]
 	[AutoRegisterStep("Apply XSLT Stylesheet", "Data", "XML")]
 	[ShapeImageAndColorProvider(null, "flow step images|type_xml.svg")]
-	public class ApplyXSLTStylesheetStep : ISyncStep, INotifyPropertyChanged
+	public class ApplyXSLTStylesheetStep : ISyncStep, IDataConsumer, INotifyPropertyChanged
 	{
 		[WritableValue]
 		bool takeFilesAsInput = false;

@@ -17,7 +17,7 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
     [ShapeImageAndColorProvider(null, "flow step images|string.svg")]
     [Writable]
     [MatrixRuleStep]
-    public class StringMatchStep : ISyncStep
+    public class StringMatchStep : ISyncStep, IDataConsumer
     {
         private string[] _possibleMatches;
 

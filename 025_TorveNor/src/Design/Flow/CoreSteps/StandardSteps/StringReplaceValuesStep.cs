@@ -16,7 +16,7 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
     [AutoRegisterStep("Replace Tokens In Text", "Data", "Text")]
     [ShapeImageAndColorProvider(null, "flow step images|string.svg")]
     [Writable]
-    public class StringReplaceValuesStep : ISyncStep
+    public class StringReplaceValuesStep : ISyncStep, IDataConsumer
     {
         [WritableValue]
         private string sourceString;
