@@ -8,7 +8,8 @@ namespace ObbeLio.Tests
 	{
 		/// <summary>
 		/// The compiler builds a folder of two C# files, one calling the other, into a library; with
-		/// a call to a missing member, the result holds the compiler's message and names the file.
+		/// a call to a missing member, the result holds the compiler's message and names the file; a
+		/// missing folder gives an error as well.
 		/// </summary>
 		[Fact]
 		public void CompilesAFolderAndReturnsTheCompileError()
@@ -29,6 +30,10 @@ namespace ObbeLio.Tests
 				Assert.True(failed.CompileError.HasErrors);
 				Assert.Contains("CS1061", failed.CompileError.ErrorsWithoutWarnings);
 				Assert.Contains(Path.Combine(dir, "Helper.cs"), failed.CompileError.Files);
+
+				// A folder that cannot be read is a failed build too, not a result without an error.
+				CompileResult missing = CodeCompiler.CompileFromDirectory(new CompileParameters(Path.Combine(dir, "missing"), Path.Combine(dir, "missing.dll"), false, references, "*.cs"));
+				Assert.True(missing.CompileError.HasErrors);
 			}
 			finally
 			{

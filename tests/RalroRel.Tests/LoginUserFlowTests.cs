@@ -74,6 +74,29 @@ namespace RalroRel.Tests
 			Assert.NotNull(RecordLoginStep.Seen);
 			Assert.Equal(RecordLoginStep.Seen.Value.Item1.AccountEmailAddress, RecordLoginStep.Seen.Value.Item2);
 		}
+
+		/// <summary>
+		/// An auth id carries the whole password, also one that holds the separator "|".
+		/// </summary>
+		[Fact]
+		public void AnAuthIdKeepsAPasswordHoldingTheSeparator()
+		{
+			Assert.Null(server.Failure);
+			Account account = new Account();
+			account.AccountID = Guid.NewGuid().ToString();
+			account.EmailAddress = account.AccountID + "@testmail.example";
+			account.EntityFolderID = "ACCOUNTS FOLDER";
+			account.AuthenticationType = UserAuthenticationType.Password;
+			using (UserContextHolder.Register(new SystemUserContext()))
+			{
+				AccountService.Instance.AddNewAccount(new SystemUserContext(), account, null, "pa|ss");
+			}
+			string authId = AccountService.Instance.GetAuthenticationId(new PasswordCredentialsUserContext { UserID = account.EmailAddress, Password = "pa|ss" });
+
+			PasswordCredentialsUserContext user = Assert.IsType<PasswordCredentialsUserContext>(new RalroRel.Utilities.AccountUtilities(null, null).GetUserContextFromAuthId(authId));
+			Assert.Equal(account.EmailAddress, user.UserID);
+			Assert.Equal("pa|ss", user.Password);
+		}
 	}
 
 	/// <summary>

@@ -9,12 +9,20 @@ using Decisions.AzureServiceBus;
 using Decisions.AzureServices;
 using Decisions.Exchange;
 using Decisions.Okta;
+using Decisions.SAML;
 using Microsoft.Exchange.WebServices.Data;
 using TorveNor;
+using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.Flow;
+using TorveNor.Design.Flow.Mapping;
+using TorveNor.Design.Flow.Mapping.InputImpl;
+using TorveNor.Design.Flow.Service.Execution;
+using TorveNor.Design.Flow.StepImplementations;
 using TorveNor.ServiceLayer;
+using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.Accounts.ActiveDirectory;
 using TorveNor.ServiceLayer.Utilities;
+using TorveNor.Utilities;
 using Xunit;
 
 namespace RalroRel.Tests
@@ -89,7 +97,13 @@ namespace RalroRel.Tests
 				OktaSettings settings = ModuleSettingsAccessor<OktaSettings>.GetSettings();
 				settings.OktaSubdomain = "http://127.0.0.1:8026";
 				settings.ApiToken = "i24-okta-token";
+				// Saved with single sign-on off, Okta leaves the SAML primary provider as it is.
+				SAMLSettings saml = ModuleSettingsAccessor<SAMLSettings>.GetSettings();
+				string primary = saml.PrimaryIdentityProviderName;
+				saml.PrimaryIdentityProviderName = "Corporate";
 				ModuleSettingsAccessor<OktaSettings>.SaveSettings();
+				Assert.Equal("Corporate", ModuleSettingsAccessor<SAMLSettings>.GetSettings().PrimaryIdentityProviderName);
+				saml.PrimaryIdentityProviderName = primary;
 			}
 			string tag = Guid.NewGuid().ToString("N").Substring(0, 8);
 			string login = "ann." + tag + "@example.test";
@@ -144,6 +158,24 @@ namespace RalroRel.Tests
 			ResultData again = Run(new CreateAzureBlobContainerStep(), ("Connection String", connection), ("Container Name", container));
 			Assert.Equal("Error", again.ResultPath);
 			Assert.Equal("The specified container already exists.", again["Error Message"]);
+
+			// In a flow the step takes the inputs its mappings give it, and the flow ends on Success.
+			Flow flow = new Flow("Azure container " + container) { Id = SequentialGuid.NewGuid().ToString() };
+			FlowStep start = flow.AddStep(new FlowStep(new StartStep()));
+			FlowStep create = flow.AddStep(new FlowStep(new CreateAzureBlobContainerStep()) { Name = "Create" });
+			create.AddInputMapping(new ConstantInputMapping { InputDataName = "Connection String", Value = connection });
+			create.AddInputMapping(new ConstantInputMapping { InputDataName = "Container Name", Value = container + "-flow" });
+			FlowStep end = flow.AddStep(new FlowStep(new EndStep("Done")));
+			flow.AddStepConnection(start, "done", 0, create, 0);
+			flow.AddStepConnection(create, "Success", 0, end, 0);
+			using (UserContextHolder.Register(new SystemUserContext()))
+			{
+				string elementId = ConfigurationStorageService.Instance.CreateFlowWithId(new SystemUserContext(), flow.Id, "COMPONENTS FOLDER", flow.Name);
+				ConfigurationStorageService.Instance.SaveWithConfigurationData(new SystemUserContext(), ConfigurationStorageService.GetInternal(new SystemUserContext(), elementId), ObjectGraphSerializer.Serialize(flow));
+				FlowExecutionStateInstruction instruction = FlowEngine.Start(FlowEngine.LoadFlowByID(flow.Id, false, true, false), new FlowStateData(), false, SequentialGuid.NewGuid().ToString()).GetInstructionForCurrentUser();
+				Assert.IsType<FlowCompletedInstruction>(instruction);
+			}
+			Assert.Contains(container + "-flow", (string[])Run(new GetContainersFromAzureStorageStep(), ("Connection String", connection))["Container List"]);
 		}
 
 		/// <summary>
