@@ -28,10 +28,6 @@ namespace Decisions.Exchange
             // If there are errors in the certificate chain, look at each error to determthe cause.
             if (sslPolicyErrors == SslPolicyErrors.RemoteCertificateChainErrors)
             {
-                if (chain == null || chain.ChainStatus == null)
-                {
-                    return false;
-                }
                 if (chain != null && chain.ChainStatus != null)
                 {
                     foreach (X509ChainStatus status in chain.ChainStatus)
@@ -52,6 +48,10 @@ namespace Decisions.Exchange
                             }
                         }
                     }
+                }
+                else
+                {
+                    return false;
                 }
 
                 // When processing reaches this line, the only errors in the certificate chain are 

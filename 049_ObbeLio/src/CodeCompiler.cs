@@ -133,7 +133,7 @@ namespace ObbeLio
                                 error += err.ToString() + "\n";
                             }
                         }
-                        // CompileError is set only when emit fails. On success it stays null.
+                        // A failed emit sets CompileError here; on success it stays null.
                         compileResult.CompileError = new CompileError
                         {
                             Errors = result + error,

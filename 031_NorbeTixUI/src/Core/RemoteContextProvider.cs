@@ -194,10 +194,7 @@ namespace NorbeTix.UI.Core
             if ((args != null) && (args.Error != null))
             {
                 Exception ex = args.Error;
-                if (SilverDispatcher.IsOnUIThread)
-                    SilverErrorPopup.ShowException("Error when saving data", "Your changes could not be applied due to an error", ex);
-                else
-                    SilverDispatcher.Send(() => SilverErrorPopup.ShowException("Error when saving data", "Your changes could not be applied due to an error", ex));
+                SilverDispatcher.Send(() => SilverErrorPopup.ShowException("Error when saving data", "Your changes could not be applied due to an error", ex));
             }
 
             ClientEventsHandler.GetNow();

@@ -594,7 +594,7 @@ namespace NorbeTix.UI.Themes
 		{
 			// Lookup goes against the editable Colors collection, so a color added or changed in
 			// the editor after construction is seen here. An unknown key resolves to an empty string.
-			ThemeColor themeColor = colors.Select( stc => stc.ThemeColor ).Where( tc => tc.Name == key ).FirstOrDefault();
+			SilverThemeColor themeColor = GetThemeColor( key );
             if ( themeColor != null ) return themeColor.Color;
 			return string.Empty;
 		}

@@ -42,7 +42,7 @@ namespace Decisions.AzureServiceBus
 
 
         /// <summary>
-        /// One messaging factory is shared across calls, so they reuse its connection.
+        /// One messaging factory is kept per connection string and shared across calls.
         /// </summary>
         internal MessageSender GetClientForSending()
         {

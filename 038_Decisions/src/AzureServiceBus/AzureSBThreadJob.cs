@@ -205,7 +205,7 @@ namespace Decisions.AzureServiceBus
 
         /// <summary>
         /// Tries the body as a string, then as byte[], then as a Stream. A body can be read only
-        /// once, so the string and stream attempts read from a clone. UTF-8 is used both ways: "é"
+        /// once, so each attempt reads from a clone. UTF-8 is used both ways: "é"
         /// becomes 2 bytes. An empty text leaves Payload null.
         /// </summary>
         private MessageQueueMessage CreateMessageResult(BrokeredMessage message)

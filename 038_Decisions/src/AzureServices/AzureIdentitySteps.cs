@@ -53,8 +53,6 @@ namespace Decisions.AzureServices
             try
             {
                 Task<AuthenticationResult> authResult = authContext.AcquireTokenAsync(resource, clientCredential);
-                authResult.GetAwaiter().GetResult();
-
                 return authResult.GetAwaiter().GetResult().AccessToken;
 
             }

@@ -639,10 +639,4 @@ public class SilverHyperlinkButton : ContentButtonBase<object>, IActionableFormC
 	}
 
 	string outcomePathName;
-
-	/// <summary>
-	/// Starts true for new links; Read sets it false when the stored form has no "syncText"
-	/// value.
-	/// </summary>
-	bool syncTextAndPath = true;
 }

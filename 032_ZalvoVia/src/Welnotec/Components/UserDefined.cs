@@ -256,7 +256,7 @@ namespace Welnotec.Components
                     Guid guid = Guid.NewGuid();
                     component.OriginalComponentId = id.ToString();
                     Type type = component.GetType();
-                    controlIdProperty.SetValue(component, controlIdProperty.PropertyType == typeof(string) ? (object)guid.ToString() : guid);
+                    controlIdProperty.SetValue(component, guid.ToString());
                     // GeneratedIds maps the new Guid string back to the original id; ConvertEvents
                     // uses it to rewrite event names. Add throws if the key already exists, which
                     // a fresh Guid avoids.

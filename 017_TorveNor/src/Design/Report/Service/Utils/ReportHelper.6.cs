@@ -891,7 +891,7 @@ namespace TorveNor.Design.Report.Service.Utils
                     string real_url = platformURL.Substring(0, separatorIdx);
                     string displayText = platformURL.Substring(separatorIdx + separator.Length);
 
-                    if (includeAction && IsLinkTargetAllowed(real_url))
+                    if (includeAction && !string.IsNullOrEmpty(real_url) && IsLinkTargetAllowed(real_url))
                     {
                         string onClickJS = string.Format("window.open('{0}', '_blank');", HttpUtility.JavaScriptStringEncode(real_url));
                         fullyFormedPlatformURl = string.Format("<a class='ReportInlineUrlField' onclick=\"{0}\">{1}</a>", WebUtility.HtmlEncode(onClickJS), WebUtility.HtmlEncode(displayText));

@@ -23,15 +23,12 @@ namespace Welnotec.Components.Page.Charts
         // Stream names
         private const string ChartPartStreamName = "ChartPartId";
 
-        // Values
-        private Guid chartPartId;
-
         [PropertyHidden]
         public Guid ChartID { get; set; }
 
         /// <summary>
         /// The base state is read first, then the chart id. An older stream without the key leaves
-        /// both ChartID and the backing field unchanged.
+        /// ChartID unchanged.
         /// </summary>
         void IWritable.Read(ReadStream stream)
         {
@@ -40,15 +37,13 @@ namespace Welnotec.Components.Page.Charts
             if (stream.ContainsValue(ChartPartStreamName))
             {
                 ChartID = stream.GetValue<Guid>(ChartPartStreamName);
-                chartPartId = ChartID;
             }
         }
 
         void IWritable.Save(WriteStream stream)
         {
             base.Save(stream);
-            // ChartID is saved, not the backing field. The field only follows ChartID after a Read,
-            // so saving ChartID also persists a ChartID set in code.
+            // ChartID is saved, so a ChartID set in code is persisted too.
             stream.Add(ChartPartStreamName, ChartID);
         }
 

@@ -102,8 +102,6 @@ namespace Welnotec.Designers.Forms.Containers
             } // end if-else
         } // end of method Save
 
-        private SilverContainerChildInfo child;
-
         /// <summary>Reads the state of the component</summary>
         /// <param name="stream">The stream of data</param>
         public override void Read(ReadStream stream)

@@ -199,9 +199,6 @@ namespace Welnotec.Designers.Forms.Containers
         /// than Children.
         /// </summary>
         IFormComponent[] IFormContainer.Children => this.Children.Select(x => x.Child).OfType<IFormComponent>().ToArray();
-
-        private SilverContainerChildInfo child1 = null;
-        private SilverContainerChildInfo child2 = null;
     } // end of class SilverSplitPanelBase
 
     public sealed class SilverSplitPanelChildInfo : SilverContainerChildInfo

@@ -11,7 +11,6 @@ namespace ZalvoVia.Mvc.Host.Attributes
     public class AuthorizeUserAccountAttribute : AuthorizeAttribute
     {
         private Log log = new Log("AuthorizeUserAccountAttribute");
-        protected bool AllowAnonymous = false;
         private const string AllowAnonymousItemKey = "AuthorizeUserAccountAttribute.AllowAnonymous";
 
         protected override bool AuthorizeCore(HttpContextBase httpContext)
@@ -55,12 +54,10 @@ namespace ZalvoVia.Mvc.Host.Attributes
             var allowsAnonymousType = typeof(AllowAnonymousAttribute);
             if (actionDescriptor.IsDefined(allowsAnonymousType, true))
             {
-                AllowAnonymous = true;
                 filterContext.HttpContext.Items[AllowAnonymousItemKey] = true;
             }
             else
             {
-                AllowAnonymous = false;
                 filterContext.HttpContext.Items[AllowAnonymousItemKey] = false;
             }
 

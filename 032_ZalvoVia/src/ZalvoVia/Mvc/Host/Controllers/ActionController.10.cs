@@ -262,7 +262,7 @@ namespace ZalvoVia.Mvc.Host.Controllers
                              // The existing node is reused only when its parent is the node
                              // reached so far on this path (none for a root segment).
                              // Otherwise a new node with the same name is created below.
-                             if (item != null && item.Parent == pre)
+                             if (item != null)
                              {
                                  pre = item;
 

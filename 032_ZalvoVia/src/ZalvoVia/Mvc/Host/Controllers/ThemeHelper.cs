@@ -23,7 +23,6 @@ namespace ZalvoVia.MVC.Host.Controllers {
 
         private Theme _theme;
         private static readonly object ThemeLocker = new object();
-        private static readonly object IntLocker = new object();
         public List<FragmentType> LoadedFragments { get; private set; }
         private string _themeName = "Default";
         public List<ThemeBrush> BrushesNotInTheme { get; private set; }

@@ -623,15 +623,13 @@ namespace ZalvoVia.Mvc.Host.Helpers
                     issues.AddRange(componentIssues);
                 }
                 // Shown whether issues exist or not, so issues that are gone are cleared too.
-                {
-                    List<ValidationIssue> fieldIssues = new List<ValidationIssue>();
+                List<ValidationIssue> fieldIssues = new List<ValidationIssue>();
 
-                    ValidationIssue[] customRuleIssues = GetComponentCutomValidations(component);
-                    fieldIssues.AddRange(issues);
-                    fieldIssues.AddRange(customRuleIssues);
+                ValidationIssue[] customRuleIssues = GetComponentCutomValidations(component);
+                fieldIssues.AddRange(issues);
+                fieldIssues.AddRange(customRuleIssues);
 
-                    DisplayComponentValidation(component, fieldIssues.ToArray());
-                }
+                DisplayComponentValidation(component, fieldIssues.ToArray());
             }
         }
 

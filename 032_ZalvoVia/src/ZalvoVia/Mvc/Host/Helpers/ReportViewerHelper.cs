@@ -343,16 +343,10 @@ namespace ZalvoVia.Mvc.Host.Helpers
                     //DefaultURL
                     if(urlType == PlatformActionType.Unkown)
                     {
-                        // A "url|^|text" value without the reportaction scheme is classed as
-                        // Default, which handles the separator.
-                        if (platformUrl.Contains(ReportViewerHelper.URL_TEXT_SEPARATOR))
-                        {
-                            urlType = PlatformActionType.Default;
-                        }
-                        else if (urlWrapper != null)
-                        {
-                            urlType = PlatformActionType.Default;
-                        }
+                        // Any other value that parsed as a Uri is classed as Default, a "url|^|text"
+                        // value without the reportaction scheme included; Default handles the
+                        // separator.
+                        urlType = PlatformActionType.Default;
                     }
                 }
               

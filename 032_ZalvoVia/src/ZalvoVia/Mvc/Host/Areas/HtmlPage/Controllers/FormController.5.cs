@@ -100,7 +100,7 @@ public partial class FormController : DecisionsController
                     yield return component;
                     if (component != null)
                     {
-                        foreach (SilverFormComponentBase child in ((component as IFormContainer)?.Children ?? new IFormComponent[0]).OfType<SilverFormComponentBase>())
+                        foreach (SilverFormComponentBase child in component.GetChildrenOneLevel<SilverFormComponentBase>())
                         {
                             components.Push(child);
                         }

@@ -254,8 +254,8 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Controllers
                                             });
             }
 
-            // This is null only when neither a cached context nor a loaded view exists, as happens
-            // after the cached data has expired.
+            // A loaded view exists by now (checked above), so this is null only when the cached
+            // context holds no view context, as happens after the cached data has expired.
             if (reportViewContext == null)
             {
                 throw new BusinessRuleException("Page was idle for long time, we re-created the data, please click the chart again.");

@@ -163,8 +163,9 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
 
             double itemWidth = 0;
             double itemHeight = 0;
-            // These start at MaxValue so the first real item width sets the minimum. If every item
-            // size is NaN, StretchToFit falls back to the largest item width found (0).
+            // These start at MaxValue so the first real item size sets the minimum. If every item
+            // width is NaN, StretchToFit falls back to the largest item width found (0); an
+            // all-NaN height has no fallback and stays MaxValue.
             double itemWidthCalculated = double.MaxValue;
             double itemHeightCalculated = double.MaxValue;
 
