@@ -64,15 +64,15 @@ namespace RalroRel.Tests
 			using (Npgsql.NpgsqlConnection connection = new Npgsql.NpgsqlConnection(builder.ConnectionString))
 			{
 				connection.Open();
-				new Npgsql.NpgsqlCommand("create table i27_log_" + suffix + " (name text, amount int); create function i27_add_" + suffix + "(p_name text, p_amount int) returns void language sql as $$ insert into i27_log_" + suffix + " values (p_name, p_amount) $$", connection).ExecuteNonQuery();
+				new Npgsql.NpgsqlCommand("create table test_log_" + suffix + " (name text, amount int); create function test_add_" + suffix + "(p_name text, p_amount int) returns void language sql as $$ insert into test_log_" + suffix + " values (p_name, p_amount) $$", connection).ExecuteNonQuery();
 			}
 
 			using (UserContextHolder.Register(new SystemUserContext()))
 			{
-				string databaseId = DatabaseDataService.Instance.CreateDatabaseData(new SystemUserContext(), DataBaseTypeEnum.POSTGRES, builder.ConnectionString, "i27 proc " + suffix, null, false, null);
-				AddProcedure editor = new AddProcedure(databaseId) { NameDefinition = "i27 add " + suffix };
-				Assert.Contains("public.i27_add_" + suffix, editor.ProcedureNames);
-				editor.ProcedureName = "public.i27_add_" + suffix;
+				string databaseId = DatabaseDataService.Instance.CreateDatabaseData(new SystemUserContext(), DataBaseTypeEnum.POSTGRES, builder.ConnectionString, "test proc " + suffix, null, false, null);
+				AddProcedure editor = new AddProcedure(databaseId) { NameDefinition = "test add " + suffix };
+				Assert.Contains("public.test_add_" + suffix, editor.ProcedureNames);
+				editor.ProcedureName = "public.test_add_" + suffix;
 				Assert.Equal(new[] { "p_name", "p_amount" }, editor.Parameters.Select(p => p.Name).ToArray());
 				editor.Store();
 
@@ -84,10 +84,11 @@ namespace RalroRel.Tests
 			using (Npgsql.NpgsqlConnection connection = new Npgsql.NpgsqlConnection(builder.ConnectionString))
 			{
 				connection.Open();
-				Assert.Equal(7, (int)new Npgsql.NpgsqlCommand("select amount from i27_log_" + suffix + " where name = 'ada'", connection).ExecuteScalar());
+				Assert.Equal(7, (int)new Npgsql.NpgsqlCommand("select amount from test_log_" + suffix + " where name = 'ada'", connection).ExecuteScalar());
 			}
 		}
-			/// <summary>
+
+		/// <summary>
 		/// A C# code bucket is compiled by the platform's compiler process (037) and loaded; its
 		/// method, registered as a step, runs as the flow engine runs it. A bucket that does not
 		/// compile is refused with the compiler's error and the loaded one stays.
@@ -97,14 +98,14 @@ namespace RalroRel.Tests
 		{
 			Assert.Null(server.Failure);
 			string suffix = Guid.NewGuid().ToString("N").Substring(0, 8);
-			string name = "i27bucket" + suffix;
-			string code = "namespace I27Bucket" + suffix + " { [TorveNor.Design.Flow.AutoRegisterMethodsOnClass(true, \"i27\")] public static class Doubler { public static int Twice(int x) { return x * 2; } } }";
+			string name = "testbucket" + suffix;
+			string code = "namespace TestBucket" + suffix + " { [TorveNor.Design.Flow.AutoRegisterMethodsOnClass(true, \"test\")] public static class Doubler { public static int Twice(int x) { return x * 2; } } }";
 			using (UserContextHolder.Register(new SystemUserContext()))
 			{
 				CodeBucketService.Instance.AddOrUpdateCodeBucket(new SystemUserContext(), name, new[] { new FileData("Doubler.cs", Encoding.UTF8.GetBytes(code)) }, new AbstractAssemblyReference[0], BucketUpdateType.Override, null, false, false, true);
 				try
 				{
-					Func<object> run = () => new InvokeMethodStep("I27Bucket" + suffix + ".Doubler", "Twice", null).Run(new StepStartData(new Dictionary<string, object> { { "x", 21 } }, "flow", "step"))["Output"];
+					Func<object> run = () => new InvokeMethodStep("TestBucket" + suffix + ".Doubler", "Twice", null).Run(new StepStartData(new Dictionary<string, object> { { "x", 21 } }, "flow", "step"))["Output"];
 					Assert.Equal(42, run());
 
 					Exception refused = Assert.ThrowsAny<Exception>(() => CodeBucketService.Instance.AddOrUpdateCodeBucket(new SystemUserContext(), name + "b", new[] { new FileData("Broken.cs", Encoding.UTF8.GetBytes("class Broken { int x = ; }")) }, new AbstractAssemblyReference[0], BucketUpdateType.Override, null, false, false, true));
@@ -134,17 +135,17 @@ namespace RalroRel.Tests
 				string session = JsonDocument.Parse(login).RootElement.GetProperty("LoginUserResult").GetProperty("SessionValue").GetString();
 				Func<string, object, JsonElement> call = (method, body) => JsonDocument.Parse(client.PostAsync(baseUrl + "/REST/FileReferenceService/" + method + "?SessionId=" + session + "&outputtype=JSON",
 					new StringContent(JsonSerializer.Serialize(body), Encoding.UTF8, "application/json")).Result.Content.ReadAsStringAsync().Result).RootElement;
-				string id = call("StartUpload", new { fileName = "i27.bin", size = contents.Length, fileDateTime = DateTime.Now }).GetProperty("StartUploadResult").GetProperty("Id").GetString();
+				string id = call("StartUpload", new { fileName = "test.bin", size = contents.Length, fileDateTime = DateTime.Now }).GetProperty("StartUploadResult").GetProperty("Id").GetString();
 				call("UploadChunk", new { id, chunk = contents });
 				call("FinishUpload", new { id });
 
-				HttpResponseMessage answer = client.GetAsync(baseUrl + "/REST/FileReferenceService/DownloadFile?SessionId=" + session + "&id=" + id + "&filename=i27.bin").Result;
+				HttpResponseMessage answer = client.GetAsync(baseUrl + "/REST/FileReferenceService/DownloadFile?SessionId=" + session + "&id=" + id + "&filename=test.bin").Result;
 				Assert.Equal(Encoding.UTF8.GetString(contents), answer.Content.ReadAsStringAsync().Result);
-				Assert.Contains("i27.bin", answer.Content.Headers.ContentDisposition.ToString());
+				Assert.Contains("test.bin", answer.Content.Headers.ContentDisposition.ToString());
 				Assert.Equal("{\"DownloadFileResult\":null}", client.GetStringAsync(baseUrl + "/REST/FileReferenceService/DownloadFile?SessionId=" + session + "&id=" + Guid.NewGuid() + "&filename=none.bin").Result);
 
 				// A name that is not plain ASCII: its own header, and a range from the large file handler.
-				string name = "résumé i44.bin";
+				string name = "résumé test.bin";
 				id = call("StartUpload", new { fileName = name, size = contents.Length, fileDateTime = DateTime.Now }).GetProperty("StartUploadResult").GetProperty("Id").GetString();
 				call("UploadChunk", new { id, chunk = contents });
 				call("FinishUpload", new { id });
@@ -158,7 +159,8 @@ namespace RalroRel.Tests
 				Assert.Equal(Encoding.UTF8.GetString(contents).Substring(3), answer.Content.ReadAsStringAsync().Result);
 			}
 		}
-			/// <summary>
+
+		/// <summary>
 		/// An OData service reference to a service on loopback reads its metadata, generates and
 		/// loads its client, and its "get all" step reads the entity set; a reference to an address
 		/// where no service answers is refused.
@@ -172,17 +174,18 @@ namespace RalroRel.Tests
 			await using (new ODataService.ODataServiceServer(url, new ODataService.Product { Id = 1, Name = "Lamp", Price = 12.5m }, new ODataService.Product { Id = 2, Name = "Desk", Price = 80m }))
 			using (UserContextHolder.Register(new SystemUserContext()))
 			{
-				string folderId = FolderService.Instance.CreateRootFolder(new SystemUserContext(), null, "i27 odata " + suffix, null);
-				ExternalODataServiceReference reference = new ExternalODataServiceReference { EntityName = "i27OData" + suffix, Url = url + "odata/$metadata", EntityFolderID = folderId };
+				string folderId = FolderService.Instance.CreateRootFolder(new SystemUserContext(), null, "test odata " + suffix, null);
+				ExternalODataServiceReference reference = new ExternalODataServiceReference { EntityName = "testOData" + suffix, Url = url + "odata/$metadata", EntityFolderID = folderId };
 				reference.ReGenerate();
 
 				object[] products = (object[])new GetAllODataEntitiesStep(reference.ID, "Products").Run(new StepStartData(new Dictionary<string, object>(), "flow", "step"))["Products"];
 				Assert.Equal(new[] { "Lamp", "Desk" }, products.Select(p => (string)p.GetType().GetProperty("Name").GetValue(p)).ToArray());
 
-				Assert.ThrowsAny<Exception>(() => new ExternalODataServiceReference { EntityName = "i27ODataNone" + suffix, Url = url + "none/$metadata", EntityFolderID = folderId }.ReGenerate());
+				Assert.ThrowsAny<Exception>(() => new ExternalODataServiceReference { EntityName = "testODataNone" + suffix, Url = url + "none/$metadata", EntityFolderID = folderId }.ReGenerate());
 			}
 		}
-			/// <summary>
+
+		/// <summary>
 		/// A web service reference generated from the WSDL of a SOAP service on loopback (the
 		/// svcutil stand-in writes the client, a code bucket compiles it) is called as the web
 		/// service method step; a WSDL address where nothing answers is refused.
@@ -196,8 +199,8 @@ namespace RalroRel.Tests
 			await using (new SoapService.SoapServiceServer(url))
 			using (UserContextHolder.Register(new SystemUserContext()))
 			{
-				string folderId = FolderService.Instance.CreateRootFolder(new SystemUserContext(), null, "i27 soap " + suffix, null);
-				ExternalWebServiceReference reference = new ExternalWebServiceReference(folderId, "i27Soap" + suffix, url + "Calculator.asmx?wsdl", url + "Calculator.asmx", false, null);
+				string folderId = FolderService.Instance.CreateRootFolder(new SystemUserContext(), null, "test soap " + suffix, null);
+				ExternalWebServiceReference reference = new ExternalWebServiceReference(folderId, "testSoap" + suffix, url + "Calculator.asmx?wsdl", url + "Calculator.asmx", false, null);
 				try
 				{
 					reference.ReGenerate();
@@ -205,11 +208,11 @@ namespace RalroRel.Tests
 					ResultData sum = new InvokeExternalWebServiceMethodStep(reference.ClientClassName, "Add", "Add", url + "Calculator.asmx", false, null).Run(new StepStartData(new Dictionary<string, object> { { "a", 2 }, { "b", 40 } }, "flow", "step"));
 					Assert.Equal(42, sum["Output"]);
 
-					Assert.Throws<BusinessRuleException>(() => new ExternalWebServiceReference(folderId, "i27SoapNone" + suffix, url + "None.asmx?wsdl", url + "None.asmx", false, null).ReGenerate());
+					Assert.Throws<BusinessRuleException>(() => new ExternalWebServiceReference(folderId, "testSoapNone" + suffix, url + "None.asmx?wsdl", url + "None.asmx", false, null).ReGenerate());
 				}
 				finally
 				{
-					CodeBucketService.Instance.AddOrUpdateCodeBucket(new SystemUserContext(), "ExternalReferences.WebService.i27Soap" + suffix, new FileData[0], new AbstractAssemblyReference[0], BucketUpdateType.Override, null, false, false, true);
+					CodeBucketService.Instance.AddOrUpdateCodeBucket(new SystemUserContext(), "ExternalReferences.WebService.testSoap" + suffix, new FileData[0], new AbstractAssemblyReference[0], BucketUpdateType.Override, null, false, false, true);
 				}
 			}
 		}

@@ -116,13 +116,13 @@ namespace RalroRel.Tests
 				settings.PortNumber = 61613;
 				ModuleSettingsAccessor<ActiveMQSettings>.SaveSettings();
 
-				ActiveMessageQueue reply = new ActiveMessageQueue(null, "i24.reply." + suffix) { EntityFolderID = QUEUES_FOLDER };
+				ActiveMessageQueue reply = new ActiveMessageQueue(null, "test.reply." + suffix) { EntityFolderID = QUEUES_FOLDER };
 				orm.Store(reply);
 				ElementRegistration flow = StoreFlow("ActiveMQ forward " + suffix, new PutMessageInActiveQueue { QueueName = reply.DisplayName }, out string flowId,
 					new SelectValueInputMapping { InputDataName = "Message Data", DataPath = "Message.Payload" });
-				MessageQueueFlowRegistration listening = new MessageQueueFlowRegistration { MessageQueueName = "i24.in." + suffix, FlowId = flowId, NumberOfActiveFlows = 1, FetchType = MessageFetchType.PopMessage, EntityFolderID = QUEUES_FOLDER };
+				MessageQueueFlowRegistration listening = new MessageQueueFlowRegistration { MessageQueueName = "test.in." + suffix, FlowId = flowId, NumberOfActiveFlows = 1, FetchType = MessageFetchType.PopMessage, EntityFolderID = QUEUES_FOLDER };
 				orm.Store(listening);
-				ActiveMessageQueue inbound = new ActiveMessageQueue(null, "i24.in." + suffix) { EntityFolderID = QUEUES_FOLDER };
+				ActiveMessageQueue inbound = new ActiveMessageQueue(null, "test.in." + suffix) { EntityFolderID = QUEUES_FOLDER };
 				try
 				{
 					orm.Store(inbound);
@@ -216,7 +216,7 @@ namespace RalroRel.Tests
 				ElementRegistration flow = StoreFileWritingFlow("Kafka to file " + suffix, file, out string flowId);
 				MessageQueueFlowRegistration listening = new MessageQueueFlowRegistration { MessageQueueName = "Kafka " + suffix, FlowId = flowId, NumberOfActiveFlows = 1, FetchType = MessageFetchType.PopMessage, EntityFolderID = QUEUES_FOLDER };
 				orm.Store(listening);
-				KafkaMessageQueue queue = new KafkaMessageQueue { DisplayName = "Kafka " + suffix, Topic = "orders-" + suffix, GroupID = "i24-" + suffix, OverrideConnection = true, BootstrapServers = new[] { new KafkaServerInfo { Host = "127.0.0.1", Port = "9092" } }, EntityFolderID = QUEUES_FOLDER };
+				KafkaMessageQueue queue = new KafkaMessageQueue { DisplayName = "Kafka " + suffix, Topic = "orders-" + suffix, GroupID = "test-" + suffix, OverrideConnection = true, BootstrapServers = new[] { new KafkaServerInfo { Host = "127.0.0.1", Port = "9092" } }, EntityFolderID = QUEUES_FOLDER };
 				try
 				{
 					orm.Store(queue);

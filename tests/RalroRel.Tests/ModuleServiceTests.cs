@@ -96,7 +96,7 @@ namespace RalroRel.Tests
 			{
 				OktaSettings settings = ModuleSettingsAccessor<OktaSettings>.GetSettings();
 				settings.OktaSubdomain = "http://127.0.0.1:8026";
-				settings.ApiToken = "i24-okta-token";
+				settings.ApiToken = "okta-test-token";
 				// Saved with single sign-on off, Okta leaves the SAML primary provider as it is.
 				SAMLSettings saml = ModuleSettingsAccessor<SAMLSettings>.GetSettings();
 				string primary = saml.PrimaryIdentityProviderName;

@@ -95,7 +95,7 @@ namespace RalroRel.Tests
 
 		/// <summary>
 		/// A filter that the report's URL sets (ReportViewContext hands it the page's query) takes its
-		/// value from the query its example shows, "Name.Value=...", and from the bare name as before.
+		/// value from the query its example shows, "Name.Value=...", and from the bare name.
 		/// </summary>
 		[Fact]
 		public void AFilterTakesItsValueFromTheQueryItsExampleShows()

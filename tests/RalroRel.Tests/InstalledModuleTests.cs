@@ -49,11 +49,11 @@ namespace RalroRel.Tests
 	/// called as the platform calls it, against its outside program on this machine.
 	/// </summary>
 	[Collection("Server")]
-	public class Modules2Tests
+	public class InstalledModuleTests
 	{
 		private readonly ServerFixture server;
 
-		public Modules2Tests(ServerFixture server)
+		public InstalledModuleTests(ServerFixture server)
 		{
 			this.server = server;
 		}
@@ -199,7 +199,7 @@ namespace RalroRel.Tests
 			USPSSettings stored = (USPSSettings)new DynamicORM().Fetch(typeof(USPSSettings), typeof(USPSSettings).FullName + "__INSTANCE");
 			Assert.Equal(userId, stored.UserId);
 		}
-	
+
 		/// <summary>
 		/// A URL on a free port of this machine.
 		/// </summary>
@@ -289,7 +289,7 @@ namespace RalroRel.Tests
 				}
 			}
 		}
-	
+
 		/// <summary>
 		/// Designer repository module: its service is registered as the platform registers a module's
 		/// services (under the installation's local module, the install itself being refused without a
@@ -341,7 +341,7 @@ namespace RalroRel.Tests
 			Exception refused = Assert.ThrowsAny<Exception>(() => repository.StartCheckin(new PasswordCredentialsUserContext { UserID = "admin@vendor.example", Password = "wrong" }, session, project, "Trunk", "second version"));
 			Assert.Contains("Password", refused.Message);
 		}
-	
+
 		/// <summary>
 		/// Docker module: its "Execute Flow" step puts the flow's work (its data, the result queue)
 		/// on the platform's message queue that the step names; a queue that no longer exists is
@@ -370,7 +370,7 @@ namespace RalroRel.Tests
 				MessageServerEndpoint.RemoveQueue(work.Name);
 			}
 		}
-	
+
 		/// <summary>
 		/// OpenID module: with the OpenID provider stand-in on this machine as the primary provider,
 		/// the sign-in round trip runs as the portal's login page runs it: the module's start URL

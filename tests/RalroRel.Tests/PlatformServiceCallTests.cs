@@ -23,16 +23,17 @@ using Xunit;
 namespace RalroRel.Tests
 {
 	/// <summary>
-	/// Platform jobs run on the running server as a client calls them: the service help document,
-	/// files, server and portal settings.
+	/// The platform's services called on the running server as a client calls them: the service help
+	/// document, files, server and portal settings, hub events, text merges, message queues, themes and
+	/// style documents, database definitions and REST service references.
 	/// </summary>
 	[Collection("Server")]
-	public class PlatformJobs2Tests
+	public class PlatformServiceCallTests
 	{
 		private readonly ServerFixture server;
 		private readonly string baseUrl = Settings.GetSettings().PortalBaseUrl;
 
-		public PlatformJobs2Tests(ServerFixture server)
+		public PlatformServiceCallTests(ServerFixture server)
 		{
 			this.server = server;
 		}
@@ -81,7 +82,7 @@ namespace RalroRel.Tests
 			using (HttpClient client = new HttpClient())
 			{
 				string session = Login(client);
-				JsonElement reference = Call(client, session, "FileReferenceService/StartUpload", new { fileName = "i27.txt", size = contents.Length, fileDateTime = DateTime.Now });
+				JsonElement reference = Call(client, session, "FileReferenceService/StartUpload", new { fileName = "upload.txt", size = contents.Length, fileDateTime = DateTime.Now });
 				string id = reference.GetProperty("Id").GetString();
 				Call(client, session, "FileReferenceService/UploadChunk", new { id, chunk = contents });
 				Call(client, session, "FileReferenceService/FinishUpload", new { id });
@@ -106,7 +107,7 @@ namespace RalroRel.Tests
 				JsonElement settings = Call(client, session, "PortalSettings/GetDecisionsSettingInfo", new { });
 				Assert.Equal("POSTGRES", settings.GetProperty("DatabaseType").GetString());
 
-				string email = "i27-" + Guid.NewGuid().ToString("N") + "@vendor.example";
+				string email = "default-" + Guid.NewGuid().ToString("N") + "@vendor.example";
 				Call(client, session, "PortalSettings/SetDefaultEmailAddress", new { emailAddress = email });
 				Assert.Equal(email, PortalSettingsService.GetInternalPortalSettings().DefaultEmailAddress);
 			}
@@ -123,7 +124,7 @@ namespace RalroRel.Tests
 			using (HttpClient client = new HttpClient())
 			{
 				string session = Login(client);
-				string parent = Call(client, session, "FolderService/CreateRootFolder", new { name = "i27 events " + Guid.NewGuid() }).GetString();
+				string parent = Call(client, session, "FolderService/CreateRootFolder", new { name = "events " + Guid.NewGuid() }).GetString();
 				string query = "clientEventSessionId=" + Guid.NewGuid() + "&SessionId=" + session;
 				string negotiate = client.PostAsync(baseUrl + "/events/negotiate?negotiateVersion=1&" + query, null).Result.Content.ReadAsStringAsync().Result;
 				string events = baseUrl + "/events?id=" + JsonDocument.Parse(negotiate).RootElement.GetProperty("connectionToken").GetString() + "&" + query;
@@ -155,7 +156,7 @@ namespace RalroRel.Tests
 			ElementRegistration registration;
 			using (UserContextHolder.Register(new SystemUserContext()))
 			{
-				string elementId = ConfigurationStorageService.Instance.CreateTextMerge(new SystemUserContext(), "COMPONENTS FOLDER", "i27 merge " + Guid.NewGuid());
+				string elementId = ConfigurationStorageService.Instance.CreateTextMerge(new SystemUserContext(), "COMPONENTS FOLDER", "merge " + Guid.NewGuid());
 				registration = (ElementRegistration)orm.Fetch(typeof(ElementRegistration), elementId);
 				registration.SetData(ObjectGraphSerializer.Serialize(new TextMerge { Text = "<div>Dear <input name=\"Name\"/>, welcome.</div>" }));
 				orm.Store(registration);
@@ -199,7 +200,7 @@ namespace RalroRel.Tests
 		public void AMessageAddedToAStoredQueueIsHandled()
 		{
 			Assert.Null(server.Failure);
-			string name = "i27queue" + Guid.NewGuid().ToString("N");
+			string name = "storedqueue" + Guid.NewGuid().ToString("N");
 			using (UserContextHolder.Register(new SystemUserContext()))
 			{
 				new ORM<LocalMessageQueueConfiguration>().Store(new LocalMessageQueueConfiguration { EntityName = name, StorageType = TorveNor.Data.Messaging.StorageType.ImmediateStored });
@@ -224,7 +225,7 @@ namespace RalroRel.Tests
 		public void MessagesArePoppedOnceEachInOrder(TorveNor.Data.Messaging.StorageType storage)
 		{
 			Assert.Null(server.Failure);
-			string name = "i44queue" + Guid.NewGuid().ToString("N");
+			string name = "orderqueue" + Guid.NewGuid().ToString("N");
 			using (UserContextHolder.Register(new SystemUserContext()))
 			{
 				new ORM<LocalMessageQueueConfiguration>().Store(new LocalMessageQueueConfiguration { EntityName = name, StorageType = storage });
@@ -243,7 +244,7 @@ namespace RalroRel.Tests
 		private class RecordingHandler : IMessagePickupHandler
 		{
 			public MessageQueueMessage Received;
-			public string Id => "i27 handler";
+			public string Id => "recording handler";
 			public MessageFetchType FetchType => MessageFetchType.PopMessage;
 			public void HandleMessage(IMessageQueue messageQueue, MessageQueueMessage message)
 			{
@@ -264,26 +265,26 @@ namespace RalroRel.Tests
 			{
 				string session = Login(client);
 				string less = System.IO.Path.Combine(TorveNor.ServiceLayer.Services.Theme.ThemeService.StyleFileDirectory, "less");
-				string sheet = "i27" + Guid.NewGuid().ToString("N");
-				System.IO.File.WriteAllText(System.IO.Path.Combine(less, sheet + ".less"), "@import \"themes/theme.portal-custom.less\"; .i27 { color: @i27-accent; }");
+				string sheet = "sample" + Guid.NewGuid().ToString("N");
+				System.IO.File.WriteAllText(System.IO.Path.Combine(less, sheet + ".less"), "@import \"themes/theme.portal-custom.less\"; .sample { color: @sample-accent; }");
 				try
 				{
-					Call(client, session, "ThemeService/SetUserPortalTheme", new { variables = new[] { new { FullName = "@i27-accent", Value = "#123456" } } });
-					Assert.Contains("@i27-accent: #123456;", System.IO.File.ReadAllText(System.IO.Path.Combine(less, "themes", "theme.portal-custom.less")));
-					Assert.Contains(".i27{color:#123456}", System.IO.File.ReadAllText(System.IO.Path.Combine(less, "..", sheet + ".css")));
+					Call(client, session, "ThemeService/SetUserPortalTheme", new { variables = new[] { new { FullName = "@sample-accent", Value = "#123456" } } });
+					Assert.Contains("@sample-accent: #123456;", System.IO.File.ReadAllText(System.IO.Path.Combine(less, "themes", "theme.portal-custom.less")));
+					Assert.Contains(".sample{color:#123456}", System.IO.File.ReadAllText(System.IO.Path.Combine(less, "..", sheet + ".css")));
 				}
 				finally
 				{
 					System.IO.File.Delete(System.IO.Path.Combine(less, sheet + ".less"));
 				}
 
-				string name = "i27" + Guid.NewGuid().ToString("N");
-				var file = new { FileName = name + ".less", Contents = Encoding.UTF8.GetBytes("@c: #123456; .i27 { .x { color: @c; } }") };
+				string name = "sample" + Guid.NewGuid().ToString("N");
+				var file = new { FileName = name + ".less", Contents = Encoding.UTF8.GetBytes("@c: #123456; .sample { .x { color: @c; } }") };
 				string id = Call(client, session, "CssService/AddCssDocument", new { folderId = "CSS FOLDER", fileData = new { Title = name, File = file } }).GetString();
-				Assert.Contains(".i27 .x { color: rgba(18, 52, 86, 1)", Call(client, session, "CssService/GetCssByDocumentIds", new { documentIds = new[] { id } }).GetString());
+				Assert.Contains(".sample .x { color: rgba(18, 52, 86, 1)", Call(client, session, "CssService/GetCssByDocumentIds", new { documentIds = new[] { id } }).GetString());
 
-				Call(client, session, "CssService/UpdateCssDocument", new { documentId = id, fileData = new { FileName = name + ".less", Contents = Encoding.UTF8.GetBytes("@c: #654321; .i27 { color: @c; }") } });
-				Assert.Contains(".i27 { color: rgba(101, 67, 33, 1)", Call(client, session, "CssService/GetCssByDocumentIds", new { documentIds = new[] { id } }).GetString());
+				Call(client, session, "CssService/UpdateCssDocument", new { documentId = id, fileData = new { FileName = name + ".less", Contents = Encoding.UTF8.GetBytes("@c: #654321; .sample { color: @c; }") } });
+				Assert.Contains(".sample { color: rgba(101, 67, 33, 1)", Call(client, session, "CssService/GetCssByDocumentIds", new { documentIds = new[] { id } }).GetString());
 				using (UserContextHolder.Register(new SystemUserContext()))
 				{
 					Document version = Assert.Single(DocumentService.Instance.GetArchivedDocumentData(new SystemUserContext(), id));
@@ -316,7 +317,7 @@ namespace RalroRel.Tests
 				}
 			}
 			builder.Database = database;
-			string table = "i27_items_" + Guid.NewGuid().ToString("N").Substring(0, 8);
+			string table = "items_" + Guid.NewGuid().ToString("N").Substring(0, 8);
 			using (Npgsql.NpgsqlConnection connection = new Npgsql.NpgsqlConnection(builder.ConnectionString))
 			{
 				connection.Open();
@@ -325,7 +326,7 @@ namespace RalroRel.Tests
 
 			using (UserContextHolder.Register(new SystemUserContext()))
 			{
-				string databaseId = DatabaseDataService.Instance.CreateDatabaseData(new SystemUserContext(), DataBaseTypeEnum.POSTGRES, builder.ConnectionString, "i27 " + table, null, false, null);
+				string databaseId = DatabaseDataService.Instance.CreateDatabaseData(new SystemUserContext(), DataBaseTypeEnum.POSTGRES, builder.ConnectionString, "database " + table, null, false, null);
 				string connectionString = DatabaseDataService.Instance.GetDataBaseData(new SystemUserContext(), databaseId).ConnectionString;
 				Assert.Contains(DatabaseDriversHelper.GetAllTableInfo(DataBaseTypeEnum.POSTGRES, connectionString, null, databaseId), t => t.TableName == table);
 				Assert.Contains(DatabaseDriversHelper.GetAllTableColumns(DataBaseTypeEnum.POSTGRES, connectionString, table, "public", null, databaseId), c => c.Name == "amount");
@@ -351,7 +352,7 @@ namespace RalroRel.Tests
 			Assert.Null(server.Failure);
 			using (UserContextHolder.Register(new SystemUserContext()))
 			{
-				string folderId = FolderService.Instance.CreateRootFolder(new SystemUserContext(), null, "i27 rest " + Guid.NewGuid(), typeof(RESTServiceFolderBehavior).FullName);
+				string folderId = FolderService.Instance.CreateRootFolder(new SystemUserContext(), null, "rest " + Guid.NewGuid(), typeof(RESTServiceFolderBehavior).FullName);
 				ORM<Folder> folders = new ORM<Folder>();
 				Folder folder = folders.Fetch(folderId);
 				folder.ExtensionData = new RESTService { RestServiceUrl = baseUrl + "/REST" };

@@ -1,7 +1,7 @@
 using Scripting;
 using Xunit;
 
-namespace Modules2.Tests
+namespace Modules.Tests
 {
 	/// <summary>
 	/// The scripting module's inline script step: its C# method is compiled and run with the flow's

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.StepImplementations;
 
-namespace Modules2.Tests
+namespace Modules.Tests
 {
 	/// <summary>
 	/// Runs a module's step as the flow engine runs one: the step's Run with the flow data named by

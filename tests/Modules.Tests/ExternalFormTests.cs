@@ -3,7 +3,7 @@ using Decisions.UnitTests.Web.Core.Models;
 using Microsoft.AspNetCore.Mvc;
 using Xunit;
 
-namespace Modules2.Tests
+namespace Modules.Tests
 {
 	/// <summary>
 	/// The external form test controller, as MVC calls its actions: the page shows the form of a

@@ -27,11 +27,11 @@ using Xunit;
 namespace RalroRel.Tests
 {
 	[Collection("Server")]
-	public class PlatformJobsTests
+	public class DataStructureAndTaskTests
 	{
 		private readonly ServerFixture server;
 
-		public PlatformJobsTests(ServerFixture server)
+		public DataStructureAndTaskTests(ServerFixture server)
 		{
 			this.server = server;
 		}
@@ -48,13 +48,13 @@ namespace RalroRel.Tests
 			using (UserContextHolder.Register(system))
 			{
 				string name = "Customer" + Guid.NewGuid().ToString("N").Substring(0, 8);
-				DefinedDataStructure structure = new DefinedDataStructure { DataTypeNameSpace = "PlatformJobs", DataTypeName = name, EntityFolderID = "COMPONENTS FOLDER" };
+				DefinedDataStructure structure = new DefinedDataStructure { DataTypeNameSpace = "DataStructureAndTask", DataTypeName = name, EntityFolderID = "COMPONENTS FOLDER" };
 				structure.Children = new[] { new DefinedDataTypeDataMember { RelationshipName = "Name", RelatedToDataType = typeof(string).FullName } };
 				DataStructureService.Instance.AddDataStructure(system, structure);
 
-				DefinedDataStructure stored = Assert.IsType<DefinedDataStructure>(DataStructureService.Instance.GetDataStructureByName(system, "PlatformJobs." + name));
+				DefinedDataStructure stored = Assert.IsType<DefinedDataStructure>(DataStructureService.Instance.GetDataStructureByName(system, "DataStructureAndTask." + name));
 				Assert.Equal("Name", Assert.Single(stored.Children).RelationshipName);
-				BusinessRuleException twice = Assert.Throws<BusinessRuleException>(() => DataStructureService.Instance.AddDataStructure(system, new DefinedDataStructure { DataTypeNameSpace = "PlatformJobs", DataTypeName = name }));
+				BusinessRuleException twice = Assert.Throws<BusinessRuleException>(() => DataStructureService.Instance.AddDataStructure(system, new DefinedDataStructure { DataTypeNameSpace = "DataStructureAndTask", DataTypeName = name }));
 				Assert.Contains("already exists", twice.Message);
 			}
 		}
@@ -73,7 +73,7 @@ namespace RalroRel.Tests
 			SystemUserContext system = new SystemUserContext();
 			using (UserContextHolder.Register(system))
 			{
-				string taskName = "Platform Jobs Task " + Guid.NewGuid();
+				string taskName = "Assigned Task " + Guid.NewGuid();
 				string formId = FormCreationUtility.CreateForm(new FormCreationParameters("COMPONENTS FOLDER", taskName + " Form"), new[] { new DataDescription(typeof(string), "Name", false) }, null);
 				Flow flow = new Flow(taskName + " Flow");
 				flow.Id = SequentialGuid.NewGuid().ToString();

@@ -1,7 +1,7 @@
 using Decisions.QRCodes;
 using Xunit;
 
-namespace Modules2.Tests
+namespace Modules.Tests
 {
 	/// <summary>
 	/// The QR Codes module's steps: a code generated in each picture format is found and read back.

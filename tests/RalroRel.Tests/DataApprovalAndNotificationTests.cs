@@ -33,12 +33,12 @@ using Xunit;
 namespace RalroRel.Tests
 {
 	[Collection("Server")]
-	public class PlatformJobs3Tests
+	public class DataApprovalAndNotificationTests
 	{
 		private readonly ServerFixture server;
 		private readonly string baseUrl = Settings.GetSettings().PortalBaseUrl;
 
-		public PlatformJobs3Tests(ServerFixture server)
+		public DataApprovalAndNotificationTests(ServerFixture server)
 		{
 			this.server = server;
 		}
@@ -57,11 +57,11 @@ namespace RalroRel.Tests
 			using (UserContextHolder.Register(system))
 			{
 				string name = "Order" + Guid.NewGuid().ToString("N").Substring(0, 8);
-				DefinedDataStructure structure = new DefinedDataStructure { DataTypeNameSpace = "PlatformJobs3", DataTypeName = name, EntityFolderID = "COMPONENTS FOLDER" };
+				DefinedDataStructure structure = new DefinedDataStructure { DataTypeNameSpace = "DataApprovalAndNotification", DataTypeName = name, EntityFolderID = "COMPONENTS FOLDER" };
 				structure.Children = new[] { new DefinedDataTypeDataMember { RelationshipName = "Customer", RelatedToDataType = typeof(string).FullName } };
 				DataStructureService.Instance.AddDataStructure(system, structure);
 
-				Type type = TypeUtilities.FindTypeByFullName("PlatformJobs3." + name, true);
+				Type type = TypeUtilities.FindTypeByFullName("DataApprovalAndNotification." + name, true);
 				Assert.NotNull(type);
 				object order = Activator.CreateInstance(type);
 				type.GetProperty("Customer").SetValue(order, "Ada");
@@ -69,7 +69,7 @@ namespace RalroRel.Tests
 				Flow flow = new Flow(name + " Flow");
 				flow.Id = SequentialGuid.NewGuid().ToString();
 				FlowStep start = flow.AddStep(new FlowStep(new StartStep()));
-				FlowStep save = flow.AddStep(new FlowStep(new InvokeMethodStep("PlatformJobs3." + name + "DataService", "Save" + name, null)) { Name = "Save" });
+				FlowStep save = flow.AddStep(new FlowStep(new InvokeMethodStep("DataApprovalAndNotification." + name + "DataService", "Save" + name, null)) { Name = "Save" });
 				save.AddInputMapping(new SelectValueInputMapping { InputDataName = "item", DataPath = "Order" });
 				FlowStep end = flow.AddStep(new FlowStep(new EndStep("Done")));
 				(end.WrappedStep as EndStep).InputDataDefinitions = new[] { new EndStepDataDescription { Name = "Id", Type = new QuameVex(typeof(string)), FlowDataName = "Save_Output" } };
@@ -92,8 +92,8 @@ namespace RalroRel.Tests
 
 				// A member of a type that does not exist: the compile is refused and the structure is
 				// marked invalid, so that it is left out of the next builds.
-				DefinedDataStructure broken = new DefinedDataStructure { DataTypeNameSpace = "PlatformJobs3", DataTypeName = name + "Broken", EntityFolderID = "COMPONENTS FOLDER" };
-				broken.Children = new[] { new DefinedDataTypeDataMember { RelationshipName = "Missing", RelatedToDataType = "PlatformJobs3.Nowhere" } };
+				DefinedDataStructure broken = new DefinedDataStructure { DataTypeNameSpace = "DataApprovalAndNotification", DataTypeName = name + "Broken", EntityFolderID = "COMPONENTS FOLDER" };
+				broken.Children = new[] { new DefinedDataTypeDataMember { RelationshipName = "Missing", RelatedToDataType = "DataApprovalAndNotification.Nowhere" } };
 				BusinessRuleException refused = Assert.Throws<BusinessRuleException>(() => DataStructureService.Instance.AddDataStructure(system, broken));
 				Assert.Contains("Error compiling generated code", refused.Message);
 				Assert.False(((DefinedDataStructure)DataStructureService.GetDataStructureByName(broken.DataTypeFullName)).HasRealType);

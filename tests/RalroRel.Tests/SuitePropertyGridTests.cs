@@ -10,17 +10,16 @@ using Xunit;
 namespace RalroRel.Tests
 {
 	/// <summary>
-	/// Back-end test classes of the platform's suite (013_JaltaTec) that were failing for a platform
-	/// fault, run in the server as the platform's runner runs a class
-	/// (UnitTestController.RunNativeUnitTest), queued on the platform's thread job queue under the
-	/// system user.
+	/// The property grid tests of the platform's suite (013_JaltaTec, PropertyGridTests), run in the
+	/// server as the platform's runner runs a class (UnitTestController.RunNativeUnitTest), queued
+	/// on the platform's thread job queue under the system user.
 	/// </summary>
 	[Collection("Server")]
-	public class SuiteReviewMendTests
+	public class SuitePropertyGridTests
 	{
 		private readonly ServerFixture server;
 
-		public SuiteReviewMendTests(ServerFixture server)
+		public SuitePropertyGridTests(ServerFixture server)
 		{
 			this.server = server;
 		}
@@ -45,7 +44,7 @@ namespace RalroRel.Tests
 					}
 					catch (Exception e) { error = e; }
 					finally { done.Set(); }
-				}), "SUITE REVIEW MEND TESTS");
+				}), "SUITE PROPERTY GRID TESTS");
 				Assert.True(done.WaitOne(TimeSpan.FromMinutes(5)), className + " did not finish");
 			}
 			Assert.Null(error);

@@ -10,17 +10,16 @@ using Xunit;
 namespace RalroRel.Tests
 {
 	/// <summary>
-	/// Back-end test classes of the platform's suite (013_JaltaTec) whose failures showed platform
-	/// faults, run in the server as the platform's runner runs a class
-	/// (UnitTestController.RunNativeUnitTest), queued on the platform's thread job queue under the
-	/// system user.
+	/// Back-end test classes of the platform's suite (013_JaltaTec), run in the server as the
+	/// platform's runner runs a class (UnitTestController.RunNativeUnitTest), queued on the
+	/// platform's thread job queue under the system user.
 	/// </summary>
 	[Collection("Server")]
-	public class SuiteBackEndMendTests
+	public class SuiteQueuedBackEndClassTests
 	{
 		private readonly ServerFixture server;
 
-		public SuiteBackEndMendTests(ServerFixture server)
+		public SuiteQueuedBackEndClassTests(ServerFixture server)
 		{
 			this.server = server;
 		}
@@ -45,7 +44,7 @@ namespace RalroRel.Tests
 					}
 					catch (Exception e) { error = e; }
 					finally { done.Set(); }
-				}), "SUITE MEND TESTS");
+				}), "SUITE BACK-END TESTS");
 				Assert.True(done.WaitOne(TimeSpan.FromMinutes(5)), className + " did not finish");
 			}
 			Assert.Null(error);

@@ -14,11 +14,11 @@ using Xunit;
 namespace RalroRel.Tests
 {
 	[Collection("Server")]
-	public class PlatformJobs5Tests
+	public class CommentScheduleAndPortalSetupTests
 	{
 		private readonly ServerFixture server;
 
-		public PlatformJobs5Tests(ServerFixture server)
+		public CommentScheduleAndPortalSetupTests(ServerFixture server)
 		{
 			this.server = server;
 		}

@@ -8,7 +8,7 @@ using Org.BouncyCastle.Bcpg;
 using TorveNor.Data.DataTypes;
 using Xunit;
 
-namespace Modules2.Tests
+namespace Modules.Tests
 {
 	/// <summary>
 	/// The PGP module's steps on a key pair that gnupg (Debian's gnupg) makes: a file signed and

@@ -19,12 +19,12 @@ using Xunit;
 namespace RalroRel.Tests
 {
 	[Collection("Server")]
-	public class PlatformJobs4Tests
+	public class ValueListAndApprovalRuleTests
 	{
 		private readonly ServerFixture server;
 		private readonly string baseUrl = Settings.GetSettings().PortalBaseUrl;
 
-		public PlatformJobs4Tests(ServerFixture server)
+		public ValueListAndApprovalRuleTests(ServerFixture server)
 		{
 			this.server = server;
 		}
@@ -42,12 +42,12 @@ namespace RalroRel.Tests
 			using (UserContextHolder.Register(system))
 			{
 				string name = "Colour" + Guid.NewGuid().ToString("N").Substring(0, 8);
-				EnumDataType values = new EnumDataType { DataTypeNameSpace = "PlatformJobs4", DataTypeName = name, EntityFolderID = "COMPONENTS FOLDER", EnumValues = new[] { "Red", "Green" } };
+				EnumDataType values = new EnumDataType { DataTypeNameSpace = "ValueListAndApprovalRule", DataTypeName = name, EntityFolderID = "COMPONENTS FOLDER", EnumValues = new[] { "Red", "Green" } };
 				DataStructureService.Instance.AddEnumStructureObj(system, values);
 				Type enumType = TypeUtilities.FindTypeByFullName(values.DataTypeFullName, true);
 				Assert.Equal(new[] { "Red", "Green" }, Enum.GetNames(enumType));
 
-				DefinedDataStructure structure = new DefinedDataStructure { DataTypeNameSpace = "PlatformJobs4", DataTypeName = name + "Car", EntityFolderID = "COMPONENTS FOLDER" };
+				DefinedDataStructure structure = new DefinedDataStructure { DataTypeNameSpace = "ValueListAndApprovalRule", DataTypeName = name + "Car", EntityFolderID = "COMPONENTS FOLDER" };
 				structure.Children = new[] { new DefinedDataTypeDataMember { RelationshipName = "Colour", RelatedToDataType = values.DataTypeFullName } };
 				DataStructureService.Instance.AddDataStructure(system, structure);
 				Type type = TypeUtilities.FindTypeByFullName(structure.DataTypeFullName, true);
@@ -58,7 +58,7 @@ namespace RalroRel.Tests
 				object stored = dataService.GetMethod("Get" + structure.DataTypeName).Invoke(null, new[] { id });
 				Assert.Equal("Green", type.GetProperty("Colour").GetValue(stored).ToString());
 
-				EnumDataType empty = new EnumDataType { DataTypeNameSpace = "PlatformJobs4", DataTypeName = name + "None", EntityFolderID = "COMPONENTS FOLDER" };
+				EnumDataType empty = new EnumDataType { DataTypeNameSpace = "ValueListAndApprovalRule", DataTypeName = name + "None", EntityFolderID = "COMPONENTS FOLDER" };
 				BusinessRuleException refused = Assert.Throws<BusinessRuleException>(() => DataStructureService.Instance.AddEnumStructureObj(system, empty));
 				Assert.Contains("one list value", refused.Message);
 				empty.EnumValues = new[] { "Red", "Red" };
