@@ -105,18 +105,18 @@ namespace RalroRel.Models
             // The time zone and folder values set further down therefore belong to the
             // impersonated account.
             TorveNor.ServiceLayer.Services.Accounts.Account currentAccount = this.accountService.GetCurrentAccount(userContext);
-            var impersonateUserContext1 = userContext as ImpersonateUserContext;
+            var impersonateUserContext = userContext as ImpersonateUserContext;
             // Under impersonation, ImpersonatedUser holds the impersonated account's email and
             // CurrentUserEmail holds the real user's email. Each one stays unset if its account
             // lookup returns null.
-            if (impersonateUserContext1 != null)
+            if (impersonateUserContext != null)
             {
-                TorveNor.ServiceLayer.Services.Accounts.Account account = this.accountService.GetCurrentAccount(impersonateUserContext1);
+                TorveNor.ServiceLayer.Services.Accounts.Account account = this.accountService.GetCurrentAccount(impersonateUserContext);
                 if (account != null)
                     userPortalSetupInformationModel.ImpersonatedUser = account.EmailAddress;
-                TorveNor.ServiceLayer.Services.Accounts.Account account1 = this.accountService.GetCurrentAccount(impersonateUserContext1.RealUserContext);
-                if (account1 != null)
-                    userPortalSetupInformationModel.CurrentUserEmail = account1.EmailAddress;
+                TorveNor.ServiceLayer.Services.Accounts.Account realUserAccount = this.accountService.GetCurrentAccount(impersonateUserContext.RealUserContext);
+                if (realUserAccount != null)
+                    userPortalSetupInformationModel.CurrentUserEmail = realUserAccount.EmailAddress;
             }
             else
                 userPortalSetupInformationModel.CurrentUserEmail = currentAccount.EmailAddress;

@@ -213,8 +213,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls
                 // A failed parse leaves TimeSpan.Zero, which is then compared as if it were the
                 // suggestion.
                 DateTime.TryParse(suggestions[0], out DateTime suggestedDateTime);
-                TimeSpan suggestedTimeSpan = suggestedDateTime.TimeOfDay;
-                return IsTimeEqual(expectedtimeSpan, suggestedTimeSpan);
+                return IsTimeEqual(expectedtimeSpan, suggestedDateTime.TimeOfDay);
             }
             return false;
         }
@@ -229,8 +228,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls
         public bool HasTimeSpanValue(TimeSpan expectedTime)
         {
             DateTime.TryParse(Text, out DateTime actualDateTime);
-            TimeSpan actualTimeSpan = actualDateTime.TimeOfDay;
-            return IsTimeEqual(expectedTime, actualTimeSpan);
+            return IsTimeEqual(expectedTime, actualDateTime.TimeOfDay);
         }
 
         public TimeSpan GetSuggestedTime()
@@ -238,8 +236,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls
             // Parses the raw suggestion text, AM/PM included; an unparsable value yields
             // TimeSpan.Zero.
             DateTime.TryParse(SuggestionTooltip.GetSuggestion()[0], out DateTime suggestedDateTime);
-            TimeSpan actualTimeSpan = suggestedDateTime.TimeOfDay;
-            return actualTimeSpan;
+            return suggestedDateTime.TimeOfDay;
         }
     }
 }
