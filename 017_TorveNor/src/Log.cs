@@ -756,29 +756,29 @@ namespace TorveNor
             if (setting == null)
                 return false;
 
-            var flag = setting.Levels?.Any(s => s == logEvent.Level) == true;
+            var isIncluded = setting.Levels?.Any(s => s == logEvent.Level) == true;
 
             //The level was found in the level section of the settings...
             //But some categories might not have sink levels, yet should be included because of their own setting
             //Check to see if there is any level in the category, if so, we need to now evaluate that level too
-            if (!flag && setting.LogCategorySettings?.Any() == true)
+            if (!isIncluded && setting.LogCategorySettings?.Any() == true)
             {
 
                 var cat = logEvent.Properties.FirstOrDefault(t => t.Key.Equals("Category")); // Category property in the message
-                var value = cat.Value;
+                var categoryValue = cat.Value;
                 // A missing Category property gives a default pair whose Value is null, which
                 // fails this type check, so the event is excluded.
-                if (value is Serilog.Events.ScalarValue)
+                if (categoryValue is Serilog.Events.ScalarValue)
                 {
                     // Get the value of the category property
-                    var catVal = value as Serilog.Events.ScalarValue;
+                    var catVal = categoryValue as Serilog.Events.ScalarValue;
                     //Does the setting have a log category setting for this level
                     //If so, does the event being checked have a level that is enabled for that category
                     //If yes then we include this log
-                    flag = setting.LogCategorySettings?.FirstOrDefault(t => t.CategoryName.Equals(catVal.Value))?.CheckLogEventLevelEnabled(logEvent) == true;
+                    isIncluded = setting.LogCategorySettings?.FirstOrDefault(t => t.CategoryName.Equals(catVal.Value))?.CheckLogEventLevelEnabled(logEvent) == true;
                 }
             }
-            return flag;
+            return isIncluded;
         }
 
 

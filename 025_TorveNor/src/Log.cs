@@ -75,17 +75,17 @@ namespace TorveNor
                     Array.Reverse(tuples);
                     foreach (Tuple<string, string[], long> tuple in tuples)
                     {
-                        string text = tuple.Item1;
+                        string activityText = tuple.Item1;
                         if (ArrayUtilities.IsNotEmpty(tuple.Item2))
                         {
                             // A bad format string keeps the raw activity text.
                             try
                             {
-                                text = String.Format(tuple.Item1, tuple.Item2);
+                                activityText = String.Format(tuple.Item1, tuple.Item2);
                             }
                             catch (FormatException) { }
                         }
-                        builder.AppendLine(tuple.Item3 + " - " + text);
+                        builder.AppendLine(tuple.Item3 + " - " + activityText);
                     }
                     this.Activity = builder.ToString();
                     // The trail is consumed once: the next error on this thread starts from an
@@ -1022,10 +1022,10 @@ namespace TorveNor
                     {
                         XmlSerializer serial = new XmlSerializer(typeof(LogCategorySetting[]));
                         FileStream stream = File.OpenRead(CategoriesPath);
-                        Object obj = serial.Deserialize(stream);
-                        if (obj != null)
+                        Object deserialized = serial.Deserialize(stream);
+                        if (deserialized != null)
                         {
-                            LogCategorySetting[] settings = (LogCategorySetting[])obj;
+                            LogCategorySetting[] settings = (LogCategorySetting[])deserialized;
                             foreach (LogCategorySetting setting in settings)
                             {
                                 // Flags are copied onto the existing object, which is then

@@ -65,25 +65,25 @@ namespace TorveNor.ComponentData
     {
       List<ValidationIssue> source = new List<ValidationIssue>(base.GetComponentValidations(component) ?? new ValidationIssue[0]);
       // Names already reported are recorded here so each name gets at most one issue.
-      List<string> stringList = new List<string>();
+      List<string> reportedNames = new List<string>();
       if (component is ISilverFormDataName silverFormDataName)
       {
-        string dataName1 = silverFormDataName.DataName;
-        string str1 = "DataName";
-        if (!string.IsNullOrEmpty(dataName1) && !dataName1.StartsWith("Form Data"))
+        string dataName = silverFormDataName.DataName;
+        string dataNameProperty = "DataName";
+        if (!string.IsNullOrEmpty(dataName) && !dataName.StartsWith("Form Data"))
         {
-          if (!stringList.Contains(dataName1))
+          if (!reportedNames.Contains(dataName))
           {
             // A component that outputs the name itself cannot supply it from the input type.
-            if (component is IDataProducer dataProducer && ((IEnumerable<string>) dataProducer.OutcomeScenarios.SelectMany<OutcomeScenarioData, string>((Func<OutcomeScenarioData, IEnumerable<string>>) (s => ((IEnumerable<DataDescription>) s.OutputData).Select<DataDescription, string>((Func<DataDescription, string>) (o => o.Name))))).Contains<string>(dataName1))
+            if (component is IDataProducer dataProducer && ((IEnumerable<string>) dataProducer.OutcomeScenarios.SelectMany<OutcomeScenarioData, string>((Func<OutcomeScenarioData, IEnumerable<string>>) (s => ((IEnumerable<DataDescription>) s.OutputData).Select<DataDescription, string>((Func<DataDescription, string>) (o => o.Name))))).Contains<string>(dataName))
             {
-              source.Add(new ValidationIssue((object) component, dataName1 + " is not valid, you must set data on input type for repeater", "", BreakLevel.Fatal, str1));
-              stringList.Add(dataName1);
+              source.Add(new ValidationIssue((object) component, dataName + " is not valid, you must set data on input type for repeater", "", BreakLevel.Fatal, dataNameProperty));
+              reportedNames.Add(dataName);
             }
           }
           // An input name is accepted only if some data flow outputs it or the surface lists it as
           // flow-managed data.
-          if (!stringList.Contains(dataName1) && component is IDataConsumer dataConsumer && dataConsumer.InputData != null && ((IEnumerable<string>) ((IEnumerable<DataDescription>) dataConsumer.InputData).Select<DataDescription, string>((Func<DataDescription, string>) (i => i.Name))).Contains<string>(dataName1) && component.Surface is FormSurface surface)
+          if (!reportedNames.Contains(dataName) && component is IDataConsumer dataConsumer && dataConsumer.InputData != null && ((IEnumerable<string>) ((IEnumerable<DataDescription>) dataConsumer.InputData).Select<DataDescription, string>((Func<DataDescription, string>) (i => i.Name))).Contains<string>(dataName) && component.Surface is FormSurface surface)
           {
             FormDataFlow[] dataFlows = surface.DataFlows;
             FormDataFlow[] source1;
@@ -95,7 +95,7 @@ namespace TorveNor.ComponentData
             {
               source1 = new FormDataFlow[0];
             }
-            IEnumerable<string> second1 = ((IEnumerable<FormDataFlow>) source1).SelectMany<FormDataFlow, string>((Func<FormDataFlow, IEnumerable<string>>) (s => ((IEnumerable<FormDataFlowOutput>) s.FlowOutputs).Select<FormDataFlowOutput, string>((Func<FormDataFlowOutput, string>) (d => d.FormDataName))));
+            IEnumerable<string> flowOutputNames = ((IEnumerable<FormDataFlow>) source1).SelectMany<FormDataFlow, string>((Func<FormDataFlow, IEnumerable<string>>) (s => ((IEnumerable<FormDataFlowOutput>) s.FlowOutputs).Select<FormDataFlowOutput, string>((Func<FormDataFlowOutput, string>) (d => d.FormDataName))));
             DataDescription[] flowManagedData = surface.FlowManagedData;
             DataDescription[] second2;
 
@@ -108,10 +108,10 @@ namespace TorveNor.ComponentData
                 second2 = new DataDescription[0];
             }
 
-            if (!((IEnumerable<string>) second1.Concat<string>(((IEnumerable<DataDescription>) second2).Select<DataDescription, string>((Func<DataDescription, string>) (s => s.Name)))).Contains<string>(dataName1))
+            if (!((IEnumerable<string>) flowOutputNames.Concat<string>(((IEnumerable<DataDescription>) second2).Select<DataDescription, string>((Func<DataDescription, string>) (s => s.Name)))).Contains<string>(dataName))
             {
-              source.Add(new ValidationIssue((object) component, dataName1 + " is not valid, you must set data on input type for repeater", "", BreakLevel.Fatal, str1));
-              stringList.Add(dataName1);
+              source.Add(new ValidationIssue((object) component, dataName + " is not valid, you must set data on input type for repeater", "", BreakLevel.Fatal, dataNameProperty));
+              reportedNames.Add(dataName);
             }
           }
         }
@@ -119,11 +119,11 @@ namespace TorveNor.ComponentData
         if (component is ListBase<object> listBase)
         {
           string selectedDataName = listBase.SelectedItemDataName;
-          string str2 = "SelectedItemDataName";
-          if (selectedDataName != null && !stringList.Contains(selectedDataName) && !selectedDataName.StartsWith("Form Data"))
+          string selectedItemDataNameProperty = "SelectedItemDataName";
+          if (selectedDataName != null && !reportedNames.Contains(selectedDataName) && !selectedDataName.StartsWith("Form Data"))
           {
-            source.Add(new ValidationIssue((object) component, selectedDataName + " is not valid, you must set data on input type for repeater", "", BreakLevel.Fatal, str2));
-            stringList.Add(selectedDataName);
+            source.Add(new ValidationIssue((object) component, selectedDataName + " is not valid, you must set data on input type for repeater", "", BreakLevel.Fatal, selectedItemDataNameProperty));
+            reportedNames.Add(selectedDataName);
           }
         }
       }

@@ -79,17 +79,17 @@ namespace TorveNor.ComponentData
     {
       // Builds the flow-data entry plus every flow constant definition; Union drops duplicates
       // between the two.
-      DataDescription[] array = ((IEnumerable<DataDescription>) new DataDescription[1]
+      DataDescription[] systemEntries = ((IEnumerable<DataDescription>) new DataDescription[1]
       {
         new DataDescription((DecisionsType) (QuameVex) typeof (FlowConstantData), "Flow Data", false, false, false)
       }).Union<DataDescription>(((IEnumerable<DataDescription>) TorveNor.Design.Flow.SystemConstants.FlowConstant.GetConstantDefinition(true)).Select<DataDescription, DataDescription>((Func<DataDescription, DataDescription>) (item => item))).ToArray();
       // A null input list is treated as empty so the system entries are still returned.
-      DataDescription[] first = inputData;
-      if (first == null)
-        first = new DataDescription[0];
+      DataDescription[] declaredInputs = inputData;
+      if (declaredInputs == null)
+        declaredInputs = new DataDescription[0];
       // Declared inputs and system entries are merged and sorted by name, with a null name sorting
       // as an empty string.
-      return ((IEnumerable<DataDescription>) ((IEnumerable<DataDescription>) first).Concat<DataDescription>((IEnumerable<DataDescription>) array).OrderBy<DataDescription, string>((Func<DataDescription, string>) (d => d.Name ?? ""))).ToArray<DataDescription>();
+      return ((IEnumerable<DataDescription>) ((IEnumerable<DataDescription>) declaredInputs).Concat<DataDescription>((IEnumerable<DataDescription>) systemEntries).OrderBy<DataDescription, string>((Func<DataDescription, string>) (d => d.Name ?? ""))).ToArray<DataDescription>();
     }
 
     public virtual DataPair[] ProcessInputValues(

@@ -118,7 +118,7 @@ namespace TorveNor.ServiceLayer
         /// </summary>
         private static ConcurrentDictionary<object, string> ids = new ConcurrentDictionary<object, string>();
         private static ConcurrentDictionary<object, string> idsOld = new ConcurrentDictionary<object, string>();
-        private static ConcurrentDictionary<object, string> idsOld2 = new ConcurrentDictionary<object, string>();
+        private static ConcurrentDictionary<object, string> idsOldest = new ConcurrentDictionary<object, string>();
 
         public override string GetIdForEntity(Type t, object entity)
         {
@@ -130,27 +130,27 @@ namespace TorveNor.ServiceLayer
                 {
                     if (DateTime.UtcNow > nextCheckTime)
                     {
-                        idsOld2 = idsOld;
+                        idsOldest = idsOld;
                         idsOld = ids;
                         ids = new ConcurrentDictionary<object, string>();
                         nextCheckTime = DateTime.UtcNow.AddMinutes(5);
                     }
                 }
             }
-            string str1 = null;
-            if (DefinedExternalEntityFetcher.ids.TryGetValue(entity, out str1))
+            string cachedId = null;
+            if (DefinedExternalEntityFetcher.ids.TryGetValue(entity, out cachedId))
             {
-                return str1;
+                return cachedId;
             }
             // Hits in older generations are not promoted, so those entries still expire on
             // schedule.
-            if (idsOld.TryGetValue(entity, out var str2))
+            if (idsOld.TryGetValue(entity, out var olderId))
             {
-                return str2;
+                return olderId;
             }
-            if (idsOld2.TryGetValue(entity, out var str3))
+            if (idsOldest.TryGetValue(entity, out var oldestId))
             {
-                return str3;
+                return oldestId;
             }
             FlowCompletedInstruction flowCompletedInstruction = FlowEngine.StartSyncFlow(FlowEngine.GetFlow(t.FullName + ".GetID"), new FlowStateData(new KeyValuePairDataStructure[1]
       {
@@ -158,12 +158,12 @@ namespace TorveNor.ServiceLayer
       }));
             if (flowCompletedInstruction.ResultData != null && flowCompletedInstruction.ResultData.Length != 0)
             {
-                string str4 = flowCompletedInstruction.ResultData[0].OutputValue as string;
+                string id = flowCompletedInstruction.ResultData[0].OutputValue as string;
                 // Null or empty identifiers are returned but not cached, so the GetID flow runs
                 // again the next time.
-                if (!string.IsNullOrEmpty(str4))
-                    DefinedExternalEntityFetcher.ids[entity] = str4;
-                return str4;
+                if (!string.IsNullOrEmpty(id))
+                    DefinedExternalEntityFetcher.ids[entity] = id;
+                return id;
             }
             return null;
         }

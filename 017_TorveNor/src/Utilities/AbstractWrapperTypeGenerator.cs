@@ -122,33 +122,33 @@ namespace TorveNor.Utilities
             List<string> tokens = new List<string>();
             foreach (ParameterInfo param in parameters)
             {
-                string str = "";
+                string declaration = "";
 
                 // Order matters: a by-ref "in" parameter comes out as "in ref T", and an out
                 // parameter as "out T", since IsOut and IsByRef both hold for it.
                 if (param.IsIn)
                 {
-                    str += "in ";
+                    declaration += "in ";
                 }
 
                 if (param.IsOut)
                 {
-                    str += "out ";
+                    declaration += "out ";
                 }
 
                 if (param.ParameterType.IsByRef && !param.IsOut)
                 {
-                    str += "ref ";
+                    declaration += "ref ";
                 }
 
                 // The modifier above stands for the by-ref part, so the element type is written.
-                str += TypeToString(param.ParameterType.IsByRef ? param.ParameterType.GetElementType() : param.ParameterType);
+                declaration += TypeToString(param.ParameterType.IsByRef ? param.ParameterType.GetElementType() : param.ParameterType);
 
-                str += " ";
+                declaration += " ";
 
-                str += param.Name;
+                declaration += param.Name;
 
-                tokens.Add(str);
+                tokens.Add(declaration);
             }
             return string.Join(", ", tokens.ToArray());
         }
@@ -162,21 +162,21 @@ namespace TorveNor.Utilities
             List<string> tokens = new List<string>();
             foreach (ParameterInfo param in parameters)
             {
-                string str = "";
+                string argument = "";
 
                 if (param.IsOut)
                 {
-                    str += "out ";
+                    argument += "out ";
                 }
 
                 if (param.ParameterType.IsByRef && !param.IsOut)
                 {
-                    str += "ref ";
+                    argument += "ref ";
                 }
 
-                str += param.Name;
+                argument += param.Name;
 
-                tokens.Add(str);
+                tokens.Add(argument);
             }
             return string.Join(", ", tokens.ToArray());
         }

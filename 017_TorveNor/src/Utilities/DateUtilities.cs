@@ -637,15 +637,15 @@ namespace TorveNor.Utilities
 
 		public static Duration GetDatesDuration(DateTime fromDate, DateTime toDate)
 		{
-			DateTime fromDate2 = fromDate;
-			DateTime toDate2 = toDate;
+			DateTime earlierDate = fromDate;
+			DateTime laterDate = toDate;
 
 			// The dates are swapped so the result is always a non-negative duration, whatever
 			// order the arguments come in.
 			if (toDate < fromDate)
 			{
-				fromDate2 = toDate;
-				toDate2 = fromDate;
+				earlierDate = toDate;
+				laterDate = fromDate;
 			}
 
 			Duration duration = new Duration();
@@ -654,16 +654,16 @@ namespace TorveNor.Utilities
 
 			// caculating the days using an ugly, monkey dick of a hack.
 			// Damnit leap years.
-			if (fromDate2.Day > toDate2.Day)
+			if (earlierDate.Day > laterDate.Day)
 			{
 				// Borrowing a month uses the length of the starting month, and -1 marks February,
 				// which depends on the year. For example, from the 31st of January to the 1st of
 				// March: the day 31 is greater than 1, so days = 1 + 31 - 31 = 1 and one month is
 				// borrowed. The months are then 3 - (1 + 1) = 1 and the years are 0.
-				overflowDays = monthDays[fromDate2.Month - 1];
+				overflowDays = monthDays[earlierDate.Month - 1];
 				if (overflowDays == -1)
 				{
-					if (DateTime.IsLeapYear(fromDate2.Year))
+					if (DateTime.IsLeapYear(earlierDate.Year))
 					{
 						overflowDays = 29;
 					}
@@ -676,28 +676,28 @@ namespace TorveNor.Utilities
 
 			if (overflowDays != 0)
 			{
-				duration.Days = toDate2.Day + overflowDays - fromDate2.Day;
+				duration.Days = laterDate.Day + overflowDays - earlierDate.Day;
 				overflowDays = 1;
 			}
 			else
 			{
-				duration.Days = toDate2.Day - fromDate2.Day;
+				duration.Days = laterDate.Day - earlierDate.Day;
 			}
 
 			// After a day borrow, overflowDays is 1 and counts as one month taken from the start.
 			// The same variable then carries a year borrow into the line below.
-			if (fromDate2.Month + overflowDays > toDate2.Month)
+			if (earlierDate.Month + overflowDays > laterDate.Month)
 			{
-				duration.Months = toDate2.Month + 12 - (fromDate2.Month + overflowDays);
+				duration.Months = laterDate.Month + 12 - (earlierDate.Month + overflowDays);
 				overflowDays = 1;
 			}
 			else
 			{
-				duration.Months = toDate2.Month - (fromDate2.Month + overflowDays);
+				duration.Months = laterDate.Month - (earlierDate.Month + overflowDays);
 				overflowDays = 0;
 			}
 
-			duration.Years = toDate2.Year - (fromDate2.Year + overflowDays);
+			duration.Years = laterDate.Year - (earlierDate.Year + overflowDays);
 			return duration;
 		}
 		private static int[] monthDays = new int[12] { 31, -1, 31, 30, 31, 30, 31, 31, 30, 31, 30, 31 };
@@ -722,17 +722,17 @@ namespace TorveNor.Utilities
 		{
 			if (year >= 1 && year <= 9999 && month >= 1 && month <= 12)
 			{
-				int[] numArray = DateTime.IsLeapYear(year) ? DaysToMonth366 : DaysToMonth365;
-				if (day >= 1 && day <= numArray[month] - numArray[month - 1])
+				int[] daysToMonth = DateTime.IsLeapYear(year) ? DaysToMonth366 : DaysToMonth365;
+				if (day >= 1 && day <= daysToMonth[month] - daysToMonth[month - 1])
 				{
-					int num = year - 1;
+					int yearsBefore = year - 1;
 					// The day count runs from the start of year 1: whole years, plus one day for
 					// each leap year (every fourth year, minus centuries, plus every 400th), plus
 					// the days before this month in this year, plus the day of the month minus
 					// one. It is then multiplied by 864000000000 ticks per day (86400 seconds
-					// times 10^7 ticks). For example, year 2, month 1, day 1 gives num = 1, so 365
+					// times 10^7 ticks). For example, year 2, month 1, day 1 gives yearsBefore = 1, so 365
 					// days.
-					return (num * 365 + num / 4 - num / 100 + num / 400 + numArray[month - 1] + day - 1) * 864000000000L;
+					return (yearsBefore * 365 + yearsBefore / 4 - yearsBefore / 100 + yearsBefore / 400 + daysToMonth[month - 1] + day - 1) * 864000000000L;
 				}
 			}
 			throw new ArgumentOutOfRangeException();
@@ -1706,8 +1706,8 @@ namespace TorveNor.Utilities
 			// The text is expected in the form "/Date(n)/". Six leading and two trailing
 			// characters are cut, and n is read as milliseconds since the Unix epoch in UTC. Null
 			// or empty text gives DateTime.MinValue.
-			var num = long.Parse(dateString.Substring(6, dateString.Length - 8));
-			return zeroTime.AddMilliseconds(num);
+			var milliseconds = long.Parse(dateString.Substring(6, dateString.Length - 8));
+			return zeroTime.AddMilliseconds(milliseconds);
 		}
 
 		#region Quarter Methods

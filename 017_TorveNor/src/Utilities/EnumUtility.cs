@@ -38,9 +38,9 @@ namespace TorveNor.Utilities
 
 			// The parse ignores case, and a numeric string such as "5" parses too, even when 5
 			// names no member.
-			if (Enum.TryParse(typeof(T), value, true, out object obj) && obj != null)
+			if (Enum.TryParse(typeof(T), value, true, out object parsedValue) && parsedValue != null)
 			{
-				return (T)obj;
+				return (T)parsedValue;
 			}
 
 			return defaultValue;
@@ -54,7 +54,7 @@ namespace TorveNor.Utilities
 		public static string[] GetNames(Type enumType)
 		{
 			FieldInfo[] fields = enumType.GetFields(BindingFlags.Public | BindingFlags.Static);
-			List<string> list = new List<string>();
+			List<string> names = new List<string>();
 			for (int i = 0; i < fields.Length; i++)
 			{
 				object[] customAttributes = fields[i].GetCustomAttributes(typeof(BrowsableAttribute), inherit: false);
@@ -66,15 +66,15 @@ namespace TorveNor.Utilities
 				customAttributes = fields[i].GetCustomAttributes(typeof(DescriptionAttribute), inherit: false);
 				if (customAttributes != null && customAttributes.Length != 0)
 				{
-					list.Add(((DescriptionAttribute)customAttributes[0]).Description);
+					names.Add(((DescriptionAttribute)customAttributes[0]).Description);
 				}
 				else
 				{
-					list.Add(fields[i].Name);
+					names.Add(fields[i].Name);
 				}
 			}
 
-			return list.ToArray();
+			return names.ToArray();
 		}
 
 		/// <summary>
@@ -152,9 +152,9 @@ namespace TorveNor.Utilities
 					if (customAttributes != null && customAttributes.Length != 0)
 					{
 						object[] array = customAttributes;
-						foreach (object obj in array)
+						foreach (object attribute in array)
 						{
-							if (string.Compare(((DescriptionAttribute)obj).Description, name, StringComparison.InvariantCulture) == 0)
+							if (string.Compare(((DescriptionAttribute)attribute).Description, name, StringComparison.InvariantCulture) == 0)
 							{
 								result = (TEnum)fields[i].GetValue(null);
 								// This break only leaves the attribute loop, so the member-name

@@ -82,14 +82,14 @@ namespace TorveNor.Utilities
         {
             if (year >= 1 && year <= 9999 && (month >= 1 && month <= 12))
             {
-                int[] array = DateTime.IsLeapYear(year) ? DaysToMonth366 : DaysToMonth365;
-                if (day >= 1 && day <= array[month] - array[month - 1])
+                int[] daysToMonth = DateTime.IsLeapYear(year) ? DaysToMonth366 : DaysToMonth365;
+                if (day >= 1 && day <= daysToMonth[month] - daysToMonth[month - 1])
                 {
-                    int days = year - 1;
+                    int yearsBefore = year - 1;
                     // Counts days before this year using leap rules: one every 4 years, none every
                     // 100 years, but one again every 400 years. Then adds the days before this
                     // month and the day within the month.
-                    int totalDays = (((days * 365) + (days / 4)) - (days / 100)) + (days / 400) + array[month - 1] + day - 1;
+                    int totalDays = (((yearsBefore * 365) + (yearsBefore / 4)) - (yearsBefore / 100)) + (yearsBefore / 400) + daysToMonth[month - 1] + day - 1;
                     return (totalDays * 864000000000L);
                 }
             }
@@ -351,18 +351,18 @@ namespace TorveNor.Utilities
             }
             else if (pmMatch.Success)
             {
-                int num = GetNumberFromInput(numberRegex, pmMatch.Value);
-                if (num != -1)
+                int getHr = GetNumberFromInput(numberRegex, pmMatch.Value);
+                if (getHr != -1)
                 {
-                    dateTime = new DateTime(dateTime.Year, dateTime.Month, dateTime.Day, num < 12 ? num + 12 : num, min, sec);
+                    dateTime = new DateTime(dateTime.Year, dateTime.Month, dateTime.Day, getHr < 12 ? getHr + 12 : getHr, min, sec);
                 }
             }
             else if (amMatch.Success)
             {
-                int num = GetNumberFromInput(numberRegex, amMatch.Value);
-                if (num != -1)
+                int getHr = GetNumberFromInput(numberRegex, amMatch.Value);
+                if (getHr != -1)
                 {
-                    dateTime = new DateTime(dateTime.Year, dateTime.Month, dateTime.Day, num == 12 ? 0 : num, min, sec);
+                    dateTime = new DateTime(dateTime.Year, dateTime.Month, dateTime.Day, getHr == 12 ? 0 : getHr, min, sec);
                 }
             }
             else if (atTimeMatch.Success)
@@ -520,11 +520,11 @@ namespace TorveNor.Utilities
 
                 // All phrase patterns below are written without spaces, so "next week" becomes
                 // "nextweek" before matching.
-                var text2 = text.Replace(" ", string.Empty);
+                var textWithoutWhitespaces = text.Replace(" ", string.Empty);
 
                 // Eight digits in a row, such as 12312024, are read with only the M, d and y
                 // characters of the format. For "MM/dd/yyyy, h:mm tt" that gives "MMddyyyy".
-                var dateWithoutSlashes = dateWithoutSlashesRegex.Match(text2);
+                var dateWithoutSlashes = dateWithoutSlashesRegex.Match(textWithoutWhitespaces);
                 if (dateWithoutSlashes.Success)
                 {
                     // Keep only the month, day and year parts of the format
@@ -538,7 +538,7 @@ namespace TorveNor.Utilities
                     }
                 }
 
-                var now = nowRegex.Match(text2);
+                var now = nowRegex.Match(textWithoutWhitespaces);
                 if (now.Success)
                 {
                     return Now();
@@ -546,7 +546,7 @@ namespace TorveNor.Utilities
 
                 // Midnight keeps the date of the current selection and sets the time to 00:00:00.
                 // With no selection it falls back to today.
-                var midnightMatch = midnightRegex.Match(text2);
+                var midnightMatch = midnightRegex.Match(textWithoutWhitespaces);
                 if (midnightMatch.Success)
                 {
                     if (currentSelection.HasValue)
@@ -560,7 +560,7 @@ namespace TorveNor.Utilities
                     }
                 }
 
-                var noonMatch = noonRegex.Match(text2);
+                var noonMatch = noonRegex.Match(textWithoutWhitespaces);
                 if (noonMatch.Success)
                 {
                     if (currentSelection.HasValue)
@@ -577,55 +577,55 @@ namespace TorveNor.Utilities
                 // The combined "Xam/pm yesterday/tomorrow" forms must be tested before plain
                 // "yesterday", "tomorrow", "Xam" and "Xpm"; otherwise those shorter patterns would
                 // match first and lose the hour or the day.
-                var xamYesterdayMatch = xamYesterdayRegex.Match(text2);
+                var xamYesterdayMatch = xamYesterdayRegex.Match(textWithoutWhitespaces);
                 if (xamYesterdayMatch.Success)
                 {
-                    int num = GetNumberFromInput(numberRegex, xamYesterdayMatch.Value);
-                    if (num != -1)
+                    int hrsAm = GetNumberFromInput(numberRegex, xamYesterdayMatch.Value);
+                    if (hrsAm != -1)
                     {
                         // 12am maps to hour 0, so 12amyesterday gives 00:00.
-                        var parsedDate = new DateTime(Now().Year, Now().Month, Now().Day, num == 12 ? 0 : num, 0, 0);
+                        var parsedDate = new DateTime(Now().Year, Now().Month, Now().Day, hrsAm == 12 ? 0 : hrsAm, 0, 0);
                         return parsedDate.Subtract(new TimeSpan(1, 0, 0, 0));
                     }
                 }
 
-                var xpmYesterdayMatch = xpmYesterdayRegex.Match(text2);
+                var xpmYesterdayMatch = xpmYesterdayRegex.Match(textWithoutWhitespaces);
                 if (xpmYesterdayMatch.Success)
                 {
-                    int num = GetNumberFromInput(numberRegex, xpmYesterdayMatch.Value);
-                    if (num != -1)
+                    int hrsPm = GetNumberFromInput(numberRegex, xpmYesterdayMatch.Value);
+                    if (hrsPm != -1)
                     {
                         // Hours below 12 get 12 added, so 3pm becomes 15:00. An hour of 12 stays
                         // 12:00, noon.
-                        return DateTime.Today.AddDays(-1).AddHours(num >= 12 ? num : num + 12);
+                        return DateTime.Today.AddDays(-1).AddHours(hrsPm >= 12 ? hrsPm : hrsPm + 12);
                     }
                 }
 
-                var xamTomorrowMatch = xamTomorrowRegex.Match(text2);
+                var xamTomorrowMatch = xamTomorrowRegex.Match(textWithoutWhitespaces);
                 if (xamTomorrowMatch.Success)
                 {
-                    int num = GetNumberFromInput(numberRegex, xamTomorrowMatch.Value);
-                    if (num != -1)
+                    int hrsAm = GetNumberFromInput(numberRegex, xamTomorrowMatch.Value);
+                    if (hrsAm != -1)
                     {
-                        var parsedDate = new DateTime(DateTime.Today.Year, DateTime.Today.Month, DateTime.Today.Day, num == 12 ? 0 : num, 0, 0);
+                        var parsedDate = new DateTime(DateTime.Today.Year, DateTime.Today.Month, DateTime.Today.Day, hrsAm == 12 ? 0 : hrsAm, 0, 0);
                         return parsedDate.AddDays(1);
                     }
                 }
 
-                var xpmTomorrowMatch = xpmTomorrowRegex.Match(text2);
+                var xpmTomorrowMatch = xpmTomorrowRegex.Match(textWithoutWhitespaces);
                 if (xpmTomorrowMatch.Success)
                 {
-                    int num = GetNumberFromInput(numberRegex, xpmTomorrowMatch.Value);
-                    if (num != -1)
+                    int hrsPm = GetNumberFromInput(numberRegex, xpmTomorrowMatch.Value);
+                    if (hrsPm != -1)
                     {
-                        return DateTime.Today.AddDays(1).AddHours(num >= 12 ? num : num + 12);
+                        return DateTime.Today.AddDays(1).AddHours(hrsPm >= 12 ? hrsPm : hrsPm + 12);
                     }
                 }
 
                 // Yesterday, tomorrow, last week and next week keep the time of day of the current
                 // selection. CheckAndAddHoursMins then overrides it if a time also appears in the
                 // text.
-                var yesterdayMatch = yesterdayRegex.Match(text2);
+                var yesterdayMatch = yesterdayRegex.Match(textWithoutWhitespaces);
                 if (yesterdayMatch.Success)
                 {
                     DateTime parsedDate = default(DateTime);
@@ -640,16 +640,16 @@ namespace TorveNor.Utilities
                         parsedDate = DateTime.Today.Subtract(new TimeSpan(1, 0, 0, 0));
                     }
 
-                    return CheckAndAddHoursMins(text2, parsedDate);
+                    return CheckAndAddHoursMins(textWithoutWhitespaces, parsedDate);
                 }
 
-                var todayMatch = todayRegex.Match(text2);
+                var todayMatch = todayRegex.Match(textWithoutWhitespaces);
                 if (todayMatch.Success)
                 {
-                    return CheckAndAddHoursMins(text2, DateTime.Today.Date);
+                    return CheckAndAddHoursMins(textWithoutWhitespaces, DateTime.Today.Date);
                 }
 
-                var tomorrowMatch = tomorrowRegex.Match(text2);
+                var tomorrowMatch = tomorrowRegex.Match(textWithoutWhitespaces);
                 if (tomorrowMatch.Success)
                 {
                     DateTime parsedDate;
@@ -665,10 +665,10 @@ namespace TorveNor.Utilities
                     {
                         parsedDate = DateTime.Today.AddDays(1);
                     }
-                    return CheckAndAddHoursMins(text2, parsedDate);
+                    return CheckAndAddHoursMins(textWithoutWhitespaces, parsedDate);
                 }
 
-                var lastWeekMatch = lastWeekRegex.Match(text2);
+                var lastWeekMatch = lastWeekRegex.Match(textWithoutWhitespaces);
                 if (lastWeekMatch.Success)
                 {
                     DateTime parsedDate;
@@ -682,10 +682,10 @@ namespace TorveNor.Utilities
                         parsedDate = DateTime.Today.AddDays(-7);
                     }
 
-                    return CheckAndAddHoursMins(text2, parsedDate);
+                    return CheckAndAddHoursMins(textWithoutWhitespaces, parsedDate);
                 }
 
-                var nextWeekMatch = nextWeekRegex.Match(text2);
+                var nextWeekMatch = nextWeekRegex.Match(textWithoutWhitespaces);
                 if (nextWeekMatch.Success)
                 {
                     DateTime parsedDate;
@@ -698,247 +698,247 @@ namespace TorveNor.Utilities
                     {
                         parsedDate = DateTime.Today.AddDays(7);
                     }
-                    return CheckAndAddHoursMins(text2, parsedDate);
+                    return CheckAndAddHoursMins(textWithoutWhitespaces, parsedDate);
                 }
 
                 // "firstofnextmonth" also contains "nextmonth", so this check must come before the
                 // next-month check.
-                var firstNextMonthMatch = firstNextMonthRegex.Match(text2);
+                var firstNextMonthMatch = firstNextMonthRegex.Match(textWithoutWhitespaces);
                 if (firstNextMonthMatch.Success)
                 {
-                    var now2 = DateTime.Today.AddMonths(1);
+                    var nextMonth = DateTime.Today.AddMonths(1);
                     if (currentSelection.HasValue)
                     {
                         DateTime currTime = (DateTime)currentSelection;
-                        return CheckAndAddHoursMins(text2, new DateTime(now2.Year, now2.Month, 1, currTime.Hour, currTime.Minute, currTime.Second));
+                        return CheckAndAddHoursMins(textWithoutWhitespaces, new DateTime(nextMonth.Year, nextMonth.Month, 1, currTime.Hour, currTime.Minute, currTime.Second));
                     }
                     else
                     {
-                        return CheckAndAddHoursMins(text2, new DateTime(now2.Year, now2.Month, 1, 0, 0, 0));
+                        return CheckAndAddHoursMins(textWithoutWhitespaces, new DateTime(nextMonth.Year, nextMonth.Month, 1, 0, 0, 0));
                     }
                 }
 
-                var nextMonthMatch = nextMonthRegex.Match(text2);
+                var nextMonthMatch = nextMonthRegex.Match(textWithoutWhitespaces);
                 if (nextMonthMatch.Success)
                 {
                     // AddMonths clamps the day to the end of a shorter month, so Jan 31 becomes
                     // Feb 28 or 29.
-                    var now2 = DateTime.Today.AddMonths(1);
+                    var nextMonth = DateTime.Today.AddMonths(1);
                     if (currentSelection.HasValue)
                     {
                         DateTime selectDate = (DateTime)currentSelection;
-                        return CheckAndAddHoursMins(text2, new DateTime(now2.Year, now2.Month, now2.Day, selectDate.Hour, selectDate.Minute, selectDate.Second));
+                        return CheckAndAddHoursMins(textWithoutWhitespaces, new DateTime(nextMonth.Year, nextMonth.Month, nextMonth.Day, selectDate.Hour, selectDate.Minute, selectDate.Second));
                     }
                     else
                     {
-                        return CheckAndAddHoursMins(text2, now2);
+                        return CheckAndAddHoursMins(textWithoutWhitespaces, nextMonth);
                     }
                 }
 
                 // The "ago" and "later" forms always count from the current moment and ignore
                 // currentSelection. Offsets written with + or - further down count from the
                 // selection when there is one.
-                var xHrsAgoMatch = xHrsAgoRegex.Match(text2);
+                var xHrsAgoMatch = xHrsAgoRegex.Match(textWithoutWhitespaces);
                 if (xHrsAgoMatch.Success)
                 {
                     // The whole run of digits is taken here, so "36hoursago" means 36 hours. The
                     // hour patterns for am and pm take at most 24.
-                    int num = GetNumberFromInput("[0-9]+", xHrsAgoMatch.Value);
-                    if (num != -1)
+                    int numHrs = GetNumberFromInput("[0-9]+", xHrsAgoMatch.Value);
+                    if (numHrs != -1)
                     {
-                        return Now().Subtract(new TimeSpan(0, num, 0, 0));
+                        return Now().Subtract(new TimeSpan(0, numHrs, 0, 0));
                     }
                 }
 
-                var xHrsLaterMatch = xHrsLaterRegex.Match(text2);
+                var xHrsLaterMatch = xHrsLaterRegex.Match(textWithoutWhitespaces);
                 if (xHrsLaterMatch.Success)
                 {
-                    int num = GetNumberFromInput("[0-9]+", xHrsLaterMatch.Value);
-                    if (num != -1)
+                    int numHrs = GetNumberFromInput("[0-9]+", xHrsLaterMatch.Value);
+                    if (numHrs != -1)
                     {
-                        return Now().AddHours(num);
+                        return Now().AddHours(numHrs);
                     }
                 }
 
-                var xDaysAgoMatch = xDaysAgoRegex.Match(text2);
+                var xDaysAgoMatch = xDaysAgoRegex.Match(textWithoutWhitespaces);
                 if (xDaysAgoMatch.Success)
                 {
-                    int num = GetNumberFromInput("[0-9]+", xDaysAgoMatch.Value);
-                    if (num != -1)
+                    int numDays = GetNumberFromInput("[0-9]+", xDaysAgoMatch.Value);
+                    if (numDays != -1)
                     {
-                        return Now().Subtract(new TimeSpan(num, 0, 0, 0));
+                        return Now().Subtract(new TimeSpan(numDays, 0, 0, 0));
                     }
                 }
 
-                var xDaysLaterMatch = xDaysLaterRegex.Match(text2);
+                var xDaysLaterMatch = xDaysLaterRegex.Match(textWithoutWhitespaces);
                 if (xDaysLaterMatch.Success)
                 {
-                    int num = GetNumberFromInput("[0-9]+", xDaysLaterMatch.Value);
-                    if (num != -1)
+                    int numDays = GetNumberFromInput("[0-9]+", xDaysLaterMatch.Value);
+                    if (numDays != -1)
                     {
-                        return Now().AddDays(num);
+                        return Now().AddDays(numDays);
                     }
                 }
 
-                var plusxHrsMatch = plusxHrsRegex.Match(text2);
+                var plusxHrsMatch = plusxHrsRegex.Match(textWithoutWhitespaces);
                 if (plusxHrsMatch.Success)
                 {
-                    int num = GetNumberFromInput("[0-9]+", plusxHrsMatch.Value);
-                    if (num != -1)
+                    int numHrs = GetNumberFromInput("[0-9]+", plusxHrsMatch.Value);
+                    if (numHrs != -1)
                     {
                         if (currentSelection.HasValue)
                         {
                             DateTime givenTime = (DateTime)currentSelection;
-                            return givenTime.AddHours(num);
+                            return givenTime.AddHours(numHrs);
                         }
 
-                        return Now().AddHours(num);
+                        return Now().AddHours(numHrs);
                     }
                 }
 
-                var minusxHrsMatch = minusxHrsRegex.Match(text2);
+                var minusxHrsMatch = minusxHrsRegex.Match(textWithoutWhitespaces);
                 if (minusxHrsMatch.Success)
                 {
-                    int num = GetNumberFromInput("[0-9]+", minusxHrsMatch.Value);
-                    if (num != -1)
+                    int numHrs = GetNumberFromInput("[0-9]+", minusxHrsMatch.Value);
+                    if (numHrs != -1)
                     {
                         if (currentSelection.HasValue)
                         {
                             DateTime givenTime = (DateTime)currentSelection;
-                            return givenTime.AddHours(-num);
+                            return givenTime.AddHours(-numHrs);
                         }
 
-                        return Now().AddHours(-num);
+                        return Now().AddHours(-numHrs);
                     }
                 }
 
-                var plusxDaysMatch = plusxDaysRegex.Match(text2);
+                var plusxDaysMatch = plusxDaysRegex.Match(textWithoutWhitespaces);
                 if (plusxDaysMatch.Success)
                 {
-                    int num = GetNumberFromInput("[0-9]+", plusxDaysMatch.Value);
-                    if (num != -1)
+                    int numDays = GetNumberFromInput("[0-9]+", plusxDaysMatch.Value);
+                    if (numDays != -1)
                     {
                         if (currentSelection.HasValue)
                         {
                             DateTime givenTime = (DateTime)currentSelection;
-                            return givenTime.AddDays(num);
+                            return givenTime.AddDays(numDays);
                         }
 
-                        return DateTime.Today.AddDays(num);
+                        return DateTime.Today.AddDays(numDays);
                     }
                 }
 
-                var minusxDaysMatch = minusxDaysRegex.Match(text2);
+                var minusxDaysMatch = minusxDaysRegex.Match(textWithoutWhitespaces);
                 if (minusxDaysMatch.Success)
                 {
-                    int num = GetNumberFromInput("[0-9]+", minusxDaysMatch.Value);
-                    if (num != -1)
+                    int numDays = GetNumberFromInput("[0-9]+", minusxDaysMatch.Value);
+                    if (numDays != -1)
                     {
                         if (currentSelection.HasValue)
                         {
                             DateTime givenTime = (DateTime)currentSelection;
-                            return givenTime.AddDays(-num);
+                            return givenTime.AddDays(-numDays);
                         }
 
-                        return DateTime.Today.AddDays(-num);
+                        return DateTime.Today.AddDays(-numDays);
                     }
                 }
 
-                var plusxWeeksMatch = plusxWeeksRegex.Match(text2);
+                var plusxWeeksMatch = plusxWeeksRegex.Match(textWithoutWhitespaces);
                 if (plusxWeeksMatch.Success)
                 {
-                    int num = GetNumberFromInput("[0-9]+", plusxWeeksMatch.Value);
-                    if (num != -1)
+                    int numWeeks = GetNumberFromInput("[0-9]+", plusxWeeksMatch.Value);
+                    if (numWeeks != -1)
                     {
                         if (currentSelection.HasValue)
                         {
                             DateTime givenTime = (DateTime)currentSelection;
-                            return givenTime.AddDays(num * 7);
+                            return givenTime.AddDays(numWeeks * 7);
                         }
 
-                        return DateTime.Today.AddDays(num * 7);
+                        return DateTime.Today.AddDays(numWeeks * 7);
                     }
                 }
 
-                var minusxWeeksMatch = minusxWeeksRegex.Match(text2);
+                var minusxWeeksMatch = minusxWeeksRegex.Match(textWithoutWhitespaces);
                 if (minusxWeeksMatch.Success)
                 {
-                    int num = GetNumberFromInput("[0-9]+", minusxWeeksMatch.Value);
-                    if (num != -1)
+                    int numWeeks = GetNumberFromInput("[0-9]+", minusxWeeksMatch.Value);
+                    if (numWeeks != -1)
                     {
                         if (currentSelection.HasValue)
                         {
                             DateTime givenTime = (DateTime)currentSelection;
-                            return givenTime.AddDays(-num * 7);
+                            return givenTime.AddDays(-numWeeks * 7);
                         }
 
-                        return DateTime.Today.AddDays(-num * 7);
+                        return DateTime.Today.AddDays(-numWeeks * 7);
                     }
                 }
 
-                var plusxMonthsMatch = plusxMonthsRegex.Match(text2);
+                var plusxMonthsMatch = plusxMonthsRegex.Match(textWithoutWhitespaces);
                 if (plusxMonthsMatch.Success)
                 {
-                    int num = GetNumberFromInput("[0-9]+", plusxMonthsMatch.Value);
-                    if (num != -1)
+                    int numMonths = GetNumberFromInput("[0-9]+", plusxMonthsMatch.Value);
+                    if (numMonths != -1)
                     {
                         if (currentSelection.HasValue)
                         {
                             DateTime givenTime = (DateTime)currentSelection;
-                            return givenTime.AddMonths(num);
+                            return givenTime.AddMonths(numMonths);
                         }
 
-                        return DateTime.Today.AddMonths(num);
+                        return DateTime.Today.AddMonths(numMonths);
                     }
                 }
 
-                var minusxMonthsMatch = minusxMonthsRegex.Match(text2);
+                var minusxMonthsMatch = minusxMonthsRegex.Match(textWithoutWhitespaces);
                 if (minusxMonthsMatch.Success)
                 {
-                    int num = GetNumberFromInput("[0-9]+", minusxMonthsMatch.Value);
-                    if (num != -1)
+                    int numMonths = GetNumberFromInput("[0-9]+", minusxMonthsMatch.Value);
+                    if (numMonths != -1)
                     {
                         if (currentSelection.HasValue)
                         {
                             DateTime givenTime = (DateTime)currentSelection;
-                            return givenTime.AddMonths(-num);
+                            return givenTime.AddMonths(-numMonths);
                         }
 
-                        return DateTime.Today.AddMonths(-num);
+                        return DateTime.Today.AddMonths(-numMonths);
                     }
                 }
 
                 // Plain am and pm hours are checked last, so any phrase containing a word
                 // ("tomorrow", "yesterday" and so on) has already been handled. 12am maps to hour
                 // 0.
-                var xamMatch = xamRegex.Match(text2);
+                var xamMatch = xamRegex.Match(textWithoutWhitespaces);
                 if (xamMatch.Success)
                 {
-                    int num = GetNumberFromInput(numberRegex, xamMatch.Value);
-                    if (num != -1)
+                    int hrs = GetNumberFromInput(numberRegex, xamMatch.Value);
+                    if (hrs != -1)
                     {
                         if (currentSelection.HasValue)
                         {
                             DateTime givenTime = (DateTime)currentSelection;
-                            return new DateTime(givenTime.Year, givenTime.Month, givenTime.Day, num != 12 ? num : 0, 0, 0);
+                            return new DateTime(givenTime.Year, givenTime.Month, givenTime.Day, hrs != 12 ? hrs : 0, 0, 0);
                         }
-                        return new DateTime(DateTime.Today.Year, DateTime.Today.Month, DateTime.Today.Day, num != 12 ? num : 0, 0, 0);
+                        return new DateTime(DateTime.Today.Year, DateTime.Today.Month, DateTime.Today.Day, hrs != 12 ? hrs : 0, 0, 0);
                     }
                 }
 
                 // Hours below 12 become PM hours, so 7pm gives 19:00. 12pm stays at noon.
-                var xpmMatch = xpmRegex.Match(text2);
+                var xpmMatch = xpmRegex.Match(textWithoutWhitespaces);
                 if (xpmMatch.Success)
                 {
-                    int num = GetNumberFromInput(numberRegex, xpmMatch.Value);
-                    if (num != -1)
+                    int hrs = GetNumberFromInput(numberRegex, xpmMatch.Value);
+                    if (hrs != -1)
                     {
                         if (currentSelection.HasValue)
                         {
                             DateTime givenTime = (DateTime)currentSelection;
-                            return new DateTime(givenTime.Year, givenTime.Month, givenTime.Day, num >= 12 ? num : num + 12, 0, 0);
+                            return new DateTime(givenTime.Year, givenTime.Month, givenTime.Day, hrs >= 12 ? hrs : hrs + 12, 0, 0);
                         }
-                        return new DateTime(DateTime.Today.Year, DateTime.Today.Month, DateTime.Today.Day, num >= 12 ? num : num + 12, 0, 0);
+                        return new DateTime(DateTime.Today.Year, DateTime.Today.Month, DateTime.Today.Day, hrs >= 12 ? hrs : hrs + 12, 0, 0);
                     }
                 }
             }

@@ -110,17 +110,17 @@ namespace TorveNor.Utilities
         {
             if (year >= 1 && year <= 9999 && month >= 1 && month <= 12)
             {
-                int[] array = (DateTime.IsLeapYear(year) ? DateUtilities.DaysToMonth366 : DateUtilities.DaysToMonth365);
+                int[] daysToMonth = (DateTime.IsLeapYear(year) ? DateUtilities.DaysToMonth366 : DateUtilities.DaysToMonth365);
                 // The days in a month are the difference between adjacent cumulative totals. For
                 // example, February in a leap year gives 60 - 31 = 29.
-                if (day >= 1 && day <= array[month] - array[month - 1])
+                if (day >= 1 && day <= daysToMonth[month] - daysToMonth[month - 1])
                 {
-                    int num = year - 1;
+                    int yearsBefore = year - 1;
                     // This counts the days before the year using the Gregorian leap rule, then
                     // adds the days before the month and the day offset. For example, 2001-03-01:
-                    // num=2000, 730000+500-20+5=730485, plus 59, plus 0, gives 730544.
-                    int num2 = num * 365 + num / 4 - num / 100 + num / 400 + array[month - 1] + day - 1;
-                    return (long)num2 * 864000000000L;
+                    // yearsBefore=2000, 730000+500-20+5=730485, plus 59, plus 0, gives 730544.
+                    int totalDays = yearsBefore * 365 + yearsBefore / 4 - yearsBefore / 100 + yearsBefore / 400 + daysToMonth[month - 1] + day - 1;
+                    return (long)totalDays * 864000000000L;
                 }
             }
             throw new ArgumentOutOfRangeException();
@@ -128,16 +128,16 @@ namespace TorveNor.Utilities
 
         /// <summary>
         /// This converts hours, minutes and seconds to ticks at 10,000,000 per second. The range
-        /// check keeps num * 10000000 inside a long.
+        /// check keeps totalSeconds * 10000000 inside a long.
         /// </summary>
         public static long TimeToTicks(int hour, int minute, int second)
         {
-            long num = (long)hour * 3600L + (long)minute * 60L + (long)second;
-            if (num > 922337203685L || num < -922337203685L)
+            long totalSeconds = (long)hour * 3600L + (long)minute * 60L + (long)second;
+            if (totalSeconds > 922337203685L || totalSeconds < -922337203685L)
             {
                 throw new ArgumentOutOfRangeException();
             }
-            return num * 10000000L;
+            return totalSeconds * 10000000L;
         }
 
         /// <summary>
@@ -147,23 +147,23 @@ namespace TorveNor.Utilities
         /// </summary>
         public static long ToBinary(this DateTime self)
         {
-            long num = DateUtilities.DateToTicks(self.Year, self.Month, self.Day) + DateUtilities.TimeToTicks(self.Hour, self.Minute, self.Second);
+            long ticks = DateUtilities.DateToTicks(self.Year, self.Month, self.Day) + DateUtilities.TimeToTicks(self.Hour, self.Minute, self.Second);
             if (self.Millisecond < 0 || self.Millisecond >= 1000)
             {
                 throw new ArgumentOutOfRangeException();
             }
-            num += (long)self.Millisecond * 10000L;
+            ticks += (long)self.Millisecond * 10000L;
             // 3155378975999999999 is the tick count of 9999-12-31 23:59:59.999, which is the
             // largest value that passes this check.
-            if (num < 0L || num > 3155378975999999999L)
+            if (ticks < 0L || ticks > 3155378975999999999L)
             {
                 throw new ArgumentException();
             }
             // Bits 62-63 carry the DateTimeKind. Unspecified is 0, Utc is 1 and Local is 2, so
             // Kind is recovered by shifting right by 62. The tick maximum of 3155378975999999999
             // fits in the lower 62 bits, so the two never overlap.
-            num |= (long) ((int) self.Kind) << 62;
-            return num;
+            ticks |= (long) ((int) self.Kind) << 62;
+            return ticks;
         }
 
         public static bool IsPlainDate(DateTime dateTime)
@@ -474,40 +474,40 @@ namespace TorveNor.Utilities
                 m = xamYesterdayRegex.Match(textWithoutWhitespaces);
                 if (m.Success)
                 {
-                    int num = GetNumberFromInput(numberRegex, m.Value);
-                    if (num != -1)
+                    int hrsAm = GetNumberFromInput(numberRegex, m.Value);
+                    if (hrsAm != -1)
                     {
                         // 12am maps to hour 0, and pm hours below 12 get 12 added, so 12pm stays
                         // as 12. The number regex also accepts hours up to 24, but a value like 13
                         // only gets here if the outer pattern let it through.
-                        return new DateTime(Now().Year, Now().Month, Now().Day, num == 12 ? 0 : num, 0, 0).Subtract(new TimeSpan(1, 0, 0, 0));
+                        return new DateTime(Now().Year, Now().Month, Now().Day, hrsAm == 12 ? 0 : hrsAm, 0, 0).Subtract(new TimeSpan(1, 0, 0, 0));
                     }
                 }
                 m = xpmYesterdayRegex.Match(textWithoutWhitespaces);
                 if (m.Success)
                 {
-                    int num = GetNumberFromInput(numberRegex, m.Value);
-                    if (num != -1)
+                    int hrsPm = GetNumberFromInput(numberRegex, m.Value);
+                    if (hrsPm != -1)
                     {
-                        return DateTime.Today.AddDays(-1).AddHours(num < 12 ? num + 12 : num);
+                        return DateTime.Today.AddDays(-1).AddHours(hrsPm < 12 ? hrsPm + 12 : hrsPm);
                     }
                 }
                 m = xamTomorrowRegex.Match(textWithoutWhitespaces);
                 if (m.Success)
                 {
-                    int num = GetNumberFromInput(numberRegex, m.Value);
-                    if (num != -1)
+                    int hrsAm = GetNumberFromInput(numberRegex, m.Value);
+                    if (hrsAm != -1)
                     {
-                        return new DateTime(DateTime.Today.Year, DateTime.Today.Month, DateTime.Today.Day,  num == 12 ? 0 :num, 0, 0).AddDays(1);
+                        return new DateTime(DateTime.Today.Year, DateTime.Today.Month, DateTime.Today.Day,  hrsAm == 12 ? 0 :hrsAm, 0, 0).AddDays(1);
                     }
                 }
                 m = xpmTomorrowRegex.Match(textWithoutWhitespaces);
                 if (m.Success)
                 {
-                    int num = GetNumberFromInput(numberRegex, m.Value);
-                    if (num != -1)
+                    int hrsPm = GetNumberFromInput(numberRegex, m.Value);
+                    if (hrsPm != -1)
                     {
-                        return DateTime.Today.AddDays(1).AddHours(num < 12 ? num + 12 : num);
+                        return DateTime.Today.AddDays(1).AddHours(hrsPm < 12 ? hrsPm + 12 : hrsPm);
                     }
                 }
                 m = yesterdayRegex.Match(textWithoutWhitespaces);
@@ -670,123 +670,123 @@ namespace TorveNor.Utilities
                 m = plusxHrsRegex.Match(textWithoutWhitespaces);
                 if (m.Success)
                 {
-                    int num = GetNumberFromInput("[0-9]+", m.Value);
-                    if (num != -1)
+                    int numHrs = GetNumberFromInput("[0-9]+", m.Value);
+                    if (numHrs != -1)
                     {
                         // Hour offsets count from the selection or from the current time. Day,
                         // week and month offsets count from the selection or from midnight today.
                         if (currentSelection != null)
-                            return ((DateTime)currentSelection).AddHours(num);
-                        return Now().AddHours(num);
+                            return ((DateTime)currentSelection).AddHours(numHrs);
+                        return Now().AddHours(numHrs);
                     }
                 }
                 m = minusxHrsRegex.Match(textWithoutWhitespaces);
                 if (m.Success)
                 {
-                    int num = GetNumberFromInput("[0-9]+", m.Value);
-                    if (num != -1)
+                    int numHrs = GetNumberFromInput("[0-9]+", m.Value);
+                    if (numHrs != -1)
                     {
                         if (currentSelection != null)
-                            return ((DateTime)currentSelection).AddHours(-num);
-                        return Now().AddHours(-num);
+                            return ((DateTime)currentSelection).AddHours(-numHrs);
+                        return Now().AddHours(-numHrs);
                     }
                 }
                 m = plusxDaysRegex.Match(textWithoutWhitespaces);
                 if (m.Success)
                 {
-                    int num = GetNumberFromInput("[0-9]+", m.Value);
-                    if (num != -1)
+                    int numDays = GetNumberFromInput("[0-9]+", m.Value);
+                    if (numDays != -1)
                     {
                         if (currentSelection != null)
-                            return ((DateTime)currentSelection).AddDays(num);
-                        return DateTime.Today.AddDays(num);
+                            return ((DateTime)currentSelection).AddDays(numDays);
+                        return DateTime.Today.AddDays(numDays);
                     }
                 }
                 m = minusxDaysRegex.Match(textWithoutWhitespaces);
                 if (m.Success)
                 {
-                    int num = GetNumberFromInput("[0-9]+", m.Value);
-                    if (num != -1)
+                    int numDays = GetNumberFromInput("[0-9]+", m.Value);
+                    if (numDays != -1)
                     {
                         if (currentSelection != null)
-                            return ((DateTime)currentSelection).AddDays(-num);
-                        return DateTime.Today.AddDays(-num);
+                            return ((DateTime)currentSelection).AddDays(-numDays);
+                        return DateTime.Today.AddDays(-numDays);
                     }
                 }
                 m = plusxWeeksRegex.Match(textWithoutWhitespaces);
                 if (m.Success)
                 {
-                    int num = GetNumberFromInput("[0-9]+", m.Value);
-                    if (num != -1)
+                    int numWeeks = GetNumberFromInput("[0-9]+", m.Value);
+                    if (numWeeks != -1)
                     {
                         if (currentSelection != null)
-                            return ((DateTime)currentSelection).AddDays(num * 7);
-                        // num * 7 is plain int math, so a very large N can overflow. A value that
+                            return ((DateTime)currentSelection).AddDays(numWeeks * 7);
+                        // numWeeks * 7 is plain int math, so a very large N can overflow. A value that
                         // is out of range or too large throws, and the catch returns
                         // currentSelection as invalid input.
-                        return DateTime.Today.AddDays(num * 7);
+                        return DateTime.Today.AddDays(numWeeks * 7);
                     }
                 }
                 m = minusxWeeksRegex.Match(textWithoutWhitespaces);
                 if (m.Success)
                 {
-                    int num = GetNumberFromInput("[0-9]+", m.Value);
-                    if (num != -1)
+                    int numWeeks = GetNumberFromInput("[0-9]+", m.Value);
+                    if (numWeeks != -1)
                     {
                         if (currentSelection != null)
-                            return ((DateTime)currentSelection).AddDays(-num * 7);
-                        return DateTime.Today.AddDays(-num * 7);
+                            return ((DateTime)currentSelection).AddDays(-numWeeks * 7);
+                        return DateTime.Today.AddDays(-numWeeks * 7);
                     }
                 }
                 m = plusxMonthsRegex.Match(textWithoutWhitespaces);
                 if (m.Success)
                 {
-                    int num = GetNumberFromInput("[0-9]+", m.Value);
-                    if (num != -1)
+                    int numMonths = GetNumberFromInput("[0-9]+", m.Value);
+                    if (numMonths != -1)
                     {
                         if (currentSelection != null)
-                            return ((DateTime)currentSelection).AddMonths(num);
-                        return DateTime.Today.AddMonths(num);
+                            return ((DateTime)currentSelection).AddMonths(numMonths);
+                        return DateTime.Today.AddMonths(numMonths);
                     }
                 }
                 m = minusxMonthsRegex.Match(textWithoutWhitespaces);
                 if (m.Success)
                 {
-                    int num = GetNumberFromInput("[0-9]+", m.Value);
-                    if (num != -1)
+                    int numMonths = GetNumberFromInput("[0-9]+", m.Value);
+                    if (numMonths != -1)
                     {
                         if (currentSelection != null)
-                            return ((DateTime)currentSelection).AddMonths(-num);
-                        return DateTime.Today.AddMonths(-num);
+                            return ((DateTime)currentSelection).AddMonths(-numMonths);
+                        return DateTime.Today.AddMonths(-numMonths);
                     }
                 }
                 m = xamRegex.Match(textWithoutWhitespaces);
                 if (m.Success)
                 {
-                    int num = GetNumberFromInput(numberRegex, m.Value);
-                    if (num != -1)
+                    int hrs = GetNumberFromInput(numberRegex, m.Value);
+                    if (hrs != -1)
                     {
                         if (currentSelection != null)
                         {
                             DateTime selection = (DateTime)currentSelection;
-                            return new DateTime(selection.Year, selection.Month, selection.Day, (num == 12 ? 0 : num), 0, 0);
+                            return new DateTime(selection.Year, selection.Month, selection.Day, (hrs == 12 ? 0 : hrs), 0, 0);
                         }
 
-                        return new DateTime(DateTime.Today.Year, DateTime.Today.Month, DateTime.Today.Day, (num == 12 ? 0 : num), 0, 0);
+                        return new DateTime(DateTime.Today.Year, DateTime.Today.Month, DateTime.Today.Day, (hrs == 12 ? 0 : hrs), 0, 0);
                     }
                 }
                 m = xpmRegex.Match(textWithoutWhitespaces);
                 if (m.Success)
                 {
-                    int num = GetNumberFromInput(numberRegex, m.Value);
-                    if (num != -1)
+                    int hrs = GetNumberFromInput(numberRegex, m.Value);
+                    if (hrs != -1)
                     {
                         if (currentSelection != null)
                         {
                             DateTime selection = (DateTime)currentSelection;
-                            return new DateTime(selection.Year, selection.Month, selection.Day, (num < 12 ? num + 12 : num), 0, 0);
+                            return new DateTime(selection.Year, selection.Month, selection.Day, (hrs < 12 ? hrs + 12 : hrs), 0, 0);
                         }
-                        return new DateTime(DateTime.Today.Year, DateTime.Today.Month, DateTime.Today.Day, (num < 12 ? num + 12 : num), 0, 0);
+                        return new DateTime(DateTime.Today.Year, DateTime.Today.Month, DateTime.Today.Day, (hrs < 12 ? hrs + 12 : hrs), 0, 0);
                     }
                 }
             }
@@ -936,18 +936,18 @@ namespace TorveNor.Utilities
             }
             else if (pmMatch.Success)
             {
-                int num = GetNumberFromInput(numberRegex, pmMatch.Value);
-                if (num != -1)
+                int getHr = GetNumberFromInput(numberRegex, pmMatch.Value);
+                if (getHr != -1)
                 {
-                    dateTime = new DateTime(dateTime.Year, dateTime.Month, dateTime.Day, (num < 12 ? num + 12 : num), min, sec);
+                    dateTime = new DateTime(dateTime.Year, dateTime.Month, dateTime.Day, (getHr < 12 ? getHr + 12 : getHr), min, sec);
                 }
             }
             else if (amMatch.Success)
             {
-                int num = GetNumberFromInput(numberRegex, amMatch.Value);
-                if (num != -1)
+                int getHr = GetNumberFromInput(numberRegex, amMatch.Value);
+                if (getHr != -1)
                 {
-                    dateTime = new DateTime(dateTime.Year, dateTime.Month, dateTime.Day, (num == 12 ? 0 : num), min, sec);
+                    dateTime = new DateTime(dateTime.Year, dateTime.Month, dateTime.Day, (getHr == 12 ? 0 : getHr), min, sec);
                 }
             }
             else if (hoursMinutesMatches.Success)

@@ -14,7 +14,7 @@ namespace TorveNor.Services.Core.ReportService.AssignmentFilters
 
             // UNION rather than UNION ALL, so an account reached through several paths appears
             // only once per assignment.
-            string str = @" SELECT assignment_id, account_id FROM
+            string sql = @" SELECT assignment_id, account_id FROM
     assigned_to_account " + withNoLock + @"
  UNION
  SELECT ag.assignment_id, gj.account_id 
@@ -37,7 +37,7 @@ namespace TorveNor.Services.Core.ReportService.AssignmentFilters
  account_group_join ag" + withNoLock + @"
  WHERE ar.assigned_to_role=argj.assignment_role_id and argj.group_id=ag.group_id
 ";
-    return str;
+    return sql;
 }
     }
 }

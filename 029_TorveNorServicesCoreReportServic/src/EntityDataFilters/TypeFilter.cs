@@ -39,13 +39,13 @@ namespace TorveNor.Services.Core.ReportService.EntityDataFilters
         {
             get
             {
-                List<string> stringList = new List<string>();
+                List<string> typeNames = new List<string>();
                 Type[] allPublicTypes = TypeUtilities.FindAllPublicTypes(typeof(AbstractEntity), true);
                 foreach (Type type in ((IEnumerable<Type>)allPublicTypes).Where<Type>((Func<Type, bool>)(t => !t.IsAbstract)))
-                    stringList.Add(type.Name);
-                stringList.Sort();
-                string[] array = stringList.ToArray();
-                return array;
+                    typeNames.Add(type.Name);
+                typeNames.Sort();
+                string[] sortedTypeNames = typeNames.ToArray();
+                return sortedTypeNames;
             }
         }
 
@@ -65,8 +65,8 @@ namespace TorveNor.Services.Core.ReportService.EntityDataFilters
             if (types != null)
             {
                 OrWhereSet orWhereSet = new OrWhereSet();
-                foreach (string str in types)
-                    orWhereSet.WhereConditions.Add(new FieldWhereCondition(fullFieldName, QueryMatchType.Equals, str));
+                foreach (string typeName in types)
+                    orWhereSet.WhereConditions.Add(new FieldWhereCondition(fullFieldName, QueryMatchType.Equals, typeName));
                 if (orWhereSet.WhereConditions.Count != 0)
                     statement.WhereConditions.WhereConditions.Add(orWhereSet);
             }

@@ -28,13 +28,13 @@ namespace CyroTec.HtmlToOpenXml
 		/// </summary>
 		public static HtmlColor Parse(string htmlColor)
 		{
-			string text = htmlColor?.Trim();
-			if (string.IsNullOrEmpty(text))
+			string trimmed = htmlColor?.Trim();
+			if (string.IsNullOrEmpty(trimmed))
 				return new HtmlColor(255, 0, 0, 0);
 
-			if (text.StartsWith("#"))
+			if (trimmed.StartsWith("#"))
 			{
-				string hex = text.Substring(1);
+				string hex = trimmed.Substring(1);
 				if (hex.Length == 3)
 					hex = new string(new[] { hex[0], hex[0], hex[1], hex[1], hex[2], hex[2] });
 				uint argb;
@@ -47,13 +47,13 @@ namespace CyroTec.HtmlToOpenXml
 				return new HtmlColor(255, 0, 0, 0);
 			}
 
-			if (text.StartsWith("rgb", StringComparison.OrdinalIgnoreCase))
+			if (trimmed.StartsWith("rgb", StringComparison.OrdinalIgnoreCase))
 			{
-				int open = text.IndexOf('(');
-				int close = text.IndexOf(')');
+				int open = trimmed.IndexOf('(');
+				int close = trimmed.IndexOf(')');
 				if (open > 0 && close > open)
 				{
-					string[] parts = text.Substring(open + 1, close - open - 1).Split(',');
+					string[] parts = trimmed.Substring(open + 1, close - open - 1).Split(',');
 					if (parts.Length >= 3)
 					{
 						byte alpha = 255;
@@ -66,7 +66,7 @@ namespace CyroTec.HtmlToOpenXml
 				return new HtmlColor(255, 0, 0, 0);
 			}
 
-			Color named = Color.FromName(text);
+			Color named = Color.FromName(trimmed);
 			if (named.IsKnownColor)
 				return new HtmlColor(named.A, named.R, named.G, named.B);
 			return new HtmlColor(255, 0, 0, 0);
@@ -77,15 +77,15 @@ namespace CyroTec.HtmlToOpenXml
 		/// </summary>
 		private static byte ParseComponent(string component)
 		{
-			string text = component.Trim();
+			string trimmed = component.Trim();
 			double value;
-			if (text.EndsWith("%"))
+			if (trimmed.EndsWith("%"))
 			{
-				if (double.TryParse(text.TrimEnd('%'), NumberStyles.Float, CultureInfo.InvariantCulture, out value))
+				if (double.TryParse(trimmed.TrimEnd('%'), NumberStyles.Float, CultureInfo.InvariantCulture, out value))
 					return (byte)Math.Round(Math.Max(0, Math.Min(100, value)) * 2.55);
 				return 0;
 			}
-			if (double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out value))
+			if (double.TryParse(trimmed, NumberStyles.Float, CultureInfo.InvariantCulture, out value))
 				return (byte)Math.Max(0, Math.Min(255, Math.Round(value)));
 			return 0;
 		}

@@ -26,22 +26,22 @@ namespace TorveNor.Data.ORMapper
 		//This method raises dates below the lower bound to the minimum value
 		public override object GetValue(IORMEntity owner, Type t, bool array, string fieldName, DataMemberAccessor accessor)
 		{
-			object obj = accessor.GetValue(owner);
+			object fieldValue = accessor.GetValue(owner);
 
-			if (obj is DateTime)
+			if (fieldValue is DateTime)
 			{
-				DateTime date = (DateTime)obj;
+				DateTime date = (DateTime)fieldValue;
 				if (date < minValue)
 				{
-					obj = minValue;
+					fieldValue = minValue;
 				}
 				else
 				{
-					obj = date;
+					fieldValue = date;
 				}
 			}
 
-			return obj;
+			return fieldValue;
 		}
 
 		public BaseDateTimeConverter(IORMDatabaseInterface driver, DateTime minValue, DateTime maxValue) : 

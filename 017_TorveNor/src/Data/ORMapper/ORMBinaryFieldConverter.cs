@@ -24,14 +24,14 @@ namespace TorveNor.Data.ORMapper
 			using (MemoryStream stream = new MemoryStream((byte[])value))
 			{
 				BinaryFormatter formatter = new BinaryFormatter();
-				object obj = null;
+				object propertyValue = null;
 					
 				if (stream.Length > 0)
 				{
-					obj = formatter.Deserialize(stream);
+					propertyValue = formatter.Deserialize(stream);
 				}
 
-				accessor.SetValue(owner, obj);
+				accessor.SetValue(owner, propertyValue);
 
 			}
 		}
@@ -39,14 +39,14 @@ namespace TorveNor.Data.ORMapper
 		{
 			BinaryFormatter formatter = new BinaryFormatter();
 
-			object obj = accessor.GetValue(owner);
-			if (obj == null)
+			object propertyValue = accessor.GetValue(owner);
+			if (propertyValue == null)
 			{
 				return null;
 			}
 			using (MemoryStream stream = new MemoryStream())
 			{
-				formatter.Serialize(stream, obj);
+				formatter.Serialize(stream, propertyValue);
 				stream.Flush();
 				return stream.ToArray();
 			}

@@ -52,14 +52,14 @@ namespace TorveNor.Data.ORMapper
 				using (MemoryStream stream = new MemoryStream((byte[])value))
 				{
 					System.Runtime.Serialization.Formatters.Binary.BinaryFormatter formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
-					object obj = null;
+					object deserializedValue = null;
 
 					if (stream.Length > 0)
 					{
-						obj = formatter.Deserialize(stream);
+						deserializedValue = formatter.Deserialize(stream);
 					}
 
-					accessor.SetValue(owner, obj);
+					accessor.SetValue(owner, deserializedValue);
 				}
 			}
 		}

@@ -86,8 +86,8 @@ namespace TorveNor.Data.ORMapper
             List<string> list = new List<string>();
             foreach (WhereCondition cond in whereSets)
             {
-                string str = cond.GetWhereString(driver, sequence);
-                if (!string.IsNullOrEmpty(str)) list.Add(str);
+                string whereClause = cond.GetWhereString(driver, sequence);
+                if (!string.IsNullOrEmpty(whereClause)) list.Add(whereClause);
             }
             if (list.Count > 0)
             {

@@ -111,7 +111,7 @@ namespace TorveNor.Design.Flow
         {
             // The flow name and message are inserted as-is into HTML, so any markup they contain
             // is rendered rather than shown as text.
-            string text = string.Format(@"<table width=""100%"" border=""0"" cellspacing=""0"" cellpadding=""0"">
+            string tableHtml = string.Format(@"<table width=""100%"" border=""0"" cellspacing=""0"" cellpadding=""0"">
                     <tr>
                     <td valign=""top"" style=""padding-top: 10px; text-align: right; white-space: nowrap;"">Flow:</td>
                     <td valign=""top"" style=""padding-top: 10px; padding-left: 5px; font-weight: bold;"">{0}</td>
@@ -124,7 +124,7 @@ namespace TorveNor.Design.Flow
                 this.FlowName,
                 this._exceptionMessage);
             // An explicitly set RichName replaces the generated table entirely.
-            var result = RichName ?? text;
+            var result = RichName ?? tableHtml;
             return result;
         }
 

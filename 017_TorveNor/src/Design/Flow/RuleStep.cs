@@ -246,10 +246,10 @@ namespace TorveNor.Design.Flow
 
         private ValidationIssue[] GetAnchorDataValidationIssues()
         {
-            var rsmw = AnchorDataMapping as RunConverterInputMapping;
-            if (rsmw != null)
+            var converterMapping = AnchorDataMapping as RunConverterInputMapping;
+            if (converterMapping != null)
             {
-                return RuleUtilities.GetMappingValidations(rsmw, RuleStepMappingWrapper.ExpectedInputData, new RuleStepAnchorWrapper(this), ANCHOR_VALIDATION_CODE)
+                return RuleUtilities.GetMappingValidations(converterMapping, RuleStepMappingWrapper.ExpectedInputData, new RuleStepAnchorWrapper(this), ANCHOR_VALIDATION_CODE)
                         .ToArray();
             }
             if (AnchorDataMapping is SelectValueInputMapping inputMapping)
@@ -707,10 +707,10 @@ namespace TorveNor.Design.Flow
 
         public SequenceBuilder GetSequenceBuilder()
         {
-            var val = AnchorDataMapping as SelectValueInputMapping;
-            if (val != null)
+            var selectMapping = AnchorDataMapping as SelectValueInputMapping;
+            if (selectMapping != null)
             {
-                return new SequenceBuilder(val.Root, () => RuleEngine.GetRuleStepInputs(this));
+                return new SequenceBuilder(selectMapping.Root, () => RuleEngine.GetRuleStepInputs(this));
             }
             return null;
         }
@@ -1250,14 +1250,14 @@ namespace TorveNor.Design.Flow
             // The masked input is matched either by the raw name or by the name with invalid
             // variable characters stripped. Both forms can appear.
             var mappings = Rule.DummyDataStep.FilterMappings(mappedData, this.InputMapping, mask, false);
-            foreach (var mm in mappings)
+            foreach (var mapping in mappings)
             {
-                var val = this.InputData.FirstOrDefault(m =>
-                    m.Name == string.Format(mask, mm.InputDataName) ||
+                var input = this.InputData.FirstOrDefault(m =>
+                    m.Name == string.Format(mask, mapping.InputDataName) ||
                     m.Name == string.Format(mask,
-                        StringUtils.StripInvalidCharactersFromVariableName(mm.InputDataName)));
-                var value = GetInputMappingValue(flowState, (IDataConsumer)WrappedStep, val, mm);
-                results.Add(new DataPair(mm.InputDataName, value));
+                        StringUtils.StripInvalidCharactersFromVariableName(mapping.InputDataName)));
+                var value = GetInputMappingValue(flowState, (IDataConsumer)WrappedStep, input, mapping);
+                results.Add(new DataPair(mapping.InputDataName, value));
             }
             return results.ToArray();
         }
@@ -1322,23 +1322,23 @@ namespace TorveNor.Design.Flow
 
         private void DoCaptureStepEnd(FlowStateData data, bool result, DataPair[] stepInputValues = null)
         {
-            RuleExecutionResult resultText = result ? RuleExecutionResult.True : RuleExecutionResult.False;
+            RuleExecutionResult executionResult = result ? RuleExecutionResult.True : RuleExecutionResult.False;
 
-            RuleStepEvaluation reval = RuleStepEvaluation.Create(this, data, resultText, false, null, stepInputValues);
-            var phraseRuleValueText = reval.Anchor + " " + reval.Verb + " " + reval.Values;
-            var phraseRuleValueTextHtml = reval.GetPhrase(true);
+            RuleStepEvaluation evaluation = RuleStepEvaluation.Create(this, data, executionResult, false, null, stepInputValues);
+            var phraseRuleValueText = evaluation.Anchor + " " + evaluation.Verb + " " + evaluation.Values;
+            var phraseRuleValueTextHtml = evaluation.GetPhrase(true);
 
             RuleAuditCapture.PhraseData capture = new RuleAuditCapture.PhraseData();
             capture.RuleStepId = this.Id;
             capture.PhraseResult = result;
             capture.PhraseRuleText = phraseRuleValueText;
-            capture.PhraseRuleValueText = reval.GetPhrase(false);
+            capture.PhraseRuleValueText = evaluation.GetPhrase(false);
             capture.PhraseRuleValueTextHtml = phraseRuleValueTextHtml;
             capture.AnchorVariableName = this.AnchorDataText;
-            capture.AnchorVariableData = reval.Anchor;
+            capture.AnchorVariableData = evaluation.Anchor;
             capture.VerbName = this.GetVerbInfo();
             capture.ValueInfo = this.GetValueInfo();
-            capture.ValueData = reval.Values;
+            capture.ValueData = evaluation.Values;
 
             RuleAuditCapture.AddPhrase(capture);
         }
@@ -1771,10 +1771,10 @@ namespace TorveNor.Design.Flow
         {
           get
           {
-            ValidationIssue[] array = ((IEnumerable<ValidationIssue>) (ValidationEngine.RunRulesOnObject((object) this) ?? new ValidationIssue[0])).Where<ValidationIssue>((Func<ValidationIssue, bool>) (i => i != null)).ToArray<ValidationIssue>();
-            foreach (ValidationIssue validationIssue in array)
+            ValidationIssue[] issues = ((IEnumerable<ValidationIssue>) (ValidationEngine.RunRulesOnObject((object) this) ?? new ValidationIssue[0])).Where<ValidationIssue>((Func<ValidationIssue, bool>) (i => i != null)).ToArray<ValidationIssue>();
+            foreach (ValidationIssue validationIssue in issues)
               validationIssue.Source = this.Id;
-            return array;
+            return issues;
           }
         }
 

@@ -610,10 +610,10 @@ namespace TorveNor.Design.Form
 		{
 			try
 			{
-				FlowExecutionStateInstruction ins1 = FlowEngine.Start(flowId, new DataPair[0]);
+				FlowExecutionStateInstruction instruction = FlowEngine.Start(flowId, new DataPair[0]);
 
-				string strFlowTrackingID = ins1.FlowTrackingId;
-				string sessionFormID = ((BaseFormInSessionInstruction)ins1).FormSessionId ?? string.Empty;
+				string strFlowTrackingID = instruction.FlowTrackingId;
+				string sessionFormID = ((BaseFormInSessionInstruction)instruction).FormSessionId ?? string.Empty;
 				if (String.IsNullOrEmpty(sessionFormID))
 				{
 					LogConstants.SERVICE_LAYER.Warn("First flow step was not a form step " + flowId);
@@ -635,8 +635,8 @@ namespace TorveNor.Design.Form
 		{
 			try
 			{
-				FlowExecutionStateInstruction ins1 = FlowEngine.Start(flowId, new DataPair[0]);
-				string sessionFormID = ((BaseFormInSessionInstruction)ins1).FormSessionId ?? string.Empty;
+				FlowExecutionStateInstruction instruction = FlowEngine.Start(flowId, new DataPair[0]);
+				string sessionFormID = ((BaseFormInSessionInstruction)instruction).FormSessionId ?? string.Empty;
 				if (String.IsNullOrEmpty(sessionFormID))
 				{
 					LogConstants.SERVICE_LAYER.Warn("First flow step was not a form step " + flowId);

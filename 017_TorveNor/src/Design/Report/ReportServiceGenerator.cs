@@ -100,14 +100,14 @@ namespace TorveNor.Design.Report
         public static void ReGenerateCode(string registrationId)
         {
             var userContext = new SystemUserContext();
-            var elementRegistr = ConfigurationStorageService.GetInternal(userContext, registrationId, false);
-            var report = elementRegistr?.CreateObject<ReportDefinition>() ??
+            var elementRegistration = ConfigurationStorageService.GetInternal(userContext, registrationId, false);
+            var report = elementRegistration?.CreateObject<ReportDefinition>() ??
                          throw new InvalidOperationException("Could not find report definition.");
 
             // Folder-aware reports get an extra _folderId argument in the generated method.
-            bool isFolder = elementRegistr.ElementAttribute != null && elementRegistr.ElementAttribute.Contains(ElementType.FolderAwareReport);
+            bool isFolder = elementRegistration.ElementAttribute != null && elementRegistration.ElementAttribute.Contains(ElementType.FolderAwareReport);
             // Registrations marked invalid are left untouched: nothing is built or removed.
-            if (elementRegistr.ElementAttribute != null && elementRegistr.ElementAttribute.Contains(ElementType.IsInvalid))
+            if (elementRegistration.ElementAttribute != null && elementRegistration.ElementAttribute.Contains(ElementType.IsInvalid))
                 return;
 
             // try to retrieve datastructure
@@ -467,12 +467,12 @@ namespace TorveNor.Design.Report
                 throw new ArgumentException("name cannot be null nor empty", nameof(name));
             }
 
-            int num = 0;
+            int suffix = 0;
             string uniqueName = name;
             while (names.Contains(uniqueName))
             {
-                num++;
-                uniqueName = name + num.ToString();
+                suffix++;
+                uniqueName = name + suffix.ToString();
             }
 
             names.Add(uniqueName);

@@ -128,9 +128,9 @@ namespace TorveNor.Design.Text
         protected string GetText(string key, DataPair[] data)
         {
             string text = null;
-            if (this.TextMerge.TryToGetDataFieldValue(data, key, out var o, true))
+            if (this.TextMerge.TryToGetDataFieldValue(data, key, out var fieldValue, true))
             {
-                text = Convert.ToString(o);
+                text = Convert.ToString(fieldValue);
             }
 
             return text;

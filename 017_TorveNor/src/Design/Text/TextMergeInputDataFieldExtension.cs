@@ -13,12 +13,12 @@ namespace TorveNor.Design.Text
         /// </summary>
         public override string GetMergeText(ServiceLayer.Services.ContextData.DataPair[] data)
         {
-            if (Utilities.Data.MergeDataUtility.TryToGetDataByPath(TextMerge, data, DataPath, out var o, true))
+            if (Utilities.Data.MergeDataUtility.TryToGetDataByPath(TextMerge, data, DataPath, out var foundValue, true))
             {
-                string str = null;
-                Utilities.Data.MergeDataUtility.TryToGetTextElement(o, out str);
+                string mergeText = null;
+                Utilities.Data.MergeDataUtility.TryToGetTextElement(foundValue, out mergeText);
 
-                return str;
+                return mergeText;
             }
             return null;
         }

@@ -220,11 +220,11 @@ namespace TorveNor.Design.ToolboxFilter
                     // the lock and later callers wait for it rather than getting null.
                     if (allValues == null)
                     {
-                        object obj = lockObj;
+                        object lockTarget = lockObj;
                         bool lockTaken = false;
                         try
                         {
-                            Monitor.Enter(obj, ref lockTaken);
+                            Monitor.Enter(lockTarget, ref lockTaken);
                             // Another thread may have filled the cache while this one waited for
                             // the lock. It is reused only if it is also still fresh.
                             if (allValues != null)
@@ -241,18 +241,18 @@ namespace TorveNor.Design.ToolboxFilter
                         {
                             if (lockTaken)
                             {
-                                Monitor.Exit(obj);
+                                Monitor.Exit(lockTarget);
                             }
                         }
                     }
                     else
                     {
                         bool getDefTemp = false;
-                        object obj = lockObj;
+                        object lockTarget = lockObj;
                         bool lockTaken = false;
                         try
                         {
-                            Monitor.Enter(obj, ref lockTaken);
+                            Monitor.Enter(lockTarget, ref lockTaken);
                             if (DateUtilities.FastNow() < nextCheckTime)
                             {
                                 return allValues;
@@ -269,7 +269,7 @@ namespace TorveNor.Design.ToolboxFilter
                         {
                             if (lockTaken)
                             {
-                                Monitor.Exit(obj);
+                                Monitor.Exit(lockTarget);
                             }
                         }
 
@@ -297,11 +297,11 @@ namespace TorveNor.Design.ToolboxFilter
             {
                 if (allValues == null)
                 {
-                    object obj = lockObj;
+                    object lockTarget = lockObj;
                     bool lockTaken = false;
                     try
                     {
-                        Monitor.Enter(obj, ref lockTaken);
+                        Monitor.Enter(lockTarget, ref lockTaken);
                         if (allValues != null)
                         {
                             if (DateUtilities.FastNow() < nextCheckTime)
@@ -317,18 +317,18 @@ namespace TorveNor.Design.ToolboxFilter
                     {
                         if (lockTaken)
                         {
-                            Monitor.Exit(obj);
+                            Monitor.Exit(lockTarget);
                         }
                     }
                 }
                 else
                 {
                     bool getDefTemp = false;
-                    object obj = lockObj;
+                    object lockTarget = lockObj;
                     bool lockTaken = false;
                     try
                     {
-                        Monitor.Enter(obj, ref lockTaken);
+                        Monitor.Enter(lockTarget, ref lockTaken);
                         if (DateUtilities.FastNow() < nextCheckTime)
                         {
                             return allValues.Select(v => new DataDescription(typeof(LookupData), v.Key))
@@ -342,7 +342,7 @@ namespace TorveNor.Design.ToolboxFilter
                     {
                         if (lockTaken)
                         {
-                            Monitor.Exit(obj);
+                            Monitor.Exit(lockTarget);
                         }
                     }
 

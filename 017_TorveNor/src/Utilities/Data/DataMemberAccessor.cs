@@ -198,20 +198,20 @@ namespace TorveNor.Utilities.Data
                     }
                 }
                 
-                object obj = null;
+                object memberValue = null;
                 if (IsProperty)
                 {
-                    obj = ((PropertyInfo)Target).GetValue(target, new object[0]);
+                    memberValue = ((PropertyInfo)Target).GetValue(target, new object[0]);
                 }
                 else
                 {
-                    obj = ((FieldInfo)Target).GetValue(target);
+                    memberValue = ((FieldInfo)Target).GetValue(target);
                 }
 
                 // A null value is returned as is, without conversion to an array.
-                if (listType != null && obj != null)
-                    return TypeUtilities.ConvertGenericToArray(obj);
-                return obj;
+                if (listType != null && memberValue != null)
+                    return TypeUtilities.ConvertGenericToArray(memberValue);
+                return memberValue;
             }
             catch (Exception ex)
             {
@@ -381,34 +381,34 @@ namespace TorveNor.Utilities.Data
             var key = typeof(Object);
 
             var cache = inherit ? AttributesByTypeName : AttributesByTypeNameNonInherited;
-            object[] obj = null;
+            object[] attributes = null;
 
             if (cache == null && attributesChecked)
                 return BLANK;
 
             if (cache != null)
             {
-                if (cache.TryGetValue(key, out obj))
-                    return obj;
+                if (cache.TryGetValue(key, out attributes))
+                    return attributes;
             }
 
-            obj = Target.GetCustomAttributes(inherit);
+            attributes = Target.GetCustomAttributes(inherit);
 
             // On the first empty result, both inherit modes are probed once. So an empty result
             // for one mode still fills the other mode's cache when that mode has attributes.
-            if (ArrayUtilities.IsEmpty(obj))
+            if (ArrayUtilities.IsEmpty(attributes))
             {
                 if (!attributesChecked)
                 {
-                    object[] inheritedObj = Target.GetCustomAttributes(true);
-                    object[] nonInheritedObj = Target.GetCustomAttributes(false);
+                    object[] inheritedAttributes = Target.GetCustomAttributes(true);
+                    object[] nonInheritedAttributes = Target.GetCustomAttributes(false);
 
-                    if (!ArrayUtilities.IsEmpty(inheritedObj) || !ArrayUtilities.IsEmpty(nonInheritedObj))
+                    if (!ArrayUtilities.IsEmpty(inheritedAttributes) || !ArrayUtilities.IsEmpty(nonInheritedAttributes))
                     {
                         AttributesByTypeName = new SyncDictionary<Type, object[]>();
                         AttributesByTypeNameNonInherited = new SyncDictionary<Type, object[]>();
-                        AttributesByTypeName[key] = inheritedObj ?? BLANK;
-                        AttributesByTypeNameNonInherited[key] = nonInheritedObj ?? BLANK;
+                        AttributesByTypeName[key] = inheritedAttributes ?? BLANK;
+                        AttributesByTypeNameNonInherited[key] = nonInheritedAttributes ?? BLANK;
                     }
 
                     attributesChecked = true;
@@ -424,9 +424,9 @@ namespace TorveNor.Utilities.Data
                 cache = inherit ? AttributesByTypeName : AttributesByTypeNameNonInherited;
             }
             
-            cache[key] = obj;
+            cache[key] = attributes;
 
-            return obj;
+            return attributes;
         }
 
         /// <summary>
@@ -437,16 +437,16 @@ namespace TorveNor.Utilities.Data
         public object[] GetCustomAttributes(Type type, bool inherit)
         {
             SyncDictionary<Type, object[]> cache = inherit ? AttributesByTypeName : AttributesByTypeNameNonInherited;
-            object[] obj = null;
+            object[] attributes = null;
 
             if (cache == null && attributesChecked)
                 return BLANK;
 
-            if (cache != null && cache.TryGetValue(type, out obj))
-                return obj;
+            if (cache != null && cache.TryGetValue(type, out attributes))
+                return attributes;
 
-            obj = Target.GetCustomAttributes(type, inherit);
-            if (ArrayUtilities.IsEmpty(obj))
+            attributes = Target.GetCustomAttributes(type, inherit);
+            if (ArrayUtilities.IsEmpty(attributes))
             {
                 if (!attributesChecked)
                 {
@@ -479,8 +479,8 @@ namespace TorveNor.Utilities.Data
                 cache = inherit ? AttributesByTypeName : AttributesByTypeNameNonInherited;
             }
 
-            cache[type] = obj;
-            return obj;
+            cache[type] = attributes;
+            return attributes;
         }
         
         /// <exclude/>

@@ -169,12 +169,12 @@ public static class DataUtilities
                         bool hasOrmAttribute = (acc.GetCustomAttributes(typeof(ORMFieldAttribute), true) != null) && ((acc.GetCustomAttributes(typeof(ORMFieldAttribute), true)).Length > 0);
                         if (!onlyORM || hasOrmPKAttribute || hasOrmAttribute)
                         {
-                            object obj = acc.GetValue(fromObj);
+                            object memberValue = acc.GetValue(fromObj);
                             if (replaceValues != null)
                             {
-                                if (obj != null && obj is string)
+                                if (memberValue != null && memberValue is string)
                                 {
-                                    string strObj = obj as string;
+                                    string strObj = memberValue as string;
                                     // Every prefix that matches is applied in turn against the
                                     // original string, so when several keys match, the last one
                                     // wins.
@@ -182,12 +182,12 @@ public static class DataUtilities
                                     {
                                         if (strObj.StartsWith(kvp.Key))
                                         {
-                                            obj = StringUtils.ReplaceStart(strObj, kvp.Key, kvp.Value);
+                                            memberValue = StringUtils.ReplaceStart(strObj, kvp.Key, kvp.Value);
                                         }
                                     }
                                 }
                             }
-                            toAcc.SetValue(toObject, obj);
+                            toAcc.SetValue(toObject, memberValue);
                         }
                     }
                 }
@@ -231,8 +231,8 @@ public static class DataUtilities
             // optimize speed on array sanitization
             for (int i = 0; i < arrayValue.Length; i++)
             {
-                var obj = arrayValue.GetValue(i);
-                object result = SanitizeAllStrings(obj, sanitizedObjects);
+                var element = arrayValue.GetValue(i);
+                object result = SanitizeAllStrings(element, sanitizedObjects);
                 // Elements are written back when the result is not the array itself. Strings come
                 // back as new sanitized instances.
                 if (!ReferenceEquals(arrayValue, result))
@@ -382,30 +382,30 @@ public static class DataUtilities
 
     public static DataMemberAccessor[] GetWritableDataMemberAccessorsForClass(Type dataType, bool cache, bool publicOnly, bool respectCutOffAttribute)
     {
-        SyncDictionary<Type, CachedAccessors> cache2 = null;
+        SyncDictionary<Type, CachedAccessors> accessorCache = null;
         if (cache)
         {
             if (publicOnly && respectCutOffAttribute)
             {
-                cache2 = DataCaches.WithAccessorCachePublicWithCutoff;
+                accessorCache = DataCaches.WithAccessorCachePublicWithCutoff;
             }
             else if (!publicOnly && respectCutOffAttribute)
             {
-                cache2 = DataCaches.WithAccessorCacheNonPublicWithCutoff;
+                accessorCache = DataCaches.WithAccessorCacheNonPublicWithCutoff;
             }
             else if (publicOnly && !respectCutOffAttribute)
             {
-                cache2 = DataCaches.WithAccessorCachePublicWithOutCutoff;
+                accessorCache = DataCaches.WithAccessorCachePublicWithOutCutoff;
             }
             else if (!publicOnly && !respectCutOffAttribute)
             {
-                cache2 = DataCaches.WithAccessorCacheNonPublicWithOutCutoff;
+                accessorCache = DataCaches.WithAccessorCacheNonPublicWithOutCutoff;
             }
         }
 
-        if (cache2 != null)
+        if (accessorCache != null)
         {
-            if (cache2.TryGetValue(dataType, out CachedAccessors cachedAccessors))
+            if (accessorCache.TryGetValue(dataType, out CachedAccessors cachedAccessors))
             {
                 return cachedAccessors.Accessors;
             }
@@ -425,33 +425,33 @@ public static class DataUtilities
             }
         }
 
-        if (cache2 != null)
+        if (accessorCache != null)
         {
-            cache2[dataType] = new CachedAccessors(writables.ToArray(), dataType.Assembly);
+            accessorCache[dataType] = new CachedAccessors(writables.ToArray(), dataType.Assembly);
         }
         return writables.ToArray();
     }
 
     public static DataMemberAccessor GetDataMemberAccessor(this Type dataType, string name)
     {
-        Dictionary<string, DataMemberAccessor> dictionary = null;
+        Dictionary<string, DataMemberAccessor> accessorsByName = null;
         DataMemberAccessor accessor = null;
         // This is a per-type name map built once from the non-public, no-cutoff accessor list.
         // Names it lacks fall through to a public-only lookup.
-        if (DataCaches.DataMemberAccessorCache.TryGetValue(dataType, out dictionary) && dictionary.TryGetValue(name, out accessor))
+        if (DataCaches.DataMemberAccessorCache.TryGetValue(dataType, out accessorsByName) && accessorsByName.TryGetValue(name, out accessor))
             return accessor;
 
         var accessors = GetDataMemberAccessorsForClass(dataType, true, false, false);
-        dictionary = new Dictionary<string, DataMemberAccessor>();
+        accessorsByName = new Dictionary<string, DataMemberAccessor>();
 
         Array.ForEach(accessors, (DataMemberAccessor acc) =>
         {
-            dictionary[acc.Name] = acc;
+            accessorsByName[acc.Name] = acc;
         });
 
-        DataCaches.DataMemberAccessorCache[dataType] = dictionary;
+        DataCaches.DataMemberAccessorCache[dataType] = accessorsByName;
 
-        if (dictionary.TryGetValue(name, out accessor))
+        if (accessorsByName.TryGetValue(name, out accessor))
             return accessor;
 
         return GetDataMemberAccessor(dataType, name, true, false);
@@ -465,34 +465,34 @@ public static class DataUtilities
         {
             ClearCaches();
         }
-        SyncDictionary<Type, CachedAccessors> cache2 = null;
+        SyncDictionary<Type, CachedAccessors> accessorCache = null;
         if (cache)
         {
             if (publicOnly && respectCutOffAttribute)
             {
-                cache2 = DataCaches.AccessorCachePublicWithCutoff;
+                accessorCache = DataCaches.AccessorCachePublicWithCutoff;
             }
             else if (!publicOnly && respectCutOffAttribute)
             {
-                cache2 = DataCaches.AccessorCacheNonPublicWithCutoff;
+                accessorCache = DataCaches.AccessorCacheNonPublicWithCutoff;
             }
             else if (publicOnly && !respectCutOffAttribute)
             {
-                cache2 = DataCaches.AccessorCachePublicWithOutCutoff;
+                accessorCache = DataCaches.AccessorCachePublicWithOutCutoff;
             }
             else if (!publicOnly && !respectCutOffAttribute)
             {
-                cache2 = DataCaches.AccessorCacheNonPublicWithOutCutoff;
+                accessorCache = DataCaches.AccessorCacheNonPublicWithOutCutoff;
             }
         }
-        if (cache2 != null)
+        if (accessorCache != null)
         {
-            if (cache2.TryGetValue(dataType, out CachedAccessors cachedAccessors))
+            if (accessorCache.TryGetValue(dataType, out CachedAccessors cachedAccessors))
             {
                 return cachedAccessors.Accessors;
             }
         }
-        List<MemberInfo> list = new List<MemberInfo>();
+        List<MemberInfo> members = new List<MemberInfo>();
         BindingFlags bindingAttr = BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public;
         if (!publicOnly)
         {
@@ -500,21 +500,21 @@ public static class DataUtilities
         }
         for (Type type = dataType; type != null; type = type.BaseType)
         {
-            List<MemberInfo> list2 = new List<MemberInfo>();
-            list2.AddRange(type.GetProperties(bindingAttr));
+            List<MemberInfo> typeMembers = new List<MemberInfo>();
+            typeMembers.AddRange(type.GetProperties(bindingAttr));
 
             // HACK!! in order to detect auto properties so we can apply things like Requried to them
             // We need to get descend into the normal fields, ignore the back fields of autoprops, but keep anything else you might find.
-            list2.AddRange(type.GetFields(bindingAttr));
+            typeMembers.AddRange(type.GetFields(bindingAttr));
 
-            foreach (MemberInfo tmpMember in list2)
+            foreach (MemberInfo tmpMember in typeMembers)
             {
                 // Types are walked from most derived to base. The first member with a given name
                 // wins, so a derived member hides base members of that name, whether field or
                 // property.
-                if (list.FirstOrDefault(m => m.Name == tmpMember.Name) == null)                    // if member already exists, then derived class overwrote
+                if (members.FirstOrDefault(m => m.Name == tmpMember.Name) == null)                    // if member already exists, then derived class overwrote
                 {
-                    list.Add(tmpMember);
+                    members.Add(tmpMember);
                 }
             }
             // DataMemberAccessorIgnoreParentAttribute stops the walk after the marked type's own
@@ -530,31 +530,31 @@ public static class DataUtilities
         }
 
         // remove back fields for auto properties :)
-        for (int i = 0; i < list.Count; i++)
+        for (int i = 0; i < members.Count; i++)
         {
-            MemberInfo info = list[i];
+            MemberInfo info = members[i];
 
             if (info is FieldInfo && info.Name.StartsWith("<") && info.Name.EndsWith("BackingField"))
             {
-                list.RemoveAt(i--);
+                members.RemoveAt(i--);
             }
         }
 
-        List<DataMemberAccessor> list3 = new List<DataMemberAccessor>();
-        foreach (MemberInfo member in list)
+        List<DataMemberAccessor> accessors = new List<DataMemberAccessor>();
+        foreach (MemberInfo member in members)
         {
-            list3.Add(new DataMemberAccessor(member, publicOnly));
+            accessors.Add(new DataMemberAccessor(member, publicOnly));
         }
-        if (cache2 != null)
+        if (accessorCache != null)
         {
             // Only the cached copy is sorted, fields before properties and then by name. An
             // uncached call returns members in discovery order, so order differs between
             // cache=true and cache=false.
-            DataMemberAccessor[] array = list3.ToArray();
-            Array.Sort(array, new DataMemberAccessorComparer());
-            cache2[dataType] = new CachedAccessors(array, dataType.Assembly);
+            DataMemberAccessor[] sortedAccessors = accessors.ToArray();
+            Array.Sort(sortedAccessors, new DataMemberAccessorComparer());
+            accessorCache[dataType] = new CachedAccessors(sortedAccessors, dataType.Assembly);
         }
-        return list3.ToArray();
+        return accessors.ToArray();
     }
 
     public static DataMemberAccessor GetDataMemberAccessor(Type dataType, string name, bool cache, bool publicOnly)
@@ -624,11 +624,11 @@ public static class DataUtilities
             throw new ArgumentNullException("path");
         }
 
-        string[] array = null;
+        string[] pathParts = null;
         int index = path.IndexOf('.');
         if (index == -1)
         {
-            array = new string[1]
+            pathParts = new string[1]
             {
                 path
             };
@@ -637,7 +637,7 @@ public static class DataUtilities
         {
             try
             {
-                array = new string[2]
+                pathParts = new string[2]
                 {
                     path.Substring(0, index),
                     path.Substring(index + 1)
@@ -645,14 +645,14 @@ public static class DataUtilities
             }
             catch
             {
-                array = new string[1]
+                pathParts = new string[1]
                 {
                     path
                 };
             }
         }
 
-        var firstPathItem = array[0];
+        var firstPathItem = pathParts[0];
         DataDescription dataDescription = data.FirstOrDefault(dd => dd.Name == firstPathItem);
 
         if (dataDescription == null)
@@ -674,13 +674,13 @@ public static class DataUtilities
             }
         }
 
-        if (dataDescription == null || array.Length == 1)
+        if (dataDescription == null || pathParts.Length == 1)
         {
             return dataDescription;
         }
-        if (array.Length > 1)
+        if (pathParts.Length > 1)
         {
-            return InternalGetDataDescription(GetDataDescriptions(dataDescription, descriptionType, forDesigner), array[1], descriptionType, forDesigner);
+            return InternalGetDataDescription(GetDataDescriptions(dataDescription, descriptionType, forDesigner), pathParts[1], descriptionType, forDesigner);
         }
         return null;
     }
@@ -721,29 +721,29 @@ public static class DataUtilities
         {
             throw new ArgumentException("Could not create type factory.", "dataType");
         }
-        DataDescription[] array = null;
+        DataDescription[] descriptions = null;
         if (dataDescriptionFactory is IDesignersFilteredFactory designersFilteredFactory)
         {
-            array = designersFilteredFactory.GetDescriptions(descriptionType, forDesigner);
+            descriptions = designersFilteredFactory.GetDescriptions(descriptionType, forDesigner);
         }
         else
         {
-            array = dataDescriptionFactory.GetDescriptions(descriptionType);
+            descriptions = dataDescriptionFactory.GetDescriptions(descriptionType);
         }
 
-        if (array == null)
+        if (descriptions == null)
         {
-            array = Array.Empty<DataDescription>();
+            descriptions = Array.Empty<DataDescription>();
         }
 
         if (limit > -1)
         {
             // limit is applied before sorting, so it keeps the first N the factory returned, not
             // the first N by sort order.
-            array = array.Take(limit).ToArray();
+            descriptions = descriptions.Take(limit).ToArray();
         }
-        array = array.OrderBy(d => d.SortIndex).ThenBy(d => d.DisplayName).ToArray();
-        return array;
+        descriptions = descriptions.OrderBy(d => d.SortIndex).ThenBy(d => d.DisplayName).ToArray();
+        return descriptions;
     }
 
     /// <summary>
@@ -1164,10 +1164,10 @@ public static class DataUtilities
         try
         {
 
-            int dif2 = path.IndexOf('.');
+            int dotIndex = path.IndexOf('.');
             // A dot at position 0 counts as not found. ".a" stays one segment, whole.
-            bool foundSecond = dif2 > 0;
-            string front = dif2 > 0 ? path.Substring(0, dif2) : path;
+            bool foundSecond = dotIndex > 0;
+            string front = dotIndex > 0 ? path.Substring(0, dotIndex) : path;
 
             if (!foundSecond)
             {
@@ -1179,9 +1179,9 @@ public static class DataUtilities
             }
             else
             {
-                string bac = path.Substring(dif2 + 1);
+                string back = path.Substring(dotIndex + 1);
 
-                var resultsOptions = new string[] { front, bac };
+                var resultsOptions = new string[] { front, back };
                 result = resultsOptions;
                 return resultsOptions;
             }
@@ -1948,7 +1948,6 @@ public static class DataUtilities
             throw new ArgumentException( "Could not create type factory.", "dataType" );
 
         // Sorted by SortIndex, then by display name, so the order stays stable for designers.
-        DataDescription[] retVal = ( factory.GetDescriptions( descriptionType ) ?? new DataDescription[0] ).OrderBy(d => d.SortIndex).ThenBy(d => d.DisplayName).ToArray();
-        return retVal;
+        return ( factory.GetDescriptions( descriptionType ) ?? new DataDescription[0] ).OrderBy(d => d.SortIndex).ThenBy(d => d.DisplayName).ToArray();
     }
 }

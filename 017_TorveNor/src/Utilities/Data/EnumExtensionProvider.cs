@@ -48,13 +48,13 @@ namespace TorveNor.Utilities.Data
                 // entry's OutputValue is used instead of the wrapper's own text.
                 if (source is TorveNor.Design.Flow.Mapping.DynamicObject)
                 {
-                    var obj = (TorveNor.Design.Flow.Mapping.DynamicObject)source;
-                    if (obj.Data != null && obj.Data.Length == 1
-                        && obj.Data[0] != null && obj.Data[0].Name == VALUE_NAME)
+                    var dynamicObject = (TorveNor.Design.Flow.Mapping.DynamicObject)source;
+                    if (dynamicObject.Data != null && dynamicObject.Data.Length == 1
+                        && dynamicObject.Data[0] != null && dynamicObject.Data[0].Name == VALUE_NAME)
                     {
                         // A null OutputValue becomes the text of a bare object instead of
                         // throwing.
-                        return (obj.Data[0].OutputValue ?? new object()).ToString();
+                        return (dynamicObject.Data[0].OutputValue ?? new object()).ToString();
                     }
                     
                 }
@@ -75,13 +75,13 @@ namespace TorveNor.Utilities.Data
             {
                 if (source is TorveNor.Design.Flow.Mapping.DynamicObject)
                 {
-                    var obj = (TorveNor.Design.Flow.Mapping.DynamicObject)source;
-                    if (obj.Data != null && obj.Data.Length == 1
-                        && obj.Data[0] != null && obj.Data[0].Name == VALUE_NAME)
+                    var dynamicObject = (TorveNor.Design.Flow.Mapping.DynamicObject)source;
+                    if (dynamicObject.Data != null && dynamicObject.Data.Length == 1
+                        && dynamicObject.Data[0] != null && dynamicObject.Data[0].Name == VALUE_NAME)
                     {
                         // For a wrapped value this returns the raw value text, not a display text,
                         // and it matches EnumValueProvider.
-                        return (obj.Data[0].OutputValue ?? new object()).ToString();
+                        return (dynamicObject.Data[0].OutputValue ?? new object()).ToString();
                     }
 
                 }

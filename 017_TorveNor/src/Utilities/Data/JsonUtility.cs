@@ -168,14 +168,14 @@ namespace TorveNor.Utilities.Data
                 using (StringReader sr = new StringReader(jsonText.StartsWith("HTTP/") ? jsonText.Substring(jsonText.IndexOf("\r\n\r\n")) : jsonText))
                 using (var jsonReader = new JsonTextReader(sr))
                 {
-                    var obj = JToken.ReadFrom(jsonReader);
+                    var rootToken = JToken.ReadFrom(jsonReader);
 
                     // Any array element that is not an object makes the cast throw, and the whole
                     // text is then reported invalid.
-                    if (obj is JArray)
-                        jobjects = ((JArray)obj).Cast<JObject>().ToArray();
-                    else if (obj is JObject)
-                        jobjects = new[] { obj as JObject };
+                    if (rootToken is JArray)
+                        jobjects = ((JArray)rootToken).Cast<JObject>().ToArray();
+                    else if (rootToken is JObject)
+                        jobjects = new[] { rootToken as JObject };
                 }
             }
             catch

@@ -99,8 +99,8 @@ namespace TorveNor.Utilities.Data
             }
             if (seralizer == null)
                 seralizer = DataStoreSerializerUtility.GetSerializer<T>();
-            var obj = seralizer.GetObject(objectContents);          
-            this[id] = obj;
+            var item = seralizer.GetObject(objectContents);          
+            this[id] = item;
 
         }
 
@@ -289,12 +289,12 @@ namespace TorveNor.Utilities.Data
                                     if (!peerCacheProxy.Failed() && peerCacheProxy.Proxy.HasObjectInCache(myServer.IpAddress, dictionaryName, key))
                                     {
                                         //the object is already cached remotely, fetch it and bring it down into the local cache
-                                        byte[] obj = peerCacheProxy.Proxy.GetObjectContents(myServer.IpAddress, dictionaryName, key);
-                                        if (obj != null)
+                                        byte[] objectContents = peerCacheProxy.Proxy.GetObjectContents(myServer.IpAddress, dictionaryName, key);
+                                        if (objectContents != null)
                                         {
                                             if (seralizer == null)
                                                 seralizer = DataStoreSerializerUtility.GetSerializer<T>();
-                                            var val = seralizer.GetObject(obj);
+                                            var val = seralizer.GetObject(objectContents);
                                             if (val != null)
                                             {
                                                 // The indexer set stores the value and announces it
@@ -325,12 +325,12 @@ namespace TorveNor.Utilities.Data
                                     if (!peerCacheProxy.Failed() && peerCacheProxy.Proxy.HasObjectInCache(myServer.IpAddress, dictionaryName, key))
                                     {
                                         //the object is already cached remotely, fetch it and bring it down into the local cache
-                                        byte[] obj = peerCacheProxy.Proxy.GetObjectContents(myServer.IpAddress, dictionaryName, key);
-                                        if (obj != null)
+                                        byte[] objectContents = peerCacheProxy.Proxy.GetObjectContents(myServer.IpAddress, dictionaryName, key);
+                                        if (objectContents != null)
                                         {
                                             if (seralizer == null)
                                                 seralizer = DataStoreSerializerUtility.GetSerializer<T>();
-                                            var val = seralizer.GetObject(obj);
+                                            var val = seralizer.GetObject(objectContents);
                                             if (val != null)
                                             {
                                                 //we are telling the other servers to clear the cache for this item so 

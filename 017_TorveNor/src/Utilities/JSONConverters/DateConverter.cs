@@ -31,19 +31,19 @@ namespace TorveNor.Utilities.JSONConverters
                 case JsonToken.Float:
                     return Epoch.AddMilliseconds(Convert.ToDouble(reader.Value, CultureInfo.InvariantCulture));
                 case JsonToken.String:
-                    string text = ((string)reader.Value).Trim();
-                    if (text.Length == 0)
+                    string dateText = ((string)reader.Value).Trim();
+                    if (dateText.Length == 0)
                         return objectType == typeof(DateTime?) ? null : (object)DateTime.MinValue;
-                    if (text.StartsWith("/Date(") && text.EndsWith(")/"))
+                    if (dateText.StartsWith("/Date(") && dateText.EndsWith(")/"))
                     {
                         // "/Date(1000+0100)/" and "/Date(-1000)/": the number ends where the offset starts.
-                        string number = text.Substring(6, text.Length - 8);
+                        string number = dateText.Substring(6, dateText.Length - 8);
                         int offsetAt = number.IndexOfAny(new[] { '+', '-' }, 1);
                         if (offsetAt > 0)
                             number = number.Substring(0, offsetAt);
                         return Epoch.AddMilliseconds(long.Parse(number, CultureInfo.InvariantCulture));
                     }
-                    return DateTime.Parse(text, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
+                    return DateTime.Parse(dateText, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
                 case JsonToken.Null:
                     return objectType == typeof(DateTime?) ? null : (object)DateTime.MinValue;
                 default:

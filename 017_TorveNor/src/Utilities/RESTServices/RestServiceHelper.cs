@@ -23,12 +23,12 @@ namespace TorveNor.Utilities.RESTServices
 
         public static T Call<T>(string url, params RestParameter[] parameters)
         {
-            string result = Post(url, parameters);
-            if (string.IsNullOrWhiteSpace(result))
+            string responseText = Post(url, parameters);
+            if (string.IsNullOrWhiteSpace(responseText))
             {
                 return default(T);
             }
-            return JsonConvert.DeserializeObject<T>(result);
+            return JsonConvert.DeserializeObject<T>(responseText);
         }
 
         public static void Call(string url, params RestParameter[] parameters)
@@ -51,12 +51,12 @@ namespace TorveNor.Utilities.RESTServices
             using (StringContent content = new StringContent(body.ToString(Formatting.None), Encoding.UTF8, "application/json"))
             using (HttpResponseMessage response = client.PostAsync(url, content).GetAwaiter().GetResult())
             {
-                string text = response.Content.ReadAsStringAsync().GetAwaiter().GetResult();
+                string responseText = response.Content.ReadAsStringAsync().GetAwaiter().GetResult();
                 if (!response.IsSuccessStatusCode)
                 {
-                    throw new InvalidOperationException(string.Format("Call to '{0}' failed with {1} {2}: {3}", url, (int)response.StatusCode, response.ReasonPhrase, text));
+                    throw new InvalidOperationException(string.Format("Call to '{0}' failed with {1} {2}: {3}", url, (int)response.StatusCode, response.ReasonPhrase, responseText));
                 }
-                return text;
+                return responseText;
             }
         }
     }

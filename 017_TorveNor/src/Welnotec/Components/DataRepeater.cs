@@ -995,7 +995,7 @@ namespace Welnotec.Components
         /// <returns></returns>
         public override bool SetServerData(IDictionary<string, object> serverData)
         {
-            bool flag = base.SetServerData(serverData);
+            bool baseDataChanged = base.SetServerData(serverData);
             bool selectionChanged = false;
             if (serverData.ContainsKey(this.SelectedItemLineNumberDataName))
             {
@@ -1032,7 +1032,7 @@ namespace Welnotec.Components
             }
             // Returns true if either the base data or the selection changed, so the caller can
             // tell whether the surface needs refreshing.
-            return flag || selectionChanged;
+            return baseDataChanged || selectionChanged;
         }
 
         private byte[] SerializeFormComponent(IFormComponent component)

@@ -550,9 +550,9 @@ namespace Welnotec.Components
                 }
 
                 // Values that are not strings are ignored, and so is a null value.
-                object obj = dataDictionary[this.DataName];
-                if ((obj != null) && (obj is string)) {
-                    this.ValueObject = obj as string;
+                object dataValue = dataDictionary[this.DataName];
+                if ((dataValue != null) && (dataValue is string)) {
+                    this.ValueObject = dataValue as string;
                 }
             }
         }

@@ -66,9 +66,9 @@ namespace Welnotec.Components
 				return;
 			}
 			List<GridColumn> list = new List<GridColumn>();
-			DataDescription[] array = this.GetDataDescriptionsForType() ?? new DataDescription[0];
-			List<string> list2 = new List<string>();
-			foreach (DataDescription dataDescription in array)
+			DataDescription[] dataDescriptions = this.GetDataDescriptionsForType() ?? new DataDescription[0];
+			List<string> namesWithoutType = new List<string>();
+			foreach (DataDescription dataDescription in dataDescriptions)
 			{
 				if (!dataDescription.IsList)
 				{
@@ -76,12 +76,12 @@ namespace Welnotec.Components
 					{
 						if (!string.IsNullOrWhiteSpace(dataDescription.Name))
 						{
-							list2.Add(dataDescription.Name);
+							namesWithoutType.Add(dataDescription.Name);
 						}
 					}
 					else
 					{
-						string text = null;
+						string fullTypeName = null;
 						QuameVex quameVex;
 						if ((quameVex = (dataDescription.Type as QuameVex)) != null)
 						{
@@ -91,20 +91,20 @@ namespace Welnotec.Components
 							// recognise enums.
 							if (type.IsEnum)
 							{
-								text = type.AssemblyQualifiedName;
+								fullTypeName = type.AssemblyQualifiedName;
 							}
 							else
 							{
-								text = quameVex.SilverlightAssemblyQualifiedName;
+								fullTypeName = quameVex.SilverlightAssemblyQualifiedName;
 							}
 						}
 						else if (this.GetDecisionsTypeFullName != null)
 						{
-							text = this.GetDecisionsTypeFullName(dataDescription.Type);
+							fullTypeName = this.GetDecisionsTypeFullName(dataDescription.Type);
 						}
-						if (string.IsNullOrEmpty(text))
+						if (string.IsNullOrEmpty(fullTypeName))
 						{
-							list2.Add(dataDescription.Name);
+							namesWithoutType.Add(dataDescription.Name);
 						}
 						else
 						{
@@ -117,7 +117,7 @@ namespace Welnotec.Components
 								Title = dataDescription.Name,
 								FieldName = dataDescription.Name,
 								Width = 100,
-								FullTypeName = text,
+								FullTypeName = fullTypeName,
 								IsEditable = (this.GridMode == GridMode.InlineEdit),
 								CanBeNull = dataDescription.CanBeNull
 							};
@@ -126,9 +126,9 @@ namespace Welnotec.Components
 					}
 				}
 			}
-			if (list2.Count > 0 && this.ColumnsTypeNotFound != null)
+			if (namesWithoutType.Count > 0 && this.ColumnsTypeNotFound != null)
 			{
-				this.ColumnsTypeNotFound(list2);
+				this.ColumnsTypeNotFound(namesWithoutType);
 			}
 			// Assigning Columns replaces any existing column setup, including titles, widths and
 			// sorting.
@@ -194,18 +194,18 @@ namespace Welnotec.Components
 				if (formSurface != null)
 				{
 					this.outcomePaths = formSurface.OutboundScenarioNames;
-					bool flag = true;
+					bool pathCountUnchanged = true;
 					// When the number of outbound paths differs from the stored Paths, the stored
 					// list is synced and a change is announced.
 					if (this.Paths.Length != formSurface.OutboundScenarioNames.Length)
 					{
 						this.RefreshOutcomePath();
-						flag = false;
+						pathCountUnchanged = false;
 						this.paths = formSurface.OutboundScenarioNames;
 					}
 					// Length is never negative, so this test is always true and the change notice
 					// depends only on the path count change.
-					if (this.outcomePaths.Length >= 0 && !flag)
+					if (this.outcomePaths.Length >= 0 && !pathCountUnchanged)
 					{
 						base.OnPropertyChanged("OutcomePaths");
 					}
@@ -328,26 +328,26 @@ namespace Welnotec.Components
 			set
 			{
 				// Marking a path as not used removes it from both the required and optional lists.
-				List<string> list = new List<string>(this.requiredOnOutputs ?? new string[0]);
-				List<string> list2 = new List<string>(this.optionalOnOutputs ?? new string[0]);
-				foreach (string item in value ?? new string[0])
+				List<string> requiredPaths = new List<string>(this.requiredOnOutputs ?? new string[0]);
+				List<string> optionalPaths = new List<string>(this.optionalOnOutputs ?? new string[0]);
+				foreach (string path in value ?? new string[0])
 				{
-					if (list.Contains(item))
+					if (requiredPaths.Contains(path))
 					{
-						list.Remove(item);
+						requiredPaths.Remove(path);
 					}
-					if (list2.Contains(item))
+					if (optionalPaths.Contains(path))
 					{
-						list2.Remove(item);
+						optionalPaths.Remove(path);
 					}
 				}
-				if ((this.requiredOnOutputs ?? new string[0]).Length != list.Count)
+				if ((this.requiredOnOutputs ?? new string[0]).Length != requiredPaths.Count)
 				{
-					this.RequiredOnOutputs = list.ToArray();
+					this.RequiredOnOutputs = requiredPaths.ToArray();
 				}
-				if ((this.optionalOnOutputs ?? new string[0]).Length != list2.Count)
+				if ((this.optionalOnOutputs ?? new string[0]).Length != optionalPaths.Count)
 				{
-					this.OptionalOnOutputs = list2.ToArray();
+					this.OptionalOnOutputs = optionalPaths.ToArray();
 				}
 				base.OnPropertyChanged("NotUsedOnOutputs");
 				base.OnPropertyChanged("OutcomeScenarios");
@@ -1270,23 +1270,23 @@ namespace Welnotec.Components
 
 		private void UpdateFieldsAndTypes()
 		{
-			List<string> list = new List<string>();
-			List<string> list2 = new List<string>();
+			List<string> fieldNames = new List<string>();
+			List<string> fieldTypeNames = new List<string>();
 			foreach (DataDescription dataDescription in this.GetDataDescriptionsForType() ?? new DataDescription[0])
 			{
 				if (!dataDescription.IsList && dataDescription.Type != null)
 				{
 					QuameVex quameVex = dataDescription.Type as QuameVex;
-					string text = (quameVex != null) ? quameVex.SilverlightAssemblyQualifiedName : ((this.GetDecisionsTypeFullName != null) ? this.GetDecisionsTypeFullName(dataDescription.Type) : null);
-					if (!string.IsNullOrEmpty(text))
+					string fullTypeName = (quameVex != null) ? quameVex.SilverlightAssemblyQualifiedName : ((this.GetDecisionsTypeFullName != null) ? this.GetDecisionsTypeFullName(dataDescription.Type) : null);
+					if (!string.IsNullOrEmpty(fullTypeName))
 					{
-						list.Add(dataDescription.Name);
-						list2.Add(text);
+						fieldNames.Add(dataDescription.Name);
+						fieldTypeNames.Add(fullTypeName);
 					}
 				}
 			}
-			this.Fields = list.ToArray();
-			this.FieldTypes = list2.ToArray();
+			this.Fields = fieldNames.ToArray();
+			this.FieldTypes = fieldTypeNames.ToArray();
 		}
 
 		public FormTriggerType[] ProvidedEvents
@@ -1323,14 +1323,14 @@ namespace Welnotec.Components
 		{
 			get
 			{
-				OutcomeScenarioData[] array = this.OutcomeScenarios;
-				if (array == null)
+				OutcomeScenarioData[] scenarios = this.OutcomeScenarios;
+				if (scenarios == null)
 				{
 					return null;
 				}
 				// These are the names of all outcome outputs with duplicates removed. The first
 				// one is shown in rules as "Selected Item".
-				return (from s in array
+				return (from s in scenarios
 				select from d in s.OutputData
 				select d.Name).ExpandLists<string>().Distinct<string>().ToArray<string>();
 			}
@@ -1348,22 +1348,22 @@ namespace Welnotec.Components
 			get
 			{
 				GridColumnInfo[] colModel = this.ColModel;
-				string[] result;
+				string[] columnNames;
 				if (colModel == null)
 				{
-					result = null;
+					columnNames = null;
 				}
 				else
 				{
-					result = (from t in colModel
+					columnNames = (from t in colModel
 					select t.ColumnName).ToArray<string>();
 				}
-				string[] result2;
-				if ((result2 = result) == null)
+				string[] columnNamesOrEmpty;
+				if ((columnNamesOrEmpty = columnNames) == null)
 				{
-					result2 = new string[0];
+					columnNamesOrEmpty = new string[0];
 				}
-				return result2;
+				return columnNamesOrEmpty;
 			}
 		}
 
@@ -1373,8 +1373,8 @@ namespace Welnotec.Components
 		/// </summary>
 		private bool IsColumnReadonly(GridColumn column, bool allowEdit)
 		{
-			string text = column.FullTypeName;
-			bool flag = false;
+			string typeName = column.FullTypeName;
+			bool isEnum = false;
 			try
 			{
 				Type type = TypeUtilities.FindTypeByFullName(column.FullTypeName, true);
@@ -1384,19 +1384,19 @@ namespace Welnotec.Components
 				{
 					type = Nullable.GetUnderlyingType(type);
 				}
-				flag = type.IsEnum;
-				text = type.AssemblyQualifiedName;
+				isEnum = type.IsEnum;
+				typeName = type.AssemblyQualifiedName;
 			}
 			catch
 			{
-				text = column.FullTypeName;
+				typeName = column.FullTypeName;
 			}
 			// A column is editable only for enums and the listed primitive, string and DateTime
 			// types, matched by assembly-qualified name prefix. The trailing comma in each prefix
 			// stops "System.Int32," from matching "System.Int32Something". Any other type, and any
 			// column flagged IsReadOnly, stays read-only.
-			bool flag2 = column.IsReadOnly || (!flag && text != null && !text.StartsWith("System.String,") && !text.StartsWith("System.Boolean,") && !text.StartsWith("System.Int64,") && !text.StartsWith("System.Int32,") && !text.StartsWith("System.Int16,") && !text.StartsWith("System.Byte,") && !text.StartsWith("System.UInt64,") && !text.StartsWith("System.UInt32,") && !text.StartsWith("System.UInt16,") && !text.StartsWith("System.Single,") && !text.StartsWith("System.Double,") && !text.StartsWith("System.Decimal,") && !text.StartsWith("System.DateTime,"));
-			return allowEdit && !flag2;
+			bool isReadOnly = column.IsReadOnly || (!isEnum && typeName != null && !typeName.StartsWith("System.String,") && !typeName.StartsWith("System.Boolean,") && !typeName.StartsWith("System.Int64,") && !typeName.StartsWith("System.Int32,") && !typeName.StartsWith("System.Int16,") && !typeName.StartsWith("System.Byte,") && !typeName.StartsWith("System.UInt64,") && !typeName.StartsWith("System.UInt32,") && !typeName.StartsWith("System.UInt16,") && !typeName.StartsWith("System.Single,") && !typeName.StartsWith("System.Double,") && !typeName.StartsWith("System.Decimal,") && !typeName.StartsWith("System.DateTime,"));
+			return allowEdit && !isReadOnly;
 		}
 
 		[PropertyHidden]
@@ -1422,9 +1422,9 @@ namespace Welnotec.Components
 					}));
 				}
 				dataDescription = new DataDescription(this.Type, this.DataName, isListInput, true, false);
-				foreach (string outcomePath2 in (this.OptionalOnOutputs ?? new string[0]).Except(this.RequiredOnOutputs ?? new string[0]))
+				foreach (string optionalPath in (this.OptionalOnOutputs ?? new string[0]).Except(this.RequiredOnOutputs ?? new string[0]))
 				{
-					list.Add(new OutcomeScenarioData(outcomePath2, new DataDescription[]
+					list.Add(new OutcomeScenarioData(optionalPath, new DataDescription[]
 					{
 						dataDescription
 					}));
@@ -1573,7 +1573,7 @@ namespace Welnotec.Components
 		private DataPair[] GetValue()
 		{
 			List<DataPair> list = new List<DataPair>();
-			Array obj;
+			Array selection;
 			// InfoOnly has no case here, so an info-only grid produces an empty output.
 			switch (this.GridMode)
 			{
@@ -1593,11 +1593,11 @@ namespace Welnotec.Components
 			case GridMode.OutputAll:
 				// The selection is read before the item list is added. Only its first element is
 				// used for the "_Selected" output.
-				obj = this.GetSelectedItems();
+				selection = this.GetSelectedItems();
 				list.Add(new DataPair(this.DataName, this.GetItemsSource()));
 				if (this.OutputSelectedItem)
 				{
-					list.Add(new DataPair(this.OutputAllSelectedItemDataName(), (obj != null && obj.Length > 0) ? obj.GetValue(0) : null));
+					list.Add(new DataPair(this.OutputAllSelectedItemDataName(), (selection != null && selection.Length > 0) ? selection.GetValue(0) : null));
 				}
 				break;
 			}
@@ -1705,9 +1705,9 @@ namespace Welnotec.Components
 					orderedEnumerable = orderedEnumerable.ThenByDescending((object t) => this.OrderByKeySelector(t, fieldName));
 				}
 			}
-			IEnumerable<object> rows2 = orderedEnumerable;
+			IEnumerable<object> sortedRows = orderedEnumerable;
 			// The ordered sequence is lazy, so sorting actually runs while SetRows enumerates it.
-			this.SetRows(rows2 ?? rows);
+			this.SetRows(sortedRows ?? rows);
 		}
 
 		private object OrderByKeySelector(object row, string fieldName)
@@ -1750,21 +1750,21 @@ namespace Welnotec.Components
 			// touch the caller's objects until they are produced as output. The copy is made only
 			// when the type is writable.
 			IEnumerable rows = (this.GridMode == GridMode.InlineEdit || this.GridMode == GridMode.PropertyGridEdit) ? this.CloneItems(inputRows) : inputRows;
-			int num = 0;
+			int rowIndex = 0;
 			List<Tuple<string, ReportRow, object>> list = new List<Tuple<string, ReportRow, object>>();
 			if (rows != null)
 			{
-				IEnumerator enumerator = rows.GetEnumerator();
+				IEnumerator rowEnumerator = rows.GetEnumerator();
 				{
-					while (enumerator.MoveNext())
+					while (rowEnumerator.MoveNext())
 					{
-						object data = enumerator.Current;
+						object data = rowEnumerator.Current;
 						Tuple<string, ReportRow, object> tuple = this.BuildNewRowData(data);
 						// RowId is the position after sorting. With three input rows it takes the
 						// values 0, 1 and 2, while Item1 stays a fresh GUID for each row.
-						tuple.Item2.RowId = num;
+						tuple.Item2.RowId = rowIndex;
 						list.Add(tuple);
-						num++;
+						rowIndex++;
 					}
 				}
 			}
@@ -1787,11 +1787,11 @@ namespace Welnotec.Components
 
 		private void UpdateRow(string id, object obj)
 		{
-			int num = this.data.ItemsSource.FindIndex((Tuple<string, ReportRow, object> t) => t.Item1 == id);
-			if (num > -1)
+			int index = this.data.ItemsSource.FindIndex((Tuple<string, ReportRow, object> t) => t.Item1 == id);
+			if (index > -1)
 			{
 				Tuple<string, ReportRow, object> tuple = this.BuildNewRowData(obj);
-				this.data.ItemsSource[num] = new Tuple<string, ReportRow, object>(id, tuple.Item2, tuple.Item3);
+				this.data.ItemsSource[index] = new Tuple<string, ReportRow, object>(id, tuple.Item2, tuple.Item3);
 			}
 		}
 
@@ -1804,10 +1804,10 @@ namespace Welnotec.Components
 
 		private void BuildRowData(Tuple<string, ReportRow, object> rowdata)
 		{
-			object item = rowdata.Item3;
-			ReportRow item2 = rowdata.Item2;
+			object rowObject = rowdata.Item3;
+			ReportRow reportRow = rowdata.Item2;
 			List<DataPair> list = new List<DataPair>();
-			Dictionary<string, object> dictionary = new Dictionary<string, object>();
+			Dictionary<string, object> mergeValues = new Dictionary<string, object>();
 			for (int i = 0; i < this.Columns.Length; i++)
 			{
 				GridColumn gridColumn = this.Columns[i];
@@ -1816,7 +1816,7 @@ namespace Welnotec.Components
 				// keeps a field shown in two columns distinct and matches the names built in
 				// GetJqGridColumns.
 				dataPair.Name = string.Format("{0}_{1}", gridColumn.FieldName, i);
-				dataPair.OutputValue = DataUtilities.GetValue(item, gridColumn.FieldName, false, false);
+				dataPair.OutputValue = DataUtilities.GetValue(rowObject, gridColumn.FieldName, false, false);
 				if (dataPair.OutputValue != null && dataPair.OutputValue.GetType().IsEnum)
 				{
 					dataPair.OutputValue = dataPair.OutputValue.ToString();
@@ -1829,43 +1829,43 @@ namespace Welnotec.Components
 				list.Add(dataPair);
 				// Only the first column for a field feeds the merge dictionary used by the row
 				// link URL. Later duplicates are ignored.
-				if (!string.IsNullOrWhiteSpace(gridColumn.FieldName) && !dictionary.ContainsKey(gridColumn.FieldName))
+				if (!string.IsNullOrWhiteSpace(gridColumn.FieldName) && !mergeValues.ContainsKey(gridColumn.FieldName))
 				{
-					dictionary.Add(gridColumn.FieldName, dataPair.OutputValue);
+					mergeValues.Add(gridColumn.FieldName, dataPair.OutputValue);
 				}
 			}
 			if (this.ShowRowLink)
 			{
-				DataPair dataPair2 = new DataPair();
-				dataPair2.Name = "__RowLink";
+				DataPair rowLinkPair = new DataPair();
+				rowLinkPair.Name = "__RowLink";
 				// Field placeholders in LinkUrl are filled from this row's values. The result is
 				// reduced to ASCII text and trimmed, and a blank result leaves the row with no
 				// link rather than an empty string.
-				string s = MergeDataUtility.GetRawMergedString(this.LinkUrl, dictionary, true, null, true);
-				s = StringUtils.GetAsciiText(s, false, true, true);
-				if (!string.IsNullOrEmpty(s))
+				string rowLinkUrl = MergeDataUtility.GetRawMergedString(this.LinkUrl, mergeValues, true, null, true);
+				rowLinkUrl = StringUtils.GetAsciiText(rowLinkUrl, false, true, true);
+				if (!string.IsNullOrEmpty(rowLinkUrl))
 				{
-					s = s.Trim();
+					rowLinkUrl = rowLinkUrl.Trim();
 				}
-				if (string.IsNullOrWhiteSpace(s))
+				if (string.IsNullOrWhiteSpace(rowLinkUrl))
 				{
-					dataPair2.OutputValue = null;
+					rowLinkPair.OutputValue = null;
 				}
 				else
 				{
-					dataPair2.OutputValue = s;
+					rowLinkPair.OutputValue = rowLinkUrl;
 				}
-				list.Add(dataPair2);
+				list.Add(rowLinkPair);
 			}
-			item2.Data = list.ToArray();
+			reportRow.Data = list.ToArray();
 			// Entity actions are attached only for native types with an ID field chosen. The ID is
 			// formatted to a string, so a null value gives an empty ID.
 			if (!string.IsNullOrWhiteSpace(this.EntityIDField) && this.Type is QuameVex)
 			{
 				EntityReportAction entityReportAction = new EntityReportAction();
-				entityReportAction.EntityID = string.Format("{0}", DataUtilities.GetValue(item, this.EntityIDField, false, true));
+				entityReportAction.EntityID = string.Format("{0}", DataUtilities.GetValue(rowObject, this.EntityIDField, false, true));
 				entityReportAction.EntityTypeName = (this.Type as QuameVex).FullName;
-				item2.EntityActions = new EntityReportAction[]
+				reportRow.EntityActions = new EntityReportAction[]
 				{
 					entityReportAction
 				};
@@ -1949,7 +1949,7 @@ namespace Welnotec.Components
 			}
 			if (this.DefaultGroupingColumns != null)
 			{
-				List<string> list2 = new List<string>();
+				List<string> missingGroupingFields = new List<string>();
 				DefaultGroupingColumn[] defaultGroupingColumns = this.DefaultGroupingColumns;
 				for (int i = 0; i < defaultGroupingColumns.Length; i++)
 				{
@@ -1958,12 +1958,12 @@ namespace Welnotec.Components
 					// are reported together in one issue.
 					if (!this.columns.Any((GridColumn t) => t.FieldName == group.DefaultGroupingField))
 					{
-						list2.Add(group.DefaultGroupingField);
+						missingGroupingFields.Add(group.DefaultGroupingField);
 					}
 				}
-				if (list2.Any<string>())
+				if (missingGroupingFields.Any<string>())
 				{
-					list.Add(new ValidationIssue(this.DefaultGroupingColumns, string.Format("{0} columns are not present in columns list.", string.Join(", ", list2)), null, BreakLevel.Fatal, "DefaultGroupingColumns"));
+					list.Add(new ValidationIssue(this.DefaultGroupingColumns, string.Format("{0} columns are not present in columns list.", string.Join(", ", missingGroupingFields)), null, BreakLevel.Fatal, "DefaultGroupingColumns"));
 				}
 			}
 			return list.ToArray();
@@ -2099,23 +2099,23 @@ namespace Welnotec.Components
 
 		public IContextProvider GetAddEditRowContext(string formSessionId, string rowId)
 		{
-			object obj = this.data.GetObjectById(rowId);
+			object rowObject = this.data.GetObjectById(rowId);
 			bool isAddMode = false;
-			if (obj == null)
+			if (rowObject == null)
 			{
 				// The new instance needs a public parameterless constructor on the grid type.
-				obj = Activator.CreateInstance(TypeUtilities.FindTypeByFullName(this.Type.GetTypeName(), true));
+				rowObject = Activator.CreateInstance(TypeUtilities.FindTypeByFullName(this.Type.GetTypeName(), true));
 				isAddMode = true;
 			}
-			object obj2 = obj;
+			object editedRowObject = rowObject;
 			GridColumn[] columns = this.Columns;
-			FilteredContextProvider contextProviderForReportRow = this.GetContextProviderForReportRow(obj2, (columns != null) ? (from s in columns
+			FilteredContextProvider contextProviderForReportRow = this.GetContextProviderForReportRow(editedRowObject, (columns != null) ? (from s in columns
 			select s.FieldName).ToArray<string>() : null);
 			((IContextProvider)contextProviderForReportRow).AfterEditComplete += delegate(IContextProvider sender, ContextProviderEditCompleteEventArgs args)
 			{
 				if (args.Result == EditCompleteType.Saved)
 				{
-					object target = ((sender as FilteredContextProvider).WrappedContext as ReflectionContextProvider)?.Target ?? obj2;
+					object target = ((sender as FilteredContextProvider).WrappedContext as ReflectionContextProvider)?.Target ?? editedRowObject;
 					if (isAddMode)
 					{
 						ReportRow row = new ReportRow();
@@ -2180,17 +2180,17 @@ namespace Welnotec.Components
 
 		public void SetData(string[] data)
 		{
-			foreach (string text in data ?? new string[0])
+			foreach (string rowId in data ?? new string[0])
 			{
 				// Ids starting with "new___row__" that are not known yet stand for rows added on
 				// the client. A default instance is created for each under that same id, so it can
 				// then be selected by key.
-				if (text.StartsWith("new___row__") && !this.data.ItemsSource.Any((Tuple<string, ReportRow, object> s) => s.Item1 == text))
+				if (rowId.StartsWith("new___row__") && !this.data.ItemsSource.Any((Tuple<string, ReportRow, object> s) => s.Item1 == rowId))
 				{
-					object obj = null;
-					obj = Activator.CreateInstance(TypeUtilities.FindTypeByFullName(this.Type.GetTypeName(), true));
+					object newRowObject = null;
+					newRowObject = Activator.CreateInstance(TypeUtilities.FindTypeByFullName(this.Type.GetTypeName(), true));
 					ReportRow row = new ReportRow();
-					this.FillRow(obj, row, text);
+					this.FillRow(newRowObject, row, rowId);
 				}
 			}
 			// The selection is replaced by exactly the given keys. SelectedRowsData is then
@@ -2297,8 +2297,8 @@ namespace Welnotec.Components
 					{
 						// The client sends selected row ids as an object array of strings. A value
 						// of any other array type would fail the cast.
-						IEnumerable<string> source = ((object[])selectedValue)?.Cast<string>();
-						this.SetData((source != null) ? source.ToArray<string>() : null);
+						IEnumerable<string> selectedIds = ((object[])selectedValue)?.Cast<string>();
+						this.SetData((selectedIds != null) ? selectedIds.ToArray<string>() : null);
 					}
 				}
 				// The inline edit key is "<DataName>__inline_edit_info" here, while ClientData
@@ -2307,8 +2307,8 @@ namespace Welnotec.Components
 				object inlineEditInfo = dataDictionary[this.DataName + "__inline_edit_info"];
 				if (inlineEditInfo != null)
 				{
-					IEnumerable<DataPair> source2 = ((object[])inlineEditInfo)?.Cast<DataPair>();
-					foreach (DataPair dataPair in source2)
+					IEnumerable<DataPair> rowEdits = ((object[])inlineEditInfo)?.Cast<DataPair>();
+					foreach (DataPair dataPair in rowEdits)
 					{
 						IEnumerable<DataPair> editInfos = ((object[])dataPair.OutputValue)?.Cast<DataPair>();
 						this.EditRow(dataPair.Name, editInfos);
@@ -2331,32 +2331,32 @@ namespace Welnotec.Components
 				GridColumn col = this.Columns.FirstOrDefault((GridColumn s) => s.FieldName == sp[0]);
 				DataDescription dataDescription = DataUtilities.GetDataDescriptionsForType(this.Type, DataDescriptionType.Read).FirstOrDefault((DataDescription s) => s.Name == col.FieldName);
 				Type type = TypeUtilities.FindTypeByFullName(dataDescription.Type.Descriptor, true);
-				object obj = null;
-				string text = dataPair.OutputValue as string;
-				if (string.IsNullOrWhiteSpace(text))
+				object newValue = null;
+				string valueText = dataPair.OutputValue as string;
+				if (string.IsNullOrWhiteSpace(valueText))
 				{
 					if (!type.IsNullable() && !dataDescription.CanBeNull)
 					{
-						obj = DataUtilities.CreateInstance(dataDescription.Type, dataDescription.IsList);
+						newValue = DataUtilities.CreateInstance(dataDescription.Type, dataDescription.IsList);
 					}
 				}
 				else if (type.BaseType != null && type.BaseType.FullName == typeof(Enum).ToString())
 				{
-					obj = Enum.Parse(type, text, true);
+					newValue = Enum.Parse(type, valueText, true);
 				}
 				else if (type == typeof(DateTime) || type == typeof(DateTime?))
 				{
 					DateTimeFormat dateTimeFormat = col.IsDateTime ? col.DateTimeFormat : DateTimeFormat.ShortDateTime;
 					string format = (dateTimeFormat == DateTimeFormat.Other) ? col.CustomDateFormat : CultureHelper.GetDateTimeFormat(dateTimeFormat, this.CurrentCulture);
-					obj = DateTime.ParseExact(text, format, null);
+					newValue = DateTime.ParseExact(valueText, format, null);
 				}
 				else
 				{
 					// Any other type goes through Convert.ChangeType on the raw value, which
 					// throws for text that cannot be converted.
-					obj = Convert.ChangeType(dataPair.OutputValue, type);
+					newValue = Convert.ChangeType(dataPair.OutputValue, type);
 				}
-				DataUtilities.SetValue(this.Type, dataDescription.IsList, target, col.FieldName, obj);
+				DataUtilities.SetValue(this.Type, dataDescription.IsList, target, col.FieldName, newValue);
 			}
 			this.UpdateRow(rowId, target);
 		}
@@ -2399,39 +2399,39 @@ namespace Welnotec.Components
 				{
 					return;
 				}
-				bool flag = false;
+				bool rowsChanged = false;
 				List<IDecisionsControlServerEvent> list = new List<IDecisionsControlServerEvent>();
 				// New rows are applied first and the current selection is reapplied to them. Only
 				// the objects still present remain in SelectedRowsData.
 				if (value.ContainsKey(this.InputDataName))
 				{
-					flag = this.SetRows(value[this.InputDataName] as object[]);
+					rowsChanged = this.SetRows(value[this.InputDataName] as object[]);
 					this.data.SetSelected(this.SelectedRowsData);
 					this.SelectedRowsData = from s in this.data.SelectedItems
 					select s.Item3;
 				}
 				if (value.ContainsKey(this.SelectedItemDataName))
 				{
-					object obj = value[this.SelectedItemDataName];
-					if (obj != null)
+					object selectedValue = value[this.SelectedItemDataName];
+					if (selectedValue != null)
 					{
-						if (obj is IEnumerable)
+						if (selectedValue is IEnumerable)
 						{
 							// An enumerable that is not an object array becomes null here.
 							// SelectRows then falls back to its auto-select rules.
-							this.SelectedRowsData = (obj as object[]);
+							this.SelectedRowsData = (selectedValue as object[]);
 						}
 						else
 						{
 							this.SelectedRowsData = new object[]
 							{
-								obj
+								selectedValue
 							};
 						}
 					}
 				}
 				list.AddRange(this.SelectRows(this.SelectedRowsData));
-				if (flag)
+				if (rowsChanged)
 				{
 					list.Add(new DataChangedServerEvent(new DataPair[]
 					{
@@ -2471,8 +2471,8 @@ namespace Welnotec.Components
 					DataPair dataPair = value.FirstOrDefault((DataPair s) => s.Name == this.ComponentId + "_selected");
 					if (dataPair != null)
 					{
-						IEnumerable<string> source = ((object[])dataPair.OutputValue)?.Cast<string>();
-						this.SetData((source != null) ? source.ToArray<string>() : null);
+						IEnumerable<string> selectedIds = ((object[])dataPair.OutputValue)?.Cast<string>();
+						this.SetData((selectedIds != null) ? selectedIds.ToArray<string>() : null);
 					}
 				}
 				DataPair controlData = value.FirstOrDefault((DataPair s) => s.Name == "removedRows_" + this.ComponentId);
@@ -2483,20 +2483,20 @@ namespace Welnotec.Components
 					this.data.ItemsSource.RemoveAll(delegate(Tuple<string, ReportRow, object> t)
 					{
 						object[] removedIds = (object[])controlData.OutputValue;
-						string[] source4 = removedIds?.Cast<string>().ToArray<string>();
-						return (source4 ?? new string[0]).Contains(t.Item1);
+						string[] removedIdStrings = removedIds?.Cast<string>().ToArray<string>();
+						return (removedIdStrings ?? new string[0]).Contains(t.Item1);
 					});
 				}
-				DataPair dataPair2 = value.FirstOrDefault((DataPair s) => s.Name == this.ComponentId + "__inline_edit_info");
-				if (dataPair2 != null)
+				DataPair inlineEditPair = value.FirstOrDefault((DataPair s) => s.Name == this.ComponentId + "__inline_edit_info");
+				if (inlineEditPair != null)
 				{
-					IEnumerable<DataPair> editRows = ((object[])dataPair2.OutputValue)?.Cast<DataPair>();
+					IEnumerable<DataPair> editRows = ((object[])inlineEditPair.OutputValue)?.Cast<DataPair>();
 					if (editRows != null)
 					{
-						foreach (DataPair dataPair3 in editRows)
+						foreach (DataPair rowEditPair in editRows)
 						{
-							IEnumerable<DataPair> editInfos = ((object[])dataPair3.OutputValue)?.Cast<DataPair>();
-							this.EditRow(dataPair3.Name, editInfos);
+							IEnumerable<DataPair> editInfos = ((object[])rowEditPair.OutputValue)?.Cast<DataPair>();
+							this.EditRow(rowEditPair.Name, editInfos);
 						}
 					}
 				}
@@ -2585,8 +2585,8 @@ namespace Welnotec.Components
 				Width = (isInlineEdit ? 20 : 0),
 				Classes = (isInlineEdit ? "CSVPointerColumn" : " ")
 			});
-			List<GridColumn> list2 = new List<GridColumn>(this.Columns);
-			for (int i = 0; i < list2.Count; i++)
+			List<GridColumn> gridColumns = new List<GridColumn>(this.Columns);
+			for (int i = 0; i < gridColumns.Count; i++)
 			{
 				bool isRowLink = false;
 				if (this.ShowRowLink)
@@ -2600,19 +2600,19 @@ namespace Welnotec.Components
 						isRowLink = true;
 						break;
 					case RowLinkType.LastColumn:
-						isRowLink = (i == list2.Count - 1);
+						isRowLink = (i == gridColumns.Count - 1);
 						break;
 					}
 				}
-				list.Add(this.GetGridColumnInfo(list2[i], string.Format("{0}_{1}", list2[i].FieldName, i), isRowLink));
+				list.Add(this.GetGridColumnInfo(gridColumns[i], string.Format("{0}_{1}", gridColumns[i].FieldName, i), isRowLink));
 			}
 			if (this.ShowRowLink && this.RowLink == RowLinkType.AddColumn)
 			{
-				string text = "RowLink";
+				string rowLinkColumnName = "RowLink";
 				GridColumn column = new GridColumn
 				{
-					Title = text,
-					FieldName = text,
+					Title = rowLinkColumnName,
+					FieldName = rowLinkColumnName,
 					Width = 100,
 					FullTypeName = typeof(RowLinkType).FullName,
 					CanGroup = false,
@@ -2622,7 +2622,7 @@ namespace Welnotec.Components
 				};
 				// The added row link column is inserted at position 0, ahead of the two fixed
 				// columns.
-				list.Insert(0, this.GetGridColumnInfo(column, text, true));
+				list.Insert(0, this.GetGridColumnInfo(column, rowLinkColumnName, true));
 			}
 			list.Add(new GridColumnInfo
 			{
@@ -2733,13 +2733,13 @@ namespace Welnotec.Components
 				}
 				else
 				{
-					List<string> list = new List<string>();
+					List<string> enumNames = new List<string>();
 					if (colType != null && colType.BaseType != null && colType.BaseType.FullName == typeof(Enum).ToString())
 					{
 						editType = "select";
-						list.AddRange(Enum.GetNames(colType));
-						string[] values = (from str in list
-						select Convert.ToString(string.Format("{0}:{1}", Enum.Parse(colType, str, true), str))).ToArray<string>();
+						enumNames.AddRange(Enum.GetNames(colType));
+						string[] values = (from enumName in enumNames
+						select Convert.ToString(string.Format("{0}:{1}", Enum.Parse(colType, enumName, true), enumName))).ToArray<string>();
 						editOptions = new GridColumnEnumEditOptions(string.Join(";", values));
 					}
 				}
@@ -2825,28 +2825,28 @@ namespace Welnotec.Components
 			{
 				return null;
 			}
-			object obj = data[this.DataName];
+			object dataValue = data[this.DataName];
 			switch (this.GridMode)
 			{
 			case GridMode.SingleSelect:
-				if (obj != null)
+				if (dataValue != null)
 				{
-					if (obj is IEnumerable)
+					if (dataValue is IEnumerable)
 					{
-						this.SelectedRowsData = (obj as object[]);
+						this.SelectedRowsData = (dataValue as object[]);
 					}
 					else
 					{
 						this.SelectedRowsData = new object[]
 						{
-							obj
+							dataValue
 						};
 					}
 					this.data.SetSelected(this.SelectedRowsData);
 				}
 				break;
 			case GridMode.MultipleSelect:
-				this.SelectedRowsData = (obj as object[]);
+				this.SelectedRowsData = (dataValue as object[]);
 				// In multiple selection a non-array value gives a null selection.
 				this.data.SetSelected(this.SelectedRowsData);
 				break;
@@ -2855,7 +2855,7 @@ namespace Welnotec.Components
 			case GridMode.OutputAll:
 				// The edit and OutputAll modes take the value as the full row list and then
 				// reapply the earlier selection to the new rows.
-				this.SetRows(obj as object[]);
+				this.SetRows(dataValue as object[]);
 				this.data.SetSelected(this.SelectedRowsData);
 				break;
 			}

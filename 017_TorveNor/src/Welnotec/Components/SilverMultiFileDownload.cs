@@ -238,13 +238,13 @@ namespace Welnotec.Components
 
         public Stream GetFile(string fileId)
         {
-            var value = DownloadFileInfo.FirstOrDefault(t => t.Item1 == fileId);
-            if (value != null)
+            var fileEntry = DownloadFileInfo.FirstOrDefault(t => t.Item1 == fileId);
+            if (fileEntry != null)
             {
                 var filePath = string.Empty;
                 if (StaticInput || FileOutputType == OutputType.FileData)
                 {
-                    var fileData = value.Item3 as FileData;
+                    var fileData = fileEntry.Item3 as FileData;
                     if (fileData?.Contents != null)
                     {
                         return new MemoryStream(fileData.Contents);
@@ -255,13 +255,13 @@ namespace Welnotec.Components
                     // In FileReference mode an id such as "abc_r.pdf" is cut back to "abc" before
                     // the directory search. The id must therefore not contain "_" except as this
                     // separator.
-                    if (value.Item1.Contains("_"))
+                    if (fileEntry.Item1.Contains("_"))
                     {
-                        filePath = FileReferenceHandler.SearchDirectoryById(value.Item1.Substring(0, value.Item1.IndexOf("_")));
+                        filePath = FileReferenceHandler.SearchDirectoryById(fileEntry.Item1.Substring(0, fileEntry.Item1.IndexOf("_")));
                     }
                     else
                     {
-                        filePath = FileReferenceHandler.SearchDirectoryById(value.Item1);
+                        filePath = FileReferenceHandler.SearchDirectoryById(fileEntry.Item1);
                     }
                     // If the search finds no path, OpenRead throws instead of returning null.
                     return System.IO.File.OpenRead(filePath);
@@ -279,12 +279,12 @@ namespace Welnotec.Components
 
         public FileData GetFileData(string fileId)
         {
-            var value = DownloadFileInfo.FirstOrDefault(t => t.Item1 == fileId);
-            if(value != null)
+            var fileEntry = DownloadFileInfo.FirstOrDefault(t => t.Item1 == fileId);
+            if(fileEntry != null)
             {
                 if (StaticInput || FileOutputType == OutputType.FileData)
                 {
-                    return value.Item3 as FileData;
+                    return fileEntry.Item3 as FileData;
                 }
                 else
                 {

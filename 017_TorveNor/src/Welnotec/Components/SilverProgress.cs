@@ -204,16 +204,16 @@ namespace Welnotec.Components
 
             // This index is not guarded by a DataName check, so a null or missing DataName is
             // handled by whatever FormDataDictionary does.
-            object obj = dataDictionary[this.DataName];
-            if (obj != null)
+            object dataValue = dataDictionary[this.DataName];
+            if (dataValue != null)
             {
                 double doubleValue;
                 // Numeric strings are parsed into doubles; any other object, including an
                 // unparseable string, is stored as it is.
-                if (obj is string && double.TryParse(((string)obj), out doubleValue))
+                if (dataValue is string && double.TryParse(((string)dataValue), out doubleValue))
                     this.ValueObject = doubleValue;
                 else
-                    this.ValueObject = obj;
+                    this.ValueObject = dataValue;
             }
         }
 

@@ -61,33 +61,33 @@ namespace TorveNor.Utilities.Data
             // Throws NullReferenceException on a null source, and does so outside the try, so
             // throwError does not suppress it.
             if (!type.IsAssignableFrom(source.GetType())) throw new ArgumentException("Invalid source object type.", "source");
-            object obj = null;
+            object result = null;
             try
             {
                 switch (member)
                 {
                     // "Value" can be read but is not listed in GetDescriptions or GetMemberType.
                     case "Value":
-                        obj = source;
+                        result = source;
                         break;
                     case Property_Unformatted:
-                        obj = source.ToString();
+                        result = source.ToString();
                         break;
                     case Property_DefaultFormat:
-                        obj = new DefaultNumberFormatProperty(source);
+                        result = new DefaultNumberFormatProperty(source);
                         break;
                     case Property_Currency:
-                        obj = new CurrencyNumberFormatProperty(source);
+                        result = new CurrencyNumberFormatProperty(source);
                         break;
                     case Property_Percent:
-                        obj = new PercentNumberFormatProperty(source);
+                        result = new PercentNumberFormatProperty(source);
                         break;
                     default:
                         // Thrown inside the try, so when throwError is false an unknown member
                         // yields null.
                         throw new Exception("Unexpected member: " + member);
                 }
-                return obj;
+                return result;
             }
             catch
             {

@@ -112,10 +112,10 @@ namespace TorveNor.Utilities.Data
                         }
                         else
                         {
-                            string text = null;
-                            if (TryToGetTextElement(value, out text))
+                            string valueText = null;
+                            if (TryToGetTextElement(value, out valueText))
                             {
-                                string elementText = StringUtils.RemoveInvalidXMLCharacters(text).SetupXElementText();
+                                string elementText = StringUtils.RemoveInvalidXMLCharacters(valueText).SetupXElementText();
                                 // A value that parses as a whole html document has its body
                                 // inserted after the field's parent, and the field itself is
                                 // queued for removal.
@@ -406,14 +406,14 @@ namespace TorveNor.Utilities.Data
                 if (root.Descendants().FirstOrDefault(e => e.Name == "input") != null)
                     return false;
 
-                string value = string.Concat(root.Descendants()
+                string visibleText = string.Concat(root.Descendants()
                                 .Where(e => e.Name == "input" || e.Name == "span" || e.Name == "img"
                                  || e.Name == "a" || e.Name == "p").Select(e => e.Value).ToArray());
 
                 //Replace Zero Width space
-                value = value.Replace('\u200B', ' ').Trim();
+                visibleText = visibleText.Replace('\u200B', ' ').Trim();
 
-                bool isEmptyBool = String.IsNullOrEmpty(value.Trim());
+                bool isEmptyBool = String.IsNullOrEmpty(visibleText.Trim());
                 isEmpty[rawInputString] = isEmptyBool;
                 return isEmptyBool;
             }

@@ -38,12 +38,12 @@ namespace TorveNor.Data.ORMapper
                 {
                     foreach (string name in _currentConnection.ConnectionObjects.Keys)
                     {
-                        object obj = _currentConnection.ConnectionObjects[name];
+                        object connectionObject = _currentConnection.ConnectionObjects[name];
                         // ConnectionObjects can hold entries that are not connections; only
                         // IDbConnection values are closed.
-                        if (obj != null && obj is IDbConnection)
+                        if (connectionObject != null && connectionObject is IDbConnection)
                         {
-                            IDbConnection con = (IDbConnection)obj;
+                            IDbConnection con = (IDbConnection)connectionObject;
                             if (con.State != ConnectionState.Closed)
                             {
                                 con.Close();

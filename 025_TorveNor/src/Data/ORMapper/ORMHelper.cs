@@ -38,9 +38,9 @@ namespace TorveNor.Data.ORMapper
 
             foreach (WhereCondition set in whereSets)
             {
-                string str = set.GetWhereString(driver, sequence);
-                if (!string.IsNullOrEmpty(str))
-                    orClauses.Add(str);
+                string whereClause = set.GetWhereString(driver, sequence);
+                if (!string.IsNullOrEmpty(whereClause))
+                    orClauses.Add(whereClause);
             }
             if (orClauses.Count > 0)
             {

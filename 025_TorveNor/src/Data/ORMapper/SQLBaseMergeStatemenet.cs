@@ -153,12 +153,12 @@ namespace TorveNor.Data.ORMapper
 
                 }
             
-                string temp = String.Join(", ", fields.ToArray());
-                string temp2 = String.Join(", ", values.ToArray());
+                string fieldList = String.Join(", ", fields.ToArray());
+                string valueRows = String.Join(", ", values.ToArray());
 
                 // Example: FieldNames {A, B} and two rows give "( VALUES (p1, p2), (p3, p4) ) as
                 // Src (A, B)". The parameter names come from GetFieldParameterName.
-                return string.Format("( VALUES  {0} ) as {1} ({2})  ",temp2 ,TableName, temp);
+                return string.Format("( VALUES  {0} ) as {1} ({2})  ",valueRows ,TableName, fieldList);
             }
 
             public void ApplyValuesToCommand(IDbCommand command, IORMDatabaseInterface driver,

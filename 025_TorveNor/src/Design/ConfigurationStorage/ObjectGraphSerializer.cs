@@ -868,21 +868,21 @@ namespace TorveNor.Design.ConfigurationStorage
 
         	byte[] idvalue = storage.Get(TOP);
 
-        	var topObjectId = intConverter.GetValue(idvalue,this,null);
+        	var rawTopObjectId = intConverter.GetValue(idvalue,this,null);
 
-        	int topObjectId2 = (int) topObjectId;
-        	if (topObj != null && storage.Get(topObjectId2 + BINARYSERIALIZATIONSUFFIX) == null)
+        	int topObjectId = (int) rawTopObjectId;
+        	if (topObj != null && storage.Get(topObjectId + BINARYSERIALIZATIONSUFFIX) == null)
         	{
-        		idsToObjects[topObjectId2] = topObj;
+        		idsToObjects[topObjectId] = topObj;
         		if (topObj is IReadComplete)
         			objectsToFinalize.Insert(0, topObj as IReadComplete);
-        		objectsToIDs[topObj] = topObjectId2;
-        		toDeserialize.Push(topObjectId2);
+        		objectsToIDs[topObj] = topObjectId;
+        		toDeserialize.Push(topObjectId);
         		topObject = topObj;
         	}
         	else
         	{
-        		topObject = GetObjectShell(topObjectId2);
+        		topObject = GetObjectShell(topObjectId);
         	}
 
         	var topObjectFaultBehavior = SerializationFaultPolicy.ThrowException;
@@ -895,10 +895,10 @@ namespace TorveNor.Design.ConfigurationStorage
         	while (toDeserialize.Count != 0)            
         	{
         		int  id = toDeserialize.Pop();
-        		object obj = idsToObjects[id];
+        		object objectToRead = idsToObjects[id];
 
-        		if (obj is IBeforeRead)
-        			(obj as IBeforeRead).BeforeRead();
+        		if (objectToRead is IBeforeRead)
+        			(objectToRead as IBeforeRead).BeforeRead();
 
         		ReadStream stream  = null;
         		if (hasFlatSerialization)
@@ -912,19 +912,19 @@ namespace TorveNor.Design.ConfigurationStorage
         		}
         		try
         		{
-        			if (obj is IWritable)
+        			if (objectToRead is IWritable)
         			{
-        				IWritable writable = obj as IWritable;
+        				IWritable writable = objectToRead as IWritable;
         				writable.Read(stream);
-        				WritableHelper.ReadObject(obj, stream);
+        				WritableHelper.ReadObject(objectToRead, stream);
         			}
-        			else if (obj.GetType().GetCustomAttributes(typeof(WritableAttribute), true).Length > 0)
+        			else if (objectToRead.GetType().GetCustomAttributes(typeof(WritableAttribute), true).Length > 0)
         			{
-        				WritableHelper.ReadObject(obj, stream);
+        				WritableHelper.ReadObject(objectToRead, stream);
         			}
-        			else if (obj.GetType().GetCustomAttributes(typeof(DataContractAttribute), true).Length > 0)
+        			else if (objectToRead.GetType().GetCustomAttributes(typeof(DataContractAttribute), true).Length > 0)
         			{
-        				WritableHelper.ReadDataContractObject(obj, stream);
+        				WritableHelper.ReadDataContractObject(objectToRead, stream);
         			}
         		}
         		catch (Exception e)
@@ -974,10 +974,10 @@ namespace TorveNor.Design.ConfigurationStorage
         	while (toDeserialize.Count != 0)
         	{
         		var id = toDeserialize.Pop();
-        		var obj = idsToObjects[id];
+        		var objectToRead = idsToObjects[id];
 
-        		if (obj is IBeforeRead)
-        			(obj as IBeforeRead).BeforeRead();
+        		if (objectToRead is IBeforeRead)
+        			(objectToRead as IBeforeRead).BeforeRead();
 
         		ReadStream stream  = null;
         		if (hasFlatSerialization)
@@ -992,19 +992,19 @@ namespace TorveNor.Design.ConfigurationStorage
 
         		try
         		{
-        			if (obj is IWritable)
+        			if (objectToRead is IWritable)
         			{
-        				IWritable writable = obj as IWritable;
+        				IWritable writable = objectToRead as IWritable;
         				writable.Read(stream);
-        				WritableHelper.ReadObject(obj, stream);
+        				WritableHelper.ReadObject(objectToRead, stream);
         			}
-        			else if (obj.GetType().GetCustomAttributes(typeof(WritableAttribute), true).Length > 0)
+        			else if (objectToRead.GetType().GetCustomAttributes(typeof(WritableAttribute), true).Length > 0)
         			{
-        				WritableHelper.ReadObject(obj, stream);
+        				WritableHelper.ReadObject(objectToRead, stream);
         			}
-        			else if (obj.GetType().GetCustomAttributes(typeof(DataContractAttribute), true).Length > 0)
+        			else if (objectToRead.GetType().GetCustomAttributes(typeof(DataContractAttribute), true).Length > 0)
         			{
-        				WritableHelper.ReadDataContractObject(obj, stream);
+        				WritableHelper.ReadDataContractObject(objectToRead, stream);
         			}
         		}
         		catch (Exception e)

@@ -249,11 +249,11 @@ namespace TorveNor.Design.Flow
                 return default(StepType);
             if (this.stepDict == null)
             {
-                Dictionary<string, StepType> dictionary = new Dictionary<string, StepType>();
+                Dictionary<string, StepType> stepsById = new Dictionary<string, StepType>();
                 // When ids repeat, the indexer overwrites, so the later step in list order wins. A
                 // step with a null Id would make the indexer throw.
-                Array.ForEach<StepType>(this.steps.ToArray(), s => dictionary[s.Id] = s);
-                this.stepDict = dictionary;
+                Array.ForEach<StepType>(this.steps.ToArray(), s => stepsById[s.Id] = s);
+                this.stepDict = stepsById;
             }
             StepType stepType;
             stepType = default(StepType);
@@ -934,12 +934,12 @@ namespace TorveNor.Design.Flow
             // in ReadComplete, not here, so steps being deserialized raise nothing to the flow.
             this.steps.Clear();
             stepDict = null;
-            int num = stream.GetValue<int>("steps_count");
-            for (int index = 0; index < num; ++index)
+            int stepCount = stream.GetValue<int>("steps_count");
+            for (int index = 0; index < stepCount; ++index)
             {
-                StepType value = stream.GetValue<StepType>(string.Format("steps_{0}", index));
-                OnFlowStepRead(value);
-                steps.Add(value);
+                StepType step = stream.GetValue<StepType>(string.Format("steps_{0}", index));
+                OnFlowStepRead(step);
+                steps.Add(step);
             }
         }
 

@@ -242,20 +242,20 @@ namespace TorveNor.Design.Flow
         throw new InvalidOperationException("This step must be part of a Rule.");
       if (this.StepType != RuleStepType.Step)
         return string.Empty;
-      bool flag = this.WrappedStep != null && this.WrappedStep is IListRuleStep;
-      RuleStep obj = ((IEnumerable<RuleStep>) this.Rule.GetStepsByParentId(this.Id, new RuleStepType?(RuleStepType.AllGroup))).FirstOrDefault<RuleStep>();
-      if (flag)
+      bool isList = this.WrappedStep != null && this.WrappedStep is IListRuleStep;
+      RuleStep acceptanceGroup = ((IEnumerable<RuleStep>) this.Rule.GetStepsByParentId(this.Id, new RuleStepType?(RuleStepType.AllGroup))).FirstOrDefault<RuleStep>();
+      if (isList)
       {
-        if (obj == null)
+        if (acceptanceGroup == null)
         {
-          obj = new RuleStep((IRuleStep) new AllGroupStep());
-          obj.ParentGroupId = this.Id;
-          this.Rule.AddStep(obj);
+          acceptanceGroup = new RuleStep((IRuleStep) new AllGroupStep());
+          acceptanceGroup.ParentGroupId = this.Id;
+          this.Rule.AddStep(acceptanceGroup);
         }
-        return obj.Id;
+        return acceptanceGroup.Id;
       }
-      if (!flag && obj != null)
-        this.Rule.RemoveStep(obj);
+      if (!isList && acceptanceGroup != null)
+        this.Rule.RemoveStep(acceptanceGroup);
       return string.Empty;
     }
 
@@ -263,10 +263,10 @@ namespace TorveNor.Design.Flow
     {
       get
       {
-        ValidationIssue[] array = ((IEnumerable<ValidationIssue>) (ValidationEngine.RunRulesOnObject((object) this) ?? new ValidationIssue[0])).Where<ValidationIssue>((Func<ValidationIssue, bool>) (i => i != null)).ToArray<ValidationIssue>();
-        foreach (ValidationIssue validationIssue in array)
+        ValidationIssue[] issues = ((IEnumerable<ValidationIssue>) (ValidationEngine.RunRulesOnObject((object) this) ?? new ValidationIssue[0])).Where<ValidationIssue>((Func<ValidationIssue, bool>) (i => i != null)).ToArray<ValidationIssue>();
+        foreach (ValidationIssue validationIssue in issues)
           validationIssue.Source = this.Id;
-        return array;
+        return issues;
       }
     }
 
@@ -358,18 +358,18 @@ namespace TorveNor.Design.Flow
         // condition, because its verb may not apply to the new type.
         if (this.anchorData != null && this.anchorData.Equals((object) value))
           return;
-        bool? nullable;
+        bool? typeChanged;
         if (this.anchorData != null)
         {
           DecisionsType type = this.anchorData.Type;
-          nullable = new bool?(type != null && !type.Equals((object) value?.Type));
+          typeChanged = new bool?(type != null && !type.Equals((object) value?.Type));
         }
         else
-          nullable = new bool?(false);
+          typeChanged = new bool?(false);
         // Only a type that actually changes triggers the reset. A first assignment made while the
         // anchor is null never clears the step.
-        if (nullable.GetValueOrDefault())
-          this.WrappedStep = (object) null;
+        if (typeChanged.GetValueOrDefault())
+          this.WrappedStep = null;
         this.anchorData = value;
         this.OnPropertyChanged(nameof (AnchorData));
         if (!(this.WrappedStep is IRuleStep wrappedStep))
@@ -380,7 +380,7 @@ namespace TorveNor.Design.Flow
         }
         catch (NotSupportedException)
         {
-          this.WrappedStep = (object) null;
+          this.WrappedStep = null;
         }
       }
     }
@@ -547,7 +547,7 @@ namespace TorveNor.Design.Flow
           }
           else if (this.rule.RuleType == RuleType.MultipleDataRule || this.rule.RuleType == RuleType.MultipleDataRuleValueOutput)
           {
-            int num = 0;
+            int index = 0;
             foreach (DataDescription outputDataDescription in this.rule.MultipleOutputDataDescriptions ?? new DataDescription[0])
             {
               if (outputDataDescription.IsValid())
@@ -561,7 +561,7 @@ namespace TorveNor.Design.Flow
                 };
                 // Sort indexes go up in steps of 10, giving 10, 20, 30 and so on, so the order
                 // follows the output list.
-                dataDescription.SortIndex = num += 10;
+                dataDescription.SortIndex = index += 10;
                 dataDescriptionList.Add(dataDescription);
               }
             }
@@ -664,18 +664,18 @@ namespace TorveNor.Design.Flow
         try
         {
           IRuleStep wrappedStep = (IRuleStep) this.WrappedStep;
-          Dictionary<string, object> dictionary = new Dictionary<string, object>();
+          Dictionary<string, object> stepInputs = new Dictionary<string, object>();
           // The anchor value goes into the dictionary before any input mapping does. An input
           // whose name matches the anchor's name is rejected with an exception and does not
           // overwrite it.
           if (this.anchorDataMapping != null && wrappedStep.AnchorData != null)
           {
-            if (dictionary.ContainsKey(wrappedStep.AnchorData.Name))
+            if (stepInputs.ContainsKey(wrappedStep.AnchorData.Name))
               throw new Exception("anchor data has same value as a required input: " + wrappedStep.AnchorData.Name);
             object inputValue = this.anchorDataMapping.GetInputValue(wrappedStep, data, wrappedStep.AnchorData.Type, wrappedStep.AnchorData.IsList, wrappedStep.AnchorData.Name, (Stack) null);
             if (inputValue is AbstractDataReference)
               inputValue = (inputValue as AbstractDataReference).GetValue();
-            dictionary.Add(wrappedStep.AnchorData.Name, inputValue);
+            stepInputs.Add(wrappedStep.AnchorData.Name, inputValue);
           }
           // The mappings and input declarations are captured on the first Run and reused
           // afterwards. Edits made to the step after that first run are not seen by later runs.
@@ -700,24 +700,24 @@ namespace TorveNor.Design.Flow
                   if (mappingForInput != null && !(mappingForInput is IgnoreInputMapping) && !(mappingForInput is NullInputMapping))
                   {
                     object mappingValue = this.GetInputMappingValue(data, this.WrappedStep as IDataConsumer, name, mappingForInput);
-                    if (dictionary.ContainsKey(name.Name))
+                    if (stepInputs.ContainsKey(name.Name))
                       throw new Exception("anchor data has same value as a required input: " + name.Name);
-                    dictionary.Add(name.Name, mappingValue);
+                    stepInputs.Add(name.Name, mappingValue);
                   }
                 }
               }
             }
           }
-          RuleStepExecutionData stepExecutionData = new RuleStepExecutionData(ruleId, this.Id, ruleTrackingId, dictionary);
+          RuleStepExecutionData stepExecutionData = new RuleStepExecutionData(ruleId, this.Id, ruleTrackingId, stepInputs);
           stepExecutionData.AllData = data;
           // The wrapped step's result is final only after two possible flips. In a truth table, a
           // mapped EvaluatesTrue of false inverts it first. EvaluateWithNot then inverts it again,
           // so both together give the raw result back.
-          bool flag = wrappedStep.Run(stepExecutionData);
-          object obj;
-          if (this.rule != null && this.rule.IsTruthTable && dictionary.TryGetValue(RuleStep.EVALUATES_TRUE, out obj) && obj is bool && !(bool) obj)
-            flag = !flag;
-          return this.isDisabled || !this.evaluateWithNot ? flag : !flag;
+          bool result = wrappedStep.Run(stepExecutionData);
+          object evaluatesTrue;
+          if (this.rule != null && this.rule.IsTruthTable && stepInputs.TryGetValue(RuleStep.EVALUATES_TRUE, out evaluatesTrue) && evaluatesTrue is bool && !(bool) evaluatesTrue)
+            result = !result;
+          return this.isDisabled || !this.evaluateWithNot ? result : !result;
         }
         catch (Exception)
         {
@@ -731,7 +731,7 @@ namespace TorveNor.Design.Flow
       IRuleStep wrappedStep = (IRuleStep) this.WrappedStep;
       if (wrappedStep != null && this.anchorDataMapping != null && wrappedStep.AnchorData != null)
         return this.GetInputMappingValue(data, (IDataConsumer) wrappedStep, wrappedStep.AnchorData, this.anchorDataMapping);
-      return (object) null;
+      return null;
     }
 
     internal object GetInputMappingValue(
@@ -753,8 +753,8 @@ namespace TorveNor.Design.Flow
         if (nativeType.IsArray)
         {
           ArrayList arrayList = new ArrayList();
-          foreach (object obj in (inputValue as IEnumerable) ?? new object[0])
-            arrayList.Add(this.DoConversion(nativeType.GetElementType(), obj, input.Name));
+          foreach (object element in (inputValue as IEnumerable) ?? new object[0])
+            arrayList.Add(this.DoConversion(nativeType.GetElementType(), element, input.Name));
           inputValue = (object) arrayList.ToArray(nativeType.GetElementType());
         }
         else
@@ -1009,15 +1009,15 @@ namespace TorveNor.Design.Flow
 
     private Tuple<DataDescription, IInputMapping> GetEditableInputData()
     {
-      Tuple<DataDescription, IInputMapping> editableInputData = (Tuple<DataDescription, IInputMapping>) null;
+      Tuple<DataDescription, IInputMapping> editableInputData = null;
       if (!this.IsDisabled)
       {
-        int? length1 = this.InputData?.Length;
+        int? inputCount = this.InputData?.Length;
         int num = 1;
         // Editable inline only when there is exactly one input and at least one mapping.
-        int? nullable = length1.GetValueOrDefault() == num & length1.HasValue ? (this.InputMapping != null ? new int?(this.InputMapping.Length) : new int?()) : new int?();
+        int? mappingCount = inputCount.GetValueOrDefault() == num & inputCount.HasValue ? (this.InputMapping != null ? new int?(this.InputMapping.Length) : new int?()) : new int?();
         int length2 = 0;
-        if (nullable.GetValueOrDefault() > length2 & nullable.HasValue)
+        if (mappingCount.GetValueOrDefault() > length2 & mappingCount.HasValue)
         {
           IInputMapping mappingForInput = FlowUtilities.GetMappingForInput(this.InputMapping, this.InputData[0]);
           if (mappingForInput != null)
@@ -1047,19 +1047,19 @@ namespace TorveNor.Design.Flow
         }
         if (this.rule.IsMultiOutcomes)
         {
-          StringBuilder stringBuilder = new StringBuilder();
+          StringBuilder result = new StringBuilder();
           // Each output is shown as "[Name] alias" and joined with ", ".
           foreach (DataDescription outputDataDescription in this.rule.MultipleOutputDataDescriptions ?? new DataDescription[0])
           {
             string name = string.Format("Specified {0}", (object) outputDataDescription.Name);
             IInputMapping mappingForInput = FlowUtilities.GetMappingForInput(this.InputMapping ?? new IInputMapping[0], name);
-            if (stringBuilder.Length > 0)
-              stringBuilder.Append(", ");
-            stringBuilder.AppendFormat("[{0}] {1}", (object) outputDataDescription.Name, (object) this.Rule.GetMappingAlias(mappingForInput));
+            if (result.Length > 0)
+              result.Append(", ");
+            result.AppendFormat("[{0}] {1}", (object) outputDataDescription.Name, (object) this.Rule.GetMappingAlias(mappingForInput));
           }
-          if (stringBuilder.Length == 0)
-            stringBuilder.Append("[no mappings found]");
-          return stringBuilder.ToString();
+          if (result.Length == 0)
+            result.Append("[no mappings found]");
+          return result.ToString();
         }
       }
       return string.Empty;

@@ -75,33 +75,33 @@ namespace TorveNor.Utilities.Data {
                 // Matches by rebuilding each "All " name from the element descriptions, so only
                 // names the element factory reports are found.
                 if (member != null && member.StartsWith(Property_Read_All_Prefix)) {
-                    DataDescription[] item1Descriptions = DataDescriptionFactory.CreateFactory(elementType, false).GetDescriptions(DataDescriptionType.Read);
-                    foreach (DataDescription dd in item1Descriptions ?? new DataDescription[0]) {
+                    DataDescription[] elementDescriptions = DataDescriptionFactory.CreateFactory(elementType, false).GetDescriptions(DataDescriptionType.Read);
+                    foreach (DataDescription dd in elementDescriptions ?? new DataDescription[0]) {
                         string name = Property_Read_All_Prefix + dd.Name;
                         if (member == name) {
-                            List<object> objs = new List<object>();
-                            foreach (object obj in list) {
+                            List<object> listValues = new List<object>();
+                            foreach (object subObject in list) {
                                 // Null elements are skipped, so the result can be shorter than the
                                 // list.
-                                if (obj == null)
+                                if (subObject == null)
                                     continue;
-                                object o = DataUtilities.GetValue(obj, dd.Name, false, true);
+                                object result = DataUtilities.GetValue(subObject, dd.Name, false, true);
                                 // A list-valued member is flattened into the result instead of
                                 // nested.
-                                if (o is IList)
-                                    objs.AddRange(((IList)o).OfType<object>());
+                                if (result is IList)
+                                    listValues.AddRange(((IList)result).OfType<object>());
                                 else
-                                    objs.Add(o);
+                                    listValues.Add(result);
                             }
-                            Type type = DataUtilities.GetNativeType(dd.Type);
+                            Type arrayType = DataUtilities.GetNativeType(dd.Type);
                             // Value types are made nullable so elements whose member is null can
                             // still be stored in the typed array.
-                            if (type.IsValueType)
-                                type = typeof(Nullable<>).MakeGenericType(type);
-                            Array array = Array.CreateInstance(type, objs.Count);
-                            for (int i = 0; i < objs.Count; i++) {
-                                object obj = objs[i];
-                                array.SetValue(obj, i);
+                            if (arrayType.IsValueType)
+                                arrayType = typeof(Nullable<>).MakeGenericType(arrayType);
+                            Array array = Array.CreateInstance(arrayType, listValues.Count);
+                            for (int i = 0; i < listValues.Count; i++) {
+                                object current = listValues[i];
+                                array.SetValue(current, i);
                             }
                             return array;
                         }
@@ -134,11 +134,11 @@ namespace TorveNor.Utilities.Data {
             // Fixed-size lists such as arrays cannot grow, so the change is made on a copy and a
             // new array is returned.
             if (list.IsFixedSize) {
-                object[] objs;
+                object[] newObjects;
                 if (list.Count > 0) {
-                    objs = new object[list.Count];
-                    list.CopyTo(objs, 0);
-                    list = objs.ToList();
+                    newObjects = new object[list.Count];
+                    list.CopyTo(newObjects, 0);
+                    list = newObjects.ToList();
                 } else
                     list = new List<object>();
                 sameInstance = false;

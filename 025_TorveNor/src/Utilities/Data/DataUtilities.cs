@@ -852,19 +852,19 @@ namespace TorveNor.Utilities.Data
                 int index = path.IndexOf( '.' );
                 // A dot at position zero does not split, so ".a" stays as one part.
                 bool hasFoundIndex = index > 0;
-                string tmp1 = hasFoundIndex ? path.Substring( 0, index ) : path;
+                string firstPart = hasFoundIndex ? path.Substring( 0, index ) : path;
                 if ( !hasFoundIndex )
                 {
                     // With forceSecondPart a path without a dot gets an empty second part, so
                     // GetValue recurses with an empty path and returns the value itself.
-                    string[] retVal = forceSecondPart ? new string[] { tmp1, string.Empty } : new string[] { tmp1 };
+                    string[] retVal = forceSecondPart ? new string[] { firstPart, string.Empty } : new string[] { firstPart };
                     pathParts = retVal;
                     return retVal;
                 }
 
-                string tmp2 = path.Substring( index + 1 );
+                string remainder = path.Substring( index + 1 );
 
-                string[] newRetVal = new string[] { tmp1, tmp2 };
+                string[] newRetVal = new string[] { firstPart, remainder };
                 pathParts = newRetVal;
                 return newRetVal;
             }

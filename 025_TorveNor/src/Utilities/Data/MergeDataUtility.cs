@@ -336,8 +336,8 @@ namespace TorveNor.Utilities.Data
             // The column name is inserted unescaped, so a name containing '<' or '&' makes
             // XElement.Parse throw.
             string itemToReplace = string.Format("<span>{0}</span>", columnToBeRemoved);
-            foreach (XElement xense in elementsToRemove)
-                xense.ReplaceWith(XElement.Parse(itemToReplace));
+            foreach (XElement elementToRemove in elementsToRemove)
+                elementToRemove.ReplaceWith(XElement.Parse(itemToReplace));
 
             return FinalizeXElementText(data.ToString(SaveOptions.DisableFormatting));
         }
@@ -369,14 +369,14 @@ namespace TorveNor.Utilities.Data
                 return true;
             try
             {
-                object obj = null;
+                object cachedIsEmptyValue = null;
                 if (isEmpty.ContainsKey(rawInputString))
-                    obj = isEmpty[rawInputString];
-                if (obj != null)
+                    cachedIsEmptyValue = isEmpty[rawInputString];
+                if (cachedIsEmptyValue != null)
                 {
                     // A cached false is returned as well. The cached values are never null, so the
                     // null check only catches a missing key.
-                    return (bool)obj;
+                    return (bool)cachedIsEmptyValue;
                 }
                 else if (mergeUpdateDate.AddMinutes(5) < DateUtilities.Now())
                 {
@@ -403,10 +403,10 @@ namespace TorveNor.Utilities.Data
                 {
                     return false;
                 }
-                string strng = string.Concat(data.Descendants().Where(e => e.Name == "input" || e.Name == "span" || e.Name == "img" || e.Name == "a" || e.Name == "p").Select(e => e.Value).ToArray());
+                string visibleText = string.Concat(data.Descendants().Where(e => e.Name == "input" || e.Name == "span" || e.Name == "img" || e.Name == "a" || e.Name == "p").Select(e => e.Value).ToArray());
                 // Zero-width spaces count as blank, so text made only of them is empty.
-                strng = strng.Replace('\u200B', ' ').Trim();
-                bool empty = string.IsNullOrEmpty(strng.Trim());
+                visibleText = visibleText.Replace('\u200B', ' ').Trim();
+                bool empty = string.IsNullOrEmpty(visibleText.Trim());
                 isEmpty[rawInputString] = empty;
                 return empty;
             }

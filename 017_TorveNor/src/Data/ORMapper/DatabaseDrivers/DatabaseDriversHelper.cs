@@ -16,15 +16,15 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
 
         public static Dictionary<DataBaseTypeEnum, string> GetDatabaseTypeNames()
         {
-            Dictionary<DataBaseTypeEnum, string> dictionary = new Dictionary<DataBaseTypeEnum, string>();
+            Dictionary<DataBaseTypeEnum, string> typeNames = new Dictionary<DataBaseTypeEnum, string>();
             Array values = Enum.GetValues(typeof(DataBaseTypeEnum));
             foreach (DataBaseTypeEnum dbType in values)
             {
                 // Each enum value appears once, keyed by value and named by its enum name; aliased
                 // values with the same number would make Add throw.
-                dictionary.Add(dbType, Enum.GetName(typeof(DataBaseTypeEnum), dbType));
+                typeNames.Add(dbType, Enum.GetName(typeof(DataBaseTypeEnum), dbType));
             }
-            return dictionary;
+            return typeNames;
         }
 
         internal static IORMDatabaseInterface GetDriver(DataBaseTypeEnum dbType, string connectionString, string databaseFolderId = null)
@@ -362,7 +362,7 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
                 // The insert and the identity read share one connection and transaction, so the
                 // identity is read before commit and can see the new row.
                 insertQuery.Execute(info.ReadConnection, info.Transaction, driver);
-                long num = 0;
+                long identity = 0;
                 using (IDataReader reader = getIdentityCommand.GetQueryResult(info.ReadConnection, driver))
                 {
                     DataSet ds = new DataSet();
@@ -374,11 +374,11 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
                         DataRow row = ds.Tables[0].Rows[0];
                         // The identity command must return a column named LastValue; a DBNull
                         // there, or an empty result, yields 0 rather than an error.
-                        num = (row["LastValue"] == DBNull.Value) ? 0 : ((long)Convert.ChangeType(row["LastValue"], typeof(long)));
+                        identity = (row["LastValue"] == DBNull.Value) ? 0 : ((long)Convert.ChangeType(row["LastValue"], typeof(long)));
                     }
                 }
                 server.Commit("InsertAndReturnIdentity");
-                return num;
+                return identity;
             }
             catch (Exception exception)
             {
@@ -405,16 +405,16 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
             ConnectionInfo info = server.StartTransaction(IsolationLevel.ReadCommitted, "InsertAndReturnIdentity");
             try
             {
-                long num = 0;
+                long identity = 0;
                 DataSet ds = statement.FillResult(info.ReadConnection, driver);
                 if (ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
                 {
                     DataRow row = ds.Tables[0].Rows[0];
                     // As above, DBNull or an empty result gives 0.
-                    num = (row["LastValue"] == DBNull.Value) ? 0 : ((long)Convert.ChangeType(row["LastValue"], typeof(long)));
+                    identity = (row["LastValue"] == DBNull.Value) ? 0 : ((long)Convert.ChangeType(row["LastValue"], typeof(long)));
                 }
                 server.Commit("InsertAndReturnIdentity");
-                return num;
+                return identity;
             }
             catch (Exception exception)
             {

@@ -390,10 +390,10 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
             string top = selectDefinition.Top.HasValue ? string.Format("TOP {0} ", selectDefinition.Top.Value) : string.Empty;
             string fields = selectDefinition.Fields.Length == 0 ? "*" : string.Join(", ", selectDefinition.Fields);
             string tableSource = selectDefinition.TableSource + (selectDefinition.ForUpdate ? " WITH (UPDLOCK, ROWLOCK)" : string.Empty);
-            string text = "select " + selectDefinition.Distinct + top + fields + " from " + tableSource + selectDefinition.Where;
-            text = text + " " + selectDefinition.GroupBy;
-            text = text + " " + selectDefinition.OrderBy;
-            return text;
+            string statement = "select " + selectDefinition.Distinct + top + fields + " from " + tableSource + selectDefinition.Where;
+            statement = statement + " " + selectDefinition.GroupBy;
+            statement = statement + " " + selectDefinition.OrderBy;
+            return statement;
         }
 
         /// <summary>
@@ -402,10 +402,10 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
         /// </summary>
         public override string ValidateIdentifier(string identifier)
         {
-            string text = base.ValidateIdentifier(identifier);
-            if (!string.IsNullOrEmpty(text))
+            string error = base.ValidateIdentifier(identifier);
+            if (!string.IsNullOrEmpty(error))
             {
-                return text;
+                return error;
             }
             if (!new Regex(MSSQL_IDENTIFIER_REGEXP).Match(identifier).Success)
             {
@@ -454,25 +454,25 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
         /// </summary>
         public override string[] GetTemplateConnectionStrings()
         {
-            List<string> list = new List<string>();
+            List<string> connectionStrings = new List<string>();
             SqlConnectionStringBuilder builder = new SqlConnectionStringBuilder();
             builder.DataSource = "myServerAddress";
             builder.InitialCatalog = "myDataBase";
             builder.UserID = "myUsername";
             builder.Password = "myPassword";
-            list.Add(builder.ConnectionString);
+            connectionStrings.Add(builder.ConnectionString);
             builder.Remove("User ID");
             builder.Remove("Password");
             builder.IntegratedSecurity = true;
-            list.Add(builder.ConnectionString);
+            connectionStrings.Add(builder.ConnectionString);
             builder.LoadBalanceTimeout = 20;
-            list.Add(builder.ConnectionString);
+            connectionStrings.Add(builder.ConnectionString);
             builder.Clear();
             builder.DataSource = "localhost";
             builder.InitialCatalog = "test_dat";
             builder.IntegratedSecurity = true;
-            list.Add(builder.ConnectionString);
-            return list.ToArray();
+            connectionStrings.Add(builder.ConnectionString);
+            return connectionStrings.ToArray();
         }
 
         public override Dictionary<string, string> GetColumnsWithType(string connectionString, string tableName, string schemaName)
@@ -480,12 +480,12 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
             using (ServerInfo database = this.GetDatabase(connectionString))
             {
                 DataSet dataSet = database.ExecuteWithResults(this.ScriptStorage.GetColumns(tableName, schemaName));
-                Dictionary<string, string> dictionary = new Dictionary<string, string>();
+                Dictionary<string, string> columnTypes = new Dictionary<string, string>();
                 foreach (DataRow dataRow in dataSet.Tables[0].Rows)
                 {
-                    dictionary.Add((string)dataRow["COLUMN_NAME"], (string)dataRow["DATA_TYPE"] + GetSize(dataRow));
+                    columnTypes.Add((string)dataRow["COLUMN_NAME"], (string)dataRow["DATA_TYPE"] + GetSize(dataRow));
                 }
-                return dictionary;
+                return columnTypes;
             }
         }
 
@@ -511,24 +511,24 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
         /// </summary>
         private object ProcessDefaultValue(object o)
         {
-            string text = o as string;
-            if (text == null)
+            string defaultText = o as string;
+            if (defaultText == null)
             {
                 return o;
             }
-            while (text.Length >= 2 && text.StartsWith("(") && text.EndsWith(")"))
+            while (defaultText.Length >= 2 && defaultText.StartsWith("(") && defaultText.EndsWith(")"))
             {
-                text = text.Substring(1, text.Length - 2);
+                defaultText = defaultText.Substring(1, defaultText.Length - 2);
             }
-            if (text.StartsWith("N'") && text.EndsWith("'"))
+            if (defaultText.StartsWith("N'") && defaultText.EndsWith("'"))
             {
-                text = text.Substring(1);
+                defaultText = defaultText.Substring(1);
             }
-            if (text.Length >= 2 && text.StartsWith("'") && text.EndsWith("'"))
+            if (defaultText.Length >= 2 && defaultText.StartsWith("'") && defaultText.EndsWith("'"))
             {
-                text = text.Substring(1, text.Length - 2).Replace("''", "'");
+                defaultText = defaultText.Substring(1, defaultText.Length - 2).Replace("''", "'");
             }
-            return text;
+            return defaultText;
         }
 
         /// <summary>
@@ -548,7 +548,7 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
             using (ServerInfo database = this.GetDatabase(connectionString))
             {
                 DataSet dataSet = database.ExecuteWithResults(this.ScriptStorage.GetParameters(procedureName, schemaName));
-                List<DBParameterInfo> list = new List<DBParameterInfo>();
+                List<DBParameterInfo> parameters = new List<DBParameterInfo>();
                 foreach (DataRow dataRow in dataSet.Tables[0].Rows)
                 {
                     if (Convert.ToInt32(dataRow["ORDINAL_POSITION"]) == 0)
@@ -559,9 +559,9 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
                     string dataType = (string)dataRow["DATA_TYPE"] + GetSize(dataRow);
                     string mode = dataRow["PARAMETER_MODE"] != DBNull.Value ? (string)dataRow["PARAMETER_MODE"] : "IN";
                     ParameterDirection direction = mode == "IN" ? ParameterDirection.Input : ParameterDirection.InputOutput;
-                    list.Add(new DBParameterInfo(name, dataType, this.ConvertDBTypeToNetType(dataType).FullName, direction));
+                    parameters.Add(new DBParameterInfo(name, dataType, this.ConvertDBTypeToNetType(dataType).FullName, direction));
                 }
-                return list.ToArray();
+                return parameters.ToArray();
             }
         }
 
@@ -570,20 +570,20 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
             using (ServerInfo database = this.GetDatabase(connectionString))
             {
                 DataSet dataSet = database.ExecuteWithResults(this.ScriptStorage.GetColumns());
-                Dictionary<DBTableInfo, Dictionary<string, string>> dictionary = new Dictionary<DBTableInfo, Dictionary<string, string>>(new DBTableInfoComparer());
+                Dictionary<DBTableInfo, Dictionary<string, string>> columnsByTable = new Dictionary<DBTableInfo, Dictionary<string, string>>(new DBTableInfoComparer());
                 foreach (DataRow dataRow in dataSet.Tables[0].Rows)
                 {
                     string catalog = dataRow["TABLE_CATALOG"] != DBNull.Value ? (string)dataRow["TABLE_CATALOG"] : string.Empty;
                     DBTableInfo tableInfo = new DBTableInfo(catalog, (string)dataRow["TABLE_SCHEMA"], (string)dataRow["TABLE_NAME"]);
                     Dictionary<string, string> columns;
-                    if (!dictionary.TryGetValue(tableInfo, out columns))
+                    if (!columnsByTable.TryGetValue(tableInfo, out columns))
                     {
                         columns = new Dictionary<string, string>();
-                        dictionary.Add(tableInfo, columns);
+                        columnsByTable.Add(tableInfo, columns);
                     }
                     columns.Add((string)dataRow["COLUMN_NAME"], (string)dataRow["DATA_TYPE"] + GetSize(dataRow));
                 }
-                return dictionary;
+                return columnsByTable;
             }
         }
 
@@ -604,7 +604,7 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
         private DBFullTableInfo[] GetTableOrViewInfos(string connectionString, string tableType)
         {
             Dictionary<DBTableInfo, string[]> allPrimaryKeys = this.GetAllPrimaryKeys(connectionString);
-            List<DBFullTableInfo> list = new List<DBFullTableInfo>();
+            List<DBFullTableInfo> tables = new List<DBFullTableInfo>();
             using (ServerInfo database = this.GetDatabase(connectionString))
             {
                 string command = "SELECT cl.* FROM INFORMATION_SCHEMA.COLUMNS cl inner join INFORMATION_SCHEMA.TABLES t on t.TABLE_NAME = cl.TABLE_NAME and t.TABLE_SCHEMA = cl.TABLE_SCHEMA " +
@@ -623,7 +623,7 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
                     string tableName = (string)dataRow["TABLE_NAME"];
                     string schemaName = (string)dataRow["TABLE_SCHEMA"];
                     string catalog = dataRow["TABLE_CATALOG"] != DBNull.Value ? (string)dataRow["TABLE_CATALOG"] : string.Empty;
-                    DBFullTableInfo table = list.FirstOrDefault(t => t.TableName == tableName && t.SchemaName == schemaName);
+                    DBFullTableInfo table = tables.FirstOrDefault(t => t.TableName == tableName && t.SchemaName == schemaName);
                     if (table != null)
                     {
                         table.ColumnInfo = table.ColumnInfo.Concat(new DBColumnInfo[] { column }).ToArray();
@@ -635,11 +635,11 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
                         table.ColumnInfo = new DBColumnInfo[] { column };
                         table.PrimaryKeys = allPrimaryKeys.ContainsKey(key) ? allPrimaryKeys[key] : null;
                         table.IdentityColumn = this.DoesSupportIdentityColumn ? this.GetIdentityColumn(connectionString, tableName, schemaName) : string.Empty;
-                        list.Add(table);
+                        tables.Add(table);
                     }
                 }
             }
-            return list.ToArray();
+            return tables.ToArray();
         }
 
         /// <summary>
@@ -692,7 +692,7 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
         /// </summary>
         protected override List<TableStructure.TableIndex> GetIndexFromDataBase(string connectionString, string tableName)
         {
-            List<TableStructure.TableIndex> list = new List<TableStructure.TableIndex>();
+            List<TableStructure.TableIndex> indexes = new List<TableStructure.TableIndex>();
             using (ServerInfo database = this.GetDatabase(connectionString))
             {
                 string commandText = "select i.name as index_name, c.name as column_name, i.is_primary_key, i.is_unique " +
@@ -706,21 +706,21 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
                 {
                     string indexName = (string)dataRow["index_name"];
                     string columnName = (string)dataRow["column_name"];
-                    TableStructure.TableIndex index = list.Find(x => x.IndexName.Equals(indexName, StringComparison.OrdinalIgnoreCase));
+                    TableStructure.TableIndex index = indexes.Find(x => x.IndexName.Equals(indexName, StringComparison.OrdinalIgnoreCase));
                     if (index != null)
                     {
                         index.Fields = index.Fields.Concat(new string[] { columnName }).ToArray();
                     }
                     else
                     {
-                        list.Add(new TableStructure.TableIndex(indexName, new string[] { columnName }, (bool)dataRow["is_unique"])
+                        indexes.Add(new TableStructure.TableIndex(indexName, new string[] { columnName }, (bool)dataRow["is_unique"])
                         {
                             IndexIsPrimary = (bool)dataRow["is_primary_key"]
                         });
                     }
                 }
             }
-            return list;
+            return indexes;
         }
 
         /// <summary>

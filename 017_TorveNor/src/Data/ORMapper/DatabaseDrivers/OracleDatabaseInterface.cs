@@ -352,18 +352,18 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
                 return string.Empty;
             }
             string fields = selectDefinition.Fields.Length == 0 ? "*" : string.Join(", ", selectDefinition.Fields);
-            string text = "select " + selectDefinition.Distinct + fields + " from " + selectDefinition.TableSource + selectDefinition.Where;
-            text = text + " " + selectDefinition.GroupBy;
-            text = text + " " + selectDefinition.OrderBy;
+            string sql = "select " + selectDefinition.Distinct + fields + " from " + selectDefinition.TableSource + selectDefinition.Where;
+            sql = sql + " " + selectDefinition.GroupBy;
+            sql = sql + " " + selectDefinition.OrderBy;
             if (selectDefinition.Top.HasValue)
             {
-                text = string.Format("select * from ({0}) where ROWNUM <= {1}", text, selectDefinition.Top.Value);
+                sql = string.Format("select * from ({0}) where ROWNUM <= {1}", sql, selectDefinition.Top.Value);
             }
             if (selectDefinition.ForUpdate)
             {
-                text += " for update";
+                sql += " for update";
             }
-            return text;
+            return sql;
         }
 
         public override string GetSafeIndexName(string indexName)
@@ -377,10 +377,10 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
         /// </summary>
         public override string ValidateIdentifier(string identifier)
         {
-            string text = base.ValidateIdentifier(identifier);
-            if (!string.IsNullOrEmpty(text))
+            string validationError = base.ValidateIdentifier(identifier);
+            if (!string.IsNullOrEmpty(validationError))
             {
-                return text;
+                return validationError;
             }
             if (!new Regex(ORACLE_IDENTIFIER_REGEXP).Match(identifier).Success)
             {
@@ -531,16 +531,16 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
         /// </summary>
         private object ProcessDefaultValue(object o)
         {
-            string text = (o as string)?.Trim();
-            if (text == null)
+            string defaultText = (o as string)?.Trim();
+            if (defaultText == null)
             {
                 return o;
             }
-            if (text.Length >= 2 && text.StartsWith("'") && text.EndsWith("'"))
+            if (defaultText.Length >= 2 && defaultText.StartsWith("'") && defaultText.EndsWith("'"))
             {
-                return text.Substring(1, text.Length - 2).Replace("''", "'");
+                return defaultText.Substring(1, defaultText.Length - 2).Replace("''", "'");
             }
-            return text;
+            return defaultText;
         }
 
         /// <summary>

@@ -125,18 +125,18 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
             // whole name.
             if (fieldName.Contains("."))
             {
-                string[] array = fieldName.Split('.');
-                for (int i = 0; i < array.Length; i++)
+                string[] parts = fieldName.Split('.');
+                for (int i = 0; i < parts.Length; i++)
                 {
-                    if (!array[i].StartsWith(this.QuotePrefix) || !array[i].EndsWith(this.QuoteSuffix))
+                    if (!parts[i].StartsWith(this.QuotePrefix) || !parts[i].EndsWith(this.QuoteSuffix))
                     {
                         // Strips any stray quote on either end before wrapping, so a half-quoted
                         // part such as "abc becomes "abc" and not ""abc".
-                        array[i] = this.QuotePrefix + array[i].Trim(this.QuotePrefix.ToCharArray().Concat(this.QuoteSuffix.ToCharArray()).ToArray()) + this.QuoteSuffix;
+                        parts[i] = this.QuotePrefix + parts[i].Trim(this.QuotePrefix.ToCharArray().Concat(this.QuoteSuffix.ToCharArray()).ToArray()) + this.QuoteSuffix;
                     }
-                    array[i] = this.EnsureIdentifierLength(array[i], MaxPostgresLengthIdentifier);
+                    parts[i] = this.EnsureIdentifierLength(parts[i], MaxPostgresLengthIdentifier);
                 }
-                return string.Join(".", array);
+                return string.Join(".", parts);
             }
             fieldName = this.QuotePrefix + fieldName.Trim(this.QuotePrefix.ToCharArray().Concat(this.QuoteSuffix.ToCharArray()).ToArray()) + this.QuoteSuffix;
             fieldName = this.EnsureIdentifierLength(fieldName, MaxPostgresLengthIdentifier);
@@ -185,8 +185,8 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
         /// </summary>
         private string EnsureIdentifierLength(string name, int maxAllowedLength = 48)
         {
-            int num = Math.Min(maxAllowedLength, this.MaxLengthIndetifier);
-            if (string.IsNullOrEmpty(name) || name.Length <= num)
+            int maxLength = Math.Min(maxAllowedLength, this.MaxLengthIndetifier);
+            if (string.IsNullOrEmpty(name) || name.Length <= maxLength)
             {
                 return name;
             }
@@ -195,18 +195,18 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
             // with a limit of 48 may be 50 long, so 10 characters starting at index 1 are removed.
             if (name.StartsWith(this.QuotePrefix) && name.EndsWith(this.QuoteSuffix))
             {
-                int num2 = num + this.TableCloseQuote.Length + this.TableOpenQuote.Length;
-                if (name.Length <= num2)
+                int maxQuotedLength = maxLength + this.TableCloseQuote.Length + this.TableOpenQuote.Length;
+                if (name.Length <= maxQuotedLength)
                 {
                     return this.TrimNumberFromStart(name);
                 }
-                int count = name.Length - num2;
+                int count = name.Length - maxQuotedLength;
                 return this.TrimNumberFromStart(name.Remove(1, count));
             }
-            // For an unquoted name, only the last num characters are kept. For example, a
+            // For an unquoted name, only the last maxLength characters are kept. For example, a
             // 60-character name with a limit of 48 loses its first 12 characters, and the kept
             // tail may then start with a digit.
-            return this.TrimNumberFromStart(name.Substring(name.Length - num));
+            return this.TrimNumberFromStart(name.Substring(name.Length - maxLength));
         }
 
         /// <summary>
@@ -336,10 +336,10 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
         public override string ValidateIdentifier(string identifier)
         {
             identifier = this.EnsureIdentifierLength(identifier, 48);
-            string text = base.ValidateIdentifier(identifier);
-            if (!string.IsNullOrEmpty(text))
+            string validationMessage = base.ValidateIdentifier(identifier);
+            if (!string.IsNullOrEmpty(validationMessage))
             {
-                return text;
+                return validationMessage;
             }
             if (!new Regex(PostgreSqlDatabase.POSGRESQL_IDENTIFIER_REGEXP).Match(identifier).Success)
             {
@@ -384,23 +384,23 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
             {
                 return string.Empty;
             }
-            string text = string.Empty;
+            string query = string.Empty;
             if (selectDefinition.Fields.Length == 0)
             {
-                text = "select " + selectDefinition.Distinct + "* from " + selectDefinition.TableSource + selectDefinition.Where;
+                query = "select " + selectDefinition.Distinct + "* from " + selectDefinition.TableSource + selectDefinition.Where;
             }
             else
             {
-                text = "select " + selectDefinition.Distinct + string.Join(", ", selectDefinition.Fields) + " from " + selectDefinition.TableSource + selectDefinition.Where;
+                query = "select " + selectDefinition.Distinct + string.Join(", ", selectDefinition.Fields) + " from " + selectDefinition.TableSource + selectDefinition.Where;
             }
-            text = text + " " + selectDefinition.GroupBy;
-            text = text + " " + selectDefinition.OrderBy;
+            query = query + " " + selectDefinition.GroupBy;
+            query = query + " " + selectDefinition.OrderBy;
             if (selectDefinition.ForUpdate)
             {
-                text += " for update";
+                query += " for update";
             }
-            string text2 = selectDefinition.Top.HasValue ? $" limit {selectDefinition.Top.Value} " : "";
-            return text + text2;
+            string limitClause = selectDefinition.Top.HasValue ? $" limit {selectDefinition.Top.Value} " : "";
+            return query + limitClause;
         }
 
         public override string[] CommandDelimiters => new string[]
@@ -434,38 +434,38 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
         /// </summary>
         public override string GetDateAddExpression(string columnName, DatePartForSQLDate part, int value)
         {
-            string text = null;
+            string unit = null;
             switch (part)
             {
             case DatePartForSQLDate.Years:
-                text = "years";
+                unit = "years";
                 break;
             case DatePartForSQLDate.Quarters:
-                text = "quarters";
+                unit = "quarters";
                 break;
             case DatePartForSQLDate.Months:
-                text = "months";
+                unit = "months";
                 break;
             case DatePartForSQLDate.Weeks:
-                text = "weeks";
+                unit = "weeks";
                 break;
             case DatePartForSQLDate.Days:
-                text = "days";
+                unit = "days";
                 break;
             case DatePartForSQLDate.Hours:
-                text = "hours";
+                unit = "hours";
                 break;
             case DatePartForSQLDate.Minutes:
-                text = "minutes";
+                unit = "minutes";
                 break;
             case DatePartForSQLDate.Seconds:
-                text = "seconds";
+                unit = "seconds";
                 break;
             case DatePartForSQLDate.Millis:
-                text = "milliseconds";
+                unit = "milliseconds";
                 break;
             }
-            return string.Format("{0} + interval '{1} {2}'", columnName, value, text);
+            return string.Format("{0} + interval '{1} {2}'", columnName, value, unit);
         }
 
         /// <summary>
@@ -619,24 +619,24 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
         /// </summary>
         public override bool DBTypesAreSynonim(string type1, string type2)
         {
-            string text = type1.ToLower();
-            if (text == type2.ToLower())
+            string lowerType1 = type1.ToLower();
+            if (lowerType1 == type2.ToLower())
             {
                 return true;
             }
-            if (text != null)
+            if (lowerType1 != null)
             {
-                if (!(text == "integer"))
+                if (!(lowerType1 == "integer"))
                 {
-                    if (!(text == "bigint"))
+                    if (!(lowerType1 == "bigint"))
                     {
-                        if (!(text == "timestamp"))
+                        if (!(lowerType1 == "timestamp"))
                         {
-                            if (!(text == "double precision"))
+                            if (!(lowerType1 == "double precision"))
                             {
-                                if (!(text == "numeric"))
+                                if (!(lowerType1 == "numeric"))
                                 {
-                                    if (text == "decimal")
+                                    if (lowerType1 == "decimal")
                                     {
                                         return type2.ToLower().StartsWith("numeric");
                                     }
@@ -666,7 +666,7 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
                     return type2.ToLower().StartsWith("integer");
                 }
             }
-            return text.StartsWith("varchar") && type2.ToLower().StartsWith("character varying");
+            return lowerType1.StartsWith("varchar") && type2.ToLower().StartsWith("character varying");
         }
 
         public override string ParameterPrefix => "@";
@@ -697,8 +697,8 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
             }
             if (size.HasValue)
             {
-                int? num = size;
-                if ((num.GetValueOrDefault() > 0) & num.HasValue)
+                int? requestedSize = size;
+                if ((requestedSize.GetValueOrDefault() > 0) & requestedSize.HasValue)
                 {
                     npgsqlParameter.Size = size.Value;
                 }
@@ -721,25 +721,25 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
         /// </summary>
         public override string[] GetTemplateConnectionStrings()
         {
-            List<string> list = new List<string>();
+            List<string> connectionStrings = new List<string>();
             NpgsqlConnectionStringBuilder npgsqlConnectionStringBuilder = new NpgsqlConnectionStringBuilder();
             npgsqlConnectionStringBuilder.Database = "myServerAddress";
             npgsqlConnectionStringBuilder.Host = "myDataBase";
             npgsqlConnectionStringBuilder.Username = "myUsername";
             npgsqlConnectionStringBuilder.Password = "myPassword";
-            list.Add(npgsqlConnectionStringBuilder.ConnectionString);
+            connectionStrings.Add(npgsqlConnectionStringBuilder.ConnectionString);
             npgsqlConnectionStringBuilder.Remove("User Id");
             npgsqlConnectionStringBuilder.Remove("Password");
-            list.Add(npgsqlConnectionStringBuilder.ConnectionString);
+            connectionStrings.Add(npgsqlConnectionStringBuilder.ConnectionString);
             npgsqlConnectionStringBuilder.ConnectionLifetime = 20;
-            list.Add(npgsqlConnectionStringBuilder.ConnectionString);
+            connectionStrings.Add(npgsqlConnectionStringBuilder.ConnectionString);
             npgsqlConnectionStringBuilder.Clear();
             npgsqlConnectionStringBuilder.Database = "test_dat";
             npgsqlConnectionStringBuilder.Host = "localhost";
             npgsqlConnectionStringBuilder.Username = "postgres";
             npgsqlConnectionStringBuilder.Password = "admin";
-            list.Add(npgsqlConnectionStringBuilder.ConnectionString);
-            return list.ToArray();
+            connectionStrings.Add(npgsqlConnectionStringBuilder.ConnectionString);
+            return connectionStrings.ToArray();
         }
 
         /// <summary>
@@ -750,14 +750,14 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
             ServerInfo database = this.GetDatabase(connectionString);
             string columns = this.ScriptStorage.GetColumns(tableName, schemaName);
             DataSet dataSet = database.ExecuteWithResults(columns);
-            Dictionary<string, string> dictionary = new Dictionary<string, string>();
+            Dictionary<string, string> columnTypes = new Dictionary<string, string>();
             foreach (DataRow dataRow in dataSet.Tables[0].Rows)
             {
-                string text = (string)dataRow["DATA_TYPE"];
+                string dataType = (string)dataRow["DATA_TYPE"];
                 string size = this.GetSize(dataRow);
-                dictionary.Add((string)dataRow["COLUMN_NAME"], text + size);
+                columnTypes.Add((string)dataRow["COLUMN_NAME"], dataType + size);
             }
-            return dictionary;
+            return columnTypes;
         }
 
         /// <summary>
@@ -793,10 +793,10 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
         /// </summary>
         private object ProcessDefaultValue(object o)
         {
-            string text = o as string;
-            if (text != null && text.Contains("::"))
+            string defaultText = o as string;
+            if (defaultText != null && defaultText.Contains("::"))
             {
-                return text.Split(new string[]
+                return defaultText.Split(new string[]
                 {
                     "::"
                 }, StringSplitOptions.None)[0].Trim('\'').TrimEnd('\'');
@@ -820,34 +820,34 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
                 throw new ArgumentNullException("procedureName");
             }
             DataSet dataSet = this.GetDatabase(connectionString).ExecuteWithResults(this.scriptStorage.GetParameters(procedureName, schemaName));
-            List<DBParameterInfo> list = new List<DBParameterInfo>();
-            foreach (object obj in dataSet.Tables[0].Rows)
+            List<DBParameterInfo> parameters = new List<DBParameterInfo>();
+            foreach (object rowObject in dataSet.Tables[0].Rows)
             {
-                DataRow dataRow = (DataRow)obj;
-                string text = (dataRow["PARAMETER_NAME"] != null && dataRow["PARAMETER_NAME"] != DBNull.Value) ? ((string)dataRow["PARAMETER_NAME"]) : string.Empty;
-                string text2 = (string)dataRow["DATA_TYPE"];
-                string text3 = (string)dataRow["PARAMETER_MODE"];
-                int num = (int)dataRow["ORDINAL_POSITION"];
+                DataRow dataRow = (DataRow)rowObject;
+                string parameterName = (dataRow["PARAMETER_NAME"] != null && dataRow["PARAMETER_NAME"] != DBNull.Value) ? ((string)dataRow["PARAMETER_NAME"]) : string.Empty;
+                string dataType = (string)dataRow["DATA_TYPE"];
+                string parameterMode = (string)dataRow["PARAMETER_MODE"];
+                int ordinalPosition = (int)dataRow["ORDINAL_POSITION"];
                 string size = this.GetSize(dataRow);
                 ParameterDirection direction = ParameterDirection.Input;
-                if (text3 == "INOUT")
+                if (parameterMode == "INOUT")
                 {
                     direction = ParameterDirection.InputOutput;
                 }
-                else if (text3 == "OUT")
+                else if (parameterMode == "OUT")
                 {
                     direction = ParameterDirection.Output;
                 }
-                if (string.IsNullOrEmpty(text))
+                if (string.IsNullOrEmpty(parameterName))
                 {
-                    text = string.Format("${0}", num);
+                    parameterName = string.Format("${0}", ordinalPosition);
                 }
                 // The size suffix is removed again inside ConvertDBTypeToNetType, which, apart from
                 // bit(8), only looks at the text before "(".
-                string netDataType = this.ConvertDBTypeToNetType(text2 + size).FullName;
-                list.Add(new DBParameterInfo(text, text2 + size, netDataType, direction));
+                string netDataType = this.ConvertDBTypeToNetType(dataType + size).FullName;
+                parameters.Add(new DBParameterInfo(parameterName, dataType + size, netDataType, direction));
             }
-            return list.ToArray();
+            return parameters.ToArray();
         }
 
         /// <summary>
@@ -860,28 +860,28 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
             ServerInfo database = this.GetDatabase(connectionString);
             string columns = this.ScriptStorage.GetColumns();
             DataSet dataSet = database.ExecuteWithResults(columns);
-            Dictionary<DBTableInfo, Dictionary<string, string>> dictionary = new Dictionary<DBTableInfo, Dictionary<string, string>>(new DBTableInfoComparer());
+            Dictionary<DBTableInfo, Dictionary<string, string>> columnsByTable = new Dictionary<DBTableInfo, Dictionary<string, string>>(new DBTableInfoComparer());
             foreach (DataRow dataRow in dataSet.Tables[0].Rows)
             {
-                string text = (string)dataRow["TABLE_NAME"];
-                string text2 = (string)dataRow["TABLE_SCHEMA"];
-                string text3 = (dataRow["TABLE_CATALOG"] != null && dataRow["TABLE_CATALOG"] != DBNull.Value) ? ((string)dataRow["TABLE_CATALOG"]) : string.Empty;
-                string text4 = (string)dataRow["COLUMN_NAME"];
-                string text5 = (string)dataRow["DATA_TYPE"];
+                string tableName = (string)dataRow["TABLE_NAME"];
+                string schemaName = (string)dataRow["TABLE_SCHEMA"];
+                string catalogName = (dataRow["TABLE_CATALOG"] != null && dataRow["TABLE_CATALOG"] != DBNull.Value) ? ((string)dataRow["TABLE_CATALOG"]) : string.Empty;
+                string columnName = (string)dataRow["COLUMN_NAME"];
+                string dataType = (string)dataRow["DATA_TYPE"];
                 string size = this.GetSize(dataRow);
-                DBTableInfo dbtableInfo = new DBTableInfo(text3, text2, text);
-                if (dictionary.Keys.Contains(dbtableInfo))
+                DBTableInfo dbtableInfo = new DBTableInfo(catalogName, schemaName, tableName);
+                if (columnsByTable.Keys.Contains(dbtableInfo))
                 {
-                    dictionary[dbtableInfo].Add(text4, text5 + size);
+                    columnsByTable[dbtableInfo].Add(columnName, dataType + size);
                 }
                 else
                 {
-                    Dictionary<string, string> dictionary2 = new Dictionary<string, string>();
-                    dictionary2.Add(text4, text5 + size);
-                    dictionary.Add(dbtableInfo, dictionary2);
+                    Dictionary<string, string> columnTypes = new Dictionary<string, string>();
+                    columnTypes.Add(columnName, dataType + size);
+                    columnsByTable.Add(dbtableInfo, columnTypes);
                 }
             }
-            return dictionary;
+            return columnsByTable;
         }
 
         public override DBFullTableInfo[] GetTableInfos(string connectionString)
@@ -906,10 +906,10 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
             ServerInfo database = this.GetDatabase(connectionString);
             string command = string.Format("SELECT * FROM INFORMATION_SCHEMA.COLUMNS cl inner join (SELECT * from INFORMATION_SCHEMA.TABLES where TABLE_TYPE = '{0}') t  on  t.TABLE_NAME = cl.TABLE_NAME and t.TABLE_SCHEMA = cl.TABLE_SCHEMA  WHERE t.TABLE_SCHEMA <> 'information_schema' and t.TABLE_SCHEMA !~ E'^pg_'", tableType);
             DataSet dataSet = database.ExecuteWithResults(command);
-            List<DBFullTableInfo> list = new List<DBFullTableInfo>();
+            List<DBFullTableInfo> tableInfos = new List<DBFullTableInfo>();
             foreach (DataRow dataRow in dataSet.Tables[0].Rows)
             {
-                DBColumnInfo item = new DBColumnInfo
+                DBColumnInfo column = new DBColumnInfo
                 {
                     Name = (string)dataRow["column_name"],
                     DBType = (string)dataRow["data_type"] + this.GetSize(dataRow),
@@ -918,32 +918,32 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
                     Type = this.ConvertDBTypeToNetType((string)dataRow["data_type"] + this.GetSize(dataRow)).FullName
                 };
                 string tableName = (string)dataRow["TABLE_NAME"];
-                string sName = (string)dataRow["TABLE_SCHEMA"];
+                string schemaName = (string)dataRow["TABLE_SCHEMA"];
                 string catalog = (dataRow["TABLE_CATALOG"] != null && dataRow["TABLE_CATALOG"] != DBNull.Value) ? ((string)dataRow["TABLE_CATALOG"]) : string.Empty;
                 // Rows come one per column. The first row for a table creates its entry, and each
                 // later row appends a column to it. Tables are matched by name and schema only.
-                if (list.Exists((DBFullTableInfo t) => t.TableName == tableName && t.SchemaName == sName))
+                if (tableInfos.Exists((DBFullTableInfo t) => t.TableName == tableName && t.SchemaName == schemaName))
                 {
-                    list.First((DBFullTableInfo t) => t.TableName == tableName && t.SchemaName == sName).ColumnInfo = list.First((DBFullTableInfo t) => t.TableName == tableName && t.SchemaName == sName).ColumnInfo.Concat(new DBColumnInfo[]
+                    tableInfos.First((DBFullTableInfo t) => t.TableName == tableName && t.SchemaName == schemaName).ColumnInfo = tableInfos.First((DBFullTableInfo t) => t.TableName == tableName && t.SchemaName == schemaName).ColumnInfo.Concat(new DBColumnInfo[]
                     {
-                        item
+                        column
                     }).ToArray<DBColumnInfo>();
                 }
                 else
                 {
-                    List<DBFullTableInfo> list2 = list;
-                    DBFullTableInfo item2 = new DBFullTableInfo(catalog, sName, tableName);
-                    item2.ColumnInfo = new DBColumnInfo[]
+                    List<DBFullTableInfo> list2 = tableInfos;
+                    DBFullTableInfo tableInfo = new DBFullTableInfo(catalog, schemaName, tableName);
+                    tableInfo.ColumnInfo = new DBColumnInfo[]
                     {
-                        item
+                        column
                     };
                     // Tables with no primary key get null, not an empty array.
-                    item2.PrimaryKeys = (allPrimaryKeys.ContainsKey(new DBTableInfo(catalog, sName, tableName)) ? allPrimaryKeys[new DBTableInfo(catalog, sName, tableName)] : null);
-                    item2.IdentityColumn = (this.DoesSupportIdentityColumn ? this.GetIdentityColumn(connectionString, tableName, sName) : string.Empty);
-                    list2.Add(item2);
+                    tableInfo.PrimaryKeys = (allPrimaryKeys.ContainsKey(new DBTableInfo(catalog, schemaName, tableName)) ? allPrimaryKeys[new DBTableInfo(catalog, schemaName, tableName)] : null);
+                    tableInfo.IdentityColumn = (this.DoesSupportIdentityColumn ? this.GetIdentityColumn(connectionString, tableName, schemaName) : string.Empty);
+                    list2.Add(tableInfo);
                 }
             }
-            return list.ToArray();
+            return tableInfos.ToArray();
         }
 
         public override DBProcedureInfo[] GetProcedures(string connectionString)
@@ -951,18 +951,18 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
             ServerInfo database = this.GetDatabase(connectionString);
             string procedures = this.ScriptStorage.GetProcedures();
             DataSet dataSet = database.ExecuteWithResults(procedures);
-            List<DBProcedureInfo> list = new List<DBProcedureInfo>();
+            List<DBProcedureInfo> procedureInfos = new List<DBProcedureInfo>();
             foreach (DataRow dataRow in dataSet.Tables[0].Rows)
             {
                 string procedureName = (string)dataRow["ROUTINE_NAME"];
                 string schemaName = (string)dataRow["ROUTINE_SCHEMA"];
                 string catalog = (dataRow["ROUTINE_CATALOG"] != null && dataRow["ROUTINE_CATALOG"] != DBNull.Value) ? ((string)dataRow["ROUTINE_CATALOG"]) : string.Empty;
                 string specificName = (string)dataRow["SPECIFIC_NAME"];
-                DBProcedureInfo item = new DBProcedureInfo(catalog, schemaName, procedureName);
-                item.SpecificName = specificName;
-                list.Add(item);
+                DBProcedureInfo procedureInfo = new DBProcedureInfo(catalog, schemaName, procedureName);
+                procedureInfo.SpecificName = specificName;
+                procedureInfos.Add(procedureInfo);
             }
-            return list.ToArray();
+            return procedureInfos.ToArray();
         }
 
         /// <summary>
@@ -972,33 +972,33 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
         /// </summary>
         private string GetSize(DataRow row)
         {
-            string text = "";
+            string sizeSuffix = "";
             if (row["CHARACTER_MAXIMUM_LENGTH"] != null && row["CHARACTER_MAXIMUM_LENGTH"] != DBNull.Value)
             {
-                int num = (int)row["CHARACTER_MAXIMUM_LENGTH"];
-                if (num != -1)
+                int maxLength = (int)row["CHARACTER_MAXIMUM_LENGTH"];
+                if (maxLength != -1)
                 {
-                    text = string.Format("({0})", num);
+                    sizeSuffix = string.Format("({0})", maxLength);
                 }
                 else
                 {
-                    text = "(max)";
+                    sizeSuffix = "(max)";
                 }
             }
             else if (row["NUMERIC_PRECISION"] != null && row["NUMERIC_PRECISION"] != DBNull.Value)
             {
-                int num2 = (int)row["NUMERIC_PRECISION"];
+                int precision = (int)row["NUMERIC_PRECISION"];
                 if (row["NUMERIC_SCALE"] != null && row["NUMERIC_SCALE"] != DBNull.Value)
                 {
-                    int num3 = (int)row["NUMERIC_SCALE"];
-                    text = string.Format("({0},{1})", num2, num3);
+                    int scale = (int)row["NUMERIC_SCALE"];
+                    sizeSuffix = string.Format("({0},{1})", precision, scale);
                 }
                 else
                 {
-                    text = string.Format("({0})", num2);
+                    sizeSuffix = string.Format("({0})", precision);
                 }
             }
-            return text;
+            return sizeSuffix;
         }
 
         /// <summary>
@@ -1011,9 +1011,9 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
             ServerInfo database = this.GetDatabase(connectionString);
             // GetIdentityColumn is called with the schema, but the sequence name itself carries no
             // schema.
-            string text = string.Format("{0}_{1}_seq", tableName, this.GetIdentityColumn(connectionString, tableName, schemaName));
-            string text2 = string.Format("SELECT CURRVAL('{0}') AS LastValue", text);
-            DataRow dataRow = database.ExecuteWithResults(text2).Tables[0].Rows[0];
+            string sequenceName = string.Format("{0}_{1}_seq", tableName, this.GetIdentityColumn(connectionString, tableName, schemaName));
+            string query = string.Format("SELECT CURRVAL('{0}') AS LastValue", sequenceName);
+            DataRow dataRow = database.ExecuteWithResults(query).Tables[0].Rows[0];
             if (dataRow == null || dataRow["LastValue"] == null || dataRow["LastValue"] == DBNull.Value)
             {
                 return null;
@@ -1031,39 +1031,39 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
             // The table name is shortened the same way it was when the table was created, so that
             // the lookup finds it.
             tableName = this.EnsureIdentifierLength(tableName, 48);
-            List<TableStructure.TableIndex> list = new List<TableStructure.TableIndex>();
+            List<TableStructure.TableIndex> indexes = new List<TableStructure.TableIndex>();
             string commandText = "select i.relname as index_name, a.attname as column_name, ix.indisprimary as is_primary_key, ix.indisunique as is_unique, t.relname as table_name, '' as type_desc \r\n                from \r\n                    pg_class t,\r\n                    pg_class i,\r\n                    pg_index ix,\r\n                    pg_attribute a\r\n                where\r\n                    t.oid = ix.indrelid\r\n                    and i.oid = ix.indexrelid\r\n                    and a.attrelid = t.oid\r\n                    and a.attnum = ANY(ix.indkey)\r\n                    and t.relkind = 'r'\r\n                    and t.relname = @tableName";
             CommandParam param = new CommandParam("@tableName", tableName);
-            foreach (object obj in database.ExecuteWithResultsWithParams(commandText, new CommandParam[]
+            foreach (object rowObject in database.ExecuteWithResultsWithParams(commandText, new CommandParam[]
             {
                 param
             }, this).Tables[0].Rows)
             {
-                DataRow dataRow = (DataRow)obj;
+                DataRow dataRow = (DataRow)rowObject;
                 string keyName = dataRow["index_name"] as string;
                 bool isUnique = (bool)dataRow["is_unique"];
-                string text = dataRow["column_name"] as string;
+                string columnName = dataRow["column_name"] as string;
                 bool isPrimary = (bool)dataRow["is_primary_key"];
-                TableStructure.TableIndex tableIndex = list.Find((TableStructure.TableIndex x) => x.IndexName.Equals(keyName, StringComparison.OrdinalIgnoreCase));
+                TableStructure.TableIndex tableIndex = indexes.Find((TableStructure.TableIndex x) => x.IndexName.Equals(keyName, StringComparison.OrdinalIgnoreCase));
                 if (tableIndex != null)
                 {
-                    List<string> list2 = tableIndex.Fields.ToList<string>();
-                    list2.Add(text);
-                    tableIndex.Fields = list2.ToArray();
+                    List<string> fields = tableIndex.Fields.ToList<string>();
+                    fields.Add(columnName);
+                    tableIndex.Fields = fields.ToArray();
                 }
                 else
                 {
-                    TableStructure.TableIndex item = new TableStructure.TableIndex(keyName, new string[]
+                    TableStructure.TableIndex newIndex = new TableStructure.TableIndex(keyName, new string[]
                     {
-                        text
+                        columnName
                     }, isUnique)
                     {
                         IndexIsPrimary = isPrimary
                     };
-                    list.Add(item);
+                    indexes.Add(newIndex);
                 }
             }
-            return list;
+            return indexes;
         }
 
         /// <summary>
@@ -1077,10 +1077,10 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
                 return;
             }
             ServerInfo database = this.GetDatabase(connectionString);
-            string text = this.EnsureIdentifierLength(table.TableName, 48);
+            string safeTableName = this.EnsureIdentifierLength(table.TableName, 48);
             LogConstants.ORM.Warn("HSO table : {0}, colname = {1}, oldtype = {2}, newtype = {3}, default new: [{4}], default old [{5}]", new object[]
             {
-                text,
+                safeTableName,
                 oldColumn.Name,
                 oldColumn.FieldDBType,
                 newColumn.FieldDBType,
@@ -1095,21 +1095,21 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
             // is re-applied in that case too.
             if (!areTypesEqual || oldColumn.Nullable != newColumn.Nullable)
             {
-                string commandText = string.Format("ALTER TABLE \"{0}\" ALTER COLUMN \"{1}\" TYPE {2}", text, newColumn.Name, newColumn.FieldDBType);
+                string commandText = string.Format("ALTER TABLE \"{0}\" ALTER COLUMN \"{1}\" TYPE {2}", safeTableName, newColumn.Name, newColumn.FieldDBType);
                 database.ExecuteNonQuery(commandText, 0);
             }
             // Nullability is changed after the type change, using the new column's setting.
             if (oldColumn.Nullable != newColumn.Nullable)
             {
-                string str = newColumn.Nullable ? "DROP NOT NULL" : "SET NOT NULL";
-                string commandText2 = "ALTER TABLE \"" + text + "\" ALTER COLUMN \"" + newColumn.Name + "\" " + str;
-                database.ExecuteNonQuery(commandText2, 0);
+                string nullabilityClause = newColumn.Nullable ? "DROP NOT NULL" : "SET NOT NULL";
+                string commandText = "ALTER TABLE \"" + safeTableName + "\" ALTER COLUMN \"" + newColumn.Name + "\" " + nullabilityClause;
+                database.ExecuteNonQuery(commandText, 0);
             }
             // This is a reference comparison on object. Boxed values that are equal but are
             // separate objects still count as different, and the default is then set again.
             if (newColumn.DefaultValue != oldColumn.DefaultValue)
             {
-                this.AddDefaultConstraint(database, text, newColumn.Name, newColumn.DefaultValue);
+                this.AddDefaultConstraint(database, safeTableName, newColumn.Name, newColumn.DefaultValue);
             }
         }
 

@@ -19,8 +19,8 @@ namespace TorveNor.Design.Charts.ChartRenderer
         {
             List<Color> chartColors = GetChartColors();
             ChartType type = ChartType.Column;
-            int num = worksheet.Charts.Add(type, 0, 0, 28, 13);
-            Aspose.Cells.Charts.Chart chart = worksheet.Charts[num];
+            int chartIndex = worksheet.Charts.Add(type, 0, 0, 28, 13);
+            Aspose.Cells.Charts.Chart chart = worksheet.Charts[chartIndex];
             chart.Style = 3;
             chart.AutoScaling = true;
             chart.PlotArea.Area.ForegroundColor = Color.White;

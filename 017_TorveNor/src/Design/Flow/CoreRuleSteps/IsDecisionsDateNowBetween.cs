@@ -30,23 +30,23 @@ namespace TorveNor.Design.Flow.CoreRuleSteps
 
         public override string GetValueInfo(IInputMapping[] mappings)
         {
-            string str = "";
+            string valueInfo = "";
             // A missing mapping shows "[not specified]"; a constant with a date shows its short
             // date form, anything else falls back to the generic mapping description.
             IInputMapping endDateInput = mappings.FirstOrDefault(m => (m.InputDataName == END_DATE));
             if (endDateInput == null)
-                str += "[not specified]";
+                valueInfo += "[not specified]";
             else if (endDateInput is TorveNor.Design.Flow.Mapping.InputImpl.ConstantInputMapping)
             {
                 object val = ((TorveNor.Design.Flow.Mapping.InputImpl.ConstantInputMapping)endDateInput).Value;
                 DateTime? endDateValue = ((TorveNor.Data.DataTypes.Date)val)?.Value;
                 if (endDateValue.HasValue)
-                    str += endDateValue.Value.ToShortDateString();
+                    valueInfo += endDateValue.Value.ToShortDateString();
                 else
-                    str += GetValueInfo(endDateInput);
+                    valueInfo += GetValueInfo(endDateInput);
             }
-            else str += GetValueInfo(endDateInput);
-            return str;
+            else valueInfo += GetValueInfo(endDateInput);
+            return valueInfo;
         }
 
         public override bool Run(RuleStepExecutionData data)

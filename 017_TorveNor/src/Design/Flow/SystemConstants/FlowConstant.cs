@@ -403,9 +403,9 @@ namespace TorveNor.Design.Flow.SystemConstants
                 // The duplicate purge runs once per process, until ForceDuplicatesCheck clears the
                 // flag. The key is name, category and list name together. The first constant in each
                 // group is kept and the rest are deleted.
-                var nestdGroup = constants.GroupBy(x => new { x.EntityName, x.ConstantListCategoryName, x.ConstantListName }).Where(g => g.Count() > 1).ToList();
+                var duplicateGroups = constants.GroupBy(x => new { x.EntityName, x.ConstantListCategoryName, x.ConstantListName }).Where(g => g.Count() > 1).ToList();
 
-                foreach (var group in nestdGroup)
+                foreach (var group in duplicateGroups)
                 {
                     bool remove = false;
                     foreach (var constant in group)

@@ -340,14 +340,14 @@ namespace TorveNor.Design.Page.Excel
                         }
                         else
                         {
-                            string text = string.Format("{0}", value);
+                            string cellText = string.Format("{0}", value);
                             // Text starting with "<" is treated as HTML markup and flattened to
                             // plain text.
-                            if (text.StartsWith("<"))
+                            if (cellText.StartsWith("<"))
                             {
-                                text = StringUtils.HtmlToAscii(text, true, true, false);
+                                cellText = StringUtils.HtmlToAscii(cellText, true, true, false);
                             }
-                            sheet.Cells[rowIndex, i].Value = text;
+                            sheet.Cells[rowIndex, i].Value = cellText;
                         }
                     }
                     else

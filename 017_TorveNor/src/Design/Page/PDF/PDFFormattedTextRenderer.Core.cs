@@ -206,10 +206,10 @@ namespace TorveNor.Design.Page.PDF
             // The colour's alpha is passed on, so a colour with A = 0 is drawn fully transparent.
             if (Color != null) renderBrush = new XSolidBrush(XColor.FromArgb(Color.A, Color.R, Color.G, Color.B));
             XTextFormatter formatter = new XTextFormatter(canvas);
-            XStringFormat format2 = new XStringFormat();
-            format2.Alignment = XStringAlignment.Near;
-            format2.LineAlignment = XLineAlignment.Near;
-            formatter.DrawString(this.Text, renderFont, renderBrush, new XRect(Area.Left, Area.Top, Area.Width, Area.Height), format2);
+            XStringFormat format = new XStringFormat();
+            format.Alignment = XStringAlignment.Near;
+            format.LineAlignment = XLineAlignment.Near;
+            formatter.DrawString(this.Text, renderFont, renderBrush, new XRect(Area.Left, Area.Top, Area.Width, Area.Height), format);
         }
     }
 
@@ -246,9 +246,9 @@ namespace TorveNor.Design.Page.PDF
             float offsetTop = 0;
             List<TextAreaLine> allLines = new List<TextAreaLine>();
 
-            foreach (var p in paragraphs ?? new Paragraph[0])
+            foreach (var paragraph in paragraphs ?? new Paragraph[0])
             {
-                var areaLines = GetLines(p, canvas, width, offsetTop);
+                var areaLines = GetLines(paragraph, canvas, width, offsetTop);
                 if (areaLines == null || areaLines.Length == 0) continue;
 
                 // The running offset is passed to each paragraph, but line positions are worked
@@ -274,25 +274,25 @@ namespace TorveNor.Design.Page.PDF
             {
                 int charactersFitted;
                 XFont renderFont = part.Font == null ? new XFont("Verdana", 7, XFontStyleEx.Regular) : new XFont(part.Font.Name, part.Font.Size, part.Font.XFontStyle);
-                string text = part.Text;
+                string remainingText = part.Text;
                 // Text that is empty or only whitespace is skipped, so whitespace left over
                 // after a break is dropped.
-                while (!String.IsNullOrWhiteSpace(text))
+                while (!String.IsNullOrWhiteSpace(remainingText))
                 {
-                    charactersFitted = FitCharacters(canvas, text, renderFont, width - offsetLeft, true);
+                    charactersFitted = FitCharacters(canvas, remainingText, renderFont, width - offsetLeft, true);
 
                     // If we couldn't fit anything into the line, force with character by character mode. (handles strings longer than line, or appending to the end of empty lines)
                     if (charactersFitted == 0 && areas.Count == 0)
-                        charactersFitted = FitCharacters(canvas, text, renderFont, width - offsetLeft, false);
+                        charactersFitted = FitCharacters(canvas, remainingText, renderFont, width - offsetLeft, false);
 
-                    XSize measured = canvas.MeasureString(charactersFitted == 0 ? " " : text.Substring(0, charactersFitted).TrimEnd(), renderFont);
+                    XSize measured = canvas.MeasureString(charactersFitted == 0 ? " " : remainingText.Substring(0, charactersFitted).TrimEnd(), renderFont);
                     System.Drawing.SizeF textSize = new System.Drawing.SizeF(charactersFitted == 0 ? 0f : (float)measured.Width, (float)measured.Height);
 
                     AppendArea(result, areas, width, ref offsetLeft, ref offsetTop, part, textSize,
-                        charactersFitted == 0 ? String.Empty : text.Substring(0, Math.Min(text.Length, charactersFitted)), charactersFitted < text.Length);
+                        charactersFitted == 0 ? String.Empty : remainingText.Substring(0, Math.Min(remainingText.Length, charactersFitted)), charactersFitted < remainingText.Length);
 
                     //Pop off the characters we just wrote
-                    text = charactersFitted >= text.Length ? String.Empty : text.Substring(charactersFitted);
+                    remainingText = charactersFitted >= remainingText.Length ? String.Empty : remainingText.Substring(charactersFitted);
                 }
             }
 

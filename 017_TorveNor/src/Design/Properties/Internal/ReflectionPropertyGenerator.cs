@@ -162,10 +162,10 @@ namespace TorveNor.Design.Properties.Internal
             {
                 // The getter converts the raw value to the editor's override type. The setter
                 // converts the other way, to the member's declared type.
-                object obj = GetValue();
+                object currentValue = GetValue();
                 if (this.PropertyEditorAttribute != null)
-                    obj = this.propertyEditorAttribute.Convert(this.propertyEditorAttribute.TypeOverride, obj);
-                return obj;
+                    currentValue = this.propertyEditorAttribute.Convert(this.propertyEditorAttribute.TypeOverride, currentValue);
+                return currentValue;
             }
             set
             {
@@ -225,7 +225,7 @@ namespace TorveNor.Design.Properties.Internal
                 if (attr == null)
                     return new Dictionary<string, object>();
 
-                IDictionary<string, object> dictionary = attr.GetEditorData(target, (MemberInformation)this.dma.Target);
+                IDictionary<string, object> editorData = attr.GetEditorData(target, (MemberInformation)this.dma.Target);
                 // "ForceRefresh" is added once each time the embedded value's runtime type differs
                 // from the one seen on the previous read. The first read only records the type.
                 if (isEmbeddedEditor)
@@ -234,13 +234,13 @@ namespace TorveNor.Design.Properties.Internal
                     {
                         if (embedValueType != Value?.GetType().FullName)
                         {
-                            dictionary.Add("ForceRefresh", true);
+                            editorData.Add("ForceRefresh", true);
                         }
                     }
                     embedValueType = Value?.GetType().FullName;
                 }
 
-                return dictionary;
+                return editorData;
             }
         }
 

@@ -136,8 +136,8 @@ namespace TorveNor.Design.Report.InlineFields
                 values[dataColumn.ColumnName] = row[dataColumn];
 
             string target = string.IsNullOrEmpty(url) ? string.Empty : MergeDataUtility.GetRawMergedString(url, values);
-            string text = string.IsNullOrEmpty(displayText) ? target : MergeDataUtility.GetRawMergedString(displayText, values);
-            return string.Format("reportaction://url?target={0}&text={1}", target, text);
+            string linkText = string.IsNullOrEmpty(displayText) ? target : MergeDataUtility.GetRawMergedString(displayText, values);
+            return string.Format("reportaction://url?target={0}&text={1}", target, linkText);
         }
     }
 }

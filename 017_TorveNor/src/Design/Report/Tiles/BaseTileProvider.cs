@@ -71,18 +71,18 @@ namespace TorveNor.Design.Report.Tiles
         /// </summary>
         public virtual DataRow[] RowsInTile(string tileName, DataRow[] rows)
         {
-            List<DataRow> list = new List<DataRow>();
-            DataRow[] array = rows as DataRow[] ?? new DataRow[0];
-            for (int i = 0; i < array.Length; i++)
+            List<DataRow> matchingRows = new List<DataRow>();
+            DataRow[] rowsOrEmpty = rows ?? new DataRow[0];
+            for (int i = 0; i < rowsOrEmpty.Length; i++)
             {
-                DataRow dataRow = array[i];
+                DataRow dataRow = rowsOrEmpty[i];
                 TileData tileData = this.ProcessRow(dataRow);
                 if (tileData != null && tileName.Equals(tileData.Name))
                 {
-                    list.Add(dataRow);
+                    matchingRows.Add(dataRow);
                 }
             }
-            return list.ToArray();
+            return matchingRows.ToArray();
         }
         public virtual ITileImageProvider GetTileProvider()
         {

@@ -718,16 +718,16 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage {
                 {
 	                NotificationMessage notificationMessage = new NotificationMessage();
 	                notificationMessage.Subject = $"'{data[0].EntityName}' {"Page Updated"}";
-	                var text = new System.Text.StringBuilder();
-	                text.AppendLine("<html><body>");
-	                text.Append("<p><span style=\"font-weight:bold\">Updated by: </span><span>");
+	                var messageBody = new System.Text.StringBuilder();
+	                messageBody.AppendLine("<html><body>");
+	                messageBody.Append("<p><span style=\"font-weight:bold\">Updated by: </span><span>");
 	                // The editor's address and the page name are HTML-encoded because they go into
 	                // an HTML body.
-	                text.Append(System.Net.WebUtility.HtmlEncode(userContext.GetAccount().EmailAddress));
-	                text.Append("</span></p>");
-	                text.AppendFormat("Page '{0}' has been Updated", System.Net.WebUtility.HtmlEncode(data[0].EntityName));
-	                text.Append("</body></html>");
-	                notificationMessage.Text = text.ToString();
+	                messageBody.Append(System.Net.WebUtility.HtmlEncode(userContext.GetAccount().EmailAddress));
+	                messageBody.Append("</span></p>");
+	                messageBody.AppendFormat("Page '{0}' has been Updated", System.Net.WebUtility.HtmlEncode(data[0].EntityName));
+	                messageBody.Append("</body></html>");
+	                notificationMessage.Text = messageBody.ToString();
 	                notificationMessage.FolderId = data[0].EntityFolderID;
 	                notificationMessage.FolderPath = FolderService.Instance.GetByID(userContext, data[0].EntityFolderID).FullPath;
 	                notificationMessage.ResponseUrl = FolderService.Instance.GetFolderUrl(userContext, data[0].EntityFolderID);

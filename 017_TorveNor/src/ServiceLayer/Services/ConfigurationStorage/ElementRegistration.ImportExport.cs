@@ -47,9 +47,9 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
                         // The flow, rule or table definition is deserialized only to ask it for
                         // its own dependent entities. Any failure is logged and export continues
                         // without them.
-                        object x = ObjectGraphSerializer.Deserialize(flowData, DataGraph.ReferenceUpdatePolicy.Inherit);
+                        object definition = ObjectGraphSerializer.Deserialize(flowData, DataGraph.ReferenceUpdatePolicy.Inherit);
 
-                        IExportable flowDef = x as IExportable;
+                        IExportable flowDef = definition as IExportable;
                         if (flowDef != null)
                         {
                             outList.AddRange(flowDef.GetExportEntities(new IORMEntity[0]) ?? new IORMEntity[0]);
@@ -590,8 +590,8 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
             {
                 if (this.HasConfiguratonData)
                 {
-                    var obj = ObjectGraphSerializer.Deserialize(data, DataGraph.ReferenceUpdatePolicy.Inherit);
-                    var export = obj as IExportAssembly;
+                    var configuration = ObjectGraphSerializer.Deserialize(data, DataGraph.ReferenceUpdatePolicy.Inherit);
+                    var export = configuration as IExportAssembly;
                     if (export != null)
                     {
                         var additional = export.GetAssemblyDependencies();

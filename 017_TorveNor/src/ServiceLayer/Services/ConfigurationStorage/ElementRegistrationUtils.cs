@@ -722,10 +722,10 @@ namespace TorveNor.ServiceLayer.Services.ConfigurationStorage
         /// </summary>
         internal static R InvokeInnerObjectMethod<I, R>(ElementRegistration elReg, Func<I, R> method, bool throwIfError = false)
         {
-            var obj = elReg.GetObject<I>(throwIfError);
-            if (obj is I)
+            var innerObject = elReg.GetObject<I>(throwIfError);
+            if (innerObject is I)
             {
-                var behavior = (I)obj;
+                var behavior = (I)innerObject;
                 return method(behavior);
             }
 

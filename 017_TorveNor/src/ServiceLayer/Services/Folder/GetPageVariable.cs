@@ -138,7 +138,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
 		// inside a flow started from a page that set PageContextId.
 		public ResultData Run(StepStartData data)
 		{
-			object obj = null;
+			object pageData = null;
 			// Find context id
 			string contextId = FlowEngine.GetTopFlowTrackingData(data.FlowTrackingID).LastFlowStateData["PageContextId"] as string;
 			if (String.IsNullOrWhiteSpace(contextId)) { throw new BusinessRuleException("Page Context Id not found."); }
@@ -149,7 +149,7 @@ namespace TorveNor.ServiceLayer.Services.Folder
 
 			if (this.dataType == PageVariableTypeGet.FolderId)
 			{
-				obj = session.FolderId;
+				pageData = session.FolderId;
 			}
 			else
 			{
@@ -159,12 +159,12 @@ namespace TorveNor.ServiceLayer.Services.Folder
 				{
 					DataPair pageParameter = PageService.Instance.GetPageParameter(UserContextHolder.GetCurrent(), contextId, this.variableName);
 					// A missing parameter also yields null rather than an exception.
-					obj = ((pageParameter == null) ? null : pageParameter.OutputValue);
+					pageData = ((pageParameter == null) ? null : pageParameter.OutputValue);
 				}
 			}
 			return new ResultData("Done", new DataPair[]
 			{
-				new DataPair("PageData", obj)
+				new DataPair("PageData", pageData)
 			});
 		}
 

@@ -45,14 +45,14 @@ namespace TorveNor.ServiceLayer.Services.FullTextSearch
                     }
                     continue;
                 }
-                string text = GetDocumentText(entity);
+                string documentText = GetDocumentText(entity);
                 if (deleteFirst)
                 {
-                    LuceneHelper.AddDocument(LUCENE_INDEX_NAME, entity.Id, text, entity.ModifiedDate);
+                    LuceneHelper.AddDocument(LUCENE_INDEX_NAME, entity.Id, documentText, entity.ModifiedDate);
                 }
                 else
                 {
-                    LuceneHelper.UpdateDocument(LUCENE_INDEX_NAME, entity.Id, text, entity.ModifiedDate);
+                    LuceneHelper.UpdateDocument(LUCENE_INDEX_NAME, entity.Id, documentText, entity.ModifiedDate);
                 }
             }
         }

@@ -67,12 +67,12 @@ namespace TorveNor.ServiceLayer.Services.Image
 		public byte[] GetStoredImageByIdWithSizeAndColor(AbstractUserContext userContext, string storedImageId, int width, int height, string color)
 		{
 			byte[] image = this.GetStoredImageById(userContext, storedImageId);
-			string text = image == null ? null : Encoding.UTF8.GetString(image);
-			if (text == null || text.IndexOf("<svg", StringComparison.OrdinalIgnoreCase) < 0)
+			string imageText = image == null ? null : Encoding.UTF8.GetString(image);
+			if (imageText == null || imageText.IndexOf("<svg", StringComparison.OrdinalIgnoreCase) < 0)
 			{
 				return image;
 			}
-			System.Xml.Linq.XDocument svg = System.Xml.Linq.XDocument.Parse(text);
+			System.Xml.Linq.XDocument svg = System.Xml.Linq.XDocument.Parse(imageText);
 			if (width > 0)
 			{
 				svg.Root.SetAttributeValue("width", width);

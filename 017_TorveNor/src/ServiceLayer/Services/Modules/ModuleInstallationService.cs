@@ -61,10 +61,10 @@ namespace TorveNor.ServiceLayer.Services.Modules
         private string[] GetAllAvailableModulesNames()
         {
             DirectoryInfo directoryInfo = new DirectoryInfo(ModulePath.GetBaseDeployPath(false));
-            List<string> stringList = new List<string>();
+            List<string> moduleNames = new List<string>();
             foreach (FileSystemInfo directory in directoryInfo.GetDirectories())
-                stringList.Add(directory.Name);
-            return stringList.ToArray();
+                moduleNames.Add(directory.Name);
+            return moduleNames.ToArray();
         }
 
         /// <summary>
@@ -280,15 +280,15 @@ namespace TorveNor.ServiceLayer.Services.Modules
             List<ModuleInstallation> moduleInstallationList = new List<ModuleInstallation>();
             // The ALL_SERVICES_FOLDER_ID folder is skipped. A folder whose data cannot be read is
             // logged and skipped, so one bad folder does not fail the whole list.
-            foreach (Folder allModulesFolder in ModuleInstallationService.GetAllModulesFolders())
+            foreach (Folder moduleFolder in ModuleInstallationService.GetAllModulesFolders())
             {
                 try
                 {
-                    if (!(allModulesFolder.FolderID == Constants.ALL_SERVICES_FOLDER_ID))
+                    if (!(moduleFolder.FolderID == Constants.ALL_SERVICES_FOLDER_ID))
                     {
-                        ModuleInstallation fromFolder = ModuleInstallation.GetFromFolder(allModulesFolder);
-                        if (fromFolder != null)
-                            moduleInstallationList.Add(fromFolder);
+                        ModuleInstallation moduleInstallation = ModuleInstallation.GetFromFolder(moduleFolder);
+                        if (moduleInstallation != null)
+                            moduleInstallationList.Add(moduleInstallation);
                     }
                 }
                 catch (Exception ex)
@@ -313,7 +313,7 @@ namespace TorveNor.ServiceLayer.Services.Modules
 
         public ModuleInfo[] GetFeaturesList(AbstractUserContext userContext)
         {
-            List<ModuleInfo> list = new List<ModuleInfo>();
+            List<ModuleInfo> moduleInfos = new List<ModuleInfo>();
             foreach (ModuleInstallation decisionsModule in ModuleInstallationService.GetDecisionsModules(userContext))
             {
                 ModuleInfo moduleInfo = new ModuleInfo();
@@ -323,16 +323,16 @@ namespace TorveNor.ServiceLayer.Services.Modules
                 moduleInfo.Description = decisionsModule.ModuleUrl;
                 moduleInfo.ImagePath = decisionsModule.ModuleImageUrl;
                 moduleInfo.IsGithubModule = true;
-                list.Add(moduleInfo);
+                moduleInfos.Add(moduleInfo);
             }
             // Adds the local module infos except the two named ones. Entries already listed from
             // GetDecisionsModules win, so a name appears only once.
             foreach (ModuleInfo module in ((IEnumerable<ModuleInfo>)ModulesHelper.GetModuleInfos()).Where<ModuleInfo>((Func<ModuleInfo, bool>)(module => module.ModuleName != "Decisions.Hosting" && module.ModuleName != "CyroTec")))
             {
-                if (!list.Any<ModuleInfo>((Func<ModuleInfo, bool>)(m => m.ModuleName == module.ModuleName)))
-                    list.Add(module);
+                if (!moduleInfos.Any<ModuleInfo>((Func<ModuleInfo, bool>)(m => m.ModuleName == module.ModuleName)))
+                    moduleInfos.Add(module);
             }
-            return list.ToArray();
+            return moduleInfos.ToArray();
         }
     }
 }

@@ -48,7 +48,7 @@ namespace TorveNor.ServiceLayer.Services.Notifications
             Phone[] phones = PhoneService.Instance.GetAllPhoneForOwner(new SystemUserContext(), Account.AccountID) ?? new Phone[0];
             SMSCarrier[] carriers = new ORM<SMSCarrier>().Fetch(false, false) ?? new SMSCarrier[0];
             string from = PortalSettingsService.GetInternalPortalSettings().DefaultEmailAddress;
-            string text = System.Text.RegularExpressions.Regex.Replace(message.Text ?? string.Empty, "<[^>]*>", string.Empty);
+            string plainText = System.Text.RegularExpressions.Regex.Replace(message.Text ?? string.Empty, "<[^>]*>", string.Empty);
 
             foreach (Phone phone in phones.Where(p => p.AcceptSMS && !string.IsNullOrEmpty(p.PhoneNumber)))
             {
@@ -56,7 +56,7 @@ namespace TorveNor.ServiceLayer.Services.Notifications
                 if (carrier == null || string.IsNullOrEmpty(carrier.EmailSuffix))
                     continue;
                 string number = new string(phone.PhoneNumber.Where(char.IsDigit).ToArray());
-                MailHelper.SendMail(from, number + "@" + carrier.EmailSuffix, message.Subject, text);
+                MailHelper.SendMail(from, number + "@" + carrier.EmailSuffix, message.Subject, plainText);
             }
         }
 

@@ -42,13 +42,13 @@ namespace TorveNor.ServiceLayer.Services.ScheduledJob
         public void Run()
         {
             // Reloads the job so that deletes and edits made since queuing take effect.
-            AbstractThreadBasedJob job2 = new DynamicORM().Fetch(job.GetType(), job.GetPrimaryKeyValue()) as AbstractThreadBasedJob;
-            if (job2 == null || job2.Deleted)
+            AbstractThreadBasedJob storedJob = new DynamicORM().Fetch(job.GetType(), job.GetPrimaryKeyValue()) as AbstractThreadBasedJob;
+            if (storedJob == null || storedJob.Deleted)
                 return;
             // An entry built from an older version of the job drops out here without requeuing,
             // which retires stale chains after a save. Only the time of day is compared, not the
             // date.
-            if (job2.ModifiedDate.ToLongTimeString() != this.modifyDate.ToLongTimeString())
+            if (storedJob.ModifiedDate.ToLongTimeString() != this.modifyDate.ToLongTimeString())
                 return;
 
             try
@@ -56,11 +56,11 @@ namespace TorveNor.ServiceLayer.Services.ScheduledJob
                 // Job server and enabled checks happen on every run, so toggling them pauses the
                 // chain without removing it. A RunOnce startup job is disabled when queued, so it
                 // skips the enabled check.
-                if (job2.OnlyRunOnJobServer && !PlatformServer.GetMe(true).IsJobServer)
+                if (storedJob.OnlyRunOnJobServer && !PlatformServer.GetMe(true).IsJobServer)
                     return;
-                if (!job2.Enabled && !(job2 is StartupScheduledJob && ((StartupScheduledJob)job2).RunOnce))
+                if (!storedJob.Enabled && !(storedJob is StartupScheduledJob && ((StartupScheduledJob)storedJob).RunOnce))
                     return;
-                if (!string.IsNullOrEmpty(job2.RunFlowId))
+                if (!string.IsNullOrEmpty(storedJob.RunFlowId))
                     FlowEngine.Start(FlowEngine.LoadFlowByID(job.RunFlowId), new FlowStateData());
             }
             catch (Exception e)
@@ -72,7 +72,7 @@ namespace TorveNor.ServiceLayer.Services.ScheduledJob
             {
                 // Interval jobs requeue even after errors or skipped runs; startup jobs do not
                 // requeue.
-                if (job2 is IntervalScheduleJob)
+                if (storedJob is IntervalScheduleJob)
                 {
                     QueueMe();
                 }

@@ -111,25 +111,25 @@ namespace TorveNor.Design.Flow.Mapping
             //  -- also while iterating also check array of ICloneableData
             IList<KeyValuePairDataStructure> items = this.GetDataValues();
             // Becomes true as soon as any value is deep-copied.
-            bool skipClone = false;
+            bool anyCloned = false;
             KeyValuePairDataStructure[] clonedValues = new KeyValuePairDataStructure[items.Count];
             int idx = 0;
             foreach(var item in items)
             {
                 // Reads the raw stored value, so no preprocessing runs during the copy.
-                var obj = item.GetValueWithoutPreprocessing();
-                if (obj != null) {
-                    if (obj is ICloneableData) {
-                        skipClone = true;
-                        clonedValues[idx] = new KeyValuePairDataStructure(item.Key,((ICloneableData)obj).CloneData());
-                    } else if (obj.GetType().IsArray && typeof(ICloneableData).IsAssignableFrom(obj.GetType().GetElementType())) {
-                        skipClone = true;
-                        clonedValues[idx] = new KeyValuePairDataStructure(item.Key, ArrayUtilities.Clone<ICloneableData>(obj as ICloneableData[]));
+                var rawValue = item.GetValueWithoutPreprocessing();
+                if (rawValue != null) {
+                    if (rawValue is ICloneableData) {
+                        anyCloned = true;
+                        clonedValues[idx] = new KeyValuePairDataStructure(item.Key,((ICloneableData)rawValue).CloneData());
+                    } else if (rawValue.GetType().IsArray && typeof(ICloneableData).IsAssignableFrom(rawValue.GetType().GetElementType())) {
+                        anyCloned = true;
+                        clonedValues[idx] = new KeyValuePairDataStructure(item.Key, ArrayUtilities.Clone<ICloneableData>(rawValue as ICloneableData[]));
                     } else {
-                        clonedValues[idx] = new KeyValuePairDataStructure(item.Key, obj);
+                        clonedValues[idx] = new KeyValuePairDataStructure(item.Key, rawValue);
                     }
                 } else {
-                    clonedValues[idx] = new KeyValuePairDataStructure(item.Key, obj);
+                    clonedValues[idx] = new KeyValuePairDataStructure(item.Key, rawValue);
                 }
                  
                 ++idx;
@@ -138,7 +138,7 @@ namespace TorveNor.Design.Flow.Mapping
             var newDic = new FlowStateData(clonedValues);
             // A copy that holds nothing cloneable is marked SkipClone, so cloning it again takes
             // the short path.
-            newDic.SkipClone = !skipClone;
+            newDic.SkipClone = !anyCloned;
             return newDic;
         }
 
@@ -154,12 +154,12 @@ namespace TorveNor.Design.Flow.Mapping
                 if (!ArrayUtilities.AreArraysEqual(other.DataNames, this.DataNames, true))
                     return false;
 
-                DataPair[] myOutputs = other.ToDataPairs();
-                DataPair[] theirOutputs = this.ToDataPairs();
+                DataPair[] otherOutputs = other.ToDataPairs();
+                DataPair[] ownOutputs = this.ToDataPairs();
 
-                for( int i = 0; i < theirOutputs.Length; i++ ) {
-                    DataPair rd = theirOutputs[i];
-                    DataPair found = myOutputs.FirstOrDefault(r => r.Name == rd.Name);
+                for( int i = 0; i < ownOutputs.Length; i++ ) {
+                    DataPair rd = ownOutputs[i];
+                    DataPair found = otherOutputs.FirstOrDefault(r => r.Name == rd.Name);
                     if( found == null )
                         return false;
 
@@ -912,12 +912,12 @@ namespace TorveNor.Design.Flow.Mapping
         {
             if (value == null)
             {
-                FlowStep f = FlowEngine.GetFlow(flowId).GetStepById(stepId);
-                if (f.WrappedStep is ISyncStep)
+                FlowStep flowStep = FlowEngine.GetFlow(flowId).GetStepById(stepId);
+                if (flowStep.WrappedStep is ISyncStep)
                 {
                     // When stepInputData is null, the step runs with no inputs.
-                    ResultData d = (stepInputData == null) ? f.RunStepInternal(null, null, new KeyValuePairDataStructure[0]) : f.RunStepInternal(null, null, stepInputData.Select(dp => new KeyValuePairDataStructure(dp.Name, dp.OutputValue)).ToArray());
-                    value = d.ContainsValue(dataName) ? d[dataName] : null;
+                    ResultData resultData = (stepInputData == null) ? flowStep.RunStepInternal(null, null, new KeyValuePairDataStructure[0]) : flowStep.RunStepInternal(null, null, stepInputData.Select(dp => new KeyValuePairDataStructure(dp.Name, dp.OutputValue)).ToArray());
+                    value = resultData.ContainsValue(dataName) ? resultData[dataName] : null;
                     if (value == null)
                         value = NULL_OBJ;
                 }

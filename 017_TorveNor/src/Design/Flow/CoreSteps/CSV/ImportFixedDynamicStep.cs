@@ -455,7 +455,7 @@ namespace TorveNor.Design.Flow.CoreSteps.CSV
                 // Reported line numbers are one-based and count non-empty lines only.
                 int lineNumber = y + 1;
 
-                object obj = DataUtilities.CreateInstance(this.outputDataType, false);
+                object rowObject = DataUtilities.CreateInstance(this.outputDataType, false);
 
                 foreach (DynamicFixedPositionMapping mapping in mappings)
                 {
@@ -532,7 +532,7 @@ namespace TorveNor.Design.Flow.CoreSteps.CSV
                         
                         try
                         {
-                            DataUtilities.SetValue(obj, mapping.FieldName, convertedObject);
+                            DataUtilities.SetValue(rowObject, mapping.FieldName, convertedObject);
                         }
                         catch
                         {
@@ -541,7 +541,7 @@ namespace TorveNor.Design.Flow.CoreSteps.CSV
                             // For Number that is 0m and for Boolean it is false.
                             if (String.IsNullOrEmpty(stringValue) && mapping.FieldType != ImportCSVType.String)
                             {
-                                DataUtilities.SetValue(obj, mapping.FieldName, valueType.IsValueType ? Activator.CreateInstance(valueType) : null);
+                                DataUtilities.SetValue(rowObject, mapping.FieldName, valueType.IsValueType ? Activator.CreateInstance(valueType) : null);
                             }
                             else
                                 throw;
@@ -587,10 +587,10 @@ namespace TorveNor.Design.Flow.CoreSteps.CSV
                 // targets the same property.
                 if (ImportRawLines && !string.IsNullOrEmpty(RawLineProperty))
                 {
-                    DataUtilities.SetValue(obj, RawLineProperty, inputLine);
+                    DataUtilities.SetValue(rowObject, RawLineProperty, inputLine);
                 }
 
-                objectsList.Add(obj);
+                objectsList.Add(rowObject);
             }
 
             // Dynamic types are converted item by item so that the array matches the declared

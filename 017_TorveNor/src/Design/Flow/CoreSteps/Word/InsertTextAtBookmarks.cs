@@ -336,15 +336,15 @@ namespace TorveNor.Design.Flow.CoreSteps.Word
 							List<DocumentPhrase> bookmarksArray = new List<DocumentPhrase>();
 							foreach (string bookmark in Bookmarks)
 							{
-								string text = data[bookmark] as string;
+								string replacementText = data[bookmark] as string;
 								// Inputs mapped to null or to a non-string are skipped, so those
 								// bookmarks are left untouched rather than cleared.
-								if (text != null)
+								if (replacementText != null)
 								{
 									bookmarksArray.Add(new DocumentPhrase
 									{
 										Name = bookmark,
-										Text = text
+										Text = replacementText
 									});
 								}
 							}
@@ -361,13 +361,13 @@ namespace TorveNor.Design.Flow.CoreSteps.Word
 							{
 								// As with bookmarks, tokens whose input is null or not a string
 								// are left as they are.
-								string text = data[token] as string;
-								if (text != null)
+								string replacementText = data[token] as string;
+								if (replacementText != null)
 								{
 									tokensArray.Add(new DocumentPhrase
 									{
 										Name = token,
-										Text = text
+										Text = replacementText
 									});
 								}
 							}

@@ -119,14 +119,14 @@ namespace TorveNor.Design.Flow.Mapping.OutputImpl
             {
                 // We use this odd method, because it fits into the rest of the code that does lots of output mapping 
                 // in a loop for an array.
-                object[] array = new object[resultList.Count];
-                resultList.CopyTo(array, 0);
-                var item = array[0];
+                object[] resultItems = new object[resultList.Count];
+                resultList.CopyTo(resultItems, 0);
+                var firstItem = resultItems[0];
 
                 // A fresh ResultData keeps the same result path but holds only the chosen element
                 // under the same name, so the inner mapping sees one value, not the list.
                 ResultData component = new ResultData(resultData.ResultPath);
-                component[resultValueName] = item;
+                component[resultValueName] = firstItem;
                 SubMapping.DoMapping(resultValueName, overallData, component, flowId, stepId, stepInputData);
 
             }

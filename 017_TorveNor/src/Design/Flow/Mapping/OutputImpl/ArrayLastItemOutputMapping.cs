@@ -120,15 +120,15 @@ namespace TorveNor.Design.Flow.Mapping.OutputImpl
             {
                 // We use this odd method, because it fits into the rest of the code that does lots of output mapping 
                 // in a loop for an array.
-                object[] array = new object[resultList.Count];
-                resultList.CopyTo(array, 0);
-                // Example: with a collection of 3 items this takes array[2].
-                var item = array[array.Length - 1];
+                object[] items = new object[resultList.Count];
+                resultList.CopyTo(items, 0);
+                // Example: with a collection of 3 items this takes items[2].
+                var lastItem = items[items.Length - 1];
 
                 // A fresh ResultData keeps the same result path but holds only the chosen element
                 // under the same name, so the inner mapping sees one value, not the list.
                 ResultData component = new ResultData(resultData.ResultPath);
-                component[resultValueName] = item;
+                component[resultValueName] = lastItem;
                 SubMapping.DoMapping(resultValueName, overallData, component, flowId, stepId, stepInputData);
 
             }

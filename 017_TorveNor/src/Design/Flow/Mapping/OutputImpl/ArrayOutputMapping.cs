@@ -149,8 +149,8 @@ namespace TorveNor.Design.Flow.Mapping.OutputImpl
             {
                 // We use this odd method, because it fits into the rest of the code that does lots of output mapping 
                 // in a loop for an array.
-                object[] array = new object[resultList.Count];
-                resultList.CopyTo(array, 0);
+                object[] resultItems = new object[resultList.Count];
+                resultList.CopyTo(resultItems, 0);
                 for (int i = 0; i < SubMappings.Length; i++)
                 {
                     IOutputMapping mapping = SubMappings[i];
@@ -158,7 +158,7 @@ namespace TorveNor.Design.Flow.Mapping.OutputImpl
                     // their own indexes.
                     if (mapping != null)
                     {
-                        var item = array[i];
+                        var item = resultItems[i];
 
                         ResultData component = new ResultData(resultData.ResultPath);
                         component[resultValueName] = item;

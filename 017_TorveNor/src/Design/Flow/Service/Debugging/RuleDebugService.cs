@@ -152,8 +152,8 @@ namespace TorveNor.Design.Flow.Service.Debugging
 			{
 				throw new ArgumentNullException("unitTestId");
 			}
-			ORM<UnitTest> oRM = new ORM<UnitTest>();
-			UnitTest unitTest = oRM.Fetch(unitTestId, false, false);
+			ORM<UnitTest> orm = new ORM<UnitTest>();
+			UnitTest unitTest = orm.Fetch(unitTestId, false, false);
 			if (unitTest == null)
 			{
 				throw new LoggedException("UnitTest " + unitTestId + " does not exists");
@@ -186,8 +186,8 @@ namespace TorveNor.Design.Flow.Service.Debugging
 
 		public DynamicObjectContextProvider CreateContextForEditUnitTest(AbstractUserContext context, string ruleId, string unitTestId)
 		{
-			ORM<UnitTest> oRM = new ORM<UnitTest>();
-			UnitTest unitTest = oRM.Fetch(unitTestId, false, false);
+			ORM<UnitTest> orm = new ORM<UnitTest>();
+			UnitTest unitTest = orm.Fetch(unitTestId, false, false);
 			if (unitTest == null)
 			{
 				throw new LoggedException(string.Format("UnitTest not found with Id: {0}", unitTestId));
@@ -206,11 +206,11 @@ namespace TorveNor.Design.Flow.Service.Debugging
                 throw new LoggedException("Rule " + ruleId + " does not exist");
 			}
 			DataDescription[] ruleUnitTestProperties = UnitTestHelper.GetRuleUnitTestProperties(RuleEngine.LoadRuleByID(ruleId, true, true, true).GetProcessedDeclaredInputData());
-			List<DataPair> list = new List<DataPair>();
+			List<DataPair> dataPairs = new List<DataPair>();
 			// Inputs are listed under prefixed names. For example, an input "Amount" becomes
 			// "INPUT_Amount".
-			list.Add(new DataPair("Test Name", unitTest.DisplayName));
-			list.AddRange(from dp in unitTestExtensionData.Inputs
+			dataPairs.Add(new DataPair("Test Name", unitTest.DisplayName));
+			dataPairs.AddRange(from dp in unitTestExtensionData.Inputs
 			select new DataPair("INPUT_" + dp.Name, dp.OutputValue));
 			// Opening the editor can persist changes. A missing evaluation rule id is filled in
 			// with a newly created rule and stored at once.
@@ -221,7 +221,7 @@ namespace TorveNor.Design.Flow.Service.Debugging
 				// The cloned data is what gets stored here, so the new id is persisted.
 				unitTestExtensionData.Store();
             }
-			list.Add(new DataPair("Test Result Evaluation Rule", unitTestExtensionData.RunUnitTestRuleId));
+			dataPairs.Add(new DataPair("Test Result Evaluation Rule", unitTestExtensionData.RunUnitTestRuleId));
 
             // A missing data-source flow is created and stored in the same way.
             if (string.IsNullOrEmpty(unitTestExtensionData.FlowAsDataSourceId))
@@ -230,10 +230,10 @@ namespace TorveNor.Design.Flow.Service.Debugging
                 unitTestExtensionData.FlowAsDataSourceId = UnitTestHelper.CreateFlowAsDataSourceForMatrixRule(element);
 				unitTestExtensionData.Store();
             }
-			list.Add(new DataPair("Flow As Data Source", unitTestExtensionData.FlowAsDataSourceId));
+			dataPairs.Add(new DataPair("Flow As Data Source", unitTestExtensionData.FlowAsDataSourceId));
             // The enum value is shown by its name.
-            list.Add(new DataPair("Data Source for Unit Test Rule", EnumUtility.GetName(typeof(InputDataSource), unitTestExtensionData.InputDataSource)));
-			return SelveNo.GetEditableDynamicObjectContextProvider(ruleUnitTestProperties, list.ToArray(), true);
+            dataPairs.Add(new DataPair("Data Source for Unit Test Rule", EnumUtility.GetName(typeof(InputDataSource), unitTestExtensionData.InputDataSource)));
+			return SelveNo.GetEditableDynamicObjectContextProvider(ruleUnitTestProperties, dataPairs.ToArray(), true);
 		}
 
 		public string AddUnitTestFromContext(AbstractUserContext userContext, string ruleId, DynamicObjectContextProvider contextProvider)
@@ -264,15 +264,15 @@ namespace TorveNor.Design.Flow.Service.Debugging
                 InputDataSource = unitTestInfo.InputDataSource,
                 FlowAsDataSourceId = unitTestInfo.FlowAsDataSourceId
             };
-			ORM<UnitTest> oRM = new ORM<UnitTest>();
-			oRM.Store(unitTest);
+			ORM<UnitTest> orm = new ORM<UnitTest>();
+			orm.Store(unitTest);
 			return unitTest.Id;
 		}
 
 		private void SaveUnitTest(string unitTestId, UnitTestInfo unitTestInfo)
 		{
-			ORM<UnitTest> oRM = new ORM<UnitTest>();
-			UnitTest unitTest = oRM.Fetch(unitTestId, false, false);
+			ORM<UnitTest> orm = new ORM<UnitTest>();
+			UnitTest unitTest = orm.Fetch(unitTestId, false, false);
 			if (unitTest == null)
 			{
 				throw new LoggedException(string.Format("UnitTest not found with Id: {0}", unitTestId));
@@ -299,7 +299,7 @@ namespace TorveNor.Design.Flow.Service.Debugging
 			{
                 ruleUnitTestData.FlowAsDataSourceId = unitTestInfo.FlowAsDataSourceId;
 			}
-			oRM.Store(unitTest);
+			orm.Store(unitTest);
 		}
 
         public void DeleteUnitTest(AbstractUserContext userContext, string unitTestId)
@@ -362,14 +362,14 @@ namespace TorveNor.Design.Flow.Service.Debugging
             RuleContextProvider ruleContextProvider = ContextProviderRegistration.Get(contextId, true, true, false) as RuleContextProvider;
             // Only the first provider held by the rule context is used.
             DynamicObjectContextProvider contextProvider = (DynamicObjectContextProvider)ruleContextProvider.GetProviders().FirstOrDefault();
-			string text = AddUnitTestFromContext(userContext, ruleId, contextProvider);
+			string unitTestId = AddUnitTestFromContext(userContext, ruleId, contextProvider);
             // The edit is marked as saved only after the test has been stored.
             ContextProviderService.Instance.EditComplete(userContext, contextId, EditCompleteType.Saved);
 			// A null id from the add step yields null instead of a fetched test.
-			if (text != null)
+			if (unitTestId != null)
 			{
-				ORM<UnitTest> oRM = new ORM<UnitTest>();
-				return oRM.Fetch(text, false, false);
+				ORM<UnitTest> orm = new ORM<UnitTest>();
+				return orm.Fetch(unitTestId, false, false);
 			}
 			return null;
 		}
@@ -429,10 +429,10 @@ namespace TorveNor.Design.Flow.Service.Debugging
 			if (!string.IsNullOrWhiteSpace(parameters.SampleId))
 			{
                 DataPair[] samplingData = SamplingDataHelper.GetSamplingData(parameters.SampleId, rule, true);
-				DataPair[] array = ((samplingData != null) ? UnitTestHelper.CloneUnitTestData(samplingData) : null);
-				if (array != null)
+				DataPair[] clonedSamplingData = ((samplingData != null) ? UnitTestHelper.CloneUnitTestData(samplingData) : null);
+				if (clonedSamplingData != null)
 				{
-					DataPair[] array2 = array;
+					DataPair[] array2 = clonedSamplingData;
 					foreach (DataPair dataPair in array2)
 					{
 						inputs[dataPair.Name] = dataPair.OutputValue;
@@ -479,20 +479,20 @@ namespace TorveNor.Design.Flow.Service.Debugging
 								// The evaluation rule receives the inputs plus the result pairs. A
 								// result pair with the same name as an input replaces that input,
 								// and any other result pair is appended.
-								List<DataPair> list = new List<DataPair>(inputs.ToDataPairArray());
+								List<DataPair> evaluationInputs = new List<DataPair>(inputs.ToDataPairArray());
                                 foreach (DataPair output in RuleUtilities.BuildDataPairsFromResult(rule, ruleResult, "RuleRunResult"))
 								{
-									int num = list.FindIndex((DataPair p) => p.Name == output.Name);
-									if (num != -1)
+									int index = evaluationInputs.FindIndex((DataPair p) => p.Name == output.Name);
+									if (index != -1)
 									{
-										list[num] = output;
+										evaluationInputs[index] = output;
 									}
 									else
 									{
-										list.Add(output);
+										evaluationInputs.Add(output);
 									}
 								}
-								RuleEngine.RunRule(unitTestData.RunUnitTestRuleId, list.ToArray());
+								RuleEngine.RunRule(unitTestData.RunUnitTestRuleId, evaluationInputs.ToArray());
 							}
 						}
 					}

@@ -64,10 +64,10 @@ namespace TorveNor.Design.Flow.Service.StepFactories
             {
                 try
                 {
-                    object obj = ObjectGraphSerializer.Deserialize(registration.GetData());
-                    if (obj is StepGraphSnippet)
+                    object deserialized = ObjectGraphSerializer.Deserialize(registration.GetData());
+                    if (deserialized is StepGraphSnippet)
                     {
-                        StepGraphSnippet graphSnippet = obj as StepGraphSnippet;
+                        StepGraphSnippet graphSnippet = deserialized as StepGraphSnippet;
                         if (ArrayUtilities.IsNotEmpty(graphSnippet.Steps)) return graphSnippet;
                     }
                 }
@@ -118,10 +118,10 @@ namespace TorveNor.Design.Flow.Service.StepFactories
             {
                 try
                 {
-                    object obj = ObjectGraphSerializer.Deserialize(registration.GetData());
-                    if (obj is StepGraphSnippet)
+                    object deserialized = ObjectGraphSerializer.Deserialize(registration.GetData());
+                    if (deserialized is StepGraphSnippet)
                     {
-                        StepGraphSnippet graphSnippet = obj as StepGraphSnippet;
+                        StepGraphSnippet graphSnippet = deserialized as StepGraphSnippet;
                         if (ArrayUtilities.IsNotEmpty(graphSnippet.Steps)) return graphSnippet;
                     }
                 }

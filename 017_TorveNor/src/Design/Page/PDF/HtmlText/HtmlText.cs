@@ -167,15 +167,15 @@ namespace TorveNor.Design.Page.PDF.HtmlText
 
             string fontName = finalAttr == null || string.IsNullOrWhiteSpace(finalAttr.FontName) ? "Verdana" : finalAttr.FontName;
             float fontSize = finalAttr == null || finalAttr.FontSize.HasValue == false ? 7 : (float)(finalAttr.FontSize.Value);
-            XFont font2 = new XFont(fontName, fontSize, finalAttr == null ? XFontStyleEx.Regular : finalAttr.XFontStyle);
+            XFont font = new XFont(fontName, fontSize, finalAttr == null ? XFontStyleEx.Regular : finalAttr.XFontStyle);
             // The text stays on one line, so charsFitted counts the characters that fit the
             // area width.
             int charsFitted = 0;
-            while (charsFitted < this.Content.Length && canvas.MeasureString(this.Content.Substring(0, charsFitted + 1), font2).Width <= tokenArea.Width)
+            while (charsFitted < this.Content.Length && canvas.MeasureString(this.Content.Substring(0, charsFitted + 1), font).Width <= tokenArea.Width)
             {
                 charsFitted++;
             }
-            XSize measured = canvas.MeasureString(this.Content, font2);
+            XSize measured = canvas.MeasureString(this.Content, font);
             SizeF contentSize = new SizeF((float)measured.Width, (float)measured.Height);
 
             // Adjust the content such that it fits only in an area.
@@ -197,7 +197,7 @@ namespace TorveNor.Design.Page.PDF.HtmlText
 
             text.DrawString(
                 resultContent,
-                font2,
+                font,
                 brush,
                 new XRect(
                     tokenArea.Left,

@@ -809,17 +809,17 @@ namespace TorveNor.ServiceLayer.Services.CMS.Content
                                     new FieldWhereCondition(String.Format("{0}.{1}", dataTable.AliasName, "entity_id"), QueryMatchType.Equals, folderId) })));
 
             ORM<PageTemplate> orm = new ORM<PageTemplate>();
-            var obj = orm.Fetch(select);
-            return obj[0].PageData.TemplateList;
+            var templates = orm.Fetch(select);
+            return templates[0].PageData.TemplateList;
         }
 
         private string[] GetAllTemplateNames()
         {
             ORM<PageTemplate> orm = new ORM<PageTemplate>();
-            List<string> list = new List<string>();
+            List<string> templateNames = new List<string>();
             foreach (PageTemplate template in orm.Fetch())
-                list.Add(template.EntityName);
-            return list.ToArray();
+                templateNames.Add(template.EntityName);
+            return templateNames.ToArray();
         }
 
         public string CreatePage(AbstractUserContext userContext, string folderId, string name, string description, string templateId, string[] keywords)
@@ -1233,7 +1233,7 @@ namespace TorveNor.ServiceLayer.Services.CMS.Content
                   new FieldWhereCondition("folder_behavior_type", QueryMatchType.Equals, typeof(ContentFolderBehavior).FullName),
                   LogicalDeleteHelper.GetDeletedWhere()) }, columns));
 
-            List<SiteTreeNode> list = new List<SiteTreeNode>();
+            List<SiteTreeNode> childNodes = new List<SiteTreeNode>();
 
             if (ds != null && ds.Tables.Count > 0)
             {
@@ -1242,12 +1242,12 @@ namespace TorveNor.ServiceLayer.Services.CMS.Content
                     if (!row.IsNull("folder_id") && !row.IsNull("entity_name"))
                     {
                         SiteTreeNode node = BuildSiteTree((string)row["folder_id"], (string)row["entity_name"], root.Path);
-                        list.Add(node);
+                        childNodes.Add(node);
                     }
                 }
             }
 
-            root.Nodes = list.ToArray();
+            root.Nodes = childNodes.ToArray();
 
             return root;
         }

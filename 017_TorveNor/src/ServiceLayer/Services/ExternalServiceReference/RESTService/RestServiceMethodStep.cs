@@ -631,18 +631,18 @@ namespace TorveNor.ServiceLayer.Services.ExternalServiceReference.RESTService
                     {
                         resultType = resultType.MakeArrayType();
                     }
-                    string text = GetResponseText(response, responseBytes);
+                    string responseText = GetResponseText(response, responseBytes);
                     object result;
                     if (method.ResultDeserializationFormat == RestDeserializationFormat.Xml)
                     {
-                        using (StringReader reader = new StringReader(text))
+                        using (StringReader reader = new StringReader(responseText))
                         {
                             result = new XmlSerializer(resultType).Deserialize(reader);
                         }
                     }
                     else
                     {
-                        result = JsonConvert.DeserializeObject(text, resultType);
+                        result = JsonConvert.DeserializeObject(responseText, resultType);
                     }
                     return new DataPair[] { new DataPair(RESULT_OUTPUT, result) };
                 default:

@@ -31,12 +31,12 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
 
       // local variables
       StringBuilder contents = new StringBuilder();
-      string text = reader.ReadLine();
+      string line = reader.ReadLine();
 
-      while (text != null)
+      while (line != null)
       {
-        contents.AppendLine(text);
-        text = reader.ReadLine();
+        contents.AppendLine(line);
+        line = reader.ReadLine();
       }
 
       // set content back to data and return

@@ -211,21 +211,21 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
 
         public ResultData Run(StepStartData data)
         {
-            var num = Convert.ToDouble(data[IN_NUMBER]);
+            var number = Convert.ToDouble(data[IN_NUMBER]);
             if (NumberRanges.IsEmpty())
                 throw new BusinessRuleException("No Ranges Specified");
             foreach (var range in NumberRanges)
             {
                 // When IncludeEqual is set, both bounds count as inside. Otherwise only values
                 // strictly between them match.
-                if (range.IncludeEqual && (num == range.LowValue || num == range.HighValue))
+                if (range.IncludeEqual && (number == range.LowValue || number == range.HighValue))
                 {
                     return new ResultData(range.RangeName);
                 }
                 
                 // If LowValue is greater than HighValue, only the equality check above can ever
                 // match this range.
-                if (range.LowValue < num && range.HighValue > num)
+                if (range.LowValue < number && range.HighValue > number)
                     return new ResultData(range.RangeName);
 
             }
@@ -234,23 +234,23 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
             {
                 // The sort works on a copy, so the configured order used for matching stays
                 // unchanged.
-                var lownum = NumberRanges.ToList();
-                lownum.Sort((range, numberRange) => range.LowValue.CompareTo(numberRange.LowValue));
+                var rangesByLowValue = NumberRanges.ToList();
+                rangesByLowValue.Sort((range, numberRange) => range.LowValue.CompareTo(numberRange.LowValue));
                 // This is the smallest LowValue across all ranges. The list is known to be
                 // non-empty here because of the check above.
-                var lownumergated = lownum.FirstOrDefault().LowValue;
-                if (num < lownumergated)
+                var lowestValue = rangesByLowValue.FirstOrDefault().LowValue;
+                if (number < lowestValue)
                 {
                     if (string.IsNullOrWhiteSpace(BelowRangeName))
                         throw new BusinessRuleException("Value below range, but no below range name is specified.");
                     return new ResultData(BelowRangeName);
                 }
 
-                var highnum = NumberRanges.ToList();
+                var rangesByHighValue = NumberRanges.ToList();
                 // The comparison is reversed, so the first entry holds the largest HighValue.
-                highnum.Sort((range, numberRange) => numberRange.HighValue.CompareTo(range.HighValue));
-                var nummergated = highnum.FirstOrDefault().HighValue;
-                if (num > nummergated)
+                rangesByHighValue.Sort((range, numberRange) => numberRange.HighValue.CompareTo(range.HighValue));
+                var highestValue = rangesByHighValue.FirstOrDefault().HighValue;
+                if (number > highestValue)
                 {
                     if (string.IsNullOrWhiteSpace(AboveRangeName))
                         throw new BusinessRuleException("Value above range, but no above range name is specified.");

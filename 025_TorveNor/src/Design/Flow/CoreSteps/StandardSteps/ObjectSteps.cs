@@ -131,14 +131,14 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
         /// </summary>
         public ResultData Run(StepStartData data)
         {
-            object obj1 = data[IN_OBJ1];
-            object obj2 = data[IN_OBJ2];
+            object item1 = data[IN_OBJ1];
+            object item2 = data[IN_OBJ2];
 
-            if (obj1 == null)
+            if (item1 == null)
             {
                 return new ResultData(PATH_OBJ_1_NULL);
             }
-            else if (obj2 == null)
+            else if (item2 == null)
             {
                 return new ResultData(PATH_OBJ_2_NULL);
             }
@@ -147,21 +147,21 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
                 var differentProperties = new List<DataPair>();
                 // Properties are read from Item 1's type. If Item 2 is a different type lacking a
                 // property, GetValue throws.
-                var properties = obj1.GetType().GetProperties();
+                var properties = item1.GetType().GetProperties();
                 
                 foreach (var property in properties)
                 {
-                    var value1 = property.GetValue(obj1);
-                    var value2 = property.GetValue(obj2);
+                    var item1Value = property.GetValue(item1);
+                    var item2Value = property.GetValue(item2);
                     
                     // A property counts as unchanged only when both values are non-null and equal.
                     // Two null values are still reported as a difference.
-                    if (value1 != null && value2 != null && value1.Equals(value2))
+                    if (item1Value != null && item2Value != null && item1Value.Equals(item2Value))
                         continue;
 
                     // The difference is recorded as text, for example "5 -> 7". A null value shows
                     // as empty text.
-                    differentProperties.Add(new DataPair(property.Name,$"{value1} -> {value2}"));
+                    differentProperties.Add(new DataPair(property.Name,$"{item1Value} -> {item2Value}"));
                 }
 
                 return new ResultData(PATH_DONE, new KeyValuePair<string, object>(OUT_DATA_PAIRS, differentProperties.ToArray()));

@@ -64,20 +64,20 @@ namespace TorveNor.Design.Flow.Mapping.InputImpl
           // is not an IList is skipped entirely.
           if (subMapping.GetInputValue(consumer, currentData, expectedType, expectingArray, valueName, (object) objectList) is IList list)
           {
-            foreach (object obj in (IEnumerable) list)
+            foreach (object item in (IEnumerable) list)
             {
               // Null items are dropped, so two sub-mappings returning [a, null] and [b] give a
               // two-element array.
-              if (obj != null)
+              if (item != null)
               {
                 // A dynamic object reports its own data type. Any other object is typed by its
                 // runtime CLR type.
-                DecisionsType to = !(obj is DynamicObject) ? (DecisionsType) (QuameVex) obj.GetType() : ((DynamicObject) obj).GetDataType(true);
+                DecisionsType itemType = !(item is DynamicObject) ? (DecisionsType) (QuameVex) item.GetType() : ((DynamicObject) item).GetDataType(true);
                 // One item that is not assignable to the expected type fails the whole mapping,
                 // not just that item.
-                if (!SelveNo.IsAssignableFrom(expectedType, to))
+                if (!SelveNo.IsAssignableFrom(expectedType, itemType))
                   throw new InvalidOperationException("A sub-mapping of the array builder returned invalid data.");
-                objectList.Add(obj);
+                objectList.Add(item);
               }
             }
           }
@@ -91,8 +91,8 @@ namespace TorveNor.Design.Flow.Mapping.InputImpl
         Array instance = Array.CreateInstance(nativeType, objectList.Count);
         for (int index = 0; index < objectList.Count; ++index)
         {
-          object obj = objectList[index];
-          instance.SetValue(SelveNo.ChangeType(obj, expectedType, true, false, "ValueName {0}, ParentType {1}, Index {2}", new object[] { valueName, parentObject == null ? "null" : parentObject.GetType().Name, index }), index);
+          object item = objectList[index];
+          instance.SetValue(SelveNo.ChangeType(item, expectedType, true, false, "ValueName {0}, ParentType {1}, Index {2}", new object[] { valueName, parentObject == null ? "null" : parentObject.GetType().Name, index }), index);
         }
         return (object) instance;
       }

@@ -42,12 +42,12 @@ namespace TorveNor.Design.Flow.Mapping.InputImpl
       string valueName,
       object parentObject)
     {
-      object obj;
+      object inputValue;
       try
       {
         if (this.MergeResultType == MergeDataType.Html)
         {
-          obj = (object) MergeDataUtility.GetRawMergedString(this.MergeString, currentData, true, null);
+          inputValue = (object) MergeDataUtility.GetRawMergedString(this.MergeString, currentData, true, null);
         }
         else
         {
@@ -61,20 +61,20 @@ namespace TorveNor.Design.Flow.Mapping.InputImpl
             mergeString = mergeString.Replace("{", "{{");
             mergeString = mergeString.Replace("}", "}}");
             List<Tuple<string, string>> tupleList = new List<Tuple<string, string>>();
-            int num = 0;
+            int placeholderIndex = 0;
             foreach (string dataField in (IEnumerable<string>) MergeDataUtility.GetDataFields(this.MergeString ?? "", false))
             {
               // Each field's text is replaced by a numbered placeholder. For example, fields X and
               // Y produce "{0}" and "{1}", and dataNameOrder = [X, Y].
-              tupleList.Add(new Tuple<string, string>(dataField, "{" + num.ToString() + "}"));
-              ++num;
+              tupleList.Add(new Tuple<string, string>(dataField, "{" + placeholderIndex.ToString() + "}"));
+              ++placeholderIndex;
             }
             Dictionary<string, object> forceData = new Dictionary<string, object>();
             Array.ForEach<Tuple<string, string>>(tupleList.ToArray(), (Action<Tuple<string, string>>) (df => forceData[df.Item1] = (object) df.Item2));
-            string text = MergeDataUtility.GetRawMergedString(mergeString, currentData, true, forceData);
+            string mergedString = MergeDataUtility.GetRawMergedString(mergeString, currentData, true, forceData);
             // HTML produced by the merge is converted to plain ASCII text with ordinary spaces,
             // once per template.
-            string mergeText = StringUtils.NbspToSpace(StringUtils.HtmlToAscii(text, false, true));
+            string mergeText = StringUtils.NbspToSpace(StringUtils.HtmlToAscii(mergedString, false, true));
             plainStringMerge.mergeText = mergeText;
             plainStringMerge.dataNameOrder = tupleList.Select<Tuple<string, string>, string>((Func<Tuple<string, string>, string>) (df => df.Item1)).ToArray<string>();
             // The cache is stored under the original string, not the brace-escaped copy, to match
@@ -82,15 +82,15 @@ namespace TorveNor.Design.Flow.Mapping.InputImpl
             MergeStringInputMapping.merges[this.MergeString ?? ""] = plainStringMerge;
           }
           List<object> objectList = new List<object>();
-          FlowStateData dictionary = currentData;
-          foreach (string str in plainStringMerge.dataNameOrder)
+          FlowStateData stateData = currentData;
+          foreach (string dataName in plainStringMerge.dataNameOrder)
           {
-            object obj1 = (object) null;
+            object fieldValue = (object) null;
             // A field that cannot be resolved stays null and formats as empty text.
-            MergeDataUtility.TryToGetDataByPath(dictionary, str, out obj1, MergeDataUtility.TranslateDates(), null);
-            objectList.Add(obj1);
+            MergeDataUtility.TryToGetDataByPath(stateData, dataName, out fieldValue, MergeDataUtility.TranslateDates(), null);
+            objectList.Add(fieldValue);
           }
-          obj = (object) string.Format(plainStringMerge.mergeText, objectList.ToArray());
+          inputValue = (object) string.Format(plainStringMerge.mergeText, objectList.ToArray());
         }
       }
       catch (Exception ex)
@@ -99,7 +99,7 @@ namespace TorveNor.Design.Flow.Mapping.InputImpl
         // Errors are logged and then rethrown unchanged.
         throw;
       }
-      return obj;
+      return inputValue;
     }
 
     public override bool UsesData(string name)

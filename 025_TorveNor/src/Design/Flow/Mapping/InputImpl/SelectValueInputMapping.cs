@@ -149,21 +149,21 @@ namespace TorveNor.Design.Flow.Mapping.InputImpl
       // null.
       if (expectingArray && value is IEnumerable)
       {
-        List<object> objectList = new List<object>();
-        foreach (object obj in (IEnumerable) value)
+        List<object> convertedItems = new List<object>();
+        foreach (object item in (IEnumerable) value)
         {
-          object to = (object) null;
-          if (obj != null)
-            to = !(expectedType is QuameVex) || !(obj.GetType().FullName == ((QuameVex) expectedType).FullName) ? (!(expectedType is DecisionsDefinedType) || !(obj.GetType().FullName == ((DecisionsDefinedType) expectedType).DefinitionId) ? SelveNo.ChangeType(obj, expectedType, true, false, "Error Converting {0} [Parent {1}]", new object[] { valueName, parentObject == null ? "None" : parentObject.GetType().Name }) : obj) : obj;
-          objectList.Add(to);
+          object convertedItem = null;
+          if (item != null)
+            convertedItem = !(expectedType is QuameVex) || !(item.GetType().FullName == ((QuameVex) expectedType).FullName) ? (!(expectedType is DecisionsDefinedType) || !(item.GetType().FullName == ((DecisionsDefinedType) expectedType).DefinitionId) ? SelveNo.ChangeType(item, expectedType, true, false, "Error Converting {0} [Parent {1}]", new object[] { valueName, parentObject == null ? "None" : parentObject.GetType().Name }) : item) : item;
+          convertedItems.Add(convertedItem);
         }
-        Type type = (Type) null;
-        if (SelveNo.IsDynamicType(expectedType, out type))
-          type = typeof (DynamicObject);
-        Array array = Array.CreateInstance(type, objectList.Count);
-        Array.Copy((Array) objectList.ToArray(), array, objectList.Count);
+        Type elementType = null;
+        if (SelveNo.IsDynamicType(expectedType, out elementType))
+          elementType = typeof (DynamicObject);
+        Array typedArray = Array.CreateInstance(elementType, convertedItems.Count);
+        Array.Copy((Array) convertedItems.ToArray(), typedArray, convertedItems.Count);
         // The caller receives the typed array built above.
-        return (object) array;
+        return typedArray;
       }
       // A single value, or an array when one is not expected, goes through general conversion.
       return SelveNo.ChangeType(value, expectedType, true, false, "Error Converting {0} [Parent {1}]", new object[] { valueName, parentObject == null ? "None" : parentObject.GetType().Name });
@@ -215,11 +215,11 @@ namespace TorveNor.Design.Flow.Mapping.InputImpl
           }
           else
           {
-            bool flag = false;
+            bool isAssignable = false;
             // CLR assignability is tried first. Data types are compared only if that check fails.
             if (!string.IsNullOrEmpty(dataDescription.Type.GetTypeName()) && !string.IsNullOrEmpty(mappedData.Type.GetTypeName()) && TypeUtilities.FindTypeByFullName(dataDescription.Type.GetTypeName(), true) != (Type) null && TypeUtilities.FindTypeByFullName(mappedData.Type.GetTypeName(), true) != (Type) null && TypeUtilities.FindTypeByFullName(mappedData.Type.GetTypeName(), true).IsAssignableFrom(TypeUtilities.FindTypeByFullName(dataDescription.Type.GetTypeName(), true)))
-              flag = true;
-            if (!flag && !SelveNo.IsAssignableFrom(mappedData.Type, dataDescription.Type))
+              isAssignable = true;
+            if (!isAssignable && !SelveNo.IsAssignableFrom(mappedData.Type, dataDescription.Type))
               validationIssueList.Add(new ValidationIssue((object) this, "Incompatible data type [" + dataDescription.Type.GetSimpleTypeName() + "->" + mappedData.Type.GetSimpleTypeName() + "]", "", BreakLevel.Fatal, "DataPath")
               {
                 ValidationCode = 42

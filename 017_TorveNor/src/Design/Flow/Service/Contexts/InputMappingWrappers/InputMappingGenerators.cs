@@ -290,11 +290,11 @@ namespace TorveNor.Design.Flow.Service.Contexts.InputMappingWrappers
                 // A string is parsed as a path against the data readable at this step. Any other
                 // value is taken as a SelectValuePiece, and a non-piece value becomes null.
                 // Listeners are notified in every case.
-                String s = value as String;
-                if (s != null)
+                String path = value as String;
+                if (path != null)
                 {
                     DataDescription[] descriptions = this.GetDataDescriptions();
-                    parent.SelectedSequence = SelectValueHelper.ConvertPathToPiece(descriptions, s);
+                    parent.SelectedSequence = SelectValueHelper.ConvertPathToPiece(descriptions, path);
                 }
                 else
                 {
@@ -320,23 +320,23 @@ namespace TorveNor.Design.Flow.Service.Contexts.InputMappingWrappers
         /// </summary>
         private bool CanAddInputData()
         {
-            bool flag = false;
+            bool canAdd = false;
             TorveNor.Design.Flow.FlowStep claimedStep = this.GetFlowStep()?.InnerStep as TorveNor.Design.Flow.FlowStep;
             if (claimedStep != null)
             {
                 bool? visible = claimedStep?.Flow?.GetFlowBehavior().ShowFlowInputData(claimedStep.Flow);
-                flag = visible.GetValueOrDefault();
+                canAdd = visible.GetValueOrDefault();
             }
             else
             {
                 RuleStep ruleStep = this.GetFlowStep()?.InnerStep as RuleStep;
                 if (ruleStep != null)
                 {
-                    bool? flag2 = ruleStep?.Rule?.GetRuleBehavior().AllowUserToEditRuleInputs(ruleStep.Rule);
-                    flag = flag2.GetValueOrDefault();
+                    bool? allowEditInputs = ruleStep?.Rule?.GetRuleBehavior().AllowUserToEditRuleInputs(ruleStep.Rule);
+                    canAdd = allowEditInputs.GetValueOrDefault();
                 }
             }
-            return flag;
+            return canAdd;
         }
 
         /// <summary>
