@@ -505,8 +505,8 @@ namespace RalroRel.Utilities
                 try
                 {
                     client.Proxy = WebRequest.DefaultWebProxy;
-                    byte[] array = client.DownloadData(imageURL);
-                    base64 = Convert.ToBase64String(array);
+                    byte[] imageBytes = client.DownloadData(imageURL);
+                    base64 = Convert.ToBase64String(imageBytes);
                 }
                 catch (Exception)
                 {

@@ -69,14 +69,14 @@ namespace RalroRel.ViewComponents
 				PropertyDescriptorCollection properties = TypeDescriptor.GetProperties(layoutProperties);
 				if (properties.Count > 0)
 				{
-					var dictionary = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+					var layoutPropertyValues = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
 
 					foreach (PropertyDescriptor propertyDescriptor in properties)
 					{
-						object obj = propertyDescriptor.GetValue(layoutProperties);
-						dictionary.Add(propertyDescriptor.Name, obj);
+						object propertyValue = propertyDescriptor.GetValue(layoutProperties);
+						layoutPropertyValues.Add(propertyDescriptor.Name, propertyValue);
 					}
-					ViewData.Add("LayoutProperties", dictionary);
+					ViewData.Add("LayoutProperties", layoutPropertyValues);
 				}
 			}
 

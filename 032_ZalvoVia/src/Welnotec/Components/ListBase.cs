@@ -545,8 +545,8 @@ namespace Welnotec.Components
             List<Tuple<string, string, object>> tuples = new List<Tuple<string, string, object>>();
             foreach (object sourceItem in source ?? new object[0])
             {
-                string text = string.IsNullOrWhiteSpace(DisplayField) ? $"{sourceItem}" : $"{DataUtilities.GetValue(sourceItem, DisplayField, false, true)}";
-                tuples.Add(new Tuple<string, string, object>(Guid.NewGuid().ToString(), text, sourceItem));
+                string displayText = string.IsNullOrWhiteSpace(DisplayField) ? $"{sourceItem}" : $"{DataUtilities.GetValue(sourceItem, DisplayField, false, true)}";
+                tuples.Add(new Tuple<string, string, object>(Guid.NewGuid().ToString(), displayText, sourceItem));
             }
             return tuples.ToArray();
         }
@@ -633,13 +633,13 @@ namespace Welnotec.Components
                 }
                 if (!string.IsNullOrEmpty(SelectedItemDataName) && value.ContainsKey(SelectedItemDataName))
                 {
-                    object val = value[SelectedItemDataName];
-                    if (val == null)
+                    object selectedValue = value[SelectedItemDataName];
+                    if (selectedValue == null)
                         SetSelected(new object[0]);
-                    else if (IsSingleSelect || !(val is IEnumerable) || val is string)
-                        SetSelected(new object[] { val });
+                    else if (IsSingleSelect || !(selectedValue is IEnumerable) || selectedValue is string)
+                        SetSelected(new object[] { selectedValue });
                     else
-                        SetSelected(val as IEnumerable);
+                        SetSelected(selectedValue as IEnumerable);
                 }
             }
         }
@@ -686,12 +686,12 @@ namespace Welnotec.Components
         /// </summary>
         public override string[] GetDataNames()
         {
-            var lst = new List<string>(base.GetDataNames())
+            var dataNames = new List<string>(base.GetDataNames())
             {
                 SelectedItemDataName
             };
             
-            return lst.ToArray();
+            return dataNames.ToArray();
         }
 
         [PropertyHidden]

@@ -1006,14 +1006,14 @@ namespace NorbeTix.UI.Forms
             // enables it, and a missing key changes nothing.
             if (this.CanBeInitiallyVisible && this.InitiallyVisibleSource == SilverFormComponentInitialSource.FromData && !String.IsNullOrWhiteSpace(this.InitiallyVisibleData) && data.ContainsKey(this.InitiallyVisibleData))
             {
-                object obj = data[this.InitiallyVisibleData];
-                this.IsComponentVisible = !(obj is bool && (bool)obj == false);
+                object visibleValue = data[this.InitiallyVisibleData];
+                this.IsComponentVisible = !(visibleValue is bool && (bool)visibleValue == false);
             }
 
             if (this.CanBeInitiallyEnabled && this.InitiallyEnabledSource == SilverFormComponentInitialSource.FromData && !String.IsNullOrWhiteSpace(this.InitiallyEnabledData) && data.ContainsKey(this.InitiallyEnabledData))
             {
-                object obj = data[this.InitiallyEnabledData];
-                this.IsEnabled = !(obj is bool && (bool)obj == false);
+                object enabledValue = data[this.InitiallyEnabledData];
+                this.IsEnabled = !(enabledValue is bool && (bool)enabledValue == false);
             }
         }
 

@@ -34,9 +34,9 @@ namespace RalroRel.Areas.Profile.Models
         /// </summary>
         public string GetCpuValuesAsJson(DateTimeOffset startDateTime, DateTimeOffset endDateTime)
         {
-            StringBuilder str = new StringBuilder();
+            StringBuilder json = new StringBuilder();
             bool first = true;
-            str.Append("[");
+            json.Append("[");
             foreach (var item in ProfileSession.Processor ?? new List<ProcessorUsage>())
             {
                 DateTime date = item.When;
@@ -45,24 +45,24 @@ namespace RalroRel.Areas.Profile.Models
                     double cpuValue = item.Value;
                     if (!first)
                     {
-                        str.Append(",");
+                        json.Append(",");
                     }
                     else
                     {
                         first = false;
                     }
-                    str.Append("[");
-                    str.Append("'");
+                    json.Append("[");
+                    json.Append("'");
                     // Written with the server's default DateTime formatting, so the text depends
                     // on the current culture.
-                    str.Append(item.When);
-                    str.Append("',");
-                    str.Append(cpuValue.ToString(System.Globalization.CultureInfo.InvariantCulture));
-                    str.Append("]");
+                    json.Append(item.When);
+                    json.Append("',");
+                    json.Append(cpuValue.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                    json.Append("]");
                 }
             }  
-            str.Append("]");
-            return str.ToString();
+            json.Append("]");
+            return json.ToString();
         }
 
         /// <summary>
@@ -74,9 +74,9 @@ namespace RalroRel.Areas.Profile.Models
             //Get the full list of entries with no parent, then get and add all of the children of those entries to the list of entries to be compiled, and then use that list as the data.
             ProfileResult[] allProfileEntriesByReference = ProfileSession.Results;
 
-            StringBuilder str = new StringBuilder();
+            StringBuilder json = new StringBuilder();
             bool first = true;
-            str.Append("[");
+            json.Append("[");
             foreach (var entry in ProfileSession.Results)
             {
                 if (string.IsNullOrEmpty(entry.ParentId))
@@ -85,25 +85,25 @@ namespace RalroRel.Areas.Profile.Models
                     double childTime = 0;
                     int callCount = 0;
                     bool hasChild = false;
-                    bool flag = false;
+                    bool hasTimeInRange = false;
                     foreach (var item in entry.Times)
                     {
                         DateTime date = item.When;
                         if (startDateTime <= date && date <= endDateTime)
                         {
                             time += item.Milliseconds;
-                            flag = true;
+                            hasTimeInRange = true;
                         }
                     }
 
-                    if (flag)
+                    if (hasTimeInRange)
                     {
                         string id = entry.Id;
                         string name = entry.ProfileName?.Replace("\\", "\\\\").Replace("\"", "\\\"");
                         ProfilerType type = entry.Type;
                         if (!first)
                         {
-                            str.Append(",");
+                            json.Append(",");
                         }
                         else
                         {
@@ -111,34 +111,34 @@ namespace RalroRel.Areas.Profile.Models
                         }
                         CalculateChildTimes(id, allProfileEntriesByReference, entry, ref childTime, ref hasChild, ref callCount, startDateTime, endDateTime);
 
-                        str.Append("[");
-                        str.Append("'");
-                        str.Append(id);
-                        str.Append("',\"");
+                        json.Append("[");
+                        json.Append("'");
+                        json.Append(id);
+                        json.Append("',\"");
                         // The name is placed inside double quotes, with its quotes and backslashes
                         // escaped.
-                        str.Append(name);
-                        str.Append("\",'");
-                        str.Append(type);
-                        str.Append("',");
-                        str.Append("'");
+                        json.Append(name);
+                        json.Append("\",'");
+                        json.Append(type);
+                        json.Append("',");
+                        json.Append("'");
                         // Forces a dot as the decimal separator so cultures that use a comma still
                         // give parseable numbers, e.g. "12,500" becomes "12.500".
-                        str.Append($"{childTime:0.000}".Replace(",", "."));
-                        str.Append("','");
+                        json.Append($"{childTime:0.000}".Replace(",", "."));
+                        json.Append("','");
                         // Sends only whether children exist (1 or 0), not how many.
                         int numchild = hasChild ? 1 : 0;
-                        str.Append(numchild);
-                        str.Append("','");
-                        str.Append(callCount);
-                        str.Append("','");
-                        str.Append($"{time:0.000}".Replace(",", "."));
-                        str.Append("']");
+                        json.Append(numchild);
+                        json.Append("','");
+                        json.Append(callCount);
+                        json.Append("','");
+                        json.Append($"{time:0.000}".Replace(",", "."));
+                        json.Append("']");
                     }
                 }
             }
-            str.Append("]");
-            return str.ToString();
+            json.Append("]");
+            return json.ToString();
         }
 
         /// <summary>
@@ -148,27 +148,27 @@ namespace RalroRel.Areas.Profile.Models
         public string GetChildResults(string parentId, DateTimeOffset startDateTime, DateTimeOffset endDateTime)
         {
             var entries = ProfileSession.Results.Where(p => p.ParentId == parentId);
-            StringBuilder str = new StringBuilder();
+            StringBuilder json = new StringBuilder();
             bool first = true;
-            str.Append("[");
+            json.Append("[");
             foreach (var entry in entries)
             {
                 double time = 0;
                 double childTime = 0;
                 int callCount = 0;
                 bool hasChild = false;
-                bool flag = false;
+                bool hasTimeInRange = false;
                 foreach (var item in entry.Times)
                 {
                     DateTime date = item.When;
                     if (startDateTime <= date && date <= endDateTime)
                     {
                         time += item.Milliseconds;
-                        flag = true;
+                        hasTimeInRange = true;
                     }
                 }
 
-                if (flag)
+                if (hasTimeInRange)
                 {
                     string id = entry.Id;
                     var name = System.Net.WebUtility.UrlDecode( entry.ProfileName)?.Replace("\\", "\\\\").Replace("\"", "\\\"");
@@ -178,33 +178,33 @@ namespace RalroRel.Areas.Profile.Models
 
                     if (!first)
                     {
-                        str.Append(",");
+                        json.Append(",");
                     }
                     else
                     {
                         first = false;
                     }
 
-                    str.Append("['");
-                    str.Append(id);
-                    str.Append("',\"");
-                    str.Append(name);
-                    str.Append("\",'");
-                    str.Append(type);
-                    str.Append("','");
-                    str.Append($"{childTime:0.000}".Replace(",", "."));
-                    str.Append("','");
+                    json.Append("['");
+                    json.Append(id);
+                    json.Append("',\"");
+                    json.Append(name);
+                    json.Append("\",'");
+                    json.Append(type);
+                    json.Append("','");
+                    json.Append($"{childTime:0.000}".Replace(",", "."));
+                    json.Append("','");
                     int numchild = hasChild ? 1 : 0;
-                    str.Append(numchild);
-                    str.Append("','");
-                    str.Append(callCount);
-                    str.Append("','");
-                    str.Append($"{time:0.000}".Replace(",", "."));
-                    str.Append("']");
+                    json.Append(numchild);
+                    json.Append("','");
+                    json.Append(callCount);
+                    json.Append("','");
+                    json.Append($"{time:0.000}".Replace(",", "."));
+                    json.Append("']");
                 }
             }
-            str.Append("]");
-            return str.ToString();
+            json.Append("]");
+            return json.ToString();
         }
 
 
@@ -240,13 +240,13 @@ namespace RalroRel.Areas.Profile.Models
         /// </summary>
         private void CalculateChildTimes(string id, ProfileResult[] context, ProfileResult currelement, ref double expectedTime, ref bool hasChild, ref int processcount, DateTimeOffset start, DateTimeOffset end)
         {
-            bool flag = false;
+            bool hasDirectChild = false;
 
             // Children with an empty Id are skipped; a null context is treated as having no
             // children.
             foreach (var element in (context ?? new ProfileResult[0]).Where(p => !(string.IsNullOrEmpty(p.Id)) && p.ParentId == id).ToList())
             {
-                flag = true;
+                hasDirectChild = true;
                 if (!hasChild)
                 {
                     hasChild = true;
@@ -255,7 +255,7 @@ namespace RalroRel.Areas.Profile.Models
             }
 
             //if there are no child times -> show the value (if it were called in this session)
-            if (!flag)
+            if (!hasDirectChild)
             {
                 // Counts every leaf, even one with no timings inside the range.
                 processcount++;

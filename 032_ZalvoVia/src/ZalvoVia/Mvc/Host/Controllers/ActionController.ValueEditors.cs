@@ -75,12 +75,12 @@ namespace ZalvoVia.Mvc.Host.Controllers
         {
             path = HttpUtility.HtmlDecode(path);
             string[] value = stringArrayText == null ? null : stringArrayText.Split('\n');
-            string[] path1 = path.Split(',');
+            string[] pathParts = path.Split(',');
             if (string.IsNullOrWhiteSpace(stringArrayText))
                 value = null;
             if (editingContextId.IndexOf("DynamicContextID_", StringComparison.InvariantCulture) == 0)
             {
-                DynamicObjectContextProvider.SetValue(editingContextId, path1, value);
+                DynamicObjectContextProvider.SetValue(editingContextId, pathParts, value);
             }
             else
             {
@@ -92,7 +92,7 @@ namespace ZalvoVia.Mvc.Host.Controllers
         public ActionResult SetNumericArrayValue(string editingContextId, string path, string numericArrayText, NumericArrayEditorType NumericArrayType)
         {
             string[] value = numericArrayText.Split('\n');
-            string[] path1 = path.Split(',');
+            string[] pathParts = path.Split(',');
 
             Array parsedValues = null;
             try
@@ -101,13 +101,13 @@ namespace ZalvoVia.Mvc.Host.Controllers
             }
             catch (OverflowException)
             {
-                ValidationIssue[] validationResult = new[] {new ValidationIssue(null, "Some value(s) exceeds maximum limit.","",BreakLevel.Fatal,String.Join("\\",path1))};
+                ValidationIssue[] validationResult = new[] {new ValidationIssue(null, "Some value(s) exceeds maximum limit.","",BreakLevel.Fatal,String.Join("\\",pathParts))};
                 return new DecisionsJsonResult { Data = validationResult, JsonRequestBehavior = JsonRequestBehavior.AllowGet };
             }
 
             if (editingContextId.IndexOf("DynamicContextID_", StringComparison.InvariantCulture) == 0)
             {
-                DynamicObjectContextProvider.SetValue(editingContextId, path1, parsedValues);
+                DynamicObjectContextProvider.SetValue(editingContextId, pathParts, parsedValues);
             }
             else
             {
@@ -121,40 +121,40 @@ namespace ZalvoVia.Mvc.Host.Controllers
             if (ArrayUtilities.IsEmpty(txt))
                 return null;
 
-            ArrayList temp = new ArrayList();
+            ArrayList convertedValues = new ArrayList();
 
             foreach (string s in txt)
             {
-                double num = 0;
+                double number = 0;
 
-                double.TryParse(s, out num);
+                double.TryParse(s, out number);
 
                 switch (type)
                 {
                     case NumericArrayEditorType.Byte:
-                        temp.Add(Convert.ToByte(num));
+                        convertedValues.Add(Convert.ToByte(number));
                         break;
                     case NumericArrayEditorType.Int16:
-                        temp.Add(Convert.ToInt16(Math.Floor(num)));
+                        convertedValues.Add(Convert.ToInt16(Math.Floor(number)));
                         break;
                     case NumericArrayEditorType.Int32:
-                        temp.Add(Convert.ToInt32(Math.Floor(num)));
+                        convertedValues.Add(Convert.ToInt32(Math.Floor(number)));
                         break;
                     case NumericArrayEditorType.Int64:
-                        temp.Add(Convert.ToInt64(Math.Floor(num)));
+                        convertedValues.Add(Convert.ToInt64(Math.Floor(number)));
                         break;
                     case NumericArrayEditorType.Double:
-                        temp.Add(num);
+                        convertedValues.Add(number);
                         break;
                     case NumericArrayEditorType.Decimal:
-                        temp.Add(Convert.ToDecimal(num));
+                        convertedValues.Add(Convert.ToDecimal(number));
                         break;
                 }
             }
-            if (temp.Count > 0)
+            if (convertedValues.Count > 0)
             {
-                Array result = Array.CreateInstance(temp[0].GetType(), temp.Count);
-                Array.Copy(temp.ToArray(), result, temp.Count);
+                Array result = Array.CreateInstance(convertedValues[0].GetType(), convertedValues.Count);
+                Array.Copy(convertedValues.ToArray(), result, convertedValues.Count);
                 return result;
             }
             return null;
@@ -164,27 +164,27 @@ namespace ZalvoVia.Mvc.Host.Controllers
         {
             if (string.IsNullOrEmpty(charArrayText)) return null;
 
-            char[] temp = charArrayText.ToCharArray();
-            string[] path1 = path.Split(',');
+            char[] characters = charArrayText.ToCharArray();
+            string[] pathParts = path.Split(',');
             if (editingContextId.IndexOf("DynamicContextID_", StringComparison.InvariantCulture) == 0)
             {
-                DynamicObjectContextProvider.SetValue(editingContextId, path1, temp);
+                DynamicObjectContextProvider.SetValue(editingContextId, pathParts, characters);
             }
             else
             {
-                SetValue(editingContextId, path, temp);
+                SetValue(editingContextId, path, characters);
             }
 
             return new EmptyResult();
         }
         public ActionResult AddGroupNameToList(string editingContextId, string path, string[] groupListBoxText)
         {
-            List<string> list = new List<string>();
+            List<string> groupNames = new List<string>();
             foreach (string newValue in groupListBoxText)
             {
-                list.Add(newValue);
+                groupNames.Add(newValue);
             }
-            SetValue(editingContextId, path, list.ToArray());
+            SetValue(editingContextId, path, groupNames.ToArray());
             return new EmptyResult();
         }
 
@@ -192,29 +192,29 @@ namespace ZalvoVia.Mvc.Host.Controllers
         {
             try
             {
-                ShortcutInfo si = new ShortcutInfo();
-                si.KeyName = shortcutEditorText;
+                ShortcutInfo shortcut = new ShortcutInfo();
+                shortcut.KeyName = shortcutEditorText;
                 if (shortcutEditorText.Contains("Shift +"))
                 {
-                    si.Shift = true;
-                    si.KeyName = si.KeyName.Replace("Shift +", "");
+                    shortcut.Shift = true;
+                    shortcut.KeyName = shortcut.KeyName.Replace("Shift +", "");
                 }
                 if (shortcutEditorText.Contains("Control +"))
                 {
-                    si.Control = true;
-                    si.KeyName = si.KeyName.Replace("Control +", "");
+                    shortcut.Control = true;
+                    shortcut.KeyName = shortcut.KeyName.Replace("Control +", "");
                 }
                 if (shortcutEditorText.Contains("Alt +"))
                 {
-                    si.Alt = true;
-                    si.KeyName = si.KeyName.Replace("Alt +", "");
+                    shortcut.Alt = true;
+                    shortcut.KeyName = shortcut.KeyName.Replace("Alt +", "");
                 }
-                si.KeyName = si.KeyName.Trim();
-                string[] path1 = path.Split(',');
+                shortcut.KeyName = shortcut.KeyName.Trim();
+                string[] pathParts = path.Split(',');
                 DataPair contextPair = new DataPair();
                 contextPair.Name = "value";
-                contextPair.OutputValue = si;
-                ServiceHolder.ContextProviderService.SetValue(ContextHolder.GetCurrentUserContext(), editingContextId, path1, contextPair);
+                contextPair.OutputValue = shortcut;
+                ServiceHolder.ContextProviderService.SetValue(ContextHolder.GetCurrentUserContext(), editingContextId, pathParts, contextPair);
             }
             catch (Exception ex)
             {
@@ -225,24 +225,24 @@ namespace ZalvoVia.Mvc.Host.Controllers
         {
             try
             {
-                string[] path1 = path.Split(',');
-                List<string> list = new List<string>();
+                string[] pathParts = path.Split(',');
+                List<string> groupNames = new List<string>();
                 if (listBoxText != null)
                 {
-                    foreach (string d in listBoxText)
+                    foreach (string groupName in listBoxText)
                     {
-                        list.Add(d);
+                        groupNames.Add(groupName);
                     }
                 }
                 else
                 {
-                    list.Clear();
+                    groupNames.Clear();
                 }
 
                 DataPair contextPair = new DataPair();
                 contextPair.Name = "value";
-                contextPair.OutputValue = list.ToArray();
-                ServiceHolder.ContextProviderService.SetValue(ContextHolder.GetCurrentUserContext(), editingContextId, path1, contextPair);
+                contextPair.OutputValue = groupNames.ToArray();
+                ServiceHolder.ContextProviderService.SetValue(ContextHolder.GetCurrentUserContext(), editingContextId, pathParts, contextPair);
             }
             catch (Exception ex)
             {
@@ -256,17 +256,17 @@ namespace ZalvoVia.Mvc.Host.Controllers
             string[] split = timeSpanValue.Split(':');
             int hours = Convert.ToInt32(split[0]);
             TimeSpan value = new TimeSpan(hours, Convert.ToInt32(split[1]), Convert.ToInt32(split[2]), Convert.ToInt32(split[3]));
-            string[] path1 = path.Split(',');
+            string[] pathParts = path.Split(',');
             if (editingContextId.IndexOf("DynamicContextID_", StringComparison.InvariantCulture) == 0)
             {
-                DynamicObjectContextProvider.SetValue(editingContextId, path1, value);
+                DynamicObjectContextProvider.SetValue(editingContextId, pathParts, value);
             }
             else
             {
                 DataPair contextPair = new DataPair();
                 contextPair.Name = "value";
                 contextPair.OutputValue = value;
-                ServiceHolder.ContextProviderService.SetValue(ContextHolder.GetCurrentUserContext(), editingContextId, path1, contextPair);
+                ServiceHolder.ContextProviderService.SetValue(ContextHolder.GetCurrentUserContext(), editingContextId, pathParts, contextPair);
             }
 
             return Json("");
@@ -606,23 +606,23 @@ namespace ZalvoVia.Mvc.Host.Controllers
         public void SubmitDateTimeValue(string editingContextId, string path, string dateTime)
         {
             DataPair contextPair = new DataPair();
-            string[] path1 = path.Split(',');
+            string[] pathParts = path.Split(',');
             var dateFormat = GetDateTimeFormat();
 
             contextPair.Name = "value";
             contextPair.OutputValue = null;
-            DateTime dt;
-            bool success = DateTime.TryParseExact(dateTime, dateFormat, CultureInfo.InvariantCulture, DateTimeStyles.AssumeLocal, out dt);
+            DateTime parsedDateTime;
+            bool success = DateTime.TryParseExact(dateTime, dateFormat, CultureInfo.InvariantCulture, DateTimeStyles.AssumeLocal, out parsedDateTime);
             if (success)
-                contextPair.OutputValue = dt;
+                contextPair.OutputValue = parsedDateTime;
 
             if (editingContextId.IndexOf("DynamicContextID_", StringComparison.InvariantCulture) == 0)
             {
-                DynamicObjectContextProvider.SetValue(editingContextId, path1, contextPair.OutputValue);
+                DynamicObjectContextProvider.SetValue(editingContextId, pathParts, contextPair.OutputValue);
             }
             else
             {
-                ServiceHolder.ContextProviderService.SetValue(ContextHolder.GetCurrentUserContext(), editingContextId, path1, contextPair);
+                ServiceHolder.ContextProviderService.SetValue(ContextHolder.GetCurrentUserContext(), editingContextId, pathParts, contextPair);
             }
         }
 

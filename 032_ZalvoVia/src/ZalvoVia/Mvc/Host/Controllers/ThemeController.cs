@@ -189,10 +189,10 @@ namespace ZalvoVia.MVC.Host.Controllers
             string logopath = ThemeUtils.GetThemeResourceUrl(BaseDirectoryConstant.ContentRootDirectory, "LogoImage");
             // The resource URL is absolute; only its path is mapped back to a physical file under
             // the application root.
-            string str = Path.Combine(BaseDirectoryConstant.ContentRootDirectory, new Uri(logopath).AbsolutePath.Substring(Request.PathBase.Value.Length).TrimStart('/'));
+            string logoFilePath = Path.Combine(BaseDirectoryConstant.ContentRootDirectory, new Uri(logopath).AbsolutePath.Substring(Request.PathBase.Value.Length).TrimStart('/'));
             // When no file exists the response is empty rather than not-found.
-            if (System.IO.File.Exists(str))
-                return PhysicalFile(str, PngMimeType);
+            if (System.IO.File.Exists(logoFilePath))
+                return PhysicalFile(logoFilePath, PngMimeType);
 
             // Logo no longer resides in db. 
             return new EmptyResult();

@@ -60,21 +60,21 @@ namespace ZalvoVia.Mvc.Host.Helpers
             if (urlType == PlatformActionType.RunFlow)
             {
                 //Run flow
-                IDictionary<string, string> dict = BuildParameters(platformURL);
+                IDictionary<string, string> urlParameters = BuildParameters(platformURL);
             
-                string flowID = (dict.ContainsKey("id")) ? dict["id"] : null;
-                string showUIStr = (dict.ContainsKey("showUI")) ? dict["showUI"] : null;
-                string inlineText = (dict.ContainsKey("text")) ? dict["text"] : string.Empty;
+                string flowID = (urlParameters.ContainsKey("id")) ? urlParameters["id"] : null;
+                string showUIStr = (urlParameters.ContainsKey("showUI")) ? urlParameters["showUI"] : null;
+                string inlineText = (urlParameters.ContainsKey("text")) ? urlParameters["text"] : string.Empty;
 
                 string mapName = flowID; 
 
                 bool showUI = false;
                 if (!string.IsNullOrEmpty(showUIStr))
                 {
-                    bool result;
-                    if(bool.TryParse(showUIStr, out result))
+                    bool parsedShowUI;
+                    if(bool.TryParse(showUIStr, out parsedShowUI))
                     {
-                        showUI = result;
+                        showUI = parsedShowUI;
                     }
                 }
                 else
@@ -100,7 +100,7 @@ namespace ZalvoVia.Mvc.Host.Helpers
             }
             else if (urlType == PlatformActionType.OpenUrl)
             {
-                IDictionary<string, string> dict = new Dictionary<string, string>();
+                IDictionary<string, string> urlParameters = new Dictionary<string, string>();
 
                 string query = null;
                 UriBuilder uribuilder = new UriBuilder(platformURL);
@@ -138,7 +138,7 @@ namespace ZalvoVia.Mvc.Host.Helpers
                         {
                             targetStub = query.Substring(targetIndex);
                         }
-                        dict.Add("target", targetStub.Substring(targetAndValue.Length));
+                        urlParameters.Add("target", targetStub.Substring(targetAndValue.Length));
                     }
 
                     if (textIndex > -1)
@@ -155,23 +155,23 @@ namespace ZalvoVia.Mvc.Host.Helpers
                         {
                             textStub = query.Substring(textIndex);
                         }
-                        dict.Add("text", textStub.Substring(textAndValue.Length));
+                        urlParameters.Add("text", textStub.Substring(textAndValue.Length));
                     }
                 }
 
-                string target = (dict.ContainsKey("target")) ? dict["target"] : null;
-                string inlineText = (dict.ContainsKey("text")) ? dict["text"] : string.Empty;
+                string target = (urlParameters.ContainsKey("target")) ? urlParameters["target"] : null;
+                string inlineText = (urlParameters.ContainsKey("text")) ? urlParameters["text"] : string.Empty;
 
-                // Only "target" and "text" are ever added to dict above, so this lookup never
+                // Only "target" and "text" are ever added to urlParameters above, so this lookup never
                 // finds a value and showPopup stays false.
-                string showPopupStr = (dict.ContainsKey("showPopup")) ? dict["showPopup"] : null;
+                string showPopupStr = (urlParameters.ContainsKey("showPopup")) ? urlParameters["showPopup"] : null;
                 bool showPopup = false;
                 if (!string.IsNullOrEmpty(showPopupStr))
                 {
-                    bool result;
-                    if (bool.TryParse(showPopupStr, out result))
+                    bool parsedShowPopup;
+                    if (bool.TryParse(showPopupStr, out parsedShowPopup))
                     {
-                        showPopup = result;
+                        showPopup = parsedShowPopup;
                     }
                 }
 

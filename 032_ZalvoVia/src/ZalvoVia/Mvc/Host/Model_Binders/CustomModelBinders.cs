@@ -23,12 +23,12 @@ namespace ZalvoVia.Mvc.Host.Model_Binders
         public object BindModel(ModelBindingContext bindingContext)
         {
             string key = bindingContext.ModelName;
-            ValueProviderResult val = bindingContext.ValueProvider.GetValue(key);
+            ValueProviderResult valueResult = bindingContext.ValueProvider.GetValue(key);
 
-            if (val == ValueProviderResult.None || String.IsNullOrEmpty(val.ToString()))
+            if (valueResult == ValueProviderResult.None || String.IsNullOrEmpty(valueResult.ToString()))
                 return null;
 
-            return val.ToString().Split(',');
+            return valueResult.ToString().Split(',');
         }
     }
 
@@ -57,23 +57,23 @@ namespace ZalvoVia.Mvc.Host.Model_Binders
 
         public object BindModel(ModelBindingContext bindingContext) {
             string key = bindingContext.ModelName;
-            ValueProviderResult val = bindingContext.ValueProvider.GetValue(key);
+            ValueProviderResult valueResult = bindingContext.ValueProvider.GetValue(key);
 
-            if (val == ValueProviderResult.None || String.IsNullOrEmpty(val.ToString()))
+            if (valueResult == ValueProviderResult.None || String.IsNullOrEmpty(valueResult.ToString()))
                 return null;
 
             // Any value that parses as a date binds as a DateTime. Everything else falls through
             // and stays a string, so the bound type depends on the input.
             try
             {
-                DateTime dateValue = DateTime.Parse(val.ToString());
+                DateTime dateValue = DateTime.Parse(valueResult.ToString());
                 return dateValue;
             }
             catch(Exception)
             {
                 
             }
-            return val.ToString();
+            return valueResult.ToString();
         }
     }
 
@@ -93,18 +93,18 @@ namespace ZalvoVia.Mvc.Host.Model_Binders
         public object BindModel(ModelBindingContext bindingContext)
         {
             string Valuekey = string.Format("{0}.OutputValue", bindingContext.ModelName);
-            ValueProviderResult val = bindingContext.ValueProvider.GetValue(Valuekey);
+            ValueProviderResult valueResult = bindingContext.ValueProvider.GetValue(Valuekey);
 
             string Namekey = string.Format("{0}.Name", bindingContext.ModelName);
             ValueProviderResult valName = bindingContext.ValueProvider.GetValue(Namekey);
 
             // Both Name and OutputValue must be posted under the model prefix. If either is
             // missing, no pair is bound.
-            if (val == ValueProviderResult.None || valName == ValueProviderResult.None)
+            if (valueResult == ValueProviderResult.None || valName == ValueProviderResult.None)
                 return null;
 
             // RawValue is used so a non-string posted value passes through ParseDate unchanged.
-            object parsed = ParseDate(val.FirstValue);
+            object parsed = ParseDate(valueResult.FirstValue);
             DataPair retVal = new DataPair
             {
                 Name = valName.ToString(),
@@ -115,14 +115,14 @@ namespace ZalvoVia.Mvc.Host.Model_Binders
 
         public object ParseDate(object value)
         {
-            string str = value as string;
-            if (!String.IsNullOrEmpty(str))
+            string stringValue = value as string;
+            if (!String.IsNullOrEmpty(stringValue))
             {
-                bool ISODateMatch = Regex.IsMatch(str, ISODateRegex);
+                bool ISODateMatch = Regex.IsMatch(stringValue, ISODateRegex);
                 if (ISODateMatch){ 
                     // Matching the pattern is not enough. The string becomes a DateTime only if
                     // DateTime.TryParse also accepts it, and otherwise it is returned as is.
-                    return ProcessDateStrings(str);
+                    return ProcessDateStrings(stringValue);
                 }
             }
             return value;

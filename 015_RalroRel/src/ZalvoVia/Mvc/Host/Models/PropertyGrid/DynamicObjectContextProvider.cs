@@ -73,8 +73,8 @@ namespace ZalvoVia.Mvc.Host.Models.PropertyGrid
 
         public static void SetDynamicContextValue(string dynamicEditingContextID, string path, string value)
         {
-            object obj = GetRegisteredObject(dynamicEditingContextID);
-            if (obj != null)
+            object registeredObject = GetRegisteredObject(dynamicEditingContextID);
+            if (registeredObject != null)
             {
                 // A blank value is skipped, so this call can never clear a property. The path must
                 // hold a comma, and the text after the first comma names the property, e.g.
@@ -82,11 +82,11 @@ namespace ZalvoVia.Mvc.Host.Models.PropertyGrid
                 if (!String.IsNullOrWhiteSpace(path) && !String.IsNullOrWhiteSpace(value))
                 {
                     System.Reflection.PropertyInfo propInfo =
-                        obj.GetType().GetProperty(path.Split(',')[1]);
+                        registeredObject.GetType().GetProperty(path.Split(',')[1]);
                     // Convert.ChangeType throws for target types that are not IConvertible, and
                     // for text that does not parse as that type.
                     var convertedValue = Convert.ChangeType(value, propInfo.PropertyType);
-                    propInfo.SetValue(obj, convertedValue, null);
+                    propInfo.SetValue(registeredObject, convertedValue, null);
                 }
             }
         }

@@ -417,7 +417,7 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
                     {
                         for (int index = layoutInfo.Column + 1; index <= maxColumn; index++)
                         {
-                            var item = result.FirstOrDefault(item1 => item1.Row == layoutInfo.Row && item1.Column == index);
+                            var item = result.FirstOrDefault(candidate => candidate.Row == layoutInfo.Row && candidate.Column == index);
                             if (item != null)
                             {
                                 item.Column--;
@@ -430,7 +430,7 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
                         // up by one.
                         for (int index = layoutInfo.Row + 1; index <= maxRow; index++)
                         {
-                            var item = result.FirstOrDefault(item1 => item1.Row == index && item1.Column == layoutInfo.Column);
+                            var item = result.FirstOrDefault(candidate => candidate.Row == index && candidate.Column == layoutInfo.Column);
                             if (item != null)
                             {
                                 item.Row--;
@@ -526,7 +526,7 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
                     // Takes the first later cell in the row, in list order, that has templates.
                     // The span stops just before that cell's column. If there is none, the span
                     // reaches the last template column.
-                    var item = result.FirstOrDefault(item1 => item1.Row == layoutInfo.Row && item1.Column > layoutInfo.Column && item1.CellDataTemplateList.Count > 0);
+                    var item = result.FirstOrDefault(candidate => candidate.Row == layoutInfo.Row && candidate.Column > layoutInfo.Column && candidate.CellDataTemplateList.Count > 0);
                     if (item == null)
                     {
                         layoutInfo.ColumnSpan = maxColumn - layoutInfo.Column + 1;
@@ -562,7 +562,7 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
                 {
                     // Row counterpart of the column Expand rule. It uses the first later cell in
                     // the column, in list order, that has templates.
-                    var item = result.FirstOrDefault(item1 => item1.Column == layoutInfo.Column && item1.Row > layoutInfo.Row && item1.CellDataTemplateList.Count > 0);
+                    var item = result.FirstOrDefault(candidate => candidate.Column == layoutInfo.Column && candidate.Row > layoutInfo.Row && candidate.CellDataTemplateList.Count > 0);
                     if (item == null)
                     {
                         layoutInfo.RowSpan = maxRow - layoutInfo.Row + 1;

@@ -52,24 +52,24 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Controllers
         public ActionResult RunFlowOnPage(string flowid, string instanceId, string folderId = null, string pageName = null, string pageContextId = null,
             bool updateOnReportRowSelection = false)
         {
-            Dictionary<string, object> dictionary = new Dictionary<string, object>();
+            Dictionary<string, object> parameters = new Dictionary<string, object>();
             // Parameters are collected only when a folder id is given. Without one, the flow is
             // started with an empty parameter array, so flowId, pageName and pageContextId are all
             // ignored.
             if (!string.IsNullOrEmpty(folderId))
             {
-                dictionary.Add("flowId", flowid);
+                parameters.Add("flowId", flowid);
                 if (!string.IsNullOrEmpty(folderId))
-                    dictionary.Add(FormController.Parameter_FolderId, folderId);
+                    parameters.Add(FormController.Parameter_FolderId, folderId);
                 if (!string.IsNullOrEmpty(pageName))
-                    dictionary.Add(FormController.Parameter_PageName, pageName);
-                dictionary.Add("InputsFromParameters", !updateOnReportRowSelection);
+                    parameters.Add(FormController.Parameter_PageName, pageName);
+                parameters.Add("InputsFromParameters", !updateOnReportRowSelection);
                 if (!string.IsNullOrEmpty(pageContextId))
                 {
-                    dictionary.Add("PageContextId", pageContextId);
+                    parameters.Add("PageContextId", pageContextId);
                 }
             }
-            return UpdateRunFlowSilverpart(flowid, dictionary.ToDataPairArray(), instanceId);
+            return UpdateRunFlowSilverpart(flowid, parameters.ToDataPairArray(), instanceId);
         }
         public ActionResult UpdateRunFlowSilverpart(string flowId, DataPair[] parameters, string instanceID)
         {
@@ -123,26 +123,26 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Controllers
                             result = flowExecutionService.StartFlow(currentUserContext, flowID);
                         return OnReceiveResult(result, instanceID);
                     }
-                    DataPair[] parameters1 = null;
-                    // When InputsFromParameters is false, parameters1 stays null and the flow is
+                    DataPair[] inputsFromParameters = null;
+                    // When InputsFromParameters is false, inputsFromParameters stays null and the flow is
                     // started with null data. When it is true, the flow starts only if every
                     // declared input was resolved from the parameters. Otherwise control falls
                     // through to the later branches and, finally, to the input dialog.
-                    if (parameters.ContainsKey("InputsFromParameters") && ((!(bool)parameters["InputsFromParameters"] || (parameters1 = GetInputsFromParameters(flowInputs, parameters)).Length == flowInputs.Length)))
+                    if (parameters.ContainsKey("InputsFromParameters") && ((!(bool)parameters["InputsFromParameters"] || (inputsFromParameters = GetInputsFromParameters(flowInputs, parameters)).Length == flowInputs.Length)))
                     {
                         string flowTrackingId;
                         FlowExecutionStateInstruction result;
                         if (parameters.ContainsKey("flowTrackingId"))
                         {
                             flowTrackingId = (string)parameters["flowTrackingId"];
-                            result = flowExecutionService.StartFlowWithDataAndTrackingId(currentUserContext, flowID, parameters1, flowTrackingId);
+                            result = flowExecutionService.StartFlowWithDataAndTrackingId(currentUserContext, flowID, inputsFromParameters, flowTrackingId);
                         }
                         else
-                            result = flowExecutionService.StartFlowWithData(currentUserContext, flowID, parameters1);
+                            result = flowExecutionService.StartFlowWithData(currentUserContext, flowID, inputsFromParameters);
                         return OnReceiveResult(result, instanceID);
                     }
                     DataPair[] flowData;
-                    FlowExecutionStateInstruction result1;
+                    FlowExecutionStateInstruction flowDataResult;
                     if (parameters.ContainsKey("flowData"))
                     {
                         // A "flowData" key holding anything other than a DataPair array is an
@@ -150,21 +150,21 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Controllers
                         flowData = parameters["flowData"] as DataPair[];
                         if (flowData == null)
                             throw new Exception("Flow Data has not been specified");
-                        result1 = flowExecutionService.StartFlowWithData(currentUserContext, flowID, flowData);
-                        return OnReceiveResult(result1, instanceID);
+                        flowDataResult = flowExecutionService.StartFlowWithData(currentUserContext, flowID, flowData);
+                        return OnReceiveResult(flowDataResult, instanceID);
                     }
                     DataPair[] positionalData;
-                    FlowExecutionStateInstruction result2;
+                    FlowExecutionStateInstruction positionalDataResult;
                     // Positional data is used only when its count equals the number of declared
                     // inputs. Otherwise the request falls through to the folder and page checks.
                     if (parameters.ContainsKey("positionalData") && parameters["positionalData"] is DataPair[] && (parameters["positionalData"] as DataPair[]).Length == flowInputs.Length)
                     {
                         positionalData = parameters["positionalData"] as DataPair[];
-                        result2 = flowExecutionService.StartFlowWithPositionalData(currentUserContext, flowID, positionalData);
-                        return OnReceiveResult(result2, instanceID);
+                        positionalDataResult = flowExecutionService.StartFlowWithPositionalData(currentUserContext, flowID, positionalData);
+                        return OnReceiveResult(positionalDataResult, instanceID);
                     }
                     DataPair[] inputsData;
-                    FlowExecutionStateInstruction result3;
+                    FlowExecutionStateInstruction folderIdResult;
                     // Matches the "FolderId" key and requires the flow's only input to be named
                     // "FolderId" and to be a single string.
                     if (parameters.ContainsKey(FormController.Parameter_FolderId) && flowInputs.Length == 1 && (object)flowInputs[0] != null && (flowInputs[0].Name == FormController.Parameter_FolderId && !flowInputs[0].IsList) && (object)flowInputs[0].Type is QuameVex && ((QuameVex)(object)flowInputs[0].Type).ToNativeType() == typeof(string))
@@ -177,8 +177,8 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Controllers
                 OutputValue = parameters[FormController.Parameter_FolderId]
               }
                         };
-                        result3 = flowExecutionService.StartFlowWithData(currentUserContext, flowID, inputsData);
-                        return OnReceiveResult(result3, instanceID);
+                        folderIdResult = flowExecutionService.StartFlowWithData(currentUserContext, flowID, inputsData);
+                        return OnReceiveResult(folderIdResult, instanceID);
                     }
 
                     DataPair[] originalInputs;
@@ -202,45 +202,45 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Controllers
                         return OnReceiveResult(originalFlow, instanceID);
                     }
 
-                    bool flag2 = parameters.ContainsKey(FormController.Parameter_FolderId) && parameters[FormController.Parameter_FolderId] is string && ((IEnumerable<DataDescription>)flowInputs).Any<DataDescription>((Func<DataDescription, bool>)(d => d.Name == FormController.Parameter_FolderId));
-                    bool flag3 = parameters.ContainsKey(FormController.Parameter_PageName) && parameters[FormController.Parameter_PageName] is string && ((IEnumerable<DataDescription>)flowInputs).Any<DataDescription>((Func<DataDescription, bool>)(d => d.Name == FormController.Parameter_PageName));
-                    FlowExecutionStateInstruction result4;
+                    bool hasFolderIdInput = parameters.ContainsKey(FormController.Parameter_FolderId) && parameters[FormController.Parameter_FolderId] is string && ((IEnumerable<DataDescription>)flowInputs).Any<DataDescription>((Func<DataDescription, bool>)(d => d.Name == FormController.Parameter_FolderId));
+                    bool hasPageNameInput = parameters.ContainsKey(FormController.Parameter_PageName) && parameters[FormController.Parameter_PageName] is string && ((IEnumerable<DataDescription>)flowInputs).Any<DataDescription>((Func<DataDescription, bool>)(d => d.Name == FormController.Parameter_PageName));
+                    FlowExecutionStateInstruction folderAndPageResult;
                     // && binds tighter than ||. This holds when exactly one of FolderId and
                     // PageName matches a lone input, or when both match and the flow has exactly
                     // two inputs. Only the keys that matched an input are read from parameters,
                     // and only their pairs are sent.
-                    if (flag2 != flag3 && flowInputs.Length == 1 || ((flag2 ? 1 : 0) & (flag3 ? 1 : 0)) != 0 && flowInputs.Length == 2)
+                    if (hasFolderIdInput != hasPageNameInput && flowInputs.Length == 1 || ((hasFolderIdInput ? 1 : 0) & (hasPageNameInput ? 1 : 0)) != 0 && flowInputs.Length == 2)
                     {
-                        List<DataPair> inputsList1 = new List<DataPair>();
-                        if (flag2)
-                            inputsList1.Add(new DataPair()
+                        List<DataPair> matchedInputs = new List<DataPair>();
+                        if (hasFolderIdInput)
+                            matchedInputs.Add(new DataPair()
                             {
                                 Name = FormController.Parameter_FolderId,
                                 OutputValue = parameters[FormController.Parameter_FolderId]
                             });
-                        if (flag3)
-                            inputsList1.Add(new DataPair()
+                        if (hasPageNameInput)
+                            matchedInputs.Add(new DataPair()
                             {
                                 Name = FormController.Parameter_PageName,
                                 OutputValue = parameters[FormController.Parameter_PageName]
                             });
-                        DataPair[] inputsData1 = inputsList1.ToArray();
-                        result4 = flowExecutionService.StartFlowWithData(currentUserContext, flowID, inputsData1);
-                        return OnReceiveResult(result4, instanceID);
+                        DataPair[] matchedInputsData = matchedInputs.ToArray();
+                        folderAndPageResult = flowExecutionService.StartFlowWithData(currentUserContext, flowID, matchedInputsData);
+                        return OnReceiveResult(folderAndPageResult, instanceID);
                     }
                     // The input-editing context is registered before the flow's existence is
                     // checked. A missing flow therefore throws only after registration.
                     string contextID = flowExecutionService.RegisterContextProviderForInputs(currentUserContext, flowID);
-                    ElementRegistration byId = ServiceHolder.ConfigurationStorageService.GetByID(currentUserContext, flowID);
-                    if (byId == null)
+                    ElementRegistration flowRegistration = ServiceHolder.ConfigurationStorageService.GetByID(currentUserContext, flowID);
+                    if (flowRegistration == null)
                         throw new Exception(string.Format("flowId = '{0}' does not exist", flowID));
                     EditFlowInputModel editFlowInputModel = new EditFlowInputModel();
-                    string str = "Run";
+                    string runButtonText = "Run";
                     editFlowInputModel.AllowSaving = true;
                     editFlowInputModel.FlowId = flowID;
-                    editFlowInputModel.FolderId = ((AbstractFolderEntity)byId).EntityFolderID;
-                    editFlowInputModel.SaveAndRunButtonContent = "Save & " + str;
-                    editFlowInputModel.RunButtonContent = str;
+                    editFlowInputModel.FolderId = ((AbstractFolderEntity)flowRegistration).EntityFolderID;
+                    editFlowInputModel.SaveAndRunButtonContent = "Save & " + runButtonText;
+                    editFlowInputModel.RunButtonContent = runButtonText;
                     editFlowInputModel.EditingContext = contextID;
                     editFlowInputModel.Parameters = parameters;
                     editFlowInputModel.TopFlowInstanceID = instanceID;
@@ -251,13 +251,13 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Controllers
                 }
                 else if (parameters.ContainsKey("formInstruction"))
                 {
-                    FlowExecutionStateInstruction result5 = (FlowExecutionStateInstruction)parameters["formInstruction"];
-                    return OnReceiveResult(result5, instanceID);
+                    FlowExecutionStateInstruction formInstruction = (FlowExecutionStateInstruction)parameters["formInstruction"];
+                    return OnReceiveResult(formInstruction, instanceID);
                 }
                 else if (parameters.ContainsKey("flowInstruction"))
                 {
-                    FlowExecutionStateInstruction result5 = (FlowExecutionStateInstruction)parameters["flowInstruction"];
-                    return OnReceiveResult(result5, instanceID);
+                    FlowExecutionStateInstruction flowInstruction = (FlowExecutionStateInstruction)parameters["flowInstruction"];
+                    return OnReceiveResult(flowInstruction, instanceID);
                 }
                 else if (parameters.ContainsKey("flowTrackingId") && (parameters.ContainsKey("stepTrackingId") || parameters.ContainsKey("restart")))
                 {
@@ -325,16 +325,16 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Controllers
                 Type nativeType = quameVex.ToNativeType();
                 // Values must already be strings. Any other type stored under an input's name
                 // throws InvalidCastException.
-                string s = parameters.ContainsKey(flowInput.Name) ? (string)parameters[flowInput.Name] : null;
-                object obj;
-                if (s == null)
-                    obj = (object)null;
+                string rawValue = parameters.ContainsKey(flowInput.Name) ? (string)parameters[flowInput.Name] : null;
+                object convertedValue;
+                if (rawValue == null)
+                    convertedValue = (object)null;
                 else
-                    obj = Convert.ChangeType((object)s, nativeType, (IFormatProvider)null);
+                    convertedValue = Convert.ChangeType((object)rawValue, nativeType, (IFormatProvider)null);
                 dataPairList.Add(new DataPair()
                 {
                     Name = flowInput.Name,
-                    OutputValue = obj
+                    OutputValue = convertedValue
                 });
             }
             return dataPairList.ToArray();
@@ -407,19 +407,19 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Controllers
                 // settings allow it.
                 if (isRoot && designerSettings.ShowCurrentFolderInPickers)
                 {
-                    TorveNor.ServiceLayer.Services.Folder.Folder byId = folderService.GetByID(ContextHolder.GetCurrentUserContext(), currentFolderId);
-                    if (byId != null)
-                        source.Add((IHtmlNodeModel)new ElementRegistrationFolderNodeModel(byId.FolderID, "Current: " + ((AbstractEntity)byId).EntityName, false, types, folderFrom, filter));
+                    TorveNor.ServiceLayer.Services.Folder.Folder currentFolder = folderService.GetByID(ContextHolder.GetCurrentUserContext(), currentFolderId);
+                    if (currentFolder != null)
+                        source.Add((IHtmlNodeModel)new ElementRegistrationFolderNodeModel(currentFolder.FolderID, "Current: " + ((AbstractEntity)currentFolder).EntityName, false, types, folderFrom, filter));
                 }
             }
             if (isParentLink && designerSettings.ShowParentFolderInPickers)
             {
-              TorveNor.ServiceLayer.Services.Folder.Folder byId = folderService.GetByID(ContextHolder.GetCurrentUserContext(), folderId);
-              if (byId != null)
+              TorveNor.ServiceLayer.Services.Folder.Folder folder = folderService.GetByID(ContextHolder.GetCurrentUserContext(), folderId);
+              if (folder != null)
               {
                 // A folder with an empty parent id sits at the top level, so its parent link
                 // points to the root with an empty folder id.
-                if (!string.IsNullOrWhiteSpace(((AbstractFolderEntity)byId).EntityFolderID))
+                if (!string.IsNullOrWhiteSpace(((AbstractFolderEntity)folder).EntityFolderID))
                 {
                   ParentFolderData[] parentFolders = folderService.GetParentFolders(ContextHolder.GetCurrentUserContext(), folderId);
                   // Only the first parent entry is used, and only if it is visible in the tree.
@@ -452,16 +452,16 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Controllers
 
         public ActionResult ExecuteRunFlowWithFormAction(RunFlowWithFormAction action, string flowId, string instanceID)
         {
-            RunFlowWithFormInstruction intruction = action.Intruction;
+            RunFlowWithFormInstruction instruction = action.Intruction;
             // The assigned form is locked before the next form is fetched. This means the lock is
             // already taken even if fetching fails.
-            if(!string.IsNullOrEmpty(((RunFlowWithFormInstruction)intruction).FormForAssignmentId))
+            if(!string.IsNullOrEmpty(instruction.FormForAssignmentId))
             {
-                ServiceHolder.FormService.LockAssignedForm(ContextHolder.GetCurrentUserContext(), ((RunFlowWithFormInstruction)intruction).FormForAssignmentId);
+                ServiceHolder.FormService.LockAssignedForm(ContextHolder.GetCurrentUserContext(), instruction.FormForAssignmentId);
             }
             try
             {
-                var result = ServiceHolder.FormService.GetNextFormInInstructionForRunFlowWithFormInstruction(ContextHolder.GetCurrentUserContext(), intruction);
+                var result = ServiceHolder.FormService.GetNextFormInInstructionForRunFlowWithFormInstruction(ContextHolder.GetCurrentUserContext(), instruction);
                 return this.DisplayFlowInstruction(result, instanceID, true);
             }
             catch
@@ -469,7 +469,7 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Controllers
                 // When the instruction defines a message for a stale form or flow, a failure
                 // returns an empty result instead of an error. Without such a message, the
                 // exception propagates.
-                if(intruction != null && !string.IsNullOrWhiteSpace(intruction.MessageIfFormOrFlowIsNotCurrent))
+                if(instruction != null && !string.IsNullOrWhiteSpace(instruction.MessageIfFormOrFlowIsNotCurrent))
                 {
                     return null;
                 }
@@ -495,13 +495,13 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Controllers
 
         public ActionResult ExecuteRunFolderFlowAction(string flowId, DataPair[] dataPair, string instanceID)
         {
-            FlowExecutionServiceClient exec = ServiceHolder.FlowExecutionService;
-            DataDescription[] flowInputs = exec.GetFlowInputs(ContextHolder.GetCurrentUserContext(), flowId);
+            FlowExecutionServiceClient flowExecutionService = ServiceHolder.FlowExecutionService;
+            DataDescription[] flowInputs = flowExecutionService.GetFlowInputs(ContextHolder.GetCurrentUserContext(), flowId);
             // A flow with no declared inputs is started with named data. A flow with inputs gets
             // the same pairs as positional data.
             FlowExecutionStateInstruction result = ArrayUtilities.IsEmpty((Array)flowInputs) ?
-                                                   exec.StartFlowWithData(ContextHolder.GetCurrentUserContext(), flowId, dataPair) :
-                                                   exec.StartFlowWithPositionalData(ContextHolder.GetCurrentUserContext(), flowId, dataPair);
+                                                   flowExecutionService.StartFlowWithData(ContextHolder.GetCurrentUserContext(), flowId, dataPair) :
+                                                   flowExecutionService.StartFlowWithPositionalData(ContextHolder.GetCurrentUserContext(), flowId, dataPair);
 
             return DisplayFlowInstruction(result, instanceID, true);
         }

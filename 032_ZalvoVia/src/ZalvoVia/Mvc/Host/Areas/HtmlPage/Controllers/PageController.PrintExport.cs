@@ -49,14 +49,14 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Controllers
             string tableHTML = string.Empty;
             entities = fsclient.GetTaggedEntities(ContextHolder.GetCurrentUserContext(), strTagName);
             string type = string.Empty;
-            string type1 = string.Empty;
-            string[] array2 = new string[entities.Length];
+            string groupType = string.Empty;
+            string[] entityRecords = new string[entities.Length];
             string[] secondtypearray = new string[entities.Length];
             int intcount = 0;
             int intIndex = 0;
             foreach (EntityHeaderData entity in entities)
             {
-                array2[intcount] = entity.ShortTypeName + "," + entity.EntityName + "," + entity.Id + "," + entity.TypeName;
+                entityRecords[intcount] = entity.ShortTypeName + "," + entity.EntityName + "," + entity.Id + "," + entity.TypeName;
                 intcount++;
             }
             intcount = 0;
@@ -66,31 +66,31 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Controllers
             // method returns "".
             while (intIndex != 1 && entities.Length > 0)
             {
-                for (int i = 0; i < array2.Length; i++)
+                for (int i = 0; i < entityRecords.Length; i++)
                 {
-                    if (array2[i] != "")
+                    if (entityRecords[i] != "")
                     {
-                        if (type1.Equals(string.Empty))
+                        if (groupType.Equals(string.Empty))
                         {
-                            type1 = array2[i].Split(',')[0];
+                            groupType = entityRecords[i].Split(',')[0];
                         }
-                        if (type1.Equals(array2[i].Split(',')[0]))
+                        if (groupType.Equals(entityRecords[i].Split(',')[0]))
                         {
-                            secondtypearray[intcount] = array2[i].Split(',')[0] + "," + array2[i].Split(',')[1] + "," + array2[i].Split(',')[2] + "," + array2[i].Split(',')[3];
+                            secondtypearray[intcount] = entityRecords[i].Split(',')[0] + "," + entityRecords[i].Split(',')[1] + "," + entityRecords[i].Split(',')[2] + "," + entityRecords[i].Split(',')[3];
                             // When intcount reaches the last slot, every entry has been copied,
                             // and setting intIndex to 1 ends the outer loop.
-                            if (intcount == array2.Length - 1)
+                            if (intcount == entityRecords.Length - 1)
                             {
                                 intIndex = 1;
                             }
-                            array2[i] = "";
+                            entityRecords[i] = "";
                             intcount++;
                         }
                     }
                 }
-                // Clearing type1 makes the next pass take the type of the first entry not yet
+                // Clearing groupType makes the next pass take the type of the first entry not yet
                 // consumed.
-                type1 = string.Empty;
+                groupType = string.Empty;
             }
             // The output is "ShortTypeName,EntityName,Id,TypeName" records. '#' joins records of
             // the same type, and '$' starts a new type. For example, types A, B, A in that order
@@ -484,20 +484,20 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Controllers
 
         public JsonResult GetImageSize(string image, string parentheight, string parentWidth)
         {
-            List<string> array = new List<string>();
+            List<string> sizeValues = new List<string>();
             // image must be plain base64 without a data-URI prefix, or FromBase64String throws.
             byte[] imageBytes = Convert.FromBase64String(image);
             // The parent sizes may carry decimals. Convert.ToInt32 rounds them, with halves going
             // to the even number, so "300.5" becomes 300.
             Size imgsize = HtmlHelperExtensions.GetImageSize(imageBytes, Convert.ToInt32(Convert.ToDecimal(parentWidth)), Convert.ToInt32(Convert.ToDecimal(parentheight)));
-            array.Add(imgsize.Height.ToString());
-            array.Add(imgsize.Width.ToString());
+            sizeValues.Add(imgsize.Height.ToString());
+            sizeValues.Add(imgsize.Width.ToString());
             // The last two values are offsets that centre the image. A parent height of 300 and an
             // image height of 200 give (300 - 200) / 2 = 50. The result order is height, width,
             // top offset, left offset.
-            array.Add(((Convert.ToInt32(Convert.ToDecimal(parentheight)) - imgsize.Height) / 2).ToString());
-            array.Add(((Convert.ToInt32(Convert.ToDecimal(parentWidth)) - imgsize.Width) / 2).ToString());
-            return Json(array.ToArray(), JsonRequestBehavior.AllowGet);
+            sizeValues.Add(((Convert.ToInt32(Convert.ToDecimal(parentheight)) - imgsize.Height) / 2).ToString());
+            sizeValues.Add(((Convert.ToInt32(Convert.ToDecimal(parentWidth)) - imgsize.Width) / 2).ToString());
+            return Json(sizeValues.ToArray(), JsonRequestBehavior.AllowGet);
         }
 
         public string GetImageViewerSilverPartImageSRC(string folderId, string fileId)
@@ -551,14 +551,14 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Controllers
 
         public JsonResult GetAddressList(string referenceId, string isReadonlyMode)
         {
-            Address[] list = null;
+            Address[] addresses = null;
             // When either argument is blank, the JSON result is null. isReadonlyMode must parse as
             // a boolean ("true" or "false"), or Convert.ToBoolean throws.
             if (!string.IsNullOrWhiteSpace(referenceId) && !string.IsNullOrWhiteSpace(isReadonlyMode))
             {
-                list = ServiceHolder.AddressService.GetPermittedAddressesForOwner(ContextHolder.GetCurrentUserContext(), referenceId, Convert.ToBoolean(isReadonlyMode));
+                addresses = ServiceHolder.AddressService.GetPermittedAddressesForOwner(ContextHolder.GetCurrentUserContext(), referenceId, Convert.ToBoolean(isReadonlyMode));
             }
-            return Json(list, JsonRequestBehavior.AllowGet);
+            return Json(addresses, JsonRequestBehavior.AllowGet);
         }
 
         public void AddPhone(Phone phone, string referenceId)

@@ -222,13 +222,13 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
                 var columnIndex = 0;
                 foreach (var trigger in children)
                 {
-                    string text = trigger as string;
-                    if (!string.IsNullOrEmpty(text))
+                    string marker = trigger as string;
+                    if (!string.IsNullOrEmpty(marker))
                     {
                         // A "taken" marker stands for a slot covered by another child's span. It
                         // creates no cell but still advances the column, so later cells keep their
                         // true column index.
-                        if (text == "taken")
+                        if (marker == "taken")
                         {
                             columnIndex++;
                             continue;
@@ -304,11 +304,11 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
                 {
                     // Only cells with a margin count here, and the margin check skips empty slots.
                     // If the row has no filled cells its height is unchanged.
-                    var cols3 = this.gridViewCellInfos.Where(s => s.RowIndex == rowIndex && s.margin != null);
-                    if (cols3.Any())
+                    var marginCells = this.gridViewCellInfos.Where(s => s.RowIndex == rowIndex && s.margin != null);
+                    if (marginCells.Any())
                     {
-                        var topHeight = cols3.Max(d => d.margin.Top);
-                        var bottomHeight = cols3.Max(d => d.margin.Bottom);
+                        var topHeight = marginCells.Max(d => d.margin.Top);
+                        var bottomHeight = marginCells.Max(d => d.margin.Bottom);
                         gridViewRow.Height += topHeight + bottomHeight;
                     }
                 }
@@ -326,23 +326,23 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
             var colIndex = 0;
             var rowIndex = 0;
 
-            var colss = SilverGrid.Columns.Select(silverGridColumn => new LayoutElement(silverGridColumn, silverGridColumn.Id.ToString(), silverGridColumn.LayoutType, silverGridColumn.RequestedSize, silverGridColumn.MinSize, silverGridColumn.MaxSize, colIndex++)).ToList();
-            var rowss = SilverGrid.Rows.Select(silverGridRow => new LayoutElement(silverGridRow, silverGridRow.Id.ToString(), silverGridRow.LayoutType, silverGridRow.RequestedSize, silverGridRow.MinSize, silverGridRow.MaxSize, rowIndex++)).ToList();
+            var columns = SilverGrid.Columns.Select(silverGridColumn => new LayoutElement(silverGridColumn, silverGridColumn.Id.ToString(), silverGridColumn.LayoutType, silverGridColumn.RequestedSize, silverGridColumn.MinSize, silverGridColumn.MaxSize, colIndex++)).ToList();
+            var rows = SilverGrid.Rows.Select(silverGridRow => new LayoutElement(silverGridRow, silverGridRow.Id.ToString(), silverGridRow.LayoutType, silverGridRow.RequestedSize, silverGridRow.MinSize, silverGridRow.MaxSize, rowIndex++)).ToList();
 
             // Row minimum and desired heights must be raised to fit their children before the row
             // sizes are distributed.
-            rowss = this.CompareRowChildSize(rowss);
+            rows = this.CompareRowChildSize(rows);
             try
             {
                 // Only a real, finite, non-zero width is distributed. A width of 0, NaN or
                 // infinity falls back to each column's desired size.
                 if (!double.IsNaN(ContainerWidth) && !double.IsPositiveInfinity(ContainerWidth) && ContainerWidth != 0)
                 {
-                    colss = LayoutCalculation.DoSizeCalc(ContainerWidth, colss);
+                    columns = LayoutCalculation.DoSizeCalc(ContainerWidth, columns);
                 }
                 else
                 {
-                    foreach (var col in colss)
+                    foreach (var col in columns)
                     {
                         col.FinalSize = col.DesiredSize;
                     }
@@ -353,11 +353,11 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
                 // If the size calculation throws, the width is shared equally instead. For
                 // example, 300 across 3 columns gives 100 each. With no columns nothing is
                 // assigned.
-                if (colss.Count > 0)
+                if (columns.Count > 0)
                 {
-                    foreach (var col in colss)
+                    foreach (var col in columns)
                     {
-                        col.FinalSize = (ContainerWidth / colss.Count);
+                        col.FinalSize = (ContainerWidth / columns.Count);
                     }
                 }
             }
@@ -365,11 +365,11 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
             {
                 if (!double.IsNaN(ContainerHeight) && !double.IsPositiveInfinity(ContainerHeight) && ContainerHeight != 0)
                 {
-                    rowss = LayoutCalculation.DoSizeCalc(ContainerHeight, rowss);
+                    rows = LayoutCalculation.DoSizeCalc(ContainerHeight, rows);
                 }
                 else
                 {
-                    foreach (var row in rowss)
+                    foreach (var row in rows)
                     {
                         row.FinalSize = row.DesiredSize;
                     }
@@ -379,16 +379,16 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
             {
                 // The same equal-share fallback applies to rows. For example, a height of 200 over
                 // 4 rows gives 50 each.
-                if (rowss.Count > 0)
+                if (rows.Count > 0)
                 {
-                    foreach (var row in rowss)
+                    foreach (var row in rows)
                     {
-                        row.FinalSize = (ContainerHeight / rowss.Count);
+                        row.FinalSize = (ContainerHeight / rows.Count);
                     }
                 }
             }
 
-            this.Initialize(rowss, colss);
+            this.Initialize(rows, columns);
         }
 
         private List<LayoutElement> CompareRowChildSize(List<LayoutElement> rows)
@@ -402,9 +402,9 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
                 // Item5 is read as a child's minimum height and Item6 as its maximum.
                 if (this.childSize != null && this.childSize.Any(t => t.Item2 == row.Index))
                 {
-                    var temp = this.childSize.Where(t => t.Item2 == row.Index).OrderByDescending(r => r.Item5).FirstOrDefault();
-                    if (temp != null)
-                        minTemp = temp.Item5;
+                    var largestMinChild = this.childSize.Where(t => t.Item2 == row.Index).OrderByDescending(r => r.Item5).FirstOrDefault();
+                    if (largestMinChild != null)
+                        minTemp = largestMinChild.Item5;
                 }
                 // The row minimum is raised to the tallest child minimum. A NaN minimum is
                 // replaced outright, even by 0 when the row has no children.
@@ -416,9 +416,9 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
                 var maxTemp = 0d;
                 if (this.childSize != null && this.childSize.Any(t => t.Item2 == row.Index))
                 {
-                    var temp2 = this.childSize.Where(t => t.Item2 == row.Index).OrderByDescending(r => r.Item6).FirstOrDefault();
-                    if (temp2 != null)
-                        maxTemp = temp2.Item6;
+                    var largestMaxChild = this.childSize.Where(t => t.Item2 == row.Index).OrderByDescending(r => r.Item6).FirstOrDefault();
+                    if (largestMaxChild != null)
+                        maxTemp = largestMaxChild.Item6;
                 }
                 if (maxRowHeight < maxTemp || double.IsNaN(maxRowHeight))
                 {

@@ -154,11 +154,11 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models {
             // DataPair wrapping it. Anything else decoded is ignored, and the raw bytes then match
             // no image branch.
             if (value is byte[]) {
-                object val = ObjectGraphSerializer.Deserialize(value as byte[], ReferenceUpdatePolicy.Overwrite);
-                if (val is ReportImageData) {
-                    value = val;
-                } else if (val is DataPair) {
-                    DataPair pair = val as DataPair;
+                object deserialized = ObjectGraphSerializer.Deserialize(value as byte[], ReferenceUpdatePolicy.Overwrite);
+                if (deserialized is ReportImageData) {
+                    value = deserialized;
+                } else if (deserialized is DataPair) {
+                    DataPair pair = deserialized as DataPair;
                     if (pair != null && pair.OutputValue is ReportImageData) {
                         value = pair.OutputValue;
                     }
@@ -281,8 +281,8 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models {
                     // image items never let a cell be collapsed.
                     info.UseMergeData |= dataTemplate is CellFieldDataTemplate;
                     if (dataTemplate is CellFieldDataTemplate) {
-                        object val = GetValue(data ?? new DataPair[0], ((CellFieldDataTemplate)dataTemplate).FieldName);
-                        info.HasValue |= val != null;
+                        object fieldValue = GetValue(data ?? new DataPair[0], ((CellFieldDataTemplate)dataTemplate).FieldName);
+                        info.HasValue |= fieldValue != null;
                     }
                 }
 
@@ -398,13 +398,13 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models {
                     // First span: stretch until the next cell in the same row that has any items.
                     // FirstOrDefault follows list order, not column order, so the first match in
                     // template order wins even if a nearer column exists.
-                    var firstFlled = result.FirstOrDefault(item => item.Row == layoutInfo.Row
+                    var firstFilled = result.FirstOrDefault(item => item.Row == layoutInfo.Row
                         && item.Column > layoutInfo.Column
                         && item.CellDataTemplateList.Count > 0);
-                    if (firstFlled == null)
+                    if (firstFilled == null)
                         layoutInfo.ColumnSpan = columns - layoutInfo.Column + 1;
                     else
-                        layoutInfo.ColumnSpan = firstFlled.Column - layoutInfo.Column;
+                        layoutInfo.ColumnSpan = firstFilled.Column - layoutInfo.Column;
                 }
                 if (layoutInfo.RowSpanBehavior == SpanBehavior.None) {
                     layoutInfo.RowSpan = 0;
@@ -425,14 +425,14 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models {
                         row.Row = -1;
                     }
                 } else if (layoutInfo.RowSpanBehavior == SpanBehavior.First) {
-                    var firstFlled = result.FirstOrDefault(item => item.Column == layoutInfo.Column
+                    var firstFilled = result.FirstOrDefault(item => item.Column == layoutInfo.Column
                         && item.Row > layoutInfo.Row
                         && item.CellDataTemplateList.Count > 0);
-                    if (firstFlled == null)
+                    if (firstFilled == null)
                         layoutInfo.RowSpan = rows - layoutInfo.Row + 1;
                     else
                         layoutInfo.RowSpan =
-                            firstFlled.Row - layoutInfo.Row;
+                            firstFilled.Row - layoutInfo.Row;
                 }
             }
             #endregion

@@ -798,9 +798,9 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Utilities
                         actualWidth = image.Width;
                         actualHeight = image.Height;
                     }
-                    var imgScale1 = ((double)requestedWidth) / ((double)actualWidth);
-                    var imgScale2 = ((double)requestedHeight) / ((double)actualHeight);
-                    double imgScale = imgScale1 < imgScale2 ? imgScale1 : imgScale2;
+                    var widthScale = ((double)requestedWidth) / ((double)actualWidth);
+                    var heightScale = ((double)requestedHeight) / ((double)actualHeight);
+                    double imgScale = widthScale < heightScale ? widthScale : heightScale;
                     int requestedHt = Convert.ToInt32(((double)actualHeight) * imgScale);
                     int requestedWt = Convert.ToInt32(((double)actualWidth) * imgScale);
 
