@@ -47,19 +47,19 @@ namespace NorbeTix.UI.Controls
 				// "0, 12.5"; (0, 0) counts as unset.
 				if (!address.Latitude.Equals(0.0) || !address.Longitude.Equals(0.0))
 					latLong = string.Format("{0}, {1}", address.Latitude, address.Longitude);
-				string str = line1;
+				string addressText = line1;
 
 				// Empty lines are skipped so the result has no blank rows, though an address with
 				// no street lines starts with a newline.
 				if (!string.IsNullOrEmpty(line2))
-					str = string.Format("{0}\n{1}", str, line2);
+					addressText = string.Format("{0}\n{1}", addressText, line2);
 				if (!string.IsNullOrEmpty(line3))
-					str = string.Format("{0}\n{1}", str, line3);
+					addressText = string.Format("{0}\n{1}", addressText, line3);
 				if (!string.IsNullOrEmpty(address.Country))
-					str = string.Format("{0}\n{1}", str, address.Country);
+					addressText = string.Format("{0}\n{1}", addressText, address.Country);
 				if (!string.IsNullOrEmpty(latLong))
-					str = string.Format("{0}\n{1}", str, latLong);
-				return str;
+					addressText = string.Format("{0}\n{1}", addressText, latLong);
+				return addressText;
 			}
 
 			// Non-Address values, including null, pass through unchanged.

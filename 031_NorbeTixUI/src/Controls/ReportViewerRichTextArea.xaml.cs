@@ -30,35 +30,35 @@ namespace NorbeTix.UI.Controls
 			//Limit to the first three paragraphs
 			if (this.DataContext != null && !string.IsNullOrEmpty(this.DataContext as string))
 			{
-				string str = this.DataContext as string;
-				if (str != null)
+				string html = this.DataContext as string;
+				if (html != null)
 				{
 					// Splitting on the opening tag keeps only chunks that close a paragraph; text
 					// before the first paragraph is dropped.
-					string[] stringBuilderChars = str.Split(new string[]{"<p>"}, StringSplitOptions.RemoveEmptyEntries);
-					string str2 = string.Empty;
+					string[] paragraphChunks = html.Split(new string[]{"<p>"}, StringSplitOptions.RemoveEmptyEntries);
+					string firstParagraphsHtml = string.Empty;
 					int counter = 0;
-					for(int i = 0; i < stringBuilderChars.Length; i++)
+					for(int i = 0; i < paragraphChunks.Length; i++)
 					{
-						if (stringBuilderChars[i].Contains("</p>"))
+						if (paragraphChunks[i].Contains("</p>"))
 						{
 							counter++;
-							str2 = str2 + "<p>" + stringBuilderChars[i];
+							firstParagraphsHtml = firstParagraphsHtml + "<p>" + paragraphChunks[i];
 							// After the third paragraph the ellipsis goes before its last closing
 							// span; with no span, or fewer than three paragraphs, none is added.
 							if (counter == 3)
 							{ //Add the elipsis             
-								int lastElementIndex = str2.LastIndexOf("</span>");
+								int lastElementIndex = firstParagraphsHtml.LastIndexOf("</span>");
 								if (lastElementIndex > 0)
-									str2 = str2.Insert(lastElementIndex, "...");
+									firstParagraphsHtml = firstParagraphsHtml.Insert(lastElementIndex, "...");
 								break;
 							}
 						}
 					}
 					
-					str2 = StringUtils.CleanupHtml(str2);
+					firstParagraphsHtml = StringUtils.CleanupHtml(firstParagraphsHtml);
 
-					RichAreaUtils.LoadBlockCollectionFromXml(ItemRichText, str2);
+					RichAreaUtils.LoadBlockCollectionFromXml(ItemRichText, firstParagraphsHtml);
 				}
 
 				

@@ -125,7 +125,7 @@ namespace NorbeTix.UI.Controls
 
             if (e.NewValue != null)
             {
-                string text = silverComboBox.GetItemText(e.NewValue);
+                string selectedItemText = silverComboBox.GetItemText(e.NewValue);
 
                 if (silverComboBox.ItemsSource != null)
                 {
@@ -137,7 +137,7 @@ namespace NorbeTix.UI.Controls
                         // Items are matched by display text, not by reference, and the first match
                         // wins. If two items have the same text, the index always points at the
                         // earlier one.
-                        if (silverComboBox.GetItemText(item).Equals(text))
+                        if (silverComboBox.GetItemText(item).Equals(selectedItemText))
                         {
                             selectedIndex = index;
                             break;

@@ -108,9 +108,9 @@ namespace NorbeTix.UI.Controls {
         }
 
         private static void OnEventsEnabledChanged(DependencyObject o, DependencyPropertyChangedEventArgs e) {
-            var obj = o as SilverEventFilterButton;
-            if (obj != null) {
-                obj.RefreshVisualState();
+            var button = o as SilverEventFilterButton;
+            if (button != null) {
+                button.RefreshVisualState();
             }
         }
 

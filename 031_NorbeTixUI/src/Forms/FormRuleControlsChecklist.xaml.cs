@@ -35,8 +35,8 @@ namespace NorbeTix.UI.Forms
         {
             base.Initialize(provider, context);
 
-            object obj = provider.GetEditorConfigurationValue(context.NodePath, "showOnlyDataProviders");
-            showOnlyDataProviders = obj is bool ? (bool)obj : true;
+            object configuredValue = provider.GetEditorConfigurationValue(context.NodePath, "showOnlyDataProviders");
+            showOnlyDataProviders = configuredValue is bool ? (bool)configuredValue : true;
         }
 
         #region Methods
@@ -82,7 +82,7 @@ namespace NorbeTix.UI.Forms
             // While a placeholder is shown, the stored value is left alone.
             if (!list.IsEnabled) return;
 
-            var val = GetValue<string[]>(false);
+            var storedComponentNames = GetValue<string[]>(false);
             var valueSanitized = false;
             try
             {
@@ -92,7 +92,7 @@ namespace NorbeTix.UI.Forms
 
                 list.SelectedItems.Clear();
                 var items = list.ItemsSource as IEnumerable<string> ?? new string[0];
-                foreach (var item in val ?? new string[0])
+                foreach (var item in storedComponentNames ?? new string[0])
                 {
                     if (items.Contains(item))
                         list.SelectedItems.Add(item);

@@ -1084,8 +1084,8 @@ namespace NorbeTix.UI.Forms
             // dictionary throws once the earlier conditions pass.
             if (this.CanBeInitiallyVisible && this.InitiallyVisibleSource == SilverFormComponentInitialSource.FromData && !String.IsNullOrWhiteSpace(this.InitiallyVisibleData) && data.ContainsKey(this.InitiallyVisibleData))
             {
-                object obj = data[this.InitiallyVisibleData];
-                if (obj is bool && (bool)obj == false)
+                object visibleValue = data[this.InitiallyVisibleData];
+                if (visibleValue is bool && (bool)visibleValue == false)
                     this.Visibility = Visibility.Collapsed; // hide when false
                 else
                     this.Visibility = Visibility.Visible; // just in case
@@ -1095,8 +1095,8 @@ namespace NorbeTix.UI.Forms
             // nothing.
             if (this.CanBeInitiallyEnabled && this.InitiallyEnabledSource == SilverFormComponentInitialSource.FromData &&  !String.IsNullOrWhiteSpace(this.InitiallyEnabledData) && data.ContainsKey(this.InitiallyEnabledData))
             {
-                object obj = data[this.InitiallyEnabledData];
-                if (obj is bool && (bool)obj == false)
+                object enabledValue = data[this.InitiallyEnabledData];
+                if (enabledValue is bool && (bool)enabledValue == false)
                     this.IsEnabled = false;
                 else
                     this.IsEnabled = true;

@@ -67,13 +67,13 @@ namespace NorbeTix.UI.Controls.RichText
 		{
 			// The default paste goes ahead unless the clipboard holds a single bracketed key.
 			e.Handled = false;
-			string text = Clipboard.GetText();
-			if (!String.IsNullOrWhiteSpace(text))
+			string clipboardText = Clipboard.GetText();
+			if (!String.IsNullOrWhiteSpace(clipboardText))
 			{
 				Regex singleFieldKeyRegex = new Regex(SINGLE_FIELD_REGEX, RegexOptions.Singleline);
-				if (singleFieldKeyRegex.IsMatch(text))
+				if (singleFieldKeyRegex.IsMatch(clipboardText))
 				{
-					var possibleFieldKey = singleFieldKeyRegex.Match(text).Groups[1].Value.Trim();
+					var possibleFieldKey = singleFieldKeyRegex.Match(clipboardText).Groups[1].Value.Trim();
 					// Marking the event handled suppresses the built-in paste. The lookup then
 					// runs on a background thread, and the inserts marshal back to the UI thread.
 					e.Handled = true;

@@ -100,11 +100,11 @@ namespace NorbeTix.UI.Controls.RichText.Internal
 
                 if (style != null)
                 {
-                    var text = (from item in style.Children.OfType<C1HtmlText>()
+                    var styleTextNode = (from item in style.Children.OfType<C1HtmlText>()
                                 select item).FirstOrDefault();
-                    if (text != null)
+                    if (styleTextNode != null)
                     {
-                        documentStyles = BuildDocumentStyles(text.Text);
+                        documentStyles = BuildDocumentStyles(styleTextNode.Text);
                     }
                 }
             }
@@ -153,13 +153,13 @@ namespace NorbeTix.UI.Controls.RichText.Internal
         {
             if (node is C1HtmlText)
             {
-                C1HtmlText text = node as C1HtmlText;
-                if (!String.IsNullOrEmpty(text.Text))
+                C1HtmlText textNode = node as C1HtmlText;
+                if (!String.IsNullOrEmpty(textNode.Text))
                 {
                     // The text is unescaped because merged content stores angle brackets as "lt_"
                     // and "gt_".
-                    Run run = new Run() { Text = Unescape(text.Text) };
-                    paragraph.Inlines.Add(run.ApplyAttributes(text.Parent));
+                    Run run = new Run() { Text = Unescape(textNode.Text) };
+                    paragraph.Inlines.Add(run.ApplyAttributes(textNode.Parent));
                 }
             }
             else if (node is C1HtmlElement)
