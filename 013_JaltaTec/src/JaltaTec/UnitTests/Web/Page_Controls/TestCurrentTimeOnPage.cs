@@ -80,8 +80,8 @@ namespace JaltaTec.UnitTests.Web.Page_Controls
                                               FrameworkUnitTestAssertion.Assert(!string.IsNullOrEmpty(lblTimeFontStyle) && lblTimeFontStyle.Equals("italic"), string.Format("Font style on current time control is not applied correctly. Expected : 'italic' and getting : {0}", lblTimeFontStyle));
 
                                               //Verify whether, Run time on silver part control and text decoration on UI is equal or not
-                                              string text = (driver.ExecuteScript("return $(\".CurrentTime\")[0].style.textDecoration", currentTimeDomElement)) as string;
-                                              FrameworkUnitTestAssertion.Assert(!string.IsNullOrEmpty(text) && text.Equals("underline"), string.Format("Text Decoration on current time control is not applied correctly. Expected : 'underline' and getting : {0}", text));
+                                              string lblTimeTextDecoration = (driver.ExecuteScript("return $(\".CurrentTime\")[0].style.textDecoration", currentTimeDomElement)) as string;
+                                              FrameworkUnitTestAssertion.Assert(!string.IsNullOrEmpty(lblTimeTextDecoration) && lblTimeTextDecoration.Equals("underline"), string.Format("Text Decoration on current time control is not applied correctly. Expected : 'underline' and getting : {0}", lblTimeTextDecoration));
 
                                           });
         }

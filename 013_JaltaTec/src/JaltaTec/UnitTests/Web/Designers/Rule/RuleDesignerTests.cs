@@ -1238,9 +1238,9 @@ namespace JaltaTec.UnitTests.Web.Designers.Rule
 
                     //Check the Data Format combo editor
                     ComboEditor comboEditor = rulePage.IntegrationSettingsPropertyGrid.GetEditorByDataLabel<ComboEditor>("Data Format");
-                    string text = comboEditor.Text;
+                    string selectedText = comboEditor.Text;
                     //By default 'All' data format should be selected.
-                    FrameworkUnitTestAssertion.Assert(text == "All", "Fail: 'All' data format is not selected by default.");
+                    FrameworkUnitTestAssertion.Assert(selectedText == "All", "Fail: 'All' data format is not selected by default.");
                     //Click on the combo editor to open the list of items
                     comboEditor.ClickOnDropDownButton();
                     //Verify the list items
@@ -1249,8 +1249,8 @@ namespace JaltaTec.UnitTests.Web.Designers.Rule
                     comboEditor.AssertListItems(listItems);
                     //Select the JSON item
                     comboEditor.SelectItem("JSON");
-                    text = comboEditor.Text;
-                    FrameworkUnitTestAssertion.Assert(text == "JSON", "Fail: 'JSON' data format is not selected on list when clicking on it.");
+                    selectedText = comboEditor.Text;
+                    FrameworkUnitTestAssertion.Assert(selectedText == "JSON", "Fail: 'JSON' data format is not selected on list when clicking on it.");
                     //Now close the Integration Settings Layer
                     rulePage.CloseIntegrationSettingsLayer();
 
@@ -1259,12 +1259,12 @@ namespace JaltaTec.UnitTests.Web.Designers.Rule
                     FrameworkUnitTestAssertion.Assert(rulePage.IsViewButtonDisplayed(), "Fail: 'View' button is not displayed when 'Webhook' integration type is selected.");
                     //Check the 'API Service' set is set against 'Integration Type' property
                     comboEditor = rulePage.RightSideBar.Properties.GetEditorByDataLabel<ComboEditor>("Integration Type");
-                    text = comboEditor.Text;
-                    FrameworkUnitTestAssertion.Assert(text == "API Service", "Fail: 'API Service' integration type is not selected for the 'Integration Type' property when selected it on integration setting layer.");
+                    selectedText = comboEditor.Text;
+                    FrameworkUnitTestAssertion.Assert(selectedText == "API Service", "Fail: 'API Service' integration type is not selected for the 'Integration Type' property when selected it on integration setting layer.");
                     //Check the 'JSON' value is selected against the 'Data Format' property
                     comboEditor = rulePage.RightSideBar.Properties.GetEditorByDataLabel<ComboEditor>("Data Format");
-                    text = comboEditor.Text;
-                    FrameworkUnitTestAssertion.Assert(text == "JSON", "Fail: 'JSON' data format is not selected for the 'Data Format' property when selected it on integration setting layer.");
+                    selectedText = comboEditor.Text;
+                    FrameworkUnitTestAssertion.Assert(selectedText == "JSON", "Fail: 'JSON' data format is not selected for the 'Data Format' property when selected it on integration setting layer.");
                     //Checking view icon working
                     FlowDesignerTests.ViewIntegrationPage(rulePage, EMPTY_RULE_NAME, "Rule");
 

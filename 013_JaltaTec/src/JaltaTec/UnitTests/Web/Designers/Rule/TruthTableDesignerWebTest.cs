@@ -532,15 +532,15 @@ namespace JaltaTec.UnitTests.Web.Designers.Rule
         /// </summary>
         private void CheckRuleTabIsActiveIfNotClickOnIt(WebDriverWait waitableDriver, RemoteWebDriver driver)
         {
-            string text = string.Empty;
+            string activeTabLabel = string.Empty;
             object checkRuleIsSelected = waitableDriver.UntilWithoutTimeout((d) =>
             {
                 IJavaScriptExecutor js = d as IJavaScriptExecutor;
 
                 if (js != null)
                 {
-                    text = Convert.ToString(js.ExecuteScript(string.Format("return $(\"#debugger-content .ui-tabs-nav .ui-state-active .ui-tabs-anchor\").text()")));
-                    if (text.Equals("RULE") || text.IndexOf("RULE", StringComparison.OrdinalIgnoreCase) != -1)
+                    activeTabLabel = Convert.ToString(js.ExecuteScript(string.Format("return $(\"#debugger-content .ui-tabs-nav .ui-state-active .ui-tabs-anchor\").text()")));
+                    if (activeTabLabel.Equals("RULE") || activeTabLabel.IndexOf("RULE", StringComparison.OrdinalIgnoreCase) != -1)
                     {
                         return "closed";
                     }

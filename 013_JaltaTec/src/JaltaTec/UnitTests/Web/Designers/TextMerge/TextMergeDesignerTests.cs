@@ -129,14 +129,14 @@ namespace JaltaTec.UnitTests.Web.Designers.TextMerge
                     using (var merge = SwitchToEditorFrame(homePage.GetDriver()))
                     {
                         var field = (IWebElement)null;
-                        var flag = WebDriverExtender.UntilWithoutTimeout(
+                        var isFieldTextMatched = WebDriverExtender.UntilWithoutTimeout(
                             WebTestsHelper.GetWaitableDriver(homePage.GetDriver(), timeoutSeconds: 60),
                             d =>
                             {
                                 field = homePage.GetDriver().FindElementSafe(By.CssSelector(FIELD_EXTENTION_SELECTOR));
                                 return field != null && field.Text.Trim() == "Name";
                             });
-						FrameworkUnitTestAssertion.Assert(flag, "Fail: Field text not matched. Expected is 'Name' and actual is '" + field.Text.Trim() + "'");
+						FrameworkUnitTestAssertion.Assert(isFieldTextMatched, "Fail: Field text not matched. Expected is 'Name' and actual is '" + field.Text.Trim() + "'");
                     }
                     ClearText(homePage.GetDriver());
                     WebTestsHelper.WaitForSpinner(homePage.GetDriver());
@@ -418,9 +418,9 @@ namespace JaltaTec.UnitTests.Web.Designers.TextMerge
                                       var previewText = string.Empty;
                                       homePage.WaitUntil(() =>
                                                          {
-                                                             var result = WebDriverExtender.GetElementByCssSelector(waitable, ".tph-text-preview-presenter", isUseDefaultFrame: false);
-                                                             if (result != null)
-                                                                 previewText = result.Text;
+                                                             var previewPresenter = WebDriverExtender.GetElementByCssSelector(waitable, ".tph-text-preview-presenter", isUseDefaultFrame: false);
+                                                             if (previewPresenter != null)
+                                                                 previewText = previewPresenter.Text;
                                                              return !string.IsNullOrEmpty(previewText);
                                                          });
 
@@ -639,8 +639,8 @@ namespace JaltaTec.UnitTests.Web.Designers.TextMerge
         {
             // upper nodes of the tree and dpc-designer-actions can
             // overlap slightly, so move to the header instead
-            Actions action2 = new Actions(driver);
-            action2.MoveToElement(driver.FindElementByCssSelector(".dpc-designer-header")).Perform();
+            Actions action = new Actions(driver);
+            action.MoveToElement(driver.FindElementByCssSelector(".dpc-designer-header")).Perform();
         }
 
         private IWebElement GetAddFieldButton(RemoteWebDriver driver, bool assert = true)

@@ -205,8 +205,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls
         public string GetColumnHeaderValue(string actualColumnName)
         {
             var header = GetHeaderCellByColumnName(actualColumnName);
-            var text = header.FindElement(By.ClassName("ui-th-div"));
-            return text.Text;
+            var headerLabel = header.FindElement(By.ClassName("ui-th-div"));
+            return headerLabel.Text;
         }
 
         public int GetColumnHeaderWidth(string columnName)
@@ -1166,9 +1166,9 @@ namespace JaltaTec.UnitTests.Web.PageModels.Controls
         public string[] GetFormattedNumbers(Dictionary<NumberFormat, double> columnValues)
         {
             List<string> formattedNumbers = new List<string>();
-            foreach (var value in columnValues)
+            foreach (var entry in columnValues)
             {
-                formattedNumbers.Add(GetFormattedNumber(value.Key, value.Value));
+                formattedNumbers.Add(GetFormattedNumber(entry.Key, entry.Value));
             }
             return formattedNumbers.ToArray();
         }

@@ -40,7 +40,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Flow.CoreSteps
             FlowCompletedInstruction completedInstruction = FlowEngine.Start(createDataTypeFlowId, Array.Empty<DataPair>()) as FlowCompletedInstruction;
             FrameworkUnitTestAssertion.Assert(completedInstruction != null, "Flow did not return flow completed instructions.");
 
-            string str = (string)completedInstruction.ResultData.First(item => item.Name == "str").OutputValue;
+            string stringValue = (string)completedInstruction.ResultData.First(item => item.Name == "str").OutputValue;
             int intValue = (int)completedInstruction.ResultData.First(item => item.Name == "int").OutputValue;
             double doubleValue = (double)completedInstruction.ResultData.First(item => item.Name == "double").OutputValue;
             bool boolValue = (bool)completedInstruction.ResultData.First(item => item.Name == "bool").OutputValue;
@@ -48,7 +48,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Flow.CoreSteps
 
             // Outputs that were never mapped come back as type defaults: an empty string, 0, 0.0
             // and false. A complex type such as Person comes back as null.
-            FrameworkUnitTestAssertion.Assert(str == string.Empty, "str output should be equals empty string");
+            FrameworkUnitTestAssertion.Assert(stringValue == string.Empty, "str output should be equals empty string");
             FrameworkUnitTestAssertion.Assert(intValue == 0, "int output should be equals 0");
             FrameworkUnitTestAssertion.Assert(doubleValue == 0.0, "double output should be equals 0");
             FrameworkUnitTestAssertion.Assert(boolValue == false, "bool output should be equals false");

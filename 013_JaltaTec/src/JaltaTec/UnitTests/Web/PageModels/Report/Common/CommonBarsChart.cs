@@ -55,8 +55,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Report.Common
 
         public bool Y_AxisHasCorrectBarLabel(string Y_AxisLabel, string expectedBarLabel, int stackedindex = 0)
         {
-            string text = GetBarTrackerViaY_AxisLabel(Y_AxisLabel, stackedindex).FindSibling("text").Text;
-            return text.Contains(expectedBarLabel);
+            string barLabel = GetBarTrackerViaY_AxisLabel(Y_AxisLabel, stackedindex).FindSibling("text").Text;
+            return barLabel.Contains(expectedBarLabel);
         }
 
         protected string GetLabelOfTracker(IWebElement tracker)

@@ -430,8 +430,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Report.Common
            // accepted.
            if (isErrorDisplayed)
            {
-            string text = errorElement.Text;
-            isErrorDisplayed = (text.Equals("There was an error while loading the report. Please check the logs for more details."));
+            string errorText = errorElement.Text;
+            isErrorDisplayed = (errorText.Equals("There was an error while loading the report. Please check the logs for more details."));
            }
             
             return isErrorDisplayed;

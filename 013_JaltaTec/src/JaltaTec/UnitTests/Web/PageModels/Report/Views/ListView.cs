@@ -31,10 +31,10 @@ namespace JaltaTec.UnitTests.Web.PageModels.Report.Views
 
         public int GetDate()
         {
-            string text = ReportView.FindElement(By.ClassName("wijmo-wijev-daylabel")).Text;
+            string dayLabel = ReportView.FindElement(By.ClassName("wijmo-wijev-daylabel")).Text;
             // Keeps only the first run of digits in the label, e.g. "14 Tuesday" gives 14; a label
             // without digits gives an empty match and Convert throws.
-            return Convert.ToInt32(Regex.Match(text, @"\d+").Value);
+            return Convert.ToInt32(Regex.Match(dayLabel, @"\d+").Value);
         }
 
         public bool HasCorrectLabelDisplayed(DateTime date) {

@@ -274,14 +274,14 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Portal
 
                 homepage.TopBar.Header.AssertTitle("DECISIONS STUDIO", "Fail: Studio Portal is not active");
 
-                bool flag = homepage.LeftPanel.FolderTree.IsNodeVisible("System", true);
-                FrameworkUnitTestAssertion.Assert(flag, "Fail: 'System' folder is not visible on studio's folder tree .");
+                bool isNodeVisible = homepage.LeftPanel.FolderTree.IsNodeVisible("System", true);
+                FrameworkUnitTestAssertion.Assert(isNodeVisible, "Fail: 'System' folder is not visible on studio's folder tree .");
 
-                flag = homepage.LeftPanel.FolderTree.IsNodeVisible("Unit Tests", true);
-                FrameworkUnitTestAssertion.Assert(flag, "Fail: 'Unit Tests' designer project is not visible on studio's folder tree .");
+                isNodeVisible = homepage.LeftPanel.FolderTree.IsNodeVisible("Unit Tests", true);
+                FrameworkUnitTestAssertion.Assert(isNodeVisible, "Fail: 'Unit Tests' designer project is not visible on studio's folder tree .");
 
-                flag = homepage.LeftPanel.FolderTree.IsNodeVisible("User Test Folder", true);
-                FrameworkUnitTestAssertion.Assert(flag, "Fail: 'User Test Folder' non-designer project is not visible on studio's folder tree .");
+                isNodeVisible = homepage.LeftPanel.FolderTree.IsNodeVisible("User Test Folder", true);
+                FrameworkUnitTestAssertion.Assert(isNodeVisible, "Fail: 'User Test Folder' non-designer project is not visible on studio's folder tree .");
                 #endregion
 
                 #region Test folder Visibility on éUser Portal"
@@ -289,27 +289,27 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Portal
                 // the non-designer folder stays visible.
                 homepage = WebTestsHelper.SwitchToUserPortal(homepage, driver);
 
-                flag = homepage.LeftPanel.FolderTree.IsNodeVisible("Unit Tests", true);
-                FrameworkUnitTestAssertion.Assert(flag == false, "Fail: 'Unit Tests' designer project is visible on portal's folder tree .");
+                isNodeVisible = homepage.LeftPanel.FolderTree.IsNodeVisible("Unit Tests", true);
+                FrameworkUnitTestAssertion.Assert(isNodeVisible == false, "Fail: 'Unit Tests' designer project is visible on portal's folder tree .");
 
-                flag = homepage.LeftPanel.FolderTree.IsNodeVisible("System", true);
-                FrameworkUnitTestAssertion.Assert(flag == false, "Fail: 'System' folder is visible on portal's folder tree .");
+                isNodeVisible = homepage.LeftPanel.FolderTree.IsNodeVisible("System", true);
+                FrameworkUnitTestAssertion.Assert(isNodeVisible == false, "Fail: 'System' folder is visible on portal's folder tree .");
 
-                flag = homepage.LeftPanel.FolderTree.IsNodeVisible("User Test Folder", true);
-                FrameworkUnitTestAssertion.Assert(flag, "Fail: 'User Test Folder' is not visible on portal's folder tree.");
+                isNodeVisible = homepage.LeftPanel.FolderTree.IsNodeVisible("User Test Folder", true);
+                FrameworkUnitTestAssertion.Assert(isNodeVisible, "Fail: 'User Test Folder' is not visible on portal's folder tree.");
 
                 // Switching back restores the studio tree, which is checked again below.
                 homepage = WebTestsHelper.SwitchToStudioPortal(homepage, driver);
                 #endregion
 
-                flag = homepage.LeftPanel.FolderTree.IsNodeVisible("System", true);
-                FrameworkUnitTestAssertion.Assert(flag, "Fail: 'System' folder is not visible on studio's folder tree .");
+                isNodeVisible = homepage.LeftPanel.FolderTree.IsNodeVisible("System", true);
+                FrameworkUnitTestAssertion.Assert(isNodeVisible, "Fail: 'System' folder is not visible on studio's folder tree .");
 
-                flag = homepage.LeftPanel.FolderTree.IsNodeVisible("Unit Tests", true);
-                FrameworkUnitTestAssertion.Assert(flag, "Fail: 'Unit Tests' designer project is not visible on studio's folder tree .");
+                isNodeVisible = homepage.LeftPanel.FolderTree.IsNodeVisible("Unit Tests", true);
+                FrameworkUnitTestAssertion.Assert(isNodeVisible, "Fail: 'Unit Tests' designer project is not visible on studio's folder tree .");
 
-                flag = homepage.LeftPanel.FolderTree.IsNodeVisible("User Test Folder", true);
-                FrameworkUnitTestAssertion.Assert(flag, "Fail: 'User Test Folder' non-designer project is not visible on studio's folder tree .");
+                isNodeVisible = homepage.LeftPanel.FolderTree.IsNodeVisible("User Test Folder", true);
+                FrameworkUnitTestAssertion.Assert(isNodeVisible, "Fail: 'User Test Folder' non-designer project is not visible on studio's folder tree .");
 
                 homepage.TopBar.Header.ClickOnAccountIcon();
                 portalActionBar = new PortalActionsMenu(driver);

@@ -83,12 +83,12 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Page_Controls.Actions
                 FrameworkUnitTestAssertion.Assert(folderActionsWithContainerType.Header.Title == "Folder Actions As Link With Container Type and Having 'Large' Title Bar", $"Fail: Title of folderDataRichTextBoxPartAsBaseContent is not matching to expected title, expected 'Folder Actions As Link With Container Type and Having 'Large' Title Bar' and actual is '{folderActionsWithContainerType.Header.Title}'. ");
 
                 // Check CSS Style
-                string text = "Create Folder";
-                controlForCssStyle.AssertCssStyle(text, "background-color", "rgba(173, 216, 230, 1)", "Fail: Expected background-color is not applied on folderAction control");
-                controlForCssStyle.AssertCssStyle(text, "border-color", "rgba(0, 0, 0, 255)", "Fail: Expected border-color is not applied on folderAction control");
-                controlForCssStyle.AssertCssStyle(text, "border-style", "solid", "Fail: Expected border-style is not applied on folderAction control");
-                controlForCssStyle.AssertCssStyle(text, "border-width", "2px", "Fail: Expected border-width is not applied on folderAction control");
-                controlForCssStyle.AssertCssStyle(text, "color", "rgba(255, 0, 0, 1)", "Fail: Expected color is not applied on font of folderAction control");
+                string actionName = "Create Folder";
+                controlForCssStyle.AssertCssStyle(actionName, "background-color", "rgba(173, 216, 230, 1)", "Fail: Expected background-color is not applied on folderAction control");
+                controlForCssStyle.AssertCssStyle(actionName, "border-color", "rgba(0, 0, 0, 255)", "Fail: Expected border-color is not applied on folderAction control");
+                controlForCssStyle.AssertCssStyle(actionName, "border-style", "solid", "Fail: Expected border-style is not applied on folderAction control");
+                controlForCssStyle.AssertCssStyle(actionName, "border-width", "2px", "Fail: Expected border-width is not applied on folderAction control");
+                controlForCssStyle.AssertCssStyle(actionName, "color", "rgba(255, 0, 0, 1)", "Fail: Expected color is not applied on font of folderAction control");
 
                 // Check Button type
                 FrameworkUnitTestAssertion.Assert(folderActionsWithBaseContentType.HasType(ButtonType.Button , "Manage Move To"), "Fail: FolderAction is not loaded in button type.");

@@ -75,11 +75,11 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                 // before any grid assertions run.
                 reportDilogueDrillDown.ReportViewerPart.ReportViewMode = ReportViewMode.Grid;
                 FrameworkUnitTestAssertion.Assert(reportDilogueDrillDown.ReportViewerPart.GridView.IsViewLoaded(), "Fail: Grid view is not loaded on report drill down dialog which is opened after clicking on 'Show Data' button.");
-                var array = new string[] { "Abel [First Name]", "True [Is Married]", "Adam [First Name]", "False [Is Married]", "True [Is Married]", "Mara [First Name]", "False [Is Married]", "Silas [First Name]", "False [Is Married]" };
+                var expectedTexts = new string[] { "Abel [First Name]", "True [Is Married]", "Adam [First Name]", "False [Is Married]", "True [Is Married]", "Mara [First Name]", "False [Is Married]", "Silas [First Name]", "False [Is Married]" };
                 // Group headers are listed in the order the grid shows them: each name header
                 // followed by its "Is Married" subgroups. Adam has both True and False subgroups,
                 // so "True [Is Married]" appears twice in the list.
-                reportDilogueDrillDown.ReportViewerPart.GridView.AssertGroupingRowHeader(array, "Fail: Not getting expected group header on report drill down dialog which is opened after clicking on 'Show Data' button.");
+                reportDilogueDrillDown.ReportViewerPart.GridView.AssertGroupingRowHeader(expectedTexts, "Fail: Not getting expected group header on report drill down dialog which is opened after clicking on 'Show Data' button.");
                 // The dialog is closed before the following checks, which run against the chart on
                 // the page.
                 reportDilogueDrillDown.Close();
@@ -89,10 +89,10 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                 // single "Other" label. So "Silas" must disappear and "Other" must appear.
                 FrameworkUnitTestAssertion.Assert(!(reportViewerPart.ReportViewer.ChartView.Bubbles.BubbleChart.HasAxisLabel("Silas", 2)), "Fail: 'Silas' axis label is  displayed on chartWithLabelAsName when 'Over X Value' is set to 2.");
                 FrameworkUnitTestAssertion.Assert(reportViewerPart.ReportViewer.ChartView.Bubbles.BubbleChart.HasAxisLabel("Other"), "Fail: 'Other' axis label is not displayed on chartWithLabelAsName when 'Over X Value' is set to 2.");
-                array = new string[] { "1", "2", "1" };
+                expectedTexts = new string[] { "1", "2", "1" };
                 // After the fold there are three trackers in total, with the texts listed in this
                 // array.
-                reportViewerPart.ReportViewer.ChartView.Bubbles.AssertBubbleTrackerText(array, "Fail: Not getting correct bubbles trackers when 'Over X Value' is set to 2.");
+                reportViewerPart.ReportViewer.ChartView.Bubbles.AssertBubbleTrackerText(expectedTexts, "Fail: Not getting correct bubbles trackers when 'Over X Value' is set to 2.");
 
                 // With step 0.4, Min 0.8 and Max 2.3, the ticks are 0.8, 1.2, 1.6 and 2.0. 0.4 is
                 // below the minimum and 2.4 is above the maximum, so both must be absent.
@@ -176,8 +176,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                 // After "Go To Adam" the chart shows only Adam's data. The path and the two
                 // trackers of text "1" both reflect that narrower scope.
                 chartWithLabelAsName.ReportViewer.ChartView.Bubbles.AssertGoneToPath("Adam");
-                var array = new string[] { "1", "1" };
-                chartWithLabelAsName.ReportViewer.ChartView.Bubbles.AssertBubbleTrackerText(array, "Fail: Not getting correct bubble tracker label on bubbles chart view after clicking on 'Go To Adam' action.");
+                var expectedTexts = new string[] { "1", "1" };
+                chartWithLabelAsName.ReportViewer.ChartView.Bubbles.AssertBubbleTrackerText(expectedTexts, "Fail: Not getting correct bubble tracker label on bubbles chart view after clicking on 'Go To Adam' action.");
 
                 // This tracker is clicked with a point offset passed to the click rather than at
                 // its default position.
@@ -186,8 +186,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                 reportDrillDown.ReportViewerPart.ReportViewMode = ReportViewMode.Grid;
                 FrameworkUnitTestAssertion.Assert(reportDrillDown.ReportViewerPart.GridView.IsViewLoaded(), "Fail: Grid view is not loaded on report drill down dialog which is opened after clicking on bubble tracker.");
 
-                array = new string[] { "Adam [First Name]", "False [Is Married]" };
-                reportDrillDown.ReportViewerPart.GridView.AssertGroupingRowHeader(array, "Fail: Not getting expected group header on report drill down dialog which is opened after clicking on bubble tracker.");
+                expectedTexts = new string[] { "Adam [First Name]", "False [Is Married]" };
+                reportDrillDown.ReportViewerPart.GridView.AssertGroupingRowHeader(expectedTexts, "Fail: Not getting expected group header on report drill down dialog which is opened after clicking on bubble tracker.");
 
                 // The Height column sits at index 1 in this grid.
                 reportDrillDown.ReportViewerPart.GridView.AssertColumnValues("Height", 1, new string[] { "6.000000000" }, "Fail: Not getting expected values under 'Height' column on report drill down dialog which is opened after clicking on bubble tracker.");
@@ -214,8 +214,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                 reportDrillDown.ReportViewerPart.ReportViewMode = ReportViewMode.Grid;
                 FrameworkUnitTestAssertion.Assert(reportDrillDown.ReportViewerPart.GridView.IsViewLoaded(), "Fail: Grid view is not loaded on report drill down dialog which is opened after clicking on 'Browse Abel' action.");
 
-                array = new string[] { "Abel [First Name]", "True [Is Married]" };
-                reportDrillDown.ReportViewerPart.GridView.AssertGroupingRowHeader(array, "Fail: Not getting expected group header on report drill down dialog which is opened after clicking on 'Browse Abel' action.");
+                expectedTexts = new string[] { "Abel [First Name]", "True [Is Married]" };
+                reportDrillDown.ReportViewerPart.GridView.AssertGroupingRowHeader(expectedTexts, "Fail: Not getting expected group header on report drill down dialog which is opened after clicking on 'Browse Abel' action.");
 
                 // The Age column sits at index 2 in this grid.
                 reportDrillDown.ReportViewerPart.GridView.AssertColumnValues("Age", 2, new string[] { "30" }, "Fail: Not getting expected values under 'Age' column on report drill down dialog which is opened after clicking on 'Browse Abel' action.");
@@ -232,10 +232,10 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                 reportDrillDown.ReportViewerPart.ReportViewMode = ReportViewMode.Grid;
                 FrameworkUnitTestAssertion.Assert(reportDrillDown.ReportViewerPart.GridView.IsViewLoaded(), "Fail: Grid view is not loaded on report drill down dialog which is opened after clicking on bubble tracker.");
 
-                array = new string[] { "6.200000000" };
+                expectedTexts = new string[] { "6.200000000" };
                 // A single group header is expected, showing the full value behind the truncated
                 // axis label.
-                reportDrillDown.ReportViewerPart.GridView.AssertGroupingRowHeader(array, "Fail: Not getting expected group header on report drill down dialog which is opened after clicking on bubble tracker.");
+                reportDrillDown.ReportViewerPart.GridView.AssertGroupingRowHeader(expectedTexts, "Fail: Not getting expected group header on report drill down dialog which is opened after clicking on bubble tracker.");
 
                 reportDrillDown.ReportViewerPart.GridView.AssertColumnValues("Age", 2, new string[] { "22" }, "Fail: Not getting expected values under 'Age' column on report drill down dialog which is opened after clicking on bubble tracker.");
                 reportDrillDown.Close();
@@ -262,8 +262,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 
                 // Four trackers from two series: "3" and "2" come from one series and "25" and
                 // "30" from the other. The colour checks below group them the same way.
-                string[] array = { "3", "2", "25", "30" };
-                bubblesChart.ReportViewer.ChartView.Bubbles.AssertBubbleTrackerText(array, "Not getting expected bubble trackers texts on report viewer having bubbles chart with multiple series.");
+                string[] expectedTexts = { "3", "2", "25", "30" };
+                bubblesChart.ReportViewer.ChartView.Bubbles.AssertBubbleTrackerText(expectedTexts, "Not getting expected bubble trackers texts on report viewer having bubbles chart with multiple series.");
                 // Two trackers from different series can sit on the same x label, so they are
                 // checked by x label plus text.
                 FrameworkUnitTestAssertion.Assert(bubblesChart.ReportViewer.ChartView.Bubbles.HasBubbleTrackerOnX_Axis("False 3", "3"), "Fail: Bubble tracker having text as '3' is not displayed on 'False 25' X-Axis on report viewer having bubbles chart with multiple series.");
