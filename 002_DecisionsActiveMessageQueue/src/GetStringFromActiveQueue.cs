@@ -38,8 +38,8 @@ namespace Decisions.ActiveMessageQueue
 		{
 			get
 			{
-				var value = ModuleSettingsAccessor<ActiveMQSettings>.Instance.Queues;
-				if (value == null || value.Length == 0)
+				var queues = ModuleSettingsAccessor<ActiveMQSettings>.Instance.Queues;
+				if (queues == null || queues.Length == 0)
 				{
 					// Placeholder keeps the option list non-empty; unlike the other steps it has
 					// no leading dashes.
@@ -47,7 +47,7 @@ namespace Decisions.ActiveMessageQueue
 				}
 				else
 				{
-					return value.Select(x => x.GetFullQueueName()).ToArray();
+					return queues.Select(x => x.GetFullQueueName()).ToArray();
 				}
 
 			}

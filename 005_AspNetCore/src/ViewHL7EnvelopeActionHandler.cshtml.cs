@@ -73,12 +73,12 @@ namespace AspNetCore
     // A line break is either "\n" or "\r\n", and blank lines are dropped. For example,
     // "MSH|a\r\nPID|b\n\nOBX|c" gives three entries. A bare "\r" is not a separator and stays
     // inside an entry. Envelope must not be null, because Split would throw on it.
-    string[] array = envelope.Envelope.Split(new string[] {"\n","\r\n"}, StringSplitOptions.RemoveEmptyEntries);
+    string[] lines = envelope.Envelope.Split(new string[] {"\n","\r\n"}, StringSplitOptions.RemoveEmptyEntries);
             // The JSON array written next is the only argument to LoadHL7Message. The closing ");"
             // is written after it.
             WriteLiteral("    LoadHL7Message(");
 #line 250 "/ActionHandlers/ViewHL7EnvelopeActionHandler.cshtml"
-              Write(Html.Raw(Newtonsoft.Json.JsonConvert.SerializeObject(array, new Newtonsoft.Json.JsonSerializerSettings { StringEscapeHandling = Newtonsoft.Json.StringEscapeHandling.EscapeHtml })));
+              Write(Html.Raw(Newtonsoft.Json.JsonConvert.SerializeObject(lines, new Newtonsoft.Json.JsonSerializerSettings { StringEscapeHandling = Newtonsoft.Json.StringEscapeHandling.EscapeHtml })));
 
 #line default
 #line hidden

@@ -21,10 +21,10 @@ namespace ActiveDirectory
             try
             {
                 DirectoryEntry de = new DirectoryEntry(userDn);
-                int val = (int)de.Properties["userAccountControl"].Value;
+                int userAccountControl = (int)de.Properties["userAccountControl"].Value;
                 // Clears only bit 0x2, the disabled flag, and keeps every other userAccountControl
                 // flag.
-                de.Properties["userAccountControl"].Value = val & ~0x2;
+                de.Properties["userAccountControl"].Value = userAccountControl & ~0x2;
                 de.CommitChanges();
                 de.Close();
             }
@@ -36,10 +36,10 @@ namespace ActiveDirectory
             try
             {
                 DirectoryEntry de = new DirectoryEntry(userDn);
-                int val = (int)de.Properties["userAccountControl"].Value;
+                int userAccountControl = (int)de.Properties["userAccountControl"].Value;
                 // Sets bit 0x2 on top of the existing flags; already disabled accounts stay
                 // unchanged.
-                de.Properties["userAccountControl"].Value = val | 0x2;
+                de.Properties["userAccountControl"].Value = userAccountControl | 0x2;
                 de.CommitChanges();
                 de.Close();
             }
@@ -186,12 +186,12 @@ namespace ActiveDirectory
                         }
                         else
                         {
-                            int num = -1;
+                            int endIndex = -1;
                             // For "member;range=0-1499" this yields 1499, so NextIndex becomes
-                            // 1500; if parsing fails num is 0 and NextIndex 1.
-                            int.TryParse(propertyName.Substring(propertyName.LastIndexOf("-") + 1), out num);
-                            ResultWithRange.EndIndex = num;
-                            ResultWithRange.NextIndex = num + 1;
+                            // 1500; if parsing fails endIndex is 0 and NextIndex 1.
+                            int.TryParse(propertyName.Substring(propertyName.LastIndexOf("-") + 1), out endIndex);
+                            ResultWithRange.EndIndex = endIndex;
+                            ResultWithRange.NextIndex = endIndex + 1;
                         }
                         foreach (string user in r.Properties[propertyName])
                         {

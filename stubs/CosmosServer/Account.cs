@@ -171,14 +171,14 @@ namespace CosmosServer
 		private static Reply Query(Collection collection, NameValueCollection headers, string body)
 		{
 			JsonObject request = JsonNode.Parse(body) as JsonObject;
-			string text = (string)request?["query"] ?? string.Empty;
+			string queryText = (string)request?["query"] ?? string.Empty;
 			Dictionary<string, JsonNode> parameters = new Dictionary<string, JsonNode>();
 			foreach (JsonNode parameter in request?["parameters"] as JsonArray ?? new JsonArray())
 				parameters[(string)parameter["name"]] = parameter["value"];
-			System.Text.RegularExpressions.Match query = System.Text.RegularExpressions.Regex.Match(text,
+			System.Text.RegularExpressions.Match query = System.Text.RegularExpressions.Regex.Match(queryText,
 				@"^\s*SELECT\s+\*\s+FROM\s+(\w+)(?:\s+WHERE\s+(.+?))?\s*$", System.Text.RegularExpressions.RegexOptions.IgnoreCase | System.Text.RegularExpressions.RegexOptions.Singleline);
 			if (!query.Success)
-				return Reply.Error(400, "BadRequest", "Syntax error or a query form this gateway does not serve: " + text);
+				return Reply.Error(400, "BadRequest", "Syntax error or a query form this gateway does not serve: " + queryText);
 			string alias = query.Groups[1].Value;
 			List<Func<JsonObject, bool>> conditions = new List<Func<JsonObject, bool>>();
 			if (query.Groups[2].Success)

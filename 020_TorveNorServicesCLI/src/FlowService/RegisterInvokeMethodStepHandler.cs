@@ -189,36 +189,36 @@ namespace TorveNor.Services.CLI.FlowService
             string parentFolderID = this.GetComponentsFolderID();
             // Both slash kinds separate segments, and empty entries are dropped, so "a//b/" and
             // "\a\b" both give ["a", "b"]; an empty or all-slash path yields Components itself.
-            string[] strarray = folderPath.Split(new char[2] { '/', '\\' }, StringSplitOptions.RemoveEmptyEntries);
+            string[] segments = folderPath.Split(new char[2] { '/', '\\' }, StringSplitOptions.RemoveEmptyEntries);
             int index = 0;
-            for (; index < strarray.Length; ++index)
+            for (; index < segments.Length; ++index)
             {
-                Folder folderByParentIdAndName = this.folderService.GetFolderByParentIDAndName(this.userContext, parentFolderID, strarray[index]);
+                Folder existingFolder = this.folderService.GetFolderByParentIDAndName(this.userContext, parentFolderID, segments[index]);
                 // Once a segment is missing, every deeper segment is missing as well, so the
                 // lookup loop stops and the creation loop takes over from the same index.
-                if (folderByParentIdAndName == null)
+                if (existingFolder == null)
                     break;
-                parentFolderID = folderByParentIdAndName.FolderID;
+                parentFolderID = existingFolder.FolderID;
             }
             int indexStart = index;
-            for (; indexStart < strarray.Length; ++indexStart)
+            for (; indexStart < segments.Length; ++indexStart)
             {
-                string str = parentFolderID;
+                string newFolderParentID = parentFolderID;
                 // The new folder's id is generated here rather than returned by the service, so it
                 // must be assigned before the call to become the parent of the next segment.
                 parentFolderID = Guid.NewGuid().ToString();
                 if (this.log.IsDebugEnabled)
-                    this.log.LogDebug(null, "adding new subfolder " + strarray[indexStart]);
+                    this.log.LogDebug(null, "adding new subfolder " + segments[indexStart]);
 
                 try
                 {
-                    this.folderService.CreateSubFolder(this.userContext, parentFolderID, strarray[indexStart], null, str);
+                    this.folderService.CreateSubFolder(this.userContext, parentFolderID, segments[indexStart], null, newFolderParentID);
                 }
                 catch (Exception ex)
                 {
                     if (this.log.IsErrorEnabled)
-                        this.log.LogError(null, ex, "error adding new subfolder " + strarray[indexStart]);
-                    throw new System.Exception("error adding new subfolder " + strarray[indexStart], ex);
+                        this.log.LogError(null, ex, "error adding new subfolder " + segments[indexStart]);
+                    throw new System.Exception("error adding new subfolder " + segments[indexStart], ex);
                 }
 
             }

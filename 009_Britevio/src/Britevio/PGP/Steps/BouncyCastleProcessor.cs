@@ -96,10 +96,10 @@ namespace Britevio.PGP.Steps
         private static string Decrypt(PgpLiteralData data, Stream outputStream)
 		{
 			PgpLiteralData pgpLiteralData = data;
-			string v = pgpLiteralData.FileName;
+			string fileName = pgpLiteralData.FileName;
 			Stream inputStream = pgpLiteralData.GetInputStream();
 			if(outputStream == null)
-				outputStream = new FileStream(Path.GetFileName(v), FileMode.Create);
+				outputStream = new FileStream(Path.GetFileName(fileName), FileMode.Create);
 
 			int count;
 			byte[] buf = new byte[BUFFER_SIZE];
@@ -107,7 +107,7 @@ namespace Britevio.PGP.Steps
 			while ((count = inputStream.Read(buf, 0, buf.Length)) > 0)
 				outputStream.Write(buf, 0, count);
 
-			return v;
+			return fileName;
 		}
 
 		private static string Decrypt(PgpLiteralData data, PgpOnePassSignature siganture, Stream outputStream)
@@ -224,9 +224,9 @@ namespace Britevio.PGP.Steps
 			return outputFileName;
 		}
 
-		private static string Decrypt(PgpCompressedData pgpCompressedData, bool isVerify, out bool flag, Stream publicKeyStream, Stream outputStream)
+		private static string Decrypt(PgpCompressedData pgpCompressedData, bool isVerify, out bool isSigned, Stream publicKeyStream, Stream outputStream)
 		{
-			flag = false;
+			isSigned = false;
 			PgpObjectFactory factory = new PgpObjectFactory(pgpCompressedData.GetDataStream());
 			object pgpObject = factory.NextPgpObject();
 
@@ -239,7 +239,7 @@ namespace Britevio.PGP.Steps
 			}
 			else if(pgpObject is PgpOnePassSignatureList)
 			{
-				flag = true;
+				isSigned = true;
 				if (isVerify)
 					return Decrypt((PgpOnePassSignatureList)pgpObject, factory, publicKeyStream, outputStream);
 				else
@@ -247,7 +247,7 @@ namespace Britevio.PGP.Steps
 			}
 			else if(pgpObject is PgpSignatureList)
 			{
-				flag = true;
+				isSigned = true;
 				if (isVerify)
 					return Decrypt((PgpSignatureList)pgpObject, factory, publicKeyStream, outputStream);
 				else
@@ -259,9 +259,9 @@ namespace Britevio.PGP.Steps
 			}
 		}
 
-		private static string Decrypt(PgpEncryptedDataList list, bool isVerify, out bool flag, Stream privateKeyStream, string privateKeyPassword, Stream publicKeyStream, Stream outputStream)
+		private static string Decrypt(PgpEncryptedDataList list, bool isVerify, out bool isSigned, Stream privateKeyStream, string privateKeyPassword, Stream publicKeyStream, Stream outputStream)
 		{
-			flag = false;
+			isSigned = false;
 			PgpSecretKeyRingBundle pgpSecretKeyRingBundle = GetSecretKeyRingBundle(privateKeyStream);
 			PgpPrivateKey privateKey = null;
 			PgpPublicKeyEncryptedData publicKeyED = null;
@@ -285,11 +285,11 @@ namespace Britevio.PGP.Steps
 			object message = factory.NextPgpObject();
 			if(message is PgpCompressedData)
 			{
-				outputFileName = Decrypt((PgpCompressedData)message, isVerify, out flag, publicKeyStream, outputStream);
+				outputFileName = Decrypt((PgpCompressedData)message, isVerify, out isSigned, publicKeyStream, outputStream);
 			}
 			else if(message is PgpOnePassSignatureList)
 			{
-				flag = true;
+				isSigned = true;
 				if (isVerify)
 					outputFileName = Decrypt((PgpOnePassSignatureList)message, factory, publicKeyStream, outputStream);
 				else
@@ -342,18 +342,18 @@ namespace Britevio.PGP.Steps
                 {
                     message = factory.NextPgpObject();
                 }
-                bool flag = false;
+                bool isSigned = false;
                 if (message is PgpEncryptedDataList)
                 {
-                    PgpEncryptedDataList ls = (PgpEncryptedDataList)message;
+                    PgpEncryptedDataList encryptedDataList = (PgpEncryptedDataList)message;
                     bool isVerify = publicKeyStream != null;
-                    return Decrypt(ls, isVerify, out flag, privateKeyStream, privateKeyPassword, publicKeyStream, resultStream);
+                    return Decrypt(encryptedDataList, isVerify, out isSigned, privateKeyStream, privateKeyPassword, publicKeyStream, resultStream);
                 }
                 else if (message is PgpCompressedData)
                 {
                     PgpCompressedData pgpCompressedData = (PgpCompressedData)message;
                     bool isVerify = publicKeyStream != null;
-                    return Decrypt(pgpCompressedData, isVerify, out flag, publicKeyStream, resultStream);
+                    return Decrypt(pgpCompressedData, isVerify, out isSigned, publicKeyStream, resultStream);
                 }
                 else if (message is PgpLiteralData)
                 {
@@ -508,31 +508,31 @@ namespace Britevio.PGP.Steps
                 }
             }
             factory = new PgpObjectFactory(inputStream);
-            object pfact = factory.NextPgpObject();
-            if (pfact is PgpCompressedData || pfact is PgpOnePassSignatureList)
+            object pgpObject = factory.NextPgpObject();
+            if (pgpObject is PgpCompressedData || pgpObject is PgpOnePassSignatureList)
             {
-                if (pfact is PgpCompressedData)
+                if (pgpObject is PgpCompressedData)
                 {
-                    factory = new PgpObjectFactory(((PgpCompressedData)pfact).GetDataStream());
-                    pfact = factory.NextPgpObject();
+                    factory = new PgpObjectFactory(((PgpCompressedData)pgpObject).GetDataStream());
+                    pgpObject = factory.NextPgpObject();
                 }
-                PgpOnePassSignature p1 = ((PgpOnePassSignatureList)pfact)[0];
+                PgpOnePassSignature onePassSignature = ((PgpOnePassSignatureList)pgpObject)[0];
                 Stream dIn = ((PgpLiteralData)factory.NextPgpObject()).GetInputStream();
 
-                PgpPublicKeyRingBundle key = new PgpPublicKeyRingBundle(PgpUtilities.GetDecoderStream(keyIn));
-                PgpPublicKey publicKey = key.GetPublicKey(p1.KeyId);
+                PgpPublicKeyRingBundle keyRingBundle = new PgpPublicKeyRingBundle(PgpUtilities.GetDecoderStream(keyIn));
+                PgpPublicKey publicKey = keyRingBundle.GetPublicKey(onePassSignature.KeyId);
                 if (publicKey == null)
                 {
                     throw new Britevio.PGP.Steps.Exceptions.WrongPublicKeyStepsException();
                 }
-                p1.InitVerify(publicKey);
+                onePassSignature.InitVerify(publicKey);
                 int ch;
                 while ((ch = dIn.ReadByte()) >= 0)
                 {
-                    p1.Update((byte)ch);
+                    onePassSignature.Update((byte)ch);
                 }
-                PgpSignatureList p3 = (PgpSignatureList)factory.NextPgpObject();
-                return p1.Verify(p3[0]);
+                PgpSignatureList signatureList = (PgpSignatureList)factory.NextPgpObject();
+                return onePassSignature.Verify(signatureList[0]);
             }
             throw new Britevio.PGP.Steps.Exceptions.FileIsEncryptedStepsException();
         }
