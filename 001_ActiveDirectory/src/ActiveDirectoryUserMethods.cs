@@ -24,9 +24,9 @@ namespace ActiveDirectory
             try
             {
                 DirectoryEntry uEntry = new DirectoryEntry(userDn);
-                int val = (int)uEntry.Properties["userAccountControl"].Value;
+                int userAccountControl = (int)uEntry.Properties["userAccountControl"].Value;
                 // Clears only bit 0x2 and keeps the other flags. For example, 0x202 becomes 0x200.
-                uEntry.Properties["userAccountControl"].Value = val & ~0x2; //clear ADS_UF_ACCOUNTDISABLE;
+                uEntry.Properties["userAccountControl"].Value = userAccountControl & ~0x2; //clear ADS_UF_ACCOUNTDISABLE;
                 uEntry.CommitChanges();
                 uEntry.Close();
             }
@@ -45,9 +45,9 @@ namespace ActiveDirectory
             try
             {
                 DirectoryEntry uEntry = new DirectoryEntry(userDn);
-                int val = (int)uEntry.Properties["userAccountControl"].Value;
+                int userAccountControl = (int)uEntry.Properties["userAccountControl"].Value;
                 // For example, 0x200 becomes 0x202.
-                uEntry.Properties["userAccountControl"].Value = val | 0x2; //ADS_UF_ACCOUNTDISABLE;              
+                uEntry.Properties["userAccountControl"].Value = userAccountControl | 0x2; //ADS_UF_ACCOUNTDISABLE;              
                 uEntry.CommitChanges();
                 uEntry.Close();
             }

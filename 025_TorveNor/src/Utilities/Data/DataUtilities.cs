@@ -524,8 +524,7 @@ namespace TorveNor.Utilities.Data
                 throw new ArgumentException( "Could not create type factory.", "dataType" );
 
             // Sorted by SortIndex, then by display name, so the order stays stable for designers.
-            DataDescription[] retVal = ( factory.GetDescriptions( descriptionType ) ?? new DataDescription[0] ).OrderBy(d => d.SortIndex).ThenBy(d => d.DisplayName).ToArray();
-            return retVal;
+            return ( factory.GetDescriptions( descriptionType ) ?? new DataDescription[0] ).OrderBy(d => d.SortIndex).ThenBy(d => d.DisplayName).ToArray();
         }
 
         /// <summary>
@@ -852,19 +851,19 @@ namespace TorveNor.Utilities.Data
                 int index = path.IndexOf( '.' );
                 // A dot at position zero does not split, so ".a" stays as one part.
                 bool hasFoundIndex = index > 0;
-                string firstPart = hasFoundIndex ? path.Substring( 0, index ) : path;
+                string front = hasFoundIndex ? path.Substring( 0, index ) : path;
                 if ( !hasFoundIndex )
                 {
                     // With forceSecondPart a path without a dot gets an empty second part, so
                     // GetValue recurses with an empty path and returns the value itself.
-                    string[] retVal = forceSecondPart ? new string[] { firstPart, string.Empty } : new string[] { firstPart };
+                    string[] retVal = forceSecondPart ? new string[] { front, string.Empty } : new string[] { front };
                     pathParts = retVal;
                     return retVal;
                 }
 
-                string remainder = path.Substring( index + 1 );
+                string back = path.Substring( index + 1 );
 
-                string[] newRetVal = new string[] { firstPart, remainder };
+                string[] newRetVal = new string[] { front, back };
                 pathParts = newRetVal;
                 return newRetVal;
             }

@@ -1077,10 +1077,10 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
                 return;
             }
             ServerInfo database = this.GetDatabase(connectionString);
-            string safeTableName = this.EnsureIdentifierLength(table.TableName, 48);
+            string shortenedTableName = this.EnsureIdentifierLength(table.TableName, 48);
             LogConstants.ORM.Warn("HSO table : {0}, colname = {1}, oldtype = {2}, newtype = {3}, default new: [{4}], default old [{5}]", new object[]
             {
-                safeTableName,
+                shortenedTableName,
                 oldColumn.Name,
                 oldColumn.FieldDBType,
                 newColumn.FieldDBType,
@@ -1095,21 +1095,21 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
             // is re-applied in that case too.
             if (!areTypesEqual || oldColumn.Nullable != newColumn.Nullable)
             {
-                string commandText = string.Format("ALTER TABLE \"{0}\" ALTER COLUMN \"{1}\" TYPE {2}", safeTableName, newColumn.Name, newColumn.FieldDBType);
+                string commandText = string.Format("ALTER TABLE \"{0}\" ALTER COLUMN \"{1}\" TYPE {2}", shortenedTableName, newColumn.Name, newColumn.FieldDBType);
                 database.ExecuteNonQuery(commandText, 0);
             }
             // Nullability is changed after the type change, using the new column's setting.
             if (oldColumn.Nullable != newColumn.Nullable)
             {
                 string nullabilityClause = newColumn.Nullable ? "DROP NOT NULL" : "SET NOT NULL";
-                string commandText = "ALTER TABLE \"" + safeTableName + "\" ALTER COLUMN \"" + newColumn.Name + "\" " + nullabilityClause;
+                string commandText = "ALTER TABLE \"" + shortenedTableName + "\" ALTER COLUMN \"" + newColumn.Name + "\" " + nullabilityClause;
                 database.ExecuteNonQuery(commandText, 0);
             }
             // This is a reference comparison on object. Boxed values that are equal but are
             // separate objects still count as different, and the default is then set again.
             if (newColumn.DefaultValue != oldColumn.DefaultValue)
             {
-                this.AddDefaultConstraint(database, safeTableName, newColumn.Name, newColumn.DefaultValue);
+                this.AddDefaultConstraint(database, shortenedTableName, newColumn.Name, newColumn.DefaultValue);
             }
         }
 
