@@ -45,8 +45,8 @@ namespace TorveNor.Utilities
                 T other;
                 // Only the index matters here; when it is -1 the out value is default(T), so a
                 // Removed entry carries default(T) as its second item.
-                Int32 index2 = ArrayUtilities.IndexOf(second, item, same, out other);
-                if (index2 == -1)
+                Int32 indexInSecond = ArrayUtilities.IndexOf(second, item, same, out other);
+                if (indexInSecond == -1)
                 {
                     lostData.Add(new Difference<T>(item, i, other, -1, DifferenceType.Removed));
                 }
@@ -65,8 +65,8 @@ namespace TorveNor.Utilities
                 // Indexes are counted by position in the sequence, not by matched pairs, so with
                 // duplicates under "same" every copy in second matches the first equal item in
                 // first.
-                Int32 index1 = ArrayUtilities.IndexOf(first, item, same, out other);
-                if (index1 == -1)
+                Int32 indexInFirst = ArrayUtilities.IndexOf(first, item, same, out other);
+                if (indexInFirst == -1)
                 {
                     added.Add(new Difference<T>(other, -1, item, i, DifferenceType.Added));
                     i++;
@@ -75,20 +75,20 @@ namespace TorveNor.Utilities
                 // An item at the same position is only reported when "changed" says so; with the
                 // two shorter overloads "changed" always returns false and nothing is ever
                 // reported as Modified.
-                if (index1 == i)
+                if (indexInFirst == i)
                 {
                     if (changed(other, item))
                     {
-                        yield return new Difference<T>(other, index1, item, i, DifferenceType.Modified);
+                        yield return new Difference<T>(other, indexInFirst, item, i, DifferenceType.Modified);
                     }
                     i++;
                     continue;
                 }
 
-                var difference = new Difference<T>(other, index1, item, i, changed(other, item) ? DifferenceType.MovedModified : DifferenceType.Moved);
+                var difference = new Difference<T>(other, indexInFirst, item, i, changed(other, item) ? DifferenceType.MovedModified : DifferenceType.Moved);
                 // Items that came from a later position in first are yielded at once; items that
                 // came from an earlier one are held back and yielded after the whole pass.
-                if (index1 > i)
+                if (indexInFirst > i)
                 {
                     yield return difference;
                 }
@@ -200,8 +200,8 @@ namespace TorveNor.Utilities
             if (array1 == null || array2 == null) // Obviously need to check this condition.
                 return false;
 
-            var match = Math.Min(array1.Length, array2.Length);
-            for (int i = 0; i < match; i++)
+            var minLength = Math.Min(array1.Length, array2.Length);
+            for (int i = 0; i < minLength; i++)
             {
                 if (!array1[i].Equals(array2[i]))
                     return false;

@@ -176,9 +176,9 @@ namespace TorveNor.Utilities
             // Null entries stay null in the same slot, so the result always has the same length as
             // the input.
             List<T> list = new List<T>();
-            foreach (T val1 in array)
+            foreach (T item in array)
             {
-                object checkVal = val1;
+                object checkVal = item;
                 // The value is boxed before the comparison so default(T) can be tested without
                 // requiring T to be a class or a struct.
                 if (object.Equals(checkVal, default(T)))
@@ -186,7 +186,7 @@ namespace TorveNor.Utilities
                     list.Add(default(T)!);
                     continue;
                 }
-                list.Add((T)val1.CloneData());
+                list.Add((T)item.CloneData());
             }
             return list.ToArray();
         }

@@ -1035,10 +1035,10 @@ namespace TorveNor.Design.Form
 					if( isFormInputData != null )
 					{
 						string type = null;
-						var result2 = toolboxInformation.ConfigurationData.FirstOrDefault( item => item.Name == "Type" );
-						if( result2 != null )
+						var typeEntry = toolboxInformation.ConfigurationData.FirstOrDefault( item => item.Name == "Type" );
+						if( typeEntry != null )
 						{
-							type = result2.GetValue<string>();
+							type = typeEntry.GetValue<string>();
 						}
 						if( isFormInputData.GetValue<bool>() )
 						{
@@ -1115,10 +1115,10 @@ namespace TorveNor.Design.Form
 							if( isFormInputData != null )
 							{
 								string type = null;
-								var result = componentInfo.ToolboxInformation.ConfigurationData.FirstOrDefault( item => item.Name == "Type" );
-								if( result != null )
+								var typeEntry = componentInfo.ToolboxInformation.ConfigurationData.FirstOrDefault( item => item.Name == "Type" );
+								if( typeEntry != null )
 								{
-									type = result.GetValue<string>();
+									type = typeEntry.GetValue<string>();
 								}
 								// form input data
 								if( isFormInputData.GetValue<bool>() )

@@ -1610,10 +1610,10 @@ namespace TorveNor.Design.Form
 
 			if (dataPairDictionary.Any())
 			{
-				var value2 = dataPairDictionary.TryGetValue(name, out var namedPair) ? namedPair?.OutputValue : null; // else if there is only one value then return it if the name requested is not found
-				if (value2 == null)
-					value2 = dataPairDictionary.First().Value?.OutputValue;
-				value = value2;
+				var pairValue = dataPairDictionary.TryGetValue(name, out var namedPair) ? namedPair?.OutputValue : null; // else if there is only one value then return it if the name requested is not found
+				if (pairValue == null)
+					pairValue = dataPairDictionary.First().Value?.OutputValue;
+				value = pairValue;
 			}
 
 			var returnDataPair = new DataPair(name, value);

@@ -223,14 +223,14 @@ namespace TorveNor.Utilities.Data
                 // Runs outside the lock and is reached for list and enum types only when another
                 // thread registered them first.
                 RegisterEntityExtensions(type);
-                var value2 = dict.TryGetValue(type, out value);
+                var isRegistered = dict.TryGetValue(type, out value);
                 // The standard-items flag is tracked only for single values; list containers never
                 // set it.
-                if (value2 && !isList)
+                if (isRegistered && !isList)
                 {
                     value.standardItemsAdded = true;
                 }
-                return value2;
+                return isRegistered;
             }
 
             // Types registered at startup, such as DateTime, still get their entity extensions

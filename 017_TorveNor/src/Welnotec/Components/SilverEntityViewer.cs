@@ -306,15 +306,15 @@ namespace Welnotec.Components
             {
                 return;
             }
-            object value = dataDictionary[EntityIdDataName];
-            if (value != null)
+            object entityIdValue = dataDictionary[EntityIdDataName];
+            if (entityIdValue != null)
             {
-                this._entityId = value as string;
+                this._entityId = entityIdValue as string;
             }
-            object value2 = dataDictionary[EntityTypeDataName];
-            if (value2 != null)
+            object entityTypeValue = dataDictionary[EntityTypeDataName];
+            if (entityTypeValue != null)
             {
-                this._entityType = value2 as string;
+                this._entityType = entityTypeValue as string;
             }
         }
 

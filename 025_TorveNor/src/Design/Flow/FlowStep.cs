@@ -338,17 +338,17 @@ namespace TorveNor.Design.Flow
                 }
 
                 
-                TorveNor.Design.Flow.Mapping.DataDescription[] result2 = base.InputData;
+                TorveNor.Design.Flow.Mapping.DataDescription[] baseInputs = base.InputData;
 
                 List<Mapping.DataDescription> lstInputs = new List<Mapping.DataDescription>();
-                if (result2 != null && result2.Length > 0)
+                if (baseInputs != null && baseInputs.Length > 0)
                 {
-                    lstInputs.AddRange(result2);
+                    lstInputs.AddRange(baseInputs);
                 }
 
                 if (WrappedStep is Mapping.IPreserveUpgradedInputs)
                 {
-                    var mappedInputs = (WrappedStep as Mapping.IPreserveUpgradedInputs).GetPreserveUpgradedDataDescriptionsForInputs(GetInputMappingsWithoutProcessing(), result2);
+                    var mappedInputs = (WrappedStep as Mapping.IPreserveUpgradedInputs).GetPreserveUpgradedDataDescriptionsForInputs(GetInputMappingsWithoutProcessing(), baseInputs);
                     List<Mapping.DataDescription> newInputs = mappedInputs?.ToList();
                     if (newInputs != null && newInputs.Any())
                     {
@@ -392,12 +392,12 @@ namespace TorveNor.Design.Flow
                 {
                     lstInputs.Add(new DataDescription(typeof(string), "CacheKey") { Categories = new string[] { "Outcomes" } });
                 }
-                Mapping.DataDescription[] result3 = lstInputs.ToArray();
+                Mapping.DataDescription[] inputs = lstInputs.ToArray();
                 if (context != null)
                 {
-                    context.SetValue("FID: " + Flow?.Id + " " + this.Id, result3);
+                    context.SetValue("FID: " + Flow?.Id + " " + this.Id, inputs);
                 }
-                return result3;
+                return inputs;
             }
         }
 
@@ -1277,7 +1277,7 @@ namespace TorveNor.Design.Flow
                 // cached calls at run time return the same scenarios as the first call.
                 if (outputDataChanges)
                 {
-                    List<Mapping.OutcomeScenarioData> scenarios2 = new List<Mapping.OutcomeScenarioData>();
+                    List<Mapping.OutcomeScenarioData> copiedScenarios = new List<Mapping.OutcomeScenarioData>();
                     foreach (Mapping.OutcomeScenarioData scenario in scenarios)
                     {
                         // The copy shares the original OutputData array, so AddOutputData must not
@@ -1285,9 +1285,9 @@ namespace TorveNor.Design.Flow
                         // StepDataChanges.
                         Mapping.OutcomeScenarioData copyScenario = new Mapping.OutcomeScenarioData(scenario.ExitPointName, scenario.OutputData);
                         copyScenario.AddOutputData(new Mapping.DataDescription(typeof(TorveNor.Utilities.Data.ObjectComparison.ValueComparisonResult), "StepDataChanges", true));
-                        scenarios2.Add(copyScenario);
+                        copiedScenarios.Add(copyScenario);
                     }
-                    scenarios = scenarios2;
+                    scenarios = copiedScenarios;
                 }
                 if (FlowEngine.GetCurrentEngine(false) != null) outcomeScenariosCache = scenarios.ToArray();
                 return scenarios.ToArray();

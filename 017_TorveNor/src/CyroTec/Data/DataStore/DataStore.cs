@@ -353,11 +353,11 @@ namespace CyroTec.Data.DataStore
             }
 
             // Check local cache
-            DataStoreItem<T> item2 = null;
-            if(keyIndex.TryGetValue(key, out item2))
+            DataStoreItem<T> cachedItem = null;
+            if(keyIndex.TryGetValue(key, out cachedItem))
             {
-                if (item2.Value != null)
-                    return item2.Value;
+                if (cachedItem.Value != null)
+                    return cachedItem.Value;
             }
 
             // If there is no cached value, the read is queued and this call waits for the worker
@@ -367,37 +367,37 @@ namespace CyroTec.Data.DataStore
 
         public T[] Query(params DataStoreQuery[] query)
         {
-            DataStoreQueryTransaction<T> query1 = new DataStoreQueryTransaction<T>(query);
-            RequestOperation(query1);
-            return query1.Results;
+            DataStoreQueryTransaction<T> queryTransaction = new DataStoreQueryTransaction<T>(query);
+            RequestOperation(queryTransaction);
+            return queryTransaction.Results;
         }
 
         public T[] QueryWithCount(int maxNumber, params DataStoreQuery[] query)
         {
-            DataStoreQueryTransaction<T> query1 = new DataStoreQueryTransaction<T>(query, maxNumber);
-            RequestOperation(query1);
-            return query1.Results;
+            DataStoreQueryTransaction<T> queryTransaction = new DataStoreQueryTransaction<T>(query, maxNumber);
+            RequestOperation(queryTransaction);
+            return queryTransaction.Results;
         }
 
         public DataStoreItem<T>[] QueryWithCountWithHeader(int maxNumber, DateTime? afterDate, params DataStoreQuery[] query)
         {
-            DataStoreQueryTransactionWithHeader<T> query1 = new DataStoreQueryTransactionWithHeader<T>(query, maxNumber, afterDate);
-            RequestOperation(query1);
-            return query1.ResultsWithHeader;
+            DataStoreQueryTransactionWithHeader<T> queryTransaction = new DataStoreQueryTransactionWithHeader<T>(query, maxNumber, afterDate);
+            RequestOperation(queryTransaction);
+            return queryTransaction.ResultsWithHeader;
         }
 
         public T[] QueryWithCountAndSetState(int maxNumber, StorageState state, StorageState nextState, DateTime nextStateTime, DateTime? afterDate, params DataStoreQuery[] query)
         {
-            DataStoreQueryTransaction<T> query1 = new DataStoreQueryTransaction<T>(query, maxNumber, state, nextState, nextStateTime, afterDate);
-            RequestOperation(query1);
-            return query1.Results;
+            DataStoreQueryTransaction<T> queryTransaction = new DataStoreQueryTransaction<T>(query, maxNumber, state, nextState, nextStateTime, afterDate);
+            RequestOperation(queryTransaction);
+            return queryTransaction.Results;
         }
 
         public DataStoreItem<T>[] QueryWithCountAndSetStateWithHeader(int maxNumber, StorageState state, StorageState nextState, DateTime nextStateTime, DateTime? afterDate, params DataStoreQuery[] query)
         {
-            DataStoreQueryTransactionWithHeader<T> query1 = new DataStoreQueryTransactionWithHeader<T>(query, maxNumber, state, nextState, nextStateTime, afterDate);
-            RequestOperation(query1);
-            return query1.ResultsWithHeader;
+            DataStoreQueryTransactionWithHeader<T> queryTransaction = new DataStoreQueryTransactionWithHeader<T>(query, maxNumber, state, nextState, nextStateTime, afterDate);
+            RequestOperation(queryTransaction);
+            return queryTransaction.ResultsWithHeader;
         }
 
         public T[] GetNextByAddOrder(long afterItem, int maxCount = -1)

@@ -70,13 +70,13 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
             {
                 throw new LoggedException("error parsing connection string", ex);
             }
-            catch (FormatException ex2)
+            catch (FormatException ex)
             {
-                throw new LoggedException("error parsing connection string", ex2);
+                throw new LoggedException("error parsing connection string", ex);
             }
-            catch (ArgumentException ex3)
+            catch (ArgumentException ex)
             {
-                throw new LoggedException("error parsing connection string", ex3);
+                throw new LoggedException("error parsing connection string", ex);
             }
         }
 
@@ -106,13 +106,13 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
             {
                 throw new LoggedException("error parsing connection string", ex);
             }
-            catch (FormatException ex2)
+            catch (FormatException ex)
             {
-                throw new LoggedException("error parsing connection string", ex2);
+                throw new LoggedException("error parsing connection string", ex);
             }
-            catch (ArgumentException ex3)
+            catch (ArgumentException ex)
             {
-                throw new LoggedException("error parsing connection string", ex3);
+                throw new LoggedException("error parsing connection string", ex);
             }
         }
 
@@ -123,18 +123,18 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
 
         public override void CopyDatabase(string connectionString, string newDatabaseName)
         {
-            string str;
-            string str2;
-            ParseAzureConnectionString(connectionString, out str2, out str);
+            string serverConnectionString;
+            string dbName;
+            ParseAzureConnectionString(connectionString, out dbName, out serverConnectionString);
             // Nothing happens when either the source or the new name is empty.
-            if (!String.IsNullOrEmpty(str2) && !String.IsNullOrEmpty(newDatabaseName))
+            if (!String.IsNullOrEmpty(dbName) && !String.IsNullOrEmpty(newDatabaseName))
             {
-                using (ServerInfo database = this.GetDatabase(str))
+                using (ServerInfo database = this.GetDatabase(serverConnectionString))
                 {
                     // Closing brackets are doubled so the names stay inside their bracketed
                     // identifiers.
-                    string defaultDatabaseName = String.Format(@"CREATE DATABASE [{0}] AS COPY OF [{1}]", newDatabaseName.Replace("]", "]]"), str2.Replace("]", "]]"));
-                    database.ExecuteNonQuery(defaultDatabaseName, 0);
+                    string copyDatabaseQuery = String.Format(@"CREATE DATABASE [{0}] AS COPY OF [{1}]", newDatabaseName.Replace("]", "]]"), dbName.Replace("]", "]]"));
+                    database.ExecuteNonQuery(copyDatabaseQuery, 0);
                     // The copy runs asynchronously on the server, so this loop polls sys.databases
                     // every 5 seconds while the copy is in state 7 and the database still exists,
                     // up to 60 attempts (about 5 minutes). It returns when that limit is reached

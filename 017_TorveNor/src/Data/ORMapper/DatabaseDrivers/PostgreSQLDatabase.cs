@@ -931,7 +931,6 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
                 }
                 else
                 {
-                    List<DBFullTableInfo> list2 = tableInfos;
                     DBFullTableInfo tableInfo = new DBFullTableInfo(catalog, schemaName, tableName);
                     tableInfo.ColumnInfo = new DBColumnInfo[]
                     {
@@ -940,7 +939,7 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
                     // Tables with no primary key get null, not an empty array.
                     tableInfo.PrimaryKeys = (allPrimaryKeys.ContainsKey(new DBTableInfo(catalog, schemaName, tableName)) ? allPrimaryKeys[new DBTableInfo(catalog, schemaName, tableName)] : null);
                     tableInfo.IdentityColumn = (this.DoesSupportIdentityColumn ? this.GetIdentityColumn(connectionString, tableName, schemaName) : string.Empty);
-                    list2.Add(tableInfo);
+                    tableInfos.Add(tableInfo);
                 }
             }
             return tableInfos.ToArray();

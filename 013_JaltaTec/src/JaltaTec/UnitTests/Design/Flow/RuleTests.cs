@@ -348,9 +348,9 @@ namespace JaltaTec.UnitTests.Design.Flow
             object aa = trackingData.LastFlowStateData["aa"];
             FrameworkUnitTestAssertion.Assert(DataUtilities.GetValue(aa, "a").ToString() == "aa", "aa does not have right value");
             FrameworkUnitTestAssertion.Assert(DataUtilities.GetValue(aa, "b").ToString() == "bb", "bb does not have right value");
-            object reset = trackingData.LastFlowStateData["cc"];
-            FrameworkUnitTestAssertion.Assert(DataUtilities.GetValue(reset, "c").ToString() == "cc", "cc does not have right value");
-            FrameworkUnitTestAssertion.Assert(DataUtilities.GetValue(reset, "d").ToString() == "dd", "dd does not have right value");
+            object cc = trackingData.LastFlowStateData["cc"];
+            FrameworkUnitTestAssertion.Assert(DataUtilities.GetValue(cc, "c").ToString() == "cc", "cc does not have right value");
+            FrameworkUnitTestAssertion.Assert(DataUtilities.GetValue(cc, "d").ToString() == "dd", "dd does not have right value");
         }
 
         public void MultiTruthTableTest()
@@ -365,9 +365,9 @@ namespace JaltaTec.UnitTests.Design.Flow
             object aa = trackingData.LastFlowStateData["aa"];
             FrameworkUnitTestAssertion.Assert(DataUtilities.GetValue(aa, "a").ToString() == "aa", "aa does not have right value");
             FrameworkUnitTestAssertion.Assert(DataUtilities.GetValue(aa, "b").ToString() == "bb", "bb does not have right value");
-            object reset = trackingData.LastFlowStateData["cc"];
-            FrameworkUnitTestAssertion.Assert(DataUtilities.GetValue(reset, "c").ToString() == "cc", "cc does not have right value");
-            FrameworkUnitTestAssertion.Assert(DataUtilities.GetValue(reset, "d").ToString() == "dd", "dd does not have right value");
+            object cc = trackingData.LastFlowStateData["cc"];
+            FrameworkUnitTestAssertion.Assert(DataUtilities.GetValue(cc, "c").ToString() == "cc", "cc does not have right value");
+            FrameworkUnitTestAssertion.Assert(DataUtilities.GetValue(cc, "d").ToString() == "dd", "dd does not have right value");
             object ee = trackingData.LastFlowStateData["ee"];
             // The last truth table output is expected to be an array, since it may return several
             // results.

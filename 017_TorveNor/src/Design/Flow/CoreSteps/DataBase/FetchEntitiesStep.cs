@@ -256,14 +256,14 @@ namespace TorveNor.Design.Flow.CoreSteps.DataBase
             {
                 // Either the fetched record or its edit copy goes under EntityResult, depending on
                 // EditCopy.
-                Dictionary<string, object> dictionary = new Dictionary<string, object>();
+                Dictionary<string, object> singleResultOutputs = new Dictionary<string, object>();
                 if (this.EditCopy)
                 {
-                    dictionary["EntityResult"] = results[0].GetEditCopy();
+                    singleResultOutputs["EntityResult"] = results[0].GetEditCopy();
                 }
                 else
                 {
-                    dictionary["EntityResult"] = results[0];
+                    singleResultOutputs["EntityResult"] = results[0];
                 }
                 // This branch must stay in step with OutcomeScenarios. The "Result" path declares
                 // EntityExtensionResult only when an extension type exists, so this key is filled
@@ -279,17 +279,17 @@ namespace TorveNor.Design.Flow.CoreSteps.DataBase
                     }
                     if (EditCopy)
                     {
-                        dictionary["EntityExtensionResult"] = ((AbstractEntity)results[0]).ExtensionData.GetEditCopy();
+                        singleResultOutputs["EntityExtensionResult"] = ((AbstractEntity)results[0]).ExtensionData.GetEditCopy();
                     }
                     else
                     {
-                        dictionary["EntityExtensionResult"] = ((AbstractEntity)results[0]).ExtensionData;
+                        singleResultOutputs["EntityExtensionResult"] = ((AbstractEntity)results[0]).ExtensionData;
                     }
 
                 }
-                return new ResultData("Result", dictionary);
+                return new ResultData("Result", singleResultOutputs);
             }
-            Dictionary<string, object> dictionary2 = new Dictionary<string, object>();
+            Dictionary<string, object> resultsOutputs = new Dictionary<string, object>();
             if (EditCopy)
             {
                 if (results != null)
@@ -302,7 +302,7 @@ namespace TorveNor.Design.Flow.CoreSteps.DataBase
                     }
                 }
             }
-            dictionary2["EntityResults"] = results;
+            resultsOutputs["EntityResults"] = results;
             if (this.GetExtensionType() != null)
             {
                 List<object> extensions = new List<object>();
@@ -320,9 +320,9 @@ namespace TorveNor.Design.Flow.CoreSteps.DataBase
                         extensions.Add(((AbstractEntity)entity).ExtensionData);
                     }
                 }
-                dictionary2["EntityExtensionResults"] = extensions.ToArray();
+                resultsOutputs["EntityExtensionResults"] = extensions.ToArray();
             }
-            return new ResultData("Results", dictionary2);
+            return new ResultData("Results", resultsOutputs);
         }
     }
 }

@@ -432,8 +432,7 @@ namespace TorveNor.Design.Flow.Service.Debugging
 				DataPair[] clonedSamplingData = ((samplingData != null) ? UnitTestHelper.CloneUnitTestData(samplingData) : null);
 				if (clonedSamplingData != null)
 				{
-					DataPair[] array2 = clonedSamplingData;
-					foreach (DataPair dataPair in array2)
+					foreach (DataPair dataPair in clonedSamplingData)
 					{
 						inputs[dataPair.Name] = dataPair.OutputValue;
 					}

@@ -154,9 +154,9 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
         public bool GreaterThanInPercents(decimal value1, decimal value2, decimal percent)
         {
             // percent is on a 0-100 scale: value2 200 at 150 percent gives a threshold of 300.
-            decimal newValue = value2*percent/100;
+            decimal threshold = value2*percent/100;
 
-            return value1 > newValue;
+            return value1 > threshold;
         }
 
         [AutoRegisterMethod("Greater Than Or Equal To (Number)", false)]
@@ -179,9 +179,9 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
 
         public bool LessThanInPercents(decimal value1, decimal value2, decimal percent)
         {
-            decimal newValue = value2*percent/100;
+            decimal threshold = value2*percent/100;
 
-            return value1 < newValue;
+            return value1 < threshold;
         }
 
         public bool LessThanOrEqualTo(decimal value1, decimal value2)

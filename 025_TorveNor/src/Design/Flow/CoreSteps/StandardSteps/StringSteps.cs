@@ -986,12 +986,12 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
         public string RtfToHTML(byte[] rtf)
         {
             string test = rtf.ToString();
-            string str;
+            string rtfText;
 
             ASCIIEncoding asciiE = new ASCIIEncoding();
             // The bytes are read as ASCII, so any byte above 127 becomes '?'.
-            str = asciiE.GetString(rtf, 0, rtf.Length);
-            StringBuilder builder = new StringBuilder(str);
+            rtfText = asciiE.GetString(rtf, 0, rtf.Length);
+            StringBuilder builder = new StringBuilder(rtfText);
             // Each space becomes a space followed by &nbsp;, so runs of spaces keep their width in
             // HTML.
             builder.Replace(" ", " &nbsp;");

@@ -121,24 +121,23 @@ namespace ZalvoVia.Mvc.Host.Controllers
         /// </summary>
         public static string GenerateCSSFile(ViewResult viewResult, ControllerContext context)
         {
-            ViewResult result = viewResult;
             using (var sw = new StringWriter())
             {
                 // Without a view name, the current route's action name is used, as MVC does by
                 // default.
-                if (string.IsNullOrEmpty(result.ViewName))
+                if (string.IsNullOrEmpty(viewResult.ViewName))
                 {
-                    result.ViewName = (string)context.RouteData.Values["action"];
+                    viewResult.ViewName = (string)context.RouteData.Values["action"];
                 }
 
-                IViewEngine engine = result.ViewEngine ?? context.HttpContext.RequestServices.GetRequiredService<ICompositeViewEngine>();
-                ViewEngineResult viewEngineResult = engine.GetView(null, result.ViewName, false);
+                IViewEngine engine = viewResult.ViewEngine ?? context.HttpContext.RequestServices.GetRequiredService<ICompositeViewEngine>();
+                ViewEngineResult viewEngineResult = engine.GetView(null, viewResult.ViewName, false);
                 if (!viewEngineResult.Success)
-                    viewEngineResult = engine.FindView(context, result.ViewName, false);
+                    viewEngineResult = engine.FindView(context, viewResult.ViewName, false);
                 if (viewEngineResult.View == null)
                     throw new InvalidOperationException(string.Format("Unable to find view. Searched in: {0}", String.Join(",", viewEngineResult.SearchedLocations)));
                 IView view = viewEngineResult.View;
-                ViewContext viewContext = new ViewContext(context, view, result.ViewData, result.TempData, sw, new HtmlHelperOptions());
+                ViewContext viewContext = new ViewContext(context, view, viewResult.ViewData, viewResult.TempData, sw, new HtmlHelperOptions());
 
                 // Rendering runs on a thread with a 5 MB stack (5 * 1024 * 1024 bytes).
                 var thread = new Thread((() =>
@@ -149,8 +148,7 @@ namespace ZalvoVia.Mvc.Host.Controllers
                 // Join blocks until rendering finishes, so the writer is complete before it is
                 // read.
                 thread.Join();
-                string result2 = sw.ToString();
-                return result2;
+                return sw.ToString();
             }
         }
 

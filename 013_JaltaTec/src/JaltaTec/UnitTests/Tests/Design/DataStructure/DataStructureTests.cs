@@ -118,11 +118,11 @@ namespace JaltaTec.UnitTests.Tests.Design.DataStructure
             FrameworkUnitTestAssertion.Assert(currDDbyName.DataTypeNameSpace == TEST_NAMESPACE, "The data structure has a wrong namespace");
 
             // Fetch the data structure C# type
-            Type type2 = TypeUtilities.FindTypeByFullName(dataType.DataTypeFullName, true);
-            FrameworkUnitTestAssertion.AssertNotNull(type2, "The data structure Type is not found");
+            Type typeBeforeSave = TypeUtilities.FindTypeByFullName(dataType.DataTypeFullName, true);
+            FrameworkUnitTestAssertion.AssertNotNull(typeBeforeSave, "The data structure Type is not found");
 
             // Create the new instance
-            object o = Activator.CreateInstance(type2);
+            object o = Activator.CreateInstance(typeBeforeSave);
 
             // Save new instance
             string idguid = Guid.NewGuid().ToString();

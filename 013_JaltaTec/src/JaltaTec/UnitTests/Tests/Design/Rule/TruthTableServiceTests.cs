@@ -334,7 +334,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule
                     // were added.
                     RuleRowStructure originalRow = TruthTableService.Instance.GetRuleRows(context, editSession).First();
 
-                    string row2 = TruthTableService.Instance.CreateRuleRow(context, editSession, new[]
+                    string createdRowId = TruthTableService.Instance.CreateRuleRow(context, editSession, new[]
                                 {
                                     new RuleEditStructure { ColumnId = originalRow.RuleData[1].ColumnId, Values = new[] { new DataPair("second", 1) } },
                                     new RuleEditStructure { ColumnId = originalRow.RuleData[2].ColumnId, Values = new[] { new DataPair("lower", 2), new DataPair("upper", 3) } },
@@ -348,7 +348,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule
                     {
                         // Only the row created above is checked. Any rows that were already there
                         // keep their default values.
-                        if (row.RuleDataId != row2)
+                        if (row.RuleDataId != createdRowId)
                             continue;
 
                         RuleStructure A = row.RuleData.FirstOrDefault(d => d.VerbInfo == "Test Rule Engine Extension A");
@@ -838,13 +838,13 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule
 
             //---
 
-            RuleReturnStructure[] all2 = TruthTableService.Instance.RunRule(context, TEST_TRUTH_TABLE, new[]
+            RuleReturnStructure[] last = TruthTableService.Instance.RunRule(context, TEST_TRUTH_TABLE, new[]
             {
                 new DataPair("testee", "gigel"),
             },
                 DataRuleExecutionType.Last);
 
-            this.AssertTestTruthTableDefaultResult(all2);
+            this.AssertTestTruthTableDefaultResult(last);
         }
 
         /// <summary>
@@ -1620,8 +1620,8 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule
 
             AbstractUserContext context = TorveNor.ServiceLayer.Utilities.UserContextHolder.GetCurrent();
 
-            String[] value1 = new string[] { "col1_a", "col1_b" };
-            String[] value2 = new string[] { "col2_a", "col2_b" };
+            String[] column1Values = new string[] { "col1_a", "col1_b" };
+            String[] column2Values = new string[] { "col2_a", "col2_b" };
 
             RuleEditStructureList[] rules = new RuleEditStructureList[]
             {
@@ -1643,7 +1643,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule
                                         // difference in case is kept, since the assertions only
                                         // look at Values[0].
                                         Name = "Value",
-                                        OutputValue = value1
+                                        OutputValue = column1Values
                                     }
                                 }
                             },
@@ -1655,7 +1655,7 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule
                                     new DataPair()
                                     {
                                         Name = "value",
-                                        OutputValue = value2
+                                        OutputValue = column2Values
                                     }
                                 }
                             }
@@ -1672,9 +1672,9 @@ namespace JaltaTec.UnitTests.Tests.Design.Rule
             // AssertEqual below really tests the value, and GetType() still throws if the cell is
             // null.
             object.Equals(((RuleEditStructure)rows[0].RuleData[0]).Values[0].OutputValue.GetType(), typeof(String[]));
-            FrameworkUnitTestAssertion.AssertEqual((String[])((RuleEditStructure)rows[0].RuleData[0]).Values[0].OutputValue, value1, "Cell value is not " + value1.ToString());
+            FrameworkUnitTestAssertion.AssertEqual((String[])((RuleEditStructure)rows[0].RuleData[0]).Values[0].OutputValue, column1Values, "Cell value is not " + column1Values.ToString());
             object.Equals(((RuleEditStructure)rows[0].RuleData[1]).Values[0].OutputValue.GetType(), typeof(String[]));
-            FrameworkUnitTestAssertion.AssertEqual((String[])((RuleEditStructure)rows[0].RuleData[1]).Values[0].OutputValue, value2, "Cell value is not " + value2.ToString());
+            FrameworkUnitTestAssertion.AssertEqual((String[])((RuleEditStructure)rows[0].RuleData[1]).Values[0].OutputValue, column2Values, "Cell value is not " + column2Values.ToString());
         }
 
         // helper

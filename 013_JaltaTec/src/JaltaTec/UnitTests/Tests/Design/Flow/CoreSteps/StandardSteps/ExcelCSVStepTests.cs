@@ -627,8 +627,8 @@ namespace JaltaTec.UnitTests.Tests.Design.Flow.CoreSteps.StandardSteps
             // Row 10 holds 12.4 and row 11 holds 14 Jan 2015, both in column 2 of the fixture.
             decimal result = ExcelAndCSVSteps.GetNumericValue(excelFile, CsvFileType.Excel_xlsx, 10, 2, false, null);
             FrameworkUnitTestAssertion.Assert(result == firstDecimal, "Got a wrong number value");
-            DateTime result2 = ExcelAndCSVSteps.GetDateTimeValue(excelFile, CsvFileType.Excel_xlsx, 11, 2);
-            FrameworkUnitTestAssertion.Assert(result2 == firstDate, "Got a wrong date time value");
+            DateTime dateValue = ExcelAndCSVSteps.GetDateTimeValue(excelFile, CsvFileType.Excel_xlsx, 11, 2);
+            FrameworkUnitTestAssertion.Assert(dateValue == firstDate, "Got a wrong date time value");
             ExcelAndCSVSteps.SetNumericValue(excelFile, CsvFileType.Excel_xlsx, 10, 2, setDecimal);
             ExcelAndCSVSteps.SetDateTimeValue(excelFile, CsvFileType.Excel_xlsx, 11, 2, setDate);
             // 'save' file
@@ -642,8 +642,8 @@ namespace JaltaTec.UnitTests.Tests.Design.Flow.CoreSteps.StandardSteps
                 excelFile = new FileData("TestExcel.xlsx", File.ReadAllBytes(fileLocation));
                 result = ExcelAndCSVSteps.GetNumericValue(excelFile, CsvFileType.Excel_xlsx, 10, 2, false, null);
                 FrameworkUnitTestAssertion.Assert(result == setDecimal, "Got a wrong number value after setting");
-                result2 = ExcelAndCSVSteps.GetDateTimeValue(excelFile, CsvFileType.Excel_xlsx, 11, 2);
-                FrameworkUnitTestAssertion.Assert(result2 == setDate, "Got a wrong date time value after setting");
+                dateValue = ExcelAndCSVSteps.GetDateTimeValue(excelFile, CsvFileType.Excel_xlsx, 11, 2);
+                FrameworkUnitTestAssertion.Assert(dateValue == setDate, "Got a wrong date time value after setting");
             }
             finally
             {

@@ -337,8 +337,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Action_Controls
                 // Clicking with both text boxes empty yields three issues: the custom output rule,
                 // the warning for input, and one more. Only the first two are matched by text.
                 imageButtonDecisions3.Click();
-                string[] result = imageButtonDecisions3.GetAllIssues();
-                FrameworkUnitTestAssertion.Assert(result.Length == 3, $"Validations on image button before entering any value in textbox's: Expected - 3, Getting - {result.Length}");
+                string[] initialIssues = imageButtonDecisions3.GetAllIssues();
+                FrameworkUnitTestAssertion.Assert(initialIssues.Length == 3, $"Validations on image button before entering any value in textbox's: Expected - 3, Getting - {initialIssues.Length}");
                 FrameworkUnitTestAssertion.Assert(imageButtonDecisions3.HasValidationWithMessage("Please enter valid text inside output textbox"), "Custom validation tooltip is not present on image button.");
                 FrameworkUnitTestAssertion.Assert(imageButtonDecisions3.HasValidationWithMessage("Please enter 'decisions' to avoid warning"), "Warning validation tooltip is not present on image button.");
 
@@ -346,8 +346,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.Action_Controls
                 // leaves exactly one issue.
                 inputTextbox1.Text = "decisions";
                 outputTextbox1.Text = "abc";
-                string[] result2 = imageButtonDecisions3.GetAllIssues();
-                FrameworkUnitTestAssertion.Assert(result2.Length == 1, $"Number of validation tooltip on image button after entering invalid text in output textbox: Expected - 1, Getting - {result2.Length}");
+                string[] issuesAfterInput = imageButtonDecisions3.GetAllIssues();
+                FrameworkUnitTestAssertion.Assert(issuesAfterInput.Length == 1, $"Number of validation tooltip on image button after entering invalid text in output textbox: Expected - 1, Getting - {issuesAfterInput.Length}");
                 FrameworkUnitTestAssertion.Assert(imageButtonDecisions3.HasValidationWithMessage("Please enter valid text inside output textbox"), "Custom validation tooltip is not present on image button after entering invalid text inside output textbox.");
 
                 // "dalrovel" satisfies the output rule, so every issue should clear before the
