@@ -21,7 +21,7 @@ using System.Web.Mvc;
 
 namespace ZalvoVia.Mvc.Host.Controllers
 {
-    public class ActionController : DecisionsController
+    public partial class ActionController : DecisionsController
     {
         private static TorveNor.Log log;
 

@@ -14,7 +14,7 @@ using System.Linq;
 using System.Web.Mvc;
 
 namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Controllers {
-	public class PageController : DecisionsController {
+	public partial class PageController : DecisionsController {
 		
 		public ActionResult RenderCalenderView(string instanceId, string folderId, string reportId, string defaultReportId, string displayViewType, string outputOption, string allowReportSelection, string contextId = null, DateTime? date = null) {
 			ViewData["FolderId"] = folderId;

@@ -34,7 +34,7 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Controllers
     /// tile, chart or calendar range, compact mobile views, the monthly calendar summary, the full
     /// report viewer page and tile listings.
     /// </summary>
-    public class PageController : TorsanixController
+    public partial class PageController : TorsanixController
     {
         /// <summary>
         /// Opens a drill-down view of the report held under reportContextId. The view is a

@@ -24,7 +24,7 @@ using TorveNor.Utilities;
 
 namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Controllers
 {
-    public class PageController : DecisionsController
+    public partial class PageController : DecisionsController
     {
         public ActionResult RenderReportView(ReportViewModel model)
         {
