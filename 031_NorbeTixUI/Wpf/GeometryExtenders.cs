@@ -1,4 +1,4 @@
-// Plane geometry of the designer's hit tests (written from its callers)
+// Plane geometry of the designer's hit tests
 using System;
 using System.Windows;
 

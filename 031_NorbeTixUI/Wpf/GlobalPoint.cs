@@ -1,4 +1,4 @@
-// A point in one element's coordinates, read in any other element's coordinates (written from its callers)
+// A point in one element's coordinates, read in any other element's coordinates
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;

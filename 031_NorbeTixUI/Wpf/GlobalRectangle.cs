@@ -1,4 +1,4 @@
-// An element's area (or an area in its coordinates), read in any other element's coordinates (written from its callers)
+// An element's area (or an area in its coordinates), read in any other element's coordinates
 using System.Windows;
 
 namespace NorbeTix.UI

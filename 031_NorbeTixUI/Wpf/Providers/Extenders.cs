@@ -1,4 +1,4 @@
-// The provider chain lookup of the controls (written from its callers)
+// The provider chain lookup of the controls
 namespace NorbeTix.UI.Providers
 {
     using System.Windows;

@@ -1,4 +1,4 @@
-// The theme editor's view of one device profile (written from its callers in ThemeEditorContext): the profile's
+// The theme editor's view of one device profile: the profile's
 // values, filled in from the theme's defaults where the profile holds none, edited through a ReflectionContextProvider
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,4 @@
-// The client's theme loader (written from its callers): the controls run in the platform's process, so the
+// The client's theme loader: the controls run in the platform's process, so the
 // themes are read from the platform's theme service
 namespace NorbeTix.UI.Themes
 {
