@@ -18,6 +18,7 @@ using TorveNor.Design.Form;
 using TorveNor.Design.Form.SimpleDataForms;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Actions.Common;
+using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services.Comment;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.Folder;
@@ -270,6 +271,76 @@ namespace RalroRel.Tests
 		}
 
 		/// <summary>
+		/// The registration form makes an account only while the portal settings allow
+		/// self-registration, and the account then waits for confirmation as the settings say,
+		/// whatever the form posts.
+		/// </summary>
+		[Fact]
+		public void SelfRegistrationFollowsThePortalSettings()
+		{
+			Assert.Null(server.Failure);
+			SystemUserContext system = new SystemUserContext();
+			PortalSettings settings = ModuleSettingsAccessor<PortalSettings>.GetSettings();
+			(bool allow, bool confirm) = (settings.AllowSelfRegisterUsers, settings.RegisteredUsersMustConfirm);
+			string email = Guid.NewGuid().ToString("N") + "@testmail.example";
+			Dictionary<string, string> form = new Dictionary<string, string>
+			{
+				{ "EmailAddress", email }, { "ConfirmEmailAddress", email }, { "Password", "register" }, { "ConfirmPassword", "register" }, { "RegisteredUsersMustConfirm", "false" }
+			};
+			using (HttpClient client = new HttpClient())
+			using (UserContextHolder.Register(system))
+			{
+				try
+				{
+					(settings.AllowSelfRegisterUsers, settings.RegisteredUsersMustConfirm) = (false, true);
+					settings.Store();
+					client.PostAsync(Settings.GetSettings().PortalBaseUrl + "/Account/RegisterUser", new FormUrlEncodedContent(form)).Result.Dispose();
+					Assert.Null(AccountService.Instance.GetByEmail(system, email));
+
+					settings.AllowSelfRegisterUsers = true;
+					settings.Store();
+					client.PostAsync(Settings.GetSettings().PortalBaseUrl + "/Account/RegisterUser", new FormUrlEncodedContent(form)).Result.Dispose();
+					Assert.False(AccountService.Instance.GetByEmail(system, email).IsConfirmed);
+				}
+				finally
+				{
+					(settings.AllowSelfRegisterUsers, settings.RegisteredUsersMustConfirm) = (allow, confirm);
+					settings.Store();
+				}
+			}
+		}
+
+		/// <summary>
+		/// An account that another has allowed to impersonate it is signed in to the portal as that
+		/// account by ImpersonateAccount; the other way round, without that allowance, the caller
+		/// stays itself.
+		/// </summary>
+		[Fact]
+		public void AnAccountImpersonatesOnlyWhomItIsAllowedTo()
+		{
+			Assert.Null(server.Failure);
+			SystemUserContext system = new SystemUserContext();
+			Account[] accounts = new Account[2];
+			using (UserContextHolder.Register(system))
+			{
+				for (int i = 0; i < accounts.Length; i++)
+				{
+					Account account = accounts[i] = new Account();
+					account.AccountID = Guid.NewGuid().ToString();
+					account.EmailAddress = account.EntityName = account.AccountID + "@testmail.example";
+					account.EntityFolderID = "ACCOUNTS FOLDER";
+					account.CanUsePortal = true;
+					account.AuthenticationType = UserAuthenticationType.Password;
+					if (i == 1)
+						account.AddImpersontationAccount(accounts[0].AccountID);
+					AccountService.Instance.AddNewAccount(system, account, null, "impersonate");
+				}
+			}
+			Assert.Equal("true", Impersonate(accounts[0], accounts[1]));
+			Assert.NotEqual("true", Impersonate(accounts[1], accounts[0]));
+		}
+
+		/// <summary>
 		/// Opens the page and the action of that name it offers (its view calls the method named), and
 		/// gives back the action's unique name.
 		/// </summary>
@@ -297,6 +368,25 @@ namespace RalroRel.Tests
 			};
 			request.Headers.Add("Force-Studio", "true");
 			return client.SendAsync(request).Result;
+		}
+
+		/// <summary>
+		/// What ImpersonateAccount answers the caller signed in to the portal; the portal then takes the
+		/// caller for the target exactly when it answers true.
+		/// </summary>
+		private static string Impersonate(Account caller, Account target)
+		{
+			string baseUrl = Settings.GetSettings().PortalBaseUrl;
+			using (HttpClient client = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer(), AllowAutoRedirect = false }))
+			{
+				string login = client.GetStringAsync(baseUrl + "/REST/AccountService/LoginUser?userid=" + caller.EmailAddress + "&password=impersonate&outputtype=JSON").Result;
+				string session = JsonDocument.Parse(login).RootElement.GetProperty("LoginUserResult").GetProperty("SessionValue").GetString();
+				client.GetAsync(baseUrl + "/Account/Login?sessionId=" + session).Result.Dispose();
+				string answer = client.GetAsync(baseUrl + "/Home/ImpersonateAccount?accountId=" + target.AccountID).Result.Content.ReadAsStringAsync().Result;
+				string current = client.GetStringAsync(baseUrl + "/REST/AccountService/GetCurrentAccount?outputtype=JSON").Result;
+				Assert.Contains(answer == "true" ? target.EmailAddress : caller.EmailAddress, current);
+				return answer;
+			}
 		}
 
 		/// <summary>

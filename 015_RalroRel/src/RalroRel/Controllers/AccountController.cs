@@ -206,7 +206,7 @@ namespace RalroRel.Controllers
                             new { userName = WebUtility.UrlEncode(model.Email) });
                     }
 
-                    ModelState.AddModelError(string.Empty, e.ToString());
+                    ModelState.AddModelError(string.Empty, model.Error);
 
 					model = GetLoginViewModel(model);
                     return View(model);
@@ -272,13 +272,13 @@ namespace RalroRel.Controllers
             SessionUserContext sessionUserContext = new SessionUserContext { SessionValue = sessionId };
             if (!string.IsNullOrEmpty(sessionId) && VerifyLogin(sessionUserContext, out error))
             {
-                returnUrl = await LoginUsingSessionUserContextAndGetRetunUrl(
+                return await LoginUsingSessionUserContextAndGetRetunUrl(
                     sessionUserContext,
                     false, 
                     returnUrl);
             }
 
-            return returnUrl;
+            return null;
         }
 
         private bool VerifyLogin(
@@ -434,6 +434,9 @@ namespace RalroRel.Controllers
             PortalSettings portalSettings = portalSettingsModel.PortalSettings;
             bool login = false;
 
+            if (portalSettings == null || !portalSettings.AllowSelfRegisterUsers)
+                throw new Exception("You are not allowed to register yourself, please contact administrator");
+
             if (ModelState.IsValid)
             {
                 try
@@ -448,7 +451,7 @@ namespace RalroRel.Controllers
                             CanUsePortal = true,
                             IsActive = true,
                             FirstName = model.FirstName,
-                            IsConfirmed = !model.RegisteredUsersMustConfirm,
+                            IsConfirmed = !portalSettings.RegisteredUsersMustConfirm,
                             EntityDescription = GetEntityDescription(model),
                         };
 

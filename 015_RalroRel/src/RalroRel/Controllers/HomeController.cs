@@ -944,8 +944,8 @@ namespace RalroRel.Controllers
             }
             var context = new ImpersonateUserContext() { Type = UserIdentifierType.AccountID, Identifier = accountId, RealUserContext = userContext, ClientEventSessionId = Guid.NewGuid().ToString(), DisplayType = displayTypeValue };
             SessionUserContext session = accountUtilities.GetSessionForUserContext(context, true);
-            await this.accountUtilities.SignIn(context, account, true, "ImpersonateUserContext");
             context.SessionId = session.SessionId;
+            await this.accountUtilities.SignIn(context, account, true, "ImpersonateUserContext");
             HttpContext.AddCookie("DecisionsSessionID", session.SessionId);
             HttpContext.AddCookie("ImpersonationKey", (context.RealUserContext as SessionUserContext).SessionValue + "--" + session.SessionId + "--" + accountId);
 
