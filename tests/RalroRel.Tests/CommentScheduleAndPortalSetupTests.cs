@@ -2,6 +2,7 @@ using System;
 using TorveNor;
 using TorveNor.Data.ORMapper;
 using TorveNor.ServiceLayer;
+using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services.Comment;
 using TorveNor.ServiceLayer.Services.Folder;
@@ -71,6 +72,44 @@ namespace RalroRel.Tests
 				CalculationResult[] windows = SchedulingService.Instance.ComputeSchedule(system, folder.FolderID, new DateTime(2026, 1, 1), new DateTime(2026, 2, 1));
 				Assert.Equal(10, windows.Length);
 				Assert.Equal(new DateTime(2026, 1, 10, 9, 0, 0), windows[9].StartDate);
+			}
+		}
+
+		/// <summary>
+		/// An account that may only use the folder of an entity is offered none of the entity's
+		/// editing actions (Manage Tags, Add Comment) by DefaultAbstractFolderEntityActionFactory.
+		/// </summary>
+		[Fact]
+		public void AnAccountThatMayOnlyUseAFolderGetsNoEditingActionsOnItsEntities()
+		{
+			Assert.Null(server.Failure);
+			SystemUserContext system = new SystemUserContext();
+			Account account = new Account();
+			account.AccountID = Guid.NewGuid().ToString();
+			account.EmailAddress = account.AccountID + "@testmail.example";
+			account.EntityName = "Folder User";
+			account.EntityFolderID = "ACCOUNTS FOLDER";
+			account.AuthenticationType = UserAuthenticationType.Password;
+			Folder folder = new Folder(SequentialGuid.NewGuid().ToString(), "Use Only Folder", "COMPONENTS FOLDER") { InheritPermissions = false };
+			DaySchedule schedule = new DaySchedule
+			{
+				EntityName = "Use Only", EntityFolderID = folder.FolderID, TypeOfSchedule = ScheduleType.Included,
+				StartDateTime = new DateTime(2026, 1, 1, 9, 0, 0), Length = TimeSpan.FromHours(1), Monday = true
+			};
+			using (UserContextHolder.Register(system))
+			{
+				AccountService.Instance.AddNewAccount(system, account, null, "folder-user");
+				DynamicORM orm = new DynamicORM();
+				orm.Store(folder);
+				FolderService.Instance.AddAccountPermission(system, folder.FolderID, account.AccountID, FolderPermission.CanUse);
+				orm.Store(schedule);
+			}
+			SessionUserContext user = AccountService.Instance.LoginUser(new PasswordCredentialsUserContext { UserID = account.EmailAddress, Password = "folder-user" });
+			using (UserContextHolder.Register(user))
+			{
+				BaseActionType[] actions = new DefaultAbstractFolderEntityActionFactory().GetActions(user, new EntityActionType[0], schedule, schedule.ScheduleId);
+				Assert.DoesNotContain(actions, a => a.Name == "Manage Tags");
+				Assert.DoesNotContain(actions, a => a.Name.StartsWith("Add Comment"));
 			}
 		}
 

@@ -103,17 +103,17 @@ namespace TorveNor.ServiceLayer.Services.Folder
                         parentFolder = orm.Fetch(folderEntity.EntityFolderID);
                     }
 
-                    // Read is the widest grant here: any account with Read also gets Edit, Modify
-                    // and Delegate, unless the deployment lock is on.
+                    // Read grants no editing right: Edit, Modify and Delegate come from the
+                    // account's own Edit and Administrate rights, or from being an administrator.
                     bool hasRead = userContext.GetAccount().IsAdministrator() || (permission & FolderPermission.CanUse) == FolderPermission.CanUse;
                     // With the deployment lock enabled, every editing right is false, even for
                     // administrators.
-                    bool hasEdit = !Settings.GetSettings().DeploymentLockEnabled && (hasRead || (permission & FolderPermission.CanEdit) == FolderPermission.CanEdit);
+                    bool hasEdit = !Settings.GetSettings().DeploymentLockEnabled && (userContext.GetAccount().IsAdministrator() || (permission & FolderPermission.CanEdit) == FolderPermission.CanEdit);
                     // Module settings never get Modify, so they never get the delete and move
                     // actions.
-                    bool hasModify = !Settings.GetSettings().DeploymentLockEnabled && (hasRead || (permission & FolderPermission.CanEdit) == FolderPermission.CanEdit)
+                    bool hasModify = !Settings.GetSettings().DeploymentLockEnabled && (userContext.GetAccount().IsAdministrator() || (permission & FolderPermission.CanEdit) == FolderPermission.CanEdit)
                         && !(target is AbstractModuleSettings);
-                    bool hasDelegate = !Settings.GetSettings().DeploymentLockEnabled && (hasRead || (permission & FolderPermission.CanAdministrate) == FolderPermission.CanAdministrate);
+                    bool hasDelegate = !Settings.GetSettings().DeploymentLockEnabled && (userContext.GetAccount().IsAdministrator() || (permission & FolderPermission.CanAdministrate) == FolderPermission.CanAdministrate);
                     // Accounts and folders are excluded from delete and move below.
                     bool isIndexableType = target is Account || target is Folder;
                     bool noExportOrDelete = false;
