@@ -25,6 +25,7 @@ using TorveNor.Data.ORMapper;
 using TorveNor.Design.Flow;
 using TorveNor.Design.Flow.Service;
 using TorveNor.Design.Flow.StepImplementations;
+using TorveNor.Design.Report;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Services.Accounts;
@@ -38,6 +39,7 @@ using TorveNor.Utilities.Service;
 using HubSpot.Api;
 using OidcProvider;
 using Symantec.SMP;
+using Symantec.SMP.Data_Sources;
 using SymantecSMP.Api;
 using Xunit;
 
@@ -245,6 +247,25 @@ namespace RalroRel.Tests
 				Exception refused = Assert.ThrowsAny<Exception>(() => RunMethodStep(typeof(TaskComponents), nameof(TaskComponents.ExecuteTaskWithoutInputs), ("auc", new SystemUserContext()),
 					("taskId", Guid.NewGuid()), ("runName", "Nothing"), ("targetResources", computers)));
 				Assert.Contains("does not exist", refused.ToString());
+			}
+		}
+
+		/// <summary>
+		/// Symantec SMP module: the computer data source reads the CMDB through the connection string
+		/// of the module's settings.
+		/// </summary>
+		[Fact]
+		public void TheSmpComputerDataSourceConnectsAsItsSettingsSay()
+		{
+			Assert.Null(server.Failure);
+			using (UserContextHolder.Register(new SystemUserContext()))
+			{
+				new SMPSettings().Initialize();
+				SMPSettings settings = ModuleSettingsAccessor<SMPSettings>.GetSettings();
+				settings.CMDBConnectionString = "Data Source=cmdb.example;Initial Catalog=Symantec_CMDB;Integrated Security=true;";
+				ModuleSettingsAccessor<SMPSettings>.SaveSettings();
+				ExternalDataDriver driver = Assert.IsType<ExternalDataDriver>(new ComputerDataSource().Driver);
+				Assert.Equal(settings.CMDBConnectionString, driver.ConnectionString);
 			}
 		}
 

@@ -48,6 +48,11 @@ namespace Symantec.SMP
         [PropertyClassification(6, "SMP Connection")]
         public string Password { get; set; }
 
+        [DataMember]
+        [ORMField]
+        [PropertyClassification(7, "CMDB Connection String")]
+        public string CMDBConnectionString { get; set; }
+
         public SMPSettings()
         {
             this.EntityName = "Symantec Management Platform Settings";

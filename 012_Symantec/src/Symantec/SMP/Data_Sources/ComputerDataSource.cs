@@ -5,6 +5,7 @@ using TorveNor.Data.ORMapper.DatabaseDrivers;
 using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.ConfigurationStorage.Attributes;
 using TorveNor.Design.Flow;
+using TorveNor.ServiceLayer;
 
 namespace Symantec.SMP.Data_Sources {
     [Writable]
@@ -47,9 +48,9 @@ namespace Symantec.SMP.Data_Sources {
         public override IReportDataDriver Driver {
             get {
                 // With no driver assigned, a new external driver is built on every read, each
-                // using this fixed connection string.
+                // using the CMDB connection string of the SMP settings.
                 if(_driver == null) {
-                    return new ExternalDataDriver(new MSSQLDatabaseInterface(), "Data Source=dbhost.example\\SQLEXPRESS;Initial Catalog=Symantec_CMDB;User Id=sa;Password=<PASSWORD>;");
+                    return new ExternalDataDriver(new MSSQLDatabaseInterface(), ModuleSettingsAccessor<SMPSettings>.GetSettings().CMDBConnectionString);
                 } else {
                     return _driver;
                 }
