@@ -11,12 +11,13 @@ using TorveNor.Utilities.FrameworkUnitTests;
 namespace JaltaTec.UnitTests
 {
     /// <summary>
-    /// This method has no Test attribute, so NUnit does not run it as a test.
+    /// Checks that the Setup Rule Set property grid dialog closes after its settings are saved.
     /// </summary>
     [TestFixture]
     public class EditFlowSet : BaseUnitTest
     {
         //STORY : DPP-10113
+        [Test]
         public void IsEditFlowSetDialogClosingAfterSavingData()
         {
             WebTestRunner.LoginUserAndRunTest(driver =>

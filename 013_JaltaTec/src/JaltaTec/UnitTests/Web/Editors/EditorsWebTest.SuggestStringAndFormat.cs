@@ -287,7 +287,7 @@ namespace JaltaTec.UnitTests.Web.Editors
         /// ids that must already be in the test data.
         /// </summary>
         [Test]
-        private void DesignerElementViewEditorTest()
+        public void DesignerElementViewEditorTest()
         {
             WebTestRunner.RunTest(driver =>
             {

@@ -87,7 +87,7 @@ namespace JaltaTec.UnitTests.Web.Page_Controls
         /// text editor toolbar button based on size of the rich text editor.
         /// </summary>
         [Test]
-        private void CheckEditorToolBarBehaviourOfAddCommentTest()
+        public void CheckEditorToolBarBehaviourOfAddCommentTest()
         {
             // Covers two parts: a large editor whose extra toolbar button stays hidden, and a
             // small one where it is shown.

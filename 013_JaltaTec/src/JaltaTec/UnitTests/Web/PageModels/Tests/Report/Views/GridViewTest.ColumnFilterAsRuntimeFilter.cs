@@ -19,7 +19,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
         #region Tests
 
         [Test]
-        private void ShowColumnFilterAsRuntimeFilter()
+        public void ShowColumnFilterAsRuntimeFilter()
         {
             // Both tests load pages from this same folder.
             string folderId = "3bb0a8d1-6d85-11e9-a39e-902b34bb47a3";
@@ -363,7 +363,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
 
 
         [Test]
-        private void ColumnFilterAsRunTimeFilterOnCalculatedColumns()
+        public void ColumnFilterAsRunTimeFilterOnCalculatedColumns()
         {
             WebTestRunner.RunTest(driver =>
             {
