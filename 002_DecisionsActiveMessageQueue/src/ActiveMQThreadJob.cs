@@ -72,10 +72,10 @@ namespace Decisions.ActiveMessageQueue
                 if (this.Connection == null) 
                 {
                     AcknowledgementMode mode;
-                    // Transactional fetch uses automatic acknowledgement, so the broker treats a
-                    // message as handled once it is received, whether or not the workflow starts;
-                    // the other fetch types acknowledge each message by hand after a successful
-                    // start.
+                    // The Get and Remove fetch (PopMessage) uses automatic acknowledgement, so the
+                    // broker treats a message as handled once it is received, whether or not the
+                    // workflow starts; the other fetch types acknowledge each message by hand after
+                    // a successful start.
                     if (this.registration.FetchType == MessageFetchType.PopMessage) {
                         mode = AcknowledgementMode.AutoAcknowledge;
                     } else {
