@@ -337,9 +337,11 @@ namespace JaltaTec.UnitTests.Web
         public void MustChangePasswordOnNextLoginTest()
         {
             Account newAccount = WebElementHelper.CreateNewAccount(false, "decisions");
-            // These flags are set on the account object that the test logs in with below.
+            // These flags are set on the account that the test logs in with below, and stored so
+            // that the server sees them.
             newAccount.MustChangePasswordOnNextLogin = true;
             newAccount.CanUsePortal = true;
+            newAccount.Store();
 
             // The original policy values are captured here so that the finally block at line 385
             // can put them back. Without this, every later test would inherit the five-rule

@@ -898,7 +898,7 @@ namespace JaltaTec.UnitTests.Web.Designers.TextMerge
             WebTestsHelper.DoSafeFromStaling(waitableDriver,
                                              () =>
                                              {
-                                                 saveTextMergeDialog.FindElementSafe(By.Id(""))
+                                                 saveTextMergeDialog.FindElementSafe(By.Id("btnOk"))
                                                      ?.Click();
                                              });
             WebTestsHelper.WaitForSpinner(driver);

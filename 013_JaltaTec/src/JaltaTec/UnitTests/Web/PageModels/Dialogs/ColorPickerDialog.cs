@@ -36,7 +36,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Dialogs
 
         public void Pick()
         {
-            ContainerElement.FindElementSafe(By.Id("")).Click();
+            ContainerElement.FindElementSafe(By.Id("btnOk")).Click();
         }
 
         public void Clear()

@@ -23,7 +23,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Dialogs
 
         public string Name
         {
-            get => textbox.Text;
+            get => textbox.GetAttribute("value");
             set => textbox.SendKeys(value);
         }
 

@@ -12,7 +12,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Dialogs
 	{
 		public readonly SequentialPicker Picker;
 
-		public SequentialPickerDialog(BasePage page, string inputName) : base(page, "Pick Data For Input: " + inputName, ".ui - dialog - content", true, true)
+		public SequentialPickerDialog(BasePage page, string inputName) : base(page, "Pick Data For Input: " + inputName, ".ui-dialog-content", true, true)
 		{
 			Picker = new SequentialPicker(page, ContainerElement);
 		}

@@ -12,7 +12,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Dialogs
 		private IWebElement holder;
 
 		private By TimeSpanDialogLocator = By.ClassName(TIME_SPAN_DIALOG);
-		private By BtnOkLocator = By.Id("");
+		private By BtnOkLocator = By.Id("btnOk");
 		private By BtnCancelLocator = By.Id("btnCancel");
 		private By BtnClearLocator = By.Id("btnClear");
 

@@ -261,10 +261,10 @@ namespace JaltaTec.UnitTests.Web.PageModels.Report
 
         public AddColumnLayer ToggleColumnSelection(string column)
         {
-            // The element is fetched before HasColumn waits, so a column that appears later can
-            // leave this reference null.
-            var ele = GetColumn(column);
+            // The element is fetched after HasColumn waits, so a column that appears later is
+            // still found.
             FrameworkUnitTestAssertion.Assert(HasColumn(column), $"Fail: '{column}' column is not found.");
+            var ele = GetColumn(column);
             ele.Click();
             return this;
         }

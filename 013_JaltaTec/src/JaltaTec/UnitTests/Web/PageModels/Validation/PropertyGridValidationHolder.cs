@@ -11,7 +11,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Validation
     /// </summary>
     public class PropertyGridValidationHolder : ValidationProvider
     {
-        private IWebElement ControlLayoutElement;
+        private Func<IWebElement> GetControlLayoutElement;
+        private IWebElement ControlLayoutElement => GetControlLayoutElement();
         private RemoteWebDriver _driver;
         private BasePage page;
 
@@ -22,7 +23,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Validation
 
         public PropertyGridValidationHolder(ValidationParameters parameters) : base(parameters)
         {
-            ControlLayoutElement = parameters.ValidationContainer;
+            GetControlLayoutElement = parameters.GetValidationContainer;
             page = parameters.Page;
             _driver = parameters.Driver;
         }

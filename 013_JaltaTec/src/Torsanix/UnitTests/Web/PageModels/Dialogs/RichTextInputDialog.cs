@@ -25,7 +25,7 @@ namespace Torsanix.UnitTests.Web.PageModels.Dialogs
 
         public void OK()
         {
-            ContainerElement.FindElementSafe(By.Id("")).Click();
+            ContainerElement.FindElementSafe(By.Id("btnOk")).Click();
         }
     }
 }

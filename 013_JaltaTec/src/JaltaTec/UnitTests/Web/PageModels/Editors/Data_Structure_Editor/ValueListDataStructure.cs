@@ -48,7 +48,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Editors.Data_Structure_Editor
 		[Description("Returns or Sets the 'values' property of value list.")]
 		public string[] Values
 		{
-			get => valueListTextarea.GetAttribute("value")?.Split(new string[]{"\r\n"}, StringSplitOptions.None);
+			get => valueListTextarea.GetAttribute("value")?.Split(new string[]{"\r\n", "\n"}, StringSplitOptions.None);
             set => SetValues(value);
 		}
 

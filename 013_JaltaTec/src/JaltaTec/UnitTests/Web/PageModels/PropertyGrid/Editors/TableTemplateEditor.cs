@@ -23,7 +23,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.PropertyGrid.Editors
         CellsTableLayout CellsTableLayout = null;
         public EditTemplateDialog(BasePage page) : base(page,".dp-dialog", true,true) {
             cellDataView = FindElementByCss(DialogBodyElement, "#CellDataView", true);
-            okBtn = ContainerElement.FindElementSafe(By.Id(""));
+            okBtn = ContainerElement.FindElementSafe(By.Id("btnOk"));
         }
 
         public void ClickOnOKBtn()

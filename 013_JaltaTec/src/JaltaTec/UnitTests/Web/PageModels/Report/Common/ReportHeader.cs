@@ -688,7 +688,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Report.Common
 
         public void SubmitChangeReportDialog()
         {
-            ChangeReportDialog.FindElementSafe(By.Id("")).Click();
+            ChangeReportDialog.FindElementSafe(By.Id("btnOk")).Click();
         }
 
         public void SelectReportFromDialogAndClickOk(string reportId)
@@ -697,7 +697,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Report.Common
             IWebElement optionForReportId = dialog.FindElementSafe(By.CssSelector($".ui-dialog [reportid='{reportId}'] .jstree-anchor"));
             if (optionForReportId == null) throw new Exception($"Report with ID:{reportId} not found on report selection list");
             optionForReportId.Click();
-            dialog.FindElementSafe(By.Id("")).Click();
+            dialog.FindElementSafe(By.Id("btnOk")).Click();
         }
 
         public bool HasCurrentReportByName(string reportName)

@@ -78,16 +78,16 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Designer
 					byte[] formData = ConfigurationStorageService.Instance.GetConfigurationData(UserContextHolder.GetCurrent(), "ab263526-1c04-11ea-97e3-902b34399dbf");
 					FormSurface formSurface = FormSurfaceHelpers.ReadSurface(formData, "ab263526-1c04-11ea-97e3-902b34399dbf", false, false);
 					string[] controlList = FormSurfaceHelpers.GetAllControls(formSurface, false, true);
-					// Only direct children of the root container are searched. If a control is not
-					// found there, the id is null, and the later GetComponentByID call for it gets
-					// a null id.
-					string labelId = formSurface.RootContainer.Children.FirstOrDefault((s) => s.ComponentName == "Label")?.ComponentId;
-					string textBoxId = formSurface.RootContainer.Children.FirstOrDefault((s) => s.ComponentName == "TextBox")?.ComponentId;
-					string buttonId = formSurface.RootContainer.Children.FirstOrDefault((s) => s.ComponentName == "Button")?.ComponentId;
+					// All controls below the root container are searched, those in the nested grid
+					// included. If a control is not found, the id is null, and the later
+					// GetComponentByID call for it gets a null id.
+					string labelId = formSurface.RootContainer.EnumerateChildren().FirstOrDefault((s) => s.ComponentName == "Label")?.ComponentId;
+					string textBoxId = formSurface.RootContainer.EnumerateChildren().FirstOrDefault((s) => s.ComponentName == "TextBox")?.ComponentId;
+					string buttonId = formSurface.RootContainer.EnumerateChildren().FirstOrDefault((s) => s.ComponentName == "Button")?.ComponentId;
 					// The toolbox item "Drop Down List" is stored under the component name
 					// "ComboBox", and "Text Box" under "TextBox", so these names differ from the
 					// ones used when dragging.
-					string comboBoxId = formSurface.RootContainer.Children.FirstOrDefault((s) => s.ComponentName == "ComboBox")?.ComponentId;
+					string comboBoxId = formSurface.RootContainer.EnumerateChildren().FirstOrDefault((s) => s.ComponentName == "ComboBox")?.ComponentId;
 
 
 					// Applying CSS class to each controls of the form.

@@ -388,11 +388,11 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.ReportViewer
                         $"Fail: It is expected to only data where 'Cost'(decimal) is empty");
 
                     dateTimeReportPart.ReportViewer.GridView.AssertColumnValues("Model", 0,
-                        new string[] { "Su-30", "D-Fighter" },
+                        new string[] { "Typhoon", "D-Fighter" },
                         $"Fail: It is expected to only data where 'Introduced In'(date-time) is empty");
 
                     boolAsTextReportPart.ReportViewer.GridView.AssertColumnValues("Model", 0,
-                        new string[] { "Typhoon", "D-Fighter" },
+                        new string[] { "Su-30", "D-Fighter" },
                         $"Fail: It is expected to only data where 'Is V-TOL'(boolean) is empty");
                     #endregion
                 }

@@ -14,8 +14,8 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
     public partial class SilverAdvancedDataGridTest : BaseUnitTest
     {
         /// <summary>
-        /// Runs one flow through three forms, with ShowGroupTitle set to Always, then Never, then
-        /// Responsive before each form loads. On each form it checks the header text of grouping
+        /// Runs one flow through three forms, with ShowGroupTitle set to Always, then Responsive,
+        /// then Never before each form loads. On each form it checks the header text of grouping
         /// rows at both levels.
         /// </summary>
         [Test]
@@ -80,7 +80,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
                     // The setting is changed before the submit on purpose. The grids on form one
                     // were already rendered under Always, and only the next form picks up the new
                     // value.
-                    settings.ShowGroupTitle = ShowGroupTitleDefaultOptions.Never;
+                    settings.ShowGroupTitle = ShowGroupTitleDefaultOptions.Responsive;
                     TorveNor.ServiceLayer.ModuleSettingsAccessor<TorveNor.ServiceLayer.Services.Portal.PortalSettings>.SaveSettings();
                     siteFormOneSubmitButton.Click();
                     // Waits for the spinner so the second form's components exist before they are
@@ -120,7 +120,7 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Form_Controls.List_Controls
                                                                                                                                     TimeSpan.FromSeconds(10)), "Fail : RVSP : After grouping on 'Last Name' column, field name is expected on grouping row but it is not shown for the second level of grouping, when 'Show Grouping Field Name' is set to 'Not On Single Grouping'.");
                     // The same pattern applies here. The setting is saved first, then the submit
                     // loads form three with it.
-                    settings.ShowGroupTitle = ShowGroupTitleDefaultOptions.Responsive;
+                    settings.ShowGroupTitle = ShowGroupTitleDefaultOptions.Never;
                     TorveNor.ServiceLayer.ModuleSettingsAccessor<TorveNor.ServiceLayer.Services.Portal.PortalSettings>.SaveSettings();
                     siteFormTwoSubmitButton.Click();
                     // WaitForFormSubmit is used here so that form three has replaced form two

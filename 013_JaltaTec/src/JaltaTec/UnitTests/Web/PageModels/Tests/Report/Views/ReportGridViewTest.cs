@@ -139,21 +139,22 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                 // calls must stay paired, or data added here stays behind for other tests.
                 FlowEngine.StartSyncFlow("381df1aa-7b1e-11ea-9485-1c1b0d5450bd",
                             new DataPair("True To ADD/False To REMOVE", true));
-                HomePage homePage = new HomePage(driver, "1100e4c3-7b1e-11ea-9485-1c1b0d5450bd", "List");
-                homePage.WaitForPortalSpinner();
-                ReportViewerPart reportViewer = homePage.GetComponentByID<ReportViewerPart>("1f827b4a-a555-49e2-a601-98a1d346051e").SetMode(ReportViewMode.Grid);
-                reportViewer.ReportViewer.WaitUntilSpinnerGone();
-                string reportName = "AdvanceTestReport";
-                reportViewer.ReportViewer.GridView.ExecuteActionForRow(reportName, "Run Report");
-                RunReportDialog reportDialog = new RunReportDialog(homePage, reportName);
-                reportDialog.ReportViewerPart.ReportViewMode = ReportViewMode.Grid;
-                FrameworkUnitTestAssertion.Assert(reportDialog.ReportViewerPart.IsReportViewerPartLoaded(), $"'{reportName}' report not loaded");
-                FrameworkUnitTestAssertion.Assert(reportDialog.ReportViewerPart.GridView.IsViewLoaded(), "Report not loaded with Grid View");
-                // The try covers only the grouping steps; the finally always runs the same flow
-                // with false to undo the data the flow added at the start, and resets the header
-                // so later tests see the report without grouping.
+                RunReportDialog reportDialog = null;
+                // The try starts right after the data is added, so the finally always runs the
+                // same flow with false to undo it, even when the report fails to load, and resets
+                // the header so later tests see the report without grouping.
                 try
                 {
+                    HomePage homePage = new HomePage(driver, "1100e4c3-7b1e-11ea-9485-1c1b0d5450bd", "List");
+                    homePage.WaitForPortalSpinner();
+                    ReportViewerPart reportViewer = homePage.GetComponentByID<ReportViewerPart>("1f827b4a-a555-49e2-a601-98a1d346051e").SetMode(ReportViewMode.Grid);
+                    reportViewer.ReportViewer.WaitUntilSpinnerGone();
+                    string reportName = "AdvanceTestReport";
+                    reportViewer.ReportViewer.GridView.ExecuteActionForRow(reportName, "Run Report");
+                    reportDialog = new RunReportDialog(homePage, reportName);
+                    reportDialog.ReportViewerPart.ReportViewMode = ReportViewMode.Grid;
+                    FrameworkUnitTestAssertion.Assert(reportDialog.ReportViewerPart.IsReportViewerPartLoaded(), $"'{reportName}' report not loaded");
+                    FrameworkUnitTestAssertion.Assert(reportDialog.ReportViewerPart.GridView.IsViewLoaded(), "Report not loaded with Grid View");
                     string groupingcoumnBikeModel = "Bike Model";
                     reportDialog.ReportViewerPart.ReportViewMode = ReportViewMode.Grid;
                     reportDialog.ReportViewerPart.WaitUntilSpinnerGone();
@@ -242,8 +243,9 @@ namespace JaltaTec.UnitTests.Web.PageModels.Tests.Report.Views
                     FlowEngine.StartSyncFlow("381df1aa-7b1e-11ea-9485-1c1b0d5450bd",
                             new DataPair("True To ADD/False To REMOVE", false));
                     // Runs after the data-removal flow, so it uses the last dialog object, which
-                    // is the one created after Reset when the try block completed.
-                    reportDialog.ReportViewerPart.ReportHeader.CheckReportHeaderDialogAndReset();
+                    // is the one created after Reset when the try block completed. No dialog is
+                    // reset if the report was never opened.
+                    reportDialog?.ReportViewerPart.ReportHeader.CheckReportHeaderDialogAndReset();
                 }
             });
         }
