@@ -16,7 +16,9 @@ using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.Report;
 using TorveNor.Design.Report.Matrix;
 using TorveNor.Design.Report.Matrix.Dimensions;
+using TorveNor.Design.Report.Matrix.IntersectionTemplate;
 using TorveNor.Design.Report.Service;
+using TorveNor.Design.Report.Service.Comunication;
 using TorveNor.Design.Report.Service.FilterFactory;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
@@ -26,6 +28,8 @@ using TorveNor.Utilities;
 using Welnotec.Components.Page.ReportViewer;
 using Welnotec.Designers.Forms.Containers;
 using Xunit;
+using ZalvoVia.Mvc.Host.Areas.HtmlPage.Models;
+using ZalvoVia.Mvc.Host.Models;
 
 namespace RalroRel.Tests
 {
@@ -177,6 +181,33 @@ namespace RalroRel.Tests
 				Assert.NotEqual(orders[0][0], orders[1][0]);
 				Assert.Equal(orders[0].Where(orders[1].Contains).Reverse(), orders[1].Where(orders[0].Contains));
 			});
+		}
+
+		/// <summary>
+		/// The grid configuration of a viewer part that allows grouping, its report grouped by a field
+		/// with no column and by the email address column: it groups by the column that is there.
+		/// </summary>
+		[Fact]
+		public void AGroupOnAFieldWithNoColumnIsSkippedByTheGridConfiguration()
+		{
+			Assert.Null(server.Failure);
+			ReportViewCommonModel model = new ReportViewCommonModel(new ReportViewerPart { AllowGrouping = true });
+			model.ReportContextInfo.ReportName = "Report Page Accounts";
+			model.ReportContextInfo.Columns = new[] { new ReportColumnInfo { FieldName = "email_address" } };
+			model.ReportContextInfo.Groups = new[] { "last_name", "email_address" };
+			Assert.Equal(new[] { "email_address_SPLITTER_0" }, new ReportViewConfigurationModel(model).DefaultGrouping);
+		}
+
+		/// <summary>
+		/// A report's table template with two cells in a row, each spanning to the row's end: the first
+		/// covers the second and keeps its span.
+		/// </summary>
+		[Fact]
+		public void OfTwoCellsSpanningToTheRowsEndTheFirstStaysWithItsSpan()
+		{
+			Func<int, CellTemplate> cell = column => new CellTemplate { Column = column, SpanDirection = SpanDirection.Horizontal, ColumnSpanBehavior = SpanBehavior.AllCells, Items = new CellDataTemplate[] { new CellTextTemplate { Text = "Cell " + column } } };
+			TableGrid grid = new TableView().BuildTableLayout(null, new TableTemplate { Cells = new[] { cell(0), cell(1) } }, null);
+			Assert.Equal(2, Assert.Single(grid.Children).ColumnSpan);
 		}
 
 		/// <summary>

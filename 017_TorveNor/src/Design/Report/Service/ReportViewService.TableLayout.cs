@@ -276,7 +276,7 @@ namespace TorveNor.Design.Report.Service
                                                                                   && (item.Column > layoutInfo.Column
                                                                                       && item.Column < layoutInfo.Column + layoutInfo.ColumnSpan)))
                     {
-                        item.Column = -1;
+                        item.Row = item.Column = -1;
                     }
                 }
                 else if (layoutInfo.ColumnSpanBehavior == SpanBehavior.AllCells)
@@ -288,7 +288,7 @@ namespace TorveNor.Design.Report.Service
                     foreach (TableCellLayoutInfo item in returnList.Where(item => item.Row == layoutInfo.Row
                                                                                   && (item.Column > layoutInfo.Column)))
                     {
-                        item.Column = -1;
+                        item.Row = item.Column = -1;
                     }
                 }
                 else if (layoutInfo.ColumnSpanBehavior == SpanBehavior.AllFreeCells)
@@ -318,7 +318,7 @@ namespace TorveNor.Design.Report.Service
                                                                                   && (item.Row > layoutInfo.Row
                                                                                       && item.Row < layoutInfo.Row + layoutInfo.RowSpan)))
                     {
-                        item.Row = -1;
+                        item.Row = item.Column = -1;
                     }
                 }
                 else if (layoutInfo.RowSpanBehavior == SpanBehavior.AllCells)
@@ -330,7 +330,7 @@ namespace TorveNor.Design.Report.Service
                     foreach (TableCellLayoutInfo item in returnList.Where(item => item.Column == layoutInfo.Column
                                                                                   && (item.Row > layoutInfo.Row)))
                     {
-                        item.Row = -1;
+                        item.Row = item.Column = -1;
                     }
                 }
                 else if (layoutInfo.RowSpanBehavior == SpanBehavior.AllFreeCells)

@@ -241,8 +241,9 @@ namespace ZalvoVia.Mvc.Host.Models
                     {
                         string group = groups[i];
                         // Each entry is matched on the field part before "_SPLITTER_" of a dynamic
-                        // "name" member, so the first column of that exact field wins.
-                        var col = columns.FirstOrDefault(s => s.name.StartsWith(group + "_SPLITTER_"));
+                        // "name" member, so the first column of that exact field wins. The fixed
+                        // columns have no "name" member and are skipped.
+                        var col = columns.FirstOrDefault(s => ((object)s).GetType().GetProperty("name") != null && s.name.StartsWith(group + "_SPLITTER_"));
                         if (col != null)
                         {
                             grouping.Add(col.name);

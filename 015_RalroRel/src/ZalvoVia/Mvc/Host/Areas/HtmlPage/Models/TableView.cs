@@ -367,8 +367,8 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
         /// <summary>
         /// Builds one layout entry per template cell that has items, then applies the template's
         /// empty-value rules in a fixed order: per-cell shifts, then row deletes, then column
-        /// deletes, then spans. A removed cell is not taken out of the list. Its Row and/or Column
-        /// is set to -1, and the lookup by position in BuildTableLayout never matches it, so it is
+        /// deletes, then spans. A removed cell is not taken out of the list. Its Row and Column
+        /// are set to -1, and the lookup by position in BuildTableLayout never matches it, so it is
         /// not rendered.
         /// </summary>
         private List<TableCellLayoutInfo> BuildLayoutElements(DataPair[] data, TableTemplate tableTemplate)
@@ -508,7 +508,7 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
                 {
                     foreach (var item in result.Where(item => item.Row == layoutInfo.Row && item.Column > layoutInfo.Column && item.Column < layoutInfo.Column + layoutInfo.ColumnSpan))
                     {
-                        item.Column = -1;
+                        item.Column = item.Row = -1;
                     }
                 }
                 else if (layoutInfo.ColumnSpanBehavior == SpanBehavior.AllCells)
@@ -518,7 +518,7 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
                     layoutInfo.ColumnSpan = maxColumn - layoutInfo.Column + 1;
                     foreach (var item in result.Where(item => item.Row == layoutInfo.Row && item.Column > layoutInfo.Column))
                     {
-                        item.Column = -1;
+                        item.Column = item.Row = -1;
                     }
                 }
                 else if (layoutInfo.ColumnSpanBehavior == SpanBehavior.AllFreeCells)
@@ -545,7 +545,7 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
                 {
                     foreach (var item in result.Where(item => item.Column == layoutInfo.Column && item.Row > layoutInfo.Row && item.Row < layoutInfo.Row + layoutInfo.RowSpan))
                     {
-                        item.Row = -1;
+                        item.Column = item.Row = -1;
                     }
                 }
                 else if (layoutInfo.RowSpanBehavior == SpanBehavior.AllCells)
@@ -555,7 +555,7 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models
                     layoutInfo.RowSpan = maxRow - layoutInfo.Row + 1;
                     foreach (var item in result.Where(item => item.Column == layoutInfo.Column && item.Row > layoutInfo.Row))
                     {
-                        item.Row = -1;
+                        item.Column = item.Row = -1;
                     }
                 }
                 else if (layoutInfo.RowSpanBehavior == SpanBehavior.AllFreeCells)

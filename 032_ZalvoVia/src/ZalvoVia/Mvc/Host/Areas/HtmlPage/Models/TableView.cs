@@ -379,11 +379,11 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models {
                     layoutInfo.ColumnSpan = 0;
                 } else if (layoutInfo.ColumnSpanBehavior == SpanBehavior.Fit) {
                     // Fit span keeps the configured ColumnSpan and pushes the cells it covers out
-                    // of the grid by setting their Column to -1; their Row stays as it was.
+                    // of the grid by setting their Row and Column to -1.
                     foreach (var col in result.Where(item => item.Row == layoutInfo.Row
                         && item.Column > layoutInfo.Column
                         && item.Column < layoutInfo.Column + layoutInfo.ColumnSpan)) {
-                        col.Column = -1;
+                        col.Column = col.Row = -1;
                     }
                 } else if (layoutInfo.ColumnSpanBehavior == SpanBehavior.ToEnd) {
                     // ToEnd span: columns holds the highest column index seen, not a count, so the
@@ -392,7 +392,7 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models {
                     layoutInfo.ColumnSpan = columns - layoutInfo.Column + 1;
                     foreach (var col in result.Where(item => item.Row == layoutInfo.Row
                         && item.Column > layoutInfo.Column)) {
-                        col.Column = -1;
+                        col.Column = col.Row = -1;
                     }
                 } else if (layoutInfo.ColumnSpanBehavior == SpanBehavior.First) {
                     // First span: stretch until the next cell in the same row that has any items.
@@ -409,12 +409,12 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models {
                 if (layoutInfo.RowSpanBehavior == SpanBehavior.None) {
                     layoutInfo.RowSpan = 0;
                 } else if (layoutInfo.RowSpanBehavior == SpanBehavior.Fit) {
-                    // Same as the column Fit case: covered cells in this column get Row -1 so the
-                    // grid never places them.
+                    // Same as the column Fit case: covered cells in this column get Row and Column
+                    // -1 so the grid never places them.
                     foreach (var row in result.Where(item => item.Column == layoutInfo.Column
                         && item.Row > layoutInfo.Row
                         && item.Row < layoutInfo.Row + layoutInfo.RowSpan)) {
-                        row.Row = -1;
+                        row.Column = row.Row = -1;
                     }
                 } else if (layoutInfo.RowSpanBehavior == SpanBehavior.ToEnd) {
                     // Same arithmetic as ToEnd columns: rows is the highest row index, so the +1
@@ -422,7 +422,7 @@ namespace ZalvoVia.Mvc.Host.Areas.HtmlPage.Models {
                     layoutInfo.RowSpan = rows - layoutInfo.Row + 1;
                     foreach (var row in result.Where(item => item.Column == layoutInfo.Column
                         && item.Row > layoutInfo.Row)) {
-                        row.Row = -1;
+                        row.Column = row.Row = -1;
                     }
                 } else if (layoutInfo.RowSpanBehavior == SpanBehavior.First) {
                     var firstFilled = result.FirstOrDefault(item => item.Column == layoutInfo.Column
