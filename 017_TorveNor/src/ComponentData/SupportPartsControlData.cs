@@ -46,12 +46,11 @@ namespace TorveNor.ComponentData
             // The client id of a part is the control id, an underscore, then the part id. Example:
             // control "c1" with part "p2" gives "c1_p2".
             string id = control.ComponentId + "_" + partId;
-            // The value is converted to bool before the key is checked, so even a key that falls
-            // through to the base must hold a value Convert.ToBoolean accepts.
-            bool visible = Convert.ToBoolean(value);
+            bool visible;
             switch (name)
             {
                 case CONTROL_IS_VISIBLE_KEY:
+                    visible = Convert.ToBoolean(value);
                     supportPartsControl.SetPartVisible(orignalComponentName, visible);
                     events.Add(new VisibiltyEvent()
                     {
@@ -62,6 +61,7 @@ namespace TorveNor.ComponentData
                     });
                     break;
                 case CONTROL_IS_ENABLE_KEY:
+                    visible = Convert.ToBoolean(value);
                     supportPartsControl.SetPartEnable(orignalComponentName, visible);
                     events.Add(new EnabledEvent()
                     {
@@ -77,7 +77,7 @@ namespace TorveNor.ComponentData
                     supportPartsControl.SetPartEnable(orignalComponentName, false);
                     events.Add(new EnabledEvent()
                     {
-                        HideControlValue = visible,
+                        HideControlValue = Convert.ToBoolean(value),
                         ComponentID = id,
                         IsEnabled = false,
                         SurfaceId = surfaceID,
