@@ -271,5 +271,28 @@ namespace RalroRel.Tests
 				}
 			}
 		}
+
+		/// <summary>
+		/// The message server endpoint's Get reads a queue's messages and leaves them there, for a
+		/// Pop to take them out.
+		/// </summary>
+		[Fact]
+		public void GettingMessagesFromTheEndpointLeavesThemInTheQueue()
+		{
+			Assert.Null(server.Failure);
+			LocalMessageQueue queue = new LocalMessageQueue(new LocalMessageQueueConfiguration { EntityName = "get " + Guid.NewGuid().ToString("N"), StorageType = StorageType.InMemory });
+			MessagingService.AddQueue(queue);
+			try
+			{
+				queue.PushMessage(Guid.NewGuid().ToString(), "order 44 packed");
+				MessageServerEndpoint endpoint = new MessageServerEndpoint();
+				Assert.Single(endpoint.GetMessages(new SystemUserContext(), queue.Name, "reader", 10));
+				Assert.Single(endpoint.PopMessages(new SystemUserContext(), queue.Name, "reader", 10));
+			}
+			finally
+			{
+				MessagingService.RemoveQueue(queue.Name);
+			}
+		}
 	}
 }

@@ -167,36 +167,36 @@ namespace TorveNor.Data.Messaging
         public MessageQueueMessage[] GetMessagesByQuery(AbstractUserContext context, string messageQueueName, string handlerId,
             int maxNumber, MessageQueueQuery query)
         {
-            return GetMessagesByQueryWithFetchType(context, messageQueueName, handlerId, maxNumber, MessageFetchType.PopMessage, query);
+            return GetMessagesByQueryWithFetchType(context, messageQueueName, handlerId, maxNumber, MessageFetchType.PeekMessage, query);
         }
         public MessageQueueMessage[] GetMessages(AbstractUserContext context, string messageQueueName, string handlerId, int maxNumber)
         {
-            return GetMessagesWithFetchType(context, messageQueueName, handlerId, maxNumber, MessageFetchType.PopMessage);
+            return GetMessagesWithFetchType(context, messageQueueName, handlerId, maxNumber, MessageFetchType.PeekMessage);
         }
         public MessageQueueMessage[] GetMessagesAfterDateTime(AbstractUserContext context, string messageQueueName, string handlerId, int maxNumber, DateTime messagesAfterDateTime)
         {
-            return GetMessagesAfterDateTimeWithFetchType(context, messageQueueName, handlerId, maxNumber, MessageFetchType.PopMessage, messagesAfterDateTime);
+            return GetMessagesAfterDateTimeWithFetchType(context, messageQueueName, handlerId, maxNumber, MessageFetchType.PeekMessage, messagesAfterDateTime);
         }
         public MessageQueueMessage[] GetMessagesAfterSequence(AbstractUserContext context, string messageQueueName, string handlerId, int maxNumber, long sequenceNumber)
         {
-            return GetMessagesAfterSequenceWithFetchType(context, messageQueueName, handlerId, maxNumber, MessageFetchType.PopMessage, sequenceNumber);
+            return GetMessagesAfterSequenceWithFetchType(context, messageQueueName, handlerId, maxNumber, MessageFetchType.PeekMessage, sequenceNumber);
         }
         public MessageQueueMessage[] GetWaitForMessages(AbstractUserContext context,
             string messageQueueName, string handlerId, int maxNumber, int? maxWaitTimeInSeconds)
         {
-            return GetWaitForMessagesWithFetchType(context, messageQueueName, handlerId, maxNumber, MessageFetchType.PopMessage, maxWaitTimeInSeconds);
+            return GetWaitForMessagesWithFetchType(context, messageQueueName, handlerId, maxNumber, MessageFetchType.PeekMessage, maxWaitTimeInSeconds);
         }
 
         public MessageQueueMessage[] GetWaitForMessagesAfterDateTime(AbstractUserContext context,
             string messageQueueName, string handlerId, int maxNumber, int? maxWaitTimeInSeconds, DateTime messagesAfterDateTime)
         {
-            return GetWaitForMessagesAfterDateTimeWithFetchType(context, messageQueueName, handlerId, maxNumber, MessageFetchType.PopMessage,
+            return GetWaitForMessagesAfterDateTimeWithFetchType(context, messageQueueName, handlerId, maxNumber, MessageFetchType.PeekMessage,
                 maxWaitTimeInSeconds, messagesAfterDateTime);
         }
         public MessageQueueMessage[] GetWaitForMessagesAfterSequence(AbstractUserContext context,
             string messageQueueName, string handlerId, int maxNumber, int? maxWaitTimeInSeconds, long sequenceNumber)
         {
-            return GetWaitForMessagesAfterSequenceWithFetchType(context, messageQueueName, handlerId, maxNumber, MessageFetchType.PopMessage,
+            return GetWaitForMessagesAfterSequenceWithFetchType(context, messageQueueName, handlerId, maxNumber, MessageFetchType.PeekMessage,
                 maxWaitTimeInSeconds, sequenceNumber);
         }
 
