@@ -17,5 +17,17 @@ namespace TorveNor.Tests
 			Assert.Equal("make_subdirectory_module_in_default_export_directory", driver.GetSafeFieldName("make_subdirectory_module_in_default_export_directory"));
 			Assert.Equal("\"EntityName\"", driver.GetSafeFieldName("EntityName"));
 		}
+
+		/// <summary>
+		/// An ODBC date addition adds the given amount in the given unit, with the driver's
+		/// TIMESTAMPADD escape.
+		/// </summary>
+		[Fact]
+		public void AnODBCDateAdditionAddsTheAmountInItsUnit()
+		{
+			ODBCDatabase driver = new ODBCDatabase((IConnectionStringHolder)null);
+
+			Assert.Equal("{fn TIMESTAMPADD(SQL_TSI_DAY, 3, d)}", driver.GetDateAddExpression("d", DatePartForSQLDate.Days, 3));
+		}
 	}
 }

@@ -492,9 +492,33 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
             throw new NotImplementedException();
         }
 
+        /// <summary>
+        /// Adds value units of part to the column with the ODBC TIMESTAMPADD escape; milliseconds
+        /// are given in SQL_TSI_FRAC_SECOND, which counts billionths of a second.
+        /// </summary>
         public override string GetDateAddExpression(string columnName, DatePartForSQLDate part, int value)
         {
-            return columnName + " + value";
+            switch (part)
+            {
+                case DatePartForSQLDate.Years:
+                    return string.Format("{{fn TIMESTAMPADD(SQL_TSI_YEAR, {0}, {1})}}", value, columnName);
+                case DatePartForSQLDate.Quarters:
+                    return string.Format("{{fn TIMESTAMPADD(SQL_TSI_QUARTER, {0}, {1})}}", value, columnName);
+                case DatePartForSQLDate.Months:
+                    return string.Format("{{fn TIMESTAMPADD(SQL_TSI_MONTH, {0}, {1})}}", value, columnName);
+                case DatePartForSQLDate.Weeks:
+                    return string.Format("{{fn TIMESTAMPADD(SQL_TSI_WEEK, {0}, {1})}}", value, columnName);
+                case DatePartForSQLDate.Days:
+                    return string.Format("{{fn TIMESTAMPADD(SQL_TSI_DAY, {0}, {1})}}", value, columnName);
+                case DatePartForSQLDate.Hours:
+                    return string.Format("{{fn TIMESTAMPADD(SQL_TSI_HOUR, {0}, {1})}}", value, columnName);
+                case DatePartForSQLDate.Minutes:
+                    return string.Format("{{fn TIMESTAMPADD(SQL_TSI_MINUTE, {0}, {1})}}", value, columnName);
+                case DatePartForSQLDate.Seconds:
+                    return string.Format("{{fn TIMESTAMPADD(SQL_TSI_SECOND, {0}, {1})}}", value, columnName);
+                default:
+                    return string.Format("{{fn TIMESTAMPADD(SQL_TSI_FRAC_SECOND, {0}, {1})}}", value * 1000000L, columnName);
+            }
         }
         
         public DBTableInfo[] GetTables(string connectionString, string flowId)
@@ -1002,6 +1026,14 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
             typeMap.Add(DataBaseFieldType.t_Nullable_decimal, new TypeMatching<OdbcType>(typeof(Nullable<decimal>), OdbcType.Double));
             typeMap.Add(DataBaseFieldType.t_Nullable_double, new TypeMatching<OdbcType>(typeof(Nullable<double>), OdbcType.Double));
             typeMap.Add(DataBaseFieldType.t_Nullable_Single, new TypeMatching<OdbcType>(typeof(Nullable<Single>), OdbcType.Real));
+            // TimeSpan values are stored as their ticks.
+            typeMap.Add(DataBaseFieldType.t_TimeSpan, new TypeMatching<OdbcType>(typeof(TimeSpan), OdbcType.BigInt));
+            typeMap.Add(DataBaseFieldType.t_Nullable_TimeSpan, new TypeMatching<OdbcType>(typeof(Nullable<TimeSpan>), OdbcType.BigInt));
+            typeMap.Add(DataBaseFieldType.t_Nullable_Guid, new TypeMatching<OdbcType>(typeof(Nullable<Guid>), OdbcType.UniqueIdentifier));
+            typeMap.Add(DataBaseFieldType.t_Nullable_SByte, new TypeMatching<OdbcType>(typeof(Nullable<sbyte>), OdbcType.Int));
+            typeMap.Add(DataBaseFieldType.t_Nullable_UInt16, new TypeMatching<OdbcType>(typeof(Nullable<Int16>), OdbcType.SmallInt));
+            typeMap.Add(DataBaseFieldType.t_Nullable_UInt32, new TypeMatching<OdbcType>(typeof(Nullable<Int32>), OdbcType.Int));
+            typeMap.Add(DataBaseFieldType.t_Nullable_UInt64, new TypeMatching<OdbcType>(typeof(Nullable<Int64>), OdbcType.BigInt));
         }
 
         /// <summary>

@@ -847,6 +847,14 @@ namespace TorveNor.Data.ORMapper.DatabaseDrivers
             typeMap.Add(DataBaseFieldType.t_Nullable_decimal, new TypeMatching<OdbcType>(typeof(decimal?), OdbcType.Double));
             typeMap.Add(DataBaseFieldType.t_Nullable_double, new TypeMatching<OdbcType>(typeof(double?), OdbcType.Double));
             typeMap.Add(DataBaseFieldType.t_Nullable_Single, new TypeMatching<OdbcType>(typeof(float?), OdbcType.Real));
+            // TimeSpan values are stored as their ticks.
+            typeMap.Add(DataBaseFieldType.t_TimeSpan, new TypeMatching<OdbcType>(typeof(TimeSpan), OdbcType.BigInt));
+            typeMap.Add(DataBaseFieldType.t_Nullable_TimeSpan, new TypeMatching<OdbcType>(typeof(TimeSpan?), OdbcType.BigInt));
+            typeMap.Add(DataBaseFieldType.t_Nullable_Guid, new TypeMatching<OdbcType>(typeof(Guid?), OdbcType.UniqueIdentifier));
+            typeMap.Add(DataBaseFieldType.t_Nullable_SByte, new TypeMatching<OdbcType>(typeof(sbyte?), OdbcType.Int));
+            typeMap.Add(DataBaseFieldType.t_Nullable_UInt16, new TypeMatching<OdbcType>(typeof(short?), OdbcType.SmallInt));
+            typeMap.Add(DataBaseFieldType.t_Nullable_UInt32, new TypeMatching<OdbcType>(typeof(int?), OdbcType.Int));
+            typeMap.Add(DataBaseFieldType.t_Nullable_UInt64, new TypeMatching<OdbcType>(typeof(long?), OdbcType.BigInt));
         }
 
         public override string[] GetAvailableDBTypes()
