@@ -22,6 +22,7 @@ using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Services.Notifications;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
+using TorveNor.Utilities.Data;
 using TorveNor.Utilities.FrameworkUnitTests;
 
 using Decisions.DesignerRepository.Client.Service;
@@ -59,7 +60,7 @@ namespace Decisions.DesignerRepository
             }
         }
 
-        protected static Dictionary<string, RepositoryCheckin> checkinDictionary { get; } = new Dictionary<string, RepositoryCheckin>();
+        protected static SyncDictionary<string, RepositoryCheckin> checkinDictionary { get; } = new SyncDictionary<string, RepositoryCheckin>();
 
         protected void EnsureCheckin(AbstractUserContext userContext, string revisionId)
         {
@@ -1715,7 +1716,7 @@ namespace Decisions.DesignerRepository
             return RepositoryHelper.GetResource(repositoryFolderId, serverName, RepositoryHelper.DefaultBranchName, id, type)?.GetEntity<Folder>()?.FolderID;
         }
 
-        private static Dictionary<string, RepositoryCheckoutHistory> checkoutDictionary { get; set; } = new Dictionary<string, RepositoryCheckoutHistory>();
+        private static SyncDictionary<string, RepositoryCheckoutHistory> checkoutDictionary { get; set; } = new SyncDictionary<string, RepositoryCheckoutHistory>();
 
         private void EnsureCheckout(AbstractUserContext userContext, string checkoutId)
         {
