@@ -36,20 +36,22 @@ namespace TorveNor.Design.Charts.ChartRenderer
 
             HashSet<string> distinctLabels = new HashSet<string>();
             int seriesIndex = 1;
+            // One-based sheet row of the last row of the groups handled so far.
+            int realnumberRows = 0;
 
             foreach (KeyValuePair<string, DynamicDataRow[]> kv in dataMap)
             {
-                // Populate the Worksheet under the Data Tab with the labels and data 
-                ChartHelper.AddDataInWorksheet(data.ChartDataSource, data.ChartLabelType, dataWorksheet);
+                // Populate the Worksheet under the Data Tab with the labels and data, group after group
+                ChartHelper.AddDataInWorksheet(dataMap.Values.SelectMany(rows => rows).ToArray(), data.ChartLabelType, dataWorksheet);
 
-                // Reached only when the source is non-null and has at least one group, so this
-                // Count cannot see null.
-                int realnumberRows = data.ChartDataSource.Count<DynamicDataRow>();
+                // This group's rows run from firstRow to realnumberRows, both one-based.
+                int firstRow = realnumberRows + 1;
+                realnumberRows += kv.Value.Length;
                 // The same column B range supplies both the Y values and the bubble sizes below.
-                // With 5 rows it reads B1:B5.
-                int nSerieIndex = chart.NSeries.Add(dataWorksheet.Name + "!B1" + ": B" + realnumberRows, true);
+                // A first group of 5 rows reads B1:B5 and a second group of 3 rows B6:B8.
+                int nSerieIndex = chart.NSeries.Add(dataWorksheet.Name + "!B" + firstRow + ": B" + realnumberRows, true);
                 chart.NSeries[nSerieIndex].IsColorVaried = true;
-                chart.NSeries[nSerieIndex].XValues = dataWorksheet.Name + "!A1" + ": A" + realnumberRows;
+                chart.NSeries[nSerieIndex].XValues = dataWorksheet.Name + "!A" + firstRow + ": A" + realnumberRows;
 
                 chart.NSeries[nSerieIndex].Name = kv.Key;
 
@@ -57,8 +59,8 @@ namespace TorveNor.Design.Charts.ChartRenderer
                 // The palette has 16 entries, so colours repeat from the 17th series on.
                 chart.NSeries[nSerieIndex].Area.ForegroundColor = chartColors[(seriesIndex - 1) % chartColors.Count];
 
-                chart.NSeries[nSerieIndex].BubbleSizes = dataWorksheet.Name + "!B1" + ": B" + realnumberRows;
-                chart.NSeries[nSerieIndex].DataLabels.LinkedSource = dataWorksheet.Name + "!B1" + ": B" + realnumberRows;
+                chart.NSeries[nSerieIndex].BubbleSizes = dataWorksheet.Name + "!B" + firstRow + ": B" + realnumberRows;
+                chart.NSeries[nSerieIndex].DataLabels.LinkedSource = dataWorksheet.Name + "!B" + firstRow + ": B" + realnumberRows;
 
                 chart.NSeries[nSerieIndex].BubbleScale = 30;
                 seriesIndex++;
