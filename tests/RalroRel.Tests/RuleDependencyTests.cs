@@ -1,8 +1,10 @@
 using System;
 using System.Threading;
 using TorveNor.Data.ORMapper;
+using TorveNor.Design;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.Flow;
+using TorveNor.Design.Flow.RuleAction;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Utilities;
@@ -44,6 +46,28 @@ namespace RalroRel.Tests
 				}
 				Assert.Contains(ConfigurationStorageService.Instance.GetElementUsages(system, id) ?? new ElementRegistrationUsage[0], u => u.UsesId == actionFlowId);
 				Assert.Contains(ConfigurationStorageService.GetInternal(system, id).GetExportEntities(new IORMEntity[0]), e => e.GetPrimaryKeyValue() == actionFlowId);
+			}
+		}
+
+		/// <summary>
+		/// An action that reports no usages (null) adds none, and the rule's other actions still
+		/// give their flows as its dependencies.
+		/// </summary>
+		[Fact]
+		public void AnActionWithoutUsagesLeavesTheRulesOtherDependencies()
+		{
+			Assert.Null(server.Failure);
+			Rule rule = new Rule { Name = "Dependency Test Rule", AllowActions = true, Source = new ElementRegistration() };
+			rule.AddRunFlowActionWithFlow(rule.GetRootStep().Id, RuleOutputPath.True, "Action Flow");
+			rule.GetRootStep().NegativeActions = new IRuleAction[] { new ActionWithoutUsages() };
+			Assert.Contains(rule.GetElementUsages(), u => u.ToEntityId == "Action Flow");
+		}
+
+		private class ActionWithoutUsages : RunFlowRuleAction, IElementLinkProvider
+		{
+			public new ElementUsageData[] GetElementUsages()
+			{
+				return null;
 			}
 		}
 	}

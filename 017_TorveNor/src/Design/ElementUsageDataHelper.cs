@@ -100,13 +100,13 @@ namespace TorveNor.Design
                 results.AddRange(Flow.Mapping.Extenders.GetElementUsageData(step.InputMapping ?? new IInputMapping[0]) ?? new ElementUsageData[0]);
             }
 
-            // Action providers are only scanned when actions are allowed; GetElementUsages is not
-            // null-checked here, unlike for steps.
+            // Action providers are only scanned when actions are allowed; a provider that returns
+            // null adds nothing, as for steps.
             if(rule.AllowActions)
             {
                 foreach(var provider in rule.GetAllActions().OfType<IElementLinkProvider>())
                 {
-                    results.AddRange(provider.GetElementUsages());
+                    results.AddRange(provider.GetElementUsages() ?? new ElementUsageData[0]);
                 }
             }
             // A multiple data rule depends on its generated outcome type even though no step names
