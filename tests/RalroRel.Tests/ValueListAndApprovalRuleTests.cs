@@ -5,13 +5,16 @@ using System.Text;
 using System.Text.Json;
 using TorveNor;
 using TorveNor.Data.ORMapper;
+using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.DataStructure;
+using TorveNor.Design.EntityActions;
 using TorveNor.Design.Flow;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.Approvals;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
+using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
 using Xunit;
@@ -102,6 +105,38 @@ namespace RalroRel.Tests
 				HttpResponseMessage refused = Post(client, session, "ApprovalChainEntityService/CreateLevelRule", new { dto = new { EditingContext = context, Path = new[] { "Levels" }, Level = 2 } });
 				Assert.Equal(HttpStatusCode.InternalServerError, refused.StatusCode);
 				Assert.Contains("LevelId cannot be empty", refused.Content.ReadAsStringAsync().Result);
+			}
+		}
+
+		/// <summary>
+		/// A simple validation rule made for an entity from the template of a data returning rule is
+		/// a logical rule, as the validation that runs it reads a true or false result.
+		/// </summary>
+		[Fact]
+		public void ASimpleValidationRuleFromADataRuleTemplateIsALogicalRule()
+		{
+			Assert.Null(server.Failure);
+			SystemUserContext system = new SystemUserContext();
+			using (UserContextHolder.Register(system))
+			{
+				Folder folder = new Folder(SequentialGuid.NewGuid().ToString(), "Validation Rule Test " + Guid.NewGuid(), "COMPONENTS FOLDER")
+				{
+					ExtensionData = new EntityActionsFolderExtention { TypeName = typeof(ApprovalChainEntity).FullName },
+					FolderBehaviorType = typeof(EntityActionsFolderBehavior).FullName
+				};
+				folder.Store();
+				try
+				{
+					Rule template = new Rule { Id = SequentialGuid.NewGuid().ToString(), Name = "Data Rule", RuleType = RuleType.DataReturnRule };
+					ConfigurationStorageService.Instance.CreateRuleWithId(system, template.Id, folder.FolderID, template.Name);
+					ConfigurationStorageService.Instance.SaveWithHistory(system, ConfigurationStorageService.Instance.GetByID(system, template.Id), ObjectGraphSerializer.Serialize(template), null, null);
+					string id = EntityActionsFolderService.Instance.CreateEntityValidationSimpleRule(system, folder.FolderID, "Simple Rule", template.Id);
+					Assert.Equal(RuleType.LogicalRule, ConfigurationStorageService.GetInternal(system, id).CreateObject<Rule>().RuleType);
+				}
+				finally
+				{
+					FolderService.Instance.DeleteFolder(system, folder.FolderID, false);
+				}
 			}
 		}
 

@@ -55,8 +55,8 @@ namespace TorveNor.Design.EntityActions
         }
 
         /// <summary>
-        /// Simple rules keep the rule type of the stored rule, since only DataReturnRule sets a
-        /// type, output and list flag below.
+        /// Simple rules are made logical rules; only DataReturnRule also sets an output type and
+        /// list flag below.
         /// </summary>
         public string CreateEntityValidationSimpleRule(AbstractUserContext userContext, string folderId, string name, string templateId)
         {
@@ -102,11 +102,11 @@ namespace TorveNor.Design.EntityActions
             // A registration with no configuration data yet gets a new Rule rather than a
             // deserialized one.
             Design.Flow.Rule value = elementRegistration.HasConfiguratonData ? elementRegistration.CreateObject<Design.Flow.Rule>() : new Design.Flow.Rule();
+            value.RuleType = ruleType;
             // outputType and islist are applied only to data-returning rules, so for any other
             // rule type they are ignored.
             if (ruleType == RuleType.DataReturnRule)
             {
-                value.RuleType = ruleType;
                 value.OverrideOutputType = outputType;
                 value.IsList = islist;
             }
