@@ -322,11 +322,9 @@ namespace TorveNor.Design.Flow
             CurrentCaptureDetails.RunDetailsText = detailsText;
             CurrentCaptureDetails.TimeTaken = timeTaken;
             CurrentCaptureDetails.Result = ruleResult;
-            // At a top-level rule the current details stay on it rather than going to null, so a
-            // following top-level rule still goes through the non-null branch and is added as its
-            // child.
-            if(CurrentCaptureDetails.Parent != null)
-                CurrentCaptureDetails = CurrentCaptureDetails.Parent;
+            // At a top-level rule the current details go back to null, so a following top-level
+            // rule is added as a new top-level entry rather than as its child.
+            CurrentCaptureDetails = CurrentCaptureDetails.Parent;
         }
 
         /// <summary>

@@ -247,8 +247,8 @@ namespace TorveNor.Design.Flow
 
         private static RuleStepDisplayData GetEmptyRowStepDisplayData(RuleStepDisplayData data)
         {
-            // Values, execution number and order are left out, so the placeholder shows empty
-            // cells while keeping the column layout.
+            // Values, result values, execution number and order are left out, so the placeholder
+            // shows empty cells while keeping the column layout.
             return new RuleStepDisplayData
             {
                 Id = data.Id,
@@ -259,7 +259,7 @@ namespace TorveNor.Design.Flow
                 HasVerb = data.HasVerb,
                 HasAnchor = data.HasAnchor,
                 RuleType = data.RuleType,
-                StepResults = data.StepResults
+                StepResults = data.StepResults?.Select(r => new RuleOutputDisplayData { Index = r.Index, DataDescriptionName = r.DataDescriptionName, DataType = r.DataType, IsList = r.IsList, DisplayName = r.DisplayName }).ToArray()
             };
         }
     }

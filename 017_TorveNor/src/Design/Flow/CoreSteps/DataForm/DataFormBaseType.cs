@@ -8,6 +8,7 @@ using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.ContextData;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.ServiceLayer.Actions.Common;
+using TorveNor.Utilities;
 using System.Collections.Generic;
 
 namespace TorveNor.Design.Flow.CoreSteps.DataForm
@@ -90,8 +91,13 @@ namespace TorveNor.Design.Flow.CoreSteps.DataForm
                             new DataPair(DataFormUtility.DATA_FORM_FOLDER_ID, this.EntityFolderID)
                         }, false));
                 actions.Add(new DeleteEntityAction(this.GetType(), "Delete", null));
-                // Copy is built with the same action type as Delete, differing only in its name.
-                actions.Add(new DeleteEntityAction(this.GetType(), "Copy", null));
+                // Copy stores a copy of this record under a new id, leaving this record as it is.
+                actions.Add(new SimpleAction("Copy", null, (context, entityId) =>
+                {
+                    DataFormBaseType copy = (DataFormBaseType)GetEditCopy();
+                    copy.Id = SequentialGuid.NewGuid().ToString();
+                    copy.Store();
+                }));
             }
 
             return actions.ToArray();

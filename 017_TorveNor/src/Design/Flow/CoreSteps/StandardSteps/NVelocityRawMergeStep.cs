@@ -31,8 +31,8 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
 		private static readonly object _lockObject = new object();
 		private readonly object _engineLockObject = new object();
 		/// <summary>
-		/// Each step instance writes its template to one file named by this value, so the file is
-		/// written once and then reused.
+		/// Each step instance writes each template text to a file named by this value and a hash of
+		/// the text, so the file is written once and then reused for that same text.
 		/// </summary>
 		private string _resourceGuid = Guid.NewGuid().ToString();
 
@@ -90,19 +90,19 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
                 context.Put(pair.Name, pair.OutputValue);
 			}
 
-			string path = Path.Combine(DirectoryPath, _resourceGuid);
+			string resourceName = _resourceGuid + "_" + Convert.ToHexString(System.Security.Cryptography.SHA256.HashData(System.Text.Encoding.UTF8.GetBytes(templateText)));
+			string path = Path.Combine(DirectoryPath, resourceName);
 			StringWriter writer = new StringWriter();
 			try
 			{
-				// The template file is written only if absent, so later runs with different
-				// template text still merge the text stored on the first run until the cache
-				// directory is cleared.
+				// The template file is written only if absent; other template text has another
+				// file name, so a later run never merges the text stored by an earlier run.
 				if (!File.Exists(path))
 				{
 					File.WriteAllText(path, templateText);
 				}
 
-				GetEngine().MergeTemplate(_resourceGuid, "UTF-8", context, writer);
+				GetEngine().MergeTemplate(resourceName, "UTF-8", context, writer);
 			}
 			catch
 			{
