@@ -60,8 +60,6 @@ namespace TorveNor.Design.Page.HTML
                     }
 
                     Dictionary<string, string> style = new Dictionary<string, string>();
-                    // Border and padding entries are only added inside the BorderColor check, so a
-                    // cell without a border color gets no padding either.
                     if (cell.BackgroundColor != null)
                     {
                         // The ARGB components are rebuilt into a Color so ColorTranslator can
@@ -88,22 +86,22 @@ namespace TorveNor.Design.Page.HTML
                         {
                             style["border-bottom"] = String.Format("{1}px solid {0}", ColorTranslator.ToHtml(Color.FromArgb(cell.BorderColor.A, cell.BorderColor.R, cell.BorderColor.G, cell.BorderColor.B)), cell.BorderBottomThickness);
                         }
-                        if (cell.PaddingLeft > 0)
-                        {
-                            style["padding-left"] = String.Format("{0}px", cell.PaddingLeft);
-                        }
-                        if (cell.PaddingRight > 0)
-                        {
-                            style["padding-right"] = String.Format("{0}px", cell.PaddingRight);
-                        }
-                        if (cell.PaddingTop > 0)
-                        {
-                            style["padding-top"] = String.Format("{0}px", cell.PaddingTop);
-                        }
-                        if (cell.PaddingBottom > 0)
-                        {
-                            style["padding-bottom"] = String.Format("{0}px", cell.PaddingBottom);
-                        }
+                    }
+                    if (cell.PaddingLeft > 0)
+                    {
+                        style["padding-left"] = String.Format("{0}px", cell.PaddingLeft);
+                    }
+                    if (cell.PaddingRight > 0)
+                    {
+                        style["padding-right"] = String.Format("{0}px", cell.PaddingRight);
+                    }
+                    if (cell.PaddingTop > 0)
+                    {
+                        style["padding-top"] = String.Format("{0}px", cell.PaddingTop);
+                    }
+                    if (cell.PaddingBottom > 0)
+                    {
+                        style["padding-bottom"] = String.Format("{0}px", cell.PaddingBottom);
                     }
                     // Entries are joined with "; ", for example "background-color:#FFFFFF;
                     // padding-left:4px".

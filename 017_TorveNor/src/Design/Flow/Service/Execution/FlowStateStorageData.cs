@@ -325,7 +325,6 @@ namespace TorveNor.Design.Flow.Service.Execution
                             if (data is PrimaryFlowTrackingData)
                             {
                                 primaryFlowData = data as PrimaryFlowTrackingData;
-                                this._primaryFlowData = primaryFlowData;
                                 actions.Clear();
                                 deltaCount = 0;
                                 deltaSize = 0;
@@ -398,6 +397,9 @@ namespace TorveNor.Design.Flow.Service.Execution
                             primaryFlowData.DeltaCount = deltaCount;
                             primaryFlowData.DeltaSize = deltaSize;
                         }
+                        // Cached only once every record is read and replayed, so a failed load is
+                        // not returned by a later read.
+                        this._primaryFlowData = primaryFlowData;
 
                     }
                     else

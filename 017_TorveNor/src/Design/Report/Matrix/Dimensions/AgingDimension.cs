@@ -295,11 +295,11 @@ namespace TorveNor.Design.Report.Matrix.Dimensions
                     {
                         if (summary.Direction == AgingSummaryDirection.InPast)
                         {
-                            // A Before bucket covers [toDate, next boundary). For the last summary
-                            // the upper limit is the reference point. For example, with only -30d
-                            // and -7d, one bucket covers 11 May to before 3 June and the other
-                            // covers 3 June to before 10 June.
-                            DateTime? toPreviousDate = i + 1 >= summaries.Length ? fixedPoint : (summaries[i + 1].Direction == AgingSummaryDirection.InPast ? fixedPoint - summaries[i + 1].TimeOffset : fixedPoint + summaries[i + 1].TimeOffset);
+                            // A Before bucket covers [toDate, next boundary). For the last Before
+                            // summary the upper limit is the reference point. For example, with
+                            // -30d and -7d, one bucket covers 11 May to before 3 June and the
+                            // other covers 3 June to before 10 June.
+                            DateTime? toPreviousDate = i + 1 >= summaries.Length || summaries[i + 1].Direction != AgingSummaryDirection.InPast ? fixedPoint : fixedPoint - summaries[i + 1].TimeOffset;
                             if (toPreviousDate != null && (toDate <= fieldValue.Value && fieldValue.Value < toPreviousDate.Value))
                             {
                                 matchingDateRows.Add(row);
