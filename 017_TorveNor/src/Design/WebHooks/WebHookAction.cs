@@ -168,8 +168,8 @@ namespace TorveNor.Design.WebHooks
         }
 
 
-        // Edit stores through UpdateWebHook. Test sends only the configured Body pairs, with no
-        // event data.
+        // Edit stores through UpdateWebHook. Test sends only the configured Body pairs and Headers,
+        // with no event data.
         public override BaseActionType[] GetActions(AbstractUserContext userContext, EntityActionType[] types)
         {
             return new List<BaseActionType>()
@@ -193,7 +193,7 @@ namespace TorveNor.Design.WebHooks
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
-        // Test send: the request carries only this action's Body pairs.
+        // Test send: the request carries only this action's Body pairs and Headers.
         public bool Run()
         {
             WebHookRequest singleRequest = new WebHookRequest
@@ -205,6 +205,7 @@ namespace TorveNor.Design.WebHooks
             {
                 singleRequest.Data.Add(d.Name, d.Value);
             });
+            this.Headers?.ToList().ForEach(h => singleRequest.Headers[h.Name] = h.Value);
             return WebHookUtility.Send(singleRequest);
         }
 
@@ -233,6 +234,7 @@ namespace TorveNor.Design.WebHooks
                     singleRequest.Data.Add(item.Name, item.Value);
                 }
             });
+            this.Headers?.ToList().ForEach(h => singleRequest.Headers[h.Name] = h.Value);
             return WebHookUtility.Send(singleRequest);
         }
 

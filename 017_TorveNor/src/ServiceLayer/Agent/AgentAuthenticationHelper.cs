@@ -12,8 +12,9 @@ namespace TorveNor.ServiceLayer.Agent
     public class AgentAuthenticationHelper
     {
         /// <summary>
-        /// Sends the credentials to every agent and polls until one agent returns a result. Returns
-        /// true only if that answer is true. With no agents it returns false at once.
+        /// Sends the credentials to every agent and polls until one agent returns a result, for at
+        /// most 5 minutes. Returns true only if that answer is true. With no agents it returns false
+        /// at once.
         /// </summary>
         public static bool DoAuth(string domain, string username, string password)
         {
@@ -43,11 +44,11 @@ namespace TorveNor.ServiceLayer.Agent
             }
             
             bool found = false;
-
+            DateTime giveUpAt = DateUtilities.FastNow().AddMinutes(5);
 
             // The loop exits after the first readable result, whether valid or not. While no agent
-            // has answered, it keeps polling with no time limit.
-            while (!found && agentInstructionIds.Count > 0)
+            // has answered, it keeps polling until giveUpAt, then returns false.
+            while (!found && agentInstructionIds.Count > 0 && DateUtilities.FastNow() < giveUpAt)
             {
                 foreach (String id in agentInstructionIds)
                 {

@@ -14,9 +14,9 @@ namespace TorveNor.ServiceLayer.Actions.Common
     {
         /// <summary>
         /// When set, FetchFile calls this delegate instead of returning the stored file. Only the
-        /// overloads taking a TitleAndDescription assign it.
+        /// overloads taking a TitleAndDescription, and UploadFileAction, assign it.
         /// </summary>
-        private InvokeServiceMethodWithReturn<FileData> fetchFileMethod;
+        protected InvokeServiceMethodWithReturn<FileData> fetchFileMethod;
         private TitleAndDescription currentAnswer;
         /// <summary>
         /// Set only by the overloads taking a TitleDescriptionAndFile, which have no fetch

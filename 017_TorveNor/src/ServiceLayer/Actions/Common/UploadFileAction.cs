@@ -11,12 +11,13 @@ namespace TorveNor.ServiceLayer.Actions.Common
     public class UploadFileAction : GetTitleDescriptionAndFileAction
     {
         /// <summary>
-        /// fetchFileMethod is accepted here but not passed to the base, so FetchFile always returns
-        /// the file from currentAnswer.
+        /// FetchFile calls fetchFileMethod when one is given, and returns the file from
+        /// currentAnswer otherwise.
         /// </summary>
         public UploadFileAction(string name, string description, InvokeServiceParamMethod<TitleDescriptionAndFile> serviceParamMethod, InvokeServiceMethodWithReturn<FileData> fetchFileMethod, string title, string label, TitleDescriptionAndFile currentAnswer)
             : base(name, description, serviceParamMethod, title, label, currentAnswer)
         {
+            this.fetchFileMethod = fetchFileMethod;
         }
         public UploadFileAction(string name, string description, string category, InvokeServiceParamMethod<TitleDescriptionAndFile> serviceParamMethod, string title, string label, TitleDescriptionAndFile currentAnswer, TextType textType)
             : base(name, description, category, serviceParamMethod, title, label, currentAnswer, textType)
