@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using System.Text;
 using TorveNor.Data.DataTypes;
@@ -35,6 +36,24 @@ namespace RalroRel.Tests
 				CodeBucketService.Instance.RemoveCodeBucketCodeFiles(system, "CodeBucketCache", new[] { "Removed.cs" });
 				CodeBucketData data = EntityCache<CodeBucketData>.GetCache().AllEntities.Single(d => d.CodeBucketName == CodeBucketService.GetFlavouredName("CodeBucketCache"));
 				Assert.Empty(data.CodeFiles);
+			}
+		}
+
+		/// <summary>
+		/// An existing code bucket updated with other references keeps the new references.
+		/// </summary>
+		[Fact]
+		public void AnUpdatedBucketTakesTheNewReferences()
+		{
+			Assert.Null(server.Failure);
+			SystemUserContext system = new SystemUserContext();
+			using (UserContextHolder.Register(system))
+			{
+				string bucket = "CodeBucketReferences" + Guid.NewGuid().ToString("N");
+				FileData file = new FileData("Referencing.cs", Encoding.UTF8.GetBytes("namespace " + bucket + " { public class Referencing { } }"));
+				CodeBucketService.Instance.AddOrUpdateCodeBucket(system, bucket, new[] { file }, new AbstractAssemblyReference[0], BucketUpdateType.Override);
+				CodeBucketService.Instance.AddOrUpdateCodeBucket(system, bucket, new[] { file }, new AbstractAssemblyReference[] { new AssemblyNameReference("System.Xml") }, BucketUpdateType.Merge);
+				Assert.Contains(CodeBucketService.Instance.GetCodeBucketReferences(system, bucket), r => ((AssemblyNameReference)r).AssemblyName == "System.Xml");
 			}
 		}
 	}

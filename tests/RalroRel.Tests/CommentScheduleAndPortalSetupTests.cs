@@ -114,6 +114,30 @@ namespace RalroRel.Tests
 		}
 
 		/// <summary>
+		/// An Active Directory accounts folder with no server registered for it is not offered Delete
+		/// while it holds an account.
+		/// </summary>
+		[Fact]
+		public void AnActiveDirectoryAccountsFolderHoldingAnAccountIsNotOfferedDelete()
+		{
+			Assert.Null(server.Failure);
+			SystemUserContext system = new SystemUserContext();
+			Folder folder = new Folder(SequentialGuid.NewGuid().ToString(), "Directory Folder", "ACCOUNTS FOLDER") { FolderBehaviorType = "TorveNor.ServiceLayer.Services.Accounts.ActiveDirectory.ActiveDirectoryAccountFolderBehavior" };
+			Account account = new Account();
+			account.AccountID = Guid.NewGuid().ToString();
+			account.EmailAddress = account.AccountID + "@testmail.example";
+			account.EntityName = "Directory User";
+			account.EntityFolderID = folder.FolderID;
+			account.AuthenticationType = UserAuthenticationType.Password;
+			using (UserContextHolder.Register(system))
+			{
+				new DynamicORM().Store(folder);
+				AccountService.Instance.AddNewAccount(system, account, null, "directory-user");
+				Assert.DoesNotContain(folder.GetActions(system, new EntityActionType[0]), a => a.Name == "Delete");
+			}
+		}
+
+		/// <summary>
 		/// The portal's basic setup (part of the setup HomeController asks for first) is given to an
 		/// account that is not an administrator.
 		/// </summary>
@@ -137,6 +161,38 @@ namespace RalroRel.Tests
 			using (UserContextHolder.Register(user))
 			{
 				Assert.NotNull(PortalSettingsService.Instance.GetBasicSetupInfo(user).PortalSettingsTimeStamp);
+			}
+		}
+
+		/// <summary>
+		/// An access right loaded into the folder permission form with Setup, custom permissions
+		/// included, reads as unchanged until the user edits it.
+		/// </summary>
+		[Fact]
+		public void AnAccessRightLoadedIntoThePermissionFormIsUnchanged()
+		{
+			Assert.Null(server.Failure);
+			AccountPermissionInfo info = new AccountPermissionInfo();
+			info.Setup(new AccountFolderAccessRight { CanView = true, CustomPermission3 = true });
+
+			Assert.False(info.IsDirty);
+			Assert.Equal(FolderPermission.CanView | FolderPermission.CustomPermission3, info.GetPermission());
+		}
+
+		/// <summary>
+		/// A clustered server's base portal URL set by the user is kept when the server is stored and
+		/// fetched again, not replaced by the one made from its address.
+		/// </summary>
+		[Fact]
+		public void AClusteredServerKeepsItsOwnBasePortalUrlWhenLoaded()
+		{
+			Assert.Null(server.Failure);
+			ClusteredServer clustered = new ClusteredServer { ClusterServerId = Guid.NewGuid().ToString(), Name = "Node", IpAddress = "127.0.0.2", BasePortalUrl = "http://portal.example/decisions" };
+			using (UserContextHolder.Register(new SystemUserContext()))
+			{
+				new ORM<ClusteredServer>().Store(clustered);
+				new DynamicORM().ClearCache(typeof(ClusteredServer));
+				Assert.Equal("http://portal.example/decisions", new ORM<ClusteredServer>().Fetch(clustered.ClusterServerId).BasePortalUrl);
 			}
 		}
 	}

@@ -188,27 +188,30 @@ namespace RalroRel.Tests
 		/// <summary>
 		/// A web service reference generated from the WSDL of a SOAP service on loopback (the
 		/// svcutil stand-in writes the client, a code bucket compiles it) is called as the web
-		/// service method step; a WSDL address where nothing answers is refused.
+		/// service method step at the address the step is given, where the service has moved from
+		/// the WSDL's; a WSDL address where nothing answers is refused.
 		/// </summary>
 		[Fact]
 		public async Task ASoapServiceReferenceIsGeneratedAndCalled()
 		{
 			Assert.Null(server.Failure);
-			string url = FreeUrl();
+			string moved = FreeUrl();
 			string suffix = Guid.NewGuid().ToString("N").Substring(0, 8);
-			await using (new SoapService.SoapServiceServer(url))
+			await using (new SoapService.SoapServiceServer(moved))
 			using (UserContextHolder.Register(new SystemUserContext()))
 			{
+				string url = FreeUrl();
 				string folderId = FolderService.Instance.CreateRootFolder(new SystemUserContext(), null, "test soap " + suffix, null);
 				ExternalWebServiceReference reference = new ExternalWebServiceReference(folderId, "testSoap" + suffix, url + "Calculator.asmx?wsdl", url + "Calculator.asmx", false, null);
 				try
 				{
-					reference.ReGenerate();
+					await using (new SoapService.SoapServiceServer(url))
+						reference.ReGenerate();
 					reference.Store();
-					ResultData sum = new InvokeExternalWebServiceMethodStep(reference.ClientClassName, "Add", "Add", url + "Calculator.asmx", false, null).Run(new StepStartData(new Dictionary<string, object> { { "a", 2 }, { "b", 40 } }, "flow", "step"));
+					ResultData sum = new InvokeExternalWebServiceMethodStep(reference.ClientClassName, "Add", "Add", moved + "Calculator.asmx", false, null).Run(new StepStartData(new Dictionary<string, object> { { "a", 2 }, { "b", 40 } }, "flow", "step"));
 					Assert.Equal(42, sum["Output"]);
 
-					Assert.Throws<BusinessRuleException>(() => new ExternalWebServiceReference(folderId, "testSoapNone" + suffix, url + "None.asmx?wsdl", url + "None.asmx", false, null).ReGenerate());
+					Assert.Throws<BusinessRuleException>(() => new ExternalWebServiceReference(folderId, "testSoapNone" + suffix, moved + "None.asmx?wsdl", moved + "None.asmx", false, null).ReGenerate());
 				}
 				finally
 				{

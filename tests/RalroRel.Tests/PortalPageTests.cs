@@ -16,9 +16,14 @@ using TorveNor.Design.Flow.Mapping;
 using TorveNor.Design.Flow.StepImplementations;
 using TorveNor.Design.Form;
 using TorveNor.Design.Form.SimpleDataForms;
+using TorveNor.Design.Properties;
 using TorveNor.ServiceLayer;
+using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Actions.Common;
 using TorveNor.ServiceLayer.Services.Accounts;
+using TorveNor.ServiceLayer.Services.CMS.Content;
+using TorveNor.ServiceLayer.Services.CMS.Snippet;
+using TorveNor.ServiceLayer.Services.CMS.Templates;
 using TorveNor.ServiceLayer.Services.Comment;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.Folder;
@@ -338,6 +343,43 @@ namespace RalroRel.Tests
 			}
 			Assert.Equal("true", Impersonate(accounts[0], accounts[1]));
 			Assert.NotEqual("true", Impersonate(accounts[1], accounts[0]));
+		}
+
+		/// <summary>
+		/// A page template with twelve content areas, edited and saved through its "Edit" action
+		/// unchanged, keeps the names of the areas past the tenth.
+		/// </summary>
+		[Fact]
+		public void AnEditedPageTemplateKeepsItsAreasPastTheTenth()
+		{
+			Assert.Null(server.Failure);
+			SystemUserContext system = new SystemUserContext();
+			PageTemplateData data = new PageTemplateData { NVelocityTemplate = "<div></div>" };
+			for (int i = 1; i <= 12; i++)
+			{
+				typeof(PageTemplateData).GetProperty("Text" + i).SetValue(data, new PageTemplateText { Name = "Area " + i });
+			}
+			PageTemplate template = new PageTemplate { PageTemplateId = Guid.NewGuid().ToString(), EntityName = "Twelve Areas", EntityFolderID = ContentService.TEMPLATES_FOLDER_ID, PageData = data };
+			using (UserContextHolder.Register(system))
+			{
+				EditPageTemplateAction action = new EditPageTemplateAction(template, "Edit", "Edit", null, "Edit");
+				((GeneratorBasedContextProvider)ContextProviderRegistration.Get(action.GetContextID(system))).EditComplete(EditCompleteType.Saved);
+			}
+			Assert.Equal("Area 12", new ORM<PageTemplate>().Fetch(template.PageTemplateId).PageData.Text12.Name);
+		}
+
+		/// <summary>
+		/// A snippet whose content is not set yet offers its actions, editing its content as empty.
+		/// </summary>
+		[Fact]
+		public void ASnippetWithoutContentOffersItsActions()
+		{
+			Assert.Null(server.Failure);
+			SystemUserContext system = new SystemUserContext();
+			using (UserContextHolder.Register(system))
+			{
+				Assert.Contains(new SnippetData { EntityName = "Empty Snippet" }.GetActions(system, new EntityActionType[0]), a => a.Name == "Edit Snippet Content");
+			}
 		}
 
 		/// <summary>

@@ -244,16 +244,15 @@ namespace TorveNor.ServiceLayer.Services.CodeBucket
                 }
             }
 
-            // An existing header keeps its stored references unless they were merged above; only a
-            // new header takes the passed references directly.
+            // The header, new or existing, takes the merged or passed references.
             if (bucket == null)
             {
                 bucket = new CodeBucketHeader()
                 {
                     Name = name
                 };
-                bucket.References = references;
             }
+            bucket.References = references;
 
             // The previous files are copied to a fresh id, then stored and deleted in turn, so the
             // old content goes through the store-and-delete path under its own record.

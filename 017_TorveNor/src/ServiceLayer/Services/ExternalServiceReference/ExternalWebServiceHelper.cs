@@ -83,6 +83,9 @@ namespace TorveNor.ServiceLayer.Services.ExternalServiceReference
             }
             if(client == null)
                 client = Activator.CreateInstance(cls);
+            // The call goes to the given url, not to the client's configured default endpoint.
+            if (!string.IsNullOrEmpty(url) && client?.GetType().GetProperty("Endpoint")?.GetValue(client) is ServiceEndpoint endpoint)
+                endpoint.Address = new EndpointAddress(url);
             
             
 

@@ -29,24 +29,24 @@ namespace TorveNor.ServiceLayer.Services.FileReference
 
         public void Run()
         {
-            // Every name is gathered before the disk walk, so a file counts as referenced if its
-            // name appears in the entity list or in the in-flight or completed reorganisation
-            // mappings.
-            List<string> fileReferenceEntityNames =
-                GetFileReferenceNamesFromEntities(GetFileReferencesFromEntities());
-            List<string> fileDataNames =
-                GetFileNamesFromFlowToFileMapping(FileStorageReorganizationJob.InFlightFileDataPathTuples);
-            List<string> fileReferenceNames =
-                GetFileNamesFromFlowToFileMapping(FileStorageReorganizationJob.InFlightFileRefPathTuples);
-            // Data and reference names from completed reorganisation moves are appended to the
-            // in-flight ones, so both kinds keep a file out of cleanup.
-            fileDataNames.AddRange(
-                GetFileNamesFromFlowToFileMapping(FileStorageReorganizationJob.CompletedFileDataPathTuples));
-            fileReferenceNames.AddRange(
-                GetFileNamesFromFlowToFileMapping(FileStorageReorganizationJob.CompletedFileRefPathTuples));
-            
             try
             {
+                // Every name is gathered before the disk walk, so a file counts as referenced if its
+                // name appears in the entity list or in the in-flight or completed reorganisation
+                // mappings.
+                List<string> fileReferenceEntityNames =
+                    GetFileReferenceNamesFromEntities(GetFileReferencesFromEntities());
+                List<string> fileDataNames =
+                    GetFileNamesFromFlowToFileMapping(FileStorageReorganizationJob.InFlightFileDataPathTuples);
+                List<string> fileReferenceNames =
+                    GetFileNamesFromFlowToFileMapping(FileStorageReorganizationJob.InFlightFileRefPathTuples);
+                // Data and reference names from completed reorganisation moves are appended to the
+                // in-flight ones, so both kinds keep a file out of cleanup.
+                fileDataNames.AddRange(
+                    GetFileNamesFromFlowToFileMapping(FileStorageReorganizationJob.CompletedFileDataPathTuples));
+                fileReferenceNames.AddRange(
+                    GetFileNamesFromFlowToFileMapping(FileStorageReorganizationJob.CompletedFileRefPathTuples));
+
                 // then run through the file system, starting at all the directories in the file storage location directory.
                 var filesToCheck = CleanupFilesAndReturnFilesToCheck(fileReferenceEntityNames, fileDataNames, fileReferenceNames);
                 // Nothing needs moving, but the finally block still runs, so empty folders are

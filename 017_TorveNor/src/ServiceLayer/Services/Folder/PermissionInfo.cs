@@ -374,8 +374,8 @@ namespace TorveNor.ServiceLayer.Services.Folder
 		public string AccessRightsId { get; set; }
 
 		/// <summary>
-		/// Set by every property setter. Setup clears it after the standard flags but before the
-		/// custom ones, whose setters set it again, so after Setup it is always true.
+		/// Set by every property setter. Setup clears it after copying all the flags, so after
+		/// Setup it is false.
 		/// </summary>
 		[PropertyHidden]
 		public bool IsDirty { get; set; }
@@ -398,9 +398,6 @@ namespace TorveNor.ServiceLayer.Services.Folder
 			CanOpen           = accessRight.CanOpen;
 			CanUse            = accessRight.CanUse;
 
-			// Placing this before the custom assignments means loading alone leaves the object
-			// dirty; moving it to the end would make a freshly loaded form read as clean.
-			IsDirty           = false;
 			CustomPermission1 = accessRight.CustomPermission1;
 			CustomPermission2 = accessRight.CustomPermission2;
 			CustomPermission3 = accessRight.CustomPermission3;
@@ -422,6 +419,8 @@ namespace TorveNor.ServiceLayer.Services.Folder
 			CustomPermission19 = accessRight.CustomPermission19;
 			CustomPermission20 = accessRight.CustomPermission20;
 
+			// Cleared after every assignment, so a freshly loaded form reads as clean.
+			IsDirty           = false;
 		}
 
 		/// <summary>

@@ -24,6 +24,7 @@ namespace TorveNor.ServiceLayer.Services.Portal
     [ValidationRules()]
     public class ClusteredServer : BaseORMEntity, IValidationSource, INotifyPropertyChanged
     {
+        [ORMField]
         private Boolean basePortalUrlSetByUser = false;
 
         [ORMPrimaryKeyField] 

@@ -40,7 +40,7 @@ namespace TorveNor.ServiceLayer.Services.Accounts.ActiveDirectory
                     var entities = orm.Fetch(typeof(Account), new WhereCondition[]
                         {
                         new FieldWhereCondition(
-                           "entity_folder_id",QueryMatchType.Equals,folder.EntityName
+                           "entity_folder_id",QueryMatchType.Equals,folder.FolderID
                            ) { FieldConverter = new KeyFieldConverter()}
                         }, 1, false);
 

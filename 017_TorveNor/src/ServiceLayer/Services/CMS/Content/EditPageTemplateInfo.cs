@@ -89,6 +89,66 @@ namespace TorveNor.ServiceLayer.Services.CMS.Content
                 Area10Required = template.Text10.Required;
                 Area10Type = template.Text10.Type;
             }
+            if ( template.Text11 != null )
+            {
+                Area11Name = template.Text11.Name;
+                Area11Required = template.Text11.Required;
+                Area11Type = template.Text11.Type;
+            }
+            if ( template.Text12 != null )
+            {
+                Area12Name = template.Text12.Name;
+                Area12Required = template.Text12.Required;
+                Area12Type = template.Text12.Type;
+            }
+            if ( template.Text13 != null )
+            {
+                Area13Name = template.Text13.Name;
+                Area13Required = template.Text13.Required;
+                Area13Type = template.Text13.Type;
+            }
+            if ( template.Text14 != null )
+            {
+                Area14Name = template.Text14.Name;
+                Area14Required = template.Text14.Required;
+                Area14Type = template.Text14.Type;
+            }
+            if ( template.Text15 != null )
+            {
+                Area15Name = template.Text15.Name;
+                Area15Required = template.Text15.Required;
+                Area15Type = template.Text15.Type;
+            }
+            if ( template.Text16 != null )
+            {
+                Area16Name = template.Text16.Name;
+                Area16Required = template.Text16.Required;
+                Area16Type = template.Text16.Type;
+            }
+            if ( template.Text17 != null )
+            {
+                Area17Name = template.Text17.Name;
+                Area17Required = template.Text17.Required;
+                Area17Type = template.Text17.Type;
+            }
+            if ( template.Text18 != null )
+            {
+                Area18Name = template.Text18.Name;
+                Area18Required = template.Text18.Required;
+                Area18Type = template.Text18.Type;
+            }
+            if ( template.Text19 != null )
+            {
+                Area19Name = template.Text19.Name;
+                Area19Required = template.Text19.Required;
+                Area19Type = template.Text19.Type;
+            }
+            if ( template.Text20 != null )
+            {
+                Area20Name = template.Text20.Name;
+                Area20Required = template.Text20.Required;
+                Area20Type = template.Text20.Type;
+            }
 
             // Set the names, widths and heights of the file areas
             if ( template.Image1 != null )

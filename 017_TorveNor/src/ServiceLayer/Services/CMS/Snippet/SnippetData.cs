@@ -74,7 +74,7 @@ namespace TorveNor.ServiceLayer.Services.CMS.Snippet
 					serviceParamMethod: ContentService.Instance.SetSnippetContent,
 					title: "Edit Snippet",
 					label: "Content",
-					currentAnswer: System.Text.Encoding.UTF8.GetString(content),
+					currentAnswer: System.Text.Encoding.UTF8.GetString(content ?? new byte[0]),
 					textType: GetTextType.HTMLText)
 				{ AllowGroupActions = false });
 

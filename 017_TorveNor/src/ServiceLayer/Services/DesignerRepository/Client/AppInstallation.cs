@@ -246,7 +246,7 @@ namespace TorveNor.ServiceLayer.Services.DesignerRepository.Client
             var img = isOverrideImageIconEnabled ? this.module.Image : this.module.Thumbnail;
             // An image held only as raw resource bytes is uploaded as a file reference first, so
             // the copy can point at a stored file.
-            if (img.ImageType == ImageInfoType.RawData && string.IsNullOrEmpty(img.ImageFileReferenceId))
+            if (img != null && img.ImageType == ImageInfoType.RawData && string.IsNullOrEmpty(img.ImageFileReferenceId))
             {
                 var newRef = FileReferenceService.Handler.StartUpload(img.ImageName, img.RawData.Length, DateUtilities.FastNow(), false);
                 FileReferenceService.Handler.UploadChunk(newRef.Id, img.RawData);
