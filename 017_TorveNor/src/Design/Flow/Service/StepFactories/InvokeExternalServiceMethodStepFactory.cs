@@ -134,8 +134,8 @@ namespace TorveNor.Design.Flow.Service.StepFactories
                 }
 
                 string methodName = stepId.Substring(j, k - j);
-                // When the specified binding is enabled, the binding taken from the service
-                // metadata is used.
+                // When the specified binding is enabled, the binding the user gave is used instead
+                // of the one taken from the service metadata.
                 return new InvokeExternalServiceMethodAsyncStep(service.ClassName, methodName, service.UseSpecifiedBinding ? service.MetaDataBinding  : service.Binding, service.ListenUri, service.DefaultCredentials, service.AgentId, service.ExternalServiceReferenceId, service.HttpHeaders);
             }
             else
