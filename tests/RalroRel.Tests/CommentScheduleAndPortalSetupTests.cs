@@ -76,6 +76,24 @@ namespace RalroRel.Tests
 		}
 
 		/// <summary>
+		/// The "Find Prior Day In Schedule" step on a schedules folder with no slot before the date
+		/// gives up with an error instead of stepping back a day at a time until the date underflows.
+		/// </summary>
+		[Fact]
+		public void APriorDayMissingFromTheScheduleIsReportedInsteadOfSearchedForever()
+		{
+			Assert.Null(server.Failure);
+			SystemUserContext system = new SystemUserContext();
+			using (UserContextHolder.Register(system))
+			{
+				Folder folder = new Folder(SequentialGuid.NewGuid().ToString(), "Empty Calendar Folder", "COMPONENTS FOLDER");
+				new DynamicORM().Store(folder);
+
+				Assert.Throws<LoggedException>(() => SchedulingSteps.FindPriorDayInSchedule(folder.FolderID, new DateTime(2026, 1, 10, 9, 0, 0)));
+			}
+		}
+
+		/// <summary>
 		/// An account that may only use the folder of an entity is offered none of the entity's
 		/// editing actions (Manage Tags, Add Comment) by DefaultAbstractFolderEntityActionFactory.
 		/// </summary>

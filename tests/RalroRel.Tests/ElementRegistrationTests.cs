@@ -7,9 +7,11 @@ using System.Threading.Tasks;
 using TorveNor;
 using TorveNor.Design.ConfigurationStorage;
 using TorveNor.Design.Flow;
+using TorveNor.Design.Flow.Mapping;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.Folder;
+using TorveNor.ServiceLayer.Services.SearchFilters;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
 using Xunit;
@@ -74,6 +76,26 @@ namespace RalroRel.Tests
 
 				storage.Delete(system, id);
 				Assert.DoesNotContain(storage.FindConfigurationsInFolder(system, second, ElementType.Flow), e => e.ComponentRegistrationId == id);
+			}
+		}
+
+		/// <summary>
+		/// The filter that drops dead-end steps (AtLeastOneDataSearchFilter) keeps a step with two
+		/// outcomes that both give data.
+		/// </summary>
+		[Fact]
+		public void AStepWithTwoOutcomesGivingDataIsNotADeadEnd()
+		{
+			Assert.Null(server.Failure);
+			using (UserContextHolder.Register(new SystemUserContext()))
+			{
+				ElementRegistration step = new ElementRegistration();
+				step.OutcomeData = new[]
+				{
+					new OutcomeScenarioData("Approved", new DataDescription(typeof(string), "Note")),
+					new OutcomeScenarioData("Rejected", new DataDescription(typeof(string), "Reason"))
+				};
+				Assert.True(new AtLeastOneDataSearchFilter().IsAvailableInResults(step));
 			}
 		}
 	}

@@ -54,7 +54,7 @@ namespace TorveNor.ServiceLayer.Services.Relations
             }
             else
             {
-                managerAccount = AccountService.Instance.GetByEmail(UserContextHolder.GetCurrent(), managerIdentifier);
+                managerAccount = AccountService.Instance.GetByID(UserContextHolder.GetCurrent(), managerIdentifier);
             }
             // Stop before touching any relations, so an unknown identifier leaves the existing
             // relations unchanged.

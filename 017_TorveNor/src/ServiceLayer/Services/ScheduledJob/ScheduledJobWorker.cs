@@ -17,8 +17,8 @@ namespace TorveNor.ServiceLayer.Services.ScheduledJob
     {
         private JobSchedule jobSchedule;
         /// <summary>
-        /// Static and shared by all workers in the process. It holds the ids of schedules inside
-        /// RunTarget and is emptied in the finally block.
+        /// Static and shared by all workers in the process, and only used under a lock on itself. It
+        /// holds the ids of schedules from the running check until the finally block empties it.
         /// </summary>
         private static List<string> runningJobs = new List<string>();
         private Log log = new Log ("Scheduled Job");
@@ -44,7 +44,10 @@ namespace TorveNor.ServiceLayer.Services.ScheduledJob
         /// <returns></returns>
         public static bool IsJobRunning(string id)
         {
-            return runningJobs.Contains(id);
+            lock (runningJobs)
+            {
+                return runningJobs.Contains(id);
+            }
         }
         
         public void Run()
@@ -144,8 +147,18 @@ namespace TorveNor.ServiceLayer.Services.ScheduledJob
             lock (jobSchedule)
             {
                 // A second worker for the same id while this one runs records a failed log entry
-                // and does not run the job.
-                if (IsJobRunning(jobSchedule.JobScheduleID))
+                // and does not run the job. The check and the add are one step, so two workers
+                // holding distinct copies of the schedule cannot both pass.
+                bool doubleQueued;
+                lock (runningJobs)
+                {
+                    doubleQueued = IsJobRunning(jobSchedule.JobScheduleID);
+                    if (!doubleQueued)
+                    {
+                        runningJobs.Add(jobSchedule.JobScheduleID);
+                    }
+                }
+                if (doubleQueued)
                 {
                     log.LogWarn(this, "job got double queued {0}", jobSchedule.JobScheduleID); // hard failure on and Double jobs picked up
                     jobLog.EndedInError = true;
@@ -155,14 +168,12 @@ namespace TorveNor.ServiceLayer.Services.ScheduledJob
                     return;
                 }
 
-                // The log row is stored before the target runs, so a start record exists while the
-                // job is still in progress.
-                new DynamicORM().Store(jobLog);
-
                 DateTime? nextRunTime;
                 try
                 {
-                    runningJobs.Add(jobSchedule.JobScheduleID);
+                    // The log row is stored before the target runs, so a start record exists while
+                    // the job is still in progress.
+                    new DynamicORM().Store(jobLog);
                     nextRunTime = jobSchedule.RunTarget();
                     
                     if (nextRunTime != null)
@@ -184,7 +195,10 @@ namespace TorveNor.ServiceLayer.Services.ScheduledJob
                 }
                 finally
                 {
-                    runningJobs.Remove(jobSchedule.JobScheduleID);
+                    lock (runningJobs)
+                    {
+                        runningJobs.Remove(jobSchedule.JobScheduleID);
+                    }
                 }
                 
                 bool deleted = false;

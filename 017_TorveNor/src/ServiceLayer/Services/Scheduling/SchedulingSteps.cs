@@ -204,12 +204,16 @@ namespace TorveNor.ServiceLayer.Services.Scheduling
             // The search starts the day before date, so date itself is never returned even when it
             // is in the schedule.
             var priorDay = date.Subtract(TimeSpan.FromDays(1));
-            // There is no lower bound on this loop; it steps back one day at a time until
-            // IsInSchedule reports true, so a schedule with no earlier match keeps the loop
-            // running. Each step keeps the time of day of date, so only that time is tested on
-            // every earlier day.
+            // It steps back one day at a time until IsInSchedule reports true, for at most
+            // AbstractSchedule.MAX_DAYS_AFTER days, and throws when no earlier day matches. Each
+            // step keeps the time of day of date, so only that time is tested on every earlier day.
+            var earliestDay = date.Subtract(TimeSpan.FromDays(AbstractSchedule.MAX_DAYS_AFTER));
             while (!IsInSchedule(folderId, priorDay))
             {
+                if (priorDay <= earliestDay)
+                {
+                    throw new LoggedException("no prior day in schedule " + folderId + " within " + AbstractSchedule.MAX_DAYS_AFTER + " days before " + date);
+                }
                 priorDay = priorDay.Subtract(TimeSpan.FromDays(1));
             }
 

@@ -15,7 +15,7 @@ namespace TorveNor.ServiceLayer.Services.SearchFilters
         public int Count { get; set; }
         /// <summary>
         /// Include a secondary test for each outcome to make sure it has data.
-        /// as a more strict enforcement of outcomes with data
+        /// as a more strict enforcement of outcomes with data; Count is then the least number of outcomes
         /// </summary>
         public bool TestForAtLeastOneData { get; set; }
 
@@ -38,9 +38,9 @@ namespace TorveNor.ServiceLayer.Services.SearchFilters
 
                 if (TestForAtLeastOneData)
                 {
-                    // The count must match exactly before the data test runs, so a registration
-                    // with three outcomes fails a filter built with Count 1.
-                    if (reg.OutcomeData.Length != Count)
+                    // With the data test Count is a minimum, so a registration with three
+                    // outcomes passes a filter built with Count 1 when each outcome has data.
+                    if (reg.OutcomeData.Length < Count)
                     {
                         return false;
                     }
@@ -70,7 +70,7 @@ namespace TorveNor.ServiceLayer.Services.SearchFilters
     public class AtLeastOneDataSearchFilter : OutcomesCountSearchFilter, IEntitySearchFilter
     {
         /// <summary>
-        /// Passes only registrations with exactly one outcome whose output data is non-empty.
+        /// Passes only registrations with at least one outcome, each with non-empty output data.
         /// </summary>
         public AtLeastOneDataSearchFilter() : base(1, true)
         {
