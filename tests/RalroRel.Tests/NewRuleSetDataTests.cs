@@ -6,6 +6,7 @@ using TorveNor.Design;
 using TorveNor.Design.Flow.Service;
 using TorveNor.ServiceLayer.Actions;
 using TorveNor.ServiceLayer.Actions.Common;
+using TorveNor.ServiceLayer.Services.ConfigurationStorage;
 using TorveNor.ServiceLayer.Services.Folder;
 using TorveNor.ServiceLayer.Utilities;
 using TorveNor.Utilities;
@@ -51,6 +52,24 @@ namespace RalroRel.Tests
 				{
 					FolderService.Instance.DeleteFolder(system, project, false);
 				}
+			}
+		}
+
+		/// <summary>
+		/// The new-item menu for rule elements (as the portal asks ConfigurationStorageService for it)
+		/// lists the rule set creation option once.
+		/// </summary>
+		[Fact]
+		public void TheRuleMenuListsTheRuleSetOnce()
+		{
+			Assert.Null(server.Failure);
+			SystemUserContext system = new SystemUserContext();
+			using (UserContextHolder.Register(system))
+			{
+				IConfigurationStorageService storage = ConfigurationStorageService.Instance;
+				string rule = ElementType.Rule.ToString();
+				Assert.Single(storage.GetNewRegistrationCategories(system, "COMPONENTS FOLDER", rule)
+					.SelectMany(f => storage.GetNewRegistrationItems(system, "COMPONENTS FOLDER", rule, f.Name)), i => i.Id == FlowSetInitializer.NEW_REGISTRATION_RULESET_ID);
 			}
 		}
 	}

@@ -86,8 +86,8 @@ namespace Decisions.FlowSets
         }
 
         /// <summary>
-        /// Same creation option registered a second time under the name "Secondary"; both factories
-        /// share the same item id.
+        /// Same creation option under the name "Secondary"; it shares the item id, so it is not
+        /// registered beside NewRegistrationFactory.
         /// </summary>
         class SecondaryRegistrationFactory : NewRegistrationFactory
         {
@@ -110,7 +110,6 @@ namespace Decisions.FlowSets
             GalleryConstants.RegisterCustomCategory(ElementType.Rule.ToString(), RULE_SET_CATEGORY, 45);
 
             NewRegistrationFactories.RegisterFactory(ElementType.Rule.ToString(), new NewRegistrationFactory());
-            NewRegistrationFactories.RegisterFactory(ElementType.Rule.ToString(), new SecondaryRegistrationFactory());
 
             // The part is referenced by an assembly-qualified type name string, so renaming the
             // class or assembly breaks this registration without a compile error.

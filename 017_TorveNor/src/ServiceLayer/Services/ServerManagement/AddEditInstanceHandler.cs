@@ -120,6 +120,7 @@ namespace TorveNor.ServiceLayer.Services.ServerManagement
             InstanceData instanceData = InstanceData.GetByFolderID(instanceFolder.FolderID);
             instanceData.InstanceName = editInstance.InstanceName;
             instanceData.DatabaseName = editInstance.DatabaseName;
+            instanceData.DatabaseServerName = editInstance.DatabaseServerName;
 
             MapSettings(instanceData, editInstance);
 
@@ -166,9 +167,6 @@ namespace TorveNor.ServiceLayer.Services.ServerManagement
 
             InstanceService.Instance.SaveFolderWithData(userContext, instanceFolder.FolderID, instanceData);
 
-            // DatabaseServerName is applied only after the settings send and the folder saves, and
-            // is then stored separately.
-            instanceData.DatabaseServerName = editInstance.DatabaseServerName;
             instanceData.Store();
         }
 

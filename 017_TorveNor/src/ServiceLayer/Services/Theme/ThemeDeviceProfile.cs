@@ -172,32 +172,29 @@ namespace TorveNor.ServiceLayer.Services.Theme
         }
 
         /// <summary>
-        /// Every value is written, including zeros that were never set, and all flags are then
-        /// marked true. After a save and reload, each value counts as set, so theme defaults no
-        /// longer replace it.
+        /// Only values whose flag is set are written, so unset values stay unset after a reload
+        /// and theme defaults can still fill them in.
         /// </summary>
         void IWritable.Save(WriteStream stream)
         {
-            stream.Add("ContextMenuItemMinHeight", ContextMenuItemMinHeight);
-            stream.Add("ContextMenuItemMaxHeight", ContextMenuItemMaxHeight);
-            stream.Add("ContextMenuItemLabelScale", ContextMenuItemLabelScale);
-            stream.Add("ContextMenuItemIconScale", ContextMenuItemIconScale);
-            stream.Add("ContextMenuItemIconTranslateX", ContextMenuItemIconTranslateX);
-            stream.Add("ContextMenuItemIconTranslateY", ContextMenuItemIconTranslateY);
-            stream.Add("ContextMenuItemArrowTranslateY", ContextMenuItemArrowTranslateY);
-            stream.Add("ContextMenuItemOpacity", ContextMenuItemOpacity);
-            stream.Add("GridRowMinHeight", GridRowMinHeight);
-            // The flags are changed on the live object during the save, so this object also stops
-            // receiving theme defaults from this point on.
-            HasContextMenuItemMinHeight = true;
-            HasContextMenuItemMaxHeight = true;
-            HasContextMenuItemLabelScale = true;
-            HasContextMenuItemIconScale = true;
-            HasContextMenuItemIconTranslateX = true;
-            HasContextMenuItemIconTranslateY = true;
-            HasContextMenuItemArrowTranslateY = true;
-            HasContextMenuItemOpacity = true;
-            HasGridRowMinHeight = true;
+            if (HasContextMenuItemMinHeight)
+                stream.Add("ContextMenuItemMinHeight", ContextMenuItemMinHeight);
+            if (HasContextMenuItemMaxHeight)
+                stream.Add("ContextMenuItemMaxHeight", ContextMenuItemMaxHeight);
+            if (HasContextMenuItemLabelScale)
+                stream.Add("ContextMenuItemLabelScale", ContextMenuItemLabelScale);
+            if (HasContextMenuItemIconScale)
+                stream.Add("ContextMenuItemIconScale", ContextMenuItemIconScale);
+            if (HasContextMenuItemIconTranslateX)
+                stream.Add("ContextMenuItemIconTranslateX", ContextMenuItemIconTranslateX);
+            if (HasContextMenuItemIconTranslateY)
+                stream.Add("ContextMenuItemIconTranslateY", ContextMenuItemIconTranslateY);
+            if (HasContextMenuItemArrowTranslateY)
+                stream.Add("ContextMenuItemArrowTranslateY", ContextMenuItemArrowTranslateY);
+            if (HasContextMenuItemOpacity)
+                stream.Add("ContextMenuItemOpacity", ContextMenuItemOpacity);
+            if (HasGridRowMinHeight)
+                stream.Add("GridRowMinHeight", GridRowMinHeight);
         }
     }
 }

@@ -37,15 +37,15 @@ namespace TorveNor.ServiceLayer.Services.ServerManagement.Instances.Clone
                 clone.DatabaseName = newDatabaseName;
                 clone.InstanceBaseUrl = instanceBaseUrl;
 
-                if (instanceData.DatabaseExists())
-                {
-                    DynamicORM.DatabaseDriver.CopyDatabase(instanceData.GetDatabaseConnectionString(), clone.DatabaseName);
-                }
-
                 string validateErrorMessage;
                 
                 if (!InstanceValidation.Validate(newInstanceName, newDatabaseName, clone.DatabaseServerName, out validateErrorMessage))
                     throw new BusinessRuleException(String.Format("The instance with name '{0}' can not be created due to an error: {1}", clone.InstanceName, validateErrorMessage));
+
+                if (instanceData.DatabaseExists())
+                {
+                    DynamicORM.DatabaseDriver.CopyDatabase(instanceData.GetDatabaseConnectionString(), clone.DatabaseName);
+                }
 
                 String newInstanceId = InstanceService.Instance.Create(context, clone.InstanceName, master.EntityDescription, master.EntityFolderID, clone);
 
