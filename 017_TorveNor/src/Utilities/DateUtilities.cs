@@ -130,7 +130,7 @@ namespace TorveNor.Utilities
 				try
 				{
 					DateTime retVal = TimeZoneInfo.ConvertTimeFromUtc(value, userTimezone);
-					DateTime.SpecifyKind(retVal, DateTimeKind.Local);
+					retVal = DateTime.SpecifyKind(retVal, DateTimeKind.Local);
 					return retVal;
 				}
 				catch (Exception ex)

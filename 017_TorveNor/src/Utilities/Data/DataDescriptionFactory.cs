@@ -45,6 +45,14 @@ public abstract class DataDescriptionFactory
             type = type.GetElementType();
         }
 
+        if (makeNullable)
+        {
+            if (type.IsValueType && !type.IsNullable())
+            {
+                type = typeof(Nullable<>).MakeGenericType(type);
+            }
+        }
+
         DataDescriptionFactory factory = null;
         if (isArray)
         {
@@ -58,14 +66,6 @@ public abstract class DataDescriptionFactory
             if (typeFactory.TryGetValue(type, out factory))
             {
                 return factory;
-            }
-        }
-
-        if (makeNullable)
-        {
-            if (type.IsValueType && !type.IsNullable())
-            {
-                type = typeof(Nullable<>).MakeGenericType(type);
             }
         }
 

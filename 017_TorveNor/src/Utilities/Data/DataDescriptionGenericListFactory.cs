@@ -192,8 +192,8 @@ namespace TorveNor.Utilities.Data
 
         internal override object CreateInstance(params object[] args)
         {
-            // A new instance is always an empty array of the element type, not a list.
-            return this.CreateArrayInstance(0);
+            // A new instance is always an empty List of the element type, so items can be added to it.
+            return Activator.CreateInstance(typeof(List<>).MakeGenericType(this.CreateArrayInstance(0).GetType().GetElementType()));
         }
 
         private Array CreateArrayInstance(int length)

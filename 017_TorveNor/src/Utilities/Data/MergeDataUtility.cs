@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
@@ -26,7 +27,7 @@ namespace TorveNor.Utilities.Data
     {
         /// <summary>
         /// The five-minute stamp and the emptiness cache below are static and shared by every
-        /// caller, with no locking.
+        /// caller; the cache is a concurrent map, so callers on several threads can use it at once.
         /// </summary>
         private static Log log = new Log("Utilities");
         /// <summary>
@@ -38,7 +39,7 @@ namespace TorveNor.Utilities.Data
         /// Maps a raw template string to a boxed bool for IsEmpty. The whole map is replaced every
         /// five minutes, so it never shrinks in between.
         /// </summary>
-        private static Dictionary<string, object> isEmpty = new Dictionary<string, object>();
+        private static ConcurrentDictionary<string, object> isEmpty = new ConcurrentDictionary<string, object>();
 
         /// <summary>
         /// When this returns false, GetRawMergedString turns off date conversion even if the caller
@@ -570,10 +571,7 @@ namespace TorveNor.Utilities.Data
 
                 object objectTrim = null;
 
-                if (isEmpty.ContainsKey(rawInputString))
-                {
-                    objectTrim = isEmpty[rawInputString];
-                }
+                isEmpty.TryGetValue(rawInputString, out objectTrim);
                 if (objectTrim != null)
                 {
                     return (bool)objectTrim;
@@ -583,7 +581,7 @@ namespace TorveNor.Utilities.Data
                 // to five minutes after it was stored.
                 if (mergeUpdateDate.AddMinutes(5) < DateUtilities.Now())
                 {
-                    isEmpty = new Dictionary<string, object>();
+                    isEmpty = new ConcurrentDictionary<string, object>();
                     mergeUpdateDate = DateUtilities.Now();
                 }
                 XElement doc = null;

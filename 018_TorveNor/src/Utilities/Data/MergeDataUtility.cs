@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -374,8 +375,7 @@ namespace TorveNor.Utilities.Data
 
                 // Results are cached by the full input string, so repeated checks of the same
                 // template skip parsing.
-                if (isEmpty.ContainsKey(rawInputString))
-                    cachedIsEmptyValue = isEmpty[rawInputString];
+                isEmpty.TryGetValue(rawInputString, out cachedIsEmptyValue);
 
                 if (cachedIsEmptyValue != null)
                 {
@@ -386,7 +386,7 @@ namespace TorveNor.Utilities.Data
                 // misses; the map grows with each distinct string until then.
                 if (mergeUpdateDate.AddMinutes(5) < DateUtilities.Now())
                 {
-                    isEmpty = new Dictionary<string, object>();
+                    isEmpty = new ConcurrentDictionary<string, object>();
                     mergeUpdateDate = DateUtilities.Now();
                 }
 
@@ -527,6 +527,6 @@ namespace TorveNor.Utilities.Data
         }
 
         private static DateTime mergeUpdateDate = DateTime.MinValue;
-        private static Dictionary<string, object> isEmpty = new Dictionary<string, object>();
+        private static ConcurrentDictionary<string, object> isEmpty = new ConcurrentDictionary<string, object>();
     }
 }

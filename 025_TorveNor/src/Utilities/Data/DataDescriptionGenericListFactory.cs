@@ -138,7 +138,7 @@ namespace TorveNor.Utilities.Data {
         }
 
         internal override object CreateInstance(params object[] args) {
-            return CreateArrayInstance(0);
+            return Activator.CreateInstance(typeof(List<>).MakeGenericType(CreateArrayInstance(0).GetType().GetElementType()));
         }
 
         private Array CreateArrayInstance(int length){

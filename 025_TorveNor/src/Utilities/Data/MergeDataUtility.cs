@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Xml.Linq;
 
@@ -358,10 +359,10 @@ namespace TorveNor.Utilities.Data
 
         /// <summary>
         /// Cache of results keyed by the full template text. It is cleared at most once every 5
-        /// minutes, and only when a lookup misses. The static dictionary and the timestamp are used
-        /// without a lock.
+        /// minutes, and only when a lookup misses. The static dictionary is a concurrent one, so it can
+        /// be used by several threads at once.
         /// </summary>
-        private static Dictionary<string, object> isEmpty = new Dictionary<string, object>();
+        private static ConcurrentDictionary<string, object> isEmpty = new ConcurrentDictionary<string, object>();
         private static DateTime mergeUpdateDate = DateTime.MinValue;
         public static bool IsEmpty(string rawInputString)
         {
@@ -370,8 +371,7 @@ namespace TorveNor.Utilities.Data
             try
             {
                 object cachedIsEmptyValue = null;
-                if (isEmpty.ContainsKey(rawInputString))
-                    cachedIsEmptyValue = isEmpty[rawInputString];
+                isEmpty.TryGetValue(rawInputString, out cachedIsEmptyValue);
                 if (cachedIsEmptyValue != null)
                 {
                     // A cached false is returned as well. The cached values are never null, so the
@@ -380,7 +380,7 @@ namespace TorveNor.Utilities.Data
                 }
                 else if (mergeUpdateDate.AddMinutes(5) < DateUtilities.Now())
                 {
-                    isEmpty = new Dictionary<string, object>();
+                    isEmpty = new ConcurrentDictionary<string, object>();
                     mergeUpdateDate = DateUtilities.Now();
                 }
 
