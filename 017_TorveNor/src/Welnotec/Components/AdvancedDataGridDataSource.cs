@@ -250,7 +250,7 @@ namespace Welnotec.Components
 
         public ValidationIssue[] GetValidationIssues(string rowId, DataPair[] values)
         {
-            return Component?.ValidateRowAndSave(rowId, values);
+            return Component?.ValidateRowAndSave(rowId, values, false);
         }
 
         public void SaveRow(string rowId, DataPair[] values)

@@ -1061,12 +1061,12 @@ namespace Welnotec.Components
         }
 
         /// <summary>
-        /// Applies the edits to a clone and runs validation on it. The row is replaced by the clone
-        /// only when there are no issues. Otherwise the old object is kept, with the issues
-        /// attached, for GetRuntimeValidationIssues. A rowId that is not found gives index -1 and
-        /// indexing throws.
+        /// Applies the edits to a clone and runs validation on it. When saving, the row is replaced
+        /// by the clone only when there are no issues. Otherwise the old object is kept, with the
+        /// issues attached, for GetRuntimeValidationIssues. A rowId that is not found gives index -1
+        /// and indexing throws.
         /// </summary>
-        internal ValidationIssue[] ValidateRowAndSave(string rowId, DataPair[] values)
+        internal ValidationIssue[] ValidateRowAndSave(string rowId, DataPair[] values, bool save = true)
         {
             int currentIndex = this.listData.ItemsSource.FindIndex(t => t.Item1 == rowId);
             Tuple<string, ValidationIssue[], object> current = this.listData.ItemsSource[currentIndex];
@@ -1082,7 +1082,7 @@ namespace Welnotec.Components
                 validationIssue.SourceInfo = rowId;
             }
 
-            this.listData.ItemsSource[currentIndex] = new Tuple<string, ValidationIssue[], object>(current.Item1, validationIssues, validationIssues.Length == 0 ? entity : current.Item3);
+            this.listData.ItemsSource[currentIndex] = new Tuple<string, ValidationIssue[], object>(current.Item1, validationIssues, save && validationIssues.Length == 0 ? entity : current.Item3);
 
             return validationIssues;
         }

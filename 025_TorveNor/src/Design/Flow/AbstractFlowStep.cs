@@ -433,10 +433,11 @@ namespace TorveNor.Design.Flow
                 if (this.wrappedStep is IFlowAwareInputMappingChanged)
                 {
                     // Added and removed are computed between the incoming and the stored lists; a
-                    // mapping counts as changed only when a same-named mapping of a different type
+                    // mapping counts as unchanged only when a same-named mapping of the same type
                     // is on the other side.
-                    var added = value.Where(m => !mappings.Any(om => om.InputDataName == m.InputDataName && om.GetType() != m.GetType()));
-                    var removed = mappings.Where(m => !value.Any(om => om.InputDataName == m.InputDataName && om.GetType() != m.GetType()));
+                    var stored = this.inputMappings ?? new IInputMapping[0];
+                    var added = value.Where(m => !stored.Any(om => om.InputDataName == m.InputDataName && om.GetType() == m.GetType()));
+                    var removed = stored.Where(m => !value.Any(om => om.InputDataName == m.InputDataName && om.GetType() == m.GetType()));
 
                     foreach (var m in added)
                     {
