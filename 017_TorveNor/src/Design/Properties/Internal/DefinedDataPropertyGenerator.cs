@@ -328,6 +328,8 @@ namespace TorveNor.Design.Properties.Internal
         {
             if (provider is ReflectionContextProvider)
                 return ((ReflectionContextProvider)provider).Target;
+            if (provider is DynamicObjectContextProvider)
+                return ((DynamicObjectContextProvider)provider).Target;
             throw new System.InvalidOperationException("Unknown context provider type.");
         }
         public void CompleteValueContext(EditCompleteType completeType)

@@ -354,6 +354,8 @@ namespace TorveNor.Design.Properties.Internal
         {
             if (provider is ReflectionContextProvider)
                 return ((ReflectionContextProvider)provider).Target;
+            else if (provider is DynamicObjectContextProvider)
+                return ((DynamicObjectContextProvider)provider).Target;
             else
                 throw new InvalidOperationException("Unknown context provider type.");
         }

@@ -188,8 +188,8 @@ namespace TorveNor.Design.Properties.Internal
             if (val == null)
                 throw new InvalidOperationException("Cannot create context with null value.");
 
-            // Dynamic objects get their own provider type. GetValueFromContext reads back only
-            // from ReflectionContextProvider, so completing such a context throws.
+            // Dynamic objects get their own provider type, whose target GetValueFromContext
+            // reads back when the context completes.
             if (val is Flow.Mapping.DynamicObject)
             {
                 var context = new DynamicObjectContextProvider((Flow.Mapping.DynamicObject)val);
@@ -280,6 +280,8 @@ namespace TorveNor.Design.Properties.Internal
         {
             if (provider is ReflectionContextProvider)
                 return ((ReflectionContextProvider)provider).Target;
+            if (provider is DynamicObjectContextProvider)
+                return ((DynamicObjectContextProvider)provider).Target;
             throw new InvalidOperationException("Unknown context provider type.");
         }
 

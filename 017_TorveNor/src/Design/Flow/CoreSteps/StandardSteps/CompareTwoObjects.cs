@@ -49,10 +49,10 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
                 var val1 = property.GetValue(item1);
                 var val2 = property.GetValue(item2);
 
-                // A null on either side counts as a difference, so a property that is null in both
-                // items is still listed. Otherwise Equals decides, which for a reference type
+                // A null on one side only counts as a difference, and a property that is null in
+                // both items is not listed. Otherwise Equals decides, which for a reference type
                 // without an override compares identity.
-                if (val1 == null || val2 == null || !val1.Equals(val2))
+                if (!object.Equals(val1, val2))
                 {
                     // The value reads "first -> second", e.g. "3 -> 5". A null prints as empty
                     // text, giving "3 -> ".

@@ -35,8 +35,8 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
             {
                 System.IO.Directory.CreateDirectory(tempDirectoryName);
             }
-            // AssumeHtml is left false, so the text path is used to flush to this file.
-            return new StringBuilderData() { TempFileName = Path.Combine(tempDirectoryName, System.Guid.NewGuid().ToString() + ".txt")};
+            // AssumeHtml is set, so the HTML path is used to flush to this file.
+            return new StringBuilderData() { TempFileName = Path.Combine(tempDirectoryName, System.Guid.NewGuid().ToString() + ".txt"), AssumeHtml = true};
         }
 
         public static void CloseStringBuilder([PropertyClassification("String Builder", 0)] StringBuilderData data)

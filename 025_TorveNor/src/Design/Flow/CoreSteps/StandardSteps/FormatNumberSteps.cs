@@ -21,19 +21,19 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
         {
             try
             {
-                // The fallback keeps only digits and '.', so a value like "(12.50)" or "-12.50"
-                // comes back as positive 12.50, and a ',' decimal separator is dropped.
+                // The fallback drops a foreign currency symbol but keeps the digits, separators,
+                // sign and parentheses, and reads them with the current culture as above.
                 return decimal.Parse(formattedString, NumberStyles.Currency);
             }
             catch
             {
                 string NumberString = "";
                 foreach (char character in formattedString)
-                    if (character == '.' || char.IsDigit(character) == true)
+                    if (character == '.' || character == ',' || character == '-' || character == '(' || character == ')' || char.IsDigit(character) == true)
                         NumberString += character.ToString();
 
                 // Throws when no digits remain, for example on an empty string.
-                return decimal.Parse(NumberString);
+                return decimal.Parse(NumberString, NumberStyles.Currency);
             }
         }
 

@@ -154,9 +154,8 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
                     var item1Value = property.GetValue(item1);
                     var item2Value = property.GetValue(item2);
                     
-                    // A property counts as unchanged only when both values are non-null and equal.
-                    // Two null values are still reported as a difference.
-                    if (item1Value != null && item2Value != null && item1Value.Equals(item2Value))
+                    // A property counts as unchanged when both values are null or equal.
+                    if (object.Equals(item1Value, item2Value))
                         continue;
 
                     // The difference is recorded as text, for example "5 -> 7". A null value shows

@@ -34,7 +34,7 @@ namespace TorveNor.Design.Flow.CoreSteps.StandardSteps
         {
             if (!Directory.Exists(tempDirectoryName))
                 Directory.CreateDirectory(tempDirectoryName);
-            return new StringBuilderData() { TempFileName = Path.Combine(tempDirectoryName, Guid.NewGuid().ToString() + ".txt") };
+            return new StringBuilderData() { TempFileName = Path.Combine(tempDirectoryName, Guid.NewGuid().ToString() + ".txt"), AssumeHtml = true };
         }
 
         public static void CloseStringBuilder([PropertyClassification("String Builder", 0)] StringBuilderData data)
