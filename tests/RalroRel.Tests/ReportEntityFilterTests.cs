@@ -10,7 +10,9 @@ using TorveNor.Design.Report.Service.Comunication;
 using TorveNor.ServiceLayer;
 using TorveNor.ServiceLayer.Services.Accounts;
 using TorveNor.ServiceLayer.Services.ConfigurationStorage;
+using TorveNor.ServiceLayer.Services.ObjectLockService;
 using TorveNor.ServiceLayer.Utilities;
+using TorveNor.Services.Core.ReportService.AssignmentFilters;
 using TorveNor.Services.Core.ReportService.EntityDataFilters;
 using TorveNor.Services.Core.ReportService.FolderFilters;
 using TorveNor.Utilities;
@@ -87,6 +89,29 @@ namespace RalroRel.Tests
 			finally
 			{
 				orm.Commit("PermissionFilter");
+			}
+		}
+
+		/// <summary>
+		/// The lease filter set to unleased-and-mine keeps the row of an assignment the caller holds,
+		/// while the caller's context lies on a system context as in the server.
+		/// </summary>
+		[Fact]
+		public void TheUnleasedAndMineFilterKeepsTheCallersOwnLease()
+		{
+			Assert.Null(server.Failure);
+			SessionUserContext reader = LoginNewReader();
+			string assignmentId = Guid.NewGuid().ToString();
+			DataTable table = new DataTable();
+			table.Columns.Add("assignment_id", typeof(string));
+			DataRow row = table.Rows.Add(assignmentId);
+			NotLeasedAssignments filter = new NotLeasedAssignments { LeaseFilterType = LeaseFilterType.UnleasedAndMine };
+
+			using (UserContextHolder.Register(new SystemUserContext()))
+			using (UserContextHolder.Register(reader))
+			{
+				ObjectLockService.Instance.LockObject(reader, assignmentId, TimeSpan.FromMinutes(5));
+				Assert.True(filter.IncludeRow(row));
 			}
 		}
 

@@ -41,12 +41,11 @@ namespace TorveNor.Services.Core.ReportService.AssignmentFilters
             if (fieldValue is null) return true;
 
             // Unleased keeps only unlocked rows; the other choice also keeps rows locked by the
-            // caller. Both checks run under the root user context, so "by me" refers to that
-            // context.
+            // caller. "By me" is checked under the current user context, not the root one.
             return LeaseFilterType == LeaseFilterType.Unleased
                 ? !ObjectLockService.Instance.IsLocked(UserContextHolder.GetRootUserContext(), fieldValue)
                 : !ObjectLockService.Instance.IsLocked(UserContextHolder.GetRootUserContext(), fieldValue)
-                  || ObjectLockService.Instance.IsLockedByMe(UserContextHolder.GetRootUserContext(), fieldValue);
+                  || ObjectLockService.Instance.IsLockedByMe(UserContextHolder.GetCurrent(), fieldValue);
         }
     }
 }

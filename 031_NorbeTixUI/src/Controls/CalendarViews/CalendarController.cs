@@ -106,13 +106,14 @@ namespace NorbeTix.UI.Controls.CalendarViews
         }
         public void MoveToNextDay()
         {
-            // Day and week steps start from SelectedDay, or today when nothing is selected, but
-            // they only move CurrentDay and leave SelectedDay as it was. A null result leaves the
-            // model unchanged.
+            // Day and week steps start from SelectedDay, or today when nothing is selected, and
+            // SelectedDay then follows CurrentDay, so the next step goes on from there. A null
+            // result leaves the model unchanged.
             DateTime? date = DateTimeUtilities.AddDays(this.model.SelectedDay.GetValueOrDefault(DateTime.Today), 1);
             if (date.HasValue)
             {
                 this.model.CurrentDay = date.Value;
+                this.model.SelectedDay = this.model.CurrentDay;
             }
         }
 
@@ -126,6 +127,7 @@ namespace NorbeTix.UI.Controls.CalendarViews
             if (date.HasValue)
             {
                 this.model.CurrentDay = date.Value;
+                this.model.SelectedDay = this.model.CurrentDay;
             }
         }
 
@@ -139,6 +141,7 @@ namespace NorbeTix.UI.Controls.CalendarViews
             if (date.HasValue)
             {
                 this.model.CurrentDay = date.Value;
+                this.model.SelectedDay = this.model.CurrentDay;
             }
         }
 
@@ -152,6 +155,7 @@ namespace NorbeTix.UI.Controls.CalendarViews
             if (date.HasValue)
             {
                 this.model.CurrentDay = date.Value;
+                this.model.SelectedDay = this.model.CurrentDay;
             }
         }
 

@@ -66,8 +66,8 @@ namespace TorveNor.Services.Core.ReportService.AssignmentFilters
             else
             {
                 // Any mode other than All or OnlyNotLeased keeps unlocked rows and rows locked by
-                // the root context itself.
-                return !ObjectLockService.Instance.IsLocked(UserContextHolder.GetRootUserContext(), assignmentId) || ObjectLockService.Instance.IsLockedByMe(UserContextHolder.GetRootUserContext(), assignmentId);
+                // the current user.
+                return !ObjectLockService.Instance.IsLocked(UserContextHolder.GetRootUserContext(), assignmentId) || ObjectLockService.Instance.IsLockedByMe(UserContextHolder.GetCurrent(), assignmentId);
             }
         }
     }
